@@ -1,0 +1,24 @@
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased
+{
+  /// <summary>
+  /// Enumeration of supported grouping modes.
+  /// </summary>
+  public enum Grouping
+  {
+    /// <summary>
+    /// Grouping algorithm turned-off.
+    /// </summary>
+    Off,
+
+    /// <summary>
+    /// The grouping algorithm automatically identify whether two overlapping peaks
+    /// belong to the same compound or not.
+    /// </summary>
+    Auto,
+
+    /// <summary>
+    /// Two overlapping peaks are always grouped together.
+    /// </summary>
+    Fixed,
+  }
+}

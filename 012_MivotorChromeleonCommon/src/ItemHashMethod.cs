@@ -1,0 +1,50 @@
+namespace Mivotor.Chromeleon.Common
+{
+    /// <summary>
+    /// Describes how to write object or value objects into the item hash.
+    /// 
+    /// Q: Why do we have this enumeration? Why not get the product version of the system?
+    /// A: Because we could have the same method used by multiple product versions and we only
+    /// want to have to support one codepath.  This is also true for bug fix releases where the
+    /// method of computing the item hash hasn't changed.
+    /// </summary>
+    public enum ItemHashMethod
+    {
+        /// <summary>
+        /// Values are serialized with stored hashes and must keep their numbers. A new method gets
+        /// the next number, and MaxKnown must then be moved to it.
+        /// </summary>
+        Method_7_1_0_774 = 1,
+        /// <summary>
+        /// This method was shipped in 7.2.0-2884.
+        /// Vial positions were not included in hash.
+        /// </summary>
+        Method_7_2_0_2884 = 2,
+        /// <summary>
+        /// This method was shipped in 7.2.3.
+        /// </summary>
+        Method_7_2_3 = 3,
+        /// <summary>
+        /// This method was shipped in 7.2.8.
+        /// </summary>
+        Method_7_2_8 = 4,
+        /// <summary>
+        /// This method was shipped in 7.2.10.
+        /// </summary>
+        Method_7_2_10 = 5,
+        /// <summary>
+        /// Method of the 7.2.10 monthly update a.
+        /// </summary>
+        Method_7_2_10_MUa = 6,
+        /// <summary>
+        /// Highest method this code can write and verify. NeedAtLeast compares against methods like
+        /// this one, so leaving MaxKnown unchanged after adding a value hides the new method.
+        /// </summary>
+        MaxKnown = Method_7_2_10_MUa,
+        /// <summary>
+        /// Lies outside the ordered range and is never a real method. Do not treat it as newer than
+        /// MaxKnown.
+        /// </summary>
+        UnknownEnumValue = 999, // A value that should never be serialized by Chromeleon.  Used to verify that proto-buf objects are being made with the correct concrete types.
+    }
+}

@@ -1,0 +1,28 @@
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Connection;
+using log4net.Core;
+using System.Transactions;
+using Mivotor.Chromeleon.Shared;
+using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Symbols;
+using Mivotor.Common.Instrument.Configuration;
+using Mivotor.Data;
+using Wintellect.PowerCollections;
+
+namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
+{
+    /// <summary>
+    /// Ordered by rising seriousness, so ordinal comparisons rank levels; keep new members in
+    /// order.
+    /// </summary>
+    public enum Severity
+    {
+        /// <summary>
+        /// Being zero, this is the default severity of an unset value.
+        /// </summary>
+        KnownLimitation = 0,
+        Info,
+        Warn,
+        Error,
+        Fatal,
+    }
+}

@@ -1,0 +1,35 @@
+using System.Windows.Forms;
+
+namespace Mivotor.Chromeleon.ConsoleFramework
+{
+    /// <summary>
+    /// Defines the statuses that can be retrieved from a given console.
+    /// </summary>
+    public enum ConsoleObjectStatus
+    {
+        /// <summary>
+        /// The list of all available injections, currently defined by the user.
+        /// </summary>
+        SelectedInjectionUris,
+
+        /// <summary>
+        /// The list of all available items, currently selected by the user.
+        /// </summary>
+        SelectedItemUris,
+
+        /// <summary>
+        /// Identifies the list as the data items which are selected in the active pane on the right side of the Data View in Chromeleon.
+        /// </summary>
+        ActivePane,
+
+        /// <summary>
+        /// The data item selected in the current data tree.
+        /// </summary>
+        SelectedDataVault,
+
+        /// <summary>
+        /// Identifies the data item which is currently open in the item's associated Chromeleon studio (e.g., ScriptEd for streams).
+        /// </summary>
+        ActiveDataItem,
+    }
+}

@@ -1,0 +1,34 @@
+namespace Mivotor.Chromeleon.Data
+{
+  /// <summary>
+  /// Describes the component match.
+  /// </summary>
+  public enum ComponentMatch
+  {
+    /// <summary>
+    /// Zero is the unknown value and has no documented behavior; a default-initialized field reads
+    /// as unknown, not as First.
+    /// </summary>
+    UnknownEnumValue = 0,
+    /// <summary>
+    /// Specifies that the time of the first identified peak is used as Time and Corrected Time.
+    /// </summary>
+    First = 1,
+    /// <summary>
+    /// Specifies that the time of the peak with the greatest Height is used as Time and Corrected Time.
+    /// </summary>
+    Greatest = 2,
+    /// <summary>
+    /// Specifies that the time of the peak that is closest to the Expected Time is used as Time and Corrected Time.
+    /// </summary>
+    Nearest = 3,
+    /// <summary>
+    /// Specifies that the time and other evaluation results of the peak are derived from the identification using spectrum comparison.
+    /// </summary>
+    Spectrum = 4,
+    /// <summary>
+    /// Specifies that the time and other evaluation results of the peak are derived from the identification using spectrum comparison.
+    /// </summary>
+    SpectrumTime = 5
+  }
+}

@@ -1,0 +1,185 @@
+using System.ComponentModel;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Common.Utilities;
+
+namespace Mivotor.Chromeleon.Data
+{
+  /// <summary>
+  /// Describes the names of all detection parameters.
+  /// </summary>
+  [TypeConverter(typeof(EnumDescriptionConverter))]
+  public enum DetectionParameterName
+  {
+    /// <summary>
+    /// The minimum area required for Chromeleon to recognize a peak.
+    /// </summary>
+    [ResourceDescription("MinimumArea", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMinimumArea)]
+    MinimumArea = 0,
+
+    /// <summary>
+    /// If a detected peak has an area greater than or equal to the value that you have entered for your MA parameter,
+    /// Chromeleon will reject it if it is eluted within the void volume.
+    /// </summary>
+    [ResourceDescription("MaximumAreaReject", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMaximumAreaReject)]
+    MaximumAreaReject = 1,
+
+    /// <summary>
+    /// The minimum height required for Chromeleon to recognize a peak.
+    /// </summary>
+    [ResourceDescription("MinimumHeight", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMinimumHeight)]
+    MinimumHeight = 2,
+
+    /// <summary>
+    /// If a detected peak has a height greater than or equal to the value you enter for your MH parameter,
+    /// Chromeleon will reject it if is eluted within the void volume.
+    /// </summary>
+    [ResourceDescription("MaximumHeightReject", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMaximumHeightReject)]
+    MaximumHeightReject = 3,
+
+    /// <summary>
+    /// The minimum width required for Chromeleon to recognize a peak.
+    /// </summary>
+    [ResourceDescription("MinimumWidth", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMinimumWidth)]
+    MinimumWidth = 5,
+
+    /// <summary>
+    /// If a detected peak is wider than the maximum width that you enter for your WT parameter,
+    /// Chromeleon will reject it if it is eluted within the void volume.
+    /// </summary>
+    [ResourceDescription("MaximumWidth", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMaximumWidth)]
+    MaximumWidth = 6,
+
+    /// <summary>
+    /// The rider threshold.
+    /// </summary>
+    [ResourceDescription("RiderThreshold", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterRiderThreshold)]
+    RiderThreshold = 7,
+
+    /// <summary>
+    /// The maximum rider ratio.
+    /// </summary>
+    [ResourceDescription("MaximumRiderRatio", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterMaximumRiderRatio)]
+    MaximumRiderRatio = 8,
+
+    /// <summary>
+    /// Rider skimming.
+    /// </summary>
+    [ResourceDescription("RiderSkimming", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterRiderSkimming)]
+    RiderSkimming = 9,
+
+    /// <summary>
+    /// The peak shoulder threshold.
+    /// </summary>
+    [ResourceDescription("PeakShoulderThreshold", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterPeakShoulderThreshold)]
+    PeakShoulderThreshold = 10,
+
+    /// <summary>
+    /// Allows you to specify how peaks that elute prior to and including a peak that you have set as a main are treated if they are also greater than or
+    /// equal to the rider threshold. You can enter a value of 0, 1, or 2.
+    /// </summary>
+    [ResourceDescription("FrontRidersToMainPeak", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterFrontRidersToMainPeak)]
+    FrontRidersToMainPeak = 11,
+
+    /// <summary>
+    /// Specifies how Chromeleon integrates peaks with negative components.
+    /// </summary>
+    [ResourceDescription("DetectNegativePeaks", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterDetectNegativePeaks)]
+    DetectNegativePeaks = 12,
+
+    /// <summary>
+    /// The baseline level at which to lock the baseline at the current level.
+    /// </summary>
+    [ResourceDescription("LockBaseline", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterLockBaseline)]
+    LockBaseline = 13,
+
+    /// <summary>
+    /// Points that define the baseline.
+    /// </summary>
+    [ResourceDescription("BaselinePoint", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterBaselinePoint)]
+    BaselinePoint = 14,
+
+    /// <summary>
+    /// The beginning and ending points for an individual peak.
+    /// </summary>
+    [ResourceDescription("ValleyToValley", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterValleyToValley)]
+    ValleyToValley = 15,
+
+    /// <summary>
+    /// The inhibit integration parameter.
+    /// </summary>
+    [ResourceDescription("InhibitIntegration", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterInhibitIntegration)]
+    InhibitIntegration = 16,
+
+    /// <summary>
+    /// The sensitivity.
+    /// </summary>
+    [ResourceDescription("Sensitivity", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterSensitivity)]
+    Sensitivity = 17,
+
+    /// <summary>
+    /// The peak slice.
+    /// </summary>
+    [ResourceDescription("PeakSlice", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterPeakSlice)]
+    PeakSlice = 18,
+
+    /// <summary>
+    /// The sensitivity factor of the front part of double peaks.
+    /// </summary>
+    [ResourceDescription("FrontingSensitivityFactor", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterFrontingSensitivityFactor)]
+    FrontingSensitivityFactor = 19,
+
+    /// <summary>
+    /// The sensitivity factor of the tail part of double peaks.
+    /// </summary>
+    [ResourceDescription("TailingSensitivityFactor", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterTailingSensitivityFactor)]
+    TailingSensitivityFactor = 20,
+
+    /// <summary>
+    /// The peak group start.
+    /// </summary>
+    [ResourceDescription("PeakGroupStart", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterPeakGroupStart)]
+    PeakGroupStart = 21,
+
+    /// <summary>
+    /// The peak group end.
+    /// </summary>
+    [ResourceDescription("PeakGroupEnd", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterPeakGroupEnd)]
+    PeakGroupEnd = 22,
+
+    /// <summary>
+    /// Allows you to specify how peaks that start prior to/when a peak group ends are treated.
+    /// You can enter the value 0 (zero), 1, or 2.
+    /// </summary>
+    [ResourceDescription("VoidVolumeTreatment", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
+    [HelpTopic(HelpTopicId.DetectionParameterVoidVolumeTreatment)]
+    VoidVolumeTreatment = 23,
+
+    /// <summary>
+    /// The numbering skips 4, so values are not contiguous; twenty-four is the unknown value and
+    /// has no localized description or help topic.
+    /// </summary>
+    UnknownEnumValue = 24
+  }
+}

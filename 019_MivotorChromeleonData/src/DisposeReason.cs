@@ -1,0 +1,27 @@
+namespace Mivotor.Chromeleon.Data
+{
+  /// <summary>
+  /// Enumeration of reasons for a Dispose of a Data Item.
+  /// </summary>
+  public enum DisposeReason
+  {
+    /// <summary>
+    /// Enumeration value to identify a Dispose initiated by a Reload of a Data Item.
+    /// </summary>
+    Reload,
+    /// <summary>
+    /// Enumeration value to identify a Dispose initiated by a TransactionRollback 
+    /// of a Data Item.
+    /// </summary>
+    Rollback,
+    /// <summary>
+    /// Enumeration value to identify a Dispose initiated by a RevertTransaction
+    /// of a Data Item.
+    /// </summary>
+    Revert,
+    /// <summary>
+    /// Enumeration value to identify a Dispose initiated by shutdown of Chromeleon.
+    /// </summary>
+    Shutdown
+  }
+}

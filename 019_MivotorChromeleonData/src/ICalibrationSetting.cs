@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using Mivotor.Chromeleon.Common.SampleQuery;
+
+namespace Mivotor.Chromeleon.Data
+{
+	/// <summary>
+	/// Pairs an injection with its calibration condition, for binding one row of a settings list.
+	/// </summary>
+	public interface ICalibrationSetting : INotifyPropertyChanged
+	{
+		[Bindable(true)]
+		IInjection Injection { get; }
+		ICalibrationCondition Condition { get; }
+	}
+}

@@ -1,0 +1,47 @@
+using System.ComponentModel;
+using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Data.Interfaces.Resources;
+
+namespace Mivotor.Chromeleon.Data
+{
+	/// <summary>
+	/// Status of the instrument regarding an injection
+	/// </summary>
+	[TypeConverter(typeof(EnumDescriptionConverter))]
+	public enum InjectionStatus
+	{
+		/// <summary>
+		/// idle status
+		/// </summary>
+		[ResourceDescription("Idle", typeof(Enums))]
+		Idle,
+
+		/// <summary>
+		/// preparing status
+		/// </summary>
+		[ResourceDescription("Preparing", typeof(Enums))]
+		Preparing,
+
+		/// <summary>
+		/// running status
+		/// </summary>
+		[ResourceDescription("Running", typeof(Enums))]
+		Running,
+
+		/// <summary>
+		/// finished status
+		/// </summary>
+		[ResourceDescription("Finished", typeof(Enums))]
+		Finished,
+
+		/// <summary>
+		/// interrupted status
+		/// </summary>
+		[ResourceDescription("Interrupted", typeof(Enums))]
+		Interrupted,
+		/// <summary>
+		/// Undefined.
+		/// </summary>
+		UnknownEnumValue = 5
+	};
+}

@@ -1,0 +1,35 @@
+using Mivotor.Chromeleon.Common.DataTypes;
+
+namespace Mivotor.Chromeleon.Data
+{
+	/// <summary>
+	/// The internal standard types.
+	/// </summary>
+	public enum InternalStandardType
+	{
+		/// <summary>
+		/// Undefined (unknown) value
+		/// </summary>
+		UnknownEnumValue = 0,
+
+		/// <summary>
+		/// Internal.
+		/// </summary>
+		Internal = 1,
+
+		/// <summary>
+		/// Internal/External.
+		/// </summary>
+		InternalExternal = 2,
+
+		/// <summary>
+		/// Variable Internal.
+		/// </summary>
+		VariableInternal = 3,
+
+		/// <summary>
+		/// Variable Internal/External.
+		/// </summary>
+		VariableInternalExternal = 4
+	}
+}

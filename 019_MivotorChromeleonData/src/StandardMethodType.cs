@@ -1,0 +1,15 @@
+namespace Mivotor.Chromeleon.Data
+{
+    /// <summary>
+    /// Supported standard method types
+    /// </summary>
+    public enum StandardMethodType
+    {
+        /// <summary>
+        /// Zero is the default for an unset field, so an uninitialised value reads as unknown.
+        /// </summary>
+        UnknownEnumValue = 0,
+        External = 1,
+        Internal = 2
+    }
+}

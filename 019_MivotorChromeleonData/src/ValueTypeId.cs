@@ -1,0 +1,51 @@
+namespace Mivotor.Chromeleon.Data
+{
+    using System;
+
+    ///<summary>
+    ///Value type identifiers for typed parameter values.
+    ///</summary>
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1027:MarkEnumsWithFlags", Justification = "Obviously, these are not flags!")]
+    public enum ValueTypeId
+    {
+        ///<summary>
+        /// None - value not specified.
+        ///</summary>
+        None = 0,
+
+        ///<summary>
+        /// Any value object (not basic type!).
+        ///</summary>
+        Object = 1,
+
+        ///<summary>
+        /// Base type for any Enum and any numeric value (value = 2).
+        ///</summary>
+        TypeNumeric = 2,
+
+        ///<summary>
+        /// Base type for string values (value = 4).
+        ///</summary>
+        TypeString = 4,
+
+        ///<summary>
+        /// Base type for DateTime (value = 5).
+        ///</summary>
+        TypeDateTime = 5,
+
+        ///<summary>
+        /// Base type for NumericRange values (value = 7)
+        ///</summary>
+        TypeNumericRange = 7,
+
+		///<summary>
+		/// Base type for DateTimeOffset (value = 8).
+		///</summary>
+		TypeDateTimeOffset = 8,
+
+        ///<summary>
+        /// Unknown value (value = 9).
+        ///</summary>
+        UnknownEnumValue = 9
+	}
+}

@@ -1,0 +1,22 @@
+namespace Mivotor.Chromeleon.Data
+{
+    /// <summary>
+    /// Spectra matching window interpretation.
+    /// </summary>
+    public enum WindowInterpretation
+    {
+        /// <summary>
+        /// Zero is the default, so an unset interpretation is unknown rather than absolute.
+        /// </summary>
+        UnknownEnumValue = 0,
+        ///<summary>
+        ///Absolute.
+        ///</summary>
+        Absolute = 1,
+
+        ///<summary>
+        ///Relative.
+        ///</summary>
+        Relative = 2,
+    }
+}

@@ -1,0 +1,23 @@
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
+
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions
+{
+	/// <summary>
+	/// Reported as RecordModifiedOutsideTaskUsingScheduler with the exception's own message,
+	/// rebuilt on each read.
+	/// </summary>
+	internal class ModifiedBeforeUploadCompletedException : TaskInstanceErrorExceptionBase
+	{
+		public ModifiedBeforeUploadCompletedException(string message) : base(message)
+		{
+		}
+		public override ErrorCode ErrorCode
+		{
+			get
+			{
+				return new ErrorCode() { Value = TaskInstanceErrorCode.RecordModifiedOutsideTaskUsingScheduler, Message = Message };
+			}
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
+using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.SerializationAdapter;
+
+namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions
+{
+    /// <summary>
+    /// Raised when the SmartX startup base method cannot be resolved or loaded.
+    /// </summary>
+    internal class NoSmartXStartupBaseMethodFoundException : TaskInstanceErrorExceptionBase
+    {
+        private readonly ErrorCode m_ErrorCode;
+
+        public NoSmartXStartupBaseMethodFoundException(string message) : base(message)
+        {
+            // ReSharper disable once PossibleInvalidCastException
+            m_ErrorCode = new ErrorCode { Value = TaskInstanceErrorCode.NoSmartXStartupBaseMethodFound, Message = message };
+        }
+
+        public override ErrorCode ErrorCode
+        {
+            get { return m_ErrorCode; }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Mivotor.Torrerix.Data.Common;
+using Mivotor.Torrerix.Data.Server;
+using Mivotor.DataAccess;
+
+namespace Mivotor.Torrerix.Data
+{
+	/// <summary>
+	/// Adds the injection count to the columns bound by SampleMapperBase; the count is written
+	/// through NumberOfInjections.Value.
+	/// </summary>
+	internal class ProcedureSampleMapper : SampleMapperBase
+	{
+		public ProcedureSampleMapper(DbConnectionAdapter connectionAdapter)
+			: base(connectionAdapter, typeof(IProcedureSample))
+		{
+			this.ColumnBindings.Add(
+				new SimpleColumnBinding(DatabaseSchema.ProcedureSampleNumberOfInjectionsColumn, "NumberOfInjections.Value")
+				);
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Mivotor.Chromeleon.RawData
+{
+    /// <summary>Enumerates the kinds of raw spectra.</summary>
+    public enum RawSpectraKind
+    {
+        /// <summary>The UnknownEnumValue enum value.</summary>
+        UnknownEnumValue = 0,
+        /// <summary>CompleteSpectra enum value.</summary>
+        /// <remarks>Every spectrum has the same number of points, and the same value
+        /// on the X axis for each point.</remarks>
+        CompleteSpectra =1,
+    }
+}

@@ -1,0 +1,55 @@
+using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition;
+using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
+
+using Mivotor.Common.Serialization;
+namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
+{
+    [CmDataContract]
+    internal class SheetSetup : Setup, ISheetSetup
+    {
+        readonly ISheetDescription m_SheetDescription;
+
+        public SheetSetup(ISheetDescription sheetDescription, ExecutionMode mode)
+            : base(sheetDescription.Name, mode)
+        {
+            m_SheetDescription = sheetDescription;
+        }
+
+        public ISheetDescription SheetDescription
+        {
+            get { return m_SheetDescription; }
+        }
+
+        #region ISetup
+
+        /// <summary>
+        /// The name always comes from the sheet description, not from the value passed to the base
+        /// constructor, so a renamed sheet stays in step.
+        /// </summary>
+        public override string Name
+        {
+            get { return this.SheetDescription.Name; }
+        }
+
+        public override ExecutionMode Mode
+        {
+            get { return base.Mode; }
+            // Switching to AllDuringInjection marks the sheet active only if its report has it
+            // selected. Other modes leave IsActiveForCurrentInjection as it was.
+            internal set
+            {
+                if (value == ExecutionMode.AllDuringInjection)
+                {
+                    // Parent must be set, so the sheet has to belong to a report's collection
+                    // before this mode is assigned.
+                    if (this.SheetDescription.Parent.SelectedSheets.Contains(this.SheetDescription))
+                        this.IsActiveForCurrentInjection = true;
+                    else
+                        this.IsActiveForCurrentInjection = false;
+                }
+                base.Mode = value;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Mivotor.Torrerix.Data;
+using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+
+using Mivotor.Common.Controls;
+
+using Grouping = Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+
+namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities
+{
+    /// <summary>
+    /// Link source for autorepeat grouping. Each instance gets a new GUID id, so two instances
+    /// never compare equal by Id.
+    /// </summary>
+    class AutorepeatLinkSource : Grouping.ILinkSource
+    {
+        private readonly string m_Id = Guid.NewGuid().ToString();
+        public string Id
+        {
+            get { return m_Id; }
+        }
+
+        public Grouping.LinkSourceType LinkSourceType
+        {
+            get { return Grouping.LinkSourceType.General; }
+        }
+
+        public string Name
+        {
+            get { return "Autorepeat Grouping"; }
+        }
+    }
+}

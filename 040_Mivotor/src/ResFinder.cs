@@ -1,0 +1,9 @@
+/// <summary>
+/// No members besides an empty constructor.
+/// </summary>
+internal class ResFinder
+{
+    public ResFinder()
+    {
+    }
+}

@@ -1,0 +1,3 @@
+using System;
+
+namespace EmbeddedResources { class AssemblyInfoAttribute : Attribute { public AssemblyInfoAttribute(String str) {} } }

@@ -1,0 +1,48 @@
+namespace Brimerel.TriPlusII.Controls
+{
+    public partial class AutoCompleteComboBox
+    {
+        #region Fields
+
+        private System.ComponentModel.IContainer components = null;
+
+        #endregion
+
+        #region Methods
+
+        #region Methods -:
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // AutoCompleteComboBox
+            // 
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.Reporting;
+using Mivotor.Common.Controls;
+using Mivotor.LogicUtil;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Commands;
+using Mivotor.ReportFormula;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReports;
+using Mivotor.ElectronicReportLogic;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Legacy;
+using Mivotor.Chromeleon.Common;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
+{
+    internal class BatchReportingDataPresentationControl : IDataPresentationViewPane
+    {
+        #region Public interface
+
+        public void ApplyLayout(PaneLayoutItem layout)
+        {
+        }
+
+        public PaneLayoutItem GetCurrentLayout()
+        {
+            return null;
+        }
+
+        event EventHandler IDataPresentationViewPane.LayoutChanged { add { } remove { } }
+
+        public void FocusObject(string id)
+        {
+        }
+
+        #endregion
+    }
+}

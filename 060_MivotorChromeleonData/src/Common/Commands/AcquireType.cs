@@ -1,0 +1,37 @@
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Configuration;
+using Mivotor.Chromeleon.Data.Common.Configuration;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace Mivotor.Chromeleon.Data.Common.Commands
+{
+    /// <summary>
+    /// DoVersionCheck goes further than AcquireRecursive by also hashing raw files, and only
+    /// processed files are hashed.
+    /// </summary>
+    public enum AcquireType
+    {
+        [EnumMember]
+        None = 0,
+        /// <summary>
+        /// Only the given datasource will be locked, but not its children. In this case the hash attribute in a <see cref="RawFileDescription"/> will stay empty.
+        /// </summary>
+        [EnumMember]
+        AcquireLock,
+        /// <summary>
+        /// The given datasource and its childs will be locked.
+        /// </summary>
+        [EnumMember]
+        AcquireRecursive,
+        /// <summary>
+        /// The given datasource and its childs will be locked and hash of its raw file contents will be calculated, but only for "processed" files.
+        /// </summary>
+        [EnumMember]
+        DoVersionCheck,
+        /// <summary>
+        /// Without EnumMember; new members go before it, as the values are implicit.
+        /// </summary>
+        UnknownEnumValue,
+    }
+}

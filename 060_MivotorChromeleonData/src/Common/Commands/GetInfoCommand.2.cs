@@ -1,0 +1,61 @@
+using Mivotor.Chromeleon.Common;
+using System.Runtime.Serialization;
+
+namespace Mivotor.Chromeleon.Data.Common.Commands
+{
+    /// <summary>
+    /// Chooses how far GetInfo locks: nothing locked, or recursive locking when no parent is
+    /// locked.
+    /// </summary>
+    public enum GetInfoCommandType
+    {
+        [EnumMember]
+        None,
+        /// <summary>
+        /// The datasource and its childs will not be locked
+        /// </summary>
+        [EnumMember]
+        Normal,
+        /// <summary>
+        /// The datasource and its childs will be locked recursively if the datasource has no locked parent
+        /// </summary>
+        [EnumMember]
+        Recursive,
+        /// <summary>
+        /// Without EnumMember; keep it last so existing values keep their numbers.
+        /// </summary>
+        UnknownEnumValue,
+    }
+
+    /// <summary>
+    /// Lock state reported per item; AncestorLockedRecursive means the lock is held by a parent,
+    /// not the item itself.
+    /// </summary>
+    public enum GetInfoLockType
+    {
+        /// <summary>
+        /// The item is not locked
+        /// </summary>
+        [EnumMember]
+        UnLocked,
+        /// <summary>
+        /// The item is locked
+        /// </summary>
+        [EnumMember]
+        Locked,
+        /// <summary>
+        /// The item is locked recursively
+        /// </summary>
+        [EnumMember]
+        LockedRecursive,
+        /// <summary>
+        /// The item has an ancestor that is locked recursively
+        /// </summary>
+        [EnumMember]
+        AncestorLockedRecursive,
+        /// <summary>
+        /// Without EnumMember; keep it last so existing values keep their numbers.
+        /// </summary>
+        UnknownEnumValue,
+    }
+}

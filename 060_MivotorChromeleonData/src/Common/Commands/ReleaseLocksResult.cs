@@ -1,0 +1,51 @@
+using System;
+using System.ServiceModel;
+using Mivotor.Common.Serialization;
+
+
+namespace Mivotor.Chromeleon.Data.Common.Commands
+{
+    /// <summary>
+    /// Serializable data type that holds the structure/data for a returning release locks result operation over the network
+    /// </summary>
+    [CmDataContract]
+    public class ReleaseLocksResult : ResultBase
+    {
+
+        private ReleaseLocksResult()
+        {
+        }
+
+        /// <summary>
+        /// Internal, so only this assembly builds release results.
+        /// </summary>
+        internal ReleaseLocksResult(ReleaseLocksCommand command, ReleaseLocksResultType resultType) : base(command)
+        {
+            Result = resultType;
+        }
+
+        public ReleaseLocksResultType Result
+        {
+            get
+            {
+                // Unknown wire values read as Success, yet a freshly created object defaults to
+                // Error; the two are not the same value.
+                ReleaseLocksResultType result = m_Result.Value;
+                if (result == ReleaseLocksResultType.UnknownEnumValue)
+                {
+                    result = ReleaseLocksResultType.Success;
+                }
+                return result;
+            }
+            set
+            {
+                m_Result.Value = value;
+            }
+        }
+        /// <summary>
+        /// Serialized under the name ReleaseResultType.
+        /// </summary>
+        [CmDataMember(MemberName = "ReleaseResultType")]
+        private readonly EnumSerializationAdapter<ReleaseLocksResultType> m_Result = new EnumSerializationAdapter<ReleaseLocksResultType>(ReleaseLocksResultType.Error);
+    }
+}

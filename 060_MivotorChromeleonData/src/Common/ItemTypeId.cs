@@ -1,0 +1,51 @@
+namespace Mivotor.Chromeleon.Data.Common
+{
+    /// <summary>
+    /// Numeric values are exchanged with the server and must not be renumbered.
+    /// </summary>
+    public enum ItemTypeId
+    {
+        None = 0,
+        RootItem = 1,
+        SubFolder = 2,
+        DataSource = 3,
+        Sequence = 4,
+        Injection = 5,
+        /// <summary>
+        /// No member uses the value 6; do not reuse it for a new type.
+        /// </summary>
+        DataSourceHost = 7,
+        ProcessingMethod = 8,
+        Component = 9,
+        InstrumentMethod = 10,
+        ReportDefinition = 11,
+        SpectraLibrary = 12,
+        LibrarySpectrum = 13,
+        Signal = 14,
+        Chromatogram = 15,
+        DetectionSetting = 16,
+        ReferenceSpectrum = 17,
+        UnidentifiedPeakGroup = 18,
+        Procedure = 19,
+        SequenceDefinition = 20,
+        SequenceLayout = 21,
+        AssociatedInstrument = 22,
+        AssociatedFile = 23,
+        ProcedureSample = 24,
+        DataPresentationLayout = 25,
+        SpectralField = 26,
+        AuditTrail = 27,
+        SmartDetectionSetting = 28,
+        InjectionQuery = 29,
+        SystemSuitabilityTest = 30,
+        ElectronicReport = 31,
+        ElectronicInjectionReport = 32,
+        MSRawItem = 33,
+        CustomRawItem = 34,
+        /// <summary>
+        /// Placed far above the real range so new item types can be appended without colliding with
+        /// it.
+        /// </summary>
+        UnknownEnumValue = 1000,
+    }
+}

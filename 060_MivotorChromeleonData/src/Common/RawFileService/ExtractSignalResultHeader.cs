@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace Mivotor.Chromeleon.Data.Common.RawFileService
+{
+    [DataContract(Namespace = CmDataContractAttribute.CMNAMESPACE)]
+    public class ExtractSignalResultHeader : ResultHeaderBase
+    {
+    }
+}

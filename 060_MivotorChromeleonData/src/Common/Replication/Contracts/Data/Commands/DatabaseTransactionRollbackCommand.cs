@@ -1,0 +1,14 @@
+namespace Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands
+{
+  using System.Runtime.Serialization;
+  using ProtoBuf;
+
+  /// <summary>
+  /// Carries no fields; the rollback is aimed entirely by what CommandHeaderBase holds.
+  /// </summary>
+  [DataContract]
+  [ProtoContract]
+  public class DatabaseTransactionRollbackCommand : CommandHeaderBase
+  {
+  }
+}

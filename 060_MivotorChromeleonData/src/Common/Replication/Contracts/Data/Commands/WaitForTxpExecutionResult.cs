@@ -1,0 +1,3 @@
+namespace Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands
+{
+}

@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using System.Collections;
+
+namespace Mivotor.Chromeleon.Data.Server
+{
+	#region Column-operator[-value] Query Expressions
+
+	/// <summary>
+	/// A simple query expression that is just the name of a given column
+	/// qualified with a given table name alias, followed by some operator.
+	/// </summary>
+	internal class ColumnOperatorExpression : QueryExpression
+	{
+		/// <summary>
+		/// Constructs a new query expression that compares the given
+		/// column with the given query operator.
+		/// </summary>
+		/// <param name="metadata">Connection metadata instance handy for constructing items for the command.</param>
+		/// <param name="column">A column to compare.</param>
+		/// <param name="queryOperator">A query operator to compare the column with.</param>
+		/// <param name="parameterOffset">The parameter offset.</param>
+		public ColumnOperatorExpression(ConnectionMetadata metadata, DataColumn column, string queryOperator, int parameterOffset)
+			: this(metadata, string.Empty, column, queryOperator, parameterOffset)
+		{
+		}
+
+		/// <summary>
+		/// Constructs a new query expression that compares the given
+		/// column with the given query operator.
+		/// </summary>
+		/// <param name="metadata">Connection metadata instance handy for constructing items for the command.</param>
+		/// <param name="tableAlias">An alias for the table containing the compared column.</param>
+		/// <param name="column">A column to compare.</param>
+		/// <param name="queryOperator">A query operator to compare the column with.</param>
+		/// <param name="parameterOffset">The parameter offset.</param>
+		public ColumnOperatorExpression(ConnectionMetadata metadata, string tableAlias, DataColumn column, string queryOperator, int parameterOffset)
+			: base(metadata, parameterOffset)
+		{
+			// Unlike ColumnOperatorInExpression, a null alias is not rejected here. It is stored
+			// as given and passed on to GetQualifiedColumnName.
+			this.TableAlias = tableAlias;
+
+			if (column == null)
+				throw new ArgumentNullException("column");
+			if (queryOperator == null)
+				throw new ArgumentNullException("queryOperator");
+
+			this.Column = column;
+			this.QueryOperator = queryOperator;
+		}
+
+		/// <summary>
+		/// Gets the text of this query expression
+		/// to use in the construction of the query expression tree at a
+		/// higher level.
+		/// </summary>
+		/// <returns>
+		/// A <see cref="string"/> containing the text of this query
+		/// expression.
+		/// </returns>
+		public override string GetExpressionText()
+		{
+			// QueryOperator is joined into the format string, so a brace in the operator text
+			// would be read as a format item. The result is the qualified column name, one space,
+			// then the operator, for example "t.Name IS NULL".
+			return string.Format("{0} " + QueryOperator, GetQualifiedColumnName(TableAlias, this.Column));
+		}
+
+		/// <summary>
+		/// Given the command type information provided in the
+		/// <see cref="CommandParameter"/> instances returned by this query
+		/// expression, returns all <see cref="CommandParameter"/>
+		/// instances that this query expression generates.
+		/// </summary>
+		/// <returns>
+		/// A sequence of <see cref="CommandParameter"/> instances
+		/// that describes the command parameters produced by this query
+		/// expression.
+		/// </returns>
+		public override IEnumerable<CommandParameter> GetCommandParameters()
+		{
+			// The operator stands alone with no operand, so no parameters are produced. This
+			// matches a ParameterCount of 0.
+			yield break;
+		}
+
+		/// <summary>
+		/// Gets the name of the database table from which the metadata for
+		/// the column in this query expression originates.
+		/// </summary>
+		/// <value>
+		/// A <see cref="string"/> containing the an alias for the table
+		/// that contains the column in this query expression.
+		/// </value>
+		public string TableAlias
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets a column that this query expression operates on.
+		/// </summary>
+		/// <value>
+		/// A <see cref="DataColumn"/> instance designating a data column.
+		/// </value>
+		public DataColumn Column
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the query operator that this query expression sets the table column against.
+		/// </summary>
+		/// <value>
+		/// A <see cref="string"/> containing a query operator.
+		/// </value>
+		public string QueryOperator
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the metadata columns used by this query expression.
+		/// </summary>
+		/// <value>
+		/// A sequence of <see cref="DataColumn"/> instances.
+		/// </value>
+		public override IEnumerable<DataColumn> Columns
+		{
+			get
+			{
+				yield return this.Column;
+			}
+		}
+
+		/// <summary>
+		/// Gets the number of command parameters generated by this query
+		/// expression.
+		/// </summary>
+		/// <value>
+		/// An <see cref="int"/> containing the number of command parameters
+		/// generated by this query expression.
+		/// </value>
+		public override int ParameterCount
+		{
+			get
+			{
+				return 0;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A simple query expression that is just the name of a given column
+	/// qualified with a given table name alias, followed by some operator.
+	/// </summary>
+	internal class ColumnOperatorInExpression : QueryExpression
+	{
+		/// <summary>
+		/// Constructs a new query expression that compares the given
+		/// column with the given query operator.
+		/// </summary>
+		/// <param name="metadata">Connection metadata instance handy for constructing items for the command.</param>
+		/// <param name="column">A column to compare.</param>
+		/// <param name="queryOperator">A query operator to compare the column with.</param>
+		/// <param name="values">The values.</param>
+		/// <param name="parameterOffset">The parameter offset.</param>
+		public ColumnOperatorInExpression(ConnectionMetadata metadata, DataColumn column, string queryOperator, IEnumerable<object> values, int parameterOffset)
+			: this(metadata, string.Empty, column, queryOperator, values, parameterOffset)
+		{
+		}
+
+		/// <summary>
+		/// Constructs a new query expression that compares the given
+		/// column with the given query operator.
+		/// </summary>
+		/// <param name="metadata">Connection metadata instance handy for constructing items for the command.</param>
+		/// <param name="tableAlias">An alias for the table containing the compared column.</param>
+		/// <param name="column">A column to compare.</param>
+		/// <param name="queryOperator">A query operator to compare the column with.</param>
+		/// <param name="values">The values.</param>
+		/// <param name="parameterOffset">The parameter offset.</param>
+		public ColumnOperatorInExpression(ConnectionMetadata metadata, string tableAlias, DataColumn column, string queryOperator, IEnumerable<object> values, int parameterOffset)
+			: base(metadata, parameterOffset)
+		{
+			// Every argument is checked before any property is set, so a failed construction never
+			// leaves a half-set instance.
+			if (tableAlias == null)
+				throw new ArgumentNullException("tableAlias");
+			if (column == null)
+				throw new ArgumentNullException("column");
+			if (queryOperator == null)
+				throw new ArgumentNullException("queryOperator");
+			if (values == null)
+				throw new ArgumentNullException("values");
+
+			this.TableAlias = tableAlias;
+			this.Column = column;
+			this.QueryOperator = queryOperator;
+			this.Values = values;
+		}
+
+		/// <summary>
+		/// Gets the text of this query expression
+		/// to use in the construction of the query expression tree at a
+		/// higher level.
+		/// </summary>
+		/// <returns>
+		/// A <see cref="string"/> containing the text of this query
+		/// expression.
+		/// </returns>
+		public override string GetExpressionText()
+		{
+			// The bracketed list has one placeholder for each parameter name, so it stays in step
+			// with ParameterCount and GetCommandParameters.
+			var placeholders = new StringBuilder();
+			placeholders.AppendFormat("(");
+			for (int i = 0, n = this.ParameterNames.Count(); i < n; i++)
+			{
+				if (i > 0)
+					placeholders.Append(", ");
+				// Each value gets a numbered composite-format placeholder such as "{3}", written
+				// with doubled braces, starting at ParameterOffset so the numbers continue after
+				// earlier expressions. With an offset of 2 and three values the list reads "({2},
+				// {3}, {4})". The braces are left for a later formatting step to replace.
+				placeholders.AppendFormat("{{{0}}}", i + ParameterOffset);
+			}
+			placeholders.AppendFormat(")");
+
+			// QueryOperator is joined into the format string itself rather than passed as an
+			// argument, so any brace inside the operator text would be read as a format item and
+			// could make string.Format throw.
+			return string.Format("{0} " + QueryOperator + " {1}", GetQualifiedColumnName(TableAlias, this.Column), placeholders);
+		}
+
+		/// <summary>
+		/// Given the command type information provided in the
+		/// <see cref="CommandParameter"/> instances returned by this query
+		/// expression, returns all <see cref="CommandParameter"/>
+		/// instances that this query expression generates.
+		/// </summary>
+		/// <returns>
+		/// A sequence of <see cref="CommandParameter"/> instances
+		/// that describes the command parameters produced by this query
+		/// expression.
+		/// </returns>
+		public override IEnumerable<CommandParameter> GetCommandParameters()
+		{
+            using (var valueEnumberator = this.Values.GetEnumerator()) 
+            {
+                using (var parameterNameEnumerator = this.ParameterNames.GetEnumerator())
+                {
+                    while (valueEnumberator.MoveNext())
+                    {
+                        object value = valueEnumberator.Current;
+                        // The name sequence is built from Values.Count(), so it has as many items
+                        // as there are values and this MoveNext keeps the names in step. If Values
+                        // yields a different number of items on the second enumeration, the names
+                        // fall out of step.
+                        parameterNameEnumerator.MoveNext();
+                        string paramName = parameterNameEnumerator.Current;
+                        // Every parameter takes the column's DataType, whatever the runtime type
+                        // of the value, so the values are converted to the column's type.
+                        yield return new CommandParameter(Metadata.CommandTypeConverters, paramName, value, Column.DataType);
+                    }
+                }
+            }
+		}
+
+        /// <summary>
+        /// Gets the name of the database table from which the metadata for
+		/// the column in this query expression originates.
+		/// </summary>
+		/// <value>
+		/// A <see cref="string"/> containing the an alias for the table
+		/// that contains the column in this query expression.
+		/// </value>
+        public string TableAlias
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets a column that this query expression operates on.
+		/// </summary>
+		/// <value>
+		/// A <see cref="DataColumn"/> instance designating a data column.
+		/// </value>
+		public DataColumn Column
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the query operator that this query expression sets the table column against.
+		/// </summary>
+		/// <value>
+		/// A <see cref="string"/> containing a query operator.
+		/// </value>
+		public string QueryOperator
+		{
+			get;
+			private set;
+		}
+
+        /// <summary>
+        /// Gets the query values that this query expression sets the operator to.
+        /// </summary>
+        /// <value>
+        /// An <see cref="IEnumerable{T}"/> of <see cref="object"/> values.
+        /// </value>
+        public IEnumerable<object> Values
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Gets the parameter names.
+        /// </summary>
+        /// <value>The parameter names.</value>
+        public IEnumerable<string> ParameterNames
+	    {
+	        get 
+	        {
+                // Values is enumerated once here to count it and again in GetCommandParameters. A
+                // lazy or single-use sequence can therefore be read more than once.
+                int n = this.Values.Count();
+                for (int i = 0; i < n; i++)
+	            {
+                    // Names are numbered from ParameterOffset, the same numbering as the
+                    // placeholders in GetExpressionText, so placeholder {k} and the parameter
+                    // named for k refer to the same value.
+                    string paramName = QueryExpression.FormatParameterName(this.ParameterOffset + i);
+                    yield return paramName;
+	            }
+	        }
+	    }
+
+		/// <summary>
+		/// Gets the metadata columns used by this query expression.
+		/// </summary>
+		/// <value>
+		/// A sequence of <see cref="DataColumn"/> instances.
+		/// </value>
+		public override IEnumerable<DataColumn> Columns
+		{
+			get
+			{
+				yield return this.Column;
+			}
+		}
+
+		/// <summary>
+		/// Gets the number of command parameters generated by this query
+		/// expression.
+		/// </summary>
+		/// <value>
+		/// An <see cref="int"/> containing the number of command parameters
+		/// generated by this query expression.
+		/// </value>
+		public override int ParameterCount
+		{
+			get
+			{
+				// The count is Values.Count(), computed again on each access, so it is zero for an
+				// empty Values. GetExpressionText loops over this same sequence, so an empty
+				// Values gives the text "()".
+				return this.ParameterNames.Count();
+			}
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,41 @@
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
+{
+    using System.ComponentModel;
+    using Mivotor.Common.Globalization;
+    using Mivotor.Common.ReportFormula.Categories;
+    using Mivotor.Common.ReportFormula;
+
+    [GlobalizedType(BaseName = "Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram.ChromatogramVariableResources")]
+    internal class SampleStepParameters : ParameterContainer
+    {
+        [TypeConverter(typeof(ChoiceConverter))]
+        public enum ModeEnum
+        {
+            [Choice("min", "CHOICE_SAMPLE_STEP_MODE_MIN", typeof(ChromatogramVariableResources))]
+            Min = 0,
+
+            [Choice("max", "CHOICE_SAMPLE_STEP_MODE_MAX", typeof(ChromatogramVariableResources))]
+            Max = 1,
+
+            [Choice("average", "CHOICE_SAMPLE_STEP_MODE_AVERAGE", typeof(ChromatogramVariableResources))]
+            Average = 2
+        }
+
+        [Parameter(0, Default = ModeEnum.Min)]
+        [GlobalizedProperty(DisplayNameId = "PARAMETER_COMMON_MODE")]
+        public ModeEnum Mode { get; set; }
+
+        public SampleStepParameters()
+        {
+            // Matches the Parameter Default so a new instance and an omitted argument agree.
+            Mode = ModeEnum.Min;
+        }
+
+        public override string GetHeaderFormula(VariableCall call)
+        {
+            // Adds the chosen mode to the header, so min, max and average columns get different
+            // captions.
+            return ChoiceHelper.ExtendHeaderFormula(base.GetHeaderFormula(call), Mode);
+        }
+    }
+}

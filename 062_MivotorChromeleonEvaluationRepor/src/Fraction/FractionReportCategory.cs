@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+
+using Mivotor.Common.ReportFormula;
+using Mivotor.Common.ReportFormula.Categories;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.ParameterControls;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Peak;
+using ID = Mivotor.Chromeleon.Help.HelpTopicId;
+
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
+{
+    /// <summary>
+    /// Top-level report category for a collected fraction. The tube, channel and peak variables
+    /// return nested report objects rather than plain values.
+    /// </summary>
+    public class FractionReportCategory : ReportCategory
+    {
+        public const string NumberId = "number", 
+                            StartTimeId = "start_time",
+                            EndTimeId = "end_time",
+                            NTubesId = "nTubes",
+                            TubeId = "tube",
+                            Cm6TubeListId = "tubeList",
+                            TubeListId = "tubePositions",
+                            VolumeId = "volume",
+                            ChannelId = "channel",
+                            NPeaksId = "nPeaks",
+                            PeakId = "peak",
+                            TubePositionRangeId = "tubePositionRange";
+
+        /// <summary>
+        /// Created lazily in NeutralInstance, without locking.
+        /// </summary>
+        private static FractionReportCategory s_NeutralInstance = null;
+
+        private FractionReportCategory() : base(FractionVariableResources.NAME_FRACTION_CATEGORY, ID.X204)
+        {
+        }
+
+        private void CreateVariables()
+        {
+            IReportVariableParameterDescription _noParams = ReportVariableParameterDescription.NoParameters;
+
+            this.AddVariableDescription(NumberId, FractionVariableResources.NUMBER, FractionVariableResources.NUMBER_HEADER,
+                ReportValue.ValueType.Number, "\"\"", "0", _noParams,
+                ID.X205
+            );
+            this.AddVariableDescription(StartTimeId, FractionVariableResources.START_TIME, FractionVariableResources.START_TIME_HEADER,
+                ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
+                ID.X206
+            );
+            this.AddVariableDescription(EndTimeId, FractionVariableResources.END_TIME, FractionVariableResources.END_TIME_HEADER,
+                ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
+                ID.X207
+            );
+            this.AddVariableDescription(NTubesId, FractionVariableResources.NTUBES, FractionVariableResources.NTUBES_HEADER,
+                ReportValue.ValueType.Number, "\"\"", "0", _noParams,
+                ID.X208
+            );
+            // Takes exactly one argument, held in TubeParameters and edited with
+            // TubeSelectionControl. The result is described by the tube category.
+            ReportVariableParameterDescription tubeParameter = new ReportVariableParameterDescription(1);
+            tubeParameter.ParameterContainerType = typeof(TubeParameters);
+            tubeParameter.EditorControlType = typeof(TubeSelectionControl);
+
+            this.AddVariableDescription(TubeId, FractionVariableResources.TUBE, FractionVariableResources.TUBE_HEADER, FractionTubeReportCategory.NeutralInstance,
+                "\"\"", Constants.GeneralFormat, tubeParameter,
+                ID.X209
+            );
+            // "tubeList" is kept as an alias name for the tube positions variable.
+            this.AddKnownVariableIdentifier(Cm6TubeListId);
+            // Takes one argument, as a minimum and maximum of 1.
+            ReportVariableParameterDescription tubeListParameter = new ReportVariableParameterDescription(1, 1);
+            tubeListParameter.ParameterContainerType = typeof(TubeListParameters);
+            tubeListParameter.EditorControlType = typeof(TubeListSettingsControl);
+
+            this.AddVariableDescription(TubeListId, FractionVariableResources.TUBELIST, FractionVariableResources.TUBELIST_HEADER,
+                ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, tubeListParameter,
+                ID.X210
+            );
+            // Volume is shown in μL with two decimals. For example, 12.5 is shown as 12.50.
+            this.AddVariableDescription(VolumeId, FractionVariableResources.VOLUME, FractionVariableResources.VOLUME_HEADER,
+                ReportValue.ValueType.Number, "\"μL\"", "0.00", _noParams,
+                ID.X211
+            );
+            // Takes zero or one argument, so a channel can be given or left out. The result is
+            // described by the detection parameter category.
+            ReportVariableParameterDescription channelParameter = new ReportVariableParameterDescription(0, 1);
+            channelParameter.ParameterContainerType = typeof(ChannelParameters);
+            channelParameter.EditorControlType = typeof(ChannelSelectionControl);
+
+            // Reading FractionDetectionParameterReportCategory.NeutralInstance here builds that
+            // category too, if it has not been built yet.
+            this.AddVariableDescription(ChannelId, FractionVariableResources.CHANNEL, FractionVariableResources.CHANNEL_HEADER, FractionDetectionParameterReportCategory.NeutralInstance,
+                "\"\"", Constants.GeneralFormat, channelParameter,
+                ID.X212
+            );
+            this.AddVariableDescription(NPeaksId, FractionVariableResources.NPEAKS, FractionVariableResources.NPEAKS_HEADER,
+                ReportValue.ValueType.Number, "\"\"", "0", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(NPeaksParameters)),
+                ID.X213
+            );
+
+            // Reuses the peak object description from the grouped peak variables, picked out by
+            // its help topic. If no entry matches, this stays null and the peak variable is
+            // registered with a null return description.
+            IReportObjectDescription peakReportObjectDesc = null;
+            IEnumerable<IReportVariableDescription> peakVariablesDescription = PeakReportCategory.CreateGroupedVariableDescriptions(PeakId);
+            foreach (var variableDescription in peakVariablesDescription)
+            {
+                if (variableDescription.HelpTopic == ID.X281)
+                {
+                    peakReportObjectDesc = variableDescription.ReturnObjectDescription;
+                    break;
+                }
+            }
+
+            // The peak variable takes one or two arguments.
+            ReportVariableParameterDescription peakParameter = new ReportVariableParameterDescription(1, 2);
+            peakParameter.ParameterContainerType = typeof(PeakParameters);
+            peakParameter.EditorControlType = typeof(PeakSelectionControl);
+
+            this.AddVariableDescription(PeakId, FractionVariableResources.PEAK, FractionVariableResources.PEAK_HEADER, peakReportObjectDesc,
+                "\"\"", Constants.GeneralFormat, peakParameter,                
+                ID.X214
+            );
+            this.AddVariableDescription(TubePositionRangeId, FractionVariableResources.TUBEPOSITIONRANGE, FractionVariableResources.TUBEPOSITIONRANGE_HEADER,
+                ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
+                ID.X215
+            );
+
+        }
+
+        public static IReportObjectDescription NeutralInstance
+        {
+            get
+            {
+                if (s_NeutralInstance == null)
+                {
+                    s_NeutralInstance = new FractionReportCategory();
+                    s_NeutralInstance.CreateVariables();
+                }
+
+                return s_NeutralInstance;
+            }
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.Spectrum;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Common.ReportFormula;
+using Mivotor.Common.ReportFormula.Categories;
+using Mivotor.Common.Utilities;
+
+
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
+{
+    /// <summary>
+    /// Report categories for peak identification.
+    /// </summary>
+    public class TentativeIdReportCategory : ReportCategory
+    {
+        /// <summary>
+        /// Created on first read of NeutralInstance and then shared by every report object; the
+        /// check-then-assign has no lock, so concurrent first reads can build separate instances.
+        /// </summary>
+        private static TentativeIdReportCategory s_NeutralInstance;
+
+        /// <summary>
+        /// Public so TentativeIdReportObject can use it as a case label; the identifier must match
+        /// the id registered in CreateVariables or lookups fall through to the unknown-variable
+        /// error.
+        /// </summary>
+        public const string IstdNameId = "istdName";
+
+        private TentativeIdReportCategory()
+            : base(PeakVariableResources.TentativeIdentification, HelpTopicId.Rep_Var_Hits)
+        {
+        }
+
+        /// <summary>
+        /// Registers the variables the report object answers in GetValue; every identifier added
+        /// here needs a matching case there.
+        /// </summary>
+        private void CreateVariables()
+        {
+            AddStringVariableDescription(
+                "name",
+                PeakVariableResources.NAME,
+                PeakVariableResources.NAME_HEADER,
+                HelpTopicId.Rep_Var_Hits_Name);
+
+            AddVariableDescription(
+                "amount",
+                PeakVariableResources.AMOUNT,
+                PeakVariableResources.AMOUNT_HEADER,
+                ReportValue.ValueType.Double,
+                "component.amount_unit",
+                "0.0000",
+                NoParameters,
+                HelpTopicId.Rep_Var_Hits_Amount);
+
+            AddStringVariableDescription(
+                "libName",
+                MSSearchHitResources.LibName_DisplayName,
+                MSSearchHitResources.LibName_ShortName,
+                HelpTopicId.Rep_Var_Hits_Lib);
+
+            // Match and reverse match have an empty unit and a format without decimals, since the
+            // hit scores are integers.
+            AddVariableDescription(
+                "match",
+                MSSearchHitResources.Match_DisplayName,
+                MSSearchHitResources.Match_ShortName,
+                ReportValue.ValueType.Double,
+                @"""""",
+                "0",
+                NoParameters,
+                HelpTopicId.Rep_Var_Hits_Match);
+
+            AddVariableDescription(
+                "reverseMatch",
+                MSSearchHitResources.ReverseMatch_DisplayName,
+                MSSearchHitResources.ReverseMatch_ShortName,
+                ReportValue.ValueType.Double,
+                @"""""",
+                "0",
+                NoParameters,
+                HelpTopicId.Rep_Var_Hits_Match2);
+
+            // The unit is a percent sign, but TentativePeakInfo divides the hit probability by
+            // 100, so a hit probability of 85 is stored as 0.85.
+            AddVariableDescription(
+                "probability",
+                MSSearchHitResources.Probability_DisplayName,
+                MSSearchHitResources.Probability_ShortName,
+                 ReportValue.ValueType.Double,
+                @"""%""",
+                "0.00",
+                NoParameters,
+                HelpTopicId.Rep_Var_Hits_Prob);
+
+            AddStringVariableDescription(
+                IstdNameId,
+                PeakVariableResources.IstdName_DisplayName,
+                PeakVariableResources.IstdName_ShortName,
+                HelpTopicId.Rep_Var_Hits_IstdName);
+       }
+
+        public static IReportObjectDescription NeutralInstance
+        {
+            get
+            {
+                // Variables are created after construction so that a second call on the same
+                // instance never registers them twice.
+                if (s_NeutralInstance == null)
+                {
+                    s_NeutralInstance = new TentativeIdReportCategory();
+                    s_NeutralInstance.CreateVariables();
+                }
+
+                return s_NeutralInstance;
+            }
+        }
+    }
+}
