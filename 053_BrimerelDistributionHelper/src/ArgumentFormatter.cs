@@ -58,15 +58,14 @@ namespace Brimerel.Distribution.Helper
         #region Static members
 
         /// <summary>
-        /// Replaces quotes before ampersands, so the "&amp;" added by "&amp;quot;" is escaped again
-        /// to "&amp;amp;quot;". Less-than and greater-than signs are never changed, so the XML
-        /// markup survives.
+        /// Replaces ampersands first, so the entities added for quotes are not escaped again.
+        /// Less-than and greater-than signs are never changed, so the XML markup survives.
         /// </summary>
         internal static string EscapeSpecialPathChars(string argument)
         {
             // 不支持下面函数的功能
             // http://msdn.microsoft.com/en-us/library/system.security.securityelement.escape.aspx
-            return argument.Replace("\"", "&quot;").Replace("&", "&amp;").Replace("'", "&apos;");
+            return argument.Replace("&", "&amp;").Replace("\"", "&quot;").Replace("'", "&apos;");
         }
 
         /// <summary>

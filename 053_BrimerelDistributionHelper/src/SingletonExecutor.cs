@@ -71,7 +71,8 @@ namespace Brimerel.Distribution.Helper
               );
           MutexSecurity securitySettings = new MutexSecurity();
           securitySettings.AddAccessRule(allowEveryoneRule);
-          mutex.SetAccessControl(securitySettings);
+          // Mono has no mutex ACLs; there the lock works without them.
+          try { mutex.SetAccessControl(securitySettings); } catch (PlatformNotSupportedException) { }
           try
           {
             // The loop bound is inclusive, so there are MaxRetries + 1 attempts with a sleep

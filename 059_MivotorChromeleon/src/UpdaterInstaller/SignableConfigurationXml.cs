@@ -108,9 +108,7 @@ namespace Mivotor.Chromeleon.UpdaterInstaller
 			// XmlFileHasSignature finds it by tag name.
 			xmlDocument.DocumentElement.AppendChild(xmlSignatureNode);
 
-			// OpenWrite does not truncate, so if the new content is shorter than the old file, old
-			// bytes remain at the end.
-			using (FileStream stream = File.OpenWrite(fileName))
+			using (FileStream stream = File.Create(fileName))
 			using (XmlTextWriter writer = new XmlTextWriter(stream, Encoding.UTF8))
 			{
 				xmlDocument.WriteTo(writer);
