@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Brimerel.GCMS.Xcalibur;
-using Brimerel.TriPlusII.Tools;
 
 namespace Brimerel.TriPlusII.DataObjects
 {

@@ -80,7 +80,7 @@ namespace Brimerel.TriPlusII.Instrument
                 m_TriPlusType = value;
                 if (m_dataInfo != null)
                 {
-                    m_dataInfo.TriPlusType = value;
+                    m_dataInfo.TriPlusType = (eTriPlusType)value;
                 }
             }
         }
@@ -137,13 +137,13 @@ namespace Brimerel.TriPlusII.Instrument
             // Defaults are port 64000 and a timeout of 500.
             m_dataInfo.TCPPort = (int)key.GetValue(TCPPort_Name, 64000);
             m_dataInfo.ConnectionTimeout = (int)key.GetValue(ConnectionTimeout_Name, 500);
-            m_dataInfo.InstrumentMode = GenericUtilities.EnumParse<eInstrumentMode>((string)key.GetValue(InstrumentMode_Name, eInstrumentMode.Syringe.ToString()));
-            m_dataInfo.ErrorHandleMode = GenericUtilities.EnumParse<eErrorHandleMode>((string)key.GetValue(ErrorHandleMode_Name, eErrorHandleMode.Manual.ToString()));
+            m_dataInfo.InstrumentMode = GenericUtilities.EnumParse<eInstrumentMode>((string)key.GetValue(InstrumentMode_Name, eInstrumentMode.Main.ToString()));
+            m_dataInfo.ErrorHandleMode = GenericUtilities.EnumParse<eErrorHandleMode>((string)key.GetValue(ErrorHandleMode_Name, eErrorHandleMode.Skip_All.ToString()));
             m_dataInfo.IsDisableHandheldControl = bool.Parse((string)key.GetValue(IsDisableHandheldControl_Name, false.ToString()));
             m_dataInfo.IsExtractInjectionVolumeFromMethod = bool.Parse((string)key.GetValue(IsExtractInjectionVolumeFromMethod_Name, true.ToString()));
             m_dataInfo.IsReadBarcode = bool.Parse((string)key.GetValue(IsReadBarcode_Name, true.ToString()));
 
-            m_dataInfo.TriPlusType = (int)key.GetValue(TriPlusType_Name, 0);
+            m_dataInfo.TriPlusType = (eTriPlusType)(int)key.GetValue(TriPlusType_Name, 0);
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace Brimerel.TriPlusII.Instrument
         #region Constructors and Destructor
 
         /// <summary>
-        /// The instance starts in TypeError until a connection and Initialize move it on.
+        /// The instance starts in Error until a connection and Initialize move it on.
         /// </summary>
         public TriPlusIIInstrumentManager()
         {
@@ -98,7 +98,7 @@ namespace Brimerel.TriPlusII.Instrument
             {
                 this.m_waitTime = DateTime.Now;
                 this.m_TickCount = Environment.TickCount;
-                this.m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeError;
+                this.m_TriPlusIIVirInstData.eStatus = VirInstStatus.Error;
             }
             catch (Exception ex)
             {
@@ -317,19 +317,19 @@ namespace Brimerel.TriPlusII.Instrument
 
                             if (imodule.IsType<IToolGas>())
                             {
-                                module.Type = eSyringeType.GasSyringe;
+                                module.Type = eSyringeType.Gas;
                             }
                             else if (imodule.IsType<IToolLiquid>())
                             {
-                                module.Type = eSyringeType.LiquidSyringe;
+                                module.Type = eSyringeType.Liquid;
                             }
                             else if (imodule.IsType<ToolSPME>() || imodule.IsType<ToolSPME2>())
                             {
-                                module.Type = eSyringeType.SpmeFiber;
+                                module.Type = eSyringeType.Fiber;
                             }
                             else if (imodule.IsType<ToolSPMEArrow>())
                             {
-                                module.Type = eSyringeType.SpmeArrow;
+                                module.Type = eSyringeType.FiberArrow;
                             }
                             else if (imodule.IsType<IToolItex>())
                             {
@@ -340,7 +340,7 @@ namespace Brimerel.TriPlusII.Instrument
                                 LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager::GetModules - Module = " + imodule.Name + " Unknown type = " + imodule.ModuleTypeName);
                             }
 
-                            if (module.Type != eSyringeType.None)
+                            if (module.Type != eSyringeType.Unknown)
                             {
                                 m_ModuleData.Syringes.Add(module);
                             }
@@ -366,15 +366,15 @@ namespace Brimerel.TriPlusII.Instrument
                             paraColl = imodule.GetParameters();
                             if (imodule.IsType<ArrowInjector>())
                             {
-                                module.Type = eInjectorType.ArrowInjector;
+                                module.Type = eInjectorType.Arrow;
                             }
                             else if (imodule.IsType<OcInjector>())
                             {
-                                module.Type = eInjectorType.OcInjector;
+                                module.Type = eInjectorType.OC;
                             }
                             else if (imodule.IsType<Injector>())
                             {
-                                module.Type = eInjectorType.Injector;
+                                module.Type = eInjectorType.Present;
                             }
                             else
                             {
@@ -407,15 +407,15 @@ namespace Brimerel.TriPlusII.Instrument
                             paraColl = imodule.GetParameters();
                             if (imodule.IsType<StandardWashStation>())
                             {
-                                module.Type = eModuleWashStationType.StandardWashStation;
+                                module.Type = eModuleWashStationType.Standard;
                             }
                             else if (imodule.IsType<LargeVolumeWashStation>())
                             {
-                                module.Type = eModuleWashStationType.LargeVolumeWashStation;
+                                module.Type = eModuleWashStationType.Large_Volume;
                             }
                             else if (imodule.IsType<FastWashStation>())
                             {
-                                module.Type = eModuleWashStationType.FastWashStation;
+                                module.Type = eModuleWashStationType.Fast_Wash;
                             }
                             else
                             {
@@ -676,7 +676,7 @@ namespace Brimerel.TriPlusII.Instrument
                             module = new WaterRemovalModule();
                             module.ID = string.Format("{0} - {1}", imodule.Name, wasteItem.Name);
                             module.Address = wasteItem.Address.AbsoluteUri;
-                            module.Type = eModuleWaterRemovalStationType.Station;
+                            module.Type = eModuleWaterRemovalStationType.WasteVial;
                             m_ModuleData.WaterRemovalStations.Add(module);
 
                         }
@@ -692,7 +692,7 @@ namespace Brimerel.TriPlusII.Instrument
                                 module = new WaterRemovalModule();
                                 module.ID = imodule.Name;
                                 module.Address = imodule.Address.AbsoluteUri;
-                                module.Type = eModuleWaterRemovalStationType.Station;
+                                module.Type = eModuleWaterRemovalStationType.WasteVial;
                                 m_ModuleData.WaterRemovalStations.Add(module);
                             }
                         }
@@ -708,7 +708,7 @@ namespace Brimerel.TriPlusII.Instrument
                                 module = new WaterRemovalModule();
                                 module.ID = imodule.Name;
                                 module.Address = imodule.Address.AbsoluteUri;
-                                module.Type = eModuleWaterRemovalStationType.Tray;
+                                module.Type = eModuleWaterRemovalStationType.ItemPosition;
                                 m_ModuleData.WaterRemovalStations.Add(module);
                             }
                         }
@@ -955,7 +955,7 @@ namespace Brimerel.TriPlusII.Instrument
                     }
                     m_ipAddress = "";
                     IsNotAliveStatus = true;
-                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeError;
+                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.Error;
                     LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager " + m_TriPlusIIVirInstData.eStatus.ToString());
                 }
                 catch (Exception ex)
@@ -966,7 +966,7 @@ namespace Brimerel.TriPlusII.Instrument
         }
 
         /// <summary>
-        /// This starts the NotReady to Shutdown handshake that GetStatus completes once the driver
+        /// This starts the NotReady to ReadyToDownload handshake that GetStatus completes once the driver
         /// is Connecting or Idle.
         /// </summary>
         public bool Initialize()
@@ -1011,7 +1011,7 @@ namespace Brimerel.TriPlusII.Instrument
 
                     if (m_remoteService == null)
                     {
-                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeError;
+                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.Error;
                         return m_TriPlusIIVirInstData.eStatus;
                     }
 
@@ -1028,7 +1028,7 @@ namespace Brimerel.TriPlusII.Instrument
                             SetStatusMonitorConnected(false);
                             SetVirtualTerminalConnected(false);
                         }
-                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeError;
+                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.Error;
                         return m_TriPlusIIVirInstData.eStatus;
                     }
 
@@ -1042,7 +1042,7 @@ namespace Brimerel.TriPlusII.Instrument
                             SetStatusMonitorConnected(false);
                             SetVirtualTerminalConnected(false);
                         }
-                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeError;
+                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.Error;
                         return m_TriPlusIIVirInstData.eStatus;
                     }
                     else
@@ -1059,7 +1059,7 @@ namespace Brimerel.TriPlusII.Instrument
                             IsNotAliveStatus = false;
                         }
 
-                        // NotReady is the state set by Initialize. It moves to Shutdown, the idle
+                        // NotReady is the state set by Initialize. It moves to ReadyToDownload, the idle
                         // or ready state, only once the driver reports Connecting or Idle. Until
                         // then every poll returns NotReady without touching the sequence logic
                         // below.
@@ -1067,7 +1067,7 @@ namespace Brimerel.TriPlusII.Instrument
                         {
                             if ((this.m_PalPlusDriverData.Status == PalPlusDriverState.Connecting) || (this.m_PalPlusDriverData.Status == PalPlusDriverState.Idle))
                             {
-                                m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                                m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
                                 m_waitTime = DateTime.Now;
                                 m_TickCount = Environment.TickCount;
                             }
@@ -1077,31 +1077,31 @@ namespace Brimerel.TriPlusII.Instrument
                         // Check if instrument is in sequence mode
                         if (!m_TriPlusIIVirInstData.SampleInfo.IsNotInSequenceRun)
                         {
-                            if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.Shutdown)
+                            if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.ReadyToDownload)
                             {
                                 if (IsTimeElapse(m_TickCount, InstEnvironment.Instance.WaitBeforeContinue))
                                 {
                                 }
                             }
-                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.PendingComm)
+                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.Downloading)
                             {
                                 if (IsTimeElapse(m_TickCount, InstEnvironment.Instance.WaitBeforeContinue))
                                 {
-                                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeInit;
+                                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.PreparingForRun;
                                     m_waitTime = DateTime.Now;
                                     m_TickCount = Environment.TickCount;
                                 }
                             }
-                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.TypeInit)
+                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.PreparingForRun)
                             {
                                 if (IsTimeElapse(m_TickCount, InstEnvironment.Instance.WaitBeforeContinue))
                                 {
-                                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.TypeReady;
+                                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyForRun;
                                     m_waitTime = DateTime.Now;
                                     m_TickCount = Environment.TickCount;
                                 }
                             }
-                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.TypeReady)
+                            else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.ReadyForRun)
                             {
                                 if (IsTimeElapse(m_TickCount, InstEnvironment.Instance.WaitBeforeContinue))
                                 {
@@ -1111,7 +1111,7 @@ namespace Brimerel.TriPlusII.Instrument
                             {
                                 // In a sequence only the head entry of SampleDef is being tracked.
                                 // When it completes, it is dropped from both driver dictionaries
-                                // and from SampleDef, and the state returns to Shutdown so the
+                                // and from SampleDef, and the state returns to ReadyToDownload so the
                                 // next StartSequence can queue the following row.
                                 if (IsTimeElapse(m_TickCount, InstEnvironment.Instance.WaitBeforeContinue))
                                 {
@@ -1145,7 +1145,7 @@ namespace Brimerel.TriPlusII.Instrument
                                             m_TriPlusIIVirInstData.SampleInfo.IsHasErrorInSequenceRun = true;
                                         }
                                         m_TriPlusIIVirInstData.SampleInfo.IsPreviousSampleDone = true;
-                                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
                                         m_waitTime = DateTime.Now;
                                         m_TickCount = Environment.TickCount;
                                     }
@@ -1158,7 +1158,7 @@ namespace Brimerel.TriPlusII.Instrument
                                     if ((this.m_PalPlusDriverData.Status == PalPlusDriverState.Connecting) ||
                                         (this.m_PalPlusDriverData.Status == PalPlusDriverState.Idle))
                                     {
-                                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                                        m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
                                         m_waitTime = DateTime.Now;
                                         m_TickCount = Environment.TickCount;
                                     }
@@ -1171,7 +1171,7 @@ namespace Brimerel.TriPlusII.Instrument
                 catch (Exception ex)
                 {
                     LogUtility.LogError(ex);
-                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
                 }
             }
             return m_TriPlusIIVirInstData.eStatus;
@@ -1179,24 +1179,24 @@ namespace Brimerel.TriPlusII.Instrument
 
         public TriPlusII.Services.VirInstStatus2 GetStatus2()
         {
-            TriPlusII.Services.VirInstStatus2 retValue = TriPlusII.Services.VirInstStatus2.Undefined;
+            TriPlusII.Services.VirInstStatus2 retValue = TriPlusII.Services.VirInstStatus2.NotConnected;
             try
             {
                 lock (m_Lock)
                 {
-                    if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.TypeError)
+                    if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.Error)
                     {
-                        retValue = TriPlusII.Services.VirInstStatus2.Undefined;
+                        retValue = TriPlusII.Services.VirInstStatus2.NotConnected;
                     }
                     else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.NotReady)
                     {
-                        retValue = TriPlusII.Services.VirInstStatus2.NotReady;
+                        retValue = TriPlusII.Services.VirInstStatus2.Initializing;
                     }
-                    else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.Shutdown)
+                    else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.ReadyToDownload)
                     {
-                        // Shutdown is the idle state in this class, so it is reported to callers
+                        // ReadyToDownload is the idle state in this class, so it is reported to callers
                         // as ready.
-                        retValue = TriPlusII.Services.VirInstStatus2.TypeReady;
+                        retValue = TriPlusII.Services.VirInstStatus2.ReadyToDownload;
                     }
                     else if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.Running)
                     {
@@ -1205,18 +1205,18 @@ namespace Brimerel.TriPlusII.Instrument
                         SampleInfoValue retrieveResult = m_PalPlusDriverData.SampleInfos[value.SampleID];
                         if ((retrieveResult != null) && (retrieveResult.HasCompleted))
                         {
-                            retValue = TriPlusII.Services.VirInstStatus2.TypeReady;
+                            retValue = TriPlusII.Services.VirInstStatus2.ReadyToDownload;
                             m_TriPlusIIVirInstData.SampleInfo.CurrentSampleIndexInChromcardSequence++;
                             LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager:GetStatus2 - SampleID = " + value.SampleID.ToString() + " Status = " + retValue.ToString());
                         }
                         else
                         {
-                            retValue = TriPlusII.Services.VirInstStatus2.Unknown;
+                            retValue = TriPlusII.Services.VirInstStatus2.Running;
                         }
                     }
                     else
                     {
-                        retValue = TriPlusII.Services.VirInstStatus2.Undefined;
+                        retValue = TriPlusII.Services.VirInstStatus2.NotConnected;
                     }
                 }
             }
@@ -1684,7 +1684,7 @@ namespace Brimerel.TriPlusII.Instrument
             {
                 try
                 {
-                    if (m_TriPlusIIVirInstData.eStatus != VirInstStatus.Shutdown)
+                    if (m_TriPlusIIVirInstData.eStatus != VirInstStatus.ReadyToDownload)
                     {
                         LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager:StartRunWithVials - In the process of running samples");
                         return false;
@@ -1795,7 +1795,7 @@ namespace Brimerel.TriPlusII.Instrument
             {
                 try
                 {
-                    if (m_TriPlusIIVirInstData.eStatus != VirInstStatus.Shutdown)
+                    if (m_TriPlusIIVirInstData.eStatus != VirInstStatus.ReadyToDownload)
                     {
                         LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager:StartOfflineRun - In the process of running samples");
                         return false;
@@ -1850,7 +1850,7 @@ namespace Brimerel.TriPlusII.Instrument
                             m_TriPlusIIVirInstData.SampleInfo.IsHasErrorInSequenceRun = false;
                             m_TriPlusIIVirInstData.SampleInfo.IsOfflineCommand = true;
                             m_TriPlusIIVirInstData.SampleInfo.ErrorMessage = "";
-                            m_TriPlusIIVirInstData.eStatus = VirInstStatus.RunningOffline;
+                            m_TriPlusIIVirInstData.eStatus = VirInstStatus.Busy;
                             MonitorSampleResultData();
                             for (int i = 0; i < m_TriPlusIIVirInstData.SampleInfo.SampleDef.SampleValueList.Count(); i++)
                             {
@@ -1953,7 +1953,7 @@ namespace Brimerel.TriPlusII.Instrument
                         m_TriPlusIIVirInstData.SampleInfo.IsHasErrorInSequenceRun = true;
                     }
                 }
-                m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
             }
             retrieveResults = retrieveResultList.ToArray();
             return retValue;
@@ -1987,7 +1987,7 @@ namespace Brimerel.TriPlusII.Instrument
                     }
                     UnlockOperation();
                     ResetData();
-                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.Shutdown;
+                    m_TriPlusIIVirInstData.eStatus = VirInstStatus.ReadyToDownload;
                     m_waitTime = DateTime.Now;
                     m_TickCount = Environment.TickCount;
                 }
@@ -2182,8 +2182,8 @@ namespace Brimerel.TriPlusII.Instrument
                         // A maintenance lock is refused while a run is active or in the sequence
                         // start-up states.
                         if (m_TriPlusIIVirInstData.eStatus == VirInstStatus.PostRun ||
-                            m_TriPlusIIVirInstData.eStatus == VirInstStatus.TypeInit ||
-                            m_TriPlusIIVirInstData.eStatus == VirInstStatus.TypeReady ||
+                            m_TriPlusIIVirInstData.eStatus == VirInstStatus.PreparingForRun ||
+                            m_TriPlusIIVirInstData.eStatus == VirInstStatus.ReadyForRun ||
                             m_TriPlusIIVirInstData.eStatus == VirInstStatus.Running)
                         {
                             LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager:LockMaintenance - In the process of running samples");
@@ -2435,7 +2435,7 @@ namespace Brimerel.TriPlusII.Instrument
                             List<eMonitorType> types = m_ClientNameToMonitorTypes[name];
                             foreach (eMonitorType type in types)
                             {
-                                if (type == eMonitorType.OfflineCommand)
+                                if (type == eMonitorType.Offline_Command)
                                 {
                                     LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager - Clean up Offline command ");
                                     if (m_TriPlusIIVirInstData.SampleInfo.IsNotInSequenceRun)
@@ -2443,12 +2443,12 @@ namespace Brimerel.TriPlusII.Instrument
                                         StopRun();
                                     }
                                 }
-                                else if (type == eMonitorType.StatusMonitor)
+                                else if (type == eMonitorType.Show_Status)
                                 {
                                     LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager - Clean up status monitor ");
                                     SetStatusMonitorConnected(false);
                                 }
-                                else if (type == eMonitorType.VirtualTerminal)
+                                else if (type == eMonitorType.Show_VT)
                                 {
                                     LogUtility.LogMessage("InstID:" + AppEnvironment.InstID + " TriPlusIIInstrumentManager - Clean up virtual terminal ");
                                     SetVirtualTerminalConnected(false);

@@ -41,11 +41,11 @@ namespace Brimerel.TriPlusII.Services
             if (m_instrument.AppEnvironment.InstanceID >= 2)
             {
                 // Example: "PxP Rack (2)"
-                status.DeviceName = GenericUtilities.GetDeviceName(m_instrument.TriPlusType) + " (" + m_instrument.AppEnvironment.InstanceID + ")";
+                status.DeviceName = GenericUtilities.GetDeviceName((eTriPlusType)m_instrument.TriPlusType) + " (" + m_instrument.AppEnvironment.InstanceID + ")";
             }
             else
             {
-                status.DeviceName = GenericUtilities.GetDeviceName(m_instrument.TriPlusType);
+                status.DeviceName = GenericUtilities.GetDeviceName((eTriPlusType)m_instrument.TriPlusType);
             }
 
             status.FirmwareVersion = m_instrument.TriPlusIIVirInstData.Version.FWVersion;

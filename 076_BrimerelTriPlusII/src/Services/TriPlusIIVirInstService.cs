@@ -9,17 +9,14 @@ using Brimerel.GCMS.Xcalibur;
 using Brimerel.TriPlusII.DataObjects;
 using Brimerel.TriPlusII.Definitions;
 using Brimerel.TriPlusII.Instrument;
-using Brimerel.TriPlusII.Messages;
 using Brimerel.TriPlusII.Utilities;
 using Brimerel.GCMS.Services;
 
 using Ctc.Palplus.Integration.Driver;
-using Ctc.Palplus.Integration.Driver.Communication.TcpIp;
 using Ctc.Palplus.Integration.Driver.Controls;
 using Ctc.Palplus.Integration.Driver.DataExchange;
 using Ctc.Palplus.Integration.Driver.Scheduled;
 using Ctc.Palplus.Integration.Driver.Implementation;
-using Ctc.Palplus.Integration.Driver.Sequence;
 
 namespace Brimerel.TriPlusII.Services
 {
@@ -261,9 +258,9 @@ namespace Brimerel.TriPlusII.Services
 
             try
             {
-                // Any instrument mode other than GC is announced to the instrument under the
+                // Any instrument mode other than Main is announced to the instrument under the
                 // Xcalibur client role.
-                if (m_configurationData.InstrumentMode == eInstrumentMode.GC)
+                if (m_configurationData.InstrumentMode == eInstrumentMode.Main)
                 {
                     m_instrument.GCName = ClientRole.GC1;
                 }
@@ -272,18 +269,18 @@ namespace Brimerel.TriPlusII.Services
                     m_instrument.GCName = ClientRole.Xcalibur;
                 }
 
-                // Configuration error modes map to driver reactions as follows: CancelAgitator to
-                // Omit, StopSequence to Terminate, InformOnly to Ignore. Any other value leaves
+                // Configuration error modes map to driver reactions as follows: Skip_All to
+                // Omit, Stop to Terminate, Skip_Missing_Vial to Ignore. Any other value leaves
                 // the previous ErrorHandleMode in place.
-                if (m_configurationData.ErrorHandleMode == eErrorHandleMode.CancelAgitator)
+                if (m_configurationData.ErrorHandleMode == eErrorHandleMode.Skip_All)
                 {
                     m_instrument.ErrorHandleMode = ErrorReactionMode.Omit;
                 }
-                else if (m_configurationData.ErrorHandleMode == eErrorHandleMode.StopSequence)
+                else if (m_configurationData.ErrorHandleMode == eErrorHandleMode.Stop)
                 {
                     m_instrument.ErrorHandleMode = ErrorReactionMode.Terminate;
                 }
-                else if (m_configurationData.ErrorHandleMode == eErrorHandleMode.InformOnly)
+                else if (m_configurationData.ErrorHandleMode == eErrorHandleMode.Skip_Missing_Vial)
                 {
                     m_instrument.ErrorHandleMode = ErrorReactionMode.Ignore;
                 }
@@ -292,7 +289,7 @@ namespace Brimerel.TriPlusII.Services
 
                 // The auto-reconnect flag is copied to the instrument only at connect time.
                 m_instrument.AutoReconnect = m_IsAutoConnect;
-                m_instrument.TriPlusType = m_configurationData.TriPlusType;
+                m_instrument.TriPlusType = (int)m_configurationData.TriPlusType;
                 m_instrument.Connect(m_configurationData.IPAddress, m_configurationData.TCPPort);
 
                 // A status query right after Connect fills IsConnected and the status data before
@@ -513,10 +510,10 @@ namespace Brimerel.TriPlusII.Services
                 {
                     case OperatingMode.Standby:
                         break;
-                    // Offline and Online both stop any run and clear the downloaded batch. Standby
+                    // Off and On both stop any run and clear the downloaded batch. Standby
                     // and other modes change nothing.
-                    case OperatingMode.Offline:
-                    case OperatingMode.Online:
+                    case OperatingMode.Off:
+                    case OperatingMode.On:
                         m_instrument.StopRun();
                         break;
                     default:
@@ -611,7 +608,7 @@ namespace Brimerel.TriPlusII.Services
         /// <param name="flags"></param>
         /// <returns></returns>
         bool IVirtualInstrument.PrepareForRun(string rawFileName, string methodFileName, string sequenceFileName,
-            int sampleRow, Xcalibur.StartMode startMode, string vial, double injectionVolume, Xcalibur.RunFlags flags)
+            int sampleRow, StartMode startMode, string vial, double injectionVolume, RunFlags flags)
         {
             // Always reports success. Run preparation for this instrument goes through
             // PrepareForRun2/PrepareForRun3.
@@ -631,7 +628,7 @@ namespace Brimerel.TriPlusII.Services
         /// <param name="flags"></param>
         /// <returns></returns>
         bool ITriPlusIIVirtualInstrument.PrepareForRun2(string rawFileName, string methodFileName, SequenceInfo sequenceInfo,
-            int sampleRow, Xcalibur.StartMode startMode, string vial, double injectionVolume, Xcalibur.RunFlags flags)
+            int sampleRow, StartMode startMode, string vial, double injectionVolume, RunFlags flags)
         {
             try
             {
@@ -774,13 +771,13 @@ namespace Brimerel.TriPlusII.Services
                             m_instrument.AddMethodScript(m_scriptName, methodData.MethodScript);
                         }
 
-                        // HSS Endo rows are grouped: consecutive rows with the same vial become
+                        // Headspace multiple-extraction rows are grouped: consecutive rows with the same vial become
                         // one batch entry, repeated sameVialCount times. Every group must have the
                         // same size. The first completed group sets `repetition`, and a group of
                         // another size ends the batch. For vials A,A,A,B,B,B,C,C, A (3) is added
                         // when B starts and B (3) is added when C starts. C has only 2 at the last
                         // row, so it is not added, and the batch is A,B with repetition 3.
-                        if (methodData.WorkingMode == eWorkingMode.HSS && methodData.IncubationMode == eIncubationMode.Endo)
+                        if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace && methodData.IncubationMode == eIncubationMode.Multiple_Extraction)
                         {                         
                             //Is first sample in sequence
                             if (String.IsNullOrEmpty(m_PrepareForRun_LastVial) == true)
@@ -975,11 +972,11 @@ namespace Brimerel.TriPlusII.Services
                             }
 
                             //check if is support odd-even vial and meets limitation or not
-                            if ((methodData.WorkingMode == eWorkingMode.Liquid && methodData.RapidMode == eRapidMode.Off) ||
-                                (methodData.WorkingMode == eWorkingMode.HSS && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
+                            if ((methodData.WorkingMode == eWorkingMode.GC_Liquids && methodData.RapidMode == eRapidMode.Disable) ||
+                                (methodData.WorkingMode == eWorkingMode.GC_HeadSpace && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
                                 (methodData.WorkingMode == eWorkingMode.SPME && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
-                                (methodData.WorkingMode == eWorkingMode.Liquid_SPME && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
-                                (methodData.WorkingMode == eWorkingMode.Multi_Headspace && !m_instrument.IsOverlappedMethod(m_scriptName)))
+                                (methodData.WorkingMode == eWorkingMode.SPMEArrow && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
+                                (methodData.WorkingMode == eWorkingMode.ITEX && !m_instrument.IsOverlappedMethod(m_scriptName)))
                             {
                                 LogUtility.LogMessage("InstID:" + m_instrument.AppEnvironment.InstID +
                                     " TriPlusIIVirInstService: IVirtualInstrument.PrepareForRun2 - Break a sequence - Not Rapid Mode or not overlappable");
@@ -1039,7 +1036,7 @@ namespace Brimerel.TriPlusII.Services
                             m_instrument.TriPlusIIVirInstData.SampleInfo.IsExclusive = false;
                         }
 
-                        if (methodData.WorkingMode == eWorkingMode.HSS && methodData.IncubationMode == eIncubationMode.Endo)
+                        if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace && methodData.IncubationMode == eIncubationMode.Multiple_Extraction)
                         {
                             // HSS Endo batches carry the shared group size as repetition. All
                             // other batches run each entry once.
@@ -1086,7 +1083,7 @@ namespace Brimerel.TriPlusII.Services
                 }
 
                 // Setting this status marks the run as prepared. StartRun and Inject follow it.
-                m_instrument.SetVirInstStatus(VirInstStatus.AnalysisDataDownloaded);
+                m_instrument.SetVirInstStatus(VirInstStatus.ReadyForRun);
 
                 LogUtility.LogMessage("InstID:" + m_instrument.AppEnvironment.InstID +
                     String.Format(" TriPlusIIVirInstService: IVirtualInstrument.PrepareForRun2 - End", rawFileName, methodFileName));
@@ -1249,15 +1246,15 @@ namespace Brimerel.TriPlusII.Services
                                 // 0.1% of HSSyringeVolume×1000. For Multi_Headspace, the step is
                                 // 1. With a step of 0.01, the value 1.234 leaves a remainder of
                                 // 0.004 and becomes 123 steps, which is 1.23.
-                                if ((methodData.WorkingMode == eWorkingMode.Liquid) || (methodData.WorkingMode == eWorkingMode.HSS)
-                                    || (methodData.WorkingMode == eWorkingMode.Multi_Headspace))
+                                if ((methodData.WorkingMode == eWorkingMode.GC_Liquids) || (methodData.WorkingMode == eWorkingMode.GC_HeadSpace)
+                                    || (methodData.WorkingMode == eWorkingMode.ITEX))
                                 {
                                     // The default 10000 is only a placeholder. The step stays 0
                                     // when FirstInjectorData is null, and no snapping happens.
                                     double syringeVolume = 10000;
                                     double minStep = 0;
 
-                                    if (methodData.WorkingMode == eWorkingMode.Liquid)
+                                    if (methodData.WorkingMode == eWorkingMode.GC_Liquids)
                                     {
                                         if (methodData.FirstInjectorData != null)
                                         {
@@ -1265,7 +1262,7 @@ namespace Brimerel.TriPlusII.Services
                                             minStep = 0.001 * syringeVolume;
                                         }
                                     }
-                                    else if (methodData.WorkingMode == eWorkingMode.HSS)
+                                    else if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace)
                                     {
                                         if (methodData.FirstInjectorData != null)
                                         {
@@ -1322,7 +1319,7 @@ namespace Brimerel.TriPlusII.Services
                             // HSS Endo grouping works the same as in PrepareForRun2: consecutive
                             // same-vial rows form one entry, and all groups must share the first
                             // group's size.
-                            if (methodData.WorkingMode == eWorkingMode.HSS && methodData.IncubationMode == eIncubationMode.Endo)
+                            if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace && methodData.IncubationMode == eIncubationMode.Multiple_Extraction)
                             {
                                 //Is first sample in sequence
                                 if (String.IsNullOrEmpty(m_PrepareForRun_LastVial) == true)
@@ -1497,11 +1494,11 @@ namespace Brimerel.TriPlusII.Services
                                 }
 
                                 //check if is support odd-even vial and meets limitation or not
-                                if ((methodData.WorkingMode == eWorkingMode.Liquid && methodData.RapidMode == eRapidMode.Off) ||
-                                        (methodData.WorkingMode == eWorkingMode.HSS && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
+                                if ((methodData.WorkingMode == eWorkingMode.GC_Liquids && methodData.RapidMode == eRapidMode.Disable) ||
+                                        (methodData.WorkingMode == eWorkingMode.GC_HeadSpace && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
                                         (methodData.WorkingMode == eWorkingMode.SPME && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
-                                        (methodData.WorkingMode == eWorkingMode.Liquid_SPME && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
-                                        (methodData.WorkingMode == eWorkingMode.Multi_Headspace && !m_instrument.IsOverlappedMethod(m_scriptName)))
+                                        (methodData.WorkingMode == eWorkingMode.SPMEArrow && !m_instrument.IsOverlappedMethod(m_scriptName)) ||
+                                        (methodData.WorkingMode == eWorkingMode.ITEX && !m_instrument.IsOverlappedMethod(m_scriptName)))
                                 {
                                     LogUtility.LogMessage("InstID:" + m_instrument.AppEnvironment.InstID +
                                         " TriPlusIIVirInstService: IVirtualInstrument.PrepareForRun3 - Break a sequence - Not Rapid Mode or not overlappable");
@@ -1598,7 +1595,7 @@ namespace Brimerel.TriPlusII.Services
                 // reset and, once empty, the operation lock and the run data are cleared.
                 if (doInject)
                 {
-                    m_instrument.SetVirInstStatus(VirInstStatus.AnalysisDataDownloaded);
+                    m_instrument.SetVirInstStatus(VirInstStatus.ReadyForRun);
                 }
                 else
                 {
@@ -1934,7 +1931,7 @@ namespace Brimerel.TriPlusII.Services
                 {
                     // The instrument message is passed to the resource lookup with a trailing
                     // period.
-                    rtnError = ResourceUtility.GetString("ValidateMethod_ValidateFail", errorMessage + ".");
+                    rtnError = string.Format(ResourceUtility.GetString("ValidateMethod_ValidateFail"), errorMessage + ".");
                 }
             }
             catch (System.Exception ex)

@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 using Brimerel.GCMS.Win32;
-using IO = System.IO;
 
 namespace Brimerel.GCMS.IO
 {
+  using IO = System.IO;
   /// <summary>
   /// A stream within OLE Storage
   /// </summary>

@@ -150,8 +150,8 @@ namespace Brimerel.TriPlusII.DataObjects
         {
             switch (this.Type)
             {
-                // Standby is the only type shown without a suffix.
-                case eModuleWashStationType.Standby:
+                // None is the only type shown without a suffix.
+                case eModuleWashStationType.None:
                     return this.ID;
                 default:
                     return this.ID + " (" + EnumToStringUtility.EnumToString(this.Type) + ")";
@@ -176,7 +176,7 @@ namespace Brimerel.TriPlusII.DataObjects
         {
             switch (this.Type)
             {
-                case eModuleWaterRemovalStationType.Standby:
+                case eModuleWaterRemovalStationType.None:
                     return this.ID;
                 default:
                     return this.ID + " (" + EnumToStringUtility.EnumToString(this.Type) + ")";

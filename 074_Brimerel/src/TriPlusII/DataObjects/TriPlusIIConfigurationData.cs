@@ -38,7 +38,7 @@ namespace Brimerel.TriPlusII.DataObjects
         [DataMember] public string IPAddressString;
 
         [DataMember] public string DeviceName;
-        [DataMember] public int TriPlusType;
+        [DataMember] public eTriPlusType TriPlusType;
 
 
         #region Construction

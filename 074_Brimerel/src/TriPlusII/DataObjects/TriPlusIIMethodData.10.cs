@@ -308,7 +308,7 @@ namespace Brimerel.TriPlusII.DataObjects
             // Adsorption time and depth apply only when a derivatization vial is chosen. The time
             // comes from GetSMPEIntStandardAdjTime rather than a stored field, so the audited
             // value is whatever that method computes at the moment the list is built.
-            if(FirstInjectorData.SMPEIntStandardVial != eSPMEIntStandardVials.NoVials)
+            if(FirstInjectorData.SMPEIntStandardVial != eSolventSeqNumber.None)
             {
                     commentList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_DerivatizationAdsTime"),
                                                              string.Format("{0:n3}", GetSMPEIntStandardAdjTime()), "min", 1));

@@ -88,7 +88,7 @@ namespace Brimerel.TriPlusII.DataObjects
             List<AuditDataInfo> methodParameterDumpList = new List<AuditDataInfo>();
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_GeneralParameters")));
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_InjectorPort"), GetFirstInjectorString(), 1));
-            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_IncubationMode"), SPMEIncubationMode.EnumToString(), 1));
+            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_IncubationMode"), EnumToStringUtility.EnumToString(SPMEIncubationMode), 1));
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_AnalysisTime"), string.Format("{0:n3}", AnalysisTime), "min", 1));
             // The progressive incubation time is listed only in progressive mode, because it is
             // not used in any other mode.
@@ -97,7 +97,7 @@ namespace Brimerel.TriPlusII.DataObjects
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_ProgressiveIncTime"), string.Format("{0:n3}", ProgressiveIncubationTime), "min", 1));
             }
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_ExtractionTemperature"), string.Format("{0:n3}", ExtractionTemperature), "°C", 1));
-            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SamplingDepthInVial"), FirstInjectorData.SPMESamplingDepthMode.EnumToString(), 1));
+            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SamplingDepthInVial"), EnumToStringUtility.EnumToString(FirstInjectorData.SPMESamplingDepthMode), 1));
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SamplingVialDepth"), string.Format("{0:n3}", FirstInjectorData.SPMESamplingDepth), "mm", 1));
             
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_IncubationParameters")));
@@ -137,10 +137,10 @@ namespace Brimerel.TriPlusII.DataObjects
             }
             
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SyncMode")));
-            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_StartSyncMode"), SPMESynchroMode.EnumToString(), 1));
+            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_StartSyncMode"), EnumToStringUtility.EnumToString(SPMESynchroMode), 1));
             
             methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_Derivatization")));
-            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_DerivatizationVial"), FirstInjectorData.SMPEIntStandardVial.EnumToString(), 1));
+            methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_DerivatizationVial"), EnumToStringUtility.EnumToString(FirstInjectorData.SMPEIntStandardVial), 1));
             // The adsorption time and depth are listed only when a derivatization vial is chosen.
             if (FirstInjectorData.SMPEIntStandardVial != eSolventSeqNumber.None)         
             {
@@ -157,7 +157,7 @@ namespace Brimerel.TriPlusII.DataObjects
             if (PreWashData.IsWash)
             {
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_IsWash"), ResourceUtility.GetString("Method_Parameter_Yes"), 1));
-                methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SolventsWashSequence"), PreWashData.SPMEInjectionSolventA.EnumToString(), 1));
+                methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SolventsWashSequence"), EnumToStringUtility.EnumToString(PreWashData.SPMEInjectionSolventA), 1));
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_WashSolventDepth"), string.Format("{0:n3}", PreWashData.WashSolventDepth), "mm", 1));
                 // Wash time is shown in seconds, while the other times in this dump are shown in
                 // minutes.
@@ -171,7 +171,7 @@ namespace Brimerel.TriPlusII.DataObjects
             if (PostWashData.IsWash)
             {
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_IsWash"), ResourceUtility.GetString("Method_Parameter_Yes"), 1));
-                methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SolventsWashSequence"), PostWashData.SPMEInjectionSolventA.EnumToString(), 1));
+                methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_SolventsWashSequence"), EnumToStringUtility.EnumToString(PostWashData.SPMEInjectionSolventA), 1));
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_WashSolventDepth"), string.Format("{0:n3}", PostWashData.WashSolventDepth), "mm", 1));
                 methodParameterDumpList.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_WashTime"), string.Format("{0:n3}", PostWashData.WashTime), "s", 1));
             }

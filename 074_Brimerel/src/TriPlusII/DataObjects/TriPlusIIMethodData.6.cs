@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Security;
-using Brimerel.TriPlusII.DataObjects.Modules;
-using Brimerel.TriPlusII.DataProvider;
 using Brimerel.TriPlusII.Utilities;
 
 
@@ -450,7 +448,7 @@ namespace Brimerel.TriPlusII.DataObjects
             // The second-injection block runs only when this method is a double injection. If the
             // original was double and this one is not, nothing from this block is audited, not
             // even the change of injection type.
-            if (InjectorType == TriPlusIIMethodData.eInjectionType.Double)
+            if (InjectorType == eInjectionType.Double)
             {
                 // Inside the Double branch, a type change can only mean the original was a
                 // different type and this method is now double.

@@ -4,9 +4,7 @@ using System.Linq;
 using System.ServiceModel.Description;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using Brimerel.TriPlusII.DataInterfaces;
 using Brimerel.TriPlusII.Interfaces;
-using Brimerel.TriPlusII.Scripting;
 using Brimerel.TriPlusII.Utilities;
 
 namespace Brimerel.TriPlusII.DataObjects
@@ -188,7 +186,7 @@ namespace Brimerel.TriPlusII.DataObjects
         {
             string methodName = "";
 
-            if (this.WorkingMode == eWorkingMode.Liquids)
+            if (this.WorkingMode == eWorkingMode.GC_Liquids)
             {
                 // The enum is turned into text by string concatenation, which gives the same
                 // member name as ToString.
@@ -371,7 +369,7 @@ namespace Brimerel.TriPlusII.DataObjects
         /// </summary>
         public bool GetWashFrequency()
         {
-            if (this.PostWashData.HSWashFrequency == eHSWashFrequency.None)
+            if (this.PostWashData.HSWashFrequency == eWashFrequency.WF_Never)
             {
                 return false;
             }
@@ -405,12 +403,12 @@ namespace Brimerel.TriPlusII.DataObjects
         #endregion
         #region GetSMPEIntStandardVial
         /// <summary>
-        /// A vial of NoVal is sent as 1 so the script always receives a valid position. Other
+        /// A vial of None is sent as 1 so the script always receives a valid position. Other
         /// values pass through as their enum numbers.
         /// </summary>
         public int GetSMPEIntStandardVial()
         {
-            if (this.FirstInjectorData.SMPEIntStandardVial == eVialPosition.NoVal)
+            if (this.FirstInjectorData.SMPEIntStandardVial == eSolventSeqNumber.None)
             {
                 return 1;
             }
@@ -434,7 +432,7 @@ namespace Brimerel.TriPlusII.DataObjects
         #region GetInternalStandardIndex
         /// <summary>
         /// On a tray the index is the sample's tray position. Otherwise it is the solvent slot,
-        /// where NoVal becomes 0, unlike GetSolventPosition, which maps NoVal to 1.
+        /// where None becomes 0, unlike GetSolventPosition, which maps None to 1.
         /// </summary>
         public int GetInternalStandardIndex()
         {
@@ -442,7 +440,7 @@ namespace Brimerel.TriPlusII.DataObjects
             {
                 return this.TrayPosition;
             }
-            if (IntStdSolventPosition == eSolventSeqNumber.NoVal)
+            if (IntStdSolventPosition == eSolventSeqNumber.None)
             {
                 return 0;
             }
@@ -451,11 +449,11 @@ namespace Brimerel.TriPlusII.DataObjects
         #endregion
         #region GetSolventPosition
         /// <summary>
-        /// NoVal falls back to slot 1.
+        /// None falls back to slot 1.
         /// </summary>
         public int GetSolventPosition()
         {
-            if (this.SolventPosition == eSolventSeqNumber.NoVal)
+            if (this.SolventPosition == eSolventSeqNumber.None)
             {
                 return 1;
             }
@@ -483,7 +481,7 @@ namespace Brimerel.TriPlusII.DataObjects
         /// </summary>
         public int GetSample2RinseCycles()
         {
-            if (this.ConfirmationMode == eConfirmationMode.Off)
+            if (this.ConfirmationMode == eConfirmationMode.Confirmation)
             {
                 return 0;
             }
@@ -497,7 +495,7 @@ namespace Brimerel.TriPlusII.DataObjects
         /// </summary>
         public double GetSMPEIntStandardAdjTime()
         {
-            if (this.FirstInjectorData.SMPEIntStandardVial == eVialPosition.NoVal)
+            if (this.FirstInjectorData.SMPEIntStandardVial == eSolventSeqNumber.None)
             {
                 return 0;
             }
@@ -1073,7 +1071,7 @@ namespace Brimerel.TriPlusII.DataObjects
 
             try
             {
-                if (this.WorkingMode == eWorkingMode.Liquids)
+                if (this.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     auditedData = GetAuditDataInfoForLiquids();
                 }
@@ -1110,7 +1108,7 @@ namespace Brimerel.TriPlusII.DataObjects
         #region GetDeltaVial2ndInj
         /// <summary>
         /// The second injection uses a vial offset only with a double injector and confirmation not
-        /// Off. Otherwise it uses the same vial (0).
+        /// Confirmation. Otherwise it uses the same vial (0).
         /// </summary>
         public int GetDeltaVial2ndInj()
         {
@@ -1120,7 +1118,7 @@ namespace Brimerel.TriPlusII.DataObjects
                 {
                     return 0;
                 }
-                if (this.ConfirmationMode == eConfirmationMode.Off)
+                if (this.ConfirmationMode == eConfirmationMode.Confirmation)
                 {
                     return 0;
                 }
@@ -1131,11 +1129,11 @@ namespace Brimerel.TriPlusII.DataObjects
         #endregion
         #region GetConfirmationMode
         /// <summary>
-        /// Returns true only when confirmation is Off.
+        /// Returns true only in Confirmation mode.
         /// </summary>
         public bool GetConfirmationMode()
         {
-            if (this.ConfirmationMode != eConfirmationMode.Off)
+            if (this.ConfirmationMode != eConfirmationMode.Confirmation)
             {
                 return false;
             }
@@ -1241,7 +1239,7 @@ namespace Brimerel.TriPlusII.DataObjects
         {
             if (this != null)//-V3022
             {
-                if (RapidMode != eRapidMode.NormalMode || IsOverlappedMethod(GetScripName()))
+                if (RapidMode != eRapidMode.Disable || IsOverlappedMethod(GetScripName()))
                 {
                     return true;
                 }

@@ -4,9 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Brimerel.TriPlusII.Instrument.Controller;
-using Brimerel.TriPlusII.IOConfiguration.ValueObjects;
-using Brimerel.TriPlusII.SequenceObjects;
 using Brimerel.TriPlusII.Utilities;
 
 #endregion
@@ -70,7 +67,7 @@ namespace Brimerel.TriPlusII.DataObjects
 
             // Only the TriPlusII type records bottom sensing. Every other type records just the
             // fixed vial depth, so BottomSense and HeightFromBottom never show up for those types.
-            if (Configuration.TriPlusType == Configuration.eTriPlusType.TriPlusII)
+            if (Configuration.TriPlusType == eTriPlusType.TriPlusII)
             {
                 if (FirstInjectorData.BottomSense)
                 {
@@ -188,9 +185,9 @@ namespace Brimerel.TriPlusII.DataObjects
                     auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_InternalStandardParameters")));
                     auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_InternalStandardVolume"), String.Format("{0:n3}", InternalStandardVolume), "µL", 1));
                     auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_AirGapVolume"), String.Format("{0:n3}", IntStdAirGapVolume), "µL", 1));
-                    // For an External tray the vial position is the numeric TrayPosition.
+                    // For a Tray the vial position is the numeric TrayPosition.
                     // Otherwise it is the enum name of IntStdSolventPosition.
-                    if (TrayType == eTrayType.External)
+                    if (TrayType == eTrayType.Tray)
                     {
                         auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_TrayType"), EnumToStringUtility.EnumToString(TrayType), 1));
                         auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_VialPosition"), TrayPosition.ToString(), 1));
@@ -201,7 +198,7 @@ namespace Brimerel.TriPlusII.DataObjects
                         auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_VialPosition"), EnumToStringUtility.EnumToString(IntStdSolventPosition), 1));
                     }
 
-                    if (Configuration.TriPlusType == Configuration.eTriPlusType.TriPlusII)
+                    if (Configuration.TriPlusType == eTriPlusType.TriPlusII)
                     {
                         if (IntStdBottomSense)
                         {
@@ -282,7 +279,7 @@ namespace Brimerel.TriPlusII.DataObjects
                     }
                     auditData.Add(new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_VialSamplingDepth2ndInjector")));
 
-                    if (Configuration.TriPlusType == Configuration.eTriPlusType.TriPlusII)
+                    if (Configuration.TriPlusType == eTriPlusType.TriPlusII)
                     {
                         if (SecondInjectorData.BottomSense)
                         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Brimerel.TriPlusII.Utilities.WMI;
 
 namespace Brimerel.TriPlusII.DataObjects
 {
@@ -36,9 +35,9 @@ namespace Brimerel.TriPlusII.DataObjects
             listAuditInfo.Add(new AuditDataInfo(Utilities.ResourceUtility.GetString("Method_Parameter_NeedleLength"), string.Format("{0:n3}", this.FirstInjectorData.HSSyringeNeedleLength), "mm", 1));
             listAuditInfo.Add(new AuditDataInfo(Utilities.ResourceUtility.GetString("Method_Parameter_AnalysisTime"), string.Format("{0:n3}", this.AnalysisTime), "min", 1));
             listAuditInfo.Add(new AuditDataInfo(Utilities.ResourceUtility.GetString("Method_Parameter_SampleDraw"), string.Format("{0:n3}", this.FirstInjectorData.HSSampleVolume), "mL", 1));
-            // Enrichment count and delay are recorded only for Single_Pro and Progressive. In
+            // Enrichment count and delay are recorded only for Constant and Progressive. In
             // every other mode these values are left out of the trail even if they hold data.
-            if (this.IncubationMode == eIncubationMode.Single_Pro || this.IncubationMode == eIncubationMode.Progressive)
+            if (this.IncubationMode == eIncubationMode.Constant || this.IncubationMode == eIncubationMode.Progressive)
             {
                 listAuditInfo.Add(new AuditDataInfo(Utilities.ResourceUtility.GetString("Method_Parameter_EnrichmentsCount"), this.EnrichmentCounts.ToString(), 1));
                 listAuditInfo.Add(new AuditDataInfo(Utilities.ResourceUtility.GetString("Method_Parameter_EnrichmentsDelay"), string.Format("{0:n3}", this.EnrichmentDelay), "min", 1));

@@ -403,9 +403,9 @@ namespace Brimerel.TriPlusII.DataObjects
         
         private static void SetHSDefaultValue(TriPlusIIMethodData value, TriPlusIIGenericData genericDataInfo)
         {
-            // The fixed sampling depth of 25 is applied only in Manual depth mode; other modes
+            // The fixed sampling depth of 25 is applied only in Standard depth mode; other modes
             // keep the stored depth.
-            if (genericDataInfo.HSSamplingDepthMode == eInjectionDepthMode.Manual)
+            if (genericDataInfo.HSSamplingDepthMode == eSamplingDepthModeHS.Standard)
             {
                 genericDataInfo.HSSamplingDepth = 25;
             }
@@ -415,14 +415,14 @@ namespace Brimerel.TriPlusII.DataObjects
         {
             // With no internal standard vial, the adjustment time is cleared so it cannot carry
             // over from an earlier setting.
-            if (genericDataInfo.SMPEIntStandardVial == eSPMEIntStandardVial.No)
+            if (genericDataInfo.SMPEIntStandardVial == eSolventSeqNumber.None)
                 genericDataInfo.SMPEIntStandardAdjTime = 0;
         }
 
 		private static void SetITEXDefaultValue(TriPlusIIMethodData value, TriPlusIIGenericData genericDataInfo)
 		{
-			// A fixed depth of 12 is applied only in Manual mode.
-			if ( genericDataInfo.ItexSamplingDepthMode == eInjectionDepthMode.Manual )
+			// A fixed depth of 12 is applied only in Standard mode.
+			if ( genericDataInfo.ItexSamplingDepthMode == eSamplingDepthModeHS.Standard )
 			{
 				genericDataInfo.ItexSamplingDepth=12;
 			}
@@ -441,7 +441,7 @@ namespace Brimerel.TriPlusII.DataObjects
 
 			// With one solvent, only wash solvent A stays in use; B, C and D are cleared for both
 			// pre and post wash.
-			if ( dataInfo.NumberOfSolvents == eSolventNumber.Unique ) 
+			if ( dataInfo.NumberOfSolvents == eSolventNumber.Single ) 
 			{
 				dataInfo.PreWashData.InjectionSolventB = eSolventSeqNumber.None;
 				dataInfo.PreWashData.InjectionSolventC = eSolventSeqNumber.None;
@@ -458,9 +458,9 @@ namespace Brimerel.TriPlusII.DataObjects
         /// <param name="genericDataInfo">Generic method data.</param>
         public static void SetLiquidDefaultValue(TriPlusIIMethodData dataInfo, TriPlusIIGenericData genericDataInfo)
         {
-            if (genericDataInfo.SamplingMode == eSampleMode.Manual)
+            if (genericDataInfo.SamplingMode == eSamplingMode.Auto)
             {
-                // The manual air volume steps with syringe size: under 5 gives 0.1, up to 10 gives
+                // The automatic air volume steps with syringe size: under 5 gives 0.1, up to 10 gives
                 // 1, up to 50 gives 5, up to 250 gives 10, and anything larger gives 50.
                 if (genericDataInfo.SyringeVolume < 5) genericDataInfo.AirVolume = 0.1;
                 else if (genericDataInfo.SyringeVolume <= 10) genericDataInfo.AirVolume = 1;
@@ -481,9 +481,9 @@ namespace Brimerel.TriPlusII.DataObjects
                   || dataInfo.InjectionMode == "InjectionMode_Needle_Solvent_Wash" || dataInfo.InjectionMode == "InjectionMode_Solvent_Flush_Post")
                 dblMinNeededVolume += genericDataInfo.InternalStandardVolume + dataInfo.AirGapVolume;
 
-            // The filling volume is only overwritten in manual sampling; other sampling modes keep
+            // The filling volume is only overwritten in automatic sampling; other sampling modes keep
             // their stored value.
-            if (genericDataInfo.SamplingMode == eSampleMode.Manual)
+            if (genericDataInfo.SamplingMode == eSamplingMode.Auto)
             {
                 genericDataInfo.FillingVolume = dblMinNeededVolume;
             }
@@ -493,9 +493,9 @@ namespace Brimerel.TriPlusII.DataObjects
             genericDataInfo.MaxSyringeVolumeLimit();
             Double dblMaxNeedleLength = genericDataInfo.SyringeMaxNeedleLengthLimit();
             Double dblSyringeVolume = genericDataInfo.SyringeVolume;
-            // Depth modes other than Manual and Minimum leave speed, depth and dwell times
+            // Depth modes other than Standard and Minimum leave speed, depth and dwell times
             // unchanged.
-            if (genericDataInfo.InjectionDepthMode == eInjectionDepthMode.Manual)
+            if (genericDataInfo.InjectionDepthMode == eInjectionDepthMode.Standard)
             {
                 genericDataInfo.FastInjection = false;
 
@@ -509,7 +509,7 @@ namespace Brimerel.TriPlusII.DataObjects
 
                 // Set the correct values for OC
                 eInjectorType injType = GetInjectorType(dataInfo, genericDataInfo.InjectorPort);
-                // Only OC injectors change speed and injector speed; all injector types in Manual
+                // Only OC injectors change speed and injector speed; all injector types in Standard
                 // mode inject at the full needle length.
                 switch (injType)
                 {
@@ -559,7 +559,7 @@ namespace Brimerel.TriPlusII.DataObjects
             //==========================
             // Mode Liquide/Visqueux
             //==========================
-            if (genericDataInfo.SampleType == eSampleType.Liquid)
+            if (genericDataInfo.SampleType == eSampleType.Non_Viscous)
             {
                 if (dblSyringeVolume < 10.0)
                 {
@@ -759,7 +759,7 @@ namespace Brimerel.TriPlusII.DataObjects
                             method.PreWashData.WashStation = eWashStationType.Fast_Wash;
 
                         // Syringe information
-                        if( method.MethodObjects.Syringe_Module.Type != eModuleSyringeType.NONE )
+                        if( method.MethodObjects.Syringe_Module.Type != eSyringeType.Unknown )
                         {
                             // Data.
                             method.FirstInjectorData.SyringeVolume = method.MethodObjects.Syringe_Module.Volume;
@@ -768,7 +768,7 @@ namespace Brimerel.TriPlusII.DataObjects
                     }
                     else if (method.WorkingMode == eWorkingMode.GC_HeadSpace)
                     {
-                        if( method.MethodObjects.Syringe_Module.Type != eModuleSyringeType.NONE )
+                        if( method.MethodObjects.Syringe_Module.Type != eSyringeType.Unknown )
                         { 
                             // Data.
                             method.FirstInjectorData.HSSyringeVolume = method.MethodObjects.Syringe_Module.Volume / 1000.0;
