@@ -94,8 +94,8 @@ namespace Mivotor.Chromeleon.Common
                     }
                     else
                     {
-                        // Partial means only the automatically created dummy scope exists.
-                        return m_CurrentScope.IsDummy ? ServiceLocatorStatus.Partial : ServiceLocatorStatus.Full;
+                        // Dummy means only the automatically created dummy scope exists.
+                        return m_CurrentScope.IsDummy ? ServiceLocatorStatus.Dummy : ServiceLocatorStatus.Normal;
                     }
                 }
             }

@@ -812,7 +812,11 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// No error.
         /// </summary>
-        None = 5
+        None = 5,
+        /// <summary>
+        /// The memory-mapped CSM file of the raw file was not found.
+        /// </summary>
+        NoMmappedCsmFileFound = 6
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Mivotor.Chromeleon.Common.Data;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Mivotor.Chromeleon.Common.SampleQuery;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using Mivotor.Chromeleon.Common.SampleQuery;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Collections;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.Exceptions;
 
 using ImportAPI=Brimerel.ImportFramework.BaseImportFramework;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Common.CommonTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Brimerel.ImportFramework.BaseImportFramework.Interfaces;
 using Brimerel.ImportFramework.BaseImportFramework;

@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.Common.DataTypes;
 namespace Mivotor.Chromeleon.Data
 {
 	[SuppressMessage("Microsoft.Naming", "CA1710:IdentifiersShouldHaveCorrectSuffix", Justification = "Naming is correct as the type implements IList")]
-	public interface IComponentList : IPeakIdentificationList
+	public interface IComponentList : IPeakIdentificationList, IEnumerable<IComponent>
 	{
 		/// <summary>
 		/// Concentration levels shared by all components in the list.

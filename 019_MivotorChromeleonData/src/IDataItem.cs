@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Transactions;
 using System.Collections.ObjectModel;
-using Mivotor.IS.Interface;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.InstrumentServerInterfaces;
 

@@ -4,9 +4,7 @@ using System.Transactions;
 
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.DataSources;
 using Mivotor.Chromeleon.Common.DataVaultUnavailability;
-using Mivotor.Chromeleon.Data.AccessControl;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 

@@ -1,5 +1,4 @@
 using System.Transactions;
-using Mivotor.Common.PropertyManagement;
 
 namespace Mivotor.Chromeleon.Data
 {

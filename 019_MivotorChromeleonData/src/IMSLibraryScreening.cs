@@ -1,9 +1,7 @@
 using System.ComponentModel;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Data.Configuration.ScreeningLibrarys;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Mivotor.Chromeleon.Common.Collections;
 using Mivotor.Chromeleon.Common.DataTypes;
 
 namespace Mivotor.Chromeleon.Data

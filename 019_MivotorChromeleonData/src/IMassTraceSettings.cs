@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using Mivotor.Chromeleon.Data.SmartPeaks;
-using Mivotor.Emc.Instances;
 
 namespace Mivotor.Chromeleon.Data
 {

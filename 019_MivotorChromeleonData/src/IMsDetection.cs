@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

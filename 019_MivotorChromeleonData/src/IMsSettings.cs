@@ -1,6 +1,5 @@
 using System.ComponentModel;
 
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Transactions;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

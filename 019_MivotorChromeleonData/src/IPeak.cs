@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.HelpManager;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.SmartDetection;
 
 namespace Mivotor.Chromeleon.Data
 {

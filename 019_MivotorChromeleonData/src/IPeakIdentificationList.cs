@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Mivotor.Common.PropertyManagement;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
 

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Every sample must name an associated method; one unmatched sample makes the
                 // result false.
-                return procedure.SequenceDefinition.Layout.Samples.All(sample =>
+                return procedure.SequenceDefinition.Layout.Samples.All<IProcedureSample>(sample =>
                     ContainsMethod(instrumentMethods, sample.InstrumentMethodName));
             }
 

@@ -1,4 +1,3 @@
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

@@ -1,5 +1,4 @@
 using System.Xml;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.RawData;
 

@@ -1,8 +1,6 @@
 using System;
-using Mivotor.Chromeleon.Com;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Common.PropertyManagement;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 
 namespace Mivotor.Chromeleon.Discovery.Client
 {

@@ -1,8 +1,5 @@
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Common.Cryptography;
-using Mivotor.Common.EventsHelper.ExtensionMethods;
 using Mivotor.Common.Utilities;
-using Mivotor.FrameworkExtensions;
 using System.Collections.Concurrent;
 using System.ServiceModel;
 using System.Xml.XPath;

@@ -54,6 +54,14 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
         private static bool m_CacheInitialized = false;
 
+        static LocalBackupHelper()
+        {
+            // Watch the cache file (its folder is created) and load it, so the cache is never null.
+            m_Watcher = new FileWatcher(m_FileName);
+            m_Watcher.FileChanged += OnFileChanged;
+            UpdateCache();
+        }
+
         /// <summary>
         /// Signal that the data has changed.
         /// </summary>

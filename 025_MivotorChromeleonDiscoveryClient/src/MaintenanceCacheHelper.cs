@@ -1,6 +1,4 @@
-using Mivotor.Common.Cryptography;
 using Mivotor.Common.Utilities;
-using Mivotor.FrameworkExtensions;
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -320,7 +320,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		/// <param name="serviceInfo">The service info.</param>
 		/// <param name="services"></param>
 		/// <returns>True if <paramref name="serviceInfo"/> was added.</returns>
-		public static bool AddService(XDocument doc, ServiceType type, ServiceInfo serviceInfo, IEnumerable<ServiceInfo> services)
+		public static bool AddService(this XDocument doc, ServiceType type, ServiceInfo serviceInfo, IEnumerable<ServiceInfo> services)
 		{
 			if (CanAddService(type, serviceInfo, services))
 			{
@@ -605,7 +605,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		/// <summary>
 		/// Gets the server nodes of the services of the given type from <paramref name="document"/>.
 		/// </summary>
-		public static IEnumerable<XElement> GetNodesOfType(XDocument document, ServiceType type)
+		public static IEnumerable<XElement> GetNodesOfType(this XDocument document, ServiceType type)
 		{
 			IEnumerable<XElement> nodes = null;
 
@@ -651,7 +651,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			return nodes ?? Enumerable.Empty<XElement>();
 		}
 
-		public static void GetServices(XDocument document, ServiceType type, Collection<ServiceInfo> addressList)
+		public static void GetServices(this XDocument document, ServiceType type, Collection<ServiceInfo> addressList)
 		{
 			var services = GetServices(document, type, info => true);
 			foreach (var info in services)
@@ -666,7 +666,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			return GetServices(GetNodesOfType(document, type), match);
 		}
 
-		public static IEnumerable<ServiceInfo> GetServices(IEnumerable<XElement> nodes, Func<ServiceInfo, bool> match)
+		public static IEnumerable<ServiceInfo> GetServices(this IEnumerable<XElement> nodes, Func<ServiceInfo, bool> match)
 		{
 			return nodes.Select(Convert).OfType<ServiceInfo>().Where(match);
 		}

@@ -72,7 +72,10 @@ namespace Mivotor.Common.Utilities {
         UnknownEnumValue = -1,
         UseAnyNames = 0,
         UseFullyQualifiedNames = 2,
-        UseNetBiosNames = 1
+        UseNetBiosNames = 1,
+        WORKSTATIONS = UseAnyNames, USE_DEFAULTS = UseAnyNames, AsProvided = UseAnyNames,
+        NETBIOS = UseNetBiosNames, USE_NET_BIOS_NAMES = UseNetBiosNames,
+        FQDN = UseFullyQualifiedNames, USE_FULLY_QUALIFIED_NAMES = UseFullyQualifiedNames, FullyQualified = UseFullyQualifiedNames
     }
 
     public enum ProcessStartOption {
@@ -97,7 +100,10 @@ namespace Mivotor.Common.Utilities {
     [Flags]
     public enum TransportSecurityCertificateVersion {
         V1 = 1, 
-        V2 = 2
+        V2 = 2,
+        Legacy = V1, V1Compatibility = V1, Compatible = V1,
+        DefaultIEF = V2,
+        ALL = V1 | V2
     }
 
     public enum WindowsMessages {

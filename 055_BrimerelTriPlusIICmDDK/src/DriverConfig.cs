@@ -237,11 +237,11 @@ namespace Brimerel.TriPlusII.CmDDK
                         Cursor.Current = Cursors.WaitCursor;
                         try
                         {
-                            cmd.Type = (int)ServiceCmd.UpdateInstSettingsCmd;
+                            cmd.Type = (int)Cmd_Type.Shutdown;
                             cmd.Data = string.Empty;
                             // A failure of the settings update is only logged. The dialog result
                             // is still OK.
-                            m_SendReceive.SendReceiveEx(cmd.ToString(), ref data);
+                            m_SendReceive.SendReceive(cmd.ToString(), ref data);
                         }
                         catch (Exception exception)
                         {
@@ -285,11 +285,11 @@ namespace Brimerel.TriPlusII.CmDDK
                 {
                     // The connection is checked with the dialog's current, possibly unsaved, data
                     // rather than m_DataInfo.
-                    cmd.Type = (int)ServiceCmd.CheckConnectionCmd;
+                    cmd.Type = (int)Cmd_Type.Connect;
 
                     ConfigurationDialog dlg = sender as ConfigurationDialog;
                     cmd.Data = dlg.ConfigurationManager.DataInfo.ToString();
-                    m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                    m_SendReceive.SendReceive(cmd.ToString(), ref result);
                 }
                 catch (Exception exception)
                 {
@@ -313,8 +313,8 @@ namespace Brimerel.TriPlusII.CmDDK
                     try
                     {
                         cmd = new SendReceiveCmdValue();
-                        cmd.Type = (int)ServiceCmd.GetTrayTypeCmd;
-                        m_SendReceive.SendReceiveEx(cmd.ToString(), ref trayTypeString);
+                        cmd.Type = (int)Cmd_Type.GetModuleConfiguration;
+                        m_SendReceive.SendReceive(cmd.ToString(), ref trayTypeString);
                     }
                     catch (Exception exception)
                     {
@@ -334,9 +334,9 @@ namespace Brimerel.TriPlusII.CmDDK
                         // passed back in.
                         result = string.Empty;
                         cmd = new SendReceiveCmdValue();
-                        cmd.Type = (int)ServiceCmd.ShowTrayConfigurationCmd;
+                        cmd.Type = (int)Cmd_Type.SetModuleConfiguration;
                         cmd.Data = trayTypeString;
-                        m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                        m_SendReceive.SendReceive(cmd.ToString(), ref result);
                     }
                 }
                 else
@@ -366,12 +366,12 @@ namespace Brimerel.TriPlusII.CmDDK
                 Cursor.Current = Cursors.WaitCursor;
                 try
                 {
-                    cmd.Type = (int)ServiceCmd.CheckConnectionCmd;
+                    cmd.Type = (int)Cmd_Type.Connect;
 
                     // The connection is checked with the dialog's current, possibly unsaved, data.
                     ConfigurationDialog dlg = sender as ConfigurationDialog;
                     cmd.Data = dlg.ConfigurationManager.DataInfo.ToString();
-                    m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                    m_SendReceive.SendReceive(cmd.ToString(), ref result);
                 }
                 catch (Exception exception)
                 {
@@ -385,9 +385,9 @@ namespace Brimerel.TriPlusII.CmDDK
                 if (bool.Parse(result))
                 {
                     // Get Server Name
-                    cmd.Type = (int)ServiceCmd.GetVirtualServerNameCmd;
+                    cmd.Type = (int)Cmd_Type.ServerName;
                     cmd.Data = string.Empty;
-                    m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                    m_SendReceive.SendReceive(cmd.ToString(), ref result);
 
                     // Create Virtual Terminal
                     VirtualInstrumentManager mgr = new VirtualInstrumentManager();
@@ -405,7 +405,7 @@ namespace Brimerel.TriPlusII.CmDDK
                     // for the terminal to close.
                     UIUtility.ShowTerminalAppOnNewThread(mgr,
                                                             mgr.AppEnvironment,
-                                                            m_DataInfo.TriPlusType,
+                                                            (int)m_DataInfo.TriPlusType,
                                                             mgr.TriPlusIIVirtualInstrumentServiceProxy.IsVirtualTerminalConnected(),
                                                             false);
                 }
@@ -431,9 +431,9 @@ namespace Brimerel.TriPlusII.CmDDK
                 LogUtility.LogMessage(@"*** DriverConfig::GetInstrumentSettings");
                 string result = string.Empty;
                 SendReceiveCmdValue cmd = new SendReceiveCmdValue();
-                cmd.Type = (int)ServiceCmd.GetInstSettingsCmd;
+                cmd.Type = (int)Cmd_Type.GetInstrumentSettings;
                 cmd.Data = m_DataInfo.ToString();
-                m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                m_SendReceive.SendReceive(cmd.ToString(), ref result);
 
                 // An empty reply resets the settings instead of keeping stale values. In both
                 // cases the result is written back into the configuration value.
@@ -466,11 +466,11 @@ namespace Brimerel.TriPlusII.CmDDK
 
                 string result = string.Empty;
                 SendReceiveCmdValue cmd = new SendReceiveCmdValue();
-                cmd.Type = (int)ServiceCmd.CheckAvailabilityCmd;
+                cmd.Type = (int)Cmd_Type.CheckAvailability;
                 // args.Data must be a TriPlusIIConfigurationData. Any other type throws here, and
                 // the exception is only logged.
                 cmd.Data = ((TriPlusIIConfigurationData)args.Data).ToString();
-                m_SendReceive.SendReceiveEx(cmd.ToString(), ref result);
+                m_SendReceive.SendReceive(cmd.ToString(), ref result);
 
                 // An empty reply counts as unavailable. On an exception, OutData is left as the
                 // caller set it.

@@ -32,7 +32,7 @@ namespace Mivotor.Common.Serialization
 		void WriteValueOrNo(string displayName, bool flag, object value);
 
 		/// <summary>Writes a hash in place of a value that must not be shown (a password).</summary>
-		void WriteHashValue(string displayName, int hash);
+		void WriteHashValue(string displayName, long hash);
 
 		void WriteObject(string displayName, object value, string typeName = null, string objectId = null);
 

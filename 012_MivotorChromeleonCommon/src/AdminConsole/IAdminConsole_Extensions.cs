@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Sdk.Framework.Services;
 
 namespace Mivotor.Chromeleon.Common.AdminConsole
 {

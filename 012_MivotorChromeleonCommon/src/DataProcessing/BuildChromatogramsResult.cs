@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Common.InjectionComparison;
-using Mivotor.Chromeleon.Common.MassSpec;
-using Mivotor.Chromeleon.Common.Serialization;
-using Mivotor.Utils;
 using ProtoBuf;
 
 namespace Mivotor.Chromeleon.Common.DataProcessing

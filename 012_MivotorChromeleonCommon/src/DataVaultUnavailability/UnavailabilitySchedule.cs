@@ -4,9 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Xml;
 using Mivotor.Chromeleon.Common.Properties;
-using Mivotor.Common.Persistence;
 using Mivotor.Common.Serialization;
-using Mivotor.Utils;
 
 namespace Mivotor.Chromeleon.Common.DataVaultUnavailability
 {

@@ -1,4 +1,3 @@
-using Mivotor.Common.Logging;
 
 namespace Mivotor.Chromeleon.Common.LicenseManagement
 {

@@ -310,9 +310,9 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
 				}
 			}
 
-			// Any accepted license with an expiration date puts the system in maintenance mode. No
-			// license, or a non-expiring one, gives normal mode.
-			LicenseMode mode = expirationDate != null ? LicenseMode.MaintenanceMode : LicenseMode.NormalMode; 
+			// Any accepted license with an expiration date puts the system in demo mode. No
+			// license, or a non-expiring one, gives standard mode.
+			LicenseMode mode = expirationDate != null ? LicenseMode.Demo : LicenseMode.Standard; 
 
 			// Consumers always get a feature set. It is empty when no license was accepted.
 			if (features == null)

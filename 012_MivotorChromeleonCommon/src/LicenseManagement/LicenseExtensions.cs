@@ -4,11 +4,6 @@ using System;
 using Mivotor.Chromeleon.Common.LicenseManagement.Commands;
 using Mivotor.Chromeleon.Common.Properties;
 using Mivotor.Common;
-using Mivotor.Common.LicenseInformation;
-using Mivotor.Common.LicenseInformation.Commands;
-using Mivotor.Common.LicenseInformation.Features;
-using Mivotor.Common.LicenseInformation.Parts;
-using Mivotor.Common.LicenseInformation.Users;
 using Mivotor.Common.Serialization;
 
 #endregion

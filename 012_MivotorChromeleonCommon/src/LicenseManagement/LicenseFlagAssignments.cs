@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.Utilities.Serialization;
 using ProtoBuf;
 using System.Globalization;
 

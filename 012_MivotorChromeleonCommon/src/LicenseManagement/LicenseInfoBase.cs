@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         {
             get
             {
-                if (m_State.Value == LicenseError.ValidLicenseAvailable && Expired)
+                if (m_State.Value == LicenseError.None && Expired)
                 {
                     return LicenseError.Expired;
                 }

@@ -1209,7 +1209,7 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
                 {
                     // All entries are checked before any is applied, so a rejected command changes
                     // nothing.
-                    if (entry.User.Type == LicenseUserIdentificationType.Unknown || entry.User.Type == LicenseUserIdentificationType.UnknownEnumValue)
+                    if (entry.User.Type == LicenseUserIdentificationType.None || entry.User.Type == LicenseUserIdentificationType.UnknownEnumValue)
                         throw new ArgumentException("License user type " + entry.User.Type + " not supported.");
                 }
 
@@ -1462,7 +1462,7 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
 
                 string license = command.LicenseFileContent;
                 var error = m_LicenseCore.UpdateLicense(license);
-                if (error == UpdateResult.Success)
+                if (error == UpdateResult.Successful)
                 {
                     result.Success = true;
                 }

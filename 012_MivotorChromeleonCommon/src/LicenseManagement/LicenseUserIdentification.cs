@@ -7,7 +7,6 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
   using Mivotor.Chromeleon.Common.UserManagement;
   using Mivotor.Chromeleon.Common.UserManagement.Data;
   using Mivotor.Chromeleon.Common.UserManagement.Logon;
-  using Mivotor.Common.LicenseManagement.Internal;
   using Mivotor.Common.Serialization;
 
   /// <remarks>

@@ -24,7 +24,7 @@ using Brimerel.Chromeleon;
 
 namespace Mivotor.Chromeleon.Common.LicenseManagement
 {
-    class LicenseUtilities
+    public class LicenseUtilities
     {
         private const string LicenseInfoId = "LicenseInfo";
         public const string CompatibilityCertPath = "Resources.BrimerelCompatibility.pfx";

@@ -1,8 +1,5 @@
 using System.Xml.Serialization;
-using Mivotor.Common.Logging;
 using Mivotor.Common.Serialization;
-using WibuFacade.Licensing;
-using Brimerel.Chromeleon.ProductInfo;
 
 namespace Mivotor.Chromeleon.Common.LicenseManagement
 {

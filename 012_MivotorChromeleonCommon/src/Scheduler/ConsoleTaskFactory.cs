@@ -8,9 +8,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
     using Contracts.Data.ObjectHandles;
     using Contracts.Data.Trigger;
     using Mivotor.Common.Serialization;
-    using Mivotor.Common.Collections;
-    using Mivotor.Common.ReportFormulas;
-    using Scheduler;
+    using static Scheduler;
 
     /// <summary>
     /// Builds console tasks that copy one source item, started by hand at once.

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using System;
-using Mivotor.Common.Logging;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Common.Scheduler.Utilities;
 

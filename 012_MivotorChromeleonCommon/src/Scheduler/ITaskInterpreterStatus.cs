@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Model;
-using Mivotor.HelpManaging;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Utilities;
 using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
-using Mivotor.Common.Authentication;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

@@ -5,6 +5,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler {
   using System.Linq;
   using System.ServiceModel;
   using Properties;
+  using static Scheduler;
   using Contracts.Data.Actions;
   using Contracts.Data.ObjectHandles;
   using Contracts.Data.Trigger;

@@ -2,6 +2,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 {
   using System;
   using System.Linq;
+  using static Scheduler;
   using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 
   /// <summary>
@@ -38,7 +39,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
           task.Definition.LastUpdateSend = scheduleDateAndTime;
         }
 
-        task.Definition.AddTaskTrigger(new Trigger.Daily { StartBoundry = scheduleDateAndTime, Enabled = true });
+        task.Definition.AddTaskTrigger(new Contracts.Data.Trigger.Daily { StartBoundry = scheduleDateAndTime, Enabled = true });
       }
       else if (days.Count() == 1)
       {
@@ -50,7 +51,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
           task.Definition.LastUpdateSend = scheduleDateAndTime;
         }
 
-        var weeklyTrigger = new Trigger.Weekly { StartBoundry = scheduleDateAndTime, Enabled = true };
+        var weeklyTrigger = new Contracts.Data.Trigger.Weekly { StartBoundry = scheduleDateAndTime, Enabled = true };
         task.Definition.AddTaskTrigger(weeklyTrigger);
       }
 

@@ -113,10 +113,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
             taskInstanceInfo.DataVaultUnvailability = false;
             taskInstanceInfo.Instances += 1;
-            // The check reads the status before it is overwritten; a retry becomes RetryWaiting,
+            // The check reads the status before it is overwritten; a retry stays WaitingForRetry,
             // every other status becomes Running.
             taskInstanceInfo.Status = taskInstanceInfo.Status == TaskStatus.WaitingForRetry
-                ? TaskStatus.RetryWaiting
+                ? TaskStatus.WaitingForRetry
                 : TaskStatus.Running; // the Waiting task is starting to run
             taskInstanceInfo.InstanceCreated = true;
         }

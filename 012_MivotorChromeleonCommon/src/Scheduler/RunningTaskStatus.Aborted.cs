@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
-using Mivotor.Common.Logic;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
-using Mivotor.Common.Logic;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

@@ -190,10 +190,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                 if (task.Settings.RestartCount != -1)
                 {
                     // E.g. RestartCount 3: after 3 restarts the status is
-                    // FailedWithRetryAttempted, before that FailedWithRetriesLeft.
+                    // Failed, before that WaitingForRetry.
                     taskInstanceInfo.Status = (taskInstanceInfo.RestartCount >= task.Settings.RestartCount)
-                        ? TaskStatus.FailedWithRetryAttempted
-                        : TaskStatus.FailedWithRetriesLeft;
+                        ? TaskStatus.Failed
+                        : TaskStatus.WaitingForRetry;
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
-using Mivotor.Common.ThreadHelper;
 using Mivotor.Chromeleon.Common.Scheduler.Model;
 using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
 using Mivotor.Chromeleon.Common.Scheduler.Utilities;

@@ -1,5 +1,4 @@
 using System.Configuration;
-using Mivotor.Chromeleon.Common.Scheduler.Interface;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Serialization;
 

@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
   using System.Collections.Generic;
   using System.Globalization;
   using System.Linq;
-  using Scheduler;
+  using static Scheduler;
   using Common.DataVaultUnavailability;
   using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
 
@@ -251,7 +251,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
           {
             m_TaskCacheDataEntryList.Add(cacheData.DataVaultUrl, cacheData);
             string message = string.Format(CultureInfo.CurrentCulture, SchedulerResources.AddedPlannedDowntimeSettingsToCache, cacheData.DataVaultUrl);
-            m_SchedulerAuditTrail.Append(SchedulerAuditTrailCategory.SchedulerServiceDetails, message);
+            m_SchedulerAuditTrail.Append(AuditTrailAction.SchedulerServiceDetails, message);
             WriteToAuditTrailThatDowntimeWillBeConsidered(cacheData);
           }
         }
@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
       {
         m_TaskCacheDataEntryList.Remove(downTimeUrl);
         string message = string.Format(CultureInfo.CurrentCulture, SchedulerResources.RemovedPlannedDowntimeSettingsFromCache, downTimeUrl);
-        m_SchedulerAuditTrail.Append(SchedulerAuditTrailCategory.SchedulerServiceDetails, message);
+        m_SchedulerAuditTrail.Append(AuditTrailAction.SchedulerServiceDetails, message);
       }
     }
 
@@ -327,7 +327,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
         return;
       }
       string message = string.Format(CultureInfo.CurrentCulture,SchedulerResources.FoundPlannedDowntimeSettingsToConsider,cacheData.DataVaultUrl);
-      m_SchedulerAuditTrail.Append(SchedulerAuditTrailCategory.SchedulerServiceDetails, message);
+      m_SchedulerAuditTrail.Append(AuditTrailAction.SchedulerServiceDetails, message);
     }
 
     private void WriteToAuditTrailThatDowntimeWillBeNotConsidered(CacheData cacheData)
@@ -337,7 +337,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
         return;
       }
       string message = string.Format(CultureInfo.CurrentCulture,SchedulerResources.FoundNoPlannedDowntimeSettingsToConsider,cacheData.DataVaultUrl);
-      m_SchedulerAuditTrail.Append(SchedulerAuditTrailCategory.SchedulerServiceDetails, message);
+      m_SchedulerAuditTrail.Append(AuditTrailAction.SchedulerServiceDetails, message);
     }
   }
 }

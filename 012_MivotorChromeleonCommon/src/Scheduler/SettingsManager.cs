@@ -6,6 +6,8 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Common.Serialization;
 using log4net;
 
+using static Mivotor.Chromeleon.Common.Scheduler.Scheduler;
+
 namespace Mivotor.Chromeleon.Common.Scheduler
 {
 	/// <summary>

@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
     {
       Identifier = identifier;
       m_SpecialTaskObserverList = new SpecialTaskObserverList();
-      m_TaskMetaDataList = new UniqueItemPriorityQueue<TaskMetaData, string>(Scheduler.TaskComparer.CompareStrategy<TaskMetaData>.BySchedule());
+      m_TaskMetaDataList = new UniqueItemPriorityQueue<TaskMetaData, string>(TaskComparer.CompareStrategy<TaskMetaData>.BySchedule());
 
       m_StorageManager = testMode ? StorageManager.CreateUnitTestStoreManager() : StorageManager.CreateDefaultStoreManager();
       m_DataVaultUnavailabilityDataCache = dataVaultUnavailabilityDataCache;
@@ -498,7 +498,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
           if (!alreadyContains)
           {
-            var manualTrigger = new Trigger.Manually { StartBoundry = startBoundary, Enabled = true };
+            var manualTrigger = new Contracts.Data.Trigger.Manually { StartBoundry = startBoundary, Enabled = true };
             task.Definition.AddTaskTrigger(manualTrigger);
           }
 
@@ -982,6 +982,14 @@ namespace Mivotor.Chromeleon.Common.Scheduler
       lock (SyncMetaDataList)
       {
         return m_SpecialTaskObserverList.IncrementTrigger(taskObserverTriggerArgs);
+      }
+    }
+
+    internal Task ExtGetObservedCleanupTask()
+    {
+      lock (SyncMetaDataList)
+      {
+        return m_SpecialTaskObserverList.GetObservedCleanupTask();
       }
     }
 

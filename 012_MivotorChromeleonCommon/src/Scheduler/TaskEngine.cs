@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
-using Mivotor.Chromeleon.Common.Scheduler.DataVaultUnavailabilityCache;
-using Mivotor.DataVault.FileSystem;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

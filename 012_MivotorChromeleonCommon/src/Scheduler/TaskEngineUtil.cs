@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
             if (manual == null)
             {
-                manual = new Trigger.Manually { Enabled = true };
+                manual = new Contracts.Data.Trigger.Manually { Enabled = true };
             }
 
             // A disabled manual trigger means no delay is applied; this always returns false.
@@ -302,7 +302,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
             if (manual == null)
             {
-                manual = new Trigger.Manually { Enabled = true };
+                manual = new Contracts.Data.Trigger.Manually { Enabled = true };
             }
 
             if (!manual.Enabled)

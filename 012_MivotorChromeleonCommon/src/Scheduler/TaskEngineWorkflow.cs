@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Scheduler.Backup;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
         /// <returns>A standard Wcf binding instance.</returns>
         /// <exception cref="InvalidOperationException">If there is a 
         /// certificate version set.</exception> 
-        Binding GetBinding();
+        System.ServiceModel.Channels.Binding GetBinding();
 
         /// <summary>
         /// Gets the adapted end point address with the adapted scheme depending on the 
@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
         /// its credentials.</param>
         /// <remarks>If there is no certificate policy installed this method returns without
         /// applying a certificate to the end point.</remarks>
-        void ApplyCertificateIfRequired(Binding binding, ChannelFactory<T> channelFactory);
+        void ApplyCertificateIfRequired(System.ServiceModel.Channels.Binding binding, ChannelFactory<T> channelFactory);
         /// <summary>
         /// Applies the security certificate to the service's endpoint from the policy, 
         /// if required.
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
         /// </param>
         /// <remarks>If there is no certificate policy installed this method returns without
         /// applying a certificate to the end point.</remarks>
-        void ApplyCertificateIfRequired(Binding binding, ClientBase<T> clientBase);
+        void ApplyCertificateIfRequired(System.ServiceModel.Channels.Binding binding, ClientBase<T> clientBase);
 
         /// <summary>
         /// Gets a ServiceHost with its endpoint untampered.

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Chromeleon.Discovery.Interfaces.Storage;
 using Mivotor.Common.Utilities;
 

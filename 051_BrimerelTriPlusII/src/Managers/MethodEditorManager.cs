@@ -128,7 +128,7 @@ namespace Brimerel.TriPlusII.Managers
             {
                 return m_method.WorkingMode;
             }
-            return Brimerel.TriPlusII.DataObjects.eWorkingMode.Ignore;
+            return Brimerel.TriPlusII.DataObjects.eWorkingMode.Unknown;
         }
         /// <summary>
         /// Builds the editor view, copies the help and environment settings into it, and places its
@@ -324,9 +324,9 @@ namespace Brimerel.TriPlusII.Managers
                 // DataInfo. AddTrailData then compares the clone with the new data to build the
                 // audit entries.
                 Brimerel.TriPlusII.DataObjects.TriPlusIIMethodData oldData = m_MethodEditorView.DataInfo.Clone() as Brimerel.TriPlusII.DataObjects.TriPlusIIMethodData;
-                // Only the NamedForm and NUShare audit modes write audit trail data. Every other
+                // Only the Audit_NoComments and Audit_MethodComments audit modes write audit trail data. Every other
                 // mode saves the editor data with no trail.
-                if (AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.NamedForm || AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.NUShare)
+                if (AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.Audit_NoComments || AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.Audit_MethodComments)
                 {
                     // When the caller passes a header parameter, that single entry replaces the
                     // whole audit list and no comment dialog is shown.
@@ -340,7 +340,7 @@ namespace Brimerel.TriPlusII.Managers
                     else
                     {
                         string comment = "";
-                        if (AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.NUShare)
+                        if (AuditTrailID == Brimerel.TriPlusII.DataObjects.eAuditTrailID.Audit_MethodComments)
                         {
                             // The comment dialog is created once and reused for later saves.
                             // Cancelling it aborts the save with false, and nothing is written to
@@ -453,7 +453,7 @@ namespace Brimerel.TriPlusII.Managers
                 // the parameters are applied. A null parameter set leaves the defaults from
                 // GetInstrumentData.
                 m_method = new Brimerel.TriPlusII.DataObjects.TriPlusIIMethodData();
-                m_method.WorkingMode = Brimerel.TriPlusII.DataObjects.eWorkingMode.Custom;
+                m_method.WorkingMode = Brimerel.TriPlusII.DataObjects.eWorkingMode.CustomMethod;
                 m_method.Configuration = ConfigurationData;
                 m_method.AppEnvironment = AppEnvironment;
                 VirtualInstrumentManager.GetInstrumentData(ref m_method);
@@ -476,7 +476,7 @@ namespace Brimerel.TriPlusII.Managers
             try
             {
                 m_method = new Brimerel.TriPlusII.DataObjects.TriPlusIIMethodData();
-                m_method.WorkingMode = Brimerel.TriPlusII.DataObjects.eWorkingMode.Custom;
+                m_method.WorkingMode = Brimerel.TriPlusII.DataObjects.eWorkingMode.CustomMethod;
                 m_method.Configuration = ConfigurationData;
                 m_method.AppEnvironment = AppEnvironment;
                 VirtualInstrumentManager.GetInstrumentData(ref m_method);
@@ -976,9 +976,9 @@ namespace Brimerel.TriPlusII.Managers
 			{
 				Brimerel.TriPlusII.Utilities.LogUtility.LogMessage("MethodEditorManager:SubscribeEvent - InstID:" + AppEnvironment.InstID + " ViewID:" + AppEnvironment.ViewID);
 				//ReadMethodScripRequested
-				Brimerel.TriPlusII.Utilities.EventUtility.SubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Synchronous, "EVENT_METHOD_EDITOR_ReadMethodScripRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
+				Brimerel.TriPlusII.Utilities.EventUtility.SubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Custom, "EVENT_METHOD_EDITOR_ReadMethodScripRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
 				//GetMethodParametersFromInstrumentRequested
-				Brimerel.TriPlusII.Utilities.EventUtility.SubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Synchronous, "EVENT_METHOD_EDITOR_GetMethodParametersFromInstrumentRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
+				Brimerel.TriPlusII.Utilities.EventUtility.SubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Custom, "EVENT_METHOD_EDITOR_GetMethodParametersFromInstrumentRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
 				isSubscribed = true;
 			}
 		}
@@ -992,9 +992,9 @@ namespace Brimerel.TriPlusII.Managers
 			{
 				Brimerel.TriPlusII.Utilities.LogUtility.LogMessage("MethodEditorManager:UnsubscribeEvent - InstID:" + AppEnvironment.InstID + " ViewID:" + AppEnvironment.ViewID);
 				//ReadMethodScripRequested
-				Brimerel.TriPlusII.Utilities.EventUtility.UnsubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Synchronous, "EVENT_METHOD_EDITOR_ReadMethodScripRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
+				Brimerel.TriPlusII.Utilities.EventUtility.UnsubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Custom, "EVENT_METHOD_EDITOR_ReadMethodScripRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
 				//GetMethodParametersFromInstrumentRequested
-				Brimerel.TriPlusII.Utilities.EventUtility.UnsubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Synchronous, "EVENT_METHOD_EDITOR_GetMethodParametersFromInstrumentRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
+				Brimerel.TriPlusII.Utilities.EventUtility.UnsubscribeEvent(Brimerel.TriPlusII.Interfaces.eEventType.Custom, "EVENT_METHOD_EDITOR_GetMethodParametersFromInstrumentRequested" + AppEnvironment.InstID + AppEnvironment.ViewID, new Brimerel.TriPlusII.Definitions.DataEventHandler(OnCustomEvent));
 				isSubscribed = false;
 			}
 		}

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Brimerel.TriPlusII.Services;
-using Brimerel.Twister.Library.Services;
 using Brimerel.TriPlusII.DataObjects;
 using System.ServiceModel;
 using Brimerel.TriPlusII.Utilities;
@@ -96,7 +95,7 @@ namespace Brimerel.TriPlusII.Managers
                return false;
             }
 
-            if (MethodEditorManager.AuditTrailID == eAuditTrailID.AR_Locked)
+            if (MethodEditorManager.AuditTrailID == eAuditTrailID.Audit_ReadOnly)
             {
                string errorMessage = ResourceUtility.GetString("Manager_UnableToSave");
 

@@ -231,7 +231,7 @@ namespace Brimerel.TriPlusII.Managers
             }
         }
         /// <summary>
-        /// Alive requires both a status other than NotAlive and IsAlive. Any exception while
+        /// Alive requires both a status other than NotConnected and IsAlive. Any exception while
         /// reading status yields false.
         /// </summary>
         public bool IsInstrumentAlive()
@@ -240,7 +240,7 @@ namespace Brimerel.TriPlusII.Managers
             try
             {
                 TriPlusIIStatusData status = TriPlusIIStatusData;
-                if (status.VirInstStatus != VirInstStatus.NotAlive)
+                if (status.VirInstStatus != VirInstStatus.NotConnected)
                 {
                     if (status.IsAlive)
                     {
@@ -255,7 +255,7 @@ namespace Brimerel.TriPlusII.Managers
             return bIsAlive;
         }
         /// <summary>
-        /// Checks only that the status is not NotAlive; IsAlive is not consulted.
+        /// Checks only that the status is not NotConnected; IsAlive is not consulted.
         /// </summary>
         public bool IsServerAlive()
         {
@@ -263,7 +263,7 @@ namespace Brimerel.TriPlusII.Managers
             try
             {
                 TriPlusIIStatusData status = TriPlusIIStatusData;
-                if (status.VirInstStatus != VirInstStatus.NotAlive)
+                if (status.VirInstStatus != VirInstStatus.NotConnected)
                 {
                     bIsAlive = true;
                 }
@@ -429,7 +429,7 @@ namespace Brimerel.TriPlusII.Managers
 
                     if (!string.IsNullOrEmpty(m_parentID))
                     {
-                        TriPlusIIVirtualInstrumentServiceProxy.AddClientMonitor(m_parentID, eMonitorType.IfcRunMethodFinish);
+                        TriPlusIIVirtualInstrumentServiceProxy.AddClientMonitor(m_parentID, eMonitorType.Offline_Command);
                     }
 
                     // Polls with no timeout. The loop ends only when RunFinish returns true or a
@@ -455,7 +455,7 @@ namespace Brimerel.TriPlusII.Managers
                     {
                         // Skipped if a call in the loop throws, so the monitor then stays
                         // registered with the service.
-                        TriPlusIIVirtualInstrumentServiceProxy.RemoveClientMonitor(m_parentID, eMonitorType.IfcRunMethodFinish);
+                        TriPlusIIVirtualInstrumentServiceProxy.RemoveClientMonitor(m_parentID, eMonitorType.Offline_Command);
                     }
 
                     // We should have one result, it is in Results[0]

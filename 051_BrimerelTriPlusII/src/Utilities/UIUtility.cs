@@ -11,9 +11,6 @@ using Ctc.Palplus.Integration.Controls.Base;
 using Ctc.Palplus.Integration.Driver;
 using Ctc.Palplus.Integration.Driver.Apps;
 using Ctc.Palplus.Integration.Driver.DataExchange;
-using Ctc.Palplus.Integration.Driver.DataObjects;
-using Ctc.Palplus.Integration.Driver.Services.Workspace.Client;
-using Ctc.Palplus.Integration.Driver.Services.Workspace.Common.Host;
 
 
 namespace Brimerel.TriPlusII.Utilities
@@ -115,16 +112,16 @@ namespace Brimerel.TriPlusII.Utilities
                     string deviceName = "";
                     if (m_AppEnvironment.InstanceID >= 2)
                     {
-                        deviceName = GenericUtilities.GetDeviceName(m_TriPlusType) + " (" + m_AppEnvironment.InstanceID + ")";
+                        deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)m_TriPlusType) + " (" + m_AppEnvironment.InstanceID + ")";
                     }
                     else
                     {
-                        deviceName = GenericUtilities.GetDeviceName(m_TriPlusType);
+                        deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)m_TriPlusType);
                     }
                     if (m_VirtualInstrumentManager != null)
                     {
                         Brimerel.GCMS.Xcalibur.VirInstStatus m_CurrentStatus = m_VirtualInstrumentManager.TriPlusIIStatusData.VirInstStatus;
-                        if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConfigured) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.Shutdown))
+                        if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.ServerFailed) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConnected))
                         {
                             System.Windows.Forms.MessageBox.Show(ResourceUtility.GetString("Manager_CannotOpenStatusMonitor"),
                                 deviceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -141,7 +138,7 @@ namespace Brimerel.TriPlusII.Utilities
                         m_statusMonitorDialogThread.MainControl.ParentID = m_ParentID;
                         m_statusMonitorDialogThread.MainControl.IsSingleton = m_isSingleton;
                         m_statusMonitorDialogThread.MainControl.RouterAddress = m_RouterAddress;
-                        m_statusMonitorDialogThread.MainControl.DeviceName = GenericUtilities.GetDeviceName(m_TriPlusType);
+                        m_statusMonitorDialogThread.MainControl.DeviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)m_TriPlusType);
                         m_statusMonitorDialogThread.MainControl.TriPlusType = m_TriPlusType;
 
                         m_statusMonitorDialogThread.Initialize();
@@ -195,11 +192,11 @@ namespace Brimerel.TriPlusII.Utilities
                     // plain device name.
                     if (AppEnvironment.InstanceID >= 2)
                     {
-                        deviceName = GenericUtilities.GetDeviceName(TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
+                        deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
                     }
                     else
                     {
-                        deviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                        deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType);
                     }
                     if (VirtualInstrumentManager != null)
                     {
@@ -207,7 +204,7 @@ namespace Brimerel.TriPlusII.Utilities
                         // Monitors and companion apps are refused while the instrument is not
                         // configured or shut down; every entry point in this class repeats this
                         // check.
-                        if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConfigured) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.Shutdown)) //NotConfigured:13 Shutdown:10
+                        if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.ServerFailed) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConnected)) //ServerFailed:13 NotConnected:10
                         {
                             System.Windows.Forms.MessageBox.Show(ResourceUtility.GetString("Manager_CannotOpenStatusMonitor"),
                                 deviceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -227,7 +224,7 @@ namespace Brimerel.TriPlusII.Utilities
                             tmp_statusMonitorDialog.MainControl.ParentID = ParentID;
                             tmp_statusMonitorDialog.MainControl.IsSingleton = isSingleton;
                             tmp_statusMonitorDialog.MainControl.RouterAddress = RouterAddress;
-                            tmp_statusMonitorDialog.MainControl.DeviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                            tmp_statusMonitorDialog.MainControl.DeviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType);
                             tmp_statusMonitorDialog.MainControl.TriPlusType = TriPlusType;
 
                             tmp_statusMonitorDialog.Initialize();
@@ -282,7 +279,7 @@ namespace Brimerel.TriPlusII.Utilities
                             m_StatusMonitorDialog.MainControl.ParentID = ParentID;
                             m_StatusMonitorDialog.MainControl.IsSingleton = isSingleton;
                             m_StatusMonitorDialog.MainControl.RouterAddress = RouterAddress;
-                            m_StatusMonitorDialog.MainControl.DeviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                            m_StatusMonitorDialog.MainControl.DeviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType);
                             m_StatusMonitorDialog.MainControl.TriPlusType = TriPlusType;
 
                             m_StatusMonitorDialog.Initialize();
@@ -309,16 +306,16 @@ namespace Brimerel.TriPlusII.Utilities
                 string deviceName = "";
                 if (AppEnvironment.InstanceID >= 2)
                 {
-                    deviceName = GenericUtilities.GetDeviceName(TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
+                    deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
                 }
                 else
                 {
-                    deviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                    deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType);
                 }
                 if (VirtualInstrumentManager != null)
                 {
                     Brimerel.GCMS.Xcalibur.VirInstStatus m_CurrentStatus = VirtualInstrumentManager.TriPlusIIStatusData.VirInstStatus;
-                    if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConfigured) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.Shutdown))
+                    if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.ServerFailed) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConnected))
                     {
                         System.Windows.Forms.MessageBox.Show(ResourceUtility.GetString("Manager_CannotOpenStatusMonitor"),
                             deviceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -431,16 +428,16 @@ namespace Brimerel.TriPlusII.Utilities
                 string deviceName = "";
                 if (AppEnvironment.InstanceID >= 2)
                 {
-                    deviceName = GenericUtilities.GetDeviceName(TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
+                    deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
                 }
                 else
                 {
-                    deviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                    deviceName = GenericUtilities.GetDeviceName((TriPlusII.DataObjects.eTriPlusType)TriPlusType);
                 }
                 if (VirtualInstrumentManager != null)
                 {
                     Brimerel.GCMS.Xcalibur.VirInstStatus m_CurrentStatus = VirtualInstrumentManager.TriPlusIIStatusData.VirInstStatus;
-                    if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConfigured) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.Shutdown))
+                    if ((m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.ServerFailed) || (m_CurrentStatus == Brimerel.GCMS.Xcalibur.VirInstStatus.NotConnected))
                     {
                         System.Windows.Forms.MessageBox.Show(ResourceUtility.GetString("Manager_CannotOpenVirtualTerminal"),
                             deviceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -570,8 +567,8 @@ namespace Brimerel.TriPlusII.Utilities
             {
                 LogUtility.LogMessage("InstID:" + appEnvironment.InstID + " ViewID:" + appEnvironment.ViewID + " ConfigurationDialog:CheckAvailability - Try to check availability");
                 string device = "";
-                // Single-GC mode checks the first GC; every other mode checks the second.
-                if (configData.InstrumentMode == TriPlusII.DataObjects.eInstrumentMode.SingleGC)
+                // Main mode checks the first GC; every other mode checks the second.
+                if (configData.InstrumentMode == TriPlusII.DataObjects.eInstrumentMode.Main)
                 {
                     device = "GC1";
                 }
@@ -593,7 +590,7 @@ namespace Brimerel.TriPlusII.Utilities
                     {
                         m_instrument = new TriPlusII.Instrument.TriPlusIIInstrumentManager();
                         m_instrument.AppEnvironment = appEnvironment;
-                        m_instrument.TriPlusType = configData.TriPlusType;
+                        m_instrument.TriPlusType = (int)configData.TriPlusType;
                         m_instrument.Startup();
 
                         retValue = m_instrument.CheckAvailability(configData.IPAddress, configData.TCPPort, device);
@@ -608,7 +605,7 @@ namespace Brimerel.TriPlusII.Utilities
                     LogUtility.LogMessage("InstID:" + appEnvironment.InstID + " ViewID:" + appEnvironment.ViewID + " Check using new TriPlusIIInstrumentManager instance");
                     m_instrument = new TriPlusII.Instrument.TriPlusIIInstrumentManager();
                     m_instrument.AppEnvironment = appEnvironment;
-                    m_instrument.TriPlusType = configData.TriPlusType;
+                    m_instrument.TriPlusType = (int)configData.TriPlusType;
                     m_instrument.Startup();
 
                     retValue = m_instrument.CheckAvailability(configData.IPAddress, configData.TCPPort, device);

@@ -328,11 +328,11 @@ namespace Brimerel.TriPlusII.Views
                 // gives the plain name.
                 if (AppEnvironment.InstanceID >= 2)
                 {
-                    this.DeviceName = GenericUtilities.GetDeviceName(TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
+                    this.DeviceName = GenericUtilities.GetDeviceName((eTriPlusType)TriPlusType) + " (" + AppEnvironment.InstanceID + ")";
                 }
                 else
                 {
-                    this.DeviceName = GenericUtilities.GetDeviceName(TriPlusType);
+                    this.DeviceName = GenericUtilities.GetDeviceName((eTriPlusType)TriPlusType);
                 }
 
                 LogUtility.LogMessage("ConfigurationView::Init - End");

@@ -111,7 +111,7 @@ namespace Brimerel.TriPlusII.Views
                 InitializeComponent();
                 this.ResizeRedraw = true;
                 this.Resize += new System.EventHandler(this.MethodEditorView_Resize);
-                // This is the designer width, restored whenever the working mode is Full.
+                // This is the designer width, restored whenever the working mode is GC_Liquids.
                 this.tableLayoutPanelWidth = this.tableLayoutPanel.Width;
                 // The page size is taken from the designer placeholder page before InitControls
                 // clears it. Every plug-in page is sized from it.
@@ -238,14 +238,14 @@ namespace Brimerel.TriPlusII.Views
             {
                 LogUtility.LogMessage("MethodEditorView::SubscribeEvent - InstID:" + this.AppEnvironment.InstID + " ViewID:" + this.AppEnvironment.ViewID);
 
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_NewMethod" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionMode" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionType" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_Syringe" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_PreWashStation" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));           
-                EventUtility.SubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_HSSyringeVolume" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.SubscribeEvent(eEventType.EventTypeView, "EVENT_METHOD_EDITOR_ShowDialog_LVInjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnShowLVInjectionSpeedDialog));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_NewMethod" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionMode" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionType" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_Syringe" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_PreWashStation" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));           
+                EventUtility.SubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_HSSyringeVolume" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.SubscribeEvent(eEventType.Custom, "EVENT_METHOD_EDITOR_ShowDialog_LVInjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnShowLVInjectionSpeedDialog));
                 
                 isSubscribed = true;
             }
@@ -257,14 +257,14 @@ namespace Brimerel.TriPlusII.Views
             {
                 LogUtility.LogMessage("MethodEditorView::UnsubscribeEvent - InstID:" + this.AppEnvironment.InstID + " ViewID:" + this.AppEnvironment.ViewID);
 
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_NewMethod" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionMode" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionType" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_Syringe" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_InjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_PreWashStation" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeLocal, "EVENT_METHOD_EDITOR_HSSyringeVolume" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));                
-                EventUtility.UnsubscribeEvent(eEventType.EventTypeView, "EVENT_METHOD_EDITOR_ShowDialog_LVInjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnShowLVInjectionSpeedDialog));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_NewMethod" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionMode" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionType" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_Syringe" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_InjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_PreWashStation" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));
+                EventUtility.UnsubscribeEvent(eEventType.DataChanged, "EVENT_METHOD_EDITOR_HSSyringeVolume" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnDataChanged));                
+                EventUtility.UnsubscribeEvent(eEventType.Custom, "EVENT_METHOD_EDITOR_ShowDialog_LVInjectionSpeed" + this.AppEnvironment.InstID + this.AppEnvironment.ViewID, new DataEventHandler(this.OnShowLVInjectionSpeedDialog));
 
                 isSubscribed = false;
             }
@@ -379,14 +379,14 @@ namespace Brimerel.TriPlusII.Views
 
         /// <summary>
         /// Read the UI first so that pushing m_dataInfo back does not discard other unsaved edits.
-        /// Setting a volume and speed here always switches depth mode to Manual.
+        /// Setting a volume and speed here always switches depth mode to Custom.
         /// </summary>
         public void SetLVIDataInfo(int volume, int speed)
         {
             this.GetData(ref m_dataInfo);
             m_dataInfo.FirstInjectorData.SampleVolume = volume;
             m_dataInfo.FirstInjectorData.InjectionSpeed = speed;
-            m_dataInfo.FirstInjectorData.InjectionDepthMode = eInjectionDepthMode.Manual;
+            m_dataInfo.FirstInjectorData.InjectionDepthMode = eInjectionDepthMode.Custom;
             this.SetData(m_dataInfo);
         }
 
@@ -400,8 +400,8 @@ namespace Brimerel.TriPlusII.Views
         {
             LogUtility.LogMessage("MethodEditorComponent - InstID = " + this.AppEnvironment.InstID + " " + "MethodEditorView.EditSamplerModuleDialog");
 
-            // The dialog exists only for the Full, HSMethodEditorFull, SPMEMethodEditorFull,
-            // CustomMethodFull and CustomMethod modes.
+            // The dialog exists only for the GC_Liquids, GC_HeadSpace, SPME,
+            // SPMEArrow and CustomMethod modes.
             if (m_EditSamplerModuleDialog == null)
             {
                 return;
@@ -510,7 +510,7 @@ namespace Brimerel.TriPlusII.Views
                 this.DeviceName = Utilities.GenericUtilities.GetDeviceName(dataInfo.Configuration.TriPlusType);
             }
             
-            if (dataInfo.WorkingMode == eWorkingMode.Full)
+            if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
             {
                 this.tableLayoutPanel.Width = this.tableLayoutPanelWidth;
                 this.groupBoxInjectionMode.Visible = true;
@@ -628,11 +628,11 @@ namespace Brimerel.TriPlusII.Views
 
         private void SetupUIOnInjectorType(TriPlusIIMethodData dataInfo)
         {
-            //show second injector port tabPage only valid for Dual Syringe Injector Type
+            //show second injector port tabPage only valid for the Double injection type
             TabPage tabpage = this.GetMethodTabPageControl("tabPageSecondInjectorPort");
             if (tabpage != null)
             {
-                if (dataInfo.InjectorType == eInjectionType.DualSyringe)
+                if (dataInfo.InjectorType == eInjectionType.Double)
                 {
                     if (!this.tabControl.Controls.Contains(tabpage))
                     {
@@ -746,10 +746,10 @@ namespace Brimerel.TriPlusII.Views
         private void InitDialogs(TriPlusIIMethodData dataInfo)
         {
             //EditSamlerModuleDialog
-            if (dataInfo.WorkingMode == eWorkingMode.Full
-                || dataInfo.WorkingMode == eWorkingMode.HSMethodEditorFull
-                || dataInfo.WorkingMode == eWorkingMode.SPMEMethodEditorFull
-                || dataInfo.WorkingMode == eWorkingMode.CustomMethodFull || dataInfo.WorkingMode == eWorkingMode.CustomMethod)
+            if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids
+                || dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace
+                || dataInfo.WorkingMode == eWorkingMode.SPME
+                || dataInfo.WorkingMode == eWorkingMode.SPMEArrow || dataInfo.WorkingMode == eWorkingMode.CustomMethod)
             {
                 if (m_EditSamplerModuleDialog == null)
                 {
@@ -767,7 +767,7 @@ namespace Brimerel.TriPlusII.Views
                 }
             }            
 
-            if (dataInfo.WorkingMode == eWorkingMode.Full)
+            if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
             {
                 if (m_LVInjectionSpeedDialog == null)
                 {
@@ -929,7 +929,7 @@ namespace Brimerel.TriPlusII.Views
         private void OnShowLVInjectionSpeedDialog(object sender, DataEventArgs args)
         {
             this.GetData(ref m_dataInfo);
-            // m_LVInjectionSpeedDialog exists only after InitDialogs has run for the Full working
+            // m_LVInjectionSpeedDialog exists only after InitDialogs has run for the GC_Liquids working
             // mode.
             m_LVInjectionSpeedDialog.MainControl.SetData(m_dataInfo);
             m_LVInjectionSpeedDialog.ShowDialog();
@@ -1000,9 +1000,9 @@ namespace Brimerel.TriPlusII.Views
                     }
                     this.toolStripStatusLabel.ToolTipText = statusMessage;
 
-                    if (m_dataInfo.WorkingMode == eWorkingMode.Full)
+                    if (m_dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                     {
-                        // The Full layout is wider, so it keeps 150 characters instead of 120. A
+                        // The GC_Liquids layout is wider, so it keeps 150 characters instead of 120. A
                         // 200-character message becomes 150 characters plus "...", that is 153.
                         // The full text stays in the tooltip and the double-click box.
                         if (statusMessage.Length > 150)
@@ -1021,7 +1021,7 @@ namespace Brimerel.TriPlusII.Views
 
                     // Poll every 10 s while the instrument is unreachable or in error, and every 2
                     // s otherwise.
-                    if (status.VirInstStatus == VirInstStatus.MethodChangingError || status.IsAlive == false)
+                    if (status.VirInstStatus == VirInstStatus.Error || status.IsAlive == false)
                     {
                         this.timer.Interval = 10000;
                     }
@@ -1034,7 +1034,7 @@ namespace Brimerel.TriPlusII.Views
                     // when the alive state flips. m_InitRefresh is cleared in ResetUI.
                     if (!m_InitRefresh || m_IsAlive != status.IsAlive)
                     {
-                        if ((this.m_savedDataInfo.WorkingMode == eWorkingMode.InstrumentFull || this.m_savedDataInfo.WorkingMode == eWorkingMode.InstrumentCustomMethodFull))
+                        if ((this.m_savedDataInfo.WorkingMode == eWorkingMode.GC_Liquids || this.m_savedDataInfo.WorkingMode == eWorkingMode.CustomMethod))
                         {
                             LogUtility.LogMessage("InstID:" + this.AppEnvironment.InstID + " ViewID:" + this.AppEnvironment.ViewID + " MethodEditorView::UpdateStatus() - Refresh instrument data - status.IsAlive = " + status.IsAlive + " m_savedDataInfo.WorkingMode = " + m_savedDataInfo.WorkingMode);
                             m_dataInfo.IsConnected = status.IsAlive;

@@ -119,11 +119,11 @@ namespace Brimerel.TriPlusII.Views
 
                 TriPlusIIMethodData method = data as TriPlusIIMethodData;
 
-                GetTemplatesForWorkingMode(eWorkingMode.Ldms, ref m_Items);
-                GetTemplatesForWorkingMode(eWorkingMode.Volatiles, ref m_Items);
-                GetTemplatesForWorkingMode(eWorkingMode.Liquid, ref m_Items);
-                GetTemplatesForWorkingMode(eWorkingMode.OffLine, ref m_Items);
-                GetTemplatesForWorkingMode(eWorkingMode.CtcPal, ref m_Items);
+                GetTemplatesForWorkingMode(eWorkingMode.SPME, ref m_Items);
+                GetTemplatesForWorkingMode(eWorkingMode.GC_HeadSpace, ref m_Items);
+                GetTemplatesForWorkingMode(eWorkingMode.GC_Liquids, ref m_Items);
+                GetTemplatesForWorkingMode(eWorkingMode.SPMEArrow, ref m_Items);
+                GetTemplatesForWorkingMode(eWorkingMode.ITEX, ref m_Items);
 
                 // Must run after the GetTemplatesForWorkingMode calls, because each of them
                 // overwrites m_templatePath. This leaves it on the user folder for the method's

@@ -122,17 +122,17 @@ namespace Brimerel.TriPlusII.Views
 
         private void toolStripButtonSamplerView_Click(object sender, EventArgs e)
         {
-            UIUtility.ShowPAL3DViewerApp(this.VirtualInstrumentManager, this.AppEnvironment, this.m_ConfigurationData.TriPlusType);
+            UIUtility.ShowPAL3DViewerApp(this.VirtualInstrumentManager, this.AppEnvironment, (int)this.m_ConfigurationData.TriPlusType);
         }
 
         private void toolStripButtonStatusView_Click(object sender, EventArgs e)
         {
-            UIUtility.ShowStatusMonitorOnNewThread(IntPtr.Zero, this.VirtualInstrumentManager, this.AppEnvironment, "StatusDisplayView", true, false, this.VirtualInstrumentManager.RouterAddress(), this.m_ConfigurationData.TriPlusType);
+            UIUtility.ShowStatusMonitorOnNewThread(IntPtr.Zero, this.VirtualInstrumentManager, this.AppEnvironment, "StatusDisplayView", true, false, this.VirtualInstrumentManager.RouterAddress(), (int)this.m_ConfigurationData.TriPlusType);
         }
 
         private void toolStripButtonVirtualTerminal_Click(object sender, EventArgs e)
         {
-            UIUtility.ShowTerminalAppOnNewThread(this.VirtualInstrumentManager, this.AppEnvironment, this.m_ConfigurationData.TriPlusType, this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.IsVirtualTerminalConnected(), false);
+            UIUtility.ShowTerminalAppOnNewThread(this.VirtualInstrumentManager, this.AppEnvironment, (int)this.m_ConfigurationData.TriPlusType, this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.IsVirtualTerminalConnected(), false);
         }
 
         public void Shutdown()
@@ -147,11 +147,11 @@ namespace Brimerel.TriPlusII.Views
         public void UpdateStatus()
         {
             TriPlusIIStatusData status = this.GetStatus();
-            if (status.VirInstStatus == VirInstStatus.Disconnected)
+            if (status.VirInstStatus == VirInstStatus.NotConnected)
             {
-                // A disconnected instrument is shown as resolving, with the localized disconnected
+                // A disconnected instrument is shown as initializing, with the localized disconnected
                 // message.
-                status.VirInstStatus = VirInstStatus.Resolving;
+                status.VirInstStatus = VirInstStatus.Initializing;
                 status.StatusMessage = ResourceUtility.GetString("General_Status_Disconnected");
             }
             this.statusControl.UpdateStatus(status);
@@ -177,7 +177,7 @@ namespace Brimerel.TriPlusII.Views
                 this.toolStripButtonSamplerView.Enabled = false;
                 this.toolStripButtonStatusView.Enabled = false;
             }
-            if ((status.VirInstStatus == VirInstStatus.Disconnected) || !status.IsAlive)
+            if ((status.VirInstStatus == VirInstStatus.NotConnected) || !status.IsAlive)
             {
                 // 0x7d0 is 2000 ms, the same interval the tick handler sets.
                 this.timer.Interval = 0x7d0;

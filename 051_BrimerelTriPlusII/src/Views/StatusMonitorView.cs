@@ -156,7 +156,7 @@ namespace Brimerel.TriPlusII.Views
                         if (this.IsSingleton && (this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy != null))
                         {
                             this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.SetStatusMonitorConnected(true);
-                            this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.AddClientMonitor(this.ParentID, eMonitorType.Status);
+                            this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.AddClientMonitor(this.ParentID, eMonitorType.Show_Status);
                             this.timer.Enabled = true;
                         }
                         else
@@ -202,7 +202,7 @@ namespace Brimerel.TriPlusII.Views
                         if (this.IsSingleton && (this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy != null))
                         {
                             this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.SetStatusMonitorConnected(false);
-                            this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.RemoveClientMonitor(this.ParentID, eMonitorType.Status);
+                            this.VirtualInstrumentManager.TriPlusIIVirtualInstrumentServiceProxy.RemoveClientMonitor(this.ParentID, eMonitorType.Show_Status);
                         }
                     }
                 }

@@ -1,5 +1,8 @@
 namespace GC7890Driver
 {
+    /// <summary>Called for a symbol attached to another when that one is assigned during a transfer to run.</summary>
+    internal delegate void DependendPropertyCallback(BaseCmSymbol SenderSymbol, GC7890Helper.PreflightData Data, object InvocationValue, bool bIsRamp);
+
     /// <summary>
     /// deviceCallback for a attached symbol. This class is used to call a per 
     /// symbol update, while the devicecallback will update all symbol of the device.

@@ -8,7 +8,6 @@ using AudiLevel = Mivotor.Chromeleon.Symbols.AuditLevel;
 
 using GC7890Client;
 using GC7890Communication;
-using GC7890Constants;
 using GC7890Driver.Properties;
 using GC7890Toolbox;
 
@@ -353,6 +352,11 @@ namespace GC7890Driver
         /// This iterates the attached list without taking its lock, so Attach or Detach must not
         /// run on another thread while callbacks are being invoked.
         /// </summary>
+        protected void InvokeDependendPropertyCallbacks(PreflightData Data)
+        {
+            InvokeDependendPropertyCallbacks(Data, false);
+        }
+
         protected virtual void InvokeDependendPropertyCallbacks(PreflightData Data, bool bIsRamp)
 		{
 			foreach (AttachedSymbolParameter ParamPair in m_AttachedSymbolParameterList)

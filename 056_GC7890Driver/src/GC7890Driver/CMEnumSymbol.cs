@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.DataClasses;
 using GC7890Helper;
 using GC7890Toolbox;
 using GC7890Driver.Properties;
 
 namespace GC7890Driver
 {
+    /// <summary>Tells a listener the new value of an enum symbol's property.</summary>
+    internal delegate void PropertyUpdated(IIntProperty property, int newValue);
+
     /// <summary>
     /// Integer symbol whose values are named by an enum. Subclasses supply how the value is read
     /// from the status object and written into the run method; this class handles caching, unit

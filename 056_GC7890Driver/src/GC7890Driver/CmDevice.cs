@@ -3,6 +3,35 @@ using Mivotor.Chromeleon.DDK;
 
 namespace GC7890Driver
 {
+/// <summary>A device that controls gas: it says whether it sets pressure or flow, and whether a program sets either.</summary>
+/// <summary>A sharable symbol whose value itself (no command parameters) is compared.</summary>
+internal static class SharableSymbolsExtensions
+{
+	internal static void Add(this Dictionary<Mivotor.Chromeleon.Symbols.ISymbol, Mivotor.Chromeleon.Symbols.IParameter[]> symbols, Mivotor.Chromeleon.Symbols.ISymbol symbol)
+	{
+		symbols.Add(symbol, null);
+	}
+}
+
+internal interface IControlDevice
+{
+	bool hasPressureControl { get; }
+	bool hasFlowControl { get; }
+	bool FlowOrPressureAreSet(Mivotor.Chromeleon.Symbols.PreflightEventArgs pgmContext);
+}
+
+internal interface IPressureControlDevice
+{
+	CmDoubleSymbol PressNom { get; }
+	CmOnOffSymbol PressCtrl { get; }
+}
+
+internal interface IFlowControlDevice
+{
+	CmDoubleSymbol FlowNom { get; }
+	CmOnOffSymbol FlowCtrl { get; }
+}
+
 /// <summary>
 /// Base for each Chromeleon device of the driver: holds the DDK, the device config and the manager,
 /// and creates symbols on the timebase the device is installed on.

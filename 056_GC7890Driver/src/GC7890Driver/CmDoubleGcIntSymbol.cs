@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.DataClasses;
 using GC7890Helper;
 using GC7890Toolbox;
 

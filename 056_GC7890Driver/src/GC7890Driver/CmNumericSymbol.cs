@@ -3,7 +3,6 @@ using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 
 using AudiLevel = Mivotor.Chromeleon.Symbols.AuditLevel;
-using PropertyType = Mivotor.Chromeleon.Symbols.DataType;
 
 using GC7890Toolbox;
 using GC7890Helper;
@@ -88,6 +87,7 @@ namespace GC7890Driver
 		protected String m_sSymbolUnit;
 		protected UnitConverter.Unit_Type m_SymbolUnitType;
 		protected double? w = null;
+		protected double? m_oOldValue = null;
 
 		/// <summary>
 		/// Clears the cached value whenever the new value differs from it by more than a denormal

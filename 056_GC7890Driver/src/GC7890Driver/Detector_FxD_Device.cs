@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using Agilent.Analytical.WS7890.Client;
-using Agilent.Analytical.WS7890.Instrument;
-using Agilent.Analytical.WS7890.Toolbox;
 using CmHelpers;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;

@@ -90,6 +90,29 @@ namespace GC7890Driver
     }
 
     /// <summary>
+    /// Builds the devices from the configuration on a link to the configured GC; a configuration of
+    /// another version gets only a placeholder device, and Connect reports the mismatch.
+    /// </summary>
+    void IDriver.Init(IDDK ddk)
+    {
+      Trace.WriteLine("IDriver.Init");
+      m_DDK = ddk;
+      if (m_ConfigManager.ConfigVersionState != ConfigManager.ConfigurationVersionState.Equal)
+      {
+        m_DummyDevice = ddk.CreateDevice("GC", Properties.Resources.HID_CONFIG_VERSIONS);
+        return;
+      }
+      MainDeviceConfig mainConfig = m_ConfigManager.GetMainDeviceConfig();
+      if (mainConfig != null)
+        Communication.CreateCommunication(mainConfig.ExtendedConfiguration.CommunicationType, (uint)mainConfig.ExtendedConfiguration.Port);
+      m_DeviceManager = new DeviceManager(m_ConfigManager, ddk);
+      if (!m_DeviceManager.CreateCmDevicesFromConfig())
+        throw new Exception(Properties.Resources.ERR_CONFIG_MISMATCH);
+      m_DeviceManager.PostDeviceCreationStep();
+      m_DeviceManager.EnableStatusHandler();
+    }
+
+    /// <summary>
     /// Steps run in a fixed order: version check, connect, compare configuration, start status
     /// updates, take control, lock the keypad, then announce the connection. Any failing step
     /// throws before the later ones run.

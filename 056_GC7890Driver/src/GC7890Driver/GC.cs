@@ -1,13 +1,9 @@
 using System;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.DDK.Extensions;
 using System.Diagnostics;
-using WS.Client;
 using GC7890Helper;
-using Agilent.Analytical.WS7890.Helper;
 using Agilent.Analytical.WS7890.Client;
-using Agilent.Analytical.WS7890.Toolbox;
 using GC7890ConfigHelper;
 using GC7890Communication;
 
@@ -280,7 +276,7 @@ namespace GC7890Driver
 
             // Ramp handling needs RampSyntax set on the Nominal property first, and is set up
             // before the struct default properties are assigned.
-            this.m_TempNom.InitializeRampHandling(m_TempNom.DoubleProperty, this.Config.ExtendedConfiguration.MaxTemperatureRate, 20.0, 1.0, 3.0);
+            this.m_TempNom.InitializeRampHandling(m_TempNom.DoubleProperty, this.Config.ExtendedConfiguration.MaxTemperatureRate, 20, 1, 3);
             this.m_TempNom.CustomizeRamp("GC_Method.GC.Oven.Setpoints.Temperature");
             
 

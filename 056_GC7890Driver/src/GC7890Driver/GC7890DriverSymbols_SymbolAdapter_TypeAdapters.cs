@@ -248,6 +248,11 @@ namespace GC7890Driver
     {
         private bool? m_OldValue = null;
 
+        public CmReadySymbol(IDDK ddk, IDevice ParentDevice)
+            : base(ddk, ParentDevice, StandardPropertyID.Ready, "Ready", Resources.HID_READY, 0, 1, null, new string[] { "False", "True" }, new int[] { 0, 1 })
+        {
+        }
+
         public override bool UpdateSymbolValue(object GCStatusInformation)
         {
             Readiness innerValue;
@@ -300,6 +305,11 @@ namespace GC7890Driver
     {
         public CmOnOffSymbol(IIntProperty ExistingIntProperty)
             : base(ExistingIntProperty)
+        {
+        }
+
+        public CmOnOffSymbol(IDDK ddk, IDevice ParentDevice, string sDeviceName, string sHelpString)
+            : base(ddk, ParentDevice, null, sDeviceName, sHelpString, 0, 1, null, new string[] { "Off", "On" }, new int[] { 0, 1 })
         {
         }
 

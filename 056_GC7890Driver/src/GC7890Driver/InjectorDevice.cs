@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
 using GC7890Communication;
 using GC7890ConfigHelper;
+using GC7890Client;
 using GC7890Sequencer;
 using GC7890Toolbox;
 using GC7890Driver.Properties;
@@ -640,6 +641,28 @@ namespace GC7890Driver
       // reachable volume gives no message.
       if (Math.Abs(AdaptedVolume - desiredVolume) > 1E-10)
         m_DdkDevicePointer.AuditMessage(m_VolumeAuditLevel, string.Format(InjectorResources.ERR_USED_OTHER_VOLUME, desiredVolume, AdaptedVolume));
+    }
+
+    /// <summary>
+    /// Creates the inject handler (Position, Volume, Inject) and the wrapper that writes the volume
+    /// into the method as a share of the syringe.
+    /// </summary>
+    void CreateInjectHandlerSymbol()
+    {
+      double[] syringes = GC7890Client.GC7890LimitsAndValues.GetPresets("Syringe", Config.ExtendedConfiguration.Model);
+      ITypeDouble volumeType = m_DDK.CreateDouble(0.0, syringes[syringes.Length - 1] * MAX_VOLUME_FACTOR, 3);
+      volumeType.Unit = "µl";
+      m_InjectHandler = m_DdkDevicePointer.CreateInjectHandler(volumeType, m_DDK.CreateInt(1, TURRET_OFFSET + 50));
+      m_InjectHandler.VolumeProperty.OnSetProperty += VolumeProperty_OnSetProperty;
+      m_InjectHandler.PositionProperty.OnSetProperty += PositionProperty_OnSetProperty;
+      m_InjectHandler.InjectCommand.OnCommand += OnInject;
+      m_InjectHandler.InjectCommand.OnPreflightCommand += InjectCommand_OnPreflightCommand;
+      m_VolumeWrapper = new CmInjectVolumeSymbol(m_InjectHandler.VolumeProperty,
+        m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument),
+        Config.FixedConfiguration.NumberOfSampleStops, false, this);
+      m_VolumeWrapper.Syringe = m_Syringe;
+      string volumePath = "GC_Method.Sampler." + m_ReflectorLocation + "Injection.Volume";
+      m_VolumeWrapper.CustomizeSymbol(volumePath, volumePath);
     }
 
     void InjectCommand_OnPreflightCommand(CommandEventArgs args)

@@ -57,6 +57,7 @@ namespace GC7890Driver
         protected ICommand m_PrepCmdSleep;
         protected ICommand m_PrepCmdWash;
 
+        private readonly AuditLevel m_AuditLevelPrep = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
         protected PreparationLocation m_Tower;
         protected int m_MaxTurretForSamplerPrep;
         protected IIntProperty m_Ready;

@@ -1,9 +1,7 @@
 using System;
-using Mivotor.DDK.Device.Symbol;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Device;
 using GC7890ConfigHelper;
 using GC7890Helper;
 using GC7890Driver; 

@@ -5,7 +5,6 @@ using System.Linq;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
-using Mivotor.DDK.V2.GC7890.EditorPlugIn;
 using Agilent.Analytical.WS7890.Client;
 
 using GC7890Client;

@@ -3,12 +3,8 @@ using System.Diagnostics;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Agilent.Analytical.WS7890.Client;
-using GM = GC7890Driver.Common.GenericMethods;
 using GC7890Driver.Properties;
-using Agilent.Analytical.WS7890.Helper;
-using Agilent.Analytical.WS7890.Symbols;
 using System.Security.Cryptography;
-using DynDriveConfig = Agilent.Analytical.WS7890.Config.DynDriveConfig;
 using GC7890ConfigHelper;
 
 

@@ -283,7 +283,7 @@ namespace GC7890Driver
             if (Communication.GetCommunication().FirmwareTooOld)
                 AuditMessage(AuditLevel.Warning, String.Format(MainResources.MSG_FIRMWARE_TOO_OLD, GCDevice.GetDesiredFirmwareVersion()));
 
-            InstrumentID id = Communication.GetCommunication().Instrument_ID;
+            Agilent.Analytical.WS7890.Client.InstrumentID id = Communication.GetCommunication().Instrument_ID;
             if (id != null)
                 m_SerialNumber.Update(id.SN);
             

@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Symbols;
 using GC7890Driver.Properties;
 using Agilent.Analytical.WS7890.Client;
 using System.Text;
-using Agilent.Analytical.WS7890.Client.Configuration.Interfaces;
 
 namespace GC7890Driver
 {
@@ -637,7 +636,7 @@ namespace GC7890Driver
         /// <param name="property">The property in question.</param>
         /// <param name="mode">The property which indidicates the mode.</param>
         /// <param name="validModesIndex">The index of the modes, where the property may be used .</param>
-        internal static void SetOnlyInCertainModes(IDevice device, PreflightEventArgs pgmContext, IProperty property, IIntProperty mode, Int32[] validModesIndex)
+        internal static void SetOnlyInCertainModes(IDevice device, PreflightEventArgs pgmContext, IProperty property, IIntProperty mode, params Int32[] validModesIndex)
         {
             if (IsUsed(pgmContext.RunContext, property))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.Symbols.SystemItems;
 
 namespace GC7890Driver
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using GC7890ConfigHelper;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using CmSymbolsExtensions;
 using CmHelpers;
 using GC7890Client;
 using GC7890Communication;

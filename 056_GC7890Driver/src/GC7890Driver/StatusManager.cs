@@ -7,6 +7,8 @@ using Agilent.Analytical.WS7890.Client;
 
 namespace GC7890Driver
 {
+    /// <summary>Receives each new GC status (a Transaction_HandleGCStatusRequest).</summary>
+    internal delegate bool StatusManagerStatusHandler(object NewStatusObject);
 
     /// <summary>
     /// Keeps the latest GC status transaction and hands each update to the subscribed symbols. All

@@ -2,7 +2,6 @@ using System;
 using GC7890ConfigHelper;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using CmSymbolsExtensions;
 using CmHelpers;
 using GC7890Client;
 using GC7890Communication;

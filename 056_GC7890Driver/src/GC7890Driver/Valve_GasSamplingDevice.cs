@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
 using Mivotor.Chromeleon.DDK;
 
-using CmSymbols;
 
 using Agilent.Analytical.WS7890.Client;
 
@@ -294,6 +293,21 @@ namespace GC7890Driver
         /// A null or wrong-typed value leaves m_Position unchanged and only logs an error. The
         /// handler keeps the raw value that includes the offset.
         /// </summary>
+        /// <summary>
+        /// Creates the inject handler of the valve: its positions are the valve positions plus
+        /// GAS_OFFSET, its volume the loop volume, and Inject switches the valve.
+        /// </summary>
+        private void CreateInjectHandler()
+        {
+            ITypeDouble volumeType = m_DDK.CreateDouble(Config.ExtendedConfiguration.MinLoopVolume, Config.ExtendedConfiguration.MaxLoopVolume, 3);
+            ITypeInt positionType = m_DDK.CreateInt(GAS_OFFSET, GAS_OFFSET + Math.Max(1, Config.ExtendedConfiguration.MaxMultiPosition));
+            m_InjectHandler = m_DdkDevicePointer.CreateInjectHandler(volumeType, positionType);
+            m_InjectHandler.PositionProperty.OnSetProperty += PositionProperty_OnSetProperty;
+            m_InjectHandler.VolumeProperty.OnSetProperty += VolumeProperty_OnSetProperty;
+            m_InjectHandler.InjectCommand.OnCommand += InjectCommand_OnCommand;
+            m_InjectHandler.InjectCommand.OnPreflightCommand += InjectCommand_OnPreflightCommand;
+        }
+
         private void PositionProperty_OnSetProperty(SetPropertyEventArgs args)
         {
             SetIntPropertyEventArgs eventArgs = args as SetIntPropertyEventArgs;

@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
 using Mivotor.Chromeleon.DDK;
 
-using CmSymbols;
 
 using Agilent.Analytical.WS7890.Client;
 

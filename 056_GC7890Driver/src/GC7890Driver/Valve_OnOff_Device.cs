@@ -5,12 +5,12 @@ using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
 using Mivotor.Chromeleon.DDK;
 
-using CmSymbols;
 using CmHelpers;
 using System.Diagnostics;
 
 using GC7890Client;
 using GC7890Communication;
+using Agilent.Analytical.WS7890.Client;
 using GC7890ConfigHelper;
 using GC7890Driver.Properties;
 

@@ -117,6 +117,12 @@ namespace Ctc.Palplus.Integration.Driver.Controls
             return packet;
         }
 
+        /// <summary>The configuration of the editor that shows this packet.</summary>
+        public T CreateConfiguration<T>() where T : ControlConfiguration, new()
+        {
+            return ControlConfiguration.Create<T>(this);
+        }
+
         public static new UserControlDataPacket FromByteArray(byte[] data)
         {
             ExchangeDataPackage package = ExchangeDataPackage.FromByteArray(data);
@@ -133,6 +139,9 @@ namespace Ctc.Palplus.Integration.Driver.Controls
     {
         /// <summary>The method editor's configuration for a cycle, or null for an unknown cycle.</summary>
         ExchangeDataPackage GetMethodEditorConfigurationPacket(string cycleName);
+
+        /// <summary>The method editor's configuration for a cycle, or null for an unknown cycle.</summary>
+        Ctc.Palplus.Integration.Driver.Controls.MethodEditorConfigurations.MethodEditorConfiguration GetMethodEditorConfiguration(string cycleName);
 
         UserControlDataPacket GetTrayConfigurationPacket();
 

@@ -35,6 +35,12 @@ namespace Ctc.Palplus.Integration.Driver
         }
 
         public string Name { get; private set; }
+
+        /// <summary>The reference to the module at the address (its last path segment).</summary>
+        public static ModuleReference FromAddress(Uri address)
+        {
+            return new ModuleReference(Uri.UnescapeDataString(address.Segments[address.Segments.Length - 1]));
+        }
     }
 
     /// <summary>Module families that can be queried without naming a kind.</summary>

@@ -281,7 +281,7 @@ namespace Ctc.Palplus.Integration.Driver.Scheduled
 
         void RemoveMethod(string name);
 
-        IEnumerable<string> GetMethodNames();
+        string[] GetMethodNames();
 
         IMethodDefinition GetMethodDefinition(string name);
 
@@ -291,6 +291,9 @@ namespace Ctc.Palplus.Integration.Driver.Scheduled
         IEnumerable<ValidationMessage> ValidateMethodParameters(string name, ParameterCollection parameters);
 
         void SetMethodParameters(string name, ParameterCollection parameters);
+
+        /// <summary>The parameter values last set for the method (empty when none were set).</summary>
+        ParameterCollection GetMethodParameters(string name);
 
         void QueueForRun(string methodName, string displayName, ParameterCollection sampleParameters);
 

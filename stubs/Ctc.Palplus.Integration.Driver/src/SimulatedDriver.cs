@@ -10,7 +10,9 @@ using System.Net;
 using System.Resources;
 using System.Threading;
 using Ctc.Palplus.Integration.Driver.ClientServer;
+using Ctc.Palplus.Integration.Driver.Apps;
 using Ctc.Palplus.Integration.Driver.Controls;
+using Ctc.Palplus.Integration.Driver.Controls.MethodEditorConfigurations;
 using Ctc.Palplus.Integration.Driver.DataExchange;
 using Ctc.Palplus.Integration.Driver.Implementation;
 using Ctc.Palplus.Integration.Driver.Modules;
@@ -29,6 +31,16 @@ namespace Ctc.Palplus.Integration.Driver
         public static IPalPlusDriver CreateDriver(string systemName, IEnumerable<IScriptExtensionProvider> providers)
         {
             return new SimulatedPalDriver(systemName);
+        }
+
+        /// <summary>
+        /// A client of the autosampler described by the client configuration. There is one
+        /// simulated autosampler in the process: the client shares the last driver created, or a
+        /// new one when none was.
+        /// </summary>
+        public static IPalPlusDriver CreateClientDriver(ExchangeDataPackage clientConfiguration)
+        {
+            return SimulatedPalDriver.Last ?? new SimulatedPalDriver("Client");
         }
     }
 }
@@ -56,6 +68,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         private readonly SimulatedRemoteService m_remote;
         private readonly SimulatedConfigurationService m_configuration;
         private readonly SimulatedSchedulerService m_scheduler;
+        private readonly SimulatedAppsLauncherService m_launcher = new SimulatedAppsLauncherService();
 
         public SimulatedPalDriver(string systemName)
         {
@@ -63,7 +76,12 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             m_remote = new SimulatedRemoteService();
             m_configuration = new SimulatedConfigurationService();
             m_scheduler = new SimulatedSchedulerService(m_remote);
+            m_configuration.Scheduler = m_scheduler;
+            Last = this;
         }
+
+        /// <summary>The driver created last (the process's simulated autosampler).</summary>
+        public static SimulatedPalDriver Last { get; private set; }
 
         public string SystemName { get; private set; }
 
@@ -87,7 +105,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
 
         public T GetService<T>() where T : class
         {
-            return (m_remote as T) ?? (m_configuration as T) ?? (m_scheduler as T);
+            return (m_remote as T) ?? (m_configuration as T) ?? (m_scheduler as T) ?? (m_launcher as T);
         }
     }
 
@@ -146,6 +164,9 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             m_modules.Add(module);
             return module;
         }
+
+        /// <summary>The scheduler whose methods the method editor packets belong to.</summary>
+        public SimulatedSchedulerService Scheduler { get; set; }
 
         public IUserControlsService UserControls
         {
@@ -217,6 +238,11 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         /// </summary>
         public void SaveUserControlData(UserControlDataPacket packet)
         {
+            if (Scheduler != null && Scheduler.GetMethodDefinition(packet.Name) != null)
+            {
+                Scheduler.SetMethodParameterTexts(packet.Name, packet.Entries);
+                return;
+            }
             foreach (KeyValuePair<string, string> entry in packet.Entries)
             {
                 if (packet.Name == "SyringeExchange" && entry.Key == "SyringeType")
@@ -286,7 +312,30 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             }
             ExchangeDataPackage package = new ExchangeDataPackage(cycleName);
             package.Entries["Syringe"] = m_syringe.Address.AbsoluteUri;
+            ParameterCollection parameters = Scheduler == null ? null : Scheduler.GetMethodParameters(cycleName);
+            if (parameters != null)
+            {
+                foreach (string name in parameters.ParameterNames)
+                {
+                    package.Entries[name] = Convert.ToString(parameters.GetValue(name), System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
             return package;
+        }
+
+        public MethodEditorConfiguration GetMethodEditorConfiguration(string cycleName)
+        {
+            ExchangeDataPackage package = GetMethodEditorConfigurationPacket(cycleName);
+            if (package == null)
+            {
+                return null;
+            }
+            UserControlDataPacket packet = new UserControlDataPacket(package.Name);
+            foreach (KeyValuePair<string, string> entry in package.Entries)
+            {
+                packet.Entries[entry.Key] = entry.Value;
+            }
+            return ControlConfiguration.Create<MethodEditorConfiguration>(packet);
         }
     }
 
@@ -414,11 +463,11 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             }
         }
 
-        public IEnumerable<string> GetMethodNames()
+        public string[] GetMethodNames()
         {
             lock (m_lock)
             {
-                return m_methods.Keys.ToList();
+                return m_methods.Keys.ToArray();
             }
         }
 
@@ -461,6 +510,50 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
                 }
                 definition.Parameters = parameters;
             }
+        }
+
+        public ParameterCollection GetMethodParameters(string name)
+        {
+            lock (m_lock)
+            {
+                SimulatedMethodDefinition definition;
+                if (!m_methods.TryGetValue(name, out definition))
+                {
+                    throw new ArgumentException("The method '" + name + "' is not loaded.");
+                }
+                return definition.Parameters ?? new ParameterCollection();
+            }
+        }
+
+        /// <summary>
+        /// Sets parameter values edited as text in the method editor: numbers keep the unit they
+        /// were stored with, absolute URIs become module addresses, anything else stays text.
+        /// </summary>
+        public void SetMethodParameterTexts(string name, IDictionary<string, string> texts)
+        {
+            ParameterCollection parameters = GetMethodParameters(name);
+            foreach (KeyValuePair<string, string> entry in texts)
+            {
+                double number;
+                Uri address;
+                string unit = parameters.GetUnit(entry.Key);
+                if (double.TryParse(entry.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+                {
+                    if (unit != null)
+                        parameters.SetValue(entry.Key, number, unit);
+                    else
+                        parameters.SetValue(entry.Key, (object)number);
+                }
+                else if (Uri.TryCreate(entry.Value, UriKind.Absolute, out address))
+                {
+                    parameters.SetValue(entry.Key, address);
+                }
+                else
+                {
+                    parameters.SetValue(entry.Key, (object)entry.Value);
+                }
+            }
+            SetMethodParameters(name, parameters);
         }
 
         public void QueueForRun(string methodName, string displayName, ParameterCollection sampleParameters)

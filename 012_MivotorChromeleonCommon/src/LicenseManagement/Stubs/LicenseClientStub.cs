@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Common.Utilities;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.Common.LicenseManagement.Stubs
 {

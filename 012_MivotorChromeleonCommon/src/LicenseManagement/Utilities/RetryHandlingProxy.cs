@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using Mivotor.Common.Logging;
 
 namespace Mivotor.Chromeleon.Common.LicenseManagement.Utilities
 {

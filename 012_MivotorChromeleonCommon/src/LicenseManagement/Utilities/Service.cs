@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Threading;
-using Mivotor.Chromeleon.Common.LicenseManagement.Properties;
 using Mivotor.Common.Utilities;
 using log4net;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Timers;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Model;
-using AuditTrailAction = Mivotor.Chromeleon.Common.Scheduler.Settings.AuditTrailAction;
+using AuditTrailAction = Mivotor.Chromeleon.Common.Scheduler.AuditTrail.AuditTrailAction;
 
 namespace Mivotor.Chromeleon.Common.Scheduler.AuditTrail
 {

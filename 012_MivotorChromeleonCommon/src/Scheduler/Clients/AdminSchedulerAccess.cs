@@ -468,7 +468,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Clients
 					// startDateTime.
 					if (!manualTask)
 					{
-						var manuallyTrigger = new Trigger.Manually { StartBoundry = startDateTime, Enabled = true };
+						var manuallyTrigger = new Contracts.Data.Trigger.Manually { StartBoundry = startDateTime, Enabled = true };
 						storedTask.Definition.AddTaskTrigger(manuallyTrigger);
 					}
 					

@@ -1,8 +1,6 @@
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Common.Serialization;
 using System.ServiceModel;
-using Mivotor.Common.Logging;
-using Mivotor.Common.Authentication;
 
 namespace Mivotor.Chromeleon.Common.Scheduler.Clients
 {

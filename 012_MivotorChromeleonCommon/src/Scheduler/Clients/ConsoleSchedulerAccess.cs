@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Clients
     using System;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
-    using Configuration;
     using Contracts.Data;
     using Mivotor.Common.Utilities;
     using Exceptions;

@@ -2,7 +2,6 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Common.Serialization;
 using System.Collections.Generic;
 using System;
-using Mivotor.Common.Logging;
 using System.ServiceModel;
 
 namespace Mivotor.Chromeleon.Common.Scheduler.Clients

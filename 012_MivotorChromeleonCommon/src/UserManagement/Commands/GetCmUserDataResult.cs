@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Common.Defs;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using Mivotor.Chromeleon.Common.UserManagement.Service;

@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Defs;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Common.Serialization.ObjectReferencing;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Common.Defs;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.ObjectReferencing;
 using Mivotor.Common.Serialization.ProtoBuf;
-using Mivotor.Framework.StructureMap;
 using ProtoBuf;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Commands

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Common.Defs;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.ObjectReferencing;

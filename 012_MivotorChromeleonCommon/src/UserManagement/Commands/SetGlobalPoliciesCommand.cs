@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ProtoBuf;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Commands

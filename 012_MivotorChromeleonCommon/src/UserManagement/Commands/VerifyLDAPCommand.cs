@@ -1,6 +1,7 @@
 using System;
 using ProtoBuf;
 using Mivotor.Common.Serialization;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Commands
 {

@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Resources;
-using Mivotor.Common.Resources;
 using Mivotor.Common.Serialization;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.OrgUnitConnection;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.FileAccess

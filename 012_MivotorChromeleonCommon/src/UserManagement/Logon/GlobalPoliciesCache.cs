@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
-using Mivotor.Chromeleon.Common.UserManagement.DataBlog;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Logon

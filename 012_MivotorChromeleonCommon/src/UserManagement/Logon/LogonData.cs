@@ -654,7 +654,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
                 {
                     throw new NotLoggedOnException();
                 }
-                Chromeleon.Common.LicenseManagement.LicenseUserIdentificationType type = IsUserModeEnabled ? LicenseManagement.LicenseUserIdentificationType.UserData : LicenseManagement.LicenseUserIdentificationType.Windows;
+                Chromeleon.Common.LicenseManagement.LicenseUserIdentificationType type = IsUserModeEnabled ? LicenseManagement.LicenseUserIdentificationType.ChromeleonUser : LicenseManagement.LicenseUserIdentificationType.WindowsUser;
                 return new LicenseManagement.LicenseUserIdentification(type, LoggedOnUser.Id, LoggedOnUser.Name);
             }
         }

@@ -7,8 +7,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using System.ServiceModel;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Security;
-using Mivotor.Serialization;
 using System.Globalization;
 using Mivotor.Chromeleon.Common.AdminConsole;
 using System.Timers;

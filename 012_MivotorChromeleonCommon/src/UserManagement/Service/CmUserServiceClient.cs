@@ -8,7 +8,6 @@ using System.Xml;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Interface;
 using Mivotor.Common.Serialization.ProtoBuf;
 using Mivotor.Common.Utilities;
 using log4net;

@@ -2,7 +2,6 @@ using System.ServiceModel;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Roles;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Service
 {

@@ -142,15 +142,15 @@ namespace Brimerel.TriPlusII.Controls
             try
             {
                 // These strings must convert back through StringToEnum in GetData. Index 0
-                // (Normal, Auto) is the default until SetData runs.
-                comboBoxInstrumentMode.Items.Add(EnumToStringUtility.EnumToString(eInstrumentMode.Normal));
-                comboBoxInstrumentMode.Items.Add(EnumToStringUtility.EnumToString(eInstrumentMode.Offline));
+                // (Main, Skip_All) is the default until SetData runs.
+                comboBoxInstrumentMode.Items.Add(EnumToStringUtility.EnumToString(eInstrumentMode.Main));
+                comboBoxInstrumentMode.Items.Add(EnumToStringUtility.EnumToString(eInstrumentMode.Virtual));
                 comboBoxInstrumentMode.SelectedIndex = 0;
 
 
-                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Auto));
-                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Semi));
-                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Manual));
+                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Skip_All));
+                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Skip_Missing_Vial));
+                comboBoxErrorMode.Items.Add(EnumToStringUtility.EnumToString(eErrorHandleMode.Stop));
                 comboBoxErrorMode.SelectedIndex = 0;
             }
             catch (Exception ex)

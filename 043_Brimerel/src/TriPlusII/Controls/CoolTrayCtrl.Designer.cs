@@ -35,12 +35,12 @@ namespace Brimerel.TriPlusII.Controls
             this.groupBoxSecondaryTray = new System.Windows.Forms.GroupBox();
             this.checkBoxSecondaryWaitForReadiness = new System.Windows.Forms.CheckBox();
             this.label2 = new System.Windows.Forms.Label();
-            this.comboBoxSecondaryRunTemperature = new Brimerel.TriPlusII.AutoCompleteComboBox();
+            this.comboBoxSecondaryRunTemperature = new Brimerel.TriPlusII.Controls.AutoCompleteComboBox();
             this.label3 = new System.Windows.Forms.Label();
             this.groupBoxPrimaryTray = new System.Windows.Forms.GroupBox();
             this.checkBoxWaitForReadiness = new System.Windows.Forms.CheckBox();
             this.label1 = new System.Windows.Forms.Label();
-            this.comboBoxPrimaryRunTemperature = new Brimerel.TriPlusII.AutoCompleteComboBox();
+            this.comboBoxPrimaryRunTemperature = new Brimerel.TriPlusII.Controls.AutoCompleteComboBox();
             this.labelRunTemperature = new System.Windows.Forms.Label();
             this.tableLayoutPanel1.SuspendLayout();
             this.tableLayoutPanel2.SuspendLayout();

@@ -51,11 +51,11 @@ namespace Brimerel.TriPlusII.Controls
             // mode.
             try
             {
-                if (m_dataInfo.WorkingMode == eWorkingMode.Liquid)
+                if (m_dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     liquidMethodConfigurationCtrl.GetData(ref dataInfo);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.HS)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     hsMethodConfigurationCtrl.GetData(ref dataInfo);
                 }
@@ -63,11 +63,11 @@ namespace Brimerel.TriPlusII.Controls
                 {
                     spmeMethodConfigurationCtrl.GetData(ref dataInfo);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.SPME_Arrow)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     spmeArrowMethodConfigurationCtrl.GetData(ref dataInfo);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.ITex)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
                     itexMethodConfigurationCtrl.GetData(ref dataInfo);
                 }
@@ -154,11 +154,11 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                 // As in GetData, the panel follows the stored mode rather than any mode passed in.
-                if (m_dataInfo.WorkingMode == eWorkingMode.Liquid)
+                if (m_dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     return liquidMethodConfigurationCtrl.ValidateData(isOverride, ref errMsg);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.HS)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     return hsMethodConfigurationCtrl.ValidateData(isOverride, ref errMsg);
                 }
@@ -166,11 +166,11 @@ namespace Brimerel.TriPlusII.Controls
                 {
                     return spmeMethodConfigurationCtrl.ValidateData(isOverride, ref errMsg);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.SPME_Arrow)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     return spmeArrowMethodConfigurationCtrl.ValidateData(isOverride, ref errMsg);
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.ITex)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
                     return itexMethodConfigurationCtrl.ValidateData(isOverride, ref errMsg);
                 }
@@ -210,7 +210,7 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                    //if liquid injection
-                if (dataInfo.WorkingMode == eWorkingMode.Liquid)
+                if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     // After each branch exactly one panel is visible, and only that panel receives
                     // the data. A mode outside the five leaves visibility and child contents as
@@ -222,7 +222,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     liquidMethodConfigurationCtrl.SetData(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.HS)
+                else if (dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = true;
@@ -240,7 +240,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     spmeMethodConfigurationCtrl.SetData(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.SPME_Arrow)
+                else if (dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = false;
@@ -249,7 +249,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     spmeArrowMethodConfigurationCtrl.SetData(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.ITex)
+                else if (dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = false;
@@ -291,7 +291,7 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                 //if liquid injection
-                if (dataInfo.WorkingMode == eWorkingMode.Liquid)
+                if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     // Mirrors SetupUI branch for branch, and only the child call (SetData2)
                     // differs. When a working mode is added, both methods need the new branch.
@@ -302,7 +302,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     liquidMethodConfigurationCtrl.SetData2(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.HS)
+                else if (dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = true;
@@ -320,7 +320,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     spmeMethodConfigurationCtrl.SetData2(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.SPME_Arrow)
+                else if (dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = false;
@@ -329,7 +329,7 @@ namespace Brimerel.TriPlusII.Controls
                     itexMethodConfigurationCtrl.Visible = false;
                     spmeArrowMethodConfigurationCtrl.SetData2(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.ITex)
+                else if (dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
                     liquidMethodConfigurationCtrl.Visible = false;
                     hsMethodConfigurationCtrl.Visible = false;
@@ -362,11 +362,11 @@ namespace Brimerel.TriPlusII.Controls
             try
             {
                 //if liquid injection
-                if (dataInfo.WorkingMode == eWorkingMode.Liquid)
+                if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     return liquidMethodConfigurationCtrl.IsModified(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.HS)
+                else if (dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     return hsMethodConfigurationCtrl.IsModified(dataInfo);
                 }
@@ -374,11 +374,11 @@ namespace Brimerel.TriPlusII.Controls
                 {
                     return spmeMethodConfigurationCtrl.IsModified(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.SPME_Arrow)
+                else if (dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     return spmeArrowMethodConfigurationCtrl.IsModified(dataInfo);
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.ITex)
+                else if (dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
                     return itexMethodConfigurationCtrl.IsModified(dataInfo);
                 }

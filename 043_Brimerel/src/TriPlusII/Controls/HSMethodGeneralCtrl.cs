@@ -230,10 +230,10 @@ namespace Brimerel.TriPlusII.Controls
                 // The designer items are replaced with labels that carry each port's module ID.
                 // Ports must be added in A to D order because SelectedIndex is cast straight to
                 // eInjectionPort.
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 // Set only after the four items exist; an index outside 0 to 3 throws and is
                 // logged by the catch below.
                 comboBoxInjectionPort.SelectedIndex = (int)firstInjectorData.InjectorPort;
@@ -255,10 +255,10 @@ namespace Brimerel.TriPlusII.Controls
                 //InjectorPort2 combo box
                 TriPlusIIGenericData secondInjectorData = dataInfo.SecondInjectorData;
                 comboBoxInjectionPort2.Items.Clear();
-                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxInjectionPort2.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 comboBoxInjectionPort2.SelectedIndex = (int)secondInjectorData.InjectorPort;
 
                 // Rebuilds the sample volume list from the syringe volume now in m_dataInfo.
@@ -288,7 +288,7 @@ namespace Brimerel.TriPlusII.Controls
             {
                 //Validate List.
                 //Double Injector
-                if (m_dataInfo.IncubationMode == eIncubationMode.Double && m_dataInfo.TimeBetweenInjections > (m_dataInfo.IncubationTime * 60))
+                if (m_dataInfo.IncubationMode == eIncubationMode.Double_Pro && m_dataInfo.TimeBetweenInjections > (m_dataInfo.IncubationTime * 60))
                 {
                     string err = ResourceUtility.GetString("HSMethodGeneralCtrl_ErrorMessage_TimeBetweenInjections_IncubationTime");
                     if (errMsg == null)
@@ -311,8 +311,8 @@ namespace Brimerel.TriPlusII.Controls
         #region Setup UI
         /// <summary>
         /// Enables controls from the mode stored in m_dataInfo, not from the combo, so the mode
-        /// must be written to the data before this runs. Only Double shows the second injection
-        /// frame. Fixed sampling depth hides the depth controls.
+        /// must be written to the data before this runs. Only Double_Pro shows the second injection
+        /// frame. Standard sampling depth hides the depth controls.
         /// </summary>
         protected override void SetupUIOnDataChanged()
         {
@@ -320,7 +320,7 @@ namespace Brimerel.TriPlusII.Controls
                 return;
 
             TriPlusIIGenericData firstInjectorData = m_dataInfo.FirstInjectorData;
-            if (m_dataInfo.IncubationMode == eIncubationMode.Standard)
+            if (m_dataInfo.IncubationMode == eIncubationMode.Constant)
             {
                 cboEnrichmentCounts.Enabled = true;
                 cboEnrichmentDelay.Enabled = true;
@@ -336,7 +336,7 @@ namespace Brimerel.TriPlusII.Controls
                 cboMHEVentingTime.Enabled = false;
                 FrameDoublePro.Visible = false;
             }
-            else if (m_dataInfo.IncubationMode == eIncubationMode.MHE)
+            else if (m_dataInfo.IncubationMode == eIncubationMode.Multiple_Extraction)
             {
                 cboEnrichmentCounts.Enabled = false;
                 cboEnrichmentDelay.Enabled = false;
@@ -344,7 +344,7 @@ namespace Brimerel.TriPlusII.Controls
                 cboMHEVentingTime.Enabled = true;
                 FrameDoublePro.Visible = false;
             }
-            else if (m_dataInfo.IncubationMode == eIncubationMode.Double)
+            else if (m_dataInfo.IncubationMode == eIncubationMode.Double_Pro)
             {
                 cboEnrichmentCounts.Enabled = false;
                 cboEnrichmentDelay.Enabled = false;
@@ -353,7 +353,7 @@ namespace Brimerel.TriPlusII.Controls
                 FrameDoublePro.Visible = true;
             }
 
-            if (firstInjectorData.HSSamplingDepthMode == eSamplingDepthModeHS.Fixed)
+            if (firstInjectorData.HSSamplingDepthMode == eSamplingDepthModeHS.Standard)
             {
                 lblSamplingDepth.Visible = false;
                 cboSamplingDepth.Visible = false;
@@ -375,16 +375,16 @@ namespace Brimerel.TriPlusII.Controls
             cboIncubationMode.Items.Clear();
             // The items must stay in eIncubationMode order, since GetData, SetData and IsModified
             // map SelectedIndex straight to the enum.
-            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Standard));// "Standard"
+            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Constant));// "Constant"
             cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Progressive));// "Progressive"
-            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.MHE));// "MHE"
-            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Double));// "Double"
+            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Multiple_Extraction));// "Multiple Extraction"
+            cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eIncubationMode.Double_Pro));// "Double Pro"
 
             //Sampling Mode
             cboSamplingDepthMode.Items.Clear();
             // The order must match eSamplingDepthModeHS for the same index-to-enum mapping.
-            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Fixed));//"Fixed"
-            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Variable));//"Variable"
+            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Standard));//"Standard"
+            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Custom));//"Custom"
 
             //Anaylsis Time
             List<string> itmVals = NumberGeneratorUtility.DoubleNumbers(0, 600, 0.1, NumberGeneratorUtility.DoubleFormat);
@@ -470,12 +470,12 @@ namespace Brimerel.TriPlusII.Controls
         {
             // The event name ends with InstID and ViewID, so each instrument and view publishes
             // under its own name.
-            EventUtility.PublishEvent(this, eEventType.MethodParameterChanged, "EVENT_METHOD_EDITOR_HSSyringeVolume" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, value);
+            EventUtility.PublishEvent(this, eEventType.DataChanged, "EVENT_METHOD_EDITOR_HSSyringeVolume" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, value);
         }
 
         private void OnInjectionSyringeNeedleLengthChanged(double value)
         {
-            EventUtility.PublishEvent(this, eEventType.MethodParameterChanged, "EVENT_METHOD_EDITOR_HSSyringeNeedleLength" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, value);
+            EventUtility.PublishEvent(this, eEventType.DataChanged, "EVENT_METHOD_EDITOR_HSSyringeNeedleLength" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, value);
         }
         #endregion
 

@@ -495,8 +495,8 @@ namespace Brimerel.TriPlusII.Controls
             cbo_HSStartSync.Items.Clear();
             // Order must follow the eHSGCSyncMode values, because the selected index is cast to
             // and from that enum.
-            cbo_HSStartSync.Items.Add(EnumToStringUtility.EnumToString(eHSGCSyncMode.HSGCSync));
-            cbo_HSStartSync.Items.Add(EnumToStringUtility.EnumToString(eHSGCSyncMode.InfStart));
+            cbo_HSStartSync.Items.Add(EnumToStringUtility.EnumToString(eHSGCSyncMode.Normal));
+            cbo_HSStartSync.Items.Add(EnumToStringUtility.EnumToString(eHSGCSyncMode.Anticipated));
 
             // The same list fills both temperature boxes, so they always offer identical choices.
             List<string> items = NumberGeneratorUtility.IntNumbers(30, 200, 1);

@@ -222,7 +222,7 @@ namespace Brimerel.TriPlusII.Controls
 				);
 
 			// With one solvent, only solvent A stays editable.
-			if (this.m_dataInfo.NumberOfSolvents == eSolventNumber.OneSolvent)
+			if (this.m_dataInfo.NumberOfSolvents == eSolventNumber.Single)
 			{
 				this.comboBoxPostInjectionSolventB.Enabled = false;
 				this.comboBoxPostInjectionSolventC.Enabled = false;
@@ -241,17 +241,17 @@ namespace Brimerel.TriPlusII.Controls
 		private void Init()
 		{
 			this.comboBoxNumberOfSolvents.Items.Clear();
-			this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.OneSolvent));
-			this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.TwoSolvents));
+			this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Single));
+			this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Multiple));
 
 			this.comboBoxPostWashStation.Items.Clear();
-			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.None));
-			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.ManualWashStation));
-			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.BottleWashStation));
+			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Standard));
+			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Large_Volume));
+			this.comboBoxPostWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Fast_Wash));
 
 			this.cboWashFrequency.Items.Clear();
-			this.cboWashFrequency.Items.Add(EnumToStringUtility.EnumToString(eWashFrequency.WashEveryInjection));
-			this.cboWashFrequency.Items.Add(EnumToStringUtility.EnumToString(eWashFrequency.WashOnceIfNoInjectionsForLongerThanSyringeDryTime));
+			this.cboWashFrequency.Items.Add(EnumToStringUtility.EnumToString(eWashFrequency.WF_Never));
+			this.cboWashFrequency.Items.Add(EnumToStringUtility.EnumToString(eWashFrequency.WF_1));
 
 			// Cycles run from 0 to 15 in steps of 1. Dry time runs from 1 to 60.
 			List<string> list = NumberGeneratorUtility.IntNumbers(0, 15, 1);
@@ -266,26 +266,26 @@ namespace Brimerel.TriPlusII.Controls
 		}
 
 		/// <summary>
-		/// With no wash station, solvents A to E are offered. With a station, only A to C are
+		/// With a Standard station, None and A to D are offered. With another station, only None, A and B are
 		/// offered. The list is rebuilt before the stored value is selected.
 		/// </summary>
 		private void SetupInjectionSolvent(ref ComboBox comboBox, eWashStationType eWashStationType, eSolventSeqNumber eSolventSeqNumber)
 		{
-			if (eWashStationType == eWashStationType.None)
+			if (eWashStationType == eWashStationType.Standard)
 			{
 				comboBox.Items.Clear();
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_A));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_B));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_C));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_D));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_E));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
 			}
 			else
 			{
 				comboBox.Items.Clear();
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_A));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_B));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SOLVENT_C));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
 			}
 			
 			this.SetSelectedIndex(ref comboBox, EnumToStringUtility.EnumToString(eSolventSeqNumber));

@@ -36,10 +36,10 @@ namespace Brimerel.TriPlusII.Controls
             this.label2 = new System.Windows.Forms.Label();
             this.intTextboxTrapConditioningTime = new Brimerel.GCMS.Controls.IntegerTextBox();
             this.label6 = new System.Windows.Forms.Label();
-            this.cboTrapConditioningTemp = new Brimerel.TriPlusII.AutoCompleteComboBox();
+            this.cboTrapConditioningTemp = new Brimerel.TriPlusII.Controls.AutoCompleteComboBox();
             this.label7 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
-            this.cboSyringeTemperature = new Brimerel.TriPlusII.AutoCompleteComboBox();
+            this.cboSyringeTemperature = new Brimerel.TriPlusII.Controls.AutoCompleteComboBox();
             this.tableLayoutPanel1.SuspendLayout();
             this.tableLayoutPanel2.SuspendLayout();
             this._FrameHS_6.SuspendLayout();

@@ -167,7 +167,7 @@ namespace Brimerel.TriPlusII.Controls
                 if (this.m_dataInfo.IsConnected && !isOverride && (this.m_dataInfo.FirstInjectorData.ItexEnableWaterRemoval && this.comboBoxWaterRemovalPositionID.Enabled))
                 {
                         WaterRemovalModule tag = (WaterRemovalModule)this.comboBoxWaterRemovalPositionID.SelectedItem.Tag;
-                        if (tag.Type == eModuleWaterRemovalStationType.eWaterRemovalNone)
+                        if (tag.Type == eModuleWaterRemovalStationType.None)
                         {
                             string str = ResourceUtility.GetString("ConfigurationCtrl_MissingModuleWaterRemovalStation");
                             // A null errMsg means the caller wants a dialog. A non-null one

@@ -249,10 +249,10 @@ namespace Brimerel.TriPlusII.Controls
                 comboBoxInjectionPort.Items.Clear();
                 // Items.Clear drops the selection, so the index is restored after the four ports
                 // are re-added.
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortA) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortB) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortC) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortD) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 comboBoxInjectionPort.SelectedIndex = (int)generic.InjectorPort;
 
                 //Update the syringe volume
@@ -353,7 +353,7 @@ namespace Brimerel.TriPlusII.Controls
             // Item order must follow eSamplingDepthModeHS, since SelectedIndex is cast to and from
             // the enum.
             cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Standard));
-            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Fixed));
+            cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Custom));
 
             #endregion
 

@@ -205,11 +205,11 @@ namespace Brimerel.TriPlusII.Controls
         private void Init()
         {
             cbo_ITEXStartSync.Items.Clear();
-            // Indexes 0, 1 and 2 map to Synchro, End and Opportunity through the cast in GetData
+            // Indexes 0, 1 and 2 map to Anticipated, Standard and Delayed through the cast in GetData
             // and SetData.
-            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.Synchro));
-            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.End));
-            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.Opportunity));
+            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.Anticipated));
+            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.Standard));
+            cbo_ITEXStartSync.Items.Add(EnumToStringUtility.EnumToString(eITEXGCSyncMode.Delayed));
 
             // One list feeds all three temperature boxes, so they always offer the same choices.
             List<string> temSourceList = NumberGeneratorUtility.IntNumbers(30, 200, 1);

@@ -144,8 +144,8 @@ namespace Brimerel.TriPlusII.Controls
       // 
       resources.ApplyResources(this.intTextboxWaterPurgeTime, "intTextboxWaterPurgeTime");
       this.intTextboxWaterPurgeTime.DefaultValue = 0;
-      this.intTextboxWaterPurgeTime.MaxValue = ((long)(0));
-      this.intTextboxWaterPurgeTime.MinValue = ((long)(0));
+      this.intTextboxWaterPurgeTime.MaxValue = ((int)(0));
+      this.intTextboxWaterPurgeTime.MinValue = ((int)(0));
       this.intTextboxWaterPurgeTime.Name = "intTextboxWaterPurgeTime";
       // 
       // label13
@@ -195,24 +195,24 @@ namespace Brimerel.TriPlusII.Controls
       // 
       resources.ApplyResources(this.intTextboxTrapPostCleaningTime, "intTextboxTrapPostCleaningTime");
       this.intTextboxTrapPostCleaningTime.DefaultValue = 0;
-      this.intTextboxTrapPostCleaningTime.MaxValue = ((long)(0));
-      this.intTextboxTrapPostCleaningTime.MinValue = ((long)(0));
+      this.intTextboxTrapPostCleaningTime.MaxValue = ((int)(0));
+      this.intTextboxTrapPostCleaningTime.MinValue = ((int)(0));
       this.intTextboxTrapPostCleaningTime.Name = "intTextboxTrapPostCleaningTime";
       // 
       // intTextboxTrapPurgeTime
       // 
       resources.ApplyResources(this.intTextboxTrapPurgeTime, "intTextboxTrapPurgeTime");
       this.intTextboxTrapPurgeTime.DefaultValue = 0;
-      this.intTextboxTrapPurgeTime.MaxValue = ((long)(0));
-      this.intTextboxTrapPurgeTime.MinValue = ((long)(0));
+      this.intTextboxTrapPurgeTime.MaxValue = ((int)(0));
+      this.intTextboxTrapPurgeTime.MinValue = ((int)(0));
       this.intTextboxTrapPurgeTime.Name = "intTextboxTrapPurgeTime";
       // 
       // intTextboxTrapPreCleaningTime
       // 
       resources.ApplyResources(this.intTextboxTrapPreCleaningTime, "intTextboxTrapPreCleaningTime");
       this.intTextboxTrapPreCleaningTime.DefaultValue = 0;
-      this.intTextboxTrapPreCleaningTime.MaxValue = ((long)(0));
-      this.intTextboxTrapPreCleaningTime.MinValue = ((long)(0));
+      this.intTextboxTrapPreCleaningTime.MaxValue = ((int)(0));
+      this.intTextboxTrapPreCleaningTime.MinValue = ((int)(0));
       this.intTextboxTrapPreCleaningTime.Name = "intTextboxTrapPreCleaningTime";
       // 
       // label6

@@ -158,8 +158,8 @@ namespace Brimerel.TriPlusII.Controls
                     syringe = m_dataInfo.MethodObjects.Syringe_Module;
                 }
 
-                // Volume and needle checks apply only to a real syringe in Standard working mode.
-                if (syringe.Type != eSyringeType.None && m_dataInfo.WorkingMode == eWorkingMode.Standard)
+                // Volume and needle checks apply only to a real syringe in GC_Liquids working mode.
+                if (syringe.Type != eSyringeType.Unknown && m_dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
                     string deviceName;
                     // Rounded to two decimals before the exact comparison. For example, a syringe
@@ -286,11 +286,11 @@ namespace Brimerel.TriPlusII.Controls
                 comboBoxIntStandardStationID.Visible = false;
 
                 // Injection modes are compared as exact strings. In internal standard modes, a
-                // Rack tray type enables the rack combo; any other tray type swaps in the internal
+                // Tray tray type enables the rack combo; any other tray type swaps in the internal
                 // standard station combo.
                 if (dataInfo.InjectionMode == "InjectionMode_Internal_Standard_Double" || dataInfo.InjectionMode == "InjectionMode_Internal_Standard_Post")
                 {
-                    if (dataInfo.TrayType == eTrayType.Rack)
+                    if (dataInfo.TrayType == eTrayType.Tray)
                     {
                         comboBoxSolventStationID.Enabled = false;
                         comboBoxRackID.Visible = true;
@@ -364,12 +364,12 @@ namespace Brimerel.TriPlusII.Controls
                     SetSelectedIndex(ref comboBoxPreWashStationID, ResourceUtility.GetString("General_None"));
                 }
 
-                // Waste stations are left out of the internal standard and solvent lists only. The
+                // Fast wash stations are left out of the internal standard and solvent lists only. The
                 // pre-wash combo above is filled with every wash station.
                 List<WashStationModule> stations = new List<WashStationModule>();
                 foreach (WashStationModule station in dataInfo.InstrumentObjects.WashStations)
                 {
-                    if (station.Type != eModuleWashStationType.Waste)
+                    if (station.Type != eModuleWashStationType.Fast_Wash)
                     {
                         stations.Add(station);
                     }

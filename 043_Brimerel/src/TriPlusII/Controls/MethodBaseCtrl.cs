@@ -123,7 +123,7 @@ namespace Brimerel.TriPlusII.Controls
         {
             if (item != null && item.Children != null)
             {
-                foreach (var item1 in item.Children.Items)
+                foreach (ItemValue item1 in item.Children.Items)
                 {
                     comboBox.Items.Add(item1.Data);
                 }

@@ -26,51 +26,51 @@ namespace Brimerel.TriPlusII.Controls
 
             #region Set Syringe Modules for Combobox
             // The order of Syringes is kept in the drop-down.
-            for (int i = 0; i < dataInfo.InstrumentObjects.Syringes.Length; i++)
+            for (int i = 0; i < dataInfo.InstrumentObjects.Syringes.Count; i++)
             {
                 SyringeModule syringe_Module = dataInfo.InstrumentObjects.Syringes[i];
 
-                // Each mode admits syringes of its own type plus NONE. SPME_With_Arrow_OP admits
-                // both SPME types, Liquid_HW_HS admits LI_OP and HS_OP, and any other mode admits
-                // every syringe. E.g. Liquid_OP with [LI_OP, HS_OP, NONE] keeps [LI_OP, NONE].
-                if (dataInfo.WorkingMode == eWorkingMode.Liquid_OP)
+                // Each mode admits syringes of its own type plus Unknown. SPMEArrow admits
+                // both fiber types, GC_Liquid_HS admits Liquid and Gas, and any other mode admits
+                // every syringe. E.g. GC_Liquids with [Liquid, Gas, Unknown] keeps [Liquid, Unknown].
+                if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
-                    if (syringe_Module.Type == eSyringeType.LI_OP || syringe_Module.Type == eSyringeType.NONE)
+                    if (syringe_Module.Type == eSyringeType.Liquid || syringe_Module.Type == eSyringeType.Unknown)
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.Headspace_OP)
+                else if (dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
-                    if ((syringe_Module.Type == eSyringeType.HS_OP || syringe_Module.Type == eSyringeType.NONE))
+                    if ((syringe_Module.Type == eSyringeType.Gas || syringe_Module.Type == eSyringeType.Unknown))
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.SPME_OP)
+                else if (dataInfo.WorkingMode == eWorkingMode.SPME)
                 {
-                    if ((syringe_Module.Type == eSyringeType.SPME_OP || syringe_Module.Type == eSyringeType.NONE))
+                    if ((syringe_Module.Type == eSyringeType.Fiber || syringe_Module.Type == eSyringeType.Unknown))
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.SPME_With_Arrow_OP)
+                else if (dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
-                    if ((syringe_Module.Type == eSyringeType.SPME_OP || syringe_Module.Type == eSyringeType.SPME_Arrow_OP || syringe_Module.Type == eSyringeType.NONE))
+                    if ((syringe_Module.Type == eSyringeType.Fiber || syringe_Module.Type == eSyringeType.FiberArrow || syringe_Module.Type == eSyringeType.Unknown))
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.StirBar_OP)
+                else if (dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
-                    if ((syringe_Module.Type == eSyringeType.StirBar_OP || syringe_Module.Type == eSyringeType.NONE))
+                    if ((syringe_Module.Type == eSyringeType.Itex || syringe_Module.Type == eSyringeType.Unknown))
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
                 }
-                else if (dataInfo.WorkingMode == eWorkingMode.Liquid_HW_HS)
+                else if (dataInfo.WorkingMode == eWorkingMode.GC_Liquid_HS)
                 {
-                    if ((syringe_Module.Type == eSyringeType.LI_OP || syringe_Module.Type == eSyringeType.HS_OP || syringe_Module.Type == eSyringeType.NONE))
+                    if ((syringe_Module.Type == eSyringeType.Liquid || syringe_Module.Type == eSyringeType.Gas || syringe_Module.Type == eSyringeType.Unknown))
                     {
                         syringeModuleForCombobox.Add(syringe_Module);
                     }
@@ -163,14 +163,14 @@ namespace Brimerel.TriPlusII.Controls
         /// <returns>True if the syringe type matches the working mode</returns>
         public static bool ValidateSyringe(TriPlusIIMethodData m_dataInfo, SyringeModule Syringe_Module, ref string errMsg)
         {
-            // A NONE syringe always passes. errMsg acts as a switch: null shows an error dialog,
+            // An Unknown syringe always passes. errMsg acts as a switch: null shows an error dialog,
             // while any non-null value is overwritten with the message and no dialog appears.
-            // Modes not listed below, such as Liquid_HW_HS, accept every syringe type.
-            if (Syringe_Module.Type != eSyringeType.NONE)
+            // Modes not listed below, such as GC_Liquid_HS, accept every syringe type.
+            if (Syringe_Module.Type != eSyringeType.Unknown)
             {
-                if (m_dataInfo.WorkingMode == eWorkingMode.Liquid_OP)
+                if (m_dataInfo.WorkingMode == eWorkingMode.GC_Liquids)
                 {
-                    if (Syringe_Module.Type != eSyringeType.LI_OP)
+                    if (Syringe_Module.Type != eSyringeType.Liquid)
                     {
                         if (errMsg == null)
                         {
@@ -185,9 +185,9 @@ namespace Brimerel.TriPlusII.Controls
                         return false;
                     }
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.Headspace_OP)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
-                    if (Syringe_Module.Type != eSyringeType.HS_OP)
+                    if (Syringe_Module.Type != eSyringeType.Gas)
                     {
                         if (errMsg == null)
                         {
@@ -201,9 +201,9 @@ namespace Brimerel.TriPlusII.Controls
                         return false;
                     }
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.StirBar_OP)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.ITEX)
                 {
-                    if (Syringe_Module.Type != eSyringeType.StirBar_OP)
+                    if (Syringe_Module.Type != eSyringeType.Itex)
                     {
                         if (errMsg == null)
                         {
@@ -218,9 +218,9 @@ namespace Brimerel.TriPlusII.Controls
                         return false;
                     }
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.SPME_OP)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.SPME)
                 {
-                    if (Syringe_Module.Type != eSyringeType.SPME_OP)
+                    if (Syringe_Module.Type != eSyringeType.Fiber)
                     {
                         if (errMsg == null)
                         {
@@ -235,10 +235,10 @@ namespace Brimerel.TriPlusII.Controls
                         return false;
                     }
                 }
-                else if (m_dataInfo.WorkingMode == eWorkingMode.SPME_With_Arrow_OP)
+                else if (m_dataInfo.WorkingMode == eWorkingMode.SPMEArrow)
                 {
                     // Either SPME type is accepted in arrow mode, matching the drop-down filter.
-                    if (Syringe_Module.Type != eSyringeType.SPME_OP && Syringe_Module.Type != eSyringeType.SPME_Arrow_OP)
+                    if (Syringe_Module.Type != eSyringeType.Fiber && Syringe_Module.Type != eSyringeType.FiberArrow)
                     {
                         if (errMsg == null)
                         {
@@ -273,19 +273,19 @@ namespace Brimerel.TriPlusII.Controls
             if (coloredComboBox.Enabled)
             {
                 WashStationModule module = (WashStationModule)coloredComboBox.SelectedItem.Tag;
-                // A NONE wash station passes for any method type.
-                if (module.Type != eModuleWashStationType.NONE)
+                // A None wash station passes for any method type.
+                if (module.Type != eModuleWashStationType.None)
                 {
-                    // The accepted pairs are A_S with PART_A, B_S with PART_B and C_S with PART_C;
+                    // The accepted pairs are Standard, Large_Volume and Fast_Wash with the same-named module type;
                     // any other combination is a mismatch.
-                    if (!(typeValue == eWashStationType.A_S
-                        && module.Type == eModuleWashStationType.PART_A))
+                    if (!(typeValue == eWashStationType.Standard
+                        && module.Type == eModuleWashStationType.Standard))
                     {
-                        if (!(typeValue == eWashStationType.B_S
-                            && module.Type == eModuleWashStationType.PART_B))
+                        if (!(typeValue == eWashStationType.Large_Volume
+                            && module.Type == eModuleWashStationType.Large_Volume))
                         {
-                            if (!(typeValue == eWashStationType.C_S
-                                && module.Type == eModuleWashStationType.PART_C))
+                            if (!(typeValue == eWashStationType.Fast_Wash
+                                && module.Type == eModuleWashStationType.Fast_Wash))
                             {
                                 // Override asks Yes/No even when errMsg is set. No returns false;
                                 // Yes rewrites typeValue to match the module and returns true.
@@ -300,19 +300,19 @@ namespace Brimerel.TriPlusII.Controls
                                     }
                                     else
                                     {
-                                        // Module types outside PART_A/B/C leave typeValue
+                                        // Module types outside the three leave typeValue
                                         // unchanged, yet the method still returns true.
-                                        if (module.Type == eModuleWashStationType.PART_A)
+                                        if (module.Type == eModuleWashStationType.Standard)
                                         {
-                                            typeValue = eWashStationType.A_S;
+                                            typeValue = eWashStationType.Standard;
                                         }
-                                        else if (module.Type == eModuleWashStationType.PART_B)
+                                        else if (module.Type == eModuleWashStationType.Large_Volume)
                                         {
-                                            typeValue = eWashStationType.B_S;
+                                            typeValue = eWashStationType.Large_Volume;
                                         }
-                                        else if (module.Type == eModuleWashStationType.PART_C)
+                                        else if (module.Type == eModuleWashStationType.Fast_Wash)
                                         {
-                                            typeValue = eWashStationType.C_S;
+                                            typeValue = eWashStationType.Fast_Wash;
                                         }
                                     }
                                 }
@@ -342,23 +342,23 @@ namespace Brimerel.TriPlusII.Controls
         }
 
         /// <summary>
-        /// Same check as ValidateWashStation, but against a tray type: NormalVial pairs with PART_A
-        /// and TotalVial with PART_B. PART_C has no match, so it always counts as a mismatch.
+        /// Same check as ValidateWashStation, but against a tray type: Standard pairs with Standard
+        /// and Large_Volume with Large_Volume. Fast_Wash has no match, so it always counts as a mismatch.
         /// </summary>
         public static bool ValidateWashStationForIntStd(TriPlusIIMethodData m_dataInfo,
             ref ColoredComboBox coloredComboBox, ref eTrayType typeValue, string itemID, bool isOverride, ref string errMsg)
         {
-            // A disabled combo box and a NONE module pass, as in ValidateWashStation.
+            // A disabled combo box and a None module pass, as in ValidateWashStation.
             if (coloredComboBox.Enabled)
             {
                 WashStationModule module = (WashStationModule)coloredComboBox.SelectedItem.Tag;
-                if (module.Type != eModuleWashStationType.NONE)
+                if (module.Type != eModuleWashStationType.None)
                 {
-                    if (!(typeValue == eTrayType.NormalVial
-                        && module.Type == eModuleWashStationType.PART_A))
+                    if (!(typeValue == eTrayType.Standard
+                        && module.Type == eModuleWashStationType.Standard))
                     {
-                        if (!(typeValue == eTrayType.TotalVial
-                            && module.Type == eModuleWashStationType.PART_B))
+                        if (!(typeValue == eTrayType.Large_Volume
+                            && module.Type == eModuleWashStationType.Large_Volume))
                         {
                             if (isOverride)
                             {
@@ -371,15 +371,15 @@ namespace Brimerel.TriPlusII.Controls
                                 }
                                 else
                                 {
-                                    // For PART_C no tray type is assigned, so typeValue is kept
+                                    // For Fast_Wash no tray type is assigned, so typeValue is kept
                                     // and true is still returned.
-                                    if (module.Type == eModuleWashStationType.PART_A)
+                                    if (module.Type == eModuleWashStationType.Standard)
                                     {
-                                        typeValue = eTrayType.NormalVial;
+                                        typeValue = eTrayType.Standard;
                                     }
-                                    else if (module.Type == eModuleWashStationType.PART_B)
+                                    else if (module.Type == eModuleWashStationType.Large_Volume)
                                     {
-                                        typeValue = eTrayType.TotalVial;
+                                        typeValue = eTrayType.Large_Volume;
                                     }
                                 }
                             }

@@ -149,11 +149,11 @@ namespace Brimerel.TriPlusII.Controls
 
                 // Replaces the designer's items. Each port label carries its module ID in braces.
                 comboBoxConditioningPort.Items.Clear();
-                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.InjectorPortA) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.InjectorPortB) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.InjectorPortC) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.InjectorPortD) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
-                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.InjectorPortF) + " {" + dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID() + "}");
+                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.Fiber_Conditioning) + " {" + dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID() + "}");
                 comboBoxConditioningPort.Items.Add(EnumToStringUtility.EnumToString(eSPMEConditioningPort.None));
 
                 // Set here as well as in SetData, so the port list never shows without a selection
@@ -223,8 +223,8 @@ namespace Brimerel.TriPlusII.Controls
         private void Init()
         {
             comboBoxIntStandardStation.Items.Clear();
-            comboBoxIntStandardStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.StationA));
-            comboBoxIntStandardStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.StationB));
+            comboBoxIntStandardStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Standard));
+            comboBoxIntStandardStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Large_Volume));
 
             // The same 0 to 600 list, in steps of 0.1, feeds the adjust time and both desorb
             // times.
@@ -254,21 +254,21 @@ namespace Brimerel.TriPlusII.Controls
 		/// </summary>
 		private void SetupInjectionSolvent(ref ComboBox comboBox, eWashStationType eWashStationType, eSolventSeqNumber eSolventSeqNumber)
 		{
-			if (eWashStationType == eWashStationType.StationA)
+			if (eWashStationType == eWashStationType.Standard)
 			{
 				comboBox.Items.Clear();
 				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_1));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_2));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_3));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_4));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
 			}
 			else
 			{
 				comboBox.Items.Clear();
 				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_1));
-				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Solvent_2));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+				comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
 			}
 
             // The list was rebuilt above, so the vial is reselected by its display text.

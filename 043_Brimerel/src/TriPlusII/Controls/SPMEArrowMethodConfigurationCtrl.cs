@@ -267,7 +267,7 @@ namespace Brimerel.TriPlusII.Controls
             {
                 // Only Arrow SPME injectors are offered for ports A to D. This same filtered list
                 // also feeds the conditioning port combo.
-                if ( mod.Type == eInjectorType.ArrowSPMEInjector )
+                if ( mod.Type == eInjectorType.Arrow )
                 {
                     injectorModuleList.Add( ( Module )mod );
                 }
@@ -364,13 +364,13 @@ namespace Brimerel.TriPlusII.Controls
             {
                 SetSelectedIndex( ref this.comboBoxHeatexStirrerID, ResourceUtility.GetString( "General_None" ) );
             }
-            //For the Intenernal Order - We can NOT use Ultrafast - Only Agitator or Heatex (Prep) Stations
+            //For the Intenernal Order - We can NOT use Fast_Wash - Only Agitator or Heatex (Prep) Stations
             List<WashStationModule> washStationList = new List<WashStationModule>();
-            // Ultrafast stations are left out of the internal standard list only. The pre-wash
+            // Fast_Wash stations are left out of the internal standard list only. The pre-wash
             // combo still receives every wash station.
             foreach ( WashStationModule mod in dataInfo.InstrumentObjects.WashStations )
             {
-                if ( mod.Type != eModuleWashStationType.Ultrafast )
+                if ( mod.Type != eModuleWashStationType.Fast_Wash )
                 {
                     washStationList.Add( mod );
                 }

@@ -117,7 +117,7 @@ namespace Brimerel.TriPlusII.Controls
                 dataInfo.StirrerSpeed = double.Parse(this.cboStirrerSpeed.Text);
                 dataInfo.IncubationTime = double.Parse(this.cboIncubationTime.Text);
                 dataInfo.ProgressiveIncubationTime = double.Parse(this.cboProgressiveIncubationTime.Text);
-                // The sync-mode index follows Init's order: Extract then Desorb.
+                // The sync-mode index follows Init's order: WhenNeedleEnterInj then Delayed.
                 dataInfo.SPMESynchroMode = (eSPMEGCSyncMode)this.comboBoxSPMESynchroMode.SelectedIndex;
                 TriPlusIIGenericData injectorData = dataInfo.FirstInjectorData;
                 // The port settings go to the first injector's data only.
@@ -263,10 +263,10 @@ namespace Brimerel.TriPlusII.Controls
                 // Ports A to D are added in enum order, so an index maps straight to
                 // eInjectionPort.
                 comboBoxInjectionPort.Items.Clear();
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortA) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortB) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortC) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortD) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 // An invalid stored port raises here, and the exception is logged.
                 // SetupUIOnDataChanged is then skipped.
                 comboBoxInjectionPort.SelectedIndex = (int)injectorData.InjectorPort;
@@ -289,7 +289,7 @@ namespace Brimerel.TriPlusII.Controls
             TriPlusIIGenericData injectorData = m_dataInfo.FirstInjectorData;
             // Only Standard and Progressive change the enabled state. Any other mode leaves it as
             // it was.
-            if (m_dataInfo.SPMEIncubationMode == eSPMEIncubationMode.Standard)
+            if (m_dataInfo.SPMEIncubationMode == eSPMEIncubationMode.Constant)
             {
                 this.cboProgressiveIncubationTime.Enabled = false;
             }
@@ -297,9 +297,9 @@ namespace Brimerel.TriPlusII.Controls
             {
                 this.cboProgressiveIncubationTime.Enabled = true;
             }
-            // In Bottom mode the depth field is hidden but still read by GetData, so it must keep
+            // In Standard mode the depth field is hidden but still read by GetData, so it must keep
             // a value that parses.
-            if (injectorData.SPMESamplingDepthMode == eSamplingDepthModeHS.Bottom)
+            if (injectorData.SPMESamplingDepthMode == eSamplingDepthModeHS.Standard)
             {
                 lblSamplingDepth.Visible = false;
                 cboSamplingDepth.Visible = false;
@@ -325,16 +325,16 @@ namespace Brimerel.TriPlusII.Controls
             // InitializeComponent are replaced. The add order must match the enum values, because
             // GetData and SetData cast indexes both ways.
             this.cboIncubationMode.Items.Clear();
-            this.cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEIncubationMode.Standard));
+            this.cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEIncubationMode.Constant));
             this.cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEIncubationMode.Progressive));
 
             this.comboBoxSPMESynchroMode.Items.Clear();
-            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.Extract));
-            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.Desorb));
+            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.WhenNeedleEnterInj));
+            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.Delayed));
 
             this.cboSamplingDepthMode.Items.Clear();
-            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Bottom));
-            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Height));
+            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Standard));
+            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Custom));
 
             // Analysis time is offered from 0 and incubation, extraction and desorb times from
             // 0.1, all in 0.1 steps up to 600. Progressive incubation stops at 60.

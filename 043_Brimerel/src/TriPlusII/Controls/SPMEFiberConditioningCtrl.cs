@@ -206,23 +206,23 @@ namespace Brimerel.TriPlusII.Controls
 
                 // The order must follow eSPMEConditioningPort, because the selection is cast from
                 // and to the enum by index.
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.InjectorA) + 
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.Injector_A) + 
                     " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID () + "}");
 
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.InjectorB) + 
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.Injector_B) + 
                     " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID () + "}");
 
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.InjectorC) + 
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.Injector_C) + 
                     " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID () + "}");
 
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.InjectorD) + 
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.Injector_D) + 
                     " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID () + "}");
 
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.ConditioningPort) +
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.Fiber_Conditioning) +
                     " {" + dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID () + "}");
 
-                // Local desorb has no module, so it gets no ID suffix.
-                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.LocalDesorb));
+                // None (local desorb) has no module, so it gets no ID suffix.
+                comboBoxConditioningPort.Items.Add (EnumToStringUtility.EnumToString (eSPMEConditioningPort.None));
 
                 comboBoxConditioningPort.SelectedIndex = (int)data.SPMEConditioningPort;
                 
@@ -271,8 +271,8 @@ namespace Brimerel.TriPlusII.Controls
         private void Init ()
         {
             comboBoxIntStandardStation.Items.Clear ();
-            comboBoxIntStandardStation.Items.Add (EnumToStringUtility.EnumToString (eWashStationType.Primary));
-            comboBoxIntStandardStation.Items.Add (EnumToStringUtility.EnumToString (eWashStationType.Solvent));
+            comboBoxIntStandardStation.Items.Add (EnumToStringUtility.EnumToString (eWashStationType.Standard));
+            comboBoxIntStandardStation.Items.Add (EnumToStringUtility.EnumToString (eWashStationType.Large_Volume));
 
             // One list, 0 to 600 in 0.1 steps, fills all three time combos.
             List<string> numbers = NumberGeneratorUtility.DoubleNumbers (
@@ -316,23 +316,23 @@ namespace Brimerel.TriPlusII.Controls
             eSolventSeqNumber eSolventSeqNumber
             )
         {
-            // The Primary station offers None plus four solvents. Any other station offers None
+            // The Standard station offers None plus four solvents. Any other station offers None
             // plus two.
-            if (eWashStationType == eWashStationType.Primary)
+            if (eWashStationType == eWashStationType.Standard)
             {
                 comboBox.Items.Clear ();
                 comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.None));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent1));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent2));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent3));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent4));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.A));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.B));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.C));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.D));
             }
             else
             {
                 comboBox.Items.Clear ();
                 comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.None));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent1));
-                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.Solvent2));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.A));
+                comboBox.Items.Add (EnumToStringUtility.EnumToString (eSolventSeqNumber.B));
             }
 
             // Selected by display text, because the list has just been rebuilt.

@@ -168,7 +168,7 @@ namespace Brimerel.TriPlusII.Controls
                     (m_dataInfo.FirstInjectorData.SMPEIntStandardAdjTime > 0) && (m_dataInfo.FirstInjectorData.SMPEIntStandardVial != 0) && comboBoxIntStandardStationID.Enabled)
                 {
                     WashStationModule stationModule = (WashStationModule)comboBoxIntStandardStationID.SelectedItem.Tag;
-                    if (stationModule.Type == eModuleWashStationType.NONE)
+                    if (stationModule.Type == eModuleWashStationType.None)
                     {
                         string errorMsg = ResourceUtility.GetString("ConfigurationCtrl_MissingModuleDerivatization");
                         if (errMsg == null)
@@ -224,7 +224,7 @@ namespace Brimerel.TriPlusII.Controls
                         if (comboBoxPreWashStationID.Enabled)
                         {
                             WashStationModule stationModule = (WashStationModule)comboBoxPreWashStationID.SelectedItem.Tag;
-                            if (stationModule.Type == eModuleWashStationType.NONE)
+                            if (stationModule.Type == eModuleWashStationType.None)
                             {
                                 string errorMsg = ResourceUtility.GetString("ConfigurationCtrl_MissingModuleWashStation");
                                 if (errMsg == null)
@@ -354,12 +354,12 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                 {   //  we do not derivatize with wash modules.
-                    // Only WASH-type stations are left out. Every other type, NONE included, stays
+                    // Only Fast_Wash stations are left out. Every other type, None included, stays
                     // selectable.
                     List<WashStationModule> list2 = new List<WashStationModule>();
                     foreach (WashStationModule module in dataInfo.InstrumentObjects.WashStations)
                     {
-                        if (module.Type != eModuleWashStationType.WASH)
+                        if (module.Type != eModuleWashStationType.Fast_Wash)
                         {
                             list2.Add(module);
                         }

@@ -163,10 +163,10 @@ namespace Brimerel.TriPlusII.Controls
                 this.comboBoxInjectionPort.Items.Clear();
                 // The port entries must be added in eInjectionPort order, because the selected
                 // index is cast straight to that enum in GetData and compared in IsModified.
-                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortA) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortB) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortC) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortD) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                this.comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 this.comboBoxInjectionPort.SelectedIndex = (int)firstData.InjectorPort;
                
                 this.SetupUIOnDataChanged();
@@ -306,13 +306,13 @@ namespace Brimerel.TriPlusII.Controls
             this.cboIncubationMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEIncubationMode.Progressive));
 
             this.comboBoxSPMESynchroMode.Items.Clear();
-            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.Host));
-            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.TriPlus));
+            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.WhenNeedleEnterInj));
+            this.comboBoxSPMESynchroMode.Items.Add(EnumToStringUtility.EnumToString(eSPMEGCSyncMode.Delayed));
 
 
             this.cboSamplingDepthMode.Items.Clear();
-            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.AUTO));
-            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.MANUAL));
+            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Standard));
+            this.cboSamplingDepthMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingDepthModeHS.Custom));
 
             // Time lists are built as formatted strings with a 0.1 step. SetData selects by
             // matching this text, so a stored value must format the same way to be found.
@@ -451,9 +451,9 @@ namespace Brimerel.TriPlusII.Controls
                 cboProgressiveIncubationTime.Enabled = true;
             }
 
-            // The depth field is hidden only in AUTO. Any other mode shows it. Hidden values are
+            // The depth field is hidden only in Standard. Any other mode shows it. Hidden values are
             // still read and saved by GetData.
-            if (firstData.SPMESamplingDepthMode == eSamplingDepthModeHS.AUTO)
+            if (firstData.SPMESamplingDepthMode == eSamplingDepthModeHS.Standard)
             {
                 this.lblSamplingDepth.Visible = false;
                 this.cboSamplingDepth.Visible = false;

@@ -230,9 +230,9 @@ namespace Brimerel.TriPlusII.Controls
         {
             // WashStation
             comboBoxWashStation.Items.Clear();
-            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Vial));
-            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Cartridge));
-            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.WasteDrain));
+            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Standard));
+            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Large_Volume));
+            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Fast_Wash));
 
             // Wash Time
             var list = NumberGeneratorUtility.IntNumbers(0, 600, 1);
@@ -252,23 +252,23 @@ namespace Brimerel.TriPlusII.Controls
         /// <param name="eSolventSeqNumber">eSolventSeqNumber</param>
         private void SetupInjectionSolvent(ref ComboBox comboBox, eWashStationType eWashStationType, eSolventSeqNumberSPME eSolventSeqNumber)
         {
-            // Vial offers A1 to A4; every other station offers only A1 and A2, and the list is
+            // Standard offers A to D; every other station offers only A and B, and the list is
             // rebuilt each call.
-            if (eWashStationType == eWashStationType.Vial)
+            if (eWashStationType == eWashStationType.Standard)
             {
                 // Injection Solvent 
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA1));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA2));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA3));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA4));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.B));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.C));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.D));
             }
             else
             {
                 // Injection Solvent
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA1));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.Wash_SPMEA2));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumberSPME.B));
             }
 
             // Selection matches by display text, so it relies on EnumToString giving the same text
@@ -302,7 +302,7 @@ namespace Brimerel.TriPlusII.Controls
 
             // UpdateData runs first so the payload carries the newly stored station; the key
             // includes InstID and ViewID, tying it to this instrument and view.
-            EventUtility.PublishEvent(this, eEventType.MethodPrepStationChanged, string.Concat("EVENT_METHOD_EDITOR_PreWashStation", m_dataInfo.AppEnvironment.InstID, m_dataInfo.AppEnvironment.ViewID), m_dataInfo.PreWashData.WashStation);
+            EventUtility.PublishEvent(this, eEventType.DataChanged, string.Concat("EVENT_METHOD_EDITOR_PreWashStation", m_dataInfo.AppEnvironment.InstID, m_dataInfo.AppEnvironment.ViewID), m_dataInfo.PreWashData.WashStation);
         }
 
         /// <summary>

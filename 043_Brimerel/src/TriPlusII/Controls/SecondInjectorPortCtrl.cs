@@ -58,7 +58,7 @@ namespace Brimerel.TriPlusII.Controls
                 item.AirVolume = double.Parse(comboBoxAirVolume.Text);
                 item.FillingVolume = double.Parse(comboBoxFillingVolume.Text);
                 // Depth mode is mapped by display text, not by index, because the item list
-                // changes with the port type. Pneumatic ports have no MotorStop entry, so
+                // changes with the port type. OC ports have no Minimum entry, so
                 // positions do not line up with the enum.
                 item.InjectionDepthMode = EnumToStringUtility.StringToEnum<eInjectionDepthMode>(comboBoxInjectionDepthMode.Text);
                 item.PreInjectionDwellTime = double.Parse(comboBoxPreInjectionDwellTime.Text);
@@ -159,8 +159,8 @@ namespace Brimerel.TriPlusII.Controls
                     return false;
                 }
 
-                // With no injector configured, the panel never reports changes.
-                if (dataInfo.InjectorType == eInjectionType.None)
+                // With a single injection (no second injector), the panel never reports changes.
+                if (dataInfo.InjectorType == eInjectionType.Single)
                 {
                     return false;
                 }
@@ -314,10 +314,10 @@ namespace Brimerel.TriPlusII.Controls
                 TriPlusIIGenericData item = dataInfo.SecondInjectorData;
 
                 comboBoxInjectionPort.Items.Clear();
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortA) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortB) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortC) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
-                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.PortD) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_A) + " {" + dataInfo.MethodObjects.InjectorPortA_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_B) + " {" + dataInfo.MethodObjects.InjectorPortB_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_C) + " {" + dataInfo.MethodObjects.InjectorPortC_Module.ModuleID() + "}");
+                comboBoxInjectionPort.Items.Add(EnumToStringUtility.EnumToString(eInjectionPort.Injector_D) + " {" + dataInfo.MethodObjects.InjectorPortD_Module.ModuleID() + "}");
                 // The port index maps straight to eInjectionPort. This works because the four
                 // items above are added in enum order, each labelled with its module ID in braces.
                 comboBoxInjectionPort.SelectedIndex = (int)item.InjectorPort;
@@ -351,8 +351,8 @@ namespace Brimerel.TriPlusII.Controls
 
             try
             {
-                // Only automatic injection is checked. Every other injector type passes.
-                if (m_dataInfo.InjectorType == eInjectionType.Automatic)
+                // Only double injection is checked. A single injection passes.
+                if (m_dataInfo.InjectorType == eInjectionType.Double)
                 {
                     TriPlusIIGenericData item = m_dataInfo.SecondInjectorData;
                     Double maxSyringeVolume = item.MaxSyringeVolumeLimit();
@@ -439,17 +439,17 @@ namespace Brimerel.TriPlusII.Controls
             // Item order must follow enum order, because GetData and SetData cast SelectedIndex to
             // and from these enums.
             comboBoxSamplingMode.Items.Clear();
-            comboBoxSamplingMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingMode.HeadSpace));
-            comboBoxSamplingMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingMode.Liquid));
+            comboBoxSamplingMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingMode.Auto));
+            comboBoxSamplingMode.Items.Add(EnumToStringUtility.EnumToString(eSamplingMode.Custom));
 
             comboBoxSampleType.Items.Clear();
-            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.ToolPullUp));
-            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.PipettePullUp));
-            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.ViscousPlungingSpeed));
+            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.Non_Viscous));
+            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.Viscous));
+            comboBoxSampleType.Items.Add(EnumToStringUtility.EnumToString(eSampleType.Custom));
 
             comboBoxConfirmationMode.Items.Clear();
-            comboBoxConfirmationMode.Items.Add(EnumToStringUtility.EnumToString(eConfirmationMode.ConfirmationAfterLongSample));
-            comboBoxConfirmationMode.Items.Add(EnumToStringUtility.EnumToString(eConfirmationMode.SameConfirmation1stInjectorPort));
+            comboBoxConfirmationMode.Items.Add(EnumToStringUtility.EnumToString(eConfirmationMode.Confirmation));
+            comboBoxConfirmationMode.Items.Add(EnumToStringUtility.EnumToString(eConfirmationMode.Double_Pro));
    
             comboBoxSampleDelta.Items.Clear();
             // Sample delta runs from 0 in steps of 1 up to 300, and time between injections up to
@@ -467,7 +467,7 @@ namespace Brimerel.TriPlusII.Controls
             AddItemsToComboBox(ref comboBoxPlungerStrokes, numbers);
 
             // Injection tab
-            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 15.0, 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 15.0, 0.1, NumberGeneratorUtility.DoubleFormat);
             comboBoxPreInjectionDwellTime.Items.Clear();
             AddItemsToComboBox(ref comboBoxPreInjectionDwellTime, numbers);
             comboBoxPostInjectionDwellTime.Items.Clear();
@@ -478,16 +478,16 @@ namespace Brimerel.TriPlusII.Controls
             AddItemsToComboBox(ref comboBoxInjectorSpeed, numbers);
 
             // Sampling Tab
-            numbers = NumberGeneratorUtility.DoubleNumbers(10.0, 32.0, 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(10.0, 32.0, 0.1, NumberGeneratorUtility.DoubleFormat);
             comboBoxSamplingDepth.Items.Clear();
             AddItemsToComboBox(ref comboBoxSamplingDepth, numbers);
-            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 32.0, 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 32.0, 0.1, NumberGeneratorUtility.DoubleFormat);
             comboBoxHeightfromBottom.Items.Clear();
             AddItemsToComboBox(ref comboBoxHeightfromBottom, numbers);
-            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 10.0, 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 10.0, 0.1, NumberGeneratorUtility.DoubleFormat);
             comboBoxDelayAfterPlungerStrokes.Items.Clear();
             AddItemsToComboBox(ref comboBoxDelayAfterPlungerStrokes, numbers);
-            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 10.0, 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(0.0, 10.0, 0.1, NumberGeneratorUtility.DoubleFormat);
             comboBoxViscosityDelay.Items.Clear();
             AddItemsToComboBox(ref comboBoxViscosityDelay, numbers);
         }
@@ -507,7 +507,7 @@ namespace Brimerel.TriPlusII.Controls
             // Confirmation after a long sample forces shared parameters and a sample delta of 0.
             // It writes both into m_dataInfo, so GetData and IsModified see the forced values, and
             // the two controls are locked.
-            if (m_dataInfo.ConfirmationMode == eConfirmationMode.ConfirmationAfterLongSample)
+            if (m_dataInfo.ConfirmationMode == eConfirmationMode.Confirmation)
             {
                 chk_SameParameters2ndInj.Enabled = false;
                 m_dataInfo.UseSameParameters2ndInj = true;
@@ -565,26 +565,26 @@ namespace Brimerel.TriPlusII.Controls
                 tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 136));
             }
 
-            // Pneumatic ports get no MotorStop entry. A stored MotorStop is switched to Bottom so
+            // OC ports get no Minimum entry. A stored Minimum is switched to Standard so
             // the selection below finds a matching item.
             eInjectorType portType = TriPlusIIMethodData.GetInjectorType(m_dataInfo, item.InjectorPort);
-            if (portType == eInjectorType.PneumaticInjector)
+            if (portType == eInjectorType.OC)
             {
                 comboBoxInjectionDepthMode.Items.Clear();
-                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Bottom));
-                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.SlowMixing));
+                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Standard));
+                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Custom));
 
-                if (item.InjectionDepthMode == eInjectionDepthMode.MotorStop)
+                if (item.InjectionDepthMode == eInjectionDepthMode.Minimum)
                 {
-                    item.InjectionDepthMode = eInjectionDepthMode.Bottom;
+                    item.InjectionDepthMode = eInjectionDepthMode.Standard;
                 }
             }
             else
             {
                 comboBoxInjectionDepthMode.Items.Clear();
-                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Bottom));
-                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.MotorStop));
-                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.SlowMixing));
+                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Standard));
+                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Minimum));
+                comboBoxInjectionDepthMode.Items.Add(EnumToStringUtility.EnumToString(eInjectionDepthMode.Custom));
             }
             // Selected by text because the item indices differ between the two lists above.
             SetSelectedIndex(ref comboBoxInjectionDepthMode, EnumToStringUtility.EnumToString(item.InjectionDepthMode));
@@ -596,10 +596,10 @@ namespace Brimerel.TriPlusII.Controls
                 m_dataInfo.InjectionMode == "InjectionMode_Solvent_Flush_Double" ||
                 m_dataInfo.InjectionMode == "InjectionMode_Enrichment_Needle_Solvent_Wash")
             {
-                // Index 1 is Liquid, following the item order in Init. These injection modes force
+                // Index 1 is Custom, following the item order in Init. These injection modes force
                 // liquid sampling in both the control and the data, and lock the choice.
-                comboBoxSamplingMode.SelectedIndex = 1;//Liquid sampling
-                item.SamplingMode = eSamplingMode.Liquid;
+                comboBoxSamplingMode.SelectedIndex = 1;//Custom sampling
+                item.SamplingMode = eSamplingMode.Custom;
                 comboBoxSamplingMode.Enabled = false;
             }
             else
@@ -608,12 +608,12 @@ namespace Brimerel.TriPlusII.Controls
             }
 
 
-            if (item.InjectionDepthMode == eInjectionDepthMode.SlowMixing)
+            if (item.InjectionDepthMode == eInjectionDepthMode.Custom)
             {
                 checkBoxFastInjection.Visible = true;
 
-                // in case of Pneumatic injector or non 10 microlitre syringe
-                if (portType == eInjectorType.PneumaticInjector || m_dataInfo.FirstInjectorData.SyringeVolume != 10 || m_dataInfo.FirstInjectorData.SyringeNeedleLength != 57)
+                // in case of OC injector or non 10 microlitre syringe
+                if (portType == eInjectorType.OC || m_dataInfo.FirstInjectorData.SyringeVolume != 10 || m_dataInfo.FirstInjectorData.SyringeNeedleLength != 57)
                 {
                     checkBoxFastInjection.Enabled = false;
 
@@ -666,7 +666,7 @@ namespace Brimerel.TriPlusII.Controls
                     comboBoxInjectionSpeed.Enabled = false;
                 }
             }
-            else if (item.InjectionDepthMode == eInjectionDepthMode.MotorStop)
+            else if (item.InjectionDepthMode == eInjectionDepthMode.Minimum)
             {
                 labelInjectionDepth.Visible = false;
                 labelInjectorSpeed.Visible = false;
@@ -681,7 +681,7 @@ namespace Brimerel.TriPlusII.Controls
                 comboBoxPreInjectionDwellTime.Visible = false;
                 comboBoxPostInjectionDwellTime.Visible = false;
             }
-            else if (item.InjectionDepthMode == eInjectionDepthMode.Bottom)
+            else if (item.InjectionDepthMode == eInjectionDepthMode.Standard)
             {
                 checkBoxFastInjection.Visible = false;
                 labelInjectionDepth.Visible = false;
@@ -701,7 +701,7 @@ namespace Brimerel.TriPlusII.Controls
             }
 
             // Air and filling volume apply only to liquid sampling.
-            if (item.SamplingMode == eSamplingMode.Liquid)
+            if (item.SamplingMode == eSamplingMode.Custom)
             {
                 labelAirVolume.Visible = true;
                 labelFillingVolume.Visible = true;
@@ -718,7 +718,7 @@ namespace Brimerel.TriPlusII.Controls
                 labelLineAirVolume.Visible = false;
             }
 
-            if (item.SampleType == eSampleType.ViscousPlungingSpeed)
+            if (item.SampleType == eSampleType.Custom)
             {
                 labelSamplePullupSpeed.Visible = true;
                 comboBoxSamplePullupSpeed.Visible = true;
@@ -739,7 +739,7 @@ namespace Brimerel.TriPlusII.Controls
 
             // On TriPlusII, bottom sense decides which of height-from-bottom and sampling depth
             // can be edited. Other device types hide bottom sense and force it off in the data.
-            if (m_dataInfo.Configuration.TriPlusType == TriPlusIIConfigurationData.eTriPlusType.TriPlusII)
+            if (m_dataInfo.Configuration.TriPlusType == eTriPlusType.TriPlusII)
             {
                 if (item.BottomSense)
                 {
@@ -798,7 +798,7 @@ namespace Brimerel.TriPlusII.Controls
             AddItemsToComboBox(ref comboBoxFillingVolume, numbers);
             SetSelectedIndex(ref comboBoxFillingVolume, item.FillingVolumeString);
 
-            numbers = NumberGeneratorUtility.DoubleNumbers(TriPlusIIMethodData.MinInjectionSpeedProgrammed, m_dataInfo.FirstInjectorData.MaxDispenseFlowRate(), 0.1);
+            numbers = NumberGeneratorUtility.DoubleNumbers(TriPlusIIMethodData.MinInjectionSpeedProgrammed, m_dataInfo.FirstInjectorData.MaxDispenseFlowRate(), 0.1, NumberGeneratorUtility.DoubleFormat);
 
             // The injection speed list is rebuilt only when its length differs from the cached
             // list. Lists of equal length are treated as identical, which keeps the combo from
@@ -936,7 +936,7 @@ namespace Brimerel.TriPlusII.Controls
                 comboBoxSyringeVolume.Items.Clear();
                 ItemValue itemValue = null;
 
-                if (m_dataInfo.Configuration.TriPlusType == TriPlusIIConfigurationData.eTriPlusType.TriPlusII)
+                if (m_dataInfo.Configuration.TriPlusType == eTriPlusType.TriPlusII)
                 {
                     if (m_dataInfo.FirstInjectorData.SyringeNeedleLength == 57)
                     {

@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Brimerel.TriPlusII.Utilities;
 using Brimerel.TriPlusII.Interfaces;
-using Brimerel.TriPlusII.Controls.Parameter;
 using Brimerel.TriPlusII.DataObjects;
-using Brimerel.TriPlusII.Mvp;
 
 namespace Brimerel.TriPlusII.Controls
 {

@@ -63,7 +63,7 @@ namespace Brimerel.TriPlusII.Controls
                 dataInfo = m_dataInfo.Clone() as TriPlusIIMethodData;
                 // WorkingMode is forced only on the returned copy; m_dataInfo keeps its own, which
                 // is what buttonOK_Click publishes.
-                dataInfo.WorkingMode = eWorkingMode.ThreeModuleMethod;
+                dataInfo.WorkingMode = eWorkingMode.CustomMethod;
             }
             catch (Exception excep)
             {
@@ -278,7 +278,7 @@ namespace Brimerel.TriPlusII.Controls
             // The event name ends with InstID and ViewID appended as text, e.g. InstID 2 and
             // ViewID 5 give EVENT_METHOD_EDITOR_NewMethod25.
             EventUtility.PublishEvent(this,
-                                      eEventType.DisplayMVPView,
+                                      eEventType.DataChanged,
                                "EVENT_METHOD_EDITOR_NewMethod" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID,
                                       m_dataInfo.WorkingMode);
         }

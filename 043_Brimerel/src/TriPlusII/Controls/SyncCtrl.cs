@@ -53,7 +53,7 @@ namespace Brimerel.TriPlusII.Controls
                 dataInfo.InternalStandardVolume = Double.Parse(comboBoxInternalStandardVolume.Text);
                 dataInfo.IntStdAirGapVolume = Double.Parse(comboBoxIntStdAirGapVolume.Text);
                 // The index is cast straight to eTrayType here and back in SetData, so the item
-                // order in Init (Sample_Rack, Cooler, Wash_Vial_Rack) must follow the enum values.
+                // order in Init (Tray, Standard, Large_Volume) must follow the enum values.
                 dataInfo.TrayType = (eTrayType)comboBoxTrayType.SelectedIndex;
                 dataInfo.IntStdSolventPosition = EnumToStringUtility.StringToEnum<eSolventSeqNumber>(comboBoxWashPosition.Text);
                 dataInfo.TrayPosition = Int32.Parse(comboBoxTrayPosition.Text);
@@ -297,25 +297,25 @@ namespace Brimerel.TriPlusII.Controls
             }
 
             this.comboBoxSynchroType.Items.Clear();
-            // When the first injector, or the second on a dual injector, has an injection speed of
-            // -1, only the two PLC synchronized start modes are offered.
+            // When the first injector, or the second on a double injection, has an injection speed of
+            // -1, only the Standard and Delayed start modes are offered.
             if (m_dataInfo.FirstInjectorData.InjectionSpeed == -1 ||
-                (m_dataInfo.InjectorType == eInjectionType.Dual && m_dataInfo.SecondInjectorData.InjectionSpeed == -1))
+                (m_dataInfo.InjectorType == eInjectionType.Double && m_dataInfo.SecondInjectorData.InjectionSpeed == -1))
             {
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.GC_PLC_SYNCHRO_WITH_START_SIGNAL));
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.DELAYED_GC_PLC_SYNCHRO_START));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Standard));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Delayed));
             }
             else
             {
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.User_Action));
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.GC_PLC_SYNCHRO_WITH_START_SIGNAL));
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.USER_SELF_DEFINED_FILE));
-                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.DELAYED_GC_PLC_SYNCHRO_START));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Anticipated));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Standard));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.None));
+                this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Delayed));
             }
 
             this.SetSelectedIndex(ref this.comboBoxSynchroType, m_dataInfo.SynchroType.ToString());
 
-            if (m_dataInfo.TrayType == eTrayType.Sample_Rack)
+            if (m_dataInfo.TrayType == eTrayType.Tray)
             {
                 this.comboBoxTrayPosition.Visible = true;
                 this.comboBoxWashPosition.Visible = false;
@@ -326,41 +326,41 @@ namespace Brimerel.TriPlusII.Controls
                 this.comboBoxWashPosition.Visible = true;
             }
 
-            // The large syringe wash station offers bottles 1 and 2 only; any other station offers
-            // bottles 1 to 4.
-            if (m_dataInfo.SolventStation == eWashStationType.LargeSyringeWashStation)
+            // The large volume wash station offers positions A and B only; any other station offers
+            // A to D.
+            if (m_dataInfo.SolventStation == eWashStationType.Large_Volume)
             {
                 this.comboBoxSolventPosition.Items.Clear();
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle1));
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle2));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
             }
             else
             {
                 this.comboBoxSolventPosition.Items.Clear();
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle1));
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle2));
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle3));
-                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle4));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+                this.comboBoxSolventPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
             }
 
             // Clearing the items drops the selection, so the stored position is selected again
             // after the list is refilled.
             this.SetSelectedIndex(ref this.comboBoxSolventPosition, EnumToStringUtility.EnumToString(m_dataInfo.SolventPosition));
 
-            // A wash vial rack offers bottles 1 and 2 only; other tray types offer bottles 1 to 4.
-            if (m_dataInfo.TrayType == eTrayType.Wash_Vial_Rack)
+            // A large volume tray offers positions A and B only; other tray types offer A to D.
+            if (m_dataInfo.TrayType == eTrayType.Large_Volume)
             {
                 this.comboBoxWashPosition.Items.Clear();
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle1));
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle2));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
             }
             else
             {
                 this.comboBoxWashPosition.Items.Clear();
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle1));
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle2));
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle3));
-                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.Bottle4));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+                this.comboBoxWashPosition.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
             }
 
             this.SetSelectedIndex(ref this.comboBoxWashPosition, EnumToStringUtility.EnumToString(m_dataInfo.IntStdSolventPosition));
@@ -398,13 +398,13 @@ namespace Brimerel.TriPlusII.Controls
         {
             // Clears the two items the designer adds before the three tray types are added.
             this.comboBoxTrayType.Items.Clear();
-            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Sample_Rack));
-            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Cooler));
-            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Wash_Vial_Rack));
+            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Tray));
+            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Standard));
+            this.comboBoxTrayType.Items.Add(EnumToStringUtility.EnumToString(eTrayType.Large_Volume));
 
             this.comboBoxSolventStation.Items.Clear();
-            this.comboBoxSolventStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.StandardWashStation));
-            this.comboBoxSolventStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.LargeSyringeWashStation));
+            this.comboBoxSolventStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Standard));
+            this.comboBoxSolventStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Large_Volume));
 
             List<string> listContent;
 

@@ -226,12 +226,12 @@ namespace Brimerel.TriPlusII.Controls
 				int nNumItems = 0;
 				TriPlusIIMethodData dataInfo = data as TriPlusIIMethodData;
 				switch (dataInfo.WorkingMode) {
-					case eWorkingMode.Liquid:
-					case eWorkingMode.HeadSpace:
+					case eWorkingMode.GC_Liquids:
+					case eWorkingMode.GC_HeadSpace:
 					case eWorkingMode.SPME:
 					case eWorkingMode.SPMEArrow:
 					case eWorkingMode.ITEX:
-					case eWorkingMode.Flex:
+					case eWorkingMode.Unknown:
 						break;
 					default:
 						// Any other working mode leaves the list empty.
@@ -239,8 +239,8 @@ namespace Brimerel.TriPlusII.Controls
 				}
 				// Standard entries only get focus, not selection.
 				if (IsStandardTemplateOnly) {
-					if (dataInfo.Configuration.TriPlusType == TriPlusIIType.Autosampler) {
-						//TriPlusIIType.TriPlusIIAuto
+					if (dataInfo.Configuration.TriPlusType == eTriPlusType.RSH) {
+						//eTriPlusType.RSH
 						items.Add(ResourceUtility.GetString("General_Liquid"));
 						items.Add(ResourceUtility.GetString("General_HS"));
 						items.Add(ResourceUtility.GetString("General_SPME"));
@@ -257,7 +257,7 @@ namespace Brimerel.TriPlusII.Controls
 								ListTemplate.FocusedItem = item;
 						}
 					} else {
-						//TriPlusIIType.TriPlusIIManual
+						//eTriPlusType.TriPlus100
 						items.Add(ResourceUtility.GetString("General_Liquid"));
 						nNumItems = 1;
 						int number = nNumItems - items.Count + 1;
@@ -270,22 +270,22 @@ namespace Brimerel.TriPlusII.Controls
 						}
 					}
 				} else {
-					if (dataInfo.WorkingMode == eWorkingMode.Liquid || dataInfo.WorkingMode == eWorkingMode.HeadSpace
+					if (dataInfo.WorkingMode == eWorkingMode.GC_Liquids || dataInfo.WorkingMode == eWorkingMode.GC_HeadSpace
 						|| dataInfo.WorkingMode == eWorkingMode.SPME || dataInfo.WorkingMode == eWorkingMode.SPMEArrow || dataInfo.WorkingMode == eWorkingMode.ITEX) {
 						nNumItems = 0;
 						AddTemplateForWorkingMode(dataInfo.WorkingMode, ref nNumItems);
 					} else {
-						// In Flex mode an autosampler lists all five modes, split by blank rows.
-						if (dataInfo.Configuration.TriPlusType == TriPlusIIType.Autosampler) {
-							//TriPlusIIType.TriPlusIIAuto
+						// In Unknown mode an autosampler lists all five modes, split by blank rows.
+						if (dataInfo.Configuration.TriPlusType == eTriPlusType.RSH) {
+							//eTriPlusType.RSH
 							nNumItems = 0;
-							AddTemplateForWorkingMode(eWorkingMode.Liquid, ref nNumItems);
+							AddTemplateForWorkingMode(eWorkingMode.GC_Liquids, ref nNumItems);
 
 							item = new ListViewItem("");
 							item.SubItems.Add("");
 							ListTemplate.Items.Add(item);
 
-							AddTemplateForWorkingMode(eWorkingMode.HeadSpace, ref nNumItems);
+							AddTemplateForWorkingMode(eWorkingMode.GC_HeadSpace, ref nNumItems);
 
 							item = new ListViewItem("");
 							item.SubItems.Add("");
@@ -305,9 +305,9 @@ namespace Brimerel.TriPlusII.Controls
 
 							AddTemplateForWorkingMode(eWorkingMode.ITEX, ref nNumItems);
 						} else {
-							//TriPlusIIType.TriPlusIIManual
+							//eTriPlusType.TriPlus100
 							nNumItems = 0;
-							AddTemplateForWorkingMode(eWorkingMode.Liquid, ref nNumItems);
+							AddTemplateForWorkingMode(eWorkingMode.GC_Liquids, ref nNumItems);
 						}
 					}
 					if (ListTemplate.Items != null) {

@@ -232,7 +232,7 @@ namespace Brimerel.TriPlusII.Controls
             }
 
             // Only solvent A stays editable when one solvent is used.
-            if (m_dataInfo.NumberOfSolvents == eSolventNumber.OneSolvent)
+            if (m_dataInfo.NumberOfSolvents == eSolventNumber.Single)
             {
                 comboBoxPreInjectionSolventB.Enabled = false;
                 comboBoxPreInjectionSolventC.Enabled = false;
@@ -242,11 +242,11 @@ namespace Brimerel.TriPlusII.Controls
                 comboBoxPostInjectionSolventC.Enabled = false;
                 comboBoxPostInjectionSolventD.Enabled = false;
 
-                // In one-solvent mode this writes SolventSeqA into the method data itself for
+                // In one-solvent mode this writes None into the method data itself for
                 // pre-wash B to D, not just into the combo boxes.
-                m_dataInfo.PreWashData.InjectionSolventB = eSolventSeqNumber.SolventSeqA;
-                m_dataInfo.PreWashData.InjectionSolventC = eSolventSeqNumber.SolventSeqA;
-                m_dataInfo.PreWashData.InjectionSolventD = eSolventSeqNumber.SolventSeqA;
+                m_dataInfo.PreWashData.InjectionSolventB = eSolventSeqNumber.None;
+                m_dataInfo.PreWashData.InjectionSolventC = eSolventSeqNumber.None;
+                m_dataInfo.PreWashData.InjectionSolventD = eSolventSeqNumber.None;
             }
             else
             {
@@ -298,13 +298,13 @@ namespace Brimerel.TriPlusII.Controls
             // The item order here sets the index-to-enum mapping used by GetData, SetData and
             // IsModified.
             comboBoxNumberOfSolvents.Items.Clear();            
-            comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.OneSolvent));
-            comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.TwoSolvents));
+            comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Single));
+            comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Multiple));
 
             comboBoxWashStation.Items.Clear();
             comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Standard));
-            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.HighContamination));
-            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Dual));
+            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Large_Volume));
+            comboBoxWashStation.Items.Add(EnumToStringUtility.EnumToString(eWashStationType.Fast_Wash));
             
             // One list is shared by pre-wash cycles, post-wash cycles and sample rinses.
             List<string> intNumbers = NumberGeneratorUtility.IntNumbers(0, 15, 1);
@@ -321,7 +321,7 @@ namespace Brimerel.TriPlusII.Controls
         }
 
         /// <summary>
-        /// Standard offers five solvents (A to E) and every other station offers three (A to C).
+        /// Standard offers five entries (None, A to D) and every other station offers three (None, A, B).
         /// The stored solvent is selected by its display text, so it is shown only if it is in the
         /// rebuilt list.
         /// </summary>
@@ -330,19 +330,19 @@ namespace Brimerel.TriPlusII.Controls
             if (eWashStationType == eWashStationType.Standard)
             {
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqA));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqB));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqC));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqD));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqE));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
                 
             }
             else
             {
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqA));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqB));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.SolventSeqC));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
 
             }
             SetSelectedIndex(ref comboBox, EnumToStringUtility.EnumToString(eSolventSeqNumber));
@@ -364,7 +364,7 @@ namespace Brimerel.TriPlusII.Controls
             // The event key is the fixed name plus InstID and ViewID, so only listeners for this
             // instrument and view receive it. The payload is read from m_dataInfo after UpdateData
             // has run.
-            EventUtility.PublishEvent(this, eEventType.eMethodEditor, "EVENT_METHOD_EDITOR_PreWashStation" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, m_dataInfo.PreWashData.WashStation);
+            EventUtility.PublishEvent(this, eEventType.DataChanged, "EVENT_METHOD_EDITOR_PreWashStation" + m_dataInfo.AppEnvironment.InstID + m_dataInfo.AppEnvironment.ViewID, m_dataInfo.PreWashData.WashStation);
         }
 
         #endregion

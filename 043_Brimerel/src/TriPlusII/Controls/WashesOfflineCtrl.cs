@@ -224,20 +224,20 @@ namespace Brimerel.TriPlusII.Controls
             }
 
             // syringe
-            eWorkingMode eMode = eWorkingMode.Liquid;
-            if(this.m_dataInfo.MethodObjects.Syringe_Module.Type == eSyringeType.syringe)
+            eWorkingMode eMode = eWorkingMode.GC_Liquids;
+            if(this.m_dataInfo.MethodObjects.Syringe_Module.Type == eSyringeType.Liquid)
             {
                 this.m_dataInfo.FirstInjectorData.SyringeVolume = this.m_dataInfo.MethodObjects.Syringe_Module.Volume;
-                eMode = eWorkingMode.Liquid;
+                eMode = eWorkingMode.GC_Liquids;
             }
-            else if(this.m_dataInfo.MethodObjects.Syringe_Module.Type == eSyringeType.hssyringe)
+            else if(this.m_dataInfo.MethodObjects.Syringe_Module.Type == eSyringeType.Gas)
             {
                 // Divided by 1000 to match the mL unit of the headspace field. For example, a
                 // volume of 2500 gives 2.5.
                 this.m_dataInfo.FirstInjectorData.HSSyringeVolume = this.m_dataInfo.MethodObjects.Syringe_Module.Volume / 1000d;
-                eMode = eWorkingMode.Headspace;
+                eMode = eWorkingMode.GC_HeadSpace;
             }
-            if(eMode == eWorkingMode.Headspace)
+            if(eMode == eWorkingMode.GC_HeadSpace)
             {
                 this.lableSolventVolume.Text = ResourceUtility.GetString("Method_Parameter_SolventVolume") + " (mL):";
                 this.comboBoxHSInjectionSolventVolume.Visible = true;
@@ -245,7 +245,7 @@ namespace Brimerel.TriPlusII.Controls
                 cboDryTime.Visible = true;
                 lableDryTime.Visible = true;
             }
-            else if(eMode == eWorkingMode.Liquid)
+            else if(eMode == eWorkingMode.GC_Liquids)
             {
                 this.lableSolventVolume.Text = ResourceUtility.GetString("Method_Parameter_SolventVolume") + " (µL):";
                 this.comboBoxHSInjectionSolventVolume.Visible = false;
@@ -256,16 +256,16 @@ namespace Brimerel.TriPlusII.Controls
             }
 
             // wash station
-            eWashStationType eWashStationType = eWashStationType.strylon;
-            // Any station type not listed is treated as strylon, the only type offered four
+            eWashStationType eWashStationType = eWashStationType.Standard;
+            // Any station type not listed is treated as Standard, the only type offered four
             // solvent positions.
-            if(this.m_dataInfo.MethodObjects.PreWashStation_Module.Type == eModuleWashStationType.LargeSolventStation)
+            if(this.m_dataInfo.MethodObjects.PreWashStation_Module.Type == eModuleWashStationType.Large_Volume)
             {
-                eWashStationType = eWashStationType.polylx;
+                eWashStationType = eWashStationType.Large_Volume;
             }
-            else if(this.m_dataInfo.MethodObjects.PreWashStation_Module.Type == eModuleWashStationType.nonePresent)
+            else if(this.m_dataInfo.MethodObjects.PreWashStation_Module.Type == eModuleWashStationType.None)
             {
-                eWashStationType = eWashStationType.none;
+                eWashStationType = eWashStationType.Fast_Wash;
             }
             this.SetupInjectionSolvent(ref this.comboBoxInjectionSolventA, eWashStationType, this.m_dataInfo.PostWashData.InjectionSolventA);
             this.SetupInjectionSolvent(ref this.comboBoxInjectionSolventB, eWashStationType, this.m_dataInfo.PostWashData.InjectionSolventB);
@@ -273,7 +273,7 @@ namespace Brimerel.TriPlusII.Controls
             this.SetupInjectionSolvent(ref this.comboBoxInjectionSolventD, eWashStationType, this.m_dataInfo.PostWashData.InjectionSolventD);
 
             // number of solvents
-            if(this.m_dataInfo.NumberOfSolvents == eSolventNumber.one)
+            if(this.m_dataInfo.NumberOfSolvents == eSolventNumber.Single)
             {
                 this.comboBoxInjectionSolventB.Enabled = false;
                 this.comboBoxInjectionSolventC.Enabled = false;
@@ -296,8 +296,8 @@ namespace Brimerel.TriPlusII.Controls
         {
             //number of solvents
             this.comboBoxNumberOfSolvents.Items.Clear();
-            this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.one));
-            this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.two));
+            this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Single));
+            this.comboBoxNumberOfSolvents.Items.Add(EnumToStringUtility.EnumToString(eSolventNumber.Multiple));
 
             // injection cycles
             List<string> list = NumberGeneratorUtility.IntNumbers(0, 15, 1);
@@ -310,25 +310,25 @@ namespace Brimerel.TriPlusII.Controls
 
         /// <summary>
         /// Rebuilds the list for the station type, then reselects the stored value by its display
-        /// text. Positions three and four exist only for a strylon station.
+        /// text. Positions three and four exist only for a Standard station.
         /// </summary>
         private void SetupInjectionSolvent(ref ComboBox comboBox, eWashStationType eWashStationType, eSolventSeqNumber eSolventSeqNumber)
         {
-            if(eWashStationType == eWashStationType.strylon)
+            if(eWashStationType == eWashStationType.Standard)
             {
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.unused));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.one));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.two));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.three));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.four));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.C));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.D));
             }
             else
             {
                 comboBox.Items.Clear();
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.unused));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.one));
-                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.two));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.None));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.A));
+                comboBox.Items.Add(EnumToStringUtility.EnumToString(eSolventSeqNumber.B));
             }
 
             SetSelectedIndex(ref comboBox, EnumToStringUtility.EnumToString(eSolventSeqNumber));

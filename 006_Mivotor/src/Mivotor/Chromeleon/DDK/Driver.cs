@@ -106,6 +106,8 @@ namespace Mivotor.Chromeleon.DDK
   /// <summary>A driver that answers XML requests from the host.</summary>
   public interface IDriverGenericXmlRequest
   {
+    /// <summary>Answers an XML request of the host (e.g. a panel's custom XML) with an XML reply.</summary>
+    void OnGenericXmlRequest(IDDK cmDDK, string inputString, out string outputString);
   }
 
   public class InstrumentNameChangedArgs : EventArgs

@@ -5,11 +5,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 	using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
 	using Mivotor.Common.Serialization;
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class DownloadParams : ICmExtensibleDataObject, ICmSerializable, ICloneable
 	{
 		[CmDataMember(MemberName = "DownloadType", IsRequired = true)]

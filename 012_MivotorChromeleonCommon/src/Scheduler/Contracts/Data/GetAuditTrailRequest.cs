@@ -3,11 +3,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 	using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
 	using Mivotor.Common.Serialization;
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class GetAuditTrailRequest
 	{
 		// The contract uses the private fields under fixed member names, so renaming the

@@ -4,11 +4,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 	using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
 	using Mivotor.Common.Serialization;
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class GetAuditTrailResponse
 	{
 		[CmDataMember(MemberName = "AuditTrailEntries", KnownType = typeof(AuditTrailEntry))]

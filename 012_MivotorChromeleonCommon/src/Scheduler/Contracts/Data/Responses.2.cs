@@ -6,11 +6,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
 	#region Download
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class DownloadResponse : ICmExtensibleDataObject
 	{
 		#region ICmExtensibleDataObject Members
@@ -36,11 +32,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
 	#region RemoveTask
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class RemoveTaskResponse : ICmExtensibleDataObject
 	{
 		#region ICmExtensibleDataObject Members
@@ -64,11 +56,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
 	#region TaskStatus
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class TaskStatusResponse : ICmExtensibleDataObject
 	{
 		// The status enum goes over the wire through an adapter under the name "TaskStatus"; the
@@ -136,11 +124,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
 	#region Upload
 
-	[CmDataContract(Namespace = Namespaces.BaseNamespace,
-		KnownTypeAssembly = typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Assembly,
-		KnownTypeNamespaces = new[] {
-			typeof(Extensions.IsCmSerializationExtensionPresentDelegate).Namespace
-		})]
+	[CmDataContract]
 	public class UploadResponse : ICmExtensibleDataObject
 	{
 		#region ICmExtensibleDataObject Members

@@ -2,7 +2,6 @@ namespace Mivotor.Chromeleon.Common.WcfHosts.Binding.Creators
 {
     using Mivotor.Chromeleon.Common.WcfHosts.Binding.Settings;
     using Mivotor.Common.Utilities;
-    using Mivotor.Configuration;
     using System.Security.Cryptography.X509Certificates;
     using System.ServiceModel.Channels;
     using System;

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.Actions;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.AdditionalSettings;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.ObjectHandles;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.Trigger;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Fault;
-using Mivotor.Torrerix.Common.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.ObjectHandles;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Trigger;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Fault;
+using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 
-namespace Mivotor.Torrerix.Common.Scheduler
+namespace Mivotor.Chromeleon.Common.Scheduler
 {
     internal partial class TaskEngineRunning : TaskEngineStateBase, ITaskEngineStatus, IInstrumentTaskScheduleEngine, IInstrumentAuditTrailTaskScheduleEngine
     {
@@ -35,7 +35,7 @@ namespace Mivotor.Torrerix.Common.Scheduler
                 Engine.EngineTime,
                 TaskDataQueues,
                 Engine.DataVaultUnavailabilityDataCache,
-                Engine.TorrerixLegacyAccess);
+                Engine.ChromeleonLegacyAccess);
             // Initialize runs before the heartbeat timer is started.
             m_RunningTasks.Initialize();
             m_RunningTasks.StartHeartbeatTimer();
@@ -579,6 +579,11 @@ namespace Mivotor.Torrerix.Common.Scheduler
         private bool Trigger(SpecialTaskObserverType specialTaskObserverType)
         {
             return TaskDataQueues.ExtTrigger(new TriggerArgs(specialTaskObserverType));
+        }
+
+        private Task GetObservedCleanupTask()
+        {
+            return TaskDataQueues.ExtGetObservedCleanupTask();
         }
 
         private Task GetTaskOrThrowExceptionWhenNotExists(CustomizedSyncParameters customizedSyncParameters, string message)

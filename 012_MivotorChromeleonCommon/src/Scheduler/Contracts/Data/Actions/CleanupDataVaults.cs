@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions
         {
             get
             {
-                return Scheduler.Contracts.Data.ActionType.CleanupDataVaults;
+                return ActionType.CleanupDataVaults;
             }
         }
 

@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions
         {
             get
             {
-                return Scheduler.Contracts.Data.ActionType.DownloadBaseMethodFromEWorkflow;
+                return ActionType.DownloadBaseMethodFromEWorkflow;
             }
         }
 

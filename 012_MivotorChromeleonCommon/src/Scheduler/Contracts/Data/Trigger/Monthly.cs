@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Trigger
             m_ScheduleByMonth.DaysOfMonth.None();
             m_ScheduleByMonth.MonthsOfYear.None();
 
-            foreach (var day in ((ScheduleByMonth)other.ScheduleType).DaysOfMonth.SelectedDays)
+            foreach (string day in ((ScheduleByMonth)other.ScheduleType).DaysOfMonth.SelectedDays)
             {
                 m_ScheduleByMonth.DaysOfMonth.Select(day);
             }

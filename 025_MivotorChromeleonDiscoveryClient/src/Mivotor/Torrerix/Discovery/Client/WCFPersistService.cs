@@ -9,12 +9,12 @@ using System.Xml.Linq;
 using System.Threading;
 using System.Collections.ObjectModel;
 #if !DOTNET
-using Mivotor.Torrerix.Discovery.Interfaces;
+using Mivotor.Chromeleon.Discovery.Interfaces;
 #endif
 using System.Globalization;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.Discovery.Client
+namespace Mivotor.Chromeleon.Discovery.Client
 {
 	class WCFPersistService : IPersistService, IDisposable
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
 	/// <summary>
 	/// Contains the actions that should be logged in the user management_

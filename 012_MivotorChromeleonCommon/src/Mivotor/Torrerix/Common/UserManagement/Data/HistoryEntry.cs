@@ -1,9 +1,9 @@
 using System;
 using ProtoBuf;
 using Mivotor.Common.Serialization;
-using Mivotor.Torrerix.Common.UserManagement.Commands;
+using Mivotor.Chromeleon.Common.UserManagement.Commands;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
 	/// <summary>
 	/// Contains one entry in the user management history.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ProtoBuf;
 using Mivotor.Common.Serialization;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
 	/// <summary>
 	/// Contains the filter for reading the history.

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using Mivotor.Torrerix.Common.LicenseManagement;
-using Mivotor.Torrerix.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.LicenseManagement;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
     /// <summary>
     /// Implementation of a shared serializable Role Object
@@ -371,7 +371,7 @@ namespace Mivotor.Torrerix.Common.UserManagement.Data
                         LicenseFeatures.GetDisplayName(licenseId));
 
                     // Boolean features appear as yes; counted features appear with their number.
-                    if (licenseType == FeatureType.Boolean) {
+                    if (licenseType == FeatureType.Flag) {
                         licenseFlagList.WriteYesNo(licenseName, true);
                     } else {
                         licenseFlagList.WriteProperty(licenseName, count.ToString());

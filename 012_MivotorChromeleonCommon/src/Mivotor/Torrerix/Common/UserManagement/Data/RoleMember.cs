@@ -2,7 +2,7 @@ using System;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
     /// <summary>
     /// Serializable role to user membership mapping

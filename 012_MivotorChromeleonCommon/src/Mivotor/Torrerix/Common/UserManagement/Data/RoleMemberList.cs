@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
     /// <summary>
     /// Serializable role members list

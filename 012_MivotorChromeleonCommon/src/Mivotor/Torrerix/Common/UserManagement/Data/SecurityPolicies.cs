@@ -1,6 +1,6 @@
 using Mivotor.Common.Serialization;
 
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
     /// <summary>
     /// Serializable security policies

@@ -1,8 +1,8 @@
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
   using Mivotor.Common.Serialization;
 
-  using Mivotor.Torrerix.Common.LicenseManagement;
+  using Mivotor.Chromeleon.Common.LicenseManagement;
 
   using ProtoBuf;
 

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.Common.UserManagement.Data
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
 {
   using System;
   using System.Collections.Generic;

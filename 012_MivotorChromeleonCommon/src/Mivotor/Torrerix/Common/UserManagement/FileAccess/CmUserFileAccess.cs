@@ -9,12 +9,12 @@ using System.Xml;
 
 using log4net;
 
-using Mivotor.Torrerix.Common.LicenseManagement;
-using Mivotor.Torrerix.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.LicenseManagement;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.ProtoBuf;
 
-namespace Mivotor.Torrerix.Common.UserManagement.FileAccess
+namespace Mivotor.Chromeleon.Common.UserManagement.FileAccess
 {
 	#region CmUserFileAccess
 
@@ -1671,4 +1671,4 @@ namespace Mivotor.Torrerix.Common.UserManagement.FileAccess
 
 	#endregion // CmUserFileAccess
 
-}//end namespace Mivotor.Torrerix.Common.UserManagement.FileAccess
+}//end namespace Mivotor.Chromeleon.Common.UserManagement.FileAccess

@@ -1,0 +1,30 @@
+// Pending for a new part below 019 (namespace Brimerel.ImportFramework.BaseImportFramework).
+namespace Brimerel.ImportFramework.BaseImportFramework
+{
+    public enum ImportCategory
+    {
+    }
+
+    public enum CalibrationPointsUsed
+    {
+    }
+}
+
+namespace Brimerel.ImportFramework.BaseImportFramework.Interfaces
+{
+    public interface IAdditionalValue
+    {
+    }
+
+    public interface IAdditionalValueCollection
+    {
+    }
+
+    public interface IAdditionalValueMetaData
+    {
+    }
+
+    public interface IAdditionalValueMetaDataCollection
+    {
+    }
+}

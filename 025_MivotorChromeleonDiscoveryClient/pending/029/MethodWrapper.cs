@@ -1,0 +1,117 @@
+// PENDING for 029 (Mivotor.Common.Utilities: MethodWrapper, EventHandlerExtensions.FireAsync,
+// EnumDescriptionConverter): kept internal here until the lead moves them into 029.
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+
+namespace Mivotor.Common.Utilities
+{
+    /// <summary>
+    /// Calls a method and hands any exception it throws to a fail handler, whose result (if any)
+    /// is then returned.
+    /// </summary>
+    internal static class MethodWrapper
+    {
+        public static void Invoke(Action action, Action<Exception> failHandler)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                failHandler(e);
+            }
+        }
+
+        public static void Invoke<T1, T2>(Action<T1, T2> action, T1 arg1, T2 arg2, Action<Exception> failHandler)
+        {
+            Invoke(() => action(arg1, arg2), failHandler);
+        }
+
+        public static TResult Invoke<T, TResult>(Func<T, TResult> func, T arg, Func<Exception, TResult> failHandler)
+        {
+            try
+            {
+                return func(arg);
+            }
+            catch (Exception e)
+            {
+                return failHandler(e);
+            }
+        }
+
+        public static TResult Invoke<T1, T2, T3, TResult>(Func<T1, T2, T3, TResult> func, T1 arg1, T2 arg2, T3 arg3, Func<Exception, TResult> failHandler)
+        {
+            return Invoke<object, TResult>(state => func(arg1, arg2, arg3), null, failHandler);
+        }
+    }
+
+    internal static class EventHandlerExtensions
+    {
+        private static readonly log4net.ILog s_Log = log4net.LogManager.GetLogger(typeof(EventHandlerExtensions));
+
+        /// <summary>Calls the handler on a pool thread; an exception it throws is logged.</summary>
+        public static void FireAsync<T>(this EventHandler<T> handler, object sender, T e) where T : EventArgs
+        {
+            if (handler == null)
+                return;
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    handler(sender, e);
+                }
+                catch (Exception ex)
+                {
+                    s_Log.Error("Event handler failed.", ex);
+                }
+            });
+        }
+    }
+
+    /// <summary>
+    /// Converts enumeration values to and from the texts of their description attributes.
+    /// </summary>
+    internal class EnumDescriptionConverter : EnumConverter
+    {
+        public EnumDescriptionConverter(Type type)
+            : base(type)
+        {
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string) && value is Enum)
+                return ((Enum)value).GetEnumDescription();
+            return base.ConvertTo(context, culture, value, destinationType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            var text = value as string;
+            if (text != null)
+            {
+                var match = Enum.GetValues(EnumType).Cast<Enum>().FirstOrDefault(item => item.GetEnumDescription() == text);
+                if (match != null)
+                    return match;
+            }
+            return base.ConvertFrom(context, culture, value);
+        }
+    }
+}
+
+namespace Mivotor.Common.Utilities
+{
+    /// <summary>Pending for 029's CollectionExtensions (a class of another name, so 029's stay visible).</summary>
+    internal static class PendingCollectionExtensions
+    {
+        /// <summary>A copy of the sequence, taken without waiting for it to become stable.</summary>
+        public static System.Collections.Generic.List<T> SafeToList<T>(this System.Collections.Generic.IEnumerable<T> enumerable)
+        {
+            return enumerable.SafeToList(false);
+        }
+    }
+}

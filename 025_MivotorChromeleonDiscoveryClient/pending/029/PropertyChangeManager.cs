@@ -1,0 +1,54 @@
+// PENDING for 029 (Mivotor.Common.Utilities.PropertyChangeManager, also used by 016 021 026 030
+// 034 035 041 052): kept internal here until the lead moves it into 029.
+using System.ComponentModel;
+
+namespace Mivotor.Common.Utilities
+{
+    /// <summary>
+    /// Keeps the PropertyChanged handlers of an object and raises the event for it.
+    /// </summary>
+    internal class PropertyChangeManager
+    {
+        private readonly EventManager m_Events = new EventManager();
+        private readonly System.Collections.Generic.Dictionary<PropertyChangedEventHandler, System.EventHandler> m_Handlers =
+            new System.Collections.Generic.Dictionary<PropertyChangedEventHandler, System.EventHandler>();
+
+        public void Add(PropertyChangedEventHandler handler)
+        {
+            if (handler == null)
+                return;
+            System.EventHandler wrapper = (sender, e) => handler(sender, (PropertyChangedEventArgs)e);
+            lock (m_Handlers)
+            {
+                if (m_Handlers.ContainsKey(handler))
+                    return;
+                m_Handlers.Add(handler, wrapper);
+            }
+            m_Events.Add(wrapper);
+        }
+
+        public void Remove(PropertyChangedEventHandler handler)
+        {
+            if (handler == null)
+                return;
+            System.EventHandler wrapper;
+            lock (m_Handlers)
+            {
+                if (!m_Handlers.TryGetValue(handler, out wrapper))
+                    return;
+                m_Handlers.Remove(handler);
+            }
+            m_Events.Remove(wrapper);
+        }
+
+        public void RaiseEvent(string propertyName, object sender)
+        {
+            RaiseEvent(new PropertyChangedEventArgs(propertyName), sender);
+        }
+
+        public void RaiseEvent(PropertyChangedEventArgs e, object sender)
+        {
+            m_Events.RaiseEvent(e, sender);
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Net;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using Mivotor.Common.Serialization;
+
+namespace Mivotor.Chromeleon.Discovery.Interfaces
+{
+	/// <summary>
+	/// One published service: its name, the address it is reached at and its service data (an
+	/// element named "ServiceData").
+	/// </summary>
+	[DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Mivotor.Chromeleon.Discovery.Interfaces")]
+	public class ServiceInfo : ICmSerializable
+	{
+		public const string ServiceDataTag = "ServiceData";
+
+		[DataMember] private string m_Name;
+		[DataMember] private string m_Address;
+		[DataMember] private XElement m_ServiceData;
+
+		/// <summary>The types kept in the discovery document, one section each.</summary>
+		public static readonly ReadOnlyCollection<ServiceType> ServiceTypes = Array.AsReadOnly(new[]
+		{
+			ServiceType.DataServer, ServiceType.DataVault, ServiceType.InstrumentServer, ServiceType.Instrument,
+			ServiceType.UserExperiencePanel, ServiceType.UserExperiencePanelSet, ServiceType.Client, ServiceType.Workstation
+		});
+
+		/// <summary>Types whose services other computers reach, so their address must name a real host.</summary>
+		public static readonly ReadOnlyCollection<ServiceType> MovableServiceTypes = Array.AsReadOnly(new[]
+		{
+			ServiceType.DataServer, ServiceType.DataVault, ServiceType.InstrumentServer, ServiceType.Instrument
+		});
+
+		/// <summary>Types a computer publishes only for itself.</summary>
+		public static readonly ReadOnlyCollection<ServiceType> LocalPublishOnlyServiceTypes = Array.AsReadOnly(new[]
+		{
+			ServiceType.Client, ServiceType.Workstation
+		});
+
+		public ServiceInfo()
+			: this(null, null, null)
+		{
+		}
+
+		public ServiceInfo(string name, string address, XElement serviceData)
+		{
+			m_Name = name;
+			m_Address = address;
+			m_ServiceData = WrapServiceDataNode(serviceData);
+		}
+
+		public string Name { get { return m_Name; } }
+
+		public string Address { get { return m_Address; } }
+
+		public XElement ServiceData
+		{
+			get { return m_ServiceData ?? (m_ServiceData = new XElement(ServiceDataTag)); }
+		}
+
+		[DataMember] public DateTimeOffset? LastUpdated { get; set; }
+		[DataMember] public string Acl { get; set; }
+		[DataMember] public string OrgUnit { get; set; }
+		[DataMember] public bool Registered { get; set; }
+		[DataMember] public string Version { get; set; }
+		[DataMember] public string BindingVersions { get; set; }
+		[DataMember] public Addressing.CertificateVersions CertificateVersions { get; set; }
+
+		/// <summary>The host of the address, or null when the address is no absolute URI.</summary>
+		public string UriHost
+		{
+			get
+			{
+				Uri uri;
+				return Uri.TryCreate(m_Address, UriKind.Absolute, out uri) && !string.IsNullOrEmpty(uri.Host) ? uri.Host : null;
+			}
+		}
+
+		/// <summary>The host of the service: that of its address, else its name.</summary>
+		public string Host
+		{
+			get { return UriHost ?? m_Name; }
+		}
+
+		/// <summary>True when the address names no host other computers can reach.</summary>
+		public bool HasPoorlySpecifiedHost
+		{
+			get
+			{
+				var host = UriHost;
+				IPAddress ip;
+				return string.IsNullOrEmpty(host) || host == "." || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase)
+					|| (IPAddress.TryParse(host, out ip) && IPAddress.IsLoopback(ip));
+			}
+		}
+
+		/// <summary>True when the host is given in full: an IP address or a fully qualified name.</summary>
+		public bool IsHostCanonical
+		{
+			get
+			{
+				var host = UriHost;
+				IPAddress ip;
+				return !HasPoorlySpecifiedHost && (IPAddress.TryParse(host, out ip) || host.Contains("."));
+			}
+		}
+
+		/// <summary>The "ServiceData" child of a server node, created when missing.</summary>
+		public static XElement GetServiceDataNode(XElement ownerNode)
+		{
+			var dataNode = ownerNode.Element(ServiceDataTag);
+			if (dataNode == null)
+			{
+				dataNode = new XElement(ServiceDataTag);
+				ownerNode.Add(dataNode);
+			}
+			return dataNode;
+		}
+
+		/// <summary>The data as a "ServiceData" element: itself when so named, else wrapped in one.</summary>
+		public static XElement WrapServiceDataNode(XElement data)
+		{
+			if (data == null)
+				return new XElement(ServiceDataTag);
+			return data.Name == ServiceDataTag ? data : new XElement(ServiceDataTag, data);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} ({1})", m_Name, m_Address);
+		}
+
+		void ICmSerializable.WriteTo(ICmSerializationTarget target)
+		{
+			target.WriteString("Name", m_Name);
+			target.WriteString("Address", m_Address);
+			target.WriteXmlData("ServiceData", ServiceData.ToString(SaveOptions.DisableFormatting));
+			if (LastUpdated.HasValue)
+				target.WriteDateTimeOffset("LastUpdated", LastUpdated.Value);
+		}
+
+		void ICmSerializable.ReadFrom(ICmSerializationSource source)
+		{
+			source.ReadString("Name", out m_Name);
+			source.ReadString("Address", out m_Address);
+			string data;
+			m_ServiceData = source.ReadXmlData("ServiceData", out data, false) && !string.IsNullOrEmpty(data)
+				? WrapServiceDataNode(XElement.Parse(data)) : new XElement(ServiceDataTag);
+			DateTimeOffset lastUpdated;
+			if (source.ReadDateTimeOffset("LastUpdated", out lastUpdated, false))
+				LastUpdated = lastUpdated;
+		}
+	}
+}

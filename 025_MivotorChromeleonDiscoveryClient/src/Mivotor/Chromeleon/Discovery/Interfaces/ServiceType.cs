@@ -1,0 +1,33 @@
+namespace Mivotor.Chromeleon.Discovery.Interfaces
+{
+	/// <summary>
+	/// The kinds of services published in discovery.
+	/// </summary>
+	public enum ServiceType
+	{
+		Null,
+		All,
+		Error,
+		Discovery,
+		DataServer,
+		DataVault,
+		InstrumentServer,
+		Instrument,
+		Client,
+		UserExperiencePanel,
+		UserExperiencePanelSet,
+		Workstation,
+		Subscriber,
+		ExportedStateManager,
+		LocalSiteSettings,
+		ChromeleonServer,
+		NamingService,
+		Job,
+		HPLCSystemSynchronizationService,
+		Curves,
+		Store,
+		Solver,
+		Log,
+		ReservedForInternalTestPurposesOnly2
+	}
+}

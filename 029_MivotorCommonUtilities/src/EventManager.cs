@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+
+namespace Mivotor.Common.Utilities
+{
+    /// <summary>
+    /// Keeps the handlers of one event; raising calls each of them, and a handler that throws does
+    /// not keep the others from being called.
+    /// </summary>
+    public class EventManager
+    {
+        private readonly object m_Sync = new object();
+        private readonly List<EventHandler> m_Handlers = new List<EventHandler>();
+
+        public void Add(EventHandler handler)
+        {
+            if (handler == null)
+                return;
+            lock (m_Sync)
+                m_Handlers.Add(handler);
+        }
+
+        public void Remove(EventHandler handler)
+        {
+            lock (m_Sync)
+                m_Handlers.Remove(handler);
+        }
+
+        public void RaiseEvent(EventArgs e, object sender)
+        {
+            EventHandler[] handlers;
+            lock (m_Sync)
+                handlers = m_Handlers.ToArray();
+            List<Exception> errors = null;
+            foreach (var handler in handlers)
+            {
+                try
+                {
+                    handler(sender, e);
+                }
+                catch (Exception ex)
+                {
+                    (errors ?? (errors = new List<Exception>())).Add(ex);
+                }
+            }
+            if (errors != null)
+                throw new AggregateException(errors);
+        }
+    }
+
+    /// <summary>
+    /// Keeps the handlers of one event with arguments of type <typeparamref name="T"/>; see
+    /// <see cref="EventManager"/>.
+    /// </summary>
+    public class SafeEvents<T> where T : EventArgs
+    {
+        private readonly object m_Sync = new object();
+        private readonly List<EventHandler<T>> m_Handlers = new List<EventHandler<T>>();
+
+        public void Add(EventHandler<T> handler)
+        {
+            if (handler == null)
+                return;
+            lock (m_Sync)
+                m_Handlers.Add(handler);
+        }
+
+        public void Remove(EventHandler<T> handler)
+        {
+            lock (m_Sync)
+                m_Handlers.Remove(handler);
+        }
+
+        public void Invoke(object sender, T e)
+        {
+            EventHandler<T>[] handlers;
+            lock (m_Sync)
+                handlers = m_Handlers.ToArray();
+            foreach (var handler in handlers)
+                handler(sender, e);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using global::ProtoBuf;
+
+namespace Mivotor.Common.Serialization.ProtoBuf
+{
+	/// <summary>
+	/// Binary (protocol buffers) serialization of [ProtoContract] objects through protobuf-net's default
+	/// type model. A null object is written as no data (null bytes) and no data reads as null; a failure of
+	/// the protobuf engine is thrown as <see cref="ProtoBufSerializationException"/>.
+	/// </summary>
+	public static class ProtoBufImpl
+	{
+		public static void Serialize<T>(Stream destination, T instance)
+		{
+			try
+			{
+				Serializer.Serialize(destination, instance);
+			}
+			catch (Exception e) when (IsEngineFailure(e))
+			{
+				throw new ProtoBufSerializationException("Writing " + Describe(typeof(T), instance) + " failed.", e);
+			}
+		}
+
+		public static T Deserialize<T>(Stream source)
+		{
+			try
+			{
+				return Serializer.Deserialize<T>(source);
+			}
+			catch (Exception e) when (IsEngineFailure(e))
+			{
+				throw new ProtoBufSerializationException("The data is no valid " + typeof(T).Name + "; it is damaged or written in another format.", e);
+			}
+		}
+
+		public static byte[] SerializeToMemory<T>(T instance)
+		{
+			if (instance == null)
+				return null;
+			using (var stream = new MemoryStream())
+			{
+				Serialize(stream, instance);
+				return stream.ToArray();
+			}
+		}
+
+		public static T DeserializeFromMemory<T>(byte[] data)
+		{
+			if (data == null)
+				return default(T);
+			using (var stream = new MemoryStream(data, false))
+				return Deserialize<T>(stream);
+		}
+
+		private static string Describe(Type declaredType, object instance)
+		{
+			return instance == null ? declaredType.Name : instance.GetType().Name;
+		}
+
+		private static bool IsEngineFailure(Exception e)
+		{
+			return e is ProtoException || e is InvalidOperationException || e is NotSupportedException || e is EndOfStreamException
+				|| e is OverflowException || e is InvalidCastException;
+		}
+	}
+
+	/// <summary>
+	/// Thrown by <see cref="ProtoBufImpl"/> when the protobuf engine cannot write or read an object;
+	/// <see cref="OriginalMessage"/> keeps the engine's own message.
+	/// </summary>
+	public class ProtoBufSerializationException : CmSerializationException
+	{
+		public ProtoBufSerializationException(string message, Exception innerException) : base(message, innerException)
+		{
+		}
+
+		public string OriginalMessage
+		{
+			get { return InnerException.Message; }
+		}
+	}
+}
