@@ -17,6 +17,10 @@ namespace Brimerel.AIAS1310.AIAS1310
     public enum StateDevice
     {
         /// <summary>
+        /// Not yet known.
+        /// </summary>
+        Undefined = -1,
+        /// <summary>
         /// Connecting to the harware. 
         /// </summary>
         Connecting = 0,
@@ -111,6 +115,20 @@ namespace Brimerel.AIAS1310.AIAS1310
         /// Request AIAS1310 autosampler to return current firmware state.
         /// </summary>
         GetMemeory = 0,
+        /// <summary>
+        /// Memory queries the simulated device answers (id left-aligned, zeros after it).
+        /// </summary>
+        GetModuleVersion = 1,
+        GetMoveTemperature = 2,
+        GetInjectionTemperature = 3,
+        GetWashingTemperature = 5,
+        GetVaporizingTemperature = 6,
+        GetSerialNumber = 7,
+        GetCurrentCoordinates = 11,
+        GetRecalibratingCounter = 12,
+        GetInjectionCounter = 13,
+        GetLastInjectionTime = 14,
+        GetControlBoardVersion = 15,
         /// <summary>
         /// Command id not currently supported by the AIAS1310 autosampler.
         /// </summary>

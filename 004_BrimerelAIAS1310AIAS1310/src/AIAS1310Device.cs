@@ -3623,7 +3623,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                                 // reply, run the callback.
                                 ECommunicationResult comRes = m_Driver.Comm.SendReceiveCmd(sCommand, out sResponse);
 
-                                if (ECommunicationResult.OK != comRes)
+                                if (ECommunicationResult.Acknowledged != comRes)
                                 {
                                      // A communication error clears the run flag and ends the
                                      // thread. A reconnect must create a new thread.
@@ -3699,7 +3699,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                         string sResponse = string.Empty;
                         ECommunicationResult comRes = m_Driver.Comm.SendReceiveCmd(sCommand, out sResponse);
 
-                        if (ECommunicationResult.OK != comRes)
+                        if (ECommunicationResult.Acknowledged != comRes)
                         {
                             ProcessCommunicationError(comRes);
                             oEventRet.enumEvent = EnumEvent.ErrorCommunication;
@@ -3750,7 +3750,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                         string sResponse = string.Empty;
                         ECommunicationResult comRes = m_Driver.Comm.SendReceiveCmd(sCommand, out sResponse);
 
-                        if (ECommunicationResult.OK != comRes)
+                        if (ECommunicationResult.Acknowledged != comRes)
                         {
                             ProcessCommunicationError(comRes);
                             oEventRet.enumEvent = EnumEvent.ErrorCommunication;

@@ -254,7 +254,7 @@ namespace Brimerel.AIAS1310.AIAS1310
             if (this.ExtractRequestId(out requestId))
             {
                 // Generate Response Command
-                this.GenerateResponseString_IDRight(requestId);
+                this.m_sResponse = this.GenerateResponseString_IDRight(requestId);
             }
 
             return this.m_sResponse;

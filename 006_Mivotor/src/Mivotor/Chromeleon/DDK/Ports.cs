@@ -30,6 +30,22 @@ namespace Mivotor.Chromeleon.DDK
   {
   }
 
+  /// <summary>The user's side of a generic port: a text link to an instrument that another driver lends.</summary>
+  public interface IGenericPort_User : IPort_User
+  {
+    bool IsOpen { get; }
+    /// <summary>Sends a request and waits for the answer; false when none came within the timeout.</summary>
+    bool SendReceive(string request, out string response, int timeoutMs);
+    /// <summary>True while the instrument of the providing driver runs.</summary>
+    bool ProviderIsRunning { get; }
+  }
+
+  /// <summary>A host that lends the generic ports of other drivers to a using driver (null when it has none of that name).</summary>
+  public interface IGenericPortHost
+  {
+    IGenericPort_User GetGenericPort(IPortUsingDriver user, string portName);
+  }
+
   public delegate void PortEventHandler(IPort port);
   public delegate void PortPreflightEventHandler(IPort port, IRunContext runContext, RetentionTime time);
   public delegate void PortDataRateEventHandler(IPort port, double newDataRate);
