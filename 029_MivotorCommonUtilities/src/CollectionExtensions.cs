@@ -143,6 +143,11 @@ namespace Mivotor.Common.Utilities
             }
         }
 
+        public static List<T> SafeToList<T>(this IEnumerable<T> enumerable)
+        {
+            return enumerable.SafeToList(false);
+        }
+
         /// <summary>
         /// Iterate over an enumerable attempting to apply an acton to each member.
         /// If the provided enumerable's size or contents change during enumeration, the method will retry.

@@ -11,13 +11,35 @@ namespace Mivotor.Common.Utilities
     {
         private readonly object m_Sync = new object();
         private readonly List<EventHandler> m_Handlers = new List<EventHandler>();
+        private bool m_Raised;
+        private object m_LastSender;
+        private EventArgs m_LastArgs;
+
+        /// <summary>A handler added after the event was raised is called at once with the last arguments.</summary>
+        public bool RaiseMostRecentEventForNewSubscribers { get; set; }
 
         public void Add(EventHandler handler)
         {
             if (handler == null)
                 return;
+            bool raise;
+            object sender;
+            EventArgs e;
             lock (m_Sync)
+            {
                 m_Handlers.Add(handler);
+                raise = RaiseMostRecentEventForNewSubscribers && m_Raised;
+                sender = m_LastSender;
+                e = m_LastArgs;
+            }
+            if (raise)
+                handler(sender, e);
+        }
+
+        /// <summary>Adds a handler that is called on the raising thread (handlers here always are).</summary>
+        public void AddWithoutContext(EventHandler handler)
+        {
+            Add(handler);
         }
 
         public void Remove(EventHandler handler)
@@ -26,11 +48,22 @@ namespace Mivotor.Common.Utilities
                 m_Handlers.Remove(handler);
         }
 
+        /// <summary>Raises the event from <paramref name="sender"/> with empty arguments.</summary>
+        public void RaiseEvent(object sender)
+        {
+            RaiseEvent(EventArgs.Empty, sender);
+        }
+
         public void RaiseEvent(EventArgs e, object sender)
         {
             EventHandler[] handlers;
             lock (m_Sync)
+            {
                 handlers = m_Handlers.ToArray();
+                m_Raised = true;
+                m_LastSender = sender;
+                m_LastArgs = e;
+            }
             List<Exception> errors = null;
             foreach (var handler in handlers)
             {
@@ -71,6 +104,15 @@ namespace Mivotor.Common.Utilities
                 m_Handlers.Remove(handler);
         }
 
+        public int SubscriberCount
+        {
+            get
+            {
+                lock (m_Sync)
+                    return m_Handlers.Count;
+            }
+        }
+
         public void Invoke(object sender, T e)
         {
             EventHandler<T>[] handlers;
@@ -78,6 +120,11 @@ namespace Mivotor.Common.Utilities
                 handlers = m_Handlers.ToArray();
             foreach (var handler in handlers)
                 handler(sender, e);
+        }
+
+        public void RaiseEvent(T e, object sender)
+        {
+            Invoke(sender, e);
         }
     }
 }

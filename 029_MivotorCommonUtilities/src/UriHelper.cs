@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading;
 
 namespace Mivotor.Common.Utilities
 {
@@ -10,6 +12,9 @@ namespace Mivotor.Common.Utilities
     /// </summary>
     public static class UriHelper
     {
+        private static readonly Dictionary<string, IPAddress[]> s_DnsCache = new Dictionary<string, IPAddress[]>(StringComparer.OrdinalIgnoreCase);
+        private static readonly HashSet<string> s_FixedHostNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>
         /// The host name of this computer.
         /// </summary>
@@ -32,7 +37,7 @@ namespace Mivotor.Common.Utilities
         /// True when the host names this computer: its name (short or fully qualified),
         /// "localhost", "." or one of its addresses.
         /// </summary>
-        public static bool IsHostLocal(string host)
+        public static bool IsHostLocal(this string host)
         {
             if (string.IsNullOrEmpty(host))
                 return false;
@@ -60,6 +65,115 @@ namespace Mivotor.Common.Utilities
                 }
             }
             return false;
+        }
+
+        /// <summary>How this computer's name is given to others.</summary>
+        public static NetworkNamePolicy NamePolicy { get; set; }
+
+        /// <summary>This computer's name as <see cref="NamePolicy"/> asks for it.</summary>
+        public static string NetworkAppropriateLocalHostName
+        {
+            get
+            {
+                switch (NamePolicy)
+                {
+                    case NetworkNamePolicy.UseNetBiosNames:
+                        return Environment.MachineName;
+                    case NetworkNamePolicy.UseFullyQualifiedNames:
+                        var domain = IPGlobalProperties.GetIPGlobalProperties().DomainName;
+                        return string.IsNullOrEmpty(domain) ? LocalHostName : LocalHostName + "." + domain;
+                    default:
+                        return LocalHostName;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when both name the same host: the same name (ignoring case), a short name and its
+        /// fully qualified form, or both this computer. Addresses are reduced to their host first.
+        /// </summary>
+        public static bool IsHostMatch(this string left, string right)
+        {
+            left = GetDnsSafeHostName(left);
+            right = GetDnsSafeHostName(right);
+            if (string.IsNullOrEmpty(left) || string.IsNullOrEmpty(right))
+                return false;
+            if (string.Equals(left, right, StringComparison.OrdinalIgnoreCase))
+                return true;
+            IPAddress address;
+            if (!IPAddress.TryParse(left, out address) && !IPAddress.TryParse(right, out address)
+                && (left.IndexOf('.') < 0 || right.IndexOf('.') < 0)
+                && string.Equals(left.Split('.')[0], right.Split('.')[0], StringComparison.OrdinalIgnoreCase))
+                return true;
+            return IsHostLocal(left) && IsHostLocal(right);
+        }
+
+        /// <summary>True when both addresses have the same scheme, port and path and a matching host.</summary>
+        public static bool IsUriMatch(Uri left, Uri right)
+        {
+            if (left == null || right == null)
+                return left == right;
+            if (!left.IsAbsoluteUri || !right.IsAbsoluteUri)
+                return string.Equals(left.OriginalString, right.OriginalString, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(left.Scheme, right.Scheme, StringComparison.OrdinalIgnoreCase)
+                && left.Port == right.Port
+                && string.Equals(left.AbsolutePath, right.AbsolutePath, StringComparison.OrdinalIgnoreCase)
+                && IsHostMatch(left.Host, right.Host);
+        }
+
+        /// <summary>The address as a URI; a local host is given the name <see cref="NamePolicy"/> asks for.</summary>
+        public static Uri CreateNetworkAppropriateUri(string address)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
+                return new Uri(address, UriKind.RelativeOrAbsolute);
+            if (!IsHostLocal(uri.Host) || uri.HostNameType != UriHostNameType.Dns)
+                return uri;
+            return new UriBuilder(uri) { Host = NetworkAppropriateLocalHostName }.Uri;
+        }
+
+        /// <summary>
+        /// Looks up the addresses of the hosts not looked up yet, so that later connections do not
+        /// look the same host up in parallel; waits for the lookups when <paramref name="wait"/>.
+        /// </summary>
+        public static void CacheDnsHostEntries(IEnumerable<string> hosts, bool wait)
+        {
+            List<string> missing;
+            lock (s_DnsCache)
+                missing = hosts.Where(host => !string.IsNullOrEmpty(host) && !s_DnsCache.ContainsKey(host)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            if (missing.Count == 0)
+                return;
+            WaitCallback lookup = state =>
+            {
+                foreach (var host in missing)
+                {
+                    IPAddress[] addresses;
+                    try
+                    {
+                        addresses = Dns.GetHostAddresses(host);
+                    }
+                    catch (System.Net.Sockets.SocketException)
+                    {
+                        addresses = new IPAddress[0];
+                    }
+                    lock (s_DnsCache)
+                        s_DnsCache[host] = addresses;
+                }
+            };
+            if (wait)
+                lookup(null);
+            else
+                ThreadPool.QueueUserWorkItem(lookup);
+        }
+
+        /// <summary>Registers host names given in full, which need no look-up of their canonical form.</summary>
+        public static void AddFixedHostNames(string[] hostNames)
+        {
+            lock (s_FixedHostNames)
+            {
+                foreach (var hostName in hostNames.Where(name => !string.IsNullOrEmpty(name)))
+                    s_FixedHostNames.Add(hostName);
+            }
         }
     }
 }

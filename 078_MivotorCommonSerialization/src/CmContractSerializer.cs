@@ -174,6 +174,13 @@ namespace Mivotor.Common.Serialization
 			if (IsNullElement(element))
 				return null;
 			var type = ResolveType(element, declaredType, context, unknownTypeAs);
+			// A list stored with the type of its objects (List<Entry>) is read into the declared list of a
+			// type they implement (List<IEntry>).
+			var storedItemTypes = GetGenericArguments(type, typeof(IEnumerable<>));
+			if (declaredType != null && !declaredType.IsAssignableFrom(type) && storedItemTypes != null && GetGenericArguments(declaredType, typeof(IEnumerable<>)) != null)
+				type = declaredType;
+			else
+				storedItemTypes = null;
 			var underlying = Nullable.GetUnderlyingType(type) ?? type;
 			if (IsSimple(underlying))
 				return ParseSimple(element.InnerText, underlying);
@@ -217,7 +224,7 @@ namespace Mivotor.Common.Serialization
 				var itemType = itemTypes != null ? itemTypes[0] : typeof(object);
 				var list = (IList)(existing as IList ?? CreateInstance(type.IsInterface ? typeof(List<>).MakeGenericType(itemType) : type));
 				list.Clear();
-				foreach (var item in ReadItems(element, itemType, context))
+				foreach (var item in ReadItems(element, storedItemTypes != null ? storedItemTypes[0] : itemType, context))
 					list.Add(item);
 				return list;
 			}

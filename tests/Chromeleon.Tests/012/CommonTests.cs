@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Common.Tests
             Assert.Equal(2, read.Count);
             Assert.All(read, entry => Assert.Equal(group.Id, entry.Identity.Id));
             Assert.Equal(new[] { reviewer.Id, admin.Id }, read.Select(entry => entry.Role.Id));
-            Assert.Equal(new[] { AccessControlEntryType.Allow, AccessControlEntryType.Deny }, read.Select(entry => entry.EntryType));
+            Assert.Equal(new List<AccessControlEntryType> { AccessControlEntryType.Allow, AccessControlEntryType.Deny }, read.Select(entry => entry.EntryType).ToList());
             Assert.Empty(AccessControlHelper.StringToAcl(AccessControlHelper.AclToString(null)));
         }
     }

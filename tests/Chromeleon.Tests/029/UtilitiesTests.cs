@@ -314,4 +314,32 @@ namespace Mivotor.Common.Utilities.Tests
             Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, threads.Single());
         }
     }
+
+    public class DiscoveryHelpersTests
+    {
+        [Fact]
+        public void HostsMatchByShortNameWhateverAddressHoldsThem()
+        {
+            Assert.True("net.tcp://lab1:1325/Discovery".IsHostMatch("LAB1.example.org"));
+            Assert.False("lab1.example.org".IsHostMatch("lab1.other.org"));
+            Assert.False("lab1".IsHostMatch("lab2"));
+            Assert.True(UriHelper.IsUriMatch(new Uri("net.tcp://lab1:1325/a"), new Uri("net.tcp://LAB1.example.org:1325/A")));
+            Assert.False(UriHelper.IsUriMatch(new Uri("net.tcp://lab1:1325/a"), new Uri("net.tcp://lab1:1326/a")));
+        }
+
+        [Fact]
+        public void LateSubscriberGetsTheLastEventOnlyWhenAsked()
+        {
+            var events = new EventManager();
+            events.RaiseEvent("first");
+            events.RaiseEvent("last");
+            var seen = new List<object>();
+            events.Add((sender, e) => seen.Add(sender));
+            Assert.Empty(seen);
+
+            events.RaiseMostRecentEventForNewSubscribers = true;
+            events.AddWithoutContext((sender, e) => seen.Add(sender));
+            Assert.Equal(new object[] { "last" }, seen);
+        }
+    }
 }

@@ -8,16 +8,16 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Enums {
+    public class Enums {
 
         private static global::System.Resources.ResourceManager resourceMan;
 
         private static global::System.Globalization.CultureInfo resourceCulture;
 
-        internal Enums() {
+        public Enums() {
         }
 
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Chromeleon.Data.Interfaces.Resources.Enums", typeof(Enums).Assembly);
@@ -27,7 +27,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Abort Queue.
         /// </summary>
-        internal static string AbortQueue {
+        public static string AbortQueue {
             get {
                 return ResourceManager.GetString("AbortQueue", resourceCulture);
             }
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Relative Standard Deviation.
         /// </summary>
-        internal static string AggregationMode_RelativeStandardDeviation {
+        public static string AggregationMode_RelativeStandardDeviation {
             get {
                 return ResourceManager.GetString("AggregationMode_RelativeStandardDeviation", resourceCulture);
             }
@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to All Identified Peaks.
         /// </summary>
-        internal static string AllIdentifiedPeaks {
+        public static string AllIdentifiedPeaks {
             get {
                 return ResourceManager.GetString("AllIdentifiedPeaks", resourceCulture);
             }
@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to All Injections.
         /// </summary>
-        internal static string AllInjections {
+        public static string AllInjections {
             get {
                 return ResourceManager.GetString("AllInjections", resourceCulture);
             }
@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Alternating Bracket.
         /// </summary>
-        internal static string AlternatingBracket {
+        public static string AlternatingBracket {
             get {
                 return ResourceManager.GetString("AlternatingBracket", resourceCulture);
             }
@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Approved For Use.
         /// </summary>
-        internal static string ApprovedForUse {
+        public static string ApprovedForUse {
             get {
                 return ResourceManager.GetString("ApprovedForUse", resourceCulture);
             }
@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Average.
         /// </summary>
-        internal static string Average {
+        public static string Average {
             get {
                 return ResourceManager.GetString("Average", resourceCulture);
             }
@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Between.
         /// </summary>
-        internal static string Between {
+        public static string Between {
             get {
                 return ResourceManager.GetString("Between", resourceCulture);
             }
@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Bracket.
         /// </summary>
-        internal static string Bracket {
+        public static string Bracket {
             get {
                 return ResourceManager.GetString("Bracket", resourceCulture);
             }
@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Custom Condition.
         /// </summary>
-        internal static string ByCustomCondition {
+        public static string ByCustomCondition {
             get {
                 return ResourceManager.GetString("ByCustomCondition", resourceCulture);
             }
@@ -129,7 +129,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Highest Property Value.
         /// </summary>
-        internal static string ByHighestPropertyValue {
+        public static string ByHighestPropertyValue {
             get {
                 return ResourceManager.GetString("ByHighestPropertyValue", resourceCulture);
             }
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Injection Type.
         /// </summary>
-        internal static string ByInjectionType {
+        public static string ByInjectionType {
             get {
                 return ResourceManager.GetString("ByInjectionType", resourceCulture);
             }
@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Lowest Property Value.
         /// </summary>
-        internal static string ByLowestPropertyValue {
+        public static string ByLowestPropertyValue {
             get {
                 return ResourceManager.GetString("ByLowestPropertyValue", resourceCulture);
             }
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Name.
         /// </summary>
-        internal static string ByName {
+        public static string ByName {
             get {
                 return ResourceManager.GetString("ByName", resourceCulture);
             }
@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Number.
         /// </summary>
-        internal static string ByNumber {
+        public static string ByNumber {
             get {
                 return ResourceManager.GetString("ByNumber", resourceCulture);
             }
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to By Property.
         /// </summary>
-        internal static string ByProperty {
+        public static string ByProperty {
             get {
                 return ResourceManager.GetString("ByProperty", resourceCulture);
             }
@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Calibration Condition Disabled.
         /// </summary>
-        internal static string CalibrationConditionDisabled {
+        public static string CalibrationConditionDisabled {
             get {
                 return ResourceManager.GetString("CalibrationConditionDisabled", resourceCulture);
             }
@@ -192,7 +192,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Calibration Condition Enabled.
         /// </summary>
-        internal static string CalibrationConditionEnabled {
+        public static string CalibrationConditionEnabled {
             get {
                 return ResourceManager.GetString("CalibrationConditionEnabled", resourceCulture);
             }
@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Calibration Condition Enabled With Restriction.
         /// </summary>
-        internal static string CalibrationConditionEnabledWithRestriction {
+        public static string CalibrationConditionEnabledWithRestriction {
             get {
                 return ResourceManager.GetString("CalibrationConditionEnabledWithRestriction", resourceCulture);
             }
@@ -210,7 +210,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Classic Detection Algorithm.
         /// </summary>
-        internal static string ClassicDetectionAlgorithm {
+        public static string ClassicDetectionAlgorithm {
             get {
                 return ResourceManager.GetString("ClassicDetectionAlgorithm", resourceCulture);
             }
@@ -219,7 +219,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Contains.
         /// </summary>
-        internal static string Contains {
+        public static string Contains {
             get {
                 return ResourceManager.GetString("Contains", resourceCulture);
             }
@@ -228,7 +228,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Continue To Next Action.
         /// </summary>
-        internal static string ContinueToNextAction {
+        public static string ContinueToNextAction {
             get {
                 return ResourceManager.GetString("ContinueToNextAction", resourceCulture);
             }
@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Continue To Next Injection.
         /// </summary>
-        internal static string ContinueToNextInjection {
+        public static string ContinueToNextInjection {
             get {
                 return ResourceManager.GetString("ContinueToNextInjection", resourceCulture);
             }
@@ -246,7 +246,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Continue To Next Test Case.
         /// </summary>
-        internal static string ContinueToNextTestCase {
+        public static string ContinueToNextTestCase {
             get {
                 return ResourceManager.GetString("ContinueToNextTestCase", resourceCulture);
             }
@@ -255,7 +255,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Correlation.
         /// </summary>
-        internal static string Correlation {
+        public static string Correlation {
             get {
                 return ResourceManager.GetString("Correlation", resourceCulture);
             }
@@ -264,7 +264,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Default Channel.
         /// </summary>
-        internal static string DefaultChannel {
+        public static string DefaultChannel {
             get {
                 return ResourceManager.GetString("DefaultChannel", resourceCulture);
             }
@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Ends With.
         /// </summary>
-        internal static string EndsWith {
+        public static string EndsWith {
             get {
                 return ResourceManager.GetString("EndsWith", resourceCulture);
             }
@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Equal.
         /// </summary>
-        internal static string Equal {
+        public static string Equal {
             get {
                 return ResourceManager.GetString("Equal", resourceCulture);
             }
@@ -291,7 +291,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Failed.
         /// </summary>
-        internal static string Failed {
+        public static string Failed {
             get {
                 return ResourceManager.GetString("Failed", resourceCulture);
             }
@@ -300,7 +300,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to First Derivative.
         /// </summary>
-        internal static string FirstDerivative {
+        public static string FirstDerivative {
             get {
                 return ResourceManager.GetString("FirstDerivative", resourceCulture);
             }
@@ -309,7 +309,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to GC.
         /// </summary>
-        internal static string GC {
+        public static string GC {
             get {
                 return ResourceManager.GetString("GC", resourceCulture);
             }
@@ -318,7 +318,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Genesis Algorithm.
         /// </summary>
-        internal static string GenesisAlgorithm {
+        public static string GenesisAlgorithm {
             get {
                 return ResourceManager.GetString("GenesisAlgorithm", resourceCulture);
             }
@@ -327,7 +327,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Greater.
         /// </summary>
-        internal static string Greater {
+        public static string Greater {
             get {
                 return ResourceManager.GetString("Greater", resourceCulture);
             }
@@ -336,7 +336,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Greater Equal.
         /// </summary>
-        internal static string GreaterEqual {
+        public static string GreaterEqual {
             get {
                 return ResourceManager.GetString("GreaterEqual", resourceCulture);
             }
@@ -345,7 +345,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to HPLC.
         /// </summary>
-        internal static string HPLC {
+        public static string HPLC {
             get {
                 return ResourceManager.GetString("HPLC", resourceCulture);
             }
@@ -354,7 +354,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to IC.
         /// </summary>
-        internal static string IC {
+        public static string IC {
             get {
                 return ResourceManager.GetString("IC", resourceCulture);
             }
@@ -363,7 +363,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to ICIS Algorithm.
         /// </summary>
-        internal static string ICISAlgorithm {
+        public static string ICISAlgorithm {
             get {
                 return ResourceManager.GetString("ICISAlgorithm", resourceCulture);
             }
@@ -372,7 +372,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to In Development.
         /// </summary>
-        internal static string InDevelopment {
+        public static string InDevelopment {
             get {
                 return ResourceManager.GetString("InDevelopment", resourceCulture);
             }
@@ -381,7 +381,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Incos.
         /// </summary>
-        internal static string Incos {
+        public static string Incos {
             get {
                 return ResourceManager.GetString("Incos", resourceCulture);
             }
@@ -390,7 +390,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Blank.
         /// </summary>
-        internal static string InjectionTypeBlank {
+        public static string InjectionTypeBlank {
             get {
                 return ResourceManager.GetString("InjectionTypeBlank", resourceCulture);
             }
@@ -399,7 +399,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Matrix.
         /// </summary>
-        internal static string InjectionTypeMatrix {
+        public static string InjectionTypeMatrix {
             get {
                 return ResourceManager.GetString("InjectionTypeMatrix", resourceCulture);
             }
@@ -408,7 +408,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Spiked.
         /// </summary>
-        internal static string InjectionTypeSpiked {
+        public static string InjectionTypeSpiked {
             get {
                 return ResourceManager.GetString("InjectionTypeSpiked", resourceCulture);
             }
@@ -417,7 +417,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Standard.
         /// </summary>
-        internal static string InjectionTypeStandard {
+        public static string InjectionTypeStandard {
             get {
                 return ResourceManager.GetString("InjectionTypeStandard", resourceCulture);
             }
@@ -426,7 +426,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown.
         /// </summary>
-        internal static string InjectionTypeUnknown {
+        public static string InjectionTypeUnknown {
             get {
                 return ResourceManager.GetString("InjectionTypeUnknown", resourceCulture);
             }
@@ -435,7 +435,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unspiked.
         /// </summary>
-        internal static string InjectionTypeUnspiked {
+        public static string InjectionTypeUnspiked {
             get {
                 return ResourceManager.GetString("InjectionTypeUnspiked", resourceCulture);
             }
@@ -444,7 +444,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Validation Check Standard.
         /// </summary>
-        internal static string InjectionTypeValidationCheckStandard {
+        public static string InjectionTypeValidationCheckStandard {
             get {
                 return ResourceManager.GetString("InjectionTypeValidationCheckStandard", resourceCulture);
             }
@@ -453,7 +453,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Validation QC Sample.
         /// </summary>
-        internal static string InjectionTypeValidationQCSample {
+        public static string InjectionTypeValidationQCSample {
             get {
                 return ResourceManager.GetString("InjectionTypeValidationQCSample", resourceCulture);
             }
@@ -462,7 +462,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Least Square.
         /// </summary>
-        internal static string LeastSquare {
+        public static string LeastSquare {
             get {
                 return ResourceManager.GetString("LeastSquare", resourceCulture);
             }
@@ -471,7 +471,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Less.
         /// </summary>
-        internal static string Less {
+        public static string Less {
             get {
                 return ResourceManager.GetString("Less", resourceCulture);
             }
@@ -480,7 +480,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Less Equal.
         /// </summary>
-        internal static string LessEqual {
+        public static string LessEqual {
             get {
                 return ResourceManager.GetString("LessEqual", resourceCulture);
             }
@@ -489,7 +489,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to AMU.
         /// </summary>
-        internal static string MassToleranceUnit_AMU {
+        public static string MassToleranceUnit_AMU {
             get {
                 return ResourceManager.GetString("MassToleranceUnit_AMU", resourceCulture);
             }
@@ -498,7 +498,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to MMU.
         /// </summary>
-        internal static string MassToleranceUnit_MMU {
+        public static string MassToleranceUnit_MMU {
             get {
                 return ResourceManager.GetString("MassToleranceUnit_MMU", resourceCulture);
             }
@@ -507,7 +507,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to PPM.
         /// </summary>
-        internal static string MassToleranceUnit_PPM {
+        public static string MassToleranceUnit_PPM {
             get {
                 return ResourceManager.GetString("MassToleranceUnit_PPM", resourceCulture);
             }
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown Enum Value.
         /// </summary>
-        internal static string MassToleranceUnit_UnknownEnumValue {
+        public static string MassToleranceUnit_UnknownEnumValue {
             get {
                 return ResourceManager.GetString("MassToleranceUnit_UnknownEnumValue", resourceCulture);
             }
@@ -525,7 +525,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Maximum.
         /// </summary>
-        internal static string Maximum {
+        public static string Maximum {
             get {
                 return ResourceManager.GetString("Maximum", resourceCulture);
             }
@@ -534,7 +534,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Minimum.
         /// </summary>
-        internal static string Minimum {
+        public static string Minimum {
             get {
                 return ResourceManager.GetString("Minimum", resourceCulture);
             }
@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Fixed Subtraction.
         /// </summary>
-        internal static string MsBaselineCorrection_FixedSubtraction {
+        public static string MsBaselineCorrection_FixedSubtraction {
             get {
                 return ResourceManager.GetString("MsBaselineCorrection_FixedSubtraction", resourceCulture);
             }
@@ -552,7 +552,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to No Subtraction.
         /// </summary>
-        internal static string MsBaselineCorrection_NoSubtraction {
+        public static string MsBaselineCorrection_NoSubtraction {
             get {
                 return ResourceManager.GetString("MsBaselineCorrection_NoSubtraction", resourceCulture);
             }
@@ -561,7 +561,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Peak Dependent Subtraction.
         /// </summary>
-        internal static string MsBaselineCorrection_PeakDependentSubtraction {
+        public static string MsBaselineCorrection_PeakDependentSubtraction {
             get {
                 return ResourceManager.GetString("MsBaselineCorrection_PeakDependentSubtraction", resourceCulture);
             }
@@ -570,7 +570,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown Enum Value.
         /// </summary>
-        internal static string MsBaselineCorrection_UnknownEnumValue {
+        public static string MsBaselineCorrection_UnknownEnumValue {
             get {
                 return ResourceManager.GetString("MsBaselineCorrection_UnknownEnumValue", resourceCulture);
             }
@@ -579,7 +579,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Fixed Threshold.
         /// </summary>
-        internal static string MsNoiseReduction_FixedThreshold {
+        public static string MsNoiseReduction_FixedThreshold {
             get {
                 return ResourceManager.GetString("MsNoiseReduction_FixedThreshold", resourceCulture);
             }
@@ -588,7 +588,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to None.
         /// </summary>
-        internal static string MsNoiseReduction_None {
+        public static string MsNoiseReduction_None {
             get {
                 return ResourceManager.GetString("MsNoiseReduction_None", resourceCulture);
             }
@@ -597,7 +597,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Relative Threshold.
         /// </summary>
-        internal static string MsNoiseReduction_RelativeThreshold {
+        public static string MsNoiseReduction_RelativeThreshold {
             get {
                 return ResourceManager.GetString("MsNoiseReduction_RelativeThreshold", resourceCulture);
             }
@@ -606,7 +606,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown Enum Value.
         /// </summary>
-        internal static string MsNoiseReduction_UnknownEnumValue {
+        public static string MsNoiseReduction_UnknownEnumValue {
             get {
                 return ResourceManager.GetString("MsNoiseReduction_UnknownEnumValue", resourceCulture);
             }
@@ -615,7 +615,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Hybrid.
         /// </summary>
-        internal static string MsSearchMode_Hybrid {
+        public static string MsSearchMode_Hybrid {
             get {
                 return ResourceManager.GetString("MsSearchMode_Hybrid", resourceCulture);
             }
@@ -624,7 +624,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Loss.
         /// </summary>
-        internal static string MsSearchMode_Loss {
+        public static string MsSearchMode_Loss {
             get {
                 return ResourceManager.GetString("MsSearchMode_Loss", resourceCulture);
             }
@@ -633,7 +633,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Normal.
         /// </summary>
-        internal static string MsSearchMode_Normal {
+        public static string MsSearchMode_Normal {
             get {
                 return ResourceManager.GetString("MsSearchMode_Normal", resourceCulture);
             }
@@ -642,7 +642,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Penalize.
         /// </summary>
-        internal static string MsSearchMode_Penalize {
+        public static string MsSearchMode_Penalize {
             get {
                 return ResourceManager.GetString("MsSearchMode_Penalize", resourceCulture);
             }
@@ -651,7 +651,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Peptide.
         /// </summary>
-        internal static string MsSearchMode_Peptide {
+        public static string MsSearchMode_Peptide {
             get {
                 return ResourceManager.GetString("MsSearchMode_Peptide", resourceCulture);
             }
@@ -660,7 +660,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Quick.
         /// </summary>
-        internal static string MsSearchMode_Quick {
+        public static string MsSearchMode_Quick {
             get {
                 return ResourceManager.GetString("MsSearchMode_Quick", resourceCulture);
             }
@@ -669,7 +669,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Simple.
         /// </summary>
-        internal static string MsSearchMode_Simple {
+        public static string MsSearchMode_Simple {
             get {
                 return ResourceManager.GetString("MsSearchMode_Simple", resourceCulture);
             }
@@ -678,7 +678,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown Enum Value.
         /// </summary>
-        internal static string MsSearchMode_UnknownEnumValue {
+        public static string MsSearchMode_UnknownEnumValue {
             get {
                 return ResourceManager.GetString("MsSearchMode_UnknownEnumValue", resourceCulture);
             }
@@ -687,7 +687,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Identity.
         /// </summary>
-        internal static string MsSearchType_Identitiy {
+        public static string MsSearchType_Identitiy {
             get {
                 return ResourceManager.GetString("MsSearchType_Identitiy", resourceCulture);
             }
@@ -696,7 +696,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Similarity.
         /// </summary>
-        internal static string MsSearchType_Similarity {
+        public static string MsSearchType_Similarity {
             get {
                 return ResourceManager.GetString("MsSearchType_Similarity", resourceCulture);
             }
@@ -705,7 +705,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown Enum Value.
         /// </summary>
-        internal static string MsSearchType_UnknownEnumValue {
+        public static string MsSearchType_UnknownEnumValue {
             get {
                 return ResourceManager.GetString("MsSearchType_UnknownEnumValue", resourceCulture);
             }
@@ -714,7 +714,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to None.
         /// </summary>
-        internal static string None {
+        public static string None {
             get {
                 return ResourceManager.GetString("None", resourceCulture);
             }
@@ -723,7 +723,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Not Between.
         /// </summary>
-        internal static string NotBetween {
+        public static string NotBetween {
             get {
                 return ResourceManager.GetString("NotBetween", resourceCulture);
             }
@@ -732,7 +732,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Not Contain.
         /// </summary>
-        internal static string NotContain {
+        public static string NotContain {
             get {
                 return ResourceManager.GetString("NotContain", resourceCulture);
             }
@@ -741,7 +741,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Not End With.
         /// </summary>
-        internal static string NotEndWith {
+        public static string NotEndWith {
             get {
                 return ResourceManager.GetString("NotEndWith", resourceCulture);
             }
@@ -750,7 +750,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Not Equal.
         /// </summary>
-        internal static string NotEqual {
+        public static string NotEqual {
             get {
                 return ResourceManager.GetString("NotEqual", resourceCulture);
             }
@@ -759,7 +759,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Not Start With.
         /// </summary>
-        internal static string NotStartWith {
+        public static string NotStartWith {
             get {
                 return ResourceManager.GetString("NotStartWith", resourceCulture);
             }
@@ -768,7 +768,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Passed.
         /// </summary>
-        internal static string Passed {
+        public static string Passed {
             get {
                 return ResourceManager.GetString("Passed", resourceCulture);
             }
@@ -777,7 +777,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Pause Queue.
         /// </summary>
-        internal static string PauseQueue {
+        public static string PauseQueue {
             get {
                 return ResourceManager.GetString("PauseQueue", resourceCulture);
             }
@@ -786,7 +786,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Range.
         /// </summary>
-        internal static string Range {
+        public static string Range {
             get {
                 return ResourceManager.GetString("Range", resourceCulture);
             }
@@ -795,7 +795,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Ready For Use.
         /// </summary>
-        internal static string ReadyForUse {
+        public static string ReadyForUse {
             get {
                 return ResourceManager.GetString("ReadyForUse", resourceCulture);
             }
@@ -804,7 +804,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Relative Range.
         /// </summary>
-        internal static string RelativeRange {
+        public static string RelativeRange {
             get {
                 return ResourceManager.GetString("RelativeRange", resourceCulture);
             }
@@ -813,7 +813,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Repeat Completed Injections.
         /// </summary>
-        internal static string RepeatCompletedInjections {
+        public static string RepeatCompletedInjections {
             get {
                 return ResourceManager.GetString("RepeatCompletedInjections", resourceCulture);
             }
@@ -822,7 +822,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Repeat Current Injection.
         /// </summary>
-        internal static string RepeatCurrentInjection {
+        public static string RepeatCurrentInjection {
             get {
                 return ResourceManager.GetString("RepeatCurrentInjection", resourceCulture);
             }
@@ -831,7 +831,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Repeat From Most Recent Block.
         /// </summary>
-        internal static string RepeatFromMostRecentBlock {
+        public static string RepeatFromMostRecentBlock {
             get {
                 return ResourceManager.GetString("RepeatFromMostRecentBlock", resourceCulture);
             }
@@ -840,7 +840,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Repeat From Most Recent Injection.
         /// </summary>
-        internal static string RepeatFromMostRecentInjection {
+        public static string RepeatFromMostRecentInjection {
             get {
                 return ResourceManager.GetString("RepeatFromMostRecentInjection", resourceCulture);
             }
@@ -849,7 +849,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Repetitive.
         /// </summary>
-        internal static string Repetitive {
+        public static string Repetitive {
             get {
                 return ResourceManager.GetString("Repetitive", resourceCulture);
             }
@@ -858,7 +858,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Retired.
         /// </summary>
-        internal static string Retired {
+        public static string Retired {
             get {
                 return ResourceManager.GetString("Retired", resourceCulture);
             }
@@ -867,7 +867,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Sample Block.
         /// </summary>
-        internal static string SampleBlock {
+        public static string SampleBlock {
             get {
                 return ResourceManager.GetString("SampleBlock", resourceCulture);
             }
@@ -876,7 +876,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Second Derivative.
         /// </summary>
-        internal static string SecondDerivative {
+        public static string SecondDerivative {
             get {
                 return ResourceManager.GetString("SecondDerivative", resourceCulture);
             }
@@ -885,7 +885,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Sequence Footer.
         /// </summary>
-        internal static string SequenceFooter {
+        public static string SequenceFooter {
             get {
                 return ResourceManager.GetString("SequenceFooter", resourceCulture);
             }
@@ -894,7 +894,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Sequence Header.
         /// </summary>
-        internal static string SequenceHeader {
+        public static string SequenceHeader {
             get {
                 return ResourceManager.GetString("SequenceHeader", resourceCulture);
             }
@@ -903,7 +903,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Smart Detection Algorithm.
         /// </summary>
-        internal static string SmartDetectionAlgorithm {
+        public static string SmartDetectionAlgorithm {
             get {
                 return ResourceManager.GetString("SmartDetectionAlgorithm", resourceCulture);
             }
@@ -912,7 +912,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Standard Deviation.
         /// </summary>
-        internal static string StandardDeviation {
+        public static string StandardDeviation {
             get {
                 return ResourceManager.GetString("StandardDeviation", resourceCulture);
             }
@@ -921,7 +921,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Starts With.
         /// </summary>
-        internal static string StartsWith {
+        public static string StartsWith {
             get {
                 return ResourceManager.GetString("StartsWith", resourceCulture);
             }
@@ -930,7 +930,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Submit.
         /// </summary>
-        internal static string Submit {
+        public static string Submit {
             get {
                 return ResourceManager.GetString("Submit", resourceCulture);
             }
@@ -939,7 +939,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Submit Approve.
         /// </summary>
-        internal static string SubmitApprove {
+        public static string SubmitApprove {
             get {
                 return ResourceManager.GetString("SubmitApprove", resourceCulture);
             }
@@ -948,7 +948,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Submit Review.
         /// </summary>
-        internal static string SubmitReview {
+        public static string SubmitReview {
             get {
                 return ResourceManager.GetString("SubmitReview", resourceCulture);
             }
@@ -957,7 +957,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Submit Review Approve.
         /// </summary>
-        internal static string SubmitReviewApprove {
+        public static string SubmitReviewApprove {
             get {
                 return ResourceManager.GetString("SubmitReviewApprove", resourceCulture);
             }
@@ -966,7 +966,7 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Unknown.
         /// </summary>
-        internal static string Unknown {
+        public static string Unknown {
             get {
                 return ResourceManager.GetString("Unknown", resourceCulture);
             }
@@ -975,9 +975,234 @@ namespace Mivotor.Chromeleon.Data.Interfaces.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Weighted Least Square.
         /// </summary>
-        internal static string WeightedLeastSquare {
+        public static string WeightedLeastSquare {
             get {
                 return ResourceManager.GetString("WeightedLeastSquare", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Absolute.
+        /// </summary>
+        public static string Absolute {
+            get {
+                return ResourceManager.GetString("Absolute", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Additional.
+        /// </summary>
+        public static string Additional {
+            get {
+                return ResourceManager.GetString("Additional", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Auto.
+        /// </summary>
+        public static string Auto {
+            get {
+                return ResourceManager.GetString("Auto", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Baseline Main.
+        /// </summary>
+        public static string BaselineMain {
+            get {
+                return ResourceManager.GetString("BaselineMain", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Baseline Main Baseline.
+        /// </summary>
+        public static string BaselineMainBaseline {
+            get {
+                return ResourceManager.GetString("BaselineMainBaseline", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Default.
+        /// </summary>
+        public static string Default {
+            get {
+                return ResourceManager.GetString("Default", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Fixed.
+        /// </summary>
+        public static string Fixed {
+            get {
+                return ResourceManager.GetString("Fixed", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Fixed Subtraction.
+        /// </summary>
+        public static string FixedSubtraction {
+            get {
+                return ResourceManager.GetString("FixedSubtraction", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Group.
+        /// </summary>
+        public static string Group {
+            get {
+                return ResourceManager.GetString("Group", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Inverted.
+        /// </summary>
+        public static string Inverted {
+            get {
+                return ResourceManager.GetString("Inverted", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Main.
+        /// </summary>
+        public static string Main {
+            get {
+                return ResourceManager.GetString("Main", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Main Baseline.
+        /// </summary>
+        public static string MainBaseline {
+            get {
+                return ResourceManager.GetString("MainBaseline", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No Blank Run Subtraction.
+        /// </summary>
+        public static string NoBlankRunSubtraction {
+            get {
+                return ResourceManager.GetString("NoBlankRunSubtraction", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No Subtraction.
+        /// </summary>
+        public static string NoSubtraction {
+            get {
+                return ResourceManager.GetString("NoSubtraction", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Normal.
+        /// </summary>
+        public static string Normal {
+            get {
+                return ResourceManager.GetString("Normal", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Peak Dependant Subtraction.
+        /// </summary>
+        public static string PeakDependantSubtraction {
+            get {
+                return ResourceManager.GetString("PeakDependantSubtraction", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Relative.
+        /// </summary>
+        public static string Relative {
+            get {
+                return ResourceManager.GetString("Relative", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Rider.
+        /// </summary>
+        public static string Rider {
+            get {
+                return ResourceManager.GetString("Rider", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Standard Addition.
+        /// </summary>
+        public static string StandardAddition {
+            get {
+                return ResourceManager.GetString("StandardAddition", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Subtract Fixed Injection.
+        /// </summary>
+        public static string SubtractFixedInjection {
+            get {
+                return ResourceManager.GetString("SubtractFixedInjection", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Subtract Recent Injection.
+        /// </summary>
+        public static string SubtractRecentInjection {
+            get {
+                return ResourceManager.GetString("SubtractRecentInjection", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Total.
+        /// </summary>
+        public static string Total {
+            get {
+                return ResourceManager.GetString("Total", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Unresolved Peaks Extension.
+        /// </summary>
+        public static string UnresolvedPeaksExtension {
+            get {
+                return ResourceManager.GetString("UnresolvedPeaksExtension", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Use First Standard Volume.
+        /// </summary>
+        public static string UseFirstStandardVolume {
+            get {
+                return ResourceManager.GetString("UseFirstStandardVolume", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Use Fixed Volume.
+        /// </summary>
+        public static string UseFixedVolume {
+            get {
+                return ResourceManager.GetString("UseFixedVolume", resourceCulture);
             }
         }
     }

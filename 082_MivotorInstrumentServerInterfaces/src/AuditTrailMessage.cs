@@ -1,4 +1,3 @@
-// Pending for a new part below 019 (namespace Mivotor.InstrumentServerInterfaces).
 namespace Mivotor.InstrumentServerInterfaces
 {
     public class AuditTrailMessage

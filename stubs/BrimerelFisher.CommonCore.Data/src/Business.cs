@@ -1,5 +1,5 @@
 // Stands in for the vendor raw file library BrimerelFisher.CommonCore.Data (not served by any
-// registry); belongs in stubs/. Only the types 019 names.
+// registry). Only the types callers name.
 namespace BrimerelFisher.CommonCore.Data.Business
 {
     public interface IRange<T>

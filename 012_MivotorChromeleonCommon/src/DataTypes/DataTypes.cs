@@ -1,5 +1,4 @@
-// Pending for 012 (namespace Mivotor.Chromeleon.Common.DataTypes): the value type system the data
-// interfaces name. Only the members 019's files call.
+// The value type system the data interfaces name; only the members callers use so far.
 using System;
 
 namespace Mivotor.Chromeleon.Common.DataTypes

@@ -1,5 +1,3 @@
-// PENDING for 029 (Mivotor.Common.Utilities.PropertyChangeManager, also used by 016 021 026 030
-// 034 035 041 052): kept internal here until the lead moves it into 029.
 using System.ComponentModel;
 
 namespace Mivotor.Common.Utilities
@@ -7,7 +5,7 @@ namespace Mivotor.Common.Utilities
     /// <summary>
     /// Keeps the PropertyChanged handlers of an object and raises the event for it.
     /// </summary>
-    internal class PropertyChangeManager
+    public class PropertyChangeManager
     {
         private readonly EventManager m_Events = new EventManager();
         private readonly System.Collections.Generic.Dictionary<PropertyChangedEventHandler, System.EventHandler> m_Handlers =

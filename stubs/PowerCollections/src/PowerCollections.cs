@@ -1,6 +1,6 @@
-// Stands in for Wintellect's PowerCollections library (not served by NuGet here); belongs in
-// stubs/PowerCollections. Only the two read-only base classes 019 derives from: a derived class
-// supplies Count and the lookups, the base makes the collection read-only.
+// Stands in for Wintellect's PowerCollections library (not served by NuGet here). Only the two
+// read-only base classes callers derive from: a derived class supplies Count and the lookups, the
+// base makes the collection read-only.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Pending for a new part below 019 (namespace Mivotor.Chromeleon.RawData; 036 implements these
-// but sits above 019).
+// The raw data interfaces the data interfaces (019) name; 036 implements them.
 using System.Collections.Generic;
 
 namespace Mivotor.Chromeleon.RawData

@@ -1,11 +1,13 @@
-// Pending for 029 (namespace Mivotor.Common.Utilities): the type converter the data enums name in
-// [TypeConverter]; it shows each value by its (resource) description and reads it back.
 using System;
 using System.ComponentModel;
 using System.Globalization;
 
 namespace Mivotor.Common.Utilities
 {
+    /// <summary>
+    /// The type converter enums name in [TypeConverter]: shows each value by its description and
+    /// reads it back.
+    /// </summary>
     public class EnumDescriptionConverter : EnumConverter
     {
         public EnumDescriptionConverter(Type type) : base(type)

@@ -1,9 +1,4 @@
-// PENDING for 029 (Mivotor.Common.Utilities: MethodWrapper, EventHandlerExtensions.FireAsync,
-// EnumDescriptionConverter): kept internal here until the lead moves them into 029.
 using System;
-using System.ComponentModel;
-using System.Globalization;
-using System.Linq;
 using System.Threading;
 
 namespace Mivotor.Common.Utilities
@@ -12,7 +7,7 @@ namespace Mivotor.Common.Utilities
     /// Calls a method and hands any exception it throws to a fail handler, whose result (if any)
     /// is then returned.
     /// </summary>
-    internal static class MethodWrapper
+    public static class MethodWrapper
     {
         public static void Invoke(Action action, Action<Exception> failHandler)
         {
@@ -49,7 +44,7 @@ namespace Mivotor.Common.Utilities
         }
     }
 
-    internal static class EventHandlerExtensions
+    public static class EventHandlerExtensions
     {
         private static readonly log4net.ILog s_Log = log4net.LogManager.GetLogger(typeof(EventHandlerExtensions));
 
@@ -69,49 +64,6 @@ namespace Mivotor.Common.Utilities
                     s_Log.Error("Event handler failed.", ex);
                 }
             });
-        }
-    }
-
-    /// <summary>
-    /// Converts enumeration values to and from the texts of their description attributes.
-    /// </summary>
-    internal class EnumDescriptionConverter : EnumConverter
-    {
-        public EnumDescriptionConverter(Type type)
-            : base(type)
-        {
-        }
-
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType == typeof(string) && value is Enum)
-                return ((Enum)value).GetEnumDescription();
-            return base.ConvertTo(context, culture, value, destinationType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            var text = value as string;
-            if (text != null)
-            {
-                var match = Enum.GetValues(EnumType).Cast<Enum>().FirstOrDefault(item => item.GetEnumDescription() == text);
-                if (match != null)
-                    return match;
-            }
-            return base.ConvertFrom(context, culture, value);
-        }
-    }
-}
-
-namespace Mivotor.Common.Utilities
-{
-    /// <summary>Pending for 029's CollectionExtensions (a class of another name, so 029's stay visible).</summary>
-    internal static class PendingCollectionExtensions
-    {
-        /// <summary>A copy of the sequence, taken without waiting for it to become stable.</summary>
-        public static System.Collections.Generic.List<T> SafeToList<T>(this System.Collections.Generic.IEnumerable<T> enumerable)
-        {
-            return enumerable.SafeToList(false);
         }
     }
 }

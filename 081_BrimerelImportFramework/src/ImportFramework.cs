@@ -1,4 +1,3 @@
-// Pending for a new part below 019 (namespace Brimerel.ImportFramework.BaseImportFramework).
 namespace Brimerel.ImportFramework.BaseImportFramework
 {
     public enum ImportCategory

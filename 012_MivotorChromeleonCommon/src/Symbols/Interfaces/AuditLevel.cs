@@ -1,0 +1,6 @@
+namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
+{
+    public enum AuditLevel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivotor.Chromeleon.Common.UserManagement.AccessControl
+{
+    public interface ISecurableObject
+    {
+    }
+}
