@@ -455,7 +455,7 @@ namespace Brimerel.A2D
                 m_SymVoltageRangeLegacy.AuditLevel = AuditLevel.None;
             }
 
-            if (ChannelConfiguration.AcquisitionMode == SharingModes.Channel)
+            if (ChannelConfiguration.AcquisitionMode == SharingModes.Instrument)
             {
                 if (m_ChannelIndex == 0)
                 {
@@ -589,8 +589,8 @@ namespace Brimerel.A2D
                     {
                         //Change Screen message to "Wait for Injection" and change mode to indicate "wait for injection" 
                         m_Screens.UpdateAcquisitionState(ChannelNumber, State.WaitInject);
-                        m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Acquisition1 : Screen.Acquisition2);
-                        A2DChannel.LedState = LedStates.WaitingForContact;
+                        m_Screens.SetScreen((ChannelNumber == 1) ? Screen.State1 : Screen.State2);
+                        A2DChannel.LedState = LedStates.RapidBlink;
                     }
                 }
 
@@ -625,10 +625,10 @@ namespace Brimerel.A2D
                 {
                     if (m_TransferredPreflightData.PostInjectDelay > 0)
                     {
-                        A2DChannel.LedState = LedStates.PowerOff;
+                        A2DChannel.LedState = LedStates.SlowBlink;
                         m_Screens.UpdateAcquisitionState(ChannelNumber, State.WaitSolvent);
                     }
-                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Acquisition1 : Screen.Acquisition2);
+                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.State1 : Screen.State2);
                 }
             }
         }
@@ -827,27 +827,27 @@ namespace Brimerel.A2D
 
                 switch (A2DChannel.AcquisitionRate)
                 {
-                    case AcquisitionRates.Hz1:
-                    case AcquisitionRates.Hz10:
-                    case AcquisitionRates.Hz2_5:
-                    case AcquisitionRates.Hz25:
-                    case AcquisitionRates.Hz5:
-                    case AcquisitionRates.Hz50:
+                    case AcquisitionRates.OneHz:
+                    case AcquisitionRates.TenHz:
+                    case AcquisitionRates.TwoPointFiveHz:
+                    case AcquisitionRates.TwentyFiveHz:
+                    case AcquisitionRates.FiveHz:
+                    case AcquisitionRates.FiftyHz:
                         // Time steps are given here as a pair of values (1,1 at 100 Hz); for the
                         // slow rates the first value is 100/rate rounded, e.g. 2.5 Hz gives 40 and
                         // 25 Hz gives 4.
                         m_AdcPort.SetTimeStep((int) Math.Round(100.0/newDataRate), 1);
                         break;
-                    case AcquisitionRates.Hz100:
+                    case AcquisitionRates.OneHundredHz:
                         m_AdcPort.SetTimeStep(1, 1);
                         break;
-                    case AcquisitionRates.Hz250:
+                    case AcquisitionRates.TwoHundredAndFiftyHz:
                         m_AdcPort.SetTimeStep(2, 5);
                         break;
-                    case AcquisitionRates.Hz500:
+                    case AcquisitionRates.FiveHundredHz:
                         m_AdcPort.SetTimeStep(1, 5);
                         break;
-                    case AcquisitionRates.Hz1000:
+                    case AcquisitionRates.OneThousandHz:
                         m_AdcPort.SetTimeStep(1, 10);
                         break;
                 }
@@ -1083,7 +1083,7 @@ namespace Brimerel.A2D
                     // The A2D is armed to wait for its external start input instead of starting at
                     // once, and OnDataAvailable holds data back until the channel reports
                     // acquiring.
-                    A2DChannel.AcquisitionMode = AcquisitionModes.ExternalStart;
+                    A2DChannel.AcquisitionMode = AcquisitionModes.StartOnStartInput;
                     A2DChannel.IsAcquiring = true;
                 }
             }
@@ -1094,7 +1094,7 @@ namespace Brimerel.A2D
             if (A2DChannel != null)
             {
                 EnsureRecordingStreamIsOpen();
-                A2DChannel.AcquisitionMode = AcquisitionModes.Continuous;
+                A2DChannel.AcquisitionMode = AcquisitionModes.StartImmediately;
                 A2DChannel.IsAcquiring = true;
                 A2DChannel.LedState = LedStates.On;
 
@@ -1106,15 +1106,15 @@ namespace Brimerel.A2D
                 if (isManual)
                 {
                     m_Screens.UpdateRetentionTime(ChannelNumber, m_SecondsSinceAcqOn/60.0);
-                    m_Screens.UpdateAcquisitionState(ChannelNumber, (m_PortAcqRunning) ? State.ManualPort : State.Manual);
-                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Manual1 : Screen.Manual2);
+                    m_Screens.UpdateAcquisitionState(ChannelNumber, (m_PortAcqRunning) ? State.PortAcquiring : State.Monitoring);
+                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Monitor1 : Screen.Monitor2);
                 }
                 else
                 {
                     m_Screens.UpdateRetentionTime(ChannelNumber, m_SecondsSinceAcqOn/60.0);
                     m_Screens.UpdateAcquisitionState(ChannelNumber, State.Acquiring);
                     //Change Screen message to "Acquisition"
-                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Acquisition1 : Screen.Acquisition2);
+                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.State1 : Screen.State2);
                 }
 
                 m_NextUpdateAcqScreenTime = DateTime.Now.Add(m_AcqScreenUpdatePeriod);
@@ -1142,7 +1142,7 @@ namespace Brimerel.A2D
                         AuditDevice.AuditMessage(AuditLevel.Abort, Brimerel.A2D.Properties.Resources.Error_ZeroPointsAcquired);
                     }
 
-                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.Acquisition1 : Screen.Acquisition2);
+                    m_Screens.SetScreen((ChannelNumber == 1) ? Screen.State1 : Screen.State2);
                 }
             }
         }

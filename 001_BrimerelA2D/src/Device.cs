@@ -3,7 +3,6 @@ using Brimerel.A2D.Properties;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using System.Timers;
-using Brimerel.USBLowLevel;
 
 namespace Brimerel.A2D
 {

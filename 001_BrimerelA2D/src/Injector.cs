@@ -36,7 +36,7 @@ namespace Brimerel.A2D
             // index is number minus one.
             Configuration.ChannelConfiguration channel = configuration.Channels[m_InjectorNumber - 1];
 
-            if (channel.AcquisitionMode == DataAcquisitionModes.Sampler)
+            if (channel.AcquisitionMode == SharingModes.Instrument)
             {
                 if (configuration.Channel1.RequiresInjectCommand)
                 {
@@ -47,7 +47,7 @@ namespace Brimerel.A2D
 
                 // Both channels on the same instrument share injector 1's handler, so injector 2
                 // never builds its own device in that case.
-                if (configuration.Channel2.AcquisitionMode == DataAcquisitionModes.Sampler &&
+                if (configuration.Channel2.AcquisitionMode == SharingModes.Instrument &&
                     configuration.Channel1.InstrumentId == configuration.Channel2.InstrumentId)
                 {
                     if (configuration.Channel1.RequiresInjectCommand || configuration.Channel2.RequiresInjectCommand)
@@ -61,8 +61,8 @@ namespace Brimerel.A2D
                 // Channel 2 needs its own inject device only when channel 1 is not a sampler or
                 // sits on a different instrument; this is the complement of the shared case above.
                 if (configuration.Channel2.RequiresInjectCommand && 
-                    (configuration.Channel1.AcquisitionMode != DataAcquisitionModes.Sampler ||
-                    (configuration.Channel1.AcquisitionMode == DataAcquisitionModes.Sampler && 
+                    (configuration.Channel1.AcquisitionMode != SharingModes.Instrument ||
+                    (configuration.Channel1.AcquisitionMode == SharingModes.Instrument && 
                     configuration.Channel1.InstrumentId != configuration.Channel2.InstrumentId)))
                 {
                     externalComponentInjectDevice = true;

@@ -34,7 +34,7 @@ namespace Brimerel.A2D
 
             // A separate device is created only in driver-sharing mode; port mode is handled in
             // CreatePort, so a given input gets at most one of the two.
-            if (input.InputMode == SharingModes.Driver)
+            if (input.InputMode == SharingModes.Instrument)
             {
                 string instName = string.Format("{0}_Input{1}", owner.Name, m_InputNumber);
                 m_Device = input.InstrumentId == 0 ?

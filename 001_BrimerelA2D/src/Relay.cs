@@ -58,7 +58,7 @@ namespace Brimerel.A2D
 
             Configuration.RelayConfiguration relay = configuration.Relays[m_RelayNumber - 1];
 
-            if (relay.RelayMode == SharingModes.Driver)
+            if (relay.RelayMode == SharingModes.Instrument)
             {
                 string instName = string.Format("{0}_Relay{1}", owner.Name, m_RelayNumber);
                 m_Device = (relay.InstrumentId == 0) ?

@@ -680,26 +680,6 @@ namespace Brimerel.A2D
         {
             this.m_TerminateEvent.Set();
 
-            if (this.m_ForcedStatusChangeEvent != null)
-            {
-                this.m_ForcedStatusChangeEvent.Close();
-            }
-
-            if (this.m_StatusChangedEvent != null)
-            {
-                this.m_StatusChangedEvent.Close();
-            }
-
-            if (this.m_TerminateEvent != null)
-            {
-                this.m_TerminateEvent.Close();
-            }
-
-            if (this.m_DataAvailableEvent != null)
-            {
-                this.m_DataAvailableEvent.Close();
-            }
-
             if (this.m_EventThread != null)
             {
                 this.m_EventThread.Join();
@@ -718,6 +698,26 @@ namespace Brimerel.A2D
             if (this.m_StatusThread != null)
             {
                 this.m_StatusThread.Join();
+            }
+
+            if (this.m_ForcedStatusChangeEvent != null)
+            {
+                this.m_ForcedStatusChangeEvent.Close();
+            }
+
+            if (this.m_StatusChangedEvent != null)
+            {
+                this.m_StatusChangedEvent.Close();
+            }
+
+            if (this.m_TerminateEvent != null)
+            {
+                this.m_TerminateEvent.Close();
+            }
+
+            if (this.m_DataAvailableEvent != null)
+            {
+                this.m_DataAvailableEvent.Close();
             }
         }
 

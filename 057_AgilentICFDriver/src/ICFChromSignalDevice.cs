@@ -3,7 +3,6 @@ using Agilent.InstrumentControl.Interface;
 using Agilent.InstrumentControl.Framework;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.Shared;
 using Agilent.ICF.Driver.Properties;
 
 namespace Agilent.ICF.Driver

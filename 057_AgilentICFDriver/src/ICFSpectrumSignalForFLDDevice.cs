@@ -1,7 +1,6 @@
 using Agilent.ICF.Driver.Properties;
 using Agilent.InstrumentControl.Interface;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.Shared;
 using Mivotor.Chromeleon.Symbols;
 
 namespace Agilent.ICF.Driver

@@ -5,7 +5,6 @@ using System.Xml.XPath;
 using Mivotor.Chromeleon.Symbols;
 using Symbols = Mivotor.Chromeleon.Symbols;
 using Agilent.ICF.Driver.Properties;
-using Mivotor.Utils;
 
 namespace Agilent.ICF.Driver
 {
@@ -69,6 +68,13 @@ namespace Agilent.ICF.Driver
         RunMode RunMode { get; }
         IICInjectionInfo2 InjectionInfo { get; }
         InjectionMode InjectionMode { get; }
+    }
+
+    /// <summary>
+    /// A sample for a run the instrument started by itself.
+    /// </summary>
+    interface IAdHocSample : ISample
+    {
     }
 
     interface IAuditTrailProcessor

@@ -7,7 +7,6 @@ using Agilent.InstrumentControl.Interface;
 using Agilent.InstrumentControl.Framework;
 using Mivotor.Chromeleon.Symbols;
 using Agilent.ICF.Driver.Properties;
-using Mivotor.Chromeleon.Data;
 
 namespace Agilent.ICF.Driver
 {

@@ -2,7 +2,6 @@ using System;
 using Agilent.ICF.Driver.Properties;
 using Agilent.InstrumentControl.Interface;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Shared;
 using Mivotor.Chromeleon.DDK;
 
 namespace Agilent.ICF.Driver

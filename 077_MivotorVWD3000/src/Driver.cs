@@ -10,6 +10,7 @@ namespace Mivotor.VWD3000
     using Mivotor.Chromeleon.DDK;
     using Mivotor.Chromeleon.Symbols;
     using CmHelpers;
+    using Mivotor.Chromeleon.DDKWrapper;
 
     /// <summary>
     /// Driver entry object for the detector. It owns every channel, relay and input object, routes

@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Resources = Mivotor.VWD3000.SensorExpansionBoard.Resources;
 
-using eO = Mivotor.Chromeleon;
 
 namespace Mivotor.VWD3000 {
 	internal class SEBDevice {
@@ -57,6 +56,14 @@ namespace Mivotor.VWD3000 {
 			NotAvailable = 0,
 			Available = 1,
 			Error = 2
+		}
+
+		internal enum LastCondCalibrationType {
+			Unknown = 0,
+			User1Point = 1,
+			User2Point = 2,
+			Factory1Point = 3,
+			Factory2Point = 4
 		}
 
 		//Terminal Commands

@@ -14,6 +14,16 @@ namespace Mivotor.VWD3000
     internal class SEBTemperatureCalculation
     {
         /// <summary>
+        /// Temperature compensation modes (values of the pH temperature compensation property).
+        /// </summary>
+        internal enum Mode
+        {
+            Never = 0,
+            ActualSample = 1,
+            Always = 2
+        }
+
+        /// <summary>
         /// Buffered calibration points (temperatures and the counts measured at them).
         /// </summary>
         private List<double> m_calibration_TemperatureCelsius = new List<double>();

@@ -1,7 +1,6 @@
 using CmHelpers;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using CmUsbTcpCommunication;
 using Mivotor.VWD3000.SensorExpansionBoard;
 
 namespace Mivotor.VWD3000

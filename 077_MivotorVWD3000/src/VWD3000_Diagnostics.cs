@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
-using Mivotor.Chromeleon.Symbols.Diagnostics;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.VWD3000.Properties;
  

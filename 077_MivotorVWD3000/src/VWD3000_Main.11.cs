@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Drivers;
 using System.Globalization;
 using Mivotor.VWD3000.Properties;
 using Mivotor.Chromeleon;

@@ -37,7 +37,7 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_Feature_Capabilities(string response)
 		{
-			int? num = this.ParseInt32(response);
+			int? num = ParseInt32(response);
 			this.m_prop_featureCapabilities.Update(num);
 			try
 			{
@@ -225,10 +225,10 @@ namespace Mivotor.VWD3000
 					IDoubleProperty prop_GMUC_R = this.m_prop_GMUC_R;
 					// The device sends tenths as integers, so 123 becomes 12.3. An unparsable
 					// field becomes null.
-					double? num = (double?)this.ParseInt32(array[0]);
+					double? num = (double?)ParseInt32(array[0]);
 					prop_GMUC_R.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
 					IDoubleProperty prop_GMUC_M2 = this.m_prop_GMUC_M;
-					double? num2 = (double?)this.ParseInt32(array[1]);
+					double? num2 = (double?)ParseInt32(array[1]);
 					prop_GMUC_M2.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
 				}
 				else
@@ -308,21 +308,21 @@ namespace Mivotor.VWD3000
 			{
 				throw new FormatException();
 			}
-			int? num = this.ParseInt32(array[0]);
+			int? num = ParseInt32(array[0]);
 			if (((num != null) ? new int?(num.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && num != null)
 			{
 				this.m_prop_FilterCalibration.Update(2);
 			}
 			else
 			{
-				int? num2 = this.ParseInt32(array[0]);
+				int? num2 = ParseInt32(array[0]);
 				if (((num2 != null) ? new int?(num2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && num2 != null)
 				{
 					this.m_prop_FilterCalibration.Update(1);
 				}
 				else
 				{
-					int? num3 = this.ParseInt32(array[0]);
+					int? num3 = ParseInt32(array[0]);
 					if (((num3 != null) ? new int?(num3.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && num3 != null)
 					{
 						this.m_prop_FilterCalibration.Update(-1);
@@ -349,21 +349,21 @@ namespace Mivotor.VWD3000
 			{
 				throw new FormatException();
 			}
-			int? num = this.ParseInt32(array[0]);
+			int? num = ParseInt32(array[0]);
 			if (((num != null) ? new int?(num.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && num != null)
 			{
 				this.m_prop_WvlCalibStatus.Update(2);
 			}
 			else
 			{
-				int? num2 = this.ParseInt32(array[0]);
+				int? num2 = ParseInt32(array[0]);
 				if (((num2 != null) ? new int?(num2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && num2 != null)
 				{
 					this.m_prop_WvlCalibStatus.Update(1);
 				}
 				else
 				{
-					int? num3 = this.ParseInt32(array[0]);
+					int? num3 = ParseInt32(array[0]);
 					if (((num3 != null) ? new int?(num3.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && num3 != null)
 					{
 						this.m_prop_WvlCalibStatus.Update(-1);
@@ -460,8 +460,8 @@ namespace Mivotor.VWD3000
 			{
 				','
 			});
-			this.m_prop_UVAutoOn.Update(this.ParseInt32(array[0]));
-			this.m_prop_VISAutoOn.Update(this.ParseInt32(array[1]));
+			this.m_prop_UVAutoOn.Update(ParseInt32(array[0]));
+			this.m_prop_VISAutoOn.Update(ParseInt32(array[1]));
 		}
 
 		internal void Parse_LkMode(string response)
@@ -470,8 +470,8 @@ namespace Mivotor.VWD3000
 			{
 				','
 			});
-			this.m_prop_240.Update(this.ParseInt32(array[0]));
-			this.m_prop_241.Update(this.ParseInt32(array[1]));
+			this.m_prop_240.Update(ParseInt32(array[0]));
+			this.m_prop_241.Update(ParseInt32(array[1]));
 		}
 
 		internal void Parse_MfgID(string response)
@@ -622,12 +622,12 @@ namespace Mivotor.VWD3000
 			}
 			this.Parse_143(array[0]);
 			IDoubleProperty prop_RdyChk_LampTempDelta = this.m_prop_RdyChk_LampTempDelta;
-			double? num = (double?)this.ParseInt32(array[1]);
+			double? num = (double?)ParseInt32(array[1]);
 			prop_RdyChk_LampTempDelta.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
 			IDoubleProperty prop_RdyChk_Drift = this.m_prop_RdyChk_Drift;
-			double? num2 = (double?)this.ParseInt32(array[3]);
+			double? num2 = (double?)ParseInt32(array[3]);
 			prop_RdyChk_Drift.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
-			this.m_prop_RdyChk_EquilTime.Update(this.ParseInt32(array[4]));
+			this.m_prop_RdyChk_EquilTime.Update(ParseInt32(array[4]));
 			this.Parse_179(array[5]);
 		}
 
@@ -667,17 +667,17 @@ namespace Mivotor.VWD3000
 				throw new FormatException();
 			}
 			IDoubleProperty prop_SO1TransmissionLimit = this.m_prop_SO1TransmissionLimit;
-			double? num = (double?)this.ParseInt32(array[0]);
+			double? num = (double?)ParseInt32(array[0]);
 			prop_SO1TransmissionLimit.Update((num != null) ? new double?((double)num.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO1AttenuationLimit = this.m_prop_SO1AttenuationLimit;
-			double? num2 = (double?)this.ParseInt32(array[1]);
+			double? num2 = (double?)ParseInt32(array[1]);
 			prop_SO1AttenuationLimit.Update((num2 != null) ? new double?((double)num2.GetValueOrDefault()) : null);
 			this.m_prop_SO1AttenuationLimitString.Update(array[1]);
 			IDoubleProperty prop_SO2TransmissionLimit = this.m_prop_SO2TransmissionLimit;
-			double? num3 = (double?)this.ParseInt32(array[2]);
+			double? num3 = (double?)ParseInt32(array[2]);
 			prop_SO2TransmissionLimit.Update((num3 != null) ? new double?((double)num3.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO2AttenuationLimit = this.m_prop_SO2AttenuationLimit;
-			double? num4 = (double?)this.ParseInt32(array[3]);
+			double? num4 = (double?)ParseInt32(array[3]);
 			prop_SO2AttenuationLimit.Update((num4 != null) ? new double?((double)num4.GetValueOrDefault()) : null);
 			this.m_prop_SO2AttenuationLimitString.Update(array[3]);
 		}
@@ -792,9 +792,9 @@ namespace Mivotor.VWD3000
 				{
 					// Lamp times arrive in quarter units, so 10 becomes 2.5. The same first two
 					// value fields serve both UV and VIS, and the tag chooses the target.
-					int? num = this.ParseInt32(array[1]);
+					int? num = ParseInt32(array[1]);
 					double? num2 = (double?)((num != null) ? new double?(num.GetValueOrDefault() / 4.0) : null);
-					int? num3 = this.ParseInt32(array[2]);
+					int? num3 = ParseInt32(array[2]);
 					double? num4 = (double?)((num3 != null) ? new double?(num3.GetValueOrDefault() / 4.0) : null);
 					if (a == "U")
 					{
@@ -845,8 +845,8 @@ namespace Mivotor.VWD3000
 			}
 			if (a == "O")
 			{
-				this.m_prop_Optics_OHUV.Update(this.ParseTime(array[1]));
-				this.m_prop_Optics_OHVIS.Update(this.ParseTime(array[2]));
+				this.m_prop_Optics_OHUV.Update(ParseTime(array[1]));
+				this.m_prop_Optics_OHVIS.Update(ParseTime(array[2]));
 				return;
 			}
 			if (a == "U")
@@ -854,12 +854,12 @@ namespace Mivotor.VWD3000
 				this.Parse_115(array[1]);
 				this.Parse_116(array[2]);
 				this.Parse_117(array[3]);
-				int? num7 = this.ParseInt32(array[4]);
-				int? num8 = this.ParseInt32(array[7]);
+				int? num7 = ParseInt32(array[4]);
+				int? num8 = ParseInt32(array[7]);
 				double? num9 = (double?)((num8 != null) ? new double?(num8.GetValueOrDefault() / 10.0) : null);
-				int? num10 = this.ParseInt32(array[8]);
+				int? num10 = ParseInt32(array[8]);
 				double? num11 = (double?)((num10 != null) ? new double?(num10.GetValueOrDefault() / 10.0) : null);
-				int? num12 = this.ParseInt32(array[9]);
+				int? num12 = ParseInt32(array[9]);
 				this.m_prop_UV_Operation.Update(num7);
 				this.m_prop_UV_MaxTemp.Update(num9);
 				this.m_prop_UV_Temperature.Update(num11);
@@ -870,12 +870,12 @@ namespace Mivotor.VWD3000
 			{
 				this.Parse_118(array[1]);
 				this.Parse_119(array[2]);
-				int? num = this.ParseInt32(array[4]);
-				int? num2 = this.ParseInt32(array[7]);
+				int? num = ParseInt32(array[4]);
+				int? num2 = ParseInt32(array[7]);
 				double? num3 = (double?)((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
-				int? num4 = this.ParseInt32(array[8]);
+				int? num4 = ParseInt32(array[8]);
 				double? num5 = (double?)((num4 != null) ? new double?(num4.GetValueOrDefault() / 10.0) : null);
-				int? num6 = this.ParseInt32(array[9]);
+				int? num6 = ParseInt32(array[9]);
 				this.m_prop_VIS_Operation.Update(num);
 				this.m_prop_VIS_MaxTemp.Update(num3);
 				this.m_prop_VIS_Temperature.Update(num5);
@@ -898,8 +898,8 @@ namespace Mivotor.VWD3000
 			switch (array[0])
 			{
 			case "f":
-				this.m_propFlowCellUv.Update(this.ParseInt32(array[4]));
-				this.m_propFlowCellVis.Update(this.ParseInt32(array[5]));
+				this.m_propFlowCellUv.Update(ParseInt32(array[4]));
+				this.m_propFlowCellVis.Update(ParseInt32(array[5]));
 				return;
 			case "F":
 				// An "F" reply with only the tag leaves the properties unchanged.
@@ -920,7 +920,7 @@ namespace Mivotor.VWD3000
 				// failed parse.
 				if (array[2].Length > 0)
 				{
-					this.m_prop_Optics_HR.Update(this.ParseInt32(array[2]));
+					this.m_prop_Optics_HR.Update(ParseInt32(array[2]));
 				}
 				this.Parse_155(array[4]);
 				this.Parse_158(array[5]);
@@ -929,19 +929,19 @@ namespace Mivotor.VWD3000
 				this.m_prop_UV_SN.Update(array[1]);
 				this.m_prop_UV_PN.Update(array[2]);
 				this.m_prop_UV_Manufacturer.Update(array[3]);
-				this.m_prop_UV_PrepTime.Update(this.ParseTimeT(array[4]));
+				this.m_prop_UV_PrepTime.Update(ParseTimeT(array[4]));
 				this.Parse_154(array[5]);
-				this.m_prop_LastUVLampChangeDate.Update(this.ParseTimeT(array[6]));
-				this.m_prop_PreviousUVLampOperationTime.Update(this.ParseTimeRoundDown(array[7]));
+				this.m_prop_LastUVLampChangeDate.Update(ParseTimeT(array[6]));
+				this.m_prop_PreviousUVLampOperationTime.Update(ParseTimeRoundDown(array[7]));
 				return;
 			case "V":
 				this.m_prop_VIS_SN.Update(array[1]);
 				this.m_prop_VIS_PN.Update(array[2]);
 				this.m_prop_VIS_Manufacturer.Update(array[3]);
-				this.m_prop_VIS_PrepTime.Update(this.ParseTimeT(array[4]));
+				this.m_prop_VIS_PrepTime.Update(ParseTimeT(array[4]));
 				this.Parse_157(array[5]);
-				this.m_prop_LastVISLampChangeDate.Update(this.ParseTimeT(array[6]));
-				this.m_prop_PreviousVISLampOperationTime.Update(this.ParseTimeRoundDown(array[7]));
+				this.m_prop_LastVISLampChangeDate.Update(ParseTimeT(array[6]));
+				this.m_prop_PreviousVISLampOperationTime.Update(ParseTimeRoundDown(array[7]));
 				return;
 			case "p":
 			case "C":
@@ -973,10 +973,10 @@ namespace Mivotor.VWD3000
 			{
 				','
 			});
-			this.m_prop_QualificationGracePeriod.Update(this.ParseInt32(array[0]));
-			this.m_prop_QualificationWarningPeriod.Update(this.ParseInt32(array[1]));
-			this.m_prop_QualificationInterval.Update(this.ParseInt32(array[2]));
-			this.m_prop_LastQualificationDate.Update(this.ParseDate(array[3]));
+			this.m_prop_QualificationGracePeriod.Update(ParseInt32(array[0]));
+			this.m_prop_QualificationWarningPeriod.Update(ParseInt32(array[1]));
+			this.m_prop_QualificationInterval.Update(ParseInt32(array[2]));
+			this.m_prop_LastQualificationDate.Update(ParseDate(array[3]));
 			string @operator = array[4].Trim(new char[]
 			{
 				'"'
@@ -1041,9 +1041,9 @@ namespace Mivotor.VWD3000
 			{
 				','
 			});
-			this.m_prop_ServiceWarningPeriod.Update(this.ParseInt32(array[0]));
-			this.m_prop_ServiceInterval.Update(this.ParseInt32(array[1]));
-			this.m_prop_LastServiceDate.Update(this.ParseDate(array[2]));
+			this.m_prop_ServiceWarningPeriod.Update(ParseInt32(array[0]));
+			this.m_prop_ServiceInterval.Update(ParseInt32(array[1]));
+			this.m_prop_LastServiceDate.Update(ParseDate(array[2]));
 		}
 
 		internal void Parse_WUP(string response)
@@ -1116,9 +1116,9 @@ namespace Mivotor.VWD3000
 			// Comm is null, num stays 0 and the "older than bundled" warning can never fire.
 			foreach (string fileName in array)
 			{
-				if (base.Driver.Comm != null)
+				if (this.Driver.Comm != null)
 				{
-					string text = base.Driver.Comm.FirmwareVersionHexFile(fileName);
+					string text = this.Driver.Comm.FirmwareVersionHexFile(fileName);
 					int num2 = VWD3000_Main.VersionStrToInt(text);
 					if (num2 > num)
 					{
@@ -1147,7 +1147,7 @@ namespace Mivotor.VWD3000
 			}
 			string text2;
 			// Version checks are skipped when running against the emulator.
-			if (!base.Driver.Cfg.NeedsEmulator)
+			if (!this.Driver.Cfg.NeedsEmulator)
 			{
 				// 3000000 is the packed form of "3.00", the version named in the abort message.
 				// Below it the audit aborts instead of warning.
@@ -1176,7 +1176,7 @@ namespace Mivotor.VWD3000
 
 		internal void Parse_9(string newValue)
 		{
-			this.m_prop_9.Update(this.ParseInt32(newValue));
+			this.m_prop_9.Update(ParseInt32(newValue));
 		}
 	}
 }

@@ -1,26 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-using Mivotor.Chromeleon.Hashing;
-using Mivotor.UsbCore;
-using Mivotor.CmDdk.Common;
-using Mivotor.CmDdk.Intf;
-using Mivotor.CmDdk.Cfg;
-using Mivotor.CmDdk.Cfg.Ddk;
-using Mivotor.CmDdk.Cfg.Imp;
-using Mivotor.CmDdk.Cfg.Usb;
-using Mivotor.CmDdk.Cfg.Tcp;
-using Mivotor.CmDdk.Cfg.Serial;  
-using Mivotor.CmDdk.Mgr;
-using Mivotor.CmDdk.Sim;
-using Mivotor.CmDdk.Vars;
-using Mivotor.Chromeleon.Interfaces;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Symbols.LCDevice;
-using Mivotor.Chromeleon.Protocols;
-using Mivotor.UsbLink;
-using Mivotor.UsbLink.Common;
-using Mivotor.CmUsbTcp;
 
 namespace Mivotor.VWD3000
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO.Ports;
 using System.Net.Sockets;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.USBTcpComm;
 using Mivotor.VWD3000.Properties;
 
 namespace Mivotor.VWD3000

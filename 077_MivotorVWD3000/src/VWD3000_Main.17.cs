@@ -3,7 +3,6 @@ using System.Globalization;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.VWD3000.Properties;
 using System.IO.Ports;
-using Mivotor.Chromeleon.Symbols.Drivers.CmUsbTcpComm;
 
 namespace Mivotor.VWD3000
 {

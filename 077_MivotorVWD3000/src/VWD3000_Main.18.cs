@@ -4,12 +4,7 @@ using System.Diagnostics;
 using System.Threading;   // Thread.Sleep
 
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Symbols.ColumnInjector;
-using Mivotor.Chromeleon.Symbols.Common;
 using Mivotor.Chromeleon.Symbols.Extensions;
-using Mivotor.Chromeleon.Symbols.PeakLab;
-using Mivotor.Chromeleon.Symbols.Processing;
-using Mivotor.Chromeleon.Symbols.Script;
 
 using Mivotor.VWD3000.Properties;
 

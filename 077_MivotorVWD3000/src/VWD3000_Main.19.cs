@@ -4,7 +4,6 @@ using System.Resources;
 using System.Threading;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.VWD3000.Properties;
-using Mivotor.CmDDK;
 
 namespace Mivotor.VWD3000
 {

@@ -2,11 +2,9 @@ using System;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.Symbols.Extensions;
-using Mivotor.Chromeleon.StructuredStorages;
 using CmHelpers;
 using Mivotor.VWD3000.Properties;
 using System.Xml.XPath;
-using Mivotor.VWD3000.Protocol;
 
 namespace Mivotor.VWD3000 {
 	partial class VWD3000_Main {

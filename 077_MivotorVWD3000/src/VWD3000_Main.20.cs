@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.VWD3000.DriverSymbols;
 using Mivotor.VWD3000.Properties;
 
 // PLEASE DO NOT DELETE method declarations even when they are not used.

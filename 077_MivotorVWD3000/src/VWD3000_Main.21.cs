@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using comm = Mivotor.Chromeleon.USBTCPCommunication;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Symbols.SymbolsBack;
 using Mivotor.VWD3000.Properties;
 
 

@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 
 using CmHelpers;
-using CmUsbTcpComm;
 
 namespace Mivotor.VWD3000
 {

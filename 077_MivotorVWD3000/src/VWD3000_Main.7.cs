@@ -1,12 +1,4 @@
-using Mivotor.Chromeleon.DdkHelpers;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.UsbDeviceHelpers;
-using Mivotor.DeviceFirmware.ClassContr;
-using Mivotor.DeviceFirmware.ClassTest;
-using Mivotor.DeviceFirmware.ClassCalibrStorage;
-using Mivotor.DeviceFirmware.Data;
-using Mivotor.Utils.Data;
-using Mivotor.TraceServices;
 
 namespace Mivotor.VWD3000
 {

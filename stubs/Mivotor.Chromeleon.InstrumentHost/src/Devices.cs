@@ -282,30 +282,30 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public void UpdateData(int firstIndex, int[] data)
     {
-      Received(data);
+      Received(Array.ConvertAll(data, v => (long)v));
     }
 
     public void UpdateData(DataPoint point)
     {
-      Received(new[] { point.Data });
+      Received(new long[] { point.Data });
     }
 
     public void UpdateDataEx(DataPointInt64 point)
     {
-      Received(new[] { checked((int)point.Data) });
+      Received(new[] { point.Data });
     }
 
     public void UpdateDataEx(DataPointInt64[] points)
     {
-      Received(Array.ConvertAll(points, p => checked((int)p.Data)));
+      Received(Array.ConvertAll(points, p => p.Data));
     }
 
     public void UpdateDataEx(DataPointEx[] points)
     {
-      Received(Array.ConvertAll(points, p => (int)Math.Round(p.Data)));
+      Received(Array.ConvertAll(points, p => (long)Math.Round(p.Data)));
     }
 
-    private void Received(int[] data)
+    private void Received(long[] data)
     {
       m_Points += data.Length;
       m_Host.DataReceived(this, data, SignalFactorProperty.Value ?? 1.0);

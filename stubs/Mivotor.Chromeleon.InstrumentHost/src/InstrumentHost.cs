@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
     private readonly Dictionary<string, HostDevice> m_Devices = new Dictionary<string, HostDevice>(StringComparer.OrdinalIgnoreCase);
     private readonly Dictionary<string, HostPort> m_Ports = new Dictionary<string, HostPort>(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> m_AuditTrail = new List<string>();
-    private readonly Dictionary<string, List<int>> m_Data = new Dictionary<string, List<int>>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, List<long>> m_Data = new Dictionary<string, List<long>>(StringComparer.OrdinalIgnoreCase);
     private IDriver m_Driver;
     private bool m_Connected;
 
@@ -47,12 +47,12 @@ namespace Mivotor.Chromeleon.InstrumentHost
     }
 
     /// <summary>The raw data points a channel delivered since its last AcquisitionOn (points given as doubles are rounded).</summary>
-    public IList<int> Data(string channel)
+    public IList<long> Data(string channel)
     {
       lock (m_Lock)
       {
-        List<int> data;
-        return m_Data.TryGetValue(channel, out data) ? data.ToList() : new List<int>();
+        List<long> data;
+        return m_Data.TryGetValue(channel, out data) ? data.ToList() : new List<long>();
       }
     }
 
@@ -206,7 +206,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       if (channel != null && (command == channel.AcquisitionOnCommand || command == channel.AcquisitionOffCommand))
       {
         if (command == channel.AcquisitionOnCommand && runContext.IsExecution)
-          lock (m_Lock) m_Data[channel.Name] = new List<int>();
+          lock (m_Lock) m_Data[channel.Name] = new List<long>();
         channel.RunAcquisitionCommand(command, values, runContext, time);
       }
       else
@@ -321,13 +321,13 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Log(string.Format("{0} = {1}", property.Path, property.Text));
     }
 
-    internal void DataReceived(HostChannel channel, int[] data, double signalFactor)
+    internal void DataReceived(HostChannel channel, long[] data, double signalFactor)
     {
-      List<int> all;
+      List<long> all;
       lock (m_Lock)
       {
         if (!m_Data.TryGetValue(channel.Name, out all))
-          m_Data[channel.Name] = all = new List<int>();
+          m_Data[channel.Name] = all = new List<long>();
         all.AddRange(data);
       }
       if (data.Length > 0)

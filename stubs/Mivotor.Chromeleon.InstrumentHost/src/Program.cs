@@ -17,7 +17,16 @@ namespace Mivotor.Chromeleon.InstrumentHost
       "  --get Device.Property            print a value\n" +
       "  --wait seconds                   let the driver work\n" +
       "  --program file                   run a program: preflight, then its steps ([minutes] set/run/broadcast ...)\n" +
-      "  --script file                    run the steps of a file, one a line (set/run/broadcast/send/get/wait ...)";
+      "  --script file                    run the steps of a file, one a line (set/run/broadcast/send/get/wait ...)\n" +
+      "driver \"pump\": the host's simulated pump (device Pump, channel Pump_Pressure; --config: ModelNo=..;ModelVariant=..)\n" +
+      "  --smartx plugin.dll[@Device]     load a smart start-up plug-in for a device (Pump when not given)\n" +
+      "  --speed factor                   run procedures (and the pump's purge) this much faster than real time\n" +
+      "  --setting \"procedure:node=value\" set a node: on/off, a number, or a gradient \"min:flow;...\"\n" +
+      "  --settings procedure             print the settings tree (startup, shutdown, standby)\n" +
+      "  --steps procedure                print the steps the procedure makes\n" +
+      "  --procedure procedure            make the steps and run them on the devices\n" +
+      "or: --method-editor plugin.dll symbols.txt Device [--method file] [--edit Path=value] [--select on|off]\n" +
+      "    [--save file] [--show seconds] [--picture file.png]: open a V2 method editor plug-in's pages on a method";
 
     public static int Main(string[] args)
     {
@@ -26,6 +35,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
         Console.Error.WriteLine(Usage);
         return 2;
       }
+      if (args[0] == "--method-editor")
+        return MethodEditorProgram.Main(args, Usage);
       string configuration = null;
       var steps = new List<string>();
       for (int i = 1; i < args.Length; i++)
@@ -47,7 +58,13 @@ namespace Mivotor.Chromeleon.InstrumentHost
           case "--send":
           case "--get":
           case "--program":
-          case "--wait": steps.Add(option.Substring(2) + " " + value); break;
+          case "--wait":
+          case "--smartx":
+          case "--speed":
+          case "--setting":
+          case "--settings":
+          case "--steps":
+          case "--procedure": steps.Add(option.Substring(2) + " " + value); break;
           default:
             Console.Error.WriteLine("unknown option " + option + "\n" + Usage);
             return 2;
@@ -57,9 +74,12 @@ namespace Mivotor.Chromeleon.InstrumentHost
       var host = new InstrumentHost(Console.Out);
       try
       {
-        host.Start(InstrumentHost.LoadDriver(args[0]), configuration);
+        host.Start(args[0] == "pump" ? new SimulatedPump() : InstrumentHost.LoadDriver(args[0]), configuration);
         foreach (string step in steps)
-          host.Execute(step);
+        {
+          if (!host.ExecuteV2(step))
+            host.Execute(step);
+        }
         return 0;
       }
       catch (Exception e)

@@ -28,4 +28,19 @@ namespace Mivotor.Chromeleon.Symbols
     /// <summary>Names the tubes by row letter and column number, from the first column on.</summary>
     void AddNames(int firstColumn);
   }
+
+  /// <summary>The order in which a tube collection is numbered.</summary>
+  public enum EnumerationScheme
+  {
+    kEnumLeftToRightTopToBottom,
+  }
+
+  public static class TubeCollectionExtensions
+  {
+    /// <summary>Numbers the tubes in the given order (left to right, top to bottom is the collection's own order).</summary>
+    public static void AddEnumeration(this ITubeCollection tubes, EnumerationScheme scheme, int start, int step)
+    {
+      tubes.AddEnumeration(start, step);
+    }
+  }
 }

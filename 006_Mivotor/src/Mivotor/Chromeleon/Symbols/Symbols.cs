@@ -281,6 +281,12 @@ namespace Mivotor.Chromeleon.Symbols
     string Value { get; }
   }
 
+  /// <summary>Who may change a standard property; drivers cast it to the property's AuditLevel.</summary>
+  public enum StandardPropertyUserLevel
+  {
+    UserWrite = AuditLevel.ApplicationUserModifiable,
+  }
+
   /// <summary>Properties the host gives a fixed name and meaning.</summary>
   public enum StandardPropertyID
   {
