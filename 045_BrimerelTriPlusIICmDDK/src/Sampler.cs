@@ -306,11 +306,11 @@ namespace Brimerel.TriPlusII.CmDDK
                         // other mode keeps the 0.1 to 10000 µL default.
                         maxSyringeVolume = methodData.FirstInjectorData.SyringeVolume;
                     }
-                    else if (methodData.WorkingMode == eWorkingMode.HighSpeedInjection)
+                    else if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace)
                     {
                         minSyringeVolume = 100;
                         // HSSyringeVolume is multiplied by 1000 here, e.g. 2.5 becomes 2500 µL,
-                        // and HighSpeedInjection needs at least 100 µL.
+                        // and GC_HeadSpace needs at least 100 µL.
                         maxSyringeVolume = methodData.FirstInjectorData.HSSyringeVolume * 1000;
                     }
 
@@ -377,12 +377,12 @@ namespace Brimerel.TriPlusII.CmDDK
                     if (dataBlob != null)
                     {
                         TriPlusIIMethodData methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBlob);
-                        if (methodData.WorkingMode == eWorkingMode.HighSpeedInjection ||
-                            methodData.WorkingMode == eWorkingMode.MicroLiter ||
-                            methodData.WorkingMode == eWorkingMode.CapillaryFlow || 
+                        if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace ||
+                            methodData.WorkingMode == eWorkingMode.SPME ||
+                            methodData.WorkingMode == eWorkingMode.SPMEArrow || 
                             methodData.WorkingMode == eWorkingMode.ITEX)
                         {
-                            // High Speed Injection /Micro Liter /Capillary Flow / ITEX
+                            // Headspace / SPME / SPME Arrow / ITEX
                             if (m_VirtualInstrumentManager.IsInstrumentAlive())
                             {
                                 string currentVialType = "";
@@ -590,7 +590,7 @@ namespace Brimerel.TriPlusII.CmDDK
             {
                 TriPlusIIMethodData methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBlob);
 
-                if(methodData.WorkingMode == eWorkingMode.LC || methodData.WorkingMode == eWorkingMode.HighSpeedInjection)
+                if(methodData.WorkingMode == eWorkingMode.LC || methodData.WorkingMode == eWorkingMode.GC_HeadSpace)
                 {
                     double syringeVolume = 10000.0;
                     if (methodData.WorkingMode == eWorkingMode.LC)
@@ -600,7 +600,7 @@ namespace Brimerel.TriPlusII.CmDDK
                             syringeVolume = methodData.FirstInjectorData.SyringeVolume;
                         }
                     }
-                    else if (methodData.WorkingMode == eWorkingMode.HighSpeedInjection)
+                    else if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace)
                     {
                         if(methodData.FirstInjectorData != null)
                         {
@@ -608,7 +608,7 @@ namespace Brimerel.TriPlusII.CmDDK
                         }
                     }
                     // The syringe resolves volume in steps of one thousandth of its size, e.g. a
-                    // 100 µL syringe gives 0.1 µL steps; in HighSpeedInjection mode
+                    // 100 µL syringe gives 0.1 µL steps; in GC_HeadSpace mode
                     // HSSyringeVolume is multiplied by 1000 before this.
                     double minLiquidUnit = 0.001 * syringeVolume;
                     // Check if the volume is an integer multiple of the minimum liquid unit
@@ -1146,9 +1146,9 @@ namespace Brimerel.TriPlusII.CmDDK
                 TriPlusIIMethodData methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBlob);
                 if (methodData != null)
                 {
-                    if (methodData.WorkingMode == eWorkingMode.HighSpeedInjection ||
-                        methodData.WorkingMode == eWorkingMode.MicroLiter ||
-                        methodData.WorkingMode == eWorkingMode.CapillaryFlow || methodData.WorkingMode == eWorkingMode.ITEX)
+                    if (methodData.WorkingMode == eWorkingMode.GC_HeadSpace ||
+                        methodData.WorkingMode == eWorkingMode.SPME ||
+                        methodData.WorkingMode == eWorkingMode.SPMEArrow || methodData.WorkingMode == eWorkingMode.ITEX)
                     {
                         // In these four modes an incubation time below 0.5 only gives a warning;
                         // the run is not stopped.
@@ -1523,16 +1523,16 @@ namespace Brimerel.TriPlusII.CmDDK
                             if (m_IsWaitForInjectResponse)
                             {
                                 int currentIndex = m_CurrentSequence.RunningSample.Number;
-                                // do not show this error message for HS/Micoliter cases.
+                                // do not show this error message for HS/SPME cases.
                                 TriPlusIIMethodData methodData = null;
                                 // The list is indexed by the sample Number, while SaveSequence
                                 // appends one entry per sample from zero; the two only line up
                                 // when sample numbers start at zero and run without gaps.
                                 methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(m_SequenceInfo.InstrumentMethodData[currentIndex]);
                                 if (methodData != null &&
-                                    (methodData.WorkingMode == eWorkingMode.HighSpeedInjection ||
-                                    methodData.WorkingMode == eWorkingMode.MicroLiter ||
-                                    methodData.WorkingMode == eWorkingMode.CapillaryFlow || 
+                                    (methodData.WorkingMode == eWorkingMode.GC_HeadSpace ||
+                                    methodData.WorkingMode == eWorkingMode.SPME ||
+                                    methodData.WorkingMode == eWorkingMode.SPMEArrow || 
                                     methodData.WorkingMode == eWorkingMode.ITEX))
                                 {
                                     m_Device.AuditMessage(AuditLevel.Error, Properties.Resources.Err_NoInjectionSignalOverlappedSamplePrep);

@@ -69,7 +69,7 @@ namespace Brimerel.TriPlusII.CmDDK
                 m_TriPlusIIConfigurationData.IsExtractInjectionVolumeFromMethod = true;
                 // These are the defaults written into the "DataInfo" parameter. The Configuration
                 // setter reads "DataInfo" back when a stored configuration is applied.
-                m_TriPlusIIConfigurationData.TriPlusType = 1;
+                m_TriPlusIIConfigurationData.TriPlusType = (eTriPlusType)1;
 
                 if (m_ConfigurationValue != null)
                 {
@@ -265,7 +265,7 @@ namespace Brimerel.TriPlusII.CmDDK
                 LogUtility.LogMessage(String.Concat("InstID:", m_AppEnvironment.InstID, " TriPlusIIDriver::OnSendReceive - Cmd_Type = " + cmd.Type));
                 switch (cmd.Type)
                 {
-                    case (int)Commands.IsTriPlusAvailable:
+                    case (int)Cmd_Type.CheckAvailability:
                         {
                             // If CheckAvailability throws before its result is assigned, the
                             // caller receives "true". CheckAvailability itself returns false when
@@ -277,7 +277,7 @@ namespace Brimerel.TriPlusII.CmDDK
                         }
                         break;
 
-                    case (int)Commands.GetInstrumentSettings:
+                    case (int)Cmd_Type.GetInstrumentSettings:
                         {
                             TriPlusIIConfigurationData dataInfo = (TriPlusIIConfigurationData)ValueObjectBase.Deserialize(typeof(TriPlusIIConfigurationData), cmd.Data);
                             // GetInstrumentSettings
@@ -286,7 +286,7 @@ namespace Brimerel.TriPlusII.CmDDK
                         }
                         break;
 
-                    case (int)Commands.ConnectToInstrument:
+                    case (int)Cmd_Type.Connect:
                         {
                             outputString = "false";
                             TriPlusIIConfigurationData dataInfo = (TriPlusIIConfigurationData)ValueObjectBase.Deserialize(typeof(TriPlusIIConfigurationData), cmd.Data);
@@ -300,7 +300,7 @@ namespace Brimerel.TriPlusII.CmDDK
                         }
                         break;
 
-                    case (int)Commands.Cleanup:
+                    case (int)Cmd_Type.Shutdown:
                         // Cleanup only acts when no device has been created, which happens when
                         // the driver is used for configuration without Init. It does not tear down
                         // services that belong to a running device.
@@ -314,18 +314,18 @@ namespace Brimerel.TriPlusII.CmDDK
                         }
                         break;
 
-                    case (int)Commands.GetModuleConfiguration:
+                    case (int)Cmd_Type.GetModuleConfiguration:
                         // This requires that InitServices has already run, for example through an
                         // earlier availability or connect command. Otherwise m_VirInst is null and
                         // the error is only logged.
                         outputString = m_VirInst.GetModuleConfiguration2();
                         break;
 
-                    case (int)Commands.SetModuleConfiguration:
+                    case (int)Cmd_Type.SetModuleConfiguration:
                         m_VirInst.SetModuleConfiguration2(cmd.Data);
                         break;
 
-                    case (int)Commands.GetMachineName:
+                    case (int)Cmd_Type.ServerName:
                         outputString = System.Environment.MachineName;
                         break;
 
@@ -355,7 +355,7 @@ namespace Brimerel.TriPlusII.CmDDK
                 cmd = (SendReceiveCmdValue)ValueObjectBase.Deserialize(typeof(SendReceiveCmdValue), inputString);
                 switch (cmd.Type)
                 {
-                    case (int)Commands.EventLog:
+                    case (int)Cmd_Type.LogCommand:
                         // Nothing is audited unless a command text is present.
                         if (!string.IsNullOrEmpty(cmd.Command))
                         {
@@ -476,8 +476,8 @@ namespace Brimerel.TriPlusII.CmDDK
         private bool ConnectToInstrument(TriPlusIIConfigurationData configData)
         {
             string instrumentModel = "";
-            // Any mode other than SingleChannel is treated as "GC2".
-            if (configData.InstrumentMode == eInstrumentMode.SingleChannel)
+            // Any mode other than Main is treated as "GC2".
+            if (configData.InstrumentMode == eInstrumentMode.Main)
             {
                 instrumentModel = "GC1";
             }

@@ -119,8 +119,8 @@ namespace Brimerel.TriPlusII.ServiceServer
                     host = ServiceUtility.CreateServiceHost(m_virInstService, baseAddress, typeof(Brimerel.TriPlusII.Services.ITriPlusIIVirtualInstrument), "ITriPlusIIVirtualInstrument", m_isUseNetService, true);
                     m_hosts.Add(host);
 
-                    // TCP default mode creates host without security
-                    if (!m_isUseNetService)
+                    // TCP default mode creates host without security (Mono cannot share one port between two hosts)
+                    if (!m_isUseNetService && Type.GetType("Mono.Runtime") == null)
                     {
                         baseAddress = "net.tcp://" + svrHost + ":" + portNumber + "/" + "Brimerel.Services.TriPlusII.SecurityNone";
                         LogUtility.LogMessage("InstID:" + m_appEnvironmentData.InstID + " ServiceHostManager::StartServices() - baseAddress = " + baseAddress);

@@ -17,6 +17,9 @@ namespace Ctc.Palplus.Integration.Driver
 
         ParameterCollection GetParameters();
 
+        /// <summary>The module's parameters (e.g. a tray's "TrayType", "Count", "SlotIndex").</summary>
+        ParameterCollection Parameters { get; }
+
         /// <summary>True when the module is of kind T (or a kind derived from it).</summary>
         bool IsType<T>();
 

@@ -22,6 +22,12 @@ namespace Ctc.Palplus.Integration.Driver
             return m_values.ContainsKey(name);
         }
 
+        /// <summary>The value of the parameter, or null when there is none.</summary>
+        public object this[string name]
+        {
+            get { return GetValue(name); }
+        }
+
         public object GetValue(string name)
         {
             object value;

@@ -1,5 +1,6 @@
 // Stand-in for the PAL integration driver library: a simulated autosampler on this machine. It
-// answers only at a loopback address, holds a small fixed module set (one liquid syringe, one
+// answers only at a loopback address (127.0.0.1 and localhost: a TriPlus robot; any other 127.x.y.z:
+// a PAL Plus robot), holds a small fixed module set (one liquid syringe, one
 // injector, one wash station with waste, one agitator, one 54-vial tray), keeps loaded methods by
 // name, and runs queued jobs on a background thread, reporting each as injected and completed.
 using System;
@@ -75,6 +76,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             SystemName = systemName;
             m_remote = new SimulatedRemoteService();
             m_configuration = new SimulatedConfigurationService();
+            m_configuration.Remote = m_remote;
             m_scheduler = new SimulatedSchedulerService(m_remote);
             m_configuration.Scheduler = m_scheduler;
             Last = this;
@@ -115,6 +117,9 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
 
         public bool AutoReconnect { get; set; }
 
+        /// <summary>The address connected to last.</summary>
+        public string Address { get; private set; }
+
         /// <summary>The simulated autosampler answers only on this machine.</summary>
         public bool CheckAvailability(string address, ClientRole role)
         {
@@ -128,6 +133,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             {
                 throw new InvalidOperationException("No autosampler answers at " + address + ".");
             }
+            Address = address;
             IsConnected = true;
         }
 
@@ -151,12 +157,17 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             Add(new SimulatedModule("GC Inj1", typeof(Injector)));
             SimulatedModule wash = Add(new SimulatedModule("Wash1", typeof(StandardWashStation)));
             Add(new SimulatedModule("Waste", typeof(WasteDescription), wash));
-            Add(new SimulatedModule("Agitator1", typeof(IAgitator)));
+            SimulatedModule agitator = Add(new SimulatedModule("Agitator1", typeof(IAgitator)));
+            agitator.Parameters.SetValue("Pos1Config", "20mL");
             m_trayHolder = Add(new SimulatedModule("Tray Holder1", typeof(IStack)));
             SimulatedModule tray = Add(new SimulatedModule("Tray1", typeof(ITray), m_trayHolder));
             tray.Parameters.SetValue("Description", "VT54");
             tray.Parameters.SetValue("Count", 54);
             tray.Parameters.SetValue("TrayType", "VT54");
+            tray.Parameters.SetValue("Name", "Tray1");
+            tray.Parameters.SetValue("SlotIndex", 1);
+            tray.Parameters.SetValue("SlotName", "Slot1");
+            tray.Parameters.SetValue("TrayVialTypeName", "20mL");
         }
 
         private SimulatedModule Add(SimulatedModule module)
@@ -164,6 +175,9 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             m_modules.Add(module);
             return module;
         }
+
+        /// <summary>The connection, whose address tells the robot type.</summary>
+        public SimulatedRemoteService Remote { get; set; }
 
         /// <summary>The scheduler whose methods the method editor packets belong to.</summary>
         public SimulatedSchedulerService Scheduler { get; set; }
@@ -180,7 +194,8 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
                 AutosamplerSoftwareVersion = new Version(1, 0),
                 AutosamplerProductVersion = new Version(1, 0),
                 DriverVersion = typeof(SimulatedConfigurationService).Assembly.GetName().Version,
-                RobotType = PALRobotType.Triplus,
+                RobotType = Remote == null || Remote.Address == "localhost" || Remote.Address == IPAddress.Loopback.ToString()
+                    ? PALRobotType.Triplus : PALRobotType.PalPlus,
                 AutosamplerTypeInformation = "Simulated autosampler",
             };
         }

@@ -81,6 +81,8 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
         {
             var access = StartInMemory();
             var location = new DiscoveryLocation(FactoryType.WcfBased, "127.0.0.1", false, true, TimeSpan.FromSeconds(45), "Lab");
+            // Let the file watcher finish reloading what earlier tests saved.
+            System.Threading.Thread.Sleep(1500);
 
             access.Source = location;
             var read = access.Source;
