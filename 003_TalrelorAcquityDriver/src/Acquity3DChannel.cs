@@ -379,7 +379,7 @@ namespace Talrelor.Acquity.Driver
 						// Compute spline of every WL
 						m_SmoothingSpline.cubSplineSmooth(byteToFloatBuf,
                                                           (int)m_3DChannel.MinimumWavelengthProperty.Value.Value*ConvertNmToPointZeroOneNmUnit,
-                                                          (int)(GetResolutionValue.Value * 100), m_NumberOfSpectra,
+                                                          (int)(m_3DChannel.BunchWidthProperty.Value.Value * 100), m_NumberOfSpectra,
                                                           smoothedData);
 						for (int k = 0; k <= m_NumberOfSpectra; k++)
 						{
@@ -464,7 +464,7 @@ namespace Talrelor.Acquity.Driver
 				m_NumberOfDataPointsPerSpectrum = headerData.NumberOfZSamples+1;
 				// Compute the Number of wavelength starting from min WL want to compute
 				m_NumberOfSpectra = (int)Math.Ceiling((m_3DChannel.MaximumWavelengthProperty.Value.Value -
-                                                       m_3DChannel.MinimumWavelengthProperty.Value.Value) / GetResolutionValue.Value);
+                                                       m_3DChannel.MinimumWavelengthProperty.Value.Value) / m_3DChannel.BunchWidthProperty.Value.Value);
 				//number of bytes to one frame, e.g 128 byte = 32Wl->190-250nm
 				m_MinBufferLength = m_NumberOfDataPointsPerSpectrum * Defines.SNumberOfBytesPerFloat;
 				// Can be negative if min/max is not set correctly
@@ -489,7 +489,7 @@ namespace Talrelor.Acquity.Driver
 					string.Format("MaxWl: {0}, MinWl: {1}, Resolution: {2}",
 					m_3DChannel.MaximumWavelengthProperty.Value.Value,
 					m_3DChannel.MinimumWavelengthProperty.Value.Value,
-                    GetResolutionValue.Value));
+                    m_3DChannel.BunchWidthProperty.Value.Value));
 				m_3DChannel.AuditMessage(AuditLevel.AuditTrail,
 					string.Format(CultureInfo.CurrentCulture, Resources.ERR_3DDetectorSetupInfos, ex.Message));
 				return;
@@ -531,9 +531,9 @@ namespace Talrelor.Acquity.Driver
 					// Unit names are compared case sensitively.
 					if (timeUnit.Exists(delegate(string elem) { return string.Compare(elem, headerXUnit, StringComparison.InvariantCulture) == 0; }))
 					{
-						Unit timeUnitFromType = PhysicalUnits.FindForNonLocalizedName(mapping.CmUnit);
+						Unit timeUnitFromType = Mivotor.Common.PhysicalUnits.UnitUtils.FindForNonLocalizedName(mapping.CmUnit);
 						// The factor is how many minutes one header time unit is.
-						m_TimeConversionFactor = PhysicalUnits.Convert(timeUnitFromType, Unit.Minutes, 1d);
+						m_TimeConversionFactor = Mivotor.Common.PhysicalUnits.UnitUtils.Convert(timeUnitFromType, Unit.Minutes, 1d);
 						break;
 					}
 				}

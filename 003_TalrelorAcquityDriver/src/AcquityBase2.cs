@@ -1,10 +1,7 @@
 using System;
 using System.Xml;
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.Objects;
-using Mivotor.Chromeleon.Shared;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.PhysicalUnits;
 using Talrelor.Acquity.Common;
 
 namespace Talrelor.Acquity.Driver

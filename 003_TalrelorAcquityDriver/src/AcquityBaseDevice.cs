@@ -23,7 +23,7 @@ namespace Talrelor.Acquity.Driver
 
         private readonly AcquityDriver m_Driver;
 
-        private Dictionary<IAcquityChannel, ChannelConfig> m_ChannelsChanCfgDictionary;
+        private Dictionary<IAcquityChannel, ChannelConfig> m_ChannelsChanCfgDictionary = new Dictionary<IAcquityChannel, ChannelConfig>();
 
         private readonly DeviceConfig m_Configuration;
 
@@ -221,6 +221,19 @@ namespace Talrelor.Acquity.Driver
                 m_BooleanProperties = CreateBooleanProperties(standProps, 
                                         m_Configuration.BooleanProperties, m_CmDdk, m_Device);
             }
+        }
+
+        /// <summary>
+        /// Creates the properties of a configuration list (string, numeric or boolean) on the device.
+        /// </summary>
+        internal static Dictionary<TConfig, TProperty> CreateDefaultProperties<TConfig, TProperty>(IList<TConfig> properties, IDDK ddk, IDevice dev)
+            where TConfig : AcquityProperty where TProperty : class, IProperty
+        {
+            var standProps = GetNamesOfStandardProperties();
+            object created = typeof(TConfig) == typeof(StringProperty) ? CreateStringProperties(standProps, (IList<StringProperty>)properties, ddk, dev)
+                : typeof(TConfig) == typeof(NumericProperty) ? CreateNumericProperties(standProps, (IList<NumericProperty>)properties, ddk, dev)
+                : (object)CreateBooleanProperties(standProps, (IList<BooleanProperty>)properties, ddk, dev);
+            return created as Dictionary<TConfig, TProperty>;
         }
 
         private static Dictionary<StringProperty, IStringProperty> CreateStringProperties(

@@ -235,7 +235,7 @@ namespace Talrelor.Acquity.Driver
                             "ACQ-TUV#123TUV456",
                             "ACQ-FLR#123FLR456"
                         };
-                        cr = new CmdResponse(Result.Success, instrNames);
+                        cr = new CmdResponse(Result.Success, (object)instrNames);
 
                         break;
                     }

@@ -325,7 +325,7 @@ namespace Talrelor.Acquity.Driver
                             // The first parameter is passed on as given; whether an empty result
                             // array counts as failure is left to the caller.
                             string[] list = m_AcquityInstrumentSystemClient.GetInstruments(parameters[0]);
-                            cr = new CmdResponse(Result.Success, list);
+                            cr = new CmdResponse(Result.Success, (object)list);
                             break;
                         }
                     case Cmd.GetData:

@@ -6,7 +6,6 @@ using System.Xml;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Talrelor.Acquity.Common;
-using Talrelor.Acquity.Driver.Internal;
 using Talrelor.Acquity.Driver.Properties;
 
 namespace Talrelor.Acquity.Driver

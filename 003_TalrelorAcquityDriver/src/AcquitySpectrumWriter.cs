@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using CmHelpers;
-using Mivotor.Chromeleon.DDKUtilities;
 using Mivotor.Chromeleon.Symbols;
 using Mivotor.Common;
 using Talrelor.Acquity.Common;
@@ -346,9 +345,9 @@ namespace Talrelor.Acquity.Driver
                     if (talrelorUnits.Exists(elem =>
                         String.Compare(elem, m_SpectrumHeaderData.XUnit, StringComparison.InvariantCulture) == 0))
                     {
-                        PhysicalUnits.Unit fromUnit = PhysicalUnits.FindForNonLocalizedName(mapping.CmUnit);
+                        Mivotor.Common.PhysicalUnits.Unit fromUnit = Mivotor.Common.PhysicalUnits.UnitUtils.FindForNonLocalizedName(mapping.CmUnit);
                         m_TimeConversionFactor =
-                            PhysicalUnits.Convert(fromUnit, PhysicalUnits.Unit.Minute, 1);
+                            Mivotor.Common.PhysicalUnits.UnitUtils.Convert(fromUnit, Mivotor.Common.PhysicalUnits.Unit.Minute, 1);
                         break;
                     }
                 }

@@ -831,7 +831,7 @@ namespace Talrelor.Acquity.Driver
                         if (m_InjectHasBeenDoneOnBroadCastInject == false 
                             || (m_Driver.IsDemoModeActive() && m_Injector == null))
                         {
-                            m_Driver.ExecuteBlockingCall(new AcquityRequest(Cmd.StartMethod, new[] { m_CurrentlyExecutedMethod, m_RunInjectInformation }, new AcquityCallBack(OnStartRunCallback), true));
+                            m_Driver.ExecuteBlockingCall(new AcquityRequest(Cmd.Run, new[] { m_CurrentlyExecutedMethod, m_RunInjectInformation }, new AcquityCallBack(OnStartRunCallback), true));
                         }
                         m_WhSyncWithWorker.ExitCriticalSection();
                     }
@@ -882,7 +882,7 @@ namespace Talrelor.Acquity.Driver
                             // demo mode without a sampler the start is left to PreUploadStart.
                             if (m_Injector != null || m_Driver.IsDemoModeActive() == false)
                             {
-                                m_Driver.ExecuteBlockingCall(new AcquityRequest(Cmd.StartMethod,
+                                m_Driver.ExecuteBlockingCall(new AcquityRequest(Cmd.Run,
                                                                                 new[]
                                                                                     {
                                                                                         m_CurrentlyExecutedMethod,
@@ -1793,7 +1793,7 @@ namespace Talrelor.Acquity.Driver
             // Range 1..1000000 in hundredths of a second, so the longest wait is 10000 s (about 2
             // h 47 min). The default is that maximum.
             ITypeInt timeoutForSampleEnd = m_Ddk.CreateInt(1, 1000000);
-            timeoutForSampleEnd.Unit = PhysicalUnits.GetNonLocalizedName(PhysicalUnits.Unit.Hundredth_Second);
+            timeoutForSampleEnd.Unit = Mivotor.Common.PhysicalUnits.UnitUtils.GetNonLocalizedName(Mivotor.Common.PhysicalUnits.Unit.Hundredth_Second);
             m_WaitForSampleEndProperty = m_SystemDevice.CreateProperty("WaitForSampleEnd", Resources.HID_WaitForSampleEnd, timeoutForSampleEnd);
             m_WaitForSampleEndProperty.AuditLevel = AuditLevel.Service;
             m_WaitForSampleEndProperty.Writeable = true;

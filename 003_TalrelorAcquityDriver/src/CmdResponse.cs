@@ -60,6 +60,8 @@ namespace Talrelor.Acquity.Driver
 		{
 		    m_ErrMessage = errMsg;
 			m_Result = result;
+			// As in CmdResponse(string): a successful response keeps the text as its single value.
+			m_Values = result == Talrelor.Acquity.Driver.Result.Success ? new object[] { errMsg } : null;
 		}
 
 	    /// <summary>
@@ -69,7 +71,7 @@ namespace Talrelor.Acquity.Driver
 	    /// </summary>
 	    /// <param name="reslut"><see cref="Result"/> with success</param>
 	    /// <param name="values">type object to return</param>
-	    public CmdResponse(Result reslut, object[] values) : this (reslut, string.Empty)
+	    public CmdResponse(Result reslut, params object[] values) : this (reslut, string.Empty)
 	    {
 	        m_Values = values;
 	    }

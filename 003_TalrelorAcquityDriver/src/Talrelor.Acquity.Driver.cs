@@ -26,7 +26,6 @@ namespace Talrelor.Acquity.Driver
 
     using Mivotor.Chromeleon.DDK;
     using Mivotor.Chromeleon.Symbols;
-    using Mivotor.PhysicalUnits;
     using System.Security.AccessControl;
 
     #endregion

@@ -49,7 +49,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 
   public interface ITimeStep
   {
-    SeparationMethodStage Stage { get; }
     IList<ISymbolStep> SymbolSteps { get; }
   }
 
@@ -103,8 +102,5 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
   public interface IFormattedMethodData
   {
     IFormattedMethodDataId Id { get; }
-    string Name { get; }
-    string Title { get; }
-    string Text { get; }
   }
 }

@@ -37,7 +37,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
   /// <summary>A device of the method: its pages in the wizard and in the editor views.</summary>
   public interface IDeviceModel
   {
-    ISymbol Symbol { get; }
     IEditorComponent Component { get; }
     IWizardPageCollection WizardPages { get; }
     IEditorDeviceViewCollection EditorDeviceViews { get; }
@@ -122,12 +121,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 
   public class DeviceSelectionChangeArgs : EventArgs
   {
-    public DeviceSelectionChangeArgs(bool selected)
-    {
-      Selected = selected;
-    }
-
-    public bool Selected { get; private set; }
   }
 
   /// <summary>Page validation: a handler that finds a fault calls Fail; the page is then not left.</summary>

@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
     internal void CreateSteps(ISmartXProgram program, string stage, MethodTime offset)
     {
       foreach (ISmartXPropertyNode node in m_Nodes.Where(n => n.CanCreateSteps && n.Value.HasValue))
-        program.AddStep(stage, offset, node.Symbol, SimplePropertyTask.Format(node.Value.Value));
+        program.AddStep(stage, offset, node.Symbol, StartupComponentBase.Format(node.Value.Value));
     }
   }
 

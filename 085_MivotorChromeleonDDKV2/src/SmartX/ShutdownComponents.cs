@@ -70,13 +70,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
         string stage = SmartShutdownStage.RampDown.ToString();
         if (m_Gradient != null && m_Gradient.CanCreateSteps && m_Gradient.Points.Count > 0)
         {
-          program.AddStep(SmartShutdownStage.Final.ToString(), TimeOffset, m_Flow, SimplePropertyTask.Format(final.Value.Value));
+          program.AddStep(SmartShutdownStage.Final.ToString(), TimeOffset, m_Flow, StartupComponentBase.Format(final.Value.Value));
           return;
         }
         double start = m_Flow.OnlineValue ?? m_Flow.Value ?? final.Value.Value;
         for (int i = 0; i <= RampSteps; i++)
           program.AddStep(stage, MethodTime.FromMinutes((double)i / RampSteps),
-            m_Flow, SimplePropertyTask.Format(Math.Round(start + (final.Value.Value - start) * i / RampSteps, 6)));
+            m_Flow, StartupComponentBase.Format(Math.Round(start + (final.Value.Value - start) * i / RampSteps, 6)));
       }
     }
   }
@@ -116,7 +116,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
       if (!m_Gradient.CanCreateSteps || flow == null)
         return;
       foreach (GradientPoint point in m_Gradient.Points)
-        program.AddStep(SmartShutdownStage.RampDown.ToString(), point.Time, flow, SimplePropertyTask.Format(point.Flow));
+        program.AddStep(SmartShutdownStage.RampDown.ToString(), point.Time, flow, StartupComponentBase.Format(point.Flow));
     }
   }
 }

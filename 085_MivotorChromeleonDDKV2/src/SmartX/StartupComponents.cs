@@ -123,12 +123,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
     public override void CreateSteps(ISmartXProgram program)
     {
       if (m_Node.CanCreateSteps && m_Node.Value.HasValue)
-        program.AddStep(m_Stage, TimeOffset, m_Node.Symbol, Format(m_Node.Value.Value));
-    }
-
-    internal static string Format(double value)
-    {
-      return StartupComponentBase.Format(value);
+        program.AddStep(m_Stage, TimeOffset, m_Node.Symbol, StartupComponentBase.Format(m_Node.Value.Value));
     }
   }
 
@@ -151,7 +146,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
     public override void CreateSteps(ISmartXProgram program)
     {
       if (m_Enabler())
-        program.AddStep(m_Stage, TimeOffset, m_Property, SimplePropertyTask.Format(m_Value));
+        program.AddStep(m_Stage, TimeOffset, m_Property, StartupComponentBase.Format(m_Value));
     }
   }
 
@@ -201,7 +196,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
     }
   }
 
-  /// <summary>Keeps a stage running for a delay before the next stage starts.</summary>
+  /// <summary>Keeps a stage running for a delay before the next stage (nextStage) starts.</summary>
   public class StageDelayTask : SmartXTask
   {
     private readonly Func<bool> m_Enabler;
@@ -212,11 +207,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
     {
       m_Enabler = enabler;
       m_Stage = stage;
-      NextStage = nextStage;
       m_Delay = delay;
     }
-
-    public SmartStartupStage NextStage { get; private set; }
 
     public override void CreateSteps(ISmartXProgram program)
     {
@@ -262,13 +254,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
       foreach (ISmartXPropertyNode limit in new[] { m_LowerLimit, m_UpperLimit })
       {
         if (limit != null && limit.CanCreateSteps && limit.Value.HasValue)
-          program.AddStep(stage, TimeOffset, limit.Symbol, SimplePropertyTask.Format(limit.Value.Value));
+          program.AddStep(stage, TimeOffset, limit.Symbol, StartupComponentBase.Format(limit.Value.Value));
       }
       for (int i = 0; i <= RampSteps; i++)
       {
         double flow = StartFlow + (finalFlow.Value.Value - StartFlow) * i / RampSteps;
         var offset = MethodTime.FromMinutes(TimeOffset.Minutes + MinimumDuration.Minutes * i / RampSteps);
-        program.AddStep(stage, offset, m_Flow, SimplePropertyTask.Format(Math.Round(flow, 6)));
+        program.AddStep(stage, offset, m_Flow, StartupComponentBase.Format(Math.Round(flow, 6)));
       }
     }
   }
@@ -342,7 +334,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
       if (!flow.CanCreateSteps || !flow.Value.HasValue)
         return;
       string stage = SmartStartupStage.Idle.ToString();
-      program.AddStep(stage, TimeOffset, flow.Symbol, SimplePropertyTask.Format(flow.Value.Value));
+      program.AddStep(stage, TimeOffset, flow.Symbol, StartupComponentBase.Format(flow.Value.Value));
       var solvents = m_State.Solvents.Select(solvent => solvent.DefaultSetProperty).Where(p => p != null).ToList();
       for (int i = 0; i < solvents.Count; i++)
       {

@@ -10,7 +10,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     /// <summary>The full name, e.g. "Pump.Pressure.UpperLimit".</summary>
     string Path { get; }
 
-    SymbolType Type { get; }
     AuditLevel AuditLevel { get; }
     IEnumerable<ISymbol> Children { get; }
 
@@ -67,7 +66,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
   {
     double? Minimum { get; }
     double? Maximum { get; }
-    int Digits { get; }
     string Unit { get; }
 
     /// <summary>Value names (e.g. "Off"=0, "On"=1) by value.</summary>

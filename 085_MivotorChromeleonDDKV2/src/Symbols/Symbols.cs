@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
@@ -57,11 +56,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     public static MethodTime FromSeconds(double seconds)
     {
       return new MethodTime(seconds / 60.0);
-    }
-
-    public override string ToString()
-    {
-      return Minutes.ToString("0.000", CultureInfo.InvariantCulture);
     }
   }
 

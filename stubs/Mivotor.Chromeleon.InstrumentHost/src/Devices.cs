@@ -475,6 +475,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
       PositionProperty = device.CreateProperty("Position", "vial position", positionType);
       VolumeProperty = device.CreateProperty("Volume", "injection volume", volumeType);
       InjectCommand = device.CreateCommand("Inject", "injects");
+      InjectCommand.AddParameter("Position", "vial position", positionType);
+      InjectCommand.AddParameter("Volume", "injection volume", volumeType);
     }
 
     public IIntProperty PositionProperty { get; private set; }

@@ -12,7 +12,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
 {
   public static class MethodEditorProgram
   {
-    /// <summary>args: --method-editor plugin.dll symbols.txt Device [--method file] [--edit Path=value]... [--select on|off] [--save file] [--show seconds] [--picture file.png]</summary>
+    /// <summary>args: --method-editor plugin.dll symbols.txt Device [--method file] [--edit Path=value]... [--select on|off] [--save file] [--show seconds]</summary>
     public static int Main(string[] args, string usage)
     {
       if (args.Length < 4)
@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
         Console.Error.WriteLine(usage);
         return 2;
       }
-      string methodFile = null, saveFile = null, picture = null;
+      string methodFile = null, saveFile = null;
       double show = 0;
       bool? select = null;
       var edits = new List<string>();
@@ -32,7 +32,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
           case "--edit": edits.Add(args[i + 1]); break;
           case "--select": select = args[i + 1] == "on"; break;
           case "--save": saveFile = args[i + 1]; break;
-          case "--picture": picture = args[i + 1]; break;
           case "--show": show = double.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture); break;
           default:
             Console.Error.WriteLine("unknown option " + args[i] + "\n" + usage);
@@ -61,14 +60,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
           string fault = session.Leave(page);
           if (fault != null)
             Console.WriteLine("  page stays open: " + fault);
-        }
-        if (picture != null)
-        {
-          using (var bitmap = new System.Drawing.Bitmap(window.Width, window.Height))
-          {
-            window.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height));
-            bitmap.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
-          }
         }
         session.Finish();
         DateTime end = DateTime.UtcNow.AddSeconds(show);

@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       "  --steps procedure                print the steps the procedure makes\n" +
       "  --procedure procedure            make the steps and run them on the devices\n" +
       "or: --method-editor plugin.dll symbols.txt Device [--method file] [--edit Path=value] [--select on|off]\n" +
-      "    [--save file] [--show seconds] [--picture file.png]: open a V2 method editor plug-in's pages on a method";
+      "    [--save file] [--show seconds]: open a V2 method editor plug-in's pages on a method";
 
     public static int Main(string[] args)
     {

@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       long instrument = InstrumentMap ?? 1;
 
       Log(string.Format("program: {0} steps, preflight", steps.Count));
-      var preflight = new RunContext { IsReadyCheck = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
+      var preflight = new RunContext { IsReadyCheck = true, IsPreExecCheck = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
         ProgramTime = steps.Count > 0 ? steps[steps.Count - 1].Retention : new RetentionTime(), UserInfo = RunContext.HostUser };
       foreach (HostDevice device in devices)
         device.PreflightBegin(preflight);

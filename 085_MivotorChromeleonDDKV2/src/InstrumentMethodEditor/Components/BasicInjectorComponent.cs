@@ -21,7 +21,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
     public void ApplySelection(bool selected)
     {
       Selected = selected;
-      OnApplyDeviceSelection?.Invoke(this, new DeviceSelectionChangeArgs(selected));
+      OnApplyDeviceSelection?.Invoke(this, new DeviceSelectionChangeArgs());
     }
   }
 

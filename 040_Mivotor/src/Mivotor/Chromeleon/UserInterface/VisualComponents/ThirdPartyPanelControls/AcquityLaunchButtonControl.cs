@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         /// Makes the standard properties browsable.
         /// </summary>
         /// <param name="attributes"></param>
-        public static void CustomPropertyAttributesProvider(PropertyAttributes attributes)
+        public static void CustomPropertyAttributesProvider(Mivotor.Common.Globalization.PropertyAttributes attributes)
         {
             attributes.IsBrowsable = true;
         }

@@ -17,7 +17,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Instruments.Client;
 
-using Brimerel.TriPlusII.DataAccess;
 using Brimerel.TriPlusII.DataObjects;
 using Brimerel.TriPlusII.Definitions;
 using Brimerel.TriPlusII.Managers;
@@ -739,7 +738,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
                 if (m_CommandType.Value == TriPlus100LsCommandType.ShowStatus)
                 {
-                    m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.Status);
+                    m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ShowStatusView);
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.ShowVirtualTerminal)
                 {
@@ -754,13 +753,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                         }
                         else
                         {
-                            m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.VirtualTerminal);
+                            m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ShowVirtualTerminal);
                         }
                     }
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.ShowTrayConfiguration)
                 {
-                    m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.Configuration);
+                    m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ShowTrayConfiguration);
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.CleanSyringe)
                 {
@@ -768,9 +767,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                     // serialized CommandParameters are recorded only when ExecuteCommand returns
                     // true, so a cancelled or failed command leaves the message empty and nothing
                     // is logged.
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.CleanSyringe))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.StartSyringeOfflineCleanCycle))
                     {
-                        message = EnumToStringUtility.EnumToString(eMenuCommandID.CleanSyringe);
+                        message = EnumToStringUtility.EnumToString(eMenuCommandID.StartSyringeOfflineCleanCycle);
                         CommandParameters cmParams = m_MethodViewManager.ExecutionManager.CommandParameters;
 
                         dataByte = MethodUtility.Serialize<CommandParameters>(cmParams);
@@ -782,32 +781,32 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                     // already taken control by this point when it was not held.
                     m_MethodViewManager.MethodEditorManager.UserName = this.m_OwnerPanel.Instrument.UserWithControl;
 
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ExchangeSyringe))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ShowSyringeConfigurationLS))
                     {
-                        message = EnumToStringUtility.EnumToString(eMenuCommandID.ExchangeSyringe);
+                        message = EnumToStringUtility.EnumToString(eMenuCommandID.ShowSyringeConfigurationLS);
                         CommandParameters cmParams = m_MethodViewManager.ExecutionManager.CommandParameters;
                         dataByte = MethodUtility.Serialize<CommandParameters>(cmParams);
                     }
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.StopSamplerOperation)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.StopOperation))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.StopASOperation))
                     {
-                        message = EnumToStringUtility.EnumToString(eMenuCommandID.StopOperation);
+                        message = EnumToStringUtility.EnumToString(eMenuCommandID.StopASOperation);
                     }
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.ReadBarcode)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.BarcodeReader))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ReadBarCode))
                     {
-                        message = EnumToStringUtility.EnumToString(eMenuCommandID.BarcodeReader);
+                        message = EnumToStringUtility.EnumToString(eMenuCommandID.ReadBarCode);
                     }
                 }
                 else if (m_CommandType.Value == TriPlus100LsCommandType.ShowSamplerView)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.SamplerView))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand(eMenuCommandID.ShowSamplerView))
                     { 
-                        message = EnumToStringUtility.EnumToString(eMenuCommandID.SamplerView);
+                        message = EnumToStringUtility.EnumToString(eMenuCommandID.ShowSamplerView);
                     }
                 }
 
@@ -835,13 +834,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 return;
             }
 
-            // The audit record uses the Receive type, and its command text has the form "Sampler -
+            // The audit record uses the LogCommand type, and its command text has the form "Sampler -
             // " followed by the command name.
             SendReceiveCmdValue cmdObj = new SendReceiveCmdValue();
             try
             {
                 // Audit Trail dont mind what it is
-                cmdObj.Type = SendRecCmdType.Receive;
+                cmdObj.Type = (int)Cmd_Type.LogCommand;
                 cmdObj.Command = "Sampler - " +command;
 
                 // command data
@@ -892,7 +891,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 // The tray type is set to TriPlus100 only when a device symbol was found.
                 // Otherwise the configuration data keeps its default type.
                 if(m_Device != null)
-                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType= TriPlusType.TriPlus100 ;
+                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType= eTriPlusType.TriPlus100 ;
  
                 // Because this handler is attached only while the manager is being created, it is
                 // subscribed exactly once for the lifetime of the control.

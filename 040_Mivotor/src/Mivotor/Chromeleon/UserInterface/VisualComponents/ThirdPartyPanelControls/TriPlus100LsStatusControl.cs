@@ -13,7 +13,6 @@ using Agilent.InstrumentControl;
 
 using log4net;
 
-using Brimerel.TriPlusII.AppEnvironment;
 using Brimerel.TriPlusII.Utilities;
 using Brimerel.TriPlusII.Views;
 
@@ -22,9 +21,7 @@ using Mivotor.Common.Forms;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.AppEnvironment;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Symbols.Descriptions;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
@@ -696,7 +693,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             LogUtility.LogMessage("TriPlus100LsStatusControl::CollectData - InstID:" + m_InstID + " ViewID:" + m_ViewID + " - Create StatusUI()");
 
             StatusMonitorView statusUI = new StatusMonitorView();
-            statusUI.TriPlusType = TriPlusType.TriPlus100LS;
+            statusUI.TriPlusType = (int)Brimerel.TriPlusII.DataObjects.eTriPlusType.TriPlus100;
             StatusUI = statusUI;
 
             BackgroundTriPlus100LSInitializationWrapper();

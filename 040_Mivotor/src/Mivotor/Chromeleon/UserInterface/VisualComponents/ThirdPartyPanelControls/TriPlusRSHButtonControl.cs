@@ -752,7 +752,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 {
                     // Status, virtual terminal and tray configuration leave command empty, so they
                     // never produce an audit entry.
-                    m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.Status);
+                    m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ShowStatusView);
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.ShowVirtualTerminal)
                 {
@@ -767,20 +767,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                         }
                         else
                         {
-                            m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.VirtualTerminal);
+                            m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ShowVirtualTerminal);
                         }
                     }
 
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.ShowTrayConfiguration)
                 {
-                    m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.TrayConfiguration);
+                    m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ShowTrayConfiguration);
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.CleanSyringe)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.Cleansyringe))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.StartSyringeOfflineCleanCycle))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.Cleansyringe);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.StartSyringeOfflineCleanCycle);
                         CommandParameters commandParamers = m_MethodViewManager.ExecutionManager.CommandParameters;
                         // The parameters are serialized after ExecuteCommand has succeeded, so the
                         // payload holds the values that command used.
@@ -789,39 +789,39 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.FiberConditioning)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.Fiberconditioning))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.StartFiberConditioningCycleOffline))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.Fiberconditioning);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.StartFiberConditioningCycleOffline);
                         CommandParameters commandParamers = m_MethodViewManager.ExecutionManager.CommandParameters;
                         dataByte = MethodUtility.Serialize<CommandParameters>(commandParamers);
                     }
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.StopSamplerOperation)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.StopSamplerOperation))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.StopASOperation))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.StopSamplerOperation);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.StopASOperation);
                     }
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.ReadBarcode)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ReadBarcode))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ReadBarCode))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.ReadBarcode);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.ReadBarCode);
                     }
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.ShowSamplerView)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.SamplerView))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ShowSamplerView))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.SamplerView);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.ShowSamplerView);
                     }
                 }
                 else if (m_CommandType.Value == TriPlusRSHCommandType.ITEXConditioning)
                 {
-                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.ITEXConditioning))
+                    if (m_MethodViewManager.ExecutionManager.ExecuteCommand((uint)eMenuCommandID.StartITEXConditioningCycleOffline))
                     {
-                        command = EnumToStringUtility.EnumToString(eMenuCommandID.ITEXConditioning);
+                        command = EnumToStringUtility.EnumToString(eMenuCommandID.StartITEXConditioningCycleOffline);
                     }
                 }
                 // A command run clears any warning, so the next click goes straight to the command
@@ -959,7 +959,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 if (m_MethodViewManager != null && m_MethodViewManager.MethodEditorManager != null &&
                     m_MethodViewManager.MethodEditorManager.ConfigurationData != null)
                 {
-                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType = 0;
+                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType = (eTriPlusType)0;
                 }
             }
             else

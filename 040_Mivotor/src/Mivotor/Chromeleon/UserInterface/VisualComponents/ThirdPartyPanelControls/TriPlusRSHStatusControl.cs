@@ -16,7 +16,6 @@ using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Serialization;
-using Mivotor.Chromeleon.Common.ImageHandling;
 
 using log4net;
 
@@ -77,7 +76,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         /// Attribute Control's TabStop Property
         /// </summary>
         /// <param name="attributes"></param>
-        public static void CustomPropertyAttributesProvider(PropertyAttributes attributes)
+        public static void CustomPropertyAttributesProvider(Mivotor.Common.Globalization.PropertyAttributes attributes)
         {
             attributes.IsBrowsable = true;
         }

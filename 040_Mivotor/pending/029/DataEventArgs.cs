@@ -1,0 +1,15 @@
+// Pending for 029 (namespace Mivotor.Common.Utilities): event arguments carrying one value.
+using System;
+
+namespace Mivotor.Common.Utilities
+{
+    public class DataEventArgs<T> : EventArgs
+    {
+        public DataEventArgs(T data)
+        {
+            Data = data;
+        }
+
+        public T Data { get; private set; }
+    }
+}

@@ -1,0 +1,302 @@
+// Namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls is continued by no part below
+// its users (040, 044): the control panel framework the panel controls plug into. Only what 040 calls.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Common.Serialization;
+using Mivotor.Common.Utilities;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
+{
+    /// <summary>A control panel: the instrument its controls show.</summary>
+    public interface IControlPanel
+    {
+        IInstrument Instrument { get; }
+    }
+
+    /// <summary>A control placed on a control panel; the panel passes its changes on.</summary>
+    public interface IPanelControl
+    {
+        void OnSymbolTableChanged(object sender, SymbolTableChangedEventArgs args);
+
+        void OnMacrosChanged(object sender, DataEventArgs<PanelMacrosDictionary> args);
+
+        void OnParentLinkChanged(object sender, ParentLinkChangedEventArgs args);
+
+        void OnParentFontChanged(object sender, EventArgs args);
+    }
+
+    public interface INeedsPanelInfo
+    {
+        IControlPanel OwnerPanel { get; set; }
+    }
+
+    /// <summary>Resolves the macros used in the expressions of a control.</summary>
+    public interface ISymbolMacros
+    {
+        bool TryGetValue(string macro, out string expression);
+    }
+
+    public interface IControlVisible
+    {
+        void SetVisible(bool condition);
+    }
+
+    public interface IControlEnabled
+    {
+        void SetEnabled(bool condition);
+    }
+
+    public interface ICaptionAsText
+    {
+        void SetText(string text);
+    }
+
+    public interface IControlCmSerializable : ICmSerializable, ICmExtensibleDataObject, Mivotor.Common.Forms.IHostableControl
+    {
+        string SerializationId { get; }
+    }
+
+    public class SymbolTableChangedEventArgs : EventArgs
+    {
+        public SymbolTableChangedEventArgs(ISymbolTable symbolTable)
+        {
+            SymbolTable = symbolTable;
+        }
+
+        public ISymbolTable SymbolTable { get; private set; }
+    }
+
+    public class ParentLinkChangedEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>The macros of a panel: name to expression.</summary>
+    public class PanelMacrosDictionary : Dictionary<string, string>, ISymbolMacros
+    {
+    }
+
+    /// <summary>Resolves the macros of an expression.</summary>
+    public class ExpressionManager
+    {
+        public ISymbolMacros SymbolMacros { get; set; }
+    }
+
+    /// <summary>
+    /// A condition on the symbols of the panel that shows or enables a control. While no condition
+    /// text is given the condition holds.
+    /// </summary>
+    public class PanelControlConditionalExpression
+    {
+        private ISymbolTable m_SymbolTable;
+        private Control m_ControlVisible;
+        private Control m_ControlEnabled;
+
+        public ISymbolTable SymbolTable
+        {
+            get { return m_SymbolTable; }
+            set { m_SymbolTable = value; Apply(); }
+        }
+
+        public ISymbolMacros SymbolMacros { get; set; }
+
+        /// <summary>The control whose visibility follows the condition.</summary>
+        public Control ControlVisible
+        {
+            get { return m_ControlVisible; }
+            set { m_ControlVisible = value; Apply(); }
+        }
+
+        /// <summary>The control whose Enabled state follows the condition.</summary>
+        public Control ControlEnabled
+        {
+            get { return m_ControlEnabled; }
+            set { m_ControlEnabled = value; Apply(); }
+        }
+
+        private void Apply()
+        {
+            if (m_SymbolTable == null)
+                return;
+            PanelControlHelper.Invoke(m_ControlVisible, "SetVisible", true);
+            PanelControlHelper.Invoke(m_ControlEnabled, "SetEnabled", true);
+        }
+    }
+
+    /// <summary>The caption of a control: a text that may name symbols.</summary>
+    public class PanelControlCaption
+    {
+        private readonly ExpressionManager m_ExpressionManager = new ExpressionManager();
+
+        /// <summary>The control showing the caption (it has a SetText(string) method).</summary>
+        public Control CaptionDisplay { get; set; }
+
+        public ISymbolTable SymbolTable { get; set; }
+
+        public ISymbol Link { get; set; }
+
+        public ExpressionManager ExpressionManager
+        {
+            get { return m_ExpressionManager; }
+        }
+    }
+
+    public class PanelControlDesigner : ControlDesigner
+    {
+    }
+
+    /// <summary>Stands for a serialized control whose type is not known here.</summary>
+    public class UnknownControl : Control
+    {
+    }
+
+    /// <summary>Shows in the property grid only the properties the type lets be browsed.</summary>
+    public class PropertiesDeluxeHideTypeConverter : TypeConverter
+    {
+    }
+
+    public static class PanelControlHelper
+    {
+        public static Font DefaultFont
+        {
+            get { return Control.DefaultFont; }
+        }
+
+        internal static void Invoke(Control control, string method, bool condition)
+        {
+            if (control == null)
+                return;
+            var info = control.GetType().GetMethod(method, new[] { typeof(bool) });
+            if (info != null)
+                info.Invoke(control, new object[] { condition });
+        }
+
+        public static void UpdateFont(Control control, bool useParentFont, Font nonParentFont)
+        {
+            if (useParentFont)
+                control.Font = control.Parent != null ? control.Parent.Font : DefaultFont;
+            else if (nonParentFont != null)
+                control.Font = nonParentFont;
+        }
+
+        public static void SetUseParentFont(Control control, ref bool useParentFont, bool value, Font nonParentFont)
+        {
+            useParentFont = value;
+            UpdateFont(control, useParentFont, nonParentFont);
+        }
+
+        public static void SetNonParentFont(Control control, FontSerializationAdapter adapter, Font font, bool useParentFont)
+        {
+            adapter.Font = font;
+            UpdateFont(control, useParentFont, font);
+        }
+
+        public static void AssignFontAdapter(ref FontSerializationAdapter adapter, FontSerializationAdapter value)
+        {
+            adapter = value;
+        }
+
+        public static void DisposeFont(FontSerializationAdapter adapter)
+        {
+            if (adapter.Font != null && !ReferenceEquals(adapter.Font, DefaultFont))
+                adapter.Font.Dispose();
+        }
+
+        /// <summary>A panel control holds no other panel control.</summary>
+        public static void PreventAddingPanelControlAsChild(Control control, ControlEventArgs e)
+        {
+            if (e.Control is IPanelControl)
+                control.Controls.Remove(e.Control);
+        }
+
+        /// <summary>Resolves a macro through the macros of the control's parents.</summary>
+        public static bool TryGetMacroExpression(Control control, string macro, out string expression)
+        {
+            for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+            {
+                var macros = parent as ISymbolMacros;
+                if (macros != null)
+                    return macros.TryGetValue(macro, out expression);
+            }
+            expression = null;
+            return false;
+        }
+    }
+
+    /// <summary>Reads and writes the properties every panel control has, and its child controls.</summary>
+    public static class ControlSerializationHelper
+    {
+        public static List<IControlCmSerializable> GetSerializableControls(Control control)
+        {
+            return control.Controls.OfType<IControlCmSerializable>().ToList();
+        }
+
+        public static void SetSerializableControls(Control control, List<IControlCmSerializable> controls, IDesignerHost host)
+        {
+            control.Controls.Clear();
+            if (controls == null)
+                return;
+            foreach (Control child in controls.OfType<Control>())
+            {
+                control.Controls.Add(child);
+            }
+        }
+
+        public static void ReadStandardControlProperties(Control control, ICmSerializationSource source)
+        {
+            string name;
+            if (source.ReadString("Name", out name))
+                control.Name = name;
+        }
+
+        public static void WriteStandardControlProperties(Control control, ICmSerializationTarget target)
+        {
+            target.WriteString("Name", control.Name);
+        }
+    }
+
+    /// <summary>Finds devices and reads values in the symbol table of an instrument.</summary>
+    public static class SymbolHelper
+    {
+        /// <summary>The device whose DriverID property names the given driver, or null.</summary>
+        public static ISymbol GetDriverIDDevice(ISymbolTable symbolTable, string driverId)
+        {
+            if (symbolTable == null)
+                return null;
+            foreach (ISymbol device in symbolTable.Devices)
+            {
+                var id = device.Child("DriverID") as IStringProperty;
+                var value = id == null ? null : id.OnlineSymbolValue as IStringValue;
+                if (value != null && value.Value == driverId)
+                    return device;
+            }
+            return null;
+        }
+
+        public static string GetThirdPartyData(ISymbol device)
+        {
+            var data = device.Child("ThirdPartyData") as IStringProperty;
+            var value = data == null ? null : data.OnlineSymbolValue as IStringValue;
+            return value == null ? null : value.Value;
+        }
+
+        public static double? GetSymbolNumericValue(ISymbol symbol)
+        {
+            var property = symbol as INumericProperty;
+            var value = property == null ? null : property.OnlineSymbolValue as INumericValue;
+            return value == null ? null : value.Value;
+        }
+    }
+}
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls.Serialization
+{
+}
