@@ -14,8 +14,8 @@ namespace Mivotor.VWD3000
             m_showCMF = true;
 
             // This replaces the queue, so any commands still pending from an earlier connection
-            // are discarded rather than sent.
-            m_SendQueue = new Queue();
+            // are discarded rather than sent. The send thread drains it while commands are queued.
+            m_SendQueue = Queue.Synchronized(new Queue());
 
             m_prop_acqState.Update(0);
             m_last_acqState = 0;
