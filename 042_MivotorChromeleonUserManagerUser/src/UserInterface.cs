@@ -1,12 +1,10 @@
 using System;
 using System.Reflection;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Common.MethodObjects;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.UserManager.UserInterface.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.UserManager.UserInterface.Properties;
-using Mivotor.ServiceProcess;
 using Mivotor.Common.Controls;
 using System.ServiceModel;
 

@@ -2,9 +2,8 @@ using System.Resources;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Mivotor.DataInterfaces;
 using Mivotor.Chromeleon.Common;
-using Mivotor.UserManager.UserInterface;
+using Mivotor.Chromeleon.UserManager.UserInterface;
 using Microsoft.Win32;
 using Syncfusion.Windows.Forms;
 

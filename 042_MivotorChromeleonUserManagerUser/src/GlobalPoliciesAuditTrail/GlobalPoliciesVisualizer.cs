@@ -1,5 +1,3 @@
-using Mivotor.Chromeleon.Common.MethodObjects;
-using Mivotor.Chromeleon.Common.UserManagement.Admin;
 using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
                     break;
                 // Focus goes to the password only when a name was remembered. Otherwise it goes to
                 // the user name box.
-                case LogonUserNameDefault.Recent:
+                case LogonUserNameDefault.MostRecentUser:
                     textBoxUserName.Text = RecentUserName;
 
                     if (string.IsNullOrEmpty(textBoxUserName.Text))
@@ -65,11 +65,11 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
                     else
                         ActiveControl = textBoxPassword;
                     break;
-                case LogonUserNameDefault.Wss:
+                case LogonUserNameDefault.WindowsUser:
                     textBoxUserName.Text = Environment.UserName;
                     ActiveControl = textBoxPassword;
                     break;
-                case LogonUserNameDefault.WssNoEdit:
+                case LogonUserNameDefault.ForceWindowsUser:
                     textBoxUserName.Text = Environment.UserName;
                     textBoxUserName.Enabled = false;
                     ActiveControl = textBoxPassword;

@@ -3,8 +3,6 @@ using System.Net;
 using System.Windows.Forms;
 using System.DirectoryServices.AccountManagement;
 using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.Security;
-using Mivotor.Common.Security.Permission;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserManager.UserInterface.Properties;
@@ -86,7 +84,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
 
         /// <summary>
         /// Service logon needs all four conditions: the AllowServiceLogon flag, a password recovery
-        /// mode of Administrator or Domain, a local user management location, and membership of the
+        /// mode of Enabled, a local user management location, and membership of the
         /// current process in the local Administrators role. The cheap flag test runs first, so
         /// discovery is not queried when the flag is missing.
         /// </summary>
@@ -96,8 +94,8 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
                 return false;
 
             UserDatabasePolicies.PasswordRecoveryType passwordRecoveryType = LogonData.PoliciesOfCommonOrgUnit.PasswordRecoveryMode;
-            // Only Administrator and domain administrators can perform service logon
-            if (passwordRecoveryType != UserDatabasePolicies.PasswordRecoveryType.Administrator && passwordRecoveryType != UserDatabasePolicies.PasswordRecoveryType.Domain)
+            // Only where password recovery is enabled can service logon be performed
+            if (passwordRecoveryType != UserDatabasePolicies.PasswordRecoveryType.Enabled)
                 return false;
 
             // Only possible on local host, otherwise the web service will not work
@@ -126,7 +124,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
                 string discoveryPath = "localhost";
                 IDiscoveryAccess discoveryAccess = DiscoveryAccess.Instance;
                 DiscoveryLocation source = discoveryAccess.Source;
-                if (source.FactoryType == FactoryType.Azure)
+                if (source.FactoryType.ToString() == "Azure")
                 {
                     discoveryPath = source.Path;
                 }

@@ -10,7 +10,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.Common.UserManagement.Database;
 
 namespace Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction
 {

@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.Common.LicenseManagement;
-using Mivotor.Chromeleon.Common.MethodObjects;
-using Mivotor.Chromeleon.Common.UserManagement.Admin;
 using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -11,7 +9,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Resources;
 using System.Text;
-using Mivotor.Chromeleon.Common.UserManagement.OrgUnitAdmin;
 
 namespace Mivotor.Chromeleon.UserManager.UserInterface.UserManagementAuditTrail
 {
