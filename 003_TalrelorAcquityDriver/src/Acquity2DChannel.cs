@@ -423,32 +423,32 @@ namespace Talrelor.Acquity.Driver
         {
             // The unit is matched by convertibility, so related units such as mbar and Pa map to
             // the same quantity. An unrecognized unit gives an empty string.
-            Unit internalUnit = Mivotor.Common.PhysicalUnits.UnitUtils.FindForNonLocalizedName(unitName);
+            Unit internalUnit = PhysicalUnits.FindForNonLocalizedName(unitName);
 
             // Temperature
-            if (Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Celsius) ||
-                Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Kelvin))
+            if (PhysicalUnits.IsConvertible(internalUnit, Unit.Celsius) ||
+                PhysicalUnits.IsConvertible(internalUnit, Unit.Kelvin))
             {
                 return Resources.PhysicalQuant_Temperature;
             }
 
             // Pressure
-            if (Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Bar) ||
-                Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.MilliBar) ||
-                Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Pascal))
+            if (PhysicalUnits.IsConvertible(internalUnit, Unit.Bar) ||
+                PhysicalUnits.IsConvertible(internalUnit, Unit.MilliBar) ||
+                PhysicalUnits.IsConvertible(internalUnit, Unit.Pascal))
             {
                 return Resources.PhysicalQuant_Pressure;
             }
 
             // flow
-            if (Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Microliter_per_Minute))
+            if (PhysicalUnits.IsConvertible(internalUnit, Unit.Microliter_per_Minute))
             {
                 return Resources.PhysicalQuant_Flow;
             }
 
             // Signal
-            if (Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.Absorbance) ||
-                Mivotor.Common.PhysicalUnits.UnitUtils.IsConvertible(internalUnit, Unit.mAu))
+            if (PhysicalUnits.IsConvertible(internalUnit, Unit.Absorbance) ||
+                PhysicalUnits.IsConvertible(internalUnit, Unit.mAu))
             {
                 return Resources.PhysicalQuant_Absorbance;
             }

@@ -531,9 +531,9 @@ namespace Talrelor.Acquity.Driver
 					// Unit names are compared case sensitively.
 					if (timeUnit.Exists(delegate(string elem) { return string.Compare(elem, headerXUnit, StringComparison.InvariantCulture) == 0; }))
 					{
-						Unit timeUnitFromType = Mivotor.Common.PhysicalUnits.UnitUtils.FindForNonLocalizedName(mapping.CmUnit);
+						Unit timeUnitFromType = PhysicalUnits.FindForNonLocalizedName(mapping.CmUnit);
 						// The factor is how many minutes one header time unit is.
-						m_TimeConversionFactor = Mivotor.Common.PhysicalUnits.UnitUtils.Convert(timeUnitFromType, Unit.Minutes, 1d);
+						m_TimeConversionFactor = PhysicalUnits.Convert(timeUnitFromType, Unit.Minutes, 1d);
 						break;
 					}
 				}

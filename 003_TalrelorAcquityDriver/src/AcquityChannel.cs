@@ -8,7 +8,8 @@ namespace Talrelor.Acquity.Driver
     using Mivotor.Chromeleon.DDK;
     using Mivotor.Chromeleon.Symbols;
     using Mivotor.Chromeleon.Symbols.Extensions;
-    using Mivotor.Common.PhysicalUnits;
+    using Unit = Mivotor.Common.PhysicalUnits.Unit;
+    using UnitUtils = Mivotor.Common.PhysicalUnits;
     using Talrelor.Acquity.Common;
     using Talrelor.Acquity.Driver.Properties;
 

@@ -345,9 +345,9 @@ namespace Talrelor.Acquity.Driver
                     if (talrelorUnits.Exists(elem =>
                         String.Compare(elem, m_SpectrumHeaderData.XUnit, StringComparison.InvariantCulture) == 0))
                     {
-                        Mivotor.Common.PhysicalUnits.Unit fromUnit = Mivotor.Common.PhysicalUnits.UnitUtils.FindForNonLocalizedName(mapping.CmUnit);
+                        PhysicalUnits.Unit fromUnit = PhysicalUnits.FindForNonLocalizedName(mapping.CmUnit);
                         m_TimeConversionFactor =
-                            Mivotor.Common.PhysicalUnits.UnitUtils.Convert(fromUnit, Mivotor.Common.PhysicalUnits.Unit.Minute, 1);
+                            PhysicalUnits.Convert(fromUnit, PhysicalUnits.Unit.Minute, 1);
                         break;
                     }
                 }

@@ -1793,7 +1793,7 @@ namespace Talrelor.Acquity.Driver
             // Range 1..1000000 in hundredths of a second, so the longest wait is 10000 s (about 2
             // h 47 min). The default is that maximum.
             ITypeInt timeoutForSampleEnd = m_Ddk.CreateInt(1, 1000000);
-            timeoutForSampleEnd.Unit = Mivotor.Common.PhysicalUnits.UnitUtils.GetNonLocalizedName(Mivotor.Common.PhysicalUnits.Unit.Hundredth_Second);
+            timeoutForSampleEnd.Unit = PhysicalUnits.GetNonLocalizedName(PhysicalUnits.Unit.Hundredth_Second);
             m_WaitForSampleEndProperty = m_SystemDevice.CreateProperty("WaitForSampleEnd", Resources.HID_WaitForSampleEnd, timeoutForSampleEnd);
             m_WaitForSampleEndProperty.AuditLevel = AuditLevel.Service;
             m_WaitForSampleEndProperty.Writeable = true;

@@ -101,6 +101,14 @@ namespace Mivotor.Chromeleon.Common
         }
 
         /// <summary>
+        /// The product data folder of all users of the computer (the services' data).
+        /// </summary>
+        public static string GetProductDataFolder()
+        {
+            return GetProductDataFolder(DataSourceUserLevel.AllUsers);
+        }
+
+        /// <summary>
         /// The parts are joined with a backslash, so the result is a Windows-style relative path.
         /// </summary>
         public static string RelativeProductDataFolder

@@ -8,6 +8,7 @@ namespace Mivotor.Chromeleon.Common
         AllUsers,
         CurrentUserRoaming,
         CurrentUserLocal,
-        InstallationLocal
+        InstallationLocal,
+        Guest
     }
 }

@@ -41,6 +41,8 @@ namespace Mivotor.Chromeleon.Common
         /// this one, so leaving MaxKnown unchanged after adding a value hides the new method.
         /// </summary>
         MaxKnown = Method_7_2_10_MUa,
+        // Hash over the raw data blocks; the newest method a raw file server knows.
+        DataBlocks = MaxKnown,
         /// <summary>
         /// Lies outside the ordered range and is never a real method. Do not treat it as newer than
         /// MaxKnown.

@@ -23,6 +23,12 @@ namespace Mivotor.Chromeleon.Data
     /// The data can be decrypted on different machines but user name and password are required.
     /// The encryption type represents the stronger encryption using RSA 2048 bit.
     /// </summary>
-    Rsa2048Aes
+    Rsa2048Aes,
+
+    /// <summary>AES with the data vault key.</summary>
+    DataVault,
+
+    /// <summary>AES with the BromideBase key.</summary>
+    BromideBase
   }
 }

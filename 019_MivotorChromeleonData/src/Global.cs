@@ -32,6 +32,9 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         [ResourceDescription("Approved", typeof(Enums))]
         Approved = 0x4,
+        AppliedAndInvariant = 0x8,
+        NotApplied = 0x10,
+        Obsolete = 0x20,
         /// <summary>
         /// Reserved for future use
         /// </summary>
@@ -51,6 +54,8 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         [ResourceDescription("NotSigned", typeof(Enums))]
         None = 0,
+        NotSigned = None,
+        Unsigned = None,
 
         /// <summary>
         /// The item has been submitted
@@ -132,7 +137,11 @@ namespace Mivotor.Chromeleon.Data
         /// numbers so that stored relations keep their meaning.
         /// </summary>
         ProcessingMethodFixedBlankRunInjection             = 101,
-        ProcessingMethodFixedCalibrationBlankRunInjection  = 102
+        ProcessingMethodFixedCalibrationBlankRunInjection  = 102,
+        // A folder holds its items as general children.
+        FolderToItemChild                               = GeneralChild,
+        OneMany                                         = 103,
+        CitationParentHasChildren                       = 104
     }
 
     /// <summary>
@@ -816,7 +825,8 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// The memory-mapped CSM file of the raw file was not found.
         /// </summary>
-        NoMmappedCsmFileFound = 6
+        NoMmappedCsmFileFound = 6,
+        PermissionError = 7
     }
 
     /// <summary>
@@ -883,7 +893,15 @@ namespace Mivotor.Chromeleon.Data
         /// UnknownEnumValue is 23, one past the last real operation. A new operation placed after
         /// SaveAs would take 23 and collide with it unless UnknownEnumValue moves.
         /// </summary>
-        UnknownEnumValue = 23
+        UnknownEnumValue = 23,
+        Insert = Created,
+        Move = Moved,
+        Copy = Copied,
+        Download = Downloaded,
+        Restore = 24,
+        Restructure = 25,
+        Import = 26,
+        BackupRestore = 27
     }
 
     public static class ProcessingMethodConstants

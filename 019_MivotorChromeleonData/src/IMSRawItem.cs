@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// return the average spectrum.
         /// </summary>
-        IMassSpectrum GetAverageSpectrum ( IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime );
+        IMassSpectrum GetAverageSpectrum ( Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime );
 
 
         /// <summary>

@@ -46,6 +46,9 @@ namespace Mivotor.Chromeleon.Data
         ///<summary>
         /// Unknown value (value = 9).
         ///</summary>
-        UnknownEnumValue = 9
+        UnknownEnumValue = 9,
+
+        // The date-time type the UTC/local-times upgrade adds.
+        DateTimeType = TypeDateTimeOffset
 	}
 }

@@ -154,6 +154,18 @@ namespace Mivotor.Chromeleon.Discovery.Client
         /// Access discovery using a memory only discovery client
         /// </summary>
 		[System.ComponentModel.Browsable( false )]
-		MemoryBased
+		MemoryBased,
+
+        /// <summary>
+        /// Access discovery on one computer, the source path names it.
+        /// </summary>
+		[System.ComponentModel.Browsable( false )]
+		Machine,
+
+        /// <summary>
+        /// Access discovery through a cloud service.
+        /// </summary>
+		[System.ComponentModel.Browsable( false )]
+		Azure
     }
 }

@@ -1,6 +1,5 @@
 namespace Mivotor.Chromeleon.RawData
 {
-    using Mivotor.Serialization;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;

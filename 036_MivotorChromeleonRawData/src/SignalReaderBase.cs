@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Mivotor.Chromeleon.RawData.Properties;
-using Mivotor.DataInterfaces;
 using Mivotor.InstrumentServerInterfaces;
 
 namespace Mivotor.Chromeleon.RawData

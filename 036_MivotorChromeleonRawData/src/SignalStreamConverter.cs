@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Mivotor.DataInterfaces;
-using Mivotor.PhysicalUnits;
-using Mivotor.Serialization;
 
 namespace Mivotor.Chromeleon.RawData
 {

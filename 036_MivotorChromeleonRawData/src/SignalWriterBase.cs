@@ -1,8 +1,6 @@
 namespace Mivotor.Chromeleon.RawData
 {
   using Mivotor.Chromeleon.RawData.Properties;
-  using Mivotor.DataInterfaces;
-  using Mivotor.PhysicalUnits;
   using System;
   using System.Diagnostics;
   using System.Diagnostics.CodeAnalysis;

@@ -177,7 +177,8 @@ namespace Mivotor.Chromeleon.RawData
 
             // Read the header
             BinaryReader reader;
-            using (var header = new SpectrumPointsHeader(true, spectrumPointStream))
+            SpectrumPointsHeader header;
+            using (header = new SpectrumPointsHeader(true, spectrumPointStream))
             {
                 header.ReadFromStream();
                 // The reader is taken over before the header is disposed, so the point block can

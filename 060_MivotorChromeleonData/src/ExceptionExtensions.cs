@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Data.Sql;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
-using Mivotor.Chromeleon.Data.Services;
 using Mivotor.Chromeleon.Data.Interfaces;
 
 namespace Mivotor.Chromeleon.Data

@@ -2,7 +2,6 @@
 
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;
-using Mivotor.FrameworkExtensions;
 using log4net;
 using System;
 
@@ -14,7 +13,7 @@ namespace Mivotor.Chromeleon.Data
 	/// Base type of all data items that gives then ability to carry extension data.
 	/// </summary>
 	[CmDataContract]
-	public class ExtensibleItemData : ICmExtensibleDataObject, ICloneable
+	public partial class ExtensibleItemData : ICmExtensibleDataObject, ICloneable
 	{
 		#region Protected static members
 
@@ -43,48 +42,7 @@ namespace Mivotor.Chromeleon.Data
 
 		#endregion
 
-		#region Public methods
-
-		/// <summary>
-		/// Creates a default copy of the extension.
-		/// </summary>
-		/// <returns>Always an empty extension.</returns>
-		public virtual object Clone()
-		{
-			// Only ExtensionData is carried over; derived types must override Clone to copy their
-			// own state.
-			return new ExtensibleItemData(this);
-		}
-
-		#endregion
-
-		#region Constructor
-
-		/// <summary>
-		/// Initializes a new instance of the <see cref="ExtensibleItemData" /> class.
-		/// </summary>
-		public ExtensibleItemData() { }
-
-		/// <summary>
-		/// Initializes a new instance of the <see cref="ExtensibleItemData" /> class.
-		/// </summary>
-		/// <param name="other">
-		/// The other item from which this object is copied.
-		/// </param>
-		public ExtensibleItemData(ExtensibleItemData other)
-		{
-			// A null source throws rather than yielding an item with no extension data.
-			if (other == null)
-			{
-				throw new ArgumentNullException("other");
-			}
-
-			// The reference is shared, not deep-copied, so both items point at the same extension
-			// data object.
-			ExtensionData = other.ExtensionData;
-		}
-
-#endregion
+		// Clone and the constructors are in ExtensibleData.cs (the other part of this class).
 
 #region ICmExtensibleDataObject Members
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Storage;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -333,7 +332,7 @@ namespace Mivotor.Chromeleon.Data
                                          Brimerel.Chromeleon.ProductInfo.DataLayerVersion,
                                          VersionCompatibilityDirection.Backward,
                                          VersionCompatibilityOperations.All,
-                                         "", fullReadCheckWritingSpanVersion: 1, checkCreating: true)
+                                         "", ruleVersion: 1, obsolete: false)
 
         },
         new VersionCompatibilityRule[] {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Security.AccessControl;
-using Mivotor.FrameworkExtensions;
 using System.IO;
 using Mivotor.Chromeleon.Data.Common;
 
@@ -219,7 +218,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				// One statement per item, filtered by item id through command parameters.
 				string fmt = CommandManager.DatabaseAttributes.AcquireUpdateLockFormat;
-				ColumnEqualsValueExpression filterExpression = new ColumnEqualsValueExpression(CommandManager.ConnectionMetadata, DatabaseSchema.ItemIdColumn, id);
+				ColumnEqualsValueExpression filterExpression = new ColumnEqualsValueExpression(CommandManager.ConnectionMetadata, DatabaseSchema.ItemIdColumn, id, 0);
 				string stmt = string.Format(CultureInfo.InvariantCulture, fmt, CommandManager.SyntaxHelper.GetQualifiedTableName(DatabaseSchema.ItemTable), filterExpression.GetExpressionText());
 
 				CommandManager.Execute(stmt, filterExpression.GetCommandParameters());
@@ -248,7 +247,7 @@ namespace Mivotor.Chromeleon.Data
 			};
 
 			List<DataColumn> columns = new List<DataColumn> { DatabaseSchema.LockPathColumn, DatabaseSchema.LockTransactionIdColumn };
-			string insert = WrapStatement(CommandManager.CreateInsertCommandText(columns));
+			string insert = WrapStatement(CommandManager.CreateInsertCommandText(columns, 0));
 
 			CommandManager.Execute(insert, columnValuePairs);
 		}

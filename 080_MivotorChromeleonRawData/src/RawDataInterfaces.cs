@@ -1,42 +1,344 @@
 // The raw data interfaces the data interfaces (019) name; 036 implements them.
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Mivotor.Common.Serialization;
+using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.RawData
 {
+    /// <summary>One point of a signal or spectrum: X (time or scan value) and Y (signal value).</summary>
     public struct DataPoint
     {
+        public DataPoint(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public double X;
+
+        public double Y;
     }
 
-    public interface IDataPointList
+    /// <summary>A list of data points sorted ascending by X.</summary>
+    public interface IDataPointList : IEnumerable<DataPoint>
     {
+        int Count { get; }
+
+        DataPoint this[int index] { get; }
+
+        int IndexAtOrBefore(double x);
+
+        int IndexAtOrAfter(double x);
     }
 
     public interface IDataPointInterpolation
     {
+        double SignalValue(double x);
     }
 
-    public interface ISignalReader
+    /// <summary>One axis of a signal or spectrum: range, unit and the quantity it measures.</summary>
+    public interface IAxis : ICloneable
     {
+        double Min { get; }
+
+        double Max { get; }
+
+        string Unit { get; }
+
+        string Quantity { get; }
     }
 
-    public interface ISignalMetadata
+    /// <summary>A period in which the acquisition was held (times in the signal's time unit).</summary>
+    public struct HoldPeriod
     {
+        public HoldPeriod(double startTime, double endTime)
+        {
+            StartTime = startTime;
+            EndTime = endTime;
+        }
+
+        public double StartTime;
+
+        public double EndTime;
     }
 
-    public interface ISpectrum
+    public enum SignalEventType
     {
+        Unknown = 0,
+        Wavelength,
+    }
+
+    /// <summary>A change of a signal parameter (e.g. the wavelength) at a time of the signal.</summary>
+    public interface ISignalEvent
+    {
+        double SignalEventTime { get; }
+
+        SignalEventType SignalEventType { get; }
+
+        double SignalEventValue { get; }
+
+        string ValueUnits { get; }
+    }
+
+    /// <summary>A named value describing a signal or spectrum.</summary>
+    public interface IMetadataItem
+    {
+        string ShortName { get; }
+
+        string Name { get; }
+
+        string StringValue { get; }
+
+        double? NumericValue { get; }
+
+        int Digits { get; }
+
+        string Unit { get; }
+    }
+
+    public interface ISignalMetadata : ICloneable
+    {
+        int DataPointCount { get; }
+
+        IAxis TimeAxis { get; }
+
+        double StepMin { get; }
+
+        double StepMax { get; }
+
+        IAxis SignalAxis { get; }
+
+        double LegacyDetectorRangeMax { get; }
+
+        double LegacyFactor { get; }
+
+        string ChannelName { get; }
+
+        string Label { get; }
+
+        bool IsFinished { get; }
+
+        bool IsEvaluated { get; }
+
+        bool IsContinuous { get; }
+
+        bool IsVirtualChannel { get; }
+
+        bool IsOnlineExtract { get; }
+
+        string DetectorDevice { get; }
+
+        string DriverId { get; }
+
+        string User { get; }
+
+        Version CreationVersion { get; }
+
+        ReadOnlyCollection<HoldPeriod> HoldPeriods { get; }
+
+        IMSSignalExtractionParameters MSSignalExtractionParameters { get; }
+
+        ISmoothingParameters SmoothingParameters { get; }
+
+        Guid? ComponentCopiedId { get; }
+
+        Guid? TraceId { get; }
+
+        ReadOnlyCollection<IMetadataItem> MetadataItems { get; }
+
+        ReadOnlyCollection<ISignalEvent> SignalEvents { get; }
+    }
+
+    /// <summary>Reads the points and metadata of one signal.</summary>
+    public interface ISignalReader : IDataPointList
+    {
+        IAxis TimeAxis { get; }
+
+        double StepMin { get; }
+
+        double StepMax { get; }
+
+        IAxis SignalAxis { get; }
+
+        double LegacyDetectorRangeMax { get; }
+
+        double LegacyFactor { get; }
+
+        string ChannelName { get; }
+
+        string Label { get; }
+
+        bool IsFinished { get; }
+
+        bool IsEvaluated { get; }
+
+        bool IsContinuous { get; }
+
+        bool IsVirtualChannel { get; }
+
+        bool IsOnlineExtract { get; }
+
+        string DetectorDevice { get; }
+
+        string DriverId { get; }
+
+        string User { get; }
+
+        Version CreationVersion { get; }
+
+        ReadOnlyCollection<HoldPeriod> HoldPeriods { get; }
+
+        ISignalMetadata Metadata { get; }
+
+        ReadOnlyCollection<ISignalEvent> SignalEvents { get; }
+    }
+
+    /// <summary>One spectrum: its points and the axes and time it was taken at.</summary>
+    public interface ISpectrum : IDataPointList
+    {
+        double RetentionTime { get; }
+
+        IAxis ScanAxis { get; }
+
+        IAxis SignalAxis { get; }
+
+        double? IntegrationTime { get; }
+
+        double? ReferenceScanAxisValue { get; }
+
+        double? ReferenceBandwidth { get; }
+
+        string Comment { get; }
+
+        ReadOnlyDictionaryBase<string, IMetadataItem> AdditionalMetadata { get; }
     }
 
     public interface IMassSpectrum : ISpectrum
     {
     }
 
-    public interface ISpectralFieldReader
+    /// <summary>Reads the spectra of one spectral field (3D field) by index or time.</summary>
+    public interface ISpectralFieldReader : IEnumerable<ISpectrum>
     {
+        int Count { get; }
+
+        ISpectrum this[int index] { get; }
+
+        IEnumerable<ISpectrum> GetSpectra(IEnumerable<int> indexes);
+
+        IList<double> RetentionTimes { get; }
+
+        int IndexAtOrBefore(double time);
+
+        int IndexAtOrAfter(double time);
+
+        ISpectrum InterpolateSpectrum(double time);
+
+        IAxis TimeAxis { get; }
+
+        IAxis ScanAxis { get; }
+
+        IAxis SignalAxis { get; }
     }
 
-    public interface ISpectralFieldMetadata
+    public interface ISpectralFieldMetadata : ICloneable
     {
+        IAxis TimeAxis { get; }
+
+        IAxis ScanAxis { get; }
+
+        IAxis SignalAxis { get; }
+
+        string Name { get; }
+
+        string DriverId { get; }
+
+        string DetectorDevice { get; }
+
+        ReadOnlyCollection<HoldPeriod> HoldPeriods { get; }
+
+        double StepMin { get; }
+
+        double StepMax { get; }
+    }
+
+    /// <summary>Kind of detector that recorded spectra (names as 013, 018, 035 and 060 use them).</summary>
+    public enum DetectorType
+    {
+        Unknown = 0,
+        Undeterminable,
+        Absorbance,
+        Fluorescence,
+        ElectrochemicalArray,
+        MSScan,
+        Mass,
+        Pda,
+        Vwd,
+        Fld,
+    }
+
+    /// <summary>The encodings, header version and compression a signal reader can handle.</summary>
+    [CmDataContract]
+    public class SignalFormats
+    {
+        private SignalFormats()
+        {
+        }
+
+        public SignalFormats(IList<int> encodings, int headerMainVersion, int maxCompressionAlgorithm)
+        {
+            m_Encodings = new List<int>(encodings);
+            m_HeaderMainVersion = headerMainVersion;
+            m_MaxCompressionAlgorithm = maxCompressionAlgorithm;
+        }
+
+        public IList<int> Encodings => m_Encodings;
+
+        public int HeaderMainVersion => m_HeaderMainVersion;
+
+        public int MaxCompressionAlgorithm => m_MaxCompressionAlgorithm;
+
+        [CmDataMember(MemberName = "Encodings")]
+        private List<int> m_Encodings = new List<int>();
+
+        [CmDataMember(MemberName = "HeaderMainVersion")]
+        private int m_HeaderMainVersion;
+
+        [CmDataMember(MemberName = "MaxCompressionAlgorithm")]
+        private int m_MaxCompressionAlgorithm;
+    }
+
+    /// <summary>Header version, encoding and compression of one stored or sent signal.</summary>
+    [CmDataContract]
+    public class SignalFormat
+    {
+        private SignalFormat()
+        {
+        }
+
+        public SignalFormat(int headerMainVersion, int encoding, int compressionAlgorithm = 0)
+        {
+            m_HeaderMainVersion = headerMainVersion;
+            m_Encoding = encoding;
+            m_CompressionAlgorithm = compressionAlgorithm;
+        }
+
+        public int HeaderMainVersion => m_HeaderMainVersion;
+
+        public int Encoding => m_Encoding;
+
+        public int CompressionAlgorithm => m_CompressionAlgorithm;
+
+        [CmDataMember(MemberName = "HeaderMainVersion")]
+        private int m_HeaderMainVersion;
+
+        [CmDataMember(MemberName = "Encoding")]
+        private int m_Encoding;
+
+        [CmDataMember(MemberName = "CompressionAlgorithm")]
+        private int m_CompressionAlgorithm;
     }
 
     public interface ISignalExtractionParameters
@@ -45,6 +347,22 @@ namespace Mivotor.Chromeleon.RawData
 
     public interface IMSSignalExtractionParameters : ISignalExtractionParameters
     {
+        MSTraceType TraceType { get; }
+
+        string AutoFilter { get; }
+
+        double? FragmentMass { get; }
+
+        bool IncludeReference { get; }
+
+        double? StartTime { get; }
+
+        double? EndTime { get; }
+
+        IEnumerable<MassRange> MassRanges { get; }
+
+        /// <summary>All parameters in one string, for cache keys.</summary>
+        string ToCacheString();
     }
 
     public class MSSignalExtractionParameters : IMSSignalExtractionParameters
@@ -52,6 +370,21 @@ namespace Mivotor.Chromeleon.RawData
         public MSSignalExtractionParameters(MSTraceType traceType)
         {
             TraceType = traceType;
+        }
+
+        public MSSignalExtractionParameters(IMSSignalExtractionParameters source)
+            : this(source.TraceType)
+        {
+            AutoFilter = source.AutoFilter;
+            FragmentMass = source.FragmentMass;
+            IncludeReference = source.IncludeReference;
+            StartTime = source.StartTime;
+            EndTime = source.EndTime;
+            var sourceParameters = source as MSSignalExtractionParameters;
+            if (sourceParameters != null && sourceParameters.WriteableMassRanges != null)
+            {
+                WriteableMassRanges = new List<MassRange>(sourceParameters.WriteableMassRanges);
+            }
         }
 
         public MSTraceType TraceType { get; private set; }
@@ -63,6 +396,19 @@ namespace Mivotor.Chromeleon.RawData
         public bool IncludeReference { get; set; }
 
         public List<MassRange> WriteableMassRanges { get; set; }
+
+        public double? StartTime { get; set; }
+
+        public double? EndTime { get; set; }
+
+        public IEnumerable<MassRange> MassRanges => WriteableMassRanges;
+
+        public string ToCacheString()
+        {
+            var ranges = WriteableMassRanges == null ? string.Empty : string.Join(",", WriteableMassRanges.ConvertAll(r => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}-{1:R}", r.Low, r.High)));
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};{1};{2:R};{3};{4:R};{5:R};{6}",
+                TraceType, AutoFilter, FragmentMass, IncludeReference, StartTime, EndTime, ranges);
+        }
     }
 
     public class MassRange
@@ -80,6 +426,9 @@ namespace Mivotor.Chromeleon.RawData
 
     public interface ISmoothingParameters
     {
+        SmoothingAlgorithm SmoothingAlgorithm { get; }
+
+        int SmoothingPoints { get; }
     }
 
     public interface IMSRawMetadata
@@ -88,6 +437,7 @@ namespace Mivotor.Chromeleon.RawData
 
     public enum SmoothingAlgorithm
     {
+        NoSmoothing = 0,
     }
 
     public enum MSTraceType

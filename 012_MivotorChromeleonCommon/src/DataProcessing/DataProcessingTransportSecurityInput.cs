@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Common.DataProcessing
 	/// Supplies the WCF address of the data processing service on port 1325, either on a named host
 	/// or on localhost.
 	/// </summary>
-	internal class DataProcessingTransportSecurityInput : ITransportSecurityStrategyParameters
+	public class DataProcessingTransportSecurityInput : ITransportSecurityStrategyParameters
 	{
 		private static readonly string s_RelativePath = "Chromeleon/DataProcessing";
 		private static readonly string s_LocalAddress = "net.tcp://localhost:1325/" + s_RelativePath;

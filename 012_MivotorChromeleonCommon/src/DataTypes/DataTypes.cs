@@ -1,17 +1,27 @@
 // The value type system the data interfaces name; only the members callers use so far.
 using System;
+using System.ComponentModel;
+using System.Globalization;
 
 namespace Mivotor.Chromeleon.Common.DataTypes
 {
     public interface IType
     {
+        /// <summary>Values of this type are shown but not written.</summary>
+        bool IsValueReadOnly { get; }
     }
 
     public interface IValue
     {
+        /// <summary>The type describing this value.</summary>
+        IType ChromeleonType { get; }
+
+        /// <summary>The value as text, as it is bound to a control.</summary>
+        string BindingValue { get; }
     }
 
-    public interface INumericValue : IValue
+    /// <summary>Tells when the value changes (an instrument's online values follow the instrument).</summary>
+    public interface INumericValue : IValue, INotifyPropertyChanged
     {
         double? Value { get; }
     }
@@ -35,12 +45,36 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     public class NumericValue : INumericValue
     {
-        public double? Value { get; set; }
+        private double? m_Value;
+
+        public double? Value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (m_Value == value)
+                    return;
+                m_Value = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(BindingValue)));
+            }
+        }
+
+        public IType ChromeleonType { get; set; }
+
+        /// <summary>The number in the current culture; empty when there is none.</summary>
+        public string BindingValue => m_Value.HasValue ? m_Value.Value.ToString(CultureInfo.CurrentCulture) : string.Empty;
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public class StringValue : IStringValue
     {
         public string Value { get; set; }
+
+        public IType ChromeleonType { get; set; }
+
+        public string BindingValue => Value ?? string.Empty;
 
         public static implicit operator string(StringValue value)
         {
@@ -50,17 +84,33 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     public class DateTimeOffsetValue : IValue
     {
+        public IType ChromeleonType { get; set; }
+
+        /// <summary>Holds no value yet: empty.</summary>
+        public string BindingValue => string.Empty;
     }
 
     public class NumericRange : INumericRange
     {
+        public IType ChromeleonType { get; set; }
+
+        /// <summary>Holds no value yet: empty.</summary>
+        public string BindingValue => string.Empty;
     }
 
     public class ParseResult
     {
     }
 
-    public class Range<T>
+    /// <summary>A range with low and high end.</summary>
+    public interface IRange<T>
+    {
+        T Low { get; }
+
+        T High { get; }
+    }
+
+    public class Range<T> : IRange<T>
     {
         public Range(T low, T high)
         {

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// <summary>
     /// Parameter bag for ServerTransportSecurityStrategy
     /// </summary>
-    interface IServerTransportSecurityStrategyParameters : ITransportSecurityStrategyParameters
+    public interface IServerTransportSecurityStrategyParameters : ITransportSecurityStrategyParameters
     {
         /// <summary>
         /// Gets the type of the service implementation.

@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// requiring certificates.
     /// </summary>
     /// <typeparam name="T">A service type.</typeparam>
-    interface ITransportSecurityContext<T> where T : class
+    public interface ITransportSecurityContext<T> where T : class
     {
         /// <summary>
         /// Gets the standard Wcf win binding, provided that certificates are not needed, 

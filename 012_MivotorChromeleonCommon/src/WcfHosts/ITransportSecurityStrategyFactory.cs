@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// Supports fake implementations with fixed certificate version.
     /// It can be completely faked for System Tests.
     /// </summary>
-    interface ITransportSecurityStrategyFactory
+    public interface ITransportSecurityStrategyFactory
     {
         /// <summary>
         /// Creates a new server strategy.

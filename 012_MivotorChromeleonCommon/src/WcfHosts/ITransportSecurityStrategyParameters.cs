@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// <summary>
     /// Parameter bag for TransportSecurityStrategy
     /// </summary>
-    interface ITransportSecurityStrategyParameters
+    public interface ITransportSecurityStrategyParameters
     {
         /// <summary>
         /// Gets the services host name such as TxpCreationService.

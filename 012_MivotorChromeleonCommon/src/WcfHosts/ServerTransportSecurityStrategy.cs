@@ -6,7 +6,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// Server side strategy that forwards address, scheme checks and the binding creator to the
     /// client strategy, and adds only the service implementation type.
     /// </summary>
-    internal abstract class ServerTransportSecurityStrategy : TransportSecurityStrategy
+    public abstract class ServerTransportSecurityStrategy : TransportSecurityStrategy
     {
 
         #region private attributes

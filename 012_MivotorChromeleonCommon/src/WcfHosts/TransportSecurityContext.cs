@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
     /// Builds endpoints, bindings and hosts for contract T from one strategy. The binding creator
     /// is created lazily and then cached.
     /// </summary>
-    internal class TransportSecurityContext<T>: ITransportSecurityContext<T> where T : class
+    public class TransportSecurityContext<T>: ITransportSecurityContext<T> where T : class
     {
         private readonly TransportSecurityStrategy m_TransportSecurityStrategy;
         private Binding.Creators.IWcfCertificateAddressBinding m_Binding;

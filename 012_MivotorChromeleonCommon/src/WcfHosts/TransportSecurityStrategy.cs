@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
 	/// Supplies the address, the scheme check and the certificate binding creator for a
 	/// TransportSecurityContext.
 	/// </summary>
-	abstract class TransportSecurityStrategy
+	public abstract class TransportSecurityStrategy
 	{
         public abstract string OriginalAddress { get; }
 

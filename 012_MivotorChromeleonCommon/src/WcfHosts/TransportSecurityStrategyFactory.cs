@@ -10,7 +10,7 @@ using Mivotor.Chromeleon.Common.Properties;
 namespace Mivotor.Chromeleon.Common.WcfHosts
 {
 	/// <summary />
-	internal class TransportSecurityStrategyFactory : ITransportSecurityStrategyFactory
+	public class TransportSecurityStrategyFactory : ITransportSecurityStrategyFactory
 	{
 		private readonly IDiscoveryAccessProvider m_DiscoveryAccessProvider;
 
@@ -298,7 +298,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
 		/// Creates a transport security strategy factory based on the service locator discovery access provider.
 		/// </summary>
 		/// <returns></returns>
-		internal static ITransportSecurityStrategyFactory CreateTransportSecurityStrategyFactory()
+		public static ITransportSecurityStrategyFactory CreateTransportSecurityStrategyFactory()
 		{
 			// The discovery provider must already be registered with ServiceLocator; if it returns
 			// null, the constructor throws ArgumentNullException.

@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.RawData.Properties;
 using Mivotor.Common;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.RawData.MS
 {

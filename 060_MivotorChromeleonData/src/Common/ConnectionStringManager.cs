@@ -85,23 +85,23 @@ namespace Mivotor.Chromeleon.Data.Common
         /// None returns the input unchanged; any encryption value other than None, DataVault or
         /// BromideBase throws ArgumentException.
         /// </summary>
-        public static string EncryptConnectionString( string connectionString, ConnectionStringEncryption encryption )
+        public static string EncryptConnectionString( string connectionString, Data.ConnectionStringEncryption encryption )
         {
             if( connectionString == null )
                 throw new System.ArgumentNullException( FunctionalStrings.ConnectionString );
 
             // if explicitly not encrypted, return as is:
-            if( encryption == ConnectionStringEncryption.None )
+            if( encryption == Data.ConnectionStringEncryption.None )
                 return connectionString;
 
             // set up key and IV and create a new StringEncryptor:
             byte[] key;
             switch( encryption )
             {
-                case ConnectionStringEncryption.DataVault:
+                case Data.ConnectionStringEncryption.DataVault:
                     key = System.Convert.FromBase64String( "GmgZY/qUPNn27KHbBsW4+CPDuKxlBLI5ZBSPbdYwUBc=" );
                     break;
-                case ConnectionStringEncryption.BromideBase:
+                case Data.ConnectionStringEncryption.BromideBase:
                     key = System.Convert.FromBase64String( "8rj+uJd5J0qEd795aZeIlEObfvFa21Bu2UOAFmvZoms=" );
                     break;
                 default:

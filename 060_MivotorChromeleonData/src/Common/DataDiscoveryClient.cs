@@ -9,7 +9,6 @@ namespace Mivotor.Chromeleon.Data.Common
 
     using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Data.Configuration;
-    using Mivotor.Chromeleon.Data.DataInterface;
     using Mivotor.Chromeleon.Discovery.Client;
     using Mivotor.Chromeleon.Discovery.Interfaces;
     using Mivotor.Common.Serialization;
@@ -37,7 +36,7 @@ namespace Mivotor.Chromeleon.Data.Common
         {
             // The unit-test flag swaps in the stub singleton; either way the instance is shared
             // process-wide, not owned by this client.
-            m_Discovery = isUnitTest ? DiscoveryAccessStub.Instance : DiscoveryAccess.Instance;
+            m_Discovery = isUnitTest ? SiiDiscoveryAccessStub.Instance : DiscoveryAccess.Instance;
             m_Discovery.Initialize(true);
         }
 
@@ -275,7 +274,7 @@ namespace Mivotor.Chromeleon.Data.Common
             return null;
         }
 
-        public DataVaultUnavailability.UnavailabilitySchedule GetDataVaultUnavailability(Guid dataVaultId)
+        public Mivotor.Chromeleon.Common.DataVaultUnavailability.UnavailabilitySchedule GetDataVaultUnavailability(Guid dataVaultId)
         {
             // Always queried live; unavailability schedules are not held in the cache.
             ServiceInfo info = this.GetServiceData(ServiceType.DataVault, dataVaultId);

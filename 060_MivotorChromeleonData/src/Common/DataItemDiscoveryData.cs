@@ -1,5 +1,4 @@
 using System;
-using Mivotor.DataInterfaces;
 
 
 namespace Mivotor.Chromeleon.Data.Common

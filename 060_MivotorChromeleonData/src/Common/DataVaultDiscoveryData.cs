@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.DataInterfaces;
 using System.Collections.Generic;
 
 

@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.Data.Common
     /// <summary>
     /// Interface for the DataVault base load balancer.
     /// </summary>
-    public interface IDataVaultLoadBalancer
+    public interface IDataVaultLoadBalancer : System.Collections.Generic.IReadOnlyCollection<LoadBalancer>
     {
         /// <summary>
         /// Blacklist LoadBalancer from being utilized for the given timeout.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Devices;
 using Mivotor.Common.Serialization;
-using Mivotor.DVC;
 using ProtoBuf;
 
 namespace Mivotor.Chromeleon.Data.Common

@@ -1,7 +1,5 @@
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Security;
 using Mivotor.Common.Serialization;
-using Mivotor.DVC;
 using ProtoBuf;
 
 namespace Mivotor.Chromeleon.Data.Common

@@ -1,10 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Data.Interfaces;
-using Mivotor.DataCommon;
-using Mivotor.DataTypes.Common;
-using Mivotor.DataTypes.Injections;
-using Mivotor.DataTypes.Sequences;
-using Mivotor.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Common
 {

@@ -1,11 +1,7 @@
 #region Using Directives
 
-using Mivotor.Chromeleon.Calibration;
-using Mivotor.Chromeleon.Processing;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Security;
 using Mivotor.Common.Serialization;
-using Mivotor.DVC;
 using ProtoBuf;
 
 #endregion

@@ -1,16 +1,8 @@
 #region Using Directives
 
 using System;
-using Mivotor.Chromeleon.Calibration;
-using Mivotor.Chromeleon.Devices;
-using Mivotor.Chromeleon.Processing;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Security;
-using Mivotor.Chromeleon.Sequencing;
-using Mivotor.Chromeleon.Shared;
 using Mivotor.Common.Serialization;
-using Mivotor.DAI;
-using Mivotor.DVC;
 using ProtoBuf;
 
 #endregion

@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// </summary>
         /// <param name="xml">The serialized Chromeleon 7 Data Vault settings.</param>
         /// <returns>A deserialized <see cref="Chromeleon7DataVaultSettings"/>.</returns>
-        public static Chromeleon7DataVaultSettings DeserializeDataVaultSettings(string xml)
+        public static Chromeleon7DataVaultSettings DeserializeDataVaultSettings(this string xml)
         {
             // A null or empty input gives a fresh default instance instead of an exception.
             // Malformed XML still throws from LoadXml.
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// default surrogate, which matches the null that serialize returns for default data.
         /// </summary>
         public static ExtensibleSequenceDataSurrogate
-            DeserializeExtensibleSequenceDataSurrogate(byte[] extensibleDataBlob)
+            DeserializeExtensibleSequenceDataSurrogate(this byte[] extensibleDataBlob)
         {
             if (extensibleDataBlob != null && extensibleDataBlob.Length > 0)
             {

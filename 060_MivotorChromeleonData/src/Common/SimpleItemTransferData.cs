@@ -1,6 +1,5 @@
 using System;
 
-using Mivotor.Common.Contracts;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Common.Contracts;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 

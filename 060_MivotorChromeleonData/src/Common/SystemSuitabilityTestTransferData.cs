@@ -1,4 +1,3 @@
-using Mivotor.Common.Contracts;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 

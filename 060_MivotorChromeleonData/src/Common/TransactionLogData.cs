@@ -1,8 +1,6 @@
 using System;
 using ProtoBuf;
 using Mivotor.Common.Serialization;
-using Mivotor.AdoExtensions;
-using Mivotor.Common.Contracts;
 
 namespace Mivotor.Chromeleon.Data.Common
 {

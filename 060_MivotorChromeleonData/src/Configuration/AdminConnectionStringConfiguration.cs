@@ -1,7 +1,8 @@
+using System.Data;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common.Properties;
 using Mivotor.Common.Serialization;
-using Brimerel.Chromeleon.ProductInfo;
+using Brimerel.Chromeleon;
 
 namespace Mivotor.Chromeleon.Data.Configuration
 {

@@ -48,10 +48,13 @@ namespace Mivotor.Chromeleon.Data.Configuration
             OrgUnit = parameters.OrgUnit;
         }
 
+        /// <summary>Adapter name identifying this parameter type.</summary>
+        public const string Name = "Chromeleon7Database";
+
         public override string ConnectionAdapter
         {
             // Fixed adapter name identifying this parameter type.
-            get { return "Chromeleon7Database"; }
+            get { return Name; }
         }
 
         [CmDataMember]

@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
 			foreach (IEnumerable<Guid> idChunk in ChunkEnumerator.GetChunks(ids, 300))
 			{
-				ColumnOperatorInExpression expression = new ColumnOperatorInExpression(this.CommandManager.ConnectionMetadata, DatabaseSchema.AccessControlItemIdColumn, "IN", idChunk.Cast<object>());
+				ColumnOperatorInExpression expression = new ColumnOperatorInExpression(this.CommandManager.ConnectionMetadata, DatabaseSchema.AccessControlItemIdColumn, "IN", idChunk.Cast<object>(), 0);
 				List<DataColumn> selectColumns = new List<DataColumn> { DatabaseSchema.AccessControlItemIdColumn, DatabaseSchema.AccessControlIdentityIdColumn, DatabaseSchema.AccessControlRoleIdColumn, DatabaseSchema.AccessControlTypeColumn };
 
 				foreach (IDictionary<DataColumn, object> resultRow in this.CommandManager.Select(new[] { expression }, selectColumns, new OrderColumn[ 0]))
@@ -181,7 +181,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			// is deleted with its own command.
 			foreach (IEnumerable<Guid> idChunk in ChunkEnumerator.GetChunks(itemIds, 300))
 			{
-				QueryExpression expression = new ColumnOperatorInExpression(this.CommandManager.ConnectionMetadata, DatabaseSchema.AccessControlItemIdColumn, "IN", idChunk.Cast<object>());
+				QueryExpression expression = new ColumnOperatorInExpression(this.CommandManager.ConnectionMetadata, DatabaseSchema.AccessControlItemIdColumn, "IN", idChunk.Cast<object>(), 0);
 				this.CommandManager.Delete(new QueryExpression[] { expression });
 			}
 		}

@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
             IList<QueryExpression> whereConditions = new List<QueryExpression>();
             whereConditions.Add( new ColumnOperatorInExpression(
-                CommandManager.ConnectionMetadata, DatabaseSchema.ConsecutiveNumberCategoryColumn, "IN", categoriesList ) );
+                CommandManager.ConnectionMetadata, DatabaseSchema.ConsecutiveNumberCategoryColumn, "IN", categoriesList , 0) );
 
             IList<DataColumn> selectColumns = new List<DataColumn> { DatabaseSchema.ConsecutiveNumberCategoryColumn, DatabaseSchema.ConsecutiveNumberLastValueColumn };
             foreach( var row in CommandManager.Select( whereConditions, selectColumns, new OrderColumn[] { } ) )

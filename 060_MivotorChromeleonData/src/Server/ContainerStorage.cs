@@ -52,9 +52,9 @@ namespace Mivotor.Chromeleon.Data.Server
                 // pairs as the column list in the SQL text.
                 insertParameterValues.AddRange(insertCommandValues);
 
-                var parameters = CommandManager.GetParametersFromColumnValues(insertParameterValues);
+                var parameters = CommandManager.GetParametersFromColumnValues(insertParameterValues, 0);
 
-                var sql = CommandManager.CreateInsertCommandText(insertCommandValues.Keys);
+                var sql = CommandManager.CreateInsertCommandText(insertCommandValues.Keys, 0);
 
                 CommandManager.Execute(sql, parameters);
             }

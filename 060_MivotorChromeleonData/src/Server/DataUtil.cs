@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.Data.Server
             return table;
         }
 
-        public static DataColumn AddColumn(this DataTable table, string columnName, Type type, bool allowDBNull, int maxLength)
+        public static DataColumn AddColumn(this DataTable table, string columnName, Type type, bool isNullable, int maxLength)
         {
             if (table == null)
                 throw new ArgumentNullException("table");
@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 throw new ArgumentNullException("type");
 
             var column = new DataColumn(columnName, type);
-            column.AllowDBNull = allowDBNull;
+            column.AllowDBNull = isNullable;
             column.MaxLength = maxLength;
             table.Columns.Add(column);
             return column;
@@ -51,9 +51,12 @@ namespace Mivotor.Chromeleon.Data.Server
             return AddColumn(table, columnName, type, false, -1);
         }
 
-        public static DataColumn AddColumn(this DataTable table, string columnName, Type type, bool allowDBNull)
+        public static DataColumn AddColumn(this DataTable table, string columnName, Type type, int length)
+            => AddColumn(table, columnName, type, false, length);
+
+        public static DataColumn AddColumn(this DataTable table, string columnName, Type type, bool isNullable)
         {
-            return AddColumn(table, columnName, type, allowDBNull, -1);
+            return AddColumn(table, columnName, type, isNullable, -1);
         }
 
         public static void SetPrimaryKey(this DataTable table, params DataColumn[] columns)

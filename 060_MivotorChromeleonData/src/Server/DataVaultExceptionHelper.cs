@@ -4,9 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
-using Mivotor.Common.Data;
-using Mivotor.AdoExtensions;
-using Mivotor.Common.WinService;
 using RawFileService = Mivotor.Chromeleon.Data.Common.RawFileService;
 
 namespace Mivotor.Chromeleon.Data.Server

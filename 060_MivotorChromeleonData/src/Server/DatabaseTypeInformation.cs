@@ -136,7 +136,7 @@ namespace Mivotor.Chromeleon.Data.Server
     /// Base class for converters that translate values between an application type and the type
     /// passed to database commands.
     /// </summary>
-    abstract class CommandTypeConverter
+    abstract class CommandTypeConverter : ICommandTypeConverter
     {
         #region Initialisation
 

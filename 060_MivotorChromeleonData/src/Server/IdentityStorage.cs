@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.Data.Server
 								// 3n.
 								num += parameterColumnValues.Count;
 							}
-							KeyValuePair<BatchCommand, IEnumerable<CommandParameter>> keyValuePair = this.CommandManager.CreateBatchCommand(list);
+							KeyValuePair<string, IEnumerable<CommandParameter>> keyValuePair = this.CommandManager.CreateBatchCommand(list);
 							this.CommandManager.Execute(keyValuePair.Key, keyValuePair.Value, -1);
 						}
 					}

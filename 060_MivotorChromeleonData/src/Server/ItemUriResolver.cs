@@ -10,7 +10,6 @@ namespace Mivotor.Chromeleon.Data.Server
 
     using JetBrains.Annotations;
 
-    using TransferData;
 
     /// <summary>
     /// Turns an item address into the ids of each item along its path, looked up level by level

@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Utilities;
-using Mivotor.Chromeleon.DataTypes;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

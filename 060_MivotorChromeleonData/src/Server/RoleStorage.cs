@@ -3,7 +3,6 @@ using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Extensions;
 
 namespace Mivotor.Chromeleon.Data.Server
 {
@@ -36,10 +35,10 @@ namespace Mivotor.Chromeleon.Data.Server
       // selects of 300, 300 and 100.
       foreach (IEnumerable<System.Guid> Ids in ChunkEnumerator.GetChunks(ids, 300))
       {
-        ColumnOperatorInExpression Where = new ColumnOperatorInExpression(CommandManager.ConnectionMetadata, DatabaseSchema.RoleIdColumn, "IN", Ids.Cast<object>());
+        ColumnOperatorInExpression Where = new ColumnOperatorInExpression(CommandManager.ConnectionMetadata, DatabaseSchema.RoleIdColumn, "IN", Ids.Cast<object>(), 0);
         List<DataColumn> Columns = new List<DataColumn>() { DatabaseSchema.RoleIdColumn, DatabaseSchema.RoleNameColumn };
 
-        foreach (IDictionary<DataColumn, object> Dict in CommandManager.Select(new[] { Where }, Columns))
+        foreach (IDictionary<DataColumn, object> Dict in CommandManager.Select(new[] { Where }, Columns, new OrderColumn[] { }))
         {
           // Both columns are checked for the expected type before the casts below, so a schema
           // mismatch is reported instead of failing in the cast.
@@ -142,9 +141,9 @@ namespace Mivotor.Chromeleon.Data.Server
 
           foreach (IEnumerable<System.Guid> idChunk in ChunkEnumerator.GetChunks(IdList, 300))
           {
-            ColumnOperatorInExpression Where = new ColumnOperatorInExpression(CommandManager.ConnectionMetadata, DatabaseSchema.RoleIdColumn, "IN", idChunk.Cast<object>());
+            ColumnOperatorInExpression Where = new ColumnOperatorInExpression(CommandManager.ConnectionMetadata, DatabaseSchema.RoleIdColumn, "IN", idChunk.Cast<object>(), 0);
 
-            foreach (System.Guid Id in CommandManager.SelectVector<System.Guid>(new[] { Where }, DatabaseSchema.RoleIdColumn))
+            foreach (System.Guid Id in CommandManager.SelectVector<System.Guid>(new[] { Where }, DatabaseSchema.RoleIdColumn, new OrderColumn[] { }))
             {
               // Only ids returned by the select are flipped to true.
               Commands[Id] = true;

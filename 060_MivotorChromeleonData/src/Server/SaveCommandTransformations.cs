@@ -9,16 +9,8 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Properties;
-using Mivotor.Chromeleon.Data.Server.Privilege;
 using Mivotor.Chromeleon.Data.Server.Replication;
-using Mivotor.Chromeleon.Data.Server.ReplicationAgents;
-using Mivotor.Chromeleon.Data.Server.TimeStamps;
-using Mivotor.Chromeleon.Data.Common.FileDataAccess;
 using Mivotor.Common.Utilities;
-using Mivotor.DataCommon.DataAccess;
-using Mivotor.Chromeleon.Security;
-using Mivotor.Chromeleon.Security.Utility;
-using Mivotor.DataCommon.DataRecovery;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

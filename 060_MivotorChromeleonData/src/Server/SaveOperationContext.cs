@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

@@ -221,40 +221,7 @@ namespace Mivotor.Chromeleon.Data.Server
             column.ExtendedProperties[RecalledSchemaVersionPropertyKey] = version;
         }
 
-        /// <summary>
-        /// A column is used by schema versions in the half-open range [minimum, recalled). A null
-        /// bound leaves that side open, for example minimum 2.0 and recalled 3.0 give true for 2.5
-        /// and false for 3.0.
-        /// </summary>
-        public static bool IsUsedBySchema(this DataColumn column, Version schemaVersion)
-        {
-            if (column == null)
-            {
-                throw new ArgumentNullException(nameof(column));
-            }
-
-            if (schemaVersion == null)
-            {
-                throw new ArgumentNullException(nameof(schemaVersion));
-            }
-
-            var minimumSchemaVersion = MinimumSchemaVersion(column);
-            // Any version below the minimum predates the column.
-            if (minimumSchemaVersion != null && schemaVersion < minimumSchemaVersion)
-            {
-                return false;
-            }
-
-            var recalledSchemaVersion = RecalledSchemaVersion(column);
-            // The recalled version is exclusive: from that version onward the column is no longer
-            // used.
-            if (recalledSchemaVersion != null && schemaVersion >= recalledSchemaVersion)
-            {
-                return false;
-            }
-
-            return true;
-        }
+        // IsUsedBySchema is DatabaseSchema.IsUsedBySchema (DatabaseSchema.2.cs; one copy is built).
 
         public static string ColumnType(this DataColumn column)
         {

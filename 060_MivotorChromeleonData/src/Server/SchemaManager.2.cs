@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Linq;
 
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Internal;
-using Mivotor.Chromeleon.Data.Internal.Server;
 
 using log4net;
 
@@ -267,7 +265,7 @@ namespace Mivotor.Chromeleon.Data.Server
             {
                 var searchCriteria = new Dictionary<DataColumn, object>
                 {
-                    {DatabaseSchema.VersionTypeColumn, (int) StandardItemType.System}
+                    {DatabaseSchema.VersionTypeColumn, (int) ItemTypeId.DataSource}
                 };
 
                 var newValues = new Dictionary<DataColumn, object>
@@ -472,7 +470,12 @@ namespace Mivotor.Chromeleon.Data.Server
             CreateColumnWithTransaction(column, value);
         }
 
-        private void CreateColumnWithTransaction(DataColumn column, string value, int timeout = -1)
+        private void CreateColumnWithTransaction(DataColumn column, string defaultValue)
+        {
+            CreateColumnWithTransaction(column, defaultValue, -1);
+        }
+
+        private void CreateColumnWithTransaction(DataColumn column, string value, int timeout)
         {
             // Databases that cannot add a NOT NULL column to a table that may hold rows get the
             // column added as nullable. It is filled first and then tightened to NOT NULL.
@@ -499,15 +502,15 @@ namespace Mivotor.Chromeleon.Data.Server
             }
         }
 
-        private void CreateColumn(DataColumn column)
+        private void CreateColumn(DataColumn column, string value = null)
         {
             DataTable table = column.Table;
             DataSet dataSet = table.DataSet;
             if (!ColumnExists(table.TableName, column.ColumnName))
             {
-                // CreateColumn adds the column without filling existing rows, even when the column
-                // has a default value.
-                CreateColumnWithTransaction(column, null);
+                // Existing rows are filled with the given SQL literal only; the column's default
+                // value is not used.
+                CreateColumnWithTransaction(column, value);
             }
             else
             {
@@ -540,6 +543,35 @@ namespace Mivotor.Chromeleon.Data.Server
         private bool NonUniqueIndexExists(string tableName, string indexName)
         {
             return PresentDatabaseSchema.ContainsNonUniqueIndex(tableName, indexName);
+        }
+
+        // The table of the row is that of the key columns; the table argument names it for the reader.
+        private bool InsertNonExistingRow(DataTable table, IDictionary<DataColumn, object> keyValues, Dictionary<DataColumn, object> otherValues) => InsertNewRow(keyValues, otherValues);
+
+        private bool AddIfNotPresent(DataTable table, IDictionary<DataColumn, object> keyValues, Dictionary<DataColumn, object> otherValues) => InsertNewRow(keyValues, otherValues);
+
+        private bool UpgradeAddMissingRow(DataTable table, IDictionary<DataColumn, object> keyValues, Dictionary<DataColumn, object> otherValues) => InsertNewRow(keyValues, otherValues);
+
+        private bool SaveNewRows(IDictionary<DataColumn, object> keyValues, Dictionary<DataColumn, object> otherValues) => InsertNewRow(keyValues, otherValues);
+
+        private static DataTable AvailableItemTypesTableSpec => DatabaseSchema.ItemTypeTable;
+
+        private void Execute(string commandText) => CommandManager.Execute(commandText);
+
+        // Adds the column as the reference schema declares it and fills existing rows with its default value.
+        private void AddColumnTo(DataTable table, DataColumn column) => CreateColumnWithTransaction(column);
+
+        private void ExecuteReader(string query, Action<IDataReader> read)
+        {
+            ConnectionManager.Open();
+            using (IDbCommand command = ConnectionManager.CreateCommand())
+            {
+                command.CommandText = query;
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    read(reader);
+                }
+            }
         }
 
         private bool InsertNewRow(IDictionary<DataColumn, object> keyValues,
@@ -832,14 +864,14 @@ namespace Mivotor.Chromeleon.Data.Server
             {
                 // Old data came from PDA
                 SaveExecute(() => CreateColumnWithTransaction(
-                    spectralFieldDetectorTypeColumn, ((int)SpectralDetectorType.PDA).ToString(CultureInfo.InvariantCulture)));
+                    spectralFieldDetectorTypeColumn, ((int)Mivotor.Chromeleon.RawData.DetectorType.Pda).ToString(CultureInfo.InvariantCulture)));
             }
             else
             {
                 // When the column already exists, rows still holding NULL default to PDA before
                 // the column is made NOT NULL. Without this, the NOT NULL change could fail on
                 // those rows.
-                string patchOldRecordsIfAny = string.Format("UPDATE {0} SET {1} = {2} WHERE {1} IS NULL", table.TableName, spectralFieldDetectorTypeColumn.ColumnName, (int)SpectralDetectorType.PDA);
+                string patchOldRecordsIfAny = string.Format("UPDATE {0} SET {1} = {2} WHERE {1} IS NULL", table.TableName, spectralFieldDetectorTypeColumn.ColumnName, (int)Mivotor.Chromeleon.RawData.DetectorType.Pda);
                 SaveExecute(patchOldRecordsIfAny);
 
                 string changeNullablility = AlterColumnCommandText(spectralFieldDetectorTypeColumn, false);

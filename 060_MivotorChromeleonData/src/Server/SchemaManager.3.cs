@@ -9,14 +9,7 @@ namespace Mivotor.Chromeleon.Data.Server
     using System.Transactions;
 
     using Mivotor.Chromeleon.Data.Common;
-    using Mivotor.Chromeleon.Data.Service;
-    using Mivotor.Chromeleon.Data.Server.Security;
-    using Mivotor.CmLzma;
-    using Mivotor.Data.Common;
-    using Mivotor.DataInterfaces.Common;
-    using Mivotor.DiscoveryInterfaces.Common;
 
-    using IDataReader = Mivotor.InstrumentServerInterfaces.Common.IDataReader;
 
     internal partial class SchemaManager
     {
@@ -88,7 +81,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 CultureInfo.InvariantCulture,
                 "UPDATE {0} SET {1} = (SELECT {2} FROM {3} WHERE {3}.{4} = {0}.{5}) WHERE {6} = {7}",
                 versionDataTable.TableName, versionCommentColumn.ColumnName, sampleCommentColumn.ColumnName, sampleDataTable.TableName,
-                sampleIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.Sample);
+                sampleIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.Injection);
             if (this.ColumnExists(sampleDataTable.TableName, sampleCommentColumn.ColumnName))
             {
                 this.SaveExecute(updateSampleText);
@@ -157,7 +150,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 CultureInfo.InvariantCulture,
                 "UPDATE {0} SET {1} = (SELECT {2} FROM {3} WHERE {3}.{4} = {0}.{5}) WHERE {6} = {7}",
                 versionDataTable.TableName, versionCommentColumn.ColumnName, spectralLibraryTitleColumn.ColumnName, spectralLibraryDataTable.TableName,
-                spectralLibraryIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.SpectralLibrary);
+                spectralLibraryIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.SpectraLibrary);
             if (this.ColumnExists(spectralLibraryDataTable.TableName, spectralLibraryTitleColumn.ColumnName))
             {
                 this.SaveExecute(updateSpectralLibraryText);
@@ -182,7 +175,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 CultureInfo.InvariantCulture,
                 "UPDATE {0} SET {1} = (SELECT {2} FROM {3} WHERE {3}.{4} = {0}.{5}) WHERE {6} in ({7}, {8})",
                 versionDataTable.TableName, versionCommentColumn.ColumnName, spectrumCommentColumn.ColumnName, spectrumDataTable.TableName,
-                spectrumIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.DAD2DSpectrum, (int)ItemTypeId.FL2DSpectrum);
+                spectrumIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.ReferenceSpectrum, (int)ItemTypeId.LibrarySpectrum);
             if (this.ColumnExists(spectrumDataTable.TableName, spectrumCommentColumn.ColumnName))
             {
                 this.SaveExecute(updateSpectrumText);
@@ -257,7 +250,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 CultureInfo.InvariantCulture,
                 "UPDATE {0} SET {1} = (SELECT {2} FROM {3} WHERE {3}.{4} = {0}.{5}) WHERE {6} in ({7}, {8})",
                 versionDataTable.TableName, versionCommentColumn.ColumnName, peakIdentificationCommentColumn.ColumnName, peakIdentificationDataTable.TableName,
-                peakIdentificationIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.DAD2DPeakResult, (int)ItemTypeId.DAD2DSpectralPeakList);
+                peakIdentificationIdColumn.ColumnName, versionIdColumn.ColumnName, versionTypeColumn.ColumnName, (int)ItemTypeId.Component, (int)ItemTypeId.UnidentifiedPeakGroup);
             if (this.ColumnExists(peakIdentificationDataTable.TableName, peakIdentificationCommentColumn.ColumnName))
             {
                 this.SaveExecute(updatePeakIdentificationText);

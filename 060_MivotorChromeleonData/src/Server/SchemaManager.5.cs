@@ -11,11 +11,6 @@ namespace Mivotor.Chromeleon.Data.Server
 {
     internal partial class SchemaManager
     {
-        private static ILog Log { get; } = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private CommandManager CommandManager { get; }
-        private ConnectionManager ConnectionManager { get; }
-        private DatabaseAttributes DatabaseAttributes { get; }
-        private SqlSyntaxHelper SyntaxHelper { get; }
 
         /// <summary>
         /// Adds the nullable ITEM_HASH column to CT_OBJECT. If the column already exists, only a

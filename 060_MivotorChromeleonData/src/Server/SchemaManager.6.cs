@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.DataInterfaces;
 
 using log4net;
 
-using DatabaseAttributes = Mivotor.Chromeleon.Data.Common.DatabaseDefinitionInterface.DatabaseAttributes;
 
 namespace Mivotor.Chromeleon.Data.Server
 {
@@ -411,23 +409,20 @@ namespace Mivotor.Chromeleon.Data.Server
             // statements below. They are never created or dropped here.
             var ix_versionObjectIdTxnNos = new DataIndex(
                 "IX_VERSION_OBJID_TXNNOS", 
-                new[] { cjVersionObjectId, cjVersionInvalidateTxnNo, cjVersionCreateTxnNo },
-                isUnique: true);
+                new[] { cjVersionObjectId, cjVersionInvalidateTxnNo, cjVersionCreateTxnNo });
             var ix_versionParentTxnNosAndType = new DataIndex(
                 "IX_VERSION_PARENT_TXNNOS_TYPE", 
-                new[] { cjVersionParentId, cjVersionInvalidateTxnNo, cjVersionCreateTxnNo, cjVersionType },
-                isUnique: true);
+                new[] { cjVersionParentId, cjVersionInvalidateTxnNo, cjVersionCreateTxnNo, cjVersionType });
 
             var cjSpectrum = dataSet.AddTable("CJ_SPECTRUM");
 
             var crAuditTrailItem = dataSet.AddTable("CR_AUDITTRAIL_ITEM");
             var crAuditTrailItemId = crAuditTrailItem.AddColumn("ENTRY_ID", typeof(Guid));
-            // This is declared unique only to address the existing index in the page-lock
-            // statement. UpgradeAddAuditTrailRelationIndex checks for it as a non-unique index.
+            // This only names the existing index for the page-lock statement.
+            // UpgradeAddAuditTrailRelationIndex checks for it as a non-unique index.
             var ix_auditTrailItemEntryId = new DataIndex(
                 "IX_AUDITTRAIL_ITEM_ENTRY_ID",
-                crAuditTrailItemId,
-                isUnique: true);
+                crAuditTrailItemId);
 
             // The three unique constraints are dropped whenever they exist and always recreated.
             // Running this step again rebuilds them rather than skipping them, and LongSqlTimeout

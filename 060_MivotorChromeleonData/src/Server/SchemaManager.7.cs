@@ -8,8 +8,6 @@ namespace Mivotor.Chromeleon.Data.Server
 	using System.Data.SqlClient;
 	using log4net;
 	using Mivotor.Chromeleon.Data.Common;
-	using Mivotor.Chromeleon.Data.Server.Properties;
-	using Mivotor.Chromeleon.Data.Server.SharedCache;
 
 	internal partial class SchemaManager
 	{

@@ -686,6 +686,10 @@ namespace Mivotor.Chromeleon.Data.Server
         SyntaxHelper.GetQuotedIdentifier(constraintName));
     }
 
+    // The column as the current reference schema declares it.
+    private string AddColumnCommandText(string tableName, string columnName, bool forceNullable = false)
+      => AddColumnCommandText(DatabaseSchema.ReferenceSchema.DataSet.Tables[tableName].Columns[columnName], forceNullable);
+
     private string AddColumnCommandText(DataColumn column, bool forceNullable)
     {
       if (column == null)

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.DataInterfaces;
 namespace Mivotor.Chromeleon.Data.Server
 {
 	/// <summary>
@@ -257,7 +256,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			keys[DatabaseSchema.SequenceIdColumn] = currentVersion.VersionId;
 			CommandManager.Update(items, keys);
 			// Finally, update the last base item timestamp
-			CommonStorage.SetLastItemUpdate(new Guid[] { version.ItemId }, context);
+			CommonStorage.SetLastItemUpdate(new Guid[] { version.ItemId }, context, true, false);
 		}
 	
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

@@ -5,8 +5,6 @@ using System.Data;
 using System.Transactions;
 using log4net;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.SchemaInfo;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

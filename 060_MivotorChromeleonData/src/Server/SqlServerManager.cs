@@ -19,6 +19,12 @@ namespace Mivotor.Chromeleon.Data.Server
       return CommandManager.SelectScalar<bool>(command);
     }
 
+    /// <summary>Values of sys.databases.user_access.</summary>
+    public static class UserAccess
+    {
+      public const int MultiUser = 0;
+    }
+
     public int GetUserAccess()
     {
       string command = "select user_access from sys.databases where name = db_name()";

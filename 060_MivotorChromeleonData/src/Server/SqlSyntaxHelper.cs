@@ -8,6 +8,9 @@ namespace Mivotor.Chromeleon.Data.Server
   /// </summary>
   internal class SqlSyntaxHelper
   {
+    /// <summary>Most values one IN list may hold (Oracle allows at most 1000 expressions in a list).</summary>
+    public const int SqlMaxInCount = 1000;
+
     public SqlSyntaxHelper(ConnectionManager connection, DatabaseAttributes attributes)
     {
       if (connection == null)

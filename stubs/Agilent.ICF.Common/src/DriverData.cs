@@ -1,14 +1,22 @@
 // Stands in for the instrument vendor's common driver library (Agilent.ICF.Common): the data service a
 // driver hands the control framework (its directory, the user and the instrument it works for), and the
-// check that the driver's customization files are installed.
+// check that the driver's customization files are installed. Built on a host's send/receive channel, it
+// passes the views' requests on.
 using System;
 using System.IO;
 using Agilent.InstrumentControl.Interface;
 
 namespace Agilent.ICF.Common
 {
-  public class DriverData : IICDataService
+  public class DriverData : IICDataService, IICSendReceiveService
   {
+    private readonly SendReceiveProvider m_SendReceive;
+
+    public DriverData(SendReceiveProvider sendReceive) : this(string.Empty)
+    {
+      m_SendReceive = sendReceive;
+    }
+
     public DriverData(string dataDirectory)
     {
       DataDirectory = dataDirectory;
@@ -19,6 +27,12 @@ namespace Agilent.ICF.Common
     public string DataDirectory { get; private set; }
     public string UserInfo { get; private set; }
     public string InstrumentInfo { get; private set; }
+
+    /// <summary>The driver's answer; empty without a send/receive channel.</summary>
+    public string SendReceive(string request)
+    {
+      return m_SendReceive == null ? string.Empty : m_SendReceive.SendReceive(request);
+    }
 
     public void SetUserInfo(string userInfo)
     {

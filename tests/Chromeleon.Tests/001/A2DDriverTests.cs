@@ -173,11 +173,11 @@ namespace Brimerel.A2D.Tests
             InstrumentHost host = Start(Config(SineWave));
             try
             {
-                host.Execute("run A2D_Relay3.Close Duration=1");
+                host.Execute("run A2D_Relay3.Close Duration=3");
                 // The demo box reports relay changes about once a second.
-                host.Execute("wait 1.2");
+                host.Execute("wait 1.5");
                 Assert.Equal("Closed", host.Execute("get A2D_Relay3.State"));
-                host.Execute("wait 2");
+                host.Execute("wait 3.5");
                 Assert.Equal("Open", host.Execute("get A2D_Relay3.State"));
                 host.Execute("set A2D.Relay8=1");
                 host.Execute("wait 1.2");

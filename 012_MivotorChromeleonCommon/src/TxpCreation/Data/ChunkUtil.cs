@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data
     /// </summary>
     public class ChunkUtil
     {
-        internal static readonly int MaxChunkSize = 0x100000; // or 1 MB or 1,048,576 bytes 
+        public static readonly int MaxChunkSize = 0x100000; // or 1 MB or 1,048,576 bytes 
 
         public static IList<Chunk> CreateDataChunks<T>(T dataToChunk, string errorMessage, bool useBinary) where T : class
         {

@@ -831,7 +831,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Core
     /// Grouping of all privileged actions by resources/modules
     /// This is used by client application and is not exposed through the API
     /// </summary>
-    internal static readonly List<Group> ActionGroups = new List<Group>()
+    public static readonly List<Group> ActionGroups = new List<Group>()
     {
       #region Instrument Configuration
 

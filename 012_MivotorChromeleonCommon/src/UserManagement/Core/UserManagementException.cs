@@ -32,9 +32,21 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Core
 			m_ErrorCode = errorCode;
 		}
 
+		public UserManagementException(string errorMessage, UserManagementError errorCode) : this(errorMessage, (int)errorCode)
+		{
+		}
+
 		public int ErrorCode
 		{
 			get { return m_ErrorCode; }
+		}
+
+		/// <summary>
+		/// Error codes named after the exception, the same numbers as the <see cref="UserManagementResult"/> codes.
+		/// </summary>
+		public static class ErrorId
+		{
+			public const int RoleNameAlreadyExists = UserManagementResult.RoleDuplicateName;
 		}
 	}
 

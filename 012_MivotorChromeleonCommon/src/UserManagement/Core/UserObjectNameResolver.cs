@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Core
     /// Maps unit, user, access group and role ids to display names; an id with no known name
     /// resolves to its own GUID string, so callers always get a non-null string.
     /// </summary>
-    internal class UserObjectNameResolver : IUserObjectNameResolver
+    public class UserObjectNameResolver : IUserObjectNameResolver
     {
         private bool m_PrependOrgUnit;
 

@@ -17,7 +17,9 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
         Weeks,
         Months,
         Years,
-        Unlimited
+        Unlimited,
+        /// <summary>No change interval of its own (the built-in users): the password does not expire, as Unlimited.</summary>
+        Ignore = Unlimited
     }
 
     /// <summary>

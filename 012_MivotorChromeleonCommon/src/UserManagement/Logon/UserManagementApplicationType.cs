@@ -25,6 +25,11 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
         /// <summary>
         /// The application type is not known
         /// </summary>
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        /// <summary>
+        /// A client of an older version that sends no application type (no command is being executed)
+        /// </summary>
+        OldClient
     }
 }

@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.JsonItemIds;
 using System.Runtime.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Common.Commands

@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Configuration;
-using Mivotor.Chromeleon.Data.Common.Configuration;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 

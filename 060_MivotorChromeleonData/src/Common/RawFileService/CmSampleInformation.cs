@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Mivotor.Common.Diagnostics;
 
 namespace Mivotor.Chromeleon.Data.Common.RawFileService
 {

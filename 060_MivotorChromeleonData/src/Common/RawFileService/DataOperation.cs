@@ -33,5 +33,6 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         Chunked,
         ExecutionError,
         Done,
+        Error = ExecutionError,
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
 
 

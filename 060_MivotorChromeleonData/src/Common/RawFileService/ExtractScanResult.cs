@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Common.RawFileService
 {

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Common.RawFileService
 {

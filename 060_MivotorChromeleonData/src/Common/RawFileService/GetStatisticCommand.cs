@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Mivotor.Common.Diagnostics;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Common.RawFileService

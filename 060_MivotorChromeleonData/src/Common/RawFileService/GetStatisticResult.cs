@@ -63,7 +63,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
                 result.FileInfoList.Add(statusInfo);
                 switch (statusInfo.ErrorCode)
                 {
-                    case RawFileStatisticErrorCode.NoError:
+                    case RawFileStatisticErrorCode.None:
                         break;
                     case RawFileStatisticErrorCode.PermissionError:
                     {

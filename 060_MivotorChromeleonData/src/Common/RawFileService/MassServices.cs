@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.RawData.MS;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Replication;

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         {
             Size = -1;
             Exists = false;
-            ErrorCode = RawFileStatisticErrorCode.NoError;
+            ErrorCode = RawFileStatisticErrorCode.None;
             WhichFile = fileIdentification;
         }
 
@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         /// and by the field name for DataMember. ErrorCode only forwards to it.
         /// </summary>
         [DataMember]
-		[DefaultValue(RawFileStatisticErrorCode.NoError)]
+		[DefaultValue(RawFileStatisticErrorCode.None)]
         [CmDataMember(MemberName = "StatisticErrorCode")]
         private EnumSerializationAdapter<RawFileStatisticErrorCode> m_RawFileStatisticErrorCodeAdapter = new EnumSerializationAdapter<RawFileStatisticErrorCode>();
 

@@ -3,7 +3,6 @@ using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Server;
 using Mivotor.Chromeleon.Data.Server;
-using Brimerel.Chromeleon.Engine.Shared.Data.Model;
 
 namespace Mivotor.Chromeleon.Data.Common.Replication
 {

@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Mivotor.Serialization;
 using log4net;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Repository;
-using Brimerel.Cds.Data.Storage.Presentation;
 
 namespace Mivotor.Chromeleon.Data.Common.Replication
 {

@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
 
         public InternalWcfHostNames InternalWcfHostName
         {
-            get { return InternalWcfHostNames.TxpExecutionService; }
+            get { return InternalWcfHostNames.TxpExectionService; }
         }
 
         public string OriginalAddress

@@ -6,7 +6,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common.Properties;
 using System.Runtime.InteropServices;
 using log4net;
-using Brimerel.Chromeleon.ProductInfo;
+using Brimerel.Chromeleon;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Interfaces.Configuration;
 using Mivotor.Common.Serialization;

@@ -69,5 +69,35 @@ namespace Mivotor.Common.Configuration
         {
             Write(GetSettingPath(Environment.SpecialFolder.ApplicationData, sectionName, settingName), value);
         }
+
+        /// <summary>
+        /// Reads a setting of the Windows user; the given default when it is missing or unreadable.
+        /// </summary>
+        public static T ReadUserSetting<T>(string sectionName, string settingName, T defaultValue)
+        {
+            T value;
+            return TryReadUserSetting(sectionName, settingName, out value) ? value : defaultValue;
+        }
+
+        public static bool TryReadUserSetting<T>(string sectionName, string settingName, out T value)
+        {
+            return TryRead(GetSettingPath(Environment.SpecialFolder.ApplicationData, sectionName, settingName), out value);
+        }
+
+        /// <summary>
+        /// Writes a setting of the Windows user; false when it cannot be written.
+        /// </summary>
+        public static bool TryWriteUserSetting(string sectionName, string settingName, object value)
+        {
+            try
+            {
+                WriteUserSetting(sectionName, settingName, value);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

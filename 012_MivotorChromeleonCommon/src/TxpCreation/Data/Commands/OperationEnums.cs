@@ -8,7 +8,9 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data.Commands
         UnknownEnumValue,
         NewCommand,
         CommandContinuation,
-        ResultContinuation
+        ResultContinuation,
+        Start = NewCommand,
+        AddData = CommandContinuation
     }
 
     /// <summary>
@@ -19,6 +21,8 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data.Commands
         UnknownEnumValue,
         NotReady,
         Done,
-        ExecutionError
+        ExecutionError,
+        Error = ExecutionError,
+        Continue = NotReady
     }
 }

@@ -1,11 +1,11 @@
 using System;
 using System.Globalization;
 using System.IO;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.RawData.Properties;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.RawData.Properties;
 using log4net;
 
-namespace Mivotor.Torrerix.RawData
+namespace Mivotor.Chromeleon.RawData
 {
     /// <summary>
     /// Native signal reader encapsulates an explicit list of data points. Optionally
@@ -222,9 +222,9 @@ namespace Mivotor.Torrerix.RawData
             {
                 header = new SignalHeader(true, dataPointStream);
                 header.ReadFromStream();
-                // Streams in the Torrerix6 encoding leave the creation version on the metadata
+                // Streams in the Chromeleon6 encoding leave the creation version on the metadata
                 // unchanged.
-                if (header.DataPointEncoding != DataPointEncoding.Torrerix6)
+                if (header.DataPointEncoding != DataPointEncoding.Chromeleon6)
                 {
                     // Only headers with minor version 1 or later carry a build number. Older
                     // headers give a three-part creation version.

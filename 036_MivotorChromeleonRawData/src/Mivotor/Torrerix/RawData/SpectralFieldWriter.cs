@@ -1,9 +1,6 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.DataAccess;
-using Mivotor.Torrerix.DataVaultInterfaces;
-using Mivotor.Torrerix.Instruments.Server;
-using Mivotor.Torrerix.RawData.Properties;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.RawData.Properties;
 using Mivotor.Common.CmLzma;
 using System;
 using System.Collections.Generic;
@@ -11,7 +8,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
 
-namespace Mivotor.Torrerix.RawData {
+namespace Mivotor.Chromeleon.RawData {
 	/// <summary>
 	/// Provides *.dx3d files or data objects of type
 	/// <see cref="SpectralFieldData"/> in secondary raw data folders.
@@ -734,7 +731,7 @@ namespace Mivotor.Torrerix.RawData {
 
 		private void AppendRawSpectrum(RawSpectrum rawSpectrum) {
 			// The kind is fixed by the first appended spectrum and stays set after that.
-			if (m_Metadata.RawSpectraKind == RawSpectraKind.Unknown) {
+			if (m_Metadata.RawSpectraKind == RawSpectraKind.UnknownEnumValue) {
 				m_Metadata.RawSpectraKind = this.RawSpectraKind;
 			}
 

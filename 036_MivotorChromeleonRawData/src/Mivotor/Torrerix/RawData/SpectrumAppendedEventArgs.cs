@@ -1,7 +1,6 @@
-using Mivotor.Torrerix.Instruments.Server;
 using System;
 
-namespace Mivotor.Torrerix.RawData {
+namespace Mivotor.Chromeleon.RawData {
 	/// <summary>
 	/// Provides data for the <see cref="SpectralFieldWriter.SpectrumAppended"/> event.
 	/// </summary>

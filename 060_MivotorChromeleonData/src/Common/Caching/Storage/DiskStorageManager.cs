@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Threading;
+using Mivotor.Chromeleon.Data.Common.Caching.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Common.Caching.Storage
 {

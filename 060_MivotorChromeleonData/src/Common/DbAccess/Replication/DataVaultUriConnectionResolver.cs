@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Run.Replication;
 using Mivotor.Common.Utilities;
 
 using log4net;

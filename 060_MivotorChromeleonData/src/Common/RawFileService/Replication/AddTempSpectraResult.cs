@@ -2,7 +2,6 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Replication
 {
     using System.Runtime.Serialization;
 
-    using Mivotor.Chromeleon.Data.ChromeleonObjectModelInterface;
     using Mivotor.Common.Serialization;
 
     /// <summary>

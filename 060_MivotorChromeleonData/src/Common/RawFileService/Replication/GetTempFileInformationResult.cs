@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Replication
     using System;
     using System.Runtime.Serialization;
 
-    using Mivotor.Chromeleon.Data.ChromeleonObjectModelInterface;
     using Mivotor.Common.Serialization;
 
     [DataContract(Namespace = "http://www.vendor.example/namespaces/chromeleon")]

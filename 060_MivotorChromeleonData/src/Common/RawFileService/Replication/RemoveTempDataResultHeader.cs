@@ -2,7 +2,6 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Replication
 {
     using System.Runtime.Serialization;
 
-    using Mivotor.Chromeleon.Data.ChromeleonObjectModelInterface;
 
     /// <summary>
     /// Result header for removing temporary data. It adds nothing to ResultHeaderBase.

@@ -15,7 +15,6 @@ using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Services;
 using Mivotor.Chromeleon.Data.Common.Replication.Exceptions;
-using Mivotor.Chromeleon.Data.Common.Replication.Utilities;
 
 using JetBrains.Annotations;
 
@@ -165,7 +164,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 
 			// The request needs no data, but ExecuteChunkedCommand requires at least one chunk, so
 			// a placeholder payload is sent.
-			var chunks = ChunkUtil.CreateDataChunks("empty data placeholder", "Empty byte array for given server info request");
+			var chunks = ChunkUtil.CreateDataChunks("empty data placeholder", "Empty byte array for given server info request", true);
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetServerInfoCommand { IsUsingBinarySerializedChunks = true }, chunks);
 
 			CheckOperationResultType(result);
@@ -202,7 +201,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 				TxpItemId = txpItemId
 			};
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given sequence URI");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given sequence URI", true);
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetLastUploadedTxpCommand { IsUsingBinarySerializedChunks = true }, chunks);
 
 			CheckOperationResultType(result);
@@ -236,7 +235,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 			{
 				TxpItemId = txpItemId
 			};
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given sequence URI");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given sequence URI", true);
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetUploadedTxpCommand { IsUsingBinarySerializedChunks = true }, chunks);
 
 			CheckOperationResultType(result);
@@ -260,7 +259,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			OperationStatusResponse operationStatus = null;
 			var commandData = taskIdentifier;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Task id of status request.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Task id of status request.", true);
 
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetOperationStatusCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(result);
@@ -280,7 +279,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			OperationTaskId operationTaskId = null;
 			var commandData = parameters;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Download operation parameters.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Download operation parameters.", true);
 
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetDownloadOperationIdCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(result);
@@ -300,7 +299,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			OperationTaskId operationTaskId = null;
 			var commandData = parameters;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Upload operation parameters.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Upload operation parameters.", true);
 
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetUploadOperationIdCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(result);
@@ -320,7 +319,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			OperationTaskId operationTaskId = null;
 			var commandData = parameters;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Sync operation parameters.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Sync operation parameters.", true);
 
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetSyncOperationIdCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(result);
@@ -342,7 +341,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		public void CancelOperation(OperationTaskId operationTaskId)
 		{
 			var commandData = operationTaskId;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Operation task id to be cancelled.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Operation task id to be cancelled.", true);
 
 			var result = ExecuteChunkedCommand(new CancelOperationCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(result);
@@ -360,7 +359,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			bool result = false;
 			var commandData = operationTaskId;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Operation task id to be removed.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Operation task id to be removed.", true);
 
 			var operationCommandExecutionResult = ExecuteChunkedCommand(new RemoveOperationCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(operationCommandExecutionResult);
@@ -380,7 +379,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 		{
 			bool result = false;
 			var commandData = taskIdentifier;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Task identifier to be validated.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Task identifier to be validated.", true);
 
 			var executionResult = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new IsValidTaskIdentifierCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(executionResult);
@@ -402,7 +401,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 			{
 				throw new ArgumentNullException("txp");
 			}
-			var serializationChunks = ChunkUtil.CreateDataChunks(txp, "Empty byte array of transaction log record.");
+			var serializationChunks = ChunkUtil.CreateDataChunks(txp, "Empty byte array of transaction log record.", true);
 
 			PreflightCheck(serializationChunks, true);
 
@@ -434,7 +433,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 				ReplicationPackages = new List<ReplicationPackage>(packages)
 			};
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for replicate transaction package command data.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for replicate transaction package command data.", true);
 
 			PreflightCheck(chunks, true);
 
@@ -460,7 +459,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 
 			var commandData = txpItemId;
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for cleanup temp data command.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for cleanup temp data command.", true);
 
 			PreflightCheck(chunks, true);
 
@@ -495,7 +494,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 				Package = package
 			};
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for save transaction package command data.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for save transaction package command data.", true);
 
 			PreflightCheck(chunks, true);
 
@@ -524,7 +523,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 			DataVaultProperties properties = null;
 			var commandData = dataVaultUri;
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given data vault url");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for given data vault url", true);
 
 			// Unlike the other commands, this header does not set IsUsingBinarySerializedChunks.
 			var result = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new GetDataVaultPropertiesCommand(), chunks);
@@ -583,7 +582,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 				WaitForTimeout = waitForTimeout,
 			};
 
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for trigger txp execution command data.");
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "Empty byte array for trigger txp execution command data.", true);
 
 			PreflightCheck(chunks, true);
 
@@ -608,7 +607,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Client
 			}
 			bool result = false;
 			var commandData = txpItemId;
-			var chunks = ChunkUtil.CreateDataChunks(commandData, "TxpItemID ." + txpItemId);
+			var chunks = ChunkUtil.CreateDataChunks(commandData, "TxpItemID ." + txpItemId, true);
 
 			var opResult = RetryCommandOnCorruptedChannel(ExecuteChunkedCommand, new RemoveRedirectInfoCommand { IsUsingBinarySerializedChunks = true }, chunks);
 			CheckOperationResultType(opResult);

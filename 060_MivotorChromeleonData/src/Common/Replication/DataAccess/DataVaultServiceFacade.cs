@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
     private void ThrowExceptionIfDataVaultServiceInstanceDoesNotMatch(Uri uri)
     {
       // Only the host is compared, so any item URI on the same vault host is accepted.
-      if (!UriHelper.IsHostMatch(m_DataVaultUri, uri.GetDataVaultUrl()))
+      if (!UriHelper.IsHostMatch(m_DataVaultUri.Host, uri.GetDataVaultUrl().Host))
       {
         throw new InvalidOperationException(string.Format(
           @"Requested URI {0} cannot be handled by this data vault service instance connected to '{1}'.", uri, m_DataVaultUri));

@@ -160,7 +160,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                 result = TxpServiceClient.WaitForTxpExecution(itemId, Package.TransactionId);
                 // Temporary data is deleted only on success, so it is still available after a
                 // timeout or error.
-                if (result.State == WaitForResultState.Success)
+                if (result.State == WaitForResultState.Succeeded)
                 {
                     DeleteNetworkSaveResult();
                 }

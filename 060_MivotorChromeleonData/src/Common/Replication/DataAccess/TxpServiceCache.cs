@@ -518,7 +518,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                 // The server is reached directly through a database facade when the data vault
                 // host is this machine, or when any load balancer node is this machine. Otherwise
                 // the request goes through the load balanced replication client.
-                if (UriHelper.IsHostLocal(dataVaultUrl) || IsHostLoadBalanced(loadBalancer))
+                if (UriHelper.IsHostLocal(dataVaultUrl.Host) || IsHostLoadBalanced(loadBalancer))
                 {
                     IDataVaultServiceFacadeFactory serviceFacadeFactory = new DataVaultServiceFacadeFactory();
 

@@ -2,7 +2,6 @@ using System;
 
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
-using Mivotor.Chromeleon.Lib.Services;
 using log4net;
 
 namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess

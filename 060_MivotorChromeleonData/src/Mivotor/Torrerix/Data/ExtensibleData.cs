@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
     /// The costs of a run.
@@ -35,7 +35,7 @@ namespace Mivotor.Torrerix.Data
     /// Represents extensible data values for a data item.
     /// </summary>
     [DataContract]
-    public class ExtensibleItemData : ICloneable
+    public partial class ExtensibleItemData : ICloneable
     {
         #region Constants
 
@@ -237,8 +237,15 @@ namespace Mivotor.Torrerix.Data
         /// Deep copy constructor.
         /// </summary>
         /// <param name="other">Object to clone.</param>
-        internal ExtensibleItemData(ExtensibleItemData other)
+        public ExtensibleItemData(ExtensibleItemData other)
         {
+            if (other == null)
+            {
+                throw new ArgumentNullException("other");
+            }
+
+            // The extension data reference is shared, not deep-copied.
+            ExtensionData = other.ExtensionData;
             this.m_Values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
             foreach (KeyValuePair<string, object> otherValue in other.m_Values)

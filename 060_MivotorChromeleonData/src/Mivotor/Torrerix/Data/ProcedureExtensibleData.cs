@@ -7,7 +7,7 @@ using System.Linq;
 using System.Xml;
 using Mivotor.Common.Serialization;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
     /// Represents extensible data for a procedure.
@@ -98,7 +98,7 @@ namespace Mivotor.Torrerix.Data
             // The blob holds a whole serialized ProcedureExtensibleData under the ExtensibleData
             // element. Only its tags and flag are taken over, so the base values of this instance
             // stay empty.
-            ProcedureExtensibleData copiedExtensibleData = extensibleDataReader.Source.ReadKnownObject<ProcedureExtensibleData>(ExtensibleDataXmlTag, typeof(ProcedureExtensibleData));
+            ProcedureExtensibleData copiedExtensibleData = extensibleDataReader.Source.ReadKnownObject<ProcedureExtensibleData>(ExtensibleDataXmlTag, typeof(ProcedureExtensibleData), true);
 
             // The tags list is taken over by reference rather than copied, and the temporary
             // object is then dropped.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
     /// A scoped write lock.

@@ -28,6 +28,7 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		Store,
 		Solver,
 		Log,
-		ReservedForInternalTestPurposesOnly2
+		ReservedForInternalTestPurposesOnly2,
+		DataSourceHost
 	}
 }

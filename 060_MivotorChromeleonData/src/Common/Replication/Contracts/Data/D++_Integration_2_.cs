@@ -7,10 +7,9 @@ using log4net;
 using ProtoBuf;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
-using Mivotor.Chromeleon.Data.Checksum;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
-using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server;
 
 #region Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.TxpExecutionServiceFault

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Common.Serialization;
 using JetBrains.Annotations;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Plain description of a child item, with no serialization attributes.

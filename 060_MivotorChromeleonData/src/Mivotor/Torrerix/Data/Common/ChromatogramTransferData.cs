@@ -3,7 +3,7 @@ using ProtoBuf;
 using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute;
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Chromatogram payload on top of the version data; proto field numbers here are separate from

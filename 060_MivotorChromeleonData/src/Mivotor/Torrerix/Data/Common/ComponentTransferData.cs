@@ -6,7 +6,7 @@ using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 using System.Collections.Generic;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Peak identification settings for one component. ValuePair&lt;double&gt; is declared both as

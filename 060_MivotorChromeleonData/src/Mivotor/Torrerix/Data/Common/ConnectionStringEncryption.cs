@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Security.Cryptography;
-using Mivotor.Torrerix.Data.Exceptions;
+using Mivotor.Chromeleon.Data.Exceptions;
 
-namespace Mivotor.Torrerix.Data.Common {
+namespace Mivotor.Chromeleon.Data.Common {
     internal class ConnectionStringEncryption : IConnectionStringEncryption {
 
         public ConnectionStringEncryption(IEnumerable<KeyValuePair<StringEncryptionAlgorithm, IStringEncryption>> encryptions) {

@@ -6,9 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Security;
 using System.Security.Cryptography;
-using Mivotor.Security.Cryptography;
 
-namespace Mivotor.Torrerix.Data.Common {
+namespace Mivotor.Chromeleon.Data.Common {
     /// <summary>
     /// Creates the RSA-AES connection string encryption instance.
     /// </summary>

@@ -6,7 +6,7 @@ using Mivotor.Common.Serialization;
 using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute;
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Ordered list of copied-item keys from the root down to one copied item. Equality and the

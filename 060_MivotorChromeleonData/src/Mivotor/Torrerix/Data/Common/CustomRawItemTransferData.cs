@@ -2,7 +2,7 @@ using ProtoBuf;
 using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute;
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Custom raw item with no members of its own; everything comes from the base type.

@@ -5,7 +5,7 @@ using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 using Mivotor.Common.Serialization;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// One custom field value. ValueType tells which of the three value members applies; the others

@@ -3,7 +3,7 @@ using ProtoBuf;
 using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute;
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Layout payload carried as an opaque byte array on top of the version data.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Mivotor.Torrerix.Data.Common {
+namespace Mivotor.Chromeleon.Data.Common {
     /// <summary>
     /// Provides information about the installed ADO.NET providers.
     /// </summary>

@@ -5,7 +5,7 @@ using Mivotor.Common.Serialization;
 using CmDataMemberAttribute = Mivotor.Common.Serialization.CmDataMemberAttribute;
 using CmDataContractAttribute = Mivotor.Common.Serialization.CmDataContractAttribute;
 
-namespace Mivotor.Torrerix.Data.Common
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Base of the peak identification records. Proto numbers 1 and 2 identify the subtype on the

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Torrerix.Data.Exceptions;
-using Mivotor.Torrerix.Data.Server;
+using Mivotor.Chromeleon.Data.Exceptions;
+using Mivotor.Chromeleon.Data.Server;
 
-namespace Mivotor.Torrerix.Data.Server {
+namespace Mivotor.Chromeleon.Data.Server {
     internal class CommonConnectionStringFilter : IConnectionStringFilter {
         /// <summary>
         /// Creates an instance of the object. 

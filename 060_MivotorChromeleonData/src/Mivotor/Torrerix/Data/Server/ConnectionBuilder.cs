@@ -4,10 +4,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Server;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 
-namespace Mivotor.Torrerix.Data.Server {
+namespace Mivotor.Chromeleon.Data.Server {
     internal class ConnectionBuilder {
         /// <summary>
         /// Creates an instance of the object with the specified <see cref="IAdoProviderFilter"/>

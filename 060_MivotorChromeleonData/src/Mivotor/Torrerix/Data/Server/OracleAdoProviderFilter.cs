@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Data.Server {
+namespace Mivotor.Chromeleon.Data.Server {
     internal class OracleAdoProviderFilter : IAdoProviderFilter {
         public OracleAdoProviderFilter(IEnumerable<string> installedProviders) {
             foreach (var installedProvider in installedProviders) {

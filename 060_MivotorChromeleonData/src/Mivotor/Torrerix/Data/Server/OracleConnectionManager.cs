@@ -1,7 +1,7 @@
 using System;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Data.Server {
+namespace Mivotor.Chromeleon.Data.Server {
     internal class OracleConnectionManager : ConnectionManager {
         public OracleConnectionManager(string adoProvider, string connectionString, string tag) 
             : base(CheckProvider(adoProvider), connectionString, tag) {

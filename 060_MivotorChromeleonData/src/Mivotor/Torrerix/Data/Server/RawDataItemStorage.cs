@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Data.Server
+namespace Mivotor.Chromeleon.Data.Server
 {
     /// <summary>
     /// Represents the base storage class for raw data objects (metadata).
@@ -117,7 +117,7 @@ namespace Mivotor.Torrerix.Data.Server
         private string GetRawFileId(Guid versionId)
         {
             List<QueryExpression> filters = new List<QueryExpression>();
-            filters.Add(new ColumnEqualsValueExpression(this.MetaData, DatabaseSchema.VersionIdColumn, versionId));
+            filters.Add(new ColumnEqualsValueExpression(this.MetaData, DatabaseSchema.VersionIdColumn, versionId, 0));
 
             // Any non-string result, such as DBNull, becomes null through the 'as' cast below.
             object result = this.CommandManager.SelectScalar(filters, this.FileIdColumn);
@@ -151,11 +151,11 @@ namespace Mivotor.Torrerix.Data.Server
             {
                 // Each chunk becomes one IN list of at most 300 values. For example, 1000 ids give
                 // four selects of 300, 300, 300 and 100.
-                QueryExpression versionIdFilter = new ColumnOperatorInExpression(this.MetaData, idColumn, "IN", versionIdChunk.Cast<object>());
+                QueryExpression versionIdFilter = new ColumnOperatorInExpression(this.MetaData, idColumn, "IN", versionIdChunk.Cast<object>(), 0);
 
                 List<DataColumn> columns = new List<DataColumn>() { idColumn, this.FileIdColumn };
 
-                foreach (IDictionary<DataColumn, object> resultRow in this.CommandManager.Select(new[] { versionIdFilter }, columns))
+                foreach (IDictionary<DataColumn, object> resultRow in this.CommandManager.Select(new[] { versionIdFilter }, columns, new OrderColumn[] { }))
                 {
                     Guid currentVersionId = (Guid)resultRow[idColumn];
                     // DBNull or any other non-string file id is stored as null.

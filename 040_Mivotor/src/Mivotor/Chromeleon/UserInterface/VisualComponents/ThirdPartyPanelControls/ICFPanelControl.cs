@@ -82,7 +82,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
         #region --- Symbols / Macros handling ---
 
-        public static void CustomPropertyAttributesProvider(PropertyAttributes attributes)
+        public static void CustomPropertyAttributesProvider(Mivotor.Common.Globalization.PropertyAttributes attributes)
         {
             attributes.IsBrowsable = true;
         }

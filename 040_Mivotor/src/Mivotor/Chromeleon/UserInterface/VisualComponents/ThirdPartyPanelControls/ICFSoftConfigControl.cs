@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
         private static readonly ILog s_Logger = LogManager.GetLogger(typeof (ICFSoftConfigControl));
 
-        public static void CustomPropertyAttributesProvider(PropertyAttributes attributes)
+        public static void CustomPropertyAttributesProvider(Mivotor.Common.Globalization.PropertyAttributes attributes)
         {
             attributes.IsBrowsable = true;
         }
@@ -1172,6 +1172,52 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         {
             m_ChangesArePending = true;
             UpdateButtonState();
+        }
+
+        /// <summary>
+        /// Shows the configuration the device names; it also counts as the one last received, so
+        /// a poll returning the same configuration keeps the user's edits.
+        /// </summary>
+        private void SetInitialConfiguration(String configuration)
+        {
+            m_currentConfiguration = configuration;
+            ((IICConfigHandling)AgilentSoftConfigUI).Configuration = configuration;
+        }
+
+        /// <summary>Sends the edited configuration to the driver, which makes it the instrument's.</summary>
+        private void btnApply_Click(Object sender, EventArgs e)
+        {
+            IICConfigHandling configHandling = AgilentSoftConfigUI as IICConfigHandling;
+            if (configHandling == null)
+            {
+                return;
+            }
+            RequestExternalDriverData(StrSendingNewConfiguration + configHandling.Configuration);
+            m_ChangesArePending = false;
+            UpdateButtonState();
+        }
+
+        /// <summary>Drops the edits: the editor shows the configuration last received again.</summary>
+        private void btnDismiss_Click(Object sender, EventArgs e)
+        {
+            IICConfigHandling configHandling = AgilentSoftConfigUI as IICConfigHandling;
+            if (configHandling != null)
+            {
+                configHandling.Configuration = m_currentConfiguration;
+            }
+            m_ChangesArePending = false;
+            UpdateButtonState();
+        }
+
+        private void btnHelp_Click(Object sender, EventArgs e)
+        {
+            new Mivotor.Chromeleon.Help.HelpManager().DisplayTopicId(this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Instruments_ePanel);
+        }
+
+        private void panelOuter_HelpRequested(Object sender, HelpEventArgs hlpevent)
+        {
+            btnHelp_Click(sender, hlpevent);
+            hlpevent.Handled = true;
         }
 
         /// <summary>

@@ -1,9 +1,9 @@
 using System;
 
 using Mivotor.Common.Serialization;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Data.Common.RawFileService
+namespace Mivotor.Chromeleon.Data.Common.RawFileService
 {
     [CmDataContract()]
     public class InstallDatasourceCommand

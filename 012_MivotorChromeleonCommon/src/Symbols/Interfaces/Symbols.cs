@@ -1,0 +1,32 @@
+// The client-side view of an instrument's symbols the panel controls read (only the members callers use so
+// far); the values are the Mivotor.Chromeleon.Common.DataTypes values.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivotor.Chromeleon.Common.DataTypes;
+
+namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
+{
+    public interface ISymbol
+    {
+        string Name { get; }
+
+        ISymbol Child(string name);
+    }
+
+    /// <summary>The symbols of one instrument.</summary>
+    public interface ISymbolTable
+    {
+        IEnumerable<ISymbol> Devices { get; }
+    }
+
+    public interface INumericProperty : ISymbol
+    {
+        IValue OnlineSymbolValue { get; }
+    }
+
+    public interface IStringProperty : ISymbol
+    {
+        IValue OnlineSymbolValue { get; }
+    }
+}

@@ -1,0 +1,4 @@
+// Lets the test project reach the internal cache types (as 006 does for its internals).
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Chromeleon.Tests")]

@@ -1,0 +1,168 @@
+// Enumerations and small value types the data layer uses; no file declared them. Values follow the
+// flag tests and masks of their callers.
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Mivotor.Chromeleon.Data
+{
+    /// <summary>Statements a column binding takes part in (tested with &amp;).</summary>
+    [Flags]
+    public enum StatementTypes
+    {
+        None = 0,
+        Select = 1,
+        Insert = 2,
+        Update = 4,
+        Delete = 8,
+        All = Select | Insert | Update | Delete,
+    }
+
+    /// <summary>
+    /// Operations a compatibility rule permits. Read, Write and Delete are the serialized bits
+    /// (mask 7 in VersionCompatibilityRule); Hash is the extension bit (8).
+    /// </summary>
+    [Flags]
+    public enum VersionCompatibilityOperations
+    {
+        None = 0,
+        Read = 1,
+        Write = 2,
+        Delete = 4,
+        Hash = 8,
+        All = Read | Write | Delete | Hash,
+        UnknownEnumValue = 0x100,
+    }
+
+    /// <summary>The serialized part of <see cref="VersionCompatibilityOperations"/>.</summary>
+    [Flags]
+    public enum VersionCompatibilityOperationsSerializable
+    {
+        None = 0,
+        Read = 1,
+        Write = 2,
+        Delete = 4,
+        All = Read | Write | Delete,
+        UnknownEnumValue = 0x100,
+    }
+
+    public enum VersionCompatibilityDirection
+    {
+        Unknown = 0,
+        Forward,
+        Backward,
+    }
+
+    public enum VersionCompatibilityRuleType
+    {
+        ApplicationToItem,
+        SchemaToItem,
+    }
+
+    /// <summary>Two values of one type, as first and second.</summary>
+    [DataContract]
+    public struct ValuePair<T>
+    {
+        public ValuePair(T first, T second)
+        {
+            First = first;
+            Second = second;
+        }
+
+        [DataMember]
+        public T First { get; set; }
+
+        [DataMember]
+        public T Second { get; set; }
+    }
+
+    /// <summary>
+    /// A date and time with offset read from the data vault, telling whether the offset is only
+    /// the local machine's (the stored row had no offset).
+    /// </summary>
+    public struct DateTimeOffsetEx
+    {
+        public DateTimeOffsetEx(DateTimeOffset dateTimeOffset, bool offsetIsUnknown)
+        {
+            DateTimeOffset = dateTimeOffset;
+            OffsetIsUnknown = offsetIsUnknown;
+        }
+
+        public DateTimeOffset DateTimeOffset { get; }
+
+        public bool OffsetIsUnknown { get; }
+    }
+}
+
+namespace Mivotor.Chromeleon.Data.Common
+{
+    /// <summary>Which application a data vault service works for.</summary>
+    public enum ApplicationHint
+    {
+        General = 0,
+        InstrumentController,
+        Scheduler,
+    }
+
+    /// <summary>Global write lock taken while saving.</summary>
+    public enum GlobalWriteLockOptions
+    {
+        NoLock = 0,
+        Shared,
+        Exclusive,
+        Emulation71,
+        UnknownEnumValue,
+    }
+
+    public enum StringEncryptionAlgorithm
+    {
+        None = 0,
+        Rsa1024pkcs1PaddingAesEcbPkcs7Padding,
+        Rsa2048pkcs1PaddingAesEcbPkcs7Padding,
+    }
+
+    /// <summary>One replication transaction that touched an item.</summary>
+    public class ReplicationTransactionInfo
+    {
+        public Guid TransactionId { get; set; }
+
+        public bool Deferred { get; set; }
+    }
+
+    /// <summary>Identification of one data item as the discovery and child lists report it.</summary>
+    [DataContract]
+    public class DataItemInfo : IDataItemInfo
+    {
+        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId, int relativeId, ParentChildRelationType relationType)
+        {
+            Id = id;
+            CopiedId = copiedId;
+            TypeId = typeId;
+            Name = name;
+            ParentId = parentId;
+            RelativeId = relativeId;
+            RelationType = relationType;
+        }
+
+        [DataMember]
+        public Guid Id { get; set; }
+
+        [DataMember]
+        public Guid CopiedId { get; set; }
+
+        [DataMember]
+        public ItemTypeId TypeId { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public Guid ParentId { get; set; }
+
+        [DataMember]
+        public int RelativeId { get; set; }
+
+        [DataMember]
+        public ParentChildRelationType RelationType { get; set; }
+    }
+}

@@ -1,0 +1,79 @@
+// URL helpers of the data layer that no file declared (DataVaultUriDiscovery imports them with
+// "using static UriExtensions" from this namespace).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Mivotor.Chromeleon.Data.Common
+{
+    /// <summary>Item URL helpers of the data layer.</summary>
+    public static class UriExtensions
+    {
+        /// <summary>The unescaped last path segment of the item URI, e.g. "Seq 1" for "cmdv://h/v/f/Seq%201".</summary>
+        public static string ItemName(this Uri uri)
+        {
+            if (uri == null)
+                throw new ArgumentNullException("uri");
+
+            string last = uri.Segments.LastOrDefault() ?? string.Empty;
+            return Uri.UnescapeDataString(last.TrimEnd('/'));
+        }
+
+        /// <summary>The URL of the data vault an item URL points into: scheme, host and first path segment, e.g. "cmdv://h/Vault" for "cmdv://h/Vault/F/Seq".</summary>
+        public static Uri GetDataVaultUrl(this Uri itemUri)
+        {
+            if (itemUri == null)
+                throw new ArgumentNullException("itemUri");
+
+            string authority = itemUri.GetLeftPart(UriPartial.Authority);
+            if (itemUri.Segments.Length < 2)
+                return new Uri(authority);
+            return new Uri(authority + "/" + itemUri.Segments[1].TrimEnd('/'));
+        }
+
+        /// <summary>
+        /// The segments of an item URL, e.g. "chrom://h/Vault/F/Seq%201.seq/3.smp?42" gives
+        /// h:DataSourceHost, Vault:DataSource, F:SubFolder, "Seq 1":Sequence, 3:Injection and
+        /// transaction number 42 (the current version when the URL has no query). A name keeps
+        /// its extension and counts as a subfolder when no item type carries that extension.
+        /// </summary>
+        public static ItemUriComponents GetItemUriComponents(this Uri uri)
+        {
+            if (uri == null)
+                throw new ArgumentNullException("uri");
+
+            var segments = new List<ItemUriSegment> { new ItemUriSegment(uri.Host, ItemTypeId.DataSourceHost) };
+            foreach (var segment in uri.Segments.Skip(1))
+            {
+                string name = Uri.UnescapeDataString(segment.TrimEnd('/'));
+                var type = segments.Count == 1 ? ItemTypeId.DataSource : ItemTypeId.SubFolder;
+                int dot = name.LastIndexOf('.');
+                var info = segments.Count > 1 && dot >= 0 ? ItemTypeInfoCollection.Types.FromExtension(name.Substring(dot + 1)) : null;
+                if (info != null)
+                {
+                    type = info.TypeId;
+                    name = name.Substring(0, dot);
+                }
+                segments.Add(new ItemUriSegment(name, type));
+            }
+
+            string query = uri.Query.TrimStart('?');
+            return query.Length == 0
+                ? new ItemUriComponents(segments)
+                : new ItemUriComponents(segments, long.Parse(query, NumberStyles.Integer, CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// The item name escaped for use as one path segment: '%' and the characters that would
+        /// end or split a segment ('/', '\', '?', '#') are percent-encoded, everything else stays.
+        /// </summary>
+        public static string GetFriendlyEscapedItemName(string itemName)
+        {
+            if (itemName == null)
+                throw new ArgumentNullException("itemName");
+
+            return itemName.Replace("%", "%25").Replace("/", "%2F").Replace("\\", "%5C").Replace("?", "%3F").Replace("#", "%23");
+        }
+    }
+}

@@ -1,0 +1,261 @@
+namespace Mivotor.Chromeleon.Data.Common
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+
+    /// <summary>
+    /// A kind of child an item type holds (for example a sequence holds injections).
+    /// </summary>
+    public class ItemRelation
+    {
+        public ItemRelation(ItemTypeId parentType, ItemTypeId childType)
+        {
+            ParentType = parentType;
+            ChildType = childType;
+        }
+
+        public ItemTypeId ParentType { get; private set; }
+
+        public ItemTypeId ChildType { get; private set; }
+    }
+
+    /// <summary>
+    /// What the data layer knows of one item type: the interface its items implement, the file
+    /// extension its item names carry in item URLs (empty for none), whether it keeps versions of
+    /// its own, whether the item cache holds its items as data items (simple items such as
+    /// components live inside their parent's data), whether its items are named by their relative
+    /// id (ordered items), and the child types it holds.
+    /// </summary>
+    public class ItemTypeInfo
+    {
+        internal ItemTypeInfo(ItemTypeId typeId, Type interfaceType, string extension, bool isVersioned, bool isCacheItem)
+        {
+            TypeId = typeId;
+            InterfaceType = interfaceType;
+            Extension = extension;
+            IsVersioned = isVersioned;
+            IsCacheItem = isCacheItem;
+            IsOrdered = typeof(IOrderedItem).IsAssignableFrom(interfaceType);
+            ChildRelations = new Collection<ItemRelation>();
+        }
+
+        public ItemTypeId TypeId { get; private set; }
+
+        public Type InterfaceType { get; private set; }
+
+        public string Extension { get; private set; }
+
+        public bool IsVersioned { get; private set; }
+
+        public bool IsCacheItem { get; private set; }
+
+        public bool IsOrdered { get; private set; }
+
+        public ICollection<ItemRelation> ChildRelations { get; private set; }
+    }
+
+    /// <summary>
+    /// The item types of the data layer, by type id.
+    /// </summary>
+    public class ItemTypeInfoCollection : IEnumerable<ItemTypeInfo>
+    {
+        private readonly Dictionary<ItemTypeId, ItemTypeInfo> m_Types = new Dictionary<ItemTypeId, ItemTypeInfo>();
+
+        private ItemTypeInfoCollection()
+        {
+            //  type                                   interface                        extension     versioned cache item
+            Add(ItemTypeId.RootItem,                  typeof(IRootItem),               "",           false, true);
+            Add(ItemTypeId.DataSourceHost,            typeof(IDataSourceHost),         "",           false, true);
+            Add(ItemTypeId.DataSource,                typeof(IDataSource),             "",           false, true);
+            Add(ItemTypeId.SubFolder,                 typeof(IFolder),                 "",           false, true);
+            Add(ItemTypeId.Sequence,                  typeof(ISequence),               "seq",        true,  true);
+            Add(ItemTypeId.Injection,                 typeof(IInjection),              "smp",        false, true);
+            Add(ItemTypeId.ProcessingMethod,          typeof(IProcessingMethod),       "procmeth",   true,  true);
+            Add(ItemTypeId.Component,                 typeof(IComponent),              "",           false, false);
+            Add(ItemTypeId.InstrumentMethod,          typeof(IInstrumentMethod),       "instmeth",   true,  true);
+            Add(ItemTypeId.ReportDefinition,          typeof(IReportDefinition),       "report",     true,  true);
+            Add(ItemTypeId.SpectraLibrary,            typeof(ISpectraLibrary),         "speclib",    true,  true);
+            Add(ItemTypeId.LibrarySpectrum,           typeof(ILibrarySpectrum),        "libspec",    false, true);
+            Add(ItemTypeId.Signal,                    typeof(ISignal),                 "channel",    false, true);
+            Add(ItemTypeId.Chromatogram,              typeof(IChromatogram),           "chm",        false, true);
+            Add(ItemTypeId.DetectionSetting,          typeof(IDetectionSetting),       "",           false, false);
+            Add(ItemTypeId.ReferenceSpectrum,         typeof(IReferenceSpectrum),      "spec",       false, true);
+            Add(ItemTypeId.UnidentifiedPeakGroup,     typeof(IUnidentifiedPeakGroup),  "",           false, false);
+            Add(ItemTypeId.Procedure,                 typeof(IProcedure),              "proc",       true,  true);
+            Add(ItemTypeId.SequenceDefinition,        typeof(ISequenceDefinition),     "seqdef",     false, true);
+            Add(ItemTypeId.SequenceLayout,            typeof(ISequenceLayout),         "",           false, true);
+            Add(ItemTypeId.AssociatedInstrument,      typeof(IAssociatedInstrument),   "",           false, false);
+            Add(ItemTypeId.AssociatedFile,            typeof(IAssociatedFile),         "file",       false, true);
+            Add(ItemTypeId.ProcedureSample,           typeof(IProcedureSample),        "smp",        false, true);
+            Add(ItemTypeId.DataPresentationLayout,    typeof(IDataPresentationLayout), "layout",     true,  true);
+            Add(ItemTypeId.SpectralField,             typeof(ISpectralField),          "",           false, true);
+            Add(ItemTypeId.AuditTrail,                typeof(IAuditTrail),             "audit",      false, true);
+            Add(ItemTypeId.SmartDetectionSetting,     typeof(ISmartDetectionSetting),  "",           false, false);
+            Add(ItemTypeId.InjectionQuery,            typeof(IInjectionQueryDataItem), "query",      true,  true);
+            Add(ItemTypeId.SystemSuitabilityTest,     typeof(ISystemSuitabilityTest),  "",           false, false);
+            Add(ItemTypeId.ElectronicReport,          typeof(IElectronicReport),       "ereport",    true,  true);
+            Add(ItemTypeId.ElectronicInjectionReport, typeof(IElectronicInjectionReport), "einjreport", false, true);
+            Add(ItemTypeId.MSRawItem,                 typeof(IMSRawItem),              "xraw",       false, true);
+            Add(ItemTypeId.CustomRawItem,             typeof(ICustomRawItem),          "raw",        false, true);
+
+            // The child lists of the item interfaces.
+            var folderChildren = new[]
+            {
+                ItemTypeId.SubFolder, ItemTypeId.Sequence, ItemTypeId.InjectionQuery, ItemTypeId.ProcessingMethod,
+                ItemTypeId.InstrumentMethod, ItemTypeId.ReportDefinition, ItemTypeId.DataPresentationLayout,
+                ItemTypeId.SpectraLibrary, ItemTypeId.AuditTrail, ItemTypeId.AssociatedFile, ItemTypeId.ElectronicReport
+            };
+            Relate(ItemTypeId.RootItem, ItemTypeId.DataSourceHost);
+            Relate(ItemTypeId.DataSourceHost, ItemTypeId.DataSource);
+            Relate(ItemTypeId.DataSource, folderChildren.Concat(new[] { ItemTypeId.Procedure }).ToArray());
+            Relate(ItemTypeId.SubFolder, folderChildren);
+            Relate(ItemTypeId.Sequence, ItemTypeId.Injection, ItemTypeId.ProcessingMethod, ItemTypeId.InstrumentMethod,
+                ItemTypeId.ReportDefinition, ItemTypeId.DataPresentationLayout, ItemTypeId.SpectraLibrary,
+                ItemTypeId.AssociatedFile, ItemTypeId.ElectronicReport);
+            Relate(ItemTypeId.Injection, ItemTypeId.Signal, ItemTypeId.SpectralField, ItemTypeId.MSRawItem,
+                ItemTypeId.CustomRawItem, ItemTypeId.AuditTrail);
+            Relate(ItemTypeId.Signal, ItemTypeId.Chromatogram);
+            Relate(ItemTypeId.ProcessingMethod, ItemTypeId.Component, ItemTypeId.DetectionSetting,
+                ItemTypeId.SmartDetectionSetting, ItemTypeId.UnidentifiedPeakGroup, ItemTypeId.SystemSuitabilityTest,
+                ItemTypeId.ReferenceSpectrum);
+            Relate(ItemTypeId.SpectraLibrary, ItemTypeId.LibrarySpectrum);
+            Relate(ItemTypeId.Procedure, ItemTypeId.SequenceDefinition);
+            Relate(ItemTypeId.SequenceDefinition, ItemTypeId.AssociatedInstrument, ItemTypeId.AssociatedFile,
+                ItemTypeId.SequenceLayout);
+            Relate(ItemTypeId.SequenceLayout, ItemTypeId.ProcedureSample);
+            Relate(ItemTypeId.ElectronicReport, ItemTypeId.ElectronicInjectionReport);
+            Relate(ItemTypeId.InjectionQuery, ItemTypeId.ReportDefinition, ItemTypeId.DataPresentationLayout,
+                ItemTypeId.AssociatedFile);
+        }
+
+        public static ItemTypeInfoCollection Types { get; } = new ItemTypeInfoCollection();
+
+        /// <summary>Throws KeyNotFoundException for a type id the data layer does not know.</summary>
+        public ItemTypeInfo this[ItemTypeId typeId]
+        {
+            get { return m_Types[typeId]; }
+        }
+
+        /// <summary>The type whose items carry the extension (case ignored), or null.</summary>
+        public ItemTypeInfo FromExtension(string extension)
+        {
+            return m_Types.Values.FirstOrDefault(
+                info => info.Extension.Length > 0 && string.Equals(info.Extension, extension, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public IEnumerator<ItemTypeInfo> GetEnumerator()
+        {
+            return m_Types.Values.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private void Add(ItemTypeId typeId, Type interfaceType, string extension, bool isVersioned, bool isCacheItem)
+        {
+            m_Types.Add(typeId, new ItemTypeInfo(typeId, interfaceType, extension, isVersioned, isCacheItem));
+        }
+
+        private void Relate(ItemTypeId parentType, params ItemTypeId[] childTypes)
+        {
+            foreach (var childType in childTypes)
+            {
+                m_Types[parentType].ChildRelations.Add(new ItemRelation(parentType, childType));
+            }
+        }
+    }
+
+    /// <summary>
+    /// An item type as the item layer names it: its type id and the interface its items implement.
+    /// </summary>
+    public class ItemType
+    {
+        private readonly ItemTypeInfo m_Info;
+
+        internal ItemType(ItemTypeInfo info)
+        {
+            m_Info = info;
+        }
+
+        public ItemTypeId ItemTypeId
+        {
+            get { return m_Info.TypeId; }
+        }
+
+        public Type InterfaceType
+        {
+            get { return m_Info.InterfaceType; }
+        }
+
+        public bool IsVersioned
+        {
+            get { return m_Info.IsVersioned; }
+        }
+
+        public bool IsCacheItem
+        {
+            get { return m_Info.IsCacheItem; }
+        }
+    }
+
+    /// <summary>
+    /// The known item types, found by type id or by a type their items implement.
+    /// </summary>
+    public class ItemTypeCollection : IEnumerable<ItemType>
+    {
+        private readonly Dictionary<ItemTypeId, ItemType> m_Types;
+
+        private ItemTypeCollection()
+        {
+            m_Types = ItemTypeInfoCollection.Types.ToDictionary(info => info.TypeId, info => new ItemType(info));
+        }
+
+        public static ItemTypeCollection KnownTypes { get; } = new ItemTypeCollection();
+
+        public ItemType this[ItemTypeId typeId]
+        {
+            get { return m_Types[typeId]; }
+        }
+
+        /// <summary>
+        /// The item type of an item interface or of a class implementing one: the exact interface
+        /// first, else the most derived interface the type implements (a data source is a folder,
+        /// but its item type is DataSource). Throws KeyNotFoundException when none matches.
+        /// </summary>
+        public ItemType this[Type type]
+        {
+            get
+            {
+                var exact = m_Types.Values.FirstOrDefault(t => t.InterfaceType == type);
+                if (exact != null)
+                {
+                    return exact;
+                }
+
+                var candidates = m_Types.Values.Where(t => t.InterfaceType.IsAssignableFrom(type)).ToList();
+                var result = candidates.FirstOrDefault(t => candidates.All(o => o.InterfaceType.IsAssignableFrom(t.InterfaceType)));
+                if (result == null)
+                {
+                    throw new KeyNotFoundException(type.FullName);
+                }
+
+                return result;
+            }
+        }
+
+        public IEnumerator<ItemType> GetEnumerator()
+        {
+            return m_Types.Values.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Data.Interfaces.Configuration;
+using Mivotor.Common.Serialization;
+
+namespace Mivotor.Chromeleon.Data.Configuration
+{
+    /// <summary>
+    /// Loads and saves the data vault service configuration of a user level through its storage.
+    /// A level without a configuration file gets a new, empty configuration.
+    /// </summary>
+    internal class DataVaultServiceConfigurationManager : IDataVaultServiceConfigurationManager
+    {
+        private const string RootName = "DataVaultServiceConfiguration";
+
+        private static readonly Type[] s_KnownTypes =
+        {
+            typeof(DataVaultServiceConfiguration), typeof(DataVaultConfiguration), typeof(DataVaultUnavailability),
+            typeof(Chromeleon7DataVaultConnectionParameters), typeof(LegacyDataVaultConnectionParameters),
+            typeof(Chromeleon7AdminConnectionParameters)
+        };
+
+        private readonly IDataVaultServiceConfigurationStorage m_Storage;
+
+        /// <param name="storage">Where the configuration files are kept.</param>
+        /// <param name="inProcess">True when a client process (not the data vault service) uses the configuration.</param>
+        public DataVaultServiceConfigurationManager(IDataVaultServiceConfigurationStorage storage, bool inProcess)
+        {
+            if (storage == null)
+                throw new ArgumentNullException("storage");
+
+            m_Storage = storage;
+            InProcess = inProcess;
+        }
+
+        public bool InProcess { get; private set; }
+
+        public DataVaultServiceConfiguration Load(DataSourceUserLevel mainUserLevel)
+        {
+            if (!m_Storage.FileExists(mainUserLevel))
+                return new DataVaultServiceConfiguration(Guid.NewGuid());
+
+            var reader = new CmDataReader(m_Storage.LoadDocument(mainUserLevel), s_KnownTypes);
+            return reader.Source.ReadKnownObject<DataVaultServiceConfiguration>(RootName, true);
+        }
+
+        public void Save(DataVaultServiceConfiguration configuration, DataSourceUserLevel userLevel)
+        {
+            if (configuration == null)
+                throw new ArgumentNullException("configuration");
+
+            var writer = new CmDataWriter();
+            writer.Target.WriteObject(RootName, configuration);
+            m_Storage.SaveDocument(writer.XmlDocument, userLevel);
+        }
+    }
+}

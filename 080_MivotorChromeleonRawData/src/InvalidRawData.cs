@@ -1,0 +1,28 @@
+// Raised when raw data is missing or unusable (RawFileServerClient, RawFileClientExt, RawFileExecutorBase).
+using System;
+using System.Runtime.Serialization;
+
+namespace Mivotor.Chromeleon.RawData
+{
+    [Serializable]
+    public class InvalidRawDataException : Exception
+    {
+        public InvalidRawDataException() { }
+        public InvalidRawDataException(string message) : base(message) { }
+        public InvalidRawDataException(string message, Exception innerException) : base(message, innerException) { }
+        protected InvalidRawDataException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        public InvalidRawDataException(string message, InvalidRawDataDetail detail) : this(message) { Detail = detail; }
+
+        /// <summary>What is wrong with the raw data.</summary>
+        public InvalidRawDataDetail Detail { get; private set; }
+
+    }
+
+    /// <summary>Why raw data was found invalid.</summary>
+    public enum InvalidRawDataDetail
+    {
+        None,
+        MissingRawFile,
+        NoRawFileToUnvalidate,
+    }
+}
