@@ -5,7 +5,6 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement
     using System.Text;
     using System.Reflection;
 
-    using Mivotor.Chromeleon.Common.Logging;
     using Mivotor.Chromeleon.Common.UserManagement.Core;
     using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 

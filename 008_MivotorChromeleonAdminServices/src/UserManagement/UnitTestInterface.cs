@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Export;
 using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Common.UserManagement;

@@ -3,7 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
-using Mivotor.Chromeleon.Common.UserManagement.DataTypes;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement

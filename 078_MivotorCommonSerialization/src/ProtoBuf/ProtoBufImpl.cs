@@ -11,6 +11,13 @@ namespace Mivotor.Common.Serialization.ProtoBuf
 	/// </summary>
 	public static class ProtoBufImpl
 	{
+		static ProtoBufImpl()
+		{
+			// Contracts carry DateTimeOffset members (client times of commands, audit records), which the
+			// protobuf engine has no built-in form for.
+			global::ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(DateTimeOffset), false).SetSurrogate(typeof(DateTimeOffsetSurrogate));
+		}
+
 		public static void Serialize<T>(Stream destination, T instance)
 		{
 			try
@@ -79,6 +86,27 @@ namespace Mivotor.Common.Serialization.ProtoBuf
 		public string OriginalMessage
 		{
 			get { return InnerException.Message; }
+		}
+	}
+
+	/// <summary>The stored form of a DateTimeOffset: its ticks and its offset in minutes.</summary>
+	[ProtoContract]
+	internal sealed class DateTimeOffsetSurrogate
+	{
+		[ProtoMember(1)]
+		public long Ticks { get; set; }
+
+		[ProtoMember(2)]
+		public short OffsetMinutes { get; set; }
+
+		public static implicit operator DateTimeOffsetSurrogate(DateTimeOffset value)
+		{
+			return new DateTimeOffsetSurrogate { Ticks = value.Ticks, OffsetMinutes = (short)value.Offset.TotalMinutes };
+		}
+
+		public static implicit operator DateTimeOffset(DateTimeOffsetSurrogate value)
+		{
+			return value == null ? default(DateTimeOffset) : new DateTimeOffset(value.Ticks, TimeSpan.FromMinutes(value.OffsetMinutes));
 		}
 	}
 }

@@ -84,13 +84,22 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
             // Let the file watcher finish reloading what earlier tests saved.
             System.Threading.Thread.Sleep(1500);
 
-            access.Source = location;
-            var read = access.Source;
+            var previous = access.Source;
+            try
+            {
+                access.Source = location;
+                var read = access.Source;
 
-            Assert.Equal(location, read);
-            Assert.Equal(TimeSpan.FromSeconds(45), read.PollingInterval);
-            Assert.Equal(DiscoveryLocation.MaxVersion, read.Version);
-            Assert.Equal("127.0.0.1", read.EndpointName);
+                Assert.Equal(location, read);
+                Assert.Equal(TimeSpan.FromSeconds(45), read.PollingInterval);
+                Assert.Equal(DiscoveryLocation.MaxVersion, read.Version);
+                Assert.Equal("127.0.0.1", read.EndpointName);
+            }
+            finally
+            {
+                // The locator file is the machine's: later logons read its default org unit.
+                access.Source = previous;
+            }
         }
 
         [Fact]

@@ -27,6 +27,8 @@ namespace Chromeleon.Tests.UserManagerUserInterface
             var client = new RecordingUserModule();
             LogonData.InstallCustomUserManagementModule(client);
             LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            // No default org unit from discovery: the recording client has no org units to offer.
+            LogonData.InitComputerDefaultOrgUnit(null);
             return client;
         }
 

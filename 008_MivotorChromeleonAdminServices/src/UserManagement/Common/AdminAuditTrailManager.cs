@@ -6,7 +6,6 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Common
     using System.IO;
     using System.Diagnostics.CodeAnalysis;
 
-    using Mivotor.Chromeleon.Common.Logging;
     using Mivotor.Chromeleon.Common.UserManagement.Commands;
     using Mivotor.Chromeleon.Common.UserManagement.Core;
     using Mivotor.Chromeleon.Common.UserManagement.Data;

@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.Common
 {
     using System.Collections.Generic;
-    using Mivotor.Chromeleon.Common.Logging;
     using Mivotor.Chromeleon.Common.UserManagement.Data;
 
     /// <summary>

@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 			{
 				for (int commandNumber = 0; commandNumber < MAX_UPLOAD_NUMBER;)
 				{
-					Common.UserManagement.Commands.EmailNotificationCommand nextUploadCommand;
+					Mivotor.Chromeleon.Common.UserManagement.Commands.EmailNotificationCommand nextUploadCommand;
 
 					nextUploadCommand = uploadCache.GetNextUploadCommand();
 					if (nextUploadCommand != null)

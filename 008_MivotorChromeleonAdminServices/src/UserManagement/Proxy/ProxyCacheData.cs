@@ -13,7 +13,6 @@ using ComFileAccess = Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using Log = log4net.ILog;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
-using Mivotor.Server.Service.Persistency;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy

@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using log4net;
 using Mivotor.Chromeleon.AdminServices.UserManagement.Common;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
-using Mivotor.Chromeleon.Common.UserManagement.FileAccess.SerializableTypes;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 {

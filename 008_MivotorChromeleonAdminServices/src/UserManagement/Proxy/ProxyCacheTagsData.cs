@@ -6,8 +6,6 @@ using System;
 
 using System.Collections.Generic;
 
-using Mivotor.Chromeleon.Common.UserManagement.FileAccess.SerializableTypes;
-using Mivotor.Chromeleon.Common.UserManagement.FileAccess.Mapper;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 {

@@ -8,8 +8,6 @@ using System.Linq;
 
 using log4net;
 
-using Mivotor.Chromeleon.AdminServices.UserManagement.Async;
-using Mivotor.Chromeleon.AdminServices.UserManagement.Config;
 using Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement;
@@ -18,7 +16,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 
-using DataContract = Mivotor.Serialization.DataContract;
 
 #endregion
 

@@ -12,10 +12,10 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
     /// </summary>
     internal class SendProfileRecordsTask : IUserManagementBackgroundTask {
 
-        private Mivotor.Chromeleon.AdminServices.ProxyModule m_ProxyModule;
+        private ProxyModule m_ProxyModule;
         Nullable<DateTime> m_UploadSupendedUntil;
 
-        public SendProfileRecordsTask(Mivotor.Chromeleon.AdminServices.ProxyModule proxyModule) {
+        public SendProfileRecordsTask(ProxyModule proxyModule) {
             m_ProxyModule = proxyModule;
         }
 

@@ -24,9 +24,9 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
         /// </summary>
         const int STARTUP_MODE_DURATION = 0 * 60 + 90; // 1.5 minutes
 
-        private Mivotor.Chromeleon.AdminServices.ProxyModule m_ProxyModule;
+        private ProxyModule m_ProxyModule;
 
-        public SyncProfilesTask(Mivotor.Chromeleon.AdminServices.ProxyModule proxyModule) {
+        public SyncProfilesTask(ProxyModule proxyModule) {
             m_ProxyModule = proxyModule;
             // Be prepared and update the profiles 90 seconds after startup:
             SuspendTask(STARTUP_MODE_DURATION);

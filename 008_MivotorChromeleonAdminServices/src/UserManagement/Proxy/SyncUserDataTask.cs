@@ -5,6 +5,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Performance;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FileAccess = Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using EntityFilter = System.Action<Mivotor.Chromeleon.Common.UserManagement.Commands.GetCmUserDataCommand, System.Guid>;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
@@ -29,9 +30,9 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
         /// </summary>
         const int ALL_ORG_UNITS_UPDATE_COUNTER = 16;
 
-        private Mivotor.Chromeleon.AdminServices.ProxyModule m_ProxyModule;
+        private ProxyModule m_ProxyModule;
 
-        public SyncUserDataTask(Mivotor.Chromeleon.AdminServices.ProxyModule proxyModule) {
+        public SyncUserDataTask(ProxyModule proxyModule) {
             m_ProxyModule = proxyModule;
             // Be prepared and update the DB data 1 minute after startup:
             SuspendTask(STARTUP_MODE_DURATION);

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.DataTypes;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
 {

@@ -4,10 +4,7 @@ using System.Text;
 using System.Xml;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
-using Mivotor.Common.FileAccess;
 using Mivotor.Common.Serialization;
-using Mivotor.ErrorLogic;
-using Mivotor.Utility;
 using log4net;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Mivotor.Chromeleon.Common.UserManagement.CmUserFeatures;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
 {

@@ -1,13 +1,11 @@
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
-using Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.Data;
 using Mivotor.Common.Serialization.Implementation;
 using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using Mivotor.Framework;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
 {

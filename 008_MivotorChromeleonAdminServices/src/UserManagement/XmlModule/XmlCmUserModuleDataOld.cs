@@ -6,9 +6,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
-using Mivotor.Common.Logging;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.Utility;
 using log4net;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule

@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule {
 
 			bool recoveryModeChanged = false;
 			if (orgUnitId == OrgUnit.CommonOrgUnit.Id && module.UserDatabasePolicies != null) {
-				recoveryModeChanged = module.UserDatabasePolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.ADMIN_SUPPLIED_CODE;
+				recoveryModeChanged = module.UserDatabasePolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.Enabled;
 			}
 
 			// With no stored policies, the passed object itself is stored, not a copy. Later
@@ -168,7 +168,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule {
 			}
 
 			if (recoveryModeChanged) {
-				module.UserDatabasePolicies.PasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.ADMIN_SUPPLIED_CODE;
+				module.UserDatabasePolicies.PasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.Enabled;
 			}
 		}
 

@@ -458,8 +458,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 			// a single user only.
 			if (m_OriginalUsers.Count > 1)
 			{
-				var userNames = from user in m_OriginalUsers.Values.Cast<FullUserData>()
-									 select user.Name;
+				var userNames = from originalUser in m_OriginalUsers.Values.Cast<FullUserData>()
+									 select originalUser.Name;
 
 				return UserManagementResources.AUDIT_TRAIL_USERS + ": " + String.Join(", ", userNames);
 			}
@@ -1042,7 +1042,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 					Module.AddForbiddenUserNameEntry(
 						 new ForbiddenUserNameEntry(
 							  foundUser,
-							  ForbiddenUserNameEntry.EntryType.User,
+							  ForbiddenUserNameEntry.EntryType.UserRenamed,
 							  user.Name));
 
 					// the org unit of the changed user is also changed,

@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 		/// </summary>
 		private static ForbiddenUserNameEntry CreateForbiddenUserNameEntryFor(FullUserData user)
 		{
-			ForbiddenUserNameEntry entry = new ForbiddenUserNameEntry(user, ForbiddenUserNameEntry.EntryType.ExplicitlyDeleted, null);
+			ForbiddenUserNameEntry entry = new ForbiddenUserNameEntry(user, ForbiddenUserNameEntry.EntryType.UserDeleted, null);
 			return (entry);
 		}
 

@@ -582,7 +582,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
         fileContent = CmUserFileAccess.ReadOrgUnitData(mountContext.MountInfo);
       if (fileContent == null)
         throw new Mivotor.Chromeleon.Common.UserManagement.Core.UserManagementException(String.Format(System.Globalization.CultureInfo.CurrentCulture,
-          Mivotor.Chromeleon.Common.UserManagement.Core.UserManagementResources.ERR_NO_ORGUNIT_FOUND_IN_FOLDER_1,
+          UserManagementResources.ERR_NO_ORGUNIT_FOUND_IN_FOLDER_1,
           CmUserFileAccess.GetOrgUnitFolderPathName(mountContext.MountInfo)));
 
       // The resolver is seeded with the file's own objects so that references between the mounted
@@ -881,7 +881,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
       Module.SaveAllDirtyDataOfOrgUnit(unitId);
 
       // Remove data
-      List<ForbiddenUserNameEntry> forbiddenNames = new List<ForbiddenUserNameEntry>(Module.Users.Cast<FullUserData>().Where(user => user.OrgUnit == unit.Id).Select(user => new ForbiddenUserNameEntry(user, ForbiddenUserNameEntry.EntryType.User, unit.Name)));
+      List<ForbiddenUserNameEntry> forbiddenNames = new List<ForbiddenUserNameEntry>(Module.Users.Cast<FullUserData>().Where(user => user.OrgUnit == unit.Id).Select(user => new ForbiddenUserNameEntry(user, ForbiddenUserNameEntry.EntryType.UserDeleted, unit.Name)));
 
       // Audit trail
       AdminAuditTrailRecord record = Module.CreateAuditTrailRecordFromCommand(Command, null);
@@ -936,7 +936,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
                 fileContent = CmUserFileAccess.ReadOrgUnitData(mountInfo);
               if (fileContent == null)
                 throw new UserManagementException(String.Format(System.Globalization.CultureInfo.CurrentCulture,
-                  Mivotor.Chromeleon.Common.UserManagement.Core.UserManagementResources.ERR_NO_ORGUNIT_FOUND_IN_FOLDER_1, folder));
+                  UserManagementResources.ERR_NO_ORGUNIT_FOUND_IN_FOLDER_1, folder));
 
               mountInfo = CreateMountInfo(fileContent, folder);
               MountOrgUnitContext ctx = CreateMountOrgUnitContext(mountInfo, fileContent);

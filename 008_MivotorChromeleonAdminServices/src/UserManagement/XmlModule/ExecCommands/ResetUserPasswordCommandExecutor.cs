@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 {

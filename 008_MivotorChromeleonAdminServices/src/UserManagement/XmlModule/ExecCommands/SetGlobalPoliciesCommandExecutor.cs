@@ -4,7 +4,6 @@ using System.Linq;
 
 using Mivotor.Chromeleon.Common.UserManagement.Commands;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.Serialized;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;

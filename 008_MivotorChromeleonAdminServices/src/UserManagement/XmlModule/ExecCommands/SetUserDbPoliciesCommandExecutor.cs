@@ -150,7 +150,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 
       // Only a single change that turns password recovery on from OFF skips the check; turning it
       // off or switching between modes still needs rights.
-      if ((oldPolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.OFF) && (newPolicies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.OFF))
+      if ((oldPolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.Disabled) && (newPolicies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.Disabled))
         return false;
 
       return true;

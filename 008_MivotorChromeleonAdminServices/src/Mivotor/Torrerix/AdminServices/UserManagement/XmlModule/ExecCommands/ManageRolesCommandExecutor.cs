@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using Mivotor.Torrerix.Common.UserManagement.Commands;
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Commands;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
-using Mivotor.Torrerix.AdminServices.UserManagement.XmlModule.CmCommands;
 // ReSharper disable CSharpWarnings::CS1591
-namespace Mivotor.Torrerix.AdminServices.UserManagement.XmlModule.ExecCommands
+namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 {
     internal class ManageRolesCommandExecutor
     {
@@ -835,7 +834,7 @@ namespace Mivotor.Torrerix.AdminServices.UserManagement.XmlModule.ExecCommands
                 originalRole.Description = role.Description; 
                 originalRole.OrgUnit = role.OrgUnit;
                 originalRole.Privileges = role.Privileges;
-                originalRole.LicenseRequest = new Mivotor.Torrerix.Common.LicenseManagement.LicenseFlagAssignments(role.LicenseRequest);
+                originalRole.LicenseRequest = new Mivotor.Chromeleon.Common.LicenseManagement.LicenseFlagAssignments(role.LicenseRequest);
                 originalRole.IsLogonRole = role.IsLogonRole;
                 originalRole.LogonAccessGroups = role.LogonAccessGroups;
 

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Mivotor.Chromeleon.AdminServices.UserManagement;
+using Mivotor.Chromeleon.Common.UserManagement.Commands;
+using Mivotor.Chromeleon.Common.UserManagement;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
+using Xunit;
+
+namespace Chromeleon.Tests.AdminServices
+{
+    /// <summary>
+    /// The XML user module of the user service on a user database in a temp folder, with the built-in
+    /// administrator logged on through it as a client does.
+    /// </summary>
+    public class UserServiceTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "um008-" + Guid.NewGuid().ToString("N"));
+        private readonly ICmUserModule m_Module;
+
+        public UserServiceTests()
+        {
+            // The user database lives below the user management root folder: point it at the temp folder.
+            typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, m_Folder);
+            m_Module = StartModule();
+            LogonData.InstallCustomUserManagementModule(m_Module);
+            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            try
+            {
+                LogonData.DoLogon("cmadmin", "admin", null, false);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        public void Dispose()
+        {
+            LogonData.DoLogoff();
+            m_Module.ShutDown();
+            if (Directory.Exists(m_Folder))
+                Directory.Delete(m_Folder, true);
+        }
+
+        private static ICmUserModule StartModule()
+        {
+            ICmUserModule module = UnitTestInterface.CreateXmlModule();
+            module.StartUp();
+            return module;
+        }
+
+        private void CreateUser(string name)
+        {
+            var user = new UserData { Name = name, FullName = name + " Lab" };
+            user.SetLogonPassword("Secret123!");
+            m_Module.CreateUser(new CreateUserCommand { UserData = new FullUserData(user, null, null) });
+        }
+
+        private void CreateRole(string name)
+        {
+            m_Module.ManageRoles(new ManageRolesCommand { Create = new[] { new Role(name, Privileges.AllPrivileges) } });
+        }
+
+        [Fact]
+        public void CreatedUserAndRole_AreFoundAgainByAModuleOnTheSavedDatabase()
+        {
+            CreateUser("anna");
+            CreateRole("Reviewers");
+            UnitTestInterface.SaveDirtyDataOf(m_Module);
+
+            ICmUserModule reloaded = StartModule();
+            try
+            {
+                var found = reloaded.GetCmUserData(new GetCmUserDataCommand { WantFullUserDataByName = "anna", WantRoles = true });
+                Assert.Equal("anna Lab", found.FullUserDataList.Single().FullName);
+                Assert.Contains(found.Roles, role => role.Name == "Reviewers");
+                Assert.Contains(found.Roles, role => role.Name == "Full Access");
+            }
+            finally
+            {
+                reloaded.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void ASecondUserOrRoleOfTheSameName_IsRefusedWithItsErrorCode()
+        {
+            CreateUser("anna");
+            CreateRole("Reviewers");
+
+            var user = Assert.Throws<UserManagementException>(() => CreateUser("anna"));
+            Assert.Equal((int)UserManagementError.DuplicateUserName, user.ErrorCode);
+            Assert.Contains("anna", user.Message);
+
+            var role = Assert.Throws<UserManagementException>(() => CreateRole("Reviewers"));
+            Assert.Equal(UserManagementException.ErrorId.RoleNameAlreadyExists, role.ErrorCode);
+            Assert.Contains("Reviewers", role.Message);
+        }
+
+        [Fact]
+        public void DeletingTheBuiltInSchedulerAccount_IsRefused()
+        {
+            var error = Assert.Throws<UserManagementException>(() => m_Module.DeleteUser(new DeleteUserCommand(UserManagerConst.USER_ID_SCHEDULER)));
+            Assert.Equal((int)UserManagementError.InvalidUserId, error.ErrorCode);
+        }
+    }
+}
