@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Transactions;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.IOAdapters;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;

@@ -2,7 +2,6 @@
 using System;
 
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Serialization;
 using Mivotor.Common.Serialization;
 using System.Collections.Generic;
 #endregion

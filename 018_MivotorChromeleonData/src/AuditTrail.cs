@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.SymbolsInterfaces;
 using Mivotor.Common.Serialization;
 using AuditLevel=Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel;
 

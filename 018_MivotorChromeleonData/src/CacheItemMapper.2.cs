@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Descriptors;
 using Mivotor.Chromeleon.Data.Server;
 
 namespace Mivotor.Chromeleon.Data

@@ -9,9 +9,6 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
 
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.Diagnostics;
-using Mivotor.Common.Utilities.Exceptions;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -16,7 +16,7 @@ using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Properties;
 using ErrorMessages = Mivotor.Chromeleon.Data.Common.ErrorMessages;
 using DatabaseSchema = Mivotor.Chromeleon.Data.Server.DatabaseSchema;
-using RawFileClientService = Mivotor.Chromeleon.Data.Common.RawFileService;
+using RawFileService = Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Common.Serialization;
 using Brimerel.Chromeleon;
 

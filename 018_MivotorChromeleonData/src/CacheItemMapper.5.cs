@@ -10,8 +10,6 @@ using System.ServiceModel;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 
-using Mivotor.DataInterfaces;
-using Mivotor.Serialization;
 
 using ErrorMessages = Mivotor.Chromeleon.Data.Common.ErrorMessages;
 

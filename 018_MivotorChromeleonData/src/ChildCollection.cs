@@ -8,9 +8,6 @@ using System.Reflection;
 
 using Mivotor.Chromeleon.Data.Collections;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Diff;
-using Mivotor.Chromeleon.Data.Persistence;
-using Mivotor.DataAccess;
 #endregion
 
 namespace Mivotor.Chromeleon.Data

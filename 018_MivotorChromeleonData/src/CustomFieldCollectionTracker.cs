@@ -1,9 +1,7 @@
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Common.Symbols.Xml;
-using Mivotor.Chromeleon.Instrument;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
-using Mivotor.Common.Utilities.WeakEventHandler;
 using System;
+using Mivotor.Common.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Globalized;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,12 +1,5 @@
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.PropertiesHelper;
-using Mivotor.DataInterfaces;
-using Mivotor.DataPointTransformations;
-using Mivotor.PhysicalUnits;
-using Mivotor.RawDataInterfaces;
-using Mivotor.Serialization;
-using Mivotor.SymbolsInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

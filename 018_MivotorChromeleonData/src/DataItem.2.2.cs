@@ -5,13 +5,9 @@ using System.Transactions;
 using System.ComponentModel;
 using System.Reflection;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.Core;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Implementation;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.Common.LogonServiceProxies;
-using Mivotor.Chromeleon.Common.UserManagement.ServiceProxy;
 using Mivotor.Chromeleon.Common;
 
 

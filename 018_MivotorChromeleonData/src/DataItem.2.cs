@@ -6,14 +6,9 @@ using System.Globalization;
 using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Validation;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Chromeleon.Data.Types;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
-using Mivotor.Data;
-using Mivotor.DataInterfaces.Serialization;
-using Mivotor.FrameworkExtensions;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data

@@ -14,7 +14,7 @@ using Mivotor.Common.Serialization.Implementation;
 
 namespace Mivotor.Chromeleon.Data
 {
-    public abstract partial class DataItem : IDataItem, INotifyPropertyChanged, ICmSerializable, ICacheable
+    public abstract partial class DataItem : IDataItem, INotifyPropertyChanged, ICmSerializable, ICacheable, IObject
     {
         /// <summary>
         /// Returns the parent-child relation types that apply to (the run-time type of) this object.

@@ -11,37 +11,17 @@ using System.ComponentModel;
 
 using log4net;
 
-using Brimerel.Chromeleon.SieveData;
 
 using Mivotor.Common;
-using Mivotor.Common.EventsExtension;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
-using Mivotor.Common.Implementation;
-using Mivotor.Common.Environment;
 using Mivotor.Common.Globalization;
 
-using Mivotor.RawDataInterfaces;
-using Mivotor.SymbolsInterfaces;
-using Mivotor.InstrumentMethodInterfaces;
-using Mivotor.DataInterfaces;
-using Mivotor.DataInterfaces.Exceptions;
-using Mivotor.DataInterfaces.Common;
-using Mivotor.DataInterfaces.Implementation;
 
-using Mivotor.Common.FileSystem;
-using Mivotor.DataCommon;
-using Mivotor.DataAccess.Implementation;
-using Mivotor.DataAccess.Utilities;
-using Mivotor.Chromeleon.Data.Audit;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.NodeRoles;
 
 using Mivotor.Chromeleon.Common;
-using Brimerel.Chromeleon.ProductInfo;
-using Mivotor.Chromeleon.Data.Compatibility;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.FileSystem;
 namespace Mivotor.Chromeleon.Data
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Serialization;
-using Mivotor.Chromeleon.DataPointTransformations.XmlSerialization;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -2,7 +2,6 @@ using System;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Shared;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Utilities;
 

@@ -2,7 +2,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Exceptions;
-using Mivotor.Chromeleon.Data.Main;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -12,6 +12,7 @@ namespace Mivotor.Chromeleon.Data
     using Mivotor.Chromeleon.Data.Common.Replication;
     using Mivotor.Chromeleon.Data.Configuration;
     using Mivotor.Common.Utilities;
+    using Mivotor.Chromeleon.Data.Interfaces.Configuration;
 
     internal class DataSourceHostAdapter : BaseConnectionAdapter, IDataSourceHostAdapter
     {

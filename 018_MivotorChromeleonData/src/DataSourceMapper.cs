@@ -4,19 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.AuditTrailHelper;
-using Mivotor.Chromeleon.Data.Common.CustomFieldHelper;
-using Mivotor.Chromeleon.Data.Common.DataPortalHelper;
-using Mivotor.Chromeleon.Data.Common.FrameworkVersionHelper;
-using Mivotor.Chromeleon.Data.Common.HelperClasses;
-using Mivotor.Chromeleon.Data.Common.StandardProcessingHelper;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.DataAccess.Server;
-using Mivotor.DataAccess.Server.DataSourceRequirementHelper;
-using Mivotor.DataAccess.Server.InstrumentMethodHelper;
-using Mivotor.DataCommon;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -11,15 +11,11 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
-using Mivotor.Chromeleon.Data.Common.IO;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Client;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.Data.Server.UnitOfWork.Work;
-using Mivotor.Chromeleon.DataInterfaces;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.RawDataInterfaces;
 using log4net;
 
 namespace Mivotor.Chromeleon.Data

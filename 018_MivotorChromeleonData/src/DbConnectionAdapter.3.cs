@@ -8,10 +8,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.DataTransfer;
-using Mivotor.Chromeleon.Data.Common.DataQueries;
 using Mivotor.Common.Utilities;
-using Mivotor.RawData;
-using Mivotor.RawDataInterfaces;
 using DataHashCalculator = Mivotor.Chromeleon.Data.DataQueries.DataHashCalculator;
 
 namespace Mivotor.Chromeleon.Data

@@ -8,8 +8,6 @@ using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.Data.Universal;
-using Mivotor.Chromeleon.Data.Universal.Versioning;
 using Mivotor.Chromeleon.Data.Replication;
 using log4net;
 

@@ -9,10 +9,7 @@ using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.Data.Shared;
 
-using Mivotor.DataInterfaces;
-using Mivotor.SymbolsInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -10,15 +10,8 @@ using System.Transactions;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.DataTransfer;
-using Mivotor.Chromeleon.Data.FileAssociation;
 using Mivotor.Chromeleon.Data.Replication;
-using Mivotor.Chromeleon.Data.SearchCriterion;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.Data.Server.FileServer;
-using Mivotor.Chromeleon.Data.UserManagement;
-using Mivotor.DataCommon;
-using Mivotor.DataInterfaces;
-using Mivotor.DataTypes;
 using Transaction = System.Transactions.Transaction;
 
 namespace Mivotor.Chromeleon.Data

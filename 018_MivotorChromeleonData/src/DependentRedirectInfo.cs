@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Interfaces;
-using Mivotor.Chromeleon.Data.Interfaces.Vaults;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Utilities;
+using Mivotor.Common.CmLzma;
 
 namespace Mivotor.Chromeleon.Data
 {

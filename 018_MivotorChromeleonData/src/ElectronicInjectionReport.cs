@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Main;
 using Mivotor.Common.Serialization;
 using System;
 using System.Globalization;

@@ -1,8 +1,6 @@
 using System;
 
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.DataInterfaces;
-using Mivotor.DataTypes;
 
 namespace Mivotor.Chromeleon.Data
 {

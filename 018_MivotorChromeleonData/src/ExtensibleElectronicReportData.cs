@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Serialization;
+using JetBrains.Annotations;
 
 namespace Mivotor.Chromeleon.Data
 {

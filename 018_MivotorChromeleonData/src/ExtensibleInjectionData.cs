@@ -4,7 +4,6 @@ using System.Linq;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Brimerel.Chromeleon.SieveData;
 using Mivotor.Chromeleon.Data.Properties;
 
 namespace Mivotor.Chromeleon.Data

@@ -1,6 +1,7 @@
 using System;
 
 using Mivotor.Common.Serialization;
+using JetBrains.Annotations;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.Notifications;
 using Mivotor.Common;
 using Mivotor.Common.Serialization;
-using Mivotor.DataInterfaces;
 using JetBrains.Annotations;
 
 namespace Mivotor.Chromeleon.Data

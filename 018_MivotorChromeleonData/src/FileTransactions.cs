@@ -1,5 +1,3 @@
-using Mivotor.DataAccess;
-using Mivotor.DataTypes;
 using log4net;
 using System;
 

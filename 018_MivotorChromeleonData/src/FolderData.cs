@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.Data
 {
     using Mivotor.Common.Serialization;
-    using Mivotor.DataInterfaces;
 
     /// <summary>
     /// ItemData for a folder.

@@ -1,9 +1,3 @@
-using Mivotor.Chromeleon.Data.Common.AuditTrailHelper;
-using Mivotor.Chromeleon.Data.Common.DataPortalHelper;
-using Mivotor.Chromeleon.Data.Common.HelperClasses;
-using Mivotor.DataAccess.Server;
-using Mivotor.DataCommon;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -9,13 +9,12 @@ namespace Mivotor.Chromeleon.Data
     using System.Resources;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Implementation;
-    using Mivotor.Diagnostics;
     using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
     using Mivotor.Chromeleon.Common.UserManagement.Data;
     using Mivotor.Chromeleon.Data.Common;
     using Mivotor.Chromeleon.Data.Configuration;
     using Mivotor.Chromeleon.Data.Properties;
-    using Db = Diagnostics.Debug;
+    using Db = System.Diagnostics.Debug;
     using Mivotor.Chromeleon.Common.DataTypes;
 
     public class FormattedExportUtils

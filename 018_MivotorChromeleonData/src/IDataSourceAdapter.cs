@@ -5,6 +5,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Interfaces;
+using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -13,7 +14,6 @@ using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common.DataTypes;
 using BrimerelFisher.CommonCore.Data.Business;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.SharedData.Signals;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -153,7 +153,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Averages the scans in the scan number range that match the filter.
         /// </summary>
-        IMassSpectrum ExtractAverageScan(IMSRawItem item, IRange<int> scanNumberRange,
+        IMassSpectrum ExtractAverageScan(IMSRawItem item, Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange,
             string filter, MassOptions massOptions, double delayTime);
 
         IMassSpectrum ExtractAverageScan(IMSRawItem item, IEnumerable<int> scanNumbers, double delayTime);

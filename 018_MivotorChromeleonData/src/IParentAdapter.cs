@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Communications;
 
 namespace Mivotor.Chromeleon.Data
 {

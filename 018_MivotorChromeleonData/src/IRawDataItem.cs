@@ -1,4 +1,3 @@
-using Mivotor.RawDataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,4 +1,3 @@
-using Mivotor.Utils;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -8,15 +8,8 @@ namespace Mivotor.Chromeleon.Data
   using Mivotor.Chromeleon.Data.Common;
   using Mivotor.Chromeleon.Data.Properties;
   using Mivotor.Common.Globalization;
-  using Mivotor.Common.Interfaces;
-  using Mivotor.Common.Interfaces.AdministrationInterfaces;
-  using Mivotor.Common.Interfaces.DataInterfaces;
-  using Mivotor.Common.Interfaces.DataInterfaces.ChromatographyInterfaces;
-  using Mivotor.Common.Logging;
   using Mivotor.Common.Serialization;
   using Mivotor.Common.Serialization.Implementation;
-  using Mivotor.DataInterfaces;
-  using Mivotor.DataInterfaces.ExtensionInterfaces;
 
   /// <summary>
   /// Implements the <see cref="Mivotor.Chromeleon.Data.IInjection"/> interface for data system.

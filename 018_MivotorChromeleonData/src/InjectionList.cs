@@ -11,7 +11,6 @@ using System.Reflection;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Events;
 using Mivotor.Chromeleon.Data.Exceptions;
 
 #endregion // Using Directives

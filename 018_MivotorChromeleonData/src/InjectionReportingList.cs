@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Mivotor.Chromeleon.Common.DataTypes;
 
 #endregion // Using Directives
 

@@ -3,14 +3,11 @@ using System.ComponentModel;
 using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Implementation;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.DataInterfaces;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
-using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using ClientInstrumentUri = Mivotor.Chromeleon.Instruments.Client.InstrumentUri;
 
 namespace Mivotor.Chromeleon.Data

@@ -1,16 +1,12 @@
 using System;
+using Mivotor.Common.Utilities;
 using System.ComponentModel;
 using System.Linq;
 using log4net;
 using Mivotor.Chromeleon.Common.Symbols;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.InstrumentMethod.Fields;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
-using Mivotor.Chromeleon.Utilities;
-using Mivotor.Common.Utilities.WeakEventHandler;
-using Mivotor.DataTypes;
 using EventHandler = System.EventHandler;
 using IMethod = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IMethod;
 

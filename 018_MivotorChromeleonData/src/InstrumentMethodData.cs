@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Data.DataItems;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Common.Serialization;
-using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Mivotor.Chromeleon.Data

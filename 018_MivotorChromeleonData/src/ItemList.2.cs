@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Mivotor.Chromeleon.PropertiesHelper;
-using Mivotor.Serialization;
-using Mivotor.DataInterfaces;
-using Mivotor.SymbolsInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

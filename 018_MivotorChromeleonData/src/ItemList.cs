@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.FrameworkExtensions;
 using System.Collections;
 
 namespace Mivotor.Chromeleon.Data

@@ -10,10 +10,8 @@ using log4net;
 
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.IDisposableExtensions;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Collections;
 
 namespace Mivotor.Chromeleon.Data
 {

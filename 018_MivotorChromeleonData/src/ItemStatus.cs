@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Locking;
-using Mivotor.Chromeleon.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Common.Diagnostics;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Wintellect.PowerCollections;

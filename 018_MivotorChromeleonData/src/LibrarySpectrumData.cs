@@ -4,9 +4,7 @@ namespace Mivotor.Chromeleon.Data
    using Mivotor.Chromeleon;
    using Mivotor.Chromeleon.Common;
    using Mivotor.Chromeleon.Common.DataTypes;
-   using Mivotor.Common.Diagnostics;
    using Mivotor.Common.Serialization;
-   using Mivotor.SampleInfoInterfaces;
 
    /// <summary>
    /// This item data holds a library of spectra.

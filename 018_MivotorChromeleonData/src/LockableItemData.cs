@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.Data
 {
    using Mivotor.Chromeleon.Common;
-   using Mivotor.Common.Diagnostics;
    using Mivotor.Common.Serialization;
 
    /// <summary>

@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data.Interfaces;
 using Mivotor.Chromeleon.RawData;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
+using Mivotor.Chromeleon.Common.DataTypes;
 
 // ReSharper disable PossibleMultipleEnumeration
 

@@ -9,14 +9,12 @@ namespace Mivotor.Chromeleon.Data {
   using Mivotor.Chromeleon.Common.Services;
   using Mivotor.Chromeleon.Data.Common;
   using Mivotor.Chromeleon.Data.Common.RawFileService;
-  using Mivotor.Chromeleon.Data.DbServiceContracts;
   using Mivotor.Chromeleon.Data.Interfaces;
-  using Mivotor.Chromeleon.Data.RawFileService;
+  using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
   using Mivotor.Chromeleon.Data.Utilities;
   using Mivotor.Chromeleon.RawData;
   using Mivotor.Common.Serialization;
   using BrimerelFisher.CommonCore.Data.Business;
-  using BrimerelFisher.Foundation.IoAdapter;
 
   /// <summary>
   /// This class is one MS raw file under an injection. Its bytes are either in the raw file store
@@ -476,7 +474,7 @@ namespace Mivotor.Chromeleon.Data {
       return GetSpectraByScanNumber(scanNumbers, ExtractScanOptions.None);
     }
 
-    public IMassSpectrum GetAverageSpectrum(IRange<int> scanNumberRange, string filter, MassOptions massOptions,
+    public IMassSpectrum GetAverageSpectrum(Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange, string filter, MassOptions massOptions,
                                             double delayTime) {
       if (Data.TempFileInfo != null) {
         string filePath = Data.TempFileInfo.FullName;

@@ -11,7 +11,6 @@ using Mivotor.Chromeleon.RawData.MS;
 using Mivotor.Chromeleon.Data.Common.Caching;
 using Mivotor.Chromeleon.Data.Common.Caching.Keys;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
-using Mivotor.Chromeleon.Data.Common.RawFileService.FileIdentification;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Replication;
 
 using log4net;

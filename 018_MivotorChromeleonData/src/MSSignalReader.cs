@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
-using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.RawData.MS;
 using Mivotor.Chromeleon.RawData.Properties;

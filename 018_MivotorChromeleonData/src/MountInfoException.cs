@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Mivotor.Chromeleon.Interfaces.DataAccess;
 
 
 namespace Mivotor.Chromeleon.Data

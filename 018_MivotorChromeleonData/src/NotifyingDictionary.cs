@@ -4,7 +4,6 @@ using System.Linq;
 using System.ComponentModel;
 using Mivotor.Common.Serialization;
 using System.Diagnostics.CodeAnalysis;
-using Mivotor.Chromeleon.Contracts;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Common.DataTypes;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Wintellect.PowerCollections;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Globalized;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Interfaces;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;

@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.Data.Exceptions;
+
 namespace Mivotor.Chromeleon.Data
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Interfaces;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;

@@ -3,9 +3,7 @@ namespace Mivotor.Chromeleon.Data
     using Mivotor.Chromeleon;
     using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Data.Utilities;
-    using Mivotor.Common.Diagnostics;
     using Mivotor.Common.Serialization;
-   using Mivotor.InstrumentMethod.DataCommon;
 
     /// <summary>
     /// Item Data class for Report Definition items.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
-using Mivotor.Chromeleon.Data.ClientFramework;
 using Mivotor.Chromeleon.Data.Properties;
 using ErrorMessages = Mivotor.Chromeleon.Data.Common.ErrorMessages;
 

@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,9 +6,7 @@ using System.ServiceModel;
 using Mivotor.Chromeleon.Data.Common;
 using System.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.AdminInterfaces;
 using Mivotor.Chromeleon.Data.Interfaces;
-using Mivotor.ProductInformation;
 using log4net;
 using System.Linq;
 

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using Mivotor.Chromeleon.Data.Client;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Common.DataTypes.PhysicalUnits;
-using Mivotor.DiscoveryTransactionLogInterfaces;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Globalization;
 
-using Mivotor.Chromeleon.Common.Collections;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

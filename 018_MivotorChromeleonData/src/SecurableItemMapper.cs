@@ -8,8 +8,6 @@ using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.Data.Shared;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

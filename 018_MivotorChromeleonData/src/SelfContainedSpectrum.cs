@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Common.Diagnostics;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Data.Validations;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Common.Serialization;
 using Wintellect.PowerCollections;

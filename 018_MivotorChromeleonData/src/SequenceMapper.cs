@@ -8,7 +8,6 @@ using System.Xml;
 
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.DataAccess;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.Serialization;

@@ -19,7 +19,6 @@ using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.CmLzma;
 using Mivotor.Common.Serialization;
-using Mivotor.PhysicalUnits;
 using log4net;
 using RawDataResources = Mivotor.Chromeleon.RawData.Properties.Resources;
 

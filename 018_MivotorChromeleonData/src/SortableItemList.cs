@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -2,7 +2,6 @@ namespace Mivotor.Chromeleon.Data
 {
     using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Data.Common;
-    using Mivotor.Chromeleon.Data.Internal;
     using Mivotor.Common.Globalization;
     using Mivotor.Common.Serialization;
     using System;

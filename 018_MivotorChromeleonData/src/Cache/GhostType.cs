@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Data.Cache
    using System;
    using System.Reflection;
 
-   using Mivotor.RawData.Persistence;
 
    /// <summary>
    /// Represents information about a known ghost base type for a non-persistable item type.

@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using Mivotor.Chromeleon.Common.WcfHosts;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Server;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data.Common

@@ -7,7 +7,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Mivotor.Chromeleon.Common.WcfHosts;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
-using Mivotor.Chromeleon.Data.Common.Server;
 using Mivotor.Common.Utilities;
 using log4net;
 

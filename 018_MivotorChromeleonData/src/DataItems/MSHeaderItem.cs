@@ -1,9 +1,6 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Interfaces;
-using Mivotor.Chromeleon.GenericDataAccess.Persistence;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.GenericDataAccess.Serialization;
-using Mivotor.Chromeleon.Utilities;
 
 namespace Mivotor.Chromeleon.Data.DataItems
 {

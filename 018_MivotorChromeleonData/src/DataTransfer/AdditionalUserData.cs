@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Data.Security;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.DataTransfer

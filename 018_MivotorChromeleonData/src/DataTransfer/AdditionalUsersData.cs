@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Data.Security;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.DataTransfer

@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Common.Utilities;
-using Mivotor.InstrumentMethodImplementation;
 
 namespace Mivotor.Chromeleon.Data.DataTransfer
 {

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.IO.Compression;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Security;
 using Mivotor.Common.Serialization;
 
 

@@ -3,10 +3,8 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 	using System;
 	using System.Collections.Generic;
 	using Mivotor.Chromeleon.Common;
-	using Mivotor.Chromeleon.CommonToChromeleon;
 	using Mivotor.Chromeleon.Data;
 	using Mivotor.Chromeleon.Data.Common;
-	using Mivotor.Chromeleon.Data.Schemas;
 	using Mivotor.Chromeleon.RawData;
 	using Mivotor.Common.Serialization;
 

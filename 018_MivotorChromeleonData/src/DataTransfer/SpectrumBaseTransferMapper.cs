@@ -1,9 +1,7 @@
 using System;
 using System.Xml;
-using DataTypes;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Common.PropertyTree;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.DataTransfer

@@ -3,7 +3,6 @@ using System.Security;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.DataItems;
 using Mivotor.Chromeleon.Data.SqlServer;
-using Mivotor.Chromeleon.Data.Utils;
 
 namespace Mivotor.Chromeleon.Data.DataVaultManagementClient
 {

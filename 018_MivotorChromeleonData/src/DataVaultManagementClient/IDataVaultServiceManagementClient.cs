@@ -1,5 +1,6 @@
 using System.Security;
 using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Data.Configuration.AuditTrail;
 
 namespace Mivotor.Chromeleon.Data.DataVaultManagementClient
 {

@@ -6,14 +6,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using Mivotor.Chromeleon.Data.DataInterfaces;
 using log4net;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Common;
 
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Commands;
-using Mivotor.Chromeleon.Data.Common.Diagnostics;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Common.Utilities;
 

@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Commands;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
-using Mivotor.Chromeleon.Data.DataInterfaces;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data.Locking

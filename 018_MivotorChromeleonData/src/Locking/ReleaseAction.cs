@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Mivotor.Chromeleon.Data.DataInterfaces;
 using log4net;
 using Mivotor.Chromeleon.Data.Common;
 

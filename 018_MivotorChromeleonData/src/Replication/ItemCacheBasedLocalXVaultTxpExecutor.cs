@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.Server.Replication;
-using Mivotor.Chromeleon.Data.Contracts.Data;
 using Mivotor.Chromeleon.Data.Properties;
 using JetBrains.Annotations;
 

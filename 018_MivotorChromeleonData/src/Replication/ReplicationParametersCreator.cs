@@ -9,6 +9,7 @@ using JetBrains.Annotations;
 
 using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 
 namespace Mivotor.Chromeleon.Data.Replication
 {

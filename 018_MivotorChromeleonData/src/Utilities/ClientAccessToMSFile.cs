@@ -6,12 +6,10 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Server;
 using Mivotor.Chromeleon.Data.Interfaces;
+using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
 using Mivotor.Chromeleon.RawData;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
-using BrimerelFisher.CommonCore.Data.Interfaces;
-using BrimerelFisher.CommonCore.Data.FilterEnums;
-using BrimerelFisher.Foundation.IoAdapter;
 
 namespace Mivotor.Chromeleon.Data.Utilities
 {
@@ -44,7 +42,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
             return theResult.Select(s => new MSScanWrapper(s)).Cast<IMassSpectrum>().ToList();
         }
 
-        public static IMassSpectrum ExtractAverageScan(IMSFileHeader header, IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime, Func<RawFileAdapter> opener)
+        public static IMassSpectrum ExtractAverageScan(IMSFileHeader header, Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime, Func<RawFileAdapter> opener)
         {
             var msHeader = header as MSFileHeader;
             if (!msHeader.HasMSDetector)

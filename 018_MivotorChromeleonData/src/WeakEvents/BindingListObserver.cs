@@ -2,7 +2,6 @@ namespace Mivotor.Chromeleon.Data.WeakEvents
 {
     using System;
     using System.ComponentModel;
-    using Mivotor.Common.Utilities.WeakEvents;
 
     /// <summary>
     /// Attaches a weak ListChanged listener to one list and holds the list only through a weak

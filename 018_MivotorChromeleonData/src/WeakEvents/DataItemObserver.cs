@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Data.WeakEvents
     using System;
     using System.ComponentModel;
     using System.Linq.Expressions;
-    using Mivotor.Common.Utilities.WeakEvents;
 
     /// <summary>
     /// Chains weak listeners for one data item's rollback, dispose, commit and property events. The

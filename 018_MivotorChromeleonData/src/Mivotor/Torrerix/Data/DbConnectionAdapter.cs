@@ -1,31 +1,20 @@
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
     using System.Runtime.Remoting.Messaging;
-    using Mivotor.Torrerix.Common.DataTypes;
-    using Mivotor.Torrerix.Data.Common;
-    using Mivotor.Torrerix.Data.Common.IntegrationResults;
-    using Mivotor.Torrerix.Data.Common.RawFileService;
-    using Mivotor.Torrerix.Data.Interfaces;
-    using Mivotor.Torrerix.Data.ReplicationImplementation;
-    using Mivotor.Torrerix.Data.Server;
-    using Mivotor.Torrerix.Data.Common.PerformanceLogging;
-    using Mivotor.Torrerix.RawData;
+    using Mivotor.Chromeleon.Common.DataTypes;
+    using Mivotor.Chromeleon.Data.Common;
+    using Mivotor.Chromeleon.Data.Common.RawFileService;
+    using Mivotor.Chromeleon.Data.Interfaces;
+    using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
+    using Mivotor.Chromeleon.Data.Server;
+    using Mivotor.Chromeleon.RawData;
     using log4net;
     using BrimerelFisher.CommonCore.Data.Business;
-    using Mivotor.Torrerix.Common.FileTransactions;
-    using Mivotor.DataCommon;
-    using Mivotor.Torrerix.Data.Common.Replicated;
-    using Mivotor.Torrerix.Data.Common.RawDataService;
-    using Mivotor.Torrerix.Data.Components;
-    using Mivotor.Torrerix.Data.Replication;
-    using Mivotor.FrameworkExtensions;
-    using BrimerelFisher.Torrerix.IoAdapter;
-    using Contracts;
-    using Mivotor.ErrorProcessing;
+    using Mivotor.Chromeleon.Data.Replication;
 
     partial class DbConnectionAdapter  //raw file service client specific part
     {
@@ -149,7 +138,7 @@ namespace Mivotor.Torrerix.Data
         /// <param name="massOptions">The mass recalibration options that should be applied to every single scan before averaging.</param>
         /// <param name="delayTime"> The delay hold time in minutes. </param>
         /// <returns></returns>
-        public IMassSpectrum ExtractAverageScan(IMSRawItem item, IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime)
+        public IMassSpectrum ExtractAverageScan(IMSRawItem item, Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime)
         {
             try
             {
@@ -230,7 +219,7 @@ namespace Mivotor.Torrerix.Data
         /// Scan-range averaging delegates to the mapper with the filter, mass options and delay
         /// time unchanged.
         /// </summary>
-        private IMassSpectrum ExtractAverageScanInternal(IMSRawItem item, IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime)
+        private IMassSpectrum ExtractAverageScanInternal(IMSRawItem item, Mivotor.Chromeleon.Common.DataTypes.IRange<int> scanNumberRange, string filter, MassOptions massOptions, double delayTime)
         {
             MSRawItemMapper mapper = ItemAdapter(item) as MSRawItemMapper;
             return mapper.ExtractAverageScan((MSRawItem)item, scanNumberRange, filter, massOptions, delayTime);

@@ -4,18 +4,18 @@ using System.Data;
 using System.Reflection;
 using System.Globalization;
 
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data.Common;
 
-using DatabaseSchema = Mivotor.Torrerix.Data.Server.DatabaseSchema;
-using SchemaVersions = Mivotor.Torrerix.Data.Common.SchemaVersions;
+using DatabaseSchema = Mivotor.Chromeleon.Data.Server.DatabaseSchema;
+using SchemaVersions = Mivotor.Chromeleon.Data.Common.SchemaVersions;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
 	/// <summary>
 	/// Maps a <see cref="INumericRange"/> to two columns containing the minimum and maximum values
 	/// of the number range.
 	/// </summary>
-	/// <seealso cref="Mivotor.Torrerix.Common.DataTypes.INumericRange"/>
+	/// <seealso cref="Mivotor.Chromeleon.Common.DataTypes.INumericRange"/>
 	internal class NumericRangeBinding : ColumnBinding
 	{
 		private readonly DataColumn m_MinColumn;

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Data;
 
-using DatabaseSchema = Mivotor.Torrerix.Data.Server.DatabaseSchema;
-using SchemaVersions = Mivotor.Torrerix.Data.Common.SchemaVersions;
-using Mivotor.Torrerix.Data.Utilities;
+using DatabaseSchema = Mivotor.Chromeleon.Data.Server.DatabaseSchema;
+using SchemaVersions = Mivotor.Chromeleon.Data.Common.SchemaVersions;
+using Mivotor.Chromeleon.Data.Utilities;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
     /// Class that encapsulates a set of database columns (table fields) that will be used to store and 

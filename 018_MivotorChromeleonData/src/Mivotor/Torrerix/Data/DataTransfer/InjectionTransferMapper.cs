@@ -1,7 +1,7 @@
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Data.DataTransfer
+namespace Mivotor.Chromeleon.Data.DataTransfer
 {
     /// <summary>
     /// Injection items use every sample mapping from the base class; only the transfer record type

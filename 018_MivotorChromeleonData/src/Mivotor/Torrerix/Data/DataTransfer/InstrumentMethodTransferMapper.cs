@@ -1,8 +1,8 @@
 using System;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Data.DataTransfer
+namespace Mivotor.Chromeleon.Data.DataTransfer
 {
     /// <summary>
     /// Maps instrument method items, carrying the server, the instrument and the raw blob when full

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Data.DataTransfer
+namespace Mivotor.Chromeleon.Data.DataTransfer
 {
     /// <summary>
     /// Shared mapper for sample-based items; subclasses supply the item type and the empty transfer

@@ -17,18 +17,18 @@ using Microsoft.Win32;
 
 using log4net;
 
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Configuration;
-using Mivotor.Torrerix.Data.Exceptions;
-using Mivotor.Torrerix.Data.Properties;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Data.Exceptions;
+using Mivotor.Chromeleon.Data.Properties;
 
-using DataException = Mivotor.Torrerix.Data.Exceptions.DataException;
+using DataException = Mivotor.Chromeleon.Data.Exceptions.DataException;
 using SqlConnection = System.Data.SqlClient.SqlConnection;
 using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 using SqlCommand = System.Data.SqlClient.SqlCommand;
 using SqlParameter = System.Data.SqlClient.SqlParameter;
 
-namespace Mivotor.Torrerix.Data.SqlServer
+namespace Mivotor.Chromeleon.Data.SqlServer
 {
   /// <summary>
   /// Provides a set of methods for managing SQL Server instances and databases.

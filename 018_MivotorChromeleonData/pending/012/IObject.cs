@@ -1,0 +1,17 @@
+// Type of namespace Mivotor.Chromeleon.Common.UserManagement.Data (part 012, next to IRole and IIdentity) that 018 needs; see pending/README.md.
+using System.Collections.Generic;
+
+namespace Mivotor.Chromeleon.Common.UserManagement.Data
+{
+    /// <summary>
+    /// An object of the user management model: the roles and identities associated with it.
+    /// </summary>
+    public interface IObject
+    {
+        IEnumerable<IRole> AssociatedRoles { get; }
+
+        IEnumerable<IIdentity> AssociatedIdentities { get; }
+
+        IEnumerable<IIdentity> AssociatedMembers { get; }
+    }
+}
