@@ -59,7 +59,12 @@ namespace Agilent.InstrumentControl.Framework
       }
     }
 
-    public void UpdateConfiguration(string configuration) { Configuration = configuration; }
+    /// <summary>A changed configuration; empty while the driver has none.</summary>
+    public void UpdateConfiguration(string configuration)
+    {
+      if (!string.IsNullOrEmpty(configuration))
+        Configuration = configuration;
+    }
 
     /// <summary>&lt;Status Connection="" Run=""&gt;&lt;Value Device="" ID=""&gt;...&lt;/Value&gt;...&lt;/Status&gt;</summary>
     public string Status
