@@ -198,6 +198,10 @@ namespace Mivotor.Chromeleon.Data {
 
     // IItemAdapter
     public virtual void LoadChildrenData( IParentItem parent, IList<IDataItem> children,ParentChildRelationType relation) {
+      LoadChildrenDataInternal( parent, children, relation );
+    }
+
+    protected virtual void LoadChildrenDataInternal( IParentItem parent, IList<IDataItem> children,ParentChildRelationType relation) {
       foreach( IDataItem child in children ) {
         LoadData( child );
       }

@@ -8,6 +8,7 @@ namespace Mivotor.Chromeleon.Data
     using System.Linq;
     using log4net;
     using Mivotor.Chromeleon.Common;
+    using Mivotor.Chromeleon.Common.DataVaultUnavailability;
     using Mivotor.Chromeleon.Data.Common;
     using Mivotor.Chromeleon.Data.Common.Replication;
     using Mivotor.Chromeleon.Data.Configuration;
@@ -265,7 +266,7 @@ namespace Mivotor.Chromeleon.Data
             return dataVaultInfoList2;
         }
 
-        private IEnumerable<DataItemInfo> GetDataItemInfoList(IParentItem parentItem, bool useDiscovery, DataServiceClient dataServerServiceClient)
+        private IEnumerable<DataItemInfo> GetDataItemInfoList(IParentItem parentItem, bool useDiscovery, Common.DataServiceClient dataServerServiceClient)
         {
             IEnumerable<DataItemInfo> dataVaultInfoList;
 
@@ -649,13 +650,13 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Gets the unavailability schedule of a data vault from discovery.
         /// </summary>
-        public bool TryGetUnavailability(IDataSource dataSource, out DataVaultUnavailability.UnavailabilitySchedule unavailability)
+        public bool TryGetUnavailability(IDataSource dataSource, out UnavailabilitySchedule unavailability)
         {
             unavailability = m_DataVaultServiceDataDiscoveryClient.GetDataVaultUnavailability(new SimpleDataItemInfo(dataSource.Id, dataSource.Name));
             return unavailability != null;
         }
 
-        public void SetUnavailability(DataItemInfo info, DataVaultConnectionParameters connectionParameters, DataVaultUnavailability.UnavailabilitySchedule unavailability)
+        public void SetUnavailability(DataItemInfo info, DataVaultConnectionParameters connectionParameters, UnavailabilitySchedule unavailability)
         {
             if (info == null)
             {
@@ -680,7 +681,7 @@ namespace Mivotor.Chromeleon.Data
             dataServerServiceClient.SetUnavailability(info, dataSet);
         }
 
-        public DataVaultUnavailability.UnavailabilitySchedule GetUnavailability(DataItemInfo info, DataVaultConnectionParameters connectionParameters)
+        public UnavailabilitySchedule GetUnavailability(DataItemInfo info, DataVaultConnectionParameters connectionParameters)
         {
             if (info == null)
             {
@@ -707,7 +708,7 @@ namespace Mivotor.Chromeleon.Data
                 unavailabilityTable = dataSet.Tables["UNAVAILABILITY"];
             }
 
-            DataVaultUnavailability.UnavailabilitySchedule unavailability = DataVaultUnavailability.UnavailabilitySchedule.FromDataTable(unavailabilityTable);
+            UnavailabilitySchedule unavailability = UnavailabilitySchedule.FromDataTable(unavailabilityTable);
             return unavailability;
         }
 
@@ -738,7 +739,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Gets the data vaults of the given server from the data server service.
         /// </summary>
-        private IEnumerable<DataItemInfo> GetDataVaultListFromDataVaultService(Guid parentId, DataServiceClient dataServerServiceClient)
+        private IEnumerable<DataItemInfo> GetDataVaultListFromDataVaultService(Guid parentId, Common.DataServiceClient dataServerServiceClient)
         {
             Log.DebugFormat("[{0}] GetDataVaultListFromDataVaultService HostId=\"{1}\"", Cache.CacheId, parentId);
             ICollection<DataItemInfo> dataItemInfoCollection = dataServerServiceClient.GetChildren(parentId);

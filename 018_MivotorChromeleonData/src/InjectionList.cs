@@ -21,7 +21,7 @@ namespace Mivotor.Chromeleon.Data
 	/// Injection collection bound to the results table editor and used as the data source for query
 	/// building over injections and their components.
 	/// </summary>
-	public class InjectionList : NonSortableItemList<IInjection>, IInjectionList
+	public class InjectionList : NonSortableItemList<IInjection>, IInjectionList, ISupportDataBaseQuery
     {
 		#region Fields (1)
 

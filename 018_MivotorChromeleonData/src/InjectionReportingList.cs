@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Data
     /// Plain list of injections for reporting; most binding and dictionary members throw
     /// NotSupportedException.
     /// </summary>
-    public class InjectionReportingList : List<IInjection>, IInjectionList
+    public class InjectionReportingList : List<IInjection>, IInjectionList, ISupportDataBaseQuery
     {
         /// <summary>
         /// The injections are copied into this list, so later changes to the source list do not

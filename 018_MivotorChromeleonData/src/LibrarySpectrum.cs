@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.Data
     [CmDataContractAttribute]
     [Mivotor.Common.Globalization.GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.SpectraLibraryPropertyNames")]
     [TypeConverter(typeof(PropertiesDeluxeTypeConverter))]
-    public class LibrarySpectrum : SelfContainedSpectrum<LibrarySpectrumData>, ILibrarySpectrum
+    public class LibrarySpectrum : SelfContainedSpectrum<LibrarySpectrumData>, ILibrarySpectrum, ICmFormattedSerializable
 	{
         private class PropertyValue
         {

@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.Data
             get { return Data.RedirectInfo; }
         }
 
-        [GlobalizedProperty(DescriptionId = PropertyInstrument + "_Description", DisplayNameId = Sequence.InstrumentDisplayName)]
+        [GlobalizedProperty(DescriptionId = PropertyInstrument + "_Description", DisplayNameId = InstrumentDisplayName)]
         public string Instrument
         {
             get
@@ -314,7 +314,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
-        [GlobalizedProperty(DescriptionId = PropertyServer + "_Description", DisplayNameId = Sequence.ServerDisplayName)]
+        [GlobalizedProperty(DescriptionId = PropertyServer + "_Description", DisplayNameId = ServerDisplayName)]
         public string Server
         {
             get
@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.Data
         }
 
         [ForwardNestedChangedEvents(false)]
-        [GlobalizedProperty(DescriptionId = PropertyInstrumentUri + "_Description", DisplayNameId = Sequence.InstrumentUriDisplayName)]
+        [GlobalizedProperty(DescriptionId = PropertyInstrumentUri + "_Description", DisplayNameId = InstrumentUriDisplayName)]
         public Uri InstrumentUri
         {
             get
@@ -2024,7 +2024,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Notification settings of the entire sequence, including notifications for batches.
         /// </summary>
-        [GlobalizedProperty(DescriptionId = PropertyNotificationSettings + "_Description", DisplayNameId = Sequence.NotificationSettingsDisplayName)]
+        [GlobalizedProperty(DescriptionId = PropertyNotificationSettings + "_Description", DisplayNameId = NotificationSettingsDisplayName)]
         public NotificationSettings NotificationSettings
         {
             get

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Data
     [CmDataContract]
     [TypeConverter(typeof(PropertiesDeluxeTypeConverter))]
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.SpectraLibraryPropertyNames")]
-    public class SpectraLibrary : ParentItem<SpectraLibraryData>, ISpectraLibrary
+    public class SpectraLibrary : ParentItem<SpectraLibraryData>, ISpectraLibrary, ICmFormattedSerializable
     {
         #region constructors
 

@@ -2,3 +2,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Chromeleon.Tests")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]

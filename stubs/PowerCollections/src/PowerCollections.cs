@@ -1,6 +1,6 @@
-// Stands in for Wintellect's PowerCollections library (not served by NuGet here). Only the two
-// read-only base classes callers derive from: a derived class supplies Count and the lookups, the
-// base makes the collection read-only.
+// Stands in for Wintellect's PowerCollections library (not served by NuGet here). The two
+// read-only base classes callers derive from (a derived class supplies Count and the lookups, the
+// base makes the collection read-only) Set<T>, an unordered collection of distinct items, and Pair<TFirst, TSecond>.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,5 +111,55 @@ namespace Wintellect.PowerCollections
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) { throw new NotSupportedException(); }
         void ICollection<KeyValuePair<TKey, TValue>>.Clear() { throw new NotSupportedException(); }
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) { throw new NotSupportedException(); }
+    }
+
+    public class Set<T> : ICollection<T>
+    {
+        private readonly HashSet<T> m_Items;
+
+        public Set() { m_Items = new HashSet<T>(); }
+
+        public Set(IEnumerable<T> collection) { m_Items = new HashSet<T>(collection); }
+
+        public int Count { get { return m_Items.Count; } }
+
+        public bool IsReadOnly { get { return false; } }
+
+        public bool Add(T item) { return m_Items.Add(item); }
+
+        void ICollection<T>.Add(T item) { m_Items.Add(item); }
+
+        public void AddMany(IEnumerable<T> collection) { m_Items.UnionWith(collection); }
+
+        public bool Remove(T item) { return m_Items.Remove(item); }
+
+        public int RemoveMany(IEnumerable<T> collection)
+        {
+            int count = m_Items.Count;
+            m_Items.ExceptWith(collection);
+            return count - m_Items.Count;
+        }
+
+        public bool Contains(T item) { return m_Items.Contains(item); }
+
+        public void Clear() { m_Items.Clear(); }
+
+        public void CopyTo(T[] array, int arrayIndex) { m_Items.CopyTo(array, arrayIndex); }
+
+        public IEnumerator<T> GetEnumerator() { return m_Items.GetEnumerator(); }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public struct Pair<TFirst, TSecond>
+    {
+        public TFirst First;
+        public TSecond Second;
+
+        public Pair(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
     }
 }

@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Transactions;
+
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Locking;
+using Mivotor.Chromeleon.Data.Replication;
+using Wintellect.PowerCollections;
+
+namespace Mivotor.Chromeleon.Data
+{
+    /// <summary>
+    /// The cache side of a system transaction: enlisted in the transaction, it stores the changed
+    /// items when the transaction prepares, lets them take the stored state when it commits and
+    /// drops their changes when it rolls back.
+    /// </summary>
+    internal abstract class CacheTransactionBase : IEnlistmentNotification
+    {
+        protected static readonly log4net.ILog Log = log4net.LogManager.GetLogger(LogNames.ShortName(typeof(CacheTransactionBase)));
+
+        protected CacheTransactionBase(ItemCache cache, Transaction transaction)
+        {
+            if (cache == null)
+                throw new ArgumentNullException("cache");
+            if (transaction == null)
+                throw new ArgumentNullException("transaction");
+
+            Cache = cache;
+            SystemTransaction = transaction;
+            Id = Guid.NewGuid();
+            Comment = string.Empty;
+            LockState = new CacheTransactionLockStatus();
+            transaction.EnlistVolatile(this, EnlistmentOptions.None);
+        }
+
+        internal ItemCache Cache { get; private set; }
+
+        internal Transaction SystemTransaction { get; private set; }
+
+        /// <summary>The id the stored transaction and its raw files are filed under.</summary>
+        internal Guid Id { get; set; }
+
+        internal IIdentity User { get; set; }
+
+        internal string Comment { get; set; }
+
+        /// <summary>Set once temporary raw data was sent to a raw file server.</summary>
+        internal bool ContainsSentTempRawData { get; set; }
+
+        internal CacheTransactionLockStatus LockState { get; private set; }
+
+        /// <summary>Set while the transaction stores its items; items may not change any more.</summary>
+        internal bool IsCompleting { get; private set; }
+
+        /// <summary>Set once the items were stored (also when a merged transaction stored them).</summary>
+        internal bool IsSaved { get; set; }
+
+        internal bool IsCommitted { get; private set; }
+
+        internal bool IsRolledBack { get; private set; }
+
+        /// <summary>The exception that rolled the transaction back, if any.</summary>
+        internal Exception Exception { get; private set; }
+
+        internal abstract IEnumerable<DataItem> TransactionedItems { get; }
+
+        internal abstract CacheTransaction FirstSimpleTransaction { get; }
+
+        internal abstract void ClearEnlistments();
+
+        internal abstract void ReleaseLocks();
+
+        internal abstract IEnumerable<Pair<CacheTransactionBase, AtomicLock>> GetNeededAtomicLocks();
+
+        internal abstract IEnumerable<DataItem> DetermineMissingLocks();
+
+        internal abstract IEnumerable<CacheTransactionLockStatus> GetStates();
+
+        internal abstract bool Contains(DataItem item);
+
+        internal abstract void CommitRawFiles();
+
+        internal abstract void RollbackRawFiles();
+
+        internal void CheckNotCompleting()
+        {
+            if (IsCompleting)
+            {
+                throw new InvalidOperationException("The transaction is already completing; its items cannot be changed.");
+            }
+        }
+
+        /// <summary>
+        /// Stores the changed items, one save per data source, each with the audit trail entries
+        /// of its items.
+        /// </summary>
+        protected virtual void CommitTransaction()
+        {
+            List<DataItem> items = TransactionedItems.ToList();
+            foreach (DataItem item in items)
+            {
+                item.OnCommitting();
+            }
+
+            var itemsByAdapter = new Dictionary<IDataSourceAdapter, Dictionary<DataItem, ItemTransactionOptions>>();
+            var entriesByAdapter = new Dictionary<IDataSourceAdapter, List<SharedItemAuditTrailEntry>>();
+            foreach (DataItem item in items)
+            {
+                IDataSourceAdapter adapter = GetAdapter(item);
+                if (adapter == null)
+                {
+                    continue;
+                }
+                if (!itemsByAdapter.ContainsKey(adapter))
+                {
+                    itemsByAdapter.Add(adapter, new Dictionary<DataItem, ItemTransactionOptions>());
+                    entriesByAdapter.Add(adapter, new List<SharedItemAuditTrailEntry>());
+                }
+                itemsByAdapter[adapter][item] = new ItemTransactionOptions { MustBeSaved = true };
+                entriesByAdapter[adapter].AddRange(item.GetNewAuditTrailEntries(this));
+            }
+
+            foreach (KeyValuePair<IDataSourceAdapter, Dictionary<DataItem, ItemTransactionOptions>> pair in itemsByAdapter)
+            {
+                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, User, Comment, false, null,
+                    new List<Guid>(), ReplicationSaveOperationType.ConsiderReplicationFramework, false,
+                    new TransactionProgressSettings(null));
+            }
+
+            // Items of the inner transactions of a merge are stored now; those transactions must
+            // not store them again when they prepare.
+            foreach (DataItem item in items)
+            {
+                if (item.CacheTransaction != null)
+                {
+                    item.CacheTransaction.IsSaved = true;
+                }
+            }
+            IsSaved = true;
+        }
+
+        /// <summary>
+        /// Drops the changes of the items after the system transaction rolled back.
+        /// </summary>
+        protected virtual void RollbackTransaction()
+        {
+            RollbackCache(null);
+        }
+
+        /// <summary>
+        /// The stored state becomes the items' state; the transaction leaves the cache.
+        /// </summary>
+        internal virtual void SetCommitted()
+        {
+            if (IsCommitted)
+            {
+                return;
+            }
+            IsCommitted = true;
+            foreach (DataItem item in TransactionedItems.ToList())
+            {
+                item.OnCommitted();
+            }
+            ReleaseLocks();
+            ClearEnlistments();
+            Cache.CacheTransactionManager.RemoveTransactionAssignment(this);
+        }
+
+        /// <summary>
+        /// Drops the changes of every item of the transaction; exception is the cause, if any.
+        /// </summary>
+        internal void RollbackCache(Exception exception)
+        {
+            if (IsRolledBack)
+            {
+                return;
+            }
+            IsRolledBack = true;
+            Exception = exception;
+            RollbackRawFiles();
+            foreach (DataItem item in TransactionedItems.ToList())
+            {
+                item.OnRolledBack();
+            }
+            ReleaseLocks();
+            ClearEnlistments();
+            Cache.CacheTransactionManager.RemoveTransactionAssignment(this);
+        }
+
+        internal static IDataSourceAdapter GetAdapter(DataItem item)
+        {
+            DataSource dataSource = item.DataSourceInternal ?? item.OldDataSource;
+            return dataSource == null ? null : dataSource.ConnectionAdapter as IDataSourceAdapter;
+        }
+
+        #region IEnlistmentNotification
+        void IEnlistmentNotification.Prepare(PreparingEnlistment preparingEnlistment)
+        {
+            try
+            {
+                IsCompleting = true;
+                if (!IsSaved)
+                {
+                    CommitTransaction();
+                }
+                preparingEnlistment.Prepared();
+            }
+            catch (Exception exception)
+            {
+                Log.Error("Storing the items of the transaction failed.", exception);
+                RollbackCache(exception);
+                preparingEnlistment.ForceRollback(exception);
+            }
+        }
+
+        void IEnlistmentNotification.Commit(Enlistment enlistment)
+        {
+            try
+            {
+                CommitRawFiles();
+                SetCommitted();
+            }
+            finally
+            {
+                enlistment.Done();
+            }
+        }
+
+        void IEnlistmentNotification.Rollback(Enlistment enlistment)
+        {
+            try
+            {
+                RollbackTransaction();
+            }
+            finally
+            {
+                enlistment.Done();
+            }
+        }
+
+        void IEnlistmentNotification.InDoubt(Enlistment enlistment)
+        {
+            enlistment.Done();
+        }
+        #endregion
+    }
+}
