@@ -347,7 +347,7 @@ namespace Mivotor.Chromeleon.Data
             return new DataPresentationLayout(this, versionTransactionNumber, parent);
         }
 
-        internal override void WriteDataToHashStream(Common.IHashWriter writer)
+        internal override void WriteDataToHashStream(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             base.WriteDataToHashStream(writer);
             // The blob may not be loaded yet, and hashing needs the full XML data, so it is loaded

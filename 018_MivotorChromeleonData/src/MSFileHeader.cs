@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.Data
 
         public IList<string> UserText { get; set; }
         
-        internal RawFileService.DeviceIdentification MSDeviceIdentification { get; set; }
+        internal Common.RawFileService.DeviceIdentification MSDeviceIdentification { get; set; }
 
         [NotNull]
         public MSFileHeader Clone()

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using GlobalWriteLockOptions = Mivotor.DataInterfaces.GlobalWriteLockOptions;
+using GlobalWriteLockOptions = Mivotor.Chromeleon.Data.Common.GlobalWriteLockOptions;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Data
 	/// A spectrum with all the data points contained in itself.
 	/// </summary>
 	[SuppressMessage("Microsoft.Naming", "CA1710:IdentifiersShouldHaveCorrectSuffix", Justification = "The name ISpectrum is more appropriate than ...Collection. And several implementation classes will not have their own data point list.")]
-	public interface ISelfContainedSpectrum : ISpectrum, IDataPointList
+	public interface ISelfContainedSpectrum : ISpectrum, IDataPointList, IDataItem
 	{
 		/// <summary>
 		/// Gets the name of the time unit.

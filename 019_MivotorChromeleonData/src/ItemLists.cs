@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface ISignalList
+    public interface ISignalList : IItemList<ISignal>
     {
     }
 

@@ -1,0 +1,46 @@
+using System;
+
+namespace Mivotor.Chromeleon.Instruments.Client
+{
+    /// <summary>
+    /// The application URI of an instrument: scheme "cm-instrument", the instrument server as host
+    /// and the instrument name as path.
+    /// </summary>
+    public class InstrumentUri
+    {
+        private const string UriSchemeInstrument = "cm-instrument";
+
+        public static Uri ApplicationUriFromNames(string server, string instrument)
+        {
+            return new UriBuilder(UriSchemeInstrument, server) { Path = instrument }.Uri;
+        }
+
+        /// <summary>Null for a URI that is not an instrument's.</summary>
+        public static Names NamesFromApplicationUri(Uri uri)
+        {
+            if (uri == null)
+            {
+                throw new ArgumentNullException(nameof(uri));
+            }
+            if (!string.Equals(uri.Scheme, UriSchemeInstrument, StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            return new Names(uri.Host, Uri.UnescapeDataString(uri.AbsolutePath.TrimStart('/')));
+        }
+    }
+
+    /// <summary>The instrument server and instrument an application URI names.</summary>
+    public class Names
+    {
+        public Names(string server, string instrument)
+        {
+            Server = server;
+            Instrument = instrument;
+        }
+
+        public string Server { get; private set; }
+
+        public string Instrument { get; private set; }
+    }
+}
