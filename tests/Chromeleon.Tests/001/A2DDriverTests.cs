@@ -27,7 +27,7 @@ namespace Brimerel.A2D.Tests
             return InstrumentHost.LoadDriver(Path.Combine(Folder, "Brimerel.A2D.dll"));
         }
 
-        private static InstrumentHost Start(string configuration, StringWriter log = null, IDriver driver = null)
+        private static InstrumentHost Start(string configuration, TextWriter log = null, IDriver driver = null)
         {
             var host = new InstrumentHost(log ?? new StringWriter());
             host.Start(driver ?? Load(), configuration);
@@ -37,7 +37,9 @@ namespace Brimerel.A2D.Tests
         [Fact]
         public void ConnectsToTheDemoBoxAndDisconnects()
         {
-            var log = new StringWriter();
+            var text = new StringWriter();
+            // Driver threads write the log while the test reads it.
+            var log = TextWriter.Synchronized(text);
             InstrumentHost host = Start(Config(SineWave), log);
             try
             {
@@ -51,7 +53,7 @@ namespace Brimerel.A2D.Tests
             {
                 host.Stop();
             }
-            Assert.Contains("disconnected", log.ToString());
+            lock (log) Assert.Contains("disconnected", text.ToString());
         }
 
         [Fact]

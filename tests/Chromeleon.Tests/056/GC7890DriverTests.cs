@@ -40,7 +40,7 @@ namespace GC7890Driver.Tests
             return InstrumentHost.LoadDriver(Path.Combine(Folder, "GC7890Driver.dll"));
         }
 
-        private static InstrumentHost Start(string configuration, StringWriter log = null)
+        private static InstrumentHost Start(string configuration, TextWriter log = null)
         {
             var host = new InstrumentHost(log ?? new StringWriter());
             host.Start(Load(), configuration);
@@ -82,7 +82,9 @@ namespace GC7890Driver.Tests
         [Fact]
         public void ConnectsToTheSimulatedGCAndFollowsItsStatus()
         {
-            var log = new StringWriter();
+            var text = new StringWriter();
+            // Driver threads write the log while the test reads it.
+            var log = TextWriter.Synchronized(text);
             InstrumentHost host = Start(DemoConfig, log);
             try
             {
@@ -97,7 +99,7 @@ namespace GC7890Driver.Tests
             {
                 host.Stop();
             }
-            Assert.Contains("disconnected", log.ToString());
+            lock (log) Assert.Contains("disconnected", text.ToString());
         }
 
         [Fact]
