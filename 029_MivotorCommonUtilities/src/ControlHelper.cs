@@ -44,11 +44,6 @@ namespace Mivotor.Common.Utilities
             }
         }
 
-        public static void SafeInvoke<T>(Control control, Action<T> action, T argument)
-        {
-            SafeInvoke(control, () => action(argument));
-        }
-
         /// <summary>Posts the method to the control's thread without waiting.</summary>
         public static void SafeBeginInvoke(Control control, Delegate method)
         {

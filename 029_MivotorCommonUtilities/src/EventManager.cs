@@ -113,18 +113,13 @@ namespace Mivotor.Common.Utilities
             }
         }
 
-        public void Invoke(object sender, T e)
+        public void RaiseEvent(T e, object sender)
         {
             EventHandler<T>[] handlers;
             lock (m_Sync)
                 handlers = m_Handlers.ToArray();
             foreach (var handler in handlers)
                 handler(sender, e);
-        }
-
-        public void RaiseEvent(T e, object sender)
-        {
-            Invoke(sender, e);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Mivotor.Chromeleon.Common.Scheduler.Utilities;
 
 namespace Mivotor.Chromeleon.Common.Scheduler
 {

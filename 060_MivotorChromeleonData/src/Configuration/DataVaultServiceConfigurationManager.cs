@@ -23,17 +23,14 @@ namespace Mivotor.Chromeleon.Data.Configuration
         private readonly IDataVaultServiceConfigurationStorage m_Storage;
 
         /// <param name="storage">Where the configuration files are kept.</param>
-        /// <param name="inProcess">True when a client process (not the data vault service) uses the configuration.</param>
+        /// <param name="inProcess">True when a client process (not the data vault service) uses the configuration; unused here.</param>
         public DataVaultServiceConfigurationManager(IDataVaultServiceConfigurationStorage storage, bool inProcess)
         {
             if (storage == null)
                 throw new ArgumentNullException("storage");
 
             m_Storage = storage;
-            InProcess = inProcess;
         }
-
-        public bool InProcess { get; private set; }
 
         public DataVaultServiceConfiguration Load(DataSourceUserLevel mainUserLevel)
         {

@@ -104,14 +104,6 @@ namespace GC7890Communication
       m_DisconnectHandler = handler;
     }
 
-    /// <summary>The GC went away: tells the driver.</summary>
-    internal void LinkLost()
-    {
-      DisconnectHandler handler = m_DisconnectHandler;
-      if (handler != null)
-        handler();
-    }
-
     /// <summary>Hands a status to the listeners; a listener that fails does not fail the transaction.</summary>
     internal void RaiseStatus(Transaction_HandleGCStatusRequest status)
     {

@@ -23,7 +23,6 @@ namespace MadWizard.WinUSBNet
     /// <summary>The descriptor of an opened device.</summary>
     public class USBDeviceDescriptor
     {
-        public int VID { get; internal set; }
         public int PID { get; internal set; }
         public string SerialNumber { get; internal set; }
     }

@@ -27,14 +27,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 
   /// <summary>
   /// The injector of a method: a device the user selects; when selected, finishing the wizard puts the
-  /// injector's Inject command first in the run. The inject rule (e.g. "Blank=Inject": blanks are injected too)
-  /// is kept for the sequence.
+  /// injector's Inject command first in the run.
   /// </summary>
   public class BasicInjectorComponent
   {
     public BasicInjectorComponent(IDeviceModel deviceModel, ISymbol injector, string injectRule)
     {
-      InjectRule = injectRule;
       InjectorDevice = new SelectableDevice(injector);
       deviceModel.Devices.Add(InjectorDevice);
       IEditorComponent component = deviceModel.Component;
@@ -50,6 +48,5 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
     }
 
     public SelectableDevice InjectorDevice { get; private set; }
-    public string InjectRule { get; private set; }
   }
 }
