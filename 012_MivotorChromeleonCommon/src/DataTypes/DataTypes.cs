@@ -11,6 +11,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         bool IsValueReadOnly { get; }
     }
 
+    public interface INumericType : IType
+    {
+        /// <summary>The physical unit of the values, e.g. "bar" or "mV".</summary>
+        string Unit { get; }
+    }
+
     public interface IValue
     {
         /// <summary>The type describing this value.</summary>

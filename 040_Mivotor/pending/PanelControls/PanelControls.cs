@@ -288,6 +288,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             return value == null ? null : value.Value;
         }
 
+        /// <summary>The unit of a numeric symbol's type; empty when it has none.</summary>
+        public static string GetUnit(ISymbol symbol)
+        {
+            var property = symbol as INumericProperty;
+            var type = property == null || property.OnlineSymbolValue == null ? null : property.OnlineSymbolValue.ChromeleonType as INumericType;
+            return type == null || type.Unit == null ? string.Empty : type.Unit;
+        }
+
         public static double? GetSymbolNumericValue(ISymbol symbol)
         {
             var property = symbol as INumericProperty;

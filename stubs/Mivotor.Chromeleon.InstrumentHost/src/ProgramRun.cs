@@ -16,7 +16,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
     /// "[minutes] set Device.Property=value", "[minutes] run Device.Command [Param=value ...]",
     /// "[minutes] broadcast Name". The preflight (ready check) runs first on every device
     /// (OnPreflightBegin, the steps' preflight events, OnPreflightEnd), then OnTransferPreflightToRun,
-    /// then the steps run in time order; the host waits for each step's time.
+    /// then the steps run in time order; the host waits for each step's time. A line "blob Key base64"
+    /// hands the run context a keyed block of data (a method of an outside program), as a method carries it.
     /// </summary>
     public void RunProgram(IEnumerable<string> lines)
     {
@@ -24,7 +25,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       foreach (string line in lines)
       {
         string text = line.Trim();
-        if (text.Length == 0 || text.StartsWith("#"))
+        if (text.Length == 0 || text.StartsWith("#") || text.StartsWith("blob "))
           continue;
         steps.Add(ParseStep(text));
       }
@@ -35,6 +36,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Log(string.Format("program: {0} steps, preflight", steps.Count));
       var preflight = new RunContext { IsReadyCheck = true, IsPreExecCheck = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
         ProgramTime = steps.Count > 0 ? steps[steps.Count - 1].Retention : new RetentionTime(), UserInfo = RunContext.HostUser };
+      foreach (string[] blob in lines.Select(l => l.Trim().Split(' ')).Where(w => w[0] == "blob"))
+        preflight.BlobData.Add(new Mivotor.Chromeleon.DDK.Implementation.BlobFE(blob[1], Convert.FromBase64String(blob[2])));
       foreach (HostDevice device in devices)
         device.PreflightBegin(preflight);
       foreach (ProgramStep step in steps)
@@ -47,6 +50,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Log("program: run");
       var run = new RunContext { IsExecution = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
         ProgramTime = preflight.ProgramTime, UserInfo = RunContext.HostUser, CustomData = preflight.CustomData };
+      run.BlobData.AddRange(preflight.BlobData);
       DateTime start = DateTime.UtcNow;
       foreach (ProgramStep step in steps)
       {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Talrelor.Acquity.Driver.Tests
 {
-    /// <summary>The LC system driver loaded by the stand-in instrument host, in its demo mode.</summary>
+    /// <summary>The LC system driver loaded by the stand-in instrument host, in its demo mode or on the simulated system.</summary>
     public class AcquityDriverTests
     {
         private static readonly string Folder =
@@ -178,6 +178,48 @@ namespace Talrelor.Acquity.Driver.Tests
             {
                 host.Stop();
             }
+        }
+
+        /// <summary>A system of the simulated network's fluorescence detector, whose spectra a spectrum writer takes.</summary>
+        private const string LanConfiguration =
+            "<Configuration><Driver ConfigVersion=\"3.3\" OperationMode=\"OperateOnRealSystem\" SystemPressureUnit=\"bar\">" +
+            "<MainDevice InstrumentName=\"Acquity\" NumberOfDevices=\"1\" /><DeviceConfigs>" +
+            "<Detector DeviceType=\"Detector\" InstrumentName=\"FLR\" SystemName=\"Acquity\" TalrelorInstrumentType=\"ACQ-FLR\" MethodNodeIdentifier=\"FLRDetector\">" +
+            "<StringProperties><StringProperty CmPropertyName=\"ModuleState\" TalrelorPath=\"//Module[@Type='ACQ-FLR']/State\" />" +
+            "<StringProperty CmPropertyName=\"SerialNo\" Value=\"SIM-FLR-1\" /></StringProperties>" +
+            "<Channels><ChannelConfig DisplayName=\"FLR_Spectra\" AcquityDisplayName=\"FLR Spectra\" Type=\"Spectrum\">" +
+            "<Signal CmPropertyName=\"Signal\" MinVal=\"0\" MaxVal=\"10000\" Digits=\"3\" Unit=\"EU\" SignalFactor=\"1\" /></ChannelConfig></Channels>" +
+            "</Detector></DeviceConfigs></Driver></Configuration>";
+
+        [Fact]
+        public void SpectrumWriterSavesTheScannedEmissionSpectraOfTheMethodsRange()
+        {
+            // The method scans the emission from 300 to 500 nm in 2 nm steps, two spectra a second.
+            const string method = "<Method><FLRDetector Type=\"ACQ-FLR\" DetectorMode=\"2\" ScanType=\"0\" FixedWavelength=\"280\">" +
+                "<Spectrum Enabled=\"true\" Wavelength=\"300\" Wavelength2=\"500\" Resolution=\"2\" SamplingRate=\"2\" /></FLRDetector></Method>";
+            var text = new StringWriter();
+            TextWriter log = TextWriter.Synchronized(text);
+            var host = new InstrumentHost(log) { InstrumentMap = 128 };
+            try
+            {
+                host.Start(Load(), LanConfiguration);
+                Assert.Equal("Ready", WaitFor(host, "Acquity.SystemState", "Ready"));
+                // The method goes with the program as its plug-in data; the last step ends the run at 0.1 min.
+                host.RunProgram(new[] { "blob Mivotor.Talrelor.Acquity.System.com.mivotor.cm.acquity " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(method)),
+                    "0 broadcast Inject", "0.1 broadcast EndOfRun" });
+                host.Wait(1.5);
+            }
+            finally
+            {
+                host.Stop();
+            }
+            string[] lines;
+            lock (log) lines = text.ToString().Split('\n');
+            Assert.Contains(lines, line => line.StartsWith("spectrum FLR: ExcitationWavelength = 280"));
+            string[] spectra = lines.Where(line => line.StartsWith("spectrum FLR/")).ToArray();
+            // 0.1 min at two spectra a second.
+            Assert.InRange(spectra.Length, 6, 12);
+            Assert.All(spectra, line => Assert.Contains(": 100 points, 300-500 nm at ", line));
         }
     }
 }

@@ -95,6 +95,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public string Name { get; set; }
             public IValue OnlineSymbolValue { get; set; }
             public IEnumerable<ISymbol> Devices { get { return m_Children.Values; } }
+            public IEnumerable<ISymbol> Children { get { return m_Children.Values; } }
+            public SymbolType Type { get { return SymbolType.Device; } }
             public ISymbol Child(string name) { ISymbol child; return m_Children.TryGetValue(name, out child) ? child : null; }
             internal Symbol Add(string name, IValue value) { m_Children[name] = new Symbol { Name = name, OnlineSymbolValue = value }; return this; }
             internal Symbol Add(Symbol child) { m_Children[child.Name] = child; return this; }

@@ -7,9 +7,18 @@ using Mivotor.Chromeleon.Common.DataTypes;
 
 namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
 {
+    public enum SymbolType
+    {
+        Device
+    }
+
     public interface ISymbol
     {
         string Name { get; }
+
+        SymbolType Type { get; }
+
+        IEnumerable<ISymbol> Children { get; }
 
         ISymbol Child(string name);
     }

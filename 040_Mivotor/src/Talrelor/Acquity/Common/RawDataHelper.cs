@@ -145,11 +145,12 @@ namespace Talrelor.Acquity.Common
 
         /// <summary>
         /// Takes the given number of whole floats (all for a negative count) out of the buffer:
-        /// numberOfFloats tells how many came, bytes holds them (null when none).
+        /// numberOfFloats tells how many came, bytes holds them (null when none, or fewer than the
+        /// count are buffered: they stay for the next package).
         /// </summary>
         public void GetBytesInFloatChuncksFromBuffer(int count, out int numberOfFloats, out byte[] bytes)
         {
-            numberOfFloats = count < 0 ? FloatsInBuffer : Math.Min(count, FloatsInBuffer);
+            numberOfFloats = count < 0 ? FloatsInBuffer : count <= FloatsInBuffer ? count : 0;
             if (numberOfFloats == 0)
             {
                 bytes = null;

@@ -1,5 +1,5 @@
 // The strings of the panel buttons and the generic container (AcquityLaunchButtonResources.resx,
-// TriPlusRSHResources.resx, GenericContainerResources.resx beside this file).
+// TriPlusRSHResources.resx, GenericContainerResources.resx, Trace1300Resources.resx beside this file).
 using System.Globalization;
 using System.Resources;
 
@@ -153,6 +153,58 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         internal static string Info_PleaseWait
         {
             get { return ResourceManager.GetString("Info_PleaseWait", Culture); }
+        }
+    }
+
+    internal static class Trace1300Resources
+    {
+        private static ResourceManager s_ResourceManager;
+
+        internal static ResourceManager ResourceManager
+        {
+            get
+            {
+                if (s_ResourceManager == null)
+                    s_ResourceManager = new ResourceManager("Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls.Trace1300Resources", typeof(Trace1300Resources).Assembly);
+                return s_ResourceManager;
+            }
+        }
+
+        internal static CultureInfo Culture { get; set; }
+
+        internal static string DialogTitle
+        {
+            get { return ResourceManager.GetString("DialogTitle", Culture); }
+        }
+
+        internal static string Err_EmptyDevice
+        {
+            get { return ResourceManager.GetString("Err_EmptyDevice", Culture); }
+        }
+
+        internal static string Err_LoadingTrace1300
+        {
+            get { return ResourceManager.GetString("Err_LoadingTrace1300", Culture); }
+        }
+
+        internal static string Error_SendCommand
+        {
+            get { return ResourceManager.GetString("Error_SendCommand", Culture); }
+        }
+
+        internal static string Info_NotConnected
+        {
+            get { return ResourceManager.GetString("Info_NotConnected", Culture); }
+        }
+
+        internal static string MessageBoxCaption
+        {
+            get { return ResourceManager.GetString("MessageBoxCaption", Culture); }
+        }
+
+        internal static string Trace1300ButtonControlName
+        {
+            get { return ResourceManager.GetString("Trace1300ButtonControlName", Culture); }
         }
     }
 }

@@ -18,6 +18,7 @@ using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
+using PropertyAttributes = Mivotor.Common.Globalization.PropertyAttributes;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls
 {
@@ -27,7 +28,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
     [GlobalizedType(ResourceAssemblyName = "Mivotor.PanelControls.dll",
         BaseName = "Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls.PanelControlResources",
         DisplayNameId = "Trace1300ButtonControlName"),
-    ToolboxBitmap(typeof(ThirdPartyPanelControls.ResFinder),
+    ToolboxBitmap(typeof(ResFinder),
         "Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls.Resources.PanelControlButton.ico"),
     Designer(typeof(PanelControlDesigner)), TypeConverter(typeof(PropertiesDeluxeHideTypeConverter)),
     CmDataContract(KnownTypes = "GetKnownTypes")]
