@@ -85,7 +85,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		}
 
 		/// <summary>Null when the service publishes no schedule.</summary>
-		public static UnavailabilitySchedule GetUnavailabilityInfo(ServiceInfo info)
+		public static UnavailabilitySchedule GetUnavailabilityInfo(this ServiceInfo info)
 		{
 			var text = Value(info, "Unavailability");
 			if (string.IsNullOrEmpty(text))

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Xml;
 
 namespace Mivotor.Common.Serialization
@@ -43,10 +42,7 @@ namespace Mivotor.Common.Serialization
 
 		public void AppendSourceData(ICmSerializationSource source)
 		{
-			var xmlSource = source as XmlSerializationSource;
-			if (xmlSource == null)
-				throw new ArgumentException("Only sources of a CmDataReader can be appended.", "source");
-			Element.AppendChild(Element.OwnerDocument.ImportNode(xmlSource.Element, true));
+			Element.AppendChild(Element.OwnerDocument.ImportNode(((XmlSerializationSource)source).Element, true));
 		}
 
 		public void WriteNull(string name)
@@ -133,8 +129,6 @@ namespace Mivotor.Common.Serialization
 
 		private XmlElement Append(string name)
 		{
-			if (string.IsNullOrEmpty(name))
-				throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "A value needs a name (in '{0}').", Element.LocalName), "name");
 			return CmContractSerializer.AppendElement(Element, name);
 		}
 	}

@@ -15,12 +15,9 @@ namespace Mivotor.Chromeleon.Common.Addins
   {
     protected CommandInfo(ThirdPartyManager manager, ExtensionNode node, SignatureState state)
     {
-      Manager = manager;
       Node = node;
       State = state;
     }
-
-    protected ThirdPartyManager Manager { get; private set; }
 
     protected ExtensionNode Node { get; private set; }
 

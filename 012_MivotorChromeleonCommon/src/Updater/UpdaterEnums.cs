@@ -3,17 +3,14 @@ using System;
 namespace Mivotor.Chromeleon.Common.Updater
 {
     /// <summary>
-    /// The state of the updater on a host; flags, as an update can be downloading and waiting at once.
+    /// The state of the updater on a host; flags.
     /// </summary>
     [Flags]
     public enum UpdaterStatus
     {
         None = 0,
-        UpdateAvailable = 1,
         Downloading = 2,
-        Installing = 4,
-        RestartRequired = 8,
-        Failed = 16
+        Installing = 4
     }
 
     /// <summary>

@@ -13,11 +13,8 @@ namespace Mivotor.Common.Forms
     /// <summary>Keeps the designer host of a control (none at run time).</summary>
     public class DesignerHostWrapper
     {
-        private readonly Control m_Control;
-
         public DesignerHostWrapper(Control control)
         {
-            m_Control = control;
         }
 
         public IDesignerHost Host { get; set; }

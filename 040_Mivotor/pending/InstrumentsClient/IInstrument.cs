@@ -7,7 +7,7 @@ using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
-    public interface IInstrument : INotifyPropertyChanged
+    public interface IInstrument : INotifyPropertyChanged, IOnlineControl
     {
         string Name { get; }
 
@@ -28,10 +28,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
         string RequestExternalDriverData(string deviceName, string request);
 
         string ExecuteExternalDriverCommand(string deviceName, string command);
-
-        void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler);
-
-        void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler);
     }
 
     /// <summary>Online control of an instrument: driver data updates.</summary>

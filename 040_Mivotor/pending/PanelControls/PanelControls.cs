@@ -126,8 +126,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
         {
             if (m_SymbolTable == null)
                 return;
-            PanelControlHelper.Invoke(m_ControlVisible, "SetVisible", true);
-            PanelControlHelper.Invoke(m_ControlEnabled, "SetEnabled", true);
+            var visible = m_ControlVisible as IControlVisible;
+            if (visible != null)
+                visible.SetVisible(true);
+            var enabled = m_ControlEnabled as IControlEnabled;
+            if (enabled != null)
+                enabled.SetEnabled(true);
         }
     }
 
@@ -168,15 +172,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
         public static Font DefaultFont
         {
             get { return Control.DefaultFont; }
-        }
-
-        internal static void Invoke(Control control, string method, bool condition)
-        {
-            if (control == null)
-                return;
-            var info = control.GetType().GetMethod(method, new[] { typeof(bool) });
-            if (info != null)
-                info.Invoke(control, new object[] { condition });
         }
 
         public static void UpdateFont(Control control, bool useParentFont, Font nonParentFont)

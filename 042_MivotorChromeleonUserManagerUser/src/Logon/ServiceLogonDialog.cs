@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
                 string discoveryPath = "localhost";
                 IDiscoveryAccess discoveryAccess = DiscoveryAccess.Instance;
                 DiscoveryLocation source = discoveryAccess.Source;
-                if (source.FactoryType.ToString() == "Azure")
+                if (source.FactoryType == FactoryType.Azure)
                 {
                     discoveryPath = source.Path;
                 }

@@ -348,15 +348,15 @@ namespace GC7890Driver
 			return true;
 		}
 
-        /// <summary>
-        /// This iterates the attached list without taking its lock, so Attach or Detach must not
-        /// run on another thread while callbacks are being invoked.
-        /// </summary>
         protected void InvokeDependendPropertyCallbacks(PreflightData Data)
         {
             InvokeDependendPropertyCallbacks(Data, false);
         }
 
+        /// <summary>
+        /// This iterates the attached list without taking its lock, so Attach or Detach must not
+        /// run on another thread while callbacks are being invoked.
+        /// </summary>
         protected virtual void InvokeDependendPropertyCallbacks(PreflightData Data, bool bIsRamp)
 		{
 			foreach (AttachedSymbolParameter ParamPair in m_AttachedSymbolParameterList)

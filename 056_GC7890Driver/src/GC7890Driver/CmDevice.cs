@@ -3,7 +3,6 @@ using Mivotor.Chromeleon.DDK;
 
 namespace GC7890Driver
 {
-/// <summary>A device that controls gas: it says whether it sets pressure or flow, and whether a program sets either.</summary>
 /// <summary>A sharable symbol whose value itself (no command parameters) is compared.</summary>
 internal static class SharableSymbolsExtensions
 {
@@ -13,6 +12,7 @@ internal static class SharableSymbolsExtensions
 	}
 }
 
+/// <summary>A device that controls gas: it says whether it sets pressure or flow, and whether a program sets either.</summary>
 internal interface IControlDevice
 {
 	bool hasPressureControl { get; }

@@ -290,10 +290,6 @@ namespace GC7890Driver
 
         #region Event Handler
         /// <summary>
-        /// A null or wrong-typed value leaves m_Position unchanged and only logs an error. The
-        /// handler keeps the raw value that includes the offset.
-        /// </summary>
-        /// <summary>
         /// Creates the inject handler of the valve: its positions are the valve positions plus
         /// GAS_OFFSET, its volume the loop volume, and Inject switches the valve.
         /// </summary>
@@ -308,6 +304,10 @@ namespace GC7890Driver
             m_InjectHandler.InjectCommand.OnPreflightCommand += InjectCommand_OnPreflightCommand;
         }
 
+        /// <summary>
+        /// A null or wrong-typed value leaves m_Position unchanged and only logs an error. The
+        /// handler keeps the raw value that includes the offset.
+        /// </summary>
         private void PositionProperty_OnSetProperty(SetPropertyEventArgs args)
         {
             SetIntPropertyEventArgs eventArgs = args as SetIntPropertyEventArgs;

@@ -21,8 +21,6 @@ namespace Mivotor.Chromeleon.Data.Common
         DataVaultDiscoveryData GetDataVaultData(Guid dataVaultId);
 
         Mivotor.Chromeleon.Common.DataVaultUnavailability.UnavailabilitySchedule GetDataVaultUnavailability(Guid dataVaultId);
-
-        IList<bool> AreServersOnline(IList<Guid> serverIds);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.Data.Common
     /// <summary>Names under which this computer is reached, for recognising local SQL Server hosts.</summary>
     internal static class MachineNameHelper
     {
-        /// <summary>Host names that mean this computer in a SQL Server data source: the machine name, "localhost", "." and "(local)".</summary>
+        /// <summary>Host names that mean this computer in a SQL Server data source: the machine name, "localhost", ".", "(local)" and the loopback address.</summary>
         public static string[] GetLocalSqlServerHostNames()
         {
             return new[] { Environment.MachineName, "localhost", ".", "(local)", "127.0.0.1" };

@@ -94,10 +94,8 @@ namespace Mivotor.Common.Serialization.Implementation
 			get { return IsProperty && !Element.HasAttribute(CmContractSerializer.NullAttribute) ? Element.InnerText : null; }
 			set
 			{
-				if (!IsProperty && value == null)
-					return;
 				if (!IsProperty)
-					throw new InvalidOperationException("The object node '" + DisplayName + "' takes no value.");
+					return;
 				Element.RemoveAttribute(CmContractSerializer.NullAttribute);
 				if (value == null)
 					Element.SetAttribute(CmContractSerializer.NullAttribute, "true");

@@ -28,6 +28,7 @@ namespace Agilent.InstrumentControl.Framework
     private int m_RunCount;
     private RunID m_Run;
     private double m_RunStart = -1;
+    private double m_AbortAt = -1;
     private bool m_RunEnded;
     private bool m_PreSequenceDone;
     private bool m_PostSequenceDone;
@@ -289,8 +290,6 @@ namespace Agilent.InstrumentControl.Framework
       }
       Log("run aborted");
     }
-
-    private double m_AbortAt = -1;
 
     private double RunLength
     {

@@ -104,9 +104,6 @@ namespace Agilent.InstrumentControl.Framework
 
     public string DefaultMethod { get { return Default; } }
 
-    /// <summary>The data service the method reads the user's files through.</summary>
-    internal IICDataService DataService { get { return m_DataService; } }
-
     public void SetDataService(IICDataService dataService)
     {
       m_DataService = dataService;

@@ -112,7 +112,6 @@ namespace Agilent.InstrumentControl.Framework
     public string Name { get { return Xml.Text(m_Node, "Name", ID); } }
     public IICResourcePropertyAccessMode AccessMode { get { return this; } }
     public bool CanRead { get { return true; } }
-    public bool CanWrite { get { return Xml.Text(m_Node, "Resource") != "status"; } }
     public IICResourcePropertyDefault Default { get { return this; } }
     public int DecimalPlaces { get { return (int)Xml.Number(m_Node, "Digits", 0); } }
     public string Unit { get { return Xml.Text(m_Node, "Unit"); } }

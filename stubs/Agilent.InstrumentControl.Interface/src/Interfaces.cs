@@ -202,7 +202,7 @@ namespace Agilent.InstrumentControl.Interface
     IICResourceDescriptions Descriptions { get; }
     bool GetResourceProperty(string id, out IICResourcePropertyValueEditable property, out IICResourceResult result);
   }
-  public interface IICResourcePropertyAccessMode { bool CanRead { get; } bool CanWrite { get; } }
+  public interface IICResourcePropertyAccessMode { bool CanRead { get; } }
   public interface IICResourcePropertyFormattingInfo { }
   public interface IICResourcePropertyPrecision : IICResourcePropertyFormattingInfo { int DecimalPlaces { get; } }
   public interface IICResourcePropertyUnit : IICResourcePropertyFormattingInfo { string Unit { get; } }

@@ -51,44 +51,32 @@ namespace Brimerel.GCMS.Hermes.Controls.InstControl
 
     public class DiagnosticsDlg : Form
     {
-        private readonly IDiagnosticsControl m_Control;
-
         public DiagnosticsDlg(IDiagnosticsControl control)
         {
-            m_Control = control;
             Text = "Diagnostics";
         }
     }
 
     public class LeakCheckDlg : Form
     {
-        private readonly ILeakCheckControl m_Control;
-
         public LeakCheckDlg(ILeakCheckControl control)
         {
-            m_Control = control;
             Text = "Leak Check";
         }
     }
 
     public class ColumnSetupDlg : Form
     {
-        private readonly IColumnEvalControl m_Control;
-
         public ColumnSetupDlg(IColumnEvalControl control)
         {
-            m_Control = control;
             Text = "Column Setup";
         }
     }
 
     public class MaintenanceDlg : Form
     {
-        private readonly IMaintenanceControl m_Control;
-
         public MaintenanceDlg(IMaintenanceControl control)
         {
-            m_Control = control;
             Text = "Maintenance";
         }
     }

@@ -111,7 +111,6 @@ namespace C5
 
     public interface IDictionary<K, V> : IEnumerable<KeyValuePair<K, V>>
     {
-        int Count { get; }
         V this[K key] { get; set; }
         void Add(K key, V value);
         bool Remove(K key);
@@ -123,8 +122,6 @@ namespace C5
     public class HashDictionary<K, V> : IDictionary<K, V>
     {
         private readonly Dictionary<K, V> m_Dictionary = new Dictionary<K, V>();
-
-        public int Count { get { return m_Dictionary.Count; } }
 
         public V this[K key]
         {

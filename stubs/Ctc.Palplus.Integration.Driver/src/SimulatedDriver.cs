@@ -31,7 +31,7 @@ namespace Ctc.Palplus.Integration.Driver
     {
         public static IPalPlusDriver CreateDriver(string systemName, IEnumerable<IScriptExtensionProvider> providers)
         {
-            return new SimulatedPalDriver(systemName);
+            return new SimulatedPalDriver();
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Ctc.Palplus.Integration.Driver
         /// </summary>
         public static IPalPlusDriver CreateClientDriver(ExchangeDataPackage clientConfiguration)
         {
-            return SimulatedPalDriver.Last ?? new SimulatedPalDriver("Client");
+            return SimulatedPalDriver.Last ?? new SimulatedPalDriver();
         }
     }
 }
@@ -71,9 +71,8 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         private readonly SimulatedSchedulerService m_scheduler;
         private readonly SimulatedAppsLauncherService m_launcher = new SimulatedAppsLauncherService();
 
-        public SimulatedPalDriver(string systemName)
+        public SimulatedPalDriver()
         {
-            SystemName = systemName;
             m_remote = new SimulatedRemoteService();
             m_configuration = new SimulatedConfigurationService();
             m_configuration.Remote = m_remote;
@@ -85,18 +84,14 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         /// <summary>The driver created last (the process's simulated autosampler).</summary>
         public static SimulatedPalDriver Last { get; private set; }
 
-        public string SystemName { get; private set; }
-
-        public IPEndPoint RouterEndpoint { get; private set; }
-
         public IDriverServices Services
         {
             get { return this; }
         }
 
+        /// <summary>The simulated autosampler serves no router clients: nothing to start.</summary>
         public void Startup(IPEndPoint routerEndpoint)
         {
-            RouterEndpoint = routerEndpoint;
         }
 
         public void Shutdown()
@@ -358,15 +353,12 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
     {
         private readonly MethodMetadata m_metadata = new MethodMetadata();
 
-        public SimulatedMethodDefinition(string name, string script)
+        public SimulatedMethodDefinition(string name)
         {
             CycleName = name;
             ScriptVersion = "1.0";
             Description = string.Empty;
-            Script = script;
         }
-
-        public string Script { get; private set; }
 
         public ParameterCollection Parameters { get; set; }
 
@@ -436,10 +428,6 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         public event EventHandler<NotificationEventArgs> NotificationReceived;
         public event EventHandler<JobEventArgs> JobUpdated;
 
-        public SchedulerConfiguration Configuration { get; private set; }
-
-        public PalPlusAccessMode AccessMode { get; private set; }
-
         public PalPlusDriverState DriverStatus
         {
             get
@@ -452,9 +440,9 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
             }
         }
 
+        /// <summary>Simulated jobs raise no script errors, so the configured error reactions have no effect.</summary>
         public void SetConfiguration(SchedulerConfiguration configuration)
         {
-            Configuration = configuration;
         }
 
         public string GetStatusMessage()
@@ -466,7 +454,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
         {
             lock (m_lock)
             {
-                m_methods[name] = new SimulatedMethodDefinition(name, script.ReadToEnd());
+                m_methods[name] = new SimulatedMethodDefinition(name);
             }
         }
 
@@ -683,7 +671,6 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
 
         public bool SetAccessMode(PalPlusAccessMode accessMode)
         {
-            AccessMode = accessMode;
             return true;
         }
     }

@@ -101,11 +101,6 @@ namespace GC7890Client
       return connections.Select(c => c == PneumaticConnectionEnum.none ? (type == ConnectionType.Inlet ? "None" : "Unspecified") : c.ToString()).ToArray();
     }
 
-    public static int[] GetValues(List<PneumaticConnectionEnum> connections, ConnectionType type)
-    {
-      return GetValues(connections);
-    }
-
     public static int[] GetValues(List<PneumaticConnectionEnum> connections)
     {
       return connections.Select(c => (int)c).ToArray();
@@ -118,7 +113,7 @@ namespace GC7890Client
   /// <summary>Syringe sizes, speeds and their limits of the samplers.</summary>
   public static class GC7890LimitsAndValues
   {
-    public enum SpeedType { Injector, Plunger, Unit }
+    public enum SpeedType { Injector }
 
     public static double[] GetPresets(string kind, string model)
     {

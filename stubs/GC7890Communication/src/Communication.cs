@@ -12,7 +12,7 @@ namespace GC7890Communication
   public static class GC7890Communication
   {
     /// <summary>How long (ms) a transaction waits for the GC's answer.</summary>
-    public enum WaitAnswerTimeout { SHORT_WAIT = 5000, DEFAULT_WAIT = 30000, LONG_WAIT = 120000 }
+    public enum WaitAnswerTimeout { DEFAULT_WAIT = 30000 }
   }
 
   public enum TransactionStatus
@@ -35,7 +35,6 @@ namespace GC7890Communication
 
     private static Communication s_Communication;
     private readonly SimulatedGC m_GC;
-    private DisconnectHandler m_DisconnectHandler;
     private Communication m_Previous;
 
     private Communication(string communicationType, uint port)
@@ -99,9 +98,9 @@ namespace GC7890Communication
       get { return m_GC != null ? m_GC.WsdlVersion : null; }
     }
 
+    /// <summary>The simulated link is never lost, so the handler is never called.</summary>
     public void SetDisconnectHandler(DisconnectHandler handler)
     {
-      m_DisconnectHandler = handler;
     }
 
     /// <summary>Hands a status to the listeners; a listener that fails does not fail the transaction.</summary>
@@ -283,7 +282,7 @@ namespace GC7890Communication
 
   public class Transaction_GC_Command : Transaction
   {
-    public enum Type { Start, Stop, Abort, Prepare, SampleInjectStop }
+    public enum Type { Start, Stop, Abort, SampleInjectStop }
 
     private readonly Type m_Command;
     public Transaction_GC_Command(Type command) { m_Command = command; }

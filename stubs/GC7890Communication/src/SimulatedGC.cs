@@ -89,7 +89,6 @@ namespace GC7890Communication
       configuration.Fixed.FWRevision.GCApplication = FirmwareVersion;
       configuration.Variable.Oven.MaximumTemperature = 450;
       configuration.Variable.Detector = new[] { new DetectorVariableConfiguration { FuelGas = GasID.H2, UtilityGas = GasID.Air, MakeupGas = GasID.N2, LitOffset = 2.0 } };
-      var manager = new ConfigManager();
       using (var writer = new StringWriter())
       {
         new XmlSerializer(typeof(DriverConfiguration)).Serialize(writer, modules);

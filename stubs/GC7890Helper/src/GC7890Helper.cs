@@ -2,9 +2,7 @@
 // interfaces the driver's devices implement, and small helpers for configuration checks and the network.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Agilent.Analytical.WS7890.Client;
 using GC7890ConfigHelper;

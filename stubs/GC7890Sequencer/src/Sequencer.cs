@@ -31,9 +31,8 @@ namespace GC7890Sequencer
 
   public class SequenceStatusTransaction : SequenceTransaction
   {
-    private readonly Transaction_HandleGCStatusRequest m_Status;
-    public SequenceStatusTransaction(Transaction_HandleGCStatusRequest status) { m_Status = status; }
-    internal override void Execute(Sequencer sequencer) { sequencer.LastStatus = m_Status; }
+    public SequenceStatusTransaction(Transaction_HandleGCStatusRequest status) { }
+    internal override void Execute(Sequencer sequencer) { }
   }
 
   public class SequenceBroadCastTransaction : SequenceTransaction
@@ -65,24 +64,16 @@ namespace GC7890Sequencer
     }
   }
 
-  /// <summary>Tells the GC where the next sample comes from.</summary>
+  /// <summary>Where the next sample comes from (the simulated GC takes no sample source).</summary>
   public class SequenceSampleDataTransaction : SequenceTransaction
   {
-    public SequenceSampleDataTransaction(object sampleSource, int location)
-    {
-      SampleSource = sampleSource;
-      Location = location;
-    }
-
-    public object SampleSource { get; private set; }
-    public int Location { get; private set; }
-    internal override void Execute(Sequencer sequencer) { sequencer.LastSample = this; }
+    public SequenceSampleDataTransaction(object sampleSource, int location) { }
+    internal override void Execute(Sequencer sequencer) { }
   }
 
   public class SequenceMultiPositionValveTransaction : SequenceTransaction
   {
-    private readonly uint m_Position;
-    public SequenceMultiPositionValveTransaction(uint position) { m_Position = position; }
+    public SequenceMultiPositionValveTransaction(uint position) { }
     internal override void Execute(Sequencer sequencer) { }
   }
 
@@ -100,8 +91,6 @@ namespace GC7890Sequencer
     }
 
     public IDeviceManager DeviceManager { get; private set; }
-    internal Transaction_HandleGCStatusRequest LastStatus { get; set; }
-    internal SequenceSampleDataTransaction LastSample { get; set; }
 
     public event EventPrepareMethod PrepareMethod;
     public event DelayTerminationEventHandler DelayTerminationEvent;

@@ -20,10 +20,7 @@ namespace MadWizard.WinUSBNet
 
         public USBNotifier(Control control, string guidString)
         {
-            Guid = new Guid(guidString);
         }
-
-        public Guid Guid { get; private set; }
 
         public void Dispose() { }
     }

@@ -254,6 +254,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
     {
       m_Host.Log(Name + ": noise and drift are calculated");
     }
+
     public IIntProperty AcquisitionStateProperty { get; }
     public IDoubleProperty SignalFactorProperty { get; }
     public IDoubleProperty StepProperty { get; }
@@ -264,8 +265,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
     public ICommand AcquisitionOnCommand { get { return m_AcquisitionOn; } }
     public ICommand AcquisitionOffCommand { get { return m_AcquisitionOff; } }
     public event DataFinishedEventHandler OnDataFinished;
-
-    internal int Points { get { return m_Points; } }
 
     /// <summary>Runs AcquisitionOn/Off with the host's state change around the driver's handler.</summary>
     internal void RunAcquisitionCommand(HostCommand command, IList<IParameterValue> parameters, IRunContext runContext, RetentionTime time)

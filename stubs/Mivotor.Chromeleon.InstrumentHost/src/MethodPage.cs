@@ -393,7 +393,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
   /// <summary>A component of the method (a device model's or a page's); a page's component also hears its model's session events.</summary>
   internal class EditorComponent : IEditorComponent
   {
-    private readonly EditorComponent m_Model;
     private readonly List<EditorComponent> m_Pages = new List<EditorComponent>();
 
     public EditorComponent(V2.ISymbol symbol, EditMethod method, EditorComponent model = null)
@@ -401,7 +400,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Symbol = symbol;
       EditMethod = method;
       Enabled = true;
-      m_Model = model;
       if (model != null)
         model.m_Pages.Add(this);
     }

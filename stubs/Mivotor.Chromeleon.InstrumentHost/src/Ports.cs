@@ -35,8 +35,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
     public event PortDataRateEventHandler OnSetDataCollectionRate;
     public event PortPreflightDataRateEventHandler OnPreflightSetDataCollectionRate;
 
-    internal int Points { get { return m_Points; } }
-
     public void PushData(int[] data)
     {
       m_Points += data.Length;

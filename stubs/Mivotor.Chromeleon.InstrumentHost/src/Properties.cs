@@ -326,12 +326,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
       return values;
     }
 
-    /// <summary>Runs the command with "Name=value" parameters.</summary>
-    internal void Run(IEnumerable<string> parameters, IRunContext runContext, RetentionTime time)
-    {
-      Invoke(ParseParameters(parameters), runContext, time);
-    }
-
     internal void Invoke(IList<IParameterValue> values, IRunContext runContext, RetentionTime time)
     {
       CommandEventHandler handlers = runContext.IsExecution ? OnCommand : OnPreflightCommand;

@@ -14,8 +14,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
     public const double BarPerFlow = 100.0;
 
     private IDevice m_Pump;
-    private IDoubleProperty m_Flow, m_Pressure, m_LowerLimit, m_UpperLimit, m_PurgeFlow, m_PurgeTime, m_PercentB, m_PercentA;
-    private IDoubleProperty m_Ripple, m_RippleUpperLimit;
+    private IDoubleProperty m_Flow, m_Pressure, m_UpperLimit, m_PurgeFlow, m_PurgeTime, m_PercentB, m_PercentA;
+    private IDoubleProperty m_Ripple;
     private IIntProperty m_Purge, m_Standby;
     private Timer m_PurgeTimer;
 
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       m_Pressure = pressure.CreateProperty("Value", "pressure", Unit(ddk.CreateDouble(0, 1500, 1), "bar"));
       m_Pressure.Update(0.0);
       pressure.DefaultGetProperty = m_Pressure;
-      m_LowerLimit = Setting(pressure, "LowerLimit", "lower pressure limit", Unit(ddk.CreateDouble(0, 1500, 1), "bar"), 0.0);
+      Setting(pressure, "LowerLimit", "lower pressure limit", Unit(ddk.CreateDouble(0, 1500, 1), "bar"), 0.0);
       m_UpperLimit = Setting(pressure, "UpperLimit", "upper pressure limit", Unit(ddk.CreateDouble(0, 1500, 1), "bar"), 1000.0);
 
       IStruct percentA = m_Pump.CreateStruct("%A", "solvent A");
@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       IStruct ripple = channel.CreateStruct("Ripple", "pressure ripple");
       m_Ripple = ripple.CreateProperty("Value", "ripple", Unit(ddk.CreateDouble(0, 100, 2), "%"));
       m_Ripple.Update(0.0);
-      m_RippleUpperLimit = Setting(ripple, "UpperLimit", "ripple upper limit", Unit(ddk.CreateDouble(0, 100, 2), "%"), 1.0);
+      Setting(ripple, "UpperLimit", "ripple upper limit", Unit(ddk.CreateDouble(0, 100, 2), "%"), 1.0);
     }
 
     private static ITypeDouble Unit(ITypeDouble type, string unit)

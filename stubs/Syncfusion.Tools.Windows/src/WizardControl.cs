@@ -41,9 +41,7 @@ namespace Syncfusion.Windows.Forms.Tools
             CancelButton.Click += (sender, e) => CancelButton_Click?.Invoke(this, EventArgs.Empty);
         }
 
-        public event CancelEventHandler BeforeNext;
         public event EventHandler NextButton_Click;
-        public event EventHandler BackButton_Click;
         public event EventHandler FinishButton_Click;
         public event EventHandler CancelButton_Click;
 
@@ -92,9 +90,7 @@ namespace Syncfusion.Windows.Forms.Tools
 
         private void OnNext()
         {
-            var args = new CancelEventArgs();
-            BeforeNext?.Invoke(this, args);
-            if (args.Cancel || SelectedIndex < 0 || SelectedIndex + 1 >= m_Pages.Length)
+            if (SelectedIndex < 0 || SelectedIndex + 1 >= m_Pages.Length)
                 return;
             SelectedWizardPage = m_Pages[SelectedIndex + 1];
             NextButton_Click?.Invoke(this, EventArgs.Empty);
@@ -105,7 +101,6 @@ namespace Syncfusion.Windows.Forms.Tools
             if (SelectedIndex <= 0)
                 return;
             SelectedWizardPage = m_Pages[SelectedIndex - 1];
-            BackButton_Click?.Invoke(this, EventArgs.Empty);
         }
 
         internal void UpdateState()
@@ -113,7 +108,7 @@ namespace Syncfusion.Windows.Forms.Tools
             m_LabelTitle.Text = m_SelectedPage?.Title ?? string.Empty;
             m_LabelDescription.Text = m_SelectedPage?.Description ?? string.Empty;
             int index = SelectedIndex;
-            BackButton.Enabled = index > 0 && m_SelectedPage.BackEnabled;
+            BackButton.Enabled = index > 0;
             NextButton.Enabled = index >= 0 && index + 1 < m_Pages.Length && m_SelectedPage.NextEnabled;
             FinishButton.Enabled = index == m_Pages.Length - 1;
         }

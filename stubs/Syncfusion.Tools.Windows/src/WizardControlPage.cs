@@ -10,7 +10,6 @@ namespace Syncfusion.Windows.Forms.Tools
         private string m_Title = string.Empty;
         private string m_Description = string.Empty;
         private bool m_NextEnabled = true;
-        private bool m_BackEnabled = true;
 
         public string Title
         {
@@ -28,12 +27,6 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             get { return m_NextEnabled; }
             set { m_NextEnabled = value; (Parent as WizardControl.PageHost)?.Wizard.UpdateState(); }
-        }
-
-        public bool BackEnabled
-        {
-            get { return m_BackEnabled; }
-            set { m_BackEnabled = value; (Parent as WizardControl.PageHost)?.Wizard.UpdateState(); }
         }
     }
 }

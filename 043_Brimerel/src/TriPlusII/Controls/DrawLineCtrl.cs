@@ -6,8 +6,8 @@ namespace Brimerel.TriPlusII.Controls
 {
     /// <summary>
     /// Draws one line across its area in ForeColor (the flow lines of the large-volume injection
-    /// diagram). Straight_1 runs across the middle, Straight_2 down the middle, Diagonal_1 from the
-    /// top left to the bottom right and Diagonal_2 from the bottom left to the top right.
+    /// diagram). Straight_1 runs across the middle, Straight_2 down the middle and Diagonal_1 from the
+    /// top left to the bottom right.
     /// </summary>
     public class DrawLineCtrl : UserControl
     {
@@ -16,7 +16,6 @@ namespace Brimerel.TriPlusII.Controls
             Straight_1,
             Straight_2,
             Diagonal_1,
-            Diagonal_2,
         }
 
         private eLineType m_LineType = eLineType.Straight_1;
@@ -60,7 +59,6 @@ namespace Brimerel.TriPlusII.Controls
                     case eLineType.Straight_1: e.Graphics.DrawLine(pen, 0, h / 2, w, h / 2); break;
                     case eLineType.Straight_2: e.Graphics.DrawLine(pen, w / 2, 0, w / 2, h); break;
                     case eLineType.Diagonal_1: e.Graphics.DrawLine(pen, 0, 0, w, h); break;
-                    case eLineType.Diagonal_2: e.Graphics.DrawLine(pen, 0, h, w, 0); break;
                 }
             }
         }

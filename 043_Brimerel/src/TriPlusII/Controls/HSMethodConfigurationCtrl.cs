@@ -29,11 +29,6 @@ namespace Brimerel.TriPlusII.Controls
             InitializeComponent();
         }
 
-        public void GetData()
-        {
-            GetData(ref this.m_dataInfo);
-        }
-
         public override void GetData(ref TriPlusIIMethodData dataInfo)
         {
             try

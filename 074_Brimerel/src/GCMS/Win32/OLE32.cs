@@ -31,7 +31,6 @@ namespace Brimerel.GCMS.Win32
   /// </summary>
   public enum StatFlag
   {
-    Default = 0,
     NoName = 1,
   }
 

@@ -21,14 +21,13 @@ namespace Mivotor.Chromeleon.DDK
 
   /// <summary>
   /// The configuration side of a driver (the class with the same DriverIDAttribute): keeps the
-  /// configuration XML the driver later gets, and shows the configuration dialog.
+  /// configuration XML the driver later gets.
   /// </summary>
   public interface IConfigurationPlugin
   {
     string Configuration { get; set; }
     /// <summary>The configuration as readable text, for the configuration report.</summary>
     string ConfigurationReport { get; }
-    bool ShowConfigurationDialog(IConfigDriverExchange configDriverExchange);
   }
 
   /// <summary>Short descriptions of a configuration for the configuration program's lists.</summary>

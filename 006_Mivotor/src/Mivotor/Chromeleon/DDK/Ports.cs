@@ -19,10 +19,9 @@ namespace Mivotor.Chromeleon.DDK
     void InitPorts(IDDK ddk);
   }
 
-  /// <summary>A driver that uses ports; told when the host takes a port back.</summary>
+  /// <summary>A driver that uses ports.</summary>
   public interface IPortUsingDriver
   {
-    void OnRevoked(IPort_User port);
   }
 
   /// <summary>The user's side of a port.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Mivotor.Common.Configuration
 {
@@ -19,13 +18,6 @@ namespace Mivotor.Common.Configuration
     /// </summary>
     public interface ICmConfigurator
     {
-        bool LoadSettings(CmConfigurationType configurationType, object settingObject);
-
-        bool ReadSetting<T>(CmConfigurationType configurationType, string sectionName, string settingName, T defaultValue, IEnumerable<Type> knownTypes, out T settingValue);
-
-        bool SaveSettings(CmConfigurationType configurationType, object settingObject);
-
-        bool WriteSetting(CmConfigurationType configurationType, string sectionName, string settingName, object settingValue);
     }
 
     /// <summary>
@@ -34,15 +26,6 @@ namespace Mivotor.Common.Configuration
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, Inherited = false)]
     public sealed class CmConfigurationSectionAttribute : Attribute
     {
-        public CmConfigurationSectionAttribute()
-        {
-        }
-
-        public CmConfigurationSectionAttribute(string name)
-        {
-            Name = name;
-        }
-
         public string Name { get; set; }
     }
 
@@ -53,15 +36,6 @@ namespace Mivotor.Common.Configuration
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = false)]
     public sealed class CmConfigurationSettingAttribute : Attribute
     {
-        public CmConfigurationSettingAttribute()
-        {
-        }
-
-        public CmConfigurationSettingAttribute(string name)
-        {
-            Name = name;
-        }
-
         public string Name { get; set; }
 
         public string SectionName { get; set; }

@@ -69,21 +69,6 @@ namespace Talrelor.Acquity.Common
             header.XUnit = Encoding.ASCII.GetString(buffer, 20, 16).TrimEnd('\0', ' ');
             return true;
         }
-
-        /// <summary>A header block of the given values (the inverse of the Convert methods).</summary>
-        public static byte[] CreateHeader(HeaderType type, string yUnit, string xUnit, float zStart, float zEnd, float zSampling, int numberOfZSamples)
-        {
-            var buffer = new byte[HeaderLength];
-            BitConverter.GetBytes((ushort)type).CopyTo(buffer, 0);
-            BitConverter.GetBytes((ushort)HeaderLength).CopyTo(buffer, 2);
-            Encoding.ASCII.GetBytes(yUnit ?? string.Empty, 0, Math.Min(16, (yUnit ?? string.Empty).Length), buffer, 4);
-            Encoding.ASCII.GetBytes(xUnit ?? string.Empty, 0, Math.Min(16, (xUnit ?? string.Empty).Length), buffer, 20);
-            BitConverter.GetBytes(zStart).CopyTo(buffer, 36);
-            BitConverter.GetBytes(zEnd).CopyTo(buffer, 40);
-            BitConverter.GetBytes(zSampling).CopyTo(buffer, 44);
-            BitConverter.GetBytes((ushort)numberOfZSamples).CopyTo(buffer, 48);
-            return buffer;
-        }
     }
 
     public class Header2D
