@@ -411,7 +411,7 @@ namespace Mivotor.Chromeleon.RawData
         }
     }
 
-    public class MassRange
+    public class MassRange : IMassRange
     {
         public MassRange(double low, double high)
         {

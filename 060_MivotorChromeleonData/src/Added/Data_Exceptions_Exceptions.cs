@@ -85,4 +85,15 @@ namespace Mivotor.Chromeleon.Data.Exceptions
         protected MSNotSupportedException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
+    /// <summary>
+    /// Base of the data layer's own failures (mount information, replication, database maintenance).
+    /// </summary>
+    [Serializable]
+    public class DataException : Exception
+    {
+        public DataException() { }
+        public DataException(string message) : base(message) { }
+        public DataException(string message, Exception innerException) : base(message, innerException) { }
+        protected DataException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
 }

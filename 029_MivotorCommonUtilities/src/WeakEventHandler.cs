@@ -1,4 +1,3 @@
-// Types of namespace Mivotor.Common.Utilities (part 029) that 018 needs; see pending/README.md.
 using System;
 using System.ComponentModel;
 

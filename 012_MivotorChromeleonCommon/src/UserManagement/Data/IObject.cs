@@ -1,4 +1,3 @@
-// Type of namespace Mivotor.Chromeleon.Common.UserManagement.Data (part 012, next to IRole and IIdentity) that 018 needs; see pending/README.md.
 using System.Collections.Generic;
 
 namespace Mivotor.Chromeleon.Common.UserManagement.Data

@@ -1,6 +1,5 @@
-// Namespace Mivotor.Common.Globalization is continued by no part in the build: attributes that give
-// properties and types display names and descriptions from resources, read back by name.
-// 040 holds a copy of the two attributes in its own pending folder; both belong in one lower part.
+// Namespace Mivotor.Common.Globalization: attributes that give properties and types display names,
+// descriptions and categories from resources, read back by name.
 using System;
 using System.ComponentModel;
 using System.Reflection;
@@ -16,12 +15,18 @@ namespace Mivotor.Common.Globalization
         public string DescriptionId { get; set; }
 
         public string ShortNameId { get; set; }
+
+        public string CategoryId { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface)]
     public class GlobalizedTypeAttribute : Attribute
     {
+        public string ResourceAssemblyName { get; set; }
+
         public string BaseName { get; set; }
+
+        public string DisplayNameId { get; set; }
     }
 
     public enum GlobalizedPropertyAttributeType
@@ -90,5 +95,25 @@ namespace Mivotor.Common.Globalization
     /// </summary>
     public class PropertiesDeluxeTypeConverter : ExpandableObjectConverter
     {
+    }
+
+    /// <summary>
+    /// Names a public static method of the type, taking a PropertyAttributes, that sets how the
+    /// property is shown (browsable or not) in the property grid.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
+    public class PropertyAttributesProviderAttribute : Attribute
+    {
+        public PropertyAttributesProviderAttribute(string methodName)
+        {
+            MethodName = methodName;
+        }
+
+        public string MethodName { get; private set; }
+    }
+
+    public class PropertyAttributes
+    {
+        public bool IsBrowsable { get; set; }
     }
 }

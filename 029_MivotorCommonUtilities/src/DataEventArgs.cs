@@ -1,4 +1,3 @@
-// Pending for 029 (namespace Mivotor.Common.Utilities): event arguments carrying one value.
 using System;
 
 namespace Mivotor.Common.Utilities

@@ -1,4 +1,3 @@
-// Type of namespace Mivotor.Chromeleon.Common (part 012) that 018 and parts above it (011, 016, 021, 034) use; see pending/README.md.
 using System;
 using System.ComponentModel;
 

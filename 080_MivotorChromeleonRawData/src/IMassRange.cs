@@ -1,8 +1,7 @@
 namespace Mivotor.Chromeleon.RawData
 {
     /// <summary>
-    /// A mass range of an MS signal extraction (the 080 MassRange is one; it should list this
-    /// interface once the interface moves to 080).
+    /// A mass range of an MS signal extraction.
     /// </summary>
     public interface IMassRange
     {

@@ -1,4 +1,3 @@
-// Type of namespace Mivotor.Chromeleon.Data (part 019, next to IRedirectInfo) that 018 needs; see pending/README.md.
 namespace Mivotor.Chromeleon.Data
 {
     /// <summary>

@@ -1,5 +1,4 @@
-// Namespace Mivotor.Chromeleon.Instruments.Client is continued by 016 (above 040): the client's view of
-// one instrument. Only the members 040's files call.
+// Namespace Mivotor.Chromeleon.Instruments.Client: the client's view of one instrument.
 using System;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
