@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.RawData
 	using System.Runtime.InteropServices;
 
 	using Mivotor.Chromeleon.Common.DataTypes;
-	using Mivotor.Chromeleon.Common.InstrumentServerInterfaces;
+	using Mivotor.Chromeleon.Data;
 	using Mivotor.Chromeleon.Data.Common;
 	using Mivotor.Chromeleon.Data.Common.RawFileService;
 	using Mivotor.Chromeleon.Data.Common.RawFileService.Server;
@@ -740,11 +740,11 @@ namespace Mivotor.Chromeleon.RawData
 			{
 				// Both ends must lie within FirstSpectrum..LastSpectrum, or
 				// ArgumentOutOfRangeException is thrown before any scan is read.
-				CheckRange(scanNumberRange.Minimum, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
-				CheckRange(scanNumberRange.Maximum, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
+				CheckRange(scanNumberRange.Low, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
+				CheckRange(scanNumberRange.High, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
 
-				IList<ScanStatistics> scanstatsFromFile = ExtractScanStatistics(rawFile, Enumerable.Range(scanNumberRange.Minimum,
-					scanNumberRange.Maximum - scanNumberRange.Minimum + 1), deviceId);
+				IList<ScanStatistics> scanstatsFromFile = ExtractScanStatistics(rawFile, Enumerable.Range(scanNumberRange.Low,
+					scanNumberRange.High - scanNumberRange.Low + 1), deviceId);
 				// ExtractScanStatistics builds a List, so this cast relies on that concrete type.
 				var scanStatistics = scanstatsFromFile as List<ScanStatistics>;
 				var matches = GetMatchedStatistics(scanStatistics, filter, massOptions);
@@ -1090,7 +1090,7 @@ namespace Mivotor.Chromeleon.RawData
 			// Centroid stream (or profile data) is only supported by MS based devices.
 			if (rawFile.SelectedInstrument.DeviceType == Device.MS)
 			{
-				bool acquireCentroid = extractOption == ExtractScanOptions.Centroid ||
+				bool acquireCentroid = extractOption == ExtractScanOptions.PreferCentroidStream ||
 									   extractOption == ExtractScanOptions.Both;
 
 				if (acquireCentroid)
@@ -1111,7 +1111,7 @@ namespace Mivotor.Chromeleon.RawData
 			// 2. Not MS device
 			// OR
 			// 3. Empty Centroid stream i.e. scan coming for some other MS product family e.g. Q-Tof
-			bool bGetSegScan = extractOption == ExtractScanOptions.Scan ||
+			bool bGetSegScan = extractOption == ExtractScanOptions.ForceSegmentedScan ||
 				extractOption == ExtractScanOptions.Both ||
 				!bGetCentroidScan;
 

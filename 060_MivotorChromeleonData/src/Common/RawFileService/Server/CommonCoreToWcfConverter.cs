@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
     /// are plain integer casts, so the service-side numbering must stay equal to the vendor enum
     /// values.
     /// </summary>
-    public class CommonCoreToWcfConverter
+    public static class CommonCoreToWcfConverter
     {
         /// <summary>
         /// Converts a common core ToleranceUnits enum to the enum used by CmMassOptions.
@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="brimerelHeader">The common core header</param>
         /// <returns>the CmRunHeader for brimerelHeader</returns>
-        public static CmRunHeader ConvertOutput(BrimerelFisher.CommonCore.Data.Business.RunHeader brimerelHeader)
+        public static CmRunHeader ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.RunHeader brimerelHeader)
         {
             // No null check, so a null header throws. ToleranceUnit goes through the integer enum
             // conversion above.
@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="device">The common core device</param>
         /// <returns>The corresponding int</returns>
-        public static int ConvertOutput(BrimerelFisher.CommonCore.Data.Business.Device device)
+        public static int ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.Device device)
         {
             return (int)device;
         }
@@ -133,7 +133,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="brimerelInstrumentData">The Brimerel data</param>
         /// <returns>the CmInstrumentData for brimerelInstrumentData</returns>
-        public static CmInstrumentData ConvertOutput(BrimerelFisher.CommonCore.Data.Business.InstrumentData brimerelInstrumentData)
+        public static CmInstrumentData ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.InstrumentData brimerelInstrumentData)
         {
             if (brimerelInstrumentData == null)
             {
@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="brimerelHeaderItems">The Brimerel HeaderItems</param>
         /// <returns>The corresponding CmHeaderItem array</returns>
-        public static CmHeaderItem[] ConvertOutput(BrimerelFisher.CommonCore.Data.Business.HeaderItem[] brimerelHeaderItems)
+        public static CmHeaderItem[] ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.HeaderItem[] brimerelHeaderItems)
         {
             if (brimerelHeaderItems == null)
             {
@@ -203,7 +203,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
             return (int)dataType;
         }
 
-        public static TuneLogEntry ConvertOutput(BrimerelFisher.CommonCore.Data.Business.TuneDataValues brimerelTuneData)
+        public static TuneLogEntry ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.TuneDataValues brimerelTuneData)
         {
             if (brimerelTuneData == null)
             {
@@ -213,7 +213,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
             return new TuneLogEntry() { Values = brimerelTuneData.Values };
         }
 
-        public static StatusLogEntry ConvertOutput(BrimerelFisher.CommonCore.Data.Business.StatusLogValues brimerelLogEntry)
+        public static StatusLogEntry ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.StatusLogValues brimerelLogEntry)
         {
             if (brimerelLogEntry == null) 
             {
@@ -318,7 +318,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="brimerelSampleInformation">The Brimerel SampleInformation</param>
         /// <returns>The corresponding CmSampleInformation</returns>
-        public static CmSampleInformation ConvertOutput(BrimerelFisher.CommonCore.Data.Business.SampleInformation brimerelSampleInformation)
+        public static CmSampleInformation ConvertOutput(this BrimerelFisher.CommonCore.Data.Business.SampleInformation brimerelSampleInformation)
         {
             if (brimerelSampleInformation == null)
             {

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
     /// <summary>
     /// Some conversion functions from WCF to common core data types.
     /// </summary>
-    public class WcfToCommonCoreConverter
+    public static class WcfToCommonCoreConverter
     {
         /// <summary>
         /// Converts WCF ChromatogramSettings into Common Core ChromatogramSettings and out parameters
@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// <param name="end">Where to put the end time in the common core system</param>
         /// <param name="algorithmVersion">Where to put the read algorithm version in the common core system</param>
         /// <returns>The corresponding CommonCore ChromatogramSettings</returns>
-        public static BrimerelFisher.CommonCore.Data.Interfaces.IChromatogramSettings ConvertInput(SignalSettings cmSettings, out double? start, out double? end, out int algorithmVersion)
+        public static BrimerelFisher.CommonCore.Data.Interfaces.IChromatogramSettings ConvertInput(this SignalSettings cmSettings, out double? start, out double? end, out int algorithmVersion)
         {
             // ConvertTraceTypeInput runs first. An unsupported trace type throws before any other
             // setting is read. A null cmSettings throws a null reference error.
@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
         /// </summary>
         /// <param name="deviceType">The device int</param>
         /// <returns>The corresponding Brimerel device</returns>
-        public static BrimerelFisher.CommonCore.Data.Business.Device ConvertDeviceType(int deviceType)
+        public static BrimerelFisher.CommonCore.Data.Business.Device ConvertDeviceType(this int deviceType)
         {
             // Unlike the output side, this maps known values one by one. An integer outside the
             // listed devices throws instead of producing an undefined enum value.

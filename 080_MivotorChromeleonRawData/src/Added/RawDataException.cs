@@ -1,5 +1,5 @@
-// Written for the build: the exception of this part's readers and writers (SignalException
-// derives from it) and the kinds of failure callers tell apart.
+// Written for the build: the exception of the raw data readers and writers (036's SignalException
+// derives from it; 060's raw file converters throw it) and the kinds of failure callers tell apart.
 using System;
 using System.Runtime.Serialization;
 
