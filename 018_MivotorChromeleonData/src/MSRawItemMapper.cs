@@ -22,6 +22,7 @@ using Mivotor.Chromeleon.Data.Common;
 using System.Configuration;
 
 using BrimerelFisher.CommonCore.Data.Business;
+using Mivotor.Chromeleon.Common.DataTypes;
 using System.IO;
 using System.IO.Compression;
 using Mivotor.Chromeleon.Data.Server;

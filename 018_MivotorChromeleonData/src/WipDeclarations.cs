@@ -13,26 +13,6 @@ namespace Mivotor.Chromeleon.Data.DataQueries
     }
 }
 
-namespace Mivotor.Chromeleon.Data.Common.RawFileService.Server
-{
-    internal class WipNamespacePlaceholder { }
-}
-
-namespace BrimerelFisher.Foundation.IoAdapter
-{
-    public class RawFileAdapter { }
-}
-
-namespace BrimerelFisher.CommonCore.Data.Business
-{
-    public class Scan { }
-    public class SegmentedScan { }
-    public class CentroidStream { }
-    public enum PeakOptions { None }
-    public enum ToleranceMode { None }
-    public class Range { }
-}
-
 namespace Mivotor.Chromeleon.Data
 {
     internal class RawFileServerClientManager { }
