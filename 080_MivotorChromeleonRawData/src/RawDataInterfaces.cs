@@ -438,6 +438,11 @@ namespace Mivotor.Chromeleon.RawData
     public enum SmoothingAlgorithm
     {
         NoSmoothing = 0,
+        None = NoSmoothing,
+        MovingAverage = 1,
+        Olympic = 2,
+        Gaussian = 3,
+        SavitzkyGolay = 4,
     }
 
     public enum MSTraceType
