@@ -9,6 +9,7 @@ namespace Mivotor.Chromeleon.Data {
   using Mivotor.Chromeleon.Common.Services;
   using Mivotor.Chromeleon.Data.Common;
   using Mivotor.Chromeleon.Data.Common.RawFileService;
+  using Mivotor.Chromeleon.Data.Exceptions;
   using Mivotor.Chromeleon.Data.Interfaces;
   using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
   using Mivotor.Chromeleon.Data.Utilities;
@@ -21,7 +22,7 @@ namespace Mivotor.Chromeleon.Data {
   /// or, when no store and transaction exist, in a local temporary file.
   /// </summary>
   [CmDataContractAttribute]
-  public class MSRawItem : DataItem<MSRawItemData>, IMSRawItem, ISerializableBinaryData {
+  public class MSRawItem : DataItem<MSRawItemData>, IMSRawItem, ISerializableBinaryData, IRawDataItem {
     /// <summary>
     /// Creates a new <see cref="MSRawItem"/> that will be attached to a file afterwards.
     /// This is used by acquisition components, which need to know the file to which the file should be attached.
@@ -741,7 +742,7 @@ namespace Mivotor.Chromeleon.Data {
       try {
         // GetTempFileName creates an empty file, so the file is opened with Open, not Create. IO
         // failures from creating or filling it are wrapped in a DataException.
-        tempFileName = Path.GetTempFileName();
+        tempFileName = System.IO.Path.GetTempFileName();
         using (var fileStream = new FileStream(tempFileName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite)) {
           inStream.CopyTo(fileStream);
         }

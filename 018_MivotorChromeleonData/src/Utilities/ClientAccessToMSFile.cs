@@ -10,6 +10,7 @@ using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions
 using Mivotor.Chromeleon.RawData;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
+using BrimerelFisher.CommonCore.Data.Interfaces;
 using BrimerelFisher.Foundation.IoAdapter;
 
 namespace Mivotor.Chromeleon.Data.Utilities
