@@ -138,6 +138,11 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public int NumberOfChannels { get; set; }
         public int ScanEventNumber { get; set; }
         public int SegmentNumber { get; set; }
+
+        internal ScanStatistics Clone()
+        {
+            return (ScanStatistics)MemberwiseClone();
+        }
     }
 
     /// <summary>Profile (or centroid) data of a scan in mass segments.</summary>

@@ -1,30 +1,77 @@
 // Stands in for the scan filter parsing of the vendor raw file library BrimerelFisher.CommonCore.Data
-// (not served by any registry). A filter is the scan type text split into tokens; one filter
-// matches another when each of its tokens is found there, numbers compared within a tolerance.
+// (not served by any registry). A filter is the scan type text split into white-space tokens
+// (e.g. "+ c ESI Full ms [100.00-500.00]"); a filter matches a scan type when each of its tokens is
+// found there, case-insensitively, with the numbers in a token compared within the mass tolerance.
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using BrimerelFisher.CommonCore.Data;
 
 namespace BrimerelFisher.CommonCore.Data.Business
 {
     public class ScanDefinition
     {
+        private static readonly Regex s_Number = new Regex(@"\d+(?:\.\d+)?");
+
+        private readonly string[] m_Tokens;
+
+        private ScanDefinition(string[] tokens)
+        {
+            m_Tokens = tokens;
+        }
+
+        /// <summary>Parses a filter; null gives null, an empty filter matches every scan.</summary>
         public static ScanDefinition FromString(string filter)
         {
-            throw new NotImplementedException();
+            return filter == null ? null : new ScanDefinition(filter.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
         }
 
         public string[] ToTokens()
         {
-            throw new NotImplementedException();
+            return (string[])m_Tokens.Clone();
         }
 
+        /// <summary>Whether every token of this filter is found in <paramref name="other"/>.</summary>
         public bool Match(ScanDefinition other, MassOptions options)
         {
-            throw new NotImplementedException();
+            return other != null && m_Tokens.All(token => other.m_Tokens.Any(o => TokenEquals(token, o, options)));
         }
 
         public bool MatchToScanType(string scanType)
         {
-            throw new NotImplementedException();
+            return Match(FromString(scanType ?? string.Empty), null);
+        }
+
+        private static bool TokenEquals(string a, string b, MassOptions options)
+        {
+            if (!string.Equals(s_Number.Replace(a, "#"), s_Number.Replace(b, "#"), StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            var x = s_Number.Matches(a).Cast<Match>().Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
+            var y = s_Number.Matches(b).Cast<Match>().Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
+            for (int i = 0; i < x.Length; i++)
+            {
+                if (Math.Abs(x[i] - y[i]) > Tolerance(x[i], options)
+                    && Math.Round(x[i], options == null ? 2 : options.Precision) != Math.Round(y[i], options == null ? 2 : options.Precision))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>The tolerance in mass units around <paramref name="mass"/> (0 without options).</summary>
+        internal static double Tolerance(double mass, MassOptions options)
+        {
+            if (options == null) return 0;
+            switch (options.ToleranceUnits)
+            {
+                case ToleranceUnits.mmu: return options.Tolerance / 1000;
+                case ToleranceUnits.ppm: return mass * options.Tolerance / 1e6;
+                default: return options.Tolerance;
+            }
         }
     }
 }
@@ -33,11 +80,24 @@ namespace BrimerelFisher.Foundation.IO
 {
     using BrimerelFisher.CommonCore.Data.Business;
 
+    /// <summary>A scan filter as the file layer uses it to find scans.</summary>
     public class ScanFilter
     {
+        private readonly ScanDefinition m_Definition;
+
+        private ScanFilter(ScanDefinition definition)
+        {
+            m_Definition = definition;
+        }
+
         public static ScanFilter FromString(string filter)
         {
-            throw new NotImplementedException();
+            return new ScanFilter(ScanDefinition.FromString(filter ?? string.Empty));
+        }
+
+        internal bool Matches(string scanType)
+        {
+            return m_Definition.MatchToScanType(scanType);
         }
     }
 }
