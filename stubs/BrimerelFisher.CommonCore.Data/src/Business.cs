@@ -86,6 +86,9 @@ namespace BrimerelFisher.CommonCore.Data.Business
         StdClear = 3,
         StdUpdate = 4,
         StdBracket = 5,
+        StdBracketStart = 6,
+        StdBracketEnd = 7,
+        Program = 8,
     }
 
     public enum BarcodeStatusType

@@ -13,6 +13,8 @@
 //       </Scan> ...
 //     </Device> ...
 //   </RawFile>
+// The root may carry Created (date) and Creator; Sample also gives the file's sequence row; a
+// device may carry XAxis and YAxis labels.
 // Number lists are separated by white space and written in the invariant culture; flags are
 // PeakOptions names or values. Statistics, run headers and filters are computed from the scans.
 using System;
@@ -27,13 +29,18 @@ using BrimerelFisher.CommonCore.Data.Business;
 
 namespace BrimerelFisher.Foundation.IO
 {
-    public class RawFile : IDisposable
+    public partial class RawFile : IDisposable
     {
         /// <summary>Newest format version this reader understands.</summary>
         internal const int FormatVersion = 1;
 
         /// <summary>Error codes: the file cannot be read, is no raw file, or was written by a newer version.</summary>
         internal const int ErrorCannotRead = 1, ErrorNotRawFile = 2, ErrorNewerVersion = 50;
+
+        public RawFile()
+        {
+            Close();
+        }
 
         public RawFile(string fileName)
         {
@@ -87,6 +94,10 @@ namespace BrimerelFisher.Foundation.IO
                 return Fail(ErrorNewerVersion, fileName + " was written by a newer version.");
             }
 
+            var created = root.Attribute("Created");
+            CreationDate = created != null ? DateTime.Parse(created.Value, CultureInfo.InvariantCulture) : File.GetLastWriteTime(fileName);
+            CreatorId = Text(root, "Creator");
+            SeqRow = root.Element("Sample") == null ? null : new SequenceRow(root.Element("Sample"));
             Sample = ReadSample(root.Element("Sample"));
             Methods = root.Elements("Method").Select(m => m.Value).ToList();
             Devices = root.Elements("Device").Select(d => new RawDevice(d)).ToList();
@@ -109,6 +120,7 @@ namespace BrimerelFisher.Foundation.IO
         public void Close()
         {
             IsOpen = false;
+            Methods = new List<string>();
             Devices = new List<RawDevice>();
             Selected = null;
         }
@@ -154,7 +166,7 @@ namespace BrimerelFisher.Foundation.IO
             {
                 SampleName = Text(e, "Name"), SampleId = Text(e, "Id"), Comment = Text(e, "Comment"),
                 Vial = Text(e, "Vial"), Barcode = Text(e, "Barcode"),
-                BarcodeStatus = Enum<BarcodeStatusType>(e, "BarcodeStatus"), SampleType = Enum<SampleType>(e, "Type"),
+                BarcodeStatus = Enum<BarcodeStatusType>(e, "BarcodeStatus"), SampleType = Enum<CommonCore.Data.Business.SampleType>(e, "Type"),
                 CalibrationLevel = Text(e, "CalibrationLevel"), CalibrationFile = Text(e, "CalibrationFile"),
                 InstrumentMethodFile = Text(e, "InstrumentMethod"), ProcessingMethodFile = Text(e, "ProcessingMethod"),
                 RawFileName = Text(e, "RawFileName"), Path = Text(e, "Path"), RowNumber = Int(e, "Row", 0),
@@ -216,6 +228,8 @@ namespace BrimerelFisher.Foundation.IO
         public RawDevice(XElement e)
         {
             Type = RawFile.Enum<Device>(e, "Type");
+            XAxis = RawFile.Text(e, "XAxis");
+            YAxis = RawFile.Text(e, "YAxis");
             Data = new InstrumentData
             {
                 Name = RawFile.Text(e, "Name"), Model = RawFile.Text(e, "Model"), SerialNumber = RawFile.Text(e, "SerialNumber"),
@@ -233,6 +247,8 @@ namespace BrimerelFisher.Foundation.IO
         }
 
         public Device Type { get; private set; }
+        public string XAxis { get; private set; }
+        public string YAxis { get; private set; }
         public InstrumentData Data { get; private set; }
         public ToleranceUnits ToleranceUnit { get; private set; }
         public double MassResolution { get; private set; }
