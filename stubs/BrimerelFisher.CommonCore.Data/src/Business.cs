@@ -11,14 +11,11 @@ namespace BrimerelFisher.CommonCore.Data
         ppm = 2,
     }
 
-    /// <summary>Flags of one peak in scan data.</summary>
+    /// <summary>Flags of one peak in scan data: reference (lock mass) and exception peaks.</summary>
     [System.Flags]
     public enum PeakOptions
     {
         None = 0,
-        Saturated = 1,
-        Fragmented = 2,
-        Merged = 4,
         Exception = 8,
         Reference = 16,
     }

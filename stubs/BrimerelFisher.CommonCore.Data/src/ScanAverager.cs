@@ -30,7 +30,10 @@ namespace BrimerelFisher.CommonCore.BackgroundSubtraction
 
     public static class ScanAverager
     {
-        /// <summary>An averager reading the scans of the selected device of <paramref name="rawData"/>.</summary>
+        /// <summary>
+        /// An averager reading the scans of the selected device of <paramref name="rawData"/>. It reads
+        /// each scan once and always merges all segments, so the two tuning arguments are taken as given.
+        /// </summary>
         public static IScanAverage FromFile(IRawData rawData, bool alwaysMergeSegments, int scansCached)
         {
             return new Averager(rawData);
