@@ -11,14 +11,11 @@ namespace BrimerelFisher.CommonCore.Data
         ppm = 2,
     }
 
-    /// <summary>Flags of one peak in scan data.</summary>
+    /// <summary>Flags of one peak in scan data: reference (lock mass) and exception peaks.</summary>
     [System.Flags]
     public enum PeakOptions
     {
         None = 0,
-        Saturated = 1,
-        Fragmented = 2,
-        Merged = 4,
         Exception = 8,
         Reference = 16,
     }
@@ -86,6 +83,9 @@ namespace BrimerelFisher.CommonCore.Data.Business
         StdClear = 3,
         StdUpdate = 4,
         StdBracket = 5,
+        StdBracketStart = 6,
+        StdBracketEnd = 7,
+        Program = 8,
     }
 
     public enum BarcodeStatusType
@@ -138,6 +138,11 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public int NumberOfChannels { get; set; }
         public int ScanEventNumber { get; set; }
         public int SegmentNumber { get; set; }
+
+        internal ScanStatistics Clone()
+        {
+            return (ScanStatistics)MemberwiseClone();
+        }
     }
 
     /// <summary>Profile (or centroid) data of a scan in mass segments.</summary>
