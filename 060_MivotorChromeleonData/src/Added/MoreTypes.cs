@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         [DataMember] public double HighMass { get; set; }
         [DataMember] public double MassResolution { get; set; }
         [DataMember] public double MaxIntegratedIntensity { get; set; }
-        [DataMember] public double MaxIntensity { get; set; }
+        [DataMember] public int MaxIntensity { get; set; }
         [DataMember] public int ToleranceUnit { get; set; }
     }
 }

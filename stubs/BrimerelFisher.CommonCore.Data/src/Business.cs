@@ -148,6 +148,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
     /// <summary>Profile (or centroid) data of a scan in mass segments.</summary>
     public class SegmentedScan
     {
+        public int ScanNumber { get; set; }
         public double[] Positions { get; set; }
         public double[] Intensities { get; set; }
         public PeakOptions[] Flags { get; set; }
@@ -158,6 +159,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
     /// <summary>Centroided peaks of a scan.</summary>
     public class CentroidStream
     {
+        public int ScanNumber { get; set; }
         public int Length { get; set; }
         public double[] Masses { get; set; }
         public double[] Intensities { get; set; }
@@ -192,7 +194,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public double HighMass { get; set; }
         public double MassResolution { get; set; }
         public double MaxIntegratedIntensity { get; set; }
-        public double MaxIntensity { get; set; }
+        public int MaxIntensity { get; set; }
         public ToleranceUnits ToleranceUnit { get; set; }
     }
 

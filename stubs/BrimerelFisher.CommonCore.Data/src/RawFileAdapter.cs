@@ -102,6 +102,13 @@ namespace BrimerelFisher.Foundation.IoAdapter
         /// <summary>The scan's segments; a scan stored as centroids only gives them as one segment.</summary>
         public SegmentedScan GetSegmentedScanFromScanNumber(int scanNumber, ScanStatistics stats)
         {
+            var result = SegmentsOf(scanNumber);
+            result.ScanNumber = scanNumber;
+            return result;
+        }
+
+        private SegmentedScan SegmentsOf(int scanNumber)
+        {
             var scan = Selected.Scan(scanNumber);
             if (scan.Segmented != null || scan.Centroids == null)
             {
@@ -123,7 +130,8 @@ namespace BrimerelFisher.Foundation.IoAdapter
         public CentroidStream GetCentroidStream(int scanNumber, bool includeReferenceAndExceptionPeaks)
         {
             var c = Selected.Scan(scanNumber).Centroids;
-            if (c == null) return new CentroidStream();
+            if (c == null) return new CentroidStream { ScanNumber = scanNumber };
+            c.ScanNumber = scanNumber;
             if (includeReferenceAndExceptionPeaks) return c;
             var keep = Enumerable.Range(0, c.Length).Where(i => !ScanMath.IsReference(c.Flags[i])).ToArray();
             Func<double[], double[]> pick = values => keep.Select(i => values[i]).ToArray();
@@ -132,6 +140,7 @@ namespace BrimerelFisher.Foundation.IoAdapter
                 Length = keep.Length, Masses = pick(c.Masses), Intensities = pick(c.Intensities),
                 Resolutions = pick(c.Resolutions), Noises = pick(c.Noises), Baselines = pick(c.Baselines),
                 Charges = pick(c.Charges), Coefficients = c.Coefficients, Flags = keep.Select(i => c.Flags[i]).ToArray(),
+                ScanNumber = scanNumber,
             };
         }
 
@@ -340,7 +349,7 @@ namespace BrimerelFisher.Foundation.IoAdapter
                 EndTime = stats.Length > 0 ? stats[stats.Length - 1].StartTime : 0,
                 LowMass = stats.Length > 0 ? stats.Min(s => s.LowMass) : 0,
                 HighMass = stats.Length > 0 ? stats.Max(s => s.HighMass) : 0,
-                MaxIntensity = stats.Length > 0 ? stats.Max(s => s.BasePeakIntensity) : 0,
+                MaxIntensity = stats.Length > 0 ? (int)stats.Max(s => s.BasePeakIntensity) : 0,
                 MaxIntegratedIntensity = stats.Length > 0 ? stats.Max(s => s.TIC) : 0,
                 ExpectedRuntime = device.ExpectedRuntime, MassResolution = device.MassResolution,
                 ToleranceUnit = device.ToleranceUnit,
