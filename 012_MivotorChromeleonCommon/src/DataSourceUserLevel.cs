@@ -9,6 +9,13 @@ namespace Mivotor.Chromeleon.Common
         CurrentUserRoaming,
         CurrentUserLocal,
         InstallationLocal,
-        Guest
+        Guest,
+        /// <summary>A data vault of the enterprise (a standard data vault wherever it is).</summary>
+        Enterprise,
+        /// <summary>Reserved for the data vaults of unit tests.</summary>
+        Unittest,
+        // A data source configured for all users: shared, and writable through its files.
+        Shared = AllUsers,
+        FileWriteAccess = AllUsers
     }
 }

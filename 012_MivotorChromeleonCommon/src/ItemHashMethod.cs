@@ -43,6 +43,20 @@ namespace Mivotor.Chromeleon.Common
         MaxKnown = Method_7_2_10_MUa,
         // Hash over the raw data blocks; the newest method a raw file server knows.
         DataBlocks = MaxKnown,
+        // The names the data items use for the methods that brought their changes of the hash:
+        // 7.2 (audit trails base64 from the raw file service, corrected inject time, offsets of
+        // library dates, sample fields left out of the field hash), 7.2 SR3 (deflated audit
+        // trails, former defaults in the sequence hash, layouts), 7.2.8 (custom audit trail entries).
+        SqliteBase64 = Method_7_2_0_2884,
+        Version2 = Method_7_2_0_2884,
+        HashIncludesDateTimeOffset = Method_7_2_0_2884,
+        ExcludeSomeSampleFields = Method_7_2_0_2884,
+        SqliteDeflate = Method_7_2_3,
+        ExcludeSomeSampleFieldsInSequenceHash = Method_7_2_3,
+        v2_0 = Method_7_2_3,
+        In4_1 = Method_7_2_8,
+        // A sub-hash whose bytes do not depend on the method (e.g. the points of a signal).
+        Explicit = MaxKnown,
         /// <summary>
         /// Lies outside the ordered range and is never a real method. Do not treat it as newer than
         /// MaxKnown.

@@ -11,6 +11,8 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     ItemAdded,
     ItemDeleted,
-    ItemChanged
+    ItemChanged,
+    ItemRemoved = ItemDeleted,
+    ItemModified = ItemChanged
   }
 }

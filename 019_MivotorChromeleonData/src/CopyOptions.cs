@@ -16,6 +16,16 @@ namespace Mivotor.Chromeleon.Data
     DontCopyAuditTrail = 1 << 3,
     SaveAs = 1 << 4,
     Creation = 1 << 5,
-    SaveAsFromInjectionQueryResults = 1 << 6
+    SaveAsFromInjectionQueryResults = 1 << 6,
+    AsDataOnly = 1 << 7,
+    AsPlaceholder = 1 << 8,
+    Release = 1 << 9,
+    Share = 1 << 10,
+    Normalize = 1 << 11,
+    JobHistory = 1 << 12,
+    CreatedByMove = 1 << 13,
+    SUPSTemplatesOnly = 1 << 14,
+    KeepRawDataFiles = 1 << 15,
+    DoNotCopyAuditTrail = DontCopyAuditTrail
   }
 }

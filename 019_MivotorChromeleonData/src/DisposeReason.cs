@@ -22,6 +22,26 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Enumeration value to identify a Dispose initiated by shutdown of Chromeleon.
     /// </summary>
-    Shutdown
+    Shutdown,
+    /// <summary>
+    /// A Dispose after the item's changes were saved.
+    /// </summary>
+    Saved,
+    /// <summary>
+    /// A Dispose because another client changed the item.
+    /// </summary>
+    ExternalChange,
+    /// <summary>
+    /// A Dispose because the item was deleted.
+    /// </summary>
+    Deleted,
+    /// <summary>
+    /// A Dispose because the stored data of the item changed.
+    /// </summary>
+    PermanentDataModified,
+    DataReload = Reload,
+    Recached = Reload,
+    SwitchVersion = Revert,
+    Discarded = Rollback
   }
 }

@@ -35,6 +35,13 @@ namespace Mivotor.Chromeleon.Data
         AppliedAndInvariant = 0x8,
         NotApplied = 0x10,
         Obsolete = 0x20,
+        Signed = 0x40,
+        Failed = 0x80,
+        ApprovalRequired = 0x100,
+        ApprovalApplied = 0x200,
+        // No signature state: the state of an unsigned item, and the pending state that removes signatures.
+        Unsigned = None,
+        Unknown = None,
         /// <summary>
         /// Reserved for future use
         /// </summary>
@@ -56,6 +63,7 @@ namespace Mivotor.Chromeleon.Data
         None = 0,
         NotSigned = None,
         Unsigned = None,
+        Undefined = None,
 
         /// <summary>
         /// The item has been submitted
@@ -141,7 +149,29 @@ namespace Mivotor.Chromeleon.Data
         // A folder holds its items as general children.
         FolderToItemChild                               = GeneralChild,
         OneMany                                         = 103,
-        CitationParentHasChildren                       = 104
+        CitationParentHasChildren                       = 104,
+        // Every item kind is held by its parent as a general child: the child lists of a parent are
+        // keyed by this relation, so these names of the files must all reach the same lists.
+        Normal                                          = GeneralChild,
+        Any                                             = GeneralChild,
+        Default                                         = GeneralChild,
+        Child                                           = GeneralChild,
+        Direct                                          = GeneralChild,
+        PrimaryChild                                    = GeneralChild,
+        OwnedByParent                                   = GeneralChild,
+        NoAdditionalInfo                                = GeneralChild,
+        Unspecified                                     = GeneralChild,
+        None                                            = GeneralChild,
+        Compacted                                       = GeneralChild,
+        SignalCollection                                = GeneralChild,
+        CustomRawItem                                   = GeneralChild,
+        CheckedOut                                      = GeneralChild,
+        Tag                                             = GeneralChild,
+        ElectronicReport                                = GeneralChild,
+        DefaultXmlChild                                 = GeneralChild,
+        IdleConnection                                  = GeneralChild,
+        Unknown                                         = UnknownEnumValue,
+        Invalid                                         = UnknownEnumValue
     }
 
     /// <summary>
@@ -197,7 +227,10 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Reserved for future use
         /// </summary>
-        UnknownEnumValue
+        UnknownEnumValue,
+        // The end marker that is offered as no injection type.
+        Last = UnknownEnumValue,
+        Template__ = UnknownEnumValue
     }
 
     /// <summary>
@@ -574,7 +607,9 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// The item is none of the above
         /// </summary>
-        None = 5
+        None = 5,
+        Unknown = None,
+        Sample = SampleBlock
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -628,8 +663,25 @@ namespace Mivotor.Chromeleon.Data
         /// Nameing also the parent and all siblings in the event of a rename/move operation.
         /// </summary>
         // 6.8 MS Quan IS names children not parents. This tells the monitored path to name the parent and all siblings too.
-        NameParentAndSiblings = 4
+        NameParentAndSiblings = 4,
 
+        RecurseIntoChildren = Recursive,
+        // Forced reloads dispose what the item and its children hold and load it anew.
+        ForceReload = ForceDispose,
+        ForceMetadataReload = ForceDispose,
+        ForceChildDispose = ForceDispose,
+        DisposeData = ForceDispose,
+        /// <summary>
+        /// Reloads the items that depend on the reloaded one too (signals extracted from an MS raw file).
+        /// </summary>
+        IncludeDependents = 8,
+        MetadataReload = 16,
+        IgnoreBuffer = 32,
+        LoadHeaderDataOnly = 64,
+        /// <summary>
+        /// Reloads the addressed item without the hierarchy below it.
+        /// </summary>
+        SkipSubHierarchy = 128
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -662,7 +714,22 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// The item is locked by this instance, but stale data files still exist on disk. 
         /// </summary>
-        StaleData = 4
+        StaleData = 4,
+
+        /// <summary>
+        /// Locks are not supported for the item (its data source has no lock service).
+        /// </summary>
+        NotSupported = 5,
+
+        /// <summary>
+        /// A newer version of the item exists in the data source.
+        /// </summary>
+        Outdated = 6,
+
+        Acquired = Locked,
+        LockedByOtherUser = LockedByOtherInstance,
+        Stale = StaleData,
+        LockedStale = StaleData
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -733,7 +800,15 @@ namespace Mivotor.Chromeleon.Data
         ByExtraction = 3,
         ByTraceAndExtraction = 4,
         ByTraceAndExtractionAndSmoothing = 5,
-        ByTrace = 6
+        ByTrace = 6,
+        // The names the MS signal lookup uses for the same modes.
+        NameOrId = ByName,
+        NameAndMsParametersAndSmoothing = ByNameExtractionAndSmoothing,
+        IdsAndMsParametersAndSmoothing = ByExtractionAndSmoothing,
+        MSParametersOnly = ByExtraction,
+        IDsAndMsParameters = ByTraceAndExtraction,
+        IdsAndMsParametersAndSmoothingWhenPresent = ByTraceAndExtractionAndSmoothing,
+        IDsOnly = ByTrace
     }
 
     /// <summary>
@@ -901,7 +976,24 @@ namespace Mivotor.Chromeleon.Data
         Restore = 24,
         Restructure = 25,
         Import = 26,
-        BackupRestore = 27
+        BackupRestore = 27,
+        Create = Created,
+        Inserted = Created,
+        Update = Changed,
+        Updated = Changed,
+        Modify = Changed,
+        DataCopy = Copied,
+        LockSample = SingleInjectionLocked,
+        UnlockSample = SingleInjectionUnlocked,
+        ImplicitChange = 28,
+        Release = 29,
+        Share = 30,
+        PlaceHolderCopy = 31,
+        LocalCopy = 32,
+        ESignatureVerification = 33,
+        CreateElectronicSignature = 34,
+        FixedItemModified = 35,
+        FixedItemRemoved = 36
     }
 
     public static class ProcessingMethodConstants

@@ -1,9 +1,11 @@
+using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
+
 namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
-    /// A data item that carries access control.
+    /// A lockable data item whose access is controlled by its access control list.
     /// </summary>
-    public interface ISecurableItem
+    public interface ISecurableItem : ILockableItem, ISecurableObject
     {
     }
 }

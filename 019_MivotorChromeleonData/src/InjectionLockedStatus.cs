@@ -11,6 +11,11 @@ namespace Mivotor.Chromeleon.Data {
 		/// injection locked 
 		/// </summary>
 		Locked = 1,
+		LockedForEditing = 2,
+		/// <summary>
+		/// The data vault keeps no lock status (a schema before the single injection workflow).
+		/// </summary>
+		NoneAtAll = 3,
 		/// <summary>
 		/// undefined (unknown) value
 		/// </summary>

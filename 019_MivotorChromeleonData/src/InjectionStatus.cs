@@ -42,6 +42,13 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Undefined.
 		/// </summary>
-		UnknownEnumValue = 5
+		UnknownEnumValue = 5,
+		/// <summary>
+		/// The injection is left out of the run.
+		/// </summary>
+		Excluded = 6,
+		Planned = Idle,
+		Completed = Finished,
+		Error = Interrupted
 	};
 }

@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IAuditTrailList
+    public interface IAuditTrailList : IItemList<IAuditTrail>
     {
     }
 
@@ -16,23 +16,23 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IChromatogramList
+    public interface IChromatogramList : IItemList<IChromatogram>
     {
     }
 
-    public interface ICustomRawItemList
+    public interface ICustomRawItemList : IItemList<ICustomRawItem>
     {
     }
 
-    public interface IDataPresentationLayoutList
+    public interface IDataPresentationLayoutList : IItemList<IDataPresentationLayout>
     {
     }
 
-    public interface IDataSourceHostList
+    public interface IDataSourceHostList : IItemList<IDataSourceHost>
     {
     }
 
-    public interface IDataSourceList
+    public interface IDataSourceList : IItemList<IDataSource>
     {
     }
 
@@ -52,11 +52,11 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IInstrumentMethodList
+    public interface IInstrumentMethodList : IItemList<IInstrumentMethod>
     {
     }
 
-    public interface ILibrarySpectraList
+    public interface ILibrarySpectraList : IItemList<ILibrarySpectrum>
     {
     }
 
@@ -64,15 +64,15 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IMSRawItemList
+    public interface IMSRawItemList : IItemList<IMSRawItem>
     {
     }
 
-    public interface IProcedureList
+    public interface IProcedureList : IItemList<IProcedure>
     {
     }
 
-    public interface IProcessingMethodList
+    public interface IProcessingMethodList : IItemList<IProcessingMethod>
     {
     }
 
@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IReportDefinitionList
+    public interface IReportDefinitionList : IItemList<IReportDefinition>
     {
     }
 
@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface ISequenceList
+    public interface ISequenceList : IItemList<ISequence>
     {
     }
 
@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface ISpectralFieldList
+    public interface ISpectralFieldList : IItemList<ISpectralField>
     {
     }
 

@@ -13,5 +13,6 @@ namespace Mivotor.Chromeleon.Data
         LockedByOtherInstance,
         StaleData,
         InternalError,
+        Error = InternalError
     };
 }

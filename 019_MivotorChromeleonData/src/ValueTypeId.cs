@@ -49,6 +49,16 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue = 9,
 
         // The date-time type the UTC/local-times upgrade adds.
-        DateTimeType = TypeDateTimeOffset
+        DateTimeType = TypeDateTimeOffset,
+
+        // The names the custom field and query code use for the stored types; Unknown asks for any type.
+        Unknown = None,
+        Double = TypeNumeric,
+        Float = TypeNumeric,
+        NumericValueType = TypeNumeric,
+        String = TypeString,
+        StringValueType = TypeString,
+        DateTime = TypeDateTime,
+        DateTimeValueType = TypeDateTime
 	}
 }

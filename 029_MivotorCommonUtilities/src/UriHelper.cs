@@ -121,6 +121,20 @@ namespace Mivotor.Common.Utilities
                 && IsHostMatch(left.Host, right.Host);
         }
 
+        /// <summary>
+        /// The text as a URI of the kind; null where it is none (e.g. a plain item name where an absolute
+        /// link is asked for). An absolute URI names its scheme: a rooted path is no link.
+        /// </summary>
+        public static Uri ConvertToUri(string text, UriKind uriKind)
+        {
+            Uri uri;
+            if (string.IsNullOrEmpty(text) || !Uri.TryCreate(text, uriKind, out uri))
+                return null;
+            if (uri.IsAbsoluteUri && !text.StartsWith(uri.Scheme + ":", StringComparison.OrdinalIgnoreCase))
+                return null;
+            return uri;
+        }
+
         /// <summary>The address as a URI; a local host is given the name <see cref="NamePolicy"/> asks for.</summary>
         public static Uri CreateNetworkAppropriateUri(string address)
         {

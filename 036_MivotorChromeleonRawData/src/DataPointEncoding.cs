@@ -37,6 +37,14 @@ namespace Mivotor.Chromeleon.RawData
         BothValuesAsCompressedDouble,
 
         /// <summary>Diode array data, comes from Chromeleon 6.8.</summary>
-        Chromeleon6 = 6
+        Chromeleon6 = 6,
+
+        // The names the signal items use for the encodings they store data of a reader with.
+        /// <summary>Equidistant scan axis, signal values as plain doubles.</summary>
+        EquidistantInt32 = SignalValueAsPlainDouble,
+        /// <summary>Both values of every point stored explicitly.</summary>
+        Int32 = BothValuesAsPlainDouble,
+        /// <summary>Compressed blocks.</summary>
+        Compressed = BothValuesAsCompressedDouble
     }
 }

@@ -9,5 +9,7 @@ namespace Mivotor.Chromeleon.RawData
         /// <remarks>Every spectrum has the same number of points, and the same value
         /// on the X axis for each point.</remarks>
         CompleteSpectra =1,
+        /// <summary>The scans of an MS raw file; each may have its own number of points.</summary>
+        MS = 2,
     }
 }

@@ -12,9 +12,13 @@ namespace Mivotor.Chromeleon.RawData
         public InvalidRawDataException(string message, Exception innerException) : base(message, innerException) { }
         protected InvalidRawDataException(SerializationInfo info, StreamingContext context) : base(info, context) { }
         public InvalidRawDataException(string message, InvalidRawDataDetail detail) : this(message) { Detail = detail; }
+        public InvalidRawDataException(string message, InvalidRawDataDetail detail, int invalidDataStartPosition) : this(message, detail) { InvalidDataStartPosition = invalidDataStartPosition; }
 
         /// <summary>What is wrong with the raw data.</summary>
         public InvalidRawDataDetail Detail { get; private set; }
+
+        /// <summary>Where the invalid data starts; the data before it is valid.</summary>
+        public int InvalidDataStartPosition { get; private set; }
 
     }
 
@@ -24,5 +28,7 @@ namespace Mivotor.Chromeleon.RawData
         None,
         MissingRawFile,
         NoRawFileToUnvalidate,
+        /// <summary>The stored data ends in data that was not written completely (InvalidDataStartPosition tells where).</summary>
+        ModifiedStorageData,
     }
 }

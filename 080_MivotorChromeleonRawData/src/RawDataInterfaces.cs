@@ -247,6 +247,9 @@ namespace Mivotor.Chromeleon.RawData
     {
         IAxis TimeAxis { get; }
 
+        /// <summary>Whether the acquisition of the spectral field has ended.</summary>
+        bool IsFinished { get; }
+
         IAxis ScanAxis { get; }
 
         IAxis SignalAxis { get; }
@@ -285,6 +288,17 @@ namespace Mivotor.Chromeleon.RawData
     {
         private SignalFormats()
         {
+        }
+
+        /// <summary>
+        /// Whether a reader with these formats can read a signal stored in the given format: header version
+        /// and compression within the supported ones, and a known encoding.
+        /// </summary>
+        public bool Comprehend(SignalFormat format)
+        {
+            return format.HeaderMainVersion >= 1 && format.HeaderMainVersion <= HeaderMainVersion &&
+                format.CompressionAlgorithm >= 0 && format.CompressionAlgorithm <= MaxCompressionAlgorithm &&
+                Encodings.Contains(format.Encoding);
         }
 
         public SignalFormats(IList<int> encodings, int headerMainVersion, int maxCompressionAlgorithm)
@@ -341,11 +355,31 @@ namespace Mivotor.Chromeleon.RawData
         private int m_CompressionAlgorithm;
     }
 
+    /// <summary>How a channel's signal is extracted from raw data: MS extraction and smoothing.</summary>
     public interface ISignalExtractionParameters
     {
+        IMSSignalExtractionParameters MSSignalExtractionParameters { get; }
+
+        ISmoothingParameters SmoothingParameters { get; }
     }
 
-    public interface IMSSignalExtractionParameters : ISignalExtractionParameters
+    public class SignalExtractionParameters : ISignalExtractionParameters
+    {
+        public SignalExtractionParameters()
+        {
+        }
+
+        public SignalExtractionParameters(IMSSignalExtractionParameters msSignalExtractionParameters)
+        {
+            MSSignalExtractionParameters = msSignalExtractionParameters;
+        }
+
+        public IMSSignalExtractionParameters MSSignalExtractionParameters { get; set; }
+
+        public ISmoothingParameters SmoothingParameters { get; set; }
+    }
+
+    public interface IMSSignalExtractionParameters
     {
         MSTraceType TraceType { get; }
 
@@ -385,6 +419,10 @@ namespace Mivotor.Chromeleon.RawData
             {
                 WriteableMassRanges = new List<MassRange>(sourceParameters.WriteableMassRanges);
             }
+            if (sourceParameters != null)
+            {
+                ExtractAlgorithmVersion = sourceParameters.ExtractAlgorithmVersion;
+            }
         }
 
         public MSTraceType TraceType { get; private set; }
@@ -401,13 +439,16 @@ namespace Mivotor.Chromeleon.RawData
 
         public double? EndTime { get; set; }
 
+        /// <summary>The version of the algorithm the trace is extracted with (0: the first one).</summary>
+        public int ExtractAlgorithmVersion { get; set; }
+
         public IEnumerable<MassRange> MassRanges => WriteableMassRanges;
 
         public string ToCacheString()
         {
             var ranges = WriteableMassRanges == null ? string.Empty : string.Join(",", WriteableMassRanges.ConvertAll(r => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}-{1:R}", r.Low, r.High)));
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};{1};{2:R};{3};{4:R};{5:R};{6}",
-                TraceType, AutoFilter, FragmentMass, IncludeReference, StartTime, EndTime, ranges);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};{1};{2:R};{3};{4:R};{5:R};{6};{7}",
+                TraceType, AutoFilter, FragmentMass, IncludeReference, StartTime, EndTime, ranges, ExtractAlgorithmVersion);
         }
     }
 
@@ -433,15 +474,28 @@ namespace Mivotor.Chromeleon.RawData
 
     public interface IMSRawMetadata
     {
+        /// <summary>Whether the acquisition of the MS raw file has ended.</summary>
+        bool IsFinished { get; }
+
+        string DetectorDevice { get; }
+
+        string DriverId { get; }
     }
 
     public enum SmoothingAlgorithm
     {
         NoSmoothing = 0,
+        None = NoSmoothing,
     }
 
     public enum MSTraceType
     {
-        SIM
+        SIM,
+        TotalIon,
+        BasePeak,
+        /// <summary>The trace of one fragment mass.</summary>
+        Fragment,
+        MultiMass,
+        TotalIonCurrent = TotalIon
     }
 }

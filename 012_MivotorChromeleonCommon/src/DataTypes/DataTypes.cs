@@ -1,14 +1,35 @@
-// The value type system the data interfaces name; only the members callers use so far.
+// The value type system of the data items: a type (IType) tells which values are allowed and how they
+// are shown; a value (IValue) holds one value of its type. Types and values are data contracts, so
+// field definitions and values are stored as they are.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Common.DataTypes
 {
-    public interface IType
+    /// <summary>A definition of allowed values, as a custom field or property names it.</summary>
+    public interface ITypeDefinition
+    {
+    }
+
+    public interface IType : ITypeDefinition, ICloneable, INotifyPropertyChanged
     {
         /// <summary>Values of this type are shown but not written.</summary>
         bool IsValueReadOnly { get; }
+
+        /// <summary>A value may be missing (null).</summary>
+        bool AllowNullValue { get; }
+
+        /// <summary>Whether the text (as bound to a control, read with the format info) is a valid value of this type.</summary>
+        ParseResult Validate(string bindingValue, IFormatProvider formatInfo);
+    }
+
+    /// <summary>A type whose definition can be taken over from another type of its kind, in place.</summary>
+    public interface IUpdatableType
+    {
+        void Update(IType type);
     }
 
     public interface INumericType : IType
@@ -22,23 +43,39 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         /// <summary>The type describing this value.</summary>
         IType ChromeleonType { get; }
 
-        /// <summary>The value as text, as it is bound to a control.</summary>
-        string BindingValue { get; }
+        /// <summary>The value as text, as it is bound to a control; setting it parses and checks the text.</summary>
+        string BindingValue { get; set; }
+
+        /// <summary>The format the binding value is written and read with.</summary>
+        IFormatProvider DefaultFormatInfo { get; }
     }
 
     /// <summary>Tells when the value changes (an instrument's online values follow the instrument).</summary>
     public interface INumericValue : IValue, INotifyPropertyChanged
     {
-        double? Value { get; }
+        double? Value { get; set; }
     }
 
     public interface IStringValue : IValue
     {
-        string Value { get; }
+        string Value { get; set; }
+    }
+
+    public interface IDateTimeValue : IValue
+    {
+        DateTime? Value { get; set; }
+    }
+
+    public interface IDateTimeOffsetValue : IValue
+    {
+        DateTimeOffset? Value { get; set; }
     }
 
     public interface INumericRange : IValue
     {
+        double? MinimumValue { get; }
+
+        double? MaximumValue { get; }
     }
 
     public interface IFormulaString : IValue
@@ -49,84 +86,109 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     {
     }
 
-    public class NumericValue : INumericValue
-    {
-        private double? m_Value;
-
-        public double? Value
-        {
-            get { return m_Value; }
-            set
-            {
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(BindingValue)));
-            }
-        }
-
-        public IType ChromeleonType { get; set; }
-
-        /// <summary>The number in the current culture; empty when there is none.</summary>
-        public string BindingValue => m_Value.HasValue ? m_Value.Value.ToString(CultureInfo.CurrentCulture) : string.Empty;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-    }
-
-    public class StringValue : IStringValue
-    {
-        public string Value { get; set; }
-
-        public IType ChromeleonType { get; set; }
-
-        public string BindingValue => Value ?? string.Empty;
-
-        public static implicit operator string(StringValue value)
-        {
-            return value == null ? null : value.Value;
-        }
-    }
-
-    public class DateTimeOffsetValue : IValue
-    {
-        public IType ChromeleonType { get; set; }
-
-        /// <summary>Holds no value yet: empty.</summary>
-        public string BindingValue => string.Empty;
-    }
-
-    public class NumericRange : INumericRange
-    {
-        public IType ChromeleonType { get; set; }
-
-        /// <summary>Holds no value yet: empty.</summary>
-        public string BindingValue => string.Empty;
-    }
-
+    /// <summary>The outcome of reading or checking a text: success, or the reason it failed.</summary>
     public class ParseResult
     {
-    }
+        public static readonly ParseResult Successful = new ParseResult(true, string.Empty);
 
-    /// <summary>A range with low and high end.</summary>
-    public interface IRange<T>
-    {
-        T Low { get; }
-
-        T High { get; }
-    }
-
-    public class Range<T> : IRange<T>
-    {
-        public Range(T low, T high)
+        public ParseResult(bool success, string message)
         {
-            Low = low;
-            High = high;
+            Success = success;
+            Message = message;
         }
 
-        public T Low { get; private set; }
+        public bool Success { get; private set; }
 
-        public T High { get; private set; }
+        public string Message { get; private set; }
+
+        public static ParseResult Failed(string message)
+        {
+            return new ParseResult(false, message);
+        }
+    }
+
+    /// <summary>A range with minimum and maximum.</summary>
+    public interface IRange<T>
+    {
+        T Minimum { get; }
+
+        T Maximum { get; }
+    }
+
+    [CmDataContract]
+    public class Range<T> : IRange<T>, ICloneable
+    {
+        [CmDataMember(MemberName = "Minimum")]
+        private T m_Minimum;
+
+        [CmDataMember(MemberName = "Maximum")]
+        private T m_Maximum;
+
+        private Range()
+        {
+        }
+
+        public Range(T minimum, T maximum)
+        {
+            m_Minimum = minimum;
+            m_Maximum = maximum;
+        }
+
+        public T Minimum => m_Minimum;
+
+        public T Maximum => m_Maximum;
+
+        public object Clone()
+        {
+            return new Range<T>(m_Minimum, m_Maximum);
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as Range<T>;
+            return other != null && EqualityComparer<T>.Default.Equals(m_Minimum, other.m_Minimum) && EqualityComparer<T>.Default.Equals(m_Maximum, other.m_Maximum);
+        }
+
+        public override int GetHashCode()
+        {
+            return EqualityComparer<T>.Default.GetHashCode(m_Minimum) ^ (EqualityComparer<T>.Default.GetHashCode(m_Maximum) * 31);
+        }
+    }
+
+    /// <summary>
+    /// How numbers are written and read: the culture, and whether the unit of the type is appended.
+    /// </summary>
+    public class NumericFormatInfo : IFormatProvider
+    {
+        /// <summary>Culture-independent text, e.g. for values stored as text.</summary>
+        public static readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
+
+        public NumericFormatInfo(CultureInfo culture, bool useUnits)
+        {
+            Culture = culture;
+            UseUnits = useUnits;
+        }
+
+        /// <summary>The text of the current culture (the culture at the time of use).</summary>
+        public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);
+
+        public CultureInfo Culture { get; private set; }
+
+        /// <summary>Appends the unit of the type to a formatted value.</summary>
+        public bool UseUnits { get; private set; }
+
+        public object GetFormat(Type formatType)
+        {
+            return Culture.GetFormat(formatType);
+        }
+
+        internal static CultureInfo CultureOf(IFormatProvider formatInfo)
+        {
+            var numericFormat = formatInfo as NumericFormatInfo;
+            if (numericFormat != null)
+                return numericFormat.Culture;
+            return formatInfo as CultureInfo ?? CultureInfo.CurrentCulture;
+        }
     }
 
     /// <summary>
@@ -167,6 +229,25 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public static int GetValueHashCode(this IStringValue value)
         {
             return value == null || value.Value == null ? 0 : value.Value.GetHashCode();
+        }
+    }
+
+    /// <summary>Conversions the readers of older stored data need.</summary>
+    public static class TypeSystemUtilities
+    {
+        /// <summary>
+        /// A date and time without offset as a date and time with the local offset; near the ends of the
+        /// DateTime range, where the offset would leave the range, the value is kept in UTC.
+        /// </summary>
+        public static DateTimeOffset CreateOffsetWithRangeCheck(DateTime dateTime)
+        {
+            if (dateTime.Kind == DateTimeKind.Utc)
+                return new DateTimeOffset(dateTime);
+            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(dateTime);
+            long utcTicks = dateTime.Ticks - offset.Ticks;
+            if (utcTicks < DateTime.MinValue.Ticks || utcTicks > DateTime.MaxValue.Ticks)
+                return new DateTimeOffset(DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified), TimeSpan.Zero);
+            return new DateTimeOffset(DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified), offset);
         }
     }
 }

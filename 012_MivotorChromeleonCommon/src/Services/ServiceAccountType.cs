@@ -7,6 +7,8 @@ namespace Mivotor.Chromeleon.Common.Services
     {
         Unknown,
         LocalSystem,
-        DomainUser
+        DomainUser,
+        // An account given by domain, user name and password.
+        Specified = DomainUser
     }
 }

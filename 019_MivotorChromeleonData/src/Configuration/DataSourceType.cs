@@ -13,6 +13,21 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		///<summary>
 		/// The Legacy Chromeleon 6.8 file system is used to store chromatography data in *.CDM files and peripheral information in the Chromeleon System Database.
 		///</summary>
-		Chromeleon6Legacy
+		Chromeleon6Legacy,
+
+		/// <summary>
+		/// A data vault on a server outside this installation.
+		/// </summary>
+		ExternalServer,
+
+		// The names the data item code uses for the two kinds.
+		Chromeleon7 = Chromeleon7Database,
+		Chromeleon7DataVault = Chromeleon7Database,
+		BrokerSqlServerFile = Chromeleon7Database,
+		Chromeleon6 = Chromeleon6Legacy,
+		Cm6Base = Chromeleon6Legacy,
+		Legacy = Chromeleon6Legacy,
+		Local = Chromeleon6Legacy,
+		FileSystem = Chromeleon6Legacy
 	}
 }

@@ -13,5 +13,12 @@ namespace Mivotor.Chromeleon.Data.Interfaces
 
         /// Extract both centroid and profile/segmented data.
         Both = 2,
+
+        // The names the MS raw item uses: the default extraction, the segmented scan, and both merged.
+        None = PreferCentroidStream,
+
+        FillScans = ForceSegmentedScan,
+
+        MergeScans = Both,
     }
 }

@@ -328,6 +328,10 @@ namespace Mivotor.Chromeleon.Data.Interfaces
             ///<summary>
             /// Use AMU as unit for tolerance.
             ///</summary>
-            amu
+            amu,
+
+            MMU = mmu,
+            PPM = ppm,
+            AMU = amu
         }
 }

@@ -33,6 +33,23 @@ namespace Mivotor.Chromeleon.RawData
             }
         }
 
+        /// <summary>
+        /// The type version a signal item stored with the encoding starts with: encodings that old data
+        /// vaults do not know need the schema version that brought them.
+        /// </summary>
+        public static Version GetInitialVersion(DataPointEncoding encoding)
+        {
+            switch (encoding)
+            {
+                case DataPointEncoding.BothValuesAsCompressedDouble:
+                    return Data.Common.SchemaVersions.VersionWithCompressedPointEncoding;
+                case DataPointEncoding.Chromeleon6:
+                    return Data.Common.SchemaVersions.VersionWithChromeleon6DataPointEncoding;
+                default:
+                    return Data.Common.SchemaVersions.Version70Final;
+            }
+        }
+
         public static DataPointCodec CreateDecoder(DataPointEncoding encoding, BinaryReader reader)
         {
             switch (encoding)

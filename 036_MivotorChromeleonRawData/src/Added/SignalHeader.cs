@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.RawData.Properties;
 
 namespace Mivotor.Chromeleon.RawData
 {
-    internal class SignalHeader : TaggedBlockCodec
+    public class SignalHeader : TaggedBlockCodec
     {
         internal const long SignalHeaderBlockTag = 0x7264616548676953; // "SigHeadr"
         internal const int CurrentMainVersion = 1;
@@ -74,6 +74,14 @@ namespace Mivotor.Chromeleon.RawData
             Write7BitEncodedInt64(CreationProductSRNumber);
             Write7BitEncodedInt64(CreationProductBuildNumber);
             FinishDataBlock();
+        }
+
+        /// <summary>Reads the header at the current position of a signal stream.</summary>
+        public static SignalHeader ReadFrom(Stream stream)
+        {
+            var header = new SignalHeader(true, stream);
+            header.ReadFromStream();
+            return header;
         }
 
         public void ReadFromStream()

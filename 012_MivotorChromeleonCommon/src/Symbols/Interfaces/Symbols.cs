@@ -27,6 +27,9 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     public interface ISymbolTable
     {
         IEnumerable<ISymbol> Devices { get; }
+
+        /// <summary>The table as the instrument method keeps it, with its custom variables.</summary>
+        IXmlSymbolTable XmlSymbolTable { get; }
     }
 
     public interface INumericProperty : ISymbol
