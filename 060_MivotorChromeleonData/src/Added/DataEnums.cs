@@ -16,6 +16,14 @@ namespace Mivotor.Chromeleon.Data
         Update = 4,
         Delete = 8,
         All = Select | Insert | Update | Delete,
+        // Names the item mappers' column bindings use.
+        SelectOnly = Select,
+        InsertOnly = Insert,
+        UpdateOnly = Update,
+        /// <summary>Written to the data vault (insert and update).</summary>
+        Send = Insert | Update,
+        /// <summary>Read from the data vault.</summary>
+        Receive = Select,
     }
 
     /// <summary>
@@ -32,6 +40,13 @@ namespace Mivotor.Chromeleon.Data
         Hash = 8,
         All = Read | Write | Delete | Hash,
         UnknownEnumValue = 0x100,
+        // Names the callers use: writes of the data access, data connector and quantitation
+        // results, and hashing of raw data and of a submitted signature.
+        WriteDataAccess = Write,
+        WriteDataConnector = Write,
+        WriteQuantRes = Write,
+        HashClientRawData = Hash,
+        HashSubmit = Hash,
     }
 
     /// <summary>The serialized part of <see cref="VersionCompatibilityOperations"/>.</summary>
@@ -102,16 +117,26 @@ namespace Mivotor.Chromeleon.Data.Common
         General = 0,
         InstrumentController,
         Scheduler,
+        /// <summary>A commit made by the data vault server itself.</summary>
+        ServerCommit,
+        /// <summary>A commit made through the software development kit.</summary>
+        Sdk,
+        Unspecified = General,
     }
 
-    /// <summary>Global write lock taken while saving.</summary>
+    /// <summary>Global write locks taken while saving (tested with &amp; by the write lock).</summary>
+    [Flags]
     public enum GlobalWriteLockOptions
     {
         NoLock = 0,
-        Shared,
-        Exclusive,
-        Emulation71,
-        UnknownEnumValue,
+        Shared = 1,
+        Exclusive = 2,
+        Emulation71 = 4,
+        UnknownEnumValue = 8,
+        /// <summary>A save that changes no folder structure: the usual shared lock.</summary>
+        None = Shared,
+        /// <summary>A save that renames or moves existing folders locks out all other writers.</summary>
+        LockInstrumentAccounting = Exclusive,
     }
 
     public enum StringEncryptionAlgorithm

@@ -46,6 +46,31 @@ namespace Mivotor.Chromeleon.Data.Common
         /// Placed far above the real range so new item types can be appended without colliding with
         /// it.
         /// </summary>
+        // Further names the data items use for the same types.
+        Invalid = None,
+        Unknown = None,
+        Folder = SubFolder,
+        DataVault = DataSource,
+        InjectionSpec = Injection,
+        DataVaultServer = DataSourceHost,
+        Instrument = DataSourceHost,
+        ProcessingInstruction = ProcessingMethod,
+        ReportTemplate = ReportDefinition,
+        SpectralLibrary = SpectraLibrary,
+        AssociatedInjection = AssociatedFile,
+        DataPresentation = DataPresentationLayout,
+        MSRawFile = MSRawItem,
+        RawItem = CustomRawItem,
+        // Types that have no rows of their own in a data vault.
+        SignalView = 35,
+        PvmFolder = 36,
+        JobHistory = 37,
+        ProcedureChildFolderItem = 38,
+        InstrumentAuditTrail = 39,
+        EWorkflow = 40,
+        ViewSetting = 41,
+        /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
+        NoIdTypeId = 999,
         UnknownEnumValue = 1000,
     }
 }

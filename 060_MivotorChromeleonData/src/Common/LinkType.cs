@@ -9,6 +9,12 @@ namespace Mivotor.Chromeleon.Data.Common
         Id = 1,
         AbsoluteUrl = 2,
         UnknownEnumValue = 3,
+        // Names the item mappers use for the same kinds.
+        URL = RelativeUrl,
+        Data = RelativeUrl,
+        Callout = RelativeUrl,
+        Application = AbsoluteUrl,
+        Item = Id,
     }
 
     /// <summary>
@@ -36,6 +42,15 @@ namespace Mivotor.Chromeleon.Data.Common
         SequenceDefinitionSpectralLibrary = 15,
         QueryPreferredReportDefinition = 16,
         QueryPreferredDataPresentationLayout = 17,
+        // Names the item mappers use for the same usages.
+        ProcessingMethod = SampleProcessingMethod,
+        ContainsProcessingMethod = SampleProcessingMethod,
+        InstrumentMethod = SampleInstrumentMethod,
+        ContainsInstrumentMethod = SampleInstrumentMethod,
+        PreferredReport = SequencePreferredReportDefinition,
+        ReportDefinition = SequencePreferredReportDefinition,
+        PreferredLayout = SequencePreferredDataPresentationLayout,
+        PlotLayout = SequencePreferredDataPresentationLayout,
     }
 
     /// <summary>
@@ -45,5 +60,7 @@ namespace Mivotor.Chromeleon.Data.Common
     {
         Weak = 0,
         Strong = 1,
+        Soft = Weak,
+        Hard = Strong,
     }
 }

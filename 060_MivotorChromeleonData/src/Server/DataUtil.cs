@@ -189,16 +189,44 @@ namespace Mivotor.Chromeleon.Data.Server
             // Boxing and unboxing to int only works for an enum whose underlying type is int. Any
             // other underlying type throws InvalidCastException.
             var id = (int)(object)value;
-            var text = value.ToString();
+            var text = FirstNameOf(value);
             return AddDomainTableRow(table, id, text);
         }
 
         public static void FillTableFromEnum(this DataTable table, Type enumType)
         {
             // Each value becomes one row: its numeric value is the id and its name is the text.
-            // Two names with the same value give two rows with the same id.
-            foreach (Enum value in Enum.GetValues(enumType))
+            // A further name of a value already listed (an alias) adds no row.
+            foreach (Enum value in DistinctValues(enumType))
                 AddEnumRow(table, value);
+        }
+
+        /// <summary>
+        /// The values of an enumeration once each, in the order their first names are declared.
+        /// </summary>
+        public static IEnumerable<Enum> DistinctValues(Type enumType)
+        {
+            var listed = new HashSet<Enum>();
+            foreach (FieldInfo field in enumType.GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                var value = (Enum)field.GetValue(null);
+                if (listed.Add(value))
+                    yield return value;
+            }
+        }
+
+        /// <summary>
+        /// The first name declared for an enumeration value; names declared later for the same
+        /// value are aliases.
+        /// </summary>
+        public static string FirstNameOf(Enum value)
+        {
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (value.Equals(field.GetValue(null)))
+                    return field.Name;
+            }
+            return value.ToString();
         }
     }
 }

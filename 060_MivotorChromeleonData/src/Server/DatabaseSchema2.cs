@@ -1614,7 +1614,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			// CD_OBJECTTYPE is filled from every ItemTypeId value. The ItemTypeId.None row is
 			// added explicitly just above, so it must be skipped here. Adding it twice would break
 			// the TYPE primary key.
-			foreach (ItemTypeId type in Enum.GetValues(typeof(ItemTypeId)))
+			foreach (ItemTypeId type in DataSetExtensions.DistinctValues(typeof(ItemTypeId)))
 			{
 				switch (type)
 				{
@@ -1627,9 +1627,9 @@ namespace Mivotor.Chromeleon.Data.Server
 					default:
 						//This string formatting is necessary since C# enum doesn't allow numbers as the beginning
 						//of their element names.
-						string typeName = "I" + type;
+						string typeName = "I" + DataSetExtensions.FirstNameOf(type);
 						// The stored name is the enum name with a leading "I". For example, a
-						// member named "Folder" is stored as "IFolder".
+						// member named "Sequence" is stored as "ISequence"; an alias name adds no row.
 						ItemTypeTable.AddDomainTableRow((int)type, typeName);
 						break;
 				}

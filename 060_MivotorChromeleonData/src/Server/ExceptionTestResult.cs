@@ -18,6 +18,9 @@ namespace Mivotor.Chromeleon.Data.Server
         /// <summary>
         /// We can ignore the exception.
         /// </summary>
-        Success
+        Success,
+
+        /// <summary>Leaves the try loop at once (the exception is thrown on).</summary>
+        ExitLoop = Abort
     }
 }

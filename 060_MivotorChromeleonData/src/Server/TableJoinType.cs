@@ -13,6 +13,8 @@ namespace Mivotor.Chromeleon.Data.Server
         /// <summary>
         /// If no matches, include rows from the joined table.
         /// </summary>
-        LeftOuterJoin
+        LeftOuterJoin,
+
+        LeftOuter = LeftOuterJoin
     }
 }

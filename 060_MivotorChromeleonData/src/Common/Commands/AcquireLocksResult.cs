@@ -17,6 +17,9 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         [EnumMember] StaleData,
         [EnumMember] LockedByOtherUser,
         UnknownEnumValue,
+        // Names the client's acquire action uses.
+        Succeeded = Success,
+        LockFailed = Error,
     }
 
     public enum AcquireResultItemType
@@ -55,9 +58,19 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// It was possible to successfully acquire locks and do a version check for this datasource
         /// </summary>
         [EnumMember] VersionCheckOk,
+        /// <summary>The item is not loaded on the server; the client treats it as stale.</summary>
+        [EnumMember] NotLoaded,
+        /// <summary>The item was checked in; a stale lock of the client ends.</summary>
+        [EnumMember] CheckedIn,
+        /// <summary>The item's lock state stays as it is.</summary>
+        [EnumMember] NotToBeChanged,
         /// <summary>
         /// Without EnumMember; used locally for values this side cannot map.
         /// </summary>
         UnknownEnumValue,
+        // Names the client's acquire action uses.
+        LockedByChildren = LockedRecursively,
+        Stale = StaleData,
+        LockedByChildrenOfOtherUser = ChildLockedByOtherUser,
     }
 }

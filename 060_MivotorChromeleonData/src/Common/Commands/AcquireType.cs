@@ -28,8 +28,17 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         [EnumMember]
         DoVersionCheck,
         /// <summary>
+        /// A child that was not requested itself: it is sent so that the server sees the tree, and
+        /// it is locked as a child only.
+        /// </summary>
+        [EnumMember]
+        RChildrenIgnoreItem,
+        /// <summary>
         /// Without EnumMember; new members go before it, as the values are implicit.
         /// </summary>
         UnknownEnumValue,
+        // Names the client's locking actions use: U locks the item, R the item and its children.
+        U = AcquireLock,
+        R = AcquireRecursive,
     }
 }

@@ -21,6 +21,12 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// </summary>
         [EnumMember]
         Recursive,
+        /// <summary>A node of the request tree whose lock state is only reported.</summary>
+        [EnumMember]
+        Info,
+        /// <summary>A requested item whose lock is looked up.</summary>
+        [EnumMember]
+        Lock,
         /// <summary>
         /// Without EnumMember; keep it last so existing values keep their numbers.
         /// </summary>
@@ -57,5 +63,6 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// Without EnumMember; keep it last so existing values keep their numbers.
         /// </summary>
         UnknownEnumValue,
+        None = UnLocked,
     }
 }

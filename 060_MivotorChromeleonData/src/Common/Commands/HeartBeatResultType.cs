@@ -10,6 +10,7 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
     {
         [DataMember( EmitDefaultValue = false )] Error,
         [DataMember( EmitDefaultValue = false )] Success,
-        UnknownEnumValue
+        UnknownEnumValue,
+        Failed = Error,
     }
 }

@@ -11,6 +11,10 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         None = 0,
         [EnumMember]
         Release,
+        /// <summary>A parent sent for the tree only: its access mode is released, not a lock.</summary>
+        [EnumMember]
+        AccessModeOnly,
         UnknownEnumValue,
+        Explicit = Release,
     }
 }

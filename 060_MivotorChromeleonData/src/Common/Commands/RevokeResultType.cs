@@ -11,5 +11,6 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         [DataMember( EmitDefaultValue = false )] Error,
         [DataMember( EmitDefaultValue = false )] Success,
         UnknownEnumValue,
+        Failed = Error,
     }
 }

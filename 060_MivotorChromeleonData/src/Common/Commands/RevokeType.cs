@@ -18,5 +18,7 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// Without EnumMember; new modes go before it so existing numbers stay unchanged.
         /// </summary>
         UnknownEnumValue,
+        Normal = Revoke,
+        Recursive = RevokeRecursive,
     }
 }

@@ -25,5 +25,9 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         /// Without EnumMember; stands for error codes this side does not recognise.
         /// </summary>
         UnknownEnumValue,
+        // Names the service clients use for the same errors.
+        CommunicationError = CommunicationException,
+        ServiceError = ServerInternalError,
+        GenericError = UnknownError,
     }
 }

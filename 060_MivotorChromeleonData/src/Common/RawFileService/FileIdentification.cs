@@ -24,7 +24,14 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         {
             RawFile,
             SpectraField,
-            UnknownEnumValue
+            UnknownEnumValue,
+            // Names the item mappers use: signal files, spectra, and types known by TypeEx only.
+            Uncompressed = RawFile,
+            DAD = RawFile,
+            Spectrum = SpectraField,
+            Unknown = UnknownEnumValue,
+            Undefined = UnknownEnumValue,
+            Unspecified = UnknownEnumValue,
         }
 
         /// <summary>
@@ -61,11 +68,29 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
             /// Files are kept in the nativename of the vendor (.rfd or .wiff etc.)            
             /// </summary>
             XRaw,
+
+            /// <summary>
+            /// An audit trail file of an older data vault, compressed or not: its format is read
+            /// from its header.
+            /// </summary>
+            AudittrailLegacy,
+
+            /// <summary>
+            /// The file of a custom raw item, stored as the client gave it.
+            /// </summary>
+            CustomRawItem,
             /// <summary>
             /// Default fallback for the serialization adapter when it meets a value it does not
             /// know.
             /// </summary>
-            UnknownEnumValue
+            UnknownEnumValue,
+            // Names the item mappers use for the same kinds.
+            Chromeleon = Signal,
+            DAD = Signal,
+            Dx32 = Signal,
+            Audittrail = CompressedAuditTrail,
+            AudittrailUncompressed = UncompressedAuditTrail,
+            MSSource = XRaw,
         }
         #endregion
 		#region Class Members

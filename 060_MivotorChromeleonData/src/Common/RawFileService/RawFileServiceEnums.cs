@@ -11,6 +11,10 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         NoTransformationAvailable = 3,
         FileEmpty = 4,
         UnknownEnumValue = 5,
+        // Names the signal mapper uses.
+        OriginalFormat = Original,
+        FormatNotSupported = NoTransformationAvailable,
+        NonePossible = FileEmpty,
     }
 
     /// <summary>
@@ -33,5 +37,9 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         AuditTrail = 1,
         Irrelevant = 2,
         UnknownEnumValue = 3,
+        // Names the item mappers use: plain file data, or an audit trail file read with its header.
+        Data = Binary,
+        Default = Binary,
+        DataWithExtension = AuditTrail,
     }
 }
