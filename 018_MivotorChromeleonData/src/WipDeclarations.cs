@@ -35,8 +35,6 @@ namespace BrimerelFisher.CommonCore.Data.Business
 
 namespace Mivotor.Chromeleon.Data
 {
-    internal class RawFileServerClientManager { }
-
     public class SieveSettings : System.ComponentModel.INotifyPropertyChanged
     {
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

@@ -28,6 +28,18 @@ namespace Mivotor.Chromeleon.Data.Common
             return colon < 0 ? address : address.Substring(0, colon);
         }
 
+        /// <summary>
+        /// The host of a server address, as <see cref="GetHost"/> finds it; an address that names
+        /// no valid host throws <see cref="UriFormatException"/>.
+        /// </summary>
+        public static string ExtractHost(string address)
+        {
+            string host = GetHost(address);
+            if (Uri.CheckHostName(host) == UriHostNameType.Unknown)
+                throw new UriFormatException(string.Format(CultureInfo.InvariantCulture, "'{0}' names no host.", address));
+            return host;
+        }
+
         public static Uri RawFileServerServiceUri(string address)
         {
             return ServiceUri(GetHost(address), DataServicePort, "RawFileServerExt");

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Mivotor.Chromeleon.Common.Services;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data.Configuration
@@ -64,27 +65,21 @@ namespace Mivotor.Chromeleon.Data.Configuration.AuditTrail
     [CmDataContract]
     public class Chromeleon7DataVaultConfigurationInfo
     {
+        /// <summary>The connection string without its password.</summary>
         [CmDataMember]
-        public string AdoProvider { get; set; }
+        public string ConnectionString { get; set; }
 
+        /// <summary>The folder of the vault's raw data files.</summary>
         [CmDataMember]
-        public string Server { get; set; }
-
-        [CmDataMember]
-        public string SchemaName { get; set; }
-
-        [CmDataMember]
-        public List<string> FileServers { get; set; } = new List<string>();
+        public string RawFilePath { get; set; }
 
         /// <summary>The facts as lines of text; with <paramref name="singleLine"/> joined by "; ".</summary>
         public string Format(bool singleLine)
         {
             var lines = new List<string>
             {
-                string.Format(CultureInfo.InvariantCulture, "Provider: {0}", AdoProvider),
-                string.Format(CultureInfo.InvariantCulture, "Server: {0}", Server),
-                string.Format(CultureInfo.InvariantCulture, "Schema: {0}", SchemaName),
-                string.Format(CultureInfo.InvariantCulture, "File servers: {0}", string.Join(", ", FileServers)),
+                string.Format(CultureInfo.InvariantCulture, "Connection: {0}", ConnectionString),
+                string.Format(CultureInfo.InvariantCulture, "Raw data folder: {0}", RawFilePath),
             };
             return string.Join(singleLine ? "; " : Environment.NewLine, lines);
         }
@@ -117,20 +112,33 @@ namespace Mivotor.Chromeleon.Data.Configuration.AuditTrail
         }
     }
 
-    /// <summary>Settings of the data vault service.</summary>
+    /// <summary>Settings of the data vault service: its account and whether it balances load.</summary>
     [CmDataContract]
-    public class DataVaultServerSettings : ICmFormattedSerializable
+    public class DataVaultServerSettings : ICmFormattedSerializable, ICloneable
     {
         [CmDataMember]
-        public bool RemoteConnections { get; set; }
+        public ServiceAccountType AccountType { get; set; }
 
         [CmDataMember]
-        public string ServiceAccount { get; set; }
+        public string DomainName { get; set; }
+
+        [CmDataMember]
+        public string UserName { get; set; }
+
+        [CmDataMember]
+        public bool LoadBalancingEnabled { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
 
         public void WriteTo(ICmFormattedSerializationTarget target)
         {
-            target.WriteYesNo("Remote Connections", RemoteConnections);
-            target.WriteProperty("Service Account", ServiceAccount);
+            target.WriteProperty("Service Account", AccountType == ServiceAccountType.LocalSystem
+                ? AccountType.ToString()
+                : string.IsNullOrEmpty(DomainName) ? UserName : DomainName + "\\" + UserName);
+            target.WriteYesNo("Load Balancing", LoadBalancingEnabled);
         }
     }
 }

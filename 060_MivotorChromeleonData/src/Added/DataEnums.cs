@@ -158,7 +158,11 @@ namespace Mivotor.Chromeleon.Data.Common
     [DataContract]
     public class DataItemInfo : IDataItemInfo
     {
-        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId, int relativeId, ParentChildRelationType relationType)
+        /// <summary>
+        /// An item known by identity, type and name; the parent, relative id and relation are
+        /// given where they are known (the mappers set them, and the ordering and versions, after).
+        /// </summary>
+        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId = default(Guid), int relativeId = 0, ParentChildRelationType relationType = default(ParentChildRelationType))
         {
             Id = id;
             CopiedId = copiedId;
@@ -189,5 +193,21 @@ namespace Mivotor.Chromeleon.Data.Common
 
         [DataMember]
         public ParentChildRelationType RelationType { get; set; }
+
+        /// <summary>The position of the item among its ordered siblings.</summary>
+        [DataMember]
+        public int Index { get; set; }
+
+        /// <summary>The number of the last transaction that changed the item.</summary>
+        [DataMember]
+        public long LastTransactionNumber { get; set; }
+
+        /// <summary>The transaction that created the version the item was read from.</summary>
+        [DataMember]
+        public long VersionCreateTransactionNumber { get; set; }
+
+        /// <summary>The transaction that ended that version.</summary>
+        [DataMember]
+        public long VersionInvalidateTransactionNumber { get; set; }
     }
 }

@@ -88,6 +88,20 @@ namespace Mivotor.Chromeleon.Data.Utilities
             using (var reader = new StreamReader(zip, Encoding.UTF8))
                 return reader.ReadToEnd();
         }
+
+        /// <summary>The compressed XML as a new document.</summary>
+        public static XmlDocument UncompresstoXml(byte[] blob)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(Uncompress(blob));
+            return document;
+        }
+
+        /// <summary>Whether the compressed text is empty.</summary>
+        public static bool IsStringEmpty(byte[] blob)
+        {
+            return string.IsNullOrEmpty(Uncompress(blob));
+        }
     }
 }
 

@@ -201,6 +201,42 @@ namespace Mivotor.Chromeleon.Data.Common
         {
             get { return m_Info.IsCacheItem; }
         }
+
+        /// <summary>
+        /// The class that implements items of this type, found by its full name among the loaded
+        /// assemblies (the class of most types is named after its interface, in the data namespace).
+        /// While the assembly that defines it is not loaded, this is the item interface: it creates
+        /// no items and brings no mappers.
+        /// </summary>
+        public Type ClassType
+        {
+            get
+            {
+                if (m_ClassType == null)
+                {
+                    string className;
+                    if (!s_ClassNames.TryGetValue(ItemTypeId, out className))
+                    {
+                        className = InterfaceType.Namespace + "." + InterfaceType.Name.Substring(1);
+                    }
+
+                    m_ClassType = AppDomain.CurrentDomain.GetAssemblies()
+                        .Select(assembly => assembly.GetType(className, false))
+                        .FirstOrDefault(type => type != null && InterfaceType.IsAssignableFrom(type));
+                }
+
+                return m_ClassType ?? InterfaceType;
+            }
+        }
+
+        /// <summary>The classes not named after their interface.</summary>
+        private static readonly Dictionary<ItemTypeId, string> s_ClassNames = new Dictionary<ItemTypeId, string>
+        {
+            { ItemTypeId.SubFolder, "Mivotor.Chromeleon.Data.SubFolder" },
+            { ItemTypeId.Chromatogram, "Mivotor.Chromeleon.Evaluation.Chromatogram.Chromatogram" },
+        };
+
+        private Type m_ClassType;
     }
 
     /// <summary>

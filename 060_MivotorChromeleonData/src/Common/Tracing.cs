@@ -111,6 +111,11 @@ namespace Mivotor.Chromeleon.Data.Common
         /// </summary>
         public const int AdapterWrite = 4002;
 
+        /// <summary>
+        /// ID for an operation of an item adapter (load, get item); traced as an adapter read.
+        /// </summary>
+        public const int Operation = AdapterRead;
+
         #endregion Adapter Tracing
 
         #region Static Fields
