@@ -8,8 +8,8 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.DataTransfer;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Common.Utilities;
-using DataHashCalculator = Mivotor.Chromeleon.Data.DataQueries.DataHashCalculator;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.Data
 		{
 			public IList<IDataItem> items;
 			public TransactionProgressSettings progress;
-			public ITransactionLogEntry currentTxn;
+			public TransactionLogEntry currentTxn;
 			public ReplicationParameters replicationParameters;
 			public IList<IRawDataItem> itemsWithNewRawFiles;
 			public IEnumerable<IDataItem> itemsWithRawData;
@@ -131,9 +131,6 @@ namespace Mivotor.Chromeleon.Data
 					signature.UpdatePendingSignature(inp.currentTxn);
 				}
 
-				//This will fix item.CopiedFromVersion for new sheets and make sure that a sheet has only one item coming from the same version
-				CheckVersionedCopyTargets(inp.items);
-
 				// copied ID is not set by older schemas => it is set here
 				if (PresentSchemaVersion < SchemaVersions.VersionWithCopiedId)
 				{
@@ -182,10 +179,10 @@ namespace Mivotor.Chromeleon.Data
 					}
 				}
 
-				IEnumerable<KeyValuePair<DataItem, bool>> dataItemsToSend = GetItemsToSend(savedItemsAndOptions);
+				IEnumerable<KeyValuePair<DataItem, bool>> dataItemsToSend = GetExtraRenameItems(savedItemsAndOptions);
 				IDictionary<IDataItem, ItemTransferData> itemData = CreateAllItemTransferData(dataItemsToSend);
 
-				IList<SendVersionRequest> versionRequests = GetVersionsToSend(savedItemsAndOptions).ToList();
+				IList<SendVersionRequest> versionRequests = GetOptimalPairForDirtyItems(savedItemsAndOptions).ToList();
 				IList<KeyValuePair<DataItem, bool>> physicalVersionRequests = versionRequests
 					.Where(v => v.Physical)
 					.Select(v => new KeyValuePair<DataItem, bool>(v.Item, v.FullData))
@@ -427,7 +424,7 @@ namespace Mivotor.Chromeleon.Data
 					//
 					Uri sequenceUri = inp.replicationParameters.XVaultSequenceUri;
 
-					Uri datavaultUri = UriExtensions.GetDataVaultUrl(sequenceUri);
+					Uri datavaultUri = sequenceUri.GetDataVaultUrl();
 					var dataSource = ItemCache.GetItem(datavaultUri) as DataSource;
 
 					var xVaultConn = dataSource.DataSourceAdapter as DbConnectionAdapter;
@@ -436,7 +433,7 @@ namespace Mivotor.Chromeleon.Data
 					xVaultConn.TestFileServerConnection();
 					IRawFileClient xVaultRawFileServerClient = xVaultConn.RawFileServerClient;
 
-					Dictionary<Guid, ItemUpdateCommitRange> ranges = null;
+					IList<KeyValuePair<Guid, RawDataRange>> ranges = null;
 					try
 					{
 						progress.Min = progressStartExport;
@@ -444,51 +441,11 @@ namespace Mivotor.Chromeleon.Data
 						progress.Invoke(0.0);
 						var xVaultClient = new RawFileClientIdent(xVaultRawFileServerClient, dataSource.Name, true);
 						var networkClient = new RawFileClientIdent(RawFileServerClient, DataSourceInfo.Name, false);
-						// The ranges dictionary and both commands are rebuilt inside the delegate,
-						// so a retry starts from an empty state and does not double up entries
-						// from a failed attempt.
+						// The new raw files go to both vaults as temporary data of the redirected
+						// sequence; a retry writes them again from the start.
 						RetryQuery(() => {
-							ranges = new Dictionary<Guid, ItemUpdateCommitRange>();
-
-							var cmdXVault = new RawFileCommitSaveCommand(xVaultClient);
-							var cmdNetwork = new RawFileCommitSaveCommand(networkClient);
-
-							foreach (IRawDataItem item in inp.itemsWithNewRawFiles)
-							{
-								// For each new file a delete is queued before its upload, so a
-								// retried upload replaces any partial file with the same id.
-								cmdNetwork.AddFileDelete(item.FileId);
-								cmdXVault.AddFileDelete(item.FileTransactionId);
-
-								cmdNetwork.AddFileUpload(item.FileId);
-								cmdXVault.AddFileUpload(item.FileTransactionId);
-							}
-
-							var mapperXVault = new ItemCacheMapper(cmdXVault, ranges, inp.keepRawFilesReferencedByTxps);
-
-							//Create raw file data for all new raw files
-							foreach (IRawDataItem rawItem in inp.itemsWithNewRawFiles)
-							{
-								IRawDataAdapter adapter = ItemAdapter(rawItem).GetRawDataAdapter(rawItem);
-
-								// File tags are only added for items whose data was actually
-								// transferred.
-								if (TransferData(adapter, rawItem, rawItem.FileTransactionId, mapperXVault))
-								{
-									cmdNetwork.AddTag(rawItem, "FileID");
-									cmdXVault.AddTag(rawItem, "FileID");
-
-									cmdNetwork.AddTag(rawItem, "FileSize");
-									cmdXVault.AddTag(rawItem, "FileSize");
-
-									cmdNetwork.AddTag(rawItem, "FileSHA256");
-									cmdXVault.AddTag(rawItem, "FileSHA256");
-								}
-							}
-
-							// The XVault side is executed before the network side.
-							IRawFileCommitSaveResult resXVault = cmdXVault.Execute();
-							IRawFileCommitSaveResult resNetwork = cmdNetwork.Execute();
+							ranges = SaveImpl2SaveTempRawData(new[] { xVaultClient, networkClient }, inp.itemsWithNewRawFiles,
+								inp.replicationParameters.RedirectInfo.RedirectedItemId, txnId).ToList();
 						}, true);
 						progress.Invoke(1.0);
 
@@ -507,7 +464,7 @@ namespace Mivotor.Chromeleon.Data
 				}
 				else if (executorIsRemoteXVaultTxp)
 				{
-					Dictionary<Guid, ItemUpdateCommitRange> ranges = null;
+					IList<KeyValuePair<Guid, RawDataRange>> ranges = null;
 
 					try
 					{
@@ -516,34 +473,9 @@ namespace Mivotor.Chromeleon.Data
 						progress.Invoke(0.0);
 						var client = new RawFileClientIdent(RawFileServerClient, DataSourceInfo.Name, false);
 						RetryQuery(delegate {
-							ranges = new Dictionary<Guid, ItemUpdateCommitRange>();
-
-							var cmd = new RawFileCommitSaveCommand(client);
-
-							foreach (IRawDataItem item in inp.itemsWithNewRawFiles)
-							{
-								cmd.AddFileDelete(item.FileId);
-								cmd.AddFileUpload(item.FileId);
-							}
-
-							var mapper = new ItemCacheMapper(cmd, ranges, inp.keepRawFilesReferencedByTxps);
-
-							//Create raw file data for all new raw files
-							foreach (IRawDataItem rawItem in inp.itemsWithNewRawFiles)
-							{
-								IRawDataAdapter adapter = ItemAdapter(rawItem).GetRawDataAdapter(rawItem);
-
-								if (TransferData(adapter, rawItem, rawItem.FileTransactionId, mapper))
-								{
-									cmd.AddTag(rawItem, "FileID");
-
-									cmd.AddTag(rawItem, "FileSize");
-
-									cmd.AddTag(rawItem, "FileSHA256");
-								}
-							}
-
-							cmd.Execute();
+							// The new raw files go to this vault as temporary data of the redirected sequence.
+							ranges = SaveImpl2SaveTempRawData(new[] { client }, inp.itemsWithNewRawFiles,
+								inp.replicationParameters.RedirectInfo.RedirectedItemId, txnId).ToList();
 						}, true);
 						progress.Invoke(1.0);
 					}
@@ -561,7 +493,7 @@ namespace Mivotor.Chromeleon.Data
 				}
 				else
 				{
-					Dictionary<IRawDataItem, Guid> rawFileIds = null;
+					IList<KeyValuePair<Guid, string>> rawFileIds = null;
 
 					//Push up the raw data files of new items if there are any
 					try
@@ -571,23 +503,8 @@ namespace Mivotor.Chromeleon.Data
 						progress.Invoke(0.0);
 						System.Action action = delegate
 						{
-							rawFileIds = new Dictionary<IRawDataItem, Guid>();
-
-							//Create raw data
-							foreach (IRawDataItem rawItem in inp.itemsWithNewRawFiles)
-							{
-								IRawDataAdapter adapter = ItemAdapter(rawItem).GetRawDataAdapter(rawItem);
-								using (ISetReader<RawDataFileData> rawDataFiles = ConnectionManager.FileAdapter.ReadRawDataFiles(inp.items))
-								using (ISetReader<Data.Sequence> sequences = ConnectionManager.FileAdapter.ReadSequences(inp.items))
-								using (IDataHashesDataReader dataHashesReader = DataHashesProxy.GetDataHashesDataReader())
-								{
-									using (DataHashCalculator objectHasher =
-										new DataHashCalculator(rawDataFiles, dataHashesReader, sequences, m_rawDataItemRepository))
-									{
-										InsertRawDataFile(rawFileIds, rawItem, adapter, objectHasher);
-									}
-								}
-							}
+							// Creates the raw file of each new item on the raw file server.
+							rawFileIds = SaveImpl1CreateRawData(inp.itemsWithNewRawFiles).ToList();
 						};
 						// The delegate recreates rawFileIds, so a retry does not keep ids from an
 						// earlier failed attempt.
@@ -607,8 +524,8 @@ namespace Mivotor.Chromeleon.Data
 
 					// A separate retried step follows the file insert. Its results, ranges and
 					// hashes, are attached to the command afterwards.
-					Dictionary<Guid, ItemUpdateCommitRange> ranges = null;
-					Dictionary<Guid, string> rawFileHashes = null;
+					IList<KeyValuePair<Guid, RawDataRange>> ranges = null;
+					Dictionary<Guid, byte[]> rawFileHashes = null;
 
 					//Export and transform raw files that have at least one usage
 					try
@@ -618,73 +535,9 @@ namespace Mivotor.Chromeleon.Data
 						progress.Invoke(0.0);
 						System.Action action = delegate
 						{
-							ranges = new Dictionary<Guid, ItemUpdateCommitRange>();
-							rawFileHashes = new Dictionary<Guid, string>();
-
-							using (var mapper = new ItemCacheMapper(m_ItemCacheBasedTxpExecutor, ranges, inp.keepRawFilesReferencedByTxps))
-							{
-								foreach (IRawDataItem rawItem in inp.itemsWithRawData)
-								{
-									IRawDataAdapter adapter = ItemAdapter(rawItem).GetRawDataAdapter(rawItem);
-									Guid rawFileId;
-									// Items without a newly inserted file fall back to their
-									// existing FileId. Without one they use Guid.Empty. Guid.Parse
-									// throws if FileId is not a valid Guid.
-									if (rawFileIds.TryGetValue(rawItem, out rawFileId) == false)
-									{
-										// existing raw file
-										if (string.IsNullOrEmpty(rawItem.FileId) == false)
-										{
-											rawFileId = Guid.Parse(rawItem.FileId);
-										}
-										else
-										{
-											rawFileId = Guid.Empty;
-										}
-									}
-									TransferData(adapter, rawItem, rawFileId, mapper);
-								}
-							}
-
-							//Update related columns in the RawDataFile table
-							using (ISetWriter<RawDataFileData> rawDataFiles =
-								ConnectionManager.FileAdapter.WriteTo.RawDataFiles.Transactions((Guid t, string u) => ConnectionManager.ConnectTo(txnId, u).Result))
-							using (ISetWriter<Data.Sequence> sequences =
-								ConnectionManager.FileAdapter.WriteTo.Sequences.Transactions((Guid t, string u) => ConnectionManager.ConnectTo(txnId, u).Result))
-							using (IDataHashesDataWriter dataHashesWriter =
-									DataHashesProxy.GetDataHashesDataWriter())
-							{
-								using (DataHashCalculator objectHasher =
-										new DataHashCalculator(rawDataFiles, dataHashesWriter, sequences, m_rawDataItemRepository))
-								{
-									foreach (IRawDataItem rawItem in inp.itemsWithRawData)
-									{
-										IRawDataAdapter adapter = ItemAdapter(rawItem).GetRawDataAdapter(rawItem);
-
-										Guid rawFileId;
-										if (rawFileIds.TryGetValue(rawItem, out rawFileId) == false)
-										{
-											// existing raw file
-											if (string.IsNullOrEmpty(rawItem.FileId) == false)
-											{
-												rawFileId = Guid.Parse(rawItem.FileId);
-											}
-											else
-											{
-												rawFileId = Guid.Empty;
-											}
-										}
-
-										long fileSize;
-										string sha256;
-										// File size and SHA-256 are read back from the RawDataFile
-										// set inside the same transaction before the hash
-										// calculator is updated.
-										rawDataFiles.ReadSingle(rawFileId, DataSetTransfer.None, out fileSize, out sha256);
-										InsertRawDataFile(objectHasher, sha256, fileSize, adapter, rawFileId);
-									}
-								}
-							}
+							// Writes the raw data of all items into their files; each write gives the
+							// range it took and the file's hash.
+							ranges = SaveImpl2SaveRawData(inp.itemsWithRawData.Cast<IRawDataItem>(), out rawFileHashes).ToList();
 						};
 						RetryQuery(action, true);
 						progress.Invoke(1.0);
@@ -716,13 +569,15 @@ namespace Mivotor.Chromeleon.Data
 				//We need this collection to remove complete and 'orphaned' raw files when item move from commit to commit.
 				inp.activeNewOrUpdateFileTxnIds = new HashSet<Guid>(createOrAppendFileTxnIds);
 
+				progress.Min = inp.progressStartSql;
+				progress.Max = inp.progressEndSql;
 				try
 				{
 					// Any exception other than CommitFailedException is retried by the TryLoop. A
 					// CommitFailedException leaves the loop at once, and the catch below then runs
 					// the raw file rollback.
 					tryLoop.TryOperation((int attempts) => {
-						inp.result = ConnectionManager.ExecuteCommand<SaveCommand, SaveResult>(command);
+						inp.result = SaveImpl3Database(inp.replicationParameters, progress);
 					}, ex => (ex is CommitFailedException) ? ExceptionTestResult.ExitLoop : ExceptionTestResult.Retry, (Exception ex, int attempts) => Log.WarnFormat("[{0}] Retry Try=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex.ExtendedMessage(Environment.StackTrace), attempts));
 				}
 				catch
@@ -744,14 +599,17 @@ namespace Mivotor.Chromeleon.Data
 
 				//Only deleting raw files requires raw file server and we don't want to do
 				//select regarding that just here.So we execute everything before.
-				if (inp.deleteRawFileTransactionId != Guid.Empty)
+				if (!inp.keepRawFilesReferencedByTxps && inp.result.RawFilesToDelete.Count > 0)
 				{
 					// A failed raw file deletion is not rethrown. Its file transaction is rolled
 					// back and the save still completes with the result returned by the save
 					// command.
 					try
 					{
-						RetryQuery(() => inp.result = ConnectionManager.MetaDataAdapter.DeleteRawFiles(), true);
+						progress.Min = inp.progressStartDelRaw;
+						progress.Max = inp.progressEndDelRaw;
+						RetryQuery(() => inp.deleteRawFileTransactionId = SaveImpl4DeleteRawData(inp.result.RawFilesToDelete, progress), true);
+						inp.rawFilesDeleted = true;
 					}
 					catch (Exception)
 					{

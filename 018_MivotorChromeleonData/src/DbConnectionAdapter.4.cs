@@ -264,11 +264,11 @@ namespace Mivotor.Chromeleon.Data
                     RawDataRange range;
                     if (item.Inserted)
                     {
-                        range = cacheItemMapper.InsertRawData(item);
+                        range = cacheItemMapper.InsertFileData(item, item.FileId);
                     }
                     else
                     {
-                        range = cacheItemMapper.UpdateRawData(item);
+                        range = cacheItemMapper.UpdateFileData(item, item.FileId);
                     }
                     result.Add(new KeyValuePair<Guid, RawDataRange>(item.Id, range));
 
@@ -297,7 +297,7 @@ namespace Mivotor.Chromeleon.Data
                     var cacheItemMapper = ItemAdapter(item);
                     if (item.Inserted)
                     {
-                        RawDataRange range = cacheItemMapper.InsertTempRawData(rawFileClientIdents, item, seqId, txnId);
+                        RawDataRange range = cacheItemMapper.InsertTempFileData(rawFileClientIdents, item, seqId, txnId);
                         result.Add(new KeyValuePair<Guid, RawDataRange>(item.Id, range));
                     }
                     else
@@ -673,61 +673,39 @@ namespace Mivotor.Chromeleon.Data
 
         private IEnumerable<RoleData> GetAllSavedRoles(IEnumerable<KeyValuePair<DataItem, ItemTransactionOptions>> itemsAndOptions)
         {
-            // Role reading is retried under the lock-timeout policy. A failed attempt throws away
-            // its partial roles and starts a fresh context.
-            var retryPolicy = new SimpleLockTimeoutPolicy(ConnectionManager.MaxDbRetryCount, TimeSpan.FromMilliseconds(ConnectionManager.DbRetryMilliSecIntervall));
-            var enumerator = retryPolicy.GetEnumerator();
-
-            while (enumerator.MoveNext())
+            // Role reading is retried like every query. A failed attempt throws away its partial
+            // roles and the next starts afresh. Only the first failure is logged; if every attempt
+            // fails, no roles are given.
+            List<RoleData> roles = null;
+            int attempt = 0;
+            try
             {
-                using (var dataVaultRemoteContext = this.DataVaultService.UseDatabase())
+                RetryQuery(() =>
                 {
-                    var roles = new List<RoleData>();
+                    attempt++;
                     try
                     {
-                        dataVaultRemoteContext.AssertSchemaReadCompatibility(); //this will establish the database connection
-
-                        foreach (var keyValuePair in itemsAndOptions)
-                        {
-                            var dataItem = keyValuePair.Key;
-
-                            if (!dataItem.DataLoaded)
-                            {
-                                continue;
-                            }
-                            var item = dataItem as Item;
-
-                            if (item == null)
-                            {
-                                continue;
-                            }
-                            roles.Add(IdentityMapper.MapAndCache(item.Roles));
-                            roles.Add(IdentityMapper.MapAndCache(item.ReferencedVersionedAccessControlList.Roles));
-                            roles.Add(IdentityMapper.MapAndCache(item.ReferencedVersionedExportList.Roles));
-                        }
-                        retryPolicy.ClearLockTimeout();
+                        AssertSchemaReadCompatibility(); //this will establish the database connection
+                        roles = MapReferencedRoleData(itemsAndOptions).ToList();
                     }
                     catch (Exception e)
                     {
-                        // Only the first failure of a batch is logged. Every failure is swallowed
-                        // and retried until the policy gives up. If every attempt fails, the
-                        // sequence simply yields no roles.
-                        if (enumerator.Current == 0)
+                        if (attempt == 1)
                         {
-                            Log.DebugFormat("[{0}] SqlExceptionNuber: {1}\tException.Message=\"{2}\"", enumerator.BatchIndex, DetectSqlExceptionNumber(e), e.Message);
+                            Log.DebugFormat("[{0}] SqlExceptionNuber: {1}\tException.Message=\"{2}\"", attempt, DetectSqlExceptionNumber(e), e.Message);
                         }
-                        continue;
+                        throw;
                     }
-
-                    // Roles are yielded only after a full attempt succeeds, so the caller never
-                    // sees roles from an attempt that failed.
-                    foreach (var role in roles)
-                    {
-                        yield return role;
-                    }
-                    yield break;
-                }
+                });
             }
+            catch (Exception)
+            {
+                return new List<RoleData>();
+            }
+
+            // Roles are given only after a full attempt succeeded, so the caller never sees roles
+            // from an attempt that failed.
+            return roles;
         }
 
         private static void GetAllAuditTrailTransactions(IEnumerable<SharedItemAuditTrailEntry> auditTrailEntries, ICollection<ITransactionLogEntry> logEntries)

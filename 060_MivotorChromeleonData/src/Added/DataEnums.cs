@@ -89,6 +89,12 @@ namespace Mivotor.Chromeleon.Data
 
         [DataMember]
         public T Second { get; set; }
+
+        /// <summary>The pair of two default values.</summary>
+        public static ValuePair<T> Empty
+        {
+            get { return new ValuePair<T>(default(T), default(T)); }
+        }
     }
 
     /// <summary>

@@ -22,6 +22,16 @@ namespace Mivotor.Chromeleon.Data
         protected DataAccessDeniedException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
+    /// <summary>An electronic signature could not be made or did not verify.</summary>
+    [Serializable]
+    public class SignatureException : Exception
+    {
+        public SignatureException() { }
+        public SignatureException(string message) : base(message) { }
+        public SignatureException(string message, Exception innerException) : base(message, innerException) { }
+        protected SignatureException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+
     [Serializable]
     public class DataCompatibilityException : Exception
     {
