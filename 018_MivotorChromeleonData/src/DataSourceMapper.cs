@@ -6,6 +6,8 @@ using System.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Server;
+using static Mivotor.Chromeleon.Data.Server.DatabaseSchema;
+using RawFileService = Mivotor.Chromeleon.Data.Common.RawFileService;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,5 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
 namespace Mivotor.Chromeleon.Data
 {
     /// <summary>

@@ -13,6 +13,7 @@ namespace Mivotor.Chromeleon.Data
   using Mivotor.Chromeleon.Data.Common.Replication;
   using Mivotor.Chromeleon.Data.Configuration;
   using Mivotor.Chromeleon.Data.Configuration.AuditTrail;
+  using Mivotor.Chromeleon.Data.Exceptions;
   using Mivotor.Chromeleon.Data.Locking;
   using Mivotor.Chromeleon.Data.Properties;
   

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Configuration.AuditTrail;
+using Mivotor.Chromeleon.Data.Exceptions;
 using log4net;
 
 namespace Mivotor.Chromeleon.Data.DataVaultManagementClient

@@ -1,5 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Data.Common.Replication;
+using Mivotor.Chromeleon.Data.Common.Replication.Exceptions;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.Properties;
