@@ -15,8 +15,6 @@ namespace Mivotor.Chromeleon.Data.DataQueries
 
 namespace Mivotor.Chromeleon.Data
 {
-    internal class RawFileServerClientManager { }
-
     public class SieveSettings : System.ComponentModel.INotifyPropertyChanged
     {
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
