@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.Data
         protected override void CheckWriteCompatibilityWithSchemaVersion(IDataItem item)
         {
             ISequence sequence = item.Sequence;
-            if ((null != sequence) && (sequence.ElectronicSignature.Status!=ElectronicSignature.SignatureStatus.None) &&
+            if ((null != sequence) && (sequence.ElectronicSignature.Status!=SignatureStatus.None) &&
                 (item.CurrentTypeVersion >= SampleData.TypeVersionWithCacheData) &&
                 ConnectionAdapter.PresentSchemaVersion < SchemaVersions.VersionWithCacheData)
             {

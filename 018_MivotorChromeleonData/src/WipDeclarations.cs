@@ -44,22 +44,6 @@ namespace Mivotor.Chromeleon.Data
 
     public abstract class SpectralField : DataItem { }
 
-    public abstract class ElectronicSignature : IElectronicSignature
-    {
-        public abstract SignatureStatus Status { get; }
-        public abstract ITransactionLogEntry SubmitLogEntry { get; }
-        public abstract ITransactionLogEntry ReviewLogEntry { get; }
-        public abstract ITransactionLogEntry ApproveLogEntry { get; }
-        public abstract void Submit(SignatureUserToken userToken, string comment);
-        public abstract void Submit(SignatureUserToken userToken, string comment, ElectronicSignatureProgressCallback progressCallback);
-        public abstract void Review(SignatureUserToken userToken, string comment);
-        public abstract void Approve(SignatureUserToken userToken, string comment);
-        public abstract void Remove(SignatureUserToken userToken, string comment, bool implicitUpdate = false);
-        public abstract ICollection<Exception> Verify();
-        public abstract ICollection<Exception> Verify(ElectronicSignatureProgressCallback progressCallback);
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-    }
-
     partial class DbConnectionAdapter
     {
         public IEnumerable<IDataItem> ExecuteQuery(IInjectionQueryDataItem dataItem) { throw new NotImplementedException(); }

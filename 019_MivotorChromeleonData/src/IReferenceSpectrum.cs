@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// A spectrum stored as a reference for spectra comparison.
     /// </summary>
-    public interface IReferenceSpectrum
+    public interface IReferenceSpectrum : ISelfContainedSpectrum
     {
     }
 }
