@@ -17,11 +17,6 @@ namespace Mivotor.Chromeleon.Data
 {
     internal class RawFileServerClientManager { }
 
-    public class SieveSettings : System.ComponentModel.INotifyPropertyChanged
-    {
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-    }
-
     public abstract class SpectralField : DataItem { }
 
     partial class DbConnectionAdapter
