@@ -17,8 +17,6 @@ namespace Mivotor.Chromeleon.Data
 {
     internal class RawFileServerClientManager { }
 
-    public abstract class SpectralField : DataItem { }
-
     partial class DbConnectionAdapter
     {
         public IEnumerable<IDataItem> ExecuteQuery(IInjectionQueryDataItem dataItem) { throw new NotImplementedException(); }
