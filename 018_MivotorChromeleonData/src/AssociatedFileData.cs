@@ -1,6 +1,7 @@
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 using System.IO;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -42,7 +43,7 @@ namespace Mivotor.Chromeleon.Data
 		/// <returns>A non-null IEnumerable.</returns>
 		internal virtual IEnumerable<IIdentity> GetAdditionalReferencedVersionedIdentities()
 		{
-			var versionInfoACL = (VersionInfo != null) ? ((AccessControlListData) VersionInfo.AccessControlList) : null;
+			var versionInfoACL = (VersionInfo != null) ? AccessControlList : null;
 			return (versionInfoACL != null ? versionInfoACL.GetReferencedIdentities() : new List<IIdentity>());
 		}
 

@@ -364,9 +364,9 @@ namespace Mivotor.Chromeleon.Data
                         versionInfo.PhysicalInvalidationTransactionNumber,
                         versionInfo.LogicalInvalidationTransactionNumber,
                         newAuditTrailEntries,
-                        mergedInvalidation: true,
-                        mergedCreation: true,
-                        lastPhysicalVersion: versionInfo.IsLastPhysicalVersion);
+                        true,
+                        true,
+                        versionInfo.IsLastPhysicalVersion);
 
                     // Replacing in place lets several consecutive non-logical versions collapse
                     // into one entry, each merge extending the previous merged result.
@@ -509,8 +509,8 @@ namespace Mivotor.Chromeleon.Data
                     (newChild is DataItem &&
                     (newChild as DataItem).OriginalUrl != null);
                 if (intoNewChild) {
-                    bool found = oldVersion.Children.TryGet(newChild.DictionaryKey,
-                        newChild.GetType(), ref oldChild);
+                    bool found = ((DataItem)oldVersion).Children.TryGetValue(newChild.Name,
+                        newChild.GetType(), newChild.ParentRelation, out oldChild);
                     /* found == false indicates that we have a missing item,
                      * but that cannot be handled here. FixRevertedItem()
                      * must recognize this on its own.*/
@@ -521,12 +521,11 @@ namespace Mivotor.Chromeleon.Data
                     }
 
                     // check the user model about whether to revert the child
-                    bool revertChildItem = revertChild.Invoke(
-                        new ValuePair<IDataItem>(newChild, oldChild));
+                    bool revertChildItem = revertChild.Invoke(newChild, oldChild);
                     if (revertChildItem == false) {
                         // A child the caller declines to revert is flagged so write access is not
                         // checked for it.
-                        newChild.CheckedWriteAccess = false;
+                        ((DataItem)newChild).CheckedWriteAccess = false;
                         continue;
                     }
                 }

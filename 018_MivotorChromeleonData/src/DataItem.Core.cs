@@ -8,6 +8,7 @@ using System.Transactions;
 using log4net;
 
 using Mivotor.Common.Serialization;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 
@@ -1153,7 +1154,16 @@ namespace Mivotor.Chromeleon.Data
 
         internal abstract ReferenceStrength DataReferenceStrength { get; }
 
-        internal abstract void DisposeData();
+        /// <summary>
+        /// Drops the loaded data of the item; derived items drop their data object.
+        /// </summary>
+        internal virtual void DisposeData()
+        {
+            if (PreFetchedDataLoaded)
+            {
+                DisposePreFetchedData();
+            }
+        }
 
         internal abstract void ReleaseData();
 
@@ -1217,10 +1227,248 @@ namespace Mivotor.Chromeleon.Data
         }
         #endregion
 
-        #region Serialization
-        public abstract void ReadFrom(ICmSerializationSource source);
+        #region Members for the data layer
+        /// <summary>
+        /// The name of the <see cref="Name"/> property, as its globalized attributes are looked up.
+        /// </summary>
+        public const string PropertyDataItemName = "Name";
 
-        public abstract void WriteTo(ICmSerializationTarget target);
+        /// <summary>
+        /// The type version of items whose unversioned additional item data is stored in the data
+        /// vault.
+        /// </summary>
+        internal static readonly Version TypeVersionWithUnversionedAdditionalItemData = SchemaVersions.VersionWithUnversionedAdditionalItemData;
+
+        private long m_LastTransactionNumber = -1;
+        private IChildCollection m_NoChildren;
+
+        /// <summary>
+        /// The newest transaction known to have changed the item; -1 while unknown.
+        /// </summary>
+        internal long LastTransactionNumber
+        {
+            get
+            {
+                ItemData data = BaseDataInternal;
+                return data != null && data.LastTransactionNumber > m_LastTransactionNumber ? data.LastTransactionNumber : m_LastTransactionNumber;
+            }
+            set
+            {
+                m_LastTransactionNumber = value;
+                ItemData data = BaseDataInternal;
+                if (data != null)
+                {
+                    data.LastTransactionNumber = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The version this instance was copied as (set for versions of an item); null for others.
+        /// </summary>
+        internal IDataItemVersionInfo VersionInfo
+        {
+            get { return ItemStatus.VersionInfo; }
+            set { ItemStatus.VersionInfo = value; }
+        }
+
+        internal IList<UnsavedItemOrder> UnsavedItemOrders
+        {
+            get { return ItemStatus.UnsavedItemOrders; }
+            set { ItemStatus.UnsavedItemOrders = value; }
+        }
+
+        internal ParentChildRelationType ParentRelationInternal
+        {
+            get { return m_ParentRelation; }
+            set { m_ParentRelation = value; }
+        }
+
+        internal bool AccessControlChanged
+        {
+            get { return GetTransactionalStatusFlag(TransactionalItemStates.AccessControlChanged); }
+            set { SetTransactionalStatusFlag(TransactionalItemStates.AccessControlChanged, value); }
+        }
+
+        internal bool VersionReverted
+        {
+            get { return GetTransactionalStatusFlag(TransactionalItemStates.VersionReverted); }
+            set { SetTransactionalStatusFlag(TransactionalItemStates.VersionReverted, value); }
+        }
+
+        /// <summary>
+        /// Set when the versioned data hash was computed in this transaction (for a signature); the
+        /// save then stores the item hashes too.
+        /// </summary>
+        internal bool HashUpdated
+        {
+            get { return GetTransactionalStatusFlag(TransactionalItemStates.HashUpdated); }
+            set { SetTransactionalStatusFlag(TransactionalItemStates.HashUpdated, value); }
+        }
+
+        /// <summary>
+        /// Cleared for a child that a revert leaves alone, so its write access is not checked.
+        /// </summary>
+        internal bool CheckedWriteAccess { get; set; } = true;
+
+        /// <summary>
+        /// The raw file service transaction that the raw data of the item is written in.
+        /// </summary>
+        internal Guid FileTransactionId { get; set; }
+
+        /// <summary>
+        /// Items that are not securable have no access control list of their own; securable items
+        /// hide this with theirs.
+        /// </summary>
+        internal AccessControlListData AccessControlList
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The cache this item lives in.
+        /// </summary>
+        internal ItemCache ItemCache
+        {
+            get { return Cache; }
+        }
+
+        /// <summary>
+        /// True when the raw data of the item can be written to the raw file service of the data
+        /// source it belongs to.
+        /// </summary>
+        internal bool AdapterSupportsRawFileService
+        {
+            get
+            {
+                DataItem rawFileDataSource = GetCurrentRawFileDataSource() as DataItem;
+                return rawFileDataSource != null && rawFileDataSource.ConnectionAdapter is DbConnectionAdapter;
+            }
+        }
+
+        /// <summary>
+        /// The children of the item; an item that holds no children has an empty collection.
+        /// </summary>
+        public virtual IChildCollection Children
+        {
+            get { return m_NoChildren ?? (m_NoChildren = new ChildCollection(this as IParentItem)); }
+        }
+
+        /// <summary>
+        /// The children whose data is not loaded yet.
+        /// </summary>
+        internal ICollection<IDataItem> UnloadedChildren
+        {
+            get { return Children.Where(child => !((DataItem)child).DataLoaded).ToList(); }
+        }
+
+        /// <summary>
+        /// All children, after each one's data was loaded.
+        /// </summary>
+        internal IEnumerable<DataItem> ForceLoadedChildren
+        {
+            get { return Children.Cast<DataItem>().ToList(); }
+        }
+
+        /// <summary>
+        /// Loads all data of the item for an operation of <paramref name="owner"/> (e.g. the hash of
+        /// its parent).
+        /// </summary>
+        internal void LoadForOperation(DataItem owner)
+        {
+            AssureAllDataLoaded();
+        }
+
+        /// <summary>
+        /// Puts the item at <paramref name="index"/> of the children of <paramref name="parent"/>
+        /// (the end for -1), or removes it from its parent for null.
+        /// </summary>
+        internal void SetParent(int index, IParentItem parent, ParentChildRelationType relationType)
+        {
+            MoveToInternal(index, parent, relationType);
+        }
+
+        /// <summary>
+        /// A change inside nested data of the item (a custom field value, a field collection ...)
+        /// changes the item, unless the changed property is excluded.
+        /// </summary>
+        internal void OnNestedPropertyChanged(string changedProperty, object innerObject, EventArgs innerArgs)
+        {
+            if (NestedEventChangesItem(changedProperty, innerObject, innerArgs))
+            {
+                SetChanged(GetNestedPropertyCategory(changedProperty, innerObject, innerArgs));
+            }
+            OnPropertyChanged(changedProperty, innerObject, innerArgs);
+        }
+
+        /// <summary>
+        /// Called for every item before the cache disposes the items' data.
+        /// </summary>
+        internal virtual void OnShuttingDownCache()
+        {
+            RaiseDisposingEvents(DisposeReason.Shutdown);
+        }
+
+        /// <summary>
+        /// Drops the data of a cached old version, so that it is read again from its data source.
+        /// </summary>
+        internal void ReloadCachedOldVersion()
+        {
+            ReloadImplementation(ItemReloadOptions.DisposeData);
+            OnReloaded(ContainingList as ItemList, ItemReloadOptions.DisposeData);
+        }
+
+        /// <summary>
+        /// Drops the loaded audit trail of all cached versions of the item (and the version lists it
+        /// is built from); it is loaded again on next access.
+        /// </summary>
+        internal void DisposeAuditTrail()
+        {
+            foreach (DataItem version in Cache.GetCachedItemVersions(Id))
+            {
+                version.UnloadAuditTrail();
+                version.m_VersionInfoList = null;
+                version.m_FullVersionInfoList = null;
+            }
+            UnloadAuditTrail();
+            m_VersionInfoList = null;
+            m_FullVersionInfoList = null;
+        }
         #endregion
+
+        #region Serialization
+        /// <summary>
+        /// An item is serialized with its name; derived items add their data.
+        /// </summary>
+        public virtual void ReadFrom(ICmSerializationSource source)
+        {
+            string name;
+            source.ReadString("Name", out name, true);
+            m_Name = name;
+        }
+
+        public virtual void WriteTo(ICmSerializationTarget target)
+        {
+            target.WriteString("Name", Name);
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// The identities and roles an access control list of the data layer refers to.
+    /// </summary>
+    internal static class AccessControlListDataExtensions
+    {
+        internal static IEnumerable<IIdentity> GetReferencedIdentities(this AccessControlListData accessControlList)
+        {
+            IdentityDataMapper mapper = new IdentityDataMapper();
+            return accessControlList.ReferencedIdentities.Select(identity => mapper.TransferToObject(identity)).ToList();
+        }
+
+        internal static IEnumerable<IRole> GetReferencedRoles(this AccessControlListData accessControlList)
+        {
+            RoleDataMapper mapper = new RoleDataMapper();
+            return accessControlList.ReferencedRoles.Select(role => mapper.TransferToObject(role)).ToList();
+        }
     }
 }

@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.Data
                     if (this is IAuditTrail || this is ISignal || this is ISpectralField || this is IMSRawItem)
                     {
                         IInjection injection = oldParent as IInjection;
-                        if (injection != null && injection.Status == ItemStatus.Idle)
+                        if (injection != null && injection.Status.Value == (double)InjectionStatus.Idle)
                         {
                             deleteDescription = Mivotor.Chromeleon.Data.Properties.InjectionResources.DeletedRawDataIdleInjection;
                         }
@@ -846,8 +846,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 HashComponent.VerifyHashImplementation(this, productVersion, serverVersion,  wrappedCallback ?? (wrappedCallback = (currentItem, itemsProcessed) =>
                 {
-                    if (progressCallback != null && currentItem != null)
-                        progressCallback(currentItem, itemsProcessed);
+                    return progressCallback == null || currentItem == null || progressCallback(currentItem, itemsProcessed);
                 }));
             }
             return errors;
@@ -868,7 +867,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 IDataItem dataItem = child;
                 Trace.Assert(dataItem != null);
-                unloadedChildren[i] = dataItem.LoadForOperation;
+                unloadedChildren[i] = ((DataItem)dataItem).LoadForOperation;
                 if (enumerator.MoveNext())
                     child = enumerator.Current;
                 else
@@ -892,7 +891,7 @@ namespace Mivotor.Chromeleon.Data
         {
             CheckItemCompatibilityForHash();
 
-            bool isStrongHash = (writer.Options & HashWriterOptions.StrongHashAlgorithm) != HashWriterOptions.None;
+            bool isStrongHash = (writer.Options & ItemHashOptions.ForElectronicSignature) != ItemHashOptions.None;
             Version itemVersion = GetCurrentTypeVersion(isStrongHash);
 
             if (writer.IsVerifying)

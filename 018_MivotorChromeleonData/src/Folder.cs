@@ -143,7 +143,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				// Whether child versions are bulk loaded is decided by the item cache for this
 				// folder, not stored on the folder.
-				return this.ItemCache.IsBulkLoadingParent(this);
+				return ItemCache.IsBulkLoadingParent(this);
 			}
 		}
 

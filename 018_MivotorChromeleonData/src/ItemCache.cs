@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;

@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.Data
         /// Access to children.
         /// </summary>
         [ForwardNestedChangedEvents(false)]
-        public virtual IChildCollection Children
+        public override IChildCollection Children
         {
             get
             {

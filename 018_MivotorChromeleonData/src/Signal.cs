@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.Data
 			// A new signal creates its chromatogram right away. The remaining
 			// chromatogram-creation path is LoadChildren, which handles signals read back from the
 			// cache.
-			this.ItemCache.CreateItem(
+			ItemCache.CreateItem(
 				typeof(IChromatogram),
 				reader.ChannelName,
 				this);
@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Data
 			// This subscription is what marks the signal as changed for each finished block during
 			// acquisition.
 			writer.FinishedDataBlock += this.DataPointsAppendedHandler;
-			this.ItemCache.CreateItem(
+			ItemCache.CreateItem(
 				typeof(IChromatogram),
 				writer.ChannelName,
 				this);
@@ -345,7 +345,7 @@ namespace Mivotor.Chromeleon.Data
 			: base(string.Empty)
 		{
 			this.CreateData();
-			this.ItemCache.CreateItem(
+			ItemCache.CreateItem(
 				typeof(IChromatogram),
 				this.Name,
 				this);

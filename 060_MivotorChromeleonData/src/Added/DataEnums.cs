@@ -133,6 +133,22 @@ namespace Mivotor.Chromeleon.Data.Common
     [DataContract]
     public class DataItemInfo : IDataItemInfo
     {
+        /// <summary>
+        /// An item whose position is set through the properties.
+        /// </summary>
+        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name)
+            : this(id, copiedId, typeId, name, Guid.Empty, -1, ParentChildRelationType.GeneralChild)
+        {
+        }
+
+        /// <summary>
+        /// An item held by its parent as a general child.
+        /// </summary>
+        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId, int relativeId)
+            : this(id, copiedId, typeId, name, parentId, relativeId, ParentChildRelationType.GeneralChild)
+        {
+        }
+
         public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId, int relativeId, ParentChildRelationType relationType)
         {
             Id = id;
@@ -142,7 +158,36 @@ namespace Mivotor.Chromeleon.Data.Common
             ParentId = parentId;
             RelativeId = relativeId;
             RelationType = relationType;
+            Index = -1;
+            LastTransactionNumber = -1;
+            VersionCreateTransactionNumber = -1;
+            VersionInvalidateTransactionNumber = -1;
         }
+
+        /// <summary>
+        /// The position of an ordered item among its siblings; -1 for unordered items.
+        /// </summary>
+        [DataMember]
+        public int Index { get; set; }
+
+        /// <summary>
+        /// The newest transaction that changed the item; -1 while unknown.
+        /// </summary>
+        [DataMember]
+        public long LastTransactionNumber { get; set; }
+
+        /// <summary>
+        /// The transaction that created the version of the item.
+        /// </summary>
+        [DataMember]
+        public long VersionCreateTransactionNumber { get; set; }
+
+        /// <summary>
+        /// The transaction that ended the version of the item (the final transaction number while
+        /// it is current).
+        /// </summary>
+        [DataMember]
+        public long VersionInvalidateTransactionNumber { get; set; }
 
         [DataMember]
         public Guid Id { get; set; }
