@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.Data
         }
 
         public AssociatedFile(string fullName, bool shortcut, string comment = "")
-            : base(Path.GetFileName(fullName))
+            : base(System.IO.Path.GetFileName(fullName))
         {
             CreateData();
             if (shortcut)
@@ -149,8 +149,8 @@ namespace Mivotor.Chromeleon.Data
                 source.ReadString("FileData", out base64String, true);
                 // Name comes from the stored item, so the resolved path must stay inside the temp
                 // folder; a name such as "..\x" would climb out and is rejected here.
-                string tempPath = Path.GetFullPath(Path.GetTempPath());
-                string filename = Path.GetFullPath(Path.Combine(tempPath, Name));
+                string tempPath = System.IO.Path.GetFullPath(System.IO.Path.GetTempPath());
+                string filename = System.IO.Path.GetFullPath(System.IO.Path.Combine(tempPath, Name));
                 // The length test rejects a name that resolves to the temp folder itself, e.g. an
                 // empty name, which would leave no file name to create.
                 if (!filename.StartsWith(tempPath, StringComparison.OrdinalIgnoreCase) ||

@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // GetTempFileName already creates the empty file, so it is opened with
                 // FileMode.Open and not created again.
-                tempPath = Path.GetTempFileName();
+                tempPath = System.IO.Path.GetTempFileName();
 
                 using (var tempFile = new FileStream(tempPath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
                 {

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Data
 {
     // The core of DataItem: identity, name, position in the tree, the transactional item status,
     // the commit/rollback events and the cache bookkeeping the other DataItem files build on.
-    public abstract partial class DataItem
+    public abstract partial class DataItem : IReloadable
     {
         #region Fields
         private static readonly ILog s_Log = LogManager.GetLogger(LogNames.ShortName(typeof(DataItem)));

@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using Mivotor.Chromeleon.Data.Common;
+
+namespace Mivotor.Chromeleon.Data
+{
+    /// <summary>
+    /// Checks the names given to data items. An item name is a segment of the item's URL and of
+    /// the file name it is exported under, so it must not be empty, must not start or end with
+    /// white space, must not be "." or "..", must not end with a period and must hold no control
+    /// character and none of the characters that file names and paths reserve.
+    /// </summary>
+    public static class DataItemArgumentTester
+    {
+        /// <summary>
+        /// The longest name an item may have.
+        /// </summary>
+        public const int MaxItemNameLength = 255;
+
+        private static readonly char[] s_ReservedCharacters = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+
+        public static bool IsValidItemName(string name)
+        {
+            if (string.IsNullOrEmpty(name) || name.Length > MaxItemNameLength)
+            {
+                return false;
+            }
+            if (char.IsWhiteSpace(name[0]) || char.IsWhiteSpace(name[name.Length - 1]) || name[name.Length - 1] == '.')
+            {
+                return false;
+            }
+            return !name.Any(c => char.IsControl(c) || s_ReservedCharacters.Contains(c));
+        }
+
+        /// <summary>
+        /// Checks the name of an item of the given type; the naming rules are the same for all
+        /// item types.
+        /// </summary>
+        public static bool IsValidItemName(string name, ItemTypeId itemType)
+        {
+            return IsValidItemName(name);
+        }
+
+        /// <summary>
+        /// Checks the name of an item of the given class or interface.
+        /// </summary>
+        public static bool IsValidItemName(string name, Type itemType)
+        {
+            if (itemType == null)
+            {
+                throw new ArgumentNullException("itemType");
+            }
+            return IsValidItemName(name);
+        }
+    }
+}
