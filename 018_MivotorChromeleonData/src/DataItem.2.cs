@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 using System.Collections.Generic;
 using System.ComponentModel;

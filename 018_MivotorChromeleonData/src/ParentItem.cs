@@ -850,6 +850,15 @@ namespace Mivotor.Chromeleon.Data
 
         #region Protected Helper Methods
 
+        /// <summary>
+        /// A change in one of the child lists is passed on as a change of the list property; the
+        /// children themselves are stored separately, so the parent does not change.
+        /// </summary>
+        private void OnChildListChanged(string changedProperty, object innerObject, EventArgs innerArgs)
+        {
+            OnPropertyChanged(changedProperty, innerObject, innerArgs);
+        }
+
         protected virtual void ReloadChildrenImplementation(bool forceDispose)
         {
             if (forceDispose)

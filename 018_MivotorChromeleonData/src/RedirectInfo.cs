@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

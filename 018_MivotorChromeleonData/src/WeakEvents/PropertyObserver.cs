@@ -5,6 +5,7 @@ namespace Mivotor.Chromeleon.Data.WeakEvents
     using System.ComponentModel;
     using System.Linq.Expressions;
     using System.Windows;
+    using Expression = System.Linq.Expressions.Expression;
 
     /// <summary>
     /// Watches the PropertyChanged event of one source through a weak event manager and calls the

@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
             }
         }
 
-        public static byte[] Compress(XmlDocument document)
+        public static byte[] Compress(this XmlDocument document)
         {
             if (document == null) throw new ArgumentNullException("document");
             return Compress(document.OuterXml);
@@ -87,6 +87,20 @@ namespace Mivotor.Chromeleon.Data.Utilities
             using (var zip = new GZipStream(new MemoryStream(blob), CompressionMode.Decompress))
             using (var reader = new StreamReader(zip, Encoding.UTF8))
                 return reader.ReadToEnd();
+        }
+
+        /// <summary>The XML document a blob holds.</summary>
+        public static XmlDocument UncompresstoXml(this byte[] blob)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(Uncompress(blob));
+            return document;
+        }
+
+        /// <summary>True for a missing blob and for a blob that holds no text.</summary>
+        public static bool IsStringEmpty(this byte[] blob)
+        {
+            return blob == null || blob.Length == 0 || Uncompress(blob).Length == 0;
         }
     }
 }

@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
-using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Chromeleon.Data
+namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
     /// Checks the names given to data items. An item name is a segment of the item's URL and of
