@@ -833,7 +833,7 @@ namespace Mivotor.Chromeleon.Data
         /// Allows you to notify the base class that something has changed. Derived classes are required to use this to notify their base class.
         /// </summary>
         /// <param name="categories">Describes classes of changed properties.</param>
-        protected void SetChanged(ItemPropertyCategories categories)
+        protected internal void SetChanged(ItemPropertyCategories categories)
         {
             // The updated state is set only on the first change. Categories from later changes are
             // combined into the changed-category mask, and none are cleared.

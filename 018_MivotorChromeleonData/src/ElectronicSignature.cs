@@ -418,7 +418,7 @@ namespace Mivotor.Chromeleon.Data
             Status = state == SignatureStates.None
                 ? SignatureStatus.None
                 : (SignatureStatus)((int)SignedStates | (int)state);
-            m_Item.SetChanged();
+            m_Item.SetChanged(ItemPropertyCategories.SignStatus);
         }
 
         private static void CheckUserToken(SignatureUserToken userToken)

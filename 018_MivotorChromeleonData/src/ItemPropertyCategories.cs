@@ -14,6 +14,8 @@ namespace Mivotor.Chromeleon.Data
 		CacheData = 1 << 2,
 		Implicit = 1 << 3,
 		MountInfo = 1 << 4,
-        DataVaultSetting = 1 << 5
+        DataVaultSetting = 1 << 5,
+		SignStatus = 1 << 6,
+		MountInfoForParentFolder = 1 << 7
 	}
 }

@@ -1819,6 +1819,15 @@ namespace Mivotor.Chromeleon.Data
 			}
 		}
 
+		/// <summary>
+		/// Only the cache data category changes, so the commit stores the cache data without a new
+		/// version or audit trail entry.
+		/// </summary>
+		void SetCacheDataChanged()
+		{
+			SetChanged(ItemPropertyCategories.CacheData);
+		}
+
 		void AssureCacheDataLoaded()
 		{
 			if (Data.CacheData.Strength != ReferenceStrength.Strong)

@@ -14,6 +14,11 @@ namespace Mivotor.Chromeleon.Data
   public class SampleData : ItemData
   {
     //Named fields for custom control access
+    /// <summary>
+    /// The type version of samples whose chromatogram cache data is stored with them.
+    /// </summary>
+    internal static readonly Version TypeVersionWithCacheData = Mivotor.Chromeleon.Data.Common.SchemaVersions.VersionWithCacheData;
+
     public const string PropertyCategory = "Category";
     public const string PropertyComment = "Comment";
     public const string PropertyConcentrationLevel = "ConcentrationLevel";

@@ -1217,7 +1217,7 @@ namespace Mivotor.Chromeleon.Data
             // A stored type version above TypeVersionWithAuditTrailChildren is returned unchanged,
             // so saving never lowers it. The checks below are evaluated in order and the first one
             // that applies decides.
-            if (BaseData.StoredTypeVersion > Sequence.TypeVersionWithAuditTrailChildren)
+            if (BaseData.StoredTypeVersion > TypeVersionWithAuditTrailChildren)
             {
                 // never downgrade the version of this time, if the item's mandatory version is higher already.
                 return BaseData.StoredTypeVersion;
@@ -1243,7 +1243,7 @@ namespace Mivotor.Chromeleon.Data
             if (UriHelper.ConvertToUri(PreferredReportDefinitionName, UriKind.Absolute) != null
               || UriHelper.ConvertToUri(PreferredDataPresentationLayoutName, UriKind.Absolute) != null)
             {
-                return Sequence.TypeVersionWithAbsoluteLinking;
+                return TypeVersionWithAbsoluteLinking;
             }
 
             if (Data.AdditionalItemData != null && Data.AdditionalItemData.IsSerializationToDatabaseRequired)
@@ -1655,7 +1655,7 @@ namespace Mivotor.Chromeleon.Data
             // whose injection custom fields contain the query-result mapping name.
             if (this.Inserted && this.OriginalUrl == null && (Injections != null) && (Injections.CustomFields != null))
             {
-                return Injections.CustomFields.Any(item => (item.MappingName == Sequence.CreatedFromInjQueryResults_CustomFieldMappingName));
+                return Injections.CustomFields.Any(item => (item.MappingName == CreatedFromInjQueryResults_CustomFieldMappingName));
             }
 
             return false;
