@@ -11,14 +11,11 @@ namespace BrimerelFisher.CommonCore.Data
         ppm = 2,
     }
 
-    /// <summary>Flags of one peak in scan data.</summary>
+    /// <summary>Flags of one peak in scan data: reference (lock mass) and exception peaks.</summary>
     [System.Flags]
     public enum PeakOptions
     {
         None = 0,
-        Saturated = 1,
-        Fragmented = 2,
-        Merged = 4,
         Exception = 8,
         Reference = 16,
     }
@@ -86,6 +83,9 @@ namespace BrimerelFisher.CommonCore.Data.Business
         StdClear = 3,
         StdUpdate = 4,
         StdBracket = 5,
+        StdBracketStart = 6,
+        StdBracketEnd = 7,
+        Program = 8,
     }
 
     public enum BarcodeStatusType
@@ -138,11 +138,17 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public int NumberOfChannels { get; set; }
         public int ScanEventNumber { get; set; }
         public int SegmentNumber { get; set; }
+
+        internal ScanStatistics Clone()
+        {
+            return (ScanStatistics)MemberwiseClone();
+        }
     }
 
     /// <summary>Profile (or centroid) data of a scan in mass segments.</summary>
     public class SegmentedScan
     {
+        public int ScanNumber { get; set; }
         public double[] Positions { get; set; }
         public double[] Intensities { get; set; }
         public PeakOptions[] Flags { get; set; }
@@ -153,6 +159,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
     /// <summary>Centroided peaks of a scan.</summary>
     public class CentroidStream
     {
+        public int ScanNumber { get; set; }
         public int Length { get; set; }
         public double[] Masses { get; set; }
         public double[] Intensities { get; set; }
@@ -187,7 +194,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public double HighMass { get; set; }
         public double MassResolution { get; set; }
         public double MaxIntegratedIntensity { get; set; }
-        public double MaxIntensity { get; set; }
+        public int MaxIntensity { get; set; }
         public ToleranceUnits ToleranceUnit { get; set; }
     }
 
