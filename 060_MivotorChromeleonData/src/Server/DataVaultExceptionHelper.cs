@@ -291,6 +291,8 @@ namespace Mivotor.Chromeleon.Data.Server
                         var providerHelper = connectionManager.ProviderHelper as OracleProviderHelper;
                         return new OracleExceptionHelper(providerHelper);
                     }
+                case "Npgsql":
+                    return new PostgreSqlExceptionHelper(connectionManager.ProviderHelper as PostgreSqlProviderHelper);
                 default:
 					throw new NotSupportedException();
             }

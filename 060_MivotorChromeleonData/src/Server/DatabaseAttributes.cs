@@ -126,6 +126,8 @@ namespace Mivotor.Chromeleon.Data.Server
                 case "Oracle.ManagedDataAccess.Client":
                 case "Oracle.DataAccess.Client":
                     return new OracleOverOdpAttributes(schemaTableHelper);
+                case "Npgsql":
+                    return new PostgreSqlOverNpgsqlAttributes(schemaTableHelper);
             }
 
             // Any other provider name ends up here.

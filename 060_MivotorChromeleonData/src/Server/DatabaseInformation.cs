@@ -51,6 +51,8 @@ namespace Mivotor.Chromeleon.Data.Server
                     return new SqlServerOverSqlClientInformation(connectionManager, attributes);
                 case DatabaseSystem.Oracle:
                     return new OracleOverOdpInformation();
+                case DatabaseSystem.PostgreSql:
+                    return new PostgreSqlOverNpgsqlInformation(connectionManager);
                 default:
                     throw new NotSupportedException();
             }

@@ -463,6 +463,8 @@ namespace Mivotor.Chromeleon.Data.Server
         case "Oracle.ManagedDataAccess.Client":
         case "Oracle.DataAccess.Client":
           return new OracleOverOdpSchemaReader(connectionManager, knownTypeMappings);
+        case "Npgsql":
+          return new PostgreSqlOverNpgsqlSchemaReader(connectionManager, knownTypeMappings);
         default:
           break;
       }

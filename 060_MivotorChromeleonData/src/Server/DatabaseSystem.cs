@@ -16,6 +16,10 @@ namespace Mivotor.Chromeleon.Data.Server
         /// <summary>
         /// Oracle DBMS
         /// </summary>
-        Oracle
+        Oracle,
+        /// <summary>
+        /// PostgreSQL, in place of SQL Server or Oracle
+        /// </summary>
+        PostgreSql
     }
 }

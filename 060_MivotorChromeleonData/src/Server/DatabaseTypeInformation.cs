@@ -268,6 +268,9 @@ namespace Mivotor.Chromeleon.Data.Server
                 else if( applicationType == typeof( byte[] ) && attributes.DatabaseSystem == DatabaseSystem.Oracle )
                     return new CommandTypeOracleBlobConverter( connection.ProviderHelper as OracleProviderHelper );
 
+                else if( applicationType == typeof( string ) && attributes.DatabaseSystem == DatabaseSystem.PostgreSql )
+                    return new CommandTypePostgreSqlStringConverter( connection.ProviderHelper as PostgreSqlProviderHelper );
+
                 else if( applicationType == typeof( DateTime ) )
                     return new CommandTypeDateTimeWithGranularityConverter( attributes.DateTimeResolution );
 

@@ -25,6 +25,8 @@ namespace Mivotor.Chromeleon.Data.Server
                     return new OracleProviderHelper(providerName);
                 case "System.Data.SqlClient":
                     return new MsSqlServerProviderHelper(providerName);
+                case "Npgsql":
+                    return new PostgreSqlProviderHelper(providerName);
                 default:
                     return null;
             }
