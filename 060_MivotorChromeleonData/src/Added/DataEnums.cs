@@ -104,14 +104,15 @@ namespace Mivotor.Chromeleon.Data.Common
         Scheduler,
     }
 
-    /// <summary>Global write lock taken while saving.</summary>
+    /// <summary>Global write lock taken while saving; WriteLock tests each kind as a bit.</summary>
+    [Flags]
     public enum GlobalWriteLockOptions
     {
         NoLock = 0,
-        Shared,
-        Exclusive,
-        Emulation71,
-        UnknownEnumValue,
+        Shared = 1,
+        Exclusive = 2,
+        Emulation71 = 4,
+        UnknownEnumValue = 8,
     }
 
     public enum StringEncryptionAlgorithm

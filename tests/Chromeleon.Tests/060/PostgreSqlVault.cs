@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
 
@@ -30,6 +31,7 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
         public CommandManager Connect()
         {
             var connectionManager = new ConnectionManager(Provider, ConnectionString, "PgVault", false, SchemaName);
+            m_Connections.Add(connectionManager);
             connectionManager.Open();
             return new CommandManager(connectionManager, new ConnectionMetadata(connectionManager));
         }
@@ -43,10 +45,14 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
             return commandManager;
         }
 
+        /// <summary>Rolls back and closes the vault's connections, which may hold locks, then drops it.</summary>
         public void Dispose()
         {
+            m_Connections.ForEach(connection => connection.Dispose());
             ExecuteAsOwner("DROP SCHEMA " + SchemaName + " CASCADE");
         }
+
+        private readonly List<ConnectionManager> m_Connections = new List<ConnectionManager>();
 
         private void ExecuteAsOwner(string sql)
         {
