@@ -361,14 +361,14 @@ namespace Mivotor.Chromeleon.Data
           // Only Completed or Error injections need a privilege here; for any other status the
           // empty ID is returned, so the decision is left to the caller. Status.Value.Value is
           // read without a null check, so the status must be set.
-          return ((injection.Status.Value.Value == InjectionStatus.Completed) || 
-                  (injection.Status.Value.Value == InjectionStatus.Error))
+          return ((injection.Status.Value.Value == (double)InjectionStatus.Completed) || 
+                  (injection.Status.Value.Value == (double)InjectionStatus.Error))
                    ? PrivilegeIDs.DeleteFinishedInjection
                    : string.Empty;
 
         case PrivilegedOperation.Modify:
-          return ((injection.Status.Value.Value == InjectionStatus.Completed) || 
-                  (injection.Status.Value.Value == InjectionStatus.Error))
+          return ((injection.Status.Value.Value == (double)InjectionStatus.Completed) || 
+                  (injection.Status.Value.Value == (double)InjectionStatus.Error))
                    ? PrivilegeIDs.ModifyFinishedInjection
                    : string.Empty;
       }
@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.Data
         return string.Empty;
 
       // last added injection is definitely an 'new' injection and not an inserted one
-      if( sequence.Injections.LastOrDefault() == inj )
+      if( sequence.Injections.LastOrDefault<IInjection>() == inj )
         return PrivilegeIDs.AddNewInjection;
 
       // If the injection is not in the sequence, IndexOf returns -1, so every injection in the
@@ -421,9 +421,9 @@ namespace Mivotor.Chromeleon.Data
       // insert needs the stronger privilege. With [Completed, Waiting, Waiting] nothing after
       // index 1 matches, and it counts as a plain add.
       IInjection completedAfterPosition = 
-        sequence.Injections.FirstOrDefault( i=>
+        sequence.Injections.FirstOrDefault<IInjection>( i=>
           (sequence.Injections.IndexOf( i ) > indexOfInjection) && 
-          (i.Status.Value.Value != InjectionStatus.Waiting) );
+          (i.Status.Value.Value != (double)InjectionStatus.Waiting) );
 #pragma warning restore RefCop // Readability
 
       if( completedAfterPosition == null )
@@ -507,7 +507,7 @@ namespace Mivotor.Chromeleon.Data
 
     private static bool HasRawData( ISequence sequence )
     {
-      return sequence.Injections.Any( injection => injection.HasRawData() );
+      return sequence.Injections.Any<IInjection>( injection => injection.HasRawData() );
     }
 
     #region Extension Methods around instances of IDataItem

@@ -6,6 +6,7 @@ namespace Mivotor.Chromeleon.Data
     using System.Globalization;
     using Mivotor.Chromeleon.Common.UserManagement;
     using Mivotor.Chromeleon.Data.Common;
+    using Mivotor.Chromeleon.Data.Exceptions;
 
     /// <summary>
     /// Helper class for ILinkable item.
