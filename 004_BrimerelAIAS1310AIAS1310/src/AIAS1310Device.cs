@@ -6,7 +6,7 @@ using CM_DDK = Mivotor.Chromeleon.DDK;
 using CM_COMPILER = Mivotor.Chromeleon.DDK;
 
 using Mivotor.Chromeleon.Symbols;
-using InstrumentID = Mivotor.Chromeleon.DDK.InstrumentID;
+using InstrumentID = Brimerel.AIAS1310.AIAS1310.ModuleInstrumentID;
 using System;
 using System.Globalization;
 using System.Collections.Generic;
@@ -1328,7 +1328,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                 // The registry path then has nothing between the driver key and the '#'.
                 if (selectedInstrument != null)
                 {
-                    return m_Driver.m_DDK.GetInstrumentName(selectedInstrument.Value);
+                    return m_Driver.m_DDK.GetInstrumentName((CM_DDK.InstrumentID)selectedInstrument.Value);
                 }
             }
             return String.Empty;

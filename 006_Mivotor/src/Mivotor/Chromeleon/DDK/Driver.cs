@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.DDK
 
   /// <summary>
   /// The timebases (instruments) a driver's devices can belong to; one bit each, combined in an
-  /// instrument map. Drivers name the same bits in their own words, so several names share a value.
+  /// instrument map. One name a bit, so Enum.GetValues lists each instrument once.
   /// </summary>
   public enum InstrumentID
   {
@@ -46,38 +46,33 @@ namespace Mivotor.Chromeleon.DDK
     Ins14 = 0x2000,
     Ins15 = 0x4000,
     Ins16 = 0x8000,
-    Master = Ins1,
-    P4_Syringe = Ins2,
-    P4_Loop = Ins3,
-    Columnswitch = Ins4,
-    Valveswitch = Ins5,
-    PostColumnSwitch = Ins6,
-    Selectionswitch = Ins7,
-    Suppressorswitch = Ins8,
-    Eluentgenerator = Ins9,
-    Reservoirswitch = Ins10,
-    Faultvalveswitch = Ins11,
-    Pump = Ins12,
-    GradientPump = Ins13,
-    Sampler = Ins14,
-    Detector = Ins15,
-    Cascade = Ins16,
-    Instrument1 = Ins1,
-    Instrument2 = Ins2,
-    Instrument3 = Ins3,
-    Instrument4 = Ins4,
-    Instrument5 = Ins5,
-    Instrument6 = Ins6,
-    Instrument7 = Ins7,
-    Instrument8 = Ins8,
-    Instrument9 = Ins9,
-    Instrument10 = Ins10,
-    Instrument11 = Ins11,
-    Instrument12 = Ins12,
-    Instrument13 = Ins13,
-    Instrument14 = Ins14,
-    Instrument15 = Ins15,
-    Instrument16 = Ins16,
+  }
+
+  /// <summary>
+  /// The other names drivers use for the same bits (Instrument1 is Ins1, ...). They are not members
+  /// of the enum, so they add no second entry for an instrument to Enum.GetValues.
+  /// </summary>
+  public static class InstrumentIDNames
+  {
+    extension(InstrumentID)
+    {
+      public static InstrumentID Instrument1 => InstrumentID.Ins1;
+      public static InstrumentID Instrument2 => InstrumentID.Ins2;
+      public static InstrumentID Instrument3 => InstrumentID.Ins3;
+      public static InstrumentID Instrument4 => InstrumentID.Ins4;
+      public static InstrumentID Instrument5 => InstrumentID.Ins5;
+      public static InstrumentID Instrument6 => InstrumentID.Ins6;
+      public static InstrumentID Instrument7 => InstrumentID.Ins7;
+      public static InstrumentID Instrument8 => InstrumentID.Ins8;
+      public static InstrumentID Instrument9 => InstrumentID.Ins9;
+      public static InstrumentID Instrument10 => InstrumentID.Ins10;
+      public static InstrumentID Instrument11 => InstrumentID.Ins11;
+      public static InstrumentID Instrument12 => InstrumentID.Ins12;
+      public static InstrumentID Instrument13 => InstrumentID.Ins13;
+      public static InstrumentID Instrument14 => InstrumentID.Ins14;
+      public static InstrumentID Instrument15 => InstrumentID.Ins15;
+      public static InstrumentID Instrument16 => InstrumentID.Ins16;
+    }
   }
 
   /// <summary>The instruments a driver serves and their names.</summary>
