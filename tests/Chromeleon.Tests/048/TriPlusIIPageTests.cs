@@ -61,10 +61,12 @@ namespace Brimerel.TriPlusII.CmDDKV2.Tests
             return MethodUtility.Deserialize<TriPlusIIMethodData>(Convert.FromBase64String(line.Split(' ')[2].Trim()));
         }
 
+        /// <summary>A liquids method as the editor stores it (with its defaults applied).</summary>
         private static TriPlusIIMethodData Liquids()
         {
             var method = new TriPlusIIMethodData { WorkingMode = eWorkingMode.GC_Liquids };
             method.PostWashData.NumberOfCycles = 4;
+            TriPlusIIMethodData.SetDefaultValue(method);
             return method;
         }
 

@@ -11,14 +11,20 @@ namespace Brimerel.TriPlusII.Utilities
         private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
         /// <summary>
-        /// The value of the field or property (as named by type: "Field" or "Property") of obj, or
-        /// null when obj is null or has no such member.
+        /// The value of the field or property, or the result of the parameterless method (as named
+        /// by type: "Field", "Property" or "Method") of obj, or null when obj is null or has no
+        /// such member.
         /// </summary>
         public static object GetValue(object obj, string type, string name)
         {
             if (obj == null || string.IsNullOrEmpty(name))
             {
                 return null;
+            }
+
+            if (string.Compare(type, "Method", StringComparison.OrdinalIgnoreCase) == 0)
+            {
+                return ExecuteMethod(obj, name);
             }
 
             Type objType = obj.GetType();
