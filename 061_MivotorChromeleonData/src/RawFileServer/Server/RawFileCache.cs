@@ -9,10 +9,8 @@ using System.Threading;
 using log4net;
 using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.RawFileServer.Communication;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using System.Timers;
-using Mivotor.Chromeleon.Data.Common.Hosting;
 
 namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using Mivotor.Chromeleon.Common.Shared.Logging;
 using Mivotor.Chromeleon.Common.WcfHosts;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;

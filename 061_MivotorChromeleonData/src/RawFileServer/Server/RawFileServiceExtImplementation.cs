@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Exceptions;
 using Mivotor.Chromeleon.Common.TxpCreation;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Mivotor.Chromeleon.Data.Common;

@@ -15,10 +15,8 @@ using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Services;
 using Mivotor.Chromeleon.Data.Exceptions;
-using Mivotor.Chromeleon.Data.Server.Logging;
 using Mivotor.Chromeleon.Data.Server.Replication;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.WCF;
 
 namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 {

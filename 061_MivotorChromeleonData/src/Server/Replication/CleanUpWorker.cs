@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using log4net;
 

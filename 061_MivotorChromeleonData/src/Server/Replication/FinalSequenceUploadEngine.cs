@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                         m_Status = removeRemoteSequenceRedirectInfoWorker.Succeed ? FinalSequenceUploadStatus.RedirectInfoOriginalSequenceRemoved :
                                    removeRemoteSequenceRedirectInfoWorker.RetryPossible ? FinalSequenceUploadStatus.TemporaryError :
-                                       FinalSequenceUploadStatus.RedirectInfoOriginalSequenceRemovalError;
+                                       FinalSequenceUploadStatus.FatalError;
                         m_ErrorMessage = removeRemoteSequenceRedirectInfoWorker.Error;
                     }
 

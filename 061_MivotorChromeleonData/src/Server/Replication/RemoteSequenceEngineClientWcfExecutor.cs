@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
+using RawFileService = Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;

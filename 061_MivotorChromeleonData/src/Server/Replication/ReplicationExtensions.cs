@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
-using Mivotor.Chromeleon.Data.Common.Replication.Wcf;
 using log4net;
 
 namespace Mivotor.Chromeleon.Data.Server.Replication

@@ -9,15 +9,8 @@ using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Client;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.Common.Replication.Server;
-using Mivotor.Chromeleon.Data.Common.Replication.Tools;
-using Mivotor.Chromeleon.Data.Common.Replication.Transaction;
-using Mivotor.Chromeleon.Data.Common.Replication.Transmission;
-using Mivotor.Chromeleon.Data.Common.Replication.Wcf;
-using Mivotor.Chromeleon.Data.Common.Transferobjects;
 using Mivotor.Chromeleon.Data.Exceptions;
-using Mivotor.Chromeleon.Data.RemoteExecution;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
-using Mivotor.Chromeleon.Data.Remoting;
 using Mivotor.Common.Utilities;
 using log4net;
 

@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
-using Mivotor.Chromeleon.Data.Common.Replication.DataAccess.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Server;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.Data.Server;

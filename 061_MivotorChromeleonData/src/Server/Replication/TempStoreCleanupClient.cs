@@ -3,7 +3,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
-using Mivotor.Chromeleon.Data.RawFileService;
 using JetBrains.Annotations;
 using log4net;
 using ILog = log4net.ILog;

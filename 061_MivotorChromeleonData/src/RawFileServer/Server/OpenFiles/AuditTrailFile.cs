@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.Serialization;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.IO;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
-using Mivotor.Chromeleon.Data.InstrumentDataServer;
 
 namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 {

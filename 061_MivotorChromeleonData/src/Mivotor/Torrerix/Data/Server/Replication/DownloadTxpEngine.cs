@@ -3,21 +3,18 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Mivotor.Torrerix.Common.UserManagement.Enum;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data.Common;
 using log4net;
-using Mivotor.Torrerix.Data.Common.Exceptions;
-using Mivotor.Torrerix.Data.Common.Replication;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data;
-using Mivotor.Torrerix.Data.Common.Replication.DataAccess;
-using Mivotor.Torrerix.Data.Common.TxpCreation.Client;
-using Mivotor.Torrerix.Data.Common.TxpCreation.Data.Commands;
-using Mivotor.Torrerix.Data.RawFileServer.Properties;
-using Mivotor.Torrerix.Common.TxpCreation.Data.Commands;
-using Mivotor.Torrerix.Data.Common.Replication.Logging;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.Data.Common.Replication;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
+using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
+using Mivotor.Chromeleon.Data.Common.TxpCreation.Client;
+using Mivotor.Chromeleon.Data.RawFileServer.Properties;
+using Mivotor.Chromeleon.Common.TxpCreation.Data.Commands;
 
-namespace Mivotor.Torrerix.Data.Server.Replication
+namespace Mivotor.Chromeleon.Data.Server.Replication
 {
     class DownloadTxpEngine : IDownloadTxpEngine, ITxpExecutor
     {

@@ -2,18 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using Mivotor.Torrerix.Common.I18N;
-using Mivotor.Torrerix.Common.TxpCreation.Data;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common.RawFileService;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data.Commands;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Services;
-using Mivotor.Torrerix.Data.Replication;
+using Mivotor.Chromeleon.Common.TxpCreation.Data;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Services;
+using Mivotor.Chromeleon.Data.Replication;
 using log4net;
 
 // ReSharper disable once CheckNamespace
-namespace Mivotor.Torrerix.Data.Server.Replication
+namespace Mivotor.Chromeleon.Data.Server.Replication
 {
   /// <summary>
   /// PerSession keeps the header and chunk list across calls of one client session, while Multiple

@@ -1,0 +1,4 @@
+// The raw file server hosts its services through the internal WCF host starters of this assembly.
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.RawData;
+
+namespace Mivotor.Chromeleon.Data.RawFileServer.Server
+{
+    /// <summary>
+    /// Sets up the service locator before the raw file server starts (IoCReconfigurator).
+    /// </summary>
+    public interface IIoCReconfigurator
+    {
+        void Initialize();
+    }
+
+    /// <summary>
+    /// Starts and stops the raw file server's services (RawFileServerHost).
+    /// </summary>
+    public interface IRawFileServerHost
+    {
+        void StartUp();
+
+        void StartUpInternal();
+
+        void ShutDown();
+    }
+
+    /// <summary>
+    /// What the periodic clean-up of open files does.
+    /// </summary>
+    [Flags]
+    internal enum CleanUpOptions
+    {
+        None = 0,
+        CheckMemoryUsage = 1,
+        CloseExpiredHandles = 2
+    }
+
+    /// <summary>
+    /// What to do with a data source's lock file.
+    /// </summary>
+    internal enum LockFileActionResult
+    {
+        Create,
+        Update,
+        NothingToDo
+    }
+
+    /// <summary>
+    /// Asks a data source for the replication lock of one item.
+    /// </summary>
+    public class AcquireReplicationLockCommand
+    {
+        public string DataSourceName { get; set; }
+
+        public Guid ItemId { get; set; }
+
+        public int Retries { get; set; }
+
+        public TimeSpan RetryWait { get; set; }
+    }
+
+    /// <summary>
+    /// One client connection: its version, its queued commands and the signal formats agreed
+    /// with it.
+    /// </summary>
+    internal class SessionData
+    {
+        public SessionData(Version clientVersion)
+        {
+            ClientVersion = clientVersion;
+            TaskContainer = new TaskContainer();
+            AgreedSignalTransformations = new Dictionary<FileIdentification, SignalFormat>();
+        }
+
+        public Version ClientVersion { get; private set; }
+
+        public TaskContainer TaskContainer { get; private set; }
+
+        public IDictionary<FileIdentification, SignalFormat> AgreedSignalTransformations { get; private set; }
+    }
+
+    /// <summary>
+    /// The commands of one session, run one after the other in the background; the oldest one not
+    /// yet removed is the current one.
+    /// </summary>
+    internal class TaskContainer
+    {
+        private readonly BackgroundQueue m_Queue = new BackgroundQueue();
+        private readonly Queue<CommandTask> m_Tasks = new Queue<CommandTask>();
+
+        public CommandTask CurrentTask
+        {
+            get
+            {
+                lock (m_Tasks)
+                {
+                    return m_Tasks.Count > 0 ? m_Tasks.Peek() : null;
+                }
+            }
+        }
+
+        public void Enqueue(CommandTask task)
+        {
+            lock (m_Tasks)
+            {
+                m_Tasks.Enqueue(task);
+            }
+            m_Queue.Enqueue(task);
+        }
+
+        public void RemoveTask()
+        {
+            lock (m_Tasks)
+            {
+                if (m_Tasks.Count > 0)
+                {
+                    m_Tasks.Dequeue();
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The session an operation of the server runs for, on the thread that runs it; disposing it
+    /// restores the context that was current before.
+    /// </summary>
+    internal sealed class ServerOperationContext : IDisposable
+    {
+        [ThreadStatic]
+        private static ServerOperationContext s_Current;
+
+        private readonly ServerOperationContext m_Previous;
+
+        public ServerOperationContext(SessionData sessionData)
+        {
+            SessionData = sessionData;
+            OperationTime = DateTimeOffset.Now;
+            m_Previous = s_Current;
+            s_Current = this;
+        }
+
+        public static ServerOperationContext Current
+        {
+            get { return s_Current; }
+        }
+
+        public SessionData SessionData { get; private set; }
+
+        public DateTimeOffset OperationTime { get; private set; }
+
+        public bool ForceDirty { get; set; }
+
+        public IDictionary<FileIdentification, SignalFormat> AgreedSignalTransformations
+        {
+            get { return SessionData.AgreedSignalTransformations; }
+        }
+
+        public void Dispose()
+        {
+            if (s_Current == this)
+            {
+                s_Current = m_Previous;
+            }
+        }
+    }
+}
