@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Brimerel.Chromeleon.SystemStatusReport;
+using Brimerel.TriPlusII.Controls;
+using Brimerel.TriPlusII.DataObjects;
+using Brimerel.TriPlusII.Managers;
+using Brimerel.TriPlusII.Views;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.InstrumentHost;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls.Trace1300.TaskHandlers;
+using Mivotor.Chromeleon.UserManager.UserInterface.ElectronicSignature;
+using Mivotor.Chromeleon.UserManager.UserInterface.Logon;
+using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
+using Mivotor.Common.Utilities;
+using Xunit;
+
+namespace Chromeleon.Tests.Layout
+{
+    /// <summary>
+    /// The forms and user controls of the built parts that read their layout from their .resx (ApplyResources), opened as
+    /// the program opens them (under xvfb): each visible control has a size, lies inside its parent and overlaps none of
+    /// its visible siblings.
+    /// </summary>
+    public class LayoutTests
+    {
+        /// <summary>Every such class; CustomMethodCtrl is left out: its editor needs WPF, which mono does not have.</summary>
+        private static readonly string[] Classes =
+        {
+            "ICFPanelControl", "TriPlus100LsStatusControl", "ICFSoftConfigControl", "TriPlusRSHStatusControl", "StatusForm",
+            "GenericContainerControl", "ChangeSignaturePasswordDialog", "AuthorizationCommentDialog", "AuthorizationControl",
+            "LogonDialog", "ServiceLogonDialog", "SyncCtrl", "ITEXMethodGeneralCtrl", "LVInjectionSpeedCtrl", "ITEXSyringeCtrl",
+            "SPMEMethodConfigurationCtrl", "ITEXMethodConfigurationCtrl", "SPMEFiberConditioningOffline", "CoolTrayCtrl",
+            "SPMEWashesCtrl", "WashesOfflineCtrl", "HSSyncCtrl", "SPMEArrowMethodGeneralCtrl", "AdvancedCtrl",
+            "ITEXConditioningCtrl", "SPMEArrowMethodConfigurationCtrl", "SelectModulesCtrl", "TemplateCtrl", "HSSyringeCtrl",
+            "LiquidMethodConfigurationCtrl", "EditSamplerModuleCtrl", "SPMEMethodGeneralCtrl", "HSAdvancedCtrl",
+            "SPMEFiberConditioningCtrl", "EnrichmentCtrl", "HSMethodGeneralCtrl", "SecondInjectorPortCtrl", "BarcodeVialCtrl",
+            "SelectModulesCtrl2", "HSWashesCtrl", "ITEXSyncCtrl", "ConfigurationCtrl", "WashesCtrl",
+            "SPMEArrowFiberConditioningCtrl", "ColoredComboBox", "ColoredListBox", "IPAddressControl", "TriPlusIIPage",
+            "FractionCollectionGeneralPage", "SaveTemplateDialog", "StatusMonitorView", "SPMEFiberConditioningOfflineDialog",
+            "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
+            "WizardControlBase", "ReportsPage",
+        };
+
+        private static readonly eWorkingMode[] Modes =
+            { eWorkingMode.GC_Liquids, eWorkingMode.GC_HeadSpace, eWorkingMode.SPME, eWorkingMode.SPMEArrow, eWorkingMode.ITEX };
+
+        /// <summary>Controls whose children are their own parts, not laid out by a designer.</summary>
+        private static readonly Type[] Leaves =
+            { typeof(ComboBox), typeof(UpDownBase), typeof(TextBoxBase), typeof(ListView), typeof(ListBox), typeof(DataGridView) };
+
+        private readonly HashSet<string> m_Seen = new HashSet<string>();
+        private readonly List<string> m_Faults = new List<string>();
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "layout-" + Guid.NewGuid().ToString("N"));
+
+        private void Check(Control parent, string path)
+        {
+            for (Type t = parent.GetType(); t != typeof(Control); t = t.BaseType)
+                m_Seen.Add(t.Name);
+            if (Leaves.Any(t => t.IsInstanceOfType(parent)))
+                return;
+            var tabs = parent as TabControl;
+            if (tabs != null && tabs.TabCount > 0)
+            {
+                // Each page is looked at while it is the one shown.
+                for (int i = 0; i < tabs.TabCount; i++)
+                {
+                    tabs.SelectedIndex = i;
+                    Application.DoEvents();
+                    CheckChildren(parent, path, new[] { tabs.TabPages[i] });
+                }
+                return;
+            }
+            CheckChildren(parent, path, parent.Controls.Cast<Control>().Where(k => k.Visible && !Collapsed(k)).ToList());
+        }
+
+        /// <summary>A control in a table row or column that the code has given no height or width.</summary>
+        private static bool Collapsed(Control control)
+        {
+            var table = control.Parent as TableLayoutPanel;
+            if (table == null)
+                return false;
+            TableLayoutPanelCellPosition cell = table.GetPositionFromControl(control);
+            return cell.Row >= 0 && cell.Row < table.RowStyles.Count && table.RowStyles[cell.Row].SizeType == SizeType.Absolute && table.RowStyles[cell.Row].Height == 0
+                || cell.Column >= 0 && cell.Column < table.ColumnStyles.Count && table.ColumnStyles[cell.Column].SizeType == SizeType.Absolute && table.ColumnStyles[cell.Column].Width == 0;
+        }
+
+        private void CheckChildren(Control parent, string path, IList<Control> kids)
+        {
+            Rectangle area = parent.ClientRectangle;
+            var scrolling = parent as ScrollableControl;
+            if (scrolling != null && scrolling.AutoScroll)
+                area = Rectangle.Union(area, scrolling.DisplayRectangle);
+            for (int i = 0; i < kids.Count; i++)
+            {
+                Control kid = kids[i];
+                string name = path + "/" + kid.Name;
+                if (kid.Width <= 0 || kid.Height <= 0)
+                    m_Faults.Add(name + " has no size: " + kid.Bounds);
+                else if (!area.Contains(kid.Bounds))
+                    m_Faults.Add(name + " " + kid.Bounds + " lies outside " + area);
+                for (int j = i + 1; j < kids.Count; j++)
+                    if (kids[j].Bounds.IntersectsWith(kid.Bounds))
+                        m_Faults.Add(name + " " + kid.Bounds + " overlaps " + kids[j].Name + " " + kids[j].Bounds);
+                Check(kid, name);
+            }
+        }
+
+        /// <summary>Shows the form, checks it and closes it.</summary>
+        private void Open(string what, Form form)
+        {
+            using (form)
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Show();
+                Application.DoEvents();
+                Check(form, what);
+                form.Close();
+            }
+        }
+
+        /// <summary>A control on a form of its own size, filling it.</summary>
+        private static Form Host(Control control)
+        {
+            var form = new Form { ClientSize = control.Size };
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            return form;
+        }
+
+        private static T Call<T>(object owner, string method, params object[] args)
+        {
+            return (T)owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
+        }
+
+        private class Instrument : IInstrument
+        {
+            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+            public string Name { get { return "Instrument"; } }
+            public bool Controlled { get { return true; } }
+            public string UserWithControl { get { return "tester"; } }
+            public ISymbolTable SymbolTable { get { return null; } }
+            public void CheckControl() { }
+            public void TakeControl() { }
+            public string ExecuteExternalDriverCommand(string deviceName, string command) { return null; }
+            public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
+            public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
+            public string RequestExternalDriverData(string deviceName, string request) { return null; }
+        }
+
+        private class GC : ISymbol
+        {
+            public string Name { get { return "GC"; } }
+            public SymbolType Type { get { return SymbolType.Device; } }
+            public IEnumerable<ISymbol> Children { get { return new ISymbol[0]; } }
+            public ISymbol Child(string name) { return null; }
+        }
+
+        [Fact]
+        public void EveryVisibleControlHasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            // TriPlus II: every method control on each working mode, as the editor and the offline commands hand it a method
+            foreach (Type type in typeof(MethodBaseCtrl).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MethodBaseCtrl)) && Classes.Contains(t.Name)))
+                foreach (eWorkingMode mode in Modes)
+                {
+                    var control = (MethodBaseCtrl)Activator.CreateInstance(type);
+                    control.SetData(new TriPlusIIMethodData { WorkingMode = mode });
+                    Open(type.Name + " (" + mode + ")", Host(control));
+                }
+            Open("IPAddressControl", Host(new Brimerel.GCMS.Controls.IPAddressControl()));
+            Open("ColoredListBox", Host(new Brimerel.GCMS.Controls.ColoredListBox()));
+            Open("ConfigurationCtrl", Host(new ConfigurationCtrl()));
+
+            // the method editor view of each working mode, each page in turn
+            foreach (eWorkingMode mode in Modes.Concat(new[] { eWorkingMode.Unknown }))
+            {
+                var view = new MethodEditorView();
+                view.Initialize();
+                var form = Host(view);
+                new MethodEditorManager { VirtualInstrumentManager = new VirtualInstrumentManager(), MethodEditorView = view }
+                    .MethodData = new TriPlusIIMethodData { WorkingMode = mode };
+                Open("MethodEditorView (" + mode + ")", form);
+            }
+            Directory.CreateDirectory(m_Folder);
+            try
+            {
+                // the same view on the V2 method editor page, in the host's editor window
+                string symbols = Path.Combine(m_Folder, "TriPlus.sym");
+                File.WriteAllLines(symbols, new[] { "Device TriPlus", "InstID = 1: 0..16", "ServerAddress: '127.0.0.1'", "Inject()" });
+                MethodEditorSession session = MethodEditorSession.Open(typeof(Brimerel.TriPlusII.CmDDKV2.TriPlusIIPage).Assembly.Location, symbols, "TriPlus", null);
+                Form window = session.CreateWindow();
+                window.Show();
+                session.Enter(session.Pages.Single());
+                Open("TriPlusIIPage", window);
+
+                File.WriteAllLines(symbols, new[] { "Device FractionCollector", "CollectMode: SawHorizontal, SawVertical, Meander",
+                    "MovementMode: Stepwise, Continue", "MoveToRinsePosOnSeqEnd: Off, On", "Valve: Drain, Collect" }
+                    .Concat(Enumerable.Range(1, 6).Select(i => "Rack" + i + ": NotUsed, Bottle, 21Pos")));
+                session = MethodEditorSession.Open(typeof(Mivotor.DDK.V2.ASX280FC.EditorPlugIn.FractionCollectionGeneralPage).Assembly.Location, symbols, "FractionCollector", null);
+                window = session.CreateWindow();
+                window.Show();
+                session.Enter(session.Pages.Single());
+                Open("FractionCollectionGeneralPage", window);
+
+                var configuration = new ConfigurationView { FileName = Path.Combine(m_Folder, "config.xml"), IsDirectServerAccess = false };
+                Form host = Host(configuration);
+                host.Show();
+                configuration.Initialize();
+                Open("ConfigurationView", host);
+            }
+            finally
+            {
+                Directory.Delete(m_Folder, true);
+            }
+            Open("SaveTemplateDialog", new SaveTemplateDialog());
+            Open("SPMEFiberConditioningOfflineDialog", new SPMEFiberConditioningOfflineDialog());
+            Open("SyringeExchangeDialog", new SyringeExchangeDialog());
+            Open("StatusMonitorView", Host(new StatusMonitorView()));
+            Open("StatusDisplayView2", Host(new StatusDisplayView2()));
+
+            // third-party panel controls (shown once their show-if expression holds): their designer panels are built when the
+            // vendor's view arrives
+            var softConfig = new ICFSoftConfigControl();
+            Call<object>(softConfig, "AddSoftConfigUIControl", new UserControl());
+            var container = new GenericContainerControl();
+            Call<object>(container, "AddHostedUserControl", new UserControl());
+            foreach (Control panelControl in new Control[] { softConfig, container, new ICFPanelControl(), new TriPlus100LsStatusControl(), new TriPlusRSHStatusControl() })
+            {
+                panelControl.Visible = true;
+                Open(panelControl.GetType().Name, Host(panelControl));
+            }
+            Open("StatusForm", new StatusForm(new ShowStatusCommand(new Instrument(), new GC())));
+
+            // user management dialogs, with a user module that refuses nothing it is not asked
+            LogonData.InstallCustomUserManagementModule(new UserManagerUserInterface.RecordingUserModule());
+            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            LogonData.InitComputerDefaultOrgUnit(null);
+            Open("LogonDialog", new LogonDialog());
+            Open("ServiceLogonDialog", (Form)Activator.CreateInstance(typeof(LogonDialog).Assembly.GetType("Mivotor.Chromeleon.UserManager.UserInterface.Logon.ServiceLogonDialog"), true));
+            Open("ChangeSignaturePasswordDialog", new ChangeSignaturePasswordDialog());
+            Open("AuthorizationCommentDialog", new AuthorizationCommentDialog());
+            Open("AuthorizationCommentDialog (authorization)", new AuthorizationCommentDialog { ShowAuthorizationOnly = true });
+
+            Open("FilteredTopicIdEditor", Host((Control)Activator.CreateInstance(typeof(Mivotor.Chromeleon.Help.HelpManager).Assembly.GetType("Mivotor.Chromeleon.Help.FilteredTopicIdEditor"),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null)));
+            Open("SystemStatusReportWizard", new SystemStatusReportWizard(true));
+
+            string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
+    }
+}
