@@ -137,9 +137,9 @@ namespace Chromeleon.Tests.Layout
             return form;
         }
 
-        private static T Call<T>(object owner, string method, params object[] args)
+        private static void Call(object owner, string method, object argument)
         {
-            return (T)owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
+            owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new[] { argument });
         }
 
         private class Instrument : IInstrument
@@ -230,9 +230,9 @@ namespace Chromeleon.Tests.Layout
             // third-party panel controls (shown once their show-if expression holds): their designer panels are built when the
             // vendor's view arrives
             var softConfig = new ICFSoftConfigControl();
-            Call<object>(softConfig, "AddSoftConfigUIControl", new UserControl());
+            Call(softConfig, "AddSoftConfigUIControl", new UserControl());
             var container = new GenericContainerControl();
-            Call<object>(container, "AddHostedUserControl", new UserControl());
+            Call(container, "AddHostedUserControl", new UserControl());
             foreach (Control panelControl in new Control[] { softConfig, container, new ICFPanelControl(), new TriPlus100LsStatusControl(), new TriPlusRSHStatusControl() })
             {
                 panelControl.Visible = true;
