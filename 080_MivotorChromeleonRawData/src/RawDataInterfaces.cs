@@ -486,6 +486,10 @@ namespace Mivotor.Chromeleon.RawData
     {
         NoSmoothing = 0,
         None = NoSmoothing,
+        MovingAverage = 1,
+        Olympic = 2,
+        Gaussian = 3,
+        SavitzkyGolay = 4,
     }
 
     public enum MSTraceType

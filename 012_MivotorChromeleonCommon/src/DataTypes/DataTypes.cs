@@ -113,6 +113,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         T Minimum { get; }
 
         T Maximum { get; }
+
+        // The same ends under the names the MS raw file reader (036 RawDataAccess) uses.
+        T Low { get; }
+
+        T High { get; }
     }
 
     [CmDataContract]
@@ -137,6 +142,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public T Minimum => m_Minimum;
 
         public T Maximum => m_Maximum;
+
+        public T Low => m_Minimum;
+
+        public T High => m_Maximum;
 
         public object Clone()
         {
