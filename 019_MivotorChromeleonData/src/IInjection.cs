@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Chromeleon data model base class for injections.
     /// </summary>
-    public interface IInjection : IOrderedItem
+    public interface IInjection : IOrderedItem, IParentItem
     {
         /// <summary>
         /// Gets or sets the injection category.

@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IFolderList
+    public interface IFolderList : IItemList<ISubFolder>
     {
     }
 
