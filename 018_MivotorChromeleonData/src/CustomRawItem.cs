@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Data.Exceptions;
 using System.IO;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;
@@ -338,7 +339,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // GetTempFileName already creates the empty file, so it is opened with
                 // FileMode.Open and not created again.
-                tempPath = Path.GetTempFileName();
+                tempPath = System.IO.Path.GetTempFileName();
 
                 using (var tempFile = new FileStream(tempPath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
                 {
