@@ -48,6 +48,8 @@ namespace Mivotor.Chromeleon.Data
 		/// </summary>
 		Excluded = 6,
 		Planned = Idle,
+		// An injection not run yet waits for its turn.
+		Waiting = Idle,
 		Completed = Finished,
 		Error = Interrupted
 	};

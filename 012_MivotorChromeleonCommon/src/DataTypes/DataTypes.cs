@@ -86,24 +86,36 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     {
     }
 
+    /// <summary>Why reading or checking a text failed.</summary>
+    public enum ParseError
+    {
+        OK = 0,
+        /// <summary>The value is not allowed (e.g. outside the range, or a name that is taken).</summary>
+        InvalidValue,
+        /// <summary>The text is no value of the type.</summary>
+        CouldNotParse
+    }
+
     /// <summary>The outcome of reading or checking a text: success, or the reason it failed.</summary>
     public class ParseResult
     {
-        public static readonly ParseResult Successful = new ParseResult(true, string.Empty);
+        public static readonly ParseResult Successful = new ParseResult(ParseError.OK, string.Empty);
 
-        public ParseResult(bool success, string message)
+        public ParseResult(ParseError error, string message)
         {
-            Success = success;
+            Error = error;
             Message = message;
         }
 
-        public bool Success { get; private set; }
+        public ParseError Error { get; private set; }
+
+        public bool Success => Error == ParseError.OK;
 
         public string Message { get; private set; }
 
         public static ParseResult Failed(string message)
         {
-            return new ParseResult(false, message);
+            return new ParseResult(ParseError.InvalidValue, message);
         }
     }
 
@@ -113,11 +125,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         T Minimum { get; }
 
         T Maximum { get; }
-
-        // The same ends under the names the MS raw file reader (036 RawDataAccess) uses.
-        T Low { get; }
-
-        T High { get; }
     }
 
     [CmDataContract]
@@ -142,10 +149,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public T Minimum => m_Minimum;
 
         public T Maximum => m_Maximum;
-
-        public T Low => m_Minimum;
-
-        public T High => m_Maximum;
 
         public object Clone()
         {

@@ -365,7 +365,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                     return ParseResult.Successful;
                 }
             }
-            return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number.", text));
+            return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number.", text));
         }
 
         public string Format(double? value, IFormatProvider formatInfo)
@@ -617,7 +617,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return CheckNull();
             DateTime value;
             if (!DateTime.TryParse(bindingValue, NumericFormatInfo.CultureOf(formatInfo), DateTimeStyles.None, out value))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", bindingValue));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", bindingValue));
             return ValidateValue(value);
         }
 
@@ -700,7 +700,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return CheckNull();
             DateTimeOffset value;
             if (!DateTimeOffset.TryParse(bindingValue, NumericFormatInfo.CultureOf(formatInfo), DateTimeStyles.None, out value))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", bindingValue));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", bindingValue));
             return ParseResult.Successful;
         }
 
@@ -783,7 +783,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             double? minimum, maximum;
             if (!NumericRange.TryParse(bindingValue, formatInfo, out minimum, out maximum))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a range.", bindingValue));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a range.", bindingValue));
             return ValidateValues(minimum, maximum);
         }
 

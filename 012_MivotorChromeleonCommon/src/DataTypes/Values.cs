@@ -211,7 +211,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return ParseResult.Successful;
             double number;
             if (!double.TryParse(text, NumberStyles.Float, NumericFormatInfo.CultureOf(formatInfo), out number))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number.", text));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number.", text));
             value = number;
             return ParseResult.Successful;
         }
@@ -323,7 +323,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return ParseResult.Successful;
             DateTime date;
             if (!DateTime.TryParse(text, NumericFormatInfo.CultureOf(formatInfo), DateTimeStyles.None, out date))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", text));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", text));
             value = date;
             return ParseResult.Successful;
         }
@@ -421,7 +421,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return ParseResult.Successful;
             DateTimeOffset date;
             if (!DateTimeOffset.TryParse(text, NumericFormatInfo.CultureOf(formatInfo), DateTimeStyles.None, out date))
-                return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", text));
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a date.", text));
             value = date;
             return ParseResult.Successful;
         }
