@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 
 namespace Mivotor.Chromeleon.Data
@@ -84,6 +87,53 @@ namespace Mivotor.Chromeleon.Data
 		public IType GetPropertyType(string propertyId)
 		{
 			return SqlQueryUtilities.GetPropertyType(propertyId);
+		}
+
+		/// <summary>
+		/// Runs an injection query in this vault: the mapper of the query items runs it
+		/// (<see cref="IInjectionQueryRun"/>), retried like every read.
+		/// </summary>
+		public IEnumerable<IDataItem> ExecuteQuery(IInjectionQueryDataItem dataItem)
+		{
+			if (dataItem == null)
+			{
+				throw new ArgumentNullException(nameof(dataItem));
+			}
+
+			try
+			{
+				IEnumerable<IDataItem> result = null;
+				RetryQuery(() => result = ExecuteQueryInternal(dataItem), false);
+				return result;
+			}
+			catch (Exception ex1)
+			{
+				var errorMessage = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadData, dataItem);
+				var ex2 = ExceptionHelper.CreateAdapterException(errorMessage, ex1);
+				Log.ErrorFormat("[{0}] ExecuteQuery Item=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex2.ExtendedMessage(Environment.StackTrace), dataItem);
+				if (ex2 == ex1)
+				{
+					throw;
+				}
+
+				throw ex2;
+			}
+		}
+
+		private IEnumerable<IDataItem> ExecuteQueryInternal(IInjectionQueryDataItem dataItem)
+		{
+			CacheItemMapper mapper;
+			var queryRun = ItemAdapters.TryGetValue(typeof(IInjectionQueryDataItem), out mapper) ? mapper as IInjectionQueryRun : null;
+			if (queryRun == null)
+			{
+				// The mapper of the query items comes with the assembly of the injection queries.
+				throw new NotSupportedException(typeof(IInjectionQueryRun).Name);
+			}
+
+			using (new PerformanceTimer("ExecuteQuery", dataItem.ToString(), PerformanceLog))
+			{
+				return queryRun.Execute(dataItem).ToList();
+			}
 		}
 	}
 }

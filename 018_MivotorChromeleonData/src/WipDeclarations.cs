@@ -4,15 +4,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 
-namespace Mivotor.Chromeleon.Data.DataQueries
-{
-    internal class DataHashCalculator : IDisposable
-    {
-        public DataHashCalculator(object rawDataFiles, object hashes, object sequences, object rawDataItemRepository) { throw new NotImplementedException(); }
-        public void Dispose() { }
-    }
-}
-
 namespace Mivotor.Chromeleon.Data
 {
     public class SieveSettings : System.ComponentModel.INotifyPropertyChanged
@@ -36,10 +27,5 @@ namespace Mivotor.Chromeleon.Data
         public abstract ICollection<Exception> Verify();
         public abstract ICollection<Exception> Verify(ElectronicSignatureProgressCallback progressCallback);
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-    }
-
-    partial class DbConnectionAdapter
-    {
-        public IEnumerable<IDataItem> ExecuteQuery(IInjectionQueryDataItem dataItem) { throw new NotImplementedException(); }
     }
 }
