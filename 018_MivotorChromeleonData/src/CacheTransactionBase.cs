@@ -31,6 +31,7 @@ namespace Mivotor.Chromeleon.Data
             SystemTransaction = transaction;
             Id = Guid.NewGuid();
             Comment = string.Empty;
+            ReplicationSaveOperationType = ReplicationSaveOperationType.ConsiderReplicationFramework;
             LockState = new CacheTransactionLockStatus();
             transaction.EnlistVolatile(this, EnlistmentOptions.None);
         }
@@ -45,6 +46,15 @@ namespace Mivotor.Chromeleon.Data
         internal IIdentity User { get; set; }
 
         internal string Comment { get; set; }
+
+        /// <summary>Whether the save makes new versions whatever the data vault's setting; null follows the setting.</summary>
+        internal bool? VersioningEnabled { get; set; }
+
+        /// <summary>Whether the save takes part in the replication of redirected sequences.</summary>
+        internal ReplicationSaveOperationType ReplicationSaveOperationType { get; set; }
+
+        /// <summary>Whether the replication of the save is done later.</summary>
+        internal bool DeferredReplication { get; set; }
 
         /// <summary>Set once temporary raw data was sent to a raw file server.</summary>
         internal bool ContainsSentTempRawData { get; set; }
@@ -124,8 +134,9 @@ namespace Mivotor.Chromeleon.Data
 
             foreach (KeyValuePair<IDataSourceAdapter, Dictionary<DataItem, ItemTransactionOptions>> pair in itemsByAdapter)
             {
-                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, User, Comment, false, null,
-                    new List<Guid>(), ReplicationSaveOperationType.ConsiderReplicationFramework, false,
+                m_SavedAdapters.Add(pair.Key);
+                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, User, Comment, false, VersioningEnabled,
+                    new List<Guid>(), ReplicationSaveOperationType, DeferredReplication,
                     new TransactionProgressSettings(null));
             }
 
@@ -148,6 +159,42 @@ namespace Mivotor.Chromeleon.Data
         {
             RollbackCache(null);
         }
+
+        /// <summary>
+        /// Commits the data vault transactions the save opened; the stored items become visible
+        /// to other clients.
+        /// </summary>
+        protected virtual void CommitDataVaults()
+        {
+            foreach (IDataSourceAdapter adapter in m_SavedAdapters)
+            {
+                adapter.Commit();
+            }
+            m_SavedAdapters.Clear();
+        }
+
+        /// <summary>
+        /// Rolls back the data vault transactions the save opened. A failure is logged only, as a
+        /// rollback runs after another error.
+        /// </summary>
+        protected void RollbackDataVaults()
+        {
+            foreach (IDataSourceAdapter adapter in m_SavedAdapters)
+            {
+                try
+                {
+                    adapter.Rollback();
+                }
+                catch (Exception exception)
+                {
+                    Log.Error("Rolling back the data vault transaction failed.", exception);
+                }
+            }
+            m_SavedAdapters.Clear();
+        }
+
+        /// <summary>The adapters whose save opened a data vault transaction that is not ended yet.</summary>
+        private readonly List<IDataSourceAdapter> m_SavedAdapters = new List<IDataSourceAdapter>();
 
         /// <summary>
         /// The stored state becomes the items' state; the transaction leaves the cache.
@@ -210,6 +257,7 @@ namespace Mivotor.Chromeleon.Data
             catch (Exception exception)
             {
                 Log.Error("Storing the items of the transaction failed.", exception);
+                RollbackDataVaults();
                 RollbackCache(exception);
                 preparingEnlistment.ForceRollback(exception);
             }
@@ -219,6 +267,7 @@ namespace Mivotor.Chromeleon.Data
         {
             try
             {
+                CommitDataVaults();
                 CommitRawFiles();
                 SetCommitted();
             }
@@ -232,6 +281,7 @@ namespace Mivotor.Chromeleon.Data
         {
             try
             {
+                RollbackDataVaults();
                 RollbackTransaction();
             }
             finally
