@@ -228,7 +228,7 @@ namespace Mivotor.Chromeleon.Data
         ///    at ServiceHostCore.ExceptionHandling.ServiceExceptionExtensions.GetCallStack(Exception ex)
         ///    at ServiceHostCore.ExceptionHandling.ServiceExceptionExtensions.UpdateExceptionInformationToExtractOriginalMessage(Exception ex, Guid identifier)
         /// </summary>
-        public static string CleanupEnvironmentStack(string stack)
+        public static string CleanupEnvironmentStack(this string stack)
         {
             // Drops leading lines while the first line holds "System.Environment". It stops at the
             // first line without it, so later matches stay. Example: "at

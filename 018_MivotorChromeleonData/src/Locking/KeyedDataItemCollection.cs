@@ -46,14 +46,14 @@ namespace Mivotor.Chromeleon.Data.Locking
             get { return m_Dict.Keys; }
         }
 
-        IEnumerator<DataItem> IEnumerable<DataItem>.GetEnumerator()
+        public IEnumerator<DataItem> GetEnumerator()
         {
             return m_Dict.Values.SelectMany(l => l).GetEnumerator();
         }
 
-        public IEnumerator GetEnumerator()
+        IEnumerator IEnumerable.GetEnumerator()
         {
-            return ((IEnumerable<DataItem>) this).GetEnumerator();
+            return GetEnumerator();
         }
     }
 }

@@ -555,6 +555,28 @@ namespace Mivotor.Chromeleon.Data.Locking
         #endregion
 
 
+        /// <summary>
+        /// Finds the command item of an item, or makes it with the creator, and hangs the command
+        /// item of the child below it. Returns true when the command item existed already: the
+        /// walk up to the root then ends there, as the item's ancestors are in the tree already.
+        /// </summary>
+        private static bool GetOrCreateCommandItem<T>(Dictionary<System.Guid, T> createdCommandItems, Func<DataItem, T> creatorDelegate,
+            DataItem item, T childCommandItem, out T commandItem) where T : ParentItemInfo<T>
+        {
+            bool existed = createdCommandItems.TryGetValue(item.Id, out commandItem);
+            if (!existed)
+            {
+                commandItem = creatorDelegate(item);
+                createdCommandItems.Add(item.Id, commandItem);
+            }
+
+            if (childCommandItem != null && !commandItem.Children.Contains(childCommandItem))
+            {
+                commandItem.Children.Add(childCommandItem);
+            }
+            return existed;
+        }
+
         public static DataItem DeterminePersistentParent(IDataItem iitem)
         {
             var item = (DataItem)iitem;

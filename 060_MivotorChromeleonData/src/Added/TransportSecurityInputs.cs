@@ -1,5 +1,6 @@
-// Transport security inputs of the transaction package creation client and the raw file server
-// clients; no file declared them. Written like TxpExecutionServiceTransportSecurityInput.
+// Transport security inputs of the transaction package creation client, the raw file server clients and the
+// data services, and the binding timeout of the data services; no file declared them. Written like
+// TxpExecutionServiceTransportSecurityInput.
 using System;
 using Mivotor.Chromeleon.Common.WcfHosts;
 
@@ -81,6 +82,45 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
         public bool IsSupportedScheme(string scheme)
         {
             return scheme == Uri.UriSchemeNetTcp;
+        }
+    }
+}
+
+namespace Mivotor.Chromeleon.Data.Common
+{
+    /// <summary>The transport security input of the data server and data vault services.</summary>
+    public sealed class DataServiceTransportSecurityStrategyInput : ITransportSecurityStrategyParameters
+    {
+        private readonly string m_Address;
+
+        public DataServiceTransportSecurityStrategyInput(string address)
+        {
+            m_Address = address;
+        }
+
+        public InternalWcfHostNames InternalWcfHostName
+        {
+            get { return InternalWcfHostNames.DataServiceService; }
+        }
+
+        public string OriginalAddress
+        {
+            get { return m_Address; }
+        }
+
+        public bool IsSupportedScheme(string scheme)
+        {
+            return scheme == Uri.UriSchemeNetTcp;
+        }
+    }
+
+    /// <summary>The bindings of the data services.</summary>
+    public static class DataServiceBindingFactory
+    {
+        /// <summary>The send timeout of the net.tcp binding of the data services (WCF's default, one minute).</summary>
+        public static TimeSpan GetNetTcpTimeout()
+        {
+            return new System.ServiceModel.NetTcpBinding().SendTimeout;
         }
     }
 }
