@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Data
 
             var parameters = new Chromeleon7DataVaultConnectionParameters
             {
-                AdoProvider = kind == DataVaultKind.Oracle ? Utilities.Oracle.ManagedDataAccess : ProviderNames.MsSqlClient,
+                AdoProvider = kind == DataVaultKind.Oracle ? Data.Oracle.ManagedDataAccess : ProviderNames.MsSqlClient,
                 ConnectionString = connectionString,
                 Encrypted = encrypted,
                 SchemaName = schemaName ?? string.Empty,
