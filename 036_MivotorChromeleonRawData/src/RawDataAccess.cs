@@ -740,11 +740,11 @@ namespace Mivotor.Chromeleon.RawData
 			{
 				// Both ends must lie within FirstSpectrum..LastSpectrum, or
 				// ArgumentOutOfRangeException is thrown before any scan is read.
-				CheckRange(scanNumberRange.Low, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
-				CheckRange(scanNumberRange.High, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
+				CheckRange(scanNumberRange.Minimum, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
+				CheckRange(scanNumberRange.Maximum, "scanNumberRange", rawFile.RunHeader.FirstSpectrum, rawFile.RunHeader.LastSpectrum);
 
-				IList<ScanStatistics> scanstatsFromFile = ExtractScanStatistics(rawFile, Enumerable.Range(scanNumberRange.Low,
-					scanNumberRange.High - scanNumberRange.Low + 1), deviceId);
+				IList<ScanStatistics> scanstatsFromFile = ExtractScanStatistics(rawFile, Enumerable.Range(scanNumberRange.Minimum,
+					scanNumberRange.Maximum - scanNumberRange.Minimum + 1), deviceId);
 				// ExtractScanStatistics builds a List, so this cast relies on that concrete type.
 				var scanStatistics = scanstatsFromFile as List<ScanStatistics>;
 				var matches = GetMatchedStatistics(scanStatistics, filter, massOptions);

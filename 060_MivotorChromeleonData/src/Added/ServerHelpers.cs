@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
             }
         }
 
-        public static byte[] Compress(XmlDocument document)
+        public static byte[] Compress(this XmlDocument document)
         {
             if (document == null) throw new ArgumentNullException("document");
             return Compress(document.OuterXml);
@@ -89,18 +89,18 @@ namespace Mivotor.Chromeleon.Data.Utilities
                 return reader.ReadToEnd();
         }
 
-        /// <summary>The compressed XML as a new document.</summary>
-        public static XmlDocument UncompresstoXml(byte[] blob)
+        /// <summary>The XML document a blob holds.</summary>
+        public static XmlDocument UncompresstoXml(this byte[] blob)
         {
             var document = new XmlDocument();
             document.LoadXml(Uncompress(blob));
             return document;
         }
 
-        /// <summary>Whether the compressed text is empty.</summary>
-        public static bool IsStringEmpty(byte[] blob)
+        /// <summary>True for a missing blob and for a blob that holds no text.</summary>
+        public static bool IsStringEmpty(this byte[] blob)
         {
-            return string.IsNullOrEmpty(Uncompress(blob));
+            return blob == null || blob.Length == 0 || Uncompress(blob).Length == 0;
         }
     }
 }
