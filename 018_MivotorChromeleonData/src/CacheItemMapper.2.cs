@@ -491,13 +491,13 @@ namespace Mivotor.Chromeleon.Data
 				foreach (var itemIdChunks in ChunkEnumerator.GetChunks(guidToItem.Keys, 300))
 				{
 					var columnValuePairs = new List<QueryExpression>();
-					columnValuePairs.Add(new ColumnOperatorInExpression(ConnectionMetadata, DatabaseSchema.ItemIdColumn, "IN", itemIdChunks.Cast<Object>()));
+					columnValuePairs.Add(new ColumnOperatorInExpression(ConnectionMetadata, DatabaseSchema.ItemIdColumn, "IN", itemIdChunks.Cast<Object>(), 0));
 					var requestedColumns = new List<DataColumn>();
 					requestedColumns.Add(DatabaseSchema.ItemIdColumn);
 					requestedColumns.Add(DatabaseSchema.ItemLastUpdateTransactionNumberColumn);
 					requestedColumns.Add(DatabaseSchema.ItemLastItemUpdateTransactionNumberColumn);
 
-					IList<IDictionary<DataColumn, object>> dbValues = CommandManager.Select(columnValuePairs, requestedColumns);
+					IList<IDictionary<DataColumn, object>> dbValues = CommandManager.Select(columnValuePairs, requestedColumns, new List<OrderColumn>());
 
 					foreach (var row in dbValues)
 					{
@@ -531,7 +531,7 @@ namespace Mivotor.Chromeleon.Data
 			ConnectionAdapter.Connect();
 
 			var selection = new List<QueryExpression>();
-			selection.Add(new ColumnEqualsValueExpression(ConnectionMetadata, DatabaseSchema.ItemIdColumn, item.Id));
+			selection.Add(new ColumnEqualsValueExpression(ConnectionMetadata, DatabaseSchema.ItemIdColumn, item.Id, 0));
 
 			var resultColumn = new SelectExpression(SyntaxHelper, "COUNT", "COUNT(1)", typeof(int));
 
@@ -626,23 +626,6 @@ namespace Mivotor.Chromeleon.Data
 			}
 		}
 
-		public IEnumerable<KeyValuePair<ChildCollectionKey, IList<ItemOrderTransferData>>> GetUnsavedItemOrders(IDataItem item)
-		{
-			foreach (var parentRelation in item.RelationsWithChildren)
-			{
-				var parent = item.GetParent(parentRelation);
-				if (parent != null)
-				{
-					// Deltas come from the parent's own order adapter, one parent per relation.
-					var mapper = parent.ContainerPartsDescriptor.GetItemAdapter<ItemOrderAdapter>();
-					foreach (var delta in mapper.GetDeltas(parent, parentRelation))
-					{
-						yield return delta;
-					}
-				}
-			}
-		}
-
 		public ChildCollectionKey GetContainingCollectionKey(IDataItem item)
 		{
 			if (item == null)
@@ -673,52 +656,63 @@ namespace Mivotor.Chromeleon.Data
 			return new ChildCollectionKey(item.OldParent.Id, TypeId, item.OldParentRelation);
 		}
 
+		/// <summary>
+		/// The order rows of the list the item is in, from index start to the end: the position
+		/// of each item of the list. The base rows hold no transaction numbers (0 to the final
+		/// transaction); the vault sets them when it stores the order.
+		/// </summary>
 		public virtual IEnumerable<ItemOrderTransferData> GetContainingCollectionOrder(IDataItem item, int start)
 		{
-			var order = 0;
-			foreach (var simpleItemMapper in AvailableItemMappers)
+			if (item == null)
 			{
-				var typeId = simpleItemMapper.TypeId;
+				throw new ArgumentNullException("item");
+			}
+			if (item.Parent == null)
+			{
+				throw new InvalidOperationException();
+			}
 
-				// For non-indexed relations the second argument is true. The running order total
-				// is accumulated but never passed to any call.
-				var idsWithOrder = simpleItemMapper.GetItemsFromOrder((DataItem)item.Parent, item.ParentRelation != ChildCollectionKey.IndexedRelation, start);
-				foreach (var idWithOrder in idsWithOrder)
+			var list = item.ContainingList;
+			for (int i = start; i < list.Count; i++)
+			{
+				yield return new ItemOrderTransferData
 				{
-					if (idWithOrder.Key != item.Id)
-					{
-						yield return new ItemOrderTransferData(idWithOrder, typeId, item.ParentRelation);
-					}
-					else
-					{
-						// Mark as seen
-						idWithOrder.Order = null;
-					}
-				}
-
-				order += simpleItemMapper.GetNumberOfItemsWithOrder();
+					Index = i,
+					ChildId = list[i].Id,
+					CreateTransactionNumber = 0,
+					InvalidateTransactionNumber = TransactionLogMapper.FinalTransactionNumber
+				};
 			}
 		}
 
+		/// <summary>
+		/// The order rows of the list a moved item left: every item of the item's type and
+		/// relation under the old parent.
+		/// </summary>
 		public virtual IEnumerable<ItemOrderTransferData> GetOldContainingCollectionOrder(IDataItem item)
 		{
-			foreach (var simpleItemMapper in AvailableItemMappers)
+			if (item == null)
 			{
-				var typeId = simpleItemMapper.TypeId;
+				throw new ArgumentNullException("item");
+			}
 
-				var idsWithOrder = simpleItemMapper.GetItemsFromOrder(item.OldParent, item.OldParentRelation, 0, true);
-				foreach (var idWithOrder in idsWithOrder)
+			var dataItem = (DataItem)item;
+			if (!dataItem.OldParentIsValid || dataItem.OldParent == null)
+			{
+				throw new InvalidOperationException();
+			}
+
+			var children = (ChildCollection)dataItem.OldParent.Children;
+			var list = children.GetList(item.GetType(), dataItem.OldParentRelation);
+			for (int i = 0; i < list.Count; i++)
+			{
+				yield return new ItemOrderTransferData
 				{
-					if (idWithOrder.Key != item.Id)
-					{
-						yield return new ItemOrderTransferData(idWithOrder, typeId, item.OldParentRelation);
-					}
-					else
-					{
-						// Mark as seen
-						idWithOrder.Order = null;
-					}
-				}
+					Index = i,
+					ChildId = list[i].Id,
+					CreateTransactionNumber = 0,
+					InvalidateTransactionNumber = TransactionLogMapper.FinalTransactionNumber
+				};
 			}
 		}
 

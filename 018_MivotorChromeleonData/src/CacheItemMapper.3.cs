@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.Data
         {
             IList<QueryExpression> expressions = CreateGetItemInfosExpressions(0, parentId, childTypes, versionTransactionNumber, versioned, ordered);
             IEnumerable<SelectExpression> expressionColumns = CreateItemInfoColumns(ordered);
-            string statement = CommandManager.CreateSelectCommandText(expressions, expressionColumns);
+            string statement = CommandManager.CreateSelectCommandText(expressions, expressionColumns, new List<OrderColumn>());
             return GetItemInfosFromQuery(statement, expressions);
         }
 
@@ -306,7 +306,7 @@ namespace Mivotor.Chromeleon.Data
             List<QueryExpression> expressions = new List<QueryExpression>();
             expressions.Add(new ColumnEqualsValueExpression(ConnectionMetadata, DatabaseSchema.ItemIdColumn, id, 0));
             ItemType itemType = null;
-            foreach (IDictionary<DataColumn, object> resultRow in CommandManager.Select(expressions, resultColumns))
+            foreach (IDictionary<DataColumn, object> resultRow in CommandManager.Select(expressions, resultColumns, new List<OrderColumn>()))
             {
                 CommandManager.CheckResultColumn(resultRow, DatabaseSchema.VersionTypeColumn, typeof(int));
                 CommandManager.CheckResultColumn(resultRow, DatabaseSchema.VersionParentIdColumn, typeof(Guid));

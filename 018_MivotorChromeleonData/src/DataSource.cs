@@ -634,7 +634,7 @@ namespace Mivotor.Chromeleon.Data
 
             // At most one controller vault is allowed per host. This data source is left out of
             // the check so that it can be reconfigured while staying a controller vault.
-            if (chromeleon7DataVaultConnectionParameters.IsControllerVault && Host.DataSources.Any(dataSource => ((IDataItem)dataSource).Id != Id && dataSource.IsControllerVault))
+            if (chromeleon7DataVaultConnectionParameters.IsControllerVault && Host.DataSources.Any<IDataSource>(dataSource => ((IDataItem)dataSource).Id != Id && dataSource.IsControllerVault))
             {
                 throw new InvalidOperationException(ErrorMessages.MoreThanOneControllerVault);
             }
@@ -1182,6 +1182,12 @@ namespace Mivotor.Chromeleon.Data
         internal override string OldPath
         {
             get { return OldEscapedName; }
+        }
+
+        /// <summary>The name the data source had when it was loaded or last saved, escaped for a URL.</summary>
+        private string OldEscapedName
+        {
+            get { return Uri.EscapeDataString(OldName); }
         }
 
         /// <inheritdoc/>

@@ -50,6 +50,15 @@ namespace Mivotor.Chromeleon.Data
         /// the adapter when it sees this value.
         /// </summary>
         internal static readonly Version TypeVersionUnknown = new Version(1, 0, 0, 0);
+
+        /// <summary>The scheme of data item URLs: chrom://host/vault/folder/item.</summary>
+        internal const string UrlSchema = "chrom";
+
+        /// <summary>
+        /// The query field of a URL that names the transaction number of an item's older version
+        /// (chrom://host?txn=42); URLs of current versions have no query.
+        /// </summary>
+        internal const string UriQueryTransactionNumberField = "txn";
         internal static readonly Version TypeVersionWithPublishedDataVaultInfo = new Version(7, 1, 0, 734);
         internal static readonly Version TypeVersionWithReconfigureDataVault = new Version(7, 1, 0, 741);
         internal static readonly Version TypeVersionWithRawDataHash = new Version(7, 1, 0, 807);
@@ -373,9 +382,9 @@ namespace Mivotor.Chromeleon.Data
                     ErrorMessages.DataSourceNameAlreadyMounted, dataSourceInfo.Name));
             }
 
-            foreach (IDataSource dataSource in DataSources)
+            foreach (IDataSource mounted in DataSources)
             {
-                if (dataSource.Id == dataSourceInfo.Id)
+                if (mounted.Id == dataSourceInfo.Id)
                 {
                     throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture,
                         ErrorMessages.DataSourceIdAlreadyMounted, dataSourceInfo.Id));

@@ -327,7 +327,7 @@ namespace Mivotor.Chromeleon.Data
                 throw new DatabaseSchemaException(ErrorMessages.SchemaNotFound);
             }
 
-            if (host.DataSources.Any(dataSource => string.Equals(dataSource.Name, info.Name, StringComparison.OrdinalIgnoreCase)))
+            if (host.DataSources.Any<IDataSource>(dataSource => string.Equals(dataSource.Name, info.Name, StringComparison.OrdinalIgnoreCase)))
             {
                 throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.ErrorVaultAlreadyMountedFormat, info.Name));
             }

@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Data
                 if (VersionTransactionNumber != CurrentVersionTransactionNumber)
                 {
                     url += String.Format(CultureInfo.InvariantCulture,
-                        "?{0}={1}", UriQueryTransactionNumberField, VersionTransactionNumber);
+                        "?{0}={1}", DataSourceHost.UriQueryTransactionNumberField, VersionTransactionNumber);
                 }
                 return new Uri(url);
             }

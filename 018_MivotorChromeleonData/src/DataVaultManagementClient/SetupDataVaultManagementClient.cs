@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Data.DataVaultManagementClient
 			var dataSourceInfo = string.Empty;
 			// Null entries are skipped here only; the other methods in this class iterate without
 			// this filter.
-			foreach (var dataVault in host.DataSources.Where(value => value != null))
+			foreach (var dataVault in host.DataSources.Where<IDataSource>(value => value != null))
 			{
 				// ignore data vaults which are not Chromeleon 7 databases, as we 
 				// do not have schemas for those

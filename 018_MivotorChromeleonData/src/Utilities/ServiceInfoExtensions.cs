@@ -1,6 +1,7 @@
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Discovery.Client;
 
 namespace Mivotor.Chromeleon.Data.Utilities
 {
