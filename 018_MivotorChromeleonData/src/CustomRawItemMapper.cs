@@ -318,12 +318,12 @@ namespace Mivotor.Chromeleon.Data
             if (useTempFile)
             {
               fileClient.AddTempFileData(
-                  dataVaultName: dataVaultName,
-                  seqId: seqId,
-                  txnId: txnId,
-                  itemId: item.Id,
-                  offset: uploadState.WrittenLength,
-                  data: uploadState.NextUnsentBlock);
+                  dataVaultName,
+                  seqId,
+                  txnId,
+                  item.Id,
+                  uploadState.WrittenLength,
+                  uploadState.NextUnsentBlock);
             }
             else
             {
@@ -497,15 +497,15 @@ namespace Mivotor.Chromeleon.Data
         var fileId2 = new FileIdentification(datasourceName, fileId, null, this.RawFileTypeEx);
 
         fileClient.GetDataHash(
-          fileId: fileId2,
-          algorithm: algorithm,
-          version: method,
-          options: options,
-          maxVersionAllowedByReader: serverVersion,
-          isVerifying: isVerifying,
-          contentType: RawFileContentType.Default,
-          hash: out hash,
-          neededVersion: out neededVersion);
+          fileId2,
+          algorithm,
+          method,
+          options,
+          serverVersion,
+          isVerifying,
+          RawFileContentType.Default,
+          out hash,
+          out neededVersion);
       }
     }
 

@@ -1297,6 +1297,14 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>
+        /// True while the item holds changes not yet stored.
+        /// </summary>
+        internal bool Changed
+        {
+            get { return ItemStatus.TransactionalStatus != TransactionalItemStates.None; }
+        }
+
+        /// <summary>
         /// Set when the versioned data hash was computed in this transaction (for a signature); the
         /// save then stores the item hashes too.
         /// </summary>

@@ -83,11 +83,11 @@ namespace Mivotor.Chromeleon.Data
                     {
                         throw new InvalidOperationException(Chromeleon.Data.Common.ErrorMessages.InvalidInjectionParent);
                     }
-                    foreach (IField field in parent.SampleFields)
+                    foreach (IField sampleField in parent.SampleFields)
                     {
-                        if (!fieldCollection.Contains(field.MappingName))
+                        if (!fieldCollection.Contains(sampleField.MappingName))
                         {
-                            fieldCollection.Add(field);
+                            fieldCollection.Add(sampleField);
                         }
                     }
                 }

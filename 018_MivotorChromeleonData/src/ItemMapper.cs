@@ -488,7 +488,7 @@ namespace Mivotor.Chromeleon.Data
 
                 // Bindings not marked for Select are used only by other statement types and must
                 // not read from a query row.
-                if((binding.StatementTypes & ColumnBindingStatementTypes.Select) != 0 )
+                if((binding.StatementTypes & StatementTypes.Select) != 0 )
                     binding.DataRowToObject( resultRow, item );
             }
         }

@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.Data
 	/// Signal module that implements the ISignal data contract.
 	/// </summary>
 	[CmDataContract]
-	public class Signal : ParentItem<SignalData>, ISignal, IChromatogramContext
+	public class Signal : ParentItem<SignalData>, ISignal, IChromatogramContext, IRawDataItem
 	{
 		/// <summary>
 		/// Serialization condition used when whole signal data have to be serialized

@@ -238,7 +238,7 @@ namespace Mivotor.Chromeleon.Data {
             // The integrity check is turned off only for this load and turned back on in the
             // finally block, even when the load throws.
             data.Signal.SkipIntegrityCheck = true;
-            data.Signal.LoadRawData(forceReload: false);
+            data.Signal.LoadRawData(false);
             CloneStreamAndMetadataFromStreamAndMetadata(data.RawData, data.MetaData);
             // Drops the source's points again, so the copy leaves the source's memory use as it
             // was.
@@ -344,7 +344,7 @@ namespace Mivotor.Chromeleon.Data {
       if(MetaData != null) {
         metadata = MetaData;
         if(RawData == null && !string.IsNullOrEmpty(FileId)) {
-          Signal.LoadRawData(forceReload: false);
+          Signal.LoadRawData(false);
         }
         encodedPoints = RawData;
         return;
@@ -386,7 +386,7 @@ namespace Mivotor.Chromeleon.Data {
           // Metadata without points is an error unless the points can be loaded from a file, or
           // the signal is an in-memory MS native signal.
           if(OriginalStreamAvailable && !string.IsNullOrEmpty(FileId)) {
-            Signal.LoadRawData(forceReload: false);
+            Signal.LoadRawData(false);
           } else if(MetaData.WriteableMSSignalExtractionParameters != null && string.IsNullOrEmpty(FileId)) {
             // Do nothing; special case for MS native signals created in memory
             // For them the metadata hash is enough

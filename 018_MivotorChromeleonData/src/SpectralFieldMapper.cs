@@ -177,15 +177,15 @@ namespace Mivotor.Chromeleon.Data
         byte[] hash;
         ItemHashMethod neededVersion;
         ConnectionAdapter.RawFileServerClient.GetDataHash(
-          fileId: new FileIdentification(ConnectionAdapter.DataSourceInfo.Name, fileId, null, RawFileTypeEx),
-          algorithm: writer.Algorithm,
-          version: writer.Method,
-          options: writer.Options,
-          maxVersionAllowedByReader: writer.SubmitServerVersion,
-          isVerifying: writer.IsVerifying,
-          contentType: RawFileContentType.Default,
-          hash: out hash,
-          neededVersion: out neededVersion);
+          new FileIdentification(ConnectionAdapter.DataSourceInfo.Name, fileId, null, RawFileTypeEx),
+          writer.Algorithm,
+          writer.Method,
+          writer.Options,
+          writer.SubmitServerVersion,
+          writer.IsVerifying,
+          RawFileContentType.Default,
+          out hash,
+          out neededVersion);
         writer.WriteBytes(hash);
         if (!writer.IsVerifying)
         {
