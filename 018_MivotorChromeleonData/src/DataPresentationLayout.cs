@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using log4net;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data.Utilities;
