@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
     public static partial class RawFileUtilities
     {
         /// <summary>Whether both arrays hold the same bytes (both null counts as equal).</summary>
-        private static bool ArrayEquals(byte[] first, byte[] second)
+        public static bool ArrayEquals(byte[] first, byte[] second)
         {
             if (first == null || second == null)
                 return first == second;

@@ -1066,7 +1066,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 {
                     result.AgreedSignalFormat = null;
                     result.OriginalFormat = new SignalFormat(1, -3);
-                    result.Result = FormatNegotiationResult.NoFormatSupported;
+                    result.Result = FormatNegotiationResult.NoTransformationAvailable;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1088,7 +1088,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     // querying the entity.
                     result.FileInformation.Size = 0L;
                     result.FileInformation.ItemCount = -1;
-                    result.Result = FormatNegotiationResult.NotASignalFormat;
+                    result.Result = FormatNegotiationResult.FileEmpty;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1104,7 +1104,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 if (forceOriginal)
                 {
                     result.AgreedSignalFormat = srcFormat;
-                    result.Result = FormatNegotiationResult.OriginalUnchanged;
+                    result.Result = FormatNegotiationResult.OriginalRequested;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1137,14 +1137,14 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     // agreement is dropped, and FormatChanged, where it is stored.
                     if (result.OriginalFormat.Equals(result.AgreedSignalFormat))
                     {
-                        result.Result = FormatNegotiationResult.DesiredFormatUnchanged;
+                        result.Result = FormatNegotiationResult.Original;
 
                         // is there an agreement for this file id?
                         currentFilesysAgreements.Remove(fileId);
                     }
                     else
                     {
-                        result.Result = FormatNegotiationResult.FormatChanged;
+                        result.Result = FormatNegotiationResult.Transformed;
 
                         // is there an agreement change for this file id?
                         currentFilesysAgreements[fileId] = targetFormat;
@@ -1153,7 +1153,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 else
                 {
                     result.AgreedSignalFormat = null;
-                    result.Result = FormatNegotiationResult.NoFormatSupported;
+                    result.Result = FormatNegotiationResult.NoTransformationAvailable;
 
                     // is there an agreement for this file id?
                     currentFilesysAgreements.Remove(fileId);
@@ -1714,7 +1714,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             {
                 if (string.IsNullOrEmpty(FileSystemLocation))
                 {
-                    ret.ErrorCode = RawFileStatisticErrorCode.DvaultLocationUnset;
+                    ret.ErrorCode = RawFileStatisticErrorCode.InvalidFileSystemLocation;
                 }
                 else
                 {
@@ -1722,20 +1722,20 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
                     if (!file.Exists)
                     {
-                        ret.ErrorCode = RawFileStatisticErrorCode.RawFileMissing;
+                        ret.ErrorCode = RawFileStatisticErrorCode.FileNotExist;
                     }
                     else
                     {
                         ret.Exists = true;
                         ret.Size = file.Length;
-                        ret.ErrorCode = RawFileStatisticErrorCode.NoError;
+                        ret.ErrorCode = RawFileStatisticErrorCode.None;
                         IncludeIndexFile(whichFile, ret, file);
                     }
                 }
             }
             else
             {
-                ret.ErrorCode = RawFileStatisticErrorCode.IncorrectDvault;
+                ret.ErrorCode = RawFileStatisticErrorCode.InvalidFileIdentification;
             }
             return ret;
         }
@@ -1747,7 +1747,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             // The size of an Spc file includes its index file. A missing index gives Exists true,
             // Size -1 and RawFileMissing.
-            if (whichFile.Type == FileIdentification.FileType.SpcFile)
+            if (whichFile.Type == FileIdentification.FileType.SpectraField)
             {
                 var indexFile = new FileInfo(SpectraFieldFile.FullIndexFileName(mainFile.FullName));
                 if (indexFile.Exists)
@@ -1758,7 +1758,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 {
                     fileInformation.Exists = true;
                     fileInformation.Size = -1;
-                    fileInformation.ErrorCode = RawFileStatisticErrorCode.RawFileMissing;
+                    fileInformation.ErrorCode = RawFileStatisticErrorCode.FileNotExist;
                 }
             }
         }

@@ -207,12 +207,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
         // A name counts as taken if the final file, its reservation or its ".cache" companion
         // already exists.
         if (FileExists(new FileIdentification(m_Datasource.Name, candidateNameInDailyFolder, null,
-                FileIdentification.FileTypeEx.Normal))
+                FileIdentification.FileTypeEx.Irrelevant))
           || FileExists(new FileIdentification(m_Datasource.Name, candidateReservationNameInDailyFolder, null,
-                FileIdentification.FileTypeEx.Normal))
+                FileIdentification.FileTypeEx.Irrelevant))
           ||
           FileExists(new FileIdentification(m_Datasource.Name, candidateCacheFilenameInDailyFolder, null,
-                FileIdentification.FileTypeEx.Normal))) {
+                FileIdentification.FileTypeEx.Irrelevant))) {
           continue; // id is not unique, try the new id determination
         }
 
@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
       stream.Close();
 
       // Each MS spectra needs 2 file streams (.nav and .dta), hence increment by two.
-      m_FileCounter += (id.Type == FileIdentification.FileType.MsSpectrum ? 2 : 1);
+      m_FileCounter += (id.Type == FileIdentification.FileType.SpectraField ? 2 : 1);
       // Give it back to the caller
 
       return id;

@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 throw new RawFileServerException(
                     string.Format(
                         Mivotor.Chromeleon.Data.RawFileServer.Properties.Resources.ERR_DATASOURCE_NOT_INSTALLED_1,
-                        name), RawFileStatisticErrorCode.DatasourceNotInstalled);
+                        name), RawFileStatisticErrorCode.NonInstalledDataSource);
             }
             return result;
         }
@@ -751,7 +751,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             var rawFileInformation = new RawFileInformation(whichFile)
             {
-                ErrorCode = RawFileStatisticErrorCode.DatasourceNotInstalled
+                ErrorCode = RawFileStatisticErrorCode.NonInstalledDataSource
             };
             return rawFileInformation;
         }

@@ -304,7 +304,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     CommandTask currentTask;
                     // Start always queues a new task and then waits on that task; GetNext only
                     // looks at the current task.
-                    if (command.CommandType == OperationTypeEnum.Start)
+                    if (command.CommandType == OperationTypeEnum.NewCommand)
                     {
                         object commandHeader = command.CommandHeader;
                         if (commandHeader == null)
@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                         currentTask = new CommandTask(commandHeader, m_SessionData);
                         tc.Enqueue(currentTask);
                     }
-                    else if (command.CommandType == OperationTypeEnum.GetNext)
+                    else if (command.CommandType == OperationTypeEnum.ResultContinuation)
                     {
                         currentTask = tc.CurrentTask;
                         // GetNext is only accepted for the task currently at the head of the

@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             // The audit trail check runs first; any format it recognises wins over the binary
             // header checks below.
             Common.RawFileService.FileIdentification.FileTypeEx contentFormat = Common.RawFileService.RawFileUtilities.AnalyzeAudittrailFormat(stream);
-            if (contentFormat != Common.RawFileService.FileIdentification.FileTypeEx.Unknown)
+            if (contentFormat != Common.RawFileService.FileIdentification.FileTypeEx.UnknownEnumValue)
                 {
                 return contentFormat;
                 }
@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             long binaryHeader = stm.ReadInt64();
             if (binaryHeader == msBinaryHeader)
                 {
-                return Common.RawFileService.FileIdentification.FileTypeEx.CcqRawData2;
+                return Common.RawFileService.FileIdentification.FileTypeEx.XRaw;
                 }
             //End of hot fix
 
@@ -44,15 +44,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             // reading.
             if (stream.Length < MSHeader.Length)
                 {
-                return Common.RawFileService.FileIdentification.FileTypeEx.Unknown;
+                return Common.RawFileService.FileIdentification.FileTypeEx.UnknownEnumValue;
                 }
             var fileContentBeginning = new byte[MSHeader.Length];
             // A single Read may return fewer bytes than asked; any unfilled bytes stay zero and
             // the compare fails.
             stream.Read(fileContentBeginning, 0, fileContentBeginning.Length);
             return Common.RawFileService.RawFileUtilities.ArrayEquals(MSHeader, fileContentBeginning)
-                ? Common.RawFileService.FileIdentification.FileTypeEx.NinoRawData2
-                : Common.RawFileService.FileIdentification.FileTypeEx.Unknown;
+                ? Common.RawFileService.FileIdentification.FileTypeEx.XRaw
+                : Common.RawFileService.FileIdentification.FileTypeEx.UnknownEnumValue;
             }
         }
     }

@@ -32,11 +32,11 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             switch (wcfHostName)
             {
-                    case InternalWcfHostNames.RawFileService:
+                    case InternalWcfHostNames.LegacyRawFileServer:
                     return new LegacyRawFileServerWcfHostStarter<IRawFileService>(certificateVersion);
-                    case InternalWcfHostNames.RawFileServiceExt:
+                    case InternalWcfHostNames.RawFileServer:
                     return new RawFileServerWcfHostStarter<IRawFileServiceExt>(certificateVersion);
-                case InternalWcfHostNames.TxpExecutionService:
+                case InternalWcfHostNames.TxpExectionService:
                     return new TxpExecutionServiceWcfHostStarter<ITxpExecutionService>(certificateVersion);
                 default:
                     throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
@@ -59,9 +59,9 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             switch (wcfHostName)
             {
-                    case InternalWcfHostNames.RawFileService:
+                    case InternalWcfHostNames.LegacyRawFileServer:
                     return new LegacyRawFileServerWcfHostStarter<IRawFileService>();
-                    case InternalWcfHostNames.RawFileServiceExt:
+                    case InternalWcfHostNames.RawFileServer:
                     return new RawFileServerWcfHostStarter<IRawFileServiceExt>();
                 default:
                     throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
@@ -153,15 +153,16 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             switch (wcfHostName)
             {
-                    case InternalWcfHostNames.RawFileService: 
-                    case InternalWcfHostNames.RawFileServiceExt:
-                    case InternalWcfHostNames.TxpExecutionService:
+                    case InternalWcfHostNames.LegacyRawFileServer: 
+                    case InternalWcfHostNames.RawFileServer:
+                    case InternalWcfHostNames.TxpExectionService:
                 return true;
                 default:
                 throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
-                case InternalWcfHostNames.DataService:
-                case InternalWcfHostNames.ExportDownloadService:
-                case InternalWcfHostNames.VCWebService:
+                case InternalWcfHostNames.DataServiceService:
+                case InternalWcfHostNames.TxpCreationService:
+                case InternalWcfHostNames.SchedulerService:
+                case InternalWcfHostNames.DataProcessingService:
                 return false;
             }
         }
@@ -175,15 +176,16 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             switch (wcfHostName)
             {
-                    case InternalWcfHostNames.RawFileService: 
-                    case InternalWcfHostNames.RawFileServiceExt: 
+                    case InternalWcfHostNames.LegacyRawFileServer: 
+                    case InternalWcfHostNames.RawFileServer: 
                 return true;
                 default:
                 throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
-                case InternalWcfHostNames.TxpExecutionService:
-                case InternalWcfHostNames.DataService:
-                case InternalWcfHostNames.ExportDownloadService:
-                case InternalWcfHostNames.VCWebService:
+                case InternalWcfHostNames.TxpExectionService:
+                case InternalWcfHostNames.DataServiceService:
+                case InternalWcfHostNames.TxpCreationService:
+                case InternalWcfHostNames.SchedulerService:
+                case InternalWcfHostNames.DataProcessingService:
                 return false;
             }
         }
@@ -225,14 +227,14 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
     
             switch (wcfHostName)
             {
-                case InternalWcfHostNames.TxpExecutionService:
+                case InternalWcfHostNames.TxpExectionService:
                     openingEventHandler = TxpExecutionHostOnOpening;
                     closingEventHandler = TxpExecutionHostOnClosing;
                         break;
                 default:
                 throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
-                case InternalWcfHostNames.RawFileService:
-                case InternalWcfHostNames.RawFileServiceExt:
+                case InternalWcfHostNames.LegacyRawFileServer:
+                case InternalWcfHostNames.RawFileServer:
                     break;
             }
         }

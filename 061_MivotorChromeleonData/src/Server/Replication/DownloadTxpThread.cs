@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 				// including IsComplete, is updated as one unit under that lock.
 				lock (DownloadTxpEngine.s_Lock)
 				{
-					download.Status.OperationStatus = OperationStatus.Success;
+					download.Status.OperationStatus = OperationStatus.Done;
 					download.Status.Current = 100;
 					download.Status.ErrorMessage = string.Empty;
 					download.IsComplete = true;
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 						localDatabaseAccess.Rollback();
 					}
 
-					download.Status.OperationStatus = OperationStatus.Fail;
+					download.Status.OperationStatus = OperationStatus.Failed;
 					download.Status.ErrorMessage = ex.Message;
 					download.IsComplete = true;
 				}
@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			// the network call reports Success, and any other result throws, which rolls back the
 			// local transaction.
 			TxpCreationServiceResult result = SetNetworkRedirectInfo(download, newSeqId, redirectInfo);
-			if (result.ResultType == OperationResultTypeEnum.Success)
+			if (result.ResultType == OperationResultTypeEnum.Done)
 			{
 				download.SetProgressStatus(Download.DownloadProgressStatus.RemoteRedirectInfoSet);
 
@@ -425,7 +425,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			// holds data is committed without being copied again.
 			if (localFileInformation.Size == 0)
 			{
-				if (fileType == FileIdentification.FileTypeEx.SpectraData)
+				if (fileType == FileIdentification.FileTypeEx.SpectraField)
 				{
 					DownloadSpectraDataInChunks(remoteRawFileClient, localRawFileClient, remoteFileIdentification, remoteFileInformation, localFileIdentification, ref transactionGuid);
 				}

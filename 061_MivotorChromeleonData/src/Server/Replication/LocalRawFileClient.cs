@@ -376,7 +376,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                                             // found". Any other invalid-raw-data detail means the
                                             // file is there but its content was rejected, so it
                                             // still counts as existing.
-                                            result = !(ex.Detail == InvalidRawDataDetail.InvalidParameter);
+                                            result = !(ex.Detail == InvalidRawDataDetail.MissingRawFile);
                                         }
                                     });
 
@@ -437,7 +437,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             byte[] tempHash = null;
             // This default is only a placeholder. Because failures are rethrown, both out values
             // are always assigned from the core result when the method returns normally.
-            Chromeleon.Common.ItemHashMethod tempNeededVersion = Chromeleon.Common.ItemHashMethod.ComprehensiveV1;
+            Chromeleon.Common.ItemHashMethod tempNeededVersion = Chromeleon.Common.ItemHashMethod.Method_7_1_0_774;
 
             PerformRawFileAccess(() =>
             {
@@ -536,7 +536,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             if (!fileInformation.Exists)
             {
                 string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.RawFileNotFound, fileId.FileId);
-                throw new InvalidRawDataException(message, InvalidRawDataDetail.InvalidParameter);
+                throw new InvalidRawDataException(message, InvalidRawDataDetail.MissingRawFile);
             }
 
             // The integrity result is only acted on when a check was actually requested. Otherwise
@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             if (!result.FileInformation.Exists)
             {
                 String message = String.Format(CultureInfo.CurrentCulture, ErrorMessages.RawFileNotFound, fileId.FileId);
-                throw new InvalidRawDataException(message, InvalidRawDataDetail.InvalidParameter);
+                throw new InvalidRawDataException(message, InvalidRawDataDetail.MissingRawFile);
             }
 
             if (!skipIntegrityCheck && result.FileInformation.IntegrityCheckFailed)

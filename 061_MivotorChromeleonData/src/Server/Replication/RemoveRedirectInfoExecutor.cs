@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       SaveCommand cmd = new SaveCommand();
 
       RedirectInfo info = CreateIsUploadedByServiceRedirectInfo();
-      SaveCommandTransformations.SetRedirectInfo(cmd, sequenceItemId, info, ItemOperation.Remove, 0);
+      SaveCommandTransformations.SetRedirectInfo(cmd, sequenceItemId, info, ItemOperation.Deleted, 0);
       // Empty strings are passed for both values of the current transaction.
       SaveCommandTransformations.SetCurrentTransaction(cmd, "", "");
       return cmd;

@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             error = string.Empty;
             // Success is only recognised by the result type; both "queued" and "done" count as
             // success and leave the error empty.
-            if (wcfResult != null && wcfResult.ResultType == OperationResultTypeEnum.RemoveXVaultSequenceResult)
+            if (wcfResult != null && wcfResult.ResultType == OperationResultTypeEnum.Done)
             {
                 RemoveXVaultSequenceResult result = wcfResult.ResultHeader as RemoveXVaultSequenceResult;
                 s_Log.Debug(result.IsQueued

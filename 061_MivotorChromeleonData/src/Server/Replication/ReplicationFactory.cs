@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
 			// This client will load balance accross all data vault running on different servers
 			return new RawFileClientExt(dataVaultLoadBalancer, dataVaultDiscoveryData.DataLayerVersion,
-				installDatasourceCommand, ApplicationHint.Backup);
+				installDatasourceCommand, ApplicationHint.ServerCommit);
 		}
 
 		private DataVaultProperties GetDataVaultProperties(Uri dataVaultUri)

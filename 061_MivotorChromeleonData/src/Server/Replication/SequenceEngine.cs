@@ -363,7 +363,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
       // Complete ignores a repeated Complete, and Stopped ignores a repeated Stop, so these don't
       // reach the unhandled-trigger handler below.
-      m_StateMachine.Configure (EngineState.Complete)
+      m_StateMachine.Configure (EngineState.Completed)
                     .Permit (Trigger.Replicate, EngineState.Replicating)
                     .Ignore (Trigger.Complete);
 
@@ -375,7 +375,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       m_StateMachine.Configure (EngineState.Uploading)
                     .OnEntry (() => { m_StopEvent.Reset (); })
                     .Permit (Trigger.Replicate, EngineState.Replicating)
-                    .Permit (Trigger.Complete, EngineState.Complete)
+                    .Permit (Trigger.Complete, EngineState.Completed)
                     .Permit (Trigger.Stop, EngineState.Stopped)
                     .Permit (Trigger.ThrowError, EngineState.Error)
                     .PermitReentry (Trigger.Upload);
@@ -435,14 +435,14 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         case EngineState.Replicating:
           DoReplicate ();
           // Falls through to return the result; it does not run the Complete case logic.
-          goto case EngineState.Complete;
+          goto case EngineState.Completed;
 
         case EngineState.Uploading:
           result = DoUpload ();
-          goto case EngineState.Complete;
+          goto case EngineState.Completed;
 
         case EngineState.Error:
-        case EngineState.Complete:
+        case EngineState.Completed:
         case EngineState.Stopped:
           return result;
 
@@ -570,7 +570,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         // worker retries after the next wake-up or timeout.
         if (!this.RemoteClient.TryGetUploadedTxp (out pendingTxpIds))
         {
-          this.LastError = new EngineErrorInfo (EngineError.ReplicationServiceFailure);
+          this.LastError = new EngineErrorInfo (EngineError.RetrieveRemoteTransactionInformationFailed);
           return false;
         }
 
@@ -634,7 +634,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
           else if (txpInfo.Id != pendingTxpIds[i])
           {
             s_Log.ErrorFormat ("Different transaction information between the xvault and the network data vault. Affected id: '{0}' for: '{1}'", txpInfo, this.TxpItemId.XVaultItemId);
-            throw new EngineException (new EngineErrorInfo (EngineError.DataVaultConsistency));
+            throw new EngineException (new EngineErrorInfo (EngineError.DifferentTransactionOrder));
           }
         }
 
@@ -647,7 +647,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
           if (!packagesInStore.ContainsKey (info.TransactionId))
           {
             s_Log.ErrorFormat ("Transaction package: '{0}' missing in store for: '{1}'", info, this.TxpItemId.XVaultItemId);
-            throw new EngineException (new EngineErrorInfo (EngineError.MissingTxpPackage));
+            throw new EngineException (new EngineErrorInfo (EngineError.MissingTransactionPackage));
           }
         }
 
@@ -730,7 +730,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
           {
             // A failed remote query is not an error transition. The pass ends and is retried on
             // the next poll.
-            this.LastError = new EngineErrorInfo (EngineError.ReplicationServiceFailure);
+            this.LastError = new EngineErrorInfo (EngineError.RetrieveRemoteTransactionInformationFailed);
             return;
           }
 
@@ -759,7 +759,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         if (missingPackages.Count > 0)
         {
           s_Log.ErrorFormat ("Transaction packages: '{0}' missing in store for: '{1}'", string.Join (",", missingPackages), this.TxpItemId.XVaultItemId);
-          throw new EngineException (new EngineErrorInfo (EngineError.MissingTxpPackage));
+          throw new EngineException (new EngineErrorInfo (EngineError.MissingTransactionPackage));
         }
 
         // The pending count includes immediate entries only. Deferred entries are still sent
@@ -945,7 +945,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       catch (Exception ex)
       {
         s_Log.Error (string.Format ("Could not load/deserialize transaction package for: '{0}'", this.TxpItemId.XVaultItemId), ex);
-        throw new EngineException (new EngineErrorInfo (EngineError.CorruptTxpPackage, ex));
+        throw new EngineException (new EngineErrorInfo (EngineError.LoadTransactionPackageFailed, ex));
       }
 
       try
@@ -959,14 +959,14 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             var command = package.TransactionPackage.SaveCommand;
 
             SaveCommand.LogCommand (command, "Replication",
-              SaveCommand.LogOptions.SelectionMethod | SaveCommand.LogOptions.DisposalMode | SaveCommand.LogOptions.AttachmentCount);
+              SaveCommand.LogOptions.Transaction | SaveCommand.LogOptions.Options | SaveCommand.LogOptions.Items);
           }
         }
 
         var result = RemoteClient.UploadRawDataAndExecute (packages);
         if (!result.Successful)
         {
-          LastError = new EngineErrorInfo (EngineError.RemoteTxpExecutionFailure, result.ErrorMessage);
+          LastError = new EngineErrorInfo (EngineError.UploadPackageFailed, result.ErrorMessage);
         }
 
         if (s_StressTestLog.IsDebugEnabled)
@@ -1001,7 +1001,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       }
       catch (Exception ex)
       {
-        LastError = new EngineErrorInfo (EngineError.RemoteTxpExecutionFailure, ex);
+        LastError = new EngineErrorInfo (EngineError.UploadPackageFailed, ex);
         s_Log.Error (string.Format ("Failed to upload and execute for: '{0}'", this.TxpItemId.XVaultItemId), ex);
       }
 
@@ -1041,7 +1041,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       {
         // Packages may only be saved while Stopped or Replicating. Once an upload started, the set
         // of packages to finish is fixed.
-        if (this.State == EngineState.Uploading || this.State == EngineState.Complete || this.State == EngineState.Error)
+        if (this.State == EngineState.Uploading || this.State == EngineState.Completed || this.State == EngineState.Error)
         {
           var message = string.Format (Resources.InvalidStateOperation, State);
           throw new InvalidOperationException (message);
@@ -1060,7 +1060,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         if (m_StateMachine.CanFire (Trigger.Upload))
         {
           // only if we are stopped or completed we have to trigger the worker.
-          bool startNewTask = m_StateMachine.IsInState (EngineState.Complete)
+          bool startNewTask = m_StateMachine.IsInState (EngineState.Completed)
                               || m_StateMachine.IsInState (EngineState.Stopped)
                               || m_StateMachine.IsInState (EngineState.Error);
 
@@ -1084,7 +1084,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         if (m_StateMachine.CanFire (Trigger.Replicate))
         {
           // Error is not checked here because Replicate can't fire from Error.
-          bool startNewTask = m_StateMachine.IsInState (EngineState.Complete) || m_StateMachine.IsInState (EngineState.Stopped);
+          bool startNewTask = m_StateMachine.IsInState (EngineState.Completed) || m_StateMachine.IsInState (EngineState.Stopped);
           m_StateMachine.Fire (Trigger.Replicate);
 
           if (startNewTask)

@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                    Current = 1,
                    Max = 1,
                    ErrorMessage = string.Empty,
-                   OperationStatus = OperationStatus.Completed,
+                   OperationStatus = OperationStatus.Done,
                    TaskIdentifier = opTaskid,
                    OriginalUrl = null,
                    XVaultUrl = commandData.ControllerVaultItem

@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 s_Log.DebugFormat("Executed WaitForTxpExecutionCommand, returning {0}", waitForTxpExecutionResult);
 
-                if (waitForTxpExecutionResult.State != WaitForResultState.OK)
+                if (waitForTxpExecutionResult.State != WaitForResultState.Succeeded)
                 {
                     result.SetToError(new TxpExecutionServiceFault(waitForTxpExecutionResult.ErrorMessage, 1), waitForTxpExecutionResult);
                 }

@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 var xVaultEngineInformation = m_XVaultEngine.GetInformation(txpItemId);
                 switch (xVaultEngineInformation.EngineState)
                 {
-                    case EngineState.Cancelling:
+                    case EngineState.Uploading:
                     case EngineState.Completed:
                         s_Log.DebugFormat("{0} skipped upload - XVault engine state was: '{1}'.", txpItemId, xVaultEngineInformation.EngineState);
                         return;
@@ -176,9 +176,9 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     var xVaultEngineInformation = m_XVaultEngine.GetInformation(txpItemId);
                     switch (xVaultEngineInformation.EngineState)
                     {
-                        case EngineState.Idle:
-                        case EngineState.Fatal:
-                        case EngineState.InProgress:
+                        case EngineState.Stopped:
+                        case EngineState.Error:
+                        case EngineState.Replicating:
                         case EngineState.Completed:
                             // For these states any earlier cancellation mark is dropped, and the
                             // final stage is consulted next.
@@ -188,7 +188,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                         // StopAsync only runs while the engine state is Cancelling. The mark
                         // records that the user asked, so a later status report can say cancelled
                         // by user.
-                        case EngineState.Cancelling:
+                        case EngineState.Uploading:
                             m_XVaultEngine.StopAsync(txpItemId);
                             RememberXVaultEngineCancellationRequest(txpItemId);
                             return true;
@@ -278,11 +278,11 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
             switch (engineInformation.EngineState)
             {
-                case EngineState.Idle:
+                case EngineState.Stopped:
                     currentResult.OperationStatus = OperationStatus.Failed;
                     break;
 
-                case EngineState.InProgress:
+                case EngineState.Replicating:
                     // s_CancelledLock is reentrant for the same thread, so the nested lock taken
                     // in CleanupXVaultEngineCancellationRequest does not block.
                     lock (s_CancelledLock)
@@ -294,7 +294,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                         } 
                         else
                         {
-                            currentResult.OperationStatus = OperationStatus.Running;
+                            currentResult.OperationStatus = OperationStatus.Pending;
                         }
 
                     }
@@ -302,12 +302,12 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 // Cancelling and Completed still count as Running, because the final stage decides
                 // the end result.
-                case EngineState.Cancelling:
+                case EngineState.Uploading:
                 case EngineState.Completed:
-                    currentResult.OperationStatus = OperationStatus.Running;
+                    currentResult.OperationStatus = OperationStatus.Pending;
                     break;
 
-                case EngineState.Fatal:
+                case EngineState.Error:
                     currentResult.OperationStatus = OperationStatus.Failed;
                     if (CleanupXVaultEngineCancellationRequest(txpItemId))
                     {
@@ -328,7 +328,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             OperationStatusResponse finalOperationStatus;
             switch (operationStatus.OperationStatus)
             {
-                case OperationStatus.Running:
+                case OperationStatus.Pending:
                     finalOperationStatus = new OperationStatusResponse(operationStatus);
                     switch (finalSequenceUploadInformation.Status)
                     {
@@ -342,7 +342,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                         // A temporary error keeps the operation Running but exposes the message to
                         // the caller.
                         case FinalSequenceUploadStatus.TemporaryError:
-                            finalOperationStatus.OperationStatus = OperationStatus.Running;
+                            finalOperationStatus.OperationStatus = OperationStatus.Pending;
                             finalOperationStatus.ErrorMessage = finalSequenceUploadInformation.ErrorMessage;
                             return finalOperationStatus;
                         case FinalSequenceUploadStatus.FatalError:

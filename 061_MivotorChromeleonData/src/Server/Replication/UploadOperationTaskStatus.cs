@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 Current = -1,
                 Max = -1,
                 ErrorMessage = string.Empty,
-                OperationStatus = OperationStatus.Running,
+                OperationStatus = OperationStatus.Pending,
                 OriginalUrl = uploadOperationParams.RemoteItem,
                 XVaultUrl = uploadOperationParams.ControllerVaultItem,
                 XVaultItemItemId = uploadOperationParams.ControllerVaultItemItemId,

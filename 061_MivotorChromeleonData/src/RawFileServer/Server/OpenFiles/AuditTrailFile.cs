@@ -25,8 +25,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     public AuditTrailFile(InstalledDatasource datasource, FileIdentification fileId, string fullName, FileStream stream)
       : base(datasource, fileId, fullName, stream)
     {
-      if(fileId.TypeEx != FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED &&
-        fileId.TypeEx != FileIdentification.FileTypeEx.COMPONENT_TRAIL)
+      if(fileId.TypeEx != FileIdentification.FileTypeEx.CompressedAuditTrail &&
+        fileId.TypeEx != FileIdentification.FileTypeEx.UncompressedAuditTrail)
         throw new ArgumentException("fileId.TypeEx");
 
       TransactionFile = new TransactionFile(ComputeTransactionFileName(FileId));
@@ -48,10 +48,10 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 
         switch(FileId.TypeEx)
         {
-          case FileIdentification.FileTypeEx.COMPONENT_TRAIL:
+          case FileIdentification.FileTypeEx.UncompressedAuditTrail:
             AuditTrailCompression.Compress(source, readFile);
             break;
-          case FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED:
+          case FileIdentification.FileTypeEx.CompressedAuditTrail:
             AuditTrailCompression.Uncompress(source, readFile);
             break;
         }
@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         // The transaction file always holds data in the form opposite to the main file:
         // uncompressed for a compressed trail and compressed for a plain one. This matches what
         // GetFileData concatenates with the temp read file.
-        var transactionCompressed = FileId.TypeEx == FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED;
+        var transactionCompressed = FileId.TypeEx == FileIdentification.FileTypeEx.CompressedAuditTrail;
 
         //append transaction data to main file
         Copy(TransactionFile.GetOrOpen(), !transactionCompressed, MainFile.GetOrOpen(), transactionCompressed);
@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 
         var messages = new List<AuditTrailMessage>();
         var mainFile = MainFile.GetOrOpen();
-        if(FileId.TypeEx == FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED)
+        if(FileId.TypeEx == FileIdentification.FileTypeEx.CompressedAuditTrail)
         {
           mainFile.Seek(0, SeekOrigin.Begin);
           var source = new InflaterAudittrailStream(mainFile);
@@ -179,9 +179,9 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         }
 
         // A 16-byte stored hash is taken to be MD5; any other length is treated as SHA-256.
-        var itemHashAlgorithm = storedHash.Length == 16 ? ItemHashAlgorithm.MonoCrypto_MD5 : ItemHashAlgorithm.Sha256CryptoServiceProvider;
+        var itemHashAlgorithm = storedHash.Length == 16 ? ItemHashAlgorithm.MD5 : ItemHashAlgorithm.SHA256;
 
-        var hashContext = new HashOperationContext(ItemHashMethod.ValuesByContentSerializationCS_v3, itemHashAlgorithm, ItemHashOptions.RegularCollectionIgnoreOrdering, null, null, false);
+        var hashContext = new HashOperationContext(ItemHashMethod.SqliteBase64, itemHashAlgorithm, ItemHashOptions.ForRawFileHash, null, null, false);
         var writer = new HashWriter(hashContext, HashWriter.LogContext.AuditTrail);
 
         foreach(var message in messages)
@@ -239,10 +239,10 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
       {
         itemCount = -1;
         // A hash file has no separate content here, so its size is reported as 0.
-        if(fileTypeEx == FileIdentification.FileTypeEx.HASH)
+        if(fileTypeEx == FileIdentification.FileTypeEx.Irrelevant)
           return 0;
-        else if(fileTypeEx == FileIdentification.FileTypeEx.RAW_AUDIT_TRAIL)
-          fileTypeEx = FileIdentification.FileTypeEx.COMPONENT_TRAIL;
+        else if(fileTypeEx == FileIdentification.FileTypeEx.AudittrailLegacy)
+          fileTypeEx = FileIdentification.FileTypeEx.UncompressedAuditTrail;
 
         if(fileTypeEx == FileId.TypeEx)
           return base.GetSize(fileTypeEx, transactionId, out itemCount);
@@ -251,7 +251,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         var forceDirty = context.ForceDirty;
         // A plain trail asked for its compressed form, with no pending data from this transaction,
         // falls back to the base size.
-        if(FileId.TypeEx == FileIdentification.FileTypeEx.COMPONENT_TRAIL && !forceDirty)
+        if(FileId.TypeEx == FileIdentification.FileTypeEx.UncompressedAuditTrail && !forceDirty)
         {
           if(Transaction == null || transactionId != Transaction.Id || !TransactionFile.IsOpen || TransactionFile.Length == 0)
             return base.GetSize(fileTypeEx, transactionId, out itemCount);
@@ -273,15 +273,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     {
       lock(SyncObject)
       {
-        if(fileTypeEx == FileIdentification.FileTypeEx.RAW_AUDIT_TRAIL)
-          fileTypeEx = FileIdentification.FileTypeEx.COMPONENT_TRAIL;
+        if(fileTypeEx == FileIdentification.FileTypeEx.AudittrailLegacy)
+          fileTypeEx = FileIdentification.FileTypeEx.UncompressedAuditTrail;
 
         if(fileTypeEx == FileId.TypeEx)
           return base.GetFileData(fileTypeEx, startPosition, maxNumberOfBytes, transactionId);
 
         var context = ServerOperationContext.Current;
         var forceDirty = context.ForceDirty;
-        if(FileId.TypeEx == FileIdentification.FileTypeEx.COMPONENT_TRAIL && !forceDirty)
+        if(FileId.TypeEx == FileIdentification.FileTypeEx.UncompressedAuditTrail && !forceDirty)
         {
           if(Transaction == null || transactionId != Transaction.Id || !TransactionFile.IsOpen || TransactionFile.Length == 0)
             return base.GetFileData(fileTypeEx, startPosition, maxNumberOfBytes, transactionId);
@@ -300,8 +300,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     {
       lock(SyncObject)
       {
-        if(fileTypeEx == FileIdentification.FileTypeEx.RAW_AUDIT_TRAIL)
-          fileTypeEx = FileIdentification.FileTypeEx.COMPONENT_TRAIL;
+        if(fileTypeEx == FileIdentification.FileTypeEx.AudittrailLegacy)
+          fileTypeEx = FileIdentification.FileTypeEx.UncompressedAuditTrail;
 
         RawFileHashNeedsUpdate = true;
         if(!Appended)
@@ -380,7 +380,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 
         var messages = new List<AuditTrailMessage>();
         var mainFile = MainFile.GetOrOpen();
-        if(FileId.TypeEx == FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED)
+        if(FileId.TypeEx == FileIdentification.FileTypeEx.CompressedAuditTrail)
         {
           mainFile.Seek(0, SeekOrigin.Begin);
           AuditTrailCompression.UncompressAndDeserialize(mainFile, messages);
@@ -407,7 +407,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 
     private void TruncateCompressedMainFileThatEndsWithZeroBlock()
     {
-      if(FileId.TypeEx != FileIdentification.FileTypeEx.COMPONENT_TRAIL_COMPRESSED)
+      if(FileId.TypeEx != FileIdentification.FileTypeEx.CompressedAuditTrail)
         return;
 
       var mainFile = MainFile.GetOrOpen();
@@ -449,7 +449,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         catch(InvalidRawDataException ex)
         {
           s_Log.Warn(ex.Message, ex);
-          if(ex.Detail == InvalidRawDataDetail.ZeroBytes)
+          if(ex.Detail == InvalidRawDataDetail.ModifiedStorageData)
           {
             var truncatePosition = ex.InvalidDataStartPosition;
             var mainFileLength = mainFile.Length;

@@ -160,12 +160,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
             FileEntity entity;
             string fullFilename = m_Datasource.LocationManager.GetFullFileName(requestedFileId);
 
-            if (requestedFileId.Type == FileIdentification.FileType.DataFile)
+            if (requestedFileId.Type == FileIdentification.FileType.RawFile)
             {
                 // A type the caller already stated is trusted, and the content is not read.
-                if (requestedFileId.TypeEx == FileIdentification.FileTypeEx.SignalRaw)
+                if (requestedFileId.TypeEx == FileIdentification.FileTypeEx.Signal)
                     entity = new SignalFile(this.m_Datasource, newFileId, fullFilename, null);
-                else if (requestedFileId.TypeEx == FileIdentification.FileTypeEx.MsRaw)
+                else if (requestedFileId.TypeEx == FileIdentification.FileTypeEx.XRaw)
                     entity = new MSRawFile(this.m_Datasource, newFileId, fullFilename, null);
                 else
                 {
@@ -177,34 +177,34 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                     // UndecidedRawFile and is reclassified once data is sent.
                     if (dataStream.Length > 0)
                     {
-                        var fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                        var fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                         // Unreadable or unrecognised content does not fail the open. It falls back
                         // to Undefined and opens as an UnknownFile.
                         try
                         {
                             fileTypeEx = Utilities.AnalyzeContent(dataStream);
-                            if (fileTypeEx == FileIdentification.FileTypeEx.Undefined)
+                            if (fileTypeEx == FileIdentification.FileTypeEx.UnknownEnumValue)
                                 s_Log.Warn("could not analyze file " + fullFilename);
                         }
                         catch (InvalidDataException e)
                         {
                             s_Log.Warn("error reading " + fullFilename, e);
-                            fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                            fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                         }
                         catch (RawDataException e)
                         {
                             s_Log.Warn("error reading " + fullFilename, e);
-                            fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                            fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                         }
 
                         switch (fileTypeEx)
                         {
-                            case FileIdentification.FileTypeEx.SignalRaw:
-                                newFileId.TypeEx = FileIdentification.FileTypeEx.SignalRaw;
+                            case FileIdentification.FileTypeEx.Signal:
+                                newFileId.TypeEx = FileIdentification.FileTypeEx.Signal;
                                 entity = new SignalFile(this.m_Datasource, newFileId, fullFilename, dataStream);
                                 break;
-                            case FileIdentification.FileTypeEx.ADataAuditTrail:
-                                newFileId.TypeEx = FileIdentification.FileTypeEx.ADataAuditTrail;
+                            case FileIdentification.FileTypeEx.UncompressedAuditTrail:
+                                newFileId.TypeEx = FileIdentification.FileTypeEx.UncompressedAuditTrail;
                                 entity = new AuditTrailFile(this.m_Datasource, newFileId,
                                     fullFilename, dataStream);
                                 break;
@@ -213,8 +213,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                                 entity = new AuditTrailFile(this.m_Datasource, newFileId,
                                     fullFilename, dataStream);
                                 break;
-                            case FileIdentification.FileTypeEx.Undefined:
-                                newFileId.TypeEx = FileIdentification.FileTypeEx.Undefined;
+                            case FileIdentification.FileTypeEx.UnknownEnumValue:
+                                newFileId.TypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                                 entity = new UnknownFile(m_Datasource, newFileId, fullFilename, dataStream);
                                 break;
                             // Any other analysed type is rejected, because this path cannot open
@@ -225,12 +225,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                     }
                     else
                     {
-                        newFileId.TypeEx = FileIdentification.FileTypeEx.Undefined;
+                        newFileId.TypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                         entity = new UndecidedRawFile(m_Datasource, newFileId, fullFilename, dataStream);
                     }
                 }
             }
-            else if (requestedFileId.Type == FileIdentification.FileType.IndexFile)
+            else if (requestedFileId.Type == FileIdentification.FileType.SpectraField)
             {
                 entity = new SpectraFieldFile(m_Datasource, newFileId, fullFilename);
             }
@@ -262,17 +262,17 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                     requestedFileId.FileId,
                     requestedFileId.RawFileHash, requestedFileId.TypeEx);
                 FileEntity entity;
-                if (requestedFileId.Type == FileIdentification.FileType.DataFile)
+                if (requestedFileId.Type == FileIdentification.FileType.RawFile)
                 {
                     switch (requestedFileId.TypeEx)
                     {
-                        case FileIdentification.FileTypeEx.MsRaw:
+                        case FileIdentification.FileTypeEx.XRaw:
                             entity = new MSRawFile(m_Datasource, newFileId, fullFilename, mainStream);
                             break;
-                        case FileIdentification.FileTypeEx.SignalRaw:
+                        case FileIdentification.FileTypeEx.Signal:
                             entity = new SignalFile(m_Datasource, newFileId, fullFilename, mainStream);
                             break;
-                        case FileIdentification.FileTypeEx.ADataAuditTrail:
+                        case FileIdentification.FileTypeEx.UncompressedAuditTrail:
                         case FileIdentification.FileTypeEx.CompressedAuditTrail:
                             // A zero-length stream holds nothing to read as an audit trail, so it
                             // becomes an UndecidedRawFile and is classified later from sent data.
@@ -282,17 +282,17 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                             }
                             else
                             {
-                                newFileId.TypeEx = FileIdentification.FileTypeEx.Undefined;
+                                newFileId.TypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                                 entity = new UndecidedRawFile(m_Datasource, newFileId, fullFilename, mainStream);
                             }
                             break;
                         default:
-                            newFileId.TypeEx = FileIdentification.FileTypeEx.Undefined;
+                            newFileId.TypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                             entity = new UndecidedRawFile(m_Datasource, newFileId, fullFilename, mainStream);
                             break;
                     }
                 }
-                else if (requestedFileId.Type == FileIdentification.FileType.IndexFile)
+                else if (requestedFileId.Type == FileIdentification.FileType.SpectraField)
                 {
                     try
                     {
@@ -368,44 +368,44 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                 if (dataStream.Length <= 0)
                     return fileEntity;
 
-                var fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                var fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                 try
                 {
                     fileTypeEx = Utilities.AnalyzeContent(dataStream);
                     // The stream is rewound after analysis so that whoever receives the data next
                     // reads it from the start.
                     dataStream.Seek(0, SeekOrigin.Begin);
-                    if (fileTypeEx == FileIdentification.FileTypeEx.Undefined)
+                    if (fileTypeEx == FileIdentification.FileTypeEx.UnknownEnumValue)
                         s_Log.Warn("could not analyze sent data for " + file);
                 }
                 catch (InvalidDataException e)
                 {
                     s_Log.Warn("error analyzing sent data for " + file, e);
-                    fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                    fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                 }
                 catch (RawDataException e)
                 {
                     s_Log.Warn("error analyzing sent data for " + file, e);
-                    fileTypeEx = FileIdentification.FileTypeEx.Undefined;
+                    fileTypeEx = FileIdentification.FileTypeEx.UnknownEnumValue;
                 }
 
                 FileEntity newFileEntity;
                 switch (fileTypeEx)
                 {
-                    case FileIdentification.FileTypeEx.SignalRaw:
+                    case FileIdentification.FileTypeEx.Signal:
                         newFileEntity = undecidedRawFile.TransformToSignal();
                         break;
-                    case FileIdentification.FileTypeEx.ADataAuditTrail:
-                        newFileEntity = undecidedRawFile.TransformToAuditTrail(FileIdentification.FileTypeEx.ADataAuditTrail);
+                    case FileIdentification.FileTypeEx.UncompressedAuditTrail:
+                        newFileEntity = undecidedRawFile.TransformToAuditTrail(FileIdentification.FileTypeEx.UncompressedAuditTrail);
                         break;
                     case FileIdentification.FileTypeEx.CompressedAuditTrail:
                         // Compressed audit trail data is registered as compressed only when the
                         // datasource schema supports it. Otherwise it is treated as
                         // ADataAuditTrail.
                         newFileEntity = undecidedRawFile.TransformToAuditTrail(
-                            m_Datasource.SchemaVersion >= RawFileServerCoreModule.SchemaVersionWithCompressedAudittrails ? FileIdentification.FileTypeEx.CompressedAuditTrail : FileIdentification.FileTypeEx.ADataAuditTrail);
+                            m_Datasource.SchemaVersion >= RawFileServerCoreModule.SchemaVersionWithCompressedAudittrails ? FileIdentification.FileTypeEx.CompressedAuditTrail : FileIdentification.FileTypeEx.UncompressedAuditTrail);
                         break;
-                    case FileIdentification.FileTypeEx.Undefined:
+                    case FileIdentification.FileTypeEx.UnknownEnumValue:
                         newFileEntity = undecidedRawFile.TransformToUnknownFile();
                         break;
                     default:

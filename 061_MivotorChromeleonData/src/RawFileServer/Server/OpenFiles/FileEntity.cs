@@ -508,7 +508,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                 // Default hash algorithm
                 var algo = SHA256.Create();
                 hash = algo.ComputeHash(stream);
-                neededVersion = ItemHashMethod.HashPerProductInfo;
+                neededVersion = ItemHashMethod.Method_7_1_0_774;
             }
         }
 

@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                     RawDataAccess.SelectInstrument(RawData, command.DeviceIdentification);
                     int methodsCount = RawData.InstrumentMethodsCount;
                     // A mode other than Index or All returns an empty list and raises no error.
-                    if (command.Mode == GetInstrumentMethodMode.Index)
+                    if (command.Mode == GetInstrumentMethodMode.SingleIndex)
                     {
                         // Valid indexes are checked against the method count of the selected
                         // instrument before the single method is read.

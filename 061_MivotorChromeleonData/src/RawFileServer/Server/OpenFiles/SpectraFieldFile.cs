@@ -206,7 +206,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         var mainIndexHash = hashAlg.ComputeHash(mainStream);
         // The result is 64 bytes: 32 for the index, then 32 for the data.
         hash = indexIndexHash.Concat(mainIndexHash).ToArray();
-        neededVersion = ItemHashMethod.DoubleSha256;
+        neededVersion = ItemHashMethod.Method_7_1_0_774;
       }
     }
 

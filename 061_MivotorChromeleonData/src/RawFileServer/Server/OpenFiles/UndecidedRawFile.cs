@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     {
       var newEntity = new SignalFile(Datasource,
         new FileIdentification(FileId.Datasource, FileId.FileId, FileId.RawFileHash,
-          FileIdentification.FileTypeEx.SignalKind),
+          FileIdentification.FileTypeEx.Signal),
         MainFile.FullName, MainFile.GetOrOpen());
       TranferMemberValues(newEntity);
       return newEntity;
@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     {
       var newEntity = new UnknownFile(Datasource,
         new FileIdentification(FileId.Datasource, FileId.FileId, FileId.RawFileHash,
-          FileIdentification.FileTypeEx.UnknownFile),
+          FileIdentification.FileTypeEx.UnknownEnumValue),
         MainFile.FullName, MainFile.GetOrOpen());
       TranferMemberValues(newEntity);
       return newEntity;

@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                             // are set together under the lock.
                             lock (s_Lock)
                             {
-                                download.Status.OperationStatus = OperationStatus.Error;
+                                download.Status.OperationStatus = OperationStatus.Failed;
                                 download.Status.ErrorMessage = download.Txp.ClientExceptionString;
                                 download.IsComplete = true;
                             }
@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 }
                 else
                 {
-                    downloadOperationTaskStatus.Status.OperationStatus = OperationStatus.Error;
+                    downloadOperationTaskStatus.Status.OperationStatus = OperationStatus.Failed;
                     downloadOperationTaskStatus.Status.ErrorMessage = Mivotor.Torrerix.Data.RawFileServer.Properties.Resources.ERR_SEQ_ALREADY_DOWNLOADING;
                 }
             }
@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    if (result.ResultType == OperationResultTypeEnum.Succeed)
+                    if (result.ResultType == OperationResultTypeEnum.Done)
                     {
                         //it is possible that the TxP is queued, in which case Txp.IsQueued indicates the Txp creation task is queued
                         download.SetProgressStatus((result.ResultHeader as RequestTxpResult).IsQueued ? Download.DownloadProgressStatus.TxpIsQueued : Download.DownloadProgressStatus.TxpIsprocessing);
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     {
                         // Any result other than Succeed ends the download. The error stays visible
                         // until the next status poll removes it.
-                        download.Status.OperationStatus = OperationStatus.Error;
+                        download.Status.OperationStatus = OperationStatus.Failed;
                         download.Status.ErrorMessage = result.Error.Message;
                         download.IsComplete = true;
                     }
@@ -186,7 +186,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    download.Status.OperationStatus = OperationStatus.Error;
+                    download.Status.OperationStatus = OperationStatus.Failed;
                     download.Status.ErrorMessage = string.Format(Resources.DownloadTxpEngine_DataVaultServerComError, download.RemoteUrl.DnsSafeHost);
                     download.IsComplete = true;
                 }
@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    download.Status.OperationStatus = OperationStatus.Error;
+                    download.Status.OperationStatus = OperationStatus.Failed;
                     download.Status.ErrorMessage = ex.Message;
                     download.IsComplete = true;
                 }
@@ -270,7 +270,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     // the same task returns NotFound.
                     if (currentDownload.IsComplete) m_ListOfDownloads.Remove(currentDownload);
                     else
-                        if (currentDownload.Status.OperationStatus == OperationStatus.Downloaded)
+                        if (currentDownload.Status.OperationStatus == OperationStatus.Pending)
                         {
                             // MinValue means no request is waiting: either none was sent yet, or
                             // Execute has already received the package. In both cases no timeout
@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                                 // error and removed in this same call.
                                 if (DateTime.Now.Subtract(currentDownload.TimeRequestTxpSubmitted).TotalMilliseconds > s_RequestTxPTimeout)
                                 {
-                                    currentDownload.Status.OperationStatus = OperationStatus.Error;
+                                    currentDownload.Status.OperationStatus = OperationStatus.Failed;
                                     currentDownload.Status.ErrorMessage = string.Format(Resources.DownloadTxpEngine_RequestTxpTimeoutError, currentDownload.RemoteUrl.DnsSafeHost);
                                     currentDownload.IsComplete = true;
                                     response = new OperationStatusResponse(currentDownload.Status);
@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                                 }
                             }
                         }
-                        else if (currentDownload.Status.OperationStatus == OperationStatus.Error)
+                        else if (currentDownload.Status.OperationStatus == OperationStatus.Failed)
                         {
                             // Removed even though IsComplete is not set, so an error is reported
                             // to the poller only once.
@@ -301,7 +301,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 }
 
                 // Unknown task ids, and tasks already reported as finished, give NotFound.
-                return new OperationStatusResponse { OperationStatus = OperationStatus.NotFound };
+                return new OperationStatusResponse { OperationStatus = OperationStatus.UnknownOperation };
             }
         }
 
@@ -420,7 +420,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             // Downloaded is the starting status and means "in progress". Progress runs 0 to 100.
             Status = new OperationStatusResponse
                         {
-                            OperationStatus = OperationStatus.Downloaded,
+                            OperationStatus = OperationStatus.Pending,
                             Current = 0,
                             Max = 100,
                             ErrorMessage = string.Empty

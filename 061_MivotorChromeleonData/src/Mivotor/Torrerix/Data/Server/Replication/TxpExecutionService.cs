@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
         switch (command.CommandType)
         {
-          case OperationTypeEnum.INIT:
+          case OperationTypeEnum.NewCommand:
             if (command.CommandHeader != null)
             {
               m_CurrentCommandHeader = command.CommandHeader;
@@ -60,10 +60,10 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
               command.CommandData
             };
             break;
-          case OperationTypeEnum.CONTINUE:
+          case OperationTypeEnum.CommandContinuation:
             if (m_CurrentCommandHeader == null)
             {
-              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.INIT);
+              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.NewCommand);
             }
             else
             {
@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 // are not otherwise checked for order or duplicates.
                 if (command.CommandData.Position == 0)
                 {
-                  throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.CONTINUE);
+                  throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.CommandContinuation);
                 }
                 else
                 {
