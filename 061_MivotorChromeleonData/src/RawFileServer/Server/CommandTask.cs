@@ -7,6 +7,7 @@ using System.Xml;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Replication;
 using Mivotor.Chromeleon.Data.Common.Utilities;
@@ -237,7 +238,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 {
                 // The deflate stream must be disposed before the chunking stream so the compressed
                 // tail is written before the final chunk flush.
-                using (var ds2 = new DeflateStream(chunkingStream, CompressionLevel.Optimal))
+                using (var ds2 = new DeflateStream(chunkingStream, System.IO.Compression.CompressionLevel.Optimal))
                     {
                     XmlDictionaryWriter writer = XmlDictionaryWriter.CreateBinaryWriter(ds2);
                     var serializer = new DataContractSerializer(resultData.GetType());

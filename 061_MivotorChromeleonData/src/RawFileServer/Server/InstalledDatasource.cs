@@ -968,7 +968,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 // check, and Size and ItemCount are left unset.
                 if (fileId.GetRawFileHash)
                 {
-                    ret.RawFileHash = entity.GetRawFileHash(Mivotor.Chromeleon.Data.Common.Stream.IOBufferInformation.MD5HashSizeInBytes);
+                    ret.RawFileHash = entity.GetRawFileHash(IOBufferInformation.MD5HashSizeInBytes);
                 }
                 else
                 {
@@ -1008,7 +1008,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
                     if (fileId.GetRawFileHash)
                     {
-                        ret.RawFileHash = entity.GetRawFileHash(Mivotor.Chromeleon.Data.Common.Stream.IOBufferInformation.MD5HashSizeInBytes);
+                        ret.RawFileHash = entity.GetRawFileHash(IOBufferInformation.MD5HashSizeInBytes);
                     }
                     else
                     {

@@ -165,4 +165,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             }
         }
     }
+
+    /// <summary>
+    /// Sizes of the buffers and hashes of raw files.
+    /// </summary>
+    internal static class IOBufferInformation
+    {
+        /// <summary>
+        /// Size of an MD5 hash; raw file hashes of this size are MD5, all others SHA-256.
+        /// </summary>
+        public const int MD5HashSizeInBytes = 16;
+    }
 }

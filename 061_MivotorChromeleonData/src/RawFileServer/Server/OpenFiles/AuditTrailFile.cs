@@ -1,5 +1,6 @@
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Security.Cryptography;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Utilities;

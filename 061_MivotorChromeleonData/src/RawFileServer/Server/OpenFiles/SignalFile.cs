@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.RawData;

@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 else
                 {
                     downloadOperationTaskStatus.Status.OperationStatus = OperationStatus.Failed;
-                    downloadOperationTaskStatus.Status.ErrorMessage = Mivotor.Torrerix.Data.RawFileServer.Properties.Resources.ERR_SEQ_ALREADY_DOWNLOADING;
+                    downloadOperationTaskStatus.Status.ErrorMessage = Mivotor.Chromeleon.Data.RawFileServer.Properties.Resources.ERR_SEQ_ALREADY_DOWNLOADING;
                 }
             }
            
@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             //get a list of Scheduler systems
             var dataVaultLoadBalancer = DataVaultLoadBalancerManager.GetDataVaultLoadBalancer(download.RemoteUrl.GetDataVaultUrl(), false);
 
-            Mivotor.Torrerix.Common.TxpCreation.Data.Commands.TxpCreationServiceResult result = null;
+            Mivotor.Chromeleon.Common.TxpCreation.Data.Commands.TxpCreationServiceResult result = null;
             var retryIndex = 0;
             bool retry;
             do
@@ -226,7 +226,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     {
                         // The client is kept on the download so the catch block can blacklist the
                         // server this attempt used.
-                        download.WcfClient = Mivotor.Torrerix.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
+                        download.WcfClient = Mivotor.Chromeleon.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
                         result = download.WcfClient.RequestTxp(download.RemoteUrl, download.ControllerUrl);
                         // Starts the timeout clock that GetOperationStatus checks.
                         download.TimeRequestTxpSubmitted = DateTime.Now;

@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Services;
+using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.Replication;
 using log4net;
 
@@ -94,7 +95,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         if (m_ReceivedChunks != null && m_ReceivedChunks.Count > 0 && m_ReceivedChunks.Last() != null && m_ReceivedChunks.Last().IsLast)
         {
           byte[] byteArray = ChunkUtil.CombineChunksToByteArray(m_ReceivedChunks);
-          txpExcecutionResult = TxpExecutionCommandUtil.Execute(m_CurrentCommandHeader, byteArray);
+          txpExcecutionResult = TxpExecutionCommandDispatcher.Execute(m_CurrentCommandHeader, byteArray);
         }
       }
       catch (Exception ex)
