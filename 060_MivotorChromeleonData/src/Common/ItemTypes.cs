@@ -203,6 +203,59 @@ namespace Mivotor.Chromeleon.Data.Common
         }
 
         /// <summary>
+        /// Whether the items of this type keep an order among their siblings (ordered items such
+        /// as injections): their parent stores the order of each list of them.
+        /// </summary>
+        public bool IsOrdered
+        {
+            get { return m_Info.IsOrdered; }
+        }
+
+        /// <summary>
+        /// The name the user sees for an item of this type: the words of the type's name
+        /// ("Instrument Method" for InstrumentMethod).
+        /// </summary>
+        public string Name
+        {
+            get
+            {
+                string typeName = Server.DataSetExtensions.FirstNameOf(ItemTypeId);
+                var words = new System.Text.StringBuilder(typeName.Length + 4);
+                for (int i = 0; i < typeName.Length; i++)
+                {
+                    char c = typeName[i];
+                    // A capital starts a word unless it continues an abbreviation (MS in MSRawFile).
+                    bool startsWord = i > 0 && char.IsUpper(c)
+                        && (char.IsLower(typeName[i - 1]) || (i + 1 < typeName.Length && char.IsLower(typeName[i + 1]) && char.IsUpper(typeName[i - 1])));
+                    if (startsWord)
+                    {
+                        words.Append(' ');
+                    }
+                    words.Append(c);
+                }
+                return words.ToString();
+            }
+        }
+
+        /// <summary>The name the user sees for several items of this type ("Instrument Methods").</summary>
+        public string PluralName
+        {
+            get
+            {
+                string name = Name;
+                if (name.EndsWith("y", StringComparison.Ordinal) && name.Length > 1 && "aeiou".IndexOf(name[name.Length - 2]) < 0)
+                {
+                    return name.Substring(0, name.Length - 1) + "ies";
+                }
+                if (name.EndsWith("s", StringComparison.Ordinal) || name.EndsWith("x", StringComparison.Ordinal) || name.EndsWith("ch", StringComparison.Ordinal))
+                {
+                    return name + "es";
+                }
+                return name + "s";
+            }
+        }
+
+        /// <summary>
         /// The class that implements items of this type, found by its full name among the loaded
         /// assemblies (the class of most types is named after its interface, in the data namespace).
         /// While the assembly that defines it is not loaded, this is the item interface: it creates
