@@ -564,13 +564,14 @@ namespace Mivotor.Chromeleon.Data.Server
 
                 if (null != ProviderHelper)
                 {
-                    // Clearing the pool is supported only for SQL Server providers. Any other
-                    // provider throws NotSupportedException, which is then caught and logged.
+                    // Clearing the pool is supported only for SQL Server and PostgreSQL providers.
+                    // Any other provider throws NotSupportedException, which is then caught and logged.
                     switch (ProviderHelper.ProviderName)
                     {
                         case ProviderNames.MsSqlClient:
                         case ProviderNames.MsSqlClientLegacy:
                         case ProviderNames.LocalMsSqlClient:
+                        case PostgreSqlProviderHelper.NpgsqlProviderName:
                             ProviderHelper.ClearPool(Connection);
                             break;
                         default:
@@ -706,7 +707,16 @@ namespace Mivotor.Chromeleon.Data.Server
         public void ModifyConnectionString(string initialCatalog)
         {
             var currentConnectionStr = Connection.ConnectionString;
-            // The string is parsed with the SQL Server builder whatever the provider is, and the
+            // A PostgreSQL string names its database with the key Database, which the SQL Server
+            // builder does not know.
+            if (AdoProvider == PostgreSqlProviderHelper.NpgsqlProviderName)
+            {
+                var postgreSqlBuilder = new DbConnectionStringBuilder { ConnectionString = currentConnectionStr };
+                postgreSqlBuilder["Database"] = initialCatalog;
+                Connection.ConnectionString = postgreSqlBuilder.ConnectionString;
+                return;
+            }
+            // The string is parsed with the SQL Server builder for any other provider, and the
             // new string takes effect the next time the connection opens.
             var builder = new SqlConnectionStringBuilder(currentConnectionStr);
             builder.InitialCatalog = initialCatalog;
