@@ -39,6 +39,111 @@ namespace Mivotor.Chromeleon.Data.Server
             return numbers;
         }
 
+        /// <summary>
+        /// The audit trail of one item: every entry related to it, each with its relation to
+        /// this item only, in the item's entry order.
+        /// </summary>
+        public IList<SharedAuditTrailTransferData> Load(Guid itemId, Version schemaVersion)
+        {
+            IList<SharedAuditTrailTransferData> entries;
+            return LoadByItem(new[] { itemId }, schemaVersion).TryGetValue(itemId, out entries)
+                ? entries
+                : new List<SharedAuditTrailTransferData>();
+        }
+
+        /// <summary>
+        /// The audit trails of the children a parent has at a transaction (the items whose
+        /// version valid at that transaction has the parent), by child id; children without
+        /// entries are absent.
+        /// </summary>
+        public IDictionary<Guid, IList<SharedAuditTrailTransferData>> LoadChildrenAuditTrails(Guid parentId, long versionTransactionNumber, Version schemaVersion)
+        {
+            var condition = new List<QueryExpression>
+            {
+                new ColumnEqualsValueExpression(CommandManager.ConnectionMetadata, DatabaseSchema.VersionParentIdColumn, parentId, 0),
+                new ColumnOperatorValueExpression(CommandManager.ConnectionMetadata, DatabaseSchema.VersionCreateTransactionNumberColumn, versionTransactionNumber, "<=", 1),
+                new ColumnOperatorValueExpression(CommandManager.ConnectionMetadata, DatabaseSchema.VersionInvalidateTransactionNumberColumn, versionTransactionNumber, ">", 2),
+            };
+            List<Guid> children = CommandManager.Select(condition, new List<DataColumn> { DatabaseSchema.VersionItemIdColumn }, new List<OrderColumn>())
+                .Select(record => (Guid)record[DatabaseSchema.VersionItemIdColumn])
+                .Distinct()
+                .ToList();
+            return LoadByItem(children, schemaVersion);
+        }
+
+        private IDictionary<Guid, IList<SharedAuditTrailTransferData>> LoadByItem(IEnumerable<Guid> itemIds, Version schemaVersion)
+        {
+            if (itemIds == null)
+                throw new ArgumentNullException("itemIds");
+            if (schemaVersion == null)
+                throw new ArgumentNullException("schemaVersion");
+
+            var columns = new List<DataColumn>
+            {
+                DatabaseSchema.ItemAuditTrailItemItemIdColumn,
+                DatabaseSchema.ItemAuditTrailItemNumberColumn,
+                DatabaseSchema.ItemAuditTrailItemRelativePathColumn,
+                DatabaseSchema.ItemAuditTrailTransactionNumberColumn,
+                DatabaseSchema.ItemAuditTrailOperationColumn,
+                DatabaseSchema.ItemAuditTrailDescriptionColumn,
+                DatabaseSchema.ItemAuditTrailItemTypeColumn,
+            };
+            bool withTransactionId = DatabaseSchema.ItemAuditTrailTransactionIdColumn.IsUsedBySchema(schemaVersion);
+            bool withDetails = DatabaseSchema.DetailsPairColumn.IsUsedBySchema(schemaVersion);
+            if (withTransactionId)
+                columns.Add(DatabaseSchema.ItemAuditTrailTransactionIdColumn);
+            if (withDetails)
+                columns.Add(DatabaseSchema.DetailsPairColumn);
+            var order = new List<OrderColumn>
+            {
+                new OrderColumn(DatabaseSchema.ItemAuditTrailItemItemIdColumn),
+                new OrderColumn(DatabaseSchema.ItemAuditTrailItemNumberColumn),
+            };
+
+            var trails = new Dictionary<Guid, IList<SharedAuditTrailTransferData>>();
+            foreach (IEnumerable<Guid> chunk in ChunkEnumerator.GetChunks(itemIds.Distinct().ToList(), FieldStorage.MaxParametersPerCommand))
+            {
+                var condition = new List<QueryExpression>
+                {
+                    new ColumnOperatorInExpression(CommandManager.ConnectionMetadata, DatabaseSchema.ItemAuditTrailItemItemIdColumn, "IN", chunk.Cast<object>(), 0)
+                };
+                foreach (IDictionary<DataColumn, object> record in CommandManager.Select(condition, columns, order))
+                {
+                    Guid itemId = (Guid)record[DatabaseSchema.ItemAuditTrailItemItemIdColumn];
+                    long transactionNumber = Convert.ToInt64(record[DatabaseSchema.ItemAuditTrailTransactionNumberColumn]);
+                    var entry = new SharedAuditTrailTransferData
+                    {
+                        Operation = (ItemOperation)Convert.ToInt32(record[DatabaseSchema.ItemAuditTrailOperationColumn]),
+                        Description = record[DatabaseSchema.ItemAuditTrailDescriptionColumn] as string ?? string.Empty,
+                        ItemType = (ItemTypeId)Convert.ToInt32(record[DatabaseSchema.ItemAuditTrailItemTypeColumn]),
+                        // Before the transaction columns were refactored the number was the
+                        // 7.0 transaction number; the mapper reads the one the schema has.
+                        TransactionNumber = transactionNumber,
+                        TransactionNumber70 = transactionNumber,
+                        TransactionId = withTransactionId && record[DatabaseSchema.ItemAuditTrailTransactionIdColumn] is Guid
+                            ? (Guid)record[DatabaseSchema.ItemAuditTrailTransactionIdColumn]
+                            : Guid.Empty,
+                        Details = withDetails ? record[DatabaseSchema.DetailsPairColumn] as byte[] : null,
+                    };
+                    entry.Relations.Add(new AuditTrailRelationTransferData
+                    {
+                        ItemId = itemId,
+                        Number = Convert.ToInt32(record[DatabaseSchema.ItemAuditTrailItemNumberColumn]),
+                        RelativePath = record[DatabaseSchema.ItemAuditTrailItemRelativePathColumn] as string,
+                    });
+
+                    IList<SharedAuditTrailTransferData> trail;
+                    if (!trails.TryGetValue(itemId, out trail))
+                    {
+                        trail = new List<SharedAuditTrailTransferData>();
+                        trails.Add(itemId, trail);
+                    }
+                    trail.Add(entry);
+                }
+            }
+            return trails;
+        }
+
         /// <summary>Stores each entry and one relation row per related item.</summary>
         public void Insert(IEnumerable<SharedAuditTrailTransferData> entries, Version schemaVersion)
         {
