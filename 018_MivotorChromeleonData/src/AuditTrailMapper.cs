@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Common;
+using Mivotor.Common.CmLzma;
 
 namespace Mivotor.Chromeleon.Data
 {

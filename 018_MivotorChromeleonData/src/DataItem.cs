@@ -891,7 +891,7 @@ namespace Mivotor.Chromeleon.Data
         {
             CheckItemCompatibilityForHash();
 
-            bool isStrongHash = (writer.Options & ItemHashOptions.ForElectronicSignature) != ItemHashOptions.None;
+            bool isStrongHash = (writer.Options & HashWriterOptions.StrongHashAlgorithm) != HashWriterOptions.None;
             Version itemVersion = GetCurrentTypeVersion(isStrongHash);
 
             if (writer.IsVerifying)

@@ -64,6 +64,40 @@ namespace Mivotor.Chromeleon.Data.Common
                 : new ItemUriComponents(segments, long.Parse(query, NumberStyles.Integer, CultureInfo.InvariantCulture));
         }
 
+        /// <summary>The unescaped last path segment with its extension, e.g. "Seq 1.seq" for "cmdv://h/v/f/Seq%201.seq".</summary>
+        public static string ItemNameWithExtension(this Uri uri)
+        {
+            if (uri == null)
+                throw new ArgumentNullException("uri");
+
+            string last = uri.Segments.LastOrDefault() ?? string.Empty;
+            return Uri.UnescapeDataString(last.TrimEnd('/'));
+        }
+
+        /// <summary>The URL of the parent item: the URL without its last path segment and query; null for a URL without path.</summary>
+        public static Uri ParentUri(this Uri uri)
+        {
+            if (uri == null)
+                throw new ArgumentNullException("uri");
+
+            if (uri.Segments.Length < 2)
+                return null;
+            string path = string.Concat(uri.Segments.Take(uri.Segments.Length - 1)).TrimEnd('/');
+            return new Uri(uri.GetLeftPart(UriPartial.Authority) + path);
+        }
+
+        /// <summary>The URL of a child item of the given name (with extension) below the URL, the name escaped as item URLs escape it.</summary>
+        public static Uri CreateChildUri(this Uri uri, string childNameWithExtension)
+        {
+            if (uri == null)
+                throw new ArgumentNullException("uri");
+            if (childNameWithExtension == null)
+                throw new ArgumentNullException("childNameWithExtension");
+
+            string parent = uri.GetLeftPart(UriPartial.Path).TrimEnd('/');
+            return new Uri(parent + "/" + Uri.EscapeDataString(childNameWithExtension));
+        }
+
         /// <summary>
         /// The item name escaped for use as one path segment: '%' and the characters that would
         /// end or split a segment ('/', '\', '?', '#') are percent-encoded, everything else stays.
