@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Common.Serialization;
 
@@ -51,5 +52,26 @@ namespace Mivotor.InstrumentServerInterfaces
 
         [CmDataMember(MemberName = "PropertyType")]
         public PropertyDataType PropertyType { get; set; }
+
+        /// <summary>
+        /// Writes the message to the hash of the audit trail file it is stored in (the raw file
+        /// server hashes the messages of a file one after the other). The client version is the
+        /// one the hash is computed for: the property of a message is part of the hash from 7.2.5 on.
+        /// </summary>
+        public void AddToHash(IHashWriter writer, Version clientVersion)
+        {
+            writer.WriteDateTimeOffset(Time);
+            writer.WriteEnum(Level);
+            writer.WriteEnum(Category);
+            writer.WriteString(Message);
+            writer.WriteString(Id);
+            writer.WriteString(TriggerName);
+            if (clientVersion == null || clientVersion >= new Version(7, 2, 5, 0))
+            {
+                writer.WriteString(PropertyName);
+                writer.WriteString(PropertyValue);
+                writer.WriteEnum(PropertyType);
+            }
+        }
     }
 }

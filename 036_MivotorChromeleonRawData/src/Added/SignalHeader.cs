@@ -48,6 +48,12 @@ namespace Mivotor.Chromeleon.RawData
 
         public int CreationProductBuildNumber { get; private set; }
 
+        /// <summary>The format of the signal as the raw file service negotiates it: header version, encoding and compression.</summary>
+        public SignalFormat SignalFormat
+        {
+            get { return new SignalFormat(MainVersion, (int)DataPointEncoding, CompressionAlgorithm); }
+        }
+
         public void WriteToStream()
         {
             if (DataPointEncoding == DataPointEncoding.Unknown)

@@ -1479,15 +1479,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
             // An Unknown algorithm is rejected only for clients at or above 7.2.5.0. Older clients
             // pass through with it.
-            if (command.HashAlgorithm == HashAlgorithm.Unknown && ServerOperationContext.Current.SessionData.ClientVersion >= new Version(7, 2, 5, 0))
+            if (command.HashAlgorithm == ItemHashAlgorithm.UnknownEnumValue && ServerOperationContext.Current.SessionData.ClientVersion >= new Version(7, 2, 5, 0))
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_ALGORITHM_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }
-            if (command.HashOptions == HashOption.Unknown)
+            if (command.HashOptions == ItemHashOptions.UnknownEnumValue)
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_OPTION_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }
-            if (command.HashMethod == HashMethod.Unknown)
+            if (command.HashMethod == ItemHashMethod.UnknownEnumValue)
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_METHOD_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }

@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 throw new RawFileServerException(
                     string.Format(
                         Mivotor.Chromeleon.Data.RawFileServer.Properties.Resources.ERR_DATASOURCE_NOT_INSTALLED_1,
-                        name), RawFileStatisticErrorCode.NonInstalledDataSource);
+                        name), (int)RawFileStatisticErrorCode.NonInstalledDataSource);
             }
             return result;
         }

@@ -8,6 +8,11 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
     internal class RawFileServerException : Exception
     {
         /// <summary>
+        /// Error code of a data source whose drive has too little space left (the system's "disk full").
+        /// </summary>
+        public const int DiskFull = (int)Mivotor.Chromeleon.Data.Common.RawFileService.RawFileServerError.ERROR_DISK_FULL;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="RawFileServerException"/> class.
         /// </summary>
         /// <param name="message">

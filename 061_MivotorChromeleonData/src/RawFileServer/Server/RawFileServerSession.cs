@@ -176,4 +176,44 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         /// </summary>
         public const int MD5HashSizeInBytes = 16;
     }
+
+    /// <summary>
+    /// Error codes of the faults of MS raw files.
+    /// </summary>
+    internal static class FaultCode
+    {
+        /// <summary>The raw file could not be opened (the code of the raw data faults).</summary>
+        public const int OPENING_RAW_FILE = 7;
+
+        /// <summary>The MS reader does not support the system's locale (the system's "not supported").</summary>
+        public const int MS_UnsupportedNativeLocale = 50;
+    }
+
+    /// <summary>
+    /// System queries of the raw file server.
+    /// </summary>
+    internal static class NativeMethods
+    {
+        /// <summary>
+        /// The free, total and total free bytes of the drive that holds the directory; false when
+        /// the drive cannot be queried. Read through the framework's drive information, which the
+        /// runtime answers on every system.
+        /// </summary>
+        public static bool GetDiskFreeSpaceEx(string directoryName, out ulong freeBytesAvailable, out ulong totalNumberOfBytes, out ulong totalNumberOfFreeBytes)
+        {
+            freeBytesAvailable = totalNumberOfBytes = totalNumberOfFreeBytes = 0;
+            try
+            {
+                var drive = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(directoryName)));
+                freeBytesAvailable = (ulong)drive.AvailableFreeSpace;
+                totalNumberOfBytes = (ulong)drive.TotalSize;
+                totalNumberOfFreeBytes = (ulong)drive.TotalFreeSpace;
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
 }

@@ -89,12 +89,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             }
             catch (FaultException ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw;
             }
             catch (Exception ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw Fault(ex);
             }
         }
@@ -276,14 +276,14 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             }
             catch (FaultException ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw;
             }
             catch (Exception ex)
             {
                 // Handshake faults carry no error code, unlike the faults built by Fault, because
                 // the exception is wrapped here directly.
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 RawFileServerFault fleFault = new RawFileServerFault(ex.Message);
                 throw new FaultException<RawFileServerFault>(fleFault, ex.Message);
             }
@@ -364,7 +364,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                             // The failed task is removed before the fault is thrown, so the queue
                             // never keeps handing out a task that has failed.
                             tc.RemoveTask();
-                            s_Log.Error(currentTask.Exception.ExtendedMessage());
+                            s_Log.Error(currentTask.Exception.ExtendedMessage(Environment.StackTrace));
                             throw Fault(currentTask.Exception);
                         }
                         // Each GetNext call hands out exactly one chunk from the front of the
@@ -396,12 +396,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 }
                 catch (FaultException ex)
                 {
-                    s_Log.Error(ex.ExtendedMessage());
+                    s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                     throw;
                 }
                 catch (Exception ex)
                 {
-                    s_Log.Error(ex.ExtendedMessage());
+                    s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                     throw Fault(ex);
                 }
             }

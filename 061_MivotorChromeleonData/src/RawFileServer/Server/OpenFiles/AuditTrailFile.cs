@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         var itemHashAlgorithm = storedHash.Length == 16 ? ItemHashAlgorithm.MD5 : ItemHashAlgorithm.SHA256;
 
         var hashContext = new HashOperationContext(ItemHashMethod.SqliteBase64, itemHashAlgorithm, ItemHashOptions.ForRawFileHash, null, null, false);
-        var writer = new HashWriter(hashContext, HashWriter.LogContext.AuditTrail);
+        var writer = new HashWriter(hashContext);
 
         foreach(var message in messages)
         {
@@ -393,7 +393,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         }
         var hashContext = new HashOperationContext(hashMethod, hashAlgorithm,
           hashOptions, null, storedServerVersion, isVerifying);
-        var writer = new HashWriter(hashContext, HashWriter.LogContext.AuditTrail);
+        var writer = new HashWriter(hashContext);
 
         var clientVersion = ServerOperationContext.Current.SessionData.ClientVersion;
 
