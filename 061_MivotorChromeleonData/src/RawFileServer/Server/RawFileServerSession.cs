@@ -52,13 +52,21 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
     /// </summary>
     public class AcquireReplicationLockCommand
     {
-        public string DataSourceName { get; set; }
+        public AcquireReplicationLockCommand(string dataSourceName, Guid itemId, int retries, TimeSpan retryWait)
+        {
+            DataSourceName = dataSourceName;
+            ItemId = itemId;
+            Retries = retries;
+            RetryWait = retryWait;
+        }
 
-        public Guid ItemId { get; set; }
+        public string DataSourceName { get; private set; }
 
-        public int Retries { get; set; }
+        public Guid ItemId { get; private set; }
 
-        public TimeSpan RetryWait { get; set; }
+        public int Retries { get; private set; }
+
+        public TimeSpan RetryWait { get; private set; }
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         /// </summary>
         public static int WaitTimeoutForOperationSec = 5;
 
-        private static FaultException Fault(Exception ex)
+        internal static FaultException Fault(Exception ex)
         {
             RawFileServerFault fleFault = new RawFileServerFault(ex.Message);
             RawFileServerException rfseEx = ex as RawFileServerException;

@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
 				SaveCommand saveCommand = download.Txp.SaveCommand;
 				DataAuditTrailInfoForInsert auditTrailInfo = DataAuditTrailInfoForInsert.CreateForDownload(download.RemoteUrl, download.ControllerUrl);
-				IDictionary<Guid, Guid> parentIdMap = saveCommand.PrepareForInsert(temporaryFolderId, auditTrailInfo:auditTrailInfo);
+				IDictionary<Guid, Guid> parentIdMap = saveCommand.PrepareForInsert(temporaryFolderId, auditTrailInfo, null, null, false);
 				saveCommand.SetCurrentTransaction();
 
 				if (s_IsDebugLoggingEnabled)
@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			// the network call reports Success, and any other result throws, which rolls back the
 			// local transaction.
 			TxpCreationServiceResult result = SetNetworkRedirectInfo(download, newSeqId, redirectInfo);
-			if (result.ResultType == OperationResultTypeEnum.Done)
+			if (result.ResultType == Mivotor.Chromeleon.Common.TxpCreation.Data.Commands.OperationResultTypeEnum.Done)
 			{
 				download.SetProgressStatus(Download.DownloadProgressStatus.RemoteRedirectInfoSet);
 
@@ -203,7 +203,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			redirectInfo.RedirectUrl = null;
 
 			var localSaveCommand = new SaveCommand();
-			localSaveCommand.SetRedirectInfo(newSeqId, redirectInfo, ItemOperation.Download);
+			localSaveCommand.SetRedirectInfo(newSeqId, redirectInfo, ItemOperation.Download, 0);
 
 			if (s_IsDebugLoggingEnabled)
 			{
@@ -235,7 +235,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 				download.RemoteUrl,
 				download.ControllerUrl
 			);
-			saveCommand.AddDataAuditTrailEntry(ItemOperation.Download, description, download.Txp.NetVaultSequenceItemId, (ItemTypeId)ApplicationItemTypeId.Download);
+			saveCommand.AddDataAuditTrailEntry(ItemOperation.Download, description, download.Txp.NetVaultSequenceItemId, ItemTypeId.Sequence);
 			// The last update transaction number of the downloaded Txp is passed so the redirect
 			// applies to the network item as it was when downloaded.
 			saveCommand.SetRedirectInfo(download.Txp.NetVaultSequenceItemId, redirectInfo, ItemOperation.Download, download.Txp.LastUpdateTransactionNumber);
@@ -301,7 +301,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 					if (!(e is NullReferenceException) && retryCount < dataVaultLoadBalancer.Count * 2)
 					{
 						s_Log.WarnFormat("TXPDL Warning - SetRedirectInfo to {0} failed. Retrying. {1}", dataVaultLoadBalancer.CurrentLoadBalancer, download.TaskId);
-						dataVaultLoadBalancer.BlacklistLoadBalancer(txpServiceClient.LoadBalancerInUse, true);
+						dataVaultLoadBalancer.BlacklistLoadBalancer(txpServiceClient.LoadBalancerInUse, true, 300000);
 						retry = true;
 						retryCount++;
 					}
@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 					DownloadFileDataInChunks(remoteRawFileClient, localRawFileClient, remoteFileIdentification, remoteFileInformation, localFileIdentification, ref transactionGuid);
 				}
 			}
-			localRawFileClient.Commit(localDataSource, transactionGuid);
+			localRawFileClient.Commit(localDataSource, transactionGuid, true);
 			// Writes the local file id back into the transfer data, so the save command refers to
 			// the local copy, and also returns it.
 			return transferData.RawFileId = localFileIdentification.FileId;

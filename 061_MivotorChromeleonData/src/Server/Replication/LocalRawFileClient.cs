@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                                                 scanFilter,
                                                 extractOption);
 
-                                        ExtractScansResult commandResult = RawFileServerCoreModule.Instance.ExtractScansByFilter(command);
+                                        ExtractScanResult commandResult = RawFileServerCoreModule.Instance.ExtractScansByFilter(command);
 
                                         result = commandResult.ExtractedScans;
                                     });
@@ -341,7 +341,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                                                 scanNumbers,
                                                 extractOption);
 
-                                        ExtractScansResult commandResult = RawFileServerCoreModule.Instance.ExtractScan(command);
+                                        ExtractScanResult commandResult = RawFileServerCoreModule.Instance.ExtractScan(command);
 
                                         result = commandResult.ExtractedScans;
                                     });

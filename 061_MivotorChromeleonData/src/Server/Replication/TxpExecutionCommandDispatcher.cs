@@ -321,7 +321,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 OperationStatusResponse operationStatus = Facade.GetOperationStatus(taskIdentifier);
 
-                s_Log.DebugFormat("Instrument Controller Communication: GetOperationStatusCommand, returning {0}" , (operationStatus!=null)? $"{operationStatus.TaskIdentifier} Status:{operationStatus.OperationStatus} Error Message: {operationStatus.ErrorInfo.ErrorMessage} Error Type: {operationStatus.ErrorInfo.ErrorType}":"[no status]");
+                s_Log.DebugFormat("Instrument Controller Communication: GetOperationStatusCommand, returning {0}" , (operationStatus!=null)? $"{operationStatus.TaskIdentifier} Status:{operationStatus.OperationStatus} Error Message: {operationStatus.ErrorMessage}":"[no status]");
 
                 var commandResult = new GetOperationStatusResult(operationStatus)
                 {
