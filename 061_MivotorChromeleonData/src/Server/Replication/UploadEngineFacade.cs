@@ -185,7 +185,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                             CleanupXVaultEngineCancellationRequest(txpItemId);
                             break;
 
-                        // StopAsync only runs while the engine state is Cancelling. The mark
+                        // StopAsync only runs while the engine state is Uploading. The mark
                         // records that the user asked, so a later status report can say cancelled
                         // by user.
                         case EngineState.Uploading:
@@ -300,7 +300,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     }
                     break;
 
-                // Cancelling and Completed still count as Running, because the final stage decides
+                // Uploading and Completed still count as Running, because the final stage decides
                 // the end result.
                 case EngineState.Uploading:
                 case EngineState.Completed:

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using Brimerel.Chromeleon;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.RawData;
+using Mivotor.Common.Serialization;
+using Xunit;
+
+namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
+{
+    /// <summary>
+    /// The raw file service of a data vault in a folder of its own: a client connects, writes a
+    /// signal file in a transaction, commits it and reads it back.
+    /// </summary>
+    public class RawFileServerTests
+    {
+        [Fact]
+        public void SignalFileWrittenInATransactionIsServedBackAfterTheCommit()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "061-vault-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            string vault = "Vault" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var scope = new ServiceLocatorScope();
+            try
+            {
+                // The host of the data vault service provides the clock (as its configuration does).
+                scope.AddService<ITimeProvider>(new StandardTimeProvider());
+                var service = new RawFileServiceExtImplementation();
+                var install = new InstallDatasourceCommand(new DatasourceDiscoveryInformation(vault, Guid.NewGuid(), root, SchemaVersions.VersionWithCompressedAuditTrail));
+                var handShake = service.Connect(new XmlSerializationAdapter<HandShakeCommand>(new HandShakeCommand(ProductInfo.DataLayerVersion, install)));
+                Assert.False(handShake.DataObject.InstallDatasourceResult.WasAlreadyInstalled);
+
+                var created = service.CreateFile(new XmlSerializationAdapter<CreateFileCommand>(
+                    new CreateFileCommand(vault, Guid.Empty, FileIdentification.FileType.RawFile, FileIdentification.FileTypeEx.Signal))).DataObject;
+                FileIdentification file = created.NewFile;
+
+                byte[] signal = Signal();
+                var added = service.AddFileData(new AddFileDataCommand(file, created.TransactionId, signal));
+
+                // Before the commit other transactions see nothing of the file.
+                Assert.Empty(service.GetFileData(new GetFileDataCommand(file, 0, signal.Length, Guid.Empty)).Data);
+
+                service.FinishTransaction(new XmlSerializationAdapter<FinishTransactionCommand>(new FinishTransactionCommand(vault, added.TransactionId, true, false)));
+
+                Assert.Equal(signal, service.GetFileData(new GetFileDataCommand(file, 0, signal.Length, Guid.Empty)).Data);
+                Assert.Equal(new byte[] { signal[signal.Length - 2], signal[signal.Length - 1] },
+                    service.GetFileData(new GetFileDataCommand(file, signal.Length - 2, 100, Guid.Empty)).Data);
+                var information = service.GetFileInformation(new XmlSerializationAdapter<GetFileInformationCommand>(
+                    new GetFileInformationCommand(file, Guid.Empty, false))).DataObject;
+                Assert.True(information.FileExists);
+                Assert.Equal(signal.Length, information.FileSize);
+            }
+            finally
+            {
+                RawFileServerCoreModule.Instance.InstallDatasource(new InstallDatasourceCommand(vault, false));
+                scope.Dispose();
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>A signal stream: its header block, then a few points.</summary>
+        private static byte[] Signal()
+        {
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            new SignalHeader(writer, DataPointEncoding.BothValuesAsPlainDouble, "UV_VIS_1", Guid.NewGuid()).WriteToStream();
+            for (int i = 0; i < 10; i++)
+            {
+                writer.Write(i * 0.1);
+                writer.Write(Math.Sin(i));
+            }
+            writer.Flush();
+            return stream.ToArray();
+        }
+    }
+}
