@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Common;
 
 namespace Mivotor.Chromeleon.Data

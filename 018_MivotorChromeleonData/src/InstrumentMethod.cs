@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using ClientInstrumentUri = Mivotor.Chromeleon.Instruments.Client.InstrumentUri;
 
 namespace Mivotor.Chromeleon.Data

@@ -5,6 +5,7 @@ using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -26,5 +26,21 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
 
         /// <summary>Whether the method changed since it was last stored; the owner clears it after storing.</summary>
         bool Modified { get; set; }
+
+        /// <summary>The data blocks the method carries (its script, data of other programs).</summary>
+        IMethodData MethodData { get; }
+    }
+
+    /// <summary>The data blocks of a method, one per id.</summary>
+    public interface IMethodData : System.Collections.Generic.IEnumerable<IMethodDataBlock>
+    {
+        /// <summary>Adds the block, or replaces the block of the same id.</summary>
+        void SetData(IMethodDataBlock block);
+    }
+
+    /// <summary>One block of method data, known by its id.</summary>
+    public interface IMethodDataBlock
+    {
+        string Id { get; }
     }
 }

@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
     /// Static entry points that open a raw file through the supplied opener for each call. They
     /// read MS data from the device named in the header.
     /// </summary>
-    internal class ClientAccessToMSFile
+    internal static class ClientAccessToMSFile
     {
         public static IList<IMassSpectrum> ExtractScans(IMSFileHeader header, string scanFilter, ExtractScanOptions options, Func<RawFileAdapter> opener)
         {
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
             return scan == null ? null : new MSScanWrapper(scan);            
         }
 
-        public static MSSignal ExtractMSSignal(IMSFileHeader header, IMSSignalExtractionParameters parameters, Func<RawFileAdapter> opener)
+        public static MSSignal ExtractMSSignal(this IMSFileHeader header, IMSSignalExtractionParameters parameters, Func<RawFileAdapter> opener)
         {
             var msHeader = header as MSFileHeader;
             if (!msHeader.HasMSDetector)

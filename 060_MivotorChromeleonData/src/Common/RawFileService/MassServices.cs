@@ -152,6 +152,10 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
     {
         PreferCentroidStream,
         ForceSegmentedScan,
-        Both
+        Both,
+        // The names the MS raw item mapper sends, as 019's options name them.
+        Default = PreferCentroidStream,
+        Fill = ForceSegmentedScan,
+        Merge = Both
     }
 }
