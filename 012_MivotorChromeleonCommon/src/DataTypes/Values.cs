@@ -366,6 +366,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             set { m_OffsetIsUnknown = value; }
         }
 
+        /// <summary>The stored time without constraint checks, with whether its offset is unknown; null without a time.</summary>
+        public Mivotor.Chromeleon.Data.DateTimeOffsetEx? UncheckedValueEx
+        {
+            get { return UncheckedValue.HasValue ? new Mivotor.Chromeleon.Data.DateTimeOffsetEx(UncheckedValue.Value, m_OffsetIsUnknown) : (Mivotor.Chromeleon.Data.DateTimeOffsetEx?)null; }
+        }
+
         /// <summary>The value of a date without offset, taken as local time; its type becomes the matching type with offset.</summary>
         public static DateTimeOffsetValue FromDateTimeValue(DateTimeValue value, bool offsetIsUnknown)
         {
