@@ -4,6 +4,7 @@ using System.Data;
 using System.Reflection;
 using System.Globalization;
 
+using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Common;
 
 using DatabaseSchema = Mivotor.Chromeleon.Data.Server.DatabaseSchema;
