@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Interfaces;
-using Mivotor.DataAccess;
-using Mivotor.DataAccess.Core;
 using log4net;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 {

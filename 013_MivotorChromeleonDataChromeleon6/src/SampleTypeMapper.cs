@@ -1,6 +1,6 @@
 using System;
 using CM6SDKLib;
-using Mivotor.Chromeleon.Instruments6;
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 {

@@ -11,11 +11,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
     using CM6SDKLib;
 
     using Chromeleon.Common;
-    using Chromeleon.Common.Framework;
     using Chromeleon.Data.Common;
     using Chromeleon.Data.Configuration;
     using Logging;
-    using MethodService;
     using Mapping;
 
     using log4net;

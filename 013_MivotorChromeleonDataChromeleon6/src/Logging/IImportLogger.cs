@@ -1,7 +1,4 @@
 using System;
-using Mivotor.Data;
-using Mivotor.DataAccess;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
 {

@@ -1,11 +1,6 @@
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Connection;
 using log4net.Core;
 using System.Transactions;
-using Mivotor.Chromeleon.Shared;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.Symbols;
-using Mivotor.Common.Instrument.Configuration;
-using Mivotor.Data;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
-using Mivotor.INT.DataCommon;
 using Mivotor.InstrumentServerInterfaces;
 using CM6SDKLib;
 using System.Text;
@@ -25,6 +24,32 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         public AuditTrailMapper(Chromeleon6ConnectionAdapter connectionAdapter)
             : base(connectionAdapter, typeof(IAuditTrail))
         {
+        }
+
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((AuditTrail)item).Data;
+            CmObjLocation cm6Location = GetObjLocation(item);
+            CmAuditTrail cm6AuditTrail = null;
+            try
+            {
+                InitializeCreationAndUpdateTime(data);
+                cm6AuditTrail = cm6Location.AuditTrail();
+                var builder = new AuditTrailBuilder(data);
+                builder.AddAll(cm6AuditTrail);
+                // Fractions are converted after all messages, whose delay time they use.
+                builder.ConvertFractions(cm6AuditTrail);
+                if (data.Instrument == null) data.Instrument = string.Empty;
+            }
+            catch (Exception ex)
+            {
+                ReportAndSetToErrorState(data, ex);
+            }
+            finally
+            {
+                SafeReleaseComObject(cm6AuditTrail);
+                SafeReleaseComObject(cm6Location);
+            }
         }
 
         /// <summary>

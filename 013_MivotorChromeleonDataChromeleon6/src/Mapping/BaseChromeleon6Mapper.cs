@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using CM6SDKLib;
-using Mivotor.Products.DataTypes;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
 

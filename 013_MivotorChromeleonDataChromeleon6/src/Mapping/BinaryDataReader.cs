@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Common;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping

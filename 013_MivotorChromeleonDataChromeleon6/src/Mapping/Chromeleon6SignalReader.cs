@@ -4,7 +4,6 @@ using System.IO;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.RawData.Cm6;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Xml;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Data.MassSpec;
-using Mivotor.DataAccess.Server;
-using Mivotor.DataInterfaces;
-using Mivotor.DataInterfaces.ChangeTracking;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {
@@ -22,6 +18,58 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             : base(connectionAdapter, typeof(IDataPresentationLayout))
 		{
 		}
+
+        /// <summary>
+        /// The layout is the view part of a report definition: of the report itself, or of the one
+        /// a sequence used last when the layout belongs to the sequence.
+        /// </summary>
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((DataPresentationLayout)item).Data;
+            CM6SDKLib.CmObjLocation location = GetObjLocation(item);
+            CM6SDKLib.CmObjLocation rdfLocation = location;
+            try
+            {
+                if (location.Type == CM6SDKLib.CmDirType.cmDirType_SEQ)
+                {
+                    CM6SDKLib.CmSequence sequence = location.Sequence();
+                    rdfLocation = sequence.RecentRdf;
+                    SafeReleaseComObject(sequence);
+                }
+
+                var blobData = m_BlobDataCache.TryGetData(rdfLocation.Moniker);
+                if (blobData == null)
+                {
+                    CM6SDKLib.CmRdfFile rdfFile = rdfLocation.RdfFile();
+                    try
+                    {
+                        var xml = GetXmlWithoutPrinterLayout(rdfFile.Definition);
+                        if (!string.IsNullOrEmpty(rdfFile.ReportViewF1Image))
+                        {
+                            AppendReportViewF1Image(xml, rdfFile.ReportViewF1Image);
+                        }
+                        blobData = new ReportDefinitionBlobData(System.Text.Encoding.UTF8.GetBytes(xml.OuterXml), rdfFile.CreationDate, rdfFile.UpdateDate);
+                    }
+                    finally
+                    {
+                        SafeReleaseComObject(rdfFile);
+                    }
+                    m_BlobDataCache.AddCache(rdfLocation.Moniker, blobData);
+                }
+
+                data.BlobData = blobData.Bytes;
+                data.CreationLogEntry = CreateLogEntry(blobData.CreationTime, string.Empty);
+                data.LastUpdateLogEntry = CreateLogEntry(blobData.LastUpdateTime, string.Empty);
+            }
+            finally
+            {
+                if (rdfLocation != location)
+                {
+                    SafeReleaseComObject(rdfLocation);
+                }
+                SafeReleaseComObject(location);
+            }
+        }
 
         /// <summary>
         /// Removes the printer layout from CM7 report definitions because it is not suppported.

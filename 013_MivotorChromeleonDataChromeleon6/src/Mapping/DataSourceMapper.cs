@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {
@@ -13,6 +12,14 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		public DataSourceMapper(Chromeleon6ConnectionAdapter connectionAdapter)
 			: base(connectionAdapter, typeof(IDataSource))
 		{
+		}
+
+		public override void LoadData(IDataItem item)
+		{
+			var data = ((DataSource)item).Data;
+			InitializeCreationAndUpdateTime(data);
+			// The data source gets its own copy of the settings the adapter was configured with.
+			data.Settings = (DataVaultSettings)(ConnectionAdapter.Settings ?? new DataVaultSettings()).Clone();
 		}
 
 		/// <summary>

@@ -14,6 +14,16 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
         #region Load Data
 
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((ElectronicInjectionReport)item).Data;
+            var location = (ElectronicInjectionReportObjLocation)ConnectionAdapter.ObjLocationGuidMapping.GetObjLocation(item.Id);
+            data.RelativeInjectionId = location.InjectionRelativeId;
+            // The version 6 report keeps no spreadsheet of its own for an injection.
+            data.CompressedSpreadsheet = new byte[0];
+            data.XmlData = CreateXmlData(item, location.Index, data.CompressedSpreadsheet.Length);
+        }
+
         /// <summary>
         /// index is the zero-based position of the injection report within the parent report's
         /// sample directory.

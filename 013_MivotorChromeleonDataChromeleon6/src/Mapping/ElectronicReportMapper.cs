@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Converters;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon6;
 using CM6SDKLib;
 using System.Reflection;
 using System.IO;
@@ -31,6 +29,43 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         #endregion
 
         #region Load data
+
+        /// <summary>
+        /// A signed results file carries the report's XML and its signatures; a report over a
+        /// sequence (its own signature) starts from the empty report and takes the signatures
+        /// recorded with the sequence.
+        /// </summary>
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((ElectronicReport)item).Data;
+            var cm6Location = GetObjLocation(item);
+            try
+            {
+                if (cm6Location.Type == CmDirType.CM_DIR_TYPE_SOR_FILE)
+                {
+                    data.XmlData = GetXmlMetadataOfSorFile(cm6Location);
+                    LoadSignatureFromXml(data.ElectronicSignature, data.XmlData);
+                }
+                else
+                {
+                    data.XmlData = CreateEmptyElectronicReportXml();
+                    CmSequence cm6Sequence = cm6Location.Sequence();
+                    try
+                    {
+                        LoadSignatureFromSequence(data.ElectronicSignature, cm6Sequence);
+                    }
+                    finally
+                    {
+                        SafeReleaseComObject(cm6Sequence);
+                    }
+                }
+                LoadCreationAndLastUpdateLogEntries(data);
+            }
+            finally
+            {
+                SafeReleaseComObject(cm6Location);
+            }
+        }
 
         #region Signatures
 

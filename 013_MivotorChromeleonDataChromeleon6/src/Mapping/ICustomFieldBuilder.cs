@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CM6SDKLib;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Connection;
-using Mivotor.Chromeleon.InstrumentMethodInterfaces;
-using Mivotor.Chromeleon.Symbols;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
-using Mivotor.DataInterfaces;
-using Mivotor.Serialization;
 using log4net;
 using Wintellect.PowerCollections;
 

@@ -1,8 +1,5 @@
 using System.Diagnostics.Contracts;
 using CM6SDKLib;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Connection;
-using Mivotor.Data;
-using Mivotor.DataAccess;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping

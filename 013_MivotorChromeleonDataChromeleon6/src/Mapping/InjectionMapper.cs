@@ -7,8 +7,6 @@ using System.Linq;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Aspects;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Import;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Interop;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;

@@ -2,10 +2,6 @@ using System.Text;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
-using Mivotor.Chromeleon.InstrumentMethod.Implementation;
-using Mivotor.Chromeleon.InstrumentMethod.Implementation.Import;
-using Mivotor.DataAccess.DataSources;
-using Mivotor.DataInterfaces;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
@@ -18,6 +14,27 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		public InstrumentMethodMapper(Chromeleon6ConnectionAdapter connectionAdapter)
 			: base(connectionAdapter, typeof(IInstrumentMethod))
 		{
+		}
+
+		public override void LoadData(IDataItem item)
+		{
+			var data = ((InstrumentMethod)item).Data;
+			CmObjLocation location = GetObjLocation(item);
+			CmPgmFile cm6PgmFile = null;
+			try
+			{
+				InitializeCreationAndUpdateTime(data);
+				cm6PgmFile = location.PgmFile();
+				var method = data.Method;
+				ReadCm6Script(cm6PgmFile, method);
+				Read3rdPartyData(cm6PgmFile, method);
+				data.SerializeMethod();
+			}
+			finally
+			{
+				SafeReleaseComObject(cm6PgmFile);
+				SafeReleaseComObject(location);
+			}
 		}
 
 		private static void ReadCm6Script(CmPgmFile cm6PgmFile, Mivotor.Chromeleon.InstrumentMethod.Interfaces.IMethod method)

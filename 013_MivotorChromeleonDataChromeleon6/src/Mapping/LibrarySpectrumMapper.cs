@@ -13,6 +13,41 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
         }
 
+        /// <summary>
+        /// A library entry is addressed by its library and its index there.
+        /// </summary>
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((LibrarySpectrum)item).Data;
+            var location = (ChildIndexObjLocation)ConnectionAdapter.ObjLocationGuidMapping.GetObjLocation(item.Id);
+            CM6SDKLib.CmObjLocation libraryLocation = location.CreateCmObjLocation();
+            CM6SDKLib.CmSpecLib library = null;
+            CM6SDKLib.CmLibSpectrum cm6LibSpectrum = null;
+            try
+            {
+                InitializeCreationAndUpdateTime(data);
+                library = libraryLocation.SpecLib();
+                cm6LibSpectrum = library.GetLibSpectrum(location.Index);
+
+                var points = MappingHelper.GetSpectrumPointList(cm6LibSpectrum);
+                data.Points = points;
+                data.Title = cm6LibSpectrum.Name;
+                data.Comment = cm6LibSpectrum.Comment;
+                data.RetentionTime = cm6LibSpectrum.RetTime;
+                data.DetectorDevice = cm6LibSpectrum.Detector;
+                data.DetectorSerialNumber = cm6LibSpectrum.Detector_SerialNo;
+                data.ScanAxis = new Axis(cm6LibSpectrum.WavelengthMin, cm6LibSpectrum.WavelengthMax, cm6LibSpectrum.DimensionWavelength);
+                data.SignalAxis = CreateSignalAxis(points, cm6LibSpectrum);
+                data.OriginalInjectionUrl = GetInjectionUri(cm6LibSpectrum.SequencePath, cm6LibSpectrum.SampleRawID);
+            }
+            finally
+            {
+                SafeReleaseComObject(cm6LibSpectrum);
+                SafeReleaseComObject(library);
+                SafeReleaseComObject(libraryLocation);
+            }
+        }
+
          /// <summary>
          /// Prefers the URI of a loaded injection; otherwise builds one from the path, which may
          /// still be null if the path is empty or the URI is invalid.

@@ -5,8 +5,6 @@ using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.UniformDataAccess;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {
@@ -42,6 +40,17 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		{
 			var loader = new SpectralFieldLoader(this);
 			loader.LoadRetentionTimesAndSpectra(field);
+		}
+
+		/// <summary>
+		/// The spectra of a library field are read together with its retention times, so all of
+		/// them are loaded at once: the result is the whole range [0, count).
+		/// </summary>
+		public ValuePair<int> LoadFieldSpectra (ISpectralField field, int required)
+		{
+			LoadSpectraRetentionTimes(field);
+			var data = (SpectralFieldData)((DataItem<SpectralFieldData>)field).Data;
+			return new ValuePair<int> { First = 0, Second = data.SpectraData.Count };
 		}
 
 		/// <summary>

@@ -9,8 +9,6 @@ using System.Threading;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.AutoMapperDataObjects;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.ItemHandlers;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;

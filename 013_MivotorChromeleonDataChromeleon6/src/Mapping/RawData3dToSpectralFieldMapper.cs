@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Wintellect.PowerCollections;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Common;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.RawData;
 

@@ -13,5 +13,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             : base(connectionAdapter, typeof (IReferenceSpectrum))
         {
         }
+
+        public override void LoadData(IDataItem item)
+        {
+            InitializeCreationAndUpdateTime(((ReferenceSpectrum)item).Data);
+        }
     }
 }

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Xml;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Converter;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Converters.ReportDefinition;
 using Mivotor.Chromeleon.Data.Interfaces;
 using Mivotor.Chromeleon.Data.Utilities;
 
@@ -17,6 +15,42 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         public ReportDefinitionMapper(Chromeleon6ConnectionAdapter connectionAdapter)
             : base(connectionAdapter, typeof(IReportDefinition))
         {
+        }
+
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((ReportDefinition)item).Data;
+            CM6SDKLib.CmObjLocation location = GetObjLocation(item);
+            try
+            {
+                var blobData = m_BlobDataCache.TryGetData(location.Moniker);
+                if (blobData == null)
+                {
+                    CM6SDKLib.CmRdfFile rdfFile = location.RdfFile();
+                    try
+                    {
+                        var xml = GetXmlOfPrinterLayoutNode(rdfFile.Definition);
+                        if (xml.DocumentElement != null && !string.IsNullOrEmpty(rdfFile.PrinterLayoutF1Image))
+                        {
+                            AppendPrinterLayoutF1Image(xml, rdfFile.PrinterLayoutF1Image);
+                        }
+                        blobData = new ReportDefinitionBlobData(System.Text.Encoding.UTF8.GetBytes(xml.OuterXml), rdfFile.CreationDate, rdfFile.UpdateDate);
+                    }
+                    finally
+                    {
+                        SafeReleaseComObject(rdfFile);
+                    }
+                    m_BlobDataCache.AddCache(location.Moniker, blobData);
+                }
+
+                data.BlobData = blobData.Bytes;
+                data.CreationLogEntry = CreateLogEntry(blobData.CreationTime, string.Empty);
+                data.LastUpdateLogEntry = CreateLogEntry(blobData.LastUpdateTime, string.Empty);
+            }
+            finally
+            {
+                SafeReleaseComObject(location);
+            }
         }
 
         /// <summary>

@@ -24,6 +24,36 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
         }
 
+        public override void LoadData(IDataItem item)
+        {
+            var sequenceData = ((Sequence) item).Data;
+            CmObjLocation cm6ObjLocation = GetObjLocation(item);
+            CmSequence cm6Sequence = cm6ObjLocation.Sequence();
+            CmObjLocation recentRdf = null;
+            try
+            {
+                InitializeCreationAndUpdateTime(sequenceData);
+                sequenceData.Title = cm6Sequence.Title;
+                sequenceData.Instrument = cm6Sequence.Timebase;
+
+                MapInjectionCustomFields(sequenceData, cm6Sequence);
+                // The signature must be read before the log entries, which may take the signer's
+                // entry.
+                MapElectronicSignature(sequenceData, cm6ObjLocation, cm6Sequence);
+                sequenceData.CreationLogEntry = CreateLogEntry(cm6Sequence.CreationDate, cm6Sequence.CreationOperator);
+                sequenceData.LastUpdateLogEntry = GetLastTransactionLogEntry(sequenceData, cm6Sequence.UpdateDate, cm6Sequence.UpdateOperator);
+
+                recentRdf = cm6Sequence.RecentRdf;
+                MapPreferredReportDefinitionName(item, sequenceData, recentRdf.Name);
+            }
+            finally
+            {
+                SafeReleaseComObject(recentRdf);
+                SafeReleaseComObject(cm6Sequence);
+                SafeReleaseComObject(cm6ObjLocation);
+            }
+        }
+
         /// <summary>
         /// Reuses the highest signature log entry only when its time or user matches the update
         /// data; otherwise a fresh entry is built, so an unrelated signer is never attributed to
@@ -240,7 +270,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             for (int sampleIndex = 0; sampleIndex < samples; sampleIndex++)
             {
                 CmSample cm6Sample = cm6Sequence.GetSample(sampleIndex);
-                AddCm7DataItemForSample(item, children, cm6Sample, reservedIds);
+                AddCm7DataItemForSample(item, children, cm6Sample, reservedIds, ParentChildRelationType.ImplicitCopy);
                 SafeReleaseComObject(cm6Sample);
             }
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Converter;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Converters.ReportDefinition;
 using Mivotor.Chromeleon.Data.Interfaces;
 using Mivotor.Chromeleon.RawData;
 using CM6Raw = CM6SDKLib;
@@ -174,6 +172,23 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
 
         #region DataMapper implementation
+
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((Signal)item).Data;
+            CM6Raw.CmObjLocation location = GetObjLocation(item);
+            try
+            {
+                InitializeCreationAndUpdateTime(data);
+                var reader = CreateSignalReader(location);
+                data.SignalReader = reader;
+                data.RawData = CreateRawData(item, reader, location);
+            }
+            finally
+            {
+                MappingHelper.SafeReleaseComObject(location);
+            }
+        }
 
         public override IEnumerable<DataItemInfo> LoadChildren(IParentItem item)
         {

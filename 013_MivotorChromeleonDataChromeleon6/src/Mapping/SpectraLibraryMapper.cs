@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping.UserData;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.DataInterfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {
@@ -16,6 +14,13 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		public SpectraLibraryMapper(Chromeleon6ConnectionAdapter connectionAdapter)
 			: base(connectionAdapter, typeof(ISpectraLibrary))
 		{
+		}
+
+		public override void LoadData(IDataItem item)
+		{
+			var data = ((SpectraLibrary)item).Data;
+			InitializeCreationAndUpdateTime(data);
+			data.Title = item.Name;
 		}
 
 		private CmSpecLib GetCm6SpecLib(IDataItem item)

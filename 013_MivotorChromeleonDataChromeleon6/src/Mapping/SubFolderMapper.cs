@@ -9,5 +9,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			: base(connectionAdapter, typeof (ISubFolder))
 		{
 		}
+
+		public override void LoadData(IDataItem item)
+		{
+			InitializeCreationAndUpdateTime(((SubFolder)item).Data);
+		}
 	}
 }

@@ -3,3 +3,4 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Chromeleon.Tests")]
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Chromeleon6DataAccess")]
