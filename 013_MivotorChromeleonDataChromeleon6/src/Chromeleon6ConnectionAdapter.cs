@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Security.Principal;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
@@ -81,23 +81,23 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             // The data source item is the root every other location is reached from.
             m_ObjLocationGuidMapping.RegisterObjLocation(item.Id, new DirectObjLocation(Chromeleon6Moniker.TypePrefix_Datasource + "::\\" + Name));
 
-            AddMapper(new DataSourceMapper(this));
-            AddMapper(new SubFolderMapper(this));
-            AddMapper(new SequenceMapper(this));
-            AddMapper(new InjectionMapper(this));
-            AddMapper(new SignalMapper(this));
-            AddMapper(new SpectralFieldMapper(this));
-            AddMapper(new AuditTrailMapper(this));
-            AddMapper(new ElectronicReportMapper(this));
-            AddMapper(new ElectronicInjectionReportMapper(this));
-            AddMapper(new ReportDefinitionMapper(this));
-            AddMapper(new DataPresentationLayoutMapper(this));
-            AddMapper(new InstrumentMethodMapper(this));
-            AddMapper(new SpectraLibraryMapper(this));
-            AddMapper(new LibrarySpectrumMapper(this));
-            AddMapper(new ReferenceSpectrumMapper(this));
-            AddMapper(new MSRaw3dMapper(this));
-            AddMapper(new Cm6HistoryMapper(this));
+            AddMapper(new Mapping.DataSourceMapper(this));
+            AddMapper(new Mapping.SubFolderMapper(this));
+            AddMapper(new Mapping.SequenceMapper(this));
+            AddMapper(new Mapping.InjectionMapper(this));
+            AddMapper(new Mapping.SignalMapper(this));
+            AddMapper(new Mapping.SpectralFieldMapper(this));
+            AddMapper(new Mapping.AuditTrailMapper(this));
+            AddMapper(new Mapping.ElectronicReportMapper(this));
+            AddMapper(new Mapping.ElectronicInjectionReportMapper(this));
+            AddMapper(new Mapping.ReportDefinitionMapper(this));
+            AddMapper(new Mapping.DataPresentationLayoutMapper(this));
+            AddMapper(new Mapping.InstrumentMethodMapper(this));
+            AddMapper(new Mapping.SpectraLibraryMapper(this));
+            AddMapper(new Mapping.LibrarySpectrumMapper(this));
+            AddMapper(new Mapping.ReferenceSpectrumMapper(this));
+            AddMapper(new Mapping.MSRaw3dMapper(this));
+            AddMapper(new Mapping.Cm6HistoryMapper(this));
             AddMappersOfOtherAssemblies();
         }
 
@@ -184,7 +184,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             var mapper = ItemAdapter(itemType);
             if (mapper == null)
             {
-                throw new DataAdapterException(String.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotCreateAdapter, itemType));
+                throw new NotSupportedException(String.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorUnsupportedItemType, itemType));
             }
             return mapper;
         }
@@ -240,7 +240,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
         public override IEnumerable<ICm6HistoryEntry> LoadCm6History(IDataItem item)
         {
             Connect();
-            return ((Cm6HistoryMapper)ItemAdapter(typeof(ICm6HistoryEntry))).LoadHistory(item);
+            return ((Mapping.Cm6HistoryMapper)ItemAdapter(typeof(ICm6HistoryEntry))).LoadHistory(item);
         }
 
         #endregion
@@ -339,13 +339,13 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
         public ValuePair<int> LoadFieldSpectra(ISpectralField field, int required)
         {
             Connect();
-            return ((SpectralFieldMapper)ItemAdapter(typeof(ISpectralField))).LoadFieldSpectra(field, required);
+            return ((Mapping.SpectralFieldMapper)ItemAdapter(typeof(ISpectralField))).LoadFieldSpectra(field, required);
         }
 
         public void LoadSpectraRetentionTimes(ISpectralField field)
         {
             Connect();
-            ((SpectralFieldMapper)ItemAdapter(typeof(ISpectralField))).LoadSpectraRetentionTimes(field);
+            ((Mapping.SpectralFieldMapper)ItemAdapter(typeof(ISpectralField))).LoadSpectraRetentionTimes(field);
         }
 
         /// <summary>Objects of the version 6 data system carry no access control lists.</summary>
@@ -367,7 +367,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
         public void LoadSignalData(ISignal signal, bool deserialize)
         {
             Connect();
-            ((SignalMapper)ItemAdapter(typeof(ISignal))).LoadData(signal);
+            ((Mapping.SignalMapper)ItemAdapter(typeof(ISignal))).LoadData(signal);
         }
 
         public bool CheckFileExists(IMSRawItem item)
@@ -376,12 +376,12 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             return m_ObjLocationGuidMapping.TryGetObjLocation(item.Id, out location) && location.CreateCmObjLocation().ExistFL != 0;
         }
 
-        private MSRaw3dMapper MSMapper
+        private Mapping.MSRaw3dMapper MSMapper
         {
             get
             {
                 Connect();
-                return (MSRaw3dMapper)ItemAdapter(typeof(IMSRawItem));
+                return (Mapping.MSRaw3dMapper)ItemAdapter(typeof(IMSRawItem));
             }
         }
 
@@ -567,27 +567,27 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
         public void BeginTransaction()
         {
-            throw ReadOnly();
+            throw new NotSupportedException(Properties.Resources.ErrorTransactionsNoSupported);
         }
 
         public void Commit()
         {
-            throw ReadOnly();
+            throw new NotSupportedException(Properties.Resources.ErrorTransactionsNoSupported);
         }
 
         public void CommitRawFiles(Guid fileTransactionId)
         {
-            throw ReadOnly();
+            throw new NotSupportedException(Properties.Resources.ErrorTransactionsNoSupported);
         }
 
         public void Rollback()
         {
-            throw ReadOnly();
+            throw new NotSupportedException(Properties.Resources.ErrorTransactionsNoSupported);
         }
 
         public void RollbackRawFiles(Guid fileTransactionId)
         {
-            throw ReadOnly();
+            throw new NotSupportedException(Properties.Resources.ErrorTransactionsNoSupported);
         }
 
         public AdapterSaveResult Save(IDictionary<DataItem, ItemTransactionOptions> savedItemsAndOptions,

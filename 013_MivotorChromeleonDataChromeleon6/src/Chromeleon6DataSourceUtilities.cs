@@ -201,6 +201,35 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
         }
 
         /// <summary>
+        /// Verifies that the item, which comes from a data source of Chromeleon 6.8 or earlier, and
+        /// all its subitems carry valid signatures.
+        /// </summary>
+        /// <param name="item">Item whose signature should be verified.</param>
+        /// <param name="callback">Optional callback notified about each verified item.</param>
+        /// <returns>The verification errors; empty when every signature is valid.</returns>
+        public static ICollection<Exception> VerifySignature(IDataItem item, ElectronicSignatureProgressCallback callback = null)
+        {
+            if (item == null)
+            {
+                throw new ArgumentNullException("item");
+            }
+
+            var dataItem = item as DataItem;
+            var adapter = dataItem == null ? null : dataItem.ConnectionAdapter as Chromeleon6ConnectionAdapter;
+            if (adapter == null)
+            {
+                throw new ArgumentException(string.Format(Resources.ERROR_CM6_DATA_ITEM_EXPECTED, "item", item.Name, typeof(Chromeleon6DataSourceUtilities).Name), "item");
+            }
+
+            var errors = new List<Exception>();
+            using (new SDKSideBySideActivationContextScope())
+            {
+                VerifySignatureRecursive(adapter, item, callback, new Dictionary<string, bool>(), errors);
+            }
+            return errors;
+        }
+
+        /// <summary>
         /// Verified that this item and all its subitems carry valid signature.
         /// </summary>
         /// <param name="chromeleon6ConnectionAdapter">Adapter providing access to SDK for retrieving signature information.</param>

@@ -12,6 +12,7 @@ using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Data.Interfaces;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.RawData;
+using ExtractScanOptions = Mivotor.Chromeleon.Data.Interfaces.ExtractScanOptions;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.Foundation.IoAdapter;
 using RawFileAdapter = BrimerelFisher.Foundation.IoAdapter.RawFileAdapter;

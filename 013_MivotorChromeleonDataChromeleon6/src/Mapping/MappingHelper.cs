@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return IsInvalid(value) ? (double?)null : value;
 		}
 
-		public static bool ToBool(int v)
+		public static bool ToBool(this int v)
 		{
 			return v != 0;
 		}
@@ -574,7 +574,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return string.Format(CultureInfo.InvariantCulture, Properties.Resources.Component_ConcentrationLevel_ShortName, amountColumnIndex + 1);
 		}
 
-		public static DateTime? ToNullable(DateTime source)
+		public static DateTime? ToNullable(this DateTime source)
 		{
 			// Chromeleon 6 stores only time information in this field so the date part is irrelevant
 			const int onlyTimeBaseYear = 1899;

@@ -37,7 +37,7 @@ namespace CM6SDKLib
         CmRawData3d RawData3d();
         CmAuditTrail AuditTrail();
         ICmQueryFile QueryFile();
-        object ReadHistory(int options);
+        System.Collections.IEnumerable ReadHistory(int options);
         int VerifyHash();
     }
 
@@ -299,7 +299,7 @@ namespace CM6SDKLib
         }
 
         /// <summary>The object's history entries, oldest first.</summary>
-        public object ReadHistory(int options)
+        public System.Collections.IEnumerable ReadHistory(int options)
         {
             var node = Resolve();
             var root = node.Element ?? node.Document;
