@@ -171,7 +171,16 @@ namespace Mivotor.Chromeleon.Data
         DefaultXmlChild                                 = GeneralChild,
         IdleConnection                                  = GeneralChild,
         Unknown                                         = UnknownEnumValue,
-        Invalid                                         = UnknownEnumValue
+        Invalid                                         = UnknownEnumValue,
+        // The version 6 data source's children (013) are general children too: copies shown
+        // under several parents, implicit and virtual children, library entries.
+        ImplicitCopy                                    = GeneralChild,
+        Implicit                                        = GeneralChild,
+        Indeterminate                                   = GeneralChild,
+        SharesProperties                                = GeneralChild,
+        Virtual                                         = GeneralChild,
+        Data                                            = GeneralChild,
+        PreInjectionChildren                            = GeneralChild
     }
 
     /// <summary>
