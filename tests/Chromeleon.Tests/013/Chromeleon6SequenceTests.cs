@@ -29,12 +29,15 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                 "<UserDefCol Name='Batch'>B7</UserDefCol></Sample>" +
                 "<Sample RawID='3' Name='Unknown B' Type='sample_type_unknown' Status='CmsampleOutstanding' Position='RA3' InjectVolume='25'/>" +
                 "</Sequence>");
+            // The SDK is logged on as a scheduled task does it, before any data is read.
+            Chromeleon6DataSourceUtilities.LogOn(Environment.UserName);
             SharedCmInt.Instance.MountMdbInProcess(m_Folder, DataSourceName);
         }
 
         public void Dispose()
         {
             SharedCmInt.Instance.DismountInProcessMdb(DataSourceName);
+            Chromeleon6DataSourceUtilities.TerminateSDK();
             Directory.Delete(m_Folder, true);
         }
 
