@@ -611,7 +611,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         /// Releases the specified COM object.
         /// </summary>
         /// <param name="comObject">The COM object to be released.</param>
-        public static void SafeReleaseComObject(object comObject)
+        public static void SafeReleaseComObject(this object comObject)
 		{
 			if (comObject == null)
 				return;

@@ -7,7 +7,7 @@
 //   .pgm  <PgmFile><Line>text</Line> ... <ThirdPartyData Id>base64</ThirdPartyData> ...
 //           <X2Tandem HardwarePasses Passes IsolationWidth CollisionEnergy CollisionGas/></PgmFile>
 //   .qnt  <QntFile><General BlankRunSubtraction="CmBlankRunSubtract_None|_Given|_Latest" BlankRunSample="raw id"/>
-//           <PeakTable><AmountColumn Name Sample="name of the sample it applies to"/> ...</PeakTable></QntFile>
+//           <PeakTable><Row PeakName PeakGUID/> ... <AmountColumn Name Sample="name of the sample it applies to"/> ...</PeakTable></QntFile>
 //   .qrf  <Query Folder="folder below the data source to search, empty for all">
 //           <Condition Field="Name|Type|Status|Program|Method|Ident|user-defined column name" Value/> ...</Query>
 //   audit <Audit><Message Time Offset Level Category Device Dimension Property Source RetTime Text
@@ -198,10 +198,23 @@ namespace CM6SDKLib
     public class CmPeakTable
     {
         private readonly List<XElement> m_AmountColumns;
+        private readonly List<XElement> m_Rows;
 
         internal CmPeakTable(XElement element)
         {
             m_AmountColumns = element == null ? new List<XElement>() : element.Elements("AmountColumn").ToList();
+            m_Rows = element == null ? new List<XElement>() : element.Elements("Row").ToList();
+        }
+
+        public int NRows
+        {
+            get { return m_Rows.Count; }
+        }
+
+        /// <summary>The rows (peaks) of the table, by index.</summary>
+        public CmPeakTabRow[] Row
+        {
+            get { return m_Rows.Select(r => new CmPeakTabRow(r)).ToArray(); }
         }
 
         /// <summary>The index of the first amount column that applies to the sample, or -1.</summary>
@@ -210,6 +223,19 @@ namespace CM6SDKLib
             var name = sampleDirectory.SampleData().Name;
             return m_AmountColumns.FindIndex(c => string.Equals(CmStore.Attr(c, "Sample"), name, StringComparison.OrdinalIgnoreCase));
         }
+    }
+
+    public class CmPeakTabRow
+    {
+        private readonly XElement m_Element;
+
+        internal CmPeakTabRow(XElement element)
+        {
+            m_Element = element;
+        }
+
+        public string PeakName { get { return CmStore.Attr(m_Element, "PeakName"); } }
+        public string PeakGUID { get { return CmStore.Attr(m_Element, "PeakGUID"); } }
     }
 
     public class CmAuditTrail

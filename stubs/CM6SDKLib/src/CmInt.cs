@@ -36,6 +36,7 @@ namespace CM6SDKLib
         void DismountDataSource(string dataSourceName);
         int DataSourceManager();
         byte[] ReadCmbDirectoryInBinaryFormat(string cmbFileName);
+        object Result(string formula, CmObjLocation location, object peak);
     }
 
     [Guid("7BB4FE6B-1488-4B94-8B8C-C0925DC27CD8")]
@@ -133,6 +134,12 @@ namespace CM6SDKLib
         public int DataSourceManager()
         {
             return 0;
+        }
+
+        /// <summary>The value of a report formula for a chromatogram (and a 1-based peak number, or null).</summary>
+        public object Result(string formula, CmObjLocation location, object peak)
+        {
+            return location.Result(formula, peak == null ? 0 : Convert.ToInt32(peak, CultureInfo.InvariantCulture));
         }
 
         /// <summary>

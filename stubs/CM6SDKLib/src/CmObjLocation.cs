@@ -33,6 +33,8 @@ namespace CM6SDKLib
         CmQntFile QntFile();
         CmPgmFile PgmFile();
         CmRdfFile RdfFile();
+        CmChromatogram Chromatogram();
+        object Result(string formula, int peakNumber);
         ICmRawData RawData();
         CmRawData3d RawData3d();
         CmAuditTrail AuditTrail();
@@ -265,6 +267,35 @@ namespace CM6SDKLib
         public CmRdfFile RdfFile()
         {
             return new CmRdfFile(Resolve(CmDirType.cmDirType_RDF).Document);
+        }
+
+        /// <summary>The evaluation results of a chromatogram (a channel of a sample).</summary>
+        public CmChromatogram Chromatogram()
+        {
+            var node = Resolve();
+            if (node.Type != CmDirType.cmDirType_RAW && node.Type != CmDirType.cmDirType_CHM)
+            {
+                throw WrongType(CmDirType.cmDirType_CHM);
+            }
+            return new CmChromatogram(node.Element.Element("Chromatogram"));
+        }
+
+        /// <summary>
+        /// The value of a report formula for the chromatogram and the peak (1-based, 0 for none), as
+        /// stored with its results: a number when it reads as one, else text; null when not stored.
+        /// </summary>
+        public object Result(string formula, int peakNumber)
+        {
+            var results = Chromatogram().Element;
+            var result = results == null ? null : results.Elements("Result").FirstOrDefault(r =>
+                CmStore.Attr(r, "Formula") == formula && CmStore.Int(r, "Peak") == peakNumber);
+            if (result == null)
+            {
+                return null;
+            }
+            var text = CmStore.Attr(result, "Value");
+            double number;
+            return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? (object)number : text;
         }
 
         public ICmRawData RawData()

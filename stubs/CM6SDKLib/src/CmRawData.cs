@@ -2,7 +2,9 @@
 // signal, a 3D field's spectra, library spectra. They read this stand-in's own store elements:
 //   <Channel Name Detector DeviceName DeviceDriver DimensionTime="min" DimensionSignal="mAU" Label
 //            Evaluation="0|1" DetectorRangeMax DeviceFactor CreationVersion="6.80" FileFormatVersion
-//            Times="t0 t1 .." Values="y0 y1 ..."><MetaData>xml text</MetaData></Channel>
+//            Times="t0 t1 .." Values="y0 y1 ..."><MetaData>xml text</MetaData>
+//     <Chromatogram DelayTime ...>evaluation results (peaks, baselines)
+//       <Result Formula="chm.delayTimeValue" Peak="0" Value/> ...</Chromatogram></Channel>
 //   <Field Name Amperometry="0|1" Detector DeviceName DeviceDriver DimensionTime DimensionSignal
 //          DimensionWavelength WavelengthMin WavelengthRes WavelengthFactor SignalFactor>
 //     <Spectrum Time Invalid="0|1" Values="..."/> ...  <Waveform Time SpectrumIndex Steps/> ...
@@ -119,6 +121,23 @@ namespace CM6SDKLib
             times = indices.Select(i => m_Times[i]).ToArray();
             values = indices.Select(i => m_Values[i]).ToArray();
             numberOfPoints = indices.Count;
+        }
+    }
+
+    /// <summary>The evaluation results of a chromatogram, as XML.</summary>
+    public class CmChromatogram
+    {
+        internal CmChromatogram(XElement element)
+        {
+            Element = element;
+        }
+
+        internal XElement Element { get; private set; }
+
+        /// <summary>The results; a chromatogram not evaluated yet has an empty Chromatogram element.</summary>
+        public string Data()
+        {
+            return (Element ?? new XElement("Chromatogram")).ToString(SaveOptions.DisableFormatting);
         }
     }
 
