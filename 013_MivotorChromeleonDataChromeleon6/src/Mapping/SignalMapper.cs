@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                  User                      = reader.User
             };
             // Points are written as double time/signal pairs under the 7.0 final schema.
-            using (var writer = new SignalWriterDoubleDoublePoints(metadata, injectionGuid, SchemaVersions.Version70Final))
+            using (var writer = new SignalWriterDoubleDoublePoints(metadata, injectionGuid, SchemaVersions.Version70Final, null))
             {
                 writer.AppendPoints(reader);
                 return writer.DataPointStreamByteArray();

@@ -38,6 +38,12 @@ namespace Mivotor.Chromeleon.RawData
             m_Max = max;
         }
 
+        /// <summary>An axis whose quantity is not named (the version 6 data source's axes, 013).</summary>
+        public Axis(double min, double max, string unit)
+            : this(min, max, unit, null)
+        {
+        }
+
         public Axis(double min, double max, string unit, string quantity)
             : this(unit, quantity)
         {

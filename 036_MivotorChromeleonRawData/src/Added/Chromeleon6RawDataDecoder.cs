@@ -7,10 +7,31 @@ using System.IO;
 
 namespace Mivotor.Chromeleon.RawData
 {
-    internal class Chromeleon6RawDataDecoder
+    public class Chromeleon6RawDataDecoder
     {
         private readonly BinaryReader m_Reader;
         private readonly long m_EndPosition;
+
+        /// <summary>
+        /// No format version of the older release is readable here, so none is supported: the
+        /// version 6 data source (013) then takes the points its SDK decodes.
+        /// </summary>
+        public static bool IsSupportedFileFormatVersion(int fileFormatVersion)
+        {
+            return false;
+        }
+
+        /// <summary>Decodes the data up to the end of the stream.</summary>
+        public Chromeleon6RawDataDecoder(BinaryReader reader)
+            : this(reader, reader.BaseStream.Length)
+        {
+        }
+
+        /// <summary>The number of points is not known before they are decoded.</summary>
+        public int NumberOfPointsHint
+        {
+            get { return 0; }
+        }
 
         public Chromeleon6RawDataDecoder(BinaryReader reader, long endPosition)
         {
