@@ -16,6 +16,12 @@ namespace Mivotor.Chromeleon.Common
         Unittest,
         // A data source configured for all users: shared, and writable through its files.
         Shared = AllUsers,
-        FileWriteAccess = AllUsers
+        FileWriteAccess = AllUsers,
+        // The version 6 data sources (013): system data sources are shared by all users, user data
+        // sources are the current user's own.
+        System = AllUsers,
+        LocalShared = AllUsers,
+        User = CurrentUserLocal,
+        PrivateOnly = CurrentUserLocal
     }
 }

@@ -89,6 +89,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("SubmittedReviewedApproved", typeof(Enums))]
         SubmittedReviewedApproved = 0x1 | 0x2 | 0x4,
 
+        // The states named by the step reached last.
+        Reviewed = SubmittedReviewed,
+        Approved = SubmittedReviewedApproved,
+        ReviewApproved = SubmittedApproved,
+
         /// <summary>
         /// Reserved for future use.
         /// </summary>
@@ -690,7 +695,10 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Reloads the addressed item without the hierarchy below it.
         /// </summary>
-        SkipSubHierarchy = 128
+        SkipSubHierarchy = 128,
+        // A plain reload of the item; a reload that also refreshes its children (013).
+        ReloadItem = None,
+        RefreshChildren = Recursive
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

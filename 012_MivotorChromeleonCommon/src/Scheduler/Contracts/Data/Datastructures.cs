@@ -49,7 +49,9 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// cm7 credentials are requested
         /// </summary>
-        Chromeleon7
+        Chromeleon7,
+        // The version 6 SDK logs on silently with the Chromeleon 6 credentials (013).
+        SilentCmLogon = Chromeleon6
     }
 
     /// <summary>
