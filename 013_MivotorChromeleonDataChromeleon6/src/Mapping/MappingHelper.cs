@@ -70,13 +70,13 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return v != 0;
 		}
 
-		public static void SetIfNotNull(INumericValue numericValue, double? value)
+		public static void SetIfNotNull(this INumericValue numericValue, double? value)
 		{
 			if (value != null)
 				numericValue.Value = value;
 		}
 
-		public static void Set(IStringValue stringValue, string value)
+		public static void Set(this IStringValue stringValue, string value)
 		{
 			StringValue stringValueImpl = stringValue as StringValue;
 			if (stringValueImpl != null)
@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetAndAdjustMaxLength(IStringValue stringValue, string value)
+		public static void SetAndAdjustMaxLength(this IStringValue stringValue, string value)
 		{
 			var stringType = stringValue.ChromeleonType as TypeString;
 			if (stringType != null)
@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetTruncated(IStringValue stringValue, string value)
+		public static void SetTruncated(this IStringValue stringValue, string value)
 		{
 			var stringType = stringValue.ChromeleonType as ITypeString;
 			// Cut the text to the type's MaxLength, for example 140 characters with a limit of 128
@@ -125,12 +125,12 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			Set(stringValue, value);
 		}
 
-		public static void SetAndAdjustRange(INumericValue numericValue, double? value)
+		public static void SetAndAdjustRange(this INumericValue numericValue, double? value)
 		{
 			SetAndAdjustRange(numericValue, value, null);
 		}
 
-		public static void SetAndAdjustRange(INumericValue numericValue, double? value, double? defaultValue)
+		public static void SetAndAdjustRange(this INumericValue numericValue, double? value, double? defaultValue)
 		{
 			// Null, NaN, infinity and double.MaxValue all fall back to defaultValue. If
 			// defaultValue is also null, the field ends up null and null values get enabled on the
@@ -338,7 +338,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetAndAdjustType(INumericRange range, double minValue, double maxValue)
+		public static void SetAndAdjustType(this INumericRange range, double minValue, double maxValue)
 		{
 			if (range == null)
 				throw new ArgumentNullException("range");
@@ -680,7 +680,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             return new DateTime(TimeOnlyBaseYear, TimeOnlyBaseMonth, TimeOnlyBaseDay, hour, minute, second, millisecond);
         }
 
-		public static CM6.CmObjLocation GetObjLocationOfAssociatedProcessingMethod(CM6.CmSample sample)
+		public static CM6.CmObjLocation GetObjLocationOfAssociatedProcessingMethod(this CM6.CmSample sample)
 		{
 			var qntDir = ((CM6.ICmObjLocation)((CM6.ICmSample)sample).Directory).Container;
 			var processingMethod = new CM6.CmObjLocationClass();
@@ -694,7 +694,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return processingMethod;
 		}
 
-		public static CM6.CmSample GetAssociatedBlankRunInjection(CM6.CmSample sample)
+		public static CM6.CmSample GetAssociatedBlankRunInjection(this CM6.CmSample sample)
 		{
 
 			var processingMethod = GetObjLocationOfAssociatedProcessingMethod(sample);
@@ -764,7 +764,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return blankRunInjection;
 		}
 
-		public static string GetCm7PeakIdentificationName(string cm6Name)
+		public static string GetCm7PeakIdentificationName(this string cm6Name)
 		{
 			if (string.IsNullOrEmpty(cm6Name)) // MAP_Empty_PeakIdentification_Name
 			{
@@ -780,7 +780,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return cm6Name;
 		}
 
-		public static void Set(IDateTimeOffsetValue target, DateTime? source)
+		public static void Set(this IDateTimeOffsetValue target, DateTime? source)
 		{
 			if (source != null)
 			{

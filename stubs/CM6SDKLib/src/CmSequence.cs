@@ -117,7 +117,6 @@ namespace CM6SDKLib
         string UserDefColNames { get; }
         object get_UserDefColValue(string name);
         byte[] GetSampleDataInBinaryFormat();
-        CmObjLocation GetObjLocationOfAssociatedProcessingMethod();
         CmObjLocation Chromatogram(string channel);
     }
 
@@ -213,18 +212,6 @@ namespace CM6SDKLib
                 .Int((int)Status)
                 .Double(CmStore.Double(e, "Weight", 1))
                 .ToArray();
-        }
-
-        /// <summary>The processing method file named by the sample in its sequence, or null when there is none.</summary>
-        public CmObjLocation GetObjLocationOfAssociatedProcessingMethod()
-        {
-            if (string.IsNullOrEmpty(Method))
-            {
-                return null;
-            }
-            CmObjLocation location = new CmObjLocationClass();
-            location.CreateInContainer(CmDirType.cmDirType_QNT, m_Sequence.Directory, Method, null);
-            return location.ExistFL != 0 ? location : null;
         }
 
         public CmObjLocation Chromatogram(string channel)
