@@ -178,15 +178,24 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             return s_ItemTypeOfDirType.TryGetValue(dirType, out itemType) ? ItemAdapter(itemType) : null;
         }
 
+        /// <summary>The mapper of the most derived item type the item implements.</summary>
         private BaseChromeleon6Mapper ItemAdapter(IDataItem item)
         {
-            var itemType = ItemTypeCollection.KnownTypes[item.GetType()].InterfaceType;
-            var mapper = ItemAdapter(itemType);
-            if (mapper == null)
+            var itemType = item.GetType();
+            BaseChromeleon6Mapper result = null;
+            foreach (var mapper in m_ItemAdapters.Values)
+            {
+                if (mapper.DataItemType.IsAssignableFrom(itemType) &&
+                    (result == null || result.DataItemType.IsAssignableFrom(mapper.DataItemType)))
+                {
+                    result = mapper;
+                }
+            }
+            if (result == null)
             {
                 throw new NotSupportedException(String.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorUnsupportedItemType, itemType));
             }
-            return mapper;
+            return result;
         }
 
         private void Connect()
