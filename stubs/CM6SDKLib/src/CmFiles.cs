@@ -1,13 +1,11 @@
 // Stands in for the file coclasses of the version 6 type library (CM6SDKLib): signed result
-// (.sor), program (.pgm), processing method (.qnt), query (.qrf) files, audit trails and object
+// (.sor), report definition (.rdf), program (.pgm), query (.qrf) files, audit trails and object
 // histories, read from this stand-in's own XML store:
 //   .sor  <SorFile><Data>xml or text</Data> ...</SorFile>
 //   .rdf  <RdfFile Created Updated><Definition><RDF>..</RDF></Definition>
 //           <PrinterLayoutF1Image>xml</PrinterLayoutF1Image><ReportViewF1Image>xml</ReportViewF1Image></RdfFile>
 //   .pgm  <PgmFile><Line>text</Line> ... <ThirdPartyData Id>base64</ThirdPartyData> ...
 //           <X2Tandem HardwarePasses Passes IsolationWidth CollisionEnergy CollisionGas/></PgmFile>
-//   .qnt  <QntFile><General BlankRunSubtraction="CmBlankRunSubtract_None|_Given|_Latest" BlankRunSample="raw id"/>
-//           <PeakTable><Row PeakName PeakGUID/> ... <AmountColumn Name Sample="name of the sample it applies to"/> ...</PeakTable></QntFile>
 //   .qrf  <Query Folder="folder below the data source to search, empty for all">
 //           <Condition Field="Name|Type|Status|Program|Method|Ident|user-defined column name" Value/> ...</Query>
 //   audit <Audit><Message Time Offset Level Category Device Dimension Property Source RetTime Text
@@ -134,108 +132,6 @@ namespace CM6SDKLib
             collisionEnergy = CmStore.Double(tandem, "CollisionEnergy", collisionEnergy);
             collisionGas = CmStore.Attr(tandem, "CollisionGas", collisionGas);
         }
-    }
-
-    public interface ICmQntFile
-    {
-        CmPeakTable PeakTable { get; }
-        CmQntGeneral GeneralParam { get; }
-    }
-
-    public class CmQntFile : ICmQntFile
-    {
-        private readonly CmObjLocation m_Directory;
-        private readonly XElement m_Root;
-
-        internal CmQntFile(CmObjLocation directory, XElement root)
-        {
-            m_Directory = directory;
-            m_Root = root ?? new XElement("QntFile");
-        }
-
-        public CmPeakTable PeakTable
-        {
-            get { return new CmPeakTable(m_Root.Element("PeakTable")); }
-        }
-
-        public CmQntGeneral GeneralParam
-        {
-            get { return new CmQntGeneral(m_Directory, m_Root.Element("General")); }
-        }
-    }
-
-    public interface ICmQntGeneral
-    {
-        CmSample GetBlankRunSubtraction(ref CmBlankRunSubtractMode mode);
-    }
-
-    public class CmQntGeneral : ICmQntGeneral
-    {
-        private readonly CmObjLocation m_Directory;
-        private readonly XElement m_Element;
-
-        internal CmQntGeneral(CmObjLocation directory, XElement element)
-        {
-            m_Directory = directory;
-            m_Element = element;
-        }
-
-        /// <summary>The blank run named by the method (a sample of the method's sequence) and the subtraction mode; null without one.</summary>
-        public CmSample GetBlankRunSubtraction(ref CmBlankRunSubtractMode mode)
-        {
-            mode = CmStore.Enum(m_Element, "BlankRunSubtraction", CmBlankRunSubtractMode.CmBlankRunSubtract_None);
-            var rawId = CmStore.Attr(m_Element, "BlankRunSample");
-            if (mode == CmBlankRunSubtractMode.CmBlankRunSubtract_None || string.IsNullOrEmpty(rawId))
-            {
-                return null;
-            }
-            CmObjLocation sample = new CmObjLocationClass();
-            sample.CreateInContainer(CmDirType.cmDirType_SMP, m_Directory.Container, rawId, null);
-            return sample.ExistFL != 0 ? sample.SampleData() : null;
-        }
-    }
-
-    public class CmPeakTable
-    {
-        private readonly List<XElement> m_AmountColumns;
-        private readonly List<XElement> m_Rows;
-
-        internal CmPeakTable(XElement element)
-        {
-            m_AmountColumns = element == null ? new List<XElement>() : element.Elements("AmountColumn").ToList();
-            m_Rows = element == null ? new List<XElement>() : element.Elements("Row").ToList();
-        }
-
-        public int NRows
-        {
-            get { return m_Rows.Count; }
-        }
-
-        /// <summary>The rows (peaks) of the table, by index.</summary>
-        public CmPeakTabRow[] Row
-        {
-            get { return m_Rows.Select(r => new CmPeakTabRow(r)).ToArray(); }
-        }
-
-        /// <summary>The index of the first amount column that applies to the sample, or -1.</summary>
-        public int FindMatchingAmountColumnIndex(CmObjLocation sampleDirectory)
-        {
-            var name = sampleDirectory.SampleData().Name;
-            return m_AmountColumns.FindIndex(c => string.Equals(CmStore.Attr(c, "Sample"), name, StringComparison.OrdinalIgnoreCase));
-        }
-    }
-
-    public class CmPeakTabRow
-    {
-        private readonly XElement m_Element;
-
-        internal CmPeakTabRow(XElement element)
-        {
-            m_Element = element;
-        }
-
-        public string PeakName { get { return CmStore.Attr(m_Element, "PeakName"); } }
-        public string PeakGUID { get { return CmStore.Attr(m_Element, "PeakGUID"); } }
     }
 
     public class CmAuditTrail

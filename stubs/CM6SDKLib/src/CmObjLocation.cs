@@ -19,6 +19,8 @@ namespace CM6SDKLib
         CmDirType Type { get; }
         string Channel { get; }
         int ExistFL { get; }
+        string Path { get; }
+        string Dsn { get; }
         string FilePath { get; }
         CmObjLocation Container { get; }
         CmDataSource DataSource { get; }
@@ -93,6 +95,18 @@ namespace CM6SDKLib
         public int ExistFL
         {
             get { return TryResolve() != null ? 1 : 0; }
+        }
+
+        /// <summary>The folders (and sequence) above the object, separated by '\\'.</summary>
+        public string Path
+        {
+            get { return string.Join("\\", m_Segments.Take(Math.Max(0, m_Segments.Count - 1))); }
+        }
+
+        /// <summary>The name of the data source.</summary>
+        public string Dsn
+        {
+            get { return m_DataSource; }
         }
 
         /// <summary>The file that holds the object (for a sample or channel, its sequence's folder).</summary>

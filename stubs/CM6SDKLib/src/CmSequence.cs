@@ -341,7 +341,7 @@ namespace CM6SDKLib
         }
     }
 
-    public class CmStringCollection
+    public class CmStringCollection : System.Collections.IEnumerable
     {
         private readonly List<string> m_Items = new List<string>();
 
@@ -371,6 +371,11 @@ namespace CM6SDKLib
         internal IList<string> Items
         {
             get { return m_Items; }
+        }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return m_Items.GetEnumerator();
         }
     }
 
