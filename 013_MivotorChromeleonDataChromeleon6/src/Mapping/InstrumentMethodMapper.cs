@@ -2,6 +2,7 @@ using System.Text;
 using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
+using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
