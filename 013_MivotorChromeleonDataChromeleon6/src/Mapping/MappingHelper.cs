@@ -9,8 +9,6 @@ using System.Threading;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.AutoMapperDataObjects;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.ItemHandlers;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
@@ -67,18 +65,18 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return IsInvalid(value) ? (double?)null : value;
 		}
 
-		public static bool ToBool(int v)
+		public static bool ToBool(this int v)
 		{
 			return v != 0;
 		}
 
-		public static void SetIfNotNull(INumericValue numericValue, double? value)
+		public static void SetIfNotNull(this INumericValue numericValue, double? value)
 		{
 			if (value != null)
 				numericValue.Value = value;
 		}
 
-		public static void Set(IStringValue stringValue, string value)
+		public static void Set(this IStringValue stringValue, string value)
 		{
 			StringValue stringValueImpl = stringValue as StringValue;
 			if (stringValueImpl != null)
@@ -93,7 +91,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetAndAdjustMaxLength(IStringValue stringValue, string value)
+		public static void SetAndAdjustMaxLength(this IStringValue stringValue, string value)
 		{
 			var stringType = stringValue.ChromeleonType as TypeString;
 			if (stringType != null)
@@ -114,7 +112,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetTruncated(IStringValue stringValue, string value)
+		public static void SetTruncated(this IStringValue stringValue, string value)
 		{
 			var stringType = stringValue.ChromeleonType as ITypeString;
 			// Cut the text to the type's MaxLength, for example 140 characters with a limit of 128
@@ -127,12 +125,12 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			Set(stringValue, value);
 		}
 
-		public static void SetAndAdjustRange(INumericValue numericValue, double? value)
+		public static void SetAndAdjustRange(this INumericValue numericValue, double? value)
 		{
 			SetAndAdjustRange(numericValue, value, null);
 		}
 
-		public static void SetAndAdjustRange(INumericValue numericValue, double? value, double? defaultValue)
+		public static void SetAndAdjustRange(this INumericValue numericValue, double? value, double? defaultValue)
 		{
 			// Null, NaN, infinity and double.MaxValue all fall back to defaultValue. If
 			// defaultValue is also null, the field ends up null and null values get enabled on the
@@ -340,7 +338,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			}
 		}
 
-		public static void SetAndAdjustType(INumericRange range, double minValue, double maxValue)
+		public static void SetAndAdjustType(this INumericRange range, double minValue, double maxValue)
 		{
 			if (range == null)
 				throw new ArgumentNullException("range");
@@ -576,7 +574,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return string.Format(CultureInfo.InvariantCulture, Properties.Resources.Component_ConcentrationLevel_ShortName, amountColumnIndex + 1);
 		}
 
-		public static DateTime? ToNullable(DateTime source)
+		public static DateTime? ToNullable(this DateTime source)
 		{
 			// Chromeleon 6 stores only time information in this field so the date part is irrelevant
 			const int onlyTimeBaseYear = 1899;
@@ -613,7 +611,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         /// Releases the specified COM object.
         /// </summary>
         /// <param name="comObject">The COM object to be released.</param>
-        public static void SafeReleaseComObject(object comObject)
+        public static void SafeReleaseComObject(this object comObject)
 		{
 			if (comObject == null)
 				return;
@@ -682,7 +680,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             return new DateTime(TimeOnlyBaseYear, TimeOnlyBaseMonth, TimeOnlyBaseDay, hour, minute, second, millisecond);
         }
 
-		public static CM6.CmObjLocation GetObjLocationOfAssociatedProcessingMethod(CM6.CmSample sample)
+		public static CM6.CmObjLocation GetObjLocationOfAssociatedProcessingMethod(this CM6.CmSample sample)
 		{
 			var qntDir = ((CM6.ICmObjLocation)((CM6.ICmSample)sample).Directory).Container;
 			var processingMethod = new CM6.CmObjLocationClass();
@@ -696,7 +694,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return processingMethod;
 		}
 
-		public static CM6.CmSample GetAssociatedBlankRunInjection(CM6.CmSample sample)
+		public static CM6.CmSample GetAssociatedBlankRunInjection(this CM6.CmSample sample)
 		{
 
 			var processingMethod = GetObjLocationOfAssociatedProcessingMethod(sample);
@@ -766,7 +764,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return blankRunInjection;
 		}
 
-		public static string GetCm7PeakIdentificationName(string cm6Name)
+		public static string GetCm7PeakIdentificationName(this string cm6Name)
 		{
 			if (string.IsNullOrEmpty(cm6Name)) // MAP_Empty_PeakIdentification_Name
 			{
@@ -782,7 +780,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			return cm6Name;
 		}
 
-		public static void Set(IDateTimeOffsetValue target, DateTime? source)
+		public static void Set(this IDateTimeOffsetValue target, DateTime? source)
 		{
 			if (source != null)
 			{

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Converter;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Converters.ReportDefinition;
 using Mivotor.Chromeleon.Data.Interfaces;
 using Mivotor.Chromeleon.RawData;
 using CM6Raw = CM6SDKLib;
@@ -165,7 +163,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                  User                      = reader.User
             };
             // Points are written as double time/signal pairs under the 7.0 final schema.
-            using (var writer = new SignalWriterDoubleDoublePoints(metadata, injectionGuid, SchemaVersions.Version70Final))
+            using (var writer = new SignalWriterDoubleDoublePoints(metadata, injectionGuid, SchemaVersions.Version70Final, null))
             {
                 writer.AppendPoints(reader);
                 return writer.DataPointStreamByteArray();
@@ -174,6 +172,23 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
 
         #region DataMapper implementation
+
+        public override void LoadData(IDataItem item)
+        {
+            var data = ((Signal)item).Data;
+            CM6Raw.CmObjLocation location = GetObjLocation(item);
+            try
+            {
+                InitializeCreationAndUpdateTime(data);
+                var reader = CreateSignalReader(location);
+                data.SignalReader = reader;
+                data.RawData = CreateRawData(item, reader, location);
+            }
+            finally
+            {
+                MappingHelper.SafeReleaseComObject(location);
+            }
+        }
 
         public override IEnumerable<DataItemInfo> LoadChildren(IParentItem item)
         {
