@@ -1,3 +1,4 @@
+#if RAW_FILE_SERVER_IN_BUILD // until 061 and 018 are in the solution and referenced here
 using System;
 using System.IO;
 using Brimerel.Chromeleon;
@@ -76,3 +77,4 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
         }
     }
 }
+#endif

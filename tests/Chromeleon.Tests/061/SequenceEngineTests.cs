@@ -1,3 +1,4 @@
+#if RAW_FILE_SERVER_IN_BUILD // until 061 and 018 are in the solution and referenced here
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -155,3 +156,4 @@ namespace Mivotor.Chromeleon.Data.Server.Replication.Tests
         }
     }
 }
+#endif
