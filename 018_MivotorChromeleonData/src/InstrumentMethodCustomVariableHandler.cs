@@ -257,7 +257,7 @@ namespace Mivotor.Chromeleon.Data
                     var instrumentMethods = CurrentSequence.InstrumentMethods as IInstrumentMethodList;
                     // If a saved sequence no longer holds this instrument method, it is let go
                     // instead of reloaded.
-                    if (!instrumentMethods.Any(im => im == m_DataItem))
+                    if (!instrumentMethods.Any<IInstrumentMethod>(im => im == m_DataItem))
                     {
                         // This instrument method is no longer part of this sequence, so we cannot track it anymore.
                         CurrentSequence = null;

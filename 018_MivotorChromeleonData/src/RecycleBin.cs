@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.Data
             }
             // Assumes every data source is also a folder; otherwise this cast throws.
             IFolder dataVaultImpl = (IFolder)dataVault;
-            return dataVaultImpl.Folders.FirstOrDefault(child => { return child.Name == s_RecycleBinFolderName; });
+            return dataVaultImpl.Folders.FirstOrDefault<ISubFolder>(child => { return child.Name == s_RecycleBinFolderName; });
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace Mivotor.Chromeleon.Data
             Type itemType = dataItem.GetType();
             // The name check is case-insensitive under the current culture and also requires the
             // same runtime type, so a same-named item of another type may share a folder.
-            folder = recycleBinFolder.Folders.FirstOrDefault(f => AccessCheck.HasAccess(f)
+            folder = recycleBinFolder.Folders.FirstOrDefault<ISubFolder>(f => AccessCheck.HasAccess(f)
                 && f.Children.Count < s_MaxRecycledItemPerParent
                 && SameAccessControl(f.AccessControlList, accessControlList)
                 && !ContainsItem(f.Children, itemName, itemType));

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Transactions;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
@@ -1087,7 +1088,7 @@ namespace Mivotor.Chromeleon.Data
 
 				// otherwise test the internal properties
 				// custom raw items
-				if (CustomRawItems.Any() || // if one item is present...
+				if (CustomRawItems.Any<ICustomRawItem>() || // if one item is present...
 					Data?.ExtensibleData != null && Data.ExtensibleData.IsDefault == false) // or an item is scheduled
 					return TypeVersionWithCustomRawItem;
 
@@ -1105,7 +1106,7 @@ namespace Mivotor.Chromeleon.Data
 					return DataItem.TypeVersionWithUnversionedAdditionalItemData;
 				}
 
-				if (MSRawItems.Any())
+				if (MSRawItems.Any<IMSRawItem>())
 					return TypeVersionWithMSData;
 
 				if (!string.IsNullOrEmpty(Guid.UncheckedValue))

@@ -1069,7 +1069,7 @@ namespace Mivotor.Chromeleon.Data
 
 			var injection = this.Parent;
 			// Only the first MS raw file of the injection is used for extraction.
-			IMSRawItem rawFile = injection.Children.MSRawItems.FirstOrDefault();
+			IMSRawItem rawFile = injection.Children.MSRawItems.FirstOrDefault<IMSRawItem>();
 			if (rawFile == null)
 			{
 				throw new DataAdapterException("MS signal has no raw file");

@@ -28,6 +28,7 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		Cm6Base = Chromeleon6Legacy,
 		Legacy = Chromeleon6Legacy,
 		Local = Chromeleon6Legacy,
-		FileSystem = Chromeleon6Legacy
+		FileSystem = Chromeleon6Legacy,
+		FileDataSource = Chromeleon6Legacy
 	}
 }
