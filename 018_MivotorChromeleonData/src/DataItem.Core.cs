@@ -222,6 +222,7 @@ namespace Mivotor.Chromeleon.Data
         #endregion
 
         #region Hierarchy
+        [ForwardNestedChangedEvents(false)]
         public virtual IParentItem Parent
         {
             get
@@ -295,6 +296,7 @@ namespace Mivotor.Chromeleon.Data
             return GetParentChildRelationTypes(childType);
         }
 
+        [ForwardNestedChangedEvents(false)]
         public ISequence Sequence
         {
             get { return SequenceInternal; }
@@ -310,6 +312,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        [ForwardNestedChangedEvents(false)]
         public IItemList ContainingList
         {
             get
@@ -322,6 +325,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        [ForwardNestedChangedEvents(false)]
         public virtual IDataSource DataSource
         {
             get { return DataSourceInternal; }
@@ -348,6 +352,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        [ForwardNestedChangedEvents(false)]
         public virtual IDataSourceHost Host
         {
             get
