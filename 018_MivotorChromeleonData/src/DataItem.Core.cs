@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Globalization;
 using System.Transactions;
 
 using log4net;
@@ -177,16 +178,25 @@ namespace Mivotor.Chromeleon.Data
             get { return string.Empty; }
         }
 
+        /// <summary>
+        /// chrom://host/data vault/folder/name.ext, with the transaction number as query for an
+        /// old version; null for an item outside a data vault.
+        /// </summary>
         public virtual Uri Url
         {
             get
             {
-                IDataSource dataSource = DataSource;
-                if (dataSource == null || dataSource.Url == null)
+                IDataSourceHost host = Host;
+                if (host == null || DataSource == null)
                 {
                     return null;
                 }
-                return new Uri(dataSource.Url.ToString().TrimEnd('/') + "/" + Path);
+                string url = host.Url.GetLeftPart(UriPartial.Authority) + "/" + Path;
+                if (VersionTransactionNumber != CurrentVersionTransactionNumber)
+                {
+                    url += string.Format(CultureInfo.InvariantCulture, "?{0}={1}", DataSourceHost.UriQueryTransactionNumberField, VersionTransactionNumber);
+                }
+                return new Uri(url);
             }
         }
 
