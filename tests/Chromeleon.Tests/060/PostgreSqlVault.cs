@@ -19,7 +19,9 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
             string server = Environment.GetEnvironmentVariable("CHROMELEON_PG_CONNECTION")
                 ?? "Host=localhost;Port=5432;Database=chromeleon;Username=chromeleon;Password=chromeleon";
             SchemaName = "vault_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            ConnectionString = server + ";Search Path=" + SchemaName + ",public";
+            // Enlist=false: the vault's own transactions only; a test before may leave an ambient
+            // System.Transactions transaction on the runner's thread (Mono's WCF client does).
+            ConnectionString = server + ";Search Path=" + SchemaName + ",public;Enlist=false";
             ExecuteAsOwner("CREATE SCHEMA " + SchemaName);
         }
 
