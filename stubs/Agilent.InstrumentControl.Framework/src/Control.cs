@@ -255,11 +255,13 @@ namespace Agilent.InstrumentControl.Framework
     public void InitializeForInjection() { Require(IsInitializedForRun(), "the instrument is not initialized for a run"); }
     public bool IsReadyForInjection() { lock (m_Lock) return m_Connected && m_On && m_Run != null && !m_RunEnded; }
 
+    /// <summary>Injects; the injection starts the run, as on the instrument.</summary>
     public void PerformInjection(IICInjectionInfo2[] injectionInfos)
     {
       Require(IsReadyForInjection(), "the instrument is not ready for an injection");
       foreach (IICInjectionInfo2 info in injectionInfos.Where(i => i != null && i.Injection != null))
         Log(string.Format(CultureInfo.InvariantCulture, "{0} injects {1} from {2}", info.InjectorID, info.Injection.Volume, info.Injection.InjectionLocation));
+      StartRun();
     }
 
     public void PerformPretreatInjection(IICInjectionInfo2[] injectionInfos) { PerformInjection(injectionInfos); }

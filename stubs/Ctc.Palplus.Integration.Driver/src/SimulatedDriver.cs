@@ -609,6 +609,8 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
                 }
                 job.JobState = PalPlusSampleState.Running;
                 RaiseJobUpdated(job);
+                // The arm takes a moment to draw the sample and reach the injector.
+                Thread.Sleep(500);
                 EventHandler<NotificationEventArgs> notification = NotificationReceived;
                 if (notification != null)
                 {

@@ -156,8 +156,11 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType)
     {
-      return new HostInjectHandler(this, volumeType, positionType);
+      return InjectHandler = new HostInjectHandler(this, volumeType, positionType);
     }
+
+    /// <summary>The sampler's position, volume and inject, when the device is one: a sample's values go there.</summary>
+    internal HostInjectHandler InjectHandler { get; private set; }
 
     public void AuditMessage(AuditLevel level, string text)
     {
@@ -195,10 +198,52 @@ namespace Mivotor.Chromeleon.InstrumentHost
         OnPreflightBegin(new PreflightEventArgs(runContext));
     }
 
+    internal void PreflightBlobAdded(IRunContext runContext)
+    {
+      if (OnPreflightBlobAdded != null)
+        OnPreflightBlobAdded(new PreflightEventArgs(runContext));
+    }
+
     internal void PreflightEnd(IRunContext runContext)
     {
       if (OnPreflightEnd != null)
         OnPreflightEnd(new PreflightEventArgs(runContext));
+    }
+
+    internal void BatchPreflightBegin(IBatchPreflight batch)
+    {
+      if (OnBatchPreflightBegin != null)
+        OnBatchPreflightBegin(new BatchPreflightEventArgs(batch));
+    }
+
+    internal void BatchPreflightSample(IBatchPreflight batch, ISamplePreflight sample)
+    {
+      if (OnBatchPreflightSample != null)
+        OnBatchPreflightSample(new SamplePreflightEventArgs(batch, sample));
+    }
+
+    internal void BatchPreflightEnd(IBatchPreflight batch)
+    {
+      if (OnBatchPreflightEnd != null)
+        OnBatchPreflightEnd(new BatchPreflightEventArgs(batch));
+    }
+
+    internal void SequenceStart(ISequencePreflight sequence)
+    {
+      if (OnSequenceStart != null)
+        OnSequenceStart(new SequencePreflightEventArgs(sequence));
+    }
+
+    internal void SequenceChange(ISequencePreflight previous, ISequencePreflight sequence)
+    {
+      if (OnSequenceChange != null)
+        OnSequenceChange(new SequencePreflightEventArgs(previous), new SequencePreflightEventArgs(sequence));
+    }
+
+    internal void SequenceEnd(ISequencePreflight sequence)
+    {
+      if (OnSequenceEnd != null)
+        OnSequenceEnd(new SequencePreflightEventArgs(sequence));
     }
 
     internal void TransferPreflightToRun(IRunContext runContext)
@@ -281,33 +326,40 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public void UpdateData(int firstIndex, int[] data)
     {
-      Received(Array.ConvertAll(data, v => (long)v));
+      Received(Array.ConvertAll(data, v => (double)v), true);
     }
 
     public void UpdateData(DataPoint point)
     {
-      Received(new long[] { point.Data });
+      Received(new double[] { point.Data }, true);
     }
 
     public void UpdateDataEx(DataPointInt64 point)
     {
-      Received(new[] { point.Data });
+      Received(new double[] { point.Data }, true);
     }
 
     public void UpdateDataEx(DataPointInt64[] points)
     {
-      Received(Array.ConvertAll(points, p => p.Data));
+      Received(Array.ConvertAll(points, p => (double)p.Data), true);
     }
 
+    /// <summary>Points already in the channel's unit (not raw counts).</summary>
     public void UpdateDataEx(DataPointEx[] points)
     {
-      Received(Array.ConvertAll(points, p => (long)Math.Round(p.Data)));
+      Received(Array.ConvertAll(points, p => p.Data), false);
     }
 
-    private void Received(long[] data)
+    /// <summary>Keeps the points; the last is shown in the channel's unit and digits (raw counts times the signal factor).</summary>
+    private void Received(double[] data, bool raw)
     {
       m_Points += data.Length;
-      m_Host.DataReceived(this, data, SignalFactorProperty.Value ?? 1.0);
+      if (data.Length == 0)
+        return;
+      var type = (HostType)SignalProperty.DataType;
+      double last = data[data.Length - 1] * (raw ? SignalFactorProperty.Value ?? 1.0 : 1.0);
+      string text = type is TypeDouble ? last.ToString("F" + ((TypeDouble)type).Digits, CultureInfo.InvariantCulture) : last.ToString(CultureInfo.InvariantCulture);
+      m_Host.DataReceived(this, data, string.IsNullOrEmpty(type.Unit) ? text : text + " " + type.Unit);
     }
 
     public void NoMoreData()

@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
     private readonly Dictionary<string, HostDevice> m_Devices = new Dictionary<string, HostDevice>(StringComparer.OrdinalIgnoreCase);
     private readonly Dictionary<string, HostPort> m_Ports = new Dictionary<string, HostPort>(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> m_AuditTrail = new List<string>();
-    private readonly Dictionary<string, List<long>> m_Data = new Dictionary<string, List<long>>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, List<double>> m_Data = new Dictionary<string, List<double>>(StringComparer.OrdinalIgnoreCase);
     private IDriver m_Driver;
     private bool m_Connected;
 
@@ -46,13 +46,16 @@ namespace Mivotor.Chromeleon.InstrumentHost
       get { lock (m_Lock) return m_AuditTrail.ToList(); }
     }
 
-    /// <summary>The raw data points a channel delivered since its last AcquisitionOn (points given as doubles are rounded).</summary>
-    public IList<long> Data(string channel)
+    /// <summary>
+    /// The data points a channel delivered since its last AcquisitionOn, as the driver gave them: raw counts
+    /// (to be multiplied by the signal factor) or, for points given as doubles, values in the channel's unit.
+    /// </summary>
+    public IList<double> Data(string channel)
     {
       lock (m_Lock)
       {
-        List<long> data;
-        return m_Data.TryGetValue(channel, out data) ? data.ToList() : new List<long>();
+        List<double> data;
+        return m_Data.TryGetValue(channel, out data) ? data.ToList() : new List<double>();
       }
     }
 
@@ -157,6 +160,9 @@ namespace Mivotor.Chromeleon.InstrumentHost
         case "program":
           RunProgram(File.ReadAllLines(rest));
           return null;
+        case "sequence":
+          RunSequence(rest);
+          return null;
         case "wait":
           Wait(double.Parse(rest, CultureInfo.InvariantCulture));
           return null;
@@ -169,7 +175,10 @@ namespace Mivotor.Chromeleon.InstrumentHost
     public void Set(string path, string value)
     {
       Log(string.Format("set {0}={1}", path, value));
-      FindProperty(path).Set(value, ManualContext(), new RetentionTime(0.0));
+      HostProperty property = FindProperty(path);
+      if (CheckActions)
+        WaitUntilAccepted(() => Refused(() => CheckManual((HostDevice)property.Device, new AssignmentStep(new RetentionTime(0.0), property, value)), Refusing));
+      property.Set(value, ManualContext(), new RetentionTime(0.0));
     }
 
     /// <summary>Runs a command with "Param=value" parameters; a port name runs AcquisitionOn/Off, Open/Close on the port.</summary>
@@ -188,7 +197,10 @@ namespace Mivotor.Chromeleon.InstrumentHost
       }
       HostDevice device = FindDevice(owner);
       HostCommand command = FindCommand(device, name);
-      RunCommand(device, command, command.ParseParameters(parameters), ManualContext(device), new RetentionTime(0.0));
+      IList<IParameterValue> values = command.ParseParameters(parameters);
+      if (CheckActions)
+        WaitUntilAccepted(() => Refused(() => CheckManual(device, new CommandStep(new RetentionTime(0.0), device, command, values)), Refusing));
+      RunCommand(device, command, values, ManualContext(device), new RetentionTime(0.0));
     }
 
     private static HostCommand FindCommand(HostDevice device, string name)
@@ -206,7 +218,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       if (channel != null && (command == channel.AcquisitionOnCommand || command == channel.AcquisitionOffCommand))
       {
         if (command == channel.AcquisitionOnCommand && runContext.IsExecution)
-          lock (m_Lock) m_Data[channel.Name] = new List<long>();
+          lock (m_Lock) m_Data[channel.Name] = new List<double>();
         channel.RunAcquisitionCommand(command, values, runContext, time);
       }
       else
@@ -297,6 +309,91 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     #endregion
 
+    #region Checks before an action
+
+    private Thread m_Checking;
+    private readonly List<KeyValuePair<AuditLevel, string>> m_Reports = new List<KeyValuePair<AuditLevel, string>>();
+
+    /// <summary>
+    /// Whether actions are checked with the driver before they start, as a real host checks them (the command line
+    /// does): a manual set or command gets its pre-exec check, a program (a sample) its preflight and handing over
+    /// to the run (see WaitUntilAccepted).
+    /// </summary>
+    public bool CheckActions { get; set; }
+
+    /// <summary>How long an action waits for the driver to accept it (e.g. while its device is still connecting).</summary>
+    public TimeSpan AcceptTimeout { get; set; } = TimeSpan.FromSeconds(30);
+
+    /// <summary>What refuses an action in its check: the levels that tell the user (not warnings or information).</summary>
+    private static readonly AuditLevel[] Refusing = { AuditLevel.Normal, AuditLevel.Error, AuditLevel.Abort };
+
+    /// <summary>What fails an action once it is handed over or runs.</summary>
+    private static readonly AuditLevel[] Failing = { AuditLevel.Error, AuditLevel.Abort };
+
+    /// <summary>
+    /// Runs a check (it returns the driver's refusals) until the driver accepts. While it is refused the host
+    /// checks again whenever a property changes (the device may still be connecting or busy), for at most
+    /// AcceptTimeout; then, or when the driver disconnects, the action does not start and the driver's words are
+    /// the error.
+    /// </summary>
+    private void WaitUntilAccepted(Func<List<string>> check)
+    {
+      DateTime end = DateTime.UtcNow + AcceptTimeout;
+      while (true)
+      {
+        List<string> refusals = check();
+        if (refusals.Count == 0)
+          return;
+        lock (m_Lock)
+        {
+          TimeSpan left = end - DateTime.UtcNow;
+          if (left <= TimeSpan.Zero || !m_Connected)
+            throw new InvalidOperationException((m_Connected ? string.Empty : "the driver disconnected; ") + string.Join("; ", refusals));
+          m_Output.WriteLine("refused, waiting: " + string.Join("; ", refusals));
+          Monitor.Wait(m_Lock, left);
+        }
+      }
+    }
+
+    /// <summary>Runs an action; returns what the driver reported meanwhile on this thread at the given levels ("Device: text").</summary>
+    private List<string> Refused(Action action, AuditLevel[] levels)
+    {
+      return Reports(action).Where(r => levels.Contains(r.Key)).Select(r => r.Value).ToList();
+    }
+
+    /// <summary>Runs an action; returns what the driver reported meanwhile on this thread, by level.</summary>
+    private List<KeyValuePair<AuditLevel, string>> Reports(Action action)
+    {
+      lock (m_Lock)
+      {
+        m_Reports.Clear();
+        m_Checking = Thread.CurrentThread;
+      }
+      try
+      {
+        action();
+      }
+      finally
+      {
+        lock (m_Lock)
+          m_Checking = null;
+      }
+      lock (m_Lock)
+        return m_Reports.ToList();
+    }
+
+    /// <summary>The pre-exec check of a manual action on a device: the preflight of a program of that one step.</summary>
+    private void CheckManual(HostDevice device, ProgramStep step)
+    {
+      var check = new RunContext { IsManual = true, IsPreExecCheck = true, InstrumentID = device.InstrumentID != 0 ? device.InstrumentID : (InstrumentMap ?? 1),
+        ProgramSteps = new RunContext.Steps { step }, ProgramTime = new RetentionTime(), UserInfo = RunContext.HostUser };
+      device.PreflightBegin(check);
+      step.Run(this, check);
+      device.PreflightEnd(check);
+    }
+
+    #endregion
+
     #region Reports from the symbols
 
     internal void Log(string text)
@@ -312,27 +409,33 @@ namespace Mivotor.Chromeleon.InstrumentHost
       string name = field != null ? field.Name : "0x" + ((int)level).ToString("X");
       string entry = string.Format("{0} {1}: {2}", name, symbol != null ? symbol.Name : DriverName, text);
       lock (m_Lock)
+      {
         m_AuditTrail.Add(entry);
+        if (m_Checking == Thread.CurrentThread)
+          m_Reports.Add(new KeyValuePair<AuditLevel, string>(level, entry.Substring(name.Length + 1)));
+      }
       Log("audit " + entry);
     }
 
     internal void PropertyChanged(HostProperty property)
     {
-      Log(string.Format("{0} = {1}", property.Path, property.Text));
+      lock (m_Lock)
+      {
+        m_Output.WriteLine("{0} = {1}", property.Path, property.Text);
+        Monitor.PulseAll(m_Lock);
+      }
     }
 
-    internal void DataReceived(HostChannel channel, long[] data, double signalFactor)
+    internal void DataReceived(HostChannel channel, double[] data, string last)
     {
-      List<long> all;
+      List<double> all;
       lock (m_Lock)
       {
         if (!m_Data.TryGetValue(channel.Name, out all))
-          m_Data[channel.Name] = all = new List<long>();
+          m_Data[channel.Name] = all = new List<double>();
         all.AddRange(data);
       }
-      if (data.Length > 0)
-        Log(string.Format(CultureInfo.InvariantCulture, "data {0}: +{1} points (total {2}), last {3}",
-          channel.Name, data.Length, all.Count, data[data.Length - 1] * signalFactor));
+      Log(string.Format(CultureInfo.InvariantCulture, "data {0}: +{1} points (total {2}), last {3}", channel.Name, data.Length, all.Count, last));
     }
 
     internal void DataFinished(HostChannel channel, int points)
@@ -447,9 +550,13 @@ namespace Mivotor.Chromeleon.InstrumentHost
     /// <summary>The driver asks to be disconnected (e.g. its box went away); done apart from the driver's thread.</summary>
     void IDDK.Disconnect()
     {
-      if (!m_Connected)
-        return;
-      m_Connected = false;
+      lock (m_Lock)
+      {
+        if (!m_Connected)
+          return;
+        m_Connected = false;
+        Monitor.PulseAll(m_Lock);
+      }
       Log("driver asked to disconnect");
       IDriver driver = m_Driver;
       ThreadPool.QueueUserWorkItem(_ => driver.Disconnect());

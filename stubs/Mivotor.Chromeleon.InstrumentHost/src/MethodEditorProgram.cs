@@ -49,17 +49,33 @@ namespace Mivotor.Chromeleon.InstrumentHost
           foreach (SelectableDevice device in session.Devices)
             device.ApplySelection(select.Value);
         }
+        var reached = new HashSet<string>();
         foreach (IPage page in session.Pages)
         {
           Console.WriteLine("page {0} ({1}){2}", page.Title, page.Control.GetType().Name, page.Enabled ? string.Empty : ", disabled");
           session.Enter(page);
           Application.DoEvents();
           foreach (string edit in edits)
-            Edit(page.Control, edit);
+          {
+            if (Edit(page.Control, edit, args[3]))
+              reached.Add(edit);
+          }
           Describe(page.Control, "  ");
           string fault = session.Leave(page);
           if (fault != null)
-            Console.WriteLine("  page stays open: " + fault);
+          {
+            // The page keeps the user on it: the method is not finished, nothing is saved.
+            window.Close();
+            Console.Error.WriteLine("error: page {0} stays open: {1}", page.Title, fault);
+            return 1;
+          }
+        }
+        string missed = edits.FirstOrDefault(e => !reached.Contains(e));
+        if (missed != null)
+        {
+          window.Close();
+          Console.Error.WriteLine("error: --edit {0}: no control on the pages edits {1}", missed, missed.Substring(0, missed.IndexOf('=')));
+          return 1;
         }
         session.Finish();
         DateTime end = DateTime.UtcNow.AddSeconds(show);
@@ -82,12 +98,18 @@ namespace Mivotor.Chromeleon.InstrumentHost
       }
     }
 
-    /// <summary>"SymbolPath=value": picks the value in the property step control bound to that symbol.</summary>
-    private static void Edit(Control root, string edit)
+    /// <summary>
+    /// "SymbolPath=value" or "Device.SymbolPath=value": picks the value in the property step control bound to that
+    /// symbol; false when no control of the page is.
+    /// </summary>
+    private static bool Edit(Control root, string edit, string device)
     {
       string path = edit.Substring(0, edit.IndexOf('=')), value = edit.Substring(edit.IndexOf('=') + 1);
-      foreach (Control control in Controls(root).Where(c => c is IPropertyStepControl && ((IPropertyStepControl)c).SymbolPath == path && !(c is Label)))
+      bool reached = false;
+      foreach (Control control in Controls(root).Where(c => c is IPropertyStepControl && !(c is Label)
+        && (((IPropertyStepControl)c).SymbolPath == path || device + "." + ((IPropertyStepControl)c).SymbolPath == path)))
       {
+        reached = true;
         if (!control.Enabled)
         {
           Console.WriteLine("  edit {0}: not possible, the box is disabled", path);
@@ -99,6 +121,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
           control.Text = value;
         Console.WriteLine("  edit {0} = {1}", path, control.Text);
       }
+      return reached;
     }
 
     private static void Describe(Control root, string indent)

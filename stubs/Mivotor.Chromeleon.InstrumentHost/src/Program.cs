@@ -17,6 +17,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       "  --get Device.Property            print a value\n" +
       "  --wait seconds                   let the driver work\n" +
       "  --program file                   run a program: preflight, then its steps ([minutes] set/run/broadcast ...)\n" +
+      "  --sequence file                  run a sequence: lines \"sample Name Position Volume program\" and \"blob Key base64\"\n" +
       "  --script file                    run the steps of a file, one a line (set/run/broadcast/send/get/wait ...)\n" +
       "driver \"pump\": the host's simulated pump (device Pump, channel Pump_Pressure; --config: ModelNo=..;ModelVariant=..)\n" +
       "  --smartx plugin.dll[@Device]     load a smart start-up plug-in for a device (Pump when not given)\n" +
@@ -58,6 +59,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
           case "--send":
           case "--get":
           case "--program":
+          case "--sequence":
           case "--wait":
           case "--smartx":
           case "--speed":
@@ -71,7 +73,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
         }
       }
 
-      var host = new InstrumentHost(Console.Out);
+      var host = new InstrumentHost(Console.Out) { CheckActions = true };
       try
       {
         host.Start(args[0] == "pump" ? new SimulatedPump() : InstrumentHost.LoadDriver(args[0]), configuration);

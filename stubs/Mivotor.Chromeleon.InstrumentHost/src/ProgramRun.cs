@@ -17,9 +17,34 @@ namespace Mivotor.Chromeleon.InstrumentHost
     /// "[minutes] broadcast Name". The preflight (ready check) runs first on every device
     /// (OnPreflightBegin, the steps' preflight events, OnPreflightEnd), then OnTransferPreflightToRun,
     /// then the steps run in time order; the host waits for each step's time. A line "blob Key base64"
-    /// hands the run context a keyed block of data (a method of an outside program), as a method carries it.
+    /// hands the run context a keyed block of data (a method of an outside program), as a method carries it;
+    /// the devices hear of each block added (OnPreflightBlobAdded).
     /// </summary>
     public void RunProgram(IEnumerable<string> lines)
+    {
+      RunContext.Steps steps = ParseProgram(lines);
+      Log(string.Format("program: {0} steps, preflight", steps.Count));
+      RunContext preflight = null;
+      Action check = () => preflight = Preflight(steps, Blobs(lines), new RunContext { IsSample = true, IsReadyCheck = true, IsPreExecCheck = true });
+      if (CheckActions)
+        WaitUntilAccepted(() => Accepted(check, () => Transfer(preflight)));
+      else
+      {
+        check();
+        Transfer(preflight);
+      }
+      Run(steps, preflight);
+      Log("program: end");
+    }
+
+    /// <summary>The refusals of a check, then (when there are none) the failures of handing it over to the run.</summary>
+    private List<string> Accepted(Action check, Action handOver)
+    {
+      List<string> refusals = Refused(check, Refusing);
+      return refusals.Count > 0 ? refusals : Refused(handOver, Failing);
+    }
+
+    private RunContext.Steps ParseProgram(IEnumerable<string> lines)
     {
       var steps = new RunContext.Steps();
       foreach (string line in lines)
@@ -30,27 +55,55 @@ namespace Mivotor.Chromeleon.InstrumentHost
         steps.Add(ParseStep(text));
       }
       steps.Sort((a, b) => a.Retention.Minutes.CompareTo(b.Retention.Minutes));
-      var devices = Devices.ToList();
-      long instrument = InstrumentMap ?? 1;
+      return steps;
+    }
 
-      Log(string.Format("program: {0} steps, preflight", steps.Count));
-      var preflight = new RunContext { IsReadyCheck = true, IsPreExecCheck = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
-        ProgramTime = steps.Count > 0 ? steps[steps.Count - 1].Retention : new RetentionTime(), UserInfo = RunContext.HostUser };
-      foreach (string[] blob in lines.Select(l => l.Trim().Split(' ')).Where(w => w[0] == "blob"))
-        preflight.BlobData.Add(new Mivotor.Chromeleon.DDK.Implementation.BlobFE(blob[1], Convert.FromBase64String(blob[2])));
+    /// <summary>The keyed data blocks of "blob Key base64" lines.</summary>
+    private static List<Mivotor.Chromeleon.DDK.Implementation.BlobFE> Blobs(IEnumerable<string> lines)
+    {
+      return lines.Select(l => l.Trim().Split(' ')).Where(w => w[0] == "blob")
+        .Select(w => new Mivotor.Chromeleon.DDK.Implementation.BlobFE(w[1], Convert.FromBase64String(w[2]))).ToList();
+    }
+
+    /// <summary>The check of a program on every device, in the given context (what it checks for).</summary>
+    private RunContext Preflight(RunContext.Steps steps, IEnumerable<Mivotor.Chromeleon.DDK.Implementation.BlobFE> blobs, RunContext preflight)
+    {
+      var devices = Devices.ToList();
+      preflight.InstrumentID = InstrumentMap ?? 1;
+      preflight.ProgramSteps = steps;
+      preflight.ProgramTime = steps.Count > 0 ? steps[steps.Count - 1].Retention : new RetentionTime();
+      preflight.UserInfo = RunContext.HostUser;
+      foreach (var blob in blobs)
+      {
+        preflight.BlobData.Add(blob);
+        foreach (HostDevice device in devices)
+          device.PreflightBlobAdded(preflight);
+      }
       foreach (HostDevice device in devices)
         device.PreflightBegin(preflight);
       foreach (ProgramStep step in steps)
         step.Run(this, preflight);
       foreach (HostDevice device in devices)
         device.PreflightEnd(preflight);
-      foreach (HostDevice device in devices)
-        device.TransferPreflightToRun(preflight);
+      return preflight;
+    }
 
+    /// <summary>Hands a checked program to the devices for its run.</summary>
+    private void Transfer(RunContext preflight)
+    {
+      foreach (HostDevice device in Devices)
+        device.TransferPreflightToRun(preflight);
+    }
+
+    /// <summary>Runs the steps of a program handed over, at their times, after what the run starts with.</summary>
+    private void Run(RunContext.Steps steps, RunContext preflight, Action<RunContext> begin = null)
+    {
       Log("program: run");
-      var run = new RunContext { IsExecution = true, IsSample = true, InstrumentID = instrument, ProgramSteps = steps,
+      var run = new RunContext { IsExecution = true, IsSample = preflight.IsSample, InstrumentID = preflight.InstrumentID, ProgramSteps = steps,
         ProgramTime = preflight.ProgramTime, UserInfo = RunContext.HostUser, CustomData = preflight.CustomData };
       run.BlobData.AddRange(preflight.BlobData);
+      if (begin != null)
+        begin(run);
       DateTime start = DateTime.UtcNow;
       foreach (ProgramStep step in steps)
       {
@@ -59,7 +112,6 @@ namespace Mivotor.Chromeleon.InstrumentHost
           Thread.Sleep(due);
         step.Run(this, run);
       }
-      Log("program: end");
     }
 
     private ProgramStep ParseStep(string text)

@@ -144,7 +144,7 @@ namespace Brimerel.A2D.Tests
                 host.Execute("run A2D_Analog.AcquisitionOff");
                 // 2 V range over the raw span -10000..10000: 5000 is 1000 mV, -2500 is -500 mV;
                 // times 2 plus 10, in steps of 0.1 µV.
-                Assert.Equal(new long[] { 20100000, 20100000, 20100000, 20100000, 20100000, -9900000, -9900000, -9900000, -9900000, -9900000 },
+                Assert.Equal(new double[] { 20100000, 20100000, 20100000, 20100000, 20100000, -9900000, -9900000, -9900000, -9900000, -9900000 },
                              host.Data("A2D_Analog").Take(10).ToArray());
             }
             finally
