@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
   /// <summary>
   /// Loads a driver, hands it a configuration, connects it and runs steps:
   /// "set Device.Property=value", "run Device.Command [Param=value ...]", "broadcast Name",
-  /// "send text", "get Device.Property", "wait seconds".
+  /// "send text", "get Device.Property", "wait seconds", "program file", "sequence file".
   /// </summary>
   public partial class InstrumentHost : IDDK
   {

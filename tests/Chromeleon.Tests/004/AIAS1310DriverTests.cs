@@ -254,5 +254,27 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
             wash.SetResponseString("#370616");
             Assert.Equal(StatusCommand.ResponseParamOutOfBoundary, wash.ExtractResponse(out vial, out cycles));
         }
+
+        [Fact]
+        public void TheCommandLineInjectsWithoutWaitingForTheConnectionFirst()
+        {
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            int exit;
+            try
+            {
+                // The README's example: the inject waits until the sampler has connected.
+                exit = Mivotor.Chromeleon.InstrumentHost.Program.Main(new[] { Path.Combine(Folder, "Brimerel.AIAS1310.AIAS1310.dll"),
+                    "--config", Path.Combine(Folder, "..", "..", "004", "AIAS1310Simulation.xml"),
+                    "--set", "Sampler.Position=3", "--set", "Sampler.Volume=1.5", "--run", "Sampler.Inject", "--wait", "15" });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(0, exit);
+            Assert.Contains("audit Message Sampler: inject response", output.ToString());
+        }
     }
 }

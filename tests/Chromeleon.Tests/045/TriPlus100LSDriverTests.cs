@@ -206,5 +206,27 @@ namespace Brimerel.TriPlusII.CmDDK.Driver.Tests
                 host.Stop();
             }
         }
+
+        [Fact]
+        public void ASequenceInjectsEachSampleFromItsPositionWithItsVolume()
+        {
+            InstrumentHost host = Start(9, Config(360));
+            try
+            {
+                WaitFor(host, () => host.GetValue("Sampler.StatusMessage") == "Idle");
+                host.RunSequence(Path.Combine(Folder, "..", "..", "045", "TriPlus100LS.seq"));
+                var trail = host.AuditTrail.ToList();
+                int first = trail.IndexOf("Message Sampler: Sampler injecting 1.5 [µL] from position 3.");
+                int second = trail.IndexOf("Message Sampler: Sampler injecting 2.5 [µL] from position 8.");
+                Assert.True(first >= 0 && second > first, string.Join("\n", trail));
+                // Each sample's method block reached the driver, and each injection was answered.
+                Assert.Equal(2, trail.Count(l => l == "Message Sampler: Method parameters:"));
+                Assert.Equal(2, trail.Count(l => l == "Message Sampler: inject response"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
     }
 }

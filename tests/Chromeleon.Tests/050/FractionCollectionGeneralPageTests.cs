@@ -119,5 +119,44 @@ namespace Mivotor.DDK.V2.ASX280FC.EditorPlugIn.Tests
                 Box(page, "Rack" + i).Text = "NotUsed";
             Assert.Equal("A rack must be defined in the first position.", Box(page, "Rack1").Controller.SymbolValue.ConstraintError.Error);
         }
+
+        /// <summary>Runs the host's method editor on the folder's method; returns the exit code and what it wrote as errors.</summary>
+        private int Edit(out string errors, params string[] edits)
+        {
+            Directory.CreateDirectory(m_Folder);
+            string source = Path.Combine(Path.GetDirectoryName(typeof(FractionCollectionGeneralPageTests).Assembly.Location), "..", "..", "050");
+            var error = new StringWriter();
+            TextWriter console = Console.Error;
+            Console.SetError(error);
+            try
+            {
+                return Program.Main(new[] { "--method-editor", typeof(FractionCollectionGeneralPage).Assembly.Location,
+                    Path.Combine(source, "FractionCollector.sym"), "FractionCollector", "--method", Path.Combine(source, "Method.txt"),
+                    "--save", Path.Combine(m_Folder, "saved.txt") }.Concat(edits.SelectMany(e => new[] { "--edit", e })).ToArray());
+            }
+            finally
+            {
+                Console.SetError(console);
+                errors = error.ToString();
+            }
+        }
+
+        [Fact]
+        public void ARefusedPageSavesNothing()
+        {
+            string errors;
+            Assert.NotEqual(0, Edit(out errors, "FractionCollector.CollectMode=SawVertical", "FractionCollector.MovementMode=Continue"));
+            Assert.True(errors.Contains("The collect mode SawVertical cannot be used with the movement mode Continue."), errors);
+            Assert.False(File.Exists(Path.Combine(m_Folder, "saved.txt")));
+        }
+
+        [Fact]
+        public void AnEditNoControlTakesIsReportedAndNothingSaved()
+        {
+            string errors;
+            Assert.NotEqual(0, Edit(out errors, "FractionCollector.Rack2=40Pos", "FractionCollector.Rack7=40Pos"));
+            Assert.True(errors.Contains("FractionCollector.Rack7=40Pos"), errors);
+            Assert.False(File.Exists(Path.Combine(m_Folder, "saved.txt")));
+        }
     }
 }

@@ -233,5 +233,26 @@ namespace GC7890Driver.Tests
                 host.Stop();
             }
         }
+
+        [Fact]
+        public void PointsInPicoampereAreKeptAndShownAsTheDriverGivesThem()
+        {
+            var text = new StringWriter();
+            var log = TextWriter.Synchronized(text);
+            InstrumentHost host = Start(DemoConfig.Replace("<Port>9602</Port>", "<Port>9613</Port>"), log);
+            try
+            {
+                host.RunProgram(new[] { "0 run FID.AcquisitionOn", "0 broadcast Inject", "0.02 run FID.AcquisitionOff" });
+                // Before its peaks the simulated FID gives a 2 pA baseline.
+                Assert.InRange(host.Data("FID")[0], 1.95, 2.05);
+            }
+            finally
+            {
+                host.Stop();
+            }
+            string line;
+            lock (log) line = text.ToString().Split('\n').First(l => l.StartsWith("data FID: +"));
+            Assert.Matches(@"last 2\.0\d pA", line);
+        }
     }
 }

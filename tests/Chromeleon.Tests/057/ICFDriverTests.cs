@@ -245,5 +245,48 @@ namespace Agilent.ICF.Driver.Tests
                 first.Stop();
             }
         }
+
+        private static string Sequence(string file)
+        {
+            return Path.Combine(Folder, "..", "..", "057", file);
+        }
+
+        [Fact]
+        public void ASequenceInjectsEachSampleFromItsVialWithItsVolume()
+        {
+            InstrumentHost host = Start(Config());
+            try
+            {
+                host.Execute("run LC.TurnOn");
+                host.RunSequence(Sequence("ICF.seq"));
+                Assert.Contains("Message LC: Injecting from Vial 2, volume 5.", host.AuditTrail);
+                Assert.Contains("Message LC: Injecting from Vial 7, volume 12.5.", host.AuditTrail);
+                // The second sample's chromatogram: 10 Hz for the 3 s run, the peak (100 mAU at 1.5 s) the 15th point.
+                var data = host.Data("UV_VIS_1");
+                Assert.Equal(30, data.Count);
+                Assert.InRange(data[14], 100, 101);
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
+        public void ASampleAtAVialTheSamplerLacksStopsTheSequenceBeforeAnyInjection()
+        {
+            InstrumentHost host = Start(Config());
+            try
+            {
+                host.Execute("run LC.TurnOn");
+                var error = Assert.Throws<InvalidOperationException>(() => host.RunSequence(Sequence("ICFRefused.seq")));
+                Assert.Contains("Sampler: Position 11 ('Vial 11') is not a valid injection location", error.Message);
+                Assert.DoesNotContain(host.AuditTrail, a => a.Contains("Injecting from"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
     }
 }
