@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
         foreach (HostDevice device in devices)
           device.BatchPreflightEnd(batches[device]);
       });
-      List<string> errors = reports.Where(r => r.Key == AuditLevel.Error || r.Key == AuditLevel.Abort).Select(r => r.Value).ToList();
+      List<string> errors = reports.Where(r => Failing.Contains(r.Key)).Select(r => r.Value).ToList();
       Log(string.Format("batch preflight: {0} errors, {1} warnings", errors.Count, reports.Count(r => r.Key == AuditLevel.Warning)));
       if (errors.Count > 0)
         throw new InvalidOperationException("the batch preflight refuses the sequence: " + string.Join("; ", errors));
