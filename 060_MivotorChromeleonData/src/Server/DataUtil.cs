@@ -684,9 +684,7 @@ namespace Mivotor.Chromeleon.Data.Server
             // builder does not know.
             if (AdoProvider == PostgreSqlProviderHelper.NpgsqlProviderName)
             {
-                var postgreSqlBuilder = new DbConnectionStringBuilder { ConnectionString = currentConnectionStr };
-                postgreSqlBuilder["Database"] = initialCatalog;
-                Connection.ConnectionString = postgreSqlBuilder.ConnectionString;
+                Connection.ConnectionString = new DbConnectionStringBuilder { ConnectionString = currentConnectionStr, ["Database"] = initialCatalog }.ConnectionString;
                 return;
             }
             // The string is parsed with the SQL Server builder for any other provider, and the
