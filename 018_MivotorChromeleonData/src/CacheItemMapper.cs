@@ -144,6 +144,62 @@ namespace Mivotor.Chromeleon.Data {
       return children;
     }
 
+    /// <summary>
+    /// Loads the children of all loading parents (items of <paramref name="parentType"/>) with as
+    /// few queries as the parameter count allows: the union of each parent's child queries, sorted
+    /// and split by parent. Every loading parent gets an entry, an empty one without children.
+    /// </summary>
+    protected IDictionary<Guid, ICollection<DataItemInfo>> LoadGrandchildrenInternal( IParentItem grandparent, IList<IParentItem> loadingParents, ItemTypeId parentType, ParentChildRelationType parentRelation ) {
+      if( loadingParents == null ) {
+        throw new ArgumentNullException( "loadingParents" );
+      }
+      ConnectionAdapter.Connect();
+      ConnectionAdapter.AssertSchemaReadCompatibility();
+
+      List<ItemTypeId> nonVersionedTypes = new List<ItemTypeId>();
+      List<ItemTypeId> versionedTypes = new List<ItemTypeId>();
+      List<ItemTypeId> orderedIndexTypes = new List<ItemTypeId>();
+      Type parentInterfaceType = ItemTypeCollection.KnownTypes[parentType].InterfaceType;
+      foreach( ParentChildRelation relation in DataItem.TypeRelations ) {
+        if( relation.ParentType == parentInterfaceType ) {
+          ItemType childItemType = ItemTypeCollection.KnownTypes[relation.ChildType];
+          if( typeof( IOrderedItem ).IsAssignableFrom( relation.ChildType ) ) {
+            orderedIndexTypes.Add( childItemType.ItemTypeId );
+          } else if( childItemType.IsVersioned ) {
+            versionedTypes.Add( childItemType.ItemTypeId );
+          } else {
+            nonVersionedTypes.Add( childItemType.ItemTypeId );
+          }
+        }
+      }
+
+      Dictionary<Guid, ICollection<DataItemInfo>> children = new Dictionary<Guid, ICollection<DataItemInfo>>();
+      IList<QueryExpression> queryExpressions = new List<QueryExpression>();
+      string query = string.Empty;
+      int parameterOffset = 0;
+      for( int i = 0; i < loadingParents.Count; i++ ) {
+        IParentItem parent = loadingParents[i];
+        children.Add( parent.Id, new List<DataItemInfo>() );
+        AppendLoadChildrenUnionStatement( parent.Id, parent.VersionTransactionNumber, nonVersionedTypes, false, false, queryExpressions, ref query, ref parameterOffset );
+        AppendLoadChildrenUnionStatement( parent.Id, parent.VersionTransactionNumber, versionedTypes, true, false, queryExpressions, ref query, ref parameterOffset );
+        AppendLoadChildrenUnionStatement( parent.Id, parent.VersionTransactionNumber, orderedIndexTypes, true, true, queryExpressions, ref query, ref parameterOffset );
+        // A database takes a limited number of parameters in one command (SQL Server 2100).
+        if( query.Length > 0 && ( parameterOffset > MaxGrandchildrenQueryParameters || i == loadingParents.Count - 1 ) ) {
+          List<DataItemInfo> infos = GetItemInfosFromQuery( query, queryExpressions );
+          infos.Sort( ItemInfoComparer );
+          foreach( DataItemInfo info in infos ) {
+            children[info.ParentId].Add( info );
+          }
+          queryExpressions = new List<QueryExpression>();
+          query = string.Empty;
+          parameterOffset = 0;
+        }
+      }
+      return children;
+    }
+
+    private const int MaxGrandchildrenQueryParameters = 1000;
+
     // IItemAdapter
     public IEnumerable<DataItemInfo> LoadAllChildrenVersions( IParentItem parent ) {
       if( parent == null ) {

@@ -2,3 +2,5 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]
+// The data layer waits for the last entry of its locking queue (BackgroundQueue.PeekLast).
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
