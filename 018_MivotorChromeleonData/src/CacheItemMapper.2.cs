@@ -116,17 +116,23 @@ namespace Mivotor.Chromeleon.Data
 			int auditIndex = 0;
 
 			var itemCreationLogId = Guid.Empty;
-			if (item.CreationLogEntry != null)
+			// The creation log of the item's loaded data; the item's CreationLogEntry property is
+			// read from the version list being built here and must not be asked.
+			var dataItem = item as DataItem;
+			ITransactionLogEntry loadedCreationLogEntry = dataItem != null && dataItem.DataLoaded ? dataItem.BaseData.CreationLogEntry : null;
+			if (loadedCreationLogEntry != null)
 			{
-				itemCreationLogId = item.CreationLogEntry.Id;
+				itemCreationLogId = loadedCreationLogEntry.Id;
 			}
 			else
 			{
 				var columnValuePairs = new Dictionary<DataColumn, object>();
 				columnValuePairs.Add(DatabaseSchema.ItemIdColumn, item.Id);
 
-				var obj = CommandManager.SelectScalar(columnValuePairs, DatabaseSchema.ItemCreateTransactionIdColumn);
-				if (obj is Guid)
+				// An item not stored yet has no row and no history.
+				IDictionary<DataColumn, object> row = CommandManager.SelectFirst(columnValuePairs, new[] { DatabaseSchema.ItemCreateTransactionIdColumn });
+				object obj;
+				if (row != null && row.TryGetValue(DatabaseSchema.ItemCreateTransactionIdColumn, out obj) && obj is Guid)
 				{
 					itemCreationLogId = (Guid)obj;
 				}

@@ -159,11 +159,25 @@ namespace Mivotor.Chromeleon.Data
             m_AtomicLocks.Clear();
         }
 
+        /// <summary>
+        /// Commits on the raw file servers what the transaction left there: the raw file
+        /// transactions its saves opened, and the temporary raw data items sent under its id.
+        /// </summary>
         internal override void CommitRawFiles()
         {
             foreach (IDataSourceAdapter adapter in Adapters)
             {
-                adapter.CommitRawFiles(Id);
+                var dbAdapter = adapter as DbConnectionAdapter;
+                if (dbAdapter == null)
+                {
+                    adapter.CommitRawFiles(Id);
+                    continue;
+                }
+                if (ContainsSentTempRawData)
+                {
+                    dbAdapter.NoteRawFileTransactions(Id, new[] { Id });
+                }
+                dbAdapter.CommitRawFileTransactionsOf(Id);
             }
         }
 
@@ -171,7 +185,17 @@ namespace Mivotor.Chromeleon.Data
         {
             foreach (IDataSourceAdapter adapter in Adapters)
             {
-                adapter.RollbackRawFiles(Id);
+                var dbAdapter = adapter as DbConnectionAdapter;
+                if (dbAdapter == null)
+                {
+                    adapter.RollbackRawFiles(Id);
+                    continue;
+                }
+                if (ContainsSentTempRawData)
+                {
+                    dbAdapter.NoteRawFileTransactions(Id, new[] { Id });
+                }
+                dbAdapter.RollbackRawFileTransactionsOf(Id);
             }
         }
 

@@ -119,7 +119,8 @@ namespace Mivotor.Chromeleon.Data
             foreach (DataItem item in items)
             {
                 IDataSourceAdapter adapter = GetAdapter(item);
-                if (adapter == null)
+                ItemTransactionOptions options = CacheTransactionOptions.Create(item);
+                if (adapter == null || options == null)
                 {
                     continue;
                 }
@@ -128,14 +129,17 @@ namespace Mivotor.Chromeleon.Data
                     itemsByAdapter.Add(adapter, new Dictionary<DataItem, ItemTransactionOptions>());
                     entriesByAdapter.Add(adapter, new List<SharedItemAuditTrailEntry>());
                 }
-                itemsByAdapter[adapter][item] = new ItemTransactionOptions { MustBeSaved = true };
+                itemsByAdapter[adapter][item] = options;
                 entriesByAdapter[adapter].AddRange(item.GetNewAuditTrailEntries(this));
             }
 
+            // A transaction without a user of its own is made by the user logged on to this
+            // thread (or process); without one nothing can be saved.
+            IIdentity user = itemsByAdapter.Count > 0 ? User ?? Mivotor.Chromeleon.Common.UserManagement.Logon.LogonData.LoggedOnUser : User;
             foreach (KeyValuePair<IDataSourceAdapter, Dictionary<DataItem, ItemTransactionOptions>> pair in itemsByAdapter)
             {
                 m_SavedAdapters.Add(pair.Key);
-                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, User, Comment, false, VersioningEnabled,
+                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, user, Comment, false, VersioningEnabled,
                     new List<Guid>(), ReplicationSaveOperationType, DeferredReplication,
                     new TransactionProgressSettings(null));
             }
@@ -243,33 +247,42 @@ namespace Mivotor.Chromeleon.Data
         }
 
         #region IEnlistmentNotification
+        // The transaction manager may call these on a thread of its own (Mono prepares every
+        // volatile enlistment on a pool thread and waits for it), where the item cache of this
+        // transaction is not the current one; they run with it as the current cache.
         void IEnlistmentNotification.Prepare(PreparingEnlistment preparingEnlistment)
         {
-            try
+            InCache(() =>
             {
-                IsCompleting = true;
-                if (!IsSaved)
+                try
                 {
-                    CommitTransaction();
+                    IsCompleting = true;
+                    if (!IsSaved)
+                    {
+                        CommitTransaction();
+                    }
+                    preparingEnlistment.Prepared();
                 }
-                preparingEnlistment.Prepared();
-            }
-            catch (Exception exception)
-            {
-                Log.Error("Storing the items of the transaction failed.", exception);
-                RollbackDataVaults();
-                RollbackCache(exception);
-                preparingEnlistment.ForceRollback(exception);
-            }
+                catch (Exception exception)
+                {
+                    Log.Error("Storing the items of the transaction failed.", exception);
+                    RollbackDataVaults();
+                    RollbackCache(exception);
+                    preparingEnlistment.ForceRollback(exception);
+                }
+            });
         }
 
         void IEnlistmentNotification.Commit(Enlistment enlistment)
         {
             try
             {
-                CommitDataVaults();
-                CommitRawFiles();
-                SetCommitted();
+                InCache(() =>
+                {
+                    CommitDataVaults();
+                    CommitRawFiles();
+                    SetCommitted();
+                });
             }
             finally
             {
@@ -281,12 +294,29 @@ namespace Mivotor.Chromeleon.Data
         {
             try
             {
-                RollbackDataVaults();
-                RollbackTransaction();
+                InCache(() =>
+                {
+                    RollbackDataVaults();
+                    RollbackTransaction();
+                });
             }
             finally
             {
                 enlistment.Done();
+            }
+        }
+
+        private void InCache(Action action)
+        {
+            if (ReferenceEquals(ItemCache.Current, Cache))
+            {
+                action();
+                return;
+            }
+
+            using (new CacheScope(Cache))
+            {
+                action();
             }
         }
 

@@ -1145,6 +1145,26 @@ namespace Mivotor.Chromeleon.Data
             get { return DataSourceAdapter; }
         }
 
+        /// <summary>
+        /// The data vault's URL: its name below its host's (chrom://host/vault); an older version
+        /// keeps the host's transaction query. Null while the vault has no host.
+        /// </summary>
+        public override Uri Url
+        {
+            get
+            {
+                Uri hostUrl = Parent == null ? null : ((IDataItem)Parent).Url;
+                if (hostUrl == null)
+                {
+                    return null;
+                }
+
+                var builder = new UriBuilder(hostUrl);
+                builder.Path = builder.Path.TrimEnd('/') + "/" + Path;
+                return builder.Uri;
+            }
+        }
+
         /// <inheritdoc/>
         internal override string Path
         {

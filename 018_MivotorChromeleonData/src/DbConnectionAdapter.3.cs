@@ -617,6 +617,20 @@ namespace Mivotor.Chromeleon.Data
 					}
 				}
 
+				// The raw file transactions this save opened are finished with the cache
+				// transaction: new and appended raw files, deleted raw files, and temporary raw
+				// data sent under the transaction's id.
+				var openFileTransactions = new List<Guid>(inp.activeNewOrUpdateFileTxnIds);
+				if (inp.rawFilesDeleted)
+				{
+					openFileTransactions.Add(inp.deleteRawFileTransactionId);
+				}
+				if ((executorIsRemoteTxp || executorIsRemoteXVaultTxp) && inp.itemsWithNewRawFiles.Count > 0)
+				{
+					openFileTransactions.Add(txnId);
+				}
+				NoteRawFileTransactions(txnId, openFileTransactions);
+
 				//Update current transaction and set all ids of items that were created as result of the transaction
 				inp.currentTxn.Number = inp.result.CurrentTransactionNumber;
 				inp.currentTxn.Duration = inp.result.Duration;

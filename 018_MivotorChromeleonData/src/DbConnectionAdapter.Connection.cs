@@ -226,7 +226,14 @@ namespace Mivotor.Chromeleon.Data
                 return;
             }
 
-            ConnectionManager.Open();
+            // The vault's transactions are begun and ended by the adapter (the cache transaction
+            // commits them in its second phase), so the connection must not enlist in the ambient
+            // transaction it happens to be opened in: providers that enlist (SqlClient, Npgsql)
+            // refuse a transaction of their own on an enlisted connection.
+            using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
+            {
+                ConnectionManager.Open();
+            }
             OnConnected();
         }
 

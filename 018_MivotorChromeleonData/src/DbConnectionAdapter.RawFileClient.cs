@@ -31,6 +31,68 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>
+        /// The raw file transactions a save of a cache transaction left open on the raw file
+        /// server (new and appended raw files, deleted raw files, temporary raw data), by the cache
+        /// transaction's id: committed or rolled back with it.
+        /// </summary>
+        private readonly System.Collections.Generic.Dictionary<Guid, System.Collections.Generic.HashSet<Guid>> m_OpenRawFileTransactions =
+            new System.Collections.Generic.Dictionary<Guid, System.Collections.Generic.HashSet<Guid>>();
+
+        /// <summary>Notes raw file transactions to finish with the cache transaction.</summary>
+        internal void NoteRawFileTransactions(Guid cacheTransactionId, System.Collections.Generic.IEnumerable<Guid> fileTransactionIds)
+        {
+            lock (m_OpenRawFileTransactions)
+            {
+                System.Collections.Generic.HashSet<Guid> open;
+                if (!m_OpenRawFileTransactions.TryGetValue(cacheTransactionId, out open))
+                {
+                    open = new System.Collections.Generic.HashSet<Guid>();
+                    m_OpenRawFileTransactions.Add(cacheTransactionId, open);
+                }
+                foreach (Guid id in fileTransactionIds)
+                {
+                    if (id != Guid.Empty)
+                    {
+                        open.Add(id);
+                    }
+                }
+            }
+        }
+
+        /// <summary>The raw file transactions noted for the cache transaction, forgotten here.</summary>
+        private System.Collections.Generic.IEnumerable<Guid> TakeRawFileTransactions(Guid cacheTransactionId)
+        {
+            lock (m_OpenRawFileTransactions)
+            {
+                System.Collections.Generic.HashSet<Guid> open;
+                if (!m_OpenRawFileTransactions.TryGetValue(cacheTransactionId, out open))
+                {
+                    return new Guid[0];
+                }
+                m_OpenRawFileTransactions.Remove(cacheTransactionId);
+                return open;
+            }
+        }
+
+        /// <summary>Commits the raw file transactions the saves of the cache transaction left open.</summary>
+        internal void CommitRawFileTransactionsOf(Guid cacheTransactionId)
+        {
+            foreach (Guid fileTransactionId in TakeRawFileTransactions(cacheTransactionId))
+            {
+                CommitRawFiles(fileTransactionId);
+            }
+        }
+
+        /// <summary>Rolls back the raw file transactions the saves of the cache transaction left open.</summary>
+        internal void RollbackRawFileTransactionsOf(Guid cacheTransactionId)
+        {
+            foreach (Guid fileTransactionId in TakeRawFileTransactions(cacheTransactionId))
+            {
+                RollbackRawFiles(fileTransactionId);
+            }
+        }
+
+        /// <summary>
         /// The data layer version of the vault's server as discovery reports it; this
         /// application's own where discovery knows no other (a vault of this process, a unit test).
         /// </summary>

@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.Data.Common
             Add(ItemTypeId.RootItem,                  typeof(IRootItem),               "",           false, true);
             Add(ItemTypeId.DataSourceHost,            typeof(IDataSourceHost),         "",           false, true);
             Add(ItemTypeId.DataSource,                typeof(IDataSource),             "",           false, true);
-            Add(ItemTypeId.SubFolder,                 typeof(IFolder),                 "",           false, true);
+            Add(ItemTypeId.SubFolder,                 typeof(ISubFolder),              "",           false, true);
             Add(ItemTypeId.Sequence,                  typeof(ISequence),               "seq",        true,  true);
             Add(ItemTypeId.Injection,                 typeof(IInjection),              "smp",        false, true);
             Add(ItemTypeId.ProcessingMethod,          typeof(IProcessingMethod),       "procmeth",   true,  true);

@@ -43,7 +43,14 @@ namespace Mivotor.Chromeleon.Data.Server
 
             // Use the converters to map the members to database format
             Converter = converters.GetConverter(type);
-            CommandValue = Converter.ConvertToDatabase(Value);
+            // An enumeration value is written as its number: SqlClient does that itself, other
+            // providers (Npgsql) refuse an enum object for a number column.
+            object databaseValue = Value;
+            if (databaseValue is Enum)
+            {
+                databaseValue = Convert.ChangeType(databaseValue, Enum.GetUnderlyingType(databaseValue.GetType()), CultureInfo.InvariantCulture);
+            }
+            CommandValue = Converter.ConvertToDatabase(databaseValue);
             CommandType = Converter.CommandType;
             DbType = Converter.DbType;
         }

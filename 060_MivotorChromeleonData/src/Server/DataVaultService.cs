@@ -1640,7 +1640,11 @@ namespace Mivotor.Chromeleon.Data.Server
                                 // Goes through the public loader, so it runs its own try loop
                                 // within the current attempt. Stored children are read at most
                                 // once per parent during this call.
-                                parentChildren = this.LoadCurrentChildrenOfType(item.ParentId, item.TypeId).Select(child => child.RelativeId).ToList();
+                                // A vault whose properties are not stored yet (the save that
+                                // creates it) stores no children either.
+                                parentChildren = this.CachedProperties == null
+                                    ? new List<int>()
+                                    : this.LoadCurrentChildrenOfType(item.ParentId, item.TypeId).Select(child => child.RelativeId).ToList();
                                 parentChildrenInDatabase[item.ParentId] = parentChildren;
                             }
 
