@@ -1,4 +1,3 @@
-#if RAW_FILE_SERVER_IN_BUILD // until 061 and 018 are in the solution and referenced here
 using System;
 using System.IO;
 using Brimerel.Chromeleon;
@@ -77,4 +76,3 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
         }
     }
 }
-#endif

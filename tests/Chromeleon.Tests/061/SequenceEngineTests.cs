@@ -1,4 +1,3 @@
-#if RAW_FILE_SERVER_IN_BUILD // until 061 and 018 are in the solution and referenced here
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -156,4 +155,3 @@ namespace Mivotor.Chromeleon.Data.Server.Replication.Tests
         }
     }
 }
-#endif
