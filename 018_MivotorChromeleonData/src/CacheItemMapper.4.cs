@@ -458,7 +458,8 @@ namespace Mivotor.Chromeleon.Data
 		/// <param name="item">The item to write.</param>
 		private void CheckWriteCompatibilityWithRemoteSchemaVersion(IDataItem item)
 		{
-			Version dataVaultSchemaVersion = item.RedirectInfo.OriginalDataVaultSchemaVersion;
+			// Only items of redirected sequences carry redirect info.
+			Version dataVaultSchemaVersion = item.RedirectInfo == null ? null : item.RedirectInfo.OriginalDataVaultSchemaVersion;
 			// A null original schema version means the item was not redirected from a remote
 			// vault, so there is nothing to check against.
 			if (dataVaultSchemaVersion != null)

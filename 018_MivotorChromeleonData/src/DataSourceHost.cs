@@ -316,7 +316,7 @@ namespace Mivotor.Chromeleon.Data
 
             // We need the info because the complete DataItem is not in the cache
             var dataSourceInfo = new DataItemInfo(dataSource.Id, dataSource.CopiedId, ItemTypeId.DataSource,
-                dataSource.Name, ((IDataItem)dataSource.Parent).Id, RelativeIdInternal);
+                dataSource.Name, ((IDataItem)dataSource.Parent).Id, dataSource.RelativeIdInternal);
             // The vault is registered with the host only after its schema exists; if this throws,
             // the schema created above stays in place.
             DataSourceHostAdapter.CreateDataSource(dataSourceInfo, connectionParameters);

@@ -41,9 +41,10 @@ namespace Mivotor.Chromeleon.Data
                 DataSourceVersioningEnabledColumn,
                 "Settings.VersioningEnabled"));
 
+            // The column keeps its old name; the setting is the privileged actions switch.
             ColumnBindings.Add(new SimpleColumnBinding(
                 DataSourceSaveCommentRequiredColumn,
-                "Settings.SaveCommentRequired"));
+                "Settings.PrivilegedActionsEnabled"));
         }
 
         //---------------------------------------------------------------------
@@ -59,7 +60,9 @@ namespace Mivotor.Chromeleon.Data
                 // upgrade step.
                 if (m_PresentSchemaVersion == null)
                 {
-                    ConnectionAdapter.Connect();
+                    // The database connection only: connecting fully reads the compatibility
+                    // rules of this very schema version.
+                    ConnectionAdapter.ConnectDatabase();
                     m_PresentSchemaVersion = DataSourceMapperHelper.LoadSchemaVersion(CommandManager);
                 }
 
@@ -242,12 +245,13 @@ namespace Mivotor.Chromeleon.Data
         //---------------------------------------------------------------------
         public override void LoadData(IDataItem item)
         {
-            base.LoadData(item);
-
             DataSourceData data = ((DataSource)item).Data;
             // Each loaded item gets its own clone of the cached settings, so changes made to one
-            // item's settings do not reach the mapper's cache or other items.
+            // item's settings do not reach the mapper's cache or other items. They are there
+            // before the item's row is read: the row's columns are bound to settings properties.
             data.Settings = (DataVaultSettings)((DataVaultSettings)Settings).Clone();
+
+            base.LoadData(item);
 
             data.DatabaseProductName = DatabaseAttributes.ProductName;
             data.DatabaseProductVersion = DatabaseAttributes.ProductVersion;

@@ -219,7 +219,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Opens the connection only, for work on a database that may have no schema yet.
         /// </summary>
-        private void ConnectDatabase()
+        internal void ConnectDatabase()
         {
             if (Connected)
             {

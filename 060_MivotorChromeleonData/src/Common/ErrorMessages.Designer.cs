@@ -522,7 +522,7 @@ namespace Mivotor.Chromeleon.Data.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot load data for item {0} of type {1}..
+        ///   Looks up a localized string similar to Cannot load data for item {0}..
         /// </summary>
         public static string CannotLoadData {
             get {
