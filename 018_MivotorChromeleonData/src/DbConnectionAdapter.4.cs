@@ -54,18 +54,10 @@ namespace Mivotor.Chromeleon.Data
                         else
                         {
                             int nextNumber;
-                            // An existing item must have an entry in nextNumbers; without one the
-                            // number would stay -1 and be written to the relation, so this throws
-                            // instead.
-                            if (nextNumbers.TryGetValue(id, out nextNumber))
-                            {
-                                currentNumbers[id] = nextNumber;
-                            }
-                            else
-                            {
-                                // This should not happen.
-                                throw new ArgumentException("Next audit trail entry number is missing.");
-                            }
+                            // The vault reports the first number it gave an item that has stored
+                            // entries; an item without any (its audit trail was off so far) was
+                            // numbered from 0, as the vault does.
+                            currentNumbers[id] = nextNumbers.TryGetValue(id, out nextNumber) ? nextNumber : 0;
                         }
                     }
                     // Numbers follow the order of the entries and of their relations. For example,
