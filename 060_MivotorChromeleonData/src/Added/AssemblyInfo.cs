@@ -3,3 +3,5 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Chromeleon.Tests")]
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Chromeleon6DataAccess")]

@@ -96,23 +96,6 @@ namespace Mivotor.Chromeleon.Data
             get { return new ValuePair<T>(default(T), default(T)); }
         }
     }
-
-    /// <summary>
-    /// A date and time with offset read from the data vault, telling whether the offset is only
-    /// the local machine's (the stored row had no offset).
-    /// </summary>
-    public struct DateTimeOffsetEx
-    {
-        public DateTimeOffsetEx(DateTimeOffset dateTimeOffset, bool offsetIsUnknown)
-        {
-            DateTimeOffset = dateTimeOffset;
-            OffsetIsUnknown = offsetIsUnknown;
-        }
-
-        public DateTimeOffset DateTimeOffset { get; }
-
-        public bool OffsetIsUnknown { get; }
-    }
 }
 
 namespace Mivotor.Chromeleon.Data.Common

@@ -968,7 +968,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 // check, and Size and ItemCount are left unset.
                 if (fileId.GetRawFileHash)
                 {
-                    ret.RawFileHash = entity.GetRawFileHash(Mivotor.Chromeleon.Data.Common.Stream.IOBufferInformation.MD5HashSizeInBytes);
+                    ret.RawFileHash = entity.GetRawFileHash(IOBufferInformation.MD5HashSizeInBytes);
                 }
                 else
                 {
@@ -1008,7 +1008,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
                     if (fileId.GetRawFileHash)
                     {
-                        ret.RawFileHash = entity.GetRawFileHash(Mivotor.Chromeleon.Data.Common.Stream.IOBufferInformation.MD5HashSizeInBytes);
+                        ret.RawFileHash = entity.GetRawFileHash(IOBufferInformation.MD5HashSizeInBytes);
                     }
                     else
                     {
@@ -1066,7 +1066,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 {
                     result.AgreedSignalFormat = null;
                     result.OriginalFormat = new SignalFormat(1, -3);
-                    result.Result = FormatNegotiationResult.NoFormatSupported;
+                    result.Result = FormatNegotiationResult.NoTransformationAvailable;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1088,7 +1088,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     // querying the entity.
                     result.FileInformation.Size = 0L;
                     result.FileInformation.ItemCount = -1;
-                    result.Result = FormatNegotiationResult.NotASignalFormat;
+                    result.Result = FormatNegotiationResult.FileEmpty;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1104,7 +1104,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 if (forceOriginal)
                 {
                     result.AgreedSignalFormat = srcFormat;
-                    result.Result = FormatNegotiationResult.OriginalUnchanged;
+                    result.Result = FormatNegotiationResult.OriginalRequested;
 
                     currentFilesysAgreements.Remove(fileId);
 
@@ -1137,14 +1137,14 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     // agreement is dropped, and FormatChanged, where it is stored.
                     if (result.OriginalFormat.Equals(result.AgreedSignalFormat))
                     {
-                        result.Result = FormatNegotiationResult.DesiredFormatUnchanged;
+                        result.Result = FormatNegotiationResult.Original;
 
                         // is there an agreement for this file id?
                         currentFilesysAgreements.Remove(fileId);
                     }
                     else
                     {
-                        result.Result = FormatNegotiationResult.FormatChanged;
+                        result.Result = FormatNegotiationResult.Transformed;
 
                         // is there an agreement change for this file id?
                         currentFilesysAgreements[fileId] = targetFormat;
@@ -1153,7 +1153,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 else
                 {
                     result.AgreedSignalFormat = null;
-                    result.Result = FormatNegotiationResult.NoFormatSupported;
+                    result.Result = FormatNegotiationResult.NoTransformationAvailable;
 
                     // is there an agreement for this file id?
                     currentFilesysAgreements.Remove(fileId);
@@ -1479,15 +1479,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
             // An Unknown algorithm is rejected only for clients at or above 7.2.5.0. Older clients
             // pass through with it.
-            if (command.HashAlgorithm == HashAlgorithm.Unknown && ServerOperationContext.Current.SessionData.ClientVersion >= new Version(7, 2, 5, 0))
+            if (command.HashAlgorithm == ItemHashAlgorithm.UnknownEnumValue && ServerOperationContext.Current.SessionData.ClientVersion >= new Version(7, 2, 5, 0))
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_ALGORITHM_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }
-            if (command.HashOptions == HashOption.Unknown)
+            if (command.HashOptions == ItemHashOptions.UnknownEnumValue)
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_OPTION_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }
-            if (command.HashMethod == HashMethod.Unknown)
+            if (command.HashMethod == ItemHashMethod.UnknownEnumValue)
             {
                 throw new SignatureException(string.Format(CultureInfo.CurrentCulture, Resources.ERR_HASH_METHOD_NOT_SUPPORTED, command.WhichFile, command.SubmitServerVersion));
             }
@@ -1714,7 +1714,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             {
                 if (string.IsNullOrEmpty(FileSystemLocation))
                 {
-                    ret.ErrorCode = RawFileStatisticErrorCode.DvaultLocationUnset;
+                    ret.ErrorCode = RawFileStatisticErrorCode.InvalidFileSystemLocation;
                 }
                 else
                 {
@@ -1722,20 +1722,20 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 
                     if (!file.Exists)
                     {
-                        ret.ErrorCode = RawFileStatisticErrorCode.RawFileMissing;
+                        ret.ErrorCode = RawFileStatisticErrorCode.FileNotExist;
                     }
                     else
                     {
                         ret.Exists = true;
                         ret.Size = file.Length;
-                        ret.ErrorCode = RawFileStatisticErrorCode.NoError;
+                        ret.ErrorCode = RawFileStatisticErrorCode.None;
                         IncludeIndexFile(whichFile, ret, file);
                     }
                 }
             }
             else
             {
-                ret.ErrorCode = RawFileStatisticErrorCode.IncorrectDvault;
+                ret.ErrorCode = RawFileStatisticErrorCode.InvalidFileIdentification;
             }
             return ret;
         }
@@ -1747,7 +1747,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             // The size of an Spc file includes its index file. A missing index gives Exists true,
             // Size -1 and RawFileMissing.
-            if (whichFile.Type == FileIdentification.FileType.SpcFile)
+            if (whichFile.Type == FileIdentification.FileType.SpectraField)
             {
                 var indexFile = new FileInfo(SpectraFieldFile.FullIndexFileName(mainFile.FullName));
                 if (indexFile.Exists)
@@ -1758,7 +1758,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 {
                     fileInformation.Exists = true;
                     fileInformation.Size = -1;
-                    fileInformation.ErrorCode = RawFileStatisticErrorCode.RawFileMissing;
+                    fileInformation.ErrorCode = RawFileStatisticErrorCode.FileNotExist;
                 }
             }
         }

@@ -4,20 +4,13 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Mivotor.Chromeleon.Data.Communication;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.RawFileService.Replication;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Data.RawFileServer;
-using Mivotor.Chromeleon.Data.RawFileServer.Server.Failover;
-using Mivotor.Chromeleon.Data.RawFileServer.Server.Persisting;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Spectrum;
-using Mivotor.Chromeleon.Trace;
-using Mivotor.FrameworkExtensions;
-using Mivotor.RawData.Property;
 using log4net;
 using RawFileService = Mivotor.Chromeleon.Data.Common.RawFileService;
 
@@ -171,7 +164,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 throw new RawFileServerException(
                     string.Format(
                         Mivotor.Chromeleon.Data.RawFileServer.Properties.Resources.ERR_DATASOURCE_NOT_INSTALLED_1,
-                        name), RawFileStatisticErrorCode.DatasourceNotInstalled);
+                        name), (int)RawFileStatisticErrorCode.NonInstalledDataSource);
             }
             return result;
         }
@@ -758,7 +751,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             var rawFileInformation = new RawFileInformation(whichFile)
             {
-                ErrorCode = RawFileStatisticErrorCode.DatasourceNotInstalled
+                ErrorCode = RawFileStatisticErrorCode.NonInstalledDataSource
             };
             return rawFileInformation;
         }

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using Mivotor.Torrerix.Common.I18N;
-using Mivotor.Torrerix.Common.TxpCreation.Data;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common.RawFileService;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data.Commands;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Services;
-using Mivotor.Torrerix.Data.Replication;
+using Mivotor.Chromeleon.Common.TxpCreation.Data;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Services;
+using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
+using Mivotor.Chromeleon.Data.Replication;
 using log4net;
 
 // ReSharper disable once CheckNamespace
-namespace Mivotor.Torrerix.Data.Server.Replication
+namespace Mivotor.Chromeleon.Data.Server.Replication
 {
   /// <summary>
   /// PerSession keeps the header and chunk list across calls of one client session, while Multiple
@@ -44,7 +44,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
 
         switch (command.CommandType)
         {
-          case OperationTypeEnum.INIT:
+          case OperationTypeEnum.NewCommand:
             if (command.CommandHeader != null)
             {
               m_CurrentCommandHeader = command.CommandHeader;
@@ -61,10 +61,10 @@ namespace Mivotor.Torrerix.Data.Server.Replication
               command.CommandData
             };
             break;
-          case OperationTypeEnum.CONTINUE:
+          case OperationTypeEnum.CommandContinuation:
             if (m_CurrentCommandHeader == null)
             {
-              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.INIT);
+              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.NewCommand);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                 // are not otherwise checked for order or duplicates.
                 if (command.CommandData.Position == 0)
                 {
-                  throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.CONTINUE);
+                  throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.CommandContinuation);
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
         if (m_ReceivedChunks != null && m_ReceivedChunks.Count > 0 && m_ReceivedChunks.Last() != null && m_ReceivedChunks.Last().IsLast)
         {
           byte[] byteArray = ChunkUtil.CombineChunksToByteArray(m_ReceivedChunks);
-          txpExcecutionResult = TxpExecutionCommandUtil.Execute(m_CurrentCommandHeader, byteArray);
+          txpExcecutionResult = TxpExecutionCommandDispatcher.Execute(m_CurrentCommandHeader, byteArray);
         }
       }
       catch (Exception ex)
