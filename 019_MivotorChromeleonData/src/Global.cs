@@ -159,6 +159,7 @@ namespace Mivotor.Chromeleon.Data
         // keyed by this relation, so these names of the files must all reach the same lists.
         Normal                                          = GeneralChild,
         Any                                             = GeneralChild,
+        All                                             = GeneralChild,
         Default                                         = GeneralChild,
         Child                                           = GeneralChild,
         Direct                                          = GeneralChild,
@@ -244,7 +245,21 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue,
         // The end marker that is offered as no injection type.
         Last = UnknownEnumValue,
-        Template__ = UnknownEnumValue
+        Template__ = UnknownEnumValue,
+        // The sample types of the older data system, as the seven above take them (the types a
+        // data vault stores are the rows of its sample type table): standards of any use,
+        // check and quality control samples, system peak runs, and samples of no known type.
+        Calibration = Standard,
+        Bracket = Standard,
+        Ws = Standard,
+        SystemSuitability = Standard,
+        SystemSuitabilityStandard = Standard,
+        Check = Validation,
+        Qc = Validation,
+        Audit = Validation,
+        SystemPeak = Blank,
+        WorkingEnvironment = Unknown,
+        NoneOrUnknown = Unknown
     }
 
     /// <summary>

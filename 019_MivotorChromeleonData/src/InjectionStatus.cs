@@ -51,6 +51,8 @@ namespace Mivotor.Chromeleon.Data
 		// An injection not run yet waits for its turn.
 		Waiting = Idle,
 		Completed = Finished,
+		// An injection passed over is still to be run.
+		Skipped = Idle,
 		Error = Interrupted
 	};
 }

@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IElectronicReportList
+    public interface IElectronicReportList : IItemList<IElectronicReport>
     {
     }
 

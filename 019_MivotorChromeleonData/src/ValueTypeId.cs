@@ -59,6 +59,10 @@ namespace Mivotor.Chromeleon.Data
         String = TypeString,
         StringValueType = TypeString,
         DateTime = TypeDateTime,
-        DateTimeValueType = TypeDateTime
+        DateTimeValueType = TypeDateTime,
+        // The names of the older data system's value lists.
+        DoubleValueTypeId = TypeNumeric,
+        StringValueTypeId = TypeString,
+        TimeValueTypeId = TypeDateTime
 	}
 }

@@ -9,20 +9,90 @@ namespace Mivotor.InstrumentServerInterfaces
     {
         None = 0,
         /// <summary>A macro: PropertyName names it, PropertyValue holds its value.</summary>
-        Macro
+        Macro,
+        Information,
+        CommandExecution,
+        DeviceStateChange,
+        FractionCollectionOperation,
+        DeviceErrorException,
+        PeakDetectorOperation,
+        SystemControl,
+        DeviceError,
+        File,
+        ExecutionConfirm,
+        ExecutionWarning,
+        /// <summary>The configuration of the system a run starts on (its devices and their properties).</summary>
+        IndividualSystemConfiguration,
+        Sample,
+        Connection,
+        DeviceErrorRetry,
+        Photo,
+        Scan,
+        MSIons,
+        MSUV,
+        Other,
+        InformationWithProperty,
+        DelayedAction,
+        EmpowerInformation,
+        MSParameter,
+        MSWaveform,
+        InjectionTrayDescription,
+        FractionTrayDescription,
+        /// <summary>A collected fraction (a tube): its position, volume, times and trigger reasons.</summary>
+        FractionTubeInformation
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>
     public enum PropertyDataType
     {
         /// <summary>The message carries no property value.</summary>
-        Undefined = 0
+        Undefined = 0,
+        String,
+        Double,
+        Int,
+        Float,
+        Bool
+    }
+
+    /// <summary>Why a fraction (a tube) started or ended; the values are the ones the drivers write.</summary>
+    public enum FractionTriggerReason
+    {
+        PeakDetector,
+        StartFractionCollectionOnProgram,
+        TimeBasedStart,
+        TimeOrSoftware,
+    }
+
+    /// <summary>What one peak detector saw for a fraction.</summary>
+    [CmDataContract]
+    public class PeakDetectorFractionInfo
+    {
+        [CmDataMember(MemberName = "PeakDetectorDeviceName")]
+        public string PeakDetectorDeviceName { get; set; }
+
+        [CmDataMember(MemberName = "PeakDetected")]
+        public bool PeakDetected { get; set; }
+
+        [CmDataMember(MemberName = "DelayTime")]
+        public double DelayTime { get; set; }
     }
 
     /// <summary>One message of an instrument audit trail, as it is stored with the audit trail.</summary>
     [CmDataContract]
     public class AuditTrailMessage
     {
+        public AuditTrailMessage()
+        {
+        }
+
+        public AuditTrailMessage(string message, AuditLevel level, AuditTrailMessageCategory category, DateTimeOffset time)
+        {
+            Message = message;
+            Level = level;
+            Category = category;
+            Time = time;
+        }
+
         [CmDataMember(MemberName = "Time")]
         public DateTimeOffset Time { get; set; }
 
@@ -42,6 +112,63 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>The trigger that raised the message.</summary>
         [CmDataMember(MemberName = "TriggerName")]
         public string TriggerName { get; set; }
+
+        /// <summary>The device the message tells of.</summary>
+        [CmDataMember(MemberName = "Device")]
+        public string Device { get; set; }
+
+        /// <summary>The retention time (minutes) of the run the message was written at; null outside a run.</summary>
+        [CmDataMember(MemberName = "RetentionTime")]
+        public double? RetentionTime { get; set; }
+
+        /// <summary>Whether the message was written while a command overlapped another.</summary>
+        [CmDataMember(MemberName = "IsOverlapped")]
+        public bool IsOverlapped { get; set; }
+
+        [CmDataMember(MemberName = "PropertyUnit")]
+        public string PropertyUnit { get; set; }
+
+        /// <summary>A gradient runs from PropertyValue to this value in GradientDuration.</summary>
+        [CmDataMember(MemberName = "GradientEndValue")]
+        public string GradientEndValue { get; set; }
+
+        [CmDataMember(MemberName = "GradientDuration")]
+        public double? GradientDuration { get; set; }
+
+        [CmDataMember(MemberName = "InjectionTrayDescription")]
+        public string InjectionTrayDescription { get; set; }
+
+        [CmDataMember(MemberName = "FractionTrayDescription")]
+        public string FractionTrayDescription { get; set; }
+
+        [CmDataMember(MemberName = "FractionID")]
+        public int? FractionID { get; set; }
+
+        /// <summary>The tube of the fraction.</summary>
+        [CmDataMember(MemberName = "FractionPosition")]
+        public string FractionPosition { get; set; }
+
+        [CmDataMember(MemberName = "FractionVolume")]
+        public double? FractionVolume { get; set; }
+
+        [CmDataMember(MemberName = "MaximumVolume")]
+        public double? MaximumVolume { get; set; }
+
+        [CmDataMember(MemberName = "FractionStartTime")]
+        public double? FractionStartTime { get; set; }
+
+        [CmDataMember(MemberName = "FractionEndTime")]
+        public double? FractionEndTime { get; set; }
+
+        [CmDataMember(MemberName = "FractionStartReason")]
+        public FractionTriggerReason FractionStartReason { get; set; }
+
+        [CmDataMember(MemberName = "FractionEndReason")]
+        public FractionTriggerReason FractionEndReason { get; set; }
+
+        /// <summary>What each peak detector saw for the fraction; null for fractions collected by time.</summary>
+        [CmDataMember(MemberName = "PeakDetectorInfos")]
+        public PeakDetectorFractionInfo[] PeakDetectorInfos { get; set; }
 
         [CmDataMember(MemberName = "PropertyName")]
         public string PropertyName { get; set; }

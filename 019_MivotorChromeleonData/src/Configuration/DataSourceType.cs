@@ -25,6 +25,7 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		Chromeleon7DataVault = Chromeleon7Database,
 		BrokerSqlServerFile = Chromeleon7Database,
 		Chromeleon6 = Chromeleon6Legacy,
+		Chromeleon = Chromeleon6Legacy,
 		Cm6Base = Chromeleon6Legacy,
 		Legacy = Chromeleon6Legacy,
 		Local = Chromeleon6Legacy,

@@ -6,6 +6,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     /// </summary>
     public enum AuditLevel
     {
+        // Masked messages (the older data system's mask levels) stay in the trail but sit below
+        // every plain level, so they never raise the highest severity of a list.
+        NoneMask = -4,
+        InformationMask = -3,
+        WarningMask = -2,
+        ErrorMask = -1,
         None = 0,
         Information = 1,
         Warning = 2,
