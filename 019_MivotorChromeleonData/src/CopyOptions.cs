@@ -26,6 +26,8 @@ namespace Mivotor.Chromeleon.Data
     CreatedByMove = 1 << 13,
     SUPSTemplatesOnly = 1 << 14,
     KeepRawDataFiles = 1 << 15,
+    /// <summary>The copy takes over the print macro (the report printing) of its source.</summary>
+    UsePrintMacro = 1 << 16,
     DoNotCopyAuditTrail = DontCopyAuditTrail
   }
 }

@@ -11,5 +11,9 @@ namespace Mivotor.Chromeleon.RawData
         CompleteSpectra =1,
         /// <summary>The scans of an MS raw file; each may have its own number of points.</summary>
         MS = 2,
+        /// <summary>Spectra taken one by one (a library's spectra): each has its own points.</summary>
+        Individual = 3,
+        /// <summary>The older data system's name for complete spectra (its 3D data array).</summary>
+        Array = CompleteSpectra,
     }
 }

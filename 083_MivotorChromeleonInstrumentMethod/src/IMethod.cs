@@ -41,6 +41,6 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
     /// <summary>One block of method data, known by its id.</summary>
     public interface IMethodDataBlock
     {
-        string Id { get; }
+        string ID { get; }
     }
 }

@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
         {
             if (block == null)
                 throw new ArgumentNullException(nameof(block));
-            int index = m_Blocks.FindIndex(b => b.Id == block.Id);
+            int index = m_Blocks.FindIndex(b => b.ID == block.ID);
             if (index >= 0)
                 m_Blocks[index] = block;
             else

@@ -40,9 +40,9 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
             {
                 var formatted = block as ICmFormattedSerializable;
                 if (formatted != null)
-                    formatted.WriteTo(node.AddSubObject(block.Id, block.GetType().Name));
+                    formatted.WriteTo(node.AddSubObject(block.ID, block.GetType().Name));
                 else
-                    node.WriteProperty(block.Id, block.ToString());
+                    node.WriteProperty(block.ID, block.ToString());
             }
         }
 

@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         string BindingValue { get; set; }
 
         /// <summary>The format the binding value is written and read with.</summary>
-        IFormatProvider DefaultFormatInfo { get; }
+        IFormatProvider DefaultFormatInfo { get; set; }
     }
 
     /// <summary>Tells when the value changes (an instrument's online values follow the instrument).</summary>
@@ -69,6 +69,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     public interface IDateTimeOffsetValue : IValue
     {
         DateTimeOffset? Value { get; set; }
+
+        /// <summary>The offset of the value is not known (it was taken from a date without offset).</summary>
+        bool UnknownTimeZone { get; set; }
     }
 
     public interface INumericRange : IValue
@@ -76,6 +79,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         double? MinimumValue { get; }
 
         double? MaximumValue { get; }
+
+        /// <summary>Sets both ends after checking them against the type.</summary>
+        void SetRange(double? minimum, double? maximum);
     }
 
     public interface IFormulaString : IValue
@@ -146,9 +152,31 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_Maximum = maximum;
         }
 
-        public T Minimum => m_Minimum;
+        public T Minimum
+        {
+            get { return m_Minimum; }
+            set { m_Minimum = value; }
+        }
 
-        public T Maximum => m_Maximum;
+        public T Maximum
+        {
+            get { return m_Maximum; }
+            set { m_Maximum = value; }
+        }
+
+        /// <summary>
+        /// Takes over both ends of the range in place (the types holding it allow the new range);
+        /// with validate a range whose minimum lies above its maximum is refused.
+        /// </summary>
+        public void Update(IRange<T> range, bool validate)
+        {
+            if (range == null)
+                throw new ArgumentNullException(nameof(range));
+            if (validate && Comparer<T>.Default.Compare(range.Minimum, range.Maximum) > 0)
+                throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "The minimum {0} lies above the maximum {1}.", range.Minimum, range.Maximum), nameof(range));
+            m_Minimum = range.Minimum;
+            m_Maximum = range.Maximum;
+        }
 
         public object Clone()
         {
@@ -200,6 +228,52 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (numericFormat != null)
                 return numericFormat.Culture;
             return formatInfo as CultureInfo ?? CultureInfo.CurrentCulture;
+        }
+    }
+
+    /// <summary>
+    /// How dates are written and read: the culture, and which parts of the date and time are shown.
+    /// </summary>
+    public class DateTimeFormatInfo : NumericFormatInfo
+    {
+        public DateTimeFormatInfo(CultureInfo culture)
+            : base(culture, false)
+        {
+        }
+
+        public DateTimeFormatInfo(DateTimeFormatInfo formatInfo)
+            : base(formatInfo.Culture, formatInfo.UseUnits)
+        {
+            Options = formatInfo.Options;
+        }
+
+        /// <summary>The text of the current culture (the culture at the time of use), date and time.</summary>
+        public static new DateTimeFormatInfo CurrentCultureFormat => new DateTimeFormatInfo(CultureInfo.CurrentCulture);
+
+        public DateTimeFormatOptions Options { get; set; }
+
+        /// <summary>The standard format of the culture for the parts shown (short date, long time, or both).</summary>
+        public string Pattern
+        {
+            get
+            {
+                switch (Options)
+                {
+                    case DateTimeFormatOptions.DateOnly:
+                        return "d";
+                    case DateTimeFormatOptions.TimeOnly:
+                        return "T";
+                    default:
+                        return "G";
+                }
+            }
+        }
+
+        /// <summary>The pattern of the format the date is written with; the general one where none is given.</summary>
+        internal static string PatternOf(IFormatProvider formatInfo)
+        {
+            var dateTimeFormat = formatInfo as DateTimeFormatInfo;
+            return dateTimeFormat == null ? "G" : dateTimeFormat.Pattern;
         }
     }
 

@@ -111,6 +111,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return this.FirstOrDefault(discreteValue => EqualityComparer<T>.Default.Equals(discreteValue.Value, value));
         }
 
+        /// <summary>The named value of the name (the key, not its localized text); null when no value has it.</summary>
+        public IDiscreteValue<T> FindByName(string name)
+        {
+            return this.FirstOrDefault(discreteValue => string.Equals(discreteValue.Name, name, StringComparison.Ordinal));
+        }
+
         /// <summary>The text shown for a named value: its name, localized where a service is given.</summary>
         public string GetDisplayName(IDiscreteValue<T> discreteValue)
         {
@@ -489,7 +495,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public string Default => m_Default;
 
-        public int MaxLength => m_MaxLength;
+        public int MaxLength
+        {
+            get { return m_MaxLength; }
+            set { SetField(ref m_MaxLength, value, nameof(MaxLength)); }
+        }
 
         public bool AllowEmptyString => m_AllowEmptyString;
 
@@ -727,9 +737,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         }
     }
 
+    public interface ITypeNumericRange : IType
+    {
+        /// <summary>The range both ends must lie in; null allows any number.</summary>
+        IRange<double> Range { get; }
+
+        /// <summary>Whether both ends are allowed; where not, the description tells why.</summary>
+        bool CheckRange(double minimum, double maximum, out string description);
+    }
+
     /// <summary>The type of numeric ranges: both ends within a range, shown with the digits and unit.</summary>
     [CmDataContract]
-    public class TypeNumericRange : TypeBase
+    public class TypeNumericRange : TypeBase, ITypeNumericRange
     {
         [CmDataMember(MemberName = "Range")]
         private Range<double> m_Range;
@@ -776,6 +795,13 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (minimum.HasValue && maximum.HasValue && minimum.Value > maximum.Value)
                 return ParseResult.Failed("The minimum lies above the maximum.");
             return ParseResult.Successful;
+        }
+
+        public bool CheckRange(double minimum, double maximum, out string description)
+        {
+            ParseResult result = ValidateValues(minimum, maximum);
+            description = result.Message;
+            return result.Success;
         }
 
         /// <summary>Checks a range written as "minimum - maximum".</summary>

@@ -14,6 +14,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     {
         private TType m_Type;
 
+        private IFormatProvider m_DefaultFormatInfo;
+
         protected ValueBase()
         {
         }
@@ -58,7 +60,21 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             set { SetValue(value, true); }
         }
 
-        public virtual IFormatProvider DefaultFormatInfo => NumericFormatInfo.CurrentCultureFormat;
+        /// <summary>The format given to the value; where none is given, the one of its kind in the current culture.</summary>
+        public IFormatProvider DefaultFormatInfo
+        {
+            get { return m_DefaultFormatInfo ?? CreateDefaultFormatInfo(); }
+            set
+            {
+                m_DefaultFormatInfo = value;
+                OnPropertyChanged(nameof(BindingValue));
+            }
+        }
+
+        protected virtual IFormatProvider CreateDefaultFormatInfo()
+        {
+            return NumericFormatInfo.CurrentCultureFormat;
+        }
 
         public string BindingValue
         {
@@ -306,9 +322,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return type.Default;
         }
 
+        protected override IFormatProvider CreateDefaultFormatInfo()
+        {
+            return DateTimeFormatInfo.CurrentCultureFormat;
+        }
+
         protected override string Format(DateTime? value, IFormatProvider formatInfo)
         {
-            return value.HasValue ? value.Value.ToString(NumericFormatInfo.CultureOf(formatInfo)) : string.Empty;
+            return value.HasValue ? value.Value.ToString(DateTimeFormatInfo.PatternOf(formatInfo), NumericFormatInfo.CultureOf(formatInfo)) : string.Empty;
         }
 
         protected override string BindingText(DateTime? value)
@@ -366,6 +387,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             set { m_OffsetIsUnknown = value; }
         }
 
+        public bool UnknownTimeZone
+        {
+            get { return m_OffsetIsUnknown; }
+            set { m_OffsetIsUnknown = value; }
+        }
+
         /// <summary>The stored time without constraint checks, with whether its offset is unknown; null without a time.</summary>
         public Mivotor.Chromeleon.Data.DateTimeOffsetEx? UncheckedValueEx
         {
@@ -410,9 +437,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return type.Default;
         }
 
+        protected override IFormatProvider CreateDefaultFormatInfo()
+        {
+            return DateTimeFormatInfo.CurrentCultureFormat;
+        }
+
         protected override string Format(DateTimeOffset? value, IFormatProvider formatInfo)
         {
-            return value.HasValue ? value.Value.ToString(NumericFormatInfo.CultureOf(formatInfo)) : string.Empty;
+            return value.HasValue ? value.Value.ToString(DateTimeFormatInfo.PatternOf(formatInfo), NumericFormatInfo.CultureOf(formatInfo)) : string.Empty;
         }
 
         protected override string BindingText(DateTimeOffset? value)
@@ -471,7 +503,13 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public double? MaximumValue => m_Maximum;
 
-        public IFormatProvider DefaultFormatInfo => NumericFormatInfo.CurrentCultureFormat;
+        private IFormatProvider m_DefaultFormatInfo;
+
+        public IFormatProvider DefaultFormatInfo
+        {
+            get { return m_DefaultFormatInfo ?? NumericFormatInfo.CurrentCultureFormat; }
+            set { m_DefaultFormatInfo = value; }
+        }
 
         public string BindingValue
         {

@@ -302,7 +302,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     // The sample ID field is filled from the sample's Ident instead of a
                     // user-defined column; it also has no entry in the type dictionary, so it must
                     // not reach the lookup below.
-                    customFieldValue.Value.Value = cm6Sample.Ident;
+                    ((IStringValue)customFieldValue.Value).Value = cm6Sample.Ident;
                 }
                 else
                 {

@@ -3,6 +3,7 @@ using CM6SDKLib;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Properties;
 using Mivotor.Chromeleon.InstrumentMethod.Implementation;
+using Mivotor.Chromeleon.InstrumentMethod.Implementation.Import;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping

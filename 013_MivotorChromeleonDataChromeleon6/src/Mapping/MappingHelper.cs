@@ -14,6 +14,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.RawData;
 using CM6 = CM6SDKLib;
+using DateTimeFormatInfo = Mivotor.Chromeleon.Common.DataTypes.DateTimeFormatInfo;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 {

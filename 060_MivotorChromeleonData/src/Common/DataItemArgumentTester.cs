@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.Data.Common
     /// white space, must not be "." or "..", must not end with a period and must hold no control
     /// character and none of the characters that file names and paths reserve.
     /// </summary>
-    public static class DataItemArgumentTester
+    public static partial class DataItemArgumentTester
     {
         /// <summary>
         /// The longest name an item may have.

@@ -49,6 +49,12 @@ namespace Mivotor.Chromeleon.Data.Common
         // Further names the data items use for the same types.
         Invalid = None,
         Unknown = None,
+        // Names the Chromeleon 6 data access gives the same types: a report's layout (its source),
+        // a sequence's signatures (an electronic report), a spectral library entry, no type.
+        ReportSource = DataPresentationLayout,
+        ElectronicSignature = ElectronicReport,
+        cidSpectralLibraryEntry = LibrarySpectrum,
+        Empty = None,
         Folder = SubFolder,
         DataVault = DataSource,
         InjectionSpec = Injection,
@@ -61,12 +67,6 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
-        // Names the Chromeleon 6 data access gives the same types: a report's layout (its source),
-        // a sequence's signatures (an electronic report), a spectral library entry, no type.
-        ReportSource = DataPresentationLayout,
-        ElectronicSignature = ElectronicReport,
-        cidSpectralLibraryEntry = LibrarySpectrum,
-        Empty = None,
         // Types that have no rows of their own in a data vault.
         SignalView = 35,
         PvmFolder = 36,
