@@ -7,12 +7,10 @@ using System.Linq.Expressions;
 using Mivotor.Chromeleon.Common.TxpCreation.Data.Commands;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Properties;
-using Mivotor.Chromeleon.Data.Common.RawDataProxy;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
-using Mivotor.Chromeleon.Data.Common.Replication.Utils;
 using Mivotor.Chromeleon.Data.Common.TxpCreation.Client;
 using Mivotor.Chromeleon.Data.RawFileServer;
 using log4net;
@@ -90,7 +88,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
 				SaveCommand saveCommand = download.Txp.SaveCommand;
 				DataAuditTrailInfoForInsert auditTrailInfo = DataAuditTrailInfoForInsert.CreateForDownload(download.RemoteUrl, download.ControllerUrl);
-				IDictionary<Guid, Guid> parentIdMap = saveCommand.PrepareForInsert(temporaryFolderId, auditTrailInfo:auditTrailInfo);
+				IDictionary<Guid, Guid> parentIdMap = saveCommand.PrepareForInsert(temporaryFolderId, auditTrailInfo, null, null, false);
 				saveCommand.SetCurrentTransaction();
 
 				if (s_IsDebugLoggingEnabled)
@@ -139,7 +137,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 				// including IsComplete, is updated as one unit under that lock.
 				lock (DownloadTxpEngine.s_Lock)
 				{
-					download.Status.OperationStatus = OperationStatus.Success;
+					download.Status.OperationStatus = OperationStatus.Done;
 					download.Status.Current = 100;
 					download.Status.ErrorMessage = string.Empty;
 					download.IsComplete = true;
@@ -158,7 +156,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 						localDatabaseAccess.Rollback();
 					}
 
-					download.Status.OperationStatus = OperationStatus.Fail;
+					download.Status.OperationStatus = OperationStatus.Failed;
 					download.Status.ErrorMessage = ex.Message;
 					download.IsComplete = true;
 				}
@@ -184,7 +182,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			// the network call reports Success, and any other result throws, which rolls back the
 			// local transaction.
 			TxpCreationServiceResult result = SetNetworkRedirectInfo(download, newSeqId, redirectInfo);
-			if (result.ResultType == OperationResultTypeEnum.Success)
+			if (result.ResultType == Mivotor.Chromeleon.Common.TxpCreation.Data.Commands.OperationResultTypeEnum.Done)
 			{
 				download.SetProgressStatus(Download.DownloadProgressStatus.RemoteRedirectInfoSet);
 
@@ -205,7 +203,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			redirectInfo.RedirectUrl = null;
 
 			var localSaveCommand = new SaveCommand();
-			localSaveCommand.SetRedirectInfo(newSeqId, redirectInfo, ItemOperation.Download);
+			localSaveCommand.SetRedirectInfo(newSeqId, redirectInfo, ItemOperation.Download, 0);
 
 			if (s_IsDebugLoggingEnabled)
 			{
@@ -237,7 +235,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 				download.RemoteUrl,
 				download.ControllerUrl
 			);
-			saveCommand.AddDataAuditTrailEntry(ItemOperation.Download, description, download.Txp.NetVaultSequenceItemId, (ItemTypeId)ApplicationItemTypeId.Download);
+			saveCommand.AddDataAuditTrailEntry(ItemOperation.Download, description, download.Txp.NetVaultSequenceItemId, ItemTypeId.Sequence);
 			// The last update transaction number of the downloaded Txp is passed so the redirect
 			// applies to the network item as it was when downloaded.
 			saveCommand.SetRedirectInfo(download.Txp.NetVaultSequenceItemId, redirectInfo, ItemOperation.Download, download.Txp.LastUpdateTransactionNumber);
@@ -303,7 +301,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 					if (!(e is NullReferenceException) && retryCount < dataVaultLoadBalancer.Count * 2)
 					{
 						s_Log.WarnFormat("TXPDL Warning - SetRedirectInfo to {0} failed. Retrying. {1}", dataVaultLoadBalancer.CurrentLoadBalancer, download.TaskId);
-						dataVaultLoadBalancer.BlacklistLoadBalancer(txpServiceClient.LoadBalancerInUse, true);
+						dataVaultLoadBalancer.BlacklistLoadBalancer(txpServiceClient.LoadBalancerInUse, true, 300000);
 						retry = true;
 						retryCount++;
 					}
@@ -427,7 +425,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			// holds data is committed without being copied again.
 			if (localFileInformation.Size == 0)
 			{
-				if (fileType == FileIdentification.FileTypeEx.SpectraData)
+				if (fileType == FileIdentification.FileTypeEx.SpectraField)
 				{
 					DownloadSpectraDataInChunks(remoteRawFileClient, localRawFileClient, remoteFileIdentification, remoteFileInformation, localFileIdentification, ref transactionGuid);
 				}
@@ -436,7 +434,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 					DownloadFileDataInChunks(remoteRawFileClient, localRawFileClient, remoteFileIdentification, remoteFileInformation, localFileIdentification, ref transactionGuid);
 				}
 			}
-			localRawFileClient.Commit(localDataSource, transactionGuid);
+			localRawFileClient.Commit(localDataSource, transactionGuid, true);
 			// Writes the local file id back into the transfer data, so the save command refers to
 			// the local copy, and also returns it.
 			return transferData.RawFileId = localFileIdentification.FileId;

@@ -1,6 +1,7 @@
 using System;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Logon = Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
@@ -109,7 +110,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       SaveCommand cmd = new SaveCommand();
 
       RedirectInfo info = CreateIsUploadedByServiceRedirectInfo();
-      SaveCommandTransformations.SetRedirectInfo(cmd, sequenceItemId, info, ItemOperation.Remove, 0);
+      SaveCommandTransformations.SetRedirectInfo(cmd, sequenceItemId, info, ItemOperation.Deleted, 0);
       // Empty strings are passed for both values of the current transaction.
       SaveCommandTransformations.SetCurrentTransaction(cmd, "", "");
       return cmd;

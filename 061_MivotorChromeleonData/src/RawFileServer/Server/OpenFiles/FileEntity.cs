@@ -7,11 +7,10 @@ using System.Globalization;
 using System.Security.Cryptography;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using Mivotor.Chromeleon.Data.Common.Replication;
-using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.Utilities;
-using Mivotor.Chromeleon.Data.InstrumentDataServer;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using log4net;
 using BrimerelFisher.CommonCore.Data;
@@ -510,7 +509,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
                 // Default hash algorithm
                 var algo = SHA256.Create();
                 hash = algo.ComputeHash(stream);
-                neededVersion = ItemHashMethod.HashPerProductInfo;
+                neededVersion = ItemHashMethod.Method_7_1_0_774;
             }
         }
 

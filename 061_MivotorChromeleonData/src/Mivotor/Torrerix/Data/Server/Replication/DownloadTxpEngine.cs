@@ -3,21 +3,18 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Mivotor.Torrerix.Common.UserManagement.Enum;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data.Common;
 using log4net;
-using Mivotor.Torrerix.Data.Common.Exceptions;
-using Mivotor.Torrerix.Data.Common.Replication;
-using Mivotor.Torrerix.Data.Common.Replication.Contracts.Data;
-using Mivotor.Torrerix.Data.Common.Replication.DataAccess;
-using Mivotor.Torrerix.Data.Common.TxpCreation.Client;
-using Mivotor.Torrerix.Data.Common.TxpCreation.Data.Commands;
-using Mivotor.Torrerix.Data.RawFileServer.Properties;
-using Mivotor.Torrerix.Common.TxpCreation.Data.Commands;
-using Mivotor.Torrerix.Data.Common.Replication.Logging;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.Data.Common.Replication;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
+using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
+using Mivotor.Chromeleon.Data.Common.TxpCreation.Client;
+using Mivotor.Chromeleon.Data.RawFileServer.Properties;
+using Mivotor.Chromeleon.Common.TxpCreation.Data.Commands;
 
-namespace Mivotor.Torrerix.Data.Server.Replication
+namespace Mivotor.Chromeleon.Data.Server.Replication
 {
     class DownloadTxpEngine : IDownloadTxpEngine, ITxpExecutor
     {
@@ -90,7 +87,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                             // are set together under the lock.
                             lock (s_Lock)
                             {
-                                download.Status.OperationStatus = OperationStatus.Error;
+                                download.Status.OperationStatus = OperationStatus.Failed;
                                 download.Status.ErrorMessage = download.Txp.ClientExceptionString;
                                 download.IsComplete = true;
                             }
@@ -149,8 +146,8 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                 }
                 else
                 {
-                    downloadOperationTaskStatus.Status.OperationStatus = OperationStatus.Error;
-                    downloadOperationTaskStatus.Status.ErrorMessage = Mivotor.Torrerix.Data.RawFileServer.Properties.Resources.ERR_SEQ_ALREADY_DOWNLOADING;
+                    downloadOperationTaskStatus.Status.OperationStatus = OperationStatus.Failed;
+                    downloadOperationTaskStatus.Status.ErrorMessage = Mivotor.Chromeleon.Data.RawFileServer.Properties.Resources.ERR_SEQ_ALREADY_DOWNLOADING;
                 }
             }
            
@@ -168,7 +165,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    if (result.ResultType == OperationResultTypeEnum.Succeed)
+                    if (result.ResultType == OperationResultTypeEnum.Done)
                     {
                         //it is possible that the TxP is queued, in which case Txp.IsQueued indicates the Txp creation task is queued
                         download.SetProgressStatus((result.ResultHeader as RequestTxpResult).IsQueued ? Download.DownloadProgressStatus.TxpIsQueued : Download.DownloadProgressStatus.TxpIsprocessing);
@@ -177,7 +174,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                     {
                         // Any result other than Succeed ends the download. The error stays visible
                         // until the next status poll removes it.
-                        download.Status.OperationStatus = OperationStatus.Error;
+                        download.Status.OperationStatus = OperationStatus.Failed;
                         download.Status.ErrorMessage = result.Error.Message;
                         download.IsComplete = true;
                     }
@@ -189,7 +186,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    download.Status.OperationStatus = OperationStatus.Error;
+                    download.Status.OperationStatus = OperationStatus.Failed;
                     download.Status.ErrorMessage = string.Format(Resources.DownloadTxpEngine_DataVaultServerComError, download.RemoteUrl.DnsSafeHost);
                     download.IsComplete = true;
                 }
@@ -200,7 +197,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
 
                 lock (s_Lock)
                 {
-                    download.Status.OperationStatus = OperationStatus.Error;
+                    download.Status.OperationStatus = OperationStatus.Failed;
                     download.Status.ErrorMessage = ex.Message;
                     download.IsComplete = true;
                 }
@@ -217,7 +214,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
             //get a list of Scheduler systems
             var dataVaultLoadBalancer = DataVaultLoadBalancerManager.GetDataVaultLoadBalancer(download.RemoteUrl.GetDataVaultUrl(), false);
 
-            Mivotor.Torrerix.Common.TxpCreation.Data.Commands.TxpCreationServiceResult result = null;
+            Mivotor.Chromeleon.Common.TxpCreation.Data.Commands.TxpCreationServiceResult result = null;
             var retryIndex = 0;
             bool retry;
             do
@@ -229,7 +226,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                     {
                         // The client is kept on the download so the catch block can blacklist the
                         // server this attempt used.
-                        download.WcfClient = Mivotor.Torrerix.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
+                        download.WcfClient = Mivotor.Chromeleon.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
                         result = download.WcfClient.RequestTxp(download.RemoteUrl, download.ControllerUrl);
                         // Starts the timeout clock that GetOperationStatus checks.
                         download.TimeRequestTxpSubmitted = DateTime.Now;
@@ -273,7 +270,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                     // the same task returns NotFound.
                     if (currentDownload.IsComplete) m_ListOfDownloads.Remove(currentDownload);
                     else
-                        if (currentDownload.Status.OperationStatus == OperationStatus.Downloaded)
+                        if (currentDownload.Status.OperationStatus == OperationStatus.Pending)
                         {
                             // MinValue means no request is waiting: either none was sent yet, or
                             // Execute has already received the package. In both cases no timeout
@@ -285,7 +282,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                                 // error and removed in this same call.
                                 if (DateTime.Now.Subtract(currentDownload.TimeRequestTxpSubmitted).TotalMilliseconds > s_RequestTxPTimeout)
                                 {
-                                    currentDownload.Status.OperationStatus = OperationStatus.Error;
+                                    currentDownload.Status.OperationStatus = OperationStatus.Failed;
                                     currentDownload.Status.ErrorMessage = string.Format(Resources.DownloadTxpEngine_RequestTxpTimeoutError, currentDownload.RemoteUrl.DnsSafeHost);
                                     currentDownload.IsComplete = true;
                                     response = new OperationStatusResponse(currentDownload.Status);
@@ -293,7 +290,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                                 }
                             }
                         }
-                        else if (currentDownload.Status.OperationStatus == OperationStatus.Error)
+                        else if (currentDownload.Status.OperationStatus == OperationStatus.Failed)
                         {
                             // Removed even though IsComplete is not set, so an error is reported
                             // to the poller only once.
@@ -304,7 +301,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
                 }
 
                 // Unknown task ids, and tasks already reported as finished, give NotFound.
-                return new OperationStatusResponse { OperationStatus = OperationStatus.NotFound };
+                return new OperationStatusResponse { OperationStatus = OperationStatus.UnknownOperation };
             }
         }
 
@@ -423,7 +420,7 @@ namespace Mivotor.Torrerix.Data.Server.Replication
             // Downloaded is the starting status and means "in progress". Progress runs 0 to 100.
             Status = new OperationStatusResponse
                         {
-                            OperationStatus = OperationStatus.Downloaded,
+                            OperationStatus = OperationStatus.Pending,
                             Current = 0,
                             Max = 100,
                             ErrorMessage = string.Empty
