@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Data
     /// step's binary signature binds the item's versioned data hash to the signing transaction
     /// and signer, so that Verify detects changes of the data after signing.
     /// </summary>
-    public class ElectronicSignature : IElectronicSignature
+    public partial class ElectronicSignature : IElectronicSignature
     {
         private const byte PackedFormatVersion = 1;
 

@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.Data
 	/// raw file are sent when the field is saved.
 	/// </summary>
 	[CmDataContract]
-	public class SpectralField : DataItem<SpectralFieldData>, ISpectralField, IRawDataItem
+	public partial class SpectralField : DataItem<SpectralFieldData>, ISpectralField, IRawDataItem
 	{
 		/// <summary>
 		/// The number of recently loaded spectra blocks kept in memory; older blocks are released
