@@ -18,10 +18,10 @@ namespace Mivotor.Chromeleon.Data
   private IValue m_Value;
 
   /// <summary>
-  /// Creates an empty value of the type the field defines.
+  /// Creates a value of a copy of the field's type, holding its default.
   /// </summary>
   public CustomFieldValue(ICustomField customField)
-   : this(customField, (IValue)Activator.CreateInstance(customField.GetTypeOfAssociatedTypedValue()))
+   : this(customField, (IValue)Activator.CreateInstance(customField.GetTypeOfAssociatedTypedValue(), customField.TypeDefinition.Clone()))
   {
   }
 

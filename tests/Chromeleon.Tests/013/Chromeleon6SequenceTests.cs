@@ -2,6 +2,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Xunit;
@@ -29,6 +31,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                 "<UserDefCol Name='Batch'>B7</UserDefCol></Sample>" +
                 "<Sample RawID='3' Name='Unknown B' Type='sample_type_unknown' Status='CmsampleOutstanding' Position='RA3' InjectVolume='25'/>" +
                 "</Sequence>");
+            // The data items read the global policies of the user management (here its defaults).
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            LogonData.RefreshGlobalPolicies();
             // The SDK is logged on as a scheduled task does it, before any data is read.
             Chromeleon6DataSourceUtilities.LogOn(Environment.UserName);
             SharedCmInt.Instance.MountMdbInProcess(m_Folder, DataSourceName);
@@ -38,6 +43,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         {
             SharedCmInt.Instance.DismountInProcessMdb(DataSourceName);
             Chromeleon6DataSourceUtilities.TerminateSDK();
+            LogonData.DoLogoff();
             Directory.Delete(m_Folder, true);
         }
 
@@ -46,23 +52,26 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         {
             using (var cache = new ItemCache())
             {
-                var host = (DataSourceHost)ItemCache.GetHost("localhost");
+                ItemCache.Current = cache;
+                // The data vault server that names this machine's host and lists the older system's
+                // data sources is not in the build: the host and the data source are joined to the
+                // cache as the root and the host adapter join what the server lists.
+                var hostId = Guid.NewGuid();
+                var host = (DataSourceHost)cache.GetItem(hostId, hostId, DataItem.CurrentVersionTransactionNumber, "localhost", ItemCache.RootItem, typeof(IDataSourceHost), 1, ParentChildRelationType.IdleConnection);
                 var id = Guid.NewGuid();
                 var info = new DataItemInfo(id, id, ItemTypeId.DataSource, DataSourceName, host.Id, 1);
-                var adapter = AdapterFactory.CreateAdapter(new LegacyDataVaultConnectionParameters { Name = DataSourceName },
-                    host.DataSourceHostAdapter, info, new DataSourceServiceClient(DataSourceName));
-                cache.AddAdapter(id, adapter);
-                var dataSource = (IDataSource)cache.GetItem(id, id, 0, DataSourceName, host, typeof(IDataSource), 1, ParentChildRelationType.GeneralChild);
+                host.DataSourceHostAdapter.CreateChildAdapter(info, new LegacyDataVaultConnectionParameters { Name = DataSourceName });
+                var dataSource = (IDataSource)cache.GetItem(id, id, DataItem.CurrentVersionTransactionNumber, DataSourceName, host, typeof(IDataSource), 1, ParentChildRelationType.GeneralChild);
 
                 var folder = (IParentItem)dataSource.Children.Single(c => c.Name == "Project");
                 var sequence = (ISequence)folder.Children.Single(c => c.Name == "Assay");
-                var injections = sequence.Injections.ToList();
+                var injections = sequence.Injections.Cast<IInjection>().ToList();
 
                 Assert.Equal(new[] { "Blank", "Unknown A", "Unknown B" }, injections.Select(i => i.Name).ToArray());
                 Assert.Equal("RA2", injections[1].Position.Value);
                 Assert.Equal(25.0, injections[1].InjectVolume.Value);
                 Assert.Equal("first", injections[0].Comment.Value);
-                Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.Value);
+                Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.BindingValue);
             }
         }
     }
