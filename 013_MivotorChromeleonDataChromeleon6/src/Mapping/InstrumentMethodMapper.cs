@@ -27,9 +27,11 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			{
 				InitializeCreationAndUpdateTime(data);
 				cm6PgmFile = location.PgmFile();
-				var method = data.Method;
+				// The method is made anew from the program: its script and the data blocks of other programs.
+				var method = new Method();
 				ReadCm6Script(cm6PgmFile, method);
 				Read3rdPartyData(cm6PgmFile, method);
+				data.Method = method;
 				data.SerializeMethod();
 			}
 			finally
