@@ -22,6 +22,10 @@ namespace Mivotor.Chromeleon.Common
         System = AllUsers,
         LocalShared = AllUsers,
         User = CurrentUserLocal,
-        PrivateOnly = CurrentUserLocal
+        PrivateOnly = CurrentUserLocal,
+        // The data vault server: the public vaults of its service are configured for all users,
+        // the vaults a program serves in its own process for the current user.
+        Public = AllUsers,
+        Remote = CurrentUserLocal
     }
 }

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Data.Server
         /// </summary>
         /// <param name="methodName">The method name.</param>
         /// <param name="parameters">The parameter array.</param>
-        public static void ThrowCallerException(string methodName, object[] parameters)
+        public static void ThrowCallerException(string methodName, params object[] parameters)
         {
             // Always throws. Callers that must return a value still need their own return
             // statement after this call.

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Data.Server
     /// <summary>
     /// Represents the service host for the Chromeleon 6 legacy data source.
     /// </summary>
-    internal class Chromeleon6DataSourceServiceHost : IDataVaultServiceHost
+    internal class Chromeleon6DataSourceServiceHost : IDataVaultServiceHost, IDataServiceHostDiscoveryPublisher
     {
         #region Class Data
 

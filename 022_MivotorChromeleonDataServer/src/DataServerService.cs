@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Interfaces.Configuration;
 using Mivotor.Common.Serialization;
-using Mivotor.RawFileServer;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

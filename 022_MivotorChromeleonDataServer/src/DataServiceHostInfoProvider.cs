@@ -6,10 +6,12 @@ using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Common.Utilities;
 using log4net;
+using Addressing = Mivotor.Chromeleon.Data.Common.Addressing;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

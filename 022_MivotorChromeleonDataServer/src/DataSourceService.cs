@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Interfaces.Configuration;
-using Mivotor.Chromeleon.Data.LicenseChecker;
 using Mivotor.Chromeleon.Data.Server.Locking;
 using Mivotor.Common.Serialization;
 

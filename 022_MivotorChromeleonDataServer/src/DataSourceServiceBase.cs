@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Commands;
-using Mivotor.Chromeleon.Data.Server.Security;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Common.Serialization;
 

@@ -7,14 +7,10 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Server.Properties;
 using Mivotor.Chromeleon.Discovery.Client;
-using Mivotor.Common.Discovery;
 using Mivotor.Common.Utilities;
 using System.ServiceModel;
 using Mivotor.Chromeleon.Data.Server.Locking;
 using Mivotor.Chromeleon.Data.Utilities;
-using WcfExceptionWrapper=Mivotor.Chromeleon.Data.RawFileServer.Proxies.WcfExceptionWrapper;
-using ProductInformation = Mivotor.Chromeleon.Common.ProductInformation.ProductInformation;
-using LockingAttribute = Mivotor.Chromeleon.Data.Server.Locking.LockingAttribute;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

@@ -681,7 +681,7 @@ namespace Mivotor.Chromeleon.Data.Server
         /// Collects one relative id per vault: the first host seen for each Id supplies it. For
         /// legacy vaults this value already carries the 100000 offset.
         /// </summary>
-        private static IList<int> GetExistingReservedRelativeIds(IReadOnlyList<IDataServiceHost> dataServiceHosts)
+        private static IList<int> GetExistingReservedRelativeIds(System.Collections.Generic.IReadOnlyList<IDataServiceHost> dataServiceHosts)
         {
             IDictionary<Guid, int> idRelativeIdDictionary = new Dictionary<Guid, int>();
             foreach (var dataServiceHost in dataServiceHosts)
@@ -1028,7 +1028,7 @@ namespace Mivotor.Chromeleon.Data.Server
             }
         }
 
-        private IList<IDataServiceHost> GetDataVaultServerHostList(IReadOnlyList<IDataServiceHostCreator> creators, DataItemInfo serverInfo)
+        private IList<IDataServiceHost> GetDataVaultServerHostList(System.Collections.Generic.IReadOnlyList<IDataServiceHostCreator> creators, DataItemInfo serverInfo)
         {
             var stopwatch = new Stopwatch();
             stopwatch.Start();
@@ -1114,7 +1114,7 @@ namespace Mivotor.Chromeleon.Data.Server
             }
         }
 
-        private IList<IDataServiceHost> GetLegacyDataSourceList(IReadOnlyList<IDataServiceHostCreator> creatorList, DataItemInfo info, DataVaultConfiguration configuration, ICollection<int> reservedIds, string connectionAdapter)
+        private IList<IDataServiceHost> GetLegacyDataSourceList(System.Collections.Generic.IReadOnlyList<IDataServiceHostCreator> creatorList, DataItemInfo info, DataVaultConfiguration configuration, ICollection<int> reservedIds, string connectionAdapter)
         {
             var stopwatch = new Stopwatch();
             stopwatch.Start();
@@ -1133,7 +1133,7 @@ namespace Mivotor.Chromeleon.Data.Server
             return dataServiceHostList;
         }
 
-        private IList<IDataServiceHost> GetDataVaultHostList(IReadOnlyList<IDataServiceHostCreator> creatorList, DataItemInfo info, DataVaultConfiguration configuration, ICollection<int> reservedIds, string connectionAdapter)
+        private IList<IDataServiceHost> GetDataVaultHostList(System.Collections.Generic.IReadOnlyList<IDataServiceHostCreator> creatorList, DataItemInfo info, DataVaultConfiguration configuration, ICollection<int> reservedIds, string connectionAdapter)
         {
             var stopwatch = new Stopwatch();
             stopwatch.Start();

@@ -5,19 +5,11 @@ using System.ServiceModel.Channels;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.RawFileServer;
-using Mivotor.Chromeleon.Data.RawFileServer.Proxies;
 using Mivotor.Chromeleon.Data.RawFileServer.Server;
 using Mivotor.Chromeleon.Discovery.Client;
-using Mivotor.Common.Discovery;
 using Mivotor.Common.Utilities;
-using FtsSecurityMode = Mivotor.Common.Utilities.FtsSecurityMode;
-using ITransportSecurityPolicy = Mivotor.Chromeleon.Common.WcfHosts.ITransportSecurityPolicy;
-using ParameterDictionary = Mivotor.Common.Utilities.ParameterDictionary;
-using ProblemReportableFault = Mivotor.Common.Utilities.ProblemReportableFault;
 using TransportSecurityCertificateVersion = Mivotor.Common.Utilities.TransportSecurityCertificateVersion;
-using TransportSecurityPolicyAdapter = Mivotor.Chromeleon.Common.WcfHosts.TransportSecurityPolicyAdapter;
 using TransportSecurityStrategyFactory = Mivotor.Chromeleon.Common.WcfHosts.TransportSecurityStrategyFactory;
-using IHostPublisher = Mivotor.Chromeleon.Data.RawFileServer.Server.IHostPublisher;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

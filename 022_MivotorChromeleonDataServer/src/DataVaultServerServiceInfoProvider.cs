@@ -7,8 +7,9 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Common.Utilities;
+using Addressing = Mivotor.Chromeleon.Data.Common.Addressing;
 
 namespace Mivotor.Chromeleon.Data.Server
 {
@@ -107,15 +108,15 @@ namespace Mivotor.Chromeleon.Data.Server
 
             switch (securityCertificateVersion.Value)
             {
-                case TransportSecurityCertificateVersion.BasicAuthentication:
+                case TransportSecurityCertificateVersion.V1:
                     throw new InvalidOperationException(String.Format(
                         "{0} {1} requires at least transport security level V2.",
                         Brimerel.Chromeleon.ProductInfo.ProductVersionName, Brimerel.Chromeleon.ProductInfo.Version));
-                case TransportSecurityCertificateVersion.AuthV2:
-                    serviceInfo.CertificateVersions = CertificateVersions.AuthV2;
+                case TransportSecurityCertificateVersion.ALL:
+                    serviceInfo.CertificateVersions = CertificateVersions.Both;
                     break;
-                case TransportSecurityCertificateVersion.AuthV3:
-                    serviceInfo.CertificateVersions = CertificateVersions.AuthV3;
+                case TransportSecurityCertificateVersion.V2:
+                    serviceInfo.CertificateVersions = CertificateVersions.New;
                     break;
                 // Any enum value added later ends up here and makes publishing throw until it is
                 // handled above.

@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.Data.Server
             var requestedTimeSpan = TimeSpan.Zero;
             if (m_ReasonForClosing != ReasonForClosing.WindowsShutdown)
             {
-                requestedTimeSpan = DiscoveryAddressing.AllowedConfirmingPublisherSettings(Dns.GetHostName(), DiscoveryAddressing.CertificateVersions.Certificate).First().Binding.SendTimeout;
+                requestedTimeSpan = DiscoveryAddressing.AllowedConfirmingPublisherSettings(Dns.GetHostName(), DiscoveryAddressing.CertificateVersions.Both).First().Binding.SendTimeout;
             }
             return requestedTimeSpan;
         }

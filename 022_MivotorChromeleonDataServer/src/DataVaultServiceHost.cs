@@ -8,11 +8,11 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.RawFileServer.Server;
 using Mivotor.Chromeleon.Data.Server.Locking;
-using Mivotor.Chromeleon.Data.Wcf.Common;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Common.Utilities;
 using log4net;
+using Addressing = Mivotor.Chromeleon.Data.Common.Addressing;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

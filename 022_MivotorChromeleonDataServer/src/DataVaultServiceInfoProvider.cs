@@ -15,6 +15,8 @@ using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Serialization;
 using log4net;
+using DataVaultTypeId = Mivotor.Chromeleon.Data.Common.ItemTypeId;
+using Addressing = Mivotor.Chromeleon.Data.Common.Addressing;
 
 namespace Mivotor.Chromeleon.Data.Server
 {
@@ -211,7 +213,7 @@ namespace Mivotor.Chromeleon.Data.Server
       Log.DebugFormat("[{0} {2}:RawFileInfo schemaversion={1}]", publishedName, rawFileInfo.SchemaVersion, methodName);
     }
  
-    private static void LogDebugProcedureInfoList(IReadOnlyList<DiscoveryProcedureInfo> procedureInfos, string publishedName)
+    private static void LogDebugProcedureInfoList(System.Collections.Generic.IReadOnlyList<DiscoveryProcedureInfo> procedureInfos, string publishedName)
     {
       // The debug check comes first so the loops below are skipped when debug logging is off.
       if (!Log.IsDebugEnabled)
@@ -437,7 +439,7 @@ namespace Mivotor.Chromeleon.Data.Server
         if (overwriteAcl)
         {
           m_Acl.Clear();
-          m_Acl.AddRange(discoveryServiceInfo.Acl);
+          m_Acl.AddRange(AccessControlHelper.StringToAcl(discoveryServiceInfo.Acl ?? string.Empty));
         }
 
         if (overwriteProcedureInfo)

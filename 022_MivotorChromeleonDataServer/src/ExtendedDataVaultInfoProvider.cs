@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Server

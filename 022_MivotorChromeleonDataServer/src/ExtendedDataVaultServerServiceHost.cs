@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Data.Server.Locking;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
-using ProcedureInfo=Mivotor.Chromeleon.Data.ProcedureInfo;
 
 
 namespace Mivotor.Chromeleon.Data.Server

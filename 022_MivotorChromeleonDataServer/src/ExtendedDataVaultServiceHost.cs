@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Data.Server.Locking;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
-using ProcedureInfo=Mivotor.Chromeleon.Data.ProcedureInfo;
 
 
 namespace Mivotor.Chromeleon.Data.Server
@@ -15,7 +14,7 @@ namespace Mivotor.Chromeleon.Data.Server
 	/// it copies the wrapped host's item info, discovery access and configuration, and is never
 	/// opened as a real WCF host.
 	/// </summary>
-	internal class ExtendedDataVaultServiceHost : ServiceHost, IDataVaultServiceHost
+	internal class ExtendedDataVaultServiceHost : ServiceHost, IDataVaultServiceHost, IDataServerServiceCompatibleServiceHost
 	{
 		#region Private instance fields
 

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.Server

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data.RawFileServer;
 using Mivotor.Chromeleon.Data.RawFileServer.Server;
-using ProcedureInfo=Mivotor.Chromeleon.Data.ProcedureInfo;
 
 namespace Mivotor.Chromeleon.Data.Server
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.WcfHosts;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.RawFileServer.Server;

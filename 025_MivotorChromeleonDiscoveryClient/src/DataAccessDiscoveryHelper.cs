@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using Mivotor.Chromeleon.Common.DataVaultUnavailability;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Common.Serialization;
@@ -33,6 +36,49 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		public static string UnavailabilityScheduleToString(UnavailabilitySchedule schedule)
 		{
 			return schedule == null ? string.Empty : (string)schedule.ToDataTable().Rows[0][UnavailabilitySchedule.UnavailabilityColumnName];
+		}
+
+		/// <summary>The procedures as the text of a data vault's "eWorkflows" element.</summary>
+		public static string ProcedureInfoCollectionToString(IEnumerable<DiscoveryProcedureInfo> procedures)
+		{
+			var root = new XElement("Procedures");
+			foreach (var procedure in procedures)
+			{
+				root.Add(new XElement("Procedure",
+					new XAttribute("Uri", procedure.ProcedureUri == null ? string.Empty : procedure.ProcedureUri.ToString()),
+					new XAttribute("State", procedure.State ?? string.Empty),
+					new XAttribute("Type", procedure.Type ?? string.Empty),
+					(procedure.Tags ?? new List<string>()).Select(tag => new XElement("Tag", tag)),
+					procedure.InstrumentUris.Select(uri => new XElement("Instrument", uri.ToString()))));
+			}
+			return root.ToString(SaveOptions.DisableFormatting);
+		}
+
+		/// <summary>The procedures a data vault publishes; empty when it publishes none.</summary>
+		public static IEnumerable<DiscoveryProcedureInfo> ProcedureInfoCollection(this ServiceInfo info)
+		{
+			var procedures = new List<DiscoveryProcedureInfo>();
+			var text = Value(info, "eWorkflows");
+			if (string.IsNullOrEmpty(text))
+			{
+				return procedures;
+			}
+			foreach (var element in XElement.Parse(text).Elements("Procedure"))
+			{
+				var procedure = new DiscoveryProcedureInfo
+				{
+					ProcedureUri = string.IsNullOrEmpty((string)element.Attribute("Uri")) ? null : new Uri((string)element.Attribute("Uri")),
+					State = (string)element.Attribute("State"),
+					Type = (string)element.Attribute("Type"),
+					Tags = element.Elements("Tag").Select(tag => tag.Value).ToList(),
+				};
+				foreach (var instrument in element.Elements("Instrument"))
+				{
+					procedure.InstrumentUris.Add(new Uri(instrument.Value));
+				}
+				procedures.Add(procedure);
+			}
+			return procedures;
 		}
 
 		public static Guid Id(this ServiceInfo info)

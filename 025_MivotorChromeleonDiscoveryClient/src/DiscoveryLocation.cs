@@ -16,6 +16,12 @@ namespace Mivotor.Chromeleon.Discovery.Client
 	{
 		private static readonly List<string> s_RecentPaths = new List<string>();
 
+		/// <summary>
+		/// The start argument of a service restarted because the computer's discovery domain changed
+		/// (its services then publish anew, from their databases).
+		/// </summary>
+		public const string DomainChanged = "DomainChanged";
+
 		/// <summary>The version of the locator settings this program writes.</summary>
 		public static readonly Version MaxVersion = new Version(7, 3);
 

@@ -1,4 +1,6 @@
-// The raw file server hosts its services through the internal WCF host starters of this assembly.
+// The raw file server and the data vault server host their services through the internal WCF host
+// starters and transport security strategies of this assembly.
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Server")]

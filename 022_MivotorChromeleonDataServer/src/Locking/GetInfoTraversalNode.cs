@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Data.Common.Commands;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.Chromeleon.Data.Server.Locking
 {

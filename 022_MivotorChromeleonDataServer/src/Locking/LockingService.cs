@@ -59,6 +59,15 @@ namespace Mivotor.Chromeleon.Data.Server.Locking
       m_Timer.Start();
     }
 
+    /// <summary>
+    /// Whether a discovery entry's id is that of a service control session, which the data vault
+    /// server keeps published without a vault of that name; this build opens no such sessions.
+    /// </summary>
+    internal static bool IsServiceControlSessionGuid( Guid id )
+    {
+      return false;
+    }
+
     // this is thread save as official invocation is only from within other services that establish exlusive access to the tree first!
     internal static int LockTimeOutSec
     {

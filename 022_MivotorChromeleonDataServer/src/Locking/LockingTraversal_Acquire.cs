@@ -4,7 +4,6 @@ namespace Mivotor.Chromeleon.Data.Server.Locking
     using System.Collections.Generic;
     using Common.Commands;
 
-    using Mivotor.DataInterfaces;
 
     /// <summary>
     /// Traversal to handle the Acquire command on the lock tree. 

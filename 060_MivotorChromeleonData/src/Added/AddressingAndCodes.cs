@@ -40,6 +40,18 @@ namespace Mivotor.Chromeleon.Data.Common
             return host;
         }
 
+        /// <summary>
+        /// The address of a service below a base address ("net.tcp://h:1/" and "Vault%201" give
+        /// "net.tcp://h:1/Vault%201"); an empty relative address gives the base address.
+        /// </summary>
+        public static string CreateFullAddress(string baseAddress, string relativeAddress)
+        {
+            if (baseAddress == null) throw new ArgumentNullException("baseAddress");
+            if (string.IsNullOrEmpty(relativeAddress))
+                return baseAddress;
+            return baseAddress.TrimEnd('/') + "/" + relativeAddress.TrimStart('/');
+        }
+
         public static Uri RawFileServerServiceUri(string address)
         {
             return ServiceUri(GetHost(address), DataServicePort, "RawFileServerExt");

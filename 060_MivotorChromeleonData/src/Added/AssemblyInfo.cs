@@ -5,3 +5,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Chromeleon6DataAccess")]
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Server")]

@@ -55,6 +55,16 @@ namespace Mivotor.Chromeleon.Data.Common
                 && ConnectionStringManager.IsStandardDataVaultConnectionString(connectionParameters.ConnectionString, connectionParameters.Encrypted);
         }
 
+        /// <summary>
+        /// Whether the parameters are those of a Chromeleon 7 data vault the unit tests configure
+        /// for themselves (user level Unittest).
+        /// </summary>
+        public static bool IsChromeleon7UnitTestConnectionParameter(DataVaultConnectionParameters connectionParameters)
+        {
+            return connectionParameters is Chromeleon7DataVaultConnectionParameters
+                && connectionParameters.UserLevel == Mivotor.Chromeleon.Common.DataSourceUserLevel.Unittest;
+        }
+
         /// <summary>Whether the parameters are those of a legacy data vault.</summary>
         public static bool IsLegacyDataSourceConnectionParameter(DataVaultConnectionParameters connectionParameters)
         {

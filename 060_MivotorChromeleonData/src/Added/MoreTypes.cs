@@ -32,9 +32,28 @@ namespace Mivotor.Chromeleon.Data
 
 namespace Mivotor.Chromeleon.Data.Common.Commands
 {
-    /// <summary>The child item infos of a locking request or result (serialized as a list).</summary>
+    /// <summary>
+    /// The child item infos of a locking request or result (serialized as a list), also looked up
+    /// by item id (the data vault server's lock tree traversals).
+    /// </summary>
     public class ItemInfoCollection<T> : List<T> where T : ItemInfoBase
     {
+        public bool Contains(Guid id)
+        {
+            return Exists(item => item.Id == id);
+        }
+
+        /// <summary>The child with the given id; none throws <see cref="KeyNotFoundException"/>.</summary>
+        public T this[Guid id]
+        {
+            get
+            {
+                T item = Find(child => child.Id == id);
+                if (item == null)
+                    throw new KeyNotFoundException(id.ToString());
+                return item;
+            }
+        }
     }
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace Mivotor.Chromeleon.Data.Common
@@ -29,6 +30,29 @@ namespace Mivotor.Chromeleon.Data.Common
                 return false;
             }
             return !name.Any(c => char.IsControl(c) || s_ReservedCharacters.Contains(c));
+        }
+
+        /// <summary>
+        /// Checks an item name and says why it is refused: empty (unless allowed), too long, white
+        /// space at its start or end, a period at its end, or a control or reserved character.
+        /// </summary>
+        public static ValidationResult ValidateItemName(string name, bool allowEmptyName)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return allowEmptyName ? ValidationResult.Success : ValidationResult.Failed("The name must have at least one character.");
+            }
+            if (name.Length > MaxItemNameLength)
+            {
+                return ValidationResult.Failed(string.Format(CultureInfo.CurrentCulture, ErrorMessages.DataItemNameTooLong, MaxItemNameLength + 1));
+            }
+            if (!IsValidItemName(name))
+            {
+                return ValidationResult.Failed(string.Format(CultureInfo.CurrentCulture,
+                    "The name '{0}' is invalid: it must not start or end with white space, must not end with a period and must not contain control characters or any of {1}.",
+                    name, new string(s_ReservedCharacters)));
+            }
+            return ValidationResult.Success;
         }
 
         /// <summary>

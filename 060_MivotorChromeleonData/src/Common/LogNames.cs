@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>
         /// Generates a unique name for the current logger. The name is composed from the assembly namespace and calling class name.
         /// </summary>
-        public static string ShortName(Type type)
+        public static string ShortName(this Type type)
         {
             var name = type.FullName;
             // The prefix check is ordinal and case-sensitive. Only the leading prefix is removed,

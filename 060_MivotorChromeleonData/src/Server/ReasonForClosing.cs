@@ -30,6 +30,20 @@ namespace Mivotor.Chromeleon.Data.Server
         /// The client asks the server to close
         /// i.e. because of a serious FileNotFoundException
         /// </summary>
-        InternallyStopping
+        InternallyStopping,
+        /// <summary>
+        /// The service host opened its hosts and no closing was asked for yet.
+        /// </summary>
+        Synchronous,
+
+        /// <summary>
+        /// A user shut the data vault server down for good (its vaults leave discovery).
+        /// </summary>
+        ManualShutDownByUser,
+
+        // Names the data vault server's service worker uses.
+        WindowsShutdown = SystemShuttingDown,
+        WindowsStopServiceRequest = ServiceStopping,
+        Unknown = None,
     }
 }

@@ -35,6 +35,20 @@ namespace Wintellect.PowerCollections
             return m_Items.Last.Value;
         }
 
+        /// <summary>The item at <paramref name="index"/> counted from the front (0).</summary>
+        public T this[int index]
+        {
+            get
+            {
+                if (index < 0 || index >= m_Items.Count)
+                    throw new ArgumentOutOfRangeException("index");
+                var node = m_Items.First;
+                for (int i = 0; i < index; i++)
+                    node = node.Next;
+                return node.Value;
+            }
+        }
+
         public T RemoveFromFront()
         {
             T item = GetAtFront();

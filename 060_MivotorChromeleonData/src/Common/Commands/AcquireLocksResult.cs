@@ -20,6 +20,10 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         // Names the client's acquire action uses.
         Succeeded = Success,
         LockFailed = Error,
+        // Names the data vault server's locking service uses.
+        Stale = StaleData,
+        Blocked = LockedByOtherUser,
+        InvalidArgument = Error,
     }
 
     public enum AcquireResultItemType
@@ -72,5 +76,14 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         LockedByChildren = LockedRecursively,
         Stale = StaleData,
         LockedByChildrenOfOtherUser = ChildLockedByOtherUser,
+        // Names the data vault server's locking service uses.
+        AcquireResultNone = Undefined,
+        AcquireResultLocked = LockedByOtherUser,
+        AcquireResultLockedChildren = ChildLockedByOtherUser,
+        AcquireResultStale = StaleData,
+        AcquireResultStaleChildren = ChildStaleData,
+        AcquireResultSingleLock = Locked,
+        AcquireResultRecursiveLock = LockedRecursively,
+        AcquireResultVersionCheckSuccess = VersionCheckOk,
     }
 }

@@ -33,6 +33,12 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// </summary>
         [EnumMember]
         RChildrenIgnoreItem,
+        /// <summary>A request to change the item (refused while an item below a moved item is locked).</summary>
+        [EnumMember]
+        Modify,
+        /// <summary>A request to delete the item (refused while an item below a moved item is locked).</summary>
+        [EnumMember]
+        Delete,
         /// <summary>
         /// Without EnumMember; new members go before it, as the values are implicit.
         /// </summary>
@@ -40,5 +46,9 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         // Names the client's locking actions use: U locks the item, R the item and its children.
         U = AcquireLock,
         R = AcquireRecursive,
+        // Names the data vault server's locking service uses.
+        AcquireNone = None,
+        Acquire = AcquireLock,
+        UpdateTransactionVersion = DoVersionCheck,
     }
 }

@@ -31,6 +31,11 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// Without EnumMember; keep it last so existing values keep their numbers.
         /// </summary>
         UnknownEnumValue,
+        // Names the data vault server's locking service uses: a requested item, a node on the path to
+        // one (reported as it is), and an item whose whole subtree is reported.
+        Item = Lock,
+        RawItem = Info,
+        Branch = Recursive,
     }
 
     /// <summary>
@@ -64,5 +69,9 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         /// </summary>
         UnknownEnumValue,
         None = UnLocked,
+        // Names the data vault server's locking service uses.
+        Unlocked = UnLocked,
+        LockedRecursively = LockedRecursive,
+        LockedThroughAncestor = AncestorLockedRecursive,
     }
 }

@@ -13,5 +13,6 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         [DataMember( EmitDefaultValue = false )] Success,
         UnknownEnumValue,
         Failed = Error,
+        InvalidArguments = Error,
     }
 }

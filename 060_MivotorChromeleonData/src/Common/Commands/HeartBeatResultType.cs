@@ -12,5 +12,6 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         [DataMember( EmitDefaultValue = false )] Success,
         UnknownEnumValue,
         Failed = Error,
+        HeartBeatExpired = Error,
     }
 }

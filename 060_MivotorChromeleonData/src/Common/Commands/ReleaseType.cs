@@ -16,5 +16,6 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         AccessModeOnly,
         UnknownEnumValue,
         Explicit = Release,
+        Requested = Release,
     }
 }

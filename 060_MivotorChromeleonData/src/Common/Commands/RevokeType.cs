@@ -20,5 +20,8 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         UnknownEnumValue,
         Normal = Revoke,
         Recursive = RevokeRecursive,
+        // Names the data vault server's locking service uses.
+        Item = Revoke,
+        ItemAndChildren = RevokeRecursive,
     }
 }

@@ -29,5 +29,6 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         CommunicationError = CommunicationException,
         ServiceError = ServerInternalError,
         GenericError = UnknownError,
+        ServerTechnicalProblem = ServerInternalError,
     }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Discovery.Interfaces
 {
@@ -50,6 +54,17 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		public static Uri ConfirmingPublisherServiceUri(string host)
 		{
 			return new Uri(string.Format(CultureInfo.InvariantCulture, "net.tcp://{0}:{1}/Discovery/ConfirmingPublisher", host, DiscoveryPort));
+		}
+
+		/// <summary>
+		/// The publishing endpoints of the discovery server on <paramref name="host"/> a publisher
+		/// accepting <paramref name="certificateVersions"/> may use (its address and binding): the
+		/// one endpoint of <see cref="ConfirmingPublisherServiceUri"/>.
+		/// </summary>
+		public static IEnumerable<ServiceEndpoint> AllowedConfirmingPublisherSettings(string host, CertificateVersions certificateVersions)
+		{
+			var uri = ConfirmingPublisherServiceUri(host);
+			return new[] { new ServiceEndpoint(ContractDescription.GetContract(typeof(IConfirmingPublisher)), BindingFactory.CreateBinding(uri.ToString()), new EndpointAddress(uri)) };
 		}
 	}
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
+using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Discovery.Interfaces
@@ -118,6 +120,18 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 				ownerNode.Add(dataNode);
 			}
 			return dataNode;
+		}
+
+		/// <summary>
+		/// A new "ServiceData" element of a publishing service: whether it is registered (online),
+		/// its version and, when given, its access control list.
+		/// </summary>
+		public static XElement CreateServiceDataNode(bool registered, string version, IEnumerable<IAccessControlEntry> acl = null)
+		{
+			var node = new XElement(ServiceDataTag, new XAttribute("Registered", registered), new XAttribute("Version", version ?? string.Empty));
+			if (acl != null)
+				node.Add(new XElement("Acl", AccessControlHelper.AclToString(acl)));
+			return node;
 		}
 
 		/// <summary>The data as a "ServiceData" element: itself when so named, else wrapped in one.</summary>
