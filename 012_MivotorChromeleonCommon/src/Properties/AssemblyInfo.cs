@@ -4,3 +4,5 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.RawFileServer")]
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Server")]
+// The data layer waits for the last entry of its locking queue (BackgroundQueue.PeekLast).
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
