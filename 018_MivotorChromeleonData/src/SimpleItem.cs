@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -8,7 +10,7 @@ namespace Mivotor.Chromeleon.Data
     /// Base of the items kept in a parent item's simple item lists: a project-wide Id, an id
     /// relative to the parent and the id of the item it was copied from.
     /// </summary>
-    public abstract class SimpleItem : ISimpleItem
+    public abstract class SimpleItem : ISimpleItem, ICmSerializable, IHashable
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -89,6 +91,20 @@ namespace Mivotor.Chromeleon.Data
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             PropertyChanged?.Invoke(this, e);
+        }
+
+        // The ids are not serialized or hashed: a list gives them to the items that join it and the
+        // store keeps them, so a read copy gets ids of its own. Derived items add their members.
+        public virtual void ReadFrom(ICmSerializationSource source)
+        {
+        }
+
+        public virtual void WriteTo(ICmSerializationTarget target)
+        {
+        }
+
+        public virtual void AddToHash(IHashWriter writer)
+        {
         }
     }
 }

@@ -13,6 +13,8 @@ namespace Mivotor.Chromeleon.Data
     ItemDeleted,
     ItemChanged,
     ItemRemoved = ItemDeleted,
-    ItemModified = ItemChanged
+    ItemModified = ItemChanged,
+    CollectionAdded = ItemAdded,
+    CollectionRemoved = ItemDeleted
   }
 }

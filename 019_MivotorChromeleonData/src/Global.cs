@@ -93,6 +93,9 @@ namespace Mivotor.Chromeleon.Data
         Reviewed = SubmittedReviewed,
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
+        // A sequence definition that designates no states (its default).
+        NotSet = None,
+        ByDefaultAllowedSignatureStatus = None,
 
         /// <summary>
         /// Reserved for future use.
@@ -114,7 +117,10 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("IC", typeof(Enums))]
         IC,
         [ResourceDescription("None", typeof(Enums))]
-        None
+        None,
+        // The default type of a procedure (Procedure.Type holds the name).
+        [ResourceDescription("General", typeof(Enums))]
+        General
     }
 
     [TypeConverter(typeof(EnumDescriptionConverter))]
@@ -134,7 +140,8 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("Retired", typeof(Enums))]
         Retired,
         [ResourceDescription("Unknown", typeof(Enums))]
-        UnknownEnumValue
+        UnknownEnumValue,
+        Development = InDevelopment
     }
 
     public enum ParentChildRelationType
@@ -185,7 +192,10 @@ namespace Mivotor.Chromeleon.Data
         SharesProperties                                = GeneralChild,
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
-        PreInjectionChildren                            = GeneralChild
+        PreInjectionChildren                            = GeneralChild,
+        // A procedure's sequence definitions, a sequence definition's layouts.
+        Sequence                                        = GeneralChild,
+        AllowsLinks                                     = GeneralChild
     }
 
     /// <summary>
@@ -639,7 +649,8 @@ namespace Mivotor.Chromeleon.Data
         ProcessingMethod = 2,
         ReportDefinition = 3,
         DataPresentationLayout = 4,
-        SpectralLibrary = 5
+        SpectralLibrary = 5,
+        SpectraLibrary = SpectralLibrary
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Data
 {
     // The typed child lists the data interfaces hand out; the data parts implement them.
 
-    public interface IAssociatedInstrumentList
+    public interface IAssociatedInstrumentList : ISimpleItemList<IAssociatedInstrument>
     {
     }
 
@@ -84,11 +84,11 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface ISequenceDefinitionList
+    public interface ISequenceDefinitionList : IItemList<ISequenceDefinition>
     {
     }
 
-    public interface ISequenceLayoutList
+    public interface ISequenceLayoutList : IItemList<ISequenceLayout>
     {
     }
 
@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface ISpectraLibraryList
+    public interface ISpectraLibraryList : IItemList<ISpectraLibrary>
     {
     }
 }

@@ -27,6 +27,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         string RequestExternalDriverData(string deviceName, string request);
 
         string ExecuteExternalDriverCommand(string deviceName, string command);
+
+        /// <summary>Ends the connection the owner holds to the instrument.</summary>
+        void DisconnectAsync(object owner);
     }
 
     /// <summary>Online control of an instrument: driver data updates.</summary>

@@ -10,6 +10,21 @@ namespace Mivotor.Chromeleon.Instruments.Client
     {
         private const string UriSchemeInstrument = "cm-instrument";
 
+        // The port of the service host whose services publish their addresses in discovery.
+        private const int ServiceHostPort = 1325;
+
+        public InstrumentUri(string server, string instrument)
+        {
+            ApplicationUri = ApplicationUriFromNames(server, instrument);
+            PublishedTransportUri = new UriBuilder("net.tcp", server, ServiceHostPort, instrument).Uri;
+        }
+
+        /// <summary>The instrument's application URI (cm-instrument://server/instrument).</summary>
+        public Uri ApplicationUri { get; private set; }
+
+        /// <summary>The address the instrument's service publishes in discovery.</summary>
+        public Uri PublishedTransportUri { get; private set; }
+
         public static Uri ApplicationUriFromNames(string server, string instrument)
         {
             return new UriBuilder(UriSchemeInstrument, server) { Path = instrument }.Uri;

@@ -51,6 +51,13 @@ namespace Mivotor.Chromeleon.Data.Common
         ReportDefinition = SequencePreferredReportDefinition,
         PreferredLayout = SequencePreferredDataPresentationLayout,
         PlotLayout = SequencePreferredDataPresentationLayout,
+        // The shortcuts of a sequence definition.
+        ShortcutInstrumentMethod = SequenceDefinitionInstrumentMethod,
+        ShortcutProcessingMethod = SequenceDefinitionProcessingMethod,
+        ShortcutReportDefinition = SequenceDefinitionReportDefinition,
+        ShortcutDataPresentationLayout = SequenceDefinitionDataPresentationLayout,
+        ShortcutSpectralLibrary = SequenceDefinitionSpectralLibrary,
+        ShortcutSpectralLib = SequenceDefinitionSpectralLibrary,
     }
 
     /// <summary>

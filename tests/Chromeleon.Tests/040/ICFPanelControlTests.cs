@@ -57,6 +57,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             IInstrument IControlPanel.Instrument { get { return this; } }
             public void CheckControl() { }
             public void TakeControl() { }
+            public void DisconnectAsync(object owner) { }
 
             public string RequestExternalDriverData(string deviceName, string request)
             {

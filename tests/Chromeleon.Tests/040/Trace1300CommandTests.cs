@@ -24,6 +24,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public ISymbolTable SymbolTable { get { return null; } }
             public void CheckControl() { }
             public void TakeControl() { }
+            public void DisconnectAsync(object owner) { }
             public string ExecuteExternalDriverCommand(string deviceName, string command) { throw new NotSupportedException(); }
             public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
             public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }

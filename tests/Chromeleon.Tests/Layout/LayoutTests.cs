@@ -151,6 +151,7 @@ namespace Chromeleon.Tests.Layout
             public ISymbolTable SymbolTable { get { return null; } }
             public void CheckControl() { }
             public void TakeControl() { }
+            public void DisconnectAsync(object owner) { }
             public string ExecuteExternalDriverCommand(string deviceName, string command) { return null; }
             public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
             public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }

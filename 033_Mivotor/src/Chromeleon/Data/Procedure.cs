@@ -5,7 +5,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Extensions;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
@@ -419,7 +418,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Only the first sample in the layout decides which instrument method counts as
                 // the base method.
-                IProcedureSample foundSample = SequenceDefinition.Layout.Samples.FirstOrDefault();
+                IProcedureSample foundSample = SequenceDefinition.Layout.Samples.FirstOrDefault<IProcedureSample>();
                 if (foundSample != null && !string.IsNullOrEmpty(foundSample.InstrumentMethodName))
                 {
                     // Method names are compared case-insensitively, and only a method that exists
@@ -446,7 +445,7 @@ namespace Mivotor.Chromeleon.Data
 
             // Uses the same lookup as SmartStartupBaseMethodAvailable, so the two agree on when a
             // URL is returned.
-            IProcedureSample foundSample = SequenceDefinition.Layout.Samples.FirstOrDefault();
+            IProcedureSample foundSample = SequenceDefinition.Layout.Samples.FirstOrDefault<IProcedureSample>();
             if (foundSample != null && !string.IsNullOrEmpty(foundSample.InstrumentMethodName))
             {
                 IAssociatedMethod<IInstrumentMethod> foundMethod = SequenceDefinition.AssociatedInstrumentMethods.FirstOrDefault(method =>
@@ -679,7 +678,7 @@ namespace Mivotor.Chromeleon.Data
 
                 try
                 {
-                    ItemList containingList = ContainingList;
+                    ItemList containingList = ContainingList as ItemList;
                     // Only items whose data is not yet loaded take part; items in another
                     // transaction stay out, except this one.
                     foreach (IDataItem item in containingList)

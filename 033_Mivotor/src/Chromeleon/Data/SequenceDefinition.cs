@@ -12,7 +12,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Common;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common.Notifications;
-using Mivotor.Chromeleon.DataItems;
 
 using Debug = System.Diagnostics.Debug;
 

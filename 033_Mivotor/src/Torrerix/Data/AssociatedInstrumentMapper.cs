@@ -1,11 +1,10 @@
 using System;
 using System.Globalization;
 
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Server;
-using Mivotor.DataAccess;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
 	/// <summary>
 	/// Maps the instruments associated with a sequence definition; these rows are always loaded as

@@ -1,9 +1,8 @@
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Server;
-using Mivotor.DataAccess;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 using System;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
 	/// <summary>
 	/// Maps processing procedures, including their type, state and description columns.

@@ -1,8 +1,7 @@
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Server;
-using Mivotor.DataAccess;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
 	/// <summary>
 	/// Adds the injection count to the columns bound by SampleMapperBase; the count is written

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Server;
-using Mivotor.DataAccess;
-using Mivotor.DataCommon;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 
-namespace Mivotor.Torrerix.Data
+namespace Mivotor.Chromeleon.Data
 {
 	internal class SequenceDefinitionMapper : CacheItemMapper
 	{
