@@ -280,7 +280,9 @@ namespace Mivotor.Chromeleon.Data
             var relations = new List<ParentChildRelation>();
             foreach (ItemTypeInfo info in ItemTypeInfoCollection.Types)
             {
-                foreach (ItemRelation relation in info.ChildRelations)
+                // Simple children (components, associated instruments) live in their parent's data,
+                // not in its child lists.
+                foreach (ItemRelation relation in info.ChildRelations.Where(r => ItemTypeInfoCollection.Types[r.ChildType].IsCacheItem))
                 {
                     relations.Add(new ParentChildRelation(ItemTypeInfoCollection.Types[relation.ParentType].InterfaceType,
                         ItemTypeInfoCollection.Types[relation.ChildType].InterfaceType));

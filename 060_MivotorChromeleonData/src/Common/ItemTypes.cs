@@ -124,7 +124,8 @@ namespace Mivotor.Chromeleon.Data.Common
             Relate(ItemTypeId.SpectraLibrary, ItemTypeId.LibrarySpectrum);
             Relate(ItemTypeId.Procedure, ItemTypeId.SequenceDefinition);
             Relate(ItemTypeId.SequenceDefinition, ItemTypeId.AssociatedInstrument, ItemTypeId.AssociatedFile,
-                ItemTypeId.SequenceLayout);
+                ItemTypeId.SequenceLayout, ItemTypeId.ProcessingMethod, ItemTypeId.InstrumentMethod, ItemTypeId.ReportDefinition,
+                ItemTypeId.DataPresentationLayout, ItemTypeId.SpectraLibrary);
             Relate(ItemTypeId.SequenceLayout, ItemTypeId.ProcedureSample);
             Relate(ItemTypeId.ElectronicReport, ItemTypeId.ElectronicInjectionReport);
             Relate(ItemTypeId.InjectionQuery, ItemTypeId.ReportDefinition, ItemTypeId.DataPresentationLayout,
@@ -257,9 +258,9 @@ namespace Mivotor.Chromeleon.Data.Common
 
         /// <summary>
         /// The class that implements items of this type, found by its full name among the loaded
-        /// assemblies (the class of most types is named after its interface, in the data namespace).
-        /// While the assembly that defines it is not loaded, this is the item interface: it creates
-        /// no items and brings no mappers.
+        /// assemblies (the class of most types is named after its interface, in the data namespace),
+        /// or loaded from its assembly when a part above the data items defines it. While no
+        /// assembly defines it, this is the item interface: it creates no items and brings no mappers.
         /// </summary>
         public Type ClassType
         {
@@ -276,6 +277,12 @@ namespace Mivotor.Chromeleon.Data.Common
                     m_ClassType = AppDomain.CurrentDomain.GetAssemblies()
                         .Select(assembly => assembly.GetType(className, false))
                         .FirstOrDefault(type => type != null && InterfaceType.IsAssignableFrom(type));
+
+                    string assemblyName;
+                    if (m_ClassType == null && s_ClassAssemblies.TryGetValue(ItemTypeId, out assemblyName))
+                    {
+                        m_ClassType = Type.GetType(className + ", " + assemblyName, false);
+                    }
                 }
 
                 return m_ClassType ?? InterfaceType;
@@ -287,6 +294,16 @@ namespace Mivotor.Chromeleon.Data.Common
         {
             { ItemTypeId.SubFolder, "Mivotor.Chromeleon.Data.SubFolder" },
             { ItemTypeId.Chromatogram, "Mivotor.Chromeleon.Evaluation.Chromatogram.Chromatogram" },
+        };
+
+        /// <summary>The assemblies of the classes that parts above the data items define.</summary>
+        private static readonly Dictionary<ItemTypeId, string> s_ClassAssemblies = new Dictionary<ItemTypeId, string>
+        {
+            { ItemTypeId.Procedure, "Mivotor.Chromeleon.Data.Procedures" },
+            { ItemTypeId.SequenceDefinition, "Mivotor.Chromeleon.Data.Procedures" },
+            { ItemTypeId.SequenceLayout, "Mivotor.Chromeleon.Data.Procedures" },
+            { ItemTypeId.ProcedureSample, "Mivotor.Chromeleon.Data.Procedures" },
+            { ItemTypeId.AssociatedInstrument, "Mivotor.Chromeleon.Data.Procedures" },
         };
 
         private Type m_ClassType;
