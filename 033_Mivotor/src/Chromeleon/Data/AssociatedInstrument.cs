@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Data
     /// bring up any kind of user interface to view and control the Instrument.
     /// </summary>
     [CmDataContract]
-    public class AssociatedInstrument : SimpleItem, IAssociatedInstrument
+    public class AssociatedInstrument : SimpleItem, IAssociatedInstrument, ISimpleItemHelper
     {
         #region Inner Types
 
