@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using Mivotor.Chromeleon.Common;
-using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -10,7 +8,7 @@ namespace Mivotor.Chromeleon.Data
     /// Base of the items kept in a parent item's simple item lists: a project-wide Id, an id
     /// relative to the parent and the id of the item it was copied from.
     /// </summary>
-    public abstract class SimpleItem : ISimpleItem, ICmSerializable, IHashable
+    public abstract partial class SimpleItem : ISimpleItem
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -38,7 +36,19 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Extension data stored with the item (null or default when there is none).
         /// </summary>
-        public ExtensibleItemData ExtensibleData { get; set; }
+        public ExtensibleItemData ExtensibleData
+        {
+            get { return m_ExtensibleData; }
+            set
+            {
+                // The events of the data replaced are unhooked, those of the new data hooked.
+                UnhookExtensibleDataEvents();
+                m_ExtensibleData = value;
+                HookExtensibleDataEvents();
+            }
+        }
+
+        private ExtensibleItemData m_ExtensibleData;
 
         /// <summary>
         /// Gives the item a relative id not yet used in the list (one above the largest) when it has
@@ -91,20 +101,6 @@ namespace Mivotor.Chromeleon.Data
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             PropertyChanged?.Invoke(this, e);
-        }
-
-        // The ids are not serialized or hashed: a list gives them to the items that join it and the
-        // store keeps them, so a read copy gets ids of its own. Derived items add their members.
-        public virtual void ReadFrom(ICmSerializationSource source)
-        {
-        }
-
-        public virtual void WriteTo(ICmSerializationTarget target)
-        {
-        }
-
-        public virtual void AddToHash(IHashWriter writer)
-        {
         }
     }
 }

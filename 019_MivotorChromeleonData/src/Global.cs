@@ -175,6 +175,9 @@ namespace Mivotor.Chromeleon.Data
         Unspecified                                     = GeneralChild,
         None                                            = GeneralChild,
         Compacted                                       = GeneralChild,
+        // A procedure's sequence definitions, a sequence definition's layouts.
+        Sequence                                        = GeneralChild,
+        AllowsLinks                                     = GeneralChild,
         SignalCollection                                = GeneralChild,
         CustomRawItem                                   = GeneralChild,
         CheckedOut                                      = GeneralChild,
@@ -192,10 +195,7 @@ namespace Mivotor.Chromeleon.Data
         SharesProperties                                = GeneralChild,
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
-        PreInjectionChildren                            = GeneralChild,
-        // A procedure's sequence definitions, a sequence definition's layouts.
-        Sequence                                        = GeneralChild,
-        AllowsLinks                                     = GeneralChild
+        PreInjectionChildren                            = GeneralChild
     }
 
     /// <summary>

@@ -42,6 +42,13 @@ namespace Mivotor.Chromeleon.Data.Common
         SequenceDefinitionSpectralLibrary = 15,
         QueryPreferredReportDefinition = 16,
         QueryPreferredDataPresentationLayout = 17,
+        // The shortcuts of a sequence definition.
+        ShortcutInstrumentMethod = SequenceDefinitionInstrumentMethod,
+        ShortcutProcessingMethod = SequenceDefinitionProcessingMethod,
+        ShortcutReportDefinition = SequenceDefinitionReportDefinition,
+        ShortcutDataPresentationLayout = SequenceDefinitionDataPresentationLayout,
+        ShortcutSpectralLibrary = SequenceDefinitionSpectralLibrary,
+        ShortcutSpectralLib = SequenceDefinitionSpectralLibrary,
         // Names the item mappers use for the same usages.
         ProcessingMethod = SampleProcessingMethod,
         ContainsProcessingMethod = SampleProcessingMethod,
@@ -51,13 +58,6 @@ namespace Mivotor.Chromeleon.Data.Common
         ReportDefinition = SequencePreferredReportDefinition,
         PreferredLayout = SequencePreferredDataPresentationLayout,
         PlotLayout = SequencePreferredDataPresentationLayout,
-        // The shortcuts of a sequence definition.
-        ShortcutInstrumentMethod = SequenceDefinitionInstrumentMethod,
-        ShortcutProcessingMethod = SequenceDefinitionProcessingMethod,
-        ShortcutReportDefinition = SequenceDefinitionReportDefinition,
-        ShortcutDataPresentationLayout = SequenceDefinitionDataPresentationLayout,
-        ShortcutSpectralLibrary = SequenceDefinitionSpectralLibrary,
-        ShortcutSpectralLib = SequenceDefinitionSpectralLibrary,
     }
 
     /// <summary>
