@@ -54,8 +54,16 @@ namespace Mivotor.Common.Utilities
 
         public static Attribute GetEnumAttribute(this Enum value, Type attributeType)
         {
-            FieldInfo field = value.GetType().GetField(value.ToString());
-            return field == null ? null : Attribute.GetCustomAttribute(field, attributeType);
+            // A further name of a value (an alias) carries no attributes: every name of the value is looked at.
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                Attribute attribute = value.Equals(field.GetValue(null)) ? Attribute.GetCustomAttribute(field, attributeType) : null;
+                if (attribute != null)
+                {
+                    return attribute;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -11,9 +11,10 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
         {
             var components = new Uri("chrom://lab/Vault/Runs.2026/Seq%201.seq/3.smp?42").GetItemUriComponents();
 
+            Assert.Equal(new[] { "lab", "Vault", "Runs.2026", "Seq 1", "3" }, components.Segments.Select(s => s.Name));
             Assert.Equal(
-                new[] { "lab:DataSourceHost", "Vault:DataSource", "Runs.2026:SubFolder", "Seq 1:Sequence", "3:Injection" },
-                components.Segments.Select(s => s.ToString()));
+                new[] { ItemTypeId.DataSourceHost, ItemTypeId.DataSource, ItemTypeId.SubFolder, ItemTypeId.Sequence, ItemTypeId.Injection }.Select(t => (int)t),
+                components.Segments.Select(s => (int)s.Type));
             Assert.Equal(42, components.TransactionNumber);
             // Injections are named by their relative id; sequences keep versions of their own.
             Assert.True(ItemTypeInfoCollection.Types[ItemTypeId.Injection].IsOrdered);
