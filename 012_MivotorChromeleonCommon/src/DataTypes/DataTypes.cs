@@ -59,6 +59,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     public interface IStringValue : IValue
     {
         string Value { get; set; }
+
+        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
+        ParseResult Parse(string text, IFormatProvider formatInfo);
     }
 
     public interface IDateTimeValue : IValue

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -12,17 +13,19 @@ namespace Brimerel.DataImport.Utilities.ImportService
 {
   /// <summary>
   /// Runs each import task in its own child process of the given executable, one at a time.
-  /// Children report logs and progress back through a named-pipe service hosted here.
+  /// Children report logs and progress back through a service hosted here.
   /// </summary>
   internal class ServiceBackgroundWorker : BackgroundWorker
   {
     private static readonly string s_Host = Dns.GetHostName();
     private readonly string m_ExecutablePath;
     private readonly Uri m_BaseUri;
-    internal static readonly Binding Binding = new NetNamedPipeBinding();
+    // Mono's named-pipe transport has no duplex session channels, so the children reach the
+    // service over TCP on this machine, at a port that was free when the importer started.
+    internal static readonly Binding Binding = new NetTcpBinding(SecurityMode.None);
     private static readonly string s_Scheme = Binding.Scheme;
     private readonly Binding m_Binding;
-    private static readonly string s_BaseUriString = string.Format("{0}://{1}/", s_Scheme, s_Host);
+    private static readonly string s_BaseUriString = string.Format("{0}://{1}:{2}/", s_Scheme, s_Host, FreePort());
     internal static readonly Uri BaseUri = new Uri(s_BaseUriString);
     private readonly System.Collections.ObjectModel.ReadOnlyCollection<ImportTask> m_Tasks;
     private int m_CompleteTasks;
@@ -44,8 +47,17 @@ namespace Brimerel.DataImport.Utilities.ImportService
     /// each task.
     /// </summary>
     public ServiceBackgroundWorker(System.Collections.ObjectModel.ReadOnlyCollection<ImportTask> tasks)
-      : this(tasks, Assembly.GetEntryAssembly().CodeBase)
+      : this(tasks, Assembly.GetEntryAssembly().Location)
     {
+    }
+
+    private static int FreePort()
+    {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      return port;
     }
 
     internal Uri LastSuccessfulSequence { get; set; }
@@ -87,7 +99,8 @@ namespace Brimerel.DataImport.Utilities.ImportService
 
           var arguments = new ImportArguments(importTask.Guid, sessionGuid)
                           {
-                            ProcessId = Process.GetCurrentProcess().Id
+                            ProcessId = Process.GetCurrentProcess().Id,
+                            ServiceUri = serviceUri
                           };
 
           ProcessStartInfo startInfo;
