@@ -35,3 +35,27 @@ namespace Brimerel.DataImporter.ImportUI
     bool SearchSubfolders { get; }
   }
 }
+
+namespace Brimerel.DataImporter.ImportUI
+{
+  /// <summary>
+  /// Settings of a single file to import.
+  /// </summary>
+  interface IFileSettings : IHasSource<System.IO.FileInfo>, IHasDestination, IHasName, IHasPlugin
+  {
+  }
+
+  /// <summary>
+  /// Settings of a group of files imported together into one sequence.
+  /// </summary>
+  interface IGroupSettings : IHasDestination, IHasName, IHasPlugin
+  {
+  }
+
+  /// <summary>
+  /// Settings of a file in a group; the group gives destination and plug-in.
+  /// </summary>
+  interface IGroupedFileSettings : IHasSource<System.IO.FileInfo>, IHasName, IHasPlugin
+  {
+  }
+}

@@ -1,5 +1,4 @@
 using System;
-using Mivotor.DataInterfaces.DataStructures.UI;
 
 namespace Brimerel.DataImporter.ImportUI
 {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Brimerel.DataImport.Utilities;
+using JetBrains.Annotations;
 
 namespace Brimerel.DataImporter.ImportUI
 {

@@ -11,7 +11,7 @@ namespace Brimerel.DataImporter.ImportUI
 	/// </summary>
 	internal class FolderNodeData
 	{
-		public FolderNodeData(IImportPluginInfo plugin, IEnumerable<string> files, System.Uri destination, string name, string methodFolder, string eWorkflowType, string eWorkflowTags)
+		public FolderNodeData(IImportPluginInfo plugin, IEnumerable<string> files, System.Uri destination, string name = null, string methodFolderObject = null, string eWorkflowType = null, string eWorkflowTags = null)
 		{
 			Plugin = plugin;
 			// Deferred: a new FileInfo is built each time Files is enumerated, and the source
@@ -19,7 +19,7 @@ namespace Brimerel.DataImporter.ImportUI
 			Files = files.Select(file => new FileInfo(file));
 			Destination = destination;
 			Name = name;
-			MethodFolder = methodFolder;
+			MethodFolder = methodFolderObject;
 			EWorkflowType = eWorkflowType;
 			EWorkflowTags = eWorkflowTags;
 		}

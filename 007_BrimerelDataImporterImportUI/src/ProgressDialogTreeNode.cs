@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Brimerel.DataImport.Utilities;
+using ImportService = Brimerel.DataImport.Utilities.ImportService;
 
 
 namespace Brimerel.DataImporter.ImportUI

@@ -1,8 +1,5 @@
 using System.Windows.Forms;
-using Mivotor.Controls;
 using Syncfusion.Windows.Forms.Tools;
-using Syncfusion.Utils;
-using Brimerel.DataImport.Definitions;
 using Brimerel.DataImport.Utilities;
 
 namespace Brimerel.DataImporter.ImportUI

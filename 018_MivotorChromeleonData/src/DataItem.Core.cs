@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Data
 
         internal static readonly long CurrentVersionTransactionNumber = TransactionConstants.CurrentVersionTransactionNumber;
 
-        internal static readonly Version CommonMinimumTypeVersion = VersionCompatibilityManager.CommonMinimumTypeVersion;
+        public static readonly Version CommonMinimumTypeVersion = VersionCompatibilityManager.CommonMinimumTypeVersion;
 
         private static readonly IList<ParentChildRelation> s_TypeRelations = CreateTypeRelations();
 

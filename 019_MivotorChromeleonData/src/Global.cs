@@ -230,7 +230,8 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue,
         // The end marker that is offered as no injection type.
         Last = UnknownEnumValue,
-        Template__ = UnknownEnumValue
+        Template__ = UnknownEnumValue,
+        Validate = Validation
     }
 
     /// <summary>

@@ -71,7 +71,7 @@ namespace Brimerel.DataImport.Utilities
             }
         }
 
-        public static IEnumerable<FileInfo> SortByDate(IEnumerable<FileInfo> files,
+        public static IEnumerable<FileInfo> SortByDate(this IEnumerable<FileInfo> files,
                                                        Func<FileInfo, DateTime> getDateTime)
         {
             // The input is copied to a list so it is enumerated once and can be sorted in place.

@@ -8,6 +8,7 @@ using BrimerelFisher.Foundation.IO;
 using Brimerel.ImportFramework.ImportedResultsFramework;
 using Brimerel.DataImport.Utilities;
 using SampleType = BrimerelFisher.Foundation.IO.SampleType;
+using InjectionExecutionStatus = Mivotor.Chromeleon.Data.InjectionStatus;
 
 namespace Brimerel.DataImport.XcaliburImportPlugin
 {

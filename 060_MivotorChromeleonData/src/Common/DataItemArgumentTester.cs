@@ -41,6 +41,34 @@ namespace Mivotor.Chromeleon.Data.Common
         }
 
         /// <summary>
+        /// Checks the name of an item of the given type and says which rule it breaks.
+        /// </summary>
+        public static ValidationResult ValidateItemName(string name, ItemTypeId itemType)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return new ValidationResult(false, "The name must not be empty.");
+            }
+            if (name.Length > MaxItemNameLength)
+            {
+                return new ValidationResult(false, string.Format("The name must not be longer than {0} characters.", MaxItemNameLength));
+            }
+            if (char.IsWhiteSpace(name[0]) || char.IsWhiteSpace(name[name.Length - 1]))
+            {
+                return new ValidationResult(false, "The name must not start or end with a blank.");
+            }
+            if (name[name.Length - 1] == '.')
+            {
+                return new ValidationResult(false, "The name must not end with a period.");
+            }
+            if (name.Any(c => char.IsControl(c) || s_ReservedCharacters.Contains(c)))
+            {
+                return new ValidationResult(false, "The name must not contain any of the characters " + new string(s_ReservedCharacters) + " or control characters.");
+            }
+            return ValidationResult.Success;
+        }
+
+        /// <summary>
         /// Makes a valid name of an item of the given type from the text: control and reserved
         /// characters are replaced by the replacement (or dropped where it is empty), white space at
         /// the ends and closing periods are removed and the name is cut to the longest allowed.

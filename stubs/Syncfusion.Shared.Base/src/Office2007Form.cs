@@ -6,5 +6,7 @@ namespace Syncfusion.Windows.Forms
 {
     public class Office2007Form : Form
     {
+        /// <summary>Whether the form takes the back color of its color scheme (none here).</summary>
+        public bool UseOffice2007SchemeBackColor { get; set; }
     }
 }

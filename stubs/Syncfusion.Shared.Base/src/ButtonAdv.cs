@@ -1,0 +1,58 @@
+// Stand-in for Syncfusion.Windows.Forms.ButtonAdv (Syncfusion.Shared.Base): the themed button. Here it
+// is a plain Windows Forms Button; the theme settings are kept but draw nothing of their own.
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms
+{
+    public enum ButtonAppearance
+    {
+        Classic,
+        Office2007,
+        Metro,
+    }
+
+    public enum Office2007Theme
+    {
+        Blue,
+        Silver,
+        Black,
+        Managed,
+        Default = Blue,
+    }
+
+    public enum Office2007ColorScheme
+    {
+        Blue,
+        Silver,
+        Black,
+        Managed,
+        Default = Blue,
+    }
+
+    public enum Office2010ColorScheme
+    {
+        Blue,
+        Silver,
+        Black,
+        Managed,
+        Default = Blue,
+    }
+
+    public enum OfficeScrollBars
+    {
+        None,
+        Office2007,
+        Office2010,
+        Metro,
+        Default = None,
+    }
+
+    public class ButtonAdv : Button
+    {
+        public ButtonAppearance Appearance { get; set; }
+
+        public Office2007Theme Office2007ColorScheme { get; set; }
+
+        public bool UseVisualStyle { get; set; }
+    }
+}
