@@ -13,6 +13,9 @@ namespace Brimerel.DataImporter.ImportUI
 
         public static Icon GetSmallIcon(string pszPath)
         {
+            // The shell's file type icons exist only on Windows; elsewhere there is none.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return null;
             var shinfo = new SHFILEINFO();
             // The shell requires the structure size so it knows how much of the buffer it may
             // fill.
