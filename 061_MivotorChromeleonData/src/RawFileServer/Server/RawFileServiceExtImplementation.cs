@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Exceptions;
 using Mivotor.Chromeleon.Common.TxpCreation;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Mivotor.Chromeleon.Data.Common;
@@ -38,7 +37,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         /// </summary>
         public static int WaitTimeoutForOperationSec = 5;
 
-        private static FaultException Fault(Exception ex)
+        internal static FaultException Fault(Exception ex)
         {
             RawFileServerFault fleFault = new RawFileServerFault(ex.Message);
             RawFileServerException rfseEx = ex as RawFileServerException;
@@ -90,12 +89,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             }
             catch (FaultException ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw;
             }
             catch (Exception ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw Fault(ex);
             }
         }
@@ -277,14 +276,14 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             }
             catch (FaultException ex)
             {
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 throw;
             }
             catch (Exception ex)
             {
                 // Handshake faults carry no error code, unlike the faults built by Fault, because
                 // the exception is wrapped here directly.
-                s_Log.Error(ex.ExtendedMessage());
+                s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                 RawFileServerFault fleFault = new RawFileServerFault(ex.Message);
                 throw new FaultException<RawFileServerFault>(fleFault, ex.Message);
             }
@@ -305,7 +304,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     CommandTask currentTask;
                     // Start always queues a new task and then waits on that task; GetNext only
                     // looks at the current task.
-                    if (command.CommandType == OperationTypeEnum.Start)
+                    if (command.CommandType == OperationTypeEnum.NewCommand)
                     {
                         object commandHeader = command.CommandHeader;
                         if (commandHeader == null)
@@ -332,7 +331,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                         currentTask = new CommandTask(commandHeader, m_SessionData);
                         tc.Enqueue(currentTask);
                     }
-                    else if (command.CommandType == OperationTypeEnum.GetNext)
+                    else if (command.CommandType == OperationTypeEnum.ResultContinuation)
                     {
                         currentTask = tc.CurrentTask;
                         // GetNext is only accepted for the task currently at the head of the
@@ -365,7 +364,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                             // The failed task is removed before the fault is thrown, so the queue
                             // never keeps handing out a task that has failed.
                             tc.RemoveTask();
-                            s_Log.Error(currentTask.Exception.ExtendedMessage());
+                            s_Log.Error(currentTask.Exception.ExtendedMessage(Environment.StackTrace));
                             throw Fault(currentTask.Exception);
                         }
                         // Each GetNext call hands out exactly one chunk from the front of the
@@ -397,12 +396,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                 }
                 catch (FaultException ex)
                 {
-                    s_Log.Error(ex.ExtendedMessage());
+                    s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                     throw;
                 }
                 catch (Exception ex)
                 {
-                    s_Log.Error(ex.ExtendedMessage());
+                    s_Log.Error(ex.ExtendedMessage(Environment.StackTrace));
                     throw Fault(ex);
                 }
             }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
+using Mivotor.Chromeleon.Data.Common.SharedStreams;
 using Mivotor.Chromeleon.Data.Common.Utilities;
 using Mivotor.Chromeleon.Data.RawFileServer.Properties;
 using Mivotor.Chromeleon.RawData;
@@ -206,7 +207,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         var mainIndexHash = hashAlg.ComputeHash(mainStream);
         // The result is 64 bytes: 32 for the index, then 32 for the data.
         hash = indexIndexHash.Concat(mainIndexHash).ToArray();
-        neededVersion = ItemHashMethod.DoubleSha256;
+        neededVersion = ItemHashMethod.Method_7_1_0_774;
       }
     }
 
