@@ -35,7 +35,10 @@ namespace Brimerel.DataImporter
         {
             ImportArguments arguments = ImportArguments.Parse(args);
             using (var scope = new ServiceLocatorScope())
+            using (var cache = new Mivotor.Chromeleon.Data.ItemCache())
             {
+                // The data items are read and written through this process's own item cache.
+                Mivotor.Chromeleon.Data.ItemCache.Current = cache;
                 scope.AddService(new ImportAddinManager());
                 InitializeAddins();
 
@@ -90,7 +93,9 @@ namespace Brimerel.DataImporter
             {
                 using (form)
                 {
-                    if (form.ShowDialog() != DialogResult.OK)
+                    // Nothing to run when the files and folders chosen gave no task (e.g. folders without
+                    // files a plug-in reads).
+                    if (form.ShowDialog() != DialogResult.OK || form.Tasks.Count == 0)
                     {
                         return;
                     }

@@ -1,4 +1,3 @@
-#if DATA_IMPORT_IN_BUILD // until 018, 071, 007 and the import plug-ins are in the solution and referenced here
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,16 +23,22 @@ namespace Chromeleon.Tests.DataImport
         /// <summary>An AIA chromatogram: times from a 6 s interval after a 6 s delay, in seconds as AIA keeps them.</summary>
         public static void WriteAia(string path)
         {
+            WriteAia(path, SampleName, "20240102103000+0100");
+        }
+
+        /// <summary>An AIA chromatogram of the sample injected at the time stamp (YYYYMMDDhhmmss±hhmm).</summary>
+        public static void WriteAia(string path, string sampleName, string injectionStamp)
+        {
             var file = new List<byte>(Encoding.ASCII.GetBytes("CDF")) { 1 };
-            Action<int> int32 = v => file.AddRange(BitConverter.GetBytes(v).Reverse());
+            Action<int> int32 = v => file.AddRange(Enumerable.Reverse(BitConverter.GetBytes(v)));
             Action pad = () => { while (file.Count % 4 != 0) file.Add(0); };
             Action<string> name = s => { int32(s.Length); file.AddRange(Encoding.ASCII.GetBytes(s)); pad(); };
             int32(0);
             int32(10); int32(1); name("point_number"); int32(Values.Length);
             var attributes = new Dictionary<string, string>
             {
-                { "sample_name", SampleName }, { "autosampler_position", Position }, { "sample_type", "standard" },
-                { "injection_date_time_stamp", "20240102103000+0100" }, { "detector_name", "UV 254" },
+                { "sample_name", sampleName }, { "autosampler_position", Position }, { "sample_type", "standard" },
+                { "injection_date_time_stamp", injectionStamp }, { "detector_name", "UV 254" },
                 { "detector_unit", "mAU" }, { "retention_unit", "seconds" },
             };
             int32(12); int32(attributes.Count);
@@ -56,12 +61,12 @@ namespace Chromeleon.Tests.DataImport
             int offset = file.Count;
             for (int i = 0; i < begins.Count; i++)
             {
-                byte[] begin = BitConverter.GetBytes(offset).Reverse().ToArray();
+                byte[] begin = Enumerable.Reverse(BitConverter.GetBytes(offset)).ToArray();
                 for (int k = 0; k < 4; k++) file[begins[i] + k] = begin[k];
                 offset += variables[i].Item2 == 1 ? 4 * Values.Length : 4;
             }
             foreach (float value in new float[] { 6, 6 }.Concat(Values.Select(v => (float)v)))
-                file.AddRange(BitConverter.GetBytes(value).Reverse());
+                file.AddRange(Enumerable.Reverse(BitConverter.GetBytes(value)));
             File.WriteAllBytes(path, file.ToArray());
         }
 
@@ -98,4 +103,3 @@ namespace Chromeleon.Tests.DataImport
         }
     }
 }
-#endif

@@ -48,7 +48,8 @@ namespace Chromeleon.Tests.Layout
             "SPMEArrowFiberConditioningCtrl", "ColoredComboBox", "ColoredListBox", "IPAddressControl", "TriPlusIIPage",
             "FractionCollectionGeneralPage", "SaveTemplateDialog", "StatusMonitorView", "SPMEFiberConditioningOfflineDialog",
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
-            "WizardControlBase", "ReportsPage",
+            "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
+            "SequenceArrangementDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -253,6 +254,21 @@ namespace Chromeleon.Tests.Layout
             Open("FilteredTopicIdEditor", Host((Control)Activator.CreateInstance(typeof(Mivotor.Chromeleon.Help.HelpManager).Assembly.GetType("Mivotor.Chromeleon.Help.FilteredTopicIdEditor"),
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null)));
             Open("SystemStatusReportWizard", new SystemStatusReportWizard(true));
+
+            // the data importer: its form as the client opens it (a destination and a file), the file search dialog without
+            // the search it starts when shown, the sequence arrangement of two files (the progress dialog is left out: once
+            // shown it runs its tasks, and closing it while they run asks the user)
+            using (var services = new Mivotor.Chromeleon.Common.ServiceLocatorScope())
+            {
+                services.AddService(new Brimerel.DataImport.Utilities.ImportAddinManager());
+                Brimerel.DataImporter.DataImporterApplication.InitializeAddins();
+                var plugin = new Brimerel.DataImport.Utilities.ImportAddinManager().GetImportPlugins().Single(p => p.Id == "AnDiImporter");
+                var files = new[] { new FileInfo(Path.Combine(Path.GetTempPath(), "run1.cdf")), new FileInfo(Path.Combine(Path.GetTempPath(), "run2.cdf")) };
+                Open("ImportForm", new Brimerel.DataImporter.ImportUI.ImportForm(new Uri("chrom://localhost/Vault/Import"), new[] { files[0].FullName }));
+                Open("FileSearchForm", (Form)Activator.CreateInstance(typeof(Brimerel.DataImporter.ImportUI.FileSearchForm), true));
+                Open("SequenceArrangementDialog", new Brimerel.DataImporter.ImportUI.SequenceArrangementDialog(
+                    new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
+            }
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
