@@ -209,7 +209,7 @@ namespace Brimerel.DataImporter.ImportUI
 			var taskState = taskStateChangedEventArgs.State;
 			switch (taskState)
 			{
-				case TaskState.Started:
+				case TaskState.InProgress:
 					SetCurrentItem(progressDialogTreeNode);
 					break;
 

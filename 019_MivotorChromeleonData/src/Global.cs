@@ -244,8 +244,7 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue,
         // The end marker that is offered as no injection type.
         Last = UnknownEnumValue,
-        Template__ = UnknownEnumValue,
-        Validate = Validation
+        Template__ = UnknownEnumValue
     }
 
     /// <summary>

@@ -76,7 +76,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             }
             // The name is sanitised per item type, so the injection and the MS raw item may end up
             // with different names made from the same sample name.
-            var itemName = DataItemArgumentTester.SanitiseItemName(sampleName, ItemTypeId.InjectionId, string.Empty);
+            var itemName = DataItemArgumentTester.SanitiseItemName(sampleName, ItemTypeId.Injection, string.Empty);
             m_Injection = new Injection(itemName);
             if (sequenceRow != null)
             {
@@ -104,7 +104,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             // if this is an MS Raw file, transfer to a MSRawItem
             if( 0< m_RawFile.GetInstrumentCountOfType(InstrumentType.Mass))
             {
-                var convertedName = DataItemArgumentTester.SanitiseItemName(sampleName, ItemTypeId.MSRawId, string.Empty);
+                var convertedName = DataItemArgumentTester.SanitiseItemName(sampleName, ItemTypeId.MSRawItem, string.Empty);
                 var metadata = new MSRawImportMetadata
                 {
                     Name = convertedName
@@ -160,7 +160,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 case SampleType.Blank:
                     return Mivotor.Chromeleon.Data.SampleType.Blank;
                 case SampleType.QC:
-                    return Mivotor.Chromeleon.Data.SampleType.Validate;
+                    return Mivotor.Chromeleon.Data.SampleType.Validation;
                 case SampleType.Unknown:
                 case SampleType.Program:
                 default:

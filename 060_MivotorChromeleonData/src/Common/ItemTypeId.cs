@@ -61,8 +61,6 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
-        InjectionId = Injection,
-        MSRawId = MSRawItem,
         // Types that have no rows of their own in a data vault.
         SignalView = 35,
         PvmFolder = 36,

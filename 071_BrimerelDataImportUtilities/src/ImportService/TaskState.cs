@@ -9,8 +9,6 @@ namespace Brimerel.DataImport.Utilities.ImportService
     Pending = 0,
     /// <summary>Task in progress.</summary>
     InProgress = 1,
-    /// <summary>Task started (in progress).</summary>
-    Started = InProgress,
     /// <summary>Task finished.</summary>
     Finished = 2,
     /// <summary>Task finished with warnings.</summary>
