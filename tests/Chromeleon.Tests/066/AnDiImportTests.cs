@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Brimerel.DataImport.Utilities;
+using Brimerel.DataImport.Utilities.ImportService;
+using Mivotor.Chromeleon.Data;
 using Brimerel.DataImporter;
 using Brimerel.DataImporter.ImportUI;
 using Chromeleon.Tests.DataImport;
@@ -64,11 +66,11 @@ namespace Chromeleon.Tests.AnDiImport
                 var results = Brimerel.DataImport.Utilities.Common.Extensions.ImportTaskExtensions.Run(task);
 
                 Assert.Single(results);
-                var injection = Assert.Single(vault.ImportedSequence().Injections);
+                var injection = Assert.Single(vault.ImportedSequence().Injections.Cast<IInjection>());
                 Assert.Equal(ImportTestFiles.SampleName, injection.Name);
                 Assert.Equal(ImportTestFiles.Position, injection.Position.Value);
                 Assert.Equal(ImportTestFiles.Injected, injection.InjectTime.Value);
-                var signal = Assert.Single(injection.Signals);
+                var signal = Assert.Single(injection.Signals.Cast<ISignal>());
                 Assert.Equal(ImportTestFiles.Times, signal.SignalReader.Select(p => Math.Round(p.X, 6)));
                 Assert.Equal(ImportTestFiles.Values, signal.SignalReader.Select(p => p.Y));
             }

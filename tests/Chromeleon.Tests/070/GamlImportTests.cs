@@ -44,10 +44,10 @@ namespace Chromeleon.Tests.GamlImport
 
                 ISequence sequence = vault.ImportedSequence();
                 Assert.Equal("run1", sequence.Name);
-                IInjection injection = Assert.Single(sequence.Injections);
+                IInjection injection = Assert.Single(sequence.Injections.Cast<IInjection>());
                 Assert.Equal(ImportTestFiles.SampleName, injection.Name);
                 Assert.Equal((double)SampleType.Blank, injection.Type.Value);
-                ISignal signal = Assert.Single(injection.Signals);
+                ISignal signal = Assert.Single(injection.Signals.Cast<ISignal>());
                 Assert.Equal(ImportTestFiles.Values, signal.SignalReader.Select(p => p.Y));
             }
         }

@@ -21,12 +21,12 @@ namespace Chromeleon.Tests.DataImportUtilities
             {
                 ISequence sequence = GamlFile.Load(file).Sequence;
 
-                IInjection injection = Assert.Single(sequence.Injections);
+                IInjection injection = Assert.Single(sequence.Injections.Cast<IInjection>());
                 Assert.Equal(ImportTestFiles.SampleName, injection.Name);
                 Assert.Equal(ImportTestFiles.Position, injection.Position.Value);
                 Assert.Equal((double)SampleType.Blank, injection.Type.Value);
                 Assert.Equal(ImportTestFiles.Injected, injection.InjectTime.Value);
-                ISignal signal = Assert.Single(injection.Signals);
+                ISignal signal = Assert.Single(injection.Signals.Cast<ISignal>());
                 Assert.Equal("UV 254", signal.Name);
                 Assert.Equal(ImportTestFiles.Times, signal.SignalReader.Select(p => Math.Round(p.X, 6)));
                 Assert.Equal(ImportTestFiles.Values, signal.SignalReader.Select(p => p.Y));

@@ -46,14 +46,14 @@ namespace Chromeleon.Tests.XcaliburImport
                 ImportTask task = Assert.Single(ImporterTests.ImportTasks(vault.FolderUrl, file));
                 Assert.Single(task.Run());
 
-                IInjection injection = Assert.Single(vault.ImportedSequence().Injections);
+                IInjection injection = Assert.Single(vault.ImportedSequence().Injections.Cast<IInjection>());
                 Assert.Equal(ImportTestFiles.SampleName, injection.Name);
                 Assert.Equal(ImportTestFiles.Position, injection.Position.Value);
                 Assert.Equal((double)SampleType.Blank, injection.Type.Value);
                 Assert.Equal((double)InjectionStatus.Finished, injection.Status.Value);
-                Assert.Equal(new[] { "UV - Channel 1", "UV - Channel 2" }, injection.Signals.Select(s => s.Name));
-                Assert.Equal(ImportTestFiles.Values, injection.Signals.First().SignalReader.Select(p => p.Y));
-                Assert.Equal(ImportTestFiles.Times, injection.Signals.First().SignalReader.Select(p => p.X));
+                Assert.Equal(new[] { "UV - Channel 1", "UV - Channel 2" }, injection.Signals.Cast<ISignal>().Select(s => s.Name));
+                Assert.Equal(ImportTestFiles.Values, injection.Signals.Cast<ISignal>().First().SignalReader.Select(p => p.Y));
+                Assert.Equal(ImportTestFiles.Times, injection.Signals.Cast<ISignal>().First().SignalReader.Select(p => p.X));
             }
         }
 
