@@ -49,6 +49,12 @@ namespace Mivotor.Chromeleon.Data.Common
         // Further names the data items use for the same types.
         Invalid = None,
         Unknown = None,
+        // Names the Chromeleon 6 data access gives the same types: a report's layout (its source),
+        // a sequence's signatures (an electronic report), a spectral library entry, no type.
+        ReportSource = DataPresentationLayout,
+        ElectronicSignature = ElectronicReport,
+        cidSpectralLibraryEntry = LibrarySpectrum,
+        Empty = None,
         Folder = SubFolder,
         DataVault = DataSource,
         InjectionSpec = Injection,
@@ -69,8 +75,35 @@ namespace Mivotor.Chromeleon.Data.Common
         InstrumentAuditTrail = 39,
         EWorkflow = 40,
         ViewSetting = 41,
+        // Instrument configuration items of the older data system (its system types and
+        // connections) and the directories of its backup archives.
+        SysType = 42,
+        SysConn = 43,
+        RootDir = 44,
+        SequencesGroup = 45,
+        MethodsGroup = 46,
+        InstrumentMethodsGroup = 47,
+        ReportsGroup = 48,
+        ReportTemplatesGroup = 49,
+        LayoutsGroup = 50,
+        ViewsGroup = 51,
+        ScriptsGroup = 52,
+        LibrariesGroup = 53,
+        ResultsGroup = 54,
+        PublicChromatogramFilterGroup = 55,
+        InstrumentSetsGroup = 56,
+        InstrumentSetsVirtualGroup = 57,
+        InstrumentSetsArchive = 58,
+        InstrumentConfigurationRoot = 59,
+        InjectionDirectory = 60,
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
+        // Names the data vault server uses: the vault as root of its lock tree, the configuration
+        // items its services load, and the item of a service host it does not know.
+        Project = DataSource,
+        DataVaultConfiguration = DataSource,
+        DataServerConfiguration = DataSourceHost,
+        UnknownDataServerService = None,
     }
 }

@@ -1,16 +1,22 @@
 namespace Mivotor.Chromeleon.Data.Common
 {
     /// <summary>
-    /// The outcome of checking a value: successful, or the message that says what is wrong.
+    /// The outcome of a check of a value given for a data item (e.g. its name): whether it passed
+    /// and, when not, why.
     /// </summary>
-    public class ValidationResult
+    public sealed class ValidationResult
     {
         public static readonly ValidationResult Success = new ValidationResult(true, string.Empty);
 
-        public ValidationResult(bool successful, string message)
+        private ValidationResult(bool successful, string message)
         {
             Successful = successful;
             Message = message;
+        }
+
+        public static ValidationResult Failed(string message)
+        {
+            return new ValidationResult(false, message);
         }
 
         public bool Successful { get; private set; }
