@@ -74,37 +74,6 @@ namespace Mivotor.Chromeleon.Data.Common
         }
 
         /// <summary>
-        /// Makes a valid name of an item of the given type from the text: control and reserved
-        /// characters are replaced by the replacement (or dropped where it is empty), white space at
-        /// the ends and closing periods are removed and the name is cut to the longest allowed.
-        /// </summary>
-        public static string SanitiseItemName(string name, ItemTypeId itemType, string replacement)
-        {
-            if (name == null)
-            {
-                return null;
-            }
-            var builder = new System.Text.StringBuilder(name.Length);
-            foreach (char c in name)
-            {
-                if (char.IsControl(c) || s_ReservedCharacters.Contains(c))
-                {
-                    builder.Append(replacement);
-                }
-                else
-                {
-                    builder.Append(c);
-                }
-            }
-            string result = builder.ToString().Trim();
-            if (result.Length > MaxItemNameLength)
-            {
-                result = result.Substring(0, MaxItemNameLength);
-            }
-            return result.Trim().TrimEnd('.');
-        }
-
-        /// <summary>
         /// Checks the name of an item of the given class or interface.
         /// </summary>
         public static bool IsValidItemName(string name, Type itemType)
