@@ -2,10 +2,7 @@ using System;
 using Mivotor.Common;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon;
-using Mivotor.Chromeleon.Evaluation.Common;
-using Mivotor.DMEngine.Common;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram

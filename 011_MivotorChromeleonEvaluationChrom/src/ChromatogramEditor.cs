@@ -12,7 +12,6 @@ using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Utilities;
 
 #endregion
 

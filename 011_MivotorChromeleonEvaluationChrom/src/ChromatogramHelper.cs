@@ -1,21 +1,15 @@
 #region Using directives
-using Mivotor.Chromeleon.Common.Infrastructure;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.AutoCalculatedResults;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.BilinearInterpolation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.LinearInterpolation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.Smoothing;
 using Mivotor.Chromeleon.RawData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Mivotor.Chromeleon.Data.Evaluation.Chromatogram;
 #endregion
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram

@@ -3,19 +3,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Diagnostics;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Persistence;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.RawData;
 using Brimerel.ImportFramework.ResultsObjectModel;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram

@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     using Data;
-    using Data.Intsvc;
     using RawData;
 
     /// <summary>

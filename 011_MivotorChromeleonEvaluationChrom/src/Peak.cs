@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.DataPointTransformations;
-using Mivotor.Common.Resources;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.ImportFramework.BaseImportFramework;

@@ -231,7 +231,12 @@ namespace Mivotor.Chromeleon.Data
             IsRolledBack = true;
             Exception = exception;
             RollbackRawFiles();
-            foreach (DataItem item in TransactionedItems.ToList())
+            var items = TransactionedItems.ToList();
+            foreach (DataItem item in items)
+            {
+                item.OnRollingBack();
+            }
+            foreach (DataItem item in items)
             {
                 item.OnRolledBack();
             }

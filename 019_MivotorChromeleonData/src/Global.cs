@@ -444,7 +444,22 @@ namespace Mivotor.Chromeleon.Data
         /// covers the whole peak with its rider baseline behavior; but the rider's end-part is not
         /// determinable to due underlying signal noise.
         /// </summary>
-        RiderIsSkimmedTangentiallyAtBothEnds    = 0x10000
+        RiderIsSkimmedTangentiallyAtBothEnds    = 0x10000,
+
+        // How the chromatogram evaluation classifies a peak's delimiters: a rider before or after
+        // its main peak's apex, a start or end on the baseline (tangent), dropped to it (vertical)
+        // or on the first or last point of its baseline region (spike), and a start or end that no
+        // baseline region holds.
+        Saturated                               = 0x20000,
+        Rider                                   = 0x40000,
+        StartTangent                            = 0x80000,
+        StartVertical                           = 0x100000,
+        StartSpike                              = 0x200000,
+        EndTangent                              = 0x400000,
+        EndVertical                             = 0x800000,
+        EndSpike                                = 0x1000000,
+        StartBaselineRegionContinuationError    = 0x2000000,
+        EndBaselineRegionContinuationError      = 0x4000000
     }
 
     [TypeConverter(typeof(EnumDescriptionConverter))]

@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using JetBrains.Annotations;
+using PureAttribute = System.Diagnostics.Contracts.PureAttribute;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache {
   /// <summary>

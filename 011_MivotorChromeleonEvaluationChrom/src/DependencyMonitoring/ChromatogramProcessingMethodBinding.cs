@@ -6,12 +6,11 @@ using System.Linq;
 using System.Threading;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Calibration;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
 using Mivotor.Common.EventBroker;
-using Mivotor.Diagnostics;
 using JetBrains.Annotations;
 using Math = System.Math;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
 {

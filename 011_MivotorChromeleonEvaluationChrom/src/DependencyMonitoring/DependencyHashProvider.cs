@@ -8,22 +8,14 @@ using System.Linq;
 using System.Runtime.Caching;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Imports;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Baselines;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Baselines;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Classic;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Corrections;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Divo;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.EW;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Genesis;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ICIS;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Utilities.Memoization;
-using BlankRunSubtraction = Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Baselines.BlankRunSubtraction;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 
 #endregion
 

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Peaks;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults;
 using log4net;
-using Mivotor.Chromeleon.Data.Scripting;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
 {

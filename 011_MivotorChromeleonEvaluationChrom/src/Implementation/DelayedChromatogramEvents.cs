@@ -4,8 +4,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using log4net;
 using Mivotor.Common.Utilities.Memoization;
-using Mivotor.Chromeleon.Peaks;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.ParameterCalculation;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
 {

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Mivotor.Applicance.Evaluation;
-using Mivotor.DataAccessLayer;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.TableData;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.Logging;
 using Mivotor.Common.Utilities;
 using JetBrains.Annotations;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
 using Mivotor.Chromeleon.Data;
-using Mivotor.DataTypeDefinitions.Peak;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.FrameworkExtensions;
 using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.DataAccess.SignalReading;
 using System;
 using System.Collections.Generic;
 

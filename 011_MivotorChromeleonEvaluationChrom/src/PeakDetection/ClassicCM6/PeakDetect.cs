@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Libraries;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.ResultsModel.ResultsParsing;
 using Mivotor.Chromeleon.RawData;
 using System;
 using System.Collections.Generic;

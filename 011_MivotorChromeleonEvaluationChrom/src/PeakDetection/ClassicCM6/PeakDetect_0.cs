@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataObjectModel.Interfaces;
-using Mivotor.Chromeleon.DataObjectModel.Util;
 using Mivotor.Chromeleon.RawData;
 using inttype = System.Int32;
 using doubletype = System.Double;

@@ -4,10 +4,8 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing.Fitting;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common;
-using Mivotor.Common.Collections;
 using log4net;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased

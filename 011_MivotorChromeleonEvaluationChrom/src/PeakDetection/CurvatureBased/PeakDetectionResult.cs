@@ -4,7 +4,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Logging;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;

@@ -2,10 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Mivotor.Chromeleon.Base;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Diagnostics;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased
 {

@@ -4,7 +4,6 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
     using System;
     using System.Collections.Generic;
-    using Mivotor.Chromeleon.Constants;
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.RawData;
     using Mivotor.Chromeleon.DataPointTransformations;

@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.DataPreparation;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming;

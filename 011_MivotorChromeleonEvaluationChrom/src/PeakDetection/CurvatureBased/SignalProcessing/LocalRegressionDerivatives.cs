@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Utilities;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing
 {

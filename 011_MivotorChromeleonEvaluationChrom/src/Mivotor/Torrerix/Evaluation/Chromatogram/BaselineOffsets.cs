@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Torrerix.DataPointTransformations;
-using Mivotor.Torrerix.Evaluation.Chromatogram;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.DataPointTransformations;
+using Mivotor.Chromeleon.Evaluation.Chromatogram;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Serialization;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     [CmDataContract(KnownTypes = "GetKnownTypes")]
     internal class BaselineOffsets : ICmSerializable

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     /// <summary>
     /// Identifies where a chromatogram's detection settings live in a processing method. Instances

@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.Serialization;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     /// <summary>
     /// Serializable, with the protected deserialization constructor, so the exception can be

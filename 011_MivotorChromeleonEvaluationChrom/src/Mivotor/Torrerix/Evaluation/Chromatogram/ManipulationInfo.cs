@@ -1,12 +1,12 @@
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Common.Serialization;
 using log4net;
 using System;
-using IIdentity = Mivotor.Torrerix.Common.UserManagement.Data.IIdentity;
+using IIdentity = Mivotor.Chromeleon.Common.UserManagement.Data.IIdentity;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     /// <summary>
     /// Contains information about user and time a certain change (e.g. component assignment) was done

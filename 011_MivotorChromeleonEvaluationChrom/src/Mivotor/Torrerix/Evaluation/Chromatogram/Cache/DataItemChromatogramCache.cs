@@ -5,13 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Caching;
 using System.Transactions;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.RawData;
 using log4net;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram.Cache
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 {
 	/// <summary>
 	/// Keeps cached trace data either on each trace or in a per-injection blob dictionary keyed by

@@ -1,13 +1,13 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.Chromatogram.Cache;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
+using Mivotor.Chromeleon.RawData;
 using System;
 using System.Linq;
 using Brimerel.ImportFramework.BaseImportFramework;
 using Brimerel.ImportFramework.BaseImportFramework.Interfaces;
 using Brimerel.ImportFramework.ResultsObjectModel;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram.ImportedResults
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
 {
 
     /// <summary>
