@@ -248,7 +248,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			InitSubObjects();
 			CreateData();
 
-			MoveToInternal( -1, parent, ParentChildRelationType.Contains );
+			MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
 		}
 
 		internal Chromatogram() : this( string.Empty, null ) // For serialization
@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				using ( new PerformanceTimer( "Chromatogram.Copy", chromatogram.ToString(), PerformanceLog ) )
 				{
 					CloneData( chromatogram );
-					MoveToInternal( -1, parent, ParentChildRelationType.Contains );
+					MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
 				}
 			}
 		}
@@ -289,7 +289,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				using ( new PerformanceTimer( "Chromatogram.Copy", chromatogram.ToString(), PerformanceLog ) )
 				{
 					CloneData( chromatogram );
-					MoveToInternal( -1, parent, ParentChildRelationType.Contains );
+					MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
 				}
 			}
 		}
@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			using ( new PerformanceTimer( "Chromatogram.Copy", chromatogram.ToString(), PerformanceLog ) )
 			{
 				CloneData( chromatogram );
-				MoveToInternal( -1, parent, ParentChildRelationType.Contains );
+				MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
 			}
 		}
 
@@ -433,7 +433,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
 				if (!string.IsNullOrEmpty(xml))
 					writer.WriteString(xml);
-				else if (writer.Method < ItemHashMethod.Xml)
+				else if (writer.Method < ItemHashMethod.Method_7_2_0_2884)
 					writer.WriteString("<CmData><ChromatogramModel type=\"ChromatogramModel\"><Manipulated value=\"N\" /><HasManualAssignments value=\"N\" /><HasFrozenResults value=\"N\" /></ChromatogramModel></CmData>");
 				
 			} else {
@@ -441,7 +441,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				if (!string.IsNullOrEmpty(xml))
 					writer.WriteString(xml);
 
-				writer.NeedAtLeast(ItemHashMethod.Xml);
+				writer.NeedAtLeast(ItemHashMethod.Method_7_2_0_2884);
 			}
 		}
 
@@ -455,7 +455,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			{
 				writer.WriteBytes( CacheData );
 				if (!writer.IsVerifying)
-					writer.NeedAtLeast(ItemHashMethod.Xml);
+					writer.NeedAtLeast(ItemHashMethod.Method_7_2_0_2884);
 			}
 		}
 

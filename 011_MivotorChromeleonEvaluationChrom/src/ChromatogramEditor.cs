@@ -410,7 +410,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
         public void SetRider(IPeak peak, RiderBaselineType type,
                              double startSlope, DataPoint startPoint,
                              DataPoint endPoint, double endSlope) {
-            if (type == RiderBaselineType.Unknown) {
+            if (type == RiderBaselineType.UnknownEnumValue) {
                 throw new ArgumentException(Resources.ErrorUnknownRiderBaselineType);
             }
             if (startPoint.X >= endPoint.X) {
@@ -1066,7 +1066,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
                     SplitRiderBaseline(peak);
 
                     peak.RiderBaseline = null;
-                    peak.Clear(PeakTypes.LeftRider | PeakTypes.RightRider | PeakTypes.Manual3PointsTangents);
+                    peak.Clear(PeakTypes.RiderDown | PeakTypes.RiderUp | PeakTypes.Manual3PointsTangents);
 
                     // The former rider takes over the outer part of the main peak, on the side of
                     // its apex. The main peak then ends or starts where the former rider begins or
@@ -1114,7 +1114,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
             peak.EndPoint = peak.RiderBaseline.EndPoint;
 
             peak.Clear(PeakTypes.Manual3PointsTangents);
-            if (skimming == RiderSkimming.Skimming) {
+            if (skimming == RiderSkimming.TangentialAtBothPeakEnds) {
                 peak.Set(PeakTypes.Manual3PointsTangents);
             }
 
@@ -1155,13 +1155,13 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
         private IPeak ChangeToRiderOfRightMainPeak(Peak peak, RiderSkimming skimming) {
             // A peak that carries its own left baseline point loses the baseline point next to its
             // end, so the right main peak can absorb it.
-            if (peak.Is(PeakTypes.LeftBaselinePoint)) {
+            if (peak.Is(PeakTypes.StartIsBaselineNode)) {
                 var baseline = GetValidBaseline(peak);
                 int index = baseline.IndexOfNearestPointAlongX(peak.EndPoint.X);
                 baseline.RemoveAt(index);
             }
 
-            peak.Set(PeakTypes.RightRider);
+            peak.Set(PeakTypes.RiderUp);
 
             var rightMainPeak = (Peak)Chromatogram.GetNextMainPeak(peak);
             MarkAsManipulated(peak);
@@ -1183,13 +1183,13 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
         ///     Change peak to rider of left main peak.
         /// </summary>
         private IPeak ChangeToRiderOfLeftMainPeak(Peak peak, RiderSkimming skimming) {
-            if (peak.Is(PeakTypes.RightBaselinePoint)) {
+            if (peak.Is(PeakTypes.EndIsBaselineNode)) {
                 var baseline = GetValidBaseline(peak);
                 int index = baseline.IndexOfNearestPointAlongX(peak.StartPoint.X);
                 baseline.RemoveAt(index);
             }
 
-            peak.Set(PeakTypes.LeftRider);
+            peak.Set(PeakTypes.RiderDown);
 
             var leftMainPeak = (Peak)Chromatogram.GetPreviousMainPeak(peak);
             MarkAsManipulated(peak);
@@ -1275,14 +1275,14 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
                     throw new EditOperationFailedException(Resources.ErrorCantChangeRiderTypeToExponential);
                 }
             }
-            else if (!peak.Is(PeakTypes.LeftRiderCandidate) || !peak.Is(PeakTypes.RightRiderCandidate)) {
+            else if (!peak.Is(PeakTypes.RiderUp) || !peak.Is(PeakTypes.RiderDown)) {
                 try {
                     using (CreateChangingScope(ChangeType.Manipulate)) {
                         IPeak newMainPeak;
-                        if (peak.Is(PeakTypes.LeftRiderCandidate)) {
+                        if (peak.Is(PeakTypes.RiderUp)) {
                             newMainPeak = ChangeToRiderOfRightMainPeak(peak, skimming);
                         }
-                        else if (peak.Is(PeakTypes.RightRiderCandidate)) {
+                        else if (peak.Is(PeakTypes.RiderDown)) {
                             newMainPeak = ChangeToRiderOfLeftMainPeak(peak, skimming);
                         }
                         else if (peak.StartPoint.Y < peak.EndPoint.Y) {
@@ -1429,10 +1429,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
                     // to be able to restore the manipulated flag in case of any error.
 
                     if (IsNegativePeak(signalReader, peak)) {
-                        ((Peak)peak).Set(PeakTypes.NegativePeak);
+                        ((Peak)peak).Set(PeakTypes.IsNegative);
                     }
                     else {
-                        ((Peak)peak).Clear(PeakTypes.NegativePeak);
+                        ((Peak)peak).Clear(PeakTypes.IsNegative);
                     }
                 }
             }
@@ -1443,7 +1443,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
             foreach (IPeak peak in this.Chromatogram.Peaks) {
                 if (m_ChangedPeaks.Contains(peak)) {
                     if (peak.IsRider) {
-                        if (peak.Is(PeakTypes.NegativePeak)) {
+                        if (peak.Is(PeakTypes.IsNegative)) {
                             // Negative rider peaks get simply ignored!
                             throw new EditOperationFailedException(Resources.ErrorNegativeRider);
                         }
@@ -1454,12 +1454,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
                             throw new EditOperationFailedException(Resources.ErrorMainPeakExpected);
                         }
 
-                        if (mainPeak.Is(PeakTypes.NegativePeak)) {
+                        if (mainPeak.Is(PeakTypes.IsNegative)) {
                             // Cannot have riders in a negative main peak.
                             throw new EditOperationFailedException(Resources.ErrorRiderInNegativeMainPeak);
                         }
                     }
-                    else if (peak.Is(PeakTypes.NegativePeak)) {
+                    else if (peak.Is(PeakTypes.IsNegative)) {
                         IList<IPeak> riders = this.Chromatogram.Peaks.GetRiders(peak).ToList();
 
                         if (riders.Any()) {

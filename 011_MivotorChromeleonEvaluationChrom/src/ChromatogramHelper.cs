@@ -58,10 +58,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
 				switch (subtractionMode)
 				{
-					case BlankRunSubtractionMode.FixedBlankRun:
+					case BlankRunSubtractionMode.SubtractFixedInjection:
 						injection = processingMethod.BlankRunSubtraction.FixedInjection;
 						break;
-					case BlankRunSubtractionMode.RecentBlankRun:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						injection = chromatogram.Injection.GetRecentBlankRunInjection();
 						break;
 					default:
@@ -97,10 +97,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				IInjection blankRunInjection;
 				switch (subtractionMode)
 				{
-					case BlankRunSubtractionMode.FixedBlankRun:
+					case BlankRunSubtractionMode.SubtractFixedInjection:
 						blankRunInjection = processingMethod.BlankRunSubtraction.FixedInjection;
 						break;
-					case BlankRunSubtractionMode.RecentBlankRun:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						blankRunInjection = chromatogram.Injection.GetRecentBlankRunInjection();
 						break;
 					default:

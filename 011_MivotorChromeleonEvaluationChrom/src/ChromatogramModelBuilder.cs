@@ -1000,7 +1000,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
                     return new PeakDetectorClassic();
 
-                case DetectionAlgorithmMode.Curvature:
+                case DetectionAlgorithmMode.Smart:
 
                     return
                       new PeakDetection.CurvatureBased.PeakDetector(
@@ -1021,7 +1021,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             return channel != null 
                    && channel.MSSignalExtractionParameters != null 
-                   && channel.MSSignalExtractionParameters.TraceType == MSTraceType.TIC
+                   && channel.MSSignalExtractionParameters.TraceType == MSTraceType.TotalIon
                    && String.Equals(channel.ChannelName, "TIC", StringComparison.OrdinalIgnoreCase);
         }
         

@@ -485,7 +485,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             get
             {
-                return m_RiderBaseline != null || (m_Type.Value & PeakTypes.MaskRider) != 0;
+                return m_RiderBaseline != null || (m_Type.Value & PeakTypes.IsRider) != 0;
             }
         }
 
@@ -583,7 +583,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 // The extended width determination is active only with an attached processing
                 // method set to Asim.
                 return ChromatogramModel != null && ChromatogramModel.ProcessingMethod != null
-                    && ChromatogramModel.ProcessingMethod.PeakWidthDetermination == PeakWidthDetermination.Asim;
+                    && ChromatogramModel.ProcessingMethod.PeakWidthDetermination == PeakWidthDetermination.UnresolvedPeaksExtension;
             }
         }
         #endregion
@@ -783,11 +783,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
                         if (Accuracy.IsInRange(riderMiddle, startTime, endTime))
                         {
-                            if (p.Is(PeakTypes.RiderPrevious))
+                            if (p.Is(PeakTypes.RiderUp))
                             {
                                 startTime = Math.Max(p.EndPoint.X, startTime);
                             }
-                            else if (p.Is(PeakTypes.RiderNext))
+                            else if (p.Is(PeakTypes.RiderDown))
                             {
                                 endTime = Math.Min(p.StartPoint.X, endTime);
                             }
@@ -802,8 +802,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             RetentionTimeDetermination retentionTimeDetermination = processingMethod.RetentionTimeDetermination;
             // Only height-based retention time determination is supported, and any other setting
             // throws.
-            if (retentionTimeDetermination != RetentionTimeDetermination.CorrectedHeight
-                && retentionTimeDetermination != RetentionTimeDetermination.Height)
+            if (retentionTimeDetermination != RetentionTimeDetermination.Relative
+                && retentionTimeDetermination != RetentionTimeDetermination.Absolute)
             {
                 throw EnumHelper.NotSupportedEnumerationValueException(retentionTimeDetermination);
             }
@@ -831,7 +831,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                     signal = sourceSignal;
                 }
             }
-            else if (IsRider || retentionTimeDetermination == RetentionTimeDetermination.CorrectedHeight)
+            else if (IsRider || retentionTimeDetermination == RetentionTimeDetermination.Relative)
             {
                 IDataPointInterpolation baseline = GetEffectiveBaseline();
 
@@ -846,7 +846,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             // Do the actual "peak" finding. Ie find the maximum.
             int indexOfApexDataPoint;
             // Negative peaks take the minimum of the same signal.
-            if (Is(PeakTypes.Negative))
+            if (Is(PeakTypes.IsNegative))
             {
                 indexOfApexDataPoint = DataPointListUtilities.GetIndexOfMinimumInIndexRange(
                     signal, indexOfStartPoint, indexOfEndPoint);
@@ -1485,7 +1485,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                     throw VerificationFailedException.ForPeak(this, Resources.ErrorRiderBaselineIsMissing);
                 }
 
-                if (riderBaseline.BaselineType == RiderBaselineType.Unknown)
+                if (riderBaseline.BaselineType == RiderBaselineType.UnknownEnumValue)
                 {
                     throw VerificationFailedException.ForPeak(this, Resources.ErrorUnknownRiderBaselineType);
                 }
@@ -1548,7 +1548,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 var peakBaseline = BaselineListHelper.GetBaselineOfPeak(Chromatogram.Baselines, this);
                 if (peakBaseline != null)
                 {
-                    if (this.Is(PeakTypes.HasSharpStartTransition))
+                    if (this.Is(PeakTypes.StartVertical))
                     {
                         var signalValueAtPeakStart = peakBaseline.SignalValue(StartPoint.X);
                         target.WriteProperty(Resources.XML_PEAK_BASELINE_LEVEL_AT_PEAK_START_DISPLAY_NAME,
@@ -1556,7 +1556,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                             signalValueAtPeakStart));
                     }
 
-                    if (this.Is(PeakTypes.HasSharpEndTransition))
+                    if (this.Is(PeakTypes.EndVertical))
                     {
                         var signalValueAtPeakEnd = peakBaseline.SignalValue(EndPoint.X);
                         target.WriteProperty(Resources.XML_PEAK_BASELINE_LEVEL_AT_PEAK_END_DISPLAY_NAME,

@@ -237,19 +237,19 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
                 switch (match)
                 {
-                    case ComponentMatch.FirstPeak:
+                    case ComponentMatch.First:
                         // FirstPeak returns the first peak in enumeration order, so the result
                         // depends on the order of peaks.
                         return peak;
 
-                    case ComponentMatch.LargestPeak:
+                    case ComponentMatch.Greatest:
                         // Strict comparison keeps the earlier peak on equal heights. The same
                         // holds for equal distances under ClosestPeak.
                         if ((bestPeak == null) || (bestPeak.Height < peak.Height))
                             bestPeak = peak;
                         break;
 
-                    case ComponentMatch.ClosestPeak:
+                    case ComponentMatch.Nearest:
                         if ((bestPeak == null) || (Math.Abs(retentionTime - bestPeak.ApexPoint.X) > Math.Abs(retentionTime - peak.ApexPoint.X)))
                             bestPeak = peak;
                         break;

@@ -9,6 +9,10 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum BaselineType
   {
+    // The baselines of peak groups the Smart detection skims: tangential, fronted and snapped to the signal.
+    Tangential = 5,
+    Fronted = 6,
+    Snap = 7,
     /// <summary>
     /// Draws a default baseline from the first valley to the last valley of a
     /// peak cluster; it is often used for peaks that are

@@ -5,6 +5,8 @@ namespace Mivotor.Chromeleon.Data
   /// </summary>
   public enum ComponentMatch
   {
+    // The peak a spectral library search identifies.
+    Library = 10,
     /// <summary>
     /// Zero is the unknown value and has no documented behavior; a default-initialized field reads
     /// as unknown, not as First.

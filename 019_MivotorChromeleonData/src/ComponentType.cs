@@ -10,6 +10,8 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum ComponentType
   {
+    // A peak forced to start free of the baseline and end free of it (Smart detection).
+    RightBaselineNode = 20,
     /// <summary>
     /// Zero is the unknown value and has no localized description, so a default-initialized
     /// component reads as unknown rather than Auto.

@@ -10,6 +10,11 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum DetectionParameterName
   {
+    // Parameters of the classic detection: the start of an integration-off range, water dip detection
+    // on (1) or off (0), and rider detection on (1), which also ends a water dip range.
+    IntegrationOff = 100,
+    Waterdip = 101,
+    Rideron = 102,
     /// <summary>
     /// The minimum area required for Chromeleon to recognize a peak.
     /// </summary>

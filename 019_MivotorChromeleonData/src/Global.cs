@@ -459,7 +459,17 @@ namespace Mivotor.Chromeleon.Data
         EndVertical                             = 0x800000,
         EndSpike                                = 0x1000000,
         StartBaselineRegionContinuationError    = 0x2000000,
-        EndBaselineRegionContinuationError      = 0x4000000
+        EndBaselineRegionContinuationError      = 0x4000000,
+
+        // Marks of the chromatogram evaluation: a peak that a component forces to be a rider, a peak
+        // whose extremum lies on its delimiter, riders skimmed by manual three point tangents, riders
+        // whose delimiters the skimming moved, a negative peak set by hand, and a valley.
+        RiderPeak                               = 0x1000,
+        OffsetPeak                              = 0x8000000,
+        Manual3PointsTangents                   = 0x10000000,
+        FixedEnd                                = 0x20000000,
+        ManualNegative                          = 0x40000000,
+        Valley                                  = unchecked((int)0x80000000)
     }
 
     [TypeConverter(typeof(EnumDescriptionConverter))]
@@ -481,11 +491,13 @@ namespace Mivotor.Chromeleon.Data
     [TypeConverter(typeof(EnumDescriptionConverter))]
     public enum RiderSkimming
     {
+        // An exponential rider baseline fitted starting from a tangential one (chromatogram editing).
+        ExponentialWithTangentialBaseline = 3,
         /// <summary>
         /// TangentialAtLowerPeakEnd is 0 and is the value an unset field takes.
         /// </summary>
         [ResourceDescription("TangentialAtLowerPeakEnd", typeof(Detection))]
-        TangentialAtLowerPeakEnd,          // Previous default for peaks.
+        TangentialAtLowerPeakEnd = 0,          // Previous default for peaks.
         [ResourceDescription("TangentialAtBothPeakEnds", typeof(Detection))]
         TangentialAtBothPeakEnds,
         [ResourceDescription("Exponential", typeof(Detection))]
@@ -688,6 +700,8 @@ namespace Mivotor.Chromeleon.Data
     [Flags]
     public enum ItemReloadOptions
     {
+        // The item's data stays loaded (a chromatogram keeps its evaluation).
+        KeepLoaded = 256,
         /// <summary>
         /// Only necessary to reload data of the item.
         /// </summary>
@@ -835,6 +849,8 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     public enum RiderBaselineType
     {
+        // A baseline through the valleys of the rider.
+        Valley = 3,
         /// <summary>
         /// 0 is read as unknown, and the two real shapes are 1 and 2.
         /// </summary>

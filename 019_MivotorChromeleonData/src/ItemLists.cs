@@ -12,8 +12,10 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IBaselineList
+    /// <summary>The baselines of a chromatogram, in time order.</summary>
+    public interface IBaselineList : IReadOnlyList<IBaseline>
     {
+        int IndexOf(IBaseline baseline);
     }
 
     public interface IChromatogramList : IItemList<IChromatogram>

@@ -13,12 +13,25 @@ namespace Mivotor.Chromeleon.Data
 	[TypeConverter(typeof(EnumDescriptionConverter))]
 	public enum SmartDetectionParameterName
 	{
+		// Parameters of the Smart detection: fixed group times, edited (auto) peak groups, grouping on
+		// and its mode, peak to peak and peak grouping, forced baseline points (enable, manual), peak
+		// detection on or off and the minima threshold.
+		Group_Time_02 = 100,
+		Auto_Group_Peaks = 101,
+		GroupingOn = 102,
+		GroupingMode = 103,
+		Peak2PeakPeakGrouping = 104,
+		PeakGrouping = 105,
+		Enable = 106,
+		Manual = 107,
+		PeakDetection = 108,
+		MinimaThreshold = 109,
 		///<summary>
 		///Inhibit Integration.
 		///</summary>
 		[ResourceDescription("InhibitIntegration", typeof(Detection))]
 		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Inhibit_Integration)]
-		InhibitIntegration,
+		InhibitIntegration = 0,
 
 		///<summary>
 		///Baseline Type.

@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
             RawData.IMSSignalExtractionParameters p = channel.MSSignalExtractionParameters;
             // The "TIC:" prefix keeps a total ion current trace from matching a plain channel of
             // the same name.
-            if (p != null && p.TraceType == RawData.MSTraceType.TIC)
+            if (p != null && p.TraceType == RawData.MSTraceType.TotalIon)
                 return new BlobDictionaryKey(typeId, "TIC:" + channel.ChannelName);
 
             return new BlobDictionaryKey(typeId, channel.ChannelName);

@@ -58,10 +58,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache {
     /// appended; reordering would change how stored blobs decode.
     /// </summary>
     private static readonly DetectionAlgorithmMode[] s_DetectionAlgorithmModes = {
-      DetectionAlgorithmMode.ChromeleonV67,
-      DetectionAlgorithmMode.Default,
-      DetectionAlgorithmMode.ChromeleonV72,
-      DetectionAlgorithmMode.ChromeleonV73,
+      DetectionAlgorithmMode.Classic,
+      DetectionAlgorithmMode.Smart,
+      DetectionAlgorithmMode.Genesis,
+      DetectionAlgorithmMode.ICIS,
     };
 
     private readonly byte[] m_Bytes;
@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache {
 
       // Unknown mode codes decode to AdaptiveTrace, so both that mode and any unrecognized code
       // reject the blob.
-      if (mode == DetectionAlgorithmMode.AdaptiveTrace) {
+      if (mode == DetectionAlgorithmMode.UnknownEnumValue) {
         // don't check dependency hash version:= unveryfiable = always dirty
         // don't check chromatogram version := always fixable
         throw ChromatogramSerializationException.NotSupportedPeakDetectionAlgorithm();
@@ -418,7 +418,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache {
     private static DetectionAlgorithmMode DecodeAlgorithmMode(int value) {
       return (0 <= value && value < s_DetectionAlgorithmModes.Length)
                ? s_DetectionAlgorithmModes[value]
-               : DetectionAlgorithmMode.AdaptiveTrace;
+               : DetectionAlgorithmMode.UnknownEnumValue;
     }
 
     private static void WriteHash([NotNull] BinaryWriter writer, [NotNull] DependencyHash hash) {

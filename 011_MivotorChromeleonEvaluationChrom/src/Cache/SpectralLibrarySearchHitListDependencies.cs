@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 
             // The edges are computed only in PeakRange mode; otherwise both stay 0.0, so they
             // match whenever the mode matches.
-            if (processingMethod.UVSettings.BackgroundSubtractionMode == BackgroundSubtractionMode.PeakRange)
+            if (processingMethod.UVSettings.BackgroundSubtractionMode == BackgroundSubtractionMode.PeakDependantSubtraction)
             {
                 EvaluatedSpectrumUtilities.FindBackgroundSubtractionEdges(
                     peak,

@@ -535,7 +535,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                             break;
                         // In Standards mode only retention-time standard injections are included;
                         // in All mode every earlier injection is.
-                        if (previousRetentionInjections != PreviousRetentionInjections.Standards || injection.Is(SampleType.RetentionTimeStandard))
+                        if (previousRetentionInjections != PreviousRetentionInjections.Standards || injection.Is(SampleType.Standard))
                         {
                             var copiedId = injection.CopiedId;
                             writer.Write(copiedId);
@@ -615,7 +615,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                         // All takes precedence over Standards: the first All-mode component ends
                         // the scan, while Standards can still be raised to All by a later
                         // component.
-                        if (previousRetention.Mode == PreviousRetentionMode.Standard)
+                        if (previousRetention.Mode == PreviousRetentionMode.StandardsOnly)
                         {
                             mode = PreviousRetentionInjections.Standards;
                         }
@@ -688,7 +688,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             if (!m_AnyComponentUsesRetentionTimeStandard.HasValue)
             {
-                m_AnyComponentUsesRetentionTimeStandard = ProcessingMethod.Components.Any(component => component.Retention.Interpretation == RetentionInterpretation.Standard);
+                m_AnyComponentUsesRetentionTimeStandard = ProcessingMethod.Components.Any(component => component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard);
             }
             // A false cached answer for the whole method skips the per-channel lookup.
             if (m_AnyComponentUsesRetentionTimeStandard == false)
@@ -703,7 +703,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             if (!m_UseRententionTimeStandardPerChannel.TryGetValue(channelKey, out result))
             {
                 var components = ProcessingMethod.Components.GetComponentsOfChannel(target.Channel);
-                result = components.Any(component => component.Retention.Interpretation == RetentionInterpretation.Standard);
+                result = components.Any(component => component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard);
                 m_UseRententionTimeStandardPerChannel[channelKey] = result;
             }
             return result;
@@ -789,13 +789,13 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 writer.Write(ProcessingMethod.RetentionTimeDetermination);
                 // Automatic peak width writes nothing, so switching to it gives the same hash as
                 // not having the setting.
-                if (ProcessingMethod.PeakWidthDetermination != PeakWidthDetermination.Automatic)
+                if (ProcessingMethod.PeakWidthDetermination != PeakWidthDetermination.Default)
                 {
                     writer.Write(ProcessingMethod.PeakWidthDetermination);
                 }
                 // Quality-control injections are not matrix-corrected, so they do not depend on
                 // matrix injections.
-                if (ProcessingMethod.MatrixBlankSubtractionEnabled && !chromatogram.Injection.Is(SampleType.QualityControl))
+                if (ProcessingMethod.MatrixBlankSubtractionEnabled && !chromatogram.Injection.Is(SampleType.Validation))
                 {
                     WriteMatrixInjections(writer, chromatogram);
                 }
@@ -1028,7 +1028,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             {
                 WritePreviousRetention(writer, component.PreviousRetention);
                 WriteRetention(writer, component.Retention, component.RequiresReferencePeak);
-                if (component.Retention.Interpretation == RetentionInterpretation.Standard)
+                if (component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard)
                 {
                     // The tolerance is written only when it has a positive value.
                     if (component.RetentionStandardRatioTolerance.Value > 0 && component.RetentionStandardRatioTolerance.Value.HasValue)
@@ -1041,7 +1041,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 WriteWindow(writer, window);
                 // Library and Unknown matching use spectra, so reference spectra and, once for the
                 // channel, the UV settings become dependencies.
-                if (window.ComponentMatch == ComponentMatch.Library || window.ComponentMatch == ComponentMatch.Unknown)
+                if (window.ComponentMatch == ComponentMatch.Library || window.ComponentMatch == ComponentMatch.UnknownEnumValue)
                 {
                     WriteReferenceSpectrumSettings(writer, component.ReferenceSpectrumSettings);
                     anyComponentMatchesWithSpectra = true;
@@ -1145,7 +1145,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             if (!m_AnyForcedComponent.HasValue)
             {
-                m_AnyForcedComponent = m_ProcessingMethod.Components.Any(c => c.ComponentType != ComponentType.Peak);
+                m_AnyForcedComponent = m_ProcessingMethod.Components.Any(c => c.ComponentType != ComponentType.Auto);
             }
             if (m_AnyForcedComponent == false)
             {
@@ -1162,7 +1162,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             }
             result = ProcessingMethod.GetComponentsOfChannel(channel)
                 // Is the component a forced component?
-                .Any(c => c.ComponentType != ComponentType.Peak);
+                .Any(c => c.ComponentType != ComponentType.Auto);
             m_HasForcedComponentForChannelCache[channelKey] = result;
             return result;
         }
@@ -1508,7 +1508,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             None,
             /// <summary>
-            /// See <see cref="PreviousRetentionMode.Standard"/>
+            /// See <see cref="PreviousRetentionMode.StandardsOnly"/>
             /// </summary>
             Standards,
             /// <summary>

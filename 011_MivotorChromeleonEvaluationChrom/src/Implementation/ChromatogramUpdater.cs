@@ -198,7 +198,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
             // Rebuilds only when the state's matching validity flag is false: the peak list while
             // Updating, the whole model while Initial. In other states the model is returned as
             // is.
-            if ((state == ChromatogramState.Updating && !model.PeakListIsValid) || (state == ChromatogramState.Initial && !model.IsValid))
+            if ((state == ChromatogramState.Updating && !model.PeakListIsValid) || (state == ChromatogramState.Initialized && !model.IsValid))
                 UpdateModel();
         }
 

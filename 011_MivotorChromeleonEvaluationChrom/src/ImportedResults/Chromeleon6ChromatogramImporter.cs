@@ -692,49 +692,49 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
       PeakTypes peakTypes = 0;
 
       if ((cm6PeakType & Cm6PeakTypes.ANFisBLKNOT) != 0)
-        peakTypes |= PeakTypes.IntegratePeakStart;
+        peakTypes |= PeakTypes.StartIsBaselineNode;
 
       if ((cm6PeakType & Cm6PeakTypes.ENDisBLKNOT) != 0)
-        peakTypes |= PeakTypes.IntegratePeakEnd;
+        peakTypes |= PeakTypes.EndIsBaselineNode;
 
       if ((cm6PeakType & Cm6PeakTypes.ANFisENDofFLAT) != 0)
-        peakTypes |= PeakTypes.PeakStartIsCoElutingPeakEnd;
+        peakTypes |= PeakTypes.StartIsEndOfFlat;
 
       if ((cm6PeakType & Cm6PeakTypes.ENDisANFofFLAT) != 0)
-        peakTypes |= PeakTypes.PeakEndIsCoElutingPeakStart;
+        peakTypes |= PeakTypes.EndIsStartOfFlat;
 
       if ((cm6PeakType & Cm6PeakTypes.RIDERUP) != 0)
         peakTypes |= PeakTypes.Rider;
 
       if ((cm6PeakType & Cm6PeakTypes.RIDERDOWN) != 0)
-        peakTypes |= PeakTypes.VerticalRider;
+        peakTypes |= PeakTypes.RiderDown;
 
       if ((cm6PeakType & Cm6PeakTypes.IsSHOULDER) != 0)
-        peakTypes |= PeakTypes.Shoulder;
+        peakTypes |= PeakTypes.IsShoulder;
 
       if ((cm6PeakType & Cm6PeakTypes.IsNEGATIV) != 0)
-        peakTypes |= PeakTypes.NegativePeak;
+        peakTypes |= PeakTypes.IsNegative;
 
       if ((cm6PeakType & Cm6PeakTypes.ANFisBLfree) != 0)
-        peakTypes |= PeakTypes.IntegrateStartFront;
+        peakTypes |= PeakTypes.StartIsBaselineFree;
 
       if ((cm6PeakType & Cm6PeakTypes.ENDisBLfree) != 0)
-        peakTypes |= PeakTypes.IntegrateEndTail;
+        peakTypes |= PeakTypes.EndIsBaselineFree;
 
       if ((cm6PeakType & Cm6PeakTypes.ANFisNoBL) != 0)
-        peakTypes |= PeakTypes.NoStartTangent;
+        peakTypes |= PeakTypes.StartIsNoBaseline;
 
       if ((cm6PeakType & Cm6PeakTypes.ENDisNoBL) != 0)
-        peakTypes |= PeakTypes.NoEndTangent;
+        peakTypes |= PeakTypes.EndIsNoBaseline;
 
       if ((cm6PeakType & Cm6PeakTypes.IsAD_OVERFLOW) != 0)
         peakTypes |= PeakTypes.ADOverflow;
 
       if ((cm6PeakType & Cm6PeakTypes.FORCETYPE) != 0)
-        peakTypes |= PeakTypes.HardBorders;
+        peakTypes |= PeakTypes.ForceType;
 
       if ((cm6PeakType & Cm6PeakTypes.ISMODIFIED) != 0)
-        peakTypes |= PeakTypes.Modified;
+        peakTypes |= PeakTypes.Manipulated;
 
       return peakTypes;
     }

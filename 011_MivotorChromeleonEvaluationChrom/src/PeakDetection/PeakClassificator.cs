@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
         /// with no start or end tangent.
         /// </summary>
         private static readonly PeakTypeCodes[] KnownPeakTypeCodes = {
-            new PeakTypeCodes(PeakTypes.Overflow, "OVR", "OV", "OV"),
+            new PeakTypeCodes(PeakTypes.ADOverflow, "OVR", "OV", "OV"),
             new PeakTypeCodes(PeakTypes.Rider, "Ru", "PT", ""),
             new PeakTypeCodes(PeakTypes.Saturated, "Rd", "", "PT"),
             new PeakTypeCodes(PeakTypes.StartTangent | PeakTypes.StartSpike | PeakTypes.EndTangent | PeakTypes.EndSpike,

@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                     ridermin = 0.1;
                     ratioRider = BLLIMIT;
                     negDetFL = false;
-                    blockBlFL = Mivotor.Chromeleon.Data.LockBaseline.NotLocked;
+                    blockBlFL = Mivotor.Chromeleon.Data.LockBaseline.Off;
                     valvalFL = false;
                     inhibitInteg = false;
                     noise = 0.0;
@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                     area = double.NaN;
                     height = double.NaN;
                     type = 0;
-                    tableType = ComponentType.Peak;
+                    tableType = ComponentType.Auto;
                     startAdjustLeft = double.NaN;
                     startAdjustRight = double.NaN;
                     start_bl = double.NaN;
@@ -755,7 +755,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                 private double? m_wdEnd = null;
             }
 
-            enum PeakDetectStatusEN { FLAT, UPCRV, UP, BCKDN, DOWN, PKEND, NEGUPCRV, NEGUP, NEGBCKDN, NEGDOWN, INTEG, INHIBITINTEG };
+            enum PeakDetectStatusEN { FLAT, UPCRV, UP, BCKDN, DOWN, PKEND, NEGUPCRV, NEGUP, NEGBCKDN, NEGDOWN, INTEG, INHIBITINTEG, SUMMIT, NEGSUMMIT };
 
         }
     }

@@ -207,7 +207,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                     // ClosestUVSpectra scores every peak whatever its retention.
                     // ClosestUVSpectraInWindow below scores only peaks whose apex the component's
                     // window covers.
-                    if (match == ComponentMatch.ClosestUVSpectra)
+                    if (match == ComponentMatch.Spectrum)
                     {
                         fitness = ComputeSpectraMatchFactor(context, peakNode, componentNode);
                     }
@@ -215,24 +215,24 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                     {
                         switch (match)
                         {
-                            case ComponentMatch.TimeFirst:
+                            case ComponentMatch.First:
                                 // Negated so that earlier peaks score higher. For example, an apex
                                 // at 2.0 gives -2.0, which beats -3.0 for an apex at 3.0.
                                 fitness = -apexPoint.X;
                                 break;
-                            case ComponentMatch.AreaFirst:
+                            case ComponentMatch.Greatest:
                                 // The apex signal height is the score, so the tallest peak in the
                                 // window wins.
                                 fitness = apexPoint.Y;
                                 break;
-                            case ComponentMatch.NearestToExpectedRetention:
+                            case ComponentMatch.Nearest:
                                 // The score is the negative distance to the expected time. With an
                                 // expected time of 5.0, apexes at 5.3 and 4.6 give -0.3 and -0.4,
                                 // so 5.3 wins.
                                 dummyPenalty = Math.Abs(apexPoint.X - componentNode.ExpectedRetentionTime);
                                 fitness = -dummyPenalty;
                                 break;
-                            case ComponentMatch.ClosestUVSpectraInWindow:
+                            case ComponentMatch.SpectrumTime:
                                 fitness = ComputeSpectraMatchFactor(context, peakNode, componentNode);
                                 break;
                             default:

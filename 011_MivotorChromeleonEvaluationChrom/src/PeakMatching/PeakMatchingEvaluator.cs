@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
             get
             {
                 var match = m_ComponentNode.ComponentMatch;
-                return match == ComponentMatch.Spectrum || match == ComponentMatch.SpectrumAndClosestPeak;
+                return match == ComponentMatch.Spectrum || match == ComponentMatch.SpectrumTime;
             }
         }
 

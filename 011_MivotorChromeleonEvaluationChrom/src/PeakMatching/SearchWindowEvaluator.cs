@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
 
                         // Return already calculated chromatogram from other injections if available.
                         // Standard injections are only relevant if we intentionally use only such
-                        if (mode != PreviousRetentionMode.OnlyStandard && !previousInjection.Is(SampleType.Standard))
+                        if (mode != PreviousRetentionMode.StandardsOnly && !previousInjection.Is(SampleType.Standard))
                         {
                             continue;
                         }
@@ -385,7 +385,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         break;
 
                     // Relative RT → Absolute RT
-                    case RetentionInterpretation.Delta:
+                    case RetentionInterpretation.TimeDistance:
                         // Add reference peak RT
                         {
                             var rtRef = GetRetentionTimeOfReferencePeak(component);
@@ -456,7 +456,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                             return currentPeak.ApexPoint.X;
 
                         // Relative RT → Absolute RT
-                        case RetentionInterpretation.Delta:
+                        case RetentionInterpretation.TimeDistance:
                         {
                             var refPeak = GetReferencePeakOfComponent(component);
                             if (refPeak != null)
@@ -586,15 +586,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
             {
                 switch (previousRetention.Option)
                 {
-                    case PreviousRetentionOption.Number:
+                    case PreviousRetentionOption.SpecifiedNumberOfInjections:
                         // A missing count becomes 0. The averaging loop still collects one value
                         // before it stops.
                         return (int) (previousRetention.NumberOfInjectionsForAverageValue.Value ?? 0);
 
-                    case PreviousRetentionOption.All:
+                    case PreviousRetentionOption.AllInjections:
                         return int.MaxValue;
 
-                    case PreviousRetentionOption.LastInjection:
+                    case PreviousRetentionOption.LastValue:
                         return 1;
 
                     default:

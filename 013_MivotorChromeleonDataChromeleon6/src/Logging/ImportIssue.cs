@@ -4,6 +4,11 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
 {
     public enum ImportIssue
     {
+        // Issues of the import of version 6 chromatogram results (011): the data could not be read,
+        // data is lost without any way around it, a value of the method's evaluation is lost.
+        DataAccessFailed = 40,
+        DataLossImpossible = 41,
+        ValueFromMethodEvaluationLost = 42,
         Unknown = 0,
         /// <summary>
         /// Explicit 1 starts the sequence; later members follow implicitly, so inserting one shifts

@@ -76,12 +76,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 		{
 			switch (noiseType)
 			{
-				case Chromeleon.Data.IcisNoiseType.Standard:
+				case Chromeleon.Data.IcisNoiseType.Incos:
 				{
 					return IcisNoiseType.Standard;
 				}
 
-				case Chromeleon.Data.IcisNoiseType.Symmetric:
+				case Chromeleon.Data.IcisNoiseType.Repetitive:
 				{
 					return IcisNoiseType.Symmetric;
 				}

@@ -405,7 +405,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             for (int index = 0; index < pd_parP.parList.Count; ++index)
             {
                 IDetectionSetting parameter = pd_parP.parList[index];
-                if (parameter.ParameterName == DetectionParameterName.Groupon)
+                if (parameter.ParameterName == DetectionParameterName.PeakGroupStart)
                 {
                     double startTime = parameter.RetentionTime.Value.Value;
                     // A value of 1 selects fixed grouping; any other value selects automatic
@@ -416,7 +416,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                     for (; index < pd_parP.parList.Count; ++index)
                     {
                         parameter = pd_parP.parList[index];
-                        if (parameter.ParameterName == DetectionParameterName.Groupoff)
+                        if (parameter.ParameterName == DetectionParameterName.PeakGroupEnd)
                         {
                             break;
                         }
@@ -441,7 +441,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             for (int index = 0; index < pd_parP.parList.Count; ++index)
             {
                 IDetectionSetting parameter = pd_parP.parList[index];
-                if (parameter.ParameterName == DetectionParameterName.BLpoint)
+                if (parameter.ParameterName == DetectionParameterName.BaselinePoint)
                 {
                     double time = parameter.RetentionTime.Value.Value;
                     if (time > m_SignalTimeAxisMax)
@@ -523,18 +523,18 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             while (index < pd_parP.parList.Count && pd_parP.parList[index].RetentionTime.Value.Value <= time)
             {
                 IDetectionSetting parameter = pd_parP.parList[index];
-                if (parameter.ParameterName == DetectionParameterName.Fixrider)
+                if (parameter.ParameterName == DetectionParameterName.RiderSkimming)
                 {
                     RiderSkimming mode = (RiderSkimming)(int)parameter.ParameterValue.Value.Value;
                     switch (mode)
                     {
-                        case RiderSkimming.Tangent:
+                        case RiderSkimming.TangentialAtLowerPeakEnd:
                             retVal = 0;
                             break;
-                        case RiderSkimming.Two:
+                        case RiderSkimming.TangentialAtBothPeakEnds:
                             retVal = 1;
                             break;
-                        case RiderSkimming.Exp:
+                        case RiderSkimming.Exponential:
                             retVal = 2;
                             break;
                     }
@@ -555,35 +555,35 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 PeakTypes peakType = 0;
 
                 if ((cm6PeakType & ANF_BL) != 0)
-                    peakType |= PeakTypes.BaselineSeparatedAtPeakStart;
+                    peakType |= PeakTypes.StartIsBaselineNode;
                 if ((cm6PeakType & END_BL) != 0)
-                    peakType |= PeakTypes.BaselineSeparatedAtPeakEnd;
+                    peakType |= PeakTypes.EndIsBaselineNode;
                 if ((cm6PeakType & ANF) != 0)
-                    peakType |= PeakTypes.NotBaselineSeparatedAtPeakStart;
+                    peakType |= PeakTypes.StartIsEndOfFlat;
                 if ((cm6PeakType & END) != 0)
-                    peakType |= PeakTypes.NotBaselineSeparatedAtPeakEnd;
+                    peakType |= PeakTypes.EndIsStartOfFlat;
                 if ((cm6PeakType & RIDERUP) != 0)
-                    peakType |= PeakTypes.IsUpRider;
+                    peakType |= PeakTypes.RiderUp;
                 if ((cm6PeakType & RIDERDOWN) != 0)
-                    peakType |= PeakTypes.IsDownRider;
+                    peakType |= PeakTypes.RiderDown;
                 if ((cm6PeakType & IsSHOULDER) != 0)
-                    peakType |= PeakTypes.IsHidden;
+                    peakType |= PeakTypes.IsShoulder;
                 if ((cm6PeakType & IsNEGATIV) != 0)
                     peakType |= PeakTypes.IsNegative;
                 if ((cm6PeakType & ANFisBLfree) != 0)
-                    peakType |= PeakTypes.UseFixedBaselinePointAtPeakStart;
+                    peakType |= PeakTypes.StartIsBaselineFree;
                 if ((cm6PeakType & ENDisBLfree) != 0)
-                    peakType |= PeakTypes.UseFixedBaselinePointAtPeakEnd;
+                    peakType |= PeakTypes.EndIsBaselineFree;
                 if ((cm6PeakType & ANFisNoBL) != 0)
-                    peakType |= PeakTypes.ExtendBaselineToPeakStart;
+                    peakType |= PeakTypes.StartIsNoBaseline;
                 if ((cm6PeakType & ENDisNoBL) != 0)
-                    peakType |= PeakTypes.ExtendBaselineToPeakEnd;
+                    peakType |= PeakTypes.EndIsNoBaseline;
                 if ((cm6PeakType & IsAD_OVERFLOW) != 0)
-                    peakType |= PeakTypes.Overflow;
+                    peakType |= PeakTypes.ADOverflow;
                 if ((cm6PeakType & FORCETYPE) != 0)
-                    peakType |= PeakTypes.IsForced;
+                    peakType |= PeakTypes.ForceType;
                 if ((cm6PeakType & RIDERSKIM_BT) != 0)
-                    peakType |= PeakTypes.HeightIsClipped;
+                    peakType |= PeakTypes.RiderIsSkimmedTangentiallyAtBothEnds;
                 return peakType;
             }
         }
@@ -701,35 +701,35 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
         {
             int peakType = 0;
 
-            if (peak.Is(PeakTypes.BaselineSeparatedAtPeakStart))
+            if (peak.Is(PeakTypes.StartIsBaselineNode))
                 peakType |= ANF_BL;
-            if (peak.Is(PeakTypes.BaselineSeparatedAtPeakEnd))
+            if (peak.Is(PeakTypes.EndIsBaselineNode))
                 peakType |= END_BL;
-            if (peak.Is(PeakTypes.NotBaselineSeparatedAtPeakStart))
+            if (peak.Is(PeakTypes.StartIsEndOfFlat))
                 peakType |= ANF;
-            if (peak.Is(PeakTypes.NotBaselineSeparatedAtPeakEnd))
+            if (peak.Is(PeakTypes.EndIsStartOfFlat))
                 peakType |= END;
-            if (peak.Is(PeakTypes.IsUpRider))
+            if (peak.Is(PeakTypes.RiderUp))
                 peakType |= RIDERUP;
-            if (peak.Is(PeakTypes.IsDownRider))
+            if (peak.Is(PeakTypes.RiderDown))
                 peakType |= RIDERDOWN;
-            if (peak.Is(PeakTypes.IsHidden))
+            if (peak.Is(PeakTypes.IsShoulder))
                 peakType |= IsSHOULDER;
             if (peak.Is(PeakTypes.IsNegative))
                 peakType |= IsNEGATIV;
-            if (peak.Is(PeakTypes.UseFixedBaselinePointAtPeakStart))
+            if (peak.Is(PeakTypes.StartIsBaselineFree))
                 peakType |= ANFisBLfree;
-            if (peak.Is(PeakTypes.UseFixedBaselinePointAtPeakEnd))
+            if (peak.Is(PeakTypes.EndIsBaselineFree))
                 peakType |= ENDisBLfree;
-            if (peak.Is(PeakTypes.ExtendBaselineToPeakStart))
+            if (peak.Is(PeakTypes.StartIsNoBaseline))
                 peakType |= ANFisNoBL;
-            if (peak.Is(PeakTypes.ExtendBaselineToPeakEnd))
+            if (peak.Is(PeakTypes.EndIsNoBaseline))
                 peakType |= ENDisNoBL;
-            if (peak.Is(PeakTypes.Overflow))
+            if (peak.Is(PeakTypes.ADOverflow))
                 peakType |= IsAD_OVERFLOW;
-            if (peak.Is(PeakTypes.IsForced))
+            if (peak.Is(PeakTypes.ForceType))
                 peakType |= FORCETYPE;
-            if (peak.Is(PeakTypes.HeightIsClipped))
+            if (peak.Is(PeakTypes.RiderIsSkimmedTangentiallyAtBothEnds))
                 peakType |= RIDERSKIM_BT;
             return peakType;
         }

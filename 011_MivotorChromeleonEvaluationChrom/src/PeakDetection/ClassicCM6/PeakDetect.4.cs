@@ -587,10 +587,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             IDataPointList signalData;
             switch (method.RetentionTimeDetermination)
             {
-                case RetentionTimeDetermination.MaxHeight:
+                case RetentionTimeDetermination.Absolute:
                     signalData = signal;
                     break;
-                case RetentionTimeDetermination.MaxHeightOverBaseline:
+                case RetentionTimeDetermination.Relative:
                     IDataPointInterpolation effectiveBaseline = GetEffectiveBaseline(peak);
                     // Signal minus baseline, so the apex is the point of greatest height over the
                     // baseline rather than the raw maximum.

@@ -900,7 +900,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 				// peak's baseline starts there (bit 2).
 				if (negFL && legalEnd != false && blSlope > 0
 					|| !negFL && (!negDetFL && legalEnd != false && blSlope < 0 ||
-					pd_parP.item.blockBlFL == LockBaseline.None && (legalEnd || pd_parP.item.valvalFL)))
+					pd_parP.item.blockBlFL == LockBaseline.Off && (legalEnd || pd_parP.item.valvalFL)))
 				{
 					//Verriegelungserweiterung
 					blKnot = peakEnd;     //end peaknode x-axis coord
@@ -1243,7 +1243,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 					{
 						ForceRider(i);
 					}
-					else if (thepeak.tableType != ComponentType.PeakStart)
+					else if (thepeak.tableType != ComponentType.Auto)
 					{
 						// Positive peaks with no rider or peak-start table type are excluded from
 						// classification.
@@ -1447,23 +1447,23 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 					// order given.
 					switch (curpeak.tableType)
 					{
-						case ComponentType.PeakStart:
+						case ComponentType.Auto:
 							break;
 						case ComponentType.Rider:
 							break;
-						case ComponentType.PeakEnd: // Event "End Peak" in PROTOCOL
+						case ComponentType.Main: // Event "End Peak" in PROTOCOL
 							ForceMainAnf(i);
 							ForceMainEnd(i);
 							break;
-						case ComponentType.BaselineStart: // Event "@Baseline Locking" at start in PROTOCOL
+						case ComponentType.BaselineMain: // Event "@Baseline Locking" at start in PROTOCOL
 							ForceBaselineAnf(i);
 							ForceMainEnd(i);
 							break;
-						case ComponentType.BaselineEnd: // Event "@Baseline Locking" at the end in PROTOCOL
+						case ComponentType.MainBaseline: // Event "@Baseline Locking" at the end in PROTOCOL
 							ForceMainAnf(i);
 							ForceBaselineEnd(i);
 							break;
-						case ComponentType.Baseline:
+						case ComponentType.BaselineMainBaseline:
 							ForceBaselineAnf(i);
 							ForceBaselineEnd(i);
 							break;

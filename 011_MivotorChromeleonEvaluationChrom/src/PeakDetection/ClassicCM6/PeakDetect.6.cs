@@ -256,7 +256,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             for (int i = 0; i < pd_parP.parList.Count; i++)
             {
                 Mivotor.Chromeleon.Data.IDetectionSetting parListItem = (Mivotor.Chromeleon.Data.IDetectionSetting)pd_parP.parList[i];
-                if (parListItem.ParameterName == Mivotor.Chromeleon.Data.DetectionParameterName.ShoulderSensitivity)
+                if (parListItem.ParameterName == Mivotor.Chromeleon.Data.DetectionParameterName.PeakShoulderThreshold)
                 {
                     shoulderSensParList.Add(parListItem);
                 }

@@ -344,11 +344,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       for (int i = pd_parP.parActual + 1; i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value < m_SignalTimeAxisMax; i++)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
-        if (detectionSetting.ParameterName == DetectionParameterName.BlockBaseline)
+        if (detectionSetting.ParameterName == DetectionParameterName.LockBaseline)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           LockBaseline lockBaseline = (LockBaseline)(int)parameterValue.Value;
-          if (lockBaseline == LockBaseline.Start || lockBaseline == LockBaseline.AreaToInfinity)
+          if (lockBaseline == LockBaseline.AtCurrentLevel || lockBaseline == LockBaseline.AtGlobalMinimum)
           {
             pd_parP.blLockEnd = detectionSetting.RetentionTime.Value.Value;
             break;
@@ -357,7 +357,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       }
       // For AreaToInfinity the level is lowered to the minimum of all later samples, so the locked
       // baseline never lies above the signal from here to the end.
-      if (lockCode == LockBaseline.AreaToInfinity)
+      if (lockCode == LockBaseline.AtGlobalMinimum)
       {
         for (num++; num < m_SignalCount; num++)
         {
@@ -375,9 +375,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     /// </summary>
     private bool IsBaselineStrongLocked(LockBaseline lockCode)
     {
-      if (lockCode != LockBaseline.Start)
+      if (lockCode != LockBaseline.AtCurrentLevel)
       {
-        return lockCode == LockBaseline.AreaToInfinity;
+        return lockCode == LockBaseline.AtGlobalMinimum;
       }
       return true;
     }
@@ -397,25 +397,25 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
           case DetectionParameterName.MinimumHeight:
             pd_parP.item.minheight = detectionSetting.ParameterValue.Value.Value;
             break;
-          case DetectionParameterName.MinimumWidth1:
+          case DetectionParameterName.MinimumWidth:
             pd_parP.item.minwidth = detectionSetting.ParameterValue.Value.Value;
             break;
-          case DetectionParameterName.RiderAb:
+          case DetectionParameterName.RiderThreshold:
             // Percent values are stored as fractions, e.g. 25 becomes 0.25.
             pd_parP.item.ridermin = detectionSetting.ParameterValue.Value.Value / 100.0;
             break;
-          case DetectionParameterName.Minimum_ValleyDetectionRatio:
+          case DetectionParameterName.MaximumRiderRatio:
             pd_parP.item.ratioRider = detectionSetting.ParameterValue.Value.Value / 100.0;
             break;
           case DetectionParameterName.DetectNegativePeaks:
             {
               double? parameterValue = detectionSetting.ParameterValue.Value;
               DetectNegativePeaks detectNegativePeaks = (DetectNegativePeaks)(int)parameterValue.Value;
-              pd_parP.item.negDetFL = ((detectNegativePeaks == DetectNegativePeaks.Yes || detectNegativePeaks == DetectNegativePeaks.Suppress) ? true : false);
-              pd_parP.item.supressNegPeaksFL = ((detectNegativePeaks == DetectNegativePeaks.Suppress) ? true : false);
+              pd_parP.item.negDetFL = ((detectNegativePeaks == DetectNegativePeaks.On || detectNegativePeaks == DetectNegativePeaks.OnDontLabel) ? true : false);
+              pd_parP.item.supressNegPeaksFL = ((detectNegativePeaks == DetectNegativePeaks.OnDontLabel) ? true : false);
               break;
             }
-          case DetectionParameterName.BlockBaseline:
+          case DetectionParameterName.LockBaseline:
             {
               double? parameterValue = detectionSetting.ParameterValue.Value;
               LockBaseline blockBlFL = (LockBaseline)(int)parameterValue.Value;
@@ -453,7 +453,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 // A peak that is already on its way down is allowed to finish (DOWN); any other
                 // state switches detection into the inhibited state. isNegativePeak records
                 // whether that falling peak was negative.
-                peakStatus = ((peakStatus != PeakDetectStatusEN.DOWN && peakStatus != PeakDetectStatusEN.NEGDOWN) ? PeakDetectStatusEN.NEINHIBITINTEG : PeakDetectStatusEN.DOWN);
+                peakStatus = ((peakStatus != PeakDetectStatusEN.DOWN && peakStatus != PeakDetectStatusEN.NEGDOWN) ? PeakDetectStatusEN.INHIBITINTEG : PeakDetectStatusEN.DOWN);
               }
               else if (peakStatus == PeakDetectStatusEN.INHIBITINTEG)
               {
@@ -461,7 +461,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
               }
             }
             break;
-          case DetectionParameterName.DetectionNoiseThreshold:
+          case DetectionParameterName.Sensitivity:
             pd_parP.item.noise = detectionSetting.ParameterValue.Value.Value;
             // A zero or negative noise threshold is replaced by a tiny positive value so later
             // divisions by the noise stay finite.
@@ -470,12 +470,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
               pd_parP.item.noise = 9.9999999999999995E-16;
             }
             break;
-          case DetectionParameterName.DetectionPeakWidth:
+          case DetectionParameterName.PeakSlice:
             // The peak width setting is in seconds; dividing by 60 gives minutes, e.g. 30 s
             // becomes 0.5.
             pd_parP.item.filter = detectionSetting.ParameterValue.Value.Value / 60.0;
             break;
-          case DetectionParameterName.MaximumPeakWidth_min:
+          case DetectionParameterName.MaximumWidth:
             pd_parP.item.maxwidth = detectionSetting.ParameterValue.Value.Value;
             break;
         }
@@ -484,7 +484,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       // Re-derived after every batch of settings: with negative-peak detection on and no lock
       // chosen, the lock is forced to Interval; otherwise the last explicitly set lock code is
       // restored, so a forced Interval never sticks once negative detection is off.
-      pd_parP.item.blockBlFL = (pd_parP.item.negDetFL && pd_parP.item.blockBlFL == LockBaseline.None) ? LockBaseline.Interval : saveLockBlCode;
+      pd_parP.item.blockBlFL = (pd_parP.item.negDetFL && pd_parP.item.blockBlFL == LockBaseline.Off) ? LockBaseline.On : saveLockBlCode;
     }
 
     /// <summary>
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
         {
           DetectionParameterName parameterName = detectionSetting.ParameterName;
           DetectionParameterName detectionParameterName = parameterName;
-          if (detectionParameterName == DetectionParameterName.DetectionNoiseThreshold)
+          if (detectionParameterName == DetectionParameterName.Sensitivity)
           {
             pd_parP.item.noise = detectionSetting.ParameterValue.Value.Value;
             if (pd_parP.item.noise <= 0.0)
@@ -524,7 +524,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
               pd_parP.item.noise = 9.9999999999999995E-16;
             }
           }
-          else if (detectionParameterName == DetectionParameterName.DetectionPeakWidth)
+          else if (detectionParameterName == DetectionParameterName.PeakSlice)
           {
             pd_parP.item.filter = detectionSetting.ParameterValue.Value.Value / 60.0;
           }
@@ -551,11 +551,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
         {
           DetectionParameterName parameterName = detectionSetting.ParameterName;
           DetectionParameterName detectionParameterName = parameterName;
-          if (detectionParameterName == DetectionParameterName.SlopeSensitivity)
+          if (detectionParameterName == DetectionParameterName.FrontingSensitivityFactor)
           {
             pd_parP.item.tailingFactorPeakStart = detectionSetting.ParameterValue.Value.Value;
           }
-          else if (detectionParameterName == DetectionParameterName.CurveSensitivity)
+          else if (detectionParameterName == DetectionParameterName.TailingSensitivityFactor)
           {
             pd_parP.item.tailingFactorPeakEnd = detectionSetting.ParameterValue.Value.Value;
           }
@@ -838,12 +838,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     /// </summary>
     private LockBaseline BlLockStatus(double time)
     {
-      LockBaseline result = LockBaseline.None;
+      LockBaseline result = LockBaseline.Off;
       int num = 0;
       while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[num];
-        if (detectionSetting.ParameterName == DetectionParameterName.BlockBaseline)
+        if (detectionSetting.ParameterName == DetectionParameterName.LockBaseline)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           result = (LockBaseline)(int)parameterValue.Value;
@@ -858,7 +858,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     /// </summary>
     private RiderSkimming RiderSkimMode(double time)
     {
-      RiderSkimming result = RiderSkimming.NoRiderSkimming;
+      RiderSkimming result = RiderSkimming.TangentialAtLowerPeakEnd;
       int num = 0;
       while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
       {
@@ -884,7 +884,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[num];
-        if (detectionSetting.ParameterName == DetectionParameterName.DetectRiders)
+        if (detectionSetting.ParameterName == DetectionParameterName.FrontRidersToMainPeak)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           result = ((int)parameterValue.Value == 0);
@@ -906,11 +906,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[num];
-        if (detectionSetting.ParameterName == DetectionParameterName.MaximumArea)
+        if (detectionSetting.ParameterName == DetectionParameterName.MaximumAreaReject)
         {
           areaReject = detectionSetting.ParameterValue.Value.Value;
         }
-        else if (detectionSetting.ParameterName == DetectionParameterName.MaximumHeight)
+        else if (detectionSetting.ParameterName == DetectionParameterName.MaximumHeightReject)
         {
           heightReject = detectionSetting.ParameterValue.Value.Value;
         }

@@ -956,7 +956,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 {
                     break;
                 }
-                if (pointP.ParameterName == DetectionParameterName.Noise)
+                if (pointP.ParameterName == DetectionParameterName.Sensitivity)
                 {
                     detNoise = pointP.ParameterValue.Value.Value;
                 }

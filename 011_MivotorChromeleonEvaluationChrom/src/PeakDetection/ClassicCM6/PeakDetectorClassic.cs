@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             // version.
             if (model == null || model.ProcessingMethod == null)
                 return true;
-            return model.ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.PeakDetect] !=
+            return model.ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.Classic] !=
                     KnownAlgorithmVersions.Initial;
         }
     }

@@ -115,10 +115,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         {
             switch (mode)
             {
-                case Mivotor.Chromeleon.Data.BaselineType.Straight:
+                case Mivotor.Chromeleon.Data.BaselineType.LockAtCurrentLevel:
                     AddCurrentLevelBaselineLock(rawSignal, baselineLock, startTime);
                     break;
-                case Mivotor.Chromeleon.Data.BaselineType.Elevated:
+                case Mivotor.Chromeleon.Data.BaselineType.LockAtGlobalMinimum:
                     AddMinimumLevelBaselineLock(rawSignal, baselineLock, startTime, endTime);
                     break;
                 default:
@@ -143,25 +143,25 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
             // The numeric default is truncated to int before the enum cast. For example, 1.9
             // becomes 1.
             InitialDetectNegativePeaksMode = (DetectNegativePeaks)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.DetectNegativePeaks);
-            InitialDetectShoulders = ToBool(GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.DetectShoulders));
+            InitialDetectShoulders = ToBool(GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.DetectShoulderPeaks));
             // Percent defaults are stored as fractions. For example, 150 becomes 1.5.
-            InitialFrontingSensitivityFactor = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.FrontingSensitivity) / 100d;
-            InitialMaxPeakWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MaxPeakWidth);
-            InitialMinPeakWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinPeakWidth);
-            InitialMinBaselineBoxWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.BaselineBox) / 100d;
-            InitialMinRelativePeakHeight = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinRelativePeakHeight) / 100d;
-            InitialMinRelativePeakArea = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinRelativePeakArea) / 100d;
-            InitialMaxRiderRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MaxRiderRatio) / 100d;
-            InitialMinRiderRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinRiderRatio) / 100d;
-            InitialMinPeakHeight = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinPeakHeight);
-            InitialMinPeakArea = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinPeakArea);
-            InitialRiderSkimmingMode = (RiderSkimming)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.OldRiderSkimming);
-            InitialSignalToNoiseRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinSignalToNoiseRatio);
-            InitialTailingSensitivityFactor = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.TailingSensitivity) / 100d;
-            InitialBaselineType = (BaselineType)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.Baseline);
+            InitialFrontingSensitivityFactor = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.FrontingSensitivityFactor) / 100d;
+            InitialMaxPeakWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MaximumWidth);
+            InitialMinPeakWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumWidth);
+            InitialMinBaselineBoxWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumBaselineBoxWidth) / 100d;
+            InitialMinRelativePeakHeight = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumRelativeHeight) / 100d;
+            InitialMinRelativePeakArea = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumRelativeArea) / 100d;
+            InitialMaxRiderRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MaximumRiderRatio) / 100d;
+            InitialMinRiderRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumRiderRatio) / 100d;
+            InitialMinPeakHeight = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumHeight);
+            InitialMinPeakArea = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumArea);
+            InitialRiderSkimmingMode = (RiderSkimming)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.RiderSkimming);
+            InitialSignalToNoiseRatio = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.MinimumSignalNoiseRatio);
+            InitialTailingSensitivityFactor = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.TailingSensitivityFactor) / 100d;
+            InitialBaselineType = (BaselineType)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.BaselineType);
             // Valley-to-valley is not a parameter of its own. It is derived from the baseline
             // type, both here and in the loop.
-            InitialValleyToValley = (InitialBaselineType == Mivotor.Chromeleon.Data.BaselineType.Valley2Valley);
+            InitialValleyToValley = (InitialBaselineType == Mivotor.Chromeleon.Data.BaselineType.ValleyToValley);
             InitialRiderDetection = (RiderDetection)(int)GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.RiderDetection);
             InitialSnapBaseline = ToBool(GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.SnapBaseline));
             // Grouping and detection start from fixed values and are not read from the setting
@@ -259,7 +259,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
             var signalToNoiseRatio = new StepSignal<double>(InitialSignalToNoiseRatio);
             var snapBaseline = new StepSignal<bool>(InitialSnapBaseline);
             var tailingSensitivityFactor = new StepSignal<double>(InitialTailingSensitivityFactor);
-            var valleyToValley = new StepSignal<bool>(InitialBaselineType == Mivotor.Chromeleon.Data.BaselineType.Valley2Valley);
+            var valleyToValley = new StepSignal<bool>(InitialBaselineType == Mivotor.Chromeleon.Data.BaselineType.ValleyToValley);
             var lockedBaselineSignalValue = new StepSignal<double>(UnknownBaselineSignalValue);
             // The first data point marks the start of the first baseline segment, so rawSignal
             // must not be empty.
@@ -274,7 +274,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 var level = setting.ParameterValue.Value.Value;
                 switch (setting.ParameterName)
                 {
-                    case SmartDetectionParameterName.Baseline:
+                    case SmartDetectionParameterName.BaselineType:
                         // Before switching, lock the segment that ran under the previous baseline
                         // type, from currentStartTime up to this setting's time. For Elevated, the
                         // minimum inside that window is used, so the window must be closed before
@@ -292,7 +292,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                         {
                             lockedBaselineSignalValue.AddIfNewValue(startTime, UnknownBaselineSignalValue);
                         }
-                        valleyToValley.AddIfNewValue(startTime, currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.Valley2Valley);
+                        valleyToValley.AddIfNewValue(startTime, currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.ValleyToValley);
                         // The next locked segment starts here. Only Baseline settings move it;
                         // other parameters do not split baseline segments.
                         currentStartTime = startTime;
@@ -302,45 +302,45 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                         // adds a step.
                         detectNegativePeaksMode.Add(startTime, (DetectNegativePeaks)(int)level);
                         break;
-                    case SmartDetectionParameterName.DetectShoulders:
+                    case SmartDetectionParameterName.DetectShoulderPeaks:
                         detectShoulders.AddIfNewValue(startTime, ToBool(level));
                         break;
-                    case SmartDetectionParameterName.FrontingSensitivity:
+                    case SmartDetectionParameterName.FrontingSensitivityFactor:
                         frontingSensitivityFactor.AddIfNewValue(startTime, level / 100);
                         break;
-                    case SmartDetectionParameterName.IsDetecting:
+                    case SmartDetectionParameterName.InhibitIntegration:
                         // The stored value is inverted. A setting level above 0.5 turns detection
                         // off from this time on, and one at or below 0.5 turns it back on.
                         isDetecting.AddIfNewValue(startTime, !ToBool(level));
                         break;
-                    case SmartDetectionParameterName.MaxRiderRatio:
+                    case SmartDetectionParameterName.MaximumRiderRatio:
                         maxRiderRatio.AddIfNewValue(startTime, level / 100);
                         break;
-                    case SmartDetectionParameterName.MaxPeakWidth:
+                    case SmartDetectionParameterName.MaximumWidth:
                         maxPeakWidth.AddIfNewValue(startTime, level);
                         break;
-                    case SmartDetectionParameterName.MinPeakWidth:
+                    case SmartDetectionParameterName.MinimumWidth:
                         minPeakWidth.AddIfNewValue(startTime, level);
                         break;
-                    case SmartDetectionParameterName.MinPeakArea:
+                    case SmartDetectionParameterName.MinimumArea:
                         minPeakArea.AddIfNewValue(startTime, level);
                         break;
-                    case SmartDetectionParameterName.BaselineBox:
+                    case SmartDetectionParameterName.MinimumBaselineBoxWidth:
                         minBaselineBoxWidth.AddIfNewValue(startTime, level);
                         break;
-                    case SmartDetectionParameterName.MinPeakHeight:
+                    case SmartDetectionParameterName.MinimumHeight:
                         minPeakHeight.AddIfNewValue(startTime, level);
                         break;
-                    case SmartDetectionParameterName.MinRelativePeakArea:
+                    case SmartDetectionParameterName.MinimumRelativeArea:
                         minRelativePeakArea.AddIfNewValue(startTime, level / 100);
                         break;
-                    case SmartDetectionParameterName.MinRelativePeakHeight:
+                    case SmartDetectionParameterName.MinimumRelativeHeight:
                         minRelativePeakHeight.AddIfNewValue(startTime, level / 100);
                         break;
-                    case SmartDetectionParameterName.MinRiderRatio:
+                    case SmartDetectionParameterName.MinimumRiderRatio:
                         minRiderRatio.AddIfNewValue(startTime, level / 100);
                         break;
-                    case SmartDetectionParameterName.MinSignalToNoiseRatio:
+                    case SmartDetectionParameterName.MinimumSignalNoiseRatio:
                         signalToNoiseRatio.AddIfNewValue(startTime, level);
                         break;
                     case SmartDetectionParameterName.Peak2PeakPeakGrouping:
@@ -362,10 +362,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                         // non-negative levels. For example, 1.6 becomes 2 and 1.4 becomes 1.
                         riderDetection.AddIfNewValue(startTime, (RiderDetection)(int)(level + 0.5));
                         break;
-                    case SmartDetectionParameterName.OldRiderSkimming:
+                    case SmartDetectionParameterName.RiderSkimming:
                         riderSkimmingMode.AddIfNewValue(startTime, (RiderSkimming)(int)(level + 0.5));
                         break;
-                    case SmartDetectionParameterName.TailingSensitivity:
+                    case SmartDetectionParameterName.TailingSensitivityFactor:
                         tailingSensitivityFactor.AddIfNewValue(startTime, level / 100);
                         break;
                     case SmartDetectionParameterName.SnapBaseline:
@@ -405,7 +405,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
             }
             // The last segment has no closing Baseline setting, so it is locked up to the X of the
             // final data point.
-            if (currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.Straight || currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.Elevated)
+            if (currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.LockAtCurrentLevel || currentBaselineType == Mivotor.Chromeleon.Data.BaselineType.LockAtGlobalMinimum)
             {
                 AddBaselineLock(rawSignal, lockedBaselineSignalValue, currentBaselineType, currentStartTime, rawSignal[rawSignal.Count - 1].X);
             }
@@ -444,7 +444,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         /// </summary>
         public static bool IsLockedBaselineType(BaselineType baselineType)
         {
-            return baselineType == Mivotor.Chromeleon.Data.BaselineType.Elevated || baselineType == Mivotor.Chromeleon.Data.BaselineType.Straight;
+            return baselineType == Mivotor.Chromeleon.Data.BaselineType.LockAtGlobalMinimum || baselineType == Mivotor.Chromeleon.Data.BaselineType.LockAtCurrentLevel;
         }
     }
 }

@@ -20,5 +20,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
     /// Two overlapping peaks are always grouped together.
     /// </summary>
     Fixed,
+
+    /// <summary>
+    /// Overlapping peaks are grouped (peak grouping switched on by a detection setting).
+    /// </summary>
+    PeakGrouping,
+
+    /// <summary>
+    /// Overlapping peaks are separated by perpendicular drops (peak grouping switched off by a detection setting).
+    /// </summary>
+    PerpendicularDrop,
   }
 }

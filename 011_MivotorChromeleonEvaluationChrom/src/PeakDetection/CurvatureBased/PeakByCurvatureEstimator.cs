@@ -117,11 +117,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 bool currentIsNegative = currentPoint.Y < 0;
                 // Positive curvature only counts where negative peaks may be detected. Where they
                 // may never be detected, only negative curvature starts a region.
-                bool currentIsPositive = detectNegative != DetectNegativePeaks.NeverDetect && currentPoint.Y > 0;
+                bool currentIsPositive = detectNegative != DetectNegativePeaks.Off && currentPoint.Y > 0;
 
                 if (detectionParameterEnabled.At(t) && Math.Abs(currentPoint.Y) > threshold)
                 {
-                    if (detectNegative != DetectNegativePeaks.NeverDetect || currentIsNegative)
+                    if (detectNegative != DetectNegativePeaks.Off || currentIsNegative)
                     {
                         if (currentIsNegative || currentIsPositive)
                         {
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                                 estimation.StartIsInflectionPoint = startIsInflectionPoint;
                                 estimation.EndIndex = finalIndex;
                                 estimation.EndIsInflectionPoint = endIsInflectionPoint;
-                                estimation.IsInDetectNegativePeaksArea = detectNegative != DetectNegativePeaks.NeverDetect;
+                                estimation.IsInDetectNegativePeaksArea = detectNegative != DetectNegativePeaks.Off;
 
                                 peakEstimations.Add(estimation);
                             }
@@ -350,7 +350,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
                 if (IsNegative)
                 {
-                    peak.Set(PeakTypes.NegativePeak);
+                    peak.Set(PeakTypes.IsNegative);
                 }
 
                 // An extremum lying on a region border means the signal did not turn inside the
@@ -414,7 +414,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
             List<PeakEstimation> peakEstimations = BuildInitialPeakEstimations(pdResult);
             // Conflict resolution runs only if negative-peak detection is enabled somewhere.
             // Otherwise, every estimation is kept as found.
-            if (pdResult.DetectionParameterSignals.DetectNegativePeaksMode.Any(p => p != DetectNegativePeaks.NeverDetect))
+            if (pdResult.DetectionParameterSignals.DetectNegativePeaksMode.Any(p => p != DetectNegativePeaks.Off))
             {
                 peakEstimations = ResolveNegativePositivePeakConflicts(pdResult, peakEstimations);
             }

@@ -167,7 +167,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			}
 
 			DetectionParametersLocation parameterLocation = DetectionParametersLocation.GetLocation(model);
-			if (parameterLocation.Algorithm != DetectionAlgorithmMode.CurvatureBased)
+			if (parameterLocation.Algorithm != DetectionAlgorithmMode.Smart)
 			{
 				throw new ArgumentException(Resources.ErrorCobraNotEnabled);
 			}

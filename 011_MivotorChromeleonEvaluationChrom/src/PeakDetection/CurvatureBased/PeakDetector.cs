@@ -448,17 +448,17 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                             var peakType = component.ComponentType;
                             switch (peakType)
                             {
-                                case ComponentType.BaselineFree: // constraint is relativeBaselineFreeToBaselineFree
-                                case ComponentType.System: // constraint is relativeSystemToSystem
+                                case ComponentType.Main: // constraint is relativeBaselineFreeToBaselineFree
+                                case ComponentType.Auto: // constraint is relativeSystemToSystem
                                     // There is no constraint for all the other peak types
                                     break;
-                                case ComponentType.LeftBaselineNode:
+                                case ComponentType.BaselineMain:
                                     // The node side is split first, so the merge on the free side
                                     // acts on the group left after the split.
                                     ForceStartIsBaselineNode(result, peak);
                                     ForceEndIsBaselineFree(result, peak);
                                     break;
-                                case ComponentType.NodeToNode:
+                                case ComponentType.BaselineMainBaseline:
                                     ForceStartIsBaselineNode(result, peak);
                                     ForceEndIsBaselineNode(result, peak);
                                     break;
@@ -466,7 +466,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                                     ForceStartIsBaselineFree(result, peak);
                                     ForceEndIsBaselineFree(result, peak);
                                     break;
-                                case ComponentType.BaselineNode:
+                                case ComponentType.MainBaseline:
                                     ForceStartIsBaselineFree(result, peak);
                                     ForceEndIsBaselineNode(result, peak);
                                     break;
@@ -664,7 +664,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 {
                     var location = DetectionParametersLocation.GetLocation(model);
                     if (location.Algorithm
-                        == DetectionAlgorithmMode.CurvatureBased)
+                        == DetectionAlgorithmMode.Smart)
                     {
                         // Builds only the prerequisite parts of detection (noise and derivatives),
                         // with the dynamic source signal, and caches them on the model without
@@ -698,7 +698,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         {
             if (model == null || model.ProcessingMethod == null) return true; // default behav for unit tests
             // Exceptions are hidden only for the Initial algorithm version.
-            return model.ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.CurvatureBased] != KnownAlgorithmVersions.Initial;
+            return model.ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.Smart] != KnownAlgorithmVersions.Initial;
         }
     }
 }

@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 				var time = peak.ApexPoint.X;
 				if (!shoulders.At(time))
 				{
-					if (peak.Is(PeakTypes.Shoulder))
+					if (peak.Is(PeakTypes.IsShoulder))
 					{
 						removedPeaks.Add(peak);
 					}
@@ -188,9 +188,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			IList<Peak> removedPeaks = new List<Peak>();
 			foreach (Peak peak in GetRemovablePeaks(result))
 			{
-				if (peak.Is(PeakTypes.Negative))
+				if (peak.Is(PeakTypes.IsNegative))
 				{
-					if (detectNegativePeaksMode.At(peak.ApexPoint.X) == DetectNegativePeaks.DontLabel)
+					if (detectNegativePeaksMode.At(peak.ApexPoint.X) == DetectNegativePeaks.OnDontLabel)
 					{
 						removedPeaks.Add(peak);
 					}

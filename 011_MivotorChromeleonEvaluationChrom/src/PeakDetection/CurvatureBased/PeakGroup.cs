@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			Initialize(new[] { peak });
 			m_BaselineType = baselineType;
 			Grouping = grouping;
-			IsNegative = peak.Is(PeakTypes.Negative);
+			IsNegative = peak.Is(PeakTypes.IsNegative);
 
 			// Negative peaks and groups whose grouping is switched on never merge with their
 			// neighbours, since both merge flags keep their default of false.
@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 		public void ChangeToRider(Peak mainPeak, Peak riderPeak)
 		{
 			// Equal apex times count as RiderAfter.
-			var riderType = riderPeak.ApexPoint.X < mainPeak.ApexPoint.X ? PeakTypes.RiderBefore : PeakTypes.RiderAfter;
+			var riderType = riderPeak.ApexPoint.X < mainPeak.ApexPoint.X ? PeakTypes.RiderUp : PeakTypes.RiderDown;
 
 			riderPeak.Set(riderType);
 			// a baselines needs to be assigned even if it is degenerated

@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 		{
 			if (m_Result.DetectionParameterSignals.BaselineType == null)
 			{
-				return BaselineType.PerpendicularDrop;
+				return BaselineType.DropPerpendicular;
 			}
 			Debug.Assert(m_Result.DetectionParameterSignals.BaselineType != null);
 			return m_Result.DetectionParameterSignals.BaselineType.At(peak.ApexPoint.X);
@@ -158,9 +158,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 						if (result2 == null)
 						{
 							peak.RiderBaseline = null;
-							peak.Clear(PeakTypes.RiderAfter);
-							peak.Clear(PeakTypes.RiderBefore);
-							peak.Clear(PeakTypes.AmbiguosRider);
+							peak.Clear(PeakTypes.RiderDown);
+							peak.Clear(PeakTypes.RiderUp);
+							peak.Clear(PeakTypes.IsRider);
 						}
 						else
 						{
@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
 				// Rebuilt groups always use perpendicular drop whatever the old type was; riders
 				// that kept a main peak are reskimmed afterwards.
-				var list = new PeakGroup(peaks, BaselineType.PerpendicularDrop);
+				var list = new PeakGroup(peaks, BaselineType.DropPerpendicular);
 
 				if (anyRemovedRider)
 				{
@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 					// With a snapped baseline, removing a main peak rebuilds the rest of the group
 					// from the hull, split into the peaks to the left and to the right of the
 					// removed peak.
-					if (group.BaselineType == BaselineType.PerpendicularDrop && m_Result.DetectionParameterSignals.SnapBaseline.At(retTimeOfRemovedPeak))
+					if (group.BaselineType == BaselineType.DropPerpendicular && m_Result.DetectionParameterSignals.SnapBaseline.At(retTimeOfRemovedPeak))
 					{
 						List<Peak> peaksLeft, peaksRight;
 

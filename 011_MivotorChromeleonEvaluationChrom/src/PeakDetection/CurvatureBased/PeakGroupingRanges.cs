@@ -58,7 +58,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
         // A Group From while grouping is already on is ignored; only the first one after Off opens
         // a range.
-        if (parameterName == SmartDetectionParameterName.Group_From_02 && grouping == Grouping.Off) // range starts, grouping is taken from the setting value
+        if (parameterName == SmartDetectionParameterName.PeakGroupStart && grouping == Grouping.Off) // range starts, grouping is taken from the setting value
         {
           grouping = GetGroupingFromSetting(setting); // if value == 0 => Grouping = Auto else => Grouping = Fixed
           rangeStart = rangeEnd;
@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
           isInEditedRange = autoGroup;
         }
 
-        if (parameterName == SmartDetectionParameterName.Group_To_02 && grouping != Grouping.Off) // range started, grouping is on => range ends at current setting
+        if (parameterName == SmartDetectionParameterName.PeakGroupEnd && grouping != Grouping.Off) // range started, grouping is on => range ends at current setting
         {
           if (!isInEditedRange)
           {
@@ -134,9 +134,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         switch (setting.ParameterName)
         {
           case SmartDetectionParameterName.Auto_Group_Peaks:
-          case SmartDetectionParameterName.Group_From_02:
+          case SmartDetectionParameterName.PeakGroupStart:
           case SmartDetectionParameterName.Group_Time_02:
-          case SmartDetectionParameterName.Group_To_02:
+          case SmartDetectionParameterName.PeakGroupEnd:
             list.Add(setting);
             break;
         }

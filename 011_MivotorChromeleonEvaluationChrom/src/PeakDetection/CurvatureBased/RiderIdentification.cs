@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                             double peakHeightRatio = peak.Height / mainPeakHeight;
 
                             // rider detection must be enabled and the ratio must lie within the thresholds
-                            if (riderDetection.At(time) != RiderDetection.None &&
+                            if (riderDetection.At(time) != RiderDetection.Off &&
                                 peakHeightRatio >= minRiderRatio.At(time) && peakHeightRatio <= maxRiderRatio.At(time))
                             {
                                 riders.Add(peak);
@@ -153,7 +153,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 if (peak.HasValidComponentAssignment)
                 {
                     IComponent component = peak.AssignedComponent;
-                    return component != null && component.ComponentType == ComponentType.Force_Rider;
+                    return component != null && component.ComponentType == ComponentType.Rider;
                 }
                 return false;
             }
@@ -168,7 +168,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 if (peak.HasValidComponentAssignment)
                 {
                     IComponent component = peak.AssignedComponent;
-                    return component == null || (component.ComponentType == ComponentType.Auto_Peak);
+                    return component == null || (component.ComponentType == ComponentType.Auto);
                 }
 
                 return true;
@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
                 RiderDetection riderDetection = result.DetectionParameterSignals.RiderDetection.At(mainPeak.ApexPoint.X);
                 // do not connect if rider detection forbids that
-                if (riderDetection == RiderDetection.None)
+                if (riderDetection == RiderDetection.Off)
                 {
                     return false;
                 }
@@ -263,20 +263,20 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                     if (mainPeakApexX < riderPeakApexX)
                     {
                         // check merge direction
-                        mergeDirectionOK = ((riderDetection != RiderDetection.Right) && heightDifference < 0);
+                        mergeDirectionOK = ((riderDetection != RiderDetection.FrontOnly) && heightDifference < 0);
                     }
                     else
                     {
                         // check merge direction
-                        mergeDirectionOK = ((riderDetection != RiderDetection.Left) && heightDifference > 0);
+                        mergeDirectionOK = ((riderDetection != RiderDetection.TailOnly) && heightDifference > 0);
                     }
                 }
                 else
                 {
                     // check merge direction
                     mergeDirectionOK = (
-                        (mainPeakApexX < riderPeakApexX && riderDetection != RiderDetection.Right) ||
-                        (riderPeakApexX < mainPeakApexX && riderDetection != RiderDetection.Left));
+                        (mainPeakApexX < riderPeakApexX && riderDetection != RiderDetection.FrontOnly) ||
+                        (riderPeakApexX < mainPeakApexX && riderDetection != RiderDetection.TailOnly));
                 }
                 return mergeDirectionOK;
             }

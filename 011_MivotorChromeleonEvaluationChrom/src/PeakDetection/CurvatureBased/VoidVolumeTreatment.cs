@@ -20,12 +20,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			var widthTime = window.Width.Value.Value;
 			switch (retention.Interpretation)
 			{
-				case RetentionInterpretation.Default:
+				case RetentionInterpretation.RetentionTimeStandard:
 					break;
-				case RetentionInterpretation.AddReferenceComponentRetentionTime:
+				case RetentionInterpretation.TimeDistance:
 					retentionTime += (double)retention.ReferenceComponent.Retention.Time;
 					break;
-				case RetentionInterpretation.ProportionalToReferenceComponentRetentionTime:
+				case RetentionInterpretation.TimeRatio:
 					// The reference retention time is taken as a percentage, so 50 with a
 					// reference at 4.0 min gives 2.0 min.
 					retentionTime *= (double)retention.ReferenceComponent.Retention.Time / 100;
@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 				case WindowInterpretation.Absolute:
 					// window.Width is just the width of the window
 					break;
-				case WindowInterpretation.RelativeToRetentionTime:
+				case WindowInterpretation.Relative:
 					// window.Width is given in percent of retention time
 					widthTime *= retentionTime;
 					widthTime /= 100;

@@ -142,8 +142,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
                     size = GetCobraBoxSize(chm);
                     return true;
 
-                case DetectionAlgorithmMode.Custom1:
-                case DetectionAlgorithmMode.Custom2:
+                case DetectionAlgorithmMode.Genesis:
+                case DetectionAlgorithmMode.ICIS:
                 default:
                     // The size is a placeholder; the false return tells the caller to use
                     // GetBoxSizeForPeak instead.

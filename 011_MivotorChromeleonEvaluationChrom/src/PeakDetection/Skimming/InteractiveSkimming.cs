@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
             // Only the exponential-with-tangential mode has a fallback; a failing plain tangential
             // request is retried as tangential.
             if (baseline == null && skimming == RiderSkimming.ExponentialWithTangentialBaseline)
-                baseline = SkimRider(model, mainPeak, RiderSkimming.TangentialWithExponentialOrBaseline, start, end);
+                baseline = SkimRider(model, mainPeak, RiderSkimming.TangentialAtLowerPeakEnd, start, end);
             return baseline;
         }
 
@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
                 leftBoundary = Math.Max(mainPeak.ApexPoint.X, leftBoundary);
                 rightBoundary = Math.Min(mainPeak.EndPoint.X, rightBoundary);
 
-                if (skimmingMode == RiderSkimming.ExponentialWithMinimumSlopeConstraint)
+                if (skimmingMode == RiderSkimming.Exponential)
                 {
                     var signal = model.SignalReader;
                     int minimum;
@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
                 leftBoundary = Math.Max(mainPeak.StartPoint.X, leftBoundary);
                 rightBoundary = Math.Min(mainPeak.ApexPoint.X, rightBoundary);
 
-                if (skimmingMode == RiderSkimming.ExponentialWithMinimumSlopeConstraint)
+                if (skimmingMode == RiderSkimming.Exponential)
                 {
                     var signal = model.SignalReader;
                     int minimum;
@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
 
             if (skimmingMode == RiderSkimming.ExponentialWithTangentialBaseline)
             {
-                var initialMode = RiderSkimming.TangentialWithExponentialOrBaseline;
+                var initialMode = RiderSkimming.TangentialAtLowerPeakEnd;
                 var initialSkimming = SkimmingHelper.CreateSkimming(initialMode, new TangentialBaselineEstimator());
                 var initialBaseline = initialSkimming.GetBaseline(derivatives, mainPeak, leftBoundary, startTime, endTime, rightBoundary);
 

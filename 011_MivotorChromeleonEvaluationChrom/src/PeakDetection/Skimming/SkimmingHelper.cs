@@ -27,9 +27,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
             // FixedEnd) from IntersectBaselineAlwaysTangential (delimiters are kept).
             switch (skimmingMode)
             {
-                case RiderSkimming.Tangential:
+                case RiderSkimming.TangentialAtLowerPeakEnd:
                     return new TangentialSkimming(estimator, fixUpperDelimiter: false);
-                case RiderSkimming.IntersectBaselineAlwaysTangential:
+                case RiderSkimming.TangentialAtBothPeakEnds:
                     return new TangentialSkimming(estimator, fixUpperDelimiter: true);
                 case RiderSkimming.Exponential:
                     return new ExponentialSkimming(estimator);

@@ -175,7 +175,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
         private static DetectionParametersLocation CreateNone()
         {
-            return new DetectionParametersLocation(DetectionAlgorithmMode.None
+            return new DetectionParametersLocation(DetectionAlgorithmMode.UnknownEnumValue
                 , DetectionParametersLevel.None);
         }
 
@@ -341,12 +341,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         public object GetDetectionParameters(IProcessingMethod method)
         {
             if (Level != DetectionParametersLevel.None 
-                && Algorithm != DetectionAlgorithmMode.None 
+                && Algorithm != DetectionAlgorithmMode.UnknownEnumValue 
                 && method != null)
             {
                 switch (Algorithm)
                 {
-                    case DetectionAlgorithmMode.TorrerixClassic: return GetClassicDetectionSettings(method);
+                    case DetectionAlgorithmMode.Classic: return GetClassicDetectionSettings(method);
                     case DetectionAlgorithmMode.Genesis: return GetGenesisDetection(method);
                     case DetectionAlgorithmMode.Icis: return GetIcisDetection(method);
                     case DetectionAlgorithmMode.SmartDetection: return GetSmartDetection(method);
@@ -364,7 +364,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             var info = GetLocation(chromatogram);
             return info.Level != DetectionParametersLevel.None 
-                && info.Algorithm != DetectionAlgorithmMode.None 
+                && info.Algorithm != DetectionAlgorithmMode.UnknownEnumValue 
                     ? info.GetDetectionParameters(chromatogram.ProcessingMethod) 
                     : null;
         }

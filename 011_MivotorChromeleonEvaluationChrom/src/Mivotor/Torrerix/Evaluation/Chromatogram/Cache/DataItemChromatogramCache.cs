@@ -373,7 +373,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 			foreach (var chromatogram in chromatograms)
 			{
 				var cacheDataLocation = GetCacheDataLocation(chromatogram);
-				if (cacheDataLocation.Type != CacheDataLocationType.NotCached)
+				if (cacheDataLocation.Type != CacheDataLocationType.None)
 				{
 					if (!chromatogramsPerDataLocation.TryGetValue(cacheDataLocation, out var chromatogramsPerKey))
 					{
@@ -640,11 +640,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 
 		private static bool AreChromatogramsDependingOnOtherInjections(IProcessingMethod method)
 		{
-			if (!method.MatrixBlankSubtractionEnabled && method.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.Sav_Gol)
+			if (!method.MatrixBlankSubtractionEnabled && method.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.SubtractRecentInjection)
 			{
 				return method.Components.Any(c =>
 					c.PreviousRetention.Enabled &&
-					c.Retention.Interpretation != RetentionInterpretation.Ignore);
+					c.Retention.Interpretation != RetentionInterpretation.UnknownEnumValue);
 			}
 
 			return true;
@@ -707,7 +707,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 			}
 
 			var status = (InjectionStatus)item.Status;
-			if (status != InjectionStatus.Ok && status != InjectionStatus.OutOfSpec)
+			if (status != InjectionStatus.Finished && status != InjectionStatus.Interrupted)
 			{
 				return false;
 			}

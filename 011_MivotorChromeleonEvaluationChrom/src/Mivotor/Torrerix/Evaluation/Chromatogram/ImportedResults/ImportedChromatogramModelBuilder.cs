@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
             // Riders of type None create no rider baseline, so the peak keeps whatever rider it
             // had.
             RiderBaselineType type = rider.Type;
-            if (type != RiderBaselineType.None)
+            if (type != RiderBaselineType.UnknownEnumValue)
             {
                 peak.RiderBaseline = new RiderBaseline(type, rider.StartPt, rider.StartSlope, rider.EndPt, rider.EndSlope);
             }
