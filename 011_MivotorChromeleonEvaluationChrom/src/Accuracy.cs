@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
 
     public const double Epsilon = 1e-12;
 
-    public static bool EpsilonEquals(double a, double b) {
+    public static bool EpsilonEquals(this double a, double b) {
       return EpsilonEquals(a, b, Epsilon);
     }
 
@@ -16,8 +16,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
     /// The comparison is strict, so a difference exactly equal to epsilon counts as unequal; a
     /// negative epsilon makes every pair unequal.
     /// </summary>
-    public static bool EpsilonEquals(double a, double b, double epsilon) {
+    public static bool EpsilonEquals(this double a, double b, double epsilon) {
       return System.Math.Abs(a - b) < epsilon;
+    }
+
+    public static bool EpsilonEquals(this RawData.DataPoint a, RawData.DataPoint b, double epsilon) {
+      return EpsilonEquals(a.X, b.X, epsilon) && EpsilonEquals(a.Y, b.Y, epsilon);
     }
 
     public static bool IsEpsilonZero(double a) {
@@ -59,11 +63,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
       return v <= min + Epsilon || max <= v + Epsilon;
     }
 
-    public static bool LessOrEqual(double lhs, double rhs) {
+    public static bool LessOrEqual(this double lhs, double rhs) {
       return lhs < rhs + Epsilon;
     }
 
-    public static bool GreaterOrEqual(double lhs, double rhs) {
+    public static bool GreaterOrEqual(this double lhs, double rhs) {
       return lhs > rhs - Epsilon;
     }
     

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
@@ -59,7 +60,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			PeakList peaks = Owner.Peaks;
 			// Only peaks lying completely between start and end are considered; if there are none
 			// the key stays the start time.
-			IList<IPeak> peaksInRange = PeakListHelper.GetPeaksCompletelyInRange<IPeak>( peaks, baseline.StartPoint.X, baseline.EndPoint.X );
+			IList<IPeak> peaksInRange = PeakListHelper.GetPeaksCompletelyInRange<IPeak>( peaks, baseline.StartPoint.X, baseline.EndPoint.X ).ToList();
 			foreach( IPeak peak in peaksInRange )
 			{
 				// Strict comparison keeps the first peak of equal maximum height, so ties give a

@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				if (blankRunInjection.IsInjectedBefore(timeOfSingleInjection))
 				{
 					IChannel channel = GetChannel(chromatogram);
-					signal = blankRunInjection.TryGetSignal(channel);
+					signal = InjectionExtensions.TryGetSignal(blankRunInjection, channel);
 				}
 
 				// Reaching here with null means the blank run was injected too late or has no
@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			var evaluationChromatogram = chromatogram as Chromatogram;
 			if (evaluationChromatogram == null)
 			{
-				channel = chromatogram.GetChannel();
+				channel = ChannelHelpers.GetChannel(chromatogram);
 			}
 			else
 			{
@@ -364,7 +364,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			return false;
 		}
 
-		internal static Channel GetChannel(ISignal signal, IDataItem nameProvider)
+		internal static Channel GetChannel(this ISignal signal, IDataItem nameProvider)
 		{
 			ISignalMetadata metadata = null;
 			if (signal != null)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram
@@ -31,6 +30,24 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             get { return (End.Y - Start.Y) / (End.X - Start.X); }
         }
 
+        /// <summary>The X distance from start to end.</summary>
+        public double Dx
+        {
+            get { return End.X - Start.X; }
+        }
+
+        /// <summary>The Y of the line at X (<see cref="SignalValue"/>).</summary>
+        public double GetYOfX(double x)
+        {
+            return SignalValue(x);
+        }
+
+        /// <summary>The part of the line (extended) between the two X values.</summary>
+        public DataPointLine GetSegmentFromXRange(double fromX, double toX)
+        {
+            return new DataPointLine(fromX, SignalValue(fromX), toX, SignalValue(toX));
+        }
+
         /// <summary>The Y of the line at X; for two points at the same X, the mean of their Y.</summary>
         public double SignalValue(double x)
         {
@@ -46,16 +63,6 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         public double VerticalDistance(DataPoint point)
         {
             return point.Y - SignalValue(point.X);
-        }
-
-        /// <summary>The segment from point index to point index + 1 of the list.</summary>
-        public static DataPointLine GetSegment(IList<DataPoint> points, int index)
-        {
-            if (points == null)
-            {
-                throw new ArgumentNullException("points");
-            }
-            return new DataPointLine(points[index], points[index + 1]);
         }
 
         /// <summary>The segment from point index to point index + 1 of the list.</summary>

@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
 			public ChromatogramSpecification(IChromatogram template)
 			{
-				m_Channel = template.GetChannel();
+				m_Channel = ChannelHelpers.GetChannel(template);
 				// The single injection lock time is captured once so that every matrix lookup uses
 				// the same cut-off.
 				m_SingleInjectionLockDate = template.Injection.GetTimeOfSingleInjectionLockOrNull();
@@ -189,7 +189,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			/// <returns>Chromatogram data or null, if no respective chromatogram data is available.</returns>
 			internal IChromatogram Select(IInjection injection)
 			{
-				return injection.TryGetChromatogramIfInjectedBefore(m_Channel, m_SingleInjectionLockDate);
+				return InjectionExtensions.TryGetChromatogramIfInjectedBefore(injection, m_Channel, m_SingleInjectionLockDate);
 			}
 		}
     }

@@ -21,7 +21,7 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>The items a system transaction changed.</summary>
-        public static IEnumerable<IDataItem> PendingItems(Transaction transaction)
+        public static IEnumerable<IDataItem> PendingItems(this Transaction transaction)
         {
             CacheTransactionBase cacheTransaction = CurrentCache.CacheTransactionManager.GetAssignedCacheTransaction(Check(transaction));
             return cacheTransaction == null ? Enumerable.Empty<IDataItem>() : cacheTransaction.TransactionedItems.Cast<IDataItem>().ToList();

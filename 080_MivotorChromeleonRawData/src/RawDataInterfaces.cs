@@ -8,7 +8,7 @@ using Wintellect.PowerCollections;
 namespace Mivotor.Chromeleon.RawData
 {
     /// <summary>One point of a signal or spectrum: X (time or scan value) and Y (signal value).</summary>
-    public struct DataPoint
+    public partial struct DataPoint
     {
         public DataPoint(double x, double y)
         {

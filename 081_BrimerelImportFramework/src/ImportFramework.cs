@@ -19,19 +19,42 @@ namespace Brimerel.ImportFramework.BaseImportFramework
 
 namespace Brimerel.ImportFramework.BaseImportFramework.Interfaces
 {
+    using System.Collections.Generic;
+
+    /// <summary>A value an importer read beside the data (a result of the other data system), kept by category and formula id.</summary>
     public interface IAdditionalValue
     {
+        ImportCategory Category { get; }
+
+        string FormulaId { get; }
+
+        object Value { get; }
     }
 
     public interface IAdditionalValueCollection
     {
+        void Add(ImportCategory category, string formulaId, object value);
+
+        /// <summary>The value of the category and formula id; null when there is none.</summary>
+        object GetValue(ImportCategory category, string formulaId);
+
+        /// <summary>The values of the category (all values for Any).</summary>
+        IEnumerable<IAdditionalValue> GetValues(ImportCategory category);
+
+        /// <summary>All values, in the order they were added.</summary>
+        IEnumerable<IAdditionalValue> ImportedProperties { get; }
     }
 
+    /// <summary>The description of an imported value (which values an importer provides).</summary>
     public interface IAdditionalValueMetaData
     {
+        ImportCategory Category { get; }
+
+        string FormulaId { get; }
     }
 
     public interface IAdditionalValueMetaDataCollection
     {
+        IEnumerable<IAdditionalValueMetaData> MetaData { get; }
     }
 }

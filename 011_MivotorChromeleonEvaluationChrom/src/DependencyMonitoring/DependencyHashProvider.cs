@@ -548,7 +548,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                             {
                                 // A chromatogram that was not injected before the lock threshold
                                 // is treated as absent, and only its CopiedId is written.
-                                var previousChromatogram = (IChromatogramInvalidationTarget) injection.TryGetChromatogramIfInjectedBefore(channel, injectionLockThreshold);
+                                var previousChromatogram = (IChromatogramInvalidationTarget) InjectionExtensions.TryGetChromatogramIfInjectedBefore(injection, channel, injectionLockThreshold);
                                 if (previousChromatogram != null)
                                 {
                                     var provider = previousChromatogram.TryGetDependencyHashProvider();
@@ -849,7 +849,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             // Matrix injections after the lock threshold are skipped entirely, including their
             // CopiedId.
-            var chromatogram = (IChromatogramInvalidationTarget) injection.TryGetChromatogramIfInjectedBefore(channel, singleInjectionLockThreshold);
+            var chromatogram = (IChromatogramInvalidationTarget) InjectionExtensions.TryGetChromatogramIfInjectedBefore(injection, channel, singleInjectionLockThreshold);
             if (chromatogram != null)
             {
                 var provider = chromatogram.TryGetDependencyHashProvider();

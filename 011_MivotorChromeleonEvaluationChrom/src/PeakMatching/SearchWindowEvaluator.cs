@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
 
                         // The channel and lock time are those of the current chromatogram, so
                         // previous runs are looked up on the same channel.
-                        IChromatogram prevChromatogram = previousInjection.TryGetChromatogramIfInjectedBefore(Channel, DateTimeThreshold);
+                        IChromatogram prevChromatogram = InjectionExtensions.TryGetChromatogramIfInjectedBefore(previousInjection, Channel, DateTimeThreshold);
                         if (prevChromatogram != null)
                         {
                             yield return prevChromatogram;
