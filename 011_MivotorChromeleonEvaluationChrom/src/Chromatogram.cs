@@ -1238,6 +1238,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			}
 		}
 
+		/// <summary>
+		/// Only the cache data category changes, so the commit stores the cache data without a new
+		/// version or audit trail entry.
+		/// </summary>
+		void SetCacheDataChanged()
+		{
+			SetChanged(ItemPropertyCategories.CacheData);
+		}
+
 		#region ISpectralLibrarySearchHitListCacheProvider
 
 		static readonly SpectralLibrarySearchHitListCache s_SpectralLibrarySearchHitListCache = new SpectralLibrarySearchHitListCache();

@@ -234,7 +234,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 		/// <summary>
 		/// Gets retention time format string with a 'F{0}' pattern, e.g. "F4".
 		/// </summary>
-		internal static string GetPreferredRetentionTimeFormat(double stepMin)
+		internal static string GetPreferredRetentionTimeFormat(this double stepMin)
 		{
 			// Example: stepMin 0.0002 gives -log10 of about 3.7, rounded up to 4, so "F4". The
 			// result is clamped to 3..10, so steps of 0.01 or larger still give "F3" and very

@@ -958,7 +958,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			{
 				if (scope != null)
 				{
-					scope.Dispose();
+					((IDisposable)scope).Dispose();
 				}
 			}
 		}

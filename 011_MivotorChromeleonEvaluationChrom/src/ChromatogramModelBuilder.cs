@@ -14,6 +14,7 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Utilities;
 using Mivotor.Common.Utilities.Memoization;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 using log4net;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram
@@ -352,7 +353,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         /// </summary>
         private static IEnumerable<ChromatogramModel> GetChromatogramModelsBeforeAndIncluding(ChromatogramModel model)
         {
-            var injections = model.Chromatogram.Injection.ContainingList;
+            var injections = model.Chromatogram.Injection.ContainingList.OfType<IInjection>().ToList();
             var chromatogramModels = new List<ChromatogramModel>(injections.Count);
 
             var currentChannel = model.Channel;
@@ -375,7 +376,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
         private static IEnumerable<ChromatogramModel> GetRetentionTimeStandardChromatogramModels(ChromatogramModel model)
         {
-            var injections = model.Chromatogram.Injection.ContainingList;
+            var injections = model.Chromatogram.Injection.ContainingList.OfType<IInjection>().ToList();
             var chromatogramModels = new List<ChromatogramModel>(injections.Count);
 
             var currentChannel = model.Channel;

@@ -116,7 +116,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			// matrix values null.
 			if (sequence != null && !string.IsNullOrEmpty(processingMethodName))
 			{
-				var injections = sequence.Injections
+				var injections = ((IEnumerable<IInjection>)sequence.Injections)
 					.Where(i => i.Is(SampleType.Matrix)
 						&& string.Equals(i.ProcessingMethodName, processingMethodName, StringComparison.CurrentCultureIgnoreCase));
 				return injections.ToList();

@@ -1465,6 +1465,33 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
         }
 
+        /// <summary>The group of the Smart detection the peak belongs to while it is detected.</summary>
+        internal PeakDetection.CurvatureBased.PeakGroup PeakGroup { get; set; }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasValidComponentAssignments()
+        {
+            Debug.Assert(HasValidComponentAssignment);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasInvalidComponentAssignments()
+        {
+            Debug.Assert(!HasValidComponentAssignment);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasValidPrimaryResults()
+        {
+            Debug.Assert(HasValidPrimaryResults);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasInvalidPrimaryResults()
+        {
+            Debug.Assert(!HasValidPrimaryResults);
+        }
+
         internal void VerifyInvariants()
         {
             double peakStart = StartPoint.X, peakEnd = EndPoint.X;

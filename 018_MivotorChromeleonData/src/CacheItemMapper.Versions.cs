@@ -29,6 +29,20 @@ namespace Mivotor.Chromeleon.Data
             {
                 throw new ArgumentNullException("item");
             }
+            LoadVersionScalarData(item, item.VersionTransactionNumber);
+        }
+
+        /// <summary>
+        /// Loads the item's own columns of the version valid at the transaction into its base data
+        /// (see <see cref="LoadScalarData"/>); throws <see cref="NoDataRowException"/> when no row is
+        /// valid at that transaction.
+        /// </summary>
+        protected void LoadVersionScalarData(IDataItem item, long versionTransactionNumber)
+        {
+            if (item == null)
+            {
+                throw new ArgumentNullException("item");
+            }
 
             var columns = new List<DataColumn>();
             columns.Add(DatabaseSchema.ItemIdColumn);
@@ -63,7 +77,6 @@ namespace Mivotor.Chromeleon.Data
             List<DataColumn> usedColumns = columns.Where(column => column.IsUsedBySchema(PresentSchemaVersion)).Distinct().ToList();
 
             bool versioned = ItemTypeCollection.KnownTypes[DataItemType].IsVersioned;
-            long versionTransactionNumber = item.VersionTransactionNumber;
             var expressions = new List<QueryExpression>();
             int parameterOffset = 0;
             expressions.Add(new ColumnEqualsValueExpression(ConnectionMetadata, DatabaseSchema.VersionItemIdColumn, item.Id, parameterOffset++));
@@ -76,7 +89,7 @@ namespace Mivotor.Chromeleon.Data
             IDictionary<DataColumn, object> stored = CommandManager.SelectFirst(expressions, usedColumns);
             if (stored == null)
             {
-                throw new DataException(ErrorMessages.NoRowReturned);
+                throw new NoDataRowException(ErrorMessages.NoRowReturned);
             }
             var row = new Dictionary<DataColumn, object>(stored);
 
@@ -165,7 +178,7 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// The physical versions of an item, oldest first.
         /// </summary>
-        private IList<DataItemVersionDescriptor> GetVersionDescriptions(Guid itemId)
+        protected IList<DataItemVersionDescriptor> GetVersionDescriptions(Guid itemId)
         {
             IDictionary<Guid, IList<DataItemVersionDescriptor>> versions = GetVersionDescriptions(new[] { itemId });
             IList<DataItemVersionDescriptor> list;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
@@ -505,7 +506,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             var chromatograms = GetChromatograms();
             // This cast throws if any target is not a Chromatogram.Chromatogram.
-            foreach (Chromatogram.Chromatogram chromatogram in chromatograms)
+            foreach (Evaluation.Chromatogram.Chromatogram chromatogram in chromatograms)
             {
                 chromatogram.RaisePropertyChangedEvent("Peaks");
             }
@@ -1287,7 +1288,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
 
         private void ClearCobraCacheData()
         {
-            foreach (var chromatogram in GetChromatograms().OfType<Chromatogram.Chromatogram>())
+            foreach (var chromatogram in GetChromatograms().OfType<Evaluation.Chromatogram.Chromatogram>())
             {
                 chromatogram.Model.CobraCacheData = null;
             }

@@ -429,7 +429,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 // With void-peak handling, dead time and the end of the first component window
                 // affect detection, so they are hashed only in that case.
                 writer.Write(ProcessingMethod.DelayTimeSettings.DeadTime);
-                writer.Write(VoidVolumeTreatment.GetEndOfFirstComponentWindow(ProcessingMethod.Components));
+                writer.Write(VoidVolumeTreatment.GetEndOfFirstComponentWindow(ProcessingMethod.Components.ToList()));
             }
             else
             {
@@ -606,7 +606,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             if (!m_PreviousRetentionModePerChannel.TryGetValue(channelKey, out mode))
             {
                 mode = PreviousRetentionInjections.None;
-                var components = ProcessingMethod.Components.GetComponentsOfChannel(target.Channel);
+                var components = ProcessingMethod.GetComponentsOfChannel(target.Channel);
                 foreach (var component in components)
                 {
                     var previousRetention = component.PreviousRetention;
@@ -702,7 +702,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             bool result;
             if (!m_UseRententionTimeStandardPerChannel.TryGetValue(channelKey, out result))
             {
-                var components = ProcessingMethod.Components.GetComponentsOfChannel(target.Channel);
+                var components = ProcessingMethod.GetComponentsOfChannel(target.Channel);
                 result = components.Any(component => component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard);
                 m_UseRententionTimeStandardPerChannel[channelKey] = result;
             }

@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
             // The cache scope is disposed before the pending events are raised, so handlers run
             // outside the batch cache.
             if(m_EvaluationCacheScope != null)
-                m_EvaluationCacheScope.Dispose();
+                ((IDisposable)m_EvaluationCacheScope).Dispose();
 
             if (s_Current == this)
             {

@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                 throw new ArgumentNullException(nameof(model));
 
             // Overwrites each peak's Type; running this again gives the same result.
-            foreach (var peak in model.Peaks)
+            foreach (Peak peak in model.Peaks)
             {
                 peak.Type = ComputePeakType(model, peak);
             }

@@ -757,6 +757,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
 
             enum PeakDetectStatusEN { FLAT, UPCRV, UP, BCKDN, DOWN, PKEND, NEGUPCRV, NEGUP, NEGBCKDN, NEGDOWN, INTEG, INHIBITINTEG, SUMMIT, NEGSUMMIT };
 
+            /// <summary>How riders are skimmed (the values GetRiderSkimMode returns); none is never set by a detection parameter.</summary>
+            enum SkimFunctionModeEN { skimNONE = -1, skimLOWER_PEAKEND = 0, skimBT_ONLY = 1, skimEXPONENTIAL = 2 };
+
         }
     }
 

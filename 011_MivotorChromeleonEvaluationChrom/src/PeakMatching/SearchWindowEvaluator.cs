@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         }
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
                 }
                 // No absolute RT could befound, return null in this case
 
@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         return absoluteExpectedRetentionTime * window / 100;
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(windowModus);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(windowModus);
                 }
             }
 
@@ -479,7 +479,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         }
 
                         default:
-                            throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
+                            throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
                     }
                 }
                 // No actual RT could befound, return null in this case
@@ -598,7 +598,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         return 1;
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(previousRetention.Option);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(previousRetention.Option);
                 }
             }
         }

@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 				{
 					// Any noise type other than the two mapped ones throws, so a new enumeration
 					// value needs a case here.
-					throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(noiseType);
+					throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(noiseType);
 				}
 			}
 		}

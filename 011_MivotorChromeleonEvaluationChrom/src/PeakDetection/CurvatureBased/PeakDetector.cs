@@ -437,7 +437,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 ComputePeakMatching(result.ChromatogramModel);
                 // Rider peaks are skipped; only main peaks set the baseline behaviour at group
                 // borders.
-                foreach (var peak in result.Peaks)
+                foreach (Peak peak in result.Peaks)
                 {
                     if (!peak.IsRider)
                     {

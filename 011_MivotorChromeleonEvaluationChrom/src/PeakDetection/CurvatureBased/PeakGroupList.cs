@@ -101,6 +101,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			foreach (var peak in group)
 			{
 				m_GroupOfPeak[peak] = group;
+				peak.PeakGroup = group;
 			}
 			m_Groups.Insert(index, group);
 			// m_Result.Baselines is kept index-aligned with m_Groups; every insert into one must
@@ -389,6 +390,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			foreach (var peak in peaks)
 			{
 				m_GroupOfPeak[peak] = target;
+				peak.PeakGroup = target;
 			}
 		}
 

@@ -187,7 +187,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
         /// </summary>
         private static Tuple<double, double> GetBoxSizeForPeak(IPeak peak)
         {
-            var width = peak.GetWidth() ?? 1.0;
+            var width = peak.GetWidth(0.5) ?? 1.0;
             var slice = width * 0.1;
 
             var height = peak.Height;

@@ -276,9 +276,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 case DetectionParametersLevel.ProcessingMethod:
                     return method.DetectionSettings;
                 case DetectionParametersLevel.MsDetection:
-                    return method.MsDetection.TorrerixClassic;
+                    return method.MsDetection.ChromeleonClassic;
                 case DetectionParametersLevel.ComponentMassTrace:
-                    return GetMassTraceMsDetectionOrDefault(method, TraceId, ComponentCopiedId).TorrerixClassic;
+                    return GetMassTraceMsDetectionOrDefault(method, TraceId, ComponentCopiedId).ChromeleonClassic;
                 default:
                     throw EnumHelper.NotSupportedEnumerationValueException(Level);
             }

@@ -706,7 +706,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 				return false;
 			}
 
-			var status = (InjectionStatus)item.Status;
+			var status = (InjectionStatus)(int)(item.Status.Value ?? 0);
 			if (status != InjectionStatus.Finished && status != InjectionStatus.Interrupted)
 			{
 				return false;
