@@ -8,6 +8,7 @@ using log4net;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.PeakDetect;
+using CommonCorePeak = BrimerelFisher.CommonCore.PeakDetect.Peak;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFisherCommonCore
 {
@@ -120,7 +121,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			WritePeaksToModel(peaks, model);
 		}
 
-		private static void WritePeaksToModel(ItemCollection<Peak> peaks, ChromatogramModel model)
+		private static void WritePeaksToModel(ItemCollection<CommonCorePeak> peaks, ChromatogramModel model)
 		{
 			var chromatogramTimeAxis = model.SignalReader.TimeAxis;
 			var chromatogramMin = chromatogramTimeAxis.Min;
@@ -182,7 +183,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return value;
 		}
 
-		private static IBaseline CreateBaseline(Peak sourcePeak)
+		private static IBaseline CreateBaseline(CommonCorePeak sourcePeak)
 		{
 			var left = ToBaselinePoint(sourcePeak.Left);
 			var right = ToBaselinePoint(sourcePeak.Right);
@@ -197,7 +198,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return new DataPoint(AssureFinite(pt.RetentionTime), AssureFinite(pt.BaselineHeight));
 		}
 
-		private static IPeak CreatePeak(Peak sourcePeak)
+		private static IPeak CreatePeak(CommonCorePeak sourcePeak)
 		{
 			var result = new Peak
 			{
@@ -214,7 +215,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return new DataPoint(AssureFinite(pt.RetentionTime), AssureFinite(pt.HeightAboveBaseline) + AssureFinite(pt.BaselineHeight));
 		}
 
-		private static Signal CreateSignal(ChromatogramModel model)
+		private static BrimerelFisher.CommonCore.Data.Business.Signal CreateSignal(ChromatogramModel model)
 		{
 			var sourceReader = model.SignalReader;
 
@@ -231,7 +232,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 					SignalScans = sourceReaderMS.ScanNumbers,
 				};
 
-				return Signal.FromChromatogramSignal(chromatogramSignal);
+				return BrimerelFisher.CommonCore.Data.Business.Signal.FromChromatogramSignal(chromatogramSignal);
 			}
 			else
 			{
@@ -255,7 +256,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 					SignalScans = null,
 				};
 
-				return Signal.FromChromatogramSignal(chromatogramSignal);
+				return BrimerelFisher.CommonCore.Data.Business.Signal.FromChromatogramSignal(chromatogramSignal);
 			}
 		}
 
