@@ -14,6 +14,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.PeakDetect;
+using Brimerel.ImportFramework.BaseImportFramework;
 using Brimerel.ImportFramework.ResultsObjectModel;
 using log4net;
 
@@ -52,7 +53,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
         Uri folderUri = injection.Url;
         // The URI has the form "<injection>/<channel>.channel/<channel>.chm".
         Uri channelUri = folderUri.CreateChildUri(GetNameWithExtensions(channelName, "channel"));
-        Uri cm7ChromatogramUri = channelUri.CreateChildPathUri(GetNameWithExtensions(channelName, "chm"));
+        Uri cm7ChromatogramUri = channelUri.CreateChildUri(GetNameWithExtensions(channelName, "chm"));
         return cm7ChromatogramUri;
       }
 

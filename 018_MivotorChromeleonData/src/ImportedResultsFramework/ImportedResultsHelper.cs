@@ -6,7 +6,7 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
     /// <summary>
     /// Imported peak results of injections, as the import plug-ins handle them.
     /// </summary>
-    public static class ImportedResultsHelper
+    public static partial class ImportedResultsHelper
     {
         /// <summary>
         /// Merges the imported results of an injection read in parts (one file a channel) into the

@@ -147,6 +147,7 @@ namespace CM6SDKLib
         public string Program { get { return CmStore.Attr(m_Element, "Program"); } }
         public CmSampleType Type { get { return CmStore.Enum(m_Element, "Type", CmSampleType.sample_type_unknown); } }
         public CmSampleStatus Status { get { return CmStore.Enum(m_Element, "Status", CmSampleStatus.CmsampleOutstanding); } }
+        public DateTime InjectTime { get { return CmStore.Date(m_Element, "InjectTime"); } }
 
         public CmObjLocation Directory
         {

@@ -9,6 +9,7 @@ using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.PeakDetect;
 using CommonCorePeak = BrimerelFisher.CommonCore.PeakDetect.Peak;
+using IcisNoiseType = BrimerelFisher.CommonCore.PeakDetect.IcisNoiseType;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFisherCommonCore
 {

@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
                 // Calibration properties come from the sequence's imported data; the first
                 // calibration result whose reference tag matches this peak's reference is used,
                 // and later matches are ignored.
-                var data = model.Chromatogram.Injection.Sequence.BaseData.AdditionalItemData.GetImportedData();
+                var data = ((DataItem)model.Chromatogram.Injection.Sequence).BaseData.AdditionalItemData.GetImportedData();
 
                 if (!string.IsNullOrEmpty(data))
                 {
