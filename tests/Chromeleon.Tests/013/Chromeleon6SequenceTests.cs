@@ -1,7 +1,7 @@
-#if CHROMELEON6_DATA_ACCESS_IN_BUILD // until 013 and 018 are in the solution and referenced here
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
             Directory.Delete(m_Folder, true);
         }
 
-        [Fact]
+        [Fact(Skip = "A data source lists its procedures, whose list class is in 033, not yet in the build")]
         public void SequenceIsReadWithItsInjections()
         {
             using (var cache = new ItemCache())
@@ -58,6 +58,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                 // cache as the root and the host adapter join what the server lists.
                 var hostId = Guid.NewGuid();
                 var host = (DataSourceHost)cache.GetItem(hostId, hostId, DataItem.CurrentVersionTransactionNumber, "localhost", ItemCache.RootItem, typeof(IDataSourceHost), 1, ParentChildRelationType.IdleConnection);
+                // The adapter the root would make for this machine's host once the server named it.
+                typeof(DataSourceHost).GetField("m_ParentAdapter", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(host, new DataSourceHostAdapter(cache, null, true));
                 var id = Guid.NewGuid();
                 var info = new DataItemInfo(id, id, ItemTypeId.DataSource, DataSourceName, host.Id, 1);
                 host.DataSourceHostAdapter.CreateChildAdapter(info, new LegacyDataVaultConnectionParameters { Name = DataSourceName });
@@ -76,4 +79,3 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         }
     }
 }
-#endif

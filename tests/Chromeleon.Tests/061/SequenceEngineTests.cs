@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication.Tests
             public bool ItemExists(Guid itemId) { return itemId == ItemId.XVaultItemId; }
             public IRedirectInfo GetRedirectInfo(Guid localSequenceItemId)
             {
-                return new RedirectInfo { OriginalItemId = ItemId.NetVaultItemId, RedirectedItemId = RedirectedTo, OriginalUrl = ItemId.RedirectedItemUrl, RedirectUrl = ItemId.XVaultItemUrl };
+                return new Common.RedirectInfo { OriginalItemId = ItemId.NetVaultItemId, RedirectedItemId = RedirectedTo, OriginalUrl = ItemId.RedirectedItemUrl, RedirectUrl = ItemId.XVaultItemUrl };
             }
             public IList<ReplicationTransactionInfo> GetTransactionInfo(Guid itemId) { return new List<ReplicationTransactionInfo>(); }
             public IList<ReplicationTransactionInfo> GetRecentTransactionInfo(Guid itemId, Guid startId) { return new List<ReplicationTransactionInfo>(); }
