@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.Commands;
 using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Common.Serialization;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
@@ -47,35 +50,88 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
             Directory.Delete(m_Folder, true);
         }
 
-        [Fact(Skip = "A data source lists its procedures, whose list class is in 033, not yet in the build")]
+        [Fact(Skip = "A data source's child lists include its procedures, whose list class comes with 033 (not yet in the build)")]
         public void SequenceIsReadWithItsInjections()
         {
             using (var cache = new ItemCache())
             {
                 ItemCache.Current = cache;
-                // The data vault server that names this machine's host and lists the older system's
-                // data sources is not in the build: the host and the data source are joined to the
-                // cache as the root and the host adapter join what the server lists.
-                var hostId = Guid.NewGuid();
-                var host = (DataSourceHost)cache.GetItem(hostId, hostId, DataItem.CurrentVersionTransactionNumber, "localhost", ItemCache.RootItem, typeof(IDataSourceHost), 1, ParentChildRelationType.IdleConnection);
-                // The adapter the root would make for this machine's host once the server named it.
-                typeof(DataSourceHost).GetField("m_ParentAdapter", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(host, new DataSourceHostAdapter(cache, null, true));
-                var id = Guid.NewGuid();
-                var info = new DataItemInfo(id, id, ItemTypeId.DataSource, DataSourceName, host.Id, 1);
-                host.DataSourceHostAdapter.CreateChildAdapter(info, new LegacyDataVaultConnectionParameters { Name = DataSourceName });
-                var dataSource = (IDataSource)cache.GetItem(id, id, DataItem.CurrentVersionTransactionNumber, DataSourceName, host, typeof(IDataSource), 1, ParentChildRelationType.GeneralChild);
+                // The data layer's unit test mode reaches the data vault server in this process.
+                ItemCache.IsUnitTest = true;
+                DataServiceController.UseInProcessServer(new LegacyVaultServer(DataSourceName));
+                try
+                {
+                    var dataSource = ItemCache.GetItem<IDataSource>(new Uri("chrom://localhost/" + DataSourceName));
 
-                var folder = (IParentItem)dataSource.Children.Single(c => c.Name == "Project");
-                var sequence = (ISequence)folder.Children.Single(c => c.Name == "Assay");
-                var injections = sequence.Injections.Cast<IInjection>().ToList();
+                    var folder = (IParentItem)dataSource.Children.Single(c => c.Name == "Project");
+                    var sequence = (ISequence)folder.Children.Single(c => c.Name == "Assay");
+                    var injections = sequence.Injections.Cast<IInjection>().ToList();
 
-                Assert.Equal(new[] { "Blank", "Unknown A", "Unknown B" }, injections.Select(i => i.Name).ToArray());
-                Assert.Equal("RA2", injections[1].Position.Value);
-                Assert.Equal(25.0, injections[1].InjectVolume.Value);
-                Assert.Equal("first", injections[0].Comment.Value);
-                Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.BindingValue);
+                    Assert.Equal(new[] { "Blank", "Unknown A", "Unknown B" }, injections.Select(i => i.Name).ToArray());
+                    Assert.Equal("RA2", injections[1].Position.Value);
+                    Assert.Equal(25.0, injections[1].InjectVolume.Value);
+                    Assert.Equal("first", injections[0].Comment.Value);
+                    Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.BindingValue);
+                }
+                finally
+                {
+                    DataServiceController.UseInProcessServer(null);
+                }
             }
+        }
+
+        /// <summary>
+        /// The data vault server of this machine and the service of its vault (the data server part
+        /// is not in the build): it names the host and lists the one legacy vault, whose
+        /// configuration holds the connection parameters of a legacy vault. It takes no locks.
+        /// </summary>
+        private sealed class LegacyVaultServer : IDataServerService, IDataSourceService
+        {
+            private readonly DataItemInfo m_Host = new DataItemInfo(Guid.NewGuid(), Guid.NewGuid(), ItemTypeId.DataSourceHost, "localhost");
+            private readonly DataItemInfo m_Vault;
+
+            public LegacyVaultServer(string vaultName)
+            {
+                var id = Guid.NewGuid();
+                m_Vault = new DataItemInfo(id, id, ItemTypeId.DataSource, vaultName, m_Host.Id, 1);
+            }
+
+            public IDataService GetInternalServerService() { return this; }
+
+            public IDataSourceService GetInternalDataVaultService(string dataVault) { return this; }
+
+            public DataItemInfo GetServerIdentification() { return m_Host; }
+
+            public ICollection<DataItemInfo> GetChildren(Guid parentId)
+            {
+                return parentId == m_Host.Id ? new List<DataItemInfo> { m_Vault } : new List<DataItemInfo>();
+            }
+
+            public DataSet LoadData(Guid id, ItemTypeId itemTypeId)
+            {
+                if (id != m_Vault.Id)
+                {
+                    return new DataSet();
+                }
+                var parameters = new LegacyDataVaultConnectionParameters { Name = m_Vault.Name };
+                return new DataVaultConfigurationConverter().ToDataSet(new DataVaultConfiguration(m_Vault.Id, m_Vault.Name, parameters));
+            }
+
+            public void MountDataSource(DataItemInfo info, DataSet configurationDataSet) { throw new NotSupportedException(); }
+            public void UnmountDataSource(Guid id) { throw new NotSupportedException(); }
+            public void ReconfigureDataSource(DataItemInfo info, DataSet configurationDataSet) { throw new NotSupportedException(); }
+            public void Reconfigure() { throw new NotSupportedException(); }
+            public void UpdateSettings(DataSet dataSet) { throw new NotSupportedException(); }
+            public void SetUnavailability(DataItemInfo info, DataSet unavailabilityDataSet) { throw new NotSupportedException(); }
+            public DataSet GetUnavailability(DataItemInfo info) { throw new NotSupportedException(); }
+            public void PublishDiscoveryInfo() { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<AcquireLocksResult> AcquireLocks(XmlSerializationAdapter<AcquireLocksCommand> command) { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<ReleaseLocksResult> ReleaseLocks(XmlSerializationAdapter<ReleaseLocksCommand> command) { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<HeartBeatResult> DoHeartBeat(XmlSerializationAdapter<HeartBeatCommand> command) { throw new NotSupportedException(); }
+            public void LogOffClient(XmlSerializationAdapter<LogOffCommand> command) { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<BulkResult> ExecuteCommandBulk(XmlSerializationAdapter<BulkCommand> commands) { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<RevokeLocksResult> RevokeLocks(XmlSerializationAdapter<RevokeLocksCommand> command) { throw new NotSupportedException(); }
+            public XmlSerializationAdapter<GetInfoResult> GetInfo(XmlSerializationAdapter<GetInfoCommand> command) { throw new NotSupportedException(); }
         }
     }
 }
