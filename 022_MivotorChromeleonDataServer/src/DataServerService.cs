@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 throw new ArgumentException(ErrorMessages.UnknownItemId, "id");
             }
 
-            if (itemTypeId != ItemTypeId.DataServerConfiguration)
+            if (itemTypeId != ItemTypeId.DataVaultServer)
             {
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.InvalidItemType, itemTypeId));
             }

@@ -220,7 +220,7 @@ namespace Mivotor.Chromeleon.Data.Server
                                                 // The message differs for a vault server
                                                 // (DataAccess) and a single vault, but both take the
                                                 // name and the two IDs as format arguments.
-                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataAccess)
+                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataServer)
                                                                           ? Server.Properties.Resource
                                                                                 .ErrorDuplicateDataVaultServerName
                                                                           : Server.Properties.Resource
@@ -242,7 +242,7 @@ namespace Mivotor.Chromeleon.Data.Server
                                                 Log.ErrorFormat("[{0}] Same ID found for different service name ({1},{2})",
                                                                 DataItemInfo.Name, serviceInfo.Name, guid);
 
-                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataAccess)
+                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataServer)
                                                                           ? Server.Properties.Resource
                                                                                 .ErrorDuplicateDataVaultServerId
                                                                           : Server.Properties.Resource

@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 throw new ArgumentException(ErrorMessages.UnknownItemId, "id");
             }
 
-            if (itemTypeId != ItemTypeId.DataVaultConfiguration)
+            if (itemTypeId != ItemTypeId.DataVault)
             {
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.InvalidItemType, itemTypeId));
             }

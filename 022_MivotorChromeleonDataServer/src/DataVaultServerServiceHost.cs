@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
         public ServiceType DiscoveryServiceType
         {
-            get { return ServiceType.DataAccess; }
+            get { return ServiceType.DataServer; }
         }
 
         /// <summary>The server is published under the name of its machine.</summary>

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
         public override ServiceType DiscoveryServiceType
         {
-            get { return ServiceType.DataVaultService; }
+            get { return ServiceType.DataVault; }
         }
 
         protected override IDataServiceHostInfoProvider DataServiceHostInfoProvider

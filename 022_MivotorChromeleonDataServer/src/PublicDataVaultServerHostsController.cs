@@ -144,10 +144,10 @@ namespace Mivotor.Chromeleon.Data.Server
             var discoveryAccess = DiscoveryAccess.Instance;
             discoveryAccess.Initialize();
 
-            var services = discoveryAccess.GetServices(ServiceType.DataVaultService);
+            var services = discoveryAccess.GetServices(ServiceType.DataVault);
             s_Log.DebugFormat("[{0}] found {1} data vaults", InstanceId, services.Count);
 
-            var unpublishConnectionInfo = new ServiceConnectionInfo(ServiceType.DataVaultService);
+            var unpublishConnectionInfo = new ServiceConnectionInfo(ServiceType.DataVault);
             foreach (ServiceInfo service in services)
             {
                 try

@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.Data.Server
             // Both ids are Guid.Empty, so this info is shared by every wrapped unknown host and
             // cannot tell them apart.
             m_DataItemInfo = new DataItemInfo(Guid.Empty, Guid.Empty,
-                ItemTypeId.UnknownDataServerService, "Unknown Data Server Service Host");
+                ItemTypeId.Unknown, "Unknown Data Server Service Host");
         }
 
         #region IDataServiceHostController Members

@@ -12,7 +12,8 @@ namespace Mivotor.Common.Serialization
 	/// <summary>
 	/// Writes values into XML elements and reads them back: simple values as text, collections as
 	/// "Item" elements, <see cref="ICmSerializable"/> objects through their own methods and data contracts
-	/// through their <see cref="CmDataMemberAttribute"/> members. An element of an object carries the
+	/// through their <see cref="CmDataMemberAttribute"/> members (a contract that is also
+	/// <see cref="ICmSerializable"/>: its members, then what its own methods add). An element of an object carries the
 	/// object's stored type name in the "type" attribute, a null value the attribute null="true".
 	/// </summary>
 	internal static class CmContractSerializer
@@ -85,6 +86,9 @@ namespace Mivotor.Common.Serialization
 			var serializable = value as ICmSerializable;
 			if (serializable != null)
 			{
+				// A data contract that also writes itself: its members first, then what its own method adds.
+				if (IsContract(type))
+					WriteMembers(element, value, conditions, false);
 				serializable.WriteTo(new XmlSerializationTarget(element, conditions));
 				return;
 			}
@@ -116,7 +120,7 @@ namespace Mivotor.Common.Serialization
 			throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Type '{0}' is neither a data contract nor ICmSerializable.", type.FullName));
 		}
 
-		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions)
+		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions, bool extensionData = true)
 		{
 			foreach (var member in GetMembers(value.GetType()))
 			{
@@ -125,7 +129,7 @@ namespace Mivotor.Common.Serialization
 				WriteValue(AppendElement(element, member.Name), member.GetValue(value), conditions, member.Attribute.SerializationType ?? member.Type);
 			}
 			var extensible = value as ICmExtensibleDataObject;
-			if (extensible != null && extensible.ExtensionData != null)
+			if (extensionData && extensible != null && extensible.ExtensionData != null)
 			{
 				foreach (var unknown in extensible.ExtensionData.Members)
 					element.AppendChild(element.OwnerDocument.ImportNode(unknown, true));
@@ -189,6 +193,8 @@ namespace Mivotor.Common.Serialization
 			if (typeof(ICmSerializable).IsAssignableFrom(type))
 			{
 				var serializable = (ICmSerializable)(existing ?? CreateInstance(type));
+				if (IsContract(type))
+					ReadMembers(element, serializable, context, false);
 				serializable.ReadFrom(context.CreateSubSource(element));
 				return serializable;
 			}
@@ -239,7 +245,7 @@ namespace Mivotor.Common.Serialization
 			return items;
 		}
 
-		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context)
+		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context, bool extensionData = true)
 		{
 			var known = new HashSet<string>();
 			foreach (var member in GetMembers(instance.GetType()))
@@ -264,7 +270,7 @@ namespace Mivotor.Common.Serialization
 					throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Member '{0}' of '{1}' cannot be set.", member.Name, instance.GetType().FullName));
 			}
 			var extensible = instance as ICmExtensibleDataObject;
-			if (extensible != null)
+			if (extensionData && extensible != null)
 			{
 				var unknown = ChildElements(element).Where(e => !known.Contains(XmlConvert.DecodeName(e.LocalName))).ToList();
 				if (unknown.Count > 0)

@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.Data.Server.Locking
 
       var rootItemid = dataVaultConfiguration.Id;
       var rootItemName = dataVaultConfiguration.Name;
-      m_RootItem = new LockItem( rootItemid, rootItemName, ItemTypeId.Project );
+      m_RootItem = new LockItem( rootItemid, rootItemName, ItemTypeId.DataVault );
       // The timer interval is in milliseconds, so a CleanUpIntervalSec of 30 gives 30000 ms. The
       // timer starts at once, so cleanup can run before any request arrives.
       m_Timer = new Timer( CleanUpIntervalSec * 1000 );

@@ -67,9 +67,13 @@ namespace Mivotor.Chromeleon.Data.Common
             get { return RawFileServerServiceUri("localhost"); }
         }
 
+        /// <summary>
+        /// The raw file server a program hosts in its own process: a local pipe, which its hosts
+        /// serve without certificates.
+        /// </summary>
         public static Uri InternalLocalRawFileServerServiceUri
         {
-            get { return ServiceUri("localhost", DataServicePort, "RawFileServerInternal"); }
+            get { return new Uri("net.pipe://localhost/DataVault/RawFileServerInternal"); }
         }
 
         public static Uri TxpExecutionServiceUri(string host)

@@ -150,8 +150,10 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>
         /// An item known by identity, type and name; the parent, relative id and relation are
         /// given where they are known (the mappers set them, and the ordering and versions, after).
+        /// An item whose relation is not given is a general child of its parent, as every item
+        /// kind is (a data vault of its server, for one).
         /// </summary>
-        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId = default(Guid), int relativeId = 0, ParentChildRelationType relationType = default(ParentChildRelationType))
+        public DataItemInfo(Guid id, Guid copiedId, ItemTypeId typeId, string name, Guid parentId = default(Guid), int relativeId = 0, ParentChildRelationType relationType = ParentChildRelationType.GeneralChild)
         {
             Id = id;
             CopiedId = copiedId;

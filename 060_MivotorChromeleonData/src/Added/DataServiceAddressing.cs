@@ -56,13 +56,14 @@ namespace Mivotor.Chromeleon.Data.Common
         }
 
         /// <summary>
-        /// Whether the parameters are those of a Chromeleon 7 data vault the unit tests configure
-        /// for themselves (user level Unittest).
+        /// Whether the parameters are those a unit test data vault may have: a Chromeleon 7 vault
+        /// that no data server serves publicly (its database is not this computer's own standard
+        /// one), so the program serves it in its own process.
         /// </summary>
         public static bool IsChromeleon7UnitTestConnectionParameter(DataVaultConnectionParameters connectionParameters)
         {
-            return connectionParameters is Chromeleon7DataVaultConnectionParameters
-                && connectionParameters.UserLevel == Mivotor.Chromeleon.Common.DataSourceUserLevel.Unittest;
+            var chromeleon7Parameters = connectionParameters as Chromeleon7DataVaultConnectionParameters;
+            return chromeleon7Parameters != null && !IsPublicDataVaultConnectionParameter(chromeleon7Parameters);
         }
 
         /// <summary>Whether the parameters are those of a legacy data vault.</summary>

@@ -56,7 +56,8 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
 
         public bool IsSupportedScheme(string scheme)
         {
-            return scheme == Uri.UriSchemeNetTcp;
+            // The in-process raw file server listens on a local pipe.
+            return scheme == Uri.UriSchemeNetTcp || scheme == Uri.UriSchemeNetPipe;
         }
     }
 
@@ -81,7 +82,8 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
 
         public bool IsSupportedScheme(string scheme)
         {
-            return scheme == Uri.UriSchemeNetTcp;
+            // The in-process raw file server listens on a local pipe.
+            return scheme == Uri.UriSchemeNetTcp || scheme == Uri.UriSchemeNetPipe;
         }
     }
 }

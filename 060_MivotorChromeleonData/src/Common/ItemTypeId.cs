@@ -72,11 +72,5 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
-        // Names the data vault server uses: the vault as root of its lock tree, the configuration
-        // items its services load, and the item of a service host it does not know.
-        Project = DataSource,
-        DataVaultConfiguration = DataSource,
-        DataServerConfiguration = DataSourceHost,
-        UnknownDataServerService = None,
     }
 }

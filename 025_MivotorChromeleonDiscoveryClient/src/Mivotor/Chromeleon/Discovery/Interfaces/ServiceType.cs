@@ -31,10 +31,6 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		ReservedForInternalTestPurposesOnly2,
 		DataSourceHost,
 		/// <summary>A Chromeleon 6 (legacy) data source served by a data vault server.</summary>
-		DataV6Service,
-		/// <summary>The data vault server, as it publishes itself.</summary>
-		DataAccess = DataServer,
-		/// <summary>A data vault, as the data server publishes its vaults.</summary>
-		DataVaultService = DataVault
+		DataV6Service
 	}
 }
