@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data.Common
     /// white space, must not be "." or "..", must not end with a period and must hold no control
     /// character and none of the characters that file names and paths reserve.
     /// </summary>
-    public static class DataItemArgumentTester
+    public static partial class DataItemArgumentTester
     {
         /// <summary>
         /// The longest name an item may have.
@@ -62,6 +62,15 @@ namespace Mivotor.Chromeleon.Data.Common
         public static bool IsValidItemName(string name, ItemTypeId itemType)
         {
             return IsValidItemName(name);
+        }
+
+        /// <summary>
+        /// Checks the name of an item of the given type and says which rule it breaks; the naming
+        /// rules are the same for all item types.
+        /// </summary>
+        public static ValidationResult ValidateItemName(string name, ItemTypeId itemType)
+        {
+            return ValidateItemName(name, false);
         }
 
         /// <summary>
