@@ -11,7 +11,7 @@ namespace Brimerel.Chromeleon.SieveData
     /// Kept by a processing method (for all its injections) or by a single injection.
     /// </summary>
     [CmDataContract]
-    public class SieveParameters : INotifyPropertyChanged, IHashable, ICmFormattedSerializable
+    public partial class SieveParameters : INotifyPropertyChanged, IHashable, ICmFormattedSerializable
     {
         private Uri m_ReferenceDataVaultUri;
         private Guid m_ReferenceInjectionId;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Diagnostics;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities

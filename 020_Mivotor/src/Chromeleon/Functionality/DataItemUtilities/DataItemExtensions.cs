@@ -1,9 +1,7 @@
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Data.PrivilegedAction;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.Implementation;
 using Mivotor.Common.Utilities;
 using System;
 using System.Collections.Generic;

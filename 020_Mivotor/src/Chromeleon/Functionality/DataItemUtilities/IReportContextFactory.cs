@@ -1,14 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Authentication;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Method;
-using Mivotor.Chromeleon.ReportFormula;
-using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Xml.Common;
-using Mivotor.SymbolInformation;
-using Mivotor.Chromeleon.Core;
-using Mivotor.ReportFormula;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 {
 	public static class PeakIdentificationExtensions
 	{

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.RawData;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 {
 	public static class ProcessingMethodExtensions
 	{

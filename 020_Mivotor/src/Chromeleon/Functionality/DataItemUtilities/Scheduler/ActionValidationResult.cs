@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.RedirectedItems;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync;
-using Mivotor.Chromeleon.Utility;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Properties;
 

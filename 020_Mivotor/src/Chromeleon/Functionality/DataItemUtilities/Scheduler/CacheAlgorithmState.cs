@@ -1,5 +1,4 @@
 using log4net;
-using Mivotor.Chromeleon.Accessors;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler

@@ -9,12 +9,7 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.Qu
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.NoSourceItems;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync;
-using Mivotor.Chromeleon.Utility;
 using System;
-using Mivotor.Chromeleon.Accessors;
-using Mivotor.Framework.Resources;
-using Mivotor.Chromeleon.EcmSystem;
-using Mivotor.Framework.Messaging;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 {

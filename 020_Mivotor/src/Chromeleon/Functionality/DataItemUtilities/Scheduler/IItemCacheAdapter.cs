@@ -3,8 +3,8 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Data;
 using log4net;
-using Mivotor.Chromeleon.EcmSystem;
-using Mivotor.Chromeleon.Accessors;
+
+using CopyOptions = Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.CopyOptions;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 {

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Utility;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 {

@@ -11,7 +11,6 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 {
     using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
     using Mivotor.Chromeleon.Data.Common;
-    using LegacyDataVault;
 
     /// <summary>
     /// Checks run before a task touches a data vault: planned downtime first, then existence.

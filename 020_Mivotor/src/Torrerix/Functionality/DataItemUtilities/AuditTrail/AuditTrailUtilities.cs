@@ -4,11 +4,11 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.InstrumentServerInterfaces;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.AuditTrail
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 {
     public static class AuditTrailUtilities
     {

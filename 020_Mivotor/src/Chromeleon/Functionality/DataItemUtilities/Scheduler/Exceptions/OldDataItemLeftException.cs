@@ -1,5 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions
 {
@@ -31,7 +32,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
       /// <summary>
       /// Rebuilt on every read; each read returns a new ErrorCode object.
       /// </summary>
-      public override SerializationAdapter.ErrorCode ErrorCode
+      public override ErrorCode ErrorCode
       {
          get
          {
@@ -40,7 +41,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             // m is passed by ref, so the value left there after this call becomes Message;
             // GetFirstMessage must run first to seed it.
             CollectAllMessages ( ref m, this );
-            return new SerializationAdapter.ErrorCode {Value = TaskInstanceErrorCode.OldDataItemExist, Message = m};
+            return new ErrorCode {Value = TaskInstanceErrorCode.OldDataItemExist, Message = m};
          }
       }
 

@@ -1,5 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions
 {
@@ -27,7 +28,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
       /// Built anew on every read; nothing is cached, so each caller gets its own ErrorCode
       /// instance.
       /// </summary>
-      public override SerializationAdapter.ErrorCode ErrorCode
+      public override ErrorCode ErrorCode
       {
          get
          {
@@ -37,7 +38,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             CollectAllMessages ( ref m, this );
             // Reports the general UnknownException code; no separate code marks a missing source
             // item.
-            return new SerializationAdapter.ErrorCode {Value = TaskInstanceErrorCode.UnknownException, Message = m};
+            return new ErrorCode {Value = TaskInstanceErrorCode.UnknownException, Message = m};
          }
       }
       #endregion

@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter
 {
     using System;
-    using Common.Cache;
     using Common.Scheduler;
     using Common.Scheduler.AuditTrail;
     using Common.Scheduler.Contracts.Data;

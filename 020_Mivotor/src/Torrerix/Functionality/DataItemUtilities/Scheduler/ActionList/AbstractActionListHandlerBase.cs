@@ -1,16 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.Common.Scheduler;
-using Mivotor.Torrerix.Common.Scheduler.AuditTrail;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.ObjectHandles;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.SerializationAdapter;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ProcessRunnables.RunCommandTaskAction;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using Mivotor.Chromeleon.Common.Scheduler;
+using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.ObjectHandles;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList
 {
     /// <summary>
     /// Runs over the task's open object handles, marks each Started, then Done or Failed, and

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList
 {
     /// <summary>
     /// Tracks the state of one task action inside a per-item state map. States are "Done",

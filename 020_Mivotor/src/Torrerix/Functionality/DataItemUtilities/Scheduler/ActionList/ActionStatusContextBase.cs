@@ -1,6 +1,6 @@
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList
 {
     /// <summary>
     /// Holds the action status, the task action and the cache adapter for one action run.

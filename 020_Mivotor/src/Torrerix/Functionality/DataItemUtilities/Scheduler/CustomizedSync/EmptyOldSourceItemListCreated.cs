@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Replaces OldSourceItemList with a new empty list, so the later add and remove steps start

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Accepts only Equilibration as the source item type and stores it on the machine before

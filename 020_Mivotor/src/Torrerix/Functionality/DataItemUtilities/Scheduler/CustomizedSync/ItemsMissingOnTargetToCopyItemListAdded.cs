@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Queues every source item whose CopiedId has no entry in TargetItemList. Items already on the

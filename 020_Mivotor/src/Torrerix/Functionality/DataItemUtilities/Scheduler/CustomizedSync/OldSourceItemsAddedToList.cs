@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Collects source items last updated before now minus the configured backup time limit, as

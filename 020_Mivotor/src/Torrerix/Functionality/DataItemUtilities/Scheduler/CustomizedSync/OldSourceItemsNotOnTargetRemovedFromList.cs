@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Drops from the removal candidates every old item that has no counterpart on the target, so

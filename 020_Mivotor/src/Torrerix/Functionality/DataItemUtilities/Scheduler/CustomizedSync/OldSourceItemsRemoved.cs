@@ -1,8 +1,8 @@
 using System;
 using System.Transactions;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync
 {
     /// <summary>
     /// Deletes each remaining old source item in its own transaction. Any failure makes the step
@@ -46,7 +46,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedS
                             // This marks the current transaction for the replication framework
                             // before completion, so the deletion is handled differently from a
                             // normal replicated change.
-                            Mivotor.Torrerix.Data.TransactionHelper.IgnoreReplicationFramework(Transaction.Current);
+                            Mivotor.Chromeleon.Data.TransactionHelper.IgnoreReplicationFramework(Transaction.Current);
                             transactionScopeCompletedLogEntry = TaskInterpreterLogHelper.CompleteAndLogScope("Customized Sync Remove Old Item", transactionScope);
                         }
 

@@ -1,7 +1,7 @@
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.SerializationAdapter;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions
 {
     /// <summary>
     /// Rewraps a task error as FatalError, keeping its message and error-code message.

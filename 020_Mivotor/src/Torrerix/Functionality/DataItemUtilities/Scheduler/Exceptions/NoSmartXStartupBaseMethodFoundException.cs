@@ -1,7 +1,7 @@
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.SerializationAdapter;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions
 {
     /// <summary>
     /// Raised when the SmartX startup base method cannot be resolved or loaded.

@@ -5,12 +5,10 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.QueryLanguage;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 using Mivotor.Common.ReportFormula;
 using System.Globalization;
-using Mivotor.Common.DataLayer;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.QueryItems
 {

@@ -3,10 +3,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts;
-using Mivotor.Chromeleon.Utility;
 using log4net;
-using Mivotor.Chromeleon.ContentStorage;
-using Mivotor.Framework.Messaging;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Properties;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.RedirectedItems

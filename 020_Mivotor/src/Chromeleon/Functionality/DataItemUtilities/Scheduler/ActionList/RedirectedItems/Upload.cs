@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskTypes;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,9 +1,9 @@
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.Actions;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using System;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
 {
     /// <summary>
     /// Runs one action against one copy item. Only CopySingleItem does any work; any other action

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Mivotor.Torrerix.Common.Scheduler;
-using Mivotor.Torrerix.Common.Scheduler.AuditTrail;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.ObjectHandles;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.Queries;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Queries;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ProcessRunnables.RunCommandTaskAction;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
-using Mivotor.Torrerix.Data.VariantSchemaExtensions;
+using Mivotor.Chromeleon.Common.Scheduler;
+using Mivotor.Chromeleon.Common.Scheduler.AuditTrail;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.ObjectHandles;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
 {
     /// <summary>
     /// Handles copy-item handles: runs every task action of the task instance against the handle's

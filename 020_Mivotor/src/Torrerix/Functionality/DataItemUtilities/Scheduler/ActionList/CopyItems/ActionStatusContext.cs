@@ -1,6 +1,6 @@
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.ObjectHandles;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.ObjectHandles;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.CopyItems
 {
     /// <summary>
     /// Adds the copy item to the context. CopyItem is null when the context's item is not a

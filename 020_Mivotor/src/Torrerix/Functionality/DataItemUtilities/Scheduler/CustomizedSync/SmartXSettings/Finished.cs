@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// Final status of the SmartX settings workflow. It only hands control to Workflow.

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// Starting status set by the Instance constructor. Start runs it first.

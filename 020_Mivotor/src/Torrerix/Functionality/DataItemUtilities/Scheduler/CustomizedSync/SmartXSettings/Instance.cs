@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// The state machine shared by all steps. Each status reads and writes its state and moves on

@@ -2,11 +2,11 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Transactions;
-using Mivotor.Torrerix.Common.Scheduler.Contracts.Data.AdditionalSettings;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// Copies the SmartX startup base method to the target under a unique name, and points the
@@ -38,7 +38,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedS
                     copiedSmartXStartupBaseMethod = Machine.SmartXStartupBaseMethod.CopyTo(Machine.TargetItem, Machine.UniqueSmartXStartupBaseMethodName);
                     // The "as" cast yields null for other settings types, and the next line would
                     // then throw NullReferenceException.
-                    var smartXSettings = Machine.CustomizedSyncParameters.AdditionalSettings as Mivotor.Torrerix.Common.Scheduler.Contracts.Data.AdditionalSettings.SmartXSettings;
+                    var smartXSettings = Machine.CustomizedSyncParameters.AdditionalSettings as Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings.SmartXSettings;
                     smartXSettings.SmartXInstrumentMethodUrl = copiedSmartXStartupBaseMethod.Url;
                     TransactionHelper.IgnoreReplicationFramework(Transaction.Current);
 

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// The SmartX variant accepts only Procedure as the source type.

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.CustomizedSync.SmartXSettings
 {
     /// <summary>
     /// Resolves the startup base method from the source procedure and loads it through the item
