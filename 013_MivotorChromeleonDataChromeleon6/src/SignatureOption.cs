@@ -11,6 +11,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
         InvalidateSignature,
 
+        // 020: keep the copied content with its (now invalid) signature.
+        KeepSignedContent = InvalidateSignature,
+
         RemoveSignature,
 
         Ask,

@@ -29,6 +29,8 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Specifies that the time and other evaluation results of the peak are derived from the identification using spectrum comparison.
     /// </summary>
-    SpectrumTime = 5
+    SpectrumTime = 5,
+    // Matches a component by the correlation of its mass traces (020's sieve components).
+    MSCorrelation = 6
   }
 }

@@ -17,6 +17,13 @@ namespace Mivotor.Chromeleon.Data
     SaveAs = 1 << 4,
     Creation = 1 << 5,
     SaveAsFromInjectionQueryResults = 1 << 6,
+    // Options of 020's scheduler copies: copy with the children, overwrite an item of the same
+    // name, copy into a controller vault, move where possible, ignore the copied folder's name.
+    Recursive = 1 << 20,
+    Overwrite = 1 << 21,
+    ForceVault = 1 << 22,
+    AllowMove = 1 << 23,
+    IgnoreCopyFolderName = 1 << 24,
     AsDataOnly = 1 << 7,
     AsPlaceholder = 1 << 8,
     Release = 1 << 9,

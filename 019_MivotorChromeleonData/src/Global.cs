@@ -94,6 +94,8 @@ namespace Mivotor.Chromeleon.Data
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
 
+        // Name 020 uses.
+        NoSignature = None,
         /// <summary>
         /// Reserved for future use.
         /// </summary>
@@ -185,7 +187,11 @@ namespace Mivotor.Chromeleon.Data
         SharesProperties                                = GeneralChild,
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
-        PreInjectionChildren                            = GeneralChild
+        PreInjectionChildren                            = GeneralChild,
+        // 020 looks children up by name without regard to case under this relation.
+        IgnoreCase = GeneralChild,
+        // An injection kept in the history of a processing method (020 reads it).
+        HistoryChild = 105
     }
 
     /// <summary>
@@ -501,7 +507,9 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "TimeRatio", typeof( Enums ) )]
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
-        RetentionTimeStandard = 4
+        RetentionTimeStandard = 4,
+        // 020: the retention time is given as it is.
+        Specified = AbsoluteTime
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -698,7 +706,13 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive
+        RefreshChildren = Recursive,
+        // Names 020 uses: reload what changed on the server, drop the loaded data, reload the raw
+        // data without buffers, reload the metadata the lookups use.
+        ReloadFromServer = ForceReload,
+        Invalidate = ForceDispose,
+        RawDataOnly = IgnoreBuffer,
+        UpdateLookupData = MetadataReload
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -746,7 +760,11 @@ namespace Mivotor.Chromeleon.Data
         Acquired = Locked,
         LockedByOtherUser = LockedByOtherInstance,
         Stale = StaleData,
-        LockedStale = StaleData
+        LockedStale = StaleData,
+        // Names 020 uses.
+        Unlocked = None,
+        SelfLocked = Locked,
+        OtherLocked = LockedByOtherInstance
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -825,7 +843,9 @@ namespace Mivotor.Chromeleon.Data
         MSParametersOnly = ByExtraction,
         IDsAndMsParameters = ByTraceAndExtraction,
         IdsAndMsParametersAndSmoothingWhenPresent = ByTraceAndExtractionAndSmoothing,
-        IDsOnly = ByTrace
+        IDsOnly = ByTrace,
+        // 020: a signal of the same name, extraction and smoothing.
+        Exact = ByNameExtractionAndSmoothing
     }
 
     /// <summary>

@@ -47,6 +47,12 @@ namespace Mivotor.Chromeleon.Data
 		/// The injection is left out of the run.
 		/// </summary>
 		Excluded = 6,
+		// States 020's scheduler reads: injected, nothing to do, and the two states of a
+		// synchronization that did not finish.
+		Injected = 7,
+		NoAction = 8,
+		UnknownSynchronization = 9,
+		UnknownUnSynchronization = 10,
 		Planned = Idle,
 		// An injection not run yet waits for its turn.
 		Waiting = Idle,

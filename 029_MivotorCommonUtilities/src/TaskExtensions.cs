@@ -21,7 +21,7 @@ namespace Mivotor.Common.Utilities
         /// </param>
         /// <param name="cancellationToken">An optional token to cancel the wait.</param>
         /// <returns>Whether the Timer callback finished.</returns>
-        public static async Task<bool> WaitForTimerAsync( System.Windows.Forms.Timer timer, Func<bool> timerCallback, CancellationToken cancellationToken )
+        public static async Task<bool> WaitForTimerAsync( this System.Windows.Forms.Timer timer, Func<bool> timerCallback, CancellationToken cancellationToken )
         {
             if ( timer == null )
             {

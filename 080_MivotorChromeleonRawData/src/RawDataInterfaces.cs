@@ -500,6 +500,8 @@ namespace Mivotor.Chromeleon.RawData
         /// <summary>The trace of one fragment mass.</summary>
         Fragment,
         MultiMass,
-        TotalIonCurrent = TotalIon
+        TotalIonCurrent = TotalIon,
+        // The molecular ions of the m/z values a component detection classified (020's sieve traces).
+        MolecularInClassifiedMz
     }
 }

@@ -10,6 +10,10 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
     {
         None = 0,
         IncludeVersions = 1 << 0,
-        IncludeDataAuditTrail = 1 << 1
+        IncludeDataAuditTrail = 1 << 1,
+        // Options of 020's transaction package creation: the sequence down to its configuration,
+        // with its data store.
+        Sequence = 1 << 2,
+        IncludeDataStore = 1 << 3
     }
 }

@@ -61,6 +61,15 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
+        // Names 020's scheduler uses: an instrument method inside a sequence, audit trail
+        // templates, charts, smart startup items and equilibrations.
+        Method = InstrumentMethod,
+        AuditTrailPrintTemplate = 70,
+        AuditTrailReportTemplate = 71,
+        Chart = 72,
+        SmartX = 73,
+        SmartXInstrument = 74,
+        Equilibration = 75,
         // Types that have no rows of their own in a data vault.
         SignalView = 35,
         PvmFolder = 36,

@@ -29,5 +29,8 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         CommunicationError = CommunicationException,
         ServiceError = ServerInternalError,
         GenericError = UnknownError,
+        // Names 020 uses for a vault that cannot be reached.
+        ConnectionNotPossible = CommunicationException,
+        ConnectionNotPossibleSpecific = CommunicationException
     }
 }

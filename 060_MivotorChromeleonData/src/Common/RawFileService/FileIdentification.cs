@@ -91,6 +91,8 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
             Audittrail = CompressedAuditTrail,
             AudittrailUncompressed = UncompressedAuditTrail,
             MSSource = XRaw,
+            // Name 020 uses.
+            Vendor = XRaw
         }
         #endregion
 		#region Class Members

@@ -77,7 +77,11 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         RedirectedFolderItem = 4,
         RedirectedFolderItemResult = 5,
         CopyItem = 6,
-        DiagnosticTestItem = 7
+        DiagnosticTestItem = 7,
+        // Names 020's action list validators use for the source items of a task.
+        DataItem = CopyItem,
+        PartialRedirect = RedirectedItem,
+        DataFolder = RedirectedFolderItem
     }
 
     /// <summary>
@@ -197,8 +201,14 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// DiagnosticTest Action
         /// </summary>
-        DiagnosticTest = 13
-        
+        DiagnosticTest = 13,
+
+        // 020 treats errors of the maintenance actions as empty errors.
+        MaintainCache = 14,
+
+        SystemMaintenance = 15,
+
+        CleanupKeptRawData = CleanKeptRawData
     }
 
     /// <summary>

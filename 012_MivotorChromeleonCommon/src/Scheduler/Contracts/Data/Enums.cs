@@ -184,6 +184,49 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// maps to the fatal aborted transaction.
         /// </summary>
         FatalErrorCopyItem,
+
+        // The codes 020's task errors report under names of their own.
+        CreationFailed,
+        NotUpdatable,
+        NetworkPath,
+        RunExternalProgramActionError,
+        InvalidSource,
+        InvalidSourceItemType,
+        Unexpected,
+        NoTaskActionDefined,
+        DataVaultContentMissingConfiguration,
+        NotSupported,
+        OnlyAllowedMovingSequenceFromLocalToRemoteException,
+
+        // Names 020 uses for the codes above.
+        General = ErrorCopyItem,
+        IsAlreadyLockException = ErrorIsTemporarlyLocked,
+        OldDataItemExist = ErrorOldItemLeft,
+        ReleaseTemporaryLockException = ErrorReleaseTemporaryLock,
+        TransactionAborted = ErrorCacheTransaction,
+        Timeout = ErrorAbortedTransaction,
+        UnknownException = ErrorUnknownException,
+        UpdateCheckBeforeUploadCompletedFailed = ErrorCheckBeforeUploadCompletedFailed,
+        RecordModifiedOutsideTaskUsingScheduler = ErrorModifiedBeforeUploadCompleted,
+        TemporarlyLockFailed = FatalTargetParentIsNotLocked,
+        IsPermanentLockedException = FatalIsPermanentLocked,
+        PermanentLockForMissingRedirectionItem = FatalPermanentLockForInvalidRedirectionUrl,
+        NotSupportedTaskObjectHandle = FatalUnsupportedObjectHandle,
+        NotSupportedDataVaultVersionException = FatalNotSupportedSourceDataVault,
+        MissingPrevilegeException = FatalMissingUserPrevileges,
+        LostPermanentLockException = FatalLostPermanentLockException,
+        ModifiedBeforeDownloadCompletedException = FatalModifiedBeforeDownloadCompleted,
+        UpdateCheckBeforeDownloadCompletedFailedException = FatalCheckBeforeDownloadCompletedFailed,
+        ControllerVaultItemNotFound = FatalControllerVaultItemNotFoundException,
+        PermanentLockModified = FatalModifiedPermanentLock,
+        ControllerVaultSubFolderRequired = FatalParentItemOfControllerVaultItemIsNotSubFolder,
+        TargetExceedsMaxPathLength = FatalMaxPathLengthLimitExceededException,
+        CouldNotRemoveExistingTargetItem = FatalRemovingExistingTargetItemFailed,
+        NotSupportedAction = FatalUnsupportedFeatureException,
+        NoSmartXStartupBaseMethodFound = FatalNoSmartXStartupBaseMethodFound,
+        FatalError = FatalErrorException,
+        VersioningDisabled = FatalErrorVersioningDisabled,
+        UploadRawDataToSharedServerError = FatalErrorCopyItem,
     }
 
     /// <summary>
@@ -241,7 +284,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// TaskInterpreter-Status: DoActions
         /// </summary>
-        DoActions
+        DoActions,
+        // States a resumed task may be in (020 reads them).
+        HandleError,
+        PostAction
     }
     /// <summary>
     /// The type of a trigger.
@@ -337,7 +383,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// TaskStatus: Failed
         /// </summary>
-        Failed
+        Failed,
+        // Names 020 uses: a failed run that waits to be restarted, and Failed.
+        Aborted = WaitingForRetry,
+        FAILED = Failed
     }
     /// <summary>
     /// The type of status errors.

@@ -10,7 +10,9 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data.Commands
         CommandContinuation,
         ResultContinuation,
         Start = NewCommand,
-        AddData = CommandContinuation
+        AddData = CommandContinuation,
+        Header = NewCommand,
+        Data = CommandContinuation
     }
 
     /// <summary>

@@ -262,7 +262,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 			// original item ID (an all-empty Guid), the target host is local, or the item uses an
 			// MS device. Without a RedirectUrl this returns false in every case, even when the
 			// other flags are set.
-			return (redirectInfo != null && redirectInfo.RedirectUrl != null && (redirectInfo.OriginalItemId == Guid.Empty || redirectInfo.RedirectUrl.IsHostLocal() || redirectInfo.UsesMSDevice));
+			return (redirectInfo != null && redirectInfo.RedirectUrl != null && (redirectInfo.OriginalItemId == Guid.Empty || redirectInfo.RedirectUrl.Host.IsHostLocal() || redirectInfo.UsesMSDevice));
 		}
 
 		/// <summary>

@@ -365,7 +365,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
         /// <returns>
         /// Value corresponding to requested macro. In case of missing one an empty string is returned.
         /// </returns>
-        public static string TryResolveMacro(IInjection injection, string rawIdentifier)
+        public static string TryResolveMacro(this IInjection injection, string rawIdentifier)
         {
             var retVal = rawIdentifier;
 
@@ -708,7 +708,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
         private static bool IsFinishedOrInterrupted(IInjection injection)
         {
             // I don't have distinct injection and sequence statuses yet, so I need to check each explicitly
-            return (int)injection.Status == (int)RunStatus.Finished || (int)injection.Status == (int)RunStatus.Interrupted;
+            return (int)injection.Status == (int)InjectionStatus.Finished || (int)injection.Status == (int)InjectionStatus.Interrupted;
         }
     }
 }

@@ -155,5 +155,61 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Properties
                 return ResourceManager.GetString("XVaultSequenceCleanupHandler_Execute_No_sequence_url_in_removed_xVault_sequence_request_", resourceCulture);
             }
         }
+        internal static string Cm6Helper_CheckDataSourceMountPoint_Access_denied_for_Chromeleon_6
+        {
+            get
+            {
+                return ResourceManager.GetString("Cm6Helper_CheckDataSourceMountPoint_Access_denied_for_Chromeleon_6", resourceCulture);
+            }
+        }
+        internal static string Cm6Helper_CheckDataSourceMountPoint_Invalid_logon_data_for_Chromeleon_6
+        {
+            get
+            {
+                return ResourceManager.GetString("Cm6Helper_CheckDataSourceMountPoint_Invalid_logon_data_for_Chromeleon_6", resourceCulture);
+            }
+        }
+        internal static string ProgramException
+        {
+            get
+            {
+                return ResourceManager.GetString("ProgramException", resourceCulture);
+            }
+        }
+        internal static string ProgramNotFound
+        {
+            get
+            {
+                return ResourceManager.GetString("ProgramNotFound", resourceCulture);
+            }
+        }
+        internal static string ProgramStarted
+        {
+            get
+            {
+                return ResourceManager.GetString("ProgramStarted", resourceCulture);
+            }
+        }
+        internal static string ProgramTerminated
+        {
+            get
+            {
+                return ResourceManager.GetString("ProgramTerminated", resourceCulture);
+            }
+        }
+        internal static string QueryResultSequences
+        {
+            get
+            {
+                return ResourceManager.GetString("QueryResultSequences", resourceCulture);
+            }
+        }
+        internal static string WaitingUpTo
+        {
+            get
+            {
+                return ResourceManager.GetString("WaitingUpTo", resourceCulture);
+            }
+        }
     }
 }

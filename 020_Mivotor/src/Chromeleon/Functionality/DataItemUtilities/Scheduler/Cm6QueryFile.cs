@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
@@ -145,7 +146,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
         /// </summary>
         /// <param name="url">The URL.</param>
         /// <returns></returns>
-        /// <exception cref="Mivotor.Chromeleon.Data.DataSourceTemporarilyUnavailableException"></exception>
+        /// <exception cref="DataSourceTemporarilyUnavailableException"></exception>
         internal static bool IsUriOfLegacyDatasource(Uri url)
         {
             var dataVaultUrl = url.GetDataVaultUrl();

@@ -540,10 +540,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       bool canBeOverwritten = true;
       if (duplicateItem != null)
       {
-        bool willOverwriteDuplicate = overwriteOptions != CopyOptions.DoNotOverwrite;
+        bool willOverwriteDuplicate = overwriteOptions != CopyOptions.DoNotTransfer;
         // Timestamps are start plus duration. Example: start 10:00 with 5 min duration gives
         // 10:05; a duplicate ending 10:03 is older and is overwritten.
-        if (overwriteOptions == CopyOptions.OverwriteIfNewer)
+        if (overwriteOptions == CopyOptions.CopyIfNewer)
         {
           DateTimeOffset lastUpdateDuplicate = duplicateItem.LastUpdateLogEntry.StartTime + duplicateItem.LastUpdateLogEntry.Duration;
           DateTimeOffset lastUpdateSourceItem = dataItemSource.LastUpdateLogEntry.StartTime + dataItemSource.LastUpdateLogEntry.Duration;

@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
         // setup a new cache exclusively while this job is running
         //thread specific CacheData, that does not get shared with other Workflow-Threads
         Uri parentFolderUri = url.ParentUri();
-        Logon.LogonData.DoSchedulerLogon();
+        Common.UserManagement.Logon.LogonData.DoSchedulerLogon();
         using (ItemCache threadItemCache = new ItemCache())
         {
           // Every ItemCache static call below resolves through this per-thread cache, so it has to

@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
             }
             else
             {
-                result.SetToError(new TxpCreationServiceFault(Resources.XVaultSequenceCleanupHandler_Execute_No_sequence_url_in_removed_xVault_sequence_request_));
+                result.SetToError(new TxpCreationServiceFault(Properties.Resources.XVaultSequenceCleanupHandler_Execute_No_sequence_url_in_removed_xVault_sequence_request_));
             }
 
             return result;
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
             }
             else
             {
-                result.SetToError(new TxpCreationServiceFault(Resources.XVaultSequenceCleanupHandler_Execute_No_sequence_url_in_removed_xVault_sequence_request_));
+                result.SetToError(new TxpCreationServiceFault(Properties.Resources.XVaultSequenceCleanupHandler_Execute_No_sequence_url_in_removed_xVault_sequence_request_));
             }
 
             return result;

@@ -1194,7 +1194,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             return identifier;
         }
 
-        public static bool IsMacro(string identifier)
+        public static bool IsMacro(this string identifier)
         {
             // identifier is a macro? (must start with $, need to be a minimum of two chars - $x).
             return identifier != null && identifier.StartsWith("$") && identifier.Length > 1;

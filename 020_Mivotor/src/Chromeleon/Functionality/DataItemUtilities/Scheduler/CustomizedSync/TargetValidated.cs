@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Customize
 			// DataSourceTemporarilyUnavailableException.
 			if (!ItemCache.TryGetItem(dataVaultUrl, out parentDataItem))
 			{
-				throw new Data.DataSourceTemporarilyUnavailableException(string.Format(
+				throw new Data.Common.Exceptions.DataSourceTemporarilyUnavailableException(string.Format(
 					Resources.TargetValidated_Transform_Given_data_vault___0___cannot_be_resolved_, dataVaultUrl));
 			}
 			

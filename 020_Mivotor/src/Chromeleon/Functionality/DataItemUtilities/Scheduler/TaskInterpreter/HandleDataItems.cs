@@ -222,7 +222,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
                 {
                     // Unreachable from the credential check, but the fallback logs on as the
                     // current scheduler user with an empty password.
-                    cmCredentials = new CmCredentials { UserId = UserManagement.Logon.LogonData.LoggedOnUserName, Password = string.Empty };
+                    cmCredentials = new CmCredentials { UserId = Common.UserManagement.Logon.LogonData.LoggedOnUserName, Password = string.Empty };
                 }
 
                 Cm6LogonData.DoLogon(cmCredentials);
@@ -268,18 +268,18 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
         private static void EnsureSchedulerLogon(Task task)
         {
             // A session that is already logged on is reused, whatever user it belongs to.
-            if (!UserManagement.Logon.LogonData.IsLoggedOn)
+            if (!Common.UserManagement.Logon.LogonData.IsLoggedOn)
             {
                 try
                 {
                     if (task.NeedsUnitTestDataSource)
                     {
-                        UserManagement.Logon.LogonData.DoUnitTestLogon();
+                        Common.UserManagement.Logon.LogonData.DoUnitTestLogon();
                     }
                     else
                     {
                         TaskInterpreterLogHelper.LogInfo("Logon Scheduler start");
-                        UserManagement.Logon.LogonData.DoSchedulerLogon();
+                        Common.UserManagement.Logon.LogonData.DoSchedulerLogon();
                         TaskInterpreterLogHelper.LogInfo("Logon Scheduler done");
                     }
                 }
@@ -366,7 +366,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
                         var cmCredentials = GetCmCredentials(taskObjectHandle);
                         if (cmCredentials == null)
                         {
-                            cmCredentials = new CmCredentials { UserId = UserManagement.Logon.LogonData.LoggedOnUserName, Password = string.Empty };
+                            cmCredentials = new CmCredentials { UserId = Common.UserManagement.Logon.LogonData.LoggedOnUserName, Password = string.Empty };
                         }
 
                         AddQueryFileItems(uri, cmCredentials, ref taskInstanceInfo);

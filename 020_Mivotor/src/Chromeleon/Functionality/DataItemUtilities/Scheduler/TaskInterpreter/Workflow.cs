@@ -23,13 +23,13 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
                     // the machine stays where it is.
                     switch (itemInstanceStatus.Name)
                     {
-                        case TaskInterpreterStatus.Initial:
+                        case TaskInterpreterStatus.Initialized:
                             newItemInstanceStatus = new HandleDataItems();
                             break;
-                        case TaskInterpreterStatus.DataItemListHandled:
+                        case TaskInterpreterStatus.HandleDataItems:
                             newItemInstanceStatus = new DoActions();
                             break;
-                        case TaskInterpreterStatus.ActionsFinished:
+                        case TaskInterpreterStatus.DoActions:
                             newItemInstanceStatus = new Stopped();
                             break;
                     }

@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                                 string.IsNullOrEmpty(message)
                                     ? null
                                     : new AuditTrailProgress { Action = null, Error = null, Text = message },
-                            ItemInstanceInfo = CurrentTaskInstanceInfo.Clone()
+                            ItemInstanceInfo = (TaskInstanceInfo)CurrentTaskInstanceInfo.Clone()
                         });
                     }
                     SetObjectHandleStatusOnStarted(taskInstanceObjectHandle);
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 Message = string.IsNullOrEmpty(message)
                     ? null
                     : new AuditTrailProgress { Action = null, Error = null, Text = message },
-                ItemInstanceInfo = CurrentTaskInstanceInfo.Clone()
+                ItemInstanceInfo = (TaskInstanceInfo)CurrentTaskInstanceInfo.Clone()
             });
         }
 
@@ -157,7 +157,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
             InvokeReconstructionInfoChanged(
                 new SchedulerTaskInterpreterEventArgs
                 {
-                    ItemInstanceInfo = CurrentTaskInstanceInfo.Clone(),
+                    ItemInstanceInfo = (TaskInstanceInfo)CurrentTaskInstanceInfo.Clone(),
                     Message = new AuditTrailProgress { Action = null, Error = null, Text = resultMessage }
                 });
         }
@@ -229,7 +229,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
             }
             InvokeReconstructionInfoChanged(new SchedulerTaskInterpreterEventArgs
             {
-                ItemInstanceInfo = CurrentTaskInstanceInfo.Clone()
+                ItemInstanceInfo = (TaskInstanceInfo)CurrentTaskInstanceInfo.Clone()
             });
             TaskInterpreterLogHelper.LogError(exception);
         }

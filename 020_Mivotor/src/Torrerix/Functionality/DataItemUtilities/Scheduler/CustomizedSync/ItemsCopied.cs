@@ -134,7 +134,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Customize
             if (dataItem is IInjection)
             {
                 var injection = dataItem as IInjection;
-                var s = (InjectionStatus)injection.Status;
+                var s = (InjectionStatus)(int)injection.Status;
                 if (s == InjectionStatus.UnknownSynchronization || s == InjectionStatus.UnknownUnSynchronization)
                 {
                     TaskInterpreterLogHelper.LogInfo("Copy " + dataItem.Name + " IGNORED.");

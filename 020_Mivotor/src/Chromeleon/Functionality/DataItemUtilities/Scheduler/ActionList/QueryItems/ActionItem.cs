@@ -9,6 +9,7 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
 using Mivotor.Common.ReportFormula;
 using System.Globalization;
+using CopyOptions = Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.CopyOptions;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.QueryItems
 {
@@ -235,8 +236,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 			{
 				// For copies, a non-null target produces a success message chosen by the copy
 				// option: Overwrite, Update (if newer) or CreateNew.
-				if (transferSequencesBase.CopyOption == CopyOptions.CreateNew ||
-					transferSequencesBase.CopyOption == CopyOptions.Update ||
+				if (transferSequencesBase.CopyOption == CopyOptions.DoNotTransfer ||
+					transferSequencesBase.CopyOption == CopyOptions.CopyIfNewer ||
 					transferSequencesBase.CopyOption == CopyOptions.Overwrite)
 				{
 					if (targetItem != null)
@@ -244,7 +245,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 						result = string.Format(CultureInfo.CurrentCulture,
 											   transferSequencesBase.CopyOption == CopyOptions.Overwrite ?
 												Resources.CopySuccessOverwrite : 
-												transferSequencesBase.CopyOption == CopyOptions.Update ?
+												transferSequencesBase.CopyOption == CopyOptions.CopyIfNewer ?
 														Resources.CopySuccessIfNewer :
 														Resources.CopySuccess,
 										   sourceSequence.Url, targetItem.Url);
@@ -254,12 +255,12 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 				// For CreateNew or Update with no target, the message says the item was not copied
 				// because it already existed or was older. Any other copy option leaves result
 				// null and sends no message.
-				if(transferSequencesBase.CopyOption == CopyOptions.CreateNew || transferSequencesBase.CopyOption == CopyOptions.Update)
+				if(transferSequencesBase.CopyOption == CopyOptions.DoNotTransfer || transferSequencesBase.CopyOption == CopyOptions.CopyIfNewer)
 				{
 					if(targetItem == null)
 					{
 						result = string.Format(CultureInfo.CurrentCulture,
-											   transferSequencesBase.CopyOption == CopyOptions.CreateNew ? Resources.NotCopied : Resources.NotCopiedBecauseItsOlder,
+											   transferSequencesBase.CopyOption == CopyOptions.DoNotTransfer ? Resources.NotCopied : Resources.NotCopiedBecauseItsOlder,
 											   sourceSequence.Url != null ? sourceSequence.Url.ItemNameWithExtension() : Resources.UnknownSequence,
 											   fullPath);
 					}
@@ -305,8 +306,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 			// and the item exists on the cache -> move
 			return targetItem != null &&
 				   (transferSequencesBase.CopyOption == CopyOptions.Overwrite ||
-					transferSequencesBase.CopyOption == CopyOptions.CreateNew ||
-					transferSequencesBase.CopyOption == CopyOptions.Update);
+					transferSequencesBase.CopyOption == CopyOptions.DoNotTransfer ||
+					transferSequencesBase.CopyOption == CopyOptions.CopyIfNewer);
 		}
 
 		private void RemoveDataItem(IDataItem dataItem)

@@ -18,6 +18,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using CopyOptions = Mivotor.Chromeleon.Data.CopyOptions;
 
 #endregion
 
@@ -290,10 +291,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 
                         // A copied injection marked Ready or Running is reset to Pending, so it is
                         // processed again instead of being taken as already started.
-                        if ((localInjectionCopy.Status.Value == (double)InjectionPrepStatus.Ready) ||
-                            (localInjectionCopy.Status.Value == (double)InjectionPrepStatus.Running))
+                        if ((localInjectionCopy.Status.Value == (double)InjectionStatus.Preparing) ||
+                            (localInjectionCopy.Status.Value == (double)InjectionStatus.Running))
                         {
-                            localInjectionCopy.Status.Value = (double)InjectionPrepStatus.Pending;
+                            localInjectionCopy.Status.Value = (double)InjectionStatus.Idle;
                         }
                         
                         remoteSequence.Injections.Insert(localInjectionEntry.Value, localInjectionCopy);

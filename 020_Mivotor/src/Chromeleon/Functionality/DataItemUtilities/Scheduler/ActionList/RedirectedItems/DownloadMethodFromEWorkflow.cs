@@ -9,6 +9,7 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
+using CopyOptions = Mivotor.Chromeleon.Data.CopyOptions;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.RedirectedItems
 {

@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
         {
             // Stays null when the action is not a Download, so the caller then skips every check.
             IDataItem remoteItem = null;
-            var download = m_TaskAction as Download;
+            var download = m_TaskAction as Common.Scheduler.Contracts.Data.Actions.Download;
             if (download != null)
             {
                 string itemName;

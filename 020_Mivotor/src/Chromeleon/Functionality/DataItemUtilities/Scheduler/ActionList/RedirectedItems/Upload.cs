@@ -12,6 +12,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Transactions;
+using CopyOptions = Mivotor.Chromeleon.Data.CopyOptions;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.RedirectedItems
 {

@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 return null;
             // The field is passed by ref, so the handler can replace the task instance this
             // validator holds.
-            return new NoSourceItems(ref m_TaskInstanceInfo);
+            return new ActionList.NoSourceItems.NoSourceItems(ref m_TaskInstanceInfo);
         }
 
         #endregion

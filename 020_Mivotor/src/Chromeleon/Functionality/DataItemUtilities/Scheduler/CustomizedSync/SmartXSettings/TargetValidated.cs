@@ -4,6 +4,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Customize
 	using Mivotor.Chromeleon.Common.Scheduler;
 	using Mivotor.Chromeleon.Data;
 	using Mivotor.Chromeleon.Data.Common;
+	using Mivotor.Chromeleon.Data.Common.Exceptions;
 	using Exceptions;
 	using TaskInterpreter;
 
