@@ -11,7 +11,7 @@ namespace Mivotor.Chromeleon.Data
     /// else a ghost signal extracted from the raw file on demand. The cache keeps one accessor;
     /// ghosts are kept per raw item until they go unused.
     /// </summary>
-    internal class MSAccessor
+    internal partial class MSAccessor
     {
         /// <summary>Ghosts not accessed for this long are forgotten by the clean-up.</summary>
         private static readonly TimeSpan s_ObsoleteTimeout = TimeSpan.FromSeconds(60);

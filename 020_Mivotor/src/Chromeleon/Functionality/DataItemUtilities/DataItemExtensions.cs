@@ -1,4 +1,5 @@
 using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
@@ -417,6 +418,24 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 		public static IEnumerable<IPrivilegedAction> GetPrivilegedActionsById(this IEnumerable<IDataItem> dataItems, IEnumerable<string> privilegedActionIds)
 		{
 			return GetPrivilegedActions(dataItems, privilegedActionIds, false);
+		}
+
+		/// <summary>
+		/// The privileged actions of the logged-on user for the ids (privilege ids or privileged
+		/// action ids); empty when none of the items lies where privileged actions are enabled.
+		/// </summary>
+		private static IEnumerable<IPrivilegedAction> GetPrivilegedActions(IEnumerable<IDataItem> dataItems, IEnumerable<string> ids, bool byPrivilegeId)
+		{
+			if (dataItems == null)
+				throw new ArgumentNullException("dataItems");
+			if (ids == null)
+				throw new ArgumentNullException("ids");
+
+			if (!dataItems.Any(item => item != null && item.PrivilegedActionsEnabled()))
+			{
+				return Enumerable.Empty<IPrivilegedAction>();
+			}
+			return byPrivilegeId ? PrivilegedActions.GetByPrivilegeId(ids) : PrivilegedActions.GetById(ids);
 		}
 
 		#endregion PrivilegedAction

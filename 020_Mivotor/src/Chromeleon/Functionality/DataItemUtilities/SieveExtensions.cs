@@ -633,7 +633,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 					{
 						// Second, attempt to fetch injection item directly from data store.
 						var dataModel = dataSource.ConnectionAdapter as DbConnectionAdapter;
-						var itemMapper = dataModel.ItemAdapter(Data.Common.ItemTypeId.Injection);
+						var itemMapper = dataModel.ItemAdapter(typeof(IInjection));
 						injection = itemMapper.GetItem(injectionId, DataItem.CurrentVersionTransactionNumber) as IInjection;
 					}
 					// Deleted or recycled injections are treated as not found.

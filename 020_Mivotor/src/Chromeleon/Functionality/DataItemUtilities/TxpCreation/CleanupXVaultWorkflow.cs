@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
     {
       using (
         CacheTransactionScope transaction = new CacheTransactionScope(TransactionScopeOption.RequiresNew,
-                                                                      TimeSpan.MaxValue))
+                                                                      TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
       {
         Sequence seq = (Sequence) ItemCache.GetItem(url);
         if (s_IsDebugLoggingEnabled)
