@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
         /// <param name="injection">The injection for which the channel is applicable</param>
         /// <param name="channel">The channel to try to find</param>
         /// <returns>A chromatogram for the given injection if available; otherwise, null.</returns>
-        public static IChromatogram TryGetChromatogram(IInjection injection, IChannel channel)
+        public static IChromatogram TryGetChromatogram(this IInjection injection, IChannel channel)
         {
             var signal = TryGetSignal(injection, channel);
 

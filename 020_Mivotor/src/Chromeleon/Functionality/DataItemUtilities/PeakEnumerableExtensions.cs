@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
                 return false;
 
             int count = 0;
-            foreach (IComponent comp in procMethod.Components.GetComponentsOfChannel(channel))
+            foreach (IComponent comp in procMethod.GetComponentsOfChannel(channel))
             {
                 if (String.Equals(comp.Name.Value, component.Name.Value, StringComparison.OrdinalIgnoreCase))
                 {

@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 		{
 			if (processingMethod == null)
 				throw new ArgumentNullException("processingMethod");
-			return GetComponentsOfChannel(processingMethod.Components, channel);
+			return GetComponentsOfChannel(processingMethod.Components.ToList(), channel);
 		}
 
 		public static IList<IComponent> GetComponentsOfChannel(this IList<IComponent> components, IChannel channel)

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.InstrumentServerInterfaces;
@@ -509,7 +510,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
                 {
                     events.Add(new EventDescription(EventTypes.ManualCommand, message.RetentionTime.Value, message.Device, message.Message, message.Message));
                 }
-                else if (requestedEvents.HasFlag(EventTypes.Error) && message.Level >= AuditTrailMessageLevel.Error)
+                else if (requestedEvents.HasFlag(EventTypes.Error) && message.Level >= AuditLevel.Error)
                 {
                     AddErrorEvent(events, message);
                 }
