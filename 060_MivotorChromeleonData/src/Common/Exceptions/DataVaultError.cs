@@ -29,6 +29,7 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         CommunicationError = CommunicationException,
         ServiceError = ServerInternalError,
         GenericError = UnknownError,
+        ServerTechnicalProblem = ServerInternalError,
         // Names 020 uses for a vault that cannot be reached.
         ConnectionNotPossible = CommunicationException,
         ConnectionNotPossibleSpecific = CommunicationException
