@@ -55,8 +55,6 @@ namespace Mivotor.Chromeleon.Common
         ExcludeSomeSampleFieldsInSequenceHash = Method_7_2_3,
         v2_0 = Method_7_2_3,
         In4_1 = Method_7_2_8,
-        // The sequence definition's save-link flags are in the hash from the first method on.
-        MD5Chromeleon2010 = Method_7_1_0_774,
         // A sub-hash whose bytes do not depend on the method (e.g. the points of a signal).
         Explicit = MaxKnown,
         /// <summary>

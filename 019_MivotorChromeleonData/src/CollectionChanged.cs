@@ -13,8 +13,6 @@ namespace Mivotor.Chromeleon.Data
     ItemDeleted,
     ItemChanged,
     ItemRemoved = ItemDeleted,
-    ItemModified = ItemChanged,
-    CollectionAdded = ItemAdded,
-    CollectionRemoved = ItemDeleted
+    ItemModified = ItemChanged
   }
 }

@@ -93,9 +93,6 @@ namespace Mivotor.Chromeleon.Data
         Reviewed = SubmittedReviewed,
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
-        // A sequence definition that designates no states (its default).
-        NotSet = None,
-        ByDefaultAllowedSignatureStatus = None,
 
         /// <summary>
         /// Reserved for future use.
@@ -140,8 +137,7 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("Retired", typeof(Enums))]
         Retired,
         [ResourceDescription("Unknown", typeof(Enums))]
-        UnknownEnumValue,
-        Development = InDevelopment
+        UnknownEnumValue
     }
 
     public enum ParentChildRelationType
@@ -176,9 +172,6 @@ namespace Mivotor.Chromeleon.Data
         Unspecified                                     = GeneralChild,
         None                                            = GeneralChild,
         Compacted                                       = GeneralChild,
-        // A procedure's sequence definitions, a sequence definition's layouts.
-        Sequence                                        = GeneralChild,
-        AllowsLinks                                     = GeneralChild,
         SignalCollection                                = GeneralChild,
         CustomRawItem                                   = GeneralChild,
         CheckedOut                                      = GeneralChild,
@@ -664,8 +657,7 @@ namespace Mivotor.Chromeleon.Data
         ProcessingMethod = 2,
         ReportDefinition = 3,
         DataPresentationLayout = 4,
-        SpectralLibrary = 5,
-        SpectraLibrary = SpectralLibrary
+        SpectralLibrary = 5
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

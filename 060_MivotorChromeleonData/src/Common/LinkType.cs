@@ -42,13 +42,6 @@ namespace Mivotor.Chromeleon.Data.Common
         SequenceDefinitionSpectralLibrary = 15,
         QueryPreferredReportDefinition = 16,
         QueryPreferredDataPresentationLayout = 17,
-        // The shortcuts of a sequence definition.
-        ShortcutInstrumentMethod = SequenceDefinitionInstrumentMethod,
-        ShortcutProcessingMethod = SequenceDefinitionProcessingMethod,
-        ShortcutReportDefinition = SequenceDefinitionReportDefinition,
-        ShortcutDataPresentationLayout = SequenceDefinitionDataPresentationLayout,
-        ShortcutSpectralLibrary = SequenceDefinitionSpectralLibrary,
-        ShortcutSpectralLib = SequenceDefinitionSpectralLibrary,
         // Names the item mappers use for the same usages.
         ProcessingMethod = SampleProcessingMethod,
         ContainsProcessingMethod = SampleProcessingMethod,

@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.Data.Procedures.Tests
                 SaveCommand transfer = new ItemTransferMapping().CreateTransferData(definition, TransferDataOptions.None);
                 var carried = transfer.VersionData.OfType<SequenceDefinitionTransferData>().Single();
                 Assert.Equal("Startup", carried.SequenceName);
-                Assert.Equal(method.ToString(), Assert.Single(carried.Links[LinkUsage.ShortcutInstrumentMethod]).TargetUrl);
+                Assert.Equal(method.ToString(), Assert.Single(carried.Links[LinkUsage.SequenceDefinitionInstrumentMethod]).TargetUrl);
                 var instrument = (AssociatedInstrumentTransferData)Assert.Single(carried.SimpleItems[ItemTypeId.AssociatedInstrument]);
                 Assert.Equal("HPLC1", instrument.Instrument);
                 Assert.Equal(2, transfer.VersionData.OfType<ProcedureSampleTransferData>().Single().NumberOfInjections);

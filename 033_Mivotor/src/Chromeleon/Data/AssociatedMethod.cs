@@ -215,7 +215,7 @@ namespace Mivotor.Chromeleon.Data {
 				}
 				if (typeof(T) == typeof(ISpectraLibrary)
 					|| (typeof(T).GetInterface(typeof(ISpectraLibrary).Name) != null)) {
-					return ShortcutType.SpectraLibrary;
+					return ShortcutType.SpectralLibrary;
 				}
 				// Any other T fails only when Type is read, not at construction.
 				throw new NotSupportedException();

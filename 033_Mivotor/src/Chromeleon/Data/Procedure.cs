@@ -172,7 +172,7 @@ namespace Mivotor.Chromeleon.Data
             // derived classes.  Note also that if a derived class will validate the instance in the Init override,
             // then it should not run that validation here and again in the constructor. (BUG 44791)
 
-            MoveToInternal(-1, parent, ParentChildRelationType.Sequence);
+            MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace Mivotor.Chromeleon.Data
                     // in the Init override, then it should not run that validation here and again in the constructor
                     // (BUG 44791)
 
-                    MoveToInternal(-1, parent, ParentChildRelationType.Sequence);
+                    MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
                 }
         }
 
@@ -268,7 +268,7 @@ namespace Mivotor.Chromeleon.Data
                     // in the Init override, then it should not run that validation here and again in the constructor
                     // (BUG 44791)
 
-                    MoveToInternal(-1, parent, ParentChildRelationType.Sequence);
+                    MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
                 }
         }
 
@@ -286,7 +286,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 CloneData(other);
 
-                MoveToInternal(-1, parent, ParentChildRelationType.Sequence);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
             }
         }
 
@@ -556,7 +556,7 @@ namespace Mivotor.Chromeleon.Data
                 ChildCollection childCollection = (this.Children as ChildCollection);
                 // The direct cast gives null when Children is not a ChildCollection, which makes
                 // GetList throw.
-                yield return childCollection.GetList(typeof(ISequenceDefinition), ParentChildRelationType.Sequence);
+                yield return childCollection.GetList(typeof(ISequenceDefinition), ParentChildRelationType.GeneralChild);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Data
             // constructor uses ProcedureExtensibleData.
             base.ExtensibleData = new SequenceDefinitionExtensibleData();
             m_Description = string.Empty;
-            m_State.Value = ProcedureState.Development;
+            m_State.Value = ProcedureState.InDevelopment;
             // The type value is built from a clone of the default type definition, so changes to
             // it do not alter the shared defaults.
             m_Type = new StringValue( ( ProcedureDefaults.FieldTypes["ProcedureProperties"][PropertyType] as ICloneable ).Clone() as ITypeString );

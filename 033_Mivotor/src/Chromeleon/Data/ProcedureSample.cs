@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.Data
                 ApplySampleParentDefaults(sampleParent, true);
             }
 
-            MoveToInternal(-1, parent, ParentChildRelationType.AllowsLinks);
+            MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
         }
 
         public ProcedureSample(string name)

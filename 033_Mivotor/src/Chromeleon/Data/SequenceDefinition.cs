@@ -192,7 +192,7 @@ namespace Mivotor.Chromeleon.Data
 
                 CopyChildren( other, copyChild, progressCallback, copyAborted );
 
-                MoveToInternal( -1, parent, ParentChildRelationType.AllowsLinks );
+                MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
             }
         }
 
@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.Data
             using (new UpdateFlagCopyScope(this, other))
             {
                 CloneData( other );
-                MoveToInternal( -1, parent, ParentChildRelationType.AllowsLinks );
+                MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
             }
         }
 
@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.Data
             using (new Common.PerformanceTimer("SequenceDefinition.Copy", other.ToString(), DataItem.PerformanceLog))
             {
                 CloneData( other );
-                MoveToInternal( -1, parent, ParentChildRelationType.AllowsLinks );
+                MoveToInternal( -1, parent, ParentChildRelationType.GeneralChild );
             }
         }
 
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.Data
                     return TypeVersionWithSingleInjection;
 
                 // Check if DesignatedSignatureStates is set
-                if (DesignatedSignatureStates != SignatureStatus.NotSet)
+                if (DesignatedSignatureStates != SignatureStatus.None)
                     return TypeVersionWithElectronicSignature;
 
                 return MinimumTypeVersion;
@@ -1169,7 +1169,7 @@ namespace Mivotor.Chromeleon.Data
 
             // Every association entry whose Url equals the removed Url is dropped, and the
             // backward loop keeps RemoveAt from skipping entries.
-            if ( args.ChangeType == CollectionChanged.CollectionRemoved && !m_AssociatedListChanging )
+            if ( args.ChangeType == CollectionChanged.ItemDeleted && !m_AssociatedListChanging )
             {
                 // Remove in reverse order from associatedMethodList also
                 for ( int i = associationList.Count - 1; i >= 0; i-- )
@@ -1181,7 +1181,7 @@ namespace Mivotor.Chromeleon.Data
                 }
             }
 
-            if ( args.ChangeType == CollectionChanged.CollectionAdded && !m_AssociatedListChanging )
+            if ( args.ChangeType == CollectionChanged.ItemAdded && !m_AssociatedListChanging )
             {
                 bool alreadyExists = false;
                 // The added Url is read back through the affected index, so the shortcut list must
@@ -1430,7 +1430,7 @@ namespace Mivotor.Chromeleon.Data
             get
             {
                 ChildCollection children = Children as ChildCollection;
-                yield return children.GetList( typeof( ISequenceLayout ), ParentChildRelationType.AllowsLinks );
+                yield return children.GetList( typeof( ISequenceLayout ), ParentChildRelationType.GeneralChild );
             }
         }
 

@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Data
 		/// </summary>
 		[CmDataMember(MemberName = "DesignatedSignatureStates")]
 		private readonly EnumSerializationAdapter<SignatureStatus> m_DesignatedSignatureStatesAdapter =
-			new EnumSerializationAdapter<SignatureStatus>(SignatureStatus.ByDefaultAllowedSignatureStatus);
+			new EnumSerializationAdapter<SignatureStatus>(SignatureStatus.None);
 
 		[CmDataMember(MemberName = "AssociatedInstruments")]
 		private IAssociatedInstrumentList m_AssociatedInstruments;
@@ -230,7 +230,7 @@ namespace Mivotor.Chromeleon.Data
 			// these flags, still verify.
 			if (writer.IsVerifying)
 			{
-				if (writer.Method >= ItemHashMethod.MD5Chromeleon2010)
+				if (writer.Method >= ItemHashMethod.Method_7_1_0_774)
 				{
 					writer.WriteObject(SaveLinkToPreferredReportDefinition);
 				  	writer.WriteObject(SaveLinkToPreferredDataPresentationLayout);
@@ -240,7 +240,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				writer.WriteObject(SaveLinkToPreferredReportDefinition);
 				writer.WriteObject(SaveLinkToPreferredDataPresentationLayout);
-				writer.NeedAtLeast(ItemHashMethod.MD5Chromeleon2010);
+				writer.NeedAtLeast(ItemHashMethod.Method_7_1_0_774);
 			}
 		}
 		#endregion Serialization

@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.Data
             using (new UpdateFlagCopyScope(this, other))
             {
                 CloneData(other);
-                MoveToInternal(-1, parent, ParentChildRelationType.AllowsLinks);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
                 CopyChildren(other, copyChild, progressCallback, copyAborted);
             }
         }
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Data
             using (new UpdateFlagCopyScope(this, other))
             {
                 CloneData(other);
-                MoveToInternal(-1, parent, ParentChildRelationType.AllowsLinks);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
             }
         }
 
@@ -58,7 +58,7 @@ namespace Mivotor.Chromeleon.Data
             using (new Common.PerformanceTimer("SequenceLayout.Copy", other.ToString(), DataItem.PerformanceLog))
             {
                 CloneData(other);
-                MoveToInternal(-1, parent, ParentChildRelationType.AllowsLinks);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
             }
         }
 

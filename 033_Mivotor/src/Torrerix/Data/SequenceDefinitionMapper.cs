@@ -119,23 +119,23 @@ namespace Mivotor.Chromeleon.Data
 			// Each shortcut usage fills its own collection, and only links accepted by
 			// GetCheckedLinks for the URL link types are added; a target that is not a valid
 			// absolute URI makes the Uri constructor throw.
-			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.ShortcutInstrumentMethod, ItemLinkHelper.UrlLinkTypes))
+			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.SequenceDefinitionInstrumentMethod, ItemLinkHelper.UrlLinkTypes))
 			{
 				sequenceDefinitionData.ShortcutInstrumentMethods.Add(new Uri(link.TargetUrl));
 			}
-			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.ShortcutProcessingMethod, ItemLinkHelper.UrlLinkTypes))
+			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.SequenceDefinitionProcessingMethod, ItemLinkHelper.UrlLinkTypes))
 			{
 				sequenceDefinitionData.ShortcutProcessingMethods.Add(new Uri(link.TargetUrl));
 			}
-			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.ShortcutReportDefinition, ItemLinkHelper.UrlLinkTypes))
+			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.SequenceDefinitionReportDefinition, ItemLinkHelper.UrlLinkTypes))
 			{
 				sequenceDefinitionData.ShortcutReportDefinitions.Add(new Uri(link.TargetUrl));
 			}
-			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.ShortcutDataPresentationLayout, ItemLinkHelper.UrlLinkTypes))
+			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.SequenceDefinitionDataPresentationLayout, ItemLinkHelper.UrlLinkTypes))
 			{
 				sequenceDefinitionData.ShortcutDataPresentationLayouts.Add(new Uri(link.TargetUrl));
 			}
-			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.ShortcutSpectralLib, ItemLinkHelper.UrlLinkTypes))
+			foreach (var link in ItemLinkHelper.GetCheckedLinks(links, LinkUsage.SequenceDefinitionSpectralLibrary, ItemLinkHelper.UrlLinkTypes))
 			{
 				sequenceDefinitionData.ShortcutSpectralLibraries.Add(new Uri(link.TargetUrl));
 			}

@@ -147,23 +147,23 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
             // usage.
             foreach( Uri uri in sequenceDefinitionData.ShortcutInstrumentMethods )
             {
-                ItemLinkHelper.AddLink( links, LinkUsage.ShortcutInstrumentMethod, uri.ToString() );
+                ItemLinkHelper.AddLink( links, LinkUsage.SequenceDefinitionInstrumentMethod, uri.ToString() );
             }
             foreach (Uri uri in sequenceDefinitionData.ShortcutProcessingMethods)
             {
-                ItemLinkHelper.AddLink( links, LinkUsage.ShortcutProcessingMethod, uri.ToString() );
+                ItemLinkHelper.AddLink( links, LinkUsage.SequenceDefinitionProcessingMethod, uri.ToString() );
             }
             foreach(Uri uri in sequenceDefinitionData.ShortcutReportDefinitions)
             {
-                ItemLinkHelper.AddLink( links, LinkUsage.ShortcutReportDefinition, uri.ToString() );
+                ItemLinkHelper.AddLink( links, LinkUsage.SequenceDefinitionReportDefinition, uri.ToString() );
             }
             foreach(Uri uri in sequenceDefinitionData.ShortcutDataPresentationLayouts)
             {
-                ItemLinkHelper.AddLink( links, LinkUsage.ShortcutDataPresentationLayout, uri.ToString() );
+                ItemLinkHelper.AddLink( links, LinkUsage.SequenceDefinitionDataPresentationLayout, uri.ToString() );
             }
             foreach (Uri uri in sequenceDefinitionData.ShortcutSpectralLibraries)
             {
-                ItemLinkHelper.AddLink(links, LinkUsage.ShortcutSpectralLibrary, uri.ToString());
+                ItemLinkHelper.AddLink(links, LinkUsage.SequenceDefinitionSpectralLibrary, uri.ToString());
             }
 
             return links;
