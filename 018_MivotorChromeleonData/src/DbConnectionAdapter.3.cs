@@ -72,6 +72,13 @@ namespace Mivotor.Chromeleon.Data
 				//Only save changed/saved items and leave unchanged items out
 				inp.items = savedItemsAndOptions.Where(pair => pair.Value.MustBeSaved).Select(pair => pair.Key).ToList<IDataItem>();
 
+				// The transaction numbers the client knows of the changed items, read before the
+				// save loads any item's data: data loaded now comes from the vault as it is, with
+				// the number of another client's change made in the meantime, which the vault's
+				// check of exclusive changes must see as unknown.
+				Dictionary<Guid, long> knownTransactionNumbers = GetExclusivelyChangedItems(inp.items)
+					.ToDictionary(item => item.Id, item => item.LastTransactionNumber);
+
 				//Collect all items that are related to the audit trail entries
 				IDataItem[] savedItemsWithAuditTrailEntries = auditTrailEntries
 					.SelectMany(entry => entry.Relations.Select(relation => relation.Item))
@@ -306,18 +313,17 @@ namespace Mivotor.Chromeleon.Data
 					}
 				}
 
-				IEnumerable<DataItem> exclusivelyChangedItems = GetExclusivelyChangedItems(inp.items);
-				foreach (DataItem item in exclusivelyChangedItems)
+				foreach (KeyValuePair<Guid, long> known in knownTransactionNumbers)
 				{
-					if (command.ItemTransactionOptions.TryGetValue(item.Id, out ItemTransactionOptions options) == false)
+					if (command.ItemTransactionOptions.TryGetValue(known.Key, out ItemTransactionOptions options) == false)
 					{
 						options = new ItemTransactionOptions();
-						command.ItemTransactionOptions.Add(item.Id, options);
+						command.ItemTransactionOptions.Add(known.Key, options);
 					}
 
 					// Passes the last known transaction number with the exclusive change flag.
 					options.ExclusivelyChanged = true;
-					options.LastKnownTransactionNumber = item.LastTransactionNumber;
+					options.LastKnownTransactionNumber = known.Value;
 				}
 
 				IEnumerable<KeyValuePair<ISequence, IList<IDataItem>>> allChangedItemSequences = GetChangedItemSequences(inp.items);
@@ -578,7 +584,7 @@ namespace Mivotor.Chromeleon.Data
 					// the raw file rollback.
 					tryLoop.TryOperation((int attempts) => {
 						inp.result = SaveImpl3Database(inp.replicationParameters, progress);
-					}, ex => (ex is CommitFailedException) ? ExceptionTestResult.ExitLoop : ExceptionTestResult.Retry, (Exception ex, int attempts) => Log.WarnFormat("[{0}] Retry Try=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex.ExtendedMessage(Environment.StackTrace), attempts));
+					}, ex => IsFinalSaveError(ex) ? ExceptionTestResult.ExitLoop : ExceptionTestResult.Retry, (Exception ex, int attempts) => Log.WarnFormat("[{0}] Retry Try=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex.ExtendedMessage(Environment.StackTrace), attempts));
 				}
 				catch
 				{
@@ -728,5 +734,19 @@ namespace Mivotor.Chromeleon.Data
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Errors a second try of the save cannot mend: a failed commit, another client's change
+		/// or deletion of a saved item, a name already taken, an inconsistent command and an item
+		/// version the vault may not store. The vault gives up on these itself.
+		/// </summary>
+		private static bool IsFinalSaveError(Exception exception)
+		{
+			return exception is CommitFailedException
+				|| exception is ConcurrencyException
+				|| exception is DuplicateItemKeyException
+				|| exception is InvalidOperationException
+				|| exception is DataCompatibilityException;
+		}
 	}
 }
