@@ -139,9 +139,10 @@ namespace Mivotor.Chromeleon.Data
             foreach (KeyValuePair<IDataSourceAdapter, Dictionary<DataItem, ItemTransactionOptions>> pair in itemsByAdapter)
             {
                 m_SavedAdapters.Add(pair.Key);
-                pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, user, Comment, false, VersioningEnabled,
+                AdapterSaveResult result = pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, user, Comment, false, VersioningEnabled,
                     new List<Guid>(), ReplicationSaveOperationType, DeferredReplication,
                     new TransactionProgressSettings(null));
+                m_SaveResults.Add(new KeyValuePair<IDictionary<DataItem, ItemTransactionOptions>, AdapterSaveResult>(pair.Value, result));
             }
 
             // Items of the inner transactions of a merge are stored now; those transactions must
@@ -175,6 +176,32 @@ namespace Mivotor.Chromeleon.Data
                 adapter.Commit();
             }
             m_SavedAdapters.Clear();
+            ApplySaveResults();
+        }
+
+        /// <summary>
+        /// The items the transaction stored are now known as of its transaction: the number a
+        /// later change of them tells the vault (which refuses the change if another client changed
+        /// the item after that number), and the number up to which they count as read.
+        /// </summary>
+        private void ApplySaveResults()
+        {
+            foreach (KeyValuePair<IDictionary<DataItem, ItemTransactionOptions>, AdapterSaveResult> saved in m_SaveResults)
+            {
+                long number = saved.Value.CurrentTransaction.Number;
+                var upToDate = new HashSet<Guid>(saved.Value.Result.UpToDateItems);
+                foreach (KeyValuePair<DataItem, ItemTransactionOptions> pair in saved.Key)
+                {
+                    DataItem item = pair.Key;
+                    if (item.Deleted || number <= 0 || !(pair.Value.MustBeSaved || upToDate.Contains(item.Id)))
+                    {
+                        continue;
+                    }
+                    item.LastTransactionNumber = number;
+                    item.LastReloadTransactionNumber = number;
+                }
+            }
+            m_SaveResults.Clear();
         }
 
         /// <summary>
@@ -195,10 +222,15 @@ namespace Mivotor.Chromeleon.Data
                 }
             }
             m_SavedAdapters.Clear();
+            m_SaveResults.Clear();
         }
 
         /// <summary>The adapters whose save opened a data vault transaction that is not ended yet.</summary>
         private readonly List<IDataSourceAdapter> m_SavedAdapters = new List<IDataSourceAdapter>();
+
+        /// <summary>What each save stored, with the vault's result, until the transaction ends.</summary>
+        private readonly List<KeyValuePair<IDictionary<DataItem, ItemTransactionOptions>, AdapterSaveResult>> m_SaveResults =
+            new List<KeyValuePair<IDictionary<DataItem, ItemTransactionOptions>, AdapterSaveResult>>();
 
         /// <summary>
         /// The stored state becomes the items' state; the transaction leaves the cache.
