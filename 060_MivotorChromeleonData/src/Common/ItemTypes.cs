@@ -220,6 +220,12 @@ namespace Mivotor.Chromeleon.Data.Common
         {
             get
             {
+                string displayName;
+                if (s_DisplayNames.TryGetValue(ItemTypeId, out displayName))
+                {
+                    return displayName;
+                }
+
                 string typeName = Server.DataSetExtensions.FirstNameOf(ItemTypeId);
                 var words = new System.Text.StringBuilder(typeName.Length + 4);
                 for (int i = 0; i < typeName.Length; i++)
@@ -237,6 +243,15 @@ namespace Mivotor.Chromeleon.Data.Common
                 return words.ToString();
             }
         }
+
+        /// <summary>The names the user sees for the types whose type name is not it.</summary>
+        private static readonly Dictionary<ItemTypeId, string> s_DisplayNames = new Dictionary<ItemTypeId, string>
+        {
+            { ItemTypeId.DataSourceHost, "Data Vault Server" },
+            { ItemTypeId.DataSource, "Data Vault" },
+            { ItemTypeId.SubFolder, "Folder" },
+            { ItemTypeId.RootItem, "Root" },
+        };
 
         /// <summary>The name the user sees for several items of this type ("Instrument Methods").</summary>
         public string PluralName

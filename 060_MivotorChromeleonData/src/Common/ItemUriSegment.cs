@@ -43,9 +43,9 @@ namespace Mivotor.Chromeleon.Data.Common
     /// <returns>A string that represents the current object.</returns>
     public override string ToString()
     {
-      // Invariant culture keeps the text the same across locales. The type prints by its enum
-      // name.
-      return string.Format(CultureInfo.InvariantCulture, "{0}:{1}", Name, Type);
+      // Invariant culture keeps the text the same across locales. The type prints by the first
+      // name its enum declares; the later names of a value are aliases the runtime could pick.
+      return string.Format(CultureInfo.InvariantCulture, "{0}:{1}", Name, Server.DataSetExtensions.FirstNameOf(Type));
     }
   }
 }
