@@ -65,6 +65,15 @@ namespace Mivotor.Chromeleon.Data.Common
         }
 
         /// <summary>
+        /// Checks the name of an item of the given type and says which rule it breaks; the naming
+        /// rules are the same for all item types.
+        /// </summary>
+        public static ValidationResult ValidateItemName(string name, ItemTypeId itemType)
+        {
+            return ValidateItemName(name, false);
+        }
+
+        /// <summary>
         /// Checks the name of an item of the given class or interface.
         /// </summary>
         public static bool IsValidItemName(string name, Type itemType)
