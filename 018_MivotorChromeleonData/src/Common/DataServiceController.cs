@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     internal static class DataServiceController
     {
-        private const string ControllerTypeName = "Mivotor.Chromeleon.Data.Server.ServiceHostController, Mivotor.Chromeleon.DataServer";
+        private const string ControllerTypeName = "Mivotor.Chromeleon.Data.Server.ServiceHostController, Mivotor.Chromeleon.Data.Server";
 
         private static readonly ILog s_Log = LogManager.GetLogger(LogNames.ShortName(typeof(DataServiceController)));
         private static readonly object s_SyncRoot = new object();
