@@ -8,25 +8,14 @@ using Mivotor.Common.Utilities;
 namespace Mivotor.Chromeleon.Discovery.Client
 {
 	/// <summary>
-	/// What the data services ask discovery through <see cref="IDiscoveryAccessProvider"/>: the
-	/// discovery server's computer, a data vault's unavailability, whether this computer accepts only
-	/// the new certificates, and the published data vault server of an address.
+	/// What the data services ask discovery through <see cref="IDiscoveryAccessProvider"/> (the
+	/// service locator's configuration names it): the discovery server's computer, a data vault's
+	/// unavailability, whether this computer accepts only the new certificates, and the published data
+	/// vault server of an address.
 	/// </summary>
 	public class DiscoveryAccessProvider : IDiscoveryAccessProvider
 	{
-		private readonly IDiscoveryAccess m_DiscoveryAccess;
-
-		public DiscoveryAccessProvider()
-			: this(DiscoveryAccess.Instance)
-		{
-		}
-
-		public DiscoveryAccessProvider(IDiscoveryAccess discoveryAccess)
-		{
-			if (discoveryAccess == null)
-				throw new ArgumentNullException("discoveryAccess");
-			m_DiscoveryAccess = discoveryAccess;
-		}
+		private readonly IDiscoveryAccess m_DiscoveryAccess = DiscoveryAccess.Instance;
 
 		public string ComputerName
 		{

@@ -3,10 +3,8 @@ using System.IO;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Commands;
-using Mivotor.Chromeleon.Data.Common.DbAccess;
 using Mivotor.Chromeleon.Data.Common.Tests;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Discovery.Client;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.Server.Tests
@@ -27,16 +25,13 @@ namespace Mivotor.Chromeleon.Data.Server.Tests
             var dataHome = Path.Combine(Path.GetTempPath(), "022-" + Guid.NewGuid().ToString("N"));
             var previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            // The services of the program's own configuration only (ServiceLocations.xml).
             var scope = new ServiceLocatorScope();
             using (var vault = new PostgreSqlVault())
             {
                 try
                 {
                     vault.Create();
-                    // The services the data vault server's configuration gives it.
-                    scope.AddService<ITimeProvider>(new StandardTimeProvider());
-                    scope.AddService<ILowLevelDataAccess>(new LowLevelDataAccess());
-                    scope.AddService<IDiscoveryAccessProvider>(new DiscoveryAccessProvider());
 
                     // A vault the program serves in its own process (a unit test vault).
                     var serverId = Guid.NewGuid();
