@@ -93,10 +93,9 @@ namespace Mivotor.Chromeleon.Data
         Reviewed = SubmittedReviewed,
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
-        // A sequence definition that designates no states (its default).
-        NotSet = None,
-        ByDefaultAllowedSignatureStatus = None,
 
+        // Name 020 uses.
+        NoSignature = None,
         /// <summary>
         /// Reserved for future use.
         /// </summary>
@@ -140,8 +139,7 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("Retired", typeof(Enums))]
         Retired,
         [ResourceDescription("Unknown", typeof(Enums))]
-        UnknownEnumValue,
-        Development = InDevelopment
+        UnknownEnumValue
     }
 
     public enum ParentChildRelationType
@@ -176,9 +174,6 @@ namespace Mivotor.Chromeleon.Data
         Unspecified                                     = GeneralChild,
         None                                            = GeneralChild,
         Compacted                                       = GeneralChild,
-        // A procedure's sequence definitions, a sequence definition's layouts.
-        Sequence                                        = GeneralChild,
-        AllowsLinks                                     = GeneralChild,
         SignalCollection                                = GeneralChild,
         CustomRawItem                                   = GeneralChild,
         CheckedOut                                      = GeneralChild,
@@ -196,7 +191,11 @@ namespace Mivotor.Chromeleon.Data
         SharesProperties                                = GeneralChild,
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
-        PreInjectionChildren                            = GeneralChild
+        PreInjectionChildren                            = GeneralChild,
+        // 020 looks children up by name without regard to case under this relation.
+        IgnoreCase = GeneralChild,
+        // An injection kept in the history of a processing method (020 reads it).
+        HistoryChild = 105
     }
 
     /// <summary>
@@ -553,7 +552,9 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "TimeRatio", typeof( Enums ) )]
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
-        RetentionTimeStandard = 4
+        RetentionTimeStandard = 4,
+        // 020: the retention time is given as it is.
+        Specified = AbsoluteTime
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -691,8 +692,7 @@ namespace Mivotor.Chromeleon.Data
         ProcessingMethod = 2,
         ReportDefinition = 3,
         DataPresentationLayout = 4,
-        SpectralLibrary = 5,
-        SpectraLibrary = SpectralLibrary
+        SpectralLibrary = 5
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -753,7 +753,13 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive
+        RefreshChildren = Recursive,
+        // Names 020 uses: reload what changed on the server, drop the loaded data, reload the raw
+        // data without buffers, reload the metadata the lookups use.
+        ReloadFromServer = ForceReload,
+        Invalidate = ForceDispose,
+        RawDataOnly = IgnoreBuffer,
+        UpdateLookupData = MetadataReload
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -801,7 +807,11 @@ namespace Mivotor.Chromeleon.Data
         Acquired = Locked,
         LockedByOtherUser = LockedByOtherInstance,
         Stale = StaleData,
-        LockedStale = StaleData
+        LockedStale = StaleData,
+        // Names 020 uses.
+        Unlocked = None,
+        SelfLocked = Locked,
+        OtherLocked = LockedByOtherInstance
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -882,7 +892,9 @@ namespace Mivotor.Chromeleon.Data
         MSParametersOnly = ByExtraction,
         IDsAndMsParameters = ByTraceAndExtraction,
         IdsAndMsParametersAndSmoothingWhenPresent = ByTraceAndExtractionAndSmoothing,
-        IDsOnly = ByTrace
+        IDsOnly = ByTrace,
+        // 020: a signal of the same name, extraction and smoothing.
+        Exact = ByNameExtractionAndSmoothing
     }
 
     /// <summary>

@@ -30,5 +30,8 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         ServiceError = ServerInternalError,
         GenericError = UnknownError,
         ServerTechnicalProblem = ServerInternalError,
+        // Names 020 uses for a vault that cannot be reached.
+        ConnectionNotPossible = CommunicationException,
+        ConnectionNotPossibleSpecific = CommunicationException
     }
 }

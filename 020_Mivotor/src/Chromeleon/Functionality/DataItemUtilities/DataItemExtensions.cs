@@ -1,9 +1,8 @@
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Data.PrivilegedAction;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.Implementation;
 using Mivotor.Common.Utilities;
 using System;
 using System.Collections.Generic;
@@ -264,7 +263,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 			// original item ID (an all-empty Guid), the target host is local, or the item uses an
 			// MS device. Without a RedirectUrl this returns false in every case, even when the
 			// other flags are set.
-			return (redirectInfo != null && redirectInfo.RedirectUrl != null && (redirectInfo.OriginalItemId == Guid.Empty || redirectInfo.RedirectUrl.IsHostLocal() || redirectInfo.UsesMSDevice));
+			return (redirectInfo != null && redirectInfo.RedirectUrl != null && (redirectInfo.OriginalItemId == Guid.Empty || redirectInfo.RedirectUrl.Host.IsHostLocal() || redirectInfo.UsesMSDevice));
 		}
 
 		/// <summary>
@@ -419,6 +418,24 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 		public static IEnumerable<IPrivilegedAction> GetPrivilegedActionsById(this IEnumerable<IDataItem> dataItems, IEnumerable<string> privilegedActionIds)
 		{
 			return GetPrivilegedActions(dataItems, privilegedActionIds, false);
+		}
+
+		/// <summary>
+		/// The privileged actions of the logged-on user for the ids (privilege ids or privileged
+		/// action ids); empty when none of the items lies where privileged actions are enabled.
+		/// </summary>
+		private static IEnumerable<IPrivilegedAction> GetPrivilegedActions(IEnumerable<IDataItem> dataItems, IEnumerable<string> ids, bool byPrivilegeId)
+		{
+			if (dataItems == null)
+				throw new ArgumentNullException("dataItems");
+			if (ids == null)
+				throw new ArgumentNullException("ids");
+
+			if (!dataItems.Any(item => item != null && item.PrivilegedActionsEnabled()))
+			{
+				return Enumerable.Empty<IPrivilegedAction>();
+			}
+			return byPrivilegeId ? PrivilegedActions.GetByPrivilegeId(ids) : PrivilegedActions.GetById(ids);
 		}
 
 		#endregion PrivilegedAction

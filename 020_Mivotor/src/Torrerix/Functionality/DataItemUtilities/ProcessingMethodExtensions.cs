@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.RawData;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 {
 	public static class ProcessingMethodExtensions
 	{
@@ -130,7 +130,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities
 		{
 			if (processingMethod == null)
 				throw new ArgumentNullException("processingMethod");
-			return GetComponentsOfChannel(processingMethod.Components, channel);
+			return GetComponentsOfChannel(processingMethod.Components.ToList(), channel);
 		}
 
 		public static IList<IComponent> GetComponentsOfChannel(this IList<IComponent> components, IChannel channel)

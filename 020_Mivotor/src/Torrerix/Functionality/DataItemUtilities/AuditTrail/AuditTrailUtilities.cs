@@ -4,11 +4,12 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.InstrumentServerInterfaces;
 
-namespace Mivotor.Torrerix.Functionality.DataItemUtilities.AuditTrail
+namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 {
     public static class AuditTrailUtilities
     {
@@ -509,7 +510,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities.AuditTrail
                 {
                     events.Add(new EventDescription(EventTypes.ManualCommand, message.RetentionTime.Value, message.Device, message.Message, message.Message));
                 }
-                else if (requestedEvents.HasFlag(EventTypes.Error) && message.Level >= AuditTrailMessageLevel.Error)
+                else if (requestedEvents.HasFlag(EventTypes.Error) && message.Level >= AuditLevel.Error)
                 {
                     AddErrorEvent(events, message);
                 }
@@ -1194,7 +1195,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities.AuditTrail
             return identifier;
         }
 
-        public static bool IsMacro(string identifier)
+        public static bool IsMacro(this string identifier)
         {
             // identifier is a macro? (must start with $, need to be a minimum of two chars - $x).
             return identifier != null && identifier.StartsWith("$") && identifier.Length > 1;

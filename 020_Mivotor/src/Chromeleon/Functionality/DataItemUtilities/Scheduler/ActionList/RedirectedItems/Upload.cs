@@ -6,13 +6,13 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInterpreter;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskTypes;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Transactions;
+using CopyOptions = Mivotor.Chromeleon.Data.CopyOptions;
 
 namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionList.RedirectedItems
 {
