@@ -314,6 +314,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>The assemblies of the classes that parts above the data items define.</summary>
         private static readonly Dictionary<ItemTypeId, string> s_ClassAssemblies = new Dictionary<ItemTypeId, string>
         {
+            { ItemTypeId.Chromatogram, "Mivotor.Chromeleon.Evaluation.Chromatogram" },
             { ItemTypeId.Procedure, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.SequenceDefinition, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.SequenceLayout, "Mivotor.Chromeleon.Data.Procedures" },
