@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     private void parReset()
     {
       pd_parP.parActual = 0;
-      pd_parP.item = default(parPDetST);
+      pd_parP.item = new parPDetST();
       pd_parP.item.noise = pd_parP.origNoise;
     }
 
