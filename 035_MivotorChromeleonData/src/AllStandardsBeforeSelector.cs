@@ -4,11 +4,9 @@ namespace Mivotor.Chromeleon.Data
 	using System.Collections.Generic;
 	using System.Security;
 
-	using Chromeleon.Common.Chroma;
 
 	using Mivotor.Chromeleon.Common.DataTypes;
 
-	using Mivotor.DataTypes.Interfaces;
 
 	/// <summary>
 	/// Selector for all standards preceding an unknown, all of which must have the same

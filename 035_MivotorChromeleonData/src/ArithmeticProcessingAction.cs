@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Common.Serialization;
-using Mivotor.Chromeleon.Data.ProcessingMethodBrowser.Serialization;
 using System.Globalization;
 
 namespace Mivotor.Chromeleon.Data

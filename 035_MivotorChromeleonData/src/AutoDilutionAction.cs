@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Chromeleon.Data.ProcessingMethodBrowser.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

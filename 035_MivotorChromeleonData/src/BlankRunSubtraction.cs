@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Data;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Mivotor.RawDataInterfaces;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
 

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Security;
 
-using Mivotor.Chromeleon.Common.Chroma;
 
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.DataTypes.Interfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -15,8 +15,6 @@ namespace Mivotor.Chromeleon.Data
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Utilities;
     using Mivotor.Common.Utilities;
-    using Mivotor.DataTypes;
-    using Mivotor.FrameworkExtensions;
 
     /// <summary>Object model of peak component</summary>
     [TypeConverter(typeof(PropertiesDeluxeTypeConverter))]

@@ -6,9 +6,7 @@ using System.Globalization;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Utilities;
 using Mivotor.Common.Utilities;
-using Mivotor.FrameworkExtensions;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

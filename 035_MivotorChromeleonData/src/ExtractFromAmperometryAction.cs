@@ -256,7 +256,7 @@ namespace Mivotor.Chromeleon.Data
 
         #endregion
 
-        public override void AddToHash(Common.IHashWriter writer)
+        public override void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             // SpectralFieldName is not hashed, so actions that differ only in that field give the
             // same hash.

@@ -111,11 +111,11 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// <see cref="IRCAction.Name"/>
         /// </summary>
-        public override Common.DataTypes.StringValue Name
+        public override Mivotor.Chromeleon.Common.DataTypes.StringValue Name
         {
             get
             {
-                return new Common.DataTypes.StringValue(
+                return new Mivotor.Chromeleon.Common.DataTypes.StringValue(
                     new Common.DataTypes.TypeString(
                         255, ProcessingMethodResources.IRCActionName_ExtractMSChannel, false, true, false));
             }
@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.Data
             return new ExtractMSChannelAction(this.FilterProperties, this.ColumnSizes);
         }
 
-        public override void AddToHash(Common.IHashWriter writer)
+        public override void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             // Column sizes are left out of the hash, so two actions that differ only in column
             // widths hash the same.

@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Data
 	using System;
 	using System.Security;
 
-	using Mivotor.Chromeleon.Common.Chroma;
 	using Mivotor.Chromeleon.Common.UserManagement.Data;
 	using Mivotor.Chromeleon.Common.UserManagement.Logon;
 	using Mivotor.Common.Serialization;

@@ -3,7 +3,6 @@ using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Serialization;
 using Mivotor.Chromeleon.Data.Properties;
 using System.ComponentModel;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Serialization;
 using System.ComponentModel;
-using Mivotor.PropertiesHelper;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
 

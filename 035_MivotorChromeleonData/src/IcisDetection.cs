@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
-using Mivotor.DataTypes;
 
 namespace Mivotor.Chromeleon.Data
 {

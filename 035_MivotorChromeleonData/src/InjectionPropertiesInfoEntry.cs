@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.Data
     /// Type Container for Injection Information
     /// </summary>
     [CmDataContract(KnownTypes = "GetKnownTypes")]
-    public class InjectionPropertiesInfoEntry : ICmFormattedSerializable, Common.IHashable
+    public class InjectionPropertiesInfoEntry : ICmFormattedSerializable, Mivotor.Chromeleon.Common.IHashable
     {
         private static List<Type> m_KnownTypeList;
 
@@ -129,9 +129,9 @@ namespace Mivotor.Chromeleon.Data
         #endregion
 
         /// <summary>
-        /// <see cref="Common.IHashable.AddToHash"/>
+        /// <see cref="Mivotor.Chromeleon.Common.IHashable.AddToHash"/>
         /// </summary>
-        public void AddToHash(Common.IHashWriter writer)
+        public void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             // The hash covers every field in the order they are written, so reordering the fields
             // here changes every stored hash.

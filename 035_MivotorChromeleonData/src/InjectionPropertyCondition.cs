@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Common.Diagnostics;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Common.Chroma;
-using Mivotor.DataTypes.Interfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

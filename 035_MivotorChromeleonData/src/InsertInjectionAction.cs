@@ -207,7 +207,7 @@ namespace Mivotor.Chromeleon.Data
 
         #endregion
 
-        public override void AddToHash(Common.IHashWriter writer)
+        public override void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             writer.WriteObject(this.Name);
             writer.WriteObject(this.SourceInjection);

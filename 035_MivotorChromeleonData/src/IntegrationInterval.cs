@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 

@@ -7,11 +7,8 @@ using System.ComponentModel;
 using System.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.BaseTypes;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.SdkImplementations.DataQuant;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Chromeleon.Common.DataAccess;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,9 +5,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.BaseTypes;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.SdkInterfaces.DataQuant;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.Data

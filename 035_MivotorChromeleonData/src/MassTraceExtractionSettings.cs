@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 
-using Mivotor.Common.EventBroker;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;

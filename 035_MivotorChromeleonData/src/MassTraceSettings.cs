@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common;
-using Mivotor.DataAccess.Types;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 

@@ -16,12 +16,12 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// <see cref="IRCAction.Name"/>
         /// </summary>
-        public override Common.DataTypes.StringValue Name
+        public override Mivotor.Chromeleon.Common.DataTypes.StringValue Name
         {
             // A new value is built on each call. AddToHash writes it as the action's only content.
             get
             {
-                return new Common.DataTypes.StringValue(
+                return new Mivotor.Chromeleon.Common.DataTypes.StringValue(
                     new Common.DataTypes.TypeString(
                         255,
                         ProcessingMethodResources.IRCActionName_Pause,
@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Data
             return new PauseAction();
         }
 
-        public override void AddToHash(Common.IHashWriter writer)
+        public override void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
         {
             // Only the name is hashed, so every pause action gives the same hash.
             writer.WriteObject(this.Name);

@@ -12,7 +12,6 @@ using Mivotor.Common;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.PropertiesHelper;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -9,14 +9,9 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.DataTypes;
-using Mivotor.Common.Diagnostics.TraceLogging;
-using Mivotor.Common.Framework.ContractReflection;
 using Mivotor.Chromeleon.Data.Utilities;
 using System.Collections;
 using System.ComponentModel;
-using Mivotor.Chromeleon.RawDataInterfaces;
-using Mivotor.Chromeleon.Common.Interfaces.Cdf;
 
 #endregion
 

@@ -6,26 +6,11 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.DataTypes.Special;
-using Mivotor.Chromeleon.Common.Formatting;
-using Mivotor.Chromeleon.Common.Parsing;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Chromeleon.Data.Security;
-using Mivotor.Chromeleon.Data.Visitors;
-using Mivotor.Common.DataObjects;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.PhysicalUnits;
-using Mivotor.Common.PropertiesHelper;
-using Mivotor.Common.Security;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
-using Mivotor.DataAccess.DataFile2;
-using Mivotor.DataAccess.Tools;
-using Mivotor.DataInterfaces;
-using Mivotor.EventsHelper;
-using Mivotor.RawDataInterfaces;
-using Mivotor.ReportFormula;
 using Brimerel.Chromeleon.SieveData;
 
 namespace Mivotor.Chromeleon.Data

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.PropertiesHelper;
 using Mivotor.Chromeleon.Data.Properties;
 using System.Collections.Specialized;
 

@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
-using Mivotor.DataCommon.DataTypes;
 using log4net;
 using Brimerel.Chromeleon.SieveData;
 

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.SQL.Core;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Common.Serialization;
-using Mivotor.PropertiesHelper;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
 using System.Collections.Specialized;

@@ -7,17 +7,10 @@ using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.ProcessingMethodInterfaces;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.DataAccess.Interface;
-using Mivotor.Chromeleon.Properties;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.RawDataInterfaces;
 using Mivotor.Common.Globalization;
-using Mivotor.Common.MiscellaneousHelpers;
 using Mivotor.Common.Serialization;
-using Mivotor.DataAccess;
-using Mivotor.Serialization;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Utilities;
-using Mivotor.DataInterfaces;
 
 #endregion
 

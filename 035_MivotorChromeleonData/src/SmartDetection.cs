@@ -6,7 +6,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Common.EventBroker;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 

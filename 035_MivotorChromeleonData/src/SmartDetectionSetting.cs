@@ -5,7 +5,6 @@ using System.Linq;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Data.Detection;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Utilities;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;

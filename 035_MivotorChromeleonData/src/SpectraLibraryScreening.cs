@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;

@@ -5,10 +5,7 @@ namespace Mivotor.Chromeleon.Data
 	using System.Diagnostics.CodeAnalysis;
 	using System.Security;
 
-	using Chromeleon.Common.Chroma;
 
-	using Mivotor.Chromeleon.DataAccess;
-	using Mivotor.Chromeleon.DataAccess.Chroma;
 
 	using Mivotor.Chromeleon.Common.DataTypes;
 

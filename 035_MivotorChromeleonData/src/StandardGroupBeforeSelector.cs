@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Security;
 
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.DataTypes.Interfaces;
 
 namespace Mivotor.Chromeleon.Data
 {

@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data
     using Properties;
     using Mivotor.Common;
     using Mivotor.Chromeleon.Common;
-    using Common.DataTypes;
+    using Mivotor.Chromeleon.Common.DataTypes;
 
     [CmDataContract(KnownTypes = "GetKnownTypes")]
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.ProcessingMethodResources")]

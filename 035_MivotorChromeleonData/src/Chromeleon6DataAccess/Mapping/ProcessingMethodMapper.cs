@@ -10,8 +10,6 @@ using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.FrameworkExtensions;
-using Mivotor.PhysicalUnits;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
