@@ -39,6 +39,14 @@ namespace Mivotor.Chromeleon.Data
                     simpleItemMapper.FixCopiedIdReferences(simpleItem);
                 }
             }
+            FixCopiedIdReferences(item);
+        }
+
+        /// <summary>
+        /// Restores the references of the item's own data to its simple children by their copied IDs.
+        /// </summary>
+        public virtual void FixCopiedIdReferences(IDataItem item)
+        {
         }
     }
 

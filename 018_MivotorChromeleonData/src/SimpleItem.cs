@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Data
     /// Base of the items kept in a parent item's simple item lists: a project-wide Id, an id
     /// relative to the parent and the id of the item it was copied from.
     /// </summary>
-    public abstract class SimpleItem : ISimpleItem
+    public abstract partial class SimpleItem : ISimpleItem
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -36,7 +36,19 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Extension data stored with the item (null or default when there is none).
         /// </summary>
-        public ExtensibleItemData ExtensibleData { get; set; }
+        public ExtensibleItemData ExtensibleData
+        {
+            get { return m_ExtensibleData; }
+            set
+            {
+                // The events of the data replaced are unhooked, those of the new data hooked.
+                UnhookExtensibleDataEvents();
+                m_ExtensibleData = value;
+                HookExtensibleDataEvents();
+            }
+        }
+
+        private ExtensibleItemData m_ExtensibleData;
 
         /// <summary>
         /// Gives the item a relative id not yet used in the list (one above the largest) when it has

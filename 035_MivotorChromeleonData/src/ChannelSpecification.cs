@@ -111,6 +111,8 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
         public FormatInfo DefaultFormatInfo
         {
             get

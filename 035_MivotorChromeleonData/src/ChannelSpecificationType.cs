@@ -65,6 +65,11 @@ namespace Mivotor.Chromeleon.Data
 		/// <param name="text">Text to be validated.</param>
 		/// <param name="formatInfo">Information used to format the string.</param>
 		/// <returns>Object describing if text is valid, and if so what value it has.</returns>
+		ParseResult IType.Validate(string text, IFormatProvider formatInfo)
+		{
+			return Validate(text, FormatInfo.From(formatInfo));
+		}
+
 		public ParseResult Validate(string text, FormatInfo formatInfo)
 		{
 			// Parsing is handed to the type of the channel named in the specification, so the

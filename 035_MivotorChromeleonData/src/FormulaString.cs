@@ -3,6 +3,7 @@ using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using System.ComponentModel;
 

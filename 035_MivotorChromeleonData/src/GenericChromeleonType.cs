@@ -72,6 +72,11 @@ namespace Mivotor.Chromeleon.Data
       #region Methods
 
       #region IPropertyType implementation
+      ParseResult IType.Validate(string text, IFormatProvider formatInfo)
+      {
+         return Validate(text, FormatInfo.From(formatInfo));
+      }
+
       public ParseResult Validate( string text, FormatInfo formatInfo )
       {
          // Forwards the flag fixed at construction, so callers of this overload always get the

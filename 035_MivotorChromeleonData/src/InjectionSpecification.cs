@@ -148,6 +148,8 @@ namespace Mivotor.Chromeleon.Data
             get { return m_ChromeleonType; }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
         public FormatInfo DefaultFormatInfo
         {
             get { return m_FormatInfo; }

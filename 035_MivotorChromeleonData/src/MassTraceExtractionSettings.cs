@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 
 using Mivotor.Common.Globalization;
+using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using System.Collections.Generic;

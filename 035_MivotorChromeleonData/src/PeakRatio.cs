@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
-using Mivotor.Common.PhysicalUnits;
+using static Mivotor.Common.PhysicalUnits;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.Chromeleon.SieveData;

@@ -59,6 +59,11 @@ namespace Mivotor.Chromeleon.Data
 			get { return m_IsValueReadOnly; }
 		}
 
+		ParseResult IType.Validate(string text, IFormatProvider formatInfo)
+		{
+			return Validate(text, FormatInfo.From(formatInfo));
+		}
+
 		public ParseResult Validate(string text, FormatInfo formatInfo)
 		{
 			return Validate(text, formatInfo, AllowNullValue);

@@ -526,6 +526,8 @@ namespace Mivotor.Chromeleon.Data
             Parse(text, m_FormatInfo);
         }
 
+        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
         public FormatInfo DefaultFormatInfo
         {
             get

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Common;
+using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.Chromeleon.SieveData;

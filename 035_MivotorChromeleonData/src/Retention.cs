@@ -1541,6 +1541,8 @@ namespace Mivotor.Chromeleon.Data
         /// A format used to convert the retention parameter into a string representation
         /// i.e. by <see cref="IType.ToString(FormatInfo)"/> methods.
         /// </summary>
+        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
         public FormatInfo DefaultFormatInfo
         {
             set

@@ -7,7 +7,9 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
+using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data
 {

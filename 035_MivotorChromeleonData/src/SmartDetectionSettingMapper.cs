@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Common;
 
 namespace Mivotor.Chromeleon.Data

@@ -734,6 +734,8 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Gets and sets the default format info used for the standard method.
 		/// </summary>
+		IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
 		public FormatInfo DefaultFormatInfo
 		{
 			get

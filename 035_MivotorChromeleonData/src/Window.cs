@@ -568,6 +568,8 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+
         public FormatInfo DefaultFormatInfo
         {
             get { return m_FormatInfo; }

@@ -85,6 +85,9 @@ namespace Mivotor.Common.Serialization
 			var serializable = value as ICmSerializable;
 			if (serializable != null)
 			{
+				// A data contract that also writes itself: its data members first, then what it writes.
+				if (IsContract(type))
+					WriteMembers(element, value, conditions, false);
 				serializable.WriteTo(new XmlSerializationTarget(element, conditions));
 				return;
 			}
@@ -116,7 +119,7 @@ namespace Mivotor.Common.Serialization
 			throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Type '{0}' is neither a data contract nor ICmSerializable.", type.FullName));
 		}
 
-		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions)
+		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions, bool withExtensionData = true)
 		{
 			foreach (var member in GetMembers(value.GetType()))
 			{
@@ -124,7 +127,7 @@ namespace Mivotor.Common.Serialization
 					continue;
 				WriteValue(AppendElement(element, member.Name), member.GetValue(value), conditions, member.Attribute.SerializationType ?? member.Type);
 			}
-			var extensible = value as ICmExtensibleDataObject;
+			var extensible = withExtensionData ? value as ICmExtensibleDataObject : null;
 			if (extensible != null && extensible.ExtensionData != null)
 			{
 				foreach (var unknown in extensible.ExtensionData.Members)
@@ -189,6 +192,8 @@ namespace Mivotor.Common.Serialization
 			if (typeof(ICmSerializable).IsAssignableFrom(type))
 			{
 				var serializable = (ICmSerializable)(existing ?? CreateInstance(type));
+				if (IsContract(type))
+					ReadMembers(element, serializable, context, false);
 				serializable.ReadFrom(context.CreateSubSource(element));
 				return serializable;
 			}
@@ -239,7 +244,7 @@ namespace Mivotor.Common.Serialization
 			return items;
 		}
 
-		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context)
+		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context, bool withExtensionData = true)
 		{
 			var known = new HashSet<string>();
 			foreach (var member in GetMembers(instance.GetType()))
@@ -263,7 +268,7 @@ namespace Mivotor.Common.Serialization
 				else if (!ReferenceEquals(value, current))
 					throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Member '{0}' of '{1}' cannot be set.", member.Name, instance.GetType().FullName));
 			}
-			var extensible = instance as ICmExtensibleDataObject;
+			var extensible = withExtensionData ? instance as ICmExtensibleDataObject : null;
 			if (extensible != null)
 			{
 				var unknown = ChildElements(element).Where(e => !known.Contains(XmlConvert.DecodeName(e.LocalName))).ToList();

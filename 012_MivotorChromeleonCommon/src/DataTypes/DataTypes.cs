@@ -78,14 +78,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         double? MaximumValue { get; }
     }
 
-    public interface IFormulaString : IValue
-    {
-    }
-
-    public interface IInterpretedFormulaString : IFormulaString
-    {
-    }
-
     /// <summary>Why reading or checking a text failed.</summary>
     public enum ParseError
     {
@@ -170,35 +162,41 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// <summary>
     /// How numbers are written and read: the culture, and whether the unit of the type is appended.
     /// </summary>
-    public class NumericFormatInfo : IFormatProvider
+    [CmDataContract]
+    public class NumericFormatInfo : FormatInfo
     {
         /// <summary>Culture-independent text, e.g. for values stored as text.</summary>
-        public static readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
+        public static new readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
+
+        [CmDataMember(MemberName = "UseUnits")]
+        private bool m_UseUnits;
+
+        /// <summary>The current culture (at the time of use), without units.</summary>
+        public NumericFormatInfo()
+        {
+        }
 
         public NumericFormatInfo(CultureInfo culture, bool useUnits)
+            : base(culture)
         {
-            Culture = culture;
-            UseUnits = useUnits;
+            m_UseUnits = useUnits;
         }
 
         /// <summary>The text of the current culture (the culture at the time of use).</summary>
         public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);
 
-        public CultureInfo Culture { get; private set; }
-
         /// <summary>Appends the unit of the type to a formatted value.</summary>
-        public bool UseUnits { get; private set; }
-
-        public object GetFormat(Type formatType)
+        public bool UseUnits
         {
-            return Culture.GetFormat(formatType);
+            get { return m_UseUnits; }
+            set { m_UseUnits = value; }
         }
 
         internal static CultureInfo CultureOf(IFormatProvider formatInfo)
         {
-            var numericFormat = formatInfo as NumericFormatInfo;
-            if (numericFormat != null)
-                return numericFormat.Culture;
+            var format = formatInfo as FormatInfo;
+            if (format != null)
+                return format.Culture;
             return formatInfo as CultureInfo ?? CultureInfo.CurrentCulture;
         }
     }

@@ -372,7 +372,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             if (!value.HasValue)
                 return string.Empty;
-            var discreteValue = m_Range == null ? m_DiscreteValues.Find(value.Value) : null;
+            var format = formatInfo as FormatInfo;
+            var discreteValue = m_Range == null && (format == null || format.UseNames) ? m_DiscreteValues.Find(value.Value) : null;
             if (discreteValue != null)
                 return m_DiscreteValues.GetDisplayName(discreteValue);
             string text = value.Value.ToString("F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture), NumericFormatInfo.CultureOf(formatInfo));

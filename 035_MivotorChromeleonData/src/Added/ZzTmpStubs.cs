@@ -1,0 +1,50 @@
+namespace Mivotor.Chromeleon.Data
+{
+    using System;
+    public abstract class IRCAction : System.ComponentModel.INotifyPropertyChanged, Mivotor.Common.Serialization.ICmSerializable, ICloneable, Mivotor.Chromeleon.Common.IHashable, Mivotor.Common.Serialization.ICmFormattedSerializable {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        protected void OnPropertyChanged(string n) {}
+        public abstract Mivotor.Chromeleon.Common.DataTypes.StringValue Name { get; }
+        public abstract IRCActionType ActionType { get; }
+        public abstract System.Collections.Specialized.OrderedDictionary DisplayProperties { get; }
+        public abstract object Clone();
+        public virtual void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer) {}
+        public virtual void WriteTo(Mivotor.Common.Serialization.ICmFormattedSerializationTarget target) {}
+        public virtual void ReadFrom(Mivotor.Common.Serialization.ICmSerializationSource source) {}
+        public virtual void WriteTo(Mivotor.Common.Serialization.ICmSerializationTarget target) {}
+        public virtual void Update(IRCAction other) {}
+        public virtual string ToDetailedString() { return null; }
+    }
+    public enum IRCActionType { Pause, InsertInjection, ExtractAmperometry, SmoothChannel, Derivative, ReInject }
+    public interface IActionChannelHelper {}
+    public interface IActionSpectralFieldHelper {}
+    public enum ArithmeticOperation { AddBtoA, SubtractBfromA, MultiplyAbyB, DivideAbyB, DivideBbyA }
+    public interface IUserInterfaceHelper {}
+    public interface IChoiceCollection {}
+    public class ChoiceCollection : System.Collections.Generic.List<string>, IChoiceCollection {}
+    public sealed class ContextAwareHandlerAttribute : Attribute {}
+    public interface IUpdatableObject { void Update(object value); }
+    public class PropertyEventNotificationHelper { public PropertyEventNotificationHelper(object o) {} }
+    public class NotifyPropertyChangedImplementation : System.ComponentModel.INotifyPropertyChanged { public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged; }
+    public interface IDefaultTypes {}
+    public class ComponentList {}
+    public class CalibrationType {}
+    public class BaselineNoiseRange {}
+    public interface IDetectionSettingBaselineNoiseRange {}
+    public class DetectionDefaultsBase {}
+    public class DetectionDefaults : DetectionDefaultsBase {}
+    public class ComponentDefaults : DetectionDefaultsBase {}
+    public interface IAdditionalDataProvider { ProcessingMethodAdditionalData AdditionalData { get; } }
+    public interface ICalibrationConditionCache {}
+    public interface ISupportCalibrationConditionCache { System.Collections.Generic.IDictionary<Guid, ICalibrationConditionCache> ConditionCache { get; } }
+    public enum LayoutTemplateCreationOptions { None = 0, CreateMSTrackingPane = 1, CreateMSSettingsPane = 2 }
+    public class MsMassRange {}
+    public class MsSettings {}
+    [Flags] public enum ProcessingMethodAdditionalDataCreationFlags { None = 0, ApplyInitialAlgorithmVersions = 1, Apply72AlgorithmVersions = 2 }
+    public enum RetentionTimeStandardStatus { NotApplicable, Invalid, Valid }
+    [Flags] public enum SmartDetectionSerializationFlags { None = 0, OldSettings = 1, All = 3 }
+    public class VariantValue {}
+}
+namespace Mivotor.Chromeleon.Data.Properties { internal class ProcessingMethodResources {} }
+namespace Mivotor.Chromeleon.Common.DataTypes { public interface ITypeNumericRange : IType {} }
+namespace Mivotor.Common.ReportFormula { public class ReportFormula {} }
