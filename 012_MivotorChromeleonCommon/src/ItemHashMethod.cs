@@ -62,5 +62,11 @@ namespace Mivotor.Chromeleon.Common
         /// MaxKnown.
         /// </summary>
         UnknownEnumValue = 999, // A value that should never be serialized by Chromeleon.  Used to verify that proto-buf objects are being made with the correct concrete types.
+
+        // The hash methods since which the processing method objects hash their data as they do: 7.2 data, reference copies, objects that hash themselves in full, visible recalculation steps.
+        V7_2 = Method_7_2_0_2884,
+        ReferenceCopy = Method_7_2_3,
+        IHashableAdvanced = Method_7_2_8,
+        MethodWithVisibleIrc = Method_7_2_10
     }
 }

@@ -55,6 +55,14 @@ namespace Mivotor.Chromeleon.Data
     /// mode, and new modes added before it would shift its number, which matters wherever the
     /// integer value is stored.
     /// </summary>
-    UnknownEnumValue = 8
+    UnknownEnumValue = 8,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Off = None,
+    Mean = Average,
+    StatisticalStandardDeviation = StandardDeviation,
+    StatisticalStandardDeviationInPercent = RelativeStandardDeviation,
+    Median = 9,
+    CoefficientOfVariation = 10
   }
 }

@@ -19,7 +19,12 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Has no localized description; it comes after the real modes.
     /// </summary>
-    UnknownEnumValue = 3
+    UnknownEnumValue = 3,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Off = NoSubtraction,
+    Automatic = PeakDependantSubtraction,
+    Manual = FixedSubtraction
   }
   // ReSharper restore InconsistentNaming
 }

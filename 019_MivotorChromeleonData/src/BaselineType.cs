@@ -51,6 +51,9 @@ namespace Mivotor.Chromeleon.Data
     /// </para>
     /// </summary>
     [ResourceDescription("LockAtGlobalMinimum", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    LockAtGlobalMinimum = 3
+    LockAtGlobalMinimum = 3,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Detect = 4
   }
 }

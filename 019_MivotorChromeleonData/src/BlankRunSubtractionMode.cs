@@ -20,5 +20,12 @@ namespace Mivotor.Chromeleon.Data
     SubtractRecentInjection = 2,
     [ResourceDescription("SubtractFixedInjection", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Enums))]
     SubtractFixedInjection = 3,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    None = NoBlankRunSubtraction,
+    FixedInjection = SubtractFixedInjection,
+    Fixed = SubtractFixedInjection,
+    SameVial = 4,
+    All = SubtractRecentInjection
   }
 }

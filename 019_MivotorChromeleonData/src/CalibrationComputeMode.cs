@@ -13,6 +13,11 @@ namespace Mivotor.Chromeleon.Data
     NoCalibration = 1,
     Automatic = 2,
     Manual = 3,
-    UseCalibrationOfOtherComponent = 4
+    UseCalibrationOfOtherComponent = 4,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Calibration = Automatic,
+    Relative = UseCalibrationOfOtherComponent,
+    RelativeResonseFactor = 5
   }
 }

@@ -63,5 +63,20 @@ namespace Mivotor.Chromeleon.Data
     /// default-initialized field reads as Fixed, not as unknown.
     /// </summary>
     UnknownEnumValue = 6,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    All = Total,
+    Sequential = Group,
+    Bracketing = Bracketed,
+    Bracket = Bracketed,
+    Spike = StandardAddition,
+    AllBefore = 7,
+    AmountPerResponse = 8,
+    ResponsePerAmount = 9,
+    Factor = 10,
+    RelativefactorCurve = 11,
+    RelativeCalibrationLevels = 12,
+    Halogen = 13,
+    ItemSpecificSettings = 14
   }
 }

@@ -82,5 +82,14 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     [ResourceDescription("Log2Response", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Enums))]
     Log2Response = 11,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    None = NoWeight,
+    OneOverAmount = Amount,
+    OneOverSquaredAmount = AmountQuadratic,
+    OneOverResponse = Response,
+    OneOverSquaredResponse = ResponseQuadratic,
+    External = 12,
+    UserDefined = 13
   }
 }

@@ -20,6 +20,11 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Descibes calibration has to go through the origin
     /// </summary>
-    ForceThroughOrigin = 3
+    ForceThroughOrigin = 3,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Forced = ForceThroughOrigin,
+    Linear = 4,
+    Quadratic = 5
   }
 }

@@ -25,5 +25,12 @@ namespace Mivotor.Chromeleon.Data
     /// Internal 
     /// </summary>
     UnknownEnumValue = 2,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Predefined = DefaultChannel,
+    Channel = ByName,
+    Off = 3,
+    AllChannels = 4,
+    Custom = 5
   }
 }

@@ -29,6 +29,13 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Specifies that the time and other evaluation results of the peak are derived from the identification using spectrum comparison.
     /// </summary>
-    SpectrumTime = 5
+    SpectrumTime = 5,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Closest = Nearest,
+    Larger = Greatest,
+    Any = 6,
+    Smaller = 7,
+    Neighbour = 8
   }
 }

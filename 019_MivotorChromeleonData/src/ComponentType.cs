@@ -51,5 +51,15 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     [ResourceDescription("BaselineMainBaseline", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Enums))]
     BaselineMainBaseline = 6,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Unknown = UnknownEnumValue,
+    Normal = 7,
+    Peak = Normal,
+    InternalStandard = 8,
+    ExternalStandard = 9,
+    Surrogate = 10,
+    List = 11,
+    None = 12
   }
 }

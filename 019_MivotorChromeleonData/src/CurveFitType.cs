@@ -55,5 +55,9 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     [ResourceDescription("PointToPoint", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Enums))]
     PointToPoint = 7,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Exponential = 8,
+    CubicSpline = 9
   }
 }

@@ -25,6 +25,10 @@ namespace Mivotor.Chromeleon.Data
     /// as Normal, not unknown.
     /// </summary>
     UnknownEnumValue = 2,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Linear = 3,
+    Quadratic = 4
   }
   // ReSharper restore InconsistentNaming
 }

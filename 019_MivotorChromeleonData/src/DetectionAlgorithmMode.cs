@@ -33,6 +33,18 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Takes the next implicit value, which is 4, and has no localized description.
     /// </summary>
-    UnknownEnumValue
+    UnknownEnumValue,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    General = Classic,
+    ChromPeakDetection = Classic,
+    GeneralExcludeAndAdjust = Smart,
+    SmartDetection = Smart,
+    TraceAndDad = Smart,
+    Icis = ICIS,
+    Cobra = 5,
+    GeneralExcludeAndAshPeaks = 6,
+    AiAdvisor = 7,
+    LCM = 8
   }
 }

@@ -180,6 +180,33 @@ namespace Mivotor.Chromeleon.Data
     /// The numbering skips 4, so values are not contiguous; twenty-four is the unknown value and
     /// has no localized description or help topic.
     /// </summary>
-    UnknownEnumValue = 24
+    UnknownEnumValue = 24,
+
+    // Parameters of the processing method's detection settings.
+    None = 25,
+    Unknown = UnknownEnumValue,
+    PeakWidth = 26,
+    PeakRejection = 27,
+    XtendedPeakRejection = 28,
+    ValleyPeakdetection = 29,
+    ShoulderdetectionTangentRatio = 30,
+    NegativePeakRejection = 31,
+    Shoulderdetection = 32,
+    Nodetectioninterval = 33,
+    ForcedValleyinsertion = 34,
+    PeakPurityLowLimit = 35,
+    DispersionCorrectionFactor = 36,
+    DualWavelength = 37,
+    EndShoulderDetection = 38,
+    FrontShoulderDetection = 39,
+    HorizontalBaseline = 40,
+    PeakDetectionHook = 41,
+    PeakMerging = 42,
+    PeakWidthAreaTolerance = 43,
+    PeakWidthHalfWidthTolerance = 44,
+    PeakWidthHeightTolerance = 45,
+    QuadraticBaseline = 46,
+    SlopeDecreaseSensitivity = 47,
+    SlopeIncreaseSensitivity = 48
   }
 }

@@ -24,6 +24,10 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>
     /// Has no localized description; zero is None, so a default-initialized action takes no action.
     /// </summary>
-    UnknownEnumValue = 2
+    UnknownEnumValue = 2,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Continue = None,
+    Abort = AbortBatch
   }
 }

@@ -185,7 +185,19 @@ namespace Mivotor.Chromeleon.Data
         SharesProperties                                = GeneralChild,
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
-        PreInjectionChildren                            = GeneralChild
+        PreInjectionChildren                            = GeneralChild,
+
+        // Injections a processing method holds: its fixed blank run injections, its fixed calibration injections (also copies imported into it) and the blank runs of those.
+        Method = ProcessingMethodFixedBlankRunInjection,
+        Injected = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankRunSubtractionInjection = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankInjection = ProcessingMethodFixedBlankRunInjection,
+        ExternallyDetected = ProcessingMethodFixedCalibrationBlankRunInjection,
+        FixedInjectionBlankRunList = ProcessingMethodFixedCalibrationBlankRunInjection,
+        Completion = 105,
+        FixedInjectionList = Completion,
+        Copy = Completion,
+        SameLocation = Completion
     }
 
     /// <summary>
@@ -244,7 +256,13 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue,
         // The end marker that is offered as no injection type.
         Last = UnknownEnumValue,
-        Template__ = UnknownEnumValue
+        Template__ = UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = Unknown,
+        Calibration = Standard,
+        MatrixBlank = Matrix,
+        Spike = Spiked
     }
 
     /// <summary>
@@ -312,7 +330,13 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         PPM,
         AMU,
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        MilliMassUnit = MMU,
+        PartPerMillion = PPM,
+        Mass = AMU,
+        Dalton = AMU
     }
 
     public enum PeakSide
@@ -341,7 +365,19 @@ namespace Mivotor.Chromeleon.Data
         ByLowestPropertyValue,   // min of prop value
         [ResourceDescription("AllIdentifiedPeaks", typeof(Enums))]
         AllIdentifiedPeaks, // make integration with defaults, i.e. all peaks, and then identify. If no extraction, integrate anyway to ID
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakName = ByName,
+        Component = ByName,
+        PeakNumber = ByNumber,
+        Number = ByNumber,
+        LargestOfPropertiyExtreme = ByHighestPropertyValue,
+        ExtremumHighest = ByHighestPropertyValue,
+        SmallestOfPropertyExtreme = ByLowestPropertyValue,
+        ExtremumLowest = ByLowestPropertyValue,
+        RestOfChromatogram = 6,
+        Average = 7
     }
 
 
@@ -449,7 +485,10 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("TangentialAtBothPeakEnds", typeof(Detection))]
         TangentialAtBothPeakEnds,
         [ResourceDescription("Exponential", typeof(Detection))]
-        Exponential
+        Exponential,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        On = TangentialAtLowerPeakEnd
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -467,7 +506,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AverageValue", typeof( Enums ) )]
         AverageValue = 2,
         [ResourceDescription( "GlobalAverage", typeof( Enums ) )]
-        GlobalAverage = 3
+        GlobalAverage = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        AllInjections = 4,
+        AllInjectionsBySequence = 5,
+        SpecifiedNumberOfInjections = 6
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -482,7 +526,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AllInjections", typeof( Enums ) )]
         AllInjections = 1,
         [ResourceDescription( "StandardsOnly", typeof( Enums ) )]
-        StandardsOnly = 2
+        StandardsOnly = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Center = 3,
+        Average = 4
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -501,7 +549,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "TimeRatio", typeof( Enums ) )]
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
-        RetentionTimeStandard = 4
+        RetentionTimeStandard = 4,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Absolute = AbsoluteTime,
+        Relative = TimeRatio,
+        Percent = 5
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -517,7 +570,10 @@ namespace Mivotor.Chromeleon.Data
         Absolute = 0,
         [ResourceDescription( "Relative", typeof( Enums ) )]
         Relative = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Cm6 = 3
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -533,7 +589,11 @@ namespace Mivotor.Chromeleon.Data
         Default = 0, // every peak has a width parameter
         [ResourceDescription( "UnresolvedPeaksExtension", typeof( Enums ) )]
         UnresolvedPeaksExtension = 1, // unresolved peaks have a width parameter
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakByPeak = Default,
+        PeakFindAndIntegration = UnresolvedPeaksExtension
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -545,7 +605,12 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         UseFirstStandardVolume = 0,
         UseFixedVolume = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = UseFirstStandardVolume,
+        FromSample = UseFirstStandardVolume,
+        Manual = UseFixedVolume
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -580,7 +645,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("MsFixedSubtraction", typeof (Enums))]
         FixedSubtraction = 2, // Fixed
 
-        UnknownEnumValue = 3
+        UnknownEnumValue = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Off = NoSubtraction,
+        Automatic = PeakDependantSubtraction,
+        Manual = FixedSubtraction
     }
 
     /// <summary>
@@ -882,7 +952,10 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Reserved for future use.
         /// </summary>
-        UnknownEnumValue = 5
+        UnknownEnumValue = 5,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        SpectrumShapeCheck = 6
     }
 
     /// <summary>

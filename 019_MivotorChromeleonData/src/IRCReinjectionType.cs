@@ -26,6 +26,11 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// UnknownEnumValue is the only member without a ResourceDescription.
         /// </summary>
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        AddToList = 5,
+        ExtendRun = 6,
+        AddAndExtended = 7
     }
 }

@@ -25,6 +25,10 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Unknown incomputable interpretation
 		/// </summary>
-		UnknownEnumValue = 2
+		UnknownEnumValue = 2,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		Pass = Passed,
+		Fail = Failed
 	};
 }

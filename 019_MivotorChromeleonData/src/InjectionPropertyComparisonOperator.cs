@@ -73,6 +73,15 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Invalid value.
 		/// </summary>
-		UnknownEnumValue = 12
+		UnknownEnumValue = 12,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		NonEqual = NotEqual,
+		LessOrEqual = LessEqual,
+		GreaterOrEqual = GreaterEqual,
+		LargerThan = Greater,
+		DoesNotContain = NotContain,
+		IsBetween = 13,
+		IsNotBetween = 14
 	}
 } // Mivotor.Chromeleon.Data

@@ -33,6 +33,15 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Invalid value.
 		/// </summary>
-		UnknownEnumValue = 4
+		UnknownEnumValue = 4,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		SampleType = AllInjections,
+		SampleTypeAndScript = ByInjectionType,
+		InjectionType = ByInjectionType,
+		PropertyCondition = ByProperty,
+		PropertyDependent = ByProperty,
+		ScriptCustom = ByCustomCondition,
+		CustomConditional = ByCustomCondition
 	}
 } // Mivotor.Chromeleon.Data

@@ -19,5 +19,9 @@ namespace Mivotor.Chromeleon.Data
 		/// Invalid value.
 		/// </summary>
 		UnknownEnumValue = 0,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		Events = 3,
+		UseBaseline = 4
 	}
 }

@@ -34,5 +34,14 @@ namespace Mivotor.Chromeleon.Data
 		/// invalid
 		/// </summary>
 		UnknownEnumValue = 0,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		Auto = 6,
+		AutoSkim = 7,
+		ProNtada = 8,
+		Enhanced = 9,
+		ForcedValley = 10,
+		CollectedPeakArea = 11,
+		AreadPerConcentration = 12
 	};
 }

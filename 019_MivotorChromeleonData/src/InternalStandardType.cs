@@ -30,6 +30,12 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Variable Internal/External.
 		/// </summary>
-		VariableInternalExternal = 4
+		VariableInternalExternal = 4,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		AreaRelativeRF = 5,
+		HeightRelativeRF = 6,
+		SurrogateAreaAbsoluteRF = 7,
+		SurrogateHeightAbsoluteRF = 8
 	}
 }

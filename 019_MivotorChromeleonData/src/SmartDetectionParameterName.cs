@@ -191,6 +191,38 @@ namespace Mivotor.Chromeleon.Data
 		///<summary>
 		///Unknown value.
 		///</summary>
-		UnknownEnumValue
+		UnknownEnumValue,
+
+		// Parameters of the processing method's smart detection settings.
+		ApplyIntensityLimits = 26,
+		BackgroundCorrection = 27,
+		BaselineNoiseMesures = 28,
+		BaselineNoiseTimeWindow = 29,
+		ClosedBaseline = 30,
+		CobraSmoothingWidth = 31,
+		Custom = 32,
+		DataRatePointsPerSec = 33,
+		DetectPositivePeaks = 34,
+		MaximumAcceptedMassTracePeakAreaDeviation = 35,
+		MaximumAcceptedRetentionTimeDeviation = 36,
+		MaximumMassTracePeakAreaQueryMultiplier = 37,
+		MaximumPeakWidth = 38,
+		MergeDistanceLimit = 39,
+		PeakAreaStartEndChangeLimit = 40,
+		PeakCompression = 41,
+		PeakMaximum = 42,
+		PeakMinimumWidth = 43,
+		PeakWidthAtFull = 44,
+		PeakWidthChangeLimit = 45,
+		ShoulderDetection = 46,
+		ShoulderDetectionMaximumRelativeHeight = 47,
+		ShoulderDetectionMinimumRelativeHeight = 48,
+		SignalMax = 49,
+		SignalMin = 50,
+		SignalToNoiseRatio = 51,
+		SkimAreaRatioPercent = 52,
+		SkimHeightRatioPercent = 53,
+		TimeRangeInjectStart = 54,
+		TimeRangeMinMax = 55
 	}
 }

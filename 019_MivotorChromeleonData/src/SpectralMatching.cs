@@ -31,7 +31,18 @@ namespace Mivotor.Chromeleon.Data
         ///<summary>
         ///Unknown value.
         ///</summary>
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Relative = LeastSquare,
+        Absolute = 4,
+        Similarity = Correlation,
+        Identical = 5,
+        Difference = 6,
+        AFactor = 7,
+        Euclidean = 8,
+        CityBlock = 9,
+        MinMax = 10
     };
 
     /// <summary>
@@ -62,5 +73,10 @@ namespace Mivotor.Chromeleon.Data
         ///Unknown value.
         ///</summary>
         UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Original = None,
+        First = FirstDerivative,
+        Second = SecondDerivative
     }
 }

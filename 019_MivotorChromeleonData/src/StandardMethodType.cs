@@ -10,6 +10,10 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         UnknownEnumValue = 0,
         External = 1,
-        Internal = 2
+        Internal = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        ExternalStandard = External,
+        InternalStandard = Internal
     }
 }

@@ -98,6 +98,14 @@ namespace Mivotor.Chromeleon.Data
 		///<summary>
 		/// Unknown value.
 		///</summary>
-		UnknownEnumValue
+		UnknownEnumValue,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		NonEqual = NotEqual,
+		LessOrEqual = LessEqual,
+		GreaterOrEqual = GreaterEqual,
+		DoesNotContain = NotContain,
+		IsBetween = Between,
+		IsNotBetween = NotBetween
 	}
 }

@@ -18,5 +18,11 @@ namespace Mivotor.Chromeleon.Data
         ///Relative.
         ///</summary>
         Relative = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        RetentionTimeUnits = Absolute,
+        Percent = Relative,
+        UnitInMass = 3,
+        AutoAlgorithm = 4
     }
 }

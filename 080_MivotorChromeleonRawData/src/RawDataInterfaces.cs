@@ -490,6 +490,13 @@ namespace Mivotor.Chromeleon.RawData
         Olympic = 2,
         Gaussian = 3,
         SavitzkyGolay = 4,
+
+        // Names the processing method objects use (channel smoothing filters); where an existing value means the same, the name stands for it.
+        Disabled = NoSmoothing,
+        NoMsSmoothing = NoSmoothing,
+        RunningMean = MovingAverage,
+        WeightedCentralMean = 5,
+        DerivativeCentralMean = 6
     }
 
     public enum MSTraceType
@@ -500,6 +507,10 @@ namespace Mivotor.Chromeleon.RawData
         /// <summary>The trace of one fragment mass.</summary>
         Fragment,
         MultiMass,
-        TotalIonCurrent = TotalIon
+        TotalIonCurrent = TotalIon,
+
+        // Traces the processing method objects extract: the full scan, and the reference counts of a mass range.
+        FullScan = 5,
+        ReferenceCounts = 6
     }
 }

@@ -38,7 +38,28 @@ namespace Mivotor.Common.Globalization
         DisplayName,
 
         /// <summary>The description, looked up in the resources the type names.</summary>
-        Description
+        Description,
+
+        /// <summary>The short name (a column header), looked up in the resources the type names.</summary>
+        ShortName,
+
+        /// <summary>The text a field of the property shows by default: its short name.</summary>
+        DefaultValue,
+
+        /// <summary>The long name of the property: its display name.</summary>
+        LongName,
+
+        /// <summary>The label of the property: its display name.</summary>
+        Label,
+
+        /// <summary>The readable name of the property: its display name.</summary>
+        ReadableName,
+
+        /// <summary>The localized name of the property: its display name.</summary>
+        LocalizedName,
+
+        /// <summary>The name a report gives the value of the property (its type): its display name.</summary>
+        TypeNameAlias
     }
 
     /// <summary>
@@ -66,7 +87,9 @@ namespace Mivotor.Common.Globalization
                 return null;
             }
 
-            string id = attributeType == GlobalizedPropertyAttributeType.Description ? attribute.DescriptionId : attribute.DisplayNameId;
+            string id = attributeType == GlobalizedPropertyAttributeType.Description ? attribute.DescriptionId
+                : attributeType == GlobalizedPropertyAttributeType.ShortName || attributeType == GlobalizedPropertyAttributeType.DefaultValue ? attribute.ShortNameId ?? attribute.DisplayNameId
+                : attribute.DisplayNameId;
             if (attributeType == GlobalizedPropertyAttributeType.DisplayNameId || id == null)
             {
                 return id;

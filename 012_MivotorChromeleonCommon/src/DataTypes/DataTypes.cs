@@ -85,7 +85,23 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         /// <summary>The value is not allowed (e.g. outside the range, or a name that is taken).</summary>
         InvalidValue,
         /// <summary>The text is no value of the type.</summary>
-        CouldNotParse
+        CouldNotParse,
+
+        // Names the processing method objects give the outcomes: success, values not allowed, texts that are no values, missing texts and values a type cannot take.
+        Success = OK,
+        NoError = OK,
+        Error = InvalidValue,
+        Other = InvalidValue,
+        OtherError = InvalidValue,
+        ComponentMatchMissing = InvalidValue,
+        InvalidFormat = CouldNotParse,
+        CantParseAsType = CouldNotParse,
+        NonNumericError = CouldNotParse,
+        NullString = 3,
+        EmptyString = 4,
+        EmptyStringNotAllowed = EmptyString,
+        NotSupported = 5,
+        NotSupportedForType = NotSupported
     }
 
     /// <summary>The outcome of reading or checking a text: success, or the reason it failed.</summary>
@@ -108,6 +124,26 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public static ParseResult Failed(string message)
         {
             return new ParseResult(ParseError.InvalidValue, message);
+        }
+
+        /// <summary>The outcome of the error, with the message that tells it.</summary>
+        public static ParseResult FromError(ParseError error)
+        {
+            switch (error)
+            {
+                case ParseError.OK:
+                    return Successful;
+                case ParseError.CouldNotParse:
+                    return new ParseResult(error, "The text is no value of the type.");
+                case ParseError.NullString:
+                    return new ParseResult(error, "A value is required.");
+                case ParseError.EmptyString:
+                    return new ParseResult(error, "An empty text is not allowed.");
+                case ParseError.NotSupported:
+                    return new ParseResult(error, "The value cannot be entered as text.");
+                default:
+                    return new ParseResult(error, "The value is not allowed.");
+            }
         }
     }
 
@@ -205,7 +241,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// Value comparison of numeric values: two values are equal when both are missing or both
     /// hold the same number, whatever objects hold them.
     /// </summary>
-    public static class TypeNumericHelper
+    public static partial class TypeNumericHelper
     {
         public static bool IsEqualValue(this INumericValue value, INumericValue other)
         {
@@ -243,7 +279,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     }
 
     /// <summary>Conversions the readers of older stored data need.</summary>
-    public static class TypeSystemUtilities
+    public static partial class TypeSystemUtilities
     {
         /// <summary>
         /// A date and time without offset as a date and time with the local offset; near the ends of the

@@ -23,6 +23,18 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
         EmptyPeakIdentificationName,
         TruncatedPeakIdentificationName,
         InvalidAuditTrail,
-        InvalidItemName
+        InvalidItemName,
+
+        // Issues of importing processing methods (read by the processing method objects' version 6 mapper).
+        ChromeleonType = 16,
+        CorruptCm6QntFile = 17,
+        EmptyName = 18,
+        MapClassConversionIssue = 19,
+        ProcessingMethodBlankRunSubtraction = 20,
+        ProcessingMethodContents = 21,
+        ProcessingMethodUnidentifiedPeakGroups = 22,
+        TooLongName = 23,
+        UnsupportedCm6Feature = 24,
+        ValueNotSupported = 25
     }
 }

@@ -19,5 +19,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
         Warn,
         Error,
         Fatal,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Warning = Warn,
+        Severe = Error,
+        Critical = Fatal
     }
 }

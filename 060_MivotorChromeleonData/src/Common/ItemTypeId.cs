@@ -61,6 +61,9 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
+        // Names the processing method objects give the simple items of their smart detection settings and reference spectra.
+        ProcessingMethodSmartDetectionSetting = SmartDetectionSetting,
+        Spectrum = ReferenceSpectrum,
         // Types that have no rows of their own in a data vault.
         SignalView = 35,
         PvmFolder = 36,

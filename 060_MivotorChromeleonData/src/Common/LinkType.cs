@@ -15,6 +15,11 @@ namespace Mivotor.Chromeleon.Data.Common
         Callout = RelativeUrl,
         Application = AbsoluteUrl,
         Item = Id,
+
+        // Names the processing method objects check their links by: links to items by id, and URLs.
+        Link = Id,
+        Reference = Id,
+        Strong = RelativeUrl
     }
 
     /// <summary>
@@ -51,6 +56,21 @@ namespace Mivotor.Chromeleon.Data.Common
         ReportDefinition = SequencePreferredReportDefinition,
         PreferredLayout = SequencePreferredDataPresentationLayout,
         PlotLayout = SequencePreferredDataPresentationLayout,
+
+        // Names the processing method objects write and read their links under (the same link by each name).
+        RetentionReference = RetentionReferenceComponent,
+        ReferenceCompForRetentionOffset = RetentionReferenceComponent,
+        ComponentMethod = StandardMethodAssociatedISTDComponent,
+        ISTDAssigned = StandardMethodAssociatedISTDComponent,
+        ReferenceSpectrum = ComponentReferenceSpectrum,
+        ReferenceComponentSpectrumAssigned = ComponentReferenceSpectrum,
+        SpectraLibrary = ScreeningSpectraLibrary,
+        CDSScreeningLibraryDataLink = ScreeningSpectraLibrary,
+        Calibration = ComponentCalibrationComponent,
+        CalibrationComponentBySameName = ComponentCalibrationComponent,
+        CalibrationDetectionComponent = ComponentCalibrationComponent,
+        LinkToFixedCalibrationSequence = GlobalCalibrationSequence,
+        FixedInjectionSequenceLink = GlobalCalibrationSequence
     }
 
     /// <summary>
