@@ -42,6 +42,10 @@ namespace Mivotor.Chromeleon.Data
     DataReload = Reload,
     Recached = Reload,
     SwitchVersion = Revert,
-    Discarded = Rollback
+    Discarded = Rollback,
+
+    // A Dispose because the transaction the item's data changed in ended (committed or aborted), and one because every instance of the item is replaced.
+    CommitOrAbort = 8,
+    ReplaceAllInstances = 9
   }
 }

@@ -45,6 +45,5 @@ namespace Mivotor.Chromeleon.Data
     [Flags] public enum SmartDetectionSerializationFlags { None = 0, OldSettings = 1, All = 3 }
     public class VariantValue {}
 }
-namespace Mivotor.Chromeleon.Data.Properties { internal class ProcessingMethodResources {} }
 namespace Mivotor.Chromeleon.Common.DataTypes { public interface ITypeNumericRange : IType {} }
 namespace Mivotor.Common.ReportFormula { public class ReportFormula {} }
