@@ -87,11 +87,9 @@ namespace Mivotor.Chromeleon.Data
                     NumberOfPoints = new NumericValue(
                         new TypeNumeric(
                             new Range<double>(3, 999),
-                            defaultValue: 3,
-                            decimalDigits: 0,
-                            unit: string.Empty,
-                            allowNegative: false,
-                            allowNaN: false));
+                            3,
+                            0,
+                            string.Empty));
                 }
                 return m_NumberOfPoints;
             }

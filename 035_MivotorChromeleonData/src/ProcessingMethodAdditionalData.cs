@@ -8,6 +8,7 @@ using Mivotor.Common;
 using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
+using Mivotor.EventsHelper;
 using Brimerel.Chromeleon.SieveData;
 using Unit = Mivotor.Common.PhysicalUnits.Unit;
 using BrimerelStringValue = Mivotor.Chromeleon.Common.DataTypes.StringValue;

@@ -48,15 +48,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         /// <summary>The format the binding value is written and read with.</summary>
         IFormatProvider DefaultFormatInfo { get; }
+
+        /// <summary>Whether the text (as bound to a control) is a value this value may take.</summary>
+        ParseResult Validate(string text);
     }
 
     /// <summary>Tells when the value changes (an instrument's online values follow the instrument).</summary>
-    public interface INumericValue : IValue, INotifyPropertyChanged
+    public interface INumericValue : IValue, INotifyPropertyChanged, ICloneable
     {
         double? Value { get; set; }
     }
 
-    public interface IStringValue : IValue
+    public interface IStringValue : IValue, ICloneable
     {
         string Value { get; set; }
     }
@@ -71,7 +74,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         DateTimeOffset? Value { get; set; }
     }
 
-    public interface INumericRange : IValue
+    public interface INumericRange : IValue, ICloneable
     {
         double? MinimumValue { get; }
 
@@ -227,6 +230,16 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             get { return m_UseUnits; }
             set { m_UseUnits = value; }
         }
+
+        /// <summary>Numbers are written with the digits of their type; otherwise with all their digits.</summary>
+        public bool LimitDigits
+        {
+            get { return m_LimitDigits; }
+            set { m_LimitDigits = value; }
+        }
+
+        [CmDataMember(MemberName = "LimitDigits")]
+        private bool m_LimitDigits = true;
 
         internal static CultureInfo CultureOf(IFormatProvider formatInfo)
         {

@@ -275,6 +275,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
         }
 
+        /// <summary>Any number, with no default and two decimal places.</summary>
+        /// <param name="allowNullValue">A value may be missing.</param>
+        /// <param name="isValueReadOnly">Values are shown but not written.</param>
+        public TypeNumeric(bool allowNullValue, bool isValueReadOnly)
+            : this(new Range<double>(double.MinValue, double.MaxValue), null, 2, string.Empty, allowNullValue, isValueReadOnly)
+        {
+        }
+
         public TypeNumeric(ITypeNumeric type)
             : this(type.Range, type.Default, type.Digits, type.DefaultUnit, type.DiscreteValues == null ? null : type.DiscreteValues.Clone(), type.AllowNullValue, type.IsValueReadOnly)
         {
@@ -376,8 +384,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             var discreteValue = m_Range == null && (format == null || format.UseNames) ? m_DiscreteValues.Find(value.Value) : null;
             if (discreteValue != null)
                 return m_DiscreteValues.GetDisplayName(discreteValue);
-            string text = value.Value.ToString("F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture), NumericFormatInfo.CultureOf(formatInfo));
             var numericFormat = formatInfo as NumericFormatInfo;
+            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R" : "F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string text = value.Value.ToString(pattern, NumericFormatInfo.CultureOf(formatInfo));
             if (numericFormat != null && numericFormat.UseUnits && m_DefaultUnit.Length > 0)
                 text += " " + m_DefaultUnit;
             return text;

@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 {
     /// <summary>What all values have: their type, change notification and cloning.</summary>
     [CmDataContract]
-    public abstract class ValueBase<TType, TValue> : IValue, INotifyPropertyChanged, ICloneable, IHashable where TType : class, IType
+    public abstract partial class ValueBase<TType, TValue> : IValue, INotifyPropertyChanged, ICloneable, IHashable where TType : class, IType
     {
         private TType m_Type;
 
@@ -495,6 +495,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                     throw new ArgumentException(result.Message);
             }
             SetUncheckedRange(minimum, maximum);
+        }
+
+        /// <summary>Whether the text (as bound to a control) is a range the type allows.</summary>
+        public ParseResult Validate(string text)
+        {
+            double? minimum, maximum;
+            if (!TryParse(text, DefaultFormatInfo, out minimum, out maximum))
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a range.", text));
+            return m_Type == null ? ParseResult.Successful : m_Type.ValidateValues(minimum, maximum);
         }
 
         /// <summary>Sets both ends as stored, without the checks of the type.</summary>

@@ -19,13 +19,6 @@ namespace Mivotor.Chromeleon.Data
     public interface IActionChannelHelper {}
     public interface IActionSpectralFieldHelper {}
     public enum ArithmeticOperation { AddBtoA, SubtractBfromA, MultiplyAbyB, DivideAbyB, DivideBbyA }
-    public interface IUserInterfaceHelper {}
-    public interface IChoiceCollection {}
-    public class ChoiceCollection : System.Collections.Generic.List<string>, IChoiceCollection {}
-    public sealed class ContextAwareHandlerAttribute : Attribute {}
-    public interface IUpdatableObject { void Update(object value); }
-    public class PropertyEventNotificationHelper { public PropertyEventNotificationHelper(object o) {} }
-    public class NotifyPropertyChangedImplementation : System.ComponentModel.INotifyPropertyChanged { public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged; }
     public interface IDefaultTypes {}
     public class ComponentList {}
     public class CalibrationType {}
