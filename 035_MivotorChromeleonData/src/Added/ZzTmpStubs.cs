@@ -28,8 +28,6 @@ namespace Mivotor.Chromeleon.Data
     public class DetectionDefaults : DetectionDefaultsBase {}
     public class ComponentDefaults : DetectionDefaultsBase {}
     public interface IAdditionalDataProvider { ProcessingMethodAdditionalData AdditionalData { get; } }
-    public interface ICalibrationConditionCache {}
-    public interface ISupportCalibrationConditionCache { System.Collections.Generic.IDictionary<Guid, ICalibrationConditionCache> ConditionCache { get; } }
     public enum LayoutTemplateCreationOptions { None = 0, CreateMSTrackingPane = 1, CreateMSSettingsPane = 2 }
     public class MsMassRange {}
     public class MsSettings {}
