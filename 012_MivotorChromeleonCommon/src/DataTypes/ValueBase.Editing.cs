@@ -30,6 +30,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             Value = parsed;
         }
 
+        /// <summary>The value as text in the format.</summary>
+        public string ToString(IFormatProvider formatInfo)
+        {
+            return Format(StoredValue, formatInfo);
+        }
+
         /// <summary>Whether the text (in the value's own format) is a value the type allows.</summary>
         public ParseResult Validate(string text)
         {

@@ -19,14 +19,9 @@ namespace Mivotor.Chromeleon.Data
     public interface IActionChannelHelper {}
     public interface IActionSpectralFieldHelper {}
     public enum ArithmeticOperation { AddBtoA, SubtractBfromA, MultiplyAbyB, DivideAbyB, DivideBbyA }
-    public interface IDefaultTypes {}
     public class ComponentList {}
-    public class CalibrationType {}
     public class BaselineNoiseRange {}
     public interface IDetectionSettingBaselineNoiseRange {}
-    public class DetectionDefaultsBase {}
-    public class DetectionDefaults : DetectionDefaultsBase {}
-    public class ComponentDefaults : DetectionDefaultsBase {}
     public interface IAdditionalDataProvider { ProcessingMethodAdditionalData AdditionalData { get; } }
     public enum LayoutTemplateCreationOptions { None = 0, CreateMSTrackingPane = 1, CreateMSSettingsPane = 2 }
     public class MsMassRange {}
