@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.Data
             // The digit count is refreshed on every format call, because the MS settings can
             // change after ranges are created.
             UpdateMassRangeDigits();
-            return m_MassRangeFormatter.ToString(value, formatInfo);
+            return m_MassRangeFormatter.Format(value, formatInfo);
         }
 
         private void UpdateMassRangeDigits()

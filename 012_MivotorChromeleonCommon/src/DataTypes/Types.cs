@@ -94,6 +94,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
+        // The service is stored by its identifier and found again among the registered services.
+        [CmDataMember(MemberName = "LocalizationService")]
+        private string StoredLocalizationServiceId
+        {
+            get { return LocalizationService == null ? null : LocalizationService.Identifier; }
+            set { LocalizationService = LocalizationServiceFactory.Instance.Find(value); }
+        }
+
         public DiscreteValueCollection()
         {
         }

@@ -20,16 +20,12 @@ namespace Mivotor.Chromeleon.Data
     public interface IActionSpectralFieldHelper {}
     public enum ArithmeticOperation { AddBtoA, SubtractBfromA, MultiplyAbyB, DivideAbyB, DivideBbyA }
     public class ComponentList {}
-    public class BaselineNoiseRange {}
-    public interface IDetectionSettingBaselineNoiseRange {}
     public interface IAdditionalDataProvider { ProcessingMethodAdditionalData AdditionalData { get; } }
     public enum LayoutTemplateCreationOptions { None = 0, CreateMSTrackingPane = 1, CreateMSSettingsPane = 2 }
-    public class MsMassRange {}
     public class MsSettings {}
     [Flags] public enum ProcessingMethodAdditionalDataCreationFlags { None = 0, ApplyInitialAlgorithmVersions = 1, Apply72AlgorithmVersions = 2 }
     public enum RetentionTimeStandardStatus { NotApplicable, Invalid, Valid }
     [Flags] public enum SmartDetectionSerializationFlags { None = 0, OldSettings = 1, All = 3 }
-    public class VariantValue {}
 }
 namespace Mivotor.Chromeleon.Common.DataTypes { public interface ITypeNumericRange : IType {} }
 namespace Mivotor.Common.ReportFormula { public class ReportFormula {} }
