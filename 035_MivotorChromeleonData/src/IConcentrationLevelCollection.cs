@@ -5,46 +5,8 @@ using Mivotor.Chromeleon.Common.DataTypes;
 
 namespace Mivotor.Chromeleon.Data
 {
-	/// <summary>
-	/// Interface class for accessing the concentration level collection within a processing method.
-	/// </summary>
-	public interface IConcentrationLevelCollection : ICustomFieldCollection
-	{
-		/// <summary>
-		/// Gets the concentration level tolerance's Type of this collection.
-		/// </summary>
-		ITypeNumeric ToleranceType { get; }
-		/// <summary>
-		/// Gets the Value's type of this collection.
-		/// </summary>
-		ITypeNumeric ValueType { get; }
-		/// <summary>
-		/// Adds a new field to the collection.
-		/// </summary>
-		/// <param name="valueTypeNumeric">This value is ignored for Concentration Level.</param>
-		/// <returns></returns>
-		new ICustomField Add(string shortName, string longName, IType valueTypeNumeric);
-		/// <summary>
-		/// Adds a new field to the collection.
-		/// </summary>
-		/// <param name="shortName">Short name of the new concentration level.</param>
-		/// <param name="longName">Long name of the new concentration level.</param>
-		/// <returns>The newly created field</returns>
-		ICustomField Add(string shortName, string longName);
-		/// <summary>
-		/// Adds a new field to the collection.
-		/// </summary>
-		/// <param name="mappingName">Mapping name of the new concentration level.</param>
-		/// <param name="shortName">Short name of the new concentration level.</param>
-		/// <param name="longName">Long name of the new concentration level.</param>
-		/// <returns>The newly created field</returns>
-		ICustomField Add(string mappingName, string shortName, string longName);
-		/// <summary>
-		/// Returns this container's levels sorted by short name.
-		/// </summary>
-		/// <returns>All levels sorted by short name</returns>
-		IEnumerable<IField> GetSortedLevels();
-	}
+	// The interface IConcentrationLevelCollection stands in 019 (below the component list that names it),
+	// with the members declared here.
 
 	/// <summary>
 	/// Extension methods for ConcentrationLevelCollection

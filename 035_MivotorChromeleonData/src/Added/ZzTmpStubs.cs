@@ -19,7 +19,6 @@ namespace Mivotor.Chromeleon.Data
     public interface IActionChannelHelper {}
     public interface IActionSpectralFieldHelper {}
     public enum ArithmeticOperation { AddBtoA, SubtractBfromA, MultiplyAbyB, DivideAbyB, DivideBbyA }
-    public class ComponentList {}
     public interface IAdditionalDataProvider { ProcessingMethodAdditionalData AdditionalData { get; } }
     public enum LayoutTemplateCreationOptions { None = 0, CreateMSTrackingPane = 1, CreateMSSettingsPane = 2 }
     public class MsSettings {}
