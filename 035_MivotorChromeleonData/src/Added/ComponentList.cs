@@ -91,6 +91,14 @@ namespace Mivotor.Chromeleon.Data
                             string shortName = globalization.GetPropertyAttributeValue(fieldTypes.Key, GlobalizedPropertyAttributeType.ShortName) ?? longName;
                             fields.Add(new Field(fieldTypes.Key, shortName, longName, ComponentDefaults.Instance.CloneTypes(fieldTypes.Key)));
                         }
+                        // Fields of settings without types of their own (shown by name).
+                        foreach (string mappingName in new[] { "ComponentType", "ReferenceSpectrumSettings_SpectraMatchConditions_MatchCriterion",
+                                     "ReferenceSpectrumSettings_SpectraMatchConditions_SpectrumDerivative", "ReferenceSpectrumSettings_ReferenceSpectrum" })
+                        {
+                            string propertyName = mappingName.Substring(mappingName.LastIndexOf('_') + 1);
+                            string longName = globalization.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.LongName) ?? propertyName;
+                            fields.Add(new Field(mappingName, globalization.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.ShortName) ?? longName, longName));
+                        }
                         s_OriginalFieldCollection = fields;
                     }
                     return s_OriginalFieldCollection;
