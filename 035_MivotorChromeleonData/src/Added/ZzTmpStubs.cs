@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.Data
 {
     using System;
-    public class MsSettings {}
 }
 namespace Mivotor.Chromeleon.Common.DataTypes { public interface ITypeNumericRange : IType {} }
 namespace Mivotor.Common.ReportFormula { public class ReportFormula {} }
