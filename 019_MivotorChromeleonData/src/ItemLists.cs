@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IReferenceSpectraList
+    public interface IReferenceSpectraList : IItemList<IReferenceSpectrum>
     {
     }
 

@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.Data
                             foreach (var me in m_ConditionsCache)
                             {
                                 var cache = me;
-                                IInjection inj = fixedInjectionList.FirstOrDefault(inj2 => inj2.CopiedId == cache.Key);
+                                IInjection inj = fixedInjectionList.FirstOrDefault<IInjection>(inj2 => inj2.CopiedId == cache.Key);
                                 if (inj != null)
                                 {
                                     ICalibrationCondition cond = new CalibrationCondition();

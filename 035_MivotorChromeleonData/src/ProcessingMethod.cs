@@ -107,7 +107,7 @@ namespace Mivotor.Chromeleon.Data
                     GlobalCalibrationSettings.FixedInjectionSequence = null;
                     // Snapshot the injections before clearing the list, so they can still be
                     // removed from the calibration conditions afterwards.
-                    IInjection[] fixedInjections = Calibration.FixedInjectionList.ToArray();
+                    IInjection[] fixedInjections = Calibration.FixedInjectionList.ToArray<IInjection>();
                     Calibration.FixedInjectionList.Clear();
                     Calibration.FixedInjectionBlankRunList.Clear();
                     foreach (IInjection fixedInjection in fixedInjections)

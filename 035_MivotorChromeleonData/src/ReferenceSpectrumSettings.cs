@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.Data
 					if ( list != null && list.Parent != null )
 					{
 						var pm = list.Parent;
-						m_ReferenceSpectrum = pm.Children.ReferenceSpectra.FirstOrDefault(spec => spec.CopiedId == m_ReferenceSpectrumCopiedId);
+						m_ReferenceSpectrum = pm.Children.ReferenceSpectra.FirstOrDefault<IReferenceSpectrum>(spec => spec.CopiedId == m_ReferenceSpectrumCopiedId);
 					}
 				}
 
@@ -566,7 +566,7 @@ namespace Mivotor.Chromeleon.Data
 				if ( list != null && list.Parent != null )
 				{
 					var pm = list.Parent;
-					var spec = pm.Children.ReferenceSpectra.FirstOrDefault(s => s.CopiedId == m_ReferenceSpectrumCopiedId);
+					var spec = pm.Children.ReferenceSpectra.FirstOrDefault<IReferenceSpectrum>(s => s.CopiedId == m_ReferenceSpectrumCopiedId);
 					if ( spec != null)
 						specId = spec.Id;
 					else
@@ -575,7 +575,7 @@ namespace Mivotor.Chromeleon.Data
 						foreach ( var item in cached )
 						{
 							var cachedPm = item as IProcessingMethod;
-							var s = cachedPm.Children.ReferenceSpectra.FirstOrDefault(sp => sp.CopiedId == m_ReferenceSpectrumCopiedId);
+							var s = cachedPm.Children.ReferenceSpectra.FirstOrDefault<IReferenceSpectrum>(sp => sp.CopiedId == m_ReferenceSpectrumCopiedId);
 							if ( s != null)
 							{
 								specId = s.Id;

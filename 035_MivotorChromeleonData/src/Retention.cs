@@ -1254,7 +1254,7 @@ namespace Mivotor.Chromeleon.Data
 
             // The first injection in sequence order that uses this processing method and has a
             // valid standard status is chosen. Any missing link in the chain yields null.
-            var injection = injectionList.FirstOrDefault(
+            var injection = injectionList.FirstOrDefault<IInjection>(
                        inj => inj.ProcessingMethod == procMethod && RetentionTimeStandardHelper.GetRetentionTimeStandardStatus(inj) == RetentionTimeStandardStatus.Valid);
             if (injection == null)
             {
@@ -1272,13 +1272,13 @@ namespace Mivotor.Chromeleon.Data
             // or "All_Channels" takes the first evaluated signal.
             if (!string.IsNullOrEmpty(Parent.Channel.Value) && Parent.Channel.Value != "All_Channels")
             {
-                retentionTimeStandardSignal = retentionTimeStandard.Signals.FirstOrDefault(
+                retentionTimeStandardSignal = retentionTimeStandard.Signals.FirstOrDefault<ISignal>(
                     item => string.Equals(item.Name, (string)Parent.Channel, StringComparison.OrdinalIgnoreCase));
             }
             else
             {
                 retentionTimeStandardSignal = retentionTimeStandard.Signals.
-                     FirstOrDefault(item => ((ISignal)item).Metadata.IsEvaluated);
+                     FirstOrDefault<ISignal>(item => ((ISignal)item).Metadata.IsEvaluated);
             }
 
             var calcRtInCurRts = retentionTimeStandardSignal == null || retentionTimeStandardSignal.Chromatogram == null ? null : RetentionTimeStandardHelper.GetExpectedRetentionTime(retentionTimeStandardSignal.Chromatogram.Peaks, Parent);

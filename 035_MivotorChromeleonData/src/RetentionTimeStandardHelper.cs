@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Data
             }
 
             // If chromatogram is not available, we cannot find the peak, mark the injection as invalid.
-            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any(item => item.Metadata.IsEvaluated))
+            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any<ISignal>(item => item.Metadata.IsEvaluated))
             {
                 return RetentionTimeStandardStatus.Invalid;
             }
@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Data
                 if (!String.IsNullOrEmpty(component.Channel.Value) && component.Channel.Value != "All_Channels")
                 {
                     ISignal signal =
-                        retTimeStdInjection.Signals.FirstOrDefault(
+                        retTimeStdInjection.Signals.FirstOrDefault<ISignal>(
                             item =>
                             String.Equals(item.Name, component.Channel,
                                           StringComparison.
@@ -118,7 +118,7 @@ namespace Mivotor.Chromeleon.Data
             List<string> errors = new List<string>();
 
             // If chromatogram is not available, we cannot find the peak, mark the injection as invalid.
-            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any(item => item.Metadata.IsEvaluated))
+            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any<ISignal>(item => item.Metadata.IsEvaluated))
             {
                 errors.Add(ProcessingMethodResources.RetentionTimeStandard_Err_NoEvaluatedChannel);
                 return errors;
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // Specified channel name
                     ISignal signal =
-                        retTimeStdInjection.Signals.FirstOrDefault(
+                        retTimeStdInjection.Signals.FirstOrDefault<ISignal>(
                             item =>
                             String.Equals(item.Name, component.Channel,
                                           StringComparison.

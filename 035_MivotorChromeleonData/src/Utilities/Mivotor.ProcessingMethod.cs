@@ -246,7 +246,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
           // this method is used e.g in quan context, where there are no msrawitems
           msRawItem = 
             // Get all injections with at least one MS RawItem
-            seq.Injections.Where(item => item.MSRawItems.Count > 0)
+            seq.Injections.Where<IInjection>(item => item.MSRawItems.Count > 0)
               // Get the first MSRawItem of each injection
               .Select(item => item.MSRawItems[0])
               // Take the first MSRawItem found, because all the RawItems have the same FileHeader

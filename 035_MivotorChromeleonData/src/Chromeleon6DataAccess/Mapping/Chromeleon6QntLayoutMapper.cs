@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                 ImportLog.Write(new LogEntry(ImportIssue.CorruptCm6QntFile, Severity.Error)
                                 {
                                     Item = m_ProcessingMethod,
-                                    Message = Properties.ProcessingMethodResources.CM6_ERR_CouldNotGetCm6QntLayout,
+                                    Message = Data.Properties.ProcessingMethodResources.CM6_ERR_CouldNotGetCm6QntLayout,
                                     Exception = ex
                                 });
                 // Returning leaves the layout definition null. Both public methods then do
@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                 ImportLog.Write(new LogEntry(ImportIssue.CorruptCm6QntFile, Severity.Critical)
                                 {
                                     Item = m_ProcessingMethod,
-                                    Message = Properties.ProcessingMethodResources.CM6_ERR_InvalidCm6LayoutTemplate,
+                                    Message = Data.Properties.ProcessingMethodResources.CM6_ERR_InvalidCm6LayoutTemplate,
                                     Exception = ex
                                 });
                 // Parse failure is logged as critical and rethrown, unlike a read failure, which
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                         ImportLog.Write(new LogEntry(ImportIssue.CorruptCm6QntFile, Severity.Critical)
                                         {
                                             Item = m_ProcessingMethod,
-                                            Message = Properties.ProcessingMethodResources.CM6_ERR_CannotMapCm6QntLayout,
+                                            Message = Data.Properties.ProcessingMethodResources.CM6_ERR_CannotMapCm6QntLayout,
                                             Exception = ex
                                         });
                         throw;
@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                                         {
                                             Item = m_ProcessingMethod,
                                             Message =
-                                                string.Format(Properties.ProcessingMethodResources.CM6_ERR_DuplicateQntLayoutPane, cm6Pane.Id)
+                                                string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_DuplicateQntLayoutPane, cm6Pane.Id)
                                         });
                     }
                 }
@@ -215,7 +215,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                                         Item = m_ProcessingMethod,
                                         Message =
                                             string.Format(
-                                                Properties.ProcessingMethodResources.CM6_ERR_MissingPageInProcessingMethodLayoutTemplate,
+                                                Data.Properties.ProcessingMethodResources.CM6_ERR_MissingPageInProcessingMethodLayoutTemplate,
                                                 cm6Pane.Id)
                                     });
                 }
@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                                     {
                                         Item = m_ProcessingMethod,
                                         Message =
-                                            Properties.ProcessingMethodResources.CM6_ERR_MissingUIPeakGroupPageInProcessingMethodLayout
+                                            Data.Properties.ProcessingMethodResources.CM6_ERR_MissingUIPeakGroupPageInProcessingMethodLayout
                                     });
                 }
             }
@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.CorruptCm6QntFile, Severity.Warning)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = string.Format(Properties.ProcessingMethodResources.CM6_ERR_UnknownQNTLayoutPane, cm6Pane)
+                                        Message = string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_UnknownQNTLayoutPane, cm6Pane)
                                     });
                     return null;
             }
@@ -486,7 +486,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.MapClassConversionIssue, Severity.Warning)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = string.Format(Properties.ProcessingMethodResources.CM6_ERR_UnknownSSTTableColumn, (CmQntSSTColumn) cm6Column.Id)
+                                        Message = string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_UnknownSSTTableColumn, (CmQntSSTColumn) cm6Column.Id)
                                     });
                     return Enumerable.Empty<LayoutTemplate.ColumnInfo>();
             }
@@ -540,7 +540,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.UnsupportedCm6Feature, Severity.Info)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = Properties.ProcessingMethodResources.CM6_ERR_UnsupportedCalibrationTableColumn
+                                        Message = Data.Properties.ProcessingMethodResources.CM6_ERR_UnsupportedCalibrationTableColumn
                                     });
                     return Enumerable.Empty<LayoutTemplate.ColumnInfo>();
                 case CmQntCalibrationColumn.UNDEFINED:
@@ -550,7 +550,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.MapClassConversionIssue, Severity.Warning)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = string.Format(Properties.ProcessingMethodResources.CM6_ERR_UnknownCalibrationTableColumn, (CmQntCalibrationColumn) cm6Column.Id)
+                                        Message = string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_UnknownCalibrationTableColumn, (CmQntCalibrationColumn) cm6Column.Id)
                                     });
                     return Enumerable.Empty<LayoutTemplate.ColumnInfo>();
             }
@@ -704,7 +704,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.MapClassConversionIssue, Severity.Warning)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = string.Format(Properties.ProcessingMethodResources.CM6_ERR_UnknownPeakTableColumn, (CmQntPeakTableColumn) cm6Column.Id)
+                                        Message = string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_UnknownPeakTableColumn, (CmQntPeakTableColumn) cm6Column.Id)
                                     });
                     break;
             }
@@ -731,7 +731,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                     ImportLog.Write(new LogEntry(ImportIssue.MapClassConversionIssue, Severity.Warning)
                                     {
                                         Item = m_ProcessingMethod,
-                                        Message = string.Format(Properties.ProcessingMethodResources.CM6_ERR_UnknownDetectionSettingColumn, (CmQntDetectionSettingColumn) cm6Column.Id)
+                                        Message = string.Format(Data.Properties.ProcessingMethodResources.CM6_ERR_UnknownDetectionSettingColumn, (CmQntDetectionSettingColumn) cm6Column.Id)
                                     });
                     return Enumerable.Empty<LayoutTemplate.ColumnInfo>();
             }

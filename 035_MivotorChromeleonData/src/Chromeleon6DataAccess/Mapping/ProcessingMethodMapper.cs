@@ -747,7 +747,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                 // This step must run after the disabled standards and samples are mapped, so the
                 // conditions set there are not replaced. In the sequence, only injections whose
                 // type is Calibration are included.
-                AddEnabledCalibrationCondition(cm7Calibration, cm7Sequence.Injections.Where(inj => inj.Type.Value == (double)SampleType.Calibration));
+                AddEnabledCalibrationCondition(cm7Calibration, cm7Sequence.Injections.Where<IInjection>(inj => inj.Type.Value == (double)SampleType.Calibration));
             }
             AddEnabledCalibrationCondition(cm7Calibration, methodData.Calibration.FixedInjectionList);
 
