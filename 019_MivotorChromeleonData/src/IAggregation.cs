@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Data
   /// Aggregations are used to automatically create reportable results (aggregated injections) from successfully acquired data by computing a specific value from them.
   /// This class provides access to the behavior of injection aggregations.
   /// </summary>
-  public interface IAggregation : IValue, ISupportUpdate<IAggregation>
+  public interface IAggregation : IValue, ISupportUpdate<IAggregation>, System.ICloneable
   {
     /// <summary>
     /// Identifies the mechanism used to compute the aggregation.

@@ -6,7 +6,7 @@ namespace Mivotor.Chromeleon.Data
 	/// <summary>
 	/// An element of the smart detection setting list.
 	/// </summary>
-	public interface ISmartDetectionSetting : IDetectionSettingBase, ISimpleItem
+	public interface ISmartDetectionSetting : IDetectionSettingBase, ISimpleItem, System.ICloneable
 	{
 
 		/// <summary>

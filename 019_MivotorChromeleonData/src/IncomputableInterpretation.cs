@@ -29,6 +29,9 @@ namespace Mivotor.Chromeleon.Data
 
 		// Names the processing method objects use; where an existing value means the same, the name stands for it.
 		Pass = Passed,
-		Fail = Failed
+		Fail = Failed,
+
+		// A result that cannot be computed is replaced by a value found otherwise (the name the system suitability tests start with).
+		Imputation = 3
 	};
 }

@@ -62,6 +62,8 @@ namespace Mivotor.Chromeleon.Data
 
     public interface IMassTraceSettingsList : IList<IMassTraceSettings>
     {
+        /// <summary>Tells of the settings added, removed or changed.</summary>
+        event System.ComponentModel.ListChangedEventHandler ListChanged;
     }
 
     public interface IMSRawItemList : IItemList<IMSRawItem>

@@ -25,6 +25,15 @@ namespace Mivotor.Common.Utilities
             m_Events.Add(wrapper);
         }
 
+        /// <summary>
+        /// Adds a handler that runs where the event is raised (as every handler of this manager does,
+        /// like those of <see cref="EventManager.AddWithoutContext"/>).
+        /// </summary>
+        public void AddWithoutContext(PropertyChangedEventHandler handler)
+        {
+            Add(handler);
+        }
+
         public void Remove(PropertyChangedEventHandler handler)
         {
             if (handler == null)

@@ -52,7 +52,7 @@ namespace Mivotor.Chromeleon.Data
 					int last = InjectionSelectorUtilities.FindOppositeEndOfGroupStandard(sequence, index, 1);
 					// When the injection is itself a standard, the search steps back one more
 					// group so the preceding standards are included.
-					if (InjectionType.Standard == unknownInjection.Type && first >= 0)
+					if (InjectionType.Standard == unknownInjection.Type.Value && first >= 0)
 						first = InjectionSelectorUtilities.FindOppositeEndOfGroupStandard(sequence, first - 1, -1);
 					
 					// Only standards with a matching method name inside first..last are returned,

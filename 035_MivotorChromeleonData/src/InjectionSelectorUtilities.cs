@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				IInjection current = injections[index];
 
-				if (InjectionType.Standard == current.Type)
+				if (InjectionType.Standard == current.Type.Value)
 				{
 					var methodName = current.ProcessingMethodName;
 					if (methodName != null)
@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				IInjection current = injections[index];
 
-				if (InjectionType.Standard == current.Type)
+				if (InjectionType.Standard == current.Type.Value)
 				{
 					standardFound = true;
 				}
@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.Data
 
 			// For a standard the index is moved to the end of its group; an unknown keeps its own
 			// index.
-			if (InjectionType.Standard == injection.Type)
+			if (InjectionType.Standard == injection.Type.Value)
 				index = FindOppositeEndOfGroupStandard(sequence, index, 1);
 
 			return System.Math.Max(0, System.Math.Min(injections.Count - 1, index));

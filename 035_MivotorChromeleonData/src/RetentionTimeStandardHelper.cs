@@ -411,8 +411,8 @@ namespace Mivotor.Chromeleon.Data
             // The percentage must fall within Retention.Time plus or minus
             // RetentionStandardRatioTolerance, inclusive, with epsilon comparison. For example, 25
             // and 2 accept 23 to 27.
-            return ratio.EpsilonLessOrEqual(component.Retention.Time + component.RetentionStandardRatioTolerance) &&
-                   ratio.EpsilonGreaterOrEqual(component.Retention.Time - component.RetentionStandardRatioTolerance);
+            return ratio.EpsilonLessOrEqual((double)component.Retention.Time + (double)component.RetentionStandardRatioTolerance) &&
+                   ratio.EpsilonGreaterOrEqual((double)component.Retention.Time - (double)component.RetentionStandardRatioTolerance);
         }
 
         /// <summary>

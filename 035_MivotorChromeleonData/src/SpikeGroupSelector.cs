@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Data
 				// The given injection itself is included when it is of type Spiked or Unspiked.
 				foreach (IInjection inj in seq.Injections)
 				{
-                    if (InjectionType.Unspiked == inj.Type || InjectionType.Spiked == inj.Type)
+                    if (InjectionType.Unspiked == inj.Type.Value || InjectionType.Spiked == inj.Type.Value)
                     {
                         if (inj.SpikeGroup.Value.Equals(spikegroup))
                             injections.Add(inj);

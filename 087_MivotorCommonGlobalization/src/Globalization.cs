@@ -74,6 +74,12 @@ namespace Mivotor.Common.Globalization
             m_Type = type;
         }
 
+        /// <summary>Reads the attributes of the properties of the object's type.</summary>
+        public GlobalizedPropertyAttributeInfo(object instance)
+            : this(instance == null ? throw new ArgumentNullException(nameof(instance)) : instance.GetType())
+        {
+        }
+
         /// <summary>
         /// Returns the id or the localized text the attribute gives the named property; the id itself
         /// where the resources hold no text, null where the property carries no attribute.

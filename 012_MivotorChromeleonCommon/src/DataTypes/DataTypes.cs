@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         DateTimeOffset? Value { get; set; }
     }
 
-    public interface INumericRange : IValue, ICloneable
+    public interface INumericRange : IValue, ICloneable, INotifyPropertyChanged
     {
         double? MinimumValue { get; }
 

@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// Values set from texts (as bound to a control, or in a given format), texts checked without
     /// setting them, and edits that can be taken back.
     /// </summary>
-    public abstract partial class ValueBase<TType, TValue> : IEditableObject
+    public abstract partial class ValueBase<TType, TValue> : IEditableObject, IFormattedValue
     {
         private bool m_Editing;
 
@@ -72,6 +72,34 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 SetValue(m_EditBackup, true);
                 m_EditBackup = default(TValue);
             }
+        }
+    }
+
+    /// <summary>A value that writes itself as text in a given format.</summary>
+    public interface IFormattedValue
+    {
+        string ToString(IFormatProvider formatInfo);
+    }
+
+    public partial class NumericRange : IFormattedValue
+    {
+        /// <summary>The range as text in the format ("minimum - maximum").</summary>
+        public string ToString(IFormatProvider formatInfo)
+        {
+            return Format(formatInfo);
+        }
+    }
+
+    /// <summary>Values of any kind written in a given format.</summary>
+    public static class ValueTextExtensions
+    {
+        /// <summary>The value as text in the format; a value that cannot write itself so gives its binding text.</summary>
+        public static string ToString(this IValue value, IFormatProvider formatInfo)
+        {
+            if (value == null)
+                throw new ArgumentNullException(nameof(value));
+            var formatted = value as IFormattedValue;
+            return formatted != null ? formatted.ToString(formatInfo) : value.BindingValue;
         }
     }
 

@@ -435,7 +435,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     /// <summary>A range of numbers (either end may be missing), written as "minimum - maximum".</summary>
     [CmDataContract]
-    public class NumericRange : INumericRange, INotifyPropertyChanged, ICloneable, IHashable
+    public partial class NumericRange : INumericRange, INotifyPropertyChanged, ICloneable, IHashable
     {
         private const string Separator = " - ";
 
