@@ -6,10 +6,12 @@ using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Common.Utilities;
 using log4net;
+using Addressing = Mivotor.Chromeleon.Data.Common.Addressing;
 
 namespace Mivotor.Chromeleon.Data.Server
 {
@@ -218,7 +220,7 @@ namespace Mivotor.Chromeleon.Data.Server
                                                 // The message differs for a vault server
                                                 // (DataAccess) and a single vault, but both take the
                                                 // name and the two IDs as format arguments.
-                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataAccess)
+                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataServer)
                                                                           ? Server.Properties.Resource
                                                                                 .ErrorDuplicateDataVaultServerName
                                                                           : Server.Properties.Resource
@@ -240,7 +242,7 @@ namespace Mivotor.Chromeleon.Data.Server
                                                 Log.ErrorFormat("[{0}] Same ID found for different service name ({1},{2})",
                                                                 DataItemInfo.Name, serviceInfo.Name, guid);
 
-                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataAccess)
+                                                string errorMessage = (DiscoveryServiceType == ServiceType.DataServer)
                                                                           ? Server.Properties.Resource
                                                                                 .ErrorDuplicateDataVaultServerId
                                                                           : Server.Properties.Resource

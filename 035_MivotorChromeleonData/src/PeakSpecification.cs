@@ -119,7 +119,7 @@ namespace Mivotor.Chromeleon.Data
             get { return m_ChromeleonType; }
         }
 
-        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
         public FormatInfo DefaultFormatInfo
         {

@@ -526,7 +526,7 @@ namespace Mivotor.Chromeleon.Data
             Parse(text, m_FormatInfo);
         }
 
-        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
         public FormatInfo DefaultFormatInfo
         {

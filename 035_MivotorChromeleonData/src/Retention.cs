@@ -1541,7 +1541,7 @@ namespace Mivotor.Chromeleon.Data
         /// A format used to convert the retention parameter into a string representation
         /// i.e. by <see cref="IType.ToString(FormatInfo)"/> methods.
         /// </summary>
-        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
         public FormatInfo DefaultFormatInfo
         {

@@ -734,7 +734,7 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Gets and sets the default format info used for the standard method.
 		/// </summary>
-		IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+		IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
 		public FormatInfo DefaultFormatInfo
 		{

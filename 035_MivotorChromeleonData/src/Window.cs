@@ -568,7 +568,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
-        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
         public FormatInfo DefaultFormatInfo
         {

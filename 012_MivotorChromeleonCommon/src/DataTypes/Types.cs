@@ -119,6 +119,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return this.FirstOrDefault(discreteValue => EqualityComparer<T>.Default.Equals(discreteValue.Value, value));
         }
 
+        /// <summary>The named value of the name (the key, not its localized text); null when no value has it.</summary>
+        public IDiscreteValue<T> FindByName(string name)
+        {
+            return this.FirstOrDefault(discreteValue => string.Equals(discreteValue.Name, name, StringComparison.Ordinal));
+        }
+
         /// <summary>The text shown for a named value: its name, localized where a service is given.</summary>
         public string GetDisplayName(IDiscreteValue<T> discreteValue)
         {
@@ -273,6 +279,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         [CmDataMember(MemberName = "DefaultUnit")]
         private string m_DefaultUnit = string.Empty;
+
+        [CmDataMember(MemberName = "DefaultMinimum")]
+        private double? m_DefaultMinimum;
+
+        [CmDataMember(MemberName = "DefaultMaximum")]
+        private double? m_DefaultMaximum;
+
+        [CmDataMember(MemberName = "DiscreteMinimumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMinimumValues;
+
+        [CmDataMember(MemberName = "DiscreteMaximumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMaximumValues;
 
         [CmDataMember(MemberName = "DiscreteValues")]
         private DiscreteValueCollection<double> m_DiscreteValues = new DiscreteValueCollection<double>();
@@ -507,7 +525,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public string Default => m_Default;
 
-        public int MaxLength => m_MaxLength;
+        public int MaxLength
+        {
+            get { return m_MaxLength; }
+            set { SetField(ref m_MaxLength, value, nameof(MaxLength)); }
+        }
 
         public bool AllowEmptyString => m_AllowEmptyString;
 
@@ -745,9 +767,32 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         }
     }
 
+    public interface ITypeNumericRange : IType
+    {
+        /// <summary>The range both ends must lie in; null allows any number.</summary>
+        IRange<double> Range { get; }
+
+        /// <summary>Whether both ends are allowed; where not, the description tells why.</summary>
+        bool CheckRange(double minimum, double maximum, out string description);
+
+        /// <summary>The ends a new range starts with.</summary>
+        double? DefaultMinimum { get; }
+
+        double? DefaultMaximum { get; }
+
+        int Digits { get; }
+
+        string DefaultUnit { get; }
+
+        /// <summary>Named values an end may take besides the numbers of the range (e.g. "Auto").</summary>
+        DiscreteValueCollection<double> DiscreteMinimumValues { get; }
+
+        DiscreteValueCollection<double> DiscreteMaximumValues { get; }
+    }
+
     /// <summary>The type of numeric ranges: both ends within a range, shown with the digits and unit.</summary>
     [CmDataContract]
-    public class TypeNumericRange : TypeBase
+    public class TypeNumericRange : TypeBase, ITypeNumericRange
     {
         [CmDataMember(MemberName = "Range")]
         private Range<double> m_Range;
@@ -757,6 +802,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         [CmDataMember(MemberName = "DefaultUnit")]
         private string m_DefaultUnit = string.Empty;
+
+        [CmDataMember(MemberName = "DefaultMinimum")]
+        private double? m_DefaultMinimum;
+
+        [CmDataMember(MemberName = "DefaultMaximum")]
+        private double? m_DefaultMaximum;
+
+        [CmDataMember(MemberName = "DiscreteMinimumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMinimumValues;
+
+        [CmDataMember(MemberName = "DiscreteMaximumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMaximumValues;
 
         /// <summary>Any range of numbers, both ends may be missing.</summary>
         public TypeNumericRange()
@@ -772,28 +829,64 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_DefaultUnit = defaultUnit ?? string.Empty;
         }
 
+        /// <summary>A range type with the ends a new range starts with and the named values (e.g. "Auto") each end may take besides the numbers of the range.</summary>
+        public TypeNumericRange(IRange<double> range, double? defaultMinimum, double? defaultMaximum, int digits, string defaultUnit,
+            DiscreteValueCollection<double> discreteMinimumValues, DiscreteValueCollection<double> discreteMaximumValues,
+            bool allowNullValue = true, bool isValueReadOnly = false)
+            : this(range, digits, defaultUnit, allowNullValue, isValueReadOnly)
+        {
+            m_DefaultMinimum = defaultMinimum;
+            m_DefaultMaximum = defaultMaximum;
+            m_DiscreteMinimumValues = discreteMinimumValues;
+            m_DiscreteMaximumValues = discreteMaximumValues;
+        }
+
         public IRange<double> Range => m_Range;
 
         public int Digits => m_Digits;
 
         public string DefaultUnit => m_DefaultUnit;
 
+        public double? DefaultMinimum => m_DefaultMinimum;
+
+        public double? DefaultMaximum => m_DefaultMaximum;
+
+        public DiscreteValueCollection<double> DiscreteMinimumValues => m_DiscreteMinimumValues;
+
+        public DiscreteValueCollection<double> DiscreteMaximumValues => m_DiscreteMaximumValues;
+
+        private static bool IsDiscrete(DiscreteValueCollection<double> values, double value)
+        {
+            return values != null && values.Any(discrete => discrete.Value == value);
+        }
+
         /// <summary>Whether both ends are allowed and the minimum is not above the maximum.</summary>
         public ParseResult ValidateValues(double? minimum, double? maximum)
         {
-            foreach (var end in new[] { minimum, maximum })
+            for (int index = 0; index < 2; index++)
             {
+                double? end = index == 0 ? minimum : maximum;
                 if (!end.HasValue)
                 {
                     if (!AllowNullValue)
                         return CheckNull();
                 }
+                else if (IsDiscrete(index == 0 ? m_DiscreteMinimumValues : m_DiscreteMaximumValues, end.Value))
+                    continue;
                 else if (m_Range != null && (end.Value < m_Range.Minimum || end.Value > m_Range.Maximum))
                     return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "The value {0} lies outside {1} to {2}.", end.Value, m_Range.Minimum, m_Range.Maximum));
             }
-            if (minimum.HasValue && maximum.HasValue && minimum.Value > maximum.Value)
+            if (minimum.HasValue && maximum.HasValue && minimum.Value > maximum.Value
+                && !IsDiscrete(m_DiscreteMinimumValues, minimum.Value) && !IsDiscrete(m_DiscreteMaximumValues, maximum.Value))
                 return ParseResult.Failed("The minimum lies above the maximum.");
             return ParseResult.Successful;
+        }
+
+        public bool CheckRange(double minimum, double maximum, out string description)
+        {
+            ParseResult result = ValidateValues(minimum, maximum);
+            description = result.Message;
+            return result.Success;
         }
 
         /// <summary>Checks a range written as "minimum - maximum".</summary>
@@ -809,6 +902,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             var clone = (TypeNumericRange)base.Clone();
             clone.m_Range = m_Range == null ? null : (Range<double>)m_Range.Clone();
+            clone.m_DiscreteMinimumValues = m_DiscreteMinimumValues?.Clone();
+            clone.m_DiscreteMaximumValues = m_DiscreteMaximumValues?.Clone();
             return clone;
         }
 
@@ -818,6 +913,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_Range = type.m_Range == null ? null : (Range<double>)type.m_Range.Clone();
             m_Digits = type.m_Digits;
             m_DefaultUnit = type.m_DefaultUnit;
+            m_DefaultMinimum = type.m_DefaultMinimum;
+            m_DefaultMaximum = type.m_DefaultMaximum;
+            m_DiscreteMinimumValues = type.m_DiscreteMinimumValues?.Clone();
+            m_DiscreteMaximumValues = type.m_DiscreteMaximumValues?.Clone();
         }
 
         public override void AddToHash(IHashWriter writer)
@@ -827,12 +926,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Maximum);
             writer.WriteInt(m_Digits);
             writer.WriteString(m_DefaultUnit);
+            writer.WriteDouble(m_DefaultMinimum);
+            writer.WriteDouble(m_DefaultMaximum);
         }
 
         public override bool Equals(object obj)
         {
             var other = obj as TypeNumericRange;
-            return base.Equals(obj) && Equals(m_Range, other.m_Range) && m_Digits == other.m_Digits && string.Equals(m_DefaultUnit, other.m_DefaultUnit, StringComparison.Ordinal);
+            return base.Equals(obj) && Equals(m_Range, other.m_Range) && m_Digits == other.m_Digits && string.Equals(m_DefaultUnit, other.m_DefaultUnit, StringComparison.Ordinal)
+                && m_DefaultMinimum == other.m_DefaultMinimum && m_DefaultMaximum == other.m_DefaultMaximum;
         }
 
         public override int GetHashCode()

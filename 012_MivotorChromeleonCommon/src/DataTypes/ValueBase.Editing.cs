@@ -83,6 +83,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     public partial class NumericRange : IFormattedValue
     {
+        /// <summary>A range of the type, starting with the type's default ends.</summary>
+        public NumericRange(ITypeNumericRange type)
+            : this(type as TypeNumericRange, type?.DefaultMinimum, type?.DefaultMaximum)
+        {
+        }
+
         /// <summary>The range as text in the format ("minimum - maximum").</summary>
         public string ToString(IFormatProvider formatInfo)
         {

@@ -215,7 +215,7 @@ namespace Mivotor.Chromeleon.Data
             set { m_FormatInfo = value; }
         }
 
-        IFormatProvider IValue.DefaultFormatInfo => DefaultFormatInfo;
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
 
         [Bindable(true)]
         public string BindingValue

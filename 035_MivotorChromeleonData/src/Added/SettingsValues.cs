@@ -73,6 +73,11 @@ namespace Mivotor.Chromeleon.Data
         public IFormatProvider DefaultFormatInfo
         {
             get { return m_InnerValue == null ? FormatInfo.DefaultFormat : m_InnerValue.DefaultFormatInfo; }
+            set
+            {
+                if (m_InnerValue != null)
+                    m_InnerValue.DefaultFormatInfo = value;
+            }
         }
 
         public ParseResult Validate(string text)

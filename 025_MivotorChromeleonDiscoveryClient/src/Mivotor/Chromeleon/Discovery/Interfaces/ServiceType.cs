@@ -29,6 +29,8 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		Solver,
 		Log,
 		ReservedForInternalTestPurposesOnly2,
-		DataSourceHost
+		DataSourceHost,
+		/// <summary>A Chromeleon 6 (legacy) data source served by a data vault server.</summary>
+		DataV6Service
 	}
 }
