@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data
  /// The custom field values of an item, keyed by the mapping name of their field. A change of
  /// any value held is raised as CustomFieldValueChanged with the value as sender.
  /// </summary>
- public class CustomFieldValueCollection : KeyedCollection<string, ICustomFieldValue>, ICustomFieldValueCollection
+ public partial class CustomFieldValueCollection : KeyedCollection<string, ICustomFieldValue>, ICustomFieldValueCollection
  {
   public event PropertyChangedEventHandler CustomFieldValueChanged;
 

@@ -1267,25 +1267,25 @@ namespace Mivotor.Chromeleon.Data
                 return false;
             }
 
-            if (!Retention.CompareRetention(componentA.Retention as Retention, componentB.Retention as Retention,
+            if (!Data.Retention.CompareRetention(componentA.Retention as Retention, componentB.Retention as Retention,
                                             compareParent, compareDeep))
             {
                 return false;
             }
 
-            if (!Window.CompareWindow(componentA.Window as Window, componentB.Window as Window,
+            if (!Data.Window.CompareWindow(componentA.Window as Window, componentB.Window as Window,
                                       compareParent, compareDeep))
             {
                 return false;
             }
 
-            if (!PreviousRetention.ComparePreviousRetention(componentA.PreviousRetention as PreviousRetention, componentB.PreviousRetention as PreviousRetention,
+            if (!Data.PreviousRetention.ComparePreviousRetention(componentA.PreviousRetention as PreviousRetention, componentB.PreviousRetention as PreviousRetention,
                                                             compareParent, compareDeep))
             {
                 return false;
             }
 
-            if (!StandardMethod.CompareStandardMethod(componentA.StandardMethod as StandardMethod, componentB.StandardMethod as StandardMethod,
+            if (!Data.StandardMethod.CompareStandardMethod(componentA.StandardMethod as StandardMethod, componentB.StandardMethod as StandardMethod,
                                                       compareParent, compareDeep))
             {
                 return false;
@@ -1310,7 +1310,7 @@ namespace Mivotor.Chromeleon.Data
                 return false;
             }
 
-            if (!ReferenceSpectrumSettings.CompareReferenceSpectrumSettings(componentA.ReferenceSpectrumSettings as ReferenceSpectrumSettings,
+            if (!Data.ReferenceSpectrumSettings.CompareReferenceSpectrumSettings(componentA.ReferenceSpectrumSettings as ReferenceSpectrumSettings,
                                                                             componentB.ReferenceSpectrumSettings as ReferenceSpectrumSettings, compareParent, compareDeep))
             {
                 return false;

@@ -11,6 +11,7 @@ namespace Mivotor.Chromeleon.Data
     using System.Linq;
     using System.Xml;
     using Mivotor.Chromeleon.Data.Common;
+    using Mivotor.Chromeleon.Data.Exceptions;
     using Mivotor.Chromeleon.Data.Properties;
     using Mivotor.Common.CmLzma;
     using Mivotor.Common.Serialization;

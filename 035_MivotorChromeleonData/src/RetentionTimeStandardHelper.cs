@@ -440,12 +440,19 @@ namespace Mivotor.Chromeleon.Data
         /// Returns true if injection state is either handled or reviewed, is a retention time standard type
         /// and its processing method is not null.
         /// </returns>
+        /// <summary>The injection has run to its end (the finished status is the handled one; reviewing keeps it).</summary>
+        private static bool IsHandled(IInjection injection)
+        {
+            double? status = injection.Status?.Value;
+            return status.HasValue && (int)status.Value == (int)InjectionStatus.Finished;
+        }
+
         private static bool IsRetentionTimeStandardApplicable(IInjection injection)
         {
             // An injection is applicable only if it is a standard, its status is Handled or
             // Reviewed, and its method holds at least one component with RetentionTimeStandard
             // interpretation.
-            return (injection.IsRetentionTimeStandard && (injection.Status == StatusEnum.Handled || injection.Status == StatusEnum.Reviewed) &&
+            return (injection.IsRetentionTimeStandard && IsHandled(injection) &&
                (injection.ProcessingMethod != null && injection.ProcessingMethod.Components != null &&
                IsRetentionTimeStandardInterpretationUsed(injection.ProcessingMethod.Components)));
         }

@@ -6,6 +6,7 @@ using System.Linq;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Data.Server;
 
 namespace Mivotor.Chromeleon.Data

@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 {
     /// <summary>A text that was set as a value is none the value may take; the result tells why.</summary>
     [Serializable]
-    public class ParseException : Exception
+    public class ParseException : ArgumentException
     {
         public ParseException(ParseResult result)
             : base(result == null ? null : result.Message)

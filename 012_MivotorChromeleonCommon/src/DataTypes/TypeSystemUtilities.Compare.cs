@@ -35,6 +35,21 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                    && (!compareDeep || CompareType(rangeA.ChromeleonType, rangeB.ChromeleonType));
         }
 
+        /// <summary>Both missing, or values of the same kind holding the same (numbers, texts, ranges; others by their bound text); deep: of the same type as well.</summary>
+        public static bool CompareValue(IValue valueA, IValue valueB, bool compareDeep)
+        {
+            if (valueA == null || valueB == null)
+                return valueA == null && valueB == null;
+            if (valueA is INumericValue && valueB is INumericValue)
+                return CompareNumericValue((INumericValue)valueA, (INumericValue)valueB, compareDeep);
+            if (valueA is IStringValue && valueB is IStringValue)
+                return CompareStringValue((IStringValue)valueA, (IStringValue)valueB, compareDeep);
+            if (valueA is INumericRange && valueB is INumericRange)
+                return CompareNumericRange((INumericRange)valueA, (INumericRange)valueB, compareDeep);
+            return valueA.GetType() == valueB.GetType() && string.Equals(valueA.BindingValue, valueB.BindingValue, StringComparison.Ordinal)
+                   && (!compareDeep || CompareType(valueA.ChromeleonType, valueB.ChromeleonType));
+        }
+
         /// <summary>Types of the same kind that allow the same values and show them alike.</summary>
         private static bool CompareType(IType typeA, IType typeB)
         {

@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// Values set from texts (as bound to a control, or in a given format), texts checked without
     /// setting them, and edits that can be taken back.
     /// </summary>
-    public abstract partial class ValueBase<TType, TValue> : IEditableObject, IFormattedValue
+    public abstract partial class ValueBase<TType, TValue> : IEditableObject, IFormattedValue, IParsedValue
     {
         private bool m_Editing;
 
@@ -20,13 +20,13 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             Parse(text, DefaultFormatInfo);
         }
 
-        /// <summary>Sets the value from the text in the format; throws ArgumentException for a text that is no allowed value.</summary>
+        /// <summary>Sets the value from the text in the format; throws a ParseException (an ArgumentException) for a text that is no allowed value.</summary>
         public void Parse(string text, IFormatProvider formatInfo)
         {
             TValue parsed;
             ParseResult result = Parse(text, formatInfo, out parsed);
             if (!result.Success)
-                throw new ArgumentException(result.Message, nameof(text));
+                throw new ParseException(result);
             Value = parsed;
         }
 
@@ -81,6 +81,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         string ToString(IFormatProvider formatInfo);
     }
 
+    /// <summary>A value that reads itself from text in a given format.</summary>
+    public interface IParsedValue
+    {
+        void Parse(string text, IFormatProvider formatInfo);
+    }
+
     public partial class NumericRange : IFormattedValue
     {
         /// <summary>A range of the type, starting with the type's default ends.</summary>
@@ -106,6 +112,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 throw new ArgumentNullException(nameof(value));
             var formatted = value as IFormattedValue;
             return formatted != null ? formatted.ToString(formatInfo) : value.BindingValue;
+        }
+
+        /// <summary>Sets the value from the text in the format; a value that cannot read itself so takes the text as its binding text.</summary>
+        public static void Parse(this IValue value, string text, IFormatProvider formatInfo)
+        {
+            if (value == null)
+                throw new ArgumentNullException(nameof(value));
+            var parsed = value as IParsedValue;
+            if (parsed != null)
+                parsed.Parse(text, formatInfo);
+            else
+                value.BindingValue = text;
         }
     }
 

@@ -1771,5 +1771,32 @@ namespace Mivotor.Chromeleon.Data.Properties {
                 return ResourceManager.GetString("UnspecifiedMassRange", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The components of the fixed injection sequence do not match: {0}.
+        /// </summary>
+        internal static string FixedInjectionComponentsDoNotMatch {
+            get {
+                return ResourceManager.GetString("FixedInjectionComponentsDoNotMatch", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The fixed injection sequence {0} cannot be opened.
+        /// </summary>
+        internal static string FixedInjectionSequenceNotFound {
+            get {
+                return ResourceManager.GetString("FixedInjectionSequenceNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No fixed injection sequence is set for the processing method.
+        /// </summary>
+        internal static string FixedInjectionSequenceNotSet {
+            get {
+                return ResourceManager.GetString("FixedInjectionSequenceNotSet", resourceCulture);
+            }
+        }
     }
 }

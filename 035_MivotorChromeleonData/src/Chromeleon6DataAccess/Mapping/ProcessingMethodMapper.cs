@@ -294,7 +294,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
                             var info = new DataItemInfo(
                                 id: guid,
-                                copiedFrom: guid,
+                                copiedId: guid,
                                 typeId: ItemTypeId.Spectrum,
                                 name: guid.ToString(),
                                 parentId: method.Id,
@@ -544,7 +544,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                             }
                             catch (ParseException parseException)
                             {
-                                var formatInfo = (FormatInfo)value.DefaultFormatInfo.Clone();
+                                var formatInfo = (FormatInfo)FormatInfo.From(value.DefaultFormatInfo).Clone();
 
                                 var format = formatInfo as NumericFormatInfo;
                                 if (format != null) format.LimitDigits = false;

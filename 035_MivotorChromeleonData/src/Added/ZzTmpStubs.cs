@@ -1,5 +1,0 @@
-namespace Mivotor.Chromeleon.Data
-{
-    using System;
-}
-namespace Mivotor.Common.ReportFormula { public class ReportFormula {} }
