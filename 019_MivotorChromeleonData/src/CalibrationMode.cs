@@ -77,6 +77,9 @@ namespace Mivotor.Chromeleon.Data
     RelativefactorCurve = 11,
     RelativeCalibrationLevels = 12,
     Halogen = 13,
-    ItemSpecificSettings = 14
+    ItemSpecificSettings = 14,
+
+    // The mode new processing methods start with: the standards of all injection levels in the sequence.
+    InjectionLevels = Total
   }
 }

@@ -11,6 +11,10 @@ namespace Mivotor.Chromeleon.Data
 		/// </summary>
 		IConcentrationLevelCollection ConcentrationLevelCollection { get; }
 		/// <summary>
+		/// The component at the index.
+		/// </summary>
+		new IComponent this[int index] { get; }
+		/// <summary>
 		/// Returns false and explains why in infoMessage when the component may not be deleted.
 		/// </summary>
 		bool TryDeletingComponent(IComponent component, out string infoMessage);

@@ -242,7 +242,7 @@ namespace Mivotor.Chromeleon.Data
         {
             result = null;
 
-            return new ParseResult();
+            return ParseResult.Successful;
         }
 
         #region ICloneable Members

@@ -116,7 +116,7 @@ namespace Mivotor.Chromeleon.Data
             get
             {
                 return new Mivotor.Chromeleon.Common.DataTypes.StringValue(
-                    new Common.DataTypes.TypeString(
+                    new Mivotor.Chromeleon.Common.DataTypes.TypeString(
                         255, ProcessingMethodResources.IRCActionName_ExtractMSChannel, false, true, false));
             }
         }

@@ -170,7 +170,7 @@ namespace Mivotor.Chromeleon.Data
       if (m_KnownTypeList == null)
       {
         m_KnownTypeList = new List<Type>();
-        m_KnownTypeList.Add( typeof(StringValue) );
+        m_KnownTypeList.Add( typeof(Mivotor.Chromeleon.Common.DataTypes.StringValue) );
         // Every concrete action that a step list may hold has to be listed here, or it cannot be
         // read back.
         m_KnownTypeList.Add( typeof(AbortAction) );

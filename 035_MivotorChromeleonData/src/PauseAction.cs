@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Data
             get
             {
                 return new Mivotor.Chromeleon.Common.DataTypes.StringValue(
-                    new Common.DataTypes.TypeString(
+                    new Mivotor.Chromeleon.Common.DataTypes.TypeString(
                         255,
                         ProcessingMethodResources.IRCActionName_Pause,
                         false, true, false));

@@ -9,6 +9,7 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Globalization;
 using static Mivotor.Common.PhysicalUnits;
+using PhysicalUnits = Mivotor.Common.PhysicalUnits;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.Chromeleon.SieveData;

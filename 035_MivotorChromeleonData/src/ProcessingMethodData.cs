@@ -779,7 +779,7 @@ namespace Mivotor.Chromeleon.Data
             // upgraded to be newer than the current version
             AdditionalData.UpgradeAlgorithmVersionOfAllSmartDetections(
                 AlgorithmVersions[DetectionAlgorithmMode.AiAdvisor],
-                writeAlgorithmVersion: false);
+                raiseEvents: false);
 
             // Only init extensible data if none was supplied (only the case for pmt files)
 		    if (ExtensibleData == null || ExtensibleData is CustomFormulasExtensibleItemData == false)

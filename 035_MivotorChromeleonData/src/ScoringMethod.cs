@@ -179,9 +179,9 @@ namespace Mivotor.Chromeleon.Data
 
         public void ReadFrom(ICmSerializationSource source)
         {
-            // mustBePresent is false, so data without this entry leaves the current parameters
+            // required is false, so data without this entry leaves the current parameters
             // untouched.
-            System.Collections.Generic.List<IValue> parameters = source.ReadKnownObject<List<IValue>>(PropertyScoringParameters, mustBePresent: false);
+            System.Collections.Generic.List<IValue> parameters = source.ReadKnownObject<List<IValue>>(PropertyScoringParameters, required: false);
             if (parameters != null)
                 CopyParameters(parameters, clone: false);
         }

@@ -154,14 +154,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return text;
         }
 
-        /// <summary>Reads the text as a number of the type; an empty text is no number (null), allowed where null values are.</summary>
-        public static ParseResult TryParse(this ITypeNumeric type, string text, out double? value, IFormatProvider formatInfo, bool allowNullValue)
+        /// <summary>Reads the text as a number of the type; an empty text is no number (null), allowed where null values are (by default: where the type allows them).</summary>
+        public static ParseResult TryParse(this ITypeNumeric type, string text, out double? value, IFormatProvider formatInfo, bool? allowNullValue = null)
         {
             if (type == null)
                 throw new ArgumentNullException(nameof(type));
             value = null;
             if (string.IsNullOrWhiteSpace(text))
-                return allowNullValue ? ParseResult.Successful : ParseResult.FromError(ParseError.EmptyString);
+                return (allowNullValue ?? type.AllowNullValue) ? ParseResult.Successful : ParseResult.FromError(ParseError.EmptyString);
             var typeNumeric = type as TypeNumeric ?? new TypeNumeric(type);
             ParseResult result = typeNumeric.TryParse(text, formatInfo, out value);
             return result.Success ? type.ValidateValue(value) : result;

@@ -226,6 +226,12 @@ namespace Mivotor.Chromeleon.Data
         {
         }
 
+        /// <summary>A range of the masses of a raw data range (e.g. of an MS signal's extraction parameters).</summary>
+        public MsMassRange(Mivotor.Chromeleon.RawData.IMassRange other)
+            : this(other.Low, other.High)
+        {
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public double Low

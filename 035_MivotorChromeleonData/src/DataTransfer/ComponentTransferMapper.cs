@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
             LzmaCompressor compressor = new LzmaCompressor();
             compressor.CompressionLevel = 5;
             // Dictionary size is 1024 * 1024, that is 1,048,576 bytes.
-            compressor.DictionarySize = (uint)1024 * 1024;
+            compressor.DictionarySize = 1024 * 1024;
             compressor.Compress(uncompressedStream, stream);
 
             //Write custom header containing length etc...

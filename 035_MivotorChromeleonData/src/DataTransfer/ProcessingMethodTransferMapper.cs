@@ -262,13 +262,13 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 			// collections directly.
 			yield return
 				new KeyValuePair<string, IFieldCollection>("Components.FieldCollection",
-					itemData.Components.GetFieldCollectionToSave());
+					((ComponentList)itemData.Components).GetFieldCollectionToSave());
 			yield return
 				new KeyValuePair<string, IFieldCollection>("UnidentifiedPeakGroups.FieldCollection", itemData.UnidentifiedPeakGroups.FieldCollection);
 			yield return
 				new KeyValuePair<string, IFieldCollection>("DetectionSettings.FieldCollection", itemData.DetectionSettings.FieldCollection);
 			yield return
-				new KeyValuePair<string, IFieldCollection>("SmartDetectionSettings.FieldCollection", itemData.SmartDetection.LegacySmartDetectionSettings.FieldCollection);
+				new KeyValuePair<string, IFieldCollection>("SmartDetectionSettings.FieldCollection", ((SmartDetection)itemData.SmartDetection).LegacySmartDetectionSettings.FieldCollection);
 
 			// The custom field and concentration level collections have no default counterpart in
 			// GetDefaultFieldCollections.

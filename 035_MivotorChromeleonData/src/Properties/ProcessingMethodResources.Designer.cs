@@ -1224,11 +1224,12 @@ namespace Mivotor.Chromeleon.Data.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Initial Additional Data 7 2 0 3765.
+        ///   Looks up the additional data (compressed) a processing method of version 7.2.0.3765 started with; older hashes include it.
         /// </summary>
-        internal static string InitialAdditionalData_7_2_0_3765 {
+        internal static byte[] InitialAdditionalData_7_2_0_3765 {
             get {
-                return ResourceManager.GetString("InitialAdditionalData_7_2_0_3765", resourceCulture);
+                // Held as Base64 text: the build takes string resources only.
+                return global::System.Convert.FromBase64String(ResourceManager.GetString("InitialAdditionalData_7_2_0_3765", resourceCulture) ?? string.Empty);
             }
         }
 

@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
     /// <param name="processingMethod">The processing method for which to find the associated MsRawItem</param>
     /// <param name="filter">Filter the injection using a predicate func</param>
     /// <returns>The associated RawItem</returns>
-    public static IMSRawItem GetAssociatedMsRawItem(this IProcessingMethod processingMethod, Func<IInjection, bool> filter)
+    public static IMSRawItem GetAssociatedMsRawItem(this IProcessingMethod processingMethod, Func<IInjection, bool> filter = null)
     {
       IMSRawItem msRawItem = null;
       // The combined filter needs at least one MS raw item; if no injection has one, the fallback

@@ -3,6 +3,8 @@
 // (e.g. "+ c ESI Full ms [100.00-500.00]"); a filter matches a scan type when each of its tokens is
 // found there, case-insensitively, with the numbers in a token compared within the mass tolerance.
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -25,6 +27,44 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public static ScanDefinition FromString(string filter)
         {
             return filter == null ? null : new ScanDefinition(filter.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        /// <summary>The mass ranges of the filter, from its brackets ("[100.00-500.00, 600-700]"; a single mass is a range of its own).</summary>
+        public ReadOnlyCollection<Range> Ranges
+        {
+            get
+            {
+                var ranges = new List<Range>();
+                foreach (Match bracket in Regex.Matches(string.Join(" ", m_Tokens), @"\[([^\]]*)\]"))
+                {
+                    foreach (string part in bracket.Groups[1].Value.Split(','))
+                    {
+                        var numbers = s_Number.Matches(part).Cast<Match>().Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
+                        if (numbers.Length == 1)
+                            ranges.Add(new Range(numbers[0], numbers[0]));
+                        else if (numbers.Length >= 2)
+                            ranges.Add(new Range(numbers[0], numbers[1]));
+                    }
+                }
+                return ranges.AsReadOnly();
+            }
+        }
+
+        /// <summary>The precursor masses of an MSn filter: the tokens "mass@activationEnergy" (e.g. "508.20@cid35.00"), in order.</summary>
+        public ReadOnlyCollection<PrecursorMass> Precursors
+        {
+            get
+            {
+                var precursors = new List<PrecursorMass>();
+                foreach (string token in m_Tokens)
+                {
+                    var match = Regex.Match(token, @"^(\d+(?:\.\d+)?)@([a-zA-Z]*)(\d+(?:\.\d+)?)?$");
+                    if (match.Success)
+                        precursors.Add(new PrecursorMass(double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), match.Groups[2].Value,
+                            match.Groups[3].Success ? double.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture) : 0));
+                }
+                return precursors.AsReadOnly();
+            }
         }
 
         public string[] ToTokens()
@@ -73,6 +113,26 @@ namespace BrimerelFisher.CommonCore.Data.Business
                 default: return options.Tolerance;
             }
         }
+    }
+}
+
+namespace BrimerelFisher.CommonCore.Data.Business
+{
+    /// <summary>A precursor of an MSn scan: its mass, how it was activated and with which energy.</summary>
+    public class PrecursorMass
+    {
+        public PrecursorMass(double mass, string activation, double energy)
+        {
+            Mass = mass;
+            Activation = activation;
+            Energy = energy;
+        }
+
+        public double Mass { get; private set; }
+
+        public string Activation { get; private set; }
+
+        public double Energy { get; private set; }
     }
 }
 

@@ -48,6 +48,7 @@ namespace CM6SDKLib
     {
         CmPeakTable PeakTable { get; }
         CmQntGeneral GeneralParam { get; }
+        byte[] GetLayoutInBinaryFormat();
     }
 
     public class CmQntFile : ICmQntFile

@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                                 name: guid.ToString(),
                                 parentId: method.Id,
                                 relativeId: childId,
-                                parentRelationType: ParentChildRelationType.Copy);
+                                relationType: ParentChildRelationType.Copy);
                             children.Add(info);
                         }
                     }
@@ -591,7 +591,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
             // The mode is read through the object location's result query, not from the
             // quantification file.
-            var retTimeMode = (string)objLocation.Result("qnt.retTimeMode", null);
+            var retTimeMode = (string)objLocation.Result("qnt.retTimeMode", 0); // no peak
             methodData.RetentionTimeDetermination = m_RetentionTimeDetermination[retTimeMode];
         }
 
@@ -859,7 +859,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             var libraries = GetReferencedSpectraLibraries(libFilePath);
             foreach (var libObjLocation in libraries)
             {
-                var reference = new ScreeningLibraryReference(SpectraLibraryCm6ObjectLocationToCm7Uri(hostName, qntPath, libObjLocation), isAlive: true);
+                var reference = new ScreeningLibraryReference(SpectraLibraryCm6ObjectLocationToCm7Uri(hostName, qntPath, libObjLocation), isActive: true);
                 screening.LibraryReferences.Add(reference);
             }
         }
