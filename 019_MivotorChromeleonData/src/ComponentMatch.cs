@@ -30,12 +30,14 @@ namespace Mivotor.Chromeleon.Data
     /// Specifies that the time and other evaluation results of the peak are derived from the identification using spectrum comparison.
     /// </summary>
     SpectrumTime = 5,
+    // Matches a component by the correlation of its mass traces (020's sieve components).
+    MSCorrelation = 6,
 
     // Names the processing method objects use; where an existing value means the same, the name stands for it.
     Closest = Nearest,
     Larger = Greatest,
-    Any = 6,
-    Smaller = 7,
-    Neighbour = 8
+    Any = 7,
+    Smaller = 8,
+    Neighbour = 9
   }
 }

@@ -97,6 +97,8 @@ namespace Mivotor.Chromeleon.Data
         NotSet = None,
         ByDefaultAllowedSignatureStatus = None,
 
+        // Name 020 uses.
+        NoSignature = None,
         /// <summary>
         /// Reserved for future use.
         /// </summary>
@@ -197,7 +199,10 @@ namespace Mivotor.Chromeleon.Data
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
         PreInjectionChildren                            = GeneralChild,
-
+        // 020 looks children up by name without regard to case under this relation.
+        IgnoreCase = GeneralChild,
+        // An injection kept in the history of a processing method (020 reads it).
+        HistoryChild = 105,
         // Injections a processing method holds: its fixed blank run injections, its fixed calibration injections (also copies imported into it) and the blank runs of those.
         Method = ProcessingMethodFixedBlankRunInjection,
         Injected = ProcessingMethodFixedBlankRunInjection,
@@ -205,7 +210,7 @@ namespace Mivotor.Chromeleon.Data
         FixedBlankInjection = ProcessingMethodFixedBlankRunInjection,
         ExternallyDetected = ProcessingMethodFixedCalibrationBlankRunInjection,
         FixedInjectionBlankRunList = ProcessingMethodFixedCalibrationBlankRunInjection,
-        Completion = 105,
+        Completion = 106,
         FixedInjectionList = Completion,
         Copy = Completion,
         SameLocation = Completion
@@ -574,7 +579,8 @@ namespace Mivotor.Chromeleon.Data
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
         RetentionTimeStandard = 4,
-
+        // 020: the retention time is given as it is.
+        Specified = AbsoluteTime,
         // Names the processing method objects use; where an existing value means the same, the name stands for it.
         Absolute = AbsoluteTime,
         Relative = TimeRatio,
@@ -793,7 +799,13 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive
+        RefreshChildren = Recursive,
+        // Names 020 uses: reload what changed on the server, drop the loaded data, reload the raw
+        // data without buffers, reload the metadata the lookups use.
+        ReloadFromServer = ForceReload,
+        Invalidate = ForceDispose,
+        RawDataOnly = IgnoreBuffer,
+        UpdateLookupData = MetadataReload
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -841,7 +853,11 @@ namespace Mivotor.Chromeleon.Data
         Acquired = Locked,
         LockedByOtherUser = LockedByOtherInstance,
         Stale = StaleData,
-        LockedStale = StaleData
+        LockedStale = StaleData,
+        // Names 020 uses.
+        Unlocked = None,
+        SelfLocked = Locked,
+        OtherLocked = LockedByOtherInstance
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -920,7 +936,9 @@ namespace Mivotor.Chromeleon.Data
         MSParametersOnly = ByExtraction,
         IDsAndMsParameters = ByTraceAndExtraction,
         IdsAndMsParametersAndSmoothingWhenPresent = ByTraceAndExtractionAndSmoothing,
-        IDsOnly = ByTrace
+        IDsOnly = ByTrace,
+        // 020: a signal of the same name, extraction and smoothing.
+        Exact = ByNameExtractionAndSmoothing
     }
 
     /// <summary>

@@ -12,7 +12,8 @@ namespace Mivotor.Common.Serialization
 	/// <summary>
 	/// Writes values into XML elements and reads them back: simple values as text, collections as
 	/// "Item" elements, <see cref="ICmSerializable"/> objects through their own methods and data contracts
-	/// through their <see cref="CmDataMemberAttribute"/> members. An element of an object carries the
+	/// through their <see cref="CmDataMemberAttribute"/> members (a contract that is also
+	/// <see cref="ICmSerializable"/>: its members, then what its own methods add). An element of an object carries the
 	/// object's stored type name in the "type" attribute, a null value the attribute null="true".
 	/// </summary>
 	internal static class CmContractSerializer
@@ -85,7 +86,7 @@ namespace Mivotor.Common.Serialization
 			var serializable = value as ICmSerializable;
 			if (serializable != null)
 			{
-				// A data contract that also writes itself: its data members first, then what it writes.
+				// A data contract that also writes itself: its members first, then what its own method adds.
 				if (IsContract(type))
 					WriteMembers(element, value, conditions, false);
 				serializable.WriteTo(new XmlSerializationTarget(element, conditions));
@@ -119,7 +120,7 @@ namespace Mivotor.Common.Serialization
 			throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Type '{0}' is neither a data contract nor ICmSerializable.", type.FullName));
 		}
 
-		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions, bool withExtensionData = true)
+		private static void WriteMembers(XmlElement element, object value, CmSerializationConditions conditions, bool extensionData = true)
 		{
 			foreach (var member in GetMembers(value.GetType()))
 			{
@@ -127,8 +128,8 @@ namespace Mivotor.Common.Serialization
 					continue;
 				WriteValue(AppendElement(element, member.Name), member.GetValue(value), conditions, member.Attribute.SerializationType ?? member.Type);
 			}
-			var extensible = withExtensionData ? value as ICmExtensibleDataObject : null;
-			if (extensible != null && extensible.ExtensionData != null)
+			var extensible = value as ICmExtensibleDataObject;
+			if (extensionData && extensible != null && extensible.ExtensionData != null)
 			{
 				foreach (var unknown in extensible.ExtensionData.Members)
 					element.AppendChild(element.OwnerDocument.ImportNode(unknown, true));
@@ -176,10 +177,7 @@ namespace Mivotor.Common.Serialization
 		{
 			if (IsNullElement(element))
 				return null;
-			// An object that reads itself takes the data where the stored object is none the reader expects.
-			var type = existing is ICmSerializable && !StoredTypeFits(element, declaredType, context)
-				? existing.GetType()
-				: ResolveType(element, declaredType, context, unknownTypeAs);
+			var type = ResolveType(element, declaredType, context, unknownTypeAs);
 			// A list stored with the type of its objects (List<Entry>) is read into the declared list of a
 			// type they implement (List<IEntry>).
 			var storedItemTypes = GetGenericArguments(type, typeof(IEnumerable<>));
@@ -247,7 +245,7 @@ namespace Mivotor.Common.Serialization
 			return items;
 		}
 
-		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context, bool withExtensionData = true)
+		private static void ReadMembers(XmlElement element, object instance, XmlSerializationSource context, bool extensionData = true)
 		{
 			var known = new HashSet<string>();
 			foreach (var member in GetMembers(instance.GetType()))
@@ -271,8 +269,8 @@ namespace Mivotor.Common.Serialization
 				else if (!ReferenceEquals(value, current))
 					throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Member '{0}' of '{1}' cannot be set.", member.Name, instance.GetType().FullName));
 			}
-			var extensible = withExtensionData ? instance as ICmExtensibleDataObject : null;
-			if (extensible != null)
+			var extensible = instance as ICmExtensibleDataObject;
+			if (extensionData && extensible != null)
 			{
 				var unknown = ChildElements(element).Where(e => !known.Contains(XmlConvert.DecodeName(e.LocalName))).ToList();
 				if (unknown.Count > 0)
@@ -283,16 +281,6 @@ namespace Mivotor.Common.Serialization
 					extensible.ExtensionData = data;
 				}
 			}
-		}
-
-		/// <summary>Whether the element names no type, or a known type the declared type takes.</summary>
-		private static bool StoredTypeFits(XmlElement element, Type declaredType, XmlSerializationSource context)
-		{
-			var typeName = element.GetAttribute(TypeAttribute);
-			if (string.IsNullOrEmpty(typeName) || declaredType == null || GetStoredTypeName(declaredType) == typeName)
-				return true;
-			var type = context.FindKnownType(typeName);
-			return type != null && declaredType.IsAssignableFrom(type);
 		}
 
 		private static Type ResolveType(XmlElement element, Type declaredType, XmlSerializationSource context, Type unknownTypeAs)

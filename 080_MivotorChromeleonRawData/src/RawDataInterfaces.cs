@@ -508,9 +508,11 @@ namespace Mivotor.Chromeleon.RawData
         Fragment,
         MultiMass,
         TotalIonCurrent = TotalIon,
+        // The molecular ions of the m/z values a component detection classified (020's sieve traces).
+        MolecularInClassifiedMz = 5,
 
         // Traces the processing method objects extract: the full scan, and the reference counts of a mass range.
-        FullScan = 5,
-        ReferenceCounts = 6
+        FullScan = 6,
+        ReferenceCounts = 7
     }
 }

@@ -62,6 +62,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     public interface IStringValue : IValue, ICloneable
     {
         string Value { get; set; }
+
+        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
+        ParseResult Parse(string text, IFormatProvider formatInfo);
     }
 
     public interface IDateTimeValue : IValue
@@ -79,12 +82,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     public interface INumericRange : IValue, ICloneable, INotifyPropertyChanged
     {
+        /// <summary>Sets both ends after checking them against the type.</summary>
+        void SetRange(double? minimum, double? maximum);
+
         double? MinimumValue { get; }
 
         double? MaximumValue { get; }
-
-        /// <summary>Sets both ends after checking them against the type.</summary>
-        void SetRange(double? minimum, double? maximum);
     }
 
     /// <summary>Why reading or checking a text failed.</summary>
@@ -235,9 +238,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         /// <summary>Culture-independent text, e.g. for values stored as text.</summary>
         public static new readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
 
-        [CmDataMember(MemberName = "UseUnits")]
-        private bool m_UseUnits;
-
         /// <summary>The current culture (at the time of use), without units.</summary>
         public NumericFormatInfo()
         {
@@ -246,18 +246,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public NumericFormatInfo(CultureInfo culture, bool useUnits)
             : base(culture)
         {
-            m_UseUnits = useUnits;
+            UseUnits = useUnits;
         }
 
         /// <summary>The text of the current culture (the culture at the time of use).</summary>
         public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);
-
-        /// <summary>Appends the unit of the type to a formatted value.</summary>
-        public bool UseUnits
-        {
-            get { return m_UseUnits; }
-            set { m_UseUnits = value; }
-        }
 
         /// <summary>Numbers are written with the digits of their type; otherwise with all their digits.</summary>
         public bool LimitDigits
@@ -275,52 +268,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (format != null)
                 return format.Culture;
             return formatInfo as CultureInfo ?? CultureInfo.CurrentCulture;
-        }
-    }
-
-    /// <summary>
-    /// How dates are written and read: the culture, and which parts of the date and time are shown.
-    /// </summary>
-    public class DateTimeFormatInfo : NumericFormatInfo
-    {
-        public DateTimeFormatInfo(CultureInfo culture)
-            : base(culture, false)
-        {
-        }
-
-        public DateTimeFormatInfo(DateTimeFormatInfo formatInfo)
-            : base(formatInfo.Culture, formatInfo.UseUnits)
-        {
-            Options = formatInfo.Options;
-        }
-
-        /// <summary>The text of the current culture (the culture at the time of use), date and time.</summary>
-        public static new DateTimeFormatInfo CurrentCultureFormat => new DateTimeFormatInfo(CultureInfo.CurrentCulture);
-
-        public DateTimeFormatOptions Options { get; set; }
-
-        /// <summary>The standard format of the culture for the parts shown (short date, long time, or both).</summary>
-        public string Pattern
-        {
-            get
-            {
-                switch (Options)
-                {
-                    case DateTimeFormatOptions.DateOnly:
-                        return "d";
-                    case DateTimeFormatOptions.TimeOnly:
-                        return "T";
-                    default:
-                        return "G";
-                }
-            }
-        }
-
-        /// <summary>The pattern of the format the date is written with; the general one where none is given.</summary>
-        internal static string PatternOf(IFormatProvider formatInfo)
-        {
-            var dateTimeFormat = formatInfo as DateTimeFormatInfo;
-            return dateTimeFormat == null ? "G" : dateTimeFormat.Pattern;
         }
     }
 

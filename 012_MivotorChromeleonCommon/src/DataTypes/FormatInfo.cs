@@ -21,12 +21,21 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         [CmDataMember(MemberName = "UseNames")]
         private bool m_UseNames = true;
 
+        [CmDataMember(MemberName = "UseUnits")]
+        private bool m_UseUnits;
+
         /// <summary>The culture given; null for the current culture at the time of use.</summary>
         private CultureInfo m_Culture;
 
         /// <summary>The current culture (at the time of use), named values by their names.</summary>
         public FormatInfo()
         {
+        }
+
+        /// <summary>The current culture (at the time of use), numbers with or without the unit of their type.</summary>
+        public FormatInfo(bool useUnits)
+        {
+            m_UseUnits = useUnits;
         }
 
         public FormatInfo(CultureInfo culture)
@@ -55,6 +64,13 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             get { return m_UseNames; }
             set { m_UseNames = value; }
+        }
+
+        /// <summary>Numbers are written with the unit of their type.</summary>
+        public bool UseUnits
+        {
+            get { return m_UseUnits; }
+            set { m_UseUnits = value; }
         }
 
         public CultureInfo Culture

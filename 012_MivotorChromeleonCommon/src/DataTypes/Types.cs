@@ -413,7 +413,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             var numericFormat = formatInfo as NumericFormatInfo;
             string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R" : "F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
             string text = value.Value.ToString(pattern, NumericFormatInfo.CultureOf(formatInfo));
-            if (numericFormat != null && numericFormat.UseUnits && m_DefaultUnit.Length > 0)
+            if (format != null && format.UseUnits && m_DefaultUnit.Length > 0)
                 text += " " + m_DefaultUnit;
             return text;
         }

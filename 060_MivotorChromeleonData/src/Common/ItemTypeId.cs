@@ -70,6 +70,15 @@ namespace Mivotor.Chromeleon.Data.Common
         // Names the processing method objects give the simple items of their smart detection settings and reference spectra.
         ProcessingMethodSmartDetectionSetting = SmartDetectionSetting,
         Spectrum = ReferenceSpectrum,
+        // Names 020's scheduler uses: an instrument method inside a sequence, audit trail
+        // templates, charts, smart startup items and equilibrations.
+        Method = InstrumentMethod,
+        AuditTrailPrintTemplate = 70,
+        AuditTrailReportTemplate = 71,
+        Chart = 72,
+        SmartX = 73,
+        SmartXInstrument = 74,
+        Equilibration = 75,
         // Types that have no rows of their own in a data vault.
         SignalView = 35,
         PvmFolder = 36,
@@ -102,11 +111,5 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
-        // Names the data vault server uses: the vault as root of its lock tree, the configuration
-        // items its services load, and the item of a service host it does not know.
-        Project = DataSource,
-        DataVaultConfiguration = DataSource,
-        DataServerConfiguration = DataSourceHost,
-        UnknownDataServerService = None,
     }
 }
