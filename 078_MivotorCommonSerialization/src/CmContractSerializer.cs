@@ -177,7 +177,10 @@ namespace Mivotor.Common.Serialization
 		{
 			if (IsNullElement(element))
 				return null;
-			var type = ResolveType(element, declaredType, context, unknownTypeAs);
+			// An object that reads itself takes the data where the stored object is none the reader expects.
+			var type = existing is ICmSerializable && !StoredTypeFits(element, declaredType, context)
+				? existing.GetType()
+				: ResolveType(element, declaredType, context, unknownTypeAs);
 			// A list stored with the type of its objects (List<Entry>) is read into the declared list of a
 			// type they implement (List<IEntry>).
 			var storedItemTypes = GetGenericArguments(type, typeof(IEnumerable<>));
@@ -281,6 +284,16 @@ namespace Mivotor.Common.Serialization
 					extensible.ExtensionData = data;
 				}
 			}
+		}
+
+		/// <summary>Whether the element names no type, or a known type the declared type takes.</summary>
+		private static bool StoredTypeFits(XmlElement element, Type declaredType, XmlSerializationSource context)
+		{
+			var typeName = element.GetAttribute(TypeAttribute);
+			if (string.IsNullOrEmpty(typeName) || declaredType == null || GetStoredTypeName(declaredType) == typeName)
+				return true;
+			var type = context.FindKnownType(typeName);
+			return type != null && declaredType.IsAssignableFrom(type);
 		}
 
 		private static Type ResolveType(XmlElement element, Type declaredType, XmlSerializationSource context, Type unknownTypeAs)
