@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.Data
                 foreach (ItemRelation relation in info.ChildRelations.Where(r => ItemTypeInfoCollection.Types[r.ChildType].IsCacheItem))
                 {
                     relations.Add(new ParentChildRelation(ItemTypeInfoCollection.Types[relation.ParentType].InterfaceType,
-                        ItemTypeInfoCollection.Types[relation.ChildType].InterfaceType));
+                        ItemTypeInfoCollection.Types[relation.ChildType].InterfaceType, 0, int.MaxValue, relation.RelationType));
                 }
             }
             return relations;

@@ -51,8 +51,12 @@ namespace Mivotor.Chromeleon.Data
 		// synchronization that did not finish.
 		Injected = 7,
 		NoAction = 8,
-		UnknownSynchronization = 9,
-		UnknownUnSynchronization = 10,
+		// The first names are short: a data vault keeps each state's first name in a column of 16
+		// characters (CD_SAMPLESTATUS.NAME); the scheduler's longer names stand for them.
+		UnknownSync = 9,
+		UnknownUnSync = 10,
+		UnknownSynchronization = UnknownSync,
+		UnknownUnSynchronization = UnknownUnSync,
 		Planned = Idle,
 		// An injection not run yet waits for its turn.
 		Waiting = Idle,

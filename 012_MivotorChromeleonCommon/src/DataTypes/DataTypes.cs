@@ -63,8 +63,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     {
         string Value { get; set; }
 
-        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
-        ParseResult Parse(string text, IFormatProvider formatInfo);
+        /// <summary>Reads the text with the format info and takes it as the value; a text the type does not allow throws a ParseException.</summary>
+        void Parse(string text, IFormatProvider formatInfo);
     }
 
     public interface IDateTimeValue : IValue

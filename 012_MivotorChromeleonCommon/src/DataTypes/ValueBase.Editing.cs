@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         private TValue m_EditBackup;
 
-        /// <summary>Sets the value from the text in the value's own format; throws ArgumentException for a text that is no allowed value.</summary>
+        /// <summary>Sets the value from the text in the value's own format; throws a ParseException (an ArgumentException) for a text that is no allowed value.</summary>
         public void Parse(string text)
         {
             Parse(text, DefaultFormatInfo);
@@ -25,9 +25,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             TValue parsed;
             ParseResult result = Parse(text, formatInfo, out parsed);
+            if (result.Success && m_Type != null)
+                result = ValidateValue(parsed);
             if (!result.Success)
                 throw new ParseException(result);
-            Value = parsed;
+            SetValue(parsed, true);
         }
 
         /// <summary>The value as text in the format.</summary>

@@ -89,18 +89,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
-        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
-        public ParseResult Parse(string text, IFormatProvider formatInfo)
-        {
-            TValue parsed;
-            ParseResult result = Parse(text, formatInfo, out parsed);
-            if (result.Success && m_Type != null)
-                result = ValidateValue(parsed);
-            if (result.Success)
-                SetValue(parsed, true);
-            return result;
-        }
-
         /// <summary>
         /// Binds the value to another type of its kind; with allowFallback a value the new type does not allow
         /// becomes its default, with changeBindingType the change of the type is told to the bound controls.

@@ -12,14 +12,23 @@ namespace Mivotor.Chromeleon.Data.Common
     public class ItemRelation
     {
         public ItemRelation(ItemTypeId parentType, ItemTypeId childType)
+            : this(parentType, childType, ParentChildRelationType.GeneralChild)
+        {
+        }
+
+        /// <summary>A relation of its own kind: a parent may hold children of one type in several lists, one a kind.</summary>
+        public ItemRelation(ItemTypeId parentType, ItemTypeId childType, ParentChildRelationType relationType)
         {
             ParentType = parentType;
             ChildType = childType;
+            RelationType = relationType;
         }
 
         public ItemTypeId ParentType { get; private set; }
 
         public ItemTypeId ChildType { get; private set; }
+
+        public ParentChildRelationType RelationType { get; private set; }
     }
 
     /// <summary>
@@ -121,6 +130,10 @@ namespace Mivotor.Chromeleon.Data.Common
             Relate(ItemTypeId.ProcessingMethod, ItemTypeId.Component, ItemTypeId.DetectionSetting,
                 ItemTypeId.SmartDetectionSetting, ItemTypeId.UnidentifiedPeakGroup, ItemTypeId.SystemSuitabilityTest,
                 ItemTypeId.ReferenceSpectrum);
+            // The injections a processing method holds, a list a kind: its fixed blank run, the
+            // standards of its fixed calibration and their blank runs.
+            RelateAs(ItemTypeId.ProcessingMethod, ItemTypeId.Injection, ParentChildRelationType.ProcessingMethodFixedBlankRunInjection,
+                ParentChildRelationType.ProcessingMethodFixedCalibrationBlankRunInjection, ParentChildRelationType.FixedInjectionList);
             Relate(ItemTypeId.SpectraLibrary, ItemTypeId.LibrarySpectrum);
             Relate(ItemTypeId.Procedure, ItemTypeId.SequenceDefinition);
             Relate(ItemTypeId.SequenceDefinition, ItemTypeId.AssociatedInstrument, ItemTypeId.AssociatedFile,
@@ -167,6 +180,14 @@ namespace Mivotor.Chromeleon.Data.Common
             foreach (var childType in childTypes)
             {
                 m_Types[parentType].ChildRelations.Add(new ItemRelation(parentType, childType));
+            }
+        }
+
+        private void RelateAs(ItemTypeId parentType, ItemTypeId childType, params ParentChildRelationType[] relationTypes)
+        {
+            foreach (var relationType in relationTypes)
+            {
+                m_Types[parentType].ChildRelations.Add(new ItemRelation(parentType, childType, relationType));
             }
         }
     }
@@ -304,6 +325,13 @@ namespace Mivotor.Chromeleon.Data.Common
             { ItemTypeId.SequenceLayout, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.ProcedureSample, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.AssociatedInstrument, "Mivotor.Chromeleon.Data.Procedures" },
+            // The processing method and the simple items it holds (035).
+            { ItemTypeId.ProcessingMethod, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.Component, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.DetectionSetting, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.UnidentifiedPeakGroup, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.SmartDetectionSetting, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.SystemSuitabilityTest, "Mivotor.Chromeleon.Data.ProcessingMethod" },
         };
 
         private Type m_ClassType;
