@@ -203,14 +203,16 @@ namespace Mivotor.Chromeleon.Data
         IgnoreCase = GeneralChild,
         // An injection kept in the history of a processing method (020 reads it).
         HistoryChild = 105,
-        // Injections a processing method holds: its fixed blank run injections, its fixed calibration injections (also copies imported into it) and the blank runs of those.
+        // Injections a processing method holds: its fixed blank run injections, the blank runs of its fixed calibration
+        // injections, and (as its general children, like the processing method in its sequence and its reference spectra)
+        // its fixed calibration injections, also copies imported into it.
         Method = ProcessingMethodFixedBlankRunInjection,
         Injected = ProcessingMethodFixedBlankRunInjection,
         FixedBlankRunSubtractionInjection = ProcessingMethodFixedBlankRunInjection,
         FixedBlankInjection = ProcessingMethodFixedBlankRunInjection,
         ExternallyDetected = ProcessingMethodFixedCalibrationBlankRunInjection,
         FixedInjectionBlankRunList = ProcessingMethodFixedCalibrationBlankRunInjection,
-        Completion = 106,
+        Completion = GeneralChild,
         FixedInjectionList = Completion,
         Copy = Completion,
         SameLocation = Completion

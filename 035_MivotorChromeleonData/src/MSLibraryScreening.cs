@@ -455,12 +455,27 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         public static int GetProfileStringMethod(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedValue, int size)
         {
-            return (int)GetProfileString(lpAppName, lpKeyName, lpDefault, lpReturnedValue, (uint)size);
+            try
+            {
+                return (int)GetProfileString(lpAppName, lpKeyName, lpDefault, lpReturnedValue, (uint)size);
+            }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+            {
+                // No system profile functions (Mono outside Windows): the file is read here.
+                return ProfileStrings.Read(ProfileStrings.SystemProfilePath, lpAppName, lpKeyName, lpDefault, lpReturnedValue, size);
+            }
         }
 
         public static int GetPrivateProfileStringMethod(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedValue, int size, string lpFileName)
         {
-            return (int)GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, lpReturnedValue, (uint)size, lpFileName);
+            try
+            {
+                return (int)GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, lpReturnedValue, (uint)size, lpFileName);
+            }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+            {
+                return ProfileStrings.Read(lpFileName, lpAppName, lpKeyName, lpDefault, lpReturnedValue, size);
+            }
         }
         /// <summary>
         /// Unsubscribe must run before the fields are replaced, because it looks up helpers by the

@@ -428,9 +428,9 @@ namespace Mivotor.Chromeleon.Data
         {
             base.InitializeDetectionSetting(fieldCollection);
 
-            // New settings start as PeakMaximum with the value and retention time types looked up
-            // for that kind.
-            m_ParameterName.Value = SmartDetectionParameterName.PeakMaximum;
+            // New settings start as the first parameter the defaults give types for (the baseline
+            // type), with the value and retention time types looked up for that kind.
+            m_ParameterName.Value = SmartDetectionParameterName.BaselineType;
 
             var chromelType = ProcessingMethod.GetChromelType(PropertyParameterValue, ParameterName.ToString(), fieldCollection,
                 SmartDetectionDefaults.Instance, false);

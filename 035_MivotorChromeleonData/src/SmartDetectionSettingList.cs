@@ -501,17 +501,18 @@ namespace Mivotor.Chromeleon.Data
                 if (m_SupportedAlgorithmVersion < KnownAlgorithmVersions.Smart72SR3)
                 {
                     // Note, the candidate smart detection settings allows for RetentionTime, ParameterValue and NumericRangeParameterValue.
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MaximumAcceptedRetentionTimeDeviation);
+                    // The parameters 7.2 SR3 added are the three the defaults give from that version on.
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.DetectPositivePeaks);
                     // Each parameter name gets its types in both RetentionTime and ParameterValue,
                     // since candidate settings may set either.
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MaximumAcceptedRetentionTimeDeviation);
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MaximumAcceptedMassTracePeakAreaDeviation);
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MaximumAcceptedMassTracePeakAreaDeviation);
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MaximumMassTracePeakAreaQueryMultiplier);
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MaximumMassTracePeakAreaQueryMultiplier);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.DetectPositivePeaks);
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MaximumPeakWidth);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MaximumPeakWidth);
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MergeDistanceLimit);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MergeDistanceLimit);
 
                     // Upgrade the NumericRangeParameterValue - it exists in 7.2 SR3 and later only.
-                    UpgradeFromDefaults("NumericRangeParameterValue", SmartDetectionParameterName.MaximumMassTracePeakAreaQueryMultiplier);
+                    UpgradeFromDefaults("NumericRangeParameterValue", SmartDetectionParameterName.MergeDistanceLimit);
 
                     // The version is raised only after all fields are in place, so readers see the
                     // SR3 format together with its fields.
@@ -529,15 +530,15 @@ namespace Mivotor.Chromeleon.Data
                 // field or another IField type would throw.
                 IDictionary<string, IType> retentionTimeTypeDefinitionCollection =
                     ((Field)FieldCollection["RetentionTime"]).TypeDefinitionCollectionInternal;
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumAcceptedMassTracePeakAreaDeviation.ToString());
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumAcceptedRetentionTimeDeviation.ToString());
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumMassTracePeakAreaQueryMultiplier.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumPeakWidth.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.DetectPositivePeaks.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MergeDistanceLimit.ToString());
 
                 IDictionary<string, IType> parameterValueTypeDefinitionCollection =
                     ((Field)FieldCollection["ParameterValue"]).TypeDefinitionCollectionInternal;
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumAcceptedMassTracePeakAreaDeviation.ToString());
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumAcceptedRetentionTimeDeviation.ToString());
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumMassTracePeakAreaQueryMultiplier.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumPeakWidth.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.DetectPositivePeaks.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MergeDistanceLimit.ToString());
 
                 // Resetting to the initial version makes WriteTo fall back to the legacy format
                 // without the version entry.

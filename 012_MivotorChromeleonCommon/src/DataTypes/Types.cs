@@ -358,6 +358,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return CheckNull();
             if (double.IsNaN(value.Value))
                 return ParseResult.Failed("The value is not a number.");
+            // A named value is allowed besides the numbers of the range (e.g. "Auto" as -1 next to 0 to 100).
+            if (m_DiscreteValues.Count > 0 && m_DiscreteValues.Find(value.Value) != null)
+                return ParseResult.Successful;
             if (m_Range != null)
             {
                 if (value.Value < m_Range.Minimum || value.Value > m_Range.Maximum)

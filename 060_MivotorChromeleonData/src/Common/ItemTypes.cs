@@ -130,10 +130,10 @@ namespace Mivotor.Chromeleon.Data.Common
             Relate(ItemTypeId.ProcessingMethod, ItemTypeId.Component, ItemTypeId.DetectionSetting,
                 ItemTypeId.SmartDetectionSetting, ItemTypeId.UnidentifiedPeakGroup, ItemTypeId.SystemSuitabilityTest,
                 ItemTypeId.ReferenceSpectrum);
-            // The injections a processing method holds, a list a kind: its fixed blank run, the
-            // standards of its fixed calibration and their blank runs.
-            RelateAs(ItemTypeId.ProcessingMethod, ItemTypeId.Injection, ParentChildRelationType.ProcessingMethodFixedBlankRunInjection,
-                ParentChildRelationType.ProcessingMethodFixedCalibrationBlankRunInjection, ParentChildRelationType.FixedInjectionList);
+            // The injections a processing method holds, a list a kind: the standards of its fixed
+            // calibration (its general children), its fixed blank run and the blank runs of the standards.
+            RelateAs(ItemTypeId.ProcessingMethod, ItemTypeId.Injection, ParentChildRelationType.GeneralChild,
+                ParentChildRelationType.ProcessingMethodFixedBlankRunInjection, ParentChildRelationType.ProcessingMethodFixedCalibrationBlankRunInjection);
             Relate(ItemTypeId.SpectraLibrary, ItemTypeId.LibrarySpectrum);
             Relate(ItemTypeId.Procedure, ItemTypeId.SequenceDefinition);
             Relate(ItemTypeId.SequenceDefinition, ItemTypeId.AssociatedInstrument, ItemTypeId.AssociatedFile,
