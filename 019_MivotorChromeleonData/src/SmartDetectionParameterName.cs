@@ -193,35 +193,23 @@ namespace Mivotor.Chromeleon.Data
 		///</summary>
 		UnknownEnumValue,
 
-		// Parameters of the processing method's smart detection settings. The three general
-		// parameters that 7.2 SR3 moved into the settings list go by several names in the code:
-		// the void peak switch (DetectPositivePeaks, SignalToNoiseRatio), the smoothing width
-		// (CobraSmoothingWidth, MaximumPeakWidth, PeakWidthAtFull) and the baseline noise time
-		// window, the one range parameter (BaselineNoiseMesures, BaselineNoiseTimeWindow,
-		// MergeDistanceLimit); the names of one parameter are one value.
+		// Parameters of the processing method's smart detection settings.
 		ApplyIntensityLimits = 26,
 		BackgroundCorrection = 27,
-		BaselineNoiseMesures = 28,
-		BaselineNoiseTimeWindow = BaselineNoiseMesures,
+		BaselineNoiseTimeWindow = 29,
 		ClosedBaseline = 30,
 		CobraSmoothingWidth = 31,
 		Custom = 32,
 		DataRatePointsPerSec = 33,
-		DetectPositivePeaks = ConsiderVoidPeak,
-		MaximumPeakWidth = CobraSmoothingWidth,
-		MergeDistanceLimit = BaselineNoiseMesures,
 		PeakAreaStartEndChangeLimit = 40,
 		PeakCompression = 41,
-		PeakMaximum = 42,
 		PeakMinimumWidth = 43,
-		PeakWidthAtFull = CobraSmoothingWidth,
 		PeakWidthChangeLimit = 45,
 		ShoulderDetection = 46,
 		ShoulderDetectionMaximumRelativeHeight = 47,
 		ShoulderDetectionMinimumRelativeHeight = 48,
 		SignalMax = 49,
 		SignalMin = 50,
-		SignalToNoiseRatio = ConsiderVoidPeak,
 		SkimAreaRatioPercent = 52,
 		SkimHeightRatioPercent = 53,
 		TimeRangeInjectStart = 54,

@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.Data
 
                 number = new DTypes.TypeNumeric(null, Convert.ToDouble(DetectionParameterOnOff.On), 0, string.Empty, collection);
                 // Detect Positive Peaks
-                values.Add(SmartDetectionParameterName.DetectPositivePeaks.ToString(), number);
+                values.Add(SmartDetectionParameterName.ConsiderVoidPeak.ToString(), number);
 
                 collection = new DTypes.DiscreteValueCollection<double>(DetectionLocalizationService.Instance);
                 collection.Add(new DTypes.DiscreteValue<double>(-1, Auto));
@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.Data
                 // rather than zero minutes.
                 number = new DTypes.TypeNumeric(new DTypes.Range<double>(0, 100), -1, 3, UnitMin, collection);
                 // Maximum peak width
-                values.Add(SmartDetectionParameterName.MaximumPeakWidth.ToString(), number);
+                values.Add(SmartDetectionParameterName.CobraSmoothingWidth.ToString(), number);
 
                 collection = new DTypes.DiscreteValueCollection<double>(DetectionLocalizationService.Instance);
                 // This Merge distance limit in ParameterValue uses 0 for Auto and has no range.
@@ -234,7 +234,7 @@ namespace Mivotor.Chromeleon.Data
                 collection.Add(new DTypes.DiscreteValue<double>(0, Auto));
                 number = new DTypes.TypeNumeric(null, 0, 0, string.Empty, collection);
                 // Merge distance limit
-                values.Add(SmartDetectionParameterName.MergeDistanceLimit.ToString(), number);
+                values.Add(SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString(), number);
             }
 
             // The dictionary is wrapped read-only, so the shared instances cannot be changed by
@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.Data
             // as the Auto choice.
             DTypes.TypeNumericRange range = new DTypes.TypeNumericRange(new DTypes.Range<double>(0, 999), -1,
                                                                         -1, 3, UnitMin, collection, collection);
-            values.Add(SmartDetectionParameterName.MergeDistanceLimit.ToString(), range);
+            values.Add(SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString(), range);
 
             fields.Add("NumericRangeParameterValue", new ReadOnlyDictionary<string, DTypes.IType>(values));
         }
@@ -292,9 +292,9 @@ namespace Mivotor.Chromeleon.Data
             values.Add("RetentionTime", number);
             // These three newer parameters are listed under RetentionTime but fixed to the initial
             // value through CreateInitialOnlyRetentionTimeNumericType.
-            values.Add(SmartDetectionParameterName.DetectPositivePeaks.ToString(), CreateInitialOnlyRetentionTimeNumericType());
-            values.Add(SmartDetectionParameterName.MaximumPeakWidth.ToString(), CreateInitialOnlyRetentionTimeNumericType());
-            values.Add(SmartDetectionParameterName.MergeDistanceLimit.ToString(), CreateInitialOnlyRetentionTimeNumericType());
+            values.Add(SmartDetectionParameterName.ConsiderVoidPeak.ToString(), CreateInitialOnlyRetentionTimeNumericType());
+            values.Add(SmartDetectionParameterName.CobraSmoothingWidth.ToString(), CreateInitialOnlyRetentionTimeNumericType());
+            values.Add(SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString(), CreateInitialOnlyRetentionTimeNumericType());
 
             fields.Add("RetentionTime", new ReadOnlyDictionary<string, DTypes.IType>(values));
         }

@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.Data
             // Only BaselineNoiseMesures exposes the time range as its effective value; every other
             // kind exposes the scalar ParameterValue, so the bindable wrapper must be refreshed
             // whenever the name, ParameterValue or the range changes.
-            m_BindableEffectiveParameterValue.InnerValue = ParameterName != SmartDetectionParameterName.BaselineNoiseMesures
+            m_BindableEffectiveParameterValue.InnerValue = ParameterName != SmartDetectionParameterName.BaselineNoiseTimeWindow
                 ? (IValue)ParameterValue
                 : NumericRangeParameterValue;
         }
@@ -229,9 +229,9 @@ namespace Mivotor.Chromeleon.Data
         private static ITypeNumeric GetRetentionTimeType(IFieldCollection fieldCollection,
             string parameterName)
         {
-            if (parameterName == SmartDetectionParameterName.PeakWidthAtFull.ToString()
-                || parameterName == SmartDetectionParameterName.SignalToNoiseRatio.ToString()
-                || parameterName == SmartDetectionParameterName.BaselineNoiseMesures.ToString())
+            if (parameterName == SmartDetectionParameterName.CobraSmoothingWidth.ToString()
+                || parameterName == SmartDetectionParameterName.ConsiderVoidPeak.ToString()
+                || parameterName == SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString())
             {
                 // These three kinds have their own retention time entries keyed by kind name; all
                 // others share the general entry.
@@ -263,9 +263,9 @@ namespace Mivotor.Chromeleon.Data
 
         private static string GetRetentionTimeKey(SmartDetectionParameterName parameterName)
         {
-            if (parameterName == SmartDetectionParameterName.PeakWidthAtFull
-                || parameterName == SmartDetectionParameterName.SignalToNoiseRatio
-                || parameterName == SmartDetectionParameterName.BaselineNoiseMesures)
+            if (parameterName == SmartDetectionParameterName.CobraSmoothingWidth
+                || parameterName == SmartDetectionParameterName.ConsiderVoidPeak
+                || parameterName == SmartDetectionParameterName.BaselineNoiseTimeWindow)
             {
                 return parameterName.ToString();
             }
@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Data
         {
             // Only BaselineNoiseMesures has a range value; for every other kind this returns null
             // and the setting holds no range.
-            if (name != SmartDetectionParameterName.BaselineNoiseMesures)
+            if (name != SmartDetectionParameterName.BaselineNoiseTimeWindow)
             {
                 return null;
             }
@@ -500,9 +500,9 @@ namespace Mivotor.Chromeleon.Data
         {
             switch (parameterName)
             {
-                case SmartDetectionParameterName.PeakWidthAtFull:
-                case SmartDetectionParameterName.BaselineNoiseMesures:
-                case SmartDetectionParameterName.SignalToNoiseRatio:
+                case SmartDetectionParameterName.CobraSmoothingWidth:
+                case SmartDetectionParameterName.BaselineNoiseTimeWindow:
+                case SmartDetectionParameterName.ConsiderVoidPeak:
                     return KnownAlgorithmVersions.Smart72SR3;
                 default:
                     return KnownAlgorithmVersions.Initial;
@@ -558,9 +558,9 @@ namespace Mivotor.Chromeleon.Data
 
         private static bool IsInitialSetting(ISmartDetectionSetting setting)
         {
-            if ((setting.ParameterName == SmartDetectionParameterName.BaselineNoiseMesures)
-                || (setting.ParameterName == SmartDetectionParameterName.PeakWidthAtFull)
-                || (setting.ParameterName == SmartDetectionParameterName.SignalToNoiseRatio))
+            if ((setting.ParameterName == SmartDetectionParameterName.BaselineNoiseTimeWindow)
+                || (setting.ParameterName == SmartDetectionParameterName.CobraSmoothingWidth)
+                || (setting.ParameterName == SmartDetectionParameterName.ConsiderVoidPeak))
             {
                 // Only the three kinds added with the later algorithm version can be initial
                 // settings, and only when their retention time is the -1 marker.
@@ -579,7 +579,7 @@ namespace Mivotor.Chromeleon.Data
                 // a kind change it is released and rebuilt on the next access so it binds to the
                 // new effective range.
                 if (m_BaselineNoiseRange == null
-                    && ParameterName == SmartDetectionParameterName.BaselineNoiseMesures)
+                    && ParameterName == SmartDetectionParameterName.BaselineNoiseTimeWindow)
                 {
                     m_BaselineNoiseRange = new BaselineNoiseRangeInterface(this);
                 }
@@ -711,7 +711,7 @@ namespace Mivotor.Chromeleon.Data
 
             private void CopyToSetting()
             {
-                if (m_DetectionSetting.ParameterName != SmartDetectionParameterName.BaselineNoiseMesures)
+                if (m_DetectionSetting.ParameterName != SmartDetectionParameterName.BaselineNoiseTimeWindow)
                 {
                     return;
                 }
@@ -738,7 +738,7 @@ namespace Mivotor.Chromeleon.Data
 
             private void CopyFromSetting()
             {
-                if (m_DetectionSetting.ParameterName != SmartDetectionParameterName.BaselineNoiseMesures)
+                if (m_DetectionSetting.ParameterName != SmartDetectionParameterName.BaselineNoiseTimeWindow)
                 {
                     return;
                 }

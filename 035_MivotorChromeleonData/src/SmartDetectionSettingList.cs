@@ -502,17 +502,17 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // Note, the candidate smart detection settings allows for RetentionTime, ParameterValue and NumericRangeParameterValue.
                     // The parameters 7.2 SR3 added are the three the defaults give from that version on.
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.DetectPositivePeaks);
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.ConsiderVoidPeak);
                     // Each parameter name gets its types in both RetentionTime and ParameterValue,
                     // since candidate settings may set either.
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.DetectPositivePeaks);
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MaximumPeakWidth);
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MaximumPeakWidth);
-                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.MergeDistanceLimit);
-                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.MergeDistanceLimit);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.ConsiderVoidPeak);
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.CobraSmoothingWidth);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.CobraSmoothingWidth);
+                    UpgradeFromDefaults("RetentionTime", SmartDetectionParameterName.BaselineNoiseTimeWindow);
+                    UpgradeFromDefaults("ParameterValue", SmartDetectionParameterName.BaselineNoiseTimeWindow);
 
                     // Upgrade the NumericRangeParameterValue - it exists in 7.2 SR3 and later only.
-                    UpgradeFromDefaults("NumericRangeParameterValue", SmartDetectionParameterName.MergeDistanceLimit);
+                    UpgradeFromDefaults("NumericRangeParameterValue", SmartDetectionParameterName.BaselineNoiseTimeWindow);
 
                     // The version is raised only after all fields are in place, so readers see the
                     // SR3 format together with its fields.
@@ -530,15 +530,15 @@ namespace Mivotor.Chromeleon.Data
                 // field or another IField type would throw.
                 IDictionary<string, IType> retentionTimeTypeDefinitionCollection =
                     ((Field)FieldCollection["RetentionTime"]).TypeDefinitionCollectionInternal;
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumPeakWidth.ToString());
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.DetectPositivePeaks.ToString());
-                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.MergeDistanceLimit.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.CobraSmoothingWidth.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.ConsiderVoidPeak.ToString());
+                retentionTimeTypeDefinitionCollection.Remove(SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString());
 
                 IDictionary<string, IType> parameterValueTypeDefinitionCollection =
                     ((Field)FieldCollection["ParameterValue"]).TypeDefinitionCollectionInternal;
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MaximumPeakWidth.ToString());
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.DetectPositivePeaks.ToString());
-                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.MergeDistanceLimit.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.CobraSmoothingWidth.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.ConsiderVoidPeak.ToString());
+                parameterValueTypeDefinitionCollection.Remove(SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString());
 
                 // Resetting to the initial version makes WriteTo fall back to the legacy format
                 // without the version entry.

@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Data
     [CmDataContract(KnownTypes = "GetKnownTypes")]
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.ProcessingMethodResources")]
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-    public class SystemSuitabilityTest : SimpleItem, ISystemSuitabilityTest
+    public class SystemSuitabilityTest : SimpleItem, ISystemSuitabilityTest, ICloneable
     {
         #region Public Constants
         /// <summary>

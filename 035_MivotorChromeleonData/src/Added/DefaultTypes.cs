@@ -207,7 +207,15 @@ namespace Mivotor.Chromeleon.Data
             get { return s_Instance.Value; }
         }
 
-        /// <summary>A match threshold of 0 to 1000 (990 by default) and a wavelength range of 190 to 900 nm.</summary>
+        /// <summary>The named end of an unrestricted wavelength range: "Auto" (-1), the whole range the spectra have.</summary>
+        private static DiscreteValueCollection<double> AutoWavelength()
+        {
+            var values = new DiscreteValueCollection<double>();
+            values.Add(new DiscreteValue<double>(-1, SpectraCompareConditions.DiscreteValueAuto));
+            return values;
+        }
+
+        /// <summary>A match threshold of 0 to 1000 (990 by default) and a wavelength range of 190 to 900 nm (either end may be Auto).</summary>
         internal static void AddSpectraCompareFields(IDictionary<string, ReadOnlyDictionary<string, IType>> fields, string thresholdName, string wavelengthRangeName)
         {
             AddField(fields, thresholdName, new Dictionary<string, IType>
@@ -216,7 +224,7 @@ namespace Mivotor.Chromeleon.Data
             });
             AddField(fields, wavelengthRangeName, new Dictionary<string, IType>
             {
-                { SpectraCompareConditions.TypeWavelengthRange, new TypeNumericRange(new Range<double>(190, 900), 190, 900, 0, "nm", new DiscreteValueCollection<double>(), new DiscreteValueCollection<double>()) },
+                { SpectraCompareConditions.TypeWavelengthRange, new TypeNumericRange(new Range<double>(190, 900), 190, 900, 0, "nm", AutoWavelength(), AutoWavelength()) },
             });
         }
     }
