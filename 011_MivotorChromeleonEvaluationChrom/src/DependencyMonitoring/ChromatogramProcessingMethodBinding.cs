@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Calibration;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
 using Mivotor.Common.EventBroker;
-using Mivotor.Diagnostics;
 using JetBrains.Annotations;
 using Math = System.Math;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
 {
@@ -506,7 +506,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             var chromatograms = GetChromatograms();
             // This cast throws if any target is not a Chromatogram.Chromatogram.
-            foreach (Chromatogram.Chromatogram chromatogram in chromatograms)
+            foreach (Evaluation.Chromatogram.Chromatogram chromatogram in chromatograms)
             {
                 chromatogram.RaisePropertyChangedEvent("Peaks");
             }
@@ -1288,7 +1288,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
 
         private void ClearCobraCacheData()
         {
-            foreach (var chromatogram in GetChromatograms().OfType<Chromatogram.Chromatogram>())
+            foreach (var chromatogram in GetChromatograms().OfType<Evaluation.Chromatogram.Chromatogram>())
             {
                 chromatogram.Model.CobraCacheData = null;
             }

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Peaks;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults;
 using log4net;
-using Mivotor.Chromeleon.Data.Scripting;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
 {
@@ -200,7 +198,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
             // Rebuilds only when the state's matching validity flag is false: the peak list while
             // Updating, the whole model while Initial. In other states the model is returned as
             // is.
-            if ((state == ChromatogramState.Updating && !model.PeakListIsValid) || (state == ChromatogramState.Initial && !model.IsValid))
+            if ((state == ChromatogramState.Updating && !model.PeakListIsValid) || (state == ChromatogramState.Initialized && !model.IsValid))
                 UpdateModel();
         }
 

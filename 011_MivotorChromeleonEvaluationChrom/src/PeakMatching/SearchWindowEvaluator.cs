@@ -218,14 +218,14 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
 
                         // Return already calculated chromatogram from other injections if available.
                         // Standard injections are only relevant if we intentionally use only such
-                        if (mode != PreviousRetentionMode.OnlyStandard && !previousInjection.Is(SampleType.Standard))
+                        if (mode != PreviousRetentionMode.StandardsOnly && !previousInjection.Is(SampleType.Standard))
                         {
                             continue;
                         }
 
                         // The channel and lock time are those of the current chromatogram, so
                         // previous runs are looked up on the same channel.
-                        IChromatogram prevChromatogram = previousInjection.TryGetChromatogramIfInjectedBefore(Channel, DateTimeThreshold);
+                        IChromatogram prevChromatogram = InjectionExtensions.TryGetChromatogramIfInjectedBefore(previousInjection, Channel, DateTimeThreshold);
                         if (prevChromatogram != null)
                         {
                             yield return prevChromatogram;
@@ -385,7 +385,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         break;
 
                     // Relative RT → Absolute RT
-                    case RetentionInterpretation.Delta:
+                    case RetentionInterpretation.TimeDistance:
                         // Add reference peak RT
                         {
                             var rtRef = GetRetentionTimeOfReferencePeak(component);
@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         }
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
                 }
                 // No absolute RT could befound, return null in this case
 
@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         return absoluteExpectedRetentionTime * window / 100;
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(windowModus);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(windowModus);
                 }
             }
 
@@ -456,7 +456,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                             return currentPeak.ApexPoint.X;
 
                         // Relative RT → Absolute RT
-                        case RetentionInterpretation.Delta:
+                        case RetentionInterpretation.TimeDistance:
                         {
                             var refPeak = GetReferencePeakOfComponent(component);
                             if (refPeak != null)
@@ -479,7 +479,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                         }
 
                         default:
-                            throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
+                            throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(retentionInterpretation);
                     }
                 }
                 // No actual RT could befound, return null in this case
@@ -586,19 +586,19 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
             {
                 switch (previousRetention.Option)
                 {
-                    case PreviousRetentionOption.Number:
+                    case PreviousRetentionOption.SpecifiedNumberOfInjections:
                         // A missing count becomes 0. The averaging loop still collects one value
                         // before it stops.
                         return (int) (previousRetention.NumberOfInjectionsForAverageValue.Value ?? 0);
 
-                    case PreviousRetentionOption.All:
+                    case PreviousRetentionOption.AllInjections:
                         return int.MaxValue;
 
-                    case PreviousRetentionOption.LastInjection:
+                    case PreviousRetentionOption.LastValue:
                         return 1;
 
                     default:
-                        throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(previousRetention.Option);
+                        throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(previousRetention.Option);
                 }
             }
         }

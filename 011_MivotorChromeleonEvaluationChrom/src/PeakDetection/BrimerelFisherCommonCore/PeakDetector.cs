@@ -8,6 +8,8 @@ using log4net;
 using BrimerelFisher.CommonCore.Data;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.PeakDetect;
+using CommonCorePeak = BrimerelFisher.CommonCore.PeakDetect.Peak;
+using IcisNoiseType = BrimerelFisher.CommonCore.PeakDetect.IcisNoiseType;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFisherCommonCore
 {
@@ -76,12 +78,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 		{
 			switch (noiseType)
 			{
-				case Chromeleon.Data.IcisNoiseType.Standard:
+				case Chromeleon.Data.IcisNoiseType.Incos:
 				{
 					return IcisNoiseType.Standard;
 				}
 
-				case Chromeleon.Data.IcisNoiseType.Symmetric:
+				case Chromeleon.Data.IcisNoiseType.Repetitive:
 				{
 					return IcisNoiseType.Symmetric;
 				}
@@ -90,7 +92,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 				{
 					// Any noise type other than the two mapped ones throws, so a new enumeration
 					// value needs a case here.
-					throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(noiseType);
+					throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(noiseType);
 				}
 			}
 		}
@@ -120,7 +122,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			WritePeaksToModel(peaks, model);
 		}
 
-		private static void WritePeaksToModel(ItemCollection<Peak> peaks, ChromatogramModel model)
+		private static void WritePeaksToModel(ItemCollection<CommonCorePeak> peaks, ChromatogramModel model)
 		{
 			var chromatogramTimeAxis = model.SignalReader.TimeAxis;
 			var chromatogramMin = chromatogramTimeAxis.Min;
@@ -182,7 +184,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return value;
 		}
 
-		private static IBaseline CreateBaseline(Peak sourcePeak)
+		private static IBaseline CreateBaseline(CommonCorePeak sourcePeak)
 		{
 			var left = ToBaselinePoint(sourcePeak.Left);
 			var right = ToBaselinePoint(sourcePeak.Right);
@@ -197,7 +199,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return new DataPoint(AssureFinite(pt.RetentionTime), AssureFinite(pt.BaselineHeight));
 		}
 
-		private static IPeak CreatePeak(Peak sourcePeak)
+		private static IPeak CreatePeak(CommonCorePeak sourcePeak)
 		{
 			var result = new Peak
 			{
@@ -214,7 +216,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 			return new DataPoint(AssureFinite(pt.RetentionTime), AssureFinite(pt.HeightAboveBaseline) + AssureFinite(pt.BaselineHeight));
 		}
 
-		private static Signal CreateSignal(ChromatogramModel model)
+		private static BrimerelFisher.CommonCore.Data.Business.Signal CreateSignal(ChromatogramModel model)
 		{
 			var sourceReader = model.SignalReader;
 
@@ -231,7 +233,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 					SignalScans = sourceReaderMS.ScanNumbers,
 				};
 
-				return Signal.FromChromatogramSignal(chromatogramSignal);
+				return BrimerelFisher.CommonCore.Data.Business.Signal.FromChromatogramSignal(chromatogramSignal);
 			}
 			else
 			{
@@ -255,7 +257,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.BrimerelFishe
 					SignalScans = null,
 				};
 
-				return Signal.FromChromatogramSignal(chromatogramSignal);
+				return BrimerelFisher.CommonCore.Data.Business.Signal.FromChromatogramSignal(chromatogramSignal);
 			}
 		}
 

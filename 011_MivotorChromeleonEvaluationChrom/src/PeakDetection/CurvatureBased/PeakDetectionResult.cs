@@ -4,7 +4,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Logging;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased.SignalProcessing;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
@@ -168,7 +167,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			}
 
 			DetectionParametersLocation parameterLocation = DetectionParametersLocation.GetLocation(model);
-			if (parameterLocation.Algorithm != DetectionAlgorithmMode.CurvatureBased)
+			if (parameterLocation.Algorithm != DetectionAlgorithmMode.Smart)
 			{
 				throw new ArgumentException(Resources.ErrorCobraNotEnabled);
 			}

@@ -142,8 +142,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
                     size = GetCobraBoxSize(chm);
                     return true;
 
-                case DetectionAlgorithmMode.Custom1:
-                case DetectionAlgorithmMode.Custom2:
+                case DetectionAlgorithmMode.Genesis:
+                case DetectionAlgorithmMode.ICIS:
                 default:
                     // The size is a placeholder; the false return tells the caller to use
                     // GetBoxSizeForPeak instead.
@@ -187,7 +187,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
         /// </summary>
         private static Tuple<double, double> GetBoxSizeForPeak(IPeak peak)
         {
-            var width = peak.GetWidth() ?? 1.0;
+            var width = peak.GetWidth(0.5) ?? 1.0;
             var slice = width * 0.1;
 
             var height = peak.Height;

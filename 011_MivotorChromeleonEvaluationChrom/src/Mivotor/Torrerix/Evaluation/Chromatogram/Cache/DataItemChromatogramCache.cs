@@ -5,13 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Caching;
 using System.Transactions;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.RawData;
 using log4net;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram.Cache
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 {
 	/// <summary>
 	/// Keeps cached trace data either on each trace or in a per-injection blob dictionary keyed by
@@ -373,7 +373,7 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram.Cache
 			foreach (var chromatogram in chromatograms)
 			{
 				var cacheDataLocation = GetCacheDataLocation(chromatogram);
-				if (cacheDataLocation.Type != CacheDataLocationType.NotCached)
+				if (cacheDataLocation.Type != CacheDataLocationType.None)
 				{
 					if (!chromatogramsPerDataLocation.TryGetValue(cacheDataLocation, out var chromatogramsPerKey))
 					{
@@ -640,11 +640,11 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram.Cache
 
 		private static bool AreChromatogramsDependingOnOtherInjections(IProcessingMethod method)
 		{
-			if (!method.MatrixBlankSubtractionEnabled && method.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.Sav_Gol)
+			if (!method.MatrixBlankSubtractionEnabled && method.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.SubtractRecentInjection)
 			{
 				return method.Components.Any(c =>
 					c.PreviousRetention.Enabled &&
-					c.Retention.Interpretation != RetentionInterpretation.Ignore);
+					c.Retention.Interpretation != RetentionInterpretation.UnknownEnumValue);
 			}
 
 			return true;
@@ -706,8 +706,8 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram.Cache
 				return false;
 			}
 
-			var status = (InjectionStatus)item.Status;
-			if (status != InjectionStatus.Ok && status != InjectionStatus.OutOfSpec)
+			var status = (InjectionStatus)(int)(item.Status.Value ?? 0);
+			if (status != InjectionStatus.Finished && status != InjectionStatus.Interrupted)
 			{
 				return false;
 			}

@@ -1,13 +1,13 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.Chromatogram.Cache;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
+using Mivotor.Chromeleon.RawData;
 using System;
 using System.Linq;
 using Brimerel.ImportFramework.BaseImportFramework;
 using Brimerel.ImportFramework.BaseImportFramework.Interfaces;
 using Brimerel.ImportFramework.ResultsObjectModel;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram.ImportedResults
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
 {
 
     /// <summary>
@@ -84,7 +84,7 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram.ImportedResults
                 // Calibration properties come from the sequence's imported data; the first
                 // calibration result whose reference tag matches this peak's reference is used,
                 // and later matches are ignored.
-                var data = model.Chromatogram.Injection.Sequence.BaseData.AdditionalItemData.GetImportedData();
+                var data = ((DataItem)model.Chromatogram.Injection.Sequence).BaseData.AdditionalItemData.GetImportedData();
 
                 if (!string.IsNullOrEmpty(data))
                 {
@@ -164,7 +164,7 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram.ImportedResults
             // Riders of type None create no rider baseline, so the peak keeps whatever rider it
             // had.
             RiderBaselineType type = rider.Type;
-            if (type != RiderBaselineType.None)
+            if (type != RiderBaselineType.UnknownEnumValue)
             {
                 peak.RiderBaseline = new RiderBaseline(type, rider.StartPt, rider.StartSlope, rider.EndPt, rider.EndSlope);
             }
