@@ -195,7 +195,20 @@ namespace Mivotor.Chromeleon.Data
         // 020 looks children up by name without regard to case under this relation.
         IgnoreCase = GeneralChild,
         // An injection kept in the history of a processing method (020 reads it).
-        HistoryChild = 105
+        HistoryChild = 105,
+        // Injections a processing method holds: its fixed blank run injections, the blank runs of its fixed calibration
+        // injections, and (as its general children, like the processing method in its sequence and its reference spectra)
+        // its fixed calibration injections, also copies imported into it.
+        Method = ProcessingMethodFixedBlankRunInjection,
+        Injected = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankRunSubtractionInjection = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankInjection = ProcessingMethodFixedBlankRunInjection,
+        ExternallyDetected = ProcessingMethodFixedCalibrationBlankRunInjection,
+        FixedInjectionBlankRunList = ProcessingMethodFixedCalibrationBlankRunInjection,
+        Completion = GeneralChild,
+        FixedInjectionList = Completion,
+        Copy = Completion,
+        SameLocation = Completion
     }
 
     /// <summary>
@@ -268,7 +281,12 @@ namespace Mivotor.Chromeleon.Data
         Audit = Validation,
         SystemPeak = Blank,
         WorkingEnvironment = Unknown,
-        NoneOrUnknown = Unknown
+        NoneOrUnknown = Unknown,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = Unknown,
+        MatrixBlank = Matrix,
+        Spike = Spiked
     }
 
     /// <summary>
@@ -336,7 +354,13 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         PPM,
         AMU,
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        MilliMassUnit = MMU,
+        PartPerMillion = PPM,
+        Mass = AMU,
+        Dalton = AMU
     }
 
     public enum PeakSide
@@ -365,7 +389,19 @@ namespace Mivotor.Chromeleon.Data
         ByLowestPropertyValue,   // min of prop value
         [ResourceDescription("AllIdentifiedPeaks", typeof(Enums))]
         AllIdentifiedPeaks, // make integration with defaults, i.e. all peaks, and then identify. If no extraction, integrate anyway to ID
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakName = ByName,
+        Component = ByName,
+        PeakNumber = ByNumber,
+        Number = ByNumber,
+        LargestOfPropertiyExtreme = ByHighestPropertyValue,
+        ExtremumHighest = ByHighestPropertyValue,
+        SmallestOfPropertyExtreme = ByLowestPropertyValue,
+        ExtremumLowest = ByLowestPropertyValue,
+        RestOfChromatogram = 6,
+        Average = 7
     }
 
 
@@ -500,7 +536,10 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("TangentialAtBothPeakEnds", typeof(Detection))]
         TangentialAtBothPeakEnds,
         [ResourceDescription("Exponential", typeof(Detection))]
-        Exponential
+        Exponential,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        On = TangentialAtLowerPeakEnd
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -518,7 +557,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AverageValue", typeof( Enums ) )]
         AverageValue = 2,
         [ResourceDescription( "GlobalAverage", typeof( Enums ) )]
-        GlobalAverage = 3
+        GlobalAverage = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        AllInjections = 4,
+        AllInjectionsBySequence = 5,
+        SpecifiedNumberOfInjections = 6
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -533,7 +577,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AllInjections", typeof( Enums ) )]
         AllInjections = 1,
         [ResourceDescription( "StandardsOnly", typeof( Enums ) )]
-        StandardsOnly = 2
+        StandardsOnly = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Center = 3,
+        Average = 4
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -554,7 +602,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
         RetentionTimeStandard = 4,
         // 020: the retention time is given as it is.
-        Specified = AbsoluteTime
+        Specified = AbsoluteTime,
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Absolute = AbsoluteTime,
+        Relative = TimeRatio,
+        Percent = 5
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -570,7 +622,10 @@ namespace Mivotor.Chromeleon.Data
         Absolute = 0,
         [ResourceDescription( "Relative", typeof( Enums ) )]
         Relative = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Cm6 = 3
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -586,7 +641,11 @@ namespace Mivotor.Chromeleon.Data
         Default = 0, // every peak has a width parameter
         [ResourceDescription( "UnresolvedPeaksExtension", typeof( Enums ) )]
         UnresolvedPeaksExtension = 1, // unresolved peaks have a width parameter
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakByPeak = Default,
+        PeakFindAndIntegration = UnresolvedPeaksExtension
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -598,7 +657,12 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         UseFirstStandardVolume = 0,
         UseFixedVolume = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = UseFirstStandardVolume,
+        FromSample = UseFirstStandardVolume,
+        Manual = UseFixedVolume
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -633,7 +697,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("MsFixedSubtraction", typeof (Enums))]
         FixedSubtraction = 2, // Fixed
 
-        UnknownEnumValue = 3
+        UnknownEnumValue = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Off = NoSubtraction,
+        Automatic = PeakDependantSubtraction,
+        Manual = FixedSubtraction
     }
 
     /// <summary>
@@ -951,7 +1020,10 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Reserved for future use.
         /// </summary>
-        UnknownEnumValue = 5
+        UnknownEnumValue = 5,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        SpectrumShapeCheck = 6
     }
 
     /// <summary>

@@ -64,6 +64,8 @@ namespace Mivotor.Chromeleon.Data
 
     public interface IMassTraceSettingsList : IList<IMassTraceSettings>
     {
+        /// <summary>Tells of the settings added, removed or changed.</summary>
+        event System.ComponentModel.ListChangedEventHandler ListChanged;
     }
 
     public interface IMSRawItemList : IItemList<IMSRawItem>
@@ -78,7 +80,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IReferenceSpectraList
+    public interface IReferenceSpectraList : IItemList<IReferenceSpectrum>
     {
     }
 

@@ -204,6 +204,28 @@ namespace Mivotor.Chromeleon.Data
 		///<summary>
 		///Unknown value.
 		///</summary>
-		UnknownEnumValue
+		UnknownEnumValue,
+
+		// Parameters of the processing method's smart detection settings.
+		ApplyIntensityLimits = 26,
+		BackgroundCorrection = 27,
+		BaselineNoiseTimeWindow = 29,
+		ClosedBaseline = 30,
+		CobraSmoothingWidth = 31,
+		Custom = 32,
+		DataRatePointsPerSec = 33,
+		PeakAreaStartEndChangeLimit = 40,
+		PeakCompression = 41,
+		PeakMinimumWidth = 43,
+		PeakWidthChangeLimit = 45,
+		ShoulderDetection = 46,
+		ShoulderDetectionMaximumRelativeHeight = 47,
+		ShoulderDetectionMinimumRelativeHeight = 48,
+		SignalMax = 49,
+		SignalMin = 50,
+		SkimAreaRatioPercent = 52,
+		SkimHeightRatioPercent = 53,
+		TimeRangeInjectStart = 54,
+		TimeRangeMinMax = 55
 	}
 }

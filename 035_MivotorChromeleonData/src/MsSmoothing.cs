@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common;
-using Mivotor.DataAccess.Types;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 
@@ -88,11 +87,9 @@ namespace Mivotor.Chromeleon.Data
                     NumberOfPoints = new NumericValue(
                         new TypeNumeric(
                             new Range<double>(3, 999),
-                            defaultValue: 3,
-                            decimalDigits: 0,
-                            unit: string.Empty,
-                            allowNegative: false,
-                            allowNaN: false));
+                            3,
+                            0,
+                            string.Empty));
                 }
                 return m_NumberOfPoints;
             }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Common.Utilities;
-using Mivotor.DataInterfaces;
 
 #endregion
 
@@ -40,7 +39,7 @@ namespace Mivotor.Chromeleon.Data
             }
 
             // If chromatogram is not available, we cannot find the peak, mark the injection as invalid.
-            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any(item => item.Metadata.IsEvaluated))
+            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any<ISignal>(item => item.Metadata.IsEvaluated))
             {
                 return RetentionTimeStandardStatus.Invalid;
             }
@@ -58,7 +57,7 @@ namespace Mivotor.Chromeleon.Data
                 if (!String.IsNullOrEmpty(component.Channel.Value) && component.Channel.Value != "All_Channels")
                 {
                     ISignal signal =
-                        retTimeStdInjection.Signals.FirstOrDefault(
+                        retTimeStdInjection.Signals.FirstOrDefault<ISignal>(
                             item =>
                             String.Equals(item.Name, component.Channel,
                                           StringComparison.
@@ -119,7 +118,7 @@ namespace Mivotor.Chromeleon.Data
             List<string> errors = new List<string>();
 
             // If chromatogram is not available, we cannot find the peak, mark the injection as invalid.
-            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any(item => item.Metadata.IsEvaluated))
+            if (retTimeStdInjection.Signals == null || !retTimeStdInjection.Signals.Any<ISignal>(item => item.Metadata.IsEvaluated))
             {
                 errors.Add(ProcessingMethodResources.RetentionTimeStandard_Err_NoEvaluatedChannel);
                 return errors;
@@ -139,7 +138,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // Specified channel name
                     ISignal signal =
-                        retTimeStdInjection.Signals.FirstOrDefault(
+                        retTimeStdInjection.Signals.FirstOrDefault<ISignal>(
                             item =>
                             String.Equals(item.Name, component.Channel,
                                           StringComparison.
@@ -412,8 +411,8 @@ namespace Mivotor.Chromeleon.Data
             // The percentage must fall within Retention.Time plus or minus
             // RetentionStandardRatioTolerance, inclusive, with epsilon comparison. For example, 25
             // and 2 accept 23 to 27.
-            return ratio.EpsilonLessOrEqual(component.Retention.Time + component.RetentionStandardRatioTolerance) &&
-                   ratio.EpsilonGreaterOrEqual(component.Retention.Time - component.RetentionStandardRatioTolerance);
+            return ratio.EpsilonLessOrEqual((double)component.Retention.Time + (double)component.RetentionStandardRatioTolerance) &&
+                   ratio.EpsilonGreaterOrEqual((double)component.Retention.Time - (double)component.RetentionStandardRatioTolerance);
         }
 
         /// <summary>
@@ -441,12 +440,19 @@ namespace Mivotor.Chromeleon.Data
         /// Returns true if injection state is either handled or reviewed, is a retention time standard type
         /// and its processing method is not null.
         /// </returns>
+        /// <summary>The injection has run to its end (the finished status is the handled one; reviewing keeps it).</summary>
+        private static bool IsHandled(IInjection injection)
+        {
+            double? status = injection.Status?.Value;
+            return status.HasValue && (int)status.Value == (int)InjectionStatus.Finished;
+        }
+
         private static bool IsRetentionTimeStandardApplicable(IInjection injection)
         {
             // An injection is applicable only if it is a standard, its status is Handled or
             // Reviewed, and its method holds at least one component with RetentionTimeStandard
             // interpretation.
-            return (injection.IsRetentionTimeStandard && (injection.Status == StatusEnum.Handled || injection.Status == StatusEnum.Reviewed) &&
+            return (injection.IsRetentionTimeStandard && IsHandled(injection) &&
                (injection.ProcessingMethod != null && injection.ProcessingMethod.Components != null &&
                IsRetentionTimeStandardInterpretationUsed(injection.ProcessingMethod.Components)));
         }

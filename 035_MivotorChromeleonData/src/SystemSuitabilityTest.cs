@@ -10,12 +10,12 @@ namespace Mivotor.Chromeleon.Data
     using Properties;
     using Mivotor.Common;
     using Mivotor.Chromeleon.Common;
-    using Common.DataTypes;
+    using Mivotor.Chromeleon.Common.DataTypes;
 
     [CmDataContract(KnownTypes = "GetKnownTypes")]
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.ProcessingMethodResources")]
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-    public class SystemSuitabilityTest : SimpleItem, ISystemSuitabilityTest
+    public class SystemSuitabilityTest : SimpleItem, ISystemSuitabilityTest, ICloneable
     {
         #region Public Constants
         /// <summary>

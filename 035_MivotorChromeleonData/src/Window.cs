@@ -568,6 +568,8 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
         public FormatInfo DefaultFormatInfo
         {
             get { return m_FormatInfo; }

@@ -490,6 +490,13 @@ namespace Mivotor.Chromeleon.RawData
         Olympic = 2,
         Gaussian = 3,
         SavitzkyGolay = 4,
+
+        // Names the processing method objects use (channel smoothing filters); where an existing value means the same, the name stands for it.
+        Disabled = NoSmoothing,
+        NoMsSmoothing = NoSmoothing,
+        RunningMean = MovingAverage,
+        WeightedCentralMean = 5,
+        DerivativeCentralMean = 6
     }
 
     public enum MSTraceType
@@ -502,6 +509,10 @@ namespace Mivotor.Chromeleon.RawData
         MultiMass,
         TotalIonCurrent = TotalIon,
         // The molecular ions of the m/z values a component detection classified (020's sieve traces).
-        MolecularInClassifiedMz
+        MolecularInClassifiedMz = 5,
+
+        // Traces the processing method objects extract: the full scan, and the reference counts of a mass range.
+        FullScan = 6,
+        ReferenceCounts = 7
     }
 }

@@ -94,6 +94,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
+        // The service is stored by its identifier and found again among the registered services.
+        [CmDataMember(MemberName = "LocalizationService")]
+        private string StoredLocalizationServiceId
+        {
+            get { return LocalizationService == null ? null : LocalizationService.Identifier; }
+            set { LocalizationService = LocalizationServiceFactory.Instance.Find(value); }
+        }
+
         public DiscreteValueCollection()
         {
         }
@@ -272,12 +280,32 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         [CmDataMember(MemberName = "DefaultUnit")]
         private string m_DefaultUnit = string.Empty;
 
+        [CmDataMember(MemberName = "DefaultMinimum")]
+        private double? m_DefaultMinimum;
+
+        [CmDataMember(MemberName = "DefaultMaximum")]
+        private double? m_DefaultMaximum;
+
+        [CmDataMember(MemberName = "DiscreteMinimumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMinimumValues;
+
+        [CmDataMember(MemberName = "DiscreteMaximumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMaximumValues;
+
         [CmDataMember(MemberName = "DiscreteValues")]
         private DiscreteValueCollection<double> m_DiscreteValues = new DiscreteValueCollection<double>();
 
         /// <summary>Any number, with no default and two decimal places.</summary>
         public TypeNumeric()
             : this(new Range<double>(double.MinValue, double.MaxValue), null, 2, string.Empty)
+        {
+        }
+
+        /// <summary>Any number, with no default and two decimal places.</summary>
+        /// <param name="allowNullValue">A value may be missing.</param>
+        /// <param name="isValueReadOnly">Values are shown but not written.</param>
+        public TypeNumeric(bool allowNullValue, bool isValueReadOnly)
+            : this(new Range<double>(double.MinValue, double.MaxValue), null, 2, string.Empty, allowNullValue, isValueReadOnly)
         {
         }
 
@@ -330,6 +358,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 return CheckNull();
             if (double.IsNaN(value.Value))
                 return ParseResult.Failed("The value is not a number.");
+            // A named value is allowed besides the numbers of the range (e.g. "Auto" as -1 next to 0 to 100).
+            if (m_DiscreteValues.Count > 0 && m_DiscreteValues.Find(value.Value) != null)
+                return ParseResult.Successful;
             if (m_Range != null)
             {
                 if (value.Value < m_Range.Minimum || value.Value > m_Range.Maximum)
@@ -378,12 +409,14 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             if (!value.HasValue)
                 return string.Empty;
-            var discreteValue = m_Range == null ? m_DiscreteValues.Find(value.Value) : null;
+            var format = formatInfo as FormatInfo;
+            var discreteValue = m_Range == null && (format == null || format.UseNames) ? m_DiscreteValues.Find(value.Value) : null;
             if (discreteValue != null)
                 return m_DiscreteValues.GetDisplayName(discreteValue);
-            string text = value.Value.ToString("F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture), NumericFormatInfo.CultureOf(formatInfo));
             var numericFormat = formatInfo as NumericFormatInfo;
-            if (numericFormat != null && numericFormat.UseUnits && m_DefaultUnit.Length > 0)
+            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R" : "F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string text = value.Value.ToString(pattern, NumericFormatInfo.CultureOf(formatInfo));
+            if (format != null && format.UseUnits && m_DefaultUnit.Length > 0)
                 text += " " + m_DefaultUnit;
             return text;
         }
@@ -744,6 +777,20 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         /// <summary>Whether both ends are allowed; where not, the description tells why.</summary>
         bool CheckRange(double minimum, double maximum, out string description);
+
+        /// <summary>The ends a new range starts with.</summary>
+        double? DefaultMinimum { get; }
+
+        double? DefaultMaximum { get; }
+
+        int Digits { get; }
+
+        string DefaultUnit { get; }
+
+        /// <summary>Named values an end may take besides the numbers of the range (e.g. "Auto").</summary>
+        DiscreteValueCollection<double> DiscreteMinimumValues { get; }
+
+        DiscreteValueCollection<double> DiscreteMaximumValues { get; }
     }
 
     /// <summary>The type of numeric ranges: both ends within a range, shown with the digits and unit.</summary>
@@ -759,6 +806,18 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         [CmDataMember(MemberName = "DefaultUnit")]
         private string m_DefaultUnit = string.Empty;
 
+        [CmDataMember(MemberName = "DefaultMinimum")]
+        private double? m_DefaultMinimum;
+
+        [CmDataMember(MemberName = "DefaultMaximum")]
+        private double? m_DefaultMaximum;
+
+        [CmDataMember(MemberName = "DiscreteMinimumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMinimumValues;
+
+        [CmDataMember(MemberName = "DiscreteMaximumValues")]
+        private DiscreteValueCollection<double> m_DiscreteMaximumValues;
+
         /// <summary>Any range of numbers, both ends may be missing.</summary>
         public TypeNumericRange()
             : this(null, 2, string.Empty, true, false)
@@ -773,26 +832,55 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_DefaultUnit = defaultUnit ?? string.Empty;
         }
 
+        /// <summary>A range type with the ends a new range starts with and the named values (e.g. "Auto") each end may take besides the numbers of the range.</summary>
+        public TypeNumericRange(IRange<double> range, double? defaultMinimum, double? defaultMaximum, int digits, string defaultUnit,
+            DiscreteValueCollection<double> discreteMinimumValues, DiscreteValueCollection<double> discreteMaximumValues,
+            bool allowNullValue = true, bool isValueReadOnly = false)
+            : this(range, digits, defaultUnit, allowNullValue, isValueReadOnly)
+        {
+            m_DefaultMinimum = defaultMinimum;
+            m_DefaultMaximum = defaultMaximum;
+            m_DiscreteMinimumValues = discreteMinimumValues;
+            m_DiscreteMaximumValues = discreteMaximumValues;
+        }
+
         public IRange<double> Range => m_Range;
 
         public int Digits => m_Digits;
 
         public string DefaultUnit => m_DefaultUnit;
 
+        public double? DefaultMinimum => m_DefaultMinimum;
+
+        public double? DefaultMaximum => m_DefaultMaximum;
+
+        public DiscreteValueCollection<double> DiscreteMinimumValues => m_DiscreteMinimumValues;
+
+        public DiscreteValueCollection<double> DiscreteMaximumValues => m_DiscreteMaximumValues;
+
+        private static bool IsDiscrete(DiscreteValueCollection<double> values, double value)
+        {
+            return values != null && values.Any(discrete => discrete.Value == value);
+        }
+
         /// <summary>Whether both ends are allowed and the minimum is not above the maximum.</summary>
         public ParseResult ValidateValues(double? minimum, double? maximum)
         {
-            foreach (var end in new[] { minimum, maximum })
+            for (int index = 0; index < 2; index++)
             {
+                double? end = index == 0 ? minimum : maximum;
                 if (!end.HasValue)
                 {
                     if (!AllowNullValue)
                         return CheckNull();
                 }
+                else if (IsDiscrete(index == 0 ? m_DiscreteMinimumValues : m_DiscreteMaximumValues, end.Value))
+                    continue;
                 else if (m_Range != null && (end.Value < m_Range.Minimum || end.Value > m_Range.Maximum))
                     return ParseResult.Failed(string.Format(CultureInfo.CurrentCulture, "The value {0} lies outside {1} to {2}.", end.Value, m_Range.Minimum, m_Range.Maximum));
             }
-            if (minimum.HasValue && maximum.HasValue && minimum.Value > maximum.Value)
+            if (minimum.HasValue && maximum.HasValue && minimum.Value > maximum.Value
+                && !IsDiscrete(m_DiscreteMinimumValues, minimum.Value) && !IsDiscrete(m_DiscreteMaximumValues, maximum.Value))
                 return ParseResult.Failed("The minimum lies above the maximum.");
             return ParseResult.Successful;
         }
@@ -817,6 +905,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             var clone = (TypeNumericRange)base.Clone();
             clone.m_Range = m_Range == null ? null : (Range<double>)m_Range.Clone();
+            clone.m_DiscreteMinimumValues = m_DiscreteMinimumValues?.Clone();
+            clone.m_DiscreteMaximumValues = m_DiscreteMaximumValues?.Clone();
             return clone;
         }
 
@@ -826,6 +916,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_Range = type.m_Range == null ? null : (Range<double>)type.m_Range.Clone();
             m_Digits = type.m_Digits;
             m_DefaultUnit = type.m_DefaultUnit;
+            m_DefaultMinimum = type.m_DefaultMinimum;
+            m_DefaultMaximum = type.m_DefaultMaximum;
+            m_DiscreteMinimumValues = type.m_DiscreteMinimumValues?.Clone();
+            m_DiscreteMaximumValues = type.m_DiscreteMaximumValues?.Clone();
         }
 
         public override void AddToHash(IHashWriter writer)
@@ -835,12 +929,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Maximum);
             writer.WriteInt(m_Digits);
             writer.WriteString(m_DefaultUnit);
+            writer.WriteDouble(m_DefaultMinimum);
+            writer.WriteDouble(m_DefaultMaximum);
         }
 
         public override bool Equals(object obj)
         {
             var other = obj as TypeNumericRange;
-            return base.Equals(obj) && Equals(m_Range, other.m_Range) && m_Digits == other.m_Digits && string.Equals(m_DefaultUnit, other.m_DefaultUnit, StringComparison.Ordinal);
+            return base.Equals(obj) && Equals(m_Range, other.m_Range) && m_Digits == other.m_Digits && string.Equals(m_DefaultUnit, other.m_DefaultUnit, StringComparison.Ordinal)
+                && m_DefaultMinimum == other.m_DefaultMinimum && m_DefaultMaximum == other.m_DefaultMaximum;
         }
 
         public override int GetHashCode()

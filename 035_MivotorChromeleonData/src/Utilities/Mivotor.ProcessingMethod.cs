@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
     /// <param name="processingMethod">The processing method for which to find the associated MsRawItem</param>
     /// <param name="filter">Filter the injection using a predicate func</param>
     /// <returns>The associated RawItem</returns>
-    public static IMSRawItem GetAssociatedMsRawItem(this IProcessingMethod processingMethod, Func<IInjection, bool> filter)
+    public static IMSRawItem GetAssociatedMsRawItem(this IProcessingMethod processingMethod, Func<IInjection, bool> filter = null)
     {
       IMSRawItem msRawItem = null;
       // The combined filter needs at least one MS raw item; if no injection has one, the fallback
@@ -246,7 +246,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
           // this method is used e.g in quan context, where there are no msrawitems
           msRawItem = 
             // Get all injections with at least one MS RawItem
-            seq.Injections.Where(item => item.MSRawItems.Count > 0)
+            seq.Injections.Where<IInjection>(item => item.MSRawItems.Count > 0)
               // Get the first MSRawItem of each injection
               .Select(item => item.MSRawItems[0])
               // Take the first MSRawItem found, because all the RawItems have the same FileHeader

@@ -67,6 +67,9 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
+        // Names the processing method objects give the simple items of their smart detection settings and reference spectra.
+        ProcessingMethodSmartDetectionSetting = SmartDetectionSetting,
+        Spectrum = ReferenceSpectrum,
         // Names 020's scheduler uses: an instrument method inside a sequence, audit trail
         // templates, charts, smart startup items and equilibrations.
         Method = InstrumentMethod,
