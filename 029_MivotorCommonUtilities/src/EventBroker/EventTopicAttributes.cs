@@ -32,5 +32,8 @@ namespace Mivotor.Common.EventBroker
 
         /// <summary>The name of the topic, e.g. "ComponentListBulkChanged".</summary>
         public string Topic { get; private set; }
+
+        /// <summary>The thread the subscription is called on (011 names it; this broker calls every subscription on the raising thread).</summary>
+        public ThreadOption Thread { get; set; }
     }
 }

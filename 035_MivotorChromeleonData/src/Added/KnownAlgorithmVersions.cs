@@ -29,6 +29,18 @@ namespace Mivotor.Chromeleon.Data
         [KnownAlgorithmVersion(DetectionAlgorithmMode.Smart)]
         public static readonly Version Smart72SR3 = new Version(2, 1);
 
+        /// <summary>The classic detection of version 7.2 SR3 (peak shoulder fixes, 011).</summary>
+        [KnownAlgorithmVersion(DetectionAlgorithmMode.Classic)]
+        public static readonly Version Classic72SR3 = new Version(2, 1);
+
+        /// <summary>The classic detection of version 7.2 SR5 (valleys with peak groups, 011).</summary>
+        [KnownAlgorithmVersion(DetectionAlgorithmMode.Classic)]
+        public static readonly Version Classic72SR5 = new Version(2, 2);
+
+        /// <summary>The smart detection of version 7.2 SR5 (peak centers for skimming and building peak groups, 011).</summary>
+        [KnownAlgorithmVersion(DetectionAlgorithmMode.Smart)]
+        public static readonly Version Smart72SR5 = new Version(2, 2);
+
         /// <summary>The highest version marked for the algorithm (internal versions left out); the initial version for the others.</summary>
         public static Version GetLatest(DetectionAlgorithmMode mode)
         {
