@@ -672,7 +672,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 				{
 					// True as soon as any component of the processing method has mass traces; no
 					// method means false.
-					if (method.Components.Any(component => component.HasAnyComponentMassTracesSpecified()))
+					if (method.Components.Any(component => ComponentTraces.HasAnyComponentMassTracesSpecified(component)))
 						return true;
 				}
 			}

@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
                                 // yields null rather than falling back to the raw MS trace.
                                 if (component != null)
                                 {
-                                    var editableTraceName = component.GetFixedComponentTraceName();
+                                    var editableTraceName = FixedInjectionsSynchronizationHelper.GetFixedComponentTraceName(component);
                                     return TryGetSignal(injection, editableTraceName);
                                 }
                                 else
