@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
             Uri target = CreateFolder(vault, "Target");
 
             Task task = ConsoleTaskFactory.GetCopyTask(source, target);
-            ((CopySingleItem)task.Definition.Actions.Single()).CopyOption = CopyOptions.Overwrite;
+            ((CopySingleItem)task.Definition.Actions.Single()).CopyOption = Common.Scheduler.Contracts.Data.CopyOptions.Overwrite;
             TaskInstanceInfo info = Run(task);
 
             Assert.NotEqual(TaskStatus.Failed, info.Status);
