@@ -11,9 +11,6 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
         InvalidateSignature,
 
-        // 020: keep the copied content with its (now invalid) signature.
-        KeepSignedContent = InvalidateSignature,
-
         RemoveSignature,
 
         Ask,

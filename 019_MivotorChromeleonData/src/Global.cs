@@ -94,8 +94,6 @@ namespace Mivotor.Chromeleon.Data
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
 
-        // Name 020 uses.
-        NoSignature = None,
         /// <summary>
         /// Reserved for future use.
         /// </summary>
@@ -192,8 +190,6 @@ namespace Mivotor.Chromeleon.Data
         Virtual                                         = GeneralChild,
         Data                                            = GeneralChild,
         PreInjectionChildren                            = GeneralChild,
-        // 020 looks children up by name without regard to case under this relation.
-        IgnoreCase = GeneralChild,
         // An injection kept in the history of a processing method (020 reads it).
         HistoryChild = 105
     }
@@ -525,9 +521,7 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "TimeRatio", typeof( Enums ) )]
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
-        RetentionTimeStandard = 4,
-        // 020: the retention time is given as it is.
-        Specified = AbsoluteTime
+        RetentionTimeStandard = 4
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -724,13 +718,7 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive,
-        // Names 020 uses: reload what changed on the server, drop the loaded data, reload the raw
-        // data without buffers, reload the metadata the lookups use.
-        ReloadFromServer = ForceReload,
-        Invalidate = ForceDispose,
-        RawDataOnly = IgnoreBuffer,
-        UpdateLookupData = MetadataReload
+        RefreshChildren = Recursive
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -778,11 +766,7 @@ namespace Mivotor.Chromeleon.Data
         Acquired = Locked,
         LockedByOtherUser = LockedByOtherInstance,
         Stale = StaleData,
-        LockedStale = StaleData,
-        // Names 020 uses.
-        Unlocked = None,
-        SelfLocked = Locked,
-        OtherLocked = LockedByOtherInstance
+        LockedStale = StaleData
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -861,9 +845,7 @@ namespace Mivotor.Chromeleon.Data
         MSParametersOnly = ByExtraction,
         IDsAndMsParameters = ByTraceAndExtraction,
         IdsAndMsParametersAndSmoothingWhenPresent = ByTraceAndExtractionAndSmoothing,
-        IDsOnly = ByTrace,
-        // 020: a signal of the same name, extraction and smoothing.
-        Exact = ByNameExtractionAndSmoothing
+        IDsOnly = ByTrace
     }
 
     /// <summary>

@@ -42,17 +42,7 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>A collected fraction (a tube): its position, volume, times and trigger reasons.</summary>
         FractionTubeInformation,
         /// <summary>A trigger of the program fired (TriggerName names it).</summary>
-        Trigger,
-        // Names 020's audit trail evaluation uses: property values of devices (also those the
-        // older data system logged, and those of controls), commands, tray changes and collected
-        // fractions.
-        DevicePoint = InformationWithProperty,
-        DevicePointControl = InformationWithProperty,
-        LegacyDevicePoint = InformationWithProperty,
-        ManualCommand = CommandExecution,
-        ChangeInjectionTray = InjectionTrayDescription,
-        ChangeFractionTray = FractionTrayDescription,
-        FractionCollection = FractionTubeInformation
+        Trigger
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>

@@ -67,9 +67,8 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
-        // Names 020's scheduler uses: an instrument method inside a sequence, audit trail
-        // templates, charts, smart startup items and equilibrations.
-        Method = InstrumentMethod,
+        // Item types 020's scheduler names: audit trail templates, charts, smart startup items
+        // and equilibrations.
         AuditTrailPrintTemplate = 70,
         AuditTrailReportTemplate = 71,
         Chart = 72,

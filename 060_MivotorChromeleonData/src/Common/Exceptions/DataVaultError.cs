@@ -29,9 +29,6 @@ namespace Mivotor.Chromeleon.Data.Common.Exceptions
         CommunicationError = CommunicationException,
         ServiceError = ServerInternalError,
         GenericError = UnknownError,
-        ServerTechnicalProblem = ServerInternalError,
-        // Names 020 uses for a vault that cannot be reached.
-        ConnectionNotPossible = CommunicationException,
-        ConnectionNotPossibleSpecific = CommunicationException
+        ServerTechnicalProblem = ServerInternalError
     }
 }

@@ -90,9 +90,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
             Dx32 = Signal,
             Audittrail = CompressedAuditTrail,
             AudittrailUncompressed = UncompressedAuditTrail,
-            MSSource = XRaw,
-            // Name 020 uses.
-            Vendor = XRaw
+            MSSource = XRaw
         }
         #endregion
 		#region Class Members

@@ -77,11 +77,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         RedirectedFolderItem = 4,
         RedirectedFolderItemResult = 5,
         CopyItem = 6,
-        DiagnosticTestItem = 7,
-        // Names 020's action list validators use for the source items of a task.
-        DataItem = CopyItem,
-        PartialRedirect = RedirectedItem,
-        DataFolder = RedirectedFolderItem
+        DiagnosticTestItem = 7
     }
 
     /// <summary>
@@ -206,9 +202,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         // 020 treats errors of the maintenance actions as empty errors.
         MaintainCache = 14,
 
-        SystemMaintenance = 15,
-
-        CleanupKeptRawData = CleanKeptRawData
+        SystemMaintenance = 15
     }
 
     /// <summary>

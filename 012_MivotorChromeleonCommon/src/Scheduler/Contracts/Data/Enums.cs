@@ -197,36 +197,6 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         DataVaultContentMissingConfiguration,
         NotSupported,
         OnlyAllowedMovingSequenceFromLocalToRemoteException,
-
-        // Names 020 uses for the codes above.
-        General = ErrorCopyItem,
-        IsAlreadyLockException = ErrorIsTemporarlyLocked,
-        OldDataItemExist = ErrorOldItemLeft,
-        ReleaseTemporaryLockException = ErrorReleaseTemporaryLock,
-        TransactionAborted = ErrorCacheTransaction,
-        Timeout = ErrorAbortedTransaction,
-        UnknownException = ErrorUnknownException,
-        UpdateCheckBeforeUploadCompletedFailed = ErrorCheckBeforeUploadCompletedFailed,
-        RecordModifiedOutsideTaskUsingScheduler = ErrorModifiedBeforeUploadCompleted,
-        TemporarlyLockFailed = FatalTargetParentIsNotLocked,
-        IsPermanentLockedException = FatalIsPermanentLocked,
-        PermanentLockForMissingRedirectionItem = FatalPermanentLockForInvalidRedirectionUrl,
-        NotSupportedTaskObjectHandle = FatalUnsupportedObjectHandle,
-        NotSupportedDataVaultVersionException = FatalNotSupportedSourceDataVault,
-        MissingPrevilegeException = FatalMissingUserPrevileges,
-        LostPermanentLockException = FatalLostPermanentLockException,
-        ModifiedBeforeDownloadCompletedException = FatalModifiedBeforeDownloadCompleted,
-        UpdateCheckBeforeDownloadCompletedFailedException = FatalCheckBeforeDownloadCompletedFailed,
-        ControllerVaultItemNotFound = FatalControllerVaultItemNotFoundException,
-        PermanentLockModified = FatalModifiedPermanentLock,
-        ControllerVaultSubFolderRequired = FatalParentItemOfControllerVaultItemIsNotSubFolder,
-        TargetExceedsMaxPathLength = FatalMaxPathLengthLimitExceededException,
-        CouldNotRemoveExistingTargetItem = FatalRemovingExistingTargetItemFailed,
-        NotSupportedAction = FatalUnsupportedFeatureException,
-        NoSmartXStartupBaseMethodFound = FatalNoSmartXStartupBaseMethodFound,
-        FatalError = FatalErrorException,
-        VersioningDisabled = FatalErrorVersioningDisabled,
-        UploadRawDataToSharedServerError = FatalErrorCopyItem,
     }
 
     /// <summary>
@@ -383,10 +353,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// TaskStatus: Failed
         /// </summary>
-        Failed,
-        // Names 020 uses: a failed run that waits to be restarted, and Failed.
-        Aborted = WaitingForRetry,
-        FAILED = Failed
+        Failed
     }
     /// <summary>
     /// The type of status errors.

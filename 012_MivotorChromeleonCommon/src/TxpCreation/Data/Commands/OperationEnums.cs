@@ -10,9 +10,7 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data.Commands
         CommandContinuation,
         ResultContinuation,
         Start = NewCommand,
-        AddData = CommandContinuation,
-        Header = NewCommand,
-        Data = CommandContinuation
+        AddData = CommandContinuation
     }
 
     /// <summary>

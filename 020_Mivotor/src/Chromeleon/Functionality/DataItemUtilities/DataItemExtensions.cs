@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 						// exception keeps the cached target unchanged.
 						if (workingDataItem.HasChangedExternally())
 						{
-							workingDataItem.Reload(ItemReloadOptions.ReloadFromServer); // Reload changed externally
+							workingDataItem.Reload(ItemReloadOptions.ForceReload); // Reload changed externally
 						}
 					}
 					catch (NoDataRowException)
@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 						IDataItem parentItem = ItemCache.GetItem(parentUri);
 						if (parentItem != null)
 						{
-							parentItem.Reload(ItemReloadOptions.ReloadFromServer);
+							parentItem.Reload(ItemReloadOptions.ForceReload);
 							return;
 						}
 					}

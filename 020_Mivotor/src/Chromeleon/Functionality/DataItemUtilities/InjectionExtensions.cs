@@ -161,7 +161,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
                         channel.ChannelName,
                         channel.MSSignalExtractionParameters,
                         channel.SmoothingParameters,
-                        MatchMode.Exact);
+                        MatchMode.ByNameExtractionAndSmoothing);
                 }
             }
 

@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
                         item.DataSource.Name,
                         item.FileId,
                         item.RawFileHash,
-                        FileIdentification.FileTypeEx.Vendor));
+                        FileIdentification.FileTypeEx.XRaw));
 
             if (preloadingFileInfo.Any())
             {

@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 			component.ChemicalFormula.Value = frame.Composition;
 			component.MolecularWeight.Value = frame.MolecularWeight;
 			component.Retention.Time.Value = frame.RetentionTime;
-			component.Retention.Interpretation = RetentionInterpretation.Specified;
+			component.Retention.Interpretation = RetentionInterpretation.AbsoluteTime;
 
 			// The window width is half the frame's time span, so a frame from 2.0 to 3.0 min gives
 			// a 0.5 min window on each side of the retention time.

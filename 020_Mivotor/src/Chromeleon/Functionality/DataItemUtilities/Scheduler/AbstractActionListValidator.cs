@@ -59,12 +59,12 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 		private static bool IsRedirectSourceItem(ObjectHandleType sourceItemType)
 		{
 			// Data folders and partial redirects share the redirect validator.
-			return sourceItemType == ObjectHandleType.DataFolder || sourceItemType == ObjectHandleType.PartialRedirect;
+			return sourceItemType == ObjectHandleType.RedirectedFolderItem || sourceItemType == ObjectHandleType.RedirectedItem;
 		}
 		
 		private static bool IsCopyItem(ObjectHandleType sourceItemType)
 		{
-			return sourceItemType == ObjectHandleType.DataItem;
+			return sourceItemType == ObjectHandleType.CopyItem;
 		} 
 		
 		private static bool IsQueryItem(ObjectHandleType sourceItemType)

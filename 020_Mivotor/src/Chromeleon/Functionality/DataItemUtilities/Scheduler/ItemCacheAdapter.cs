@@ -242,8 +242,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       }
       catch (DataVaultServiceException dataVaultServiceException)
       {
-        ignoreCommunicationErrors = (dataVaultServiceException.DataVaultError == DataVaultError.ConnectionNotPossibleSpecific) ||
-                                    (dataVaultServiceException.DataVaultError == DataVaultError.ConnectionNotPossible);
+        ignoreCommunicationErrors = (dataVaultServiceException.DataVaultError == DataVaultError.CommunicationException) ||
+                                    (dataVaultServiceException.DataVaultError == DataVaultError.CommunicationException);
         TaskInterpreterLogHelper.LogError(dataVaultServiceException);
       }
       catch (TimeoutException timeoutException)
@@ -265,12 +265,12 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       }
 
       ILockStatus lockStatus = dataItem.LockStatus;
-      if (lockStatus.CurrentState == LockableItemStates.SelfLocked)
+      if (lockStatus.CurrentState == LockableItemStates.Locked)
       {
         // temp lock already acquired
         return;
       }
-      if (lockStatus.CurrentState == LockableItemStates.OtherLocked)
+      if (lockStatus.CurrentState == LockableItemStates.LockedByOtherInstance)
       {
         if (IsThisLocalScheduler(lockStatus))
         {
@@ -301,15 +301,15 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 
         // Release can return without error yet leave the item locked, so the state is checked
         // explicitly.
-        if (dataItemSource.LockStatus.CurrentState != LockableItemStates.Unlocked)
+        if (dataItemSource.LockStatus.CurrentState != LockableItemStates.None)
         {
           throw new ReleaseTemporaryLockException(string.Format(CultureInfo.CurrentCulture, Resources.PDS10_ErrorReleasingTempLock, dataItemSource.Url));
         }
       }
       catch (DataVaultServiceException dataVaultServiceException)
       {
-        bool ignoreCommunicationErrors = (dataVaultServiceException.DataVaultError == DataVaultError.ConnectionNotPossibleSpecific) ||
-                                         (dataVaultServiceException.DataVaultError == DataVaultError.ConnectionNotPossible);
+        bool ignoreCommunicationErrors = (dataVaultServiceException.DataVaultError == DataVaultError.CommunicationException) ||
+                                         (dataVaultServiceException.DataVaultError == DataVaultError.CommunicationException);
         TaskInterpreterLogHelper.LogError(dataVaultServiceException);
         // Connection failures are only logged, and timeouts below are logged too, so an
         // unreachable vault does not fail the task; other vault errors throw.
@@ -448,7 +448,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       {
         return false;
       }
-      if (targetSignableItem.ElectronicSignature.Status == SignatureStatus.NoSignature)
+      if (targetSignableItem.ElectronicSignature.Status == SignatureStatus.None)
       {
         return false;
       }
@@ -459,7 +459,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       {
         // If updating fails the signature is removed instead, so the copy never keeps a signature
         // that could not be updated.
-        cm6SignatureUpdater.UpdateSignature(sourceItem, targetSignableItem, SignatureOption.KeepSignedContent);
+        cm6SignatureUpdater.UpdateSignature(sourceItem, targetSignableItem, SignatureOption.InvalidateSignature);
       }
       catch (Exception ex)
       {

@@ -175,7 +175,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
       {
         // Reloading first makes TryExists see the state after the delete rather than a cached
         // copy; absence is logged, presence is silent.
-        ItemCache.Reload(url, ItemReloadOptions.UpdateLookupData);
+        ItemCache.Reload(url, ItemReloadOptions.MetadataReload);
         if (!ItemCache.TryExists(url))
         {
           s_Log.Info("XVault sequence cleanup of '" + url + "' done.");

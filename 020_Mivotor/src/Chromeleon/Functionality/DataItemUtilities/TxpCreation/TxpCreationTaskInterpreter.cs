@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
 
         switch (command.CommandType)
         {
-          case OperationTypeEnum.Header:
+          case OperationTypeEnum.NewCommand:
             if (command.CommandHeader != null)
             {
               m_CurrentCommandHeader = command.CommandHeader;
@@ -103,17 +103,17 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
             m_ReceivedChunks = new List<Chunk> { command.CommandData };
             break;
 
-          case OperationTypeEnum.Data:
+          case OperationTypeEnum.CommandContinuation:
             if (m_CurrentCommandHeader == null)
             { 
-              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.Header);
+              throw new InvalidOperationException("Wrong command order. Init session with a command of " + OperationTypeEnum.NewCommand);
             }
 
             if (command.CommandData != null)
             {
               if (command.CommandData.Position == 0)
               {
-                throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.Data);
+                throw new InvalidOperationException("Chunk part does not match to command of " + OperationTypeEnum.CommandContinuation);
               }
 
               m_ReceivedChunks.Add(command.CommandData);

@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 
             // All tray descriptions are joined without a separator. The result is empty when none
             // are logged, and null only when there is no log.
-            var injectionTrayMessages = auditTrailMessageList.Where(item => item.Category == AuditTrailMessageCategory.ChangeInjectionTray);
+            var injectionTrayMessages = auditTrailMessageList.Where(item => item.Category == AuditTrailMessageCategory.InjectionTrayDescription);
             var sb = new StringBuilder();
             foreach (var message in injectionTrayMessages)
             {
@@ -85,7 +85,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             if (auditTrailMessageList == null)
                 return null;
 
-            var fractionTrayMessages = auditTrailMessageList.Where(item => item.Category == AuditTrailMessageCategory.ChangeFractionTray);
+            var fractionTrayMessages = auditTrailMessageList.Where(item => item.Category == AuditTrailMessageCategory.FractionTrayDescription);
             var sb = new StringBuilder();
             foreach (var message in fractionTrayMessages)
             {
@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             {
                 var auditMessage = auditTrailMessageList[i];
 
-                if (auditMessage.Category == AuditTrailMessageCategory.FractionCollection)
+                if (auditMessage.Category == AuditTrailMessageCategory.FractionTubeInformation)
                 {
                     var fractTubeInf = new FractionTubeInformation(injection, auditMessage);
                     fractTubeInf.Guid = Guid.NewGuid();
@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             //get peakdetector messages
             foreach (var auditMessage in auditTrailMessageList)
             {
-                if (auditMessage.Category == AuditTrailMessageCategory.DevicePoint && !string.IsNullOrEmpty(auditMessage.Device))
+                if (auditMessage.Category == AuditTrailMessageCategory.InformationWithProperty && !string.IsNullOrEmpty(auditMessage.Device))
                 {
                     int lastIndex = auditMessage.Device.LastIndexOf(Separator);
                     // The detection channel name must appear after the last '.' of the device
@@ -286,7 +286,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 
             foreach (var auditMessage in auditTrailMessageList)
             {
-                if (auditMessage.Category != AuditTrailMessageCategory.DevicePoint || auditMessage.GradientEndValue == null)
+                if (auditMessage.Category != AuditTrailMessageCategory.InformationWithProperty || auditMessage.GradientEndValue == null)
                     continue;
 
                 string device = auditMessage.Device;
@@ -394,7 +394,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 
             foreach (var auditMessage in auditTrail.Messages)
             {
-                if (auditMessage.Category == AuditTrailMessageCategory.DevicePoint && auditMessage.GradientEndValue != null)
+                if (auditMessage.Category == AuditTrailMessageCategory.InformationWithProperty && auditMessage.GradientEndValue != null)
                 {
                     // Gradient devices are listed once each, ignoring case, in order of first
                     // appearance.
@@ -423,7 +423,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             // log order.
             foreach (var auditMessage in auditTrailMessageList)
             {
-                if (auditMessage.Category == AuditTrailMessageCategory.DevicePoint && auditMessage.RetentionTime != null)
+                if (auditMessage.Category == AuditTrailMessageCategory.InformationWithProperty && auditMessage.RetentionTime != null)
                     return auditMessage.RetentionTime.Value;
             }
             return null;
@@ -445,7 +445,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             for (int i = auditTrailMessageList.Count - 1; i >= 0; i--)
             {
                 var auditMessage = auditTrailMessageList[i];
-                if (auditMessage.Category == AuditTrailMessageCategory.DevicePoint && auditMessage.RetentionTime != null)
+                if (auditMessage.Category == AuditTrailMessageCategory.InformationWithProperty && auditMessage.RetentionTime != null)
                     return auditMessage.RetentionTime.Value;
             }
             return null;
@@ -488,7 +488,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
                     // evaluated signal's own detector. Matching is by last path part or by full
                     // detector device name. These messages never fall through to the trigger,
                     // command or error checks.
-                    if ((message.Category == AuditTrailMessageCategory.DevicePoint || message.Category == AuditTrailMessageCategory.LegacyDevicePoint) && message.GradientEndValue == null)
+                    if ((message.Category == AuditTrailMessageCategory.InformationWithProperty || message.Category == AuditTrailMessageCategory.InformationWithProperty) && message.GradientEndValue == null)
                     {
                         if (!EndsWithSubName(message.Device, signal.Name) &&
                             !string.Equals(message.Device, signal.Metadata.DetectorDevice, StringComparison.InvariantCultureIgnoreCase)) continue;
@@ -506,7 +506,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 
                     events.Add(new EventDescription(EventTypes.Trigger, message.RetentionTime.Value, name, name, message.Message));
                 }
-                else if (requestedEvents.HasFlag(EventTypes.ManualCommand) && message.Category == AuditTrailMessageCategory.ManualCommand)
+                else if (requestedEvents.HasFlag(EventTypes.ManualCommand) && message.Category == AuditTrailMessageCategory.CommandExecution)
                 {
                     events.Add(new EventDescription(EventTypes.ManualCommand, message.RetentionTime.Value, message.Device, message.Message, message.Message));
                 }
@@ -684,7 +684,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             {
                 // Only the first DelayTime device point counts, and the property name must match
                 // exactly, including case. An unparsable value counts as no global delay.
-                var auditMessage = auditTrailMessageList.FirstOrDefault(item => item.Category == AuditTrailMessageCategory.DevicePoint && item.PropertyName == "DelayTime");
+                var auditMessage = auditTrailMessageList.FirstOrDefault(item => item.Category == AuditTrailMessageCategory.InformationWithProperty && item.PropertyName == "DelayTime");
                 if (auditMessage != null)
                 {
                     // parse the delay time
@@ -703,7 +703,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             double? delayTime = null;
             if (auditTrailMessageList != null)
             {
-                var auditMessage = auditTrailMessageList.FirstOrDefault(item => item.Category == AuditTrailMessageCategory.DevicePoint && item.PropertyName == "DelayVolume");
+                var auditMessage = auditTrailMessageList.FirstOrDefault(item => item.Category == AuditTrailMessageCategory.InformationWithProperty && item.PropertyName == "DelayVolume");
                 if (auditMessage != null)
                 {
                     // parse the delay volume
@@ -725,7 +725,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             for (int i = itemIndex - 1; i >= 0; i--)
             {
                 var auditMessage = auditTrailMessageList[i];
-                if (auditMessage.Category == AuditTrailMessageCategory.DevicePointControl && auditMessage.Device == fractionTubeInformationItem.Device && auditMessage.PropertyName == "DelayTime")
+                if (auditMessage.Category == AuditTrailMessageCategory.InformationWithProperty && auditMessage.Device == fractionTubeInformationItem.Device && auditMessage.PropertyName == "DelayTime")
                 {
                     double result;
                     if (!double.TryParse(auditMessage.PropertyValue, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
@@ -854,7 +854,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
 
             foreach (var auditMessage in auditTrailMessageList)
             {
-                if (auditMessage.Category != AuditTrailMessageCategory.DevicePoint && auditMessage.Category != AuditTrailMessageCategory.DevicePointControl)
+                if (auditMessage.Category != AuditTrailMessageCategory.InformationWithProperty && auditMessage.Category != AuditTrailMessageCategory.InformationWithProperty)
                     continue;
 
                 var propertyName = auditMessage.PropertyName;
@@ -903,7 +903,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail
             // Find equate via selector value
             foreach (var auditMessage in auditTrailMessageList)
             {
-                if (auditMessage.Category != AuditTrailMessageCategory.DevicePoint)
+                if (auditMessage.Category != AuditTrailMessageCategory.InformationWithProperty)
                     continue;
 
                 var propertyName = auditMessage.PropertyName;

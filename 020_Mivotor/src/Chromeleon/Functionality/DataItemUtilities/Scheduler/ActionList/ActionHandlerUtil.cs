@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
         internal static bool IsSubItem(ItemType targetItemType)
         {
             return targetItemType != null
-                   && (targetItemType.ItemTypeId == ItemTypeId.AuditTrailPrintTemplate || targetItemType.ItemTypeId == ItemTypeId.AuditTrailReportTemplate || targetItemType.ItemTypeId == ItemTypeId.Method);
+                   && (targetItemType.ItemTypeId == ItemTypeId.AuditTrailPrintTemplate || targetItemType.ItemTypeId == ItemTypeId.AuditTrailReportTemplate || targetItemType.ItemTypeId == ItemTypeId.InstrumentMethod);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
         private static bool IsSupportedItem(ItemType targetItemType)
         {
             return targetItemType != null && (targetItemType.ItemTypeId == ItemTypeId.AuditTrailPrintTemplate || targetItemType.ItemTypeId == ItemTypeId.AuditTrailReportTemplate
-                                              || targetItemType.ItemTypeId == ItemTypeId.Chart || targetItemType.ItemTypeId == ItemTypeId.Folder || targetItemType.ItemTypeId == ItemTypeId.Method);
+                                              || targetItemType.ItemTypeId == ItemTypeId.Chart || targetItemType.ItemTypeId == ItemTypeId.Folder || targetItemType.ItemTypeId == ItemTypeId.InstrumentMethod);
         }
 
         /// <summary>

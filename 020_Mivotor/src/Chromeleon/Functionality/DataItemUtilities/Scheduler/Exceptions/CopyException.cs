@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
                 result = GetFirstMessage(result);
                 CollectAllMessages(ref result, this);
 
-                return new ErrorCode { Value = TaskInstanceErrorCode.General, Message = result };
+                return new ErrorCode { Value = TaskInstanceErrorCode.ErrorCopyItem, Message = result };
             }
         }
     }

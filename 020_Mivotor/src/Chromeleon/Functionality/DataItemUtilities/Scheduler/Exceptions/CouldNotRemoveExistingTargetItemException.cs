@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
                 CollectAllMessages(ref message, this);
                 return new Common.Scheduler.Contracts.Data.SerializationAdapter.ErrorCode
                 {
-                    Value = Common.Scheduler.Contracts.Data.TaskInstanceErrorCode.CouldNotRemoveExistingTargetItem,
+                    Value = Common.Scheduler.Contracts.Data.TaskInstanceErrorCode.FatalRemovingExistingTargetItemFailed,
                     Message = message
                 };
             }

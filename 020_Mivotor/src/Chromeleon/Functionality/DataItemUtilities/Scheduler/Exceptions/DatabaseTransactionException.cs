@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 			CollectAllMessages(ref message, cacheTransactionException);
 			m_TaskInstanceErrorCode = new ErrorCode()
 			{
-				Value = TaskInstanceErrorCode.TransactionAborted,
+				Value = TaskInstanceErrorCode.ErrorCacheTransaction,
 				Message = message
 			};
 		}
@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 			CollectAllMessages(ref message, transactionAbortedException);
 			m_TaskInstanceErrorCode = new ErrorCode()
 			{
-				Value = TaskInstanceErrorCode.Timeout,
+				Value = TaskInstanceErrorCode.ErrorAbortedTransaction,
 				Message = message
 			};
 		}

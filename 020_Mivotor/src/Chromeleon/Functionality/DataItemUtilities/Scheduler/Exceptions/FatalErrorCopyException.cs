@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
             m_TaskInstanceErrorCode = new ErrorCode()
             {
-                Value = TaskInstanceErrorCode.UploadRawDataToSharedServerError,
+                Value = TaskInstanceErrorCode.FatalErrorCopyItem,
                 Message = message
             };
         }

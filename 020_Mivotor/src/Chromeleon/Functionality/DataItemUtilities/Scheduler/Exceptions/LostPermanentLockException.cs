@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
 		public override ErrorCode ErrorCode => new ErrorCode
 		{
-			Value = TaskInstanceErrorCode.LostPermanentLockException,
+			Value = TaskInstanceErrorCode.FatalLostPermanentLockException,
 			Message = Message
 		};
 	}

@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
         public override ErrorCode ErrorCode => new ErrorCode
         {
-            Value = TaskInstanceErrorCode.MissingPrevilegeException,
+            Value = TaskInstanceErrorCode.FatalMissingUserPrevileges,
             Message = Message
         };
     }

@@ -21,7 +21,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
         {
             m_ErrorCode = new ErrorCode
             {
-                Value=TaskInstanceErrorCode.NotSupportedAction,
+                Value=TaskInstanceErrorCode.FatalUnsupportedFeatureException,
                 Message = message
             };
         }
@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             // can tell the two apart only by exception type or message.
             m_ErrorCode = new ErrorCode
             {
-                Value = TaskInstanceErrorCode.NotSupportedAction,
+                Value = TaskInstanceErrorCode.FatalUnsupportedFeatureException,
                 Message = message
             };
         }
@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
         {
             // Unlike the other two exceptions, a new ErrorCode is built on each read, taking the
             // text from Message.
-            get { return new ErrorCode { Value=TaskInstanceErrorCode.NotSupportedTaskObjectHandle,Message = Message}; }
+            get { return new ErrorCode { Value=TaskInstanceErrorCode.FatalUnsupportedObjectHandle,Message = Message}; }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
         public override ErrorCode ErrorCode => new ErrorCode
         {
-            Value = TaskInstanceErrorCode.NotSupportedDataVaultVersionException,
+            Value = TaskInstanceErrorCode.FatalNotSupportedSourceDataVault,
             Message = Message
         };
     }

@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             // m is passed by ref, so the value left there after this call becomes Message;
             // GetFirstMessage must run first to seed it.
             CollectAllMessages ( ref m, this );
-            return new ErrorCode {Value = TaskInstanceErrorCode.OldDataItemExist, Message = m};
+            return new ErrorCode {Value = TaskInstanceErrorCode.ErrorOldItemLeft, Message = m};
          }
       }
 

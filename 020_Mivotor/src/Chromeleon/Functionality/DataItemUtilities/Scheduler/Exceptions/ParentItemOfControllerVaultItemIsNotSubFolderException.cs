@@ -17,14 +17,14 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 		}
 
 		/// <summary>
-		/// The error code will be set to TaskInstanceErrorCode.ControllerVaultSubFolderRequired
+		/// The error code will be set to TaskInstanceErrorCode.FatalParentItemOfControllerVaultItemIsNotSubFolder
 		/// </summary>
 		public override ErrorCode ErrorCode
 		{
 			// A new ErrorCode carrying this exception's message is built on each read.
 			get
 			{
-				return new ErrorCode() { Value = TaskInstanceErrorCode.ControllerVaultSubFolderRequired, Message = Message };
+				return new ErrorCode() { Value = TaskInstanceErrorCode.FatalParentItemOfControllerVaultItemIsNotSubFolder, Message = Message };
 			}
 		}
 	}

@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
                 // instance.
                 return new ErrorCode()
                 {
-                    Value = TaskInstanceErrorCode.TemporarlyLockFailed,
+                    Value = TaskInstanceErrorCode.FatalTargetParentIsNotLocked,
                     Message = Message
                 };
             }

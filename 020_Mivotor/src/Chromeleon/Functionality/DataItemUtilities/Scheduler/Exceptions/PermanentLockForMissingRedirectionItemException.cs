@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
                 return new ErrorCode
                 {
-                    Value = TaskInstanceErrorCode.PermanentLockForMissingRedirectionItem,
+                    Value = TaskInstanceErrorCode.FatalPermanentLockForInvalidRedirectionUrl,
                     Message = message
                 };
             }

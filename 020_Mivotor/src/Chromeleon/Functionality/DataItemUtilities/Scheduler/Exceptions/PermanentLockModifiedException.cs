@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 				{
 					message = Message;
 				}
-				return new ErrorCode { Value = TaskInstanceErrorCode.PermanentLockModified, Message = message };
+				return new ErrorCode { Value = TaskInstanceErrorCode.FatalModifiedPermanentLock, Message = message };
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 
         public override ErrorCode ErrorCode => new ErrorCode
         {
-            Value = TaskInstanceErrorCode.ReleaseTemporaryLockException,
+            Value = TaskInstanceErrorCode.ErrorReleaseTemporaryLock,
             Message = Message
         };
     }

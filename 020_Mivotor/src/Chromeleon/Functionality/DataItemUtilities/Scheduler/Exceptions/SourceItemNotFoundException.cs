@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             CollectAllMessages ( ref m, this );
             // Reports the general UnknownException code; no separate code marks a missing source
             // item.
-            return new ErrorCode {Value = TaskInstanceErrorCode.UnknownException, Message = m};
+            return new ErrorCode {Value = TaskInstanceErrorCode.ErrorUnknownException, Message = m};
          }
       }
       #endregion

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
 		{
 			get
 			{
-				return new ErrorCode() { Value = TaskInstanceErrorCode.UpdateCheckBeforeUploadCompletedFailed, Message = Message };
+				return new ErrorCode() { Value = TaskInstanceErrorCode.ErrorCheckBeforeUploadCompletedFailed, Message = Message };
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
         public override Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapter.ErrorCode ErrorCode
             => new ErrorCode
             {
-                Value = TaskInstanceErrorCode.VersioningDisabled,
+                Value = TaskInstanceErrorCode.FatalErrorVersioningDisabled,
                 Message = Message
             };
     }

@@ -103,11 +103,11 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
                         // limit, so the run is Aborted for a later retry; once the limit is
                         // reached it is Failed. Example: limit 3, RestartCount 2 gives Aborted,
                         // RestartCount 3 gives Failed.
-                        instanceInfo.Status = instanceInfo.RestartCount < taskDefinition.Settings.RestartCount ? TaskStatus.Aborted : TaskStatus.Failed;
+                        instanceInfo.Status = instanceInfo.RestartCount < taskDefinition.Settings.RestartCount ? TaskStatus.WaitingForRetry : TaskStatus.Failed;
                     }
                     else
                     {
-                        instanceInfo.Status = TaskStatus.Aborted; // infinity restart 
+                        instanceInfo.Status = TaskStatus.WaitingForRetry; // infinity restart 
                     }
                 }
                 else
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
 
             // An Aborted run that carries fatal errors must not be restarted, so it is turned into
             // Failed. This also catches the Aborted status set by the restart rules above.
-            if (instanceInfo.Status == TaskStatus.Aborted && instanceInfo.ContainsFatalErrors)
+            if (instanceInfo.Status == TaskStatus.WaitingForRetry && instanceInfo.ContainsFatalErrors)
             {
                 this.SetReconstructionStatusOnFailed(instanceInfo);
                 actionHandler.ReconstructionInfoChanged -= this.ActionHandler_ReconstructionInfoChanged;

@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
 
             //When we have no valid Task definition we need to set the machine on Cancelled so that it is not transformed to the
             //executing state which would result in a NullReferenceException in the executing state
-            if (instanceInfo.Status == TaskStatus.FAILED)
+            if (instanceInfo.Status == TaskStatus.Failed)
             {
                 IsCanceled = true;
             }
@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
             // the invalid-definition message.
             if (task.Definition == null)
             {
-                taskInstanceInfo.Status = TaskStatus.FAILED;
+                taskInstanceInfo.Status = TaskStatus.Failed;
                 taskInstanceInfo.AddErrorCode(new Common.Scheduler.Contracts.Data.SerializationAdapter.ErrorCode
                                               {
                                                   Message = Resources.InvalidTaskDefinition,
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
             var actions = task.Definition.Actions;
             if (actions == null)
             {
-                taskInstanceInfo.Status = TaskStatus.FAILED;
+                taskInstanceInfo.Status = TaskStatus.Failed;
                 taskInstanceInfo.AddErrorCode(new Common.Scheduler.Contracts.Data.SerializationAdapter.ErrorCode
                                               {
                                                   Message = Resources.NoTaskActionDefined,
@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
                 return;
             }
 
-            taskInstanceInfo.Status = TaskStatus.FAILED;
+            taskInstanceInfo.Status = TaskStatus.Failed;
             taskInstanceInfo.Result = Resources.NoTaskActionDefined;
             taskInstanceInfo.AddErrorCode(new Common.Scheduler.Contracts.Data.SerializationAdapter.ErrorCode
                                           {

@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
         public NoSmartXStartupBaseMethodFoundException(string message) : base(message)
         {
             // ReSharper disable once PossibleInvalidCastException
-            m_ErrorCode = new ErrorCode { Value = TaskInstanceErrorCode.NoSmartXStartupBaseMethodFound, Message = message };
+            m_ErrorCode = new ErrorCode { Value = TaskInstanceErrorCode.FatalNoSmartXStartupBaseMethodFound, Message = message };
         }
 
         public override ErrorCode ErrorCode

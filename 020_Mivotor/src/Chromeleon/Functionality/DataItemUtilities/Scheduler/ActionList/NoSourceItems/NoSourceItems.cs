@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 }
                 else if (ex is NoSmartXStartupBaseMethodFoundException)
                 {
-                    errorCode = new ErrorCode { Value = TaskInstanceErrorCode.NoSmartXStartupBaseMethodFound };
+                    errorCode = new ErrorCode { Value = TaskInstanceErrorCode.FatalNoSmartXStartupBaseMethodFound };
                 }
                 else if (ex is NotSupportedItemTypeException)
                 {

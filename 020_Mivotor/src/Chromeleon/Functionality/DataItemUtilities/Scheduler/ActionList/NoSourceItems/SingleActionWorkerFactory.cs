@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                     {
                         return new CleanupDataVaultsWorker((taskAction as CleanupDataVaults));
                     }
-                case ActionType.CleanupKeptRawData:
+                case ActionType.CleanKeptRawData:
                     {
                         return new CleanupKeptRawDataWorker((taskAction as CleanupKeptRawData));
                     }

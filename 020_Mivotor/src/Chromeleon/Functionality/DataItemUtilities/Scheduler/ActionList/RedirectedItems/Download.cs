@@ -746,7 +746,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                                 {
                                     // After synchronization the raw data of the cached copy is
                                     // reloaded, so later steps see the synchronized injections.
-                                    cachedNetworkSequence.Reload(ItemReloadOptions.RawDataOnly);
+                                    cachedNetworkSequence.Reload(ItemReloadOptions.IgnoreBuffer);
 
                                     TaskInterpreterLogHelper.LogInfo("-- " + auditTrailMessage);
 
@@ -1006,7 +1006,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 
                     this.UpdateLogAndAuditTrail(duration);
 
-                    remoteSequence.Reload(ItemReloadOptions.RawDataOnly);
+                    remoteSequence.Reload(ItemReloadOptions.IgnoreBuffer);
 
                     // Recursion ends only when a pass finds no ChangePosition command, or when
                     // either sequence is offline, in which case nothing is executed in that pass.
@@ -1073,7 +1073,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 this.ItemCacheAdapter.IsOnline(this.m_NetVaultItem.Url) &&
                     this.ItemCacheAdapter.IsOnline(this.m_XVaultItem.Url))
             {
-                this.m_XVaultItem.Reload(ItemReloadOptions.RawDataOnly);
+                this.m_XVaultItem.Reload(ItemReloadOptions.IgnoreBuffer);
 
                 // Local redirect information is written only if it is still missing, so a value
                 // already there is kept.
@@ -1105,7 +1105,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
         {
             if (this.m_XVaultItem is ISequence)
             {
-                this.m_XVaultItem.Reload(ItemReloadOptions.RawDataOnly);
+                this.m_XVaultItem.Reload(ItemReloadOptions.IgnoreBuffer);
                 if (this.m_XVaultItem.RedirectInfo.OriginalUrl == null)
                 {
                     this.ClearRedirectInfoOfSequenceSourceItemTransaction();

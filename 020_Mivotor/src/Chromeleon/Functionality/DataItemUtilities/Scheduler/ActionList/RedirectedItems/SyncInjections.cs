@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                     // the stale slave items have been deleted in the next loop.
                     if (
                         !SlaveInjection.Children.Contains(masterMsRawDataRawDataItem.Name,
-                            masterMsRawDataRawDataItem.GetType(), ParentChildRelationType.IgnoreCase)
+                            masterMsRawDataRawDataItem.GetType(), ParentChildRelationType.GeneralChild)
                         )
                     {
                         if (!CanUploadRawData("MS raw data", true))
@@ -334,7 +334,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 {
                     if (
                         !SlaveInjection.Children.Contains(masterRawDataRawDataItem.Name,
-                            masterRawDataRawDataItem.GetType(), ParentChildRelationType.IgnoreCase)
+                            masterRawDataRawDataItem.GetType(), ParentChildRelationType.GeneralChild)
                         )
                     {
                         if (!CanUploadRawData("raw data", true))
@@ -418,7 +418,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 {
                     if (
                         !SlaveInjection.Children.Contains(masterRawDataRawDataItem.Name,
-                            masterRawDataRawDataItem.GetType(), ParentChildRelationType.IgnoreCase)
+                            masterRawDataRawDataItem.GetType(), ParentChildRelationType.GeneralChild)
                         )
                     {
                         if (!CanUploadRawData("spectra field", true))

@@ -412,7 +412,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                 // Refresh remote list in the TaskInstance for the following re-synchronizations to
                 // avoid double deletion. Cannot rely on last copy process since the localSequence is
                 // directly copied from replica manager.
-                networkSequence.Reload(ItemReloadOptions.Invalidate);
+                networkSequence.Reload(ItemReloadOptions.ForceDispose);
 
                 // Recursion to execute the other update, add and delete commands after having
                 // new injection order.
