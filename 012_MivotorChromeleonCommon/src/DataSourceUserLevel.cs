@@ -12,8 +12,9 @@ namespace Mivotor.Chromeleon.Common
         Guest,
         /// <summary>A data vault of the enterprise (a standard data vault wherever it is).</summary>
         Enterprise,
-        /// <summary>Reserved for the data vaults of unit tests.</summary>
-        Unittest,
+        /// <summary>Reserved for the data vaults of unit tests, which a program serves in its own
+        /// process for the current user (the level their configuration is kept at, as Remote).</summary>
+        Unittest = CurrentUserLocal,
         // A data source configured for all users: shared, and writable through its files.
         Shared = AllUsers,
         FileWriteAccess = AllUsers,

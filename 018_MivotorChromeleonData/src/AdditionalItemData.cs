@@ -49,10 +49,10 @@ namespace Mivotor.Chromeleon.Data
       SetImportedData(null);
 
       string importedData;
-      source.ReadString("ImportedID", out importedData);
+      source.ReadString("ImportedID", out importedData, false);
       SetImportedData(importedData);
 
-      source.ReadString("Cm6History", out m_Cm6History);
+      source.ReadString("Cm6History", out m_Cm6History, false);
     }
 
     /// <summary>

@@ -1359,6 +1359,7 @@ namespace Mivotor.Chromeleon.Data
             var readOnlyItemAuditTrail = 
                 new ReadOnlyCollection<IItemAuditTrailEntry>(itemAuditTrail);
             LinkCachedItemsToAuditTrail(itemAuditTrail, readOnlyItemAuditTrail);
+            LinkToAuditTrail(itemAuditTrail, readOnlyItemAuditTrail);
         }
 
         private IList<IItemAuditTrailEntry> CreateItemAuditTrailFromVersionList()

@@ -57,10 +57,11 @@ namespace Mivotor.Chromeleon.Data
         {
         }
 
-        // A new item is its own original: its copied id is its id.
+        // A new item is its own original: its copied id is its id. It is stored by inserting it.
         private DataItem(Guid id, string name)
             : this(ItemCache.Current, id, id, CurrentVersionTransactionNumber, name, null, -1, ParentChildRelationType.Normal)
         {
+            Inserted = true;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         public SubFolder(string name) : base(name)
         {
+            CreateData();
         }
 
         /// <summary>

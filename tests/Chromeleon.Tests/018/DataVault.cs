@@ -1,0 +1,83 @@
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
+using System;
+using System.IO;
+using System.Reflection;
+using Mivotor.Chromeleon.AdminServices.UserManagement;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.DbAccess;
+using Mivotor.Chromeleon.Data.Common.Tests;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Discovery.Client;
+
+namespace Mivotor.Chromeleon.Data.DataItems.Tests
+{
+    /// <summary>
+    /// A data vault on this machine's PostgreSQL, created through the local data vault server (022,
+    /// in the test's process) as an administrator creates one, with the built-in administrator
+    /// logged on through the user service's XML module (008). Each item cache the test opens is a
+    /// client of the vault of its own.
+    /// </summary>
+    internal sealed class DataVault : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "018-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_PreviousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly ServiceLocatorScope m_Services = new ServiceLocatorScope();
+        private readonly PostgreSqlVault m_Schema = new PostgreSqlVault();
+        private readonly ICmUserModule m_Users;
+
+        public DataVault()
+        {
+            typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(m_Folder, "users"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_Folder, "data"));
+            m_Users = UnitTestInterface.CreateXmlModule();
+            m_Users.StartUp();
+            LogonData.InstallCustomUserManagementModule(m_Users);
+            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            LogonData.DoLogon("cmadmin", "admin", null, false);
+            m_Services.AddService<ITimeProvider>(new StandardTimeProvider());
+            m_Services.AddService<ILowLevelDataAccess>(new LowLevelDataAccess());
+            m_Services.AddService<IDiscoveryAccessProvider>(new DiscoveryAccessProvider());
+
+            var parameters = new Chromeleon7DataVaultConnectionParameters
+            {
+                AdoProvider = "Npgsql", ConnectionString = m_Schema.ConnectionString, SchemaName = m_Schema.SchemaName,
+                UserLevel = DataSourceUserLevel.Unittest,
+            };
+            var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw"), ItemAuditTrailEnabled = true, VersioningEnabled = true };
+            using (OpenCache())
+            {
+                Url = ItemCache.GetHost("localhost").CreateDataSource("unittest" + m_Schema.SchemaName, parameters, settings).Url;
+            }
+        }
+
+        /// <summary>The vault's URL.</summary>
+        public Uri Url { get; private set; }
+
+        /// <summary>A new item cache of the data layer in unit test mode (it reaches the in-process server).</summary>
+        public ItemCache OpenCache()
+        {
+            var cache = new ItemCache();
+            ItemCache.Current = cache;
+            ItemCache.IsUnitTest = true;
+            return cache;
+        }
+
+        public void Dispose()
+        {
+            ItemCache.Current = null;
+            LogonData.DoLogoff();
+            m_Users.ShutDown();
+            m_Services.Dispose();
+            m_Schema.Dispose();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", m_PreviousDataHome);
+            if (Directory.Exists(m_Folder))
+                Directory.Delete(m_Folder, true);
+        }
+    }
+}
+#endif
