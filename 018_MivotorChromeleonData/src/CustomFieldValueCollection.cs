@@ -55,6 +55,12 @@ namespace Mivotor.Chromeleon.Data
 
   protected override void InsertItem(int index, ICustomFieldValue item)
   {
+   // A value of a field already held takes the place of the old one.
+   if (Contains(GetKeyForItem(item)))
+   {
+    SetItem(IndexOf(this[GetKeyForItem(item)]), item);
+    return;
+   }
    base.InsertItem(index, item);
    item.PropertyChanged += OnValueChanged;
   }

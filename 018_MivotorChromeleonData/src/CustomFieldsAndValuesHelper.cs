@@ -119,8 +119,8 @@ namespace Mivotor.Chromeleon.Data
           // The cast assumes a concrete CustomFieldValueCollection; any other implementation
           // yields null and Add throws.
           CustomFieldValueCollection collection = (child as ICustomFieldCompatible).CustomFieldValues as CustomFieldValueCollection;
-          // Adding to a child that already holds the mapping name may throw, depending on the
-          // collection.
+          // A child whose data is loaded only now already holds a value of the field (its data
+          // takes the fields of its parent); the new value replaces it.
           collection.Add(new CustomFieldValue(customField));
           (child as DataItem).SetChanged();
         }

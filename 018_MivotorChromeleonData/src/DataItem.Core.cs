@@ -407,6 +407,7 @@ namespace Mivotor.Chromeleon.Data
             get { return m_DependentRedirectInfo; }
         }
 
+        [ForwardNestedChangedEvents(false)]
         public virtual ILockableItem TopLockingItem
         {
             get

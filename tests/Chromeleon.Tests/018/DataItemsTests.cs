@@ -1,6 +1,8 @@
 #if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
 using System;
 using System.Linq;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Data.Locking;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -18,10 +20,9 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             m_Vault.Dispose();
         }
 
-        [Fact]
-        public void AFolderAndASequenceWithInjections_AreStoredInTheVault()
+        /// <summary>A folder "Samples" with the sequence "Run 1" and its injections "Blank" and "Standard", committed.</summary>
+        private Uri CreateSequence()
         {
-            Uri sequenceUrl;
             using (m_Vault.OpenCache())
             using (var scope = new CacheTransactionScope())
             {
@@ -30,14 +31,119 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 new Injection("Blank", sequence);
                 new Injection("Standard", sequence);
                 scope.Complete();
-                sequenceUrl = sequence.Url;
+                return sequence.Url;
             }
+        }
+
+        private static IInjection Injection(ISequence sequence, string name)
+        {
+            return sequence.Injections.Cast<IInjection>().Single(injection => injection.Name == name);
+        }
+
+        [Fact]
+        public void AFolderAndASequenceWithInjections_AreStoredInTheVault()
+        {
+            Uri sequenceUrl = CreateSequence();
 
             using (m_Vault.OpenCache())
             {
                 var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
                 Assert.Equal("Samples", sequence.Parent.Name);
                 Assert.Equal(new[] { "Blank", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(injection => injection.Name));
+            }
+        }
+
+        [Fact]
+        public void CustomFieldValuesOfInjections_AreStoredWithTheSequence()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                sequence.Injections.CustomFields.Add("Lot", "Lot number", new TypeString(32));
+                ((IStringValue)Injection(sequence, "Standard").CustomFieldValues.GetByShortName("Lot").Value).Value = "L-42";
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                Assert.Equal("Lot number", sequence.Injections.CustomFields.Cast<ICustomField>().Single().LongName);
+                Assert.Equal("L-42", ((IStringValue)Injection(sequence, "Standard").CustomFieldValues.GetByShortName("Lot").Value).Value);
+                Assert.Equal(string.Empty, ((IStringValue)Injection(sequence, "Blank").CustomFieldValues.GetByShortName("Lot").Value).Value);
+            }
+        }
+
+        [Fact]
+        public void AChangeCommittedByAnotherClient_IsSeenAfterAReload()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (var reader = m_Vault.OpenCache())
+            {
+                var blank = Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Blank");
+                Assert.Equal(string.Empty, blank.Comment.Value);
+
+                using (m_Vault.OpenCache())
+                using (var scope = new CacheTransactionScope())
+                {
+                    Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Blank").Comment.Value = "needle rinsed";
+                    scope.Complete();
+                }
+
+                ItemCache.Current = reader;
+                Assert.True(ItemCache.Reload(blank.Url));
+                Assert.Equal("needle rinsed", blank.Comment.Value);
+            }
+        }
+
+        [Fact]
+        public void AnItemLockedByOneClient_IsRefusedToAnotherUntilReleased()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (var owner = m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                LockingComponent.RequestLocks(new IDataItem[] { sequence }, null);
+                Assert.Equal(LockableItemStates.Locked, sequence.LockStatus.CurrentState);
+
+                using (var other = m_Vault.OpenCache())
+                {
+                    var seen = ItemCache.GetItem<ISequence>(sequenceUrl);
+                    LockingComponent.RequestLocks(new IDataItem[] { seen }, null);
+                    Assert.Equal(LockableItemStates.LockedByOtherInstance, seen.LockStatus.CurrentState);
+
+                    ItemCache.Current = owner;
+                    LockingComponent.ReleaseLocks(new IDataItem[] { sequence });
+                    Assert.NotEqual(LockableItemStates.Locked, sequence.LockStatus.CurrentState);
+
+                    ItemCache.Current = other;
+                    LockingComponent.RequestLocks(new IDataItem[] { seen }, null);
+                    Assert.Equal(LockableItemStates.Locked, seen.LockStatus.CurrentState);
+                }
+            }
+        }
+
+        [Fact]
+        public void ARename_LeavesAnAuditTrailEntryOfTheUser()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                sequence.Name = "Run 2";
+                scope.Complete();
+                sequenceUrl = sequence.Url;
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                var entry = sequence.ItemAuditTrail.Single(e => e.Operation == ItemOperation.Renamed);
+                Assert.Contains("Run 1", entry.Description);
+                Assert.Contains("Run 2", entry.Description);
+                Assert.Equal("cmadmin", entry.TransactionLogEntry.User.Name);
             }
         }
     }

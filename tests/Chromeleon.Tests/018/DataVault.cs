@@ -13,6 +13,7 @@ using Mivotor.Chromeleon.Data.Common.DbAccess;
 using Mivotor.Chromeleon.Data.Common.Tests;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
 {
@@ -42,6 +43,10 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             m_Services.AddService<ITimeProvider>(new StandardTimeProvider());
             m_Services.AddService<ILowLevelDataAccess>(new LowLevelDataAccess());
             m_Services.AddService<IDiscoveryAccessProvider>(new DiscoveryAccessProvider());
+            // The program's discovery access, here on a location in memory (no discovery server).
+            DiscoveryAccess.Instance.Initialize(false);
+            DiscoveryAccess.Instance.Source = new DiscoveryLocation(FactoryType.MemoryBased, "memory");
+            m_Services.AddService<IDiscoveryAccess>(DiscoveryAccess.Instance);
 
             var parameters = new Chromeleon7DataVaultConnectionParameters
             {
