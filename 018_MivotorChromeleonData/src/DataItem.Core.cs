@@ -70,6 +70,7 @@ namespace Mivotor.Chromeleon.Data
         protected DataItem(IDataItem item, string name)
             : this(item, Guid.NewGuid(), CurrentVersionTransactionNumber, name)
         {
+            Inserted = true;
         }
 
         /// <summary>
@@ -1006,6 +1007,12 @@ namespace Mivotor.Chromeleon.Data
             AssureNotDeleted();
             CheckDelete(false);
             SetChangedStateUnchecked(TransactionalItemStates.Deleted);
+            // As a move, the delete keeps the first parent the item had in the transaction.
+            if (!OldParentIsValid)
+            {
+                OldParent = Parent;
+                OldParentRelation = ParentRelation;
+            }
             foreach (IDataItem descendant in GetTransactionedDescendantsForDeleteCheck())
             {
                 DataItem item = descendant as DataItem;
