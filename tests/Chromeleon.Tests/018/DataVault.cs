@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.DbAccess;
 using Mivotor.Chromeleon.Data.Common.Tests;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
@@ -40,10 +39,8 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             LogonData.InstallCustomUserManagementModule(m_Users);
             LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
             LogonData.DoLogon("cmadmin", "admin", null, false);
-            m_Services.AddService<ITimeProvider>(new StandardTimeProvider());
-            m_Services.AddService<ILowLevelDataAccess>(new LowLevelDataAccess());
-            m_Services.AddService<IDiscoveryAccessProvider>(new DiscoveryAccessProvider());
-            // The program's discovery access, here on a location in memory (no discovery server).
+            // The program's discovery access (the in-process server's hosts ask it for the
+            // organizational unit), here on a location in memory: no discovery server runs.
             DiscoveryAccess.Instance.Initialize(false);
             DiscoveryAccess.Instance.Source = new DiscoveryLocation(FactoryType.MemoryBased, "memory");
             m_Services.AddService<IDiscoveryAccess>(DiscoveryAccess.Instance);
