@@ -8,6 +8,7 @@ namespace Mivotor.Common.Serialization
 	/// enum is renumbered. A stored name the enum does not know (data of a newer version) is kept in
 	/// <see cref="NameOfUnknownValue"/> and written back unchanged.
 	/// </summary>
+	[global::ProtoBuf.ProtoContract]
 	public class EnumSerializationAdapter<TEnum> : ICmSerializable, ICloneable
 	{
 		private const string ValueId = "Value";
@@ -61,6 +62,14 @@ namespace Mivotor.Common.Serialization
 		public override string ToString()
 		{
 			return ValueName;
+		}
+
+		/// <summary>The name in binary (protocol buffers) form: stored by name as in XML.</summary>
+		[global::ProtoBuf.ProtoMember(1)]
+		private string StoredValueName
+		{
+			get { return ValueName; }
+			set { SetValueName(value); }
 		}
 
 		public void ReadFrom(ICmSerializationSource source)

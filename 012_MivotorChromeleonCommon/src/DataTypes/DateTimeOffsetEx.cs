@@ -4,8 +4,10 @@ namespace Mivotor.Chromeleon.Data
 {
     /// <summary>
     /// A date and time with offset read from the data vault, telling whether the offset is only
-    /// the local machine's (the stored row had no offset).
+    /// the local machine's (the stored row had no offset). Transfer data carry it in their binary
+    /// (protocol buffers) form too.
     /// </summary>
+    [ProtoBuf.ProtoContract]
     public struct DateTimeOffsetEx : Mivotor.Chromeleon.Common.IHashable
     {
         public DateTimeOffsetEx(DateTimeOffset dateTimeOffset, bool offsetIsUnknown)
@@ -14,9 +16,11 @@ namespace Mivotor.Chromeleon.Data
             OffsetIsUnknown = offsetIsUnknown;
         }
 
+        [ProtoBuf.ProtoMember(1)]
         public DateTimeOffset DateTimeOffset { get; set; }
 
-        public bool OffsetIsUnknown { get; }
+        [ProtoBuf.ProtoMember(2)]
+        public bool OffsetIsUnknown { get; private set; }
 
         /// <summary>The time with its offset, then whether the offset is unknown.</summary>
         public void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)

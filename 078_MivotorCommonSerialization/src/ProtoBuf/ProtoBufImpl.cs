@@ -16,6 +16,8 @@ namespace Mivotor.Common.Serialization.ProtoBuf
 			// Contracts carry DateTimeOffset members (client times of commands, audit records), which the
 			// protobuf engine has no built-in form for.
 			global::ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(DateTimeOffset), false).SetSurrogate(typeof(DateTimeOffsetSurrogate));
+			// Transaction packages carry the versions of the data layer and of the vaults' schemas.
+			global::ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(Version), false).SetSurrogate(typeof(VersionSurrogate));
 		}
 
 		public static void Serialize<T>(Stream destination, T instance)
@@ -107,6 +109,24 @@ namespace Mivotor.Common.Serialization.ProtoBuf
 		public static implicit operator DateTimeOffset(DateTimeOffsetSurrogate value)
 		{
 			return value == null ? default(DateTimeOffset) : new DateTimeOffset(value.Ticks, TimeSpan.FromMinutes(value.OffsetMinutes));
+		}
+	}
+
+	/// <summary>The stored form of a Version: its text (e.g. "7.2.10.0").</summary>
+	[ProtoContract]
+	internal sealed class VersionSurrogate
+	{
+		[ProtoMember(1)]
+		public string Text { get; set; }
+
+		public static implicit operator VersionSurrogate(Version value)
+		{
+			return value == null ? null : new VersionSurrogate { Text = value.ToString() };
+		}
+
+		public static implicit operator Version(VersionSurrogate value)
+		{
+			return value == null || value.Text == null ? null : new Version(value.Text);
 		}
 	}
 }

@@ -1,8 +1,15 @@
 #if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
 using System;
+using System.IO;
 using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
+using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
+using Mivotor.Chromeleon.Data.DataTransfer;
 using Mivotor.Chromeleon.Data.Locking;
+using Mivotor.Chromeleon.Data.Server;
+using Mivotor.Chromeleon.Data.Server.Replication;
+using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -144,6 +151,51 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 Assert.Contains("Run 1", entry.Description);
                 Assert.Contains("Run 2", entry.Description);
                 Assert.Equal("cmadmin", entry.TransactionLogEntry.User.Name);
+            }
+        }
+        [Fact]
+        public void ASequenceCarriedInADataTransferPackage_IsStoredInAnotherVault()
+        {
+            Uri sequenceUrl = CreateSequence();
+            Uri otherVault = m_Vault.CreateVault();
+            Guid folderId;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Standard").Comment.Value = "carried";
+                folderId = new SubFolder("Received", ItemCache.GetItem<IDataSource>(otherVault)).Id;
+                scope.Complete();
+            }
+
+            // The sequence's transfer data in a transaction package, in the binary form packages travel in.
+            var stream = new MemoryStream();
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                SaveCommand command = new ItemTransferMapping().CreateTransferData(sequence, TransferDataOptions.Sequence | TransferDataOptions.IncludeDataStore);
+                new TransactionPackage(sequenceUrl, sequence.Id, command, true, false).SerializeToStream(stream, true);
+            }
+
+            // The receiving vault inserts the items below its folder, as a copy of the sent sequence.
+            SaveCommand received = SerializationHelper.ReadFromStream<TransactionPackage>(new MemoryStream(stream.ToArray()), true).SaveCommand;
+            using (m_Vault.OpenCache())
+            {
+                var facade = new DataVaultServiceFacadeFactory().CreateDataVaultServiceFacadeInstance(otherVault, ItemCache.GetItem<IDataSource>(otherVault));
+                using (var access = new DataBaseAccess(otherVault, new DataVaultServiceFacadeFactory(facade)))
+                {
+                    received.PrepareForInsert(folderId, DataAuditTrailInfoForInsert.CreateForCopy(sequenceUrl, otherVault), null, null, false);
+                    received.SetCurrentTransaction();
+                    access.Save(received);
+                    access.CommitSave();
+                }
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<IFolder>(new Uri(otherVault + "/Received")).Sequences.Cast<ISequence>().Single();
+                Assert.Equal("Run 1", sequence.Name);
+                Assert.Equal(new[] { "Blank", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(injection => injection.Name));
+                Assert.Equal("carried", Injection(sequence, "Standard").Comment.Value);
             }
         }
     }

@@ -1,5 +1,6 @@
 #if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Mivotor.Chromeleon.AdminServices.UserManagement;
@@ -27,7 +28,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "018-" + Guid.NewGuid().ToString("N"));
         private readonly string m_PreviousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly ServiceLocatorScope m_Services = new ServiceLocatorScope();
-        private readonly PostgreSqlVault m_Schema = new PostgreSqlVault();
+        private readonly List<PostgreSqlVault> m_Schemas = new List<PostgreSqlVault>();
         private readonly ICmUserModule m_Users;
 
         public DataVault()
@@ -44,21 +45,28 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             DiscoveryAccess.Instance.Initialize(false);
             DiscoveryAccess.Instance.Source = new DiscoveryLocation(FactoryType.MemoryBased, "memory");
             m_Services.AddService<IDiscoveryAccess>(DiscoveryAccess.Instance);
-
-            var parameters = new Chromeleon7DataVaultConnectionParameters
-            {
-                AdoProvider = "Npgsql", ConnectionString = m_Schema.ConnectionString, SchemaName = m_Schema.SchemaName,
-                UserLevel = DataSourceUserLevel.Unittest,
-            };
-            var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw"), ItemAuditTrailEnabled = true, VersioningEnabled = true };
-            using (OpenCache())
-            {
-                Url = ItemCache.GetHost("localhost").CreateDataSource("unittest" + m_Schema.SchemaName, parameters, settings).Url;
-            }
+            Url = CreateVault();
         }
 
         /// <summary>The vault's URL.</summary>
         public Uri Url { get; private set; }
+
+        /// <summary>Creates a further vault (in a schema of its own) and returns its URL.</summary>
+        public Uri CreateVault()
+        {
+            var schema = new PostgreSqlVault();
+            m_Schemas.Add(schema);
+            var parameters = new Chromeleon7DataVaultConnectionParameters
+            {
+                AdoProvider = "Npgsql", ConnectionString = schema.ConnectionString, SchemaName = schema.SchemaName,
+                UserLevel = DataSourceUserLevel.Unittest,
+            };
+            var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw", schema.SchemaName), ItemAuditTrailEnabled = true, VersioningEnabled = true };
+            using (OpenCache())
+            {
+                return ItemCache.GetHost("localhost").CreateDataSource("unittest" + schema.SchemaName, parameters, settings).Url;
+            }
+        }
 
         /// <summary>A new item cache of the data layer in unit test mode (it reaches the in-process server).</summary>
         public ItemCache OpenCache()
@@ -75,7 +83,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             LogonData.DoLogoff();
             m_Users.ShutDown();
             m_Services.Dispose();
-            m_Schema.Dispose();
+            m_Schemas.ForEach(schema => schema.Dispose());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", m_PreviousDataHome);
             if (Directory.Exists(m_Folder))
                 Directory.Delete(m_Folder, true);
