@@ -10,6 +10,8 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum ComponentType
   {
+    // A peak forced to start free of the baseline and end free of it (Smart detection).
+    RightBaselineNode = 20,
     /// <summary>
     /// Zero is the unknown value and has no localized description, so a default-initialized
     /// component reads as unknown rather than Auto.
@@ -51,5 +53,15 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     [ResourceDescription("BaselineMainBaseline", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Enums))]
     BaselineMainBaseline = 6,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Unknown = UnknownEnumValue,
+    Normal = 7,
+    Peak = Normal,
+    InternalStandard = 8,
+    ExternalStandard = 9,
+    Surrogate = 10,
+    List = 11,
+    None = 12
   }
 }

@@ -10,6 +10,11 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum DetectionParameterName
   {
+    // Parameters of the classic detection: the start of an integration-off range, water dip detection
+    // on (1) or off (0), and rider detection on (1), which also ends a water dip range.
+    IntegrationOff = 100,
+    Waterdip = 101,
+    Rideron = 102,
     /// <summary>
     /// The minimum area required for Chromeleon to recognize a peak.
     /// </summary>
@@ -180,6 +185,33 @@ namespace Mivotor.Chromeleon.Data
     /// The numbering skips 4, so values are not contiguous; twenty-four is the unknown value and
     /// has no localized description or help topic.
     /// </summary>
-    UnknownEnumValue = 24
+    UnknownEnumValue = 24,
+
+    // Parameters of the processing method's detection settings.
+    None = 25,
+    Unknown = UnknownEnumValue,
+    PeakWidth = 26,
+    PeakRejection = 27,
+    XtendedPeakRejection = 28,
+    ValleyPeakdetection = 29,
+    ShoulderdetectionTangentRatio = 30,
+    NegativePeakRejection = 31,
+    Shoulderdetection = 32,
+    Nodetectioninterval = 33,
+    ForcedValleyinsertion = 34,
+    PeakPurityLowLimit = 35,
+    DispersionCorrectionFactor = 36,
+    DualWavelength = 37,
+    EndShoulderDetection = 38,
+    FrontShoulderDetection = 39,
+    HorizontalBaseline = 40,
+    PeakDetectionHook = 41,
+    PeakMerging = 42,
+    PeakWidthAreaTolerance = 43,
+    PeakWidthHalfWidthTolerance = 44,
+    PeakWidthHeightTolerance = 45,
+    QuadraticBaseline = 46,
+    SlopeDecreaseSensitivity = 47,
+    SlopeIncreaseSensitivity = 48
   }
 }

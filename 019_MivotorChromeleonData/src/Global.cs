@@ -191,7 +191,20 @@ namespace Mivotor.Chromeleon.Data
         Data                                            = GeneralChild,
         PreInjectionChildren                            = GeneralChild,
         // An injection kept in the history of a processing method (020 reads it).
-        HistoryChild = 105
+        HistoryChild = 105,
+        // Injections a processing method holds: its fixed blank run injections, the blank runs of its fixed calibration
+        // injections, and (as its general children, like the processing method in its sequence and its reference spectra)
+        // its fixed calibration injections, also copies imported into it.
+        Method = ProcessingMethodFixedBlankRunInjection,
+        Injected = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankRunSubtractionInjection = ProcessingMethodFixedBlankRunInjection,
+        FixedBlankInjection = ProcessingMethodFixedBlankRunInjection,
+        ExternallyDetected = ProcessingMethodFixedCalibrationBlankRunInjection,
+        FixedInjectionBlankRunList = ProcessingMethodFixedCalibrationBlankRunInjection,
+        Completion = GeneralChild,
+        FixedInjectionList = Completion,
+        Copy = Completion,
+        SameLocation = Completion
     }
 
     /// <summary>
@@ -264,7 +277,12 @@ namespace Mivotor.Chromeleon.Data
         Audit = Validation,
         SystemPeak = Blank,
         WorkingEnvironment = Unknown,
-        NoneOrUnknown = Unknown
+        NoneOrUnknown = Unknown,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = Unknown,
+        MatrixBlank = Matrix,
+        Spike = Spiked
     }
 
     /// <summary>
@@ -332,7 +350,13 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         PPM,
         AMU,
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        MilliMassUnit = MMU,
+        PartPerMillion = PPM,
+        Mass = AMU,
+        Dalton = AMU
     }
 
     public enum PeakSide
@@ -361,7 +385,19 @@ namespace Mivotor.Chromeleon.Data
         ByLowestPropertyValue,   // min of prop value
         [ResourceDescription("AllIdentifiedPeaks", typeof(Enums))]
         AllIdentifiedPeaks, // make integration with defaults, i.e. all peaks, and then identify. If no extraction, integrate anyway to ID
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakName = ByName,
+        Component = ByName,
+        PeakNumber = ByNumber,
+        Number = ByNumber,
+        LargestOfPropertiyExtreme = ByHighestPropertyValue,
+        ExtremumHighest = ByHighestPropertyValue,
+        SmallestOfPropertyExtreme = ByLowestPropertyValue,
+        ExtremumLowest = ByLowestPropertyValue,
+        RestOfChromatogram = 6,
+        Average = 7
     }
 
 
@@ -439,7 +475,32 @@ namespace Mivotor.Chromeleon.Data
         /// covers the whole peak with its rider baseline behavior; but the rider's end-part is not
         /// determinable to due underlying signal noise.
         /// </summary>
-        RiderIsSkimmedTangentiallyAtBothEnds    = 0x10000
+        RiderIsSkimmedTangentiallyAtBothEnds    = 0x10000,
+
+        // How the chromatogram evaluation classifies a peak's delimiters: a rider before or after
+        // its main peak's apex, a start or end on the baseline (tangent), dropped to it (vertical)
+        // or on the first or last point of its baseline region (spike), and a start or end that no
+        // baseline region holds.
+        Saturated                               = 0x20000,
+        Rider                                   = 0x40000,
+        StartTangent                            = 0x80000,
+        StartVertical                           = 0x100000,
+        StartSpike                              = 0x200000,
+        EndTangent                              = 0x400000,
+        EndVertical                             = 0x800000,
+        EndSpike                                = 0x1000000,
+        StartBaselineRegionContinuationError    = 0x2000000,
+        EndBaselineRegionContinuationError      = 0x4000000,
+
+        // Marks of the chromatogram evaluation: a peak that a component forces to be a rider, a peak
+        // whose extremum lies on its delimiter, riders skimmed by manual three point tangents, riders
+        // whose delimiters the skimming moved, a negative peak set by hand, and a valley.
+        RiderPeak                               = 0x1000,
+        OffsetPeak                              = 0x8000000,
+        Manual3PointsTangents                   = 0x10000000,
+        FixedEnd                                = 0x20000000,
+        ManualNegative                          = 0x40000000,
+        Valley                                  = unchecked((int)0x80000000)
     }
 
     [TypeConverter(typeof(EnumDescriptionConverter))]
@@ -461,15 +522,20 @@ namespace Mivotor.Chromeleon.Data
     [TypeConverter(typeof(EnumDescriptionConverter))]
     public enum RiderSkimming
     {
+        // An exponential rider baseline fitted starting from a tangential one (chromatogram editing).
+        ExponentialWithTangentialBaseline = 3,
         /// <summary>
         /// TangentialAtLowerPeakEnd is 0 and is the value an unset field takes.
         /// </summary>
         [ResourceDescription("TangentialAtLowerPeakEnd", typeof(Detection))]
-        TangentialAtLowerPeakEnd,          // Previous default for peaks.
+        TangentialAtLowerPeakEnd = 0,          // Previous default for peaks.
         [ResourceDescription("TangentialAtBothPeakEnds", typeof(Detection))]
         TangentialAtBothPeakEnds,
         [ResourceDescription("Exponential", typeof(Detection))]
-        Exponential
+        Exponential,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        On = TangentialAtLowerPeakEnd
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -487,7 +553,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AverageValue", typeof( Enums ) )]
         AverageValue = 2,
         [ResourceDescription( "GlobalAverage", typeof( Enums ) )]
-        GlobalAverage = 3
+        GlobalAverage = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        AllInjections = 4,
+        AllInjectionsBySequence = 5,
+        SpecifiedNumberOfInjections = 6
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -502,7 +573,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "AllInjections", typeof( Enums ) )]
         AllInjections = 1,
         [ResourceDescription( "StandardsOnly", typeof( Enums ) )]
-        StandardsOnly = 2
+        StandardsOnly = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Center = 3,
+        Average = 4
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -521,7 +596,11 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription( "TimeRatio", typeof( Enums ) )]
         TimeRatio = 3,
         [ResourceDescription( "RetentionTimeStandard", typeof( Enums ) )]
-        RetentionTimeStandard = 4
+        RetentionTimeStandard = 4,
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Absolute = AbsoluteTime,
+        Relative = TimeRatio,
+        Percent = 5
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -537,7 +616,10 @@ namespace Mivotor.Chromeleon.Data
         Absolute = 0,
         [ResourceDescription( "Relative", typeof( Enums ) )]
         Relative = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Cm6 = 3
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -553,7 +635,11 @@ namespace Mivotor.Chromeleon.Data
         Default = 0, // every peak has a width parameter
         [ResourceDescription( "UnresolvedPeaksExtension", typeof( Enums ) )]
         UnresolvedPeaksExtension = 1, // unresolved peaks have a width parameter
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        PeakByPeak = Default,
+        PeakFindAndIntegration = UnresolvedPeaksExtension
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -565,7 +651,12 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         UseFirstStandardVolume = 0,
         UseFixedVolume = 1,
-        UnknownEnumValue = 2
+        UnknownEnumValue = 2,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Sample = UseFirstStandardVolume,
+        FromSample = UseFirstStandardVolume,
+        Manual = UseFixedVolume
     }
 
     // Reflection and serialization of CIS objects relies on this enum,
@@ -600,7 +691,12 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("MsFixedSubtraction", typeof (Enums))]
         FixedSubtraction = 2, // Fixed
 
-        UnknownEnumValue = 3
+        UnknownEnumValue = 3,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        Off = NoSubtraction,
+        Automatic = PeakDependantSubtraction,
+        Manual = FixedSubtraction
     }
 
     /// <summary>
@@ -667,6 +763,8 @@ namespace Mivotor.Chromeleon.Data
     [Flags]
     public enum ItemReloadOptions
     {
+        // The item's data stays loaded (a chromatogram keeps its evaluation).
+        KeepLoaded = 256,
         /// <summary>
         /// Only necessary to reload data of the item.
         /// </summary>
@@ -814,6 +912,8 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     public enum RiderBaselineType
     {
+        // A baseline through the valleys of the rider.
+        Valley = 3,
         /// <summary>
         /// 0 is read as unknown, and the two real shapes are 1 and 2.
         /// </summary>
@@ -902,7 +1002,10 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Reserved for future use.
         /// </summary>
-        UnknownEnumValue = 5
+        UnknownEnumValue = 5,
+
+        // Names the processing method objects use; where an existing value means the same, the name stands for it.
+        SpectrumShapeCheck = 6
     }
 
     /// <summary>

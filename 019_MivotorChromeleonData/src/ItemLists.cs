@@ -12,8 +12,10 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IBaselineList
+    /// <summary>The baselines of a chromatogram, in time order.</summary>
+    public interface IBaselineList : IReadOnlyList<IBaseline>
     {
+        int IndexOf(IBaseline baseline);
     }
 
     public interface IChromatogramList : IItemList<IChromatogram>
@@ -62,6 +64,8 @@ namespace Mivotor.Chromeleon.Data
 
     public interface IMassTraceSettingsList : IList<IMassTraceSettings>
     {
+        /// <summary>Tells of the settings added, removed or changed.</summary>
+        event System.ComponentModel.ListChangedEventHandler ListChanged;
     }
 
     public interface IMSRawItemList : IItemList<IMSRawItem>
@@ -76,7 +80,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IReferenceSpectraList
+    public interface IReferenceSpectraList : IItemList<IReferenceSpectrum>
     {
     }
 

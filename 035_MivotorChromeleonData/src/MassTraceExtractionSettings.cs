@@ -2,8 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 
-using Mivotor.Common.EventBroker;
 using Mivotor.Common.Globalization;
+using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using System.Collections.Generic;

@@ -119,6 +119,8 @@ namespace Mivotor.Chromeleon.Data
             get { return m_ChromeleonType; }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
         public FormatInfo DefaultFormatInfo
         {
             get { return m_FormatInfo; }

@@ -734,6 +734,8 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Gets and sets the default format info used for the standard method.
 		/// </summary>
+		IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
 		public FormatInfo DefaultFormatInfo
 		{
 			get

@@ -42,7 +42,10 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>A collected fraction (a tube): its position, volume, times and trigger reasons.</summary>
         FractionTubeInformation,
         /// <summary>A trigger of the program fired (TriggerName names it).</summary>
-        Trigger
+        Trigger,
+        // Processing steps before and after the detector (a property message names the step, e.g. the dual column ID).
+        UpstreamProcessing,
+        DownstreamProcessing
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>

@@ -4,8 +4,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using log4net;
 using Mivotor.Common.Utilities.Memoization;
-using Mivotor.Chromeleon.Peaks;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.ParameterCalculation;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
 {
@@ -57,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
             // The cache scope is disposed before the pending events are raised, so handlers run
             // outside the batch cache.
             if(m_EvaluationCacheScope != null)
-                m_EvaluationCacheScope.Dispose();
+                ((IDisposable)m_EvaluationCacheScope).Dispose();
 
             if (s_Current == this)
             {

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Mivotor.Applicance.Evaluation;
-using Mivotor.DataAccessLayer;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.TableData;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
@@ -58,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                     ridermin = 0.1;
                     ratioRider = BLLIMIT;
                     negDetFL = false;
-                    blockBlFL = Mivotor.Chromeleon.Data.LockBaseline.NotLocked;
+                    blockBlFL = Mivotor.Chromeleon.Data.LockBaseline.Off;
                     valvalFL = false;
                     inhibitInteg = false;
                     noise = 0.0;
@@ -166,7 +163,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                     area = double.NaN;
                     height = double.NaN;
                     type = 0;
-                    tableType = ComponentType.Peak;
+                    tableType = ComponentType.Auto;
                     startAdjustLeft = double.NaN;
                     startAdjustRight = double.NaN;
                     start_bl = double.NaN;
@@ -758,7 +755,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
                 private double? m_wdEnd = null;
             }
 
-            enum PeakDetectStatusEN { FLAT, UPCRV, UP, BCKDN, DOWN, PKEND, NEGUPCRV, NEGUP, NEGBCKDN, NEGDOWN, INTEG, INHIBITINTEG };
+            enum PeakDetectStatusEN { FLAT, UPCRV, UP, BCKDN, DOWN, PKEND, NEGUPCRV, NEGUP, NEGBCKDN, NEGDOWN, INTEG, INHIBITINTEG, SUMMIT, NEGSUMMIT };
+
+            /// <summary>How riders are skimmed (the values GetRiderSkimMode returns); none is never set by a detection parameter.</summary>
+            enum SkimFunctionModeEN { skimNONE = -1, skimLOWER_PEAKEND = 0, skimBT_ONLY = 1, skimEXPONENTIAL = 2 };
 
         }
     }

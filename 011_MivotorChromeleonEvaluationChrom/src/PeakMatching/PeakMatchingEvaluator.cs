@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.Logging;
 using Mivotor.Common.Utilities;
 using JetBrains.Annotations;
 
@@ -150,7 +148,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
             get
             {
                 var match = m_ComponentNode.ComponentMatch;
-                return match == ComponentMatch.Spectrum || match == ComponentMatch.SpectrumAndClosestPeak;
+                return match == ComponentMatch.Spectrum || match == ComponentMatch.SpectrumTime;
             }
         }
 

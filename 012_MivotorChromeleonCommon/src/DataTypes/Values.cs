@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 {
     /// <summary>What all values have: their type, change notification and cloning.</summary>
     [CmDataContract]
-    public abstract class ValueBase<TType, TValue> : IValue, INotifyPropertyChanged, ICloneable, IHashable where TType : class, IType
+    public abstract partial class ValueBase<TType, TValue> : IValue, INotifyPropertyChanged, ICloneable, IHashable where TType : class, IType
     {
         private TType m_Type;
 
@@ -87,18 +87,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                     throw new ArgumentException(result.Message, nameof(value));
                 Value = parsed;
             }
-        }
-
-        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
-        public ParseResult Parse(string text, IFormatProvider formatInfo)
-        {
-            TValue parsed;
-            ParseResult result = Parse(text, formatInfo, out parsed);
-            if (result.Success && m_Type != null)
-                result = ValidateValue(parsed);
-            if (result.Success)
-                SetValue(parsed, true);
-            return result;
         }
 
         /// <summary>
@@ -479,7 +467,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
     /// <summary>A range of numbers (either end may be missing), written as "minimum - maximum".</summary>
     [CmDataContract]
-    public class NumericRange : INumericRange, INotifyPropertyChanged, ICloneable, IHashable
+    public partial class NumericRange : INumericRange, INotifyPropertyChanged, ICloneable, IHashable
     {
         private const string Separator = " - ";
 
@@ -545,6 +533,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                     throw new ArgumentException(result.Message);
             }
             SetUncheckedRange(minimum, maximum);
+        }
+
+        /// <summary>Whether the text (as bound to a control) is a range the type allows.</summary>
+        public ParseResult Validate(string text)
+        {
+            double? minimum, maximum;
+            if (!TryParse(text, DefaultFormatInfo, out minimum, out maximum))
+                return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a range.", text));
+            return m_Type == null ? ParseResult.Successful : m_Type.ValidateValues(minimum, maximum);
         }
 
         /// <summary>Sets both ends as stored, without the checks of the type.</summary>

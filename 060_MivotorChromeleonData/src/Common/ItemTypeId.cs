@@ -67,6 +67,9 @@ namespace Mivotor.Chromeleon.Data.Common
         DataPresentation = DataPresentationLayout,
         MSRawFile = MSRawItem,
         RawItem = CustomRawItem,
+        // Names the processing method objects give the simple items of their smart detection settings and reference spectra.
+        ProcessingMethodSmartDetectionSetting = SmartDetectionSetting,
+        Spectrum = ReferenceSpectrum,
         // Item types 020's scheduler names: audit trail templates, charts, smart startup items
         // and equilibrations.
         AuditTrailPrintTemplate = 70,

@@ -10,8 +10,6 @@ using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Properties;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.FrameworkExtensions;
-using Mivotor.PhysicalUnits;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
@@ -296,12 +294,12 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
                             var info = new DataItemInfo(
                                 id: guid,
-                                copiedFrom: guid,
+                                copiedId: guid,
                                 typeId: ItemTypeId.Spectrum,
                                 name: guid.ToString(),
                                 parentId: method.Id,
                                 relativeId: childId,
-                                parentRelationType: ParentChildRelationType.Copy);
+                                relationType: ParentChildRelationType.Copy);
                             children.Add(info);
                         }
                     }
@@ -546,7 +544,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                             }
                             catch (ParseException parseException)
                             {
-                                var formatInfo = (FormatInfo)value.DefaultFormatInfo.Clone();
+                                var formatInfo = (FormatInfo)FormatInfo.From(value.DefaultFormatInfo).Clone();
 
                                 var format = formatInfo as NumericFormatInfo;
                                 if (format != null) format.LimitDigits = false;
@@ -593,7 +591,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
             // The mode is read through the object location's result query, not from the
             // quantification file.
-            var retTimeMode = (string)objLocation.Result("qnt.retTimeMode", null);
+            var retTimeMode = (string)objLocation.Result("qnt.retTimeMode", 0); // no peak
             methodData.RetentionTimeDetermination = m_RetentionTimeDetermination[retTimeMode];
         }
 
@@ -749,7 +747,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                 // This step must run after the disabled standards and samples are mapped, so the
                 // conditions set there are not replaced. In the sequence, only injections whose
                 // type is Calibration are included.
-                AddEnabledCalibrationCondition(cm7Calibration, cm7Sequence.Injections.Where(inj => inj.Type.Value == (double)SampleType.Calibration));
+                AddEnabledCalibrationCondition(cm7Calibration, cm7Sequence.Injections.Where<IInjection>(inj => inj.Type.Value == (double)SampleType.Calibration));
             }
             AddEnabledCalibrationCondition(cm7Calibration, methodData.Calibration.FixedInjectionList);
 
@@ -861,7 +859,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             var libraries = GetReferencedSpectraLibraries(libFilePath);
             foreach (var libObjLocation in libraries)
             {
-                var reference = new ScreeningLibraryReference(SpectraLibraryCm6ObjectLocationToCm7Uri(hostName, qntPath, libObjLocation), isAlive: true);
+                var reference = new ScreeningLibraryReference(SpectraLibraryCm6ObjectLocationToCm7Uri(hostName, qntPath, libObjLocation), isActive: true);
                 screening.LibraryReferences.Add(reference);
             }
         }

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.Chromatogram
+namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 {
     /// <summary>
     /// Identifies where a chromatogram's detection settings live in a processing method. Instances
@@ -175,7 +175,7 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram
 
         private static DetectionParametersLocation CreateNone()
         {
-            return new DetectionParametersLocation(DetectionAlgorithmMode.None
+            return new DetectionParametersLocation(DetectionAlgorithmMode.UnknownEnumValue
                 , DetectionParametersLevel.None);
         }
 
@@ -276,9 +276,9 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram
                 case DetectionParametersLevel.ProcessingMethod:
                     return method.DetectionSettings;
                 case DetectionParametersLevel.MsDetection:
-                    return method.MsDetection.TorrerixClassic;
+                    return method.MsDetection.ChromeleonClassic;
                 case DetectionParametersLevel.ComponentMassTrace:
-                    return GetMassTraceMsDetectionOrDefault(method, TraceId, ComponentCopiedId).TorrerixClassic;
+                    return GetMassTraceMsDetectionOrDefault(method, TraceId, ComponentCopiedId).ChromeleonClassic;
                 default:
                     throw EnumHelper.NotSupportedEnumerationValueException(Level);
             }
@@ -341,12 +341,12 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram
         public object GetDetectionParameters(IProcessingMethod method)
         {
             if (Level != DetectionParametersLevel.None 
-                && Algorithm != DetectionAlgorithmMode.None 
+                && Algorithm != DetectionAlgorithmMode.UnknownEnumValue 
                 && method != null)
             {
                 switch (Algorithm)
                 {
-                    case DetectionAlgorithmMode.TorrerixClassic: return GetClassicDetectionSettings(method);
+                    case DetectionAlgorithmMode.Classic: return GetClassicDetectionSettings(method);
                     case DetectionAlgorithmMode.Genesis: return GetGenesisDetection(method);
                     case DetectionAlgorithmMode.Icis: return GetIcisDetection(method);
                     case DetectionAlgorithmMode.SmartDetection: return GetSmartDetection(method);
@@ -364,7 +364,7 @@ namespace Mivotor.Torrerix.Evaluation.Chromatogram
         {
             var info = GetLocation(chromatogram);
             return info.Level != DetectionParametersLevel.None 
-                && info.Algorithm != DetectionAlgorithmMode.None 
+                && info.Algorithm != DetectionAlgorithmMode.UnknownEnumValue 
                     ? info.GetDetectionParameters(chromatogram.ProcessingMethod) 
                     : null;
         }

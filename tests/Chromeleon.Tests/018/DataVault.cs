@@ -1,0 +1,93 @@
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Mivotor.Chromeleon.AdminServices.UserManagement;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.Tests;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
+
+namespace Mivotor.Chromeleon.Data.DataItems.Tests
+{
+    /// <summary>
+    /// A data vault on this machine's PostgreSQL, created through the local data vault server (022,
+    /// in the test's process) as an administrator creates one, with the built-in administrator
+    /// logged on through the user service's XML module (008). Each item cache the test opens is a
+    /// client of the vault of its own.
+    /// </summary>
+    internal sealed class DataVault : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "018-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_PreviousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly ServiceLocatorScope m_Services = new ServiceLocatorScope();
+        private readonly List<PostgreSqlVault> m_Schemas = new List<PostgreSqlVault>();
+        private readonly ICmUserModule m_Users;
+
+        public DataVault()
+        {
+            typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(m_Folder, "users"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_Folder, "data"));
+            m_Users = UnitTestInterface.CreateXmlModule();
+            m_Users.StartUp();
+            LogonData.InstallCustomUserManagementModule(m_Users);
+            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            LogonData.DoLogon("cmadmin", "admin", null, false);
+            // The program's discovery access (the in-process server's hosts ask it for the
+            // organizational unit), here on a location in memory: no discovery server runs.
+            DiscoveryAccess.Instance.Initialize(false);
+            DiscoveryAccess.Instance.Source = new DiscoveryLocation(FactoryType.MemoryBased, "memory");
+            m_Services.AddService<IDiscoveryAccess>(DiscoveryAccess.Instance);
+            Url = CreateVault();
+        }
+
+        /// <summary>The vault's URL.</summary>
+        public Uri Url { get; private set; }
+
+        /// <summary>Creates a further vault (in a schema of its own) and returns its URL.</summary>
+        public Uri CreateVault()
+        {
+            var schema = new PostgreSqlVault();
+            m_Schemas.Add(schema);
+            var parameters = new Chromeleon7DataVaultConnectionParameters
+            {
+                AdoProvider = "Npgsql", ConnectionString = schema.ConnectionString, SchemaName = schema.SchemaName,
+                UserLevel = DataSourceUserLevel.Unittest,
+            };
+            var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw", schema.SchemaName), ItemAuditTrailEnabled = true, VersioningEnabled = true };
+            using (OpenCache())
+            {
+                return ItemCache.GetHost("localhost").CreateDataSource("unittest" + schema.SchemaName, parameters, settings).Url;
+            }
+        }
+
+        /// <summary>A new item cache of the data layer in unit test mode (it reaches the in-process server).</summary>
+        public ItemCache OpenCache()
+        {
+            var cache = new ItemCache();
+            ItemCache.Current = cache;
+            ItemCache.IsUnitTest = true;
+            return cache;
+        }
+
+        public void Dispose()
+        {
+            ItemCache.Current = null;
+            LogonData.DoLogoff();
+            m_Users.ShutDown();
+            m_Services.Dispose();
+            m_Schemas.ForEach(schema => schema.Dispose());
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", m_PreviousDataHome);
+            if (Directory.Exists(m_Folder))
+                Directory.Delete(m_Folder, true);
+        }
+    }
+}
+#endif
