@@ -1,4 +1,4 @@
-#if DATA_ITEM_UTILITIES_IN_BUILD // until 020 is in the solution (it needs 035) and a vault stores new items through the item cache (018, 022)
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // as 018's tests: until 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution, since every connection to a data vault builds the transfer mappers of their item types
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +15,10 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.DbAccess;
 using Mivotor.Chromeleon.Data.Common.Tests;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler;
 using Xunit;
 
@@ -46,9 +46,12 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
             LogonData.InstallCustomUserManagementModule(m_Users);
             LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
             LogonData.DoLogon("cmadmin", "admin", null, false);
-            m_Services.AddService<ITimeProvider>(new StandardTimeProvider());
-            m_Services.AddService<ILowLevelDataAccess>(new LowLevelDataAccess());
-            m_Services.AddService<IDiscoveryAccessProvider>(new DiscoveryAccessProvider());
+            // The program's discovery access (the in-process server's hosts ask it for the
+            // organizational unit), here on a location in memory: no discovery server runs.
+            DiscoveryAccess.Instance.Initialize(false);
+            DiscoveryAccess.Instance.Source = new DiscoveryLocation(FactoryType.MemoryBased, "memory");
+            m_Services.AddService<IDiscoveryAccess>(DiscoveryAccess.Instance);
+            // The scheduler finds the task interpreter through the service locator.
             m_Services.AddService<ISchedulerTaskInterpreterFactory>(new InterpreterFactory());
         }
 
@@ -157,10 +160,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
                 AdoProvider = "Npgsql", ConnectionString = schema.ConnectionString, SchemaName = schema.SchemaName,
                 UserLevel = DataSourceUserLevel.Unittest, IsControllerVault = controllerVault,
             };
+            var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw", schema.SchemaName), ItemAuditTrailEnabled = true, VersioningEnabled = true };
             using (OpenCache())
             {
-                var host = ItemCache.GetItem<IDataSourceHost>(new Uri("chrom://localhost"));
-                return host.CreateDataSource("unittest" + schema.SchemaName, parameters, new Chromeleon7DataVaultSettingsAndConfiguration()).Url;
+                return ItemCache.GetHost("localhost").CreateDataSource("unittest" + schema.SchemaName, parameters, settings).Url;
             }
         }
 
