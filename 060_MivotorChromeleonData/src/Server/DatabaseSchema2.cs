@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			InjectionStatusTable = ReferenceDataSet.AddTable("CD_SAMPLESTATUS");
 
 			InjectionStatusStatusColumn = InjectionStatusTable.AddColumn("STATUS", typeof(int));
-			InjectionStatusNameColumn = InjectionStatusTable.AddColumn("NAME", typeof(string), false, 32);
+			InjectionStatusNameColumn = InjectionStatusTable.AddColumn("NAME", typeof(string), false, 16);
 
 			InjectionStatusTable.SetPrimaryKey(InjectionStatusStatusColumn);
 
