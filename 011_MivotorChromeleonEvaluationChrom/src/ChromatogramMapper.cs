@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             var sequence = item.Sequence;
             // Signed sequences cannot store cache-format chromatograms in a database whose schema
             // predates cache data, so writing fails before the base check.
-            if (sequence != null && sequence.ElectronicSignature.Status != SignatureStatus.NoSignature &&
+            if (sequence != null && sequence.ElectronicSignature.Status != SignatureStatus.None &&
                 item.CurrentTypeVersion >= Chromatogram.TypeVersionWithCacheData &&
                 ConnectionAdapter.PresentSchemaVersion < SchemaVersions.VersionWithCacheData)
             {

@@ -1,4 +1,3 @@
-#if CHROMATOGRAM_IN_BUILD // until 011 and the parts it needs (020, 035 processing methods) are in the solution
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -82,4 +81,3 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         }
     }
 }
-#endif
