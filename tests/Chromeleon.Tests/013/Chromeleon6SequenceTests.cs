@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
             Directory.Delete(m_Folder, true);
         }
 
-        [Fact(Skip = "A data source's child lists include its procedures, whose list class comes with 033 (not yet in the build)")]
+        [Fact]
         public void SequenceIsReadWithItsInjections()
         {
             using (var cache = new ItemCache())
