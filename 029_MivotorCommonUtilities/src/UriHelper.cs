@@ -180,6 +180,27 @@ namespace Mivotor.Common.Utilities
                 ThreadPool.QueueUserWorkItem(lookup);
         }
 
+        /// <summary>Compares addresses as <see cref="IsUriMatch"/> does (keys of lists of items by address).</summary>
+        public static IEqualityComparer<Uri> UriComparer { get; } = new UriMatchComparer();
+
+        private sealed class UriMatchComparer : IEqualityComparer<Uri>
+        {
+            public bool Equals(Uri left, Uri right)
+            {
+                return IsUriMatch(left, right);
+            }
+
+            public int GetHashCode(Uri uri)
+            {
+                // The host is left out: a short name and its full form match.
+                if (uri == null)
+                    return 0;
+                return uri.IsAbsoluteUri
+                    ? StringComparer.OrdinalIgnoreCase.GetHashCode(uri.Scheme + ":" + uri.Port + uri.AbsolutePath)
+                    : StringComparer.OrdinalIgnoreCase.GetHashCode(uri.OriginalString);
+            }
+        }
+
         /// <summary>Registers host names given in full, which need no look-up of their canonical form.</summary>
         public static void AddFixedHostNames(string[] hostNames)
         {

@@ -3,20 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Mivotor.Chromeleon.Common.InjectionQuery;
-using Mivotor.Chromeleon.Common.PerformanceMonitoring;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.DataAccess;
-using Mivotor.Chromeleon.DataInterfaces;
-using Mivotor.Chromeleon.DataTypes;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
-using Mivotor.Chromeleon.ReportFormula;
-using Mivotor.Chromeleon.Sieve;
-using Mivotor.Chromeleon.SieveData;
 using Mivotor.Common.ReportFormula;
 using log4net;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler;
-using IInjection = Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.IInjection;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -50,7 +42,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="queryItem">The query to execute.</param>
         /// <param name="datasource">The data source on which the query should be performed.</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataItem queryItem, IDataSource datasource)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataItem queryItem, IDataSource datasource)
         {
             return this.Execute(queryItem, datasource, null);
         }
@@ -62,7 +54,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="datasource">The data source on which the query should be performed.</param>
         /// <param name="context">An <see cref="IReportObject"/>.</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataItem queryItem, IDataSource datasource, IReportObject context)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataItem queryItem, IDataSource datasource, IReportObject context)
         {
             // The stored XML holds both parts of the query. Both are split out here and passed on,
             // together with the caller's report context.
@@ -77,7 +69,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="computed">The computed part of the query.</param>
         /// <param name="datasource">The data source on which the query should be performed.</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource)
         {
             return this.Execute(quickSearch, computed, datasource, null, null);
         }
@@ -90,7 +82,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="datasource">The data source on which the query should be performed.</param>
         /// <param name="context">An <see cref="IReportObject"/> context for the report formula.</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, IReportObject context)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, IReportObject context)
         {
             return this.Execute(quickSearch, computed, datasource, null, context);
         }
@@ -103,7 +95,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="datasource">The data source on which the query should be performed.</param>
         /// <param name="isCancellationPending">A function which allows the computed query loop to be cancelled</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, Func<bool> isCancellationPending)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, Func<bool> isCancellationPending)
         {
             return this.Execute(quickSearch, computed, datasource, isCancellationPending, null);
         }
@@ -117,7 +109,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="isCancellationPending">A function which allows the computed query loop to be cancelled</param>
         /// <param name="context">An <see cref="IReportObject"/> context for the report formula.</param>
         /// <returns>The injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, Func<bool> isCancellationPending, IReportObject context)
+        public IEnumerable<IInjection> Execute(IInjectionQueryDataModel quickSearch, IInjectionQueryDataModel computed, IDataSource datasource, Func<bool> isCancellationPending, IReportObject context)
         {
             // Starts empty, so a data source that is not ISupportDataBaseQuery yields no
             // injections and the computed stage is skipped.
@@ -187,7 +179,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="injectionList">The list of injections.</param>
         /// <param name="computed">The computed query.</param>
         /// <returns>The resulting list of injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> injectionList, IInjectionQueryDataModel computed)
+        public IEnumerable<IInjection> Execute(IEnumerable<IInjection> injectionList, IInjectionQueryDataModel computed)
         {
             return Execute(injectionList, computed, null);
         }
@@ -199,7 +191,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="computed">The computed query.</param>
         /// <param name="context">An <see cref="IReportObject"/> context for the report formula.</param>
         /// <returns>The resulting list of injections.</returns>
-        public IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> Execute(IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> injectionList, IInjectionQueryDataModel computed, IReportObject context)
+        public IEnumerable<IInjection> Execute(IEnumerable<IInjection> injectionList, IInjectionQueryDataModel computed, IReportObject context)
         {
             // Unlike the data-source overload, the access check here runs after the computed
             // query. An empty input list, an exception or an empty rule gives back an empty list
@@ -405,7 +397,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="itemList">Injection items from the quick search.</param>
         /// <param name="queryDataSource">Data source on which the query should be performed.</param>
         /// <returns>List of injection items.</returns>
-        private static IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> ExecuteComputedQuery(string formula, IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> itemList, ISupportDataBaseQuery queryDataSource)
+        private static IEnumerable<IInjection> ExecuteComputedQuery(string formula, IEnumerable<IInjection> itemList, ISupportDataBaseQuery queryDataSource)
         {
             return ExecuteComputedQuery(formula, itemList, queryDataSource, null);
         }
@@ -418,7 +410,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="queryDataSource">Data source on which the query should be performed.</param>
         /// <param name="isCancellationPending">A function which allows the loop to be cancelled</param>
         /// <returns>List of injection items.</returns>
-        private static IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> ExecuteComputedQuery(string formula, IEnumerable<Functionality.DataItemUtilities.Scheduler.IInjection> itemList, ISupportDataBaseQuery queryDataSource, Func<bool> isCancellationPending)
+        private static IEnumerable<IInjection> ExecuteComputedQuery(string formula, IEnumerable<IInjection> itemList, ISupportDataBaseQuery queryDataSource, Func<bool> isCancellationPending)
         {
             var reportFormula = new ReportFormula();
             // Parsed with the current thread's culture. This matches Execute building the formula
@@ -470,7 +462,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="injection">Injection, will be cached in the context</param>
         /// <param name="formula">Report formula, will be used to compute the result</param>
         /// <returns>True, if the report result is true.</returns>
-        private static bool SafeEvaluateForInjection(ReportCategoryHelper helper, InjectionQueryReportContext queryContext, Functionality.DataItemUtilities.Scheduler.IInjection injection, ReportFormula formula)
+        private static bool SafeEvaluateForInjection(ReportCategoryHelper helper, InjectionQueryReportContext queryContext, IInjection injection, ReportFormula formula)
         {
             try
             {
@@ -492,7 +484,7 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         /// <param name="queryContext">The context to be initialized</param>
         /// <param name="injection">The injection to be put into the context</param>
-        internal static void InitializeContext(InjectionQueryReportContext queryContext, Functionality.DataItemUtilities.Scheduler.IInjection injection)
+        internal static void InitializeContext(InjectionQueryReportContext queryContext, IInjection injection)
         {
             // Overwrites all injection-level fields, including setting Sequence and
             // ProcessingMethod to null. No values from the previous injection survive.

@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Common.Data;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Server;
@@ -145,7 +144,7 @@ namespace Mivotor.Chromeleon.Data
                 states = (SignatureStates)ctr;
 
                 //Special case, generates a check on NULL value
-                if (states == SignatureStates.Clear)
+                if (states == SignatureStates.None)
                 {
                     // Zero stands for Clear and later makes GetExpressionText add a NULL check,
                     // since an unsigned record has no stored status.

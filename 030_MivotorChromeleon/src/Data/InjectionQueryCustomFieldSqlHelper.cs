@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data.Server;
-using Mivotor.Chromeleon.DataAccess;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -62,7 +61,7 @@ namespace Mivotor.Chromeleon.Data
                         case ValueTypeId.DateTime:
                             m_CustomValueColumn = DatabaseSchema.CustomValueDateTimeValueColumn;
                             break;
-                        case ValueTypeId.Number:
+                        case ValueTypeId.TypeNumeric:
                             m_CustomValueColumn = DatabaseSchema.CustomValueNumericValueColumn;
                             break;
                         case ValueTypeId.String:

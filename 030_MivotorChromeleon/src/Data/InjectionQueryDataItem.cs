@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.Data
     [CmDataContract]
     //-------------------------------------------------------------------------------
     [TypeConverter(typeof(PropertiesDeluxeTypeConverter))]
-    [GlobalizedType(BaseName = "Mivotor.Chromeleon.Common.InjectionQuery.QueryResources")]
+    [GlobalizedType(BaseName = "Mivotor.Chromeleon.Common.InjectionQuery.Properties.QueryResources")]
     public class InjectionQueryDataItem
         : ParentItem<InjectionQueryDataItemData>, IInjectionQueryDataItem, ICustomFormulaSource
     #endregion
@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Data
         {
             // The item is built detached and only then attached, so the parent sees it with its
             // data already set.
-            MoveToInternal(-1, parent, ParentChildRelationType.Copied);
+            MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
         }
         
         /// <summary>
@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.Data
                 // source's query XML, preferences and formulas.
                 CloneData(query);
 
-                MoveToInternal(-1, parent, ParentChildRelationType.Copied);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
 
                 // Children are copied last because they need this item already attached as their
                 // parent; copyChild may skip any child and copyAborted may stop the whole copy.
@@ -198,7 +198,7 @@ namespace Mivotor.Chromeleon.Data
                 // A specific-version copy clones the data only; children are not copied here.
                 CloneData(query);
 
-                MoveToInternal(-1, parent, ParentChildRelationType.Copied);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Mivotor.Chromeleon.Data
             using (new PerformanceTimer("InjectionQueryDataItem.Copy", query.ToString(), PerformanceLog))
             {
                 CloneData(query);
-                MoveToInternal(-1, parent, ParentChildRelationType.Copied);
+                MoveToInternal(-1, parent, ParentChildRelationType.GeneralChild);
             }
         }
         #endregion

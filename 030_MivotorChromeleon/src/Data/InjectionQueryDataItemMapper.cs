@@ -83,10 +83,10 @@ namespace Mivotor.Chromeleon.Data
             var queryData = data as InjectionQueryDataItemData;
 
             //Get the report definition link
-            var reportDefinitionLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.PreferredReportDefinition, LinkType.ByName);
+            var reportDefinitionLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.QueryPreferredReportDefinition, LinkType.RelativeUrl);
             if (reportDefinitionLink == null)
             {
-                reportDefinitionLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.PreferredReportDefinition, LinkType.ByType);
+                reportDefinitionLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.QueryPreferredReportDefinition, LinkType.AbsoluteUrl);
             }
             if (reportDefinitionLink != null)
             {
@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.Data
             }
 
             //Get the data presentation link
-            var dataPresentationLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.PreferredDataPresentationLayout, LinkType.ByName);
+            var dataPresentationLink = ItemLinkHelper.TryGetCheckedLink(links, LinkUsage.QueryPreferredDataPresentationLayout, LinkType.RelativeUrl);
             if (dataPresentationLink != null)
             {
                 queryData.PreferredDataPresentationLayoutName = dataPresentationLink.TargetUrl;
@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Data
             else
             {
                 dataPresentationLink = ItemLinkHelper.TryGetCheckedLink(links,
-                    LinkUsage.PreferredDataPresentationLayout, LinkType.ByType);
+                    LinkUsage.QueryPreferredDataPresentationLayout, LinkType.AbsoluteUrl);
                 if (dataPresentationLink != null)
                 {
                     queryData.PreferredDataPresentationLayoutName = dataPresentationLink.TargetUrl;
@@ -161,7 +161,7 @@ namespace Mivotor.Chromeleon.Data
                     joinAlias = SequenceSignApproveTransactionJoinAlias;
                     idJoinAlias = SequenceSignApproveIdentityJoinAlias;
                     break;
-                case SignatureStates.Invalidated:
+                case SignatureStates.Obsolete:
                     // An invalidated signature has no signing identity to join. The empty string
                     // adds no join, but the caller still inserts a "(" for it.
                     return string.Empty;
@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.Data
                 case SignatureStates.Approved:
                     joinAlias = SequenceSignApproveTransactionJoinAlias;
                     break;
-                case SignatureStates.Invalidated:
+                case SignatureStates.Obsolete:
                     return string.Empty;
                 default:
                     throw new ArgumentOutOfRangeException("states");
@@ -320,7 +320,7 @@ namespace Mivotor.Chromeleon.Data
         private string CreateSequencePreferredReportQueryText()
         {
             // This is a left outer join, so sequences without a link row are kept, and a rule on
-            // the link column then sees NULL. The link usage is filtered to OpenByType through an
+            // the link column then sees NULL. The link usage is filtered to the sequence's preferred report through an
             // integer written into the SQL text.
             string queryString = string.Format(CultureInfo.InvariantCulture,
                 "LEFT OUTER JOIN {0} {1} ON ({2} = {3} AND {4} = {5})) ",
@@ -329,7 +329,7 @@ namespace Mivotor.Chromeleon.Data
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkSourceIdColumn, SequencePreferredReportDefinitionJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, SequenceVersionJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkLinkUsageColumn, SequencePreferredReportDefinitionJoinAlias),
-                (int)LinkUsage.OpenByType);
+                (int)LinkUsage.SequencePreferredReportDefinition);
 
             return queryString;
         }
@@ -348,7 +348,7 @@ namespace Mivotor.Chromeleon.Data
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkSourceIdColumn, SequenceDefaultViewSettingsJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, SequenceVersionJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkLinkUsageColumn, SequenceDefaultViewSettingsJoinAlias),
-                (int)LinkUsage.PreferredDataPresentationViewSettings);
+                (int)LinkUsage.SequencePreferredDataPresentationLayout);
 
             return queryString;
         }
@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.Data
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkSourceIdColumn, LinkedItemProcessingMethodAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, InjectionVersionJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkLinkUsageColumn, LinkedItemProcessingMethodAlias),
-                (int)LinkUsage.InjectionProcessingMethod);
+                (int)LinkUsage.SampleProcessingMethod);
 
             return builder.ToString();
         }
@@ -562,7 +562,7 @@ namespace Mivotor.Chromeleon.Data
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkSourceIdColumn, LinkedItemInstrumentMethodAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, InjectionVersionJoinAlias),
                 SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.LinkLinkUsageColumn, LinkedItemInstrumentMethodAlias),
-                (int)LinkUsage.InjectionInstrumentMethod);
+                (int)LinkUsage.SampleInstrumentMethod);
 
             return builder.ToString();
         }
@@ -905,7 +905,7 @@ namespace Mivotor.Chromeleon.Data
                   SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionTypeColumn, InjectionVersionJoinAlias),
                   predicateParameters.Count);
 
-                predicateParameters.Add(new CommandParameter(CommandManager.TypeConverters, InjectionItemTypeParameter, (int)ItemDataType.Sample));
+                predicateParameters.Add(new CommandParameter(CommandManager.TypeConverters, InjectionItemTypeParameter, (int)ItemTypeId.Injection));
             }
 
             // Only the version item id and parent id are selected. Items are then loaded by id.

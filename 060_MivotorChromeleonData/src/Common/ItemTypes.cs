@@ -319,6 +319,7 @@ namespace Mivotor.Chromeleon.Data.Common
             { ItemTypeId.SequenceLayout, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.ProcedureSample, "Mivotor.Chromeleon.Data.Procedures" },
             { ItemTypeId.AssociatedInstrument, "Mivotor.Chromeleon.Data.Procedures" },
+            { ItemTypeId.InjectionQuery, "Mivotor.InjectionQuery" },
         };
 
         private Type m_ClassType;

@@ -4,13 +4,10 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Helpers;
 using Mivotor.Chromeleon.Common.InjectionQuery.Properties;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.InjectionQuery;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Categories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Common.PropertiesHelper;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.Serialization;
@@ -21,6 +18,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
     [CmDataContract]
     public class InjectionQueryRule : QueryRuleBase,
         IInjectionQueryRule,
+        IInjectionQueryParent,
         ICmFormattedSerializable
     {
         #region Private Static Fields

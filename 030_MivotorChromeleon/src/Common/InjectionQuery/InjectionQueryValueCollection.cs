@@ -252,9 +252,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         {
             switch (typeId)
             {
-                case ValueTypeId.Text:
+                case ValueTypeId.TypeString:
                     return new TypeString();
-                case ValueTypeId.Number:
+                case ValueTypeId.TypeNumeric:
                     return CreateTypeNumeric();
                 case ValueTypeId.DateTime:
                     return new TypeDateTime();
@@ -400,7 +400,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
         private IType GetInjectionVariableType(string variable)
         {
-            return GetDataVariableType(variable, QueryableType.Injections);
+            return GetDataVariableType(variable, QueryableType.Injection);
         }
 
         private IEnumerable<string> GetPossibleValues()
@@ -598,11 +598,11 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             var valueTypeId = default(ValueTypeId);
                 if (type is TypeNumeric)
                 {
-                    valueTypeId = ValueTypeId.Number;
+                    valueTypeId = ValueTypeId.TypeNumeric;
                 }
                 else if (type is TypeString)
                 {
-                    valueTypeId = ValueTypeId.Text;
+                    valueTypeId = ValueTypeId.TypeString;
                 }
                 else if (type is TypeDateTime)
                 {
@@ -645,7 +645,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
         private IType GetSequenceVariableType(string variable)
         {
-            return GetDataVariableType(variable, QueryableType.Sequences);
+            return GetDataVariableType(variable, QueryableType.Sequence);
         }
 
         private IType GetVariableType()

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.ReportCategories;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
 
 namespace Mivotor.Chromeleon.Common.InjectionQuery
 {
@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             }
         }
 
-        public virtual ReportContext.InjectionQueryReportContext ReportContext
+        public virtual InjectionQueryReportContext ReportContext
         {
             get
             {

@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         /// On a parse error, or for null or empty input, the input is returned unchanged. Braces
         /// marking a pre-evaluation formula are removed before parsing and put back afterwards.
         /// </summary>
-        internal static string GetLocalizedReportFormula([CanBeNull] string invariantFormula)
+        internal static string GetLocalizedReportFormula([CanBeNull] this string invariantFormula)
         {
             if (!String.IsNullOrEmpty(invariantFormula))
             {
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         /// The reverse of the localizing conversion: the formula is parsed in the current thread's
         /// notation and written in invariant notation.
         /// </summary>
-        internal static string GetInvariantReportFormula([CanBeNull] string localizedFormula)
+        internal static string GetInvariantReportFormula([CanBeNull] this string localizedFormula)
         {
             if (!String.IsNullOrEmpty(localizedFormula))
             {
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             return localizedFormula;
         }
 
-        internal static bool IsPreEvaluationFormula(string formula)
+        internal static bool IsPreEvaluationFormula(this string formula)
         {
             // Both a leading and a trailing brace are needed; "{a" does not count.
             return !string.IsNullOrEmpty(formula) && formula.StartsWith("{") && formula.EndsWith("}");

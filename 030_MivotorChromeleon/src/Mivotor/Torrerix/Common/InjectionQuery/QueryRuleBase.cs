@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Torrerix.Evaluation.ReportCategories;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
 using System.Globalization;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
 
-namespace Mivotor.Torrerix.Common.InjectionQuery
+namespace Mivotor.Chromeleon.Common.InjectionQuery
 {
     /// <summary>
     /// Abstract class for performing common functions and maintaining commmon properties of query rule objects
@@ -65,7 +65,7 @@ namespace Mivotor.Torrerix.Common.InjectionQuery
         /// <summary>
         /// Gets the report context
         /// </summary>
-        public ReportContext.InjectionQueryReportContext ReportContext
+        public InjectionQueryReportContext ReportContext
         {
             // Resolved through the parent chain on every read, so a rule without a parent has no
             // report context.
