@@ -41,6 +41,44 @@ namespace Brimerel.Chromeleon.SieveData
         [ProtoMember(9)]
         public string Composition { get; set; }
 
+        // The component a frame belongs to and the figures the sieve computes for it (the frame
+        // query and the frame report category read them).
+        [ProtoMember(10)]
+        public int ComponentId { get; set; }
+
+        [ProtoMember(11)]
+        public double Mass { get; set; }
+
+        [ProtoMember(12)]
+        public double WeightedMass { get; set; }
+
+        [ProtoMember(13)]
+        public double Ratio { get; set; }
+
+        [ProtoMember(14)]
+        public double StdDev { get; set; }
+
+        [ProtoMember(15)]
+        public double Probability { get; set; }
+
+        [ProtoMember(16)]
+        public double MaxChange { get; set; }
+
+        [ProtoMember(17)]
+        public double ComponentScore { get; set; }
+
+        [ProtoMember(18)]
+        public int BaseComponent { get; set; }
+
+        [ProtoMember(19)]
+        public int PatternRecognitionElement { get; set; }
+
+        [ProtoMember(20)]
+        public int PatternRecognitionRoot { get; set; }
+
+        [ProtoMember(21)]
+        public int PatternRecognitionSize { get; set; }
+
         /// <summary>
         /// The frame's name, e.g. "Frame 12 (m/z 180.0634, 5.231 min)": the name of the component
         /// made of it.

@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Sieve
         private static bool MatchFrame(FrameQueryRuleCollection queryRuleCollection, Frame frame)
         {
             var matchedCount = 0;
-            foreach (var queryRule in queryRuleCollection)
+            foreach (FrameQueryRule queryRule in queryRuleCollection)
             {
                 var matchResults = MatchFrame(queryRule, frame);
                 if (matchResults)

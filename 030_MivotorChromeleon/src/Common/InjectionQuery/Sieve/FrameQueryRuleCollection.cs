@@ -27,7 +27,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Sieve
         /// </summary>
         internal FrameQueryRuleCollection(IQueryParent parent, FrameQueryRuleCollection queryRules) : base(parent)
         {
-            foreach (var queryRule in queryRules)
+            foreach (FrameQueryRule queryRule in queryRules)
             {
                 Add(new FrameQueryRule(this, queryRule));
             }
