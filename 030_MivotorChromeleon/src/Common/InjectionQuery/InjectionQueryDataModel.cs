@@ -380,7 +380,7 @@ public class InjectionQueryDataModel : IInjectionQueryDataModel, IQueryDataModel
         // name or alternative name; otherwise QueryDataSource stays unset.
         if (source.ReadUri(QueryDataSourceSerializationName, out queryDataSourceUrl, /* required = */false) &&
             !string.IsNullOrEmpty(queryDataSourceUrl.Host) &&
-            ItemCache.RootItem.DataSourceHosts.Any(item => item.Name.IsHostMatch(queryDataSourceUrl.Host) 
+            ItemCache.RootItem.DataSourceHosts.Any<IDataSourceHost>(item => item.Name.IsHostMatch(queryDataSourceUrl.Host) 
                     || item.AlternativeNames.Any(name=>name.IsHostMatch(queryDataSourceUrl.Host))))
         {
             IDataItem dataSource;
