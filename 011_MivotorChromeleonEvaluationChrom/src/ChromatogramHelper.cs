@@ -1,21 +1,15 @@
 #region Using directives
-using Mivotor.Chromeleon.Common.Infrastructure;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.AutoCalculatedResults;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.BilinearInterpolation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.LinearInterpolation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.SignalReader.Smoothing;
 using Mivotor.Chromeleon.RawData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Mivotor.Chromeleon.Data.Evaluation.Chromatogram;
 #endregion
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram
@@ -64,10 +58,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
 				switch (subtractionMode)
 				{
-					case BlankRunSubtractionMode.FixedBlankRun:
+					case BlankRunSubtractionMode.SubtractFixedInjection:
 						injection = processingMethod.BlankRunSubtraction.FixedInjection;
 						break;
-					case BlankRunSubtractionMode.RecentBlankRun:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						injection = chromatogram.Injection.GetRecentBlankRunInjection();
 						break;
 					default:
@@ -103,10 +97,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				IInjection blankRunInjection;
 				switch (subtractionMode)
 				{
-					case BlankRunSubtractionMode.FixedBlankRun:
+					case BlankRunSubtractionMode.SubtractFixedInjection:
 						blankRunInjection = processingMethod.BlankRunSubtraction.FixedInjection;
 						break;
-					case BlankRunSubtractionMode.RecentBlankRun:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						blankRunInjection = chromatogram.Injection.GetRecentBlankRunInjection();
 						break;
 					default:
@@ -144,7 +138,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 				if (blankRunInjection.IsInjectedBefore(timeOfSingleInjection))
 				{
 					IChannel channel = GetChannel(chromatogram);
-					signal = blankRunInjection.TryGetSignal(channel);
+					signal = InjectionExtensions.TryGetSignal(blankRunInjection, channel);
 				}
 
 				// Reaching here with null means the blank run was injected too late or has no
@@ -170,7 +164,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			var evaluationChromatogram = chromatogram as Chromatogram;
 			if (evaluationChromatogram == null)
 			{
-				channel = chromatogram.GetChannel();
+				channel = ChannelHelpers.GetChannel(chromatogram);
 			}
 			else
 			{
@@ -240,7 +234,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 		/// <summary>
 		/// Gets retention time format string with a 'F{0}' pattern, e.g. "F4".
 		/// </summary>
-		internal static string GetPreferredRetentionTimeFormat(double stepMin)
+		internal static string GetPreferredRetentionTimeFormat(this double stepMin)
 		{
 			// Example: stepMin 0.0002 gives -log10 of about 3.7, rounded up to 4, so "F4". The
 			// result is clamped to 3..10, so steps of 0.01 or larger still give "F3" and very
@@ -370,7 +364,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			return false;
 		}
 
-		internal static Channel GetChannel(ISignal signal, IDataItem nameProvider)
+		internal static Channel GetChannel(this ISignal signal, IDataItem nameProvider)
 		{
 			ISignalMetadata metadata = null;
 			if (signal != null)

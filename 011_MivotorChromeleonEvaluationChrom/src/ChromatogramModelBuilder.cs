@@ -11,11 +11,10 @@ using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Global;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Versioning;
 using Mivotor.Common.Utilities;
 using Mivotor.Common.Utilities.Memoization;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 using log4net;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram
@@ -354,7 +353,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         /// </summary>
         private static IEnumerable<ChromatogramModel> GetChromatogramModelsBeforeAndIncluding(ChromatogramModel model)
         {
-            var injections = model.Chromatogram.Injection.ContainingList;
+            var injections = model.Chromatogram.Injection.ContainingList.OfType<IInjection>().ToList();
             var chromatogramModels = new List<ChromatogramModel>(injections.Count);
 
             var currentChannel = model.Channel;
@@ -377,7 +376,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
         private static IEnumerable<ChromatogramModel> GetRetentionTimeStandardChromatogramModels(ChromatogramModel model)
         {
-            var injections = model.Chromatogram.Injection.ContainingList;
+            var injections = model.Chromatogram.Injection.ContainingList.OfType<IInjection>().ToList();
             var chromatogramModels = new List<ChromatogramModel>(injections.Count);
 
             var currentChannel = model.Channel;
@@ -1002,7 +1001,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
                     return new PeakDetectorClassic();
 
-                case DetectionAlgorithmMode.Curvature:
+                case DetectionAlgorithmMode.Smart:
 
                     return
                       new PeakDetection.CurvatureBased.PeakDetector(
@@ -1023,7 +1022,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             return channel != null 
                    && channel.MSSignalExtractionParameters != null 
-                   && channel.MSSignalExtractionParameters.TraceType == MSTraceType.TIC
+                   && channel.MSSignalExtractionParameters.TraceType == MSTraceType.TotalIon
                    && String.Equals(channel.ChannelName, "TIC", StringComparison.OrdinalIgnoreCase);
         }
         

@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.DataPointTransformations;
-using Mivotor.Common.Resources;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.ImportFramework.BaseImportFramework;
@@ -486,7 +485,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             get
             {
-                return m_RiderBaseline != null || (m_Type.Value & PeakTypes.MaskRider) != 0;
+                return m_RiderBaseline != null || (m_Type.Value & PeakTypes.IsRider) != 0;
             }
         }
 
@@ -584,7 +583,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 // The extended width determination is active only with an attached processing
                 // method set to Asim.
                 return ChromatogramModel != null && ChromatogramModel.ProcessingMethod != null
-                    && ChromatogramModel.ProcessingMethod.PeakWidthDetermination == PeakWidthDetermination.Asim;
+                    && ChromatogramModel.ProcessingMethod.PeakWidthDetermination == PeakWidthDetermination.UnresolvedPeaksExtension;
             }
         }
         #endregion
@@ -784,11 +783,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
                         if (Accuracy.IsInRange(riderMiddle, startTime, endTime))
                         {
-                            if (p.Is(PeakTypes.RiderPrevious))
+                            if (p.Is(PeakTypes.RiderUp))
                             {
                                 startTime = Math.Max(p.EndPoint.X, startTime);
                             }
-                            else if (p.Is(PeakTypes.RiderNext))
+                            else if (p.Is(PeakTypes.RiderDown))
                             {
                                 endTime = Math.Min(p.StartPoint.X, endTime);
                             }
@@ -803,8 +802,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             RetentionTimeDetermination retentionTimeDetermination = processingMethod.RetentionTimeDetermination;
             // Only height-based retention time determination is supported, and any other setting
             // throws.
-            if (retentionTimeDetermination != RetentionTimeDetermination.CorrectedHeight
-                && retentionTimeDetermination != RetentionTimeDetermination.Height)
+            if (retentionTimeDetermination != RetentionTimeDetermination.Relative
+                && retentionTimeDetermination != RetentionTimeDetermination.Absolute)
             {
                 throw EnumHelper.NotSupportedEnumerationValueException(retentionTimeDetermination);
             }
@@ -832,7 +831,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                     signal = sourceSignal;
                 }
             }
-            else if (IsRider || retentionTimeDetermination == RetentionTimeDetermination.CorrectedHeight)
+            else if (IsRider || retentionTimeDetermination == RetentionTimeDetermination.Relative)
             {
                 IDataPointInterpolation baseline = GetEffectiveBaseline();
 
@@ -847,7 +846,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             // Do the actual "peak" finding. Ie find the maximum.
             int indexOfApexDataPoint;
             // Negative peaks take the minimum of the same signal.
-            if (Is(PeakTypes.Negative))
+            if (Is(PeakTypes.IsNegative))
             {
                 indexOfApexDataPoint = DataPointListUtilities.GetIndexOfMinimumInIndexRange(
                     signal, indexOfStartPoint, indexOfEndPoint);
@@ -1466,6 +1465,33 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
         }
 
+        /// <summary>The group of the Smart detection the peak belongs to while it is detected.</summary>
+        internal PeakDetection.CurvatureBased.PeakGroup PeakGroup { get; set; }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasValidComponentAssignments()
+        {
+            Debug.Assert(HasValidComponentAssignment);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasInvalidComponentAssignments()
+        {
+            Debug.Assert(!HasValidComponentAssignment);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasValidPrimaryResults()
+        {
+            Debug.Assert(HasValidPrimaryResults);
+        }
+
+        [Conditional("DEBUG")]
+        internal void DebugAssertHasInvalidPrimaryResults()
+        {
+            Debug.Assert(!HasValidPrimaryResults);
+        }
+
         internal void VerifyInvariants()
         {
             double peakStart = StartPoint.X, peakEnd = EndPoint.X;
@@ -1486,7 +1512,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                     throw VerificationFailedException.ForPeak(this, Resources.ErrorRiderBaselineIsMissing);
                 }
 
-                if (riderBaseline.BaselineType == RiderBaselineType.Unknown)
+                if (riderBaseline.BaselineType == RiderBaselineType.UnknownEnumValue)
                 {
                     throw VerificationFailedException.ForPeak(this, Resources.ErrorUnknownRiderBaselineType);
                 }
@@ -1549,7 +1575,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 var peakBaseline = BaselineListHelper.GetBaselineOfPeak(Chromatogram.Baselines, this);
                 if (peakBaseline != null)
                 {
-                    if (this.Is(PeakTypes.HasSharpStartTransition))
+                    if (this.Is(PeakTypes.StartVertical))
                     {
                         var signalValueAtPeakStart = peakBaseline.SignalValue(StartPoint.X);
                         target.WriteProperty(Resources.XML_PEAK_BASELINE_LEVEL_AT_PEAK_START_DISPLAY_NAME,
@@ -1557,7 +1583,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                             signalValueAtPeakStart));
                     }
 
-                    if (this.Is(PeakTypes.HasSharpEndTransition))
+                    if (this.Is(PeakTypes.EndVertical))
                     {
                         var signalValueAtPeakEnd = peakBaseline.SignalValue(EndPoint.X);
                         target.WriteProperty(Resources.XML_PEAK_BASELINE_LEVEL_AT_PEAK_END_DISPLAY_NAME,

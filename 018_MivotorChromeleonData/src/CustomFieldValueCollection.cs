@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data
  /// The custom field values of an item, keyed by the mapping name of their field. A change of
  /// any value held is raised as CustomFieldValueChanged with the value as sender.
  /// </summary>
- public class CustomFieldValueCollection : KeyedCollection<string, ICustomFieldValue>, ICustomFieldValueCollection
+ public partial class CustomFieldValueCollection : KeyedCollection<string, ICustomFieldValue>, ICustomFieldValueCollection
  {
   public event PropertyChangedEventHandler CustomFieldValueChanged;
 
@@ -55,6 +55,12 @@ namespace Mivotor.Chromeleon.Data
 
   protected override void InsertItem(int index, ICustomFieldValue item)
   {
+   // A value of a field already held takes the place of the old one.
+   if (Contains(GetKeyForItem(item)))
+   {
+    SetItem(IndexOf(this[GetKeyForItem(item)]), item);
+    return;
+   }
    base.InsertItem(index, item);
    item.PropertyChanged += OnValueChanged;
   }

@@ -57,10 +57,11 @@ namespace Mivotor.Chromeleon.Data
         {
         }
 
-        // A new item is its own original: its copied id is its id.
+        // A new item is its own original: its copied id is its id. It is stored by inserting it.
         private DataItem(Guid id, string name)
             : this(ItemCache.Current, id, id, CurrentVersionTransactionNumber, name, null, -1, ParentChildRelationType.Normal)
         {
+            Inserted = true;
         }
 
         /// <summary>
@@ -69,6 +70,7 @@ namespace Mivotor.Chromeleon.Data
         protected DataItem(IDataItem item, string name)
             : this(item, Guid.NewGuid(), CurrentVersionTransactionNumber, name)
         {
+            Inserted = true;
         }
 
         /// <summary>
@@ -285,7 +287,7 @@ namespace Mivotor.Chromeleon.Data
                 foreach (ItemRelation relation in info.ChildRelations.Where(r => ItemTypeInfoCollection.Types[r.ChildType].IsCacheItem))
                 {
                     relations.Add(new ParentChildRelation(ItemTypeInfoCollection.Types[relation.ParentType].InterfaceType,
-                        ItemTypeInfoCollection.Types[relation.ChildType].InterfaceType));
+                        ItemTypeInfoCollection.Types[relation.ChildType].InterfaceType, 0, int.MaxValue, relation.RelationType));
                 }
             }
             return relations;
@@ -406,6 +408,7 @@ namespace Mivotor.Chromeleon.Data
             get { return m_DependentRedirectInfo; }
         }
 
+        [ForwardNestedChangedEvents(false)]
         public virtual ILockableItem TopLockingItem
         {
             get
@@ -1004,6 +1007,12 @@ namespace Mivotor.Chromeleon.Data
             AssureNotDeleted();
             CheckDelete(false);
             SetChangedStateUnchecked(TransactionalItemStates.Deleted);
+            // As a move, the delete keeps the first parent the item had in the transaction.
+            if (!OldParentIsValid)
+            {
+                OldParent = Parent;
+                OldParentRelation = ParentRelation;
+            }
             foreach (IDataItem descendant in GetTransactionedDescendantsForDeleteCheck())
             {
                 DataItem item = descendant as DataItem;

@@ -5,6 +5,8 @@ namespace Mivotor.Chromeleon.Data
   /// </summary>
   public enum ComponentMatch
   {
+    // The peak a spectral library search identifies.
+    Library = 10,
     /// <summary>
     /// Zero is the unknown value and has no documented behavior; a default-initialized field reads
     /// as unknown, not as First.
@@ -31,6 +33,13 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     SpectrumTime = 5,
     // Matches a component by the correlation of its mass traces (020's sieve components).
-    MSCorrelation = 6
+    MSCorrelation = 6,
+
+    // Names the processing method objects use; where an existing value means the same, the name stands for it.
+    Closest = Nearest,
+    Larger = Greatest,
+    Any = 7,
+    Smaller = 8,
+    Neighbour = 9
   }
 }

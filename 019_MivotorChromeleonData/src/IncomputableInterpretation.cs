@@ -25,6 +25,13 @@ namespace Mivotor.Chromeleon.Data
 		/// <summary>
 		/// Unknown incomputable interpretation
 		/// </summary>
-		UnknownEnumValue = 2
+		UnknownEnumValue = 2,
+
+		// Names the processing method objects use; where an existing value means the same, the name stands for it.
+		Pass = Passed,
+		Fail = Failed,
+
+		// A result that cannot be computed is replaced by a value found otherwise (the name the system suitability tests start with).
+		Imputation = 3
 	};
 }

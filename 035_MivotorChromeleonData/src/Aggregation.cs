@@ -158,6 +158,8 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
         public FormatInfo DefaultFormatInfo
         {
             get

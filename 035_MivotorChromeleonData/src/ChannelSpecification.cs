@@ -111,6 +111,8 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
         public FormatInfo DefaultFormatInfo
         {
             get
@@ -240,7 +242,7 @@ namespace Mivotor.Chromeleon.Data
         {
             result = null;
 
-            return new ParseResult();
+            return ParseResult.Successful;
         }
 
         #region ICloneable Members

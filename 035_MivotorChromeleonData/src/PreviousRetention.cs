@@ -526,6 +526,8 @@ namespace Mivotor.Chromeleon.Data
             Parse(text, m_FormatInfo);
         }
 
+        IFormatProvider IValue.DefaultFormatInfo { get { return DefaultFormatInfo; } set { DefaultFormatInfo = FormatInfo.From(value); } }
+
         public FormatInfo DefaultFormatInfo
         {
             get

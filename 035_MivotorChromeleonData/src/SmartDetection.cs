@@ -6,9 +6,10 @@ using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Properties;
-using Mivotor.Common.EventBroker;
 using Mivotor.Common.Globalization;
+using Mivotor.Common.EventBroker;
 using Mivotor.Common.Serialization;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data
 {

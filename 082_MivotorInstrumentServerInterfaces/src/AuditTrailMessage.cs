@@ -43,6 +43,9 @@ namespace Mivotor.InstrumentServerInterfaces
         FractionTubeInformation,
         /// <summary>A trigger of the program fired (TriggerName names it).</summary>
         Trigger,
+        // Processing steps before and after the detector (a property message names the step, e.g. the dual column ID).
+        UpstreamProcessing,
+        DownstreamProcessing,
         // Names 020's audit trail evaluation uses: property values of devices (also those the
         // older data system logged, and those of controls), commands, tray changes and collected
         // fractions.

@@ -8,22 +8,14 @@ using System.Linq;
 using System.Runtime.Caching;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Imports;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Baselines;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Baselines;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Classic;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Corrections;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Divo;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.EW;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Genesis;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ICIS;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Utilities.Memoization;
-using BlankRunSubtraction = Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Baselines.BlankRunSubtraction;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 
 #endregion
 
@@ -437,7 +429,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 // With void-peak handling, dead time and the end of the first component window
                 // affect detection, so they are hashed only in that case.
                 writer.Write(ProcessingMethod.DelayTimeSettings.DeadTime);
-                writer.Write(VoidVolumeTreatment.GetEndOfFirstComponentWindow(ProcessingMethod.Components));
+                writer.Write(VoidVolumeTreatment.GetEndOfFirstComponentWindow(ProcessingMethod.Components.ToList()));
             }
             else
             {
@@ -543,7 +535,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                             break;
                         // In Standards mode only retention-time standard injections are included;
                         // in All mode every earlier injection is.
-                        if (previousRetentionInjections != PreviousRetentionInjections.Standards || injection.Is(SampleType.RetentionTimeStandard))
+                        if (previousRetentionInjections != PreviousRetentionInjections.Standards || injection.Is(SampleType.Standard))
                         {
                             var copiedId = injection.CopiedId;
                             writer.Write(copiedId);
@@ -556,7 +548,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                             {
                                 // A chromatogram that was not injected before the lock threshold
                                 // is treated as absent, and only its CopiedId is written.
-                                var previousChromatogram = (IChromatogramInvalidationTarget) injection.TryGetChromatogramIfInjectedBefore(channel, injectionLockThreshold);
+                                var previousChromatogram = (IChromatogramInvalidationTarget) InjectionExtensions.TryGetChromatogramIfInjectedBefore(injection, channel, injectionLockThreshold);
                                 if (previousChromatogram != null)
                                 {
                                     var provider = previousChromatogram.TryGetDependencyHashProvider();
@@ -614,7 +606,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             if (!m_PreviousRetentionModePerChannel.TryGetValue(channelKey, out mode))
             {
                 mode = PreviousRetentionInjections.None;
-                var components = ProcessingMethod.Components.GetComponentsOfChannel(target.Channel);
+                var components = ProcessingMethod.GetComponentsOfChannel(target.Channel);
                 foreach (var component in components)
                 {
                     var previousRetention = component.PreviousRetention;
@@ -623,7 +615,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                         // All takes precedence over Standards: the first All-mode component ends
                         // the scan, while Standards can still be raised to All by a later
                         // component.
-                        if (previousRetention.Mode == PreviousRetentionMode.Standard)
+                        if (previousRetention.Mode == PreviousRetentionMode.StandardsOnly)
                         {
                             mode = PreviousRetentionInjections.Standards;
                         }
@@ -696,7 +688,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             if (!m_AnyComponentUsesRetentionTimeStandard.HasValue)
             {
-                m_AnyComponentUsesRetentionTimeStandard = ProcessingMethod.Components.Any(component => component.Retention.Interpretation == RetentionInterpretation.Standard);
+                m_AnyComponentUsesRetentionTimeStandard = ProcessingMethod.Components.Any(component => component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard);
             }
             // A false cached answer for the whole method skips the per-channel lookup.
             if (m_AnyComponentUsesRetentionTimeStandard == false)
@@ -710,8 +702,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             bool result;
             if (!m_UseRententionTimeStandardPerChannel.TryGetValue(channelKey, out result))
             {
-                var components = ProcessingMethod.Components.GetComponentsOfChannel(target.Channel);
-                result = components.Any(component => component.Retention.Interpretation == RetentionInterpretation.Standard);
+                var components = ProcessingMethod.GetComponentsOfChannel(target.Channel);
+                result = components.Any(component => component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard);
                 m_UseRententionTimeStandardPerChannel[channelKey] = result;
             }
             return result;
@@ -797,13 +789,13 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 writer.Write(ProcessingMethod.RetentionTimeDetermination);
                 // Automatic peak width writes nothing, so switching to it gives the same hash as
                 // not having the setting.
-                if (ProcessingMethod.PeakWidthDetermination != PeakWidthDetermination.Automatic)
+                if (ProcessingMethod.PeakWidthDetermination != PeakWidthDetermination.Default)
                 {
                     writer.Write(ProcessingMethod.PeakWidthDetermination);
                 }
                 // Quality-control injections are not matrix-corrected, so they do not depend on
                 // matrix injections.
-                if (ProcessingMethod.MatrixBlankSubtractionEnabled && !chromatogram.Injection.Is(SampleType.QualityControl))
+                if (ProcessingMethod.MatrixBlankSubtractionEnabled && !chromatogram.Injection.Is(SampleType.Validation))
                 {
                     WriteMatrixInjections(writer, chromatogram);
                 }
@@ -857,7 +849,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             // Matrix injections after the lock threshold are skipped entirely, including their
             // CopiedId.
-            var chromatogram = (IChromatogramInvalidationTarget) injection.TryGetChromatogramIfInjectedBefore(channel, singleInjectionLockThreshold);
+            var chromatogram = (IChromatogramInvalidationTarget) InjectionExtensions.TryGetChromatogramIfInjectedBefore(injection, channel, singleInjectionLockThreshold);
             if (chromatogram != null)
             {
                 var provider = chromatogram.TryGetDependencyHashProvider();
@@ -1036,7 +1028,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             {
                 WritePreviousRetention(writer, component.PreviousRetention);
                 WriteRetention(writer, component.Retention, component.RequiresReferencePeak);
-                if (component.Retention.Interpretation == RetentionInterpretation.Standard)
+                if (component.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard)
                 {
                     // The tolerance is written only when it has a positive value.
                     if (component.RetentionStandardRatioTolerance.Value > 0 && component.RetentionStandardRatioTolerance.Value.HasValue)
@@ -1049,7 +1041,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 WriteWindow(writer, window);
                 // Library and Unknown matching use spectra, so reference spectra and, once for the
                 // channel, the UV settings become dependencies.
-                if (window.ComponentMatch == ComponentMatch.Library || window.ComponentMatch == ComponentMatch.Unknown)
+                if (window.ComponentMatch == ComponentMatch.Library || window.ComponentMatch == ComponentMatch.UnknownEnumValue)
                 {
                     WriteReferenceSpectrumSettings(writer, component.ReferenceSpectrumSettings);
                     anyComponentMatchesWithSpectra = true;
@@ -1153,7 +1145,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             if (!m_AnyForcedComponent.HasValue)
             {
-                m_AnyForcedComponent = m_ProcessingMethod.Components.Any(c => c.ComponentType != ComponentType.Peak);
+                m_AnyForcedComponent = m_ProcessingMethod.Components.Any(c => c.ComponentType != ComponentType.Auto);
             }
             if (m_AnyForcedComponent == false)
             {
@@ -1170,7 +1162,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
             }
             result = ProcessingMethod.GetComponentsOfChannel(channel)
                 // Is the component a forced component?
-                .Any(c => c.ComponentType != ComponentType.Peak);
+                .Any(c => c.ComponentType != ComponentType.Auto);
             m_HasForcedComponentForChannelCache[channelKey] = result;
             return result;
         }
@@ -1516,7 +1508,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
         {
             None,
             /// <summary>
-            /// See <see cref="PreviousRetentionMode.Standard"/>
+            /// See <see cref="PreviousRetentionMode.StandardsOnly"/>
             /// </summary>
             Standards,
             /// <summary>

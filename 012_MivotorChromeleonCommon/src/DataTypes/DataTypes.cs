@@ -48,20 +48,23 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         /// <summary>The format the binding value is written and read with.</summary>
         IFormatProvider DefaultFormatInfo { get; set; }
+
+        /// <summary>Whether the text (as bound to a control) is a value this value may take.</summary>
+        ParseResult Validate(string text);
     }
 
     /// <summary>Tells when the value changes (an instrument's online values follow the instrument).</summary>
-    public interface INumericValue : IValue, INotifyPropertyChanged
+    public interface INumericValue : IValue, INotifyPropertyChanged, ICloneable
     {
         double? Value { get; set; }
     }
 
-    public interface IStringValue : IValue
+    public interface IStringValue : IValue, ICloneable
     {
         string Value { get; set; }
 
-        /// <summary>Reads the text with the format info and, when the type allows it, takes it as the value.</summary>
-        ParseResult Parse(string text, IFormatProvider formatInfo);
+        /// <summary>Reads the text with the format info and takes it as the value; a text the type does not allow throws a ParseException.</summary>
+        void Parse(string text, IFormatProvider formatInfo);
     }
 
     public interface IDateTimeValue : IValue
@@ -77,7 +80,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         bool UnknownTimeZone { get; set; }
     }
 
-    public interface INumericRange : IValue
+    public interface INumericRange : IValue, ICloneable, INotifyPropertyChanged
     {
         /// <summary>Sets both ends after checking them against the type.</summary>
         void SetRange(double? minimum, double? maximum);
@@ -87,14 +90,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         double? MaximumValue { get; }
     }
 
-    public interface IFormulaString : IValue
-    {
-    }
-
-    public interface IInterpretedFormulaString : IFormulaString
-    {
-    }
-
     /// <summary>Why reading or checking a text failed.</summary>
     public enum ParseError
     {
@@ -102,7 +97,23 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         /// <summary>The value is not allowed (e.g. outside the range, or a name that is taken).</summary>
         InvalidValue,
         /// <summary>The text is no value of the type.</summary>
-        CouldNotParse
+        CouldNotParse,
+
+        // Names the processing method objects give the outcomes: success, values not allowed, texts that are no values, missing texts and values a type cannot take.
+        Success = OK,
+        NoError = OK,
+        Error = InvalidValue,
+        Other = InvalidValue,
+        OtherError = InvalidValue,
+        ComponentMatchMissing = InvalidValue,
+        InvalidFormat = CouldNotParse,
+        CantParseAsType = CouldNotParse,
+        NonNumericError = CouldNotParse,
+        NullString = 3,
+        EmptyString = 4,
+        EmptyStringNotAllowed = EmptyString,
+        NotSupported = 5,
+        NotSupportedForType = NotSupported
     }
 
     /// <summary>The outcome of reading or checking a text: success, or the reason it failed.</summary>
@@ -125,6 +136,26 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public static ParseResult Failed(string message)
         {
             return new ParseResult(ParseError.InvalidValue, message);
+        }
+
+        /// <summary>The outcome of the error, with the message that tells it.</summary>
+        public static ParseResult FromError(ParseError error)
+        {
+            switch (error)
+            {
+                case ParseError.OK:
+                    return Successful;
+                case ParseError.CouldNotParse:
+                    return new ParseResult(error, "The text is no value of the type.");
+                case ParseError.NullString:
+                    return new ParseResult(error, "A value is required.");
+                case ParseError.EmptyString:
+                    return new ParseResult(error, "An empty text is not allowed.");
+                case ParseError.NotSupported:
+                    return new ParseResult(error, "The value cannot be entered as text.");
+                default:
+                    return new ParseResult(error, "The value is not allowed.");
+            }
         }
     }
 
@@ -201,35 +232,41 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// <summary>
     /// How numbers are written and read: the culture, and whether the unit of the type is appended.
     /// </summary>
-    public class NumericFormatInfo : IFormatProvider
+    [CmDataContract]
+    public class NumericFormatInfo : FormatInfo
     {
         /// <summary>Culture-independent text, e.g. for values stored as text.</summary>
-        public static readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
+        public static new readonly NumericFormatInfo InvariantCultureFormat = new NumericFormatInfo(CultureInfo.InvariantCulture, false);
+
+        /// <summary>The current culture (at the time of use), without units.</summary>
+        public NumericFormatInfo()
+        {
+        }
 
         public NumericFormatInfo(CultureInfo culture, bool useUnits)
+            : base(culture)
         {
-            Culture = culture;
             UseUnits = useUnits;
         }
 
         /// <summary>The text of the current culture (the culture at the time of use).</summary>
         public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);
 
-        public CultureInfo Culture { get; private set; }
-
-        /// <summary>Appends the unit of the type to a formatted value.</summary>
-        public bool UseUnits { get; private set; }
-
-        public object GetFormat(Type formatType)
+        /// <summary>Numbers are written with the digits of their type; otherwise with all their digits.</summary>
+        public bool LimitDigits
         {
-            return Culture.GetFormat(formatType);
+            get { return m_LimitDigits; }
+            set { m_LimitDigits = value; }
         }
+
+        [CmDataMember(MemberName = "LimitDigits")]
+        private bool m_LimitDigits = true;
 
         internal static CultureInfo CultureOf(IFormatProvider formatInfo)
         {
-            var numericFormat = formatInfo as NumericFormatInfo;
-            if (numericFormat != null)
-                return numericFormat.Culture;
+            var format = formatInfo as FormatInfo;
+            if (format != null)
+                return format.Culture;
             return formatInfo as CultureInfo ?? CultureInfo.CurrentCulture;
         }
     }
@@ -238,7 +275,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// Value comparison of numeric values: two values are equal when both are missing or both
     /// hold the same number, whatever objects hold them.
     /// </summary>
-    public static class TypeNumericHelper
+    public static partial class TypeNumericHelper
     {
         public static bool IsEqualValue(this INumericValue value, INumericValue other)
         {
@@ -276,7 +313,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     }
 
     /// <summary>Conversions the readers of older stored data need.</summary>
-    public static class TypeSystemUtilities
+    public static partial class TypeSystemUtilities
     {
         /// <summary>
         /// A date and time without offset as a date and time with the local offset; near the ends of the

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
 using Mivotor.Chromeleon.Data;
-using Mivotor.DataTypeDefinitions.Peak;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.FrameworkExtensions;
 using Mivotor.Chromeleon.DataPointTransformations;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 
@@ -589,10 +587,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             IDataPointList signalData;
             switch (method.RetentionTimeDetermination)
             {
-                case RetentionTimeDetermination.MaxHeight:
+                case RetentionTimeDetermination.Absolute:
                     signalData = signal;
                     break;
-                case RetentionTimeDetermination.MaxHeightOverBaseline:
+                case RetentionTimeDetermination.Relative:
                     IDataPointInterpolation effectiveBaseline = GetEffectiveBaseline(peak);
                     // Signal minus baseline, so the apex is the point of greatest height over the
                     // baseline rather than the raw maximum.

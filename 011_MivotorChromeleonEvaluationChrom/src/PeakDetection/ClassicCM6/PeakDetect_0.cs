@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataObjectModel.Interfaces;
-using Mivotor.Chromeleon.DataObjectModel.Util;
 using Mivotor.Chromeleon.RawData;
 using inttype = System.Int32;
 using doubletype = System.Double;
@@ -958,7 +956,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 {
                     break;
                 }
-                if (pointP.ParameterName == DetectionParameterName.Noise)
+                if (pointP.ParameterName == DetectionParameterName.Sensitivity)
                 {
                     detNoise = pointP.ParameterValue.Value.Value;
                 }

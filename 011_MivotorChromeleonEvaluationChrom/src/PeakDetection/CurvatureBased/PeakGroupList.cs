@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Mivotor.Chromeleon.Base;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Diagnostics;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBased
 {
@@ -92,7 +90,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 		{
 			if (m_Result.DetectionParameterSignals.BaselineType == null)
 			{
-				return BaselineType.PerpendicularDrop;
+				return BaselineType.DropPerpendicular;
 			}
 			Debug.Assert(m_Result.DetectionParameterSignals.BaselineType != null);
 			return m_Result.DetectionParameterSignals.BaselineType.At(peak.ApexPoint.X);
@@ -103,6 +101,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			foreach (var peak in group)
 			{
 				m_GroupOfPeak[peak] = group;
+				peak.PeakGroup = group;
 			}
 			m_Groups.Insert(index, group);
 			// m_Result.Baselines is kept index-aligned with m_Groups; every insert into one must
@@ -160,9 +159,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 						if (result2 == null)
 						{
 							peak.RiderBaseline = null;
-							peak.Clear(PeakTypes.RiderAfter);
-							peak.Clear(PeakTypes.RiderBefore);
-							peak.Clear(PeakTypes.AmbiguosRider);
+							peak.Clear(PeakTypes.RiderDown);
+							peak.Clear(PeakTypes.RiderUp);
+							peak.Clear(PeakTypes.IsRider);
 						}
 						else
 						{
@@ -173,7 +172,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 
 				// Rebuilt groups always use perpendicular drop whatever the old type was; riders
 				// that kept a main peak are reskimmed afterwards.
-				var list = new PeakGroup(peaks, BaselineType.PerpendicularDrop);
+				var list = new PeakGroup(peaks, BaselineType.DropPerpendicular);
 
 				if (anyRemovedRider)
 				{
@@ -305,7 +304,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 					// With a snapped baseline, removing a main peak rebuilds the rest of the group
 					// from the hull, split into the peaks to the left and to the right of the
 					// removed peak.
-					if (group.BaselineType == BaselineType.PerpendicularDrop && m_Result.DetectionParameterSignals.SnapBaseline.At(retTimeOfRemovedPeak))
+					if (group.BaselineType == BaselineType.DropPerpendicular && m_Result.DetectionParameterSignals.SnapBaseline.At(retTimeOfRemovedPeak))
 					{
 						List<Peak> peaksLeft, peaksRight;
 
@@ -391,6 +390,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 			foreach (var peak in peaks)
 			{
 				m_GroupOfPeak[peak] = target;
+				peak.PeakGroup = target;
 			}
 		}
 
