@@ -309,7 +309,7 @@ namespace Mivotor.Chromeleon.Data;
             {
                 // The format info is cloned so that setting CultureInvariant does not change the
                 // value's shared default.
-                var formatInfo = numeric.DefaultFormatInfo.Clone() as FormatInfo;
+                var formatInfo = FormatInfo.From(numeric.DefaultFormatInfo).Clone() as FormatInfo;
                 formatInfo.CultureInvariant = m_CultureInvariant;
 
                 var numType = numeric.ChromeleonType as ITypeNumeric;

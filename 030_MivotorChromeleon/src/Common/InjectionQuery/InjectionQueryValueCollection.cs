@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         {
             // Throws if the collection holds no values, so callers need at least one value before
             // formatting.
-            get { return this.Values.First().DefaultFormatInfo; }
+            get { return FormatInfo.From(this.Values.First().DefaultFormatInfo); }
         }
 
         private InjectionQueryRule QueryRule { get; set; }

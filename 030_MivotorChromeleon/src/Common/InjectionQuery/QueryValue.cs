@@ -205,7 +205,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             get { return Value.ChromeleonType; }
         }
 
-        public FormatInfo DefaultFormatInfo
+        public IFormatProvider DefaultFormatInfo
         {
             get { return Value.DefaultFormatInfo; }
             set { Value.DefaultFormatInfo = value; }
@@ -217,8 +217,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         }
 
         //format information will be passed from already localized/invariant value
-        public void Parse(string text, FormatInfo formatInfo)
+        public void Parse(string text, IFormatProvider formatProvider)
         {
+            FormatInfo formatInfo = FormatInfo.From(formatProvider);
             try
             {
                 // The culture used to spot a formula must match the one used to parse it.
@@ -300,7 +301,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
         public ParseResult Validate(string text)
         {
-            ParseResult result = ParseResult.Empty;
+            ParseResult result = ParseResult.Successful;
 
             try
             {

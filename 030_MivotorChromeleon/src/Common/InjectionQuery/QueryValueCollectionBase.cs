@@ -291,7 +291,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                             // The invariant format has to match how ToString produced the text
                             // with cultureInvariant, otherwise decimal and date separators would
                             // be read wrongly.
-                            var formatInfo = cultureInvariant ? value.DefaultFormatInfo.ToCultureInvariantFormatInfo() : value.DefaultFormatInfo;
+                            var formatInfo = cultureInvariant ? FormatInfo.From(value.DefaultFormatInfo).ToCultureInvariantFormatInfo() : value.DefaultFormatInfo;
 
                             value.Parse(stringValue, formatInfo); // will convert arbitrary values
                             newValues.Add(value);
@@ -391,7 +391,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
             EnsureValueIntegrity();
 
-            var result = ParseResult.Empty;
+            var result = ParseResult.Successful;
 
             if (Comparison != ComparisonOperator.Empty && Comparison != ComparisonOperator.NotEmpty)
             {
@@ -404,7 +404,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                     // collection share one type and format.
                     result = m_Values[0].Validate(values[i]);
                     // Checking stops at the first failure, so the result describes the first
-                    // invalid piece; for Empty and NotEmpty ParseResult.Empty is returned without
+                    // invalid piece; for Empty and NotEmpty ParseResult.Successful is returned without
                     // any check.
                     if (result == null || !result.Success)
                     {

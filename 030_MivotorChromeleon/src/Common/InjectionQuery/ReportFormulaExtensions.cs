@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                     // back in the same culture mode, ignoring case.
                     if (actualValue.NumericValue != null)
                     {
-                        var formattedValue = actualValue.NumericValue.ToString(CultureInvariant ? actualValue.DefaultFormatInfo.ToCultureInvariantFormatInfo() : actualValue.DefaultFormatInfo);
+                        var formattedValue = actualValue.NumericValue.ToString(CultureInvariant ? FormatInfo.From(actualValue.DefaultFormatInfo).ToCultureInvariantFormatInfo() : actualValue.DefaultFormatInfo);
                         if (!string.Equals(formattedValue, (string)expectedValue, StringComparison.OrdinalIgnoreCase))
                         {
                             throw ErrorException(node, Chromeleon.Common.InjectionQuery.Properties.Resources.ReportFormulaError_IncompatibleValue, expectedValue, formattedValue);

@@ -305,7 +305,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
         {
           // Cloned so switching the culture flag does not change the value's shared default
           // format.
-          FormatInfo formatInfo = numericValue.DefaultFormatInfo.Clone() as FormatInfo;
+          FormatInfo formatInfo = FormatInfo.From(numericValue.DefaultFormatInfo).Clone() as FormatInfo;
           formatInfo.CultureInvariant = cultureInvariant;
           ITypeNumeric chromeleonType = numericValue.ChromeleonType as ITypeNumeric;
           if (chromeleonType != null && numericValue.Value.HasValue && chromeleonType.DiscreteValues.Find(numericValue.Value.Value) != null)
