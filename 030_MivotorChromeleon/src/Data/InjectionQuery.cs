@@ -565,7 +565,7 @@ namespace Mivotor.Chromeleon.Data
             // are used, because peaks and those values are reached through a chromatogram.
             if (helper.ChromatogramCategoryAvailable || helper.PeakCategoryAvailable || helper.AuditTrailCategoryAvailable || helper.PreconditionCategoryAvailable)
             {
-                chromatograms = context.Injection.Signals.Select(signal => signal.Chromatogram);
+                chromatograms = context.Injection.Signals.Select<ISignal, IChromatogram>(signal => signal.Chromatogram);
             }
 
             return EnumerateWithAtLeastOneElement(chromatograms);
@@ -598,7 +598,7 @@ namespace Mivotor.Chromeleon.Data
 
                 if (helper.UnidentifiedPeakGroupCategoryAvailable)
                 {
-                    foreach (var peakGroup in processingMethod.UnidentifiedPeakGroups)
+                    foreach (IUnidentifiedPeakGroup peakGroup in processingMethod.UnidentifiedPeakGroups)
                     {
                         addNullIdentificationCase = false;
                         yield return peakGroup;

@@ -749,7 +749,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                         {
                             // Every category in the formula must be a known category identifier,
                             // ignoring case.
-                            return categories.All(category => Constants.CategoryIdentifiers.Contains(category, StringComparer.OrdinalIgnoreCase));
+                            return categories.All(category => Evaluation.ReportCategories.Utilities.Constants.CategoryIdentifiers.Contains(category, StringComparer.OrdinalIgnoreCase));
                         }
                         return false;
                     }

@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                         && (formula.FormulaRootNode.LeftNode != null || formula.FormulaRootNode.RightNode != null))
                     {
                         List<string> categories = formula.FindAllReportCategories().ToList();
-                        return categories.Any() && categories.All(category => Constants.CategoryIdentifiers.Contains(category, StringComparer.OrdinalIgnoreCase));
+                        return categories.Any() && categories.All(category => Evaluation.ReportCategories.Utilities.Constants.CategoryIdentifiers.Contains(category, StringComparer.OrdinalIgnoreCase));
                     }
                 }
             }
