@@ -130,6 +130,10 @@ namespace Mivotor.Chromeleon.Data
 				throw new NotSupportedException(typeof(IInjectionQueryRun).Name);
 			}
 
+			// The mapper builds its SQL with the connection's metadata, so the vault is connected
+			// (again after a lost connection) as for every other read.
+			Connect();
+			AssertSchemaReadCompatibility();
 			using (new PerformanceTimer("ExecuteQuery", dataItem.ToString(), PerformanceLog))
 			{
 				return queryRun.Execute(dataItem).ToList();

@@ -251,6 +251,9 @@ namespace Mivotor.Common.Serialization
 		/// <summary>The element of <paramref name="name"/>; null when it is missing and not required.</summary>
 		private XmlElement Find(string name, bool required)
 		{
+			// An empty name is the value of the source itself, as the target writes it.
+			if (string.IsNullOrEmpty(name))
+				return Element;
 			var element = CmContractSerializer.FindChild(Element, name);
 			if (element == null && required)
 				throw new CmSerializationException(string.Format(CultureInfo.InvariantCulture, "Required value '{0}' is missing in '{1}'.", name, Name));

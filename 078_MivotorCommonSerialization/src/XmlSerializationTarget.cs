@@ -129,6 +129,10 @@ namespace Mivotor.Common.Serialization
 
 		private XmlElement Append(string name)
 		{
+			// An empty name is the value of the target itself (a list of sub-targets of one name,
+			// each holding its value).
+			if (string.IsNullOrEmpty(name))
+				return Element;
 			return CmContractSerializer.AppendElement(Element, name);
 		}
 	}

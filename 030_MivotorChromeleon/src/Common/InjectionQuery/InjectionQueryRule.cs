@@ -19,6 +19,8 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
     public class InjectionQueryRule : QueryRuleBase,
         IInjectionQueryRule,
         IInjectionQueryParent,
+        ICmSerializable,
+        ICmExtensibleDataObject,
         ICmFormattedSerializable
     {
         #region Private Static Fields
