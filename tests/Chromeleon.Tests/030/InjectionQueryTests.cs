@@ -56,6 +56,29 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             Assert.Equal(new[] { "Blank", "Standard 2" }, names);
         }
 
+        [Fact]
+        public void AQueryItemStoredInTheVault_IsReadBackAndRunThere()
+        {
+            Uri queryUrl;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var folder = ItemCache.GetItem<IDataSource>(m_Vault.Url).Folders["Samples"];
+                var query = new InjectionQueryDataItem("Standards", Xml(LogicalOperator.And, Rule(RuleType.Injection, "injname", ComparisonOperator.StartsWith, "Standard")), folder);
+                query.PreferredChannel = "UV_VIS_1";
+                scope.Complete();
+                queryUrl = query.Url;
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var query = ItemCache.GetItem<IInjectionQueryDataItem>(queryUrl);
+                Assert.Equal("UV_VIS_1", query.PreferredChannel);
+                var found = ((ISupportDataBaseQuery)query.DataSource).ExecuteQuery(query);
+                Assert.Equal(new[] { "Standard 1", "Standard 2" }, found.Select(injection => injection.Name).OrderBy(name => name));
+            }
+        }
+
         private static InjectionQueryRule Rule(RuleType type, string variable, ComparisonOperator comparison, string value)
         {
             var rule = new InjectionQueryRule(type, variable, comparison);
@@ -63,7 +86,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             return rule;
         }
 
-        private string[] Run(LogicalOperator logicalOperator, params InjectionQueryRule[] rules)
+        private static string Xml(LogicalOperator logicalOperator, params InjectionQueryRule[] rules)
         {
             var quickSearch = new InjectionQueryDataModel(logicalOperator);
             foreach (var rule in rules)
@@ -71,7 +94,12 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
                 quickSearch.QueryRules.Add(rule);
             }
 
-            string xml = InjectionQueryDataModel.SaveInjectionQueryToXml(quickSearch, new InjectionQueryDataModel(LogicalOperator.And));
+            return InjectionQueryDataModel.SaveInjectionQueryToXml(quickSearch, new InjectionQueryDataModel(LogicalOperator.And));
+        }
+
+        private string[] Run(LogicalOperator logicalOperator, params InjectionQueryRule[] rules)
+        {
+            string xml = Xml(logicalOperator, rules);
             using (m_Vault.OpenCache())
             {
                 var vault = (ISupportDataBaseQuery)ItemCache.GetItem<IDataSource>(m_Vault.Url);
