@@ -1,8 +1,9 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD && INJECTION_QUERY_IN_BUILD // until 030 (it needs 062) and the transfer mappers' parts (035, 011, 033) are in the solution; the vault is 018's test vault
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD && INJECTION_QUERY_IN_BUILD // until 030 (it needs 062, and 020) and the transfer mappers' parts (035, 011, 033) are in the solution; the vault is 018's test vault
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
@@ -56,8 +57,12 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             Assert.Equal(new[] { "Blank", "Standard 2" }, names);
         }
 
+        /// <summary>
+        /// The scheduler (020) finds the injection query by the file name of its assembly and runs a
+        /// query item as stored in the vault.
+        /// </summary>
         [Fact]
-        public void AQueryItemStoredInTheVault_IsReadBackAndRunThere()
+        public void AQueryItemStoredInTheVault_IsReadBackAndRunByTheScheduler()
         {
             Uri queryUrl;
             using (m_Vault.OpenCache())
@@ -74,7 +79,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             {
                 var query = ItemCache.GetItem<IInjectionQueryDataItem>(queryUrl);
                 Assert.Equal("UV_VIS_1", query.PreferredChannel);
-                var found = ((ISupportDataBaseQuery)query.DataSource).ExecuteQuery(query);
+                var loader = Type.GetType("Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.InjectionQuery, Mivotor.Chromeleon.Functionality.DataItemUtilities", true);
+                var injectionQuery = (IInjectionQuery)loader.GetMethod("New").Invoke(null, null);
+                var found = injectionQuery.Execute(query, query.DataSource);
                 Assert.Equal(new[] { "Standard 1", "Standard 2" }, found.Select(injection => injection.Name).OrderBy(name => name));
             }
         }
