@@ -45,17 +45,7 @@ namespace Mivotor.InstrumentServerInterfaces
         Trigger,
         // Processing steps before and after the detector (a property message names the step, e.g. the dual column ID).
         UpstreamProcessing,
-        DownstreamProcessing,
-        // Names 020's audit trail evaluation uses: property values of devices (also those the
-        // older data system logged, and those of controls), commands, tray changes and collected
-        // fractions.
-        DevicePoint = InformationWithProperty,
-        DevicePointControl = InformationWithProperty,
-        LegacyDevicePoint = InformationWithProperty,
-        ManualCommand = CommandExecution,
-        ChangeInjectionTray = InjectionTrayDescription,
-        ChangeFractionTray = FractionTrayDescription,
-        FractionCollection = FractionTubeInformation
+        DownstreamProcessing
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>
