@@ -348,6 +348,7 @@ namespace Mivotor.Chromeleon.Data.Common
             { ItemTypeId.UnidentifiedPeakGroup, "Mivotor.Chromeleon.Data.ProcessingMethod" },
             { ItemTypeId.SmartDetectionSetting, "Mivotor.Chromeleon.Data.ProcessingMethod" },
             { ItemTypeId.SystemSuitabilityTest, "Mivotor.Chromeleon.Data.ProcessingMethod" },
+            { ItemTypeId.InjectionQuery, "Mivotor.InjectionQuery" },
         };
 
         private Type m_ClassType;
