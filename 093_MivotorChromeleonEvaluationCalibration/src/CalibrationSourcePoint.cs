@@ -87,13 +87,14 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration
         }
 
         /// <summary>
-        /// The first amount the component's concentration levels give (NaN if none does).
+        /// The first amount the component's concentration levels give, in the order of the
+        /// component's values (NaN if none gives one).
         /// </summary>
         internal static double GetFirstLevelAmount(IComponent component)
         {
             if (component.ConcentrationValues == null)
                 return double.NaN;
-            return component.ConcentrationValues.GetSortedLevels().Select(NumberOf).Where(amount => !double.IsNaN(amount)).DefaultIfEmpty(double.NaN).First();
+            return component.ConcentrationValues.Select(NumberOf).Where(amount => !double.IsNaN(amount)).DefaultIfEmpty(double.NaN).First();
         }
 
         private static double NumberOf(ICustomFieldValue value)
