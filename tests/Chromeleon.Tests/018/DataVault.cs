@@ -1,4 +1,4 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 035 (processing methods), 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types, and a sequence lists its procedures (033)
 using System;
 using System.Collections.Generic;
 using System.IO;
