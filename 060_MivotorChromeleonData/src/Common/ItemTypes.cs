@@ -121,9 +121,10 @@ namespace Mivotor.Chromeleon.Data.Common
             Relate(ItemTypeId.DataSourceHost, ItemTypeId.DataSource);
             Relate(ItemTypeId.DataSource, folderChildren.Concat(new[] { ItemTypeId.Procedure }).ToArray());
             Relate(ItemTypeId.SubFolder, folderChildren);
+            // A sequence made from a procedure holds it (its original procedure).
             Relate(ItemTypeId.Sequence, ItemTypeId.Injection, ItemTypeId.ProcessingMethod, ItemTypeId.InstrumentMethod,
                 ItemTypeId.ReportDefinition, ItemTypeId.DataPresentationLayout, ItemTypeId.SpectraLibrary,
-                ItemTypeId.AssociatedFile, ItemTypeId.ElectronicReport);
+                ItemTypeId.AssociatedFile, ItemTypeId.ElectronicReport, ItemTypeId.Procedure);
             Relate(ItemTypeId.Injection, ItemTypeId.Signal, ItemTypeId.SpectralField, ItemTypeId.MSRawItem,
                 ItemTypeId.CustomRawItem, ItemTypeId.AuditTrail);
             Relate(ItemTypeId.Signal, ItemTypeId.Chromatogram);
