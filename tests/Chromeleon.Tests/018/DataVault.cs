@@ -1,4 +1,4 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution: every connection to a data vault builds the transfer mappers of their item types, and a sequence lists its procedures (033)
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 030 (injection queries) is in the solution: every connection to a data vault builds the transfer mapper of its item type
 using System;
 using System.Collections.Generic;
 using System.IO;
