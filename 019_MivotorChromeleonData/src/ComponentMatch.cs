@@ -40,6 +40,8 @@ namespace Mivotor.Chromeleon.Data
     Larger = Greatest,
     Any = 7,
     Smaller = 8,
-    Neighbour = 9
+    Neighbour = 9,
+    // By retention time alone (068's ChemStation import).
+    TimeOnly = 11
   }
 }

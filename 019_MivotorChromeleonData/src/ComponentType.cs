@@ -62,6 +62,8 @@ namespace Mivotor.Chromeleon.Data
     ExternalStandard = 9,
     Surrogate = 10,
     List = 11,
-    None = 12
+    None = 12,
+    // A peak of a ChemStation peak table (068's import).
+    Standard = 13
   }
 }

@@ -212,6 +212,19 @@ namespace Mivotor.Chromeleon.Data
     PeakWidthHeightTolerance = 45,
     QuadraticBaseline = 46,
     SlopeDecreaseSensitivity = 47,
-    SlopeIncreaseSensitivity = 48
+    SlopeIncreaseSensitivity = 48,
+
+    // Parameters the ChemStation import (068) sets from a data analysis method's integration events.
+    PeakIdentificationMinimumPeakLevel = 49,
+    PeakIdentificationNoiseThreshold = 50,
+    PeakIdentificationPeakSeparationThreshold = 51,
+    PeakIdentificationDetectShoulders = 52,
+    PeakIdentificationPeakWidthThreshold = 53,
+    PeakIdentificationMode = 54,
+    PeakIntegrationDataRateSeconds = 55,
+    PeakIntegrationBaselineCorrection = 56,
+    PeakIntegrationOnset = 57,
+    PeakIntegrationSplitOffset = 58,
+    PeakIntegrationNegativePeaksAllowed = 59
   }
 }

@@ -23,6 +23,8 @@ namespace Mivotor.Chromeleon.Data
         RetentionTimeUnits = Absolute,
         Percent = Relative,
         UnitInMass = 3,
-        AutoAlgorithm = 4
+        AutoAlgorithm = 4,
+        // The peak starts on or after the expected time (068's ChemStation import).
+        OnOrAfter = 5
     }
 }

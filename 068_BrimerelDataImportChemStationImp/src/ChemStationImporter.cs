@@ -8,9 +8,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
     using System.Security.Permissions;
 
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
-    using Mivotor.Chromeleon.Configuration;
     using Mivotor.Chromeleon.Data;
-    using Mivotor.DataAccess;
     using System.Transactions;
 
     using Brimerel.DataImport.Utilities;

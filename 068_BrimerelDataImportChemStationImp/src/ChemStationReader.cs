@@ -561,7 +561,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
           return DetectionParameterName.PeakIntegrationNegativePeaksAllowed;
 
         default:
-          return DetectionParameterName.Undefined;
+          return DetectionParameterName.UnknownEnumValue;
       }
     }
 
