@@ -223,7 +223,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
 
           // Injections are added in injection-time order, not folder order. The processing method
           // stays null when no method folder was found.
-          foreach (IInjection injection in allInjections.OrderBy(x => x.InjectTime))
+          foreach (IInjection injection in allInjections.OrderBy(x => x.InjectTime.Value))
           {
             m_Sequence.Injections.Add(injection);
             injection.ProcessingMethod = processingMethod;

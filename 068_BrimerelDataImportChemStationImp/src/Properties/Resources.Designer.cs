@@ -111,6 +111,15 @@ namespace Brimerel.DataImport.ChemStationImportPlugin.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ChemStation.
+        /// </summary>
+        internal static string DriverId {
+            get {
+                return ResourceManager.GetString("DriverId", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to {0} cannot be read: the importer does not read ChemStation {1}..
         /// </summary>
         internal static string ErrorFileKindNotRead {

@@ -176,6 +176,8 @@ namespace Brimerel.DataImport.ChemStationImportPlugin.Readers
         ScanAxis = new Axis(Resources.Axis_Unit_Nanometers, Resources.Axis_Label_Wavelength),
         SignalAxis = new Axis(spectra.Unit, Resources.Axis_Label_Absorbance),
         TimeAxis = new Axis(Resources.Axis_Unit_Minutes, Resources.Axis_Label_Time),
+        DetectorDevice = Path.GetFileNameWithoutExtension(spectra.FileName),
+        DriverId = Resources.DriverId,
         IsFinished = true,
         IsTimeContinuous = true,
       };

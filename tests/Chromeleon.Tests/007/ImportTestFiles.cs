@@ -9,8 +9,8 @@ namespace Chromeleon.Tests.DataImport
 {
     /// <summary>
     /// Small files of the formats the import plug-ins read, written for the tests: an AIA (ANDI)
-    /// chromatogram in netCDF classic, a GAML document, and raw and sequence files of the MS raw-file
-    /// stand-in. Each holds the chromatogram <see cref="Times"/> (minutes) / <see cref="Values"/>.
+    /// chromatogram in netCDF classic, a GAML document, a ChemStation signal file, and raw and
+    /// sequence files of the MS raw-file stand-in. Each holds the chromatogram <see cref="Times"/> (minutes) / <see cref="Values"/>.
     /// </summary>
     internal static class ImportTestFiles
     {
@@ -83,6 +83,31 @@ namespace Chromeleon.Tests.DataImport
                 "<values format='FLOAT64' byteorder='INTEL' numvalues='5'>" + values(Times.Select(t => t * 60)) + "</values>" +
                 "<Ydata units='mAU' label='Absorbance'><values format='FLOAT64' byteorder='INTEL' numvalues='5'>" + values(Values) + "</values></Ydata>" +
                 "</Xdata></trace></experiment></GAML>");
+        }
+
+        /// <summary>
+        /// A ChemStation signal file (format 179): the run's texts in its header, the first and last
+        /// time (ms), the factor of the stored values (2 stored a unit) and the values as doubles.
+        /// </summary>
+        public static void WriteChemStationSignal(string path)
+        {
+            var file = new byte[0x1800 + 8 * Values.Length];
+            Action<int, byte[]> put = (offset, bytes) => Array.Copy(bytes, 0, file, offset, bytes.Length);
+            Func<byte[], byte[]> bigEndian = bytes => Enumerable.Reverse(bytes).ToArray();
+            Action<int, string> text = (offset, s) => { file[offset] = (byte)s.Length; put(offset + 1, Encoding.Unicode.GetBytes(s)); };
+            put(0, new byte[] { 3, (byte)'1', (byte)'7', (byte)'9' });
+            put(0x11A, bigEndian(BitConverter.GetBytes((float)(Times[0] * 60000))));
+            put(0x11E, bigEndian(BitConverter.GetBytes((float)(Times[Times.Length - 1] * 60000))));
+            text(0x35A, SampleName);
+            text(0x758, "analyst");
+            text(0x957, Injected.ToString("dd-MMM-yy, HH:mm:ss", CultureInfo.InvariantCulture));
+            text(0xA0E, "DEF_LC.M");
+            text(0x104C, "mAU");
+            text(0x1075, "DAD1 A, Sig=254,4 Ref=360,100");
+            put(0x127C, bigEndian(BitConverter.GetBytes(0.5)));
+            for (int i = 0; i < Values.Length; i++)
+                put(0x1800 + 8 * i, BitConverter.GetBytes(Values[i] * 2));
+            File.WriteAllBytes(path, file);
         }
 
         /// <summary>A raw file of the stand-in's format: a UV detector with two channels a scan (channel A holds the values).</summary>

@@ -58,7 +58,7 @@ namespace Chromeleon.Tests.DataImport
         [Fact]
         public void ImportFormListsTheFilesWithThePluginsFoundForThem()
         {
-            string[] files = new[] { "run1.cdf", "run2.gaml", "run3.raw", "notes.txt" }.Select(f => Path.Combine(m_Folder, f)).ToArray();
+            string[] files = new[] { "run1.cdf", "run2.gaml", "run3.raw", "run4.ch", "notes.txt" }.Select(f => Path.Combine(m_Folder, f)).ToArray();
             foreach (string file in files)
                 File.WriteAllText(file, string.Empty);
             var destination = new Uri("chrom://localhost/Vault/Import");
@@ -68,12 +68,12 @@ namespace Chromeleon.Tests.DataImport
                 form.Show();
                 Application.DoEvents();
                 var listed = form.Nodes.OfType<FileNode>().ToDictionary(node => node.Name, node => node.PluginWrapper.Plugin.Name);
-                Assert.Equal(new Dictionary<string, string> { { "run1", "AnDI (netCDF)" }, { "run2", "GAML" }, { "run3", "Xcalibur Raw File" } }, listed);
+                Assert.Equal(new Dictionary<string, string> { { "run1", "AnDI (netCDF)" }, { "run2", "GAML" }, { "run3", "Xcalibur Raw File" }, { "run4", "ChemStation" } }, listed);
                 form.Close();
             }
 
             var tasks = ImportTasks(destination, files);
-            Assert.Equal(new[] { "run1:AnDiImporter", "run2:GamlImporter", "run3:XcaliburRawImporter" }, tasks.Select(t => t.Name + ":" + t.Plugin.Id).OrderBy(n => n));
+            Assert.Equal(new[] { "run1:AnDiImporter", "run2:GamlImporter", "run3:XcaliburRawImporter", "run4:ChemStationImporter" }, tasks.Select(t => t.Name + ":" + t.Plugin.Id).OrderBy(n => n));
             Assert.All(tasks, t => Assert.Equal(destination, t.Destination));
         }
 

@@ -1,0 +1,76 @@
+#if DATA_VAULT_ITEMS_IN_BUILD // until a data vault can be connected to: 018's transfer mappers need 030 (injection queries)
+using System;
+using System.IO;
+using System.Linq;
+using Brimerel.DataImport.Utilities.Common.Extensions;
+using Brimerel.DataImport.Utilities.ImportService;
+using Brimerel.DataImporter;
+using Chromeleon.Tests.DataImport;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Data;
+using Xunit;
+
+namespace Chromeleon.Tests.ChemStationImport
+{
+    public class ChemStationImportTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "import-068-" + Guid.NewGuid().ToString("N"));
+        private readonly ServiceLocatorScope m_Services = new ServiceLocatorScope();
+
+        public ChemStationImportTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+            m_Services.AddService(new ImportAddinManager());
+            DataImporterApplication.InitializeAddins();
+        }
+
+        public void Dispose()
+        {
+            m_Services.Dispose();
+            Directory.Delete(m_Folder, true);
+        }
+
+        /// <summary>
+        /// A ChemStation signal file becomes a sequence with an injection of the sample and run date
+        /// its header holds, and the file's points (times in minutes, values times the file's factor)
+        /// as a signal of the channel the file is named by.
+        /// </summary>
+        [Fact]
+        public void SignalFileIsImportedAsSequenceWithInjectionAndSignal()
+        {
+            string file = Path.Combine(m_Folder, "DAD1A.ch");
+            ImportTestFiles.WriteChemStationSignal(file);
+            using (var vault = new ImportVault())
+            {
+                ImportTask task = Assert.Single(ImporterTests.ImportTasks(vault.FolderUrl, file));
+                Assert.Single(task.Run());
+
+                ISequence sequence = vault.ImportedSequence();
+                Assert.Equal("DAD1A", sequence.Name);
+                IInjection injection = Assert.Single(sequence.Injections.Cast<IInjection>());
+                Assert.Equal(ImportTestFiles.SampleName, injection.Name);
+                Assert.Equal(new DateTimeOffset(ImportTestFiles.Injected.DateTime), injection.InjectTime.Value);
+                Assert.Equal((double)InjectionStatus.Finished, injection.Status.Value);
+                ISignal signal = Assert.Single(injection.Signals.Cast<ISignal>());
+                Assert.Equal("DAD1A", signal.Name);
+                Assert.Equal(ImportTestFiles.Times, signal.SignalReader.Select(p => Math.Round(p.X, 6)));
+                Assert.Equal(ImportTestFiles.Values, signal.SignalReader.Select(p => p.Y));
+            }
+        }
+
+        /// <summary>A file that is no ChemStation signal file is refused with the plug-in's message.</summary>
+        [Fact]
+        public void FileOfAnotherFormatIsRefusedWithThePluginMessage()
+        {
+            string file = Path.Combine(m_Folder, "notes.ch");
+            File.WriteAllText(file, "not a signal");
+            using (var vault = new ImportVault())
+            {
+                ImportTask task = Assert.Single(ImporterTests.ImportTasks(vault.FolderUrl, file));
+                var error = Assert.Throws<InvalidDataException>(() => task.Run());
+                Assert.Equal("notes.ch is not a ChemStation signal file.", error.Message);
+            }
+        }
+    }
+}
+#endif
