@@ -1,58 +1,45 @@
-#if DATA_VAULT_ITEMS_IN_BUILD // until 011 (the chromatogram of each signal), 022 (the in-process data vault server) and 035 (processing methods) are in the solution
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (018's test vault, tests/Chromeleon.Tests/018/DataVault.cs): every connection builds the transfer mappers of all item types, and 030's (injection queries) are not in the solution
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Common.Tests;
-using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
 
 namespace Chromeleon.Tests.DataImport
 {
     /// <summary>
-    /// A data vault on this machine's PostgreSQL, created through the local host as an administrator
-    /// creates one, with a folder "Import" to import into; the user mode is off (every privilege granted).
+    /// 018's test vault (PostgreSQL, through the in-process data vault server, the administrator
+    /// logged on) with a folder "Import" to import into; the import runs in the item cache this
+    /// opens, what it stored is read back through another.
     /// </summary>
     internal sealed class ImportVault : IDisposable
     {
-        private readonly PostgreSqlVault m_Schema = new PostgreSqlVault();
-        private readonly ItemCache m_Cache = new ItemCache();
+        private readonly DataVault m_Vault = new DataVault();
+        private readonly List<ItemCache> m_Caches = new List<ItemCache>();
 
         public ImportVault()
         {
-            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
-            ItemCache.Current = m_Cache;
-            var parameters = new Chromeleon7DataVaultConnectionParameters
-            {
-                AdoProvider = "Npgsql", ConnectionString = m_Schema.ConnectionString, SchemaName = m_Schema.SchemaName,
-            };
-            IDataSource vault = ItemCache.GetHost("localhost").CreateDataSource(m_Schema.SchemaName, parameters, new DataVaultSettings());
+            m_Caches.Add(m_Vault.OpenCache());
             using (var scope = new CacheTransactionScope())
             {
-                Folder = new SubFolder("Import", vault);
+                FolderUrl = new SubFolder("Import", ItemCache.GetItem<IDataSource>(m_Vault.Url)).Url;
                 scope.Complete();
             }
         }
 
-        public IParentItem Folder { get; private set; }
+        public Uri FolderUrl { get; private set; }
 
-        public Uri FolderUrl
-        {
-            get { return ((IDataItem)Folder).Url; }
-        }
-
-        /// <summary>The sequence imported into the folder (read back from the vault).</summary>
+        /// <summary>The sequence imported into the folder, read from the vault by a new item cache.</summary>
         public ISequence ImportedSequence()
         {
-            ItemCache.Reload(FolderUrl);
-            return Folder.Children.OfType<ISequence>().Single();
+            m_Caches.Add(m_Vault.OpenCache());
+            return ItemCache.GetItem<IParentItem>(FolderUrl).Children.OfType<ISequence>().Single();
         }
 
         public void Dispose()
         {
-            ItemCache.Current = null;
-            m_Cache.Dispose();
-            m_Schema.Dispose();
+            m_Caches.ForEach(cache => cache.Dispose());
+            m_Vault.Dispose();
         }
     }
 }

@@ -1,7 +1,8 @@
-#if DATA_VAULT_ITEMS_IN_BUILD // until a data vault can be connected to: 018's transfer mappers need 030 (injection queries)
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (ImportVault): 030 (injection queries) is not in the solution
 using System;
 using System.IO;
 using System.Linq;
+using Brimerel.DataImport.Utilities;
 using Brimerel.DataImport.Utilities.Common.Extensions;
 using Brimerel.DataImport.Utilities.ImportService;
 using Brimerel.DataImporter;

@@ -1,4 +1,4 @@
-#if DATA_VAULT_ITEMS_IN_BUILD // until 011 (the chromatogram of each signal), 022 (the in-process data vault server) and 035 (processing methods) are in the solution
+#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (ImportVault): 030 (injection queries) is not in the solution
 using System;
 using System.IO;
 using System.Linq;
