@@ -2,7 +2,7 @@ using System;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Fraction
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 {
     /// <summary>
     /// Holds an optional detection channel, given either by number or by name. When both are null,

@@ -2,7 +2,7 @@ using System;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Fraction
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 {
     /// <summary>
     /// Holds the peak matching rule and an optional channel name for a fraction variable.

@@ -2,7 +2,7 @@ using System;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Fraction
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 {
     /// <summary>
     /// Holds the separator used when a list of tubes is written: comma, semicolon or new line.

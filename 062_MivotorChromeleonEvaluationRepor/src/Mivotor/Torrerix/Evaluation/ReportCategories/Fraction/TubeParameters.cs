@@ -2,7 +2,7 @@ using System;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Fraction
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 {
     /// <summary>
     /// Holds the single argument of a tube variable: first tube, last tube, or a tube chosen by

@@ -1,14 +1,14 @@
 using System;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.ReportCategories.AuditTrail;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Component;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Peak;
-using Mivotor.Torrerix.Evaluation.ReportCategories.UnidentifiedPeakGroup;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Component;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Peak;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.ReportContext
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 {
   /// <summary>
   /// Report context for one peak, or for a peak identification when no peak exists for it in the

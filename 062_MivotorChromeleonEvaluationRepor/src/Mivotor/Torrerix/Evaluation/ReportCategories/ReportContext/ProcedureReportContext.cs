@@ -1,14 +1,14 @@
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.ReportCategories.General;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Procedure;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Submit;
-using Mivotor.Torrerix.Evaluation.ReportCategories.GlobalFunctions;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-using Mivotor.Torrerix.Instruments.Client;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.General;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Submit;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Instruments.Client;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.ReportContext
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 {
   /// <summary>
   /// Report context for a procedure, optionally with the instrument that runs it. It offers the

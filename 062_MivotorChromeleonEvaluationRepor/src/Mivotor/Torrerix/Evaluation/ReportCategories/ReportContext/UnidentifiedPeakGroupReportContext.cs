@@ -1,11 +1,11 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Component;
-using Mivotor.Torrerix.Evaluation.ReportCategories.UnidentifiedPeakGroup;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Component;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.ReportContext
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 {
   /// <summary>
   /// Report context for one unidentified peak group within a chromatogram.

@@ -3,13 +3,13 @@ using System;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.Globalization;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Evaluation.ReportCategories.DataItem;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Injection;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-using Mivotor.Torrerix.Help;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Injection;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Help;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Sequence
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 {
   /// <summary>
   /// Report variable category for sequences, shared as a single neutral instance whatever the data
@@ -87,7 +87,7 @@ namespace Mivotor.Torrerix.Evaluation.ReportCategories.Sequence
       var noParameterDescription = ReportCategory.NoParameters;
       // Display names and descriptions for the string variables registered by property name are
       // looked up on the Sequence data class, so those property names must exist there.
-      var globPropInfo = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Torrerix.Data.Sequence));
+      var globPropInfo = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.Sequence));
 
       AddNameVariableDescription(HelpTopicId.ReportVariableCategorySequenceName);
       AddDirectoryVariableDescription(HelpTopicId.ReportVariableCategorySequenceDirectory);

@@ -2,11 +2,11 @@ using System;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.SystemSuitabilityTest
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 {
     /// <summary>
     /// Describes the report-formula variables of one system suitability test definition; the object
@@ -87,7 +87,7 @@ namespace Mivotor.Torrerix.Evaluation.ReportCategories.SystemSuitabilityTest
             // These property infos take the localized names and headers of the described variables
             // from the globalized properties of the data types, so the names passed below must
             // match those property names.
-            var sstProperties = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Torrerix.Data.SystemSuitabilityTest));
+            var sstProperties = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.SystemSuitabilityTest));
             var testProperties = new GlobalizedPropertyAttributeInfo(typeof(TestCondition));
             var aggregateProperties = new GlobalizedPropertyAttributeInfo(typeof(Aggregation));
 

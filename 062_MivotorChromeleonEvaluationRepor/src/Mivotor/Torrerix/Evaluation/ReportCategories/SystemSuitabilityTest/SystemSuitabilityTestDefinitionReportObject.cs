@@ -3,12 +3,12 @@ using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.Utilities;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.ReportGeneration;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-using Mivotor.Torrerix.Evaluation.SystemSuitabilityTest;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.ReportGeneration;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.SystemSuitabilityTest
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 {
     /// <summary>
     /// Supplies the values of the definition variables for one test, using the query and custom
@@ -371,13 +371,13 @@ namespace Mivotor.Torrerix.Evaluation.ReportCategories.SystemSuitabilityTest
         /// </summary>
         private ReportValue ComputePassActionList()
         {
-            var test = Test as Mivotor.Torrerix.Data.SystemSuitabilityTest;
+            var test = Test as Mivotor.Chromeleon.Data.SystemSuitabilityTest;
             return new ReportValue(test.PassActions.ToString());
         }
 
         private ReportValue ComputeFailActionList()
         {
-            var test = Test as Mivotor.Torrerix.Data.SystemSuitabilityTest;
+            var test = Test as Mivotor.Chromeleon.Data.SystemSuitabilityTest;
             if (!test.IsUnconditional)
             {
                 return new ReportValue(test.FailActions.ToString());

@@ -1,12 +1,12 @@
 using System;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.Evaluation.ReportCategories.ReportValueList;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportValueList;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.SystemSuitabilityTest
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 {
     /// <summary>
     /// Describes the result variables of a system suitability test; legacy Cm6 ids are registered

@@ -4,12 +4,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Editor;
 using Syncfusion.Windows.Forms.Tools;
 
-namespace Mivotor.Torrerix.Evaluation.ReportCategories.Fraction.ParameterControls
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.ParameterControls
 {
     /// <summary>
     /// Parameter control for Channel selection - based upon the ChannelParameters class
