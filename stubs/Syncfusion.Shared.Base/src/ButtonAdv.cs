@@ -17,6 +17,18 @@ namespace Syncfusion.Windows.Forms
         Silver,
         Black,
         Managed,
+        Aqua,
+        Custom,
+        Document,
+        ExplorerBlue,
+        Ocean,
+        Office2007Black,
+        Office2007White,
+        Professional,
+        Teal,
+        VS2003,
+        Violet,
+        VistaGlass,
         Default = Blue,
     }
 

@@ -1,0 +1,141 @@
+// Stand-in for Syncfusion.Windows.Forms.Tools.CardLayout (Syncfusion.Tools.Windows): a layout component
+// that shows one child of its container at a time, the "card" whose name is selected. Here the selected
+// card fills the container's display area and the other children are hidden.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+    public class CardLayout : Component, ISupportInitialize
+    {
+        private readonly Dictionary<Control, string> m_CardNames = new Dictionary<Control, string>();
+        private readonly Dictionary<Control, Size> m_MinimumSizes = new Dictionary<Control, Size>();
+        private readonly Dictionary<Control, Size> m_PreferredSizes = new Dictionary<Control, Size>();
+        private Control m_ContainerControl;
+        private string m_SelectedCard;
+
+        public CardLayout()
+        {
+        }
+
+        public CardLayout(IContainer container)
+        {
+            container?.Add(this);
+        }
+
+        public bool AutoLayout { get; set; }
+
+        public Control ContainerControl
+        {
+            get { return m_ContainerControl; }
+            set
+            {
+                if (m_ContainerControl != null)
+                {
+                    m_ContainerControl.Layout -= OnContainerLayout;
+                }
+                m_ContainerControl = value;
+                if (m_ContainerControl != null)
+                {
+                    m_ContainerControl.Layout += OnContainerLayout;
+                }
+                ShowSelectedCard();
+            }
+        }
+
+        public string SelectedCard
+        {
+            get { return m_SelectedCard; }
+            set
+            {
+                m_SelectedCard = value;
+                ShowSelectedCard();
+            }
+        }
+
+        public void SetCardName(Control control, string cardName)
+        {
+            m_CardNames[control] = cardName;
+            if (m_SelectedCard == null)
+            {
+                m_SelectedCard = cardName;
+            }
+            ShowSelectedCard();
+        }
+
+        public string GetCardName(Control control)
+        {
+            string name;
+            return m_CardNames.TryGetValue(control, out name) ? name : null;
+        }
+
+        public void SetMinimumSize(Control control, Size size)
+        {
+            m_MinimumSizes[control] = size;
+        }
+
+        public Size GetMinimumSize(Control control)
+        {
+            Size size;
+            return m_MinimumSizes.TryGetValue(control, out size) ? size : Size.Empty;
+        }
+
+        public void SetPreferredSize(Control control, Size size)
+        {
+            m_PreferredSizes[control] = size;
+        }
+
+        public Size GetPreferredSize(Control control)
+        {
+            Size size;
+            return m_PreferredSizes.TryGetValue(control, out size) ? size : Size.Empty;
+        }
+
+        private void OnContainerLayout(object sender, LayoutEventArgs e)
+        {
+            PlaceSelectedCard();
+        }
+
+        private void ShowSelectedCard()
+        {
+            if (m_ContainerControl == null)
+            {
+                return;
+            }
+            foreach (Control child in m_ContainerControl.Controls)
+            {
+                string name;
+                child.Visible = m_CardNames.TryGetValue(child, out name) && name == m_SelectedCard;
+            }
+            PlaceSelectedCard();
+        }
+
+        private void PlaceSelectedCard()
+        {
+            if (m_ContainerControl == null)
+            {
+                return;
+            }
+            foreach (Control child in m_ContainerControl.Controls)
+            {
+                string name;
+                if (m_CardNames.TryGetValue(child, out name) && name == m_SelectedCard)
+                {
+                    child.Bounds = m_ContainerControl.DisplayRectangle;
+                }
+            }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+            ShowSelectedCard();
+        }
+    }
+}

@@ -1,0 +1,94 @@
+// Stand-in for Syncfusion.Windows.Forms.Tools.ComboBoxAdv (Syncfusion.Tools.Windows): the themed combo box
+// with an image for each item. Here it is a plain Windows Forms ComboBox; the theme settings are kept but
+// draw nothing of their own. With an image list and ShowImagesInComboListBox, the list draws each item's
+// image (ItemsImageIndexes) before its text.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+    public class ComboBoxAdv : ComboBox, ISupportInitialize
+    {
+        /// <summary>The image shown for one item of the list.</summary>
+        public class ImageIndexItem
+        {
+            public ImageIndexItem(ComboBoxAdv owner, object item)
+            {
+                Owner = owner;
+                Item = item;
+            }
+
+            public ImageIndexItem(ComboBoxAdv owner, object item, int imageIndex)
+                : this(owner, item)
+            {
+                ImageIndex = imageIndex;
+            }
+
+            public ComboBoxAdv Owner { get; }
+
+            public object Item { get; }
+
+            public int ImageIndex { get; set; } = -1;
+        }
+
+        private bool m_ShowImagesInComboListBox;
+
+        public VisualStyle Style { get; set; }
+
+        public Office2007Theme Office2007ColorTheme { get; set; }
+
+        public bool AllowNewText { get; set; } = true;
+
+        public bool UseOffice2007ColorsInActiveMode { get; set; }
+
+        public bool IgnoreThemeBackground { get; set; }
+
+        public Color MetroColor { get; set; }
+
+        public ImageList ImageList { get; set; }
+
+        public bool ShowImageInTextBox { get; set; }
+
+        public bool ShowImagesInComboListBox
+        {
+            get { return m_ShowImagesInComboListBox; }
+            set
+            {
+                m_ShowImagesInComboListBox = value;
+                DrawMode = value ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
+            }
+        }
+
+        public List<ImageIndexItem> ItemsImageIndexes { get; } = new List<ImageIndexItem>();
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            if (e.Index >= 0 && e.Index < Items.Count)
+            {
+                var left = e.Bounds.Left;
+                var imageIndex = e.Index < ItemsImageIndexes.Count ? ItemsImageIndexes[e.Index].ImageIndex : -1;
+                if (ImageList != null && imageIndex >= 0 && imageIndex < ImageList.Images.Count)
+                {
+                    ImageList.Draw(e.Graphics, left, e.Bounds.Top, imageIndex);
+                    left += ImageList.ImageSize.Width + 2;
+                }
+                TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), e.Font,
+                    new Rectangle(left, e.Bounds.Top, e.Bounds.Right - left, e.Bounds.Height), e.ForeColor,
+                    TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+            }
+            e.DrawFocusRectangle();
+            base.OnDrawItem(e);
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+    }
+}

@@ -1,0 +1,103 @@
+// Stand-in for Syncfusion.Windows.Forms.Tools.DateTimePickerAdv and MonthCalendarAdv (Syncfusion.Tools.Windows):
+// the themed date/time picker and its drop-down calendar. Here the picker is the plain Windows Forms
+// DateTimePicker, which drops down its own calendar; the settings of the themed calendar (Calendar) and the
+// theme settings are kept but draw nothing of their own.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.Windows.Forms;
+using Syncfusion.Drawing;
+using Syncfusion.Windows.Forms.Grid;
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+    public class MonthCalendarAdv : Control, ISupportInitialize
+    {
+        public bool AllowMultipleSelection { get; set; }
+
+        public CultureInfo Culture { get; set; } = CultureInfo.CurrentCulture;
+
+        public Font DaysFont { get; set; }
+
+        public Font WeekFont { get; set; }
+
+        public Font HeaderFont { get; set; }
+
+        public GridBorderStyle GridLines { get; set; }
+
+        public Color HeaderStartColor { get; set; }
+
+        public Color HeaderEndColor { get; set; }
+
+        public int HeaderHeight { get; set; }
+
+        public Color HeadForeColor { get; set; }
+
+        public bool HeadGradient { get; set; }
+
+        public Office2007Theme Office2007Theme { get; set; }
+
+        public Size ScrollButtonSize { get; set; }
+
+        public DateTime[] SelectedDates { get; set; } = new DateTime[0];
+
+        public bool SizeToFit { get; set; }
+
+        public VisualStyle Style { get; set; }
+
+        public bool ThemedEnabledScrollButtons { get; set; }
+
+        public BrushInfo WeekInterior { get; set; }
+
+        public ButtonAdv NoneButton { get; } = new ButtonAdv();
+
+        public ButtonAdv TodayButton { get; } = new ButtonAdv();
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+    }
+
+    public class DateTimePickerAdv : DateTimePicker, ISupportInitialize
+    {
+        public MonthCalendarAdv Calendar { get; } = new MonthCalendarAdv();
+
+        public BrushInfo BackgroundColor { get; set; }
+
+        public Border3DStyle Border3DStyle { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public BorderStyle BorderStyle { get; set; }
+
+        public Size CalendarSize { get; set; }
+
+        public Image DropDownImage { get; set; }
+
+        public Color DropDownNormalColor { get; set; }
+
+        /// <summary>The earliest value (kept as set; the base control keeps its own earliest date).</summary>
+        public DateTime MinValue { get; set; }
+
+        public Office2007Theme Office2007Theme { get; set; }
+
+        public bool ShowDropButton { get; set; } = true;
+
+        public VisualStyle Style { get; set; }
+
+        public bool UseCurrentCulture { get; set; }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+    }
+}
