@@ -1,0 +1,74 @@
+using System;
+using System.Windows.Forms;
+using Syncfusion.Windows.Forms.Tools;
+
+namespace Mivotor.Common.Controls
+{
+    /// <summary>
+    /// A combo box listing the values of an enumeration.
+    /// </summary>
+    public class EnumComboBox : ComboBox
+    {
+        private Type m_EnumType;
+
+        /// <summary>The enumeration whose values are listed; setting it fills the list.</summary>
+        public Type EnumType
+        {
+            get { return m_EnumType; }
+            set
+            {
+                m_EnumType = value;
+                EnumComboBoxItems.Fill(Items, value);
+            }
+        }
+
+        /// <summary>The selected value, or null.</summary>
+        public Enum SelectedEnumValue
+        {
+            get { return SelectedItem as Enum; }
+            set { SelectedItem = value; }
+        }
+    }
+
+    /// <summary>
+    /// A themed combo box listing the values of an enumeration.
+    /// </summary>
+    public class EnumComboBoxAdv : ComboBoxAdv
+    {
+        private Type m_EnumType;
+
+        /// <summary>The enumeration whose values are listed; setting it fills the list.</summary>
+        public Type EnumType
+        {
+            get { return m_EnumType; }
+            set
+            {
+                m_EnumType = value;
+                EnumComboBoxItems.Fill(Items, value);
+            }
+        }
+
+        /// <summary>The selected value, or null.</summary>
+        public Enum SelectedEnumValue
+        {
+            get { return SelectedItem as Enum; }
+            set { SelectedItem = value; }
+        }
+    }
+
+    internal static class EnumComboBoxItems
+    {
+        internal static void Fill(ComboBox.ObjectCollection items, Type enumType)
+        {
+            items.Clear();
+            if (enumType == null)
+            {
+                return;
+            }
+            foreach (var value in Enum.GetValues(enumType))
+            {
+                items.Add(value);
+            }
+        }
+    }
+}
