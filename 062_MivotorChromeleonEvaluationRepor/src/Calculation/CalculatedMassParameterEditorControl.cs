@@ -232,7 +232,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Calculation
     private void OnTypeChanged(object sender, EventArgs e)
     {
       if (m_Params != null)
-        m_Params.FormulaType = m_RadioButtonChemicalFormulaType.Checked ? FormulaType.ChemicalFormula : FormulaType.PeptideFormula;
+        m_Params.FormulaType = m_RadioButtonChemicalFormulaType.Checked ? FormulaType.ChemicalFormula : FormulaType.Peptide;
     }
 
     private void OnPolarityChanged(object sender, EventArgs e)

@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
         /// <summary>
         /// Returns the report object description.
         /// </summary>
-        public override Common.ReportFormula.Categories.IReportObjectDescription Description
+        public override Mivotor.Common.ReportFormula.Categories.IReportObjectDescription Description
         {
             get { return CustomFormulasReportCategory.NeutralInstance; }
         }

@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
     /// <summary>
     /// Gets the description.
     /// </summary>
-    public override Common.ReportFormula.Categories.IReportObjectDescription Description
+    public override Mivotor.Common.ReportFormula.Categories.IReportObjectDescription Description
     {
       get
       {

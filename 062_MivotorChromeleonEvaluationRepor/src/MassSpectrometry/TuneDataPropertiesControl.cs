@@ -25,13 +25,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 
         ITuneData m_TuneData;
 
-        protected override void GetValues(Common.ReportFormula.Categories.IParameterContainer parameters)
+        protected override void GetValues(Mivotor.Common.ReportFormula.Categories.IParameterContainer parameters)
         {
             m_Parameters = (TuneDataParameters)parameters;
         }
 
 
-        protected override void FillControls(Common.ReportFormula.Categories.IParameterContainer parameters)
+        protected override void FillControls(Mivotor.Common.ReportFormula.Categories.IParameterContainer parameters)
         {
             // The field list is refreshed before the data set number is set, because setting the
             // number raises ValueChanged, which refreshes it again against the new number.

@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 
         private Syncfusion.Windows.Forms.Tools.ComboBoxAdv comboBoxAdv_AvailableFields;
         private Syncfusion.Windows.Forms.Tools.NumericUpDownExt numericUpDown_DataSetNumber;
-        private Common.Controls.SeparatorLine separatorLine_DataSet;
-        private Common.Controls.SeparatorLine separatorLine_Fields;
+        private Mivotor.Common.Controls.SeparatorLine separatorLine_DataSet;
+        private Mivotor.Common.Controls.SeparatorLine separatorLine_Fields;
     }
 }

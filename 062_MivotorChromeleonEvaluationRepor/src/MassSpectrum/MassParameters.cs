@@ -4,7 +4,7 @@ using Mivotor.Common.ReportFormula.Categories;
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
 {
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum.MassSpectrumResources")]
-    class MassParameters : Common.ReportFormula.Categories.ParameterContainer
+    class MassParameters : Mivotor.Common.ReportFormula.Categories.ParameterContainer
     {
         /// <summary>
         /// Parameter indexes give the order of the arguments in the formula text.

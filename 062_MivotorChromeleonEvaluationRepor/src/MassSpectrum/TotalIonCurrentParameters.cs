@@ -27,9 +27,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
             return call.DefaultUnit;
         }
 
-        public Common.ReportFormula.Categories.ParameterParseResult Parse(string[] arguments, IParserLocalization localization)
+        public Mivotor.Common.ReportFormula.Categories.ParameterParseResult Parse(string[] arguments, IParserLocalization localization)
         {
-            var result = new Common.ReportFormula.Categories.ParameterParseResult(this, arguments);
+            var result = new Mivotor.Common.ReportFormula.Categories.ParameterParseResult(this, arguments);
 
             MassRanges.Clear();
             // Arguments are read in low/high pairs, and at most four ranges, the first eight

@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 		/// <summary>
 		/// Returns a description of the ReportElement.
 		/// </summary>
-		public override Common.ReportFormula.Categories.IReportObjectDescription Description
+		public override Mivotor.Common.ReportFormula.Categories.IReportObjectDescription Description
 		{
 			get { return PeakReportCategory.NeutralInstance; }
 		}

@@ -14,6 +14,15 @@ using Mivotor.Common.Utilities.Memoization;
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 {
 	/// <summary>
+	/// How the noise of a signal-to-noise ratio is estimated: peak to peak, or as the root of the mean squares.
+	/// </summary>
+	internal enum SignalToNoiseMode
+	{
+		PeakToPeak,
+		RootOfMeanSquares
+	}
+
+	/// <summary>
 	/// Computes a peak's signal-to-noise estimate. Arguments are read in order: the noise source,
 	/// an optional mode, then the window method. Inhibited integration regions are excluded from
 	/// automatic noise windows.

@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
         private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_PercentageNumericUpDown;
         private System.Windows.Forms.Label m_TailText;
-        private Common.Controls.SeparatorLine m_HeaderSeparatorLine;
+        private Mivotor.Common.Controls.SeparatorLine m_HeaderSeparatorLine;
         private Syncfusion.Windows.Forms.Tools.RadioButtonAdv m_ZeroPercentRadioButton;
         private Syncfusion.Windows.Forms.Tools.RadioButtonAdv m_FivePercentRadioButton;
         private Syncfusion.Windows.Forms.Tools.RadioButtonAdv m_TenPercentRadioButton;

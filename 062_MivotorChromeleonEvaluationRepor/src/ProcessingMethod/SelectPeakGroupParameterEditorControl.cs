@@ -174,11 +174,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 		{
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SelectPeakGroupParameterEditorControl));
-			this.separatorLine = new Common.Controls.SeparatorLine();
-			this.enumComboBoxSelectionMode = new Common.Controls.EnumComboBox();
+			this.separatorLine = new Mivotor.Common.Controls.SeparatorLine();
+			this.enumComboBoxSelectionMode = new Mivotor.Common.Controls.EnumComboBox();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.comboBoxAdvName = new Syncfusion.Windows.Forms.Tools.ComboBoxAdv();
-			this.numericUpDownByNumber = new Common.Controls.AutoSelectNumericUpDownExt();
+			this.numericUpDownByNumber = new Mivotor.Common.Controls.AutoSelectNumericUpDownExt();
 			this.cardLayout = new Syncfusion.Windows.Forms.Tools.CardLayout(this.components);
 			this.panel1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.comboBoxAdvName)).BeginInit();
@@ -277,10 +277,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
         }
 
 		private System.ComponentModel.IContainer components;
-		private Common.Controls.SeparatorLine separatorLine;
-		private Common.Controls.EnumComboBox enumComboBoxSelectionMode;
+		private Mivotor.Common.Controls.SeparatorLine separatorLine;
+		private Mivotor.Common.Controls.EnumComboBox enumComboBoxSelectionMode;
 		private System.Windows.Forms.Panel panel1;
-		private Common.Controls.AutoSelectNumericUpDownExt numericUpDownByNumber;
+		private Mivotor.Common.Controls.AutoSelectNumericUpDownExt numericUpDownByNumber;
 		private Syncfusion.Windows.Forms.Tools.CardLayout cardLayout;
 		private Syncfusion.Windows.Forms.Tools.ComboBoxAdv comboBoxAdvName;
         #endregion

@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
         /// <summary>
         /// Fills the parameter specific controls.
         /// </summary>
-        protected override void FillControls(Common.ReportFormula.Categories.IParameterContainer iparameters)
+        protected override void FillControls(Mivotor.Common.ReportFormula.Categories.IParameterContainer iparameters)
         {
             // Programmatic changes below raise SelectedIndexChanged; without this flag each refill
             // would call OnParameterChanged.
@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
         /// <summary>
         /// Gets the parameter specific control values.
         /// </summary>
-        protected override void GetValues(Common.ReportFormula.Categories.IParameterContainer iparameters)
+        protected override void GetValues(Mivotor.Common.ReportFormula.Categories.IParameterContainer iparameters)
         {
             var parameters = iparameters as SelectUIPeakGroupParameters;
 

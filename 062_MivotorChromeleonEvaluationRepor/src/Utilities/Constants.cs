@@ -68,8 +68,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         /// Static readonly rather than const because the value comes from another assembly's
         /// member, which need not be a compile-time constant.
         /// </summary>
-        public readonly static string DateTimeFormat = Common.ReportFormula.FormatUtilities.DateTimeFormat;
-        public readonly static string GeneralFormat = Common.ReportFormula.FormatUtilities.GeneralFormat;
+        public readonly static string DateTimeFormat = Mivotor.Common.ReportFormula.FormatUtilities.DateTimeFormat;
+        public readonly static string GeneralFormat = Mivotor.Common.ReportFormula.FormatUtilities.GeneralFormat;
 
         public const string AuditTrailCategoryId = "audit";
         public const string ChromatogramCategoryId = "chm";
@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         /// <summary>
         /// Global Functions Report Category ID.
         /// </summary>
-        public readonly static string GlobalFunctionsCategoryId = Common.ReportFormula.FormulaHelper.Global;
+        public readonly static string GlobalFunctionsCategoryId = Mivotor.Common.ReportFormula.FormulaHelper.Global;
         /// <summary>
         /// Static fields initialize in textual order, so GlobalFunctionsCategoryId must stay
         /// declared above this list; moving it below would place null in the list.

@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 {
 	public static class ReportFormulaExtensions
 	{
-		public static bool HasElectronicSignatureVariable(this Common.ReportFormula.ReportFormula formula)
+		public static bool HasElectronicSignatureVariable(this Mivotor.Common.ReportFormula.ReportFormula formula)
 		{
 			if (formula == null)
 				return false;
@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return (nextNode != null && SequenceReportCategory.UsesElectronicSignature(nextNode.Identifier));
 		}
 
-		public static bool HasSequenceVersionVariable(this Common.ReportFormula.ReportFormula formula)
+		public static bool HasSequenceVersionVariable(this Mivotor.Common.ReportFormula.ReportFormula formula)
 		{
 			if (formula != null)
 			{
@@ -58,7 +58,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return false;
 		}
 
-		public static bool HasGeneralReportTimeOrOperatorVariable(this Common.ReportFormula.ReportFormula formula)
+		public static bool HasGeneralReportTimeOrOperatorVariable(this Mivotor.Common.ReportFormula.ReportFormula formula)
 		{
 			if (formula != null)
 			{
@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 		/* If this method is changed, then also change:
 		 * Mivotor.Chromeleon.Evaluation.ReportCategories.ShHelpers.KnownShFormulaNodesLookup.Add_Component_HelpNode()
 		 */
-		public static bool RequiresComponent(this Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
+		public static bool RequiresComponent(this Mivotor.Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
 		{
 			if (formula == null)
 				return false;
@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return false;
 		}
 
-		public static bool RequiresChannel(this Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
+		public static bool RequiresChannel(this Mivotor.Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
 		{
 			if (formula == null)
 				return false;
@@ -213,7 +213,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 		#region Table statistic
 
-		public static IEnumerable<int> GetColumnIndicesReferencedByTableVariables(this Common.ReportFormula.ReportFormula formula,
+		public static IEnumerable<int> GetColumnIndicesReferencedByTableVariables(this Mivotor.Common.ReportFormula.ReportFormula formula,
 		                                                                          IReportObject context)
 		{
 			// Created lazily, so a formula with no table variable with a numeric first parameter
@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 		#endregion
 
-		public static bool EvaluatesSystemSuitabilityTest(this Common.ReportFormula.ReportFormula formula)
+		public static bool EvaluatesSystemSuitabilityTest(this Mivotor.Common.ReportFormula.ReportFormula formula)
 		{
 			if (formula == null)
 				return false;
@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 		#region Report Sorting
 
-		public static IList<IPeak> SortPeaks(this Common.ReportFormula.ReportFormula formula, IEnumerable<IPeak> unsortedPeaks,
+		public static IList<IPeak> SortPeaks(this Mivotor.Common.ReportFormula.ReportFormula formula, IEnumerable<IPeak> unsortedPeaks,
 		                                     bool ignoreCase, IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
 		{
 			var sortedReportValues = new List<ComparableReportValue>();
@@ -359,7 +359,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return sortedList;
 		}
 
-		public static IList<PeakInfo> SortPeakInfos(this Common.ReportFormula.ReportFormula formula, IEnumerable<IPeakIdentification> unsortedPeakInfos,
+		public static IList<PeakInfo> SortPeakInfos(this Mivotor.Common.ReportFormula.ReportFormula formula, IEnumerable<IPeakIdentification> unsortedPeakInfos,
 		                                            IChromatogram chm, bool ignoreCase,
 		                                            IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
 		{
@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return sortedList;
 		}
 
-		public static IList<IComponent> SortComponents(this Common.ReportFormula.ReportFormula formula, IEnumerable<IComponent> unsortedComponents,
+		public static IList<IComponent> SortComponents(this Mivotor.Common.ReportFormula.ReportFormula formula, IEnumerable<IComponent> unsortedComponents,
 		                                               IChromatogram chm, bool ignoreCase,
 		                                               IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
 		{
@@ -436,7 +436,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return sortedList;
 		}
 
-		public static IList<IChromatogram> SortChromatograms(this Common.ReportFormula.ReportFormula formula, IEnumerable<IChromatogram> unsortedChromatograms,
+		public static IList<IChromatogram> SortChromatograms(this Mivotor.Common.ReportFormula.ReportFormula formula, IEnumerable<IChromatogram> unsortedChromatograms,
 		                                                     bool ignoreCase,
 		                                                     IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
 		{
@@ -460,7 +460,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return sortedList;
 		}
 
-		public static IList<IInjection> SortInjections(this Common.ReportFormula.ReportFormula formula, IEnumerable<IInjection> unsortedInjections, IChannel channel, bool ignoreCase,
+		public static IList<IInjection> SortInjections(this Mivotor.Common.ReportFormula.ReportFormula formula, IEnumerable<IInjection> unsortedInjections, IChannel channel, bool ignoreCase,
 		                                               IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
 		{
 			var sortedReportValues = new List<ComparableReportValue>();
@@ -499,7 +499,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 		#endregion Report Sorting
 
-		public static IList<string> ExtractCustomFormulaNames(this Common.ReportFormula.ReportFormula formula)
+		public static IList<string> ExtractCustomFormulaNames(this Mivotor.Common.ReportFormula.ReportFormula formula)
 		{
 			return FormulaHelper.ExtractCustomFormulaNames(formula);
 		}
@@ -566,7 +566,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 		}
 
-		private static ReportFormula SubstituteCustomFormulas(Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
+		private static ReportFormula SubstituteCustomFormulas(Mivotor.Common.ReportFormula.ReportFormula formula, ICustomFormulaSource customFormulaSource)
 		{
 			// Without a source no substitution is done and the original formula object is returned
 			// unchanged.
