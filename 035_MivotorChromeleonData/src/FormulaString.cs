@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Data
                                           out val );
                 if ( m_NumericConstant )
                 {
-                    if ( m_ReportFormula.FormulaRootNode != null && m_ReportFormula.FormulaRootNode.Type == FormulaNodeType.Number )
+                    if ( m_ReportFormula.FormulaRootNode != null && m_ReportFormula.FormulaRootNode.Type == FormulaNodeType.Const )
                     {
                         // When the parsed root is already the same number, nothing changes and no
                         // events are raised, even if the text differs, for example "1.0" and "1".

@@ -1,3 +1,5 @@
+using Mivotor.Common.ReportFormula.Categories;
+
 namespace Mivotor.Common.ReportFormula
 {
     /// <summary>

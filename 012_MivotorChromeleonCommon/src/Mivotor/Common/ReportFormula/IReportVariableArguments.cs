@@ -17,7 +17,15 @@ namespace Mivotor.Common.ReportFormula
     /// </summary>
     public class ReportVariableArguments : IReportVariableArguments
     {
+        private static readonly ReportVariableArguments s_Empty = new ReportVariableArguments();
+
         private readonly IList<ReportValue> m_Arguments;
+
+        /// <summary>No arguments.</summary>
+        public static ReportVariableArguments Empty
+        {
+            get { return s_Empty; }
+        }
 
         public ReportVariableArguments(params ReportValue[] arguments)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace Mivotor.Common.ReportFormula
@@ -35,36 +36,6 @@ namespace Mivotor.Common.ReportFormula
         public string ListSeparator { get; }
     }
 
-    /// <summary>What the whole of a formula is.</summary>
-    public enum FormulaNodeType
-    {
-        /// <summary>A constant number.</summary>
-        Number,
-
-        /// <summary>A constant text in quotes.</summary>
-        String,
-
-        /// <summary>Anything else: variables, functions and operators.</summary>
-        Expression
-    }
-
-    /// <summary>The root of a formula as far as this parser reads it: a constant number, a constant text, or an expression.</summary>
-    public class FormulaNode
-    {
-        public FormulaNode(FormulaNodeType type, double constNumber = 0, string constString = null)
-        {
-            Type = type;
-            ConstNumber = constNumber;
-            ConstString = constString;
-        }
-
-        public FormulaNodeType Type { get; }
-
-        public double ConstNumber { get; }
-
-        public string ConstString { get; }
-    }
-
     /// <summary>
     /// A report formula, held in the invariant form it is stored in and shown in the form of a
     /// localization: numbers take the localization's decimal separator and arguments its list
@@ -75,6 +46,9 @@ namespace Mivotor.Common.ReportFormula
         private static readonly IParserLocalization s_Invariant = new ParserLocalization();
 
         private string m_InvariantFormula = string.Empty;
+        private bool m_Parsed;
+        private IFormulaTreeNode m_RootNode;
+        private FormulaParseException m_ParseError;
 
         public ReportFormula()
             : this(s_Invariant)
@@ -112,33 +86,118 @@ namespace Mivotor.Common.ReportFormula
         public string InvariantFormula
         {
             get { return m_InvariantFormula; }
-            set { m_InvariantFormula = value ?? string.Empty; }
+            set
+            {
+                m_InvariantFormula = value ?? string.Empty;
+                m_Parsed = false;
+            }
         }
 
         /// <summary>The formula in the form of the localization.</summary>
         public string Formula
         {
             get { return Translate(m_InvariantFormula, s_Invariant, Localization); }
-            set { m_InvariantFormula = Translate(value ?? string.Empty, Localization, s_Invariant); }
+            set { InvariantFormula = Translate(value ?? string.Empty, Localization, s_Invariant); }
         }
 
-        /// <summary>What the whole formula is; null for an empty formula.</summary>
-        public FormulaNode FormulaRootNode
+        /// <summary>The root of the parsed formula; null for an empty formula or one that does not parse.</summary>
+        public IFormulaTreeNode FormulaRootNode
         {
             get
             {
-                string text = m_InvariantFormula.Trim();
-                if (text.Length == 0)
-                    return null;
-                double number;
-                if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-                    return new FormulaNode(FormulaNodeType.Number, number);
-                int end;
-                string constant;
-                if (text[0] == '"' && ReadString(text, 0, out end, out constant) && end == text.Length)
-                    return new FormulaNode(FormulaNodeType.String, 0, constant);
-                return new FormulaNode(FormulaNodeType.Expression);
+                EnsureParsed();
+                return m_RootNode;
             }
+        }
+
+        /// <summary>Why the formula does not parse (with the position); null when it parses.</summary>
+        public FormulaParseException ParseError
+        {
+            get
+            {
+                EnsureParsed();
+                return m_ParseError;
+            }
+        }
+
+        /// <summary>
+        /// The value of the formula in the context: names are asked of the context, paths of names
+        /// of the objects the names before them give. A formula that does not parse or cannot be
+        /// computed gives an error value.
+        /// </summary>
+        public ReportValue ComputeResult(IReportObject context)
+        {
+            EnsureParsed();
+            if (m_ParseError != null)
+                return new ReportValue(m_ParseError);
+            if (m_RootNode == null)
+                return new ReportValue(new FormulaEvaluationException("The formula is empty."));
+            ReportValue result = FormulaTreeNode.Compute(m_RootNode, context);
+            if (result.IsObject && result.ObjectValue is IAutoDefaultValue)
+                result = result.ObjectValue.GetDefaultValue() ?? result;
+            return result;
+        }
+
+        /// <summary>
+        /// The categories the formula uses, each once: the first name of each path ("peak" of
+        /// "peak.area"); a name without path (a global function such as "if") counts as
+        /// <see cref="FormulaHelper.Global"/>.
+        /// </summary>
+        public IEnumerable<string> FindAllReportCategories()
+        {
+            var categories = new List<string>();
+            foreach (IFormulaTreeNode node in FindAllReportCategoryNodes())
+            {
+                bool isPath = node.ParentNode != null && node.ParentNode.Type == FormulaNodeType.QualifiedIdentifier;
+                string category = isPath ? node.Identifier : FormulaHelper.Global;
+                if (!categories.Contains(category, StringComparer.OrdinalIgnoreCase))
+                    categories.Add(category);
+            }
+            return categories;
+        }
+
+        /// <summary>
+        /// The first name node of each path and each name without path, in the order they stand
+        /// (parameters included); <see cref="FormulaHelper.NextIdentifierNode"/> goes along a path.
+        /// </summary>
+        public IEnumerable<IFormulaTreeNode> FindAllReportCategoryNodes()
+        {
+            var nodes = new List<IFormulaTreeNode>();
+            CollectCategoryNodes(FormulaRootNode, nodes);
+            return nodes;
+        }
+
+        private static void CollectCategoryNodes(IFormulaTreeNode node, List<IFormulaTreeNode> nodes)
+        {
+            if (node == null)
+                return;
+            if (node.Type == FormulaNodeType.Identifier)
+            {
+                IFormulaTreeNode parent = node.ParentNode;
+                if (parent == null || parent.Type != FormulaNodeType.QualifiedIdentifier || parent.LeftNode == node)
+                    nodes.Add(node);
+            }
+            CollectCategoryNodes(node.LeftNode, nodes);
+            CollectCategoryNodes(node.RightNode, nodes);
+            for (int i = 0; i < node.ParameterCount; i++)
+                CollectCategoryNodes(node.GetParameter(i), nodes);
+        }
+
+        private void EnsureParsed()
+        {
+            if (m_Parsed)
+                return;
+            m_RootNode = null;
+            m_ParseError = null;
+            try
+            {
+                m_RootNode = FormulaParser.Parse(m_InvariantFormula, s_Invariant);
+            }
+            catch (FormulaParseException exception)
+            {
+                m_ParseError = exception;
+            }
+            m_Parsed = true;
         }
 
         public override string ToString()
@@ -241,6 +300,39 @@ namespace Mivotor.Common.ReportFormula
     {
         /// <summary>The category custom formulas are referred to by: "cf.name".</summary>
         public const string CustomFormulaCategory = "cf";
+
+        /// <summary>The category of the global functions ("if", "abs", "time"...), which formulas call without path.</summary>
+        public const string Global = "global";
+
+        /// <summary>
+        /// The next name along a path: for "seq.version.x" it gives "version" after "seq" and "x"
+        /// after "version"; for a path node its last name; null at the end of a path.
+        /// </summary>
+        public static IFormulaTreeNode NextIdentifierNode(IFormulaTreeNode node)
+        {
+            if (node == null)
+                return null;
+            if (node.Type == FormulaNodeType.QualifiedIdentifier)
+                return node.RightNode;
+            IFormulaTreeNode current = node;
+            IFormulaTreeNode parent = current.ParentNode;
+            while (parent != null && parent.Type == FormulaNodeType.QualifiedIdentifier)
+            {
+                if (parent.LeftNode == current)
+                    return parent.RightNode;
+                current = parent;
+                parent = current.ParentNode;
+            }
+            return null;
+        }
+
+        /// <summary>The value of a node of a parsed formula in the context.</summary>
+        public static ReportValue Evaluate(IReportObject context, IFormulaTreeNode node)
+        {
+            if (node == null)
+                throw new ArgumentNullException(nameof(node));
+            return FormulaTreeNode.Compute(node, context);
+        }
 
         /// <summary>The names of the custom formulas the formula refers to ("cf.name"), each once, in the order they appear; texts in quotes are skipped.</summary>
         public static IList<string> ExtractCustomFormulaNames(ReportFormula formula)
