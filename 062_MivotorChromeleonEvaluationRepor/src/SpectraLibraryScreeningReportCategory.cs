@@ -1,6 +1,6 @@
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories
 {

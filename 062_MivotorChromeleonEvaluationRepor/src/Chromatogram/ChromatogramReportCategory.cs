@@ -12,7 +12,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
     using Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog;
     using Mivotor.Chromeleon.Help;
     using Mivotor.Common.ReportFormula.Categories;
-    using Mivotor.Common.ReportFormula.ReportValue;
+    using static Mivotor.Common.ReportFormula.ReportValue;
     /// <summary>
     /// ChromatogramReportCategory
     /// The report category for the chromatogram stored in the result objects

@@ -2,7 +2,7 @@ using Mivotor.Chromeleon.Atlas.FeatureDetection;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.Chromeleon.Help;
 using System;
 using Mivotor.Common.Evaluation.Spectrum;

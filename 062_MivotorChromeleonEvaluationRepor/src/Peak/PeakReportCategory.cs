@@ -7,7 +7,7 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.File;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.DataAccess;
 using Mivotor.DataAccess.DataInterfaces;
 using Mivotor.DataCommon;

@@ -1,7 +1,7 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Component;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Help;

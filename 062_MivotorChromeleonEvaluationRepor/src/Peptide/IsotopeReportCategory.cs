@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
 {

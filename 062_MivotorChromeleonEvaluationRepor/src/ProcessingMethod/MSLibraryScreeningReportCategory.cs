@@ -2,7 +2,7 @@ using System;
 
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod

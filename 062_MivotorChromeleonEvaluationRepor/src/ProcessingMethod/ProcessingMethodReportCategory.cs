@@ -3,7 +3,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 
 using Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Injection;

@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ReportValue;
+using static Mivotor.Common.ReportFormula.ReportValue;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Time
 {

@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Exceptions;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.ReportFormula;
+using Mivotor.Common.ReportFormula.Categories;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 {

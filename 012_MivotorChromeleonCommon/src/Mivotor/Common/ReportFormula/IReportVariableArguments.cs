@@ -32,6 +32,23 @@ namespace Mivotor.Common.ReportFormula
             m_Arguments = arguments ?? new ReportValue[0];
         }
 
+        /// <summary>Arguments of plain values (texts, numbers, truth values, times, enumerations by name); null gives an empty text.</summary>
+        public static ReportVariableArguments CreateFromObjects(params object[] values)
+        {
+            var arguments = new ReportValue[values == null ? 0 : values.Length];
+            for (int i = 0; i < arguments.Length; i++)
+            {
+                arguments[i] = ReportValue.TryCreate(values[i]);
+                if (arguments[i] == null)
+                {
+                    if (values[i] != null)
+                        throw new System.ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "A value of type {0} cannot be an argument.", values[i].GetType()), nameof(values));
+                    arguments[i] = new ReportValue(string.Empty);
+                }
+            }
+            return new ReportVariableArguments(arguments);
+        }
+
         public int Count
         {
             get { return m_Arguments.Count; }

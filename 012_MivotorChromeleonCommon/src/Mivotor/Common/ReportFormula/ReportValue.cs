@@ -40,6 +40,7 @@ namespace Mivotor.Common.ReportFormula
             Integer = Number,
             IntegerValue = Number,
             Percent = Number,
+            FloatingPoint = Number,
             Value = Number,
             RV_DOUBLE = Number,
             RV_BOOLEAN = Boolean,
@@ -220,6 +221,11 @@ namespace Mivotor.Common.ReportFormula
         }
 
         public IReportObject ReportObject
+        {
+            get { return ObjectValue; }
+        }
+
+        public IReportObject ReportObjectValue
         {
             get { return ObjectValue; }
         }

@@ -35,7 +35,7 @@ namespace Mivotor.Common.ReportFormula.Categories
     public class ReportVariableDescription : IReportVariableDescription
     {
         public ReportVariableDescription(string id, string name, string header, ReportValue.ValueType returnType,
-            string unit, string defaultFormat, IReportVariableParameterDescription parameters, int helpTopic)
+            string unit, string defaultFormat, IReportVariableParameterDescription parameters, int helpTopicId)
         {
             if (id == null)
                 throw new ArgumentNullException(nameof(id));
@@ -46,24 +46,24 @@ namespace Mivotor.Common.ReportFormula.Categories
             Unit = unit;
             DefaultFormat = defaultFormat;
             ParameterDescription = parameters ?? ReportVariableParameterDescription.NoParameters;
-            HelpTopic = helpTopic;
+            HelpTopic = helpTopicId;
         }
 
         public ReportVariableDescription(string id, string name, string header, IReportObjectDescription returnObjectDescription,
-            string unit, string defaultFormat, IReportVariableParameterDescription parameters, int helpTopic)
-            : this(id, name, header, ReportValue.ValueType.ReportObject, unit, defaultFormat, parameters, helpTopic)
+            string unit, string defaultFormat, IReportVariableParameterDescription parameters, int helpTopicId)
+            : this(id, name, header, ReportValue.ValueType.ReportObject, unit, defaultFormat, parameters, helpTopicId)
         {
             ReturnObjectDescription = returnObjectDescription;
         }
 
         /// <summary>A variable that gives an object of the category, named like the category.</summary>
-        public ReportVariableDescription(string id, IReportObjectDescription category, IReportVariableParameterDescription parameters, int helpTopic)
-            : this(id, category != null ? category.ObjectName : id, "\"\"", category, "\"\"", string.Empty, parameters, helpTopic)
+        public ReportVariableDescription(string id, IReportObjectDescription category, IReportVariableParameterDescription parameters, int helpTopicId)
+            : this(id, category != null ? category.ObjectName : id, "\"\"", category, "\"\"", string.Empty, parameters, helpTopicId)
         {
         }
 
-        public ReportVariableDescription(string id, IReportObjectDescription category, int helpTopic)
-            : this(id, category, ReportVariableParameterDescription.NoParameters, helpTopic)
+        public ReportVariableDescription(string id, IReportObjectDescription category, int helpTopicId)
+            : this(id, category, ReportVariableParameterDescription.NoParameters, helpTopicId)
         {
         }
 

@@ -42,10 +42,17 @@ namespace Mivotor.Common.ReportFormula.Categories
             Kind = kind;
         }
 
-        public ReportVariableParameterDescription(int minParamCount, int maxParamCount)
+        /// <summary>Parameters whose count the container decides.</summary>
+        public ReportVariableParameterDescription()
+            : this(0, int.MaxValue)
         {
-            MinParamCount = minParamCount;
-            MaxParamCount = maxParamCount;
+        }
+
+        /// <summary>From <paramref name="minOptional"/> to <paramref name="maxOptional"/> parameters.</summary>
+        public ReportVariableParameterDescription(int minOptional, int maxOptional)
+        {
+            MinParamCount = minOptional;
+            MaxParamCount = maxOptional;
         }
 
         /// <summary>The description of a variable without parameters.</summary>
