@@ -75,11 +75,20 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     }
 
     /// <summary>
+    /// The named values of a type, as the parts that read them see them.
+    /// </summary>
+    public interface IDiscreteValueCollection<T> : IList<IDiscreteValue<T>>
+    {
+        /// <summary>The named value of the value; null when the value has no name.</summary>
+        IDiscreteValue<T> Find(T value);
+    }
+
+    /// <summary>
     /// The named values of a type, in the order they were added; the localization service gives the
     /// texts shown for their names.
     /// </summary>
     [CmDataContract]
-    public class DiscreteValueCollection<T> : Collection<IDiscreteValue<T>>
+    public class DiscreteValueCollection<T> : Collection<IDiscreteValue<T>>, IDiscreteValueCollection<T>
     {
         [CmDataMember(MemberName = "Values")]
         private List<DiscreteValue<T>> StoredValues

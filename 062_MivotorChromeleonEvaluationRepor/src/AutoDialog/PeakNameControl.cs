@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 
-using Mivotor.Chromeleon.PropertiesHelper;
 
 #endregion
 

@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.Symbols.Extensions;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Spectroscopy.ReportFormula;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 {

@@ -21,7 +21,6 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Exceptions;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.UserData;
-using Mivotor.Chromeleon.Evaluation.Utilities;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram

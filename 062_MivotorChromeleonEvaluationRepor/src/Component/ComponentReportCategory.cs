@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
     using System;
 
     using Mivotor.Chromeleon.Help;
-    using Mivotor.Common.FrameworkExtensions;
     using Mivotor.Common.Globalization;
     using Mivotor.Common.ReportFormula;
     using Mivotor.Common.ReportFormula.Categories;

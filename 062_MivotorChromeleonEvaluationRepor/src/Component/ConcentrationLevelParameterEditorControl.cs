@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Parameter;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;

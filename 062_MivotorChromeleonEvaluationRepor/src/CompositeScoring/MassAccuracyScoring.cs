@@ -4,8 +4,6 @@ using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.RawData.DataItems.MassSpec;
-using Mivotor.Chromeleon.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Utilities;
 using System;

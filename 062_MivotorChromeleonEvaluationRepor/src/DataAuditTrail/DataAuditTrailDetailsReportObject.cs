@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.DiffModule.Engine;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DataAuditTrail
 {

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Time;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.UserData;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities.DataAuditTrail;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 

@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 
-using Mivotor.Chromeleon.Evaluation.ReportCategories.SchemaAccess;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Time;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.UserData;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;

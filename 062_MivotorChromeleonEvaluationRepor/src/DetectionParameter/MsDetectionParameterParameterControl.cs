@@ -9,7 +9,6 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Editor;
 using Mivotor.Common.Utilities;
-using Mivotor.Framework.Controls;
 using Syncfusion.Windows.Forms.Tools;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataHelper;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySearchHit;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;

@@ -1,11 +1,8 @@
 using System;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.Evaluation.ReportFormula.Categories.ReportCategories.Utilities;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.DataInterface;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 {

@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportFormula.Categories.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using ParameterInfo = Mivotor.Common.Globalization.GlobalizedParameterAttributeInfo;

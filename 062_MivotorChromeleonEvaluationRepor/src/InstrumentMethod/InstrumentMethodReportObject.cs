@@ -1,9 +1,5 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportFormula.Categories.ReportCategories.Utilities;
-using Mivotor.Common.Auditing;
-using Mivotor.Common.PropertyUtilities.PropertyValue;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.SpectraLibrary;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportFormula.Categories.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using ReportUtilities=Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities.ReportCategory;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Mivotor.Chromeleon.Evaluation.CommonResources;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.ReportFormula.Categories;
 using System.IO;

@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Editor;
 using Mivotor.Common.Utilities;
-using Mivotor.Framework.Extensions;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 {

@@ -1,11 +1,9 @@
-using Mivotor.Chromeleon.Atlas.FeatureDetection;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.Chromeleon.Help;
 using System;
-using Mivotor.Common.Evaluation.Spectrum;
 using ValueType = Mivotor.Common.ReportFormula.ReportValue.ValueType;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum

@@ -11,7 +11,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.LogicUtil;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 {

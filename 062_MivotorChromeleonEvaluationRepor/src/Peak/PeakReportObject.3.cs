@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.SampleRuns;
 using Mivotor.Chromeleon.Evaluation.Calibration;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.Integration;
-using Mivotor.Chromeleon.Evaluation.Chromatogram.IntegrationSettings;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Imported;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
-using Mivotor.Chromeleon.Properties;
 using Mivotor.Chromeleon.RawData;
 using Brimerel.ImportFramework.BaseImportFramework;
 

@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Calibration;
 using Mivotor.Chromeleon.Evaluation.Calibration.ModelFunctions;
 using Mivotor.Chromeleon.Evaluation.Calibration.StandardMethods;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Peak.Properties;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.ReportFormula;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Calibration;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ChromatogramTrace;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.Chromatogram;
 using Mivotor.Chromeleon.Evaluation.Spectrum;

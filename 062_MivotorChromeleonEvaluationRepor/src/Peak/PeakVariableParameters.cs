@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Linq;
-using Mivotor.Chromeleon.Evaluation.CommonResources;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.Globalization;
 

@@ -1,9 +1,5 @@
-using Mivotor.DataAccess.Interfaces;
 using Mivotor.Common.ReportFormula.Data;
 using Mivotor.Common.ReportFormula.Calculation;
-using Mivotor.SystemSuitability;
-using Mivotor.DataItemUtilities;
-using Mivotor.SystemSuitability.Interfaces;
 
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak

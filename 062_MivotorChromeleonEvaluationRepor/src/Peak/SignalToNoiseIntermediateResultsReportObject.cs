@@ -3,14 +3,7 @@ using System;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 
-using Mivotor.Chromeleon.Calibration;
-using Mivotor.Chromeleon.Calibration.Dca;
-using Mivotor.Chromeleon.Chromatogram;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.DataAccess.DataTypes;
-using Mivotor.Chromeleon.EvaluationParameters;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.PhysicalUnits;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 {

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Client;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Instruments.Client;

@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities.Descriptions;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 {

@@ -1,11 +1,8 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Drivers.Common;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.DataTypes;
-using Mivotor.Procedure;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 {

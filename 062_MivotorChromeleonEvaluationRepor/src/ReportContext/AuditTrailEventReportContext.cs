@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.DataAuditTrail;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities.DataAuditTrail;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.Description;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Injection;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod;

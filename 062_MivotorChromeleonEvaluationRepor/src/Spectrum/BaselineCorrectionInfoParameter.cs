@@ -1,5 +1,3 @@
-using Mivotor.Chromeleon.Resources;
-using Mivotor.Chromeleon.Controls.Spectrum.SpectrumViews;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using System.ComponentModel;

@@ -4,8 +4,6 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Collections;
-using Mivotor.Serialization;
-using PhysicalUnits;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UserData
 {

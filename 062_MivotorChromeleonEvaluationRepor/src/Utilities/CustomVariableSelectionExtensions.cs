@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 		    if ( fieldTargetType == typeof( ISequence ) ) return GetSequenceCustomVariables( context );
 		    if ( fieldTargetType == typeof( IInjection ) ) return GetInjectionCustomVariables( context );
 		    if ( fieldTargetType == typeof( IComponent ) ) return GetComponentCustomVariables( context );
-		    if ( fieldTargetType == typeof( IPeakGroup ) ) return GetPeakGroupVariables( context );
+		    if ( fieldTargetType == typeof( IUnidentifiedPeakGroup ) ) return GetPeakGroupVariables( context );
 
 		    throw new NotSupportedException( $"Custom variables are not supported for {fieldTargetType.Name}" );
 		}
@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 		private static List<CustomVariable> GetPeakGroupVariables( this IReportObject context )
 		{
 			var processingMethod = context.TryGetProcessingMethod();
-			var fields = processingMethod?.PeakGroups.CustomFieldCollection;
+			var fields = processingMethod?.UnidentifiedPeakGroups.CustomFieldCollection;
 			return ToCustomVariables( fields ).ToList();
 		}
 
@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 	            // Components and peak groups are gathered from every associated processing method,
 	            // keeping only the first field for each short name.
-	            if ( ( fieldTargetType == typeof( IComponent ) ) || ( fieldTargetType == typeof( IPeakGroup ) ) )
+	            if ( ( fieldTargetType == typeof( IComponent ) ) || ( fieldTargetType == typeof( IUnidentifiedPeakGroup ) ) )
 	            {
 	                var result = new HashSet<CustomVariable>( new ShortNameComparer() );
 	                foreach ( var assocMethod in sequenceDefinition.AssociatedProcessingMethods )
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 	                    if ( fieldTargetType == typeof( IComponent ) )
 	                        result.AddMany( ToCustomVariables( pm.Components.CustomFieldCollection ) );
 
-	                    if ( fieldTargetType == typeof( IPeakGroup ) )
+	                    if ( fieldTargetType == typeof( IUnidentifiedPeakGroup ) )
 	                    {
 	                        result.AddMany( ToCustomVariables( pm.PeakGroups.CustomFieldCollection ) );
 	                    }
@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 					return ToCustomVariables( supportDataBaseQuery, QueryableType.Injection );
 				}
 
-				if ( ( fieldTargetType == typeof( IComponent ) ) || ( fieldTargetType == typeof( IPeakGroup ) ) )
+				if ( ( fieldTargetType == typeof( IComponent ) ) || ( fieldTargetType == typeof( IUnidentifiedPeakGroup ) ) )
 				{
 					// A DataSource gives no component or peak group fields here; other queries
 					// read them from the peak table.

@@ -14,7 +14,6 @@ using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Extensions;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.ReportFormula;
 using Syncfusion.Windows.Forms.Tools;
@@ -636,11 +635,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             return values.ToCustomFieldInfos();
         }
 
-        private static List<CustomVariable> ToCustomFieldInfos(this IEnumerable<IDataItemField> values)
+        private static List<CustomVariable> ToCustomFieldInfos(this IEnumerable<IField> values)
         {
             if (values != null)
             {
-                // Every entry is cast to ICustomField; an entry of another IDataItemField type
+                // Every entry is cast to ICustomField; an entry of another IField type
                 // throws InvalidCastException.
                 return new List<CustomVariable>(values.Select(field =>new CustomVariable((ICustomField) field)));
             }

@@ -5,7 +5,7 @@ using System.Linq;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Exceptions;
-using Mivotor.Common.Controls.Annotations;
+using JetBrains.Annotations;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 

@@ -10,7 +10,6 @@ using BrimerelFisher.CommonCore.Data.Business;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Library;
 using Mivotor.Chromeleon.RawData;
 
 #endregion

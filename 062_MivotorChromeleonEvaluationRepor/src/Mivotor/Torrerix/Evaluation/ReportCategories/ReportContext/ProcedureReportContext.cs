@@ -3,7 +3,6 @@ using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.General;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Submit;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Instruments.Client;

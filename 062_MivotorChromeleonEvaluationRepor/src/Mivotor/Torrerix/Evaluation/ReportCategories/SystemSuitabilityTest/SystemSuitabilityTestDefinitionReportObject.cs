@@ -4,7 +4,6 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.ReportGeneration;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest;
 
