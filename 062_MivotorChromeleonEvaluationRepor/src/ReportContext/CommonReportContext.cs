@@ -4,6 +4,7 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext {
     /// <summary>

@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 	                    if ( fieldTargetType == typeof( IUnidentifiedPeakGroup ) )
 	                    {
-	                        result.AddMany( ToCustomVariables( pm.PeakGroups.CustomFieldCollection ) );
+	                        result.AddMany( ToCustomVariables( pm.UnidentifiedPeakGroups.CustomFieldCollection ) );
 	                    }
 	                }
 
