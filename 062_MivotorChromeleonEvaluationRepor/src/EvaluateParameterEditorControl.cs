@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Editor;
 using Mivotor.Common.Controls;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Syncfusion.Windows.Forms.Tools;
     
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories
@@ -168,7 +169,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
             this.m_CustomVariable = new Mivotor.Common.Controls.SeparatorLine();
             this.m_RadioGroupPanel = new System.Windows.Forms.Panel();
             this.m_UnidentifiedPeakGroupRadioButton = new Syncfusion.Windows.Forms.Tools.RadioButtonAdv();
-            this.m_CustomVariableListBox = new Mivotor.Chromeleon.Evaluation.ReportCategories.CustomVariablesListBox();
+            this.m_CustomVariableListBox = new Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities.CustomVariablesListBox();
             ((System.ComponentModel.ISupportInitialize)(this.m_SequenceRadioButton)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.m_InjectionRadioButton)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.m_ComponentRadioButton)).BeginInit();

@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             get { return m_Component; }
         }
 
-        private IReferenceMassSpectrumSettings ReferenceMassSpectrumSettings
+        private IReferenceSpectrumSettings ReferenceMassSpectrumSettings
         {
             get
             {
