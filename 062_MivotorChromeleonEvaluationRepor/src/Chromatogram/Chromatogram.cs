@@ -3,8 +3,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Symbols.Extensions;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;

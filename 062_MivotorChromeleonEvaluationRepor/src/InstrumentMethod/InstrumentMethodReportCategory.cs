@@ -3,7 +3,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using ParameterInfo = Mivotor.Common.Globalization.GlobalizedParameterAttributeInfo;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.InstrumentMethod
 {

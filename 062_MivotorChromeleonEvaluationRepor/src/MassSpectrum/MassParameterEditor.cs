@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Evaluation.MassSpectrum;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Editor;
 

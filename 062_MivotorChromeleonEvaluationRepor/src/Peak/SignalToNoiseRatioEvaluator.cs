@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 		private IPeak Peak { get; set; }
 
-		private Chromatogram.Chromatogram Chromatogram { get; set; }
+		private Evaluation.Chromatogram.Chromatogram Chromatogram { get; set; }
 
 		private IProcessingMethod ProcessingMethod { get; set; }
 
@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				throw new ArgumentNullException(nameof(peak));
 
 			Peak = peak;
-			Chromatogram = (Chromatogram.Chromatogram)peak.Chromatogram;
+			Chromatogram = (Evaluation.Chromatogram.Chromatogram)peak.Chromatogram;
 			ProcessingMethod = Chromatogram.ProcessingMethod;
 
 			InitInhibitIntegrationRegions(ProcessingMethod);
@@ -135,7 +135,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 		private static Range? GetClassicVoidVolumeTreatmentRange(IChromatogram chromatogram)
 		{
-			var detector = new PeakDetect(((Chromatogram.Chromatogram)chromatogram).Model);
+			var detector = new PeakDetect(((Evaluation.Chromatogram.Chromatogram)chromatogram).Model);
 			double left = double.NaN;
 			double peak0 = double.NaN;
 			double right = double.NaN;

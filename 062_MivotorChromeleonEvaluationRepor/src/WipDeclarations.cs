@@ -1,0 +1,186 @@
+// Work in progress: types that 062 names and no part declares, declared here only in the shape 062's
+// declarations need so that its method bodies can be compiled and counted. Each one leaves this file when it
+// is written for real in the part (or new part) whose namespace it continues:
+// - Mivotor.Chromeleon.Evaluation.Calibration: the calibration fit (no part of the first commit fits a curve);
+// - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
+// - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
+// - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
+// - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
+// - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
+// - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
+// - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
+// - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
+using System.Collections.ObjectModel;
+
+namespace Mivotor.Chromeleon.Evaluation.Calibration
+{
+    public class CalibrationResult
+    {
+    }
+
+    public interface ICalibrationPoint
+    {
+    }
+
+    public class CalibrationSourcePoint
+    {
+    }
+
+    public static class CalibrationHelper
+    {
+    }
+
+    public enum CalibrationPointState
+    {
+        Enabled,
+        Disabled,
+        UseAlways
+    }
+
+    public class AverageCalibrationFunction
+    {
+    }
+
+    public class ErrorStatistics
+    {
+    }
+
+    public enum IntervalType
+    {
+        Confidence,
+        Prediction
+    }
+
+    public enum IntervalLimit
+    {
+        Lower,
+        Upper
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.Calibration.ModelFunctions
+{
+    public class LinearModelFunction
+    {
+    }
+
+    public class StandardAdditionModelFunction
+    {
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.Calibration.StandardMethods
+{
+}
+
+namespace Mivotor.Chromeleon.Evaluation.Calibration.IntegrationTypes
+{
+    public interface IIntegrationType
+    {
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
+{
+    public interface IFormulaEvaluator
+    {
+    }
+
+    public class TestCaseRunner
+    {
+    }
+
+    public class TestCaseResult
+    {
+    }
+
+    public enum Outcome
+    {
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.Spectrum
+{
+    public interface ISpectrumEvaluator
+    {
+    }
+
+    public interface ISpectrumFilter
+    {
+    }
+
+    public class SpectrumFilter : ISpectrumFilter
+    {
+    }
+
+    public class SearchHit
+    {
+    }
+
+    public class SearchHitCollection : Collection<SearchHit>
+    {
+    }
+
+    public class PeakPurityResults
+    {
+    }
+}
+
+namespace Mivotor.Common.LogicUtil.TrayLayout
+{
+    public class RackDescription
+    {
+    }
+}
+
+namespace Brimerel.Chromeleon.SieveData
+{
+    public enum SieveResultStatus
+    {
+        FrameNoMsMsError
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts
+{
+    public static class AdductHelper
+    {
+    }
+}
+
+namespace Brimerel.Chromeleon.Peptide
+{
+    public static class PeptideHelper
+    {
+    }
+}
+
+namespace BrimerelFisher.CommonCore.Element.Simulation
+{
+    public class MassSimulator
+    {
+    }
+
+    public class IsotopicSimulator
+    {
+    }
+
+    public enum Concentration
+    {
+        One,
+        Low,
+        High,
+        HundredPercent
+    }
+}
+
+namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportValueList
+{
+    public class ReportValueListReportObject
+    {
+    }
+
+    public class ReportValueListReportCategory
+    {
+    }
+}
