@@ -1,7 +1,6 @@
 // Work in progress: types that 062 names and no part declares, declared here only in the shape 062's
 // declarations need so that its method bodies can be compiled and counted. Each one leaves this file when it
 // is written for real in the part (or new part) whose namespace it continues:
-// - Mivotor.Chromeleon.Evaluation.Calibration: the calibration fit (no part of the first commit fits a curve);
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
 // - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
@@ -11,74 +10,6 @@
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 // - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
 using System.Collections.ObjectModel;
-
-namespace Mivotor.Chromeleon.Evaluation.Calibration
-{
-    public class CalibrationResult
-    {
-    }
-
-    public interface ICalibrationPoint
-    {
-    }
-
-    public class CalibrationSourcePoint
-    {
-    }
-
-    public static class CalibrationHelper
-    {
-    }
-
-    public enum CalibrationPointState
-    {
-        Enabled,
-        Disabled,
-        UseAlways
-    }
-
-    public class AverageCalibrationFunction
-    {
-    }
-
-    public class ErrorStatistics
-    {
-    }
-
-    public enum IntervalType
-    {
-        Confidence,
-        Prediction
-    }
-
-    public enum IntervalLimit
-    {
-        Lower,
-        Upper
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.Calibration.ModelFunctions
-{
-    public class LinearModelFunction
-    {
-    }
-
-    public class StandardAdditionModelFunction
-    {
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.Calibration.StandardMethods
-{
-}
-
-namespace Mivotor.Chromeleon.Evaluation.Calibration.IntegrationTypes
-{
-    public interface IIntegrationType
-    {
-    }
-}
 
 namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
 {

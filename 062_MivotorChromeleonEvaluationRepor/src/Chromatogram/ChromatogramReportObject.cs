@@ -812,7 +812,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			return InvalidParameterCountError(0, 2);
 		}
 
-		private static double GetConversionFactorToSeconds(ISignal signal)
+		private static double GetConversionFactorToSeconds(Mivotor.Chromeleon.Data.ISignal signal)
 		{
 			switch (signal.Metadata.TimeAxis.Unit.ToLower())
 			{
