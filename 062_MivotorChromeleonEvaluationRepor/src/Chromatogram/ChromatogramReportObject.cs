@@ -21,7 +21,6 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Exceptions;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.UserData;
-using Mivotor.Chromeleon.Evaluation.Utilities;
 using Mivotor.Chromeleon.RawData;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
@@ -813,7 +812,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			return InvalidParameterCountError(0, 2);
 		}
 
-		private static double GetConversionFactorToSeconds(ISignal signal)
+		private static double GetConversionFactorToSeconds(Mivotor.Chromeleon.Data.ISignal signal)
 		{
 			switch (signal.Metadata.TimeAxis.Unit.ToLower())
 			{

@@ -1,10 +1,8 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportFormula.Categories.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using ParameterInfo = Mivotor.Common.Globalization.GlobalizedParameterAttributeInfo;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.InstrumentMethod
 {
