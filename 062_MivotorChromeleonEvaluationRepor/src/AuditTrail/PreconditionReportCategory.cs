@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.Functions;
 using Mivotor.InstrumentServerInterfaces;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail

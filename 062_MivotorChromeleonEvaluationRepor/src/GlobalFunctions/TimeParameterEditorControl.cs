@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Common.ReportFormula.Editor;
-using Mivotor.Common.ReportFormula.GlobalFunctions;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 

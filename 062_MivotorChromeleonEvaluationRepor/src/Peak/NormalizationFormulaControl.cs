@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog;
-using Mivotor.Common.ReportFormula.Autodialog;
 using Mivotor.Common.ReportFormula.Categories;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak

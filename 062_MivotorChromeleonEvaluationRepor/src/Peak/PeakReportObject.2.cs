@@ -6,7 +6,6 @@ using Mivotor.Chromeleon.Evaluation.Calibration;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Common.ReportFormula.Ast;
 using Mivotor.Common.Utilities;
 using Mivotor.Common.Utilities.Memoization;
 using Brimerel.ImportFramework.BaseImportFramework;

@@ -261,6 +261,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             get { return m_Component; }
         }
 
+        public IList<Guid> CandidateComponentCopiedIds { get { return m_Peak.CandidateComponentCopiedIds; } }
+
+        public IPeak ReferencePeak { get { return m_Peak.ReferencePeak; } }
+
         public bool IsRider { get { return m_Peak.IsRider; } }
 
         public int Number { get { return m_Peak.Number; } }

@@ -1,5 +1,3 @@
-using Mivotor.Common.ReportFormula.Data;
-using Mivotor.Common.ReportFormula.Calculation;
 
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak

@@ -13,10 +13,6 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.Categories.Fraction.Fraction;
-using Mivotor.Common.ReportFormula.Categories.Fraction.FractionTube;
-using Mivotor.Common.ReportFormula.Categories.Injection;
-using Mivotor.Common.ReportFormula.Categories.ProcessingMethod;
 
 #endregion
 

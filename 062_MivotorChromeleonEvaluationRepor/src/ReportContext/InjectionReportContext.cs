@@ -14,8 +14,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.Categories.Injection;
-using Mivotor.Common.ReportFormula.Categories.ProcessingMethod.ProcessingMethod;
 
 #endregion
 

@@ -10,6 +10,7 @@ using Mivotor.Common.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using static Mivotor.Common.ReportFormula.ReportValue;
+using ValueType = Mivotor.Common.ReportFormula.ReportValue.ValueType;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Time
 {
