@@ -3407,5 +3407,10 @@ namespace Mivotor.Chromeleon.Help {
 		WizSeqApplyInstLoaded = 2082,
 		WorkingWithChromatograms_ExtractChannelDialogBox = 2083,
 		xxCheckFormulasxx = 2084,
+		RepVar_Peptide_name = 2085,
+		RepVar_Peptide_retentionTime = 2086,
+		RepVar_Peptide_window = 2087,
+		RepVar_Peptide_chemFormula = 2088,
+		RepVar_Peptide_molecularMass = 2089,
 	};
 }
