@@ -92,74 +92,74 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             AddVariableDescription(AmountId, ComponentVariableResources.AMOUNT,
                 ComponentVariableResources.AMOUNT_HEADER, ReportValue.ValueType.Value,
                 "component.amount_unit", "0.0000", new ReportVariableParameterDescription(minOptional: 0, maxOptional: 2) { ParameterContainerType = typeof(AmountParameters), EditorControlType = typeof(AmountParameterEditorControl) },
-                helpTopicId: HelpTopicId.Component_amount);
+                HelpTopicId.Component_amount);
 
             // Registered only as a known identifier, without a description, so formulas using this
             // id are still recognised.
             AddKnownVariableIdentifier(Cm6AmountDimensionId);
 
-            AddStringVariableDescription(componentAttributeDescription, "ConcentrationUnit", AmountUnitId, helpTopicId: HelpTopicId.Component_amount_unit);
+            AddStringVariableDescription(componentAttributeDescription, "ConcentrationUnit", AmountUnitId, HelpTopicId.Component_amount_unit);
             // The C0 to C3 coefficients read the ManualC0 to ManualC3 properties of
             // CalibrationType, are shown with four decimals and have no unit.
             AddVariableDescription(calibrationAttributeDescription, "ManualC0", C0ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                helpTopicId: HelpTopicId.ComponentˑSystem_Suitabilityˑresultsˑμˑvalue0);
+                HelpTopicId.RepVar_Component_C0);
             AddVariableDescription(calibrationAttributeDescription, "ManualC1", C1ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                helpTopicId: HelpTopicId.ComponentˑSystem_Suitabilityˑresultsˑμˑvalue1);
+                HelpTopicId.RepVar_Component_C1);
             AddVariableDescription(calibrationAttributeDescription, "ManualC2", C2ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                helpTopicId: HelpTopicId.ComponentˑSystem_Suitabilityˑresultsˑμˑvalue2);
+                HelpTopicId.RepVar_Component_C2);
             AddVariableDescription(calibrationAttributeDescription, "ManualC3", C3ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                helpTopicId: HelpTopicId.ComponentˑSystem_Suitabilityˑresultsˑμˑvalue3);
-            AddStringVariableDescription(componentAttributeDescription, "CalibrationType", CalibrationTypeId, helpTopicId: HelpTopicId.Component_calibration_type);
+                HelpTopicId.RepVar_Component_C3);
+            AddStringVariableDescription(componentAttributeDescription, "CalibrationType", CalibrationTypeId, HelpTopicId.Component_calibration_type);
 
-            AddStringVariableDescription(componentAttributeDescription, "Channel", ChannelId, helpTopicId: HelpTopicId.Component_channel);
+            AddStringVariableDescription(componentAttributeDescription, "Channel", ChannelId, HelpTopicId.Component_channel);
 
             // Each attribute-based entry reads the named property through the globalized attribute
             // info of the type passed in, so the property name must exist on that type.
-            AddStringVariableDescription(spectraCompareConditionsAttributeDescription, "SpectrumDerivative", SpecDerivativeId, helpTopicId: HelpTopicId.Component_reference_spektrum_derivative);
-            AddStringVariableDescription(spectrumSettingsAttributeDescription, "CheckNumberOfRelativeExtrema", SpecCheckExtremaId, helpTopicId: HelpTopicId.Component_reference_spektrum_check_extrema);
-            AddStringVariableDescription(componentAttributeDescription, "Comment", CommentId, helpTopicId: HelpTopicId.Component_comment);
-            AddStringVariableDescription(componentAttributeDescription, "Group", GroupId, helpTopicId: HelpTopicId.Commonoperations_Processingmethodsetup_Results_Group);
+            AddStringVariableDescription(spectraCompareConditionsAttributeDescription, "SpectrumDerivative", SpecDerivativeId, HelpTopicId.Component_reference_spektrum_derivative);
+            AddStringVariableDescription(spectrumSettingsAttributeDescription, "CheckNumberOfRelativeExtrema", SpecCheckExtremaId, HelpTopicId.Component_reference_spektrum_check_extrema);
+            AddStringVariableDescription(componentAttributeDescription, "Comment", CommentId, HelpTopicId.Component_comment);
+            AddStringVariableDescription(componentAttributeDescription, "Group", GroupId, HelpTopicId.Commonoperations_Processingmethodsetup_Results_Group);
 
             // Like amount_dimension, this id is only recognised; evaluation_type is the described
             // variable for the integration type.
             AddKnownVariableIdentifier(Cm6EvaluationTypeId);
 
-            AddStringVariableDescription(integrationAttributeDescription, "Type", EvaluationTypeId, helpTopicId: HelpTopicId.Component_evaluation_type);
+            AddStringVariableDescription(integrationAttributeDescription, "Type", EvaluationTypeId, HelpTopicId.Component_evaluation_type);
             AddVariableDescription(componentAttributeDescription, "LeftLimit", LeftLimitId, ReportValue.ValueType.Value, "\"min\"", "0.000", noParameters,
-                helpTopicId: HelpTopicId.Component_left_limit);
+                HelpTopicId.Component_left_limit);
 
             AddVariableDescription(componentAttributeDescription, "LowerConfidenceLimit", LowerConfidenceProbabilityId, ReportValue.ValueType.Value,
-                "\"%\"", "0.000", noParameters, helpTopicId: HelpTopicId.Component_confidencelimit_lower);
+                "\"%\"", "0.000", noParameters, HelpTopicId.Component_confidencelimit_lower);
 
-            AddStringVariableDescription(spectraMatchConditionsAttributeDescription, "MatchCriterion", SpecCompareMethodId, helpTopicId: HelpTopicId.Component_reference_spektrum_compare_method);
+            AddStringVariableDescription(spectraMatchConditionsAttributeDescription, "MatchCriterion", SpecCompareMethodId, HelpTopicId.Component_reference_spektrum_compare_method);
             // The wavelength limits have their own resources instead of coming from an attribute
             // type.
             AddVariableDescription(SpecMaxWavelengthId, ComponentVariableResources.SPEC_MAX_WAVELENGTH,
                     ComponentVariableResources.SPEC_MAX_WAVELENGTH_HEADER, ReportValue.ValueType.Value, "\"\"", "0.0", noParameters,
-                helpTopicId: HelpTopicId.Component_Spectrum_Max_Wavelength);
+                HelpTopicId.Component_Spectrum_Max_Wavelength);
             AddVariableDescription(SpecMinWavelengthId, ComponentVariableResources.SPEC_MIN_WAVELENGTH,
                     ComponentVariableResources.SPEC_MIN_WAVELENGTH_HEADER, ReportValue.ValueType.Value, "\"\"", "0.0", noParameters,
-                helpTopicId: HelpTopicId.Component_Spectrum_Min_Wavelength);
+                HelpTopicId.Component_Spectrum_Min_Wavelength);
 
-            AddStringVariableDescription(componentAttributeDescription, "Name", NameId, helpTopicId: HelpTopicId.Component_name);
+            AddStringVariableDescription(componentAttributeDescription, "Name", NameId, HelpTopicId.Component_name);
 
             AddVariableDescription(NumberId, ComponentVariableResources.NUMBER,
-                ComponentVariableResources.NUMBER_HEADER, ReportValue.ValueType.Value, "\"\"", "0", noParameters, helpTopicId: HelpTopicId.Component_number);
+                ComponentVariableResources.NUMBER_HEADER, ReportValue.ValueType.Value, "\"\"", "0", noParameters, HelpTopicId.Component_number);
 
-            AddStringVariableDescription(componentAttributeDescription, "ComponentType", PeakTypeId, helpTopicId: HelpTopicId.Component_type);
+            AddStringVariableDescription(componentAttributeDescription, "ComponentType", PeakTypeId, HelpTopicId.Component_type);
 
             // The reference spectrum returns a UV spectrum category object rather than a plain
             // value, so it is formatted with the general format.
             AddVariableDescription(ReferenceSpectrumId, ComponentVariableResources.REFERENCE_SPECTRUM,
                     ComponentVariableResources.REFERENCE_SPECTRUM_HEADER, SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, noParameters,
-                helpTopicId: HelpTopicId.Component_reference_spektrum);
+                HelpTopicId.Component_reference_spektrum);
 
             AddVariableDescription(spectrumSettingsAttributeDescription, "RelativeMaximumDeviation", SpecRelMaxDevId, ReportValue.ValueType.Value,
-                "\"\"", "0.0", noParameters, helpTopicId: HelpTopicId.Component_reference_spektrum_rel_max_dev);
+                "\"\"", "0.0", noParameters, HelpTopicId.Component_reference_spektrum_rel_max_dev);
             AddVariableDescription(componentAttributeDescription, "Factor", ResponseFactorId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                helpTopicId: HelpTopicId.Component_response_factor);
+                HelpTopicId.Component_response_factor);
             AddVariableDescription(componentAttributeDescription, "RetentionIndex", RetentionIndexId, ReportValue.ValueType.Value, "\"\"", "0", noParameters,
-                helpTopicId: HelpTopicId.Component_retention_index);
+                HelpTopicId.Component_retention_index);
 
             // Retention time accepts up to two optional parameters, unlike the other limit and
             // time entries, which take none.
@@ -168,51 +168,51 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 ComponentVariableResources.RETENTION_TIME_HEADER, ReportValue.ValueType.Value, "\"min\"", "0.000", retentionParameterDescription,helpTopicId: (int)HelpTopicId.Component_retention_time);
             this.AddVariableDescription(retentionTimeDescription);
             AddStringVariableDescription(RetentionTypeId, ComponentVariableResources.RETENTION_TIME_INTERPRETATION,
-                ComponentVariableResources.RETENTION_TIME_INTERPRETATION_HEADER, helpTopicId: HelpTopicId.Component_retention_time_interpretation);
+                ComponentVariableResources.RETENTION_TIME_INTERPRETATION_HEADER, HelpTopicId.Component_retention_time_interpretation);
             AddVariableDescription(componentAttributeDescription, "RightLimit", RightLimitId, ReportValue.ValueType.Value, "\"min\"", "0.000", noParameters,
-                helpTopicId: HelpTopicId.Component_right_limit);
-            AddStringVariableDescription(componentAttributeDescription, "StandardMethod", StandardMethodId, helpTopicId: HelpTopicId.Component_standard_method);
+                HelpTopicId.Component_right_limit);
+            AddStringVariableDescription(componentAttributeDescription, "StandardMethod", StandardMethodId, HelpTopicId.Component_standard_method);
             AddVariableDescription(spectraMatchConditionsAttributeDescription, "Threshold", SpecThresholdId, ReportValue.ValueType.Value, "\"\"", "0",
-                noParameters, helpTopicId: HelpTopicId.Component_reference_spektrum_threshold);
-            AddStringVariableDescription(componentAttributeDescription, "PreviousRetention", UsePreviousRetentionTimeId, helpTopicId: HelpTopicId.Component_previous_retention_time);
+                noParameters, HelpTopicId.Component_reference_spektrum_threshold);
+            AddStringVariableDescription(componentAttributeDescription, "PreviousRetention", UsePreviousRetentionTimeId, HelpTopicId.Component_previous_retention_time);
             AddVariableDescription(componentAttributeDescription, "UpperConfidenceLimit", UpperConfidenceProbabilityId, ReportValue.ValueType.Value,
-                "\"%\"", "0.000", noParameters, helpTopicId: HelpTopicId.Component_confidencelimit_upper);
-            AddStringVariableDescription(componentAttributeDescription, "Window", WindowId, helpTopicId: HelpTopicId.Component_window);
+                "\"%\"", "0.000", noParameters, HelpTopicId.Component_confidencelimit_upper);
+            AddStringVariableDescription(componentAttributeDescription, "Window", WindowId, HelpTopicId.Component_window);
 
             // Custom variables are resolved against IComponent.
-            AddCustomVarVariable<IComponent>(CustomVarId, helpTopicId: HelpTopicId.Custom_variable);
+            AddCustomVarVariable<IComponent>(CustomVarId, HelpTopicId.Custom_variable);
 
             // Each MS entry needs at least one parameter and brings its own parameter container
             // and editor control.
-            var msDetectorCategoryParameter = new ReportVariableParameterDescription(minOptional: 1);
+            var msDetectorCategoryParameter = new ReportVariableParameterDescription(minOptional: 1, maxOptional: 2);
             msDetectorCategoryParameter.ParameterContainerType = typeof(ComponentMsDetParamsCategoryParameters);
             msDetectorCategoryParameter.EditorControlType = typeof(MsDetectionParameterParameterControl);
             AddVariableDescription(MsDetectionParametersId, ComponentVariableResources.MS_DETECTION_PARAMETERS_DISPLAYNAME,
                  ComponentVariableResources.MS_DETECTION_PARAMETERS_SHORTNAME, MsDetectionParameterReportCategory.NeutralInstance,
-                 "\"\"", Constants.GeneralFormat, msDetectorCategoryParameter, helpTopicId: HelpTopicId.MS_det_param);
+                 "\"\"", Constants.GeneralFormat, msDetectorCategoryParameter, HelpTopicId.MS_det_param);
 
 
-            var msExtractionCategoryParameter = new ReportVariableParameterDescription(minOptional: 1);
+            var msExtractionCategoryParameter = new ReportVariableParameterDescription(minOptional: 1, maxOptional: 2);
             // The extraction entry shares the IndvMsDetParamsParameters container with the
             // individual detection settings, but uses a different editor.
             msExtractionCategoryParameter.ParameterContainerType = typeof(IndvMsDetParamsParameters);
             msExtractionCategoryParameter.EditorControlType = typeof(MsExtractionParamsParameterControl);
             AddVariableDescription(MsExtractionParametersId, ComponentVariableResources.MS_EXTRACTION_PARAMETERS_DISPLAYNAME,
                  ComponentVariableResources.MS_EXTRACTION_PARAMETERS_SHORTNAME, MsExtractionParameterReportCategory.NeutralInstance,
-                 "\"\"", Constants.GeneralFormat, msExtractionCategoryParameter, helpTopicId: HelpTopicId.MS_Extraction_param);
+                 "\"\"", Constants.GeneralFormat, msExtractionCategoryParameter, HelpTopicId.MS_Extraction_param);
 
-            var individualMsDetCategoryParameter = new ReportVariableParameterDescription(minOptional: 1);
+            var individualMsDetCategoryParameter = new ReportVariableParameterDescription(minOptional: 1, maxOptional: 2);
             individualMsDetCategoryParameter.ParameterContainerType = typeof(IndvMsDetParamsParameters);
             individualMsDetCategoryParameter.EditorControlType = typeof(IndvMsDetParamsParameterControl);
             AddStringVariableDescription(IndividualMsDetectionParametersId,
                  ComponentVariableResources.INDV_MS_DETECTION_SETTINGS_DISPLAYNAME, ComponentVariableResources.INDV_MS_DETECTION_SETTNIGS_SHORTNAME,
-                 individualMsDetCategoryParameter, helpTopicId: HelpTopicId.MS_indv_param);
+                 individualMsDetCategoryParameter, HelpTopicId.MS_indv_param);
 
-            AddStringVariableDescription(componentAttributeDescription, "CasId", CasNumberId, helpTopicId: HelpTopicId.Component_cas_number);
-            AddStringVariableDescription(componentAttributeDescription, "ChemicalFormula", ChemFormulaId, helpTopicId: HelpTopicId.Component_name_chemical_formula);
+            AddStringVariableDescription(componentAttributeDescription, "CasId", CasNumberId, HelpTopicId.Component_cas_number);
+            AddStringVariableDescription(componentAttributeDescription, "ChemicalFormula", ChemFormulaId, HelpTopicId.Component_name_chemical_formula);
             // The mass-to-charge entry reads the MolecularWeight property.
             AddVariableDescription(componentAttributeDescription, "MolecularWeight", MassToChargeRatioId, ReportValue.ValueType.Value, "\"\"", "0.000", noParameters,
-                helpTopicId: HelpTopicId.Component_mass_to_charge_ratio);
+                HelpTopicId.Component_mass_to_charge_ratio);
 
             // The calculated mass accepts 0 to 6 parameters, shown with five decimals and the unit
             // "m/z".
@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 Calculation.CalculationResources.CALCULATED_MASS_NAME,
                 Calculation.CalculationResources.CALCULATED_MASS_HEADER,
                 ReportValue.ValueType.Value, "\"m/z\"", "0.00000", calculatedMassParameters,
-                helpTopicId: HelpTopicId.Component_Calculated_Mass_Header);
+                HelpTopicId.Component_Calculated_Mass_Header);
 
             // The three level-tolerance entries each get a fresh description from
             // ConcentrationLevelParameter so they choose a concentration level; the tolerance is a
@@ -233,21 +233,21 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 ComponentVariableResources.Level_Tolerance_Header,
                 ReportValue.ValueType.Percent, "\"%\"", "0.00",
                 ConcentrationLevelParameter.CreateDescription(),
-                helpTopicId: HelpTopicId.Component_LevelTolerance_Header );
+                HelpTopicId.Component_LevelTolerance_Header );
 
             AddVariableDescription(LevelToleranceLowAmountId,
                 PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT,
                 PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT_HEADER,
                 ReportValue.ValueType.Value, "component.amount_unit", "0.0000",
                 ConcentrationLevelParameter.CreateDescription(),
-                helpTopicId: HelpTopicId.Peak_LevelToleranceLowAmount );
+                HelpTopicId.Peak_LevelToleranceLowAmount );
 
             AddVariableDescription(LevelToleranceHighAmountId,
                 PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT,
                 PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT_HEADER,
                 ReportValue.ValueType.Value, "component.amount_unit", "0.0000",
                 ConcentrationLevelParameter.CreateDescription(),
-                helpTopicId: HelpTopicId.Peak_LevelToleranceHighAmount );
+                HelpTopicId.Peak_LevelToleranceHighAmount );
         }
         #endregion
 

@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
         /// </summary>
         private static FractionDetectionParameterReportCategory s_NeutralInstance = null;
 
-        private FractionDetectionParameterReportCategory() : base(FractionVariableResources.NAME_FRACTIONDETPARAM_CATEGORY, ID.X224)
+        private FractionDetectionParameterReportCategory() : base(FractionVariableResources.NAME_FRACTIONDETPARAM_CATEGORY, ID.RepVar_FractionDetParam)
         {
         }
 
@@ -69,84 +69,84 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 
             this.AddVariableDescription(ChannelId, FractionVariableResources.DETECTIONCHANNEL, FractionVariableResources.DETECTIONCHANNEL_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X225
+                ID.RepVar_FractionDetParam_channel
             );
             this.AddVariableDescription(NameId, FractionVariableResources.NAME, FractionVariableResources.NAME_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X226
+                ID.RepVar_FractionDetParam_name
             );
             // The slope unit is built from the chromatogram's signal unit. For a signal in mAU the
             // report shows mAU/min, and a curve shows mAU/min².
             this.AddVariableDescription(StartSlopeId, FractionVariableResources.STARTSLOPE, FractionVariableResources.STARTSLOPE_HEADER,
                 ReportValue.ValueType.String, "chm.signalUnit+\"/min\"", Constants.GeneralFormat, _noParams,
-                ID.X227
+                ID.RepVar_FractionDetParam_startSlope
             );
             this.AddVariableDescription(StartCurveId, FractionVariableResources.STARTCURVE, FractionVariableResources.STARTCURVE_HEADER,
                 ReportValue.ValueType.String, "chm.signalUnit + \"/min²\"", Constants.GeneralFormat, _noParams,
-                ID.X228
+                ID.RepVar_FractionDetParam_startCurve
             );
             // Times are numbers shown with three decimals. For example, 2.5 min is shown as 2.500.
             this.AddVariableDescription(StartTrueTimeId, FractionVariableResources.STARTTRUETIME, FractionVariableResources.STARTTRUETIME_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
-                ID.X229
+                ID.RepVar_FractionDetParam_startTrueTime
             );
             // Switchable settings are typed as String even when they hold a number, because
             // GetValue returns the "off" text when the setting is not set.
             this.AddVariableDescription(StartThresholdId, FractionVariableResources.STARTTHRESHOLD, FractionVariableResources.STARTTHRESHOLD_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X230
+                ID.RepVar_FractionDetParam_startThreshold
             );
             // The alias is registered before the main variable so that formulas using it are
             // accepted. GetValue maps it to the same value through a shared case.
             this.AddKnownVariableIdentifier(Cm6MaxSlopeId);
             this.AddVariableDescription(MaxSlopeId, FractionVariableResources.MAXSLOPE, FractionVariableResources.MAXSLOPE_HEADER,
                 ReportValue.ValueType.String, "chm.signalUnit+\"/min\"", Constants.GeneralFormat, _noParams,
-                ID.X231
+                ID.RepVar_FractionDetParam_maxSlope
             );
             this.AddKnownVariableIdentifier(Cm6MaxTrueTimeId);
             this.AddVariableDescription(MaxTrueTimeId, FractionVariableResources.MAXTRUETIME, FractionVariableResources.MAXTRUETIME_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
-                ID.X232
+                ID.RepVar_FractionDetParam_maxTrueTime
             );
             this.AddVariableDescription(EndSlopeId, FractionVariableResources.ENDSLOPE, FractionVariableResources.ENDSLOPE_HEADER,
                 ReportValue.ValueType.String, "chm.signalUnit+\"/min\"", Constants.GeneralFormat, _noParams,
-                ID.X233
+                ID.RepVar_FractionDetParam_endSlope
             );
             this.AddVariableDescription(EndThresholdId, FractionVariableResources.ENDTHRESHOLD, FractionVariableResources.ENDTHRESHOLD_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X234
+                ID.RepVar_FractionDetParam_endThreshold
             );
             this.AddVariableDescription(EndCurveId, FractionVariableResources.ENDCURVE, FractionVariableResources.ENDCURVE_HEADER,
                 ReportValue.ValueType.String, "chm.signalUnit + \"/min²\"", Constants.GeneralFormat, _noParams,
-                ID.X235
+                ID.RepVar_FractionDetParam_endCurve
             );
             // The end true time uses the general format, while the start and max true times use
             // "0.000".
             this.AddVariableDescription(EndTrueTimeId, FractionVariableResources.ENDTRUETIME, FractionVariableResources.ENDTRUETIME_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", Constants.GeneralFormat, _noParams,
-                ID.X236
+                ID.RepVar_FractionDetParam_endTruetime
             );
             this.AddKnownVariableIdentifier(Cm6ThresholdNoPeakEndId);
             this.AddVariableDescription(ThresholdNoPeakEndId, FractionVariableResources.THRESHOLDNOPEAKEND, FractionVariableResources.THRESHOLDNOPEAKEND_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X237
+                ID.RepVar_FractionDetParam_thresholdNoPeakEnd
             );
             this.AddVariableDescription(BaselineDriftId, FractionVariableResources.BASELINEDRIFT, FractionVariableResources.BASELINEDRIFT_HEADER,
                 ReportValue.ValueType.Number, "\"\"", "0.000", _noParams,
-                ID.X238
+                ID.RepVar_FractionDetParam_baselineDrift
             );
             this.AddVariableDescription(BaselineOffsetId, FractionVariableResources.BASELINEOFFSET, FractionVariableResources.BASELINEOFFSET_HEADER,
                 ReportValue.ValueType.Number, "\"\"", "0.000", _noParams,
-                ID.X239
+                ID.RepVar_FractionDetParam_baselineOffset
             );
             this.AddKnownVariableIdentifier(Cm6ThresholdDoNotResolveId);
             this.AddVariableDescription(ThresholdDoNotResolveId, FractionVariableResources.THRESHOLDNORESOLVE, FractionVariableResources.THRESHOLDNORESOLVE_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X240
+                ID.RepVar_FractionDetParam_thrshldNoResolve
             );
             this.AddVariableDescription(DerivStepId, FractionVariableResources.DERIVSTEP, FractionVariableResources.DERIVSTEP_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
-                ID.X241
+                ID.RepVar_FractionDetParam_derivStep
             );
 
         }

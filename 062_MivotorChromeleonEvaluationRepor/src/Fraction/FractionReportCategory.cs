@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
         /// </summary>
         private static FractionReportCategory s_NeutralInstance = null;
 
-        private FractionReportCategory() : base(FractionVariableResources.NAME_FRACTION_CATEGORY, ID.X204)
+        private FractionReportCategory() : base(FractionVariableResources.NAME_FRACTION_CATEGORY, ID.RepVar_Fraction)
         {
         }
 
@@ -44,29 +44,29 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 
             this.AddVariableDescription(NumberId, FractionVariableResources.NUMBER, FractionVariableResources.NUMBER_HEADER,
                 ReportValue.ValueType.Number, "\"\"", "0", _noParams,
-                ID.X205
+                ID.RepVar_Fraction_number
             );
             this.AddVariableDescription(StartTimeId, FractionVariableResources.START_TIME, FractionVariableResources.START_TIME_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
-                ID.X206
+                ID.RepVar_Fraction_startTime
             );
             this.AddVariableDescription(EndTimeId, FractionVariableResources.END_TIME, FractionVariableResources.END_TIME_HEADER,
                 ReportValue.ValueType.Number, "\"min\"", "0.000", _noParams,
-                ID.X207
+                ID.RepVar_Fraction_endTime
             );
             this.AddVariableDescription(NTubesId, FractionVariableResources.NTUBES, FractionVariableResources.NTUBES_HEADER,
                 ReportValue.ValueType.Number, "\"\"", "0", _noParams,
-                ID.X208
+                ID.RepVar_Fraction_nTubes
             );
             // Takes exactly one argument, held in TubeParameters and edited with
             // TubeSelectionControl. The result is described by the tube category.
-            ReportVariableParameterDescription tubeParameter = new ReportVariableParameterDescription(1);
+            ReportVariableParameterDescription tubeParameter = new ReportVariableParameterDescription(1, 1);
             tubeParameter.ParameterContainerType = typeof(TubeParameters);
             tubeParameter.EditorControlType = typeof(TubeSelectionControl);
 
             this.AddVariableDescription(TubeId, FractionVariableResources.TUBE, FractionVariableResources.TUBE_HEADER, FractionTubeReportCategory.NeutralInstance,
                 "\"\"", Constants.GeneralFormat, tubeParameter,
-                ID.X209
+                ID.RepVar_Fraction_tube
             );
             // "tubeList" is kept as an alias name for the tube positions variable.
             this.AddKnownVariableIdentifier(Cm6TubeListId);
@@ -77,12 +77,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 
             this.AddVariableDescription(TubeListId, FractionVariableResources.TUBELIST, FractionVariableResources.TUBELIST_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, tubeListParameter,
-                ID.X210
+                ID.RepVar_Fraction_tubeList
             );
             // Volume is shown in μL with two decimals. For example, 12.5 is shown as 12.50.
             this.AddVariableDescription(VolumeId, FractionVariableResources.VOLUME, FractionVariableResources.VOLUME_HEADER,
                 ReportValue.ValueType.Number, "\"μL\"", "0.00", _noParams,
-                ID.X211
+                ID.RepVar_Fraction_volume
             );
             // Takes zero or one argument, so a channel can be given or left out. The result is
             // described by the detection parameter category.
@@ -94,11 +94,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
             // category too, if it has not been built yet.
             this.AddVariableDescription(ChannelId, FractionVariableResources.CHANNEL, FractionVariableResources.CHANNEL_HEADER, FractionDetectionParameterReportCategory.NeutralInstance,
                 "\"\"", Constants.GeneralFormat, channelParameter,
-                ID.X212
+                ID.RepVar_Fraction_channel
             );
             this.AddVariableDescription(NPeaksId, FractionVariableResources.NPEAKS, FractionVariableResources.NPEAKS_HEADER,
                 ReportValue.ValueType.Number, "\"\"", "0", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(NPeaksParameters)),
-                ID.X213
+                ID.RepVar_Fraction_nPeaks
             );
 
             // Reuses the peak object description from the grouped peak variables, picked out by
@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
             IEnumerable<IReportVariableDescription> peakVariablesDescription = PeakReportCategory.CreateGroupedVariableDescriptions(PeakId);
             foreach (var variableDescription in peakVariablesDescription)
             {
-                if (variableDescription.HelpTopic == ID.X281)
+                if (variableDescription.HelpTopic == (int)ID.RepVar_Peak_Results)
                 {
                     peakReportObjectDesc = variableDescription.ReturnObjectDescription;
                     break;
@@ -122,11 +122,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
 
             this.AddVariableDescription(PeakId, FractionVariableResources.PEAK, FractionVariableResources.PEAK_HEADER, peakReportObjectDesc,
                 "\"\"", Constants.GeneralFormat, peakParameter,                
-                ID.X214
+                ID.RepVar_Fraction_peak
             );
             this.AddVariableDescription(TubePositionRangeId, FractionVariableResources.TUBEPOSITIONRANGE, FractionVariableResources.TUBEPOSITIONRANGE_HEADER,
                 ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat, _noParams,
-                ID.X215
+                ID.RepVar_Fraction_tubePositionRange
             );
 
         }
