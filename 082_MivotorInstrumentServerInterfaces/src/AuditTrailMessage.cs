@@ -45,7 +45,22 @@ namespace Mivotor.InstrumentServerInterfaces
         Trigger,
         // Processing steps before and after the detector (a property message names the step, e.g. the dual column ID).
         UpstreamProcessing,
-        DownstreamProcessing
+        DownstreamProcessing,
+        // Logged directives and programs, property writes, the command kinds (also sign-on commands),
+        // commands repeated or applied when an event occurs, command levels and the service mode,
+        // modifications and the setup of the instrument.
+        LogDir,
+        LogPgm,
+        PropertyWritten,
+        LogCmd,
+        IsSignOnCommand,
+        AnyCommand,
+        RepeatedDeviceCommand,
+        DeviceCommandToApplyIfEventOccurs,
+        LevelOfCommand,
+        ServiceMode,
+        Modify,
+        InstrumentSetup
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>
@@ -57,7 +72,11 @@ namespace Mivotor.InstrumentServerInterfaces
         Double,
         Int,
         Float,
-        Bool
+        Bool,
+        /// <summary>A value written as characters that holds a number.</summary>
+        Character,
+        Date,
+        Enum
     }
 
     /// <summary>Why a fraction (a tube) started or ended; the values are the ones the drivers write.</summary>

@@ -25,11 +25,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
 				if (s_StringValuePropertyList == null)
 				{
 					s_StringValuePropertyList = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-					s_StringValuePropertyList.Add(nameof(IObjectInfo.DriverVersion));
-					s_StringValuePropertyList.Add(nameof(ILifetime.FirmwareVersion));
-					s_StringValuePropertyList.Add(nameof(ILifetime.ProductNumber_Flowcell));
-					s_StringValuePropertyList.Add(nameof(ILifetime.UVlamp_ProductNumber));
-					s_StringValuePropertyList.Add(nameof(ILifetime.VISlamp_ProductNumber));
+					s_StringValuePropertyList.Add("DriverVersion");
+					s_StringValuePropertyList.Add("FirmwareVersion");
+					s_StringValuePropertyList.Add("ProductNumber_Flowcell");
+					s_StringValuePropertyList.Add("UVlamp_ProductNumber");
+					s_StringValuePropertyList.Add("VISlamp_ProductNumber");
 				}
 				return s_StringValuePropertyList;
 			}
@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
                 }
                 // An Unknown type is parsed as a number only if the property has a name and that
                 // name is not on the string-value list.
-                case PropertyDataType.Unknown:
+                case PropertyDataType.Undefined:
                 {
                     if (!string.IsNullOrEmpty(auditMessage.PropertyName) &&
                         !StringValuePropertyList.Contains(auditMessage.PropertyName))

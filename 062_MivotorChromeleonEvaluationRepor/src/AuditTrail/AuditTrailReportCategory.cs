@@ -99,11 +99,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
 
         private static Common.Symbols.Interfaces.AuditLevel GetAuditLevel()
         {
-            var auditLevel = Common.Symbols.Interfaces.AuditLevel.TerminatingErrors | Common.Symbols.Interfaces.AuditLevel.Warnings | Common.Symbols.Interfaces.AuditLevel.Commands;
+            var auditLevel = Common.Symbols.Interfaces.AuditLevel.Information;
             var serviceMode = Common.UserProfiles.UserProfiles.ServiceMode;
             if (serviceMode)
             {
-                auditLevel = Common.Symbols.Interfaces.AuditLevel.Debug;
+                auditLevel = Common.Symbols.Interfaces.AuditLevel.NoneMask;
             }
             return auditLevel;
         }
@@ -119,7 +119,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
             parameters.ParameterContainerType = typeof(AuditTrailParameters);
             parameters.EditorControlType = typeof(AuditTrailParametersControl);
 
-            ReportVariableDescription reportVariableDescription = new ReportVariableDescription(description.Path, description.Description, StringHelper.Quote(description.Description), description.ValueType, description.UnitFormula, description.DefaultFormat, parameters, ReportFormulaLevel.SimpleUser);
+            ReportVariableDescription reportVariableDescription = new ReportVariableDescription(description.Path, description.Description, StringHelper.Quote(description.Description), description.ValueType, description.UnitFormula, description.DefaultFormat, parameters, 0);
             return reportVariableDescription;
         }
 

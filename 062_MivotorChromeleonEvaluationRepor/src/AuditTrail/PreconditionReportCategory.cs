@@ -110,6 +110,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
                                                  description.ValueType,
                                                  description.UnitFormula,
                                                  description.DefaultFormat,
+                                                 ReportVariableParameterDescription.NoParameters,
                                                  0);
         }
 

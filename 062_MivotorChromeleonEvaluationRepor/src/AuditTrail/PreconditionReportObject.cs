@@ -358,7 +358,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
             }
             else
             {
-                return new ReportValue(ReportUtilities.Error(AuditTrailVariableResources.ERR_MISSING_VALUE, auditTrailMessageSpecifier.FullPath));
+                return ReportUtilities.Error(AuditTrailVariableResources.ERR_MISSING_VALUE, auditTrailMessageSpecifier.FullPath);
             }
         }
         #endregion
