@@ -208,7 +208,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 case "chemFormula":
                     return new ReportValue(Component.ChemicalFormula.ToString(FormatInfo.DefaultFormat));
                 case "massToChargeRatio":
-                    return new ReportValue(ReportUtilities.ToReportValue(Component.MolecularWeight));
+                    return ReportUtilities.ToReportValue(Component.MolecularWeight);
                 case "cal_mass":
                     return CalculatedMassHelper.CalculateMass(Component, arguments);
                 case "levelTolerance":
@@ -326,7 +326,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 peak = chromatogram.Peaks.GetPeakOfComponent(Component);
             }
             // The sample type falls back to Sample when there is no injection.
-            SampleType sampleType = Injection != null ? Injection.Type.Value.Value : SampleType.Sample;
+            SampleType sampleType = Injection != null ? (SampleType)(int)Injection.Type.Value.Value : SampleType.Sample;
             return new ReportValue(new MsDetectionParameterReportObject(ProcessingMethod, chromatogram, peak, Component, string.Empty, traceIndex, Component.Channel, sampleType));
         }
 
@@ -643,7 +643,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             string s = String.Empty;
             switch (rt.Interpretation)
             {
-                case RetentionInterpretation.Time:
+                case RetentionInterpretation.AbsoluteTime:
                     // The culture's format is cloned before the digit count is changed. The "N"
                     // format then uses that count: 12.3456 with 2 digits gives "12.35", with group
                     // separators.
@@ -654,9 +654,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                         s = String.Format(nfi, "{0:N}", rt.Time.Value.Value);
                     }
                     break;
-                case RetentionInterpretation.Unknown:
-                case RetentionInterpretation.WindowLeft:
-                case RetentionInterpretation.WindowRight:
+                default:
                     // Non-time interpretations use the retention's own string form and ignore the
                     // digit count.
                     s = rt.ToString();
@@ -792,7 +790,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             Range expectedRange = PeakReportHelper.GetLevelToleranceExpectedAmountRange(component, value, levelName);
 
             // low selects the lower bound of the range, otherwise the upper bound.
-            double result = low ? expectedRange.From : expectedRange.To;
+            double result = low ? expectedRange.Minimum : expectedRange.Maximum;
 
             return new ReportValue(result);
         }

@@ -671,7 +671,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
         /// <param name="traces">The component traces.</param>
         /// <param name="traceIndex">The index of the trace in the componentTrace list.</param>
         /// <returns>The number of the current trace.</returns>
-        internal static int GetConfirmingTraceNumber(ComponentTraces traces, int traceIndex)
+        internal static int GetConfirmingTraceNumber(this ComponentTraces traces, int traceIndex)
         {
             // With a quantification channel present, the shown index is used as is. Without one,
             // it is shifted to be 1-based. Example: with no quantification channel, index 0 is
@@ -686,7 +686,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
         /// <param name="traces">The component traces.</param>
         /// <param name="traceId">The traceId of the trace in the componentTrace list.</param>
         /// <returns>The number of the current trace.</returns>
-        internal static int GetConfirmingTraceNumber(ComponentTraces traces, Guid traceId)
+        internal static int GetConfirmingTraceNumber(this ComponentTraces traces, Guid traceId)
         {
             // If no channel matches traceId, the count equals Channels.Count, so the reported
             // number points one past the last trace rather than failing.

@@ -67,11 +67,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                     // when the tube or its injection is missing.
                     if (FractionTube != null && FractionTube.Injection != null)
                     {
-                        Descr = FractionTube.Injection.AuditTrail.GetFractionTrayDescription();
+                        Descr = AuditTrailUtilities.GetFractionTrayDescription(FractionTube.Injection.AuditTrail);
                     }
                     else if (Chromatogram != null)
                     {
-                        Descr = Chromatogram.GetFractionTrayDescription();
+                        Descr = AuditTrailUtilities.GetFractionTrayDescription(Chromatogram);
                     }
                     if (!string.IsNullOrEmpty(Descr))
                     {

@@ -41,6 +41,17 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool AllowNewText { get; set; } = true;
 
+        /// <summary>Completes the typed text from the items of the list.</summary>
+        public bool AutoComplete
+        {
+            get { return AutoCompleteMode != AutoCompleteMode.None; }
+            set
+            {
+                AutoCompleteSource = value ? AutoCompleteSource.ListItems : AutoCompleteSource.None;
+                AutoCompleteMode = value ? AutoCompleteMode.SuggestAppend : AutoCompleteMode.None;
+            }
+        }
+
         public bool UseOffice2007ColorsInActiveMode { get; set; }
 
         public bool IgnoreThemeBackground { get; set; }
