@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
                 throw new ArgumentNullException("parameters");
             }
 
-            var threshold = parameters.GetAmountRatioThreshold();
+            var threshold = CompositeScoringExtensions.GetAmountRatioThreshold(parameters);
             double value = (double)threshold.Value;
 
             // The threshold has to lie between 0.1 and 50 inclusive, within epsilon tolerance.
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
             }
 
             // get the path ref channel from the parameters
-            string refChannelPath = parameters.GetAmountRatioRefChannel().BindingValue;
+            string refChannelPath = CompositeScoringExtensions.GetAmountRatioRefChannel(parameters).BindingValue;
 
             // The reference channel is mandatory. If it cannot be resolved, scoring stops here
             // with an error and the confirming channel is never looked up.
@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
             // if the path for the potentiel confirming channel exists 
             // the confirmign chromatogram might differ from the chromatogram
             // the confirmation scoring is called with - .e.g. in multi-channel 2D data
-            var confChannelPath = parameters.GetAmountRatioConfChannel().BindingValue;
+            var confChannelPath = CompositeScoringExtensions.GetAmountRatioConfChannel(parameters).BindingValue;
             // An empty confirming path keeps the chromatogram the scoring was called with. A
             // non-empty path replaces it, and may resolve to null, which the difference
             // computation reports as an invalid confirming chromatogram.

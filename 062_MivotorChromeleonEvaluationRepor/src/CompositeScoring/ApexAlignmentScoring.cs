@@ -154,7 +154,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
         "\"min\"",
         "0.000",
         param,
-        HelpTopicId.IcCompostie_ApexStdDev);
+        (int)HelpTopicId.IcCompostie_ApexStdDev);
       return describtion;
     }
 

@@ -205,7 +205,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
             var parametersDescription = isPeptide ? CompScoreParameter.Peptide.Create() : CompScoreParameter.Component.Create();
 
             // The default formula is an empty string literal, and the value type is string.
-            IReportVariableDescription compScoreDesc = new ReportVariableDescription(name, CompositeScoringResources.CompScore, CompositeScoringResources.CompScore_Header, ReportValue.ValueType.String, "\"\"", Utilities.Constants.GeneralFormat, parametersDescription, (int)ReportVariablesSortOrder.Status);
+            IReportVariableDescription compScoreDesc = new ReportVariableDescription(name, CompositeScoringResources.CompScore, CompositeScoringResources.CompScore_Header, ReportValue.ValueType.String, "\"\"", Utilities.Constants.GeneralFormat, parametersDescription, (int)Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Peak_PurityAndIdentification_compScore);
             return compScoreDesc;
         }
 

@@ -149,7 +149,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
           "\"\"",
           "0.00000",
           ReportVariableParameterDescription.NoParameters,
-          HelpTopicId.IcCompostie_Isotopic);
+          (int)HelpTopicId.IcCompostie_Isotopic);
       return plotAreaDescription;
     }
 

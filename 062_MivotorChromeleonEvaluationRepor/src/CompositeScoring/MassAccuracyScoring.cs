@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
             IMassTolerance massTolerance = processingMethod.MsSettings.MassTolerance;
 
             // get the mass accuracy unit parameter
-            string unitValue = parameters.GetMassAccuracyUnit().Value;
+            string unitValue = CompositeScoringExtensions.GetMassAccuracyUnit(parameters).Value;
             MassToleranceUnit massToleranceUnit;
             // Enum.TryParse is case-sensitive here and also accepts numeric strings. An unparsable
             // unit stops the whole check before any trace is looked at.
@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
             }
 
             // get the mass accuracy threshold parameter
-            double threshold = parameters.GetMassAccuracyThreshold().Value.GetValueOrDefault();
+            double threshold = CompositeScoringExtensions.GetMassAccuracyThreshold(parameters).Value.GetValueOrDefault();
 
             // get the component's mass trace settings list
             var massTraceSettingsList = component.MassTraceExtractionSettings.MassTraceSettingsList;
