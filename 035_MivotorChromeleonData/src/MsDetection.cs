@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Data
               m_DetectionSettingList = new DetectionSettingList(detectionSettingList, processingMethod);
             }
             break;
-          case DetectionAlgorithmMode.Cobra:
+          case DetectionAlgorithmMode.Smart:
             if (msDetection.Cobra is SmartDetection smartDetection)
             {
               m_SmartDetection = new SmartDetection(smartDetection, processingMethod);
@@ -376,7 +376,7 @@ namespace Mivotor.Chromeleon.Data
       if (!minimal || Algorithm == DetectionAlgorithmMode.Classic)
         target.WriteObject(PropertyChromeleonClassic, m_DetectionSettingList);
 
-      if (!minimal || Algorithm == DetectionAlgorithmMode.Cobra)
+      if (!minimal || Algorithm == DetectionAlgorithmMode.Smart)
         target.WriteObject(PropertyCobra, m_SmartDetection);
 
       if (!minimal || Algorithm == DetectionAlgorithmMode.Genesis)

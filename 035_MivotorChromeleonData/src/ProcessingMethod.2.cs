@@ -629,7 +629,7 @@ namespace Mivotor.Chromeleon.Data
             base.InitDataAfterLoadOrCreate();
             // Raises every smart detection setting to the method's current Cobra algorithm version
             // on each load, creation or copy.
-            Data.AdditionalData.UpgradeAlgorithmVersionOfAllSmartDetections(this.AlgorithmVersions[DetectionAlgorithmMode.Cobra], false);
+            Data.AdditionalData.UpgradeAlgorithmVersionOfAllSmartDetections(this.AlgorithmVersions[DetectionAlgorithmMode.Smart], false);
             RegisterComplexPropertyEvents();
             // The helper is created only for its side effects on the custom fields; its instance
             // is not kept.

@@ -320,48 +320,48 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
     /// algorithm-specific ones selected by mode.
     /// </summary>
     private DetectionParameterReportCategory ( IProcessingMethod method, bool useSuffix )
-      : base ( DetectionParameterVariableResources.NAME_DETECTIONPARAMETERS_CATEGORY, HelpTopicIds.ReferenceDetectionParametersReportVariableList )
+      : base ( DetectionParameterVariableResources.NAME_DETECTIONPARAMETERS_CATEGORY, HelpTopicId.RepVar_DetectionParameters )
     {
       // A null mode means no method is known, so both the Chromeleon6 block and the Cobra block
       // below are registered; with a method, only the block for its algorithm is added.
       DetectionAlgorithmMode? mode = method == null ? null : ( DetectionAlgorithmMode? ) method.DetectionAlgorithm;
       Builder builder = new Builder ( this, method, useSuffix );
 
-      builder.AddVariable ( MinimumAreaId, DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicIds.ReferenceDetectionParametersAreaReportVariable );
-      builder.AddVariable ( MinimumHeightId, DisplayType.Numeric, DetectionParameterName.MinimumHeight, HelpTopicIds.ReferenceDetectionParametersHeightReportVariable );
-      builder.AddVariable ( MinimumWidthId, DisplayType.Numeric, DetectionParameterName.MinimumWidth, HelpTopicIds.ReferenceDetectionParametersWidthReportVariable );
-      builder.AddVariable ( MaximumWidthId, DisplayType.Numeric, DetectionParameterName.MaximumWidth, HelpTopicIds.ReferenceDetectionParametersWidthReportVariable );
-      builder.AddVariable ( MaximumRiderRatioId, DisplayType.Numeric, DetectionParameterName.MaximumRiderRatio, HelpTopicIds.ReferenceDetectionParametersRiderRatioReportVariable );
-      builder.AddVariable ( RiderSkimmingId, DisplayType.Enum, DetectionParameterName.RiderSkimming, HelpTopicIds.ReferenceDetectionParametersRiderSkimmingReportVariable );
-      builder.AddVariable ( DetectNegativePeaksId, DisplayType.Enum, DetectionParameterName.DetectNegativePeaks, HelpTopicIds.ReferenceDetectionParametersDetectNegPeaksReportVariable );
-      builder.AddVariable ( InhibitIntegrationId, DisplayType.Enum, DetectionParameterName.InhibitIntegration, HelpTopicIds.ReferenceDetectionParametersInhibitIntegrationReportVariable );
-      builder.AddVariable ( FrontingSensitivityFactorId, DisplayType.Numeric, DetectionParameterName.FrontingSensitivityFactor, HelpTopicIds.ReferenceDetectionParametersFrontFacReportVariable );
-      builder.AddVariable ( TailingSensitivityFactorId, DisplayType.Numeric, DetectionParameterName.TailingSensitivityFactor, HelpTopicIds.ReferenceDetectionParametersTailFacReportVariable );
+      builder.AddVariable ( MinimumAreaId, DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicId.RepVar_DetectionParameter_minArea );
+      builder.AddVariable ( MinimumHeightId, DisplayType.Numeric, DetectionParameterName.MinimumHeight, HelpTopicId.RepVar_DetectionParameter_minHeight );
+      builder.AddVariable ( MinimumWidthId, DisplayType.Numeric, DetectionParameterName.MinimumWidth, HelpTopicId.RepVar_DetectionParameter_minWidth );
+      builder.AddVariable ( MaximumWidthId, DisplayType.Numeric, DetectionParameterName.MaximumWidth, HelpTopicId.RepVar_DetectionParameter_maxWidth );
+      builder.AddVariable ( MaximumRiderRatioId, DisplayType.Numeric, DetectionParameterName.MaximumRiderRatio, HelpTopicId.RepVar_DetectionParameter_riderRatio );
+      builder.AddVariable ( RiderSkimmingId, DisplayType.Enum, DetectionParameterName.RiderSkimming, HelpTopicId.RepVar_DetectionParameter_riderSkim );
+      builder.AddVariable ( DetectNegativePeaksId, DisplayType.Enum, DetectionParameterName.DetectNegativePeaks, HelpTopicId.RepVar_DetectionParameter_negDetect );
+      builder.AddVariable ( InhibitIntegrationId, DisplayType.Enum, DetectionParameterName.InhibitIntegration, HelpTopicId.RepVar_DetectionParameter_noInteg );
+      builder.AddVariable ( FrontingSensitivityFactorId, DisplayType.Numeric, DetectionParameterName.FrontingSensitivityFactor, HelpTopicId.RepVar_DetectionParameter_frontFac );
+      builder.AddVariable ( TailingSensitivityFactorId, DisplayType.Numeric, DetectionParameterName.TailingSensitivityFactor, HelpTopicId.RepVar_DetectionParameter_tailFac );
 
       // Peak group membership is added directly rather than through the builder because it reports
       // a string with fixed display texts, but it still takes the optional time parameter.
       ReportVariableDescription rvd = new ReportVariableDescription ( PartOfPeakGroupId, DetectionParameterVariableResources.PartOfPeakGroup_DisplayName, DetectionParameterVariableResources.PartOfPeakGroup_ShortName, ReportValueType.String,
-          "\"\"", Constants.GeneralFormat, builder.TimeParameters, ( int ) HelpTopicIds.ReferenceDetectionParametersIsInGroupReportVariable );
+          "\"\"", Constants.GeneralFormat, builder.TimeParameters, ( int ) HelpTopicId.RepVar_DetectionParameter_isInGroup );
       AddVariableDescription ( rvd );
       // Runs for the neutral instance and for Chromeleon6 methods; these variables read their
       // types from m_Chromeleon6Types, so the lookup by parameter name must succeed for every name
       // added here.
-      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Chromeleon6 )
+      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Classic )
       {
-        builder.AddChromeleon6Variable ( MaximumAreaRejectId, DisplayType.Numeric, DetectionParameterName.MaximumAreaReject, HelpTopicIds.ReferenceDetectionParametersAreaReportVariable );
-        builder.AddChromeleon6Variable ( MaximumHeightRejectId, DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicIds.ReferenceDetectionParametersHeightReportVariable );
-        builder.AddChromeleon6Variable ( RiderThresholdId, DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicIds.ReferenceDetectionParametersRiderThresholdReportVariable );
-        builder.AddChromeleon6Variable ( PeakShoulderThresholdId, DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicIds.ReferenceDetectionParametersShoulderThresholdReportVariable );
-        builder.AddChromeleon6Variable ( FrontRidersToMainId, DisplayType.Enum, DetectionParameterName.FrontRidersToMain, HelpTopicIds.ReferenceDetectionParametersFront2MainReportVariable );
-        builder.AddChromeleon6Variable ( LockBaselineId, DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicIds.ReferenceDetectionParametersLockBaselineReportVariable );
-        builder.AddChromeleon6Variable ( ValleyToValleyId, DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicIds.ReferenceDetectionParametersValleyToValleyReportVariable );
-        builder.AddChromeleon6Variable ( SensitivityId, DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicIds.ReferenceDetectionParametersNoiseReportVariable );
-        builder.AddChromeleon6Variable ( PeakSliceId, DisplayType.Numeric, DetectionParameterName.PeakSlice, HelpTopicIds.ReferenceDetectionParametersFilterReportVariable );
-        builder.AddChromeleon6Variable ( VoidVolumeTreatmentId, DisplayType.Enum, DetectionParameterName.VoidVolumeTreatment, HelpTopicIds.ReferenceDetectionParametersVoidVolumeTreatmentReportVariable );
+        builder.AddChromeleon6Variable ( MaximumAreaRejectId, DisplayType.Numeric, DetectionParameterName.MaximumAreaReject, HelpTopicId.RepVar_DetectionParameter_maxAreaRj );
+        builder.AddChromeleon6Variable ( MaximumHeightRejectId, DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicId.RepVar_DetectionParameter_maxHeightRj );
+        builder.AddChromeleon6Variable ( RiderThresholdId, DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicId.RepVar_DetectionParameter_riderMin );
+        builder.AddChromeleon6Variable ( PeakShoulderThresholdId, DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicId.RepVar_DetectionParameter_shoulderThrshld );
+        builder.AddChromeleon6Variable ( FrontRidersToMainId, DisplayType.Enum, DetectionParameterName.FrontRidersToMainPeak, HelpTopicId.RepVar_DetectionParameter_frontRiderToMain );
+        builder.AddChromeleon6Variable ( LockBaselineId, DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicId.RepVar_DetectionParameter_lockBl );
+        builder.AddChromeleon6Variable ( ValleyToValleyId, DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicId.RepVar_DetectionParameter_valval );
+        builder.AddChromeleon6Variable ( SensitivityId, DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicId.RepVar_DetectionParameter_noise );
+        builder.AddChromeleon6Variable ( PeakSliceId, DisplayType.Numeric, DetectionParameterName.PeakSlice, HelpTopicId.RepVar_DetectionParameter_filter );
+        builder.AddChromeleon6Variable ( VoidVolumeTreatmentId, DisplayType.Enum, DetectionParameterName.VoidVolumeTreatment, HelpTopicId.RepVar_DetectionParameter_voidVolumeTreatment );
       }
       // Runs for the neutral instance and for Cobra methods; the two blocks are not exclusive, so
       // the neutral category holds the union of both variable sets.
-      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Cobra )
+      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Smart )
       {
         GlobalizedPropertyAttributeInfo cobraAttributeInfo = new GlobalizedPropertyAttributeInfo ( typeof ( SmartDetection ) );
         GlobalizedPropertyAttributeInfo baselineNoiseAttributeInfo = new GlobalizedPropertyAttributeInfo( typeof( BaselineNoiseRange ) );
@@ -390,10 +390,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
         }
         builder.AddCobraVariable ( BaselineNoiseStartTimeId, baselineStartDefaultType,
           DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.StartTimePropertyName,
-          HelpTopicIds.ReferenceDetectionParametersBaselineNoiseStartTimeReportVariable );
+          HelpTopicId.RepVar_DetectionParameter_baselineNoiseStartTime );
         builder.AddCobraVariable ( BaselineNoiseEndTimeId, baselineEndDefaultType,
           DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.EndTimePropertyName,
-          HelpTopicIds.ReferenceDetectionParametersBaselineNoiseEndTimeReportVariable );
+          HelpTopicId.RepVar_DetectionParameter_baselineNoiseEndTime );
 
         // The auto-range flag has no IType, so it is built here with an empty unit and the general
         // format instead of through AddCobraVariable.
@@ -403,26 +403,26 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
           ReportUtilities.QuoteHeader ( builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.AutoRangePropertyName, GlobalizedPropertyAttributeType.ShortName ),
             DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm ) ),
           ReportValueType.String, "\"\"", Constants.GeneralFormat,
-          ReportCategory.NoParameters, ( int ) HelpTopicIds.ReferenceDetectionParametersBaselineNoiseAutoRangeReportVariable );
+          ReportCategory.NoParameters, ( int ) HelpTopicId.RepVar_DetectionParameter_baselineNoiseAutoRange );
         AddVariableDescription ( baselieNoiseAutoRangeRvd );
 
-        builder.AddCobraVariable ( BaselineTypeId, DisplayType.Enum, HelpTopicIds.ReferenceDetectionParametersBaselineTypeReportVariable, SmartDetectionParameterName.BaselineType );
-        builder.AddCobraVariable ( MinimumBaselineBoxWidthId, DisplayType.Numeric, HelpTopicIds.ReferenceDetectionParametersMinimumNoiseBoxWidth, SmartDetectionParameterName.MinimumNoiseBoxWidth );
-        builder.AddCobraVariable ( MinimumSignalNoiseRatioId, DisplayType.Numeric, HelpTopicIds.ReferenceDetectionParametersMinimumSignalNoiseRatioReportVariable, SmartDetectionParameterName.MinimumSignalNoiseRatio );
-        builder.AddCobraVariable ( MinimumRelativeHeightId, DisplayType.Numeric, HelpTopicIds.ReferenceDetectionParametersMinimumRelativeHeightReportVariable, SmartDetectionParameterName.MinimumRelativeHeight );
-        builder.AddCobraVariable ( MinimumRelativeAreaId, DisplayType.Numeric, HelpTopicIds.ReferenceDetectionParametersMinimumRelativeAreaReportVariable, SmartDetectionParameterName.MinimumRelativeArea );
-        builder.AddCobraVariable ( DetectShoulderPeaksId, DisplayType.Enum, HelpTopicIds.ReferenceDetectionParametersDetectShoulderPeaksReportVariable, SmartDetectionParameterName.DetectShoulderPeaks );
-        builder.AddCobraVariable ( MinimumRiderRatioId, DisplayType.Numeric, HelpTopicIds.ReferenceDetectionParametersMinimumRiderRatioReportVariable, SmartDetectionParameterName.MinimumRiderRatio );
+        builder.AddCobraVariable ( BaselineTypeId, DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_baselineType, SmartDetectionParameterName.BaselineType );
+        builder.AddCobraVariable ( MinimumBaselineBoxWidthId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minBaselineBoxWidth, SmartDetectionParameterName.MinimumBaselineBoxWidth );
+        builder.AddCobraVariable ( MinimumSignalNoiseRatioId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minSignalNoiseRatio, SmartDetectionParameterName.MinimumSignalNoiseRatio );
+        builder.AddCobraVariable ( MinimumRelativeHeightId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeHeight, SmartDetectionParameterName.MinimumRelativeHeight );
+        builder.AddCobraVariable ( MinimumRelativeAreaId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeArea, SmartDetectionParameterName.MinimumRelativeArea );
+        builder.AddCobraVariable ( DetectShoulderPeaksId, DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_detShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks );
+        builder.AddCobraVariable ( MinimumRiderRatioId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRiderRatio, SmartDetectionParameterName.MinimumRiderRatio );
         builder.AddCobraVariable ( ConsiderVoidPeakId, considerVoidDefaultType,
           DisplayType.Enum, cobraAttributeInfo, SmartDetection.ConsiderVoidPeakPropertyName,
-          HelpTopicIds.ReferenceDetectionParametersConsiderVoidPeakReportVariable );
+          HelpTopicId.RepVar_DetectionParameter_considerVoidPeak );
         builder.AddCobraVariable ( CobraSmoothingWidthId, smoothingDefaultType, 
           DisplayType.Enum, cobraAttributeInfo, SmartDetection.CobraSmoothingWidthPropertyName,
-          HelpTopicIds.ReferenceDetectionParametersSmoothingWidthReportVariable );
+          HelpTopicId.RepVar_DetectionParameter_smoothingWidth );
         builder.AddCobraVariable(RiderDetectionId, DisplayType.Enum, 
-          HelpTopicIds.ReferenceDetectionParametersRiderDetectionReportVariable, SmartDetectionParameterName.RiderDetection);
+          HelpTopicId.RepVar_DetectionParameter_riderDetection, SmartDetectionParameterName.RiderDetection);
         builder.AddCobraVariable(SnapBaselineId, DisplayType.Enum, 
-          HelpTopicIds.ReferenceDetectionParametersSnapBaselineReportVariable, SmartDetectionParameterName.SnapBaseline);
+          HelpTopicId.RepVar_DetectionParameter_snapBaseline, SmartDetectionParameterName.SnapBaseline);
       }
     }
 

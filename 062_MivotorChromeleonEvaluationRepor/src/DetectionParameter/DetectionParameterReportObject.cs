@@ -220,12 +220,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 			{
 				if (CheckDetectionSetting(detSetting, retTime.Value))
 				{
-					if (detSetting.ParameterName == DetectionParameterName.GroupBegin)
+					if (detSetting.ParameterName == DetectionParameterName.PeakGroupStart)
 					{
 						detectionSetting = detSetting;
 					}
 
-					if (detSetting.ParameterName == DetectionParameterName.GroupEnd)
+					if (detSetting.ParameterName == DetectionParameterName.PeakGroupEnd)
 					{
 						detectionSetting = null;
 					}
@@ -316,12 +316,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 			{
 				if (CheckDetectionSetting(detSetting, retTime.Value))
 				{
-					if (detSetting.ParameterName == SmartDetectionParameterName.GroupBegin)
+					if (detSetting.ParameterName == SmartDetectionParameterName.PeakGroupStart)
 					{
 						detectionSetting = detSetting;
 					}
 
-					if (detSetting.ParameterName == SmartDetectionParameterName.GroupEnd)
+					if (detSetting.ParameterName == SmartDetectionParameterName.PeakGroupEnd)
 					{
 						detectionSetting = null;
 					}
@@ -476,61 +476,61 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 			switch (((DetectionParameterReportCategory)DetectionParameterReportCategory.NeutralInstance).GetIdCaseInsensitively(identifier))
 			{
 				case "minArea":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakArea, SmartDetectionParameterName.MinimumArea, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MinimumArea, SmartDetectionParameterName.MinimumArea, arguments);
 
 				case "minHeight":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakHeight, SmartDetectionParameterName.MinimumHeight, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MinimumHeight, SmartDetectionParameterName.MinimumHeight, arguments);
 
 				case "maxAreaRj":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumArea, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumAreaReject, arguments);
 
 				case "maxHeightRj":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumHeight, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumHeightReject, arguments);
 
 				case "minWidth":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakSeparation, SmartDetectionParameterName.MinimumWidth, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MinimumWidth, SmartDetectionParameterName.MinimumWidth, arguments);
 
 				case "maxWidth":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakWidth, SmartDetectionParameterName.MaximumWidth, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumWidth, SmartDetectionParameterName.MaximumWidth, arguments);
 
 				case "riderMin":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MinimumRiderPeakHeight, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.RiderThreshold, arguments);
 
 				case "riderRatio":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.SmallToLarge, SmartDetectionParameterName.MaximumRatioOfPeakRider, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.MaximumRiderRatio, SmartDetectionParameterName.MaximumRiderRatio, arguments);
 
 				case "riderSkim":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.SkimValue, SmartDetectionParameterName.DetectionSensitivityRatioOfPeakRider, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.RiderSkimming, SmartDetectionParameterName.RiderSkimming, arguments);
 
 				case "shoulderThrshld":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.ShoulderThreshold, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakShoulderThreshold, arguments);
 
 				case "frontRiderToMain":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.FrontRiderToMain, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.FrontRidersToMainPeak, arguments);
 
 				case "negDetect":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.NegativePeakDetection, SmartDetectionParameterName.DetectNegativePeak, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.DetectNegativePeaks, SmartDetectionParameterName.DetectNegativePeaks, arguments);
 
 				case "lockBl":
 					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.LockBaseline, arguments);
 
 				case "valval":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakValleyRatio, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.ValleyToValley, arguments);
 
 				case "noInteg":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.NoIntegration, SmartDetectionParameterName.NoPeakIntegration, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.InhibitIntegration, SmartDetectionParameterName.InhibitIntegration, arguments);
 
 				case "noise":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.Noise, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.Sensitivity, arguments);
 
 				case "filter":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.Filter, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.PeakSlice, arguments);
 
 				case "frontFac":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.FrontTangentFactor, SmartDetectionParameterName.FrontTangentFactor, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.FrontingSensitivityFactor, SmartDetectionParameterName.FrontingSensitivityFactor, arguments);
 
 				case "tailFac":
-					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.TailTangentFactor, SmartDetectionParameterName.EndTangentFactor, arguments);
+					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.TailingSensitivityFactor, SmartDetectionParameterName.TailingSensitivityFactor, arguments);
 
 				case "voidVolumeTreatment":
 					return CreateDetectionParameterReportValue(identifier, DetectionParameterName.VoidVolumeTreatment, arguments);
@@ -546,25 +546,25 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 					}
 
 				case "baselineType":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.TypeOfBaseline, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.BaselineType, arguments);
 
 				case "minBaselineBoxWidth":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumLocalMinimumBaselineBoxWidth, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumBaselineBoxWidth, arguments);
 
 				case "minSignalNoiseRatio":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumPeakHeightToNoiseLevelRatio, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumSignalNoiseRatio, arguments);
 
 				case "minRelativeHeight":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRelativePeakHeightAsNoiseLevel, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRelativeHeight, arguments);
 
 				case "minRelativeArea":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRelativePeakArea, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRelativeArea, arguments);
 
 				case "detShoulderPeaks":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.DetectShoulders, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.DetectShoulderPeaks, arguments);
 
 				case "minRiderRatio":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRatioOfPeakRider, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.MinimumRiderRatio, arguments);
 
 				case "baselineNoiseStartTime":
 					// The newer algorithm's general settings are read here instead of the
@@ -598,7 +598,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 					return CreateSmartDetectionParameterReportValue("smoothingWidth", arguments);
 
 				case "snapBaseline":
-					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.PeakSnapBaseline, arguments);
+					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.SnapBaseline, arguments);
 
 				case "riderDetection":
 					return CreateDetectionParameterReportValue(identifier, SmartDetectionParameterName.RiderDetection, arguments);

@@ -192,7 +192,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // This is the inverse of the guard used in the other sections. It returns early only
             // when an algorithm is known and it is not Cobra. With no method, the Cobra settings
             // are listed.
-            if (algorithm.HasValue && algorithm != DetectionAlgorithmMode.Cobra) return;
+            if (algorithm.HasValue && algorithm != DetectionAlgorithmMode.Smart) return;
             var parameterChromType = typeof (SmartDetection);
             var parameterGpa = new GlobalizedPropertyAttributeInfo(parameterChromType);
             var brcPropertyGpa = new GlobalizedPropertyAttributeInfo(typeof (BaselineNoiseRange));
@@ -240,19 +240,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // These settings are looked up by SmartDetectionParameterName in the Cobra type table
             // and registered with retention-time parameters.
             builder.AddCobraVariable("baselineType", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParametersBaselineType, SmartDetectionParameterName.BaselineType,true);
-            builder.AddCobraVariable("minBaselineBoxWidth", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumBaselineBoxWidth, SmartDetectionParameterName.MinBaselineBoxWidth, true);
-            builder.AddCobraVariable("minSignalNoiseRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumSignalToNoiseRatio, SmartDetectionParameterName.MinSignalToNoiseRatio, true);
-            builder.AddCobraVariable("minRelativeHeight", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeHeight, SmartDetectionParameterName.MinRelativeHeight, true);
-            builder.AddCobraVariable("minRelativeArea", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeArea, SmartDetectionParameterName.MinRelativeArea, true);
+            builder.AddCobraVariable("minBaselineBoxWidth", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumBaselineBoxWidth, SmartDetectionParameterName.MinimumBaselineBoxWidth, true);
+            builder.AddCobraVariable("minSignalNoiseRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumSignalToNoiseRatio, SmartDetectionParameterName.MinimumSignalNoiseRatio, true);
+            builder.AddCobraVariable("minRelativeHeight", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeHeight, SmartDetectionParameterName.MinimumRelativeHeight, true);
+            builder.AddCobraVariable("minRelativeArea", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeArea, SmartDetectionParameterName.MinimumRelativeArea, true);
             builder.AddCobraVariable("detShoulderPeaks", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks, true);
-            builder.AddCobraVariable("minRiderRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderRatio, SmartDetectionParameterName.MinRiderRatio, true);
+            builder.AddCobraVariable("minRiderRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderRatio, SmartDetectionParameterName.MinimumRiderRatio, true);
             // Property-based settings take their type from the values resolved above, not from the
             // ParameterValue type table. They pass timeDependent false and so end up with
             // NoParameters.
             builder.AddCobraVariable("considerVoidPeak", voidPeakType, DisplayType.Enum, parameterGpa, "ConsiderVoidPeak", HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Exclude, true, false);
             builder.AddCobraVariable("smoothingWidth",widthType,DisplayType.Enum,parameterGpa,"CobraSmoothingWidth",HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TargetWidth,true,false);
             builder.AddCobraVariable("riderDetection",DisplayType.Enum,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderDetection,SmartDetectionParameterName.RiderDetection,true);
-            builder.AddCobraVariable("snapBaseline", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_SnapPeakBaseline, SmartDetectionParameterName.SnapPeakBaseline, true);
+            builder.AddCobraVariable("snapBaseline", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_SnapPeakBaseline, SmartDetectionParameterName.SnapBaseline, true);
             
 
         }
@@ -261,17 +261,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
         {
             // Classic-only settings. They use the same Chromeleon6 type table as the shared block,
             // but carry a different hint text.
-            if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Chromeleon6)
+            if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Classic)
             {
-                builder.AddChromeleon6Variable("maxAreaRj",DisplayType.Numeric,DetectionParameterName.MaxAreaReject,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakArea,true);
-                builder.AddChromeleon6Variable("maxHeightRj", DisplayType.Numeric, DetectionParameterName.MaxHeightReject, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakHeight, true);
-                builder.AddChromeleon6Variable("riderMin", DisplayType.Numeric, DetectionParameterName.RiderMin, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderAmount, true);
-                builder.AddChromeleon6Variable("shoulderThrshld", DisplayType.Numeric, DetectionParameterName.ShoulderThreshold, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumShoulderDropHeight, true);
-                builder.AddChromeleon6Variable("frontRiderToMain", DisplayType.Enum, DetectionParameterName.FrontRider, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontRiderDetection, true);
-                builder.AddChromeleon6Variable("lockBl", DisplayType.Enum, DetectionParameterName.BaseLevelLockMode, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ColumnBleedCorrection, true);
-                builder.AddChromeleon6Variable("valval", DisplayType.Enum, DetectionParameterName.ValleyMode, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Valley, true);
-                builder.AddChromeleon6Variable("noise", DisplayType.Numeric, DetectionParameterName.Noise, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterNoise, true);
-                builder.AddChromeleon6Variable("filter", DisplayType.Numeric, DetectionParameterName.Filter, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterFilter, true);
+                builder.AddChromeleon6Variable("maxAreaRj",DisplayType.Numeric,DetectionParameterName.MaximumAreaReject,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakArea,true);
+                builder.AddChromeleon6Variable("maxHeightRj", DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakHeight, true);
+                builder.AddChromeleon6Variable("riderMin", DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderAmount, true);
+                builder.AddChromeleon6Variable("shoulderThrshld", DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumShoulderDropHeight, true);
+                builder.AddChromeleon6Variable("frontRiderToMain", DisplayType.Enum, DetectionParameterName.FrontRidersToMainPeak, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontRiderDetection, true);
+                builder.AddChromeleon6Variable("lockBl", DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ColumnBleedCorrection, true);
+                builder.AddChromeleon6Variable("valval", DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Valley, true);
+                builder.AddChromeleon6Variable("noise", DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterNoise, true);
+                builder.AddChromeleon6Variable("filter", DisplayType.Numeric, DetectionParameterName.PeakSlice, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterFilter, true);
                 builder.AddChromeleon6Variable("voidVolumeTreatment", DisplayType.Enum, DetectionParameterName.VoidVolumeTreatment, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_VoidVolumeTreatment, true);
             }
         }
@@ -281,18 +281,18 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // The shared block ends with isInGroup. It is a text value, but it takes the
             // retention-time parameters from the Builder, unlike the other resource-based
             // settings.
-            if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Chromeleon6 || algorithm.Value == DetectionAlgorithmMode.Cobra)
+            if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Classic || algorithm.Value == DetectionAlgorithmMode.Smart)
             {
-                builder.AddVariable("minArea", DisplayType.Numeric, DetectionParameterName.MinArea, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumArea, true);
-                builder.AddVariable("minHeight", DisplayType.Numeric, DetectionParameterName.MinHeight, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumHeight, true);
-                builder.AddVariable("minWidth", DisplayType.Numeric, DetectionParameterName.MinWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumWidth, true);
-                builder.AddVariable("maxWidth", DisplayType.Numeric, DetectionParameterName.MaxWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakWidth, true);
-                builder.AddVariable("riderRatio", DisplayType.Numeric, DetectionParameterName.RiderRatio, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderRatioToMainPeakWidth, true);
-                builder.AddVariable("riderSkim", DisplayType.Enum, DetectionParameterName.RiderSkim, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderSkim, true);
-                builder.AddVariable("negDetect", DisplayType.Enum, DetectionParameterName.NegativePeakDetection, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectNegativePeak, true);
-                builder.AddVariable("noInteg", DisplayType.Enum, DetectionParameterName.NoInteg, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MethodOfTreatingNoise, true);
-                builder.AddVariable("frontFac", DisplayType.Numeric, DetectionParameterName.FrontFactor, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontingFactor, true);
-                builder.AddVariable("tailFac",DisplayType.Numeric,DetectionParameterName.TailingFactor,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TailingFactor,true);
+                builder.AddVariable("minArea", DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumArea, true);
+                builder.AddVariable("minHeight", DisplayType.Numeric, DetectionParameterName.MinimumHeight, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumHeight, true);
+                builder.AddVariable("minWidth", DisplayType.Numeric, DetectionParameterName.MinimumWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumWidth, true);
+                builder.AddVariable("maxWidth", DisplayType.Numeric, DetectionParameterName.MaximumWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakWidth, true);
+                builder.AddVariable("riderRatio", DisplayType.Numeric, DetectionParameterName.MaximumRiderRatio, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderRatioToMainPeakWidth, true);
+                builder.AddVariable("riderSkim", DisplayType.Enum, DetectionParameterName.RiderSkimming, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderSkim, true);
+                builder.AddVariable("negDetect", DisplayType.Enum, DetectionParameterName.DetectNegativePeaks, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectNegativePeak, true);
+                builder.AddVariable("noInteg", DisplayType.Enum, DetectionParameterName.InhibitIntegration, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MethodOfTreatingNoise, true);
+                builder.AddVariable("frontFac", DisplayType.Numeric, DetectionParameterName.FrontingSensitivityFactor, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontingFactor, true);
+                builder.AddVariable("tailFac",DisplayType.Numeric,DetectionParameterName.TailingSensitivityFactor,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TailingFactor,true);
                 string name = builder.AppendHint(DetectionParameterVariableResources.PartOfPeakGroup_DisplayName, DetectionParameterVariableResources.OnlyForClassicAndCobraDetectionAlgorithm);
                 IReportVariableDescription setting = new ReportVariableDescription("isInGroup", name, DetectionParameterVariableResources.PartOfPeakGroup_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,

@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				string algorithm;
 				switch (settings.Algorithm)
 				{
-					case DetectionAlgorithmMode.Chromeleon6:
+					case DetectionAlgorithmMode.Classic:
 						algorithm = DetectionParameterVariableResources.Chromeleon6_AlgorithmName;
 						break;
 					case DetectionAlgorithmMode.Genesis:
@@ -172,7 +172,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 					case DetectionAlgorithmMode.ICIS:
 						algorithm = DetectionParameterVariableResources.ICIS_AlgorithmName;
 						break;
-					case DetectionAlgorithmMode.Cobra:
+					case DetectionAlgorithmMode.Smart:
 						algorithm = DetectionParameterVariableResources.Cobra_AlgorithmName;
 						break;
 					default:
@@ -315,11 +315,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 			{
 				// A shared parameter is looked up in the list that belongs to the active
 				// algorithm. For any other algorithm, the parameter is reported as unknown.
-				if (settings.Algorithm == DetectionAlgorithmMode.Chromeleon6)
+				if (settings.Algorithm == DetectionAlgorithmMode.Classic)
 				{
 					return CreateClassicDetectionParameterReportValue(identifier, classicName, settings);
 				}
-				else if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				else if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateCobraDetectionParameterReportValue(identifier, cobraName, settings);
 				}
@@ -391,11 +391,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				{
 					if (CheckDetectionSetting(d))
 					{
-						if (d.ParameterName == DetectionParameterName.StartPeakGroup)
+						if (d.ParameterName == DetectionParameterName.PeakGroupStart)
 						{
 							result = d;
 						}
-						if (d.ParameterName == DetectionParameterName.EndPeakGroup)
+						if (d.ParameterName == DetectionParameterName.PeakGroupEnd)
 						{
 							result = null;
 						}
@@ -428,11 +428,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				{
 					if (CheckDetectionSetting(d))
 					{
-						if (d.ParameterName == SmartDetectionParameterName.StartPeakGroup)
+						if (d.ParameterName == SmartDetectionParameterName.PeakGroupStart)
 						{
 							result = d;
 						}
-						if (d.ParameterName == SmartDetectionParameterName.EndPeakGroup)
+						if (d.ParameterName == SmartDetectionParameterName.PeakGroupEnd)
 						{
 							result = null;
 						}
@@ -825,7 +825,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartDetectionParameterReportValue(settings, "CobraSmoothingWidth");
 				}
@@ -840,7 +840,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartDetectionParameterReportValue(settings, "ConsiderVoidPeak");
 				}
@@ -855,7 +855,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartDetectionParameterReportValue(settings, "AutoRange");
 				}
@@ -870,7 +870,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartDetectionParameterReportValue(settings, "EndTime");
 				}
@@ -885,7 +885,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartDetectionParameterReportValue(settings, "StartTime");
 				}
@@ -900,13 +900,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 		{
 			return CheckAndExecute(delegate(IMsDetection settings)
 			{
-				if (settings.Algorithm == DetectionAlgorithmMode.Chromeleon6)
+				if (settings.Algorithm == DetectionAlgorithmMode.Classic)
 				{
 					// Peak group membership depends on the retention time taken from the arguments
 					// or from the selected peak.
 					return CreateClassicIsPartOfPeakGroupReportValue();
 				}
-				else if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+				else if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					return CreateSmartIsPartOfPeakGroupReportValue();
 				}
@@ -919,7 +919,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 
 		private ReportValue CreateSmartDetectionParameterReportValue(IMsDetection settings, string propertyName)
 		{
-			if (settings.Algorithm == DetectionAlgorithmMode.Cobra)
+			if (settings.Algorithm == DetectionAlgorithmMode.Smart)
 			{
 				// The Cobra general settings are read for this object's injection type and
 				// channel, not for the retention time.
@@ -1054,46 +1054,46 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				case "minHeight":
 					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MinimumHeight, SmartDetectionParameterName.MinimumHeight);
 				case "maxAreaRj":
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.MaximumArea);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.MaximumAreaReject);
 				case "maxHeightRj":
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.MaximumHeight);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.MaximumHeightReject);
 				case "minWidth":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MinimumWidthSeconds, SmartDetectionParameterName.MinimumWidthSeconds);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MinimumWidth, SmartDetectionParameterName.MinimumWidth);
 				case "maxWidth":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MaximumWidthSeconds, SmartDetectionParameterName.MaximumWidthSeconds);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MaximumWidth, SmartDetectionParameterName.MaximumWidth);
 				case "riderMin":
 					// Classic value: rider minimum, cobra doesn't have a suitable parameter
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.RiderMinimum);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.RiderThreshold);
 				case "riderRatio":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.RiderRatio, SmartDetectionParameterName.MaximumRiderRatio);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.MaximumRiderRatio, SmartDetectionParameterName.MaximumRiderRatio);
 				case "riderSkim":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.RiderSkim, SmartDetectionParameterName.RiderSkim);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.RiderSkimming, SmartDetectionParameterName.RiderSkimming);
 				case "shoulderThrshld":
 					// Classic value: shoulder threshold, cobra doesn't have a suitable parameter
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.ShoulderThreshold);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.PeakShoulderThreshold);
 				case "frontRiderToMain":
 					// Classic value: front rider threshold, cobra doesn't have a suitable parameter
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.FrontRiderThreshold);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.FrontRidersToMainPeak);
 				case "negDetect":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.NegativeDetectors, SmartDetectionParameterName.DetectNegativePeaks);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.DetectNegativePeaks, SmartDetectionParameterName.DetectNegativePeaks);
 				case "lockBl":
 					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.LockBaseline);
 				case "valval":
 					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.ValleyToValley);
 				case "noInteg":
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.NointegrationAreaLimit, SmartDetectionParameterName.IgnorePeaksSmallerThan);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.InhibitIntegration, SmartDetectionParameterName.InhibitIntegration);
 				case "noise":
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.Noise);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.Sensitivity);
 				case "filter":
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.Filter);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.PeakSlice);
 				case "frontFac":
 					// Classic value: front factor, Cobra value front tailing factor
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.FrontFactor, SmartDetectionParameterName.FrontTailingFactor);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.FrontingSensitivityFactor, SmartDetectionParameterName.FrontingSensitivityFactor);
 				case "tailFac":
 					// Classic value: tailing factor, Cobra value: back tailing factor
-					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.TailingFactor, SmartDetectionParameterName.BackTailingFactor);
+					return CreateClassicCobraDetectionParameterReportValue(identifier, DetectionParameterName.TailingSensitivityFactor, SmartDetectionParameterName.TailingSensitivityFactor);
 				case "voidVolumeTreatment":
-					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.VoidVolume);
+					return CreateClassicDetectionParameterReportValue(identifier, DetectionParameterName.VoidVolumeTreatment);
 				case "isInGroup":
 					return CreatePartOfPeakGroupReportValue(identifier);
 				case "baselineType":
@@ -1123,7 +1123,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				case "snapBaseline":
 					return CreateCobraDetectionParameterReportValue(identifier, SmartDetectionParameterName.SnapBaseline);
 				case "riderDetection":
-					return CreateCobraDetectionParameterReportValue(identifier, SmartDetectionParameterName.DetectRiderPeaks);
+					return CreateCobraDetectionParameterReportValue(identifier, SmartDetectionParameterName.RiderDetection);
 				case "areaNoiseFac":
 					return CreateAreaNoiseFactorReportValue(identifier);
 				case "areaScanWin":

@@ -318,17 +318,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 		{
 			// The default is the Cobra enum name, which is lowered so it matches the "cobra" case.
 			// Any argument is matched without regard to case.
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -336,7 +336,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -351,17 +351,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 
 		private ReportValue GetAvailableAlgorithmVersion(IReportVariableArguments arguments)
 		{
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -369,7 +369,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -384,17 +384,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 
 		private ReportValue IsLatestAlgorithmVersion(IReportVariableArguments arguments)
 		{
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -402,7 +402,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -417,7 +417,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 		{
 			// The count comes from a different settings collection depending on the algorithm: Cm6
 			// uses DetectionSettings, and every other algorithm uses the smart detection settings.
-			if (ProcessingMethod.DetectionAlgorithm == DetectionAlgorithmMode.Cm6)
+			if (ProcessingMethod.DetectionAlgorithm == DetectionAlgorithmMode.Classic)
 			{
 				return new ReportValue(ProcessingMethod.DetectionSettings.Count);
 			}
