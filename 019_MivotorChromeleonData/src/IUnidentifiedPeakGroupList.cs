@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Data
 	/// Interface to a list of unidentified peak groups defined in a processing method.
 	/// </summary>
 	[SuppressMessage("Microsoft.Naming", "CA1710:IdentifiersShouldHaveCorrectSuffix", Justification = "Naming is correct as the type implements IList")]
-	public interface IUnidentifiedPeakGroupList : IPeakIdentificationList, ILinkedItemList<IUnidentifiedPeakGroup>
+	public interface IUnidentifiedPeakGroupList : IPeakIdentificationList, ILinkedItemList<IUnidentifiedPeakGroup>, IEnumerable<IUnidentifiedPeakGroup>
 	{
 		/// <summary>
 		/// Gets the peak list.

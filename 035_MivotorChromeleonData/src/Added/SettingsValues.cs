@@ -108,9 +108,9 @@ namespace Mivotor.Chromeleon.Data
     [GlobalizedType(BaseName = "Mivotor.Chromeleon.Data.Properties.ProcessingMethodResources")]
     public class BaselineNoiseRange : IBaselineNoiseRange, ICmSerializable
     {
-        private const string PropertyStartTime = "StartTime";
-        private const string PropertyEndTime = "EndTime";
-        private const string PropertyAutoRange = "AutoRange";
+        public const string PropertyStartTime = "StartTime";
+        public const string PropertyEndTime = "EndTime";
+        public const string PropertyAutoRange = "AutoRange";
 
         private NumericValue m_StartTime;
         private NumericValue m_EndTime;
@@ -118,9 +118,21 @@ namespace Mivotor.Chromeleon.Data
 
         public BaselineNoiseRange()
         {
-            m_StartTime = new NumericValue(new TypeNumeric(new Range<double>(0, DetectionDefaultsBase.RetentionTimeMaxValue), 0, 3, "min")) { UncheckedValue = 0 };
-            m_EndTime = new NumericValue(new TypeNumeric(new Range<double>(0, DetectionDefaultsBase.RetentionTimeMaxValue), 1, 3, "min")) { UncheckedValue = 1 };
+            m_StartTime = new NumericValue(CreateStartTimeDefaultType()) { UncheckedValue = 0 };
+            m_EndTime = new NumericValue(CreateEndTimeDefaultType()) { UncheckedValue = 1 };
             HookValues();
+        }
+
+        /// <summary>Creates the default data type of <see cref="StartTime"/>.</summary>
+        public static TypeNumeric CreateStartTimeDefaultType()
+        {
+            return new TypeNumeric(new Range<double>(0, DetectionDefaultsBase.RetentionTimeMaxValue), 0, 3, "min");
+        }
+
+        /// <summary>Creates the default data type of <see cref="EndTime"/>.</summary>
+        public static TypeNumeric CreateEndTimeDefaultType()
+        {
+            return new TypeNumeric(new Range<double>(0, DetectionDefaultsBase.RetentionTimeMaxValue), 1, 3, "min");
         }
 
         public BaselineNoiseRange(BaselineNoiseRange other)

@@ -389,18 +389,18 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
           considerVoidDefaultType = SmartDetection.CreateConsiderVoidPeakDefaultType ();
         }
         builder.AddCobraVariable ( BaselineNoiseStartTimeId, baselineStartDefaultType,
-          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.StartTimePropertyName,
+          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.PropertyStartTime,
           HelpTopicId.RepVar_DetectionParameter_baselineNoiseStartTime );
         builder.AddCobraVariable ( BaselineNoiseEndTimeId, baselineEndDefaultType,
-          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.EndTimePropertyName,
+          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.PropertyEndTime,
           HelpTopicId.RepVar_DetectionParameter_baselineNoiseEndTime );
 
         // The auto-range flag has no IType, so it is built here with an empty unit and the general
         // format instead of through AddCobraVariable.
         ReportVariableDescription baselieNoiseAutoRangeRvd = new ReportVariableDescription ( BaselineNoiseAutoRangeId,
-          builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.AutoRangePropertyName, GlobalizedPropertyAttributeType.DisplayName ),
+          builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.PropertyAutoRange, GlobalizedPropertyAttributeType.DisplayName ),
             DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm ),
-          ReportUtilities.QuoteHeader ( builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.AutoRangePropertyName, GlobalizedPropertyAttributeType.ShortName ),
+          ReportUtilities.QuoteHeader ( builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.PropertyAutoRange, GlobalizedPropertyAttributeType.ShortName ),
             DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm ) ),
           ReportValueType.String, "\"\"", Constants.GeneralFormat,
           ReportCategory.NoParameters, ( int ) HelpTopicId.RepVar_DetectionParameter_baselineNoiseAutoRange );
@@ -414,10 +414,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
         builder.AddCobraVariable ( DetectShoulderPeaksId, DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_detShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks );
         builder.AddCobraVariable ( MinimumRiderRatioId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRiderRatio, SmartDetectionParameterName.MinimumRiderRatio );
         builder.AddCobraVariable ( ConsiderVoidPeakId, considerVoidDefaultType,
-          DisplayType.Enum, cobraAttributeInfo, SmartDetection.ConsiderVoidPeakPropertyName,
+          DisplayType.Enum, cobraAttributeInfo, SmartDetection.PropertyConsiderVoidPeak,
           HelpTopicId.RepVar_DetectionParameter_considerVoidPeak );
         builder.AddCobraVariable ( CobraSmoothingWidthId, smoothingDefaultType, 
-          DisplayType.Enum, cobraAttributeInfo, SmartDetection.CobraSmoothingWidthPropertyName,
+          DisplayType.Enum, cobraAttributeInfo, SmartDetection.PropertyCobraSmoothingWidth,
           HelpTopicId.RepVar_DetectionParameter_smoothingWidth );
         builder.AddCobraVariable(RiderDetectionId, DisplayType.Enum, 
           HelpTopicId.RepVar_DetectionParameter_riderDetection, SmartDetectionParameterName.RiderDetection);

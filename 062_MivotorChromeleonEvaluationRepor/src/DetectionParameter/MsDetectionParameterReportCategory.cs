@@ -222,16 +222,16 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // NoParameters. These two settings are not tied to a retention time.
             builder.AddCobraVariable("baselineNoiseStartTime",startTimeType,DisplayType.Numeric,brcPropertyGpa,"StartTime",HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RetTimeStart,true,false);
             builder.AddCobraVariable("baselineNoiseEndTime", endTimeType, DisplayType.Numeric, brcPropertyGpa, "EndTime", HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RetTimeEnd, true, false);
-            // The display name uses the property's PropertyName and the caption uses its
-            // ObjectName. This matches what the Builder overload does for the other property-based
+            // The display name uses the property's DisplayName and the caption uses its
+            // ShortName. This matches what the Builder overload does for the other property-based
             // Cobra settings.
             string name =
-                builder.AppendHint(brcPropertyGpa.GetPropertyAttributeValue("AutoRange", GlobalizedPropertyAttributeType.PropertyName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm);
+                builder.AppendHint(brcPropertyGpa.GetPropertyAttributeValue("AutoRange", GlobalizedPropertyAttributeType.DisplayName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm);
             // The caption goes through QuoteHeader like the other captions. It is built here
             // rather than through the Builder because AutoRange has no IType to derive a unit
             // from: the unit is empty and the format is general.
             string caption = ReportUtilities.QuoteHeader(
-                builder.AppendHint(brcPropertyGpa.GetPropertyAttributeValue("AutoRange", GlobalizedPropertyAttributeType.ObjectName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm));
+                builder.AppendHint(brcPropertyGpa.GetPropertyAttributeValue("AutoRange", GlobalizedPropertyAttributeType.ShortName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm));
             var setting = new ReportVariableDescription("baselineNoiseAutoRange", name, caption,
                                                ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
                                                NoParameters,
@@ -529,10 +529,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                                      ? (IReportVariableParameterDescription)m_TimeParameters
                                      : NoParameters;
                 }
-                string name = AppendHint(attributeInfo.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.PropertyName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm);
+                string name = AppendHint(attributeInfo.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.DisplayName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm);
                 // The caption uses the ObjectName attribute and the display name uses the
                 // PropertyName attribute. Both get the same Cobra hint.
-                string caption = ReportUtilities.QuoteHeader(AppendHint(attributeInfo.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.ObjectName),DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm));
+                string caption = ReportUtilities.QuoteHeader(AppendHint(attributeInfo.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.ShortName),DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm));
                 IReportVariableDescription setting = new ReportVariableDescription(id, name, caption,
                                                                    ReportValue.ValueType.Text, unit, format,
                                                                    parameters, (int) helpTopic);             

@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                 return InvalidParameterCountError(0);
             }
 
-            return new ReportValue(CompositeScoring[ScoringType.DotProduct].Required);
+            return new ReportValue(CompositeScoring[ScoringType.IsoDotProduct].Required);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 
 using Mivotor.Chromeleon.Help;
+using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using static Mivotor.Common.ReportFormula.ReportValue;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;

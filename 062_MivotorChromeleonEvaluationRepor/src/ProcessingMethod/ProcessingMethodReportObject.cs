@@ -257,9 +257,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             var amountInterpretation = ProcessingMethod.AmountInterpretation;
             switch (amountInterpretation.ReferenceInjectVolumeType)
             {
-                case ReferenceInjectVolumeType.InjectVolumeOfFirstStandard:
+                case ReferenceInjectVolumeType.UseFirstStandardVolume:
                     return new ReportValue(ProcessingMethodVariableResources.INJECT_VOLUME_OF_FIRST_STANDARD);
-                case ReferenceInjectVolumeType.UserSpecifiedInjectVolume:
+                case ReferenceInjectVolumeType.UseFixedVolume:
                     return new ReportValue(amountInterpretation.InjectVolume);
                 default:
                     // A volume type not handled above becomes an error value instead of an
@@ -640,7 +640,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 			// A blank-run injection record exists only when subtraction comes from a fixed
 			// injection. Any other mode is reported as "cannot compute" instead of reading
 			// FixedInjection.
-			if (ProcessingMethod.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.FromFixedInjection)
+			if (ProcessingMethod.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.SubtractFixedInjection)
 				return ReportUtilities.CantComputeError("blankRunInjection");
 
 			var injection = ProcessingMethod.BlankRunSubtraction.FixedInjection;

@@ -249,7 +249,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             // localized "Off" text only when no such field exists.
             if (conditions.RestrictWavelengthRange)
             {
-                return rangeSelector(conditions.WavelengthRange).ToReportValue();  
+                return ReportUtilities.ToReportValue(rangeSelector(conditions.WavelengthRange));  
             }
             else
             {

@@ -91,12 +91,20 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
         }
 
         /// <summary>
+        /// Tries to get the channel of the given name of an injection (see <see cref="ChannelHelpers.TryGetChannel(IInjection, string)"/>).
+        /// </summary>
+        public static IChannel TryGetChannel(this IInjection injection, string channelName)
+        {
+            return ChannelHelpers.TryGetChannel(injection, channelName);
+        }
+
+        /// <summary>
         /// Tries to get a signal from an injection.
         /// </summary>
         /// <param name="injection">The Injection object</param>
         /// <param name="channel">The channel information</param>
         /// <returns>The signal data correspond to the injection and channel</returns>
-        public static ISignal TryGetSignal(IInjection injection, IChannel channel)
+        public static ISignal TryGetSignal(this IInjection injection, IChannel channel)
         {
             if (injection == null || channel == null)
             {
