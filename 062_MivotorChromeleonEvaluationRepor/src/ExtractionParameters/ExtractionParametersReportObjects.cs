@@ -296,7 +296,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
                         this.Injection.MSRawItems[0].FileHeader.AutoFilters != null &&
                         this.Injection.MSRawItems[0].FileHeader.AutoFilters.Count > 0)
                     {
-                        massPrecision = this.Injection.MSRawItems[0].FileHeader.AutoFilters[0].GetMassPrecision();
+                        massPrecision = Mivotor.Chromeleon.Data.Utilities.ProcessingMethodExtensions.GetMassPrecision(this.Injection.MSRawItems[0].FileHeader.AutoFilters[0]);
                     }
                 }
             }
@@ -307,7 +307,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
             // Every other trace type parses product mass ranges out of the auto filter string
             // instead, so a blank or unparsable filter reports "no mass ranges" even when
             // MassRanges is filled.
-            if (Channel.MSSignalExtractionParameters.TraceType == MSTraceType.MassRange)
+            if (Channel.MSSignalExtractionParameters.TraceType == MSTraceType.MultiMass)
             {
                 if (Channel.MSSignalExtractionParameters.MassRanges == null ||
                     !Channel.MSSignalExtractionParameters.MassRanges.Any())
@@ -365,13 +365,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
                 case MSTraceType.BasePeak:
                     value = ExtractionParametersResources.EnumValue_BasePeak;
                     break;
-                case MSTraceType.FragmentMass:
+                case MSTraceType.Fragment:
                     value = ExtractionParametersResources.EnumValue_Fragment;
                     break;
-                case MSTraceType.MassRange:
+                case MSTraceType.MultiMass:
                     value = ExtractionParametersResources.EnumValue_MassRange;
                     break;
-                case MSTraceType.TIC:
+                case MSTraceType.TotalIon:
                     value = ExtractionParametersResources.EnumValue_TIC;
                     break;
                 // Any trace type added to the enumeration without a case here is reported as an
@@ -428,7 +428,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
 
             // We might land here if the evaluation.type variable is used within an instrument method item formula. We
             // can't compute a value for this in such context, so it is reported as CantCompute.
-            return ReportUtilities.CantComputeError(EvaluationTypeId);
+            return ReportUtilities.CantComputeError(MsSignalReportCategory.EvaluationTypeId);
         }
     }
 }

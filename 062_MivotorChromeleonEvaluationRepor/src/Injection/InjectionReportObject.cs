@@ -380,7 +380,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 
         /// <summary>
         /// Inverse of the conversion above: empty text means Unlocked, the locked text matches
-        /// ignoring case in the current culture, and null or any other text gives None.
+        /// ignoring case in the current culture, and null or any other text gives NoneAtAll.
         /// </summary>
         public static InjectionLockedStatus ConvertTextToInjectionLockedStatus(string status)
         {
@@ -397,7 +397,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
                 }
             }
 
-            return InjectionLockedStatus.None;
+            return InjectionLockedStatus.NoneAtAll;
         }
 
         private ReportValue ComputeLockVersion()
@@ -458,9 +458,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
         private ReportValue GetRetentionTimeStandardStatus()
         {
             RetentionTimeStandardStatus status = RetentionTimeStandardHelper.GetRetentionTimeStandardStatus(Injection);
-            // HasError is returned as a formula error carrying the status description; every other
+            // Invalid is returned as a formula error carrying the status description; every other
             // status is returned as its description text.
-            if (status == RetentionTimeStandardStatus.HasError)
+            if (status == RetentionTimeStandardStatus.Invalid)
             {
                 return ReportUtilities.Error(EnumHelper.GetEnumDescription(status));
             }

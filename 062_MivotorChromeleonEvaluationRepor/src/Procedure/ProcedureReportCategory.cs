@@ -20,10 +20,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure
 			: base(ProcedureVariableResources.NAME_PROCEDURE_CATEGORY, HelpTopicId.ReportCategories_Procedure)
 		{
 			_ = ReportVariableParameterDescription.NoParameters;
-			var dataItemInfo = new GlobalizedPropertyAttributeInfo(typeof(DataItem));
+			var dataItemInfo = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.DataItem));
 			var procedureInfo = new GlobalizedPropertyAttributeInfo(typeof(Chromeleon.Data.Procedure));
 
-			AddStringVariableDescription(dataItemInfo, nameof(DataItem.Name), NameId, HelpTopicId.ReportCategories_Procedure_Name);
+			AddStringVariableDescription(dataItemInfo, nameof(Mivotor.Chromeleon.Data.DataItem.Name), NameId, HelpTopicId.ReportCategories_Procedure_Name);
 			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Description), DescriptionId, HelpTopicId.ReportCategories_Procedure_Description);
 			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Type), TypeId, HelpTopicId.ReportCategories_Procedure_Type);
 			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.State), StateId, HelpTopicId.ReportCategories_Procedure_State);

@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 		{
 			// The last standard in list order wins; the reported value is 1-based, so a standard
 			// at index 4 reports 5.
-			IInjection lastStandardInjection = Sequence.Injections.LastOrDefault(i => i.Type.Value == InjectionType.Standard);
+			IInjection lastStandardInjection = Sequence.Injections.LastOrDefault<IInjection>(i => i.Type.Value == InjectionType.Standard);
 			if (lastStandardInjection != null)
 				return new ReportValue(Sequence.Injections.IndexOf(lastStandardInjection) + 1);
 			return ReportUtilities.Error(SequenceVariableResources.ERR_NO_STANDARDS);
@@ -305,10 +305,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 		{
 			switch (status)
 			{
-				case SignatureStatus.NonSigned:
-					return SignatureStates.NonSigned;
-				case SignatureStatus.Processed:
-					return SignatureStates.Processed;
+				case SignatureStatus.None:
+					return SignatureStates.None;
 				case SignatureStatus.Submitted:
 					return SignatureStates.Submitted;
 				// Reviewed and Approved both report as Approved, so a report cannot tell these two

@@ -31,10 +31,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UserData
         private static UserDataReportCategory s_NeutralInstance;
         /// <summary>
         /// Each variable gets its own help topic. The category itself always uses
-        /// HelpTopicIdMapping.Null.
+        /// HelpTopicId.None.
         /// </summary>
         private UserDataReportCategory( HelpTopicId jobTitle, HelpTopicId userName, HelpTopicId userId )
-            : base( UserDataVariableResources.NAME_USER_DATA_CATEGORY, HelpTopicIdMapping.Null )
+            : base( UserDataVariableResources.NAME_USER_DATA_CATEGORY, HelpTopicId.None )
         {
             AddStringVariableDescription( JobTitleId, UserDataVariableResources.JOB_TITLE, UserDataVariableResources.JOB_TITLE_HEADER, jobTitle );
             AddStringVariableDescription( UserNameId, UserDataVariableResources.USER_NAME, UserDataVariableResources.USER_NAME_HEADER, userName );
@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UserData
             get
             {
                 // The neutral instance has no help topic on any of its variables.
-                return s_NeutralInstance ?? ( s_NeutralInstance = new UserDataReportCategory( HelpTopicIdMapping.Null, HelpTopicIdMapping.Null, HelpTopicIdMapping.Null ) );
+                return s_NeutralInstance ?? ( s_NeutralInstance = new UserDataReportCategory( HelpTopicId.None, HelpTopicId.None, HelpTopicId.None ) );
             }
         }
 
