@@ -346,13 +346,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
       // Runs for the neutral instance and for Chromeleon6 methods; these variables read their
       // types from m_Chromeleon6Types, so the lookup by parameter name must succeed for every name
       // added here.
-      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Chromeleon6 )
+      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Classic )
       {
         builder.AddChromeleon6Variable ( MaximumAreaRejectId, DisplayType.Numeric, DetectionParameterName.MaximumAreaReject, HelpTopicId.RepVar_DetectionParameter_maxAreaRj );
         builder.AddChromeleon6Variable ( MaximumHeightRejectId, DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicId.RepVar_DetectionParameter_maxHeightRj );
         builder.AddChromeleon6Variable ( RiderThresholdId, DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicId.RepVar_DetectionParameter_riderMin );
         builder.AddChromeleon6Variable ( PeakShoulderThresholdId, DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicId.RepVar_DetectionParameter_shoulderThrshld );
-        builder.AddChromeleon6Variable ( FrontRidersToMainId, DisplayType.Enum, DetectionParameterName.FrontRidersToMain, HelpTopicId.RepVar_DetectionParameter_frontRiderToMain );
+        builder.AddChromeleon6Variable ( FrontRidersToMainId, DisplayType.Enum, DetectionParameterName.FrontRidersToMainPeak, HelpTopicId.RepVar_DetectionParameter_frontRiderToMain );
         builder.AddChromeleon6Variable ( LockBaselineId, DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicId.RepVar_DetectionParameter_lockBl );
         builder.AddChromeleon6Variable ( ValleyToValleyId, DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicId.RepVar_DetectionParameter_valval );
         builder.AddChromeleon6Variable ( SensitivityId, DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicId.RepVar_DetectionParameter_noise );
@@ -361,7 +361,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
       }
       // Runs for the neutral instance and for Cobra methods; the two blocks are not exclusive, so
       // the neutral category holds the union of both variable sets.
-      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Cobra )
+      if ( !mode.HasValue || mode.Value == DetectionAlgorithmMode.Smart )
       {
         GlobalizedPropertyAttributeInfo cobraAttributeInfo = new GlobalizedPropertyAttributeInfo ( typeof ( SmartDetection ) );
         GlobalizedPropertyAttributeInfo baselineNoiseAttributeInfo = new GlobalizedPropertyAttributeInfo( typeof( BaselineNoiseRange ) );
@@ -389,35 +389,35 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
           considerVoidDefaultType = SmartDetection.CreateConsiderVoidPeakDefaultType ();
         }
         builder.AddCobraVariable ( BaselineNoiseStartTimeId, baselineStartDefaultType,
-          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.StartTimePropertyName,
+          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.PropertyStartTime,
           HelpTopicId.RepVar_DetectionParameter_baselineNoiseStartTime );
         builder.AddCobraVariable ( BaselineNoiseEndTimeId, baselineEndDefaultType,
-          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.EndTimePropertyName,
+          DisplayType.Numeric, baselineNoiseAttributeInfo, BaselineNoiseRange.PropertyEndTime,
           HelpTopicId.RepVar_DetectionParameter_baselineNoiseEndTime );
 
         // The auto-range flag has no IType, so it is built here with an empty unit and the general
         // format instead of through AddCobraVariable.
         ReportVariableDescription baselieNoiseAutoRangeRvd = new ReportVariableDescription ( BaselineNoiseAutoRangeId,
-          builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.AutoRangePropertyName, GlobalizedPropertyAttributeType.DisplayName ),
+          builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.PropertyAutoRange, GlobalizedPropertyAttributeType.DisplayName ),
             DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm ),
-          ReportUtilities.QuoteHeader ( builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.AutoRangePropertyName, GlobalizedPropertyAttributeType.ShortName ),
+          ReportUtilities.QuoteHeader ( builder.AppendHint ( baselineNoiseAttributeInfo.GetPropertyAttributeValue ( BaselineNoiseRange.PropertyAutoRange, GlobalizedPropertyAttributeType.ShortName ),
             DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm ) ),
           ReportValueType.String, "\"\"", Constants.GeneralFormat,
           ReportCategory.NoParameters, ( int ) HelpTopicId.RepVar_DetectionParameter_baselineNoiseAutoRange );
         AddVariableDescription ( baselieNoiseAutoRangeRvd );
 
         builder.AddCobraVariable ( BaselineTypeId, DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_baselineType, SmartDetectionParameterName.BaselineType );
-        builder.AddCobraVariable ( MinimumBaselineBoxWidthId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minBaselineBoxWidth, SmartDetectionParameterName.MinimumNoiseBoxWidth );
+        builder.AddCobraVariable ( MinimumBaselineBoxWidthId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minBaselineBoxWidth, SmartDetectionParameterName.MinimumBaselineBoxWidth );
         builder.AddCobraVariable ( MinimumSignalNoiseRatioId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minSignalNoiseRatio, SmartDetectionParameterName.MinimumSignalNoiseRatio );
         builder.AddCobraVariable ( MinimumRelativeHeightId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeHeight, SmartDetectionParameterName.MinimumRelativeHeight );
         builder.AddCobraVariable ( MinimumRelativeAreaId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeArea, SmartDetectionParameterName.MinimumRelativeArea );
         builder.AddCobraVariable ( DetectShoulderPeaksId, DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_detShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks );
         builder.AddCobraVariable ( MinimumRiderRatioId, DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRiderRatio, SmartDetectionParameterName.MinimumRiderRatio );
         builder.AddCobraVariable ( ConsiderVoidPeakId, considerVoidDefaultType,
-          DisplayType.Enum, cobraAttributeInfo, SmartDetection.ConsiderVoidPeakPropertyName,
+          DisplayType.Enum, cobraAttributeInfo, SmartDetection.PropertyConsiderVoidPeak,
           HelpTopicId.RepVar_DetectionParameter_considerVoidPeak );
         builder.AddCobraVariable ( CobraSmoothingWidthId, smoothingDefaultType, 
-          DisplayType.Enum, cobraAttributeInfo, SmartDetection.CobraSmoothingWidthPropertyName,
+          DisplayType.Enum, cobraAttributeInfo, SmartDetection.PropertyCobraSmoothingWidth,
           HelpTopicId.RepVar_DetectionParameter_smoothingWidth );
         builder.AddCobraVariable(RiderDetectionId, DisplayType.Enum, 
           HelpTopicId.RepVar_DetectionParameter_riderDetection, SmartDetectionParameterName.RiderDetection);

@@ -257,9 +257,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             var amountInterpretation = ProcessingMethod.AmountInterpretation;
             switch (amountInterpretation.ReferenceInjectVolumeType)
             {
-                case ReferenceInjectVolumeType.InjectVolumeOfFirstStandard:
+                case ReferenceInjectVolumeType.UseFirstStandardVolume:
                     return new ReportValue(ProcessingMethodVariableResources.INJECT_VOLUME_OF_FIRST_STANDARD);
-                case ReferenceInjectVolumeType.UserSpecifiedInjectVolume:
+                case ReferenceInjectVolumeType.UseFixedVolume:
                     return new ReportValue(amountInterpretation.InjectVolume);
                 default:
                     // A volume type not handled above becomes an error value instead of an
@@ -318,17 +318,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 		{
 			// The default is the Cobra enum name, which is lowered so it matches the "cobra" case.
 			// Any argument is matched without regard to case.
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -336,7 +336,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -351,17 +351,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 
 		private ReportValue GetAvailableAlgorithmVersion(IReportVariableArguments arguments)
 		{
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -369,7 +369,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -384,17 +384,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 
 		private ReportValue IsLatestAlgorithmVersion(IReportVariableArguments arguments)
 		{
-			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmMode.Cobra.ToString()).ToLower();
+			var arg = arguments.GetStringEnumArgument(0, DetectionAlgorithmVersionParameters.CobraFormulaString).ToLower();
 			DetectionAlgorithmMode algorithm;
 
 			switch (arg)
 			{
 				case "cm6":
-					algorithm = DetectionAlgorithmMode.Cm6;
+					algorithm = DetectionAlgorithmMode.Classic;
 					break;
 
 				case "cobra":
-					algorithm = DetectionAlgorithmMode.Cobra;
+					algorithm = DetectionAlgorithmMode.Smart;
 					break;
 
 				case "genesis":
@@ -402,7 +402,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 					break;
 
 				case "icis":
-					algorithm = DetectionAlgorithmMode.ICis;
+					algorithm = DetectionAlgorithmMode.ICIS;
 					break;
 
 
@@ -417,7 +417,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 		{
 			// The count comes from a different settings collection depending on the algorithm: Cm6
 			// uses DetectionSettings, and every other algorithm uses the smart detection settings.
-			if (ProcessingMethod.DetectionAlgorithm == DetectionAlgorithmMode.Cm6)
+			if (ProcessingMethod.DetectionAlgorithm == DetectionAlgorithmMode.Classic)
 			{
 				return new ReportValue(ProcessingMethod.DetectionSettings.Count);
 			}
@@ -640,7 +640,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
 			// A blank-run injection record exists only when subtraction comes from a fixed
 			// injection. Any other mode is reported as "cannot compute" instead of reading
 			// FixedInjection.
-			if (ProcessingMethod.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.FromFixedInjection)
+			if (ProcessingMethod.BlankRunSubtraction.SubtractionMode != BlankRunSubtractionMode.SubtractFixedInjection)
 				return ReportUtilities.CantComputeError("blankRunInjection");
 
 			var injection = ProcessingMethod.BlankRunSubtraction.FixedInjection;
