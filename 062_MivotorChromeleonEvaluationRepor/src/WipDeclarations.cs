@@ -3,7 +3,6 @@
 // is written for real in the part (or new part) whose namespace it continues:
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
-// - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
@@ -53,13 +52,6 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     }
 
     public class PeakPurityResults
-    {
-    }
-}
-
-namespace Mivotor.Common.LogicUtil.TrayLayout
-{
-    public class RackDescription
     {
     }
 }

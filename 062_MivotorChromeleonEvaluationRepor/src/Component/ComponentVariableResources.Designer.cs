@@ -301,6 +301,24 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Reference Mass Spectrum.
+        /// </summary>
+        internal static string REFERENCE_MASS_SPECTRUM {
+            get {
+                return ResourceManager.GetString("REFERENCE_MASS_SPECTRUM", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reference Mass Spectrum.
+        /// </summary>
+        internal static string REFERENCE_MASS_SPECTRUM_HEADER {
+            get {
+                return ResourceManager.GetString("REFERENCE_MASS_SPECTRUM_HEADER", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Spectrum.
         /// </summary>
         internal static string REFERENCE_SPECTRUM {

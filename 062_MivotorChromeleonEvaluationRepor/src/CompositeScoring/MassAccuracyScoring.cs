@@ -154,7 +154,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
                         // The threshold parameter is turned into an absolute mass window around
                         // the theoretical mass, in the parsed unit. A missing threshold reads as
                         // 0.
-                        double toleranceMass = theoreticalMass.GetToleranceMass(threshold, massToleranceUnit);
+                        double toleranceMass = ProcessingMethodExtensions.GetToleranceMass(theoreticalMass, threshold, massToleranceUnit);
                         double? massAccuracy = CalculateMassAccuracy(rawItem, confirmationPeak, theoreticalMass, massTolerance,
                             traceSettings.SignalExtraction.AutoFilter);
                         // A deviation that cannot be measured (null) counts as a failure, just

@@ -145,4 +145,30 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 
         #endregion
     }
+
+    /// <summary>
+    /// The report formulas of the formula strings of a test: the culture-invariant text parsed.
+    /// </summary>
+    internal static class FormulaStringExtensions
+    {
+        public static ReportFormula ToReportFormula(this IFormulaString formulaString)
+        {
+            return new ReportFormula(formulaString.CultureInvariantFormula);
+        }
+
+        /// <summary>
+        /// A compare value that is expected to be text and is no formula that gives a value in the context
+        /// (e.g. the bare word Unknown compared with a sample type) is taken as the text itself.
+        /// </summary>
+        public static ReportFormula ToReportFormula(this IInterpretedFormulaString formulaString,
+            ReportValue.ValueType expectedValueType, IReportObject context)
+        {
+            var formula = formulaString.ToReportFormula();
+            if (expectedValueType != ReportValue.ValueType.String)
+                return formula;
+            if (!formula.ComputeResult(context).IsError)
+                return formula;
+            return new ReportFormula(formulaString.CultureInvariantFormula.Quote());
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using Microsoft;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest;
 using Mivotor.Common.ReportFormula;
