@@ -7,7 +7,6 @@
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
-// - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
 using System.Collections.ObjectModel;
 
 namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
@@ -94,16 +93,5 @@ namespace BrimerelFisher.CommonCore.Element.Simulation
         Low,
         High,
         HundredPercent
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportValueList
-{
-    public class ReportValueListReportObject
-    {
-    }
-
-    public class ReportValueListReportCategory
-    {
     }
 }
