@@ -3,12 +3,10 @@
 // is written for real in the part (or new part) whose namespace it continues:
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
-// - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
-// - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
 using System.Collections.ObjectModel;
 
 namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
@@ -57,13 +55,6 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     }
 }
 
-namespace Mivotor.Common.LogicUtil.TrayLayout
-{
-    public class RackDescription
-    {
-    }
-}
-
 namespace Brimerel.Chromeleon.SieveData
 {
     public enum SieveResultStatus
@@ -102,16 +93,5 @@ namespace BrimerelFisher.CommonCore.Element.Simulation
         Low,
         High,
         HundredPercent
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportValueList
-{
-    public class ReportValueListReportObject
-    {
-    }
-
-    public class ReportValueListReportCategory
-    {
     }
 }
