@@ -9,7 +9,25 @@ namespace Brimerel.ImportFramework.BaseImportFramework
         Metadata = 2,
         Chromatogram = 3,
         CM6_PEAK_ASSIGNMENT = 4,
-        ImportSpecific = 5
+        ImportSpecific = 5,
+        PeakResult = 6,
+        Calibration = 7,
+        MethodParameters = 8,
+        AuditTrail = 9
+    }
+
+    /// <summary>The formula ids of imported values that take arguments.</summary>
+    public static class BaseImportSupport
+    {
+        /// <summary>The id of a value with arguments, "name(arg1,arg2)"; the name alone when there are none.</summary>
+        public static string BuildName(string name, params string[] arguments)
+        {
+            if (arguments == null || arguments.Length == 0)
+            {
+                return name;
+            }
+            return name + "(" + string.Join(",", arguments) + ")";
+        }
     }
 
     public enum CalibrationPointsUsed

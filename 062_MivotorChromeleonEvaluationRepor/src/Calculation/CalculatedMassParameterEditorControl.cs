@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Calculation
           foreach (var property in customVariables)
           {
             // Only text and list type custom variables are offered.
-            if (property.TypeId == Data.ValueTypeId.TEXT || CustomVariable.IsListType(property.CustomFieldType))
+            if (property.TypeId == Data.ValueTypeId.TypeString || CustomVariable.IsListType(property.CustomFieldType))
             {
               m_ComboBoxCustomVariable.Items.Add(property.ShortName);
             }

@@ -551,7 +551,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 				case "by number":
 					// Unlike most modes, an out-of-range number goes to the list indexer rather
 					// than ElementAtOrDefault.
-					return peaks[arguments.ToIndex(1)];
+					return peaks[ToIndex(arguments, 1)];
 				case "by tab.number":
 					return GetPeakByComponentNumber(chromatogram, peaks, arguments);
 				case "by group":
@@ -560,12 +560,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 					// matching peak in list order wins.
 					return peaks.FirstOrDefault(p => p.AssignedComponent != null && p.AssignedComponent.Group.Value.Equals(searchedGroup));
 				case "istd":
-					var istdNumber = arguments.ToIndexOrZero(1); 
+					var istdNumber = ToIndexOrZero(arguments, 1); 
 					// ISTD and reference peaks are counted in peak-list order, and a missing
 					// number returns null instead of throwing.
 					return peaks.Where(p => p.AssignedComponent != null && p.AssignedComponent.StandardMethod.IsISTDComponent).ElementAtOrDefault(istdNumber);
 				case "ref":
-					var refNumber = arguments.ToIndexOrZero(1); 
+					var refNumber = ToIndexOrZero(arguments, 1); 
 					return peaks.Where(p => p.AssignedComponent != null && p.AssignedComponent.Retention.IsReferenceComponent).ElementAtOrDefault(refNumber);
 				case "by condition":
 					var condition = new ReportFormula(ReportFormula.InvariantParserLocalization, arguments.GetStringArgument(1, arguments.Count));
@@ -606,13 +606,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 				case "by greatest height":
 					// The rank is zero-based after sorting by descending height or area; for ties,
 					// OrderByDescending keeps the list order.
-					return peaks.OrderByDescending(p => p.Height).ElementAtOrDefault(arguments.ToIndex(1));
+					return peaks.OrderByDescending(p => p.Height).ElementAtOrDefault(ToIndex(arguments, 1));
 
 				case "by greatest area":
-					return peaks.OrderByDescending(p => p.Area).ElementAtOrDefault(arguments.ToIndex(1));
+					return peaks.OrderByDescending(p => p.Area).ElementAtOrDefault(ToIndex(arguments, 1));
 
 				case "by sls hit":
-					var peakNumber = arguments.ToIndexOrZero(1);
+					var peakNumber = ToIndexOrZero(arguments, 1);
 
 					// Without MS extraction parameters, spectral library hits decide; otherwise MS
 					// library hits are used.
@@ -628,7 +628,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
 		private static IPeak GetPeakByComponentNumber(IChromatogram chromatogram, IPeakList peaks, IReportVariableArguments arguments)
 		{
-			var peakNumber = arguments.ToIndex(1);
+			var peakNumber = ToIndex(arguments, 1);
 			// components of chromatogram.ProcessingMethod already contains a flag of the column about peak identification settings validation status
 			var components = chromatogram.ProcessingMethod.Components;
 			// The component number is a position in the identification order, not in the method's

@@ -976,7 +976,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 		private ReportValue CheckForAdditionalValue(string variable)
 		{
-			return CheckForAdditionalValue(ImportCategory.Peaks, variable);
+			return CheckForAdditionalValue(ImportCategory.PeakResult, variable);
 		}
 
 		/// <summary>
@@ -988,7 +988,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 		{
 			if (m_Peak != null)
 			{
-				object val = m_Peak.GetAdditionalValue(category, variable);
+				object val = (m_Peak as ISupportAdditionalValues)?.GetAdditionalValue(category, variable);
 				ReportValue res;
 				if ((val != null) && ImportedCategoryHelper.CreateReportValueFromObject(val, out res))
 					return res;

@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         /// On a missing or unrecognized value the default is returned and the error recorded, but
         /// Current still advances so the following arguments keep their positions.
         /// </summary>
-        public T ReadEnum<T>(string name, T defaultValue = default(T))
+        public T ReadEnum<T>(string name, T defaultValue = default(T)) where T : struct
         {
             var result = defaultValue;
 
@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             return result;
         }
 
-        public bool TryReadEnum<T>(string name, out T value)
+        public bool TryReadEnum<T>(string name, out T value) where T : struct
         {
             // The Try methods never record an error and move Current only on success, so a caller
             // can try one type and then fall back to another on the same argument.

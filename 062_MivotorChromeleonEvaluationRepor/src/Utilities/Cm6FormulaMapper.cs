@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
             private static bool IsPartOfIdentifier(IFormulaTreeNode node)
             {
-                return node.Type == FormulaNodeType.Identifier || node.Type == FormulaNodeType.DotChain;
+                return node.Type == FormulaNodeType.Identifier || node.Type == FormulaNodeType.QualifiedIdentifier;
             }
 
             /// <summary>

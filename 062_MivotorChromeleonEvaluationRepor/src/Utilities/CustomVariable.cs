@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
             var numericRange = type as ITypeNumericRange;
             if (numericRange != null)
-                return TypeId.FloatRange;
+                return TypeId.TypeNumericRange;
 
             throw new ArgumentException("unknown value type " + type.GetType().Name, "type");
         }
@@ -104,8 +104,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
         public IReportVariableDescription ToReportVariableDescription()
         {
-            return new ReportVariableDescription(ShortName, LongName, GetReportValueType(),
-                VariableFlags.None);
+            return new ReportVariableDescription(ShortName, LongName, LongName, GetReportValueType(),
+                DefaultUnit, string.Empty, ReportVariableParameterDescription.NoParameters, 0);
         }
 
         private RvType GetReportValueType()
@@ -116,7 +116,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                     return RvType.Time;
                 case TypeId.Float:
                     return RvType.Double;
-                case TypeId.FloatRange:
+                case TypeId.TypeNumericRange:
                     return RvType.Double;
                 case TypeId.String:
                     return RvType.String;
@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                 {
                     categoryName = root.Identifier;
                 }
-                else if (root.Type == FormulaNodeType.DotChain)
+                else if (root.Type == FormulaNodeType.QualifiedIdentifier)
                 {
                     var leftNode = root.LeftNode;
                     var rightNode = root.RightNode;
@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             if (node.ParameterCount == 1)
             {
                 var param1 = node.GetParameter(0);
-                if (param1.Type == FormulaNodeType.StringConstant)
+                if (param1.Type == FormulaNodeType.ConstString)
                 {
                     result = param1.ConstString;
                 }

@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			// and get the first parameter, which, in the case of the table-variable
 			// result table-value/query should return the ("evaluation") formula.
 			ReportFormula f = null;
-			if (node != null && node.Type == FormulaNodeType.SingleReportVariable)
+			if (node != null && (node.Type == FormulaNodeType.Identifier || node.Type == FormulaNodeType.QualifiedIdentifier))
 			{
 				// last leaf of formula-tree
 				var variableNode = LastIdentifierNode(node);
@@ -589,7 +589,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 					{
 						// Compute a sources list (ordered from the sequence level, goint down to the method items);
 						// Then try to get a formula definition by looking up by formula name from the top of this list
-						var parentItem = customFormulaSource.GetContainingItem();
+						var parentItem = CustomFormulaSourceHelper.GetContainingItem(customFormulaSource);
 						CustomFormulaSourceManager sourcesManager;
 						// A containing item that is neither a query nor a sequence is passed on as
 						// a null sequence.

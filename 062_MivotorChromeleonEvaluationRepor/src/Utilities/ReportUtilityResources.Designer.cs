@@ -289,5 +289,50 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities {
                 return ResourceManager.GetString("VERSION", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An integer number is expected.
+        /// </summary>
+        public static string ERR_INTEGER_EXPECTED {
+            get {
+                return ResourceManager.GetString("ERR_INTEGER_EXPECTED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A number is expected.
+        /// </summary>
+        public static string ERR_NUMBER_EXPECTED {
+            get {
+                return ResourceManager.GetString("ERR_NUMBER_EXPECTED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A text in quotes is expected.
+        /// </summary>
+        public static string ERR_STRING_EXPECTED {
+            get {
+                return ResourceManager.GetString("ERR_STRING_EXPECTED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to More arguments are expected.
+        /// </summary>
+        public static string ERR_UNEXPECTED_END_OF_INPUT {
+            get {
+                return ResourceManager.GetString("ERR_UNEXPECTED_END_OF_INPUT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The value is not one of the allowed values.
+        /// </summary>
+        public static string ERR_UNKNOWN_VALUE {
+            get {
+                return ResourceManager.GetString("ERR_UNKNOWN_VALUE", resourceCulture);
+            }
+        }
     }
 }

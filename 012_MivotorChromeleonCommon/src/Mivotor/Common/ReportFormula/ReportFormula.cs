@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Mivotor.Common.ReportFormula.Categories;
 
 namespace Mivotor.Common.ReportFormula
 {
@@ -324,6 +325,31 @@ namespace Mivotor.Common.ReportFormula
                 parent = current.ParentNode;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The descriptions of the variables along the path from the name node, each looked up in the category
+        /// the one before it gives ("seq.version.x": seq in the category, version in seq's category...); the list
+        /// ends where a name is unknown. Null for no node or no category.
+        /// </summary>
+        public static IList<IReportVariableDescription> GetVariableDescriptionsOnPath(IFormulaTreeNode node, IReportObjectDescription description)
+        {
+            if (node == null || description == null)
+                return null;
+            while (node.LeftNode != null && node.Type == FormulaNodeType.QualifiedIdentifier)
+                node = node.LeftNode;
+            var descriptions = new List<IReportVariableDescription>();
+            for (IFormulaTreeNode current = node; current != null && description != null; current = NextIdentifierNode(current))
+            {
+                if (current.Type != FormulaNodeType.Identifier)
+                    break;
+                IReportVariableDescription variable = description.FindVariable(current.Identifier);
+                if (variable == null)
+                    break;
+                descriptions.Add(variable);
+                description = variable.ReturnObjectDescription;
+            }
+            return descriptions;
         }
 
         /// <summary>The value of a node of a parsed formula in the context.</summary>

@@ -24,5 +24,11 @@ namespace Mivotor.Common.ReportFormula.Categories
 
         /// <summary>True for the id of a variable and for a name the category knows without describing it.</summary>
         bool IsKnownIdentifier(string id);
+
+        /// <summary>The id of the variable as the category writes it; an unknown name throws.</summary>
+        string GetIdCaseInsensitively(string identifier);
+
+        /// <summary>The id of the variable as the category writes it; null for an unknown name.</summary>
+        string TryGetIdCaseInsensitively(string identifier);
     }
 }
