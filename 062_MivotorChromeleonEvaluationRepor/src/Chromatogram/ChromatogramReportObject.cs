@@ -262,7 +262,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 		{
 			// Component trace channels are named after their mass trace role; every other channel
 			// falls back to the chromatogram name.
-			if (Chromatogram.Signal.IsComponentTrace())
+			if (ChannelHelpers.IsComponentTrace(Chromatogram.Signal))
 			{
 				var components = from c in Chromatogram.ProcessingMethod.Components
 								 where c.CopiedId == Chromatogram.Channel.ComponentCopiedId
@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
 		private ReportValue ComputeMsChannelGuid()
 		{
-			return Chromatogram.Signal.IsComponentTrace()
+			return ChannelHelpers.IsComponentTrace(Chromatogram.Signal)
 				? new ReportValue(Chromatogram.Name)
 				: ReportUtilities.CantComputeError("channelGuid");
 		}

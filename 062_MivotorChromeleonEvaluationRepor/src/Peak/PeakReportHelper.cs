@@ -138,11 +138,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 					PeakVariableResources.ERR_FAILED_CALIBRATION, calibration.ErrorMessage));
 			}
 
-			var expectedResponseFrom = calibration.EvaluateResponse(expectedAmount.From);
+			var expectedResponseFrom = calibration.EvaluateResponse(expectedAmount.Minimum);
 			// Only the lower bound is cleared: a NaN response at the low amount becomes 0, while a
 			// NaN at the upper amount is passed through unchanged.
 			if (Double.IsNaN(expectedResponseFrom)) { expectedResponseFrom = 0; }
-			var expectedResponseTo = calibration.EvaluateResponse(expectedAmount.To);
+			var expectedResponseTo = calibration.EvaluateResponse(expectedAmount.Maximum);
 			var expectedResponse = new Range(expectedResponseFrom, expectedResponseTo);
 			return expectedResponse;
 		}

@@ -505,9 +505,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             foreach (var p in GetPeaks(arguments))
             {
                 var pi = p.AssignedPeakIdentification;
-                // Only identified peaks whose calibration is not set to Ignore enter the sum, and
+                // Only identified peaks whose calibration is not set to no calibration enter the sum, and
                 // peaks whose amount fails are skipped rather than failing the result.
-                var isIdentifiedPeak = pi != null && pi.CalibrationType.Mode != CalibrationComputeMode.Ignore;
+                var isIdentifiedPeak = pi != null && pi.CalibrationType.Mode != CalibrationComputeMode.NoCalibration;
                 if (!isIdentifiedPeak)
                     continue;
                 var itemWa = GetAmount(p);

@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				case "sm":
 				{
 					double Aj1, Bj1, mu1;
-					this.ComputeStatisticalMoments(refPeak, out Aj1, out Bj1, out mu1);
+					ComputeStatisticalMoments(refPeak, out Aj1, out Bj1, out mu1);
 					double Aj2, Bj2, mu2;
 					ComputeStatisticalMoments(this.Peak, out Aj2, out Bj2, out mu2);
 					// mu1 and mu2 come out of ComputeStatisticalMoments, and their square roots
@@ -216,7 +216,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 					// Argument 1 holds the area percent and is required for this variant.
 					double areaPercent = arguments[1].NumericValue;
-					return CreateReportValue(this.ComputeAreaRelativeRetentionTime(this.Peak, areaPercent), identifier);
+					return CreateReportValue(ComputeAreaRelativeRetentionTime(this.Peak, areaPercent), identifier);
 				}
 			}
 

@@ -621,7 +621,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                     PeakVariableResources.ERR_NO_COMPONENT_WITH_NAME, searchedName));
             }
 
-            if (CurrentChromatogram.Signal.IsComponentTrace())
+            if (ChannelHelpers.IsComponentTrace(CurrentChromatogram.Signal))
             {
                 // Component traces
 

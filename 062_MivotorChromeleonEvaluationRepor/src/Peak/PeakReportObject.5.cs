@@ -153,6 +153,24 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak {
 				: CurrentPeaks;
 		}
 
+		/// <summary>
+		/// The peaks of the components that pass the predicate, each taken from the component's trace
+		/// of the same trace type as the current chromatogram.
+		/// </summary>
+		private IEnumerable<IPeak> EnumerateComponentTracePeaks(Predicate<IComponent> componentPredicate) {
+			var processingMethod = CurrentChromatogram.ProcessingMethod;
+			if(processingMethod == null)
+				yield break;
+			int traceType = GetTraceType(CurrentChromatogram);
+			foreach(var component in processingMethod.Components) {
+				if(!componentPredicate(component) || !ComponentTraces.HasAnyComponentMassTracesSpecified(component))
+					continue;
+				var peak = TryGetPeakForComponentTrace(component, traceType);
+				if(peak != null)
+					yield return peak;
+			}
+		}
+
 		static int GetTraceType(IChromatogram chromatogram) {
 			var channel = chromatogram.Channel;
 			var pm = chromatogram.ProcessingMethod;

@@ -173,11 +173,34 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
                 // A component calibrated from another component has no point of its own, so in
                 // current mode this is reported as a missing calibration point.
-                if (id.CalibrationType.Mode == Data.CalibrationComputeMode.FromOtherComponent)
+                if (id.CalibrationType.Mode == Data.CalibrationComputeMode.UseCalibrationOfOtherComponent)
                     return Errorable<CalibrationResult>.CreateError(PeakVariableResources.ERR_MISSING_CALIBRATION_POINT);
             }
 
             return GetCalibration();
+        }
+
+        /// <summary>
+        /// A value of a point of the calibration (the point of the current injection, of the points the
+        /// calibration uses by number, or the one with the smallest or largest amount or response).
+        /// </summary>
+        private ReportValue ComputeGroupCalibrationPointVariable(IReportVariableArguments arguments, Func<CalibrationResult, ICalibrationPoint, ReportValue> compute)
+        {
+            var calibration = GetCalibrationIfNotFromOtherComponent(arguments);
+            if (calibration.HasError)
+                return new ReportValue(calibration.Error);
+
+            var result = calibration.Value;
+            Func<CalibrationResult, Data.IInjection, Errorable<ICalibrationPoint>> selector = GetDirectCalibrationPointOfInjection;
+            if (result.UsedPointSet == CalibrationPointSet.Groups)
+                selector = GetGroupCalibrationPointOfInjection;
+
+            var point = GetCalibrationPoint(result, arguments, result.UsedPoints, selector);
+            if (point.HasError)
+                return new ReportValue(point.Error);
+            if (!point.HasValue)
+                return ReportUtilities.Error(PeakVariableResources.ERR_MISSING_CALIBRATION_POINT);
+            return compute(result, point.Value);
         }
 
         private static bool IsCurrentCalibrationMode(IReportVariableArguments arguments)

@@ -40,10 +40,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			}
 			IBaseline baselineOfPeak = BaselineListHelper.GetBaselineOfPeak(CurrentChromatogram.Baselines, Peak);
 			double? valleyHeight = null;
-			// A boundary that starts or ends in a heap is not treated as a valley. If both
+			// A boundary on a baseline node is not treated as a valley. If both
 			// boundaries are excluded or not above the baseline, there is no valley and the ratio
 			// is an error.
-			if (!Peak.Is(PeakTypes.StartedInHeap))
+			if (!Peak.Is(PeakTypes.StartIsBaselineNode))
 			{
 				// Signal height above the fitted baseline, measured at the peak start; only a
 				// positive height counts as a valley.
@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 					valleyHeight = startHeight;
 				}
 			}
-			if (!Peak.Is(PeakTypes.EndedInHeap))
+			if (!Peak.Is(PeakTypes.EndIsBaselineNode))
 			{
 				double endHeight = Peak.EndPoint.Y - baselineOfPeak.SignalValue(Peak.EndPoint.X);
 				// When both boundaries qualify, the higher one is kept, so the ratio is the
@@ -172,7 +172,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				libraryScreening = CurrentProcessingMethod.MsLibraryScreening;
 				if (libraryScreening != null)
 				{
-					searchCacheFilter = libraryScreening.SearchType == MSSearchType.Compound;
+					searchCacheFilter = libraryScreening.SearchType == MSSearchType.Identity;
 				}
 			}
 			TentativeIdReportObject reportObject = new TentativeIdReportObject(Peak, hits, searchCacheFilter);
@@ -200,7 +200,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			Range levelToleranceExpectedAmountRange = GetLevelToleranceExpectedAmountRange(peak, tolerance);
 			// The low flag selects the lower bound of the range; otherwise the upper bound is
 			// returned.
-			double val = (low ? levelToleranceExpectedAmountRange.From : levelToleranceExpectedAmountRange.To);
+			double val = (low ? levelToleranceExpectedAmountRange.Minimum : levelToleranceExpectedAmountRange.Maximum);
 			return new ReportValue(val);
 		}
 
@@ -222,7 +222,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			}
 			CalibrationResult value = calibrationResult.Value;
 			Range levelToleranceExpectedResponseRange = PeakReportHelper.GetLevelToleranceExpectedResponseRange(value, levelToleranceExpectedAmountRange);
-			double val = (low ? levelToleranceExpectedResponseRange.From : levelToleranceExpectedResponseRange.To);
+			double val = (low ? levelToleranceExpectedResponseRange.Minimum : levelToleranceExpectedResponseRange.Maximum);
 			return new ReportValue(val);
 		}
 
@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			// The level check passes only when the injection's own calibration response falls
 			// inside the response range derived from the expected amount plus or minus the
 			// tolerance percentage.
-			bool passed = levelToleranceExpectedResponseRange.Contains(response);
+			bool passed = response >= levelToleranceExpectedResponseRange.Minimum && response <= levelToleranceExpectedResponseRange.Maximum;
 			return new Errorable<bool>(passed);
 		}
 

@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 				// Only peaks of this type bound a usable gap on their left. Others are skipped and
 				// the search moves to earlier peaks.
-				if (peak.Is(PeakTypes.NotRounded))
+				if (peak.Is(PeakTypes.StartIsBaselineNode))
 				{
 					double startTime = previousPeak != null ? previousPeak.EndPoint.X : NoiseSignalReader.TimeAxis.Min;
 
@@ -601,7 +601,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 				// Only peaks of this type bound a usable gap on their right. Others are skipped
 				// and the search moves to later peaks.
-				if (peak.Is(PeakTypes.Grounded))
+				if (peak.Is(PeakTypes.EndIsBaselineNode))
 				{
 					double endTime = nextPeak != null ? nextPeak.StartPoint.X : NoiseSignalReader.TimeAxis.Max;
 

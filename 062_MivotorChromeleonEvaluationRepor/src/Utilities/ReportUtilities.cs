@@ -422,7 +422,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         #region Evaluation method helpers
 
         [Pure]
-        public static ReportValue Error(string message)
+        public static ReportValue Error(this string message)
         {
             return new ReportValue(new FormulaEvaluationException(message));
         }
