@@ -11,7 +11,12 @@ namespace Mivotor.Chromeleon.DataPointTransformations
         Uniform,
 
         /// <summary>The mean of the points (a constant level).</summary>
-        Constant
+        Constant,
+
+        // The names the report variables use for the straight line fit, every point weighing one.
+        One = Uniform,
+        Negligible = Uniform,
+        RangeDividedByArea = Uniform
     }
 
     /// <summary>
@@ -23,6 +28,27 @@ namespace Mivotor.Chromeleon.DataPointTransformations
         /// <summary>No points: no noise.</summary>
         public NoiseEstimation()
         {
+        }
+
+        /// <summary>A noise of the given deviations around the line intercept + slope * x.</summary>
+        public NoiseEstimation(double min, double max, double slope, double intercept)
+        {
+            Min = min;
+            Max = max;
+            Slope = slope;
+            Intercept = intercept;
+        }
+
+        /// <summary>The slope of the fitted level (the drift); 0 for a constant level.</summary>
+        public double Slope { get; private set; }
+
+        /// <summary>The fitted level at x = 0.</summary>
+        public double Intercept { get; private set; }
+
+        /// <summary>The fitted level at x.</summary>
+        public double GetPrediction(double x)
+        {
+            return Intercept + Slope * x;
         }
 
         /// <summary>The largest deviation above the fitted level.</summary>
@@ -87,6 +113,8 @@ namespace Mivotor.Chromeleon.DataPointTransformations
             }
 
             result.Count = count;
+            result.Slope = slope;
+            result.Intercept = meanY - slope * meanX;
             result.XOfMax = result.XOfMin = points[first].X;
             for (int i = first; i <= last; i++)
             {
