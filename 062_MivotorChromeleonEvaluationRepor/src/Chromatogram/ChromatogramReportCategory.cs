@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             ReportVariableParameterDescription driftMinMaxRange = new ReportVariableParameterDescription(0, 2)
             {
                 ParameterContainerType = typeof(OptionalRangeParameters),
-                EditorControlType = typeof(DriftParameterEditorControl)
+                EditorControlType = typeof(OptionalRangeParameterEditorControl)
             };
             AddVariableDescription(DriftId, ChromatogramVariableResources.DRIFT, ChromatogramVariableResources.DRIFT_HEADER, ValueType.Double, "chm.signalUnit+\"/min\"", "0.000", driftMinMaxRange, HelpTopicId.ChromatogramVariableDrift);
             // The short name "_ " and the empty unit apply because the value is a spectrum object
@@ -160,7 +160,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             ReportVariableParameterDescription baseLineSampleMinMaxRange = new ReportVariableParameterDescription(0, 2)
             {
                 ParameterContainerType = typeof(OptionalRangeParameters),
-                EditorControlType = typeof(NoiseParameterEditorControl)
+                EditorControlType = typeof(OptionalRangeParameterEditorControl)
             };
             AddVariableDescription(SignalNoiseId, ChromatogramVariableResources.SIGNAL_NOISE, ChromatogramVariableResources.SIGNAL_NOISE_HEADER, ValueType.Double, "chm.signalUnit", "0.000", baseLineSampleMinMaxRange, HelpTopicId.ChromatogramVariableNoise);
             AddKnownVariableIdentifier(Cm6SignalValueId);
@@ -295,7 +295,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                     // The Chromeleon6 algorithm excludes the Cobra variables, so the false suffix
                     // flag has no visible effect here; AppendHint is only reached through the
                     // Cobra list.
-                    s_Chromeleon6Instance = new ChromatogramReportCategory(DetectionAlgorithmMode.Chromeleon6, false);
+                    s_Chromeleon6Instance = new ChromatogramReportCategory(DetectionAlgorithmMode.Classic, false);
                     s_Chromeleon6Instance.CreateVariables();
                 }
                 return s_Chromeleon6Instance;
@@ -320,16 +320,16 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
         static public IReportObjectDescription GetInstance(IProcessingMethod processingMethod)
         {
-            // A null processing method is treated as Automatic, which falls to the default branch
+            // A null processing method is treated as an unknown algorithm, which falls to the default branch
             // below and yields the neutral list.
-            DetectionAlgorithmMode algorithm = DetectionAlgorithmMode.Automatic;
+            DetectionAlgorithmMode algorithm = DetectionAlgorithmMode.UnknownEnumValue;
             if (processingMethod != null)
             {
                 algorithm = processingMethod.DetectionAlgorithm;
             }
             switch (algorithm)
             {
-                case DetectionAlgorithmMode.Chromeleon6:
+                case DetectionAlgorithmMode.Classic:
                     return Chromeleon6Instance;
                 case DetectionAlgorithmMode.Cobra:
                     return CobraInstance;

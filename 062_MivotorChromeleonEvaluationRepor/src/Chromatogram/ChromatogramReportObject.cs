@@ -772,7 +772,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 				// Without arguments the window comes from the detection algorithm: legacy edge
 				// sampling or Cobra's noise determination range.
 				var algorithm = DetectionParametersLocation.GetLocation(Chromatogram).Algorithm;
-				if (algorithm == DetectionAlgorithmMode.Legacy)
+				if (algorithm == DetectionAlgorithmMode.Classic)
 				{
 					return classicNoArgs();
 				}

@@ -382,7 +382,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             AddVariableDescription(AmountDeviationId, PeakVariableResources.AMOUNT_DEVIATION, PeakVariableResources.AMOUNT_DEVIATION_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(AmountDeviationParameters)), HelpTopicId.PeakAmountDeviation);
             ReportVariableParameterDescription variableParameterDescription1 = new ReportVariableParameterDescription(0, 2);
             variableParameterDescription1.ParameterContainerType = typeof(OptionalRangeParameters);
-            variableParameterDescription1.EditorControlType = typeof(AreaParameterEditorControl);
+            variableParameterDescription1.EditorControlType = typeof(OptionalRangeParameterEditorControl);
             // The unit is the chromatogram's signal unit joined with "*min". For a signal unit of
             // mAU, the area unit reads mAU*min.
             AddVariableDescription(AreaId, PeakVariableResources.AREA, PeakVariableResources.AREA_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.000", variableParameterDescription1, HelpTopicId.PeakArea);

@@ -191,12 +191,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			if (model != null)
 			{
 				var parameters = DetectionParametersLocation.GetLocation(model);
-				if (parameters.Algorithm == DetectionAlgorithmMode.ClassicCM6)
+				if (parameters.Algorithm == DetectionAlgorithmMode.Classic)
 				{
 					var detSettings = processingMethod.DetectionSettings.ReduceList(model.SampleType, model.ChannelName);
 					AddInhibitIntegrationRegionsForClassicDetection(detSettings);
 				}
-				else if (parameters.Algorithm == DetectionAlgorithmMode.CurvatureBased)
+				else if (parameters.Algorithm == DetectionAlgorithmMode.Cobra)
 				{
 					// The model is brought up to date before reading intermediate detection
 					// results, so that the detecting-state signal matches the current method.
@@ -242,7 +242,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 						NoiseSignalReader = Chromatogram.SignalReader;
 						break;
 
-					case BlankRunSubtractionMode.Recent:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						var recentInjection = Chromatogram.Injection.GetRecentBlankRunInjection();
 						NoiseSignalReader = GetSignalReader(recentInjection);
 						break;
@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				return GetSignalReader(injection);
 
 			// A signal item resolves to its chromatogram; a chromatogram item is used directly.
-			var chromatogram = (dataItem as ISignal)?.Chromatogram ?? dataItem as IChromatogram;
+			var chromatogram = (dataItem as Mivotor.Chromeleon.Data.ISignal)?.Chromatogram ?? dataItem as IChromatogram;
 			if (chromatogram != null)
 				return chromatogram.SignalReader;
 
