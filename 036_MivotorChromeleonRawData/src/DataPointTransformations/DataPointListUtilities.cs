@@ -70,6 +70,46 @@ namespace Mivotor.Chromeleon.DataPointTransformations
             return false;
         }
 
+        /// <summary>The point of largest Y between the two X values (in either order); false when no point lies there.</summary>
+        public static bool TryGetMaximum(this IDataPointList points, double startX, double endX, out DataPoint maximum)
+        {
+            int index;
+            if (TryGetIndexOfMaximum(points, startX, endX, out index))
+            {
+                maximum = points[index];
+                return true;
+            }
+            maximum = default(DataPoint);
+            return false;
+        }
+
+        /// <summary>The mean Y of the points between the two X values (in either order); NaN when no point lies there.</summary>
+        public static double GetAverage(this IDataPointList points, double startX, double endX)
+        {
+            double low = Math.Min(startX, endX), high = Math.Max(startX, endX), sum = 0;
+            int count = 0;
+            for (int i = FirstIndexAtOrAfter(points, low); i < points.Count && points[i].X <= high; i++)
+            {
+                sum += points[i].Y;
+                count++;
+            }
+            return count > 0 ? sum / count : double.NaN;
+        }
+
+        /// <summary>The mean X distance of neighbouring points from startIndex to endIndex (in either order); NaN for fewer than two points.</summary>
+        public static double GetAverageStep(this IDataPointList points, int startIndex, int endIndex)
+        {
+            int first = Math.Max(0, Math.Min(startIndex, endIndex));
+            int last = Math.Min(points.Count - 1, Math.Max(startIndex, endIndex));
+            return last > first ? (points[last].X - points[first].X) / (last - first) : double.NaN;
+        }
+
+        /// <summary>The mean number of points per X unit from startIndex to endIndex (the inverse of the average step).</summary>
+        public static double GetAverageRate(this IDataPointList points, int startIndex, int endIndex)
+        {
+            return 1 / GetAverageStep(points, startIndex, endIndex);
+        }
+
         /// <summary>The index of the smallest Y of the points from startIndex to endIndex (both included, in either order).</summary>
         public static int GetIndexOfMinimumInIndexRange(this IDataPointList points, int startIndex, int endIndex)
         {

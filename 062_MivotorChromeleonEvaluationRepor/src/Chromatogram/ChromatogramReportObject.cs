@@ -857,7 +857,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			if (firstError != null)
 				return firstError;
 
-			var evaluator = GetSpectrumEvaluator(DetectorType.Dad, spectrumFilter.Value);
+			var evaluator = GetSpectrumEvaluator(DetectorType.Pda, spectrumFilter.Value);
 			return ComputeTimeSpectrum(evaluator, retentionTimeResult, useBackgroundSubtraction);
 		}
 

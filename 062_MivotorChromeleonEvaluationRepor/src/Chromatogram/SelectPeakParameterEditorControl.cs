@@ -281,14 +281,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			// 
 			resources.ApplyResources(this.m_SelectPeakByRetentionTimeControl, "m_SelectPeakByRetentionTimeControl");
 			this.cardLayout.SetCardName(this.m_SelectPeakByRetentionTimeControl, resources.GetString("m_SelectPeakByRetentionTimeControl.CardName"));
-			this.m_SelectPeakByRetentionTimeControl.ComponentMatch = ComponentMatch.StartsWith;
+			this.m_SelectPeakByRetentionTimeControl.ComponentMatch = ComponentMatch.First;
 			this.m_SelectPeakByRetentionTimeControl.MinimumSize = new System.Drawing.Size(263, 36);
 			this.cardLayout.SetMinimumSize(this.m_SelectPeakByRetentionTimeControl, ((System.Drawing.Size) (resources.GetObject("m_SelectPeakByRetentionTimeControl.MinimumSize"))));
 			this.m_SelectPeakByRetentionTimeControl.Name = "m_SelectPeakByRetentionTimeControl";
 			this.cardLayout.SetPreferredSize(this.m_SelectPeakByRetentionTimeControl, ((System.Drawing.Size) (resources.GetObject("m_SelectPeakByRetentionTimeControl.PreferredSize"))));
 			this.m_SelectPeakByRetentionTimeControl.RetentionTime = 0D;
 			this.m_SelectPeakByRetentionTimeControl.Window = 0D;
-			this.m_SelectPeakByRetentionTimeControl.WindowInterpretation = WindowInterpretation.PlusMinus;
+			this.m_SelectPeakByRetentionTimeControl.WindowInterpretation = WindowInterpretation.Absolute;
 			this.m_SelectPeakByRetentionTimeControl.ValueChanged += this.OnValueOfAnyControlChanged;
 			// 
 			// m_GroupComboBox

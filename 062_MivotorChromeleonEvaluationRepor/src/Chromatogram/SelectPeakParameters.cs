@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
         }
 
         [CmDataMember(MemberName = "ComponentMatch")]
-        private EnumSerializationAdapter<ComponentMatch> m_ComponentMatch = new EnumSerializationAdapter<ComponentMatch>(ComponentMatch.Full);
+        private EnumSerializationAdapter<ComponentMatch> m_ComponentMatch = new EnumSerializationAdapter<ComponentMatch>(ComponentMatch.First);
         public ComponentMatch ComponentMatch 
         { 
             get { return m_ComponentMatch.Value; } 
@@ -337,7 +337,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             }
             switch (match)
             {
-                case ComponentMatch.Full:
+                case ComponentMatch.First:
                     parameters += "F";
                     break;
                 case ComponentMatch.Greatest:
@@ -386,7 +386,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 switch (c)
                 {
                     case 'f':
-                        match = ComponentMatch.Full;
+                        match = ComponentMatch.First;
                         break;
                     case 'g':
                         match = ComponentMatch.Greatest;

@@ -571,7 +571,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 if (error != null)
                     return error;
 
-                var evaluator = GetSpectrumEvaluator(RawData.DetectorType.UV, filterResult.Value);
+                var evaluator = GetSpectrumEvaluator(RawData.DetectorType.Absorbance, filterResult.Value);
                 return ComputePeakSpectrum(evaluator, withBaselineResult);
             }
         }
@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 // returned as a formula error instead of being thrown.
                 try
                 {
-                    evaluator = GetSpectrumEvaluator(RawData.DetectorType.FL, filterResult.Value);
+                    evaluator = GetSpectrumEvaluator(RawData.DetectorType.Fluorescence, filterResult.Value);
                 }
                 catch (Evaluation.Spectrum.SpectrumEvaluationException ex)
                 {
