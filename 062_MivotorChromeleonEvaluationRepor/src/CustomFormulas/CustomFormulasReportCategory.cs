@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
         {
           if (!descriptionsDictionary.ContainsKey(cf.Name))
           {
-            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, HelpTopicId.IcCustomFormula);
+            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.IcCustomFormula);
             descriptionsDictionary.Add(cf.Name, reportVariableDescription);
           }
         }
@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
         {
           if (!descriptionsDictionary.ContainsKey(cf.Name))
           {
-            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, HelpTopicId.IcCustomFormula);
+            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.IcCustomFormula);
             descriptionsDictionary.Add(cf.Name, reportVariableDescription);
           }
         }

@@ -384,7 +384,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions
 					throw FormulaEvaluationException.InvalidArguments( "rounding method" );
 
 				var roundingMethod = (RoundParameter.MidpointRounding)method;
-				return new ReportValue(Math.Round(number, digits,roundingMethod.GetMidpointRounding()));
+				var midpointRounding = roundingMethod == RoundParameter.MidpointRounding.AwayFromZero ? MidpointRounding.AwayFromZero : MidpointRounding.ToEven;
+				return new ReportValue(Math.Round(number, digits, midpointRounding));
 			}
 		}
 

@@ -141,6 +141,13 @@ namespace Mivotor.Common.ReportFormula.Categories
         {
         }
 
+        /// <summary>The choice with the formula text (e.g. "to_even"); null when none has it.</summary>
+        public object GetFromFormulaString(string formulaString)
+        {
+            object value;
+            return ChoiceHelper.TryParse(EnumType, formulaString, out value) ? value : null;
+        }
+
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             if (destinationType == typeof(string) && value is Enum)

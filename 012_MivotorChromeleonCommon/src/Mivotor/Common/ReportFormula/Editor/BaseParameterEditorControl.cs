@@ -72,9 +72,22 @@ namespace Mivotor.Common.ReportFormula.Editor
             {
                 m_Parameters = value;
                 if (value != null)
-                    FillControls(value);
+                {
+                    IsInitializing = true;
+                    try
+                    {
+                        FillControls(value);
+                    }
+                    finally
+                    {
+                        IsInitializing = false;
+                    }
+                }
             }
         }
+
+        /// <summary>True while the controls are being filled from the parameters.</summary>
+        protected bool IsInitializing { get; private set; }
 
         /// <summary>Prepares the editor for a variable whose parameters are of the container type.</summary>
         public virtual void InitializeFor(IReportVariableDescription description, Type parameterContainerType)
