@@ -19,15 +19,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         {
             get
             {
-                // Checked maps to Percentage; any other state maps to Offset.
+                // Checked maps to Percentage; any other state maps to Number.
                 return m_CheckBoxAdv.Checked ?
                     RelativeRetentionTimeParameters.ComputeModeEnum.Percentage :
-                    RelativeRetentionTimeParameters.ComputeModeEnum.Offset;
+                    RelativeRetentionTimeParameters.ComputeModeEnum.Number;
             }
             set
             {
                 // Any value other than Percentage, including null, clears the box and so reads
-                // back as Offset.
+                // back as Number.
                 m_CheckBoxAdv.Checked = Equals(value, RelativeRetentionTimeParameters.ComputeModeEnum.Percentage);
             }
         }

@@ -337,9 +337,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                         var inj = CurrentInjection;
                         // The injection type and Data.SampleType are compared through their
                         // integer values, so the two enums must keep matching numeric values.
-                        if ((int)inj.Type != (int)Data.SampleType.CalibrationStandard && (int)inj.Type != (int)Data.SampleType.Validation)
+                        if ((int)inj.Type != (int)Data.SampleType.Standard && (int)inj.Type != (int)Data.SampleType.Validation)
                         {
-                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Data.SampleType.CalibrationStandard.ToLocalizedString());
+                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Data.SampleType.Standard.ToLocalizedString());
                             throw new FormulaEvaluationException(msg);
                         }
                         // The concentration is looked up by the injection's concentration level

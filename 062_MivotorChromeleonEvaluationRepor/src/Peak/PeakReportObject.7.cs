@@ -507,17 +507,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // scale by 100 only for display.
             switch (PeakIdentification.Integration.Type)
             {
-                case MethodIntegrationType.PeakArea:
+                case MethodIntegrationType.Area:
                     return confirmationPeak.Area/peak.Area;
-                case MethodIntegrationType.PeakHeight:
+                case MethodIntegrationType.Height:
                     return confirmationPeak.Height/peak.Height;
-                case MethodIntegrationType.PeakMeanArea:
+                case MethodIntegrationType.CEArea:
                     double value = peak.Area/peak.ApexPoint.X;
                     double value2 = confirmationPeak.Area/confirmationPeak.ApexPoint.X;
                     return value2/value;
-                case MethodIntegrationType.RelativePeakArea:
+                case MethodIntegrationType.RelativeArea:
                     return CalculateRelativeRatio(peak, confirmationPeak, new PeakIntegrationType.AreaIntegrationType());
-                case MethodIntegrationType.RelativePeakHeight:
+                case MethodIntegrationType.RelativeHeight:
                     return CalculateRelativeRatio(peak, confirmationPeak, new PeakIntegrationType.HeightIntegrationType());
                 default:
                     return double.NaN;

@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
         // Each area is divided by its apex retention time before the ratio is taken, e.g. areas 10
         // and 6 at apex 2.0 and 3.0 give 5 and 2, so the ratio is 0.4.
-        case IntegrationType.ConcentrationWeightedArea:
+        case IntegrationType.CEArea:
           double area1 = referencePeak.Area / referencePeak.ApexPoint.X;
           double area2 = confirmationPeak.Area / confirmationPeak.ApexPoint.X;
           return area2 / area1;
@@ -414,14 +414,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
       double highLimit = 0;
 
       // The conversion to double is needed here to avoid wrong comparisons with PPM!
-      if (peakRatio.WindowType == WindowInterpretation.Percentage)
+      if (peakRatio.WindowType == WindowInterpretation.Absolute)
       {
-        lowLimit = ((double) peakRatio.Target - peakRatio.WindowWidth) / 100.0;
-        highLimit = ((double) peakRatio.Target + peakRatio.WindowWidth) / 100.0;
+        lowLimit = ((double) peakRatio.Target - (double) peakRatio.WindowWidth) / 100.0;
+        highLimit = ((double) peakRatio.Target + (double) peakRatio.WindowWidth) / 100.0;
       }
       else // ppm
       {
-        double percent = ((double) peakRatio.Target * peakRatio.WindowWidth) / 100.0;
+        double percent = ((double) peakRatio.Target * (double) peakRatio.WindowWidth) / 100.0;
         lowLimit = ((double) peakRatio.Target - percent) / 100.0;
         highLimit = ((double) peakRatio.Target + percent) / 100.0;
       }

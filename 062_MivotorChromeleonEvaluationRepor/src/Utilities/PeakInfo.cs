@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         IUnidentifiedPeakGroup group = PeakIdentification as IUnidentifiedPeakGroup;
         if (group != null)
         {
-          double? res = group.StartTime;
+          double? res = group.StartTime?.Value;
           return res;
         }
         // Null when there is neither a peak nor a component or group identification.

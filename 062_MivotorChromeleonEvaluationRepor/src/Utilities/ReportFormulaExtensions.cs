@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 				// The formula is evaluated once per item before sorting, so the comparisons never
 				// re-evaluate it.
 				var reportValue = formula.ComputeResult(reportObject);
-				sortedReportValues.Add(new PeakInfoComparableReportValue(new PeakInfo(peak), reportValue, ignoreCase));
+				sortedReportValues.Add(new PeakInfoComparableReportValue(new PeakInfo(peak), reportValue, ignoreCase, false));
 			}
 
 			// List.Sort is not stable, so items with equal report values may come out in any
@@ -379,7 +379,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 					// component
 					var component = peakInfo.PeakIdentification as IComponent;
 					if (component != null)
-						reportObject = new ComponentReportContext(chm, component, query, customFormulaSource);
+						reportObject = new PeakReportContext(component, chm, query, customFormulaSource);
 
 					// unidentified peak group
 					var upg = peakInfo.PeakIdentification as IUnidentifiedPeakGroup;
@@ -393,7 +393,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 				if (reportObject != null)
 				{
 					var reportValue = formula.ComputeResult(reportObject);
-					sortedReportValues.Add(new PeakInfoComparableReportValue(peakInfo, reportValue, ignoreCase));
+					sortedReportValues.Add(new PeakInfoComparableReportValue(peakInfo, reportValue, ignoreCase, false));
 				}
 			}
 
@@ -416,9 +416,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			var sortedReportValues = new List<ComparableReportValue>();
 			foreach (var component in unsortedComponents)
 			{
-				var reportObject = new ComponentReportContext(chm, component, query, customFormulaSource);
+				var reportObject = new PeakReportContext(component, chm, query, customFormulaSource);
 				var reportValue = formula.ComputeResult(reportObject);
-				sortedReportValues.Add(new PeakInfoComparableReportValue(new PeakInfo(component), reportValue, ignoreCase));
+				sortedReportValues.Add(new PeakInfoComparableReportValue(new PeakInfo(component), reportValue, ignoreCase, false));
 			}
 
 			sortedReportValues.Sort(); // (quicksort)
@@ -445,7 +445,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 			{
 				var reportObject = new ChromatogramReportContext(chromatogram, query, customFormulaSource);
 				var reportValue = formula.ComputeResult(reportObject);
-				sortedReportValues.Add(new ChromatogramComparableReportValue(chromatogram, reportValue, ignoreCase));
+				sortedReportValues.Add(new ChromatogramComparableReportValue(chromatogram, reportValue, ignoreCase, false));
 			}
 
 			sortedReportValues.Sort(); // (quicksort)
@@ -481,7 +481,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 					reportObject = new InjectionReportContext(injection, query, customFormulaSource);
 				}
 				var reportValue = formula.ComputeResult(reportObject);
-				sortedReportValues.Add(new InjectionComparableReportValue(injection, reportValue, ignoreCase));
+				sortedReportValues.Add(new InjectionComparableReportValue(injection, reportValue, ignoreCase, false));
 			}
 
 			// Injections use the QuickSort extension rather than List.Sort.
