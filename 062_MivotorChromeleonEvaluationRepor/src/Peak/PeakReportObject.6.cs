@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                         // integer values, so the two enums must keep matching numeric values.
                         if ((int)inj.Type != (int)Data.SampleType.Standard && (int)inj.Type != (int)Data.SampleType.Validation)
                         {
-                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Data.SampleType.Standard.ToLocalizedString());
+                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Mivotor.Common.Utilities.EnumHelper.GetEnumDescription(Data.SampleType.Standard));
                             throw new FormulaEvaluationException(msg);
                         }
                         // The concentration is looked up by the injection's concentration level

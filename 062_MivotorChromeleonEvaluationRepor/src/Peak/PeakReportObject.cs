@@ -1034,7 +1034,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 		{
 			get
 			{
-				return CurrentChromatogram != null && CurrentChromatogram.GetType() == typeof(Chromatogram.Chromatogram) &&
+				return CurrentChromatogram != null && CurrentChromatogram.GetType() == typeof(global::Mivotor.Chromeleon.Evaluation.Chromatogram.Chromatogram) &&
 					   CurrentChromatogram.UsesImportedResults &&
 					   CurrentChromatogram.ImportType != "Chromeleon 6";
 			}

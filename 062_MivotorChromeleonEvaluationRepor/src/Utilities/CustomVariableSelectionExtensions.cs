@@ -196,7 +196,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 					// A DataSource gives no component or peak group fields here; other queries
 					// read them from the peak table.
 					var ds = supportDataBaseQuery as DataSource;
-				    return ds == null ? ToCustomVariables( supportDataBaseQuery, QueryableType.Peak ) : Enumerable.Empty<CustomVariable>();
+				    return ds == null ? ToCustomVariables( supportDataBaseQuery, QueryableType.Component ) : Enumerable.Empty<CustomVariable>();
 				}
 			}
 			catch ( ArgumentException )

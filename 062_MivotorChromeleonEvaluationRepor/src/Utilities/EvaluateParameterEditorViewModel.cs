@@ -119,7 +119,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
         {
             // Get variables from context and use them to create the view model
             var injectionVariables = ParameterEditorControlUtilities.GetCustomVariables(context, typeof(IInjection));
-            var componentVariables = ParameterEditorControlUtilities.GetCustomVariables(context, typeof(IComponent));
+            var componentVariables = ParameterEditorControlUtilities.GetCustomVariables(context, typeof(Data.IComponent));
             var sequenceVariables = ParameterEditorControlUtilities.GetCustomVariables(context, typeof(ISequence));
             var uiPeakGroupVariables = ParameterEditorControlUtilities.GetCustomVariables(context, typeof(IUnidentifiedPeakGroup));
 

@@ -535,10 +535,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             try
             {
                 if (type == typeof(ISequence))
-                    return supportDataBaseQuery.ToCustomVariables(QueryableType.Sequences);
+                    return supportDataBaseQuery.ToCustomVariables(QueryableType.Sequence);
 
                 if (type == typeof(IInjection))
-                    return supportDataBaseQuery.ToCustomVariables(QueryableType.Injections);
+                    return supportDataBaseQuery.ToCustomVariables(QueryableType.Injection);
 
                 // Peak groups share the component custom fields. With a DataSource the global
                 // fields typed for components are used; otherwise the peak attribute fields of the
@@ -550,7 +550,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                     {
                         return dataSource.GetGlobalCustomFieldsForType(typeof(IComponent));
                     }
-                    return supportDataBaseQuery.ToCustomVariables(QueryableType.PeakAttributes);
+                    return supportDataBaseQuery.ToCustomVariables(QueryableType.Component);
                 }
                 // Types other than sequence, injection, component and peak group are rejected
                 // here. NotSupportedException is not an ArgumentException, so the catch below lets

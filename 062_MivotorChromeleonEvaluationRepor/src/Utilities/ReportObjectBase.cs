@@ -251,7 +251,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                 return InvalidParameterCountError(0);
             }
 
-            return new ReportValue(new VersionInfoReportObject(dataItem));
+            return new ReportValue(new VersionInfo.VersionInfoReportObject(dataItem));
         }
         #endregion
         #region report value error messages for simple user parameter errors
