@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
                     return new ReportValue(new ReportCategories.General.GeneralReportObject());
 
                 case "audit":
-                    return new ReportValue(new AuditTrailReportObject(Injection));
+                    return new ReportValue(new AuditTrailReportObject(Injection, null));
 
                 case "precond":
                     return new ReportValue(new PreconditionReportObject(Injection));
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
         /// <summary>
         /// Throws if neither the tube nor the chromatogram supplied an injection.
         /// </summary>
-        IDictionary<string, string> IMacroProvider.Macros => Injection.GetMacros();
+        IDictionary<string, string> IMacroProvider.Macros => Mivotor.Chromeleon.Functionality.DataItemUtilities.InjectionExtensions.GetMacros(Injection);
 
         #endregion
     }

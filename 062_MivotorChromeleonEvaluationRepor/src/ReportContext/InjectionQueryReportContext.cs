@@ -267,11 +267,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
         {
             var description = new ReportObjectDescription("Injection Query Formula", 0);
 
-            description.AddSequenceCategory();
+            description.AddSequenceCategory(Sequence);
 
-            description.AddInjectionCategory();
+            description.AddInjectionCategory(Injection);
 
-            description.AddProcessingMethodCategory();
+            description.AddProcessingMethodCategory(ProcessingMethod);
 
             description.AddChromatogramCategory(Chromatogram);
 
@@ -342,11 +342,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
                     }
                     else if (Chromatogram != null)
                     {
-                        return new ReportValue(new AuditTrailReportObject(Chromatogram));
+                        return new ReportValue(new AuditTrailReportObject(Chromatogram, null));
                     }
                     else
                     {
-                        return new ReportValue(new AuditTrailReportObject(Injection));
+                        return new ReportValue(new AuditTrailReportObject(Injection, null));
                     }
                 case "precond":
                     return Chromatogram != null 

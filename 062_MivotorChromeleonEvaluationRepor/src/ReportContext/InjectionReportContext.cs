@@ -121,7 +121,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
                     return new ReportValue(new General.GeneralReportObject());
 
                 case "audit":
-                    return new ReportValue(new AuditTrailReportObject(Injection));
+                    return new ReportValue(new AuditTrailReportObject(Injection, null));
 
                 case "precond":
                     return new ReportValue(new PreconditionReportObject(Injection));
@@ -157,7 +157,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
         /// <summary>
         /// Throws when Injection is null, for example after the parameterless constructor.
         /// </summary>
-        IDictionary<string, string> IMacroProvider.Macros => Injection.GetMacros();
+        IDictionary<string, string> IMacroProvider.Macros => Mivotor.Chromeleon.Functionality.DataItemUtilities.InjectionExtensions.GetMacros(Injection);
 
         #endregion
     }
