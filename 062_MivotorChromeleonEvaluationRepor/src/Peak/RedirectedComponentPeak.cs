@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.RawData;
@@ -250,8 +251,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         public IEnumerable<IComponent> CandidateComponents
         {
             // Candidates still come from the wrapped peak and are not filtered to the redirected
-            // component.
-            get { return m_Peak.CandidateComponents; }
+            // component: the components of its processing method with its candidates' copied ids.
+            get
+            {
+                var processingMethod = m_Peak.Chromatogram != null ? m_Peak.Chromatogram.ProcessingMethod : null;
+                var candidateIds = m_Peak.CandidateComponentCopiedIds;
+                if (processingMethod == null || candidateIds == null)
+                    return Enumerable.Empty<IComponent>();
+                return processingMethod.Components.Where(c => candidateIds.Contains(c.CopiedId)).ToList();
+            }
         }
 
         public IPeakIdentification AssignedPeakIdentification

@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup
                 {
                     // This is the position in the list sorted by PeakIdentificationComparer, not
                     // the storage order of the list.
-                    id = ReportUtilities.IndexWhenSortedOf( iPeakGroupList, UnidentifiedPeakGroup,
+                    id = ReportUtilities.IndexWhenSortedOf( System.Linq.Enumerable.Cast<IUnidentifiedPeakGroup>( iPeakGroupList ), UnidentifiedPeakGroup,
                         PeakIdentificationComparer.Instance );
                 }
             }

@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
     protected void SetComboBoxItems (string[] names)
     {
       // names must not be null, because its Length is read below.
-      ComboBoxBaseDataBound.ObjectCollection theItems = nameComboBox.Items;
+      var theItems = nameComboBox.Items;
       theItems.Clear ();
       theItems.AddRange (names);
 

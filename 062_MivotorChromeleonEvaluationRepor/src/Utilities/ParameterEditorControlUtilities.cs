@@ -158,7 +158,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
         private static void AddUniqueItems(this ComboBoxAdv comboBox, IEnumerable<string> values)
         {
-            ComboBoxBaseDataBound.ObjectCollection items = comboBox.Items;
+            var items = comboBox.Items;
             foreach (string val in values)
             {
                 if (!items.Contains(val))

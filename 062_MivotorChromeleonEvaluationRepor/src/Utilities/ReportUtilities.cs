@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                 unit = ((ITypeNumeric)ctype).DefaultUnit;
                 // Choice-list numbers are shown by their names, so they keep the general format
                 // and no fixed decimals apply.
-                if (ctype.UserInterfaceHelper.UseChoiceList)
+                if (((ITypeNumeric)ctype).Range == null)
                 {
                     format = Constants.GeneralFormat;
                 }

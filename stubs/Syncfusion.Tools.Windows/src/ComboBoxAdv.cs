@@ -41,6 +41,17 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool AllowNewText { get; set; } = true;
 
+        /// <summary>Whether typed text is completed from the items (the list's suggest and append completion).</summary>
+        public bool AutoComplete
+        {
+            get { return AutoCompleteMode != AutoCompleteMode.None; }
+            set
+            {
+                AutoCompleteSource = value ? AutoCompleteSource.ListItems : AutoCompleteSource.None;
+                AutoCompleteMode = value ? AutoCompleteMode.SuggestAppend : AutoCompleteMode.None;
+            }
+        }
+
         public bool UseOffice2007ColorsInActiveMode { get; set; }
 
         public bool IgnoreThemeBackground { get; set; }
