@@ -749,6 +749,40 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
             return result;
         }
 
+        /// <summary>
+        /// The imported calibration result of a component (the calibration results are stored with the sequence):
+        /// the one the imported peak of that name on the chromatogram's channel refers to, else the one of the
+        /// component's name; null when there is none.
+        /// </summary>
+        public static IImportedCalibrationResult GetCalibrationResult(IInjection injection, IPeakIdentification identification, IChromatogram chromatogram)
+        {
+            if (injection == null || identification == null || injection.Sequence == null)
+            {
+                return null;
+            }
+            var results = DeserialiseSequenceResults(((DataItem)injection.Sequence).BaseData.AdditionalItemData.GetImportedData());
+            if (results == null)
+            {
+                return null;
+            }
+            string name = identification.Name.Value;
+            string reference = null;
+            var injectionData = DeserialiseInjectionResults(injection);
+            if (injectionData != null)
+            {
+                string channelName = chromatogram != null && chromatogram.Channel != null ? chromatogram.Channel.ChannelName : null;
+                reference = injectionData.Chromatograms
+                    .Where(c => channelName == null || (c.ChromUri != null && c.ChromUri.Segments.Last().Replace("%20", " ").StartsWith(channelName + ".", StringComparison.Ordinal)))
+                    .SelectMany(c => c.ChromResults.PeakResults.Peaks)
+                    .Where(p => p.PeakDescription != null && p.PeakDescription.PeakName == name && !string.IsNullOrEmpty(p.PeakDescription.CalibrationReference))
+                    .Select(p => p.PeakDescription.CalibrationReference)
+                    .FirstOrDefault();
+            }
+            return reference != null
+                ? results.CalibrationResults.FirstOrDefault(c => c.ReferenceTag == reference)
+                : results.CalibrationResults.FirstOrDefault(c => c.PeakName == name);
+        }
+
         /// <summary>The imported results of a sequence from their stored text; null for none.</summary>
         public static SequenceImportData DeserialiseSequenceResults(string data)
         {
