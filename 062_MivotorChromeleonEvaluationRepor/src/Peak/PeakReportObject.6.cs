@@ -173,11 +173,34 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
                 // A component calibrated from another component has no point of its own, so in
                 // current mode this is reported as a missing calibration point.
-                if (id.CalibrationType.Mode == Data.CalibrationComputeMode.FromOtherComponent)
+                if (id.CalibrationType.Mode == Data.CalibrationComputeMode.UseCalibrationOfOtherComponent)
                     return Errorable<CalibrationResult>.CreateError(PeakVariableResources.ERR_MISSING_CALIBRATION_POINT);
             }
 
             return GetCalibration();
+        }
+
+        /// <summary>
+        /// A value of a point of the calibration (the point of the current injection, of the points the
+        /// calibration uses by number, or the one with the smallest or largest amount or response).
+        /// </summary>
+        private ReportValue ComputeGroupCalibrationPointVariable(IReportVariableArguments arguments, Func<CalibrationResult, ICalibrationPoint, ReportValue> compute)
+        {
+            var calibration = GetCalibrationIfNotFromOtherComponent(arguments);
+            if (calibration.HasError)
+                return new ReportValue(calibration.Error);
+
+            var result = calibration.Value;
+            Func<CalibrationResult, Data.IInjection, Errorable<ICalibrationPoint>> selector = GetDirectCalibrationPointOfInjection;
+            if (result.UsedPointSet == CalibrationPointSet.Groups)
+                selector = GetGroupCalibrationPointOfInjection;
+
+            var point = GetCalibrationPoint(result, arguments, result.UsedPoints, selector);
+            if (point.HasError)
+                return new ReportValue(point.Error);
+            if (!point.HasValue)
+                return ReportUtilities.Error(PeakVariableResources.ERR_MISSING_CALIBRATION_POINT);
+            return compute(result, point.Value);
         }
 
         private static bool IsCurrentCalibrationMode(IReportVariableArguments arguments)
@@ -314,9 +337,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                         var inj = CurrentInjection;
                         // The injection type and Data.SampleType are compared through their
                         // integer values, so the two enums must keep matching numeric values.
-                        if ((int)inj.Type != (int)Data.SampleType.CalibrationStandard && (int)inj.Type != (int)Data.SampleType.Validation)
+                        if ((int)inj.Type != (int)Data.SampleType.Standard && (int)inj.Type != (int)Data.SampleType.Validation)
                         {
-                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Data.SampleType.CalibrationStandard.ToLocalizedString());
+                            var msg = string.Format(CultureInfo.CurrentCulture, PeakVariableResources.ERR_ONLY_FOR_CALIBRATION_STANDARD_OR_VALIDATION, Mivotor.Common.Utilities.EnumHelper.GetEnumDescription(Data.SampleType.Standard));
                             throw new FormulaEvaluationException(msg);
                         }
                         // The concentration is looked up by the injection's concentration level
@@ -548,7 +571,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 if (error != null)
                     return error;
 
-                var evaluator = GetSpectrumEvaluator(RawData.DetectorType.UV, filterResult.Value);
+                var evaluator = GetSpectrumEvaluator(RawData.DetectorType.Absorbance, filterResult.Value);
                 return ComputePeakSpectrum(evaluator, withBaselineResult);
             }
         }
@@ -580,7 +603,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 // returned as a formula error instead of being thrown.
                 try
                 {
-                    evaluator = GetSpectrumEvaluator(RawData.DetectorType.FL, filterResult.Value);
+                    evaluator = GetSpectrumEvaluator(RawData.DetectorType.Fluorescence, filterResult.Value);
                 }
                 catch (Evaluation.Spectrum.SpectrumEvaluationException ex)
                 {

@@ -191,12 +191,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			if (model != null)
 			{
 				var parameters = DetectionParametersLocation.GetLocation(model);
-				if (parameters.Algorithm == DetectionAlgorithmMode.ClassicCM6)
+				if (parameters.Algorithm == DetectionAlgorithmMode.Classic)
 				{
 					var detSettings = processingMethod.DetectionSettings.ReduceList(model.SampleType, model.ChannelName);
 					AddInhibitIntegrationRegionsForClassicDetection(detSettings);
 				}
-				else if (parameters.Algorithm == DetectionAlgorithmMode.CurvatureBased)
+				else if (parameters.Algorithm == DetectionAlgorithmMode.Cobra)
 				{
 					// The model is brought up to date before reading intermediate detection
 					// results, so that the detecting-state signal matches the current method.
@@ -242,7 +242,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 						NoiseSignalReader = Chromatogram.SignalReader;
 						break;
 
-					case BlankRunSubtractionMode.Recent:
+					case BlankRunSubtractionMode.SubtractRecentInjection:
 						var recentInjection = Chromatogram.Injection.GetRecentBlankRunInjection();
 						NoiseSignalReader = GetSignalReader(recentInjection);
 						break;
@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				return GetSignalReader(injection);
 
 			// A signal item resolves to its chromatogram; a chromatogram item is used directly.
-			var chromatogram = (dataItem as ISignal)?.Chromatogram ?? dataItem as IChromatogram;
+			var chromatogram = (dataItem as Mivotor.Chromeleon.Data.ISignal)?.Chromatogram ?? dataItem as IChromatogram;
 			if (chromatogram != null)
 				return chromatogram.SignalReader;
 
@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 				// Only peaks of this type bound a usable gap on their left. Others are skipped and
 				// the search moves to earlier peaks.
-				if (peak.Is(PeakTypes.NotRounded))
+				if (peak.Is(PeakTypes.StartIsBaselineNode))
 				{
 					double startTime = previousPeak != null ? previousPeak.EndPoint.X : NoiseSignalReader.TimeAxis.Min;
 
@@ -601,7 +601,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 				// Only peaks of this type bound a usable gap on their right. Others are skipped
 				// and the search moves to later peaks.
-				if (peak.Is(PeakTypes.Grounded))
+				if (peak.Is(PeakTypes.EndIsBaselineNode))
 				{
 					double endTime = nextPeak != null ? nextPeak.StartPoint.X : NoiseSignalReader.TimeAxis.Max;
 
