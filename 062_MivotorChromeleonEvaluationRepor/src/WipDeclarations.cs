@@ -5,7 +5,6 @@
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
 // - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
-// - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 // - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
@@ -69,13 +68,6 @@ namespace Brimerel.Chromeleon.SieveData
     public enum SieveResultStatus
     {
         FrameNoMsMsError
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts
-{
-    public static class AdductHelper
-    {
     }
 }
 

@@ -260,6 +260,9 @@ namespace Mivotor.Chromeleon.RawData
 
         string DetectorDevice { get; }
 
+        /// <summary>The type of the detector that recorded the spectra.</summary>
+        DetectorType DetectorType { get; }
+
         ReadOnlyCollection<HoldPeriod> HoldPeriods { get; }
 
         double StepMin { get; }

@@ -113,7 +113,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         EmptyString = 4,
         EmptyStringNotAllowed = EmptyString,
         NotSupported = 5,
-        NotSupportedForType = NotSupported
+        NotSupportedForType = NotSupported,
+        /// <summary>A mass of a mass range text is no number.</summary>
+        NotANumber = 6,
+        /// <summary>A mass range text has more than two ends, or its low end is above its high end.</summary>
+        InvalidMassRange = 7,
+        /// <summary>A mass range text holds no mass range.</summary>
+        NoMassRange = 8,
+        /// <summary>A mass of a mass range text has more decimals than the mass precision allows.</summary>
+        InvalidMassPrecision = 9
     }
 
     /// <summary>The outcome of reading or checking a text: success, or the reason it failed.</summary>

@@ -370,6 +370,22 @@ namespace Mivotor.Chromeleon.Data.Utilities
     }
 
     /// <summary>
+    /// Gets the product mass ranges of a filter: the ranges in its brackets ("[100.00-500.00]"), a single
+    /// mass giving a range of zero width.
+    /// </summary>
+    /// <param name="invariantFilter">An invariant filter.</param>
+    /// <param name="massRanges">The product mass ranges; empty when the filter has none.</param>
+    /// <returns>True when the filter has product mass ranges.</returns>
+    public static bool TryGetProductMassRanges(this string invariantFilter, out IEnumerable<IMsMassRange> massRanges)
+    {
+      var definition = BrimerelFisher.CommonCore.Data.Business.ScanDefinition.FromString(invariantFilter);
+      massRanges = definition == null
+        ? new List<IMsMassRange>()
+        : definition.Ranges.Select(range => (IMsMassRange)new MsMassRange(range.Low, range.High)).ToList();
+      return massRanges.Any();
+    }
+
+    /// <summary>
     /// Order matters: FTMS, ITMS and SECTOR are checked before the triple-quad markers, so a filter
     /// carrying both kinds of token is classed by the earlier match.
     /// </summary>

@@ -272,7 +272,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             // "Off".
             if (injection != null)
             {
-                result = injection.TryGetSpectralField(DetectorType.UV);
+                result = injection.TryGetSpectralField(DetectorType.Pda);
             }
             return result;
         }

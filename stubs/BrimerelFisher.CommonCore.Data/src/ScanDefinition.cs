@@ -67,6 +67,15 @@ namespace BrimerelFisher.CommonCore.Data.Business
             }
         }
 
+        /// <summary>The polarity of the filter: its token "+" or "-"; Any when it has none.</summary>
+        public Polarity Polarity
+        {
+            get
+            {
+                return m_Tokens.Contains("-") ? Polarity.Negative : m_Tokens.Contains("+") ? Polarity.Positive : Polarity.Any;
+            }
+        }
+
         public string[] ToTokens()
         {
             return (string[])m_Tokens.Clone();
@@ -118,6 +127,14 @@ namespace BrimerelFisher.CommonCore.Data.Business
 
 namespace BrimerelFisher.CommonCore.Data.Business
 {
+    /// <summary>The polarity of the ions of a scan.</summary>
+    public enum Polarity
+    {
+        Negative,
+        Positive,
+        Any
+    }
+
     /// <summary>A precursor of an MSn scan: its mass, how it was activated and with which energy.</summary>
     public class PrecursorMass
     {
