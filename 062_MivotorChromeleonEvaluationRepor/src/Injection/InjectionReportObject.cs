@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
                 case "dilution_factor":
                     return ReportUtilities.CreateReportValueFromNumericValue(Injection.DilutionFactor, this, identifier);
                 case "evaluate":
-                    IReportValueContext reportValueContext = new InjectionReportContext(Injection, m_Query, m_CustomFormulaSource);
+                    IReportObject reportValueContext = new InjectionReportContext(Injection, m_Query, m_CustomFormulaSource);
                     return ComputeEvaluate(arguments, reportValueContext);
                 case "ident":
                     return ComputeIdent();

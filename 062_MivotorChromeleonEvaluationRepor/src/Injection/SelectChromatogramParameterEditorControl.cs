@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 			if (containsMsQuantitationChannel)
 			{
 				specialCases.Add(new SpecialCaseComboBox.SpecialCase(
-					ProcessingMethod.MsQuanChannelDisplayName, "MS_Quantitation"));
+					Mivotor.Chromeleon.Data.ProcessingMethod.MsQuanChannelDisplayName, "MS_Quantitation"));
 			}
 			this.m_HasMsQuantitationChannel = containsMsQuantitationChannel;
 
@@ -142,7 +142,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 			
 			// The display name is turned back into the stored key. The comparison uses the current
 			// culture and ignores case.
-			if (string.Equals(parameters.Channel, ProcessingMethod.MsQuanChannelDisplayName, StringComparison.CurrentCultureIgnoreCase))
+			if (string.Equals(parameters.Channel, Mivotor.Chromeleon.Data.ProcessingMethod.MsQuanChannelDisplayName, StringComparison.CurrentCultureIgnoreCase))
 			{
 				parameters.Channel = "MS_Quantitation";
 			}
