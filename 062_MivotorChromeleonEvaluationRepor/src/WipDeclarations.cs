@@ -4,7 +4,6 @@
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
-// - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 using System.Collections.ObjectModel;
@@ -60,13 +59,6 @@ namespace Brimerel.Chromeleon.SieveData
     public enum SieveResultStatus
     {
         FrameNoMsMsError
-    }
-}
-
-namespace Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts
-{
-    public static class AdductHelper
-    {
     }
 }
 
