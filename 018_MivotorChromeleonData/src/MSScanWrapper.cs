@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using BrimerelFisher.CommonCore.Data.Business;
 using Mivotor.Chromeleon.RawData;
@@ -26,6 +27,24 @@ namespace Mivotor.Chromeleon.Data
 
         /// <summary>The scan as the raw file library gives it.</summary>
         public Scan Scan { get; private set; }
+
+        /// <summary>The base peak intensity of the scan statistics, else the highest point.</summary>
+        public double BasePeakIntensity
+        {
+            get
+            {
+                if (Scan.ScanStatistics != null)
+                {
+                    return Scan.ScanStatistics.BasePeakIntensity;
+                }
+                double max = 0;
+                foreach (DataPoint point in this)
+                {
+                    max = Math.Max(max, point.Y);
+                }
+                return max;
+            }
+        }
 
         private static IDataPointList PointsOf(Scan scan)
         {

@@ -300,6 +300,12 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        /// <summary>A stored spectrum keeps no acquisition step: always null (the step then follows from the scan axis).</summary>
+        public double? DataAcquisitionInterval
+        {
+            get { return null; }
+        }
+
         /// <summary>Gets the dictionary of additional spectrum metadata items.</summary>
         /// <value>The dictionary of additional spectrum metadata items.</value>
         public ReadOnlyDictionaryBase<string, IMetadataItem> AdditionalMetadata =>

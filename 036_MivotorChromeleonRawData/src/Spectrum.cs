@@ -149,6 +149,9 @@ namespace Mivotor.Chromeleon.RawData
             }
         }
 
+        /// <summary>Gets or sets the scan step the spectrum was acquired with; null when none is recorded.</summary>
+        public double? DataAcquisitionInterval { get; set; }
+
         /// <summary>Gets or sets the bandwidth of the reference measurement in nm.</summary>
         /// <value>The bandwidth of the reference measurement in nm.</value>
         /// <remarks>This can be null if not set.</remarks>

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula.Categories;
 using static Mivotor.Common.ReportFormula.ReportValue;

@@ -213,10 +213,19 @@ namespace Mivotor.Chromeleon.RawData
         string Comment { get; }
 
         ReadOnlyDictionaryBase<string, IMetadataItem> AdditionalMetadata { get; }
+
+        /// <summary>The scan step the spectrum was acquired with; null when none is recorded.</summary>
+        double? DataAcquisitionInterval { get; }
     }
 
+    /// <summary>A mass spectrum: one scan of an MS raw file.</summary>
     public interface IMassSpectrum : ISpectrum
     {
+        /// <summary>The scan as the raw file library gives it.</summary>
+        BrimerelFisher.CommonCore.Data.Business.Scan Scan { get; }
+
+        /// <summary>The intensity of the highest peak of the spectrum.</summary>
+        double BasePeakIntensity { get; }
     }
 
     /// <summary>Reads the spectra of one spectral field (3D field) by index or time.</summary>
@@ -265,6 +274,9 @@ namespace Mivotor.Chromeleon.RawData
         double StepMin { get; }
 
         double StepMax { get; }
+
+        /// <summary>The metadata items that each spectrum of the field carries.</summary>
+        ReadOnlyCollection<IMetadataItem> StructuredSpectrumMetadata { get; }
     }
 
     /// <summary>Kind of detector that recorded spectra (names as 013, 018, 035 and 060 use them).</summary>

@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
     /// </summary>
     /// <param name="invariantFilter">An invariant filter.</param>
     /// <returns>The mass precision value; up to a machine's maximum mass accuracy but no more.</returns>
-    public static int GetMassPrecision(string invariantFilter)
+    public static int GetMassPrecision(this string invariantFilter)
     {
       // The filter text is parsed into a scan definition and inspected as tokens, so analyzer
       // names are matched as whole tokens, not substrings.

@@ -766,7 +766,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                 noiseReduction = parameters.NoiseReductionSettings.NoiseReduction;
               }
 
-              if (noiseReduction != null && noiseReduction.Mode != Data.MsNoiseReductionMode.Disabled)
+              if (noiseReduction != null && noiseReduction.Mode != Data.MsNoiseReductionMode.None)
               {
                 spectrum = spectrum.ReduceNoise(noiseReduction, NoiseReductionMethod.ChromeleonRcs);
               }

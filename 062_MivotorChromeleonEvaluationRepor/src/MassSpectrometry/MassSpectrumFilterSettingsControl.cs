@@ -186,7 +186,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
             {
                 // Only the first MS raw item's auto filters are offered. Without an injection or
                 // raw item the list keeps its old items.
-                var rawItem = injection.MSRawItems.FirstOrDefault();
+                var rawItem = injection.MSRawItems.FirstOrDefault<Mivotor.Chromeleon.Data.IMSRawItem>();
 
                 if (rawItem != null)
                 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Peak;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram;
+using UVSpectrumParameters = Mivotor.Chromeleon.Evaluation.ReportCategories.Peak.UVSpectrumParameters;
 
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 {

@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
         // Bind the select peak parameters if present.
         //
         if (selectionSettings.PeakParameters != null)
-          m_SelectPeakParameterEditorControl.EditedParameters = selectionSettings.PeakParameters;
+          m_SelectPeakParameterEditorControl.Parameters = selectionSettings.PeakParameters;
 
         UpdateRetentionTimeControls(selectionSettings);
         UpdateScanNumberControls(selectionSettings);

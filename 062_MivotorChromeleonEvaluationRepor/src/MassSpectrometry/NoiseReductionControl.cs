@@ -100,21 +100,21 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                 {
                     if (m_ButtonFixed.Checked)
                     {
-                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.Fixed;
+                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.FixedThreshold;
                     }
                     else if (m_ButtonRelative.Checked)
                     {
-                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.Relative;
+                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.RelativeThreshold;
                     }
                     else
                     {
-                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.Off;
+                        NoiseReductionSettings.NoiseReduction.Mode = MsNoiseReductionMode.None;
                     }
                 }
 
                 // Only the up-down for the active mode is enabled after a user change.
-                m_UpDownRelativePercent.Enabled = (NoiseReductionSettings.NoiseReduction.Mode == MsNoiseReductionMode.Relative);
-                m_UpDownFixedMassNumber.Enabled = (NoiseReductionSettings.NoiseReduction.Mode == MsNoiseReductionMode.Fixed);
+                m_UpDownRelativePercent.Enabled = (NoiseReductionSettings.NoiseReduction.Mode == MsNoiseReductionMode.RelativeThreshold);
+                m_UpDownFixedMassNumber.Enabled = (NoiseReductionSettings.NoiseReduction.Mode == MsNoiseReductionMode.FixedThreshold);
                 m_ValueChangedManager.RaiseEvent(this);
             }
         }
@@ -181,9 +181,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 
                 var noiseReduction = noiseReductionSettings.NoiseReduction;
                 // Undefined is shown as None.
-                m_ButtonNone.Checked = ((noiseReduction.Mode == MsNoiseReductionMode.Off) || (noiseReduction.Mode == MsNoiseReductionMode.Undefined));
-                m_ButtonFixed.Checked = (noiseReduction.Mode == MsNoiseReductionMode.Fixed);
-                m_ButtonRelative.Checked = (noiseReduction.Mode == MsNoiseReductionMode.Relative);
+                m_ButtonNone.Checked = ((noiseReduction.Mode == MsNoiseReductionMode.None) || (noiseReduction.Mode == MsNoiseReductionMode.UnknownEnumValue));
+                m_ButtonFixed.Checked = (noiseReduction.Mode == MsNoiseReductionMode.FixedThreshold);
+                m_ButtonRelative.Checked = (noiseReduction.Mode == MsNoiseReductionMode.RelativeThreshold);
 
                 // Minimum and Maximum are set before Value, so the value is checked against this
                 // type's range and not the previous one.

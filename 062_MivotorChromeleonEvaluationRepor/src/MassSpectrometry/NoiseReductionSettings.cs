@@ -118,14 +118,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
             {
                 identifier = s_UseProcessingMethodIdentifier;
             }
-            else if (settings.NoiseReduction.Mode == MsNoiseReductionMode.Fixed)
+            else if (settings.NoiseReduction.Mode == MsNoiseReductionMode.FixedThreshold)
             {
                 identifier = s_FixedThresholdIdentifier;
                 // A missing threshold is written as zero, and the check below then leaves it out
                 // altogether.
                 threshold = (double)(settings.NoiseReduction.FixedThreshold.Value ?? 0);
             }
-            else if (settings.NoiseReduction.Mode == MsNoiseReductionMode.Relative)
+            else if (settings.NoiseReduction.Mode == MsNoiseReductionMode.RelativeThreshold)
             {
                 identifier = s_RelativeThresholdIdentifier;
                 threshold = (double)(settings.NoiseReduction.RelativeThreshold.Value ?? 0);
@@ -171,19 +171,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                 MsNoiseReductionMode mode = MsNoiseReductionMode.None;
                 if (string.Equals(arguments[i], s_FixedThresholdIdentifier, StringComparison.OrdinalIgnoreCase))
                 {
-                    mode = MsNoiseReductionMode.Fixed;
+                    mode = MsNoiseReductionMode.FixedThreshold;
                 }
                 else if (string.Equals(arguments[i], s_RelativeThresholdIdentifier, StringComparison.OrdinalIgnoreCase))
                 {
-                    mode = MsNoiseReductionMode.Relative;
+                    mode = MsNoiseReductionMode.RelativeThreshold;
                 }
 
                 // An identifier must be followed by a parsable number to count. An identifier that
                 // is last in the list, or followed by text that is not a number, is skipped and
                 // the scan goes on.
                 if ((i < arguments.Length - 1) && 
-                    (mode == MsNoiseReductionMode.Fixed ||
-                    mode == MsNoiseReductionMode.Relative))
+                    (mode == MsNoiseReductionMode.FixedThreshold ||
+                    mode == MsNoiseReductionMode.RelativeThreshold))
                 {
                     double threshold;
                     if (double.TryParse(arguments[i + 1], NumberStyles.Float, format, out threshold))
@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                         // The mode is set only after the number has parsed, so an identifier whose
                         // threshold is unreadable leaves the mode unchanged.
                         noiseReductionSettings.NoiseReduction.Mode = mode;
-                        if (mode == MsNoiseReductionMode.Fixed)
+                        if (mode == MsNoiseReductionMode.FixedThreshold)
                         {
                             noiseReductionSettings.NoiseReduction.FixedThreshold.Value = threshold;
                         }

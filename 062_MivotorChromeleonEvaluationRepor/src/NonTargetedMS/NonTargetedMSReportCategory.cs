@@ -168,50 +168,50 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS
     /// shares the variable descriptions built here.
     /// </summary>
     NonTargetedMSReportCategory() // private ctor ensures this category is singleton
-      : base(NonTargetedMSResources.CategoryName, NonTargetedMSHelpTopics.Ct_NonTargeted_Results)
+      : base(NonTargetedMSResources.CategoryName, HelpTopicId.RepVar_NonTargetedMS)
     {
       // Each identifier registered here has to match a case in NonTargetedMSReportObject.GetValue,
       // otherwise a variable that appears in the report editor evaluates to an unknown-variable
       // error.
-      this.AddStringVariableDescription(ReferenceModeId, NonTargetedMSResources.ReferenceMode_Name, NonTargetedMSResources.ReferenceMode_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_ReferenceMode);
-      this.AddStringVariableDescription(ReferenceUriId, NonTargetedMSResources.ReferenceUri_Name, NonTargetedMSResources.ReferenceUri_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_ReferenceUri);
+      this.AddStringVariableDescription(ReferenceModeId, NonTargetedMSResources.ReferenceMode_Name, NonTargetedMSResources.ReferenceMode_Header, HelpTopicId.RepVar_NonTargetedMS_ReferenceMode);
+      this.AddStringVariableDescription(ReferenceUriId, NonTargetedMSResources.ReferenceUri_Name, NonTargetedMSResources.ReferenceUri_Header, HelpTopicId.RepVar_NonTargetedMS_ReferenceUri);
       // The index is registered as a double, but GetValue returns it as a string from
       // RelativeReferenceIndex.ToString(), so the "0" number format may not be applied to it.
-      this.AddVariableDescription(ReferenceIndexId, NonTargetedMSResources.ReferenceIndex_Name, NonTargetedMSResources.ReferenceIndex_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_ReferenceIndex);
-      this.AddStringVariableDescription(NameId, NonTargetedMSResources.ExperimentName_Name, NonTargetedMSResources.ExperimentName_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Name);
-      this.AddStringVariableDescription(TypeId, NonTargetedMSResources.Type_Name, NonTargetedMSResources.Type_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Type);
-      this.AddStringVariableDescription(AlgorithmId, NonTargetedMSResources.Algorithm_Name, NonTargetedMSResources.Algorithm_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Algorithm);
+      this.AddVariableDescription(ReferenceIndexId, NonTargetedMSResources.ReferenceIndex_Name, NonTargetedMSResources.ReferenceIndex_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_ReferenceIndex);
+      this.AddStringVariableDescription(NameId, NonTargetedMSResources.ExperimentName_Name, NonTargetedMSResources.ExperimentName_Header, HelpTopicId.RepVar_NonTargetedMS_ExperimentName);
+      this.AddStringVariableDescription(TypeId, NonTargetedMSResources.Type_Name, NonTargetedMSResources.Type_Header, HelpTopicId.RepVar_NonTargetedMS_Type);
+      this.AddStringVariableDescription(AlgorithmId, NonTargetedMSResources.Algorithm_Name, NonTargetedMSResources.Algorithm_Header, HelpTopicId.RepVar_NonTargetedMS_Algorithm);
       // Numeric variables use ValueType.RV_DOUBLE with an empty unit and a format string; the
       // format sets the displayed decimals, so "0" shows whole numbers and "0.00" shows two
       // places.
-      this.AddVariableDescription(MaxThreadsId, NonTargetedMSResources.MaxThreads_Name, NonTargetedMSResources.MaxThreads_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_MaxThreads);
-      this.AddStringVariableDescription(DescriptionId, NonTargetedMSResources.Description_Name, NonTargetedMSResources.Description_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Description);
-      this.AddVariableDescription(TileSizeId, NonTargetedMSResources.TileSize_Name, NonTargetedMSResources.TileSize_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_TileSize);
-      this.AddVariableDescription(TileMaximumId, NonTargetedMSResources.TileMaximum_Name, NonTargetedMSResources.TileMaximum_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_TileMaximum);
-      this.AddVariableDescription(TileIncrementId, NonTargetedMSResources.TileIncrement_Name, NonTargetedMSResources.TileIncrement_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_TileIncrement);
-      this.AddVariableDescription(TileThresholdId, NonTargetedMSResources.TileThreshold_Name, NonTargetedMSResources.TileThreshold_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_TileThreshold);
+      this.AddVariableDescription(MaxThreadsId, NonTargetedMSResources.MaxThreads_Name, NonTargetedMSResources.MaxThreads_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_MaxThreads);
+      this.AddStringVariableDescription(DescriptionId, NonTargetedMSResources.Description_Name, NonTargetedMSResources.Description_Header, HelpTopicId.RepVar_NonTargetedMS_Description);
+      this.AddVariableDescription(TileSizeId, NonTargetedMSResources.TileSize_Name, NonTargetedMSResources.TileSize_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TileSize);
+      this.AddVariableDescription(TileMaximumId, NonTargetedMSResources.TileMaximum_Name, NonTargetedMSResources.TileMaximum_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TileMaximum);
+      this.AddVariableDescription(TileIncrementId, NonTargetedMSResources.TileIncrement_Name, NonTargetedMSResources.TileIncrement_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TileIncrement);
+      this.AddVariableDescription(TileThresholdId, NonTargetedMSResources.TileThreshold_Name, NonTargetedMSResources.TileThreshold_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TileThreshold);
       // Registered as a boolean; the "0" format string is passed for consistency with the numeric
       // entries.
-      this.AddVariableDescription(AlignmentBypassId, NonTargetedMSResources.AlignmentBypass_Name, NonTargetedMSResources.AlignmentBypass_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_BOOLEAN, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_AlignmentBypass);
-      this.AddVariableDescription(CorrelationBinWidthId, NonTargetedMSResources.CorrelationBinWidth_Name, NonTargetedMSResources.CorrelationBinWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_CorrelationBinWidth);
-      this.AddVariableDescription(AlignmentMinIntensityId, NonTargetedMSResources.AlignmentMinIntensity_Name, NonTargetedMSResources.AlignmentMinIntensity_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_AlignmentMinIntensity);
+      this.AddVariableDescription(AlignmentBypassId, NonTargetedMSResources.AlignmentBypass_Name, NonTargetedMSResources.AlignmentBypass_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_BOOLEAN, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_AlignmentBypass);
+      this.AddVariableDescription(CorrelationBinWidthId, NonTargetedMSResources.CorrelationBinWidth_Name, NonTargetedMSResources.CorrelationBinWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_CorrelationBinWidth);
+      this.AddVariableDescription(AlignmentMinIntensityId, NonTargetedMSResources.AlignmentMinIntensity_Name, NonTargetedMSResources.AlignmentMinIntensity_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_AlignmentMinIntensity);
       // RT alignment limits are exposed as a boolean flag and not as a range, matching
       // RTLimitsForAlignment in GetValue.
-      this.AddVariableDescription(RtAlignmentLimitsId, NonTargetedMSResources.RtAlignmentLimits_Name, NonTargetedMSResources.RtAlignmentLimits_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_BOOLEAN, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_RTLimitsForAlignment);
+      this.AddVariableDescription(RtAlignmentLimitsId, NonTargetedMSResources.RtAlignmentLimits_Name, NonTargetedMSResources.RtAlignmentLimits_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_BOOLEAN, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_RtAlignmentLimits);
       // The m/z bounds carry the "m/z" unit and four decimals, so 150.12345 is shown as 150.1235.
-      this.AddVariableDescription(MzMinId, NonTargetedMSResources.MzMin_Name, NonTargetedMSResources.MzMin_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""m/z""", "0.0000", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_MZMin);
-      this.AddVariableDescription(MzMaxId, NonTargetedMSResources.MzMax_Name, NonTargetedMSResources.MzMax_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""m/z""", "0.0000", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_MZMax);
+      this.AddVariableDescription(MzMinId, NonTargetedMSResources.MzMin_Name, NonTargetedMSResources.MzMin_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""m/z""", "0.0000", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_MzMin);
+      this.AddVariableDescription(MzMaxId, NonTargetedMSResources.MzMax_Name, NonTargetedMSResources.MzMax_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""m/z""", "0.0000", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_MzMax);
       // The width is in ppm and not in m/z; GetValue reads it from MZWidthPPM.
-      this.AddVariableDescription(MzWidthId, NonTargetedMSResources.MzWidth_Name, NonTargetedMSResources.MzWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""ppm""", "0.0000", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_MZWidth);
+      this.AddVariableDescription(MzWidthId, NonTargetedMSResources.MzWidth_Name, NonTargetedMSResources.MzWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""ppm""", "0.0000", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_MzWidth);
       // Retention-time start, stop and width share the "min" unit and a two-decimal format.
-      this.AddVariableDescription(TimeStartId, NonTargetedMSResources.TimeStart_Name, NonTargetedMSResources.TimeStart_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_RTStart);
-      this.AddVariableDescription(TimeStopId, NonTargetedMSResources.TimeStop_Name, NonTargetedMSResources.TimeStop_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_RTStop);
-      this.AddVariableDescription(TimeWidthId, NonTargetedMSResources.TimeWidth_Name, NonTargetedMSResources.TimeWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_RTWidth);
+      this.AddVariableDescription(TimeStartId, NonTargetedMSResources.TimeStart_Name, NonTargetedMSResources.TimeStart_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TimeStart);
+      this.AddVariableDescription(TimeStopId, NonTargetedMSResources.TimeStop_Name, NonTargetedMSResources.TimeStop_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TimeStop);
+      this.AddVariableDescription(TimeWidthId, NonTargetedMSResources.TimeWidth_Name, NonTargetedMSResources.TimeWidth_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""min""", "0.00", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_TimeWidth);
       // MaxFrames and the peak intensity threshold use the "0" format, so fractional values are
       // rounded in the report.
-      this.AddVariableDescription(MaxFramesId, NonTargetedMSResources.MaximumFrames_Name, NonTargetedMSResources.MaximumFrames_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_MaximumFrames);
-      this.AddVariableDescription(PeakIntensityThresholdId, NonTargetedMSResources.PeakIntensityThreshold_Name, NonTargetedMSResources.PeakIntensityThreshold_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Threshold);
-      this.AddStringVariableDescription(ScanFiltersId, NonTargetedMSResources.ScanFilters_Name, NonTargetedMSResources.ScanFilters_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_ScanFilter);
+      this.AddVariableDescription(MaxFramesId, NonTargetedMSResources.MaximumFrames_Name, NonTargetedMSResources.MaximumFrames_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_MaxFrames);
+      this.AddVariableDescription(PeakIntensityThresholdId, NonTargetedMSResources.PeakIntensityThreshold_Name, NonTargetedMSResources.PeakIntensityThreshold_Header, Mivotor.Common.ReportFormula.ReportValue.ValueType.RV_DOUBLE, @"""""", "0", NonTargetedMSReportCategory.NoParameters, HelpTopicId.RepVar_NonTargetedMS_PeakIntensityThreshold);
+      this.AddStringVariableDescription(ScanFiltersId, NonTargetedMSResources.ScanFilters_Name, NonTargetedMSResources.ScanFilters_Header, HelpTopicId.RepVar_NonTargetedMS_ScanFilters);
       // The frame variable takes exactly one parameter (minimum 1, maximum 1), which GetFrame
       // reads as the frame number and edits through the automatic parameter dialog.
       var frameDescription = new Mivotor.Common.ReportFormula.Categories.ReportVariableParameterDescription(1, 1)
@@ -221,9 +221,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS
       };
       // Unlike the scalar variables, this one yields a nested object described by
       // FrameReportCategory, so frame variables can be chained after it.
-      this.AddVariableDescription(NonTargetedMSReportCategory.Frame, NonTargetedMSResources.Frame_CategoryName, NonTargetedMSResources.Frame_Header, FrameReportCategory.NeutralInstance, @"""""", Constants.GeneralFormat, frameDescription, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_FrameId);
-      this.AddStringVariableDescription(NonTargetedMSReportCategory.ResultStatusId, NonTargetedMSResources.ResultStatus_Name, NonTargetedMSResources.ResultStatus_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_ResultStatusId);
-      this.AddStringVariableDescription(VersionId, NonTargetedMSResources.Version_Name, NonTargetedMSResources.Version_Header, NonTargetedMSHelpTopics.Ct_NonTargeted_Results_Version);
+      this.AddVariableDescription(NonTargetedMSReportCategory.Frame, NonTargetedMSResources.Frame_CategoryName, NonTargetedMSResources.Frame_Header, FrameReportCategory.NeutralInstance, @"""""", Constants.GeneralFormat, frameDescription, HelpTopicId.RepVar_NonTargetedMS_Frame);
+      this.AddStringVariableDescription(NonTargetedMSReportCategory.ResultStatusId, NonTargetedMSResources.ResultStatus_Name, NonTargetedMSResources.ResultStatus_Header, HelpTopicId.RepVar_NonTargetedMS_ResultStatus);
+      this.AddStringVariableDescription(VersionId, NonTargetedMSResources.Version_Name, NonTargetedMSResources.Version_Header, HelpTopicId.RepVar_NonTargetedMS_Version);
     }
 
     /// <summary>

@@ -37,31 +37,31 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
     /// which is the order they are described.
     /// </summary>
     private PeptideReportCategory()
-      : base( PeptideVariableResources.CategoryName, HelpTopicIds.PeptideReportCategory )
+      : base( PeptideVariableResources.CategoryName, HelpTopicId.RepVar_Peptide )
     {
       // Name, window, formula and mass take their labels from the globalized property attributes
       // of the Component data type, so the strings passed below are property names on that type.
       var gpInfo = new GlobalizedPropertyAttributeInfo( typeof( Mivotor.Chromeleon.Data.Component ) );
 
-      AddStringVariableDescription( gpInfo, "Name", NameId, HelpTopicIds.NameReportVariable );
+      AddStringVariableDescription( gpInfo, "Name", NameId, HelpTopicId.RepVar_Component_name );
       
       // Retention time is described in minutes with three decimals, e.g. 12.345 min.
       AddVariableDescription( RetentionTimeId, ComponentVariableResources.RETENTION_TIME, PeptideVariableResources.RetentionTime_Header,
-                              ReportValue.ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicIds.RTReportVariable );
+                              ReportValue.ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.RepVar_Component_retention_time );
 
-      AddStringVariableDescription( gpInfo, "Window", WindowId, HelpTopicIds.WindowReportVariable );
+      AddStringVariableDescription( gpInfo, "Window", WindowId, HelpTopicId.RepVar_Component_window );
 
-      AddStringVariableDescription( gpInfo, "ChemicalFormula", ChemFormulaId, HelpTopicIds.ChemFormulaReportVariable );
+      AddStringVariableDescription( gpInfo, "ChemicalFormula", ChemFormulaId, HelpTopicId.RepVar_Component_chemFormula );
 
       AddVariableDescription( gpInfo, "MolecularWeight", MolecularMassId,
-                              ReportValue.ValueType.Double, "\"amu\"", "0.000000", NoParameters, HelpTopicIds.MolecularMassReportVariable );
+                              ReportValue.ValueType.Double, "\"amu\"", "0.000000", NoParameters, HelpTopicId.RepVar_Component_calculated_mass );
 
       // Counts are declared Double with format "0" so they show as whole numbers.
       AddVariableDescription( NumChargeStatesId, PeptideVariableResources.NumChargeStates, PeptideVariableResources.NumChargeStates_Header,
-                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicIds.NumChargeStatesReportVariable );
+                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicId.RepVar_Peptide_numChargeStates );
 
       AddVariableDescription( ChargeId, PeptideVariableResources.Charge, PeptideVariableResources.Charge_Header,
-                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicIds.ChargeReportVariable );
+                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicId.RepVar_Peptide_charge );
 
       // The scoring variables are built by their own scoring classes; the true arguments are
       // passed as shown and their meaning is defined there.
@@ -81,26 +81,26 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
       // percentages with two decimals.
       AddVariableDescription( SimIsoDistribId, PeptideVariableResources.SimIsoDistrib, PeptideVariableResources.SimIsoDistrib_Header,
                               ReportValue.ValueType.Double, "\"%\"", "0.00", ConfirmingPeakIndexParameter.Isotope.Create( true ),
-                              HelpTopicIds.SimIsoDistribReportVariable );
+                              HelpTopicId.RepVar_Peptide_simIsoDistrib );
 
       AddVariableDescription( NumberSimIsoDistribId, PeptideVariableResources.NumberSimIsoDistrib, PeptideVariableResources.NumberSimIsoDistrib_Header,
-                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicIds.NumberSimIsoDistribReportVariable );
+                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicId.RepVar_Peptide_numberSimIsoDistrib );
       
       AddVariableDescription( RealIsoDistribId, PeptideVariableResources.RealIsoDistrib, PeptideVariableResources.RealIsoDistrib_Header,
                               ReportValue.ValueType.Double, "\"%\"", "0.00", ConfirmingPeakIndexParameter.Isotope.Create( true ),
-                              HelpTopicIds.RealIsoDistribReportVariable );
+                              HelpTopicId.RepVar_Peptide_realIsoDistrib );
 
       AddVariableDescription( NumberRealIsoDistribId, PeptideVariableResources.NumberRealIsoDistrib, PeptideVariableResources.NumberRealIsoDistrib_Header,
-                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicIds.NumberRealIsotope );
+                              ReportValue.ValueType.Double, "\"\"", "0", NoParameters, HelpTopicId.RepVar_Peptide_numberRealIsoDistrib );
 
       // The isotope variable takes one parameter, an isotope index, edited with its own control;
       // its value is an IsotopeReportCategory object rather than a number, hence the general
       // format.
-      ReportVariableParameterDescription mPar = new ReportVariableParameterDescription( 1 );
+      ReportVariableParameterDescription mPar = new ReportVariableParameterDescription( 1, 1 );
       mPar.ParameterContainerType = typeof( IsotopeIndexParameter );
       mPar.EditorControlType = typeof( IsotopeIndexParameterEditorControl );
       AddVariableDescription( IsotopeId, PeptideVariableResources.Isotope, PeptideVariableResources.Isotope_Header,
-                              IsotopeReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, mPar, HelpTopicIds.IsotopeReportVariable );
+                              IsotopeReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, mPar, HelpTopicId.RepVar_Peptide_isotope );
     }
 
 

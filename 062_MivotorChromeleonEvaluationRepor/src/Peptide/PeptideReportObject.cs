@@ -99,46 +99,46 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
             // peaks.
             switch ( identifier )
             {
-                case PeptideReportVariables.Name:
+                case PeptideReportCategory.NameId:
                     return new ReportValue( m_Component.Group.Value );
-                case PeptideReportVariables.RetentionTime:
+                case PeptideReportCategory.RetentionTimeId:
                     return ReportUtilities.ToReportValue( m_Component.Retention.Time );
-                case PeptideReportVariables.Window:
+                case PeptideReportCategory.WindowId:
                     return new ReportValue( m_Component.Window.ToString() );
-                case PeptideReportVariables.ChemFormula:
+                case PeptideReportCategory.ChemFormulaId:
                     return new ReportValue( m_Component.ChemicalFormula.Value);
-                case PeptideReportVariables.MolecularMass:
+                case PeptideReportCategory.MolecularMassId:
                     return ReportUtilities.ToReportValue( m_Component.MolecularWeight );
-                case PeptideReportVariables.NumChargeStates:
+                case PeptideReportCategory.NumChargeStatesId:
                     return ComputeNumChargeStates();
-                case PeptideReportVariables.Charge:
+                case PeptideReportCategory.ChargeId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                       : ReportUtilities.ToReportValue( m_Component.Charge );
-                case PeptideReportVariables.IsoDotProduct:
+                case IsoDotProductScoring.IsoDotProductId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : IsoDotProductScoring.Compute( m_Chromatogram, m_Component );
-                case PeptideReportVariables.MassAccuracy:
+                case MassAccuracyScoring.MassAccuracyId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : MassAccuracyScoring.Compute( arguments, m_Chromatogram, m_Component );
-                case PeptideReportVariables.PeakApexStdDev:
+                case ApexAlignmentScoring.PeakApexStdDevId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : ApexAlignmentScoring.Compute( arguments, m_Chromatogram, m_Component );
-                case PeptideReportVariables.CompScore:
+                case CompScoreReportVariable.CompScoreId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : CompScoreReportVariable.Compute( arguments, m_Chromatogram, m_Component );
-                case PeptideReportVariables.SimIsoDistrib:
+                case PeptideReportCategory.SimIsoDistribId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : ComputeSimIsoDistrib( arguments );
-                case PeptideReportVariables.NumberSimIsoDistrib:
+                case PeptideReportCategory.NumberSimIsoDistribId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : ComputeNumberSimIsoDistrib();
-                case PeptideReportVariables.RealIsoDistrib:
+                case PeptideReportCategory.RealIsoDistribId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : ComputeRealIsoDistrib( arguments );
-                case PeptideReportVariables.NumberRealIsoDistrib:
+                case PeptideReportCategory.NumberRealIsoDistribId:
                     return isUnidentifiedPeak ? s_EmptyReportValue
                         : ComputeNumberRealIsoDistrib();
-                case PeptideReportVariables.Isotope:
+                case PeptideReportCategory.IsotopeId:
                     return ComputeIsotope(arguments);
                 default:
                     // Identifiers not handled here fall through to the global functions; only when
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
         /// </summary>
         private IList<double> GetCachedSimIsoDistrib()
         {
-            string evaluationCacheKey = GetEvaluationCacheKey( PeptideReportVariables.SimIsoDistrib );
+            string evaluationCacheKey = GetEvaluationCacheKey( PeptideReportCategory.SimIsoDistribId );
             var simIsoDistrib = EvaluationCache.Get( evaluationCacheKey, GetSimIsoDistrib );
             return simIsoDistrib;
         }

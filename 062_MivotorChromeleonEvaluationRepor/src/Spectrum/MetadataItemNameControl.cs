@@ -42,8 +42,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
 
         public override void SetContext(IReportObject context, IFormulaTreeNode triggerFormulaNode)
         {
-            ISpectralField field = ParameterEditorControlUtilities.TryGetSpectralField(context, Chromeleon.RawData.DetectorType.PhotoDiode);
-            ComboBoxBaseDataBound.ObjectCollection items = m_ComboBox.Items;
+            ISpectralField field = ParameterEditorControlUtilities.TryGetSpectralField(context, Chromeleon.RawData.DetectorType.Pda);
+            ComboBox.ObjectCollection items = m_ComboBox.Items;
 
             // Clearing first keeps names from an earlier context out of the list. Order is set by
             // the combo box's Sorted flag, not by the yield order.

@@ -137,7 +137,7 @@ public class SpectrumReportCategory : ReportCategory
         return new ReportVariableDescription(BaselineCorrectedId,
             SpectrumVariableResources.BASELINE_CORRECTED,
             SpectrumVariableResources.BASELINE_CORRECTED_HEADER, FormulaValueType.Boolean, "\"\"",
-            Constants.GeneralFormat, NoParameters, ReportCategoriesDifinition.HelpTopicSpectrumBaselineCorrected);
+            Constants.GeneralFormat, NoParameters, (int)HelpTopicId.RepVar_Spectrum_baselineCorrected);
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class SpectrumReportCategory : ReportCategory
             SpectrumVariableResources.BASELINE_CORRECTION_HEADER, FormulaValueType.String, "\"min\"",
             Constants.GeneralFormat,
             CreateAutoParameterDescription(1, 1, typeof(BaselineCorrectionInfoParameter)),
-            ReportCategoriesDifinition.HelpTopicSpectrumBaselineCorrectionInfo);
+            (int)HelpTopicId.RepVar_Spectrum_baselineCorrectionInfo);
     }
 
     private void CreateUVVariables(bool allowSubrange)
@@ -160,7 +160,7 @@ public class SpectrumReportCategory : ReportCategory
         // The category name and help topic are set before any variable is added. This way every
         // variant carries its own UV or fluorescence label regardless of which variables follow.
         ObjectName = SpectrumVariableResources.NAME_UV_SPECTRUM_CATEGORY;
-        HelpTopic = ReportCategoriesDifinition.HelpTopicSpectrumUV;
+        HelpTopic = (int)HelpTopicId.RepVar_UVSpectrum;
         // Common variables are added first and the type-specific ones after. So in every variant
         // the shared variables come first, and the fluorescence property variables come last.
         CreateCommonVariables();
@@ -182,7 +182,7 @@ public class SpectrumReportCategory : ReportCategory
     private void CreateFluorescenceVariables(bool allowSubrange)
     {
         ObjectName = SpectrumVariableResources.NAME_FL_SPECTRUM_CATEGORY;
-        HelpTopic = ReportCategoriesDifinition.HelpTopicSpectrumFluorescence;
+        HelpTopic = (int)HelpTopicId.RepVar_FLSpectrum;
         CreateCommonVariables();
         CreateFluorescenceSpecificVariables(allowSubrange);
     }
@@ -204,7 +204,7 @@ public class SpectrumReportCategory : ReportCategory
             FormulaValueType.Any,
             "\"\"", Constants.GeneralFormat,
             CreateAutoParameterDescription(1, 1, typeof(PropertyValueParameters)),
-            ReportCategoriesDifinition.HelpTopicSpectrumPropertyValue);
+            HelpTopicId.RepVar_FLSpectrum_propertyValue);
 
         AddVariableDescription(PropertyUnitId,
             SpectrumVariableResources.PROPERTY_UNIT,
@@ -212,7 +212,7 @@ public class SpectrumReportCategory : ReportCategory
             FormulaValueType.String,
             "\"\"", Constants.GeneralFormat,
             CreateAutoParameterDescription(1, 1, typeof(PropertyUnitParameters)),
-            ReportCategoriesDifinition.HelpTopicSpectrumPropertyUnit);
+            HelpTopicId.RepVar_FLSpectrum_propertyUnit);
     }
 
     private void CreateSubRangeVariable(IReportObjectDescription resultCategory)
@@ -232,7 +232,7 @@ public class SpectrumReportCategory : ReportCategory
             resultCategory, "\"\"",
             Constants.GeneralFormat,
             parameterDescription,
-            ReportCategoriesDifinition.HelpTopicSpectrumSubrange);
+            HelpTopicId.RepVar_Spectrum_subRange);
     }
 
     private void CreateCommonVariables()
@@ -245,34 +245,34 @@ public class SpectrumReportCategory : ReportCategory
         const string signalUnitHelpObject = "peak.spectrum.sigUnit";
 
         AddVariableDescription(ScanMinimumId, SpectrumVariableResources.SCAN_MINIMUM,
-            SpectrumVariableResources.SCAN_MINIMUM_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, ReportCategoriesDifinition.HelpTopicSpectrumScanMinimum);
+            SpectrumVariableResources.SCAN_MINIMUM_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, HelpTopicId.RepVar_Spectrum_scanMin);
 
         AddVariableDescription(ScanMaximumId, SpectrumVariableResources.SCAN_MAXIMUM,
-            SpectrumVariableResources.SCAN_MAXIMUM_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, ReportCategoriesDifinition.HelpTopicSpectrumScanMaximum);
+            SpectrumVariableResources.SCAN_MAXIMUM_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, HelpTopicId.RepVar_Spectrum_scanMax);
 
         AddVariableDescription(ScanResolutionId, SpectrumVariableResources.SCAN_RESOLUTION,
             SpectrumVariableResources.SCAN_RESOLUTION_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumScanResolution);
+            noParameters, HelpTopicId.RepVar_Spectrum_scanInc);
 
         AddStringVariableDescription(ScanUnitId, SpectrumVariableResources.SCAN_UNIT,
-            SpectrumVariableResources.SCAN_UNIT_HEADER, ReportCategoriesDifinition.HelpTopicSpectrumScanUnit);
+            SpectrumVariableResources.SCAN_UNIT_HEADER, HelpTopicId.RepVar_Spectrum_scanUnit);
 
         AddVariableDescription(ScanValueId, SpectrumVariableResources.SCAN_VALUE,
             SpectrumVariableResources.SCAN_VALUE_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0",
             CreateAutoParameterDescription(1, 1, typeof(ScanValueParameters)),
-            ReportCategoriesDifinition.HelpTopicSpectrumScanValue);
+            HelpTopicId.RepVar_Spectrum_scanValue);
 
 
         AddVariableDescription(SignalMinimumId, SpectrumVariableResources.SIGNAL_MINIMUM,
             SpectrumVariableResources.SIGNAL_MINIMUM_HEADER, FormulaValueType.Number, signalUnitHelpObject, "0.000",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumSignalMinimum);
+            noParameters, HelpTopicId.RepVar_Spectrum_sigMin);
 
         AddVariableDescription(SignalMaximumId, SpectrumVariableResources.SIGNAL_MAXIMUM,
             SpectrumVariableResources.SIGNAL_MAXIMUM_HEADER, FormulaValueType.Number, signalUnitHelpObject, "0.000",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumSignalMaximum);
+            noParameters, HelpTopicId.RepVar_Spectrum_sigMax);
 
         AddStringVariableDescription(SignalUnitId, SpectrumVariableResources.SIGNAL_UNIT,
-            SpectrumVariableResources.SIGNAL_UNIT_HEADER, ReportCategoriesDifinition.HelpTopicSpectrumSignalUnit);
+            SpectrumVariableResources.SIGNAL_UNIT_HEADER, HelpTopicId.RepVar_Spectrum_sigUnit);
 
 
         ReportVariableParameterDescription sigValuePD = new ReportVariableParameterDescription(1, 1);
@@ -281,28 +281,28 @@ public class SpectrumReportCategory : ReportCategory
 
         AddVariableDescription(SignalValueId, SpectrumVariableResources.SIGNAL_VALUE,
             SpectrumVariableResources.SIGNAL_VALUE_HEADER, FormulaValueType.Number, signalUnitHelpObject, "0.000",
-            sigValuePD, ReportCategoriesDifinition.HelpTopicSpectrumSignalValue);
+            sigValuePD, HelpTopicId.RepVar_Spectrum_sigValue);
 
         AddVariableDescription(SignalNoiseId, SpectrumVariableResources.SIGNAL_NOISE,
             SpectrumVariableResources.SIGNAL_NOISE_HEADER, FormulaValueType.Number, signalUnitHelpObject, "0.000",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumSignalNoise);
+            noParameters, HelpTopicId.RepVar_Spectrum_noise);
 
         // Retention time is the one value with a fixed unit string, "min". nExtrema is a count, so
         // its unit is empty.
         AddVariableDescription(RetentionTimeId, SpectrumVariableResources.RETENTION_TIME,
             SpectrumVariableResources.RETENTION_TIME_HEADER, FormulaValueType.Number, "\"min\"", "0.00",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumRetentionTime);
+            noParameters, HelpTopicId.RepVar_Spectrum_retTime);
 
         AddVariableDescription(RelativeExtremaCountId, SpectrumVariableResources.NEXTREMA,
             SpectrumVariableResources.NEXTREMA_HEADER, FormulaValueType.Number, "\"\"", "0",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumNextrema);
+            noParameters, HelpTopicId.RepVar_Spectrum_nExtrema);
 
         AddVariableDescription(StatisticalMomentId, SpectrumVariableResources.STATISTICAL_MOMENT,
             SpectrumVariableResources.STATISTICAL_MOMENT_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0",
-            noParameters, ReportCategoriesDifinition.HelpTopicSpectrumStatisticalMoment);
+            noParameters, HelpTopicId.RepVar_Spectrum_moment);
 
         AddVariableDescription(ScanIndexId, SpectrumVariableResources.SCAN_INDEX,
-            SpectrumVariableResources.SCAN_INDEX_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, ReportCategoriesDifinition.HelpTopicSpectrumScanIndex);
+            SpectrumVariableResources.SCAN_INDEX_HEADER, FormulaValueType.Number, scanXUnitHelpObject, "0.0", noParameters, HelpTopicId.RepVar_Spectrum_scanIndex);
 
 
         // The baseline variables are created through the shared factory methods rather than added

@@ -20,6 +20,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo
         internal static string COMPUTER_NAME_HEADER => ResourceManager.GetString("COMPUTER_NAME_HEADER", Culture);
         internal static string DATA_VAULT => ResourceManager.GetString("DATA_VAULT", Culture);
         internal static string DATA_VAULT_HEADER => ResourceManager.GetString("DATA_VAULT_HEADER", Culture);
+        internal static string ERR_NO_VERSION_INFO => ResourceManager.GetString("ERR_NO_VERSION_INFO", Culture);
         internal static string NAME_VERSION_INFO_CATEGORY => ResourceManager.GetString("NAME_VERSION_INFO_CATEGORY", Culture);
         internal static string NUMBER => ResourceManager.GetString("NUMBER", Culture);
         internal static string NUMBER_HEADER => ResourceManager.GetString("NUMBER_HEADER", Culture);

@@ -11,11 +11,12 @@ namespace BrimerelFisher.CommonCore.Data
         ppm = 2,
     }
 
-    /// <summary>Flags of one peak in scan data: reference (lock mass) and exception peaks.</summary>
+    /// <summary>Flags of one peak in scan data: saturated, reference (lock mass) and exception peaks.</summary>
     [System.Flags]
     public enum PeakOptions
     {
         None = 0,
+        Saturated = 1,
         Exception = 8,
         Reference = 16,
     }

@@ -125,14 +125,14 @@ namespace BrimerelFisher.CommonCore.Data.Business
         {
             Mass = mass;
             Activation = activation;
-            Energy = energy;
+            ActivationEnergy = energy;
         }
 
         public double Mass { get; private set; }
 
         public string Activation { get; private set; }
 
-        public double Energy { get; private set; }
+        public double ActivationEnergy { get; private set; }
     }
 }
 
