@@ -384,7 +384,13 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
 
         internal void AddMetaData(IAdditionalValueMetaData metaData)
         {
-            (m_MetaData ?? (m_MetaData = new List<ImportedValueMetaData>())).Add(new ImportedValueMetaData { Category = metaData.Category, FormulaId = metaData.FormulaId });
+            (m_MetaData ?? (m_MetaData = new List<ImportedValueMetaData>())).Add(new ImportedValueMetaData
+            {
+                Category = metaData.Category, FormulaId = metaData.FormulaId, VariableName = metaData.VariableName,
+                VariableHeader = metaData.VariableHeader, Unit = metaData.Unit, Format = metaData.Format, DataType = metaData.DataType,
+                CmFormulaId = metaData.CmFormulaId, CmArguments = metaData.CmArguments, ParamQualTypeName = metaData.ParamQualTypeName,
+                EditorQualTypeName = metaData.EditorQualTypeName, MinParamCount = metaData.MinParamCount, MaxParamCount = metaData.MaxParamCount
+            });
         }
     }
 
@@ -393,6 +399,17 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
     {
         [DataMember] public ImportCategory Category { get; set; }
         [DataMember] public string FormulaId { get; set; }
+        [DataMember] public string VariableName { get; set; }
+        [DataMember] public string VariableHeader { get; set; }
+        [DataMember] public string Unit { get; set; }
+        [DataMember] public string Format { get; set; }
+        [DataMember] public DataType DataType { get; set; }
+        [DataMember] public string CmFormulaId { get; set; }
+        [DataMember] public string[] CmArguments { get; set; }
+        [DataMember] public string ParamQualTypeName { get; set; }
+        [DataMember] public string EditorQualTypeName { get; set; }
+        [DataMember] public int MinParamCount { get; set; }
+        [DataMember] public int MaxParamCount { get; set; }
     }
 
     /// <summary>The imported results of one chromatogram (identified by its URI): peaks, baselines, groups and values.</summary>

@@ -72,11 +72,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
       {
          if (injection != null && injection.Signals != null && injection.Signals.Count > 0 && injection.Signals[0].Chromatogram != null)
          {
-            IEnumerable<IAdditionalValueMetaData> metaDataEnum = injection.Signals[0].Chromatogram.GetImportedVariablesMetaData(ImportCategory.LibrarySearch);
+            IEnumerable<IAdditionalValueMetaData> metaDataEnum = injection.Signals[0].Chromatogram.GetImportedVariablesMetaData(ImportCategory.Library);
             foreach (var metaData in metaDataEnum)
             {
                var description = GetReportVariableParameterEditor(metaData);
-               AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, metaData.DataType, metaData.Unit, metaData.Format, description);
+               AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, ImportedCategoryHelper.ToValueType(metaData.DataType), metaData.Unit, metaData.Format, description, (HelpTopicId)HelpTopic);
             }
          }
          // Registered in every case, even without metadata, so "sample" is always accepted as an
@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
       /// automatic editor when only the parameter type is named, otherwise the named editor
       /// control.
       /// </summary>
-      private static IReportVariableParameterDescription GetReportVariableParameterEditor(IAdditionalValueMetaData item)
+      internal static IReportVariableParameterDescription GetReportVariableParameterEditor(IAdditionalValueMetaData item)
       {
          IReportVariableParameterDescription result = NoParameters;
          if (!String.IsNullOrEmpty(item.ParamQualTypeName))

@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
       {
          if (m_Peak != null)
          {
-            IEnumerable<IAdditionalValueMetaData> metaDataEnum = m_Peak.Chromatogram.GetImportedVariablesMetaData(ImportCategory.LibrarySearch);
+            IEnumerable<IAdditionalValueMetaData> metaDataEnum = m_Peak.Chromatogram.GetImportedVariablesMetaData(ImportCategory.Library);
             if (ImportedCategoryHelper.CheckIfVariableMapsToCM(identifier, arguments, metaDataEnum))
                return base.GetValue(identifier, arguments);
             
@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
                identifier = BaseImportSupport.BuildName(identifier, ImportedCategoryHelper.ConvertArgumentsToInvariantArgs(arguments));
 
             // The cast assumes every peak handed to this object supports additional values.
-            object value = ((ISupportAdditionalValues)m_Peak).GetAdditionalValue(ImportCategory.LibrarySearch, identifier);
+            object value = ((ISupportAdditionalValues)m_Peak).GetAdditionalValue(ImportCategory.Library, identifier);
             ReportValue reportValue;
             // A missing value, or one that cannot be turned into a report value, gives "n.a." and
             // not an error.

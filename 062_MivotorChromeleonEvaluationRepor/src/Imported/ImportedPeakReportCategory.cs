@@ -190,8 +190,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
          InitializeObjectNameAndHelpTopic(subCategory);
          
          // The peaks category is the fallback; a combined flag value such as the neutral one also
-         // resolves to IntegratedPeaks.
-         ImportCategory importCategory = ImportCategory.IntegratedPeaks;
+         // resolves to PeakResult.
+         ImportCategory importCategory = ImportCategory.PeakResult;
          if (subCategory == SubCategory.Calibration)
             importCategory = ImportCategory.Calibration;
          if (subCategory == SubCategory.PurityAndId)
@@ -204,14 +204,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
             IEnumerable<IAdditionalValueMetaData> metaDataEnum = injection.Signals[0].Chromatogram.GetImportedVariablesMetaData(importCategory);
             foreach (var metaData in metaDataEnum)
             {
-               var description = ImportedCategoryHelper.GetReportVariableParameterEditor(metaData);
+               var description = ImportedLibSrchHitRptCategory.GetReportVariableParameterEditor(metaData);
                // The hit-spectrum variable is registered with a nested hit category as its type,
                // so formulas can reach the hit's own variables through it.
                if (string.Equals(metaData.FormulaId, SlsHitId))
                   AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, ImportedLibSrchHitRptCategory.GetResultsInstance(injection), 
-                     metaData.Unit, metaData.Format, description);
+                     metaData.Unit, metaData.Format, description, (HelpTopicId)HelpTopic);
                else
-                  AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, metaData.DataType, metaData.Unit, metaData.Format, description);
+                  AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, ImportedCategoryHelper.ToValueType(metaData.DataType), metaData.Unit, metaData.Format, description, (HelpTopicId)HelpTopic);
             }
 
          }

@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
         {
             if (m_Peak != null)
             {
-                var importMetaData = m_Peak.Chromatogram.GetImportedVariablesMetaData(ImportCategory.Peak);
+                var importMetaData = m_Peak.Chromatogram.GetImportedVariablesMetaData(ImportCategory.PeakResult);
                 var reportValue = ImportedCategoryHelper.CheckIfVariableMapsToCM(identifier, arguments, importMetaData);
 
                 // These two variables always go to the base peak logic, whatever the import
@@ -91,11 +91,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
                     identifier = BaseImportSupport.BuildName(identifier, ImportedCategoryHelper.ConvertArgumentsToInvariantArgs(arguments));
 
                 // retrieve the value from the peak.
-                var result = m_Peak.GetAdditionalValue(ImportCategory.PeakResults, identifier)
-                             ?? m_Peak.GetAdditionalValue(ImportCategory.ReportSummary, identifier)
-                             ?? m_Peak.GetAdditionalValue(ImportCategory.VendorData, identifier);
+                var additionalValues = (ISupportAdditionalValues)m_Peak;
+                var result = additionalValues.GetAdditionalValue(ImportCategory.PeakResult, identifier)
+                             ?? additionalValues.GetAdditionalValue(ImportCategory.ReportSummary, identifier)
+                             ?? additionalValues.GetAdditionalValue(ImportCategory.VendorData, identifier);
 
-                // The first category holding a value wins, in the order PeakResults,
+                // The first category holding a value wins, in the order PeakResult,
                 // ReportSummary, VendorData.
                 ReportValue resultReportValue;
                 // A value missing from all three categories, or one that cannot be converted, ends
