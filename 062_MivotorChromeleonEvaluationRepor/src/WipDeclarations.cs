@@ -2,7 +2,7 @@
 // declarations need so that its method bodies can be compiled and counted. Each one leaves this file when it
 // is written for real in the part (or new part) whose namespace it continues:
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
-// - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
+// - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators, the UV spectrum filter, the collection of library search hits, purity;
 // - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
@@ -36,15 +36,7 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     {
     }
 
-    public interface ISpectrumFilter
-    {
-    }
-
     public class SpectrumFilter : ISpectrumFilter
-    {
-    }
-
-    public class SearchHit
     {
     }
 

@@ -121,7 +121,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
         {
             // Limits come from the spectrum's scan axis, rounded outward to whole numbers; without
             // a spectrum, or when the axis does not fit a decimal, 1 to 999 is used.
-            var spectrum = Context.TryGetSpectrum(TriggerFormulaNode);
+            var spectrum = ParameterEditorControlUtilities.TryGetSpectrum(Context, TriggerFormulaNode);
             decimal min = 1, max = 999;
             if (spectrum != null)
             {

@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
         {
             // With no spectrum, or when the axis bounds do not fit a decimal, the input falls back
             // to 1 to 999.
-            var spectrum = Context.TryGetSpectrum(TriggerFormulaNode);
+            var spectrum = ParameterEditorControlUtilities.TryGetSpectrum(Context, TriggerFormulaNode);
             bool rangeSet = false;
             if (spectrum != null)
             {
