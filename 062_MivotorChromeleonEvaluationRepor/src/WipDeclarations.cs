@@ -4,7 +4,6 @@
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators, the UV spectrum filter, the collection of library search hits, purity;
 // - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
-// - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
@@ -53,14 +52,6 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
 {
     public class RackDescription
     {
-    }
-}
-
-namespace Brimerel.Chromeleon.SieveData
-{
-    public enum SieveResultStatus
-    {
-        FrameNoMsMsError
     }
 }
 

@@ -51,6 +51,7 @@ namespace Brimerel.Chromeleon.SieveData
             }
             ReferenceDataVaultUri = other.ReferenceDataVaultUri;
             ReferenceInjectionId = other.ReferenceInjectionId;
+            CopySettings(other);
         }
 
         /// <summary>

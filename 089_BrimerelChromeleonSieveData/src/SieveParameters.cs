@@ -31,6 +31,7 @@ namespace Brimerel.Chromeleon.SieveData
             }
             m_ReferenceDataVaultUri = other.m_ReferenceDataVaultUri;
             m_ReferenceInjectionId = other.m_ReferenceInjectionId;
+            CopySettings(other);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

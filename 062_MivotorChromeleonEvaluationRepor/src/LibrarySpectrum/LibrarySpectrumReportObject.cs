@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
 					case "name":
 						return new ReportValue(LibrarySpectrum.Title);
 					case "nExtrema":
-						return LibrarySpectrum.ExtremumCount.ToReportValue();
+						return ReportUtilities.ToReportValue(LibrarySpectrum.ExtremumCount);
 					case "solvent":
 					case "solvents":
 						return new ReportValue(LibrarySpectrum.SolventComposition);
@@ -106,10 +106,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
 						return new ReportValue(LibrarySpectrum.ExtractUser);
 					case "ri":
 					case "retIndex":
-						return LibrarySpectrum.RetentionIndex.ToReportValue();
+						return ReportUtilities.ToReportValue(LibrarySpectrum.RetentionIndex);
 					case "ki":
 					case "kovatsIndex":
-						return LibrarySpectrum.KovatsIndex.ToReportValue();
+						return ReportUtilities.ToReportValue(LibrarySpectrum.KovatsIndex);
 					case "version":
 						return ComputeVersion(this.LibrarySpectrum, arguments);
 					case "id":

@@ -1,3 +1,4 @@
+using System.Xml;
 using Mivotor.Chromeleon.Data;
 using Brimerel.Chromeleon.SieveData;
 
@@ -13,8 +14,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS
       /// </summary>
       SieveResultStatus Evaluate(IInjection injection);
       /// <summary>
-      /// Works like Evaluate, except the result is evaluated by frames.
+      /// Works like Evaluate, except the result is evaluated by the frames of the data presentation layout.
       /// </summary>
-      SieveResultStatus EvaluateByFrames(IInjection injection);
+      SieveResultStatus EvaluateByFrames(IInjection injection, XmlDocument layout);
    }
 }
