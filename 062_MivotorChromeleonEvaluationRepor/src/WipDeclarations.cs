@@ -6,7 +6,7 @@
 // - Mivotor.Common.LogicUtil.TrayLayout: the tray description of the fraction collector (also 034, 038, 039);
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
-// - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
+// - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's mass simulation (a stand-in);
 // - 062's own ReportValueList category (count, minimum, maximum, average, sum, ranges, deviations of a list).
 using System.Collections.ObjectModel;
 
@@ -72,10 +72,6 @@ namespace Brimerel.Chromeleon.Peptide
 namespace BrimerelFisher.CommonCore.Element.Simulation
 {
     public class MassSimulator
-    {
-    }
-
-    public class IsotopicSimulator
     {
     }
 

@@ -63,6 +63,12 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             get { return m_RawItem.RetentionTimes == null ? 0 : m_RawItem.RetentionTimes.Count; }
         }
 
+        /// <summary>The spectrum of the peak at the time with the baseline correction of the processing method.</summary>
+        public IEvaluatedSpectrum GetPeakSpectrum(IPeak peak, double time)
+        {
+            return GetPeakSpectrum(peak, time, true);
+        }
+
         /// <summary>The spectrum of the peak at the time (its apex time, say); null without scans.</summary>
         public IEvaluatedSpectrum GetPeakSpectrum(IPeak peak, double time, bool baselineCorrected)
         {

@@ -27,6 +27,14 @@ namespace BrimerelFisher.CommonCore.Data.Business
     using System.Collections.Generic;
     using BrimerelFisher.CommonCore.Data.Interfaces;
 
+    /// <summary>The polarity of the ions of a scan ("+" or "-" in its filter); Any when the filter names none.</summary>
+    public enum Polarity
+    {
+        Positive,
+        Negative,
+        Any
+    }
+
     /// <summary>Kind of a device in a raw file; the values are the device's slot (0 to 5).</summary>
     public enum Device
     {
@@ -178,6 +186,13 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public ScanStatistics ScanStatistics { get; set; }
         public SegmentedScan SegmentedScan { get; set; }
         public CentroidStream CentroidScan { get; set; }
+
+        /// <summary>Whether the scan has centroided peaks.</summary>
+        public bool HasCentroidStream
+        {
+            get { return CentroidScan != null && CentroidScan.Masses != null && CentroidScan.Masses.Length > 0; }
+        }
+
         public string ScanType { get; set; }
         public ToleranceMode ToleranceUnit { get; set; }
         public double MassResolution { get; set; }

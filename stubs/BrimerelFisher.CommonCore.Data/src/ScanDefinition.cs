@@ -67,6 +67,17 @@ namespace BrimerelFisher.CommonCore.Data.Business
             }
         }
 
+        /// <summary>The polarity the filter names by a "+" or "-" token; Any when it names none.</summary>
+        public Polarity Polarity
+        {
+            get
+            {
+                if (m_Tokens.Contains("+")) return Polarity.Positive;
+                if (m_Tokens.Contains("-")) return Polarity.Negative;
+                return Polarity.Any;
+            }
+        }
+
         public string[] ToTokens()
         {
             return (string[])m_Tokens.Clone();
