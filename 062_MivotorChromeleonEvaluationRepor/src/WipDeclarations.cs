@@ -3,7 +3,6 @@
 // is written for real in the part (or new part) whose namespace it continues:
 // - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
-// - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 using System.Collections.ObjectModel;
@@ -33,15 +32,7 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     {
     }
 
-    public interface ISpectrumFilter
-    {
-    }
-
     public class SpectrumFilter : ISpectrumFilter
-    {
-    }
-
-    public class SearchHit
     {
     }
 
@@ -51,14 +42,6 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
 
     public class PeakPurityResults
     {
-    }
-}
-
-namespace Brimerel.Chromeleon.SieveData
-{
-    public enum SieveResultStatus
-    {
-        FrameNoMsMsError
     }
 }
 
@@ -72,10 +55,6 @@ namespace Brimerel.Chromeleon.Peptide
 namespace BrimerelFisher.CommonCore.Element.Simulation
 {
     public class MassSimulator
-    {
-    }
-
-    public class IsotopicSimulator
     {
     }
 

@@ -43,18 +43,18 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
       // of the Component data type, so the strings passed below are property names on that type.
       var gpInfo = new GlobalizedPropertyAttributeInfo( typeof( Mivotor.Chromeleon.Data.Component ) );
 
-      AddStringVariableDescription( gpInfo, "Name", NameId, HelpTopicId.RepVar_Peptide_name );
+      AddStringVariableDescription( gpInfo, "Name", NameId, HelpTopicId.RepVar_Component_name );
       
       // Retention time is described in minutes with three decimals, e.g. 12.345 min.
       AddVariableDescription( RetentionTimeId, ComponentVariableResources.RETENTION_TIME, PeptideVariableResources.RetentionTime_Header,
-                              ReportValue.ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.RepVar_Peptide_retentionTime );
+                              ReportValue.ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.RepVar_Component_retention_time );
 
-      AddStringVariableDescription( gpInfo, "Window", WindowId, HelpTopicId.RepVar_Peptide_window );
+      AddStringVariableDescription( gpInfo, "Window", WindowId, HelpTopicId.RepVar_Component_window );
 
-      AddStringVariableDescription( gpInfo, "ChemicalFormula", ChemFormulaId, HelpTopicId.RepVar_Peptide_chemFormula );
+      AddStringVariableDescription( gpInfo, "ChemicalFormula", ChemFormulaId, HelpTopicId.RepVar_Component_chemFormula );
 
       AddVariableDescription( gpInfo, "MolecularWeight", MolecularMassId,
-                              ReportValue.ValueType.Double, "\"amu\"", "0.000000", NoParameters, HelpTopicId.RepVar_Peptide_molecularMass );
+                              ReportValue.ValueType.Double, "\"amu\"", "0.000000", NoParameters, HelpTopicId.RepVar_Component_calculated_mass );
 
       // Counts are declared Double with format "0" so they show as whole numbers.
       AddVariableDescription( NumChargeStatesId, PeptideVariableResources.NumChargeStates, PeptideVariableResources.NumChargeStates_Header,
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
       // The isotope variable takes one parameter, an isotope index, edited with its own control;
       // its value is an IsotopeReportCategory object rather than a number, hence the general
       // format.
-      ReportVariableParameterDescription mPar = new ReportVariableParameterDescription( 1 );
+      ReportVariableParameterDescription mPar = new ReportVariableParameterDescription( 1, 1 );
       mPar.ParameterContainerType = typeof( IsotopeIndexParameter );
       mPar.EditorControlType = typeof( IsotopeIndexParameterEditorControl );
       AddVariableDescription( IsotopeId, PeptideVariableResources.Isotope, PeptideVariableResources.Isotope_Header,

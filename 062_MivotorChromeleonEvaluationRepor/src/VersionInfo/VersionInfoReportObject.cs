@@ -1,4 +1,5 @@
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Time;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.UserData;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Common.ReportFormula;
@@ -7,48 +8,74 @@ using Mivotor.Common.ReportFormula.Categories;
 namespace Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo
 {
     /// <summary>
-    /// The version of a data item: its number, and the computer, data vault, time, operator and comment of the
-    /// transaction that created it.
+    /// A version of a data item in a report: its number and the transaction log entry that created
+    /// it (computer, data vault, time, operator and comment).
     /// </summary>
     public class VersionInfoReportObject : ReportObjectBase
     {
-        private readonly IDataItem m_DataItem;
+        private readonly bool m_HasVersion;
+        private readonly int m_Number;
+        private readonly ITransactionLogEntry m_CreationLogEntry;
 
-        public VersionInfoReportObject(IDataItem dataItem)
+        /// <summary>
+        /// A version from the version list of a data item; null when there is none.
+        /// </summary>
+        public VersionInfoReportObject(IDataItemVersionInfo versionInfo)
         {
-            m_DataItem = dataItem;
+            if (versionInfo != null)
+            {
+                m_HasVersion = true;
+                m_Number = versionInfo.Number;
+                m_CreationLogEntry = versionInfo.CreationLogEntry;
+            }
         }
 
-        public override IReportObjectDescription Description
+        /// <summary>
+        /// The version a data item stands at; null when there is no item.
+        /// </summary>
+        public VersionInfoReportObject(IDataItem dataItem)
         {
-            get { return VersionInfoReportCategory.NeutralInstance; }
+            if (dataItem != null)
+            {
+                m_HasVersion = true;
+                m_Number = dataItem.VersionNumber;
+                m_CreationLogEntry = dataItem.VersionCreationLogEntry;
+            }
+        }
+
+        public override IReportObjectDescription Description => VersionInfoReportCategory.NeutralInstance;
+
+        /// <summary>
+        /// The default value is the version number.
+        /// </summary>
+        public override ReportValue GetDefaultValue()
+        {
+            return GetValue(VersionInfoReportCategory.NumberId, null);
         }
 
         public override ReportValue GetValue(string identifier, IReportVariableArguments arguments)
         {
-            string id = Description.GetIdCaseInsensitively(identifier);
-            if (m_DataItem == null)
-                return ReportUtilities.Error(global::Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem.DataItemVariableResources.ERR_NO_DATA_ITEM);
-            if (id == VersionInfoReportCategory.NumberId)
-                return new ReportValue(m_DataItem.VersionNumber);
+            string varName = ((VersionInfoReportCategory)VersionInfoReportCategory.NeutralInstance).TryGetIdCaseInsensitively(identifier);
+            if (!m_HasVersion && varName != null)
+                return ReportUtilities.Error(VersionInfoVariableResources.ERR_NO_VERSION_INFO);
 
-            ITransactionLogEntry entry = m_DataItem.VersionCreationLogEntry;
-            if (entry == null)
-                return new ReportValue(ReportUtilities.MissingNumericValueException());
-            switch (id)
+            switch (varName)
             {
+                case VersionInfoReportCategory.NumberId:
+                    return new ReportValue((double)m_Number);
                 case VersionInfoReportCategory.ComputerNameId:
-                    return new ReportValue(entry.ClientComputer);
+                    return new ReportValue(m_CreationLogEntry?.ClientComputer ?? string.Empty);
                 case VersionInfoReportCategory.DataVaultId:
-                    return new ReportValue(entry.DataSourceName);
+                    return new ReportValue(m_CreationLogEntry?.DataSourceName ?? string.Empty);
                 case VersionInfoReportCategory.TimeId:
-                    return new ReportValue(entry.StartTime);
+                    return new ReportValue(new TimeReportObject(m_CreationLogEntry));
                 case VersionInfoReportCategory.OperatorId:
-                    return new ReportValue(new UserDataReportObject(entry.User));
+                    return new ReportValue(new UserDataReportObject(m_CreationLogEntry?.User));
                 case VersionInfoReportCategory.CommentId:
-                    return new ReportValue(entry.Comment);
+                    return new ReportValue(m_CreationLogEntry?.Comment ?? string.Empty);
+                default:
+                    return UnknownVariableError(VersionInfoVariableResources.NAME_VERSION_INFO_CATEGORY, identifier);
             }
-            return UnknownVariableError(Description.ObjectName, identifier);
         }
     }
 }

@@ -67,12 +67,14 @@ namespace BrimerelFisher.CommonCore.Data.Business
             }
         }
 
-        /// <summary>The polarity of the filter: its token "+" or "-"; Any when it has none.</summary>
+        /// <summary>The polarity the filter names by a "+" or "-" token; Any when it names none.</summary>
         public Polarity Polarity
         {
             get
             {
-                return m_Tokens.Contains("-") ? Polarity.Negative : m_Tokens.Contains("+") ? Polarity.Positive : Polarity.Any;
+                if (m_Tokens.Contains("+")) return Polarity.Positive;
+                if (m_Tokens.Contains("-")) return Polarity.Negative;
+                return Polarity.Any;
             }
         }
 
@@ -127,14 +129,6 @@ namespace BrimerelFisher.CommonCore.Data.Business
 
 namespace BrimerelFisher.CommonCore.Data.Business
 {
-    /// <summary>The polarity of the ions of a scan.</summary>
-    public enum Polarity
-    {
-        Negative,
-        Positive,
-        Any
-    }
-
     /// <summary>A precursor of an MSn scan: its mass, how it was activated and with which energy.</summary>
     public class PrecursorMass
     {
@@ -142,14 +136,14 @@ namespace BrimerelFisher.CommonCore.Data.Business
         {
             Mass = mass;
             Activation = activation;
-            Energy = energy;
+            ActivationEnergy = energy;
         }
 
         public double Mass { get; private set; }
 
         public string Activation { get; private set; }
 
-        public double Energy { get; private set; }
+        public double ActivationEnergy { get; private set; }
     }
 }
 
