@@ -1,32 +1,12 @@
 // Work in progress: types that 062 names and no part declares, declared here only in the shape 062's
 // declarations need so that its method bodies can be compiled and counted. Each one leaves this file when it
 // is written for real in the part (or new part) whose namespace it continues:
-// - Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest: the suitability test runner (also named by 031, 052);
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
 // - Brimerel.Chromeleon.SieveData (089): the result status of the non-targeted MS evaluation;
 // - Mivotor.Chromeleon.Evaluation.Spectrum.Ms.Adducts (092): the known MS adducts;
 // - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
 // - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 using System.Collections.ObjectModel;
-
-namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
-{
-    public interface IFormulaEvaluator
-    {
-    }
-
-    public class TestCaseRunner
-    {
-    }
-
-    public class TestCaseResult
-    {
-    }
-
-    public enum Outcome
-    {
-    }
-}
 
 namespace Mivotor.Chromeleon.Evaluation.Spectrum
 {
