@@ -32,17 +32,17 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
             switch (comparisonOperator)
             {
                 case TestConditionComparisonOperator.Equal:
-                    return Order(value, reference1) == 0;
+                    return Ordered(value, reference1, order => order == 0);
                 case TestConditionComparisonOperator.NotEqual:
-                    return Order(value, reference1) != 0;
+                    return Ordered(value, reference1, order => order != 0);
                 case TestConditionComparisonOperator.LessEqual:
-                    return Order(value, reference1) <= 0;
+                    return Ordered(value, reference1, order => order <= 0);
                 case TestConditionComparisonOperator.Less:
-                    return Order(value, reference1) < 0;
+                    return Ordered(value, reference1, order => order < 0);
                 case TestConditionComparisonOperator.GreaterEqual:
-                    return Order(value, reference1) >= 0;
+                    return Ordered(value, reference1, order => order >= 0);
                 case TestConditionComparisonOperator.Greater:
-                    return Order(value, reference1) > 0;
+                    return Ordered(value, reference1, order => order > 0);
                 case TestConditionComparisonOperator.Contains:
                     return Text(value).IndexOf(Text(reference1), StringComparison.CurrentCultureIgnoreCase) >= 0;
                 case TestConditionComparisonOperator.NotContain:
@@ -94,6 +94,15 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
                 default: return null;
             }
             return Compare(value, testOperator, reference, null);
+        }
+
+        /// <summary>
+        /// The test of the order of two values; null where the values cannot be ordered.
+        /// </summary>
+        private static bool? Ordered(ReportValue value, ReportValue reference, Func<int, bool> test)
+        {
+            int? order = Order(value, reference);
+            return order.HasValue ? test(order.Value) : (bool?)null;
         }
 
         private static int? Order(ReportValue value, ReportValue reference)
