@@ -58,7 +58,7 @@ namespace Mivotor.Common.ReportFormula
 
         public ReportFormula(IParserLocalization localization)
         {
-            Localization = localization ?? s_Invariant;
+            ParserLocalization = localization ?? s_Invariant;
         }
 
         /// <summary>A formula given in the invariant form.</summary>
@@ -82,7 +82,8 @@ namespace Mivotor.Common.ReportFormula
             return new ParserLocalization(CultureInfo.CurrentCulture);
         }
 
-        public IParserLocalization Localization { get; }
+        /// <summary>The form the formula is given and shown in; a formula set before keeps its invariant form.</summary>
+        public IParserLocalization ParserLocalization { get; set; }
 
         public string InvariantFormula
         {
@@ -97,8 +98,8 @@ namespace Mivotor.Common.ReportFormula
         /// <summary>The formula in the form of the localization.</summary>
         public string Formula
         {
-            get { return Translate(m_InvariantFormula, s_Invariant, Localization); }
-            set { InvariantFormula = Translate(value ?? string.Empty, Localization, s_Invariant); }
+            get { return Translate(m_InvariantFormula, s_Invariant, ParserLocalization); }
+            set { InvariantFormula = Translate(value ?? string.Empty, ParserLocalization, s_Invariant); }
         }
 
         /// <summary>The root of the parsed formula; null for an empty formula or one that does not parse.</summary>
