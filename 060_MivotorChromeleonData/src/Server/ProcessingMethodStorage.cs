@@ -144,21 +144,15 @@ namespace Mivotor.Chromeleon.Data.Server
 		{
 			foreach (DataColumn tempColumn in base.GetVersionColumns(statementTypes, schemaVersion))
 			{
-				// The column for searching all spectra libraries goes immediately before the
-				// compare-restrictions column, and only for schema versions that use it. For other
-				// schemas the list is passed through unchanged at that point.
-				if (tempColumn == DatabaseSchema.ProcessingMethodScreeningCompareRestrictionsColumn)
-				{
-					if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.ProcessingMethodScreeningSearchInAllSpectraLibrariesColumn, schemaVersion))
-					{
-						yield return DatabaseSchema.ProcessingMethodScreeningSearchInAllSpectraLibrariesColumn;
-					}
-					yield return tempColumn;
-				}
-				else
-				{
-					yield return tempColumn;
-				}
+				yield return tempColumn;
+			}
+			// After all of the base columns, the two no binding holds, in the order of the values
+			// GetVersionValues adds for them: the compare restrictions, then (for schema versions
+			// that use it) the column for searching all spectra libraries.
+			yield return DatabaseSchema.ProcessingMethodScreeningCompareRestrictionsColumn;
+			if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.ProcessingMethodScreeningSearchInAllSpectraLibrariesColumn, schemaVersion))
+			{
+				yield return DatabaseSchema.ProcessingMethodScreeningSearchInAllSpectraLibrariesColumn;
 			}
 			// The obsolete search-in-all-libraries column is always added last, after every column
 			// from the base, and only if the given schema version still uses it.
