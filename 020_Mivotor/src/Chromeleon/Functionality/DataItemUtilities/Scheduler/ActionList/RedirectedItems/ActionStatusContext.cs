@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
             // Download takes the redirected item's URL; Synchronization and Upload take the
             // original URL of the controller vault sequence; any other action yields an empty
             // string.
-            if (InternalTaskAction is Download)
+            if (InternalTaskAction is Common.Scheduler.Contracts.Data.Actions.Download)
             {
                 targetUrl = m_RedirectedItem.Url;
             }
@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
             {
                 targetUrl = (InternalTaskAction as DownloadBaseMethodFromEWorkflow).TargetUrl;
             }
-            else if (InternalTaskAction is Synchronization || InternalTaskAction is Upload)
+            else if (InternalTaskAction is Synchronization || InternalTaskAction is Common.Scheduler.Contracts.Data.Actions.Upload)
             {
                 IDataItem item;
                 // When multi-threaded local controller vault tasks are allowed, the controller vault item

@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
 
             // Only a Download takes its source from the central store; every other action is
             // treated as sync or upload from the instrument's store.
-            if (m_TaskAction is Download)
+            if (m_TaskAction is Common.Scheduler.Contracts.Data.Actions.Download)
             {
                 var sw = new Stopwatch();
                 sw.Start();
