@@ -265,9 +265,9 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
       }
 
       ILockStatus lockStatus = dataItem.LockStatus;
-      if (lockStatus.CurrentState == LockableItemStates.Locked)
+      if (lockStatus.CurrentState == LockableItemStates.Locked || lockStatus.CurrentState == LockableItemStates.LockedRecursive)
       {
-        // temp lock already acquired
+        // temp lock already acquired (the recursive lock requested above is held by this instance)
         return;
       }
       if (lockStatus.CurrentState == LockableItemStates.LockedByOtherInstance)

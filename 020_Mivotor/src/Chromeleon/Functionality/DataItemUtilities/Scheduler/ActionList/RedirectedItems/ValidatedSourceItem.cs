@@ -362,7 +362,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
         internal void ReleaseTemporaryRecursiveLock(TaskActionErrorHandler taskActionErrorHandler)
         {
             if (m_ValidatedSourceItem == null ||
-                m_ValidatedSourceItem.LockStatus.CurrentState != LockableItemStates.Acquired)
+                (m_ValidatedSourceItem.LockStatus.CurrentState != LockableItemStates.Acquired && m_ValidatedSourceItem.LockStatus.CurrentState != LockableItemStates.LockedRecursive))
                 if (taskActionErrorHandler.TaskInstanceErrorException != null)
                     if (m_Copier == null || !m_Copier.TreatErrorsAsWarnings)
                         throw taskActionErrorHandler.TaskInstanceErrorException;
