@@ -52,19 +52,25 @@ namespace Mivotor.Chromeleon.Data.Common
             return baseAddress.TrimEnd('/') + "/" + relativeAddress.TrimStart('/');
         }
 
+        /// <summary>The extended raw file service: below the server's root address, where its host adds "MS/".</summary>
         public static Uri RawFileServerServiceUri(string address)
         {
-            return ServiceUri(GetHost(address), DataServicePort, "RawFileServerExt");
+            return new Uri(LegacyRawFileServerServiceUri(address) + "/MS/");
         }
 
+        /// <summary>
+        /// The root address of the raw file server of a host (its older service); a unit test's
+        /// vaults are served in its own process, by the internal raw file server.
+        /// </summary>
         public static Uri LegacyRawFileServerServiceUri(string address)
         {
-            return ServiceUri(GetHost(address), DataServicePort, "RawFileServer");
+            return DataVaultLoadBalancerManager.IsUnitTest ? InternalLocalRawFileServerServiceUri : ServiceUri(GetHost(address), DataServicePort, "RawFileServer");
         }
 
+        /// <summary>The root address of the raw file server this machine hosts.</summary>
         public static Uri LocalRawFileServerServiceUri
         {
-            get { return RawFileServerServiceUri("localhost"); }
+            get { return ServiceUri("localhost", DataServicePort, "RawFileServer"); }
         }
 
         /// <summary>
