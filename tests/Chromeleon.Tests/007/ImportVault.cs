@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Brimerel.DataImport.Utilities;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
 
@@ -19,6 +20,8 @@ namespace Chromeleon.Tests.DataImport
 
         public ImportVault()
         {
+            // The vault's scope of services closed the test's: the importer's add-in manager in it, as the importer holds both in one.
+            m_Vault.AddService(new ImportAddinManager());
             m_Caches.Add(m_Vault.OpenCache());
             using (var scope = new CacheTransactionScope())
             {

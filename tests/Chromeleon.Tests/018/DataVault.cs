@@ -68,6 +68,12 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             }
         }
 
+        /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
+        public void AddService<T>(T service)
+        {
+            m_Services.AddService(service);
+        }
+
         /// <summary>A new item cache of the data layer in unit test mode (it reaches the in-process server).</summary>
         public ItemCache OpenCache()
         {
