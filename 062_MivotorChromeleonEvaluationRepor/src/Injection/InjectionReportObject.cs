@@ -535,8 +535,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             }
 
             // The detector type has already been limited to LIB above, so only the library
-            // spectral field is ever read here.
-            ISpectralField spectralField = this.Injection.TryGetSpectralField(RawDataInterfaces.DetectorType.LIB);
+            // spectral field is ever read here: the absorbance spectra taken from the older
+            // system's spectra library.
+            ISpectralField spectralField = this.Injection.TryGetSpectralField(RawDataInterfaces.DetectorType.Absorbance);
             ISpectrumEvaluator evaluator = SpectrumEvaluator.GetSpectrumEvaluator(spectralField, null);
 
             double time = timeArg.NumericValue;

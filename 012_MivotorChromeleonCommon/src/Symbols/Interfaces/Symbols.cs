@@ -23,6 +23,11 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         ISymbol Child(string name);
     }
 
+    /// <summary>A device of an instrument (a sampler, a pump, a detector, ..); its properties and commands are its children.</summary>
+    public interface IDevice : ISymbol
+    {
+    }
+
     /// <summary>The symbols of one instrument.</summary>
     public interface ISymbolTable
     {

@@ -26,7 +26,7 @@ namespace Mivotor.Common.ReportFormula.Categories
                 .Select(f => new KeyValuePair<FieldInfo, ChoiceAttribute>(f, (ChoiceAttribute)Attribute.GetCustomAttribute(f, typeof(ChoiceAttribute))));
         }
 
-        public static string ToFormulaString(Enum value)
+        public static string ToFormulaString(this Enum value)
         {
             if (value == null)
                 throw new ArgumentNullException(nameof(value));

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Linq;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Common.LogicUtil.TrayLayout;
+
+namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
+{
+    /// <summary>Finds the devices of a kind in an instrument's symbol table and reads what they publish.</summary>
+    public static class DeviceHelper
+    {
+        /// <summary>The command a sampler (or a manual injection valve) injects with.</summary>
+        private const string InjectCommandName = "Inject";
+
+        /// <summary>The property in which a sampler publishes the description of its trays.</summary>
+        private const string TrayDescriptionName = "_TrayDescription";
+
+        /// <summary>The devices of the symbol table that inject: those with an Inject command, in the order of the table.</summary>
+        public static IEnumerable<IDevice> GetInjectDevices(this ISymbolTable symbolTable)
+        {
+            return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
+        }
+
+        /// <summary>
+        /// The positions of the trays the device describes, in the order of its tray description; none when
+        /// the device publishes no tray description.
+        /// </summary>
+        public static IEnumerable<RackPosition> GetRackPositions(IDevice device)
+        {
+            var trayDescription = device.Child(TrayDescriptionName) as IStringProperty;
+            IValue value = trayDescription == null ? null : trayDescription.OnlineSymbolValue;
+            if (value == null || string.IsNullOrEmpty(value.BindingValue))
+            {
+                return Enumerable.Empty<RackPosition>();
+            }
+
+            return new RackDescription(value.BindingValue).Tubes.Select(tube => new RackPosition(tube.PositionPrefix, tube.Name));
+        }
+    }
+}
