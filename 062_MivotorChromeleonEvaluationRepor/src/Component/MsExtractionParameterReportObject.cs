@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 ScanDefinition scanDefinition = ScanDefinition.FromString(signalExtraction.AutoFilter);
 
                 // A filter without ranges keeps the TIC text, the same as having no filter at all.
-                if (scanDefinition.Ranges.Length > 0)
+                if (scanDefinition.Ranges.Count > 0)
                 {
                     massRangesValue = massRangeHelper.ToLocalizedString(
                         from range in scanDefinition.Ranges
@@ -290,10 +290,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 case MSTraceType.Fragment:
                     traceTypeValue = ExtractionParametersResources.EnumValue_Fragment;
                     break;
-                case MSTraceType.MassRange:
+                case MSTraceType.MultiMass:
                     traceTypeValue = ExtractionParametersResources.EnumValue_MassRange;
                     break;
-                case MSTraceType.Tic:
+                case MSTraceType.TotalIon:
                     traceTypeValue = ExtractionParametersResources.EnumValue_TIC;
                     break;
                 default:

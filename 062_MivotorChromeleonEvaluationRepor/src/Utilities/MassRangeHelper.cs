@@ -6,6 +6,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
     using System.Linq;
     using Mivotor.Chromeleon.Common.DataTypes;
     using Mivotor.Chromeleon.Data;
+    using Mivotor.Chromeleon.Data.Utilities;
+    using Mivotor.Chromeleon.Functionality.DataItemUtilities;
     using Mivotor.Chromeleon.RawData;
 
     /// <summary>
@@ -100,6 +102,32 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             return string.Join(culture.TextInfo.ListSeparator, massRanges.Select(range => range.Low == range.High
                 ? range.Low.ToString(format, culture)
                 : range.Low.ToString(format, culture) + "-" + range.High.ToString(format, culture)));
+        }
+    }
+
+    /// <summary>Mass range texts of the signals of an injection.</summary>
+    public static class MassRangeLabelExtensions
+    {
+        /// <summary>
+        /// The ranges in the current culture, with the mass precision of the injection: that of its
+        /// processing method; without one (and with includeFilter) that of the first scan filter of
+        /// its MS raw data; else the factory default.
+        /// </summary>
+        public static string GetLocalizedMassRangeLabel(this IEnumerable<IMassRange> massRanges, IInjection injection, bool includeFilter = true)
+        {
+            int massPrecision = MsFactorySettings.Default.MassPrecision;
+            IProcessingMethod processingMethod = injection == null ? null : injection.TryGetProcessingMethod();
+            if (processingMethod != null)
+            {
+                massPrecision = processingMethod.GetMassPrecision();
+            }
+            else if (includeFilter && injection != null && injection.MSRawItems != null && injection.MSRawItems.Count > 0
+                && injection.MSRawItems[0].FileHeader != null && injection.MSRawItems[0].FileHeader.AutoFilters != null
+                && injection.MSRawItems[0].FileHeader.AutoFilters.Count > 0)
+            {
+                massPrecision = injection.MSRawItems[0].FileHeader.AutoFilters[0].GetMassPrecision();
+            }
+            return new MassRangeHelper(massPrecision).ToLocalizedString(massRanges);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
           else if (!string.Equals(signalMetadata.ChannelName, "MS_Quantitation",
               StringComparison.InvariantCultureIgnoreCase))
           {
-            mSAcqu.Append(ProcessingMethod.TicChannelDisplayName);
+            mSAcqu.Append(Mivotor.Chromeleon.Data.ProcessingMethod.TicChannelDisplayName);
           }
         }
       }
