@@ -448,7 +448,7 @@ namespace Mivotor.Chromeleon.RawData
 
         public bool IncludeReference { get; set; }
 
-        public List<MassRange> WriteableMassRanges { get; set; }
+        public List<MassRange> WriteableMassRanges { get; set; } = new List<MassRange>();
 
         public double? StartTime { get; set; }
 
