@@ -15,14 +15,6 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     public class SpectrumFilter : ISpectrumFilter
     {
     }
-
-    public class SearchHitCollection : Collection<SearchHit>
-    {
-    }
-
-    public class PeakPurityResults
-    {
-    }
 }
 
 namespace Brimerel.Chromeleon.Peptide
