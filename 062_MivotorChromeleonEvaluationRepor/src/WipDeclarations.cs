@@ -8,14 +8,6 @@ using System.Collections.ObjectModel;
 
 namespace Mivotor.Chromeleon.Evaluation.Spectrum
 {
-    public interface ISpectrumEvaluator
-    {
-    }
-
-    public class SpectrumFilter : ISpectrumFilter
-    {
-    }
-
     public class SearchHitCollection : Collection<SearchHit>
     {
     }

@@ -64,6 +64,15 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             return match;
         }
 
+        /// <summary>
+        /// The match factor (0 to 100) of the spectrum with the reference spectrum under the match conditions;
+        /// penalty receives what the match lacks (100 - match).
+        /// </summary>
+        public static double ComputeSpectraMatchFactor(IDataPointList spectrum, IDataPointList reference, ISpectraCompareConditions conditions, ref double penalty)
+        {
+            return new CompareSpectra(reference, conditions).ComputeMatch(spectrum, ref penalty);
+        }
+
         private double[] Derive(List<double> wavelengths, double[] values)
         {
             int order = m_Conditions.SpectrumDerivative == SpectrumDerivative.None ? 0

@@ -35,15 +35,20 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
         public ISpectralFieldReader SpectralFieldReader { get; private set; }
 
         /// <summary>The spectrum of the peak at the time (its apex time, say).</summary>
-        public ISpectrum GetPeakSpectrum(IPeak peak, double time)
+        public IEvaluatedSpectrum GetPeakSpectrum(IPeak peak, double time)
         {
             if (peak == null)
             {
                 throw new ArgumentNullException("peak");
             }
-            ISpectrum spectrum = SpectralFieldReader.InterpolateSpectrum(time);
+            ISpectrum interpolated = SpectralFieldReader.InterpolateSpectrum(time);
+            if (interpolated == null)
+            {
+                return null;
+            }
+            var spectrum = new EvaluatedSpectrum(new DataPointList(interpolated), time, interpolated.ScanAxis, interpolated.SignalAxis);
             var method = m_Chromatogram.ProcessingMethod;
-            if (spectrum == null || method == null || method.UVSettings == null
+            if (method == null || method.UVSettings == null
                 || method.UVSettings.BackgroundSubtractionMode != BackgroundSubtractionMode.PeakDependantSubtraction)
             {
                 return spectrum;
@@ -55,14 +60,28 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             ISpectrum rightSpectrum = SpectralFieldReader.InterpolateSpectrum(right);
             double ratio = right > left ? (time - left) / (right - left) : 0.5;
             var points = new DataPointList(spectrum.Count);
+            var backgroundPoints = new DataPointList(spectrum.Count);
             for (int i = 0; i < spectrum.Count; i++)
             {
                 double x = spectrum[i].X;
                 double background = (1 - ratio) * LinearInterpolation.InterpolateAt(x, leftSpectrum).Y
                     + ratio * LinearInterpolation.InterpolateAt(x, rightSpectrum).Y;
+                backgroundPoints.Add(new DataPoint(x, background));
                 points.Add(new DataPoint(x, spectrum[i].Y - background));
             }
-            return new RawData.Spectrum(points, time, spectrum.ScanAxis, spectrum.SignalAxis);
+            return new EvaluatedSpectrum(points, time, spectrum.ScanAxis, spectrum.SignalAxis)
+            {
+                UncorrectedSpectrum = spectrum,
+                BackgroundSpectrum = new RawData.Spectrum(backgroundPoints, time, spectrum.ScanAxis, spectrum.SignalAxis),
+                LeftBackgroundSubtracted = true,
+                LeftBackgroundStartTime = left,
+                LeftBackgroundEndTime = left,
+                LeftBackgroundSpectraCount = 1,
+                RightBackgroundSubtracted = true,
+                RightBackgroundStartTime = right,
+                RightBackgroundEndTime = right,
+                RightBackgroundSpectraCount = 1,
+            };
         }
     }
 
