@@ -28,6 +28,12 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>The scan as the raw file library gives it.</summary>
         public Scan Scan { get; private set; }
 
+        /// <summary>The points are the scan's centroid peaks where it has them, or a scan acquired as centroids.</summary>
+        public bool IsCentroid
+        {
+            get { return Scan.HasCentroidStream || (Scan.ScanStatistics != null && Scan.ScanStatistics.IsCentroidScan); }
+        }
+
         /// <summary>The base peak intensity of the scan statistics, else the highest point.</summary>
         public double BasePeakIntensity
         {

@@ -2,8 +2,6 @@
 // declarations need so that its method bodies can be compiled and counted. Each one leaves this file when it
 // is written for real in the part (or new part) whose namespace it continues:
 // - Mivotor.Chromeleon.Evaluation.Spectrum (092): spectrum evaluators and filters, library search hits, purity;
-// - Brimerel.Chromeleon.Peptide: peptide sequences and their formulas;
-// - BrimerelFisher.CommonCore.Element.Simulation: the MS vendor's isotope and mass simulation (a stand-in);
 using System.Collections.ObjectModel;
 
 namespace Mivotor.Chromeleon.Evaluation.Spectrum
@@ -25,24 +23,3 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
     }
 }
 
-namespace Brimerel.Chromeleon.Peptide
-{
-    public static class PeptideHelper
-    {
-    }
-}
-
-namespace BrimerelFisher.CommonCore.Element.Simulation
-{
-    public class MassSimulator
-    {
-    }
-
-    public enum Concentration
-    {
-        One,
-        Low,
-        High,
-        HundredPercent
-    }
-}

@@ -226,6 +226,9 @@ namespace Mivotor.Chromeleon.RawData
 
         /// <summary>The intensity of the highest peak of the spectrum.</summary>
         double BasePeakIntensity { get; }
+
+        /// <summary>Whether the points of the spectrum are centroids (peaks) rather than profile points.</summary>
+        bool IsCentroid { get; }
     }
 
     /// <summary>Reads the spectra of one spectral field (3D field) by index or time.</summary>

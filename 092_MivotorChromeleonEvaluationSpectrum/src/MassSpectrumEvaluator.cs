@@ -250,7 +250,7 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
         /// </summary>
         public static EvaluatedMassSpectrum WithPoints(IMassSpectrum source, IDataPointList points)
         {
-            var result = new EvaluatedMassSpectrum(points, source) { Scan = source.Scan };
+            var result = new EvaluatedMassSpectrum(points, source) { Scan = source.Scan, IsCentroid = source.IsCentroid };
             var evaluated = source as IEvaluatedSpectrum;
             if (evaluated == null)
             {
@@ -275,6 +275,9 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
         }
 
         public Scan Scan { get; private set; }
+
+        /// <summary>The points are centroids when those of the spectrum it was evaluated from are.</summary>
+        public bool IsCentroid { get; private set; }
 
         public double BasePeakIntensity
         {

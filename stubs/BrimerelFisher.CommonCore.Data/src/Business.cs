@@ -196,6 +196,69 @@ namespace BrimerelFisher.CommonCore.Data.Business
         public string ScanType { get; set; }
         public ToleranceMode ToleranceUnit { get; set; }
         public double MassResolution { get; set; }
+
+        /// <summary>
+        /// The scan with centroids made from its profile points (null without profile points): each local
+        /// maximum is a peak, at the intensity-weighted mean mass of its points above half its height, with
+        /// the height of its apex. The points of a scan acquired as centroids are taken as they are.
+        /// </summary>
+        public static Scan ToCentroid(Scan scan)
+        {
+            if (scan == null || scan.SegmentedScan == null || scan.SegmentedScan.Positions == null ||
+                scan.SegmentedScan.Intensities == null || scan.SegmentedScan.Positions.Length == 0)
+            {
+                return null;
+            }
+            double[] x = scan.SegmentedScan.Positions;
+            double[] y = scan.SegmentedScan.Intensities;
+            int n = System.Math.Min(x.Length, y.Length);
+            var masses = new System.Collections.Generic.List<double>();
+            var intensities = new System.Collections.Generic.List<double>();
+            bool centroidScan = scan.ScanStatistics != null && scan.ScanStatistics.IsCentroidScan;
+            for (int i = 0; i < n; i++)
+            {
+                if (centroidScan)
+                {
+                    masses.Add(x[i]);
+                    intensities.Add(y[i]);
+                    continue;
+                }
+                // A flat top counts once, at its first point.
+                if (y[i] <= 0 || (i > 0 && y[i - 1] >= y[i]) || (i + 1 < n && y[i + 1] > y[i]))
+                {
+                    continue;
+                }
+                double half = y[i] / 2;
+                double weight = 0, moment = 0;
+                for (int j = i; j >= 0 && y[j] >= half && (j == i || y[j] <= y[j + 1]); j--)
+                {
+                    weight += y[j];
+                    moment += y[j] * x[j];
+                }
+                for (int j = i + 1; j < n && y[j] >= half && y[j] <= y[j - 1]; j++)
+                {
+                    weight += y[j];
+                    moment += y[j] * x[j];
+                }
+                masses.Add(moment / weight);
+                intensities.Add(y[i]);
+            }
+            return new Scan
+            {
+                ScanStatistics = scan.ScanStatistics,
+                SegmentedScan = scan.SegmentedScan,
+                ScanType = scan.ScanType,
+                ToleranceUnit = scan.ToleranceUnit,
+                MassResolution = scan.MassResolution,
+                CentroidScan = new CentroidStream
+                {
+                    ScanNumber = scan.SegmentedScan.ScanNumber,
+                    Length = masses.Count,
+                    Masses = masses.ToArray(),
+                    Intensities = intensities.ToArray(),
+                },
+            };
+        }
     }
 
     /// <summary>Summary of the selected device's run.</summary>
