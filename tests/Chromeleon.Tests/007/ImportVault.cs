@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (018's test vault, tests/Chromeleon.Tests/018/DataVault.cs): every connection builds the transfer mappers of all item types, and 030's (injection queries) are not in the solution
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,4 +45,3 @@ namespace Chromeleon.Tests.DataImport
         }
     }
 }
-#endif

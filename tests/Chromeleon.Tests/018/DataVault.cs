@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until 030 (injection queries) is in the solution: every connection to a data vault builds the transfer mapper of its item type
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,4 +95,3 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         }
     }
 }
-#endif

@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // as 018's tests: until 011 (chromatograms), 030 (injection queries) and 033 (procedures) are in the solution, since every connection to a data vault builds the transfer mappers of their item types
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -202,4 +201,3 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
         }
     }
 }
-#endif

@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD && INJECTION_QUERY_IN_BUILD // until 030 (it needs 062, and 020) and the transfer mappers' parts (035, 011, 033) are in the solution; the vault is 018's test vault
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
@@ -116,4 +115,3 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
         }
     }
 }
-#endif

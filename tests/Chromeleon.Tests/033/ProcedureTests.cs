@@ -1,4 +1,3 @@
-#if PROCEDURES_IN_BUILD // until 033 is in the solution (it needs 035) and a vault stores new items through the item cache (018, 022)
 using System;
 using System.IO;
 using System.Linq;
@@ -154,4 +153,3 @@ namespace Mivotor.Chromeleon.Data.Procedures.Tests
         }
     }
 }
-#endif

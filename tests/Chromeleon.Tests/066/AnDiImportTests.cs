@@ -53,7 +53,6 @@ namespace Chromeleon.Tests.AnDiImport
             }
         }
 
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (ImportVault): 030 (injection queries) is not in the solution
         /// <summary>An AIA file becomes a sequence with its injection and the chromatogram as a signal.</summary>
         [Fact]
         public void AiaFileIsImportedAsSequenceWithInjectionAndSignal()
@@ -99,6 +98,5 @@ namespace Chromeleon.Tests.AnDiImport
             }
             Assert.Equal("Converting file \"" + file + "\" to GAML format failed. notes.cdf is not a netCDF file.", Assert.Single(messages));
         }
-#endif
     }
 }

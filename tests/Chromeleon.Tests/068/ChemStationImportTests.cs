@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (ImportVault): 030 (injection queries) is not in the solution
 using System;
 using System.IO;
 using System.Linq;
@@ -74,4 +73,3 @@ namespace Chromeleon.Tests.ChemStationImport
         }
     }
 }
-#endif

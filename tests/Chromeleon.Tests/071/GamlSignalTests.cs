@@ -1,4 +1,3 @@
-#if ITEM_TRANSFER_MAPPERS_IN_BUILD // until a data vault can be connected to (ImportVault): 030 (injection queries) is not in the solution
 using System;
 using System.IO;
 using System.Linq;
@@ -35,4 +34,3 @@ namespace Chromeleon.Tests.DataImportUtilities
         }
     }
 }
-#endif
