@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
 
             // Only net.tcp endpoints carry the server certificate identity; other schemes use the
             // plain address.
-            if (scheme ==  Uri.UriSchemeNetTcp)
+            if (CarriesCertificate(scheme))
             {
                 var serverCertificate = GetX509Certificate2();
                 endpointAddress = new EndpointAddress(serverAddress, EndpointIdentity.CreateX509CertificateIdentity(serverCertificate));
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
         {
             // A certificate is applied only for net.tcp bindings, the same rule that
             // GetEndPointAddress uses.
-            if (binding.Scheme == Uri.UriSchemeNetTcp)
+            if (CarriesCertificate(binding.Scheme))
             {
 
                 StandardChannelModifier.SetCertificate(channelFactory, GetX509Certificate2());
@@ -76,10 +76,19 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
 
         public void ApplyCertificateIfRequired(System.ServiceModel.Channels.Binding binding, ClientBase<T> clientBase)
         {
-            if (binding.Scheme == Uri.UriSchemeNetTcp)
+            if (CarriesCertificate(binding.Scheme))
             {
                 StandardChannelModifier.SetCertificate<T>(clientBase, GetX509Certificate2());
             }
+        }
+
+        /// <summary>
+        /// Certificates go with net.tcp, except for a binding without certificate that runs on
+        /// net.tcp in place of a local pipe (on Mono, see MonoLocalRawFileServerTransport).
+        /// </summary>
+        private bool CarriesCertificate(string scheme)
+        {
+            return scheme == Uri.UriSchemeNetTcp && !(Binding is Mivotor.Chromeleon.Common.WcfHosts.Binding.Creators.WcfAddressBindingBase);
         }
 
         public ServiceHost GetServiceHost(out ServiceEndpoint serviceEndpoint)
@@ -161,7 +170,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts
 
         protected void ApplyCertificateIfRequired(System.ServiceModel.Channels.Binding binding, ServiceHostBase serviceHost)
         {
-            if (binding.Scheme == Uri.UriSchemeNetTcp)
+            if (CarriesCertificate(binding.Scheme))
             {
                 ServiceHostHelper.SetCertificate(serviceHost, GetX509Certificate2());
             }

@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Common.WcfHosts.Binding.Creators
             return null;
         }
 
-        public string GetAdaptedAddress(string serviceAddress)
+        public virtual string GetAdaptedAddress(string serviceAddress)
         {
             // No V2 suffix is added, because without a certificate the address is not split by
             // certificate version.
@@ -89,9 +89,16 @@ namespace Mivotor.Chromeleon.Common.WcfHosts.Binding.Creators
         {
         }
 
+        public override string GetAdaptedAddress(string serviceAddress)
+        {
+            return MonoLocalRawFileServerTransport.AdaptAddress(serviceAddress, 0);
+        }
+
         public Binding GetBinding(string serviceAddress)
         {
             IServiceBindingSettings serviceBindingSettings = ServiceBindingSettingsFactory.GetServiceBindingSettings(ServiceBindingSettingType.LegacyRawFileServer);
+            if (MonoLocalRawFileServerTransport.IsAdaptedAddress(serviceAddress))
+                return MonoLocalRawFileServerTransport.CreateBinding(serviceBindingSettings);
             Binding binding = BindingFactory.CreateBinding(serviceAddress, serviceBindingSettings);
             return binding;
         }
@@ -108,9 +115,16 @@ namespace Mivotor.Chromeleon.Common.WcfHosts.Binding.Creators
         {
         }
 
+        public override string GetAdaptedAddress(string serviceAddress)
+        {
+            return MonoLocalRawFileServerTransport.AdaptAddress(serviceAddress, 1);
+        }
+
         public virtual Binding GetBinding(string serviceAddress)
         {
             IServiceBindingSettings serviceBindingSettings = ServiceBindingSettingsFactory.GetServiceBindingSettings(ServiceBindingSettingType.RawFileServer);
+            if (MonoLocalRawFileServerTransport.IsAdaptedAddress(serviceAddress))
+                return MonoLocalRawFileServerTransport.CreateBinding(serviceBindingSettings);
             Binding binding = BindingFactory.CreateBinding(serviceAddress, serviceBindingSettings);
             return binding;
         }
