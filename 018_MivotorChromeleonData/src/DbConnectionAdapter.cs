@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.Data
             catch (Exception ex1)
             {
                 var errorMessage = String.Format(
-                    CultureInfo.CurrentCulture, ErrorMessages.CannotLoadChildrenData, parent);
+                    CultureInfo.CurrentCulture, ErrorMessages.CannotLoadChildrenData, parent, parent.GetType().Name);
                 var ex2 = ExceptionHelper.CreateAdapterException(errorMessage, ex1);
                 Log.ErrorFormat("[{0}] LoadPreFetchedData Item=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex2.ExtendedMessage(Environment.StackTrace), parent);
                 if (ex2 == ex1)
@@ -322,7 +322,7 @@ namespace Mivotor.Chromeleon.Data
             catch (Exception ex1)
             {
                 var errorMessage = String.Format(
-                    CultureInfo.CurrentCulture, ErrorMessages.CannotLoadChildrenData, parent);
+                    CultureInfo.CurrentCulture, ErrorMessages.CannotLoadChildrenData, parent, parent.GetType().Name);
                 var ex2 = ExceptionHelper.CreateAdapterException(errorMessage, ex1);
                 Log.ErrorFormat("[{0}] LoadChildrenData Item=\"{2}\"\r\n{1}", ConnectionManager.ConnectionId, ex2.ExtendedMessage(Environment.StackTrace), parent);
                 if (ex2 == ex1)

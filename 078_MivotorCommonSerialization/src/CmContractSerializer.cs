@@ -302,7 +302,8 @@ namespace Mivotor.Common.Serialization
 			if (string.IsNullOrEmpty(typeName) || (declaredType != null && GetStoredTypeName(declaredType) == typeName))
 				return declaredType ?? typeof(string);
 			var type = context.FindKnownType(typeName);
-			if (type == null && unknownTypeAs != null)
+			// A stored type that is not the declared one's (a client's type read by a server in the same process) is read as unknownTypeAs too.
+			if ((type == null || (declaredType != null && !declaredType.IsAssignableFrom(type))) && unknownTypeAs != null)
 				return unknownTypeAs;
 			if (type == null && declaredType != null && !declaredType.IsAbstract && declaredType != typeof(object))
 				return declaredType;

@@ -397,6 +397,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public Mivotor.Chromeleon.Data.DateTimeOffsetEx? UncheckedValueEx
         {
             get { return UncheckedValue.HasValue ? new Mivotor.Chromeleon.Data.DateTimeOffsetEx(UncheckedValue.Value, m_OffsetIsUnknown) : (Mivotor.Chromeleon.Data.DateTimeOffsetEx?)null; }
+            set
+            {
+                m_OffsetIsUnknown = value.HasValue && value.Value.OffsetIsUnknown;
+                UncheckedValue = value.HasValue ? value.Value.DateTimeOffset : (DateTimeOffset?)null;
+            }
         }
 
         /// <summary>The value of a date without offset, taken as local time; its type becomes the matching type with offset.</summary>

@@ -162,6 +162,8 @@ namespace Brimerel.DataImport.ChemStationImportPlugin.Readers
         TimeAxis = new Axis(Resources.Axis_Unit_Minutes, Resources.Axis_Label_Time),
         SignalAxis = new Axis(channel.Unit, Resources.Axis_Label_Signal),
         User = channel.Operator,
+        DetectorDevice = Path.GetFileNameWithoutExtension(channel.FileName),
+        DriverId = Resources.DriverId,
         IsFinished = true,
         IsContinuous = true,
       };

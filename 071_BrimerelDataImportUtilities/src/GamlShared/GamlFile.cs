@@ -91,6 +91,9 @@ namespace Brimerel.DataImport.GamlShared
                         TimeAxis = new Axis("min", (string)xdata.Attribute("label") ?? "Time"),
                         SignalAxis = new Axis((string)ydata.Attribute("units") ?? string.Empty, (string)ydata.Attribute("label") ?? string.Empty),
                         DetectorDevice = (string)trace.Attribute("technique") ?? string.Empty,
+                        Label = string.Empty,
+                        DriverId = string.Empty,
+                        User = string.Empty,
                         IsFinished = true,
                         IsContinuous = true,
                     };
