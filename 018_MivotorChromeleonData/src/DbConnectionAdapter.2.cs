@@ -456,7 +456,7 @@ namespace Mivotor.Chromeleon.Data
       }
       catch (Exception ex)
       {
-        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, signal);
+        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, signal, signal.GetType().Name);
         var exception = this.ExceptionHelper.CreateAdapterException(msg, ex);
         Log.ErrorFormat("[{0}] LoadSignalData Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exception.ExtendedMessage(Environment.StackTrace), signal);
         if (exception == ex)
@@ -680,7 +680,7 @@ namespace Mivotor.Chromeleon.Data
       }
       catch (Exception ex)
       {
-        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
         var exception = this.ExceptionHelper.CreateAdapterException(msg, ex);
         Log.ErrorFormat("[{0}] LoadFileHeader Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exception.ExtendedMessage(Environment.StackTrace), item);
         if (exception == ex)
@@ -712,7 +712,7 @@ namespace Mivotor.Chromeleon.Data
       }
       catch (Exception ex)
       {
-        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
         var exception = this.ExceptionHelper.CreateAdapterException(msg, ex);
         Log.ErrorFormat("[{0}] ExtractMSSignal Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exception.ExtendedMessage(Environment.StackTrace), item);
         if (exception == ex)
@@ -738,7 +738,7 @@ namespace Mivotor.Chromeleon.Data
       }
       catch (Exception ex)
       {
-        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+        var msg = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
         var exception = this.ExceptionHelper.CreateAdapterException(msg, ex);
         Log.ErrorFormat("[{0}] ExtractMSSignals Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exception.ExtendedMessage(Environment.StackTrace), item);
         if (exception == ex)

@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 // The format arguments are ordered so that the item appears on the first line and
                 // the extended message with stack trace follows; {2} is the item and {1} the stack
@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractNearestScan Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractAverageScan Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 // The suffix 2 tells this overload apart from the scan-range overload in the log.
                 Log.ErrorFormat("[{0}] ExtractAverageScan2 Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
@@ -203,7 +203,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractScans Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] GetStatusLog Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -294,7 +294,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] GetTuneData Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] GetInstrumentMethods Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -371,7 +371,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] LoadOnlineFileHeader Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -402,7 +402,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] LoadOnlineFilters Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractOnlineMSSignal Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -469,7 +469,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                var message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                var message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractOnlineLatestScan Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
@@ -494,7 +494,7 @@ namespace Mivotor.Chromeleon.Data
             }
             catch (Exception ex)
             {
-                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item);
+                string message = string.Format(CultureInfo.CurrentCulture, ErrorMessages.CannotLoadRawData, item, item.GetType().Name);
                 var exAdapter = ExceptionHelper.CreateAdapterException(message, ex);
                 Log.ErrorFormat("[{0}] ExtractScanStatistics Item=\"{2}\"\r\n{1}", this.ConnectionManager.ConnectionId, exAdapter.ExtendedMessage(Environment.StackTrace), item);
                 if (exAdapter == ex)
