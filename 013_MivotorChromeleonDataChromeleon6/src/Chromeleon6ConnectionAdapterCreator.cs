@@ -6,7 +6,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 {
     /// <summary>
     /// Builds the adapter of a legacy data vault (a data source of Chromeleon 6.8 or earlier). The
-    /// data layer's adapter factory creates it by name for the connection adapter "Legacy".
+    /// data layer's adapter factory creates it by name for the connection adapter "Chromeleon6Legacy".
     /// </summary>
     internal class Chromeleon6ConnectionAdapterCreator : IAdapterCreator
     {

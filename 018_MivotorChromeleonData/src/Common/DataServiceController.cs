@@ -22,23 +22,6 @@ namespace Mivotor.Chromeleon.Data
         private static readonly object s_SyncRoot = new object();
         private static object s_Controller;
 
-        private static object s_InProcessServer;
-
-        /// <summary>
-        /// Makes the object the in-process server of this process where the data server assembly
-        /// is not loaded: an object with the public methods of that assembly's controller
-        /// (GetInternalServerService, GetInternalDataVaultService). A process that hosts the data
-        /// vault services in another way, or a test of the data layer, supplies its server so;
-        /// null withdraws it.
-        /// </summary>
-        internal static void UseInProcessServer(object server)
-        {
-            lock (s_SyncRoot)
-            {
-                s_InProcessServer = server;
-            }
-        }
-
         /// <summary>Opens the hosts of the in-process server, if the data server assembly is present.</summary>
         public static void StartService()
         {
@@ -90,12 +73,11 @@ namespace Mivotor.Chromeleon.Data
             {
                 lock (s_SyncRoot)
                 {
-                    object controller = s_Controller ?? s_InProcessServer;
-                    if (controller == null)
+                    if (s_Controller == null)
                     {
                         throw new DataVaultServiceException(DataVaultError.ServiceError);
                     }
-                    return controller;
+                    return s_Controller;
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Data.Configuration
 
         public override string ConnectionAdapter
         {
-            get { return "Legacy"; }
+            get { return "Chromeleon6Legacy"; }
         }
 
         [CmDataMember]

@@ -1,21 +1,19 @@
 using System;
-using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Linq;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Commands;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Common.Serialization;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
 {
     /// <summary>
     /// A sequence of a Chromeleon 6 data source, read into data items through the data vault
-    /// adapter the data layer makes for legacy vaults (over the SDK stand-in's store).
+    /// adapter the data layer makes for legacy vaults (over the SDK stand-in's store), the data
+    /// source mounted on the data vault server the program runs in its own process.
     /// </summary>
     public class Chromeleon6SequenceTests : IDisposable
     {
@@ -53,14 +51,27 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         [Fact]
         public void SequenceIsReadWithItsInjections()
         {
-            using (var cache = new ItemCache())
+            // The data folder of this computer's user, where the program keeps the vaults its own
+            // data vault server serves, is one of the test's own.
+            var previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_Folder, "data"));
+            // The services of the program's own configuration only (ServiceLocations.xml).
+            var scope = new ServiceLocatorScope();
+            try
             {
-                ItemCache.Current = cache;
-                // The data layer's unit test mode reaches the data vault server in this process.
-                ItemCache.IsUnitTest = true;
-                DataServiceController.UseInProcessServer(new LegacyVaultServer(DataSourceName));
-                try
+                // The legacy data source is mounted in the server's configuration as the program
+                // mounts it.
+                var configuration = new DataVaultServiceConfiguration(Guid.NewGuid());
+                configuration.DataVaultConfigurations.Add(new DataVaultConfiguration(Guid.NewGuid(), DataSourceName,
+                    new LegacyDataVaultConnectionParameters { Name = DataSourceName }));
+                new DataVaultServiceConfigurationManager(new DataVaultServiceConfigurationStorage(), true).Save(configuration, DataSourceUserLevel.Remote);
+
+                using (var cache = new ItemCache())
                 {
+                    // The data layer's unit test mode reaches this computer's data vault server
+                    // in this process.
+                    ItemCache.Current = cache;
+                    ItemCache.IsUnitTest = true;
                     var dataSource = ItemCache.GetItem<IDataSource>(new Uri("chrom://localhost/" + DataSourceName));
 
                     var folder = (IParentItem)dataSource.Children.Single(c => c.Name == "Project");
@@ -73,65 +84,13 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                     Assert.Equal("first", injections[0].Comment.Value);
                     Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.BindingValue);
                 }
-                finally
-                {
-                    DataServiceController.UseInProcessServer(null);
-                }
             }
-        }
-
-        /// <summary>
-        /// The data vault server of this machine and the service of its vault (the data server part
-        /// is not in the build): it names the host and lists the one legacy vault, whose
-        /// configuration holds the connection parameters of a legacy vault. It takes no locks.
-        /// </summary>
-        private sealed class LegacyVaultServer : IDataServerService, IDataSourceService
-        {
-            private readonly DataItemInfo m_Host = new DataItemInfo(Guid.NewGuid(), Guid.NewGuid(), ItemTypeId.DataSourceHost, "localhost");
-            private readonly DataItemInfo m_Vault;
-
-            public LegacyVaultServer(string vaultName)
+            finally
             {
-                var id = Guid.NewGuid();
-                m_Vault = new DataItemInfo(id, id, ItemTypeId.DataSource, vaultName, m_Host.Id, 1);
+                ItemCache.Current = null;
+                scope.Dispose();
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", previousDataHome);
             }
-
-            public IDataService GetInternalServerService() { return this; }
-
-            public IDataSourceService GetInternalDataVaultService(string dataVault) { return this; }
-
-            public DataItemInfo GetServerIdentification() { return m_Host; }
-
-            public ICollection<DataItemInfo> GetChildren(Guid parentId)
-            {
-                return parentId == m_Host.Id ? new List<DataItemInfo> { m_Vault } : new List<DataItemInfo>();
-            }
-
-            public DataSet LoadData(Guid id, ItemTypeId itemTypeId)
-            {
-                if (id != m_Vault.Id)
-                {
-                    return new DataSet();
-                }
-                var parameters = new LegacyDataVaultConnectionParameters { Name = m_Vault.Name };
-                return new DataVaultConfigurationConverter().ToDataSet(new DataVaultConfiguration(m_Vault.Id, m_Vault.Name, parameters));
-            }
-
-            public void MountDataSource(DataItemInfo info, DataSet configurationDataSet) { throw new NotSupportedException(); }
-            public void UnmountDataSource(Guid id) { throw new NotSupportedException(); }
-            public void ReconfigureDataSource(DataItemInfo info, DataSet configurationDataSet) { throw new NotSupportedException(); }
-            public void Reconfigure() { throw new NotSupportedException(); }
-            public void UpdateSettings(DataSet dataSet) { throw new NotSupportedException(); }
-            public void SetUnavailability(DataItemInfo info, DataSet unavailabilityDataSet) { throw new NotSupportedException(); }
-            public DataSet GetUnavailability(DataItemInfo info) { throw new NotSupportedException(); }
-            public void PublishDiscoveryInfo() { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<AcquireLocksResult> AcquireLocks(XmlSerializationAdapter<AcquireLocksCommand> command) { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<ReleaseLocksResult> ReleaseLocks(XmlSerializationAdapter<ReleaseLocksCommand> command) { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<HeartBeatResult> DoHeartBeat(XmlSerializationAdapter<HeartBeatCommand> command) { throw new NotSupportedException(); }
-            public void LogOffClient(XmlSerializationAdapter<LogOffCommand> command) { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<BulkResult> ExecuteCommandBulk(XmlSerializationAdapter<BulkCommand> commands) { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<RevokeLocksResult> RevokeLocks(XmlSerializationAdapter<RevokeLocksCommand> command) { throw new NotSupportedException(); }
-            public XmlSerializationAdapter<GetInfoResult> GetInfo(XmlSerializationAdapter<GetInfoCommand> command) { throw new NotSupportedException(); }
         }
     }
 }
