@@ -19,6 +19,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
 
         public void Dispose()
         {
+            ItemCache.Current.Dispose();
             ItemCache.Current = null;
         }
 

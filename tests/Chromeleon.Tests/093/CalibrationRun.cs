@@ -43,6 +43,7 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration.Tests
 
         public void Dispose()
         {
+            ItemCache.Current.Dispose();
             ItemCache.Current = null;
         }
 
