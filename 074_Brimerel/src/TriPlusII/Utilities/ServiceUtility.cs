@@ -30,6 +30,15 @@ namespace Brimerel.TriPlusII.Utilities
             }
             binding.SendTimeout = timeout;
             binding.ReceiveTimeout = timeout;
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono's transaction flow element leaves a completed TransactionScope on the thread that opens a host
+                // or calls through the channel (the data layer then refuses that thread's next operation); the
+                // contracts flow no transactions, so on Mono the binding goes without it.
+                var elements = binding.CreateBindingElements();
+                elements.Remove<System.ServiceModel.Channels.TransactionFlowBindingElement>();
+                binding = new System.ServiceModel.Channels.CustomBinding(elements) { SendTimeout = timeout, ReceiveTimeout = timeout };
+            }
             return binding;
         }
 
