@@ -177,7 +177,7 @@ namespace Mivotor.Chromeleon.Shell
             // PreferencesForm
             // 
             this.AcceptButton = this.m_ButtonOK;
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.ChromeleonPreferences);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Tools_Preferences);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.m_ButtonCancel;

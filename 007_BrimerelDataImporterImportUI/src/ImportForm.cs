@@ -283,7 +283,7 @@ namespace Brimerel.DataImporter.ImportUI
         void ShowHelp()
         {
             var helpManager = new HelpManager();
-            helpManager.DisplayTopicId(this, HelpTopicId.ImportData_Chromeleon);
+            helpManager.DisplayTopicId(this, HelpTopicId.Import_Main_Window);
         }
 
         void OnHelpRequested(object sender, HelpEventArgs hlpevent)

@@ -142,7 +142,7 @@ namespace Brimerel.DataImporter.ImportUI
 		void ShowHelp()
 		{
 			HelpManager helpManager = new HelpManager();
-			helpManager.DisplayTopicId(this, HelpTopicId.DataImporterProgress);
+			helpManager.DisplayTopicId(this, HelpTopicId.Import_Progress_Window);
 		}
 
 		// Called in an arbitrary thread context.

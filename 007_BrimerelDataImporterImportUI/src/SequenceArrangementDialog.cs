@@ -513,7 +513,7 @@ namespace Brimerel.DataImporter.ImportUI
     private void ShowHelp()
     {
       var helpManager = new HelpManager();
-      helpManager.DisplayTopicId(this, HelpTopicId.ImportDataSequenceArrangementDialog);
+      helpManager.DisplayTopicId(this, HelpTopicId.Import_SequenceOrganizer);
     }
 
     private void SequenceArrangementDialogHelpButtonClicked(object sender, CancelEventArgs e)

@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             // 
             // m_FormBackgroundPanel
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_FormBackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.CustomVariables);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_FormBackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.Console_Data_CustomVariables);
             this.m_FormBackgroundPanel.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.BackwardDiagonal, System.Drawing.Color.WhiteSmoke, System.Drawing.Color.FromArgb(231, 243, 255));
             this.m_FormBackgroundPanel.Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
             this.m_FormBackgroundPanel.Controls.Add(this.m_DataVaultPicker);
@@ -184,7 +184,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             // 
             // CustomVariablesBrowser
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.CustomVariables);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Data_CustomVariables);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
             this.BackColor = System.Drawing.SystemColors.Control;
             this.Controls.Add(this.m_FormBackgroundPanel);

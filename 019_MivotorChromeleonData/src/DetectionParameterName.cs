@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Data
     /// The minimum area required for Chromeleon to recognize a peak.
     /// </summary>
     [ResourceDescription("MinimumArea", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMinimumArea)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumArea)]
     MinimumArea = 0,
 
     /// <summary>
@@ -27,14 +27,14 @@ namespace Mivotor.Chromeleon.Data
     /// Chromeleon will reject it if it is eluted within the void volume.
     /// </summary>
     [ResourceDescription("MaximumAreaReject", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMaximumAreaReject)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumAreaReject)]
     MaximumAreaReject = 1,
 
     /// <summary>
     /// The minimum height required for Chromeleon to recognize a peak.
     /// </summary>
     [ResourceDescription("MinimumHeight", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMinimumHeight)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumHeight)]
     MinimumHeight = 2,
 
     /// <summary>
@@ -42,14 +42,14 @@ namespace Mivotor.Chromeleon.Data
     /// Chromeleon will reject it if is eluted within the void volume.
     /// </summary>
     [ResourceDescription("MaximumHeightReject", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMaximumHeightReject)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumHeightReject)]
     MaximumHeightReject = 3,
 
     /// <summary>
     /// The minimum width required for Chromeleon to recognize a peak.
     /// </summary>
     [ResourceDescription("MinimumWidth", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMinimumWidth)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumWidth)]
     MinimumWidth = 5,
 
     /// <summary>
@@ -57,35 +57,35 @@ namespace Mivotor.Chromeleon.Data
     /// Chromeleon will reject it if it is eluted within the void volume.
     /// </summary>
     [ResourceDescription("MaximumWidth", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMaximumWidth)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumWidth)]
     MaximumWidth = 6,
 
     /// <summary>
     /// The rider threshold.
     /// </summary>
     [ResourceDescription("RiderThreshold", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterRiderThreshold)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_RiderThreshold)]
     RiderThreshold = 7,
 
     /// <summary>
     /// The maximum rider ratio.
     /// </summary>
     [ResourceDescription("MaximumRiderRatio", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterMaximumRiderRatio)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumRiderRatio)]
     MaximumRiderRatio = 8,
 
     /// <summary>
     /// Rider skimming.
     /// </summary>
     [ResourceDescription("RiderSkimming", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterRiderSkimming)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_RiderSkimming)]
     RiderSkimming = 9,
 
     /// <summary>
     /// The peak shoulder threshold.
     /// </summary>
     [ResourceDescription("PeakShoulderThreshold", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterPeakShoulderThreshold)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakShoulderThreshold)]
     PeakShoulderThreshold = 10,
 
     /// <summary>
@@ -93,84 +93,84 @@ namespace Mivotor.Chromeleon.Data
     /// equal to the rider threshold. You can enter a value of 0, 1, or 2.
     /// </summary>
     [ResourceDescription("FrontRidersToMainPeak", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterFrontRidersToMainPeak)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_FrontRidersToMainPeak)]
     FrontRidersToMainPeak = 11,
 
     /// <summary>
     /// Specifies how Chromeleon integrates peaks with negative components.
     /// </summary>
     [ResourceDescription("DetectNegativePeaks", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterDetectNegativePeaks)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_DetectNegativePeaks)]
     DetectNegativePeaks = 12,
 
     /// <summary>
     /// The baseline level at which to lock the baseline at the current level.
     /// </summary>
     [ResourceDescription("LockBaseline", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterLockBaseline)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_LockBaseline)]
     LockBaseline = 13,
 
     /// <summary>
     /// Points that define the baseline.
     /// </summary>
     [ResourceDescription("BaselinePoint", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterBaselinePoint)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_BaselinePoint)]
     BaselinePoint = 14,
 
     /// <summary>
     /// The beginning and ending points for an individual peak.
     /// </summary>
     [ResourceDescription("ValleyToValley", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterValleyToValley)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_ValleyToValley)]
     ValleyToValley = 15,
 
     /// <summary>
     /// The inhibit integration parameter.
     /// </summary>
     [ResourceDescription("InhibitIntegration", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterInhibitIntegration)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_InhibitIntegration)]
     InhibitIntegration = 16,
 
     /// <summary>
     /// The sensitivity.
     /// </summary>
     [ResourceDescription("Sensitivity", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterSensitivity)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_Sensitivity)]
     Sensitivity = 17,
 
     /// <summary>
     /// The peak slice.
     /// </summary>
     [ResourceDescription("PeakSlice", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterPeakSlice)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakSlice)]
     PeakSlice = 18,
 
     /// <summary>
     /// The sensitivity factor of the front part of double peaks.
     /// </summary>
     [ResourceDescription("FrontingSensitivityFactor", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterFrontingSensitivityFactor)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_FrontingSensitivityFactor)]
     FrontingSensitivityFactor = 19,
 
     /// <summary>
     /// The sensitivity factor of the tail part of double peaks.
     /// </summary>
     [ResourceDescription("TailingSensitivityFactor", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterTailingSensitivityFactor)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_TailingSensitivityFactor)]
     TailingSensitivityFactor = 20,
 
     /// <summary>
     /// The peak group start.
     /// </summary>
     [ResourceDescription("PeakGroupStart", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterPeakGroupStart)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakGroupStart)]
     PeakGroupStart = 21,
 
     /// <summary>
     /// The peak group end.
     /// </summary>
     [ResourceDescription("PeakGroupEnd", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterPeakGroupEnd)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakGroupEnd)]
     PeakGroupEnd = 22,
 
     /// <summary>
@@ -178,7 +178,7 @@ namespace Mivotor.Chromeleon.Data
     /// You can enter the value 0 (zero), 1, or 2.
     /// </summary>
     [ResourceDescription("VoidVolumeTreatment", typeof(global::Mivotor.Chromeleon.Data.Interfaces.Resources.Detection))]
-    [HelpTopic(HelpTopicId.DetectionParameterVoidVolumeTreatment)]
+    [HelpTopic(HelpTopicId.ProcMetEdit_DetPar_VoidVolumeTreatment)]
     VoidVolumeTreatment = 23,
 
     /// <summary>

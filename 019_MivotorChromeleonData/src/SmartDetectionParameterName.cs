@@ -30,84 +30,84 @@ namespace Mivotor.Chromeleon.Data
 		///Inhibit Integration.
 		///</summary>
 		[ResourceDescription("InhibitIntegration", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Inhibit_Integration)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_InhibitIntegration)]
 		InhibitIntegration = 0,
 
 		///<summary>
 		///Baseline Type.
 		///</summary>
 		[ResourceDescription("BaselineType", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Baseline_Type)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_BaselineType)]
 		BaselineType,
 
 		///<summary>
 		///Baseline Point.
 		///</summary>
 		[ResourceDescription("BaselinePoint", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Baseline_Point)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_BaselinePoint)]
 		BaselinePoint,
 
 		///<summary>
 		///MinimumBaselineBoxWidth.
 		///</summary>
 		[ResourceDescription("MinimumBaselineBoxWidth", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Baseline_Box_Width)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumBaselineBoxWidth)]
 		MinimumBaselineBoxWidth,
 
 		///<summary>
 		///MinimumArea.
 		///</summary>
 		[ResourceDescription("MinimumArea", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Peak_Area)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumArea)]
 		MinimumArea,
 
 		///<summary>
 		///Minimum peak height.
 		///</summary>
 		[ResourceDescription("MinimumHeight", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Peak_Height)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumHeight)]
 		MinimumHeight,
 
 		///<summary>
 		///Minimum signal-to-noise ratio.
 		///</summary>
 		[ResourceDescription("MinimumSignalNoiseRatio", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Signal_Noise_Ratio)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumSignalNoiseRatio)]
 		MinimumSignalNoiseRatio,
 
 		///<summary>
 		///MinimumRelativeHeight.
 		///</summary>
 		[ResourceDescription("MinimumRelativeHeight", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Relative_Height)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumRelativeHeight)]
 		MinimumRelativeHeight,
 
 		///<summary>
 		///MinimumRelativeArea.
 		///</summary>
 		[ResourceDescription("MinimumRelativeArea", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Relative_Area)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumRelativeArea)]
 		MinimumRelativeArea,
 
 		///<summary>
 		///MaximumWidth.
 		///</summary>
 		[ResourceDescription("MaximumWidth", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Maximum_Peak_Width)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumWidth)]
 		MaximumWidth,
 
 		///<summary>
 		///MinimumWidth.
 		///</summary>
 		[ResourceDescription("MinimumWidth", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Minimum_Peak_Width)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumWidth)]
 		MinimumWidth,
 
 		///<summary>
 		///Detect Shoulder Peaks.
 		///</summary>
 		[ResourceDescription("DetectShoulderPeaks", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Detecting_Overlapping_Peaks)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_DetectShoulderPeaks)]
 		DetectShoulderPeaks,
 
 		///<summary>
@@ -121,84 +121,84 @@ namespace Mivotor.Chromeleon.Data
 		///MinimumRiderRatio.
 		///</summary>
 		[ResourceDescription("MinimumRiderRatio", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_RiderMinimum_Rider_Ratio)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MinimumRiderRatio)]
 		MinimumRiderRatio,
 
 		///<summary>
 		///MaximumRiderRatio.
 		///</summary>
 		[ResourceDescription("MaximumRiderRatio", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_RiderMaximum_Rider_Ratio)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_MaximumRiderRatio)]
 		MaximumRiderRatio,
 
 		///<summary>
 		///RiderSkimming.
 		///</summary>
 		[ResourceDescription("RiderSkimming", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_RiderSkimming)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_RiderSkimming)]
 		RiderSkimming,
 
 		///<summary>
 		///Fronting Sensitivity Factor.
 		///</summary>
 		[ResourceDescription("FrontingSensitivityFactor", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Fronting_Sensitivity_Factor)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_FrontingSensitivityFactor)]
 		FrontingSensitivityFactor,
 
 		///<summary>
 		///Tailing Sensitivity Factor.
 		///</summary>
 		[ResourceDescription("TailingSensitivityFactor", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Tailing_Sensitivity_Factor)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_TailingSensitivityFactor)]
 		TailingSensitivityFactor,
 
 		///<summary>
 		///PeakGroupStart.
 		///</summary>
 		[ResourceDescription("PeakGroupStart", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Peak_Group_Start)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakGroupStart)]
 		PeakGroupStart,
 
 		///<summary>
 		///PeakGroupEnd.
 		///</summary>
 		[ResourceDescription("PeakGroupEnd", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Peak_Group_End)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_PeakGroupEnd)]
 		PeakGroupEnd,
 
 		///<summary>
 		///RiderDetection.
 		///</summary>
 		[ResourceDescription("RiderDetection", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Detecting_Rider_Peaks)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_RiderDetection)]
 		RiderDetection,
 
 		///<summary>
 		///SnapBaseline.
 		///</summary>
 		[ResourceDescription("SnapBaseline", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Snap_Baseline)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_SnapBaseline)]
 		SnapBaseline,
 
 		///<summary>
 		///ConsiderVoidPeak.
 		///</summary>
 		[ResourceDescription("ConsiderVoidPeak", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Consider_void_peaks)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_ConsiderVoidPeak)]
 		ConsiderVoidPeak,
 
 		///<summary>
 		///SmoothingWidth.
 		///</summary>
 		[ResourceDescription("SmoothingWidth", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Smoothing_Width)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_SmoothingWidth)]
 		SmoothingWidth,
 
 		///<summary>
 		///BaselineNoiseRange.
 		///</summary>
 		[ResourceDescription("BaselineNoiseRange", typeof(Detection))]
-		[HelpTopic(HelpTopicId.Properties_Dialog_Detection_Baseline_Noise_Range)]
+		[HelpTopic(HelpTopicId.ProcMetEdit_DetPar_BaselineNoiseRange)]
 		BaselineNoiseRange,
 
 		///<summary>

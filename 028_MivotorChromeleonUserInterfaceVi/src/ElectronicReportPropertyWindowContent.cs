@@ -161,8 +161,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 		{
 			switch (index)
 			{
-				case 0: return HelpTopicId.ElectronicReportGeneralProperties;
-        case 1: return HelpTopicId.SignatureStateProperties;
+				case 0: return HelpTopicId.eReport_General;
+        case 1: return HelpTopicId.eReport_Properties_SignatureState;
 				// Any index other than 0 or 1 gets the report-wide topic instead of failing.
 				default: return HelpTopicId.ElectronicReportProperties;
 			}

@@ -379,7 +379,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 			this.m_GridDataObjects.Appearance.AnyRecordFieldCell.WrapText = false;
 			this.m_GridDataObjects.Appearance.ColumnHeaderCell.TextMargins.Bottom = 2;
 			this.m_GridDataObjects.Appearance.ColumnHeaderCell.TextMargins.Top = 2;
-			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_GridDataObjects, Mivotor.Chromeleon.Help.HelpTopicId.NotAssigned);
+			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_GridDataObjects, Mivotor.Chromeleon.Help.HelpTopicId.None);
 			this.m_GridDataObjects.AutoPopulateRelations = false;
 			this.m_GridDataObjects.BackColor = System.Drawing.SystemColors.Window;
 			this.m_GridDataObjects.BorderStyle = System.Windows.Forms.BorderStyle.None;
@@ -419,7 +419,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 			// 
 			// m_ContextMenuDataObjects
 			// 
-			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ContextMenuDataObjects, Mivotor.Chromeleon.Help.HelpTopicId.NotAssigned);
+			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ContextMenuDataObjects, Mivotor.Chromeleon.Help.HelpTopicId.None);
 			this.m_ContextMenuDataObjects.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.m_MenuItemOpen,
             this.m_MenuItemSelectAll,
@@ -590,7 +590,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 			// 
 			// m_ContextMenuColumnHeaders
 			// 
-			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ContextMenuColumnHeaders, Mivotor.Chromeleon.Help.HelpTopicId.NotAssigned);
+			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ContextMenuColumnHeaders, Mivotor.Chromeleon.Help.HelpTopicId.None);
 			this.m_ContextMenuColumnHeaders.Name = "m_ContextMenuColumnHeaders";
 			this.m_ContextMenuColumnHeaders.ShowCheckMargin = true;
 			this.m_ContextMenuColumnHeaders.ShowImageMargin = false;
@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 			// 
 			// m_LabelGridText
 			// 
-			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelGridText, Mivotor.Chromeleon.Help.HelpTopicId.NotAssigned);
+			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelGridText, Mivotor.Chromeleon.Help.HelpTopicId.None);
 			this.m_LabelGridText.BackColor = System.Drawing.Color.White;
 			this.m_LabelGridText.ContextMenuStrip = this.m_ContextMenuDataObjects;
 			resources.ApplyResources(this.m_LabelGridText, "m_LabelGridText");

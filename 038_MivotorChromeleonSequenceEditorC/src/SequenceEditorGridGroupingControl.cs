@@ -452,7 +452,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                helpTopicId = HelpTopicId.SequenceEditorHelpProcessing;
                break;
             default :
-               helpTopicId = HelpTopicId.UnknownContext;
+               helpTopicId = HelpTopicId.None;
                break;
          }
 

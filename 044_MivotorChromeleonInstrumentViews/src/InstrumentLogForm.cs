@@ -582,7 +582,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_InstrumentLogView
             // 
-            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_InstrumentLogView, Mivotor.Chromeleon.Help.HelpTopicId.Undefined);
+            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_InstrumentLogView, Mivotor.Chromeleon.Help.HelpTopicId.None);
             m_InstrumentLogView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(m_InstrumentLogView, "m_InstrumentLogView");
             m_InstrumentLogView.EnableNextLogButton = true;
@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_StatusStrip
             // 
-            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_StatusStrip, Mivotor.Chromeleon.Help.HelpTopicId.Undefined);
+            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_StatusStrip, Mivotor.Chromeleon.Help.HelpTopicId.None);
             m_StatusStrip.Dock = Syncfusion.Windows.Forms.Tools.DockStyleEx.Bottom;
             m_StatusStrip.Items.AddRange(new ToolStripItem[] {
             m_LabelRowCount});
@@ -622,7 +622,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_PictureBoxProgress
             // 
             resources.ApplyResources(m_PictureBoxProgress, "m_PictureBoxProgress");
-            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_PictureBoxProgress, Mivotor.Chromeleon.Help.HelpTopicId.Undefined);
+            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_PictureBoxProgress, Mivotor.Chromeleon.Help.HelpTopicId.None);
             m_PictureBoxProgress.BackColor = System.Drawing.SystemColors.Window;
             m_PictureBoxProgress.Image = global::Mivotor.Chromeleon.InstrumentViews.Properties.Resources.UpdateProgress;
             m_PictureBoxProgress.Name = "m_PictureBoxProgress";
@@ -630,7 +630,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // InstrumentLogForm
             //
-            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.Undefined);
+            m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this, "$this");
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             Controls.Add(m_PictureBoxProgress);

@@ -664,7 +664,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     CaptionIcon = Properties.Resources.Troubleshooting_16x16,
                     PanelItem = data.PanelItem,
                     PanelSet = TroubleshootingPanelSet,
-                    HelpTopic = Help.HelpTopicId.Tabs_InstrumentsAndDevices_Troubleshooting,
+                    HelpTopic = Help.HelpTopicId.Console_Instruments_Troubleshooting,
                 };
 
                 // no subpanel is given, so the view shows the first top level custom panel.
@@ -704,7 +704,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     CaptionIcon = Properties.Resources.Device_16x16,
                     PanelItem = data.PanelItem,
                     PanelSet = DiagnosticsPanelSet,
-                    HelpTopic = Help.HelpTopicId.Tabs_InstrumentsAndDevices_Troubleshooting,
+                    HelpTopic = Help.HelpTopicId.Console_Instruments_Troubleshooting,
                 };
                 // no subpanel is given, so the view shows the first top level custom panel.
                 viewInfo.SubPanelName = string.Empty;

@@ -341,7 +341,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
       // MonitorBaselineChannelSelectorForm
       // 
       this.AcceptButton = this.m_ButtonOk;
-      this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.MonitorBaselineChannelSelectorForm);
+      this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Instruments_Select_Monitor_Channels);
       resources.ApplyResources(this, "$this");
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.CancelButton = this.m_ButtonCancel;

@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 			// 
 			// m_CheckResultsControl
 			// 
-			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_CheckResultsControl, HelpTopicId.ICDS_QueueView_CheckResultsPane);
+			this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_CheckResultsControl, HelpTopicId.Console_Instruments_ReadyCheckResults);
 			this.m_CheckResultsControl.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(99)))), ((int)(((byte)(146)))), ((int)(((byte)(206)))));
 			resources.ApplyResources(this.m_CheckResultsControl, "m_CheckResultsControl");
 			this.m_CheckResultsControl.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(16)))), ((int)(((byte)(65)))), ((int)(((byte)(140)))));

@@ -169,7 +169,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
         private void OnShowHelp (object sender, EventArgs e)
         {
-            m_SimpleHelpManagerProvider.Manager.DisplayTopicId (this, HelpTopicId.chr_troubleshooting);
+            m_SimpleHelpManagerProvider.Manager.DisplayTopicId (this, HelpTopicId.Console_Instruments_Troubleshooting);
         }
 
         protected override void Dispose (bool disposing)
@@ -203,7 +203,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_WebBrowser
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_WebBrowser, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_WebBrowser, Mivotor.Chromeleon.Help.HelpTopicId.None);
             // Layout values such as position, size and docking come from the view's resource file.
             resources.ApplyResources (this.m_WebBrowser, "m_WebBrowser");
             this.m_WebBrowser.Name = "m_WebBrowser";
@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_PanelVisible
             // 
             resources.ApplyResources (this.m_PanelVisible, "m_PanelVisible");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_PanelVisible, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_PanelVisible, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PanelVisible.BackColor = System.Drawing.SystemColors.Control;
             this.m_PanelVisible.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.m_PanelVisible.Controls.Add (this.m_WebBrowser);
@@ -224,13 +224,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_TableLayoutPods
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_TableLayoutPods, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_TableLayoutPods, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources (this.m_TableLayoutPods, "m_TableLayoutPods");
             this.m_TableLayoutPods.Name = "m_TableLayoutPods";
             // 
             // m_GradientPanel
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_GradientPanel, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_GradientPanel, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_GradientPanel.BackColor = System.Drawing.SystemColors.Control;
             this.m_GradientPanel.BackgroundColor = new Syncfusion.Drawing.BrushInfo (Syncfusion.Drawing.GradientStyle.BackwardDiagonal, System.Drawing.Color.LightSalmon, System.Drawing.Color.Snow);
             this.m_GradientPanel.Controls.Add (this.m_PictureBoxCaptionIcon);
@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_PictureBoxCaptionIcon
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_PictureBoxCaptionIcon, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_PictureBoxCaptionIcon, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PictureBoxCaptionIcon.BackColor = System.Drawing.Color.Transparent;
             this.m_PictureBoxCaptionIcon.Image = global::Mivotor.Chromeleon.InstrumentViews.Properties.Resources.Troubleshooting_16x16;
             resources.ApplyResources (this.m_PictureBoxCaptionIcon, "m_PictureBoxCaptionIcon");
@@ -255,7 +255,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_ButtonIconHelp
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_ButtonIconHelp, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_ButtonIconHelp, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonIconHelp.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonIconHelp.BackgroundColorActive = new Syncfusion.Drawing.BrushInfo (System.Drawing.Color.Transparent);
             this.m_ButtonIconHelp.BackgroundColorInactive = new Syncfusion.Drawing.BrushInfo (System.Drawing.Color.Transparent);
@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_ButtonIconOK
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_ButtonIconOK, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_ButtonIconOK, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonIconOK.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonIconOK.BackgroundColorActive = new Syncfusion.Drawing.BrushInfo (System.Drawing.Color.Transparent);
             this.m_ButtonIconOK.BackgroundColorInactive = new Syncfusion.Drawing.BrushInfo (System.Drawing.Color.Transparent);
@@ -301,14 +301,14 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_LabelTroubleshooting
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_LabelTroubleshooting, Mivotor.Chromeleon.Help.HelpTopicId.empty);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this.m_LabelTroubleshooting, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources (this.m_LabelTroubleshooting, "m_LabelTroubleshooting");
             this.m_LabelTroubleshooting.BackColor = System.Drawing.Color.Transparent;
             this.m_LabelTroubleshooting.Name = "m_LabelTroubleshooting";
             // 
             // TroubleshootingView
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this, Mivotor.Chromeleon.Help.HelpTopicId.chrTroubleshooting);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic (this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Instruments_Troubleshooting);
             resources.ApplyResources (this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.DarkGray;

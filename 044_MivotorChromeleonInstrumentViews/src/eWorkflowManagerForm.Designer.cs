@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // eWorkflowManagerForm
             // 
             this.AcceptButton = this.m_ButtonAccept;
-            this.m_HelpManagerProvider.SetAssociatedHelpTopic( this, Mivotor.Chromeleon.Help.HelpTopicId.eWorkflowManager );
+            this.m_HelpManagerProvider.SetAssociatedHelpTopic( this, Mivotor.Chromeleon.Help.HelpTopicId.Console_Instruments_eWorkflowManager );
             resources.ApplyResources( this, "$this" );
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add( this.m_ButtonLaunch );

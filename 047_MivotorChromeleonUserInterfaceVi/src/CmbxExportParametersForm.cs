@@ -319,7 +319,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
             // CmbxExportParametersForm
             // 
             this.AcceptButton = this.buttonAdvOk;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.CmbxExportParameters);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.RepDes_PrintExport_CMBXExportParameters);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.AutoValidate = System.Windows.Forms.AutoValidate.EnableAllowFocusChange;

@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
         static SpectraLibraryScreeningReportCategory m_NeutralInstance;
 
         SpectraLibraryScreeningReportCategory()
-            : base(SpectraLibraryScreeningVariableResources.NAME_SPECTRA_LIBRARY_SCREENING_CATEGORY, Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Cat_PDASpectraLibFilter)
+            : base(SpectraLibraryScreeningVariableResources.NAME_SPECTRA_LIBRARY_SCREENING_CATEGORY, Help.HelpTopicId.RepVar_SpectraLibraryScreening)
         {
             this.AddVariableDescription(
                 LibraryId,
@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"\"",
                 Constants.GeneralFormat,
                 ReportCategory.CreateAutoParameterDescription(0, 1, typeof(SpectraLibraryParameters)),
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Param_PDA_Spectra_Library);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_library);
 
             // Library-used requires one to two parameters, given by name or number and edited
             // through the spectra library selector control.
@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"\"",
                 Constants.GeneralFormat,
                 libUsedParams,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Is_Used);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_is_library_used);
 
             // Library count, threshold and the wavelength limits are numbers without parameters;
             // counts and thresholds use format "0", and the wavelengths use "0.0" with the "nm"
@@ -70,13 +70,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"\"",
                 "0",
                 NoParameters,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Count);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_library_count);
 
             this.AddStringVariableDescription(
                 MatchId,
                 SpectraLibraryScreeningVariableResources.MATCH,
                 SpectraLibraryScreeningVariableResources.MATCH_HEADER,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Match);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_match);
 
             this.AddVariableDescription(
                 ThresholdId,
@@ -86,13 +86,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"\"",
                 "0",
                 NoParameters,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Threshold);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_threshold);
 
             this.AddStringVariableDescription(
                 DerivativeId,
                 SpectraLibraryScreeningVariableResources.DERIVATIVE,
                 SpectraLibraryScreeningVariableResources.DERIVATIVE_HEADER,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Derivative);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_derivative);
 
             // Registered max before min; the order of these calls is likely the order in which the
             // variables are listed.
@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"nm\"",
                 "0.0",
                 NoParameters,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Wavelength_Max);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_wavelength_max);
 
             this.AddVariableDescription(
                 WavelengthMinId,
@@ -114,7 +114,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"nm\"",
                 "0.0",
                 NoParameters,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Wavelength_Min);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_wavelength_min);
 
             this.AddVariableDescription(
                 IsFilterActiveId,
@@ -124,13 +124,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
                 "\"\"",
                 Constants.GeneralFormat,
                 NoParameters,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Is_Filter_Active);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_is_filter_used);
 
             this.AddStringVariableDescription(
                 FilterId,
                 SpectraLibraryScreeningVariableResources.Filter_DisplayName,
                 SpectraLibraryScreeningVariableResources.Filter_Header,
-                Help.HelpTopicId.ProcMeth_Dlg_ReportObj_Var_PDA_Spectra_Library_Filter);
+                Help.HelpTopicId.RepVar_SpectraLibraryScreening_filter);
         }
 
         /// <summary>

@@ -316,7 +316,7 @@ namespace Mivotor.Chromeleon.Common.AdminConsole
       return SaveModificationsResult.Aborted;
     }
 
-    private const HelpTopicId m_HelpTopicId = HelpTopicId.Unknown;
+    private const HelpTopicId m_HelpTopicId = HelpTopicId.None;
 
     /// <summary>
     /// Gets the topic id for help.

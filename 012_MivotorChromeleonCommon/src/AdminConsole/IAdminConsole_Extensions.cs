@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.Common.AdminConsole
       }
 
       // An unknown topic falls back to the help index instead of a specific topic.
-      if (topic == HelpTopicId.Unknown)
+      if (topic == HelpTopicId.None)
       {
         adminConsole.HelpManager.DisplayIndex(control);
       }

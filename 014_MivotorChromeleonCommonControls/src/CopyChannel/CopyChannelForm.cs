@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.CommonControls.CopyChannel
     /// </summary>
     private void DisplayHelpTopic()
     {
-      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.CopyChannel);
+      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.PostAcquisition_CopyChannel);
     }
     #endregion
 

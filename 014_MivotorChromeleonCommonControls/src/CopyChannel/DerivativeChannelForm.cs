@@ -119,7 +119,7 @@ namespace Mivotor.Chromeleon.CommonControls.CopyChannel
     /// </summary>
     private void DisplayHelpTopic()
     {
-      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.DerivativeChannel);
+      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.PostAcquisition_Derivative);
     }
     #endregion
 

@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.CommonControls.CopyChannel
     /// </summary>
     private void DisplayHelpTopic()
     {
-      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.PowerLaw);
+      this.m_HelpManager.DisplayTopicId(this, HelpTopicId.PostAcquisition_PowerLaw);
     }
     #endregion
 

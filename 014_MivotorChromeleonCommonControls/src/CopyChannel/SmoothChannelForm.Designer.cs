@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.CommonControls.CopyChannel
 
 	    private void DisplayHelpTopic()
 	    {
-		    m_HelpManager.DisplayTopicId(this, Chromeleon.Help.HelpTopicId.DashboardSmoothChannel);
+		    m_HelpManager.DisplayTopicId(this, Chromeleon.Help.HelpTopicId.PostAcquisition_SmoothChannel);
 	    }
 
 		/// <summary>

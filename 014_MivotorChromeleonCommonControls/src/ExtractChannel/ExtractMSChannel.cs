@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
         /// <summary>
         /// Help topic that is associated with this dialog
         /// </summary>
-        public Help.HelpTopicId HelpId { get; set; } = Help.HelpTopicId.Chromeleon_Displaying_Detector_Data_04_02_FullScan_Channel_Wizard;
+        public Help.HelpTopicId HelpId { get; set; } = Help.HelpTopicId.MSChannelExtract_Dialog;
 
         /// <summary>
         /// Set to false after the user modifies the channel name

@@ -99,11 +99,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 		{
 			var query = dlg.DataItem as IInjectionQueryDataItem;
 			dlg.Text = Resources.QueryPropertiesTitle;
-			dlg.DefaultHelpTopic = HelpTopicId.ShowQueryProperties;
+			dlg.DefaultHelpTopic = HelpTopicId.Console_Data_Query_Properties;
 
 			// Always appears
 			var generalPage = new QueryProperties(query, channels);
-			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.ShowQueryProperties);
+			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.Console_Data_Query_Properties);
 
 			if (LockingComponent.SupportsLocking(query.DataSource))
 			{
@@ -116,11 +116,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 		{
 			var sequence = dlg.DataItem as ISequence;
 			dlg.Text = Resources.SequencePropertiesTitle;
-			dlg.DefaultHelpTopic = HelpTopicId.ShowSequenceProperties;
+			dlg.DefaultHelpTopic = HelpTopicId.Console_Data_Sequence_Properties;
 
 			// Always appears
 			var generalPage = new SequenceProperties(sequence);
-			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.ShowSequenceProperties);
+			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.Console_Data_Sequence_Properties);
 
 			if (LockingComponent.SupportsLocking(sequence.DataSource))
 			{
@@ -139,18 +139,18 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     signaturePage.Sequence = sequence;
                     // The signature page is passed a callback that adjusts its layout after it is
                     // added.
-                    dlg.AddPage(signaturePage, Resources.SignaturePropertiesTitle, HelpTopicId.ShowSignatureProperties, ModifySignatureProperties);
+                    dlg.AddPage(signaturePage, Resources.SignaturePropertiesTitle, HelpTopicId.Console_Data_Sequence_Signature_Properties, ModifySignatureProperties);
                 }
             }
             var notificationPage = new NotificationProperties(sequence);
-            dlg.AddPage(notificationPage, Resources.NotificationPropertiesTitle, HelpTopicId.ShowNotificationProperties);
+            dlg.AddPage(notificationPage, Resources.NotificationPropertiesTitle, HelpTopicId.Console_Data_Sequence_Notification_Properties);
 
 			if (DatabaseCapacity.CanGetInfo(sequence.DataSource))
 			{
 				var rawDataStatistics = new RawDataStatistics(sequence);
 				// Make transparent background
 				rawDataStatistics.BackColor = Color.White;
-				dlg.AddPage(rawDataStatistics, Resources.RawDataStatistics, HelpTopicId.ShowRawDataStatistics);
+				dlg.AddPage(rawDataStatistics, Resources.RawDataStatistics, HelpTopicId.Console_Data_DataVault_RawData_Statistics);
 			}
 		}
 
@@ -170,14 +170,14 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 		{
 			var folder = dlg.DataItem as IFolder;
 			dlg.Text = Resources.FolderPropertiesTitle;
-			dlg.DefaultHelpTopic = HelpTopicId.ShowFolderProperties;
+			dlg.DefaultHelpTopic = HelpTopicId.Console_Data_Folder_Properties;
 
 			// The general page is added only when the folder itself is readable. Without it, the
 			// dialog may show only the access or statistics pages.
 			if (AccessCheck.HasAccess(folder))
 			{
 				var generalPage = new FolderProperties(folder);
-				dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.ShowFolderProperties);
+				dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.Console_Data_Folder_Properties);
 			}
 
 			var dataSource = folder.DataSource;
@@ -188,7 +188,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 					|| LogonData.HasPrivilegeForOrgUnit(Privilege.ModifyGlobalSecuritySettings, folder.DataSource.OrgUnit))
 				{
 					var folderAccess = new FolderAccess(folder);
-					dlg.AddPage(folderAccess, Resources.FolderAccessPageName, HelpTopicId.FolderAccess);
+					dlg.AddPage(folderAccess, Resources.FolderAccessPageName, HelpTopicId.Console_Data_Access_Properties);
 				}
 			}
 
@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 				var rawDataStatistics = new RawDataStatistics(folder);
 				// Make transparent background
 				rawDataStatistics.BackColor = Color.White;
-				dlg.AddPage(rawDataStatistics, Resources.RawDataStatistics, HelpTopicId.ShowRawDataStatistics);
+				dlg.AddPage(rawDataStatistics, Resources.RawDataStatistics, HelpTopicId.Console_Data_DataVault_RawData_Statistics);
 			}
 		}
 
@@ -205,10 +205,10 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 		{
 			var dataVault = dlg.DataItem as IDataSource;
 			dlg.Text = Resources.DataVaultPropertiesTitle;
-			dlg.DefaultHelpTopic = HelpTopicId.ShowDataVaultProperties;
+			dlg.DefaultHelpTopic = HelpTopicId.Console_Data_DataVault_Properties;
 
 			var generalPage = new DataVaultProperties(dataVault);
-			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.ShowDataVaultProperties);
+			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.Console_Data_DataVault_Properties);
 
 			// Downtime status is read once and reused. During active downtime the access and
 			// statistics pages are left out, because they would query the store.
@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 					// The access page is built from the general page's DataVault rather than from
 					// dataVault.
 					var folderAccess = new FolderAccess(generalPage.DataVault);
-					dlg.AddPage(folderAccess, Resources.FolderAccessPageName, HelpTopicId.FolderAccess);
+					dlg.AddPage(folderAccess, Resources.FolderAccessPageName, HelpTopicId.Console_Data_Access_Properties);
 				}
 			}
 
@@ -236,11 +236,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 					// Make transparent background
 					BackColor = Color.White,
 				};
-				dlg.AddPage(dataVaultDatabaseStatistics, Resources.DatabaseStatistics, HelpTopicId.DataVaultDatabaseStatistics);
+				dlg.AddPage(dataVaultDatabaseStatistics, Resources.DatabaseStatistics, HelpTopicId.Console_Data_DataVault_Database_Statistics);
 
 				var dataVaultRawDataStatistics = new DataVaultRawDataStatistics(dataVault);
 				dataVaultRawDataStatistics.BackColor = Color.White;
-				dlg.AddPage(dataVaultRawDataStatistics, Resources.RawDataStatistics, HelpTopicId.ShowRawDataStatistics);
+				dlg.AddPage(dataVaultRawDataStatistics, Resources.RawDataStatistics, HelpTopicId.Console_Data_DataVault_RawData_Statistics);
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 			if (model.MustBeSwitchedOff || !model.ReadOnly || model.SettingsFound)
 			{
 				var page = new DataVaultUnavailability(model);
-				dialogForm.AddPage(page, Resources.DataVaultUnvailabilityPageName, HelpTopicId.DataVaultUnvailability);
+				dialogForm.AddPage(page, Resources.DataVaultUnvailabilityPageName, HelpTopicId.Console_Data_DataVault_Unavailability);
 			}
 			else
 			{
@@ -274,11 +274,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 		{
 			var dataItem = dlg.DataItem;
 			dlg.Text = Resources.GeneralPropertiesTitle;
-			dlg.DefaultHelpTopic = HelpTopicId.ShowGeneralProperties;
+			dlg.DefaultHelpTopic = HelpTopicId.Console_Data_General_Properties;
 
 			var generalPage = new GeneralProperties();
 			generalPage.DataItem = dataItem;
-			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.ShowGeneralProperties);
+			dlg.AddPage(generalPage, Resources.GeneralPageTitle, HelpTopicId.Console_Data_General_Properties);
 
 			if (LockingComponent.SupportsLocking(dataItem.DataSource))
 			{

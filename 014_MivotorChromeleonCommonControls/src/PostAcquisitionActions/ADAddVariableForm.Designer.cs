@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             // cbaVariableName
             // 
             this.cbaVariableName.AllowNewText = false;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.cbaVariableName, Chromeleon.Help.HelpTopicId.IdNone);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.cbaVariableName, Chromeleon.Help.HelpTopicId.None);
             this.cbaVariableName.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             resources.ApplyResources(this.cbaVariableName, "cbaVariableName");
             this.cbaVariableName.Name = "cbaVariableName";
@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             // 
             // buttonOK
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.buttonOK, Chromeleon.Help.HelpTopicId.IdNone);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.buttonOK, Chromeleon.Help.HelpTopicId.None);
             this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.buttonOK, "buttonOK");
             this.buttonOK.Name = "buttonOK";
@@ -58,7 +58,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             // 
             // buttonCancel
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.buttonCancel, Chromeleon.Help.HelpTopicId.IdNone);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.buttonCancel, Chromeleon.Help.HelpTopicId.None);
             this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             resources.ApplyResources(this.buttonCancel, "buttonCancel");
             this.buttonCancel.Name = "buttonCancel";
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             // ADAddVariableForm
             // 
             this.AcceptButton = this.buttonOK;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Chromeleon.Help.HelpTopicId.IdNone);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.buttonCancel;

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             // Cancelling keeps the form out of the help cursor mode and shows the topic instead.
             e.Cancel = true;
-            simpleHelpManagerProvider.Manager.DisplayTopicId(this, HelpTopicId.ClassADAddVariableForm);
+            simpleHelpManagerProvider.Manager.DisplayTopicId(this, HelpTopicId.ProcMetEdit_AutoDilution_AddVariable);
         }
 
         public string Selected

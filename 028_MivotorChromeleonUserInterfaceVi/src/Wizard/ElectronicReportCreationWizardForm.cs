@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             e.Cancel = true;
             // The title-bar help button always opens the wizard topic, regardless of the page
             // shown.
-            simpleHelpManagerProvider.Manager.DisplayTopicId(this, HelpTopicId.ERCreationWizardPage);
+            simpleHelpManagerProvider.Manager.DisplayTopicId(this, HelpTopicId.eReportWiz);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             // 
             // simpleBackgroundPanel
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.simpleBackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.Dlg_SetupWizard_CreateElectronicReport);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.simpleBackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.eReportWiz);
             this.simpleBackgroundPanel.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255)))));
             this.simpleBackgroundPanel.Controls.Add(this.gradientLabelHeaderReportTemplate);
             this.simpleBackgroundPanel.Controls.Add(this.setupControl);

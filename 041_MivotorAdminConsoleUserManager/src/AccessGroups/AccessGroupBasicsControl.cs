@@ -121,7 +121,7 @@ namespace Mivotor.AdminConsole.UserManager.AccessGroups
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.CmsUserMng_AccessGroups_Tab; }
+            get { return HelpTopicId.UserMgr_Group_General; }
         }
 
         //------------------------------------------------------------------

@@ -107,7 +107,7 @@ namespace Mivotor.AdminConsole.UserManager.AccessGroups
         {
             get
             {
-                return HelpTopicId.ADMIN_USERMGR_ACCESS_GR_LIST;
+                return HelpTopicId.UserMgr_GroupList;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Mivotor.AdminConsole.UserManager.AccessGroups
 
 		public override HelpTopicId HelpTopic
 		{
-			get { return HelpTopicId.AccessGroupMembers; }
+			get { return HelpTopicId.UserMgr_Group_Members; }
 		}
 
 		#region Handling the list control

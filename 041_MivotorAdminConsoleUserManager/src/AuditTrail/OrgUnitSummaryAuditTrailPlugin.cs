@@ -126,7 +126,7 @@ namespace Mivotor.AdminConsole.UserManager.AuditTrail
 
 		private void Control_HelpRequested(object sender, HelpEventArgs hlpevent)
 		{
-			AdminConsoleCommands.ShowHelp(EditControl, HelpTopicId.SummaryAuditTrail);
+			AdminConsoleCommands.ShowHelp(EditControl, HelpTopicId.OrgUnit_AuditTrail);
 			hlpevent.Handled = true;
 		}
 

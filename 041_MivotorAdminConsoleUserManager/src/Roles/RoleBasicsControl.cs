@@ -100,7 +100,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles
         {
             get
             {
-                return HelpTopicId.UM_Admin_Console_User_Management_Dialog_Rol_Basics_Tab;
+                return HelpTopicId.UserMgr_Role_General;
             }
         }
         #endregion

@@ -194,7 +194,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles {
 
         public override HelpTopicId HelpTopic {
             get {
-                return HelpTopicId.RoleLicensesPage;
+                return HelpTopicId.UserMgr_Role_Licenses;
             }
         }
 

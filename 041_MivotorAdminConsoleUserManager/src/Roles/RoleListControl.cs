@@ -72,7 +72,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles {
 
         public override HelpTopicId HelpTopic {
             get {
-                return HelpTopicId.RolesPage;
+                return HelpTopicId.UserMgr_RoleList;
             }
         }
 

@@ -83,7 +83,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UM_TAB_LOGON; }
+            get { return HelpTopicId.UserMgr_Role_Logon; }
         }
 
         public override void OnActivate()

@@ -86,7 +86,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.IDH_UserManAccessRoleMembers; }
+            get { return HelpTopicId.UserMgr_Role_Members; }
         }
 
         #endregion

@@ -47,7 +47,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
     /// </summary>
     public override HelpTopicId HelpTopic
     {
-      get { return HelpTopicId.Tags; }
+      get { return HelpTopicId.UserMgr_Tags; }
     }
 
     public OrgUnit CurrentOrgUnit

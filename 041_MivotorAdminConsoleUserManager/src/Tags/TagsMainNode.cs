@@ -51,7 +51,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
     {
       get
       {
-        return HelpTopicId.Tags;
+        return HelpTopicId.UserMgr_Tags;
       }
     }
 

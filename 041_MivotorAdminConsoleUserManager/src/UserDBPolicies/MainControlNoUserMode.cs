@@ -29,7 +29,7 @@ namespace Mivotor.AdminConsole.UserManager.UserDBPolicies
         {
             get
             {
-                return HelpTopicId.Not_Available;
+                return HelpTopicId.UserMgr_NotAvailabe;
             }
         }
 

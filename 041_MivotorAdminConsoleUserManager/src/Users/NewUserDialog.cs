@@ -191,7 +191,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
                 // Before the first page is activated there is no topic, and ShowHelp then does
                 // nothing.
                 if ( m_CurrentControl == null )
-                    return HelpTopicId.InvalidId;
+                    return HelpTopicId.None;
 
                 return m_CurrentControl.HelpTopic;
             }
@@ -262,7 +262,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
         {
             HelpTopicId helpTopicId = HelpTopic;
 
-            if ( helpTopicId == HelpTopicId.InvalidId )
+            if ( helpTopicId == HelpTopicId.None )
                 return;
 
             AdminConsoleCommands.ShowHelp( this, helpTopicId );

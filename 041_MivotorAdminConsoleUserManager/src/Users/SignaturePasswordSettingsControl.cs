@@ -15,7 +15,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             ControlExtraInitialization();
         }
 
-        public override Chromeleon.Help.HelpTopicId HelpTopic => Chromeleon.Help.HelpTopicId.SignaturePasswordSettingsControl;
+        public override Chromeleon.Help.HelpTopicId HelpTopic => Chromeleon.Help.HelpTopicId.UserMgr_User_SignaturePassword;
 
         private void LoadSettingsToControls(UserData user)
         {

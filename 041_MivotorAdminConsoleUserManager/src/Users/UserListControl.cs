@@ -125,7 +125,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UserManager_UserList; }
+            get { return HelpTopicId.UserMgr_UserList; }
         }
 
         #endregion

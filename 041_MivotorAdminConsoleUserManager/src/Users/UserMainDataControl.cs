@@ -36,7 +36,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
         #region Properties
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.P_UFG_UserProperties; }
+            get { return HelpTopicId.UserMgr_User_General; }
         }
 
         public bool CloneUserIsActive

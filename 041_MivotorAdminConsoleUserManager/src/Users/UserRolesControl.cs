@@ -39,7 +39,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
         //--------------------------------------------------------------------------
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UM_EDIT_USER_ROLE_MEMBERSHIP; }
+            get { return HelpTopicId.UserMgr_User_Roles; }
         }
 
         //--------------------------------------------------------------------------

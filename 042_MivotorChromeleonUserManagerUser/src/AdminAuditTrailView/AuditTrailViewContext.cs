@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // The profile key defaults to the enum name, so every Custom context shares the key
             // "Custom" unless UserProfileKeyName is set.
             m_UserProfileKeyName = m_ContextType.ToString();
-            m_HelpTopic = HelpTopicId.Undefined;
+            m_HelpTopic = HelpTopicId.None;
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("app_version"));
             Columns.Add(new AuditTrailColumnInfo("old_value"));
             Columns.Add(new AuditTrailColumnInfo("new_value"));
-            HelpTopic = HelpTopicId.AdminAuditViewerOrgUnitSummaryTopic;
+            HelpTopic = HelpTopicId.OrgUnit_AuditTrail;
         }
 
         private void InitUserManagementContext()
@@ -172,7 +172,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("app_version"));
             Columns.Add(new AuditTrailColumnInfo("old_value"));
             Columns.Add(new AuditTrailColumnInfo("new_value"));
-            HelpTopic = HelpTopicId.AdminAuditViewerUserManagementTopic;
+            HelpTopic = HelpTopicId.UserMgr_AuditTrail;
         }
 
         private void InitEWorkflowTagsContext()
@@ -187,7 +187,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("computer_name"));
             Columns.Add(new AuditTrailColumnInfo("app_name"));
             Columns.Add(new AuditTrailColumnInfo("app_version"));
-            HelpTopic = HelpTopicId.AdminAuditViewerEWorkflowTagsTopic;
+            HelpTopic = HelpTopicId.UserMgr_Tags_AuditTrail;
         }
 
         private void InitGlobalPoliciesContext()
@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("computer_name"));
             Columns.Add(new AuditTrailColumnInfo("app_name"));
             Columns.Add(new AuditTrailColumnInfo("app_version"));
-            HelpTopic = HelpTopicId.AdminAuditViewerGlobalPoliciesTopic;
+            HelpTopic = HelpTopicId.GlobalPol_AuditTrail;
         }
 
         private void InitInstrumentConfigurationContext()
@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("computer_name"));
             Columns.Add(new AuditTrailColumnInfo("app_name"));
             Columns.Add(new AuditTrailColumnInfo("app_version"));
-            HelpTopic = HelpTopicId.AdminAuditViewerInstrumentConfigurationTopic;
+            HelpTopic = HelpTopicId.DiscoveryServices_InstrumentConfigAuditTrailView;
         }
 
         private void InitDiscoveryConfigurationContext()
@@ -251,7 +251,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("computer_name"));
             Columns.Add(new AuditTrailColumnInfo("app_name"));
             Columns.Add(new AuditTrailColumnInfo("app_version"));
-            HelpTopic = HelpTopicId.AdminAuditViewerDataVaultManagementTopic;
+            HelpTopic = HelpTopicId.DiscoveryServices_DataVaultManagerAuditTrailView;
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             Columns.Add(new AuditTrailColumnInfo("additional_info"));
             Columns.Add(new AuditTrailColumnInfo("app_name"));
             Columns.Add(new AuditTrailColumnInfo("app_version"));
-            HelpTopic = HelpTopicId.AdminAuditViewerStationTopic;
+            HelpTopic = HelpTopicId.DiscoveryServices_StationAuditTrailView;
         }
 
         /// <summary>

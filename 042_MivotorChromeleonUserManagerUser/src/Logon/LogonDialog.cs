@@ -469,7 +469,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
 
         private void ShowHelp()
         {
-            m_HelpManager.DisplayTopicId(this, HelpTopicId.Page_LogonDialog);
+            m_HelpManager.DisplayTopicId(this, HelpTopicId.UserMgr_Logon);
         }
 
         private void LogonDialog_HelpRequested(object sender, HelpEventArgs hlpevent)

@@ -269,7 +269,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction
         /// </summary>
         private void ShowHelp()
         {
-            m_HelpManager.DisplayTopicId(this, HelpTopicId.CHROMELEON_PRIVILEGED_OPERATION_REASON_DIALOG);
+            m_HelpManager.DisplayTopicId(this, HelpTopicId.UserMgr_AuthorizationAndComment);
         }
 
         /// <summary>

@@ -101,32 +101,32 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 		{
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvGeneralSettings)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatGeneralSettingsControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_GeneralTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatGeneralSettingsControl, HelpTopicId.RepDes_AutorepeatAreaSetup_General);
 				return;
 			}
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvRepeatChannels)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatChannelSettingsControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_ChannelTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatChannelSettingsControl, HelpTopicId.RepDes_AutorepeatAreaSetup_Channels);
 				return;
 			}
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvRepeatInjections)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatInjectionSettingsControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_InjectionTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatInjectionSettingsControl, HelpTopicId.RepDes_AutorepeatAreaSetup_Injections);
 				return;
 			}
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvRepeatComponents)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatComponentSettingsControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_ComponentTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatComponentSettingsControl, HelpTopicId.RepDes_AutorepeatAreaSetup_Components);
 				return;
 			}
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvRepeatPeaks)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatPeakSettingsControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_PeakTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatPeakSettingsControl, HelpTopicId.RepDes_AutorepeatAreaSetup_Peaks);
 				return;
 			}
 			if (this.tabControlAdv.SelectedTab == this.tabPageAdvPreview)
 			{
-				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatPreviewControl, HelpTopicId.PrintTemplateEditor_AutoRepeatSettings_PreviewTab);
+				this.simpleHelpManagerProvider.Manager.DisplayTopicId(this.autorepeatPreviewControl, HelpTopicId.RepDes_AutorepeatAreaSetup_Preview);
 			}
 		}
 

@@ -307,7 +307,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // formBackgroundPanel1
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.formBackgroundPanel1, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.formBackgroundPanel1, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.formBackgroundPanel1.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.BackwardDiagonal, System.Drawing.Color.WhiteSmoke, System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255))))));
             this.formBackgroundPanel1.Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
             this.formBackgroundPanel1.Controls.Add(this.exportSettingsControl1);
@@ -318,7 +318,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // exportSettingsControl1
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.exportSettingsControl1, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.exportSettingsControl1, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.exportSettingsControl1.AutoValidate = System.Windows.Forms.AutoValidate.EnableAllowFocusChange;
             this.exportSettingsControl1.BackColor = System.Drawing.Color.Transparent;
             this.exportSettingsControl1.CancelButtonVisible = true;
@@ -329,7 +329,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // panelExportMode
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelExportMode, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelExportMode, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.panelExportMode.BackColor = System.Drawing.Color.Transparent;
             this.panelExportMode.Controls.Add(this.labelInjectionImage);
             this.panelExportMode.Controls.Add(this.labelSequenceImage);
@@ -341,7 +341,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // labelInjectionImage
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.labelInjectionImage, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.labelInjectionImage, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.labelInjectionImage.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties.Resources.InjectionUnknown_16x16;
             resources.ApplyResources(this.labelInjectionImage, "labelInjectionImage");
             this.labelInjectionImage.Name = "labelInjectionImage";
@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // labelSequenceImage
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.labelSequenceImage, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.labelSequenceImage, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.labelSequenceImage.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties.Resources.Sequence_16x16;
             resources.ApplyResources(this.labelSequenceImage, "labelSequenceImage");
             this.labelSequenceImage.Name = "labelSequenceImage";
@@ -357,7 +357,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // radioButtonCurrentInjection
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.radioButtonCurrentInjection, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.radioButtonCurrentInjection, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this.radioButtonCurrentInjection, "radioButtonCurrentInjection");
             this.radioButtonCurrentInjection.MetroColor = System.Drawing.Color.Empty;
             this.radioButtonCurrentInjection.Name = "radioButtonCurrentInjection";
@@ -367,7 +367,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // radioButtonCurrentSequence
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.radioButtonCurrentSequence, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.radioButtonCurrentSequence, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this.radioButtonCurrentSequence, "radioButtonCurrentSequence");
             this.radioButtonCurrentSequence.MetroColor = System.Drawing.Color.Empty;
             this.radioButtonCurrentSequence.Name = "radioButtonCurrentSequence";
@@ -378,7 +378,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // separatorLineApplyTo
             // 
             resources.ApplyResources(this.separatorLineApplyTo, "separatorLineApplyTo");
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.separatorLineApplyTo, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.separatorLineApplyTo, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.separatorLineApplyTo.BackColor = System.Drawing.Color.Transparent;
             this.separatorLineApplyTo.Image = null;
             this.separatorLineApplyTo.LineColor = System.Drawing.Color.DimGray;

@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
             if (m_IsAnDI)
             {
-                simpleHelpManagerProvider.SetAssociatedHelpTopic(this, HelpTopicId.IDD_RPTS_AandD_BRC_EXPORT);
+                simpleHelpManagerProvider.SetAssociatedHelpTopic(this, HelpTopicId.RepDes_PrintExport_AnDIExportParameters);
             }
 
             // A sequence that is not already a list is materialized once, so a deferred query is
@@ -511,7 +511,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // GAMLExportParametersForm
             // 
             AcceptButton = buttonAdvOk;
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(this, HelpTopicId.IDD_RPTS_GAML_BRC_EXPORT);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(this, HelpTopicId.RepDes_PrintExport_GAMLExportParameters);
             resources.ApplyResources(this, "$this");
             AutoScaleMode = AutoScaleMode.Font;
             AutoValidate = AutoValidate.EnableAllowFocusChange;

@@ -311,7 +311,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       // 
       // InsertPlotForm
       // 
-      this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.Form_InsertPlots);
+      this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.RepDes_InsertPlot);
       resources.ApplyResources(this, "$this");
       this.Controls.Add(this.splitContainer);
       this.Controls.Add(this.objectCreationFooterControl);

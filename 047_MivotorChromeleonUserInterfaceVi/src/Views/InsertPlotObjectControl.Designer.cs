@@ -43,14 +43,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // insertSheetObjectControl
             // 
             this.insertSheetObjectControl.AddButtonText = "Add";
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.insertSheetObjectControl, Mivotor.Chromeleon.Help.HelpTopicId.Unspecified);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.insertSheetObjectControl, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.insertSheetObjectControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.insertSheetObjectControl, "insertSheetObjectControl");
             this.insertSheetObjectControl.Name = "insertSheetObjectControl";
             // 
             // formBackgroundPanel1
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.formBackgroundPanel1, Mivotor.Chromeleon.Help.HelpTopicId.Unspecified);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.formBackgroundPanel1, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.formBackgroundPanel1.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.ForwardDiagonal, System.Drawing.Color.WhiteSmoke, System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255))))));
             this.formBackgroundPanel1.Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
             this.formBackgroundPanel1.Controls.Add(this.insertSheetObjectControl);

@@ -269,7 +269,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // objectCreationHeaderControl1
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.objectCreationHeaderControl1, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.objectCreationHeaderControl1, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this.objectCreationHeaderControl1, "objectCreationHeaderControl1");
             this.objectCreationHeaderControl1.Icon = Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties.Resources.ReportTablesMisc_32x32;
             this.objectCreationHeaderControl1.Name = "objectCreationHeaderControl1";
@@ -277,7 +277,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // objectCreationFooterControl
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.objectCreationFooterControl, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.objectCreationFooterControl, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.objectCreationFooterControl.Button1Enabled = true;
             resources.ApplyResources(this.objectCreationFooterControl, "objectCreationFooterControl");
             this.objectCreationFooterControl.Button2Enabled = true;
@@ -287,20 +287,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // splitContainer
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this.splitContainer, "splitContainer");
             this.splitContainer.HotExpandLine = System.Drawing.Color.FromArgb(((int)(((byte)(101)))), ((int)(((byte)(107)))), ((int)(((byte)(207)))));
             this.splitContainer.Name = "splitContainer";
             // 
             // splitContainer.Panel1
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer.Panel1, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer.Panel1, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.splitContainer.Panel1.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.Vertical, System.Drawing.Color.FromArgb(((int)(((byte)(190)))), ((int)(((byte)(194)))), ((int)(((byte)(203))))), System.Drawing.Color.FromArgb(((int)(((byte)(223)))), ((int)(((byte)(227)))), ((int)(((byte)(231))))));
             this.splitContainer.Panel1.Controls.Add(this.panelLeft);
             // 
             // splitContainer.Panel2
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer.Panel2, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.splitContainer.Panel2, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.splitContainer.Panel2.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.Vertical, System.Drawing.Color.FromArgb(((int)(((byte)(190)))), ((int)(((byte)(194)))), ((int)(((byte)(203))))), System.Drawing.Color.FromArgb(((int)(((byte)(223)))), ((int)(((byte)(227)))), ((int)(((byte)(231))))));
             this.splitContainer.Panel2.Controls.Add(this.panelRight);
             this.splitContainer.SplitterDistance = 368;
@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // panelLeft
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelLeft, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelLeft, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.panelLeft.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255)))));
             resources.ApplyResources(this.panelLeft, "panelLeft");
             this.panelLeft.Name = "panelLeft";
@@ -316,7 +316,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // panelRight
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelRight, Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.panelRight, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.panelRight.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255)))));
             resources.ApplyResources(this.panelRight, "panelRight");
             this.panelRight.Name = "panelRight";
@@ -324,7 +324,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             // InsertReportTableForm
             // 
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.ToolReportTableInsert);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.RepDes_InsertReportTable);
             resources.ApplyResources(this, "$this");
             this.Controls.Add(this.splitContainer);
             this.Controls.Add(this.objectCreationFooterControl);

@@ -96,19 +96,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             if (m_TabControl.SelectedTab == m_PageTab)
                 simpleHelpManagerProvider.Manager.DisplayTopicId(
                     m_PageSettingsControl,
-                    HelpTopicId.UIC_GRID_SETUP_PAGE);
+                    HelpTopicId.RepDes_PageSetup_Page);
             else if (m_TabControl.SelectedTab == m_MarginsTab)
                 simpleHelpManagerProvider.Manager.DisplayTopicId(
                     m_MarginSettingsControl,
-                    HelpTopicId.UIC_GRID_SETUP_MARGINS);
+                    HelpTopicId.RepDes_PageSetup_Margins);
             else if (m_TabControl.SelectedTab == m_HeaderFooterTab)
                 simpleHelpManagerProvider.Manager.DisplayTopicId(
                     m_HeaderFooterControl,
-                    HelpTopicId.UIC_GRID_SETUP_GRID_HEADER_FOOTER);
+                    HelpTopicId.RepDes_PageSetup_HeaderFooter);
             else if (m_TabControl.SelectedTab == m_SheetTab)
                 simpleHelpManagerProvider.Manager.DisplayTopicId(
                     m_SheetSettingsControl,
-                    HelpTopicId.UIC_GRID_SETUP_SHEET);
+                    HelpTopicId.RepDes_PageSetup_Sheet);
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             this.m_PageTab.Name = "m_PageTab";
             this.m_PageTab.ShowCloseButton = true;
             this.m_PageTab.ThemesEnabled = true;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PageSettingsControl, HelpTopicId.UIC_GRID_SETUP_PAGE);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PageSettingsControl, HelpTopicId.RepDes_PageSetup_Page);
             this.m_PageSettingsControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_PageSettingsControl, "m_PageSettingsControl");
             this.m_PageSettingsControl.Name = "m_PageSettingsControl";
@@ -302,12 +302,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             this.m_MarginsTab.Name = "m_MarginsTab";
             this.m_MarginsTab.ShowCloseButton = true;
             this.m_MarginsTab.ThemesEnabled = true;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_MarginSettingsControl, HelpTopicId.UIC_GRID_SETUP_MARGINS);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_MarginSettingsControl, HelpTopicId.RepDes_PageSetup_Margins);
             this.m_MarginSettingsControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_MarginSettingsControl, "m_MarginSettingsControl");
             this.m_MarginSettingsControl.Name = "m_MarginSettingsControl";
             this.m_MarginSettingsControl.PageSetup = null;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_HeaderFooterTab, HelpTopicId.UIC_GRID_SETUP_GRID_HEADER_FOOTER);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_HeaderFooterTab, HelpTopicId.RepDes_PageSetup_HeaderFooter);
             this.m_HeaderFooterTab.Controls.Add(this.m_HeaderFooterControl);
             this.m_HeaderFooterTab.Image = null;
             this.m_HeaderFooterTab.ImageSize = new System.Drawing.Size(16, 16);
@@ -316,7 +316,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             this.m_HeaderFooterTab.ShowCloseButton = true;
             this.m_HeaderFooterTab.ThemesEnabled = true;
             this.m_HeaderFooterControl.AllowFormulaCustomization = true;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_HeaderFooterControl, HelpTopicId.UIC_GRID_SETUP_GRID_HEADER_FOOTER);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_HeaderFooterControl, HelpTopicId.RepDes_PageSetup_HeaderFooter);
             this.m_HeaderFooterControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_HeaderFooterControl, "m_HeaderFooterControl");
             this.m_HeaderFooterControl.Name = "m_HeaderFooterControl";
@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             this.m_SheetTab.Name = "m_SheetTab";
             this.m_SheetTab.ShowCloseButton = true;
             this.m_SheetTab.ThemesEnabled = true;
-            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_SheetSettingsControl, HelpTopicId.UIC_GRID_SETUP_SHEET);
+            this.simpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_SheetSettingsControl, HelpTopicId.RepDes_PageSetup_Sheet);
             this.m_SheetSettingsControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_SheetSettingsControl, "m_SheetSettingsControl");
             this.m_SheetSettingsControl.Name = "m_SheetSettingsControl";

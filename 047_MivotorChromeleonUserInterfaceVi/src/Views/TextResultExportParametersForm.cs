@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             resources.ApplyResources(this.buttonAdvOk, "buttonAdvOk");
             this.buttonAdvOk.Appearance = Syncfusion.Windows.Forms.ButtonAppearance.Metro;
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(buttonAdvOk, global::Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(buttonAdvOk, global::Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.buttonAdvOk.Name = "buttonAdvOk";
             this.buttonAdvOk.Click += new System.EventHandler(this.buttonAdvOk_Click);
             // 
@@ -110,14 +110,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // 
             resources.ApplyResources(this.buttonAdvCancel, "buttonAdvCancel");
             this.buttonAdvCancel.Appearance = Syncfusion.Windows.Forms.ButtonAppearance.Metro;
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(buttonAdvCancel, global::Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(buttonAdvCancel, global::Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.buttonAdvCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.buttonAdvCancel.Name = "buttonAdvCancel";
             this.buttonAdvCancel.Click += new System.EventHandler(this.buttonAdvCancel_Click);
             // 
             // formBackgroundPanel1
             // 
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(formBackgroundPanel1, global::Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(formBackgroundPanel1, global::Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.formBackgroundPanel1.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.Vertical, System.Drawing.Color.WhiteSmoke, System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255))))));
             this.formBackgroundPanel1.Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
             this.formBackgroundPanel1.Controls.Add(this.resultExportParametersControl);
@@ -130,14 +130,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // resultExportParametersControl
             // 
             resources.ApplyResources(this.resultExportParametersControl, "resultExportParametersControl");
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(resultExportParametersControl, global::Mivotor.Chromeleon.Help.HelpTopicId.Unknown);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(resultExportParametersControl, global::Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.resultExportParametersControl.BackColor = System.Drawing.Color.Transparent;
             this.resultExportParametersControl.Name = "resultExportParametersControl";
             // 
             // TextResultExportParametersForm
             // 
             this.AcceptButton = this.buttonAdvOk;
-            simpleHelpManagerProvider.SetAssociatedHelpTopic(this, global::Mivotor.Chromeleon.Help.HelpTopicId.EditResultExportParametersForm);
+            simpleHelpManagerProvider.SetAssociatedHelpTopic(this, global::Mivotor.Chromeleon.Help.HelpTopicId.RepDes_PrintExport_TextExportParameters_Results);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.AutoValidate = System.Windows.Forms.AutoValidate.EnableAllowFocusChange;

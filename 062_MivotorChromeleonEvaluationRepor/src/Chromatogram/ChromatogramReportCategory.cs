@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
         /// detection algorithm is unknown, so every variable is offered; useSuffix controls whether
         /// Cobra-only names carry a hint.
         /// </summary>
-        private ChromatogramReportCategory(DetectionAlgorithmMode? algorithm, bool useSuffix) : base(ChromatogramVariableResources.NAME_CHROMATOGRAM_CATEGORY, HelpTopicId.ChromatogramVariablesCategory)
+        private ChromatogramReportCategory(DetectionAlgorithmMode? algorithm, bool useSuffix) : base(ChromatogramVariableResources.NAME_CHROMATOGRAM_CATEGORY, HelpTopicId.RepVar_Chromatogram)
         {
             m_UseSuffix = useSuffix;
             m_Algorithm = algorithm;
@@ -114,18 +114,18 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
         private void CreateStandardVariables()
         {
             IReportVariableParameterDescription noParameters = ReportCategory.NoParameters;
-            AddStringVariableDescription(ChannelId, ChromatogramVariableResources.CHANNEL, ChromatogramVariableResources.CHANNEL_HEADER, HelpTopicId.ChromatogramVariableChannel);
+            AddStringVariableDescription(ChannelId, ChromatogramVariableResources.CHANNEL, ChromatogramVariableResources.CHANNEL_HEADER, HelpTopicId.RepVar_Chromatogram_channel);
             // Registered as a known identifier with no description, so formulas that still use it
             // are recognised but it is not offered in the variable list. The other
             // AddKnownVariableIdentifier calls below work the same way.
             AddKnownVariableIdentifier(ObsoleteMsChannelGuidId);
             // Takes exactly one parameter. The unit is empty and the format "0" shows a
             // whole-number count.
-            AddVariableDescription(CountIfId, ChromatogramVariableResources.COUNT_IF, ChromatogramVariableResources.COUNT_IF_HEADER, ValueType.Double, "\"\"", "0", CreateAutoParameterDescription(1, 1, typeof(CountIfParameters)), HelpTopicId.ChromatogramVariableCountIf);
+            AddVariableDescription(CountIfId, ChromatogramVariableResources.COUNT_IF, ChromatogramVariableResources.COUNT_IF_HEADER, ValueType.Double, "\"\"", "0", CreateAutoParameterDescription(1, 1, typeof(CountIfParameters)), HelpTopicId.RepVar_Chromatogram_countIf);
             AddKnownVariableIdentifier(Cm6DelayTimeDetectorId);
-            AddStringVariableDescription(DetectorId, ChromatogramVariableResources.DETECTOR, ChromatogramVariableResources.DETECTOR_HEADER, HelpTopicId.ChromatogramVariableDetector);
+            AddStringVariableDescription(DetectorId, ChromatogramVariableResources.DETECTOR, ChromatogramVariableResources.DETECTOR_HEADER, HelpTopicId.RepVar_Chromatogram_detector);
             AddKnownVariableIdentifier(Cm6DelayTimeValueId);
-            AddVariableDescription(DelayTimeId, ChromatogramVariableResources.DELAY_TIME, ChromatogramVariableResources.DELAY_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", noParameters, HelpTopicId.ChromatogramVariableDelayTime);
+            AddVariableDescription(DelayTimeId, ChromatogramVariableResources.DELAY_TIME, ChromatogramVariableResources.DELAY_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", noParameters, HelpTopicId.RepVar_Chromatogram_delayTime);
             // Zero to two parameters: none for the whole chromatogram, or an optional range. The
             // unit is derived from the signal unit, e.g. "mAU" gives "mAU/min".
             ReportVariableParameterDescription driftMinMaxRange = new ReportVariableParameterDescription(0, 2)
@@ -133,20 +133,20 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 ParameterContainerType = typeof(OptionalRangeParameters),
                 EditorControlType = typeof(OptionalRangeParameterEditorControl)
             };
-            AddVariableDescription(DriftId, ChromatogramVariableResources.DRIFT, ChromatogramVariableResources.DRIFT_HEADER, ValueType.Double, "chm.signalUnit+\"/min\"", "0.000", driftMinMaxRange, HelpTopicId.ChromatogramVariableDrift);
+            AddVariableDescription(DriftId, ChromatogramVariableResources.DRIFT, ChromatogramVariableResources.DRIFT_HEADER, ValueType.Double, "chm.signalUnit+\"/min\"", "0.000", driftMinMaxRange, HelpTopicId.RepVar_Chromatogram_drift);
             // The short name "_ " and the empty unit apply because the value is a spectrum object
             // from the fluorescence spectrum category and not a number.
-            AddVariableDescription(FLSpectrumId, ChromatogramVariableResources.FL_SPECTRUM, "\"_ \"", SpectrumReportCategory.FluorescenceInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 1, typeof(FLSpectrumParameters)), HelpTopicId.FlSpectrumVariable);
-            AddEvaluateVariable(EvaluateId, HelpTopicId.ChromatogramVariableEvaluate);
+            AddVariableDescription(FLSpectrumId, ChromatogramVariableResources.FL_SPECTRUM, "\"_ \"", SpectrumReportCategory.FluorescenceInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 1, typeof(FLSpectrumParameters)), HelpTopicId.RepVar_Chromatogram_flSpectrum);
+            AddEvaluateVariable(EvaluateId, HelpTopicId.RepVar_Chromatogram_evaluate);
 
-            AddVariableDescription(ManipulatedId, ChromatogramVariableResources.MANIPULATED, ChromatogramVariableResources.MANIPULATED_HEADER, ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.ChromatogramVariableManipulated);
-            AddUserDataVariableDescription(ModificationOperatorId, ChromatogramVariableResources.MODIFICATION_OPERATOR, ChromatogramVariableResources.MODIFICATION_OPERATOR_HEADER, HelpTopicId.ChromatogramVariableModificationOperator);
-            AddDateTimeVariableDescription(ModificationTimeId, ChromatogramVariableResources.MODIFICATION_TIME, ChromatogramVariableResources.MODIFICATION_TIME_HEADER, HelpTopicId.ChromatogramVariableModificationTime);
-            AddVariableDescription(NumberOfPeaksId, ChromatogramVariableResources.NUMBER_OF_PEAKS, ChromatogramVariableResources.NUMBER_OF_PEAKS_HEADER, ValueType.Double, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.ChromatogramVariableNumberOfPeaks);
+            AddVariableDescription(ManipulatedId, ChromatogramVariableResources.MANIPULATED, ChromatogramVariableResources.MANIPULATED_HEADER, ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_Chromatogram_manipulated);
+            AddUserDataVariableDescription(ModificationOperatorId, ChromatogramVariableResources.MODIFICATION_OPERATOR, ChromatogramVariableResources.MODIFICATION_OPERATOR_HEADER, HelpTopicId.RepVar_Chromatogram_manip_operator);
+            AddDateTimeVariableDescription(ModificationTimeId, ChromatogramVariableResources.MODIFICATION_TIME, ChromatogramVariableResources.MODIFICATION_TIME_HEADER, HelpTopicId.RepVar_Chromatogram_manip_time);
+            AddVariableDescription(NumberOfPeaksId, ChromatogramVariableResources.NUMBER_OF_PEAKS, ChromatogramVariableResources.NUMBER_OF_PEAKS_HEADER, ValueType.Double, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Chromatogram_nPeaks);
             AddKnownVariableIdentifier(Cm6RawDataFileId);
             AddKnownVariableIdentifier(UrlId);
-            AddVariableDescription(SampleRateId, ChromatogramVariableResources.SAMPLE_RATE, ChromatogramVariableResources.SAMPLE_RATE_HEADER, ValueType.Double, "\"Hz\"", "0.00", CreateAutoParameterDescription(1, 1, typeof(SampleRateParameters)), HelpTopicId.ChromatogramVariableSampleRate);
-            AddVariableDescription(SampleStepId, ChromatogramVariableResources.SAMPLE_STEP, ChromatogramVariableResources.SAMPLE_STEP_HEADER, ValueType.Double, "\"s\"", "0.00", CreateAutoParameterDescription(1, 1, typeof(SampleStepParameters)), HelpTopicId.ChromatogramVariableSampleStep);
+            AddVariableDescription(SampleRateId, ChromatogramVariableResources.SAMPLE_RATE, ChromatogramVariableResources.SAMPLE_RATE_HEADER, ValueType.Double, "\"Hz\"", "0.00", CreateAutoParameterDescription(1, 1, typeof(SampleRateParameters)), HelpTopicId.RepVar_Chromatogram_sig_rate);
+            AddVariableDescription(SampleStepId, ChromatogramVariableResources.SAMPLE_STEP, ChromatogramVariableResources.SAMPLE_STEP_HEADER, ValueType.Double, "\"s\"", "0.00", CreateAutoParameterDescription(1, 1, typeof(SampleStepParameters)), HelpTopicId.RepVar_Chromatogram_sig_step);
             // Exactly two parameters are required to pick a peak; the result is an object from the
             // neutral peak category.
             ReportVariableParameterDescription peakRange = new ReportVariableParameterDescription(2, 2)
@@ -154,19 +154,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 ParameterContainerType = typeof(SelectPeakParameters),
                 EditorControlType = typeof(SelectPeakParameterEditorControl)
             };
-            AddVariableDescription(SelectPeakId, ChromatogramVariableResources.SELECT_PEAK, ChromatogramVariableResources.SELECT_PEAK_HEADER, PeakReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, peakRange, HelpTopicId.ChromatogramVariableSelectPeak);
-            AddStringVariableDescription(SignalDescriptionId, ChromatogramVariableResources.SIGNAL_DESCRIPTION, ChromatogramVariableResources.SIGNAL_DESCRIPTION_HEADER, HelpTopicId.ChromatogramVariableSignalDescription);
+            AddVariableDescription(SelectPeakId, ChromatogramVariableResources.SELECT_PEAK, ChromatogramVariableResources.SELECT_PEAK_HEADER, PeakReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, peakRange, HelpTopicId.RepVar_Chromatogram_peak);
+            AddStringVariableDescription(SignalDescriptionId, ChromatogramVariableResources.SIGNAL_DESCRIPTION, ChromatogramVariableResources.SIGNAL_DESCRIPTION_HEADER, HelpTopicId.RepVar_Chromatogram_signalDesc);
             AddKnownVariableIdentifier(Cm6SignalDimensionId);
             ReportVariableParameterDescription baseLineSampleMinMaxRange = new ReportVariableParameterDescription(0, 2)
             {
                 ParameterContainerType = typeof(OptionalRangeParameters),
                 EditorControlType = typeof(OptionalRangeParameterEditorControl)
             };
-            AddVariableDescription(SignalNoiseId, ChromatogramVariableResources.SIGNAL_NOISE, ChromatogramVariableResources.SIGNAL_NOISE_HEADER, ValueType.Double, "chm.signalUnit", "0.000", baseLineSampleMinMaxRange, HelpTopicId.ChromatogramVariableNoise);
+            AddVariableDescription(SignalNoiseId, ChromatogramVariableResources.SIGNAL_NOISE, ChromatogramVariableResources.SIGNAL_NOISE_HEADER, ValueType.Double, "chm.signalUnit", "0.000", baseLineSampleMinMaxRange, HelpTopicId.RepVar_Chromatogram_noise);
             AddKnownVariableIdentifier(Cm6SignalValueId);
             // A single retention time parameter is required; the value is the signal at that time,
             // in the chromatogram's signal unit.
-            AddVariableDescription(SignalValue2Id, ChromatogramVariableResources.SIGNAL_VALUE2, ChromatogramVariableResources.SIGNAL_VALUE2_HEADER, ValueType.Double, "chm.signalUnit", "0.000", CreateRequiredTimeParameterDescription(), HelpTopicId.ChromatogramVariableSignalValue);
+            AddVariableDescription(SignalValue2Id, ChromatogramVariableResources.SIGNAL_VALUE2, ChromatogramVariableResources.SIGNAL_VALUE2_HEADER, ValueType.Double, "chm.signalUnit", "0.000", CreateRequiredTimeParameterDescription(), HelpTopicId.RepVar_Chromatogram_signalValue);
             // Zero to zero parameters: the statistic takes no formula arguments, and its choice
             // lives in the parameter container edited by its own control.
             ReportVariableParameterDescription signalStatisticsParameterDescription = new ReportVariableParameterDescription(0, 0)
@@ -174,15 +174,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 ParameterContainerType = typeof(SignalStatisticParameters),
                 EditorControlType = typeof(SignalStatisticParameterEditorControl)
             };
-            AddVariableDescription(SignalStatisticId, ChromatogramVariableResources.SIGNAL_STATISTIC, ChromatogramVariableResources.SIGNAL_STATISTIC_HEADER, ValueType.Double, "chm.signalUnit", "0.000", signalStatisticsParameterDescription, HelpTopicId.ChromatogramVariableSignalStatistic);
-            AddStringVariableDescription(SignalUnitId, ChromatogramVariableResources.SIGNAL_UNIT, ChromatogramVariableResources.SIGNAL_UNIT_HEADER, HelpTopicId.ChromatogramVariableSignalUnit);
-            AddVariableDescription(StartTimeId, ChromatogramVariableResources.START_TIME, ChromatogramVariableResources.START_TIME_HEADER, ValueType.Double, "\"min\"", "0.00", noParameters, HelpTopicId.ChromatogramVariableStartTime);
-            AddVariableDescription(EndTimeId, ChromatogramVariableResources.END_TIME, ChromatogramVariableResources.END_TIME_HEADER, ValueType.Double, "\"min\"", "0.00", noParameters, HelpTopicId.ChromatogramVariableEndTime);
+            AddVariableDescription(SignalStatisticId, ChromatogramVariableResources.SIGNAL_STATISTIC, ChromatogramVariableResources.SIGNAL_STATISTIC_HEADER, ValueType.Double, "chm.signalUnit", "0.000", signalStatisticsParameterDescription, HelpTopicId.RepVar_Chromatogram_signalStatistic);
+            AddStringVariableDescription(SignalUnitId, ChromatogramVariableResources.SIGNAL_UNIT, ChromatogramVariableResources.SIGNAL_UNIT_HEADER, HelpTopicId.RepVar_Chromatogram_signalUnit);
+            AddVariableDescription(StartTimeId, ChromatogramVariableResources.START_TIME, ChromatogramVariableResources.START_TIME_HEADER, ValueType.Double, "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_Chromatogram_start_time);
+            AddVariableDescription(EndTimeId, ChromatogramVariableResources.END_TIME, ChromatogramVariableResources.END_TIME_HEADER, ValueType.Double, "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_Chromatogram_end_time);
             // Takes exactly two parameters, whereas CountIf takes one.
-            AddVariableDescription(SumIfId, ChromatogramVariableResources.SUM_IF, ChromatogramVariableResources.SUM_IF_HEADER, ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(2, 2, typeof(SumIfParameters)), HelpTopicId.ChromatogramVariableSumIf);
+            AddVariableDescription(SumIfId, ChromatogramVariableResources.SUM_IF, ChromatogramVariableResources.SUM_IF_HEADER, ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(2, 2, typeof(SumIfParameters)), HelpTopicId.RepVar_Chromatogram_sumIf);
             // Accepts one or two parameters, unlike the fluorescence spectrum, which accepts
             // exactly one.
-            AddVariableDescription(UVSpectrumId, ChromatogramVariableResources.UV_SPECTRUM, "\"_ \"", SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 2, typeof(UVSpectrumParameters)), HelpTopicId.ChromatogramVariableUVSpectrum);
+            AddVariableDescription(UVSpectrumId, ChromatogramVariableResources.UV_SPECTRUM, "\"_ \"", SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 2, typeof(UVSpectrumParameters)), HelpTopicId.RepVar_Chromatogram_uvSpectrum);
             ReportVariableParameterDescription metadataParameters = new ReportVariableParameterDescription(1, 1)
             {
                 ParameterContainerType = typeof(MetadataParameters),
@@ -190,14 +190,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             };
             // Literal type with an empty unit and short name; the single parameter names the
             // metadata entry to read.
-            AddVariableDescription(MetadataId, ChromatogramVariableResources.METADATA, "\"\"", ValueType.Literal, "\"\"", Constants.GeneralFormat, metadataParameters, HelpTopicId.ChromatogramMetadataVariable);
-            AddVariableDescription(MsSignalExtractionParametersId, ChromatogramVariableResources.Name_MsSigExtractionParamsReportCategory, "\"\"", MsSignalReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.ChromatogramMsSigExtParamsVariable);
-            AddVersionVariable(VersionId, HelpTopicId.ChromatogramVariableVersion);
-            AddStringVariableDescription(DetectionAlgorithmId, ChromatogramVariableResources.DETECTION_ALGORITHM, ChromatogramVariableResources.DETECTION_ALGORITHM_HEADER, HelpTopicId.ChromatogramVariableDetectionAlgorithm);
+            AddVariableDescription(MetadataId, ChromatogramVariableResources.METADATA, "\"\"", ValueType.Literal, "\"\"", Constants.GeneralFormat, metadataParameters, HelpTopicId.RepVar_Chromatogram_metadata);
+            AddVariableDescription(MsSignalExtractionParametersId, ChromatogramVariableResources.Name_MsSigExtractionParamsReportCategory, "\"\"", MsSignalReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Chromatogram_msExt);
+            AddVersionVariable(VersionId, HelpTopicId.RepVar_Chromatogram_version);
+            AddStringVariableDescription(DetectionAlgorithmId, ChromatogramVariableResources.DETECTION_ALGORITHM, ChromatogramVariableResources.DETECTION_ALGORITHM_HEADER, HelpTopicId.RepVar_Chromatogram_detAlgorithm);
             // int.MaxValue as the upper bound means at least one parameter and no practical limit
             // on how many.
-            AddVariableDescription(MassSpectrumId, MassSpectrometryVariableResources.MassSpectrum_DisplayName, MassSpectrometryVariableResources.MassSpectrum_ShortName, MassSpectrumReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, int.MaxValue, typeof(ChromatogramMassSpectrumParameters)), HelpTopicId.MsSpectrumVariable);
-            AddStringVariableDescription(ImportTypeId, ChromatogramVariableResources.IMPORT_TYPE, ChromatogramVariableResources.IMPORT_TYPE_HEADER, HelpTopicId.ChromatogramVariableImportType);
+            AddVariableDescription(MassSpectrumId, MassSpectrometryVariableResources.MassSpectrum_DisplayName, MassSpectrometryVariableResources.MassSpectrum_ShortName, MassSpectrumReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, int.MaxValue, typeof(ChromatogramMassSpectrumParameters)), HelpTopicId.RepVar_Chromatogram_massSpectrum);
+            AddStringVariableDescription(ImportTypeId, ChromatogramVariableResources.IMPORT_TYPE, ChromatogramVariableResources.IMPORT_TYPE_HEADER, HelpTopicId.RepVar_Chromatogram_import_type);
         }
 
 
@@ -207,19 +207,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             // object is referenced several times.
             IReportVariableParameterDescription optionalParameters = CreateOptionalTimeParameterDescription();
             IReportVariableParameterDescription requiredParameters = CreateRequiredTimeParameterDescription();
-            AddVariableDescription(AutoNoiseId, AppendCobraHint(ChromatogramVariableResources.AUTO_NOISE), ChromatogramVariableResources.AUTO_NOISE_HEADER, ValueType.Double, "chm.signalUnit", "0.000", CreateAutoParameterDescription(2, 2, typeof(AutoNoiseParameters)), HelpTopicId.ChromatogramVariableAutoNoise);
+            AddVariableDescription(AutoNoiseId, AppendCobraHint(ChromatogramVariableResources.AUTO_NOISE), ChromatogramVariableResources.AUTO_NOISE_HEADER, ValueType.Double, "chm.signalUnit", "0.000", CreateAutoParameterDescription(2, 2, typeof(AutoNoiseParameters)), HelpTopicId.RepVar_Chromatogram_autoNoise);
             // Units with "/min²" are second-derivative quantities, e.g. "mAU" gives "mAU/min²".
-            AddVariableDescription(BaselineDetectionThresholdId, AppendCobraHint(ChromatogramVariableResources.BASELINE_DETECTION_THRESHOLD), ChromatogramVariableResources.BASELINE_DETECTION_THRESHOLD_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.ChromatogramVariableBaselineDetectionThreshold);
-            AddVariableDescription(CurvatureId, AppendCobraHint(ChromatogramVariableResources.CURVATURE), ChromatogramVariableResources.CURVATURE_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", requiredParameters, HelpTopicId.ChromatogramVariableCurvature);
-            AddVariableDescription(CurvatureNoiseRangeId, AppendCobraHint(ChromatogramVariableResources.CURVATURE_NOISE_RANGE), ChromatogramVariableResources.CURVATURE_NOISE_RANGE_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.ChromatogramVariableCurvatureRangeNoise);
+            AddVariableDescription(BaselineDetectionThresholdId, AppendCobraHint(ChromatogramVariableResources.BASELINE_DETECTION_THRESHOLD), ChromatogramVariableResources.BASELINE_DETECTION_THRESHOLD_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.RepVar_Chromatogram_baselineThreshold);
+            AddVariableDescription(CurvatureId, AppendCobraHint(ChromatogramVariableResources.CURVATURE), ChromatogramVariableResources.CURVATURE_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", requiredParameters, HelpTopicId.RepVar_Chromatogram_curvature);
+            AddVariableDescription(CurvatureNoiseRangeId, AppendCobraHint(ChromatogramVariableResources.CURVATURE_NOISE_RANGE), ChromatogramVariableResources.CURVATURE_NOISE_RANGE_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.RepVar_Chromatogram_curvatureNoise);
             // Area unit is signal times minutes, e.g. "mAU*min", shown to four decimals.
-            AddVariableDescription(EffectiveMinPeakAreaId, AppendCobraHint(ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_AREA), ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_AREA_HEADER, ValueType.Double, "chm.signalUnit+\"*min\"", "0.0000", optionalParameters, HelpTopicId.ChromatogramVariableEffectiveMinPeakArea);
-            AddVariableDescription(EffectiveMinPeakHeightId, AppendCobraHint(ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_HEIGHT), ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_HEIGHT_HEADER, ValueType.Double, "chm.signalUnit", "0.0000", optionalParameters, HelpTopicId.ChromatogramVariableEffectiveMinPeakHeight);
+            AddVariableDescription(EffectiveMinPeakAreaId, AppendCobraHint(ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_AREA), ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_AREA_HEADER, ValueType.Double, "chm.signalUnit+\"*min\"", "0.0000", optionalParameters, HelpTopicId.RepVar_Chromatogram_effMinArea);
+            AddVariableDescription(EffectiveMinPeakHeightId, AppendCobraHint(ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_HEIGHT), ChromatogramVariableResources.EFFECTIVE_MIN_PEAK_HEIGHT_HEADER, ValueType.Double, "chm.signalUnit", "0.0000", optionalParameters, HelpTopicId.RepVar_Chromatogram_effMinHeight);
             // Start and end of the noise range take no parameters and are in minutes.
-            AddVariableDescription(NoiseDeterminationRangeStartTimeId, AppendCobraHint(ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_START_TIME), ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_START_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.ChromatogramVariableNoiseDetectionRangeStart);
-            AddVariableDescription(NoiseDeterminationRangeEndTimeId, AppendCobraHint(ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_END_TIME), ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_END_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.ChromatogramVariableNoiseDetectionRangeEnd);
-            AddVariableDescription(PeakDetectionThresholdId, AppendCobraHint(ChromatogramVariableResources.PEAK_DETECTION_THRESHOLD), ChromatogramVariableResources.PEAK_DETECTION_THRESHOLD_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.ChromatogramVariablePeakDetectionThreshold);
-            AddVariableDescription(SlopeId, AppendCobraHint(ChromatogramVariableResources.SLOPE), ChromatogramVariableResources.SLOPE_HEADER, ValueType.Double, "chm.signalUnit+\"/min\"", "0.000", requiredParameters, HelpTopicId.ChromatogramVariableSlope);
+            AddVariableDescription(NoiseDeterminationRangeStartTimeId, AppendCobraHint(ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_START_TIME), ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_START_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.RepVar_Chromatogram_noiseDetStart);
+            AddVariableDescription(NoiseDeterminationRangeEndTimeId, AppendCobraHint(ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_END_TIME), ChromatogramVariableResources.NOISE_DETERMINATION_RANGE_END_TIME_HEADER, ValueType.Double, "\"min\"", "0.000", NoParameters, HelpTopicId.RepVar_Chromatogram_noiseDetEnd);
+            AddVariableDescription(PeakDetectionThresholdId, AppendCobraHint(ChromatogramVariableResources.PEAK_DETECTION_THRESHOLD), ChromatogramVariableResources.PEAK_DETECTION_THRESHOLD_HEADER, ValueType.Double, "chm.signalUnit + \"/min²\"", "0.000", optionalParameters, HelpTopicId.RepVar_Chromatogram_peakThreshold);
+            AddVariableDescription(SlopeId, AppendCobraHint(ChromatogramVariableResources.SLOPE), ChromatogramVariableResources.SLOPE_HEADER, ValueType.Double, "chm.signalUnit+\"/min\"", "0.000", requiredParameters, HelpTopicId.RepVar_Chromatogram_slope);
         }
 
         /// <summary>

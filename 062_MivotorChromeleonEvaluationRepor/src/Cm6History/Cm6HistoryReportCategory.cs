@@ -45,28 +45,28 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
     /// error.
     /// </summary>
     private Cm6HistoryReportCategory()
-      : base(Cm6HistoryVariableResources.NAME_CM6HISTORY_CATEGORY, HelpTopicId.SIOR_Cm6History)
+      : base(Cm6HistoryVariableResources.NAME_CM6HISTORY_CATEGORY, HelpTopicId.RepVar_Cm6History)
     {
       this.AddStringVariableDescription(
         NameId,
         Cm6HistoryVariableResources.Name_DisplayName,
         Cm6HistoryVariableResources.Name_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Name);
+        HelpTopicId.RepVar_Cm6History_name);
 
       this.AddStringVariableDescription(
         PathId,
         Cm6HistoryVariableResources.Path_DisplayName,
         Cm6HistoryVariableResources.Path_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Path);
+        HelpTopicId.RepVar_Cm6History_path);
 
       this.AddStringVariableDescription(
         VersionId,
         Cm6HistoryVariableResources.Version_DisplayName,
         Cm6HistoryVariableResources.Version_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Version);
+        HelpTopicId.RepVar_Cm6History_version);
 
       // Time is registered as a Date with the shared date-time format, unlike the string variables
       // around it, so formulas can format it as a date.
@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
         "\"\"",
         Constants.DateTimeFormat,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Time);
+        HelpTopicId.RepVar_Cm6History_time);
 
       // Operator is typed as the user-data category, so a formula can reach into it, for example
       // asking the operator for its full name or group, and not only its name.
@@ -90,21 +90,21 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
         "\"\"",
         Constants.GeneralFormat,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Operator);
+        HelpTopicId.RepVar_Cm6History_operator);
 
       this.AddStringVariableDescription(
         OperationId,
         Cm6HistoryVariableResources.Operation_DisplayName,
         Cm6HistoryVariableResources.Operation_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Operation);
+        HelpTopicId.RepVar_Cm6History_operation);
 
       this.AddStringVariableDescription(
         CommentId,
         Cm6HistoryVariableResources.Comment_DisplayName,
         Cm6HistoryVariableResources.Comment_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Comment);
+        HelpTopicId.RepVar_Cm6History_comment);
 
       // Registered as a string although CalculateDetailNumber returns a double.
       this.AddStringVariableDescription(
@@ -112,42 +112,42 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
         Cm6HistoryVariableResources.DetailNumber_DisplayName,
         Cm6HistoryVariableResources.DetailNumber_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_Number);
+        HelpTopicId.RepVar_Cm6History_detail_number);
 
       this.AddStringVariableDescription(
         DetailObjectId,
         Cm6HistoryVariableResources.DetailObject_DisplayName,
         Cm6HistoryVariableResources.DetailObject_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_Object);
+        HelpTopicId.RepVar_Cm6History_detail_object);
 
       this.AddStringVariableDescription(
         DetailColumnId,
         Cm6HistoryVariableResources.DetailColumn_DisplayName,
         Cm6HistoryVariableResources.DetailColumn_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_Column);
+        HelpTopicId.RepVar_Cm6History_detail_column);
 
       this.AddStringVariableDescription(
         DetailOldValueId,
         Cm6HistoryVariableResources.DetailOldValue_DisplayName,
         Cm6HistoryVariableResources.DetailOldValue_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_OldValue);
+        HelpTopicId.RepVar_Cm6History_detail_old_value);
 
       this.AddStringVariableDescription(
         DetailNewValueId,
         Cm6HistoryVariableResources.DetailNewValue_DisplayName,
         Cm6HistoryVariableResources.DetailNewValue_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_NewValue);
+        HelpTopicId.RepVar_Cm6History_detail_new_value);
 
       this.AddStringVariableDescription(
         DetailCommentId,
         Cm6HistoryVariableResources.DetailComment_DisplayName,
         Cm6HistoryVariableResources.DetailComment_Header,
         NoParameters,
-        HelpTopicId.SIOR_Cm6History_Detail_Comment);
+        HelpTopicId.RepVar_Cm6History_detail_comment);
     }
     #endregion
 

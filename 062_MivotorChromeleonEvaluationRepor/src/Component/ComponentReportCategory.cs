@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
         /// every component variable the reports can reference.
         /// </summary>
         private ComponentReportCategory() :
-            base(ComponentVariableResources.NAME_COMPONENT_CATEGORY,HelpTopicId.Compoment)
+            base(ComponentVariableResources.NAME_COMPONENT_CATEGORY,HelpTopicId.RepVar_Component)
         {
             var noParameters = ReportCategory.NoParameters;
             var componentAttributeDescription = new GlobalizedPropertyAttributeInfo(typeof(Component));
@@ -92,13 +92,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             AddVariableDescription(AmountId, ComponentVariableResources.AMOUNT,
                 ComponentVariableResources.AMOUNT_HEADER, ReportValue.ValueType.Value,
                 "component.amount_unit", "0.0000", new ReportVariableParameterDescription(minOptional: 0, maxOptional: 2) { ParameterContainerType = typeof(AmountParameters), EditorControlType = typeof(AmountParameterEditorControl) },
-                HelpTopicId.Component_amount);
+                HelpTopicId.RepVar_Component_amount);
 
             // Registered only as a known identifier, without a description, so formulas using this
             // id are still recognised.
             AddKnownVariableIdentifier(Cm6AmountDimensionId);
 
-            AddStringVariableDescription(componentAttributeDescription, "ConcentrationUnit", AmountUnitId, HelpTopicId.Component_amount_unit);
+            AddStringVariableDescription(componentAttributeDescription, "ConcentrationUnit", AmountUnitId, HelpTopicId.RepVar_Component_amount_unit);
             // The C0 to C3 coefficients read the ManualC0 to ManualC3 properties of
             // CalibrationType, are shown with four decimals and have no unit.
             AddVariableDescription(calibrationAttributeDescription, "ManualC0", C0ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
@@ -109,78 +109,78 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 HelpTopicId.RepVar_Component_C2);
             AddVariableDescription(calibrationAttributeDescription, "ManualC3", C3ValueId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
                 HelpTopicId.RepVar_Component_C3);
-            AddStringVariableDescription(componentAttributeDescription, "CalibrationType", CalibrationTypeId, HelpTopicId.Component_calibration_type);
+            AddStringVariableDescription(componentAttributeDescription, "CalibrationType", CalibrationTypeId, HelpTopicId.RepVar_Component_calibration_type);
 
-            AddStringVariableDescription(componentAttributeDescription, "Channel", ChannelId, HelpTopicId.Component_channel);
+            AddStringVariableDescription(componentAttributeDescription, "Channel", ChannelId, HelpTopicId.RepVar_Component_channel);
 
             // Each attribute-based entry reads the named property through the globalized attribute
             // info of the type passed in, so the property name must exist on that type.
-            AddStringVariableDescription(spectraCompareConditionsAttributeDescription, "SpectrumDerivative", SpecDerivativeId, HelpTopicId.Component_reference_spektrum_derivative);
-            AddStringVariableDescription(spectrumSettingsAttributeDescription, "CheckNumberOfRelativeExtrema", SpecCheckExtremaId, HelpTopicId.Component_reference_spektrum_check_extrema);
-            AddStringVariableDescription(componentAttributeDescription, "Comment", CommentId, HelpTopicId.Component_comment);
-            AddStringVariableDescription(componentAttributeDescription, "Group", GroupId, HelpTopicId.Commonoperations_Processingmethodsetup_Results_Group);
+            AddStringVariableDescription(spectraCompareConditionsAttributeDescription, "SpectrumDerivative", SpecDerivativeId, HelpTopicId.RepVar_Component_spec_derivative);
+            AddStringVariableDescription(spectrumSettingsAttributeDescription, "CheckNumberOfRelativeExtrema", SpecCheckExtremaId, HelpTopicId.RepVar_Component_spec_check_extrema);
+            AddStringVariableDescription(componentAttributeDescription, "Comment", CommentId, HelpTopicId.RepVar_Component_comment);
+            AddStringVariableDescription(componentAttributeDescription, "Group", GroupId, HelpTopicId.RepVar_Component_group);
 
             // Like amount_dimension, this id is only recognised; evaluation_type is the described
             // variable for the integration type.
             AddKnownVariableIdentifier(Cm6EvaluationTypeId);
 
-            AddStringVariableDescription(integrationAttributeDescription, "Type", EvaluationTypeId, HelpTopicId.Component_evaluation_type);
+            AddStringVariableDescription(integrationAttributeDescription, "Type", EvaluationTypeId, HelpTopicId.RepVar_Component_integration_type);
             AddVariableDescription(componentAttributeDescription, "LeftLimit", LeftLimitId, ReportValue.ValueType.Value, "\"min\"", "0.000", noParameters,
-                HelpTopicId.Component_left_limit);
+                HelpTopicId.RepVar_Component_left_limit);
 
             AddVariableDescription(componentAttributeDescription, "LowerConfidenceLimit", LowerConfidenceProbabilityId, ReportValue.ValueType.Value,
-                "\"%\"", "0.000", noParameters, HelpTopicId.Component_confidencelimit_lower);
+                "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Component_confLowerProbability);
 
-            AddStringVariableDescription(spectraMatchConditionsAttributeDescription, "MatchCriterion", SpecCompareMethodId, HelpTopicId.Component_reference_spektrum_compare_method);
+            AddStringVariableDescription(spectraMatchConditionsAttributeDescription, "MatchCriterion", SpecCompareMethodId, HelpTopicId.RepVar_Component_spec_compare_method);
             // The wavelength limits have their own resources instead of coming from an attribute
             // type.
             AddVariableDescription(SpecMaxWavelengthId, ComponentVariableResources.SPEC_MAX_WAVELENGTH,
                     ComponentVariableResources.SPEC_MAX_WAVELENGTH_HEADER, ReportValue.ValueType.Value, "\"\"", "0.0", noParameters,
-                HelpTopicId.Component_Spectrum_Max_Wavelength);
+                HelpTopicId.RepVar_Component_spec_max_wavelength);
             AddVariableDescription(SpecMinWavelengthId, ComponentVariableResources.SPEC_MIN_WAVELENGTH,
                     ComponentVariableResources.SPEC_MIN_WAVELENGTH_HEADER, ReportValue.ValueType.Value, "\"\"", "0.0", noParameters,
-                HelpTopicId.Component_Spectrum_Min_Wavelength);
+                HelpTopicId.RepVar_Component_spec_min_wavelength);
 
-            AddStringVariableDescription(componentAttributeDescription, "Name", NameId, HelpTopicId.Component_name);
+            AddStringVariableDescription(componentAttributeDescription, "Name", NameId, HelpTopicId.RepVar_Component_name);
 
             AddVariableDescription(NumberId, ComponentVariableResources.NUMBER,
-                ComponentVariableResources.NUMBER_HEADER, ReportValue.ValueType.Value, "\"\"", "0", noParameters, HelpTopicId.Component_number);
+                ComponentVariableResources.NUMBER_HEADER, ReportValue.ValueType.Value, "\"\"", "0", noParameters, HelpTopicId.RepVar_Component_number);
 
-            AddStringVariableDescription(componentAttributeDescription, "ComponentType", PeakTypeId, HelpTopicId.Component_type);
+            AddStringVariableDescription(componentAttributeDescription, "ComponentType", PeakTypeId, HelpTopicId.RepVar_Component_type);
 
             // The reference spectrum returns a UV spectrum category object rather than a plain
             // value, so it is formatted with the general format.
             AddVariableDescription(ReferenceSpectrumId, ComponentVariableResources.REFERENCE_SPECTRUM,
                     ComponentVariableResources.REFERENCE_SPECTRUM_HEADER, SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, noParameters,
-                HelpTopicId.Component_reference_spektrum);
+                HelpTopicId.RepVar_Component_reference_spectrum);
 
             AddVariableDescription(spectrumSettingsAttributeDescription, "RelativeMaximumDeviation", SpecRelMaxDevId, ReportValue.ValueType.Value,
-                "\"\"", "0.0", noParameters, HelpTopicId.Component_reference_spektrum_rel_max_dev);
+                "\"\"", "0.0", noParameters, HelpTopicId.RepVar_Component_spec_relmaxdev);
             AddVariableDescription(componentAttributeDescription, "Factor", ResponseFactorId, ReportValue.ValueType.Value, "\"\"", "0.0000", noParameters,
-                HelpTopicId.Component_response_factor);
+                HelpTopicId.RepVar_Component_response_factor);
             AddVariableDescription(componentAttributeDescription, "RetentionIndex", RetentionIndexId, ReportValue.ValueType.Value, "\"\"", "0", noParameters,
-                HelpTopicId.Component_retention_index);
+                HelpTopicId.RepVar_Component_ri);
 
             // Retention time accepts up to two optional parameters, unlike the other limit and
             // time entries, which take none.
             var retentionParameterDescription = new ReportVariableParameterDescription(minOptional: 0, maxOptional: 2);
             var retentionTimeDescription = new ReportVariableDescription(RetentionTimeId, ComponentVariableResources.RETENTION_TIME,
-                ComponentVariableResources.RETENTION_TIME_HEADER, ReportValue.ValueType.Value, "\"min\"", "0.000", retentionParameterDescription,helpTopicId: (int)HelpTopicId.Component_retention_time);
+                ComponentVariableResources.RETENTION_TIME_HEADER, ReportValue.ValueType.Value, "\"min\"", "0.000", retentionParameterDescription,helpTopicId: (int)HelpTopicId.RepVar_Component_retention_time);
             this.AddVariableDescription(retentionTimeDescription);
             AddStringVariableDescription(RetentionTypeId, ComponentVariableResources.RETENTION_TIME_INTERPRETATION,
-                ComponentVariableResources.RETENTION_TIME_INTERPRETATION_HEADER, HelpTopicId.Component_retention_time_interpretation);
+                ComponentVariableResources.RETENTION_TIME_INTERPRETATION_HEADER, HelpTopicId.RepVar_Component_retention_type);
             AddVariableDescription(componentAttributeDescription, "RightLimit", RightLimitId, ReportValue.ValueType.Value, "\"min\"", "0.000", noParameters,
-                HelpTopicId.Component_right_limit);
-            AddStringVariableDescription(componentAttributeDescription, "StandardMethod", StandardMethodId, HelpTopicId.Component_standard_method);
+                HelpTopicId.RepVar_Component_right_limit);
+            AddStringVariableDescription(componentAttributeDescription, "StandardMethod", StandardMethodId, HelpTopicId.RepVar_Component_standard_method);
             AddVariableDescription(spectraMatchConditionsAttributeDescription, "Threshold", SpecThresholdId, ReportValue.ValueType.Value, "\"\"", "0",
-                noParameters, HelpTopicId.Component_reference_spektrum_threshold);
-            AddStringVariableDescription(componentAttributeDescription, "PreviousRetention", UsePreviousRetentionTimeId, HelpTopicId.Component_previous_retention_time);
+                noParameters, HelpTopicId.RepVar_Component_spec_threshold);
+            AddStringVariableDescription(componentAttributeDescription, "PreviousRetention", UsePreviousRetentionTimeId, HelpTopicId.RepVar_Component_use_previous_rettime);
             AddVariableDescription(componentAttributeDescription, "UpperConfidenceLimit", UpperConfidenceProbabilityId, ReportValue.ValueType.Value,
-                "\"%\"", "0.000", noParameters, HelpTopicId.Component_confidencelimit_upper);
-            AddStringVariableDescription(componentAttributeDescription, "Window", WindowId, HelpTopicId.Component_window);
+                "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Component_confUpperProbability);
+            AddStringVariableDescription(componentAttributeDescription, "Window", WindowId, HelpTopicId.RepVar_Component_window);
 
             // Custom variables are resolved against IComponent.
-            AddCustomVarVariable<IComponent>(CustomVarId, HelpTopicId.Custom_variable);
+            AddCustomVarVariable<IComponent>(CustomVarId, HelpTopicId.RepVar_Component_customVar);
 
             // Each MS entry needs at least one parameter and brings its own parameter container
             // and editor control.
@@ -189,7 +189,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             msDetectorCategoryParameter.EditorControlType = typeof(MsDetectionParameterParameterControl);
             AddVariableDescription(MsDetectionParametersId, ComponentVariableResources.MS_DETECTION_PARAMETERS_DISPLAYNAME,
                  ComponentVariableResources.MS_DETECTION_PARAMETERS_SHORTNAME, MsDetectionParameterReportCategory.NeutralInstance,
-                 "\"\"", Constants.GeneralFormat, msDetectorCategoryParameter, HelpTopicId.MS_det_param);
+                 "\"\"", Constants.GeneralFormat, msDetectorCategoryParameter, HelpTopicId.RepVar_Component_msDetectionParameters);
 
 
             var msExtractionCategoryParameter = new ReportVariableParameterDescription(minOptional: 1, maxOptional: 2);
@@ -206,13 +206,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             individualMsDetCategoryParameter.EditorControlType = typeof(IndvMsDetParamsParameterControl);
             AddStringVariableDescription(IndividualMsDetectionParametersId,
                  ComponentVariableResources.INDV_MS_DETECTION_SETTINGS_DISPLAYNAME, ComponentVariableResources.INDV_MS_DETECTION_SETTNIGS_SHORTNAME,
-                 individualMsDetCategoryParameter, HelpTopicId.MS_indv_param);
+                 individualMsDetCategoryParameter, HelpTopicId.RepVar_Component_indvMsDet);
 
-            AddStringVariableDescription(componentAttributeDescription, "CasId", CasNumberId, HelpTopicId.Component_cas_number);
-            AddStringVariableDescription(componentAttributeDescription, "ChemicalFormula", ChemFormulaId, HelpTopicId.Component_name_chemical_formula);
+            AddStringVariableDescription(componentAttributeDescription, "CasId", CasNumberId, HelpTopicId.RepVar_Component_casNumber);
+            AddStringVariableDescription(componentAttributeDescription, "ChemicalFormula", ChemFormulaId, HelpTopicId.RepVar_Component_chemFormula);
             // The mass-to-charge entry reads the MolecularWeight property.
             AddVariableDescription(componentAttributeDescription, "MolecularWeight", MassToChargeRatioId, ReportValue.ValueType.Value, "\"\"", "0.000", noParameters,
-                HelpTopicId.Component_mass_to_charge_ratio);
+                HelpTopicId.RepVar_Component_massToChargeRatio);
 
             // The calculated mass accepts 0 to 6 parameters, shown with five decimals and the unit
             // "m/z".
@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 Calculation.CalculationResources.CALCULATED_MASS_NAME,
                 Calculation.CalculationResources.CALCULATED_MASS_HEADER,
                 ReportValue.ValueType.Value, "\"m/z\"", "0.00000", calculatedMassParameters,
-                HelpTopicId.Component_Calculated_Mass_Header);
+                HelpTopicId.RepVar_Component_calculated_mass);
 
             // The three level-tolerance entries each get a fresh description from
             // ConcentrationLevelParameter so they choose a concentration level; the tolerance is a
@@ -233,21 +233,21 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
                 ComponentVariableResources.Level_Tolerance_Header,
                 ReportValue.ValueType.Percent, "\"%\"", "0.00",
                 ConcentrationLevelParameter.CreateDescription(),
-                HelpTopicId.Component_LevelTolerance_Header );
+                HelpTopicId.RepVar_Component_levelTolerance );
 
             AddVariableDescription(LevelToleranceLowAmountId,
                 PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT,
                 PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT_HEADER,
                 ReportValue.ValueType.Value, "component.amount_unit", "0.0000",
                 ConcentrationLevelParameter.CreateDescription(),
-                HelpTopicId.Peak_LevelToleranceLowAmount );
+                HelpTopicId.RepVar_Component_levelToleranceLowAmount );
 
             AddVariableDescription(LevelToleranceHighAmountId,
                 PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT,
                 PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT_HEADER,
                 ReportValue.ValueType.Value, "component.amount_unit", "0.0000",
                 ConcentrationLevelParameter.CreateDescription(),
-                HelpTopicId.Peak_LevelToleranceHighAmount );
+                HelpTopicId.RepVar_Component_levelToleranceHighAmount );
         }
         #endregion
 

@@ -72,27 +72,27 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
 
             AddStringVariableDescription("searchType", MSLibraryScreeningVariableResources.SearchType,
                 MSLibraryScreeningVariableResources.SearchTypeHeader,
-                Chromeleon.Help.HelpTopicId.ChromeleonMSLibraryScreeningKeywordSearchType);
+                Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_searchType);
 
             AddVariableDescription("searchWithMolWeight", MSLibraryScreeningVariableResources.SearchWithMolWeight,
                 MSLibraryScreeningVariableResources.SearchWithMolWeightHeader, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat,
-                NoParameters, Chromeleon.Help.HelpTopicId.ChromeleonMsLibraryScreeningSearchWithMolecularWeight);
+                NoParameters, Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_searchWithMolWeight);
 
             AddVariableDescription("molWeight", MSLibraryScreeningVariableResources.MolWeight,
                 MSLibraryScreeningVariableResources.MolWeightHeader, ReportValue.ValueType.Number, "\"\"", "0",
-                NoParameters, Chromeleon.Help.HelpTopicId.ChromeleonMSLibraryScreeningKeywordMolecularWeight);
+                NoParameters, Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_molWeight);
 
             AddVariableDescription("reverseSearch", MSLibraryScreeningVariableResources.ReverseSearch,
                 MSLibraryScreeningVariableResources.ReverseSearchHeader, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat,
-                NoParameters, Chromeleon.Help.HelpTopicId.ChromeleonMsLibraryScreeningReverseSearch);
+                NoParameters, Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_reverseSearch);
 
             AddVariableDescription("matchThreshold", MSLibraryScreeningVariableResources.MatchThreshold,
                 MSLibraryScreeningVariableResources.MatchThresholdHeader, ReportValue.ValueType.Number, "\"\"", "0",
-                NoParameters, Chromeleon.Help.HelpTopicId.ChromeleonMsLibraryScreeningMatchThreshold);
+                NoParameters, Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_matchThreshold);
 
             AddVariableDescription("reverseMatchThreshold", MSLibraryScreeningVariableResources.ReverseMatchThreshold,
                 MSLibraryScreeningVariableResources.ReverseMatchThresholdHeader, ReportValue.ValueType.Number, "\"\"", "0",
-                NoParameters, Chromeleon.Help.HelpTopicId.ChromeleonMsLibraryScreeningReverseMatchThreshold);
+                NoParameters, Chromeleon.Help.HelpTopicId.RepVar_MSLibraryScreening_reverseMatchThreshold);
 
             // This variable's type is a nested category, so a report can reach into the reference
             // spectrum's own variables through it.

@@ -154,7 +154,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
         "\"min\"",
         "0.000",
         param,
-        (int)HelpTopicId.IcCompostie_ApexStdDev);
+        (int)HelpTopicId.RepVar_Peak_PurityAndIdentification_peakApexStdDev);
       return describtion;
     }
 

@@ -149,7 +149,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
           "\"\"",
           "0.00000",
           ReportVariableParameterDescription.NoParameters,
-          (int)HelpTopicId.IcCompostie_Isotopic);
+          (int)HelpTopicId.RepVar_Peak_PurityAndIdentification_isoDotProduct);
       return plotAreaDescription;
     }
 

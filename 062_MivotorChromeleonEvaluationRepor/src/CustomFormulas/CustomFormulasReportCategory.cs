@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
     /// </summary>
     private CustomFormulasReportCategory(ISequence sequence, IInjectionQueryDataItem query,
       IEnumerable<ICustomFormulaSource> sourcesList, ICustomFormulaSource customFormulaSource)
-      : base(CustomFormulasResources.NAME_CUSTOMFORMULAS_CATEGORY, HelpTopicId.IcCustomFormulasCategory)
+      : base(CustomFormulasResources.NAME_CUSTOMFORMULAS_CATEGORY, HelpTopicId.RepVar_CustomFormulas)
     {
       var descriptionsDictionary = new Dictionary<string, IReportVariableDescription>();
 
@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
         {
           if (!descriptionsDictionary.ContainsKey(cf.Name))
           {
-            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.IcCustomFormula);
+            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.RepVar_CustomFormula);
             descriptionsDictionary.Add(cf.Name, reportVariableDescription);
           }
         }
@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas
         {
           if (!descriptionsDictionary.ContainsKey(cf.Name))
           {
-            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.IcCustomFormula);
+            var reportVariableDescription = new ReportVariableDescription(cf.Name, cf.Name, cf.Header, ReportValue.ValueType.String, cf.Unit, cf.Format, NoParameters, (int)HelpTopicId.RepVar_CustomFormula);
             descriptionsDictionary.Add(cf.Name, reportVariableDescription);
           }
         }

@@ -39,37 +39,37 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DataAuditTrail
         /// The standard constructor of the DataAuditTrailReportCategory.
         /// </summary>
         private DataAuditTrailReportCategory()
-            : base(DataAuditTrailVariableResources.NAME_DATAAUDITTRAIL_CATEGORY, HelpTopicId.ReportCategoryDataAuditTrail)
+            : base(DataAuditTrailVariableResources.NAME_DATAAUDITTRAIL_CATEGORY, HelpTopicId.RepVar_DataAuditTrail)
         {
             // Registration order here is the order the variables are described in the category;
             // the ids must stay in step with the switch in the report object.
             AddStringVariableDescription(NameId, DataAuditTrailVariableResources.Name_DisplayName, DataAuditTrailVariableResources.Name_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_name);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_name);
 
             AddStringVariableDescription(VersionId, DataAuditTrailVariableResources.Version_DisplayName, DataAuditTrailVariableResources.Version_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_version);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_version);
 
             // Type reuses the version help topic.
             AddStringVariableDescription(TypeId, DataAuditTrailVariableResources.Type_DisplayName, DataAuditTrailVariableResources.Type_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_version);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_version);
 
             // Time and Operator are object-valued variables that open nested categories, which is
             // why they take a category instance, an empty-string default and a format instead of
             // plain string settings.
             AddVariableDescription(TimeId, DataAuditTrailVariableResources.Time_DisplayName, DataAuditTrailVariableResources.Time_Header,
-                TimeReportCategory.NeutralInstance, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_time);
+                TimeReportCategory.NeutralInstance, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.RepVar_DataAuditTrail_time);
 
             AddVariableDescription(OperatorId, DataAuditTrailVariableResources.Operator_DisplayName, DataAuditTrailVariableResources.Operator_Header,
-                UserDataReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_operator);
+                UserDataReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_DataAuditTrail_operator);
 
             AddStringVariableDescription(OperationId, DataAuditTrailVariableResources.Operation_DisplayName, DataAuditTrailVariableResources.Operation_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_operation);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_operation);
 
             AddStringVariableDescription(CommentId, DataAuditTrailVariableResources.Comment_DisplayName, DataAuditTrailVariableResources.Comment_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_comment);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_comment);
 
             AddStringVariableDescription(AdditionalInfoId, DataAuditTrailVariableResources.AdditionalInfo_DisplayName, DataAuditTrailVariableResources.AdditionalInfo_Header,
-                NoParameters, HelpTopicId.ReportCategoryDataAuditTrail_additionalinfo);
+                NoParameters, HelpTopicId.RepVar_DataAuditTrail_additional_information);
         }
 
         #endregion // Constructor

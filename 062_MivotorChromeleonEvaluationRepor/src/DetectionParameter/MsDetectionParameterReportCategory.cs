@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
     public class MsDetectionParameterReportCategory : ReportCategory
     {
         private MsDetectionParameterReportCategory(IProcessingMethod method, bool useSuffix)
-            : base(DetectionParameterVariableResources.NAME_MSDETECTIONPARAMETERS_CATEGORY, HelpTopicId.ReportCategory_DetectionParameter)
+            : base(DetectionParameterVariableResources.NAME_MSDETECTIONPARAMETERS_CATEGORY, HelpTopicId.RepVar_MsDetectionParameters)
         {
             // A null method gives a null algorithm. Every Add… method below checks "!HasValue ||"
             // first, so the neutral instance gets all algorithm sections. A concrete method gets
@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // Algorithm is always listed, whatever the method, so a report can show which
             // algorithm the other settings belong to. It has no hint suffix because it applies to
             // all algorithms.
-            AddVariableDescription(AlgorithmId, DetectionParameterVariableResources.Algorithm_DisplayName,DetectionParameterVariableResources.Algorithm_ShortName,ReportValue.ValueType.Text,"\"\"",Constants.GeneralFormat,NoParameters,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Algorithm);
+            AddVariableDescription(AlgorithmId, DetectionParameterVariableResources.Algorithm_DisplayName,DetectionParameterVariableResources.Algorithm_ShortName,ReportValue.ValueType.Text,"\"\"",Constants.GeneralFormat,NoParameters,HelpTopicId.RepVar_MsDetectionParameters_algorithm);
             #endregion
 
             #region CM6, Cobra
@@ -81,39 +81,39 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 string name = builder.AppendHint(DetectionParameterVariableResources.AreaNoiseFactor_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(AreaNoiseFactorId, name, DetectionParameterVariableResources.AreaNoiseFactor_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_NoiseAreaRate);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_areaNoiseFac);
                 name = builder.AppendHint(DetectionParameterVariableResources.PeakNoiseFactor_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(PeakNoiseFactorId, name, DetectionParameterVariableResources.PeakNoiseFactor_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_NoiseHeightRate);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_peakNoiseFac);
                 name = builder.AppendHint(DetectionParameterVariableResources.BaselineWindow_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(BaselineWindowId, name, DetectionParameterVariableResources.BaselineWindow_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Window);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_bslineWin);
                 name = builder.AppendHint(DetectionParameterVariableResources.NoiseMethod_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(NoiseMethodId, name, DetectionParameterVariableResources.NoiseMethod_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_PeakDetection_MethodOfTreatingNoise);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_noiseMeth);
                 name = builder.AppendHint(DetectionParameterVariableResources.MinimumPeakWidth_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(MinimumPeakWidthId, name, DetectionParameterVariableResources.MinimumPeakWidth_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumPeakWidth);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_minPeakWidth);
                 name = builder.AppendHint(DetectionParameterVariableResources.MultipletResolution_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(MultipletResolutionId, name, DetectionParameterVariableResources.MultipletResolution_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_PeakGrouping);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_multipletRes);
                 name = builder.AppendHint(DetectionParameterVariableResources.AreaTailExtension_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(AreaTailExtensionId, name, DetectionParameterVariableResources.AreaTailExtension_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TailExtensionOrSlotSize);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_areaTailExt);
                 name = builder.AppendHint(DetectionParameterVariableResources.AreaScanWindow_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(AreaScanWindowId, name, DetectionParameterVariableResources.AreaScanWindow_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ScanWindowSize);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_areaScanWin);
                 name = builder.AppendHint(DetectionParameterVariableResources.RMS_DisplayName, DetectionParameterVariableResources.OnlyForICISDetectionAlgorithm);
                 AddVariableDescription(RmsId, name, DetectionParameterVariableResources.RMS_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RootMeanSquare);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_rms);
             }
         }
 
@@ -126,43 +126,43 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 string name = builder.AppendHint(DetectionParameterVariableResources.SNThreshold_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(SnThresholdId, name, DetectionParameterVariableResources.SNThreshold_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_SNMin);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_snThreshold);
                 name = builder.AppendHint(DetectionParameterVariableResources.EnableValleyDetection_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(EnableValleyDetectionId, name, DetectionParameterVariableResources.EnableValleyDetection_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameter_DetectValley);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_enableValDet);
                 name = builder.AppendHint(DetectionParameterVariableResources.ExpectedWidth_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(ExpectedWidthId, name, DetectionParameterVariableResources.ExpectedWidth_ShortName,
                                        ReportValue.ValueType.Numeric, "\"s\"", "0.00",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumExpectedPeakWidth);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_expWidth);
                 name = builder.AppendHint(DetectionParameterVariableResources.PeakSnCutoff_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(PeakSnCutoffId, name, DetectionParameterVariableResources.PeakSnCutoff_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_PeakSNCutoff);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_peakSnCutoff);
                 name = builder.AppendHint(DetectionParameterVariableResources.RisePercentage_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(RisePercentageId, name, DetectionParameterVariableResources.RisePercentage_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RisePercentageToDetectAPeak);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_risePct);
                 name = builder.AppendHint(DetectionParameterVariableResources.ValleyDepth_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(ValleyDepthId, name, DetectionParameterVariableResources.ValleyDepth_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ValleyDepthBetweenPeaks);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_valDepth);
                 name = builder.AppendHint(DetectionParameterVariableResources.CalculateNoiseAs_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(CalculateNoiseAsId, name, DetectionParameterVariableResources.CalculateNoiseAs_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_SNMethodCalculation);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_calcNoiseAs);
                 name = builder.AppendHint(DetectionParameterVariableResources.BaselineNoiseTolerance_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(BaselineNoiseToleranceId, name, DetectionParameterVariableResources.BaselineNoiseTolerance_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_BaselineNoiseTolerance);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_bslineNoiseTolerance);
                 name = builder.AppendHint(DetectionParameterVariableResources.MinimumScansInBaseline_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(MinimumScansInBaselineId, name, DetectionParameterVariableResources.MinimumScansInBaseline_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinScansInBaseline);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_minBslineScans);
                 name = builder.AppendHint(DetectionParameterVariableResources.BaselineNoiseRejectionFactor_DisplayName, DetectionParameterVariableResources.OnlyForGenesisDetectionAlgorithm);
                 AddVariableDescription(BaselineNoiseRejectionFactorId, name, DetectionParameterVariableResources.BaselineNoiseRejectionFactor_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_BaselineNoiseRejectionMultiplier);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_bslineNoiseRjFac);
             }
         }
 
@@ -175,15 +175,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 string name = builder.AppendHint(DetectionParameterVariableResources.ConstrainPeakWidth_DisplayName, DetectionParameterVariableResources.OnlyForGenesisAndICISDetectionAlgorithm);
                 AddVariableDescription(ConstrainPeakWidthId, name, DetectionParameterVariableResources.ConstrainPeakWidth_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ConstrainPeakWidth);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_cstrPeakWidth);
                 name = builder.AppendHint(DetectionParameterVariableResources.PeakHeight_DisplayName, DetectionParameterVariableResources.OnlyForGenesisAndICISDetectionAlgorithm);
                 AddVariableDescription(PeakHeightId, name, DetectionParameterVariableResources.PeakHeight_ShortName,
                                        ReportValue.ValueType.Numeric, "\"%\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_PeakDetection_Height);
+                                       NoParameters, HelpTopicId.RepVar_MsDetectionParameters_peakHeight);
                 name = builder.AppendHint(DetectionParameterVariableResources.TailingFactor_DisplayName, DetectionParameterVariableResources.OnlyForGenesisAndICISDetectionAlgorithm);
                 AddVariableDescription(TailingFactorId, name, DetectionParameterVariableResources.TailingFactor_ShortName,
                                        ReportValue.ValueType.Numeric, "\"\"", "0.0",
-                                       NoParameters, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TailingFactor);
+                                       NoParameters, HelpTopicId.RepVar_DetectionParameter_tailFac);
             }
         }
 
@@ -220,8 +220,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 
             // hasParameters is true but timeDependent is false, so the overload picks
             // NoParameters. These two settings are not tied to a retention time.
-            builder.AddCobraVariable("baselineNoiseStartTime",startTimeType,DisplayType.Numeric,brcPropertyGpa,"StartTime",HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RetTimeStart,true,false);
-            builder.AddCobraVariable("baselineNoiseEndTime", endTimeType, DisplayType.Numeric, brcPropertyGpa, "EndTime", HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RetTimeEnd, true, false);
+            builder.AddCobraVariable("baselineNoiseStartTime",startTimeType,DisplayType.Numeric,brcPropertyGpa,"StartTime",HelpTopicId.RepVar_DetectionParameter_baselineNoiseStartTime,true,false);
+            builder.AddCobraVariable("baselineNoiseEndTime", endTimeType, DisplayType.Numeric, brcPropertyGpa, "EndTime", HelpTopicId.RepVar_DetectionParameter_baselineNoiseEndTime, true, false);
             // The display name uses the property's DisplayName and the caption uses its
             // ShortName. This matches what the Builder overload does for the other property-based
             // Cobra settings.
@@ -235,24 +235,24 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             var setting = new ReportVariableDescription("baselineNoiseAutoRange", name, caption,
                                                ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
                                                NoParameters,
-                                               (int) HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_AutoRange);
+                                               (int) HelpTopicId.RepVar_DetectionParameter_baselineNoiseAutoRange);
             AddVariableDescription(setting);
             // These settings are looked up by SmartDetectionParameterName in the Cobra type table
             // and registered with retention-time parameters.
-            builder.AddCobraVariable("baselineType", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParametersBaselineType, SmartDetectionParameterName.BaselineType,true);
-            builder.AddCobraVariable("minBaselineBoxWidth", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumBaselineBoxWidth, SmartDetectionParameterName.MinimumBaselineBoxWidth, true);
-            builder.AddCobraVariable("minSignalNoiseRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumSignalToNoiseRatio, SmartDetectionParameterName.MinimumSignalNoiseRatio, true);
-            builder.AddCobraVariable("minRelativeHeight", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeHeight, SmartDetectionParameterName.MinimumRelativeHeight, true);
-            builder.AddCobraVariable("minRelativeArea", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRelativeArea, SmartDetectionParameterName.MinimumRelativeArea, true);
-            builder.AddCobraVariable("detShoulderPeaks", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks, true);
-            builder.AddCobraVariable("minRiderRatio", DisplayType.Numeric, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderRatio, SmartDetectionParameterName.MinimumRiderRatio, true);
+            builder.AddCobraVariable("baselineType", DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_baselineType, SmartDetectionParameterName.BaselineType,true);
+            builder.AddCobraVariable("minBaselineBoxWidth", DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minBaselineBoxWidth, SmartDetectionParameterName.MinimumBaselineBoxWidth, true);
+            builder.AddCobraVariable("minSignalNoiseRatio", DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minSignalNoiseRatio, SmartDetectionParameterName.MinimumSignalNoiseRatio, true);
+            builder.AddCobraVariable("minRelativeHeight", DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeHeight, SmartDetectionParameterName.MinimumRelativeHeight, true);
+            builder.AddCobraVariable("minRelativeArea", DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRelativeArea, SmartDetectionParameterName.MinimumRelativeArea, true);
+            builder.AddCobraVariable("detShoulderPeaks", DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_detShoulderPeaks, SmartDetectionParameterName.DetectShoulderPeaks, true);
+            builder.AddCobraVariable("minRiderRatio", DisplayType.Numeric, HelpTopicId.RepVar_DetectionParameter_minRiderRatio, SmartDetectionParameterName.MinimumRiderRatio, true);
             // Property-based settings take their type from the values resolved above, not from the
             // ParameterValue type table. They pass timeDependent false and so end up with
             // NoParameters.
-            builder.AddCobraVariable("considerVoidPeak", voidPeakType, DisplayType.Enum, parameterGpa, "ConsiderVoidPeak", HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Exclude, true, false);
-            builder.AddCobraVariable("smoothingWidth",widthType,DisplayType.Enum,parameterGpa,"CobraSmoothingWidth",HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TargetWidth,true,false);
-            builder.AddCobraVariable("riderDetection",DisplayType.Enum,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderDetection,SmartDetectionParameterName.RiderDetection,true);
-            builder.AddCobraVariable("snapBaseline", DisplayType.Enum, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_SnapPeakBaseline, SmartDetectionParameterName.SnapBaseline, true);
+            builder.AddCobraVariable("considerVoidPeak", voidPeakType, DisplayType.Enum, parameterGpa, "ConsiderVoidPeak", HelpTopicId.RepVar_DetectionParameter_considerVoidPeak, true, false);
+            builder.AddCobraVariable("smoothingWidth",widthType,DisplayType.Enum,parameterGpa,"CobraSmoothingWidth",HelpTopicId.RepVar_DetectionParameter_smoothingWidth,true,false);
+            builder.AddCobraVariable("riderDetection",DisplayType.Enum,HelpTopicId.RepVar_DetectionParameter_riderDetection,SmartDetectionParameterName.RiderDetection,true);
+            builder.AddCobraVariable("snapBaseline", DisplayType.Enum, HelpTopicId.RepVar_DetectionParameter_snapBaseline, SmartDetectionParameterName.SnapBaseline, true);
             
 
         }
@@ -263,16 +263,16 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // but carry a different hint text.
             if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Classic)
             {
-                builder.AddChromeleon6Variable("maxAreaRj",DisplayType.Numeric,DetectionParameterName.MaximumAreaReject,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakArea,true);
-                builder.AddChromeleon6Variable("maxHeightRj", DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakHeight, true);
-                builder.AddChromeleon6Variable("riderMin", DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumRiderAmount, true);
-                builder.AddChromeleon6Variable("shoulderThrshld", DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MinimumShoulderDropHeight, true);
-                builder.AddChromeleon6Variable("frontRiderToMain", DisplayType.Enum, DetectionParameterName.FrontRidersToMainPeak, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontRiderDetection, true);
-                builder.AddChromeleon6Variable("lockBl", DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_ColumnBleedCorrection, true);
-                builder.AddChromeleon6Variable("valval", DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_Valley, true);
-                builder.AddChromeleon6Variable("noise", DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterNoise, true);
-                builder.AddChromeleon6Variable("filter", DisplayType.Numeric, DetectionParameterName.PeakSlice, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterFilter, true);
-                builder.AddChromeleon6Variable("voidVolumeTreatment", DisplayType.Enum, DetectionParameterName.VoidVolumeTreatment, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_VoidVolumeTreatment, true);
+                builder.AddChromeleon6Variable("maxAreaRj",DisplayType.Numeric,DetectionParameterName.MaximumAreaReject,HelpTopicId.RepVar_DetectionParameter_maxAreaRj,true);
+                builder.AddChromeleon6Variable("maxHeightRj", DisplayType.Numeric, DetectionParameterName.MaximumHeightReject, HelpTopicId.RepVar_DetectionParameter_maxHeightRj, true);
+                builder.AddChromeleon6Variable("riderMin", DisplayType.Numeric, DetectionParameterName.RiderThreshold, HelpTopicId.RepVar_DetectionParameter_riderMin, true);
+                builder.AddChromeleon6Variable("shoulderThrshld", DisplayType.Numeric, DetectionParameterName.PeakShoulderThreshold, HelpTopicId.RepVar_DetectionParameter_shoulderThrshld, true);
+                builder.AddChromeleon6Variable("frontRiderToMain", DisplayType.Enum, DetectionParameterName.FrontRidersToMainPeak, HelpTopicId.RepVar_DetectionParameter_frontRiderToMain, true);
+                builder.AddChromeleon6Variable("lockBl", DisplayType.Enum, DetectionParameterName.LockBaseline, HelpTopicId.RepVar_DetectionParameter_lockBl, true);
+                builder.AddChromeleon6Variable("valval", DisplayType.Enum, DetectionParameterName.ValleyToValley, HelpTopicId.RepVar_DetectionParameter_valval, true);
+                builder.AddChromeleon6Variable("noise", DisplayType.Numeric, DetectionParameterName.Sensitivity, HelpTopicId.RepVar_DetectionParameter_noise, true);
+                builder.AddChromeleon6Variable("filter", DisplayType.Numeric, DetectionParameterName.PeakSlice, HelpTopicId.RepVar_DetectionParameter_filter, true);
+                builder.AddChromeleon6Variable("voidVolumeTreatment", DisplayType.Enum, DetectionParameterName.VoidVolumeTreatment, HelpTopicId.RepVar_DetectionParameter_voidVolumeTreatment, true);
             }
         }
 
@@ -283,20 +283,20 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
             // settings.
             if (!algorithm.HasValue || algorithm.Value == DetectionAlgorithmMode.Classic || algorithm.Value == DetectionAlgorithmMode.Smart)
             {
-                builder.AddVariable("minArea", DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumArea, true);
-                builder.AddVariable("minHeight", DisplayType.Numeric, DetectionParameterName.MinimumHeight, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumHeight, true);
-                builder.AddVariable("minWidth", DisplayType.Numeric, DetectionParameterName.MinimumWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectionParameterMinimumWidth, true);
-                builder.AddVariable("maxWidth", DisplayType.Numeric, DetectionParameterName.MaximumWidth, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MaximumPeakWidth, true);
-                builder.AddVariable("riderRatio", DisplayType.Numeric, DetectionParameterName.MaximumRiderRatio, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderRatioToMainPeakWidth, true);
-                builder.AddVariable("riderSkim", DisplayType.Enum, DetectionParameterName.RiderSkimming, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_RiderSkim, true);
-                builder.AddVariable("negDetect", DisplayType.Enum, DetectionParameterName.DetectNegativePeaks, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_DetectNegativePeak, true);
-                builder.AddVariable("noInteg", DisplayType.Enum, DetectionParameterName.InhibitIntegration, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_MethodOfTreatingNoise, true);
-                builder.AddVariable("frontFac", DisplayType.Numeric, DetectionParameterName.FrontingSensitivityFactor, HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_FrontingFactor, true);
-                builder.AddVariable("tailFac",DisplayType.Numeric,DetectionParameterName.TailingSensitivityFactor,HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_TailingFactor,true);
+                builder.AddVariable("minArea", DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicId.RepVar_DetectionParameter_minArea, true);
+                builder.AddVariable("minHeight", DisplayType.Numeric, DetectionParameterName.MinimumHeight, HelpTopicId.RepVar_DetectionParameter_minHeight, true);
+                builder.AddVariable("minWidth", DisplayType.Numeric, DetectionParameterName.MinimumWidth, HelpTopicId.RepVar_DetectionParameter_minWidth, true);
+                builder.AddVariable("maxWidth", DisplayType.Numeric, DetectionParameterName.MaximumWidth, HelpTopicId.RepVar_DetectionParameter_maxWidth, true);
+                builder.AddVariable("riderRatio", DisplayType.Numeric, DetectionParameterName.MaximumRiderRatio, HelpTopicId.RepVar_DetectionParameter_riderRatio, true);
+                builder.AddVariable("riderSkim", DisplayType.Enum, DetectionParameterName.RiderSkimming, HelpTopicId.RepVar_DetectionParameter_riderSkim, true);
+                builder.AddVariable("negDetect", DisplayType.Enum, DetectionParameterName.DetectNegativePeaks, HelpTopicId.RepVar_DetectionParameter_negDetect, true);
+                builder.AddVariable("noInteg", DisplayType.Enum, DetectionParameterName.InhibitIntegration, HelpTopicId.RepVar_DetectionParameter_noInteg, true);
+                builder.AddVariable("frontFac", DisplayType.Numeric, DetectionParameterName.FrontingSensitivityFactor, HelpTopicId.RepVar_DetectionParameter_frontFac, true);
+                builder.AddVariable("tailFac",DisplayType.Numeric,DetectionParameterName.TailingSensitivityFactor,HelpTopicId.RepVar_DetectionParameter_tailFac,true);
                 string name = builder.AppendHint(DetectionParameterVariableResources.PartOfPeakGroup_DisplayName, DetectionParameterVariableResources.OnlyForClassicAndCobraDetectionAlgorithm);
                 IReportVariableDescription setting = new ReportVariableDescription("isInGroup", name, DetectionParameterVariableResources.PartOfPeakGroup_ShortName,
                                        ReportValue.ValueType.Text, "\"\"", Constants.GeneralFormat,
-                                       builder.TimeParameters, (int)HelpTopicId.RightClickMenu_ReportCategory_DetectionParameter_PartOfAPeakGroup);
+                                       builder.TimeParameters, (int)HelpTopicId.RepVar_DetectionParameter_isInGroup);
                 AddVariableDescription(setting);
             }
         }

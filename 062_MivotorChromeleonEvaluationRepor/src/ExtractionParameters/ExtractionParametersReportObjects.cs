@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
 
         private MsSignalReportCategory()
             : base(ExtractionParametersResources.Name_MsSigExtractionParamsReportCategory,
-              HelpTopicId.ReportCategory_MSEPs_Sig)
+              HelpTopicId.RepVar_MsSigExtractionParams)
         {
         }
 
@@ -86,31 +86,31 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ExtractionParameters
             // MsSignalReportObject.GetValue.
             AddVariableDescription(AutoFilterId, ExtractionParametersResources.AutoFilter_DisplayName,
                 ExtractionParametersResources.AutoFilter_ShortName, ReportValue.ValueType.String, "\"\"",
-                Constants.GeneralFormat, noParameters, HelpTopicId.ParameterExtract_MSEPS_AutoQuant);
+                Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_MsSigExtractionParams_autoFilter);
             // Start and end times are numbers shown in minutes with two decimals.
             AddVariableDescription(StartTimeId, ExtractionParametersResources.StartTime_DisplayName,
                 ExtractionParametersResources.StartTime_ShortName, ReportValue.ValueType.Number,
-                "\"min\"", "0.00", noParameters, HelpTopicId.ParameterExtract_MSEPs_Events_StartTime);
+                "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_MsSigExtractionParams_startTime);
             AddVariableDescription(EndTimeId, ExtractionParametersResources.EndTime_DisplayName,
                 ExtractionParametersResources.EndTime_ShortName, ReportValue.ValueType.Number,
-                "\"min\"", "0.00", noParameters, HelpTopicId.ParameterExtract_MSEPs_Events_EndTime);
+                "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_MsSigExtractionParams_endTime);
             AddVariableDescription(MassRangesId, ExtractionParametersResources.MassRanges_DisplayName,
                 ExtractionParametersResources.MassRanges_ShortName, ReportValue.ValueType.String, "\"m/z\"",
-                Constants.GeneralFormat, noParameters, HelpTopicId.ParameterExtract_MSEPs_MassRanges);
+                Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_MsSigExtractionParams_massRanges);
             AddVariableDescription(TraceTypeId, ExtractionParametersResources.TraceType_DisplayName,
                 ExtractionParametersResources.TraceType_ShortName, ReportValue.ValueType.String, "\"\"",
-                Constants.GeneralFormat, noParameters, HelpTopicId.ParameterExtract_MSEPs_MassRanges_TraceType);
+                Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_MsSigExtractionParams_traceType);
             AddVariableDescription(SmoothingAlgorithmId, ExtractionParametersResources.SmoothingAlgorithm_DisplayName,
                 ExtractionParametersResources.SmoothingAlgorithm_ShortName, ReportValue.ValueType.String, "\"\"",
-                Constants.GeneralFormat, noParameters, HelpTopicId.ParameterExtract_MSEPs_MassRanges_Smoothing);
+                Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_MsSigExtractionParams_smoothingAlgorithm);
             // The point count is a number with no unit and no decimals.
             AddVariableDescription(NumberOfSmoothingPointsId,
                 ExtractionParametersResources.NumberOfSmoothingPoints_DisplayName,
                 ExtractionParametersResources.NumberOfSmoothingPoints_ShortName, ReportValue.ValueType.Number, "\"\"",
-                "0", noParameters, HelpTopicId.ParameterExtract_MSEPs_MassRanges_SmoothingPoints);
+                "0", noParameters, HelpTopicId.RepVar_MsSigExtractionParams_nSmoothingPoints);
             AddStringVariableDescription(EvaluationTypeId, ExtractionParametersResources.EvaluationType_DisplayName,
                 ExtractionParametersResources.EvaluationType_ShortName,
-                HelpTopicId.ParameterExtract_MSEPs_MassRanges_EvaluationType);
+                HelpTopicId.RepVar_MsSigExtractionParams_evaluationType);
         }
     }
 

@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
         /// </summary>
         private FractionTubeReportCategory()
             : base(FractionVariableResources.NAME_FRACTION_TUBE_CATEGORY,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report)
+                HelpTopicId.RepVar_FractionTube)
         {
         }
         //----------------------------------------------------------------------
@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.Text,
                 "\"\"", Constants.GeneralFormat,
                 noParams,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Tray_collection_position);
+                HelpTopicId.RepVar_FractionTube_position);
 
             //------------------------------------------------------------------
             AddVariableDescription(StartTimeId,
@@ -81,7 +81,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.FloatingPoint,
                 "\"min\"", "0.000",
                 noParams,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Start_of_the_sample_collection_time_period_);
+                HelpTopicId.RepVar_FractionTube_startTime);
             //------------------------------------------------------------------
             AddVariableDescription(EndTimeId,
                 FractionVariableResources.END_TIME,
@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.FloatingPoint,
                 "\"min\"", "0.000",
                 noParams,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_End_of_the_sample_collection_time_period_);
+                HelpTopicId.RepVar_FractionTube_endTime);
             //------------------------------------------------------------------
             AddVariableDescription(VolumeId,
                 FractionVariableResources.TUBEVOLUME,
@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.FloatingPoint,
                 "\"\u03bcL\"", "0.000",
                 noParams,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Actual_volume_in_the_fraction_tube_);
+                HelpTopicId.RepVar_FractionTube_volume);
             //------------------------------------------------------------------
             AddVariableDescription(MaxVolumeId,
                 FractionVariableResources.MAXVOLUME,
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.FloatingPoint,
                 "\"\u03bcL\"", "0.000",
                 noParams,
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Maximum_volume_of_the_tube_);
+                HelpTopicId.RepVar_FractionTube_maxVolume);
             //------------------------------------------------------------------
             AddVariableDescription(NPeaksId,
                 FractionVariableResources.NPEAKS,
@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 ValueType.FloatingPoint,
                 "\"\"", "0",
                 CreateAutoParameterDescription(1, 1, typeof(NPeaksParameters)),
-                HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Number_of_peaks_in_the_fraction_);
+                HelpTopicId.RepVar_FractionTube_nPeaks);
             //------------------------------------------------------------------
             IReportObjectDescription peakObjDescr = null;
 
@@ -126,7 +126,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 // the grouped descriptions. If no entry matches, peakObjDescr stays null and the
                 // peak variable is registered with a null return description.
                 if (descr.HelpTopic ==
-                    (int)HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Peak_Variables_of_peak_in_the_tube)
+                    (int)HelpTopicId.RepVar_Peak_Results)
                 {
                     peakObjDescr = descr.ReturnObjectDescription;
                     break;
@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                     peakObjDescr,
                     "\"\"", Constants.GeneralFormat,
                     peakParamDescr,
-                    HelpTopicId.Obj_SCM_ME_Collect_Fraction_values_report_Variable_Peak__Variable_specify_which_peaks_in_a_tube_are_referenced_);
+                    HelpTopicId.RepVar_FractionTube_peak);
 
             }
         }

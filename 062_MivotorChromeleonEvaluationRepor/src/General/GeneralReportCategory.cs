@@ -28,25 +28,25 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.General {
         public const string ReportTimeId = "reportTime";
         public const string ReportOperatorId = "reportOperator";
 
-        GeneralReportCategory() : base(GeneralVariableResources.NAME_GENERAL_CATEGORY, HelpTopicId.GeneralReportCategory) {
+        GeneralReportCategory() : base(GeneralVariableResources.NAME_GENERAL_CATEGORY, HelpTopicId.RepVar_General) {
             #pragma warning disable S1481 // Unused local variables should be removed
             IReportVariableParameterDescription pd = NoParameters;
             #pragma warning restore S1481 // Unused local variables should be removed
 
-            AddStringVariableDescription(VersionId, GeneralVariableResources.VersionNumber_DisplayName, GeneralVariableResources.VersionNumber_ShortName, HelpTopicId.GeneralReportVersionNumberID);
-            AddStringVariableDescription(SerialId, GeneralVariableResources.SerialNumber_DisplayName, GeneralVariableResources.SerialNumber_ShortName, HelpTopicId.GeneralReportSerialNumberID);
-            AddStringVariableDescription(ComputerNameId, GeneralVariableResources.ComputerName_DisplayName, GeneralVariableResources.ComputerName_ShortName, HelpTopicId.GeneralReportComputerNameID);
-            AddStringVariableDescription(CurrentPrinterId, GeneralVariableResources.CurrentPrinter_DisplayName, GeneralVariableResources.CurrentPrinter_ShortName, HelpTopicId.GeneralReportCurrentPrinterID);
-            AddDateTimeVariableDescription(TimeId, GeneralVariableResources.CurrentTime_DisplayName, GeneralVariableResources.CurrentTime_ShortName, HelpTopicId.GeneralReportCurrentTimeID);
-            AddUserDataVariableDescription(LoggedOnUserId, GeneralVariableResources.LoggedOnUser_DisplayName, GeneralVariableResources.LoggedOnUser_ShortName, HelpTopicId.GeneralReportLoggedOnUserID);
+            AddStringVariableDescription(VersionId, GeneralVariableResources.VersionNumber_DisplayName, GeneralVariableResources.VersionNumber_ShortName, HelpTopicId.RepVar_General_version);
+            AddStringVariableDescription(SerialId, GeneralVariableResources.SerialNumber_DisplayName, GeneralVariableResources.SerialNumber_ShortName, HelpTopicId.RepVar_General_serial);
+            AddStringVariableDescription(ComputerNameId, GeneralVariableResources.ComputerName_DisplayName, GeneralVariableResources.ComputerName_ShortName, HelpTopicId.RepVar_General_computername);
+            AddStringVariableDescription(CurrentPrinterId, GeneralVariableResources.CurrentPrinter_DisplayName, GeneralVariableResources.CurrentPrinter_ShortName, HelpTopicId.RepVar_General_currentprinter);
+            AddDateTimeVariableDescription(TimeId, GeneralVariableResources.CurrentTime_DisplayName, GeneralVariableResources.CurrentTime_ShortName, HelpTopicId.RepVar_General_currenttime);
+            AddUserDataVariableDescription(LoggedOnUserId, GeneralVariableResources.LoggedOnUser_DisplayName, GeneralVariableResources.LoggedOnUser_ShortName, HelpTopicId.RepVar_General_loggedonuser);
             // batchStatus is registered only as a known identifier, with no display name or help
             // topic, yet GetValue answers it exactly like reportMode.
             AddKnownVariableIdentifier(Cm6ReportBatchStatusId);
-            AddStringVariableDescription(ReportModeId, GeneralVariableResources.ReportModeId_DisplayName, GeneralVariableResources.ReportModeId_ShortName, HelpTopicId.ReportModeIdID);
-            AddStringVariableDescription(MyDocumentsFolderId, GeneralVariableResources.MyDocumentsFolder_DisplayName, GeneralVariableResources.MyDocumentsFolder_ShortName, HelpTopicId.GeneralReportMyDocumentsFolderID);
+            AddStringVariableDescription(ReportModeId, GeneralVariableResources.ReportModeId_DisplayName, GeneralVariableResources.ReportModeId_ShortName, HelpTopicId.RepVar_General_reportmode);
+            AddStringVariableDescription(MyDocumentsFolderId, GeneralVariableResources.MyDocumentsFolder_DisplayName, GeneralVariableResources.MyDocumentsFolder_ShortName, HelpTopicId.RepVar_General_mydocumentsfolder);
 
-            AddDateTimeVariableDescription(ReportTimeId, GeneralVariableResources.ReportTime_DisplayName, GeneralVariableResources.ReportTime_ShortName, HelpTopicId.ReportTime);
-            AddUserDataVariableDescription(ReportOperatorId, GeneralVariableResources.ReportOperator_DisplayName, GeneralVariableResources.ReportOperator_ShortName, HelpTopicId.ReportOperator);
+            AddDateTimeVariableDescription(ReportTimeId, GeneralVariableResources.ReportTime_DisplayName, GeneralVariableResources.ReportTime_ShortName, HelpTopicId.RepVar_General_reporttime);
+            AddUserDataVariableDescription(ReportOperatorId, GeneralVariableResources.ReportOperator_DisplayName, GeneralVariableResources.ReportOperator_ShortName, HelpTopicId.RepVar_General_reportoperator);
         }
 
         static IReportObjectDescription s_NeutralInstance;

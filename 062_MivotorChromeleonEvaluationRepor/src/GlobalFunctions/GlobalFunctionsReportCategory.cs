@@ -26,17 +26,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions {
         [Browsable(false)]
         public const string FalseId = "false";
 
-        GlobalFunctionsReportCategory() : base(GlobalFunctionsResources.NAME_GLOBAL_FUNCTIONS_CATEGORY, HelpTopicId.GlobalFunctionsCategory) {
+        GlobalFunctionsReportCategory() : base(GlobalFunctionsResources.NAME_GLOBAL_FUNCTIONS_CATEGORY, HelpTopicId.RepVar_GlobalFunctions) {
             // The result type is Dynamic and is not fixed in the description, so if can yield
             // values of different types; exactly three arguments are required.
-            AddVariableDescription(IfId, GlobalFunctionsResources.IF, GlobalFunctionsResources.IF_HEADER, ReportValue.ValueType.Dynamic, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(3, 3, typeof(IfParameters)), HelpTopicId.GlobalFunctionIf);
-            AddVariableDescription(IsErrorId, GlobalFunctionsResources.IS_ERROR, GlobalFunctionsResources.IS_ERROR_HEADER, ReportValue.ValueType.Bool, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(3, 3, typeof(IsErrorParameters)), HelpTopicId.GlobalFunctionIsError);
+            AddVariableDescription(IfId, GlobalFunctionsResources.IF, GlobalFunctionsResources.IF_HEADER, ReportValue.ValueType.Dynamic, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(3, 3, typeof(IfParameters)), HelpTopicId.RepVar_GlobalFunctions_if);
+            AddVariableDescription(IsErrorId, GlobalFunctionsResources.IS_ERROR, GlobalFunctionsResources.IS_ERROR_HEADER, ReportValue.ValueType.Bool, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(3, 3, typeof(IsErrorParameters)), HelpTopicId.RepVar_GlobalFunctions_iserror);
 
-            AddStringVariableDescription(TextId, GlobalFunctionsResources.TEXT, GlobalFunctionsResources.TEXT_HEADER, CreateAutoParameterDescription(3, 3, typeof(TextParameters)), HelpTopicId.GlobalFunctionText);
-            AddStringVariableDescription(MidId, GlobalFunctionsResources.MID, GlobalFunctionsResources.MID_HEADER, CreateAutoParameterDescription(3, 3, typeof(MidParameters)), HelpTopicId.GlobalFunctionMid);
-            AddStringVariableDescription(LeftId, GlobalFunctionsResources.LEFT, GlobalFunctionsResources.LEFT_HEADER, CreateAutoParameterDescription(3, 3, typeof(LeftParameters)), HelpTopicId.GlobalFunctionLeft);
-            AddStringVariableDescription(RightId, GlobalFunctionsResources.RIGHT, GlobalFunctionsResources.RIGHT_HEADER, CreateAutoParameterDescription(3, 3, typeof(RightParameters)), HelpTopicId.GlobalFunctionRight);
-            AddStringVariableDescription(FindId, GlobalFunctionsResources.FIND, GlobalFunctionsResources.FIND_HEADER, CreateAutoParameterDescription(3, 3, typeof(FindParameters)), HelpTopicId.GlobalFunctionFind);
+            AddStringVariableDescription(TextId, GlobalFunctionsResources.TEXT, GlobalFunctionsResources.TEXT_HEADER, CreateAutoParameterDescription(3, 3, typeof(TextParameters)), HelpTopicId.RepVar_GlobalFunctions_text);
+            AddStringVariableDescription(MidId, GlobalFunctionsResources.MID, GlobalFunctionsResources.MID_HEADER, CreateAutoParameterDescription(3, 3, typeof(MidParameters)), HelpTopicId.RepVar_GlobalFunctions_mid);
+            AddStringVariableDescription(LeftId, GlobalFunctionsResources.LEFT, GlobalFunctionsResources.LEFT_HEADER, CreateAutoParameterDescription(3, 3, typeof(LeftParameters)), HelpTopicId.RepVar_GlobalFunctions_left);
+            AddStringVariableDescription(RightId, GlobalFunctionsResources.RIGHT, GlobalFunctionsResources.RIGHT_HEADER, CreateAutoParameterDescription(3, 3, typeof(RightParameters)), HelpTopicId.RepVar_GlobalFunctions_right);
+            AddStringVariableDescription(FindId, GlobalFunctionsResources.FIND, GlobalFunctionsResources.FIND_HEADER, CreateAutoParameterDescription(3, 3, typeof(FindParameters)), HelpTopicId.RepVar_GlobalFunctions_find);
 
             // time takes six or seven arguments and is edited through its own control rather than
             // the automatically built parameter editor.
@@ -46,17 +46,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions {
             };
             // The result is described by the time category, so formulas can reach time members on
             // the result of time.
-            AddVariableDescription(TimeId, GlobalFunctionsResources.TIME, GlobalFunctionsResources.TIME_HEADER, TimeReportCategory.NeutralInstance, "\"\"", Constants.DateTimeFormat, timeParameters, HelpTopicId.GlobalFunctionTime);
+            AddVariableDescription(TimeId, GlobalFunctionsResources.TIME, GlobalFunctionsResources.TIME_HEADER, TimeReportCategory.NeutralInstance, "\"\"", Constants.DateTimeFormat, timeParameters, HelpTopicId.RepVar_GlobalFunctions_time);
 
             // The format "0" shows no decimals; 2.6 is displayed as 3.
-            AddVariableDescription(AbsId, GlobalFunctionsResources.ABS, GlobalFunctionsResources.ABS_HEADER, ReportValue.ValueType.Double, "\"\"", "0", CreateAutoParameterDescription(1, 1, typeof(AbsParameter)), HelpTopicId.GlobalFunctionAbs);
+            AddVariableDescription(AbsId, GlobalFunctionsResources.ABS, GlobalFunctionsResources.ABS_HEADER, ReportValue.ValueType.Double, "\"\"", "0", CreateAutoParameterDescription(1, 1, typeof(AbsParameter)), HelpTopicId.RepVar_GlobalFunctions_abs);
             // round accepts one to three arguments, shown in the general format.
-            AddVariableDescription(RoundId, GlobalFunctionsResources.ROUND, GlobalFunctionsResources.ROUND_HEADER, ReportValue.ValueType.Double, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 3, typeof(RoundParameter)), HelpTopicId.GlobalFunctionRound);
+            AddVariableDescription(RoundId, GlobalFunctionsResources.ROUND, GlobalFunctionsResources.ROUND_HEADER, ReportValue.ValueType.Double, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(1, 3, typeof(RoundParameter)), HelpTopicId.RepVar_GlobalFunctions_round);
             // exp, log and ln show three decimals; exp(1) is displayed as 2.718.
-            AddVariableDescription(ExpId, GlobalFunctionsResources.EXP, GlobalFunctionsResources.EXP_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 1, typeof(ExpParameter)), HelpTopicId.GlobalFunctionExp);
+            AddVariableDescription(ExpId, GlobalFunctionsResources.EXP, GlobalFunctionsResources.EXP_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 1, typeof(ExpParameter)), HelpTopicId.RepVar_GlobalFunctions_exp);
             // log takes one or two arguments, unlike ln, which takes exactly one.
-            AddVariableDescription(LogId, GlobalFunctionsResources.LOG, GlobalFunctionsResources.LOG_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 2, typeof(LogParameter)), HelpTopicId.GlobalFunctionLog);
-            AddVariableDescription(LnId, GlobalFunctionsResources.LN, GlobalFunctionsResources.LN_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 1, typeof(LnParameter)), HelpTopicId.GlobalFunctionLn);
+            AddVariableDescription(LogId, GlobalFunctionsResources.LOG, GlobalFunctionsResources.LOG_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 2, typeof(LogParameter)), HelpTopicId.RepVar_GlobalFunctions_log);
+            AddVariableDescription(LnId, GlobalFunctionsResources.LN, GlobalFunctionsResources.LN_HEADER, ReportValue.ValueType.Double, "\"\"", "0.000", CreateAutoParameterDescription(1, 1, typeof(LnParameter)), HelpTopicId.RepVar_GlobalFunctions_ln);
 
             // true and false resolve as identifiers but get no description of their own; the
             // constants are also hidden from browsing.

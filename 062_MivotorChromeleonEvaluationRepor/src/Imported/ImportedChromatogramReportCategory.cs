@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
       private ImportedChromatogramReportCategory()
       {
          ObjectName = ImportedVariableResources.NAME_IMPORTED_CHROMATOGRAM_RESULTS;
-         HelpTopic = (int)HelpTopicId.imported_chromatogram;
+         HelpTopic = (int)HelpTopicId.RepVar_Imported_Chromatogram;
       }
 
       public static IReportObjectDescription GetInstance(IChromatogram chromatogram)
@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
             {
                var description = ImportedLibSrchHitRptCategory.GetReportVariableParameterEditor(metaData);
                instance.AddVariableDescription(metaData.FormulaId, metaData.VariableName, metaData.VariableHeader, ImportedCategoryHelper.ToValueType(metaData.DataType),
-                  metaData.Unit, metaData.Format, description, HelpTopicId.imported_chromatogram);
+                  metaData.Unit, metaData.Format, description, HelpTopicId.RepVar_Imported_Chromatogram);
             }
          }
          return instance;

@@ -233,11 +233,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Imported
          switch (subCategory)
          {
             case SubCategory.Peaks:
-               return HelpTopicId.ImportedPeakReportCategory;
+               return HelpTopicId.RepVar_Imported_Peak_Results;
             case SubCategory.Calibration:
-               return HelpTopicId.ImportedCalibrationReportCategory;
+               return HelpTopicId.RepVar_Imported_Peak_Calibration;
             case SubCategory.PurityAndId:
-               return HelpTopicId.ImportedPurityAndIdReportCategory;
+               return HelpTopicId.RepVar_Imported_Peak_PurityAndId;
             default:
                // Reached for combined flags such as the neutral instance's, which then get the
                // enum's default help topic.

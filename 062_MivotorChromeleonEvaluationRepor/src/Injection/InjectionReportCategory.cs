@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 		/// Private constructor to restrict construction.
 		/// </summary>
 		private InjectionReportCategory()
-			: base( InjectionVariableResources.NAME_INJECTION_CATEGORY, HelpTopicId.ReportVariable_Injection_Category )
+			: base( InjectionVariableResources.NAME_INJECTION_CATEGORY, HelpTopicId.RepVar_Injection )
 		{
 		}
 
@@ -240,44 +240,44 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 			// add the injection number (but only if it is not a blank run)
             if (variableType != VariableType.FixedBlankRunInjection )
 			AddVariableDescription( NumberId, InjectionVariableResources.NUMBER, InjectionVariableResources.NUMBER_HEADER,
-				ReportValue.ValueType.Numeric, "\"\"", "0", noParams, HelpTopicId.ReportVariable_Injection_Number );
+				ReportValue.ValueType.Numeric, "\"\"", "0", noParams, HelpTopicId.RepVar_Injection_number );
 
 			// add the injection name
-			AddStringVariableDescription(dataItemAttribute, "Name", NameId, HelpTopicId.ReportVariable_Injection_Name);
+			AddStringVariableDescription(dataItemAttribute, "Name", NameId, HelpTopicId.RepVar_Injection_name);
 
 			// add the injection comment
-			AddStringVariableDescription(injectionAttribute, "Comment", CommentId, HelpTopicId.ReportVariable_Injection_Comment);
+			AddStringVariableDescription(injectionAttribute, "Comment", CommentId, HelpTopicId.RepVar_Injection_comment);
 
 			// add the injection evaluate object (but only if it is not a blank run)
             if (variableType != VariableType.FixedBlankRunInjection )
-			    AddEvaluateVariable(EvaluateId, HelpTopicId.ReportVariable_Injection_Evaluate);
+			    AddEvaluateVariable(EvaluateId, HelpTopicId.RepVar_Injection_evaluate);
 
 			// add the identifier for the string returning the CM6 ident string
 			AddKnownVariableIdentifier(Cm6IdentId); // explicitly makes CM6 ident known
 			
 			// add the known Injection Ident variable as a string as it should not be printed as an Integer type
-			AddStringVariableDescription( injectionAttribute, "Type", TypeId, HelpTopicId.ReportVariable_Injection_Type );
+			AddStringVariableDescription( injectionAttribute, "Type", TypeId, HelpTopicId.RepVar_Injection_type );
 
 			// add the string returning the autosampler position (A, B, C, D)
-			AddStringVariableDescription(injectionAttribute, "Position", PositionId, HelpTopicId.ReportVariable_Injection_Position);
+			AddStringVariableDescription(injectionAttribute, "Position", PositionId, HelpTopicId.RepVar_Injection_position);
 
 			// add the string returning the replicate number
-			AddStringVariableDescription( injectionAttribute, "ReplicateId", ReplicateId, HelpTopicId.ReportVariable_Injection_Replicate );
+			AddStringVariableDescription( injectionAttribute, "ReplicateId", ReplicateId, HelpTopicId.RepVar_Injection_replicate );
 
 			// add the string returning the injection status
-			AddStringVariableDescription(injectionAttribute, "Status", StatusId, HelpTopicId.ReportVariable_Injection_Status);
+			AddStringVariableDescription(injectionAttribute, "Status", StatusId, HelpTopicId.RepVar_Injection_status);
 
 			// add the injection time
 			AddVariableDescription(injectionAttribute, "InjectTime", InjectionTimeId, Time.TimeReportCategory.NeutralInstance, "\"\"", Constants.DateTimeFormat, 
-				noParams, HelpTopicId.ReportVariable_Injection_Time);
+				noParams, HelpTopicId.RepVar_Injection_time);
 
 			// add the injection volume in μL
 			AddVariableDescription( injectionAttribute, "InjectVolume", InjectVolumeId, ReportValue.ValueType.Numeric, "\"μL\"", "0.00", noParams,
-				HelpTopicId.ReportVariable_Injection_InjectVol);
+				HelpTopicId.RepVar_Injection_inject_volume);
 
 			// add the dilution factor
 			AddVariableDescription(injectionAttribute, "DilutionFactor", DilutionFactorId, ReportValue.ValueType.Numeric, "\"\"", "0.0000",
-				noParams, HelpTopicId.ReportVariable_Injection_DilutionFactor);
+				noParams, HelpTopicId.RepVar_Injection_dilution_factor);
 
             // This only registers the identifier without a description, so formulas that use it
             // are still recognized while it is not offered in the variable list. The same applies
@@ -286,23 +286,23 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 
 			// add the sample weight
 			AddVariableDescription(injectionAttribute, "Weight", WeightId, ReportValue.ValueType.Numeric, "\"\"", "0.0000", noParams,
-				HelpTopicId.ReportVariable_Injection_Weight);
+				HelpTopicId.RepVar_Injection_sample_weight);
 
 			// add the sample amount
 			AddVariableDescription(injectionAttribute, "IstdAmount", AmountId, ReportValue.ValueType.Numeric, "\"\"", "0.0000", noParams,
-				HelpTopicId.ReportVariable_Injection_Amount);
+				HelpTopicId.RepVar_Injection_amount);
 
 			// add the instrument method name.
-			AddStringVariableDescription(injectionAttribute, "InstrumentMethod", InstrumentMethodId, HelpTopicId.ReportVariable_Injection_Instrumentmethod);
+			AddStringVariableDescription(injectionAttribute, "InstrumentMethod", InstrumentMethodId, HelpTopicId.RepVar_Injection_program);
 
 			// add the processing method name.
-			AddStringVariableDescription(injectionAttribute, "ProcessingMethod", ProcessingMethodId, HelpTopicId.ReportVariable_Injection_Processingmethod);
+			AddStringVariableDescription(injectionAttribute, "ProcessingMethod", ProcessingMethodId, HelpTopicId.RepVar_Injection_method);
 
 			// add the concentration level name.
-			AddStringVariableDescription( injectionAttribute, "ConcentrationLevel", CalibrationLevelId, HelpTopicId.ReportVariable_Injection_CalibrationLevel );
+			AddStringVariableDescription( injectionAttribute, "ConcentrationLevel", CalibrationLevelId, HelpTopicId.RepVar_Injection_calib_level );
 
 			// add the spike group name
-			AddStringVariableDescription(injectionAttribute, "SpikeGroup", SpikeGroupId, HelpTopicId.ReportVariable_Injection_SpikeGroup);
+			AddStringVariableDescription(injectionAttribute, "SpikeGroup", SpikeGroupId, HelpTopicId.RepVar_Injection_spike_group);
 
 			// add the variable for chromatogram object
             var chromatogramParameters = new ReportVariableParameterDescription(0, 2);
@@ -312,7 +312,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             chromatogramParameters.EditorControlType = typeof(SelectChromatogramParameterEditorControl);
 			AddVariableDescription( SelectChromatogramId, InjectionVariableResources.SELECT_CHROMATOGRAM,
 				InjectionVariableResources.SELECT_CHROMATOGRAM_HEADER, Chromatogram.ChromatogramReportCategory.GetInstance( processingMethod ), "\"\"", Constants.GeneralFormat,
-				chromatogramParameters, HelpTopicId.ReportVariable_Injection_Chm );
+				chromatogramParameters, HelpTopicId.RepVar_Injection_chm );
 
             // add the Calculated mass variable
             var calculatedMassParameters = new ReportVariableParameterDescription(0, 6);
@@ -322,14 +322,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             calculatedMassParameters.EditorControlType = typeof(Calculation.CalculatedMassParameterEditorControl);
             AddVariableDescription(CalculatedMassId, Calculation.CalculationResources.CALCULATED_MASS_NAME,
                 Calculation.CalculationResources.CALCULATED_MASS_HEADER, ReportValue.ValueType.Numeric, "\"m/z\"", "0.00000",
-                calculatedMassParameters, HelpTopicId.ReportVariable_Injection_Cal_Mass);
+                calculatedMassParameters, HelpTopicId.RepVar_Injection_calculated_mass);
 
             // the following variables rely on SST data and do not make sense for a blank run
             if (variableType != VariableType.FixedBlankRunInjection )
             {
 			// add the variable for overall result of the system suitability tests.
 			AddStringVariableDescription( SstResultId, InjectionVariableResources.TEST_CASE_OVERALL_RESULT,
-				InjectionVariableResources.TEST_CASE_OVERALL_RESULT_HEADER, HelpTopicId.ReportVariable_Injection_ST );
+				InjectionVariableResources.TEST_CASE_OVERALL_RESULT_HEADER, HelpTopicId.RepVar_Injection_sst_result );
 			}
 
             // the following variables rely on SST data and do not make sense for a blank run
@@ -345,7 +345,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 				AddVariableDescription( SelectSstTestCaseResultId, InjectionVariableResources.TEST_CASE_SPECIFIC_RESULT,
 					InjectionVariableResources.TEST_CASE_SPECIFIC_RESULT_HEADER,
 					SystemSuitabilityTest.SystemSuitabilityTestResultsReportCategory.NeutralInstance,
-					"\"\"", Constants.GeneralFormat, resultForParameters, HelpTopicId.ReportVariable_Injection_STFor );
+					"\"\"", Constants.GeneralFormat, resultForParameters, HelpTopicId.RepVar_Injection_sst_tc_result );
 			}
 
             // the following variables rely on SST data and do not make sense for a blank run
@@ -353,7 +353,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             {
 			// add variable for SST number of reinjections
 			AddStringVariableDescription( SSTNumReinjectionsId, InjectionVariableResources.SST_NUM_REINJECTS,
-				InjectionVariableResources.SST_NUM_REINJECTS_HEADER, HelpTopicId.ReportVariable_Injection_ST_Num_Reinjects );
+				InjectionVariableResources.SST_NUM_REINJECTS_HEADER, HelpTopicId.RepVar_Injection_sst_num_reinjects );
 			}
 			
 			//Relative Position Variable Start
@@ -364,23 +364,23 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             // RelativePositionParameters.
             AddVariableDescription(RelativePositionId, InjectionVariableResources.RELATIVE_POSITION,
                                    InjectionVariableResources.RELATIVE_POSITION_HEADER, ReportValue.ValueType.Boolean,
-                                   "\"\"", Constants.GeneralFormat, relativeParameters, HelpTopicId.ReportVariable_Injection_Relative_Position);
+                                   "\"\"", Constants.GeneralFormat, relativeParameters, HelpTopicId.RepVar_Injection_relativePosition);
 			//Relative Position Variable End
             AddVariableDescription(AutoDilutionRatioId, InjectionVariableResources.AUTODILUTION_RATIO,
                                    InjectionVariableResources.AUTODILUTION_RATIO_HEADER, ReportValue.ValueType.Numeric, "\"\"", "0.00",
-                                   noParams, HelpTopicId.ReportVariable_Injection_Auto_DilutionFactor);
+                                   noParams, HelpTopicId.RepVar_Injection_autodilution_ratio);
 
 			AddVariableDescription( RetentionTimeStandardStatusId, InjectionVariableResources.RETENTIONTIME_STANDARD_STATUS,
 				InjectionVariableResources.RETENTIONTIME_STANDARD_STATUS_HEADER, ReportValue.ValueType.Boolean, "\"\"", 
-				Constants.GeneralFormat, noParams, HelpTopicId.ReportVariable_Injection_Retention_Time_Standard_Status );
+				Constants.GeneralFormat, noParams, HelpTopicId.RepVar_Injection_RetentionTimeStandardStatus );
 
 			AddVariableDescription( RetentionTimeStandardErrorId, InjectionVariableResources.RETENTIONTIME_STANDARD_ERROR,
 				InjectionVariableResources.RETENTIONTIME_STANDARD_ERROR_HEADER, ReportValue.ValueType.Boolean, "\"\"",
-				Constants.GeneralFormat, noParams, HelpTopicId.ReportVariable_Injection_Retention_Time_Standard_Error );
+				Constants.GeneralFormat, noParams, HelpTopicId.RepVar_Injection_RetentionTimeStandardError );
 
 			AddVariableDescription( ReferenceRetentionTimeStandardId, InjectionVariableResources.REFERENCE_RETENTIONTIME_STANDARD,
 				InjectionVariableResources.REFERENCE_RETENTIONTIME_STANDARD_HEADER, ReportValue.ValueType.Boolean, "\"\"", 
-				Constants.GeneralFormat, noParams, HelpTopicId.ReportVariable_Injection_Reference_Retention_Time_Standard );
+				Constants.GeneralFormat, noParams, HelpTopicId.RepVar_Injection_ReferenceRetentionTimeStandard );
 
             // Lock status and lock version come from lock data, which a fixed blank run does not
             // provide, so both are left out of the blank-run set.
@@ -389,7 +389,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             // add variable that holds the corresponding lock status in the report, e.g. normal, partial, locked, outdated, modified 
             AddVariableDescription(LockStatusId, InjectionVariableResources.LOCK_STATUS,
                                    InjectionVariableResources.LOCK_STATUS_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat,
-                                   noParams, HelpTopicId.ReportVariable_Injection_Lock_State);
+                                   noParams, HelpTopicId.RepVar_Injection_lockStatus);
 			}
 
             // the version variable rely on lock data and do not make sense for a blank run
@@ -398,15 +398,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 				// add variable that holds the corresponding lock version in the result data, e.g. 3345, -1 (if not available)
 				AddVariableDescription(LockVersionId, InjectionVariableResources.LOCK_VERSION, 
 					InjectionVariableResources.LOCK_VERSION_HEADER, VersionInfo.VersionInfoReportCategory.NeutralInstance,
-					"\"\"", Constants.GeneralFormat, noParams, HelpTopicId.ReportVariable_Injection_Lock_Version);
+					"\"\"", Constants.GeneralFormat, noParams, HelpTopicId.RepVar_Injection_lockVersion);
 			}
 
             // add variable that represents the Injection Version
-            AddVersionVariable(VersionId, HelpTopicId.ReportVariable_Injection_Version);
+            AddVersionVariable(VersionId, HelpTopicId.RepVar_Injection_version);
 
             // The GUID is exposed as a string taken from the Injection "Guid" property, so it is
             // available for blank runs too.
-            AddStringVariableDescription(injectionAttribute, "Guid", GUIDId, HelpTopicId.ReportVariable_Injection_Guid);
+            AddStringVariableDescription(injectionAttribute, "Guid", GUIDId, HelpTopicId.RepVar_Injection_guid);
 
             // add the variable for CM6 spectrum object.
 			AddKnownVariableIdentifier(Cm6SpectrumId); // explicitly makes CM6 spectrum known
@@ -414,13 +414,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             // finally, add custom variables. Do this as the last one because we want the above variables to be priority over the ones in customVar.
             // but only if it is not necessary (expensive when using LCQC automated instruments)
             if (variableType != VariableType.FixedBlankRunInjection )
-			this.AddCustomVarVariable<IInjection>( CustomVarId, HelpTopicId.ReportVariable_Injection_CustomVar );
+			this.AddCustomVarVariable<IInjection>( CustomVarId, HelpTopicId.RepVar_Injection_customVar );
 
 			// This is added after the custom variables, so on a name clash it does not get the
 			// precedence the earlier variables have over customVar.
 			AddVariableDescription( LevelCheckId, Peak.PeakVariableResources.LEVEL_CHECK,
 									Peak.PeakVariableResources.LEVEL_CHECK_HEADER,
-                                    ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.ReportVariable_Injection_Performance_Level_Check );
+                                    ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_Injection_levelCheck );
 
 			//url variable
 			AddKnownVariableIdentifier( UrlId ); 

@@ -12,26 +12,26 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.InstrumentMethod
     /// </summary>
     public class InstrumentMethodReportCategory : DataItem.DataItemReportCategory
     {
-        private InstrumentMethodReportCategory() : base(InstrumentMethodVariableResources.NAME_INSTRUMENT_METHOD_CATEGORY, Help.HelpTopicId.InstrMeth_OVERVIEW)
+        private InstrumentMethodReportCategory() : base(InstrumentMethodVariableResources.NAME_INSTRUMENT_METHOD_CATEGORY, Help.HelpTopicId.RepVar_InstrumentMethod)
         {
-            AddNameVariableDescription(Help.HelpTopicId.InstrMeth_NAME_VARIABLE);
-            AddDataVaultVariableDescription(Help.HelpTopicId.InstrMeth_VAULT_VARIABLE);
-            AddDirectoryVariableDescription(Help.HelpTopicId.InstrMeth_DIR_VARIABLE);
-            AddCreationDateTimeVariableDescription(Help.HelpTopicId.InstrMeth_CREATION_TIME_VARIABLE);
-            AddCreationOperatorVariableDescription(Help.HelpTopicId.InstrMeth_CREATION_OPERATOR_VARIABLE);
-            AddLastUpdateDateTimeVariableDescription(Help.HelpTopicId.InstrMeth_LASTUPDATE_TIME_VARIABLE);
-            AddLastUpdateOperatorVariableDescription(Help.HelpTopicId.InstrMeth_LASTUPDATE_OPERATOR_VARIABLE);
+            AddNameVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_name);
+            AddDataVaultVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_dataVault);
+            AddDirectoryVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_directory);
+            AddCreationDateTimeVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_creation_time);
+            AddCreationOperatorVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_creation_operator);
+            AddLastUpdateDateTimeVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_update_time);
+            AddLastUpdateOperatorVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_update_operator);
 
-            AddStringVariableDescription(InstrumentId, InstrumentMethodVariableResources.INSTRUMENT, InstrumentMethodVariableResources.INSTRUMENT_HEADER, Help.HelpTopicId.InstrMeth_INSTNAME_VARIABLE);
+            AddStringVariableDescription(InstrumentId, InstrumentMethodVariableResources.INSTRUMENT, InstrumentMethodVariableResources.INSTRUMENT_HEADER, Help.HelpTopicId.RepVar_InstrumentMethod_instrument);
 
             // "timebase" is accepted in formulas but gets no description, so it is resolved
             // without being offered; the report object answers it with the instrument name.
             AddKnownVariableIdentifier(Cm6TimebaseId);
 
-            AddStringVariableDescription(ServerId, InstrumentMethodVariableResources.SERVER, InstrumentMethodVariableResources.SERVER_HEADER, Help.HelpTopicId.InstrMeth_SERVER_VARIABLE);
+            AddStringVariableDescription(ServerId, InstrumentMethodVariableResources.SERVER, InstrumentMethodVariableResources.SERVER_HEADER, Help.HelpTopicId.RepVar_InstrumentMethod_server);
 
-            AddCommentVariableDescription(Help.HelpTopicId.InstrMeth_COMMENT_VARIABLE);
-            AddVersionVariable(VersionId, Help.HelpTopicId.InstrMeth_VERSION_VARIABLE);
+            AddCommentVariableDescription(Help.HelpTopicId.RepVar_InstrumentMethod_comment);
+            AddVersionVariable(VersionId, Help.HelpTopicId.RepVar_InstrumentMethod_version);
 
             AddUrlVariableDescription();
         }

@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
         public const string Cm6InjectionRecordId = "sample";
 
         private LibrarySearchHitReportCategory()
-            : base(LibrarySpectrumVariableResources.CATEGORYNAME_HITSPECTRUM, Mivotor.Chromeleon.Help.HelpTopicId.MetaCatObject4_SEARCH_MATCH_OVERVIEW)
+            : base(LibrarySpectrumVariableResources.CATEGORYNAME_HITSPECTRUM, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_HitSpectrum)
         {
         }
 
@@ -42,14 +42,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
             AddStringVariableDescription(LibNameId,
                                              LibrarySpectrumVariableResources.HITSPECTRUM_LIBNAME_DISPLAYNAME,
                                              LibrarySpectrumVariableResources.HITSPECTRUM_LIBNAME_SHORTNAME,
-                                               Help.HelpTopicId.MetaCatObject4_SEARCH_MATCH_LIBRARY_NAME);
+                                               Help.HelpTopicId.RepVar_HitSpectrum_libName);
             
             // The match score is numeric with an empty unit and no decimals.
             AddVariableDescription(MatchId,
                                              LibrarySpectrumVariableResources.HITSPECTRUM_MATCH_DISPLAYNAME,
                                              LibrarySpectrumVariableResources.HITSPECTRUM_MATCH_SHORTNAME,
                                              ReportValue.ValueType.Numeric, "\"\"", "0", ReportUtilities.NoParameters,
-                                               Help.HelpTopicId.MetaCatObject4_SEARCH_MATCH_SCORE_VARIABLE);
+                                               Help.HelpTopicId.RepVar_HitSpectrum_match);
 
             // Sub-object variable: formulas can go through it into the spectra library category's
             // variables.
@@ -59,21 +59,21 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
                 "\"_ \"",
                 SpecLibRepCategory.NeutralInstance,
                 "\"\"", Constants.GeneralFormat, NoParameters,
-                Help.HelpTopicId.MetaCatObject4_SEARCH_LIBRARY_VARIABLE);
+                Help.HelpTopicId.RepVar_HitSpectrum_specLib);
 
             AddVariableDescription(SequenceHeaderRecordId,
                 LibrarySpectrumVariableResources.SequenceHeaderRecord_DisplayName,
                  "\"_ \"",
                 Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence.SequenceReportCategory.NeutralInstance,
                 "\"\"", Constants.GeneralFormat, NoParameters,
-                Help.HelpTopicId.SaxSequence_PARENT_SAXSEQUENCE_VARIABLE);
+                Help.HelpTopicId.RepVar_HitSpectrum_sequence);
 
             // Acquisition step is reported in seconds with one decimal place.
             AddVariableDescription(AcquisitionStepId,
                 LibrarySpectrumVariableResources.AcquisitionStep_DisplayName,
                 LibrarySpectrumVariableResources.AcquisitionStep_ShortName,
                 ReportValue.ValueType.Numeric, "\"s\"", "0.0", NoParameters,
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_ACQSTEP_VARIABLE);
+                Help.HelpTopicId.RepVar_HitSpectrum_acqStep);
 
             // "sample" is accepted but not listed among the offered variables.
             AddKnownVariableIdentifier(Cm6InjectionRecordId);

@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
 
 
         private LibrarySpectrumReportCategory()
-            : base(LibrarySpectrumVariableResources.CATEGORYNAME_LIBSPECTRUM, Mivotor.Chromeleon.Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_OVERVIEW)
+            : base(LibrarySpectrumVariableResources.CATEGORYNAME_LIBSPECTRUM, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_LibrarySpectrum)
         {
             // Shared empty parameter list for variables that take no arguments.
             var no = ReportUtilities.NoParameters;
@@ -50,29 +50,29 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
             // Reads globalized attributes of LibrarySpectrum, so the property names passed below
             // must match its properties or no names are found.
             var pi = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.LibrarySpectrum));
-            AddStringVariableDescription(pi, "Title", NameId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_NAME_VAR);
-            AddStringVariableDescription(pi, "Comment", CommentId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_COMMENT_VAR);
-            AddStringVariableDescription(pi, "SolventComposition", SolventCompositionId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_SOLVENT_VAR);
-            AddDateTimeVariableDescription(pi, "ExtractDate", ExtractDateTimeId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_EXTRACTTIME_VAR);
-            AddStringVariableDescription(pi, "ExtractUser", ExtractUserId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_EXTRUSER_VAR);
-            AddStringVariableDescription(pi, "Instrument", InstrumentId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_INSTRNAME_VAR);
-            AddStringVariableDescription(pi, "InstrumentMethodName", InstrumentMethodId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_INSTMETHNAME_VAR);
+            AddStringVariableDescription(pi, "Title", NameId, Help.HelpTopicId.RepVar_LibrarySpectrum_name);
+            AddStringVariableDescription(pi, "Comment", CommentId, Help.HelpTopicId.RepVar_LibrarySpectrum_comment);
+            AddStringVariableDescription(pi, "SolventComposition", SolventCompositionId, Help.HelpTopicId.RepVar_LibrarySpectrum_solvents);
+            AddDateTimeVariableDescription(pi, "ExtractDate", ExtractDateTimeId, Help.HelpTopicId.RepVar_LibrarySpectrum_extrTime);
+            AddStringVariableDescription(pi, "ExtractUser", ExtractUserId, Help.HelpTopicId.RepVar_LibrarySpectrum_extrUser);
+            AddStringVariableDescription(pi, "Instrument", InstrumentId, Help.HelpTopicId.RepVar_LibrarySpectrum_instrument);
+            AddStringVariableDescription(pi, "InstrumentMethodName", InstrumentMethodId, Help.HelpTopicId.RepVar_LibrarySpectrum_instMethod);
             // Detector name takes its texts from this resource file rather than from a
             // LibrarySpectrum property.
-            AddStringVariableDescription(DetectorNameId, LibrarySpectrumVariableResources.DETECTOR_NAME_DISPLAYNAME, LibrarySpectrumVariableResources.DETECTOR_NAME_SHORTNAME, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_DETECTORNAME_VAR);
-            AddStringVariableDescription(pi, "DetectorSerialNumber", DetectorSerialNumberId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_DETECTORSERNO_VAR);
+            AddStringVariableDescription(DetectorNameId, LibrarySpectrumVariableResources.DETECTOR_NAME_DISPLAYNAME, LibrarySpectrumVariableResources.DETECTOR_NAME_SHORTNAME, Help.HelpTopicId.RepVar_LibrarySpectrum_detName);
+            AddStringVariableDescription(pi, "DetectorSerialNumber", DetectorSerialNumberId, Help.HelpTopicId.RepVar_LibrarySpectrum_detSerNo);
             // Retention index is numeric, unitless, shown without decimals.
-            AddVariableDescription(pi, "RetentionIndex", RetentionIndexId, ReportValue.ValueType.Numeric, "\"\"", "0", no, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_RETENTIONINDEX_VAR);
-            AddStringVariableDescription(pi, "OriginalInjectionUrl", InjectionUrlId, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_INJECTIONURL_VAR);
+            AddVariableDescription(pi, "RetentionIndex", RetentionIndexId, ReportValue.ValueType.Numeric, "\"\"", "0", no, Help.HelpTopicId.RepVar_LibrarySpectrum_retIndex);
+            AddStringVariableDescription(pi, "OriginalInjectionUrl", InjectionUrlId, Help.HelpTopicId.RepVar_LibrarySpectrum_injUrl);
             // Opens the original injection as a sub-object so its sample variables are reachable
             // from a library spectrum.
             AddVariableDescription(pi, "OriginalInjection", InjectionId, InjectionReportCategory.NeutralInstance,
-                "\"\"", Constants.GeneralFormat, no, Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_INJECTION_VAR);
+                "\"\"", Constants.GeneralFormat, no, Help.HelpTopicId.RepVar_LibrarySpectrum_injection);
             AddDateTimeVariableDescription(pi, "AcquisitionDate", AcquisitionDateTimeId, 
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_ACQTIME_VAR);
+                Help.HelpTopicId.RepVar_LibrarySpectrum_injTime);
 
             AddVariableDescription(pi, "ExtremumCount", ExtremaCountId, ReportValue.ValueType.Numeric, "\"\"", "0", no,
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_EXTREMACOUNT_VAR
+                Help.HelpTopicId.RepVar_LibrarySpectrum_nExtrema
                 );
 
 
@@ -81,18 +81,18 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
             AddStringVariableDescription(UniqueId,
                 LibrarySpectrumVariableResources.LibSpec_UniqueID_DisplayName,
                 LibrarySpectrumVariableResources.LibSpec_UniqueID_ShortName,
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_UNIQUEID_VAR);
+                Help.HelpTopicId.RepVar_LibrarySpectrum_id);
 
 
             AddStringVariableDescription(SequenceNameId,
                 LibrarySpectrumVariableResources.LibSpec_SequenceName_DisplayName,
                 LibrarySpectrumVariableResources.LibSpec_SequenceName_ShortName,
-               Mivotor.Chromeleon.Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_SEQUENCENAME_VAR);
+               Mivotor.Chromeleon.Help.HelpTopicId.RepVar_LibrarySpectrum_seqName);
 
             AddStringVariableDescription(InjectionNameId,
                 LibrarySpectrumVariableResources.LibSpec_InjectionName_DisplayName,
                 LibrarySpectrumVariableResources.LibSpec_InjectionName_ShortName,
-               Mivotor.Chromeleon.Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_INJECTIONNAME_VAR);
+               Mivotor.Chromeleon.Help.HelpTopicId.RepVar_LibrarySpectrum_injName);
 
             // Retention time reuses the spectrum category's texts and is shown in minutes with two
             // decimals.
@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
                 SpectrumVariableResources.RETENTION_TIME,
                 SpectrumVariableResources.RETENTION_TIME_HEADER, 
                 ReportValue.ValueType.Numeric,"\"min\"","0.00",NoParameters,
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_RETENTIONTIME_VAR);
+                Help.HelpTopicId.RepVar_LibrarySpectrum_retTime);
 
             // The older kovatsIndex identifier still parses but is no longer offered; retIndex is
             // listed in its place.
@@ -109,9 +109,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
             // Spectrum data is exposed through the UV spectrum category.
             AddVariableDescription(BasicSpectrumDataId, LibrarySpectrumVariableResources.SPECTRUM_DATA_DISPLAYNAME, LibrarySpectrumVariableResources.SPECTRUM_DATA_SHORTNAME, 
                 SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, no,
-                Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_SPECTRUMDATA_VAR);
+                Help.HelpTopicId.RepVar_LibrarySpectrum_specData);
 
-            AddVersionVariable(VersionId, Mivotor.Chromeleon.Help.HelpTopicId.MetaCatObject4_SPECTRUM_LIBSPECTRUM_VERSION_VAR);
+            AddVersionVariable(VersionId, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_LibrarySpectrum_version);
         }
 
         private static LibrarySpectrumReportCategory s_NeutralInstance;

@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
         #region local variables and methods
 
         private MSSearchHitReportCategory()
-            : base(MSSearchHitResources.CategoryName_HitMassSpectrum, HelpTopicId.Chart_MSSearchHitSpectrum)
+            : base(MSSearchHitResources.CategoryName_HitMassSpectrum, HelpTopicId.RepVar_HitMassSpectrum)
         {
         }
 
@@ -80,41 +80,41 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
             // variables through this one.
             AddVariableDescription(SpecDataId, MSSearchHitResources.SpectrumData_DisplayName,
                 MSSearchHitResources.SpectrumData_ShortName, SpectrumDataReportCategory.NeutralInstance,
-                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_SpectrumData_OV);
+                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_HitMassSpectrum_specData);
 
             AddStringVariableDescription(NameId, MSSearchHitResources.SpectrumName_DisplayName,
-                MSSearchHitResources.SpectrumName_ShortName, HelpTopicId.Chart_MSSearchHitSpectrum_SpectrumName_OV);
+                MSSearchHitResources.SpectrumName_ShortName, HelpTopicId.RepVar_HitMassSpectrum_name);
 
             AddStringVariableDescription(LibNameId, MSSearchHitResources.LibName_DisplayName,
-                MSSearchHitResources.LibName_ShortName, HelpTopicId.Chart_MSSearchHitSpectrum_LibraryName_OV);
+                MSSearchHitResources.LibName_ShortName, HelpTopicId.RepVar_HitMassSpectrum_libName);
 
             AddVariableDescription(MatchId, MSSearchHitResources.Match_DisplayName,
                 MSSearchHitResources.Match_ShortName, ReportValue.ValueType.Number, "\"\"",
-                "0", NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_HitMatch_OV);
+                "0", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_match);
 
             AddVariableDescription(ReverseMatchId, MSSearchHitResources.ReverseMatch_DisplayName,
                 MSSearchHitResources.ReverseMatch_ShortName, ReportValue.ValueType.Number, "\"\"",
-                "0", NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_ReverseHitMatch_OV);
+                "0", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_reverseMatch);
 
             // Probability is shown with two decimals and a percent sign; the report object divides
             // the stored value by 100 to match.
             AddVariableDescription(ProbabilityId, MSSearchHitResources.Probability_DisplayName,
                 MSSearchHitResources.Probability_ShortName, ReportValue.ValueType.Number, "\"%\"",
-                "0.00", NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_Probability_OV);
+                "0.00", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_probability);
 
             // CAS number and chemical formula are strings, although the CAS number is made of
             // digits.
             AddVariableDescription(CasNumberId, MSSearchHitResources.CasNumber_DisplayName,
                 MSSearchHitResources.CasNumber_ShortName, ReportValue.ValueType.String,
-                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_CasNumber_OV);
+                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_HitMassSpectrum_casNumber);
 
             AddVariableDescription(ChemicalFormulaId, MSSearchHitResources.ChemicalFormula_DisplayName,
                 MSSearchHitResources.ChemicalFormula_ShortName, ReportValue.ValueType.String,
-                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_ChemicalFormula_OV);
+                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_HitMassSpectrum_chemicalFormula);
 
             AddVariableDescription(MolecularWeightId, MSSearchHitResources.MolecularWeight_DisplayName,
                 MSSearchHitResources.MolecularWeight_ShortName, ReportValue.ValueType.Number, "\"\"",
-                "0", NoParameters, HelpTopicId.Chart_MSSearchHitSpectrum_MolecularWeight_OV);
+                "0", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_molWeight);
         }
         #endregion
     }

@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
                 ParameterContainerType = typeof(MassParameters),
                 EditorControlType = typeof(MassParameterEditor)
             };
-            AddVariableDescription(MassId, MassSpectrumResources.Mass_DisplayName, MassSpectrumResources.Mass_ShortName, ReportValue.ValueType.Numeric, "\"m/z\"", "0", massParameterDescription, Chromeleon.Help.HelpTopicId.MSSearchHit_HitMassSpectrumMass);
+            AddVariableDescription(MassId, MassSpectrumResources.Mass_DisplayName, MassSpectrumResources.Mass_ShortName, ReportValue.ValueType.Numeric, "\"m/z\"", "0", massParameterDescription, Chromeleon.Help.HelpTopicId.RepVar_MassSpectrum_mass);
 
             // Intensity takes two or more arguments; in Mass mode every argument after the first
             // is a mass to sum over.
@@ -60,7 +60,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
                 ParameterContainerType = typeof(IntensityParameters),
                 EditorControlType = typeof(IntensityParameterEditor)
             };
-            AddVariableDescription(IntensityId, MassSpectrumResources.Intensity_DisplayName, MassSpectrumResources.Intensity_ShortName, ReportValue.ValueType.Numeric, "\"counts\"", "0", intensityParameterDescription, Chromeleon.Help.HelpTopicId.MSSearchHit_HitMassSpectrumIntensity);
+            AddVariableDescription(IntensityId, MassSpectrumResources.Intensity_DisplayName, MassSpectrumResources.Intensity_ShortName, ReportValue.ValueType.Numeric, "\"counts\"", "0", intensityParameterDescription, Chromeleon.Help.HelpTopicId.RepVar_MassSpectrum_intensity);
         }
     }
 

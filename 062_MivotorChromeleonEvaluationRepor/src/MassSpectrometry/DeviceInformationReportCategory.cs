@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
         /// is a string with an empty-string default.
         /// </summary>
         private DeviceInformationReportCategory()
-            : base(MassSpectrometryVariableResources.NAME_DEVICE_INFO_CATEGORY, HelpTopicId.MSCategory_Instrument) {
+            : base(MassSpectrometryVariableResources.NAME_DEVICE_INFO_CATEGORY, HelpTopicId.RepVar_MassSpectrometry_device) {
             // name
             this.AddVariableDescription(NameId,
                                         MassSpectrometryVariableResources.Name_DisplayName,
@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_Instrument_Name);
+                                        HelpTopicId.RepVar_MassSpectrometry_device_name);
 
             // device
             this.AddVariableDescription(DeviceNameId,
@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_Instrument_Device);
+                                        HelpTopicId.RepVar_MassSpectrometry_device_deviceName);
 
             // model
             this.AddVariableDescription(DeviceModelId,
@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_Instrument_Model);
+                                        HelpTopicId.RepVar_MassSpectrometry_device_model);
 
             // firmware version
             this.AddVariableDescription(FirmwareVersionId,
@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_InstrumentFirmwareVersion);
+                                        HelpTopicId.RepVar_MassSpectrometry_device_firmwareVersion);
 
             // hardware version
             this.AddVariableDescription(HardwareVersionId,
@@ -79,7 +79,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_InstrumentHardwareVersion);
+                                        HelpTopicId.RepVar_MassSpectrometry_device_hardwareVersion);
         }
 
         /// <summary>

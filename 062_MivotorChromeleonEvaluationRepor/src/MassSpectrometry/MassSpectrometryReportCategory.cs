@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
         public const string MassSpectrumId = "spectrum";
 
         private MassSpectrometryReportCategory()
-            : base(MassSpectrometryVariableResources.NAME_MASSSPECTROMETRY_CATEGORY, HelpTopicId.MassSpectrometryCategory) {
+            : base(MassSpectrometryVariableResources.NAME_MASSSPECTROMETRY_CATEGORY, HelpTopicId.RepVar_MassSpectrometry) {
             this.AddKnownVariableIdentifier(Cm6InstrumentInfoId);
 
             this.AddVariableDescription(DeviceInformationId,
@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         NoParameters,
-                                        HelpTopicId.MSCategory_Instrument);
+                                        HelpTopicId.RepVar_MassSpectrometry_device);
 
             // Tune data takes one to three parameters, edited with TuneDataPropertiesControl.
             var tuneDataParameters = new ReportVariableParameterDescription(1, 3);
@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         tuneDataParameters,
-                                        HelpTopicId.MSCategory_TuneData);
+                                        HelpTopicId.RepVar_MassSpectrometry_tune);
 
             // status log
             var statusLogParameters = new ReportVariableParameterDescription(1, 3);
@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         statusLogParameters,
-                                        HelpTopicId.MSCategory_StatusLog);
+                                        HelpTopicId.RepVar_MassSpectrometry_statusLog);
 
             // spectra count
             this.AddVariableDescription(SpectraCountId,
@@ -81,7 +81,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         "0",
                                         NoParameters,
-                                        HelpTopicId.MSCategory_SpectraCount);
+                                        HelpTopicId.RepVar_MassSpectrometry_spec_count);
 
             // mass spec
             var massSpectrumParams = new ReportVariableParameterDescription(1,
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry {
                                         "\"\"",
                                         Constants.GeneralFormat,
                                         massSpectrumParams,
-                                        HelpTopicId.MSCategory_Spectrum);
+                                        HelpTopicId.RepVar_MassSpectrometry_spectrum);
         }
 
         /// <summary>

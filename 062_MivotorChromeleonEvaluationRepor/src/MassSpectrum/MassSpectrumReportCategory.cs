@@ -83,12 +83,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
       ///  Creates a MassSpectrumCategory object.
       /// </summary>
       public MassSpectrumReportCategory()
-         : base(MassSpectrumResources.NAME_MASS_SPECTRUM_CATEGORY, HelpTopicId.Evaluation__MassSpectrumReportCategory)
+         : base(MassSpectrumResources.NAME_MASS_SPECTRUM_CATEGORY, HelpTopicId.RepVar_MassSpectrum)
       {
          // Mass count has no unit and no parameters, and it is formatted with "0", which shows
          // whole numbers.
          AddVariableDescription(MassCountId, MassSpectrumResources.MassCount_DisplayName, MassSpectrumResources.MassCount_ShortName,
-                                ValueType.IntegerValue, "\"\"", "0", NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_MassCount);
+                                ValueType.IntegerValue, "\"\"", "0", NoParameters, HelpTopicId.RepVar_MassSpectrum_mass_count);
 
          // Mass takes exactly two parameters: both the minimum and maximum counts passed here are
          // 2.
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
          massParameter.ParameterContainerType = typeof(MassParameters);
          massParameter.EditorControlType = typeof(MassParameterEditor);
          AddVariableDescription(MassId, MassSpectrumResources.Mass_DisplayName, MassSpectrumResources.Mass_ShortName,
-                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, massParameter, HelpTopicId.Evaluation_MassSpectrumReportCategory_Mass);
+                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, massParameter, HelpTopicId.RepVar_MassSpectrum_mass);
 
          // Intensity takes at least two parameters and has no practical upper limit, since
          // Int32.MaxValue is passed as the maximum.
@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
          intensityParameter.ParameterContainerType = typeof(IntensityParameters);
          intensityParameter.EditorControlType = typeof(IntensityParameterEditor);
          AddVariableDescription(IntensityId, MassSpectrumResources.Intensity_DisplayName, MassSpectrumResources.Intensity_ShortName,
-                                ValueType.IntegerValue, "\"counts\"", DefaultMassPrecision, intensityParameter, HelpTopicId.Evaluation_MassSpectrumReportCategory_Intensity);
+                                ValueType.IntegerValue, "\"counts\"", DefaultMassPrecision, intensityParameter, HelpTopicId.RepVar_MassSpectrum_intensity);
 
          ReportVariableParameterDescription relativeIntensityParameter = new ReportVariableParameterDescription(2, Int32.MaxValue);
          relativeIntensityParameter.ParameterContainerType = typeof(RelativeIntensityParameters);
@@ -112,24 +112,24 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
          // RelativeIntensityParameters container.
          relativeIntensityParameter.EditorControlType = typeof(IntensityParameterEditor);
          AddVariableDescription(RelativeIntensityId, MassSpectrumResources.RelativeIntensity_DisplayName, MassSpectrumResources.RelativeIntensity_ShortName,
-                                ValueType.IntegerValue, "\"%\"", "0.00", relativeIntensityParameter, HelpTopicId.Evaluation_MassSpectrumReportCategory_RelativeIntensity);
+                                ValueType.IntegerValue, "\"%\"", "0.00", relativeIntensityParameter, HelpTopicId.RepVar_MassSpectrum_rel_intensity);
 
          AddVariableDescription(MinimalMassId, MassSpectrumResources.MinimalMass_DisplayName, MassSpectrumResources.MinimalMass_ShortName,
-                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_MinimalMass);
+                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.RepVar_MassSpectrum_mass_min);
 
          AddVariableDescription(MaximalMassId, MassSpectrumResources.MaximalMass_DisplayName, MassSpectrumResources.MaximalMass_ShortName,
-                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_MaximalMass);
+                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.RepVar_MassSpectrum_mass_max);
 
          // Mass range is a string value, so it uses the general format instead of a numeric
          // precision.
          AddVariableDescription(MassRangeId, MassSpectrumResources.MassRange_DisplayName, MassSpectrumResources.MassRange_ShortName,
-                                ValueType.StringValue, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_MassRange);
+                                ValueType.StringValue, "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_MassSpectrum_mass_range);
 
          AddVariableDescription(SpectrumTypeId, MassSpectrumResources.SpectrumType_DisplayName, MassSpectrumResources.SpectrumType_ShortName, ValueType.StringValue,
-                                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_SpectrumType);
+                                "\"\"", Constants.GeneralFormat, NoParameters, HelpTopicId.RepVar_MassSpectrum_type);
 
          AddVariableDescription(ResolutionId, MassSpectrumResources.Resolution_DisplayName, MassSpectrumResources.Resolution_ShortName,
-                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.Evaluation_MassSpectrumReportCategory_Resolution);
+                                ValueType.IntegerValue, "\"m/z\"", DefaultMassPrecision, NoParameters, HelpTopicId.RepVar_MassSpectrum_resolution);
 
          // Total ion current accepts from zero to four parameters, so it can also be used with no
          // arguments.
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
          totalIonCurrentParameter.EditorControlType = typeof(TotalIonCurrentParameterEditor);
 
          AddVariableDescription(TotalIonCurrentId, MassSpectrumResources.TIC_DisplayName, MassSpectrumResources.TIC_ShortName,
-                                ValueType.IntegerValue, "\"counts\"", DefaultMassPrecision, totalIonCurrentParameter, HelpTopicId.Evaluation_MassSpectrumReportCategory_TotalIonCurrent);
+                                ValueType.IntegerValue, "\"counts\"", DefaultMassPrecision, totalIonCurrentParameter, HelpTopicId.RepVar_MassSpectrum_TIC);
 
          // The baseline-corrected and baseline correction info variables come from
          // SpectrumReportCategory, so this category shares their definitions instead of declaring

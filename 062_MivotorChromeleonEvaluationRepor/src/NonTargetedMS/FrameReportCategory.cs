@@ -19,41 +19,41 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS {
         /// report object shares that one instance.
         /// </summary>
         private FrameReportCategory()
-            : base( NonTargetedMSResources.Frame_CategoryName, HelpTopicId.NonTargetedMsVariableFrame ) {
+            : base( NonTargetedMSResources.Frame_CategoryName, HelpTopicId.RepVar_NonTargetedMS_Frame ) {
             // Integer-valued frame fields are declared Decimal with format "0", because the report
             // value carries them as double and shows them without a fractional part.
             AddVariableDescription( FrameId, NonTargetedMSResources.FrameId_Name, NonTargetedMSResources.FrameId_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariableFrameId );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_FrameId );
             AddVariableDescription( ComponentId, NonTargetedMSResources.ComponentId_Name, NonTargetedMSResources.ComponentId_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariableComponentId );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_ComponentId );
             // Mass and weighted mass carry an "m/z" unit; they differ only in precision, four
             // decimals here and five for weighted mass.
             AddVariableDescription( MassId, NonTargetedMSResources.Mass_Name, NonTargetedMSResources.Mass_Header,
-                ReportValue.ValueType.Decimal, "\"m/z\"", "0.0000", NoParameters, HelpTopicId.NonTargetedMsVariableMass );
+                ReportValue.ValueType.Decimal, "\"m/z\"", "0.0000", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_Mass );
             // Retention time is shown in minutes with two decimals, e.g. 12.3456 is shown as
             // 12.35.
             AddVariableDescription( RetentionTimeId, NonTargetedMSResources.RetentionTime_Name, NonTargetedMSResources.RetentionTime_Header,
-                ReportValue.ValueType.Decimal, "\"min\"", "0.00", NoParameters, HelpTopicId.NonTargetedMsVariableRetentionTime );
+                ReportValue.ValueType.Decimal, "\"min\"", "0.00", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_RetentionTime );
             AddVariableDescription( WeightedMassId, NonTargetedMSResources.WeightedMass_Name, NonTargetedMSResources.WeightedMass_Header,
-                ReportValue.ValueType.Decimal, "\"m/z\"", "0.00000", NoParameters, HelpTopicId.NonTargetedMsVariableWeightedMass );
+                ReportValue.ValueType.Decimal, "\"m/z\"", "0.00000", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_WeightedMass );
             AddVariableDescription( RatioId, NonTargetedMSResources.Ratio_Name, NonTargetedMSResources.Ratio_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0.0000", NoParameters, HelpTopicId.NonTargetedMsVariableRatio );
+                ReportValue.ValueType.Decimal, "\"\"", "0.0000", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_Ratio );
             AddVariableDescription( ComponentScoreId, NonTargetedMSResources.ComponentScore_Name, NonTargetedMSResources.ComponentScore_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0.0000", NoParameters, HelpTopicId.NonTargetedMsVariableComponentScore );
+                ReportValue.ValueType.Decimal, "\"\"", "0.0000", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_ComponentScore );
             AddVariableDescription( BaseComponentId, NonTargetedMSResources.BaseComponent_Name, NonTargetedMSResources.BaseComponent_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariableBaseComponent );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_BaseComponent );
             AddVariableDescription( PatternRecognitionElementId, NonTargetedMSResources.PRElement_Name, NonTargetedMSResources.PRElement_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariablePrElement );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_PatternRecognitionElement );
             AddVariableDescription( PatternRecognitionRootId, NonTargetedMSResources.PRRoot_Name, NonTargetedMSResources.PRRoot_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariablePrRoot );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_PatternRecognitionRoot );
             AddVariableDescription( PatternRecognitionSizeId, NonTargetedMSResources.PRSize_Name, NonTargetedMSResources.PRSize_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariablePrSize );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_PatternRecognitionSize );
             AddVariableDescription( ChargeId, NonTargetedMSResources.Charge_Name, NonTargetedMSResources.Charge_Header,
-                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.NonTargetedMsVariableCharge );
+                ReportValue.ValueType.Decimal, "\"\"", "0", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_Charge );
             // Molecular weight shares the "m/z" unit string and five-decimal format of weighted
             // mass.
             AddVariableDescription( MolecularWeightId, NonTargetedMSResources.MolecularWeight_Name, NonTargetedMSResources.MolecularWeight_Header,
-                ReportValue.ValueType.Decimal, "\"m/z\"", "0.00000", NoParameters, HelpTopicId.NonTargetedMsVariableMolecularWeight );
+                ReportValue.ValueType.Decimal, "\"m/z\"", "0.00000", NoParameters, HelpTopicId.RepVar_NonTargetedMS_Frame_MolecularWeight );
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // decimals.
             AddVariableDescription(AmountDifferenceId, PeakVariableResources.AmountDifference,
                                    PeakVariableResources.AmountDifferenceHeader, ReportValue.ValueType.Decimal, "\"%\"", "0.00",
-                                   CreateAutoParameterDescription(0, 0, typeof(CompositeScoreParameter)), HelpTopicId.InstrumentMethodSignificantFiguresMsComponentsLibraryMatchAmountDifference);
+                                   CreateAutoParameterDescription(0, 0, typeof(CompositeScoreParameter)), HelpTopicId.RepVar_Peak_PurityAndIdentification_amountDifference);
 
             // The score variable is registered under ScoreId, so formulas refer to it as "score".
             IReportVariableDescription score = CompScoreReportVariable.CreateCompScore(false, ScoreId);

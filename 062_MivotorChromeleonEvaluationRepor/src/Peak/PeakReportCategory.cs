@@ -334,11 +334,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             switch(subCategory)
             {
                 case SubCategory.Results:
-                    return HelpTopicId.PeakResults;
+                    return HelpTopicId.RepVar_Peak_Results;
                 case SubCategory.Calibration:
-                    return HelpTopicId.PeakCalibration;
+                    return HelpTopicId.RepVar_Peak_Calibration;
                 case SubCategory.PurityAndIdentification:
-                    return HelpTopicId.PeakPurityAndIdentification;
+                    return HelpTopicId.RepVar_Peak_PurityAndIdentification;
             }
             return HelpTopicId.None;
         }
@@ -378,97 +378,97 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // A unit is an expression that the formula engine evaluates, not plain text. A literal
             // unit is written with embedded quotes, such as "\"min\"". A unit that is derived is
             // written as an expression, such as component.amount_unit or chm.signalUnit+"*min".
-            AddVariableDescription(AmountId, PeakVariableResources.AMOUNT, PeakVariableResources.AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", reportVariableParameterDescription2, HelpTopicId.PeakAmount);
-            AddVariableDescription(AmountDeviationId, PeakVariableResources.AMOUNT_DEVIATION, PeakVariableResources.AMOUNT_DEVIATION_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(AmountDeviationParameters)), HelpTopicId.PeakAmountDeviation);
+            AddVariableDescription(AmountId, PeakVariableResources.AMOUNT, PeakVariableResources.AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", reportVariableParameterDescription2, HelpTopicId.RepVar_Peak_Results_amount);
+            AddVariableDescription(AmountDeviationId, PeakVariableResources.AMOUNT_DEVIATION, PeakVariableResources.AMOUNT_DEVIATION_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(AmountDeviationParameters)), HelpTopicId.RepVar_Peak_Results_amount_deviation);
             ReportVariableParameterDescription variableParameterDescription1 = new ReportVariableParameterDescription(0, 2);
             variableParameterDescription1.ParameterContainerType = typeof(OptionalRangeParameters);
             variableParameterDescription1.EditorControlType = typeof(OptionalRangeParameterEditorControl);
             // The unit is the chromatogram's signal unit joined with "*min". For a signal unit of
             // mAU, the area unit reads mAU*min.
-            AddVariableDescription(AreaId, PeakVariableResources.AREA, PeakVariableResources.AREA_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.000", variableParameterDescription1, HelpTopicId.PeakArea);
-            AddVariableDescription(CEAreaId, PeakVariableResources.CE_AREA, PeakVariableResources.CE_AREA_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakCEArea);
-            AddVariableDescription(AsymmetryId, PeakVariableResources.ASYMMETRY, PeakVariableResources.ASYMMETRY_HEADER, ValueType.NumberType, "\"\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(AsymmetryParameters)), HelpTopicId.PeakAsymmetry);
-            AddVariableDescription(BaselineValueAtPeakEndId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_END, PeakVariableResources.BASELINE_VALUE_AT_PEAK_END_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakBaselineValueAtPeakEnd);
-            AddVariableDescription(BaselineValueAtPeakRetentionId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_RETENTION, PeakVariableResources.BASELINE_VALUE_AT_PEAK_RETENTION_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakBaselineValueAtPeakRetention);
-            AddVariableDescription(BaselineValueAtPeakStartId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_START, PeakVariableResources.BASELINE_VALUE_AT_PEAK_START_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakBaselineValueAtPeakStart);
+            AddVariableDescription(AreaId, PeakVariableResources.AREA, PeakVariableResources.AREA_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.000", variableParameterDescription1, HelpTopicId.RepVar_Peak_Results_area);
+            AddVariableDescription(CEAreaId, PeakVariableResources.CE_AREA, PeakVariableResources.CE_AREA_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_ceArea);
+            AddVariableDescription(AsymmetryId, PeakVariableResources.ASYMMETRY, PeakVariableResources.ASYMMETRY_HEADER, ValueType.NumberType, "\"\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(AsymmetryParameters)), HelpTopicId.RepVar_Peak_Results_asymmetry);
+            AddVariableDescription(BaselineValueAtPeakEndId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_END, PeakVariableResources.BASELINE_VALUE_AT_PEAK_END_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_stop_value_baseline);
+            AddVariableDescription(BaselineValueAtPeakRetentionId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_RETENTION, PeakVariableResources.BASELINE_VALUE_AT_PEAK_RETENTION_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_sig_value_baseline);
+            AddVariableDescription(BaselineValueAtPeakStartId, PeakVariableResources.BASELINE_VALUE_AT_PEAK_START, PeakVariableResources.BASELINE_VALUE_AT_PEAK_START_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_start_value_baseline);
             // The unit expression appends "/μL" to the component amount unit. It shares its
             // parameter description with amount.
-            AddVariableDescription(ConcentrationId, PeakVariableResources.CONCENTRATION, PeakVariableResources.CONCENTRATION_HEADER, ValueType.NumberType, "component.amount_unit+\"/μL\"", "0.0000", reportVariableParameterDescription2, HelpTopicId.PeakConcentration);
-            AddVariableDescription(DetectionCodeAtPeakEndId, PeakVariableResources.DETECTION_CODE_AT_PEAK_END, PeakVariableResources.DETECTION_CODE_AT_PEAK_END_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakDetectionCodeAtPeakEnd);
-            AddVariableDescription(DetectionCodeAtPeakStartId, PeakVariableResources.DETECTION_CODE_AT_PEAK_START, PeakVariableResources.DETECTION_CODE_AT_PEAK_START_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakDetectionCodeAtPeakStart);
-            AddEvaluateVariable(EvaluateId, HelpTopicId.PeakEvaluate);
-            AddStringVariableDescription(GroupId, PeakVariableResources.GROUP, PeakVariableResources.GROUP_HEADER, HelpTopicId.PeakGroup);
-            AddVariableDescription(GroupAmountId, PeakVariableResources.GROUP_AMOUNT, PeakVariableResources.GROUP_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", reportVariableParameterDescription2, HelpTopicId.PeakGroupAmount);
-            AddVariableDescription(GroupAreaId, PeakVariableResources.GROUP_AREA, PeakVariableResources.GROUP_AREA_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.000", noParameters, HelpTopicId.PeakGroupArea);
-            AddVariableDescription(GroupHeightId, PeakVariableResources.GROUP_HEIGHT, PeakVariableResources.GROUP_HEIGHT_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakGroupHeight);
-            AddVariableDescription(HeightId, PeakVariableResources.HEIGHT, PeakVariableResources.HEIGHT_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakHeight);
+            AddVariableDescription(ConcentrationId, PeakVariableResources.CONCENTRATION, PeakVariableResources.CONCENTRATION_HEADER, ValueType.NumberType, "component.amount_unit+\"/μL\"", "0.0000", reportVariableParameterDescription2, HelpTopicId.RepVar_Peak_Results_concentration);
+            AddVariableDescription(DetectionCodeAtPeakEndId, PeakVariableResources.DETECTION_CODE_AT_PEAK_END, PeakVariableResources.DETECTION_CODE_AT_PEAK_END_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_Results_stop_detection_code);
+            AddVariableDescription(DetectionCodeAtPeakStartId, PeakVariableResources.DETECTION_CODE_AT_PEAK_START, PeakVariableResources.DETECTION_CODE_AT_PEAK_START_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_Results_start_detection_code);
+            AddEvaluateVariable(EvaluateId, HelpTopicId.RepVar_Peak_Results_evaluate);
+            AddStringVariableDescription(GroupId, PeakVariableResources.GROUP, PeakVariableResources.GROUP_HEADER, HelpTopicId.RepVar_Peak_Results_group);
+            AddVariableDescription(GroupAmountId, PeakVariableResources.GROUP_AMOUNT, PeakVariableResources.GROUP_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", reportVariableParameterDescription2, HelpTopicId.RepVar_Peak_Results_groupAmount);
+            AddVariableDescription(GroupAreaId, PeakVariableResources.GROUP_AREA, PeakVariableResources.GROUP_AREA_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_groupArea);
+            AddVariableDescription(GroupHeightId, PeakVariableResources.GROUP_HEIGHT, PeakVariableResources.GROUP_HEIGHT_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_groupHeight);
+            AddVariableDescription(HeightId, PeakVariableResources.HEIGHT, PeakVariableResources.HEIGHT_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_height);
             // Bounds (0, 1) make the time parameter optional. Retention time is not given a
             // dedicated control here, but k-value is.
             ReportVariableParameterDescription variableParameterDescription2 = new ReportVariableParameterDescription(0, 1);
             variableParameterDescription2.ParameterContainerType = typeof(OptionalTimeParameterDescription);
             variableParameterDescription2.EditorControlType = typeof(KValueParameterEditorControl);
-            AddVariableDescription(KValueId, PeakVariableResources.KVALUE, PeakVariableResources.KVALUE_HEADER, ValueType.NumberType, "\"\"", "0.00", variableParameterDescription2, HelpTopicId.PeakKValue);
-            AddVariableDescription(LeftWidthId, PeakVariableResources.LEFT_WIDTH, PeakVariableResources.LEFT_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.PeakLeftWidth);
+            AddVariableDescription(KValueId, PeakVariableResources.KVALUE, PeakVariableResources.KVALUE_HEADER, ValueType.NumberType, "\"\"", "0.00", variableParameterDescription2, HelpTopicId.RepVar_Peak_Results_kValue);
+            AddVariableDescription(LeftWidthId, PeakVariableResources.LEFT_WIDTH, PeakVariableResources.LEFT_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.RepVar_Peak_Results_left_width);
             // This is registered only as a known identifier, placed among the described variables.
             // It gets no display name or help topic here.
             AddKnownVariableIdentifier(Cm6LinkCountId);
-            AddVariableDescription(AssignedId, PeakVariableResources.ASSIGNED, PeakVariableResources.ASSIGNED_HEADER, ValueType.LogicalType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakAssigned);
+            AddVariableDescription(AssignedId, PeakVariableResources.ASSIGNED, PeakVariableResources.ASSIGNED_HEADER, ValueType.LogicalType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_Results_assigned);
             AddKnownVariableIdentifier(Cm6ModifiedId);
-            AddVariableDescription(ManipulatedId, PeakVariableResources.MANIPULATED, PeakVariableResources.MANIPULATED_HEADER, ValueType.LogicalType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakManipulated);
-            AddStringVariableDescription(NameId, PeakVariableResources.NAME, PeakVariableResources.NAME_HEADER, HelpTopicId.PeakName);
-            AddVariableDescription(NumberId, PeakVariableResources.NUMBER, PeakVariableResources.NUMBER_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.PeakNumber);
-            AddVariableDescription(StartTimeId, PeakVariableResources.START_TIME, PeakVariableResources.START_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.PeakStartTime);
-            AddVariableDescription(StopTimeId, PeakVariableResources.STOP_TIME, PeakVariableResources.STOP_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.PeakStopTime);
-            AddVariableDescription(PeakToValleyRatioId, PeakVariableResources.PEAK_TO_VALLEY_RATIO, PeakVariableResources.PEAK_TO_VALLEY_RATIO_HEADER, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.PeakToValleyRatio);
-            AddVariableDescription(RelativeAmountId, PeakVariableResources.RELATIVE_AMOUNT, PeakVariableResources.RELATIVE_AMOUNT_HEADER, ValueType.NumberType, "\"%\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(RelativeAmountParameters)), HelpTopicId.PeakRelativeAmount);
-            AddVariableDescription(RelativeAreaId, PeakVariableResources.RELATIVE_AREA, PeakVariableResources.RELATIVE_AREA_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.PeakRelativeArea);
-            AddVariableDescription(RelativeCEAreaId, PeakVariableResources.RELATIVE_CE_AREA, PeakVariableResources.RELATIVE_CE_AREA_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.PeakRelativeCEArea);
-            AddVariableDescription(RelativeHeightId, PeakVariableResources.RELATIVE_HEIGHT, PeakVariableResources.RELATIVE_HEIGHT_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.PeakRelativeHeight);
+            AddVariableDescription(ManipulatedId, PeakVariableResources.MANIPULATED, PeakVariableResources.MANIPULATED_HEADER, ValueType.LogicalType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_Results_manipulated);
+            AddStringVariableDescription(NameId, PeakVariableResources.NAME, PeakVariableResources.NAME_HEADER, HelpTopicId.RepVar_Peak_Results_name);
+            AddVariableDescription(NumberId, PeakVariableResources.NUMBER, PeakVariableResources.NUMBER_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.RepVar_Peak_Results_number);
+            AddVariableDescription(StartTimeId, PeakVariableResources.START_TIME, PeakVariableResources.START_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_Results_start_time);
+            AddVariableDescription(StopTimeId, PeakVariableResources.STOP_TIME, PeakVariableResources.STOP_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_Results_stop_time);
+            AddVariableDescription(PeakToValleyRatioId, PeakVariableResources.PEAK_TO_VALLEY_RATIO, PeakVariableResources.PEAK_TO_VALLEY_RATIO_HEADER, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_Results_peakToValleyRatio);
+            AddVariableDescription(RelativeAmountId, PeakVariableResources.RELATIVE_AMOUNT, PeakVariableResources.RELATIVE_AMOUNT_HEADER, ValueType.NumberType, "\"%\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(RelativeAmountParameters)), HelpTopicId.RepVar_Peak_Results_rel_amount);
+            AddVariableDescription(RelativeAreaId, PeakVariableResources.RELATIVE_AREA, PeakVariableResources.RELATIVE_AREA_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.RepVar_Peak_Results_rel_area);
+            AddVariableDescription(RelativeCEAreaId, PeakVariableResources.RELATIVE_CE_AREA, PeakVariableResources.RELATIVE_CE_AREA_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.RepVar_Peak_Results_rel_ce_area);
+            AddVariableDescription(RelativeHeightId, PeakVariableResources.RELATIVE_HEIGHT, PeakVariableResources.RELATIVE_HEIGHT_HEADER, ValueType.NumberType, "\"%\"", "0.00", reportVariableParameterDescription1, HelpTopicId.RepVar_Peak_Results_rel_height);
             // Bounds (1, 2) require one parameter and allow a second. Retention time below uses
             // the same bounds.
-            AddVariableDescription(RelativeRetentionTimeId, PeakVariableResources.RELATIVE_RETENTION_TIME, PeakVariableResources.RELATIVE_RETENTION_TIME_HEADER, ValueType.NumberType, "\"%\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 2, typeof(RelativeRetentionTimeParameters)), HelpTopicId.PeakRelativeRententionTime);
+            AddVariableDescription(RelativeRetentionTimeId, PeakVariableResources.RELATIVE_RETENTION_TIME, PeakVariableResources.RELATIVE_RETENTION_TIME_HEADER, ValueType.NumberType, "\"%\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 2, typeof(RelativeRetentionTimeParameters)), HelpTopicId.RepVar_Peak_Results_rel_retention_time);
             // Bounds (0, 0) pass no parameters, while the container type is still recorded.
-            AddVariableDescription(ResolutionId, PeakVariableResources.RESOLUTION, PeakVariableResources.RESOLUTION_HEADER, ValueType.NumberType, "\"\"", "0.00", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(ResolutionParameters)), HelpTopicId.PeakResolution);
+            AddVariableDescription(ResolutionId, PeakVariableResources.RESOLUTION, PeakVariableResources.RESOLUTION_HEADER, ValueType.NumberType, "\"\"", "0.00", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(ResolutionParameters)), HelpTopicId.RepVar_Peak_Results_resolution);
             // The header is passed as a quoted literal expression instead of a resource string,
             // unlike the variables around it.
-            AddVariableDescription(RetentionDeviationId, PeakVariableResources.RETENTION_DEVIATION, "\"\"", ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(RetentionDeviationParameters)), HelpTopicId.PeakRetentionDeviation);
+            AddVariableDescription(RetentionDeviationId, PeakVariableResources.RETENTION_DEVIATION, "\"\"", ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(RetentionDeviationParameters)), HelpTopicId.RepVar_Peak_Results_retention_deviation);
             // Bounds (3, 4) make the retention index need at least three parameters. It has its
             // own editor control.
             ReportVariableParameterDescription variableParameterDescription3 = new ReportVariableParameterDescription(3, 4);
             variableParameterDescription3.ParameterContainerType = typeof(RetentionIndexParameters);
             variableParameterDescription3.EditorControlType = typeof(RetentionIndexParameterEditorControl);
-            AddVariableDescription(RetentionIndexId, PeakVariableResources.RETENTION_INDEX, PeakVariableResources.RETENTION_INDEX_HEADER, ValueType.NumberType, "\"\"", "0", variableParameterDescription3, HelpTopicId.PeakRetentionIndex);
-            AddVariableDescription(RetentionTimeId, PeakVariableResources.RETENTION_TIME, PeakVariableResources.RETENTION_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 2, typeof(RetentionTimeParameters)), HelpTopicId.PeakRetentionTime);
-            AddVariableDescription(RetentionWindowWidthId, PeakVariableResources.RETENTION_WINDOW_WIDTH, PeakVariableResources.RETENTION_WINDOW_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.PeakRetentionWindowWidth);
-            AddVariableDescription(RightWidthId, PeakVariableResources.RIGHT_WIDTH, PeakVariableResources.RIGHT_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.PeakRightWidth);
-            AddVariableDescription(SignalValueAtPeakEndId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_END, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_END_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakSignalValueAtPeakEnd);
-            AddVariableDescription(SignalValueAtPeakRetentionId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_RETENTION, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_RETENTION_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakSignalValueAtPeakRetention);
-            AddVariableDescription(SignalValueAtPeakStartId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_START, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_START_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.PeakSignalValueAtPeakStart);
+            AddVariableDescription(RetentionIndexId, PeakVariableResources.RETENTION_INDEX, PeakVariableResources.RETENTION_INDEX_HEADER, ValueType.NumberType, "\"\"", "0", variableParameterDescription3, HelpTopicId.RepVar_Peak_Results_ri);
+            AddVariableDescription(RetentionTimeId, PeakVariableResources.RETENTION_TIME, PeakVariableResources.RETENTION_TIME_HEADER, ValueType.NumberType, "\"min\"", "0.00", ReportCategory.CreateAutoParameterDescription(1, 2, typeof(RetentionTimeParameters)), HelpTopicId.RepVar_Peak_Results_retention_time);
+            AddVariableDescription(RetentionWindowWidthId, PeakVariableResources.RETENTION_WINDOW_WIDTH, PeakVariableResources.RETENTION_WINDOW_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_Results_retention_window);
+            AddVariableDescription(RightWidthId, PeakVariableResources.RIGHT_WIDTH, PeakVariableResources.RIGHT_WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.RepVar_Peak_Results_right_width);
+            AddVariableDescription(SignalValueAtPeakEndId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_END, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_END_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_stop_value);
+            AddVariableDescription(SignalValueAtPeakRetentionId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_RETENTION, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_RETENTION_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_sig_value);
+            AddVariableDescription(SignalValueAtPeakStartId, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_START, PeakVariableResources.SIGNAL_VALUE_AT_PEAK_START_HEADER, ValueType.NumberType, "chm.signalUnit", "0.000", noParameters, HelpTopicId.RepVar_Peak_Results_start_value);
             // The parameterless constructor is used here, so the bounds are whatever
             // ReportVariableParameterDescription sets by default. This same object is shared by
             // the signal-to-noise ratio and its intermediate results.
             ReportVariableParameterDescription variableParameterDescription4 = new ReportVariableParameterDescription();
             variableParameterDescription4.ParameterContainerType = typeof(SignalToNoiseRatioParameters);
             variableParameterDescription4.EditorControlType = typeof(SignalToNoiseRatioParameterEditorControl);
-            AddVariableDescription(SignalToNoiseRatioId, PeakVariableResources.SIGNAL_TO_NOISE_RATIO, PeakVariableResources.SIGNAL_TO_NOISE_RATIO_HEADER, ValueType.NumberType, "\"\"", "0.0", variableParameterDescription4, HelpTopicId.PeakSignalToNoiseRatio);
+            AddVariableDescription(SignalToNoiseRatioId, PeakVariableResources.SIGNAL_TO_NOISE_RATIO, PeakVariableResources.SIGNAL_TO_NOISE_RATIO_HEADER, ValueType.NumberType, "\"\"", "0.0", variableParameterDescription4, HelpTopicId.RepVar_Peak_Results_sn);
             // The type argument here is a category description instead of a ValueType. The value
             // is an object whose own variables come from
             // SignalToNoiseIntermediateResultsReportCategory. It uses the same parameters as the
             // signal-to-noise ratio so that both are computed under the same settings.
-            AddVariableDescription(SignalToNoiseIntermediateResultsId, PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS, PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_HEADER, SignalToNoiseIntermediateResultsReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription4, HelpTopicId.PeakSignalToNoiseIntermediateResults);
-            AddVariableDescription(SkewnessId, PeakVariableResources.SKEWNESS, PeakVariableResources.SKEWNESS_HEADER, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.PeakSkewness);
-            AddVariableDescription(StatisticalMomentsId, PeakVariableResources.STATISTICAL_MOMENTS, PeakVariableResources.STATISTICAL_MOMENTS_HEADER, ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(StatisticalMomentsParameters)), HelpTopicId.PeakStatisticalMoments);
-            AddVariableDescription(TheoreticalPlatesId, PeakVariableResources.THEORETICAL_PLATES, PeakVariableResources.THEORETICAL_PLATES_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(TheoreticalPlatesParameters)), HelpTopicId.PeakTheoreticalPlates);
-            AddStringVariableDescription(TypeId, PeakVariableResources.TYPE, PeakVariableResources.TYPE_HEADER, HelpTopicId.PeakType);
-            AddVariableDescription(WidthId, PeakVariableResources.WIDTH, PeakVariableResources.WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.PeakWidth);
+            AddVariableDescription(SignalToNoiseIntermediateResultsId, PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS, PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_HEADER, SignalToNoiseIntermediateResultsReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription4, HelpTopicId.RepVar_Peak_Results_sn_intermediate);
+            AddVariableDescription(SkewnessId, PeakVariableResources.SKEWNESS, PeakVariableResources.SKEWNESS_HEADER, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_Results_skewness);
+            AddVariableDescription(StatisticalMomentsId, PeakVariableResources.STATISTICAL_MOMENTS, PeakVariableResources.STATISTICAL_MOMENTS_HEADER, ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(1, 1, typeof(StatisticalMomentsParameters)), HelpTopicId.RepVar_Peak_Results_moment);
+            AddVariableDescription(TheoreticalPlatesId, PeakVariableResources.THEORETICAL_PLATES, PeakVariableResources.THEORETICAL_PLATES_HEADER, ValueType.NumberType, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(TheoreticalPlatesParameters)), HelpTopicId.RepVar_Peak_Results_theoretical_plates);
+            AddStringVariableDescription(TypeId, PeakVariableResources.TYPE, PeakVariableResources.TYPE_HEADER, HelpTopicId.RepVar_Peak_Results_type);
+            AddVariableDescription(WidthId, PeakVariableResources.WIDTH, PeakVariableResources.WIDTH_HEADER, ValueType.NumberType, "\"min\"", "0.00", widthParameterDescriptions, HelpTopicId.RepVar_Peak_Results_width);
             // The amount tolerances use the component amount unit, while the response tolerances
             // below use signal*min, matching the area unit.
-            AddVariableDescription(LevelToleranceLowAmountId, PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT, PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.NoParameters, HelpTopicId.PeakLevelToleranceLowAmount);
-            AddVariableDescription(LevelToleranceHighAmountId, PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT, PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.NoParameters, HelpTopicId.PeakLevelToleranceHighAmount);
-            AddVariableDescription(LevelToleranceLowResponseId, PeakVariableResources.LEVEL_TOLERANCE_LOW_RESPONSE, PeakVariableResources.LEVEL_TOLERANCE_LOW_RESPONSE_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.0000", ReportCategory.NoParameters, HelpTopicId.PeakLevelToleranceLowResponse);
-            AddVariableDescription(LevelToleranceHighResponseId, PeakVariableResources.LEVEL_TOLERANCE_HIGH_RESPONSE, PeakVariableResources.LEVEL_TOLERANCE_HIGH_RESPONSE_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.0000", ReportCategory.NoParameters, HelpTopicId.PeakLevelToleranceHighResponse);
+            AddVariableDescription(LevelToleranceLowAmountId, PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT, PeakVariableResources.LEVEL_TOLERANCE_LOW_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.NoParameters, HelpTopicId.RepVar_Peak_levelToleranceLowAmount);
+            AddVariableDescription(LevelToleranceHighAmountId, PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT, PeakVariableResources.LEVEL_TOLERANCE_HIGH_AMOUNT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.NoParameters, HelpTopicId.RepVar_Peak_levelToleranceHighAmount);
+            AddVariableDescription(LevelToleranceLowResponseId, PeakVariableResources.LEVEL_TOLERANCE_LOW_RESPONSE, PeakVariableResources.LEVEL_TOLERANCE_LOW_RESPONSE_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.0000", ReportCategory.NoParameters, HelpTopicId.RepVar_Peak_levelToleranceLowResponse);
+            AddVariableDescription(LevelToleranceHighResponseId, PeakVariableResources.LEVEL_TOLERANCE_HIGH_RESPONSE, PeakVariableResources.LEVEL_TOLERANCE_HIGH_RESPONSE_HEADER, ValueType.NumberType, "chm.signalUnit+\"*min\"", "0.0000", ReportCategory.NoParameters, HelpTopicId.RepVar_Peak_levelToleranceHighResponse);
             // Declared with ValueType.ErrorType, as calibration type and point status are.
-            AddVariableDescription(LevelCheckId, PeakVariableResources.LEVEL_CHECK, PeakVariableResources.LEVEL_CHECK_HEADER, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, ReportCategory.NoParameters, HelpTopicId.PeakLevelCheck);
+            AddVariableDescription(LevelCheckId, PeakVariableResources.LEVEL_CHECK, PeakVariableResources.LEVEL_CHECK_HEADER, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, ReportCategory.NoParameters, HelpTopicId.RepVar_Peak_levelCheck);
         }
 
         /// <summary>
@@ -496,44 +496,44 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // Bounds (2, 2) mean exactly two parameters. This object is shared by the lower and
             // upper confidence and prediction limits.
             IReportVariableParameterDescription parameterDescription2 = ReportCategory.CreateAutoParameterDescription(2, 2, typeof(ConfLimitParameters));
-            AddVariableDescription(CalibrationCoefficientId, PeakVariableResources.CALIBRATION_COEFFICIENT, PeakVariableResources.CALIBRATION_COEFFICIENT_HEADER, ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(CalibrationCoefficientParameters)), HelpTopicId.PeakCalCoefficient);
-            AddStringVariableDescription(CalibrationModeId, PeakVariableResources.CALIBRATION_MODE, PeakVariableResources.CALIBRATION_MODE_HEADER, HelpTopicId.PeakCalMode);
-            AddVariableDescription(CalibrationPointStatusId, PeakVariableResources.CALIBRATION_POINT_STATUS, PeakVariableResources.CALIBRATION_POINT_STATUS_HEADER, ValueType.ErrorType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalStatus);
-            AddVariableDescription(CalibrationPointWeightId, PeakVariableResources.CALIBRATION_POINT_WEIGHT, PeakVariableResources.CALIBRATION_POINT_WEIGHT_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalWeight);
-            AddVariableDescription(CalibrationPointXId, PeakVariableResources.CALIBRATION_POINT_X, PeakVariableResources.CALIBRATION_POINT_X_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalPointX);
-            AddVariableDescription(CalibrationPointYId, PeakVariableResources.CALIBRATION_POINT_Y, PeakVariableResources.CALIBRATION_POINT_Y_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalPointY);
-            AddVariableDescription(CalibrationTypeId, PeakVariableResources.CALIBRATION_TYPE, PeakVariableResources.CALIBRATION_TYPE_HEADER, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakCalCalType);
+            AddVariableDescription(CalibrationCoefficientId, PeakVariableResources.CALIBRATION_COEFFICIENT, PeakVariableResources.CALIBRATION_COEFFICIENT_HEADER, ValueType.NumberType, "\"\"", "0.000", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(CalibrationCoefficientParameters)), HelpTopicId.RepVar_Peak_Calibration_calCoefficient);
+            AddStringVariableDescription(CalibrationModeId, PeakVariableResources.CALIBRATION_MODE, PeakVariableResources.CALIBRATION_MODE_HEADER, HelpTopicId.RepVar_Peak_Calibration_calMode);
+            AddVariableDescription(CalibrationPointStatusId, PeakVariableResources.CALIBRATION_POINT_STATUS, PeakVariableResources.CALIBRATION_POINT_STATUS_HEADER, ValueType.ErrorType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointStatus);
+            AddVariableDescription(CalibrationPointWeightId, PeakVariableResources.CALIBRATION_POINT_WEIGHT, PeakVariableResources.CALIBRATION_POINT_WEIGHT_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointWeight);
+            AddVariableDescription(CalibrationPointXId, PeakVariableResources.CALIBRATION_POINT_X, PeakVariableResources.CALIBRATION_POINT_X_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointX);
+            AddVariableDescription(CalibrationPointYId, PeakVariableResources.CALIBRATION_POINT_Y, PeakVariableResources.CALIBRATION_POINT_Y_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointY);
+            AddVariableDescription(CalibrationTypeId, PeakVariableResources.CALIBRATION_TYPE, PeakVariableResources.CALIBRATION_TYPE_HEADER, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_Calibration_calibration_type);
             // The Cm6 identifiers below are registered as known identifiers next to their
             // described counterparts, such as coefficient of determination. They get no
             // description of their own here.
             AddKnownVariableIdentifier(Cm6RQuadratId);
-            AddVariableDescription(CoeffOfDetId, PeakVariableResources.COEFF_OF_DET, PeakVariableResources.COEFF_OF_DET_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.PeakDetermCoeff);
-            AddVariableDescription(CorrelationCoefficientId, PeakVariableResources.CORRELATION_COEFFICIENT, PeakVariableResources.CORRELATION_COEFFICIENT_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.PeakCalCorrelationCoeff);
+            AddVariableDescription(CoeffOfDetId, PeakVariableResources.COEFF_OF_DET, PeakVariableResources.COEFF_OF_DET_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_coeffOfDet);
+            AddVariableDescription(CorrelationCoefficientId, PeakVariableResources.CORRELATION_COEFFICIENT, PeakVariableResources.CORRELATION_COEFFICIENT_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_correlation_coefficient);
             AddKnownVariableIdentifier(Cm6CubicId);
             AddKnownVariableIdentifier(Cm6CurveId);
             AddKnownVariableIdentifier(Cm6RQuadratAdjId);
-            AddVariableDescription(CoeffOfDetAdjId, PeakVariableResources.COEFF_OF_DET_ADJ, PeakVariableResources.COEFF_OF_DET_ADJ_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.PeakDetermCoeffAdj);
-            AddVariableDescription(CalibrationPointFXId, PeakVariableResources.CALIBRATION_POINT_FX, PeakVariableResources.CALIBRATION_POINT_FX_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalPointFX);
-            AddVariableDescription(HubauxVosLimitOfDetectionId, PeakVariableResources.HUBAUX_VOS_LIMIT_OF_DETECTION, PeakVariableResources.HUBAUX_VOS_LIMIT_OF_DETECTION_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(HubauxVosLimitOfDetectionParameters)), HelpTopicId.PeakHVLOD);
-            AddVariableDescription(LowerConfidenceLimitId, PeakVariableResources.LOWER_CONFIDENCE_LIMIT, PeakVariableResources.LOWER_CONFIDENCE_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.PeakCalLowerConfidenceLimit);
-            AddVariableDescription(LowerPredictionLimitId, PeakVariableResources.LOWER_PREDICTION_LIMIT, PeakVariableResources.LOWER_PREDICTION_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.PeakCalLowerPredictionLimit);
+            AddVariableDescription(CoeffOfDetAdjId, PeakVariableResources.COEFF_OF_DET_ADJ, PeakVariableResources.COEFF_OF_DET_ADJ_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_coeffOfDetAdj);
+            AddVariableDescription(CalibrationPointFXId, PeakVariableResources.CALIBRATION_POINT_FX, PeakVariableResources.CALIBRATION_POINT_FX_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointFX);
+            AddVariableDescription(HubauxVosLimitOfDetectionId, PeakVariableResources.HUBAUX_VOS_LIMIT_OF_DETECTION, PeakVariableResources.HUBAUX_VOS_LIMIT_OF_DETECTION_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", ReportCategory.CreateAutoParameterDescription(0, 0, typeof(HubauxVosLimitOfDetectionParameters)), HelpTopicId.RepVar_Peak_Calibration_hvlod);
+            AddVariableDescription(LowerConfidenceLimitId, PeakVariableResources.LOWER_CONFIDENCE_LIMIT, PeakVariableResources.LOWER_CONFIDENCE_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.RepVar_Peak_Calibration_confLowerLimit);
+            AddVariableDescription(LowerPredictionLimitId, PeakVariableResources.LOWER_PREDICTION_LIMIT, PeakVariableResources.LOWER_PREDICTION_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.RepVar_Peak_Calibration_predLowerLimit);
             // Bounds (0, 1) make the point selector optional. This object is shared by the counts
             // of all points and of disabled points.
             IReportVariableParameterDescription parameterDescription3 = ReportCategory.CreateAutoParameterDescription(0, 1, typeof(CalibrationPointNumberParameters));
-            AddVariableDescription(NumberCalibrationPointsId, PeakVariableResources.NUMBER_CALIBRATION_POINTS, PeakVariableResources.NUMBER_CALIBRATION_POINTS_HEADER, ValueType.NumberType, "\"\"", "0", parameterDescription3, HelpTopicId.PeakCalNPoints);
-            AddVariableDescription(NumberDisabledCalibrationPointsId, PeakVariableResources.NUMBER_DISABLED_CALIBRATION_POINTS, PeakVariableResources.NUMBER_DISABLED_CALIBRATION_POINTS_HEADER, ValueType.NumberType, "\"\"", "0", parameterDescription3, HelpTopicId.PeakCalNDisabledPoints);
+            AddVariableDescription(NumberCalibrationPointsId, PeakVariableResources.NUMBER_CALIBRATION_POINTS, PeakVariableResources.NUMBER_CALIBRATION_POINTS_HEADER, ValueType.NumberType, "\"\"", "0", parameterDescription3, HelpTopicId.RepVar_Peak_Calibration_nCalpoints);
+            AddVariableDescription(NumberDisabledCalibrationPointsId, PeakVariableResources.NUMBER_DISABLED_CALIBRATION_POINTS, PeakVariableResources.NUMBER_DISABLED_CALIBRATION_POINTS_HEADER, ValueType.NumberType, "\"\"", "0", parameterDescription3, HelpTopicId.RepVar_Peak_Calibration_nCalDisabled);
             AddKnownVariableIdentifier(Cm6OffsetId);
-            AddVariableDescription(ReferenceInjectVolumeId, PeakVariableResources.REFERENCE_INJECT_VOLUME, PeakVariableResources.REFERENCE_INJECT_VOLUME_HEADER, ValueType.NumberType, "\"\"", "0.0", noParameters, HelpTopicId.PeakCalRefInjVolume);
-            AddVariableDescription(RelativeStandardDeviationId, PeakVariableResources.RELATIVE_STANDARD_DEVIATION, PeakVariableResources.RELATIVE_STANDARD_DEVIATION_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.PeakCalRsd);
-            AddVariableDescription(CalibrationResidualId, PeakVariableResources.CALIBRATION_RESIDUAL, PeakVariableResources.CALIBRATION_RESIDUAL_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.PeakCalResidual);
-            AddVariableDescription(RFValueId, PeakVariableResources.RF_VALUE, PeakVariableResources.RF_VALUE_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.PeakRfValue);
+            AddVariableDescription(ReferenceInjectVolumeId, PeakVariableResources.REFERENCE_INJECT_VOLUME, PeakVariableResources.REFERENCE_INJECT_VOLUME_HEADER, ValueType.NumberType, "\"\"", "0.0", noParameters, HelpTopicId.RepVar_Peak_Calibration_reference_inject_volume);
+            AddVariableDescription(RelativeStandardDeviationId, PeakVariableResources.RELATIVE_STANDARD_DEVIATION, PeakVariableResources.RELATIVE_STANDARD_DEVIATION_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_rel_standard_deviation);
+            AddVariableDescription(CalibrationResidualId, PeakVariableResources.CALIBRATION_RESIDUAL, PeakVariableResources.CALIBRATION_RESIDUAL_HEADER, ValueType.NumberType, "\"\"", "0.0000", parameterDescription1, HelpTopicId.RepVar_Peak_Calibration_calPointDist);
+            AddVariableDescription(RFValueId, PeakVariableResources.RF_VALUE, PeakVariableResources.RF_VALUE_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_rf_value);
             AddKnownVariableIdentifier(Cm6SlopeId);
-            AddVariableDescription(StandardDeviationId, PeakVariableResources.STANDARD_DEVIATION, PeakVariableResources.STANDARD_DEVIATION_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.PeakCalStdDev);
-            AddVariableDescription(UpperConfidenceLimitId, PeakVariableResources.UPPER_CONFIDENCE_LIMIT, PeakVariableResources.UPPER_CONFIDENCE_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.PeakCalUpperConfidenceLimit);
-            AddVariableDescription(UpperPredictionLimitId, PeakVariableResources.UPPER_PREDICTION_LIMIT, PeakVariableResources.UPPER_PREDICTION_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.PeakCalUpperPredictionLimit);
-            AddVariableDescription(VarianceId, PeakVariableResources.VARIANCE, PeakVariableResources.VARIANCE_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.PeakCalVariance);
-            AddVariableDescription(VarianceCoefficientId, PeakVariableResources.VARIANCE_COEFFICIENT, PeakVariableResources.VARIANCE_COEFFICIENT_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.PeakCalVarianceCoeff);
-            AddStringVariableDescription(CalibrationWeightsId, PeakVariableResources.CALIBRATION_WEIGHTS, PeakVariableResources.CALIBRATION_WEIGHTS_HEADER, HelpTopicId.PeakCalWeights);
+            AddVariableDescription(StandardDeviationId, PeakVariableResources.STANDARD_DEVIATION, PeakVariableResources.STANDARD_DEVIATION_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_standard_deviation);
+            AddVariableDescription(UpperConfidenceLimitId, PeakVariableResources.UPPER_CONFIDENCE_LIMIT, PeakVariableResources.UPPER_CONFIDENCE_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.RepVar_Peak_Calibration_confUpperLimit);
+            AddVariableDescription(UpperPredictionLimitId, PeakVariableResources.UPPER_PREDICTION_LIMIT, PeakVariableResources.UPPER_PREDICTION_LIMIT_HEADER, ValueType.NumberType, "component.amount_unit", "0.0000", parameterDescription2, HelpTopicId.RepVar_Peak_Calibration_predUpperLimit);
+            AddVariableDescription(VarianceId, PeakVariableResources.VARIANCE, PeakVariableResources.VARIANCE_HEADER, ValueType.NumberType, "\"\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_variance);
+            AddVariableDescription(VarianceCoefficientId, PeakVariableResources.VARIANCE_COEFFICIENT, PeakVariableResources.VARIANCE_COEFFICIENT_HEADER, ValueType.NumberType, "\"%\"", "0.000", noParameters, HelpTopicId.RepVar_Peak_Calibration_variance_coefficient);
+            AddStringVariableDescription(CalibrationWeightsId, PeakVariableResources.CALIBRATION_WEIGHTS, PeakVariableResources.CALIBRATION_WEIGHTS_HEADER, HelpTopicId.RepVar_Peak_Calibration_calibration_weight);
         }
 
         /// <summary>
@@ -544,53 +544,53 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         private void CreatePurityAndIdentificationVariables()
         {
             IReportVariableParameterDescription noParameters = ReportCategory.NoParameters;
-            AddVariableDescription(SlsHitsId, PeakVariableResources.SLS_HITS, PeakVariableResources.SLS_HITS_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.PeakSlsHits);
-            AddVariableDescription(MSlsHitsId, PeakVariableResources.MSLS_HITS, PeakVariableResources.SLS_HITS_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.PeakMSlsHits);
-            AddVariableDescription(PpiId, PeakVariableResources.PPI, PeakVariableResources.PPI_HEADER, ValueType.NumberType, "nm", "0.0", noParameters, HelpTopicId.PeakPpi);
-            AddVariableDescription(MatchId, PeakVariableResources.MATCH, PeakVariableResources.MATCH_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.PeakMatch);
+            AddVariableDescription(SlsHitsId, PeakVariableResources.SLS_HITS, PeakVariableResources.SLS_HITS_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_nSlsHits);
+            AddVariableDescription(MSlsHitsId, PeakVariableResources.MSLS_HITS, PeakVariableResources.SLS_HITS_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_nMSlsHits);
+            AddVariableDescription(PpiId, PeakVariableResources.PPI, PeakVariableResources.PPI_HEADER, ValueType.NumberType, "nm", "0.0", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_ppi);
+            AddVariableDescription(MatchId, PeakVariableResources.MATCH, PeakVariableResources.MATCH_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_match);
             AddKnownVariableIdentifier(Cm6SpectrumId);
             // A spectrum variable takes exactly one parameter. Its value is described by the
             // fluorescence or UV spectrum category.
-            AddVariableDescription(FLSpectrumId, PeakVariableResources.FL_SPECTRUM, "\"_ \"", SpectrumReportCategory.FluorescenceInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(FLSpectrumParameters)), HelpTopicId.PeakFLSpectrum);
-            AddVariableDescription(UVSpectrumId, PeakVariableResources.UV_SPECTRUM, "\"_ \"", SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(UVSpectrumParameters)), HelpTopicId.PeakUVSpectrum);
-            AddVariableDescription(RefMatchId, PeakVariableResources.REF_MATCH, PeakVariableResources.REF_MATCH_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.PeakRefMatch);
-            AddVariableDescription(RsdPpiId, PeakVariableResources.RSD_PPI, PeakVariableResources.RSD_PPI_HEADER, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.PeakRsdPpi);
-            AddVariableDescription(RsdMatchId, PeakVariableResources.RSD_MATCH, PeakVariableResources.RSD_MATCH_HEADER, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.PeakRsdMatch);
-            AddVariableDescription(SlsHitId, PeakVariableResources.SLS_HIT, "\"_ \"", LibrarySearchHitReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(SlsHitParameters)), HelpTopicId.PeakSlsHit);
-            AddVariableDescription(MSlsHitId, PeakVariableResources.MSLS_HIT, "\"_ \"", MSSearchHitReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(SlsHitParameters)), HelpTopicId.PeakMSSearchHit);
-            AddVariableDescription(RatioId, PeakVariableResources.Ratio_DisplayName, PeakVariableResources.Ratio_Header, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.PeakRatio);
-            AddVariableDescription(RsdRatioId, PeakVariableResources.RSDRatio_DisplayName, PeakVariableResources.RSDRatio_Header, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.PeakRSDRatio);
+            AddVariableDescription(FLSpectrumId, PeakVariableResources.FL_SPECTRUM, "\"_ \"", SpectrumReportCategory.FluorescenceInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(FLSpectrumParameters)), HelpTopicId.RepVar_Peak_PurityAndIdentification_flSpectrum);
+            AddVariableDescription(UVSpectrumId, PeakVariableResources.UV_SPECTRUM, "\"_ \"", SpectrumReportCategory.UVInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(UVSpectrumParameters)), HelpTopicId.RepVar_Peak_PurityAndIdentification_uvSpectrum);
+            AddVariableDescription(RefMatchId, PeakVariableResources.REF_MATCH, PeakVariableResources.REF_MATCH_HEADER, ValueType.NumberType, "\"\"", "0", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_refMatch);
+            AddVariableDescription(RsdPpiId, PeakVariableResources.RSD_PPI, PeakVariableResources.RSD_PPI_HEADER, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_rsd_ppi);
+            AddVariableDescription(RsdMatchId, PeakVariableResources.RSD_MATCH, PeakVariableResources.RSD_MATCH_HEADER, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_rsd_match);
+            AddVariableDescription(SlsHitId, PeakVariableResources.SLS_HIT, "\"_ \"", LibrarySearchHitReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(SlsHitParameters)), HelpTopicId.RepVar_Peak_PurityAndIdentification_hitSpec);
+            AddVariableDescription(MSlsHitId, PeakVariableResources.MSLS_HIT, "\"_ \"", MSSearchHitReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, 1, typeof(SlsHitParameters)), HelpTopicId.RepVar_Peak_PurityAndIdentification_hitMassSpec);
+            AddVariableDescription(RatioId, PeakVariableResources.Ratio_DisplayName, PeakVariableResources.Ratio_Header, ValueType.NumberType, "\"\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_ratio);
+            AddVariableDescription(RsdRatioId, PeakVariableResources.RSDRatio_DisplayName, PeakVariableResources.RSDRatio_Header, ValueType.NumberType, "\"%\"", "0.00", noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_rsd_ratio);
             // The upper bound is int.MaxValue, so any number of parameters from one upward is
             // accepted.
-            AddVariableDescription(MassSpectrumId, PeakVariableResources.MASS_SPECTRUM, "\"_ \"", MassSpectrumReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, int.MaxValue, typeof(PeakMassSpectrumParameters)), HelpTopicId.PeakMassSpectrum);
+            AddVariableDescription(MassSpectrumId, PeakVariableResources.MASS_SPECTRUM, "\"_ \"", MassSpectrumReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, ReportCategory.CreateAutoParameterDescription(1, int.MaxValue, typeof(PeakMassSpectrumParameters)), HelpTopicId.RepVar_Peak_PurityAndIdentification_massSpectrum);
             // Each confirmation variable gets its own description object with optional bounds (0,
             // 1) and a dedicated editor control.
             ReportVariableParameterDescription variableParameterDescription1 = new ReportVariableParameterDescription(0, 1);
             variableParameterDescription1.ParameterContainerType = typeof(PeakConfirmationRatioParameters);
             variableParameterDescription1.EditorControlType = typeof(PeakConfRatioParametersControl);
-            AddVariableDescription(PeakConfirmationRatioId, PeakVariableResources.PeakConfirmationRatio_DisplayName, PeakVariableResources.PeakConfirmationRatio_Header, ValueType.NumberType, "\"%\"", "0.00", variableParameterDescription1, HelpTopicId.PeakConfirmationRatio);
+            AddVariableDescription(PeakConfirmationRatioId, PeakVariableResources.PeakConfirmationRatio_DisplayName, PeakVariableResources.PeakConfirmationRatio_Header, ValueType.NumberType, "\"%\"", "0.00", variableParameterDescription1, HelpTopicId.RepVar_Peak_PurityAndIdentification_confirmationRatio);
             ReportVariableParameterDescription variableParameterDescription2 = new ReportVariableParameterDescription(0, 1);
             variableParameterDescription2.ParameterContainerType = typeof(PeakConfirmationResultParameters);
             variableParameterDescription2.EditorControlType = typeof(PeakConfResultParametersControl);
-            AddVariableDescription(PeakConfirmationResultId, PeakVariableResources.PeakConfirmationResult_DisplayName, PeakVariableResources.PeakConfirmationResult_Header, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, variableParameterDescription2, HelpTopicId.PeakConfirmationResult);
+            AddVariableDescription(PeakConfirmationResultId, PeakVariableResources.PeakConfirmationResult_DisplayName, PeakVariableResources.PeakConfirmationResult_Header, ValueType.ErrorType, "\"\"", Constants.GeneralFormat, variableParameterDescription2, HelpTopicId.RepVar_Peak_PurityAndIdentification_confirmationResult);
             ReportVariableParameterDescription variableParameterDescription3 = new ReportVariableParameterDescription(0, 1);
             variableParameterDescription3.ParameterContainerType = typeof(ConfirmationTraceParameters);
             variableParameterDescription3.EditorControlType = typeof(ConfirmationTraceParametersControl);
             // The value of this variable is another peak, described by NeutralInstance. When this
             // method runs while NeutralInstance itself is being built, the read returns the
             // instance under construction, because it was cached before CreateVariables started.
-            AddVariableDescription(ConfirmationPeakId, PeakVariableResources.ConfirmationPeak_DisplayName, PeakVariableResources.ConfirmationPeak_Header, NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription3, HelpTopicId.PeakConfirmationPeak);
+            AddVariableDescription(ConfirmationPeakId, PeakVariableResources.ConfirmationPeak_DisplayName, PeakVariableResources.ConfirmationPeak_Header, NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription3, HelpTopicId.RepVar_Peak_PurityAndIdentification_confirmationPeak);
             ReportVariableParameterDescription variableParameterDescription4 = new ReportVariableParameterDescription(0, 1);
             variableParameterDescription4.ParameterContainerType = typeof(ConfirmationTraceParameters);
             variableParameterDescription4.EditorControlType = typeof(ConfirmationTraceParametersControl);
-            AddVariableDescription(ConfirmationChromatogramId, PeakVariableResources.ConfirmationChm_DisplayName, PeakVariableResources.ConfirmationChm_Header, ChromatogramReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription4, HelpTopicId.PeakConfirmationChm);
+            AddVariableDescription(ConfirmationChromatogramId, PeakVariableResources.ConfirmationChm_DisplayName, PeakVariableResources.ConfirmationChm_Header, ChromatogramReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, variableParameterDescription4, HelpTopicId.RepVar_Peak_PurityAndIdentification_confirmationChm);
             // The ISTD peak is also described by NeutralInstance, with the same self-reference as
             // the confirmation peak. Its header is a quoted literal expression instead of a
             // resource string.
-            AddVariableDescription(IstdPeakId, PeakVariableResources.Istd_Peak_DisplayName, "\"\"", NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakIstdPeak);
-            AddVariableDescription(IstdChromatogramId, PeakVariableResources.Istd_Chromatogram_DisplayName, "\"\"", ChromatogramReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakIstdChromatogram);
-            AddVariableDescription(CompositeScoringId, PeakVariableResources.CompositeScoring, PeakVariableResources.CompositeScoringHeader, CompositeScoreReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakScoring);
-            AddVariableDescription(TentativeIdentificationId, PeakVariableResources.TentativeIdentification, PeakVariableResources.TentativeIdentificationHeader, TentativeIdReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.PeakTentativeId);
+            AddVariableDescription(IstdPeakId, PeakVariableResources.Istd_Peak_DisplayName, "\"\"", NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_istdPeak);
+            AddVariableDescription(IstdChromatogramId, PeakVariableResources.Istd_Chromatogram_DisplayName, "\"\"", ChromatogramReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_istdChm);
+            AddVariableDescription(CompositeScoringId, PeakVariableResources.CompositeScoring, PeakVariableResources.CompositeScoringHeader, CompositeScoreReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_compositeScoring);
+            AddVariableDescription(TentativeIdentificationId, PeakVariableResources.TentativeIdentification, PeakVariableResources.TentativeIdentificationHeader, TentativeIdReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParameters, HelpTopicId.RepVar_Peak_PurityAndIdentification_tentativeId);
         }
 
         /// <summary>

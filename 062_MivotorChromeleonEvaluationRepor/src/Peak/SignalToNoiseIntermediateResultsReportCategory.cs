@@ -33,55 +33,55 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
         private SignalToNoiseIntermediateResultsReportCategory()
             : base(PeakVariableResources.CATEGORYNAME_SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS,
-                  HelpTopicId.SignalToNoiseIntermediateResultsCategory)
+                  HelpTopicId.RepVar_SignalToNoiseIntermediateResults)
         {
             AddVariableDescription(NoiseNumPointsId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NUM_NOISE_POINTS,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NUM_NOISE_POINTS_HEADER,
                 ReportValue.ValueType.Integer, "\"\"", "0",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_NumNoisePoints);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_num_noise_points);
 
             AddVariableDescription(NoiseStartTimeId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NOISE_START_TIME,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NOISE_START_TIME_HEADER,
                 ReportValue.ValueType.Integer, "\"min\"", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_NoiseStartTime);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_noise_start_time);
 
             AddVariableDescription(NoiseEndTimeId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NOISE_END_TIME,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_NOISE_END_TIME_HEADER,
                 ReportValue.ValueType.Integer, "\"min\"", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_NoiseEndTime);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_noise_end_time);
 
             AddVariableDescription(SignalId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_SIGNAL,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_SIGNAL_HEADER,
                 ReportValue.ValueType.Integer, "chm.signalUnit", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_Signal);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_signal);
 
             AddVariableDescription(NoiseId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_NOISE,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_NOISE_HEADER,
                 ReportValue.ValueType.Integer, "chm.signalUnit", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_Noise);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_noise);
 
             AddVariableDescription(RatioId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RATIO,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RATIO_HEADER,
                 ReportValue.ValueType.Integer, "\"\"", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_Ratio);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_ratio);
 
             AddVariableDescription(OffsetId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_OFFSET,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_OFFSET_HEADER,
                 ReportValue.ValueType.Integer, "chm.signalUnit", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_Offset);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_offset);
 
             AddVariableDescription(SlopeId,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_SLOPE,
                 PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS_SLOPE_HEADER,
                 ReportValue.ValueType.Integer, "chm.signalUnit+\"/min\"", "0.000",
-                NoParameters, HelpTopicId.SignalToNoiseIntermediateResultsCategory_Slope);
+                NoParameters, HelpTopicId.RepVar_SignalToNoiseIntermediateResults_slope);
         }
 
         #endregion

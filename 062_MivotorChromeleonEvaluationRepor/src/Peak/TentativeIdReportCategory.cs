@@ -45,7 +45,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 "name",
                 PeakVariableResources.NAME,
                 PeakVariableResources.NAME_HEADER,
-                HelpTopicId.Rep_Var_Hits_Name);
+                HelpTopicId.RepVar_TentativePeak_name);
 
             AddVariableDescription(
                 "amount",
@@ -55,13 +55,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 "component.amount_unit",
                 "0.0000",
                 NoParameters,
-                HelpTopicId.Rep_Var_Hits_Amount);
+                HelpTopicId.RepVar_TentativePeak_amount);
 
             AddStringVariableDescription(
                 "libName",
                 MSSearchHitResources.LibName_DisplayName,
                 MSSearchHitResources.LibName_ShortName,
-                HelpTopicId.Rep_Var_Hits_Lib);
+                HelpTopicId.RepVar_TentativePeak_libName);
 
             // Match and reverse match have an empty unit and a format without decimals, since the
             // hit scores are integers.
@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 @"""""",
                 "0",
                 NoParameters,
-                HelpTopicId.Rep_Var_Hits_Match);
+                HelpTopicId.RepVar_TentativePeak_match);
 
             AddVariableDescription(
                 "reverseMatch",
@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 @"""""",
                 "0",
                 NoParameters,
-                HelpTopicId.Rep_Var_Hits_Match2);
+                HelpTopicId.RepVar_TentativePeak_reverseMatch);
 
             // The unit is a percent sign, but TentativePeakInfo divides the hit probability by
             // 100, so a hit probability of 85 is stored as 0.85.
@@ -95,13 +95,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 @"""%""",
                 "0.00",
                 NoParameters,
-                HelpTopicId.Rep_Var_Hits_Prob);
+                HelpTopicId.RepVar_TentativePeak_probability);
 
             AddStringVariableDescription(
                 IstdNameId,
                 PeakVariableResources.IstdName_DisplayName,
                 PeakVariableResources.IstdName_ShortName,
-                HelpTopicId.Rep_Var_Hits_IstdName);
+                HelpTopicId.RepVar_TentativePeak_istdName);
        }
 
         public static IReportObjectDescription NeutralInstance

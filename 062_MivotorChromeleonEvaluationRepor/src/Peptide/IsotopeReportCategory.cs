@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
 		/// decimals.
 		/// </summary>
 		private IsotopeReportCategory()
-      : base(PeptideVariableResources.IsotopeParametersCategoryName, HelpTopicId.isotopeParameterReportCategoryDesc)
+      : base(PeptideVariableResources.IsotopeParametersCategoryName, HelpTopicId.RepVar_Peptide_Isotope_Params)
     {
       // Filter and extraction window take their names from the globalized property attributes of
       // these types; the other variables use explicit resource strings.

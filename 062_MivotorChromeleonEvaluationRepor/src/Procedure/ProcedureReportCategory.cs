@@ -17,19 +17,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure
 		private static ProcedureReportCategory s_NeutralInstance;
 
 		private ProcedureReportCategory()
-			: base(ProcedureVariableResources.NAME_PROCEDURE_CATEGORY, HelpTopicId.ReportCategories_Procedure)
+			: base(ProcedureVariableResources.NAME_PROCEDURE_CATEGORY, HelpTopicId.RepVar_eWorkflow)
 		{
 			_ = ReportVariableParameterDescription.NoParameters;
 			var dataItemInfo = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.DataItem));
 			var procedureInfo = new GlobalizedPropertyAttributeInfo(typeof(Chromeleon.Data.Procedure));
 
-			AddStringVariableDescription(dataItemInfo, nameof(Mivotor.Chromeleon.Data.DataItem.Name), NameId, HelpTopicId.ReportCategories_Procedure_Name);
-			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Description), DescriptionId, HelpTopicId.ReportCategories_Procedure_Description);
-			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Type), TypeId, HelpTopicId.ReportCategories_Procedure_Type);
-			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.State), StateId, HelpTopicId.ReportCategories_Procedure_State);
+			AddStringVariableDescription(dataItemInfo, nameof(Mivotor.Chromeleon.Data.DataItem.Name), NameId, HelpTopicId.RepVar_eWorkflow_name);
+			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Description), DescriptionId, HelpTopicId.RepVar_eWorkflow_description);
+			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.Type), TypeId, HelpTopicId.RepVar_eWorkflow_type);
+			AddStringVariableDescription(procedureInfo, nameof(Data.Procedure.State), StateId, HelpTopicId.RepVar_eWorkflow_state);
 			// This field has no data-item property behind it, so its display name and header text
 			// are given explicitly.
-			AddStringVariableDescription(ExecutionInstrumentId, ProcedureVariableResources.ExecutionInstrumentDisplayName, ProcedureVariableResources.ExecutionInstrumentHeaderText, HelpTopicId.ReportCategories_Procedure_ExecutionInstrument);
+			AddStringVariableDescription(ExecutionInstrumentId, ProcedureVariableResources.ExecutionInstrumentDisplayName, ProcedureVariableResources.ExecutionInstrumentHeaderText, HelpTopicId.RepVar_eWorkflow_execinstrument);
 		}
 
 		public static IReportObjectDescription NeutralInstance

@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
         /// Creates a new instance of <see cref="CompositeScoringReportCategory" />.
         /// </summary>
         private CompositeScoringReportCategory()
-            : base(CompositeScoringVariableResources.CompositeScoringCategory, Mivotor.Chromeleon.Help.HelpTopicId.CompositeScoring)
+            : base(CompositeScoringVariableResources.CompositeScoringCategory, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring)
         {
             // The order of registration defines the variables this category offers; each
             // identifier constant above must be registered exactly once here for it to be
@@ -85,65 +85,65 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             AddVariableDescription(AmountRatioUsedId, CompositeScoringVariableResources.AmountRatioUsed, CompositeScoringVariableResources.AmountRatioUsedHeader,
                 ReportValue.ValueType.Boolean, "\"\"",
                 Constants.GeneralFormat, NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.AmountRatioUsed);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_amountRatioUsed);
 
             AddStringVariableDescription(AmountRatioConfChannelId,
                 CompositeScoringVariableResources.AmountRatioConfirmationChannel, CompositeScoringVariableResources.AmountRatioConfirmationChannelHeader,
-                Mivotor.Chromeleon.Help.HelpTopicId.AmountRatioConfirmationChannel);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_amountRatioConfirmationChannel);
 
             AddStringVariableDescription(AmountRatioRefChannelId,
                 CompositeScoringVariableResources.AmountRatioRefChannel, CompositeScoringVariableResources.AmountRatioRefChannelHeader,
-                Mivotor.Chromeleon.Help.HelpTopicId.AmountRatioRefChannel);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_amountRatioRefChannel);
 
             // The tolerance is a percentage shown with one decimal, e.g. 12.5 displays as 12.5 %.
             AddVariableDescription(AmountRatioToleranceId, CompositeScoringVariableResources.AmountRatioTolerance, CompositeScoringVariableResources.AmountRatioToleranceHeader,
                 ReportValue.ValueType.Number, "\"%\"", "0.0", NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.AmountRatioTolerance);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_amountRatioTolerance);
 
             // Pass and fail thresholds are shown as whole numbers with no unit.
             AddVariableDescription(PassThresholdId, CompositeScoringVariableResources.PassThreshold, CompositeScoringVariableResources.PassThresholdHeader,
                 ReportValue.ValueType.Number, "\"\"", "0", NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.PassThreshold);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_passThreshold);
 
             AddVariableDescription(FailThresholdId, CompositeScoringVariableResources.FailThreshold, CompositeScoringVariableResources.FailThresholdHeader,
                 ReportValue.ValueType.Number, "\"\"", "0", NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.FailThreshold);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_failThreshold);
 
             AddVariableDescription(ConfIonRatioUsedId, CompositeScoringVariableResources.ConfIonRatioUsed, CompositeScoringVariableResources.ConfIonRatioUsedHeader,
                 ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.ConfIonRatioUsed);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_confIonRatioUsed);
 
             AddVariableDescription(DotProductUsedId, CompositeScoringVariableResources.DotProductUsed, CompositeScoringVariableResources.DotProductUsedHeader,
                 ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.DotProductUsed);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_dotProductUsed);
 
             // The dot product threshold is shown with four decimals, e.g. 0.95 displays as 0.9500.
             AddVariableDescription(DotProductThresholdId, CompositeScoringVariableResources.DotProductThreshold, CompositeScoringVariableResources.DotProductThresholdHeader,
                 ReportValue.ValueType.Number, "\"\"", "0.0000",
-                NoParameters, Mivotor.Chromeleon.Help.HelpTopicId.DotProductThreshold);
+                NoParameters, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_dotProductThreshold);
 
             AddVariableDescription(MassAccuracyUsedId, CompositeScoringVariableResources.MassAccuracyUsed, CompositeScoringVariableResources.MassAccuracyUsedHeader,
                 ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.MassAccuracyUsed);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_massAccuracyUsed);
 
             // The mass accuracy threshold carries no unit of its own; its unit is reported
             // separately through the mass accuracy unit variable.
             AddVariableDescription(MassAccuracyThresholdId, CompositeScoringVariableResources.MassAccuracyThreshold, CompositeScoringVariableResources.MassAccuracyThresholdHeader,
                 ReportValue.ValueType.Number, "\"\"", "0.00", NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.MassAccuracyThreshold);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_massAccuracyThreshold);
 
             AddStringVariableDescription(MassAccuracyUnitId,
                 CompositeScoringVariableResources.MassAccuracyUnit, CompositeScoringVariableResources.MassAccuracyUnitHeader,
-                Mivotor.Chromeleon.Help.HelpTopicId.MassAccuracyUnit);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_massAccuracyUnit);
 
             AddVariableDescription(ApexAlignUsedId, CompositeScoringVariableResources.ApexAlignUsed, CompositeScoringVariableResources.ApexAlignUsedHeader,
                 ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.ApexAlignUsed);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_apexAlignUsed);
 
             // The apex alignment threshold is a time in minutes, shown with two decimals.
             AddVariableDescription(ApexAlignThresholdId, CompositeScoringVariableResources.ApexAlignThreshold, CompositeScoringVariableResources.ApexAlignThresholdHeader,
                 ReportValue.ValueType.Number, "\"min\"", "0.00", NoParameters,
-                Mivotor.Chromeleon.Help.HelpTopicId.ApexAlignmentThreshold);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CompositeScoring_apexAlignThreshold);
         }
 
         #endregion

@@ -103,7 +103,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
       : 
       base (
             MSLibraryScreeningVariableResources.MSLibraryScreeningCategory,
-            HelpTopicId.msLibraryScreeningVariables
+            HelpTopicId.RepVar_MSLibraryScreening
            )
     {
       // Each id passed to the Add calls must differ from every other id in this category. Only
@@ -117,7 +117,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             "\"\"",
             Constants.GeneralFormat,
             CreateAutoParameterDescription (0, 1, typeof (SpectraLibraryParameters)),
-            HelpTopicId.msLibraryScreeningVariableLibrary);
+            HelpTopicId.RepVar_MSLibraryScreening_library);
 
       // Here the library is chosen through ByNameOrNumberParameters, either by name or by ordinal
       // number. SelectMSLibraryParameterEditorControl edits the choice instead of a generated
@@ -134,7 +134,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
               ParameterContainerType = typeof (ByNameOrNumberParameters),
               EditorControlType = typeof (SelectMSLibraryParameterEditorControl)
             },
-            HelpTopicId.msLibraryScreeningVariableIsLibraryUsed );
+            HelpTopicId.RepVar_MSLibraryScreening_isLibraryUsed );
 
       // Takes no parameters, because the count covers all spectral libraries rather than a
       // selected one.
@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             "\"\"",
             "0",
             NoParameters,
-            HelpTopicId.msLibraryScreeningVariableLibraryCount);
+            HelpTopicId.RepVar_MSLibraryScreening_libraryCount);
 
       // Search type is the only variable added through the shorter string helper, which takes no
       // type, format or parameter arguments.
@@ -154,7 +154,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             SearchTypeId,
             MSLibraryScreeningVariableResources.SearchType,
             MSLibraryScreeningVariableResources.SearchTypeHeader,
-            HelpTopicId.msLibraryScreeningVariableSearchType);
+            HelpTopicId.RepVar_MSLibraryScreening_searchType);
 
       AddVariableDescription (
             SearchWithMolWeightId,
@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             "\"\"",
             Constants.GeneralFormat,
             NoParameters,
-            HelpTopicId.msLibraryScreeningVariableSearchWithMolWeight);
+            HelpTopicId.RepVar_MSLibraryScreening_searchWithMolWeight);
 
       // The integer variables here use the format "0", so a value such as 250 is shown as 250 with
       // no decimal places.
@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             "\"\"",
             "0",
             NoParameters,
-            HelpTopicId.msLibraryScreeningVariableMolWeight);
+            HelpTopicId.RepVar_MSLibraryScreening_molWeight);
 
       AddVariableDescription (
             ReverseSearchId,
@@ -186,7 +186,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             "\"\"",
             Constants.GeneralFormat,
             NoParameters,
-            HelpTopicId.msLibraryScreeningVariableReverseSearch);
+            HelpTopicId.RepVar_MSLibraryScreening_reverseSearch);
 
       AddVariableDescription (
            MatchThresholdId,
@@ -196,7 +196,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
            "\"\"",
            "0",
            NoParameters,
-           HelpTopicId.msLibraryScreeningVariableMatchThreshold);
+           HelpTopicId.RepVar_MSLibraryScreening_matchThreshold);
 
       AddVariableDescription (
            ReverseMatchThresholdId,
@@ -206,7 +206,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
            "\"\"",
            "0",
            NoParameters,
-           HelpTopicId.msLibraryScreeningVariableReverseMatchThreshold);
+           HelpTopicId.RepVar_MSLibraryScreening_reverseMatchThreshold);
 
       // Unlike the other variables, this one passes a percent sign and the two-decimal format
       // "0.00". According to its id constant, it applies to the MCLFIT search type.
@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
          "\"%\"",
          "0.00",
          NoParameters,
-         HelpTopicId.msLibraryScreeningVariableProbabilityThreshold);
+         HelpTopicId.RepVar_MSLibraryScreening_probabilityThreshold);
     }
   }
 }

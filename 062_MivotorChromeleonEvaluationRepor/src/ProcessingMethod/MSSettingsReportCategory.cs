@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
         /// for none), a number format and parameters.
         /// </summary>
         private MSSettingsReportCategory()
-            : base(MSSettingsVariableResources.NAME_MS_SETTINGS_CATEGORY, HelpTopicId.MS_Report_Category_Topics)
+            : base(MSSettingsVariableResources.NAME_MS_SETTINGS_CATEGORY, HelpTopicId.RepVar_MsSettings)
         {
             // Bunch values are shown with format "0", so they appear as whole numbers even though
             // the type is Double.
@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_PeakSpectrumBunch);
+                                   HelpTopicId.RepVar_MsSettings_peak_spectrum_bunch);
             // Declared Double here, but the object returns the localized mode text for this
             // variable. Noise reduction, which is also a mode, is declared String.
             AddVariableDescription(BaselineCorrectionId,
@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_BaseLineCorr);
+                                   HelpTopicId.RepVar_MsSettings_baseline_correction);
             AddVariableDescription(LeftRegionBunchId,
                                    MSSettingsVariableResources.LeftRegionBunch_DisplayName,
                                    MSSettingsVariableResources.LeftRegionBunch_ShortName,
@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_BaseLineCorrLeftRegionBunch);
+                                   HelpTopicId.RepVar_MsSettings_left_region_bunch);
             AddVariableDescription(RightRegionBunchId,
                                    MSSettingsVariableResources.RightRegionBunch_DisplayName,
                                    MSSettingsVariableResources.RightRegionBunch_ShortName,
@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_BaseLineCorrRightRegionBunch);
+                                   HelpTopicId.RepVar_MsSettings_right_region_bunch);
             // A single parameter description, shared by the minimum and maximum variables. Both
             // therefore take exactly one argument, which GetFixedSubtractionRange checks at
             // evaluation time.
@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                 "\"min\"",
                 "0.000",
                 fixedRangeParameters,
-                HelpTopicId.MS_Report_Category_FixedBlCorrectionRangeMin);
+                HelpTopicId.RepVar_MsSettings_fixed_blcorrection_range_min);
             AddVariableDescription(
                 FixedBlCorrectionRangeMaxId,
                 MSSettingsVariableResources.FixedBlCorrectionRangeMax_DisplayName,
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                 "\"min\"",
                 "0.000",
                 fixedRangeParameters,
-                HelpTopicId.MS_Report_Category_FixedBlCorrectionRangeMax);
+                HelpTopicId.RepVar_MsSettings_fixed_blcorrection_range_max);
             AddVariableDescription(NoiseReductionId,
                                    MSSettingsVariableResources.NoiseReduction_DisplayName,
                                    MSSettingsVariableResources.NoiseReduction_ShortName,
@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_NoiseReduction);
+                                   HelpTopicId.RepVar_MsSettings_noise_reduction);
             // The unit is "%" and the format one decimal, so a stored 5 is shown as "5.0 %".
             AddVariableDescription(RelativeThresholdId,
                                    MSSettingsVariableResources.RelativeThreshold_DisplayName,
@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"%\"",
                                    "0.0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_NoiseReduction_RelativeThreshold);
+                                   HelpTopicId.RepVar_MsSettings_relative_threshold);
             AddVariableDescription(FixedThresholdId,
                                    MSSettingsVariableResources.FixedThreshold_DisplayName,
                                    MSSettingsVariableResources.FixedThreshold_ShortName,
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_NoiseReduction_FixedThreshold);
+                                   HelpTopicId.RepVar_MsSettings_fixed_threshold);
             // The Boolean variables use the general format, so no numeric formatting applies to
             // them.
             AddVariableDescription(InhibitIntegrationForTicId,
@@ -150,7 +150,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_InhibitIntegrationForTic);
+                                   HelpTopicId.RepVar_MsSettings_inhibit_integration_for_tic);
             AddVariableDescription(ManuallyDefineMassToleranceId,
                                    MSSettingsVariableResources.ManuallyDefinedMassTolerance_DisplayName,
                                    MSSettingsVariableResources.ManuallyDefinedMassTolerance_ShortName,
@@ -158,7 +158,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_MassTolerance);
+                                   HelpTopicId.RepVar_MsSettings_manually_mass_tolerance);
             AddVariableDescription(MassToleranceId,
                                    MSSettingsVariableResources.MassTolerance_DisplayName,
                                    MSSettingsVariableResources.MassTolerance_ShortName,
@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0.0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_MassTolerance_Tolerance);
+                                   HelpTopicId.RepVar_MsSettings_mass_tolerance);
             // The ShortName resource is spelled MassTolleranceUnit_ShortName, unlike the
             // DisplayName. The call must use that spelling to match the generated resource
             // property.
@@ -177,7 +177,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_MassTolerance_ToleranceUnit);
+                                   HelpTopicId.RepVar_MsSettings_mass_tolerance_unit);
             AddVariableDescription(SmoothingTypeId,
                                    MSSettingsVariableResources.SmoothingType_DisplayName,
                                    MSSettingsVariableResources.SmoothingType_ShortName,
@@ -185,7 +185,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    Constants.GeneralFormat,
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_Smoothing_Type);
+                                   HelpTopicId.RepVar_MsSettings_smoothing_type);
             AddVariableDescription(NumberSmoothingPointsId,
                                    MSSettingsVariableResources.SmoothingPoints_DisplayName,
                                    MSSettingsVariableResources.SmoothingPoints_ShortName,
@@ -193,7 +193,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                                    "\"\"",
                                    "0",
                                    NoParameters,
-                                   HelpTopicId.MS_Report_Category_Smoothing_NumberOfPoints);
+                                   HelpTopicId.RepVar_MsSettings_smoothing_points);
         }
         /// <summary>
         /// The single shared description instance, which every MSSettingsReportObject returns as

@@ -40,12 +40,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
   {
     public static void AddAuditTrailCategory(this ReportObjectDescription target, IDataItem item)
     {
-      target.AddVariable("audit", Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail.AuditTrailReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.auditquery);
+      target.AddVariable("audit", Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail.AuditTrailReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_AuditTrail);
     }
 
     public static void AddPreconditionCategory(this ReportObjectDescription target, IDataItem item)
     {
-      target.AddVariable("precond", Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail.PreconditionReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.precond);
+      target.AddVariable("precond", Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail.PreconditionReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Precondition);
     }
 
     public static void AddComponentCategory(this ReportObjectDescription target)
@@ -79,22 +79,22 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       // "peaktab" is registered only as a known identifier, with no variable description, while
       // the category itself is offered as "component".
       target.AddKnownVariableIdentifier("peaktab");
-      target.AddVariable("component", Mivotor.Chromeleon.Evaluation.ReportCategories.Component.ComponentReportCategory.GetInstance(customFields), Mivotor.Chromeleon.Help.HelpTopicId.peaktab);
+      target.AddVariable("component", Mivotor.Chromeleon.Evaluation.ReportCategories.Component.ComponentReportCategory.GetInstance(customFields), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Component);
     }
 
     public static void AddPeptideCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("peptide", Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide.PeptideReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.peptide);
+      target.AddVariable("peptide", Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide.PeptideReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Peptide);
     }
 
     public static void AddNonTargetedMSCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("nontargetedms", Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS.NonTargetedMSReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.nontargetedms);
+      target.AddVariable("nontargetedms", Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS.NonTargetedMSReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_NonTargetedMS);
     }
 
     public static void AddNonTargetedMSFrameCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("frame", Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS.FrameReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.frame);
+      target.AddVariable("frame", Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS.FrameReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_NonTargetedMS_Frame);
     }
 
     public static void AddUnidentifiedPeakGroupCategory(this ReportObjectDescription target)
@@ -115,27 +115,27 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddUnidentifiedPeakGroupCategory(this ReportObjectDescription target, ICustomFieldCollection customFields)
     {
-      target.AddVariable("uiPeakGroup", Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup.UnidentifiedPeakGroupReportCategory.GetInstance(customFields), Mivotor.Chromeleon.Help.HelpTopicId.uipeakgroup);
+      target.AddVariable("uiPeakGroup", Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup.UnidentifiedPeakGroupReportCategory.GetInstance(customFields), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_UIPeakGroup);
     }
 
     public static void AddDetectionParameterCategory(this ReportObjectDescription target, IProcessingMethod procMethod)
     {
-      target.AddVariable("det", DetectionParameterReportCategory.GetInstance(procMethod), Mivotor.Chromeleon.Help.HelpTopicId.detector);
+      target.AddVariable("det", DetectionParameterReportCategory.GetInstance(procMethod), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_DetectionParameters);
     }
 
     public static void AddGlobalFunctionsCategory(this ReportObjectDescription target)
     {
-      target.AddVariable(Constants.GlobalFunctionsCategoryId, Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions.GlobalFunctionsReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.GlobalFunctions);
+      target.AddVariable(Constants.GlobalFunctionsCategoryId, Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions.GlobalFunctionsReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_GlobalFunctions);
     }
 
     public static void AddGeneralCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("gen", Mivotor.Chromeleon.Evaluation.ReportCategories.General.GeneralReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.general);
+      target.AddVariable("gen", Mivotor.Chromeleon.Evaluation.ReportCategories.General.GeneralReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_General);
     }
 
     public static void AddSequenceCategory(this ReportObjectDescription target, IDataItem item)
     {
-      target.AddVariable("seq", Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence.SequenceReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.seq);
+      target.AddVariable("seq", Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence.SequenceReportCategory.GetInstance(item), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Sequence);
     }
 
     public static void AddPeakCategories(this ReportObjectDescription target)
@@ -147,70 +147,70 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddLibrarySpectrumCategories(this ReportObjectDescription target)
     {
-      target.AddVariable("libSpec", LibrarySpectrumReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.libspec);
+      target.AddVariable("libSpec", LibrarySpectrumReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_LibrarySpectrum);
     }
 
     public static void AddSpectrumCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("uvSpectrum", SpectrumReportCategory.UVInstance, Mivotor.Chromeleon.Help.HelpTopicId.uvspectrum);
+      target.AddVariable("uvSpectrum", SpectrumReportCategory.UVInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_UVSpectrum);
     }
 
     public static void AddProcessingMethodCategory(this ReportObjectDescription target, IProcessingMethod processingMethod)
     {
       // "qnt" is recorded only as a known identifier; the category is exposed as "procMeth".
       target.AddKnownVariableIdentifier("qnt");
-      target.AddVariable("procMeth", Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod.ProcessingMethodReportCategory.GetInstance(processingMethod), Mivotor.Chromeleon.Help.HelpTopicId.procmeth);
+      target.AddVariable("procMeth", Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod.ProcessingMethodReportCategory.GetInstance(processingMethod), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_ProcessingMethod);
     }
 
     public static void AddInstrumentMethodCategory(this ReportObjectDescription target)
     {
       // "pgm" is recorded only as a known identifier; the category is exposed as "instMeth".
       target.AddKnownVariableIdentifier("pgm");
-      target.AddVariable("instMeth", Mivotor.Chromeleon.Evaluation.ReportCategories.InstrumentMethod.InstrumentMethodReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.instmeth);
+      target.AddVariable("instMeth", Mivotor.Chromeleon.Evaluation.ReportCategories.InstrumentMethod.InstrumentMethodReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_InstrumentMethod);
     }
 
     public static void AddInjectionCategory(this ReportObjectDescription target, IInjection injection)
     {
       // "smp" is recorded only as a known identifier; the category is exposed as "injection".
       target.AddKnownVariableIdentifier("smp");
-      target.AddVariable("injection", Mivotor.Chromeleon.Evaluation.ReportCategories.Injection.InjectionReportCategory.GetInstance(injection), Mivotor.Chromeleon.Help.HelpTopicId.injection);
+      target.AddVariable("injection", Mivotor.Chromeleon.Evaluation.ReportCategories.Injection.InjectionReportCategory.GetInstance(injection), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Injection);
     }
 
     public static void AddFractionCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("frac", Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.FractionReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.frac);
+      target.AddVariable("frac", Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.FractionReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Fraction);
     }
 
     public static void AddFractionTubeCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("tube", Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.FractionTubeReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.tube);
+      target.AddVariable("tube", Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.FractionTubeReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_FractionTube);
     }
 
     public static void AddSSTResultsCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("sstResult", Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest.SystemSuitabilityTestResultsReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.sstResult);
+      target.AddVariable("sstResult", Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest.SystemSuitabilityTestResultsReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_SSTResults);
     }
 
     public static void AddSSTDefinitionCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("sst", Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest.SystemSuitabilityTestDefinitionReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.sst);
+      target.AddVariable("sst", Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest.SystemSuitabilityTestDefinitionReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_SSTDefinition);
     }
 
     public static void AddChromatogramCategory(this ReportObjectDescription target, IChromatogram chromatogram)
     {
       // Both chromatogram overloads register under "chm", so a description should receive only one
       // of them.
-      target.AddVariable("chm", Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram.ChromatogramReportCategory.GetInstance(chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.chromatogram);
+      target.AddVariable("chm", Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram.ChromatogramReportCategory.GetInstance(chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Chromatogram);
     }
 
     public static void AddChromatogramCategory(this ReportObjectDescription target, IProcessingMethod method)
     {
-      target.AddVariable("chm", Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram.ChromatogramReportCategory.GetInstance(method), Mivotor.Chromeleon.Help.HelpTopicId.chromatogram);
+      target.AddVariable("chm", Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram.ChromatogramReportCategory.GetInstance(method), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Chromatogram);
     }
 
     public static void AddProcedureCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("eWorkflow", Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure.ProcedureReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.workflow);
+      target.AddVariable("eWorkflow", Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure.ProcedureReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_eWorkflow);
     }
 
     /// <summary>
@@ -236,19 +236,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddMassSpectrometryCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("ms", MassSpectrometryReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.ms);
+      target.AddVariable("ms", MassSpectrometryReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_MassSpectrometry);
     }
 
     public static void AddDataAuditTrailCategory(this ReportObjectDescription target)
     {
-      target.AddVariable("data_audit", DataAuditTrailReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.data_audit);
+      target.AddVariable("data_audit", DataAuditTrailReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_DataAuditTrail);
     }
 
     public static void AddCm6HistoryCategory(this ReportObjectDescription target)
     {
       // The same identifier is both marked known and registered as a variable.
       target.AddKnownVariableIdentifier("history");
-      target.AddVariable("history", Cm6HistoryReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.cm6_history);
+      target.AddVariable("history", Cm6HistoryReportCategory.NeutralInstance, Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Cm6History);
     }
 
     public static void AddMsDetectionParameterCategory(this ReportObjectDescription target, IProcessingMethod procMethod)
@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       ReportVariableParameterDescription parameterDescription = new ReportVariableParameterDescription(0, 2);
       parameterDescription.ParameterContainerType = typeof (MsDetectionParametersCategoryParameters);
       parameterDescription.EditorControlType = typeof (MsDetectionParameterParameterControl);
-      IReportVariableDescription variableDescription = (IReportVariableDescription) new ReportVariableDescription("msDet", Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter.MsDetectionParameterReportCategory.GetInstance(procMethod), (IReportVariableParameterDescription) parameterDescription, (int) Mivotor.Chromeleon.Help.HelpTopicId.ms_detector);
+      IReportVariableDescription variableDescription = (IReportVariableDescription) new ReportVariableDescription("msDet", Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter.MsDetectionParameterReportCategory.GetInstance(procMethod), (IReportVariableParameterDescription) parameterDescription, (int) Mivotor.Chromeleon.Help.HelpTopicId.RepVar_MsDetectionParameters);
       target.AddVariableDescription(variableDescription);
     }
 
@@ -268,7 +268,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       // offer custom formulas.
       if (sequence == null && query == null && (sourcesList == null && customFormulaSource == null))
         return;
-      target.AddVariable("cf", Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas.CustomFormulasReportCategory.GetInstance(sequence, query, sourcesList, customFormulaSource), Mivotor.Chromeleon.Help.HelpTopicId.customformulas);
+      target.AddVariable("cf", Mivotor.Chromeleon.Evaluation.ReportCategories.CustomFormulas.CustomFormulasReportCategory.GetInstance(sequence, query, sourcesList, customFormulaSource), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_CustomFormulas);
     }
 
     public static void AddImportedPeakResultsCategories(this ReportObjectDescription target, IInjection injection)
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
     {
       if (chromatogram == null || chromatogram.Sequence == null || !chromatogram.Sequence.DisplayingImportedResults)
         return;
-      target.AddVariableIfNotEmpty("chm_imported", ImportedChromatogramReportCategory.GetInstance(chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.imported_chromatogram);
+      target.AddVariableIfNotEmpty("chm_imported", ImportedChromatogramReportCategory.GetInstance(chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Imported_Chromatogram);
     }
 
     public static void AddImportedChromatogramCategory(this ReportObjectDescription target, IInjection injection)
@@ -296,7 +296,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       // imported chromatogram category.
       if (injection == null || injection.Signals.Count <= 0 || injection.Sequence == null || !injection.Sequence.DisplayingImportedResults)
         return;
-      target.AddVariableIfNotEmpty("chm_imported", ImportedChromatogramReportCategory.GetInstance(injection.Signals[0].Chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.imported_chromatogram);
+      target.AddVariableIfNotEmpty("chm_imported", ImportedChromatogramReportCategory.GetInstance(injection.Signals[0].Chromatogram), Mivotor.Chromeleon.Help.HelpTopicId.RepVar_Imported_Chromatogram);
     }
   }
 }

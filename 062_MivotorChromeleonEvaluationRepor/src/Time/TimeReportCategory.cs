@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Time
         private static readonly Lazy<TimeReportCategory> s_FixedTimeOffsetInstance = new Lazy<TimeReportCategory>(() => new TimeReportCategory(true));
 
         private TimeReportCategory(bool hasFixedTimeOffset)
-            : base(TimeVariableResources.CATEGORY_NAME, HelpTopicId.ReportFormulaTimeCategory)
+            : base(TimeVariableResources.CATEGORY_NAME, HelpTopicId.RepVar_time)
         {
             // The fixed-offset instance omits "local" and "utc", so a local result cannot be
             // converted again and only "offsetHours" and "format" remain.
@@ -140,15 +140,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Time
                 // The value type here is the fixed-offset description itself, so reading "local"
                 // yields a time object rather than a plain date-time.
                 AddVariableDescription(LocalId, TimeVariableResources.LOCAL_NAME, TimeVariableResources.LOCAL_HEADER,
-                        FixedTimeInstance, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.ReportFormulaTimeCategoryLocal);
+                        FixedTimeInstance, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.RepVar_time_local);
                 AddVariableDescription(UtcId, TimeVariableResources.UTC_NAME, TimeVariableResources.UTC_HEADER,
-                        ValueType.DateTime, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.ReportFormulaTimeCategoryUtc);
+                        ValueType.DateTime, "\"\"", Constants.DateTimeFormat, NoParameters, HelpTopicId.RepVar_time_utc);
             }
 
             AddVariableDescription(OffsetHoursId, TimeVariableResources.OFFSET_HOURS_NAME, TimeVariableResources.OFFSET_HOURS_HEADER,
-                    ValueType.Double, "\"\"", "0.00", NoParameters, HelpTopicId.ReportFormulaTimeCategoryOffsetHours);
+                    ValueType.Double, "\"\"", "0.00", NoParameters, HelpTopicId.RepVar_time_offsetHours);
             AddVariableDescription(FormatId, TimeVariableResources.FORMAT_NAME, TimeVariableResources.FORMAT_HEADER,
-                    ValueType.String, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(0, 1, typeof(FormatParameters)), HelpTopicId.ReportFormulaTimeCategoryFormat);
+                    ValueType.String, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(0, 1, typeof(FormatParameters)), HelpTopicId.RepVar_time_format);
         }
 
         public static TimeReportCategory NeutralInstance { get { return s_NeutralInstance.Value; } }

@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup
         /// The constructor is private, so NeutralInstance is the only way to get an instance.
         /// </summary>
         private UnidentifiedPeakGroupReportCategory() : base( UnidentifiedPeakGroupVariableResources.NAME_UI_PEAK_GROUP_CATEGORY,
-            HelpTopicId.BuiltInVariableUnidentifiedPeakGroupCategoryId )
+            HelpTopicId.RepVar_UIPeakGroup )
         {
             var noParameter = NoParameters;
             // Display texts for most variables come from the globalized property attributes of
@@ -109,49 +109,49 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup
             // C0 to C3 are described through the ManualC0 to ManualC3 properties of
             // CalibrationType, the same properties the report object reads.
             AddVariableDescription( calibrationInfo, "ManualC0", C0ValueId, ReportValue.ValueType.Number, "\"\"", "0.0000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupC0ValueId );
+                HelpTopicId.RepVar_UIPeakGroup_C0 );
 
             AddVariableDescription( calibrationInfo, "ManualC1", C1ValueId, ReportValue.ValueType.Number, "\"\"", "0.0000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupC1ValueId );
+                HelpTopicId.RepVar_UIPeakGroup_C1 );
 
             AddVariableDescription( calibrationInfo, "ManualC2", C2ValueId, ReportValue.ValueType.Number, "\"\"", "0.0000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupC2ValueId );
+                HelpTopicId.RepVar_UIPeakGroup_C2 );
 
             AddVariableDescription( calibrationInfo, "ManualC3", C3ValueId, ReportValue.ValueType.Number, "\"\"", "0.0000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupC3ValueId );
+                HelpTopicId.RepVar_UIPeakGroup_C3 );
 
-            AddStringVariableDescription( groupInfo, "CalibrationType", CalibrationTypeId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupCalibrationTypeId );
+            AddStringVariableDescription( groupInfo, "CalibrationType", CalibrationTypeId, HelpTopicId.RepVar_UIPeakGroup_calibration_type );
 
-            AddStringVariableDescription( groupInfo, "Channel", ChannelId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupChannelId );
+            AddStringVariableDescription( groupInfo, "Channel", ChannelId, HelpTopicId.RepVar_UIPeakGroup_channel );
 
-            AddStringVariableDescription( groupInfo, "Comment", CommentId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupCommentId );
+            AddStringVariableDescription( groupInfo, "Comment", CommentId, HelpTopicId.RepVar_UIPeakGroup_comment );
 
-            AddStringVariableDescription( groupInfo, "Group", GroupId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupGroupId );
+            AddStringVariableDescription( groupInfo, "Group", GroupId, HelpTopicId.RepVar_UIPeakGroup_group );
 
             // The evaluation type is described by the "Type" property of Integration. The report
             // object returns Integration.ToString() for it.
-            AddStringVariableDescription( typeInfo, "Type", EvaluationTypeId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupEvaluationTypeId );
+            AddStringVariableDescription( typeInfo, "Type", EvaluationTypeId, HelpTopicId.RepVar_UIPeakGroup_integration_type );
 
-            AddStringVariableDescription( groupInfo, "Name", NameId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupNameId );
+            AddStringVariableDescription( groupInfo, "Name", NameId, HelpTopicId.RepVar_UIPeakGroup_name );
 
             // Number has no matching data property, so its name and header come straight from the
             // resources. It uses format "0" because it is a whole position.
-            AddVariableDescription( NumberId, UnidentifiedPeakGroupVariableResources.NUMBER, UnidentifiedPeakGroupVariableResources.NUMBER_HEADER, ReportValue.ValueType.Number, "\"\"", "0", noParameter, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupNumberId );
+            AddVariableDescription( NumberId, UnidentifiedPeakGroupVariableResources.NUMBER, UnidentifiedPeakGroupVariableResources.NUMBER_HEADER, ReportValue.ValueType.Number, "\"\"", "0", noParameter, HelpTopicId.RepVar_UIPeakGroup_number );
 
             AddVariableDescription( groupInfo, "Factor", ResponseFactorId, ReportValue.ValueType.Number, "\"\"", "0.0000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupResponseFactorId );
+                HelpTopicId.RepVar_UIPeakGroup_response_factor );
 
             // The start and end times pass "min" and three decimals, where the other numeric
             // variables pass an empty quoted string and four decimals.
             AddVariableDescription( groupInfo, "StartTime", StartTimeId, ReportValue.ValueType.Number, "\"min\"", "0.000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupStartTimeId );
+                HelpTopicId.RepVar_UIPeakGroup_start_time );
 
             AddVariableDescription( groupInfo, "EndTime", EndTimeId, ReportValue.ValueType.Number, "\"min\"", "0.000", noParameter,
-                HelpTopicId.BuiltInVariableUnidentifiedPeakGroupEndTimeId );
+                HelpTopicId.RepVar_UIPeakGroup_end_time );
 
             // customVar is the only variable registered without noParameter. The report object
             // handles it before the zero-argument check.
-            AddCustomVarVariable<IUnidentifiedPeakGroup>( CustomVarId, HelpTopicId.BuiltInVariableUnidentifiedPeakGroupCustomVarId );
+            AddCustomVarVariable<IUnidentifiedPeakGroup>( CustomVarId, HelpTopicId.RepVar_UIPeakGroup_customVar );
         }
 
         /// <summary>

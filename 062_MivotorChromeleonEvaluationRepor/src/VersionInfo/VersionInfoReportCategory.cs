@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo
         /// The constructor is private, so all access goes through NeutralInstance.
         /// </summary>
         private VersionInfoReportCategory()
-            : base(VersionInfoVariableResources.NAME_VERSION_INFO_CATEGORY, HelpTopicId.Format_Add_Report_Variables_Version_Information)
+            : base(VersionInfoVariableResources.NAME_VERSION_INFO_CATEGORY, HelpTopicId.RepVar_VersionInfo)
         {
             // The version number is numeric, has an empty unit, and its format "0" shows no
             // decimals.
@@ -39,32 +39,32 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo
               VersionInfoVariableResources.NUMBER,
               VersionInfoVariableResources.NUMBER_HEADER,
               ReportValue.ValueType.Numeric,
-              "\"\"", "0", ReportCategory.NoParameters, HelpTopicId.Format_Add_Report_Variables_Version_Information_Number);
+              "\"\"", "0", ReportCategory.NoParameters, HelpTopicId.RepVar_VersionInfo_number);
 
             AddStringVariableDescription(
               ComputerNameId,
               VersionInfoVariableResources.COMPUTER_NAME,
-              VersionInfoVariableResources.COMPUTER_NAME_HEADER, HelpTopicId.Format_Add_Report_Variables_Version_Information_Computer);
+              VersionInfoVariableResources.COMPUTER_NAME_HEADER, HelpTopicId.RepVar_VersionInfo_computerName);
 
             AddStringVariableDescription(
               DataVaultId, 
               VersionInfoVariableResources.DATA_VAULT, 
-              VersionInfoVariableResources.DATA_VAULT_HEADER, HelpTopicId.Format_Add_Report_Variables_Version_Information_Vault);
+              VersionInfoVariableResources.DATA_VAULT_HEADER, HelpTopicId.RepVar_VersionInfo_dataVault);
 
             AddDateTimeVariableDescription(
               TimeId,
               VersionInfoVariableResources.TIME,
-              VersionInfoVariableResources.TIME_HEADER, HelpTopicId.Format_Add_Report_Variables_Version_Information_Time);
+              VersionInfoVariableResources.TIME_HEADER, HelpTopicId.RepVar_VersionInfo_time);
 
             AddUserDataVariableDescription(
               OperatorId,
               VersionInfoVariableResources.OPERATOR,
-              VersionInfoVariableResources.OPERATOR_HEADER, HelpTopicId.Format_Add_Report_Variables_Version_Information_Operator);
+              VersionInfoVariableResources.OPERATOR_HEADER, HelpTopicId.RepVar_VersionInfo_operator);
 
             AddStringVariableDescription(
               CommentId,
               VersionInfoVariableResources.COMMENT,
-              VersionInfoVariableResources.COMMENT_HEADER, HelpTopicId.Format_Add_Report_Variables_Version_Information_Comment);
+              VersionInfoVariableResources.COMMENT_HEADER, HelpTopicId.RepVar_VersionInfo_comment);
         }
 
         /// <summary>

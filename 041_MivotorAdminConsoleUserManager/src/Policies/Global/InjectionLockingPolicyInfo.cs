@@ -26,7 +26,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override HelpTopicId HelpTopic
             {
-                get { return HelpTopicId.PPUserManager_GlobalPolicies_Security_InjectionLocking; }
+                get { return HelpTopicId.GlobalPol_InjectionLocking; }
             }
 
             public override string PrivilegedActionId

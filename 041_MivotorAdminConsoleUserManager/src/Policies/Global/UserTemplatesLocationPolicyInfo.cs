@@ -30,7 +30,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override HelpTopicId HelpTopic
             {
-                get { return HelpTopicId.PPUserManager_GlobalPolicies_Reporting_UserTemplatesLocationsPolicy; }
+                get { return HelpTopicId.GlobalPol_UserTemplatesLocation; }
             }
 
             public override string PrivilegedActionId

@@ -26,7 +26,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override HelpTopicId HelpTopic
             {
-                get { return HelpTopicId.PPUserManager_GlobalPolicies_Reporting_WaterMark; }
+                get { return HelpTopicId.GlobalPol_WaterMark; }
             }
 
             public override string PrivilegedActionId

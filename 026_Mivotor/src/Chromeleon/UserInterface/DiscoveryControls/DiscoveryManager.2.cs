@@ -211,23 +211,23 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             {
                 if (CurrentGrid == m_GridAllResources)
                 {
-                    return HelpTopicId.Manager_DiscoveryResourcesPage;
+                    return HelpTopicId.DiscoveryServices_AllResources;
                 }
                 else if (CurrentGrid == m_GridConsoles)
                 {
-                    return HelpTopicId.Manager_DiscoveryConsolePage;
+                    return HelpTopicId.DiscoveryServices_Consoles;
                 }
                 else if (CurrentGrid == m_GridDataVaults)
                 {
-                    return HelpTopicId.Manager_DiscoveryDataVaultsPage;
+                    return HelpTopicId.DiscoveryServices_DataVaults;
                 }
                 else if (CurrentGrid == m_GridInstruments)
                 {
-                    return HelpTopicId.Manager_DiscoveryInstrumentsPage;
+                    return HelpTopicId.DiscoveryServices_Instruments;
                 }
                 else if (CurrentGrid == m_GridComputers)
                 {
-                    return HelpTopicId.Manager_DiscoveryComputersPage;
+                    return HelpTopicId.DiscoveryServices_Computers;
                 }
                 else if (CurrentGrid == m_GridPrinters)
                 {

@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // 
             // m_SimpleHelpManagerProvider
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_BackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.Null);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_BackgroundPanel, Mivotor.Chromeleon.Help.HelpTopicId.None);
             // 
             // m_BackgroundPanel
             // 
@@ -52,7 +52,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // 
             resources.ApplyResources(this.m_ButtonCancel, "m_ButtonCancel");
             this.m_ButtonCancel.Appearance = Syncfusion.Windows.Forms.ButtonAppearance.ThemesOffice2007DarkBlue;
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonCancel, Mivotor.Chromeleon.Help.HelpTopicId.Null);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonCancel, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonCancel.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.m_ButtonCancel.Name = "m_ButtonCancel";
@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // 
             resources.ApplyResources(this.m_ButtonApply, "m_ButtonApply");
             this.m_ButtonApply.Appearance = Syncfusion.Windows.Forms.ButtonAppearance.ThemesOffice2007DarkBlue;
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonApply, Mivotor.Chromeleon.Help.HelpTopicId.Null);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonApply, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonApply.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonApply.Name = "m_ButtonApply";
             this.m_ButtonApply.Office2007ColorScheme = Syncfusion.Windows.Forms.Office2007Theme.Default;
@@ -74,13 +74,13 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // m_RichTextBox
             // 
             resources.ApplyResources(this.m_RichTextBox, "m_RichTextBox");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_RichTextBox, Mivotor.Chromeleon.Help.HelpTopicId.Null);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_RichTextBox, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_RichTextBox.Name = "m_RichTextBox";
             this.m_RichTextBox.ReadOnly = true;
             // 
             // m_DiscoveryLocator
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_DiscoveryLocator, Mivotor.Chromeleon.Help.HelpTopicId.Null);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_DiscoveryLocator, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_DiscoveryLocator.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_DiscoveryLocator, "m_DiscoveryLocator");
             this.m_DiscoveryLocator.Name = "m_DiscoveryLocator";

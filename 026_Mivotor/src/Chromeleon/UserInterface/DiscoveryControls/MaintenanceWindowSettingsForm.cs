@@ -714,7 +714,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         private void DisplayHelp()
         {
             var helpManager = new HelpManager();
-            helpManager.DisplayTopicId(this, HelpTopicId.FunctionLabelMaintenanceWindowSettings);
+            helpManager.DisplayTopicId(this, HelpTopicId.DiscoveryServices_Computers_MainenanceWindow);
         }
 
         #endregion Other functions

@@ -27,7 +27,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Data
         {
             get
             {
-                return HelpTopicId.Content_PoliciesEditor_RemoteDataVaults;
+                return HelpTopicId.GlobalPol_RemoteDataVaults;
             }
         }
 

@@ -38,7 +38,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.EmailConfiguration
 
 		public override HelpTopicId HelpTopic
 		{
-			get { return HelpTopicId.BK_ManageUsers_Policies_Editing_EmailConfigurationPolicy; }
+			get { return HelpTopicId.GlobalPol_EmailConfiguration; }
 		}
 
 		public override string PrivilegedActionId

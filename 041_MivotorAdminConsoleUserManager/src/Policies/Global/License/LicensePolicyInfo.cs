@@ -34,7 +34,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.License {
 		/// <summary>
 		/// An associated on-line help topic.
 		/// </summary>
-		public override HelpTopicId HelpTopic => HelpTopicId.LicensePolicyEditor;
+		public override HelpTopicId HelpTopic => HelpTopicId.GlobalPol_License;
 
 		/// <summary>
 		/// An privileged action id required to edit these policies or null if the policies cannot be edited.

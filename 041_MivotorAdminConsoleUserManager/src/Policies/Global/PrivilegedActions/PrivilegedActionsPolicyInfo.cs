@@ -24,7 +24,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.PrivilegedActions
         {
             get
             {
-                return HelpTopicId.PrivilegedActionsPolicyControl;
+                return HelpTopicId.GlobalPol_PrivilegedActions;
             }
         }
 

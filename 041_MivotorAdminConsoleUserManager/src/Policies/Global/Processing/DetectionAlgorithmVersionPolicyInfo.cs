@@ -28,7 +28,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
         {
             get
             {
-                return HelpTopicId.Concepts_Administration_Policies_Global_DetectionAlgorithms;
+                return HelpTopicId.GlobalPol_DetectionAlgorithmVersion;
             }
         }
 

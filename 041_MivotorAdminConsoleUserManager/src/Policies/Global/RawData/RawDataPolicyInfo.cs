@@ -26,7 +26,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.RawData
         {
             get
             {
-                return HelpTopicId.Content_PoliciesEditor_RawData;
+                return HelpTopicId.GlobalPol_RawData;
             }
         }
 

@@ -146,7 +146,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Reporting
     {
       // Cancelling keeps the dialog's own help handling from running as well.
       e.Cancel = true;
-      AdminConsoleCommands.ShowHelp(this, HelpTopicId.AcUserMgr_UserReportTemplatesLocation);
+      AdminConsoleCommands.ShowHelp(this, HelpTopicId.GlobalPol_UserTemplatesLocation);
     }
   }
 }

@@ -22,7 +22,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Security
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.Policies_Global_Security_MultiUserLogon; }
+            get { return HelpTopicId.GlobalPol_MultiUserLogon; }
         }
 
         public override string PrivilegedActionId

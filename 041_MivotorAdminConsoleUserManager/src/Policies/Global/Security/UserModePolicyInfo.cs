@@ -123,7 +123,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Security
     {
       get
       {
-        return HelpTopicId.AdminCon_User_Mode;
+        return HelpTopicId.GlobalPol_UserMode;
       }
     }
 

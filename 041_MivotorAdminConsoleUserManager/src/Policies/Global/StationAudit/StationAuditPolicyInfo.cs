@@ -28,7 +28,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.StationAudit
         {
             get
             {
-                return HelpTopicId.Content_PoliciesEditor_StationAudit;
+                return HelpTopicId.GlobalPol_StationAudit;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.UICustomizations
         {
             get
             {
-                return HelpTopicId.Content_PoliciesEditor_UICustomizations;
+                return HelpTopicId.GlobalPol_UICustomizations;
             }
         }
 

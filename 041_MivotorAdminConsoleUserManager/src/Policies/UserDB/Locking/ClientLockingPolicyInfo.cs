@@ -24,7 +24,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Locking
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UserManager_Using_Locking_Client_Locking; }
+            get { return HelpTopicId.UserMgr_Policies_ClientLocking; }
         }
 
         public override string PrivilegedActionId

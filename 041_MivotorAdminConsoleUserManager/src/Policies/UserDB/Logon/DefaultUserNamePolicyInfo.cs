@@ -26,7 +26,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UserManager_Using_Logon_Default_User_Name; }
+            get { return HelpTopicId.UserMgr_Policies_LogonUserNameDefault; }
         }
 
         public override string PrivilegedActionId

@@ -31,7 +31,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.PolicyLDAPLogon; }
+            get { return HelpTopicId.UserMgr_Policies_LDAPLogon; }
         }
 
         public override string PrivilegedActionId

@@ -26,7 +26,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
             AllowedForNotCommonOrgUnits = false;
         }
 
-        public override HelpTopicId HelpTopic => HelpTopicId.About_UserDatabasePolicies_Logon_PasswordRecovery;
+        public override HelpTopicId HelpTopic => HelpTopicId.UserMgr_Logon_PasswordRecovery;
 
         public override string PrivilegedActionId => PrivilegedActions.AdminUserDatabasePolicies.PasswordRecovery;
 

@@ -24,7 +24,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
             AllowForOrgUnitsPolicySetRecordName = "Password/CharacterSets/Override";
         }
 
-        public override HelpTopicId HelpTopic => HelpTopicId.About_UserDatabasePolicies_Password;
+        public override HelpTopicId HelpTopic => HelpTopicId.UserMgr_Policies_PasswordCharacterSets;
 
         public override string PrivilegedActionId => PrivilegedActions.AdminUserDatabasePolicies.PasswordCharacterSets;
 

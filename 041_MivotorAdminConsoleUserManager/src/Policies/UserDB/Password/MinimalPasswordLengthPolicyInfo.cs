@@ -24,7 +24,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
             AllowForOrgUnitsPolicySetRecordName = "Password/Length/Override";
         }
 
-        public override HelpTopicId HelpTopic => HelpTopicId.About_UserDatabasePolicies_Password_MinimumLength;
+        public override HelpTopicId HelpTopic => HelpTopicId.UserMgr_Policies_PasswordMinimumLength;
 
         public override string PrivilegedActionId => PrivilegedActions.AdminUserDatabasePolicies.MinimalPasswordLength;
 

@@ -46,7 +46,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
         /// <value>The help id.</value>
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UserDbPasswordAttempts; }
+            get { return HelpTopicId.UserMgr_Policies_PasswordAttempts; }
         }
 
         /// <summary>

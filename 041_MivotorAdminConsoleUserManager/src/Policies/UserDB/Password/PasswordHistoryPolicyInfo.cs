@@ -40,7 +40,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
         /// <value>The help id.</value>
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.UserDbPasswordHistory; }
+            get { return HelpTopicId.UserMgr_Policies_PasswordHistory; }
         }
 
 

@@ -786,7 +786,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Signature
 
         public override HelpTopicId HelpTopic
         {
-            get { return HelpTopicId.Policy_UserDB_SignaturePrograms; }
+            get { return HelpTopicId.UserMgr_Policies_ElectronicSignaturePrograms; }
         }
 
         public override string PrivilegedActionId

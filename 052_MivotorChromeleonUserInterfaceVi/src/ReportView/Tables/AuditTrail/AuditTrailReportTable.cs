@@ -605,7 +605,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       propertyPage.Add(
         Resources.PAGE_NAME_AUDIT_TRAIL_FILTER_AND_TIME,
         typeof( AuditTrailReportTablePropertiesControl ),
-        Help.HelpTopicId.PropertiesReportingSetupAuditTrail
+        Help.HelpTopicId.RepTab_AuditTrail_FilterAndTime
         );
       return propertyPage;
     }

@@ -120,13 +120,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             // Property pages appear in the order they are added here.
             tableProperties.Add(Properties.Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS,
-                typeof(SummaryReportTableGroupingOptionsDialog), HelpTopicId.CHROM_UI_n_Obj_Prp_ReportTablePages_clc_Summary_clc_Grouping_clc_par_Summary_par_Grouping_Options);
+                typeof(SummaryReportTableGroupingOptionsDialog), HelpTopicId.RepTab_CalibrationHistory_SortAndGroup);
             tableProperties.Add(Properties.Resources.PAGE_NAME_REPORT_COLUMN,
                 () => new ColumnPropertiesPropertyPage() { ViewModel = Commands },
-            HelpTopicId.CHROM_UI_n_Obj_Prp_ReportTablePages_clc_Common_clc_par_Column);
+            HelpTopicId.RepTab_CalibrationHistory_ReportColumn);
             tableProperties.Add(Properties.Resources.PAGE_NAME_HEADER_ROWS,
                 () => new RowPropertiesPropertyPage() { ChangeCommandTarget = commandTarget },
-                HelpTopicId.CHROM_UI_n_Obj_Prp_ReportTablePages_clc_Common_clc_par_HeaderRowsPage);
+                HelpTopicId.RepTab_CalibrationHistory_HeaderRows);
             tableProperties.Add(ChromatogramLinkSettingsControl.PageCaption,
                 () => new ChromatogramLinkSettingsPropertyPage() { ChangeCommandTarget = commandTarget },
                 GetChromatogramLinkSettingsHelpTopic());

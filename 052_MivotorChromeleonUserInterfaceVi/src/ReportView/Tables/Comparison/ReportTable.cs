@@ -122,12 +122,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             content.Add(
                 Resources.PAGE_NAME_INTEGRATION_TABLE_CHANNEL,
                 typeof(IntegrationReportTableChannelDialog),
-                HelpTopicId.ReportViewIntegrationTableChannelPropertyPage);
+                HelpTopicId.RepTab_Comparison_Channel);
 
             content.Add(
                 Resources.PAGE_NAME_INTEGRATION_TABLE_PEAK_CRITERIA,
                 () => new IntegrationReportTablePeakFilterDialog { CommandInterface = commands },
-                HelpTopicId.ReportViewIntegrationTablePeakCriteriaPropertyPage);
+                HelpTopicId.RepTab_Comparison_FilterPeaks);
 
             content.Add(
                 Resources.PAGE_NAME_INTEGRATION_TABLE_GROUPING_OPTIONS,
@@ -137,17 +137,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     DataItemName = Resources.OPTION_NAME_GROUP_COLUMNS_BY_INJECTION,
                     Environment = Environment
                 },
-                HelpTopicId.ReportViewIntegrationTableGroupingPropertyPage);
+                HelpTopicId.RepTab_Comparison_SortAndGroup);
 
             content.Add(
                 Resources.PAGE_NAME_REPORT_COLUMN,
                 () => new ColumnPropertiesPropertyPage { ViewModel = commands },
-                HelpTopicId.ReportViewIntegrationTableColumnPropertyPage);
+                HelpTopicId.RepTab_Comparison_ReportColumn);
 
             content.Add(
                 Resources.PAGE_NAME_HEADER_ROWS,
                 () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget },
-                HelpTopicId.ReportViewIntegrationTableRowsPropertyPage);
+                HelpTopicId.RepTab_Comparison_HeaderRows);
 
             content.Add(
                 ChromatogramLinkSettingsControl.PageCaption,

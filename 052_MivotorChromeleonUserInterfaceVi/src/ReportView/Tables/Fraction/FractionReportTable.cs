@@ -103,7 +103,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             // Each page is built by a factory, so controls are only created when the page is
             // opened.
-            propertyPages.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_FRACTION_TABLE_FILTER, () => new FractionReportTablePropertiesControl { ContextHelper = ContextHelper }, HelpTopicId.Table_FractionTable_Filter);
+            propertyPages.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_FRACTION_TABLE_FILTER, () => new FractionReportTablePropertiesControl { ContextHelper = ContextHelper }, HelpTopicId.RepTab_Fraction_Filter);
             propertyPages.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = commands }, HelpTopicId.ReportPage_Column);
             propertyPages.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, HelpTopicId.ReportPage_Rows);
 

@@ -545,10 +545,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             result.SourceName = Resources.RIBBON_TAB_TITLE_INTEGRATION_TABLE;
             result.Add(Resources.PAGE_NAME_INTEGRATION_TABLE_CHANNEL, typeof(IntegrationReportTableChannelDialog),
-                Mivotor.Chromeleon.Help.HelpTopicId.FA_TABLE_CHANNEL);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_Channel);
             result.Add(Resources.PAGE_NAME_INTEGRATION_TABLE_PEAK_CRITERIA,
                 () => new IntegrationReportTablePeakFilterDialog { CommandInterface = commands },
-                Mivotor.Chromeleon.Help.HelpTopicId.FA_TABLE_CRITERIA);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_FilterPeaks);
             result.Add(Resources.PAGE_NAME_INTEGRATION_TABLE_GROUPING_OPTIONS,
                 () => new IntegrationReportTableGroupingOptionsDialog
                 {
@@ -556,12 +556,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     DataItemName = Resources.OPTION_NAME_GROUP_COLUMNS_BY_CHANNEL,
                     Environment = Environment
                 },
-                Mivotor.Chromeleon.Help.HelpTopicId.FA_TABLE_GROUP);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_SortAndGroup);
             result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = commands },
-                Mivotor.Chromeleon.Help.HelpTopicId.FA_TABLE_COLUMN_PROPERTIES);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_ReportColumn);
 
             result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget },
-                Mivotor.Chromeleon.Help.HelpTopicId.FA_TABLE_HEADER_ROWS);
+                Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_HeaderRows);
 
             result.Add(ChromatogramLinkSettingsControl.PageCaption,
                       () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget },

@@ -352,12 +352,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 	class IntegrationReportTableContextDescription : ReportTableContextDescriptionBase
 	{
 		internal IntegrationReportTableContextDescription(IntegrationReportTableContext context, IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource) :
-			base(Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.NAME_OF_INTEGRATION_TABLE_CONTEXT, HelpTopicId.Integration_ContextualHelp_Table)
+			base(Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.NAME_OF_INTEGRATION_TABLE_CONTEXT, HelpTopicId.RepVar_IntegrationTable)
 		{
 			var variableDescription = new ReportVariableDescription("table",
 			                                                        Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.
 				                                                        REPORT_OBJECT_INTEGRATION_TABLE, GroupStatisticsReportCategory.NeutralInstance,
-			                                                        ReportVariableParameterDescription.NoParameters, (int)HelpTopicId.Integration_ContextualHelp_Table);
+			                                                        ReportVariableParameterDescription.NoParameters, (int)HelpTopicId.RepVar_IntegrationTable);
 			AddVariableDescription(variableDescription);
 
 			// Without a context, the standard variables are still added, all with null sources.

@@ -217,10 +217,10 @@ internal class MsRawSpectraReportTable : ReportTableBase
             SourceName = ShortTableName
         };
 
-        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_SPECTRUM, typeof(PropCtrls.MsRawSpecSpecSelPropCtrl), HelpTopicId.MassSpectrometry_Reports_RawSpectrum_Spectrum);
-        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_FILTER, typeof(PropCtrls.MsRawSpecFilterPropCtrl), HelpTopicId.MassSpectrometry_Reports_RawSpectrum_Filter);
-        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_BASELINE_CORRECTION, typeof(MsRawSpecBslCorrPropCtrl), HelpTopicId.MassSpectrometry_Reports_RawSpectrum_Baseline_Correction);
-        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_NOISE_REDUCTION, typeof(PropCtrls.MsRawSpecNoiseRedPropCtrl), HelpTopicId.MassSpectrometry_Reports_RawSpectrum_Noise_Reduction);
+        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_SPECTRUM, typeof(PropCtrls.MsRawSpecSpecSelPropCtrl), HelpTopicId.RepTab_MsRawSpectra_MsSpectrum);
+        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_FILTER, typeof(PropCtrls.MsRawSpecFilterPropCtrl), HelpTopicId.RepTab_MsRawSpectra_MsFilter);
+        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_BASELINE_CORRECTION, typeof(MsRawSpecBslCorrPropCtrl), HelpTopicId.RepTab_MsRawSpectra_BaseLineCorrection);
+        properties.Add(Resources.PAGE_NAME_MS_RAW_SPECTRA_NOISE_REDUCTION, typeof(PropCtrls.MsRawSpecNoiseRedPropCtrl), HelpTopicId.RepTab_MsRawSpectra_NoiseReduction);
 
         return properties;
     }

@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 };
 
             properties.SourceName = ShortTableName;
-            properties.Add(Resources.PAGE_NAME_MS_TUNE_PROPERTIES, typeof(MsTunePropCtrl), HelpTopicId.AddTableMsTune);
+            properties.Add(Resources.PAGE_NAME_MS_TUNE_PROPERTIES, typeof(MsTunePropCtrl), HelpTopicId.RepTab_MsTune_TuneData);
 
             return properties;
         }

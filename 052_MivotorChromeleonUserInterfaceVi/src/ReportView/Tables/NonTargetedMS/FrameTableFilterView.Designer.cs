@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // 
             // m_FrameQueryControl
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_FrameQueryControl, Chromeleon.Help.HelpTopicId.NONE);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_FrameQueryControl, Chromeleon.Help.HelpTopicId.None);
             this.m_FrameQueryControl.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.m_FrameQueryControl, "m_FrameQueryControl");
             this.m_FrameQueryControl.HideRuleType = true;
@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // 
             // FrameTableSelectionView
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Chromeleon.Help.HelpTopicId.NONE);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.m_FrameQueryControl);

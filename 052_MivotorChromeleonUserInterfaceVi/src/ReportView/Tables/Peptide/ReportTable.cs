@@ -60,7 +60,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             content.Add(Resources.PAGE_NAME_PEPTIDE_TABLE_SORT_OPTIONS,
                       typeof(CompTableRprtTableSortOptionsDialog),
-                      HelpTopicId.PeptideTableSortSettingsDialog);
+                      HelpTopicId.RepTab_PeptideTable_SortAndGroup);
 
             content.Add(Resources.PAGE_NAME_PEPTIDE_TABLE_FILTER,
                       typeof(ExtendedChannelFilterPropertiesDialog),
@@ -68,11 +68,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             content.Add(Resources.PAGE_NAME_REPORT_COLUMN,
                         () => new ColumnPropertiesPropertyPage() { ViewModel = viewModel },
-                        HelpTopicId.PeptideTableColumnSettingsPropertyPage);
+                        HelpTopicId.RepTab_PeptideTable_ReportColumn);
 
             content.Add(Resources.PAGE_NAME_HEADER_ROWS,
                         () => new RowPropertiesPropertyPage() { ChangeCommandTarget = commandTarget },
-                        HelpTopicId.PeptideTableRowSettingsPropertyPage);
+                        HelpTopicId.RepTab_PeptideTable_HeaderRows);
 
             return content;
         }

@@ -306,10 +306,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			PropertyWindowContent result = new PropertyWindowContent {ChangeCommandTarget = commandTarget};
 			result.SourceName = Resources.RIBBON_TAB_TITLE_SUMMARY;
-			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_RESTRICT_INJECTIONS, () => new SummaryReportTableInjectionFilterDialog { CommandInterface = Commands }, Help.HelpTopicId.PropertiesSummaryTableRestrictInjections);
-			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS, typeof (SummaryReportTableGroupingOptionsDialog), Help.HelpTopicId.PropertiesSummaryTableSortingResults);
-			result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = Commands }, Help.HelpTopicId.ReportColumnProperties);
-            result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, Help.HelpTopicId.ReportColumnHeaderRowProperties);
+			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_RESTRICT_INJECTIONS, () => new SummaryReportTableInjectionFilterDialog { CommandInterface = Commands }, Help.HelpTopicId.RepTab_Summary_FilterInjections);
+			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS, typeof (SummaryReportTableGroupingOptionsDialog), Help.HelpTopicId.RepTab_Summary_SortAndGroup);
+			result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = Commands }, Help.HelpTopicId.RepTab_Summary_ReportColumn);
+            result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, Help.HelpTopicId.RepTab_Summary_HeaderRows);
 			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
             return result;
 		}

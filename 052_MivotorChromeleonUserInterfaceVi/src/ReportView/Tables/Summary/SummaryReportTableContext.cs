@@ -361,10 +361,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// <param name = "query">The query common to a sequence or a batch.</param>
         /// <param name = "customFormulaSource">The custom formula source</param>
         internal SummaryReportTableContextDescription (SummaryReportTableContext context, IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource) :
-            base (Resources.NAME_OF_SUMMARY_TABLE_CONTEXT, HelpTopicId.FormulaSummaryTableContext)
+            base (Resources.NAME_OF_SUMMARY_TABLE_CONTEXT, HelpTopicId.RepVar_SummaryTable)
         {
             // This describes the "table" variable that GetAdditionalValue serves.
-            var findVariable = new ReportVariableDescription ("table", Resources.REPORT_OBJECT_SUMMARY_TABLE, GroupStatisticsReportCategory.NeutralInstance, ReportVariableParameterDescription.NoParameters, (int) HelpTopicId.FormulaSummaryTableContext);
+            var findVariable = new ReportVariableDescription ("table", Resources.REPORT_OBJECT_SUMMARY_TABLE, GroupStatisticsReportCategory.NeutralInstance, ReportVariableParameterDescription.NoParameters, (int) HelpTopicId.RepVar_SummaryTable);
             AddVariableDescription (findVariable);
 
             // A null context still registers the standard variables, with no injection, processing

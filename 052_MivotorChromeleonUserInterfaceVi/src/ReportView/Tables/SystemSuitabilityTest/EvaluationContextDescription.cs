@@ -11,7 +11,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     class EvaluationContextDescription : ReportTableContextDescriptionBase
     {
         public EvaluationContextDescription(ICustomFormulaSource customFormulaSource)
-            : base("SST Evaluation Context", HelpTopicId.Invalid)
+            : base("SST Evaluation Context", HelpTopicId.None)
         {
             // The standard variables get no injection, chromatogram or peak objects, only the
             // custom formula source.

@@ -210,7 +210,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             propertyWindowContents.SourceName = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.RIBBON_TAB_TITLE_SST_IRC;
 
-            propertyWindowContents.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_SST_CASE_TYPE_FILTER, typeof(IRCFilterByCasePropertiesDialog), HelpTopicId.SST_IRC_FilterCaseType);
+            propertyWindowContents.Add(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.PAGE_NAME_SST_CASE_TYPE_FILTER, typeof(IRCFilterByCasePropertiesDialog), HelpTopicId.RepTab_SystemSuitabilityTest_CaseTypeFilter);
 
             return propertyWindowContents;
         }

@@ -867,12 +867,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 SourceName = IsSummary ? Resources.RIBBON_TAB_TITLE_SST_SUMMARY : Resources.RIBBON_TAB_TITLE_SST_REPORT
             };
 
-            content.Add(Resources.PAGE_NAME_SST_CASE_TYPE_FILTER, typeof(FilterByCasePropertiesDialog), HelpTopicId.SST_Report_CaseFilter);
-            content.Add(Resources.PAGE_NAME_SST_FILTER_RESULTS, typeof(FilterResultsPropertiesDialog), HelpTopicId.SST_Report_ResultsFilter);
+            content.Add(Resources.PAGE_NAME_SST_CASE_TYPE_FILTER, typeof(FilterByCasePropertiesDialog), HelpTopicId.RepTab_SystemSuitabilityTest_CaseTypeFilter);
+            content.Add(Resources.PAGE_NAME_SST_FILTER_RESULTS, typeof(FilterResultsPropertiesDialog), HelpTopicId.RepTab_SystemSuitabilityTest_FilterResults);
 
             if (IsSummary)
             {
-                content.Add(Resources.PAGE_NAME_SST_SUMMARY_GROUPING_OPTIONS, typeof(GroupingOptionsPropertiesDialog), HelpTopicId.SST_Report_Summary_GroupingOptions);
+                content.Add(Resources.PAGE_NAME_SST_SUMMARY_GROUPING_OPTIONS, typeof(GroupingOptionsPropertiesDialog), HelpTopicId.RepTab_SystemSuitabilityTest_Summary_GroupingOptions);
             }
 
             content.Add(Resources.PAGE_NAME_REPORT_COLUMN, () =>
@@ -881,7 +881,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     ViewModel = Commands
                 };
-            }, HelpTopicId.SST_Report_ColumnProperties);
+            }, HelpTopicId.RepTab_SystemSuitabilityTest_ReportColumn);
 
             return content;
         }

@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             var tableCommands = new Integration.IntegrationReportTableCommands(commandTarget, true);
 
             propertyWindowContent.SourceName = ReportViewProperties.Resources.RIBBON_TAB_TITLE_TUBE_TABLE;
-            propertyWindowContent.Add(ReportViewProperties.Resources.PAGE_NAME_TUBE_TABLE_FILTER, typeof(TubeReportTablePropertiesControl), HelpTopicId.GeneralProperties_TubeTableFilter);
+            propertyWindowContent.Add(ReportViewProperties.Resources.PAGE_NAME_TUBE_TABLE_FILTER, typeof(TubeReportTablePropertiesControl), HelpTopicId.RepTab_Tube_Filter);
             propertyWindowContent.Add(ReportViewProperties.Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = tableCommands }, HelpTopicId.ColumnProperties);
             propertyWindowContent.Add(ReportViewProperties.Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, HelpTopicId.RowProperties);
 

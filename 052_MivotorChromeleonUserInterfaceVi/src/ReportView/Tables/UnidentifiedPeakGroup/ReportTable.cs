@@ -79,7 +79,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             properties.SourceName = Resources.RIBBON_TAB_TITLE_UNIDENTIFIED_PEAK_GROUP_TABLE;
             properties.Add(Resources.PAGE_NAME_UNIDENTIFIED_PEAK_GROUP_TABLE_SORT,
                 typeof(CompTableRprtTableSortOptionsDialog),
-                HelpTopicId.PROPMENU_UNIDENTIFIED_PEAK_GROUP_SORT_BY);
+                HelpTopicId.RepTab_UnidentifiedPeakGroupTable_SortAndGroup);
             properties.Add(Resources.PAGE_NAME_UNIDENTIFIED_PEAK_GROUP_TABLE_FILTER,
                 typeof(ExtendedChannelFilterPropertiesDialog),
                 HelpTopicId.PROPMENU_UNIDENTIFIED_PEAK_GROUP_FILTER);
@@ -87,10 +87,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // command object or target; the sort and filter pages are given only by type.
             properties.Add(Resources.PAGE_NAME_REPORT_COLUMN,
                 () => new ColumnPropertiesPropertyPage {ViewModel = commands},
-                HelpTopicId.PROPMENU_UNIDENTIFIED_PEAK_GROUP_COLUMN);
+                HelpTopicId.RepTab_UnidentifiedPeakGroupTable_ReportColumn);
             properties.Add(Resources.PAGE_NAME_HEADER_ROWS,
                 () => new RowPropertiesPropertyPage {ChangeCommandTarget = commandTarget},
-                HelpTopicId.PROPMENU_UNIDENTIFIED_PEAK_GROUP_HEADER_ROWS);
+                HelpTopicId.RepTab_UnidentifiedPeakGroupTable_HeaderRows);
             return properties;
         }
 

@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         public static readonly string PageCaption = Resources.LinkedObjectsPropertyPage_Caption;
 
-        public static HelpTopicId HelpTopicId = HelpTopicId.ChromGui_Inspector_Link;
+        public static HelpTopicId HelpTopicId = HelpTopicId.Linking_Properties_LinkedObjects;
 
         public const string ID = "LinkedObjectsProperties";
    }

@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
       {
          get
          {
-            return HelpTopicId.UnspecifiedPlotPage;
+            return HelpTopicId.None;
          }
       }
 

@@ -30,28 +30,28 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Repor
         private static ReportDefinitionReportCategory s_NeutralInstance;
 
         private ReportDefinitionReportCategory()
-            : base(Resources.ReportDefinition_Category, HelpTopicId._61_20_Templates_and_Templatesheets)
+            : base(Resources.ReportDefinition_Category, HelpTopicId.RepVar_ReportDefinition)
         {
             var noParams = ReportVariableParameterDescription.NoParameters;
 
-            AddNameVariableDescription(HelpTopicId._61_19_1_Name);
-            AddDirectoryVariableDescription(HelpTopicId._61_19_2_Directory);
-            AddDataVaultVariableDescription(HelpTopicId._61_19_3_Datavault_Folder);
+            AddNameVariableDescription(HelpTopicId.RepVar_ReportDefinition_name);
+            AddDirectoryVariableDescription(HelpTopicId.RepVar_ReportDefinition_directory);
+            AddDataVaultVariableDescription(HelpTopicId.RepVar_ReportDefinition_dataVault);
 
             // Sheet count and current sheet number are numbers with "0" as the example value; the
             // current sheet name is text with "General".
-            AddVariableDescription(new ReportVariableDescription(NumberOfSheetsId, ReportCategoryResources.NUM_SHEETS, ReportCategoryResources.NUM_SHEETS_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId._61_19_4_Number_of_pages));
-            AddVariableDescription(new ReportVariableDescription(CurrentSheetNumberId, ReportCategoryResources.CUR_SHEETNUMBER, ReportCategoryResources.CUR_SHEETNUMBER_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId._61_19_5_Current_page));
-            AddVariableDescription(new ReportVariableDescription(CurrentSheetNameId, ReportCategoryResources.CUR_SHEET, ReportCategoryResources.CUR_SHEET_HEADER, ReportValue.ValueType.Text, string.Empty, "General", noParams, HelpTopicId._61_19_6_Current_page_name));
+            AddVariableDescription(new ReportVariableDescription(NumberOfSheetsId, ReportCategoryResources.NUM_SHEETS, ReportCategoryResources.NUM_SHEETS_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId.RepVar_ReportDefinition_numofsheets));
+            AddVariableDescription(new ReportVariableDescription(CurrentSheetNumberId, ReportCategoryResources.CUR_SHEETNUMBER, ReportCategoryResources.CUR_SHEETNUMBER_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId.RepVar_ReportDefinition_cursheetno));
+            AddVariableDescription(new ReportVariableDescription(CurrentSheetNameId, ReportCategoryResources.CUR_SHEET, ReportCategoryResources.CUR_SHEET_HEADER, ReportValue.ValueType.Text, string.Empty, "General", noParams, HelpTopicId.RepVar_ReportDefinition_cursheetname));
 
-            AddCreationDateTimeVariableDescription(HelpTopicId._61_19_7_Creation_Date);
-            AddCreationOperatorVariableDescription(HelpTopicId._61_19_8_Creation_Operator);
-            AddLastUpdateDateTimeVariableDescription(HelpTopicId._61_19_9_Last_Modified_Date);
-            AddLastUpdateOperatorVariableDescription(HelpTopicId._61_19_10_Last_Modified_Operator);
+            AddCreationDateTimeVariableDescription(HelpTopicId.RepVar_ReportDefinition_creation_time);
+            AddCreationOperatorVariableDescription(HelpTopicId.RepVar_ReportDefinition_creation_operator);
+            AddLastUpdateDateTimeVariableDescription(HelpTopicId.RepVar_ReportDefinition_update_time);
+            AddLastUpdateOperatorVariableDescription(HelpTopicId.RepVar_ReportDefinition_update_operator);
             AddUrlVariableDescription();
             // The version variable is described through the version info category, so its value is
             // an object rather than a plain number or text.
-            AddVariableDescription(new ReportVariableDescription(VersionId, ReportCategoryResources.VERSION, ReportCategoryResources.VERSION_HEADER, VersionInfoReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParams, HelpTopicId._W6_DataSet_Category_continued));
+            AddVariableDescription(new ReportVariableDescription(VersionId, ReportCategoryResources.VERSION, ReportCategoryResources.VERSION_HEADER, VersionInfoReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParams, HelpTopicId.RepVar_ReportDefinition_version));
         }
 
         /// <summary>

@@ -82,22 +82,22 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
     /// below is presumably the order variables are listed in.
     /// </summary>
     private SequenceReportCategory()
-      : base(SequenceVariableResources.NAME_SEQUENCE_CATEGORY, HelpTopicId.ReportVariableCategorySequence)
+      : base(SequenceVariableResources.NAME_SEQUENCE_CATEGORY, HelpTopicId.RepVar_Sequence)
     {
       var noParameterDescription = ReportCategory.NoParameters;
       // Display names and descriptions for the string variables registered by property name are
       // looked up on the Sequence data class, so those property names must exist there.
       var globPropInfo = new GlobalizedPropertyAttributeInfo(typeof(Mivotor.Chromeleon.Data.Sequence));
 
-      AddNameVariableDescription(HelpTopicId.ReportVariableCategorySequenceName);
-      AddDirectoryVariableDescription(HelpTopicId.ReportVariableCategorySequenceDirectory);
+      AddNameVariableDescription(HelpTopicId.RepVar_Sequence_name);
+      AddDirectoryVariableDescription(HelpTopicId.RepVar_Sequence_directory);
       AddUrlVariableDescription();
-      AddDataVaultVariableDescription(HelpTopicId.ReportVariableCategorySequenceDataVault);
+      AddDataVaultVariableDescription(HelpTopicId.RepVar_Sequence_dataVault);
       
       // This is just a trick to hide the obsolete variable from completion proposal.
       AddKnownVariableIdentifier(Cm6TimebaseId);
 
-      AddStringVariableDescription(globPropInfo, "Instrument", InstrumentId, HelpTopicId.ReportVariableCategorySequenceInstrument);
+      AddStringVariableDescription(globPropInfo, "Instrument", InstrumentId, HelpTopicId.RepVar_Sequence_instrument);
 
       // The injection variable takes exactly two parameters, given by name or by number and edited
       // with the injection selection control.
@@ -113,10 +113,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
         "\"\"",
         Constants.GeneralFormat,
         injectionArgsDescription,
-        HelpTopicId.ReportVariableCategorySequenceInjection);
+        HelpTopicId.RepVar_Sequence_injection);
 
-      AddCommentVariableDescription(HelpTopicId.ReportVariableCategorySequenceComment);
-      AddVersionVariable(VersionId, HelpTopicId.ReportVariableCategorySequenceVersion);
+      AddCommentVariableDescription(HelpTopicId.RepVar_Sequence_comment);
+      AddVersionVariable(VersionId, HelpTopicId.RepVar_Sequence_version);
 
       // This is just a trick to hide the obsolete variable from completion proposal.
       AddKnownVariableIdentifier(Cm6NumOfInjectionsId);
@@ -130,32 +130,32 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
         "\"\"",
         "0",
         noParameterDescription,
-        HelpTopicId.ReportVariableCategorySequenceInjectionCount);
+        HelpTopicId.RepVar_Sequence_nInjections);
 
-      AddCreationDateTimeVariableDescription(HelpTopicId.ReportVariableCategorySequenceCreationDateTime);
-      AddCreationOperatorVariableDescription(HelpTopicId.ReportVariableCategorySequenceCreationOperator);
-      AddLastUpdateDateTimeVariableDescription(HelpTopicId.ReportVariableCategorySequenceLastUpdateDateTime);
-      AddLastUpdateOperatorVariableDescription(HelpTopicId.ReportVariableCategorySequenceLastUpdateOperator);
+      AddCreationDateTimeVariableDescription(HelpTopicId.RepVar_Sequence_creation_time);
+      AddCreationOperatorVariableDescription(HelpTopicId.RepVar_Sequence_creation_operator);
+      AddLastUpdateDateTimeVariableDescription(HelpTopicId.RepVar_Sequence_update_time);
+      AddLastUpdateOperatorVariableDescription(HelpTopicId.RepVar_Sequence_update_operator);
      
       // This is just a trick to hide the obsolete variable from completion proposal.
       AddKnownVariableIdentifier(Cm6PreferredRdfId);
 
       // The property name string must match the Sequence property exactly, because it is resolved
       // through the globalized property info.
-      AddStringVariableDescription(globPropInfo ,"PreferredReportDefinitionName", DefaultReportDefinitionId, HelpTopicId.ReportVariableCategorySequenceReportDefinition);
+      AddStringVariableDescription(globPropInfo ,"PreferredReportDefinitionName", DefaultReportDefinitionId, HelpTopicId.RepVar_Sequence_defaultReportDefinition);
 
-      AddStringVariableDescription(EWorkflowNameId, SequenceVariableResources.E_WORKFLOW_NAME, SequenceVariableResources.E_WORKFLOW_NAME_HEADER, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEWorkflowName);
+      AddStringVariableDescription(EWorkflowNameId, SequenceVariableResources.E_WORKFLOW_NAME, SequenceVariableResources.E_WORKFLOW_NAME_HEADER, noParameterDescription, HelpTopicId.RepVar_Sequence_eWorkflowName);
 
       // This is just a trick to hide the obsolete variable from completion proposal.
       AddKnownVariableIdentifier(Cm6PreferredViewSettingsId);
 
-      AddStringVariableDescription(globPropInfo, "PreferredDataPresentationLayoutName", DefaultViewSettingsId, HelpTopicId.ReportVariableCategorySequenceViewSettings);
+      AddStringVariableDescription(globPropInfo, "PreferredDataPresentationLayoutName", DefaultViewSettingsId, HelpTopicId.RepVar_Sequence_defaultViewSettings);
 
 
       // This is just a trick to hide the obsolete variable from completion proposal.
       AddKnownVariableIdentifier(Cm6PreferredChannelId);
 
-      AddStringVariableDescription(globPropInfo, "PreferredChannel", DefaultChannelId, HelpTopicId.ReportVariableCategorySequencePreferredChannel);
+      AddStringVariableDescription(globPropInfo, "PreferredChannel", DefaultChannelId, HelpTopicId.RepVar_Sequence_defaultChannel);
 
 
       // This is just a trick to hide the obsolete variable from completion proposal.
@@ -163,27 +163,27 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 
       // Signature step and per-step signature variables are registered together, so the signature
       // variables follow the signature steps in the list.
-      AddStringVariableDescription(SignatureStepsId, SequenceVariableResources.SIGNATURE_STEPS, SequenceVariableResources.SIGNATURE_STEPS_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureSteps);
+      AddStringVariableDescription(SignatureStepsId, SequenceVariableResources.SIGNATURE_STEPS, SequenceVariableResources.SIGNATURE_STEPS_HEADER, HelpTopicId.RepVar_Sequence_signatureSteps);
       AddSignatureVariables();
 
-      AddCustomVarVariable<ISequence>(CustomVarId, HelpTopicId.ReportVariableCategorySequenceUserData);
+      AddCustomVarVariable<ISequence>(CustomVarId, HelpTopicId.RepVar_Sequence_customVar);
 
       // The import, qualification run and e-mail notification flags are all Boolean variables
       // without parameters.
-      AddVariableDescription(ImportedId, SequenceVariableResources.IMPORTED, SequenceVariableResources.IMPORTED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceIsImported);
-      AddVariableDescription(CreatedByQualificationRunId, SequenceVariableResources.CREATED_BY_QUALIFICATION_RUN, SequenceVariableResources.CREATED_BY_QUALIFICATION_RUN_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceIsCreatedByQualificationRun);
-      AddVariableDescription(ImportedResultsId, SequenceVariableResources.IMPORTED_RESULTS, SequenceVariableResources.IMPORTED_RESULTS_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceImportedResults);
-      AddVariableDescription(NotificationsEnabledId, SequenceVariableResources.NOTIFICATIONS_ENABLED, SequenceVariableResources.NOTIFICATIONS_ENABLED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationsEnabled);
-      AddVariableDescription(NotifySequenceFinishedId, SequenceVariableResources.NOTIFY_SEQ_FINISHED, SequenceVariableResources.NOTIFY_SEQ_FINISHED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationNotifyIfFinished);
-      AddVariableDescription(NotifySequenceAbortedId, SequenceVariableResources.NOTIFY_SEQ_ABORTED, SequenceVariableResources.NOTIFY_SEQ_ABORTED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationNotifyIfAborted);
-      AddVariableDescription(NotifySequenceCancelledId, SequenceVariableResources.NOTIFY_SEQ_CANCELLED, SequenceVariableResources.NOTIFY_SEQ_CANCELLED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationNotifyIfCancelled);
+      AddVariableDescription(ImportedId, SequenceVariableResources.IMPORTED, SequenceVariableResources.IMPORTED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_imported);
+      AddVariableDescription(CreatedByQualificationRunId, SequenceVariableResources.CREATED_BY_QUALIFICATION_RUN, SequenceVariableResources.CREATED_BY_QUALIFICATION_RUN_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_createdByQualRun);
+      AddVariableDescription(ImportedResultsId, SequenceVariableResources.IMPORTED_RESULTS, SequenceVariableResources.IMPORTED_RESULTS_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_importedResults);
+      AddVariableDescription(NotificationsEnabledId, SequenceVariableResources.NOTIFICATIONS_ENABLED, SequenceVariableResources.NOTIFICATIONS_ENABLED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notificationsEnabled);
+      AddVariableDescription(NotifySequenceFinishedId, SequenceVariableResources.NOTIFY_SEQ_FINISHED, SequenceVariableResources.NOTIFY_SEQ_FINISHED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifySequenceFinished);
+      AddVariableDescription(NotifySequenceAbortedId, SequenceVariableResources.NOTIFY_SEQ_ABORTED, SequenceVariableResources.NOTIFY_SEQ_ABORTED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifySequenceAborted);
+      AddVariableDescription(NotifySequenceCancelledId, SequenceVariableResources.NOTIFY_SEQ_CANCELLED, SequenceVariableResources.NOTIFY_SEQ_CANCELLED_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifySequenceCancelled);
       // Recipient variables are strings, unlike the Boolean notify flags around them.
-      AddStringVariableDescription(NotifyFinishedRecipientId, SequenceVariableResources.NOTIFY_FINISHED_RECIPIENT, SequenceVariableResources.NOTIFY_FINISHED_RECIPIENT_HEADER, HelpTopicId.ReportVariableCategorySequenceEmailNotificationCustomFinish);
-      AddStringVariableDescription(NotifyAbortedRecipientId, SequenceVariableResources.NOTIFY_ABORTED_RECIPIENT, SequenceVariableResources.NOTIFY_ABORTED_RECIPIENT_HEADER, HelpTopicId.ReportVariableCategorySequenceEmailNotificationCustomAbort);
-      AddStringVariableDescription(NotifyCancelledRecipientId, SequenceVariableResources.NOTIFY_CANCELLED_RECIPIENT, SequenceVariableResources.NOTIFY_CANCELLED_RECIPIENT_HEADER, HelpTopicId.ReportVariableCategorySequenceEmailNotificationCustomCancel);
-      AddVariableDescription(NotifyIncludeQueueStarterId, SequenceVariableResources.NOTIFY_INCLUDE_QUEUE_STARTER, SequenceVariableResources.NOTIFY_INCLUDE_QUEUE_STARTER_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationStarter);
-      AddVariableDescription(NotifyIncludeCancellerId, SequenceVariableResources.NOTIFY_INCLUDE_CANCELLER, SequenceVariableResources.NOTIFY_INCLUDE_CANCELLER_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationCanceller);
-      AddVariableDescription(NotifyIncludeCreatorId, SequenceVariableResources.NOTIFY_INCLUDE_CREATOR, SequenceVariableResources.NOTIFY_INCLUDE_CREATOR_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.ReportVariableCategorySequenceEmailNotificationCreator);
+      AddStringVariableDescription(NotifyFinishedRecipientId, SequenceVariableResources.NOTIFY_FINISHED_RECIPIENT, SequenceVariableResources.NOTIFY_FINISHED_RECIPIENT_HEADER, HelpTopicId.RepVar_Sequence_notifyFinishedRecipient);
+      AddStringVariableDescription(NotifyAbortedRecipientId, SequenceVariableResources.NOTIFY_ABORTED_RECIPIENT, SequenceVariableResources.NOTIFY_ABORTED_RECIPIENT_HEADER, HelpTopicId.RepVar_Sequence_notifyAbortedRecipient);
+      AddStringVariableDescription(NotifyCancelledRecipientId, SequenceVariableResources.NOTIFY_CANCELLED_RECIPIENT, SequenceVariableResources.NOTIFY_CANCELLED_RECIPIENT_HEADER, HelpTopicId.RepVar_Sequence_notifyCancelledRecipient);
+      AddVariableDescription(NotifyIncludeQueueStarterId, SequenceVariableResources.NOTIFY_INCLUDE_QUEUE_STARTER, SequenceVariableResources.NOTIFY_INCLUDE_QUEUE_STARTER_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifyIncludeQueueStarter);
+      AddVariableDescription(NotifyIncludeCancellerId, SequenceVariableResources.NOTIFY_INCLUDE_CANCELLER, SequenceVariableResources.NOTIFY_INCLUDE_CANCELLER_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifyIncludeCanceller);
+      AddVariableDescription(NotifyIncludeCreatorId, SequenceVariableResources.NOTIFY_INCLUDE_CREATOR, SequenceVariableResources.NOTIFY_INCLUDE_CREATOR_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat, noParameterDescription, HelpTopicId.RepVar_Sequence_notifyIncludeCreator);
     }
 
     /// <summary>
@@ -192,19 +192,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
     /// </summary>
     private void AddSignatureVariables()
     {
-      AddStringVariableDescription(SignStatusId, SequenceVariableResources.SIGN_STATUS, SequenceVariableResources.SIGN_STATUS_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureSignStatus);
+      AddStringVariableDescription(SignStatusId, SequenceVariableResources.SIGN_STATUS, SequenceVariableResources.SIGN_STATUS_HEADER, HelpTopicId.RepVar_Sequence_signStatus);
 
-      AddStringVariableDescription(SubmitCommentId, SequenceVariableResources.SUBMIT_COMMENT, SequenceVariableResources.SUBMIT_COMMENT_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureSubmitComment);
-      AddUserDataVariableDescription(SubmitOperatorId, SequenceVariableResources.SUBMIT_OPERATOR, SequenceVariableResources.SUBMIT_OPERATOR_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureSubmitOperator);
-      AddDateTimeVariableDescription(SubmitTimeId, SequenceVariableResources.SUBMIT_TIME, SequenceVariableResources.SUBMIT_TIME_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureSubmitTime);
+      AddStringVariableDescription(SubmitCommentId, SequenceVariableResources.SUBMIT_COMMENT, SequenceVariableResources.SUBMIT_COMMENT_HEADER, HelpTopicId.RepVar_Sequence_submitComment);
+      AddUserDataVariableDescription(SubmitOperatorId, SequenceVariableResources.SUBMIT_OPERATOR, SequenceVariableResources.SUBMIT_OPERATOR_HEADER, HelpTopicId.RepVar_Sequence_submitOperator);
+      AddDateTimeVariableDescription(SubmitTimeId, SequenceVariableResources.SUBMIT_TIME, SequenceVariableResources.SUBMIT_TIME_HEADER, HelpTopicId.RepVar_Sequence_submitTime);
 
-      AddStringVariableDescription(ReviewCommentId, SequenceVariableResources.REVIEW_COMMENT, SequenceVariableResources.REVIEW_COMMENT_HEADER,HelpTopicId.ReportVariableCategorySequenceSignatureReviewComment);
-      AddUserDataVariableDescription(ReviewOperatorId, SequenceVariableResources.REVIEW_OPERATOR, SequenceVariableResources.REVIEW_OPERATOR_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureReviewOperator);
-      AddDateTimeVariableDescription(ReviewTimeId, SequenceVariableResources.REVIEW_TIME, SequenceVariableResources.REVIEW_TIME_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureReviewTime);
+      AddStringVariableDescription(ReviewCommentId, SequenceVariableResources.REVIEW_COMMENT, SequenceVariableResources.REVIEW_COMMENT_HEADER,HelpTopicId.RepVar_Sequence_reviewComment);
+      AddUserDataVariableDescription(ReviewOperatorId, SequenceVariableResources.REVIEW_OPERATOR, SequenceVariableResources.REVIEW_OPERATOR_HEADER, HelpTopicId.RepVar_Sequence_reviewOperator);
+      AddDateTimeVariableDescription(ReviewTimeId, SequenceVariableResources.REVIEW_TIME, SequenceVariableResources.REVIEW_TIME_HEADER, HelpTopicId.RepVar_Sequence_reviewTime);
 
-      AddStringVariableDescription(ApproveCommentId, SequenceVariableResources.APPROVE_COMMENT, SequenceVariableResources.APPROVE_COMMENT_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureApproveComment);
-      AddUserDataVariableDescription(ApproveOperatorId, SequenceVariableResources.APPROVE_OPERATOR, SequenceVariableResources.APPROVE_OPERATOR_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureApproveOperator);
-      AddDateTimeVariableDescription(ApproveTimeId, SequenceVariableResources.APPROVE_TIME, SequenceVariableResources.APPROVE_TIME_HEADER, HelpTopicId.ReportVariableCategorySequenceSignatureApproveTime);
+      AddStringVariableDescription(ApproveCommentId, SequenceVariableResources.APPROVE_COMMENT, SequenceVariableResources.APPROVE_COMMENT_HEADER, HelpTopicId.RepVar_Sequence_approveComment);
+      AddUserDataVariableDescription(ApproveOperatorId, SequenceVariableResources.APPROVE_OPERATOR, SequenceVariableResources.APPROVE_OPERATOR_HEADER, HelpTopicId.RepVar_Sequence_approveOperator);
+      AddDateTimeVariableDescription(ApproveTimeId, SequenceVariableResources.APPROVE_TIME, SequenceVariableResources.APPROVE_TIME_HEADER, HelpTopicId.RepVar_Sequence_approveTime);
     }
      
     #endregion

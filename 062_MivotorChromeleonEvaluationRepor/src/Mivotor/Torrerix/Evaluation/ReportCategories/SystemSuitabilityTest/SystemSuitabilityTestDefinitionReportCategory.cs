@@ -82,7 +82,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
         /// Private so that the only instance comes from NeutralInstance.
         /// </summary>
         private SystemSuitabilityTestDefinitionReportCategory()
-            : base(SystemSuitabilityTestVariableResources.NAME_SST_DEFINITIONS_CATEGORY, HelpTopicId.RF_SST_Definition_Category)
+            : base(SystemSuitabilityTestVariableResources.NAME_SST_DEFINITIONS_CATEGORY, HelpTopicId.RepVar_SSTDefinition)
         {
             // These property infos take the localized names and headers of the described variables
             // from the globalized properties of the data types, so the names passed below must
@@ -95,59 +95,59 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
             // object.
             AddVariableDescription(NumberId,
                                    SystemSuitabilityTestVariableResources.NUMBER, SystemSuitabilityTestVariableResources.NUMBER_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_Number);
+                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_number);
 
             // From SystemSuitabilityTest.
-            AddStringVariableDescription(sstProperties, "Name", NameId, HelpTopicId.RF_SST_Definition_Name);
+            AddStringVariableDescription(sstProperties, "Name", NameId, HelpTopicId.RepVar_SSTDefinition_name);
             // Registered before the described injection condition variable; both ids are answered
             // by the same computation.
             AddKnownVariableIdentifier(Cm6SampleConditionId);
-            AddStringVariableDescription(sstProperties, "InjectionSpecification", InjectionConditionId, HelpTopicId.RF_SST_Definition_InjectionCondition);
+            AddStringVariableDescription(sstProperties, "InjectionSpecification", InjectionConditionId, HelpTopicId.RepVar_SSTDefinition_injection_condition);
 
             // From TestCondition.
             AddKnownVariableIdentifier(Cm6TestConditionId);
-            AddStringVariableDescription(testProperties, "TestValueFormula", EvalFormulaId, HelpTopicId.RF_SST_Definition_Evaluation);
+            AddStringVariableDescription(testProperties, "TestValueFormula", EvalFormulaId, HelpTopicId.RepVar_SSTDefinition_eval_formula);
             AddKnownVariableIdentifier(Cm6AggregateId);
-            AddStringVariableDescription(testProperties, "Aggregation", StatisticsId, HelpTopicId.RF_SST_Definition_Statistics);
-            AddStringVariableDescription(testProperties, "Operator", OperatorId, HelpTopicId.RF_SST_Definition_Operator);
+            AddStringVariableDescription(testProperties, "Aggregation", StatisticsId, HelpTopicId.RepVar_SSTDefinition_statistics);
+            AddStringVariableDescription(testProperties, "Operator", OperatorId, HelpTopicId.RepVar_SSTDefinition_operator);
             AddKnownVariableIdentifier(Cm6CompareValueId);
             // Takes zero or one argument, as ReferenceValueFormulaParameters describes, selecting
             // the first or second reference value formula.
             AddStringVariableDescription(ReferenceValueId, SystemSuitabilityTestVariableResources.REFERENCE_VALUE_FORMULA, SystemSuitabilityTestVariableResources.REFERENCE_VALUE_FORMULA_HEADER,
-                                         CreateAutoParameterDescription(0, 1, typeof(ReferenceValueFormulaParameters)), HelpTopicId.RF_SST_Definition_ReferenceValue);
+                                         CreateAutoParameterDescription(0, 1, typeof(ReferenceValueFormulaParameters)), HelpTopicId.RepVar_SSTDefinition_reference_value);
 
-            AddStringVariableDescription(sstProperties, "ChannelSpecification", ChannelId, HelpTopicId.RF_SST_Definition_ChannelSpecification);
+            AddStringVariableDescription(sstProperties, "ChannelSpecification", ChannelId, HelpTopicId.RepVar_SSTDefinition_channel);
             AddKnownVariableIdentifier(Cm6PeakId);
-            AddStringVariableDescription(sstProperties, "PeakSpecification", PeakConditionId, HelpTopicId.RF_SST_Definition_PeakCondition);
-            AddStringVariableDescription(sstProperties, "IncomputableInterpretation", NotAvailableId, HelpTopicId.RF_SST_Definition_N_A);
+            AddStringVariableDescription(sstProperties, "PeakSpecification", PeakConditionId, HelpTopicId.RepVar_SSTDefinition_peak_condition);
+            AddStringVariableDescription(sstProperties, "IncomputableInterpretation", NotAvailableId, HelpTopicId.RepVar_SSTDefinition_not_available);
 
             // Both the min and max aggregation counts keep a legacy id next to the described one.
             AddKnownVariableIdentifier(Cm6MinAggregationCountId);
             AddVariableDescription(StatisticsMinInjectionsId, SystemSuitabilityTestVariableResources.MINIMUM_NUMBER_OF_INJECTIONS, SystemSuitabilityTestVariableResources.MINIMUM_NUMBER_OF_INJECTIONS_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_StatisticsMinInjections);
+                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_statistics_min_injections);
 
             AddKnownVariableIdentifier(Cm6MaxAggregationCountId);
             AddVariableDescription(StatisticsMaxInjectionsId, SystemSuitabilityTestVariableResources.MAXIMUM_NUMBER_OF_INJECTIONS, SystemSuitabilityTestVariableResources.MAXIMUM_NUMBER_OF_INJECTIONS_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_StatisticsMaxInjections);
+                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_statistics_max_injections);
 
             // Described from the NumberOfDecimalPlaces property of TestCondition rather than from
             // resource strings.
-            AddVariableDescription(testProperties, "NumberOfDecimalPlaces", RoundDigitsId, ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_RoundDigits);
+            AddVariableDescription(testProperties, "NumberOfDecimalPlaces", RoundDigitsId, ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_round_digits);
 
 
             // Pass and fail action counts are described here, but the report object's switch has
             // no case for them, so their lookup returns null.
             AddVariableDescription(NumberOfPassActionsId, SystemSuitabilityTestVariableResources.NUMBER_OF_IRC_PASS_ACTIONS, SystemSuitabilityTestVariableResources.NUMBER_OF_IRC_PASS_ACTIONS_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_NumberOfPassActions);
+                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_irc_number_pass_actions);
 
             AddVariableDescription(NumberOfFailActionsId, SystemSuitabilityTestVariableResources.NUMBER_OF_IRC_FAIL_ACTIONS, SystemSuitabilityTestVariableResources.NUMBER_OF_IRC_FAIL_ACTIONS_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Definition_NumberOfFailActions);
+                                   ReportValue.ValueType.Number, "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTDefinition_irc_number_fail_actions);
 
             AddVariableDescription(PassActionListId, SystemSuitabilityTestVariableResources.PASS_ACTION_LIST, SystemSuitabilityTestVariableResources.PASS_ACTION_LIST_HEADER,
-                                   ReportValue.ValueType.String, "\"\"", "\"\"", NoParameters, HelpTopicId.RF_SST_Definition_PassActionString);
+                                   ReportValue.ValueType.String, "\"\"", "\"\"", NoParameters, HelpTopicId.RepVar_SSTDefinition_irc_pass_action_list);
 
             AddVariableDescription(FailActionListId, SystemSuitabilityTestVariableResources.FAIL_ACTION_LIST, SystemSuitabilityTestVariableResources.FAIL_ACTION_LIST_HEADER,
-                                   ReportValue.ValueType.String, "\"\"", "\"\"", NoParameters, HelpTopicId.RF_SST_Definition_FailActionString);
+                                   ReportValue.ValueType.String, "\"\"", "\"\"", NoParameters, HelpTopicId.RepVar_SSTDefinition_irc_fail_action_list);
         }
         /// <summary>
         /// Built lazily on first access and then reused; the check and assignment are not

@@ -69,23 +69,23 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
         private static SystemSuitabilityTestResultsReportCategory m_NeutralInstance;
 
         private SystemSuitabilityTestResultsReportCategory()
-            : base(SystemSuitabilityTestVariableResources.NAME_SST_RESULTS_CATEGORY, HelpTopicId.RF_SST_Results_Category)
+            : base(SystemSuitabilityTestVariableResources.NAME_SST_RESULTS_CATEGORY, HelpTopicId.RepVar_SSTResults)
         {
             AddKnownVariableIdentifier(Cm6SampleConditionResultId);
-            AddStringVariableDescription(InjectionConditionId, SystemSuitabilityTestVariableResources.INJECTION_CONDITION, SystemSuitabilityTestVariableResources.INJECTION_CONDITION_HEADER, HelpTopicId.RF_SST_Result_InjectionCondition);
-            AddStringVariableDescription(ResultId, SystemSuitabilityTestVariableResources.RESULT, SystemSuitabilityTestVariableResources.RESULT_HEADER, HelpTopicId.RF_SST_Result_Result);
+            AddStringVariableDescription(InjectionConditionId, SystemSuitabilityTestVariableResources.INJECTION_CONDITION, SystemSuitabilityTestVariableResources.INJECTION_CONDITION_HEADER, HelpTopicId.RepVar_SSTResults_injection_match);
+            AddStringVariableDescription(ResultId, SystemSuitabilityTestVariableResources.RESULT, SystemSuitabilityTestVariableResources.RESULT_HEADER, HelpTopicId.RepVar_SSTResults_result);
             AddKnownVariableIdentifier(Cm6TestValueId);
-            AddStringVariableDescription(EvalResultId, SystemSuitabilityTestVariableResources.EVAL_RESULT, SystemSuitabilityTestVariableResources.EVAL_RESULT_HEADER, HelpTopicId.RF_SST_Result_Evaluation);
+            AddStringVariableDescription(EvalResultId, SystemSuitabilityTestVariableResources.EVAL_RESULT, SystemSuitabilityTestVariableResources.EVAL_RESULT_HEADER, HelpTopicId.RepVar_SSTResults_eval_result);
             AddKnownVariableIdentifier(Cm6ReferenceValueId);
             // Takes zero or one argument, as ReferenceValueParameters describes, and is formatted
             // by default with three decimals.
             AddVariableDescription(ReferenceValueId, SystemSuitabilityTestVariableResources.REFERENCE_VALUE, SystemSuitabilityTestVariableResources.REFERENCE_VALUE_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0.000", CreateAutoParameterDescription(0, 1, typeof(ReferenceValueParameters)), HelpTopicId.RF_SST_Result_ReferenceValue);
+                                   ReportValue.ValueType.Number, "\"\"", "0.000", CreateAutoParameterDescription(0, 1, typeof(ReferenceValueParameters)), HelpTopicId.RepVar_SSTResults_reference_value);
             AddKnownVariableIdentifier(Cm6PeakTextResultId);
-            AddStringVariableDescription(PeakResultId, SystemSuitabilityTestVariableResources.PEAK_RESULT, SystemSuitabilityTestVariableResources.PEAK_RESULT_HEADER, HelpTopicId.RF_SST_Result_Peak);
+            AddStringVariableDescription(PeakResultId, SystemSuitabilityTestVariableResources.PEAK_RESULT, SystemSuitabilityTestVariableResources.PEAK_RESULT_HEADER, HelpTopicId.RepVar_SSTResults_peak_result);
             AddKnownVariableIdentifier(Cm6SmpResultId);
             AddVariableDescription(InjectionEvalResultId, SystemSuitabilityTestVariableResources.INJECTION_EVAL_RESULT, SystemSuitabilityTestVariableResources.INJECTION_EVAL_RESULT_HEADER,
-                                   ReportValue.ValueType.Number, "\"\"", "0.000", NoParameters, HelpTopicId.RF_SST_Result_InjectionEval);
+                                   ReportValue.ValueType.Number, "\"\"", "0.000", NoParameters, HelpTopicId.RepVar_SSTResults_injection_eval_result);
             // The legacy aggregation result ids have no description of their own.
             AddKnownVariableIdentifier(Cm6AggregationAverageId);
             AddKnownVariableIdentifier(Cm6AggregationStdDevId);
@@ -95,12 +95,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
             AddKnownVariableIdentifier(Cm6AggregationMaxId);
             AddKnownVariableIdentifier(Cm6AggregationMinId);
             AddKnownVariableIdentifier(Cm6AggregationCountId);
-            AddStringVariableDescription(MessageId, SystemSuitabilityTestVariableResources.MESSAGE, SystemSuitabilityTestVariableResources.MESSAGE_HEADER, HelpTopicId.RF_SST_Result_Message);
+            AddStringVariableDescription(MessageId, SystemSuitabilityTestVariableResources.MESSAGE, SystemSuitabilityTestVariableResources.MESSAGE_HEADER, HelpTopicId.RepVar_SSTResults_message);
             // Statistics is described with the report value list category as its object
             // description, so it refers to a nested list of values rather than a single number or
             // string.
             AddVariableDescription(StatisticsId, SystemSuitabilityTestVariableResources.STATISTICS, "\"\"", ReportValueListReportCategory.NeutralInstance,
-                                   "\"\"", "0", NoParameters, HelpTopicId.RF_SST_Result_Statistics_Header);
+                                   "\"\"", "0", NoParameters, HelpTopicId.RepVar_SSTResults_statistics);
         }
         /// <summary>
         /// Built lazily and reused, like the definition category, without synchronization.

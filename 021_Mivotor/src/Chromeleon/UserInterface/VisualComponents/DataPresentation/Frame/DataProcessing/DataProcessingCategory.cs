@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             get
             {
-                return HelpTopicId.DATAPRESENTATION_CATEGORY_DATAPROCESSING;
+                return HelpTopicId.Studio_DataProcessing;
             }
         }
 

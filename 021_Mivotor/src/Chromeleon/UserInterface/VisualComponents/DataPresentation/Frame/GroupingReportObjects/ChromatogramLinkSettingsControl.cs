@@ -29,8 +29,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     /// change of UI culture is not reflected.
     /// </summary>
     public static readonly string PageCaption = Properties.Resources.LinkOptionsPropertyPage_Caption;
-    public static readonly Mivotor.Chromeleon.Help.HelpTopicId HelpTopicId_DataProcessing = Mivotor.Chromeleon.Help.HelpTopicId.DtaPrs_DataProcessing_LinkedCards;
-    public static readonly Mivotor.Chromeleon.Help.HelpTopicId HelpTopicId_ReportDesigner = Mivotor.Chromeleon.Help.HelpTopicId.DtaPrs_ReportDesigner_LinkedCards;
+    public static readonly Mivotor.Chromeleon.Help.HelpTopicId HelpTopicId_DataProcessing = Mivotor.Chromeleon.Help.HelpTopicId.ChromatogramLinking_Properties_LinkOptions;
+    public static readonly Mivotor.Chromeleon.Help.HelpTopicId HelpTopicId_ReportDesigner = Mivotor.Chromeleon.Help.HelpTopicId.ChromatogramLinking_Properties_LinkOptions_ReportDesigner;
     #endregion
 
     #region Private constants

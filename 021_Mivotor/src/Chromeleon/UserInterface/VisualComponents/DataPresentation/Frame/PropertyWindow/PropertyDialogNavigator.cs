@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     {
                         return help.GetHelpTopicId(PageIndex);
                     }
-                    return HelpTopicId.NoHelp;
+                    return HelpTopicId.None;
                 }
             }
 

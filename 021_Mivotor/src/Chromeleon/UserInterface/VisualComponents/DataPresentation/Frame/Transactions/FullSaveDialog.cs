@@ -256,7 +256,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private void DisplayHelpTopic()
 		{
-			m_HelpManager.DisplayTopicId(this, HelpTopicId.SaveDialog);
+			m_HelpManager.DisplayTopicId(this, HelpTopicId.Studio_FullSave);
 		}
 
         /// <summary>Initializes the tree's context menu.</summary>

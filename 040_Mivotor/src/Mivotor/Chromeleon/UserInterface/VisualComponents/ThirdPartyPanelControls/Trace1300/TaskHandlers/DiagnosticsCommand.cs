@@ -79,7 +79,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 dialog.HelpButton = true;
                 dialog.HelpRequested += (sender, hlpevent) =>
                 {
-                    ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.Trace1300Diagnostics);
+                    ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.ePanel_Trace1300_Diagnostics);
                     // Handled stops further help handling, so only the diagnostics topic opens.
                     hlpevent.Handled = true;
                 };

@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 dialog.HelpButton = true;
                 dialog.HelpRequested += (sender, hlpevent) =>
                 {
-                    ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.Trace1300LeakCheck);
+                    ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.ePanel_Trace1300_LeakCheck);
                     // Marking the event handled keeps it from being passed on, so only the
                     // leak-check topic opens.
                     hlpevent.Handled = true;

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 dlg.HelpButton = true;
                 dlg.HelpRequested += (object sender, System.Windows.Forms.HelpEventArgs hlpevent)
                     => {
-                        ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.MaintenanceDlg);
+                        ShowHelp(sender as System.Windows.Forms.Control, HelpTopicId.ePanel_Trace1300_Maintenance);
                         // Marking the event handled keeps it from passing on to the parent
                         // control's help handling.
                         hlpevent.Handled = true;

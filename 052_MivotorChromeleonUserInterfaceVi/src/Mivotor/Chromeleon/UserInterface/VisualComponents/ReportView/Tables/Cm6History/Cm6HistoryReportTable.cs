@@ -334,14 +334,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
 
         m_PropertyWindow.SourceName = Properties.Resources.RIBBON_TAB_TITLE_CM6_HISTORY;
 
-        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_OBJECT, typeof(PropertiesObject), Chromeleon.Help.HelpTopicId.PROP_PAGE_CM6HISTORY_OBJECT);
-        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_TIME, typeof(PropertiesTime), Chromeleon.Help.HelpTopicId.PROP_PAGE_CM6HISTORY_TIME);
-        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_USER, typeof(PropertiesUser), Chromeleon.Help.HelpTopicId.PROP_PAGE_CM6HISTORY_USER);
-        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_OPERATION, typeof(PropertiesOperation), Chromeleon.Help.HelpTopicId.PROP_PAGE_CM6HISTORY_OPERATION);
-        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_SORT, typeof(PropertiesSort), Chromeleon.Help.HelpTopicId.PROP_PAGE_CM6HISTORY_SORT);
+        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_OBJECT, typeof(PropertiesObject), Chromeleon.Help.HelpTopicId.RepTab_Cm6History_Objects);
+        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_TIME, typeof(PropertiesTime), Chromeleon.Help.HelpTopicId.RepTab_Cm6History_Time);
+        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_USER, typeof(PropertiesUser), Chromeleon.Help.HelpTopicId.RepTab_Cm6History_User);
+        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_OPERATION, typeof(PropertiesOperation), Chromeleon.Help.HelpTopicId.RepTab_Cm6History_Operation);
+        m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_CM6HISTORY_SORT, typeof(PropertiesSort), Chromeleon.Help.HelpTopicId.RepTab_Cm6History_Sort);
         m_PropertyWindow.Add(Properties.Resources.PAGE_NAME_REPORT_COLUMN,
           () => new PropertyPages.ColumnPropertiesPropertyPage() { ViewModel = new Cm6HistoryReportTableCommands(commandTarget), IsUnitVisible = false},
-          Chromeleon.Help.HelpTopicId.PROP_PAGE_REPORTVIEW_COLUMN);
+          Chromeleon.Help.HelpTopicId.RepTab_Cm6History_ReportColumn);
       }
 
       m_PropertyWindow.ChangeCommandTarget = commandTarget;
