@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             // rejected.
             var detection = DetectionParametersLocation.GetLocation(source);
 
-            if (detection.Algorithm != DetectionAlgorithmMode.SmartDetection)
+            if (detection.Algorithm != DetectionAlgorithmMode.Smart)
             {
                 throw new ArgumentException(Resources.ErrorSmartDetectionMustBeEnabled);
             }

@@ -35,13 +35,7 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     UnknownEnumValue,
 
-    // Names the processing method objects use; where an existing value means the same, the name stands for it.
-    General = Classic,
-    ChromPeakDetection = Classic,
-    GeneralExcludeAndAdjust = Smart,
-    SmartDetection = Smart,
-    TraceAndDad = Smart,
-    Icis = ICIS,
+    // Detection modes the processing method objects name that have no value above.
     Cobra = 5,
     GeneralExcludeAndAshPeaks = 6,
     AiAdvisor = 7,

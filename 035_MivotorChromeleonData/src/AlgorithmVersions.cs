@@ -167,8 +167,8 @@ namespace Mivotor.Chromeleon.Data
             ApplyInitialVersion();
 
             // The notification from ApplyInitialVersion is the only one raised by this method.
-            m_Versions[DetectionAlgorithmMode.General] = KnownAlgorithmVersions.Classic72;
-            m_Versions[DetectionAlgorithmMode.GeneralExcludeAndAdjust] = KnownAlgorithmVersions.Smart72;
+            m_Versions[DetectionAlgorithmMode.Classic] = KnownAlgorithmVersions.Classic72;
+            m_Versions[DetectionAlgorithmMode.Smart] = KnownAlgorithmVersions.Smart72;
         }
 
         #endregion

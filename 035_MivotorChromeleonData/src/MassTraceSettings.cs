@@ -152,7 +152,7 @@ namespace Mivotor.Chromeleon.Data
 						m_Detection = new MsDetection(m_Detection, ProcessingMethod);
 					}
 					if (ProcessingMethod != null)
-						UpgradeSmartDetectionAlgorithmVersion(ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.TraceAndDad], false);
+						UpgradeSmartDetectionAlgorithmVersion(ProcessingMethod.AlgorithmVersions[DetectionAlgorithmMode.Smart], false);
 					m_Detection.PropertyChanged += OnDetectionPropertyChanged;
 				}
 				return m_Detection;

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.Data
     /// deserialization-only instance starts as Icis.
     /// </summary>
     [CmDataMember(MemberName = "Algorithm")]
-    private readonly EnumSerializationAdapter<DetectionAlgorithmMode> m_Algorithm = new EnumSerializationAdapter<DetectionAlgorithmMode>(DetectionAlgorithmMode.Icis);
+    private readonly EnumSerializationAdapter<DetectionAlgorithmMode> m_Algorithm = new EnumSerializationAdapter<DetectionAlgorithmMode>(DetectionAlgorithmMode.ICIS);
 
     /// <summary>
     /// These names are the serialized member keys in ReadFrom and WriteTo and the property names in
@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Data
               m_GenesisDetection = new GenesisDetection(genesisDetection);
             }
             break;
-          case DetectionAlgorithmMode.Icis:
+          case DetectionAlgorithmMode.ICIS:
             if (msDetection.Icis is IcisDetection icisDetection)
             {
               m_IcisDetection = new IcisDetection(icisDetection);
@@ -382,7 +382,7 @@ namespace Mivotor.Chromeleon.Data
       if (!minimal || Algorithm == DetectionAlgorithmMode.Genesis)
         target.WriteObject(PropertyGenesis, m_GenesisDetection);
 
-      if (!minimal || Algorithm == DetectionAlgorithmMode.Icis)
+      if (!minimal || Algorithm == DetectionAlgorithmMode.ICIS)
         target.WriteObject(PropertyIcis, m_IcisDetection);
     }
 

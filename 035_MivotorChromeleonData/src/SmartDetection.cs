@@ -379,7 +379,7 @@ namespace Mivotor.Chromeleon.Data
                 if (value != null && value.AlgorithmVersions != null)
                 {
                     // Passing false switches the lists without any change or bulk events.
-                    var version = value.AlgorithmVersions[DetectionAlgorithmMode.SmartDetection];
+                    var version = value.AlgorithmVersions[DetectionAlgorithmMode.Smart];
                     UpgradeToAlgorithmVersion(version, false);
                 }
             }

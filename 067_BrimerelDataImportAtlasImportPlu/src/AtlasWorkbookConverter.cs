@@ -660,7 +660,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 m_MethodDataItems[processingMethod] = mthData;
 
                 // SMARTDETECTION Peak Cutting
-                processingMethod.DetectionAlgorithm = DetectionAlgorithmMode.SmartDetection;
+                processingMethod.DetectionAlgorithm = DetectionAlgorithmMode.Smart;
                 // Every interval group adds a peak cut at its start and its end, both converted
                 // from seconds to minutes.
                 foreach (cfs_gidm_data groupIdentification in mthData.GidmEntries)

@@ -73,12 +73,25 @@ namespace Agilent.InstrumentControl.Framework
       set { m_Status = value; OnUI(Show); }
     }
 
+    /// <summary>
+    /// Shows a change on the thread of the control's window, without waiting for it; before the window exists, what
+    /// has changed is shown once the window is made (so no window is made on a worker thread, whose end would leave
+    /// every later change waiting).
+    /// </summary>
     private void OnUI(Action action)
     {
-      if (IsHandleCreated && InvokeRequired)
-        Invoke(action);
+      if (!IsHandleCreated)
+        return;
+      if (InvokeRequired)
+        BeginInvoke(action);
       else
         action();
+    }
+
+    protected override void OnHandleCreated(EventArgs e)
+    {
+      base.OnHandleCreated(e);
+      Show();
     }
 
     private string NameOf(string deviceID)

@@ -508,7 +508,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         private PeakPuritySettings MapDetectionSettings(CmQntFile cm6QntFile, ProcessingMethodData methodData)
         {
             var peakPurity = new PeakPuritySettings();
-            methodData.AlgorithmMode = DetectionAlgorithmMode.ChromPeakDetection;
+            methodData.AlgorithmMode = DetectionAlgorithmMode.Classic;
 
             var list = methodData.DetectionSettings;
             var detectionParameterValueTypes = m_DetectionDefaults.FieldTypes["ParameterValue"];

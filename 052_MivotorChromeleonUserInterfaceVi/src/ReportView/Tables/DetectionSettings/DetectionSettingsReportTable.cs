@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 					set = SetRetentionTimeColumnHeaderDimension(item);
 					break;
 				}
-			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.SmartDetection) {
+			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.Smart) {
 				foreach (var item in method.SmartDetection.SmartDetectionSettings) {
 					set = SetRetentionTimeColumnHeaderDimension(item);
 					if (set) {
@@ -269,7 +269,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				// The row count must match exactly what RenderDetectionSettingsReportTableRows
 				// writes, or rows are left empty or overflow.
 				rows = method.DetectionSettings.Count;
-			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.SmartDetection) {
+			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.Smart) {
 				rows = method.SmartDetection.SmartDetectionSettings.Count;
 
 				if (HasGeneralCobraDetectionSettings(method)) {
@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 					SetBodyCellValue(rowIndex, ParameterNameColumnIndex, setting.ParameterName.ToLocalizedString());
 					rowIndex += 1;
 				}
-			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.SmartDetection) {
+			} else if (method.DetectionAlgorithm == DetectionAlgorithmMode.Smart) {
 				if (HasGeneralCobraDetectionSettings(method)) {
 					// General rows come before the per-signal rows, and rowIndex continues after
 					// them.
@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		private static bool HasGeneralCobraDetectionSettings(IProcessingMethod method)
 		{
 			// General rows exist only for smart detection versions up to Smart72.
-			return method.AlgorithmVersions[DetectionAlgorithmMode.SmartDetection] <= KnownAlgorithmVersions.Smart72;
+			return method.AlgorithmVersions[DetectionAlgorithmMode.Smart] <= KnownAlgorithmVersions.Smart72;
 		}
 
 		/// <summary>

@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // RenderIcisDetectionSettings.
                 tableRowsCount = NumberOfGenesisSettings;
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Icis)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.ICIS)
             {
                 tableRowsCount = NumberOfIcisSettings;
             }
@@ -798,7 +798,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     curRow = curRow + 1;
                 }
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Icis)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.ICIS)
             {
                 // Render Icis detection settings
                 curRow = RenderIcisDetectionSettings(detectionSettings, startRow);

@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             if (method == null) throw new ArgumentNullException("method");
 
-            if (Algorithm != DetectionAlgorithmMode.SmartDetection)
+            if (Algorithm != DetectionAlgorithmMode.Smart)
             {
                 throw new InvalidOperationException("DetectionAlgorithm must be Smart, but was "
                     + Algorithm);
@@ -292,7 +292,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             if (method == null) throw new ArgumentNullException("method");
 
-            if (Algorithm != DetectionAlgorithmMode.Icis)
+            if (Algorithm != DetectionAlgorithmMode.ICIS)
             {
                 throw new InvalidOperationException("DetectionAlgorithm must be ICIS, but was "
                     + Algorithm);
@@ -348,8 +348,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                 {
                     case DetectionAlgorithmMode.Classic: return GetClassicDetectionSettings(method);
                     case DetectionAlgorithmMode.Genesis: return GetGenesisDetection(method);
-                    case DetectionAlgorithmMode.Icis: return GetIcisDetection(method);
-                    case DetectionAlgorithmMode.SmartDetection: return GetSmartDetection(method);
+                    case DetectionAlgorithmMode.ICIS: return GetIcisDetection(method);
+                    case DetectionAlgorithmMode.Smart: return GetSmartDetection(method);
                 }
             }
 
