@@ -289,18 +289,6 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         [CmDataMember(MemberName = "DefaultUnit")]
         private string m_DefaultUnit = string.Empty;
 
-        [CmDataMember(MemberName = "DefaultMinimum")]
-        private double? m_DefaultMinimum;
-
-        [CmDataMember(MemberName = "DefaultMaximum")]
-        private double? m_DefaultMaximum;
-
-        [CmDataMember(MemberName = "DiscreteMinimumValues")]
-        private DiscreteValueCollection<double> m_DiscreteMinimumValues;
-
-        [CmDataMember(MemberName = "DiscreteMaximumValues")]
-        private DiscreteValueCollection<double> m_DiscreteMaximumValues;
-
         [CmDataMember(MemberName = "DiscreteValues")]
         private DiscreteValueCollection<double> m_DiscreteValues = new DiscreteValueCollection<double>();
 
