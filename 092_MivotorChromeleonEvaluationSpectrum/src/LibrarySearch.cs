@@ -84,10 +84,7 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             return hits;
         }
 
-        /// <summary>
-        /// The libraries of the active references: an absolute URL as it is, a relative one below the
-        /// sequence of the processing method.
-        /// </summary>
+        /// <summary>The libraries of the active references.</summary>
         internal static List<ISpectraLibrary> ResolveLibraries(IProcessingMethod method, IEnumerable<IScreeningLibraryReference> references)
         {
             var libraries = new List<ISpectraLibrary>();
@@ -97,31 +94,42 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             }
             foreach (IScreeningLibraryReference reference in references)
             {
-                if (reference == null || !reference.IsActive || reference.Url == null)
+                ISpectraLibrary library = reference == null || !reference.IsActive ? null : TryResolveSpectraLibrary(method, reference);
+                if (library != null)
                 {
-                    continue;
-                }
-                Uri url = reference.Url;
-                if (!url.IsAbsoluteUri)
-                {
-                    IDataItem item = method;
-                    while (item != null && !(item is ISequence))
-                    {
-                        item = item.Parent;
-                    }
-                    if (item == null || item.Url == null)
-                    {
-                        continue;
-                    }
-                    url = new Uri(item.Url.OriginalString + Path.AltDirectorySeparatorChar + url.OriginalString);
-                }
-                IDataItem library;
-                if (ItemCache.TryGetItem(url, out library) && library is ISpectraLibrary)
-                {
-                    libraries.Add((ISpectraLibrary)library);
+                    libraries.Add(library);
                 }
             }
             return libraries;
+        }
+
+        /// <summary>
+        /// Resolves a library reference of the processing method: an absolute URL as it is, a relative one
+        /// below the sequence of the processing method.
+        /// </summary>
+        /// <returns>The spectral library; null when the reference does not lead to one.</returns>
+        public static ISpectraLibrary TryResolveSpectraLibrary(IProcessingMethod method, IScreeningLibraryReference reference)
+        {
+            if (reference == null || reference.Url == null)
+            {
+                return null;
+            }
+            Uri url = reference.Url;
+            if (!url.IsAbsoluteUri)
+            {
+                IDataItem item = method;
+                while (item != null && !(item is ISequence))
+                {
+                    item = item.Parent;
+                }
+                if (item == null || item.Url == null)
+                {
+                    return null;
+                }
+                url = new Uri(item.Url.OriginalString + Path.AltDirectorySeparatorChar + url.OriginalString);
+            }
+            IDataItem library;
+            return ItemCache.TryGetItem(url, out library) ? library as ISpectraLibrary : null;
         }
 
         /// <summary>The factor that scales the library spectrum to the peak spectrum (least squares at the library's points).</summary>

@@ -9,20 +9,19 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
     /// </summary>
     public sealed class Outcome
     {
-        public static readonly Outcome NotExecuted = new Outcome("NotExecuted", false, false, 0);
-        public static readonly Outcome Passed = new Outcome("Passed", true, true, 1);
-        public static readonly Outcome Failed = new Outcome("Failed", true, false, 3);
+        public static readonly Outcome NotExecuted = new Outcome("NotExecuted", false, 0);
+        public static readonly Outcome Passed = new Outcome("Passed", true, 1);
+        public static readonly Outcome Failed = new Outcome("Failed", true, 3);
 
-        private static readonly Outcome s_IncomputablePassed = new Outcome("Incomputable", true, true, 2);
-        private static readonly Outcome s_IncomputableFailed = new Outcome("Incomputable", true, false, 4);
+        private static readonly Outcome s_IncomputablePassed = new Outcome("Incomputable", true, 2);
+        private static readonly Outcome s_IncomputableFailed = new Outcome("Incomputable", true, 4);
 
         private readonly string m_Name;
 
-        private Outcome(string name, bool isExecuted, bool isPassed, int severity)
+        private Outcome(string name, bool isExecuted, int severity)
         {
             m_Name = name;
             IsExecuted = isExecuted;
-            IsPassed = isPassed;
             Severity = severity;
         }
 
@@ -35,8 +34,6 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
         }
 
         public bool IsExecuted { get; }
-
-        public bool IsPassed { get; }
 
         public bool IsIncomputable => this == s_IncomputablePassed || this == s_IncomputableFailed;
 
