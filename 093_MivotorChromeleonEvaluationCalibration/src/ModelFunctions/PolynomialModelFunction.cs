@@ -36,11 +36,6 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration.ModelFunctions
             get { return m_Coefficients.Length - 1; }
         }
 
-        public bool HasOffset
-        {
-            get { return m_HasOffset; }
-        }
-
         public CalibrationBaseFunction BaseFunction
         {
             get { return m_BaseFunction; }

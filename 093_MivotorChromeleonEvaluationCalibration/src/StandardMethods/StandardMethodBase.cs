@@ -118,14 +118,6 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration.StandardMethods
             m_IstdComponent = istdComponent;
         }
 
-        /// <summary>
-        /// The internal standard.
-        /// </summary>
-        public IComponent IstdComponent
-        {
-            get { return m_IstdComponent; }
-        }
-
         public override bool RequiresAssociatedIstdPeak
         {
             get { return true; }

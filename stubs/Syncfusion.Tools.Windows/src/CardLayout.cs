@@ -12,8 +12,6 @@ namespace Syncfusion.Windows.Forms.Tools
     public class CardLayout : Component, ISupportInitialize
     {
         private readonly Dictionary<Control, string> m_CardNames = new Dictionary<Control, string>();
-        private readonly Dictionary<Control, Size> m_MinimumSizes = new Dictionary<Control, Size>();
-        private readonly Dictionary<Control, Size> m_PreferredSizes = new Dictionary<Control, Size>();
         private Control m_ContainerControl;
         private string m_SelectedCard;
 
@@ -66,32 +64,14 @@ namespace Syncfusion.Windows.Forms.Tools
             ShowSelectedCard();
         }
 
-        public string GetCardName(Control control)
-        {
-            string name;
-            return m_CardNames.TryGetValue(control, out name) ? name : null;
-        }
-
+        /// <summary>The selected card fills the container's display area, so its sizes are not kept.</summary>
         public void SetMinimumSize(Control control, Size size)
         {
-            m_MinimumSizes[control] = size;
         }
 
-        public Size GetMinimumSize(Control control)
-        {
-            Size size;
-            return m_MinimumSizes.TryGetValue(control, out size) ? size : Size.Empty;
-        }
-
+        /// <summary>The selected card fills the container's display area, so its sizes are not kept.</summary>
         public void SetPreferredSize(Control control, Size size)
         {
-            m_PreferredSizes[control] = size;
-        }
-
-        public Size GetPreferredSize(Control control)
-        {
-            Size size;
-            return m_PreferredSizes.TryGetValue(control, out size) ? size : Size.Empty;
         }
 
         private void OnContainerLayout(object sender, LayoutEventArgs e)
