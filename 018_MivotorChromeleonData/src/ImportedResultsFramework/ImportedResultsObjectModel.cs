@@ -381,17 +381,6 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
         {
             return Baselines.All(b => b.IsValid()) && PeakResults.IsValid();
         }
-
-        internal void AddMetaData(IAdditionalValueMetaData metaData)
-        {
-            (m_MetaData ?? (m_MetaData = new List<ImportedValueMetaData>())).Add(new ImportedValueMetaData
-            {
-                Category = metaData.Category, FormulaId = metaData.FormulaId, VariableName = metaData.VariableName,
-                VariableHeader = metaData.VariableHeader, Unit = metaData.Unit, Format = metaData.Format, DataType = metaData.DataType,
-                CmFormulaId = metaData.CmFormulaId, CmArguments = metaData.CmArguments, ParamQualTypeName = metaData.ParamQualTypeName,
-                EditorQualTypeName = metaData.EditorQualTypeName, MinParamCount = metaData.MinParamCount, MaxParamCount = metaData.MaxParamCount
-            });
-        }
     }
 
     [DataContract(Namespace = ImportedResultsHelper.XmlNamespace)]
