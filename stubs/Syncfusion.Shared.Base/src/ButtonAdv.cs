@@ -9,6 +9,18 @@ namespace Syncfusion.Windows.Forms
         Classic,
         Office2007,
         Metro,
+        ThemesOffice2007,
+        ThemesOffice2007DarkBlue,
+    }
+
+    public enum ButtonAdvBorderStyle
+    {
+        Default,
+        None,
+        Flat,
+        Solid,
+        Raised,
+        Sunken,
     }
 
     public enum Office2007Theme
@@ -29,6 +41,8 @@ namespace Syncfusion.Windows.Forms
         VS2003,
         Violet,
         VistaGlass,
+        None,
+        NormalColor,
         Default = Blue,
     }
 
@@ -66,5 +80,7 @@ namespace Syncfusion.Windows.Forms
         public Office2007Theme Office2007ColorScheme { get; set; }
 
         public bool UseVisualStyle { get; set; }
+
+        public ButtonAdvBorderStyle BorderStyleAdv { get; set; }
     }
 }

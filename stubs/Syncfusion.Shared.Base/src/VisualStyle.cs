@@ -40,6 +40,10 @@ namespace Syncfusion.Drawing
         None,
         Horizontal,
         Vertical,
+        ForwardDiagonal,
+        BackwardDiagonal,
+        PathRectangle,
+        PathEllipse,
     }
 
     /// <summary>A solid or two-color gradient fill.</summary>
@@ -58,6 +62,35 @@ namespace Syncfusion.Drawing
             BackColor = backColor;
         }
 
+        /// <summary>A gradient through the colors, from the first to the last.</summary>
+        public BrushInfo(GradientStyle gradientStyle, Color[] colors)
+            : this(gradientStyle, colors.Length > 0 ? colors[0] : Color.Empty, colors.Length > 0 ? colors[colors.Length - 1] : Color.Empty)
+        {
+        }
+
+        /// <summary>Fills the rectangle with this brush: one color, or the gradient from ForeColor to BackColor.</summary>
+        public void Fill(Graphics graphics, Rectangle bounds)
+        {
+            if (bounds.Width <= 0 || bounds.Height <= 0)
+            {
+                return;
+            }
+            if (GradientStyle == GradientStyle.None || ForeColor == BackColor)
+            {
+                using (var brush = new SolidBrush(BackColor))
+                {
+                    graphics.FillRectangle(brush, bounds);
+                }
+                return;
+            }
+            float angle = GradientStyle == GradientStyle.Horizontal ? 0f
+                : GradientStyle == GradientStyle.ForwardDiagonal ? 45f
+                : GradientStyle == GradientStyle.BackwardDiagonal ? 135f : 90f;
+            using (var brush = new System.Drawing.Drawing2D.LinearGradientBrush(bounds, ForeColor, BackColor, angle))
+            {
+                graphics.FillRectangle(brush, bounds);
+            }
+        }
         public GradientStyle GradientStyle { get; }
 
         public Color ForeColor { get; }

@@ -1,0 +1,759 @@
+// Stand-in for Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl and its GridTableControl
+// (Syncfusion.Grid.Grouping.Windows): a grid over a list (DataSource) drawn by the plain grid's view. A
+// click on a record selects it (SelectedRecords, as TableOptions.ListBoxSelectionMode says, or the
+// model's row selections) and makes it current; a click on a column header sorts by the column (where
+// sorting is allowed), on a group caption expands or collapses the group, on a filter bar cell lists the
+// column's values to filter by. The table control's events are told again by the grouping control as
+// TableControlXxx, with the table control and the plain grid's arguments.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Syncfusion.Grouping;
+
+namespace Syncfusion.Windows.Forms.Grid.Grouping
+{
+    public class GridTableControl : GridControlBase
+    {
+        private readonly GridGroupingControl m_Grid;
+        private int m_AnchorRow = -1;
+
+        internal GridTableControl(GridGroupingControl grid, GridTableModel model)
+            : base(model)
+        {
+            m_Grid = grid;
+        }
+
+        public GridGroupingControl GroupingControl
+        {
+            get { return m_Grid; }
+        }
+
+        public GridTable Table
+        {
+            get { return m_Grid.Table; }
+        }
+
+        public GridTableDescriptor TableDescriptor
+        {
+            get { return m_Grid.TableDescriptor; }
+        }
+
+        public new GridTableModel Model
+        {
+            get { return (GridTableModel)base.Model; }
+        }
+
+        public bool IsRightToLeft
+        {
+            get { return RightToLeft == RightToLeft.Yes; }
+        }
+
+        public bool ShowRowHeaderErrorIcon { get; set; }
+
+        /// <summary>The style of a shown cell.</summary>
+        public GridTableCellStyleInfo GetTableViewStyleInfo(int rowIndex, int colIndex)
+        {
+            return Model.GetTableCellStyle(rowIndex, colIndex);
+        }
+
+        protected override GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
+        {
+            return GetTableViewStyleInfo(rowIndex, colIndex);
+        }
+
+        /// <summary>The client point of a point of the grid's area (the same here).</summary>
+        public Point GridPointToClient(Point point)
+        {
+            return point;
+        }
+
+        protected override bool IsRowSelected(int rowIndex)
+        {
+            if (rowIndex < 0 || rowIndex >= Table.DisplayElements.Count)
+            {
+                return false;
+            }
+            Record record = Table.DisplayElements[rowIndex].GetRecord();
+            if (TableDescriptor.TableOptions.ListBoxSelectionMode != SelectionMode.None)
+            {
+                return record != null && Table.SelectedRecords.Contains(record);
+            }
+            return base.IsRowSelected(rowIndex);
+        }
+
+        /// <summary>Selects the clicked record (see the file's head) and makes it current.</summary>
+        protected override void OnCellSelect(int row, int col, MouseEventArgs e)
+        {
+            Element element = row >= 0 && row < Table.DisplayElements.Count ? Table.DisplayElements[row] : null;
+            Record record = element == null ? null : element.GetRecord();
+            SelectionMode mode = TableDescriptor.TableOptions.ListBoxSelectionMode;
+            if (record == null || mode == SelectionMode.None || TableDescriptor.TableOptions.AllowSelection == GridSelectionFlags.None)
+            {
+                if (record != null || element != null && element.Kind == DisplayElementKind.AddNewRecord)
+                {
+                    base.OnCellSelect(row, col, e);
+                    Table.CurrentRecord = record;
+                }
+                return;
+            }
+            bool control = (ModifierKeys & Keys.Control) != 0;
+            bool shift = (ModifierKeys & Keys.Shift) != 0;
+            if (mode == SelectionMode.MultiSimple || mode == SelectionMode.MultiExtended && control)
+            {
+                if (!Table.SelectedRecords.Remove(record))
+                {
+                    Table.SelectedRecords.Add(record);
+                }
+                m_AnchorRow = row;
+            }
+            else if (mode == SelectionMode.MultiExtended && shift && m_AnchorRow >= 0)
+            {
+                Table.SelectedRecords.Clear();
+                for (int index = Math.Min(m_AnchorRow, row); index <= Math.Max(m_AnchorRow, row); index++)
+                {
+                    Record inRange = index < Table.DisplayElements.Count ? Table.DisplayElements[index].GetRecord() : null;
+                    if (inRange != null)
+                    {
+                        Table.SelectedRecords.Add(inRange);
+                    }
+                }
+            }
+            else
+            {
+                if (Table.SelectedRecords.Count != 1 || !Table.SelectedRecords.Contains(record))
+                {
+                    Table.SelectedRecords.Clear();
+                    Table.SelectedRecords.Add(record);
+                }
+                m_AnchorRow = row;
+            }
+            CurrentCell.MoveTo(row, col);
+            Table.CurrentRecord = record;
+        }
+
+        /// <summary>Clicks on headers sort, on captions expand or collapse, on the filter bar filter.</summary>
+        protected override void OnCellClick(GridCellClickEventArgs e)
+        {
+            base.OnCellClick(e);
+            m_Grid.RaiseTableControlCellClick(new GridTableControlCellClickEventArgs(this, e));
+            if (e.Cancel || e.RowIndex < 0 || e.RowIndex >= Table.DisplayElements.Count)
+            {
+                return;
+            }
+            Element element = Table.DisplayElements[e.RowIndex];
+            GridColumnDescriptor column = TableDescriptor.ColIndexToColumn(e.ColIndex);
+            switch (element.Kind)
+            {
+                case DisplayElementKind.ColumnHeader:
+                    if (column != null && column.AllowSort && TableDescriptor.TableOptions.AllowSortColumns)
+                    {
+                        SortBy(column);
+                    }
+                    break;
+                case DisplayElementKind.Caption:
+                    if (element.ParentGroup != null && !element.ParentGroup.IsTopLevelGroup)
+                    {
+                        element.ParentGroup.SetExpanded(!element.ParentGroup.IsExpanded, true, true);
+                    }
+                    break;
+                case DisplayElementKind.TopLevelFilterBar:
+                case DisplayElementKind.FilterBar:
+                    if (column != null)
+                    {
+                        ShowFilterChoices(column, e.RowIndex, e.ColIndex);
+                    }
+                    break;
+            }
+        }
+
+        private void SortBy(GridColumnDescriptor column)
+        {
+            SortColumnDescriptorCollection sorted = TableDescriptor.SortedColumns;
+            SortColumnDescriptor current = sorted[column.Name];
+            ListSortDirection direction = current != null && current.SortDirection == ListSortDirection.Ascending
+                ? ListSortDirection.Descending
+                : ListSortDirection.Ascending;
+            if (!TableDescriptor.TableOptions.AllowMultiColumnSort || (ModifierKeys & Keys.Control) == 0)
+            {
+                sorted.Clear();
+            }
+            else if (current != null)
+            {
+                sorted.Remove(column.Name);
+            }
+            sorted.Add(column.Name, direction);
+        }
+
+        /// <summary>Lists "(All)" and the column's values; the chosen value becomes the column's record filter.</summary>
+        private void ShowFilterChoices(GridColumnDescriptor column, int row, int col)
+        {
+            string field = column.MappingName ?? column.Name;
+            var menu = new ContextMenuStrip();
+            menu.Items.Add("(All)", null, (sender, e) => TableDescriptor.RecordFilters.Remove(field));
+            var values = Table.UnsortedRecords.Select(r => r.GetValue(field)).Where(v => v != null)
+                .GroupBy(v => Convert.ToString(v)).OrderBy(g => g.Key, StringComparer.CurrentCultureIgnoreCase);
+            foreach (var value in values)
+            {
+                object compare = value.First();
+                menu.Items.Add(value.Key, null, (sender, e) =>
+                {
+                    TableDescriptor.RecordFilters.Remove(field);
+                    TableDescriptor.RecordFilters.Add(new RecordFilterDescriptor(field, new FilterCondition(FilterCompareOperator.Equals, compare)));
+                });
+            }
+            Rectangle bounds = RangeInfoToRectangle(GridRangeInfo.Cell(row, col));
+            menu.Show(this, new Point(bounds.Left, bounds.Bottom));
+        }
+
+        protected override void OnCellDoubleClick(GridCellClickEventArgs e)
+        {
+            base.OnCellDoubleClick(e);
+            m_Grid.RaiseTableControlCellDoubleClick(new GridTableControlCellClickEventArgs(this, e));
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            m_Grid.RaiseTableControlKeyDown(new GridTableControlKeyEventArgs(this, e));
+            if (e.Handled)
+            {
+                return;
+            }
+            if (e.KeyCode == Keys.Delete && !CurrentCell.IsEditing)
+            {
+                m_Grid.RaiseDeleteKey(e);
+                if (e.Handled)
+                {
+                    return;
+                }
+            }
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnDrawCell(GridDrawCellEventArgs e)
+        {
+            base.OnDrawCell(e);
+            m_Grid.RaiseTableControlDrawCell(new GridTableControlDrawCellEventArgs(this, e));
+        }
+
+        protected override void OnCellDrawn(GridDrawCellEventArgs e)
+        {
+            base.OnCellDrawn(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCellDrawnHandler, new GridTableControlDrawCellEventArgs(this, e));
+        }
+
+        protected override void OnDrawCellDisplayText(GridDrawCellDisplayTextEventArgs e)
+        {
+            base.OnDrawCellDisplayText(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlDrawCellDisplayTextHandler, new GridTableControlDrawCellDisplayTextEventArgs(this, e));
+        }
+
+        protected override void OnCellMouseDown(GridCellMouseEventArgs e)
+        {
+            base.OnCellMouseDown(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCellMouseDownHandler, new GridTableControlCellMouseEventArgs(this, e));
+        }
+
+        protected override void OnCellMouseHoverEnter(GridCellMouseEventArgs e)
+        {
+            base.OnCellMouseHoverEnter(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCellMouseHoverEnterHandler, new GridTableControlCellMouseEventArgs(this, e));
+        }
+
+        protected override void OnCellMouseHoverLeave(GridCellMouseEventArgs e)
+        {
+            base.OnCellMouseHoverLeave(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCellMouseHoverLeaveHandler, new GridTableControlCellMouseEventArgs(this, e));
+        }
+
+        protected override void OnResizingColumns(GridResizingColumnsEventArgs e)
+        {
+            base.OnResizingColumns(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlResizingColumnsHandler, new GridTableControlResizingColumnsEventArgs(this, e));
+            GridColumnDescriptor column = TableDescriptor.ColIndexToColumn(e.Columns.Left);
+            if (!e.Cancel && column != null)
+            {
+                column.Width = e.Width;
+            }
+        }
+
+        protected override void OnCurrentCellMoved(GridCurrentCellMovedEventArgs e)
+        {
+            base.OnCurrentCellMoved(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellMovedHandler, new GridTableControlCurrentCellMovedEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellActivating(GridCurrentCellActivatingEventArgs e)
+        {
+            base.OnCurrentCellActivating(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatingHandler, new GridTableControlCurrentCellActivatingEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellValidateString(GridCurrentCellValidateStringEventArgs e)
+        {
+            base.OnCurrentCellValidateString(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellValidateStringHandler, new GridTableControlCurrentCellValidateStringEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellValidating(CancelEventArgs e)
+        {
+            base.OnCurrentCellValidating(e);
+            var args = new GridTableControlCancelEventArgs(this, e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellValidatingHandler, args);
+            e.Cancel |= args.Cancel;
+        }
+
+        protected override void OnCurrentCellErrorMessage(GridCurrentCellErrorMessageEventArgs e)
+        {
+            base.OnCurrentCellErrorMessage(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellErrorMessageHandler, new GridTableControlCurrentCellErrorMessageEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellAcceptedChanges(EventArgs e)
+        {
+            base.OnCurrentCellAcceptedChanges(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellAcceptedChangesHandler, new GridTableControlCancelEventArgs(this, new CancelEventArgs()));
+        }
+
+        protected override void OnCurrentCellEditingComplete(EventArgs e)
+        {
+            base.OnCurrentCellEditingComplete(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellEditingCompleteHandler, new GridTableControlEventArgs(this));
+        }
+
+        protected override void OnCurrentCellKeyDown(KeyEventArgs e)
+        {
+            base.OnCurrentCellKeyDown(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellKeyDownHandler, new GridTableControlKeyEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellShowingDropDown(GridCurrentCellShowingDropDownEventArgs e)
+        {
+            base.OnCurrentCellShowingDropDown(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellShowingDropDownHandler, new GridTableControlCurrentCellShowingDropDownEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellCloseDropDown(PopupClosedEventArgs e)
+        {
+            base.OnCurrentCellCloseDropDown(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellCloseDropDownHandler, new GridTableControlPopupClosedEventArgs(this, e));
+        }
+
+        protected override void OnPushButtonClick(GridCellPushButtonClickEventArgs e)
+        {
+            base.OnPushButtonClick(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlPushButtonClickHandler, new GridTableControlCellPushButtonClickEventArgs(this, e));
+        }
+    }
+
+    public class GridGroupingControl : Control, ISupportInitialize
+    {
+        private readonly GridTableDescriptor m_TableDescriptor = new GridTableDescriptor();
+        private readonly GridTable m_Table;
+        private readonly GridTableModel m_TableModel;
+        private readonly GridTableControl m_TableControl;
+        private object m_DataSource;
+        private int m_UpdateCount;
+
+        public GridGroupingControl()
+        {
+            m_Table = new GridTable(m_TableDescriptor);
+            m_TableModel = new GridTableModel(this);
+            m_TableModel.Rows.HeaderCount = 0;
+            m_TableModel.Cols.HeaderCount = 0;
+            m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
+            m_Table.DisplayElementsChanged += (sender, e) => OnTableChanged();
+            m_TableDescriptor.ColumnsChanged += (sender, e) => OnTableChanged();
+            Controls.Add(m_TableControl);
+            m_TableDescriptor.FirstItem = () => m_Table.SourceList != null && m_Table.SourceList.Count > 0 ? m_Table.SourceList[0] : null;
+        }
+
+        public event GridTableCellStyleInfoEventHandler QueryCellStyleInfo;
+
+        public event GridTableQueryCoveredRangeEventHandler QueryCoveredRange;
+
+        public event GridTableControlCellClickEventHandler TableControlCellClick;
+
+        public event GridTableControlCellClickEventHandler TableControlCellDoubleClick;
+
+        public event GridTableControlDrawCellEventHandler TableControlDrawCell;
+
+        public event GridTableControlKeyEventHandler TableControlKeyDown;
+
+        /// <summary>Raised when Delete is pressed on the table while no cell is being edited.</summary>
+        public event KeyEventHandler DeleteKeyPressed;
+
+        public event SelectedRecordsChangedEventHandler SelectedRecordsChanging
+        {
+            add { m_Table.SelectedRecordsChanging += value; }
+            remove { m_Table.SelectedRecordsChanging -= value; }
+        }
+
+        public event SelectedRecordsChangedEventHandler SelectedRecordsChanged
+        {
+            add { m_Table.SelectedRecordsChanged += value; }
+            remove { m_Table.SelectedRecordsChanged -= value; }
+        }
+
+        public event FieldValueEventHandler QueryValue
+        {
+            add { m_Table.QueryValue += value; }
+            remove { m_Table.QueryValue -= value; }
+        }
+
+        public event FieldValueEventHandler SaveValue
+        {
+            add { m_Table.SaveValue += value; }
+            remove { m_Table.SaveValue -= value; }
+        }
+
+        public event GroupEventHandler GroupExpanded
+        {
+            add { m_Table.GroupExpanded += value; }
+            remove { m_Table.GroupExpanded -= value; }
+        }
+
+        public event GroupEventHandler GroupCollapsed
+        {
+            add { m_Table.GroupCollapsed += value; }
+            remove { m_Table.GroupCollapsed -= value; }
+        }
+
+        public event TableListChangedEventHandler SourceListListChangedCompleted
+        {
+            add { m_Table.SourceListListChangedCompleted += value; }
+            remove { m_Table.SourceListListChangedCompleted -= value; }
+        }
+
+        public event RecordValueChangingEventHandler RecordValueChanging
+        {
+            add { m_Table.RecordValueChanging += value; }
+            remove { m_Table.RecordValueChanging -= value; }
+        }
+
+        public event RecordValueChangedEventHandler RecordValueChanged
+        {
+            add { m_Table.RecordValueChanged += value; }
+            remove { m_Table.RecordValueChanged -= value; }
+        }
+
+        public event EventHandler CurrentRecordChanged
+        {
+            add { m_Table.CurrentRecordChanged += value; }
+            remove { m_Table.CurrentRecordChanged -= value; }
+        }
+
+        public event GridTableControlDrawCellEventHandler TableControlCellDrawn;
+
+        public event GridTableControlDrawCellDisplayTextEventHandler TableControlDrawCellDisplayText;
+
+        public event GridTableControlCellMouseEventHandler TableControlCellMouseDown;
+
+        public event GridTableControlCellMouseEventHandler TableControlCellMouseHoverEnter;
+
+        public event GridTableControlCellMouseEventHandler TableControlCellMouseHoverLeave;
+
+        public event GridTableControlResizingColumnsEventHandler TableControlResizingColumns;
+
+        public event GridTableControlResizingRowsEventHandler TableControlResizingRows;
+
+        public event GridTableControlCurrentCellMovedEventHandler TableControlCurrentCellMoved;
+
+        public event GridTableControlCurrentCellActivatingEventHandler TableControlCurrentCellActivating;
+
+        public event GridTableControlCurrentCellValidateStringEventHandler TableControlCurrentCellValidateString;
+
+        public event GridTableControlCancelEventHandler TableControlCurrentCellValidating;
+
+        public event GridTableControlCurrentCellErrorMessageEventHandler TableControlCurrentCellErrorMessage;
+
+        public event GridTableControlCancelEventHandler TableControlCurrentCellAcceptedChanges;
+
+        public event GridTableControlEventHandler TableControlCurrentCellEditingComplete;
+
+        public event GridTableControlKeyEventHandler TableControlCurrentCellKeyDown;
+
+        public event GridTableControlCurrentCellShowingDropDownEventHandler TableControlCurrentCellShowingDropDown;
+
+        public event GridTableControlPopupClosedEventHandler TableControlCurrentCellCloseDropDown;
+
+        public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
+
+        internal Delegate TableControlCellDrawnHandler => TableControlCellDrawn;
+        internal Delegate TableControlDrawCellDisplayTextHandler => TableControlDrawCellDisplayText;
+        internal Delegate TableControlCellMouseDownHandler => TableControlCellMouseDown;
+        internal Delegate TableControlCellMouseHoverEnterHandler => TableControlCellMouseHoverEnter;
+        internal Delegate TableControlCellMouseHoverLeaveHandler => TableControlCellMouseHoverLeave;
+        internal Delegate TableControlResizingColumnsHandler => TableControlResizingColumns;
+        internal Delegate TableControlCurrentCellMovedHandler => TableControlCurrentCellMoved;
+        internal Delegate TableControlCurrentCellActivatingHandler => TableControlCurrentCellActivating;
+        internal Delegate TableControlCurrentCellValidateStringHandler => TableControlCurrentCellValidateString;
+        internal Delegate TableControlCurrentCellValidatingHandler => TableControlCurrentCellValidating;
+        internal Delegate TableControlCurrentCellErrorMessageHandler => TableControlCurrentCellErrorMessage;
+        internal Delegate TableControlCurrentCellAcceptedChangesHandler => TableControlCurrentCellAcceptedChanges;
+        internal Delegate TableControlCurrentCellEditingCompleteHandler => TableControlCurrentCellEditingComplete;
+        internal Delegate TableControlCurrentCellKeyDownHandler => TableControlCurrentCellKeyDown;
+        internal Delegate TableControlCurrentCellShowingDropDownHandler => TableControlCurrentCellShowingDropDown;
+        internal Delegate TableControlCurrentCellCloseDropDownHandler => TableControlCurrentCellCloseDropDown;
+        internal Delegate TableControlPushButtonClickHandler => TableControlPushButtonClick;
+
+        /// <summary>The list whose items are the records.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public object DataSource
+        {
+            get { return m_DataSource; }
+            set
+            {
+                m_DataSource = value;
+                var source = value as IListSource;
+                IList list = source != null ? source.GetList() : value as IList;
+                if (list == null && value is IEnumerable)
+                {
+                    list = ((IEnumerable)value).Cast<object>().ToList();
+                }
+                m_TableDescriptor.ItemType = GridTable.ItemType(list);
+                m_Table.SourceList = list;
+                m_TableDescriptor.ResetShownColumns();
+                m_TableControl.CurrentCell.Deactivate(true);
+                OnTableChanged();
+            }
+        }
+
+        public string DataMember { get; set; }
+
+        public GridTable Table
+        {
+            get { return m_Table; }
+        }
+
+        public GridTableDescriptor TableDescriptor
+        {
+            get { return m_TableDescriptor; }
+        }
+
+        public GridTableModel TableModel
+        {
+            get { return m_TableModel; }
+        }
+
+        public GridTableControl TableControl
+        {
+            get { return m_TableControl; }
+        }
+
+        public GridTableOptionsStore TableOptions
+        {
+            get { return m_TableDescriptor.TableOptions; }
+        }
+
+        public GridTableDescriptorAppearance Appearance
+        {
+            get { return m_TableDescriptor.Appearance; }
+        }
+
+        public GridGroupOptionsStore TopLevelGroupOptions
+        {
+            get { return m_TableDescriptor.TopLevelGroupOptions; }
+        }
+
+        public GridGroupOptionsStore ChildGroupOptions
+        {
+            get { return m_TableDescriptor.ChildGroupOptions; }
+        }
+
+        public GridGroupOptionsStore NestedTableGroupOptions
+        {
+            get { return m_TableDescriptor.NestedTableGroupOptions; }
+        }
+
+        public bool ShowNestedPropertiesFields
+        {
+            get { return m_TableDescriptor.ShowNestedPropertiesFields; }
+            set { m_TableDescriptor.ShowNestedPropertiesFields = value; }
+        }
+
+        public bool AutoPopulateRelations { get; set; }
+
+        public bool AllowSetCurrentRecordOnFocus { get; set; }
+
+        public bool IsDynamicData { get; set; }
+
+        public string VersionInfo { get; set; }
+
+        public bool UseRightToLeftCompatibleTextBox { get; set; }
+
+        public GridVisualStyles GridVisualStyles
+        {
+            get { return m_TableControl.GridVisualStyles; }
+            set { m_TableControl.GridVisualStyles = value; }
+        }
+
+        public OfficeScrollBars GridOfficeScrollBars { get; set; }
+
+        public bool Office2007ScrollBars { get; set; }
+
+        public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
+
+        public GridShowCurrentCellBorder ShowCurrentCellBorderBehavior
+        {
+            get { return m_TableControl.ShowCurrentCellBorderBehavior; }
+            set { m_TableControl.ShowCurrentCellBorderBehavior = value; }
+        }
+
+        public bool WantTabKey
+        {
+            get { return m_TableControl.WantTabKey; }
+            set { m_TableControl.WantTabKey = value; }
+        }
+
+        public BorderStyle BorderStyle { get; set; }
+
+        public override ContextMenuStrip ContextMenuStrip
+        {
+            get { return base.ContextMenuStrip; }
+            set
+            {
+                base.ContextMenuStrip = value;
+                m_TableControl.ContextMenuStrip = value;
+            }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        public void BeginUpdate()
+        {
+            m_UpdateCount++;
+            m_TableControl.BeginUpdate();
+        }
+
+        public void EndUpdate()
+        {
+            EndUpdate(true);
+        }
+
+        public void EndUpdate(bool update)
+        {
+            if (m_UpdateCount > 0)
+            {
+                m_UpdateCount--;
+            }
+            m_TableControl.EndUpdate(update);
+            if (m_UpdateCount == 0 && update)
+            {
+                OnTableChanged();
+            }
+        }
+
+        public override void Refresh()
+        {
+            m_Table.EnsureInitialized();
+            OnTableChanged();
+            base.Refresh();
+        }
+
+        /// <summary>Sizes the shown columns to their content.</summary>
+        public void AutoSizeColumns()
+        {
+            m_TableModel.ColWidths.ResizeToFit(GridRangeInfo.Table(), GridResizeToFitOptions.NoShrinkSize);
+        }
+
+        internal void RaiseQueryCellStyleInfo(GridTableCellStyleInfoEventArgs e)
+        {
+            OnQueryCellStyleInfo(e);
+        }
+
+        protected virtual void OnQueryCellStyleInfo(GridTableCellStyleInfoEventArgs e)
+        {
+            QueryCellStyleInfo?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlCellClick(GridTableControlCellClickEventArgs e)
+        {
+            OnTableControlCellClick(e);
+        }
+
+        protected virtual void OnTableControlCellClick(GridTableControlCellClickEventArgs e)
+        {
+            TableControlCellClick?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlCellDoubleClick(GridTableControlCellClickEventArgs e)
+        {
+            OnTableControlCellDoubleClick(e);
+        }
+
+        protected virtual void OnTableControlCellDoubleClick(GridTableControlCellClickEventArgs e)
+        {
+            TableControlCellDoubleClick?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlDrawCell(GridTableControlDrawCellEventArgs e)
+        {
+            OnTableControlDrawCell(e);
+        }
+
+        protected virtual void OnTableControlDrawCell(GridTableControlDrawCellEventArgs e)
+        {
+            TableControlDrawCell?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlKeyDown(GridTableControlKeyEventArgs e)
+        {
+            OnTableControlKeyDown(e);
+        }
+
+        protected virtual void OnTableControlKeyDown(GridTableControlKeyEventArgs e)
+        {
+            TableControlKeyDown?.Invoke(this, e);
+        }
+
+        internal void RaiseDeleteKey(KeyEventArgs e)
+        {
+            DeleteKeyPressed?.Invoke(this, e);
+        }
+
+        internal void RaiseEvent(Delegate handler, EventArgs e)
+        {
+            handler?.DynamicInvoke(this, e);
+        }
+
+        /// <summary>Asks QueryCoveredRange for a block starting at the cell (empty when none).</summary>
+        public GridRangeInfo GetCoveredRange(int rowIndex, int colIndex)
+        {
+            var e = new GridTableQueryCoveredRangeEventArgs(rowIndex, colIndex, m_Table);
+            QueryCoveredRange?.Invoke(this, e);
+            return e.Range;
+        }
+
+        /// <summary>Lays out the rows and columns again after the table or its columns changed.</summary>
+        private void OnTableChanged()
+        {
+            if (m_UpdateCount > 0)
+            {
+                return;
+            }
+            m_Table.EnsureInitialized();
+            GridTableOptionsStore options = m_TableDescriptor.TableOptions;
+            m_TableModel.Rows.HeaderCount = Math.Max(0, m_Table.HeaderRowCount - 1);
+            m_TableModel.ColWidths[0] = options.ShowRowHeader ? options.RowHeaderWidth : 0;
+            GridColumnDescriptor[] columns = m_TableDescriptor.ShownColumns;
+            for (int index = 0; index < columns.Length; index++)
+            {
+                if (columns[index].Width >= 0)
+                {
+                    m_TableModel.ColWidths[index + 1] = columns[index].Width;
+                }
+            }
+            m_TableControl.UpdateScrollBars();
+            m_TableControl.Invalidate();
+        }
+    }
+}

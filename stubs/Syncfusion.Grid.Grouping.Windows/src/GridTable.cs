@@ -1,0 +1,368 @@
+// Stand-in for the table and table model of the Syncfusion grouping grid (Syncfusion.Grid.Grouping.Windows:
+// GridTable, GridTableModel). The table shows, before its records, a caption, the column headers, the
+// filter bar and a row for new records, as its group options say, and after them another new-record row.
+// The model turns each row (a display element) and column (a shown column; column 0 is the row header)
+// into a cell style: the appearance of the cell's kind, the column's appearance, the record's value, then
+// the grouping control's QueryCellStyleInfo. A value set on a record's cell is written to the record; one
+// set on the new-record row adds a record to the source list.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using Syncfusion.Grouping;
+
+namespace Syncfusion.Windows.Forms.Grid.Grouping
+{
+    public class GridTable : Table
+    {
+        public GridTable(GridTableDescriptor tableDescriptor)
+            : base(tableDescriptor)
+        {
+        }
+
+        public new GridTableDescriptor TableDescriptor
+        {
+            get { return (GridTableDescriptor)base.TableDescriptor; }
+        }
+
+        public GridTableDescriptorAppearance Appearance
+        {
+            get { return TableDescriptor.Appearance; }
+        }
+
+        /// <summary>The row before the records where a new record is typed (null when not shown).</summary>
+        public Element AddNewRecord { get; private set; }
+
+        protected override void AddElementsBefore(List<Element> display)
+        {
+            GridGroupOptionsStore options = TableDescriptor.TopLevelGroupOptions;
+            if (options.ShowCaption)
+            {
+                display.Add(CreateElement(DisplayElementKind.Caption));
+            }
+            if (options.ShowColumnHeaders)
+            {
+                display.Add(CreateElement(DisplayElementKind.ColumnHeader));
+            }
+            if (options.ShowFilterBar)
+            {
+                display.Add(CreateElement(DisplayElementKind.TopLevelFilterBar));
+            }
+            AddNewRecord = null;
+            if (options.ShowAddNewRecordBeforeDetails && TableDescriptor.AllowNew)
+            {
+                AddNewRecord = CreateElement(DisplayElementKind.AddNewRecord);
+                display.Add(AddNewRecord);
+            }
+        }
+
+        protected override void AddElementsAfter(List<Element> display)
+        {
+            GridGroupOptionsStore options = TableDescriptor.TopLevelGroupOptions;
+            if (options.ShowAddNewRecordAfterDetails && TableDescriptor.AllowNew)
+            {
+                AddNewRecord = AddNewRecord ?? CreateElement(DisplayElementKind.AddNewRecord);
+                display.Add(AddNewRecord);
+            }
+        }
+
+        /// <summary>The number of rows before the first record or group.</summary>
+        internal int HeaderRowCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (Element element in DisplayElements)
+                {
+                    if (element.Kind == DisplayElementKind.Record || element.Kind == DisplayElementKind.AddNewRecord
+                        || element.ParentGroup != null && !element.ParentGroup.IsTopLevelGroup)
+                    {
+                        break;
+                    }
+                    count++;
+                }
+                return count;
+            }
+        }
+
+        /// <summary>Adds a new item (of the list's item type) to the source list and gives its record.</summary>
+        public Record AddNew()
+        {
+            IList list = SourceList;
+            if (list == null || list.IsReadOnly || list.IsFixedSize)
+            {
+                return null;
+            }
+            object item;
+            var bindingList = list as IBindingList;
+            if (bindingList != null && bindingList.AllowNew)
+            {
+                item = bindingList.AddNew();
+                (bindingList as ICancelAddNew)?.EndNew(list.IndexOf(item));
+            }
+            else
+            {
+                Type itemType = ItemType(list);
+                if (itemType == null || itemType.GetConstructor(Type.EmptyTypes) == null)
+                {
+                    return null;
+                }
+                item = Activator.CreateInstance(itemType);
+                list.Add(item);
+            }
+            TableDirty = true;
+            Record record = UnsortedRecords.FirstOrDefault(r => ReferenceEquals(r.GetData(), item));
+            CurrentRecord = record;
+            return record;
+        }
+
+        internal static Type ItemType(IList list)
+        {
+            if (list == null)
+            {
+                return null;
+            }
+            Type type = list.GetType();
+            foreach (Type face in type.GetInterfaces())
+            {
+                if (face.IsGenericType && face.GetGenericTypeDefinition() == typeof(IList<>))
+                {
+                    return face.GetGenericArguments()[0];
+                }
+            }
+            return list.Count > 0 && list[0] != null ? list[0].GetType() : null;
+        }
+    }
+
+    public class GridTableModel : GridModel
+    {
+        private readonly GridGroupingControl m_Grid;
+
+        internal GridTableModel(GridGroupingControl grid)
+        {
+            m_Grid = grid;
+        }
+
+        public GridTable Table
+        {
+            get { return m_Grid.Table; }
+        }
+
+        /// <summary>The view showing this model.</summary>
+        public GridTableControl ActiveGridView
+        {
+            get { return m_Grid.TableControl; }
+        }
+
+        public override int RowCount
+        {
+            get { return Table.DisplayElements.Count - 1; }
+            set { }
+        }
+
+        public override int ColCount
+        {
+            get { return Table.TableDescriptor.ShownColumns.Length; }
+            set { }
+        }
+
+        public int GetRowCount()
+        {
+            return RowCount + 1;
+        }
+
+        public int GetColCount()
+        {
+            return ColCount + 1;
+        }
+
+        public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)
+        {
+            return GetTableCellStyle(rowIndex, colIndex);
+        }
+
+        /// <summary>The composed style of a table cell; see the file's head.</summary>
+        public GridTableCellStyleInfo GetTableCellStyle(int rowIndex, int colIndex)
+        {
+            GridTable table = Table;
+            GridTableDescriptor descriptor = table.TableDescriptor;
+            GridTableDescriptorAppearance appearance = descriptor.Appearance;
+            Element element = rowIndex >= 0 && rowIndex < table.DisplayElements.Count ? table.DisplayElements[rowIndex] : null;
+            GridColumnDescriptor column = descriptor.ColIndexToColumn(colIndex);
+            GridTableCellType type = CellType(element, colIndex, rowIndex);
+            var style = new GridTableCellStyleInfo(new GridTableCellStyleInfoIdentity(table, element, column, type, rowIndex, colIndex));
+            style.ModifyStyle(TableStyle);
+            style.ModifyStyle(appearance.AnyCell);
+            if (element == null)
+            {
+                return style;
+            }
+            bool header = colIndex == 0;
+            switch (element.Kind)
+            {
+                case DisplayElementKind.Caption:
+                    style.CellType = GridCellTypeName.Static;
+                    style.ModifyStyle(appearance.GroupCaptionCell);
+                    style.Text = colIndex == (descriptor.TableOptions.ShowRowHeader ? 0 : 1) ? CaptionText(element) : string.Empty;
+                    style.Font.Bold = true;
+                    break;
+                case DisplayElementKind.ColumnHeader:
+                    style.CellType = GridCellTypeName.Header;
+                    style.ModifyStyle(appearance.AnyHeaderCell);
+                    if (header)
+                    {
+                        style.ModifyStyle(appearance.TopLeftHeaderCell);
+                    }
+                    else if (column != null)
+                    {
+                        style.ModifyStyle(appearance.ColumnHeaderCell);
+                        style.ModifyStyle(column.Appearance.ColumnHeaderCell);
+                        SortColumnDescriptor sort = descriptor.SortedColumns[column.Name];
+                        style.Text = column.HeaderText + (sort == null ? string.Empty : sort.SortDirection == ListSortDirection.Ascending ? " \u25B2" : " \u25BC");
+                    }
+                    break;
+                case DisplayElementKind.TopLevelFilterBar:
+                case DisplayElementKind.FilterBar:
+                    if (header)
+                    {
+                        style.CellType = GridCellTypeName.Header;
+                        style.ModifyStyle(appearance.RowHeaderCell);
+                    }
+                    else
+                    {
+                        style.CellType = GridCellTypeName.Static;
+                        style.ModifyStyle(appearance.FilterBarCell);
+                        style.ModifyStyle(column == null ? null : column.Appearance.FilterBarCell);
+                        RecordFilterDescriptor filter = column == null ? null : descriptor.RecordFilters[column.MappingName];
+                        style.Text = filter == null ? string.Empty : string.Join(", ", filter.Conditions.Select(c => Convert.ToString(c.CompareValue)));
+                    }
+                    break;
+                case DisplayElementKind.AddNewRecord:
+                    if (header)
+                    {
+                        style.CellType = GridCellTypeName.Header;
+                        style.ModifyStyle(appearance.RowHeaderCell);
+                        style.ModifyStyle(appearance.AddNewRecordRowHeaderCell);
+                    }
+                    else
+                    {
+                        style.ModifyStyle(appearance.AnyRecordFieldCell);
+                        style.ModifyStyle(appearance.AddNewRecordFieldCell);
+                        if (column != null)
+                        {
+                            style.ModifyStyle(column.Appearance.AnyRecordFieldCell);
+                            style.ModifyStyle(column.Appearance.AddNewRecordFieldCell);
+                        }
+                    }
+                    break;
+                case DisplayElementKind.Record:
+                    Record record = element.GetRecord();
+                    bool alternate = table.Records.IndexOf(record) % 2 == 1;
+                    if (header)
+                    {
+                        style.CellType = GridCellTypeName.Header;
+                        style.ModifyStyle(appearance.RowHeaderCell);
+                        style.ModifyStyle(appearance.RecordRowHeaderCell);
+                        if (alternate)
+                        {
+                            style.ModifyStyle(appearance.AlternateRecordRowHeaderCell);
+                        }
+                        if (table.CurrentRecord == record && string.IsNullOrEmpty(style.Text))
+                        {
+                            style.Text = "\u25BA";
+                        }
+                    }
+                    else if (column != null)
+                    {
+                        style.ModifyStyle(appearance.AnyRecordFieldCell);
+                        style.ModifyStyle(alternate ? appearance.AlternateRecordFieldCell : appearance.RecordFieldCell);
+                        style.ModifyStyle(column.Appearance.AnyRecordFieldCell);
+                        style.ModifyStyle(alternate ? column.Appearance.AlternateRecordFieldCell : column.Appearance.RecordFieldCell);
+                        if (!descriptor.AllowEdit || column.ReadOnly)
+                        {
+                            style.ReadOnly = true;
+                        }
+                        style.CellValue = record.GetValue(column.MappingName ?? column.Name);
+                    }
+                    break;
+            }
+            m_Grid.RaiseQueryCellStyleInfo(new GridTableCellStyleInfoEventArgs(m_Grid.TableControl, style));
+            return style;
+        }
+
+        /// <summary>A value set on a record's cell goes to the record; on the new-record row it adds a record first.</summary>
+        protected override void SetCellValue(int rowIndex, int colIndex, string name, object value)
+        {
+            if (name != "CellValue" && name != "Text")
+            {
+                return;
+            }
+            GridTable table = Table;
+            Element element = rowIndex >= 0 && rowIndex < table.DisplayElements.Count ? table.DisplayElements[rowIndex] : null;
+            GridColumnDescriptor column = table.TableDescriptor.ColIndexToColumn(colIndex);
+            if (element == null || column == null)
+            {
+                return;
+            }
+            Record record = element.GetRecord();
+            if (element.Kind == DisplayElementKind.AddNewRecord)
+            {
+                record = table.AddNew();
+            }
+            if (record == null)
+            {
+                return;
+            }
+            string field = column.MappingName ?? column.Name;
+            var changing = new RecordValueChangingEventArgs(record, column.Name, column.FieldDescriptor, value);
+            table.RaiseRecordValueChanging(changing);
+            if (changing.Cancel)
+            {
+                return;
+            }
+            record.SetValue(field, changing.NewValue);
+            table.RaiseRecordValueChanged(new RecordValueChangedEventArgs(record, column.Name, column.FieldDescriptor));
+        }
+
+        private GridTableCellType CellType(Element element, int colIndex, int rowIndex)
+        {
+            if (element == null)
+            {
+                return GridTableCellType.None;
+            }
+            bool header = colIndex == 0;
+            switch (element.Kind)
+            {
+                case DisplayElementKind.Caption:
+                    return GridTableCellType.GroupCaptionCell;
+                case DisplayElementKind.ColumnHeader:
+                    return header ? GridTableCellType.TopLeftHeaderCell : GridTableCellType.ColumnHeaderCell;
+                case DisplayElementKind.TopLevelFilterBar:
+                case DisplayElementKind.FilterBar:
+                    return header ? GridTableCellType.HeaderCell : GridTableCellType.FilterBarCell;
+                case DisplayElementKind.AddNewRecord:
+                    return header ? GridTableCellType.AddNewRecordRowHeaderCell : GridTableCellType.AddNewRecordFieldCell;
+                case DisplayElementKind.Record:
+                    bool alternate = Table.Records.IndexOf(element.GetRecord()) % 2 == 1;
+                    return header
+                        ? (alternate ? GridTableCellType.AlternateRecordRowHeaderCell : GridTableCellType.RecordRowHeaderCell)
+                        : (alternate ? GridTableCellType.AlternateRecordFieldCell : GridTableCellType.RecordFieldCell);
+                default:
+                    return GridTableCellType.Cell;
+            }
+        }
+
+        private static string CaptionText(Element element)
+        {
+            Group group = element.ParentGroup;
+            if (group == null || group.IsTopLevelGroup)
+            {
+                int count = element.ParentTable.Records.Count;
+                return count + (count == 1 ? " Item" : " Items");
+            }
+            int records = group.GetRecordCount();
+            return (group.IsExpanded ? "\u25BC " : "\u25BA ") + group.Name + ": " + Convert.ToString(group.Category) + " - " + records + (records == 1 ? " Item" : " Items");
+        }
+    }
+}

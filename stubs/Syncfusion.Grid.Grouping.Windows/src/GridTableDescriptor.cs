@@ -1,0 +1,626 @@
+// Stand-in for the table descriptor of the Syncfusion grouping grid (Syncfusion.Grid.Grouping.Windows:
+// GridTableDescriptor, GridColumnDescriptor and their collections, the appearance styles of the table's
+// kinds of cells, and the table and group options). A column shows one field (its MappingName); the
+// shown columns are VisibleColumns when set, else all Columns, else (unless ForceEmptyColumns) one column
+// per field or per public property of the records' data.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Syncfusion.Grouping;
+
+namespace Syncfusion.Windows.Forms.Grid.Grouping
+{
+    /// <summary>The styles of each kind of cell of a table (or of one column).</summary>
+    public class GridTableDescriptorAppearance
+    {
+        public GridTableCellStyleInfo AnyCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AnyHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo ColumnHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo TopLeftHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo RowHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo RecordRowHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AlternateRecordRowHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AnyRecordFieldCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo RecordFieldCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AlternateRecordFieldCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AddNewRecordFieldCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AddNewRecordRowHeaderCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo FilterBarCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo GroupCaptionCell { get; } = new GridTableCellStyleInfo();
+
+        public GridTableCellStyleInfo AnySummaryCell { get; } = new GridTableCellStyleInfo();
+    }
+
+    public class GridColumnDescriptor
+    {
+        private string m_HeaderText;
+
+        public GridColumnDescriptor()
+        {
+            Appearance = new GridTableDescriptorAppearance();
+            Width = -1;
+            AllowSort = true;
+        }
+
+        public GridColumnDescriptor(string name)
+            : this(name, name, name)
+        {
+        }
+
+        public GridColumnDescriptor(string name, string mappingName, string headerText)
+            : this()
+        {
+            Name = name;
+            MappingName = mappingName;
+            m_HeaderText = headerText;
+        }
+
+        public GridColumnDescriptor(string name, string mappingName, string headerText, bool readOnly)
+            : this(name, mappingName, headerText)
+        {
+            ReadOnly = readOnly;
+        }
+
+        public GridColumnDescriptor(string name, string mappingName, string headerText, bool readOnly, int width)
+            : this(name, mappingName, headerText, readOnly)
+        {
+            Width = width;
+        }
+
+        public string Name { get; set; }
+
+        public string MappingName { get; set; }
+
+        public string HeaderText
+        {
+            get { return m_HeaderText ?? Name; }
+            set { m_HeaderText = value; }
+        }
+
+        public string HeaderImageKey { get; set; }
+
+        /// <summary>The width in pixels; -1 for the default.</summary>
+        public int Width { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        public bool AllowFilter { get; set; }
+
+        public bool AllowSort { get; set; }
+
+        public bool AllowGroupByColumn { get; set; } = true;
+
+        public GridTableDescriptorAppearance Appearance { get; private set; }
+
+        /// <summary>The table descriptor the column belongs to.</summary>
+        public GridTableDescriptor TableDescriptor { get; internal set; }
+
+        /// <summary>The field the column shows.</summary>
+        public FieldDescriptor FieldDescriptor
+        {
+            get { return TableDescriptor == null ? null : TableDescriptor.FindField(MappingName) ?? new FieldDescriptor(Name, MappingName); }
+        }
+
+        public GridColumnDescriptor Clone()
+        {
+            var clone = new GridColumnDescriptor(Name, MappingName, m_HeaderText, ReadOnly, Width)
+            {
+                AllowFilter = AllowFilter,
+                AllowSort = AllowSort,
+            };
+            clone.Appearance.AnyRecordFieldCell.ModifyStyle(Appearance.AnyRecordFieldCell);
+            return clone;
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    public class GridColumnDescriptorCollection : IEnumerable<GridColumnDescriptor>, IEnumerable
+    {
+        private readonly GridTableDescriptor m_Owner;
+        private readonly List<GridColumnDescriptor> m_Columns = new List<GridColumnDescriptor>();
+
+        internal GridColumnDescriptorCollection(GridTableDescriptor owner)
+        {
+            m_Owner = owner;
+        }
+
+        public int Count
+        {
+            get { return m_Columns.Count; }
+        }
+
+        public GridColumnDescriptor this[int index]
+        {
+            get { return m_Columns[index]; }
+        }
+
+        public GridColumnDescriptor this[string name]
+        {
+            get { return m_Columns.FirstOrDefault(c => c.Name == name); }
+        }
+
+        public int Add(string name)
+        {
+            return Add(new GridColumnDescriptor(name));
+        }
+
+        public int Add(GridColumnDescriptor column)
+        {
+            column.TableDescriptor = m_Owner;
+            m_Columns.Add(column);
+            m_Owner.OnColumnsChanged();
+            return m_Columns.Count - 1;
+        }
+
+        public void AddRange(GridColumnDescriptor[] columns)
+        {
+            foreach (GridColumnDescriptor column in columns)
+            {
+                column.TableDescriptor = m_Owner;
+                m_Columns.Add(column);
+            }
+            m_Owner.OnColumnsChanged();
+        }
+
+        public void Insert(int index, GridColumnDescriptor column)
+        {
+            column.TableDescriptor = m_Owner;
+            m_Columns.Insert(index, column);
+            m_Owner.OnColumnsChanged();
+        }
+
+        public void Remove(string name)
+        {
+            m_Columns.RemoveAll(c => c.Name == name);
+            m_Owner.OnColumnsChanged();
+        }
+
+        public void Remove(GridColumnDescriptor column)
+        {
+            m_Columns.Remove(column);
+            m_Owner.OnColumnsChanged();
+        }
+
+        public void Clear()
+        {
+            m_Columns.Clear();
+            m_Owner.OnColumnsChanged();
+        }
+
+        public bool Contains(string name)
+        {
+            return IndexOf(name) >= 0;
+        }
+
+        public int IndexOf(string name)
+        {
+            return m_Columns.FindIndex(c => c.Name == name);
+        }
+
+        public int IndexOf(GridColumnDescriptor column)
+        {
+            return m_Columns.IndexOf(column);
+        }
+
+        public void LoadDefault()
+        {
+            m_Columns.Clear();
+            m_Columns.AddRange(m_Owner.DefaultColumns());
+            m_Owner.OnColumnsChanged();
+        }
+
+        public IEnumerator<GridColumnDescriptor> GetEnumerator()
+        {
+            return m_Columns.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    public class GridVisibleColumnDescriptor
+    {
+        public GridVisibleColumnDescriptor()
+        {
+        }
+
+        public GridVisibleColumnDescriptor(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    /// <summary>The names of the shown columns, in the order shown.</summary>
+    public class GridVisibleColumnDescriptorCollection : IEnumerable<GridVisibleColumnDescriptor>, IEnumerable, IDisposable
+    {
+        private readonly GridTableDescriptor m_Owner;
+        private readonly List<GridVisibleColumnDescriptor> m_Columns = new List<GridVisibleColumnDescriptor>();
+
+        public GridVisibleColumnDescriptorCollection()
+        {
+        }
+
+        internal GridVisibleColumnDescriptorCollection(GridTableDescriptor owner)
+        {
+            m_Owner = owner;
+        }
+
+        public int Count
+        {
+            get { return m_Columns.Count; }
+        }
+
+        public GridVisibleColumnDescriptor this[int index]
+        {
+            get { return m_Columns[index]; }
+        }
+
+        public GridVisibleColumnDescriptor this[string name]
+        {
+            get { return m_Columns.FirstOrDefault(c => c.Name == name); }
+        }
+
+        public int Add(string name)
+        {
+            return Add(new GridVisibleColumnDescriptor(name));
+        }
+
+        public int Add(GridVisibleColumnDescriptor column)
+        {
+            m_Columns.Add(column);
+            Changed();
+            return m_Columns.Count - 1;
+        }
+
+        public void AddRange(GridVisibleColumnDescriptor[] columns)
+        {
+            m_Columns.AddRange(columns);
+            Changed();
+        }
+
+        public void Insert(int index, GridVisibleColumnDescriptor column)
+        {
+            m_Columns.Insert(index, column);
+            Changed();
+        }
+
+        public void Insert(int index, string name)
+        {
+            Insert(index, new GridVisibleColumnDescriptor(name));
+        }
+
+        public void Remove(string name)
+        {
+            m_Columns.RemoveAll(c => c.Name == name);
+            Changed();
+        }
+
+        public void RemoveAt(int index)
+        {
+            m_Columns.RemoveAt(index);
+            Changed();
+        }
+
+        public void Clear()
+        {
+            m_Columns.Clear();
+            Changed();
+        }
+
+        public bool Contains(string name)
+        {
+            return IndexOf(name) >= 0;
+        }
+
+        public int IndexOf(string name)
+        {
+            return m_Columns.FindIndex(c => c.Name == name);
+        }
+
+        public void Move(int from, int to)
+        {
+            GridVisibleColumnDescriptor column = m_Columns[from];
+            m_Columns.RemoveAt(from);
+            m_Columns.Insert(Math.Min(to, m_Columns.Count), column);
+            Changed();
+        }
+
+        /// <summary>Replaces the names by those of the other collection.</summary>
+        public void InitializeFrom(GridVisibleColumnDescriptorCollection other)
+        {
+            m_Columns.Clear();
+            m_Columns.AddRange(other.Select(c => new GridVisibleColumnDescriptor(c.Name)));
+            Changed();
+        }
+
+        public void LoadDefault()
+        {
+            m_Columns.Clear();
+            Changed();
+        }
+
+        public void Dispose()
+        {
+            m_Columns.Clear();
+        }
+
+        public IEnumerator<GridVisibleColumnDescriptor> GetEnumerator()
+        {
+            return m_Columns.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private void Changed()
+        {
+            if (m_Owner != null)
+            {
+                m_Owner.OnColumnsChanged();
+            }
+        }
+    }
+
+    public class GridSummaryRowDescriptor
+    {
+        public GridSummaryRowDescriptor()
+        {
+        }
+
+        public GridSummaryRowDescriptor(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public string Title { get; set; }
+
+        public bool Visible { get; set; } = true;
+    }
+
+    public class GridSummaryRowDescriptorCollection : List<GridSummaryRowDescriptor>
+    {
+    }
+
+    public enum GridListBoxSelectionColorOptions
+    {
+        None,
+        ApplySelectionColor,
+        InvertSelectionColor,
+        Focused,
+    }
+
+    public enum GridListBoxSelectionCurrentCellOptions
+    {
+        None,
+        WhiteCurrentCell,
+        HideCurrentCell,
+        MoveCurrentCellWithMouse,
+    }
+
+    public class GridTableOptionsStore
+    {
+        public SelectionMode ListBoxSelectionMode { get; set; } = SelectionMode.None;
+
+        public GridListBoxSelectionCurrentCellOptions ListBoxSelectionCurrentCellOptions { get; set; }
+
+        public GridListBoxSelectionColorOptions ListBoxSelectionColorOptions { get; set; } = GridListBoxSelectionColorOptions.ApplySelectionColor;
+
+        public GridSelectionFlags AllowSelection { get; set; } = GridSelectionFlags.Any;
+
+        public bool AllowSortColumns { get; set; } = true;
+
+        public bool AllowMultiColumnSort { get; set; }
+
+        public bool AllowDragColumns { get; set; } = true;
+
+        public bool AllowDropDownCell { get; set; } = true;
+
+        public bool ShowRowHeader { get; set; } = true;
+
+        public int RowHeaderWidth { get; set; } = 17;
+
+        public int ColumnHeaderRowHeight { get; set; } = -1;
+
+        public int RecordRowHeight { get; set; } = -1;
+
+        public Color SelectionBackColor { get; set; } = SystemColors.Highlight;
+
+        public Color SelectionTextColor { get; set; } = SystemColors.HighlightText;
+
+        public bool ShowTreeLines { get; set; }
+
+        public bool ShowTableIndent { get; set; }
+    }
+
+    /// <summary>Which rows a table (or a group) shows around its records.</summary>
+    public class GridGroupOptionsStore
+    {
+        public bool ShowCaption { get; set; } = true;
+
+        public string CaptionText { get; set; }
+
+        public bool ShowColumnHeaders { get; set; } = true;
+
+        public bool ShowFilterBar { get; set; }
+
+        public bool ShowAddNewRecordBeforeDetails { get; set; } = true;
+
+        public bool ShowAddNewRecordAfterDetails { get; set; }
+
+        public bool ShowSummaries { get; set; } = true;
+
+        public bool ShowStackedHeaders { get; set; }
+    }
+
+    /// <summary>The descriptor of a grouping grid's table: its columns, their look and the options of its rows.</summary>
+    public class GridTableDescriptor : TableDescriptor
+    {
+        private GridColumnDescriptor[] m_Shown;
+
+        public GridTableDescriptor()
+        {
+            Columns = new GridColumnDescriptorCollection(this);
+            VisibleColumns = new GridVisibleColumnDescriptorCollection(this);
+            Appearance = new GridTableDescriptorAppearance();
+            TableOptions = new GridTableOptionsStore();
+            TopLevelGroupOptions = new GridGroupOptionsStore();
+            ChildGroupOptions = new GridGroupOptionsStore { ShowCaption = true, ShowAddNewRecordBeforeDetails = false };
+            NestedTableGroupOptions = new GridGroupOptionsStore();
+            SummaryRows = new GridSummaryRowDescriptorCollection();
+            Changed += (sender, e) => m_Shown = null;
+        }
+
+        public GridColumnDescriptorCollection Columns { get; private set; }
+
+        public GridVisibleColumnDescriptorCollection VisibleColumns { get; private set; }
+
+        public GridTableDescriptorAppearance Appearance { get; private set; }
+
+        public GridTableOptionsStore TableOptions { get; private set; }
+
+        public GridGroupOptionsStore TopLevelGroupOptions { get; private set; }
+
+        public GridGroupOptionsStore ChildGroupOptions { get; private set; }
+
+        public GridGroupOptionsStore NestedTableGroupOptions { get; private set; }
+
+        public GridSummaryRowDescriptorCollection SummaryRows { get; private set; }
+
+        /// <summary>No columns are made from the fields when none are given.</summary>
+        public bool ForceEmptyColumns { get; set; }
+
+        public bool ForceEmptyVisibleColumns { get; set; }
+
+        public bool ForceEmptyRelations { get; set; }
+
+        public bool ShowNestedPropertiesFields { get; set; }
+
+        /// <summary>The type of the records' data, for columns made from it when the list is empty.</summary>
+        internal Type ItemType { get; set; }
+
+        /// <summary>The data of the first record, for columns made from its properties.</summary>
+        internal Func<object> FirstItem { get; set; }
+
+        public event EventHandler ColumnsChanged;
+
+        /// <summary>The shown columns, in order: table column 1 is the first.</summary>
+        public GridColumnDescriptor[] ShownColumns
+        {
+            get
+            {
+                if (m_Shown == null)
+                {
+                    List<GridColumnDescriptor> columns = Columns.Count > 0 || ForceEmptyColumns ? Columns.ToList() : DefaultColumns();
+                    if (VisibleColumns.Count > 0)
+                    {
+                        columns = VisibleColumns.Select(v => columns.FirstOrDefault(c => c.Name == v.Name)).Where(c => c != null).ToList();
+                    }
+                    m_Shown = columns.ToArray();
+                }
+                return m_Shown;
+            }
+        }
+
+        public GridColumnDescriptor GetColumnDescriptor(string name)
+        {
+            return Columns[name] ?? ShownColumns.FirstOrDefault(c => c.Name == name);
+        }
+
+        /// <summary>The column at a table column index (1 is the first shown column), or null.</summary>
+        public GridColumnDescriptor ColIndexToColumn(int colIndex)
+        {
+            GridColumnDescriptor[] shown = ShownColumns;
+            return colIndex >= 1 && colIndex <= shown.Length ? shown[colIndex - 1] : null;
+        }
+
+        /// <summary>The field shown at a table column index, or null.</summary>
+        public FieldDescriptor ColIndexToField(int colIndex)
+        {
+            GridColumnDescriptor column = ColIndexToColumn(colIndex);
+            return column == null ? null : column.FieldDescriptor;
+        }
+
+        /// <summary>The table column index of a column, or -1.</summary>
+        public int ColumnToColIndex(GridColumnDescriptor column)
+        {
+            int index = Array.IndexOf(ShownColumns, column);
+            return index < 0 ? -1 : index + 1;
+        }
+
+        public int NameToColIndex(string name)
+        {
+            int index = Array.FindIndex(ShownColumns, c => c.Name == name);
+            return index < 0 ? -1 : index + 1;
+        }
+
+        public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection()
+        {
+            return new SortColumnDescriptorCollection();
+        }
+
+        internal List<GridColumnDescriptor> DefaultColumns()
+        {
+            var names = new List<string>();
+            if (Fields.Count > 0 || UnboundFields.Count > 0)
+            {
+                names.AddRange(Fields.Concat(UnboundFields).Select(f => f.Name));
+            }
+            else
+            {
+                object first = FirstItem == null ? null : FirstItem();
+                PropertyDescriptorCollection properties = first != null ? TypeDescriptor.GetProperties(first)
+                    : ItemType != null ? TypeDescriptor.GetProperties(ItemType) : null;
+                if (properties != null)
+                {
+                    names.AddRange(properties.Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p => p.Name));
+                }
+            }
+            return names.Select(n => new GridColumnDescriptor(n) { TableDescriptor = this }).ToList();
+        }
+
+        internal void OnColumnsChanged()
+        {
+            m_Shown = null;
+            ColumnsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void ResetShownColumns()
+        {
+            m_Shown = null;
+        }
+    }
+}

@@ -1,0 +1,613 @@
+// Stand-in for the cell types of the Syncfusion grid (Syncfusion.Grid.Windows): a cell model (one per cell
+// type of a grid model) measures cells and creates the renderer that draws and edits them in a view.
+// Built in here: text box (edited in a Windows Forms TextBox over the cell), static (never edited),
+// header, check box and push button cells; a renderer may add buttons to its cells (GridCellButton).
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Grid
+{
+    public static class GridUtil
+    {
+        public static Rectangle CenterInRect(Rectangle rect, Size size)
+        {
+            return new Rectangle(rect.Left + (rect.Width - size.Width) / 2, rect.Top + (rect.Height - size.Height) / 2, size.Width, size.Height);
+        }
+    }
+
+    [Serializable]
+    public abstract class GridCellModelBase : ISerializable
+    {
+        protected GridCellModelBase(GridModel grid)
+        {
+            Grid = grid;
+            AllowFloating = true;
+        }
+
+        protected GridCellModelBase(SerializationInfo info, StreamingContext context)
+        {
+        }
+
+        public GridModel Grid { get; private set; }
+
+        /// <summary>The size of each button a renderer adds to its cells.</summary>
+        public Size ButtonBarSize { get; set; } = new Size(18, 18);
+
+        public bool AllowFloating { get; set; }
+
+        public abstract GridCellRendererBase CreateRenderer(GridControlBase control);
+
+        /// <summary>The size the cell needs: its content (OnQueryPrefferedClientSize) and margins.</summary>
+        public virtual Size CalculatePreferredCellSize(Graphics g, int rowIndex, int colIndex, GridStyleInfo style, GridQueryBounds queryBounds)
+        {
+            Size client = OnQueryPrefferedClientSize(g, rowIndex, colIndex, style, queryBounds);
+            return GridMargins.AddMargins(client, Grid.StyleInfoBordersToMargins(style));
+        }
+
+        protected virtual Size OnQueryPrefferedClientSize(Graphics g, int rowIndex, int colIndex, GridStyleInfo style, GridQueryBounds queryBounds)
+        {
+            string text = string.IsNullOrEmpty(style.Text) ? " " : style.Text;
+            using (Font font = style.GdipFont)
+            {
+                Size size = g.MeasureString(text, font).ToSize();
+                return new Size(size.Width + 4, size.Height + 2);
+            }
+        }
+
+        public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+        }
+    }
+
+    /// <summary>A button drawn in a cell (at the bounds its renderer lays out) that tells its renderer when clicked.</summary>
+    public class GridCellButton
+    {
+        public GridCellButton(GridCellRendererBase control)
+        {
+            Renderer = control;
+        }
+
+        public GridCellRendererBase Renderer { get; private set; }
+
+        public GridControlBase Grid
+        {
+            get { return Renderer.Grid; }
+        }
+
+        public Rectangle Bounds { get; set; }
+
+        public string Text { get; set; }
+
+        public bool FireClickOnMouseUp { get; set; }
+
+        internal int Index { get; set; }
+
+        public virtual void Draw(Graphics g, int rowIndex, int colIndex, bool bActive, GridStyleInfo style)
+        {
+            if (Bounds.Width <= 0 || Bounds.Height <= 0)
+            {
+                return;
+            }
+            ControlPaint.DrawButton(g, Bounds, bActive ? ButtonState.Pushed : ButtonState.Normal);
+            if (!string.IsNullOrEmpty(Text))
+            {
+                TextRenderer.DrawText(g, Text, Control.DefaultFont, Bounds, SystemColors.ControlText,
+                    TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
+        }
+
+        internal void PerformClick(int rowIndex, int colIndex)
+        {
+            OnClicked(new GridCellEventArgs(rowIndex, colIndex));
+        }
+
+        protected virtual void OnClicked(GridCellEventArgs e)
+        {
+            Renderer.RaiseButtonClicked(e.RowIndex, e.ColIndex, Index);
+        }
+    }
+
+    /// <summary>Draws the cells of one cell type in a view and edits its current cell.</summary>
+    public abstract class GridCellRendererBase : IDisposable
+    {
+        private readonly List<GridCellButton> m_Buttons = new List<GridCellButton>();
+        private string m_ControlText;
+        private object m_ControlValue;
+
+        protected GridCellRendererBase(GridControlBase grid, GridCellModelBase cellModel)
+        {
+            Grid = grid;
+            Model = cellModel;
+        }
+
+        public GridControlBase Grid { get; private set; }
+
+        public GridCellModelBase Model { get; private set; }
+
+        public bool SupportsFocusControl { get; set; }
+
+        public bool AlwaysRaiseCellClick { get; set; }
+
+        public GridCurrentCell CurrentCell
+        {
+            get { return Grid.CurrentCell; }
+        }
+
+        public int RowIndex
+        {
+            get { return CurrentCell.RowIndex; }
+        }
+
+        public int ColIndex
+        {
+            get { return CurrentCell.ColIndex; }
+        }
+
+        /// <summary>The style of the current cell.</summary>
+        public GridStyleInfo StyleInfo
+        {
+            get { return Grid.Model[RowIndex, ColIndex]; }
+        }
+
+        public bool IsEditing
+        {
+            get { return CurrentCell.IsEditing && CurrentCell.Renderer == this; }
+        }
+
+        /// <summary>The text being edited in the current cell.</summary>
+        public virtual string ControlText
+        {
+            get { return m_ControlText ?? string.Empty; }
+            set { m_ControlText = value; }
+        }
+
+        public virtual object ControlValue
+        {
+            get { return m_ControlValue; }
+            set { m_ControlValue = value; }
+        }
+
+        protected IList<GridCellButton> Buttons
+        {
+            get { return m_Buttons; }
+        }
+
+        public void AddButton(GridCellButton button)
+        {
+            button.Index = m_Buttons.Count;
+            m_Buttons.Add(button);
+        }
+
+        public virtual bool IsReadOnly()
+        {
+            return Grid.Model.ReadOnly || Grid.Model.GetCellInfo(RowIndex, ColIndex).ReadOnly;
+        }
+
+        /// <summary>Draws the cell: its background, its content and its buttons.</summary>
+        public void Draw(Graphics g, Rectangle cellRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            Rectangle[] buttons;
+            Rectangle client = Layout(rowIndex, colIndex, style, cellRectangle, out buttons);
+            OnDraw(g, client, rowIndex, colIndex, style);
+            for (int index = 0; index < m_Buttons.Count && index < buttons.Length; index++)
+            {
+                m_Buttons[index].Bounds = buttons[index];
+                m_Buttons[index].Draw(g, rowIndex, colIndex, CurrentCell.RowIndex == rowIndex && CurrentCell.ColIndex == colIndex, style);
+            }
+        }
+
+        internal Rectangle Layout(int rowIndex, int colIndex, GridStyleInfo style, Rectangle cellRectangle, out Rectangle[] buttons)
+        {
+            Rectangle inner = GridMargins.RemoveMargins(cellRectangle, Grid.Model.StyleInfoBordersToMargins(style));
+            buttons = new Rectangle[m_Buttons.Count];
+            for (int index = 0; index < buttons.Length; index++)
+            {
+                buttons[index] = m_Buttons[index].Bounds;
+            }
+            return OnLayout(rowIndex, colIndex, style, inner, buttons);
+        }
+
+        /// <summary>Places the buttons at the right of the cell and gives the rest to the content.</summary>
+        protected virtual Rectangle OnLayout(int rowIndex, int colIndex, GridStyleInfo style, Rectangle innerBounds, Rectangle[] buttonsBounds)
+        {
+            if (!OnQueryShowButtons(rowIndex, colIndex, style))
+            {
+                for (int index = 0; index < buttonsBounds.Length; index++)
+                {
+                    buttonsBounds[index] = Rectangle.Empty;
+                }
+                return innerBounds;
+            }
+            int right = innerBounds.Right;
+            for (int index = buttonsBounds.Length - 1; index >= 0; index--)
+            {
+                int width = Math.Min(Model.ButtonBarSize.Width, innerBounds.Height);
+                buttonsBounds[index] = new Rectangle(right - width, innerBounds.Top, width, innerBounds.Height);
+                right -= width;
+            }
+            return Rectangle.FromLTRB(innerBounds.Left, innerBounds.Top, right, innerBounds.Bottom);
+        }
+
+        protected virtual bool OnQueryShowButtons(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            return m_Buttons.Count > 0;
+        }
+
+        /// <summary>Draws the content: the cell's text (DrawCellDisplayText may replace or draw it).</summary>
+        protected virtual void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            Grid.DrawText(g, style.Text, clientRectangle, style, rowIndex, colIndex);
+        }
+
+        protected virtual bool OnStartEditing()
+        {
+            return !IsReadOnly();
+        }
+
+        /// <summary>Stores the edited value in the cell.</summary>
+        protected virtual bool OnSaveChanges()
+        {
+            Grid.Model[RowIndex, ColIndex].CellValue = ControlValue ?? ControlText;
+            return true;
+        }
+
+        protected virtual void OnButtonClicked(int rowIndex, int colIndex, int button)
+        {
+        }
+
+        protected virtual void OnKeyDown(KeyEventArgs e)
+        {
+        }
+
+        protected virtual void OnClick(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+        }
+
+        protected virtual bool NotifyCurrentCellChanging()
+        {
+            return true;
+        }
+
+        /// <summary>Shows the editor of the current cell.</summary>
+        protected virtual void OnShowEditor(Rectangle clientRectangle)
+        {
+        }
+
+        protected virtual void OnHideEditor()
+        {
+        }
+
+        internal bool StartEditing()
+        {
+            if (!OnStartEditing())
+            {
+                return false;
+            }
+            ControlValue = null;
+            ControlText = StyleInfo.Text;
+            Rectangle[] buttons;
+            Rectangle client = Layout(RowIndex, ColIndex, Grid.Model.GetCellInfo(RowIndex, ColIndex), Grid.RangeInfoToRectangle(GridRangeInfo.Cell(RowIndex, ColIndex)), out buttons);
+            OnShowEditor(client);
+            return true;
+        }
+
+        internal bool SaveChanges()
+        {
+            return OnSaveChanges();
+        }
+
+        internal void HideEditor()
+        {
+            OnHideEditor();
+        }
+
+        internal bool AllowCurrentCellChange()
+        {
+            return NotifyCurrentCellChanging();
+        }
+
+        internal void RaiseKeyDown(KeyEventArgs e)
+        {
+            OnKeyDown(e);
+        }
+
+        internal void RaiseButtonClicked(int rowIndex, int colIndex, int button)
+        {
+            OnButtonClicked(rowIndex, colIndex, button);
+        }
+
+        /// <summary>A mouse click on the cell: a button under the mouse is clicked; true when a button took it.</summary>
+        internal bool HandleClick(int rowIndex, int colIndex, Point point, MouseEventArgs e)
+        {
+            Rectangle[] buttons;
+            Layout(rowIndex, colIndex, Grid.Model.GetCellInfo(rowIndex, colIndex), Grid.RangeInfoToRectangle(GridRangeInfo.Cell(rowIndex, colIndex)), out buttons);
+            for (int index = 0; index < buttons.Length && index < m_Buttons.Count; index++)
+            {
+                if (buttons[index].Contains(point))
+                {
+                    m_Buttons[index].PerformClick(rowIndex, colIndex);
+                    return true;
+                }
+            }
+            OnClick(rowIndex, colIndex, e);
+            return false;
+        }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+
+    /// <summary>Text box cells: the text is edited in a TextBox laid over the cell.</summary>
+    [Serializable]
+    public class GridTextBoxCellModel : GridCellModelBase
+    {
+        public GridTextBoxCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridTextBoxCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridTextBoxCellRenderer(control, this);
+        }
+    }
+
+    public class GridTextBoxCellRenderer : GridCellRendererBase
+    {
+        private TextBox m_TextBox;
+
+        public GridTextBoxCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        public TextBox TextBox
+        {
+            get { return m_TextBox; }
+        }
+
+        public override string ControlText
+        {
+            get { return m_TextBox != null && m_TextBox.Visible ? m_TextBox.Text : base.ControlText; }
+            set
+            {
+                base.ControlText = value;
+                if (m_TextBox != null && m_TextBox.Visible)
+                {
+                    m_TextBox.Text = value;
+                }
+            }
+        }
+
+        protected override void OnShowEditor(Rectangle clientRectangle)
+        {
+            if (m_TextBox == null)
+            {
+                m_TextBox = new TextBox { BorderStyle = BorderStyle.None, Visible = false };
+                m_TextBox.KeyDown += OnTextBoxKeyDown;
+                m_TextBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
+                Grid.Controls.Add(m_TextBox);
+            }
+            m_TextBox.Bounds = clientRectangle;
+            m_TextBox.Text = base.ControlText;
+            m_TextBox.Visible = true;
+            CurrentCell.IsModified = false;
+            m_TextBox.Focus();
+            m_TextBox.SelectAll();
+        }
+
+        protected override void OnHideEditor()
+        {
+            if (m_TextBox != null && m_TextBox.Visible)
+            {
+                base.ControlText = m_TextBox.Text;
+                m_TextBox.Visible = false;
+            }
+        }
+
+        private void OnTextBoxKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter)
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                CurrentCell.EndEdit();
+                Grid.Focus();
+            }
+            else if (e.KeyCode == Keys.Escape)
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                CurrentCell.CancelEdit();
+                Grid.Focus();
+            }
+            else
+            {
+                OnKeyDown(e);
+            }
+        }
+    }
+
+    /// <summary>Cells that show their text and are never edited.</summary>
+    [Serializable]
+    public class GridStaticCellModel : GridCellModelBase
+    {
+        public GridStaticCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridStaticCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridStaticCellRenderer(control, this);
+        }
+    }
+
+    public class GridStaticCellRenderer : GridCellRendererBase
+    {
+        public GridStaticCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        protected override bool OnStartEditing()
+        {
+            return false;
+        }
+    }
+
+    /// <summary>Row and column header cells, drawn as raised buttons.</summary>
+    [Serializable]
+    public class GridHeaderCellModel : GridStaticCellModel
+    {
+        public GridHeaderCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridHeaderCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridHeaderCellRenderer(control, this);
+        }
+    }
+
+    public class GridHeaderCellRenderer : GridStaticCellRenderer
+    {
+        public GridHeaderCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            if (style.BackgroundImage != null)
+            {
+                g.DrawImage(style.BackgroundImage, clientRectangle.Left - (style.BorderMargins != null ? style.BorderMargins.Left : 0) + 2,
+                    clientRectangle.Top + (clientRectangle.Height - style.BackgroundImage.Height) / 2);
+            }
+            base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
+        }
+    }
+
+    /// <summary>Check box cells: a Boolean value, switched by a click unless the cell is read-only.</summary>
+    [Serializable]
+    public class GridCheckBoxCellModel : GridCellModelBase
+    {
+        public GridCheckBoxCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridCheckBoxCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridCheckBoxCellRenderer(control, this);
+        }
+    }
+
+    public class GridCheckBoxCellRenderer : GridCellRendererBase
+    {
+        public GridCheckBoxCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            bool isChecked = IsChecked(style.CellValue);
+            Rectangle box = GridUtil.CenterInRect(clientRectangle, new Size(13, 13));
+            ControlPaint.DrawCheckBox(g, box, (isChecked ? ButtonState.Checked : ButtonState.Normal) | (style.Enabled ? 0 : ButtonState.Inactive));
+        }
+
+        protected override bool OnStartEditing()
+        {
+            return false;
+        }
+
+        protected override void OnClick(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+            GridStyleInfo style = Grid.Model.GetCellInfo(rowIndex, colIndex);
+            if (!Grid.Model.ReadOnly && !style.ReadOnly && style.Enabled)
+            {
+                Grid.Model[rowIndex, colIndex].CellValue = !IsChecked(style.CellValue);
+            }
+        }
+
+        private static bool IsChecked(object value)
+        {
+            return value is bool ? (bool)value : string.Equals(Convert.ToString(value), "true", StringComparison.OrdinalIgnoreCase);
+        }
+    }
+
+    /// <summary>Push button cells: a click raises the grid's PushButtonClick.</summary>
+    [Serializable]
+    public class GridPushButtonCellModel : GridCellModelBase
+    {
+        public GridPushButtonCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridPushButtonCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridPushButtonCellRenderer(control, this);
+        }
+    }
+
+    public class GridPushButtonCellRenderer : GridCellRendererBase
+    {
+        public GridPushButtonCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            ControlPaint.DrawButton(g, clientRectangle, style.Enabled ? ButtonState.Normal : ButtonState.Inactive);
+            string text = string.IsNullOrEmpty(style.Description) ? style.Text : style.Description;
+            TextRenderer.DrawText(g, text, Control.DefaultFont, clientRectangle, SystemColors.ControlText,
+                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+        }
+
+        protected override bool OnStartEditing()
+        {
+            return false;
+        }
+
+        protected override void OnClick(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+            if (Grid.Model.GetCellInfo(rowIndex, colIndex).Enabled)
+            {
+                Grid.RaisePushButtonClick(rowIndex, colIndex);
+            }
+        }
+    }
+}

@@ -1,0 +1,1277 @@
+// Stand-in for the view of the Syncfusion grid (Syncfusion.Grid.Windows: GridControlBase, its current cell
+// GridCurrentCell, and GridControl, the grid that holds its own data). The view draws the cells its model
+// describes (header rows and columns stay in place, the rest scrolls), with each cell type's renderer;
+// it tells clicks, double clicks and drawing through events, keeps a current cell that the keys move and
+// that is edited in place, selects rows or cells by mouse, and lets the header's column borders be dragged.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Grid
+{
+    /// <summary>The cell of a view that has the focus and is edited.</summary>
+    public class GridCurrentCell
+    {
+        private readonly GridControlBase m_Grid;
+
+        internal GridCurrentCell(GridControlBase grid)
+        {
+            m_Grid = grid;
+            RowIndex = -1;
+            ColIndex = -1;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public bool IsActive
+        {
+            get { return RowIndex >= 0 && ColIndex >= 0; }
+        }
+
+        public bool HasCurrentCell
+        {
+            get { return IsActive; }
+        }
+
+        public bool IsEditing { get; private set; }
+
+        public bool IsModified { get; set; }
+
+        public GridRangeInfo RangeInfo
+        {
+            get { return IsActive ? GridRangeInfo.Cell(RowIndex, ColIndex) : GridRangeInfo.Empty; }
+        }
+
+        public GridCellRendererBase Renderer
+        {
+            get { return IsActive ? m_Grid.GetCellRenderer(RowIndex, ColIndex) : null; }
+        }
+
+        public GridCellModelBase Model
+        {
+            get { return IsActive ? m_Grid.Model.CellModels[m_Grid.Model.GetCellInfo(RowIndex, ColIndex).CellType] : null; }
+        }
+
+        public void Activate(int rowIndex, int colIndex)
+        {
+            MoveTo(rowIndex, colIndex);
+        }
+
+        public bool MoveTo(int rowIndex, int colIndex)
+        {
+            return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
+        }
+
+        public bool MoveTo(int rowIndex, int colIndex, GridSetCurrentCellOptions options)
+        {
+            return MoveTo(rowIndex, colIndex, options, false);
+        }
+
+        /// <summary>Makes the cell current, after the edit of the old one is saved and its renderer allows the move.</summary>
+        public bool MoveTo(int rowIndex, int colIndex, GridSetCurrentCellOptions options, bool selectRange)
+        {
+            if (rowIndex < 0 || colIndex < 0 || rowIndex > m_Grid.Model.RowCount || colIndex > m_Grid.Model.ColCount)
+            {
+                return false;
+            }
+            if (rowIndex == RowIndex && colIndex == ColIndex)
+            {
+                return true;
+            }
+            if (IsActive)
+            {
+                GridCellRendererBase renderer = Renderer;
+                if (renderer != null && !renderer.AllowCurrentCellChange())
+                {
+                    return false;
+                }
+                if (!EndEdit())
+                {
+                    return false;
+                }
+            }
+            if (!m_Grid.RaiseCurrentCellMoving(rowIndex, colIndex))
+            {
+                return false;
+            }
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            m_Grid.ScrollCellInView(GridRangeInfo.Cell(rowIndex, colIndex));
+            if ((options & GridSetCurrentCellOptions.SetFocus) != 0 && m_Grid.CanFocus)
+            {
+                m_Grid.Focus();
+            }
+            m_Grid.Invalidate();
+            m_Grid.RaiseCurrentCellMoved(rowIndex, colIndex);
+            return true;
+        }
+
+        public bool MoveLeft()
+        {
+            return IsActive && ColIndex > 0 && MoveTo(RowIndex, ColIndex - 1);
+        }
+
+        public bool MoveRight()
+        {
+            return IsActive && ColIndex < m_Grid.Model.ColCount && MoveTo(RowIndex, ColIndex + 1);
+        }
+
+        public bool MoveUp()
+        {
+            return IsActive && RowIndex > 0 && MoveTo(RowIndex - 1, ColIndex);
+        }
+
+        public bool MoveDown()
+        {
+            return IsActive && RowIndex < m_Grid.Model.RowCount && MoveTo(RowIndex + 1, ColIndex);
+        }
+
+        public void Deactivate(bool discardChanges)
+        {
+            if (discardChanges)
+            {
+                CancelEdit();
+            }
+            else
+            {
+                EndEdit();
+            }
+            RowIndex = -1;
+            ColIndex = -1;
+            m_Grid.Invalidate();
+        }
+
+        /// <summary>Starts editing the current cell, where its renderer allows it.</summary>
+        public bool BeginEdit()
+        {
+            if (!IsActive || IsEditing)
+            {
+                return IsEditing;
+            }
+            GridCellRendererBase renderer = Renderer;
+            IsEditing = true;
+            if (!renderer.StartEditing())
+            {
+                IsEditing = false;
+            }
+            return IsEditing;
+        }
+
+        /// <summary>Ends the edit and saves what was entered (true when nothing stopped it).</summary>
+        public bool EndEdit()
+        {
+            if (!IsEditing)
+            {
+                return true;
+            }
+            GridCellRendererBase renderer = Renderer;
+            renderer.HideEditor();
+            bool saved = false;
+            if (IsModified && m_Grid.RaiseCurrentCellValidateString(renderer.ControlText) && m_Grid.RaiseCurrentCellValidating())
+            {
+                try
+                {
+                    saved = renderer.SaveChanges();
+                }
+                catch (Exception exception)
+                {
+                    m_Grid.RaiseCurrentCellErrorMessage(exception, renderer.ControlText);
+                }
+            }
+            IsEditing = false;
+            IsModified = false;
+            m_Grid.Invalidate();
+            if (saved)
+            {
+                m_Grid.RaiseCurrentCellAcceptedChanges();
+            }
+            m_Grid.RaiseCurrentCellEditingComplete();
+            return true;
+        }
+
+        public bool ConfirmChanges()
+        {
+            return EndEdit();
+        }
+
+        public void CancelEdit()
+        {
+            if (IsEditing)
+            {
+                IsModified = false;
+                Renderer.HideEditor();
+                IsEditing = false;
+                m_Grid.Invalidate();
+            }
+        }
+
+        /// <summary>Asks whether the current cell may change (here always).</summary>
+        public bool NotifyChanging()
+        {
+            return true;
+        }
+
+        public void Refresh()
+        {
+            m_Grid.Invalidate();
+        }
+
+        internal void Reset()
+        {
+            CancelEdit();
+            RowIndex = -1;
+            ColIndex = -1;
+        }
+    }
+
+    public class GridControlBase : Control, ISupportInitialize
+    {
+        private readonly Dictionary<GridCellModelBase, GridCellRendererBase> m_Renderers = new Dictionary<GridCellModelBase, GridCellRendererBase>();
+        private readonly VScrollBar m_VScroll = new VScrollBar { Dock = DockStyle.Right, Visible = false };
+        private readonly HScrollBar m_HScroll = new HScrollBar { Dock = DockStyle.Bottom, Visible = false };
+        private GridModel m_Model;
+        private int m_TopRowIndex;
+        private int m_LeftColIndex;
+        private int m_ResizeCol = -1;
+        private int m_ResizeStartX;
+        private int m_ResizeStartWidth;
+        private int m_UpdateCount;
+        private int m_ToolTipRow = -1;
+        private int m_ToolTipCol = -1;
+
+        public GridControlBase()
+            : this(new GridModel())
+        {
+        }
+
+        public GridControlBase(GridModel model)
+        {
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw
+                     | ControlStyles.UserPaint | ControlStyles.Selectable, true);
+            CurrentCell = new GridCurrentCell(this);
+            CellToolTip = new ToolTip();
+            BackColor = SystemColors.Window;
+            Controls.Add(m_VScroll);
+            Controls.Add(m_HScroll);
+            m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
+            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); };
+            Model = model;
+        }
+
+        public event GridCellClickEventHandler CellClick;
+
+        public event GridCellClickEventHandler CellDoubleClick;
+
+        public event GridCellMouseEventHandler CellMouseDown;
+
+        public event GridCellPushButtonClickEventHandler PushButtonClick;
+
+        public event GridDrawCellEventHandler DrawCell;
+
+        public event GridDrawCellDisplayTextEventHandler DrawCellDisplayText;
+
+        public event GridResizingColumnsEventHandler ResizingColumns;
+
+        public event GridCurrentCellMovedEventHandler CurrentCellMoved;
+
+        public event CancelEventHandler CurrentCellMoving;
+
+        public event CancelEventHandler CurrentCellValidating;
+
+        public event EventHandler CurrentCellAcceptedChanges;
+
+        public event GridCurrentCellValidateStringEventHandler CurrentCellValidateString;
+
+        public event GridCurrentCellErrorMessageEventHandler CurrentCellErrorMessage;
+
+        public event GridCurrentCellActivatingEventHandler CurrentCellActivating;
+
+        public event KeyEventHandler CurrentCellKeyDown;
+
+        public event EventHandler CurrentCellEditingComplete;
+
+        public event GridCurrentCellShowingDropDownEventHandler CurrentCellShowingDropDown;
+
+        public event PopupClosedEventHandler CurrentCellCloseDropDown;
+
+        public event GridCellMouseEventHandler CellMouseHoverEnter;
+
+        public event GridCellMouseEventHandler CellMouseHoverLeave;
+
+        public event GridDrawCellEventHandler CellDrawn;
+
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public GridModel Model
+        {
+            get { return m_Model; }
+            set
+            {
+                if (m_Model != null)
+                {
+                    m_Model.Views.Remove(this);
+                }
+                m_Model = value;
+                m_Renderers.Clear();
+                if (m_Model != null)
+                {
+                    m_Model.Views.Add(this);
+                }
+                CurrentCell.Reset();
+                m_TopRowIndex = FirstScrollableRow;
+                m_LeftColIndex = FirstScrollableCol;
+                UpdateScrollBars();
+                Invalidate();
+            }
+        }
+
+        public GridCurrentCell CurrentCell { get; private set; }
+
+        public ToolTip CellToolTip { get; private set; }
+
+        public bool WantEnterKey { get; set; } = true;
+
+        public bool WantEscapeKey { get; set; } = true;
+
+        public bool WantTabKey { get; set; } = true;
+
+        public bool ThemesEnabled { get; set; }
+
+        public GridVisualStyles GridVisualStyles { get; set; }
+
+        public OfficeScrollBars GridOfficeScrollBars { get; set; }
+
+        public bool Office2007ScrollBars { get; set; }
+
+        public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
+
+        public GridShowCurrentCellBorder ShowCurrentCellBorderBehavior { get; set; }
+
+        public bool UseRightToLeftCompatibleTextBox { get; set; }
+
+        public BorderStyle BorderStyle { get; set; }
+
+        public GridModelRowColSizeIndexer ColWidths
+        {
+            get { return Model.ColWidths; }
+        }
+
+        public GridModelRowColSizeIndexer RowHeights
+        {
+            get { return Model.RowHeights; }
+        }
+
+        public int RowCount
+        {
+            get { return Model.RowCount; }
+            set { Model.RowCount = value; }
+        }
+
+        public int ColCount
+        {
+            get { return Model.ColCount; }
+            set { Model.ColCount = value; }
+        }
+
+        public GridModelSelections Selections
+        {
+            get { return Model.Selections; }
+        }
+
+        /// <summary>All cells of the grid.</summary>
+        public GridRangeInfo GridCellsRange
+        {
+            get { return GridRangeInfo.Cells(0, 0, Model.RowCount, Model.ColCount); }
+        }
+
+        /// <summary>The first scrolling row shown.</summary>
+        public int TopRowIndex
+        {
+            get { return m_TopRowIndex; }
+            set
+            {
+                m_TopRowIndex = Math.Max(FirstScrollableRow, Math.Min(value, Math.Max(FirstScrollableRow, Model.RowCount)));
+                UpdateScrollBars();
+                Invalidate();
+            }
+        }
+
+        public int LeftColIndex
+        {
+            get { return m_LeftColIndex; }
+            set
+            {
+                m_LeftColIndex = Math.Max(FirstScrollableCol, Math.Min(value, Math.Max(FirstScrollableCol, Model.ColCount)));
+                UpdateScrollBars();
+                Invalidate();
+            }
+        }
+
+        /// <summary>The client area that shows cells (without the scroll bars).</summary>
+        public Rectangle GridRectangle
+        {
+            get
+            {
+                Rectangle client = ClientRectangle;
+                return new Rectangle(client.Left, client.Top, client.Width - (m_VScroll.Visible ? m_VScroll.Width : 0),
+                    client.Height - (m_HScroll.Visible ? m_HScroll.Height : 0));
+            }
+        }
+
+        private int FirstScrollableRow
+        {
+            get { return Model == null ? 1 : Model.Rows.HeaderCount + Model.Rows.FrozenCount + 1; }
+        }
+
+        private int FirstScrollableCol
+        {
+            get { return Model == null ? 1 : Model.Cols.HeaderCount + Model.Cols.FrozenCount + 1; }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        public void BeginUpdate()
+        {
+            m_UpdateCount++;
+        }
+
+        public void EndUpdate()
+        {
+            EndUpdate(true);
+        }
+
+        public void EndUpdate(bool update)
+        {
+            if (m_UpdateCount > 0)
+            {
+                m_UpdateCount--;
+            }
+            if (m_UpdateCount == 0 && update)
+            {
+                UpdateScrollBars();
+                Invalidate();
+            }
+        }
+
+        public bool IsUpdateLocked
+        {
+            get { return m_UpdateCount > 0; }
+        }
+
+        public void RefreshRange(GridRangeInfo range)
+        {
+            Invalidate();
+        }
+
+        public void InvalidateRange(GridRangeInfo range)
+        {
+            Invalidate();
+        }
+
+        /// <summary>The renderer of the cell's type in this view.</summary>
+        public GridCellRendererBase GetCellRenderer(int rowIndex, int colIndex)
+        {
+            return GetRenderer(Model.CellModels[Model.GetCellInfo(rowIndex, colIndex).CellType]);
+        }
+
+        public GridCellRendererBase GetRenderer(GridCellModelBase cellModel)
+        {
+            GridCellRendererBase renderer;
+            if (!m_Renderers.TryGetValue(cellModel, out renderer))
+            {
+                renderer = cellModel.CreateRenderer(this);
+                m_Renderers[cellModel] = renderer;
+            }
+            return renderer;
+        }
+
+        public void RaisePushButtonClick(int rowIndex, int colIndex)
+        {
+            OnPushButtonClick(new GridCellPushButtonClickEventArgs(rowIndex, colIndex));
+        }
+
+        protected virtual void OnPushButtonClick(GridCellPushButtonClickEventArgs e)
+        {
+            var handler = PushButtonClick;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>The cell at a point of the client area; false outside the cells.</summary>
+        public bool PointToRowCol(Point point, out int rowIndex, out int colIndex)
+        {
+            rowIndex = HitRow(point.Y);
+            colIndex = HitCol(point.X);
+            return rowIndex >= 0 && colIndex >= 0;
+        }
+
+        public bool PointToRowCol(Point point, out int rowIndex, out int colIndex, int allowOutside)
+        {
+            return PointToRowCol(point, out rowIndex, out colIndex);
+        }
+
+        /// <summary>The bounds of a range in the client area (empty where it is not shown).</summary>
+        public Rectangle RangeInfoToRectangle(GridRangeInfo range)
+        {
+            GridRangeInfo cells = range.ExpandRange(0, 0, Model.RowCount, Model.ColCount);
+            Rectangle topLeft = CellBounds(cells.Top, cells.Left);
+            Rectangle bottomRight = CellBounds(cells.Bottom, cells.Right);
+            if (topLeft.IsEmpty || bottomRight.IsEmpty)
+            {
+                return topLeft.IsEmpty ? bottomRight : topLeft;
+            }
+            return Rectangle.Union(topLeft, bottomRight);
+        }
+
+        /// <summary>Scrolls the range's first cell into view.</summary>
+        public bool ScrollCellInView(GridRangeInfo range)
+        {
+            if (range == null || range.IsEmpty || Model == null)
+            {
+                return false;
+            }
+            int row = Math.Max(range.Top, 0);
+            if (row >= FirstScrollableRow && row <= Model.RowCount)
+            {
+                if (row < m_TopRowIndex)
+                {
+                    m_TopRowIndex = row;
+                }
+                else
+                {
+                    while (m_TopRowIndex < row && CellBounds(row, Math.Max(range.Left, 0)).Bottom > GridRectangle.Bottom)
+                    {
+                        m_TopRowIndex++;
+                    }
+                }
+            }
+            UpdateScrollBars();
+            Invalidate();
+            return true;
+        }
+
+        public bool ScrollCellInView(GridRangeInfo range, GridScrollCurrentCellReason reason)
+        {
+            if (reason == GridScrollCurrentCellReason.HScrollWithForceToLeftEdge)
+            {
+                m_LeftColIndex = FirstScrollableCol;
+            }
+            return ScrollCellInView(range);
+        }
+
+        internal void DrawText(Graphics g, string text, Rectangle bounds, GridStyleInfo style, int rowIndex, int colIndex)
+        {
+            var e = new GridDrawCellDisplayTextEventArgs(g, text, bounds, style, rowIndex, colIndex);
+            OnDrawCellDisplayText(e);
+            if (e.Cancel)
+            {
+                return;
+            }
+            text = e.DisplayText;
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            TextFormatFlags flags = TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix
+                                    | (style.WrapText ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine);
+            flags |= style.HorizontalAlignment == GridHorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter
+                : style.HorizontalAlignment == GridHorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;
+            flags |= style.VerticalAlignment == GridVerticalAlignment.Top ? TextFormatFlags.Top
+                : style.VerticalAlignment == GridVerticalAlignment.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.VerticalCenter;
+            Color color = style.TextColor.IsEmpty ? (style.Enabled ? ForeColor : SystemColors.GrayText) : style.TextColor;
+            using (Font font = style.GdipFont)
+            {
+                TextRenderer.DrawText(g, text, font, bounds, color, flags);
+            }
+        }
+
+        protected virtual void OnDrawCellDisplayText(GridDrawCellDisplayTextEventArgs e)
+        {
+            var handler = DrawCellDisplayText;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnDrawCell(GridDrawCellEventArgs e)
+        {
+            var handler = DrawCell;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>The style a cell is drawn with (a view may add its own look to the model's style).</summary>
+        protected virtual GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
+        {
+            return Model.GetCellInfo(rowIndex, colIndex);
+        }
+
+        protected virtual bool IsRowSelected(int rowIndex)
+        {
+            return Model.Selections.IsSelected(rowIndex, Model.Cols.HeaderCount + 1);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (Model == null || m_UpdateCount > 0)
+            {
+                return;
+            }
+            Graphics g = e.Graphics;
+            Rectangle area = GridRectangle;
+            using (var background = new SolidBrush(Model.Properties.BackgroundColor))
+            {
+                g.FillRectangle(background, area);
+            }
+            g.SetClip(area);
+            foreach (int row in VisibleRows())
+            {
+                foreach (int col in VisibleCols())
+                {
+                    Rectangle bounds = CellBounds(row, col);
+                    if (bounds.IsEmpty || !bounds.IntersectsWith(e.ClipRectangle))
+                    {
+                        continue;
+                    }
+                    PaintCell(g, row, col, bounds);
+                }
+            }
+            g.ResetClip();
+        }
+
+        private void PaintCell(Graphics g, int row, int col, Rectangle bounds)
+        {
+            GridStyleInfo style = GetViewStyleInfo(row, col);
+            GridCellRendererBase renderer = GetRenderer(Model.CellModels[style.CellType]);
+            bool header = row <= Model.Rows.HeaderCount || col <= Model.Cols.HeaderCount;
+            Color back = style.BackColor;
+            bool selected = !header && IsRowSelected(row);
+            if (selected)
+            {
+                back = SystemColors.Highlight;
+                style.TextColor = SystemColors.HighlightText;
+            }
+            else if (back.IsEmpty)
+            {
+                back = header ? SystemColors.Control : Model.Properties.BackgroundColor;
+            }
+            var drawEvent = new GridDrawCellEventArgs(g, row, col, bounds, renderer, style);
+            using (var brush = new SolidBrush(back))
+            {
+                g.FillRectangle(brush, bounds);
+            }
+            OnDrawCell(drawEvent);
+            if (!drawEvent.Cancel)
+            {
+                renderer.Draw(g, bounds, row, col, style);
+            }
+            OnCellDrawn(new GridDrawCellEventArgs(g, row, col, bounds, renderer, style));
+            using (var pen = new Pen(header ? SystemColors.ControlDark : Model.Properties.GridLineColor))
+            {
+                if (Model.Properties.DisplayHorzLines || header)
+                {
+                    g.DrawLine(pen, bounds.Left, bounds.Bottom - 1, bounds.Right - 1, bounds.Bottom - 1);
+                }
+                if (Model.Properties.DisplayVertLines || header)
+                {
+                    g.DrawLine(pen, bounds.Right - 1, bounds.Top, bounds.Right - 1, bounds.Bottom - 1);
+                }
+            }
+            if (CurrentCell.RowIndex == row && CurrentCell.ColIndex == col && Focused
+                && ShowCurrentCellBorderBehavior != GridShowCurrentCellBorder.HideAlways)
+            {
+                ControlPaint.DrawFocusRectangle(g, bounds);
+            }
+        }
+
+        private IEnumerable<int> VisibleRows()
+        {
+            for (int row = 0; row <= Math.Min(Model.Rows.HeaderCount + Model.Rows.FrozenCount, Model.RowCount); row++)
+            {
+                yield return row;
+            }
+            int top = 0;
+            for (int row = 0; row < FirstScrollableRow && row <= Model.RowCount; row++)
+            {
+                top += Model.RowHeights[row];
+            }
+            for (int row = m_TopRowIndex; row <= Model.RowCount && top < GridRectangle.Bottom; row++)
+            {
+                top += Model.RowHeights[row];
+                yield return row;
+            }
+        }
+
+        private IEnumerable<int> VisibleCols()
+        {
+            for (int col = 0; col <= Math.Min(Model.Cols.HeaderCount + Model.Cols.FrozenCount, Model.ColCount); col++)
+            {
+                yield return col;
+            }
+            int left = 0;
+            for (int col = 0; col < FirstScrollableCol && col <= Model.ColCount; col++)
+            {
+                left += Model.ColWidths[col];
+            }
+            for (int col = m_LeftColIndex; col <= Model.ColCount && left < GridRectangle.Right; col++)
+            {
+                left += Model.ColWidths[col];
+                yield return col;
+            }
+        }
+
+        /// <summary>The bounds of a cell in the client area; empty where it is scrolled out or hidden.</summary>
+        protected Rectangle CellBounds(int row, int col)
+        {
+            int top = Offset(row, FirstScrollableRow, m_TopRowIndex, Model.RowHeights);
+            int left = Offset(col, FirstScrollableCol, m_LeftColIndex, Model.ColWidths);
+            int height = row >= 0 && row <= Model.RowCount ? Model.RowHeights[row] : 0;
+            int width = col >= 0 && col <= Model.ColCount ? Model.ColWidths[col] : 0;
+            if (top < 0 || left < 0 || height == 0 || width == 0)
+            {
+                return Rectangle.Empty;
+            }
+            return new Rectangle(left, top, width, height);
+        }
+
+        private static int Offset(int index, int firstScrollable, int firstShown, GridModelRowColSizeIndexer sizes)
+        {
+            if (index < 0)
+            {
+                return -1;
+            }
+            if (index >= firstScrollable && index < firstShown)
+            {
+                return -1;
+            }
+            int offset = 0;
+            for (int i = 0; i < Math.Min(index, firstScrollable); i++)
+            {
+                offset += sizes[i];
+            }
+            for (int i = firstShown; i < index; i++)
+            {
+                offset += sizes[i];
+            }
+            return offset;
+        }
+
+        private int HitRow(int y)
+        {
+            foreach (int row in VisibleRows())
+            {
+                Rectangle bounds = CellBounds(row, 0);
+                int top = Offset(row, FirstScrollableRow, m_TopRowIndex, Model.RowHeights);
+                if (top >= 0 && y >= top && y < top + Model.RowHeights[row])
+                {
+                    return row;
+                }
+            }
+            return -1;
+        }
+
+        private int HitCol(int x)
+        {
+            foreach (int col in VisibleCols())
+            {
+                int left = Offset(col, FirstScrollableCol, m_LeftColIndex, Model.ColWidths);
+                if (left >= 0 && x >= left && x < left + Model.ColWidths[col])
+                {
+                    return col;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>Shows the scroll bars the model's size needs.</summary>
+        public void UpdateScrollBars()
+        {
+            if (Model == null)
+            {
+                return;
+            }
+            int rows = Model.RowCount - FirstScrollableRow + 1;
+            int cols = Model.ColCount - FirstScrollableCol + 1;
+            int height = Model.RowHeights.GetTotal(0, Model.RowCount);
+            int width = Model.ColWidths.GetTotal(0, Model.ColCount);
+            m_VScroll.Visible = rows > 0 && height > ClientSize.Height;
+            m_HScroll.Visible = cols > 0 && width > ClientSize.Width;
+            if (m_VScroll.Visible)
+            {
+                m_VScroll.Maximum = Math.Max(0, rows - 1);
+                m_VScroll.LargeChange = 1;
+                m_VScroll.Value = Math.Max(0, Math.Min(m_TopRowIndex - FirstScrollableRow, m_VScroll.Maximum));
+            }
+            else
+            {
+                m_TopRowIndex = FirstScrollableRow;
+            }
+            if (m_HScroll.Visible)
+            {
+                m_HScroll.Maximum = Math.Max(0, cols - 1);
+                m_HScroll.LargeChange = 1;
+                m_HScroll.Value = Math.Max(0, Math.Min(m_LeftColIndex - FirstScrollableCol, m_HScroll.Maximum));
+            }
+            else
+            {
+                m_LeftColIndex = FirstScrollableCol;
+            }
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            UpdateScrollBars();
+        }
+
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            TopRowIndex = m_TopRowIndex - Math.Sign(e.Delta) * 3;
+        }
+
+        /// <summary>A click in a cell: the header border starts a resize; otherwise the cell becomes current.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (CanFocus)
+            {
+                Focus();
+            }
+            int row;
+            int col;
+            if (!PointToRowCol(e.Location, out row, out col))
+            {
+                return;
+            }
+            Rectangle bounds = CellBounds(row, col);
+            if (row <= Model.Rows.HeaderCount && e.X >= bounds.Right - 3)
+            {
+                m_ResizeCol = col;
+                m_ResizeStartX = e.X;
+                m_ResizeStartWidth = Model.ColWidths[col];
+                Capture = true;
+                return;
+            }
+            var cellMouse = new GridCellMouseEventArgs(row, col, e);
+            OnCellMouseDown(cellMouse);
+            if (cellMouse.Cancel)
+            {
+                return;
+            }
+            OnCellSelect(row, col, e);
+        }
+
+        protected virtual void OnCellMouseDown(GridCellMouseEventArgs e)
+        {
+            var handler = CellMouseDown;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>Makes the clicked cell current and selects its row (or the cell).</summary>
+        protected virtual void OnCellSelect(int row, int col, MouseEventArgs e)
+        {
+            if (Model.Options.AllowSelection == GridSelectionFlags.None)
+            {
+                CurrentCell.MoveTo(row, col);
+                return;
+            }
+            GridRangeInfo range = col <= Model.Cols.HeaderCount || (Model.Options.AllowSelection & GridSelectionFlags.Cell) == 0
+                ? GridRangeInfo.Row(row)
+                : GridRangeInfo.Cell(row, col);
+            if ((ModifierKeys & Keys.Control) == 0 || (Model.Options.AllowSelection & GridSelectionFlags.Multiple) == 0)
+            {
+                Model.Selections.Clear();
+            }
+            if (row > Model.Rows.HeaderCount)
+            {
+                Model.Selections.SelectRange(range, true);
+            }
+            CurrentCell.MoveTo(row, col);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (m_ResizeCol >= 0)
+            {
+                return;
+            }
+            int row;
+            int col;
+            if (PointToRowCol(e.Location, out row, out col))
+            {
+                Rectangle bounds = CellBounds(row, col);
+                Cursor = row <= Model.Rows.HeaderCount && e.X >= bounds.Right - 3 ? Cursors.VSplit : Cursors.Default;
+                if (row != m_ToolTipRow || col != m_ToolTipCol)
+                {
+                    if (m_ToolTipRow >= 0)
+                    {
+                        OnCellMouseHoverLeave(new GridCellMouseEventArgs(m_ToolTipRow, m_ToolTipCol, e));
+                    }
+                    OnCellMouseHoverEnter(new GridCellMouseEventArgs(row, col, e));
+                    m_ToolTipRow = row;
+                    m_ToolTipCol = col;
+                    CellToolTip.SetToolTip(this, GetViewStyleInfo(row, col).CellTipText);
+                }
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (m_ResizeCol >= 0)
+            {
+                int width = Math.Max(4, m_ResizeStartWidth + e.X - m_ResizeStartX);
+                var resizing = new GridResizingColumnsEventArgs(GridRangeInfo.Col(m_ResizeCol), width);
+                OnResizingColumns(resizing);
+                if (!resizing.Cancel)
+                {
+                    Model.ColWidths[m_ResizeCol] = resizing.Width;
+                }
+                m_ResizeCol = -1;
+                Capture = false;
+                return;
+            }
+            int row;
+            int col;
+            if (!PointToRowCol(e.Location, out row, out col))
+            {
+                return;
+            }
+            GridCellRendererBase renderer = GetCellRenderer(row, col);
+            bool button = renderer.HandleClick(row, col, e.Location, e);
+            if (!button || renderer.AlwaysRaiseCellClick)
+            {
+                var click = new GridCellClickEventArgs(row, col, e);
+                OnCellClick(click);
+            }
+            if (Model.Options.ActivateCurrentCellBehavior == GridCellActivateAction.ClickOnCell
+                && CurrentCell.RowIndex == row && CurrentCell.ColIndex == col && !button)
+            {
+                CurrentCell.BeginEdit();
+            }
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            int row;
+            int col;
+            if (!PointToRowCol(e.Location, out row, out col))
+            {
+                return;
+            }
+            OnCellDoubleClick(new GridCellClickEventArgs(row, col, e));
+            if (Model.Options.ActivateCurrentCellBehavior == GridCellActivateAction.DblClickOnCell)
+            {
+                CurrentCell.BeginEdit();
+            }
+        }
+
+        protected virtual void OnResizingColumns(GridResizingColumnsEventArgs e)
+        {
+            var handler = ResizingColumns;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnCellClick(GridCellClickEventArgs e)
+        {
+            var handler = CellClick;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnCellDoubleClick(GridCellClickEventArgs e)
+        {
+            var handler = CellDoubleClick;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    return true;
+                case Keys.Enter:
+                    return WantEnterKey;
+                case Keys.Escape:
+                    return WantEscapeKey;
+                case Keys.Tab:
+                    return WantTabKey;
+            }
+            return base.IsInputKey(keyData);
+        }
+
+        /// <summary>The keys move the current cell; F2 and Enter edit it; the current cell's renderer sees them first.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.Handled || !CurrentCell.IsActive)
+            {
+                return;
+            }
+            OnCurrentCellKeyDown(e);
+            if (e.Handled)
+            {
+                return;
+            }
+            CurrentCell.Renderer.RaiseKeyDown(e);
+            if (e.Handled)
+            {
+                return;
+            }
+            switch (e.KeyCode)
+            {
+                case Keys.Up:
+                    e.Handled = MoveCurrentRow(-1);
+                    break;
+                case Keys.Down:
+                    e.Handled = MoveCurrentRow(1);
+                    break;
+                case Keys.Left:
+                    e.Handled = CurrentCell.MoveLeft();
+                    break;
+                case Keys.Right:
+                    e.Handled = CurrentCell.MoveRight();
+                    break;
+                case Keys.F2:
+                    e.Handled = CurrentCell.BeginEdit();
+                    break;
+                case Keys.Enter:
+                    e.Handled = WantEnterKey && CurrentCell.BeginEdit();
+                    break;
+            }
+        }
+
+        /// <summary>Moves the current cell up or down, selecting its row as a click does.</summary>
+        protected virtual bool MoveCurrentRow(int delta)
+        {
+            int row = CurrentCell.RowIndex + delta;
+            if (row <= Model.Rows.HeaderCount || row > Model.RowCount)
+            {
+                return false;
+            }
+            OnCellSelect(row, CurrentCell.ColIndex, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0));
+            return true;
+        }
+
+        internal bool RaiseCurrentCellMoving(int rowIndex, int colIndex)
+        {
+            var e = new CancelEventArgs();
+            OnCurrentCellMoving(e);
+            if (e.Cancel)
+            {
+                return false;
+            }
+            var activating = new GridCurrentCellActivatingEventArgs(rowIndex, colIndex);
+            OnCurrentCellActivating(activating);
+            return !activating.Cancel;
+        }
+
+        protected virtual void OnCurrentCellActivating(GridCurrentCellActivatingEventArgs e)
+        {
+            CurrentCellActivating?.Invoke(this, e);
+        }
+
+        /// <summary>Asks whether the entered text may be saved; a refusal is told through CurrentCellErrorMessage.</summary>
+        internal bool RaiseCurrentCellValidateString(string text)
+        {
+            var e = new GridCurrentCellValidateStringEventArgs(text);
+            OnCurrentCellValidateString(e);
+            if (e.Cancel)
+            {
+                RaiseCurrentCellErrorMessage(null, text);
+            }
+            return !e.Cancel;
+        }
+
+        protected virtual void OnCurrentCellValidateString(GridCurrentCellValidateStringEventArgs e)
+        {
+            CurrentCellValidateString?.Invoke(this, e);
+        }
+
+        internal void RaiseCurrentCellErrorMessage(Exception exception, string text)
+        {
+            OnCurrentCellErrorMessage(new GridCurrentCellErrorMessageEventArgs(exception, exception != null ? exception.Message : text));
+        }
+
+        protected virtual void OnCurrentCellErrorMessage(GridCurrentCellErrorMessageEventArgs e)
+        {
+            CurrentCellErrorMessage?.Invoke(this, e);
+        }
+
+        protected virtual void OnCurrentCellKeyDown(KeyEventArgs e)
+        {
+            CurrentCellKeyDown?.Invoke(this, e);
+        }
+
+        internal void RaiseCurrentCellEditingComplete()
+        {
+            OnCurrentCellEditingComplete(EventArgs.Empty);
+        }
+
+        protected virtual void OnCurrentCellEditingComplete(EventArgs e)
+        {
+            CurrentCellEditingComplete?.Invoke(this, e);
+        }
+
+        internal bool RaiseCurrentCellShowingDropDown(Size size)
+        {
+            var e = new GridCurrentCellShowingDropDownEventArgs(size);
+            OnCurrentCellShowingDropDown(e);
+            return !e.Cancel;
+        }
+
+        protected virtual void OnCurrentCellShowingDropDown(GridCurrentCellShowingDropDownEventArgs e)
+        {
+            CurrentCellShowingDropDown?.Invoke(this, e);
+        }
+
+        internal void RaiseCurrentCellCloseDropDown(PopupCloseType closeType)
+        {
+            OnCurrentCellCloseDropDown(new PopupClosedEventArgs(closeType));
+        }
+
+        protected virtual void OnCurrentCellCloseDropDown(PopupClosedEventArgs e)
+        {
+            CurrentCellCloseDropDown?.Invoke(this, e);
+        }
+
+        protected virtual void OnCellMouseHoverEnter(GridCellMouseEventArgs e)
+        {
+            CellMouseHoverEnter?.Invoke(this, e);
+        }
+
+        protected virtual void OnCellMouseHoverLeave(GridCellMouseEventArgs e)
+        {
+            CellMouseHoverLeave?.Invoke(this, e);
+        }
+
+        protected virtual void OnCellDrawn(GridDrawCellEventArgs e)
+        {
+            CellDrawn?.Invoke(this, e);
+        }
+
+        protected virtual void OnCurrentCellMoving(CancelEventArgs e)
+        {
+            var handler = CurrentCellMoving;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        internal void RaiseCurrentCellMoved(int rowIndex, int colIndex)
+        {
+            OnCurrentCellMoved(new GridCurrentCellMovedEventArgs(rowIndex, colIndex));
+        }
+
+        protected virtual void OnCurrentCellMoved(GridCurrentCellMovedEventArgs e)
+        {
+            var handler = CurrentCellMoved;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        internal bool RaiseCurrentCellValidating()
+        {
+            var e = new CancelEventArgs();
+            OnCurrentCellValidating(e);
+            return !e.Cancel;
+        }
+
+        protected virtual void OnCurrentCellValidating(CancelEventArgs e)
+        {
+            var handler = CurrentCellValidating;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        internal void RaiseCurrentCellAcceptedChanges()
+        {
+            OnCurrentCellAcceptedChanges(EventArgs.Empty);
+        }
+
+        protected virtual void OnCurrentCellAcceptedChanges(EventArgs e)
+        {
+            var handler = CurrentCellAcceptedChanges;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_Model != null)
+                {
+                    m_Model.Views.Remove(this);
+                }
+                CellToolTip.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>A grid that holds its own cells: RowCount by ColCount, row 0 and column 0 the headers.</summary>
+    public class GridControl : GridControlBase
+    {
+        public GridControl()
+            : base(new GridModel { RowCount = 0, ColCount = 0 })
+        {
+        }
+
+        public event GridQueryCellInfoEventHandler QueryCellInfo
+        {
+            add { Model.QueryCellInfo += value; }
+            remove { Model.QueryCellInfo -= value; }
+        }
+
+        public GridStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return Model[rowIndex, colIndex]; }
+        }
+
+        public GridModelProperties Properties
+        {
+            get { return Model.Properties; }
+        }
+    }
+}

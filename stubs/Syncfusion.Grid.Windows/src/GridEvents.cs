@@ -1,0 +1,371 @@
+// Stand-in for the event arguments and handlers of the Syncfusion grid (Syncfusion.Grid.Windows) that the
+// grid raises to its callers: cell clicks, drawing, styles asked for, selection and size changes.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Grid
+{
+    public class GridCellEventArgs : EventArgs
+    {
+        public GridCellEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public class GridCellClickEventArgs : CancelEventArgs
+    {
+        public GridCellClickEventArgs(int rowIndex, int colIndex, MouseEventArgs mouseEventArgs)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            MouseEventArgs = mouseEventArgs;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public MouseEventArgs MouseEventArgs { get; private set; }
+    }
+
+    public delegate void GridCellClickEventHandler(object sender, GridCellClickEventArgs e);
+
+    public class GridCellMouseEventArgs : CancelEventArgs
+    {
+        public GridCellMouseEventArgs(int rowIndex, int colIndex, MouseEventArgs mouseEventArgs)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            MouseEventArgs = mouseEventArgs;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public MouseEventArgs MouseEventArgs { get; private set; }
+    }
+
+    public delegate void GridCellMouseEventHandler(object sender, GridCellMouseEventArgs e);
+
+    public class GridCellPushButtonClickEventArgs : EventArgs
+    {
+        public GridCellPushButtonClickEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public delegate void GridCellPushButtonClickEventHandler(object sender, GridCellPushButtonClickEventArgs e);
+
+    public class GridDrawCellEventArgs : CancelEventArgs
+    {
+        public GridDrawCellEventArgs(Graphics graphics, int rowIndex, int colIndex, Rectangle bounds, GridCellRendererBase renderer, GridStyleInfo style)
+        {
+            Graphics = graphics;
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            Bounds = bounds;
+            Renderer = renderer;
+            Style = style;
+        }
+
+        public Graphics Graphics { get; private set; }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public Rectangle Bounds { get; private set; }
+
+        public GridCellRendererBase Renderer { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+    }
+
+    public delegate void GridDrawCellEventHandler(object sender, GridDrawCellEventArgs e);
+
+    public class GridDrawCellDisplayTextEventArgs : CancelEventArgs
+    {
+        public GridDrawCellDisplayTextEventArgs(Graphics graphics, string displayText, Rectangle textRectangle, GridStyleInfo style, int rowIndex, int colIndex)
+        {
+            Graphics = graphics;
+            DisplayText = displayText;
+            TextRectangle = textRectangle;
+            Style = style;
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public Graphics Graphics { get; private set; }
+
+        public string DisplayText { get; set; }
+
+        public Rectangle TextRectangle { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public delegate void GridDrawCellDisplayTextEventHandler(object sender, GridDrawCellDisplayTextEventArgs e);
+
+    public class GridQueryCellInfoEventArgs : EventArgs
+    {
+        public GridQueryCellInfoEventArgs(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            Style = style;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridQueryCellInfoEventHandler(object sender, GridQueryCellInfoEventArgs e);
+
+    public class GridSaveCellInfoEventArgs : EventArgs
+    {
+        public GridSaveCellInfoEventArgs(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            Style = style;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridSaveCellInfoEventHandler(object sender, GridSaveCellInfoEventArgs e);
+
+    public class GridSelectionChangingEventArgs : CancelEventArgs
+    {
+        public GridSelectionChangingEventArgs(GridRangeInfo range, GridSelectionReason reason)
+        {
+            Range = range;
+            Reason = reason;
+        }
+
+        public GridRangeInfo Range { get; private set; }
+
+        public GridSelectionReason Reason { get; private set; }
+    }
+
+    public delegate void GridSelectionChangingEventHandler(object sender, GridSelectionChangingEventArgs e);
+
+    public class GridSelectionChangedEventArgs : EventArgs
+    {
+        public GridSelectionChangedEventArgs(GridRangeInfo range, GridSelectionReason reason)
+        {
+            Range = range;
+            Reason = reason;
+        }
+
+        public GridRangeInfo Range { get; private set; }
+
+        public GridSelectionReason Reason { get; private set; }
+    }
+
+    public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);
+
+    public class GridRowColSizeEventArgs : EventArgs
+    {
+        public GridRowColSizeEventArgs(int index, int size)
+        {
+            Index = index;
+            Size = size;
+        }
+
+        public int Index { get; private set; }
+
+        public int Size { get; set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridRowColSizeEventHandler(object sender, GridRowColSizeEventArgs e);
+
+    public class GridRowColHidingEventArgs : CancelEventArgs
+    {
+        public GridRowColHidingEventArgs(int from, int to)
+        {
+            From = from;
+            To = to;
+        }
+
+        public int From { get; private set; }
+
+        public int To { get; private set; }
+    }
+
+    public delegate void GridRowColHidingEventHandler(object sender, GridRowColHidingEventArgs e);
+
+    public class GridResizingColumnsEventArgs : CancelEventArgs
+    {
+        public GridResizingColumnsEventArgs(GridRangeInfo columns, int width)
+            : this(columns, width, GridResizeCellsReason.MouseUp)
+        {
+        }
+
+        public GridResizingColumnsEventArgs(GridRangeInfo columns, int width, GridResizeCellsReason reason)
+        {
+            Columns = columns;
+            Width = width;
+            Reason = reason;
+        }
+
+        public GridResizeCellsReason Reason { get; private set; }
+
+        public GridRangeInfo Columns { get; private set; }
+
+        public int Width { get; set; }
+    }
+
+    public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
+
+    public class GridResizingRowsEventArgs : CancelEventArgs
+    {
+        public GridResizingRowsEventArgs(GridRangeInfo rows, int height)
+        {
+            Rows = rows;
+            Height = height;
+        }
+
+        public GridResizeCellsReason Reason { get; set; }
+
+        public GridRangeInfo Rows { get; private set; }
+
+        public int Height { get; set; }
+    }
+
+    public delegate void GridResizingRowsEventHandler(object sender, GridResizingRowsEventArgs e);
+
+    public class GridCurrentCellMovedEventArgs : EventArgs
+    {
+        public GridCurrentCellMovedEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public delegate void GridCurrentCellMovedEventHandler(object sender, GridCurrentCellMovedEventArgs e);
+}
+
+namespace Syncfusion.Windows.Forms.Grid
+{
+    public enum GridResizeCellsReason
+    {
+        MouseMove,
+        MouseUp,
+        AutoFitCell,
+        AutoFitAllCells,
+        AutoFitColumnByMouse,
+        AutoFitColumnByMenu,
+        Reset,
+    }
+
+    public class GridCurrentCellValidateStringEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellValidateStringEventArgs(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; private set; }
+    }
+
+    public delegate void GridCurrentCellValidateStringEventHandler(object sender, GridCurrentCellValidateStringEventArgs e);
+
+    public class GridCurrentCellErrorMessageEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellErrorMessageEventArgs(Exception exception, string text)
+        {
+            Exception = exception;
+            Text = text;
+        }
+
+        public Exception Exception { get; private set; }
+
+        public string Text { get; set; }
+    }
+
+    public delegate void GridCurrentCellErrorMessageEventHandler(object sender, GridCurrentCellErrorMessageEventArgs e);
+
+    public class GridCurrentCellActivatingEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellActivatingEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; set; }
+
+        public int ColIndex { get; set; }
+    }
+
+    public delegate void GridCurrentCellActivatingEventHandler(object sender, GridCurrentCellActivatingEventArgs e);
+
+    public class GridCurrentCellShowingDropDownEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellShowingDropDownEventArgs(Size size)
+        {
+            Size = size;
+        }
+
+        public Size Size { get; set; }
+    }
+
+    public delegate void GridCurrentCellShowingDropDownEventHandler(object sender, GridCurrentCellShowingDropDownEventArgs e);
+
+    public enum PopupCloseType
+    {
+        Done,
+        Canceled,
+        Deactivated,
+    }
+
+    public class PopupClosedEventArgs : EventArgs
+    {
+        public PopupClosedEventArgs(PopupCloseType popupCloseType)
+        {
+            PopupCloseType = popupCloseType;
+        }
+
+        public PopupCloseType PopupCloseType { get; private set; }
+    }
+
+    public delegate void PopupClosedEventHandler(object sender, PopupClosedEventArgs e);
+}
