@@ -161,7 +161,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     break;
                 case DisplayElementKind.TopLevelFilterBar:
                 case DisplayElementKind.FilterBar:
-                    if (column != null)
+                    if (column != null && GetCellRenderer(e.RowIndex, e.ColIndex).GetType() == typeof(GridStaticCellRenderer))
                     {
                         ShowFilterChoices(column, e.RowIndex, e.ColIndex);
                     }

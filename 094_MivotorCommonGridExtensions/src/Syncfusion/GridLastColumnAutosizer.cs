@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using global::Syncfusion.Windows.Forms.Grid.Grouping;
+
+namespace Mivotor.Common.GridExtensions.Syncfusion
+{
+    /// <summary>
+    /// Keeps the last shown column of a grouping grid as wide as the room the other columns leave in the
+    /// grid, and never narrower than MinimumLastColumnWidth.
+    /// </summary>
+    public class GridLastColumnAutosizer
+    {
+        private readonly GridGroupingControl m_Grid;
+        private int m_MinimumLastColumnWidth = 50;
+
+        public GridLastColumnAutosizer(GridGroupingControl grid)
+        {
+            if (grid == null)
+            {
+                throw new ArgumentNullException("grid");
+            }
+            m_Grid = grid;
+            m_Grid.SizeChanged += (sender, e) => Resize();
+            m_Grid.TableModel.SizeChanged += (sender, e) => Resize();
+            m_Grid.TableDescriptor.ColumnsChanged += (sender, e) => Resize();
+            Resize();
+        }
+
+        public int MinimumLastColumnWidth
+        {
+            get { return m_MinimumLastColumnWidth; }
+            set
+            {
+                m_MinimumLastColumnWidth = value;
+                Resize();
+            }
+        }
+
+        private bool m_Resizing;
+
+        /// <summary>Gives the last column the width the grid's client area has left.</summary>
+        public void Resize()
+        {
+            int last = m_Grid.TableDescriptor.ShownColumns.Length;
+            if (m_Resizing || last == 0)
+            {
+                return;
+            }
+            m_Resizing = true;
+            try
+            {
+                int used = m_Grid.TableModel.ColWidths.GetTotal(0, last - 1);
+                int width = Math.Max(m_MinimumLastColumnWidth, m_Grid.TableControl.GridRectangle.Width - used);
+                if (m_Grid.TableModel.ColWidths[last] != width)
+                {
+                    m_Grid.TableModel.ColWidths[last] = width;
+                }
+            }
+            finally
+            {
+                m_Resizing = false;
+            }
+        }
+    }
+}
