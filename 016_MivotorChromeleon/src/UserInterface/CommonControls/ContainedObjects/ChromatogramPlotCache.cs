@@ -9,13 +9,11 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;
 using Mivotor.Common.Plotting;
-using Mivotor.DataCommon;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 {

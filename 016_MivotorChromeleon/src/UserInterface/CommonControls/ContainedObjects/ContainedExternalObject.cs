@@ -8,10 +8,8 @@ using System.Text;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.InstrumentAccess;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects

@@ -5,11 +5,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     using System.ComponentModel;
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Data.Common;
-    using Mivotor.Chromeleon.Data.Devices;
-    using Mivotor.Chromeleon.Instruments.Devices;
-    using Mivotor.Chromeleon.System.Server.Devices;
     using Mivotor.Common.Base;
-    using Mivotor.Extensions;
 
     /// <summary>
     /// Comparer utility class to aid in sorting list by any property.

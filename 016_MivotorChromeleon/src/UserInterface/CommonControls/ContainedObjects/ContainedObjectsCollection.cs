@@ -4,8 +4,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.ServiceModel;
-using Mivotor.Chromeleon.Common.Data;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Utilities;

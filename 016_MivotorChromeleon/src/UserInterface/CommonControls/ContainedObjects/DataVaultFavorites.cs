@@ -12,7 +12,6 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Discovery.Interfaces;
     using Mivotor.Chromeleon.Instruments.Client;
-    using Mivotor.Chromeleon.Services.DataSourceHost.DataStatusManager;
     using Mivotor.Common.Configuration;
     using Mivotor.Common.Utilities;
     using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;

@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.Utilities;
 
-using Mivotor.RawData;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 {

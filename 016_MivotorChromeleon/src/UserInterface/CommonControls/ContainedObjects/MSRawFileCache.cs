@@ -1,4 +1,3 @@
-using Mivotor.AnalyticalData;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common;
 using Mivotor.Common.Controls.ProgressControls;

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Common.Plotting;
-using Mivotor.Serialization;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 {

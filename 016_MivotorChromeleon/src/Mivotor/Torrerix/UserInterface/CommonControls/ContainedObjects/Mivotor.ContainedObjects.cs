@@ -1,10 +1,10 @@
 #region Imported Types
 
-using Mivotor.Torrerix.Common.DataTypes;
-using Mivotor.Torrerix.Common.DataVaultUnavailability;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects.GenericUndoRedo;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.DataVaultUnavailability;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.GenericUndoRedo;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +12,7 @@ using System.Drawing;
 
 #endregion
 
-namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 {
 	/// <summary>
 	/// Implementations hold disposable resources and raise PropertyChanged, so callers must dispose
@@ -211,7 +211,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
 	}
 }
 
-namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects.GenericUndoRedo
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.GenericUndoRedo
 {
 	/// <summary>
 	/// Interface for a memento object. A memento is an object that can recreate the original state of the object at

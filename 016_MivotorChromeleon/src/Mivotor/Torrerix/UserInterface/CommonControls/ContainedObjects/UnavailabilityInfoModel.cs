@@ -1,15 +1,15 @@
 using System;
 
-using Mivotor.Torrerix.Common.DataVaultUnavailability;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Configuration;
-using Mivotor.Torrerix.Discovery.Client;
+using Mivotor.Chromeleon.Common.DataVaultUnavailability;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Discovery.Client;
 
 using log4net;
 
 
-namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 {
     public class UnavailabilityInfoModel : IUnavailabilityInfoModel
     {
