@@ -1,0 +1,12 @@
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
+{
+    /// <summary>
+    /// How the object picker shows what it offers: the items of the chosen folder as a list, or
+    /// the folder tree of every data vault opened out.
+    /// </summary>
+    public enum ObjectPickerView
+    {
+        List,
+        AllFolders
+    }
+}

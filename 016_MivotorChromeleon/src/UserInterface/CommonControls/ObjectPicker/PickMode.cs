@@ -1,0 +1,14 @@
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
+{
+    /// <summary>
+    /// What the object picker lets the user pick: items of the filtered types (several where
+    /// multi-select is on), one signal, one value, or one existing item to open.
+    /// </summary>
+    public enum PickMode
+    {
+        Pick,
+        Signal,
+        SingleValue,
+        OpenItem
+    }
+}
