@@ -253,6 +253,9 @@ namespace Mivotor.Chromeleon.RawData
         IAxis ScanAxis { get; }
 
         IAxis SignalAxis { get; }
+
+        /// <summary>Whether the spectra were taken continuously over the run's time.</summary>
+        bool IsTimeContinuous { get; }
     }
 
     public interface ISpectralFieldMetadata : ICloneable

@@ -10,6 +10,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
     {
         string Name { get; }
 
+        /// <summary>The instrument's application URI (cm-instrument://server/instrument).</summary>
+        Uri ApplicationUri { get; }
+
         /// <summary>Whether this client has control of the instrument.</summary>
         bool Controlled { get; }
 

@@ -1,5 +1,6 @@
 // Missing from the tree; written from its callers (020's gradient descriptions; 016 and 062 use it
-// too): a closed interval of values, empty until it holds a value. Only the members the callers use.
+// too): a closed interval of values, empty until it holds a value; ranges compare by their ends. Only the
+// members the callers use.
 using System;
 
 namespace Mivotor.Common.Plotting
@@ -49,6 +50,29 @@ namespace Mivotor.Common.Plotting
         public double AbsoluteExtent
         {
             get { return m_IsSet ? m_Maximum - m_Minimum : 0d; }
+        }
+
+        /// <summary>
+        /// Two ranges are equal when both are empty or both hold the same ends.
+        /// </summary>
+        public static bool operator ==(Range first, Range second)
+        {
+            return first.m_IsSet == second.m_IsSet && (!first.m_IsSet || (first.m_Minimum == second.m_Minimum && first.m_Maximum == second.m_Maximum));
+        }
+
+        public static bool operator !=(Range first, Range second)
+        {
+            return !(first == second);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Range && this == (Range)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return m_IsSet ? m_Minimum.GetHashCode() ^ m_Maximum.GetHashCode() : 0;
         }
 
         /// <summary>

@@ -46,4 +46,10 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     {
         IValue OnlineSymbolValue { get; }
     }
+
+    /// <summary>A property of a device, with the type of the values it takes.</summary>
+    public interface IProperty : ISymbol
+    {
+        IType ValueType { get; }
+    }
 }

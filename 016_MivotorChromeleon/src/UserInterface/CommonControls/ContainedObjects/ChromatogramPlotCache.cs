@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.RawData;
@@ -88,8 +89,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
             // Only Success and Failed count as finished. Images of runs still in progress are
             // never stored in s_PlotImageCache, because their data keeps growing.
-            var isFinished = (int)injection.Status == (int)InjectionStatusCode.Success ||
-                             (int)injection.Status == (int)InjectionStatusCode.Failed;
+            var isFinished = (int)injection.Status == (int)InjectionStatus.Finished ||
+                             (int)injection.Status == (int)InjectionStatus.Interrupted;
 
             if (isFinished)
             {
@@ -327,8 +328,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                             errorMessage = cacheItem.ErrorMessage;
                             found = true;
                         }
-                        else if ((int)injection.Status == (int)InjectionStatusCode.Success ||
-                            (int)injection.Status == (int)InjectionStatusCode.Failed)
+                        else if ((int)injection.Status == (int)InjectionStatus.Finished ||
+                            (int)injection.Status == (int)InjectionStatus.Interrupted)
                         {
                             // Valid when: item data image last updated time is greater than or equal to max(creation time, version creation time, last update time)
                             var lastUpdateTime = GetDataLastUpdated(injection, channelName);
@@ -909,7 +910,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                 if (styles == null && injection != null)
                 {
                     // Unless the injection has finished successfully, set upper limit to time axis from signal metadata of finished injections
-                    if ((int)injection.Status != (int)InjectionStatusCode.Success)
+                    if ((int)injection.Status != (int)InjectionStatus.Finished)
                     {
                         var axis = GetSignalTimeAxisFromFinishedInjection(injection, channelName);
                         if (axis != null)
@@ -946,7 +947,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             // If there are finished injections with the same instrument method name use those to determine the upper time axis bound,
             // otherwise use all other finished injections of the same list
             var injectionList = (IInjectionList)injection.ContainingList;
-            var finishedInjections = injectionList.Where(item => (int)item.Status == (int)InjectionStatusCode.Success);
+            var finishedInjections = injectionList.Cast<IInjection>().Where(item => (int)item.Status == (int)InjectionStatus.Finished);
 
             IAxis axis = null;
 
@@ -1041,8 +1042,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             ISignal signal;
             try
             {
-                if ((int)injection.Status == (int)InjectionStatusCode.Success ||
-                    (int)injection.Status == (int)InjectionStatusCode.Failed)
+                if ((int)injection.Status == (int)InjectionStatus.Finished ||
+                    (int)injection.Status == (int)InjectionStatus.Interrupted)
                 {
                     if (injection.Signals.TryGetValue(channelName, out signal) && (signal != null))
                     {

@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       {
         // Reading DataItem has a side effect: the first read starts the background check. IsBusy
         // guards against RunWorkerAsync throwing if it is started a second time while running.
-        if (LoadingState == ExternalObjectLoadingState.NotLoaded && !m_DataItemBackgroundChecker.IsBusy)
+        if (LoadingState == ExternalObjectLoadingState.Unknown && !m_DataItemBackgroundChecker.IsBusy)
         {
           // The state is set to Loading before the worker starts, so a repeated read in the same
           // pass does not start it again.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
@@ -99,7 +100,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 			{
 				// Moving needs a built-in database item that is accessible, not deleted and not
 				// locked, under a parent whose type is not versioned.
-				bool canMove = DataItem != null && DataItem.DataSource != null && DataItem.DataSource.Type == DataSourceType.BuiltInDatabase &&
+				bool canMove = DataItem != null && DataItem.DataSource != null && DataItem.DataSource.Type == DataSourceType.Chromeleon7Database &&
 				               DataItem.Parent != null && !DataItem.Parent.IsTypeVersioned && DataVaultStatusManagerHelper.IsAccessible(DataItem.DataSource) &&
 				               ContainedObjectsHelper.CanAccessData(DataItem) && !DataItem.Deleted && !DataItem.Locked;
 				if (canMove && DataItem is ISequence)
@@ -180,7 +181,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 						}
 						catch (Exception ex)
 						{
-							ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Chromeleon);
+							ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ChromeleonMessageBox);
 						}
 						finally
 						{
@@ -240,7 +241,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 								if (sequence != null)
 								{
 									// If there is an electronic report with the sequence's name then rename it too
-									var electronicReport = sequence.ElectronicReports.SingleOrDefault();
+									var electronicReport = ((IEnumerable<IElectronicReport>)sequence.ElectronicReports).SingleOrDefault();
 									if (electronicReport != null && !string.Equals(electronicReport.Name, sequence.Name, StringComparison.CurrentCulture))
 										electronicReport.Name = sequence.Name;
 								}
@@ -271,7 +272,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 						}
 						catch (Exception ex)
 						{
-							ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Chromeleon);
+							ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ChromeleonMessageBox);
 						}
 						finally
 						{

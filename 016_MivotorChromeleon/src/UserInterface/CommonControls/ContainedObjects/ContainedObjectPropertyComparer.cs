@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
                 // Reached only when neither object is a sequence, so a query never competes with a
                 // sequence here.
-                var isQueryMismatch = firstObject.Type.TypeId == ItemTypeId.Query && secondObject.Type.TypeId != ItemTypeId.Query;
+                var isQueryMismatch = firstObject.Type.TypeId == ItemTypeId.InjectionQuery && secondObject.Type.TypeId != ItemTypeId.InjectionQuery;
                 if (isQueryMismatch)
                 {
                     if (Direction == ListSortDirection.Ascending)
@@ -117,7 +117,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                     return 1;
                 }
 
-                var isFuncQueryMismatch = firstObject.Type.TypeId != ItemTypeId.Query && secondObject.Type.TypeId == ItemTypeId.Query;
+                var isFuncQueryMismatch = firstObject.Type.TypeId != ItemTypeId.InjectionQuery && secondObject.Type.TypeId == ItemTypeId.InjectionQuery;
                 if (isFuncQueryMismatch)
                 {
                     if (Direction == ListSortDirection.Ascending)

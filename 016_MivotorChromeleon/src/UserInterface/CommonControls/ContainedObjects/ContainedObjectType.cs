@@ -44,23 +44,23 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         private static readonly Dictionary<ItemTypeId, string> m_TypeExtensions =
             new Dictionary<ItemTypeId, string>
             {
-                {ItemTypeId.sequence, "seq"},
-                {ItemTypeId.injection, "smp"},
-                {ItemTypeId.procmeth, "procmeth"},
-                {ItemTypeId.instrumentMethod, "instmeth"},
-                {ItemTypeId.report, "report"},
-                {ItemTypeId.processingSpecLib, "speclib"},
-                {ItemTypeId.instrumentSpecLib, "libspec"},
-                {ItemTypeId.instrumentChannel, "channel"},
-                {ItemTypeId.chmFile, "chm"},
-                {ItemTypeId.intelliSense, "spec"},
-                {ItemTypeId.layout, "layout"},
-                {ItemTypeId.query, "query"},
-                {ItemTypeId.audit, "audit"},
-                {ItemTypeId.file, "file"},
-                {ItemTypeId.externalInjectionReport, "einjreport"},
-                {ItemTypeId.externalResultsReport, "ereport"},
-                {ItemTypeId.field, "field"}
+                {ItemTypeId.Sequence, "seq"},
+                {ItemTypeId.Injection, "smp"},
+                {ItemTypeId.ProcessingMethod, "procmeth"},
+                {ItemTypeId.InstrumentMethod, "instmeth"},
+                {ItemTypeId.ReportDefinition, "report"},
+                {ItemTypeId.SpectraLibrary, "speclib"},
+                {ItemTypeId.LibrarySpectrum, "libspec"},
+                {ItemTypeId.Signal, "channel"},
+                {ItemTypeId.Chromatogram, "chm"},
+                {ItemTypeId.ReferenceSpectrum, "spec"},
+                {ItemTypeId.DataPresentationLayout, "layout"},
+                {ItemTypeId.InjectionQuery, "query"},
+                {ItemTypeId.AuditTrail, "audit"},
+                {ItemTypeId.AssociatedFile, "file"},
+                {ItemTypeId.ElectronicInjectionReport, "einjreport"},
+                {ItemTypeId.ElectronicReport, "ereport"},
+                {ItemTypeId.SpectralField, "field"}
             };
 
         private Data.IDataItem m_DataItem;
@@ -558,7 +558,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             if (dataItem.IsLegacy())
                 imageState |= ImageState.Legacy;
             var itemType = ItemTypeCollection.KnownTypes[dataItem.GetType()];
-            if (itemType.ItemTypeId == ItemTypeId.injection)
+            if (itemType.ItemTypeId == ItemTypeId.Injection)
                 return GetInjectionImageKey(dataItem as IInjection, ImageState.Normal);
             return GetTypeImageKey(itemType.ItemTypeId, imageState);
         }
@@ -594,8 +594,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         {
             switch (typeId)
             {
-                case ItemTypeId.injection:
-                case ItemTypeId.injectionEmbedded:
+                case ItemTypeId.Injection:
+                case ItemTypeId.ProcedureSample:
                     // Injections bypass all state logic below; their key depends only on sample
                     // type and single-injection lock.
                     return GetInjectionImageKey(dataItem as IInjection, imageState);
@@ -651,7 +651,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                                 imageState |= ImageState.Reviewed;
                             }
                             else if (sequence.ElectronicSignature.Status == SignatureStatus.Approved ||
-                                     sequence.ElectronicSignature.Status == SignatureStatus.Printed)
+                                     sequence.ElectronicSignature.Status == SignatureStatus.ReviewApproved)
                             {
                                 imageState |= ImageState.Approved;
                             }

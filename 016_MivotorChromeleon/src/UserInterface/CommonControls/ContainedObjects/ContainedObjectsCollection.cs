@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
           return ShowEWorkflows;
         }
 
-        if (itemType.ItemTypeId == ItemTypeId.Layout || itemType.ItemTypeId == ItemTypeId.QueryDefinition)
+        if (itemType.ItemTypeId == ItemTypeId.DataPresentationLayout || itemType.ItemTypeId == ItemTypeId.InjectionQuery)
         {
           // A layout or query definition is shown only if it is a direct child of this parent,
           // unless external objects are requested.
@@ -429,7 +429,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             // According to the ItemTypeCollection sub folders are derived from
             // every other ItemType, therefor special case candidates.
             isPermitted = itemType.ItemTypeId == ItemTypeId.SubFolder ||
-                          m_Filter.Count == 1 && m_Filter[0] == ItemTypeId.Any;
+                          m_Filter.Count == 1 && m_Filter[0] == ItemTypeId.None;
             if (!isPermitted)
             {
               // general approach

@@ -11,6 +11,7 @@ using System.Transactions;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.Symbols.Helper;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -399,8 +400,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       errorMessage = null;
 
       if (injection != null &&
-          (injection.Status != DataStatus.NotExisting) &&
-          (injection.Status != DataStatus.Blank) &&
+          (int)injection.Status != (int)InjectionStatus.Idle &&
           !string.IsNullOrEmpty(channelName))
       {
         try
@@ -461,8 +461,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       errorMessage = null;
 
       if (injection != null &&
-          (injection.Status != DataStatus.NotExisting) &&
-          (injection.Status != DataStatus.Blank) &&
+          (int)injection.Status != (int)InjectionStatus.Idle &&
           channel != null &&
           !string.IsNullOrEmpty(channel.ChannelName))
       {
@@ -578,7 +577,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
           !ItemCache.TransactionContext.HasTransactionContext(dataItem))
       {
         scope = new CacheTransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue,
-          CacheTransactionScopeLockingOption.Serializable);
+          CacheTransactionScopeLockingOption.Immediate);
       }
 
       return scope;
@@ -735,17 +734,17 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       return dataItem.LastUpdateLogEntry.User.Name;
     }
 
-    internal static bool IsLegacy(IDataItem dataItem)
+    internal static bool IsLegacy(this IDataItem dataItem)
     {
       if (dataItem == null || dataItem.DataSource == null)
       {
         return false;
       }
 
-      return dataItem.DataSource.Type == DataSourceType.LegacyRead;
+      return dataItem.DataSource.Type == DataSourceType.Chromeleon6Legacy;
     }
 
-    internal static bool IsLocked(IDataItem dataItem)
+    internal static bool IsLocked(this IDataItem dataItem)
     {
       bool locked = false;
       try
@@ -780,7 +779,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       // An item with no data source, a legacy read source, a lock, a deleted flag or a signature
       // is read-only.
       return dataItem.DataSource == null ||
-        dataItem.DataSource.Type == DataSourceType.LegacyRead ||
+        dataItem.DataSource.Type == DataSourceType.Chromeleon6Legacy ||
         dataItem.Locked ||
         dataItem.Deleted ||
         dataItem.IsSigned();
@@ -973,7 +972,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
           // The range is cloned before the refresh because Range can be changed in place, and the
           // refresh below may overwrite it. The clone keeps the pre-refresh limits available for
           // comparison.
-          IRange<double> originalRange = typeNumeric.Range == null ? null : typeNumeric.Range.Clone() as IRange<double>;
+          IRange<double> originalRange = (typeNumeric.Range as ICloneable)?.Clone() as IRange<double>;
           UpdateInjectVolumeType(symbolTable, field);
 
           // This is only needed because TypeNumeric.Range is a mutable property and
@@ -1115,7 +1114,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                   injVolumeTotal.Digits != digits ||
                   !CompareDiscreteValues(injVolumeTotal.DiscreteValues, injVolType.DiscreteValues))
               {
-                IDiscreteValueCollection<double> discreteValues = null;
+                DiscreteValueCollection<double> discreteValues = null;
                 if (injVolumeTotal.DiscreteValues != null && injVolType.DiscreteValues != null)
                 {
                   discreteValues = MergeDiscreteValues(injVolumeTotal.DiscreteValues, injVolType.DiscreteValues);
@@ -1193,7 +1192,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       {
         case AccessCheck.PrivilegedOperation.Delete:
           return PrivilegedActions.Attachment.Delete;
-        case AccessCheck.PrivilegedOperation.Add:
+        case AccessCheck.PrivilegedOperation.Create:
           return PrivilegedActions.Attachment.Add;
         case AccessCheck.PrivilegedOperation.Rename:
           return PrivilegedActions.Attachment.Rename;
@@ -1212,7 +1211,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     /// <param name="firstCollection">The first collection.</param>
     /// <param name="secondCollection">The second collection.</param>
     /// <returns><c>true</c> if both collections are null, or both collections are not null and the collections have the same number of items that can be found in the opposite collection (matching on name and double value, leveraging <see cref="s_Epsilon"/>); otherwise <c>false</c>.</returns>
-    private static bool CompareDiscreteValues(IDiscreteValueCollection<double> firstCollection, IDiscreteValueCollection<double> secondCollection)
+    private static bool CompareDiscreteValues(DiscreteValueCollection<double> firstCollection, DiscreteValueCollection<double> secondCollection)
     {
       if (firstCollection == null && secondCollection == null)
       {
@@ -1236,7 +1235,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
           if (item != null)
           {
-            if (!(discreteValue.ReadOnly == item.ReadOnly && EpsilonEquals(discreteValue.Value, item.Value)
+            if (!(EpsilonEquals(discreteValue.Value, item.Value)
                   && string.Equals(discreteValue.Name, item.Name)))
             {
               return false;
@@ -1255,7 +1254,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       return false;
     }
 
-    private static IDiscreteValueCollection<double> MergeDiscreteValues(IDiscreteValueCollection<double> firstCollection, IDiscreteValueCollection<double> secondCollection)
+    private static DiscreteValueCollection<double> MergeDiscreteValues(DiscreteValueCollection<double> firstCollection, DiscreteValueCollection<double> secondCollection)
     {
       var updatedDiscreteValuesCollection = new DiscreteValueCollection<double>();
       DiscreteValue<double> newDiscreteValue;
@@ -1267,7 +1266,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         if (!updatedDiscreteValuesCollection.Any(item =>
           { return string.Equals(item.Name, discreteValue.Name) && EpsilonEquals(item.Value, discreteValue.Value); }))
         {
-          newDiscreteValue = discreteValue.Clone() as DiscreteValue<double>;
+          newDiscreteValue = new DiscreteValue<double>(discreteValue.Value, discreteValue.Name);
           updatedDiscreteValuesCollection.Add(newDiscreteValue);
         }
       }

@@ -121,7 +121,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             if (dataVault == null)
                 throw new ArgumentNullException("dataVault");
 
-            return UriHelper.IsHostLocal(dataVault.Url);
+            return UriHelper.IsHostLocal(dataVault.Url.Host);
         }
 
         public static bool IsFavorite(this IDataSource dataVault)
@@ -177,7 +177,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
             dataSource = null;
 
-            var dataSourceHost = ItemCache.RootItem.DataSourceHosts.FirstOrDefault(host => UriHelper.IsHostMatch(instrumentUri, host.Url));
+            var dataSourceHost = ItemCache.RootItem.DataSourceHosts.FirstOrDefault(host => UriHelper.IsHostMatch(instrumentUri.Host, host.Url.Host));
             if (dataSourceHost != null)
             {
                 dataSource = dataSourceHost.DataSources.FirstOrDefault(vault => vault.IsControllerVault);
@@ -212,7 +212,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
             sequences.AddRange(folder.Sequences.
                 Cast<ISequence>().
-                Where(sequence => InstrumentUri.IsUriMatch(sequence.InstrumentUri, instrumentUri)));
+                Where(sequence => UriHelper.IsUriMatch(sequence.InstrumentUri, instrumentUri)));
 
             foreach (IFolder subFolder in folder.Folders)
             {

@@ -38,10 +38,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects {
 			}
 
 			// -- sort by type --
-			if (x.Type != DataSourceType.File && y.Type == DataSourceType.File)
+			if (x.Type != DataSourceType.Chromeleon6Legacy && y.Type == DataSourceType.Chromeleon6Legacy)
 				return -1;
 
-			if (x.Type == DataSourceType.File && y.Type != DataSourceType.File)
+			if (x.Type == DataSourceType.Chromeleon6Legacy && y.Type != DataSourceType.Chromeleon6Legacy)
 				return 1;
 
 			// -- bubble local vaults to the top --

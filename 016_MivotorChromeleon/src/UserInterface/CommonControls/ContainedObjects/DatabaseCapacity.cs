@@ -6,6 +6,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     using System.Linq;
 
     using Mivotor.Chromeleon.Data;
+    using Mivotor.Chromeleon.Data.Configuration;
     using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;
     using Mivotor.Common.Controls;
 
@@ -132,7 +133,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
         public static bool CanGetInfo(IDataSource dataVault)
         {
-            var canGetInfo = dataVault != null && dataVault.Type != DataSourceType.File;
+            var canGetInfo = dataVault != null && dataVault.Type != DataSourceType.Chromeleon6Legacy;
 
             return canGetInfo;
         }

@@ -386,11 +386,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 		/// </summary>
 		private void DefaultName(ref string result)
 		{
-			var instrumentName = InstrumentUri.NamesFromUri(m_InstrumentUri);
+			var instrumentName = InstrumentUri.NamesFromApplicationUri(m_InstrumentUri);
 			// The controller is the first Server service whose host matches the instrument URI's
 			// host; if discovery finds none, the server name parsed from the instrument URI is
 			// used instead.
-			var controller = DiscoveryAccess.GetServices(ServiceType.Server).FirstOrDefault(item => m_InstrumentUri.IsHostMatch(item.Host));
+			var controller = DiscoveryAccess.GetServices(ServiceType.InstrumentServer).FirstOrDefault(item => m_InstrumentUri.Host.IsHostMatch(item.Host));
 			var vdsName = null != controller ? controller.Name : instrumentName.Server;
 
 			result = string.Format(System.Globalization.CultureInfo.CurrentCulture, Properties.Resources.UniqueNameFormat, instrumentName.Instrument, vdsName);
@@ -437,7 +437,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 		{
 			// The parent link comes from the instrument's controller vault, not a stored relation,
 			// so it is reported as Custom.
-			get { return ParentChildRelationType.Custom; }
+			get { return ParentChildRelationType.GeneralChild; }
 		}
 
 		public IEnumerable<Type> ParentTypes
@@ -466,7 +466,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
 		public bool Reload()
 		{
-			return Reload(ItemReloadOptions.DoNotForceReload);
+			return Reload(ItemReloadOptions.None);
 		}
 
 		public void Revert(int versionNumber, PairPredicate<IDataItem> revertChild)

@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     public bool Contains(string name, System.Type type, ParentChildRelationType relationType)
     {
       if (typeof(ISequence).IsAssignableFrom(type) &&
-          relationType == ParentChildRelationType.OwnedRelation)
+          relationType == ParentChildRelationType.GeneralChild)
       {
         return m_Sequences.Any(item => item.Name == name);
       }
@@ -210,7 +210,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       get
       {
         if (typeof(ISequence).IsAssignableFrom(type) &&
-            relationType == ParentChildRelationType.OwnedRelation)
+            relationType == ParentChildRelationType.GeneralChild)
         {
           // When several sequences share a name, the first in list order wins.
           return m_Sequences.FirstOrDefault(item => item.Name == name);

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
         public static string ToInjectionId(IInjection injection)
         {
-            if (injection.DataSource != null && injection.DataSource.Type == DataSourceType.NuGGet)
+            if (injection.DataSource != null && injection.DataSource.Type == DataSourceType.Chromeleon6Legacy)
                 return injection.Url.ToString().ToUpper();
 
             // "N" gives 32 hex digits without hyphens, so ToString yields a single underscore

@@ -1,5 +1,6 @@
 using System;
 
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataVaultUnavailability;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
@@ -322,15 +323,16 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
         internal Exception AskGlobalDiscovery()
         {
-            try
+            // The discovery services give the schedule through the discovery access provider the
+            // program registers; without one (or without an answer) the data vault is asked.
+            UnavailabilitySchedule unavailability;
+            Exception exception;
+            if (!UnavailabilitySchedule.TryLoadViaDiscovery(ServiceLocator.GetService<IDiscoveryAccessProvider>(), m_DataSourceUri, out unavailability, out exception))
             {
-                m_Unavailability = DiscoveryAccess.Instance.GetUnavailability(m_DataSourceUri);
-            }
-            catch (Exception exception)
-            {
-                return exception;
+                return exception ?? new InvalidOperationException("The discovery services give no unavailability schedule of " + m_DataSourceUri + ".");
             }
 
+            m_Unavailability = unavailability;
             return null;
         }
 
@@ -403,14 +405,16 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
         private bool IsUnsupportedDataVaultType(IDataSource dataSource)
         {
-            // Only a local vault that is not a controller vault and not a size-limited edition
-            // supports downtime. For an unsupported store, the reason is set with remote vault
-            // taking priority over controller vault, and any other case counts as experimental.
-            bool bSupported = dataSource.IsControllerVault == false && dataSource.Type == DataSourceType.LocalVault && !IsSqlServerExpressBased(dataSource);
+            // Only a vault of this data system's database that is not a controller vault and not a
+            // size-limited edition supports downtime. For an unsupported store, the reason is set
+            // with an external server vault taking priority over a controller vault, then a legacy
+            // vault, and else the size-limited edition.
+            bool bSupported = dataSource.IsControllerVault == false && dataSource.Type == DataSourceType.Chromeleon7Database && !IsSqlServerExpressBased(dataSource);
             if (!bSupported)
             {
-                m_MustBeAlwaysUpReason = (dataSource.Type == DataSourceType.RemoteVault) ? MustBeAlwaysUpReason.IsDataServerVault :
-                                          (dataSource.IsControllerVault) ? MustBeAlwaysUpReason.IsControllerVault : MustBeAlwaysUpReason.IsExpirimentalVault;
+                m_MustBeAlwaysUpReason = (dataSource.Type == DataSourceType.ExternalServer) ? MustBeAlwaysUpReason.XVaultNotSupported :
+                                          (dataSource.IsControllerVault) ? MustBeAlwaysUpReason.PreventDataLoss :
+                                          (dataSource.Type == DataSourceType.Chromeleon6Legacy) ? MustBeAlwaysUpReason.Cm6LegacyNotSupported : MustBeAlwaysUpReason.SqlExpressServerNotSupported;
             }
             return !bSupported;
         }
