@@ -683,7 +683,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         /// </summary>
         private static string GetTypeImageKey(ItemTypeId typeId, ImageState imageState)
         {
-            var imageKey = typeId.ToString();
+            var imageKey = FirstNameOf(typeId);
 
             // there is no combination of image states
             if (imageState == ImageState.Normal)
@@ -761,7 +761,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                         : string.Empty;
                     // For example, a locked injection of sample type Blank gives
                     // "Injection_Blank_Locked".
-                    injectionImageKey = m_InjectionImageKey + injectionType + lockedByName;
+                    injectionImageKey = m_InjectionImageKey + FirstNameOf(injectionType) + lockedByName;
                 }
                 catch
                 {
@@ -788,13 +788,23 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
                 // Only resources prefixed with a known data type are used
                 if (!Data.Common.ItemTypeCollection.KnownTypes.Any(itemType =>
-                    resourceName.StartsWith(itemType.ItemTypeId.ToString(), StringComparison.OrdinalIgnoreCase)))
+                    resourceName.StartsWith(FirstNameOf(itemType.ItemTypeId), StringComparison.OrdinalIgnoreCase)))
                     continue;
 
                 var image = entry.Value as Image;
                 if (image == null) continue;
                 yield return new KeyValuePair<string, Image>(resourceName, image);
             }
+        }
+
+        /// <summary>
+        /// The name an image of a type or sample type is kept under: the first name the enumeration
+        /// declares for the value (the others are aliases, and which of them ToString gives depends
+        /// on the runtime).
+        /// </summary>
+        private static string FirstNameOf(Enum value)
+        {
+            return Mivotor.Chromeleon.Data.Server.DataSetExtensions.FirstNameOf(value);
         }
 
         #endregion
