@@ -5,9 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using Mivotor.Chromeleon.Common.Instrument;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Procedure;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Xml;
 using Mivotor.BackupRestore.Engine.Properties;
-using Mivotor.Framework.Extensions;
 
 namespace Mivotor.BackupRestore.Engine
 {

@@ -13,9 +13,6 @@ using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.InjectionQuery;
-using Mivotor.Chromeleon.ProcessingMethod;
-using Mivotor.Chromeleon.UserSettings.Diagnostics;
 using Mivotor.Common.Serialization;
 
 using DataItem = Mivotor.Chromeleon.Data.DataItem;

@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>The comment the transaction is logged with.</summary>
-        public static void SetTransactionComment(Transaction transaction, string comment)
+        public static void SetTransactionComment(this Transaction transaction, string comment)
         {
             GetCacheTransaction(transaction).Comment = comment ?? string.Empty;
         }

@@ -121,6 +121,12 @@ namespace Mivotor.Common.Utilities
                 && IsHostMatch(left.Host, right.Host);
         }
 
+        /// <summary>True when the list holds an address that matches <paramref name="uri"/> as <see cref="IsUriMatch"/> compares them.</summary>
+        public static bool ContainsUri(this IEnumerable<Uri> uris, Uri uri)
+        {
+            return uris.Any(item => IsUriMatch(item, uri));
+        }
+
         /// <summary>
         /// The text as a URI of the kind; null where it is none (e.g. a plain item name where an absolute
         /// link is asked for). An absolute URI names its scheme: a rooted path is no link.
