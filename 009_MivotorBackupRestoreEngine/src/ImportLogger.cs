@@ -84,7 +84,7 @@ namespace Mivotor.BackupRestore.Engine
             // Severities not listed here are logged but never shown to the user.
             switch (entry.Severity)
             {
-                case Severity.Message:
+                case Severity.Info:
                     if (entry.Issue == ImportIssue.OverwriteItem)
                     {
                         // The overwrite item issue is used to trigger an information message with verbose
@@ -178,7 +178,7 @@ namespace Mivotor.BackupRestore.Engine
                 AddImportLogString
                 (
                     itemSequence.Id,
-                    Severity.Message,
+                    Severity.Info,
                     string.Format(CultureInfo.CurrentCulture, Resources.ImportLogStart, itemSequence.Name)
                 );
             }
@@ -218,7 +218,7 @@ namespace Mivotor.BackupRestore.Engine
             if (sequence != null)
             {
                 // The finished line is added only when a sequence is given to attach the log to.
-                AddImportLogString(sequenceId, Severity.Message, Resources.ImportLogFinished);
+                AddImportLogString(sequenceId, Severity.Info, Resources.ImportLogFinished);
                 AttachImportLogFile(sequence.AssociatedFiles, ImportLog[sequenceId]);
             }
 

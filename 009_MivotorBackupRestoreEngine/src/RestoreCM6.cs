@@ -232,7 +232,7 @@ namespace Mivotor.BackupRestore.Engine
                                 {
                                     // The missing destination parent is created and committed in
                                     // its own transaction, so it exists before any copy starts.
-                                    using (var transaction = new CacheTransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.OwnTransaction))
+                                    using (var transaction = new CacheTransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                                     {
                                         destinationParent = (IParentItem) ItemCache.CreateItem(destUriParent);
                                         if (!string.IsNullOrEmpty(m_UserComment))
@@ -260,9 +260,9 @@ namespace Mivotor.BackupRestore.Engine
                                     RaiseEventItemRestored(new ItemRestoredEventArgs(sourceItem.Name, Uri.UnescapeDataString(targetUri.ToString()), sourceItem.GetType().Name, targetUri));
                                     return;
                                 };
-                                updater.FailedSignatureOption = SignatureOption.Prompt;
+                                updater.FailedSignatureOption = SignatureOption.Ask;
                                 updater.SignatureVerificationFailed += OnSignatureVerificationFailed;
-                                updater.OverwriteOption = OverwriteOption.Prompt;
+                                updater.OverwriteOption = OverwriteOption.Ask;
                                 updater.ItemExists += OnSignatureUpdaterItemExists;
                                 updater.CopyOptions = CopyOptions.AddSignatureForInjections;
                                 updater.CopyComment = string.Format(Resource.ImportedFrom, m_SourceDescription);
@@ -339,7 +339,7 @@ namespace Mivotor.BackupRestore.Engine
                     e.SignatureOption = SignatureOption.RemoveSignature;
                     break;
                 case FailedSignatureResult.SkipSequence:
-                    e.SignatureOption = SignatureOption.Skip;
+                    e.SignatureOption = SignatureOption.SkipSequence;
                     break;
                 case FailedSignatureResult.CancelImport:
                     e.SignatureOption = SignatureOption.Cancel;
@@ -373,16 +373,16 @@ namespace Mivotor.BackupRestore.Engine
             switch (action)
             {
                 case OverwriteActions.Yes:
-                    e.OverwriteOption = OverwriteOption.Replace;
+                    e.OverwriteOption = OverwriteOption.Overwrite;
                     break;
                 case OverwriteActions.No:
-                    e.OverwriteOption = OverwriteOption.Skip;
+                    e.OverwriteOption = OverwriteOption.SkipItem;
                     break;
                 case OverwriteActions.Cancel:
                     e.OverwriteOption = OverwriteOption.Cancel;
                     break;
                 case OverwriteActions.Ask:
-                    e.OverwriteOption = OverwriteOption.Prompt;
+                    e.OverwriteOption = OverwriteOption.Ask;
                     break;
                 default:
                     // Any action other than the four handled ones throws.

@@ -931,7 +931,7 @@ namespace Mivotor.BackupRestore.Engine
                     // Fixed-injection blank subtraction needs its signals. The method's own
                     // restore lacks them, so they are loaded from the BlankRunFixedInjection
                     // block, and a missing block is an error.
-                    if (result.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.UseFixedInjection)
+                    if (result.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.FixedInjection)
                     {
                         var fixedInjectionElements = node.SelectSingleNode("BlankRunFixedInjection");
                         if (fixedInjectionElements == null)
@@ -947,7 +947,7 @@ namespace Mivotor.BackupRestore.Engine
                         }
                     }
 
-                    if (result.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.SinglePoint)
+                    if (result.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.Fixed)
                     {
                         //Single point calibration
 

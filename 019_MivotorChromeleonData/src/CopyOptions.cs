@@ -35,6 +35,7 @@ namespace Mivotor.Chromeleon.Data
     KeepRawDataFiles = 1 << 15,
     /// <summary>The copy takes over the print macro (the report printing) of its source.</summary>
     UsePrintMacro = 1 << 16,
+    AddSignatureForInjections = 1 << 17,
     DoNotCopyAuditTrail = DontCopyAuditTrail
   }
 }

@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IElectronicInjectionReportList
+    public interface IElectronicInjectionReportList : IItemList<IElectronicInjectionReport>
     {
     }
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Mivotor.BackupRestore.Engine;
-using Mivotor.Chromeleon.Common.UserManagement;
+using Logon = Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Brimerel.DataImport.Utilities;
 using Brimerel.DataImport.Utilities.Properties;
@@ -62,7 +62,7 @@ namespace Brimerel.DataImport.ChromeleonImportPlugin
           restore.Notification += RestoreEngineOnNotification;
           // The restore runs inside the using block, so every handler above must be attached
           // before Start and has fired before the engine is disposed.
-          restore.Start(((IDataItem)parent).Url, new OverwriteOptions(OverwriteActions.Overwrite, true), false, null);
+          restore.Start(((IDataItem)parent).Url, new OverwriteOptions(OverwriteActions.Yes, true), false, null);
         }
       }
 

@@ -40,6 +40,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Logging
         ProcessingMethodUnidentifiedPeakGroups = 22,
         TooLongName = 23,
         UnsupportedCm6Feature = 24,
-        ValueNotSupported = 25
+        ValueNotSupported = 25,
+
+        // An item is overwritten (read by the backup engine's import log, 009).
+        OverwriteItem = 26
     }
 }
