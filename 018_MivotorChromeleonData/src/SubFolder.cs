@@ -24,6 +24,15 @@ namespace Mivotor.Chromeleon.Data
             MoveToInternal(-1, parent, ParentChildRelationType.Normal);
         }
 
+        /// <summary>
+        /// A folder without name, as the serializer makes it before it reads the folder (a restore
+        /// of a backup).
+        /// </summary>
+        private SubFolder()
+            : this(string.Empty)
+        {
+        }
+
         internal SubFolder(IFolder folder, Guid id, string name, IDataItemVersionInfo versionInfo)
             : base(folder, id, name, versionInfo)
         {

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using Mivotor.BackupRestore.Engine;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.RawData;
+using Xunit;
+
+namespace Mivotor.BackupRestore.Engine.Tests
+{
+    /// <summary>
+    /// The backup engine writes a folder of the test vault to a .cmbx archive; the restore engine
+    /// restores it into another folder of the vault.
+    /// </summary>
+    public class BackupRestoreTests : IDisposable
+    {
+        private static readonly double[] Values = { 1, 2, 10, 3, 1 };
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "009-" + Guid.NewGuid().ToString("N"));
+        private readonly DataVault m_Vault = new DataVault();
+
+        public BackupRestoreTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+        }
+
+        public void Dispose()
+        {
+            m_Vault.Dispose();
+            Directory.Delete(m_Folder, true);
+        }
+
+        /// <summary>A folder "Samples" with the sequence "Run 1", its injections "Blank" and "Standard" each with a signal, and an empty folder "Target".</summary>
+        private Uri CreateSamples()
+        {
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var vault = ItemCache.GetItem<IDataSource>(m_Vault.Url);
+                var folder = new SubFolder("Samples", vault);
+                var sequence = new Sequence("Run 1", folder);
+                foreach (var name in new[] { "Blank", "Standard" })
+                {
+                    var injection = new Injection(name, sequence);
+                    var points = new DataPointList();
+                    for (int i = 0; i < Values.Length; i++)
+                        points.Add(new DataPoint(0.1 * (i + 1), name == "Blank" ? Values[i] / 10 : Values[i]));
+                    new Signal(new NativeSignalReader(points, new SignalMetadata
+                    {
+                        ChannelName = "UV_VIS_1",
+                        TimeAxis = new Axis("min", "Time"),
+                        SignalAxis = new Axis("mAU", "Absorbance"),
+                        DetectorDevice = "UV",
+                        Label = string.Empty,
+                        DriverId = string.Empty,
+                        User = string.Empty,
+                        IsFinished = true,
+                        IsContinuous = true,
+                    }), injection);
+                }
+                new SubFolder("Target", vault);
+                scope.Complete();
+                return folder.Url;
+            }
+        }
+
+        private Uri TargetUrl
+        {
+            get { return new Uri(m_Vault.Url + "/Target"); }
+        }
+
+        private string BackUp(Uri item)
+        {
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+            using (var backup = Backup.GetBackupEngine(true))
+            {
+                ErrorOccurredEventArgs error = null;
+                backup.ErrorOccurred += (sender, e) => error = e;
+                backup.Start(new[] { item }, file, async: false);
+                Assert.Null(error == null ? null : error.Exception);
+            }
+            return file;
+        }
+
+        private static void RestoreInto(string file, Uri folder, OverwriteActions overwrite)
+        {
+            using (var restore = Restore.GetRestoreEngine(file, true))
+            {
+                ErrorOccurredEventArgs error = null;
+                restore.ErrorOccurred += (sender, e) => error = e;
+                restore.Start(folder, new OverwriteOptions(overwrite, true), false);
+                Assert.Null(error == null ? null : error.Exception);
+            }
+        }
+
+        private static double[] Points(ISequence sequence, string injection)
+        {
+            return sequence.Injections.Cast<IInjection>().Single(i => i.Name == injection).Signals.Values.Single().SignalReader.Select(p => p.Y).ToArray();
+        }
+
+        [Fact]
+        public void AFolderWithASequence_IsRestoredIntoAnotherFolder()
+        {
+            Uri samples = CreateSamples();
+            string file = BackUp(samples);
+
+            using (m_Vault.OpenCache())
+            {
+                RestoreInto(file, TargetUrl, OverwriteActions.Yes);
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var folder = ItemCache.GetItem<IParentItem>(TargetUrl).Children.OfType<ISubFolder>().Single();
+                Assert.Equal("Samples", folder.Name);
+                var sequence = folder.Children.OfType<ISequence>().Single();
+                Assert.Equal("Run 1", sequence.Name);
+                Assert.Equal(new[] { "Blank", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
+                Assert.Equal(Values, Points(sequence, "Standard"));
+                Assert.Equal(Values.Select(v => v / 10), Points(sequence, "Blank"));
+            }
+        }
+    }
+}
