@@ -13,9 +13,6 @@ using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.InjectionQuery;
-using Mivotor.Chromeleon.ProcessingMethod;
-using Mivotor.Chromeleon.UserSettings.Diagnostics;
 using Mivotor.Common.Serialization;
 
 using DataItem = Mivotor.Chromeleon.Data.DataItem;
@@ -934,7 +931,7 @@ namespace Mivotor.BackupRestore.Engine
                     // Fixed-injection blank subtraction needs its signals. The method's own
                     // restore lacks them, so they are loaded from the BlankRunFixedInjection
                     // block, and a missing block is an error.
-                    if (result.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.UseFixedInjection)
+                    if (result.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.FixedInjection)
                     {
                         var fixedInjectionElements = node.SelectSingleNode("BlankRunFixedInjection");
                         if (fixedInjectionElements == null)
@@ -950,7 +947,7 @@ namespace Mivotor.BackupRestore.Engine
                         }
                     }
 
-                    if (result.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.SinglePoint)
+                    if (result.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.Fixed)
                     {
                         //Single point calibration
 
