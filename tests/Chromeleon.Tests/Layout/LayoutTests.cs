@@ -147,6 +147,7 @@ namespace Chromeleon.Tests.Layout
         {
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
+            public Uri ApplicationUri { get { return null; } }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }
