@@ -46,12 +46,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return (GridTableModel)base.Model; }
         }
 
-        public bool IsRightToLeft
+        public bool IsRightToLeft()
         {
-            get { return RightToLeft == RightToLeft.Yes; }
+            return RightToLeft == RightToLeft.Yes;
         }
 
         public bool ShowRowHeaderErrorIcon { get; set; }
+
+        public bool ShowRowHeaderErroricon
+        {
+            get { return ShowRowHeaderErrorIcon; }
+            set { ShowRowHeaderErrorIcon = value; }
+        }
 
         /// <summary>The style of a shown cell.</summary>
         public GridTableCellStyleInfo GetTableViewStyleInfo(int rowIndex, int colIndex)
@@ -59,7 +65,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return Model.GetTableCellStyle(rowIndex, colIndex);
         }
 
-        protected override GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
+        protected override GridStyleInfo GetViewStyleInfoCore(int rowIndex, int colIndex)
         {
             return GetTableViewStyleInfo(rowIndex, colIndex);
         }
@@ -361,6 +367,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
             m_Table = new GridTable(m_TableDescriptor);
             m_TableModel = new GridTableModel(this);
+            m_Table.TableModel = m_TableModel;
             m_TableModel.Rows.HeaderCount = 0;
             m_TableModel.Cols.HeaderCount = 0;
             m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
@@ -583,6 +590,36 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public string VersionInfo { get; set; }
 
         public bool UseRightToLeftCompatibleTextBox { get; set; }
+
+        public bool AllowResetTableDescriptorWhenDataSourceSetNull { get; set; }
+
+        public bool CacheRecordValues { get; set; }
+
+        public bool TableDirtyOnSourceListReset { get; set; } = true;
+
+        public bool ShowGroupDropArea { get; set; }
+
+        public bool HorizontalThumbTrack { get; set; }
+
+        public int UpdateDisplayFrequency { get; set; }
+
+        public Office2010ColorScheme Office2010ScrollBarsColorScheme { get; set; }
+
+        /// <summary>Whether the records follow the currency manager of their list (kept as set).</summary>
+        public bool BindToCurrencyManager { get; set; }
+
+        /// <summary>Runs the action on the control's thread.</summary>
+        public void SafeInvoke(Delegate method, params object[] args)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(method, args);
+            }
+            else
+            {
+                method.DynamicInvoke(args);
+            }
+        }
 
         public GridVisualStyles GridVisualStyles
         {

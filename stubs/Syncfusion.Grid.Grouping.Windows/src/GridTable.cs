@@ -31,6 +31,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return TableDescriptor.Appearance; }
         }
 
+        /// <summary>The composed style of a cell of the table (a row of DisplayElements, a shown column).</summary>
+        public GridTableCellStyleInfo GetTableCellStyle(Element element, GridColumnDescriptor column)
+        {
+            return TableModel == null ? null : TableModel.GetTableCellStyle(DisplayElements.IndexOf(element), TableDescriptor.ColumnToColIndex(column));
+        }
+
+        internal GridTableModel TableModel { get; set; }
+
         /// <summary>The row before the records where a new record is typed (null when not shown).</summary>
         public Element AddNewRecord { get; private set; }
 

@@ -409,6 +409,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public string Title { get; set; }
 
         public bool Visible { get; set; } = true;
+
+        public GridTableDescriptorAppearance Appearance { get; } = new GridTableDescriptorAppearance();
+
+        public int TitleColumnCount { get; set; }
     }
 
     public class GridSummaryRowDescriptorCollection : List<GridSummaryRowDescriptor>

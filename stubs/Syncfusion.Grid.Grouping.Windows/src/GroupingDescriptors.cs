@@ -569,6 +569,16 @@ namespace Syncfusion.Grouping
         {
             get { return Inner.ListChangedType; }
         }
+
+        public int NewIndex
+        {
+            get { return Inner.NewIndex; }
+        }
+
+        public int OldIndex
+        {
+            get { return Inner.OldIndex; }
+        }
     }
 
     public delegate void TableListChangedEventHandler(object sender, TableListChangedEventArgs e);

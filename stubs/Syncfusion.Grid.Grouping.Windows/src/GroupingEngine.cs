@@ -58,6 +58,12 @@ namespace Syncfusion.Grouping
             return ParentRecord;
         }
 
+        /// <summary>The data of the record this row belongs to, if any.</summary>
+        public object GetData()
+        {
+            return ParentRecord == null ? null : ParentRecord.GetData();
+        }
+
         public bool IsRecord()
         {
             return Kind == DisplayElementKind.Record;
@@ -90,6 +96,12 @@ namespace Syncfusion.Grouping
         public override Record ParentRecord
         {
             get { return this; }
+        }
+
+        /// <summary>The row that shows the record.</summary>
+        public Element GetRecordDisplayElement()
+        {
+            return this;
         }
 
         public object GetData()
@@ -203,6 +215,12 @@ namespace Syncfusion.Grouping
         }
 
         public Record Record { get; private set; }
+
+        /// <summary>The index of the record's data in the source list.</summary>
+        public int GetSourcePosition()
+        {
+            return Record.GetSourceIndex();
+        }
     }
 
     /// <summary>The selected records of a table; each change is asked for (SelectedRecordsChanging) and told (SelectedRecordsChanged).</summary>

@@ -41,6 +41,21 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool IsModified { get; set; }
 
+        /// <summary>The error of the last failed save of the current cell, and its message.</summary>
+        public Exception Exception { get; internal set; }
+
+        public string ErrorMessage { get; set; }
+
+        /// <summary>Whether a refused edit is told in a message box (else only through the error event).</summary>
+        public bool ShowErrorMessageBox { get; set; }
+
+        public bool ShowErrorIcon { get; set; }
+
+        public void Invalidate()
+        {
+            m_Grid.Invalidate();
+        }
+
         public GridRangeInfo RangeInfo
         {
             get { return IsActive ? GridRangeInfo.Cell(RowIndex, ColIndex) : GridRangeInfo.Empty; }
@@ -615,7 +630,12 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The style a cell is drawn with (a view may add its own look to the model's style).</summary>
-        protected virtual GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
+        public GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
+        {
+            return GetViewStyleInfoCore(rowIndex, colIndex);
+        }
+
+        protected virtual GridStyleInfo GetViewStyleInfoCore(int rowIndex, int colIndex)
         {
             return Model.GetCellInfo(rowIndex, colIndex);
         }
@@ -1123,7 +1143,14 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal void RaiseCurrentCellErrorMessage(Exception exception, string text)
         {
-            OnCurrentCellErrorMessage(new GridCurrentCellErrorMessageEventArgs(exception, exception != null ? exception.Message : text));
+            CurrentCell.Exception = exception;
+            var e = new GridCurrentCellErrorMessageEventArgs(exception, exception != null ? exception.Message : CurrentCell.ErrorMessage ?? text);
+            OnCurrentCellErrorMessage(e);
+            CurrentCell.ErrorMessage = e.Text;
+            if (!e.Cancel && CurrentCell.ShowErrorMessageBox && exception != null)
+            {
+                MessageBox.Show(this, e.Text);
+            }
         }
 
         protected virtual void OnCurrentCellErrorMessage(GridCurrentCellErrorMessageEventArgs e)

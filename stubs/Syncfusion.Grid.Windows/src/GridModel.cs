@@ -341,6 +341,11 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Models.Remove(name);
         }
 
+        public void Clear()
+        {
+            m_Models.Clear();
+        }
+
         public IEnumerator GetEnumerator()
         {
             return m_Models.GetEnumerator();
@@ -360,6 +365,8 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool ExcelLikeCurrentCell { get; set; }
 
         public bool ExcelLikeSelectionFrame { get; set; }
+
+        public GridShowCurrentCellBorder ShowCurrentCellBorderBehavior { get; set; }
     }
 
     /// <summary>The look of the grid as a whole.</summary>

@@ -43,6 +43,10 @@ namespace Syncfusion.Windows.Forms
         VistaGlass,
         None,
         NormalColor,
+        White,
+        VistaGlassExtended,
+        Office2010Silver,
+        Metro,
         Default = Blue,
     }
 
@@ -52,6 +56,7 @@ namespace Syncfusion.Windows.Forms
         Silver,
         Black,
         Managed,
+        Aqua,
         Default = Blue,
     }
 
@@ -67,6 +72,7 @@ namespace Syncfusion.Windows.Forms
     public enum OfficeScrollBars
     {
         None,
+        Single,
         Office2007,
         Office2010,
         Metro,

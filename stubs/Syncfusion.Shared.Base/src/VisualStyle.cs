@@ -19,6 +19,7 @@ namespace Syncfusion.Windows.Forms
         Metro,
         MetroLight,
         MetroLike,
+        Office2016Colorful,
     }
 }
 

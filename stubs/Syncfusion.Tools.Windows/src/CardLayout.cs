@@ -9,6 +9,12 @@ using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Tools
 {
+    public enum CardLayoutMode
+    {
+        Default,
+        Fill,
+    }
+
     public class CardLayout : Component, ISupportInitialize
     {
         private readonly Dictionary<Control, string> m_CardNames = new Dictionary<Control, string>();
@@ -25,6 +31,14 @@ namespace Syncfusion.Windows.Forms.Tools
         }
 
         public bool AutoLayout { get; set; }
+
+        public CardLayoutMode LayoutMode { get; set; }
+
+        /// <summary>Shows the card of the name (as setting SelectedCard does).</summary>
+        public void Show(string cardName)
+        {
+            SelectedCard = cardName;
+        }
 
         public Control ContainerControl
         {

@@ -74,6 +74,71 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public List<ImageIndexItem> ItemsImageIndexes { get; } = new List<ImageIndexItem>();
 
+        /// <summary>The image of each item by its index (drawn as ItemsImageIndexes are).</summary>
+        public ImageIndexCollection ImageIndexes
+        {
+            get { return new ImageIndexCollection(this); }
+        }
+
+        public class ImageIndexCollection
+        {
+            private readonly ComboBoxAdv m_Owner;
+
+            internal ImageIndexCollection(ComboBoxAdv owner)
+            {
+                m_Owner = owner;
+            }
+
+            public int this[int index]
+            {
+                get { return index < m_Owner.ItemsImageIndexes.Count ? m_Owner.ItemsImageIndexes[index].ImageIndex : -1; }
+                set
+                {
+                    while (m_Owner.ItemsImageIndexes.Count <= index)
+                    {
+                        m_Owner.ItemsImageIndexes.Add(new ImageIndexItem(m_Owner, null));
+                    }
+                    m_Owner.ItemsImageIndexes[index].ImageIndex = value;
+                    m_Owner.Invalidate();
+                }
+            }
+        }
+
+        /// <summary>A read-only combo box takes no typed text and cannot be dropped down.</summary>
+        public bool ReadOnly
+        {
+            get { return m_ReadOnly; }
+            set { m_ReadOnly = value; DropDownStyle = value ? ComboBoxStyle.DropDownList : DropDownStyle; }
+        }
+
+        private bool m_ReadOnly;
+
+        /// <summary>The text part of the combo box (the combo box itself here).</summary>
+        public ComboBox TextBox
+        {
+            get { return this; }
+        }
+
+        /// <summary>The list part of the combo box (the combo box itself here).</summary>
+        public ComboBox ListControl
+        {
+            get { return this; }
+        }
+
+        public Color FlatBorderColor { get; set; }
+
+        public Border3DStyle Border3DStyle { get; set; }
+
+        protected override void OnDropDown(System.EventArgs e)
+        {
+            if (m_ReadOnly)
+            {
+                DroppedDown = false;
+                return;
+            }
+            base.OnDropDown(e);
+        }
+
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();

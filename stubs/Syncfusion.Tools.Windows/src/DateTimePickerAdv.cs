@@ -48,6 +48,8 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool ThemedEnabledScrollButtons { get; set; }
 
+        public bool ThemedEnabledGrid { get; set; }
+
         public BrushInfo WeekInterior { get; set; }
 
         public ButtonAdv NoneButton { get; } = new ButtonAdv();
@@ -91,6 +93,42 @@ namespace Syncfusion.Windows.Forms.Tools
         public VisualStyle Style { get; set; }
 
         public bool UseCurrentCulture { get; set; }
+
+        public bool ThemesEnabled { get; set; }
+
+        public bool ThemedChildControls { get; set; }
+
+        public bool FlatDropButton { get; set; }
+
+        public bool NoneButtonVisible { get; set; }
+
+        /// <summary>Whether the picker may hold no date (IsNullDate), shown as NullString.</summary>
+        public bool EnableNullDate { get; set; }
+
+        public string NullString { get; set; } = string.Empty;
+
+        private bool m_IsNullDate;
+
+        /// <summary>True while the picker holds no date: it shows NullString (its check box unchecked).</summary>
+        public bool IsNullDate
+        {
+            get { return m_IsNullDate; }
+            set
+            {
+                m_IsNullDate = value;
+                Format = value ? DateTimePickerFormat.Custom : DateTimePickerFormat.Long;
+                CustomFormat = value ? "'" + NullString + "'" : null;
+            }
+        }
+
+        protected override void OnValueChanged(EventArgs eventargs)
+        {
+            if (m_IsNullDate && Focused)
+            {
+                IsNullDate = false;
+            }
+            base.OnValueChanged(eventargs);
+        }
 
         public void BeginInit()
         {

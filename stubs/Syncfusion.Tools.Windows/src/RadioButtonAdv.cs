@@ -12,6 +12,7 @@ namespace Syncfusion.Windows.Forms.Tools
     public enum RadioButtonAdvStyle
     {
         Standard,
+        Office12,
         Office2003,
         Office2007,
         Metro,
@@ -89,6 +90,15 @@ namespace Syncfusion.Windows.Forms.Tools
         public bool ThemesEnabled { get; set; }
 
         public Color MetroColor { get; set; }
+
+        public bool AutoHeight { get; set; }
+
+        /// <summary>Whether the text wraps within the box's width.</summary>
+        public bool WrapText
+        {
+            get { return !AutoSize; }
+            set { AutoSize = !value; }
+        }
 
         /// <summary>Raised when the check state changed.</summary>
         public new event CheckedChangedEventHandler CheckedChanged;

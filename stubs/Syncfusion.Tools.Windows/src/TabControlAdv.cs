@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion.Windows.Forms.Tools.TabControlAdv, TabPageAdv and ContextMenuStripEx
 // (Syncfusion.Tools.Windows): themed tab control, tab page and context menu. Here the plain Windows Forms
 // controls; the theme settings are kept but draw nothing of their own.
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -12,6 +13,15 @@ namespace Syncfusion.Windows.Forms.Tools
         public bool ThemesEnabled { get; set; }
 
         public bool FocusOnTabClick { get; set; } = true;
+
+        /// <summary>The renderer type of the tabs (kept as set).</summary>
+        public Type TabStyle { get; set; }
+
+        public Color TabPanelBackColor { get; set; }
+
+        public Office2007Theme Office2007ColorScheme { get; set; }
+
+        public BorderStyle BorderStyle { get; set; }
 
         public void BeginInit()
         {
@@ -40,10 +50,53 @@ namespace Syncfusion.Windows.Forms.Tools
         public bool ShowCloseButton { get; set; }
 
         public bool ThemesEnabled { get; set; }
+
+        /// <summary>Whether the page's tab is shown: a hidden page is taken out of its tab control and put back in its place when shown.</summary>
+        public bool TabVisible
+        {
+            get { return m_Owner == null || Parent == m_Owner; }
+            set
+            {
+                var owner = Parent as TabControl ?? m_Owner;
+                if (owner == null)
+                {
+                    return;
+                }
+                m_Owner = owner;
+                if (!value && Parent == owner)
+                {
+                    m_Index = owner.TabPages.IndexOf(this);
+                    owner.TabPages.Remove(this);
+                }
+                else if (value && Parent != owner)
+                {
+                    owner.TabPages.Insert(Math.Min(Math.Max(m_Index, 0), owner.TabPages.Count), this);
+                }
+            }
+        }
+
+        private TabControl m_Owner;
+        private int m_Index;
+    }
+
+    /// <summary>Tab renderer of the Office 2007 look (a TabControlAdv.TabStyle value).</summary>
+    public class TabRendererOffice2007
+    {
     }
 
     public class ContextMenuStripEx : ContextMenuStrip
     {
+        public enum ContextMenuStyle
+        {
+            Default,
+            Office2007,
+            Metro,
+        }
+
+        public ContextMenuStyle Style { get; set; }
+
+        public Color MetroColor { get; set; }
+
         public ContextMenuStripEx()
         {
         }
