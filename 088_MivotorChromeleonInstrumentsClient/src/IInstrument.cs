@@ -1,5 +1,6 @@
 // Namespace Mivotor.Chromeleon.Instruments.Client: the client's view of one instrument.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Common.Utilities;
@@ -9,6 +10,15 @@ namespace Mivotor.Chromeleon.Instruments.Client
     public interface IInstrument : INotifyPropertyChanged, IOnlineControl
     {
         string Name { get; }
+
+        /// <summary>The name that tells the instrument apart from those of other servers.</summary>
+        string UniqueName { get; }
+
+        /// <summary>How far this client's connection to the instrument has come.</summary>
+        Progress Connection { get; }
+
+        /// <summary>The instrument's devices (from its symbol table once connected).</summary>
+        IEnumerable<IDevice> Devices { get; }
 
         /// <summary>The instrument's application URI (cm-instrument://server/instrument).</summary>
         Uri ApplicationUri { get; }
@@ -31,6 +41,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         string ExecuteExternalDriverCommand(string deviceName, string command);
 
+        /// <summary>Starts a connection to the instrument held by the owner; Connection reports its progress.</summary>
+        void ConnectAsync(object owner);
+
         /// <summary>Ends the connection the owner holds to the instrument.</summary>
         void DisconnectAsync(object owner);
     }
@@ -48,6 +61,29 @@ namespace Mivotor.Chromeleon.Instruments.Client
     {
         public const string Controlled = "Controlled";
         public const string UserWithControl = "UserWithControl";
+        public const string Connection = "Connection";
+    }
+
+    /// <summary>What a connection to an instrument must have reached before it counts as made.</summary>
+    public enum ConnectionRequirements
+    {
+        /// <summary>The instrument's symbol table is read, with its online values.</summary>
+        SymbolTableRead,
+    }
+
+    /// <summary>What a screen needs of the instrument it is connected to.</summary>
+    [Flags]
+    public enum ConnectionDemands
+    {
+        None = 0,
+    }
+
+    /// <summary>The state of the client's connection to an instrument.</summary>
+    public enum Progress
+    {
+        None,
+        Offline,
+        Ready,
     }
 
     /// <summary>An instrument refused or failed an operation.</summary>

@@ -8,11 +8,9 @@ using Syncfusion.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.UserManager.UserInterface.Controls;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.CommonControls.PostAcquisitionActions;
 using Office2007Theme = Syncfusion.Windows.Forms.Office2007Theme;
-using Mivotor.Chromeleon.Resources;
 namespace Mivotor.Chromeleon.CommonControls.CopyChannel
 {
 	public sealed partial class SmoothChannelForm : ChannelForm

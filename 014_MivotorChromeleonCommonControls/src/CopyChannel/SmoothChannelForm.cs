@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Resources;
 namespace Mivotor.Chromeleon.CommonControls.CopyChannel
 {
 	public partial class SmoothChannelForm

@@ -7,14 +7,11 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Text;
 using Syncfusion.Windows.Forms;
-using Mivotor.Chromeleon.ControlsUtilities;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.VisualControls;
-using Mivotor.Chromeleon.ControlsUtilities.Range;
 
 namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
 {

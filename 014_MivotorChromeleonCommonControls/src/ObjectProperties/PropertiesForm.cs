@@ -15,7 +15,6 @@ using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
-using Mivotor.DataAccess;
 
 namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 {

@@ -24,11 +24,6 @@ using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
-using Brimerel.Chromeleon.ProductInfo;
-using Mivotor.Common.UserInterface;
-using Mivotor.Common.UserInterface.Controls;
-using Mivotor.Chromeleon.Common.UserInterface.Controls;
-using Mivotor.CommonUserInterface.Controls;
 
 #endregion
 

@@ -13,7 +13,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Mivotor.Common.ReportFormula;
-using Syncfusion.ComponentModel;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;

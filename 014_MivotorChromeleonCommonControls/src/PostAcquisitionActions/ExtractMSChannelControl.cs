@@ -13,16 +13,13 @@ using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Data;
 using Syncfusion.Grouping;
-using Brimerel.Chromeleon.ProductInfo;
 using System.Collections.Specialized;
 using System.Linq;
-using Mivotor.Chromeleon.ChannelSelector;
 using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.CommonControls.ExtractChannel;
 using BrimerelFisher.CommonCore.Data.Business;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.RawData.MassSpec;
 using BrimerelFisher.CommonCore.Data;
 
 namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions

@@ -7,7 +7,6 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
   using System.Windows.Forms;
   using Mivotor.Chromeleon.Data;
   using Mivotor.Chromeleon.Common.DataTypes;
-  using Mivotor.Chromeleon.Common.CCIE;
   using Mivotor.Chromeleon.RawData;
   using Mivotor.Common.Utilities;
 

@@ -148,6 +148,10 @@ namespace Chromeleon.Tests.Layout
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
             public Uri ApplicationUri { get { return null; } }
+            public string UniqueName { get { return Name; } }
+            public Progress Connection { get { return Progress.Ready; } }
+            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
+            public void ConnectAsync(object owner) { }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.CommonControls.Notifications
+namespace Mivotor.Chromeleon.CommonControls.Notifications
 {
   partial class SelectUserDialog
   {

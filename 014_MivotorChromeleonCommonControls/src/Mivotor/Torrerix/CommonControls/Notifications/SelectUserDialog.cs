@@ -7,15 +7,15 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Common.Notifications;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.CommonControls.Properties;
+using Mivotor.Chromeleon.Common.Notifications;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Common.Controls;
 
 #endregion
 
-namespace Mivotor.Torrerix.CommonControls.Notifications
+namespace Mivotor.Chromeleon.CommonControls.Notifications
 {
   public partial class SelectUserDialog : Form
   {
