@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
         public DataVaultControl()
         {
             InitializeComponent();
-            DataSourceFilter = DataVaultFilterOption.AllDataVaults;
+            DataSourceFilter = DataVaultFilterOption.All;
             ShowCm6DataSources = true;
             ShowControllerVaults = false;
             ShowLockedDataSources = false;
@@ -380,7 +380,7 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
                                     continue;
                                 }
                             }
-                            if (!ShowCm6DataSources && dataSource.Type == DataSourceType.Cm6)
+                            if (!ShowCm6DataSources && dataSource.Type == DataSourceType.Chromeleon6Legacy)
                             {
                                 continue;
                             }
@@ -390,14 +390,14 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
                             }
                             switch (DataSourceFilter)
                             {
-                                case DataVaultFilterOption.LocalDataVaults:
+                                case DataVaultFilterOption.Locals:
                                     if (!DataVaultFavorites.IsLocal(dataSource))
                                     {
                                         continue;
                                     }
                                     break;
 
-                                case DataVaultFilterOption.FavoriteDataVaults:
+                                case DataVaultFilterOption.Favorites:
                                     if (!DataVaultFavorites.IsFavorite(dataSource))
                                     {
                                         continue;
@@ -565,13 +565,13 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
                         dataSourceWrapper.CheckAvailability();
                         if (!dataSourceWrapper.IsUnknownDataSourceType)
                         {
-                            if (dataSourceWrapper.Type == DataSourceType.Cm7)
+                            if (dataSourceWrapper.Type == DataSourceType.Chromeleon7Database)
                             {
                                 // ImageIndexes is positional and must be recomputed whenever Items
                                 // changes, which is why both fill steps call this method.
                                 m_DataSourcesComboBox.ImageIndexes[index] = m_DataSourceImageList.Images.IndexOfKey(Cm7DataSource);
                             }
-                            else if (dataSourceWrapper.Type == DataSourceType.Cm6)
+                            else if (dataSourceWrapper.Type == DataSourceType.Chromeleon6Legacy)
                             {
                                 m_DataSourcesComboBox.ImageIndexes[index] = m_DataSourceImageList.Images.IndexOfKey(Cm6DataSource);
                             }

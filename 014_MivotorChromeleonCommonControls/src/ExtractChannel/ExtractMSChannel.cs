@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
 
         /// <summary> Default constructor</summary>
         public ExtractMSChannel()
-            : this(new MSSignalExtractionParameters(MSTraceType.TIC),
+            : this(new MSSignalExtractionParameters(MSTraceType.TotalIon),
                    new SmoothingParameters(SmoothingAlgorithm.NoSmoothing, 3),
                    1, false, true)
         {
@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
             // Set the border style of the text box to standard: according to spec, these text boxes should have a border
             textBoxAdvMassRanges.BorderStyle = BorderStyle.FixedSingle;
             textBoxAdvChannelName.BorderStyle = BorderStyle.FixedSingle;
-            m_MSSignalParameters = new MSSignalExtractionParameters(MSTraceType.MassRange);
+            m_MSSignalParameters = new MSSignalExtractionParameters(MSTraceType.MultiMass);
             // The single range passed in becomes the only entry of the list, and the trace type is
             // forced to MassRange.
             m_MSSignalParameters.WriteableMassRanges = new List<MassRange>(new[] { new MassRange(massRange.Low, massRange.High) });
@@ -294,8 +294,8 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
             // Both combo boxes get the same read-only state.
             comboBoxAdvTrace.ReadOnly = comboBoxAdvFilter.ReadOnly = ExtractionParametersReadOnly;
             textBoxAdvMassRanges.Text = MassRangeHelper.ToLocalizedString(MSSignalExtractionParameters.MassRanges);
-            EnableMassRangeUI((MSSignalExtractionParameters.TraceType == MSTraceType.MassRange ||
-                               MSSignalExtractionParameters.TraceType == MSTraceType.ConstantMassRange),
+            EnableMassRangeUI((MSSignalExtractionParameters.TraceType == MSTraceType.MultiMass ||
+                               MSSignalExtractionParameters.TraceType == MSTraceType.BasePeak),
                                ExtractionParametersReadOnly);
 
             comboBoxAdvTrace.SelectedIndexChanged += OnTraceTypeChanged;
@@ -335,37 +335,34 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
         {
             get
             {
-                // The combo index maps as 0 TIC, 1 MassRange, 2 ConstantMassRange, 3 BasePeak. Any
-                // other index reads as MassRange. The setter must keep the same mapping.
+                // The combo index maps as 0 TIC, 1 mass range, 2 (and 3) base peak within the mass
+                // ranges. Any other index reads as mass range. The setter must keep the same mapping.
                 switch (comboBoxAdvTrace.SelectedIndex)
                 {
                     case 1:
-                        return MSTraceType.MassRange;
+                        return MSTraceType.MultiMass;
                     case 0:
-                        return MSTraceType.TIC;
+                        return MSTraceType.TotalIon;
                     case 2:
-                        return MSTraceType.ConstantMassRange;
+                        return MSTraceType.BasePeak;
                     case 3:
                         return MSTraceType.BasePeak;
                     default:
-                        return MSTraceType.MassRange;
+                        return MSTraceType.MultiMass;
                 }
             }
             set
             {
                 switch (value)
                 {
-                    case MSTraceType.MassRange:
+                    case MSTraceType.MultiMass:
                         comboBoxAdvTrace.SelectedIndex = 1;
                         break;
-                    case MSTraceType.TIC:
+                    case MSTraceType.TotalIon:
                         comboBoxAdvTrace.SelectedIndex = 0;
                         break;
-                    case MSTraceType.ConstantMassRange:
-                        comboBoxAdvTrace.SelectedIndex = 2;
-                        break;
                     case MSTraceType.BasePeak:
-                        comboBoxAdvTrace.SelectedIndex = 3;
+                        comboBoxAdvTrace.SelectedIndex = 2;
                         break;
                     // An unmapped trace type selects index 0 (TIC).
                     default:
@@ -408,7 +405,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
             }
             else if (result.Error != Common.DataTypes.ParseError.NoMassRange)
             {
-                builder.AppendLine(result.ErrorMessage);
+                builder.AppendLine(result.Message);
             }
 
             // A sample range 413-487 is formatted in the current culture, so the hint shows the
@@ -472,10 +469,10 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
                 // typed filter "abc" gives "MS_abc".
                 switch (traceType)
                 {
-                    case MSTraceType.TIC:
+                    case MSTraceType.TotalIon:
                         builder.Append("TIC");
                         break;
-                    case MSTraceType.MassRange:
+                    case MSTraceType.MultiMass:
                     case MSTraceType.BasePeak:
                     default:
                         builder.Append("MS");
@@ -496,13 +493,13 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
                 }
 
                 // Base Peak
-                if (traceType == MSTraceType.ConstantMassRange)
+                if (traceType == MSTraceType.BasePeak)
                 {
                     builder.Append("_BP");
                 }
 
                 // Mass Ranges
-                if (traceType == MSTraceType.MassRange || traceType == MSTraceType.ConstantMassRange)
+                if (traceType == MSTraceType.MultiMass || traceType == MSTraceType.BasePeak)
                 {
                     List<MassRange> massRanges = TryGetSilentMassRanges();
                     
@@ -540,10 +537,10 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
                         case SmoothingAlgorithm.MovingAverage:
                             smoothing = "MA";
                             break;
-                        case SmoothingAlgorithm.Savgol:
+                        case SmoothingAlgorithm.Olympic:
                             smoothing = "O";
                             break;
-                        case SmoothingAlgorithm.Gauss:
+                        case SmoothingAlgorithm.Gaussian:
                             smoothing = "G";
                             break;
                         case SmoothingAlgorithm.SavitzkyGolay:
@@ -659,8 +656,8 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
             var traceType = TraceType;
             switch (traceType)
             {
-                case MSTraceType.MassRange:
-                case MSTraceType.ConstantMassRange:
+                case MSTraceType.MultiMass:
+                case MSTraceType.BasePeak:
                     break;
                 default:
                     // Once the mass range field is disabled, an error on it could not be
@@ -674,7 +671,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
             }
 
             // Now enable/disable the UI
-            EnableMassRangeUI(traceType == MSTraceType.MassRange || traceType == MSTraceType.ConstantMassRange,
+            EnableMassRangeUI(traceType == MSTraceType.MultiMass || traceType == MSTraceType.BasePeak,
                               ExtractionParametersReadOnly);
 
             UpdateChannelName();
@@ -693,7 +690,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
         void OnMassRangeValidating(object sender, CancelEventArgs e)
         {
             var traceType = TraceType;
-            if (traceType == MSTraceType.MassRange || traceType == MSTraceType.ConstantMassRange)
+            if (traceType == MSTraceType.MultiMass || traceType == MSTraceType.BasePeak)
             {
                 // An empty field passes here. Only non-empty text under a mass-range trace is
                 // checked.
@@ -766,7 +763,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
                     parameters.AutoFilter = comboBoxAdvFilter.Text;
                 }
 
-                if (parameters.TraceType == MSTraceType.MassRange || parameters.TraceType == MSTraceType.ConstantMassRange
+                if (parameters.TraceType == MSTraceType.MultiMass || parameters.TraceType == MSTraceType.BasePeak
                     && !string.IsNullOrEmpty(textBoxAdvMassRanges.Text))
                 {
                     List<MassRange> massRanges = null;

@@ -464,7 +464,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
                 throw new ArgumentNullException("signalExtraction");
 
             // Only the Integrated trace type lets the buttons depend on the ranges.
-            UpdateButtons(signalExtraction.TraceType == MSTraceType.Integrated);
+            UpdateButtons(signalExtraction.TraceType == MSTraceType.MultiMass);
 
             UpdateMassRanges(signalExtraction.MassRanges);
             RefreshViews();

@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.CommonControls.FormulaManager
     {
         public string SheetId { get; private set; }
 
-        protected FormulaLocationReportSheet(Common.Controls.ISheet sheet)
+        protected FormulaLocationReportSheet(global::Mivotor.Common.Controls.ISheet sheet)
         {
             SheetId = sheet.Id;
         }
@@ -147,11 +147,11 @@ namespace Mivotor.Chromeleon.CommonControls.FormulaManager
         /// The Sheet is not carried over by the copy constructor, so a clone reports an empty
         /// LocationName and IsReadOnly false.
         /// </summary>
-        public Common.Controls.CellRange Range { get; private set; }
+        public global::Mivotor.Common.Controls.CellRange Range { get; private set; }
 
-        private Common.Controls.ISheet Sheet { get; set; }
+        private global::Mivotor.Common.Controls.ISheet Sheet { get; set; }
 
-        public FormulaLocationReportCell(Common.Controls.ISheet sheet, Common.Controls.CellRange range)
+        public FormulaLocationReportCell(global::Mivotor.Common.Controls.ISheet sheet, global::Mivotor.Common.Controls.CellRange range)
             : base(sheet)
         {
             Range = range;

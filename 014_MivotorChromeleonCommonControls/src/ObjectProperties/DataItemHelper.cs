@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Chromeleon.Data;
@@ -38,7 +39,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 
 			// Users with the global security privilege for the org unit get in even when the
 			// item-level access check fails.
-			if (!LogonData.HasPrivilegeForOrgUnit(Privilege.ModifyGlobalSecuritySettings, orgUnit)
+			if (!LogonData.HasPrivilegeForOrgUnit(Privileges.ModifyGlobalSecuritySettings, orgUnit)
 				&& !AccessCheck.HasAccess(item))
 			{
 				MessageBox.Show(owner, Resources.NoAccessRights, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -77,7 +78,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             
             // Access is checked a second time after the pages are built. If it now fails, the
             // dialog is not shown and the result stays DialogResult.None.
-            if (LogonData.HasPrivilegeForOrgUnit(Privilege.ModifyGlobalSecuritySettings, orgUnit) || AccessCheck.HasAccess(item))
+            if (LogonData.HasPrivilegeForOrgUnit(Privileges.ModifyGlobalSecuritySettings, orgUnit) || AccessCheck.HasAccess(item))
             {
                 dlgResult = dlg.ShowDialog(owner);
                 dlg.Close();
@@ -131,7 +132,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // Signature pages need a schema version of at least 7.1.0.657. Volatile data sources
             // are exempt from this check.
             var fileFormatVersionInformation = new Version(7, 1, 0, 657);
-            if (sequence.DataSource.PresentSchemaVersion >= fileFormatVersionInformation || sequence.DataSource.Type == ContentType.VolatileDataSource)
+            if (sequence.DataSource.PresentSchemaVersion >= fileFormatVersionInformation || sequence.DataSource.Type == ContentType.Chromeleon6Legacy)
             {
                 if (LogonData.IsUserModeEnabled)
                 {
@@ -182,10 +183,10 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 
 			var dataSource = folder.DataSource;
 			// The access rights page is only for regular data sources while user mode is enabled.
-			if (dataSource.Type == ContentType.RegularDataSource && LogonData.IsUserModeEnabled)
+			if (dataSource.Type == ContentType.Chromeleon7Database && LogonData.IsUserModeEnabled)
 			{
-				if (AccessCheck.HasPrivilege(folder, Privilege.ModifyFolderSecuritySettings)
-					|| LogonData.HasPrivilegeForOrgUnit(Privilege.ModifyGlobalSecuritySettings, folder.DataSource.OrgUnit))
+				if (AccessCheck.HasPrivilege(folder, Privileges.ModifyFolderSecuritySettings)
+					|| LogonData.HasPrivilegeForOrgUnit(Privileges.ModifyGlobalSecuritySettings, folder.DataSource.OrgUnit))
 				{
 					var folderAccess = new FolderAccess(folder);
 					dlg.AddPage(folderAccess, Resources.FolderAccessPageName, HelpTopicId.Console_Data_Access_Properties);
@@ -213,10 +214,10 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 			// Downtime status is read once and reused. During active downtime the access and
 			// statistics pages are left out, because they would query the store.
 			var isActiveDowntime = DataVaultStatusManagerHelper.IsActiveDowntime(dataVault);
-			if (dataVault.Type == ContentType.RegularDataSource && LogonData.IsUserModeEnabled && !isActiveDowntime)
+			if (dataVault.Type == ContentType.Chromeleon7Database && LogonData.IsUserModeEnabled && !isActiveDowntime)
 			{
-				if (AccessCheck.HasPrivilege(dataVault, Privilege.ModifyDataVaultSecuritySettings)
-					|| LogonData.HasPrivilegeForOrgUnit(Privilege.ModifyGlobalSecuritySettings, dataVault.OrgUnit))
+				if (AccessCheck.HasPrivilege(dataVault, Privileges.ModifyDataVaultSecuritySettings)
+					|| LogonData.HasPrivilegeForOrgUnit(Privileges.ModifyGlobalSecuritySettings, dataVault.OrgUnit))
 				{
 					// The access page is built from the general page's DataVault rather than from
 					// dataVault.

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
   /// <summary>
   /// Displays statistics for a data database item.
   /// </summary>
-  public partial class DataItemStatistics : UserControl
+  public abstract partial class DataItemStatistics : UserControl
   {
     /// <summary>
     /// The size of a kilobyte (1KB).
@@ -198,6 +198,18 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
           theForm.DialogResult = DialogResult.Cancel;
       }
     }
+
+    /// <summary>
+    /// Gathers the statistics on the background worker (with an item cache of its own) and
+    /// returns them for <see cref="BackgroundTaskCompletedSuccessfully"/>.
+    /// </summary>
+    protected abstract object GetBackgroundTaskResult();
+
+    /// <summary>
+    /// Shows the result of <see cref="GetBackgroundTaskResult"/> on the UI thread; false leaves
+    /// the progress view as it is.
+    /// </summary>
+    protected abstract bool BackgroundTaskCompletedSuccessfully(object taskResult);
 
     private void OnBackgroundWorkerDoWork(object sender, DoWorkEventArgs e)
     {

@@ -155,7 +155,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 
             // File and inaccessible vaults get every setting control disabled, including the
             // read-only box, so nothing here can become a pending change.
-            if (dataVault.Type == DataSourceType.File || !dataVaultAccessible) // hide controls for File Dataset since the permissions for csv folders are always handled via security ACLs and can not be restricted by Chromeleon privileges.
+            if (dataVault.Type == DataSourceType.Chromeleon6Legacy || !dataVaultAccessible) // hide controls for File Dataset since the permissions for csv folders are always handled via security ACLs and can not be restricted by Chromeleon privileges.
             {
                 SetControlsState(false);
                 m_Locked.Enabled = false;
@@ -195,7 +195,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                 // The Unlock check runs only while the vault is not locked; a failure disables the
                 // box and keeps the reason as a tooltip, which OnMouseMove shows because a
                 // disabled control raises no hover events of its own.
-                var unlockResult = !DataVault.Locked ? ConsoleProxy.CanPerform(DataVault, DataItemAction.Unlock) : null;
+                var unlockResult = !DataVault.Locked ? ConsoleProxy.CanPerform(DataVault, DataItemAction.Lock) : null;
                 if (unlockResult != null && !unlockResult.Success)
                 {
                     m_Locked.Enabled = false;

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             m_Locked.Checked = folder.Locked;
 
             // Folders in the recycler can never have their lock state changed from this page.
-            if (folder.DataSource.Type == Data.Configuration.DataSourceType.Recycler)
+            if (RecycleBin.IsRecycleBin(folder) || RecycleBin.IsInRecycleBin(folder))
             {
                 m_Locked.Enabled = false;
             }

@@ -27,11 +27,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // Type ranks are checked in fixed order: a directory beats everything, then an
             // instrument method beats anything but a directory, then a report template. Reordering
             // these pairs changes the group order.
-            if (tx == ItemTypeId.DataDirectory && ty != ItemTypeId.DataDirectory)
+            if (tx == ItemTypeId.SubFolder && ty != ItemTypeId.SubFolder)
             {
                 return -1; // consider DataDirectory smaller (in front)
             }
-            if (tx != ItemTypeId.DataDirectory && ty == ItemTypeId.DataDirectory)
+            if (tx != ItemTypeId.SubFolder && ty == ItemTypeId.SubFolder)
             {
                 return +1; // consider DataDirectory smaller (in front)
             }
@@ -43,11 +43,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             {
                 return +1; // consider InstrumentMethod smaller (in front)
             }
-            if (tx == ItemTypeId.ReportFormula && ty != ItemTypeId.ReportFormula)
+            if (tx == ItemTypeId.ReportDefinition && ty != ItemTypeId.ReportDefinition)
             {
                 return -1; // consider ReportFormula smaller (in front)
             }
-            if (tx != ItemTypeId.ReportFormula && ty == ItemTypeId.ReportFormula)
+            if (tx != ItemTypeId.ReportDefinition && ty == ItemTypeId.ReportDefinition)
             {
                 return +1; // consider ReportFormula smaller (in front)
             }

@@ -232,11 +232,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             switch( resultItem.LockType )
             {
                 case GetInfoLockType.Locked:
-                case GetInfoLockType.Pinned:
+                case GetInfoLockType.LockedRecursive:
                     ConvertItem( resultItem, mapping, parents );
                     break;
 
-                case GetInfoLockType.InheritedLock:
+                case GetInfoLockType.AncestorLockedRecursive:
                     // An inherited lock is shown under the item that actually holds the lock.
                     // AddOrCreateMapping keeps one group per item however many descendants inherit
                     // from it.
@@ -261,36 +261,36 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             GetInfoResultItem mainItem;
             // The first check that matches decides the group. An item below both an instrument and
             // an EPS is grouped under the instrument.
-            if( GetAncestorOfType( item, parents, ItemTypeId.INSTRUMENT, out mainItem ) )
+            if( GetAncestorOfType( item, parents, ItemTypeId.Instrument, out mainItem ) )
             {
                 LockItemGroup group = AddOrCreateMapping( mainItem, mapping );
                 group.AddSubItem( item );
             }
-            else if( item.TypeId == ItemTypeId.EPS )
+            else if( item.TypeId == ItemTypeId.Procedure )
             {
                 AddOrCreateMapping( item, mapping );
             }
-            else if( GetAncestorOfType( item, parents, ItemTypeId.EPS, out mainItem ) )
+            else if( GetAncestorOfType( item, parents, ItemTypeId.Procedure, out mainItem ) )
             {
                 LockItemGroup group = AddOrCreateMapping( mainItem, mapping );
                 group.AddSubItem( item );
             }
-            else if( item.TypeId == ItemTypeId.SEQUENCE && parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.LIBRARY )
+            else if( item.TypeId == ItemTypeId.Sequence && parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.DataSource )
             {
                 LockItemGroup group = AddOrCreateMapping( mainItem, mapping );
                 group.AddSubItem( item );
             }
-            else if( parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.SEQUENCE )
+            else if( parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.Sequence )
             {
                 LockItemGroup group = AddOrCreateMapping( mainItem, mapping );
                 group.AddSubItem( item );
             }
-            else if( parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.CHROMATOGRAM_FOLDER )
+            else if( parents.TryGetValue( item, out mainItem ) && mainItem.TypeId == ItemTypeId.Injection )
             {
                 LockItemGroup group = AddOrCreateMapping( mainItem, mapping );
                 group.AddSubItem( item );
             }
-            else if( item.TypeId == ItemTypeId.CHROMATOGRAM )
+            else if( item.TypeId == ItemTypeId.Chromatogram )
             {
                 // A chromatogram with no matching ancestor heads its own group. Its display name
                 // combines its own name with the name of its grandparent, taken as the host. With

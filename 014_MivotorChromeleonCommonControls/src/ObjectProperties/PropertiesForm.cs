@@ -278,9 +278,9 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                 // A new cache transaction opens only for a server data source whose item is not
                 // already in a transaction context. Otherwise scope is null, no sign-off is asked
                 // and nothing is completed here.
-                using (var scope = (m_DataItem.DataSource.Type == DataSourceType.Server)
+                using (var scope = (m_DataItem.DataSource.Type == DataSourceType.Chromeleon7Database)
                             && (!ItemCache.TransactionContext.HasTransactionContext(m_DataItem))
-                            ? new CacheTransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.NewDataTransactionScopeLocked)
+                            ? new CacheTransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate)
                             : null)
                 {
                     string transactionComment = null;

@@ -110,13 +110,13 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             {
                 try
                 {
-                    string[] requestedLicenses = LogonData.RequestedLicenses;
+                    LicenseFlagAssignments requestedLicenses = LogonData.RequestedLicenses;
                     ILicenseInfo licenseInfo = this.LicenseClient.GetLicense(LogonData.LicenseUserIdentification,
                                                                              new FeatureSet(requestedLicenses));
                     // The "InstrumentOperation" count must be at least 1.
                     return licenseInfo.GrantedLicense["InstrumentOperation"] > 0;
                 }
-                catch (LicenseException)
+                catch (Mivotor.Chromeleon.Common.LicenseManagement.LicenseException)
                 {
                     return false;
                 }
@@ -310,7 +310,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // Downloaded sequences stay read-only whatever the user's rights: every editor and the
             // lock box are disabled, and SetLockControl is skipped so it cannot turn the lock box
             // back on.
-            if (sequence.DataSource.Type == DataSourceType.Download)
+            if (sequence.DataSource.Type == DataSourceType.ExternalServer)
             {
                 this.SetControlsState(false);
                 m_Locked.Enabled = false;
@@ -436,7 +436,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     if (m_Locked.Enabled)
                     {
                         CanPerformResult canPerformResult =
-                            this.ConsoleProxy.CanPerform(this.Sequence, DataItemAction.LockDataItem);
+                            this.ConsoleProxy.CanPerform(this.Sequence, DataItemAction.Lock);
                         m_Locked.Enabled = canPerformResult.Success;
                         if (!canPerformResult.Success)
                         {

@@ -78,9 +78,9 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                 case SignatureStatus.Reviewed:
                     labelStatusValue.Text = Resources.SignatureState_Reviewed;
                     break;
-                case SignatureStatus.Approved:
+                case SignatureStatus.SubmittedApproved:
                 // The combined status uses the same label text as a plain approval.
-                case SignatureStatus.ReviewedApproved:
+                case SignatureStatus.SubmittedReviewedApproved:
                     labelStatusValue.Text = Resources.SignatureState_Approved;
                     break;
             }
@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     signatureControlReview.Visible = false;
                     signatureControlApprove.Visible = false;
                     break;
-                case SignatureStatus.Approved:
+                case SignatureStatus.SubmittedApproved:
                     signatureControlSubmit.Visible = true;
                     signatureControlReview.Visible = false;
                     signatureControlApprove.Visible = true;
@@ -116,7 +116,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     signatureControlApprove.Visible = false;
                     tableLayoutPanel.SetCellPosition(signatureControlReview, new TableLayoutPanelCellPosition(0, 1));
                     break;
-                case SignatureStatus.ReviewedApproved:
+                case SignatureStatus.SubmittedReviewedApproved:
                     signatureControlSubmit.Visible = true;
                     signatureControlReview.Visible = true;
                     signatureControlApprove.Visible = true;

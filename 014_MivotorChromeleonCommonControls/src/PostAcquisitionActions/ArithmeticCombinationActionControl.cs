@@ -347,8 +347,8 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 using (ObjectPickerDialog opd = new ObjectPickerDialog())
                 {
                     opd.InitialUrl = null;
-                    opd.AddFilter(ItemTypeId.SignalType); //to select something from the discovery data source
-                    opd.AddExcludeFilter(ItemTypeId.RawSignalType);
+                    opd.AddFilter(ItemTypeId.Signal); //to select something from the discovery data source
+                    opd.AddExcludeFilter(ItemTypeId.MSRawItem);
                     opd.PickMode = PickMode.Signal; //only to select the item types specified above
                     opd.PickButtonText = Resources.SelectChannelButtonText;
                     opd.Title = Resources.SelectChannelCaption;
@@ -517,22 +517,22 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
 
                 switch (Action.Operation)
                 {
-                    case ArithmeticOperation.AddBA:
+                    case ArithmeticOperation.AddBtoA:
                         op1 = "ADD";
                         conj = "TO";
                         break;
-                    case ArithmeticOperation.SubtractBA:
+                    case ArithmeticOperation.SubtractBfromA:
                         op1 = "SUB";
                         conj = "FROM";
                         break;
-                    case ArithmeticOperation.MultiplyBA:
+                    case ArithmeticOperation.MultiplyAbyB:
                         op1 = "MUL";
                         conj = "BY";
                         break;
-                    case ArithmeticOperation.DivideBA:
+                    case ArithmeticOperation.DivideBbyA:
                     // Both division directions get the same verb and conjunction. Only the operand
                     // order chosen below tells them apart.
-                    case ArithmeticOperation.DivideAB:
+                    case ArithmeticOperation.DivideAbyB:
                         op1 = "DIV";
                         conj = "BY";
                         break;
@@ -547,8 +547,8 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 // For SubtractBA and DivideBA the operands swap places: the second channel comes
                 // first in the proposal and the original channel comes after the conjunction. The
                 // other operations keep the original channel first.
-                if (Action.Operation == ArithmeticOperation.SubtractBA ||
-                    Action.Operation == ArithmeticOperation.DivideBA)
+                if (Action.Operation == ArithmeticOperation.SubtractBfromA ||
+                    Action.Operation == ArithmeticOperation.DivideBbyA)
                 {
                     op2 = Action.OriginalChannel;
                     op = Action.CurrentSampleSelected ? Action.CurrentSampleChannel : ConciseFixedSampleAndChannel;
@@ -598,7 +598,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 }
 
                 // Signal-name rules are checked before the 255-character string type is checked.
-                ValidationResult result = DataItemArgumentTester.ValidateItemName(name, ItemTypeId.SignalType);
+                ValidationResult result = DataItemArgumentTester.ValidateItemName(name, ItemTypeId.Signal);
                 if (!result.Successful)
                 {
                     m_errorProvider.SetError(m_cbaCurrentSampleChannel, string.Format(Resources.ErrorInvalidSignalName, result.Message));
@@ -610,7 +610,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 ParseResult parseResult = checkValue.Validate(name);
                 if (!parseResult.Success)
                 {
-                    m_errorProvider.SetError(m_cbaCurrentSampleChannel, parseResult.ErrorMessage);
+                    m_errorProvider.SetError(m_cbaCurrentSampleChannel, parseResult.Message);
                     return false;
                 }
             }
@@ -638,7 +638,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 ParseResult parseResult = checkValue.Validate(name);
                 if (!parseResult.Success)
                 {
-                    m_errorProvider.SetError(m_btnBrowse, parseResult.ErrorMessage);
+                    m_errorProvider.SetError(m_btnBrowse, parseResult.Message);
                     return false;
                 }
             }

@@ -734,8 +734,8 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                                 FormatInfo.DefaultFormat, true);
                             if (!result.Success)
                             {
-                                e.TableControl.CurrentCell.ErrorMessage = result.ErrorMessage;
-                                e.TableControl.CurrentCell.Exception = new Exception(result.ErrorMessage);
+                                e.TableControl.CurrentCell.ErrorMessage = result.Message;
+                                e.TableControl.CurrentCell.Exception = new Exception(result.Message);
                                 // The error is reported on the cell without a message box, and the
                                 // cell stays in edit mode because of the cancel.
                                 e.TableControl.CurrentCell.ShowErrorMessageBox = false;

@@ -157,7 +157,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             var value = new StringValue(new TypeString(255, channelName, false, true, false));
             var result = value.Validate(channelName);
             if (!result.Success)
-                return result.ErrorMessage;
+                return result.Message;
 
             if (Injection != null)
             {
@@ -216,15 +216,15 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 {
                     foreach (var injection in sequence.Injections)
                     {
-                        // Waiting and Active both count as running. Status holds a double, so the
+                        // Preparing and Running both count as running. Status holds a double, so the
                         // enum is cast for the comparison.
-                        if (injection.Status.Value == (double)ExecStatus.Waiting || injection.Status.Value == (double)ExecStatus.Active)
+                        if (injection.Status.Value == (double)InjectionStatus.Preparing || injection.Status.Value == (double)InjectionStatus.Running)
                             return true;
                     }
                 }
                 return false;
             }
-            return (Injection.Status.Value == (double)ExecStatus.Waiting || Injection.Status.Value == (double)ExecStatus.Active);
+            return (Injection.Status.Value == (double)InjectionStatus.Preparing || Injection.Status.Value == (double)InjectionStatus.Running);
         }
 
         private bool SignalAlreadyExists(string newChannel, bool checkAllInjections)

@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                     // only a plain injection can become the source.
                     browser.InitialUrl = null;
                     browser.AddFilter(ItemTypeId.Injection);
-                    browser.AddExcludeFilter( ItemTypeId.RecalculationResult );
+                    browser.AddExcludeFilter( ItemTypeId.None );
                     browser.PickMode = PickMode.SingleValue;
                     browser.PickButtonText = Properties.Resources.SelectInjectionButtonText;
                     browser.Title = Properties.Resources.SelectInjectionCaption;

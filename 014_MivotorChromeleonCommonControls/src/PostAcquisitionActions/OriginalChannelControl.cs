@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             ParseResult parseResult = nameValue.Validate(newName);
             if (!parseResult.Success)
             {
-                m_errorProvider.SetError(m_ComboBoxOriginalChannel, parseResult.ErrorMessage);
+                m_errorProvider.SetError(m_ComboBoxOriginalChannel, parseResult.Message);
                 return false;
             }
 

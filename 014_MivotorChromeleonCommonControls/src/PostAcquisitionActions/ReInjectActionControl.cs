@@ -46,18 +46,18 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         /// </summary>
         private void SetUpControl()
         {
-            m_rbaSingleInjection.Checked = Action.ReinjectionType == IRCReinjectionType.SingleInjection;
-            m_rbaEntireSequence.Checked = Action.ReinjectionType == IRCReinjectionType.EntireSequence;
+            m_rbaSingleInjection.Checked = Action.ReinjectionType == IRCReinjectionType.RepeatCurrentInjection;
+            m_rbaEntireSequence.Checked = Action.ReinjectionType == IRCReinjectionType.RepeatCompletedInjections;
             // Index 0 of the previous list means the previous block, and 1 means the previous
             // injection; the handlers use the same mapping.
-            m_cbaPrevious.SelectedIndex = Action.ReinjectionType == IRCReinjectionType.PreviousInjection ? 1 : 0;
-            m_rbaFirstPrev.Checked = Action.ReinjectionType == IRCReinjectionType.PreviousBlock || Action.ReinjectionType == IRCReinjectionType.PreviousInjection;
+            m_cbaPrevious.SelectedIndex = Action.ReinjectionType == IRCReinjectionType.RepeatFromMostRecentInjection ? 1 : 0;
+            m_rbaFirstPrev.Checked = Action.ReinjectionType == IRCReinjectionType.RepeatFromMostRecentBlock || Action.ReinjectionType == IRCReinjectionType.RepeatFromMostRecentInjection;
             m_cbaPrevious.Enabled = m_cbaInjectionType.Enabled = m_rbaFirstPrev.Checked;
 
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(SampleType));
             // Unassigned is left out of the list, so the item indices follow the enum order only
             // if Unassigned is not ahead of the listed values.
-            foreach (Enum value in Enum.GetValues(typeof(SampleType)).Cast<Enum>().Where(value => (SampleType)value != SampleType.Unassigned))
+            foreach (Enum value in Enum.GetValues(typeof(SampleType)).Cast<Enum>().Where(value => (SampleType)value != SampleType.UnknownEnumValue))
             {
                 m_cbaInjectionType.Items.Add(converter.ConvertToString(value));
             }
@@ -77,19 +77,19 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             if (m_rbaSingleInjection.Checked)
             {
-                Action.ReinjectionType = IRCReinjectionType.SingleInjection;
+                Action.ReinjectionType = IRCReinjectionType.RepeatCurrentInjection;
                 m_cbaPrevious.Enabled = m_cbaInjectionType.Enabled = false;
                 return;
             }
             if (m_rbaEntireSequence.Checked)
             {
-                Action.ReinjectionType = IRCReinjectionType.EntireSequence;
+                Action.ReinjectionType = IRCReinjectionType.RepeatCompletedInjections;
                 m_cbaPrevious.Enabled = m_cbaInjectionType.Enabled = false;
                 return;
             }
             if (m_rbaFirstPrev.Checked)
             {
-                Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.PreviousBlock : IRCReinjectionType.PreviousInjection;
+                Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.RepeatFromMostRecentBlock : IRCReinjectionType.RepeatFromMostRecentInjection;
                 m_cbaPrevious.Enabled = m_cbaInjectionType.Enabled = true;
             }
         }
@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             // This also runs when the index is set in SetUpControl, which can write the block or
             // injection type even while another radio button is selected.
-            Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.PreviousBlock : IRCReinjectionType.PreviousInjection;
+            Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.RepeatFromMostRecentBlock : IRCReinjectionType.RepeatFromMostRecentInjection;
         }
 
         private void m_cbaInjectionType_SelectedIndexChanged(object sender, EventArgs e)

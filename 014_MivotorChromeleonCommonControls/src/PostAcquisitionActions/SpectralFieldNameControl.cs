@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             ParseResult result = taskName.Validate(inputText);
             if (!result.Success)
             {
-                this.m_errorProvider.SetError(this.m_ComboBoxFieldName, result.ErrorMessage);
+                this.m_errorProvider.SetError(this.m_ComboBoxFieldName, result.Message);
                 return false;
             }
 

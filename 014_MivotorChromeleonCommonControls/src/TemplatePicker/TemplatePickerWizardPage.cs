@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.CommonControls.WizardControl;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using HelpManager = Mivotor.HelpManager.HelpManager;
+using HelpManager = Mivotor.Chromeleon.Help.HelpManager;
 
 namespace Mivotor.Chromeleon.CommonControls.TemplatePicker
 {

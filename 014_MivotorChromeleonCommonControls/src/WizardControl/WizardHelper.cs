@@ -46,19 +46,19 @@ namespace Mivotor.Chromeleon.CommonControls.WizardControl
                 // Item types not listed here are never found as duplicates.
                 switch(itemType.ItemTypeId)
                 {
-                    case ItemTypeId.Report:
+                    case ItemTypeId.ReportDefinition:
                         exists = parentItem.Children.ReportDefinitions.ContainsKey(name);
                         break;
-                    case ItemTypeId.Methods_ProcessingMethod:
+                    case ItemTypeId.ProcessingMethod:
                         exists = parentItem.Children.ProcessingMethods.ContainsKey(name);
                         break;
-                    case ItemTypeId.Methods_InstrumentMethod:
+                    case ItemTypeId.InstrumentMethod:
                         exists = parentItem.Children.InstrumentMethods.ContainsKey(name);
                         break;
-                    case ItemTypeId.Presentation_Layout:
+                    case ItemTypeId.DataPresentationLayout:
                         exists = parentItem.Children.DataPresentationLayouts.ContainsKey(name);
                         break;
-                    case ItemTypeId.List:
+                    case ItemTypeId.SpectraLibrary:
                         // List items are looked up among the spectra libraries.
                         exists = parentItem.Children.SpectraLibraries.ContainsKey(name);
                         break;

@@ -297,6 +297,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatingHandler, new GridTableControlCurrentCellActivatingEventArgs(this, e));
         }
 
+        protected override void OnCurrentCellActivated(EventArgs e)
+        {
+            base.OnCurrentCellActivated(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatedHandler, new GridTableControlEventArgs(this));
+        }
+
         protected override void OnCurrentCellValidateString(GridCurrentCellValidateStringEventArgs e)
         {
             base.OnCurrentCellValidateString(e);
@@ -368,6 +374,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Table = new GridTable(m_TableDescriptor);
             m_TableModel = new GridTableModel(this);
             m_Table.TableModel = m_TableModel;
+            m_TableDescriptor.TableModel = m_TableModel;
             m_TableModel.Rows.HeaderCount = 0;
             m_TableModel.Cols.HeaderCount = 0;
             m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
@@ -487,6 +494,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public event GridTableControlPopupClosedEventHandler TableControlCurrentCellCloseDropDown;
 
         public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
+
+        public event GridTableControlEventHandler TableControlCurrentCellActivated;
+
+        internal Delegate TableControlCurrentCellActivatedHandler => TableControlCurrentCellActivated;
 
         internal Delegate TableControlCellDrawnHandler => TableControlCellDrawn;
         internal Delegate TableControlDrawCellDisplayTextHandler => TableControlDrawCellDisplayText;
@@ -630,6 +641,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public OfficeScrollBars GridOfficeScrollBars { get; set; }
 
         public bool Office2007ScrollBars { get; set; }
+
+        /// <summary>Whether the fields of related tables are shown as columns (no related tables here).</summary>
+        public ShowRelationFields ShowRelationFields { get; set; }
+
+        public ColorStyles ColorStyles { get; set; }
 
         public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
 

@@ -39,6 +39,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         internal GridTableModel TableModel { get; set; }
 
+        protected override Record CreateRecord(object item)
+        {
+            return new GridRecordRow(this, item);
+        }
+
         /// <summary>The row before the records where a new record is typed (null when not shown).</summary>
         public Element AddNewRecord { get; private set; }
 
@@ -73,6 +78,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 AddNewRecord = AddNewRecord ?? CreateElement(DisplayElementKind.AddNewRecord);
                 display.Add(AddNewRecord);
             }
+            m_SummaryRows.Clear();
+            foreach (GridSummaryRowDescriptor summaryRow in TableDescriptor.SummaryRows.Where(row => row.Visible))
+            {
+                Element element = CreateElement(DisplayElementKind.Summary);
+                m_SummaryRows[element] = summaryRow;
+                display.Add(element);
+            }
+        }
+
+        private readonly Dictionary<Element, GridSummaryRowDescriptor> m_SummaryRows = new Dictionary<Element, GridSummaryRowDescriptor>();
+
+        /// <summary>The summary row a row of the table shows, or null.</summary>
+        internal GridSummaryRowDescriptor SummaryRowOf(Element element)
+        {
+            GridSummaryRowDescriptor summaryRow;
+            return element != null && m_SummaryRows.TryGetValue(element, out summaryRow) ? summaryRow : null;
         }
 
         /// <summary>The number of rows before the first record or group.</summary>
@@ -140,6 +161,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 }
             }
             return list.Count > 0 && list[0] != null ? list[0].GetType() : null;
+        }
+    }
+
+    /// <summary>The row of a grid's table that shows a record (the record itself here).</summary>
+    public class GridRecordRow : Record
+    {
+        internal GridRecordRow(Table table, object data)
+            : base(table, data, DisplayElementKind.Record)
+        {
         }
     }
 
@@ -264,6 +294,25 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                         }
                     }
                     break;
+                case DisplayElementKind.Summary:
+                    GridSummaryRowDescriptor summaryRow = table.SummaryRowOf(element);
+                    if (header)
+                    {
+                        style.CellType = GridCellTypeName.Header;
+                        style.ModifyStyle(appearance.RowHeaderCell);
+                    }
+                    else
+                    {
+                        style.CellType = GridCellTypeName.Static;
+                        style.ModifyStyle(appearance.AnySummaryCell);
+                        if (summaryRow != null)
+                        {
+                            style.ModifyStyle(summaryRow.Appearance.AnySummaryCell);
+                            // The title stands in the first column.
+                            style.Text = colIndex == 1 ? summaryRow.Title ?? string.Empty : string.Empty;
+                        }
+                    }
+                    break;
                 case DisplayElementKind.Record:
                     Record record = element.GetRecord();
                     bool alternate = table.Records.IndexOf(record) % 2 == 1;
@@ -351,6 +400,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     return header ? GridTableCellType.HeaderCell : GridTableCellType.FilterBarCell;
                 case DisplayElementKind.AddNewRecord:
                     return header ? GridTableCellType.AddNewRecordRowHeaderCell : GridTableCellType.AddNewRecordFieldCell;
+                case DisplayElementKind.Summary:
+                    return header ? GridTableCellType.SummaryCell : colIndex == 1 ? GridTableCellType.SummaryTitleCell : GridTableCellType.SummaryFieldCell;
                 case DisplayElementKind.Record:
                     bool alternate = Table.Records.IndexOf(element.GetRecord()) % 2 == 1;
                     return header

@@ -266,6 +266,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private readonly GridTableDescriptor m_Owner;
         private readonly List<GridVisibleColumnDescriptor> m_Columns = new List<GridVisibleColumnDescriptor>();
 
+        /// <summary>The width the shown columns take together in the grid.</summary>
+        public int TotalWidth
+        {
+            get
+            {
+                if (m_Owner == null || m_Owner.TableModel == null)
+                {
+                    return 0;
+                }
+                return m_Owner.TableModel.ColWidths.GetTotal(1, m_Owner.ShownColumns.Length);
+            }
+        }
+
         public GridVisibleColumnDescriptorCollection()
         {
         }
@@ -522,7 +535,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridGroupOptionsStore NestedTableGroupOptions { get; private set; }
 
-        public GridSummaryRowDescriptorCollection SummaryRows { get; private set; }
+        /// <summary>The summary rows shown after the records (null shows none).</summary>
+        public GridSummaryRowDescriptorCollection SummaryRows
+        {
+            get { return m_SummaryRows; }
+            set
+            {
+                m_SummaryRows = value ?? new GridSummaryRowDescriptorCollection();
+                OnChanged();
+            }
+        }
+
+        private GridSummaryRowDescriptorCollection m_SummaryRows;
 
         /// <summary>No columns are made from the fields when none are given.</summary>
         public bool ForceEmptyColumns { get; set; }
@@ -571,12 +595,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return colIndex >= 1 && colIndex <= shown.Length ? shown[colIndex - 1] : null;
         }
 
-        /// <summary>The field shown at a table column index, or null.</summary>
-        public FieldDescriptor ColIndexToField(int colIndex)
+        /// <summary>The index among the shown columns of a table column index, or -1.</summary>
+        public int ColIndexToField(int colIndex)
         {
-            GridColumnDescriptor column = ColIndexToColumn(colIndex);
-            return column == null ? null : column.FieldDescriptor;
+            return ColIndexToColumn(colIndex) == null ? -1 : colIndex - 1;
         }
+
+        /// <summary>The model of the grid showing the table (its column widths).</summary>
+        internal GridTableModel TableModel { get; set; }
 
         /// <summary>The table column index of a column, or -1.</summary>
         public int ColumnToColIndex(GridColumnDescriptor column)
@@ -594,6 +620,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection()
         {
             return new SortColumnDescriptorCollection();
+        }
+
+        public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection(params SortColumnDescriptor[] columns)
+        {
+            var collection = new SortColumnDescriptorCollection();
+            foreach (SortColumnDescriptor column in columns)
+            {
+                collection.Add(column);
+            }
+            return collection;
         }
 
         internal List<GridColumnDescriptor> DefaultColumns()

@@ -12,6 +12,13 @@ using System.Linq;
 
 namespace Syncfusion.Grouping
 {
+    public enum ShowRelationFields
+    {
+        Hide,
+        ShowDisplayFields,
+        ShowAllRelatedFields,
+    }
+
     public enum DisplayElementKind
     {
         None,
@@ -87,7 +94,7 @@ namespace Syncfusion.Grouping
         {
         }
 
-        internal Record(Table table, object data, DisplayElementKind kind)
+        protected internal Record(Table table, object data, DisplayElementKind kind)
             : base(table, null, kind)
         {
             m_Data = data;
@@ -112,6 +119,13 @@ namespace Syncfusion.Grouping
         public object GetValue(string fieldName)
         {
             return ParentTable.GetFieldValue(this, fieldName);
+        }
+
+        /// <summary>The value of the record's field of the name.</summary>
+        public object this[string fieldName]
+        {
+            get { return GetValue(fieldName); }
+            set { SetValue(fieldName, value); }
         }
 
         public object GetValue(FieldDescriptor field)
@@ -502,7 +516,29 @@ namespace Syncfusion.Grouping
 
         public FieldDescriptorCollection UnboundFields { get; private set; }
 
-        public SortColumnDescriptorCollection SortedColumns { get; private set; }
+        /// <summary>The columns the records are sorted by; setting it takes the columns of another collection.</summary>
+        public SortColumnDescriptorCollection SortedColumns
+        {
+            get { return m_SortedColumns; }
+            set
+            {
+                if (m_SortedColumns == null)
+                {
+                    m_SortedColumns = value;
+                    return;
+                }
+                m_SortedColumns.Clear();
+                if (value != null && value != m_SortedColumns)
+                {
+                    foreach (SortColumnDescriptor column in value.ToList())
+                    {
+                        m_SortedColumns.Add(column);
+                    }
+                }
+            }
+        }
+
+        private SortColumnDescriptorCollection m_SortedColumns;
 
         public SortColumnDescriptorCollection GroupedColumns { get; private set; }
 
@@ -732,7 +768,7 @@ namespace Syncfusion.Grouping
                     }
                     else
                     {
-                        record = new Record(this, item);
+                        record = CreateRecord(item);
                     }
                     m_Records.Add(record);
                 }
@@ -787,6 +823,12 @@ namespace Syncfusion.Grouping
 
         protected virtual void AddElementsAfter(List<Element> display)
         {
+        }
+
+        /// <summary>The record of an item of the source list.</summary>
+        protected virtual Record CreateRecord(object item)
+        {
+            return new Record(this, item);
         }
 
         protected Element CreateElement(DisplayElementKind kind)

@@ -170,6 +170,16 @@ namespace Syncfusion.Windows.Forms.Grid
             set { m_ControlValue = value; }
         }
 
+        /// <summary>The current cell's value: the edited one while editing, else the stored one.</summary>
+        public object GetCellValue()
+        {
+            if (IsEditing)
+            {
+                return ControlValue ?? ControlText;
+            }
+            return StyleInfo.CellValue;
+        }
+
         protected IList<GridCellButton> Buttons
         {
             get { return m_Buttons; }
@@ -462,6 +472,39 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridStaticCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
             : base(grid, cellModel)
         {
+        }
+
+        /// <summary>Draws a text in the bounds as the style aligns it, in the font and color given.</summary>
+        public static void DrawText(Graphics g, string text, Font font, Rectangle bounds, GridStyleInfo style, Color textColor, bool rightToLeft)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            TextFormatFlags flags = TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix
+                                    | (style.WrapText ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine);
+            flags |= style.HorizontalAlignment == GridHorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter
+                : style.HorizontalAlignment == GridHorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;
+            flags |= style.VerticalAlignment == GridVerticalAlignment.Top ? TextFormatFlags.Top
+                : style.VerticalAlignment == GridVerticalAlignment.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.VerticalCenter;
+            if (rightToLeft)
+            {
+                flags |= TextFormatFlags.RightToLeft;
+            }
+            TextRenderer.DrawText(g, text, font ?? Control.DefaultFont, bounds, textColor.IsEmpty ? SystemColors.ControlText : textColor, flags);
+        }
+
+        /// <summary>Draws an image of the list at the left of the bounds (the right when right to left), centered vertically.</summary>
+        public static void DrawImage(Graphics g, ImageList imageList, int imageIndex, Rectangle bounds, bool rightToLeft)
+        {
+            if (imageList == null || imageIndex < 0 || imageIndex >= imageList.Images.Count)
+            {
+                return;
+            }
+            Size size = imageList.ImageSize;
+            int x = rightToLeft ? bounds.Right - size.Width : bounds.Left;
+            int y = bounds.Top + (bounds.Height - size.Height) / 2;
+            g.DrawImage(imageList.Images[imageIndex], new Rectangle(x, y, size.Width, size.Height));
         }
 
         protected override bool OnStartEditing()

@@ -32,7 +32,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridComboBoxCellRenderer : GridCellRendererBase
     {
-        private ComboBox m_ComboBox;
+        private GridComboBoxListBoxPart m_ComboBox;
         private GridStyleInfo m_Style;
 
         public GridComboBoxCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
@@ -40,7 +40,7 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
-        public ComboBox ListBoxPart
+        public GridComboBoxListBoxPart ListBoxPart
         {
             get { return m_ComboBox; }
         }
@@ -55,7 +55,7 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             if (m_ComboBox == null)
             {
-                m_ComboBox = new ComboBox { Visible = false };
+                m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
                 m_ComboBox.DropDown += (sender, e) =>
                 {
                     if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
@@ -131,6 +131,17 @@ namespace Syncfusion.Windows.Forms.Grid
                 CurrentCell.CancelEdit();
                 Grid.Focus();
             }
+        }
+    }
+
+    /// <summary>The drop-down list of a combo box cell.</summary>
+    public class GridComboBoxListBoxPart : ComboBox
+    {
+        /// <summary>How many rows the open list shows.</summary>
+        public int DropDownRows
+        {
+            get { return MaxDropDownItems; }
+            set { MaxDropDownItems = value; }
         }
     }
 }

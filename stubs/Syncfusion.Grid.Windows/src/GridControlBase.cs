@@ -42,7 +42,7 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool IsModified { get; set; }
 
         /// <summary>The error of the last failed save of the current cell, and its message.</summary>
-        public Exception Exception { get; internal set; }
+        public Exception Exception { get; set; }
 
         public string ErrorMessage { get; set; }
 
@@ -121,6 +121,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 m_Grid.Focus();
             }
             m_Grid.Invalidate();
+            m_Grid.RaiseCurrentCellActivated();
             m_Grid.RaiseCurrentCellMoved(rowIndex, colIndex);
             return true;
         }
@@ -598,7 +599,12 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 return;
             }
-            TextFormatFlags flags = TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix
+            GridMarginsInfo margins = style.TextMargins;
+            bounds = Rectangle.FromLTRB(bounds.Left + margins.Left, bounds.Top + margins.Top, Math.Max(bounds.Left + margins.Left, bounds.Right - margins.Right), Math.Max(bounds.Top + margins.Top, bounds.Bottom - margins.Bottom));
+            TextFormatFlags trimming = style.Trimming == StringTrimming.None || style.Trimming == StringTrimming.Character || style.Trimming == StringTrimming.Word ? TextFormatFlags.Default
+                : style.Trimming == StringTrimming.EllipsisWord ? TextFormatFlags.WordEllipsis
+                : style.Trimming == StringTrimming.EllipsisPath ? TextFormatFlags.PathEllipsis : TextFormatFlags.EndEllipsis;
+            TextFormatFlags flags = trimming | TextFormatFlags.NoPrefix
                                     | (style.WrapText ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine);
             flags |= style.HorizontalAlignment == GridHorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter
                 : style.HorizontalAlignment == GridHorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;
@@ -1124,6 +1130,25 @@ namespace Syncfusion.Windows.Forms.Grid
             CurrentCellActivating?.Invoke(this, e);
         }
 
+        /// <summary>Told when a cell has become the current cell.</summary>
+        public event EventHandler CurrentCellActivated;
+
+        internal void RaiseCurrentCellActivated()
+        {
+            OnCurrentCellActivated(EventArgs.Empty);
+        }
+
+        protected virtual void OnCurrentCellActivated(EventArgs e)
+        {
+            CurrentCellActivated?.Invoke(this, e);
+        }
+
+        /// <summary>Where the rows and columns stand in the client area.</summary>
+        public GridViewLayout ViewLayout
+        {
+            get { return new GridViewLayout(this); }
+        }
+
         /// <summary>Asks whether the entered text may be saved; a refusal is told through CurrentCellErrorMessage.</summary>
         internal bool RaiseCurrentCellValidateString(string text)
         {
@@ -1299,6 +1324,32 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridModelProperties Properties
         {
             get { return Model.Properties; }
+        }
+    }
+
+    /// <summary>Which cells a size or position of the layout counts.</summary>
+    public enum GridCellSizeKind
+    {
+        VisibleCells,
+        ActualSize,
+    }
+
+    /// <summary>Where the rows and columns of a grid stand in its client area.</summary>
+    public class GridViewLayout
+    {
+        private readonly GridControlBase m_Grid;
+
+        internal GridViewLayout(GridControlBase grid)
+        {
+            m_Grid = grid;
+        }
+
+        /// <summary>The row at a point of the client area, -1 where no row is shown.</summary>
+        public int PointToClientRow(Point point, GridCellSizeKind kind)
+        {
+            int rowIndex, colIndex;
+            m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
+            return rowIndex;
         }
     }
 }

@@ -13,6 +13,14 @@ namespace Syncfusion.Windows.Forms
         Office2010Blue,
         Metro,
     }
+
+    public enum ColorStyles
+    {
+        SystemTheme,
+        Office2007Blue,
+        Office2007Silver,
+        Office2007Black,
+    }
 }
 
 namespace Syncfusion.Windows.Forms.Grid

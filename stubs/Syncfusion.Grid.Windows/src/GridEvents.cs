@@ -215,14 +215,23 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridRowColHidingEventArgs : CancelEventArgs
     {
         public GridRowColHidingEventArgs(int from, int to)
+            : this(from, to, new bool[0])
+        {
+        }
+
+        public GridRowColHidingEventArgs(int from, int to, bool[] values)
         {
             From = from;
             To = to;
+            Values = values;
         }
 
         public int From { get; private set; }
 
         public int To { get; private set; }
+
+        /// <summary>For each row or column from From to To: whether it is to be hidden.</summary>
+        public bool[] Values { get; private set; }
     }
 
     public delegate void GridRowColHidingEventHandler(object sender, GridRowColHidingEventArgs e);

@@ -37,7 +37,8 @@ namespace Syncfusion.Windows.Forms.Grid
                     return 0;
                 }
                 int size;
-                return m_Sizes.TryGetValue(index, out size) ? size : DefaultSize;
+                size = m_Sizes.TryGetValue(index, out size) ? size : DefaultSize;
+                return m_Rows ? size : m_Model.QueryColWidthOf(index, size);
             }
             set
             {
@@ -115,10 +116,17 @@ namespace Syncfusion.Windows.Forms.Grid
     {
         private readonly GridModel m_Model;
         private readonly HashSet<int> m_Hidden = new HashSet<int>();
+        private readonly bool m_Cols;
 
         internal GridModelHideRowColsIndexer(GridModel model)
+            : this(model, false)
+        {
+        }
+
+        internal GridModelHideRowColsIndexer(GridModel model, bool cols)
         {
             m_Model = model;
+            m_Cols = cols;
         }
 
         public bool this[int index]
@@ -126,6 +134,11 @@ namespace Syncfusion.Windows.Forms.Grid
             get { return m_Hidden.Contains(index); }
             set
             {
+                // Hiding or showing a column is asked for first (ColsHiding); a cancel keeps it as it is.
+                if (m_Cols && value != m_Hidden.Contains(index) && !m_Model.RaiseColsHiding(index, index, value))
+                {
+                    return;
+                }
                 if (value)
                 {
                     m_Hidden.Add(index);
@@ -150,6 +163,9 @@ namespace Syncfusion.Windows.Forms.Grid
     /// <summary>The number of header and frozen rows (or columns) of a model.</summary>
     public class GridModelRowColOperations
     {
+        /// <summary>The heights of the rows, or the widths of the columns.</summary>
+        public GridModelRowColSizeIndexer Size { get; internal set; }
+
         public int HeaderCount { get; set; }
 
         public int FrozenCount { get; set; }
@@ -401,9 +417,9 @@ namespace Syncfusion.Windows.Forms.Grid
             ColWidths = new GridModelRowColSizeIndexer(this, false, 65);
             RowHeights = new GridModelRowColSizeIndexer(this, true, 20);
             HideRows = new GridModelHideRowColsIndexer(this);
-            HideCols = new GridModelHideRowColsIndexer(this);
-            Rows = new GridModelRowColOperations();
-            Cols = new GridModelRowColOperations();
+            HideCols = new GridModelHideRowColsIndexer(this, true);
+            Rows = new GridModelRowColOperations { Size = RowHeights };
+            Cols = new GridModelRowColOperations { Size = ColWidths };
             Selections = new GridModelSelections(this);
             CellModels = new GridCellModelCollection(this);
             Options = new GridModelOptions();
@@ -422,6 +438,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public event GridSelectionChangedEventHandler SelectionChanged;
 
         public event EventHandler SizeChanged;
+
+        /// <summary>Asked for each column's width; a handler that sets Handled gives it (Size).</summary>
+        public event GridRowColSizeEventHandler QueryColWidth;
+
+        /// <summary>Asked before columns are hidden or shown; cancelling keeps them as they are.</summary>
+        public event GridRowColHidingEventHandler ColsHiding;
 
         public virtual int RowCount
         {
@@ -601,6 +623,30 @@ namespace Syncfusion.Windows.Forms.Grid
                 view.UpdateScrollBars();
                 view.Invalidate();
             }
+        }
+
+        internal int QueryColWidthOf(int index, int size)
+        {
+            var handler = QueryColWidth;
+            if (handler == null)
+            {
+                return size;
+            }
+            var e = new GridRowColSizeEventArgs(index, size);
+            handler(this, e);
+            return e.Handled ? Math.Max(0, e.Size) : size;
+        }
+
+        internal bool RaiseColsHiding(int from, int to, bool hide)
+        {
+            var handler = ColsHiding;
+            if (handler == null)
+            {
+                return true;
+            }
+            var e = new GridRowColHidingEventArgs(from, to, Enumerable.Repeat(hide, to - from + 1).ToArray());
+            handler(this, e);
+            return !e.Cancel;
         }
 
         internal bool RaiseSelectionChanging(GridRangeInfo range, GridSelectionReason reason)

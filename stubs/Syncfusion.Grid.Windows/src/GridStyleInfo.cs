@@ -28,6 +28,13 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridCellAppearance
+    {
+        Flat,
+        Raised,
+        Sunken,
+    }
+
     public enum GridDropDownStyle
     {
         Editable,
@@ -378,6 +385,36 @@ namespace Syncfusion.Windows.Forms.Grid
                 return borders;
             }
             set { Set("Borders", value); }
+        }
+
+        /// <summary>The space between the cell's border and its text.</summary>
+        public GridMarginsInfo TextMargins
+        {
+            get
+            {
+                var margins = Get<GridMarginsInfo>("TextMargins", null);
+                if (margins == null)
+                {
+                    margins = new GridMarginsInfo();
+                    m_Values["TextMargins"] = margins;
+                }
+                return margins;
+            }
+            set { Set("TextMargins", value); }
+        }
+
+        /// <summary>How text too long for the cell is cut.</summary>
+        public StringTrimming Trimming
+        {
+            get { return Get("Trimming", StringTrimming.EllipsisCharacter); }
+            set { Set("Trimming", value); }
+        }
+
+        /// <summary>How the cell's area is drawn (flat, raised or sunken).</summary>
+        public GridCellAppearance CellAppearance
+        {
+            get { return Get("CellAppearance", GridCellAppearance.Flat); }
+            set { Set("CellAppearance", value); }
         }
 
         public GridMarginsInfo BorderMargins

@@ -11,6 +11,8 @@ namespace Syncfusion.Windows.Forms
         Metro,
         ThemesOffice2007,
         ThemesOffice2007DarkBlue,
+        Office,
+        Gray,
     }
 
     public enum ButtonAdvBorderStyle
@@ -21,6 +23,7 @@ namespace Syncfusion.Windows.Forms
         Solid,
         Raised,
         Sunken,
+        Office,
     }
 
     public enum Office2007Theme

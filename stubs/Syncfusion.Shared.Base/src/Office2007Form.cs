@@ -8,5 +8,8 @@ namespace Syncfusion.Windows.Forms
     {
         /// <summary>Whether the form takes the back color of its color scheme (none here).</summary>
         public bool UseOffice2007SchemeBackColor { get; set; }
+
+        /// <summary>The color scheme of the form's frame (drawn as a plain frame here).</summary>
+        public Office2007Theme ColorScheme { get; set; }
     }
 }

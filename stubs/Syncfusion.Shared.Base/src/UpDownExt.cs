@@ -31,11 +31,31 @@ namespace Syncfusion.Windows.Forms.Tools
 
     public class TextBoxExt : TextBox, ISupportInitialize
     {
-        public VisualStyle Style { get; set; }
+        /// <summary>The themes of the text box.</summary>
+        public enum theme
+        {
+            Default,
+            Metro,
+            Office2016Colorful,
+        }
+
+        public theme Style { get; set; }
+
+        public VisualStyle VisualStyle { get; set; }
+
+        public Office2007Theme Office2007ColorTheme { get; set; }
+
+        public Border3DStyle Border3DStyle { get; set; }
 
         public Color BorderColor { get; set; }
 
         public Color MetroColor { get; set; }
+
+        public Color Metrocolor
+        {
+            get { return MetroColor; }
+            set { MetroColor = value; }
+        }
 
         public void BeginInit()
         {

@@ -20,6 +20,7 @@ namespace Syncfusion.Windows.Forms
         MetroLight,
         MetroLike,
         Office2016Colorful,
+        OneNote2007,
     }
 }
 

@@ -129,6 +129,13 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Border3DStyle Border3DStyle { get; set; }
 
+        /// <summary>The look of the box: flat draws it as the flat Windows Forms combo box.</summary>
+        public new ComboFlatStyle FlatStyle
+        {
+            get { return base.FlatStyle == System.Windows.Forms.FlatStyle.Flat ? ComboFlatStyle.Flat : base.FlatStyle == System.Windows.Forms.FlatStyle.System ? ComboFlatStyle.System : ComboFlatStyle.Standard; }
+            set { base.FlatStyle = value == ComboFlatStyle.Flat ? System.Windows.Forms.FlatStyle.Flat : value == ComboFlatStyle.System ? System.Windows.Forms.FlatStyle.System : System.Windows.Forms.FlatStyle.Standard; }
+        }
+
         protected override void OnDropDown(System.EventArgs e)
         {
             if (m_ReadOnly)
@@ -166,5 +173,12 @@ namespace Syncfusion.Windows.Forms.Tools
         public void EndInit()
         {
         }
+    }
+
+    public enum ComboFlatStyle
+    {
+        Standard,
+        Flat,
+        System,
     }
 }
