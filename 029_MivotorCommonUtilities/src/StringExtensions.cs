@@ -16,6 +16,12 @@ namespace Mivotor.Common.Utilities
     /// </summary>
     public static class StringExtensions
     {
+        /// <summary>Whether the text is null or empty.</summary>
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+
         /// <summary>
         /// Format is up to 7 digits, 2 digits and 1 check digit, separated by hyphens, for example
         /// 7732-18-5.

@@ -63,6 +63,12 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// Construct with the given record type, mapping name and values
         /// </summary>
+        /// <summary>An entry whose value is held as text (the numeric and date values stay empty).</summary>
+        public InjectionPropertiesInfoEntry(RecordType type, string mappingname, StringValue stringvalue)
+            : this(type, mappingname, stringvalue, new NumericValue(), new DateTimeValue())
+        {
+        }
+
         public InjectionPropertiesInfoEntry(RecordType type, string mappingname, StringValue stringvalue, NumericValue numvalue, DateTimeValue datevalue)
         {
             this.RecType = type;

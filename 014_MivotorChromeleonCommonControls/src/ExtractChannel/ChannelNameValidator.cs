@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 
 // ReSharper disable once CheckNamespace

@@ -5,6 +5,7 @@ using System.Linq;
 using Syncfusion.Windows.Forms.Tools;
 
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 
 namespace Mivotor.Chromeleon.CommonControls.ExtractChannel

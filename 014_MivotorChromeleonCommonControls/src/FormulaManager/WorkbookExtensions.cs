@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.CommonControls.FormulaManager
 
             if (!string.IsNullOrEmpty(entry) && entry.StartsWith("=", StringComparison.Ordinal))
             {
-                var cval = FormatUtilities.ComputeFormula(entry);
+                var cval = Convert.ToString(FormatUtilities.ComputeFormula(entry), System.Globalization.CultureInfo.CurrentCulture);
                 formula = new SpreadsheetFormulaInfo(entry, new FormulaLocationReportCell(sheet, range), sheet.ValidateFormulaValue(cval));
             }
 

@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             this.m_GeneralProperties.DataItem = query;
             if (query.DataPresentationLayouts.Count > 0)
             {
-                m_DataFrameLayout.Items.AddRange(query.DataPresentationLayouts.Select(item => item.Name).ToArray());
+                m_DataFrameLayout.Items.AddRange(query.DataPresentationLayouts.Select((IDataPresentationLayout item) => item.Name).ToArray());
             }
             // Both name boxes have AllowNewText off. An external URI is not among the query's own
             // layouts, so it is added as an item before it is shown as the text.
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
 
             if (query.ReportDefinitions.Count > 0)
             {
-                m_ReportDefinition.Items.AddRange(query.ReportDefinitions.Select(item => item.Name).ToArray());
+                m_ReportDefinition.Items.AddRange(query.ReportDefinitions.Select((IReportDefinition item) => item.Name).ToArray());
             }
             // Same handling as the layout box, for an external report definition.
             Uri uri2 = UriHelper.ConvertToUri(query.PreferredReportDefinitionName, UriKind.Absolute);

@@ -227,7 +227,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             if (sequence.DataPresentationLayouts.Count > 0)
             {
                 m_DataFrameLayout.Items.AddRange(
-                    sequence.DataPresentationLayouts.Select(item => item.Name).ToArray());
+                    sequence.DataPresentationLayouts.Select((IDataPresentationLayout item) => item.Name).ToArray());
             }
 
             Uri uri = UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName, UriKind.Absolute);
@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             if (sequence.ReportDefinitions.Count > 0)
             {
                 m_ReportDefinition.Items.AddRange(
-                    sequence.ReportDefinitions.Select(item => item.Name).ToArray());
+                    sequence.ReportDefinitions.Select((IReportDefinition item) => item.Name).ToArray());
             }
 
             Uri uri1 = UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName, UriKind.Absolute);

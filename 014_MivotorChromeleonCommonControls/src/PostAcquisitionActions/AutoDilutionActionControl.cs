@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 // filler except the type list reads Injection.Sequence.
                 if (Injection != null)
                 {
-                    BuildInjectionValues();
+                    BuildPropertyList();
                     FillInstrumentMethodList();
                     FillProcessingMethodList();
                     FillTypeList();
@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                             // Standard fields take their default from the action's
                             // DefaultPropertyList, keyed by mapping name. Values are stored as
                             // strings of up to 255 characters.
-                            m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.Standard, f.MappingName, new StringValue(new TypeString(255, Action.DefaultPropertyList[f.MappingName]))));
+                            m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.StandardProperty, f.MappingName, new StringValue(new TypeString(255, Action.DefaultPropertyList[f.MappingName]))));
                         }
                     }
 
@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 {
                     foreach (var i in Action.InjectionProperties)
                     {
-                        if (i.RecType == InjectionPropertiesInfoEntry.RecordType.Standard)
+                        if (i.RecType == InjectionPropertiesInfoEntry.RecordType.StandardProperty)
                         {
                             // m_localData and m_displayData get separate entry objects here.
                             // OnGridSaveValue therefore writes an edit to both.
@@ -398,7 +398,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 {
                     typeString = thisType as ITypeString;
                     var defaultString = typeString.Default;
-                    m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.String, field.MappingName, new StringValue(new TypeString(255, defaultString))));
+                    m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.UserDefinedSingleValue, field.MappingName, new StringValue(new TypeString(255, defaultString))));
                 }
 
                 if (thisType is ITypeNumeric)
@@ -406,11 +406,11 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                     numericString = thisType as ITypeNumeric;
                     if (thisType.UserInterfaceHelper.UseChoiceList)
                     {
-                        m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.Numeric, field.MappingName, new StringValue(new TypeString(255, numericString.DefaultUnit))));
+                        m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.UserDefinedList, field.MappingName, new StringValue(new TypeString(255, numericString.DefaultUnit))));
                     }
                     else
                     {
-                        m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.String, field.MappingName, new StringValue(new TypeString(255, numericString.Default.ToString()))));
+                        m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.UserDefinedSingleValue, field.MappingName, new StringValue(new TypeString(255, numericString.Default.ToString()))));
                     }
                 }
 
@@ -418,7 +418,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 {
                     dateString = thisType as ITypeDateTime;
                     var temp = dateString.Default;
-                    m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.String, field.MappingName, new StringValue(new TypeString(255, temp.ToString()))));
+                    m_localData.Add(new InjectionPropertiesInfoEntry(InjectionPropertiesInfoEntry.RecordType.UserDefinedSingleValue, field.MappingName, new StringValue(new TypeString(255, temp.ToString()))));
                 }
 
                 ResizeControl();
@@ -433,7 +433,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             if (m_ParentSequence != null)
             {
-                if (info.RecType == InjectionPropertiesInfoEntry.RecordType.Standard)
+                if (info.RecType == InjectionPropertiesInfoEntry.RecordType.StandardProperty)
                 {
                     return m_ParentSequence.Injections.Fields[info.MappingName].LongName;
                 }
@@ -459,7 +459,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                     var rec = record.Record.GetData() as InjectionPropertiesInfoEntry;
                     m_displayData.Remove(rec);
 
-                    if (rec != null && rec.RecType == InjectionPropertiesInfoEntry.RecordType.Standard)
+                    if (rec != null && rec.RecType == InjectionPropertiesInfoEntry.RecordType.StandardProperty)
                     {
                         var entry = m_localData.Find(x => x.MappingName == rec.MappingName);
                         entry.FieldStringValue = new StringValue(new TypeString(255, Action.DefaultPropertyList[rec.MappingName]));
@@ -682,7 +682,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                         e.Style.ChoiceList = m_LevelList;
                     }
                     // UserDefined List
-                    else if (m_displayData[index].RecType == InjectionPropertiesInfoEntry.RecordType.Numeric)
+                    else if (m_displayData[index].RecType == InjectionPropertiesInfoEntry.RecordType.UserDefinedList)
                     {
                         e.Style.CellType = "ComboBox";
                         e.Style.DropDownStyle = GridDropDownStyle.Exclusive;
@@ -705,7 +705,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                         }
                     }
                     //Formula Cell
-                    else if (m_displayData[index].RecType == InjectionPropertiesInfoEntry.RecordType.Standard)
+                    else if (m_displayData[index].RecType == InjectionPropertiesInfoEntry.RecordType.StandardProperty)
                     {
                         e.Style.CellType = FormulaCell;
                     }
@@ -725,7 +725,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 if (thisRecord != null && m_ParentSequence != null)
                 {
                     // A custom field's input is checked only against its own type definition.
-                    if (thisRecord.RecType != InjectionPropertiesInfoEntry.RecordType.Standard)
+                    if (thisRecord.RecType != InjectionPropertiesInfoEntry.RecordType.StandardProperty)
                     {
                         var thisField = m_ParentSequence.Injections.CustomFields[thisRecord.MappingName] as ICustomField;
                         if (thisField != null)

@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                         // without it.
                         if (ranges.Any(item => Math.Abs(item.Low - item.High) < double.Epsilon))
                             channelName.AppendFormat(CultureInfo.InvariantCulture, ", {0}", 
-                                                     Injection.ProcessingMethod.MsSettings.MassTolerance.GetTolerantMassWithUnitString());
+                                                     ChannelHelpers.GetTolerantMassWithUnitString(Injection.ProcessingMethod.MsSettings.MassTolerance));
                     }
                     channelName.Append("]");
                 }
@@ -1131,11 +1131,11 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         private void OnCurrentCellValidating(object sender, GridTableControlCancelEventArgs e)
         {
             var val = e.TableControl.CurrentCell.Renderer.ControlText;
-            IList<IMsMassRange> parsedMassRange;
+            List<IMsMassRange> parsedMassRange;
             // Range and precursor mass range 
             if ((e.TableControl.CurrentCell.ColIndex == (int)ColumnNumbers.Range ||
                 e.TableControl.CurrentCell.ColIndex == (int)ColumnNumbers.Precursor) &&
-                !MsMassRange.TryParseMassRange(val, out parsedMassRange))
+                !TryParseMassRange(val, out parsedMassRange))
             {
                 e.TableControl.CurrentCell.ErrorMessage = Resources.ErrorInvalidMassRange;
                 e.TableControl.CurrentCell.Exception = new System.Exception(Resources.ErrorInvalidMassRange);
@@ -1179,13 +1179,13 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                     if (rawData.Range.IsNullOrEmpty())
                         error.AppendLine(Resources.ErrorNoMassRangeSpecified);
                 }
-                IList<IMsMassRange> parsedMassRange;
+                List<IMsMassRange> parsedMassRange;
                 if ((rawData != null) && 
-                    !MsMassRange.TryParseMassRange(rawData.Precursor, out parsedMassRange))
+                    !TryParseMassRange(rawData.Precursor, out parsedMassRange))
                     error.AppendLine(Resources.ErrorInvalidMassRange);
 
                 parsedMassRange = null;
-                if ((rawData != null) && !MsMassRange.TryParseMassRange(rawData.Range, out parsedMassRange))
+                if ((rawData != null) && !TryParseMassRange(rawData.Range, out parsedMassRange))
                     error.AppendLine(Resources.ErrorInvalidMassRange);
 
                 string errorMsg;

@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.CommonControls.WizardControl;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using HelpManager = Mivotor.Chromeleon.Help.HelpManager;
+using ValidationResult = Mivotor.Chromeleon.CommonControls.WizardControl.ValidationResult;
 
 namespace Mivotor.Chromeleon.CommonControls.TemplatePicker
 {

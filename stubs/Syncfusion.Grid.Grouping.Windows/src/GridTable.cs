@@ -37,6 +37,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return TableModel == null ? null : TableModel.GetTableCellStyle(DisplayElements.IndexOf(element), TableDescriptor.ColumnToColIndex(column));
         }
 
+        /// <summary>The composed style of a cell of the table by its row and column index.</summary>
+        public GridTableCellStyleInfo GetTableCellStyle(int rowIndex, int colIndex)
+        {
+            return TableModel == null ? null : TableModel.GetTableCellStyle(rowIndex, colIndex);
+        }
+
         internal GridTableModel TableModel { get; set; }
 
         protected override Record CreateRecord(object item)
@@ -208,6 +214,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int GetRowCount()
         {
             return RowCount + 1;
+        }
+
+        protected override int NameToColIndex(string name)
+        {
+            return Table.TableDescriptor.NameToColIndex(name);
         }
 
         public int GetColCount()

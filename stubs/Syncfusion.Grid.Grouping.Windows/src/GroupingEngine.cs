@@ -121,7 +121,7 @@ namespace Syncfusion.Grouping
             return ParentTable.GetFieldValue(this, fieldName);
         }
 
-        /// <summary>The value of the record's field of the name.</summary>
+        /// <summary>The value of a field of the record.</summary>
         public object this[string fieldName]
         {
             get { return GetValue(fieldName); }

@@ -47,6 +47,13 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>The size of the column of the name (of a model that names its columns).</summary>
+        public int this[string name]
+        {
+            get { return this[m_Model.NameToColIndex(name)]; }
+            set { this[m_Model.NameToColIndex(name)] = value; }
+        }
+
         public void SetSize(int index, int size)
         {
             this[index] = size;
@@ -623,6 +630,12 @@ namespace Syncfusion.Windows.Forms.Grid
                 view.UpdateScrollBars();
                 view.Invalidate();
             }
+        }
+
+        /// <summary>The index of the column of the name, -1 where the model names no columns.</summary>
+        protected internal virtual int NameToColIndex(string name)
+        {
+            return -1;
         }
 
         internal int QueryColWidthOf(int index, int size)

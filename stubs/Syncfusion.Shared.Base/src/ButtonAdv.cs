@@ -7,12 +7,12 @@ namespace Syncfusion.Windows.Forms
     public enum ButtonAppearance
     {
         Classic,
+        Office,
+        Gray,
         Office2007,
         Metro,
         ThemesOffice2007,
         ThemesOffice2007DarkBlue,
-        Office,
-        Gray,
     }
 
     public enum ButtonAdvBorderStyle

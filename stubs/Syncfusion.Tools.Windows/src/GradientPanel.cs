@@ -65,6 +65,20 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Border3DStyle Border3DStyle { get; set; } = Border3DStyle.Etched;
 
+        private bool m_Border3D;
+
+        /// <summary>The 3D border drawn on the sides BorderSides names.</summary>
+        public new Border3DStyle BorderStyle
+        {
+            get { return Border3DStyle; }
+            set
+            {
+                Border3DStyle = value;
+                m_Border3D = true;
+                Invalidate();
+            }
+        }
+
         protected override void OnPaintBackground(PaintEventArgs e)
         {
             if (m_BackgroundColor == null)
@@ -75,7 +89,7 @@ namespace Syncfusion.Windows.Forms.Tools
             {
                 m_BackgroundColor.Fill(e.Graphics, ClientRectangle);
             }
-            if (BorderStyle != BorderStyle.None)
+            if (m_Border3D || base.BorderStyle != System.Windows.Forms.BorderStyle.None)
             {
                 ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, Border3DStyle, BorderSides);
             }

@@ -20,6 +20,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
         }
 
+        /// <summary>The channel devices of the symbol table, in the order of the table.</summary>
+        public static IEnumerable<IDevice> GetAllChannels(ISymbolTable symbolTable)
+        {
+            return symbolTable.Devices.OfType<IDevice>().Where(device => device.Type == SymbolType.Channel);
+        }
+
         /// <summary>
         /// The positions of the trays the device describes, in the order of its tray description; none when
         /// the device publishes no tray description.

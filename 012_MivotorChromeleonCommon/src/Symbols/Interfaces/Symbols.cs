@@ -9,7 +9,9 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
 {
     public enum SymbolType
     {
-        Device
+        Device,
+        /// <summary>A device that acquires a signal (a detector channel).</summary>
+        Channel,
     }
 
     public interface ISymbol
