@@ -11,6 +11,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Syncfusion.Windows.Forms;
+using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.UserManager.UserInterface.AccessControl
 {

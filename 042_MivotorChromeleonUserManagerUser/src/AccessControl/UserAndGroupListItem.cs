@@ -9,7 +9,6 @@ using Syncfusion.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
-using Mivotor.Chromeleon.Common.UserManagement.Data.Serialization;
 
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;

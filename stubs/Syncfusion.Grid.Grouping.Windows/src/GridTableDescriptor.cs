@@ -468,6 +468,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool ShowRowHeader { get; set; } = true;
 
+        /// <summary>The border drawn between the cells of the table.</summary>
+        public GridBorder GridLineBorder { get; set; } = new GridBorder(GridBorderStyle.Solid, SystemColors.ControlLight);
+
+        /// <summary>Whether a record shows a preview row below it (no preview rows here).</summary>
+        public bool ShowRecordPreviewRow { get; set; }
+
         public int RowHeaderWidth { get; set; } = 17;
 
         public int ColumnHeaderRowHeight { get; set; } = -1;

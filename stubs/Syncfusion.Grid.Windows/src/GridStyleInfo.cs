@@ -60,6 +60,12 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>A border of the style in the grid's line color.</summary>
+        public GridBorder(GridBorderStyle style)
+            : this(style, SystemColors.ControlLight)
+        {
+        }
+
         public GridBorder(GridBorderStyle style, Color color)
         {
             Style = style;
@@ -99,6 +105,12 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>Space between a cell's border and its text.</summary>
+    public class GridCheckBoxCellInfo
+    {
+        /// <summary>Whether the check box keeps its value (this grid reads it from where it lives each time).</summary>
+        public bool CacheValues { get; set; } = true;
+    }
+
     public class GridMarginsInfo
     {
         public GridMarginsInfo()
@@ -385,6 +397,29 @@ namespace Syncfusion.Windows.Forms.Grid
                 return borders;
             }
             set { Set("Borders", value); }
+        }
+
+        /// <summary>Whether the cell keeps its values (this grid reads them from where they live each time).</summary>
+        public bool CacheValues
+        {
+            get { return Get("CacheValues", true); }
+            set { Set("CacheValues", value); }
+        }
+
+        /// <summary>The settings of a check box cell.</summary>
+        public GridCheckBoxCellInfo CheckBoxOptions
+        {
+            get
+            {
+                var options = Get<GridCheckBoxCellInfo>("CheckBoxOptions", null);
+                if (options == null)
+                {
+                    options = new GridCheckBoxCellInfo();
+                    m_Values["CheckBoxOptions"] = options;
+                }
+                return options;
+            }
+            set { Set("CheckBoxOptions", value); }
         }
 
         /// <summary>The space between the cell's border and its text.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion.Windows.Forms.Office2007Form (Syncfusion.Shared.Base): the themed form base
-// class. Here it is a plain Windows Forms Form.
+// class. Here it is a plain Windows Forms Form; the Office 2007 colors are the matching system colors.
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms
@@ -11,5 +12,17 @@ namespace Syncfusion.Windows.Forms
 
         /// <summary>The color scheme of the form's frame (drawn as a plain frame here).</summary>
         public Office2007Theme ColorScheme { get; set; }
+    }
+
+    /// <summary>The colors of the Office 2007 look (here the matching system colors).</summary>
+    public class Office2007Colors
+    {
+        public static Office2007Colors Default { get; } = new Office2007Colors();
+
+        public Color ColorUIAdvBackColor { get; } = SystemColors.Window;
+
+        public Color ComboBoxAdvHotBackColor { get; } = SystemColors.GradientInactiveCaption;
+
+        public Color ComboBoxAdvHotBorderColor { get; } = SystemColors.Highlight;
     }
 }
