@@ -51,6 +51,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
+            public Uri ApplicationUri { get { return null; } }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get; set; }

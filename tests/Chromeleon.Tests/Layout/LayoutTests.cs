@@ -49,7 +49,7 @@ namespace Chromeleon.Tests.Layout
             "FractionCollectionGeneralPage", "SaveTemplateDialog", "StatusMonitorView", "SPMEFiberConditioningOfflineDialog",
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
-            "SequenceArrangementDialog",
+            "SequenceArrangementDialog", "FullDateTimePicker",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -147,6 +147,7 @@ namespace Chromeleon.Tests.Layout
         {
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
+            public Uri ApplicationUri { get { return null; } }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }
@@ -255,6 +256,7 @@ namespace Chromeleon.Tests.Layout
             Open("FilteredTopicIdEditor", Host((Control)Activator.CreateInstance(typeof(Mivotor.Chromeleon.Help.HelpManager).Assembly.GetType("Mivotor.Chromeleon.Help.FilteredTopicIdEditor"),
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null)));
             Open("SystemStatusReportWizard", new SystemStatusReportWizard(true));
+            Open("FullDateTimePicker", Host(new Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.TimeSpanExtended.FullDateTimePicker()));
 
             // the data importer: its form as the client opens it (a destination and a file), the file search dialog without
             // the search it starts when shown, the sequence arrangement of two files (the progress dialog is left out: once
