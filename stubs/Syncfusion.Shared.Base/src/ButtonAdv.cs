@@ -9,6 +9,18 @@ namespace Syncfusion.Windows.Forms
         Classic,
         Office2007,
         Metro,
+        ThemesOffice2007,
+        ThemesOffice2007DarkBlue,
+    }
+
+    public enum ButtonAdvBorderStyle
+    {
+        Default,
+        None,
+        Flat,
+        Solid,
+        Raised,
+        Sunken,
     }
 
     public enum Office2007Theme
@@ -29,6 +41,12 @@ namespace Syncfusion.Windows.Forms
         VS2003,
         Violet,
         VistaGlass,
+        None,
+        NormalColor,
+        White,
+        VistaGlassExtended,
+        Office2010Silver,
+        Metro,
         Default = Blue,
     }
 
@@ -38,6 +56,7 @@ namespace Syncfusion.Windows.Forms
         Silver,
         Black,
         Managed,
+        Aqua,
         Default = Blue,
     }
 
@@ -53,6 +72,7 @@ namespace Syncfusion.Windows.Forms
     public enum OfficeScrollBars
     {
         None,
+        Single,
         Office2007,
         Office2010,
         Metro,
@@ -66,5 +86,7 @@ namespace Syncfusion.Windows.Forms
         public Office2007Theme Office2007ColorScheme { get; set; }
 
         public bool UseVisualStyle { get; set; }
+
+        public ButtonAdvBorderStyle BorderStyleAdv { get; set; }
     }
 }
