@@ -56,6 +56,14 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
+        /// <summary>Raised when the calendar's None button is clicked.</summary>
+        public event EventHandler NoneButtonClick;
+
+        public MonthCalendarAdv()
+        {
+            NoneButton.Click += (sender, e) => NoneButtonClick?.Invoke(this, e);
+        }
+
         public void BeginInit()
         {
         }
