@@ -27,6 +27,7 @@ using AtlasComponentType = Brimerel.Informatics.CDS.Processing.CDSDataDefinition
 using AtlasCurveFitType = Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities.CurveFitType;
 using ChromeleonComponentType = Mivotor.Chromeleon.Data.ComponentType;
 using ChromeleonCurveFitType = Mivotor.Chromeleon.Data.CurveFitType;
+using SampleData = Brimerel.Informatics.CDS.Processing.AtlasWorkbookData.SampleData;
 
 namespace Brimerel.DataImport.AtlasImportPlugin
 {
@@ -268,7 +269,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
         private void SanitiseInjectionStates()
         {
             int injectionCount = m_Sequence.Injections.Count;
-            InjectionStatus lastStatus = InjectionStatus.Incomplete;
+            InjectionStatus lastStatus = InjectionStatus.Interrupted;
             for (int i = injectionCount - 1; i >= 0; i--)
             {
                 var status = m_Sequence.Injections[i].Status.Value;
@@ -276,16 +277,16 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 {
                     // an incomplete injection is marked as acquired if a subsequent injection
                     // was acquired or if it has an injection time
-                    if (status.Value == (double)InjectionStatus.Incomplete)
+                    if (status.Value == (double)InjectionStatus.Interrupted)
                     {
                         // An incomplete injection becomes acquired when the next injection with a
                         // status is acquired, or when it has a real injection time. The time is
                         // set from raw data in CreateChannels, which must run first.
-                        if (lastStatus == InjectionStatus.Acquired
+                        if (lastStatus == InjectionStatus.Finished
                             || (m_Sequence.Injections[i].InjectTime.Value != null
                                 && m_Sequence.Injections[i].InjectTime.Value != DateTimeOffset.MinValue))
                         {
-                            m_Sequence.Injections[i].Status.Value = (double)InjectionStatus.Acquired;
+                            m_Sequence.Injections[i].Status.Value = (double)InjectionStatus.Finished;
                         }
                     }
 
@@ -668,12 +669,12 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                     if (groupIdentification.gp_type == GroupIdentType.Interval)
                     {
                         ISmartDetectionSetting startCut = new SmartDetectionSetting();
-                        startCut.ParameterName = SmartDetectionParameterName.PeakCutStart;
+                        startCut.ParameterName = SmartDetectionParameterName.PeakGroupStart;
                         startCut.RetentionTime.Value = groupIdentification.start.FromSecondsToMinutes();
                         startCut.ParameterValue.Value = 1;
 
                         ISmartDetectionSetting endCut = new SmartDetectionSetting();
-                        endCut.ParameterName = SmartDetectionParameterName.PeakCutEnd;
+                        endCut.ParameterName = SmartDetectionParameterName.PeakGroupEnd;
                         endCut.RetentionTime.Value = groupIdentification.end.FromSecondsToMinutes();
                         endCut.ParameterValue.Value = 1;
 
@@ -757,24 +758,24 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             switch (eventType)
             {
                 case IntegrationEventType.SuppressIntegration:
-                    eventDescription.ParameterName = SmartDetectionParameterName.SuppressAllEvents;
+                    eventDescription.ParameterName = SmartDetectionParameterName.InhibitIntegration;
                     eventDescription.ParameterValue.Value = (int) stateValue;
                     break;
                 case IntegrationEventType.EnablePeakDetectionForNegativePeak:
                     eventDescription.ParameterName =
-                        SmartDetectionParameterName.EnableNegPeakDet;
+                        SmartDetectionParameterName.DetectNegativePeaks;
                     eventDescription.ParameterValue.Value = (int) stateValue;
                     break;
                 case IntegrationEventType.AreaRejectionLimit:
-                    eventDescription.ParameterName = SmartDetectionParameterName.AreaRejectionLimit;
+                    eventDescription.ParameterName = SmartDetectionParameterName.MinimumArea;
                     eventDescription.ParameterValue.Value = value;
                     break;
                 case IntegrationEventType.HeightRejectionLimit:
-                    eventDescription.ParameterName = SmartDetectionParameterName.HeightRejectionLimit;
+                    eventDescription.ParameterName = SmartDetectionParameterName.MinimumHeight;
                     eventDescription.ParameterValue.Value = value;
                     break;
                 case IntegrationEventType.WidthRejectionLimit:
-                    eventDescription.ParameterName = SmartDetectionParameterName.WidthRejectionLimit;
+                    eventDescription.ParameterName = SmartDetectionParameterName.MinimumWidth;
                     eventDescription.ParameterValue.Value = value;
                     break;
                 default:
@@ -802,7 +803,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
 
             // This counts standard injections across the whole sequence, not per method. More than
             // one forces no origin constraint.
-            int numStandards = processingMethod.Sequence.Injections.Count(i => i.Type.Value == (double?)SampleType.Standard);
+            int numStandards = processingMethod.Sequence.Injections.Cast<IInjection>().Count(i => i.Type.Value == (double?)SampleType.Standard);
             // ISTD components are created in a first pass, so non-ISTD components in the second
             // pass can find their internal standard by name.
             foreach (cfs_calc_data calibrationPeak in calibrationPeaks)
@@ -818,7 +819,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                         SetCommonCalibrationPeakSettings(comp, calibrationPeak, numStandards);
 
                         comp.StandardMethod.IsISTDComponent = true;
-                        comp.StandardMethod.InternalStandardType = InternalStandardType.Normal;
+                        comp.StandardMethod.InternalStandardType = InternalStandardType.Internal;
                     }
                 }
             }
@@ -861,7 +862,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                     // Setting this mode throws ArgumentException for components that cannot be
                     // calibrated relative to others. Such components get a warning and keep their
                     // earlier mode.
-                    currentPeak.component1.CalibrationType.Mode = CalibrationComputeMode.RelativeToOtherComponent;
+                    currentPeak.component1.CalibrationType.Mode = CalibrationComputeMode.UseCalibrationOfOtherComponent;
                 }
                 catch (ArgumentException)
                 {
@@ -964,7 +965,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 component.Name.Value = calcData.pk_name;
             }
 
-            component.ComponentType = ChromeleonComponentType.Target;
+            component.ComponentType = ChromeleonComponentType.Normal;
 
             //Setting Group for Components
             component.Group.Value = calcData.gp_name;
@@ -982,7 +983,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 // If the response factor/relative response factor options not used, set compute mode from this value
                 if (calcData.rf_mode != ResponseFactorMode.Using_Calculated_Relative_Response_Factor)
                 {
-                    component.CalibrationType.Mode = CalibrationComputeMode.ConcentrationBasedOnAveragePeakArea;
+                    component.CalibrationType.Mode = CalibrationComputeMode.Automatic;
                 }
 
                 SetCurveFitType(calcData.curve_type, component);
@@ -1017,9 +1018,9 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 case TransformationType.Power:
                     return CalibrationBaseFunction.Logarithmic;
                 case TransformationType.Exponential:
-                    return CalibrationBaseFunction.Exponential;
+                    return CalibrationBaseFunction.Logarithmic;
                 default:
-                    return CalibrationBaseFunction.Linear;
+                    return CalibrationBaseFunction.Identity;
             }
         }
 
@@ -1046,24 +1047,24 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             switch (weightFormula)
             {
                 case WeightFormula.x2:
-                    return CalibrationWeight.X2;
+                    return CalibrationWeight.OneOverSquaredAmount;
                 case WeightFormula.xdotc:
-                    return CalibrationWeight.C;
+                    return CalibrationWeight.OneOverAmount;
                 case WeightFormula.y2:
-                    return CalibrationWeight.Y2;
+                    return CalibrationWeight.OneOverSquaredResponse;
                 case WeightFormula.ydotc:
-                    return CalibrationWeight.Y;
+                    return CalibrationWeight.OneOverResponse;
                 default:
-                    return CalibrationWeight.Equal;
+                    return CalibrationWeight.NoWeight;
             }
         }
 
         private static CalibrationZeroType GetZeroType(Boolean forceThroughOrigin)
         {
             if (forceThroughOrigin)
-                return CalibrationZeroType.ForcedThroughOrigin;
+                return CalibrationZeroType.ForceThroughOrigin;
 
-            return CalibrationZeroType.NotEnforced;
+            return CalibrationZeroType.IgnoreOrigin;
         }
 
         private static ComponentMatch GetComponentMatch(IdentificationPeakIdMode identificationPeakIdMode)
@@ -1071,14 +1072,14 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             switch (identificationPeakIdMode)
             {
                 case IdentificationPeakIdMode.NormalWindow:
-                    return ComponentMatch.Off;
+                    return ComponentMatch.First;
                 case IdentificationPeakIdMode.Anywhere:
-                    return ComponentMatch.Anywhere;
+                    return ComponentMatch.Any;
                 case IdentificationPeakIdMode.Nearest:
                 case IdentificationPeakIdMode.Largest:
-                    return ComponentMatch.On;
+                    return ComponentMatch.Nearest;
                 default:
-                    return ComponentMatch.Off;
+                    return ComponentMatch.First;
             }
         }
 
@@ -1091,7 +1092,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 case GlobalSampleType.Unknown:
                     return (int)SampleType.Unknown;
                 case GlobalSampleType.QCSample:
-                    return (int)SampleType.QC;
+                    return (int)SampleType.Qc;
                 default:
                     return (int)SampleType.Unknown;
             }
@@ -1102,11 +1103,11 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             switch (acqStatus)
             {
                 case AcquisitionState.Acquired:
-                    return (int)InjectionStatus.Acquired;
+                    return (int)InjectionStatus.Finished;
                 case AcquisitionState.Rejected:
                 case AcquisitionState.Stopped:
                 case AcquisitionState.Incomplete:
-                    return (int)InjectionStatus.Incomplete;
+                    return (int)InjectionStatus.Interrupted;
                 default:
                     // Unknown acquisition states are not mapped to a default; they stop the
                     // conversion.
@@ -1153,9 +1154,9 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                     return ChromeleonCurveFitType.PointToPoint;
                 case AtlasCurveFitType.LOQ:
                     // The workbook's LOQ curve type is imported as a parabola.
-                    return ChromeleonCurveFitType.Parabola;
+                    return ChromeleonCurveFitType.Quadratic;
                 case AtlasCurveFitType.FourthOrder:
-                    return ChromeleonCurveFitType.FourthOrder;
+                    return ChromeleonCurveFitType.Polynomial;
                 default:
                     return ChromeleonCurveFitType.Linear;
             }
@@ -1206,12 +1207,12 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             result.LibNameId = data.library_name;
             // The hit text is sanitised with the spectrum-library naming rules and used as both
             // title and comment.
-            result.SpectrumTitle = result.SpectrumCommentId = DataItemArgumentTester.SanitiseItemName(data.hit_text_info, ItemTypeId.SpectrumLibrary, Properties.Resources.AtlasImportPlugin_NameSeparator);
+            result.SpectrumTitle = result.SpectrumCommentId = DataItemArgumentTester.SanitiseItemName(data.hit_text_info, ItemTypeId.SpectraLibrary, Properties.Resources.AtlasImportPlugin_NameSeparator);
             pkdes.AddLibrarySearchResult(result);
 
             var avc = (IAdditionalValueCollection) pkdes;
-            avc.Add(ImportCategory.Library, Utility.BuildName(LibraryPathId, hitIndex), data.library_path);
-            avc.Add(ImportCategory.Library, Utility.BuildName(LibEntryNo, hitIndex), data.library_entry_no);
+            avc.Add(ImportCategory.Library, BaseImportSupport.BuildName(LibraryPathId, hitIndex), data.library_path);
+            avc.Add(ImportCategory.Library, BaseImportSupport.BuildName(LibEntryNo, hitIndex), data.library_entry_no);
         }
 
         private void AddLibrarySearchResultMetadata(IAdditionalValueMetaDataCollection metaData)
@@ -1324,17 +1325,17 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             // valley flag is typed as a shoulder.
             if (((int)peak.features & ShoulderFeatureFlag) != 0)
             {
-                pkdes.Type = PeakTypes.InShoulder;
+                pkdes.Type = PeakTypes.IsShoulder;
             }
             else if (((int)peak.features & ValleyFeatureFlag) != 0)
             {
-                pkdes.Type = PeakTypes.ValleyPeak;
+                pkdes.Type = PeakTypes.Valley;
             }
 
-            if (pkdes.Type == PeakTypes.InShoulder || pkdes.Type == PeakTypes.ValleyPeak)
+            if (pkdes.Type == PeakTypes.IsShoulder || pkdes.Type == PeakTypes.Valley)
             {
                 // overlapped peaks get a rider baseline from the nearest enclosing peak group
-                pkdes.Type = pkdes.Type | PeakTypes.Unknown;
+                pkdes.Type = pkdes.Type | PeakTypes.UnknownEnumValue;
 
                 // The initial distance only has to exceed any real gap in seconds, so the first
                 // qualifying group always replaces it.
@@ -2237,8 +2238,8 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                         s.CurveFitType = GetCurveFitType(sqcstRow.curve_type);
                         s.Weight = GetCalibrationWeighting(weighting);
                         s.ZeroType = sqcstRow.force_thro_origin
-                            ? CalibrationZeroType.ForcedThroughOrigin
-                            : CalibrationZeroType.NotEnforced;
+                            ? CalibrationZeroType.ForceThroughOrigin
+                            : CalibrationZeroType.IgnoreOrigin;
 
                         r.AdditionalData.Add(ImportCategory.Calibration, "calibration_type", s.ToString());
                     }

@@ -1,4 +1,5 @@
-using Mivotor.Common.PhysicalUnits;
+using Mivotor.Common;
+using Unit = Mivotor.Common.PhysicalUnits.Unit;
 
 namespace Brimerel.DataImport.AtlasImportPlugin
 {

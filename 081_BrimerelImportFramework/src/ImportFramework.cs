@@ -57,6 +57,8 @@ namespace Brimerel.ImportFramework.BaseImportFramework
 
     public enum CalibrationPointsUsed
     {
+        /// <summary>Every calibration point was used (067's workbook import).</summary>
+        All
     }
 }
 
@@ -125,5 +127,7 @@ namespace Brimerel.ImportFramework.BaseImportFramework.Interfaces
     public interface IAdditionalValueMetaDataCollection
     {
         IEnumerable<IAdditionalValueMetaData> MetaData { get; }
+
+        void Add(IAdditionalValueMetaData metaData);
     }
 }

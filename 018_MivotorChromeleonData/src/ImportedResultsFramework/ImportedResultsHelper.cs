@@ -10,9 +10,9 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
     {
         /// <summary>
         /// Merges the imported results of an injection read in parts (one file a channel) into the
-        /// injection kept for it; the caller moves the signals. This data layer stores no imported
-        /// peak results (see <see cref="Brimerel.ImportFramework.ImportedResultsFramework.InjectionImport"/>),
-        /// so the kept injection already holds all there is.
+        /// injection kept for it; the caller moves the signals. The importer that reads injections in
+        /// parts (066's AnDI import) imports no peak results with them, so the kept injection already
+        /// holds all there is.
         /// </summary>
         public static void MergeInjectionResults(ref IInjection target, Injection source)
         {

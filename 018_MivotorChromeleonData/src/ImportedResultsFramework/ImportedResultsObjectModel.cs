@@ -325,16 +325,48 @@ namespace Brimerel.ImportFramework.ResultsObjectModel
             get { return m_Baselines ?? (m_Baselines = new List<ImportedBaseline>()); }
         }
 
+        /// <summary>The descriptions of the imported values; what an importer adds to them is stored with the results.</summary>
         public IAdditionalValueMetaDataCollection AdditionalMetaData
         {
-            get
+            get { return new MetaDataCollection(m_MetaData ?? (m_MetaData = new List<ImportedValueMetaData>())); }
+        }
+
+        private sealed class MetaDataCollection : IAdditionalValueMetaDataCollection
+        {
+            private readonly List<ImportedValueMetaData> m_List;
+
+            public MetaDataCollection(List<ImportedValueMetaData> list)
             {
-                var collection = new AdditionalValueMetaDataCollection();
-                foreach (var metaData in m_MetaData ?? new List<ImportedValueMetaData>())
+                m_List = list;
+            }
+
+            public IEnumerable<IAdditionalValueMetaData> MetaData
+            {
+                get { return m_List.Cast<IAdditionalValueMetaData>().ToList(); }
+            }
+
+            public void Add(IAdditionalValueMetaData metaData)
+            {
+                if (metaData == null)
                 {
-                    collection.Add(metaData);
+                    throw new ArgumentNullException("metaData");
                 }
-                return collection;
+                m_List.Add(new ImportedValueMetaData
+                {
+                    Category = metaData.Category,
+                    FormulaId = metaData.FormulaId,
+                    VariableName = metaData.VariableName,
+                    VariableHeader = metaData.VariableHeader,
+                    Unit = metaData.Unit,
+                    Format = metaData.Format,
+                    DataType = metaData.DataType,
+                    CmFormulaId = metaData.CmFormulaId,
+                    CmArguments = metaData.CmArguments,
+                    ParamQualTypeName = metaData.ParamQualTypeName,
+                    EditorQualTypeName = metaData.EditorQualTypeName,
+                    MinParamCount = metaData.MinParamCount,
+                    MaxParamCount = metaData.MaxParamCount,
+                });
             }
         }
 

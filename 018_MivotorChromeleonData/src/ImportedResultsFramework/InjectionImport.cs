@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Brimerel.ImportFramework.ResultsObjectModel;
 using Mivotor.Chromeleon.Data;
 
 namespace Mivotor.Chromeleon.Data
@@ -19,10 +21,10 @@ namespace Mivotor.Chromeleon.Data
 namespace Brimerel.ImportFramework.ImportedResultsFramework
 {
     /// <summary>
-    /// The import of one injection: an importer creates its signals under the injection and
-    /// commits the import, which marks the injection as run to its end.
-    /// Imported peak results of a chromatogram (<see cref="CreateChromatogramResultSet"/>) are not
-    /// written by this data layer yet.
+    /// The import of one injection: an importer creates its signals under the injection, imports
+    /// the results of their chromatograms (<see cref="CreateChromatogramResultSet"/>) and commits
+    /// the import, which stores the committed results with the injection (their calibration
+    /// results with its sequence) and marks the injection as run to its end.
     /// </summary>
     public class InjectionImport : IInjectionImport
     {
@@ -41,7 +43,9 @@ namespace Brimerel.ImportFramework.ImportedResultsFramework
 
         public IChromatogramImport CreateChromatogramResultSet(IChromatogram ichrom, string importSourceType)
         {
-            throw new NotSupportedException("Imported peak results of a chromatogram cannot be stored by this data layer.");
+            var resultSet = new ChromatogramImport(ichrom, importSourceType);
+            m_ResultSets.Add(resultSet);
+            return resultSet;
         }
 
         public void RemoveChromatogramResultsSet(IChromatogramImport ichrom)
@@ -49,14 +53,40 @@ namespace Brimerel.ImportFramework.ImportedResultsFramework
             m_ResultSets.Remove(ichrom);
         }
 
-        /// <summary>Ends the import: the injection has been run to its end.</summary>
+        /// <summary>Ends the import: the committed results are stored, the injection has been run to its end.</summary>
         public void Commit()
         {
             if (m_Disposed)
             {
                 throw new ObjectDisposedException(GetType().Name);
             }
+            var committed = m_ResultSets.OfType<ChromatogramImport>().Where(r => r.IsCommitted && !r.UsesChromeleonProcessing).ToList();
+            if (committed.Count > 0)
+            {
+                var data = new InjectionImportData(m_Injection);
+                committed.ForEach(r => data.AddChromatogramData(r.ChromData));
+                data.Commit();
+                StoreCalibrationResults(committed.SelectMany(r => r.CalibrationResults).ToList());
+            }
             m_Injection.Status.Value = (double)InjectionStatus.Finished;
+        }
+
+        /// <summary>Adds the calibration results to those the sequence keeps (where peaks find them by their reference).</summary>
+        private void StoreCalibrationResults(IList<IImportedCalibrationResult> calibrationResults)
+        {
+            var sequence = m_Injection.Sequence as DataItem;
+            if (sequence == null || calibrationResults.Count == 0)
+            {
+                return;
+            }
+            var additionalData = sequence.BaseData.AdditionalItemData;
+            var sequenceData = ImportedResultsHelper.DeserialiseSequenceResults(additionalData.GetImportedData()) ?? new SequenceImportData();
+            foreach (var result in calibrationResults)
+            {
+                sequenceData.AddCalibrationResult(result);
+            }
+            additionalData.SetImportedData(ImportedResultsHelper.Serialize(sequenceData));
+            sequence.SetChanged();
         }
 
         public void Dispose()

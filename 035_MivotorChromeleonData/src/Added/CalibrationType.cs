@@ -77,6 +77,13 @@ namespace Mivotor.Chromeleon.Data
             CreateValues(fieldCollection);
         }
 
+        /// <summary>A linear calibration of the peak identification (067's workbook import describes an imported curve by it).</summary>
+        public CalibrationType(IPeakIdentification parent)
+            : this()
+        {
+            m_Parent = parent;
+        }
+
         /// <summary>A copy of the calibration for the peak identification.</summary>
         internal CalibrationType(CalibrationType other, IPeakIdentification parent)
             : this()

@@ -2,6 +2,7 @@ using DS2KRIOLib;
 using Brimerel.DataImport.AtlasImportPlugin.Properties;
 using Brimerel.DataImport.Utilities;
 using Brimerel.Informatics.CDS.Processing;
+using CDSDataDefinitions = Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 
 namespace Brimerel.DataImport.AtlasImportPlugin.RawData
 {

@@ -77,7 +77,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.RawData
             metaData.TimeAxis.Quantity = "Time";
             metaData.DetectorDevice = detectorDescription;
             metaData.DriverId = channelEntries.device_id.ToString(CultureInfo.InvariantCulture);
-            metaData.Name = DataItemArgumentTester.SanitiseItemName(channelName, ItemTypeId.RawData_SpectralField, Properties.Resources.AtlasImportPlugin_NameSeparator);
+            metaData.Name = DataItemArgumentTester.SanitiseItemName(channelName, ItemTypeId.SpectralField, Properties.Resources.AtlasImportPlugin_NameSeparator);
             metaData.IsFinished = true;
             metaData.IsTimeContinuous = true;
             metaData.DetectorSerialNumber = null;

@@ -66,7 +66,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.RawData
 
             metaData.TimeAxis.Unit = "min";
             metaData.TimeAxis.Quantity = "Time";
-            metaData.ChannelName = DataItemArgumentTester.SanitiseItemName(channelName, ItemTypeId.RawData_Trace, Properties.Resources.AtlasImportPlugin_NameSeparator);
+            metaData.ChannelName = DataItemArgumentTester.SanitiseItemName(channelName, ItemTypeId.Signal, Properties.Resources.AtlasImportPlugin_NameSeparator);
             metaData.DataPointCount = Count;
             metaData.DetectorDevice = detectorDescription;
             metaData.DriverId = cd.ChannelEntries.device_id.ToString(CultureInfo.InvariantCulture);
