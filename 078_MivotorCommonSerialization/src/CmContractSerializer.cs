@@ -156,6 +156,9 @@ namespace Mivotor.Common.Serialization
 			else if (value is Uri) text = ((Uri)value).OriginalString;
 			else if (value is byte[]) text = Convert.ToBase64String((byte[])value);
 			else if (value is Version) text = value.ToString();
+			// Numbers with a fraction are written so that they read back the same (double.MaxValue too).
+			else if (value is double) text = ((double)value).ToString("R", CultureInfo.InvariantCulture);
+			else if (value is float) text = ((float)value).ToString("R", CultureInfo.InvariantCulture);
 			else if (value is char || value.GetType().IsPrimitive || value is decimal) text = Convert.ToString(value, CultureInfo.InvariantCulture);
 			return text != null;
 		}

@@ -258,8 +258,9 @@ namespace Mivotor.Chromeleon.Data
             AddField(fields, Component.PropertyRightLimit, new TypeNumeric(new Range<double>(0, RetentionTimeMaxValue), null, 3, UnitMin, true, false));
             AddField(fields, Component.PropertyRetentionIndex, new TypeNumeric(new Range<double>(0, 100000), null, 2, string.Empty, true, false));
             AddField(fields, Component.PropertyConcentrationUnit, new TypeString(32, string.Empty));
-            AddField(fields, Component.PropertyLowerConfidenceLimit, new TypeNumeric(new Range<double>(double.MinValue, double.MaxValue), null, 4, string.Empty, true, false));
-            AddField(fields, Component.PropertyUpperConfidenceLimit, new TypeNumeric(new Range<double>(double.MinValue, double.MaxValue), null, 4, string.Empty, true, false));
+            // A component's confidence limits always hold a value (the vault's columns take no null).
+            AddField(fields, Component.PropertyLowerConfidenceLimit, new TypeNumeric(new Range<double>(double.MinValue, double.MaxValue), 0, 4, string.Empty, true, false));
+            AddField(fields, Component.PropertyUpperConfidenceLimit, new TypeNumeric(new Range<double>(double.MinValue, double.MaxValue), 0, 4, string.Empty, true, false));
             AddField(fields, "ConcentrationLevel", new Dictionary<string, IType>
             {
                 { "ConcentrationLevelValue", new TypeNumeric(new Range<double>(0, 1.0E15), null, 4, string.Empty, true, false) },

@@ -12,10 +12,17 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasDataReaders
 {
     public static class WorkbookRowReader
     {
-        /// <summary>The row of the element; a column the row has not, or a value of the wrong kind, is a FormatException.</summary>
+        /// <summary>
+        /// The row of the element (a text column not written is empty); a column the row has not, or a
+        /// value of the wrong kind, is a FormatException.
+        /// </summary>
         public static T Read<T>(XElement element) where T : new()
         {
             var row = new T();
+            foreach (PropertyInfo text in typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite))
+            {
+                text.SetValue(row, string.Empty, null);
+            }
             foreach (XAttribute attribute in element.Attributes())
             {
                 string column = attribute.Name.LocalName;
@@ -39,7 +46,7 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasDataReaders
         public static T ReadOne<T>(XElement parent, string name) where T : new()
         {
             XElement element = parent == null ? null : parent.Element(name);
-            return element == null ? new T() : Read<T>(element);
+            return Read<T>(element ?? new XElement(name));
         }
 
         private static object Parse(Type type, string value, string row, string column)
