@@ -9,6 +9,7 @@ using Brimerel.DataImporter;
 using Brimerel.ImportFramework.ResultsObjectModel;
 using Chromeleon.Tests.DataImport;
 using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Xunit;
 
@@ -84,7 +85,8 @@ namespace Chromeleon.Tests.AtlasImport
 
         /// <summary>
         /// A workbook becomes a sequence of its injections (named by sample and injection, with position,
-        /// volume and standard level), each with its trace as a signal; the standard's peak is stored as an
+        /// volume, standard level and the sample's columns as custom fields), each with its trace as a
+        /// signal; the standard's peak is stored as an
         /// imported result of its chromatogram, the method's peak as a component of the processing method,
         /// and the change history as an associated file.
         /// </summary>
@@ -108,6 +110,9 @@ namespace Chromeleon.Tests.AtlasImport
                 Assert.Equal("RA1", standard.Position.Value);
                 Assert.Equal(10, standard.InjectVolume.Value);
                 Assert.Equal(new DateTimeOffset(2024, 1, 2, 10, 0, 0, TimeSpan.Zero), standard.InjectTime.Value);
+                ICustomFieldValue weight;
+                Assert.True(standard.CustomFieldValues.TryGetByShortName("Weight", out weight));
+                Assert.Equal(1.5, ((INumericValue)weight.Value).Value);
 
                 ISignal signal = Assert.Single(standard.Signals.Cast<ISignal>());
                 Assert.Equal("UV", signal.Name);
