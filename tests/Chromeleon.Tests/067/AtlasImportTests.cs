@@ -86,9 +86,8 @@ namespace Chromeleon.Tests.AtlasImport
         /// <summary>
         /// A workbook becomes a sequence of its injections (named by sample and injection, with position,
         /// volume, standard level and the sample's columns as custom fields), each with its trace as a
-        /// signal; the standard's peak is stored as an
-        /// imported result of its chromatogram, the method's peak as a component of the processing method,
-        /// and the change history as an associated file.
+        /// signal; the standard's peak is stored as an imported result of its chromatogram, the method's
+        /// peak as a component of the processing method, and the change history as an associated file.
         /// </summary>
         [Fact]
         public void WorkbookIsImportedAsSequenceWithInjectionsPeaksAndTraces()
