@@ -1018,6 +1018,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 case TransformationType.Power:
                     return CalibrationBaseFunction.Logarithmic;
                 case TransformationType.Exponential:
+                    // The logarithm of the response fitted to the amount: an exponential curve.
                     return CalibrationBaseFunction.Logarithmic;
                 default:
                     return CalibrationBaseFunction.Identity;
