@@ -28,7 +28,6 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // 
             resources.ApplyResources(this.m_ButtonOK, "m_ButtonOK");
             this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonOK, Mivotor.Chromeleon.Help.HelpTopicId.None);
-            this.m_ButtonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.m_ButtonOK.Name = "m_ButtonOK";
             this.m_ButtonOK.UseVisualStyleBackColor = true;
             this.m_ButtonOK.Click += new System.EventHandler(this.OnOK);
@@ -37,7 +36,6 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // 
             resources.ApplyResources(this.m_ButtonCancel, "m_ButtonCancel");
             this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonCancel, Mivotor.Chromeleon.Help.HelpTopicId.None);
-            this.m_ButtonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.m_ButtonCancel.Name = "m_ButtonCancel";
             this.m_ButtonCancel.UseVisualStyleBackColor = true;
             this.m_ButtonCancel.Click += new System.EventHandler(this.OnCancel);

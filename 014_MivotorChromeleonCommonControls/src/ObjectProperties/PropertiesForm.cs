@@ -60,6 +60,9 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
         public PropertiesForm()
         {
             InitializeComponent();
+            // OnOK and OnCancel set the dialog result once the pages are saved or discarded; a result of
+            // the cancel button's own (which CancelButton may give it) would close the form first.
+            m_ButtonCancel.DialogResult = DialogResult.None;
         }
 
         /// <summary>
@@ -150,11 +153,11 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // NeedsSaving.
             PropertyModified = m_TabControlAdv.TabPages.OfType<TabPageAdv>().Any(
                             page => page.Controls.OfType<ISavableControl>().Any(item => item.NeedsSaving));
-            if (!SaveChanges())
+            // The dialog closes with OK only after the pages are saved (set here, not by the button,
+            // so that the closing check runs after the save); a failed save keeps it open.
+            if (SaveChanges())
             {
-                // The OK button carries DialogResult.OK, so resetting it to None keeps the form
-                // open after a failed save.
-                DialogResult = DialogResult.None;
+                DialogResult = DialogResult.OK;
             }
         }
 
@@ -170,6 +173,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
         private void OnCancel(object sender, EventArgs e)
         {
             m_Cancel = true;
+            DialogResult = DialogResult.Cancel;
         }
 
         private void DiscardChanges()
