@@ -150,6 +150,8 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
       // ShowProgress(false) hides the info label and brings the chart to the front, so the label
       // has to be shown and raised after it.
       ShowProgress(false);
+      // The label fills the chart's place; the chart (without data) is hidden behind it.
+      m_ChartControl.Visible = false;
       m_InfoLabel.Visible = true;
       m_InfoLabel.Text = text;
       m_InfoLabel.ForeColor = foreColor;

@@ -119,7 +119,7 @@ namespace Chromeleon.Tests.CommonControls
         }
 
         /// <summary>The console's answers for the pages: every action may be done, no sequence is read-only.</summary>
-        private class Console : IConsoleProxy
+        internal class Console : IConsoleProxy
         {
             public CanPerformResult CanPerform(IEnumerable<IDataItem> dataItems, DataItemAction action) { return new CanPerformResult(); }
             public CanPerformResult CanPerform(IDataItem dataItem, DataItemAction action) { return new CanPerformResult(); }

@@ -281,5 +281,105 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+        /// <summary>014's forms and controls that read their layout through ApplyResources (and 042's access control editor on the folder access page).</summary>
+        private static readonly string[] CommonControls014 =
+        {
+            "PropertiesForm", "SequenceProperties", "GeneralProperties", "LockingControl", "SignatureProperties", "SignatureStatesControl",
+            "SignatureControl", "NotificationProperties", "RawDataStatistics", "FolderProperties", "FolderAccess", "AccessControlListEditControl",
+            "DataVaultProperties", "DataVaultDatabaseStatistics", "DataVaultRawDataStatistics", "ActionControlContainer", "ActionControl",
+            "AbortActionControl", "PauseActionControl", "ReInjectActionControl", "InsertInjectionActionControl", "AutoDilutionActionControl",
+            "ArithmeticCombinationActionControl", "CopyChannelControl", "DerivativeActionControl", "SmoothActionControl", "PowerLawControl",
+            "ExtractFrom3DControl", "ExtractOptIntControl", "ExtractMSChannelControl", "ChannelActionControl", "OriginalChannelControl",
+            "SpectralFieldNameControl", "ApplyToInjectionsControl", "CopyChannelForm", "DerivativeChannelForm", "PowerLawForm",
+            "SmoothChannelForm", "ChannelForm", "ExtractMSChannel", "SmoothingParametersControl", "PrintPageSelector", "SplashForm",
+            "SelectUserDialog", "ADAddVariableForm", "CustomFormulasList", "TemplatePickerControl", "TemplatePickerWizardPage",
+            "DataVaultControl",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf014HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.IConsoleProxy>(new Chromeleon.Tests.CommonControls.PropertiesDialogTests.Console());
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                Uri folderUrl, sequenceUrl;
+                using (vault.OpenCache())
+                using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                {
+                    var folder = new Mivotor.Chromeleon.Data.SubFolder("Samples", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                    sequenceUrl = new Mivotor.Chromeleon.Data.Sequence("Run 1", folder).Url;
+                    folderUrl = folder.Url;
+                    scope.Complete();
+                }
+                // the properties dialogs of a sequence, a folder and the data vault, as the console opens them, each page in turn
+                foreach (Uri url in new[] { sequenceUrl, folderUrl, vault.Url })
+                    using (vault.OpenCache())
+                    using (var owner = new Form())
+                    using (var timer = new Timer { Interval = 100 })
+                    {
+                        owner.Show();
+                        timer.Tick += (sender, e) =>
+                        {
+                            var dialog = Application.OpenForms.OfType<Mivotor.Chromeleon.CommonControls.ObjectProperties.PropertiesForm>().FirstOrDefault(form => form.Visible);
+                            if (dialog == null)
+                                return;
+                            timer.Stop();
+                            Check(dialog, "PropertiesForm " + url.Segments.Last());
+                            dialog.Controls.Find("m_ButtonCancel", true).OfType<Button>().Single().PerformClick();
+                        };
+                        timer.Start();
+                        Mivotor.Chromeleon.CommonControls.ObjectProperties.DataItemHelper.ShowItemProperties(Mivotor.Chromeleon.Data.ItemCache.GetItem(url), owner);
+                    }
+
+                // the pages the dialogs add only while user mode is on (the discovery access refreshes the mode from
+                // the vault's policies), as the dialog makes them
+                using (vault.OpenCache())
+                {
+                    var signatures = new Mivotor.Chromeleon.CommonControls.ObjectProperties.SignatureProperties { Sequence = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) };
+                    Open("SignatureProperties", Host(signatures));
+                    // (an unsigned sequence shows none of its signature steps)
+                    Open("SignatureControl", Host(new Mivotor.Chromeleon.CommonControls.ObjectProperties.SignatureControl()));
+                    Open("FolderAccess", Host(new Mivotor.Chromeleon.CommonControls.ObjectProperties.FolderAccess(Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IFolder>(folderUrl))));
+                }
+
+                // the editors of the post-acquisition actions, one of each kind as the container makes them, each on its own
+                // (in the container neighbouring editors and their number labels overlap by one pixel so that their borders
+                // share a line); the container itself while it holds none
+                foreach (Mivotor.Chromeleon.Data.IRCAction action in new Mivotor.Chromeleon.Data.IRCAction[]
+                {
+                    new Mivotor.Chromeleon.Data.AbortAction(), new Mivotor.Chromeleon.Data.PauseAction(), new Mivotor.Chromeleon.Data.ReInjectAction(),
+                    new Mivotor.Chromeleon.Data.InsertInjectionAction(), new Mivotor.Chromeleon.Data.AutoDilutionAction(),
+                    new Mivotor.Chromeleon.Data.ArithmeticProcessingAction(), new Mivotor.Chromeleon.Data.CopyChannelAction(),
+                    new Mivotor.Chromeleon.Data.DerivativeAction(), new Mivotor.Chromeleon.Data.SmoothChannelAction(), new Mivotor.Chromeleon.Data.PowerLawAction(),
+                    new Mivotor.Chromeleon.Data.ExtractFrom3DAction(), new Mivotor.Chromeleon.Data.ExtractOptIntChannelAction(), new Mivotor.Chromeleon.Data.ExtractMSChannelAction(),
+                })
+                {
+                    var maker = new Mivotor.Chromeleon.CommonControls.PostAcquisitionActions.ActionControlContainer();
+                    Control editor = maker.AddAction(action);
+                    maker.Controls.Remove(editor);
+                    maker.Dispose();
+                    Open(editor.GetType().Name, Host(editor));
+                }
+                Open("ActionControlContainer", Host(new Mivotor.Chromeleon.CommonControls.PostAcquisitionActions.ActionControlContainer()));
+
+                Open("CopyChannelForm", new Mivotor.Chromeleon.CommonControls.CopyChannel.CopyChannelForm());
+                Open("DerivativeChannelForm", new Mivotor.Chromeleon.CommonControls.CopyChannel.DerivativeChannelForm());
+                Open("PowerLawForm", new Mivotor.Chromeleon.CommonControls.CopyChannel.PowerLawForm());
+                Open("SmoothChannelForm", new Mivotor.Chromeleon.CommonControls.CopyChannel.SmoothChannelForm());
+                Open("ExtractMSChannel", new Mivotor.Chromeleon.CommonControls.ExtractChannel.ExtractMSChannel());
+                Open("PrintPageSelector", new Mivotor.Chromeleon.CommonControls.Printing.View.PrintPageSelector(new[] { "Injections", "Summary" }));
+                Open("SplashForm", new Mivotor.Chromeleon.CommonControls.SplashForm());
+                Open("SelectUserDialog", new Mivotor.Chromeleon.CommonControls.Notifications.SelectUserDialog());
+                Open("ADAddVariableForm", new Mivotor.Chromeleon.CommonControls.PostAcquisitionActions.ADAddVariableForm(new List<string> { "Dilution" }));
+                Open("CustomFormulasList", Host(new Mivotor.Chromeleon.CommonControls.CustomFormulasList.CustomFormulasList()));
+                Open("TemplatePickerWizardPage", Host(new Mivotor.Chromeleon.CommonControls.TemplatePicker.TemplatePickerWizardPage(Mivotor.Chromeleon.Data.Common.ItemTypeId.ProcessingMethod)));
+                Open("DataVaultControl", Host(new Mivotor.Chromeleon.CommonControls.DataVaultControl.DataVaultControl()));
+            }
+
+            string[] unseen = CommonControls014.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
