@@ -73,7 +73,17 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         protected override void OnLoad(System.EventArgs e)
         {
             base.OnLoad(e);
-            ValidateResultChannelName();   
+            // Load comes while the window is being made; under Mono an error icon shown then asks X11
+            // about windows not yet made (BadMatch, at times a crash), so the name is validated once
+            // the window is up.
+            if (IsHandleCreated)
+                BeginInvoke(new MethodInvoker(() =>
+                {
+                    if (!IsDisposed)
+                        ValidateResultChannelName();
+                }));
+            else
+                ValidateResultChannelName();
         }
 
         public virtual bool CallValidateResultChannelName()
