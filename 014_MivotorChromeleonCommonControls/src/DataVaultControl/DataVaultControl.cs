@@ -511,12 +511,20 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
             // combo box concurrently.
             lock (SyncLock)
             {
+                // A control disposed before its queued refresh ran has disposed its cache; reading
+                // ControlItemCache then would make a new cache nobody disposes (and an item cache
+                // left open keeps the in-process data server running).
+                ItemCache cache = s_ControlItemCache;
+                if (cache == null || IsDisposed)
+                {
+                    return;
+                }
                 try
                 {
                     // ItemCache.Current is static, so it is pointed at this control's cache before
                     // building the list. With several controls, whichever refresh runs last sets
                     // it.
-                    ItemCache.Current = ControlItemCache;
+                    ItemCache.Current = cache;
                     RefreshDataSourceList(obj as DataVaultUiWrapper);
                 }
                 catch (Exception)
