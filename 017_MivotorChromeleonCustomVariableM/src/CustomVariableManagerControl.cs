@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Collections.Specialized;
 using System.Transactions;
 using Mivotor.Common.GridExtensions.Syncfusion;
-using Mivotor.Common.Utilities.CommandHandling;
 using Mivotor.Chromeleon.CustomVariableManager.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
@@ -1042,7 +1041,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
                         if( !this.TableModel.ReadOnly )
                         {
                           DataEventArgs<Keys> eventArgs = new DataEventArgs<Keys>(keyData);
-                          Mivotor.Common.Utilities.EventsHelper.Fire(
+                          Mivotor.EventsHelper.EventsHelper.Fire(
                               m_DeleteKeyPressed, this, eventArgs);
                         }
                         // While no cell is being edited the key is always consumed, even on a

@@ -4,11 +4,6 @@ using System.Windows.Forms;
 
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Engines.PlaceholderEngineAPIs;
-using Mivotor.Common.Utilities.GridExtensions;
-using Syncfusion.Grid;
-using Syncfusion.Shared;
-using Mivotor.ContainedObjects.Container;
 #endregion
 
 namespace Mivotor.Chromeleon.CustomVariableManager

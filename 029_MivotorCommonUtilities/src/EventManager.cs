@@ -7,7 +7,7 @@ namespace Mivotor.Common.Utilities
     /// Keeps the handlers of one event; raising calls each of them, and a handler that throws does
     /// not keep the others from being called.
     /// </summary>
-    public class EventManager
+    public class EventManager : SafeEventManager<EventHandler, EventArgs>
     {
         private readonly object m_Sync = new object();
         private readonly List<EventHandler> m_Handlers = new List<EventHandler>();
@@ -18,7 +18,7 @@ namespace Mivotor.Common.Utilities
         /// <summary>A handler added after the event was raised is called at once with the last arguments.</summary>
         public bool RaiseMostRecentEventForNewSubscribers { get; set; }
 
-        public void Add(EventHandler handler)
+        public override void Add(EventHandler handler)
         {
             if (handler == null)
                 return;
@@ -42,7 +42,7 @@ namespace Mivotor.Common.Utilities
             Add(handler);
         }
 
-        public void Remove(EventHandler handler)
+        public override void Remove(EventHandler handler)
         {
             lock (m_Sync)
                 m_Handlers.Remove(handler);
