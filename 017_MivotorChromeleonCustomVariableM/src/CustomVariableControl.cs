@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             new Dictionary<Type, CustomFieldContext>() {
                                                         {typeof(IInjection),    CustomFieldContext.Injection},
                                                         {typeof(ISequence),    CustomFieldContext.Sequence},
-                                                        {typeof(IComponent),    CustomFieldContext.Component},
+                                                        {typeof(Data.IComponent),    CustomFieldContext.Component},
                                                     };
         private readonly EventManager m_DataChangedEventManager = new EventManager();
         private bool m_IsControlValid = true;

@@ -231,7 +231,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
         /// <param name="description">The description to modify.</param>
         /// <param name="mappingName">The mappingName.</param>
         /// <returns>The unmasked description.</returns>
-        public static string UnmaskDescription(string description, string mappingName)
+        public static string UnmaskDescription(this string description, string mappingName)
         {
             if (string.IsNullOrEmpty(mappingName))
             {

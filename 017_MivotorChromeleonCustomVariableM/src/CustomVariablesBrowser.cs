@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
 
             switch (browseType)
             {
-                case BrowseType.DataVault:
+                case BrowseType.Master:
                     m_DataVaultPicker.Visible = true;
                     m_TextBoxContainerType.Visible = false;
                     m_Browse.Visible = false;
@@ -738,23 +738,23 @@ namespace Mivotor.Chromeleon.CustomVariableManager
                 dialog.InitialUrl = s_InitialUrl;
 
                 // Global and any context without a case below browse sequence tables.
-                var type = ItemTypeId.SequenceTable; //Defaults to sequence table
+                var type = ItemTypeId.Sequence; //Defaults to sequence table
                 switch (ContainerType)
                 {
                     case CustomFieldContext.Component:
-                        type = ItemTypeId.Method;
+                        type = ItemTypeId.InstrumentMethod;
                         break;
                     case CustomFieldContext.Injection:
-                        type = ItemTypeId.Acquisition;
+                        type = ItemTypeId.Injection;
                         break;
                     case CustomFieldContext.ReportDefinition:
-                        type = ItemTypeId.Report;
+                        type = ItemTypeId.ReportDefinition;
                         break;
                     case CustomFieldContext.Sequence:
                         type = ItemTypeId.Sequence;
                         break;
                     case CustomFieldContext.ProcessingMethod:
-                        type = ItemTypeId.Processing;
+                        type = ItemTypeId.ProcessingMethod;
                         break;
                 }
 

@@ -331,7 +331,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public IRange<double> Range => m_Range;
 
-        public double? Default => m_Default;
+        public double? Default
+        {
+            get { return m_Default; }
+            set { SetField(ref m_Default, value, nameof(Default)); }
+        }
 
         public int Digits
         {
@@ -523,7 +527,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_DiscreteValues = discreteValues ?? new DiscreteValueCollection<string>();
         }
 
-        public string Default => m_Default;
+        public string Default
+        {
+            get { return m_Default; }
+            set { SetField(ref m_Default, value, nameof(Default)); }
+        }
 
         public int MaxLength
         {
@@ -531,7 +539,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             set { SetField(ref m_MaxLength, value, nameof(MaxLength)); }
         }
 
-        public bool AllowEmptyString => m_AllowEmptyString;
+        public bool AllowEmptyString
+        {
+            get { return m_AllowEmptyString; }
+            set { SetField(ref m_AllowEmptyString, value, nameof(AllowEmptyString)); }
+        }
 
         public DiscreteValueCollection<string> DiscreteValues => m_DiscreteValues;
 
@@ -630,7 +642,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_Default = defaultValue;
         }
 
-        public DateTime? Default => m_Default;
+        public DateTime? Default
+        {
+            get { return m_Default; }
+            set { SetField(ref m_Default, value, nameof(Default)); }
+        }
 
         public IRange<DateTime> Range => m_Range;
 

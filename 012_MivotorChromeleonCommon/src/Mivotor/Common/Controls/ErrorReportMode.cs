@@ -17,6 +17,7 @@ namespace Mivotor.Common.Controls
         Modal,
         ExceptionDlg,
         WarningReport,
-        SuppressAndContinue
+        SuppressAndContinue,
+        ReportOnceOldErrors
     }
 }
