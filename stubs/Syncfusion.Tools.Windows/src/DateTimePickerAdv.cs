@@ -56,6 +56,13 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
+        /// <summary>Raised when the calendar's None button is clicked.</summary>
+        public event EventHandler NoneButtonClick
+        {
+            add { NoneButton.Click += value; }
+            remove { NoneButton.Click -= value; }
+        }
+
         public void BeginInit()
         {
         }

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Tools
 {
-    public class WizardControlPage : Panel
+    public class WizardControlPage : Panel, ISupportInitialize
     {
         private string m_Title = string.Empty;
         private string m_Description = string.Empty;
@@ -22,6 +22,14 @@ namespace Syncfusion.Windows.Forms.Tools
         public WizardControlPage(IContainer container)
         {
             container?.Add(this);
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
         }
 
         public event EventHandler PageLoad;
