@@ -14,6 +14,7 @@ using Brimerel.TriPlusII.Views;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentHost;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls;
@@ -50,6 +51,8 @@ namespace Chromeleon.Tests.Layout
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
             "SequenceArrangementDialog",
+            "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
+            "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -136,6 +139,11 @@ namespace Chromeleon.Tests.Layout
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             return form;
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         private static void Call(object owner, string method, object argument)
@@ -270,6 +278,38 @@ namespace Chromeleon.Tests.Layout
                 Open("FileSearchForm", (Form)Activator.CreateInstance(typeof(Brimerel.DataImporter.ImportUI.FileSearchForm), true));
                 Open("SequenceArrangementDialog", new Brimerel.DataImporter.ImportUI.SequenceArrangementDialog(
                     new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
+            }
+
+            // the custom variable manager on a vault of the tests, as the console shows it; its wizard as Add opens it, on the
+            // new variable page with each kind of variable, and on the page of the data vault's variables once they are read
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+            {
+                var dataSource = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url);
+                Open("CustomVariablesDialog", new CustomVariablesDialog(dataSource, CustomFieldContext.Global));
+                for (int kind = 0; kind <= 4; kind++)
+                {
+                    var wizard = new CustomVariablesWizard(new CustomVariablesContext
+                    {
+                        CustomFieldType = CustomFieldContext.Injection, ContainerType = CustomFieldContext.Global,
+                        DataSource = dataSource, FilteredFields = new Mivotor.Chromeleon.Data.CustomFieldCollection(),
+                    }) { EnableAllContextOptions = true, StartPosition = FormStartPosition.Manual };
+                    using (wizard)
+                    {
+                        wizard.Show();
+                        Application.DoEvents();
+                        var pages = (Syncfusion.Windows.Forms.Tools.WizardControl)Field(wizard, "m_WizardControl");
+                        ((RadioButton)Field(wizard, kind < 4 ? "m_RadioButtonNewCustomVariable" : "m_RadioButtonMasterList")).PerformClick();
+                        pages.NextButton.PerformClick();
+                        if (kind < 4)
+                            ((ComboBox)Field(Field(wizard, "m_CustomVariableControl"), "m_ComboBoxType")).SelectedIndex = kind;
+                        for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end && Field(Field(wizard, "m_CustomVariablesBrowser"), "m_WaitingPanel") is Control waiting && waiting.Visible;)
+                            Application.DoEvents();
+                        Application.DoEvents();
+                        Check(wizard, "CustomVariablesWizard (" + pages.SelectedWizardPage.Name + ", " + kind + ")");
+                        wizard.Close();
+                    }
+                }
             }
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
