@@ -57,10 +57,11 @@ namespace Syncfusion.Windows.Forms.Tools
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
         /// <summary>Raised when the calendar's None button is clicked.</summary>
-        public event EventHandler NoneButtonClick
+        public event EventHandler NoneButtonClick;
+
+        public MonthCalendarAdv()
         {
-            add { NoneButton.Click += value; }
-            remove { NoneButton.Click -= value; }
+            NoneButton.Click += (sender, e) => NoneButtonClick?.Invoke(this, e);
         }
 
         public void BeginInit()
