@@ -124,6 +124,11 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		}
 
 		/// <summary>Null when the service publishes no raw file server.</summary>
+		public static bool DataProcessingEnabled(this ServiceInfo info)
+		{
+			return Boolean(info, "DataProcessingEnabled");
+		}
+
 		public static DiscoveryRawFileInfo RawFileInfo(this ServiceInfo info)
 		{
 			Version version;

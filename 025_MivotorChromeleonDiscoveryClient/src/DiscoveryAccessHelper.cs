@@ -1870,7 +1870,23 @@ namespace Mivotor.Chromeleon.Discovery.Client
         {
             // Returns null for All. Callers must expand All first, or lock on the result would
             // throw.
-            return (ServiceType.All != type) ? m_ServicesChanged[type] : null;
+            if (ServiceType.All == type)
+            {
+                return null;
+            }
+
+            // Types outside ServiceInfo.ServiceTypes (no section in the store, e.g. a connection
+            // check) get their subscriber list when first asked for.
+            lock (m_ServicesChanged)
+            {
+                SafeEvents<DiscoveryEventArgs> handler;
+                if (!m_ServicesChanged.TryGetValue(type, out handler))
+                {
+                    handler = new SafeEvents<DiscoveryEventArgs>();
+                    m_ServicesChanged.Add(type, handler);
+                }
+                return handler;
+            }
         }
     }
 }

@@ -25,6 +25,12 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		/// <summary>The version of the locator settings this program writes.</summary>
 		public static readonly Version MaxVersion = new Version(7, 3);
 
+		/// <summary>The shortest polling interval a location may take.</summary>
+		public static readonly TimeSpan MinimumPollingInterval = TimeSpan.FromSeconds(1);
+
+		/// <summary>The longest polling interval a location may take.</summary>
+		public static readonly TimeSpan MaximumPollingInterval = TimeSpan.FromMinutes(10);
+
 		public DiscoveryLocation(FactoryType factoryType, string path)
 			: this(factoryType, path, false, true, TimeSpan.FromSeconds(20), string.Empty)
 		{

@@ -21,6 +21,23 @@ namespace Mivotor.Common.Utilities
             }
         }
 
+        public static TResult Invoke<TResult>(Func<TResult> func, Func<Exception, TResult> failHandler)
+        {
+            try
+            {
+                return func();
+            }
+            catch (Exception exception)
+            {
+                return failHandler(exception);
+            }
+        }
+
+        public static void Invoke<T>(Action<T> action, T arg, Action<Exception> failHandler)
+        {
+            Invoke(() => action(arg), failHandler);
+        }
+
         public static void Invoke<T1, T2>(Action<T1, T2> action, T1 arg1, T2 arg2, Action<Exception> failHandler)
         {
             Invoke(() => action(arg1, arg2), failHandler);

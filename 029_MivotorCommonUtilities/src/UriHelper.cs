@@ -207,6 +207,34 @@ namespace Mivotor.Common.Utilities
             }
         }
 
+        /// <summary>The DNS entry of a host name or address; null where it cannot be resolved.</summary>
+        public static IPHostEntry DnsHostEntry(string host)
+        {
+            if (string.IsNullOrEmpty(host))
+                return null;
+            try
+            {
+                return Dns.GetHostEntry(host);
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return null;
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>The host name without its domain ("lab01" of "lab01.example.com"); an address stays as it is.</summary>
+        public static string NonQualifiedName(string host)
+        {
+            IPAddress address;
+            if (string.IsNullOrEmpty(host) || IPAddress.TryParse(host, out address))
+                return host;
+            return host.Split('.')[0];
+        }
+
         /// <summary>Registers host names given in full, which need no look-up of their canonical form.</summary>
         public static void AddFixedHostNames(string[] hostNames)
         {

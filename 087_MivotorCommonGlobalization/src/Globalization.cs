@@ -122,8 +122,63 @@ namespace Mivotor.Common.Globalization
     /// <summary>
     /// Type converter that shows an object's properties in a property grid, expandable.
     /// </summary>
+    /// <summary>
+    /// Lists the properties of an object, or of a type handed in as the value, with the display
+    /// names their <see cref="GlobalizedPropertyAttribute"/> gives and in the order of their
+    /// <see cref="PropertyOrderAttribute"/> (properties without one follow, in declaration order).
+    /// </summary>
     public class PropertiesDeluxeTypeConverter : ExpandableObjectConverter
     {
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
+        {
+            Type type = value as Type ?? value?.GetType();
+            if (type == null)
+            {
+                return PropertyDescriptorCollection.Empty;
+            }
+
+            PropertyDescriptorCollection properties = value is Type
+                ? TypeDescriptor.GetProperties(type, attributes)
+                : TypeDescriptor.GetProperties(value, attributes, false);
+            var info = new GlobalizedPropertyAttributeInfo(type);
+            var result = new System.Collections.Generic.List<PropertyDescriptor>();
+            foreach (PropertyDescriptor property in properties)
+            {
+                string displayName = info.GetPropertyAttributeValue(property.Name, GlobalizedPropertyAttributeType.DisplayName);
+                result.Add(displayName == null ? property : new GlobalizedPropertyDescriptor(property, displayName));
+            }
+
+            var ordered = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(result, property =>
+            {
+                var order = (PropertyOrderAttribute)property.Attributes[typeof(PropertyOrderAttribute)];
+                return order == null ? int.MaxValue : order.Order;
+            }));
+            return new PropertyDescriptorCollection(ordered, true);
+        }
+
+        /// <summary>A property shown under the display name its resources give.</summary>
+        private sealed class GlobalizedPropertyDescriptor : PropertyDescriptor
+        {
+            private readonly PropertyDescriptor m_Inner;
+            private readonly string m_DisplayName;
+
+            public GlobalizedPropertyDescriptor(PropertyDescriptor inner, string displayName)
+                : base(inner)
+            {
+                m_Inner = inner;
+                m_DisplayName = displayName;
+            }
+
+            public override string DisplayName => m_DisplayName;
+            public override Type ComponentType => m_Inner.ComponentType;
+            public override bool IsReadOnly => m_Inner.IsReadOnly;
+            public override Type PropertyType => m_Inner.PropertyType;
+            public override bool CanResetValue(object component) => m_Inner.CanResetValue(component);
+            public override object GetValue(object component) => m_Inner.GetValue(component);
+            public override void ResetValue(object component) => m_Inner.ResetValue(component);
+            public override void SetValue(object component, object value) => m_Inner.SetValue(component, value);
+            public override bool ShouldSerializeValue(object component) => m_Inner.ShouldSerializeValue(component);
+        }
     }
 
     /// <summary>

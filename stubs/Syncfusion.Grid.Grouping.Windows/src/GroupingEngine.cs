@@ -114,6 +114,13 @@ namespace Syncfusion.Grouping
             return ParentTable.GetFieldValue(this, fieldName);
         }
 
+        /// <summary>The value of a field of the record.</summary>
+        public object this[string fieldName]
+        {
+            get { return GetValue(fieldName); }
+            set { SetValue(fieldName, value); }
+        }
+
         public object GetValue(FieldDescriptor field)
         {
             return GetValue(field.Name);

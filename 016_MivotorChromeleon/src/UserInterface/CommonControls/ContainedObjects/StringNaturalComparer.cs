@@ -9,8 +9,14 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     /// It uses a natural sorting algorithm. So for example, file-1.txt
     /// will sort before file-10.txt.
     /// </summary>
-    public class StringNaturalComparer : IComparer<string>
+    public class StringNaturalComparer : IComparer<string>, System.Collections.IComparer
     {
+        /// <summary>Compares two texts as <see cref="Compare(string, string)"/> does (a grid's sort column compares its values so).</summary>
+        int System.Collections.IComparer.Compare(object x, object y)
+        {
+            return Compare(x as string, y as string);
+        }
+
         /// <summary>
         /// Compares two strings using a natural sorting algorithm.
         /// </summary>

@@ -140,9 +140,18 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			checkTimeout.RunWorkerAsync(timeout);
 		}
 
-		private void OnDiscoveryUpdated(object sender, Mivotor.Chromeleon.Discovery.Client.DiscoveryEventArgs args)
+		private void OnDiscoveryUpdated(object sender, Mivotor.Chromeleon.Discovery.Interfaces.DiscoveryEventArgs args)
 		{
 
+		}
+
+		/// <summary>Ends the subscription the connection attempt made.</summary>
+		private void UnhookEvents()
+		{
+			if (m_DiscoveryAccess != null)
+			{
+				m_DiscoveryAccess.UnsubscribeAsync(m_ConnectionServiceType, OnDiscoveryUpdated, m_DiscoveryAccess.SilentAsyncCallback);
+			}
 		}
 
 		private void OnSubscribeComplete(IAsyncResult asyncResult)
@@ -304,7 +313,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			Failed,
 		}
 
-		private static readonly ServiceType m_ConnectionServiceType = ServiceType.REST;
+		private static readonly ServiceType m_ConnectionServiceType = ServiceType.Discovery;
         private readonly System.Threading.AutoResetEvent m_TimoutEvent = new System.Threading.AutoResetEvent(false);
 		private AsyncCompletedManager m_AsyncCompletedManager;
 

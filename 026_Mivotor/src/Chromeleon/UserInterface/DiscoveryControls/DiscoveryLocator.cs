@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Discovery.Client;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
       switch (FactoryType)
       {
-        case FactoryType.ChromeleonDomain:
+        case FactoryType.FileBased:
           if (DialogResult.OK == m_FolderBrowserDialog.ShowDialog (this))
           {
             Path = m_FolderBrowserDialog.SelectedPath;
@@ -63,7 +63,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
           }
           break;
 
-        case FactoryType.NonChromeleonDomain:
+        case FactoryType.WcfBased:
           using (var computerBrowser = new ComputerBrowserComponent ())
             if (DialogResult.OK == computerBrowser.Show (this, Resources.SelectDiscovery))
             {
@@ -136,10 +136,10 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
       {
         switch (FactoryType)
         {
-          case FactoryType.ChromeleonDomain:
+          case FactoryType.FileBased:
             return m_ComboBoxPath.Text.Trim (); // XP Pro has no space allowed at the end of a path.
 
-          case FactoryType.NonChromeleonDomain:
+          case FactoryType.WcfBased:
             // For example, "\\lab01" and "./lab01" both become "lab01". Trailing separators are
             // kept.
             return m_ComboBoxPath.Text.TrimStart ('\\', '/', '.', ' ').Trim (); // remove any starting Universal Naming Characters
@@ -189,8 +189,8 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
     protected CertificateVersions CertificateVersions
     {
       // Only two states exist: any value other than OnlyV2 clears the box and reads back as All.
-      get {return m_CheckBoxRequireSecurityV2.Checked ? CertificateVersions.OnlyV2 : CertificateVersions.All;}
-      set {m_CheckBoxRequireSecurityV2.Checked = value == CertificateVersions.OnlyV2;}
+      get {return m_CheckBoxRequireSecurityV2.Checked ? CertificateVersions.V2 : CertificateVersions.Both;}
+      set {m_CheckBoxRequireSecurityV2.Checked = value == CertificateVersions.V2;}
     }
 
     protected Version Version { get; set; }
@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
       switch (FactoryType)
       {
-        case FactoryType.ChromeleonDomain:
+        case FactoryType.FileBased:
           if (!Directory.Exists (Path))
           {
             changes = ChangeType.Invalid;
@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
           }
           break;
 
-        case FactoryType.NonChromeleonDomain:
+        case FactoryType.WcfBased:
           // Resolving the name goes through DNS and can block the UI thread. A null entry or one
           // without addresses counts as not found.
           var address = UriHelper.DnsHostEntry (Path);

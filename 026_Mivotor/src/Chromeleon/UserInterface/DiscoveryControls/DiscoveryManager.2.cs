@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.Common.LibDragDrop;using System;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -9,44 +9,23 @@ using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using Mivotor.Chromeleon.Common.LicenseManagement.ClientModuleLicensing;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System.IO.Compression;
-using Mivotor.Chromeleon.Action.Contract.FileSvc;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Configuration;
-using Mivotor.Chromeleon.Common.CommunicationProviders;
-using Mivotor.Chromeleon.Common.DiscoveryContracts.InstrumentServices.V2;
-using Mivotor.Chromeleon.Common.InstrumentServerPermissions;
 using Mivotor.Chromeleon.Common.LicenseManagement;
-using Mivotor.Chromeleon.Common.LicenseManagement.ClientModuleLicensing.Discovery;
-using Mivotor.Chromeleon.Common.LicenseManagement.License;
-using Mivotor.Chromeleon.Common.LicenseManagement.LicenseFile;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.Chromeleon.Common.RemoteServiceModel;
-using Mivotor.Chromeleon.Common.SystemInfo;
-using Mivotor.Chromeleon.Common.Trace;
-using Mivotor.Chromeleon.Common.UserManagement.Audit;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Data.OrgUnit;
+using static Mivotor.Chromeleon.Common.UserManagement.Data.OrgUnit;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.Common.UserManagement.Provider;
 using Mivotor.Chromeleon.Common.UserProfiles;
-using Mivotor.Chromeleon.Common.Utility;
 using Mivotor.Chromeleon.Data.Print;
 using Mivotor.Chromeleon.Discovery.Client;
-using Mivotor.Chromeleon.Discovery.Credentials;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Environment.Types;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Plugins.DataServices.ICF;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls;
-using Mivotor.Chromeleon.UserInterface.IcsSettings;
-using Mivotor.Chromeleon.UserManager.UserInterface.FilteredOrgUnitSelection;
-using Mivotor.Chromeleon.UserManager.UserInterface.OrgUnits;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
@@ -54,10 +33,7 @@ using Mivotor.Common.LogicUtil.Progress;
 using Mivotor.Common.Utilities;
 using Mivotor.DiffModule.UI.Report;
 using Mivotor.DiffModule.UI.Report.GridReporter;
-using Mivotor.UnicornApp.Core.Driver.DeviceRecognition;
-using Mivotor.UnicornApp.Core.Driver.ICF;
 using log4net;
-using Syncfusion.Grid;
 using Syncfusion.Grouping;
 
 namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
@@ -97,7 +73,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 foreach (DiscoveryGridInfo info in GridInfoList)
                 {
                     // Server status is read-only, there's nothing to apply
-                    if (info.ServiceType != ServiceType.ServerStatus)
+                    if (info.ServiceType != ServiceType.All)
                     {
                         Commit(info.ServiceType, confirmer, result.Comment);
                         // isChanged ends true only when prompting was requested and some grid's
@@ -110,7 +86,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 // Server status is read-only but reflects the resources just removed, so it is
                 // reset only after a confirmed change.
                 if (confirmer.ChangeConfirmed)
-                    GridInfo(ServiceType.ServerStatus).Reset();
+                    GridInfo(ServiceType.All).Reset();
             }
 
             return !isChanged;
@@ -133,7 +109,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             List<ServiceInfoData> selectedServices = SelectedServices(grid);
             ServiceType serviceType = GetServiceType(grid, selectedServices);
 
-            if (ServiceType.ServerStatus != serviceType)
+            if (ServiceType.All != serviceType)
             {
                 RemoveServices(serviceType, selectedServices);
             }
@@ -320,10 +296,10 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // nothing added to the list.
             switch (serviceType)
             {
-                case ServiceType.ChromeleonConsole:
+                case ServiceType.Client:
                     privilegedActionId = PrivilegedActions.AdminDomainResources.ChromeleonConsoleRemove;
                     break;
-                case ServiceType.DataVaultService:
+                case ServiceType.DataServer:
                     privilegedActionId = PrivilegedActions.AdminDomainResources.DataVaultServiceRemove;
                     break;
                 case ServiceType.DataVault:
@@ -332,7 +308,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 case ServiceType.Instrument:
                     privilegedActionId = PrivilegedActions.AdminDomainResources.InstrumentRemove;
                     break;
-                case ServiceType.InstrumentController:
+                case ServiceType.InstrumentServer:
                     privilegedActionId = PrivilegedActions.AdminDomainResources.InstrumentControllerRemove;
                     break;
             }
@@ -543,13 +519,13 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             {
                 // The maintenance grid publishes edited periods instead of removing resources, and
                 // returns before the removal path.
-                if (ServiceType.MaintenanceWindow == type)
+                if (ServiceType.Workstation == type)
                 {
                     SaveMaintenanceWindow(publisher);
                     return;
                 }
 
-                if (ServiceType.ServerStatus == type)
+                if (ServiceType.All == type)
                 {
                     return;
                 }
@@ -564,7 +540,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             var newAreDoNotModifyPeriodsSpecified = new List<ServiceInfo>();
             var areDoNotModifyPeriodsSpecifiedToRemove = new List<ServiceInfo>();
 
-            DiscoveryGridInfo gridInfo = GridInfo(ServiceType.MaintenanceWindow);
+            DiscoveryGridInfo gridInfo = GridInfo(ServiceType.Workstation);
             if (gridInfo == null)
             {
                 return;
@@ -591,12 +567,12 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                     newAreDoNotModifyPeriodsSpecified.Add(updatedMaintenanceSettings);
                 }
             }
-            var publishConnectionInfo = new ServiceConnectionInfo(ServiceType.MaintenanceWindow, newAreDoNotModifyPeriodsSpecified);
+            var publishConnectionInfo = new ServiceConnectionInfo(ServiceType.Workstation, newAreDoNotModifyPeriodsSpecified);
 
             // Additions are published before removals. Each list is sent even when it is empty.
             publisher.Publish(publishConnectionInfo, gridInfo.SuccessfulPublishHandler, SynchronousPublishFailHandler);
 
-            var unpublishConnectionInfo = new ServiceConnectionInfo(ServiceType.MaintenanceWindow, areDoNotModifyPeriodsSpecifiedToRemove);
+            var unpublishConnectionInfo = new ServiceConnectionInfo(ServiceType.Workstation, areDoNotModifyPeriodsSpecifiedToRemove);
 
             publisher.Unpublish(unpublishConnectionInfo, gridInfo.SuccessfulPublishHandler, SynchronousPublishFailHandler);
           
@@ -612,8 +588,8 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
         private void RemoveResources(ServiceType type, IEnumerable<ServiceInfo> servicesToRemove, IConfirmationPrompter prompter, BlockingPublisher publisher, string userComment)
         {
-            if (type == ServiceType.Invalid ||
-                type == ServiceType.ServerStatus ||
+            if (type == ServiceType.Null ||
+                type == ServiceType.All ||
                 !servicesToRemove.Any())
             {
                 return;

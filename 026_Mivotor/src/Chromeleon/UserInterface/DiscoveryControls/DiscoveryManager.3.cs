@@ -13,27 +13,15 @@ using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Grouping;
 
 using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.Access;
-using Mivotor.Chromeleon.Mme;
-using Mivotor.Chromeleon.DataVaultCommon;
-using Mivotor.Discovery.Client;
-using Mivotor.Chromeleon.ActiveConnection;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Common.WinApi.Utilities;
-using Mivotor.Configuration.Client;
-using Mivotor.Chromeleon.MaintenanceClient.Client;
 using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
+using Mivotor.Chromeleon.UserInterface.UpdaterControls;
 using Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.CodeAnalysisIgnore.CoreLibraryDependencyReuse;
-using Mivotor.Chromeleon.BackgroundAccess;
-using Mivotor.Chromeleon.Instrument.Server.ServiceInterface;
-using Mivotor.Chromeleon.Instrument.Server.ServiceInterface.ControlService;
-using Mivotor.UpdaterControls;
 
 namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
@@ -46,7 +34,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			var orgUnitGroups = removeInfo.Services.GroupBy(item => item.OrgUnit);
 			foreach (var services in orgUnitGroups) {
 				var groupOrgUnitId = LogonData.TryGetOrgUnitId(services.Key) ?? Guid.Empty;
-				var records = services.Select(item => new AdminAuditTrailRecord(isUserMode: true) {
+				var records = services.Select(item => new AdminAuditTrailRecord(initialize: true) {
 					Operation = "Removed",
 					AffectedObject = removeInfo.ServiceType.ToString(),
 					ServerHostName = item.Host,
@@ -82,7 +70,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				{
 					// The filter uses the non-qualified host name with Like, so records stored
 					// under the short computer name are matched.
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Computer", false, AdminAuditTrailCustomFieldCondition.Operator.Like, hostName), AuditTrailViewContext.ViewerContextType.ForStations)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Computer", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForStations)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Station", orgUnitGuid) }
@@ -109,7 +97,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				{
 					// Data vault management records are filtered on the Server field, not Computer
 					// as in the station view.
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.Like, hostName), AuditTrailViewContext.ViewerContextType.ForDataVault)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForDataVault)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Data Vault Management", orgUnitGuid) }
@@ -202,7 +190,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				}
 				else
 				{
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.Like, hostName), AuditTrailViewContext.ViewerContextType.ForInstrumentConfigurationManager)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForInstrumentConfigurationManager)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Instrument Configuration Manager", orgUnitGuid) }
@@ -264,7 +252,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				var orgUnit = LogonData.TryGetOrgUnitId(service.OrgUnit) ?? Guid.Empty;
 				var records = new[] { service }.Select(item =>
 				{
-					var record = new AdminAuditTrailRecord(isUserMode: true)
+					var record = new AdminAuditTrailRecord(initialize: true)
 					{
 						Operation = "MaintenanceChange",
 						AffectedObject = item.Name
@@ -334,15 +322,15 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			}
 
 			switch (type) {
-				case ServiceType.InstrumentController:
+				case ServiceType.InstrumentServer:
 				case ServiceType.Instrument:
 					return LogonData.LogonUserData.HasPrivilege("ModifyInstrumentConfiguration");
 				case ServiceType.DataVault:
 				case ServiceType.DataServer:
 					return LogonData.LogonUserData.HasPrivilege("MountDismountDataVault");
-				case ServiceType.MaintenanceService:
+				case ServiceType.Workstation:
 					return LogonData.LogonUserData.HasPrivilege("ManageMaintenanceWindow");
-				case ServiceType.Console:
+				case ServiceType.Client:
 					return LogonData.LogonUserData.HasPrivilege("DeletePanel");
 				// Removing from the 'All' grid needs every per-type privilege, because the
 				// selection there can mix resource types.
@@ -379,7 +367,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				// instrument, vault or printer stays listed under a server that is gone.
 				grid.Remove(services);
 
-				if (type == ServiceType.InstrumentController)
+				if (type == ServiceType.InstrumentServer)
 				{
 					var instrumentGrid = GridInfo(ServiceType.Instrument);
 					if (instrumentGrid != null)
@@ -417,7 +405,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				allGrid.Remove(services);
 
 				// Remove from 'All' grid instruments in a removed instrument controller
-				if (type == ServiceType.InstrumentController)
+				if (type == ServiceType.InstrumentServer)
 				{
 					var matcher = new ServerMatcher(services);
 					// Only the instrument rows are matched here, so other rows on the same server

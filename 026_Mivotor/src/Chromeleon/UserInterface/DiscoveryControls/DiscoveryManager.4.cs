@@ -9,16 +9,11 @@ using Mivotor.Common.Globalization;
 using Mivotor.Chromeleon.Common;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
-using Mivotor.Controls.Grid;
 using System.Globalization;
-using Mivotor.GridExtensions;
-using Mivotor.LogicUtil;
 using System.Xml;
 using System.Xml.Linq;
 using Mivotor.Chromeleon.Common.Updater;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.DataAccess;
-using Mivotor.HelpManager;
 
 namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
@@ -437,7 +432,6 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             [GlobalizedProperty(DisplayNameId = "ServiceDetailRequiresEnhancedSecurity")]
             public bool RequiresEnhancedSecurity { get; private set; }
 
-            public MaintenanceWindowSettings MaintenanceWindow;
 
             [GlobalizedProperty(DisplayNameId = "ServiceDetailUpdaterService")]
             [Bindable(true)]
@@ -449,7 +443,6 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             [PropertyOrder(14)]
             public string DisplayedUpdaterPublishAge { get; private set; }
 
-            public UpdaterInfo UpdaterInfo;
 
             [GlobalizedProperty(DisplayNameId = "ServiceDetailUpdaterStatus")]
             [PropertyOrder(15)]
@@ -544,7 +537,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                     // Only the Updater host type has a specific label. Every other value,
                     // including ones added later to HostType, shows as the unknown type.
                     HostType hostType = UpdaterInfo.HostType;
-                    if (hostType == HostType.Updater)
+                    if (hostType == HostType.TwoFourSeven)
                     {
                         resource = Resources.TwoFourSeven;
                     }

@@ -7,56 +7,23 @@ using System.Net.NetworkInformation;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Common.Addressing;
-using Mivotor.Chromeleon.Common.Authentication;
-using Mivotor.Chromeleon.Common.Cache;
-using Mivotor.Chromeleon.Common.Carina2;
-using Mivotor.Chromeleon.Common.ChromeleonSmartLicense;
-using Mivotor.Chromeleon.Common.Diagnostics;
-using Mivotor.Chromeleon.Common.Filtering;
-using Mivotor.Chromeleon.Common.GridApplication;
-using Mivotor.Chromeleon.Common.HighAvailability;
-using Mivotor.Chromeleon.Common.HighAvailability.ClientArchivalServiceHa;
-using Mivotor.Chromeleon.Common.InstrumentClassification;
-using Mivotor.Chromeleon.Common.Logon;
-using Mivotor.Chromeleon.Common.LogonServiceBinding;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.Chromeleon.Common.ProfileStore;
-using Mivotor.Chromeleon.Common.Publishing;
-using Mivotor.Chromeleon.Common.RegisterManager;
-using Mivotor.Chromeleon.Common.Serialization;
 using Mivotor.Chromeleon.Common.Updater;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.Common.UserProfiles.Preferences;
-using Mivotor.Chromeleon.Common.UserProfiles.Properties;
-using Mivotor.Chromeleon.Common.Utilities;
-using Mivotor.Chromeleon.Controls.GridExtensions;
-using Mivotor.Chromeleon.CoreModule;
+using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
-using Mivotor.Chromeleon.EventsHelper;
-using Mivotor.Chromeleon.LogConfig;
-using Mivotor.Chromeleon.ServiceManager;
-using Mivotor.Chromeleon.ServiceManager.ProfileChange;
-using Mivotor.Chromeleon.UnitConversion;
-using Mivotor.Chromeleon.UpdaterControls;
-using Mivotor.Chromeleon.UserInterface.Controls;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using Mivotor.EventsHelper;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
-using Mivotor.Chromeleon.UserInterface.HelpManager;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Diagnostics;
-using Mivotor.Common.Filtering;
 using Mivotor.Common.Globalization;
-using Mivotor.Common.Owin;
-using Mivotor.Common.PropertiesHelper;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using log4net;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
-using InstrumentFriendlyNameHelper = Mivotor.Chromeleon.Common.DeviceDetailing.InstrumentFriendlyNameHelper;
 
 namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
@@ -395,19 +362,19 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
                     // Only the first matching serving flag is shown, in this priority: active,
                     // server, mirror, caching. With none set, Serving stays null.
-                    if ((updaterInfo.Status & UpdaterStatus.ServingActive) != 0)
+                    if ((updaterInfo.Status & UpdaterStatus.ServerActive) != 0)
                     {
                         Serving = Resources.UpdaterServingActive;
                     }
-                    else if ((updaterInfo.Status & UpdaterStatus.ServingServer) != 0)
+                    else if ((updaterInfo.Status & UpdaterStatus.Server) != 0)
                     {
                         Serving = Resources.UpdaterServingServer;
                     }
-                    else if ((updaterInfo.Status & UpdaterStatus.ServingMirror) != 0)
+                    else if ((updaterInfo.Status & UpdaterStatus.Mirror) != 0)
                     {
                         Serving = Resources.UpdaterServingMirror;
                     }
-                    else if ((updaterInfo.Status & UpdaterStatus.CachingActive) != 0)
+                    else if ((updaterInfo.Status & UpdaterStatus.Caching) != 0)
                     {
                         Serving = Resources.UpdaterServingCaching;
                     }
@@ -519,7 +486,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                     Grid.DataSource = ComputerList;
                     // The subscription is made after DataSource is set, so change callbacks find
                     // the bound list in place.
-                    DiscoveryAccess.SubscribeAsync(ServiceType.Computer, OnComputersServiceChanged, CheckAsyncResult);
+                    DiscoveryAccess.SubscribeAsync(ServiceType.Workstation, OnComputersServiceChanged, CheckAsyncResult);
                 }
                 else
                 {

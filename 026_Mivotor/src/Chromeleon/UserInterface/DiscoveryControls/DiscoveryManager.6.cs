@@ -7,11 +7,12 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Publisher;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
 using Mivotor.Common.Utilities;
+using Mivotor.EventsHelper;
 using Syncfusion.Collections;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
@@ -40,7 +41,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
                 // Service mode decides the extra columns. Each one is added or removed only when
                 // its current presence differs, so calling this repeatedly has no further effect.
-                var profilesCheck = UserProfiles.UserProfiles.ServiceMode;
+                var profilesCheck = UserProfiles.ServiceMode;
                 var visibleColumns = Grid.TableDescriptor.VisibleColumns;
 
                 // Special case for DataVault and All tabs. The xVault and id columns are shown only in service mode.
@@ -108,19 +109,19 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             private List<ServiceInfo> GetListOfServicesForAllResources()
             {
                 var serviceList = new List<ServiceInfo>();
-                serviceList.AddRange(GetTypedServices(ServiceType.VaultService));
+                serviceList.AddRange(GetTypedServices(ServiceType.DataServer));
                 // Controller vaults are included only in service mode. Both kinds are labelled
                 // DataVault, so in this list they look the same.
                 serviceList.AddRange(DiscoveryAccess.DataVaults().Select(item => AddTypeInfo(item, ServiceType.DataVault)));
-                if (UserProfiles.UserProfiles.ServiceMode)
+                if (UserProfiles.ServiceMode)
                 {
                     serviceList.AddRange(DiscoveryAccess.ControllerVaults().Select(item => AddTypeInfo(item, ServiceType.DataVault)));
                 }
-                serviceList.AddRange(GetTypedServices(ServiceType.InstrumentController));
+                serviceList.AddRange(GetTypedServices(ServiceType.InstrumentServer));
                 serviceList.AddRange(GetTypedServices(ServiceType.Instrument));
-                serviceList.AddRange(GetTypedServices(ServiceType.Console));
-                serviceList.AddRange(GetTypedServices(ServiceType.UpdaterService));
-                serviceList.AddRange(GetTypedServices(ServiceType.PrintService));
+                serviceList.AddRange(GetTypedServices(ServiceType.Client));
+                serviceList.AddRange(GetTypedServices(ServiceType.Updater));
+                serviceList.AddRange(GetTypedServices(ServiceType.PrintServer));
                 serviceList.AddRange(GetTypedServices(ServiceType.Printer));
 
                 return serviceList;
@@ -136,10 +137,10 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 string serviceTypeString;
                 switch (type)
                 {
-                    case ServiceType.Console:
+                    case ServiceType.Client:
                         serviceTypeString = Resources.ServiceDetailConsole;
                         break;
-                    case ServiceType.VaultService:
+                    case ServiceType.DataServer:
                         serviceTypeString = Resources.ServiceDetailDataVaultService;
                         break;
                     case ServiceType.DataVault:
@@ -148,16 +149,16 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                     case ServiceType.Instrument:
                         serviceTypeString = Resources.ServiceDetailInstrument;
                         break;
-                    case ServiceType.InstrumentController:
+                    case ServiceType.InstrumentServer:
                         serviceTypeString = Resources.ServiceDetailInstrumentController;
                         break;
-                    case ServiceType.Computers:
+                    case ServiceType.Workstation:
                         serviceTypeString = Resources.ServiceDetailComputers;
                         break;
-                    case ServiceType.UpdaterService:
+                    case ServiceType.Updater:
                         serviceTypeString = Resources.ServiceDetailUpdater;
                         break;
-                    case ServiceType.PrintService:
+                    case ServiceType.PrintServer:
                         serviceTypeString = Resources.ServiceDetailPrintService;
                         break;
                     case ServiceType.Printer:
@@ -459,7 +460,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
             private void OnGridSelectedRecordsChanged(object sender, EventArgs e)
             {
-                EventsHelper.Fire(fl, this, EventArgs.Empty);
+                m_GridSelectedRecordsChanged.Fire(this, EventArgs.Empty);
             }
 
             /// <summary>

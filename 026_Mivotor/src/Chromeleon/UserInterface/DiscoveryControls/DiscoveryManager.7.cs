@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Mivotor.Common.Serialization;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Common.Utilities;
 #endregion
 namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls

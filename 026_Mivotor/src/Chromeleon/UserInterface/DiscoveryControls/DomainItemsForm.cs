@@ -1,8 +1,5 @@
 #region using
-using Mivotor.Chromeleon.Discovery.Client.Discovery;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Common.Logging;
-using Mivotor.UserManager.Services;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

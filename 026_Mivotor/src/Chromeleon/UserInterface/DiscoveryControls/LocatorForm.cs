@@ -5,7 +5,6 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
     using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
     using Mivotor.Common.Controls;
     using Mivotor.Common.Utilities;
-    using Mivotor.DiscoveryInterfaces;
     using System;
     using System.ComponentModel;
     using System.Diagnostics;

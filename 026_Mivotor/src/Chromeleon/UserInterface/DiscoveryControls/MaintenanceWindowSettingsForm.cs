@@ -328,7 +328,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                     item.MaintenanceWindow.Start = m_FullDateTimePickerStart.Value;
                     item.MaintenanceWindow.End = m_FullDateTimePickerEnd.Value;
                     item.MaintenanceWindow.NotificationPeriod = s_DefaultNotificationPeriod;
-                    item.MaintenanceWindow.EnforcementOption = MaintenanceWindowEnforcementOption.None;
+                    item.MaintenanceWindow.EnforcementOption = MaintenanceWindowEnforcementOption.ContinueRun;
                 }
             }
         }

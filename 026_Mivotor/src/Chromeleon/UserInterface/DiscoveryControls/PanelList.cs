@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         /// <param name="args">Event args containting Panel Info lists.</param>
         private void OnPanelsChanged(object sender, DiscoveryEventArgs args)
         {
-            Fill(args.ServiceInfoList);
+            Fill(args.Services);
         }
                
         /// <summary>

@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             
             // Fills once at construction, so the list has content before any ServiceListChanged
             // event arrives.
-            Fill(DiscoveryAccess.GetServices(ServiceType.DataAccess));
+            Fill(DiscoveryAccess.GetServices(ServiceType.DataServer));
         }
 
         #endregion
@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         /// <param name="args">Event args containing Service Info.s</param>
         private void OnVaultChanged(object sender, DiscoveryEventArgs args)
         {
-            Fill(args.ServiceInfoList);
+            Fill(args.Services);
         }
 
         #endregion
@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             
             // No vault or ACL filtering is done here, unlike the instance list, so the result is
             // not limited to what the current user may access.
-            foreach (var item in discoveryAccess.GetServices(ServiceType.DataAccess))
+            foreach (var item in discoveryAccess.GetServices(ServiceType.DataServer))
             {
                 procedureList.AddRange(GetProcedures(item, instrumentUri, explicitlyAssignedOnly));
             }

@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         /// <param name="args">Event args containing Service Info.</param>
         private void OnVaultChanged(object sender, DiscoveryEventArgs args)
         {
-            Fill(args.ServiceInfoList);
+            Fill(args.Services);
         }
 
         #endregion
@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             var procedureList = new List<Uri>();
 
             // All DataAccess services are used here, with no vault or ACL filter.
-            foreach (var item in discoveryAccess.GetServices(ServiceType.DataAccess))
+            foreach (var item in discoveryAccess.GetServices(ServiceType.DataServer))
             {
                 procedureList.AddRange(GetProcedures(item, instrumentUri, explicitlyAssignedOnly));
             }

@@ -17,14 +17,23 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         // Falls back to the ambient instance on first read, so callers never see null unless
         // Ambient is null.
         if (m_DiscoveryAccess == null)
-          DiscoveryAccess = Client.DiscoveryAccess.Ambient;
+          DiscoveryAccess = Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Ambient;
         return m_DiscoveryAccess;
+      }
+      private set
+      {
+        // The list follows the instruments of the access it is given.
+        if (m_DiscoveryAccess != null)
+          m_DiscoveryAccess.UnsubscribeAsync(ServiceType.Instrument, OnInstrumentChanged, m_DiscoveryAccess.SilentAsyncCallback);
+        m_DiscoveryAccess = value;
+        if (m_DiscoveryAccess != null)
+          m_DiscoveryAccess.SubscribeAsync(ServiceType.Instrument, OnInstrumentChanged, m_DiscoveryAccess.SilentAsyncCallback);
       }
     }
 
     private void OnInstrumentChanged(object sender, DiscoveryEventArgs args)
     {
-      Fill(args.ServiceInfoList);
+      Fill(args.Services);
     }
 
     private void Fill(IEnumerable<ServiceInfo> services)

@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Common;
-using Mivotor.Common.Utilities.Events;
 using Mivotor.Common.Utilities;
 using System;
 using System.ComponentModel;

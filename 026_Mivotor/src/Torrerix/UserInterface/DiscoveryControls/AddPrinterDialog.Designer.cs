@@ -1,6 +1,6 @@
-using Mivotor.Torrerix.Help;
+using Mivotor.Chromeleon.Help;
 
-namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
+namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
   partial class AddPrinterDialog
   {
@@ -41,7 +41,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
       this.columnHeaderStatus = new System.Windows.Forms.ColumnHeader();
       this.m_errorProviderAlias = new System.Windows.Forms.ErrorProvider(this.components);
       this.m_errorProviderPrinter = new System.Windows.Forms.ErrorProvider(this.components);
-      this.m_SimpleHelpManagerProvider = new Mivotor.Torrerix.Help.SimpleHelpManagerProvider(this.components);
+      this.m_SimpleHelpManagerProvider = new Mivotor.Chromeleon.Help.SimpleHelpManagerProvider(this.components);
       this.labelOrgUnit = new System.Windows.Forms.Label();
       this.m_TextBoxOrgUnit = new System.Windows.Forms.TextBox();
       ((System.ComponentModel.ISupportInitialize)(this.m_errorProviderAlias)).BeginInit();
@@ -174,7 +174,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
     private System.Windows.Forms.ColumnHeader columnHeaderStatus;
     private System.Windows.Forms.ErrorProvider m_errorProviderAlias;
     private System.Windows.Forms.ErrorProvider m_errorProviderPrinter;
-    private Mivotor.Torrerix.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
+    private Mivotor.Chromeleon.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
     private System.Windows.Forms.Label labelOrgUnit;
     private System.Windows.Forms.TextBox m_TextBoxOrgUnit;
   }

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using Mivotor.Torrerix.Common.PrintServer;
-using Mivotor.Torrerix.Help;
+using Mivotor.Chromeleon.Common.PrintServer;
+using Mivotor.Chromeleon.Help;
 
-namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
+namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
   /// <summary>
   ///   A form that allows the user to select a printer and assign an alias name to the print server.

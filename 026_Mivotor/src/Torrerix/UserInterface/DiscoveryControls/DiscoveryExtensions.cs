@@ -1,14 +1,14 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Configuration;
-using Mivotor.Torrerix.Discovery.Client;
-using Mivotor.Torrerix.Discovery.Interfaces;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
 
-namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
+namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
     /// <summary>
     /// Discovery Extensions.
@@ -177,7 +177,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                 // The parameters are cloned and then written back through SetConnectionParameters,
                 // so the new value takes effect only through that call. The cast yields null for
                 // any other parameter type, which would fail on the next line.
-                var cccvConnectionParameters = dataSource.GetConnectionParameters(true).Clone() as Torrerix7DataVaultConnectionParameters;
+                var cccvConnectionParameters = dataSource.GetConnectionParameters(true).Clone() as Chromeleon7DataVaultConnectionParameters;
                 cccvConnectionParameters.IsControllerVault = isControllerVault;
                 dataSource.SetConnectionParameters(cccvConnectionParameters);
             }

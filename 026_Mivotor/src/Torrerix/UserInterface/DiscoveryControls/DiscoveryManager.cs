@@ -7,25 +7,24 @@ using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix.Discovery.Client;
-using Mivotor.Torrerix.Discovery.Interfaces;
-using Mivotor.Torrerix.Common;
-using Mivotor.Torrerix.Common.UserInterface;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Common.UserManagement.UserUtilities;
-using Mivotor.Torrerix.Common.UserProfiles;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Common;
 using Mivotor.Common.Utilities;
+using Mivotor.EventsHelper;
 using Mivotor.Common.GridExtensions.Syncfusion;
 
 using Syncfusion.Drawing;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
-using Mivotor.Torrerix.UserInterface.DiscoveryControls.Properties;
+using Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
+namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 {
     public partial class DiscoveryManager : UserControl
     {
@@ -47,7 +46,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                             return ServiceType.All;
 
                         case DiscoveryManager.TabVisibilities.Console:
-                            return ServiceType.Console;
+                            return ServiceType.Client;
 
                         case DiscoveryManager.TabVisibilities.DataServer:
                             return ServiceType.DataServer;
@@ -59,10 +58,10 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                             return ServiceType.Instrument;
 
                         case DiscoveryManager.TabVisibilities.InstrumentController:
-                            return ServiceType.InstrumentController;
+                            return ServiceType.InstrumentServer;
 
                         case DiscoveryManager.TabVisibilities.Computers:
-                            return ServiceType.Computer;
+                            return ServiceType.Workstation;
 
                         case DiscoveryManager.TabVisibilities.Updater:
                             return ServiceType.Updater;
@@ -74,7 +73,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                             return ServiceType.Printer;
 
                         default:
-                            return ServiceType.Unknown;
+                            return ServiceType.Null;
                     }
                 }
             }
@@ -177,7 +176,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                     {
                         case DiscoveryManager.TabVisibilities.InstrumentController:
                             result = this.DiscoveryAccess.GetServices(
-                                ServiceType.InstrumentController);
+                                ServiceType.InstrumentServer);
                             break;
 
                         case DiscoveryManager.TabVisibilities.Instrument:
@@ -195,7 +194,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                                 // The console result is copied into a new list rather than
                                 // returned as is.
                                 result = new List<ServiceInfo>(this.DiscoveryAccess.GetServices(
-                                    ServiceType.Console));
+                                    ServiceType.Client));
                                 break;
                             }
 
@@ -219,7 +218,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                                 // The Computers view combines the all-resources list with services
                                 // typed as Computer.
                                 var computers = GetListOfServicesForAllResources();
-                                computers.AddRange(GetTypedServices(ServiceType.Computer));
+                                computers.AddRange(GetTypedServices(ServiceType.Workstation));
                                 result = computers;
                                 break;
                             }
@@ -376,11 +375,11 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                             if (LogonData.IsFeatureSupportedByUserManagementServer(
                                 "Privileged Actions"))
                             {
-                                tableDescriptor.HeaderText = Mivotor.Torrerix.UserInterface.DiscoveryControls.Properties.Resources.ServiceDetailPrivilegedActions;
+                                tableDescriptor.HeaderText = Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties.Resources.ServiceDetailPrivilegedActions;
                             }
                             else
                             {
-                                tableDescriptor.HeaderText = Mivotor.Torrerix.UserInterface.DiscoveryControls.Properties.Resources.ServiceDetailCommentRequired;
+                                tableDescriptor.HeaderText = Mivotor.Chromeleon.UserInterface.DiscoveryControls.Properties.Resources.ServiceDetailCommentRequired;
                             }
                         }
 
@@ -526,7 +525,7 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
                         // IsGridLoaded is set before the event fires, so handlers see the grid as
                         // loaded.
                         this.IsGridLoaded = true;
-                        this.fk.Fire(this, EventArgs.Empty);
+                        this.GridLoaded.Fire(this, EventArgs.Empty);
                     }
                 });
             }
@@ -720,22 +719,22 @@ namespace Mivotor.Torrerix.UserInterface.DiscoveryControls
             {
                 add
                 {
-                    EventHandler<EventArgs> gridSelectedRecordsChanged = this.fl;
+                    EventHandler<EventArgs> gridSelectedRecordsChanged = this.m_GridSelectedRecordsChanged;
                     EventHandler<EventArgs> eventHandler;
                     do
                     {
                         eventHandler = gridSelectedRecordsChanged;
-                        gridSelectedRecordsChanged = System.Threading.Interlocked.CompareExchange(ref this.fl, (EventHandler<EventArgs>)System.Delegate.Combine(eventHandler, value), eventHandler);
+                        gridSelectedRecordsChanged = System.Threading.Interlocked.CompareExchange(ref this.m_GridSelectedRecordsChanged, (EventHandler<EventArgs>)System.Delegate.Combine(eventHandler, value), eventHandler);
                     } while (gridSelectedRecordsChanged != eventHandler);
                 }
                 remove
                 {
-                    EventHandler<EventArgs> gridSelectedRecordsChanged = this.fl;
+                    EventHandler<EventArgs> gridSelectedRecordsChanged = this.m_GridSelectedRecordsChanged;
                     EventHandler<EventArgs> eventHandler;
                     do
                     {
                         eventHandler = gridSelectedRecordsChanged;
-                        gridSelectedRecordsChanged = System.Threading.Interlocked.CompareExchange(ref this.fl, (EventHandler<EventArgs>)System.Delegate.Remove(eventHandler, value), eventHandler);
+                        gridSelectedRecordsChanged = System.Threading.Interlocked.CompareExchange(ref this.m_GridSelectedRecordsChanged, (EventHandler<EventArgs>)System.Delegate.Remove(eventHandler, value), eventHandler);
                     } while (gridSelectedRecordsChanged != eventHandler);
                 }
             }

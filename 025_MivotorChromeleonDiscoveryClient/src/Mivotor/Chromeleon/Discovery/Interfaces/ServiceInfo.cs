@@ -47,6 +47,21 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		{
 		}
 
+		/// <summary>A service with no data of its own.</summary>
+		public ServiceInfo(string name, string address)
+			: this(name, address, null)
+		{
+		}
+
+		/// <summary>A service with its registration, version and organizational unit.</summary>
+		public ServiceInfo(string name, string address, bool registered, string version, string orgUnit)
+			: this(name, address, null)
+		{
+			Registered = registered;
+			Version = version;
+			OrgUnit = orgUnit;
+		}
+
 		public ServiceInfo(string name, string address, XElement serviceData)
 		{
 			m_Name = name;
@@ -68,6 +83,9 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		[DataMember] public string OrgUnit { get; set; }
 		[DataMember] public bool Registered { get; set; }
 		[DataMember] public string Version { get; set; }
+
+		/// <summary>The user working with the service (a console's or an instrument's user).</summary>
+		[DataMember] public string User { get; set; }
 		[DataMember] public string BindingVersions { get; set; }
 		[DataMember] public Addressing.CertificateVersions CertificateVersions { get; set; }
 

@@ -31,6 +31,12 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		ReservedForInternalTestPurposesOnly2,
 		DataSourceHost,
 		/// <summary>A Chromeleon 6 (legacy) data source served by a data vault server.</summary>
-		DataV6Service
+		DataV6Service,
+		/// <summary>The software updater service of a computer.</summary>
+		Updater,
+		/// <summary>The print service of a computer.</summary>
+		PrintServer,
+		/// <summary>A printer that a print service offers.</summary>
+		Printer
 	}
 }
