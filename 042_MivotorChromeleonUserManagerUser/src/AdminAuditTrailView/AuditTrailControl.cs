@@ -8,7 +8,6 @@ using System.ServiceModel;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Data.AdminAuditTrail;
 using Mivotor.Chromeleon.UserManager.UserInterface.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ProgressControls;
@@ -24,7 +23,6 @@ using Mivotor.DiffModule.UI.Report.GridReporter;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Mivotor.Chromeleon.Common.DataStructures;
 
 namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
 {
@@ -412,7 +410,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
 
 		    if (Context != null) { 
 		        // show include login events for features "logon history" and "audit trail" 
-		        if(Context.ReportType == ReportType.LOGON_HISTORY || Context.ReportType == ReportType.AUDIT_TRAIL) {
+		        if(Context.ReportType == ReportType.LOGON_HISTORY || Context.ReportType == ReportType.AuditTrail) {
 		            // The logon field reads "included" only when a slot of category "Logon" is
 		            // present.
 		            bool emptySlotExists = Slots.Any(c => c.Category.Equals("Logon"));

@@ -11,6 +11,19 @@ namespace Mivotor.DiffModule.UI.Report
         DiscoveryManagerInstrumentControllers,
         DiscoveryManagerInstruments,
         DiscoveryManagerPrinters,
+        AuditTrail,
+        AuditTrailDataVaultManagement,
+        AuditTrailDiscovery,
+        AuditTrailEWorkflowTags,
+        AuditTrailGlobalPolicies,
+        AuditTrailInstrumentConfiguration,
+        AuditTrailOrgUnitSummary,
+        AuditTrailStation,
+        AuditTrailUserManagement,
+        /// <summary>The logon history (logons and logoffs of users).</summary>
+        LOGON_HISTORY,
+        /// <summary>The records of the user management's audit trail slots.</summary>
+        UM_SLOT_LOG,
     }
 
     /// <summary>The file format a report is written in.</summary>

@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				{
 					// The filter uses the non-qualified host name with Like, so records stored
 					// under the short computer name are matched.
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Computer", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForStations)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Computer", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.Station)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Station", orgUnitGuid) }
@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				{
 					// Data vault management records are filtered on the Server field, not Computer
 					// as in the station view.
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForDataVault)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.DataVaultManagement)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Data Vault Management", orgUnitGuid) }
@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 				}
 				else
 				{
-					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.ForInstrumentConfigurationManager)
+					var context = new FilteredAuditTrailViewContext(new AdminAuditTrailCustomFieldCondition("Server", false, AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase, hostName), AuditTrailViewContext.ViewerContextType.InstrumentConfiguration)
 					{
 						Name = tabName,
 						Slots = new[] { new AdminAuditTrailSlot("Instrument Configuration Manager", orgUnitGuid) }
@@ -212,7 +212,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			{
 				// One slot is opened per org unit the user may see, so the trail covers every
 				// visible org unit in a single view.
-				var context = new AuditTrailViewContext(AuditTrailViewContext.ViewerContextType.ForDomainResources)
+				var context = new AuditTrailViewContext(AuditTrailViewContext.ViewerContextType.Discovery)
 				              {
 					              Name = tabName,
 					              Slots =

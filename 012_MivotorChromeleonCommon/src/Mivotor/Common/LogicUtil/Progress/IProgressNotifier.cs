@@ -10,6 +10,6 @@ namespace Mivotor.Common.LogicUtil.Progress
         /// <summary>
         /// Reports the percentage done and, where not null, a text for the current step.
         /// </summary>
-        void UpdateProgress(int percent, string text);
+        void UpdateProgress(double percent, string text);
     }
 }

@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.UserManager.UserInterface.Properties;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.UserManager.UserInterface.Properties;
 using Mivotor.DiffModule.Engine;
 using Mivotor.DiffModule.UI;
 using Mivotor.DiffModule.UI.Report;
 
-namespace Mivotor.Torrerix.UserManager.UserInterface.AdminAuditTrailView
+namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
 {
   public class DetailsForm : Form
   {
