@@ -2,6 +2,9 @@
 // (Syncfusion.Tools.Windows): themed tab control, tab page and context menu. Here the plain Windows Forms
 // controls; the theme settings are kept but draw nothing of their own.
 using System;
+using System.Runtime.CompilerServices;
+using System.Linq;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -63,20 +66,24 @@ namespace Syncfusion.Windows.Forms.Tools
                     return;
                 }
                 m_Owner = owner;
+                // The pages' order as the control had them when a tab was first hidden: a page shown
+                // again goes back among the shown ones in that order.
+                List<TabPage> order = s_Orders.GetValue(owner, control => control.TabPages.Cast<TabPage>().ToList());
                 if (!value && Parent == owner)
                 {
-                    m_Index = owner.TabPages.IndexOf(this);
                     owner.TabPages.Remove(this);
                 }
                 else if (value && Parent != owner)
                 {
-                    owner.TabPages.Insert(Math.Min(Math.Max(m_Index, 0), owner.TabPages.Count), this);
+                    int position = order.IndexOf(this);
+                    int index = owner.TabPages.Cast<TabPage>().Count(page => order.IndexOf(page) < position);
+                    owner.TabPages.Insert(index, this);
                 }
             }
         }
 
+        private static readonly ConditionalWeakTable<TabControl, List<TabPage>> s_Orders = new ConditionalWeakTable<TabControl, List<TabPage>>();
         private TabControl m_Owner;
-        private int m_Index;
     }
 
     /// <summary>Tab renderer of the Office 2007 look (a TabControlAdv.TabStyle value).</summary>

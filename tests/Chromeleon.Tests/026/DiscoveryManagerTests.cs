@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
+using Mivotor.Common.Utilities;
+using Record = Syncfusion.Grouping.Record;
+using Syncfusion.Windows.Forms.Grid.Grouping;
+using Xunit;
+
+namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
+{
+    /// <summary>
+    /// The discovery manager as the shell opens it (its form loaded from Mivotor.DiscoveryControls.dll by type name),
+    /// on the tests' discovery location in memory with the administrator logged on.
+    /// </summary>
+    public class DiscoveryManagerTests
+    {
+        private static readonly string s_Host = Dns.GetHostName();
+
+        private static void Publish(ServiceType type, ServiceInfo service)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(type, new[] { service }), result =>
+                {
+                    result.CheckAsyncResult(() => { }, e => error = e);
+                    done.Set();
+                });
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "publishing never completed");
+            }
+            Assert.Null(error);
+        }
+
+        private static ServiceInfo Service(string name, string path, params XElement[] data)
+        {
+            var node = ServiceInfo.CreateServiceDataNode(true, "7.3");
+            node.Add(data);
+            return new ServiceInfo(name, "net.tcp://" + s_Host + ":1325/" + path, node);
+        }
+
+        /// <summary>Shows the form modally (as the shell does) until <paramref name="done"/> holds for it, then closes it.</summary>
+        private static void ShowUntil(Form form, Func<bool> done)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            DateTime end = DateTime.Now.AddSeconds(60);
+            timer.Tick += (sender, e) =>
+            {
+                if (done() || DateTime.Now > end)
+                {
+                    timer.Stop();
+                    form.Close();
+                }
+            };
+            form.Shown += (sender, e) => timer.Start();
+            form.ShowDialog();
+            timer.Dispose();
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static List<string> Column(GridGroupingControl grid, string column)
+        {
+            return grid.Table.Records.Cast<Record>().Select(record => Convert.ToString(record.GetValue(column))).ToList();
+        }
+
+        [Fact]
+        public void ManagerFormShowsTheResourcesOfTheDiscoveryLocation()
+        {
+            using (var vault = new DataVault())
+            using (vault.OpenCache())
+            {
+                Publish(ServiceType.InstrumentServer, Service(s_Host, "InstrumentServer"));
+                Publish(ServiceType.Instrument, Service("GC7890", "GC7890"));
+                Publish(ServiceType.Instrument, Service("ICS6000", "ICS6000"));
+                Publish(ServiceType.Client, Service("Console-" + s_Host, "Console", new XElement("SessionId", "4711")));
+
+                string location = Path.Combine(Path.GetDirectoryName(typeof(DiscoveryManagerTests).Assembly.Location), "Mivotor.DiscoveryControls.dll");
+                Type formType = Assembly.LoadFrom(location).GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm", true);
+                List<string> allNames = null, allTypes = null, instruments = null, consoleSessions = null;
+                using (var form = (Form)Activator.CreateInstance(formType))
+                {
+                    var manager = Field<UserControl>(form, "m_DiscoveryManager");
+                    var grid = Field<GridGroupingControl>(manager, "m_GridAllResources");
+                    var instrumentGrid = Field<GridGroupingControl>(manager, "m_GridInstruments");
+                    var consoleGrid = Field<GridGroupingControl>(manager, "m_GridConsoles");
+                    var tabs = Field<TabControl>(manager, "m_TabControlAdv");
+                    // The tab of all resources shows first; the user then turns to the instruments and to the consoles.
+                    ShowUntil(form, () =>
+                    {
+                        if (grid.Table.Records.Count >= 4 && tabs.SelectedTab == grid.Parent)
+                        {
+                            allNames = Column(grid, "Name");
+                            allTypes = Column(grid, "ResourceType");
+                            tabs.SelectedTab = (TabPage)instrumentGrid.Parent;
+                        }
+                        else if (instrumentGrid.Table.Records.Count >= 2 && tabs.SelectedTab == instrumentGrid.Parent)
+                        {
+                            instruments = Column(instrumentGrid, "Name");
+                            tabs.SelectedTab = (TabPage)consoleGrid.Parent;
+                        }
+                        else if (consoleGrid.Table.Records.Count >= 1 && tabs.SelectedTab == consoleGrid.Parent)
+                        {
+                            consoleSessions = Column(consoleGrid, "SessionId");
+                        }
+                        return consoleSessions != null;
+                    });
+                }
+
+                Assert.NotNull(allNames);
+                Assert.Equal(new[] { s_Host, "GC7890", "ICS6000", "Console-" + s_Host }.OrderBy(n => n), allNames.OrderBy(n => n));
+                Assert.Equal(new[] { "Console", "Instrument", "Instrument", "Instrument controller" }, allTypes.OrderBy(n => n));
+                Assert.NotNull(instruments);
+                Assert.Equal(new[] { "GC7890", "ICS6000" }, instruments.OrderBy(n => n));
+                Assert.Equal(new[] { "4711" }, consoleSessions);
+            }
+        }
+    }
+}
