@@ -50,6 +50,8 @@ namespace Chromeleon.Tests.Layout
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
             "SequenceArrangementDialog", "FullDateTimePicker",
+            "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -271,6 +273,33 @@ namespace Chromeleon.Tests.Layout
                 Open("FileSearchForm", (Form)Activator.CreateInstance(typeof(Brimerel.DataImporter.ImportUI.FileSearchForm), true));
                 Open("SequenceArrangementDialog", new Brimerel.DataImporter.ImportUI.SequenceArrangementDialog(
                     new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
+            }
+
+            // the discovery manager (026) on the tests' discovery location in memory, the administrator logged on: the manager
+            // form once its first resources are shown (its loading panel covers the manager until then), its dialogs and views
+            using (new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                var discovery = Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance;
+                using (var managerForm = new Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm())
+                {
+                    managerForm.StartPosition = FormStartPosition.Manual;
+                    managerForm.Show();
+                    var loading = (Control)typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).GetField("m_PanelLoading", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(managerForm);
+                    for (DateTime end = DateTime.Now.AddSeconds(30); loading.Visible && DateTime.Now < end; System.Threading.Thread.Sleep(50))
+                        Application.DoEvents();
+                    Check(managerForm, "ManagerForm");
+                    managerForm.Close();
+                }
+                Open("DiscoveryConnectionProgressDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionProgressDialog());
+                Open("DiscoveryConnectionControl", Host(new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionControl()));
+                Open("LocatorForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocatorForm());
+                Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
+                Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
+                Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
+                // which mono validates again, without end)
+                Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
+                    new[] { new Mivotor.Chromeleon.Common.PrintServer.PrinterInfo { Name = "Printer1", Status = "Ready" } }, "Printer1", "Lab printer", "server", "Lab"));
             }
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
