@@ -52,6 +52,7 @@ namespace Chromeleon.Tests.Layout
             "SequenceArrangementDialog", "FullDateTimePicker",
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
             "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -129,6 +130,14 @@ namespace Chromeleon.Tests.Layout
                 Check(form, what);
                 form.Close();
             }
+        }
+
+        /// <summary>An audit trail record's details as the audit trail writes them: a root object with one property.</summary>
+        private static Mivotor.Common.Serialization.IBaseNode AuditTrailNode(string value)
+        {
+            var writer = new Mivotor.Common.Serialization.Implementation.CmUnifiedDataWriter();
+            writer.Target.AddSubObject("Root", "Root", "chrom://").WriteProperty("Value", value);
+            return writer.RootNode;
         }
 
         /// <summary>A control on a form of its own size, filling it.</summary>
@@ -300,6 +309,15 @@ namespace Chromeleon.Tests.Layout
                 // which mono validates again, without end)
                 Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
                     new[] { new Mivotor.Chromeleon.Common.PrintServer.PrinterInfo { Name = "Printer1", Status = "Ready" } }, "Printer1", "Lab printer", "server", "Lab"));
+
+                // the audit trail views the discovery manager opens (042): a station audit trail, and the details of a record
+                // compared with its previous version
+                Open("AuditTrailForm", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailForm(
+                    new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext(
+                        Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext.ViewerContextType.Station)));
+                Open("DetailsForm (audit trail)", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.DetailsForm(
+                    new Mivotor.DiffModule.Engine.UnifiedXmlDiffDocument(AuditTrailNode("1"), AuditTrailNode("2"), Mivotor.DiffModule.Engine.ComparisonType.Textual),
+                    null, null, true));
             }
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
