@@ -126,5 +126,76 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
                 Assert.Equal(new[] { "4711" }, consoleSessions);
             }
         }
+
+        /// <summary>
+        /// Removing an instrument controller takes its instruments (and only its) out of the grids; rolling back brings them
+        /// back; applying the removal unpublishes them from the discovery location.
+        /// </summary>
+        private static Record Controller(GridGroupingControl grid)
+        {
+            return grid.Table.Records.Cast<Record>().Single(record => Convert.ToString(record.GetValue("ResourceType")) == "Instrument controller");
+        }
+
+        [Fact]
+        public void RemovedControllerTakesItsInstrumentsAlongUntilRolledBackAndApplyingUnpublishesThem()
+        {
+            using (var vault = new DataVault())
+            using (vault.OpenCache())
+            {
+                Publish(ServiceType.InstrumentServer, Service(s_Host, "InstrumentServer"));
+                Publish(ServiceType.Instrument, Service("GC7890", "GC7890"));
+                Publish(ServiceType.Instrument, Service("ICS6000", "ICS6000"));
+                Publish(ServiceType.Instrument, new ServiceInfo("LC3000", "net.tcp://otherhost:1325/LC3000", ServiceInfo.CreateServiceDataNode(true, "7.3")));
+
+                List<string> afterRemove = null, afterRollBack = null, allAfterRemove = null;
+                bool applied = false;
+                using (var form = new ManagerForm())
+                {
+                    var manager = Field<DiscoveryManager>(form, "m_DiscoveryManager");
+                    var tabs = Field<TabControl>(manager, "m_TabControlAdv");
+                    var instruments = Field<GridGroupingControl>(manager, "m_GridInstruments");
+                    var all = Field<GridGroupingControl>(manager, "m_GridAllResources");
+                    var remove = Field<ToolStripButton>(form, "m_ButtonRemove");
+                    var rollBack = Field<ToolStripButton>(form, "m_ButtonRollBack");
+                    int step = 0;
+                    ShowUntil(form, () =>
+                    {
+                        switch (step)
+                        {
+                            case 0: // the user looks at all resources, then at the instruments
+                                if (all.Table.Records.Count < 4)
+                                    return false;
+                                tabs.SelectedTab = (TabPage)instruments.Parent;
+                                step = instruments.Table.Records.Count < 3 ? 0 : 2;
+                                return false;
+                            case 2: // turns back to all resources (the controllers' own tab is hidden), selects the controller and removes it
+                                tabs.SelectedTab = (TabPage)all.Parent;
+                                all.Table.SelectedRecords.Add(Controller(all));
+                                remove.PerformClick();
+                                afterRemove = Column(instruments, "Name");
+                                allAfterRemove = Column(all, "Name");
+                                rollBack.PerformClick();
+                                afterRollBack = Column(instruments, "Name");
+                                step = 1;
+                                return false;
+                            case 1: // removes it again and applies the removal
+                                all.Table.SelectedRecords.Clear();
+                                all.Table.SelectedRecords.Add(Controller(all));
+                                remove.PerformClick();
+                                applied = manager.Apply(false);
+                                return true;
+                        }
+                        return true;
+                    });
+                }
+
+                Assert.Equal(new[] { "LC3000" }, afterRemove);
+                Assert.Equal(new[] { "LC3000" }, allAfterRemove);
+                Assert.Equal(new[] { "GC7890", "ICS6000", "LC3000" }, afterRollBack.OrderBy(n => n));
+                Assert.True(applied);
+                Assert.Empty(DiscoveryAccess.Instance.GetServices(ServiceType.InstrumentServer));
+                Assert.Equal(new[] { "LC3000" }, DiscoveryAccess.Instance.GetServices(ServiceType.Instrument).Select(service => service.Name));
+            }
+        }
     }
 }

@@ -239,7 +239,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
     private void OnReport(object sender, EventArgs e)
     {
-
+      m_DiscoveryManager.ExecuteAction(DiscoveryManager.SupportedAction.GenerateReport);
     }
 
     private void OnManageDataVaults(object sender, EventArgs e)
