@@ -40,6 +40,32 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
             Assert.Null(error);
         }
 
+        /// <summary>
+        /// Unpublishes the resources other tests left on the location (it lives as long as the process), so that a test's
+        /// grids show what it published.
+        /// </summary>
+        private static void ClearLocation()
+        {
+            foreach (ServiceType type in new[] { ServiceType.InstrumentServer, ServiceType.Instrument, ServiceType.Client, ServiceType.DataServer,
+                ServiceType.DataVault, ServiceType.Workstation, ServiceType.Updater, ServiceType.PrintServer, ServiceType.Printer })
+            {
+                List<ServiceInfo> services = DiscoveryAccess.Instance.GetServices(type).ToList();
+                if (services.Count == 0)
+                    continue;
+                Exception error = null;
+                using (var done = new ManualResetEvent(false))
+                {
+                    DiscoveryAccess.Instance.UnpublishAsync(new ServiceConnectionInfo(type, services), result =>
+                    {
+                        result.CheckAsyncResult(() => { }, e => error = e);
+                        done.Set();
+                    });
+                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "unpublishing never completed");
+                }
+                Assert.Null(error);
+            }
+        }
+
         private static ServiceInfo Service(string name, string path, params XElement[] data)
         {
             var node = ServiceInfo.CreateServiceDataNode(true, "7.3");
@@ -81,6 +107,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
             using (var vault = new DataVault())
             using (vault.OpenCache())
             {
+                ClearLocation();
                 Publish(ServiceType.InstrumentServer, Service(s_Host, "InstrumentServer"));
                 Publish(ServiceType.Instrument, Service("GC7890", "GC7890"));
                 Publish(ServiceType.Instrument, Service("ICS6000", "ICS6000"));
@@ -142,6 +169,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
             using (var vault = new DataVault())
             using (vault.OpenCache())
             {
+                ClearLocation();
                 Publish(ServiceType.InstrumentServer, Service(s_Host, "InstrumentServer"));
                 Publish(ServiceType.Instrument, Service("GC7890", "GC7890"));
                 Publish(ServiceType.Instrument, Service("ICS6000", "ICS6000"));
