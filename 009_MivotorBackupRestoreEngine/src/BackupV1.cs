@@ -163,7 +163,8 @@ namespace Mivotor.BackupRestore.Engine
         {
             // Items are looked up through a fresh ItemCache for each run, and it is discarded when
             // the scope ends.
-            using (new CacheScope(new ItemCache()))
+            using (var cache = new ItemCache())
+            using (new CacheScope(cache))
             {
                 ItemCache.IsUnitTest = m_IsUnitTest;
                 try
@@ -224,7 +225,8 @@ namespace Mivotor.BackupRestore.Engine
         private void CreateBackupToFile()
         {
             RaiseEventBackupStarted(m_BackupFileName);
-            using (new CacheScope(new ItemCache()))
+            using (var cache = new ItemCache())
+            using (new CacheScope(cache))
             {
                 ItemCache.IsUnitTest = m_IsUnitTest;
                 try

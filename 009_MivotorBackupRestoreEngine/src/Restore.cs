@@ -231,7 +231,8 @@ namespace Mivotor.BackupRestore.Engine
             {
                 if (ownCache)
                 {
-                    using (new CacheScope(new ItemCache()))
+                    using (var cache = new ItemCache())
+                    using (new CacheScope(cache))
                     {
                         ItemCache.IsUnitTest = m_IsUnitTest;
                         RestoreDataItems();

@@ -1860,7 +1860,14 @@ namespace Mivotor.BackupRestore.Engine
                 try
                 {
                     AccessCheck.CheckPrivilege(dataItem, IsKnownType(node, typeof(Procedure)) ? "DeleteEWorkflow" : "DeleteSequence");
-                    dataItem.Delete();
+                    // The item lists of the data layer keep a deleted item's name until its
+                    // transaction commits, so the deletion is committed before the replacement is
+                    // added.
+                    using (var scope = new CacheTransactionScope(TransactionScopeOption.RequiresNew))
+                    {
+                        dataItem.Delete();
+                        scope.Complete();
+                    }
                 }
                 catch (Chromeleon.Common.UserManagement.Core.MissingPrivilegeException ex)
                 {

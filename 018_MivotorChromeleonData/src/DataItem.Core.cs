@@ -754,7 +754,18 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         internal virtual void OnCommitted()
         {
+            bool deleted = Deleted;
             CommitStatus();
+            if (deleted && m_Parent != null)
+            {
+                // A stored deletion takes the item out of its parent's children.
+                var list = ((ChildCollection)m_Parent.Children).GetList(GetType(), ParentRelation);
+                int index = list.IndexOf(this);
+                if (list.RemoveInternal(this))
+                {
+                    list.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+                }
+            }
             EventHandler<DataItemCommittedEventArgs> handler = Committed;
             if (handler != null)
             {

@@ -120,5 +120,37 @@ namespace Mivotor.BackupRestore.Engine.Tests
                 Assert.Equal(Values.Select(v => v / 10), Points(sequence, "Blank"));
             }
         }
+
+        /// <summary>
+        /// Restored where it was backed up from, the archive's sequence meets the changed one: "Yes"
+        /// replaces it, "No" keeps it (the folder is kept either way).
+        /// </summary>
+        [Theory]
+        [InlineData(OverwriteActions.Yes, "Blank")]
+        [InlineData(OverwriteActions.No, "Blank 2")]
+        public void ARestoreOverAnExistingSequence_FollowsTheOverwriteOption(OverwriteActions overwrite, string blankName)
+        {
+            Uri samples = CreateSamples();
+            string file = BackUp(samples);
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<IParentItem>(samples).Children.OfType<ISequence>().Single();
+                sequence.Injections.Cast<IInjection>().Single(i => i.Name == "Blank").Name = "Blank 2";
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                RestoreInto(file, m_Vault.Url, overwrite);
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var folder = ItemCache.GetItem<IParentItem>(m_Vault.Url).Children.OfType<ISubFolder>().Single(f => f.Name == "Samples");
+                var sequence = folder.Children.OfType<ISequence>().Single();
+                Assert.Equal(new[] { blankName, "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
+            }
+        }
     }
 }
