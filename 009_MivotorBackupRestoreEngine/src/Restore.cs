@@ -316,6 +316,7 @@ namespace Mivotor.BackupRestore.Engine
 
         private void AddRestoreItems(XmlNode parentNode, Uri destinationUri, RestoreItems restoreItems)
         {
+            destinationUri = destinationUri ?? InMemoryFolderUri;
             foreach (XmlNode node in parentNode.ChildNodes)
             {
                 Uri url;
@@ -346,23 +347,35 @@ namespace Mivotor.BackupRestore.Engine
             return position < 0 ? string.Empty : trimmed.Substring(0, position);
         }
 
-        /// <summary>The folder of the URL in the tree below <paramref name="folder"/> (itself included); null where there is none.</summary>
+        /// <summary>The destination of the items restored into a folder in memory, which has no URL.</summary>
+        private static readonly Uri InMemoryFolderUri = new Uri("chrom://localhost/InMemory");
+
+        /// <summary>
+        /// The folder of the URL in the tree below <paramref name="folder"/> (itself included), found
+        /// by the names of the URL's segments below the folder's (a folder in memory has none);
+        /// null where there is none.
+        /// </summary>
         internal static IParentItem GetParentFolder(IParentItem folder, Uri parentUri)
         {
-            if (SameUri(folder.Url, parentUri))
+            var root = (folder.Url ?? InMemoryFolderUri).AbsoluteUri.TrimEnd('/');
+            var path = parentUri.AbsoluteUri.TrimEnd('/');
+            if (!string.Equals(path, root, StringComparison.OrdinalIgnoreCase) && !path.StartsWith(root + "/", StringComparison.OrdinalIgnoreCase))
             {
-                return folder;
+                return null;
             }
 
-            return folder.Children.OfType<IFolder>()
-                .Select(child => GetParentFolder(child, parentUri))
-                .FirstOrDefault(found => found != null);
-        }
+            var current = folder;
+            foreach (var segment in path.Substring(root.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var name = Uri.UnescapeDataString(segment);
+                current = current.Children.OfType<IFolder>().FirstOrDefault(child => child.Name == name);
+                if (current == null)
+                {
+                    return null;
+                }
+            }
 
-        private static bool SameUri(Uri left, Uri right)
-        {
-            return left != null && right != null
-                   && string.Equals(left.AbsoluteUri.TrimEnd('/'), right.AbsoluteUri.TrimEnd('/'), StringComparison.OrdinalIgnoreCase);
+            return current;
         }
 
         /// <summary>

@@ -121,6 +121,23 @@ namespace Mivotor.BackupRestore.Engine.Tests
             }
         }
 
+        /// <summary>An archive is read into a folder in memory, as the report template pickers load their templates.</summary>
+        [Fact]
+        public void AnArchive_IsRestoredIntoAFolderInMemory()
+        {
+            string file = BackUp(CreateSamples());
+
+            using (m_Vault.OpenCache())
+            using (var restore = Restore.GetRestoreEngine(file))
+            {
+                var root = new SubFolder("root");
+                Assert.IsType<RestoreV1>(restore).RestoreToFolder(root);
+
+                var sequence = root.Children.OfType<ISubFolder>().Single(f => f.Name == "Samples").Children.OfType<ISequence>().Single();
+                Assert.Equal(Values, Points(sequence, "Standard"));
+            }
+        }
+
         /// <summary>
         /// Restored where it was backed up from, the archive's sequence meets the changed one: "Yes"
         /// replaces it, "No" keeps it (the folder is kept either way).
