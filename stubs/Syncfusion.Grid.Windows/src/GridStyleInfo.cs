@@ -28,6 +28,13 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridCellAppearance
+    {
+        Flat,
+        Raised,
+        Sunken,
+    }
+
     public enum GridDropDownStyle
     {
         Editable,
@@ -50,6 +57,12 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridBorder
     {
         public GridBorder()
+        {
+        }
+
+        /// <summary>A border of the style in the grid's line color.</summary>
+        public GridBorder(GridBorderStyle style)
+            : this(style, SystemColors.ControlLight)
         {
         }
 
@@ -92,6 +105,12 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>Space between a cell's border and its text.</summary>
+    public class GridCheckBoxCellInfo
+    {
+        /// <summary>Whether the check box keeps its value (this grid reads it from where it lives each time).</summary>
+        public bool CacheValues { get; set; } = true;
+    }
+
     public class GridMarginsInfo
     {
         public GridMarginsInfo()
@@ -378,6 +397,59 @@ namespace Syncfusion.Windows.Forms.Grid
                 return borders;
             }
             set { Set("Borders", value); }
+        }
+
+        /// <summary>Whether the cell keeps its values (this grid reads them from where they live each time).</summary>
+        public bool CacheValues
+        {
+            get { return Get("CacheValues", true); }
+            set { Set("CacheValues", value); }
+        }
+
+        /// <summary>The settings of a check box cell.</summary>
+        public GridCheckBoxCellInfo CheckBoxOptions
+        {
+            get
+            {
+                var options = Get<GridCheckBoxCellInfo>("CheckBoxOptions", null);
+                if (options == null)
+                {
+                    options = new GridCheckBoxCellInfo();
+                    m_Values["CheckBoxOptions"] = options;
+                }
+                return options;
+            }
+            set { Set("CheckBoxOptions", value); }
+        }
+
+        /// <summary>The space between the cell's border and its text.</summary>
+        public GridMarginsInfo TextMargins
+        {
+            get
+            {
+                var margins = Get<GridMarginsInfo>("TextMargins", null);
+                if (margins == null)
+                {
+                    margins = new GridMarginsInfo();
+                    m_Values["TextMargins"] = margins;
+                }
+                return margins;
+            }
+            set { Set("TextMargins", value); }
+        }
+
+        /// <summary>How text too long for the cell is cut.</summary>
+        public StringTrimming Trimming
+        {
+            get { return Get("Trimming", StringTrimming.EllipsisCharacter); }
+            set { Set("Trimming", value); }
+        }
+
+        /// <summary>How the cell's area is drawn (flat, raised or sunken).</summary>
+        public GridCellAppearance CellAppearance
+        {
+            get { return Get("CellAppearance", GridCellAppearance.Flat); }
+            set { Set("CellAppearance", value); }
         }
 
         public GridMarginsInfo BorderMargins

@@ -7,6 +7,8 @@ namespace Syncfusion.Windows.Forms
     public enum ButtonAppearance
     {
         Classic,
+        Office,
+        Gray,
         Office2007,
         Metro,
         ThemesOffice2007,
@@ -21,6 +23,7 @@ namespace Syncfusion.Windows.Forms
         Solid,
         Raised,
         Sunken,
+        Office,
     }
 
     public enum Office2007Theme
