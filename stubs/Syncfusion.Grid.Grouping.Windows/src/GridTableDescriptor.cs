@@ -494,9 +494,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowTreeLines { get; set; }
 
         public bool ShowTableIndent { get; set; }
-
-        /// <summary>Whether a record shows a preview row below it (kept as set; the stand-in shows none).</summary>
-        public bool ShowRecordPreviewRow { get; set; }
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>

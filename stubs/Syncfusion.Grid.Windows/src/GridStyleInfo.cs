@@ -105,12 +105,6 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>Space between a cell's border and its text.</summary>
-    public class GridCheckBoxCellInfo
-    {
-        /// <summary>Whether the check box keeps its value (this grid reads it from where it lives each time).</summary>
-        public bool CacheValues { get; set; } = true;
-    }
-
     public class GridMarginsInfo
     {
         public GridMarginsInfo()
@@ -423,28 +417,6 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>Whether the cell keeps its values (this grid reads them from where they live each time).</summary>
-        public bool CacheValues
-        {
-            get { return Get("CacheValues", true); }
-            set { Set("CacheValues", value); }
-        }
-
-        /// <summary>The settings of a check box cell.</summary>
-        public GridCheckBoxCellInfo CheckBoxOptions
-        {
-            get
-            {
-                var options = Get<GridCheckBoxCellInfo>("CheckBoxOptions", null);
-                if (options == null)
-                {
-                    options = new GridCheckBoxCellInfo();
-                    m_Values["CheckBoxOptions"] = options;
-                }
-                return options;
-            }
-            set { Set("CheckBoxOptions", value); }
-        }
-
         /// <summary>The space between the cell's border and its text.</summary>
         public GridMarginsInfo TextMargins
         {
