@@ -14,6 +14,7 @@ using Brimerel.TriPlusII.Views;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentHost;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls;
@@ -50,6 +51,8 @@ namespace Chromeleon.Tests.Layout
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
             "SequenceArrangementDialog", "FullDateTimePicker",
+            "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
+            "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
             "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
             "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
@@ -149,6 +152,11 @@ namespace Chromeleon.Tests.Layout
             return form;
         }
 
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
         private static void Call(object owner, string method, object argument)
         {
             owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new[] { argument });
@@ -159,6 +167,10 @@ namespace Chromeleon.Tests.Layout
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
             public Uri ApplicationUri { get { return null; } }
+            public string UniqueName { get { return Name; } }
+            public Progress Connection { get { return Progress.Ready; } }
+            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
+            public void ConnectAsync(object owner) { }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }
@@ -282,6 +294,38 @@ namespace Chromeleon.Tests.Layout
                 Open("FileSearchForm", (Form)Activator.CreateInstance(typeof(Brimerel.DataImporter.ImportUI.FileSearchForm), true));
                 Open("SequenceArrangementDialog", new Brimerel.DataImporter.ImportUI.SequenceArrangementDialog(
                     new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
+            }
+
+            // the custom variable manager on a vault of the tests, as the console shows it; its wizard as Add opens it, on the
+            // new variable page with each kind of variable, and on the page of the data vault's variables once they are read
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+            {
+                var dataSource = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url);
+                Open("CustomVariablesDialog", new CustomVariablesDialog(dataSource, CustomFieldContext.Global));
+                for (int kind = 0; kind <= 4; kind++)
+                {
+                    var wizard = new CustomVariablesWizard(new CustomVariablesContext
+                    {
+                        CustomFieldType = CustomFieldContext.Injection, ContainerType = CustomFieldContext.Global,
+                        DataSource = dataSource, FilteredFields = new Mivotor.Chromeleon.Data.CustomFieldCollection(),
+                    }) { EnableAllContextOptions = true, StartPosition = FormStartPosition.Manual };
+                    using (wizard)
+                    {
+                        wizard.Show();
+                        Application.DoEvents();
+                        var pages = (Syncfusion.Windows.Forms.Tools.WizardControl)Field(wizard, "m_WizardControl");
+                        ((RadioButton)Field(wizard, kind < 4 ? "m_RadioButtonNewCustomVariable" : "m_RadioButtonMasterList")).PerformClick();
+                        pages.NextButton.PerformClick();
+                        if (kind < 4)
+                            ((ComboBox)Field(Field(wizard, "m_CustomVariableControl"), "m_ComboBoxType")).SelectedIndex = kind;
+                        for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end && Field(Field(wizard, "m_CustomVariablesBrowser"), "m_WaitingPanel") is Control waiting && waiting.Visible;)
+                            Application.DoEvents();
+                        Application.DoEvents();
+                        Check(wizard, "CustomVariablesWizard (" + pages.SelectedWizardPage.Name + ", " + kind + ")");
+                        wizard.Close();
+                    }
+                }
             }
 
             // the discovery manager (026) on the tests' discovery location in memory, the administrator logged on: the manager
