@@ -17,7 +17,6 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.CheckedListView;
 using LidorSystems.IntegralUI.Lists;
 using LidorSystems.IntegralUI.Lists.Collections;
 using Syncfusion.Windows.Forms.Tools;

@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
-using Mivotor.FrameworkExtensions;
 
 namespace Mivotor.BackupRestore.UI {
     public partial class BackupProcedureForm : BaseForm {

@@ -16,7 +16,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.TreeListView;
 using Mivotor.Common.Utilities;
 using Extensions = Mivotor.BackupRestore.Engine.Extensions;
 

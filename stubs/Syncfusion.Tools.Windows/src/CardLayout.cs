@@ -13,6 +13,7 @@ namespace Syncfusion.Windows.Forms.Tools
     {
         Default,
         Fill,
+        SingleCard,
     }
 
     public class CardLayout : Component, ISupportInitialize

@@ -56,6 +56,14 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
+        public MonthCalendarAdv()
+        {
+            NoneButton.Click += (sender, e) => NoneButtonClick?.Invoke(this, e);
+        }
+
+        /// <summary>Raised when the None button is clicked.</summary>
+        public event EventHandler NoneButtonClick;
+
         public void BeginInit()
         {
         }
