@@ -16,6 +16,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface;
+using PrivilegedAction = Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
 using LidorSystems.IntegralUI.Lists;
 using LidorSystems.IntegralUI.Lists.Collections;
@@ -150,7 +151,7 @@ namespace Mivotor.BackupRestore.UI
                     m_ImageList.Images.Add(ItemTypeId.InstrumentMethod.ToString(), Resources.InstrumentMethod_16x16);
                     m_ImageList.Images.Add(ItemTypeId.ProcessingMethod.ToString(), Resources.ProcessingMethod_16x16);
                     m_ImageList.Images.Add(ItemTypeId.Signal.ToString(), Resources.Signal_16x16);
-                    m_ImageList.Images.Add(ItemTypeId.Query.ToString(), Resources.Query_16x16);
+                    m_ImageList.Images.Add(ItemTypeId.InjectionQuery.ToString(), Resources.Query_16x16);
                     m_ImageList.Images.Add(ItemTypeId.AuditTrail.ToString(), Resources.AuditTrail_16x16);
                     m_ImageList.Images.Add(ItemTypeId.ElectronicReport.ToString(), Resources.ElectronicReport_16x16);
                     m_ImageList.Images.Add(ItemTypeId.Injection.ToString(), Resources.InjectionBlank_16x16);
@@ -404,7 +405,7 @@ namespace Mivotor.BackupRestore.UI
             catch (Exception ex)
             {
                 // Any startup failure is reported and the dialog closes with Abort.
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.LogAndDialog, Resources.ErrorDuringInit);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Default, Resources.ErrorDuringInit);
                 DialogResult = DialogResult.Abort;
                 Close();
             }
@@ -486,7 +487,7 @@ namespace Mivotor.BackupRestore.UI
                         if (sequence != null)
                         {
                             IInjectionList lockedInjections =  sequence.Injections;
-                            showUnlockVersionsInfo = (lockedInjections.Any(x => x.SingleInjectionLocked && !excludeItemsUri.Contains(x.Url)));
+                            showUnlockVersionsInfo = (lockedInjections.Any<IInjection>(x => x.SingleInjectionLocked && !excludeItemsUri.Contains(x.Url)));
                             
                             if (showUnlockVersionsInfo)
                             {
@@ -566,7 +567,7 @@ namespace Mivotor.BackupRestore.UI
             // ReSharper disable once CatchAllClause
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.LogAndDialog);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Default);
                 DialogResult = DialogResult.Abort;
             }
 
@@ -749,7 +750,7 @@ namespace Mivotor.BackupRestore.UI
                             string imageExt = child.ItemType.ItemTypeId.ToString(); 
                             // Plain items use their file extension as image key; each new
                             // extension is added to the image list once.
-                            if (child.ItemType.ItemTypeId == ItemTypeId.Item)
+                            if (child.ItemType.ItemTypeId == ItemTypeId.AssociatedFile)
                             {
                                 string ext = Path.GetExtension(child.ItemName);
                                 if (!TreeImages.Images.ContainsKey(ext))
@@ -847,7 +848,7 @@ namespace Mivotor.BackupRestore.UI
             else // Leaf node
             {
                 string imageExt = wrapper.ItemType.ItemTypeId.ToString(); 
-                if (wrapper.ItemType.ItemTypeId == ItemTypeId.Item)
+                if (wrapper.ItemType.ItemTypeId == ItemTypeId.AssociatedFile)
                 {
                     string ext = Path.GetExtension(wrapper.ItemName);
                     if (!TreeImages.Images.ContainsKey(ext))

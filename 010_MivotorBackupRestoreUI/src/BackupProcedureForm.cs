@@ -76,7 +76,7 @@ namespace Mivotor.BackupRestore.UI {
             }
             catch (Exception ex) {
                 // Some fatal error occurred - Show the Exception to the user and abort dialog
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Critical,
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg,
                     Properties.Resources.ErrorDuringInit);
                 // Abort lets the caller tell an initialization failure from a user cancel.
                 DialogResult = DialogResult.Abort;
@@ -132,7 +132,7 @@ namespace Mivotor.BackupRestore.UI {
                             Hide();
 
                             // Perform the actual backup using the backup engine
-                            be.Start(BackupItems, backupFileDialog.FileName, authorizeResult.Comment, textBackupComment.Text.Trim(), compress: true);
+                            be.Start(BackupItems, backupFileDialog.FileName, authorizeResult.Comment, textBackupComment.Text.Trim());
 
                             if(progressForm.ShowDialog(Owner) != DialogResult.OK) {
                                 BackupFilePath = null;
@@ -143,12 +143,12 @@ namespace Mivotor.BackupRestore.UI {
                 }
             }
             catch (BackupEngineException ex) {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Critical);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 // An exception after the path was set leaves BackupFilePath holding it.
                 DialogResult = DialogResult.Abort;
             }
             catch (Exception ex) {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Critical);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 DialogResult = DialogResult.Abort;
             }
         }
@@ -174,7 +174,7 @@ namespace Mivotor.BackupRestore.UI {
         /// </summary>
         private void ShowHelp() {
             var helpManager = new HelpManager();
-            helpManager.DisplayTopicId(this, HelpTopics.Admin.BackupProcedureDialog);
+            helpManager.DisplayTopicId(this, HelpTopicId.BackupRestoreDialogProcedure);
         }
 
         /// <summary>

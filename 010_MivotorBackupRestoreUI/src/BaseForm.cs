@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Data.Exceptions;
 using log4net;
 
 namespace Mivotor.BackupRestore.UI

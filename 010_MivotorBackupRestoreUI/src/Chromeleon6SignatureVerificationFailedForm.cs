@@ -56,13 +56,13 @@ namespace Mivotor.BackupRestore.UI
 
         private void OnBtnSkipClick(object sender, EventArgs e)
         {
-            SignatureResult = FailedSignatureResult.Skip;
+            SignatureResult = FailedSignatureResult.SkipSequence;
             Close();
         }
 
         private void OnBtnCancelClick(object sender, EventArgs e)
         {
-            SignatureResult = FailedSignatureResult.Cancel;
+            SignatureResult = FailedSignatureResult.CancelImport;
             Close();
         }
 

@@ -46,7 +46,7 @@ namespace Mivotor.BackupRestore.UI
             catch (Exception ex)
             {
                 // Errors are reported silently, so the caller sees only the false result.
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Silent);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.SuppressAndContinue);
             }
 
             return false;

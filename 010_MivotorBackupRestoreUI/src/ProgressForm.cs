@@ -245,7 +245,7 @@ namespace Mivotor.BackupRestore.UI
         }
 
         /// <summary>
-        /// A Copy answer maps to OverWriting. Any other answer leaves DefaultAction as the engine
+        /// A Copy answer maps to Yes (overwrite), Skip to No. Any other answer leaves DefaultAction as the engine
         /// supplied it. ApplyForAll is always copied, so the engine can reuse the choice for later
         /// conflicts.
         /// </summary>
@@ -255,11 +255,11 @@ namespace Mivotor.BackupRestore.UI
             var conflictResult = ResolveDuplicateConflict(e.DataItem.Url, conflictResolver);
             if (conflictResult == ConflictResult.Copy)
             {
-                e.OverwriteOptions.DefaultAction = OverwriteActions.OverWriting;
+                e.OverwriteOptions.DefaultAction = OverwriteActions.Yes;
             }
             else if (conflictResult == ConflictResult.Skip)
             {
-                e.OverwriteOptions.DefaultAction = OverwriteActions.Skip;
+                e.OverwriteOptions.DefaultAction = OverwriteActions.No;
             }
             else if (conflictResult == ConflictResult.Cancel)
             {

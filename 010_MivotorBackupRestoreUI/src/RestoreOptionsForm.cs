@@ -15,6 +15,7 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
+using PrivilegedAction = Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 using Extensions = Mivotor.BackupRestore.Engine.Extensions;
@@ -196,7 +197,7 @@ namespace Mivotor.BackupRestore.UI
                 }
                 catch (Exception ex)
                 {
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
                     // Setting DialogResult on a modal form closes it, so a failed load ends the
                     // dialog.
                     DialogResult = DialogResult.Abort;
@@ -324,9 +325,9 @@ namespace Mivotor.BackupRestore.UI
                     Hide();
 
                     // Perform the restore
-                    var overwriteOptions = new OverwriteOptions(OverwriteActions.SaveAllVersions, false);
-                    // Every version of an overwritten item is kept, and errors are put to the
-                    // user; the authorization comment goes to the engine.
+                    var overwriteOptions = new OverwriteOptions(OverwriteActions.Ask, false);
+                    // Each item that exists already, and each error, is put to the user; the
+                    // authorization comment goes to the engine.
                     restore.Start(restoreItems, overwriteOptions, authorizeRestoreResult.Comment, true, excludeItems, new ErrorOptions(ErrorActions.Ask, false));
 
 
@@ -342,7 +343,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
                 DialogResult = DialogResult.Abort;
             }
         }
@@ -361,7 +362,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -379,7 +380,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -445,7 +446,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -627,7 +628,7 @@ namespace Mivotor.BackupRestore.UI
                         IDataItem reloadItem = ItemCache.GetItem(uri);
                         if (reloadItem != null)
                         {
-                            reloadItem.Reload(ItemReloadOptions.Reload);
+                            reloadItem.Reload(ItemReloadOptions.Recursive);
                         }
                     }
                 }

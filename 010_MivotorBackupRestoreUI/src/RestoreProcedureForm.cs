@@ -282,7 +282,7 @@ namespace Mivotor.BackupRestore.UI
 
 				// Used unchanged when the target is not in the item cache: no authorization prompt
 				// is shown and the comment passed to Start comes from this default result.
-				PrivilegedActionResult restoreResult = new PrivilegedActionResult(true);
+				PrivilegedActionResult restoreResult = new PrivilegedActionResult(true, null, null);
 
 				// if our target is a datasource (or a subfolder of the datasource), then 
 				// we might need to get a comment because a comment-on-save-datasource dialog might pop up later.
@@ -311,8 +311,8 @@ namespace Mivotor.BackupRestore.UI
 					// modal to the owner instead.
 					Hide(); // hide this dialog, will be shown when restore is completed
 
-					var options = new OverwriteOptions(OverwriteActions.stop, false);
-					var errorOptions = new ErrorOptions(ErrorActions.stop, false);
+					var options = new OverwriteOptions(OverwriteActions.Cancel, false);
+					var errorOptions = new ErrorOptions(ErrorActions.Abort, false);
 					restore.Start(RestoreItems, options, restoreResult.Comment, true, null, errorOptions);
 
 					// If the finish handler already ran on this thread during Start, its Close
@@ -677,7 +677,7 @@ namespace Mivotor.BackupRestore.UI
                         var item = ItemCache.GetItem(folderUri);
                         if (item != null)
                         {
-                            item.Reload(ItemReloadOptions.InfoOnly);
+                            item.Reload(ItemReloadOptions.None);
                         }
                     }
                 }

@@ -26,5 +26,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         TakeOffline,
         [ResourceDescription("CopyAction", typeof(Properties.Resources))]
         Copy,
+        [ResourceDescription("LoadAction", typeof(Properties.Resources))]
+        Load,
     }
 }

@@ -1,0 +1,24 @@
+using System.Drawing;
+using System.Windows.Forms.VisualStyles;
+
+namespace Mivotor.Common.Controls
+{
+    /// <summary>
+    /// Drawing of images over others (such as the shortcut arrow over an item's icon).
+    /// </summary>
+    public static class ImageHelper
+    {
+        /// <summary>
+        /// Draws the image at the left edge of the rectangle, at its top, middle or bottom, in its
+        /// own size (clipped to the rectangle).
+        /// </summary>
+        public static void DrawImage(Graphics graphics, Rectangle rectangle, Image image, VerticalAlignment alignment)
+        {
+            int top = alignment == VerticalAlignment.Top ? rectangle.Top
+                : alignment == VerticalAlignment.Center ? rectangle.Top + (rectangle.Height - image.Height) / 2
+                : rectangle.Bottom - image.Height;
+            var target = Rectangle.Intersect(rectangle, new Rectangle(rectangle.Left, top, image.Width, image.Height));
+            graphics.DrawImage(image, target, new Rectangle(target.X - rectangle.Left, target.Y - top, target.Width, target.Height), GraphicsUnit.Pixel);
+        }
+    }
+}
