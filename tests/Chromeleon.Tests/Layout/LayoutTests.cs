@@ -50,6 +50,9 @@ namespace Chromeleon.Tests.Layout
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
             "SequenceArrangementDialog", "FullDateTimePicker",
+            "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
+            "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
+            "ImportErrorMessageForm", "Chromeleon6SignatureVerificationFailedForm",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -272,6 +275,29 @@ namespace Chromeleon.Tests.Layout
                 Open("SequenceArrangementDialog", new Brimerel.DataImporter.ImportUI.SequenceArrangementDialog(
                     new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
             }
+
+            // backup and restore (010): the dialogs as the client opens them before it has items or an archive for them (their
+            // controls then stay disabled), the progress dialog of a backup, the questions the progress dialog asks
+            Assembly backupUI = typeof(Mivotor.BackupRestore.UI.BackupOptionsForm).Assembly;
+            Func<string, object[], object> create = (name, arguments) => Activator.CreateInstance(backupUI.GetType("Mivotor.BackupRestore.UI." + name),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
+            Open("BackupOptionsForm", new Mivotor.BackupRestore.UI.BackupOptionsForm(new Uri[0]));
+            Open("RestoreOptionsForm", new Mivotor.BackupRestore.UI.RestoreOptionsForm());
+            Open("BackupProcedureForm", new Mivotor.BackupRestore.UI.BackupProcedureForm());
+            Open("RestoreProcedureForm", (Form)create("RestoreProcedureForm", null));
+            Open("ProcedureLinkChecker", (Form)create("ProcedureLinkChecker", null));
+            Open("BusyForm", (Form)create("BusyForm", new object[] { "samples.cmbx" }));
+            using (var engine = Mivotor.BackupRestore.Engine.Backup.GetBackupEngine(true))
+                Open("ProgressForm", new Mivotor.BackupRestore.UI.ProgressForm(engine, Path.Combine(Path.GetTempPath(), "samples.cmbx")));
+            Open("ExceptionDetails", Host(new Mivotor.BackupRestore.UI.UserControls.ExceptionDetails()));
+            var overwrite = (Form)create("OverwriteMessageForm", null);
+            overwrite.GetType().GetProperty("ItemName").SetValue(overwrite, "Run 1");
+            overwrite.GetType().GetProperty("ItemLocation").SetValue(overwrite, "chrom://localhost/Vault/Samples/Run%201.seq");
+            Open("OverwriteMessageForm", overwrite);
+            var importError = (Form)create("ImportErrorMessageForm", null);
+            importError.GetType().GetProperty("ItemLocation").SetValue(importError, "chrom://localhost/Vault/Samples/Run 1.seq");
+            Open("ImportErrorMessageForm", importError);
+            Open("Chromeleon6SignatureVerificationFailedForm", new Mivotor.BackupRestore.UI.Chromeleon6SignatureVerificationFailedForm { ItemName = "Run 1" });
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
