@@ -315,12 +315,13 @@ namespace Mivotor.BackupRestore.UI
                 // The engine is disposed only after the progress dialog closes.
                 using (Restore restore = (Restore)Restore.GetRestoreEngine(BackupFilePath, false, null))
                 {
-                    // Handlers are attached before Start so an early finish or warning is not
-                    // missed.
+                    // The progress dialog handles the finish first, so it ends with its own
+                    // result before this form closes it. Handlers are attached before Start so
+                    // an early finish or warning is not missed.
+                    m_ProgressViewForm = new ProgressForm(restore, BackupFilePath);
                     restore.RestoreFinished += OnRestoreEngineRestoreFinished;
                     restore.ContainerVersionWarning += OnContainerVersionRestoreWarning;
 
-                    m_ProgressViewForm = new ProgressForm(restore, BackupFilePath);
                     // This form is hidden, so the progress dialog is shown modally on Owner.
                     Hide();
 

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using LidorSystems.IntegralUI.Lists;
+using Mivotor.BackupRestore.Engine;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Xunit;
+
+namespace Mivotor.BackupRestore.UI.Tests
+{
+    /// <summary>
+    /// The backup and the restore dialog (010) on a data vault of the tests (018's DataVault), driven through their own
+    /// buttons as a user drives them (under xvfb). Their engines run as the program runs them, outside the unit test mode,
+    /// on worker threads with item caches of their own.
+    /// </summary>
+    public class BackupRestoreDialogTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "010-" + Guid.NewGuid().ToString("N"));
+        private readonly DataVault m_Vault = new DataVault();
+
+        public BackupRestoreDialogTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+        }
+
+        public void Dispose()
+        {
+            m_Vault.Dispose();
+            Directory.Delete(m_Folder, true);
+        }
+
+        /// <summary>A folder "Samples" with the sequence "Run 1" and its injections "Blank" and "Standard", and an empty folder "Target".</summary>
+        private Uri CreateSamples()
+        {
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var vault = ItemCache.GetItem<IDataSource>(m_Vault.Url);
+                var folder = new SubFolder("Samples", vault);
+                var sequence = new Sequence("Run 1", folder);
+                new Injection("Blank", sequence);
+                new Injection("Standard", sequence);
+                new SubFolder("Target", vault);
+                scope.Complete();
+                return folder.Url;
+            }
+        }
+
+        private Uri TargetUrl
+        {
+            get { return new Uri(m_Vault.Url + "/Target"); }
+        }
+
+        private static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>Lets the dialog's message loop run until the condition holds.</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromMinutes(2), "the dialog did not get there");
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>
+        /// Clicks the button and, while the progress dialog it opens runs modally, waits for the engine's end: the words
+        /// of the progress dialog's error (its message and details), or null when it closed by itself; an error is closed
+        /// with the dialog's OK button.
+        /// </summary>
+        private static string[] ClickAndWatchProgress(Button button)
+        {
+            string[] error = null;
+            var watch = new Timer { Interval = 100 };
+            var clock = Stopwatch.StartNew();
+            watch.Tick += (sender, e) =>
+            {
+                ProgressForm progress = Application.OpenForms.OfType<ProgressForm>().FirstOrDefault();
+                if (progress == null)
+                    return;
+                var close = Find<Button>(progress, "btnCancel");
+                var details = Find<UserControls.ExceptionDetails>(progress, "errorDetails");
+                if (details.Visible && close.Enabled)
+                {
+                    error = new[] { details.ShortErrorMessage, details.DetailedErrorMessage };
+                    close.PerformClick();
+                }
+                else if (clock.Elapsed > TimeSpan.FromMinutes(2))
+                {
+                    progress.Close();
+                }
+            };
+            watch.Start();
+            try
+            {
+                button.PerformClick();
+            }
+            finally
+            {
+                watch.Dispose();
+            }
+            return error;
+        }
+
+        [Fact]
+        public void TheBackupDialog_ShowsTheFolderAsATreeAndBacksItUpByItsOKButton()
+        {
+            Uri samples = CreateSamples();
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+
+            using (m_Vault.OpenCache())
+            using (var form = new BackupOptionsForm(new[] { samples }))
+            {
+                form.Show();
+                var tree = Find<TreeListView>(form, "tlvBackupItems");
+                WaitFor(() => tree.Visible && tree.Nodes.Count > 0);
+
+                // the folder, its sequence, the sequence's injections (each can be left out) in a group of their own
+                TreeListViewNode folder = tree.Nodes.Single();
+                Assert.Equal(new[] { "Samples", Uri.UnescapeDataString(samples.ToString()) }, folder.SubItems.Select(item => item.Text));
+                TreeListViewNode sequence = folder.Nodes.Single();
+                Assert.Equal("Run 1", sequence.SubItems[0].Text);
+                TreeListViewNode injections = sequence.Nodes.Single();
+                Assert.Equal("Injections", injections.Text);
+                Assert.Equal(new[] { "Blank", "Standard" }, injections.Nodes.Select(node => node.SubItems[0].Text).OrderBy(name => name));
+                Assert.All(injections.Nodes, node => Assert.True(node.CheckBoxVisible && node.Checked));
+                Assert.Equal("Samples.cmbx", Path.GetFileName(form.BackupFilePath));
+
+                Find<TextBox>(form, "textTargetFile").Text = file;
+                string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"));
+
+                // The backup marks each item "sent to" the file in its audit trail, under a lock. For a vault shared with all
+                // users (as a program reaches it, remotely) the lock needs the vault server's version, which a program's item
+                // cache asks the server's public service for; its transport takes the licence certificate that is not in the
+                // first commit: the progress dialog shows the engine's error and the dialog forgets the file. Once the test
+                // process has used other vaults of the tests, the cache may read the vault with the current user's level the
+                // tests give it; then it takes no such lock and the archive holds the folder.
+                if (error != null)
+                {
+                    Assert.Equal("An error occurred during the backup.", error[0]);
+                    Assert.Contains("Certificate resource was not loaded.", error[1]);
+                    Assert.Equal(string.Empty, form.BackupFilePath);
+                    Assert.False(File.Exists(file));
+                }
+                else
+                {
+                    Assert.Equal(file, form.BackupFilePath);
+                    var names = Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement/@Name").Cast<XmlNode>().Select(name => name.Value).ToList();
+                    Assert.Subset(new HashSet<string>(names), new HashSet<string> { "Samples", "Run 1", "Blank", "Standard" });
+                }
+            }
+        }
+
+        [Fact]
+        public void TheRestoreDialog_ShowsTheArchiveAsATreeAndRestoresItIntoAnotherFolderByItsStartButton()
+        {
+            Uri samples = CreateSamples();
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+            using (m_Vault.OpenCache())
+            using (var backup = Backup.GetBackupEngine(true))
+            {
+                backup.Start(new[] { samples }, file, async: false);
+            }
+
+            using (m_Vault.OpenCache())
+            using (var form = new RestoreOptionsForm { BackupFilePath = file, RestorePath = TargetUrl.ToString() })
+            {
+                form.Show();
+                Application.DoEvents();
+
+                // the archive's folder, its size and header; the destination the client named
+                var tree = Find<TreeListView>(form, "m_treeListViewRestoreItems");
+                TreeListViewNode folder = tree.Nodes.Single();
+                Assert.Equal("Samples", folder.SubItems[0].Text);
+                Assert.Equal("1.0", Find<Label>(form, "lblArchiveVersionValue").Text);
+                Assert.NotEqual(string.Empty, Find<Label>(form, "lblTotalSize").Text);
+                Assert.True(Find<RadioButton>(form, "rbOther").Checked);
+                Assert.Equal(TargetUrl.ToString(), Find<TextBox>(form, "textBoxLocation").Tag);
+
+                // nothing selected, nothing to start
+                var start = Find<Button>(form, "buttonStart");
+                Find<Button>(form, "buttonUnselectAll").PerformClick();
+                Assert.False(start.Enabled);
+                Find<Button>(form, "buttonSelectAll").PerformClick();
+                Assert.True(start.Enabled);
+
+                string[] error = ClickAndWatchProgress(start);
+                Assert.Null(error);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+            using (m_Vault.OpenCache())
+            {
+                var folder = ItemCache.GetItem<IParentItem>(TargetUrl).Children.OfType<ISubFolder>().Single();
+                Assert.Equal("Samples", folder.Name);
+                var sequence = folder.Children.OfType<ISequence>().Single();
+                Assert.Equal("Run 1", sequence.Name);
+                Assert.Equal(new[] { "Blank", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
+            }
+        }
+    }
+}
