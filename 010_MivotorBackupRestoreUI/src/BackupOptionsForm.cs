@@ -341,7 +341,8 @@ namespace Mivotor.BackupRestore.UI
         /// </summary>
         private static void OnTreeWorkerDoWork(object sender, DoWorkEventArgs e)
         {
-            using (CacheScope scope = new CacheScope(new ItemCache()))
+            using (ItemCache cache = new ItemCache())
+            using (CacheScope scope = new CacheScope(cache))
             {
                 IEnumerable<Uri> backupItems = e.Argument as IEnumerable<Uri>;
                 if (backupItems != null)

@@ -75,15 +75,21 @@ namespace Mivotor.BackupRestore.UI.Tests
         /// <summary>
         /// Clicks the button and, while the progress dialog it opens runs modally, waits for the engine's end: the words
         /// of the progress dialog's error (its message and details), or null when it closed by itself; an error is closed
-        /// with the dialog's OK button.
+        /// with the dialog's OK button. A question the progress dialog asks (a window of the title) gets the answer.
         /// </summary>
-        private static string[] ClickAndWatchProgress(Button button)
+        private static string[] ClickAndWatchProgress(Button button, string question = null, Action<Form> answer = null)
         {
             string[] error = null;
             var watch = new Timer { Interval = 100 };
             var clock = Stopwatch.StartNew();
             watch.Tick += (sender, e) =>
             {
+                Form asking = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.Text == question);
+                if (asking != null)
+                {
+                    answer(asking);
+                    return;
+                }
                 ProgressForm progress = Application.OpenForms.OfType<ProgressForm>().FirstOrDefault();
                 if (progress == null)
                     return;
@@ -204,6 +210,52 @@ namespace Mivotor.BackupRestore.UI.Tests
                 var sequence = folder.Children.OfType<ISequence>().Single();
                 Assert.Equal("Run 1", sequence.Name);
                 Assert.Equal(new[] { "Blank", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
+            }
+        }
+
+        [Fact]
+        public void ARestoreOverExistingItems_AsksTheUserAndSkipsWhatTheUserSkips()
+        {
+            Uri samples = CreateSamples();
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+            using (m_Vault.OpenCache())
+            {
+                using (var backup = Backup.GetBackupEngine(true))
+                    backup.Start(new[] { samples }, file, async: false);
+                using (var restore = Restore.GetRestoreEngine(file, true))
+                    restore.Start(TargetUrl, new OverwriteOptions(OverwriteActions.Yes, true), false);
+                // the copy at the destination has an injection more than the archive's
+                using (var scope = new CacheTransactionScope())
+                {
+                    new Injection("Check", ItemCache.GetItem<ISequence>(new Uri(TargetUrl + "/Samples/Run%201.seq")));
+                    scope.Complete();
+                }
+            }
+
+            string asked = null;
+            using (m_Vault.OpenCache())
+            using (var form = new RestoreOptionsForm { BackupFilePath = file, RestorePath = TargetUrl.ToString() })
+            {
+                form.Show();
+                Application.DoEvents();
+                string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"), "Item Exists", question =>
+                {
+                    asked = question.Controls.OfType<Label>().Single().Text;
+                    question.Controls.OfType<CheckBox>().Single().Checked = true;
+                    question.Controls.OfType<Button>().Single(b => b.Text == "Skip").PerformClick();
+                });
+
+                Assert.Null(error);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+
+            // the sequence that exists already was put to the user, who skipped it: it stays as it was
+            Assert.Contains("\"Run 1\"", asked);
+            using (m_Vault.OpenCache())
+            {
+                var folder = ItemCache.GetItem<IParentItem>(TargetUrl).Children.OfType<ISubFolder>().Single();
+                var sequence = folder.Children.OfType<ISequence>().Single();
+                Assert.Equal(new[] { "Blank", "Check", "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
             }
         }
     }
