@@ -12,6 +12,13 @@ using System.Linq;
 
 namespace Syncfusion.Grouping
 {
+    public enum ShowRelationFields
+    {
+        Hide,
+        ShowDisplayFields,
+        ShowAllRelatedFields,
+    }
+
     public enum DisplayElementKind
     {
         None,
@@ -87,7 +94,7 @@ namespace Syncfusion.Grouping
         {
         }
 
-        internal Record(Table table, object data, DisplayElementKind kind)
+        protected internal Record(Table table, object data, DisplayElementKind kind)
             : base(table, null, kind)
         {
             m_Data = data;
@@ -112,6 +119,13 @@ namespace Syncfusion.Grouping
         public object GetValue(string fieldName)
         {
             return ParentTable.GetFieldValue(this, fieldName);
+        }
+
+        /// <summary>The value of a field of the record.</summary>
+        public object this[string fieldName]
+        {
+            get { return GetValue(fieldName); }
+            set { SetValue(fieldName, value); }
         }
 
         public object GetValue(FieldDescriptor field)
@@ -486,10 +500,10 @@ namespace Syncfusion.Grouping
             UnboundFields = new FieldDescriptorCollection(true);
             SortedColumns = new SortColumnDescriptorCollection();
             GroupedColumns = new SortColumnDescriptorCollection();
-            RecordFilters = new RecordFilterDescriptorCollection();
+            m_RecordFilters = new RecordFilterDescriptorCollection();
             SortedColumns.Changed += (sender, e) => OnChanged();
             GroupedColumns.Changed += (sender, e) => OnChanged();
-            RecordFilters.Changed += (sender, e) => OnChanged();
+            m_RecordFilters.Changed += OnRecordFiltersChanged;
             Fields.Changed += (sender, e) => OnChanged();
             UnboundFields.Changed += (sender, e) => OnChanged();
         }
@@ -502,11 +516,51 @@ namespace Syncfusion.Grouping
 
         public FieldDescriptorCollection UnboundFields { get; private set; }
 
-        public SortColumnDescriptorCollection SortedColumns { get; private set; }
+        /// <summary>The columns the records are sorted by; setting it takes the columns of another collection.</summary>
+        public SortColumnDescriptorCollection SortedColumns
+        {
+            get { return m_SortedColumns; }
+            set
+            {
+                if (m_SortedColumns == null)
+                {
+                    m_SortedColumns = value;
+                    return;
+                }
+                m_SortedColumns.Clear();
+                if (value != null && value != m_SortedColumns)
+                {
+                    foreach (SortColumnDescriptor column in value.ToList())
+                    {
+                        m_SortedColumns.Add(column);
+                    }
+                }
+            }
+        }
+
+        private SortColumnDescriptorCollection m_SortedColumns;
 
         public SortColumnDescriptorCollection GroupedColumns { get; private set; }
 
-        public RecordFilterDescriptorCollection RecordFilters { get; private set; }
+        private RecordFilterDescriptorCollection m_RecordFilters;
+
+        private void OnRecordFiltersChanged(object sender, EventArgs e)
+        {
+            OnChanged();
+        }
+
+        /// <summary>The filters the records pass; setting them replaces the filters.</summary>
+        public RecordFilterDescriptorCollection RecordFilters
+        {
+            get { return m_RecordFilters; }
+            set
+            {
+                m_RecordFilters.Changed -= OnRecordFiltersChanged;
+                m_RecordFilters = value ?? new RecordFilterDescriptorCollection();
+                m_RecordFilters.Changed += OnRecordFiltersChanged;
+                OnChanged();
+            }
+        }
 
         public bool AllowEdit { get; set; } = true;
 
@@ -732,7 +786,7 @@ namespace Syncfusion.Grouping
                     }
                     else
                     {
-                        record = new Record(this, item);
+                        record = CreateRecord(item);
                     }
                     m_Records.Add(record);
                 }
@@ -789,6 +843,12 @@ namespace Syncfusion.Grouping
         {
         }
 
+        /// <summary>The record of an item of the source list.</summary>
+        protected virtual Record CreateRecord(object item)
+        {
+            return new Record(this, item);
+        }
+
         protected Element CreateElement(DisplayElementKind kind)
         {
             return new Element(this, m_TopLevelGroup, kind);
@@ -834,10 +894,12 @@ namespace Syncfusion.Grouping
                 group.Records.AddRange(records);
                 return;
             }
-            string column = TableDescriptor.GroupedColumns[level].Name;
-            foreach (var part in records.GroupBy(r => Convert.ToString(GetFieldValue(r, column))))
+            SortColumnDescriptor grouped = TableDescriptor.GroupedColumns[level];
+            string column = grouped.Name;
+            IGroupByColumnCategorizer categorizer = grouped.Categorizer;
+            foreach (var part in records.GroupBy(r => categorizer != null ? categorizer.GetGroupByCategoryKey(grouped, false, r) : Convert.ToString(GetFieldValue(r, column))))
             {
-                var child = new Group(this, group, column, GetFieldValue(part.First(), column));
+                var child = new Group(this, group, column, categorizer != null ? part.Key : GetFieldValue(part.First(), column));
                 if (expanded.Contains(child.UniqueGroupIdsToString()))
                 {
                     child.SetExpanded(true, false, false);

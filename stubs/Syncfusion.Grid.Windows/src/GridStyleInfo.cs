@@ -28,6 +28,13 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridCellAppearance
+    {
+        Flat,
+        Raised,
+        Sunken,
+    }
+
     public enum GridDropDownStyle
     {
         Editable,
@@ -50,6 +57,12 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridBorder
     {
         public GridBorder()
+        {
+        }
+
+        /// <summary>A border of the style in the grid's line color.</summary>
+        public GridBorder(GridBorderStyle style)
+            : this(style, SystemColors.ControlLight)
         {
         }
 
@@ -237,6 +250,29 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellValueType", value); }
         }
 
+        /// <summary>Whether the grid keeps the cell's value instead of asking for it again (kept as set).</summary>
+        public bool CacheValues
+        {
+            get { return Get("CacheValues", true); }
+            set { Set("CacheValues", value); }
+        }
+
+        /// <summary>The values a check box cell stands for and whether it keeps them.</summary>
+        public GridCheckBoxCellInfo CheckBoxOptions
+        {
+            get
+            {
+                var options = Get<GridCheckBoxCellInfo>("CheckBoxOptions", null);
+                if (options == null)
+                {
+                    options = new GridCheckBoxCellInfo();
+                    Set("CheckBoxOptions", options);
+                }
+                return options;
+            }
+            set { Set("CheckBoxOptions", value); }
+        }
+
         /// <summary>The shown text: as set, or the cell value formatted.</summary>
         public string Text
         {
@@ -380,6 +416,37 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("Borders", value); }
         }
 
+        /// <summary>Whether the cell keeps its values (this grid reads them from where they live each time).</summary>
+        /// <summary>The space between the cell's border and its text.</summary>
+        public GridMarginsInfo TextMargins
+        {
+            get
+            {
+                var margins = Get<GridMarginsInfo>("TextMargins", null);
+                if (margins == null)
+                {
+                    margins = new GridMarginsInfo();
+                    m_Values["TextMargins"] = margins;
+                }
+                return margins;
+            }
+            set { Set("TextMargins", value); }
+        }
+
+        /// <summary>How text too long for the cell is cut.</summary>
+        public StringTrimming Trimming
+        {
+            get { return Get("Trimming", StringTrimming.EllipsisCharacter); }
+            set { Set("Trimming", value); }
+        }
+
+        /// <summary>How the cell's area is drawn (flat, raised or sunken).</summary>
+        public GridCellAppearance CellAppearance
+        {
+            get { return Get("CellAppearance", GridCellAppearance.Flat); }
+            set { Set("CellAppearance", value); }
+        }
+
         public GridMarginsInfo BorderMargins
         {
             get { return Get<GridMarginsInfo>("BorderMargins", null); }
@@ -498,5 +565,15 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Told of each value set on this style (a cell's style writes its value back to where the cell's data lives).</summary>
         internal Action<string, object> Changed { get; set; }
+    }
+
+    /// <summary>The options of a check box cell.</summary>
+    public class GridCheckBoxCellInfo
+    {
+        public string CheckedValue { get; set; } = "True";
+
+        public string UncheckedValue { get; set; } = "False";
+
+        public bool CacheValues { get; set; } = true;
     }
 }

@@ -56,13 +56,12 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
-        public MonthCalendarAdv()
+        /// <summary>Raised when the calendar's None button is clicked.</summary>
+        public event EventHandler NoneButtonClick
         {
-            NoneButton.Click += (sender, e) => NoneButtonClick?.Invoke(this, e);
+            add { NoneButton.Click += value; }
+            remove { NoneButton.Click -= value; }
         }
-
-        /// <summary>Raised when the None button is clicked.</summary>
-        public event EventHandler NoneButtonClick;
 
         public void BeginInit()
         {

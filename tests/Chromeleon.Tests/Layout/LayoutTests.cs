@@ -14,6 +14,7 @@ using Brimerel.TriPlusII.Views;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentHost;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelControls;
@@ -50,6 +51,11 @@ namespace Chromeleon.Tests.Layout
             "StatusDisplayView2", "MethodEditorView", "ConfigurationView", "SyringeExchangeDialog", "FilteredTopicIdEditor",
             "WizardControlBase", "ReportsPage", "ImportForm", "ImporterControl", "FileSearchForm",
             "SequenceArrangementDialog", "FullDateTimePicker",
+            "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
+            "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
+            "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
             "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
             "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
             "ImportErrorMessageForm", "Chromeleon6SignatureVerificationFailedForm",
@@ -132,6 +138,14 @@ namespace Chromeleon.Tests.Layout
             }
         }
 
+        /// <summary>An audit trail record's details as the audit trail writes them: a root object with one property.</summary>
+        private static Mivotor.Common.Serialization.IBaseNode AuditTrailNode(string value)
+        {
+            var writer = new Mivotor.Common.Serialization.Implementation.CmUnifiedDataWriter();
+            writer.Target.AddSubObject("Root", "Root", "chrom://").WriteProperty("Value", value);
+            return writer.RootNode;
+        }
+
         /// <summary>A control on a form of its own size, filling it.</summary>
         private static Form Host(Control control)
         {
@@ -139,6 +153,11 @@ namespace Chromeleon.Tests.Layout
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             return form;
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         private static void Call(object owner, string method, object argument)
@@ -151,6 +170,10 @@ namespace Chromeleon.Tests.Layout
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
             public Uri ApplicationUri { get { return null; } }
+            public string UniqueName { get { return Name; } }
+            public Progress Connection { get { return Progress.Ready; } }
+            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
+            public void ConnectAsync(object owner) { }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }
@@ -276,6 +299,73 @@ namespace Chromeleon.Tests.Layout
                     new[] { new KeyValuePair<string, IEnumerable<FileInfo>>("Sequence", files) }, plugin));
             }
 
+            // the custom variable manager on a vault of the tests, as the console shows it; its wizard as Add opens it, on the
+            // new variable page with each kind of variable, and on the page of the data vault's variables once they are read
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+            {
+                var dataSource = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url);
+                Open("CustomVariablesDialog", new CustomVariablesDialog(dataSource, CustomFieldContext.Global));
+                for (int kind = 0; kind <= 4; kind++)
+                {
+                    var wizard = new CustomVariablesWizard(new CustomVariablesContext
+                    {
+                        CustomFieldType = CustomFieldContext.Injection, ContainerType = CustomFieldContext.Global,
+                        DataSource = dataSource, FilteredFields = new Mivotor.Chromeleon.Data.CustomFieldCollection(),
+                    }) { EnableAllContextOptions = true, StartPosition = FormStartPosition.Manual };
+                    using (wizard)
+                    {
+                        wizard.Show();
+                        Application.DoEvents();
+                        var pages = (Syncfusion.Windows.Forms.Tools.WizardControl)Field(wizard, "m_WizardControl");
+                        ((RadioButton)Field(wizard, kind < 4 ? "m_RadioButtonNewCustomVariable" : "m_RadioButtonMasterList")).PerformClick();
+                        pages.NextButton.PerformClick();
+                        if (kind < 4)
+                            ((ComboBox)Field(Field(wizard, "m_CustomVariableControl"), "m_ComboBoxType")).SelectedIndex = kind;
+                        for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end && Field(Field(wizard, "m_CustomVariablesBrowser"), "m_WaitingPanel") is Control waiting && waiting.Visible;)
+                            Application.DoEvents();
+                        Application.DoEvents();
+                        Check(wizard, "CustomVariablesWizard (" + pages.SelectedWizardPage.Name + ", " + kind + ")");
+                        wizard.Close();
+                    }
+                }
+            }
+
+            // the discovery manager (026) on the tests' discovery location in memory, the administrator logged on: the manager
+            // form once its first resources are shown (its loading panel covers the manager until then), its dialogs and views
+            using (new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                var discovery = Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance;
+                using (var managerForm = new Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm())
+                {
+                    managerForm.StartPosition = FormStartPosition.Manual;
+                    managerForm.Show();
+                    var loading = (Control)typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).GetField("m_PanelLoading", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(managerForm);
+                    for (DateTime end = DateTime.Now.AddSeconds(30); loading.Visible && DateTime.Now < end; System.Threading.Thread.Sleep(50))
+                        Application.DoEvents();
+                    Check(managerForm, "ManagerForm");
+                    managerForm.Close();
+                }
+                Open("DiscoveryConnectionProgressDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionProgressDialog());
+                Open("DiscoveryConnectionControl", Host(new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionControl()));
+                Open("LocatorForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocatorForm());
+                Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
+                Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
+                Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
+                // which mono validates again, without end)
+                Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
+                    new[] { new Mivotor.Chromeleon.Common.PrintServer.PrinterInfo { Name = "Printer1", Status = "Ready" } }, "Printer1", "Lab printer", "server", "Lab"));
+
+                // the audit trail views the discovery manager opens (042): a station audit trail, and the details of a record
+                // compared with its previous version
+                Open("AuditTrailForm", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailForm(
+                    new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext(
+                        Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext.ViewerContextType.Station)));
+                Open("DetailsForm (audit trail)", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.DetailsForm(
+                    new Mivotor.DiffModule.Engine.UnifiedXmlDiffDocument(AuditTrailNode("1"), AuditTrailNode("2"), Mivotor.DiffModule.Engine.ComparisonType.Textual),
+                    null, null, true));
+            }
             // backup and restore (010): the dialogs as the client opens them before it has items or an archive for them (their
             // controls then stay disabled), the progress dialog of a backup, the questions the progress dialog asks
             Assembly backupUI = typeof(Mivotor.BackupRestore.UI.BackupOptionsForm).Assembly;
