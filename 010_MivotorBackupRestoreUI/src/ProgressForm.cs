@@ -162,7 +162,8 @@ namespace Mivotor.BackupRestore.UI
         /// </summary>
         private void SetCurrentError(string message, Exception ex)
         {
-            if (errorDetails.InvokeRequired)
+            // The form tells the thread: the hidden error details have no window of their own yet.
+            if (InvokeRequired)
             {
                 base.Invoke(
                     new ShowError(SetCurrentError),
