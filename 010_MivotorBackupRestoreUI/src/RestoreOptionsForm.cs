@@ -15,8 +15,8 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
+using PrivilegedAction = Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.TreeListView;
 using Mivotor.Common.Utilities;
 using Extensions = Mivotor.BackupRestore.Engine.Extensions;
 
@@ -197,7 +197,7 @@ namespace Mivotor.BackupRestore.UI
                 }
                 catch (Exception ex)
                 {
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
                     // Setting DialogResult on a modal form closes it, so a failed load ends the
                     // dialog.
                     DialogResult = DialogResult.Abort;
@@ -315,19 +315,20 @@ namespace Mivotor.BackupRestore.UI
                 // The engine is disposed only after the progress dialog closes.
                 using (Restore restore = (Restore)Restore.GetRestoreEngine(BackupFilePath, false, null))
                 {
-                    // Handlers are attached before Start so an early finish or warning is not
-                    // missed.
+                    // The progress dialog handles the finish first, so it ends with its own
+                    // result before this form closes it. Handlers are attached before Start so
+                    // an early finish or warning is not missed.
+                    m_ProgressViewForm = new ProgressForm(restore, BackupFilePath);
                     restore.RestoreFinished += OnRestoreEngineRestoreFinished;
                     restore.ContainerVersionWarning += OnContainerVersionRestoreWarning;
 
-                    m_ProgressViewForm = new ProgressForm(restore, BackupFilePath);
                     // This form is hidden, so the progress dialog is shown modally on Owner.
                     Hide();
 
                     // Perform the restore
-                    var overwriteOptions = new OverwriteOptions(OverwriteActions.SaveAllVersions, false);
-                    // Every version of an overwritten item is kept, and errors are put to the
-                    // user; the authorization comment goes to the engine.
+                    var overwriteOptions = new OverwriteOptions(OverwriteActions.Ask, false);
+                    // Each item that exists already, and each error, is put to the user; the
+                    // authorization comment goes to the engine.
                     restore.Start(restoreItems, overwriteOptions, authorizeRestoreResult.Comment, true, excludeItems, new ErrorOptions(ErrorActions.Ask, false));
 
 
@@ -343,7 +344,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
                 DialogResult = DialogResult.Abort;
             }
         }
@@ -362,7 +363,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -380,7 +381,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -446,7 +447,7 @@ namespace Mivotor.BackupRestore.UI
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportMessageBox);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
             }
         }
 
@@ -628,7 +629,7 @@ namespace Mivotor.BackupRestore.UI
                         IDataItem reloadItem = ItemCache.GetItem(uri);
                         if (reloadItem != null)
                         {
-                            reloadItem.Reload(ItemReloadOptions.Reload);
+                            reloadItem.Reload(ItemReloadOptions.Recursive);
                         }
                     }
                 }
