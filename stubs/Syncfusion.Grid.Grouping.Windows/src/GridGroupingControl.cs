@@ -297,6 +297,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatingHandler, new GridTableControlCurrentCellActivatingEventArgs(this, e));
         }
 
+        protected override void OnCurrentCellActivated(EventArgs e)
+        {
+            base.OnCurrentCellActivated(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatedHandler, new GridTableControlEventArgs(this));
+        }
+
         protected override void OnCurrentCellValidateString(GridCurrentCellValidateStringEventArgs e)
         {
             base.OnCurrentCellValidateString(e);
@@ -368,6 +374,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Table = new GridTable(m_TableDescriptor);
             m_TableModel = new GridTableModel(this);
             m_Table.TableModel = m_TableModel;
+            m_TableDescriptor.TableModel = m_TableModel;
             m_TableModel.Rows.HeaderCount = 0;
             m_TableModel.Cols.HeaderCount = 0;
             m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
@@ -488,6 +495,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
 
+        public event GridTableControlEventHandler TableControlCurrentCellActivated;
+
+        internal Delegate TableControlCurrentCellActivatedHandler => TableControlCurrentCellActivated;
+
         internal Delegate TableControlCellDrawnHandler => TableControlCellDrawn;
         internal Delegate TableControlDrawCellDisplayTextHandler => TableControlDrawCellDisplayText;
         internal Delegate TableControlCellMouseDownHandler => TableControlCellMouseDown;
@@ -599,6 +610,38 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool ShowGroupDropArea { get; set; }
 
+        private GridGroupDropArea m_GridGroupDropArea;
+
+        /// <summary>The area columns are dragged to for grouping (its texts; the stand-in draws none).</summary>
+        public GridGroupDropArea GridGroupDropArea
+        {
+            get { return m_GridGroupDropArea ?? (m_GridGroupDropArea = new GridGroupDropArea()); }
+        }
+
+        /// <summary>True once the control's window was destroyed (not only recreated).</summary>
+        public bool IsHandleDestroyed { get; private set; }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            if (!RecreatingHandle)
+            {
+                IsHandleDestroyed = true;
+            }
+            base.OnHandleDestroyed(e);
+        }
+
+        /// <summary>Stops drawing until <see cref="ResumeRedraw"/>.</summary>
+        public void SuspendRedraw()
+        {
+            BeginUpdate();
+        }
+
+        /// <summary>Draws again what changed since <see cref="SuspendRedraw"/>.</summary>
+        public void ResumeRedraw()
+        {
+            EndUpdate(true);
+        }
+
         public bool HorizontalThumbTrack { get; set; }
 
         public int UpdateDisplayFrequency { get; set; }
@@ -630,6 +673,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public OfficeScrollBars GridOfficeScrollBars { get; set; }
 
         public bool Office2007ScrollBars { get; set; }
+
+        /// <summary>Whether the fields of related tables are shown as columns (no related tables here).</summary>
+        public ShowRelationFields ShowRelationFields { get; set; }
+
+        public ColorStyles ColorStyles { get; set; }
 
         public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
 
@@ -792,5 +840,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_TableControl.UpdateScrollBars();
             m_TableControl.Invalidate();
         }
+    }
+
+    /// <summary>The area of a grouping grid that columns are dragged to for grouping.</summary>
+    public class GridGroupDropArea
+    {
+        /// <summary>The text shown while the area holds no column.</summary>
+        public string DragColumnHeaderText { get; set; }
     }
 }

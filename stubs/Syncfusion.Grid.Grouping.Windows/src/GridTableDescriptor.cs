@@ -160,6 +160,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_Columns.FirstOrDefault(c => c.Name == name); }
         }
 
+        /// <summary>The column that shows the field; null where none does.</summary>
+        public GridColumnDescriptor FindByMappingName(string mappingName)
+        {
+            return m_Columns.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
+        }
+
         public int Add(string name)
         {
             return Add(new GridColumnDescriptor(name));
@@ -265,6 +271,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     {
         private readonly GridTableDescriptor m_Owner;
         private readonly List<GridVisibleColumnDescriptor> m_Columns = new List<GridVisibleColumnDescriptor>();
+
+        /// <summary>The width the shown columns take together in the grid.</summary>
+        public int TotalWidth
+        {
+            get
+            {
+                if (m_Owner == null || m_Owner.TableModel == null)
+                {
+                    return 0;
+                }
+                return m_Owner.TableModel.ColWidths.GetTotal(1, m_Owner.ShownColumns.Length);
+            }
+        }
 
         public GridVisibleColumnDescriptorCollection()
         {
@@ -425,6 +444,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         ApplySelectionColor,
         InvertSelectionColor,
         Focused,
+        AlwaysBlueSelectionColor,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions
@@ -454,6 +474,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool AllowDropDownCell { get; set; } = true;
 
         public bool ShowRowHeader { get; set; } = true;
+
+        /// <summary>The border drawn between the cells of the table.</summary>
+        public GridBorder GridLineBorder { get; set; } = new GridBorder(GridBorderStyle.Solid, SystemColors.ControlLight);
+
+        /// <summary>Whether a record shows a preview row below it (no preview rows here).</summary>
+        public bool ShowRecordPreviewRow { get; set; }
 
         public int RowHeaderWidth { get; set; } = 17;
 
@@ -488,6 +514,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowSummaries { get; set; } = true;
 
         public bool ShowStackedHeaders { get; set; }
+
+        /// <summary>The group rows shown around a group's records (kept as set; the stand-in shows the caption only).</summary>
+        public bool ShowGroupHeader { get; set; }
+
+        public bool ShowGroupFooter { get; set; }
+
+        public bool ShowEmptyGroups { get; set; }
+
+        public bool ShowCaptionPlusMinus { get; set; } = true;
     }
 
     /// <summary>The descriptor of a grouping grid's table: its columns, their look and the options of its rows.</summary>
@@ -522,7 +557,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridGroupOptionsStore NestedTableGroupOptions { get; private set; }
 
-        public GridSummaryRowDescriptorCollection SummaryRows { get; private set; }
+        /// <summary>The summary rows shown after the records (null shows none).</summary>
+        public GridSummaryRowDescriptorCollection SummaryRows
+        {
+            get { return m_SummaryRows; }
+            set
+            {
+                m_SummaryRows = value ?? new GridSummaryRowDescriptorCollection();
+                OnChanged();
+            }
+        }
+
+        private GridSummaryRowDescriptorCollection m_SummaryRows;
 
         /// <summary>No columns are made from the fields when none are given.</summary>
         public bool ForceEmptyColumns { get; set; }
@@ -571,12 +617,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return colIndex >= 1 && colIndex <= shown.Length ? shown[colIndex - 1] : null;
         }
 
-        /// <summary>The field shown at a table column index, or null.</summary>
-        public FieldDescriptor ColIndexToField(int colIndex)
+        /// <summary>The index among the shown columns of a table column index, or -1.</summary>
+        public int ColIndexToField(int colIndex)
         {
-            GridColumnDescriptor column = ColIndexToColumn(colIndex);
-            return column == null ? null : column.FieldDescriptor;
+            return ColIndexToColumn(colIndex) == null ? -1 : colIndex - 1;
         }
+
+        /// <summary>The model of the grid showing the table (its column widths).</summary>
+        internal GridTableModel TableModel { get; set; }
 
         /// <summary>The table column index of a column, or -1.</summary>
         public int ColumnToColIndex(GridColumnDescriptor column)
@@ -594,6 +642,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection()
         {
             return new SortColumnDescriptorCollection();
+        }
+
+        public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection(params SortColumnDescriptor[] columns)
+        {
+            var collection = new SortColumnDescriptorCollection();
+            foreach (SortColumnDescriptor column in columns)
+            {
+                collection.Add(column);
+            }
+            return collection;
         }
 
         internal List<GridColumnDescriptor> DefaultColumns()

@@ -7,10 +7,13 @@ namespace Syncfusion.Windows.Forms
     public enum ButtonAppearance
     {
         Classic,
+        Office,
+        Gray,
         Office2007,
         Metro,
         ThemesOffice2007,
         ThemesOffice2007DarkBlue,
+        Office2010,
     }
 
     public enum ButtonAdvBorderStyle
@@ -21,6 +24,7 @@ namespace Syncfusion.Windows.Forms
         Solid,
         Raised,
         Sunken,
+        Office,
     }
 
     public enum Office2007Theme

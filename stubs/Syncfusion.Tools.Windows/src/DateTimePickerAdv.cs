@@ -57,11 +57,10 @@ namespace Syncfusion.Windows.Forms.Tools
         public ButtonAdv TodayButton { get; } = new ButtonAdv();
 
         /// <summary>Raised when the calendar's None button is clicked.</summary>
-        public event EventHandler NoneButtonClick;
-
-        public MonthCalendarAdv()
+        public event EventHandler NoneButtonClick
         {
-            NoneButton.Click += (sender, e) => NoneButtonClick?.Invoke(this, e);
+            add { NoneButton.Click += value; }
+            remove { NoneButton.Click -= value; }
         }
 
         public void BeginInit()

@@ -53,6 +53,12 @@ namespace Chromeleon.Tests.Layout
             "SequenceArrangementDialog", "FullDateTimePicker",
             "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
             "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
+            "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
+            "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
+            "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
+            "ImportErrorMessageForm", "Chromeleon6SignatureVerificationFailedForm",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -132,6 +138,14 @@ namespace Chromeleon.Tests.Layout
             }
         }
 
+        /// <summary>An audit trail record's details as the audit trail writes them: a root object with one property.</summary>
+        private static Mivotor.Common.Serialization.IBaseNode AuditTrailNode(string value)
+        {
+            var writer = new Mivotor.Common.Serialization.Implementation.CmUnifiedDataWriter();
+            writer.Target.AddSubObject("Root", "Root", "chrom://").WriteProperty("Value", value);
+            return writer.RootNode;
+        }
+
         /// <summary>A control on a form of its own size, filling it.</summary>
         private static Form Host(Control control)
         {
@@ -156,6 +170,10 @@ namespace Chromeleon.Tests.Layout
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public string Name { get { return "Instrument"; } }
             public Uri ApplicationUri { get { return null; } }
+            public string UniqueName { get { return Name; } }
+            public Progress Connection { get { return Progress.Ready; } }
+            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
+            public void ConnectAsync(object owner) { }
             public bool Controlled { get { return true; } }
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get { return null; } }
@@ -312,6 +330,64 @@ namespace Chromeleon.Tests.Layout
                     }
                 }
             }
+
+            // the discovery manager (026) on the tests' discovery location in memory, the administrator logged on: the manager
+            // form once its first resources are shown (its loading panel covers the manager until then), its dialogs and views
+            using (new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                var discovery = Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance;
+                using (var managerForm = new Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm())
+                {
+                    managerForm.StartPosition = FormStartPosition.Manual;
+                    managerForm.Show();
+                    var loading = (Control)typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).GetField("m_PanelLoading", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(managerForm);
+                    for (DateTime end = DateTime.Now.AddSeconds(30); loading.Visible && DateTime.Now < end; System.Threading.Thread.Sleep(50))
+                        Application.DoEvents();
+                    Check(managerForm, "ManagerForm");
+                    managerForm.Close();
+                }
+                Open("DiscoveryConnectionProgressDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionProgressDialog());
+                Open("DiscoveryConnectionControl", Host(new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryConnectionControl()));
+                Open("LocatorForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocatorForm());
+                Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
+                Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
+                Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
+                // which mono validates again, without end)
+                Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
+                    new[] { new Mivotor.Chromeleon.Common.PrintServer.PrinterInfo { Name = "Printer1", Status = "Ready" } }, "Printer1", "Lab printer", "server", "Lab"));
+
+                // the audit trail views the discovery manager opens (042): a station audit trail, and the details of a record
+                // compared with its previous version
+                Open("AuditTrailForm", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailForm(
+                    new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext(
+                        Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.AuditTrailViewContext.ViewerContextType.Station)));
+                Open("DetailsForm (audit trail)", new Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView.DetailsForm(
+                    new Mivotor.DiffModule.Engine.UnifiedXmlDiffDocument(AuditTrailNode("1"), AuditTrailNode("2"), Mivotor.DiffModule.Engine.ComparisonType.Textual),
+                    null, null, true));
+            }
+            // backup and restore (010): the dialogs as the client opens them before it has items or an archive for them (their
+            // controls then stay disabled), the progress dialog of a backup, the questions the progress dialog asks
+            Assembly backupUI = typeof(Mivotor.BackupRestore.UI.BackupOptionsForm).Assembly;
+            Func<string, object[], object> create = (name, arguments) => Activator.CreateInstance(backupUI.GetType("Mivotor.BackupRestore.UI." + name),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
+            Open("BackupOptionsForm", new Mivotor.BackupRestore.UI.BackupOptionsForm(new Uri[0]));
+            Open("RestoreOptionsForm", new Mivotor.BackupRestore.UI.RestoreOptionsForm());
+            Open("BackupProcedureForm", new Mivotor.BackupRestore.UI.BackupProcedureForm());
+            Open("RestoreProcedureForm", (Form)create("RestoreProcedureForm", null));
+            Open("ProcedureLinkChecker", (Form)create("ProcedureLinkChecker", null));
+            Open("BusyForm", (Form)create("BusyForm", new object[] { "samples.cmbx" }));
+            using (var engine = Mivotor.BackupRestore.Engine.Backup.GetBackupEngine(true))
+                Open("ProgressForm", new Mivotor.BackupRestore.UI.ProgressForm(engine, Path.Combine(Path.GetTempPath(), "samples.cmbx")));
+            Open("ExceptionDetails", Host(new Mivotor.BackupRestore.UI.UserControls.ExceptionDetails()));
+            var overwrite = (Form)create("OverwriteMessageForm", null);
+            overwrite.GetType().GetProperty("ItemName").SetValue(overwrite, "Run 1");
+            overwrite.GetType().GetProperty("ItemLocation").SetValue(overwrite, "chrom://localhost/Vault/Samples/Run%201.seq");
+            Open("OverwriteMessageForm", overwrite);
+            var importError = (Form)create("ImportErrorMessageForm", null);
+            importError.GetType().GetProperty("ItemLocation").SetValue(importError, "chrom://localhost/Vault/Samples/Run 1.seq");
+            Open("ImportErrorMessageForm", importError);
+            Open("Chromeleon6SignatureVerificationFailedForm", new Mivotor.BackupRestore.UI.Chromeleon6SignatureVerificationFailedForm { ItemName = "Run 1" });
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
