@@ -447,8 +447,42 @@ namespace Mivotor.Common.Utilities
         /// This instance follows strB in the sort order.</para></returns>
         public static int NaturalCompare(this string x, string y)
         {
-            // StrCmpLogicalW compares digit runs as numbers, so "file2" sorts before "file10".
-            return NativeMethods.StrCmpLogicalW(x??string.Empty, y??string.Empty);
+            try
+            {
+                // StrCmpLogicalW compares digit runs as numbers, so "file2" sorts before "file10".
+                return NativeMethods.StrCmpLogicalW(x??string.Empty, y??string.Empty);
+            }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+            {
+                // No shell library (Mono outside Windows): the same order is computed here.
+                return CompareLogical(x ?? string.Empty, y ?? string.Empty);
+            }
+        }
+
+        /// <summary>Digit runs compare as numbers, other characters as text without regard to case.</summary>
+        private static int CompareLogical(string x, string y)
+        {
+            int i = 0, j = 0;
+            while (i < x.Length && j < y.Length)
+            {
+                int result;
+                if (char.IsDigit(x[i]) && char.IsDigit(y[j]))
+                {
+                    int startX = i, startY = j;
+                    while (i < x.Length && char.IsDigit(x[i])) i++;
+                    while (j < y.Length && char.IsDigit(y[j])) j++;
+                    string numberX = x.Substring(startX, i - startX).TrimStart('0');
+                    string numberY = y.Substring(startY, j - startY).TrimStart('0');
+                    result = numberX.Length != numberY.Length ? numberX.Length.CompareTo(numberY.Length) : string.CompareOrdinal(numberX, numberY);
+                }
+                else
+                {
+                    result = string.Compare(x, i++, y, j++, 1, StringComparison.CurrentCultureIgnoreCase);
+                }
+                if (result != 0)
+                    return Math.Sign(result);
+            }
+            return Math.Sign((x.Length - i).CompareTo(y.Length - j));
         }
     }
 }

@@ -301,9 +301,11 @@ namespace Chromeleon.Tests.Layout
 
             // the custom variable manager on a vault of the tests, as the console shows it; its wizard as Add opens it, on the
             // new variable page with each kind of variable, and on the page of the data vault's variables once they are read
+            // (the page's list of vaults holds two)
             using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
             using (vault.OpenCache())
             {
+                vault.CreateVault();
                 var dataSource = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url);
                 Open("CustomVariablesDialog", new CustomVariablesDialog(dataSource, CustomFieldContext.Global));
                 for (int kind = 0; kind <= 4; kind++)
