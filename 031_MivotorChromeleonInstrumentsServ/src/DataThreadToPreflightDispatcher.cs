@@ -118,7 +118,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     /// <exception cref="PipeException">The exception that is thrown if the connection fails.</exception>
     public bool ConnectPipe(int waitTimeoutInMS)
     {
-      bool result = Pipe.ConnectClientSide(PipeDirection.ClientToServer, PipeMode.Message, waitTimeoutInMS);
+      bool result = Pipe.ConnectClientSide(PipeDirection.Out, PipeMode.Message, waitTimeoutInMS);
 
       return result;
     }

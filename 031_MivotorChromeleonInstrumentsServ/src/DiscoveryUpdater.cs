@@ -2,10 +2,9 @@ using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Instruments.Services;
 using Mivotor.Common.Utilities;
 using Mivotor.InstrumentServerInterfaces;
 using log4net;
@@ -78,7 +77,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             get
             {
-                return DiscoveryAccess.CertificateVersions.HasFlag(CertificateVersions.V1_15);
+                return DiscoveryAccess.CertificateVersions.HasFlag(CertificateVersions.V1);
             }
         }
 
@@ -371,7 +370,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             var serverInfo = new ServiceConnectionInfo(ServiceType.Server);
             // The address is built for the V1 binding, while BindingVersions advertises V2.
             var serviceInfo = new DiscoveryServiceInfo(Dns.GetHostName().ToUpper(),
-                Addressing.InstrumentServerServiceUri(myHostName, Addressing.InstrumentBindingVersions.V1, CertificateVersions.V1_15).ToString(), serviceData)
+                Addressing.InstrumentServerServiceUri(myHostName, Addressing.InstrumentBindingVersions.V1, CertificateVersions.V1).ToString(), serviceData)
             {
                 CertificateVersions = DiscoveryAccess.CertificateVersions,
                 BindingVersions = Addressing.InstrumentBindingVersions.V2.ToString(),

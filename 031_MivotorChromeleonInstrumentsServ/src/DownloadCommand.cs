@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Common.Logging;
 using Mivotor.Chromeleon.Common.Scheduler.Clients;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
-using Mivotor.Chromeleon.Common.Scheduler.Contracts.Service;
 using Mivotor.Chromeleon.Common.Symbols.Helper;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;

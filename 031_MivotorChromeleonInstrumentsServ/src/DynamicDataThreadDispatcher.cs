@@ -11,9 +11,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Instruments.Server.Common;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.Chromeleon.Instruments.Server.Utilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
 using Mivotor.InstrumentServerInterfaces;
@@ -113,7 +111,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
         public void CreatePipe() {
             // The pipe only receives; replies go out through Send. 65536 is the buffer size in
             // bytes and 3 is passed straight to Pipe.Create.
-            Pipe.Create(PipeDirection.ReceiveOnly, PipeMode.Message, 65536, 3);
+            Pipe.Create(PipeDirection.In, PipeMode.Message, 65536, 3);
         }
 
         /// <summary>

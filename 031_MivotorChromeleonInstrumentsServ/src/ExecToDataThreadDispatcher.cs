@@ -20,7 +20,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest;
 using Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.InstrumentMethodInterfaces;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -112,7 +111,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     public void CreatePipe()
     {
       // The retry count constant is also passed to the pipe as its last argument.
-      Pipe.Create(Bridge.PipeDirection.Inout, Bridge.PipeMode.Message, PipeBufferSizeProposal, MaxInjectionSaveRetryCount);
+      Pipe.Create(Bridge.PipeDirection.InOut, Bridge.PipeMode.Message, PipeBufferSizeProposal, MaxInjectionSaveRetryCount);
     }
 
     /// <summary>
@@ -864,7 +863,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           {
             // This cannot happen in the emulation mode, because on the client side this message is not sent 
             // to the instrument server if the instrument is set to emulation mode.
-            LogAuditTrailMessage(instrument, Resources.MessagePauseAttempted, AuditLevel.Command);
+            LogAuditTrailMessage(instrument, Resources.MessagePauseAttempted, AuditLevel.Information);
             // A pause is requested only after the current injection, not at once.
             queue.RequestStop("PauseAfterCurrentInjection");
           }

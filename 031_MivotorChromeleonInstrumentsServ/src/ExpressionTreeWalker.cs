@@ -262,10 +262,10 @@ namespace Mivotor.Chromeleon.Instruments.Server {
 						// A plain custom variable has no value during sequence execution, so
 						// referencing one is an error, while an injection custom variable is
 						// pushed by reference through its device.
-						if (node.ResolvedSymbol != null && node.ResolvedSymbol.Source == PropertySource.CustomVariable) {
+						if (node.ResolvedSymbol != null && node.ResolvedSymbol.Source == PropertySource.Sequence) {
 							ReportError(context, Resources.ErrorSequenceCustomVariableHasNoValue, node.ResolvedSymbol.Path);
 						}
-						else if(node.ResolvedSymbol != null && node.ResolvedSymbol.Source == PropertySource.InjectionCustomVariable)
+						else if(node.ResolvedSymbol != null && node.ResolvedSymbol.Source == PropertySource.Injection)
 						{
 							ProcessInjectionCustomVariable(context, node);
 						}

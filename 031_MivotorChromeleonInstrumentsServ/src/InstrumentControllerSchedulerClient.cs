@@ -7,7 +7,6 @@ using System.Threading;
 using log4net;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Clients;
-using Mivotor.Chromeleon.Common.Scheduler.Contracts;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
@@ -245,7 +244,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 						CultureInfo.InvariantCulture,
 						"SynchronizeRawData {0}",
 						parameters.ControllerVaultItem);
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.Debug);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.InformationMask);
 				}
 				result = base.SynchronizeRawData(parameters);
 				// As with Download, an empty task id is treated as a failed request.
@@ -311,7 +310,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 						CultureInfo.InvariantCulture,
 						"Upload {0}",
 						parameters.ControllerVaultItem);
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.Debug);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.InformationMask);
 				}
 
 				result = base.Upload(parameters);
@@ -404,7 +403,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 				// false is returned; without one it is thrown.
 				if (m_Dispatcher != null)
 				{
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, textMessage, AuditLevel.Info);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, textMessage, AuditLevel.Information);
 				}
 				else
 				{

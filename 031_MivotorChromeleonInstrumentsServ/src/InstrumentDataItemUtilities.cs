@@ -709,7 +709,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         /// </summary>
         public static IList<AuditTrailMessage> GenerateCacheStatistics()
         {
-            Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel auditLevel = Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Telemetric;
+            Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel auditLevel = Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.InformationMask;
             AuditTrailMessageCategory category = AuditTrailMessageCategory.Diagnostic;
             DateTimeOffset now = DateTimeOffset.Now;
             string text = string.Format(CultureInfo.CurrentCulture, "Item cache statistics of {0}:", Thread.CurrentThread.Name ?? string.Empty);

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using System;
 using System.Collections.Generic;
 

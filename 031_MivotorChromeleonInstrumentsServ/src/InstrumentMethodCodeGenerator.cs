@@ -38,7 +38,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
         bool m_Disposed;
         MemoryStream m_Stream;
         BinaryWriter m_Writer;
-        static Set<InstrumentMethodOpcode> m_OperatorOpcodes;
+        static Set<InstrumentMethodOpcode> m_OperatorOpcodes = new Set<InstrumentMethodOpcode>(new[] {
+            InstrumentMethodOpcode.Add, InstrumentMethodOpcode.Sub, InstrumentMethodOpcode.Mul, InstrumentMethodOpcode.Div,
+            InstrumentMethodOpcode.Mod, InstrumentMethodOpcode.Exp, InstrumentMethodOpcode.Neg, InstrumentMethodOpcode.Not,
+            InstrumentMethodOpcode.And, InstrumentMethodOpcode.Or, InstrumentMethodOpcode.ConcatStr,
+            InstrumentMethodOpcode.LthReal, InstrumentMethodOpcode.LeqReal, InstrumentMethodOpcode.GthReal, InstrumentMethodOpcode.GeqReal,
+            InstrumentMethodOpcode.EquReal, InstrumentMethodOpcode.NeqReal, InstrumentMethodOpcode.LtStr, InstrumentMethodOpcode.LeqStr });
         /// <summary>
         /// Counts labels created but not yet defined. Code() refuses to return bytes while this is
         /// above zero, so every created label must be defined, even one that is never referenced.
@@ -248,10 +253,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             // Only these four opcodes accept a hysteresis suffix, and the check comes before any
             // output.
-            if (opcode != InstrumentMethodOpcode.Input &&
-                opcode != InstrumentMethodOpcode.Process &&
-                opcode != InstrumentMethodOpcode.ProcessStarted &&
-                opcode != InstrumentMethodOpcode.Output)
+            if (opcode != InstrumentMethodOpcode.Gth &&
+                opcode != InstrumentMethodOpcode.Geq &&
+                opcode != InstrumentMethodOpcode.Equ &&
+                opcode != InstrumentMethodOpcode.Neq)
             {
                 throw new ArgumentException(Resources.ErrorInvalidHysteresisOperator);
             }

@@ -295,8 +295,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
             var property = result.ResolvedSymbol as IProperty;
             // Custom variables and custom chromatographic parameters are logged by their device
             // and their name, not by a symbol reference.
-            if (property.Source == PropertySource.CustomChromatographicParameter ||
-                property.Source == PropertySource.CustomVariable)
+            if (property.Source == PropertySource.Custom ||
+                property.Source == PropertySource.Sequence)
             {
                 ProcessLogCustomVariableProperty(expressionRoot, property);
             }
@@ -315,7 +315,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // The logging instruction is chosen by the value type of the expression.
             if (node.ValueType == ExpressionValueType.Number)
                 m_CodeGenerator.EmitLogNumber(symbolReference);
-            else if (node.ValueType == ExpressionValueType.Text)
+            else if (node.ValueType == ExpressionValueType.String)
                 m_CodeGenerator.EmitLogString(symbolReference);
             else
                 throw new NotImplementedException(Properties.Resources.ErrorUnimplementedExpressionValueType);

@@ -14,7 +14,6 @@ using log4net;
 
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.CM.Contracts;
 using Mivotor.Chromeleon.Common.Notifications;
 using Mivotor.Chromeleon.Common.Scheduler.Clients;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
@@ -27,14 +26,12 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Core;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.Common.StringResources;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -1472,7 +1469,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     s_Log.Error(message, ex);
                 }
 
-                LogAuditTrailMessage(message, AuditLevel.Fatal);
+                LogAuditTrailMessage(message, AuditLevel.Error);
             }
             catch (Exception ex)
             {
@@ -1730,7 +1727,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 s_Log.Error(exception.Message, exception);
             }
 
-            LogAuditTrailMessage(message, AuditLevel.Fatal);
+            LogAuditTrailMessage(message, AuditLevel.Error);
 
             return;
         }
@@ -1770,7 +1767,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
             // A Fatal audit message always disables running-sequence updates. Many failure paths
             // rely on this side effect to stop pushing edits after a fatal error.
-            if (AuditLevel.Fatal == level)
+            if (AuditLevel.Error == level)
             {
                 RunningSequenceUpdateEnabled = false;
             }
@@ -2516,7 +2513,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 if (item.State != SequenceQueueItemState.Preparing)
                 {
                     string message = string.Format(CultureInfo.CurrentCulture, Resources.MessageSequenceStartAfterDownloadFormat, item.SequenceUrl);
-                    LogAuditTrailMessage(message, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(message, AuditLevel.Information);
                     item.State = SequenceQueueItemState.Preparing;
                 }
             }
@@ -2525,7 +2522,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 if (item.State != SequenceQueueItemState.Waiting)
                 {
                     string message = string.Format(CultureInfo.CurrentCulture, Resources.MessageSequenceWaitingForStartFormat, item.SequenceUrl.ItemName(), item.SequenceUrl);
-                    LogAuditTrailMessage(message, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(message, AuditLevel.Information);
                     item.State = SequenceQueueItemState.Waiting;
                 }
             }
@@ -2533,7 +2530,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 if (item.State == SequenceQueueItemState.Waiting)
                 {
-                    LogAuditTrailMessage(Resources.MessageSequenceWaitingFinished, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(Resources.MessageSequenceWaitingFinished, AuditLevel.Information);
                 }
                 Start(item);
             }
@@ -2610,7 +2607,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             string message = string.Format(CultureInfo.CurrentCulture,
                 Resources.MessageSequenceStartFormat, sequence.Name, originalUrl.ToString());
 
-            LogAuditTrailMessage(message, AuditLevel.InformationalMessage,
+            LogAuditTrailMessage(message, AuditLevel.Information,
                                  AuditTrailMessageCategory.Sequence);
 
             // Transient sequences are not stored items and get no object audit trail entry.
@@ -2664,7 +2661,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 default:
                     // An unknown completion operation is logged as Fatal. The queue state is not
                     // cleared here.
-                    LogAuditTrailMessage(Resources.ErrorUnknownQueueCompletionOperation, AuditLevel.Fatal);
+                    LogAuditTrailMessage(Resources.ErrorUnknownQueueCompletionOperation, AuditLevel.Error);
                     break;
             }
         }
@@ -3231,7 +3228,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 item.SynchronizationStatus = new SynchronizationStatus(string.Empty);
                 item.SynchronizationStatus.Result = SchedulerTaskResult.Failure;
                 item.SynchronizationStatus.Error = errorMessage;
-                LogAuditTrailMessage(message, AuditLevel.Debug);
+                LogAuditTrailMessage(message, AuditLevel.InformationMask);
             }
             finally
             {
@@ -3258,7 +3255,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     case InstrumentsItemSubStatus.Completed:
                         {
                             LogAuditTrailMessage("SynchronizeRawData finished: " + item.SequenceUrl.ItemName(),
-                                AuditLevel.Debug);
+                                AuditLevel.InformationMask);
                             // Setting CompletedItems one below the reported value forces the
                             // following progress comparison to see a change, so the final state is
                             // always saved.
@@ -3310,7 +3307,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 FinishAndSaveChangeWithoutNewId();
             }
 
-            LogAuditTrailMessage(message, AuditLevel.Debug);
+            LogAuditTrailMessage(message, AuditLevel.InformationMask);
             RemoveSchedulerTask(taskStatus.Id);
         }
 
@@ -3502,7 +3499,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // running-sequence updates.
             if (item.State == SequenceQueueItemState.Preparing) // was started
             {
-                level = AuditLevel.Fatal;
+                level = AuditLevel.Error;
             }
             LogAuditTrailMessage(message, level);
 
@@ -3659,7 +3656,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             string taskId = null;
 
             string message = string.Format(CultureInfo.CurrentCulture, "Upload finished: {0}", item.SequenceUrl.ItemName());
-            LogAuditTrailMessage(message, AuditLevel.Debug);
+            LogAuditTrailMessage(message, AuditLevel.InformationMask);
 
             if (item.SchedulerTaskStatus != null)
             {

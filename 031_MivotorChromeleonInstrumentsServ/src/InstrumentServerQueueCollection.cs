@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.Chromeleon.TraceException.Common;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 
 namespace Mivotor.Chromeleon.Instruments.Server
@@ -235,7 +234,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     //This queue needs to be stopped because the ICS is terminating.
                     message = Resources.ErrorInstrumentControllerIsTerminating;
-                    this.ExecThreadDispatcher.LogAuditTrailMessage( q.InstrumentName, message, AuditLevel.Manager );
+                    this.ExecThreadDispatcher.LogAuditTrailMessage( q.InstrumentName, message, AuditLevel.Information );
                 }
             }
         }

@@ -12,9 +12,7 @@ using System.Threading;
 using log4net;
 
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Brimerel.Chromeleon.InstrumentController.Common;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Server

@@ -1,11 +1,9 @@
-using Mivotor.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.Chromeleon.CrossDomain;
 using System.ServiceModel;
 using System.Globalization;
 

@@ -1,12 +1,10 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Collections.Generic;
 
-using Mivotor.Chromeleon.Instruments.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Exceptions;
-using Mivotor.Chromeleon.Instruments.Common.Interfaces;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Logging;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {

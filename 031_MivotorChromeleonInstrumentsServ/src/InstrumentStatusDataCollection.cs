@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Mivotor.Chromeleon.Logging;
-using Mivotor.Chromeleon.Instruments.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.Instruments.Server

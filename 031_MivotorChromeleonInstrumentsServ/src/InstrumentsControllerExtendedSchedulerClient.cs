@@ -251,7 +251,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     this.Dispatcher.LogAuditTrailMessage(
                         parameters.InstrumentName,
                         debugMsg,
-                        Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.MoreDetailed);
+                        Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.InformationMask);
                 }
 
                 taskIdentifier = base.Upload(parameters);

@@ -3,8 +3,6 @@ using System.Transactions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Services;
-using Mivotor.DataInterfaces;
 using Mivotor.InstrumentServerInterfaces;
 using System.IO;
 

@@ -7,6 +7,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     using System.Diagnostics.CodeAnalysis;
     using System.Globalization;
     using System.ServiceModel;
+    using AuditLevel = Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel;
     using log4net;
     using Bridge;
     using Mivotor.Common.Utilities;
@@ -83,7 +84,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             int pipeBufferSize = 256 * 1024;
             try
             {
-                Pipe.Create(Bridge.PipeDirection.Inbound, Bridge.PipeMode.Byte, pipeBufferSize);
+                Pipe.Create(Bridge.PipeDirection.In, Bridge.PipeMode.Byte, pipeBufferSize);
             }
             catch (PipeException x)
             {

@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     // The timeout is 600000 ms, which is 10 minutes. The caller's Task stays
                     // pending until the connection succeeds or the timeout ends.
-                    if (pipe.ConnectClientSide(PipeDirection.Duplex, PipeMode.Message, DynamicRealTimeKernelPipeConnectTimeout))
+                    if (pipe.ConnectClientSide(PipeDirection.InOut, PipeMode.Message, DynamicRealTimeKernelPipeConnectTimeout))
                     {
                         pipe.Send(logMessage);
 
@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // During unit tests, ignore error because there is no log pattern file.
                 sm_Log.Error(exception.Message, exception);
             }
-            LogAuditTrailMessage(instrument, messageText, AuditLevel.Critical);
+            LogAuditTrailMessage(instrument, messageText, AuditLevel.Error);
         }
 
         public void LogSimpleError(string instrument, Exception exception)
@@ -277,7 +277,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // During unit tests, ignore error because there is no log pattern file.
                 sm_Log.Error(exception.Message, exception);
             }
-            LogAuditTrailMessage(instrument, message, AuditLevel.Detail);
+            LogAuditTrailMessage(instrument, message, AuditLevel.InformationMask);
         }
 
         /// <summary>

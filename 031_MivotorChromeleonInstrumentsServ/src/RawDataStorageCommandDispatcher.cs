@@ -8,15 +8,12 @@ using System.Linq;
 using System.Diagnostics;
 using System.Security.Cryptography;
 
-using Brimerel.Chromeleon.InstrumentController.Common;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.OutputRetrieval;
 using Mivotor.Chromeleon.RawData;
 using System.Globalization;
 using Mivotor.Common.Utilities;
@@ -85,7 +82,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             // The pipe is duplex and message-based with a proposed 16 KB buffer. The final
             // argument 2 is passed through as given to Pipe.Create.
-            Pipe.Create(PipeDirection.Duplex, PipeMode.Message, PipeBufferSizeProposal, 2);
+            Pipe.Create(PipeDirection.InOut, PipeMode.Message, PipeBufferSizeProposal, 2);
         }
 
         /// <summary>

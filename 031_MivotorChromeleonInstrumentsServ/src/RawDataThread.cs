@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Common.Symbols;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -912,7 +911,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 			{
 				recorder.Log (
 					message,
-					AuditLevel.Default,
+					AuditLevel.Information,
 					AuditTrailMessageCategory.Information );
 			}
 

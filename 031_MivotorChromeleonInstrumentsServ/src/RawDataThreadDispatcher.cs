@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         /// </summary>
         public bool ConnectPipe(int waitTimeoutInMs)
         {
-            bool connected = Pipe.ConnectClientSide(PipeDirection.Duplex, PipeMode.ByteMode, waitTimeoutInMs);
+            bool connected = Pipe.ConnectClientSide(PipeDirection.InOut, PipeMode.Byte, waitTimeoutInMs);
             return connected;
         }
 
@@ -737,7 +737,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 IList<AuditTrailRecorder> recorders = Recorders.GetAuditTrailRecorders();
                 foreach (AuditTrailRecorder recorder in recorders)
                 {
-                    recorder.Log(error, Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Fatal, Mivotor.InstrumentServerInterfaces.AuditTrailMessageCategory.InstrumentProblem);
+                    recorder.Log(error, Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Error, Mivotor.InstrumentServerInterfaces.AuditTrailMessageCategory.InstrumentProblem);
                 }
 
                 m_Thread.RequestInstrumentControllerStop();

@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data.Exceptions;
@@ -58,7 +59,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // whatever kind of exception was passed in.
             string messageText = InstrumentServerException.AllErrorMessages(exception, "\r\n");
             message.SetParameter("Message", messageText);
-            message.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Fatal));
+            message.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Error));
             if (sourceUrl != null)
                 message.SetParameter("SourceUri", sourceUrl);
 

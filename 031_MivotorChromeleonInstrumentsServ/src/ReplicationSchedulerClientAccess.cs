@@ -639,5 +639,26 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 SchedulerClient.CancelTask(cancelTaskParams);
             }
         }
+    
+        // Diagnostic tasks are kept by the scheduler alone.
+        public DiagnosticTaskResponse SetScheduledDiagnosticTask(DiagnosticTaskInfo taskInfo)
+        {
+            return SchedulerClient.SetScheduledDiagnosticTask(taskInfo);
+        }
+
+        public DiagnosticTaskResponse GetScheduledDiagnosticTasks(DiagnosticTaskIdentifier taskIdentifier)
+        {
+            return SchedulerClient.GetScheduledDiagnosticTasks(taskIdentifier);
+        }
+
+        public DiagnosticTaskResponse RemoveScheduledDiagnosticTasks(DiagnosticTaskIdentifier taskIdentifier)
+        {
+            return SchedulerClient.RemoveScheduledDiagnosticTasks(taskIdentifier);
+        }
+
+        public DiagnosticTaskResponse MoveScheduledDiagnosticTasks(DiagnosticTaskIdentifier sourceTaskIdentifier, DiagnosticTaskIdentifier targetTaskIdentifier)
+        {
+            return SchedulerClient.MoveScheduledDiagnosticTasks(sourceTaskIdentifier, targetTaskIdentifier);
+        }
     }
 }

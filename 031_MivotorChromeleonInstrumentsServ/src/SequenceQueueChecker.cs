@@ -1,6 +1,8 @@
 namespace Mivotor.Chromeleon.Instruments.Server
 {
     // System
+    using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+    using Mivotor.InstrumentServerInterfaces;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
@@ -19,12 +21,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Data.Common;
     using Mivotor.Chromeleon.Data.Exceptions;
-    using Mivotor.Chromeleon.Data.Exchange;
     using Mivotor.Chromeleon.Instruments.Server.Bridge;
-    using Mivotor.Chromeleon.InstrumentMethod;
     using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
     using Mivotor.Common.Utilities;
-    using Mivotor.DataAccess;
 
     internal class SequenceQueueChecker
     {
@@ -836,7 +835,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 else
                 {
                     InstrumentServerMessage errorMessage = ReadyCheckResultConverter.ToPipeMessage(
-                        this.InstrumentName, AuditLevel.Fatal, Properties.Resources.ErrorNoInstrumentControl, commandMessage.ResponsePipeId);
+                        this.InstrumentName, AuditLevel.Error, Properties.Resources.ErrorNoInstrumentControl, commandMessage.ResponsePipeId);
                     this.DataToPreflightDispatcher.Send(errorMessage);
 
                     // Stop ready-check because the owner has been changed in the meantime
@@ -863,7 +862,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     string error = Properties.Resources.ErrorStartTimeInPast;
                     InstrumentServerMessage errorMessage = ReadyCheckResultConverter.ToPipeMessage(
-                        this.InstrumentName, AuditLevel.Fatal, error, item.LocalUrl);
+                        this.InstrumentName, AuditLevel.Error, error, item.LocalUrl);
                     this.DataToPreflightDispatcher.Send(errorMessage);
                 }
                 if (startTime < previousStartTime)

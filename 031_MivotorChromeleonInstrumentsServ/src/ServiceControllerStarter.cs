@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.ServiceProcess;
 
-using Mivotor.Chromeleon.Common.Disposal;
 using Mivotor.Chromeleon.Common.Services;
 
 namespace Mivotor.Chromeleon.Instruments.Server

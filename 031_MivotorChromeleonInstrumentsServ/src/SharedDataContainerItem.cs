@@ -1,7 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Common.Disposal;
 using Mivotor.Chromeleon.Data;
-using Mivotor.FrameworkExtensions.Exceptions;
 
 namespace Mivotor.Chromeleon.Instruments.Server
    {

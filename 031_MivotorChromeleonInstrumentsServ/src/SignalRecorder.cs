@@ -7,7 +7,6 @@ using log4net;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataSource;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Common.CmLzma;

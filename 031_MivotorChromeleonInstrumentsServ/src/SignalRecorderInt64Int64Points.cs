@@ -2,11 +2,9 @@ using System;
 using System.IO;
 
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Common.Disposal;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.FrameworkExtensions.Exceptions;
 
 namespace Mivotor.Chromeleon.Instruments.Server
    {

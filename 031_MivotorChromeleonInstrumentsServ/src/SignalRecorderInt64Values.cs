@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Common.Disposal;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.RawData;

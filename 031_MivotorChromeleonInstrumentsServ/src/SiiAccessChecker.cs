@@ -4,7 +4,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
-    using Mivotor.Chromeleon.Common.SiiAccessList;
+    using Mivotor.Chromeleon.Common.Sii.AccessList;
     using Mivotor.Chromeleon.Common.Symbols.Interfaces;
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
     using Mivotor.Chromeleon.Data.Common.Replication.Exceptions;

@@ -144,7 +144,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
          resultMessageObj.Type = "AddInstrumentMethodCheckResult";
          // The level is converted to the Chromeleon 6 representation that the pipe message
          // expects.
-         resultMessageObj.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Fail));
+         resultMessageObj.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Error));
          resultMessageObj.SetParameter("Message", resultMessage);
          resultMessageObj.SetParameter("SourceUri", baseMethod.Url);
          return resultMessageObj;

@@ -445,7 +445,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             else
             {
                 // no more action necessary, just report the error in the audit trail
-                RawDataDispatcher.LogAuditTrailMessage(Instrument, errorMessage, AuditLevel.ErrorSave);
+                RawDataDispatcher.LogAuditTrailMessage(Instrument, errorMessage, AuditLevel.Error);
             }
         }
     }

@@ -7,8 +7,6 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
-using Mivotor.Chromeleon.InstrumentServer.Interfaces;
-using Mivotor.Chromeleon.Symbols.Interfaces;
 #pragma warning disable 0618 // type or member is obsolete
 
 namespace Mivotor.Chromeleon.Instruments.Server

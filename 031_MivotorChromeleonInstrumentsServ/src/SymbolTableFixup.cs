@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using System.Collections.Generic;
 using System.Xml.XPath;
 using Mivotor.Chromeleon.Common.Symbols.Implementation;

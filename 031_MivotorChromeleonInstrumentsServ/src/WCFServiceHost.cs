@@ -6,10 +6,9 @@ using System.ServiceModel;
 using System.ServiceModel.Configuration;
 using log4net;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Common.Utilities;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.Chromeleon.Instruments.Server.Discovery;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -41,9 +40,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
         string myHostName = Dns.GetHostName();
         sm_Log.Info("Opening endpoints for V2 clients.");
 
-        m_ServerServiceHost = CreateInstrumentServerServiceHost(CertificateVersions.Version2, myHostName);
-        m_InstrumentServiceHost = CreateInstrumentServiceHost(CertificateVersions.Version2, myHostName);
-        m_InstrumentDxControlServiceHost = CreateSiiServiceHost(CertificateVersions.Version2, myHostName);
+        m_ServerServiceHost = CreateInstrumentServerServiceHost(CertificateVersions.V2, myHostName);
+        m_InstrumentServiceHost = CreateInstrumentServiceHost(CertificateVersions.V2, myHostName);
+        m_InstrumentDxControlServiceHost = CreateSiiServiceHost(CertificateVersions.V2, myHostName);
 
         // Every host is created before any is opened, so a bad endpoint configuration throws
         // before anything is listening.
@@ -56,9 +55,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
           sm_Log.Info("Opening endpoints for V1 clients.");
 
-          m_CompatibilityServerServiceHost = CreateInstrumentServerServiceHost(CertificateVersions.Version1, myHostName);
-          m_CompatibilityInstrumentServiceHost = CreateInstrumentServiceHost(CertificateVersions.Version1, myHostName);
-          m_CompatibilitySiiServiceHost = CreateSiiServiceHost(CertificateVersions.Version1, myHostName);
+          m_CompatibilityServerServiceHost = CreateInstrumentServerServiceHost(CertificateVersions.V1, myHostName);
+          m_CompatibilityInstrumentServiceHost = CreateInstrumentServiceHost(CertificateVersions.V1, myHostName);
+          m_CompatibilitySiiServiceHost = CreateSiiServiceHost(CertificateVersions.V1, myHostName);
 
           m_CompatibilityServerServiceHost.Open();
           m_CompatibilityInstrumentServiceHost.Open();

@@ -1303,14 +1303,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 // A timeout is reported as a warning item, so the caller still receives the
                 // results collected so far.
-                const AuditLevel level = AuditLevel.Warn;
+                const AuditLevel level = AuditLevel.Warning;
                 resultItemList.Add(ReadyCheckResultConverter.ToResultItem(exception, level));
             }
             catch (Exception exception)
             {
                 // Any other failure is logged and returned as an exception-level item instead of a
                 // fault.
-                const AuditLevel level = AuditLevel.Exception;
+                const AuditLevel level = AuditLevel.Error;
 
                 sm_Log.Error(exception.Message, exception);
                 resultItemList.Add(ReadyCheckResultConverter.ToResultItem(exception, level));
@@ -1384,7 +1384,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 if (addErrorToResults)
                 {
-                    const AuditLevel level = AuditLevel.Warn;
+                    const AuditLevel level = AuditLevel.Warning;
                     string message1 = Properties.Resources.ErrorNoInstrumentControl;
                     resultItemList.Add(new ReadyCheckResultItem(message1, level));
                 }
@@ -2021,7 +2021,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             }
             catch (TimeoutException exception)
             {
-                const AuditLevel level = AuditLevel.Warn;
+                const AuditLevel level = AuditLevel.Warning;
 
                 if (resultItems == null)
                 {

@@ -1,6 +1,5 @@
 namespace Mivotor.Chromeleon.Instruments.Server
 {
-    using Mivotor.InstrumentServerBridge;
     using Mivotor.InstrumentServerInterfaces;
     using System;
     using System.ServiceModel;

@@ -40,8 +40,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // Every instrument is given the same control address, built from this machine's host
             // name.
             System.Uri instrumentControlUri = Mivotor.InstrumentServerInterfaces.Addressing.InstrumentServiceUri(machineName,
-                Mivotor.InstrumentServerInterfaces.Addressing.InstrumentBindingVersions.Version_1_0,
-                Mivotor.Chromeleon.Discovery.Interfaces.Addressing.CertificateVersions.Version_1_0);
+                Mivotor.InstrumentServerInterfaces.Addressing.InstrumentBindingVersions.V1,
+                Mivotor.Chromeleon.Discovery.Interfaces.Addressing.CertificateVersions.V1);
 
             // With no real-time kernel status available, an empty list is returned rather than an
             // error.

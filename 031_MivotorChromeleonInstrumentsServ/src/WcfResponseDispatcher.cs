@@ -30,8 +30,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
     public bool ConnectPipe()
     {
       return Pipe.ConnectClientSide(
-        PipeDirection.OutIn,
-        PipeMode.MessageProtected,
+        PipeDirection.InOut,
+        PipeMode.Message,
         0);
     }
 

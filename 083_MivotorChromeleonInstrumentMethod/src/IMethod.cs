@@ -13,10 +13,17 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
         ModifiedEvents
     }
 
-    public interface IMethod : INotifyPropertyChanged
+    /// <summary>An instrument method: its steps are its children (a syntax tree).</summary>
+    public interface IMethod : INotifyPropertyChanged, ISyntaxNode
     {
-        /// <summary>The symbols of the instrument the method runs on.</summary>
-        ISymbolTable SymbolTable { get; }
+        /// <summary>The symbols of the instrument the method runs on; setting them resolves the steps' symbols again.</summary>
+        ISymbolTable SymbolTable { get; set; }
+
+        /// <summary>What the method is for.</summary>
+        MethodType Type { get; }
+
+        /// <summary>Names that a symbol path may use in place of text ({name} in a path), with their values.</summary>
+        System.Collections.Generic.IDictionary<string, string> Macros { get; }
 
         /// <summary>Raised when the method gets another symbol table.</summary>
         event EventHandler SymbolTableChanged;

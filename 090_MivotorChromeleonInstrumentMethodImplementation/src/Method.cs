@@ -9,15 +9,20 @@ using Mivotor.Common.Serialization;
 namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
 {
     /// <summary>
-    /// An instrument method: its comment and its data blocks (one per id), bound to the symbols of an instrument
-    /// while it is edited or run. A change of either marks it modified.
+    /// An instrument method: its comment, its steps (its script, read into a syntax tree against the symbols of
+    /// the instrument it is bound to; see MethodScript) and its data blocks (one per id). A change of the comment,
+    /// the script or a block marks it modified.
     /// </summary>
     public class Method : IMethod, IMethodData, ICmSerializable
     {
         private readonly List<IMethodDataBlock> m_Blocks = new List<IMethodDataBlock>();
+        private readonly Dictionary<string, string> m_Macros = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private ISymbolTable m_SymbolTable;
         private string m_Comment;
+        private string m_Script;
+        private MethodType m_Type;
         private bool m_Modified;
+        private MethodNode m_Tree;
 
         public ISymbolTable SymbolTable
         {
@@ -27,9 +32,75 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
                 if (m_SymbolTable == value)
                     return;
                 m_SymbolTable = value;
+                m_Tree = null;
                 SymbolTableChanged?.Invoke(this, EventArgs.Empty);
             }
         }
+
+        public MethodType Type
+        {
+            get { return m_Type; }
+            set
+            {
+                m_Type = value;
+                Modified = true;
+            }
+        }
+
+        public IDictionary<string, string> Macros
+        {
+            get { return m_Macros; }
+        }
+
+        /// <summary>The steps, one a line (see MethodScript).</summary>
+        public string Script
+        {
+            get { return m_Script; }
+            set
+            {
+                if (m_Script == value)
+                    return;
+                m_Script = value;
+                m_Tree = null;
+                Modified = true;
+            }
+        }
+
+        #region ISyntaxNode
+
+        /// <summary>The steps read from the script against the symbols the method is bound to.</summary>
+        private MethodNode Tree
+        {
+            get
+            {
+                if (m_Tree == null)
+                {
+                    var tree = new MethodNode(this);
+                    MethodScript.Read(tree, m_Script, m_SymbolTable, m_Macros);
+                    m_Tree = tree;
+                }
+                return m_Tree;
+            }
+        }
+
+        int ISyntaxNode.Id { get { return 0; } }
+
+        ISyntaxNode ISyntaxNode.Parent { get { return null; } }
+
+        public IEnumerable<ISyntaxNode> Children { get { return Tree.Children; } }
+
+        public string DisplayName { get { return m_Comment ?? string.Empty; } }
+
+        /// <summary>The node the steps hang from.</summary>
+        private class MethodNode : SyntaxNode
+        {
+            public MethodNode(Method method)
+                : base(0, method.DisplayName)
+            {
+            }
+        }
+
+        #endregion
 
         public event EventHandler SymbolTableChanged;
 
@@ -98,6 +169,8 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
         public void WriteTo(ICmSerializationTarget target)
         {
             target.WriteString("Comment", m_Comment);
+            target.WriteString("Type", m_Type.ToString());
+            target.WriteString("Script", m_Script);
             ICmSerializationTarget data = target.AddSubTarget("MethodData");
             for (int i = 0; i < m_Blocks.Count; i++)
             {
@@ -108,6 +181,11 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
         public void ReadFrom(ICmSerializationSource source)
         {
             source.ReadString("Comment", out m_Comment, false);
+            string type;
+            source.ReadString("Type", out type, false);
+            m_Type = string.IsNullOrEmpty(type) ? MethodType.UserTask : (MethodType)Enum.Parse(typeof(MethodType), type);
+            source.ReadString("Script", out m_Script, false);
+            m_Tree = null;
             m_Blocks.Clear();
             ICmSerializationSource data = source.GetSubSource("MethodData", false);
             if (data == null)

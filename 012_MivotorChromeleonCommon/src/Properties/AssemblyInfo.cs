@@ -6,3 +6,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Server")]
 // The data layer waits for the last entry of its locking queue (BackgroundQueue.PeekLast).
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
+// The instrument controller checks the instrument access list of the integrations (AccessListChecks) and hosts its services through the WCF host starters.
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Instruments.Server")]

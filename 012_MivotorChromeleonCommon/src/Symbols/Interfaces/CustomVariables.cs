@@ -10,13 +10,24 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     {
         Custom,
         Sequence,
-        Injection
+        Injection,
+        /// <summary>A property of the instrument.</summary>
+        Instrument
     }
 
     /// <summary>A symbol table read from and written to XML.</summary>
     public interface IXmlSymbolTable
     {
         ICustomVariableProperties CustomVariables { get; }
+
+        /// <summary>The table of the symbols (its top symbols are the instrument's devices and system).</summary>
+        ISymbolTable RootSymbol { get; }
+
+        /// <summary>Finds the symbol a dotted path names (with {name} macros replaced by their values).</summary>
+        Xml.ResolvePathResult ResolvePath(string path, Xml.ResolvePathOptions options, IDictionary<string, string> macros);
+
+        /// <summary>The dotted path of the symbol of an XML node of the table.</summary>
+        string FormatPath(System.Xml.XPath.XPathNavigator node, Xml.SymbolPathFormatOption option);
     }
 
     /// <summary>The custom variable properties of a symbol table.</summary>
@@ -33,6 +44,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
 
         /// <summary>Sets the values of the existing properties to the infos' values.</summary>
         void UpdatePropertyValues(params CustomVariableInfo[] infos);
+
+        /// <summary>Adds the custom variables written as XML (see WritePropertiesToXml), with their values.</summary>
+        void ReadPropertiesFromXml(string xml);
+
+        /// <summary>The custom variables as XML: &lt;CustomVariables&gt; with a &lt;Variable Name Source Type [Value]/&gt; each.</summary>
+        string WritePropertiesToXml();
     }
 
     /// <summary>

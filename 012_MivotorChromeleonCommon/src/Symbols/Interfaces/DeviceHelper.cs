@@ -20,6 +20,20 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
         }
 
+        /// <summary>The devices of the table and, below each, the devices it owns, depth first.</summary>
+        public static IEnumerable<IDevice> GetAllSubDevicesRecursive(this ISymbolTable symbolTable)
+        {
+            return symbolTable.Children.SelectMany(SubDevices);
+        }
+
+        private static IEnumerable<IDevice> SubDevices(ISymbol symbol)
+        {
+            var device = symbol as IDevice;
+            if (device == null)
+                return Enumerable.Empty<IDevice>();
+            return new[] { device }.Concat((device.Children ?? Enumerable.Empty<ISymbol>()).SelectMany(SubDevices));
+        }
+
         /// <summary>
         /// The positions of the trays the device describes, in the order of its tray description; none when
         /// the device publishes no tray description.

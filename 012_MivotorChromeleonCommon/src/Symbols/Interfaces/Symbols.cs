@@ -9,7 +9,23 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
 {
     public enum SymbolType
     {
-        Device
+        Device,
+        /// <summary>The instrument itself (its system commands and properties).</summary>
+        System,
+        Property,
+        Command,
+        /// <summary>A parameter of a command.</summary>
+        Parameter,
+        /// <summary>A group of properties of a device that is addressed as a whole (its default member is named).</summary>
+        Struct,
+        /// <summary>A group of properties that is only a name in the path.</summary>
+        PropertyGroup,
+        /// <summary>A property of a channel (its signal and settings).</summary>
+        ChannelProperty,
+        /// <summary>A channel whose signal a formula computes from other signals.</summary>
+        VirtualChannel,
+        /// <summary>A channel of a device.</summary>
+        Channel
     }
 
     public interface ISymbol
@@ -33,6 +49,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     {
         IEnumerable<ISymbol> Devices { get; }
 
+        /// <summary>The symbols at the top of the table (the devices and the system).</summary>
+        IEnumerable<ISymbol> Children { get; }
+
+        /// <summary>The symbol at the top of the table with the name, or null.</summary>
+        ISymbol Child(string name);
+
         /// <summary>The table as the instrument method keeps it, with its custom variables.</summary>
         IXmlSymbolTable XmlSymbolTable { get; }
     }
@@ -51,5 +73,16 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     public interface IProperty : ISymbol
     {
         IType ValueType { get; }
+
+        /// <summary>Where the value comes from (the instrument, or a custom variable).</summary>
+        PropertySource Source { get; }
+
+        /// <summary>Whether a method sets the property in ramps (a gradient: the value changes linearly to the next time's value).</summary>
+        bool IsRampSyntax { get; }
+    }
+
+    /// <summary>A command of a device; its parameters are its children.</summary>
+    public interface ICommand : ISymbol
+    {
     }
 }

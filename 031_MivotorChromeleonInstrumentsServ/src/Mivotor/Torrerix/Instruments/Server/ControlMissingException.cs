@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.Serialization;
-using Mivotor.Torrerix.Instruments.Server.Properties;
+using Mivotor.Chromeleon.Instruments.Server.Properties;
 
-namespace Mivotor.Torrerix.Instruments.Server
+namespace Mivotor.Chromeleon.Instruments.Server
 {
     /// <summary>
     /// The exception which is thrown when a method is not permitted

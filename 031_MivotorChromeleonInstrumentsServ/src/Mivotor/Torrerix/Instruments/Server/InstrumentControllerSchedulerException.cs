@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Mivotor.Torrerix.Instruments.Server
+namespace Mivotor.Chromeleon.Instruments.Server
 {
     /// <summary>
     /// The exception which is thrown when a method is not permitted

@@ -1,17 +1,16 @@
 using log4net;
-using Mivotor.Torrerix.Common;
-using Mivotor.Torrerix.Common.Symbols.Interfaces;
-using Mivotor.Torrerix.Common.UserManagement.AccessControl;
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Exceptions;
-using Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX;
-using Mivotor.Torrerix.Instruments.Server.Bridge;
-using Mivotor.Torrerix.Instruments.Server.Configuration;
-using Mivotor.Torrerix.Instruments.Server.Properties;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
+using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
+using Mivotor.Chromeleon.Instruments.Server.Bridge;
+using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Common.Serialization;
 using Mivotor.InstrumentServerInterfaces;
 using System;
@@ -22,7 +21,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 
-namespace Mivotor.Torrerix.Instruments.Server
+namespace Mivotor.Chromeleon.Instruments.Server
 {
     /// <summary>
     /// Handles the receipt of messages coming in from the wcf thread. Each instrument server has one connection from the
@@ -665,7 +664,7 @@ namespace Mivotor.Torrerix.Instruments.Server
             string logOnText = string.Format(CultureInfo.CurrentCulture, Resources.MessageInstrumentLogOnFormat,
                 connectionUserData.User.FullName, connectionUserData.User.Name, instrument);
             // The log-on is recorded in the audit trail only after both access checks have passed.
-            ExecThreadDispatcher.LogAuditTrailMessage(instrument, logOnText, AuditLevel.Message,
+            ExecThreadDispatcher.LogAuditTrailMessage(instrument, logOnText, AuditLevel.Information,
                 AuditTrailMessageCategory.General);
 
             responseMessage.SetParameter("UserName", connectionUserData.User.FullName);

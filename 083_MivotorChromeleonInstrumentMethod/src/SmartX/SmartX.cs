@@ -1,0 +1,50 @@
+namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX
+{
+    /// <summary>The kinds of method a smart start-up, shut-down or change creates from a base method.</summary>
+    public enum SmartXMethodType
+    {
+        Startup,
+        Shutdown,
+        ShutdownEquilibration,
+        Standby,
+        PowerOn,
+        PowerOff,
+        WakeupNow,
+        BlockingStartup,
+        NonBlockingStartup,
+        BlockingShutdown,
+        Change,
+        StartupChange,
+        CustomChange,
+        PreRunSystemDependent,
+        PreRunSystemIndependent,
+        PostRunAtOriginalState
+    }
+}
+
+namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX
+{
+    using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+
+    /// <summary>Why a smart method could not be made (or what to heed in it): the words, their level and where they point.</summary>
+    public class SmartXCheckError
+    {
+        public SmartXCheckError(string message, AuditLevel level, string deviceName, string sourcePositionId)
+        {
+            Message = message;
+            Level = level;
+            DeviceName = deviceName;
+            SourcePositionId = sourcePositionId;
+        }
+
+        public string Message { get; private set; }
+
+        public AuditLevel Level { get; private set; }
+
+        /// <summary>The device the words are about (null when none).</summary>
+        public string DeviceName { get; private set; }
+
+        /// <summary>The id of the step of the base method the words point at (null when none).</summary>
+        public string SourcePositionId { get; private set; }
+    }
+}
