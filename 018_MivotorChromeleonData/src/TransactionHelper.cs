@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>The user the transaction is logged for.</summary>
-        public static void SetTransactionUser(Transaction transaction, IIdentity user)
+        public static void SetTransactionUser(this Transaction transaction, IIdentity user)
         {
             GetCacheTransaction(transaction).User = user;
         }

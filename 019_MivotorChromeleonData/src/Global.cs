@@ -282,7 +282,9 @@ namespace Mivotor.Chromeleon.Data
         // Names the processing method objects use; where an existing value means the same, the name stands for it.
         Sample = Unknown,
         MatrixBlank = Matrix,
-        Spike = Spiked
+        Spike = Spiked,
+        // Names the instrument controller (031) uses for these values.
+        System = Unknown
     }
 
     /// <summary>
@@ -816,7 +818,13 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive
+        RefreshChildren = Recursive,
+        // Names the instrument controller (031) uses for these values.
+        Default = None,
+        Normal = None,
+        Immediate = ForceDispose,
+        RecursiveIfFolder = Recursive,
+        ReloadSubTree = Recursive
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -1133,7 +1141,11 @@ namespace Mivotor.Chromeleon.Data
         ESignatureVerification = 33,
         CreateElectronicSignature = 34,
         FixedItemModified = 35,
-        FixedItemRemoved = 36
+        FixedItemRemoved = 36,
+        // Names the instrument controller (031) uses for these values.
+        Start = StartedRun,
+        End = FinishedRun,
+        Abort = AbortedRun
     }
 
     public static class ProcessingMethodConstants

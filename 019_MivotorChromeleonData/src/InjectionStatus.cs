@@ -63,6 +63,9 @@ namespace Mivotor.Chromeleon.Data
 		Completed = Finished,
 		// An injection passed over is still to be run.
 		Skipped = Idle,
-		Error = Interrupted
+		Error = Interrupted,
+		// Names the instrument controller (031) uses for these values.
+		Processing = Running,
+		Zombie = Interrupted
 	};
 }

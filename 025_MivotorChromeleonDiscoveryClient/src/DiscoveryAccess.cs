@@ -31,6 +31,12 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			get { return ServiceLocator.GetService<IDiscoveryAccess>() ?? Instance; }
 		}
 
+		/// <summary>The maintenance window settings of this computer as last cached from discovery (null when none are).</summary>
+		public static System.Xml.Linq.XElement GetMaintenanceWindowCachedSettings()
+		{
+			return MaintenanceCacheHelper.LoadMaintenanceCacheFile();
+		}
+
 		public void Initialize(bool resetOnApplicationExit = true)
 		{
 			DiscoveryAccessHelper.Initialize(resetOnApplicationExit);

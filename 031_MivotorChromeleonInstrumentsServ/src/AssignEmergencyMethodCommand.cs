@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Globalization;
 using Mivotor.Chromeleon.Data;

@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             message.TriggerName = pipeMessage.ParameterValue("TriggerName");
 
             // Injection and  target injections
-            if (message.Category == AuditTrailMessageCategory.Injection)
+            if (message.Category == AuditTrailMessageCategory.InjectionTrayDescription)
             {
                 // Tray and fraction details are read only for their matching category and ignored
                 // otherwise.
@@ -94,12 +94,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
             }
 
             // Fraction messages
-            if ( message.Category == AuditTrailMessageCategory.FractionTray)
+            if ( message.Category == AuditTrailMessageCategory.FractionTrayDescription)
             {
                 message.FractionTrayDescription = pipeMessage.ParameterValue("FractionTrayDescription");
             }
 
-            if ( message.Category == AuditTrailMessageCategory.Fraction)
+            if ( message.Category == AuditTrailMessageCategory.FractionTubeInformation)
             {
                 message.FractionID = pipeMessage.ParameterValueAsInt("FractionID");
                 message.FractionPosition = pipeMessage.ParameterValue("FractionPosition");

@@ -1,5 +1,6 @@
 namespace Mivotor.Chromeleon.Instruments.Server
 {
+  using Mivotor.InstrumentServerInterfaces;
   using System;
   using System.Diagnostics;
   using System.Diagnostics.CodeAnalysis;

@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Common.Utilities;
 using Mivotor.InstrumentServerInterfaces;
 using log4net;
+using Addressing = Mivotor.InstrumentServerInterfaces.Addressing;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -367,7 +368,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             var instruments = WcfInstrumentServer.GetCurrentInstruments();
             var serviceData = GetServiceData(status, InstrumentData.ServerAccessControlList, instruments.Count);
 
-            var serverInfo = new ServiceConnectionInfo(ServiceType.Server);
+            var serverInfo = new ServiceConnectionInfo(ServiceType.ChromeleonServer);
             // The address is built for the V1 binding, while BindingVersions advertises V2.
             var serviceInfo = new DiscoveryServiceInfo(Dns.GetHostName().ToUpper(),
                 Addressing.InstrumentServerServiceUri(myHostName, Addressing.InstrumentBindingVersions.V1, CertificateVersions.V1).ToString(), serviceData)
@@ -384,12 +385,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // published, marked Offline, instead of disappearing.
             if (status == Status.Online) // purge stale server registrations of this host
             {
-                var purgeInfo = new ServiceConnectionInfo(ServiceType.Server);
+                var purgeInfo = new ServiceConnectionInfo(ServiceType.ChromeleonServer);
                 var comparer = new ServiceInfoComparer();
                 // Removes any other server entry for this host that differs from the one just
                 // published, for example one with an older address. The comparer decides what
                 // counts as the same entry.
-                var defunctInstrumentInfos = new List<DiscoveryServiceInfo>(DiscoveryAccess.GetServices(ServiceType.Server)
+                var defunctInstrumentInfos = new List<DiscoveryServiceInfo>(DiscoveryAccess.GetServices(ServiceType.ChromeleonServer)
                     .Where(item => UriHelper.IsHostMatch(item.Host, myHostName) && !serverInfo.Services.Contains(item, comparer)));
 
                 foreach (var defunctInstrumentInfo in defunctInstrumentInfos)

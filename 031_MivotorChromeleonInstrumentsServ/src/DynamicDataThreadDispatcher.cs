@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
                 switch (errorCode) {
 
                     // Handle "The pipe has been ended" Windows error
-                    case Constants.ERROR_BROKEN_PIPE:
+                    case Win32ErrorCodes.ERROR_BROKEN_PIPE:
                         ReconnectPipe(pipeException.ErrorCode);
                         break;
 
@@ -489,7 +489,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
                 string addInfo = command.ParameterValue(InstrumentServerMessageParameterNames.AdditionalInformation);
                 // The checksum is taken from the file when the message is processed, so later
                 // changes to the file are not covered by it.
-                byte[] checksum = Utilities.Utilities.ComputeFileChecksum(configurationFilePath);
+                byte[] checksum = Utilities.ComputeFileChecksum(configurationFilePath);
                 DetailsPair changedProperties = ConfigurationAuditTrailDetails.UncompressAndDeserialize(command.Payload());
                 var record = new AdminAuditTrailRecord();
 

@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -564,7 +565,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // executeAgain is false while the injection is fetched, so a failure in the lookup
             // itself is never retried and goes straight to HandleInjectionSaveError.
             executeAgain = false;
-            injection = InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, createIfNotExist: false);
+            injection = InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, reloadInjection: false);
             // Only a failure while properties are assigned inside the cache transaction counts as
             // retryable.
             executeAgain = true;
@@ -624,19 +625,19 @@ namespace Mivotor.Chromeleon.Instruments.Server
       injection.Status.Value = (double) status;
 
       // InjectTime
-      DateTimeOffset? injectTime = message.ParameterValueAsDateTimeOffset(InstrumentServerCommands.SaveInjectionInjectTimeParameter);
+      DateTimeOffset? injectTime = message.ParameterValueAsDateTimeOffset(DataThreadMessages.InjectTime);
       if (injectTime.HasValue)
         injection.InjectTime.Value = (DateTimeOffset?)injectTime.Value;
 
       // Position
-      string position = message.ParameterValue(InstrumentServerCommands.SaveInjectionPositionParameter);
+      string position = message.ParameterValue(DataThreadMessages.Position);
       AssignPosition(injection, position);
 
       // Volume
-      double? volume = message.ParameterValueAsDouble(InstrumentServerCommands.SaveInjectionVolumeParameter);
+      double? volume = message.ParameterValueAsDouble(DataThreadMessages.InjectVolume);
       AssignVolume(injection, volume);
 
-      string guid = message.ParameterValue(InstrumentServerCommands.RunIdParameter);
+      string guid = message.ParameterValue(DataThreadMessages.RunId);
       // The run id is stored only for transient injections or when every vault involved has at
       // least the schema version that has the injection Guid column.
       if (guid != null)
@@ -694,10 +695,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
         var doubleMeasure = injection.InjectVolume.ChromeleonType as Common.DataTypes.ITypeNumeric;
         if (doubleMeasure != null)
         {
-          Common.DataTypes.NumericFormatInfo numericFormat = new Common.DataTypes.NumericFormatInfo(intFormat: false);
+          Common.DataTypes.NumericFormatInfo numericFormat = new Common.DataTypes.NumericFormatInfo();
           numericFormat.LimitDigits = true;
           numericFormat.UseUnits = true;
-          str = doubleMeasure.ToString(volume, numericFormat);
+          str = doubleMeasure.Format(volume, numericFormat);
         }
         else
         {
@@ -840,7 +841,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         if (isRunningTransientInjection)
           injection = (Injection)queue.InstrumentData.GetTransientInjection(injectionUrl);
         else
-          injection = (Injection)InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, createIfNotExist: true);
+          injection = (Injection)InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, reloadInjection: true);
 
         ISequence sequence = injection.Sequence;
         try
@@ -1171,7 +1172,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       if (!string.IsNullOrEmpty(msgText))
       {
         await LogAuditTrailMessageAsync(instrument: string.Empty,
-                                         message: msgText,
+                                         messageText: msgText,
                                          level: AuditLevel.Warning,
                                          category: AuditTrailMessageCategory.Application);
       }

@@ -14,6 +14,7 @@ using _IServiceFault = Mivotor.Chromeleon.Common.Scheduler.Contracts.Fault.CmSch
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
+using AuditLevel = Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {

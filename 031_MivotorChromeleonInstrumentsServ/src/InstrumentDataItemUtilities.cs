@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Data.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Xml;
 
 using log4net;
@@ -1102,7 +1105,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///</param>
         public void CheckAndStart(InstrumentServerMessage message)
         {
-            CheckAndPossiblyStart(PreflightCommand.FinishCheckAndStartQueue, message);
+            CheckAndPossiblyStart(PreflightThreadMessages.FinishCheckAndStartQueue, message);
         }
 
         ///<summary>
@@ -1113,7 +1116,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///</param>
         public void ForceStart(InstrumentServerMessage message)
         {
-            CheckAndPossiblyStart(PreflightCommand.ForceQueueStart, message);
+            CheckAndPossiblyStart(PreflightThreadMessages.ForceQueueStart, message);
         }
 
         ///<summary>
@@ -1562,15 +1565,15 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // command is still forwarded, but it is not recorded as a stop request.
             switch (stopCommand)
             {
-                case QueueCommands.PauseAfterCurrentInjection:
+                case DataThreadMessages.PauseAfterCurrentInjection:
                     break;
-                case QueueCommands.StopImmediately:
+                case DataThreadMessages.StopImmediately:
                     stopRequest = StopSequenceQueueRequest.Immediately;
                     break;
-                case QueueCommands.StopAfterCurrentInjection:
+                case DataThreadMessages.StopAfterCurrentInjection:
                     stopRequest = StopSequenceQueueRequest.AfterCurrentInjection;
                     break;
-                case QueueCommands.StopAfterCurrentSequence:
+                case DataThreadMessages.StopAfterCurrentSequence:
                     stopRequest = StopSequenceQueueRequest.AfterCurrentSequence;
                     break;
             }
@@ -1619,7 +1622,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///<para>Request to resume the paused queue associating the user with the operation.</para>
         ///</summary>
         ///<param name="resumeCommand">
-        /// Must be <see cref="QueueCommands.ResumeQueue"/>.
+        /// Must be <see cref="DataThreadMessages.ResumeQueue"/>.
         ///</param>
         ///<param name="userData">
         ///Logon user data of the user who requested to perform the operation to be recorded in the audit trail.
@@ -2434,7 +2437,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
         private InstrumentServerMessage BeginQueueMethodStartMessage()
         {
-            InstrumentServerMessage message = new InstrumentServerMessage(PreflightCommand.BeginQueueMethodStart);
+            InstrumentServerMessage message = new InstrumentServerMessage(PreflightThreadMessages.BeginQueueMethodStart);
             message.Instrument = InstrumentName;
             return message;
         }
@@ -2445,7 +2448,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             ProgramKind kind = SmartXServerUtilities.MethodKind(methodType);
 
             InstrumentServerMessage message =
-                new InstrumentServerMessage(PreflightCommand.StartQueueMethod);
+                new InstrumentServerMessage(PreflightThreadMessages.StartQueueMethod);
             message.Instrument = InstrumentName;
             message.SetParameter("QueueRunId", RunId);
             message.SetParameter("Kind", ConvertEnum.ToUnmanagedValue(kind));
@@ -3046,7 +3049,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         private InstrumentServerMessage FinishQueueProcessingMessage()
         {
             InstrumentServerMessage message = new InstrumentServerMessage(
-                PreflightCommand.FinishQueueProcessing);
+                DataThreadMessages.FinishQueueProcessing);
             message.Instrument = InstrumentName;
             message.SetParameter("QueueRunId", RunId);
             return message;
@@ -3206,7 +3209,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             try
             {
-                SyncParams syncParams = new SyncParams(item.LocalUrl);
+                SyncParams syncParams = new SyncParams(item.LocalUrl, item.SequenceUrl);
                 syncParams.InstrumentName = InstrumentName;
                 // Uploads started automatically after a run are marked non-interactive for the
                 // scheduler.
@@ -3931,7 +3934,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     CacheTransactionScopeLockingOption.None))
                 {
                     sequence.AddAuditTrailEntry(operation, description);
-                    sequence.Transaction.SetTransactionUser(logonUserToken);
+                    sequence.Transaction.SetTransactionUser(logonUserToken.User);
                     scope.Complete();
                 }
             }

@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,6 +7,7 @@ using System.Net;
 using log4net;
 
 using Mivotor.Chromeleon.Common.LicenseManagement;
+using LicenseException = Mivotor.Chromeleon.Common.LicenseManagement.LicenseException;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;

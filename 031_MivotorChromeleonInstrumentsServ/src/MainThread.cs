@@ -20,10 +20,11 @@ namespace Mivotor.Chromeleon.Instruments.Server
         /// <summary>The thread; the derived class starts it once its fields are set.</summary>
         protected Thread Thread { get; private set; }
 
-        /// <summary>Whether a stop was requested.</summary>
-        protected bool StopThread
+        /// <summary>Whether a stop was requested (the thread may also request it itself).</summary>
+        internal bool StopThread
         {
             get { return m_StopThread; }
+            private protected set { m_StopThread = value; }
         }
 
         /// <summary>Set once the thread was aborted, so that its last steps leave out what cannot run any more.</summary>

@@ -305,7 +305,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
                     // While recording, only the buffered part is available; once recording stopped
                     // the buffer holds all data.
-                    state = (recorder.State == RecordingState.Recording) ? SignalState.BufferedData : SignalState.AllData;
+                    state = (recorder.State == RawDataRecorderState.Recording) ? SignalState.BufferedData : SignalState.AllData;
 
                     if (recorder.OnlineBuffer != null)
                         points = recorder.OnlineBuffer.GetPoints(startTime, maxPointCount);
@@ -465,7 +465,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 fieldData.Injection,
                 fieldData.State,
                 fieldData.TimeUnit, fieldData.ScanUnit, fieldData.SignalUnit,
-                fieldData.RawSpectra,
+                (IList<RawSpectrum>)fieldData.RawSpectra,
                 fieldData.TotalSpectraCount);
         }
 
@@ -568,7 +568,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     if (recorder.Injection != null)
                         injectionUrl = recorder.Injection.Url;
 
-                    state = recorder.State == RecordingState.Recording ? SignalState.BufferedData : SignalState.AllData;
+                    state = recorder.State == RawDataRecorderState.Recording ? SignalState.BufferedData : SignalState.AllData;
 
                     metadata = recorder.Writer.Metadata;
                     // The total comes from the writer, which can exceed the number of spectra
@@ -640,7 +640,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
                 // Filters are read only from a recorder that is still recording; in every other
                 // case the reply is NoData with zero filters.
-                if (recorder != null && recorder.State == RecordingState.Recording)
+                if (recorder != null && recorder.State == RawDataRecorderState.Recording)
                 {
                     // we need to create the reader and read a spectrum; normally, this
                     // is done when an injection/sequence is acquired, but here we need to
@@ -758,7 +758,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification="The exception (text) is attached to the returned data.")]
         SingleSpectrumData GetMassSpectrumData(SingleSpectrumRequest request, string instrument)
         {
-            ExtractScanOptions options = request.ScanOptions;
+            ExtractScanOptions options = (ExtractScanOptions)request.ScanOptions;
 
             SingleSpectrumData singleSpectrumData = new SingleSpectrumData(request.FilterPattern, request.InjectionUrl);
 
@@ -774,7 +774,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 //
                 // for in-acquisition requests, we are using the normal buffer system (shared with the UI)
 
-                if (recorder != null && recorder.State == RecordingState.Recording)
+                if (recorder != null && recorder.State == RawDataRecorderState.Recording)
                 {
                     singleSpectrumData.State = SpectrumState.BufferedData;
                     // The recorder's URL replaces the requested one in the result.

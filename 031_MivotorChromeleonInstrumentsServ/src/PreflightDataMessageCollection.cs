@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Collections;

@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
       // Audit trail recorders never change the channel count and never announce a start; recorders
       // not yet in use are stored silently.
-      if (!(recorder is AuditTrailRecorder) && recorder.State == RecorderState.InUse)
+      if (!(recorder is AuditTrailRecorder) && recorder.State == RawDataRecorderState.Recording)
       {
         if (this.m_ExecToRawDataStorageThreadDispatcher != null)
         {
@@ -229,7 +229,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             SingleSignalData signalData = new SingleSignalData(recorder.Name, recorder.InjectionUrl);
             ISignalMetadata signalMetadata = signalRecorder.Writer.Metadata;
             // Any state other than InUse is reported as already recorded.
-            signalData.State = (signalRecorder.State == RecorderState.InUse) ? SignalState.StillRecording : SignalState.Recorded;
+            signalData.State = (signalRecorder.State == RawDataRecorderState.Recording) ? SignalState.StillRecording : SignalState.Recorded;
             signalData.TimeUnit = signalMetadata.TimeAxis.Unit;
             signalData.SignalUnit = signalMetadata.SignalAxis.Unit;
             result.Add(signalData);
@@ -304,7 +304,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           SingleSpectralFieldData spectralFieldData = new SingleSpectralFieldData(recorder.Name, recorder.InjectionUrl);
           SpectralFieldRecorder spectralFieldRecorder = recorder as SpectralFieldRecorder;
           ISpectralFieldMetadata metadata = spectralFieldRecorder.Writer.Metadata;
-          spectralFieldData.State = (spectralFieldRecorder.State == RecorderState.InUse) ? SignalState.StillRecording : SignalState.Recorded;
+          spectralFieldData.State = (spectralFieldRecorder.State == RawDataRecorderState.Recording) ? SignalState.StillRecording : SignalState.Recorded;
           spectralFieldData.TimeUnit = metadata.TimeAxis.Unit;
           spectralFieldData.ScanUnit = metadata.ScanAxis.Unit;
           spectralFieldData.SignalUnit = metadata.SignalAxis.Unit;

@@ -209,7 +209,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 string messageType = "AssignMSRawFilePath";
                 InstrumentAcquisitionInfo acquisitionInfo = AcquisitionInfo(instrument);
                 InstrumentServerMessage replyMessage = new InstrumentServerMessage(messageType, instrument);
-                var rawInjection = InstrumentDataItemUtilities.GetRunningInjection(message.ParameterValueAsUri("InjectionUrl"));
+                var rawInjection = InstrumentDataItemUtilities.GetRunningInjection(message.ParameterValueAsUri("InjectionUrl"), false);
                 string msFilePath;
                 string msFileId;
                 // The reserved path and id are stored on the acquisition info and sent back to the
@@ -382,7 +382,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 Uri uri = new Uri(urlParameter);
 
                 MSRecorder msRecorder = m_RawDataRecorders.GetMSRecorder(uri, message.Instrument);
-                if (msRecorder != null && msRecorder.State == RecorderState.Running)
+                if (msRecorder != null && msRecorder.State == RawDataRecorderState.Recording)
                 {
                     int traceTypeInt = message.ParameterValue("TraceType", (int)MSTraceType.Total);
                     string scanFilter = PipeMessageDispatcher.ExtractRequiredParameter(message, "ScanFilter");

@@ -103,8 +103,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
             ClosePipe();
 
             // These two errors mean the kernel end is gone, so reconnecting would only fail again.
-            if (errorCode == WinError.ERROR_BROKEN_PIPE || // pipe was disconnected (while InstrumentServer was waiting for an answer to acquisition data request)
-                errorCode == WinError.ERROR_NO_DATA)       // pipe is being closed (while InstrumentServer was waiting to send acquisition data)
+            if (errorCode == Win32ErrorCodes.ERROR_BROKEN_PIPE || // pipe was disconnected (while InstrumentServer was waiting for an answer to acquisition data request)
+                errorCode == Win32ErrorCodes.ERROR_NO_DATA)       // pipe is being closed (while InstrumentServer was waiting to send acquisition data)
             {
                 // The real time kernel has been shut down. Shouldn't happen during normal server operation.
                 StopInstrumentControllerAfterRealTimeKernelTermination();
@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 int errorCode = pipeException.ErrorCode;
                 // Only a broken pipe is handled here. Every other pipe error is rethrown to the
                 // caller.
-                if (errorCode == WinError.ERROR_BROKEN_PIPE)
+                if (errorCode == Win32ErrorCodes.ERROR_BROKEN_PIPE)
                 {
                     // The real time kernel has been shut down. Shouldn't happen during normal server operation.
                     StopInstrumentControllerAfterRealTimeKernelTermination();

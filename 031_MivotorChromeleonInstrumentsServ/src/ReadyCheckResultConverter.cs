@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             return resultItem;
         }
 
-        public static InstrumentServerMessage ToPipeMessage(Exception exception, string instrument, Uri sourceUrl)
+        public static InstrumentServerMessage ToPipeMessage(Exception exception, string instrument, Uri sourceUrl = null)
         {
             if (exception == null)
                 throw new ArgumentNullException(nameof(exception));

@@ -486,7 +486,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     {
                         // The item is reset to run again only if at least one injection is still
                         // idle; a sequence with all injections done keeps its state.
-                        if (sequence.Injections.Cast<IInjection>().Any(inj => inj.Status == DataStatus.Idle))
+                        if (sequence.Injections.Cast<IInjection>().Any(inj => (InjectionStatus)(int)inj.Status == InjectionStatus.Idle))
                         {
                             this.m_Queue.ResetState(item, "0");
                         }

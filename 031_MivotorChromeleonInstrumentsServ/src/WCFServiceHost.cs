@@ -5,6 +5,7 @@ using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Configuration;
 using log4net;
+using Addressing = Mivotor.InstrumentServerInterfaces.Addressing;
 using Mivotor.Chromeleon.Data.Common;
 using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Common.Utilities;

@@ -499,7 +499,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     // Post an audit trail message that the user has disconnected.
                     const AuditLevel level = AuditLevel.Information;
-                    const AuditTrailMessageCategory category = AuditTrailMessageCategory.General;
+                    const AuditTrailMessageCategory category = AuditTrailMessageCategory.Information;
 
                     // The name and the user are copied into locals before m_Instrument is cleared
                     // below, so the background task does not read fields that are about to be

@@ -534,6 +534,8 @@ namespace Mivotor.Chromeleon.RawData
 
         // Traces the processing method objects extract: the full scan, and the reference counts of a mass range.
         FullScan = 6,
-        ReferenceCounts = 7
+        ReferenceCounts = 7,
+        // Names the instrument controller (031) uses for these values.
+        Total = TotalIon
     }
 }

@@ -60,7 +60,15 @@ namespace Mivotor.InstrumentServerInterfaces
         LevelOfCommand,
         ServiceMode,
         Modify,
-        InstrumentSetup
+        InstrumentSetup,
+        // What the instrument controller itself writes: its application's messages, the end of an injection
+        // (ClosedInjection), diagnostics, problems of the instrument, maintenance and the sequence run.
+        Application,
+        ClosedInjection,
+        Diagnostic,
+        InstrumentProblem,
+        Maintenance,
+        Sequence
     }
 
     /// <summary>The type of the value a message with a property carries.</summary>
@@ -76,7 +84,8 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>A value written as characters that holds a number.</summary>
         Character,
         Date,
-        Enum
+        Enum,
+        Unknown = Undefined
     }
 
     /// <summary>Why a fraction (a tube) started or ended; the values are the ones the drivers write.</summary>
@@ -106,6 +115,12 @@ namespace Mivotor.InstrumentServerInterfaces
     [CmDataContract]
     public class AuditTrailMessage
     {
+        /// <summary>Whether the message tells that an injection's run has ended (the injection was closed).</summary>
+        public bool IsInjectionRunEnd
+        {
+            get { return Category == AuditTrailMessageCategory.ClosedInjection; }
+        }
+
         public AuditTrailMessage()
         {
         }

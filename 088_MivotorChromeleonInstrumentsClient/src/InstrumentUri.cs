@@ -30,6 +30,20 @@ namespace Mivotor.Chromeleon.Instruments.Client
             return new UriBuilder(UriSchemeInstrument, server) { Path = instrument }.Uri;
         }
 
+        /// <summary>
+        /// True when both name the same instrument, each given by its application URI or by the
+        /// address its service publishes: the same host and the same instrument name.
+        /// </summary>
+        public static bool IsUriMatch(Uri left, Uri right)
+        {
+            if (left == null || right == null)
+            {
+                return left == right;
+            }
+            return Mivotor.Common.Utilities.UriHelper.IsHostMatch(left.Host, right.Host)
+                && string.Equals(Uri.UnescapeDataString(left.AbsolutePath.Trim('/')), Uri.UnescapeDataString(right.AbsolutePath.Trim('/')), StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>Null for a URI that is not an instrument's.</summary>
         public static Names NamesFromApplicationUri(Uri uri)
         {

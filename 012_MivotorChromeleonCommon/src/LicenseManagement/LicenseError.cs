@@ -22,6 +22,8 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         /// A request that looped through hosts.
         /// </summary>
         CircularReference,
-        ServerVersionNotSupported
+        ServerVersionNotSupported,
+        // Names the instrument controller (031) uses for these values.
+        NoError = None
     }
 }

@@ -20,5 +20,7 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         ChromeleonInstrumentController,
         ChromeleonClientStation,
         UnknownEnumValue,
+        // Names the instrument controller (031) uses for these values.
+        Host = ChromeleonInstrumentController
     }
 }

@@ -21,6 +21,8 @@ namespace Mivotor.Chromeleon.Common.MaintenanceWindow
     {
         None,
         InNotificationPeriod,
-        UnderMaintenance
+        UnderMaintenance,
+        // Names the instrument controller (031) uses for these values.
+        Enabled = UnderMaintenance
     }
 }

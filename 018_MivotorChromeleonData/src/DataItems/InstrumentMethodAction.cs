@@ -15,6 +15,8 @@ namespace Mivotor.Chromeleon.Data.DataItems
         /// The instrument method is checked or run.
         /// The instrument method contents are loaded only once.
         /// </summary>
-        CheckOrRun
+        CheckOrRun,
+        // Names the instrument controller (031) uses for these values.
+        GetContents = CheckOrRun
     }
 }

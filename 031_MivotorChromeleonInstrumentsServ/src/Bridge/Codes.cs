@@ -21,7 +21,8 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
         Startup,
         Shutdown,
         Standby,
-        Wakeup
+        Wakeup,
+        Emergency = EmergencyMethod
     }
 
     /// <summary>The instructions of a compiled method (one byte each).</summary>

@@ -128,6 +128,12 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
             return int.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
         }
 
+        public long? ParameterValueAsInt64(string name)
+        {
+            long value;
+            return long.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (long?)null;
+        }
+
         public double? ParameterValueAsDouble(string name)
         {
             double value;
@@ -147,10 +153,11 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
             return string.IsNullOrEmpty(text) || !Uri.TryCreate(text, UriKind.RelativeOrAbsolute, out uri) ? null : uri;
         }
 
-        public Guid? ParameterValueAsGuid(string name)
+        /// <summary>The parameter as a Guid; Guid.Empty when the message lacks it.</summary>
+        public Guid ParameterValueAsGuid(string name)
         {
             Guid value;
-            return Guid.TryParse(ParameterValue(name), out value) ? value : (Guid?)null;
+            return Guid.TryParse(ParameterValue(name), out value) ? value : Guid.Empty;
         }
 
         public DateTimeOffset? ParameterValueAsDateTimeOffset(string name)

@@ -20,6 +20,18 @@ namespace Mivotor.Chromeleon.RawData
             m_EncodedSpectrum = encodedSpectrum;
         }
 
+        /// <summary>A spectrum of the given encoded bytes (as a spectral field gives them back).</summary>
+        public RawSpectrum(double retentionTime, byte[] encodedSpectrum)
+            : this(retentionTime, new MemoryStream(encodedSpectrum ?? throw new ArgumentNullException("encodedSpectrum")))
+        {
+        }
+
+        /// <summary>A copy that keeps its own bytes (a buffer keeps spectra after the writer released its own).</summary>
+        public RawSpectrum(RawSpectrum spectrum)
+            : this(spectrum.RetentionTime, spectrum.EncodedSpectrum())
+        {
+        }
+
         public double RetentionTime { get; private set; }
 
         /// <summary>The encoded bytes, or null once <see cref="ClearEncodedSpectrum"/> released them.</summary>

@@ -30,6 +30,12 @@ namespace Mivotor.Chromeleon.Data.Common
             return new[] { Environment.MachineName, "localhost", ".", "(local)", "127.0.0.1" };
         }
 
+        /// <summary>The name of this computer as the network knows it (its host name).</summary>
+        public static string LocalComputerName
+        {
+            get { return System.Net.Dns.GetHostName(); }
+        }
+
         /// <summary>Whether the name is this computer (case-insensitive; the fully qualified name counts too).</summary>
         public static bool IsLocalComputerName(string name)
         {

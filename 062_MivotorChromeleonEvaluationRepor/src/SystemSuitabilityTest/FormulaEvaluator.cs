@@ -16,6 +16,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
     {
         #region Construction
 
+        /// <summary>An evaluator without an injection query or custom formulas (the injection's own variables).</summary>
+        public FormulaEvaluator()
+            : this(null, null)
+        {
+        }
+
         public FormulaEvaluator(IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
         {
             m_CustomFormulaSource = customFormulaSource;

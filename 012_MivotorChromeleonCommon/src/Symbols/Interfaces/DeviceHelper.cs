@@ -20,6 +20,13 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
         }
 
+        /// <summary>The id of the driver that serves the device (its DriverID property), or null.</summary>
+        public static string GetDriverID(this IDevice device)
+        {
+            var driverId = device.Child("DriverID") as IStringProperty;
+            return driverId == null || driverId.OnlineSymbolValue == null ? null : driverId.OnlineSymbolValue.BindingValue;
+        }
+
         /// <summary>The devices of the table and, below each, the devices it owns, depth first.</summary>
         public static IEnumerable<IDevice> GetAllSubDevicesRecursive(this ISymbolTable symbolTable)
         {

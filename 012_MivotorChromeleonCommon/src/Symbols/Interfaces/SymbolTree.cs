@@ -35,6 +35,33 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             }
         }
 
+        extension(INumericProperty property)
+        {
+            /// <summary>The number the property holds (null when it has none).</summary>
+            public double? Value
+            {
+                get
+                {
+                    var value = property.OnlineSymbolValue;
+                    var number = value as Mivotor.Chromeleon.Common.DataTypes.NumericValue;
+                    if (number != null)
+                        return number.Value;
+                    double parsed;
+                    return value != null && double.TryParse(value.BindingValue, System.Globalization.NumberStyles.Float,
+                        System.Globalization.CultureInfo.InvariantCulture, out parsed) ? parsed : (double?)null;
+                }
+            }
+        }
+
+        extension(IStringProperty property)
+        {
+            /// <summary>The text the property holds (null when it has none).</summary>
+            public string Value
+            {
+                get { return property.OnlineSymbolValue == null ? null : property.OnlineSymbolValue.BindingValue; }
+            }
+        }
+
         /// <summary>The value of an attribute the instrument gives the symbol, or null.</summary>
         public static string GetAttribute(this ISymbol symbol, string name)
         {

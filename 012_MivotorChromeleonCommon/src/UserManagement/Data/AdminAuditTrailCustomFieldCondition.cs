@@ -100,7 +100,9 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             /// <summary>
             /// String contains WithValue (Case-Insensitive).
             /// </summary>
-            ContainsIgnoreCase = OP_CONTAINS_IGNORE_CASE
+            ContainsIgnoreCase = OP_CONTAINS_IGNORE_CASE,
+            // Names the instrument controller (031) uses for these values.
+            EqualsIgnoreCase = EqualIgnoreCase
         }
 
         [ProtoMemberAttribute(1)]

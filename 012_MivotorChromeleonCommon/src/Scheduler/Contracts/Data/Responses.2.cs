@@ -105,6 +105,13 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 		[CmDataMember]
 		public TaskStatusErrorInfo ErrorInfo { get; set; }
 
+		/// <summary>The words of the task's error (those of ErrorInfo).</summary>
+		public string ErrorMessage
+		{
+			get { return ErrorInfo == null ? null : ErrorInfo.ErrorMessage; }
+			set { ErrorInfo = new TaskStatusErrorInfo(value); }
+		}
+
 
 		[CmDataMember]
 		public TaskProgress Progress { get; set; }

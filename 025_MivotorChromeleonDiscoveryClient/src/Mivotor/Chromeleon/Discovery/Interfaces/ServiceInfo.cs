@@ -47,6 +47,21 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		{
 		}
 
+		/// <summary>A service with no data of its own.</summary>
+		public ServiceInfo(string name, string address)
+			: this(name, address, null)
+		{
+		}
+
+		/// <summary>A service with its registration, version and organizational unit.</summary>
+		public ServiceInfo(string name, string address, bool registered, string version, string orgUnit)
+			: this(name, address, null)
+		{
+			Registered = registered;
+			Version = version;
+			OrgUnit = orgUnit;
+		}
+
 		public ServiceInfo(string name, string address, XElement serviceData)
 		{
 			m_Name = name;
@@ -68,8 +83,14 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		[DataMember] public string OrgUnit { get; set; }
 		[DataMember] public bool Registered { get; set; }
 		[DataMember] public string Version { get; set; }
+
+		/// <summary>The user working with the service (a console's or an instrument's user).</summary>
+		[DataMember] public string User { get; set; }
 		[DataMember] public string BindingVersions { get; set; }
 		[DataMember] public Addressing.CertificateVersions CertificateVersions { get; set; }
+
+		/// <summary>Whether the service compresses what it sends (an instrument server does).</summary>
+		[DataMember] public bool CompressionEnabled { get; set; }
 
 		/// <summary>The host of the address, or null when the address is no absolute URI.</summary>
 		public string UriHost
@@ -131,6 +152,17 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 			var node = new XElement(ServiceDataTag, new XAttribute("Registered", registered), new XAttribute("Version", version ?? string.Empty));
 			if (acl != null)
 				node.Add(new XElement("Acl", AccessControlHelper.AclToString(acl)));
+			return node;
+		}
+
+		/// <summary>
+		/// A new "ServiceData" element of a publishing service that also names its organizational unit and
+		/// whether it compresses what it sends.
+		/// </summary>
+		public static XElement CreateServiceDataNode(bool registered, string version, IEnumerable<IAccessControlEntry> acl, string orgUnit, bool compressionEnabled)
+		{
+			var node = CreateServiceDataNode(registered, version, acl);
+			node.Add(new XAttribute("OrgUnit", orgUnit ?? string.Empty), new XAttribute("CompressionEnabled", compressionEnabled));
 			return node;
 		}
 

@@ -20,6 +20,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using SequenceData = Mivotor.InstrumentServerInterfaces.SequenceData;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -190,7 +191,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // Only a broken pipe, which means the WCF side hung up, leads to a reconnect. Any
                 // other pipe error is rethrown to the caller. Errors that are not pipe errors are
                 // logged as simple errors and do not stop the thread.
-                if (errorCode == Kernel32.ERROR_BROKEN_PIPE)
+                if (errorCode == Win32ErrorCodes.ERROR_BROKEN_PIPE)
                     ReconnectPipe(ex.ErrorCode);  // WCF thread terminated connection
                 else
                     throw;
@@ -665,7 +666,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 connectionUserData.User.FullName, connectionUserData.User.Name, instrument);
             // The log-on is recorded in the audit trail only after both access checks have passed.
             ExecThreadDispatcher.LogAuditTrailMessage(instrument, logOnText, AuditLevel.Information,
-                AuditTrailMessageCategory.General);
+                AuditTrailMessageCategory.Information);
 
             responseMessage.SetParameter("UserName", connectionUserData.User.FullName);
             responseMessage.SetParameter("Success", true);
@@ -857,7 +858,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     // With an empty payload the method stays null, so the emergency method gets a
                     // null Url. The emergency path then treats it as local and confirms success
                     // directly.
-                    method = CmDataReader.DeserializeObjectFromCompressedData<InstrumentMethod>(compressedMethodData);
+                    method = CmDataReader.DeserializeObjectFromCompressedData<Data.InstrumentMethod>(compressedMethodData);
                 }
 
                 EmergencyMethod emergencyMethod = new EmergencyMethod(method?.Url);
@@ -884,7 +885,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             IInstrumentMethod instrumentMethod = null;
             if (compressedMethodData != null && compressedMethodData.Length > 0)
             {
-                instrumentMethod = CmDataReader.DeserializeObjectFromCompressedData<InstrumentMethod>(compressedMethodData);
+                instrumentMethod = CmDataReader.DeserializeObjectFromCompressedData<Data.InstrumentMethod>(compressedMethodData);
             }
 
             // Only injection and SmartX methods can be transient here. Any other kind is refused
@@ -2226,7 +2227,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                         Guid id = Guid.NewGuid();
                         // Only the relative id and status of each injection are kept. A missing
                         // status becomes the enum's default value.
-                        SequenceData data = new SequenceData(sequence.Injections.Select(inj => new KeyValuePair<int, int>(inj.RelativeId, (int)inj.Status.Value.GetValueOrDefault())).ToList());
+                        SequenceData data = new SequenceData(sequence.Injections.Cast<IInjection>().Select(inj => new KeyValuePair<int, int>(inj.RelativeId, (int)inj.Status.Value.GetValueOrDefault())).ToList());
                         // The data is stored under a new id, and only that id is sent back. The
                         // client reads the data itself from the shared store.
                         WcfInstrument.SharedData.Add(id, data);
