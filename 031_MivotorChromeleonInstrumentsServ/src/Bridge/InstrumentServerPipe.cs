@@ -40,8 +40,10 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
         private readonly object m_Lock = new object();
         private readonly BlockingCollection<InstrumentServerMessage> m_Incoming = new BlockingCollection<InstrumentServerMessage>();
         private readonly List<Connection> m_Connections = new List<Connection>();
+        private readonly BlockingCollection<TcpClient> m_Pending = new BlockingCollection<TcpClient>();
         private TcpListener m_Listener;
         private bool m_IsServer;
+        private bool m_SeparateClients;
         private bool m_Broken;
         private int m_BufferSize = 65536;
 
@@ -95,6 +97,28 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
                 var accepting = new Thread(() => Accept(listener)) { IsBackground = true, Name = "Pipe " + Id };
                 accepting.Start();
             }
+        }
+
+        /// <summary>
+        /// Creates the server side of a pipe whose clients are served one by one, each on a pipe of its own
+        /// (see AcceptClient), as a named pipe server serves each of its instances.
+        /// </summary>
+        public void CreateForSeparateClients(int bufferSize)
+        {
+            m_SeparateClients = true;
+            Create(PipeDirection.InOut, PipeMode.Message, bufferSize, 255);
+        }
+
+        /// <summary>The pipe of the next client that connects (null when none did within the timeout).</summary>
+        public InstrumentServerPipe AcceptClient(int timeoutMs)
+        {
+            TcpClient client;
+            if (!m_Pending.TryTake(out client, timeoutMs))
+                return null;
+            var pipe = new InstrumentServerPipe(Id) { m_BufferSize = m_BufferSize };
+            lock (pipe.m_Lock)
+                pipe.AddConnection(client);
+            return pipe;
         }
 
         /// <summary>A server pipe of a new unique id, waiting for one client (the one that answers a request).</summary>
@@ -174,7 +198,10 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
                         client.Close();
                         return;
                     }
-                    AddConnection(client);
+                    if (m_SeparateClients)
+                        m_Pending.Add(client);
+                    else
+                        AddConnection(client);
                 }
             }
         }

@@ -20,6 +20,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     internal long InstrumentID { get; }
     internal IEnumerable<HostProperty> Properties { get { return m_Properties.Values; } }
+    internal IEnumerable<HostCommand> Commands { get { return m_Commands.Values; } }
 
     public bool ImmediateNotReady { get; set; }
     public bool DelayTermination { get; set; }

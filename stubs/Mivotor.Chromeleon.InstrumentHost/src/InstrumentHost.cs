@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Thread.Sleep(TimeSpan.FromSeconds(seconds));
     }
 
-    private IEnumerable<HostDevice> Devices
+    internal IEnumerable<HostDevice> Devices
     {
       get { lock (m_Lock) return m_Devices.Values.ToList(); }
     }

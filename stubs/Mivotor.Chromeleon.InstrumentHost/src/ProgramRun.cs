@@ -37,6 +37,16 @@ namespace Mivotor.Chromeleon.InstrumentHost
       Log("program: end");
     }
 
+    /// <summary>
+    /// The ready check of a program without running it: its preflight on every device, as a sample's is. The result is
+    /// what the devices reported meanwhile, by level ("Device: text").
+    /// </summary>
+    public IList<KeyValuePair<AuditLevel, string>> CheckProgram(IEnumerable<string> lines)
+    {
+      RunContext.Steps steps = ParseProgram(lines);
+      return Reports(() => Preflight(steps, Blobs(lines), new RunContext { IsSample = true, IsReadyCheck = true, IsPreExecCheck = true }));
+    }
+
     /// <summary>The refusals of a check, then (when there are none) the failures of handing it over to the run.</summary>
     private List<string> Accepted(Action check, Action handOver)
     {

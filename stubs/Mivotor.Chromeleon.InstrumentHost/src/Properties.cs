@@ -298,6 +298,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
       return (IIntParameter)AddParameter(name, helpText, (IType)type);
     }
 
+    internal IEnumerable<HostParameter> Parameters { get { return m_Parameters; } }
+
     public IParameter FindParameter(string name)
     {
       return m_Parameters.Find(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));

@@ -31,21 +31,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
       var entries = new EntryList(samples);
 
       Log(string.Format("sequence {0}: {1} samples, batch preflight", Path.GetFileName(file), samples.Count));
-      var batches = devices.ToDictionary(d => d, d => new BatchPreflight(entries));
-      var reports = Reports(() =>
-      {
-        foreach (SequenceSample sample in samples)
-          sample.RunContext = Preflight(sample.Steps, sample.Blobs, new RunContext { IsSample = true, IsReadyCheck = true, IsPreExecCheck = true });
-        foreach (HostDevice device in devices)
-          device.BatchPreflightBegin(batches[device]);
-        foreach (SequenceSample sample in samples)
-        {
-          foreach (HostDevice device in devices.Where(d => batches[d].UpdatesWanted))
-            device.BatchPreflightSample(batches[device], sample);
-        }
-        foreach (HostDevice device in devices)
-          device.BatchPreflightEnd(batches[device]);
-      });
+      var reports = RunBatchPreflight(samples, devices, entries);
       List<string> errors = reports.Where(r => Failing.Contains(r.Key)).Select(r => r.Value).ToList();
       Log(string.Format("batch preflight: {0} errors, {1} warnings", errors.Count, reports.Count(r => r.Key == AuditLevel.Warning)));
       if (errors.Count > 0)
@@ -92,6 +78,35 @@ namespace Mivotor.Chromeleon.InstrumentHost
         }
         Log("sequence: end");
       }
+    }
+
+    /// <summary>
+    /// The batch preflight of a sequence file's samples, without running them: the ready check of every sample's
+    /// program, then the batch preflight on every device. The result is what the devices reported, by level.
+    /// </summary>
+    public IList<KeyValuePair<AuditLevel, string>> CheckSequence(string file)
+    {
+      List<SequenceSample> samples = ReadSequence(file);
+      return RunBatchPreflight(samples, Devices.ToList(), new EntryList(samples));
+    }
+
+    private List<KeyValuePair<AuditLevel, string>> RunBatchPreflight(List<SequenceSample> samples, List<HostDevice> devices, EntryList entries)
+    {
+      var batches = devices.ToDictionary(d => d, d => new BatchPreflight(entries));
+      return Reports(() =>
+      {
+        foreach (SequenceSample sample in samples)
+          sample.RunContext = Preflight(sample.Steps, sample.Blobs, new RunContext { IsSample = true, IsReadyCheck = true, IsPreExecCheck = true });
+        foreach (HostDevice device in devices)
+          device.BatchPreflightBegin(batches[device]);
+        foreach (SequenceSample sample in samples)
+        {
+          foreach (HostDevice device in devices.Where(d => batches[d].UpdatesWanted))
+            device.BatchPreflightSample(batches[device], sample);
+        }
+        foreach (HostDevice device in devices)
+          device.BatchPreflightEnd(batches[device]);
+      });
     }
 
     private static void Failed(SequenceSample sample, List<string> failures)
