@@ -405,7 +405,8 @@ namespace Mivotor.Chromeleon.Data
 
         public virtual IRedirectInfo RedirectInfo
         {
-            get { return m_DependentRedirectInfo; }
+            // An item's redirect information is its sequence's (none for an item outside a sequence), made when first asked.
+            get { return m_DependentRedirectInfo ?? (m_DependentRedirectInfo = new DependentRedirectInfo(this)); }
         }
 
         [ForwardNestedChangedEvents(false)]

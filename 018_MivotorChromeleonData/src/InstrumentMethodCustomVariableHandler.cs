@@ -378,7 +378,8 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Taking the symbol table before subscribing means tracking can start at once when
                 // a sequence is already attached.
-                SymbolManager = m_Method.SymbolTable.XmlSymbolTable;
+                // A method not (yet) bound to an instrument's symbols (one read from its XML) has none to track.
+                SymbolManager = m_Method.SymbolTable == null ? null : m_Method.SymbolTable.XmlSymbolTable;
                 m_Method.SymbolTableChanged += OnMethodSymbolTableChanged;
             }
         }

@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.Data.Common
         Startup = StartupMethod,
         EWorkflowInstrumentMethod = EWorkflow,
         ItemTypeTrace = Signal,
-        // A sequence that is a template (it is not run).
-        SequenceTemplate = 76
+        // The instrument controller's name for a sequence (its queue takes sequences).
+        SequenceTemplate = Sequence
     }
 }

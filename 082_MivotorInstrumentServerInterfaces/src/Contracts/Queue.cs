@@ -220,9 +220,12 @@ namespace Mivotor.InstrumentServerInterfaces
         [DataMember]
         public Uri SequenceUrl { get { return m_SequenceUrl; } set { m_SequenceUrl = value; } }
 
-        /// <summary>The copy the instrument runs (a downloaded sequence's copy on the controller), null when it runs the sequence itself.</summary>
+        /// <summary>
+        /// The sequence the instrument runs: a downloaded sequence's copy on the controller, else the sequence itself (the
+        /// queue sets null for a sequence of this controller's vaults).
+        /// </summary>
         [DataMember]
-        public Uri LocalUrl { get { return m_LocalUrl; } set { m_LocalUrl = value; } }
+        public Uri LocalUrl { get { return m_LocalUrl ?? m_SequenceUrl; } set { m_LocalUrl = value; } }
 
         /// <summary>Where the sequence is uploaded to after its run.</summary>
         [DataMember]

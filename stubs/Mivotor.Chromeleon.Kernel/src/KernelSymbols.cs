@@ -38,7 +38,8 @@ namespace Mivotor.Chromeleon.Kernel
 
     public KernelSymbols(string instrument, Mivotor.Chromeleon.InstrumentHost.InstrumentHost host)
     {
-      var root = new XElement("Symbols", new XAttribute("System", instrument));
+      // The controller names the table after the instrument (its attribute System).
+      var root = new XElement("Symbols");
       var system = Symbol(new XElement("System", new XAttribute("Name", "System")), "System", "System");
       foreach (KeyValuePair<string, string[]> command in s_SystemCommands)
       {
