@@ -1,10 +1,12 @@
 // Stands in for the real-time kernel program: configures its instruments (each a driver in the stand-in instrument
-// host), opens the kernel's pipes and answers the instrument controller until its input ends (or Ctrl+C).
+// host), opens the kernel's pipes and answers the instrument controller until the controller asks it to exit, its
+// console input ends or Ctrl+C.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Mivotor.Chromeleon.DDK;
+using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Host = Mivotor.Chromeleon.InstrumentHost.InstrumentHost;
 
 namespace Mivotor.Chromeleon.Kernel
@@ -77,7 +79,9 @@ namespace Mivotor.Chromeleon.Kernel
           if (!Console.IsInputRedirected)
             stop.Set();
         }) { IsBackground = true }.Start();
-        stop.WaitOne();
+        // The controller asks the kernel to exit through the shutdown event (RealTimeKernelStatus.Shutdown).
+        using (var shutdown = new EventWaitHandle(false, EventResetMode.AutoReset, InstrumentServer.ShutdownEventName))
+          WaitHandle.WaitAny(new WaitHandle[] { stop, shutdown });
         return 0;
       }
       catch (Exception e)
