@@ -10,6 +10,8 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     public enum SymbolType
     {
         Device,
+        /// <summary>A device that acquires a signal (a detector channel).</summary>
+        Channel,
         /// <summary>The instrument itself (its system commands and properties).</summary>
         System,
         Property,
@@ -24,8 +26,6 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         ChannelProperty,
         /// <summary>A channel whose signal a formula computes from other signals.</summary>
         VirtualChannel,
-        /// <summary>A channel of a device.</summary>
-        Channel
     }
 
     public interface ISymbol

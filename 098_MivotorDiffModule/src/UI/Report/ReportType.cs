@@ -1,0 +1,44 @@
+namespace Mivotor.DiffModule.UI.Report
+{
+    /// <summary>What a report shows; its title is made from the name.</summary>
+    public enum ReportType
+    {
+        DiscoveryManagerAllResources,
+        DiscoveryManagerComputers,
+        DiscoveryManagerConsoles,
+        DiscoveryManagerDataServers,
+        DiscoveryManagerDataVaults,
+        DiscoveryManagerInstrumentControllers,
+        DiscoveryManagerInstruments,
+        DiscoveryManagerPrinters,
+        AuditTrail,
+        AuditTrailDataVaultManagement,
+        AuditTrailDiscovery,
+        AuditTrailEWorkflowTags,
+        AuditTrailGlobalPolicies,
+        AuditTrailInstrumentConfiguration,
+        AuditTrailOrgUnitSummary,
+        AuditTrailStation,
+        AuditTrailUserManagement,
+        /// <summary>The logon history (logons and logoffs of users).</summary>
+        LOGON_HISTORY,
+        /// <summary>The records of the user management's audit trail slots.</summary>
+        UM_SLOT_LOG,
+    }
+
+    /// <summary>The file format a report is written in.</summary>
+    public enum ReportFormat
+    {
+        Html,
+        Rtf,
+    }
+
+    /// <summary>What a report of differences holds.</summary>
+    public enum DiffOption
+    {
+        /// <summary>What the report's kind shows by default.</summary>
+        UseDefaultOptions,
+        /// <summary>Every entity, also those no other one refers to.</summary>
+        UnreferencedEntities,
+    }
+}
