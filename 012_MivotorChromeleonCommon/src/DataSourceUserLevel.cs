@@ -27,9 +27,6 @@ namespace Mivotor.Chromeleon.Common
         // The data vault server: the public vaults of its service are configured for all users,
         // the vaults a program serves in its own process for the current user.
         Public = AllUsers,
-        Remote = CurrentUserLocal,
-        // Names the instrument controller (031) uses for these values.
-        Administrator = AllUsers,
-        ApplicationData = AllUsers
+        Remote = CurrentUserLocal
     }
 }

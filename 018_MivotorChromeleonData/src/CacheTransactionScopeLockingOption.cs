@@ -24,9 +24,6 @@ namespace Mivotor.Chromeleon.Data
         /// <remarks>
         /// Locks will be held until end of the top-level transaction
         /// </remarks>
-        Late,
-        // Names the instrument controller (031) uses for these values.
-        Pessimistic = Immediate,
-        BlockAllAccess = Immediate
+        Late
     }
 }

@@ -282,9 +282,7 @@ namespace Mivotor.Chromeleon.Data
         // Names the processing method objects use; where an existing value means the same, the name stands for it.
         Sample = Unknown,
         MatrixBlank = Matrix,
-        Spike = Spiked,
-        // Names the instrument controller (031) uses for these values.
-        System = Unknown
+        Spike = Spiked
     }
 
     /// <summary>
@@ -818,13 +816,7 @@ namespace Mivotor.Chromeleon.Data
         SkipSubHierarchy = 128,
         // A plain reload of the item; a reload that also refreshes its children (013).
         ReloadItem = None,
-        RefreshChildren = Recursive,
-        // Names the instrument controller (031) uses for these values.
-        Default = None,
-        Normal = None,
-        Immediate = ForceDispose,
-        RecursiveIfFolder = Recursive,
-        ReloadSubTree = Recursive
+        RefreshChildren = Recursive
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,
@@ -1141,11 +1133,7 @@ namespace Mivotor.Chromeleon.Data
         ESignatureVerification = 33,
         CreateElectronicSignature = 34,
         FixedItemModified = 35,
-        FixedItemRemoved = 36,
-        // Names the instrument controller (031) uses for these values.
-        Start = StartedRun,
-        End = FinishedRun,
-        Abort = AbortedRun
+        FixedItemRemoved = 36
     }
 
     public static class ProcessingMethodConstants

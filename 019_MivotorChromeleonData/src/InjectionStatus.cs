@@ -63,9 +63,6 @@ namespace Mivotor.Chromeleon.Data
 		Completed = Finished,
 		// An injection passed over is still to be run.
 		Skipped = Idle,
-		Error = Interrupted,
-		// Names the instrument controller (031) uses for these values.
-		Processing = Running,
-		Zombie = Interrupted
+		Error = Interrupted
 	};
 }

@@ -103,9 +103,7 @@ namespace Mivotor.Common.Utilities {
         V2 = 2,
         Legacy = V1, V1Compatibility = V1, Compatible = V1,
         DefaultIEF = V2,
-        ALL = V1 | V2,
-        // Names the instrument controller (031) uses for these values.
-        Prior_10_0 = V1
+        ALL = V1 | V2
     }
 
     public enum WindowsMessages {

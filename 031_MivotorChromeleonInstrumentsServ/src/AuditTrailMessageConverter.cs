@@ -210,7 +210,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 pipeMessage.SetParameter("PropertyName", logMessage.PropertyName);
             }
 
-            if (logMessage.PropertyType != PropertyDataType.Unknown)
+            if (logMessage.PropertyType != PropertyDataType.Undefined)
             {
                 pipeMessage.SetParameter("PropertyType", logMessage.PropertyType.ToUnmanagedValue());
             }

@@ -35,13 +35,13 @@ namespace Mivotor.Chromeleon.Instruments.Server
             m_DataLock = new object();
             m_SymbolPath = symbolPath;
             m_Properties = new Dictionary<string, CustomVariablePropertyState>();
-            m_InjectionType = SampleType.System;
+            m_InjectionType = SampleType.Unknown;
             m_PropertySource = propertySource;
         }
 
         // Construct variables container from custom fields
         public CustomVariableContainer(string symbolPath, PropertySource propertySource, ICustomFieldCollection customFields, ICustomFieldValueCollection customFieldValues)
-            : this(symbolPath, propertySource, customFields, customFieldValues, SampleType.System)
+            : this(symbolPath, propertySource, customFields, customFieldValues, SampleType.Unknown)
         { }
 
         // Construct variables container from custom fields, injection type is specified

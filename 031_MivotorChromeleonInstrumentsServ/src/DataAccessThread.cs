@@ -557,7 +557,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
           // Do not delete the queue item.  That causes an audit trail message which is exposed through WCF.  The
           // user may still need to cancel the sequence through Chromeleon and could come back to the current client.
-          queue.ResetRunningItems(SequenceQueueItemState.Cancelled, true);
+          queue.ResetRunningItems(SequenceQueueItemState.Canceled, true);
         }
         catch (System.Threading.ThreadAbortException threadAbortException)
         {

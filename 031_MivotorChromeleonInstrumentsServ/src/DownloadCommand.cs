@@ -63,7 +63,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       m_ResponseMessageType = responseMessageType;
 
       // A non-terminal status, so the first ContinueExecutionIfPossible polls the scheduler.
-      m_DownloadStatus = InstrumentsItemSubStatus.UndefinedOk;
+      m_DownloadStatus = InstrumentsItemSubStatus.UnknownEnumValue;
       // By default the vault copy is deleted in Dispose even after a successful download.
       m_RemoveSuccessfulDownloadInDispose = true;
 
@@ -177,7 +177,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
       //... delete the destination object in the controller vault
       if ( ControllerVaultDataItemUrl.IsNotNull()
-        && ( m_DownloadStatus != InstrumentsItemSubStatus.DownloadingOk || RemoveSuccessfulDownloadInDispose ) )
+        && ( m_DownloadStatus != InstrumentsItemSubStatus.Done || RemoveSuccessfulDownloadInDispose ) )
       {
         //... then delete the destination object in the controller vault
         try
@@ -267,8 +267,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
       {
         // Polls the scheduler only while the status is not terminal. Ok, Failed and Cancelled are
         // never overwritten by a later poll.
-        if ( m_DownloadStatus != InstrumentsItemSubStatus.DownloadingOk
-          && m_DownloadStatus != InstrumentsItemSubStatus.DownloadingFailed
+        if ( m_DownloadStatus != InstrumentsItemSubStatus.Done
+          && m_DownloadStatus != InstrumentsItemSubStatus.Failed
           && m_DownloadStatus != InstrumentsItemSubStatus.DownloadingCancelled )
         {
           UpdateDownloadStatus();
@@ -288,7 +288,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       //... continue execution or terminate if necessary
       switch ( m_DownloadStatus )
       {
-        case InstrumentsItemSubStatus.DownloadingOk:
+        case InstrumentsItemSubStatus.Done:
           //... download was successful, proceed
           ExecuteMainCommandAfterDownload();
 
@@ -296,7 +296,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           m_IsFinished = true;
           break;
 
-        case InstrumentsItemSubStatus.DownloadingFailed:
+        case InstrumentsItemSubStatus.Failed:
         case InstrumentsItemSubStatus.DownloadingCancelled:
           //... mark the command as finished
           m_IsFinished = true;
@@ -335,7 +335,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       // symbol table throws.
       var  downloadParams = new DownloadParams( OriginalDataItemUrl, TargetLocation )
                             {
-                              Mode = DownloadMode.Global,
+                              Mode = DownloadMode.Url,
                               InstrumentName = InstrumentName,
                               IsWanImprovedChromeleonClient = IsWanImprovedCmClient,
                               InstrumentDriverIdList = IsWanImprovedCmClient ? GetCurrentInstrumentDriverIdList() : null
@@ -348,7 +348,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       m_TaskId =  WanImprovedSchedulerClient.Download( downloadParams );
       // Resets to the non-terminal UndefinedOk so the next ContinueExecutionIfPossible polls the
       // new task.
-      m_DownloadStatus =  InstrumentsItemSubStatus.UndefinedOk;
+      m_DownloadStatus =  InstrumentsItemSubStatus.UnknownEnumValue;
     }
 
     protected virtual List<string> GetCurrentInstrumentDriverIdList()
@@ -384,7 +384,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
       switch ( m_DownloadStatus )
       {
-        case InstrumentsItemSubStatus.DownloadingFailed:
+        case InstrumentsItemSubStatus.Failed:
           m_ErrorDetail = statusRequest.ErrorMessage;
           break;
 
@@ -393,7 +393,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           // Only when the copy is missing does cancellation become an error with the vanished-task
           // message.
           if ( ControllerVaultDataItemUrl.IsNotNull() && ItemCache.Exists( ControllerVaultDataItemUrl ) )
-            m_DownloadStatus = InstrumentsItemSubStatus.DownloadingOk;
+            m_DownloadStatus = InstrumentsItemSubStatus.Done;
           else
             m_ErrorDetail = Resources.ErrorSchedulerTaskVanished;
           break;
@@ -411,7 +411,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     {
       // Reloads the folder entry so the existence check below uses current vault state before
       // creating the folder.
-      ItemCache.Reload( TargetFolder, ItemReloadOptions.Default );
+      ItemCache.Reload( TargetFolder, ItemReloadOptions.None );
       if ( !ItemCache.Exists( TargetFolder ) )
       {
         var  message = Resources.ErrorCreateDownloadFolderFailed;

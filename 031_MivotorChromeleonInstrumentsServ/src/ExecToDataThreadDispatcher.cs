@@ -421,7 +421,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       switch (state)
       {
         case "Idle":
-          queue.State = QueueState.Idle;
+          queue.State = QueueState.Inactive;
           break;
         case "ExecutingWakeUp":
           queue.State = QueueState.ExecutingWakeUp;
@@ -517,7 +517,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                                          injection.ContainingList.IndexOf(injection) + 1, injection.Url);
         // Write mode must be set before precomputing so the computed chromatograms are kept for
         // the cache.
-        ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.Write);
+        ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.ReadWrite);
         ChromatogramCacheManager.PrecomputeCacheableChromatograms(injection);
         ChromatogramCacheManager.WriteUpdatedChromatogramsToCache(sequence);
         DataToPreflightDispatcher.LogAuditTrailMessage(instrument,
@@ -596,7 +596,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
               LogAuditTrailMessage(message.Instrument, auditMessage, unchecked((AuditLevel)0xFFFFFFC0));
               // The subtree is reloaded so the next pass reads fresh items instead of the stale
               // cached injection that caused the conflict.
-              ItemCache.Reload(injectionUrl, ItemReloadOptions.ReloadSubTree);
+              ItemCache.Reload(injectionUrl, ItemReloadOptions.Recursive);
               // The injection is cleared so that if the reload is followed by a failing lookup,
               // the error handler does not report the stale item.
               injection = null;
@@ -849,7 +849,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           if (!isRunningTransientInjection)
           {
             // Enable writing of chromatogram cache for finished injections
-            ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.Write);
+            ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.ReadWrite);
           }
 
           // The static license info is set only for this evaluation and cleared in the finally
@@ -1187,7 +1187,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       AdminAuditTrailSlot slot = new AdminAuditTrailSlot("Instrument Configuration Manager", LogonData.ComputerDefaultOrgUnitId);
       // One record per read is enough here, because only the newest matching export is wanted.
       filter.LimitNumberOfRecords = 1; // reduces the time to read the audit trail from about 7 minutes to less than a second. 
-      AdminAuditTrailCustomFieldCondition.Operator op = AdminAuditTrailCustomFieldCondition.Operator.EqualsIgnoreCase;
+      AdminAuditTrailCustomFieldCondition.Operator op = AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase;
       // It is possible to save all instrument server configuration files only on the machine where the instrument server runs,
       // therefore it is safe to search for records created with the local computer name only.
       AdminAuditTrailCustomFieldCondition condition1 = new AdminAuditTrailCustomFieldCondition(clientHostNameTag, false, op, Dns.GetHostName());

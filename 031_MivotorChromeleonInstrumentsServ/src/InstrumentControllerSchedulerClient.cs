@@ -191,14 +191,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
 							parameters.RemoteItem.ItemName(),
 							message);
 						break;
-					case ItemTypeId.Method:
+					case ItemTypeId.InstrumentMethod:
 						textMessage = string.Format(
 							CultureInfo.CurrentCulture,
 							Resources.ErrorMethodDownloadStartFailedFormat,
 							parameters.RemoteItem.ItemName(),
 							message);
 						break;
-					case ItemTypeId.Startup:
+					case ItemTypeId.StartupMethod:
 						textMessage = string.Format(
 							CultureInfo.CurrentCulture,
 							Resources.ErrorStartupMethodDownloadStartFailedFormat,

@@ -52,11 +52,11 @@ namespace Mivotor.Chromeleon.Instruments.Server
             settings.MinimumCachedItemCount = 2;
             settings.InitialLifeTime = 1;
 
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.Host].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.DataSourceHost].ClassType];
             settings.MinimumCachedItemCount = 0;
             settings.InitialLifeTime = 1;
 
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.User].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.DataSourceHost].ClassType];
             settings.MinimumCachedItemCount = 4;
             settings.InitialLifeTime = 5;
 
@@ -68,21 +68,21 @@ namespace Mivotor.Chromeleon.Instruments.Server
             settings.MinimumCachedItemCount = 0;
             settings.InitialLifeTime = 1;
 
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.IntegratorSetup].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.ProcessingMethod].ClassType];
             settings.MinimumCachedItemCount = 0;
             settings.InitialLifeTime = 1;
 
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.MethodPrintTemplate].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.ReportDefinition].ClassType];
             settings.MinimumCachedItemCount = 0;
             settings.InitialLifeTime = 1;
 
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.PublishTemplate].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.ReportDefinition].ClassType];
             settings.MinimumCachedItemCount = 0;
             settings.InitialLifeTime = 1;
 
             // Only the lifetime is set for hardware configurations; their minimum cached count
             // keeps the cache default.
-            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.HardwareConfiguration].ClassType];
+            settings = ItemCache.Current.TypeSettings[ItemTypeCollection.KnownTypes[ItemTypeId.DataSourceHost].ClassType];
             settings.InitialLifeTime = 1;
         }
 
@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             IDataItem dataItem;
             try
             {
-                CacheTransactionScopeLockingOption lockingOption = CacheTransactionScopeLockingOption.Pessimistic;
+                CacheTransactionScopeLockingOption lockingOption = CacheTransactionScopeLockingOption.Immediate;
                 using (CacheTransactionScope transactionScope = new CacheTransactionScope(lockingOption))
                 {
                     dataItem = ItemCache.GetOrCreateItem(folderLocation);
@@ -216,7 +216,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // still covers the case where the injection is not cached at all.
             if (reloadInjection)
             {
-                ItemCache.Reload(injectionUrl, ItemReloadOptions.Immediate);
+                ItemCache.Reload(injectionUrl, ItemReloadOptions.ForceDispose);
             }
             bool exists = ItemCache.Exists(injectionUrl);
             if (!exists)
@@ -369,7 +369,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // Short-circuit order matters: in unit tests or for a transient URL no reload is
             // attempted, and a failed reload falls through to the existence check, which throws if
             // the sequence is gone.
-            if (InstrumentData.ExecutingUnitTests || transient || !ItemCache.Reload(item.LocalUrl, ItemReloadOptions.Immediate))
+            if (InstrumentData.ExecutingUnitTests || transient || !ItemCache.Reload(item.LocalUrl, ItemReloadOptions.ForceDispose))
             {
                 //
                 // Reload failed or needs not be performed. Check whether the file exists or the instrument data contains a fake sequence
@@ -514,7 +514,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // Walks up the URL until a data source, sequence, root or unknown type is reached;
                 // only a data source ancestor can make the result true, so items below a sequence
                 // are never treated as vault locations.
-                while (typeId != ItemTypeId.DataSource && typeId != ItemTypeId.Sequence && typeId != ItemTypeId.Root && typeId != ItemTypeId.Unknown)
+                while (typeId != ItemTypeId.DataSource && typeId != ItemTypeId.Sequence && typeId != ItemTypeId.RootItem && typeId != ItemTypeId.Unknown)
                 {
                     url = url.ParentUri();
                     typeId = ItemCache.GetItemTypeFromUri(url).ItemTypeId;
@@ -646,7 +646,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     InstrumentDataItemUtilities.TryGetItem(localUrl, out IDataItem item);
                     if (item is not null)
                     {
-                        CacheTransactionScopeLockingOption lockingOption = CacheTransactionScopeLockingOption.Pessimistic;
+                        CacheTransactionScopeLockingOption lockingOption = CacheTransactionScopeLockingOption.Immediate;
                         using (CacheTransactionScope transactionScope = new CacheTransactionScope(lockingOption))
                         {
                             item.Delete();
@@ -661,7 +661,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     //
                     if (i < maxRetries && (e is DataException || e is TransactionAbortedException))
                     {
-                        ItemCache.Reload(localUrl, ItemReloadOptions.Immediate);
+                        ItemCache.Reload(localUrl, ItemReloadOptions.ForceDispose);
                         retry = true;
                         continue;
                     }

@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             IFolder folder;
             // The pessimistic transaction with no time limit makes the lookup and any creation of
             // the folder one unit, completed only if no exception escapes.
-            using (CacheTransactionScope cts = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Pessimistic))
+            using (CacheTransactionScope cts = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
             {
                 folder = AllInstrumentsHome();
                 cts.Complete();
@@ -213,10 +213,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 unavailabilitySchedule = dataSource.GetUnavailability();
             }
 
-            if (dataSource.Type == DataSourceType.CM7
+            if (dataSource.Type == DataSourceType.Chromeleon7Database
                 && !dataSource.Locked
                 && (unavailabilitySchedule is null || unavailabilitySchedule.IsEmpty)
-                && (dataSource.UserLevel == Common.DataSourceUserLevel.Administrator || InstrumentAcquisitionInfo.ExecutingUnitTests || InstrumentData.ExecutingUnitTests))
+                && (dataSource.UserLevel == Common.DataSourceUserLevel.AllUsers || InstrumentAcquisitionInfo.ExecutingUnitTests || InstrumentData.ExecutingUnitTests))
             {
                 return true;
             }

@@ -449,7 +449,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 byte[] bytes = System.Text.Encoding.Default.GetBytes(name);
                 string actualName = System.Text.Encoding.Default.GetString(bytes);
 
-                var result = DataItemArgumentTester.ValidateItemName(actualName, ItemTypeId.ItemTypeTrace);
+                var result = DataItemArgumentTester.ValidateItemName(actualName, ItemTypeId.Signal);
                 if (!result.Successful)
                 {
 
@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 byte[] bytes = System.Text.Encoding.Default.GetBytes(name);
                 string actualName = System.Text.Encoding.Default.GetString(bytes);
 
-                var result = DataItemArgumentTester.ValidateItemName(actualName, ItemTypeId.ItemTypeTrace);
+                var result = DataItemArgumentTester.ValidateItemName(actualName, ItemTypeId.Signal);
                 if (!result.Successful)
                 {
 

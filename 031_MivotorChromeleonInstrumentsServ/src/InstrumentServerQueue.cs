@@ -611,7 +611,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 item.LocalUrl = null;
                 item.State = SequenceQueueItemState.Ready;
             }
-            else if (ItemCache.GetItemTypeFromUri(item.SequenceUrl).ItemTypeId != ItemTypeId.SequenceTemplate)
+            else if (ItemCache.GetItemTypeFromUri(item.SequenceUrl).ItemTypeId != ItemTypeId.Sequence)
             {
                 // Non-transient items must be sequence templates. Anything else is rejected before
                 // any download or state change.
@@ -2618,7 +2618,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 string description = string.Format(CultureInfo.CurrentCulture,
                     Resources.ObjectAuditTrailStartedSequenceFormat, InstrumentName);
-                AddObjectAuditTrailEntry(sequence, ItemOperation.Start, description, UserWhoStartedQueue);
+                AddObjectAuditTrailEntry(sequence, ItemOperation.StartedRun, description, UserWhoStartedQueue);
             }
         }
 
@@ -3017,22 +3017,22 @@ namespace Mivotor.Chromeleon.Instruments.Server
             switch (item.State)
             {
                 case SequenceQueueItemState.Succeeded:
-                    itemOperation = ItemOperation.End;
+                    itemOperation = ItemOperation.FinishedRun;
                     description = Resources.ObjectAuditTrailFinishedSequenceRun;
                     userData = UserWhoStartedQueue;
                     break;
                 case SequenceQueueItemState.Failed:
-                    itemOperation = ItemOperation.Abort;
+                    itemOperation = ItemOperation.AbortedRun;
                     description = Resources.ObjectAuditTrailAbortedSequenceRun;
                     userData = LogonData.ThreadLocalLogonUserData;
                     break;
                 case SequenceQueueItemState.Canceled:
-                    itemOperation = ItemOperation.Abort;
+                    itemOperation = ItemOperation.AbortedRun;
                     description = Resources.ObjectAuditTrailStoppedSequenceRun;
                     userData = m_MostUrgentStopRequestUser ?? LogonData.ThreadLocalLogonUserData;
                     break;
                 default:
-                    itemOperation = ItemOperation.End;
+                    itemOperation = ItemOperation.FinishedRun;
                     description = Resources.ObjectAuditTrailFinishedSequenceRun;
                     userData = LogonData.ThreadLocalLogonUserData;
                     break;
@@ -3255,7 +3255,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(taskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             LogAuditTrailMessage("SynchronizeRawData finished: " + item.SequenceUrl.ItemName(),
                                 AuditLevel.InformationMask);
@@ -3274,7 +3274,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedSynchronization(item, response.Progress, response.ErrorMessage);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             CompleteFailedSynchronization(item, null, Resources.ErrorSchedulerTaskVanished);
                             break;
@@ -3397,7 +3397,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(item.SchedulerTaskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             CompleteSuccessfulDownload(item, response.Progress);
                             break;
@@ -3407,7 +3407,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedDownload(item, response.ErrorMessage, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             //#18866 - Find the instrument sequence item and check for a download redirect info to determine success.
                             ISequence sequence = InstrumentDataItemUtilities.TryGetSequence(item.LocalUrl, InstrumentData);
@@ -3625,7 +3625,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(item.SchedulerTaskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             CompleteSuccessfulUpload(item, itemIndex, response.Progress);
                             break;
@@ -3635,7 +3635,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedUpload(item, response.ErrorMessage, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             //#17721.  Check if the sequence still exists locally. If it does, the upload
                             //is considered to have failed.

@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                         wholeThing = string.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorSequenceDownloadStartFailedFormat, parameters.RemoteItem.ItemName(), detailedError);
                         break;
 
-                    case Mivotor.Chromeleon.Data.Common.ItemTypeId.Method:
+                    case Mivotor.Chromeleon.Data.Common.ItemTypeId.InstrumentMethod:
                         wholeThing = string.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorMethodDownloadStartFailedFormat, parameters.RemoteItem.ItemName(), detailedError);
                         break;
 

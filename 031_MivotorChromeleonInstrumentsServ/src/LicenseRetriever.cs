@@ -262,7 +262,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     // Build a new license user identification
                     // Currently we always use the hostname for license borrowing purpose
 
-                    LicenseUserIdentificationType loc_UserType = LicenseUserIdentificationType.Host;
+                    LicenseUserIdentificationType loc_UserType = LicenseUserIdentificationType.ChromeleonInstrumentController;
 
                     // The host name here must match the one OnLicenseChanged compares against, or
                     // pushed updates for this host are ignored.
@@ -396,7 +396,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
                 IFeatureSet features = licenseInfo.GrantedLicense;
 
-                if (licenseInfo.LicenseError != LicenseError.NoError)
+                if (licenseInfo.LicenseError != LicenseError.None)
                 {
                     s = licenseInfo.LicenseError.ToLocalizedString();
                 }
@@ -454,7 +454,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // A null identification is taken as meaning this host. Otherwise only host-type
                 // identifications whose name matches this machine, ignoring case, are applied.
                 if (loc_UserIdentification == null ||
-                    (loc_UserIdentification.Type == LicenseUserIdentificationType.Host
+                    (loc_UserIdentification.Type == LicenseUserIdentificationType.ChromeleonInstrumentController
                         && loc_UserIdentification.Name.Equals(Dns.GetHostName(), StringComparison.CurrentCultureIgnoreCase)))
                 {
                     ILicenseInfo loc_LicenseInfo = eventArgs.LicenseInfo;
@@ -509,9 +509,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
             loc_Message = new InstrumentServerMessage("SetLicenseFeatures");
             // LicenseIsValid is true only for NoError. The reason parameter is added only when
             // there is an error.
-            loc_Message.SetParameter("LicenseIsValid", (m_LicenseInfo.LicenseError == LicenseError.NoError));
+            loc_Message.SetParameter("LicenseIsValid", (m_LicenseInfo.LicenseError == LicenseError.None));
 
-            if (m_LicenseInfo.LicenseError != LicenseError.NoError)
+            if (m_LicenseInfo.LicenseError != LicenseError.None)
             {
                 loc_Message.SetParameter("InvalidLicenseReason", m_LicenseInfo.LicenseError.ToLocalizedString());
             }
@@ -591,7 +591,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // In the retrieval error case we provide a dummy license mode
             // so that the web client doesn't crash converting any mode to Chromeleon 6 format.
 
-            loc_Message.SetParameter("LicenseMode", LicenseMode.Evaluation.ToChromeleon6());
+            loc_Message.SetParameter("LicenseMode", LicenseMode.Demo.ToChromeleon6());
 
             return loc_Message;
         }

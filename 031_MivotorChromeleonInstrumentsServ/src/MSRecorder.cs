@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     
                         using (var CacheScope = new CacheTransactionScope(TransactionScopeOption.Required,
                         TimeSpan.MaxValue,
-                        CacheTransactionScopeLockingOption.BlockAllAccess))
+                        CacheTransactionScopeLockingOption.Immediate))
                     {
                         // Replication is made immediate for this transaction, so the finished flag
                         // is not held back with deferred changes.
@@ -198,7 +198,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                         using (var CacheScope = new CacheTransactionScope(TransactionScopeOption.Required,
                         TimeSpan.MaxValue,
-                        CacheTransactionScopeLockingOption.BlockAllAccess))
+                        CacheTransactionScopeLockingOption.Immediate))
                     {
                         TransactionHelper.SetIsDeferredReplication(System.Transactions.Transaction.Current, false);
                         m_DataItem = new MSRawItem(RawFileId, CreationMetadata, Injection);

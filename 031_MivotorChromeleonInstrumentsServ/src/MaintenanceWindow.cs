@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         XElement maintenanceWindowSettings = DiscoveryAccess.GetMaintenanceWindowCachedSettings();
         // Missing cached settings count as not under maintenance.
         return null != maintenanceWindowSettings
-            && MaintenanceState.Enabled == MaintenanceWindowService.GetState(maintenanceWindowSettings);
+            && MaintenanceState.UnderMaintenance == MaintenanceWindowService.GetState(maintenanceWindowSettings);
       }
     }
 

@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
             // The cache is reloaded before the lookup so that a sequence created or removed
             // elsewhere is seen.
-            ItemCache.Reload(url, ItemReloadOptions.Normal);
+            ItemCache.Reload(url, ItemReloadOptions.None);
             ItemCache.TryGetItem(url, out sequenceItem);
 
             sequence = sequenceItem as ISequence;

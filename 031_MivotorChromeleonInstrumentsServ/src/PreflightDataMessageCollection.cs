@@ -428,7 +428,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 // check access control
                 InstrumentMethodDataException exception = instrumentMethod.CanPerform(
-                    InstrumentMethodAction.GetContents);
+                    InstrumentMethodAction.CheckOrRun);
                 if (exception != null)
                 {
                     throw exception;
@@ -795,7 +795,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             while (!isRunning && i < Sequence.Injections.Count)
             {
                 InjectionStatus status = (InjectionStatus)(int)Sequence.Injections[i].Status;
-                isRunning = (status == InjectionStatus.Waiting) || (status == InjectionStatus.Processing);
+                isRunning = (status == InjectionStatus.Waiting) || (status == InjectionStatus.Running);
                 i++;
             }
             message.SetParameter("IsRunning", isRunning);

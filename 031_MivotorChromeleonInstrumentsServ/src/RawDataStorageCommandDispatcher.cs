@@ -267,7 +267,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // Base64 can contain '/', which is not allowed in a file name, so it is replaced. '+'
             // and '=' are kept.
             string hashedName = Convert.ToBase64String(instrumentNameHash).Replace('/', '_');    // ensure no slash in file name
-            var configurationDataPath = ApplicationFolders.GetProductDataFolder(DataSourceUserLevel.ApplicationData);
+            var configurationDataPath = ApplicationFolders.GetProductDataFolder(DataSourceUserLevel.AllUsers);
             return Path.Combine(configurationDataPath, string.Format(CultureInfo.InvariantCulture,
                 "AutoSrmEvents_{0}.xml", hashedName));
         }
@@ -384,7 +384,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 MSRecorder msRecorder = m_RawDataRecorders.GetMSRecorder(uri, message.Instrument);
                 if (msRecorder != null && msRecorder.State == RawDataRecorderState.Recording)
                 {
-                    int traceTypeInt = message.ParameterValue("TraceType", (int)MSTraceType.Total);
+                    int traceTypeInt = message.ParameterValue("TraceType", (int)MSTraceType.TotalIon);
                     string scanFilter = PipeMessageDispatcher.ExtractRequiredParameter(message, "ScanFilter");
                     double pointsAfter = message.ParameterValue("PointsAfter", double.MinValue);
 

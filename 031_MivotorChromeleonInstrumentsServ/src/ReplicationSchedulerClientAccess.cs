@@ -121,7 +121,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 if (!remoteEnhancedSecurityRequired)
                 {                    
                     s_Log.Error(string.Format("New download strategy for '{0}' requires enhanced security. Enhanced security is enabled on host '{2}', but remote host '{1}' does not support enhanced security.", parameters.RemoteItem, parameters.RemoteItem.Host, parameters.ControllerVaultItem.Host));
-                    throw new IllegalDownloadTransportSecurityException(TransportSecurityCertificateVersion.Prior_10_0, parameters.RemoteItem, string.Format(Resources.ErrorDownloadIncompatibleTransportSecurityLevel, parameters.ControllerVaultItem.Host, parameters.RemoteItem.Host));
+                    throw new IllegalDownloadTransportSecurityException(TransportSecurityCertificateVersion.V1, parameters.RemoteItem, string.Format(Resources.ErrorDownloadIncompatibleTransportSecurityLevel, parameters.ControllerVaultItem.Host, parameters.RemoteItem.Host));
                 }
 
                 return true;
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 throw new UnknownDataVaultHostException(hostDataVault);
 
             // Support is tested against the Prior_10_0 certificate version.
-            return dataVaultServer.SupportsEnhancedSecurityVersion(TransportSecurityCertificateVersion.Prior_10_0);
+            return dataVaultServer.SupportsEnhancedSecurityVersion(TransportSecurityCertificateVersion.V1);
         }
 
         private IDiscoveryAccessProvider DiscoveryAccessProvider
@@ -433,20 +433,20 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             switch (operationStatus)
             {
-                case OperationStatus.Success:
-                    return InstrumentsItemSubStatus.Success;
+                case OperationStatus.Done:
+                    return InstrumentsItemSubStatus.Done;
 
                 case OperationStatus.PreparingXVault:
-                    return InstrumentsItemSubStatus.PreparingXVault;
+                    return InstrumentsItemSubStatus.Pending;
 
-                case OperationStatus.Processing:
-                    return InstrumentsItemSubStatus.Processing;
+                case OperationStatus.Pending:
+                    return InstrumentsItemSubStatus.Pending;
 
                 case OperationStatus.Aborted:
-                    return InstrumentsItemSubStatus.Aborted;
+                    return InstrumentsItemSubStatus.Failed;
 
-                case OperationStatus.GeneralFailure:
-                    return InstrumentsItemSubStatus.GeneralFailure;
+                case OperationStatus.Failed:
+                    return InstrumentsItemSubStatus.Failed;
 
                 default:
                     throw new InvalidEnumArgumentException(operationStatus.ToString());
@@ -550,7 +550,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
             if (null != schedulerFolderUri)
             {
-                ItemCache.Reload(schedulerFolderUri, ItemReloadOptions.RecursiveIfFolder);
+                ItemCache.Reload(schedulerFolderUri, ItemReloadOptions.Recursive);
                 if (ItemCache.TryGetItem(controllerVaultItemUri, out dataItem))
                 {
                     itemCouldNotBeLoaded = false;

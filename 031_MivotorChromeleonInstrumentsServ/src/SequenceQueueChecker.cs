@@ -219,7 +219,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
                 foreach (SequenceQueueItem item in this.m_Items)
                 {
-                    if (item.CanRun || item.State == SequenceQueueItemState.FailedDownload)
+                    if (item.CanRun || item.State == SequenceQueueItemState.DownloadFailed)
                     {
                         // Only the first item that can run (or failed to download) is flagged as
                         // first in queue; later items pass false even if earlier items were
@@ -470,7 +470,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             }
             // Items that are downloading, failed to download or had pre-processing skipped cannot
             // be reset, and the state description falls back to the enum name.
-            if (item.IsDownloading || item.State == SequenceQueueItemState.FailedDownload || item.State == SequenceQueueItemState.PreProcessingSkipped)
+            if (item.IsDownloading || item.State == SequenceQueueItemState.DownloadFailed || item.State == SequenceQueueItemState.PreProcessingSkipped)
             {
                 string stateMessage = EnumHelper.GetEnumDescription(item.State);
                 string errorMessage = string.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorSequenceStateResetRejectedFormat, stateMessage ?? item.State.ToString());
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             try
             {
-                if (item.IsDownloading || item.State == SequenceQueueItemState.FailedDownload)
+                if (item.IsDownloading || item.State == SequenceQueueItemState.DownloadFailed)
                 {
                     this.DataToPreflightDispatcher.Send(this.SequenceDownloadErrorMessage(item));
                     return;

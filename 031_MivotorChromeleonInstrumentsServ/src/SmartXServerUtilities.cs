@@ -161,7 +161,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 IInjection injection = injections[i];
                 InjectionStatus injectionStatus = (InjectionStatus)(Int32)injection.Status;
                 if ((injectionStatus == InjectionStatus.Waiting) ||
-                    (injectionStatus == InjectionStatus.Zombie) ||
+                    (injectionStatus == InjectionStatus.Interrupted) ||
                     (injectionStatus == InjectionStatus.Running))
                     {
                     String methodName = (String)injection.InstrumentMethodName;

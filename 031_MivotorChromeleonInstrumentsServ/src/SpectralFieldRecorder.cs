@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     kind = RawSpectraKind.CompleteSpectra;
                     break;
                 default:
-                    kind = RawSpectraKind.LimitedPointsSpectra;
+                    kind = RawSpectraKind.Individual;
                     break;
             }
 

@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             // This mode restricts the download to the eWorkflow resources instead of the eWorkflow
             // item itself.
-            parameters.Mode = DownloadMode.eWorkflowResourcesOnly;
+            parameters.Mode = DownloadMode.BaseMethodFromEWorkflow;
         }
 
         protected override TaskStatusResponse UpdateDownloadStatus()
@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             TaskStatusResponse response = base.UpdateDownloadStatus();
             // The URLs are replaced only on success. After a failure they still hold the values
             // from construction.
-            if (response.TaskStatus == InstrumentsItemSubStatus.Success)
+            if (response.TaskStatus == InstrumentsItemSubStatus.Done)
             {
                 // use the URLs from the CM server for the eWorkflow resources
                 ControllerVaultDataItemUrl = response.XVaultUrl;

@@ -15,7 +15,5 @@ namespace Mivotor.Chromeleon.RawData
         Individual = 3,
         /// <summary>The older data system's name for complete spectra (its 3D data array).</summary>
         Array = CompleteSpectra,
-        // Names the instrument controller (031) uses for these values.
-        LimitedPointsSpectra = Individual
     }
 }

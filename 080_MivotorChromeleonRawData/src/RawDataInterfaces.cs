@@ -534,8 +534,6 @@ namespace Mivotor.Chromeleon.RawData
 
         // Traces the processing method objects extract: the full scan, and the reference counts of a mass range.
         FullScan = 6,
-        ReferenceCounts = 7,
-        // Names the instrument controller (031) uses for these values.
-        Total = TotalIon
+        ReferenceCounts = 7
     }
 }

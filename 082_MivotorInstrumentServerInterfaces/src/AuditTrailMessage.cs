@@ -84,8 +84,7 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>A value written as characters that holds a number.</summary>
         Character,
         Date,
-        Enum,
-        Unknown = Undefined
+        Enum
     }
 
     /// <summary>Why a fraction (a tube) started or ended; the values are the ones the drivers write.</summary>

@@ -34,8 +34,6 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
     /// Read/write access to cache.
     /// </summary>
     ReadWrite,
-      // Names the instrument controller (031) uses for these values.
-      Write = ReadWrite
   }
 
   /// <summary>

@@ -22,8 +22,6 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         /// A request that looped through hosts.
         /// </summary>
         CircularReference,
-        ServerVersionNotSupported,
-        // Names the instrument controller (031) uses for these values.
-        NoError = None
+        ServerVersionNotSupported
     }
 }

@@ -14,7 +14,5 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         DongleGracePeriod,
         Interim,
         UnknownEnumValue,
-        // Names the instrument controller (031) uses for these values.
-        Evaluation = Demo
     }
 }

@@ -20,7 +20,5 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
         ChromeleonInstrumentController,
         ChromeleonClientStation,
         UnknownEnumValue,
-        // Names the instrument controller (031) uses for these values.
-        Host = ChromeleonInstrumentController
     }
 }

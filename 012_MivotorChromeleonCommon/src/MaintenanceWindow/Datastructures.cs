@@ -21,8 +21,6 @@ namespace Mivotor.Chromeleon.Common.MaintenanceWindow
     {
         None,
         InNotificationPeriod,
-        UnderMaintenance,
-        // Names the instrument controller (031) uses for these values.
-        Enabled = UnderMaintenance
+        UnderMaintenance
     }
 }

@@ -15,8 +15,6 @@ namespace Mivotor.Chromeleon.Data.DataItems
         /// The instrument method is checked or run.
         /// The instrument method contents are loaded only once.
         /// </summary>
-        CheckOrRun,
-        // Names the instrument controller (031) uses for these values.
-        GetContents = CheckOrRun
+        CheckOrRun
     }
 }

@@ -30,8 +30,6 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		Legacy = Chromeleon6Legacy,
 		Local = Chromeleon6Legacy,
 		FileSystem = Chromeleon6Legacy,
-		FileDataSource = Chromeleon6Legacy,
-	    // Names the instrument controller (031) uses for these values.
-	    CM7 = Chromeleon7Database
+		FileDataSource = Chromeleon6Legacy
 	}
 }

@@ -110,21 +110,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
-        // Names the instrument controller (031) uses for these values.
-        Root = RootItem,
-        Host = DataSourceHost,
-        User = DataSourceHost,
-        HardwareConfiguration = DataSourceHost,
-        IntegratorSetup = ProcessingMethod,
-        MethodPrintTemplate = ReportDefinition,
-        PublishTemplate = ReportDefinition,
-        Method = InstrumentMethod,
         // The method a smart start-up runs.
-        StartupMethod = 77,
-        Startup = StartupMethod,
-        EWorkflowInstrumentMethod = EWorkflow,
-        ItemTypeTrace = Signal,
-        // The instrument controller's name for a sequence (its queue takes sequences).
-        SequenceTemplate = Sequence
+        StartupMethod = 77
     }
 }

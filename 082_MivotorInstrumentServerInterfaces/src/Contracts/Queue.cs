@@ -16,9 +16,7 @@ namespace Mivotor.InstrumentServerInterfaces
         ExecutingWakeUp,
         ExecutingSmartStartup,
         ExecutingSmartShutdown,
-        ExecutingSmartStandby,
-        /// <summary>The name the kernel gives the inactive queue.</summary>
-        Idle = Inactive
+        ExecutingSmartStandby
     }
 
     /// <summary>What the instrument does once the queue is done.</summary>
@@ -51,9 +49,7 @@ namespace Mivotor.InstrumentServerInterfaces
         Uploading,
         UploadFailed,
         NoAnalysisRequired,
-        PreProcessingSkipped,
-        Cancelled = Canceled,
-        FailedDownload = DownloadFailed
+        PreProcessingSkipped
     }
 
     /// <summary>When the sequences of a queue are uploaded to their vault.</summary>

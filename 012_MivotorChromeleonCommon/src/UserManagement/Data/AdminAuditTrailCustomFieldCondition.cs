@@ -100,9 +100,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             /// <summary>
             /// String contains WithValue (Case-Insensitive).
             /// </summary>
-            ContainsIgnoreCase = OP_CONTAINS_IGNORE_CASE,
-            // Names the instrument controller (031) uses for these values.
-            EqualsIgnoreCase = EqualIgnoreCase
+            ContainsIgnoreCase = OP_CONTAINS_IGNORE_CASE
         }
 
         [ProtoMemberAttribute(1)]

@@ -31,17 +31,6 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// the task with this identifier is not in the database
         /// </summary>
         TaskNotExists = 4,
-        // Names the instrument controller (031) uses for these values.
-        Completed = Done,
-        Success = Done,
-        DownloadingOk = Done,
-        UndefinedOk = UnknownEnumValue,
-        Lost = TaskNotExists,
-        Processing = Pending,
-        PreparingXVault = Pending,
-        GeneralFailure = Failed,
-        Aborted = Failed,
-        DownloadingFailed = Failed,
         // A task that runs on (besides Pending) and a download the user cancelled.
         InProgress = 5,
         DownloadingCancelled = 6
@@ -231,10 +220,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// downloads the selected base method of the entire single set method
         /// </summary>
-        BaseMethodFromEWorkflow,
-        // Names the instrument controller (031) uses for these values.
-        Global = Url,
-        eWorkflowResourcesOnly = BaseMethodFromEWorkflow
+        BaseMethodFromEWorkflow
     }
 
     /// <summary>

@@ -2005,7 +2005,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             isWanImprovedClient);
                     break;
 
-                case ItemTypeId.EWorkflowInstrumentMethod:
+                case ItemTypeId.EWorkflow:
                     longTermCommand =
                         new StartSmartXOfEWorkflowCommand(networkBaseMethodUrl, smartXType,
                             realTimeKernelCommand, queue, userData, responsePipeId,

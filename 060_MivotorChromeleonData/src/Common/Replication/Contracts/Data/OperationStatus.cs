@@ -32,10 +32,6 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data
         /// Could be caused if the service was reset in the meantime.
         /// </summary>
         UnknownOperation,
-        // Names the instrument controller (031) uses for these values.
-        Success = Done,
-        Processing = Pending,
-        GeneralFailure = Failed,
         // An operation preparing the cross-vault copy, and one aborted.
         PreparingXVault = 5,
         Aborted = 6
