@@ -1,5 +1,6 @@
 namespace Mivotor.Chromeleon.Instruments.Server
 {
+  using Mivotor.InstrumentServerInterfaces;
   using System;
   using System.Diagnostics;
   using System.Diagnostics.CodeAnalysis;
@@ -556,7 +557,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
           // Do not delete the queue item.  That causes an audit trail message which is exposed through WCF.  The
           // user may still need to cancel the sequence through Chromeleon and could come back to the current client.
-          queue.ResetRunningItems(SequenceQueueItemState.Cancelled, true);
+          queue.ResetRunningItems(SequenceQueueItemState.Canceled, true);
         }
         catch (System.Threading.ThreadAbortException threadAbortException)
         {

@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data.Exceptions;
@@ -43,7 +44,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             return resultItem;
         }
 
-        public static InstrumentServerMessage ToPipeMessage(Exception exception, string instrument, Uri sourceUrl)
+        public static InstrumentServerMessage ToPipeMessage(Exception exception, string instrument, Uri sourceUrl = null)
         {
             if (exception == null)
                 throw new ArgumentNullException(nameof(exception));
@@ -58,7 +59,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // whatever kind of exception was passed in.
             string messageText = InstrumentServerException.AllErrorMessages(exception, "\r\n");
             message.SetParameter("Message", messageText);
-            message.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Fatal));
+            message.SetParameter("Level", ConvertEnum.ToChromeleon6(AuditLevel.Error));
             if (sourceUrl != null)
                 message.SetParameter("SourceUri", sourceUrl);
 

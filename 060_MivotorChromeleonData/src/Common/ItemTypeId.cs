@@ -110,5 +110,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
+        // The method a smart start-up runs.
+        StartupMethod = 77
     }
 }

@@ -89,6 +89,9 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		[DataMember] public string BindingVersions { get; set; }
 		[DataMember] public Addressing.CertificateVersions CertificateVersions { get; set; }
 
+		/// <summary>Whether the service compresses what it sends (an instrument server does).</summary>
+		[DataMember] public bool CompressionEnabled { get; set; }
+
 		/// <summary>The host of the address, or null when the address is no absolute URI.</summary>
 		public string UriHost
 		{
@@ -149,6 +152,17 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 			var node = new XElement(ServiceDataTag, new XAttribute("Registered", registered), new XAttribute("Version", version ?? string.Empty));
 			if (acl != null)
 				node.Add(new XElement("Acl", AccessControlHelper.AclToString(acl)));
+			return node;
+		}
+
+		/// <summary>
+		/// A new "ServiceData" element of a publishing service that also names its organizational unit and
+		/// whether it compresses what it sends.
+		/// </summary>
+		public static XElement CreateServiceDataNode(bool registered, string version, IEnumerable<IAccessControlEntry> acl, string orgUnit, bool compressionEnabled)
+		{
+			var node = CreateServiceDataNode(registered, version, acl);
+			node.Add(new XAttribute("OrgUnit", orgUnit ?? string.Empty), new XAttribute("CompressionEnabled", compressionEnabled));
 			return node;
 		}
 

@@ -1,17 +1,16 @@
 using log4net;
-using Mivotor.Torrerix.Common;
-using Mivotor.Torrerix.Common.Symbols.Interfaces;
-using Mivotor.Torrerix.Common.UserManagement.AccessControl;
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Exceptions;
-using Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX;
-using Mivotor.Torrerix.Instruments.Server.Bridge;
-using Mivotor.Torrerix.Instruments.Server.Configuration;
-using Mivotor.Torrerix.Instruments.Server.Properties;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
+using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
+using Mivotor.Chromeleon.Instruments.Server.Bridge;
+using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Common.Serialization;
 using Mivotor.InstrumentServerInterfaces;
 using System;
@@ -21,8 +20,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using SequenceData = Mivotor.InstrumentServerInterfaces.SequenceData;
 
-namespace Mivotor.Torrerix.Instruments.Server
+namespace Mivotor.Chromeleon.Instruments.Server
 {
     /// <summary>
     /// Handles the receipt of messages coming in from the wcf thread. Each instrument server has one connection from the
@@ -191,7 +191,7 @@ namespace Mivotor.Torrerix.Instruments.Server
                 // Only a broken pipe, which means the WCF side hung up, leads to a reconnect. Any
                 // other pipe error is rethrown to the caller. Errors that are not pipe errors are
                 // logged as simple errors and do not stop the thread.
-                if (errorCode == Kernel32.ERROR_BROKEN_PIPE)
+                if (errorCode == Win32ErrorCodes.ERROR_BROKEN_PIPE)
                     ReconnectPipe(ex.ErrorCode);  // WCF thread terminated connection
                 else
                     throw;
@@ -665,8 +665,8 @@ namespace Mivotor.Torrerix.Instruments.Server
             string logOnText = string.Format(CultureInfo.CurrentCulture, Resources.MessageInstrumentLogOnFormat,
                 connectionUserData.User.FullName, connectionUserData.User.Name, instrument);
             // The log-on is recorded in the audit trail only after both access checks have passed.
-            ExecThreadDispatcher.LogAuditTrailMessage(instrument, logOnText, AuditLevel.Message,
-                AuditTrailMessageCategory.General);
+            ExecThreadDispatcher.LogAuditTrailMessage(instrument, logOnText, AuditLevel.Information,
+                AuditTrailMessageCategory.Information);
 
             responseMessage.SetParameter("UserName", connectionUserData.User.FullName);
             responseMessage.SetParameter("Success", true);
@@ -858,7 +858,7 @@ namespace Mivotor.Torrerix.Instruments.Server
                     // With an empty payload the method stays null, so the emergency method gets a
                     // null Url. The emergency path then treats it as local and confirms success
                     // directly.
-                    method = CmDataReader.DeserializeObjectFromCompressedData<InstrumentMethod>(compressedMethodData);
+                    method = CmDataReader.DeserializeObjectFromCompressedData<Data.InstrumentMethod>(compressedMethodData);
                 }
 
                 EmergencyMethod emergencyMethod = new EmergencyMethod(method?.Url);
@@ -885,7 +885,7 @@ namespace Mivotor.Torrerix.Instruments.Server
             IInstrumentMethod instrumentMethod = null;
             if (compressedMethodData != null && compressedMethodData.Length > 0)
             {
-                instrumentMethod = CmDataReader.DeserializeObjectFromCompressedData<InstrumentMethod>(compressedMethodData);
+                instrumentMethod = CmDataReader.DeserializeObjectFromCompressedData<Data.InstrumentMethod>(compressedMethodData);
             }
 
             // Only injection and SmartX methods can be transient here. Any other kind is refused
@@ -2005,7 +2005,7 @@ namespace Mivotor.Torrerix.Instruments.Server
                             isWanImprovedClient);
                     break;
 
-                case ItemTypeId.EWorkflowInstrumentMethod:
+                case ItemTypeId.EWorkflow:
                     longTermCommand =
                         new StartSmartXOfEWorkflowCommand(networkBaseMethodUrl, smartXType,
                             realTimeKernelCommand, queue, userData, responsePipeId,
@@ -2227,7 +2227,7 @@ namespace Mivotor.Torrerix.Instruments.Server
                         Guid id = Guid.NewGuid();
                         // Only the relative id and status of each injection are kept. A missing
                         // status becomes the enum's default value.
-                        SequenceData data = new SequenceData(sequence.Injections.Select(inj => new KeyValuePair<int, int>(inj.RelativeId, (int)inj.Status.Value.GetValueOrDefault())).ToList());
+                        SequenceData data = new SequenceData(sequence.Injections.Cast<IInjection>().Select(inj => new KeyValuePair<int, int>(inj.RelativeId, (int)inj.Status.Value.GetValueOrDefault())).ToList());
                         // The data is stored under a new id, and only that id is sent back. The
                         // client reads the data itself from the shared store.
                         WcfInstrument.SharedData.Add(id, data);
