@@ -35,9 +35,10 @@ namespace Brimerel.DataImporter
         {
             ImportArguments arguments = ImportArguments.Parse(args);
             using (var scope = new ServiceLocatorScope())
-            using (var cache = new Mivotor.Chromeleon.Data.ItemCache())
+            // The data items are read and written through the task process's own item cache; the
+            // importer's window reads none (and so hosts no in-process server beside its tasks').
+            using (var cache = arguments.IsTask ? new Mivotor.Chromeleon.Data.ItemCache() : null)
             {
-                // The data items are read and written through this process's own item cache.
                 Mivotor.Chromeleon.Data.ItemCache.Current = cache;
                 scope.AddService(new ImportAddinManager());
                 InitializeAddins();

@@ -142,6 +142,9 @@ namespace Brimerel.DataImport.Utilities
             // existing ancestor, and then each missing level is created top-down.
             if (!ItemCache.Exists(parent))
             {
+                // A host (the URL has no segment left) is not created: asked for, it gives its own error.
+                if (parent.Segments.Length < 2)
+                    return ItemCache.GetHost(parent.Host);
                 // it doesn't exist yet, so get it's parent and create it
                 string parentUrl = parent.AbsoluteUri;
                 string parentName = parent.Segments[parent.Segments.Length - 1];

@@ -79,15 +79,16 @@ namespace Chromeleon.Tests.DataImport
 
         /// <summary>
         /// The progress dialog's worker runs each task in a process of the importer, which takes the task
-        /// from the worker's service and reports back: a task whose destination cannot be reached ends in
-        /// the error state with the importer's message.
+        /// from the worker's service and reports back: a task whose vault cannot be reached (on another
+        /// host, whose transport takes the licence certificate) ends in the error state with the data
+        /// vault client's error, its destination unchanged.
         /// </summary>
         [Fact]
         public void TaskRunsInAnImporterProcessThatReportsItsOutcome()
         {
             string file = Path.Combine(m_Folder, "run1.cdf");
             ImportTestFiles.WriteAia(file);
-            var tasks = ImportTasks(new Uri("chrom://localhost/NoSuchVault/Import"), file);
+            var tasks = ImportTasks(new Uri("chrom://otherhost/Vault/Import"), file);
             var states = new List<TaskState>();
             var errors = new List<string>();
             var done = new ManualResetEventSlim();
@@ -107,7 +108,7 @@ namespace Chromeleon.Tests.DataImport
             }
             Assert.True(done.IsSet);
             Assert.Equal(new[] { TaskState.InProgress, TaskState.Error }, states.ToArray());
-            Assert.NotEmpty(Assert.Single(errors));
+            Assert.Equal(new[] { "ServiceError" }, errors);
         }
     }
 }
