@@ -200,6 +200,15 @@ namespace Mivotor.Chromeleon.Data
             // Peak Compression
             values.Add(SmartDetectionParameterName.PeakCompression.ToString(), number);
 
+            // The curvature-based parameters 011 and 062 read: switches on or off, and numbers (the
+            // relative ones in percent); no range is given.
+            foreach (var name in new[] { SmartDetectionParameterName.DetectShoulderPeaks, SmartDetectionParameterName.SnapBaseline })
+                values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 0, string.Empty, CreateEnumDiscreteValueCollection(typeof(DetectionParameterOnOff))));
+            foreach (var name in new[] { SmartDetectionParameterName.MinimumRelativeArea, SmartDetectionParameterName.MinimumRelativeHeight, SmartDetectionParameterName.MinimumRiderRatio })
+                values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, "%"));
+            foreach (var name in new[] { SmartDetectionParameterName.MinimumBaselineBoxWidth, SmartDetectionParameterName.MinimumSignalNoiseRatio })
+                values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, string.Empty));
+
             // Only algorithm versions at or above Smart72SR3 get these three parameters, so the
             // OriginalInstance field set never lists them. An older method upgraded to the current
             // instance gains them with the defaults given here.

@@ -49,7 +49,7 @@ namespace Chromeleon.Tests.ReportCategories
         /// An equality takes its value's type from the report variable's description (a number, not
         /// a text), which the injection query report context gives for the formula.
         /// </summary>
-        [Fact(Skip = "Blocked: the context's description builds the detection parameter categories, whose Cobra variables look up parameter types that 035's SmartDetectionDefaults (\"ParameterValue\") does not define (DetectShoulderPeaks, MinimumBaselineBoxWidth, MinimumRelativeArea, MinimumRelativeHeight, MinimumRiderRatio, MinimumSignalNoiseRatio, SnapBaseline); the value is then typed as text")]
+        [Fact]
         public void AnEqualityOnAReportFormula_ComparesNumbers()
         {
             Assert.Equal(new[] { "B", "D" }, Run(ComparisonOperator.Equal, "20"));
