@@ -36,7 +36,6 @@ namespace Mivotor.Chromeleon.Data
     UnknownEnumValue,
 
     // Detection modes the processing method objects name that have no value above.
-    Cobra = 5,
     GeneralExcludeAndAshPeaks = 6,
     AiAdvisor = 7,
     LCM = 8

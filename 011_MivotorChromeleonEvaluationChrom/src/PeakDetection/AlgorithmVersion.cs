@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
 
 		public static AlgorithmVersion<CobraFix> GetCobraVersion(IProcessingMethod processingMethod)
 		{
-			var cobraVersion = processingMethod.AlgorithmVersions[DetectionAlgorithmMode.Cobra];
+			var cobraVersion = processingMethod.AlgorithmVersions[DetectionAlgorithmMode.Smart];
 			return GetCobraVersion(cobraVersion);
 		}
 
@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection
 				fixes.Add(CobraFix.CM7_20715_UsePeakCenterForBuildingPeakGroups);
 			}
 
-			return new AlgorithmVersion<CobraFix>(DetectionAlgorithmMode.Cobra, cobraVersion, fixes);
+			return new AlgorithmVersion<CobraFix>(DetectionAlgorithmMode.Smart, cobraVersion, fixes);
 		}
 
 		public static AlgorithmVersion<ClassicFix> GetClassicVersion(IProcessingMethod processingMethod)

@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             {
                 if (m_Algorithm.HasValue)
                 {
-                    return m_Algorithm.Value == DetectionAlgorithmMode.Cobra;
+                    return m_Algorithm.Value == DetectionAlgorithmMode.Smart;
                 }
                 return true;
             }
@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             {
                 case DetectionAlgorithmMode.Classic:
                     return Chromeleon6Instance;
-                case DetectionAlgorithmMode.Cobra:
+                case DetectionAlgorithmMode.Smart:
                     return CobraInstance;
                 // Any mode other than Chromeleon6 or Cobra, Automatic included, gets the full
                 // neutral list.

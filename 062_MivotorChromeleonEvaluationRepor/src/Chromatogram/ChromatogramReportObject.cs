@@ -776,7 +776,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 				{
 					return classicNoArgs();
 				}
-				else if (algorithm == DetectionAlgorithmMode.Cobra)
+				else if (algorithm == DetectionAlgorithmMode.Smart)
 				{
 					var cobraResults = PeakDetector.GetIntermediateResults(Chromatogram);
 					if (cobraResults != null)

@@ -196,7 +196,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 					var detSettings = processingMethod.DetectionSettings.ReduceList(model.SampleType, model.ChannelName);
 					AddInhibitIntegrationRegionsForClassicDetection(detSettings);
 				}
-				else if (parameters.Algorithm == DetectionAlgorithmMode.Cobra)
+				else if (parameters.Algorithm == DetectionAlgorithmMode.Smart)
 				{
 					// The model is brought up to date before reading intermediate detection
 					// results, so that the detecting-state signal matches the current method.

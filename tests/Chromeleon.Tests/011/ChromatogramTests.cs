@@ -3,6 +3,7 @@ using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection;
 using Mivotor.Chromeleon.RawData;
 using Xunit;
 
@@ -50,6 +51,21 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             IBaseline baseline = Assert.Single(chromatogram.Baselines);
             Assert.True(baseline[0].X <= peak.StartPoint.X && peak.EndPoint.X <= baseline[baseline.Count - 1].X);
             Assert.InRange(baseline.SignalValue(PeakTime), 4.9, 5.1);
+        }
+
+        /// <summary>
+        /// A new processing method takes the latest algorithm versions; its Smart (curvature-based)
+        /// detection runs as of the method's Smart version, with that version's fixes.
+        /// </summary>
+        [Fact]
+        public void SmartDetectionRunsAsOfTheMethodsSmartVersion()
+        {
+            ItemCache.Current = new ItemCache();
+            var method = new ProcessingMethod("Method", new Sequence("Run"));
+
+            var version = AlgorithmVersion.GetCobraVersion(method);
+            Assert.Equal(KnownAlgorithmVersions.Smart72SR5, version.Version);
+            Assert.True(version.Contains(CobraFix.CM7_20715_UsePeakCenterForBuildingPeakGroups));
         }
 
         /// <summary>

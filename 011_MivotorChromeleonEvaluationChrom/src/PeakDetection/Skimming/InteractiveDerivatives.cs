@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.Skimming
                     size = GetCm6BoxSize(chm, peak.ApexPoint.X);
                     return true;
 
-                case DetectionAlgorithmMode.Cobra:
+                case DetectionAlgorithmMode.Smart:
                     size = GetCobraBoxSize(chm);
                     return true;
 
