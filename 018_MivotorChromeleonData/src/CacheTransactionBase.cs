@@ -270,7 +270,16 @@ namespace Mivotor.Chromeleon.Data
             }
             foreach (DataItem item in items)
             {
-                item.OnRolledBack();
+                // One item failing (a chromatogram loading its sequence that was never stored) does
+                // not stop the others; a failure is logged only, as a rollback runs after another error.
+                try
+                {
+                    item.OnRolledBack();
+                }
+                catch (Exception rollbackException)
+                {
+                    Log.Error("Rolling back an item of the transaction failed.", rollbackException);
+                }
             }
             ReleaseLocks();
             ClearEnlistments();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Transactions;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
@@ -8,6 +9,7 @@ using Mivotor.Chromeleon.Data.DataTransfer;
 using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Server.Replication;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Xunit;
 
@@ -152,6 +154,36 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 Assert.Equal("cmadmin", entry.TransactionLogEntry.User.Name);
             }
         }
+        /// <summary>
+        /// A save the vault refuses (a signal whose metadata lacks the label, driver and user the
+        /// signal writer requires) is rolled back fully, its chromatogram too, which asks for its
+        /// sequence that was never stored: the error is the save's own, and the transaction no
+        /// longer pends in the item cache.
+        /// </summary>
+        [Fact]
+        public void AFailedSave_IsRolledBackFullyWithItsOwnError()
+        {
+            using (m_Vault.OpenCache())
+            {
+                var failure = Assert.Throws<TransactionAbortedException>(() =>
+                {
+                    using (var scope = new CacheTransactionScope())
+                    {
+                        var injection = new Injection("Blank", new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url)));
+                        var points = new DataPointList { new DataPoint(0, 1), new DataPoint(0.01, 3), new DataPoint(0.02, 1) };
+                        new Signal(new NativeSignalReader(points, new SignalMetadata
+                        {
+                            ChannelName = "UV_VIS_1", TimeAxis = new Axis("min", "Time"), SignalAxis = new Axis("mAU", "Absorbance"),
+                            IsFinished = true, IsContinuous = true,
+                        }), injection);
+                        scope.Complete();
+                    }
+                });
+                Assert.StartsWith("The signal metadata is not complete.", Assert.IsType<ArgumentException>(failure.InnerException.InnerException).Message);
+                Assert.Empty(TransactionHelper.PendingTransactions);
+            }
+        }
+
         [Fact]
         public void ASequenceCarriedInADataTransferPackage_IsStoredInAnotherVault()
         {
