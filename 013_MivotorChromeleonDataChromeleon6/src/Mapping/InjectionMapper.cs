@@ -30,8 +30,8 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             {
                 get
                 {
-                    // Two is the number of detector types GetFieldName can name (Fld and Vwd), so
-                    // reaching it means the remaining library spectra cannot add anything.
+                    // Two is the number of detector types GetFieldName can name (Fluorescence and
+                    // Absorbance), so reaching it means the remaining library spectra cannot add anything.
                     return UsedFieldTypes.Count == 2;
                 }
             }
@@ -422,9 +422,9 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
             switch (fieldType)
             {
-                case DetectorType.Fld:
+                case DetectorType.Fluorescence:
                     return Properties.Resources.FLD_FIELD_NAME;
-                case DetectorType.Vwd:
+                case DetectorType.Absorbance:
                     return Properties.Resources.VWD_FIELD_NAME;
                 default:
                     // A null name makes CreateVirtualSpectralField skip this type, so LoadChildren

@@ -32,6 +32,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                 "<UserDefCol Name='Batch'>B7</UserDefCol></Sample>" +
                 "<Sample RawID='3' Name='Unknown B' Type='sample_type_unknown' Status='CmsampleOutstanding' Position='RA3' InjectVolume='25'/>" +
                 "</Sequence>");
+            // A spectra library of the sequence with an absorbance and an emission spectrum of the second sample.
+            File.WriteAllText(Path.Combine(m_Folder, "Project", "Assay.seq", "Spectra.lib"),
+                "<SpecLib><Spectrum Name='VWD spectrum' SampleRawID='2' RetTime='1.5' WavelengthMin='200' Values='1 2 3'/>" +
+                "<Spectrum Name='emission' SampleRawID='2' RetTime='1.6' WavelengthMin='300' Values='4 5 6'/></SpecLib>");
             // The data items read the global policies of the user management (here its defaults).
             LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
             LogonData.RefreshGlobalPolicies();
@@ -83,6 +87,8 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                     Assert.Equal(25.0, injections[1].InjectVolume.Value);
                     Assert.Equal("first", injections[0].Comment.Value);
                     Assert.Equal("B7", injections[1].CustomFieldValues.Single(v => v.CustomField.MappingName == "Batch").Value.BindingValue);
+                    // The library's spectra of a sample are the spectral fields of its injection, one a detector kind.
+                    Assert.Equal(new[] { "FLD", "VWD" }, ((IParentItem)injections[1]).Children.OfType<ISpectralField>().Select(f => f.Name).OrderBy(n => n).ToArray());
                 }
             }
             finally
