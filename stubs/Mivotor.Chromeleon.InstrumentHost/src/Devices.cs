@@ -72,7 +72,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type)
     {
-      return CreateProperty(id.ToString(), id.ToString(), type);
+      // The clients (sequence editor, report) read a sampler's rack layout as its "_TrayDescription".
+      return CreateProperty(id == StandardPropertyID.RackLayoutDescription ? "_TrayDescription" : id.ToString(), id.ToString(), type);
     }
 
     public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type)

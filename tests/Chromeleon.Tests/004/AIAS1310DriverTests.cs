@@ -78,6 +78,8 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
                 Assert.Equal("SamplerStandby", host.GetValue("Sampler.FirmwareState"));
                 // firmware 03.05 or newer gets the dual injection mode at connect
                 Assert.Equal("IfNoAsIsInStandby", host.GetValue("Sampler.ModeDualInjectionSynchronization"));
+                // the tray's description, published where the clients (sequence editor, report) read it
+                Assert.NotEmpty(host.GetValue("Sampler._TrayDescription"));
             }
             finally
             {
