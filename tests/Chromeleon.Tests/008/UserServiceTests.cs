@@ -104,6 +104,17 @@ namespace Chromeleon.Tests.AdminServices
             Assert.Contains("Reviewers", role.Message);
         }
 
+        /// <summary>A logon with a wrong password is refused and counted against the retry limit (5 by default).</summary>
+        [Fact]
+        public void AWrongLogonPassword_IsRefusedAndCounted()
+        {
+            CreateUser("anna");
+
+            LogonResult result = m_Module.Logon(new LogonCommand("anna", "wrong", null));
+            Assert.Equal("WrongPassword", result.Result);
+            Assert.Equal(1, result.NewWrongPasswordCounterValue);
+        }
+
         [Fact]
         public void DeletingTheBuiltInSchedulerAccount_IsRefused()
         {
