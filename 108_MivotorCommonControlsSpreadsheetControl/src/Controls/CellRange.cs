@@ -29,6 +29,12 @@ namespace Mivotor.Common.Controls
             m_SubRanges = new CellRange[0];
         }
 
+        /// <summary>A copy of the range.</summary>
+        public CellRange(CellRange range)
+            : this(range.ConvertToList())
+        {
+        }
+
         /// <summary>A selection of several rectangles; one rectangle makes a plain range.</summary>
         public CellRange(IEnumerable<CellRange> ranges)
         {

@@ -10,6 +10,8 @@ namespace Mivotor.Common.Controls
     {
         NoCancel = 0,
         YesCancel = 1,
+        /// <summary>Refused once editing has started (the cell keeps its entry).</summary>
+        AfterEditingStarted = 2,
     }
 
     /// <summary>The current sheet changed; the index of the sheet current before.</summary>
@@ -71,7 +73,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
     /// <summary>A range was moved or copied by dragging.</summary>
     public class RangeMovedEventArgs : EventArgs
     {
-        public RangeMovedEventArgs(CellRange startRange, CellRange endRange, bool copyFlag, CellRangeContent contentBeforeEndOfOperation)
+        public RangeMovedEventArgs(CellRange startRange, CellRange endRange, CellRangeContent contentBeforeEndOfOperation, bool copyFlag)
         {
             StartRange = startRange;
             EndRange = endRange;

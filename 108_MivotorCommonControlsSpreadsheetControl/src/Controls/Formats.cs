@@ -83,6 +83,14 @@ namespace Mivotor.Common.Controls
         public CellVerticalAlign VerticalAlign { get; set; }
 
         public bool WordWrap { get; set; }
+
+        /// <summary>The alignment as the report of settings shows it.</summary>
+        public void WriteTo(Mivotor.Common.Serialization.ICmFormattedSerializationTarget target)
+        {
+            target.WriteProperty("Horizontal alignment", HorizontalAlign);
+            target.WriteProperty("Vertical alignment", VerticalAlign);
+            target.WriteYesNo("Wrap text", WordWrap);
+        }
     }
 
     /// <summary>The background of cells.</summary>
@@ -106,6 +114,14 @@ namespace Mivotor.Common.Controls
         public Color ForegroundColor { get; private set; }
 
         public Color BackgroundColor { get; private set; }
+
+        /// <summary>The background as the user reads it ("None", or the color).</summary>
+        public string ToLocalizedString()
+        {
+            if (Pattern == CellBackgroundPattern.NoBackground)
+                return "None";
+            return ForegroundColor.IsNamedColor ? ForegroundColor.Name : "#" + (ForegroundColor.ToArgb() & 0xFFFFFF).ToString("X6", CultureInfo.InvariantCulture);
+        }
     }
 
     /// <summary>The fill of a graphical object.</summary>

@@ -141,6 +141,13 @@ namespace Mivotor.Common.Controls
                 Select(m_Anchor, CellAt(e.Location));
         }
 
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (CurrentSheet != null)
+                ((CellRenderer)CurrentSheet.CellRenderer).RaiseMouseUp(e);
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             var args = new ExtendedMouseWheelEventArgs(e, (ModifierKeys & Keys.Control) != 0);
@@ -191,7 +198,7 @@ namespace Mivotor.Common.Controls
 
         private void BeginEdit(string text)
         {
-            if (m_Workbook.ReadOnly || CurrentSheet.CellRenderer.IsActiveCellProtected)
+            if (m_Workbook.ReadOnly || CurrentSheet.CellRenderer.IsActiveCellProtected || !((CellRenderer)CurrentSheet.CellRenderer).BeginEdit(text))
                 return;
             CellRange active = CurrentSheet.Selection;
             m_Editor.Bounds = CellBounds(new CellRange(active.Left, active.Top));

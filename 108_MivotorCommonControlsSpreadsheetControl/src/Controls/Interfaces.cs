@@ -62,7 +62,7 @@ namespace Mivotor.Common.Controls
 
         WorkbookColorTable ColorTable { get; }
 
-        PrintEngine PrintEngine { get; }
+        WorkbookPrintEngine PrintEngine { get; }
 
         bool DrawWatermark { get; set; }
 
@@ -92,6 +92,14 @@ namespace Mivotor.Common.Controls
         event EventHandler<SheetIndexEventArgs> SheetRemoved;
 
         event EventHandler SelectionChanged;
+
+        /// <summary>A cell of the current sheet was clicked with the right button.</summary>
+        event EventHandler<RowColumnEventArgs> RightClick;
+
+        bool ShowSheetTabs { get; set; }
+
+        /// <summary>Whether the control shows the format painter's cursor.</summary>
+        bool UseFormatPainterCursor { get; set; }
     }
 
     /// <summary>A sheet of a spreadsheet workbook.</summary>
@@ -205,6 +213,9 @@ namespace Mivotor.Common.Controls
         event EventHandler<RowHeightChangedEventArgs> RowHeightChanged;
 
         event EventHandler<RowsVisibilityChangedEventArgs> RowsVisibilityChanged;
+
+        /// <summary>Copies the selected cells to the clipboard (their texts, tab separated).</summary>
+        void Copy();
     }
 
     /// <summary>
@@ -248,6 +259,12 @@ namespace Mivotor.Common.Controls
 
         /// <summary>Sets a value; a string starting with '=' is kept as a formula.</summary>
         void SetValue(int row, int column, object value);
+
+        /// <summary>Sets the cell's formula (with or without the leading '=').</summary>
+        void SetFormula(int row, int column, string formula);
+
+        /// <summary>The entry of the cell: its formula, or its value as text.</summary>
+        string GetEntry(int row, int column);
 
         string GetFormat(int row, int column);
 
@@ -321,6 +338,12 @@ namespace Mivotor.Common.Controls
 
         void CopyRange(CellRange source, CellRange target);
 
+        /// <summary>Moves the cells of the source range to the target (the source is emptied).</summary>
+        void MoveRange(CellRange source, CellRange target);
+
+        /// <summary>Sorts the rows of the selection by its first column.</summary>
+        void Sort(System.Windows.Forms.SortOrder order);
+
         void CopyRange(CellRange source, ICellRenderer sourceRenderer, CellRange target);
 
         void InsertRange(ShiftType shiftType, CellRange range, FixupType fixupType);
@@ -368,6 +391,11 @@ namespace Mivotor.Common.Controls
         event EventHandler<SheetChangedEventArgs> RowsColumnsChanged;
 
         event EventHandler<CellRangeEventArgs> NumberFormatChanged;
+
+        /// <summary>Editing of the active cell starts; handlers may refuse it.</summary>
+        event EventHandler<EditEventArgs> StartEdit;
+
+        event EventHandler<System.Windows.Forms.MouseEventArgs> MouseUp;
     }
 
     /// <summary>The cells of a range of a sheet; the range moves and grows with the rows and columns inserted.</summary>
@@ -396,6 +424,18 @@ namespace Mivotor.Common.Controls
 
         void SetMarkers(string id, MarkerType markerType, Color color);
 
+        /// <summary>Places a shape over the area; returns its identifier.</summary>
+        string AddShape(ShapeType shapeType, GraphicalObjectCellRange area);
+
+        /// <summary>Takes an object pasted onto the sheet under a new identifier; returns it.</summary>
+        string RegisterObjectAfterPasteOperation(string id);
+
+        void SelectObject(string id);
+
+        IList<string> GetAllObjects();
+
+        void RemoveObject(string id, bool raiseEvent);
+
         event EventHandler<ObjectSelectionChangedEventArgs> ObjectSelectionChanged;
 
         event EventHandler<ObjectRemovedEventArgs> ObjectRemoved;
@@ -405,8 +445,42 @@ namespace Mivotor.Common.Controls
         event EventHandler<ObjectClickEventArgs> ObjectDoubleClicked;
     }
 
-    /// <summary>The print settings of a sheet (margins in inches).</summary>
-    public interface IPageSetup
+    /// <summary>Where the pages of a sheet break: each break is the row (column) that starts a page.</summary>
+    public interface IPaginationInfo
+    {
+        IList<CellRange> RowPageBreaks { get; }
+
+        IList<CellRange> ColumnPageBreaks { get; }
+    }
+
+    /// <summary>The page breaks and print titles of a sheet, changed with its rows and columns.</summary>
+    public interface IPageSetupSheetAdapter
+    {
+        /// <summary>Breaks the page before the row and column of the cell (not before row or column 0).</summary>
+        void AddPageBreak(CellRange cell);
+
+        void AddRowPageBreak(int row);
+
+        void AddColumnPageBreak(int column);
+
+        void RemovePageBreak(CellRange cell);
+
+        void RemoveRowPageBreak(int row);
+
+        void RemoveColumnPageBreak(int column);
+
+        void RemoveAllPageBreaks();
+
+        /// <summary>Moves the row breaks from the row on by the number of rows (negative: up; breaks in removed rows go).</summary>
+        void MoveRowPageBreaks(int topRow, int numberOfRowsToMove);
+
+        void MoveColumnPageBreaks(int leftCol, int numberofColumnsToMove);
+
+        void MovePrintTitles(int topRow, int numberOfRowsToMove);
+    }
+
+    /// <summary>The print settings of a sheet (margins in inches). Every property can be set (see <see cref="Update"/>).</summary>
+    public interface IPageSetup : IPaginationInfo, IPageSetupSheetAdapter
     {
         double LeftMargin { get; set; }
 
@@ -464,14 +538,14 @@ namespace Mivotor.Common.Controls
 
         bool ShowPageBreaks { get; set; }
 
-        IList<int> RowPageBreaks { get; }
-
-        void AddRowPageBreak(int row);
-
-        void RemoveRowPageBreak(int row);
-
         /// <summary>The page settings of the workbook's printer with this sheet's orientation and margins.</summary>
         PageSettings ReadPageSettings();
+
+        /// <summary>Writes the sheet's orientation into the printer's page settings.</summary>
+        void WriteDevMode();
+
+        /// <summary>Takes all settings of the other page setup.</summary>
+        void Update(IPageSetup pageSetup);
     }
 
     /// <summary>The dialogs of the spreadsheet control that act on the current sheet.</summary>

@@ -24,13 +24,13 @@ namespace Mivotor.Common.Controls
     }
 
     /// <summary>Prints the sheets of a workbook: its printer, the pages of a sheet, previews and print jobs.</summary>
-    public class PrintEngine
+    public class WorkbookPrintEngine
     {
         private readonly Workbook m_Workbook;
         private PrinterSettings m_PrinterSettings;
         private List<Tuple<Sheet, int>> m_Job;
 
-        internal PrintEngine(Workbook workbook)
+        internal WorkbookPrintEngine(Workbook workbook)
         {
             m_Workbook = workbook;
         }
@@ -77,6 +77,11 @@ namespace Mivotor.Common.Controls
                         sheet.PageSetup.Orientation = source.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
                 }
             }
+        }
+
+        internal void WriteOrientation(bool landscape)
+        {
+            Settings.DefaultPageSettings.Landscape = landscape;
         }
 
         /// <summary>The page settings of the printer for the sheet's orientation and margins.</summary>

@@ -200,6 +200,26 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             Changed();
         }
 
+        public void SetFormula(int row, int column, string formula)
+        {
+            if (string.IsNullOrEmpty(formula))
+            {
+                SetValue(row, column, null);
+                return;
+            }
+            SetValue(row, column, formula[0] == '=' ? formula : "=" + formula);
+        }
+
+        public string GetEntry(int row, int column)
+        {
+            F1Cell cell = Peek(row, column);
+            if (cell == null)
+                return string.Empty;
+            if (cell.Formula != null)
+                return "=" + cell.Formula;
+            return cell.Value is double ? ((double)cell.Value).ToString("R", CultureInfo.CurrentCulture) : Convert.ToString(cell.Value, CultureInfo.CurrentCulture);
+        }
+
         /// <summary>Numbers become doubles, texts that read as numbers in the current culture too; empty texts clear.</summary>
         private static object Normalize(object value)
         {
@@ -498,12 +518,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             get
             {
                 CellRange selection = Selection;
-                F1Cell cell = Peek(selection.Top, selection.Left);
-                if (cell == null)
-                    return string.Empty;
-                if (cell.Formula != null)
-                    return "=" + cell.Formula;
-                return cell.Value is double ? ((double)cell.Value).ToString("R", CultureInfo.CurrentCulture) : Convert.ToString(cell.Value, CultureInfo.CurrentCulture);
+                return GetEntry(selection.Top, selection.Left);
             }
             set
             {
@@ -761,6 +776,50 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                     F1Cell copy = copies[row % source.Height, column % source.Width];
                     Engine.Put(target.Top + row + RowOffset, target.Left + column + ColumnOffset, copy == null ? null : copy.Clone());
                 }
+            }
+            Changed();
+        }
+
+        public void MoveRange(CellRange source, CellRange target)
+        {
+            var cells = new F1Cell[source.Height, source.Width];
+            for (int row = 0; row < source.Height; row++)
+            {
+                for (int column = 0; column < source.Width; column++)
+                {
+                    cells[row, column] = Peek(source.Top + row, source.Left + column);
+                    Engine.Put(source.Top + row + RowOffset, source.Left + column + ColumnOffset, null);
+                }
+            }
+            for (int row = 0; row < source.Height; row++)
+            {
+                for (int column = 0; column < source.Width; column++)
+                    Engine.Put(target.Top + row + RowOffset, target.Left + column + ColumnOffset, cells[row, column]);
+            }
+            Changed();
+        }
+
+        /// <summary>Numbers before texts, texts by the current culture, empty cells last.</summary>
+        public void Sort(System.Windows.Forms.SortOrder order)
+        {
+            if (order == System.Windows.Forms.SortOrder.None)
+                return;
+            CellRange selection = Selection;
+            var rows = new List<F1Cell[]>();
+            for (int row = selection.Top; row <= selection.Bottom; row++)
+                rows.Add(Enumerable.Range(selection.Left, selection.Width).Select(c => Peek(row, c)).ToArray());
+            Func<F1Cell[], object> key = r => r[0] == null ? null : r[0].Value;
+            var sorted = rows.Where(r => key(r) != null).OrderBy(r => key(r) is double ? 0 : 1)
+                .ThenBy(r => key(r) is double ? (double)key(r) : 0)
+                .ThenBy(r => key(r) is double ? string.Empty : Convert.ToString(key(r), CultureInfo.CurrentCulture), StringComparer.CurrentCulture)
+                .ToList();
+            if (order == System.Windows.Forms.SortOrder.Descending)
+                sorted.Reverse();
+            sorted.AddRange(rows.Where(r => key(r) == null));
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                for (int column = 0; column < selection.Width; column++)
+                    Engine.Put(selection.Top + i + RowOffset, selection.Left + column + ColumnOffset, sorted[i][column]);
             }
             Changed();
         }
@@ -1129,6 +1188,27 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
         public event EventHandler<SheetChangedEventArgs> RowsColumnsChanged;
 
         public event EventHandler<CellRangeEventArgs> NumberFormatChanged;
+
+        public event EventHandler<EditEventArgs> StartEdit;
+
+        public event EventHandler<System.Windows.Forms.MouseEventArgs> MouseUp;
+
+        /// <summary>Asks the handlers whether editing the active cell may start.</summary>
+        internal bool BeginEdit(string entry)
+        {
+            var e = new EditEventArgs(ToSheet(Selection), entry);
+            EventHandler<EditEventArgs> handler = StartEdit;
+            if (handler != null)
+                handler(this, e);
+            return e.Cancel == EditCancelOption.NoCancel;
+        }
+
+        internal void RaiseMouseUp(System.Windows.Forms.MouseEventArgs e)
+        {
+            EventHandler<System.Windows.Forms.MouseEventArgs> handler = MouseUp;
+            if (handler != null)
+                handler(this, e);
+        }
 
         /// <summary>Ends an edit of the control: handlers may refuse it; the entry is stored, then the after-edit action runs.</summary>
         internal bool CommitEdit(string entry)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
@@ -170,7 +171,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                 if (colors.ShowDialog(m_Workbook.Control) != DialogResult.OK)
                     return false;
                 var sheet = (Sheet)m_Workbook.CurrentSheet;
-                var marked = sheet.Engine.Objects.Where(o => o.Kind != F1ObjectKind.Picture).ToList();
+                IList<string> selected = ((GraphicalObjectRenderer)sheet.GraphicalObjectRenderer).Selected;
+                var marked = sheet.Engine.Objects.Where(o => selected.Contains(o.Id)).ToList();
                 foreach (F1Object obj in marked)
                 {
                     if ((selectPage & FormatObjectDialogPages.Line) != 0)

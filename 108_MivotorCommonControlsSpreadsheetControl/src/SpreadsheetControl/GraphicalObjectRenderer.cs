@@ -93,6 +93,64 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             m_Sheet.Owner.Invalidate();
         }
 
+        public string AddShape(ShapeType shapeType, GraphicalObjectCellRange area)
+        {
+            if (shapeType == ShapeType.Image)
+                return CreatePicture(area);
+            var obj = new F1Object
+            {
+                Kind = shapeType == ShapeType.Line ? F1ObjectKind.Line : F1ObjectKind.Rectangle,
+                Left = area.Left,
+                Top = area.Top,
+                Right = area.Right,
+                Bottom = area.Bottom,
+            };
+            m_Sheet.Engine.Objects.Add(obj);
+            m_Sheet.Owner.Invalidate();
+            return obj.Id;
+        }
+
+        public string RegisterObjectAfterPasteOperation(string id)
+        {
+            F1Object obj = Find(id);
+            obj.Id = Guid.NewGuid().ToString("N");
+            return obj.Id;
+        }
+
+        public void SelectObject(string id)
+        {
+            Find(id);
+            m_Selected.Clear();
+            m_Selected.Add(id);
+            OnSelected(m_Selected.ToList());
+            m_Sheet.Owner.Invalidate();
+        }
+
+        private readonly List<string> m_Selected = new List<string>();
+
+        /// <summary>The selected objects (for the object format dialog).</summary>
+        internal IList<string> Selected
+        {
+            get { return m_Selected.Where(id => m_Sheet.Engine.Objects.Any(o => o.Id == id)).ToList(); }
+        }
+
+        public IList<string> GetAllObjects()
+        {
+            return m_Sheet.Engine.Objects.Select(o => o.Id).ToList();
+        }
+
+        public void RemoveObject(string id, bool raiseEvent)
+        {
+            F1Object obj = Find(id);
+            m_Sheet.Engine.Objects.Remove(obj);
+            m_Selected.Remove(id);
+            if (raiseEvent)
+                OnRemoved(new List<string> { id });
+            else
+                m_Markers.Remove(id);
+            m_Sheet.Owner.Invalidate();
+        }
+
         internal void OnRemoved(IList<string> ids)
         {
             foreach (string id in ids)

@@ -112,19 +112,114 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             }
         }
 
-        public IList<int> RowPageBreaks
+        public IList<CellRange> RowPageBreaks
         {
-            get { return P.RowPageBreaks.ToList(); }
+            get { return P.RowPageBreaks.Select(r => new CellRange(0, r, F1Sheet.MaxColumn, r)).ToList(); }
+        }
+
+        public IList<CellRange> ColumnPageBreaks
+        {
+            get { return P.ColumnPageBreaks.Select(c => new CellRange(c, 0, c, F1Sheet.MaxRow)).ToList(); }
+        }
+
+        private void Changed()
+        {
+            m_Sheet.Owner.Invalidate();
+        }
+
+        public void AddPageBreak(CellRange cell)
+        {
+            if (cell.Top > 0)
+                P.RowPageBreaks.Add(cell.Top);
+            if (cell.Left > 0)
+                P.ColumnPageBreaks.Add(cell.Left);
+            Changed();
         }
 
         public void AddRowPageBreak(int row)
         {
-            P.RowPageBreaks.Add(row);
+            if (row > 0)
+                P.RowPageBreaks.Add(row);
+            Changed();
+        }
+
+        public void AddColumnPageBreak(int column)
+        {
+            if (column > 0)
+                P.ColumnPageBreaks.Add(column);
+            Changed();
+        }
+
+        public void RemovePageBreak(CellRange cell)
+        {
+            P.RowPageBreaks.Remove(cell.Top);
+            P.ColumnPageBreaks.Remove(cell.Left);
+            Changed();
         }
 
         public void RemoveRowPageBreak(int row)
         {
             P.RowPageBreaks.Remove(row);
+            Changed();
+        }
+
+        public void RemoveColumnPageBreak(int column)
+        {
+            P.ColumnPageBreaks.Remove(column);
+            Changed();
+        }
+
+        public void RemoveAllPageBreaks()
+        {
+            P.RowPageBreaks.Clear();
+            P.ColumnPageBreaks.Clear();
+            Changed();
+        }
+
+        private static void Move(SortedSet<int> breaks, int first, int count)
+        {
+            List<int> moved = breaks.Where(b => b >= first).ToList();
+            foreach (int b in moved)
+                breaks.Remove(b);
+            foreach (int b in moved)
+            {
+                if (count < 0 && b < first - count)
+                    continue;
+                if (b + count > 0)
+                    breaks.Add(b + count);
+            }
+        }
+
+        public void MoveRowPageBreaks(int topRow, int numberOfRowsToMove)
+        {
+            Move(P.RowPageBreaks, topRow, numberOfRowsToMove);
+            Changed();
+        }
+
+        public void MoveColumnPageBreaks(int leftCol, int numberofColumnsToMove)
+        {
+            Move(P.ColumnPageBreaks, leftCol, numberofColumnsToMove);
+            Changed();
+        }
+
+        /// <summary>Print titles at or below the row move with it.</summary>
+        public void MovePrintTitles(int topRow, int numberOfRowsToMove)
+        {
+            CellRange titles = PrintTitles;
+            if (titles != null && titles.Top >= topRow)
+                PrintTitles = titles.Shift(0, numberOfRowsToMove);
+        }
+
+        public void WriteDevMode()
+        {
+            m_Sheet.Owner.PrintEngine.WriteOrientation(Orientation == PageOrientation.Landscape);
+        }
+
+        public void Update(IPageSetup pageSetup)
+        {
+            foreach (System.ComponentModel.PropertyDescriptor property in System.ComponentModel.TypeDescriptor.GetProperties(typeof(IPageSetup)))
+                property.SetValue(this, property.GetValue(pageSetup));
+            Changed();
         }
 
         public PageSettings ReadPageSettings()

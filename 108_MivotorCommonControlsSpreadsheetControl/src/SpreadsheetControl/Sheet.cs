@@ -396,8 +396,28 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             Owner.Invalidate();
         }
 
+        public void Copy()
+        {
+            CellRange selection = Selection ?? new CellRange(0, 0);
+            var text = new System.Text.StringBuilder();
+            for (int row = selection.Top; row <= selection.Bottom; row++)
+            {
+                if (row > selection.Top)
+                    text.Append("\r\n");
+                for (int column = selection.Left; column <= selection.Right; column++)
+                {
+                    if (column > selection.Left)
+                        text.Append('\t');
+                    text.Append(m_CellRenderer.GetText(row, column));
+                }
+            }
+            System.Windows.Forms.Clipboard.SetText(text.Length == 0 ? " " : text.ToString());
+        }
+
         internal void RaiseClick(int row, int column, bool right, bool twice)
         {
+            if (right && !twice)
+                Owner.OnRightClick(row, column);
             EventHandler<RowColumnEventArgs> handler = right ? (twice ? RightDoubleClick : RightClick) : (twice ? DoubleClick : Click);
             if (handler != null)
                 handler(this, new RowColumnEventArgs(row, column));

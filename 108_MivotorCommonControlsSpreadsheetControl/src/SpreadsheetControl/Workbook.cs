@@ -21,7 +21,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
         private readonly List<Sheet> m_SelectedSheets = new List<Sheet>();
         private readonly WorkbookColorTable m_ColorTable = new WorkbookColorTable(s_Palette);
         private F1Book m_Book;
-        private PrintEngine m_PrintEngine;
+        private WorkbookPrintEngine m_PrintEngine;
 
         public Workbook(FormulaOneSpreadsheet control)
         {
@@ -228,9 +228,9 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             get { return m_ColorTable; }
         }
 
-        public PrintEngine PrintEngine
+        public WorkbookPrintEngine PrintEngine
         {
-            get { return m_PrintEngine ?? (m_PrintEngine = new PrintEngine(this)); }
+            get { return m_PrintEngine ?? (m_PrintEngine = new WorkbookPrintEngine(this)); }
         }
 
         public bool DrawWatermark
@@ -303,5 +303,29 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
         public event EventHandler<SheetIndexEventArgs> SheetRemoved;
 
         public event EventHandler SelectionChanged;
+
+        public event EventHandler<RowColumnEventArgs> RightClick;
+
+        internal void OnRightClick(int row, int column)
+        {
+            EventHandler<RowColumnEventArgs> handler = RightClick;
+            if (handler != null)
+                handler(this, new RowColumnEventArgs(row, column));
+        }
+
+        public bool ShowSheetTabs { get; set; }
+
+        public bool UseFormatPainterCursor
+        {
+            get { return m_UseFormatPainterCursor; }
+            set
+            {
+                m_UseFormatPainterCursor = value;
+                if (Control != null)
+                    Control.Cursor = value ? System.Windows.Forms.Cursors.Cross : System.Windows.Forms.Cursors.Default;
+            }
+        }
+
+        private bool m_UseFormatPainterCursor;
     }
 }
