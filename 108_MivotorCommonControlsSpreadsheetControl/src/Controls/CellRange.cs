@@ -29,6 +29,20 @@ namespace Mivotor.Common.Controls
             m_SubRanges = new CellRange[0];
         }
 
+        /// <summary>The range of an address in A1 notation ("B3", "$B$3:$D$7", several separated by commas).</summary>
+        public CellRange(string address)
+            : this(ParseOrThrow(address).ConvertToList())
+        {
+        }
+
+        private static CellRange ParseOrThrow(string address)
+        {
+            CellRange range = Parse(address);
+            if (range == null)
+                throw new FormatException(string.Format(CultureInfo.CurrentCulture, "'{0}' is no cell address.", address));
+            return range;
+        }
+
         /// <summary>A copy of the range.</summary>
         public CellRange(CellRange range)
             : this(range.ConvertToList())
@@ -211,6 +225,18 @@ namespace Mivotor.Common.Controls
                 }
             }
             return rows ? new CellRange(Left, start, Right, end) : new CellRange(start, Top, end, Bottom);
+        }
+
+        /// <summary>
+        /// As <see cref="UpdateRange(SheetChangedEventArgs)"/>, kept inside the columns and rows of the bounds (a part
+        /// pushed beyond them is cut off; null when nothing stays inside).
+        /// </summary>
+        public CellRange UpdateRange(SheetChangedEventArgs e, int minimumColumn, int maximumColumn, int minimumRow, int maximumRow)
+        {
+            CellRange updated = UpdateRange(e);
+            if (updated == null)
+                return null;
+            return updated.Intersect(new CellRange(minimumColumn, minimumRow, maximumColumn, maximumRow));
         }
 
         public bool Equals(CellRange other)
