@@ -1,6 +1,8 @@
 namespace Mivotor.Chromeleon.Instruments.Server
 {
     // System
+    using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+    using Mivotor.InstrumentServerInterfaces;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
@@ -19,12 +21,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Data.Common;
     using Mivotor.Chromeleon.Data.Exceptions;
-    using Mivotor.Chromeleon.Data.Exchange;
     using Mivotor.Chromeleon.Instruments.Server.Bridge;
-    using Mivotor.Chromeleon.InstrumentMethod;
     using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
     using Mivotor.Common.Utilities;
-    using Mivotor.DataAccess;
 
     internal class SequenceQueueChecker
     {
@@ -220,7 +219,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
                 foreach (SequenceQueueItem item in this.m_Items)
                 {
-                    if (item.CanRun || item.State == SequenceQueueItemState.FailedDownload)
+                    if (item.CanRun || item.State == SequenceQueueItemState.DownloadFailed)
                     {
                         // Only the first item that can run (or failed to download) is flagged as
                         // first in queue; later items pass false even if earlier items were
@@ -471,7 +470,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             }
             // Items that are downloading, failed to download or had pre-processing skipped cannot
             // be reset, and the state description falls back to the enum name.
-            if (item.IsDownloading || item.State == SequenceQueueItemState.FailedDownload || item.State == SequenceQueueItemState.PreProcessingSkipped)
+            if (item.IsDownloading || item.State == SequenceQueueItemState.DownloadFailed || item.State == SequenceQueueItemState.PreProcessingSkipped)
             {
                 string stateMessage = EnumHelper.GetEnumDescription(item.State);
                 string errorMessage = string.Format(CultureInfo.CurrentCulture, Properties.Resources.ErrorSequenceStateResetRejectedFormat, stateMessage ?? item.State.ToString());
@@ -487,7 +486,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     {
                         // The item is reset to run again only if at least one injection is still
                         // idle; a sequence with all injections done keeps its state.
-                        if (sequence.Injections.Cast<IInjection>().Any(inj => inj.Status == DataStatus.Idle))
+                        if (sequence.Injections.Cast<IInjection>().Any(inj => (InjectionStatus)(int)inj.Status == InjectionStatus.Idle))
                         {
                             this.m_Queue.ResetState(item, "0");
                         }
@@ -517,7 +516,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             try
             {
-                if (item.IsDownloading || item.State == SequenceQueueItemState.FailedDownload)
+                if (item.IsDownloading || item.State == SequenceQueueItemState.DownloadFailed)
                 {
                     this.DataToPreflightDispatcher.Send(this.SequenceDownloadErrorMessage(item));
                     return;
@@ -836,7 +835,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 else
                 {
                     InstrumentServerMessage errorMessage = ReadyCheckResultConverter.ToPipeMessage(
-                        this.InstrumentName, AuditLevel.Fatal, Properties.Resources.ErrorNoInstrumentControl, commandMessage.ResponsePipeId);
+                        this.InstrumentName, AuditLevel.Error, Properties.Resources.ErrorNoInstrumentControl, commandMessage.ResponsePipeId);
                     this.DataToPreflightDispatcher.Send(errorMessage);
 
                     // Stop ready-check because the owner has been changed in the meantime
@@ -863,7 +862,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     string error = Properties.Resources.ErrorStartTimeInPast;
                     InstrumentServerMessage errorMessage = ReadyCheckResultConverter.ToPipeMessage(
-                        this.InstrumentName, AuditLevel.Fatal, error, item.LocalUrl);
+                        this.InstrumentName, AuditLevel.Error, error, item.LocalUrl);
                     this.DataToPreflightDispatcher.Send(errorMessage);
                 }
                 if (startTime < previousStartTime)

@@ -20,6 +20,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     internal long InstrumentID { get; }
     internal IEnumerable<HostProperty> Properties { get { return m_Properties.Values; } }
+    internal IEnumerable<HostCommand> Commands { get { return m_Commands.Values; } }
 
     public bool ImmediateNotReady { get; set; }
     public bool DelayTermination { get; set; }
@@ -72,7 +73,8 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type)
     {
-      return CreateProperty(id.ToString(), id.ToString(), type);
+      // The clients (sequence editor, report) read a sampler's rack layout as its "_TrayDescription".
+      return CreateProperty(id == StandardPropertyID.RackLayoutDescription ? "_TrayDescription" : id.ToString(), id.ToString(), type);
     }
 
     public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type)

@@ -20,6 +20,27 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
         }
 
+        /// <summary>The id of the driver that serves the device (its DriverID property), or null.</summary>
+        public static string GetDriverID(this IDevice device)
+        {
+            var driverId = device.Child("DriverID") as IStringProperty;
+            return driverId == null || driverId.OnlineSymbolValue == null ? null : driverId.OnlineSymbolValue.BindingValue;
+        }
+
+        /// <summary>The devices of the table and, below each, the devices it owns, depth first.</summary>
+        public static IEnumerable<IDevice> GetAllSubDevicesRecursive(this ISymbolTable symbolTable)
+        {
+            return symbolTable.Children.SelectMany(SubDevices);
+        }
+
+        private static IEnumerable<IDevice> SubDevices(ISymbol symbol)
+        {
+            var device = symbol as IDevice;
+            if (device == null)
+                return Enumerable.Empty<IDevice>();
+            return new[] { device }.Concat((device.Children ?? Enumerable.Empty<ISymbol>()).SelectMany(SubDevices));
+        }
+
         /// <summary>The channel devices of the symbol table, in the order of the table.</summary>
         public static IEnumerable<IDevice> GetAllChannels(ISymbolTable symbolTable)
         {

@@ -30,7 +30,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// <summary>
         /// the task with this identifier is not in the database
         /// </summary>
-        TaskNotExists = 4
+        TaskNotExists = 4,
+        // A task that runs on (besides Pending) and a download the user cancelled.
+        InProgress = 5,
+        DownloadingCancelled = 6
     }
 
     /// <summary>
