@@ -10,7 +10,7 @@ namespace Mivotor.Common.Controls
     /// A click on an item is handed to it, with the item control (for example a button at its end)
     /// under the mouse pointer.
     /// </summary>
-    public class RichListBox : ListBox
+    public partial class RichListBox : ListBox
     {
         public RichListBox()
         {
@@ -77,7 +77,7 @@ namespace Mivotor.Common.Controls
     /// An item of a <see cref="RichListBox"/>: text, an optional image and, at its end, its tail
     /// controls (buttons).
     /// </summary>
-    public abstract class RichListBoxItem
+    public abstract partial class RichListBoxItem
     {
         private readonly List<RichListBoxItemControl> m_TailControls = new List<RichListBoxItemControl>();
 
@@ -88,9 +88,9 @@ namespace Mivotor.Common.Controls
         /// <summary>The list box showing the item (set once it measures or draws it).</summary>
         public RichListBox Owner { get; internal set; }
 
-        public string Text { get; set; }
+        public virtual string Text { get; set; }
 
-        public Image Image { get; set; }
+        public virtual Image Image { get; set; }
 
         /// <summary>Whether the item is drawn as selected (the list box's selection is the owner's to follow).</summary>
         public bool Selected { get; set; }

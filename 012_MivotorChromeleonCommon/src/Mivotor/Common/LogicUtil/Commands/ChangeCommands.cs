@@ -20,7 +20,7 @@ namespace Mivotor.Common.LogicUtil.Commands
     /// <summary>
     /// A change command carrying the value it sets and the value that undoes it.
     /// </summary>
-    public class ChangeCommand<T> : IChangeCommand
+    public class ChangeCommand<T> : IInverseChangeCommand
     {
         public ChangeCommand(string commandId, string undoCommandId, string description, string undoDescription, T value, T undoValue)
         {
@@ -43,6 +43,12 @@ namespace Mivotor.Common.LogicUtil.Commands
         public T Value { get; private set; }
 
         public T UndoValue { get; private set; }
+
+        /// <summary>The command that undoes this one: ids, descriptions and values swapped.</summary>
+        public IChangeCommand CreateInverse()
+        {
+            return new ChangeCommand<T>(UndoCommandId, CommandId, UndoDescription, Description, UndoValue, Value);
+        }
     }
 
     /// <summary>

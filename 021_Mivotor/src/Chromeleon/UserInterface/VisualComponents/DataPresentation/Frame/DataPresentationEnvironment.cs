@@ -1,14 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.ContainedObjects;
-using Mivotor.DataAccess;
-using Mivotor.DataInterfaces;
-using Mivotor.DataItemUtilities;
-using Mivotor.DataTypes;
 using Mivotor.EventsHelper;
-using Mivotor.FrameworkExtensions;
-using Mivotor.Serialization;
 using log4net;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections;
@@ -17,14 +10,11 @@ using Frame=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.F
 using SerializationDataDistributor=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Serialization.SerializationDataDistributor;
 using IDataPresentationDataItems=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.IDataPresentationDataItems;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.UserProfiles;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Editing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Printing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame

@@ -1,4 +1,4 @@
-namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
 	using System;
 	using System.Collections;

@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {

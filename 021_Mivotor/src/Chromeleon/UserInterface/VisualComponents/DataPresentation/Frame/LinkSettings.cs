@@ -5,6 +5,8 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.P
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {
     /// <summary>

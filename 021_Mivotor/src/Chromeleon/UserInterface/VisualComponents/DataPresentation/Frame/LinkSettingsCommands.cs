@@ -1,5 +1,7 @@
 using Mivotor.Common.LogicUtil.Commands;
 
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {
     public class LinkSettingsCommands

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using System.Windows.Forms;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using System.Drawing;
 using System.Linq;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;

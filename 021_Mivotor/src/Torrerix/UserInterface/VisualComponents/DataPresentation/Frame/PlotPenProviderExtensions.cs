@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame {
 
     /// <summary>
     /// Factory for default plot pens, keyed by a plot type string.

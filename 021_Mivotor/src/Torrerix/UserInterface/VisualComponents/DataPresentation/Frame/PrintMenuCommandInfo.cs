@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame {
 
     /// <summary>
     /// Immutable holder for the caption and help text of the print, quick print and print preview

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {
     /// <summary>
     /// Provides property name constants used for databinding.

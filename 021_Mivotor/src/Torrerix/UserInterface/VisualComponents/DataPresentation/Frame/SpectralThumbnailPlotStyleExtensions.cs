@@ -1,9 +1,9 @@
-using Mivotor.Torrerix.Evaluation.Spectrum;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Evaluation.Spectrum;
+using Mivotor.Chromeleon.RawData;
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame {
 
     public static class SpectralThumbnailPlotStyleExtensions {
 

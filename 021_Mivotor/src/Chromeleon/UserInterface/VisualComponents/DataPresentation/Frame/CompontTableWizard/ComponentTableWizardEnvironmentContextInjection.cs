@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
-using Mivotor.DataAccess;
-using Mivotor.DataInterfaces;
-using Mivotor.InstrumentAccess;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CompontTableWizard
 {

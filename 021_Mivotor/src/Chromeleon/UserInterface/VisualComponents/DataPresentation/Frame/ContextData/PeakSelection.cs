@@ -7,8 +7,6 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.SDK.Interfaces;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.XyPlot;
 
 using Mivotor.Common.Serialization;
 

@@ -2,7 +2,6 @@ using System;
 
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.SDK.Interfaces;
 
 using Mivotor.Common.Serialization;
 

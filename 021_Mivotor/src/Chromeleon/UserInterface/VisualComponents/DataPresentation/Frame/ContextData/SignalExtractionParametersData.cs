@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.SDK.Interfaces;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
 {

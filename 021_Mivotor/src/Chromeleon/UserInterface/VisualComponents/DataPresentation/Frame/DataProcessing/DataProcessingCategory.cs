@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using Mivotor.ChannelActions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 using Mivotor.Chromeleon.Help;
@@ -17,7 +16,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.P
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Common.Controls;
-using Mivotor.Common.FrameworkExtensions;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 

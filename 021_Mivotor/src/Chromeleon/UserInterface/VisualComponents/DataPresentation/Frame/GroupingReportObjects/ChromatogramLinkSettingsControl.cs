@@ -5,9 +5,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.D
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.UserInterface.Forms.Controls;
 using Syncfusion.Windows.Forms.Tools;
-using CheckState = Syncfusion.Windows.Forms.Tools.CheckState;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Mivotor.Common.ContainedObjects;
 
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Chromatography;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects
 {
@@ -11,7 +9,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 	{
 		#region Member variables
 
-		private Common.LogicUtil.Commands.IChangeCommandTarget m_ChangeCommandTarget;
+		private Mivotor.Common.LogicUtil.Commands.IChangeCommandTarget m_ChangeCommandTarget;
 		/// <summary>
 		/// Set while UpdateControls writes Checked, so OnCheckedChanged does not turn that
 		/// programmatic change back into a command.
@@ -31,7 +29,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		#region Properties
 
-		public Common.LogicUtil.Commands.IChangeCommandTarget ChangeCommandTarget
+		public Mivotor.Common.LogicUtil.Commands.IChangeCommandTarget ChangeCommandTarget
 		{
 			get
 			{
@@ -43,13 +41,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				// this item.
 				if (m_ChangeCommandTarget != null)
 				{
-					m_ChangeCommandTarget.StatusChanged -= new EventHandler<Common.LogicUtil.Commands.StatusChangedEventArgs>(this.OnChangeCommandTarget_StatusChanged);
+					m_ChangeCommandTarget.StatusChanged -= new EventHandler<Mivotor.Common.LogicUtil.Commands.StatusChangedEventArgs>(this.OnChangeCommandTarget_StatusChanged);
 				}
 
 				m_ChangeCommandTarget = value;
 				if (m_ChangeCommandTarget != null)
 				{
-					m_ChangeCommandTarget.StatusChanged += new EventHandler<Common.LogicUtil.Commands.StatusChangedEventArgs>(this.OnChangeCommandTarget_StatusChanged);
+					m_ChangeCommandTarget.StatusChanged += new EventHandler<Mivotor.Common.LogicUtil.Commands.StatusChangedEventArgs>(this.OnChangeCommandTarget_StatusChanged);
 				}
 
 				this.UpdateControls();
@@ -90,7 +88,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		#region Private Methods
 
-		private void OnChangeCommandTarget_StatusChanged(object sender, Common.LogicUtil.Commands.StatusChangedEventArgs e)
+		private void OnChangeCommandTarget_StatusChanged(object sender, Mivotor.Common.LogicUtil.Commands.StatusChangedEventArgs e)
 		{
 			// Only changes to the target list or the link settings affect the enabled and checked
 			// state.

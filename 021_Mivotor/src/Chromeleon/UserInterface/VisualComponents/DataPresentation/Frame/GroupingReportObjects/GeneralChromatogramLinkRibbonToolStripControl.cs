@@ -10,9 +10,7 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ToolStripItems;
 using Mivotor.Common.LogicUtil.Commands;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.Configuration;
 using System.ComponentModel;
-using Mivotor.ClipboardItems;
 
 #endregion
 

@@ -3,8 +3,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Configuration;
-using Mivotor.ClipboardItems;
 using Mivotor.Common.LogicUtil.Commands;
 
 #endregion

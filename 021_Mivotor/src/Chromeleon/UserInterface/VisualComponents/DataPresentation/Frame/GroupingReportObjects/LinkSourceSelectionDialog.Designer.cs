@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		#endregion
 
-		private Common.Controls.SimpleBackgroundPanel simpleBackgroundPanel;
+		private Mivotor.Common.Controls.SimpleBackgroundPanel simpleBackgroundPanel;
 		private Button buttonCancel;
 		private Button buttonOK;
 		private ListView listViewLinkSources;

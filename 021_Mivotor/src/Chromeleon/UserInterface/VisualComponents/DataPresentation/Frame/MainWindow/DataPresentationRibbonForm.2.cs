@@ -10,26 +10,18 @@ using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Syncfusion.Tools.Windows;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow.HelpMenu;
 using Syncfusion.Windows.Forms.Tools;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Electronic.Signature;
-using Mivotor.Chromeleon.Common.UserManagement.Data.Policies.Screens;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.Logging;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
-using Mivotor.Common.Controls.MultiMessageBar;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator.Guidance;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow

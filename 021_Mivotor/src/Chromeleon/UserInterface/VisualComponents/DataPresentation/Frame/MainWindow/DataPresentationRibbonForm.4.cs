@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ui;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;

@@ -18,7 +18,6 @@ using Mivotor.Common.Controls;
 
 using Syncfusion.Windows.Forms.Tools;
 
-using Mivotor.Chromeleon.Configuration;
 
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 

@@ -4,24 +4,18 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.Chromeleon.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.CommonControls.ClipboardManager.Printing;
-using Mivotor.Chromeleon.CommonControls.MaintenanceWindow;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Toolbars;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.Controls.SpreadsheetControl.SpreadTemplate;
 using Syncfusion.Windows.Forms.Tools;
 using System.Xml.Linq;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.VisualComponents.DataPresentation.Frame.HelpManager;
 using Brimerel.Chromeleon.Sdk.Addins;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow

@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Common;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
-using Mivotor.Common.Forms;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow
 {

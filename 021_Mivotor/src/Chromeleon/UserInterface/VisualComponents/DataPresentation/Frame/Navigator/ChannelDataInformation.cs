@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Functionality.ChannelActions.Helpers;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {

@@ -5,12 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Helpers;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ReportCategories;
-using Mivotor.Common.ChromeleonAPI;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.Data.Api;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {

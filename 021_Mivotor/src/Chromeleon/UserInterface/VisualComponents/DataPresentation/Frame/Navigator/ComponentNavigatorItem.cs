@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Helpers;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;

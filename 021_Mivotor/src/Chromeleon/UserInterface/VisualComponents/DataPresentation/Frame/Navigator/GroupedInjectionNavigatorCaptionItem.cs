@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.DataAccess;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;

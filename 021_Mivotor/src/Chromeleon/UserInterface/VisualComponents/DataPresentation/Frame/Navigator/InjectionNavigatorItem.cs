@@ -15,7 +15,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     using Data.Configuration;
     using Data.WeakEvents;
     using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-    using DataTypeControls.ObjectAudittrail;
     using Brimerel.Chromeleon.Sdk.Addins;
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
     using ContextData;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
 using System.Drawing;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Helpers;
 using Brimerel.Chromeleon.Sdk.Addins;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator

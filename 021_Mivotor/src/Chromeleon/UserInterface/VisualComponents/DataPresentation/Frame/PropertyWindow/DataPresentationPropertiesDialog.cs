@@ -11,8 +11,6 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Common.Controls;
 using Mivotor.Common.EventBroker;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Windows;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;

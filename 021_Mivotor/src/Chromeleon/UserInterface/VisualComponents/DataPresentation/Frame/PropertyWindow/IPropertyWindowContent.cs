@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Mivotor.Common.Forms;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow
 {

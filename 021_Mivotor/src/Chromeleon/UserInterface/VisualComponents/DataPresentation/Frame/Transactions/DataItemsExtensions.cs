@@ -1,9 +1,6 @@
-using Mivotor.Chromeleon.Common.EventsHelpers;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Api;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;

@@ -16,10 +16,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 	using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 	using Mivotor.Common.Controls.ProgressControls;
 	using Mivotor.Chromeleon.Data.Replication;
-	using Mivotor.Chromeleon.Functionality.Spectrum;
-	using Mivotor.Common.Utilities.Xml;
 	using System.Windows.Forms.VisualStyles;
-	using Mivotor.Chromeleon.UserInterface.CommonControls.TransactionManagement;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
 	/// <summary>

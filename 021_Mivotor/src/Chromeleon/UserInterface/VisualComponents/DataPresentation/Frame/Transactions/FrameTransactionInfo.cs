@@ -3,20 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
-using Mivotor.Chromeleon.Configuration.Common;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Applications;
-using Mivotor.Chromeleon.Data.Devices;
-using Mivotor.Chromeleon.Data.Messages;
-using Mivotor.Chromeleon.Data.Columns;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.InstrumentMethods;
-using Mivotor.Chromeleon.Data.RawData;
-using Mivotor.Chromeleon.Data.ReportMethods;
-using Mivotor.Chromeleon.Data.Results;
-using Mivotor.Chromeleon.Data.Sequences;
-using Mivotor.Chromeleon.Data.SystemSettings;
-using ReportCategories = Mivotor.Chromeleon.Configuration.Common.ReportCategories;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
 {

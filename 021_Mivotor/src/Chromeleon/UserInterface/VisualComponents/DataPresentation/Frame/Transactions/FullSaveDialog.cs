@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Transactions;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.BusinessObjects.Sequences;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

@@ -1,14 +1,27 @@
+using System;
+
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
 {
   /// <summary>
-  /// Defines the various modification-state values
+  /// Defines the various modification-state values (of object(s) / container(s)).
   /// </summary>
+  [Flags]
   public enum ModificationState
   {
     /// <summary>
     /// No modification
     /// </summary>
-    UnModified = 0,
+    None = 0,
+
+    /// <summary>
+    /// No modification (the names its users give <see cref="None"/>).
+    /// </summary>
+    UnModified = None,
+
+    /// <summary>
+    /// No modification.
+    /// </summary>
+    Unmodified = None,
 
     /// <summary>
     /// The data has been modified
@@ -25,8 +38,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     /// (without knowing the details) and imported format
     /// has to be dropped when saving
     /// </summary>
-    DocumentModified = 0x0000004
+    DocumentModified = 0x0000004,
 
+    /// <summary>
+    /// The data has been changed (the name its users give <see cref="Modified"/>).
+    /// </summary>
+    Changed = Modified,
+
+    /// <summary>
+    /// The data has been edited (the name its users give <see cref="Modified"/>).
+    /// </summary>
+    Edited = Modified
   };
 
   /// <summary>

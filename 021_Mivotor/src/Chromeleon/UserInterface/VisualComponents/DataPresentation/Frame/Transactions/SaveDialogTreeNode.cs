@@ -1,9 +1,7 @@
-using Mivotor.Chromeleon.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.Utilities;
 using LidorSystems.IntegralUI;
 using LidorSystems.IntegralUI.Lists;
-using LidorSystems.IntegralUI.Lists.TreeListView;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

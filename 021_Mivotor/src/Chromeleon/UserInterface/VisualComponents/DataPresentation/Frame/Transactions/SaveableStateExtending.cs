@@ -6,28 +6,6 @@ using Mivotor.Chromeleon.Data;
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
 {
     /// <summary>
-    /// Defines the modification state of object(s) / container(s).
-    /// </summary>
-    [Flags]
-    public enum ModificationState
-    {
-        /// <summary>
-        /// Defines default value.
-        /// </summary>
-        None = 0,
-
-        /// <summary>
-        /// Specifies that an item has been modified. 
-        /// </summary>
-        Modified,
-
-        /// <summary>
-        /// Specifies that an item has been warning.
-        /// </summary>
-        HasWarning
-    }
-
-    /// <summary>
     /// Defines the save modes available for data presentation
     /// </summary>
     public enum SaveItemsMode

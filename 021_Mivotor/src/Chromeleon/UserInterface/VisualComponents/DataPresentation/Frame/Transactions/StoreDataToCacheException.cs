@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Windows;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using Mivotor.Chromeleon.CommonControls;
 using Mivotor.Chromeleon.CommonControls.ExtractChannel;
-using Mivotor.Chromeleon.CommonControls.Utilities;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Help;

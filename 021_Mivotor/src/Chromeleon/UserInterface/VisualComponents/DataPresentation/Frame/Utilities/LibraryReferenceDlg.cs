@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.RawData;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
 {
   public class ComponentPeak : IPeak
   {

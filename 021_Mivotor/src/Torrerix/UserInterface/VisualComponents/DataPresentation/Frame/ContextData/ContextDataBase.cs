@@ -1,6 +1,6 @@
 using System;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
 {
   /// <summary>
   /// Base for context data, carrying a string identifier that also appears in the event arguments.

@@ -1,11 +1,11 @@
-using Mivotor.Torrerix.Functionality.DataItemUtilities.AuditTrail;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail;
 using Mivotor.InstrumentServerInterfaces;
 using System.Diagnostics;
 using System.Linq;
 
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
 {
   /// <summary>
   /// Context data for a selected fraction-collection tube. A tube counts as selected only when both

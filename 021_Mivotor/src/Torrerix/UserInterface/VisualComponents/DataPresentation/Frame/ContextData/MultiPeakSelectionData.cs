@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData
 {
   /// <summary>
   /// Encapsulates the information that describes the set of selected peaks. The information is stored

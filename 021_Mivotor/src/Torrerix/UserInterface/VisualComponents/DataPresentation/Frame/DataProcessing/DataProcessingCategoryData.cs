@@ -1,6 +1,6 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.DataProcessing
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.DataProcessing
 {
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
     /// <summary>
     /// Holds the name of the data processing category.

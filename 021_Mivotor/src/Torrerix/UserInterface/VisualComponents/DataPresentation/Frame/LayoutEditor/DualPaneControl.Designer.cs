@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor
 {
     using Syncfusion.Drawing;
     using Syncfusion.Windows.Forms.Tools;

@@ -5,8 +5,8 @@ using System.Globalization;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
 
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor
 {
     public partial class DualPaneControl : BasePaneControl
     {

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow
 {
     partial class DataPresentationRibbonForm
     {
@@ -68,8 +68,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.ribbonControlAdv.CaptionFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             resources.ApplyResources(this.ribbonControlAdv, "ribbonControlAdv");
             this.ribbonControlAdv.MaximizeToolTip = "Maximize Ribbon";
-            this.ribbonControlAdv.MenuButtonImage = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.StudioAppMenuButton;
-            this.ribbonControlAdv.MenuButtonText = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.String1;
+            this.ribbonControlAdv.MenuButtonImage = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.StudioAppMenuButton;
+            this.ribbonControlAdv.MenuButtonText = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.String1;
             this.ribbonControlAdv.MinimizeToolTip = "Minimize Ribbon";
             this.ribbonControlAdv.Name = "ribbonControlAdv";
             this.ribbonControlAdv.OfficeColorScheme = Syncfusion.Windows.Forms.Tools.ToolStripEx.ColorScheme.Blue;
@@ -119,7 +119,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonNewViewSettings,
             this.officeButtonNewReportTemplate,
             this.officeButtonNewSpectralLibrary});
-            this.officeDropDownButtonNew.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.New_32x32;
+            this.officeDropDownButtonNew.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.New_32x32;
             resources.ApplyResources(this.officeDropDownButtonNew, "officeDropDownButtonNew");
             this.officeDropDownButtonNew.Name = "officeDropDownButtonNew";
             // 
@@ -127,7 +127,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonNewInstrumentMethod.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonNewInstrumentMethod, "officeButtonNewInstrumentMethod");
-            this.officeButtonNewInstrumentMethod.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.InstrumentMethod_16x16;
+            this.officeButtonNewInstrumentMethod.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.InstrumentMethod_16x16;
             this.officeButtonNewInstrumentMethod.Name = "officeButtonNewInstrumentMethod";
             this.officeButtonNewInstrumentMethod.Click += new System.EventHandler(this.officeButtonNewInstrumentMethod_Click);
             // 
@@ -135,7 +135,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonNewProcessingMethod.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonNewProcessingMethod, "officeButtonNewProcessingMethod");
-            this.officeButtonNewProcessingMethod.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ProcessingMethod_16x16;
+            this.officeButtonNewProcessingMethod.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ProcessingMethod_16x16;
             this.officeButtonNewProcessingMethod.Name = "officeButtonNewProcessingMethod";
             this.officeButtonNewProcessingMethod.Click += new System.EventHandler(this.officeButtonNewProcessingMethod_Click);
             // 
@@ -143,7 +143,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonNewViewSettings.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonNewViewSettings, "officeButtonNewViewSettings");
-            this.officeButtonNewViewSettings.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Presentation_16x16;
+            this.officeButtonNewViewSettings.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Presentation_16x16;
             this.officeButtonNewViewSettings.Name = "officeButtonNewViewSettings";
             this.officeButtonNewViewSettings.Click += new System.EventHandler(this.officeButtonNewViewSettings_Click);
             // 
@@ -151,7 +151,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonNewReportTemplate.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonNewReportTemplate, "officeButtonNewReportTemplate");
-            this.officeButtonNewReportTemplate.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ReportDefinition_16x16;
+            this.officeButtonNewReportTemplate.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ReportDefinition_16x16;
             this.officeButtonNewReportTemplate.Name = "officeButtonNewReportTemplate";
             this.officeButtonNewReportTemplate.Click += new System.EventHandler(this.officeButtonNewReportTemplate_Click);
             // 
@@ -159,13 +159,13 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonNewSpectralLibrary.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonNewSpectralLibrary, "officeButtonNewSpectralLibrary");
-            this.officeButtonNewSpectralLibrary.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SpectralLibrary_16x16;
+            this.officeButtonNewSpectralLibrary.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SpectralLibrary_16x16;
             this.officeButtonNewSpectralLibrary.Name = "officeButtonNewSpectralLibrary";
             this.officeButtonNewSpectralLibrary.Click += new System.EventHandler(this.officeButtonNewSpectralLibrary_Click);
             // 
             // toolStripButtonOpen
             // 
-            this.toolStripButtonOpen.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Open_32x32;
+            this.toolStripButtonOpen.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Open_32x32;
             resources.ApplyResources(this.toolStripButtonOpen, "toolStripButtonOpen");
             this.toolStripButtonOpen.Name = "toolStripButtonOpen";
             this.toolStripButtonOpen.Click += new System.EventHandler(this.toolStripButtonOpen_Click);
@@ -179,7 +179,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonAddViewSettings,
             this.officeButtonAddReportTemplate,
             this.officeButtonAddSpectralLibrary});
-            this.officeDropDownButtonAdd.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Add_32x32;
+            this.officeDropDownButtonAdd.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Add_32x32;
             resources.ApplyResources(this.officeDropDownButtonAdd, "officeDropDownButtonAdd");
             this.officeDropDownButtonAdd.Name = "officeDropDownButtonAdd";
             // 
@@ -187,7 +187,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonAddInstrumentMethod.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonAddInstrumentMethod, "officeButtonAddInstrumentMethod");
-            this.officeButtonAddInstrumentMethod.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.InstrumentMethod_16x16;
+            this.officeButtonAddInstrumentMethod.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.InstrumentMethod_16x16;
             this.officeButtonAddInstrumentMethod.Name = "officeButtonAddInstrumentMethod";
             this.officeButtonAddInstrumentMethod.Click += new System.EventHandler(this.officeButtonAddInstrumentMethod_Click);
             // 
@@ -195,7 +195,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonAddProcessingMethod.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonAddProcessingMethod, "officeButtonAddProcessingMethod");
-            this.officeButtonAddProcessingMethod.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ProcessingMethod_16x16;
+            this.officeButtonAddProcessingMethod.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ProcessingMethod_16x16;
             this.officeButtonAddProcessingMethod.Name = "officeButtonAddProcessingMethod";
             this.officeButtonAddProcessingMethod.Click += new System.EventHandler(this.officeButtonAddProcessingMethod_Click);
             // 
@@ -203,7 +203,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonAddViewSettings.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonAddViewSettings, "officeButtonAddViewSettings");
-            this.officeButtonAddViewSettings.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Presentation_16x16;
+            this.officeButtonAddViewSettings.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Presentation_16x16;
             this.officeButtonAddViewSettings.Name = "officeButtonAddViewSettings";
             this.officeButtonAddViewSettings.Click += new System.EventHandler(this.officeButtonAddViewSettings_Click);
             // 
@@ -211,7 +211,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonAddReportTemplate.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonAddReportTemplate, "officeButtonAddReportTemplate");
-            this.officeButtonAddReportTemplate.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ReportDefinition_16x16;
+            this.officeButtonAddReportTemplate.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ReportDefinition_16x16;
             this.officeButtonAddReportTemplate.Name = "officeButtonAddReportTemplate";
             this.officeButtonAddReportTemplate.Click += new System.EventHandler(this.officeButtonAddReportTemplate_Click);
             // 
@@ -219,7 +219,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonAddSpectralLibrary.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonAddSpectralLibrary, "officeButtonAddSpectralLibrary");
-            this.officeButtonAddSpectralLibrary.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SpectralLibrary_16x16;
+            this.officeButtonAddSpectralLibrary.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SpectralLibrary_16x16;
             this.officeButtonAddSpectralLibrary.Name = "officeButtonAddSpectralLibrary";
             this.officeButtonAddSpectralLibrary.Click += new System.EventHandler(this.officeButtonAddSpectralLibrary_Click);
             // 
@@ -232,7 +232,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonSaveAll,
             this.officeButtonSaveAsSequence,
             this.officeButtonSaveAs});
-            this.officeSplitButtonSave.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
+            this.officeSplitButtonSave.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
             resources.ApplyResources(this.officeSplitButtonSave, "officeSplitButtonSave");
             this.officeSplitButtonSave.Name = "officeSplitButtonSave";
             this.officeSplitButtonSave.ButtonClick += new System.EventHandler(this.officeSplitButtonSave_Click);
@@ -242,7 +242,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonSave.AutoToolTip = false;
             this.officeButtonSave.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonSave, "officeButtonSave");
-            this.officeButtonSave.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
+            this.officeButtonSave.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
             this.officeButtonSave.Name = "officeButtonSave";
             this.officeButtonSave.Click += new System.EventHandler(this.officeButtonSave_Click);
             // 
@@ -250,7 +250,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonSaveAll.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonSaveAll, "officeButtonSaveAll");
-            this.officeButtonSaveAll.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
+            this.officeButtonSaveAll.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Save_32x32;
             this.officeButtonSaveAll.Name = "officeButtonSaveAll";
             this.officeButtonSaveAll.Click += new System.EventHandler(this.officeButtonSaveAll_Click);
             // 
@@ -258,7 +258,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonSaveAsSequence.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonSaveAsSequence, "officeButtonSaveAsSequence");
-            this.officeButtonSaveAsSequence.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SaveAs_32x32;
+            this.officeButtonSaveAsSequence.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SaveAs_32x32;
             this.officeButtonSaveAsSequence.Name = "officeButtonSaveAsSequence";
             this.officeButtonSaveAsSequence.Click += new System.EventHandler(this.officeButtonSaveAsSequence_Click);
             // 
@@ -266,7 +266,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonSaveAs.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonSaveAs, "officeButtonSaveAs");
-            this.officeButtonSaveAs.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SaveAs_32x32;
+            this.officeButtonSaveAs.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.SaveAs_32x32;
             this.officeButtonSaveAs.Name = "officeButtonSaveAs";
             this.officeButtonSaveAs.Click += new System.EventHandler(this.officeButtonSaveAs_Click);
             // 
@@ -278,7 +278,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonPrint,
             this.officeButtonQuickPrint,
             this.officeButtonPrintPreview});
-            this.officeSplitButtonPrint.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
+            this.officeSplitButtonPrint.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
             resources.ApplyResources(this.officeSplitButtonPrint, "officeSplitButtonPrint");
             this.officeSplitButtonPrint.Name = "officeSplitButtonPrint";
             this.officeSplitButtonPrint.ButtonClick += new System.EventHandler(this.officeButtonPrint_Click);
@@ -288,7 +288,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.officeButtonPrint.AutoToolTip = false;
             this.officeButtonPrint.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonPrint, "officeButtonPrint");
-            this.officeButtonPrint.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
+            this.officeButtonPrint.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
             this.officeButtonPrint.Name = "officeButtonPrint";
             this.officeButtonPrint.Click += new System.EventHandler(this.officeButtonPrint_Click);
             // 
@@ -296,7 +296,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonQuickPrint.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonQuickPrint, "officeButtonQuickPrint");
-            this.officeButtonQuickPrint.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
+            this.officeButtonQuickPrint.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Print_32x32;
             this.officeButtonQuickPrint.Name = "officeButtonQuickPrint";
             this.officeButtonQuickPrint.Click += new System.EventHandler(this.officeButtonQuickPrint_Click);
             // 
@@ -304,20 +304,20 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             this.officeButtonPrintPreview.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
             resources.ApplyResources(this.officeButtonPrintPreview, "officeButtonPrintPreview");
-            this.officeButtonPrintPreview.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Preview_32x32;
+            this.officeButtonPrintPreview.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Preview_32x32;
             this.officeButtonPrintPreview.Name = "officeButtonPrintPreview";
             this.officeButtonPrintPreview.Click += new System.EventHandler(this.officeButtonPrintPreview_Click);
             // 
             // toolStripButtonExport
             // 
-            this.toolStripButtonExport.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Export_32x32;
+            this.toolStripButtonExport.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Export_32x32;
             resources.ApplyResources(this.toolStripButtonExport, "toolStripButtonExport");
             this.toolStripButtonExport.Name = "toolStripButtonExport";
             this.toolStripButtonExport.Click += new System.EventHandler(this.toolStripButtonExport_Click);
             // 
             // toolStripButtonConvert
             // 
-            this.toolStripButtonConvert.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.convert_32x32;
+            this.toolStripButtonConvert.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.convert_32x32;
             resources.ApplyResources(this.toolStripButtonConvert, "toolStripButtonConvert");
             this.toolStripButtonConvert.Name = "toolStripButtonConvert";
             this.toolStripButtonConvert.Click += new System.EventHandler(this.toolStripButtonConvert_Click);
@@ -325,7 +325,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // officeDropDownButtonTools
             // 
             this.officeDropDownButtonTools.DropDownFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold);
-            this.officeDropDownButtonTools.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Tools_32_32;
+            this.officeDropDownButtonTools.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Tools_32_32;
             resources.ApplyResources(this.officeDropDownButtonTools, "officeDropDownButtonTools");
             this.officeDropDownButtonTools.Name = "officeDropDownButtonTools";
             this.officeDropDownButtonTools.DropDownOpening += new System.EventHandler(this.OnDropDownButtonToolsOpening);
@@ -337,7 +337,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // 
             // toolStripButtonClose
             // 
-            this.toolStripButtonClose.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.CloseWindow_32x32;
+            this.toolStripButtonClose.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.CloseWindow_32x32;
             resources.ApplyResources(this.toolStripButtonClose, "toolStripButtonClose");
             this.toolStripButtonClose.Name = "toolStripButtonClose";
             this.toolStripButtonClose.Click += new System.EventHandler(this.toolStripButtonClose_Click);
@@ -345,7 +345,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // officeDropDownButtonServiceMode
             // 
             this.officeDropDownButtonServiceMode.DropDownFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold);
-            this.officeDropDownButtonServiceMode.Image = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.NotAvailable;
+            this.officeDropDownButtonServiceMode.Image = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.NotAvailable;
             resources.ApplyResources(this.officeDropDownButtonServiceMode, "officeDropDownButtonServiceMode");
             this.officeDropDownButtonServiceMode.Name = "officeDropDownButtonServiceMode";
             // 
@@ -356,7 +356,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             this.ribbonControlAdv1.CanReduceCaptionLength = false;
             this.ribbonControlAdv1.Header.AddMainItem(this.toolStripTabItem1);
             this.ribbonControlAdv1.MaximizeToolTip = "Maximize Ribbon";
-            this.ribbonControlAdv1.MenuButtonText = global::Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.String1;
+            this.ribbonControlAdv1.MenuButtonText = global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.String1;
             this.ribbonControlAdv1.MinimizeToolTip = "Minimize Ribbon";
             this.ribbonControlAdv1.Name = "ribbonControlAdv1";
             this.ribbonControlAdv1.OfficeMenu.Name = "OfficeMenu";

@@ -2,7 +2,7 @@ using Syncfusion.Windows.Forms.Tools;
 using System;
 using System.Windows.Forms;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow {
 
     /// <summary>
     /// Writes plain text to the first item of an optional status strip; with no strip, reads return

@@ -2,13 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Controls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
 	/// <summary>
 	/// Navigator row whose trailing drop-down button offers a menu to add a UV or MS channel to the

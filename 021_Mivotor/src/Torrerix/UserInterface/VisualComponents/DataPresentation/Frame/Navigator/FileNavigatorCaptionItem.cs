@@ -4,18 +4,17 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.WeakEvents;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.Actions.FileActions;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.WeakEvents;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
   public class FileNavigatorCaptionItem : NavigatorCaptionItem
   {

@@ -4,17 +4,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
-using Mivotor.DataTypeControls.SpectrumViewControl;
-using Mivotor.DataTypeControls.SpectrumViewControl.Spectrum;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
 	/// <summary>
 	/// Keeps a RichListBox filled with the data items of one kind (chosen by navigation mode) that

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 using Mivotor.Common.EventBroker;
-using Mivotor.Torrerix.Evaluation.ReportCategories.CompositeScoring;
+using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
     internal class NavigatorProcessingMethodBinding : IDisposable
     {

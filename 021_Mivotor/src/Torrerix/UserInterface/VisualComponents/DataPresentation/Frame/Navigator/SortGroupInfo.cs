@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix.Common.DataTypes;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
     /// <summary>
     /// Describes one field that sample runs can be sorted or grouped by, and its direction.

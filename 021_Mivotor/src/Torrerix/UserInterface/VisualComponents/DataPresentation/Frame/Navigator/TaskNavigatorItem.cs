@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
     /// <summary>
     /// A navigator row drawn as a blue, link-like text with an optional image. A left click or the

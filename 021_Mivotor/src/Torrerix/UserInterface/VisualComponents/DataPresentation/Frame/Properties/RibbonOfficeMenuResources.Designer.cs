@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Prope" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Prope" +
                             "rties.RibbonOfficeMenuResources", typeof(RibbonOfficeMenuResources).Assembly);
                     resourceMan = temp;
                 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
 	/// <summary>
 	/// Extension entry points that build a fresh InjectionLockHelper for each call, so no helper
 	/// state is kept between calls on the same sequence.

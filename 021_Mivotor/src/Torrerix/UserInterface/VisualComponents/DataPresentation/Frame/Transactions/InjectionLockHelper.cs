@@ -6,23 +6,22 @@ using System.Globalization;
 using System.Linq;
 using System.Resources;
 using System.Transactions;
-using Mivotor.Torrerix.Allotrope.Adm;
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Common.UserManagement.Data;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.Data.Common.Exceptions;
-using Mivotor.Torrerix.Data.Configuration;
-using Mivotor.Torrerix.Data.Locking;
-using Mivotor.Torrerix.Evaluation.Chromatogram;
-using Mivotor.Torrerix.Evaluation.Spectrum;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
-using Mivotor.Torrerix.UserManager.UserInterface.PrivilegedAction;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.Data.Configuration;
+using Mivotor.Chromeleon.Data.Locking;
+using Mivotor.Chromeleon.Evaluation.Chromatogram;
+using Mivotor.Chromeleon.Evaluation.Spectrum;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
+using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
 {
     internal class InjectionLockHelper
     {
@@ -602,10 +601,10 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
                                     first.CurrentState == LockableItemStates.LockedByOther &&
                                     first.OtherInstance != null ?
                                     string.Format(CultureInfo.CurrentCulture,
-                                        Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources
+                                        Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources
                                         .ERR_LOCK_MULTIUSER_LOCK_FAILED, first.OtherInstance.UserName,
                                         first.OtherInstance.HostName) :
-                                    Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.
+                                    Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.
                                         Properties.Resources.ERR_LOCK_LOCK_FAILED);
 
                         // DiscardPending means the cached copy is out of date with the server, so
@@ -677,10 +676,10 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             RequireNotNull(injections, "injections");
 
             RequireNotNullSequence();
-            Require(EnableLockInjections, Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+            Require(EnableLockInjections, Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                 ERR_LOCK_INJECTION_LOCK_POLICY_NOT_ENABLED);
             RequireCurrentVersionOfSequence();
-            FailIf(!IsVersioningAvailable(Sequence), Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
+            FailIf(!IsVersioningAvailable(Sequence), Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
                 Resources.ERR_LOCK_VERSIONING_NOT_ENABLED);
             RequireCompatibleSchemaVersion(Sequence.DataSource);
 
@@ -688,17 +687,17 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
             // GetRelatedDataItemVersions runs before this null check. A null injection is never
             // registered, so the snapshot does not fail on it.
-            Require(injections.All(i => i != null), Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
+            Require(injections.All(i => i != null), Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
                 Resources.ERR_LOCK_INJECTION_MUST_NOT_BE_NULL);
-            Require(injections.All(i => i.Parent == Sequence), Torrerix.UserInterface.VisualComponents.
+            Require(injections.All(i => i.Parent == Sequence), Chromeleon.UserInterface.VisualComponents.
                 DataPresentation.Frame.Properties.Resources.ERR_LOCK_INJECTION_MUST_BE_CHILD_OF_SEQUENCE);
-            Require(!injections.Any(i => i.SingleInjectionLocked), Torrerix.UserInterface.VisualComponents.
+            Require(!injections.Any(i => i.SingleInjectionLocked), Chromeleon.UserInterface.VisualComponents.
                 DataPresentation.Frame.Properties.Resources.ERR_LOCK_INJECTIONS_ARE_ALREADY_LOCKED);
-            FailIf(injections.Any(i => i.Status.Value != (double)InjectionStatus.Finished), Torrerix.UserInterface.
+            FailIf(injections.Any(i => i.Status.Value != (double)InjectionStatus.Finished), Chromeleon.UserInterface.
                 VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_LOCK_INJECTIONS_NOT_FINISHED);
-            FailIf(injections.Any(i => i.ProcessingMethod == null), Torrerix.UserInterface.VisualComponents.
+            FailIf(injections.Any(i => i.ProcessingMethod == null), Chromeleon.UserInterface.VisualComponents.
                 DataPresentation.Frame.Properties.Resources.ERR_LOCK_PROCESSING_METHOD_MISSING);
-            FailIf(SequenceHasPendingChanges(Sequence), Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.
+            FailIf(SequenceHasPendingChanges(Sequence), Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.
                 Properties.Resources.ERR_LOCK_SEQUENCE_IS_NOT_CLEAN);
 
             // Checked here for the logged-on user, and again after the dialog for the user who
@@ -710,9 +709,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // items and nothing is locked. Returns false, with no exception.
             if (spectralLibraryReferences.AffectedItemsFound)
             {
-                using (var dlg = new LibraryReferenceDlg(Torrerix.UserInterface.
+                using (var dlg = new LibraryReferenceDlg(Chromeleon.UserInterface.
                     VisualComponents.DataPresentation.Frame.Properties.Resources.LibraryReferenceLockErrorCaption,
-                    Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                    Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                     LibraryReferenceLockErrorText, spectralLibraryReferences.AffectedItems,
                     LibraryReferenceDlgButtons.Ok, LibraryReferenceDlgIcon.Error))
                 {
@@ -727,7 +726,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
                 using (var cache = new TmpCache(this, injections))
                 {
-                    cache.RequestLocks(Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                    cache.RequestLocks(Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                         ERR_LOCK_STALE_DATA);
                     // Authorization is asked for only after the server locks are held. No one can
                     // change the data while the user answers.
@@ -735,11 +734,11 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
                     if (!lockInfo.Canceled)
                     {
-                        FailIf(lockInfo.UserToken == null, Torrerix.UserInterface.VisualComponents.DataPresentation.
+                        FailIf(lockInfo.UserToken == null, Chromeleon.UserInterface.VisualComponents.DataPresentation.
                             Frame.Properties.Resources.ERR_LOCK_AUTHENTICATION_FAILED);
                         FailIfPrivilegeIsMissing(lockInfo, "LockInjections");
                         FailIfRelatedDataItemsAreStale(cache.FreshInjections, itemVersions,
-                            Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                            Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                             ERR_LOCK_STALE_DATA);
                         cache.AtomicSetLocked(lockInfo.UserToken, lockInfo.Comment, true);
                         success = true;
@@ -774,9 +773,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             return versioningAvailable;
         }
 
-        private static Torrerix7DataVaultSettings ExtractTorrerix7DataVaultSettings(IDataItem item)
+        private static Chromeleon7DataVaultSettings ExtractTorrerix7DataVaultSettings(IDataItem item)
         {
-            Torrerix7DataVaultSettings dataVaultSettings = null;
+            Chromeleon7DataVaultSettings dataVaultSettings = null;
 
             if (IsRedirectedItem(item, out IRedirectInfo redirectInfo))
             {
@@ -786,7 +785,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             {
                 var dataSource = item.DataSource;
                 if (dataSource != null)
-                    dataVaultSettings = dataSource.ConfiguredSettings as Torrerix7DataVaultSettings;
+                    dataVaultSettings = dataSource.ConfiguredSettings as Chromeleon7DataVaultSettings;
             }
 
             return dataVaultSettings;
@@ -813,7 +812,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             if (schemaVersion < Data.Common.SchemaVersions.VersionWithSingleInjectionWorkflow)
             {
                 var message = string.Format(CultureInfo.CurrentCulture,
-                    Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                    Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                     ERR_LOCK_SCHEMA_TOO_OLD,
                     schemaVersion, Data.Common.SchemaVersions.VersionWithSingleInjectionWorkflow);
                 throw new InjectionLockFailedException(message);
@@ -901,21 +900,21 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         /// </summary>
         public bool UnlockInjections(IInjection[] injections)
         {
-            Require(EnableLockInjections, Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
+            Require(EnableLockInjections, Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.
                 Resources.ERR_UNLOCK_INJECTION_LOCK_POLICY_NOT_ENABLED);
             RequireNotNullSequence();
             RequireCurrentVersionOfSequence();
 
             RequireNotNull(injections, "injections");
-            Require(injections.All(i => i != null), Torrerix.UserInterface.VisualComponents.DataPresentation.
+            Require(injections.All(i => i != null), Chromeleon.UserInterface.VisualComponents.DataPresentation.
                 Frame.Properties.Resources.ERR_LOCK_INJECTION_MUST_NOT_BE_NULL);
-            Require(injections.All(i => i.Parent == Sequence), Torrerix.UserInterface.VisualComponents.
+            Require(injections.All(i => i.Parent == Sequence), Chromeleon.UserInterface.VisualComponents.
                 DataPresentation.Frame.Properties.Resources.ERR_LOCK_INJECTION_MUST_BE_CHILD_OF_SEQUENCE);
             Require(injections.All(i => i.SingleInjectionLocked),
-                Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                 ERR_UNLOCK_INJECTIONS_ARE_NOT_LOCKED);
             FailIf(SequenceHasPendingChanges(Sequence),
-                Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                 ERR_UNLOCK_SEQUENCE_IS_NOT_CLEAN);
 
             FailIfPrivilegeIsMissing(null, "UnlockInjections");
@@ -926,16 +925,16 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
             using (var cache = new TmpCache(this, injections))
             {
-                cache.RequestLocks(Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_UNLOCK_STALE_DATA);
+                cache.RequestLocks(Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_UNLOCK_STALE_DATA);
                 var lockInfo = GetLockInfo("UnlockInjections", enforceAuthentication);
 
                 if (!lockInfo.Canceled)
                 {
-                    FailIf(lockInfo.UserToken == null, Torrerix.UserInterface.VisualComponents.DataPresentation.
+                    FailIf(lockInfo.UserToken == null, Chromeleon.UserInterface.VisualComponents.DataPresentation.
                         Frame.Properties.Resources.ERR_UNLOCK_AUTHENTICATION_FAILED);
                     FailIfPrivilegeIsMissing(lockInfo, "UnlockInjections");
                     FailIfDataItemsAreStale(cache.FreshInjections, itemVersions,
-                        Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
+                        Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.
                         ERR_UNLOCK_STALE_DATA);
                     cache.AtomicSetLocked(lockInfo.UserToken, lockInfo.Comment, false);
                     success = true;
@@ -994,13 +993,13 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         private void RequireNotNullSequence()
         {
             if (Sequence == null)
-                throw new InvalidOperationException(Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_LOCK_SEQUENCE_REQUIRED);
+                throw new InvalidOperationException(Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_LOCK_SEQUENCE_REQUIRED);
         }
 
         private void RequireCurrentVersionOfSequence()
         {
             if (!Sequence.IsCurrentVersion)
-                throw new InvalidOperationException(Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_LOCK_SEQUENCE_IS_NOT_CURRENT);
+                throw new InvalidOperationException(Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.ERR_LOCK_SEQUENCE_IS_NOT_CURRENT);
         }
 
         public static IEnumerable<IDataItem> GetRelatedDataItems(IEnumerable<IInjection> injections)

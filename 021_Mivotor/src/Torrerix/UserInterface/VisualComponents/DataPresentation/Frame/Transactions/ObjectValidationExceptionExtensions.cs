@@ -1,9 +1,8 @@
 using System;
 
 using Mivotor.Common.Controls;
-using uiRes = Mivotor.Torrerix.Resources.VisualComponents.UserInterface.Resources;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
 	public static class ObjectValidationExceptionExtensions {
 		/// <summary>
 		/// Shows the message in an alert, with the inner exception's message appended on a new line
@@ -17,7 +16,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 				customMessage += "\r\n";
 				customMessage += ex.InnerException.Message;
 			}
-			TorrerixExceptionHandler.ReportError(ex, ErrorReportMode.Alert, customMessage);
+			ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Alert, customMessage);
 		}
 	}
 }

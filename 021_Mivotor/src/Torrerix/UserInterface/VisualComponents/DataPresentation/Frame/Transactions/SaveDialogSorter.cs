@@ -1,8 +1,7 @@
 using System.Collections;
-using uidtc = Mivotor.Torrerix.UserInterface.DataItemControls;
 using Mivotor.Common;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
 	/// <summary>
 	/// Comparer to determine the sorting order shown in the save dialog
 	/// </summary>

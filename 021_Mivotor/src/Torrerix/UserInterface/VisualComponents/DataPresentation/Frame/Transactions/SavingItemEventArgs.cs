@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions
 {
     /// <summary>
     /// Carries the data items that are about to be saved.
     /// </summary>
     internal class SavingItemEventArgs : EventArgs
     {
-        public IEnumerable<Mivotor.Torrerix.Data.IDataItem> DataItems { get; private set; }
+        public IEnumerable<Mivotor.Chromeleon.Data.IDataItem> DataItems { get; private set; }
 
         /// <summary>
         /// The sequence is stored as given without being enumerated, so lazy queries run when
         /// DataItems is read.
         /// </summary>
-        internal SavingItemEventArgs(IEnumerable<Mivotor.Torrerix.Data.IDataItem> items)
+        internal SavingItemEventArgs(IEnumerable<Mivotor.Chromeleon.Data.IDataItem> items)
         {
             DataItems = items;
         }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
 	/// <summary>
 	/// Signals that an object failed validation; carries an optional inner cause.
 	/// </summary>

@@ -1,7 +1,7 @@
 using System;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions {
 	/// <summary>
 	/// Event args indicating that the validation state has been updated
 	/// </summary>

@@ -4,16 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using Mivotor.Torrerix.CommonControls.FormulaManager;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
+using Mivotor.Chromeleon.CommonControls.FormulaManager;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Utilities
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities
 {
     /// <summary>
     /// Presents all formula-capable panes of one presentation layout as a single formula source, so

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Mivotor.Common.LogicUtil.Commands
+{
+    /// <summary>
+    /// A change command that can make the command undoing it (an undo list runs that one on the
+    /// command's target).
+    /// </summary>
+    public interface IInverseChangeCommand : IChangeCommand
+    {
+        IChangeCommand CreateInverse();
+    }
+
+    /// <summary>
+    /// A change command whose value and inverse value may differ in type; its inverse swaps ids, names
+    /// and values.
+    /// </summary>
+    public class ChangeCommand<TValue, TInverseValue> : IInverseChangeCommand
+    {
+        public ChangeCommand(string commandId, string inverseCommandId, string name, string inverseName, TValue value, TInverseValue inverseValue)
+        {
+            CommandId = commandId;
+            InverseCommandId = inverseCommandId;
+            Name = name;
+            InverseName = inverseName;
+            Value = value;
+            InverseValue = inverseValue;
+        }
+
+        public string CommandId { get; private set; }
+
+        public string InverseCommandId { get; private set; }
+
+        public string Name { get; private set; }
+
+        public string InverseName { get; private set; }
+
+        public TValue Value { get; private set; }
+
+        public TInverseValue InverseValue { get; private set; }
+
+        string IChangeCommand.UndoCommandId
+        {
+            get { return InverseCommandId; }
+        }
+
+        string IChangeCommand.Description
+        {
+            get { return Name; }
+        }
+
+        string IChangeCommand.UndoDescription
+        {
+            get { return InverseName; }
+        }
+
+        /// <summary>The command that undoes this one (values swapped, so both types must be the same or the derived class says how).</summary>
+        protected virtual ChangeCommand<TValue, TInverseValue> CreateInverseCommand()
+        {
+            if (typeof(TValue) != typeof(TInverseValue))
+                throw new NotSupportedException("The inverse of a command with values of two types is made by its class.");
+            return new ChangeCommand<TValue, TInverseValue>(InverseCommandId, CommandId, InverseName, Name,
+                (TValue)(object)InverseValue, (TInverseValue)(object)Value);
+        }
+
+        public IChangeCommand CreateInverse()
+        {
+            return CreateInverseCommand();
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    /// <summary>An object that has a change command target (a page or control whose edits run as commands).</summary>
+    public interface IObjectWithChangeCommandTarget
+    {
+        IChangeCommandTarget ChangeCommandTarget { get; set; }
+    }
+
+    /// <summary>
+    /// The undo list of an editor: commands already executed on their targets, undone by running their
+    /// inverse on the same target. Commands between BeginCommandScope and EndCommandScope undo as one.
+    /// </summary>
+    public interface IUndoRedo
+    {
+        void AddCommand(IChangeCommand command, IChangeCommandTarget target);
+
+        void Undo();
+
+        void Redo();
+
+        void Clear();
+
+        void BeginCommandScope(string name, string inverseName);
+
+        void EndCommandScope();
+
+        /// <summary>Registers a target under an id, so that commands can be undone on it after it was replaced by an equal one.</summary>
+        void RegisterCommandTarget(IChangeCommandTarget target, Guid id);
+
+        void UnregisterCommandTarget(Guid id);
+
+        bool UndoRedoInProgress { get; }
+
+        string NextUndoCommandName { get; }
+
+        string NextUndoCommandNameInverse { get; }
+
+        string NextRedoCommandName { get; }
+
+        event EventHandler CommandListChanged;
+    }
+
+    /// <summary>Several undo lists, one of them active, each under an id (for example one a category).</summary>
+    public interface IMultiUndoRedo : IUndoRedo, IDisposable
+    {
+        string ActiveStackId { get; }
+
+        void ActivateStack(string stackId);
+
+        void InstallStack(string stackId, IUndoRedo stack);
+
+        IUndoRedo FindStack(string stackId);
+    }
+}
