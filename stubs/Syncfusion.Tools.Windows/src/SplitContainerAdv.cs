@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion.Windows.Forms.Tools.SplitContainerAdv (Syncfusion.Tools.Windows): a split
 // container whose two panels are gradient panels. Here a Windows Forms SplitContainer; Panel1 and Panel2
-// are gradient panels filling its two sides.
+// are gradient panels filling its two sides; moving the splitter and changing the orientation are reported.
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -13,6 +13,17 @@ namespace Syncfusion.Windows.Forms.Tools.Enums
         Office2007Black,
         Office2007Silver,
         Metro,
+        Office2007,
+        Office2010,
+        Style9,
+    }
+
+    /// <summary>The panel of a split container that keeps its size when the container is resized.</summary>
+    public enum FixedPanel
+    {
+        None,
+        Panel1,
+        Panel2,
     }
 }
 
@@ -33,6 +44,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Panel2 = new GradientPanel { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None };
             base.Panel1.Controls.Add(Panel1);
             base.Panel2.Controls.Add(Panel2);
+            base.SplitterMoved += (s, e) => SplitterMoved?.Invoke(this, new Events.SplitterMoveEventArgs(e.SplitX, e.SplitY));
         }
 
         public new GradientPanel Panel1 { get; private set; }
@@ -42,5 +54,29 @@ namespace Syncfusion.Windows.Forms.Tools
         public Color HotExpandLine { get; set; }
 
         public Enums.Style Style { get; set; }
+
+        /// <summary>The panel that keeps its size when the container is resized.</summary>
+        public new Enums.FixedPanel FixedPanel
+        {
+            get { return (Enums.FixedPanel)(int)base.FixedPanel; }
+            set { base.FixedPanel = (System.Windows.Forms.FixedPanel)(int)value; }
+        }
+
+        /// <summary>Raised once the splitter was moved, with where it stands.</summary>
+        public new event Events.SplitterMoveEventHandler SplitterMoved;
+
+        public event System.EventHandler OrientationChanged;
+
+        public new Orientation Orientation
+        {
+            get { return base.Orientation; }
+            set
+            {
+                if (base.Orientation == value)
+                    return;
+                base.Orientation = value;
+                OrientationChanged?.Invoke(this, System.EventArgs.Empty);
+            }
+        }
     }
 }
