@@ -43,6 +43,9 @@ namespace Mivotor.Chromeleon.Data
     Recached = Reload,
     SwitchVersion = Revert,
     Discarded = Rollback,
+    Logoff = Shutdown,
+    DeleteCommand = Deleted,
+    ModificationRepealed = Rollback,
 
     // A Dispose because the transaction the item's data changed in ended (committed or aborted), and one because every instance of the item is replaced.
     CommitOrAbort = 8,

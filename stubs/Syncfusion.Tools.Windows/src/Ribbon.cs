@@ -37,12 +37,17 @@ namespace Syncfusion.Windows.Forms.Tools
         Right,
     }
 
-    /// <summary>Where a strip's caption stands below its items.</summary>
+    /// <summary>Where a strip's caption stands: below its items (above them for Top), to the left, centred or to the right.</summary>
     public enum CaptionAlignment
     {
+        Default,
         Near,
         Center,
         Far,
+        Top,
+        Bottom,
+        Left,
+        Right,
     }
 
     /// <summary>The picture drawn behind a ribbon's header (kept as set).</summary>
@@ -80,6 +85,7 @@ namespace Syncfusion.Windows.Forms.Tools
 
         private bool m_ShowCaption = true;
         private bool m_ShowLauncher;
+        private CaptionAlignment m_CaptionAlignment = CaptionAlignment.Bottom;
 
         /// <summary>The Office color schemes of the strips and ribbons.</summary>
         public enum ColorScheme
@@ -115,7 +121,15 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
 
-        public CaptionAlignment CaptionAlignment { get; set; }
+        public CaptionAlignment CaptionAlignment
+        {
+            get { return m_CaptionAlignment; }
+            set
+            {
+                m_CaptionAlignment = value;
+                UpdateCaptionSpace();
+            }
+        }
 
         /// <summary>The image shown for the strip when it is collapsed to one button.</summary>
         public Image Image { get; set; }
@@ -145,7 +159,8 @@ namespace Syncfusion.Windows.Forms.Tools
 
         private void UpdateCaptionSpace()
         {
-            Padding = new Padding(Padding.Left, Padding.Top, Padding.Right, CaptionHeight);
+            bool top = m_CaptionAlignment == CaptionAlignment.Top;
+            Padding = new Padding(Padding.Left, top ? CaptionHeight : 0, Padding.Right, top ? 0 : CaptionHeight);
             Invalidate();
         }
 
@@ -160,9 +175,10 @@ namespace Syncfusion.Windows.Forms.Tools
             base.OnPaint(e);
             if (m_ShowCaption && !string.IsNullOrEmpty(Text))
             {
-                var bounds = new Rectangle(0, ClientSize.Height - CaptionHeight, ClientSize.Width - (m_ShowLauncher ? LauncherSize + 4 : 0), CaptionHeight);
-                TextFormatFlags align = CaptionAlignment == CaptionAlignment.Near ? TextFormatFlags.Left
-                    : CaptionAlignment == CaptionAlignment.Far ? TextFormatFlags.Right : TextFormatFlags.HorizontalCenter;
+                int top = CaptionAlignment == CaptionAlignment.Top ? 0 : ClientSize.Height - CaptionHeight;
+                var bounds = new Rectangle(0, top, ClientSize.Width - (m_ShowLauncher ? LauncherSize + 4 : 0), CaptionHeight);
+                TextFormatFlags align = CaptionAlignment == CaptionAlignment.Near || CaptionAlignment == CaptionAlignment.Left ? TextFormatFlags.Left
+                    : CaptionAlignment == CaptionAlignment.Far || CaptionAlignment == CaptionAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.HorizontalCenter;
                 TextRenderer.DrawText(e.Graphics, Text, Font, bounds, SystemColors.GrayText, align | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
             }
             if (m_ShowLauncher)

@@ -22,6 +22,12 @@ namespace Mivotor.Common.LogicUtil.Commands
     /// </summary>
     public class ChangeCommand<T> : IInverseChangeCommand
     {
+        public ChangeCommand(ChangeCommandType commandType, string commandId, string undoCommandId, string description, string undoDescription, T value, T undoValue)
+            : this(commandId, undoCommandId, description, undoDescription, value, undoValue)
+        {
+            CommandType = commandType;
+        }
+
         public ChangeCommand(string commandId, string undoCommandId, string description, string undoDescription, T value, T undoValue)
         {
             CommandId = commandId;
@@ -44,10 +50,12 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         public T UndoValue { get; private set; }
 
+        public ChangeCommandType CommandType { get; private set; }
+
         /// <summary>The command that undoes this one: ids, descriptions and values swapped.</summary>
         public IChangeCommand CreateInverse()
         {
-            return new ChangeCommand<T>(UndoCommandId, CommandId, UndoDescription, Description, UndoValue, Value);
+            return new ChangeCommand<T>(CommandType, UndoCommandId, CommandId, UndoDescription, Description, UndoValue, Value);
         }
     }
 
@@ -59,6 +67,31 @@ namespace Mivotor.Common.LogicUtil.Commands
         OK,
         ShowDisabled,
         Hide,
+
+        // The names the callers of other versions give these three results.
+        Yes = OK,
+        Ok = OK,
+        Allowed = OK,
+        Executable = OK,
+        CommandIsEnabled = OK,
+        No = ShowDisabled,
+        NotExecutable = ShowDisabled,
+        CommandIsDisabled = ShowDisabled,
+        AnotherExecuteMightSucceed = ShowDisabled,
+        Unknown = Hide,
+        UnknownCommandType = Hide,
+        InvalidCommand = Hide,
+        NotSupported = Hide,
+        NoCommandIdWrong = Hide,
+    }
+
+    /// <summary>What a change command does: updates a value, changes a property, executes an action; whether it is undone.</summary>
+    public enum ChangeCommandType
+    {
+        Update,
+        PropertyChange,
+        Execute,
+        UndoRedoable,
     }
 
     /// <summary>
@@ -70,7 +103,7 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         MayExecuteResult MayExecute(IChangeCommand command);
 
-        object QueryStatus(string statusId, object parameter);
+        object QueryStatus(string statusId, object parameter = null);
 
         event EventHandler<StatusChangedEventArgs> StatusChanged;
     }

@@ -13,5 +13,11 @@ namespace Mivotor.Common.LogicUtil.Commands
         }
 
         public string Status { get; private set; }
+
+        /// <summary>The id of the status that changed (the name its other callers give <see cref="Status"/>).</summary>
+        public string StatusId
+        {
+            get { return Status; }
+        }
     }
 }

@@ -127,4 +127,29 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         IUndoRedo FindStack(string stackId);
     }
+
+    /// <summary>
+    /// Collects the commands added to an undo list while it is alive into one entry (undone as one):
+    /// begins a command scope when made, ends it when disposed.
+    /// </summary>
+    public sealed class UndoRedoCommandScope : IDisposable
+    {
+        private IUndoRedo m_UndoRedo;
+
+        public UndoRedoCommandScope(IUndoRedo undoRedo, string name, string inverseName)
+        {
+            m_UndoRedo = undoRedo;
+            if (m_UndoRedo != null)
+                m_UndoRedo.BeginCommandScope(name, inverseName);
+        }
+
+        public void Dispose()
+        {
+            if (m_UndoRedo != null)
+            {
+                m_UndoRedo.EndCommandScope();
+                m_UndoRedo = null;
+            }
+        }
+    }
 }

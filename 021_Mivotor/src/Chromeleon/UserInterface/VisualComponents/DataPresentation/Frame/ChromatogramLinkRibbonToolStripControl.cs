@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Common.LogicUtil.Commands;
 using Syncfusion.Windows.Forms.Tools;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {

@@ -400,7 +400,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 // When onlyVisibleObjects is false, hidden objects contribute sources too. Objects
                 // whose LinkSources is null are skipped, and duplicates are not removed.
-                if (!onlyVisibleObjects || (dataPresentationObject.HiddenState == HiddenStateType.False))
+                if (!onlyVisibleObjects || (dataPresentationObject.HiddenState == HiddenState.Visible))
                 {
                     var linkSourceContainer = dataPresentationObject as GroupingReportObjects.ILinkSourcePresentationObject;
                     if (linkSourceContainer != null && linkSourceContainer.LinkSources != null)

@@ -150,7 +150,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				{
 					// The instrument method is taken only if the parent of the injection has a
 					// child with the injection's method name; otherwise null is returned.
-					if (injection.Parent.Children.Contains((string)injection.InstrumentMethodName, typeof(IInstrumentMethod), Chromeleon.Data.ParentChildRelationType.InheritParentAccesses))
+					if (injection.Parent.Children.Contains((string)injection.InstrumentMethodName, typeof(IInstrumentMethod), Chromeleon.Data.ParentChildRelationType.GeneralChild))
 					{
 						instrumentMethod = injection.InstrumentMethod;
 					}
@@ -2785,7 +2785,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			if (fractionContext.IsFractionTubeSelected && (chromatogram != null))
 			{
 				PeakWindow pw = new PeakWindow();
-				pw.Interpretation = WindowInterpretation.FrontValley;
+				pw.Interpretation = WindowInterpretation.Absolute;
 				pw.PeakMatch = PeakMatch.Nearest;
 				pw.Width = fractionContext.GetHalfTimeWidth;
 				double retentionTime = fractionContext.GetCenterTime;

@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         // The remembered object is only restored if nothing became active during the switch and
         // the object is not hidden. Restoring it records a focus change on the new category's
         // stack.
-        if (ActiveObject == null && dataPresentationObject != null && dataPresentationObject.HiddenState == DataPresentationHiddenState.NotHidden)
+        if (ActiveObject == null && dataPresentationObject != null && dataPresentationObject.HiddenState == HiddenState.Visible)
         {
           ActiveObject = dataPresentationObject;
           ActiveObject.Window.Focus();
@@ -451,7 +451,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         // Hidden objects, and any replay while no category is active, are skipped without an
         // error.
-        if (ActiveCategory != null && tch.Value != null && tch.Value.HiddenState == DataPresentationHiddenState.NotHidden)
+        if (ActiveCategory != null && tch.Value != null && tch.Value.HiddenState == HiddenState.Visible)
         {
           tch.Value.Window.Focus();
         }

@@ -1,5 +1,4 @@
 using Mivotor.Common.LogicUtil.Commands;
-
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.LogicUtil.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {

@@ -26,21 +26,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         }
 
         /// <summary>
-        /// Only UV/VIS, fluorescence, MS and EC detectors have a default style; any other detector
-        /// type throws InvalidOperationException with the enum name as message.
+        /// Only UV/VIS (absorbance, PDA, VWD), fluorescence, MS and EC detectors have a default style; any
+        /// other detector type throws InvalidOperationException with the enum name as message.
         /// </summary>
         public static ISpectralThumbnailPlotStyle GetDefaultPlotStyle(DetectorType detectorType) {
             switch (detectorType) {
-                case DetectorType.UVVIS_Detector:
+                case DetectorType.Absorbance:
+                case DetectorType.Pda:
+                case DetectorType.Vwd:
                     return new DefaultUVSpectralThumbnailPlotStyle();
 
-                case DetectorType.Fluorescence_Detector:
+                case DetectorType.Fluorescence:
+                case DetectorType.Fld:
                     return new DefaultFluorescenceSpectralThumbnailPlotStyle();
 
-                case DetectorType.MS_Detector:
+                case DetectorType.MSScan:
+                case DetectorType.Mass:
                     return new DefaultMSSpectralThumbnailPlotStyle();
 
-                case DetectorType.EC_Detector:
+                case DetectorType.ElectrochemicalArray:
                     return new DefaultAmperometrySpectralThumbnailPlotStyle();
             }
 
@@ -139,7 +143,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 get { return "Spectra Plot"; }
             }
             public override DetectorType DetectorType {
-                get { return DetectorType.UVVIS_Detector; }
+                get { return DetectorType.Absorbance; }
             }
         }
 
@@ -148,7 +152,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 get { return "Fluorescence Spectra Plot"; }
             }
             public override DetectorType DetectorType {
-                get { return DetectorType.Fluorescence_Detector; }
+                get { return DetectorType.Fluorescence; }
             }
         }
 
@@ -157,7 +161,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 get { return "Mass Spectra Plot"; }
             }
             public override DetectorType DetectorType {
-                get { return DetectorType.MS_Detector; }
+                get { return DetectorType.MSScan; }
             }
         }
 
@@ -170,7 +174,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 get { return "Amperometry Spectra Plot"; }
             }
             public override DetectorType DetectorType {
-                get { return DetectorType.EC_Detector; }
+                get { return DetectorType.ElectrochemicalArray; }
             }
             public override bool DrawSecondFrontSpectrum {
                 get { return false; }
