@@ -36,7 +36,8 @@ namespace Mivotor.Chromeleon.Data
       Unlock,
       Modify,
       Backup,   // for the "Backup Server/Client Configuration" operation
-      Restore   // for the "Restore Server/Client Configuration" operation
+      Restore,  // for the "Restore Server/Client Configuration" operation
+      Read      // reading an item: no item type has a privilege of its own for it
     }
 
     /// <summary>

@@ -107,6 +107,9 @@ namespace Mivotor.Chromeleon.Data.Common
         InstrumentSetsArchive = 58,
         InstrumentConfigurationRoot = 59,
         InjectionDirectory = 60,
+        // The folder an instrument keeps its reports in (no vault item has this type).
+        InstrumentReportsFolder = 61,
+        SequenceDataItem = Sequence,
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,

@@ -25,6 +25,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         private readonly ListView m_List;
         private readonly Button m_PickButton;
         private readonly Button m_CancelButton;
+        private readonly TextBox m_Name;
+        private readonly Panel m_NamePanel;
 
         public ObjectPickerDialog()
         {
@@ -32,6 +34,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_List = new ListView { Dock = DockStyle.Fill, View = View.List, HideSelection = false, MultiSelect = false, SmallImageList = ContainedObjectType.ImageList };
             m_PickButton = new Button { Text = "OK", Size = new Size(90, 25), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
             m_CancelButton = new Button { Text = "Cancel", Size = new Size(90, 25), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
+            m_Name = new TextBox { Dock = DockStyle.Fill };
+            m_NamePanel = new Panel { Dock = DockStyle.Bottom, Height = 28, Padding = new Padding(8, 4, 8, 0), Visible = false };
+            m_NamePanel.Controls.Add(m_Name);
             var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
             m_PickButton.Location = new Point(buttons.Width - 200, 8);
             m_CancelButton.Location = new Point(buttons.Width - 100, 8);
@@ -40,6 +45,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             Controls.Add(m_List);
             Controls.Add(new Splitter { Dock = DockStyle.Left });
             Controls.Add(m_Tree);
+            Controls.Add(m_NamePanel);
             Controls.Add(buttons);
             ClientSize = new Size(640, 420);
             StartPosition = FormStartPosition.CenterParent;
@@ -50,6 +56,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_Tree.BeforeExpand += (sender, e) => FillNode(e.Node);
             m_Tree.AfterSelect += (sender, e) => FillList(e.Node?.Tag as IParentItem);
             m_List.ItemActivate += (sender, e) => Pick();
+            m_List.SelectedIndexChanged += (sender, e) =>
+            {
+                if (PickMode == PickMode.PickLocation && ObjectNameEditable && m_List.SelectedItems.Count == 1)
+                    m_Name.Text = ((IDataItem)m_List.SelectedItems[0].Tag).Name;
+            };
             m_PickButton.Click += (sender, e) => Pick();
             DefaultView = ObjectPickerView.List;
             PickMode = PickMode.Pick;
@@ -85,6 +96,21 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
 
         public PickMode PickMode { get; set; }
 
+        /// <summary>The name offered in <see cref="PickMode.PickLocation"/> mode.</summary>
+        public string InitialName { get; set; }
+
+        /// <summary>Whether the name can be changed in <see cref="PickMode.PickLocation"/> mode.</summary>
+        public bool ObjectNameEditable { get; set; } = true;
+
+        /// <summary>Whether picking the name of an existing item asks before it is overwritten.</summary>
+        public bool OverwritePrompt { get; set; }
+
+        /// <summary>Whether locked items are left out of the list.</summary>
+        public bool HideLockedObjects { get; set; }
+
+        /// <summary>The instrument the picked item is for (null when none).</summary>
+        public Uri InstrumentUri { get; set; }
+
         /// <summary>The picked items.</summary>
         public IList<Uri> SelectedUrls => m_SelectedUrls;
 
@@ -108,6 +134,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             base.OnLoad(e);
             m_List.MultiSelect = MultiSelect && PickMode == PickMode.Pick;
             m_List.View = View.List;
+            m_NamePanel.Visible = PickMode == PickMode.PickLocation;
+            m_Name.Text = InitialName ?? string.Empty;
+            m_Name.ReadOnly = !ObjectNameEditable;
             m_Tree.BeginUpdate();
             try
             {
@@ -130,7 +159,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         private bool IsOffered(IDataItem item)
         {
             ItemTypeId typeId = GetTypeId(item);
-            return (m_Filters.Count == 0 || m_Filters.Contains(typeId)) && !m_ExcludeFilters.Contains(typeId);
+            return (m_Filters.Count == 0 || m_Filters.Contains(typeId)) && !m_ExcludeFilters.Contains(typeId)
+                && !(HideLockedObjects && item.Locked);
         }
 
         private static ItemTypeId GetTypeId(IDataItem item)
@@ -237,6 +267,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
 
         private void Pick()
         {
+            if (PickMode == PickMode.PickLocation)
+            {
+                PickLocation();
+                return;
+            }
             var container = m_Tree.SelectedNode?.Tag as IDataItem;
             List<IDataItem> picked = m_List.SelectedItems.Cast<ListViewItem>().Select(listItem => (IDataItem)listItem.Tag).ToList();
             // A container the filters offer is picked from the tree when nothing in the list is selected.
@@ -255,6 +290,23 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_SelectedUrls.Clear();
             m_SelectedUrls.AddRange(picked.Select(item => item.Url));
             SelectedParentUrl = container?.Url;
+            DialogResult = DialogResult.OK;
+        }
+
+        /// <summary>Picks the name in the selected container: the URL of the item of that name there.</summary>
+        private void PickLocation()
+        {
+            var container = m_Tree.SelectedNode?.Tag as IDataItem;
+            string name = m_Name.Text.Trim();
+            if (container == null || name.Length == 0)
+                return;
+            bool exists = GetChildren(container as IParentItem).Any(child => string.Equals(child.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (exists && OverwritePrompt
+                && MessageBox.Show(this, name, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
+                return;
+            m_SelectedUrls.Clear();
+            m_SelectedUrls.Add(new Uri(container.Url.ToString().TrimEnd('/') + "/" + Uri.EscapeDataString(name)));
+            SelectedParentUrl = container.Url;
             DialogResult = DialogResult.OK;
         }
     }

@@ -7,6 +7,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
     public enum ObjectPickerView
     {
         List,
-        AllFolders
+        AllFolders,
+        /// <summary>The list with its details.</summary>
+        Details
     }
 }

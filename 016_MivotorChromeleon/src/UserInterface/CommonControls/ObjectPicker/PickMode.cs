@@ -9,6 +9,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         Pick,
         Signal,
         SingleValue,
-        OpenItem
+        OpenItem,
+        /// <summary>Picks a container and a name there (to save an item as).</summary>
+        PickLocation
     }
 }

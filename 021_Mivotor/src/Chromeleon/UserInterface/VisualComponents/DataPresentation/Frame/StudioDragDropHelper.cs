@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using System.Windows.Forms;
 using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using System.Drawing;
 using System.Linq;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
@@ -229,7 +230,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       {
         // The injection is fixed but the channel follows the current one, so switching channels
         // keeps this overlay.
-        OverlayHint<ChromatogramOverlayItem> overlayHint = new OverlayHint<ChromatogramOverlayItem>(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection), true);
+        OverlayHint<ChromatogramOverlayItem> overlayHint = new OverlayHint<ChromatogramOverlayItem>(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null), true);
         fixedOverlaysHint.Add(overlayHint);
       }
 

@@ -285,6 +285,41 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		}
 
 		/// <summary>
+		/// Makes the saved copy the current item of its kind in the window's context (the window that
+		/// presents the sequence or query it was saved into).
+		/// </summary>
+		private static void ActivateItem(IDataItem item, IDataPresentationContext context)
+		{
+			var helper = new DataPresentationContextHelper(context);
+			if (item is IInstrumentMethod)
+				helper.CurrentInstrumentMethod = (IInstrumentMethod)item;
+			else if (item is ISpectraLibrary)
+				helper.CurrentSpectralLibrary = (ISpectraLibrary)item;
+			else if (item is IProcessingMethod)
+				helper.CurrentProcessingMethod = (IProcessingMethod)item;
+			else if (item is IDataPresentationLayout)
+				helper.CurrentDataPresentationLayout = (IDataPresentationLayout)item;
+			else if (item is IReportDefinition)
+				helper.CurrentReportDefinition = (IReportDefinition)item;
+			else if (item is IElectronicReport)
+				helper.CurrentElectronicReport = (IElectronicReport)item;
+			else if (item is ISequenceDefinition)
+				helper.CurrentEWorkflow = (ISequenceDefinition)item;
+		}
+
+		/// <summary>
+		/// Opens the window of the saved copy (its own, or that of the sequence it was saved into with the
+		/// copy shown there, with the layout given, if any).
+		/// </summary>
+		private static FrameInfo ActivateFrame(IParentItem parent, IDataItem item, IDataPresentationLayout layout)
+		{
+			ISequence sequence = parent as ISequence;
+			if (sequence != null && (layout != null || item is IDataPresentationLayout))
+				return FrameManager.OpenSequenceFrame(sequence, null, null, layout ?? (IDataPresentationLayout)item);
+			return FrameManager.OpenFrame(item) ?? (parent is IDataItem ? FrameManager.OpenFrame((IDataItem)parent) : null);
+		}
+
+		/// <summary>
 		/// Returns true with the transaction that holds pending edits of this item, or false with
 		/// null when there is none. It throws ConflictingModificationException when that
 		/// transaction also holds other items, because rolling it back would discard unrelated

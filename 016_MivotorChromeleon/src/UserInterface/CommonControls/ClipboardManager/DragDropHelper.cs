@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Data;
+
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
+{
+    /// <summary>
+    /// A data object for drag and drop and the clipboard that carries data items by their URIs (and, for
+    /// other programs, as files it names).
+    /// </summary>
+    public class VirtualFileDataObject : DataObject
+    {
+    }
+
+    /// <summary>
+    /// Moves data items between views by drag and drop or the clipboard: as the list of their URIs (one a
+    /// line, in the format <see cref="UriListFormat"/>, and as text), with an image of their names to drag.
+    /// </summary>
+    public static class DragDropHelper
+    {
+        /// <summary>The data format holding the URIs of data items.</summary>
+        public const string UriListFormat = "Chromeleon.DataItemUris";
+
+        public static void SetUriData(DataObject dataObject, IEnumerable<Uri> uris)
+        {
+            string list = string.Join(Environment.NewLine, uris.Select(uri => uri.ToString()));
+            dataObject.SetData(UriListFormat, list);
+            dataObject.SetText(list);
+        }
+
+        public static bool GetUriDataPresent(IDataObject data)
+        {
+            return data != null && data.GetDataPresent(UriListFormat);
+        }
+
+        /// <summary>The URIs in the data (null when it holds none).</summary>
+        public static IEnumerable<Uri> GetUriData(IDataObject data)
+        {
+            if (!GetUriDataPresent(data))
+                return null;
+            var list = data.GetData(UriListFormat) as string;
+            if (list == null)
+                return null;
+            var uris = new List<Uri>();
+            foreach (string line in list.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Uri uri;
+                if (Uri.TryCreate(line.Trim(), UriKind.Absolute, out uri))
+                    uris.Add(uri);
+            }
+            return uris;
+        }
+
+        /// <summary>An image listing the items' names (one a line) in the given font, to show while they are dragged.</summary>
+        public static Bitmap CreatePictorialDragImage(IEnumerable<IDataItem> dataItems, Font font)
+        {
+            font = font ?? Control.DefaultFont;
+            List<string> names = dataItems.Select(item => item.Name ?? string.Empty).ToList();
+            Size size = Size.Empty;
+            foreach (string name in names)
+            {
+                Size text = TextRenderer.MeasureText(name, font);
+                size = new Size(Math.Max(size.Width, text.Width), size.Height + text.Height);
+            }
+            var image = new Bitmap(Math.Max(1, size.Width + 4), Math.Max(1, size.Height + 4));
+            using (Graphics graphics = Graphics.FromImage(image))
+            {
+                graphics.Clear(SystemColors.Window);
+                int y = 2;
+                foreach (string name in names)
+                {
+                    TextRenderer.DrawText(graphics, name, font, new Point(2, y), SystemColors.WindowText);
+                    y += TextRenderer.MeasureText(name, font).Height;
+                }
+            }
+            return image;
+        }
+
+        /// <summary>
+        /// Starts dragging the data from the active form; returns the effect of the drop. The image is not
+        /// shown by Windows Forms (it has no drag images of its own).
+        /// </summary>
+        public static DragDropEffects InitiateDragDrop(DataObject dataObject, DragDropEffects allowedEffects, Image image)
+        {
+            Control source = Form.ActiveForm;
+            if (source == null)
+                return DragDropEffects.None;
+            return source.DoDragDrop(dataObject, allowedEffects);
+        }
+    }
+}
