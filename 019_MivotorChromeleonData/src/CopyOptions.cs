@@ -36,6 +36,8 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>The copy takes over the print macro (the report printing) of its source.</summary>
     UsePrintMacro = 1 << 16,
     AddSignatureForInjections = 1 << 17,
-    DoNotCopyAuditTrail = DontCopyAuditTrail
+    DoNotCopyAuditTrail = DontCopyAuditTrail,
+    // The name the studio's save-as gives the option of a save-as copy.
+    AutoPromote = SaveAs
   }
 }

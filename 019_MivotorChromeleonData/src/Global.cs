@@ -864,7 +864,9 @@ namespace Mivotor.Chromeleon.Data
         Acquired = Locked,
         LockedByOtherUser = LockedByOtherInstance,
         Stale = StaleData,
-        LockedStale = StaleData
+        LockedStale = StaleData,
+        LockedByCurrentInstance = Locked,
+        Unlocked = None
     }
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

@@ -109,7 +109,7 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>True when both addresses have the same scheme, port and path and a matching host.</summary>
-        public static bool IsUriMatch(Uri left, Uri right)
+        public static bool IsUriMatch(this Uri left, Uri right)
         {
             if (left == null || right == null)
                 return left == right;

@@ -18,6 +18,8 @@ namespace Mivotor.Common.Controls
         ExceptionDlg,
         WarningReport,
         SuppressAndContinue,
-        ReportOnceOldErrors
+        ReportOnceOldErrors,
+        // The name callers give a report the user may go on from (shown as a warning).
+        AllowIgnoreErrors = WarningReport
     }
 }

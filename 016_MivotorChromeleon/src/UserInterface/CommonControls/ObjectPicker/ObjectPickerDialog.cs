@@ -123,10 +123,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_Filters.Add(typeId);
         }
 
-        /// <summary>Leaves out items of this type, even where a filter offers them.</summary>
-        public void AddExcludeFilter(ItemTypeId typeId)
+        /// <summary>Leaves out items of these types, even where a filter offers them.</summary>
+        public void AddExcludeFilter(params ItemTypeId[] typeIds)
         {
-            m_ExcludeFilters.Add(typeId);
+            m_ExcludeFilters.AddRange(typeIds);
         }
 
         protected override void OnLoad(EventArgs e)

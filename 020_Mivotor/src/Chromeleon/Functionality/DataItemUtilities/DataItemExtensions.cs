@@ -257,7 +257,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 		/// Checks if the passed item requires redirection.
 		/// <para>Attention: Returns false if redirection information are not available.</para>
 		/// </summary>
-		public static bool RequiresRedirection(IRedirectInfo redirectInfo)
+		public static bool RequiresRedirection(this IRedirectInfo redirectInfo)
 		{
 			// Redirection is needed when a target URL exists and one of three holds: there is no
 			// original item ID (an all-empty Guid), the target host is local, or the item uses an

@@ -390,8 +390,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ISequence environmentSequence = helper.CurrentSequence;
 			if(environmentSequence != null)
 			{
-				// A sequence whose signature is not valid is treated as read-only in full.
-				if (environmentSequence.ElectronicSignature.Status != SignatureStatus.Valid) return true;
+				// A signed sequence (submitted, reviewed or approved) is read-only in full.
+				if (environmentSequence.ElectronicSignature.Status != SignatureStatus.None) return true;
                 if (item is IChromatogram)
                 {
                     // check if the chromatogram is editable, this may differ from the raw data status
@@ -452,7 +452,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     }
                     // If this is a downloaded sequence from an instrument, and the instrument is connected, EA needs the sequence to be
                     // read-only so that it can handle uploading
-                    if (redirectInfo != null && redirectInfo.RedirectUrl != null && instrument.Connection != Progress.NotConnected)
+                    if (redirectInfo != null && redirectInfo.RedirectUrl != null && instrument.Connection == Progress.Ready)
                     {
                         // sequence is a downloaded copy of a sequence and instrument is connected
                         return true;
