@@ -16,7 +16,12 @@ namespace Mivotor.Chromeleon.Common
         /// <summary>
         /// No handlers.
         /// </summary>
-        Empty
+        Empty,
+
+        /// <summary>
+        /// The handlers of the Chromeleon URIs (the name the shell gives the console's set).
+        /// </summary>
+        ChromeleonUris = Console
     }
     
 }
