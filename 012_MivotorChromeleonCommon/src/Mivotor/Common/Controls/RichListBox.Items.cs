@@ -13,6 +13,9 @@ namespace Mivotor.Common.Controls
         bool Selected { get; set; }
 
         RichListBox Owner { get; }
+
+        /// <summary>The items below this one (those a caption shows while its group is open).</summary>
+        IList<IRichListBoxItem> SubItems { get; }
     }
 
     public abstract partial class RichListBoxItem : IRichListBoxItem
@@ -69,12 +72,20 @@ namespace Mivotor.Common.Controls
             KeyAction?.Invoke(this, e);
         }
 
-        /// <summary>Draws the item's text at a point.</summary>
+        /// <summary>Draws the item's text at a point, in its font and color, cut off left of its tail controls.</summary>
         protected virtual void DrawItemText(DrawItemEventArgs e, string text, int x, int y)
         {
             bool selected = Selected || (e.State & DrawItemState.Selected) == DrawItemState.Selected;
-            Color fore = selected ? SystemColors.HighlightText : (Owner != null ? Owner.ForeColor : SystemColors.WindowText);
-            TextRenderer.DrawText(e.Graphics, text ?? string.Empty, e.Font ?? Control.DefaultFont, new Point(x, y), fore);
+            Color fore = selected ? SystemColors.HighlightText
+                : !ForeColor.IsEmpty ? ForeColor
+                : (Owner != null ? Owner.ForeColor : SystemColors.WindowText);
+            Font font = Font ?? e.Font ?? Control.DefaultFont;
+            int right = e.Bounds.Right - Padding;
+            foreach (var pair in TailControlBounds(e.Bounds))
+                right = pair.Value.Left - Padding;
+            var bounds = Rectangle.FromLTRB(x, y, Math.Max(x, right), Math.Max(y, e.Bounds.Bottom));
+            TextRenderer.DrawText(e.Graphics, text ?? string.Empty, font, bounds, fore,
+                TextFormatFlags.Left | TextFormatFlags.Top | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
         }
 
         /// <summary>Draws the focus rectangle of the item.</summary>
@@ -85,17 +96,12 @@ namespace Mivotor.Common.Controls
         }
     }
 
-    /// <summary>A caption of a navigation list: an item in the caption font that holds the items below it.</summary>
-    public class OutlookStyleRichListBoxCaptionItem : OutlookStyleRichListBoxItem
+    /// <summary>
+    /// A caption of a navigation list: an item in the caption font that holds the items below it and
+    /// shows them below itself while its group is open (RichListBox.Navigation.cs).
+    /// </summary>
+    public partial class OutlookStyleRichListBoxCaptionItem : OutlookStyleRichListBoxItem
     {
-        private readonly List<IRichListBoxItem> m_SubItems = new List<IRichListBoxItem>();
-
-        /// <summary>The items below the caption.</summary>
-        public List<IRichListBoxItem> SubItems
-        {
-            get { return m_SubItems; }
-        }
-
         /// <summary>The font of the emphasized items of a list whose items take the given font: bold.</summary>
         public static Font MakeEmphasizedItemFontFromItemFont(Font itemFont)
         {
@@ -119,6 +125,13 @@ namespace Mivotor.Common.Controls
         }
 
         public KeyEventArgs Key { get; private set; }
+
+        /// <summary>Whether the key was handled (the list box then does not act on it).</summary>
+        public bool Handled
+        {
+            get { return Key.Handled; }
+            set { Key.Handled = value; }
+        }
     }
 
     /// <summary>A button of an item with a drop-down part at its right (the split).</summary>
@@ -134,34 +147,20 @@ namespace Mivotor.Common.Controls
 
         public Color FrameColorEnabled { get; set; }
 
-        public string ToolTipText { get; set; }
-
         /// <summary>The width of the drop-down part.</summary>
         public int SplitterWidth { get; set; }
 
-        /// <summary>Where the button was drawn last (list box coordinates).</summary>
-        public Rectangle DrawRectangle { get; private set; }
-
-        public int Width
-        {
-            get { return Size.Width; }
-        }
-
-        public int Height
-        {
-            get { return Size.Height; }
-        }
-
+        /// <summary>The size: a fixed width holds both parts; otherwise the image's part and the drop-down part.</summary>
         public override Size Size
         {
             get
             {
                 Size size = base.Size;
-                return new Size(size.Width + SplitterWidth, size.Height);
+                return m_Width > 0 ? size : new Size(size.Width + SplitterWidth, size.Height);
             }
         }
 
-        /// <summary>Whether a point (list box coordinates) lies on the drop-down part of the button.</summary>
+        /// <summary>Whether a point (relative to the item's top left corner) lies on the drop-down part of the button.</summary>
         public bool PositionIsInsideSplitButton(Point point)
         {
             return DrawRectangle.Contains(point) && point.X >= DrawRectangle.Right - SplitterWidth;
@@ -169,7 +168,8 @@ namespace Mivotor.Common.Controls
 
         public override void Draw(Graphics graphics, Rectangle bounds)
         {
-            DrawRectangle = bounds;
+            if (Enabled)
+                DrawFrame(graphics, bounds, Hovered ? BackgroundColorHovered : BackgroundColorEnabled, Hovered ? FrameColorHovered : FrameColorEnabled);
             base.Draw(graphics, new Rectangle(bounds.Left, bounds.Top, bounds.Width - SplitterWidth, bounds.Height));
             int x = bounds.Right - SplitterWidth / 2;
             int y = bounds.Top + bounds.Height / 2;
@@ -197,11 +197,6 @@ namespace Mivotor.Common.Controls
 
         public Color BackgroundColorHovered { get; set; }
 
-        public string ToolTipText { get; set; }
-
-        /// <summary>Where the button was drawn last (list box coordinates).</summary>
-        public Rectangle DrawRectangle { get; private set; }
-
         public override Size Size
         {
             get { return new Size(Width, Height); }
@@ -209,7 +204,13 @@ namespace Mivotor.Common.Controls
 
         public override void Draw(Graphics graphics, Rectangle bounds)
         {
-            DrawRectangle = bounds;
+            if (Enabled && Hovered)
+            {
+                using (var brush = new SolidBrush(BackgroundColorHovered))
+                    graphics.FillRectangle(brush, bounds);
+                using (var pen = new Pen(FrameColorHovered))
+                    graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+            }
             int left = bounds.Left + 2;
             if (EnabledImage != null)
             {
@@ -231,8 +232,8 @@ namespace Mivotor.Common.Controls
     }
 
     /// <summary>
-    /// The filter box of a caption item: a filter text behind a filter icon; an invalid filter is shown
-    /// with its message.
+    /// The filter box of a caption item: a filter text behind a filter icon; a filter text that lets no
+    /// item through is framed red.
     /// </summary>
     public class RichListBoxItemFilterTextBox : RichListBoxItemControl
     {
@@ -240,11 +241,8 @@ namespace Mivotor.Common.Controls
 
         public Font Font { get; set; }
 
-        /// <summary>The message of a filter text that cannot be read (null while it can).</summary>
-        public string InvalidFilterText { get; set; }
-
-        /// <summary>Where the box was drawn last (list box coordinates).</summary>
-        public Rectangle DrawRectangle { get; private set; }
+        /// <summary>Whether the filter text lets none of the items through.</summary>
+        public bool InvalidFilterText { get; set; }
 
         public override Size Size
         {
@@ -255,7 +253,7 @@ namespace Mivotor.Common.Controls
             }
         }
 
-        /// <summary>Whether a point (list box coordinates) lies on the filter icon at the box's left.</summary>
+        /// <summary>Whether a point (relative to the item's top left corner) lies on the filter icon at the box's left.</summary>
         public bool PositionInsideFilterIcon(Point point)
         {
             return new Rectangle(DrawRectangle.Left, DrawRectangle.Top, 18, DrawRectangle.Height).Contains(point);
@@ -263,9 +261,8 @@ namespace Mivotor.Common.Controls
 
         public override void Draw(Graphics graphics, Rectangle bounds)
         {
-            DrawRectangle = bounds;
             graphics.FillRectangle(SystemBrushes.Window, bounds);
-            graphics.DrawRectangle(string.IsNullOrEmpty(InvalidFilterText) ? SystemPens.ControlDark : Pens.Red, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+            graphics.DrawRectangle(!InvalidFilterText ? SystemPens.ControlDark : Pens.Red, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
             int x = bounds.Left + 4;
             int y = bounds.Top + bounds.Height / 2;
             graphics.FillPolygon(SystemBrushes.ControlDark, new[] { new Point(x, y - 4), new Point(x + 10, y - 4), new Point(x + 6, y), new Point(x + 6, y + 4), new Point(x + 4, y + 4), new Point(x + 4, y) });
@@ -297,8 +294,8 @@ namespace Mivotor.Common.Controls
             get { return m_FilterBox; }
         }
 
-        /// <summary>The message of the edited filter text when it cannot be read (shown as the box's tool tip).</summary>
-        public string InvalidFilterText
+        /// <summary>Whether the edited filter text lets none of the items through.</summary>
+        public bool InvalidFilterText
         {
             get { return m_FilterBox.InvalidFilterText; }
             set { m_FilterBox.InvalidFilterText = value; }
@@ -307,13 +304,17 @@ namespace Mivotor.Common.Controls
         /// <summary>Raised once the editing ended with a new filter text (the filter box holds it).</summary>
         public event EventHandler<EventArgs> FilterChanged;
 
-        /// <summary>Shows the text box over the filter box in the item's list box.</summary>
-        public void ShowParameterValueEditControl()
+        /// <summary>Shows the text box over the filter box in the list box that shows the item.</summary>
+        public void ShowParameterValueEditControl(RichListBox owner)
         {
-            RichListBox owner = m_Item.Owner;
             if (owner == null || m_TextBox != null)
                 return;
+            int index = owner.Items.IndexOf(m_Item);
+            if (index < 0)
+                return;
+            Rectangle itemBounds = owner.GetItemRectangle(index);
             Rectangle bounds = m_FilterBox.DrawRectangle;
+            bounds.Offset(itemBounds.Location);
             m_TextBox = new TextBox
             {
                 Text = m_FilterBox.Text ?? string.Empty,

@@ -7,8 +7,8 @@ namespace Mivotor.Common.Controls
 {
     /// <summary>
     /// A list box whose items measure, draw and handle clicks themselves (<see cref="RichListBoxItem"/>).
-    /// A click on an item is handed to it, with the item control (for example a button at its end)
-    /// under the mouse pointer.
+    /// Mouse presses, releases and clicks on an item are handed to it, with the item control (for example
+    /// a button at its end) under the mouse pointer (RichListBox.Navigation.cs).
     /// </summary>
     public partial class RichListBox : ListBox
     {
@@ -44,20 +44,6 @@ namespace Mivotor.Common.Controls
             item.DrawItem(e);
         }
 
-        protected override void OnMouseClick(MouseEventArgs e)
-        {
-            base.OnMouseClick(e);
-            int index = IndexFromPoint(e.Location);
-            var item = ItemAt(index);
-            if (item == null)
-                return;
-            Rectangle bounds = GetItemRectangle(index);
-            RichListBoxItemControl control = item.ControlAt(bounds, e.Location);
-            if (control != null && !control.Enabled)
-                return;
-            item.RaiseItemClicked(new RichListBoxItemEventArgs(item, control));
-        }
-
         private RichListBoxItem ItemAt(int index)
         {
             if (index < 0 || index >= Items.Count)
@@ -85,15 +71,12 @@ namespace Mivotor.Common.Controls
         {
         }
 
-        /// <summary>The list box showing the item (set once it measures or draws it).</summary>
-        public RichListBox Owner { get; internal set; }
+        /// <summary>The list box showing the item (set when it is added to the list box's items).</summary>
+        public RichListBox Owner { get; set; }
 
         public virtual string Text { get; set; }
 
         public virtual Image Image { get; set; }
-
-        /// <summary>Whether the item is drawn as selected (the list box's selection is the owner's to follow).</summary>
-        public bool Selected { get; set; }
 
         /// <summary>The controls at the end of the item, in the order they stand.</summary>
         public IList<RichListBoxItemControl> TailControls
@@ -104,7 +87,7 @@ namespace Mivotor.Common.Controls
         /// <summary>Sets the item's height from its text, image and controls.</summary>
         public virtual void MeasureItem(MeasureItemEventArgs e)
         {
-            Font font = Owner != null ? Owner.Font : Control.DefaultFont;
+            Font font = Font ?? (Owner != null ? Owner.Font : Control.DefaultFont);
             int height = TextRenderer.MeasureText(e.Graphics, Text ?? string.Empty, font).Height;
             if (Image != null)
                 height = Math.Max(height, Image.Height);
@@ -122,9 +105,11 @@ namespace Mivotor.Common.Controls
             DrawItemBackground(e);
             DrawItemForeground(e);
             foreach (var pair in TailControlBounds(e.Bounds))
+            {
+                pair.Key.DrawRectangle = new Rectangle(pair.Value.X - e.Bounds.X, pair.Value.Y - e.Bounds.Y, pair.Value.Width, pair.Value.Height);
                 pair.Key.Draw(e.Graphics, pair.Value);
-            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus)
-                e.DrawFocusRectangle();
+            }
+            DrawFocus(e);
         }
 
         /// <summary>Fills the item's bounds (the highlight color while selected).</summary>
@@ -136,7 +121,7 @@ namespace Mivotor.Common.Controls
                 e.Graphics.FillRectangle(brush, e.Bounds);
         }
 
-        /// <summary>Draws the image and the text, from the left margin on.</summary>
+        /// <summary>Draws the image and the text, from the left margin on (the text left of the tail controls).</summary>
         protected virtual void DrawItemForeground(DrawItemEventArgs e)
         {
             int left = e.Bounds.Left + LeftMargin;
@@ -151,11 +136,8 @@ namespace Mivotor.Common.Controls
             {
                 RecentImageLocation = Rectangle.Empty;
             }
-            bool selected = Selected || (e.State & DrawItemState.Selected) == DrawItemState.Selected;
-            Color fore = selected ? SystemColors.HighlightText : (Owner != null ? Owner.ForeColor : SystemColors.WindowText);
-            var textBounds = Rectangle.FromLTRB(left, e.Bounds.Top, Math.Max(left, e.Bounds.Right - Padding), e.Bounds.Bottom);
-            TextRenderer.DrawText(e.Graphics, Text ?? string.Empty, e.Font ?? Control.DefaultFont, textBounds, fore,
-                TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+            Font font = Font ?? e.Font ?? Control.DefaultFont;
+            DrawItemText(e, Text, left, e.Bounds.Top + (e.Bounds.Height - font.Height) / 2);
         }
 
         /// <summary>The space left of the item's image and text.</summary>
@@ -175,9 +157,13 @@ namespace Mivotor.Common.Controls
                 Owner.InvalidateItem(this);
         }
 
-        /// <summary>Handles a click on the item or one of its controls; the list box selects the item itself.</summary>
+        /// <summary>
+        /// Handles a mouse action on the item or one of its controls, then raises <see cref="ButtonClicked"/>;
+        /// the list box selects the item itself.
+        /// </summary>
         protected virtual void OnItemClicked(RichListBoxItemEventArgs e)
         {
+            RaiseButtonClicked(e);
         }
 
         internal void RaiseItemClicked(RichListBoxItemEventArgs e)
@@ -227,33 +213,6 @@ namespace Mivotor.Common.Controls
     /// </summary>
     public class OutlookStyleRichListBoxItem : RichListBoxItem
     {
-        public override void DrawItem(DrawItemEventArgs e)
-        {
-            Rectangle bounds = e.Bounds;
-            bool selected = Selected || (e.State & DrawItemState.Selected) == DrawItemState.Selected;
-            Color back = selected ? SystemColors.Highlight : (Owner != null ? Owner.BackColor : SystemColors.Window);
-            Color fore = selected ? SystemColors.HighlightText : (Owner != null ? Owner.ForeColor : SystemColors.WindowText);
-            using (var brush = new SolidBrush(back))
-                e.Graphics.FillRectangle(brush, bounds);
-
-            int left = bounds.Left + Padding;
-            if (Image != null)
-            {
-                e.Graphics.DrawImage(Image, left, bounds.Top + (bounds.Height - Image.Height) / 2, Image.Width, Image.Height);
-                left += Image.Width + Padding;
-            }
-            int right = bounds.Right - Padding;
-            foreach (var pair in TailControlBounds(bounds))
-            {
-                pair.Key.Draw(e.Graphics, pair.Value);
-                right = pair.Value.Left - Padding;
-            }
-            var textBounds = Rectangle.FromLTRB(left, bounds.Top, Math.Max(left, right), bounds.Bottom);
-            TextRenderer.DrawText(e.Graphics, Text ?? string.Empty, e.Font ?? Control.DefaultFont, textBounds, fore,
-                TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
-            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus)
-                e.DrawFocusRectangle();
-        }
     }
 
     /// <summary>A control drawn inside a rich list box item.</summary>
@@ -266,20 +225,39 @@ namespace Mivotor.Common.Controls
 
         public bool Enabled { get; set; }
 
+        /// <summary>Whether the mouse pointer is over the control.</summary>
+        public bool Hovered { get; set; }
+
+        /// <summary>The text shown while the mouse pointer rests on the control.</summary>
+        public string ToolTipText { get; set; }
+
+        /// <summary>Where the control was drawn last, relative to its item's top left corner.</summary>
+        public Rectangle DrawRectangle { get; internal set; }
+
         public abstract Size Size { get; }
 
         public abstract void Draw(Graphics graphics, Rectangle bounds);
     }
 
-    /// <summary>A button of an item, drawn as its image (its disabled image while disabled).</summary>
+    /// <summary>
+    /// A button of an item, drawn as its image (its disabled image while disabled), framed while the
+    /// mouse pointer is over it.
+    /// </summary>
     public class RichListBoxItemButton : RichListBoxItemControl
     {
-        public RichListBoxItemButton(Image image)
+        protected int m_Width;
+        protected int m_Height;
+
+        public RichListBoxItemButton()
         {
-            Image = image;
         }
 
-        public Image Image { get; set; }
+        public RichListBoxItemButton(Image image)
+        {
+            EnabledImage = image;
+        }
+
+        public Image EnabledImage { get; set; }
 
         public Image DisabledImage { get; set; }
 
@@ -287,34 +265,94 @@ namespace Mivotor.Common.Controls
 
         public Color FrameColorHovered { get; set; }
 
+        /// <summary>The button's width (set: a fixed width; otherwise its image's).</summary>
+        public int Width
+        {
+            get { return Size.Width; }
+            set { m_Width = value; }
+        }
+
+        /// <summary>The button's height (set: a fixed height; otherwise its image's).</summary>
+        public int Height
+        {
+            get { return Size.Height; }
+            set { m_Height = value; }
+        }
+
         public override Size Size
         {
             get
             {
-                var image = Image ?? DisabledImage;
-                return image != null ? new Size(image.Width + 4, image.Height + 4) : new Size(20, 20);
+                var image = EnabledImage ?? DisabledImage;
+                Size size = image != null ? new Size(image.Width + 4, image.Height + 4) : new Size(20, 20);
+                return new Size(m_Width > 0 ? m_Width : size.Width, m_Height > 0 ? m_Height : size.Height);
             }
         }
 
         public override void Draw(Graphics graphics, Rectangle bounds)
         {
-            var image = Enabled ? Image : (DisabledImage ?? Image);
+            if (Enabled && Hovered)
+                DrawFrame(graphics, bounds, BackgroundColorHovered, FrameColorHovered);
+            var image = Enabled ? EnabledImage : (DisabledImage ?? EnabledImage);
             if (image != null)
                 graphics.DrawImage(image, bounds.Left + (bounds.Width - image.Width) / 2, bounds.Top + (bounds.Height - image.Height) / 2, image.Width, image.Height);
         }
+
+        /// <summary>Fills the bounds with a background color and draws a frame around them (empty colors draw nothing).</summary>
+        protected static void DrawFrame(Graphics graphics, Rectangle bounds, Color background, Color frame)
+        {
+            if (!background.IsEmpty && background.A > 0)
+            {
+                using (var brush = new SolidBrush(background))
+                    graphics.FillRectangle(brush, bounds);
+            }
+            if (!frame.IsEmpty && frame.A > 0)
+            {
+                using (var pen = new Pen(frame))
+                    graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+            }
+        }
     }
 
-    /// <summary>A click on a rich list box item: the item and the control of it under the pointer (null for the item itself).</summary>
+    /// <summary>
+    /// An action on a rich list box item: what happened (<see cref="Action"/>), the item, the control of it
+    /// under the pointer (null for the item itself) and the mouse event (its location relative to the
+    /// item's top left corner; null for actions not made with the mouse).
+    /// </summary>
     public class RichListBoxItemEventArgs : EventArgs
     {
+        /// <summary>What was done to an item.</summary>
+        public enum ActionType
+        {
+            /// <summary>A mouse button was pressed on the item (or on one of its controls).</summary>
+            MouseDown,
+            /// <summary>A mouse button was released on the item it was pressed on.</summary>
+            MouseUp,
+            /// <summary>The item itself was clicked (not one of its enabled controls).</summary>
+            Click,
+            /// <summary>One of the item's enabled controls was clicked (<see cref="Control"/>).</summary>
+            ButtonClick,
+        }
+
         public RichListBoxItemEventArgs(RichListBoxItem item, RichListBoxItemControl control)
+            : this(item, control, ActionType.Click, null)
+        {
+        }
+
+        public RichListBoxItemEventArgs(RichListBoxItem item, RichListBoxItemControl control, ActionType action, MouseEventArgs mouse)
         {
             Item = item;
             Control = control;
+            Action = action;
+            Mouse = mouse;
         }
 
         public RichListBoxItem Item { get; private set; }
 
         public RichListBoxItemControl Control { get; private set; }
+
+        public ActionType Action { get; private set; }
+
+        public MouseEventArgs Mouse { get; private set; }
     }
 }

@@ -197,9 +197,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			if (m_AddChannelNavigatorItem != null)
 			{
-				// The add-channel item is reused across reloads. Its ListBox is reset before it is
+				// The add-channel item is reused across reloads. Its owner (the list box) is reset before it is
 				// added again, and it always comes after the channel items.
-				m_AddChannelNavigatorItem.ListBox = null;
+				m_AddChannelNavigatorItem.Owner = null;
 				m_AddChannelNavigatorItem.Font = ItemFont;
 				SubItems.Add(m_AddChannelNavigatorItem);
 			}
@@ -247,12 +247,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		void ReloadAllChannelItems()
 		{
 			// preserve scroll position
-			var topIndex = ListBox != null ? ListBox.TopIndex : 0;
+			var topIndex = Owner != null ? Owner.TopIndex : 0;
 			CloseGroup();
 			LoadChannelItems();
 			OpenGroup();
-			if (ListBox != null)
-				ListBox.TopIndex = topIndex;
+			if (Owner != null)
+				Owner.TopIndex = topIndex;
 		}
 
 		void SyncWithContext()
@@ -277,7 +277,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			base.OnItemClicked(e);
 
-			if (e.Action == RichListBoxItemEventArgs.ActionType.MouseLeftClick &&
+			if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick &&
 			    m_FilterBox != null &&
 			    e.Control == m_FilterBox)
 			{
@@ -311,7 +311,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				m_FilterTextBoxInplaceEditor = new FilterTextBoxInplaceEditor(filterBox, this);
 				m_FilterTextBoxInplaceEditor.FilterChanged += m_FilterTextBoxInplaceEditor_FilterChanged;
 			}
-			m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(ListBox);                                                                 
+			m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(Owner);                                                                 
 		}
 		protected override void Dispose(bool disposing)
 		{

@@ -300,12 +300,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// The scroll position is captured before the rebuild and restored in the finally
 			// block, so that reloading after a filter, channel or sample change does not jump the
 			// list back to the top.
-			int topIndex = ListBox != null ? ListBox.TopIndex : 0;
+			int topIndex = Owner != null ? Owner.TopIndex : 0;
 
 			try
 			{
-				if (ListBox != null)
-					ListBox.BeginUpdate();
+				if (Owner != null)
+					Owner.BeginUpdate();
 
 				// The group is closed before the sub-items are replaced and reopened afterwards,
 				// so the list box shows the new items instead of stale rows from the old set.
@@ -321,12 +321,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			finally
 			{
-				if (ListBox != null)
+				if (Owner != null)
 				{
-					ListBox.EndUpdate();
+					Owner.EndUpdate();
 					// TopIndex is set after EndUpdate so the restored scroll position applies to
 					// the rebuilt rows.
-					ListBox.TopIndex = topIndex;
+					Owner.TopIndex = topIndex;
 				}
 			}
 		}
@@ -573,7 +573,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 	    {
             // Results can arrive after the navigator has been disposed or detached from its list
             // box. In that case they are discarded.
-            if (IsDisposed || ListBox == null)
+            if (IsDisposed || Owner == null)
 		        return; // The item may not exist anymore, so abort updating it
 
 		    if (m_ComponentItemLookupCache == null)
@@ -759,7 +759,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             base.OnItemClicked(e);
 
             // click on the filter textbox?
-            if (e.Action == RichListBoxItemEventArgs.ActionType.MouseClick && m_FilterBox != null && e.Control == m_FilterBox)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick && m_FilterBox != null && e.Control == m_FilterBox)
             {
                 // reset filter if filter symbol in filter textbox was clicked
                 if (m_FilterBox.PositionInsideFilterIcon(e.Mouse.Location) && !string.IsNullOrEmpty(FilterString))
@@ -795,7 +795,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 m_FilterTextBoxInplaceEditor = new FilterTextBoxInplaceEditor(filterBox, this);
                 m_FilterTextBoxInplaceEditor.FilterChanged += m_FilterTextBoxInplaceEditor_FilterChanged;
             }
-            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(ListBox);
+            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(Owner);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			ComponentData = componentData;
 			Text = componentData.Name;
 			Image = componentData.IdentificationStatus.ToImage();
-			ToolTipText = componentData.StatusDescription;
+			ToolTip = componentData.StatusDescription;
 
 			// Without an overlay button, Ctrl, Shift and Space handling and the overlay menu entry
 			// are all turned off for this item.
@@ -194,7 +194,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				Invalidate();
 			}
 
-			ToolTipText = ComponentData.StatusDescription;
+			ToolTip = ComponentData.StatusDescription;
 		}
 
 		#endregion Public Methods

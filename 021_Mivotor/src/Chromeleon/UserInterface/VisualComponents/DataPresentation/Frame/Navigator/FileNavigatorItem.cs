@@ -492,7 +492,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // preference with pending modifications are assigned without asking.
             if (!(FileData is ExternalFileData) && preferredItem != null && preferredItem.Parent != FileData.DataItem.Parent && !DataTransactionContext.ContainsModifications(preferredItem)) {
                 // Defaults to No, so a stray Enter keeps the existing preference.
-                if (MessageBox.Show(Parent.ListBox, message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No) {
+                if (MessageBox.Show(Parent.Owner, message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No) {
                     return false;
                 }
             }

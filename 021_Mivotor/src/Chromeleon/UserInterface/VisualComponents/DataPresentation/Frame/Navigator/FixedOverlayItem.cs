@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     {
                         // Marks the entry as unavailable so later reads skip the cache lookup.
                         m_OverlayItemExists = false;
-                        ToolTipText = ex.Message;
+                        ToolTip = ex.Message;
                     }
                 }
                 return null;
@@ -125,13 +125,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                             // The injection exists but lacks this channel; the row is treated as
                             // unavailable and the tooltip names the missing channel.
                             m_OverlayItemExists = false;
-                            ToolTipText = String.Format(Resources.ERROR_CHANNEL_NOT_AVAILABLE, channelName, injection);
+                            ToolTip = String.Format(Resources.ERROR_CHANNEL_NOT_AVAILABLE, channelName, injection);
                         }
                     }
                     catch (Exception ex)
                     {
                         m_OverlayItemExists = false;
-                        ToolTipText = ex.Message;
+                        ToolTip = ex.Message;
                     }
                 }
                 return null;
@@ -289,7 +289,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             switch (e.Action)
             {
                 // Handle tail control clicks
-                case RichListBoxItemEventArgs.ActionType.TailControlAction:
+                case RichListBoxItemEventArgs.ActionType.ButtonClick:
                     if (e.Control == m_RemoveButton)
                     {
                         RemoveFromList();
@@ -300,7 +300,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     }
                     break;
                 // Handle item clicks
-                case RichListBoxItemEventArgs.ActionType.ClickAction:
+                case RichListBoxItemEventArgs.ActionType.Click:
                     // Ctrl+click toggles the overlay instead of opening the injection.
                     if (Keyboard.IsControlKeyPressed && m_OverlayButton != null)
                     {
@@ -455,12 +455,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     if (chrom != null)
                     {
                         var sig = chrom.Parent as ISignal;
-                        if (sig != null) ToolTipText = sig.ToString();
+                        if (sig != null) ToolTip = sig.ToString();
                     }
                 }
                 else
                 {
-                    ToolTipText = injection.ToString();
+                    ToolTip = injection.ToString();
                 }
             }
 

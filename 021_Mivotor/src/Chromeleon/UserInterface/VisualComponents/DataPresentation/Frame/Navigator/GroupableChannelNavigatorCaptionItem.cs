@@ -373,7 +373,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // A rebuild replaces all sub-items. The open state and the scroll position are
             // captured first and restored afterwards, so the list does not jump or collapse on
             // every refresh.
-            int scrollOffset = ListBox != null ? ListBox.TopIndex : 0;
+            int scrollOffset = Owner != null ? Owner.TopIndex : 0;
 
             bool wasOpen = IsGroupOpen;
             if (wasOpen)
@@ -388,9 +388,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 OpenGroup();
             }
 
-            if (ListBox != null)
+            if (Owner != null)
             {
-                ListBox.TopIndex = scrollOffset;
+                Owner.TopIndex = scrollOffset;
             }
         }
 
@@ -481,7 +481,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 m_FilterTextBoxInplaceEditor = new FilterTextBoxInplaceEditor(filterBox, this);
                 m_FilterTextBoxInplaceEditor.FilterChanged += new System.EventHandler<System.EventArgs>(m_FilterTextBoxInplaceEditor_FilterChanged);
             }
-            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(ListBox);
+            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(Owner);
         }
 
         void ShowGroupButtonDropDownMenu()
@@ -492,11 +492,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             // The menu is placed just below the group button, using coordinates relative to the
             // list box. Both the item row and the button's draw rectangle offset are added.
-            int itemIndex = base.ListBox.Items.IndexOf(this);
-            Rectangle itemBounds = ListBox.GetItemRectangle(itemIndex);
+            int itemIndex = base.Owner.Items.IndexOf(this);
+            Rectangle itemBounds = Owner.GetItemRectangle(itemIndex);
             Rectangle controlBounds = m_GroupButton.DrawRectangle;
             GroupButtonDropDownMenu.Show(
-                ListBox,
+                Owner,
                 new Point(itemBounds.X + controlBounds.X, itemBounds.Y + controlBounds.Y + controlBounds.Height),
                 ToolStripDropDownDirection.BelowRight);
         }

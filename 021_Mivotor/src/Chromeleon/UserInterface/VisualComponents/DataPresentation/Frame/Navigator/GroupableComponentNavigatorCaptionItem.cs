@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		protected override void OnItemClicked(RichListBoxItemEventArgs e) {
 			base.OnItemClicked(e);
 
-			if (e.Action == RichListBoxItemEventArgs.ActionType.MouseClick && m_GroupButton != null && e.Control == m_GroupButton) {
+			if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick && m_GroupButton != null && e.Control == m_GroupButton) {
 				if (m_GroupButton.PositionIsInsideSplitButton(e.Mouse.Location)) {
 					ShowGroupButtonDropDownMenu();
 				} else {
@@ -217,10 +217,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			// The menu is anchored to the button's drawn rectangle offset by the caption's row
 			// rectangle, so it opens right below the button.
-			var captionIndex = ListBox.Items.IndexOf(this);
-			var captionRect = ListBox.GetItemRectangle(captionIndex);
+			var captionIndex = Owner.Items.IndexOf(this);
+			var captionRect = Owner.GetItemRectangle(captionIndex);
 			var buttonRect = m_GroupButton.DrawRectangle;
-			GroupButtonDropDownMenu.Show(ListBox, new Point(captionRect.X + buttonRect.X, captionRect.Y + buttonRect.Y + buttonRect.Height), ToolStripDropDownDirection.BelowRight);
+			GroupButtonDropDownMenu.Show(Owner, new Point(captionRect.X + buttonRect.X, captionRect.Y + buttonRect.Y + buttonRect.Height), ToolStripDropDownDirection.BelowRight);
 		}
 
 		public ContextMenuStrip GroupButtonDropDownMenu {
@@ -280,8 +280,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		/// </summary>
 		private void RegroupAllComponentItems() {
 			try {
-				if (ListBox != null) {
-					ListBox.BeginUpdate();
+				if (Owner != null) {
+					Owner.BeginUpdate();
 				}
 				// The component data is copied out before ClearAndDisposeSubItems disposes the
 				// items that hold it.
@@ -305,8 +305,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					OpenGroup();
 				}
 			} finally {
-				if (ListBox != null) {
-					ListBox.EndUpdate();
+				if (Owner != null) {
+					Owner.EndUpdate();
 				}
 			}
 		}
@@ -316,12 +316,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		/// grouping by status, moves the item to the caption for its new status.
 		/// </summary>
 		protected override void RegroupComponentIdentificationStatus(ComponentNavigatorItem componentItem) {
-			if (ListBox != null && !this.ListBox.IsDisposed && this.ListBox.IsHandleCreated) {
+			if (Owner != null && !this.Owner.IsDisposed && this.Owner.IsHandleCreated) {
 				// redraw parent of this item
-				var localIndex = ListBox.Items.IndexOf(this);
+				var localIndex = Owner.Items.IndexOf(this);
 				if (localIndex >= 0) {
-					using (var graphics = ListBox.CreateGraphics()) {
-						int closedItemCount = DrawScoringProgress(graphics, ListBox.GetItemRectangle(localIndex));
+					using (var graphics = Owner.CreateGraphics()) {
+						int closedItemCount = DrawScoringProgress(graphics, Owner.GetItemRectangle(localIndex));
 						// A count of exactly 1 is treated as the last pending item, so the whole
 						// caption is invalidated.
 						if (closedItemCount == 1) {
@@ -354,7 +354,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// it.
 					if (IsGroupOpen && parent.SubItems.Count == 0) {
 						try {
-							ListBox.BeginUpdate();
+							Owner.BeginUpdate();
 							CloseGroup();
 							SubItems.Remove(parent);
 							var disposable = parent as IDisposable;
@@ -363,7 +363,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 							}
 							OpenGroup();
 						} finally {
-							ListBox.EndUpdate();
+							Owner.EndUpdate();
 						}
 					}
 				}

@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 }
                 // The scroll position is kept across the rebuild so the list does not jump to the
                 // top.
-                var topIndex = ListBox == null ? 0 : ListBox.TopIndex;
+                var topIndex = Owner == null ? 0 : Owner.TopIndex;
 
                 var wasOpen = IsGroupOpen;
                 if (wasOpen) CloseGroup();
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 LoadInjectionItems(group);
 
                 if (wasOpen) OpenGroup();
-                if (ListBox != null) ListBox.TopIndex = topIndex;
+                if (Owner != null) Owner.TopIndex = topIndex;
             }
         }
 

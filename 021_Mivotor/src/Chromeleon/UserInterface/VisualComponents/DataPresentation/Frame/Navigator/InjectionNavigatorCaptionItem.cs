@@ -263,7 +263,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             // The group is closed while sub-items are replaced and reopened afterwards, and the
             // scroll position is restored, so the list does not jump or show half-updated rows.
-            var firstShownIndex = ListBox != null ? ListBox.TopIndex : 0;
+            var firstShownIndex = Owner != null ? Owner.TopIndex : 0;
             var oldIsGroupOpen = IsGroupOpen;
             IsGroupOpen = false;
 
@@ -274,9 +274,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
 
             IsGroupOpen = oldIsGroupOpen;
-            if (ListBox != null)
+            if (Owner != null)
             {
-                ListBox.TopIndex = firstShownIndex;
+                Owner.TopIndex = firstShownIndex;
             }
         }
 
@@ -467,7 +467,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             base.OnItemClicked(e);
 
-            if (e.Action == RichListBoxItemEventArgs.ActionType.RightHeaderClicked
+            if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick
                 && m_FilterBox != null && e.Control == m_FilterBox)
             {
                 // A click on the filter icon clears the filter only when one is set; otherwise,
@@ -499,7 +499,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 m_FilterTextBoxInplaceEditor.FilterChanged += m_FilterTextBoxInplaceEditor_FilterChanged;
             }
 
-            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(ListBox);
+            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(Owner);
         } 
 
         private class InjectionDataComparer : IComparer<InjectionData>

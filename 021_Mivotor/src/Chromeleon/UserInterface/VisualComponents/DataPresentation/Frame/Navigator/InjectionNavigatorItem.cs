@@ -980,7 +980,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             base.OnItemClicked(e);
 
-            if (e.Action == RichListBoxItemEventArgs.ActionType.ClickOnControl)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick)
             {
                 if (SaveButton != null && e.Control == SaveButton)
                 {
@@ -1016,7 +1016,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
 
             // Note, the button itself eats both key and mouse events and passes them to parent.
-            else if (e.Action == RichListBoxItemEventArgs.ActionType.ClickOnItem)
+            else if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
             {
                 // Ctrl adds or removes a temporary hint, Shift overlays a range from the current
                 // injection, and a plain click opens the injection; the modifiers are ignored
@@ -1196,7 +1196,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // Frame callbacks come from the image animator, so they can still fire after the item
             // is disposed, detached from its list box or no longer running; in that case the
             // animation is stopped instead of repainting.
-            if (IsDisposed || m_ReloadProgressImage == null || IsRunning == false || ListBox == null)
+            if (IsDisposed || m_ReloadProgressImage == null || IsRunning == false || Owner == null)
             {
                 if (m_ReloadProgressImage != null)
                 {

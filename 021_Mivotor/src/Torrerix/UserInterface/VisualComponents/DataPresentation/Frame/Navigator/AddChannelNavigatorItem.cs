@@ -67,13 +67,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			// The button's DrawRectangle is relative to this item, so the item's rectangle in the
 			// list box is added to place the menu just below the button.
-			int index = ListBox.Items.IndexOf(this);
-			var bounds = ListBox.GetItemRectangle(index);
+			int index = Owner.Items.IndexOf(this);
+			var bounds = Owner.GetItemRectangle(index);
 
 			var drawRectangle = m_AddChannelButton.DrawRectangle;
 
 			DropDownMenu.Show(
-				ListBox,
+				Owner,
 				new Point(
 					bounds.X + drawRectangle.X,
 					bounds.Y + drawRectangle.Y + drawRectangle.Height),

@@ -275,13 +275,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         if (itemData.LoadingState == ExternalObjectLoadingState.Loaded)
         {
           item.Image = itemData.Image;
-          item.ToolTipText = itemData.ToolTip;
+          item.ToolTip = itemData.ToolTip;
           item.Invalidate();
         }
         else
         {
           item.Image = ImageHelper.CreateImageOverlay(itemData.Image, Resources.NotAvailable_8x8);
-          item.ToolTipText = itemData.ExternalObjectUrl + " is currently not available";
+          item.ToolTip = itemData.ExternalObjectUrl + " is currently not available";
           item.Invalidate();
         }
       }
@@ -338,9 +338,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       try
       {
-        if (ListBox != null)
+        if (Owner != null)
         {
-          ListBox.BeginUpdate();
+          Owner.BeginUpdate();
         }
 
         List<FileData> dataList = GetAllDataItems();
@@ -381,7 +381,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
           // The top index is read before adding and removing sub items so the scroll position can
           // be put back afterwards.
-          int topIndex = ListBox != null ? ListBox.TopIndex : 0;
+          int topIndex = Owner != null ? Owner.TopIndex : 0;
 
           // Create new controls for items not contained in the list
           AddDataItemsAsSubItems(dataList, currentItem);
@@ -399,7 +399,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           }
 
           int newCount = SubItems.Count;
-          if (ListBox != null)
+          if (Owner != null)
           {
             bool isGroupOpen = IsGroupOpen;
             // An empty group is closed; a group that goes from no entries to some entries is
@@ -415,16 +415,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // This invalidates the top index, we must set it after this.
             CloseGroup();
             IsGroupOpen = isGroupOpen;
-            ListBox.TopIndex = topIndex;
+            Owner.TopIndex = topIndex;
           }
         }
       }
       finally
       {
-        if (ListBox != null)
+        if (Owner != null)
         {
-          ListBox.EndUpdate();
-          ListBox.Refresh();
+          Owner.EndUpdate();
+          Owner.Refresh();
         }
       }
     }
@@ -461,8 +461,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         // But RichListBox.RemoveItem is declared as public new method (where "new" means "hides the inherited members")
         // and hides also the RichListBoxItem.Remove method that must be called in that case. Hence, to simplify
         // keep the UpdateWindowMode presently always UpdateWindowMode.AutoRepaint and avoid surprises we will call
-        // ListBox.Items directly.
-        ListBox.Items.Remove(subItemToRemove);
+        // Owner.Items directly.
+        Owner.Items.Remove(subItemToRemove);
       }
     }
 
@@ -699,7 +699,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         FileNavigatorItem item = CreateFileNavigatorItem(Environment, fileData, m_ChildrenHaveSaveButtons, m_DataItems, this);
         item.Font = ItemFont;
         item.Selected = (fileData.DataItem == currentDataItem);
-        item.ToolTipText = fileData.ToolTip;
+        item.ToolTip = fileData.ToolTip;
 
         // UpdateItemState re-reads the current and preferred items for every new sub item, though
         // the selection was already set just above from currentDataItem.

@@ -398,7 +398,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					m_ChildrenHaveSaveButtons, m_DataItems, null);
 				item.Font = ItemFont;
 				item.Selected = ReferenceEquals(oItem.DataItem, currentDataItem);
-				item.ToolTipText = oItem.ToolTip;
+				item.ToolTip = oItem.ToolTip;
 
 				m_ParentList.Items.Add(item);
 

@@ -180,7 +180,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         protected override void OnItemClicked(RichListBoxItemEventArgs e)
         {
-            if (e.Action == RichListBoxItemEventArgs.ActionType.LeftClick)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
             {
                 this.OnRunTask();
             }
@@ -209,15 +209,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             // The ListBox can disappear from us without warning. Handle this situation gracefully.
             //
-            if (this.ListBox == null)
+            if (this.Owner == null)
             {
                 return;
             }
 
             // The row is as wide as the list's client area, so the whole width responds to clicks.
-            e.ItemWidth = ListBox.ClientSize.Width;
+            e.ItemWidth = Owner.ClientSize.Width;
 
-            var font = ListBox.Font;
+            var font = Owner.Font;
             if (Font != null)
             {
                 font = Font;
