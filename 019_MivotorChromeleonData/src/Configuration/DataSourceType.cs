@@ -20,6 +20,11 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		/// </summary>
 		ExternalServer,
 
+		///<summary>
+		/// A backup archive registered as a data source: it can be read, but nothing is restored into it.
+		///</summary>
+		BackupFile,
+
 		// The names the data item code uses for the two kinds.
 		Chromeleon7 = Chromeleon7Database,
 		Chromeleon7DataVault = Chromeleon7Database,
@@ -30,6 +35,11 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		Legacy = Chromeleon6Legacy,
 		Local = Chromeleon6Legacy,
 		FileSystem = Chromeleon6Legacy,
-		FileDataSource = Chromeleon6Legacy
+		FileDataSource = Chromeleon6Legacy,
+
+		///<summary>
+		/// The data an instrument keeps itself: a client reads it, but saves nothing into it.
+		///</summary>
+		Instrument = 4
 	}
 }

@@ -109,6 +109,8 @@ namespace Mivotor.Chromeleon.Data.Common
         InjectionDirectory = 60,
         // The folder an instrument keeps its reports in (no vault item has this type).
         InstrumentReportsFolder = 61,
+        // A calculation step below an injection report (no vault item has this type).
+        CalculationStep = 62,
         SequenceDataItem = Sequence,
         /// <summary>Matches no stored item (an IN list that must not be empty).</summary>
         NoIdTypeId = 999,

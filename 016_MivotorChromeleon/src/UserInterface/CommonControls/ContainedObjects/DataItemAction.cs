@@ -26,5 +26,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         TakeOffline,
         [ResourceDescription("CopyAction", typeof(Properties.Resources))]
         Copy,
+        [ResourceDescription("LoadAction", typeof(Properties.Resources))]
+        Load,
+        [ResourceDescription("RestructureAction", typeof(Properties.Resources))]
+        Restructure,
+        [ResourceDescription("PermanentAction", typeof(Properties.Resources))]
+        Permanent,
     }
 }

@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// Concatenates the ids per item without removing duplicates across items, so the same id
         /// may appear several times when several items need it.
         /// </summary>
-        public static IList<string> GetPrivilegeIds(IEnumerable<IDataItem> items)
+        public static IList<string> GetPrivilegeIds(this IEnumerable<IDataItem> items)
         {
             List<string> ids = new List<string>();
             foreach (IDataItem item in items)
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// Builds the privilege ids needed to save one item. The result holds at most one lock or
         /// unlock id and one operation id; ids are not repeated within one item.
         /// </summary>
-        public static IList<string> GetPrivilegeIds(IDataItem item)
+        public static IList<string> GetPrivilegeIds(this IDataItem item)
         {
             List<string> ids = new List<string>();
             // add privilege to lock or unlock sequence
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 ItemPropertyCategories changedProperties = sequence.ChangedPropertiesCategories;
                 // Locking is a flag in the changed categories, so it is tested by masking; other
                 // flags may be set alongside it.
-                bool isLockChanged = (changedProperties & ItemPropertyCategories.Locking) == ItemPropertyCategories.Locking;
+                bool isLockChanged = (changedProperties & ItemPropertyCategories.Locked) == ItemPropertyCategories.Locked;
                 if (isLockChanged)
                 {
                     string lockOrUnlockId = sequence.Locked ? "LockSequence" : "UnlockSequence";
@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     // Just locking a sequences requires just privilege to lock or unlock sequence
                     // No need to check any other since logical it changes only lock information
                     // See issue ChW-19395
-                    bool onlyLockChanged = changedProperties == ItemPropertyCategories.Locking;
+                    bool onlyLockChanged = changedProperties == ItemPropertyCategories.Locked;
                     // Equality, not masking: the early return happens only when locking is the
                     // sole changed category, otherwise the operation privilege is added as well.
                     if (onlyLockChanged)
@@ -215,7 +215,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             return ids;
         }                
 
-        public static IList<string> GetPrivilegedActionIds(IEnumerable<IDataItem> items)
+        public static IList<string> GetPrivilegedActionIds(this IEnumerable<IDataItem> items)
         {
            List<string> ids = new List<string>();
            foreach (IDataItem item in items)
@@ -229,7 +229,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// Maps the operation on a PDF attachment or an injection to a privileged action id; every
         /// other item type or operation gives an empty list.
         /// </summary>
-        public static IList<string> GetPrivilegedActionIds(IDataItem item)
+        public static IList<string> GetPrivilegedActionIds(this IDataItem item)
         {
            List<string> ids = new List<string>();
            ItemTypeId itemTypeId = item.GetItemTypeId();
@@ -237,33 +237,33 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
            switch (operationType)
            {
               case DataItemOperationType.Created:
-                 if (itemTypeId == ItemTypeId.icIIPDF)
+                 if (itemTypeId == ItemTypeId.AssociatedFile)
                  {
                     ids.Add(Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions.Attachment.Add);
                  }
                   break;
               case DataItemOperationType.Modified:
-                  if (itemTypeId == ItemTypeId.icIInjection)
+                  if (itemTypeId == ItemTypeId.Injection)
                   {
                       ids.Add(Common.UserManagement.Core.PrivilegedActions.Injection.Modify);
                   }
                   break;
               case DataItemOperationType.Deleted:
-                 if (itemTypeId == ItemTypeId.icIIPDF)
+                 if (itemTypeId == ItemTypeId.AssociatedFile)
                  {
                    ids.Add(Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions.Attachment.Delete);
                  }
-                 else if (itemTypeId == ItemTypeId.icIInjection)
+                 else if (itemTypeId == ItemTypeId.Injection)
                  {
                    ids.Add(Common.UserManagement.Core.PrivilegedActions.Injection.Delete);
                  }
                  break;
               case DataItemOperationType.Renamed:
-                 if (itemTypeId == ItemTypeId.icIIPDF)
+                 if (itemTypeId == ItemTypeId.AssociatedFile)
                  {
                    ids.Add(Common.UserManagement.Core.PrivilegedActions.Attachment.Rename);
                  }
-                  else if (itemTypeId == ItemTypeId.icIInjection)
+                  else if (itemTypeId == ItemTypeId.Injection)
                   {
                       ids.Add(Common.UserManagement.Core.PrivilegedActions.Injection.Modify);
                   }
@@ -271,11 +271,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                // Copying an injection is checked as creating an injection, and renaming one as
                // modifying it.
                case DataItemOperationType.Copied:
-                 if (itemTypeId == ItemTypeId.icIIPDF)
+                 if (itemTypeId == ItemTypeId.AssociatedFile)
                  {
                     ids.Add(Common.UserManagement.Core.PrivilegedActions.Attachment.Copy);
                   }
-                  else if (itemTypeId == ItemTypeId.icIInjection)
+                  else if (itemTypeId == ItemTypeId.Injection)
                   {
                       ids.Add(Common.UserManagement.Core.PrivilegedActions.Injection.Create);
                   }
@@ -405,7 +405,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                    // Casts to DataItem, so every deleted item must be a DataItem or an
                    // InvalidCastException is thrown.
                    if ((((DataItem)item).OldParent is IInjection)
-                          && (item.GetItemTypeId() == ItemTypeId.icICalculationStep))
+                          && (item.GetItemTypeId() == ItemTypeId.CalculationStep))
                    {
                        //WFE and Injection Report inherit from IInjection, this means the getter has a side effect in case of WFE as the child of Injection Report
                        //So, we should not request the Creating Injection Privilege when deleting WFE children 

@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				throw new ArgumentNullException("dataItems");
 			}
 
-			LockedDownState lockedDownState = LockedDownState.NoLockedDown;
+			LockedDownState lockedDownState = LockedDownState.None;
 			foreach (IDataItem item in dataItems)
 			{
 				IFolder folder;
@@ -129,7 +129,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				if ((folder = item as IFolder) != null)
 				{
 					lockedDownState = IsFolderLockedDown(folder, action);
-					if (lockedDownState == LockedDownState.NoLockedDown)
+					if (lockedDownState == LockedDownState.None)
 					{
 						lockedDownState = QueryFolderLockedDown(folder, action);
 					}
@@ -140,13 +140,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				}
 
 				// Any locked down, stop scaning
-				if (lockedDownState != LockedDownState.NoLockedDown)
+				if (lockedDownState != LockedDownState.None)
 				{
 					break;
 				}
 			}
 
-			if (lockedDownState == LockedDownState.NoLockedDown)
+			if (lockedDownState == LockedDownState.None)
 			{
 				return new CanPerformResult();
 			}
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			if ((folder = dataItem as IFolder) != null)
 			{
 				lockedDownState = IsFolderLockedDown(folder, action);
-				if (lockedDownState == LockedDownState.NoLockedDown)
+				if (lockedDownState == LockedDownState.None)
 				{
 					lockedDownState = QueryFolderLockedDown(folder, action);
 				}
@@ -185,7 +185,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				lockedDownState = IsDataItemLockedDown(dataItem, action);
 			}
 
-			if (lockedDownState == LockedDownState.NoLockedDown)
+			if (lockedDownState == LockedDownState.None)
 			{
 				return new CanPerformResult();
 			}
@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static LockedDownState IsDataItemLockedDown(IDataItem dataItem, DataItemAction action)
 		{
-			LockedDownState lockedDownState = LockedDownState.NoLockedDown;
+			LockedDownState lockedDownState = LockedDownState.None;
 			if ((action == DataItemAction.Move) ||
 				(action == DataItemAction.Restructure) ||
 				(action == DataItemAction.Permanent) ||
@@ -213,7 +213,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// unmodified.
 					if (contextInfo.Owners.Count > 1 || contextInfo.Owners.Any(owner => IsStudioForm(owner)))
 					{
-						lockedDownState = LockedDownState.Modified;
+						lockedDownState = LockedDownState.InUse;
 					}
 					else if (action != DataItemAction.Rename // allow rename to proceed for modified item
 						&& contextInfo.FrameTxContext.SaveableState.State.HasFlag(ModificationState.Modified)
@@ -224,17 +224,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						// Deleting a modified temporary query is allowed because its pending
 						// changes are simply dropped.
 						if (action != DataItemAction.Delete || query == null || !InjectionQueryHelper.IsTemporaryQuery(query))
-							lockedDownState = LockedDownState.OtherTransaction;
+							lockedDownState = LockedDownState.DataModified;
 					}
 				}
 				else if (ItemCache.TransactionContext.HasTransactionContext(dataItem))
 				{
-					lockedDownState = LockedDownState.Modified;
+					lockedDownState = LockedDownState.InUse;
 				}
 			}
 
 			//If sequence is not be locked down by others, check sequence specific locked down state
-			if (lockedDownState == LockedDownState.NoLockedDown)
+			if (lockedDownState == LockedDownState.None)
 			{
 				ISequence sequence = dataItem as ISequence;
 				if (sequence != null)
@@ -259,7 +259,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static LockedDownState IsFolderLockedDown(IFolder folder, DataItemAction action)
 		{
-			LockedDownState lockedDownState = LockedDownState.NoLockedDown;
+			LockedDownState lockedDownState = LockedDownState.None;
 			if ((action == DataItemAction.Move) ||
 				(action == DataItemAction.Restructure) ||
 				(action == DataItemAction.Permanent) ||
@@ -277,12 +277,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						if (IsDescendantItem(folder, pair.Key))
 						{
 							lockedDownState = IsDataItemLockedDown(pair.Key, action);
-							if (lockedDownState != LockedDownState.NoLockedDown)
+							if (lockedDownState != LockedDownState.None)
 								break;
 						}
 					}
 
-					if (lockedDownState == LockedDownState.NoLockedDown)
+					if (lockedDownState == LockedDownState.None)
 					{
 						// check if any items locked by programmatically transactions
 						foreach (Transaction pending in TransactionHelper.PendingTransactions)
@@ -291,7 +291,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 							Func<IDataItem, bool> isDescendantItem = (item) => IsDescendantItem(folder, item);
 							if (pendings.Any(isDescendantItem))
 							{
-								lockedDownState = LockedDownState.OtherTransaction;
+								lockedDownState = LockedDownState.DataModified;
 								break;
 							}
 						}
@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static LockedDownState QueryFolderLockedDown(IFolder folder, DataItemAction action)
 		{
-			LockedDownState lockedDownState = LockedDownState.NoLockedDown;
+			LockedDownState lockedDownState = LockedDownState.None;
 			// Check if opening/moving/deleting/renaming any update-able sequence-specific object.
 			// Use the DataSource directly to avoid the extra retrievals, this is a very time consuming operation
 			IInjectionQueryDataModel queryModel = new InjectionQueryDataModel(LogicalOperator.And);
@@ -311,31 +311,31 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			if (folder is ISubFolder)
 			{
 				// Move a folder. Should check if any children sequence is updated
-				IInjectionQueryRule parentFolderRule = new InjectionQueryRule(RuleType.Fixed, "seqfolder", ComparisonOperator.Equal);
+				IInjectionQueryRule parentFolderRule = new InjectionQueryRule(RuleType.Sequence, "seqfolder", ComparisonOperator.Equal);
 				string parentFolderValue = folder.Url.ToString().Replace(folder.DataSource.Url.ToString(), String.Empty).TrimStart('/');
 				parentFolderRule.Values.AssignValues(parentFolderValue);
-				IInjectionQueryRule parentFolderRuleChild = new InjectionQueryRule(RuleType.Fixed, "seqfolder", ComparisonOperator.StartWith);
+				IInjectionQueryRule parentFolderRuleChild = new InjectionQueryRule(RuleType.Sequence, "seqfolder", ComparisonOperator.StartsWith);
 				parentFolderRuleChild.Values.AssignValues(parentFolderValue + "/");
 				parentFolderRule.Children.Add(parentFolderRuleChild);
 				queryModel.QueryRules.Add(parentFolderRule);
 			}
 
 			// Check running injections
-			IInjectionQueryRule statusRule = new InjectionQueryRule(RuleType.Dynamic, "injstatus", ComparisonOperator.Equal);
+			IInjectionQueryRule statusRule = new InjectionQueryRule(RuleType.Injection, "injstatus", ComparisonOperator.Equal);
 			statusRule.Values.AssignValues(InjectionStatus.Running);
 
 			// Check downloaded sequences
-			IInjectionQueryRule redirectRule = new InjectionQueryRule(RuleType.Fixed, "seqredirecturl", ComparisonOperator.IsNotEmpty);
+			IInjectionQueryRule redirectRule = new InjectionQueryRule(RuleType.Sequence, "seqredirecturl", ComparisonOperator.NotEmpty);
 			statusRule.Children.Add(redirectRule);
 
 			if (action == DataItemAction.Delete)
 			{
 				// For deleting case, also check the signature status and the single injection lock
-				IInjectionQueryRule signStatusRule = new InjectionQueryRule(RuleType.Fixed, "seqsignstatus", ComparisonOperator.NotEqual);
+				IInjectionQueryRule signStatusRule = new InjectionQueryRule(RuleType.Sequence, "seqsignstatus", ComparisonOperator.NotEqual);
 				signStatusRule.Values.AssignValues(SignatureStates.None);
 				statusRule.Children.Add(signStatusRule);
 
-				IInjectionQueryRule singleLockRule = new InjectionQueryRule(RuleType.Dynamic, "injlocked", ComparisonOperator.Equal);
+				IInjectionQueryRule singleLockRule = new InjectionQueryRule(RuleType.Injection, "injlocked", ComparisonOperator.Equal);
 				singleLockRule.Values.AssignValues(1);
 				statusRule.Children.Add(singleLockRule);
 			}
@@ -352,14 +352,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					foreach (IInjection injection in injections)
 					{
 						//Check Running State
-						if (injection.Status == InjectionStatus.Running)
+						if (injection.Status.Value == (int)InjectionStatus.Running)
 						{
-							lockedDownState = LockedDownState.IsRunning;
+							lockedDownState = LockedDownState.SequenceRunning;
 						}
 						//Check Single Injection Lock
 						else if (action == DataItemAction.Delete && injection.SingleInjectionLocked)
 						{
-							lockedDownState = LockedDownState.LockedInjections;
+							lockedDownState = LockedDownState.InjectionsLocked;
 						}
 						else if (injection.Sequence != null)
 						{
@@ -367,7 +367,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						}
 
 						// Already a locked-down state
-						if (lockedDownState != LockedDownState.NoLockedDown)
+						if (lockedDownState != LockedDownState.None)
 							break;
 					}
 				}
@@ -387,7 +387,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// A downloaded sequence is blocked for every action, including Copy.
 			if (sequence.TryGetRedirectInfo(out downloadInfo) && (downloadInfo.RedirectUrl != null || downloadInfo.OriginalUrl != null))
 			{
-				return LockedDownState.IsDownloaded;
+				return LockedDownState.SequenceDownloaded;
 			}
 
 			try
@@ -395,7 +395,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				// Armed injections also count as running; see IsSequenceRunning.
 				if (IsSequenceRunning(sequence))
 				{
-					return LockedDownState.IsRunning;
+					return LockedDownState.SequenceRunning;
 				}
 
 				//Check Signature
@@ -403,24 +403,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					 action != DataItemAction.Permanent &&
 					 action != DataItemAction.Restructure &&
 					 sequence.ElectronicSignature != null &&
-					 sequence.ElectronicSignature.Status != SignatureStatus.Valid &&
-					 sequence.ElectronicSignature.Status != SignatureStatus.LocalSigned)
+					 sequence.ElectronicSignature.Status != SignatureStatus.None)
 				{
-					return LockedDownState.IsSigned;
+					return LockedDownState.SequenceSigned;
 				}
 
 				//Check all injection locked state.
 				if (action == DataItemAction.Delete)
 				{
-					if (sequence.Injections.Any(injection => injection.SingleInjectionLocked))
-						return LockedDownState.LockedInjections;
+					if (sequence.Injections.Any<IInjection>(injection => injection.SingleInjectionLocked))
+						return LockedDownState.InjectionsLocked;
 				}
 			}
 			catch
 			{
 				// Just ignore failure
 			}
-			return LockedDownState.NoLockedDown;
+			return LockedDownState.None;
 		}
 
 		/// <summary>
@@ -434,22 +433,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			string item;
 			switch (lockedDownState)
 			{
-				case LockedDownState.Modified:
+				case LockedDownState.InUse:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_DATAITEMS_INUSE : Resources.MSG_SINGLE_DATAITEM_INUSE;
 					break;
-				case LockedDownState.OtherTransaction:
+				case LockedDownState.DataModified:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_DATAITEMS_MODIFIED : Resources.MSG_SINGLE_DATAITEM_MODIFIED;
 					break;
-				case LockedDownState.IsDownloaded:
+				case LockedDownState.SequenceDownloaded:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_SEQUENCES_DOWNLOADED : Resources.MSG_SINGLE_SEQUENCE_DOWNLOADED;
 					break;
-				case LockedDownState.IsRunning:
+				case LockedDownState.SequenceRunning:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_SEQUENCES_RUNNING : Resources.MSG_SINGLE_SEQUENCE_RUNNING;
 					break;
-				case LockedDownState.IsSigned:
+				case LockedDownState.SequenceSigned:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_SEQUENCES_SIGNED : Resources.MSG_SINGLE_SEQUENCE_SIGNED;
 					break;
-				case LockedDownState.LockedInjections:
+				case LockedDownState.InjectionsLocked:
 					item = (dataItems.Length > 1 || dataItems.First() is IFolder) ? Resources.MSG_MULTIPLE_SEQUENCES_LOCKED_INJECTIONS : Resources.MSG_SINGLE_SEQUENCE_LOCKED_INJECTIONS;
 					break;
 				default:
@@ -670,7 +669,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			if (sequence == null)
 				return false;
-			return sequence.Injections.Any(injection => injection.Status == InjectionStatus.Armed || injection.Status == InjectionStatus.Running);
+			return sequence.Injections.Any<IInjection>(injection => injection.Status.Value == (int)InjectionStatus.Preparing || injection.Status.Value == (int)InjectionStatus.Running);
 		}
 
 		/// <summary>

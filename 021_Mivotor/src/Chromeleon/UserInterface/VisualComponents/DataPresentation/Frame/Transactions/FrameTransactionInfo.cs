@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 // A sample whose parent is an ISequence counts as that sequence. The list is
                 // de-duplicated, so ten samples of one sequence give a list of one.
-                if (item.GetItemTypeId() == ItemTypeId.SequenceSample && type == ItemTypeId.Sequence && item.Parent is ISequence)
+                if (item.GetItemTypeId() == ItemTypeId.Injection && type == ItemTypeId.Sequence && item.Parent is ISequence)
                 {
                     if(itemList.Contains((IDataItem)item.Parent) == false) 
                         itemList.Add((IDataItem)item.Parent);
@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ItemTypeId commonItemType = CommonItemType;
             // A single Result or SequenceSample is not its own master. It falls through so that
             // its sequence or parent is chosen instead.
-            if (m_DataItems.Count == 1 && commonItemType != ItemTypeId.Result && commonItemType != ItemTypeId.SequenceSample)  // Independent Data Item -> use it
+            if (m_DataItems.Count == 1 && commonItemType != ItemTypeId.Chromatogram && commonItemType != ItemTypeId.Injection)  // Independent Data Item -> use it
                 return m_DataItems[0];
 
             List<IDataItem> items = ExtractItems(ItemTypeId.Sequence);
@@ -136,21 +136,21 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 return items[0];
 
             // No Sequence in transaction
-            if (commonItemType == ItemTypeId.Result)
+            if (commonItemType == ItemTypeId.Chromatogram)
                 return m_DataItems[0].Parent;
 
             // Each type below is checked in a fixed priority order. The first type with exactly
             // one item wins. Reordering these blocks changes which item becomes master when
             // several kinds are mixed.
-            items = ExtractItems(ItemTypeId.SystemSuitabilityConfiguration);     // SystemSuitabilityConfiguration
+            items = ExtractItems(ItemTypeId.SystemSuitabilityTest);     // SystemSuitabilityConfiguration
             if (items.Count == 1)
                 return items[0];
 
-            items = ExtractItems(ItemTypeId.Signature);     // Signatures
+            items = ExtractItems(ItemTypeId.ElectronicReport);     // Signatures
             if (items.Count == 1)
                 return items[0];
 
-            items = ExtractItems(ItemTypeId.ReportMethod);   // ReportMethod
+            items = ExtractItems(ItemTypeId.ReportDefinition);   // ReportMethod
             if (items.Count == 1)
                 return items[0];
 
@@ -158,11 +158,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (items.Count == 1)
                 return items[0];
 
-            items = ExtractItems(ItemTypeId.SampleSet);   // SampleSet
+            items = ExtractItems(ItemTypeId.Sequence);   // SampleSet
             if (items.Count == 1)
                 return items[0];
 
-            items = ExtractItems(ItemTypeId.Channel);   // Channel
+            items = ExtractItems(ItemTypeId.Signal);   // Channel
             if (items.Count == 1)
                 return items[0];
 

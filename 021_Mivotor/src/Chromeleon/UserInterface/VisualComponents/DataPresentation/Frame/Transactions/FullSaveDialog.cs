@@ -873,7 +873,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private Image GetTreeNodeImage(FrameTransactionGroup transactionGroup, bool selected)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				// With a common type, the group shows the first transaction's icon. Mixed types
 				// show no icon.
@@ -890,7 +890,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				return GetTreeNodeImage(transactionInfo[0], selected);
 			}
@@ -921,7 +921,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private string GetTreeNodeName(FrameTransactionGroup transactionGroup)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				// The count is the number of data items, not of transactions. Example: two
 				// transactions holding three items of one type show the plural name followed by "
@@ -949,7 +949,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				return commonItemType.GetItemTypePluralName() + string.Format(" ({0})", transactionInfo.DataItemCount);
 			}
@@ -1017,7 +1017,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				if (transactionInfo.DataItemCount > 1)
 				{
@@ -1032,7 +1032,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private static string GetTreeNodeType(FrameTransactionGroup transactionGroup)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				if (transactionGroup.Transactions.Count > 1)
 				{

@@ -24,8 +24,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			if (tagX == null) return -1;
 			if (tagY == null) return 1;
 
-			Data.Common.ItemTypeId typeX = Data.Common.ItemTypeId.NotSet;
-			Data.Common.ItemTypeId typeY = Data.Common.ItemTypeId.NotSet;
+			Data.Common.ItemTypeId typeX = Data.Common.ItemTypeId.None;
+			Data.Common.ItemTypeId typeY = Data.Common.ItemTypeId.None;
 
 			// A tag that is neither a group nor an info keeps NotSet, which falls into the last
 			// priority bucket.
@@ -64,25 +64,24 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static int CompareName(string x, string y) {
 			// Nulls are treated as empty strings before the call to the native comparison.
-			return NativeMethods.StrCmpLogicalW(x ?? string.Empty, y ?? string.Empty);
+			return Mivotor.Common.Utilities.StringExtensions.NaturalCompare(x, y);
 		}
 
 		private static int TypePriority(Data.Common.ItemTypeId id) {
 			switch (id) {
 
 				case Data.Common.ItemTypeId.Instrument: return 0;
-				case Data.Common.ItemTypeId.Run: return 1;
+				case Data.Common.ItemTypeId.Sequence: return 1;
 
-				case Data.Common.ItemTypeId.Processing: return 2;
-				case Data.Common.ItemTypeId.Report: return 3;
-				case Data.Common.ItemTypeId.Method: return 4;
-				case Data.Common.ItemTypeId.ReportLayout: return 5;
-				case Data.Common.ItemTypeId.Queue: return 6;
-				case Data.Common.ItemTypeId.QueueOld: return 7;
+				case Data.Common.ItemTypeId.ProcessingMethod: return 2;
+				case Data.Common.ItemTypeId.ReportDefinition: return 3;
+				case Data.Common.ItemTypeId.InstrumentMethod: return 4;
+				case Data.Common.ItemTypeId.DataPresentationLayout: return 5;
+				// Priorities 6, 7 and 10 (the queues and columns of another version) have no item
+				// type here.
 
-				case Data.Common.ItemTypeId.Library: return 8;
-				case Data.Common.ItemTypeId.LibEntry: return 9;
-				case Data.Common.ItemTypeId.Column: return 10;
+				case Data.Common.ItemTypeId.SpectraLibrary: return 8;
+				case Data.Common.ItemTypeId.LibrarySpectrum: return 9;
 
 				// Unlisted types, including NotSet, sort after all the named kinds.
 				default: return 11;
