@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.Data
                 m_SavedAdapters.Add(pair.Key);
                 AdapterSaveResult result = pair.Key.Save(pair.Value, entriesByAdapter[pair.Key], Id, user, Comment, false, VersioningEnabled,
                     new List<Guid>(), ReplicationSaveOperationType, DeferredReplication,
-                    new TransactionProgressSettings(null));
+                    new TransactionProgressSettings(ReportProgress));
                 m_SaveResults.Add(new KeyValuePair<IDictionary<DataItem, ItemTransactionOptions>, AdapterSaveResult>(pair.Value, result));
             }
 
@@ -155,6 +155,59 @@ namespace Mivotor.Chromeleon.Data
                 }
             }
             IsSaved = true;
+        }
+
+        /// <summary>
+        /// The callbacks told of the save's progress (0..1), its state and whether it can still be
+        /// cancelled; one that returns false while it can cancels the save.
+        /// </summary>
+        internal List<Func<double, TransactionCommitState, bool, bool>> ProgressCallbacks { get; } =
+            new List<Func<double, TransactionCommitState, bool, bool>>();
+
+        private void ReportProgress(TransactionCommitState state, double progress)
+        {
+            // Until the data vaults commit, nothing stored is visible and the save can be cancelled.
+            bool canCancel = state == TransactionCommitState.Saving;
+            List<Func<double, TransactionCommitState, bool, bool>> callbacks;
+            lock (ProgressCallbacks)
+            {
+                callbacks = ProgressCallbacks.ToList();
+            }
+            foreach (var callback in callbacks)
+            {
+                if (!callback(progress, state, canCancel) && canCancel)
+                {
+                    throw new TransactionCancelledException();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stores the items ahead of the commit of the system transaction (which then only commits
+        /// the data vaults). If storing fails, the data vault transactions are rolled back, but the
+        /// items keep their changes and the system transaction stays active, so the save can be
+        /// tried again.
+        /// </summary>
+        internal void SaveKeepingChanges()
+        {
+            if (IsSaved)
+            {
+                return;
+            }
+            IsCompleting = true;
+            try
+            {
+                CommitTransaction();
+            }
+            catch
+            {
+                RollbackDataVaults();
+                throw;
+            }
+            finally
+            {
+                IsCompleting = false;
+            }
         }
 
         /// <summary>

@@ -8,6 +8,10 @@ namespace Mivotor.Chromeleon.Data
         Saving = 0,
         WaitingForReplication = 1,
         Committed = 2,
-        UpdatingCache = 3
+        UpdatingCache = 3,
+        // The differences of the changed items are worked out before they are saved; no commit
+        // state has been reported yet.
+        CalculatingDifferences = 4,
+        Unknown = 5
     }
 }

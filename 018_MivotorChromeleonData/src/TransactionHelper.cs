@@ -57,6 +57,76 @@ namespace Mivotor.Chromeleon.Data
             GetCacheTransaction(transaction).ReplicationSaveOperationType = ReplicationSaveOperationType.IgnoreReplicationFramework;
         }
 
+        /// <summary>The comment the transaction is logged with (empty if none was set).</summary>
+        public static string TransactionComment(this Transaction transaction)
+        {
+            return GetCacheTransaction(transaction).Comment;
+        }
+
+        /// <summary>
+        /// The callback is told of the progress of the transaction's save (progress 0..1, state,
+        /// whether it can still be cancelled); returning false while it can cancels the save with a
+        /// <see cref="TransactionCancelledException"/>.
+        /// </summary>
+        public static void RegisterProgressCallback(this Transaction transaction, Func<double, TransactionCommitState, bool, bool> callback)
+        {
+            var callbacks = GetCacheTransaction(transaction).ProgressCallbacks;
+            lock (callbacks)
+            {
+                callbacks.Add(callback);
+            }
+        }
+
+        public static void UnregisterProgressCallback(this Transaction transaction, Func<double, TransactionCommitState, bool, bool> callback)
+        {
+            CacheTransactionBase cacheTransaction = CurrentCache.CacheTransactionManager.GetAssignedCacheTransaction(Check(transaction));
+            if (cacheTransaction == null)
+            {
+                return;
+            }
+            lock (cacheTransaction.ProgressCallbacks)
+            {
+                cacheTransaction.ProgressCallbacks.Remove(callback);
+            }
+        }
+
+        /// <summary>
+        /// Commits the transaction. Its items are stored first; if that fails, the exception is
+        /// thrown and the transaction stays active with its changes (nothing is rolled back), so
+        /// the caller can resolve the cause and save again, or roll back.
+        /// </summary>
+        public static void CommitNoRollback(this CommittableTransaction transaction)
+        {
+            CacheTransactionBase cacheTransaction = CurrentCache.CacheTransactionManager.GetAssignedCacheTransaction(Check(transaction));
+            if (cacheTransaction != null)
+            {
+                cacheTransaction.SaveKeepingChanges();
+            }
+            transaction.Commit();
+        }
+
+        /// <summary>
+        /// Makes the transaction the one the given transactions are saved with: committing it
+        /// stores their items together and commits them.
+        /// </summary>
+        public static void MergeTransactions(this CommittableTransaction transaction, IEnumerable<CommittableTransaction> innerTransactions)
+        {
+            new MergedCacheTransaction(CurrentCache, Check(transaction), innerTransactions);
+        }
+
+        /// <summary>
+        /// Releases the transactions merged into this one, which stay pending on their own; the
+        /// merged transaction then holds nothing (disposing it rolls none of them back).
+        /// </summary>
+        public static void UnMergeTransaction(this CommittableTransaction transaction)
+        {
+            var merged = CurrentCache.CacheTransactionManager.GetAssignedCacheTransaction(Check(transaction)) as MergedCacheTransaction;
+            if (merged != null)
+            {
+                merged.UnMerge();
+            }
+        }
+
         private static CacheTransactionBase GetCacheTransaction(Transaction transaction)
         {
             return CurrentCache.CacheTransactionManager.GetCacheTransaction(Check(transaction));

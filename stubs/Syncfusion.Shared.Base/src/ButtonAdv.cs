@@ -14,6 +14,7 @@ namespace Syncfusion.Windows.Forms
         ThemesOffice2007,
         ThemesOffice2007DarkBlue,
         Office2010,
+        Flat,
     }
 
     public enum ButtonAdvBorderStyle

@@ -20,5 +20,24 @@ namespace Mivotor.Common.Controls
             var target = Rectangle.Intersect(rectangle, new Rectangle(rectangle.Left, top, image.Width, image.Height));
             graphics.DrawImage(image, target, new Rectangle(target.X - rectangle.Left, target.Y - top, target.Width, target.Height), GraphicsUnit.Pixel);
         }
+
+        /// <summary>
+        /// A new image of the image's size: the image with the overlay drawn over it at its left
+        /// edge, at its top, middle or bottom.
+        /// </summary>
+        public static Image CreateImageOverlay(Image image, Image overlay, VerticalAlignment alignment = VerticalAlignment.Top)
+        {
+            if (image == null || overlay == null)
+            {
+                return image;
+            }
+            var result = new Bitmap(image.Width, image.Height);
+            using (var graphics = Graphics.FromImage(result))
+            {
+                graphics.DrawImage(image, 0, 0, image.Width, image.Height);
+                DrawImage(graphics, new Rectangle(0, 0, image.Width, image.Height), overlay, alignment);
+            }
+            return result;
+        }
     }
 }

@@ -82,6 +82,18 @@ namespace Mivotor.Common.Controls.ProgressControls
             }
         }
 
+        /// <summary>The window's handle once it is shown, <see cref="IntPtr.Zero"/> before.</summary>
+        public IntPtr Handle
+        {
+            get { return m_Form.IsHandleCreated ? m_Form.Handle : IntPtr.Zero; }
+        }
+
+        /// <summary>The words of the cancel button (a "Close" where the work can no longer be cancelled).</summary>
+        public void SetCancelButtonText(string text)
+        {
+            m_CancelButton.Text = text;
+        }
+
         public void Show(IWin32Window owner)
         {
             if (owner != null)

@@ -445,7 +445,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				return false;
 			}
 
-			if (IsStatus(status, TransactionalItemStates.Created)) {
+			if (IsStatus(status, TransactionalItemStates.Inserted)) {
 				operationType = DataItemOperationType.Created;
 				return true;
 			}
@@ -544,7 +544,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					if (sequence != null) {
 						toLock.NormalLocks.Add(sequence);
 
-						toLock.NormalLocks.AddRange(sequence.Injections.Where(inj => inj != injection).Cast<IDataItem>());
+						toLock.NormalLocks.AddRange(sequence.Injections.Where<IInjection>(inj => inj != injection).Cast<IDataItem>());
 						return;
 					}
 				}
@@ -618,7 +618,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 								|| changedDataItem is IMSRawItem || changedDataItem is ICustomRawItem) {
 				return;
 			}
-			if (IsStatus(status, TransactionalItemStates.Created) || IsStatus(status, TransactionalItemStates.Renamed)) {
+			if (IsStatus(status, TransactionalItemStates.Inserted) || IsStatus(status, TransactionalItemStates.Renamed)) {
 				LockingGranularityHelper.ConsiderItemFor(parent, toLock.NormalLocks);
 			}
 			if (IsStatus(status, TransactionalItemStates.Moved)) {
@@ -782,7 +782,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// When privileged actions apply, the actions tied to the required privileges
 					// are added and authorization runs per action instead of per privilege.
 					if (privilegedActionIds.Any()) {
-						var perm = DataItemExtensions.GetPrivilegedActionsByPrivilegeId(allItemsInTransaction, privilegeIds);
+						var perm = allItemsInTransaction.GetPrivilegedActionsByPrivilegeId(privilegeIds);
 						privilegedActionIds.AddMany(perm.Select(item => item.Id));
 
 						var authResult = Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.ContainedObjectsHelper.AuthorizeAndCommentByActionId(this.DataItem, privilegedActionIds);
@@ -885,7 +885,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// no dialog; Environment.TickCount differences stay correct across its
 					// wrap-around.
 					if ((progressDialog == null) && (progressHost != null) && (Environment.TickCount - commitStartTick > 1500)
-						&& (state != TransactionCommitState.CalculatingDifferences && state != TransactionCommitState.Finalizing)) {
+						&& (state != TransactionCommitState.CalculatingDifferences && state != TransactionCommitState.Committed)) {
 						progressDialog = new WindowsProgressDialog();
 					}
 
@@ -914,7 +914,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// Detaching at Finalizing stops later callbacks from reaching a dialog that
 					// the outer finally disposes; it runs in finally so it happens even when the
 					// body throws.
-					if (state == TransactionCommitState.Finalizing && committingTransaction != null) {
+					if (state == TransactionCommitState.Committed && committingTransaction != null) {
 						committingTransaction.UnregisterProgressCallback(progressCallback);
 					}
 					// Force ui updates in message loop
@@ -1019,7 +1019,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					progressDialog.Line2 = Resources.MSG_PROGRESS_REPLICATING;
 					progressDialog.SetCancelButtonText(Resources.FrameTransactionContext_UpdateProgress_Close);
 					break;
-				case TransactionCommitState.Finalizing:
+				case TransactionCommitState.Committed:
 				default:
 					progressDialog.Line2 = Resources.MSG_PROGRESS_SAVING;
 					if (canCancel) {
@@ -1089,7 +1089,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		internal void RollbackAndReloadAllTransactions() {
 			RollbackAllOpenTransactions();
 
-			m_DataItem.Reload(ItemReloadOptions.RetainAuthorizedActions);
+			m_DataItem.Reload(ItemReloadOptions.None);
 		}
 
 		internal void RefreshAllLockingInformation() {
@@ -1151,7 +1151,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			// if object of changes (argument) is no parent item and therefore not capable of "movement things" DERIVE the (postedChanges) object:
 			switch (status) {
-				case TransactionalItemStates.Created:
+				case TransactionalItemStates.Inserted:
 					operationType = DataItemOperationType.Created;
 					break;
 				case TransactionalItemStates.Deleted:
@@ -1263,7 +1263,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			FrameTransaction frameTransaction;
 			if (m_ItemTransactions.TryGetValue(item, out frameTransaction)) {
-				if (IsStatus(states, TransactionalItemStates.Created)) {
+				if (IsStatus(states, TransactionalItemStates.Inserted)) {
 					frameTransaction.AddSecondaryOperationType(DataItemOperationType.Created);
 				}
 				if (IsStatus(states, TransactionalItemStates.Deleted)) {
@@ -1279,7 +1279,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				if (IsStatus(states, TransactionalItemStates.Renamed)) {
 					frameTransaction.AddSecondaryOperationType(DataItemOperationType.Renamed);
 				}
-				if (IsStatus(states, TransactionalItemStates.Modified) || IsStatus(states, TransactionalItemStates.Updated)) {
+				if (IsStatus(states, TransactionalItemStates.Updated) || IsStatus(states, TransactionalItemStates.Updated)) {
 					frameTransaction.AddSecondaryOperationType(DataItemOperationType.Modified);
 				}
 			}
@@ -1475,7 +1475,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				case DataItemOperationType.Modified:
 				case DataItemOperationType.Renamed:
 				case DataItemOperationType.ModifiedAndChildrenChanged:
-					return injection.Status == Chromeleon.Common.InjectionInfo.InjectionStatus.NotStarted;
+					return injection.Status.Value == (int)InjectionStatus.Idle;
 				default:
 					return false;
 			}
@@ -1694,7 +1694,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// true.
 			bool dataPresentationPartsModifiedCompletelyFromScratch = !items.Any(item => !(item is IDataPresentationLayout));
 
-			if (m_DataItem.DataSource != null && m_DataItem.DataSource.Type == DataSourceType.ChromeleonDatabase) {
+			if (m_DataItem.DataSource != null && m_DataItem.DataSource.Type == DataSourceType.Chromeleon7Database) {
 				return new SaveableState(new SaveableErrorInfo(SaveableErrorInfo.Reason.CM6Datasource), dataPresentationPartsModifiedCompletelyFromScratch);
 			}
 
@@ -1745,25 +1745,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		}
 
 		/// <summary>
-		/// Picks one status by severity: wrongly locked by others, then locked by others, partially
-		/// unlocked, unlocked; fully locked transactions yield null.
+		/// Picks one status by severity: stale data (changed by others), then locked by another
+		/// instance, a locking error, a missing lock; fully locked transactions yield null.
 		/// </summary>
 		private static ITransactionLockStatus FindSeverestLockingError(IEnumerable<CommittableTransaction> transactions) {
 			List<ITransactionLockStatus> lockStatuses = transactions.Select(t => LockingComponent.GetTransactionLockStatus(t)).ToList();
 
-			ITransactionLockStatus firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.WronglyLockedByOthers);
+			ITransactionLockStatus firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.StaleData);
 			if (firstError != null) {
 				return firstError;
 			}
-			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.LockedByOthers);
+			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.LockedByOtherInstance);
 			if (firstError != null) {
 				return firstError;
 			}
-			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.PartiallyUnlocked);
+			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.InternalError);
 			if (firstError != null) {
 				return firstError;
 			}
-			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.Unlocked);
+			firstError = lockStatuses.FirstOrDefault(status => status.CurrentState == TransactionLockStates.LockMissing);
 			if (firstError != null) {
 				return firstError;
 			}

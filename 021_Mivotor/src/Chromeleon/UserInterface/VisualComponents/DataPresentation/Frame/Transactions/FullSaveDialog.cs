@@ -1092,7 +1092,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         return string.Format(Resources.NAME_STATUS_OPENED_OTHER_USER, lockStatus.OtherInstance.UserName,
                             lockStatus.OtherInstance.HostName);
                     }
-                    if (lockStatus.CurrentState == TransactionLockStates.CannotBeLocked)
+                    if (lockStatus.CurrentState == TransactionLockStates.InternalError)
                     {
                         if (lockStatus.LastException != null)
                         {
@@ -1100,7 +1100,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         }
                         return Resources.NAME_STATUS_NOT_LOCKED;
                     }
-                    if (lockStatus.CurrentState == TransactionLockStates.UnknownState)
+                    if (lockStatus.CurrentState == TransactionLockStates.LockMissing)
                     {
                         return Resources.NAME_STATUS_NOT_LOCKED;
                     }
@@ -1437,7 +1437,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static bool IgnoreItem(IDataItem item, DataItemOperationType opType)
 		{
-			IMethod parentProcessingMethod = FrameTransactionContext.GetParentProcessingMethod(item);
+			IProcessingMethod parentProcessingMethod = FrameTransactionContext.GetParentProcessingMethod(item);
 
 			// ProcessingMethod: do not show
 			if (parentProcessingMethod != null) { return true; }
@@ -1445,7 +1445,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// ReferenceSpectrum: do not show
 			if (item is IReferenceSpectrum) return true;
 
-			ISpectralLibrary parentSpectralLibrary = FrameTransactionContext.GetParentSpectralLibrary(item);
+			ISpectraLibrary parentSpectralLibrary = FrameTransactionContext.GetParentSpectralLibrary(item);
 
 			// items of a spectral library: do not show
 			if (parentSpectralLibrary != null) return true;
@@ -1573,7 +1573,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			catch (CacheTransactionLockingException ex)
 			{
 				EnvironmentState = m_InitialEnvironmentState;
-				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.DescriptiveText);
+				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
 			}
 			catch (Exception ex)
 			{

@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (Exception exc)
             {
-              ChromeleonExceptionHandler.ReportError(exc.GetMeaningfulDataException(), ErrorReportMode.Form);
+              ChromeleonExceptionHandler.ReportError(exc.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
               selectedFolderItem = null;
             }
           }
@@ -260,7 +260,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (Exception exc)
             {
-              ChromeleonExceptionHandler.ReportError(exc.GetMeaningfulDataException(), ErrorReportMode.Form);
+              ChromeleonExceptionHandler.ReportError(exc.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
               sequenceCopy = null;
             }
           }

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				customMessage += "\r\n";
 				customMessage += ex.InnerException.Message;
 			}
-			ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Alert, customMessage);
+			ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox, customMessage);
 		}
 	}
 }
