@@ -16,8 +16,8 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserManager.UserInterface;
+using PrivilegedAction = Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.CheckedListView;
 using LidorSystems.IntegralUI.Lists;
 using LidorSystems.IntegralUI.Lists.Collections;
 using Syncfusion.Windows.Forms.Tools;
@@ -151,7 +151,7 @@ namespace Mivotor.BackupRestore.UI
                     m_ImageList.Images.Add(ItemTypeId.InstrumentMethod.ToString(), Resources.InstrumentMethod_16x16);
                     m_ImageList.Images.Add(ItemTypeId.ProcessingMethod.ToString(), Resources.ProcessingMethod_16x16);
                     m_ImageList.Images.Add(ItemTypeId.Signal.ToString(), Resources.Signal_16x16);
-                    m_ImageList.Images.Add(ItemTypeId.Query.ToString(), Resources.Query_16x16);
+                    m_ImageList.Images.Add(ItemTypeId.InjectionQuery.ToString(), Resources.Query_16x16);
                     m_ImageList.Images.Add(ItemTypeId.AuditTrail.ToString(), Resources.AuditTrail_16x16);
                     m_ImageList.Images.Add(ItemTypeId.ElectronicReport.ToString(), Resources.ElectronicReport_16x16);
                     m_ImageList.Images.Add(ItemTypeId.Injection.ToString(), Resources.InjectionBlank_16x16);
@@ -341,7 +341,8 @@ namespace Mivotor.BackupRestore.UI
         /// </summary>
         private static void OnTreeWorkerDoWork(object sender, DoWorkEventArgs e)
         {
-            using (CacheScope scope = new CacheScope(new ItemCache()))
+            using (ItemCache cache = new ItemCache())
+            using (CacheScope scope = new CacheScope(cache))
             {
                 IEnumerable<Uri> backupItems = e.Argument as IEnumerable<Uri>;
                 if (backupItems != null)
@@ -405,7 +406,7 @@ namespace Mivotor.BackupRestore.UI
             catch (Exception ex)
             {
                 // Any startup failure is reported and the dialog closes with Abort.
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.LogAndDialog, Resources.ErrorDuringInit);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Default, Resources.ErrorDuringInit);
                 DialogResult = DialogResult.Abort;
                 Close();
             }
@@ -487,7 +488,7 @@ namespace Mivotor.BackupRestore.UI
                         if (sequence != null)
                         {
                             IInjectionList lockedInjections =  sequence.Injections;
-                            showUnlockVersionsInfo = (lockedInjections.Any(x => x.SingleInjectionLocked && !excludeItemsUri.Contains(x.Url)));
+                            showUnlockVersionsInfo = (lockedInjections.Any<IInjection>(x => x.SingleInjectionLocked && !excludeItemsUri.Contains(x.Url)));
                             
                             if (showUnlockVersionsInfo)
                             {
@@ -567,7 +568,7 @@ namespace Mivotor.BackupRestore.UI
             // ReSharper disable once CatchAllClause
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.LogAndDialog);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Default);
                 DialogResult = DialogResult.Abort;
             }
 
@@ -750,7 +751,7 @@ namespace Mivotor.BackupRestore.UI
                             string imageExt = child.ItemType.ItemTypeId.ToString(); 
                             // Plain items use their file extension as image key; each new
                             // extension is added to the image list once.
-                            if (child.ItemType.ItemTypeId == ItemTypeId.Item)
+                            if (child.ItemType.ItemTypeId == ItemTypeId.AssociatedFile)
                             {
                                 string ext = Path.GetExtension(child.ItemName);
                                 if (!TreeImages.Images.ContainsKey(ext))
@@ -848,7 +849,7 @@ namespace Mivotor.BackupRestore.UI
             else // Leaf node
             {
                 string imageExt = wrapper.ItemType.ItemTypeId.ToString(); 
-                if (wrapper.ItemType.ItemTypeId == ItemTypeId.Item)
+                if (wrapper.ItemType.ItemTypeId == ItemTypeId.AssociatedFile)
                 {
                     string ext = Path.GetExtension(wrapper.ItemName);
                     if (!TreeImages.Images.ContainsKey(ext))

@@ -873,7 +873,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private Image GetTreeNodeImage(FrameTransactionGroup transactionGroup, bool selected)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				// With a common type, the group shows the first transaction's icon. Mixed types
 				// show no icon.
@@ -890,7 +890,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				return GetTreeNodeImage(transactionInfo[0], selected);
 			}
@@ -921,7 +921,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private string GetTreeNodeName(FrameTransactionGroup transactionGroup)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				// The count is the number of data items, not of transactions. Example: two
 				// transactions holding three items of one type show the plural name followed by "
@@ -949,7 +949,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				return commonItemType.GetItemTypePluralName() + string.Format(" ({0})", transactionInfo.DataItemCount);
 			}
@@ -1017,7 +1017,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			
 			ItemTypeId commonItemType = transactionInfo.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				if (transactionInfo.DataItemCount > 1)
 				{
@@ -1032,7 +1032,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private static string GetTreeNodeType(FrameTransactionGroup transactionGroup)
 		{
 			ItemTypeId commonItemType = transactionGroup.CommonItemType;
-			if (commonItemType != ItemTypeId.Null)
+			if (commonItemType != ItemTypeId.None)
 			{
 				if (transactionGroup.Transactions.Count > 1)
 				{
@@ -1092,7 +1092,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         return string.Format(Resources.NAME_STATUS_OPENED_OTHER_USER, lockStatus.OtherInstance.UserName,
                             lockStatus.OtherInstance.HostName);
                     }
-                    if (lockStatus.CurrentState == TransactionLockStates.CannotBeLocked)
+                    if (lockStatus.CurrentState == TransactionLockStates.InternalError)
                     {
                         if (lockStatus.LastException != null)
                         {
@@ -1100,7 +1100,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         }
                         return Resources.NAME_STATUS_NOT_LOCKED;
                     }
-                    if (lockStatus.CurrentState == TransactionLockStates.UnknownState)
+                    if (lockStatus.CurrentState == TransactionLockStates.LockMissing)
                     {
                         return Resources.NAME_STATUS_NOT_LOCKED;
                     }
@@ -1437,7 +1437,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private static bool IgnoreItem(IDataItem item, DataItemOperationType opType)
 		{
-			IMethod parentProcessingMethod = FrameTransactionContext.GetParentProcessingMethod(item);
+			IProcessingMethod parentProcessingMethod = FrameTransactionContext.GetParentProcessingMethod(item);
 
 			// ProcessingMethod: do not show
 			if (parentProcessingMethod != null) { return true; }
@@ -1445,7 +1445,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// ReferenceSpectrum: do not show
 			if (item is IReferenceSpectrum) return true;
 
-			ISpectralLibrary parentSpectralLibrary = FrameTransactionContext.GetParentSpectralLibrary(item);
+			ISpectraLibrary parentSpectralLibrary = FrameTransactionContext.GetParentSpectralLibrary(item);
 
 			// items of a spectral library: do not show
 			if (parentSpectralLibrary != null) return true;
@@ -1573,7 +1573,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			catch (CacheTransactionLockingException ex)
 			{
 				EnvironmentState = m_InitialEnvironmentState;
-				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.DescriptiveText);
+				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
 			}
 			catch (Exception ex)
 			{
