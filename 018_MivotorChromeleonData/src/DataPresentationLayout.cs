@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Data
     /// Implementation of <see cref="IDataPresentationLayout"/>
     /// </summary>
     [CmDataContract]
-    public class DataPresentationLayout : DataItem<DataPresentationLayoutData>, IDataPresentationLayout
+    public class DataPresentationLayout : DataItem<DataPresentationLayoutData>, IDataPresentationLayout, ICustomFormulaSource
     {
         /// <summary>
         /// Category for calling LoadData() with the XmlData.

@@ -28,6 +28,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Color BorderColor { get; set; }
 
+        /// <summary>A flat border of this style drawn in BorderColor (None: no such border).</summary>
+        public ButtonBorderStyle BorderSingle { get; set; } = ButtonBorderStyle.None;
+
         public Office2007Theme Office2007ColorSchema { get; set; }
 
         public bool ThemesEnabled { get; set; }
@@ -49,6 +52,13 @@ namespace Syncfusion.Windows.Forms.Tools
             }
             m_BackgroundColor.Fill(e.Graphics, ClientRectangle);
         }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (BorderSingle != ButtonBorderStyle.None)
+                ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, BorderSingle);
+        }
     }
 
     public class GradientLabel : Label
@@ -66,6 +76,17 @@ namespace Syncfusion.Windows.Forms.Tools
         public Border3DStyle Border3DStyle { get; set; } = Border3DStyle.Etched;
 
         private bool m_Border3D;
+
+        private System.Windows.Forms.BorderStyle m_BorderAppearance = System.Windows.Forms.BorderStyle.None;
+
+        /// <summary>The label's plain border: FixedSingle a line in BorderColor, Fixed3D the 3D border.</summary>
+        public System.Windows.Forms.BorderStyle BorderAppearance
+        {
+            get { return m_BorderAppearance; }
+            set { m_BorderAppearance = value; Invalidate(); }
+        }
+
+        public Color BorderColor { get; set; } = SystemColors.ControlDark;
 
         /// <summary>The 3D border drawn on the sides BorderSides names.</summary>
         public new Border3DStyle BorderStyle
@@ -89,7 +110,11 @@ namespace Syncfusion.Windows.Forms.Tools
             {
                 m_BackgroundColor.Fill(e.Graphics, ClientRectangle);
             }
-            if (m_Border3D || base.BorderStyle != System.Windows.Forms.BorderStyle.None)
+            if (m_BorderAppearance == System.Windows.Forms.BorderStyle.FixedSingle)
+            {
+                ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, ButtonBorderStyle.Solid);
+            }
+            else if (m_Border3D || m_BorderAppearance == System.Windows.Forms.BorderStyle.Fixed3D || base.BorderStyle != System.Windows.Forms.BorderStyle.None)
             {
                 ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, Border3DStyle, BorderSides);
             }

@@ -94,6 +94,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Silver,
             Black,
             Managed,
+            Office2007,
         }
 
         public ToolStripEx()

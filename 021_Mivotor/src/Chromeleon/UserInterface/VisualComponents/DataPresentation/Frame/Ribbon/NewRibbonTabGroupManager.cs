@@ -461,7 +461,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // or no selection at all, lets the switch go ahead.
             IRibbonItem selectedRibbonItem = FindSelectedRibbonItem();
             if (selectedRibbonItem != null &&
-                selectedRibbonItem.RibbonItemType == RibbonItemType.Permanent)
+                selectedRibbonItem.RibbonItemType == RibbonItemType.Home)
             {
                 // Do not change the current selected RibbonTabItem
                 // only if the currently selected group is a Permanent group.

@@ -162,7 +162,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             var ratio = (double)m_SplitContainer.SplitterDistance / totalLength;
             builder.AppendFormat(CultureInfo.InvariantCulture, "<{0} {1}=\"{2}\" {3}=\"{4:f1}\">{5}", "Splitter",
                                  "orientation", ConvertLayoutOrientation(Orientation).ToString().ToLower(), "pane1size",
-                                 ratio, Environment.NewLine);
+                                 ratio, System.Environment.NewLine);
             builder.AppendLine(Tabify(Pane1.ToLayoutXml()));
             builder.AppendLine(Tabify(Pane2.ToLayoutXml()));
             builder.AppendFormat(CultureInfo.InvariantCulture, "</{0}>", "Splitter");
@@ -202,9 +202,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             var newText = new StringBuilder();
             // Splits on CR and LF and drops empty lines, so blank lines in the child XML are
             // removed before indenting.
-            foreach (var line in text.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
-                newText.AppendFormat(CultureInfo.InvariantCulture, "\t{0}{1}", line, Environment.NewLine);
-            return newText.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+            foreach (var line in text.Split(System.Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
+                newText.AppendFormat(CultureInfo.InvariantCulture, "\t{0}{1}", line, System.Environment.NewLine);
+            return newText.ToString().TrimEnd(System.Environment.NewLine.ToCharArray());
         }
 
         private int TotalSplitterDistance()

@@ -1,0 +1,13 @@
+namespace Mivotor.Common.LogicUtil.Commands
+{
+    /// <summary>Status queries of a command target answered as a typed value.</summary>
+    public static class ChangeCommandTargetExtensions
+    {
+        /// <summary>The answer to a status query as a T (its default when the answer is none or another type).</summary>
+        public static T QueryStatusObject<T>(this IChangeCommandTarget target, string statusId, object parameter = null)
+        {
+            object status = target.QueryStatus(statusId, parameter);
+            return status is T ? (T)status : default(T);
+        }
+    }
+}
