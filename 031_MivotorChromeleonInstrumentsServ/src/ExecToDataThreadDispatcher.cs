@@ -1,3 +1,4 @@
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -20,7 +21,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest;
 using Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.InstrumentMethodInterfaces;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
     public void CreatePipe()
     {
       // The retry count constant is also passed to the pipe as its last argument.
-      Pipe.Create(Bridge.PipeDirection.Inout, Bridge.PipeMode.Message, PipeBufferSizeProposal, MaxInjectionSaveRetryCount);
+      Pipe.Create(Bridge.PipeDirection.InOut, Bridge.PipeMode.Message, PipeBufferSizeProposal, MaxInjectionSaveRetryCount);
     }
 
     /// <summary>
@@ -421,7 +421,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       switch (state)
       {
         case "Idle":
-          queue.State = QueueState.Idle;
+          queue.State = QueueState.Inactive;
           break;
         case "ExecutingWakeUp":
           queue.State = QueueState.ExecutingWakeUp;
@@ -517,7 +517,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                                          injection.ContainingList.IndexOf(injection) + 1, injection.Url);
         // Write mode must be set before precomputing so the computed chromatograms are kept for
         // the cache.
-        ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.Write);
+        ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.ReadWrite);
         ChromatogramCacheManager.PrecomputeCacheableChromatograms(injection);
         ChromatogramCacheManager.WriteUpdatedChromatogramsToCache(sequence);
         DataToPreflightDispatcher.LogAuditTrailMessage(instrument,
@@ -565,7 +565,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // executeAgain is false while the injection is fetched, so a failure in the lookup
             // itself is never retried and goes straight to HandleInjectionSaveError.
             executeAgain = false;
-            injection = InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, createIfNotExist: false);
+            injection = InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, reloadInjection: false);
             // Only a failure while properties are assigned inside the cache transaction counts as
             // retryable.
             executeAgain = true;
@@ -596,7 +596,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
               LogAuditTrailMessage(message.Instrument, auditMessage, unchecked((AuditLevel)0xFFFFFFC0));
               // The subtree is reloaded so the next pass reads fresh items instead of the stale
               // cached injection that caused the conflict.
-              ItemCache.Reload(injectionUrl, ItemReloadOptions.ReloadSubTree);
+              ItemCache.Reload(injectionUrl, ItemReloadOptions.Recursive);
               // The injection is cleared so that if the reload is followed by a failing lookup,
               // the error handler does not report the stale item.
               injection = null;
@@ -625,19 +625,19 @@ namespace Mivotor.Chromeleon.Instruments.Server
       injection.Status.Value = (double) status;
 
       // InjectTime
-      DateTimeOffset? injectTime = message.ParameterValueAsDateTimeOffset(InstrumentServerCommands.SaveInjectionInjectTimeParameter);
+      DateTimeOffset? injectTime = message.ParameterValueAsDateTimeOffset(DataThreadMessages.InjectTime);
       if (injectTime.HasValue)
         injection.InjectTime.Value = (DateTimeOffset?)injectTime.Value;
 
       // Position
-      string position = message.ParameterValue(InstrumentServerCommands.SaveInjectionPositionParameter);
+      string position = message.ParameterValue(DataThreadMessages.Position);
       AssignPosition(injection, position);
 
       // Volume
-      double? volume = message.ParameterValueAsDouble(InstrumentServerCommands.SaveInjectionVolumeParameter);
+      double? volume = message.ParameterValueAsDouble(DataThreadMessages.InjectVolume);
       AssignVolume(injection, volume);
 
-      string guid = message.ParameterValue(InstrumentServerCommands.RunIdParameter);
+      string guid = message.ParameterValue(DataThreadMessages.RunId);
       // The run id is stored only for transient injections or when every vault involved has at
       // least the schema version that has the injection Guid column.
       if (guid != null)
@@ -695,10 +695,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
         var doubleMeasure = injection.InjectVolume.ChromeleonType as Common.DataTypes.ITypeNumeric;
         if (doubleMeasure != null)
         {
-          Common.DataTypes.NumericFormatInfo numericFormat = new Common.DataTypes.NumericFormatInfo(intFormat: false);
+          Common.DataTypes.NumericFormatInfo numericFormat = new Common.DataTypes.NumericFormatInfo();
           numericFormat.LimitDigits = true;
           numericFormat.UseUnits = true;
-          str = doubleMeasure.ToString(volume, numericFormat);
+          str = doubleMeasure.Format(volume, numericFormat);
         }
         else
         {
@@ -841,7 +841,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         if (isRunningTransientInjection)
           injection = (Injection)queue.InstrumentData.GetTransientInjection(injectionUrl);
         else
-          injection = (Injection)InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, createIfNotExist: true);
+          injection = (Injection)InstrumentDataItemUtilities.GetRunningInjection(injectionUrl, reloadInjection: true);
 
         ISequence sequence = injection.Sequence;
         try
@@ -849,7 +849,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           if (!isRunningTransientInjection)
           {
             // Enable writing of chromatogram cache for finished injections
-            ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.Write);
+            ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheMode.ReadWrite);
           }
 
           // The static license info is set only for this evaluation and cleared in the finally
@@ -864,7 +864,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
           {
             // This cannot happen in the emulation mode, because on the client side this message is not sent 
             // to the instrument server if the instrument is set to emulation mode.
-            LogAuditTrailMessage(instrument, Resources.MessagePauseAttempted, AuditLevel.Command);
+            LogAuditTrailMessage(instrument, Resources.MessagePauseAttempted, AuditLevel.Information);
             // A pause is requested only after the current injection, not at once.
             queue.RequestStop("PauseAfterCurrentInjection");
           }
@@ -1172,7 +1172,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       if (!string.IsNullOrEmpty(msgText))
       {
         await LogAuditTrailMessageAsync(instrument: string.Empty,
-                                         message: msgText,
+                                         messageText: msgText,
                                          level: AuditLevel.Warning,
                                          category: AuditTrailMessageCategory.Application);
       }
@@ -1187,7 +1187,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       AdminAuditTrailSlot slot = new AdminAuditTrailSlot("Instrument Configuration Manager", LogonData.ComputerDefaultOrgUnitId);
       // One record per read is enough here, because only the newest matching export is wanted.
       filter.LimitNumberOfRecords = 1; // reduces the time to read the audit trail from about 7 minutes to less than a second. 
-      AdminAuditTrailCustomFieldCondition.Operator op = AdminAuditTrailCustomFieldCondition.Operator.EqualsIgnoreCase;
+      AdminAuditTrailCustomFieldCondition.Operator op = AdminAuditTrailCustomFieldCondition.Operator.EqualIgnoreCase;
       // It is possible to save all instrument server configuration files only on the machine where the instrument server runs,
       // therefore it is safe to search for records created with the local computer name only.
       AdminAuditTrailCustomFieldCondition condition1 = new AdminAuditTrailCustomFieldCondition(clientHostNameTag, false, op, Dns.GetHostName());

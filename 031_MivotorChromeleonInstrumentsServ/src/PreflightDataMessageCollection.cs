@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.Data.Exceptions;
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,10 +8,8 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.DataAccess;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.DataVaultUnavailability;
-using Mivotor.Chromeleon.Common.Symbols;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
@@ -18,9 +18,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.DataItems;
-using Mivotor.Chromeleon.InstrumentMethod;
-using Mivotor.Chromeleon.InstrumentMethod.Elements.SmartX;
-using Mivotor.Chromeleon.Symbols.ObjectModel;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
@@ -431,7 +428,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 // check access control
                 InstrumentMethodDataException exception = instrumentMethod.CanPerform(
-                    InstrumentMethodAction.GetContents);
+                    InstrumentMethodAction.CheckOrRun);
                 if (exception != null)
                 {
                     throw exception;
@@ -798,7 +795,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             while (!isRunning && i < Sequence.Injections.Count)
             {
                 InjectionStatus status = (InjectionStatus)(int)Sequence.Injections[i].Status;
-                isRunning = (status == InjectionStatus.Waiting) || (status == InjectionStatus.Processing);
+                isRunning = (status == InjectionStatus.Waiting) || (status == InjectionStatus.Running);
                 i++;
             }
             message.SetParameter("IsRunning", isRunning);

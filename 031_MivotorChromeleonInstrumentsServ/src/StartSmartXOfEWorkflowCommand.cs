@@ -8,8 +8,6 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
-using Mivotor.Chromeleon.InstrumentServer.Interfaces;
-using Mivotor.Chromeleon.Symbols.Interfaces;
 #pragma warning disable 0618 // type or member is obsolete
 
 namespace Mivotor.Chromeleon.Instruments.Server
@@ -82,7 +80,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             // This mode restricts the download to the eWorkflow resources instead of the eWorkflow
             // item itself.
-            parameters.Mode = DownloadMode.eWorkflowResourcesOnly;
+            parameters.Mode = DownloadMode.BaseMethodFromEWorkflow;
         }
 
         protected override TaskStatusResponse UpdateDownloadStatus()
@@ -90,7 +88,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             TaskStatusResponse response = base.UpdateDownloadStatus();
             // The URLs are replaced only on success. After a failure they still hold the values
             // from construction.
-            if (response.TaskStatus == InstrumentsItemSubStatus.Success)
+            if (response.TaskStatus == InstrumentsItemSubStatus.Done)
             {
                 // use the URLs from the CM server for the eWorkflow resources
                 ControllerVaultDataItemUrl = response.XVaultUrl;
