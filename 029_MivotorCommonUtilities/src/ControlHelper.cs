@@ -49,5 +49,11 @@ namespace Mivotor.Common.Utilities
         {
             control.BeginInvoke(method);
         }
+
+        /// <summary>Posts the method with its argument to the control's thread without waiting.</summary>
+        public static void SafeBeginInvoke<T>(this Control control, Action<T> method, T argument)
+        {
+            control.BeginInvoke(method, argument);
+        }
     }
 }

@@ -46,6 +46,15 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Ends the connection the owner holds to the instrument.</summary>
         void DisconnectAsync(object owner);
+
+        /// <summary>The sequences of the instrument's queue (complete once QueueItemsReady).</summary>
+        SafeBindingList<ISequenceQueueUiItem> QueueItems { get; }
+
+        /// <summary>Whether the queue was read from the instrument.</summary>
+        bool QueueItemsReady { get; }
+
+        /// <summary>Raised when a queued sequence moves between its vault and the instrument.</summary>
+        event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged;
     }
 
     /// <summary>Online control of an instrument: driver data updates.</summary>
@@ -69,6 +78,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
     {
         /// <summary>The instrument's symbol table is read, with its online values.</summary>
         SymbolTableRead,
+
+        /// <summary>The instrument's queue is read (QueueItemsReady).</summary>
+        Queue,
     }
 
     /// <summary>What a screen needs of the instrument it is connected to.</summary>

@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
 
 namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
@@ -44,8 +46,118 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
         [DefaultValue(false)]
         public bool IgnoreInstrumentListChanges { get; set; }
 
-        /// <summary>The application URI of the instrument to connect to, null for none.</summary>
+        private Uri m_Uri;
+        private IInstrument m_Connecting;
+        private ConnectionRequirements m_Requirements;
+        private AsyncOperation m_Operation;
+
+        /// <summary>
+        /// The application URI of the instrument to connect to, null for none. Another URI ends the
+        /// connection to the instrument selected so far.
+        /// </summary>
         [DefaultValue(null)]
-        public Uri Uri { get; set; }
+        public Uri Uri
+        {
+            get { return m_Uri; }
+            set
+            {
+                if (Equals(m_Uri, value))
+                    return;
+                CancelConnect();
+                if (SelectedInstrument != null)
+                {
+                    SelectedInstrument.DisconnectAsync(this);
+                    SelectedInstrument = null;
+                }
+                m_Uri = value;
+            }
+        }
+
+        /// <summary>The instrument at Uri once a connection to it met the requirements (null before).</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public IInstrument SelectedInstrument { get; private set; }
+
+        /// <summary>Raised on the caller's thread when a connection started by ConnectAsync met its requirements or failed.</summary>
+        public event AsyncCompletedEventHandler ConnectionCompleted;
+
+        /// <summary>
+        /// Connects to the instrument at Uri until the requirements are met, then selects it and raises
+        /// ConnectionCompleted; an instrument this client does not reach completes with an error.
+        /// </summary>
+        public void ConnectAsync(ConnectionRequirements requirements)
+        {
+            if (m_Uri == null)
+                throw new InvalidOperationException("No instrument URI is set.");
+            CancelConnect();
+            m_Operation = AsyncOperationManager.CreateOperation(null);
+            InstrumentAccess.Initialize();
+            IInstrument instrument = InstrumentAccess.Instruments.FirstOrDefault(i => i.ApplicationUri != null && i.ApplicationUri.Equals(m_Uri));
+            if (instrument == null)
+            {
+                Complete(null, new InstrumentException(string.Format(System.Globalization.CultureInfo.CurrentCulture, "The instrument {0} cannot be reached.", m_Uri)));
+                return;
+            }
+            m_Connecting = instrument;
+            m_Requirements = requirements;
+            instrument.PropertyChanged += OnInstrumentPropertyChanged;
+            instrument.ConnectAsync(this);
+            CheckConnected(instrument);
+        }
+
+        /// <summary>Stops waiting for the connection under way (no ConnectionCompleted follows).</summary>
+        public void CancelConnect()
+        {
+            IInstrument connecting = m_Connecting;
+            m_Connecting = null;
+            if (connecting != null)
+            {
+                connecting.PropertyChanged -= OnInstrumentPropertyChanged;
+                connecting.DisconnectAsync(this);
+            }
+            if (m_Operation != null)
+            {
+                m_Operation.OperationCompleted();
+                m_Operation = null;
+            }
+        }
+
+        private void OnInstrumentPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            CheckConnected(sender as IInstrument);
+        }
+
+        private void CheckConnected(IInstrument instrument)
+        {
+            if (instrument == null || !ReferenceEquals(instrument, m_Connecting) || instrument.Connection != Progress.Ready)
+                return;
+            bool met = m_Requirements == ConnectionRequirements.Queue
+                ? instrument.QueueItemsReady
+                : instrument.SymbolTable != null && instrument.SymbolTable.OnlineValuesReady;
+            if (!met)
+                return;
+            instrument.PropertyChanged -= OnInstrumentPropertyChanged;
+            m_Connecting = null;
+            Complete(instrument, null);
+        }
+
+        private void Complete(IInstrument instrument, Exception error)
+        {
+            AsyncOperation operation = m_Operation;
+            m_Operation = null;
+            operation.PostOperationCompleted(state =>
+            {
+                if (instrument != null)
+                    SelectedInstrument = instrument;
+                ConnectionCompleted?.Invoke(this, new AsyncCompletedEventArgs(error, false, null));
+            }, null);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Uri = null;
+            base.Dispose(disposing);
+        }
     }
 }

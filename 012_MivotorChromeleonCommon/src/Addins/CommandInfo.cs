@@ -136,6 +136,62 @@ namespace Mivotor.Chromeleon.Common.Addins
       : base(manager, node, state)
     {
     }
+
+    /// <summary>The node's name attribute, else its id.</summary>
+    public string Name
+    {
+      get
+      {
+        var node = Node as MenuCommandNode;
+        return node != null && !string.IsNullOrEmpty(node.Name) ? node.Name : Node.Id;
+      }
+    }
+
+    public string Description
+    {
+      get { var node = Node as MenuCommandNode; return node != null ? node.Description : null; }
+    }
+
+    /// <summary>The image the node names among its add-in's resources (null: none).</summary>
+    public System.Drawing.Image Image
+    {
+      get
+      {
+        var node = Node as MenuCommandNode;
+        if (node == null || string.IsNullOrEmpty(node.Image) || node.Addin == null)
+          return null;
+        using (var stream = node.Addin.GetResource(node.Image))
+          return stream != null ? new System.Drawing.Bitmap(System.Drawing.Image.FromStream(stream)) : null;
+      }
+    }
+
+    public void AssignCommandContext(ICommandContext context)
+    {
+      if (Instance != null)
+        Instance.CommandContext = context;
+    }
+  }
+
+  /// <summary>
+  /// The node of a menu command: its type, the text and tool tip of its menu item and the name of
+  /// its image among the add-in's resources.
+  /// </summary>
+  public class MenuCommandNode : TypeExtensionNode
+  {
+    [NodeAttribute("name")]
+    private string m_Name;
+
+    [NodeAttribute("description")]
+    private string m_Description;
+
+    [NodeAttribute("image")]
+    private string m_Image;
+
+    public string Name { get { return m_Name; } }
+
+    public string Description { get { return m_Description; } }
+
+    public string Image { get { return m_Image; } }
   }
 
   /// <summary>

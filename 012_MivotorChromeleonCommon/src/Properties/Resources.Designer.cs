@@ -791,6 +791,12 @@ namespace Mivotor.Chromeleon.Common.Properties {
             }
         }
         
+        internal static string NoPrinterInstalled {
+            get {
+                return ResourceManager.GetString("NoPrinterInstalled", resourceCulture);
+            }
+        }
+        
         internal static string NoAddinRuntimeLicense {
             get {
                 return ResourceManager.GetString("NoAddinRuntimeLicense", resourceCulture);

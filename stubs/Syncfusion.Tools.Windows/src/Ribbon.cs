@@ -73,6 +73,8 @@ namespace Syncfusion.Windows.Forms.Tools
     /// <summary>A form that hosts a ribbon (a plain form here).</summary>
     public class RibbonForm : Form
     {
+        /// <summary>The image of the caption's help button (a look setting; the plain form draws its own).</summary>
+        public System.Drawing.Image HelpButtonImage { get; set; }
     }
 
     /// <summary>

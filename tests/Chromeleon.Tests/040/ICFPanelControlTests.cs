@@ -63,6 +63,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public void CheckControl() { }
             public void TakeControl() { }
             public void DisconnectAsync(object owner) { }
+            public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
 
             public string RequestExternalDriverData(string deviceName, string request)
             {

@@ -30,6 +30,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public void CheckControl() { }
             public void TakeControl() { }
             public void DisconnectAsync(object owner) { }
+            public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
             public string ExecuteExternalDriverCommand(string deviceName, string command) { throw new NotSupportedException(); }
             public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
             public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }

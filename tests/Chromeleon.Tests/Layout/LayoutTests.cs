@@ -180,6 +180,7 @@ namespace Chromeleon.Tests.Layout
             public void CheckControl() { }
             public void TakeControl() { }
             public void DisconnectAsync(object owner) { }
+            public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
             public string ExecuteExternalDriverCommand(string deviceName, string command) { return null; }
             public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
             public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }

@@ -19,6 +19,11 @@ namespace Brimerel.Chromeleon.Sdk.Addins
     /// </summary>
     public interface IMenuCommand
     {
+        /// <summary>Runs the command on the data items the user selected.</summary>
+        void Execute(IEnumerable<System.Uri> selection);
+
+        /// <summary>The context of the view whose menu shows the command (refreshes it after a change).</summary>
+        ICommandContext CommandContext { get; set; }
     }
 
     /// <summary>
@@ -26,6 +31,17 @@ namespace Brimerel.Chromeleon.Sdk.Addins
     /// </summary>
     public interface IMenuCommandInfo : ICommandInfo<IMenuCommand>
     {
+        /// <summary>The menu item's text.</summary>
+        string Name { get; }
+
+        /// <summary>The menu item's tool tip.</summary>
+        string Description { get; }
+
+        /// <summary>The menu item's image (null: none).</summary>
+        System.Drawing.Image Image { get; }
+
+        /// <summary>Hands the command the context of the view whose menu shows it.</summary>
+        void AssignCommandContext(ICommandContext context);
     }
 
     /// <summary>

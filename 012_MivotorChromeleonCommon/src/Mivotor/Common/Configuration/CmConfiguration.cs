@@ -85,6 +85,18 @@ namespace Mivotor.Common.Configuration
         }
 
         /// <summary>
+        /// Reads a setting of the Windows user; false, and the given default as value, when it is
+        /// missing or unreadable.
+        /// </summary>
+        public static bool TryReadUserSetting<T>(string sectionName, string settingName, T defaultValue, out T value)
+        {
+            if (TryReadUserSetting(sectionName, settingName, out value))
+                return true;
+            value = defaultValue;
+            return false;
+        }
+
+        /// <summary>
         /// Writes a setting of the Windows user; false when it cannot be written.
         /// </summary>
         public static bool TryWriteUserSetting(string sectionName, string settingName, object value)

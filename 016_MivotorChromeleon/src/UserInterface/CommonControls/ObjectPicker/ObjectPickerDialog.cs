@@ -111,6 +111,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         /// <summary>The instrument the picked item is for (null when none).</summary>
         public Uri InstrumentUri { get; set; }
 
+        /// <summary>Whether eWorkflows are offered among the items (they are unless this is turned off).</summary>
+        public bool ShowEWorkflows { get; set; } = true;
+
         /// <summary>The picked items.</summary>
         public IList<Uri> SelectedUrls => m_SelectedUrls;
 
@@ -160,7 +163,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         {
             ItemTypeId typeId = GetTypeId(item);
             return (m_Filters.Count == 0 || m_Filters.Contains(typeId)) && !m_ExcludeFilters.Contains(typeId)
-                && !(HideLockedObjects && item.Locked);
+                && !(HideLockedObjects && item.Locked) && (ShowEWorkflows || typeId != ItemTypeId.EWorkflow);
         }
 
         private static ItemTypeId GetTypeId(IDataItem item)

@@ -3127,7 +3127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			if (command == null)
 			{
-				return	MayExecuteResult.UnknownCommandType;
+				return	MayExecuteResult.Hide;
 			}
 			switch (command.CommandId)
 			{
@@ -3138,30 +3138,30 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// wrong generic type cannot run.
 					if ((ccmd != null) && this.IsSampleIndexValid(ccmd.Value))
 					{
-						return	MayExecuteResult.Executable;
+						return	MayExecuteResult.OK;
 					}
-					return	MayExecuteResult.NotExecutable;
+					return	MayExecuteResult.ShowDisabled;
 				}
 				case CommandId_SelectChannel:
 				{
 					ChangeCommand<IChannel>	ccmd = command as ChangeCommand<IChannel>;
 					if ((ccmd != null))
 					{
-						return	MayExecuteResult.Executable;
+						return	MayExecuteResult.OK;
 					}
-					return	MayExecuteResult.NotExecutable;
+					return	MayExecuteResult.ShowDisabled;
 				}
 				case CommandId_SelectPeak:
 				{
 					ChangeCommand<PeakContextData>	ccmd = command as ChangeCommand<PeakContextData>;
 					if ((ccmd != null))
 					{
-						return	MayExecuteResult.Executable;
+						return	MayExecuteResult.OK;
 					}
-					return	MayExecuteResult.NotExecutable;
+					return	MayExecuteResult.ShowDisabled;
 				}
 			}
-			return	MayExecuteResult.UnknownCommandType;
+			return	MayExecuteResult.Hide;
 		}
 
 		/// <summary>
@@ -3218,7 +3218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		/// <returns> null if id does not exist<br/>
 		/// otherwise the object with the given id
 		/// </returns>
-		public object QueryStatus(string statusId, object parameter)
+		public object QueryStatus(string statusId, object parameter = null)
 		{
 			if (string.IsNullOrEmpty(statusId))
 			{

@@ -427,9 +427,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     {
       if (command.CommandId == UndoRedoCommandFocusChange)
       {
-        return MayExecuteResult.Yes;
+        return MayExecuteResult.OK;
       }
-      return MayExecuteResult.NoCommandIdWrong;
+      return MayExecuteResult.Hide;
     }
     void IChangeCommandTarget.Execute(IChangeCommand command)
     {

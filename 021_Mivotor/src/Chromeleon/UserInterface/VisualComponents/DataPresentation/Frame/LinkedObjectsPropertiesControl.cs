@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // An empty id makes IsLinkingActivated false. Commands the target refuses
                         // are skipped without notice.
                         IChangeCommand command = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
-                        if (linkTarget.MayExecute(command) == MayExecuteResult.Ok)
+                        if (linkTarget.MayExecute(command) == MayExecuteResult.OK)
                             linkTarget.Execute(command);
                     }
                 }

@@ -1058,7 +1058,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         MayExecuteResult IChangeCommandTarget.MayExecute(Mivotor.Common.LogicUtil.Commands.IChangeCommand command)
         {
             if (command == null)
-                return MayExecuteResult.InvalidCommand;
+                return MayExecuteResult.Hide;
 
             if (DataPresentationContextHelper.IsCommandInterfaceCommandId(command.CommandId))
             {
@@ -1068,7 +1068,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             switch (command.CommandId)
             {
                 case "ChangeLayout":
-                    return MayExecuteResult.Yes;
+                    return MayExecuteResult.OK;
 
                 // The answer is Yes as soon as any single listed target that belongs to a visible
                 // object accepts its change. Targets of hidden objects are ignored when asking.
@@ -1081,16 +1081,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                             if (targets.Contains(item.LinkTarget))
                             {
                                 IChangeCommand linkSettingCommand = LinkSettingsCommands.CreateChangeLinkSourceCommand(item.LinkSourceType, item.LinkTarget.LinkSettingsCollection[item.LinkSourceType].LinkedSourceId, item.LinkedSourceId);
-                                if (item.LinkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.Yes)
+                                if (item.LinkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.OK)
                                 {
-                                    return MayExecuteResult.Yes;
+                                    return MayExecuteResult.OK;
                                 }
                             }
                         }
-                        return MayExecuteResult.No;
+                        return MayExecuteResult.ShowDisabled;
                     }
             }
-            return MayExecuteResult.InvalidCommand;
+            return MayExecuteResult.Hide;
         }
 
         void IChangeCommandTarget.Execute(Mivotor.Common.LogicUtil.Commands.IChangeCommand command)
@@ -1114,7 +1114,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // The undo/redo scope groups the layout change and the re-linking of
                         // visible panes done inside ExecuteCommand_ChangeLayout, so one undo step
                         // reverts both together.
-                        using (new UndoRedoCommandScope(Environment.UndoRedo, command.Name, command.InverseCommand.Name))
+                        using (new UndoRedoCommandScope(Environment.UndoRedo, command.Description, command.UndoDescription))
                         {
                             ExecuteCommand_ChangeLayout(command as ChangeCommand<PaneLayoutItem>);
                             Environment.UndoRedo.AddCommand(command, this);
@@ -1130,7 +1130,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // unlike in MayExecute. A target is changed only when its id differs and
                         // the target itself accepts the change.
                         var targets = GetLinkTargetsOfObjects(false, true);
-                        using (new UndoRedoCommandScope(Environment.UndoRedo, command.Name, command.InverseCommand.Name))
+                        using (new UndoRedoCommandScope(Environment.UndoRedo, command.Description, command.UndoDescription))
                         {
                             foreach (LinkedTargetInfo item in changeCommand.Value)
                             {
@@ -1140,7 +1140,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                     {
                                         IChangeCommand linkSettingCommand = LinkSettingsCommands.CreateChangeLinkSourceCommand(item.LinkSourceType, item.LinkTarget.LinkSettingsCollection[item.LinkSourceType].LinkedSourceId, item.LinkedSourceId);
 
-                                        if (item.LinkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.Yes)
+                                        if (item.LinkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.OK)
                                         {
                                             item.LinkTarget.Execute(linkSettingCommand);
                                         }
@@ -1356,7 +1356,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             IList<ILinkTargetPresentationObject> visibleTargetPresentationObjects = new List<ILinkTargetPresentationObject>();
             foreach (IDataPresentationObject presentartionObject in Environment.Objects)
             {
-                if (presentartionObject.HiddenState == HiddenState.NotHidden)
+                if (presentartionObject.HiddenState == HiddenState.Visible)
                 {
                     var linkTargetPresentationObject = presentartionObject as ILinkTargetPresentationObject;
                     if (linkTargetPresentationObject != null)
@@ -1478,7 +1478,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 // With onlyVisibleObjects false, hidden objects are included. With
                 // allTargetsOfObject false, only each object's current target is taken, and
                 // objects without one contribute nothing.
-                if (onlyVisibleObjects == false || presentartionObject.HiddenState == HiddenState.NotHidden)
+                if (onlyVisibleObjects == false || presentartionObject.HiddenState == HiddenState.Visible)
                 {
                     var linkTargetPresentationObject = presentartionObject as ILinkTargetPresentationObject;
                     if (linkTargetPresentationObject != null)
@@ -1523,7 +1523,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 {
                     IChangeCommand linkSettingCommand = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSourceType, linkSettings.LinkedSourceId, linkedSourceId);
 
-                    if (linkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.Yes)
+                    if (linkTarget.MayExecute(linkSettingCommand) == MayExecuteResult.OK)
                     {
                         linkTarget.Execute(linkSettingCommand);
                     }

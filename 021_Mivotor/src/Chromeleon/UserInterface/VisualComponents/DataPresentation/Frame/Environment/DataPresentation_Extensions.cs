@@ -11,6 +11,7 @@ using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Functionality;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -433,7 +434,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if(queueItem != null)
                         {
                             // Queue item found
-                            if (queueItem.RunState == SequenceQueueItemState.Running || queueItem.RunState == SequenceQueueItemState.AcquisitionFinished)
+                            if (queueItem.RunState == SequenceQueueItemState.Running || queueItem.RunState == SequenceQueueItemState.Finished)
                             {
                                 // sequence is currently running or being downloaded
                                 return true;

@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       // The command runs only when MayExecute answers Yes. Otherwise the check box keeps the
       // user's click until the next UpdateControls.
-      if ((command != null) && (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes))
+      if ((command != null) && (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK))
         ChangeCommandTarget.Execute(command);
     }
 
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       var command = LinkSettingsCommands.CreateChangeLinkSourceCommand(LinkSourceType.Chromatogram, linkSettings.LinkedSourceId, linkSourceId);
 
-      if (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes)
+      if (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK)
         ChangeCommandTarget.Execute(command);
     }
 
@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // The probe uses the toggled value to ask whether a change would be allowed at all;
             // the check box is enabled only if it would.
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByChromatogramZoomArea(linkSettings.LinkByChromatogramZoomArea, !linkSettings.LinkByChromatogramZoomArea);
-            checkBoxZoomArea.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxZoomArea.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             // A disabled option shows as unchecked even when the stored flag is true.
             checkBoxZoomArea.Checked = linkSettings.LinkByChromatogramZoomArea && checkBoxZoomArea.Enabled;
           }
@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           if (checkBoxMultiplePeakSelection.Visible)
           {
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByMultiplePeakSelection(linkSettings.LinkByMultiplePeakSelection, !linkSettings.LinkByMultiplePeakSelection);
-            checkBoxMultiplePeakSelection.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxMultiplePeakSelection.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             checkBoxMultiplePeakSelection.Checked = linkSettings.LinkByMultiplePeakSelection && checkBoxMultiplePeakSelection.Enabled;
           }
 
@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           if (checkBoxChromatogramOverlays.Visible)
           {
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByChromatogramOverlays(linkSettings.LinkByChromatogramOverlays, !linkSettings.LinkByChromatogramOverlays);
-            checkBoxChromatogramOverlays.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxChromatogramOverlays.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             checkBoxChromatogramOverlays.Checked = linkSettings.LinkByChromatogramOverlays && checkBoxChromatogramOverlays.Enabled;
           }
 

@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
                 //Only enable the chart link control and split button if a chart is selected and it is linkable.
                 if (ChangeCommandTarget.MayExecute(CreateChangeLinkedSourceIdOfTargetCommand(linkedTargetInfoValue, string.Empty))
-                    == MayExecuteResult.Allowed)
+                    == MayExecuteResult.OK)
                 {
                     checkableToolStripSplitButton.Enabled = true;
                 }
@@ -443,7 +443,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // The old entries go into the command next to the new ones, which lets the change be
             // reverted.
             var changeCommand = CreateChangeLinkedSourceIdOfTargetCommand(oldTargetLinkedSources, newLinkedSourceId);
-            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.Allowed)
+            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
             {
                 ChangeCommandTarget.Execute(changeCommand);
             }

@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                             {
                                 // the current link settings are empty or refer to an available link source
                                 if (commandTarget.MayExecute(LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSourceType,
-                                    string.Empty, string.Empty)) == MayExecuteResult.Allowed)
+                                    string.Empty, string.Empty)) == MayExecuteResult.OK)
                                 {
                                     linkButtonStatus.IsEnabled = true;
                                 }
@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             if (command != null)
             {
-                if (commandTarget.MayExecute(command) == MayExecuteResult.Allowed)
+                if (commandTarget.MayExecute(command) == MayExecuteResult.OK)
                 {
                     commandTarget.Execute(command);
                 }

@@ -155,7 +155,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						m_ChromatogramLinkSettings = m_LinkTarget.LinkSettingsCollection[lChangeLinkSourceCommand.LinkSourceType] as ChromatogramLinkSettings;
 						if (m_ChromatogramLinkSettings != null)
 						{
-							return MayExecuteResult.CommandIsEnabled;
+							return MayExecuteResult.OK;
 						}
 					}
 					else
@@ -165,29 +165,29 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						// names no source type, so it is enabled if any link settings exist.
 						if (m_LinkTarget.LinkSettingsCollection.Any())
 						{
-							return MayExecuteResult.CommandIsEnabled;
+							return MayExecuteResult.OK;
 						}
 					}
-					return MayExecuteResult.CommandIsDisabled;
+					return MayExecuteResult.ShowDisabled;
 				case "ChangeLinkByChromatogramZoomArea_Chromatogram":
 					m_ChromatogramLinkSettings = m_LinkTarget.LinkSettingsCollection[LinkSourceType.Chromatogram] as ChromatogramLinkSettings;
 					if (m_ChromatogramLinkSettings != null && m_ChromatogramLinkSettings.IsLinkOptionSupported(ChromatogramLinkOptions.ChromatogramZoomArea))
 					{
-						return MayExecuteResult.CommandIsEnabled;
+						return MayExecuteResult.OK;
 					}
-					return MayExecuteResult.CommandIsDisabled;
+					return MayExecuteResult.ShowDisabled;
 				case "ChangeLinkByChromatogramOverlays_Chromatogram":
 					m_ChromatogramLinkSettings = m_LinkTarget.LinkSettingsCollection[LinkSourceType.Chromatogram] as ChromatogramLinkSettings;
 					if (m_ChromatogramLinkSettings != null && m_ChromatogramLinkSettings.IsLinkOptionSupported(ChromatogramLinkOptions.ChromatogramOverlays))
 					{
-						return MayExecuteResult.CommandIsEnabled;
+						return MayExecuteResult.OK;
 					}
-					return MayExecuteResult.CommandIsDisabled;
+					return MayExecuteResult.ShowDisabled;
 				case "ChangeLinkByMultiplePeakSelection_Chromatogram":
 					m_ChromatogramLinkSettings = m_LinkTarget.LinkSettingsCollection[LinkSourceType.Chromatogram] as ChromatogramLinkSettings;
 					if (m_ChromatogramLinkSettings == null || !m_ChromatogramLinkSettings.IsLinkOptionSupported(ChromatogramLinkOptions.MultiplePeakSelection))
 					{
-						return MayExecuteResult.CommandIsDisabled;
+						return MayExecuteResult.ShowDisabled;
 					}
 
 					// Outside the data processing category, multiple peak selection is disabled
@@ -198,13 +198,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						m_ChromatogramLinkSettings.IsLinkingActivated &&
 						!DataPresentationContextHelper.IsLinkedToInteractiveLinkSource(m_LinkTarget))
 					{
-						return MayExecuteResult.CommandIsDisabled;
+						return MayExecuteResult.ShowDisabled;
 					}
 
-					return MayExecuteResult.CommandIsEnabled;
+					return MayExecuteResult.OK;
 			}
 
-			return MayExecuteResult.AnotherExecuteMightSucceed;
+			return MayExecuteResult.ShowDisabled;
 		}
 
 		/// <summary>

@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             // The display style is image-only, so the text passed here appears only as the
             // button's automatic tooltip.
-            m_UndoButton = new ToolStripButton(this.UndoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Undo_16x16);
+            m_UndoButton = new ToolStripButton(UndoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Undo_16x16);
 
             // Design is needed so change the display style to image
             m_UndoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ribbonControlAdv.Header.AddQuickItem(m_UndoButton);
             m_UndoButton.Click += new EventHandler(UndoButton_Click);
 
-            m_RedoButton = new ToolStripButton(this.RedoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Redo_16x16);
+            m_RedoButton = new ToolStripButton(RedoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Redo_16x16);
 
             // Design is needed so change the display style to image
             m_RedoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
@@ -292,7 +292,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         private void InitializeFor(IDataItem dataItem, StudioTransactionMode mode, FrameTransactionContext transactionContext)
         {
             m_DataItem = dataItem;
-            if (mode == StudioTransactionMode.DontCreateTransaction)
+            if (mode == StudioTransactionMode.NoTransactionContext)
             {
                 m_TransactionContext = null;
             }
@@ -356,7 +356,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
                 // A ChromatogramCacheMode_StudioSequence entry in the app config takes precedence.
                 // If none is found, the user setting is used.
-                this.Environment.ChromatogramCache.SetMode(sequence, ChromatogramCacheManager.TryGetModeFromAppConfig("ChromatogramCacheMode_StudioSequence") ?? DataPresentationSettings.Default.ChromatogramCacheModeStudioSequence);
+                ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheManager.TryGetModeFromAppConfig("ChromatogramCacheMode_StudioSequence") ?? DataPresentationSettings.Default.ChromatogramCacheModeStudioSequence);
             }
             m_Environment.State.EnvironmentState = EnvironmentState.StudioRunning;
         }
@@ -424,7 +424,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             IDataSource dataSource = ((IDataItem)sequence).DataSource;
             // A null data source is not treated as offline.
-            if (dataSource != null && dataSource.Type == DataSourceType.Offline)
+            if (dataSource != null && dataSource.Type == DataSourceType.BackupFile)
             {
                 // offline sequences cannot be converted
                 return false;
@@ -491,9 +491,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 try
                 {
-                    SaveItemsMode mode = closingWindow ? SaveItemsMode.ClosingStudio : SaveItemsMode.SaveItem;
+                    SaveItemsMode mode = closingWindow ? SaveItemsMode.Closing : SaveItemsMode.CommonSave;
                     SaveItemsResult result = SaveItemHandler.SaveItems(mode);
-                    if (result == SaveItemsResult.Ok || result == SaveItemsResult.Reverted)
+                    if (result == SaveItemsResult.Saved || result == SaveItemsResult.Reverted)
                     {
                         return true;
                     }

@@ -27,7 +27,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				// method. Without these removals the static publishers keep a reference to the
 				// closed form.
 				Mivotor.Chromeleon.Common.UserProfiles.UserProfiles.PropertyChanged -= new PropertyChangedEventHandler(OnUserProfilesPropertyChanged);
-				CommonControls.MaintenanceWindow.MaintenanceWindowMonitor.Instance.MaintenanceWindowChanged -= new EventHandler(OnMaintenanceWindowStatusChanged);
+				Mivotor.Chromeleon.CommonControls.MaintenanceWindow.MaintenanceWindowMonitor.Instance.MaintenanceWindowChanged -= new EventHandler(OnMaintenanceWindowStatusChanged);
 				if (m_CustomFormulaBroker != null)
 				{
 					TryDispose(m_CustomFormulaBroker);
@@ -352,15 +352,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						List<String> channelNames;
 						// Evaluated signals are preferred. Unevaluated ones are used only when
 						// none is evaluated.
-						if (injection.Signals.Any(signal => (signal.Metadata.IsEvaluated)))
+						if (injection.Signals.Any<ISignal>(signal => (signal.Metadata.IsEvaluated)))
 						{
-							channelNames = (from signal in injection.Signals
+							channelNames = (from ISignal signal in injection.Signals
 											where (signal.Metadata.IsEvaluated)
 											select signal.Name).ToList();
 						}
 						else
 						{
-							channelNames = (from signal in injection.Signals
+							channelNames = (from ISignal signal in injection.Signals
 											select signal.Name).ToList();
 						}
 
@@ -570,7 +570,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			catch (Exception e)
 			{
-				ChromeleonExceptionHandler.ReportError(e, ErrorReportMode.LogAndDisplay);
+				ChromeleonExceptionHandler.ReportError(e, ErrorReportMode.Display);
 			}
 
 			// Null means no result: empty query XML, no data source, or a reported failure.

@@ -151,13 +151,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
 
             // select
-            using (IObjectPickerDialog dlg = new ObjectPickerDialog())
+            using (ObjectPickerDialog dlg = new ObjectPickerDialog())
             {
                 dlg.Title = Properties.Resources.TITLE_OBJECT_PICKER_ADD_DATA_ITEM;
                 dlg.AddFilter(itemTypeId);
-                dlg.DefaultView = ObjectPickerView.Dual;
+                dlg.DefaultView = ObjectPickerView.List;
                 dlg.InitialUrl = parentItem.Parent.Url;
-                dlg.PickMode = PickMode.ItemsOnly;
+                dlg.PickMode = PickMode.Pick;
                 dlg.PickButtonText = Properties.Resources.TITLE_OBJECT_PICKER_ADD_BUTTON;
                 dlg.ShowEWorkflows = true;
                 dlg.CheckObjectExists = true;
@@ -293,7 +293,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if (ContextHelper.HasNextSample)
                         {
                             IChangeCommand command = ContextHelper.QueryStatus("NextSampleCommand") as IChangeCommand;
-                            if (ContextHelper.MayExecute(command) == MayExecuteResult.Yes)
+                            if (ContextHelper.MayExecute(command) == MayExecuteResult.OK)
                             {
                                 ContextHelper.Execute(command);
                             }
@@ -306,7 +306,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if (ContextHelper.HasPreviousSample)
                         {
                             IChangeCommand command = ContextHelper.QueryStatus("PreviousSampleCommand") as IChangeCommand;
-                            if (ContextHelper.MayExecute(command) == MayExecuteResult.Yes)
+                            if (ContextHelper.MayExecute(command) == MayExecuteResult.OK)
                             {
                                 ContextHelper.Execute(command);
                             }
@@ -324,7 +324,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if (ContextHelper.HasNextChannel)
                         {
                             IChangeCommand command = ContextHelper.QueryStatus("NextChannelCommand") as IChangeCommand;
-                            if (ContextHelper.MayExecute(command) == MayExecuteResult.Yes)
+                            if (ContextHelper.MayExecute(command) == MayExecuteResult.OK)
                             {
                                 ContextHelper.Execute(command);
                             }
@@ -335,7 +335,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if (ContextHelper.HasPreviousChannel)
                         {
                             IChangeCommand command = ContextHelper.QueryStatus("PreviousChannelCommand") as IChangeCommand;
-                            if (ContextHelper.MayExecute(command) == MayExecuteResult.Yes)
+                            if (ContextHelper.MayExecute(command) == MayExecuteResult.OK)
                             {
                                 ContextHelper.Execute(command);
                             }
@@ -433,7 +433,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 IDataItem item = GetAssociatedDataItem();
                 if (item != null)
                 {
-                    IConsoleProxy consoleProxy = ServiceLocator.GetService<IConsoleProxy>();
+                    IConsoleProxy consoleProxy = Chromeleon.Common.ServiceLocator.GetService<IConsoleProxy>();
                     // The item is refreshed from the database before the rollback, so the
                     // transactions reload against the saved data.
                     consoleProxy.Refresh(item.Url, true);  // Reload the item to ensure the saved data is loaded
@@ -483,7 +483,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             try
             {
-                IConsoleProxy consoleProxy = ServiceLocator.GetService<IConsoleProxy>();
+                IConsoleProxy consoleProxy = Chromeleon.Common.ServiceLocator.GetService<IConsoleProxy>();
                 // If the console service, the parent or the sequence cannot be found, nothing is
                 // opened.
                 if (consoleProxy != null)

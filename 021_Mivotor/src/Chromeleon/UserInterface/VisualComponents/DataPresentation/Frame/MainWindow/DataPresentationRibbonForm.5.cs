@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                     // Failures from the change check or the reload are swallowed,
                                     // so the redirection check below still runs.
                                     if (sequence.HasChangedExternally())
-                                        sequence.Reload(ItemReloadOptions.Default);
+                                        sequence.Reload(ItemReloadOptions.None);
                                 }
                                 catch
                                 { }
@@ -535,7 +535,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (Exception exc)
             {
-                ChromeleonExceptionHandler.ReportError(exc, ErrorReportMode.NotifyAndSendToServer);
+                ChromeleonExceptionHandler.ReportError(exc, ErrorReportMode.Default);
             }
         }
 
@@ -547,7 +547,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (Exception exc)
             {
-                ChromeleonExceptionHandler.ReportError(exc, ErrorReportMode.NotifyAndSendToServer);
+                ChromeleonExceptionHandler.ReportError(exc, ErrorReportMode.Default);
             }
         }
 
@@ -597,7 +597,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 dialog.Title = Properties.Resources.TITLE_OBJECT_PICKER_OPEN_SEQUENCE;
                 dialog.AddFilter(ItemTypeId.Sequence);
-                dialog.DefaultView = ObjectPickerView.RecentItems;
+                dialog.DefaultView = ObjectPickerView.List;
 
                 if (ContextHelper.CurrentSequence != null)
                 {
@@ -605,7 +605,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     dialog.InstrumentUri = ContextHelper.CurrentSequence.InstrumentUri;
                 }
 
-                dialog.PickMode = PickMode.Single;
+                dialog.PickMode = PickMode.Pick;
                 dialog.CheckObjectExists = true;
 
                 if (dialog.ShowDialog() == DialogResult.OK)
@@ -671,12 +671,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 if (ContextHelper.CurrentSequence != null)
                 {
                     AccessCheck.CheckPrivilege(ContextHelper.CurrentSequence, "CopyViewSettings");
-                    AddDataItemToSequenceOrQuery(ItemTypeId.ViewSettings);
+                    AddDataItemToSequenceOrQuery(ItemTypeId.DataPresentationLayout);
                 }
                 else if (ContextHelper.CurrentInjectionQuery != null)
                 {
                     AccessCheck.CheckPrivilege(ContextHelper.CurrentInjectionQuery, "CopyViewSettings");
-                    AddDataItemToSequenceOrQuery(ItemTypeId.ViewSettings);
+                    AddDataItemToSequenceOrQuery(ItemTypeId.DataPresentationLayout);
                 }
             }
             catch (Chromeleon.Common.UserManagement.Core.MissingPrivilegeException exc)

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
+using Mivotor.Chromeleon.CommonControls.MaintenanceWindow;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
@@ -27,7 +28,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private void OnUserProfilesPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			// Only a service mode change rebuilds the application menu.
-			if (String.Equals(e.PropertyName, Chromeleon.Common.UserProfiles.UserProfiles.PropertyServiceMode))
+			if (String.Equals(e.PropertyName, nameof(Chromeleon.Common.UserProfiles.UserProfiles.ServiceMode)))
 			{
 				InitializeApplicationMenuServiceModeFeatures();
 			}
@@ -171,17 +172,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			// Only the host part of the instrument URI is used to look up maintenance service
 			// data.
-			XElement serviceDataList = DiscoveryAccess.Instance.GetServiceData(ServiceType.MaintenanceWindow, instrument);
+			XElement serviceDataList = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, instrument);
 			if (serviceDataList != null)
 			{
 
 				MaintenanceState state = MaintenanceWindowService.GetState(serviceDataList);
-				if (state != MaintenanceState.NoMaintenance)
+				if (state != MaintenanceState.None)
 				{
 					string text = MaintenanceWindowService.GetNotification(serviceDataList, instrument);
 					// Only a paused sample queue is shown as an error; every other maintenance
 					// state is a warning.
-					MessageImportance importance = (state == MaintenanceState.ActivePauseSampleQueue) ? MessageImportance.Error : MessageImportance.Warning;
+					MessageImportance importance = (state == MaintenanceState.UnderMaintenance) ? MessageImportance.Error : MessageImportance.Warning;
 
 					// Repeated change events with the same text leave the bar alone, so one notice
 					// is never stacked twice.

@@ -1840,6 +1840,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string LoadingControlText {
+            get {
+                return ResourceManager.GetString("LoadingControlText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         internal static string MakePersistentTitle {
             get {
                 return ResourceManager.GetString("MakePersistentTitle", resourceCulture);

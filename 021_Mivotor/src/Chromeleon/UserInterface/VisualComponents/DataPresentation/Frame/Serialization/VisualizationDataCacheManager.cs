@@ -594,9 +594,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       //The cache manager should not forbid doing undo/redo operations on the data presentation view.
       //To the contrary, if for example an undo operation is performed on a data item list such as the list
       //of instrument control rules, the ICSM will switch to the context of the data item list (Instruments tab in navigation pane).
-      //By returning MayExecuteResult.Allowed here, users can still switch to the data presentation view afterwards, and
+      //By returning MayExecuteResult.OK here, users can still switch to the data presentation view afterwards, and
       //the cache manager will undo the DataPresentationLayoutChanged event.
-      return command.CommandId == CommandId_SwitchDataPresentationLayout ? MayExecuteResult.Allowed : MayExecuteResult.Unknown;
+      return command.CommandId == CommandId_SwitchDataPresentationLayout ? MayExecuteResult.OK : MayExecuteResult.Hide;
     }
 
     void IChangeCommandTarget.Execute( IChangeCommand command ) {
