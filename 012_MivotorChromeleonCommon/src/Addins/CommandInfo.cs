@@ -136,6 +136,36 @@ namespace Mivotor.Chromeleon.Common.Addins
       : base(manager, node, state)
     {
     }
+
+    private MenuCommandNode MenuNode
+    {
+      get { return Node as MenuCommandNode; }
+    }
+
+    /// <summary>The name the node gives (its id where it gives none).</summary>
+    public string Name
+    {
+      get { return MenuNode != null && !string.IsNullOrEmpty(MenuNode.Name) ? MenuNode.Name : Node.Id; }
+    }
+
+    public string Description
+    {
+      get { return MenuNode != null ? MenuNode.Description ?? string.Empty : string.Empty; }
+    }
+
+    /// <summary>The image the node names among its add-in's resources (none where it names none).</summary>
+    public System.Drawing.Image Image
+    {
+      get { return MenuNode != null ? MenuNode.GetImage() : null; }
+    }
+
+    /// <summary>The context of the view whose menu shows the command.</summary>
+    public ICommandContext CommandContext { get; private set; }
+
+    public void AssignCommandContext(ICommandContext context)
+    {
+      CommandContext = context;
+    }
   }
 
   /// <summary>

@@ -9,6 +9,9 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
     /// </summary>
     public static class UserProfiles
     {
+        /// <summary>The property name <see cref="PropertyChanged"/> gives for a change of <see cref="ServiceMode"/>.</summary>
+        public const string PropertyServiceMode = nameof(ServiceMode);
+
         private static bool s_ServiceMode;
 
         /// <summary>
@@ -22,7 +25,7 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
                 if (value != s_ServiceMode)
                 {
                     s_ServiceMode = value;
-                    PropertyChanged?.Invoke(null, new PropertyChangedEventArgs(nameof(ServiceMode)));
+                    PropertyChanged?.Invoke(null, new PropertyChangedEventArgs(PropertyServiceMode));
                 }
             }
         }

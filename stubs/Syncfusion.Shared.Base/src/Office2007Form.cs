@@ -24,5 +24,9 @@ namespace Syncfusion.Windows.Forms
         public Color ComboBoxAdvHotBackColor { get; } = SystemColors.GradientInactiveCaption;
 
         public Color ComboBoxAdvHotBorderColor { get; } = SystemColors.Highlight;
+
+        public Color GroupBarItemTextColor { get; } = SystemColors.ControlText;
+
+        public Color GroupBarSelectedColorDark { get; } = SystemColors.Highlight;
     }
 }

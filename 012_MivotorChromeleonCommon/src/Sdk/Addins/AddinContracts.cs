@@ -19,13 +19,23 @@ namespace Brimerel.Chromeleon.Sdk.Addins
     /// </summary>
     public interface IMenuCommand
     {
+        /// <summary>Runs the command on the data items (their URIs) the menu was opened for.</summary>
+        void Execute(IList<System.Uri> dataItems);
     }
 
     /// <summary>
-    /// An add-in command shown in a menu.
+    /// An add-in command shown in a menu: its text, description and image as its add-in declares them.
     /// </summary>
     public interface IMenuCommandInfo : ICommandInfo<IMenuCommand>
     {
+        string Name { get; }
+
+        string Description { get; }
+
+        System.Drawing.Image Image { get; }
+
+        /// <summary>Gives the command the context of the view whose menu shows it.</summary>
+        void AssignCommandContext(ICommandContext context);
     }
 
     /// <summary>

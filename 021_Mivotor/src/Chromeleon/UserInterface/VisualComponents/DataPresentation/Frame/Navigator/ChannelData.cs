@@ -662,7 +662,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				}
 				if (extractionParameters.MassRanges.Any())
 				{
-					builder.AppendFormat("Mass Range: {0}\n", MassRangeHelper.GetLocalizedMassRangeLabel(extractionParameters.MassRanges, injection, includeFilter:true));
+					builder.AppendFormat("Mass Range: {0}\n", extractionParameters.MassRanges.GetLocalizedMassRangeLabel(injection, includeFilter:true));
 				}
 			}
 			else

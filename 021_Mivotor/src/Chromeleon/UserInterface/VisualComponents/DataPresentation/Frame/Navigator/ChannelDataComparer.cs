@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using Mivotor.Chromeleon.Data;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
 	/// <summary>
-	/// Puts evaluation channels before all others, then orders by StringLogicalComparer on Name,
+	/// Puts evaluation channels before all others, then orders by the natural (logical) comparison of Name,
 	/// not DisplayName.
 	/// </summary>
 	public class ChannelDataComparer : IComparer<ChannelData>
@@ -49,7 +50,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			else
 			{
-				return StringLogicalComparer.Compare(x.Name, y.Name);
+				return x.Name.NaturalCompare(y.Name);
 			}
 		}
 	}

@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			Common.UserProfiles.UserProfiles.PropertyChanged += UserProfiles_PropertyChanged;
 			// The observer follows the injection query if there is one, otherwise the sequence.
 			// With neither, "Injections" changes are not observed.
-			var dataItem = ContextHelper.CurrentInjectionQuery ?? ContextHelper.CurrentSequence;
+			var dataItem = ContextHelper.CurrentInjectionQuery ?? (IDataItem)ContextHelper.CurrentSequence;
 			if(dataItem != null)
 			{
 				m_MainItemObserver = new DataItemObserver(dataItem);

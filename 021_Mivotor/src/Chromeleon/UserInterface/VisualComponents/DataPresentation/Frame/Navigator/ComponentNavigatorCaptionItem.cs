@@ -558,7 +558,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					var result = CurrentProcessingMethod.CompositeScoring.Score(chromatogram, component.Component);
 
 					component.IdentificationStatus = ConvertToIdentificationStatus(result.Status);
-					component.StatusDescription = result.Details;
+					component.StatusDescription = result.ReportText;
 				}
 			}
             // Non composite scoring (simple detection)
@@ -583,7 +583,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		    if (m_ComponentItemLookupCache.TryGetValue(result.Key, out componentItem))
 		    {
 			    componentItem.ComponentData.IdentificationStatus = ConvertToIdentificationStatus(result.Value.Status);
-			    componentItem.ComponentData.StatusDescription = result.Value.Details;
+			    componentItem.ComponentData.StatusDescription = result.Value.ReportText;
 			    // Refresh component.Name data
 			    componentItem.ComponentData.Name = (string)componentItem.ComponentData.Component.Name;
 
@@ -649,22 +649,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			switch (scoringStatus)
 			{
-				case CompositeScoringResult.ScoringStatus.None:
-					return IdentificationStatus.None;
-
-				case CompositeScoringResult.ScoringStatus.NotDetected:
+				case CompositeScoringResult.ScoringStatus.ComponentNotFound:
 					return IdentificationStatus.NotDetected;
 
-				case CompositeScoringResult.ScoringStatus.Detected:
+				case CompositeScoringResult.ScoringStatus.ComponentFound:
 					return IdentificationStatus.Detected;
 
-				case CompositeScoringResult.ScoringStatus.Failed:
+				case CompositeScoringResult.ScoringStatus.ScoringFailed:
 					return IdentificationStatus.ScoringFailed;
 
-				case CompositeScoringResult.ScoringStatus.OutsideWindow:
+				case CompositeScoringResult.ScoringStatus.ScoringIndeterminate:
 					return IdentificationStatus.NotConfirmed;
 
-				case CompositeScoringResult.ScoringStatus.WithinWindow:
+				case CompositeScoringResult.ScoringStatus.ScoringPassed:
 					return IdentificationStatus.Confirmed;
 
 				default:

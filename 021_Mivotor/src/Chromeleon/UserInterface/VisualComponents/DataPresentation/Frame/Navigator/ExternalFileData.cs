@@ -55,13 +55,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			get
 			{
-				// The check starts only from NotLoaded and only while the worker is idle, so it
+				// The check starts only from Unknown and only while the worker is idle, so it
 				// runs at most once. The field is set directly, so this step raises no
 				// LoadingStateChanged. The getter returns null until the completed handler
 				// attaches the item.
-				if (LoadingState == ExternalObjectLoadingState.NotLoaded && !m_DataItemBackgroundChecker.IsBusy)
+				if (LoadingState == ExternalObjectLoadingState.Unknown && !m_DataItemBackgroundChecker.IsBusy)
 				{
-					m_LoadingState = ExternalObjectLoadingState.BackgroundThreadLoading;
+					m_LoadingState = ExternalObjectLoadingState.Loading;
 					m_DataItemBackgroundChecker.RunWorkerAsync(m_ExternalObjectUrl);
 				}
 				return base.DataItem;
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				return;
 
 			// Any exception from the existence check leaves this false, so the entry ends as
-			// LoadFailed.
+			// NotAvailable.
 			e.Result = false;
 
 			using (var itemCache = new ItemCache())
@@ -164,12 +164,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 
 			// The state depends on whether an item is now attached. A fetch that fails after a
-			// positive check still gives LoadFailed. LoadFailed is final, because the DataItem
-			// getter restarts only from NotLoaded.
+			// positive check still gives NotAvailable. NotAvailable is final, because the DataItem
+			// getter restarts only from Unknown.
 			if (base.DataItem != null)
-				LoadingState = ExternalObjectLoadingState.Loaded;
+				LoadingState = ExternalObjectLoadingState.Available;
 			else
-				LoadingState = ExternalObjectLoadingState.LoadFailed;
+				LoadingState = ExternalObjectLoadingState.NotAvailable;
 		}
 	}
 }

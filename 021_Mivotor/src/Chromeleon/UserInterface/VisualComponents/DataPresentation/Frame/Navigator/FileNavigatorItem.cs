@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
@@ -235,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             if (Environment.ActiveObject.ObjectTypeID != objectId) {
                 foreach (IDataPresentationObject dataObject in Environment.Objects) {
-                    if (dataObject.ObjectTypeID == objectId && dataObject.HiddenState == HideState.Unhided) {
+                    if (dataObject.ObjectTypeID == objectId && dataObject.HiddenState == HiddenState.Visible) {
                         Environment.ActiveObject = dataObject;
                         break;
                     }

@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 ClearAndHide();
                 return;
             }
-            if (ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.FixedInjectionList)
+            if (ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.Fixed)
             {
                 ClearAndHide();
                 return;
@@ -215,7 +215,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 }
                 else if (currentSample.Parent is IProcessingMethod)
                 {
-                    if (ProcessingMethod != null && ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.FixedInjectionList)
+                    if (ProcessingMethod != null && ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.Fixed)
                     {
                         IList<IInjection> currentSampleList = ContextHelper.CurrentSampleList;
                         if (currentSampleList != null && currentSampleList.Count > 0)
@@ -241,7 +241,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // overlay as changed.
                         changedHints.Add(new OverlayHint<ChromatogramOverlayItem>(hint.OverlayItem, true));
                     }
-                    else if (injection.Parent is IProcessingMethod && ProcessingMethod != null && ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.FixedInjectionList)
+                    else if (injection.Parent is IProcessingMethod && ProcessingMethod != null && ProcessingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.Fixed)
                     {
                         // Injections owned by the processing method are dropped from the overlay
                         // once the fixed list mode is off, because no hint is added for them.

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
@@ -310,7 +311,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 for (int i = indexStart; i <= indexEnd; i++)
                 {
                     var injection = items[i].Injection;
-                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
                 }
             }
             else if (indexEnd < indexStart && indexEnd >= 0 && indexStart < items.Count)
@@ -319,14 +320,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 for (int i = indexStart; i >= indexEnd; i--)
                 {
                     var injection = items[i].Injection;
-                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
                 }
             }
             else if (indexOffset != 0 && indexStart == indexEnd && indexStart >= 0 && indexStart < items.Count)
             {
                 overlayItems = overlayItems = new List<ChromatogramOverlayItem>();
                 var injection = items[indexStart].Injection;
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
             }
 
             if (overlayItems != null)
@@ -359,7 +360,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             foreach (var item in items)
             {
                 var injection = item.Injection;
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
             }
 
             if (overlayItems != null)
@@ -391,7 +392,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             var selectedItems = new List<ChromatogramOverlayItem>();
             if (ContextHelper.CurrentSample != null)
             {
-                selectedItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample));
+                selectedItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample, null));
             }
 
             // Only temporary items of the fixed-injection type are collected, so overlays of other

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.Controls;
@@ -59,9 +60,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var overlayData = ContextHelper.CurrentChromatogramOverlays;
                 if (overlayData == null) return false;
                 if (m_OverlayItem == null) return false;
-                // compareFull: true matches the same comparison used when adding and removing, so
+                // permanent: true is the permanence used when adding and removing, so
                 // the button state agrees with ToggleOverlayInjection.
-                return overlayData.ContainsOverlay(m_OverlayItem, compareFull: true);
+                return overlayData.ContainsOverlay(m_OverlayItem, permanent: true);
             }
         }
 
@@ -529,7 +530,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				{
 				    // A failed lookup is reported without the error report prompt and leaves the
 				    // overlay unchanged.
-				    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.DoNotReport);
+				    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.SuppressAndContinue);
 				    return;
 				}
 			}
@@ -650,7 +651,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var overlayData = ContextHelper.CurrentChromatogramOverlays;
                 if (overlayData != null)
                 {
-                    ContextHelper.CurrentChromatogramOverlays = overlayData.RemoveOverlay(m_OverlayItem, compareFull: true);
+                    ContextHelper.CurrentChromatogramOverlays = overlayData.RemoveOverlay(m_OverlayItem, permanent: true);
                     nothingToSyn = false;
                 }
             }

@@ -15,6 +15,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     using Data.Configuration;
     using Data.WeakEvents;
     using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+    using DataTypeControls.ObjectAudittrail;
     using Brimerel.Chromeleon.Sdk.Addins;
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
     using ContextData;
@@ -474,7 +475,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     // Locking is allowed only when the injection is not already locked, not from a
                     // file data source, not signed, and a current sequence exists;
                     // ToggleLockInjection depends on that sequence.
-                    m_MenuItemLock.Enabled = (!injection.Locked) && (injection.DataSource.Type != DataSourceType.File) && (!DataItemExtensions.IsSigned(injection)) && (ContextHelper.CurrentSequence != null);
+                    m_MenuItemLock.Enabled = (!injection.Locked) && (injection.DataSource.Type != DataSourceType.BackupFile) && (!injection.IsSigned()) && (ContextHelper.CurrentSequence != null);
                 }
                 else
                 {
@@ -648,7 +649,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 Environment.DataItems.DiscardItemModifications(dataItem);
             }
             // Reloads the injection to update the node.
-            InjectionData.Injection.Reload(ItemReloadOptions.Refresh);
+            InjectionData.Injection.Reload(ItemReloadOptions.None);
 
             // Clears the data processing undo/redo stack.
             IUndoRedo baseLineUndoRedo = Environment.UndoRedo.FindStack("DataProcessing");
@@ -698,7 +699,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
                 for (int i = startIndex; i <= endIndex; i++)
                 {
-                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection));
+                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection, null));
                 }
             }
             else if (endIndex < startIndex && endIndex >= 0 && startIndex < allInjectionItems.Count)
@@ -706,14 +707,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
                 for (int i = startIndex; i >= endIndex; i--)
                 {
-                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection));
+                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection, null));
                 }
             }
             else if (indexOffset != 0 && startIndex == endIndex && startIndex >= 0 && startIndex < allInjectionItems.Count)
             {
                 // add key down
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
-                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[startIndex].InjectionData.Injection));
+                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[startIndex].InjectionData.Injection, null));
             }
 
             // make overlays if any.
@@ -754,7 +755,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             List<ChromatogramOverlayItem> temporaryOverlays = new List<ChromatogramOverlayItem>();
             foreach (InjectionNavigatorItem item in allInjectionItems)
             {
-                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, item.InjectionData.Injection));
+                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, item.InjectionData.Injection, null));
             }
             if (temporaryOverlays != null)
             {
@@ -771,13 +772,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             List<ChromatogramOverlayItem> markedInjections = new List<ChromatogramOverlayItem>();
             if (ContextHelper.CurrentSample != null)
             {
-                markedInjections.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample));
+                markedInjections.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample, null));
             }
             // Only temporary fixed-injection hints are collected, each at most once; together with
             // the current sample they are toggled as permanent overlays in one step.
             foreach (OverlayHint<ChromatogramOverlayItem> checkItem in currentChromatogramOverlays.Items)
             {
-                if (checkItem.IsTemporary && checkItem.OverlayItem.OverlayType != ChromatogramOverlayItemType.CurrentSelection
+                if (checkItem.IsTemporary && checkItem.OverlayItem.OverlayType != ChromatogramOverlayItemType.CurrentChromatogram
                     && checkItem.OverlayItem.OverlayType == ChromatogramOverlayItemType.CurrentChannelFixedInjection
                     && !markedInjections.Contains(checkItem.OverlayItem))
                 {
@@ -964,7 +965,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (InjectionLockFailedException exception)
             {
-                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.ShowInStatusBar);
+                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageOnly);
             }
             catch (Exception exception)
             {

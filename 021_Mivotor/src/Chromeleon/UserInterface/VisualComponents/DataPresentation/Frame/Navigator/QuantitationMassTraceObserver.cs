@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			if (processingMethod == null)
 				return false;
 			// A method with no components reports false.
-			return processingMethod.Components.Any(component => component.HasQuantificationMassTraceSpecified());
+			return processingMethod.Components.Any(component => ComponentTraces.HasQuantificationMassTraceSpecified(component));
 		}
 
 		#region Properties

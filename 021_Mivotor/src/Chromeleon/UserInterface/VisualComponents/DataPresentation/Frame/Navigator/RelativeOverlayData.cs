@@ -75,8 +75,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					foreach (var newOverlayItem in newChromatogramOverlays) {
 						// Items already in the overlay set are skipped. AddOverlay returns a new
 						// set, so the variable is reassigned each time.
-						if (!chromatogramOverlays.ContainsOverlay(newOverlayItem, focusOnOverlayItem: true)) {
-							chromatogramOverlays = chromatogramOverlays.AddOverlay(newOverlayItem, focusOnOverlayItem: true);
+						if (!chromatogramOverlays.ContainsOverlay(newOverlayItem, permanent: true)) {
+							chromatogramOverlays = chromatogramOverlays.AddOverlay(newOverlayItem, permanent: true);
 						}
 					}
 				}

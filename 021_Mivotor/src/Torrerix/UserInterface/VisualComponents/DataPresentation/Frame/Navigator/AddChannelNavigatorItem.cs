@@ -118,7 +118,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			{
 				foreach (var field in currentInjection.SpectralFields)
 				{
-					if (field.Metadata.DetectorType == DetectorType.Spectroscopy)
+					if (field.Metadata.DetectorType == DetectorType.Absorbance)
 					{
 						hasUV = true;
 					}

@@ -168,24 +168,24 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             IInjectionQueryDataItem iqdi = ContextHelper.CurrentInjectionQuery;
             if (iqdi != null)
             {
-              return UriHelper.ConvertToUri(iqdi.PreferredDataPresentationLayoutName);
+              return UriHelper.ConvertToUri(iqdi.PreferredDataPresentationLayoutName, UriKind.Absolute);
             }
             ISequence sequence = ContextHelper.CurrentSequence;
             if (sequence != null)
             {
-              return UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName);
+              return UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName, UriKind.Absolute);
             }
             break;
           case FileNavigationMode.ReportDefinitions:
             iqdi = ContextHelper.CurrentInjectionQuery;
             if (iqdi != null)
             {
-              return UriHelper.ConvertToUri(iqdi.PreferredReportDefinitionName);
+              return UriHelper.ConvertToUri(iqdi.PreferredReportDefinitionName, UriKind.Absolute);
             }
             sequence = ContextHelper.CurrentSequence;
             if (sequence != null)
             {
-              return UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName);
+              return UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName, UriKind.Absolute);
             }
             break;
         }
@@ -272,7 +272,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           item.Invalidate();
         }
 
-        if (itemData.LoadingState == ExternalObjectLoadingState.Loaded)
+        if (itemData.LoadingState == ExternalObjectLoadingState.Available)
         {
           item.Image = itemData.Image;
           item.ToolTip = itemData.ToolTip;

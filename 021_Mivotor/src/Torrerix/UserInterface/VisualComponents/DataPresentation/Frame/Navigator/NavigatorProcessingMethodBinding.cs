@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.EventBroker;
 using Mivotor.Common.Utilities;
@@ -180,7 +181,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                     nPLChEvArgs.PropertyChangedEventArgs.PropertyName == "Retention" &&
                                     changedComponent.Retention != null && changedComponent.Retention.IsReferenceComponent)
                                 {
-                                    foreach (IComponent comp in compList)
+                                    foreach (Mivotor.Chromeleon.Data.IComponent comp in compList)
                                     {
                                         if (comp.Retention != null && comp.Retention.ReferenceComponent == changedComponent)
                                         {
