@@ -8,15 +8,12 @@ using System.Linq;
 using System.Diagnostics;
 using System.Security.Cryptography;
 
-using Brimerel.Chromeleon.InstrumentController.Common;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.OutputRetrieval;
 using Mivotor.Chromeleon.RawData;
 using System.Globalization;
 using Mivotor.Common.Utilities;
@@ -85,7 +82,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             // The pipe is duplex and message-based with a proposed 16 KB buffer. The final
             // argument 2 is passed through as given to Pipe.Create.
-            Pipe.Create(PipeDirection.Duplex, PipeMode.Message, PipeBufferSizeProposal, 2);
+            Pipe.Create(PipeDirection.InOut, PipeMode.Message, PipeBufferSizeProposal, 2);
         }
 
         /// <summary>
@@ -212,7 +209,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 string messageType = "AssignMSRawFilePath";
                 InstrumentAcquisitionInfo acquisitionInfo = AcquisitionInfo(instrument);
                 InstrumentServerMessage replyMessage = new InstrumentServerMessage(messageType, instrument);
-                var rawInjection = InstrumentDataItemUtilities.GetRunningInjection(message.ParameterValueAsUri("InjectionUrl"));
+                var rawInjection = InstrumentDataItemUtilities.GetRunningInjection(message.ParameterValueAsUri("InjectionUrl"), false);
                 string msFilePath;
                 string msFileId;
                 // The reserved path and id are stored on the acquisition info and sent back to the
@@ -270,7 +267,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // Base64 can contain '/', which is not allowed in a file name, so it is replaced. '+'
             // and '=' are kept.
             string hashedName = Convert.ToBase64String(instrumentNameHash).Replace('/', '_');    // ensure no slash in file name
-            var configurationDataPath = ApplicationFolders.GetProductDataFolder(DataSourceUserLevel.ApplicationData);
+            var configurationDataPath = ApplicationFolders.GetProductDataFolder(DataSourceUserLevel.AllUsers);
             return Path.Combine(configurationDataPath, string.Format(CultureInfo.InvariantCulture,
                 "AutoSrmEvents_{0}.xml", hashedName));
         }
@@ -385,9 +382,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 Uri uri = new Uri(urlParameter);
 
                 MSRecorder msRecorder = m_RawDataRecorders.GetMSRecorder(uri, message.Instrument);
-                if (msRecorder != null && msRecorder.State == RecorderState.Running)
+                if (msRecorder != null && msRecorder.State == RawDataRecorderState.Recording)
                 {
-                    int traceTypeInt = message.ParameterValue("TraceType", (int)MSTraceType.Total);
+                    int traceTypeInt = message.ParameterValue("TraceType", (int)MSTraceType.TotalIon);
                     string scanFilter = PipeMessageDispatcher.ExtractRequiredParameter(message, "ScanFilter");
                     double pointsAfter = message.ParameterValue("PointsAfter", double.MinValue);
 
