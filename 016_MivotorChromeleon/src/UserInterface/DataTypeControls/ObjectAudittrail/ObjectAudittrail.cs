@@ -4,24 +4,9 @@ using System.Windows.Forms;
 namespace Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail
 {
     /// <summary>
-    /// Opens and closes the audit trail views of data items (the program's views come from 032's view
-    /// manager, which the shell hands in at its start).
-    /// </summary>
-    public interface IObjectAudittrailViewManager
-    {
-        /// <summary>Opens (or brings forward) the audit trail view of a data item and returns its window.</summary>
-        Control OpenObjectAudittrail(Uri dataItemUri);
-
-        /// <summary>Opens (or brings forward) the version 6 history view of a data item and returns its window.</summary>
-        Control OpenCm6History(Uri dataItemUri);
-
-        /// <summary>Closes every open view; false when one stays open.</summary>
-        bool CloseAllOpenViews();
-    }
-
-    /// <summary>
-    /// The program's one access to the audit trail views: it hands each request to the view manager it
-    /// was initialized with.
+    /// Opens and closes the audit trail windows of data items. The program hands it the view
+    /// manager that makes the windows (the shell: <see cref="Initialize"/>); the data views, the
+    /// Studio and the audit trail itself open windows through it.
     /// </summary>
     public sealed class ObjectAudittrail
     {
@@ -37,38 +22,38 @@ namespace Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail
             get { return s_Instance; }
         }
 
-        /// <summary>Sets the view manager that opens the views.</summary>
+        /// <summary>Sets the view manager that makes the windows.</summary>
         public void Initialize(IObjectAudittrailViewManager viewManager)
         {
-            if (viewManager == null)
-                throw new ArgumentNullException("viewManager");
             m_ViewManager = viewManager;
         }
 
+        /// <summary>Opens (or brings forward) the audit trail window of the item; null without a view manager.</summary>
         public Control OpenObjectAudittrail(Uri dataItemUri)
         {
-            return ViewManager.OpenObjectAudittrail(dataItemUri);
+            return m_ViewManager != null ? m_ViewManager.OpenObjectAudittrail(dataItemUri) : null;
         }
 
+        /// <summary>Opens (or brings forward) the version 6 history window of the item; null without a view manager.</summary>
         public Control OpenCm6History(Uri dataItemUri)
         {
-            return ViewManager.OpenCm6History(dataItemUri);
+            return m_ViewManager != null ? m_ViewManager.OpenCm6History(dataItemUri) : null;
         }
 
-        /// <summary>Closes every open view (true when none was opened).</summary>
+        /// <summary>Closes every open audit trail window; true when they closed (or none was open).</summary>
         public bool CloseAllOpenViews()
         {
             return m_ViewManager == null || m_ViewManager.CloseAllOpenViews();
         }
+    }
 
-        private IObjectAudittrailViewManager ViewManager
-        {
-            get
-            {
-                if (m_ViewManager == null)
-                    throw new InvalidOperationException("No audit trail view manager has been initialized.");
-                return m_ViewManager;
-            }
-        }
+    /// <summary>Makes and keeps the audit trail windows of data items.</summary>
+    public interface IObjectAudittrailViewManager
+    {
+        Control OpenObjectAudittrail(Uri dataItemUri);
+
+        Control OpenCm6History(Uri dataItemUri);
+
+        bool CloseAllOpenViews();
     }
 }
