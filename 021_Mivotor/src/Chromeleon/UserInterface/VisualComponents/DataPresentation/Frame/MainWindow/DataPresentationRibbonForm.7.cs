@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		private void OnUserProfilesPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			// Only a service mode change rebuilds the application menu.
-			if (String.Equals(e.PropertyName, nameof(Chromeleon.Common.UserProfiles.UserProfiles.ServiceMode)))
+			if (String.Equals(e.PropertyName, Chromeleon.Common.UserProfiles.UserProfiles.PropertyServiceMode))
 			{
 				InitializeApplicationMenuServiceModeFeatures();
 			}
