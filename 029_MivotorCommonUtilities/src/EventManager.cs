@@ -104,6 +104,13 @@ namespace Mivotor.Common.Utilities
                 m_Handlers.Remove(handler);
         }
 
+        /// <summary>Removes every handler.</summary>
+        public void RemoveAll()
+        {
+            lock (m_Sync)
+                m_Handlers.Clear();
+        }
+
         public int SubscriberCount
         {
             get

@@ -7,7 +7,7 @@ using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
-    public interface IInstrument : INotifyPropertyChanged, IOnlineControl
+    public partial interface IInstrument : INotifyPropertyChanged, IOnlineControl
     {
         string Name { get; }
 

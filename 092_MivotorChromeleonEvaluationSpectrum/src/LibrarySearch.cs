@@ -84,6 +84,12 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
             return hits;
         }
 
+        /// <summary>The spectral libraries of the screening's active references that can be found.</summary>
+        public static IList<ISpectraLibrary> GetActiveAndAvailableLibraries(ISpectraLibraryScreening screening)
+        {
+            return screening == null ? new List<ISpectraLibrary>() : ResolveLibraries(screening.Parent, screening.LibraryReferences);
+        }
+
         /// <summary>The libraries of the active references.</summary>
         internal static List<ISpectraLibrary> ResolveLibraries(IProcessingMethod method, IEnumerable<IScreeningLibraryReference> references)
         {

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
     /// from the tree. On OK <see cref="SelectedUrls"/> holds the picked items and
     /// <see cref="SelectedParentUrl"/> the container they were picked in.
     /// </summary>
-    public class ObjectPickerDialog : Form
+    public class ObjectPickerDialog : Form, IObjectPickerDialog
     {
         private readonly List<ItemTypeId> m_Filters = new List<ItemTypeId>();
         private readonly List<ItemTypeId> m_ExcludeFilters = new List<ItemTypeId>();
@@ -27,6 +27,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         private readonly Button m_CancelButton;
         private readonly TextBox m_Name;
         private readonly Panel m_NamePanel;
+        private readonly CheckBox m_PickCheckOption;
 
         public ObjectPickerDialog()
         {
@@ -37,6 +38,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_Name = new TextBox { Dock = DockStyle.Fill };
             m_NamePanel = new Panel { Dock = DockStyle.Bottom, Height = 28, Padding = new Padding(8, 4, 8, 0), Visible = false };
             m_NamePanel.Controls.Add(m_Name);
+            m_PickCheckOption = new CheckBox { Dock = DockStyle.Bottom, Height = 24, Padding = new Padding(8, 0, 8, 0), Visible = false };
             var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
             m_PickButton.Location = new Point(buttons.Width - 200, 8);
             m_CancelButton.Location = new Point(buttons.Width - 100, 8);
@@ -46,6 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             Controls.Add(new Splitter { Dock = DockStyle.Left });
             Controls.Add(m_Tree);
             Controls.Add(m_NamePanel);
+            Controls.Add(m_PickCheckOption);
             Controls.Add(buttons);
             ClientSize = new Size(640, 420);
             StartPosition = FormStartPosition.CenterParent;
@@ -111,6 +114,27 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         /// <summary>The instrument the picked item is for (null when none).</summary>
         public Uri InstrumentUri { get; set; }
 
+        /// <summary>The words of a check box offered with the pick (none: no check box).</summary>
+        public string PickCheckOptionText
+        {
+            get { return m_PickCheckOption.Text; }
+            set { m_PickCheckOption.Text = value; }
+        }
+
+        /// <summary>Whether the check box offered with the pick is checked.</summary>
+        public bool PickCheckOption
+        {
+            get { return m_PickCheckOption.Checked; }
+            set { m_PickCheckOption.Checked = value; }
+        }
+
+        /// <summary>Whether the check box offered with the pick keeps the state it was given.</summary>
+        public bool PickCheckOptionReadOnly
+        {
+            get { return !m_PickCheckOption.Enabled; }
+            set { m_PickCheckOption.Enabled = !value; }
+        }
+
         /// <summary>The picked items.</summary>
         public IList<Uri> SelectedUrls => m_SelectedUrls;
 
@@ -135,6 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_List.MultiSelect = MultiSelect && PickMode == PickMode.Pick;
             m_List.View = View.List;
             m_NamePanel.Visible = PickMode == PickMode.PickLocation;
+            m_PickCheckOption.Visible = !string.IsNullOrEmpty(PickCheckOptionText);
             m_Name.Text = InitialName ?? string.Empty;
             m_Name.ReadOnly = !ObjectNameEditable;
             m_Tree.BeginUpdate();

@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       bool isReadOnly = sequence == null ||
                         sequence.DataSource == null ||
                         sequence.Parent == null ||
-                        sequence.DataSource.Type == DataSourceType.Static ||
+                        sequence.DataSource.Type == DataSourceType.BackupFile ||
                         sequence.Locked ||
                         sequence.TopLockingItem != null ||
                         sequence.IsSigned();
@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           // A redirected sequence stays writable only while its instrument is found and its
           // connection has completed.
           isReadOnly = redirectInfo.RequiresRedirection() ||
-              instrument == null || instrument.Connection != Progress.Completed;
+              instrument == null || instrument.Connection != Progress.Ready;
         }
         if (!isReadOnly && instrument != null)
         {
@@ -201,15 +201,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         dialog.InitialName = sequence.Name;
         dialog.Title = Properties.Resources.TITLE_OBJECT_PICKER_SAVE_SEQUENCE_AS;
         dialog.PickButtonText = Properties.Resources.PICK_BUTTON_TEXT_SAVE;
-        dialog.AddFilter(ItemTypeId.SequenceId);
-        dialog.DefaultView = ObjectPickerView.Local;
+        dialog.AddFilter(ItemTypeId.Sequence);
+        dialog.DefaultView = ObjectPickerView.List;
         dialog.OverwritePrompt = true;
         dialog.PickCheckOptionText = Properties.Resources.PICK_OPTION_SAVE_RAW_DATA;
         dialog.PickCheckOption = false;
         // Read-only (raw data option locked off, default false) unless CannotSaveRawData reports
         // an active run state.
         dialog.PickCheckOptionReadOnly = !sequence.CannotSaveRawData();   // false when the queue item's RunState is Running etc.
-        dialog.PickMode = PickMode.ParentAndItem;
+        dialog.PickMode = PickMode.PickLocation;
         dialog.InstrumentUri = sequence.InstrumentUri;
         if (dialog.ShowDialog() == DialogResult.OK && dialog.SelectedUrls.Count > 0)
         {
@@ -368,7 +368,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
           // Deletion and copy share one transaction, so a failed copy does not leave the old
           // sequence deleted.
-          duplicateSequence.DoLockedAction(() =>
+          DataPresentation_Extensions.DoLockedAction(duplicateSequence, () =>
           {
             // Make sure to remove any cached plot images before deleting as these could prevent deleting the underlying data folder.
             ChromatogramPlotCache.RemovePlotImages(duplicateSequence.Injections);
@@ -378,14 +378,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         if (rawDataOption)
         {
           sequenceCopy =
-              sequence.CopyTo(selectedFolder, name, CopyOptions.Full) as ISequence;
+              sequence.CopyTo(selectedFolder, name, CopyOptions.None) as ISequence;
         }
         else
         {
           // The filter keeps raw items only under processing methods and drops electronic reports.
           sequenceCopy =
               sequence.CopyTo(selectedFolder, name, NoRawDataCopyConstraints,
-                              CopyOptions.Full & ~CopyOptions.IncludeRawData) as ISequence;
+                              CopyOptions.None & ~CopyOptions.KeepRawDataFiles) as ISequence;
           // Without raw data the copy also loses imported data and the qualification-run flag, and
           // may move to the latest algorithm version.
           sequenceCopy.RemoveAllImportedData();
@@ -419,7 +419,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       foreach (IProcessingMethod pm in seq.ProcessingMethods)
       {
-        if (pm.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.None)
+        if (pm.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.Fixed)
         {
           pm.ClearFixedCalibrationData();
         }
@@ -431,7 +431,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       if (seq == null) { return; }
 
       AlgorithmVersionResult algVersion = LogonData.GlobalPolicies.AlgorithmVersion_CreateSequenceViaSaveAs;
-      if (algVersion == AlgorithmVersionResult.Latest)
+      if (algVersion == AlgorithmVersionResult.UseLatest)
       {
         foreach (IProcessingMethod item in seq.ProcessingMethods)
         {
@@ -482,8 +482,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       }
       if (rawDataOption)
       {
-        if (sequence.Injections.Any(injection => (injection.Status == InjectionStatus.Running ||
-            injection.Status == InjectionStatus.Stopping)))
+        if (sequence.Injections.Any<IInjection>(injection => injection.Status.Value == (int)InjectionStatus.Running))
         {
           return true;
         }
@@ -492,15 +491,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       {
         // Without raw data any injection showing acquisition traces (status, inject time or GUID)
         // needs resetting.
-        if (sequence.Injections.Any(injection =>
-            injection.Status != InjectionStatus.Idle ||
+        if (sequence.Injections.Any<IInjection>(injection =>
+            injection.Status.Value != (int)InjectionStatus.Idle ||
             injection.InjectTime.Value.HasValue ||
             !string.IsNullOrEmpty(injection.Guid.Value)))
         {
           return true;
         }
       }
-      if (sequence.ElectronicReports.Any(electronicReport => !string.Equals(electronicReport.Name,
+      if (sequence.ElectronicReports.Any<IElectronicReport>(electronicReport => !string.Equals(electronicReport.Name,
           sequence.Name, StringComparison.CurrentCultureIgnoreCase)))
       {
         return true;
@@ -540,12 +539,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
           // Status is stored as a double; it is cast through int to compare with the enum.
           InjectionStatus injectionStatus = (InjectionStatus)(int)injection.Status.Value;
-          if (injectionStatus == InjectionStatus.Running ||
-              injectionStatus == InjectionStatus.Stopping)
+          if (injectionStatus == InjectionStatus.Running)
           {
-            // Injections copied mid-acquisition are marked Corrupted because their raw data is
+            // Injections copied mid-acquisition are marked interrupted because their raw data is
             // incomplete.
-            injection.Status.Value = (double)InjectionStatus.Corrupted;
+            injection.Status.Value = (double)InjectionStatus.Interrupted;
           }
         }
       }
@@ -563,7 +561,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       }
 
       // Update name of Electronic Report to be the same as sequence.
-      var report = sequence.ElectronicReports.SingleOrDefault();
+      var report = sequence.ElectronicReports.SingleOrDefault<IElectronicReport>();
       if (report != null)
       {
         if (!string.Equals(report.Name, sequence.Name, StringComparison.CurrentCultureIgnoreCase))
@@ -628,7 +626,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     {
       // the scale of Tx Scope is limited within the action only 
       using (CacheTransactionScope scope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue,
-        CacheTransactionScopeLockingOption.CacheReadWriteLock))
+        CacheTransactionScopeLockingOption.Immediate))
       {
         // Only turns versioning off when asked and an ambient transaction exists.
         if (!versioningEnabled && Transaction.Current != null)

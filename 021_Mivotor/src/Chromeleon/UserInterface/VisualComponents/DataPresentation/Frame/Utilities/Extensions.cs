@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             // Without caller parameters the dialog starts from a base peak chromatogram trace.
             IMSSignalExtractionParameters extractionParameters =
-                msSignalExtractionParameters ?? new MSSignalExtractionParameters(MSTraceType.BPC);
+                msSignalExtractionParameters ?? new MSSignalExtractionParameters(MSTraceType.BasePeak);
 
             // Smoothing is chosen in this order: the caller's value, then the processing method's
             // MS smoothing, then Savitzky-Golay over 3 points.
@@ -276,9 +276,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (injection == null)
                 return false;
 
-            // Both running and aborting count as running, because the injection is still being
-            // written in either state.
-            return injection.Status.Value == (double)StatusCode.Running || injection.Status.Value == (double)StatusCode.Aborting;
+            // A running injection is still being written.
+            return injection.Status.Value == (double)InjectionStatus.Running;
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                         updatedLibraryTimestamps.Add(libRef.Url);
                                     }
                                 }
-                                catch (DataException e)
+                                catch (Mivotor.Chromeleon.Data.Exceptions.DataException e)
                                 {
                                     // A data error while reading the library is logged and the
                                     // library is listed as changed, so it is reported rather than

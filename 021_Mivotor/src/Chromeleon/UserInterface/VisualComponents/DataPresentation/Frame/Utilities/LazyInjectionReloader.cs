@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                 // A changed child means data must come from the store; an
                                 // injection that changed only by itself is reloaded with no
                                 // options.
-                                isDone = work.Reload(injection, changedItems.Any(item => item.Parent == injection) ? ItemReloadOptions.ReloadFromStore : ItemReloadOptions.None);
+                                isDone = work.Reload(injection, changedItems.Any(item => item.Parent == injection) ? ItemReloadOptions.Recursive : ItemReloadOptions.None);
                             }
                             catch
                             {
@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     }
                 }
 
-                return DataItem.HaveChangedExternally(results);
+                return results.HaveChangedExternally();
             }
             catch
             {
@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             /// The wait grows linearly: after n attempts the item is ready again (n+1) s after the
             /// last attempt, e.g. 3 s after the second.
             /// </summary>
-            public bool ReloadReady => Environment.TickCount - m_LastReloadAttemptTick >= (int)TimeSpan.FromSeconds(m_ReloadAttempts + 1).TotalMilliseconds;
+            public bool ReloadReady => System.Environment.TickCount - m_LastReloadAttemptTick >= (int)TimeSpan.FromSeconds(m_ReloadAttempts + 1).TotalMilliseconds;
 
             public int ReloadAttempts
             {
@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         m_ReloadAttempts = value;
                         // The time is recorded only when the count really changes, so setting the
                         // same value does not restart the backoff.
-                        m_LastReloadAttemptTick = Environment.TickCount;
+                        m_LastReloadAttemptTick = System.Environment.TickCount;
                     }
                 }
             }

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
@@ -166,7 +167,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                   missing.Add(uri);
                 }
               }
-              catch (DataException dataEx)
+              catch (Mivotor.Chromeleon.Data.Exceptions.DataException dataEx)
               {
                 s_Logger.Error(dataEx);
 

@@ -265,7 +265,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				    (injection == RunningInjectionReloader.GetRunningInjection(injection.Sequence)))
 				{
 					// Is the injection running or does it still lack acquired data?
-					if ((injection.Status == CmInjectionProgress.Running) ||
+					if ((injection.Status.Value == (int)InjectionStatus.Running) ||
 						((injection.InjectTime.Value == null) ||
 						 (injection.Signals.Count == 0)))
 					{
@@ -409,8 +409,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					// away; otherwise polling continues until it reaches one of those states.
 					ReloadInjection(injection);
 					// No further polls if the injection has already ended or failed.
-					if (injection.Status != CmInjectionProgress.Ended &&
-						injection.Status != CmInjectionProgress.Failed)
+					if (injection.Status.Value != (int)InjectionStatus.Finished &&
+						injection.Status.Value != (int)InjectionStatus.Interrupted)
 					{
 						LazyReloadInjection(injection, FinishedInjectionReloadedCallback);
 					}
@@ -537,7 +537,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			{
 				// The injection counts as started once it leaves Preparing, gets an inject time,
 				// or has any signal.
-				if ((injection.Status != CmInjectionProgress.Preparing) ||
+				if ((injection.Status.Value != (int)InjectionStatus.Preparing) ||
 					(injection.InjectTime.Value != null) ||
 					(injection.Signals.Count > 0))
 				{
@@ -568,7 +568,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		/// <summary>
 		/// A callback used within the mechanism of LazyInjectionReloader:
 		/// tests whether the status of provided injection is set to
-		/// <see cref="CmInjectionProgress.Ended"/> or <see cref="CmInjectionProgress.Failed"/>
+		/// <see cref="InjectionStatus.Finished"/> or <see cref="InjectionStatus.Interrupted"/>
 		/// and then triggers a related event.
 		/// </summary>
 		private static bool FinishedInjectionReloadedCallback(IInjection injection)
@@ -577,7 +577,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			{
 				// Only Ended or Failed end the polling; any other status returns false and the
 				// injection is reloaded again.
-				if ((injection.Status == CmInjectionProgress.Ended) || (injection.Status == CmInjectionProgress.Failed))
+				if ((injection.Status.Value == (int)InjectionStatus.Finished) || (injection.Status.Value == (int)InjectionStatus.Interrupted))
 				{
 					RaiseFinishedInjectionReloaded(injection);
 					return true;

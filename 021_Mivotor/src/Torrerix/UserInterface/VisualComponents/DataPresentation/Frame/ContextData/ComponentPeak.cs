@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         PlotPeak = plotPeak;
       }
 
-      public RiderBaselineType BaselineType { get { return RiderBaselineType.Connected; } }
+      public RiderBaselineType BaselineType { get { return RiderBaselineType.Valley; } }
       public DataPoint EndPoint { get { return PlotPeak.EndPoint; } }
       public double EndSlope { get { return 0; } }
       public double GetArea(double startTime, double endTime) { return 0; }
@@ -82,7 +82,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     /// </summary>
     private double GetComponentWindow(double retentionTime)
     {
-      WindowInterpretation windowInterpretation = WindowInterpretation.Minutes;
+      WindowInterpretation windowInterpretation = WindowInterpretation.Absolute;
       double extractionWindow = 0;
       bool useExtractionWindow = false;
 

@@ -231,13 +231,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             private void RegisterInjectionDependentObjectsRequiredForResults(IProcessingMethod processingMethod,
                 IInjection injection)
             {
-                if (processingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.Off)
+                if (processingMethod.GlobalCalibrationSettings.CalibrationMode != CalibrationMode.UnknownEnumValue)
                     RegisterCalibrationInjections(processingMethod, injection);
 
                 if (PreviousRetentionIsUsed(processingMethod))
                     RegisterPreviousInjections(injection);
 
-                if (processingMethod.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.RecentInjection)
+                if (processingMethod.BlankRunSubtraction.SubtractionMode == BlankRunSubtractionMode.SubtractRecentInjection)
                     Register(GetRecentBlankRunInjection(injection));
             }
 
@@ -255,19 +255,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var injections = injection.Sequence.Injections;
                 // Takes every injection that comes before this one in sequence order. If the
                 // injection is not in the list, all injections are taken.
-                RegisterAll(injections.TakeWhile(i => i != injection));
+                RegisterAll(injections.TakeWhile<IInjection>(i => i != injection));
             }
 
             private void AddMatrixInjections(ISequence sequence)
             {
                 var allInjections = sequence.Injections;
-                RegisterAll(allInjections.Where(injection => injection.Is(SampleType.Matrix)));
+                RegisterAll(allInjections.Where<IInjection>(injection => injection.Is(SampleType.Matrix)));
             }
 
             private static bool PreviousRetentionIsUsed(IProcessingMethod method)
             {
                 return method.Components.Any(component => component.PreviousRetention.Enabled &&
-                    component.Retention.Interpretation != RetentionInterpretation.ByComponentLookUp);
+                    component.Retention.Interpretation != RetentionInterpretation.RetentionTimeStandard);
             }
 
             /// <summary>
@@ -407,7 +407,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 TransactionalItemStates status)
             {
                 Require(AllowedItems.Contains(item), "internal error: only injections to lock/unlock can be modified");
-                Require(status == TransactionalItemStates.Update, "internal error: " +
+                Require(status == TransactionalItemStates.Updated, "internal error: " +
                     "only update is allowed for lock transaction context");
                 return Transaction;
             }
@@ -512,13 +512,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 // committed.
                 using (var transaction = new CommittableTransaction(TimeSpan.MaxValue))
                 {
-                    TransactionHelper.SetTransactionUser(transaction, userToken);
+                    TransactionHelper.SetTransactionUser(transaction, userToken.User);
                     if (!string.IsNullOrEmpty(comment))
                         TransactionHelper.SetTransactionComment(transaction, comment);
 
                     TransactionContext.Transaction = transaction;
-                    TransactionContext.CurrentItemOperation = value ? ItemOperation.LockInjection :
-                        ItemOperation.UnlockInjection;
+                    TransactionContext.CurrentItemOperation = value ? ItemOperation.SingleInjectionLocked :
+                        ItemOperation.SingleInjectionUnlocked;
                     // The server locks from RequestLocks move to the transaction, so committing
                     // releases them. The flag is cleared so that Dispose does not release them a
                     // second time.
@@ -578,8 +578,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 }
                 catch (DataVaultServiceException exception)
                 {
-                    serviceUnavailable = exception.DataVaultError == DataVaultError.ServiceUnavailable ||
-                                         exception.DataVaultError == DataVaultError.CommunicationError;
+                    serviceUnavailable = exception.DataVaultError == DataVaultError.CommunicationError;
                 }
                 catch (TimeoutException)
                 {
@@ -593,12 +592,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     {
                         var first = lockStatuses.First();
 
-                        // Every injection must be recursively locked by us or pending discard. The
+                        // Every injection must be recursively locked by us or stale. The
                         // message names the other user and host only when the first injection is
                         // locked by another instance.
-                        FailIf(lockStatuses.Any(s => s.CurrentState != LockableItemStates.RecursivelyLockedByUs &&
-                                                     s.CurrentState != LockableItemStates.DiscardPending),
-                                    first.CurrentState == LockableItemStates.LockedByOther &&
+                        FailIf(lockStatuses.Any(s => s.CurrentState != LockableItemStates.LockedRecursive &&
+                                                     s.CurrentState != LockableItemStates.StaleData),
+                                    first.CurrentState == LockableItemStates.LockedByOtherInstance &&
                                     first.OtherInstance != null ?
                                     string.Format(CultureInfo.CurrentCulture,
                                         Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources
@@ -607,9 +606,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                                     Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.
                                         Properties.Resources.ERR_LOCK_LOCK_FAILED);
 
-                        // DiscardPending means the cached copy is out of date with the server, so
+                        // Stale data means the cached copy is out of date with the server, so
                         // the operation stops with the stale-data message the caller passed in.
-                        FailIf(lockStatuses.Any(s => s.CurrentState == LockableItemStates.DiscardPending),
+                        FailIf(lockStatuses.Any(s => s.CurrentState == LockableItemStates.StaleData),
                                 staleDataMessage);
                     }
                 }

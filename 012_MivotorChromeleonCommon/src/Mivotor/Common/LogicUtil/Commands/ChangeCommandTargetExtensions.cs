@@ -1,0 +1,26 @@
+namespace Mivotor.Common.LogicUtil.Commands
+{
+    /// <summary>
+    /// Status queries and command execution on any change command target, as its users call them.
+    /// </summary>
+    public static class ChangeCommandTargetExtensions
+    {
+        /// <summary>The answer to a status query as a T (its default when the answer is none or another type).</summary>
+        public static T QueryStatusObject<T>(this IChangeCommandTarget target, string statusId, object parameter = null)
+        {
+            object status = target.QueryStatus(statusId, parameter);
+            return status is T ? (T)status : default(T);
+        }
+
+        /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
+        public static MayExecuteResult TryExecuteCommand(this IChangeCommandTarget target, IChangeCommand command)
+        {
+            MayExecuteResult result = target.MayExecute(command);
+            if (result == MayExecuteResult.OK)
+            {
+                target.Execute(command);
+            }
+            return result;
+        }
+    }
+}

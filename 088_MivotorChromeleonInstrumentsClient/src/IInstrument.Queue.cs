@@ -1,0 +1,51 @@
+// Namespace Mivotor.Chromeleon.Instruments.Client: what the client sees of an instrument's queue and its
+// running acquisition (the Studio reloads the running injection and sequence from it).
+using System;
+using Mivotor.Common.Utilities;
+
+namespace Mivotor.Chromeleon.Instruments.Client
+{
+    public partial interface IInstrument
+    {
+        /// <summary>Whether the instrument's queue is running (acquiring).</summary>
+        bool Running { get; }
+
+        /// <summary>The injection being acquired, null while none is.</summary>
+        Uri CurrentInjectionUri { get; }
+
+        /// <summary>The instrument's queue.</summary>
+        IQueueControl QueueControl { get; }
+
+        /// <summary>Whether <see cref="QueueItems"/> has been received from the instrument.</summary>
+        bool QueueItemsReady { get; }
+
+        /// <summary>The sequences of the instrument's queue.</summary>
+        SafeBindingList<ISequenceQueueUiItem> QueueItems { get; }
+
+        bool SupportsFeature(InstrumentFeature feature);
+
+        /// <summary>Writes the raw data acquired so far, so that clients can read it.</summary>
+        void FlushRawData();
+
+        /// <summary>The injections the queue prepares next have changed.</summary>
+        event EventHandler<InjectionsChangedEventArgs> PreparingInjectionsChanged;
+
+        event EventHandler<InjectionChangedEventArgs> InjectionStarted;
+
+        event EventHandler<InjectionChangedEventArgs> InjectionEnded;
+    }
+
+    /// <summary>The queue of an instrument.</summary>
+    public interface IQueueControl
+    {
+        /// <summary>The injection being acquired, null while none is.</summary>
+        Uri CurrentInjectionUri { get; }
+    }
+
+    /// <summary>What an instrument can do beyond the basics.</summary>
+    public enum InstrumentFeature
+    {
+        /// <summary>Clients may reload the running injection while it is acquired.</summary>
+        InjectionReloading
+    }
+}
