@@ -37,6 +37,7 @@ using Mivotor.Chromeleon.ProcessingMethodWizards;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.SpectralView.Models;
@@ -262,6 +263,7 @@ namespace Mivotor.Chromeleon.Shell
                 ShellApplication.AddService<ISieveResultStatusEvaluator>(new SieveResultStatusEvaluator());
                 ShellApplication.AddService<IGeneralReportInfoProvider>(new GeneralReportInfoProvider());
                 ShellApplication.AddService<ITxpServiceCache>(new TxpServiceCache());
+                ShellApplication.AddService<ICustomFormulasManagerCreator>(new CustomFormulasManagerCreator());
 
                 MainForm = CreateMainWindow(CommandLineArgs);
 

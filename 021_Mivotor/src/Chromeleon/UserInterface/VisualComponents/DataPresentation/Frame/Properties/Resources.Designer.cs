@@ -509,6 +509,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string CustomFormulasManager_Title {
+            get {
+                return ResourceManager.GetString("CustomFormulasManager_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         internal static string CustomFormula_CommandAddCustomFormula_Name {
             get {
                 return ResourceManager.GetString("CustomFormula_CommandAddCustomFormula_Name", resourceCulture);
