@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,13 +10,13 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Xml;
 
 using log4net;
 
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.CM.Contracts;
 using Mivotor.Chromeleon.Common.Notifications;
 using Mivotor.Chromeleon.Common.Scheduler.Clients;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
@@ -27,14 +29,12 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Core;
 using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.InstrumentMethod.Implementation;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.Common.StringResources;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -611,7 +611,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 item.LocalUrl = null;
                 item.State = SequenceQueueItemState.Ready;
             }
-            else if (ItemCache.GetItemTypeFromUri(item.SequenceUrl).ItemTypeId != ItemTypeId.SequenceTemplate)
+            else if (ItemCache.GetItemTypeFromUri(item.SequenceUrl).ItemTypeId != ItemTypeId.Sequence)
             {
                 // Non-transient items must be sequence templates. Anything else is rejected before
                 // any download or state change.
@@ -1105,7 +1105,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///</param>
         public void CheckAndStart(InstrumentServerMessage message)
         {
-            CheckAndPossiblyStart(PreflightCommand.FinishCheckAndStartQueue, message);
+            CheckAndPossiblyStart(PreflightThreadMessages.FinishCheckAndStartQueue, message);
         }
 
         ///<summary>
@@ -1116,7 +1116,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///</param>
         public void ForceStart(InstrumentServerMessage message)
         {
-            CheckAndPossiblyStart(PreflightCommand.ForceQueueStart, message);
+            CheckAndPossiblyStart(PreflightThreadMessages.ForceQueueStart, message);
         }
 
         ///<summary>
@@ -1472,7 +1472,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     s_Log.Error(message, ex);
                 }
 
-                LogAuditTrailMessage(message, AuditLevel.Fatal);
+                LogAuditTrailMessage(message, AuditLevel.Error);
             }
             catch (Exception ex)
             {
@@ -1565,15 +1565,15 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // command is still forwarded, but it is not recorded as a stop request.
             switch (stopCommand)
             {
-                case QueueCommands.PauseAfterCurrentInjection:
+                case DataThreadMessages.PauseAfterCurrentInjection:
                     break;
-                case QueueCommands.StopImmediately:
+                case DataThreadMessages.StopImmediately:
                     stopRequest = StopSequenceQueueRequest.Immediately;
                     break;
-                case QueueCommands.StopAfterCurrentInjection:
+                case DataThreadMessages.StopAfterCurrentInjection:
                     stopRequest = StopSequenceQueueRequest.AfterCurrentInjection;
                     break;
-                case QueueCommands.StopAfterCurrentSequence:
+                case DataThreadMessages.StopAfterCurrentSequence:
                     stopRequest = StopSequenceQueueRequest.AfterCurrentSequence;
                     break;
             }
@@ -1622,7 +1622,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         ///<para>Request to resume the paused queue associating the user with the operation.</para>
         ///</summary>
         ///<param name="resumeCommand">
-        /// Must be <see cref="QueueCommands.ResumeQueue"/>.
+        /// Must be <see cref="DataThreadMessages.ResumeQueue"/>.
         ///</param>
         ///<param name="userData">
         ///Logon user data of the user who requested to perform the operation to be recorded in the audit trail.
@@ -1730,7 +1730,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 s_Log.Error(exception.Message, exception);
             }
 
-            LogAuditTrailMessage(message, AuditLevel.Fatal);
+            LogAuditTrailMessage(message, AuditLevel.Error);
 
             return;
         }
@@ -1770,7 +1770,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
             // A Fatal audit message always disables running-sequence updates. Many failure paths
             // rely on this side effect to stop pushing edits after a fatal error.
-            if (AuditLevel.Fatal == level)
+            if (AuditLevel.Error == level)
             {
                 RunningSequenceUpdateEnabled = false;
             }
@@ -2437,7 +2437,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
         private InstrumentServerMessage BeginQueueMethodStartMessage()
         {
-            InstrumentServerMessage message = new InstrumentServerMessage(PreflightCommand.BeginQueueMethodStart);
+            InstrumentServerMessage message = new InstrumentServerMessage(PreflightThreadMessages.BeginQueueMethodStart);
             message.Instrument = InstrumentName;
             return message;
         }
@@ -2448,7 +2448,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             ProgramKind kind = SmartXServerUtilities.MethodKind(methodType);
 
             InstrumentServerMessage message =
-                new InstrumentServerMessage(PreflightCommand.StartQueueMethod);
+                new InstrumentServerMessage(PreflightThreadMessages.StartQueueMethod);
             message.Instrument = InstrumentName;
             message.SetParameter("QueueRunId", RunId);
             message.SetParameter("Kind", ConvertEnum.ToUnmanagedValue(kind));
@@ -2516,7 +2516,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 if (item.State != SequenceQueueItemState.Preparing)
                 {
                     string message = string.Format(CultureInfo.CurrentCulture, Resources.MessageSequenceStartAfterDownloadFormat, item.SequenceUrl);
-                    LogAuditTrailMessage(message, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(message, AuditLevel.Information);
                     item.State = SequenceQueueItemState.Preparing;
                 }
             }
@@ -2525,7 +2525,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 if (item.State != SequenceQueueItemState.Waiting)
                 {
                     string message = string.Format(CultureInfo.CurrentCulture, Resources.MessageSequenceWaitingForStartFormat, item.SequenceUrl.ItemName(), item.SequenceUrl);
-                    LogAuditTrailMessage(message, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(message, AuditLevel.Information);
                     item.State = SequenceQueueItemState.Waiting;
                 }
             }
@@ -2533,7 +2533,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 if (item.State == SequenceQueueItemState.Waiting)
                 {
-                    LogAuditTrailMessage(Resources.MessageSequenceWaitingFinished, AuditLevel.InformationalMessage);
+                    LogAuditTrailMessage(Resources.MessageSequenceWaitingFinished, AuditLevel.Information);
                 }
                 Start(item);
             }
@@ -2610,7 +2610,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             string message = string.Format(CultureInfo.CurrentCulture,
                 Resources.MessageSequenceStartFormat, sequence.Name, originalUrl.ToString());
 
-            LogAuditTrailMessage(message, AuditLevel.InformationalMessage,
+            LogAuditTrailMessage(message, AuditLevel.Information,
                                  AuditTrailMessageCategory.Sequence);
 
             // Transient sequences are not stored items and get no object audit trail entry.
@@ -2618,7 +2618,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             {
                 string description = string.Format(CultureInfo.CurrentCulture,
                     Resources.ObjectAuditTrailStartedSequenceFormat, InstrumentName);
-                AddObjectAuditTrailEntry(sequence, ItemOperation.Start, description, UserWhoStartedQueue);
+                AddObjectAuditTrailEntry(sequence, ItemOperation.StartedRun, description, UserWhoStartedQueue);
             }
         }
 
@@ -2664,7 +2664,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 default:
                     // An unknown completion operation is logged as Fatal. The queue state is not
                     // cleared here.
-                    LogAuditTrailMessage(Resources.ErrorUnknownQueueCompletionOperation, AuditLevel.Fatal);
+                    LogAuditTrailMessage(Resources.ErrorUnknownQueueCompletionOperation, AuditLevel.Error);
                     break;
             }
         }
@@ -3017,22 +3017,22 @@ namespace Mivotor.Chromeleon.Instruments.Server
             switch (item.State)
             {
                 case SequenceQueueItemState.Succeeded:
-                    itemOperation = ItemOperation.End;
+                    itemOperation = ItemOperation.FinishedRun;
                     description = Resources.ObjectAuditTrailFinishedSequenceRun;
                     userData = UserWhoStartedQueue;
                     break;
                 case SequenceQueueItemState.Failed:
-                    itemOperation = ItemOperation.Abort;
+                    itemOperation = ItemOperation.AbortedRun;
                     description = Resources.ObjectAuditTrailAbortedSequenceRun;
                     userData = LogonData.ThreadLocalLogonUserData;
                     break;
                 case SequenceQueueItemState.Canceled:
-                    itemOperation = ItemOperation.Abort;
+                    itemOperation = ItemOperation.AbortedRun;
                     description = Resources.ObjectAuditTrailStoppedSequenceRun;
                     userData = m_MostUrgentStopRequestUser ?? LogonData.ThreadLocalLogonUserData;
                     break;
                 default:
-                    itemOperation = ItemOperation.End;
+                    itemOperation = ItemOperation.FinishedRun;
                     description = Resources.ObjectAuditTrailFinishedSequenceRun;
                     userData = LogonData.ThreadLocalLogonUserData;
                     break;
@@ -3049,7 +3049,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         private InstrumentServerMessage FinishQueueProcessingMessage()
         {
             InstrumentServerMessage message = new InstrumentServerMessage(
-                PreflightCommand.FinishQueueProcessing);
+                DataThreadMessages.FinishQueueProcessing);
             message.Instrument = InstrumentName;
             message.SetParameter("QueueRunId", RunId);
             return message;
@@ -3209,7 +3209,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             try
             {
-                SyncParams syncParams = new SyncParams(item.LocalUrl);
+                SyncParams syncParams = new SyncParams(item.LocalUrl, item.SequenceUrl);
                 syncParams.InstrumentName = InstrumentName;
                 // Uploads started automatically after a run are marked non-interactive for the
                 // scheduler.
@@ -3231,7 +3231,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 item.SynchronizationStatus = new SynchronizationStatus(string.Empty);
                 item.SynchronizationStatus.Result = SchedulerTaskResult.Failure;
                 item.SynchronizationStatus.Error = errorMessage;
-                LogAuditTrailMessage(message, AuditLevel.Debug);
+                LogAuditTrailMessage(message, AuditLevel.InformationMask);
             }
             finally
             {
@@ -3255,10 +3255,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(taskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             LogAuditTrailMessage("SynchronizeRawData finished: " + item.SequenceUrl.ItemName(),
-                                AuditLevel.Debug);
+                                AuditLevel.InformationMask);
                             // Setting CompletedItems one below the reported value forces the
                             // following progress comparison to see a change, so the final state is
                             // always saved.
@@ -3274,7 +3274,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedSynchronization(item, response.Progress, response.ErrorMessage);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             CompleteFailedSynchronization(item, null, Resources.ErrorSchedulerTaskVanished);
                             break;
@@ -3310,7 +3310,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 FinishAndSaveChangeWithoutNewId();
             }
 
-            LogAuditTrailMessage(message, AuditLevel.Debug);
+            LogAuditTrailMessage(message, AuditLevel.InformationMask);
             RemoveSchedulerTask(taskStatus.Id);
         }
 
@@ -3397,7 +3397,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(item.SchedulerTaskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             CompleteSuccessfulDownload(item, response.Progress);
                             break;
@@ -3407,7 +3407,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedDownload(item, response.ErrorMessage, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             //#18866 - Find the instrument sequence item and check for a download redirect info to determine success.
                             ISequence sequence = InstrumentDataItemUtilities.TryGetSequence(item.LocalUrl, InstrumentData);
@@ -3502,7 +3502,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // running-sequence updates.
             if (item.State == SequenceQueueItemState.Preparing) // was started
             {
-                level = AuditLevel.Fatal;
+                level = AuditLevel.Error;
             }
             LogAuditTrailMessage(message, level);
 
@@ -3625,7 +3625,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             UpdateProgressAndSaveQueueOnChange(item.SchedulerTaskStatus, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Completed:
+                    case InstrumentsItemSubStatus.Done:
                         {
                             CompleteSuccessfulUpload(item, itemIndex, response.Progress);
                             break;
@@ -3635,7 +3635,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                             CompleteFailedUpload(item, response.ErrorMessage, response.Progress);
                             break;
                         }
-                    case InstrumentsItemSubStatus.Lost:
+                    case InstrumentsItemSubStatus.TaskNotExists:
                         {
                             //#17721.  Check if the sequence still exists locally. If it does, the upload
                             //is considered to have failed.
@@ -3659,7 +3659,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             string taskId = null;
 
             string message = string.Format(CultureInfo.CurrentCulture, "Upload finished: {0}", item.SequenceUrl.ItemName());
-            LogAuditTrailMessage(message, AuditLevel.Debug);
+            LogAuditTrailMessage(message, AuditLevel.InformationMask);
 
             if (item.SchedulerTaskStatus != null)
             {
@@ -3934,7 +3934,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     CacheTransactionScopeLockingOption.None))
                 {
                     sequence.AddAuditTrailEntry(operation, description);
-                    sequence.Transaction.SetTransactionUser(logonUserToken);
+                    sequence.Transaction.SetTransactionUser(logonUserToken.User);
                     scope.Complete();
                 }
             }

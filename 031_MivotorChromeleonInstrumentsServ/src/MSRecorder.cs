@@ -3,8 +3,6 @@ using System.Transactions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.Services;
-using Mivotor.DataInterfaces;
 using Mivotor.InstrumentServerInterfaces;
 using System.IO;
 
@@ -161,7 +159,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                     
                         using (var CacheScope = new CacheTransactionScope(TransactionScopeOption.Required,
                         TimeSpan.MaxValue,
-                        CacheTransactionScopeLockingOption.BlockAllAccess))
+                        CacheTransactionScopeLockingOption.Immediate))
                     {
                         // Replication is made immediate for this transaction, so the finished flag
                         // is not held back with deferred changes.
@@ -200,7 +198,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                         using (var CacheScope = new CacheTransactionScope(TransactionScopeOption.Required,
                         TimeSpan.MaxValue,
-                        CacheTransactionScopeLockingOption.BlockAllAccess))
+                        CacheTransactionScopeLockingOption.Immediate))
                     {
                         TransactionHelper.SetIsDeferredReplication(System.Transactions.Transaction.Current, false);
                         m_DataItem = new MSRawItem(RawFileId, CreationMetadata, Injection);

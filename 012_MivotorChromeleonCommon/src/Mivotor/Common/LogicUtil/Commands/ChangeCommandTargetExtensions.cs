@@ -1,8 +1,6 @@
 namespace Mivotor.Common.LogicUtil.Commands
 {
-    /// <summary>
-    /// Status queries and command execution on any change command target, as its users call them.
-    /// </summary>
+    /// <summary>Status queries of a command target answered as a typed value, and commands executed where the target allows them.</summary>
     public static class ChangeCommandTargetExtensions
     {
         /// <summary>The answer to a status query as a T (its default when the answer is none or another type).</summary>
