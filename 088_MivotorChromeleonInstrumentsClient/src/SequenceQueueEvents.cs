@@ -11,6 +11,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>The copy of the sequence the instrument runs, when it was downloaded (null otherwise).</summary>
         Uri DownloadUri { get; }
+
+        /// <summary>Where the sequence stands in the queue.</summary>
+        Mivotor.InstrumentServerInterfaces.SequenceQueueItemState RunState { get; }
     }
 
     /// <summary>A sequence of an instrument's queue that moved between its vault and the instrument (downloaded, uploaded).</summary>

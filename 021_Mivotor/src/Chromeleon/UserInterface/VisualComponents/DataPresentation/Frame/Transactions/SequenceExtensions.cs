@@ -16,6 +16,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
@@ -160,12 +161,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           }
           if (sequenceQueueItem != null)
           {
-            // Wider than the read-only test: Transferring and Acquiring also mean raw data may
-            // still be changing.
+            // Wider than the read-only test: while the raw data is uploaded it may still be
+            // changing.
             result = sequenceQueueItem.RunState == SequenceQueueItemState.Running ||
                 sequenceQueueItem.RunState == SequenceQueueItemState.Paused ||
-                sequenceQueueItem.RunState == SequenceQueueItemState.Transferring ||
-                sequenceQueueItem.RunState == SequenceQueueItemState.Acquiring;
+                sequenceQueueItem.RunState == SequenceQueueItemState.Uploading;
           }
         }
       }
