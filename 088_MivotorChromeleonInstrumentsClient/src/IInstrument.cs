@@ -47,12 +47,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>Ends the connection the owner holds to the instrument.</summary>
         void DisconnectAsync(object owner);
 
-        /// <summary>The sequences of the instrument's queue (complete once QueueItemsReady).</summary>
-        SafeBindingList<ISequenceQueueUiItem> QueueItems { get; }
-
-        /// <summary>Whether the queue was read from the instrument.</summary>
-        bool QueueItemsReady { get; }
-
         /// <summary>Raised when a queued sequence moves between its vault and the instrument.</summary>
         event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged;
     }

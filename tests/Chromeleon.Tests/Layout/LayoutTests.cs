@@ -181,6 +181,7 @@ namespace Chromeleon.Tests.Layout
             public void TakeControl() { }
             public void DisconnectAsync(object owner) { }
             public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
+            public bool Running { get { return false; } } public Uri CurrentInjectionUri { get { return null; } } public IQueueControl QueueControl { get { return null; } } public bool SupportsFeature(InstrumentFeature feature) { return false; } public void FlushRawData() { } public event EventHandler<InjectionsChangedEventArgs> PreparingInjectionsChanged { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionStarted { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionEnded { add { } remove { } }
             public string ExecuteExternalDriverCommand(string deviceName, string command) { return null; }
             public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
             public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
