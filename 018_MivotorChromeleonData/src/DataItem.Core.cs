@@ -1064,12 +1064,17 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         public bool Reload(ItemReloadOptions options)
         {
-            if (!CanReload())
+            if (!CanReload(false))
             {
                 return false;
             }
             ItemList containingList = ContainingList as ItemList;
-            ReloadAllVersions(options);
+            // The item's own data is dropped only when it is loaded or changed elsewhere; its loaded
+            // children are reloaded either way (another client may have changed them alone).
+            if (CanReload())
+            {
+                ReloadAllVersions(options);
+            }
             foreach (IDataItem child in GetReloadingChildren(options))
             {
                 DataItem item = child as DataItem;

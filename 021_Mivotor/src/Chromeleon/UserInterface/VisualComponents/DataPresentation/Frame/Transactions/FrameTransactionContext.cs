@@ -1694,7 +1694,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// true.
 			bool dataPresentationPartsModifiedCompletelyFromScratch = !items.Any(item => !(item is IDataPresentationLayout));
 
-			if (m_DataItem.DataSource != null && m_DataItem.DataSource.Type == DataSourceType.Chromeleon7Database) {
+			if (m_DataItem.DataSource != null && m_DataItem.DataSource.Type == DataSourceType.Chromeleon6Legacy) {
 				return new SaveableState(new SaveableErrorInfo(SaveableErrorInfo.Reason.CM6Datasource), dataPresentationPartsModifiedCompletelyFromScratch);
 			}
 

@@ -954,7 +954,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         private void ReloadAll()
         {
-            Sequence.Reload();
+            // The lock changed the injections (and their chromatograms), which the sequence holds.
+            Sequence.Reload(ItemReloadOptions.Recursive);
         }
 
         private static void RequireNotNull(object value, string parameterName)
