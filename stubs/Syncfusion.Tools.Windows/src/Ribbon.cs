@@ -766,6 +766,16 @@ namespace Syncfusion.Windows.Forms.Tools
             if (m_Transparent && newParent != null)
                 Strip.BackColor = newParent.BackColor;
         }
+
+        /// <summary>
+        /// Disposes the hosted control when its owner disposes the item; from the finalizer nothing is left to do
+        /// (Mono's host would dispose the control there too, on a display that may be gone).
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                base.Dispose(disposing);
+        }
     }
 
     /// <summary>An item of a <see cref="ToolStripGallery"/>: its image, text and tool tip.</summary>
@@ -854,6 +864,16 @@ namespace Syncfusion.Windows.Forms.Tools
         private FlowLayoutPanel Host
         {
             get { return (FlowLayoutPanel)Control; }
+        }
+
+        /// <summary>
+        /// Disposes the hosted control when its owner disposes the item; from the finalizer nothing is left to do
+        /// (Mono's host would dispose the control there too, on a display that may be gone).
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                base.Dispose(disposing);
         }
 
         public ToolStripGalleryItemCollection Items { get; private set; }
@@ -1219,7 +1239,7 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public GroupBarItemCollection GroupBarItems { get; private set; }
 
-        /// <summary>The index of the selected item (-1 when none).</summary>
+        /// <summary>The index of the selected item (-1 when none; adding items selects the first when none was).</summary>
         public int SelectedItem
         {
             get { return m_SelectedItem; }
@@ -1334,8 +1354,9 @@ namespace Syncfusion.Windows.Forms.Tools
             }
             ResizeButtons();
             m_Buttons.ResumeLayout();
-            if (m_SelectedItem >= GroupBarItems.Count)
-                m_SelectedItem = -1;
+            // As long as the bar has items, one of them is selected (the first unless another was).
+            if (m_SelectedItem >= GroupBarItems.Count || m_SelectedItem < 0)
+                m_SelectedItem = GroupBarItems.Count > 0 ? 0 : -1;
             ShowSelected();
         }
 

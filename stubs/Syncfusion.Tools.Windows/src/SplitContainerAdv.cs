@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion.Windows.Forms.Tools.SplitContainerAdv (Syncfusion.Tools.Windows): a split
 // container whose two panels are gradient panels. Here a Windows Forms SplitContainer; Panel1 and Panel2
-// are gradient panels filling its two sides; moving the splitter and changing the orientation are reported.
+// are gradient panels filling its two sides; moving the splitter and changing the orientation are reported
+// (Horizontal: side by side, as the Syncfusion control names it).
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -67,14 +68,18 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public event System.EventHandler OrientationChanged;
 
+        /// <summary>
+        /// How the panels are arranged: Horizontal (the default) puts them side by side, Vertical one
+        /// above the other (the reverse of the Windows Forms split container's names).
+        /// </summary>
         public new Orientation Orientation
         {
-            get { return base.Orientation; }
+            get { return base.Orientation == Orientation.Vertical ? Orientation.Horizontal : Orientation.Vertical; }
             set
             {
-                if (base.Orientation == value)
+                if (Orientation == value)
                     return;
-                base.Orientation = value;
+                base.Orientation = value == Orientation.Horizontal ? Orientation.Vertical : Orientation.Horizontal;
                 OrientationChanged?.Invoke(this, System.EventArgs.Empty);
             }
         }

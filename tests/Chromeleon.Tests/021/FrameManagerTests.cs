@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.Controls;
 using Xunit;
 
@@ -13,7 +11,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 {
     /// <summary>
     /// The Studio (021) on a data vault of the tests (018's DataVault), opened through the frame manager as the console
-    /// opens a sequence (under xvfb).
+    /// opens a data item (under xvfb): its Data Processing category's navigator, as the user sees it.
     /// </summary>
     public class FrameManagerTests : IDisposable
     {
@@ -31,8 +29,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             Uri url;
             using (var scope = new CacheTransactionScope())
             {
-                var vault = ItemCache.GetItem<IDataSource>(m_Vault.Url);
-                var sequence = new Sequence("Run 1", vault);
+                var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
                 new Injection("Blank", sequence);
                 new Injection("Standard", sequence);
                 new Injection("Sample", sequence);
@@ -52,8 +49,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
         }
 
+        /// <summary>
+        /// The rows the Data Processing navigator of the frame's window shows below its injections' caption (the current
+        /// injection marked with a star).
+        /// </summary>
+        private static string[] InjectionRows(FrameInfo frame)
+        {
+            for (int i = 0; i < 10; i++)
+                Application.DoEvents();
+            RichListBox list = All(All(frame.Window).OfType<DataProcessingNavigationView>().Single()).OfType<RichListBox>().Single();
+            return list.Items.Cast<RichListBoxItem>()
+                .SkipWhile(item => !(item is Navigator.InjectionNavigatorCaptionItem)).Skip(1)
+                .TakeWhile(item => !(item is Navigator.NavigatorCaptionItem))
+                .Select(item => item.Selected ? item.Text + "*" : item.Text).ToArray();
+        }
+
         [Fact]
-        public void TheStudioOpensOnASequenceAndTheDataProcessingNavigatorListsItsInjections()
+        public void TheStudioOpensOnASequenceAndItsNavigatorListsTheInjectionsTheFirstCurrent()
         {
             using (m_Vault.OpenCache())
             {
@@ -61,13 +73,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
                 FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
                 frame.ActivateFrame();
-                Application.DoEvents();
 
                 Assert.Same(frame, FrameManager.FindFrameOfItem(sequence));
-                var navigator = All(frame.Window).OfType<DataProcessingNavigationView>().Single();
-                var list = All(navigator).OfType<RichListBox>().Single();
-                string[] shown = list.Items.Cast<RichListBoxItem>().Select(item => item.Text).ToArray();
-                Assert.True(new[] { "Blank", "Standard", "Sample" }.All(shown.Contains), string.Join(", ", shown));
+                Assert.Equal(new[] { "Blank*", "Standard", "Sample" }, InjectionRows(frame));
+            }
+        }
+
+        [Fact]
+        public void AnInjectionOfAnOpenSequenceOpensInItsFrameAndBecomesCurrent()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence = CreateSequence();
+                FrameInfo frame = FrameManager.OpenFrame(sequence);
+                frame.ActivateFrame();
+                Application.DoEvents();
+
+                FrameInfo again = FrameManager.OpenFrame(sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample"));
+
+                Assert.Same(frame, again);
+                Assert.Single(FrameManager.OpenFrames);
+                Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
             }
         }
     }

@@ -475,7 +475,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 newTargetLinkedSources.Add(new LinkedTargetInfo(item.LinkTarget, item.LinkSourceType, newLinkedSourceId));
             }
 
-            return new ChangeCommand<IEnumerable<LinkedTargetInfo>, IEnumerable<LinkedTargetInfo>>(
+            return new ChangeCommand<IEnumerable<LinkedTargetInfo>>(
                 "ChangeLinkedSourceIdOfTarget",
                 "ChangeLinkedSourceIdOfTarget",
                 Resources.ChangeCommand_LinkSource,
