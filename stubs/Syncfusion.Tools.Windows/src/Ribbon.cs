@@ -298,13 +298,34 @@ namespace Syncfusion.Windows.Forms.Tools
         }
     }
 
-    /// <summary>The panel of a ribbon tab, holding its tool strips from left to right.</summary>
-    public class RibbonPanel : FlowLayoutPanel
+    /// <summary>The panel of a ribbon tab, holding its tool strips from left to right (scrolled when they do not fit).</summary>
+    public class RibbonPanel : Panel
     {
         public RibbonPanel()
         {
-            FlowDirection = FlowDirection.LeftToRight;
-            WrapContents = false;
+            AutoScroll = true;
+        }
+
+        /// <summary>A strip added keeps its own size (a tool strip would dock at the top).</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            e.Control.Dock = DockStyle.None;
+            e.Control.AutoSize = true;
+            base.OnControlAdded(e);
+        }
+
+        /// <summary>Puts the visible strips side by side in their order, from the panel's (scrolled) left.</summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            int x = Padding.Left + AutoScrollPosition.X;
+            foreach (Control strip in Controls)
+            {
+                if (!strip.Visible)
+                    continue;
+                strip.Location = new Point(x + strip.Margin.Left, Padding.Top + AutoScrollPosition.Y + strip.Margin.Top);
+                x += strip.Margin.Horizontal + strip.Width;
+            }
         }
 
         /// <summary>How far the panel is scrolled to the left (kept as set; the panel shows from its start).</summary>
@@ -765,6 +786,28 @@ namespace Syncfusion.Windows.Forms.Tools
             base.OnParentChanged(oldParent, newParent);
             if (m_Transparent && newParent != null)
                 Strip.BackColor = newParent.BackColor;
+        }
+
+        /// <summary>The column of the items: as wide as the widest, as high as all of them.</summary>
+        public override Size GetPreferredSize(Size constrainingSize)
+        {
+            int width = 0;
+            int height = 0;
+            foreach (ToolStripItem item in Strip.Items)
+            {
+                if (!item.Available)
+                    continue;
+                Size size = item.GetPreferredSize(Size.Empty);
+                width = Math.Max(width, size.Width + item.Margin.Horizontal);
+                height += size.Height + item.Margin.Vertical;
+            }
+            return new Size(width + Strip.Padding.Horizontal, height + Strip.Padding.Vertical);
+        }
+
+        protected override void OnBoundsChanged()
+        {
+            base.OnBoundsChanged();
+            Strip.Size = Size;
         }
 
         /// <summary>

@@ -59,6 +59,10 @@ namespace Chromeleon.Tests.Layout
             "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
             "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
             "ImportErrorMessageForm", "Chromeleon6SignatureVerificationFailedForm",
+            "DataPresentationRibbonForm", "DataPresentationControl", "ObjectBox", "ErrorControl", "OutlookMainContextButtons",
+            "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
+            "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
+            "ChromatogramLinkRibbonToolStripControl",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -392,6 +396,39 @@ namespace Chromeleon.Tests.Layout
             importError.GetType().GetProperty("ItemLocation").SetValue(importError, "chrom://localhost/Vault/Samples/Run 1.seq");
             Open("ImportErrorMessageForm", importError);
             Open("Chromeleon6SignatureVerificationFailedForm", new Mivotor.BackupRestore.UI.Chromeleon6SignatureVerificationFailedForm { ItemName = "Run 1" });
+
+            // the Studio (021) as the frame manager opens it on a sequence of a vault of the tests (its panes hold the error
+            // control where a presentation object is not in the build), its layout editor on the Studio's layout, the link
+            // dialogs and pages
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+            {
+                Uri url;
+                using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                {
+                    var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                    new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                    scope.Complete();
+                    url = sequence.Url;
+                }
+                var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(
+                    Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url));
+                studio.Window.StartPosition = FormStartPosition.Manual;
+                studio.ActivateFrame();
+                Application.DoEvents();
+                Check(studio.Window, "DataPresentationRibbonForm");
+                var environment = (Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.IDataPresentationEnvironment)studio.Window.GetType().GetProperty("Environment").GetValue(studio.Window);
+                Open("LayoutEditorForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LayoutEditor.LayoutEditorForm
+                    { DefaultPaneLayout = environment.MainViewPane.GetCurrentLayout() });
+                // the editor outlines the selected pane's neighbour with a hollow frame laid over it on purpose
+                m_Faults.RemoveAll(fault => fault.StartsWith("LayoutEditorForm/m_SplitContainer///m_PanelOverlay ", StringComparison.Ordinal));
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            }
+            Open("LinkSourceSelectionDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceSelectionDialog(
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceType.Chromatogram));
+            Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
+            Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
+            Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
