@@ -35,6 +35,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
 
         Uri InstrumentUri { get; set; }
 
+        bool ShowEWorkflows { get; set; }
+
         string PickCheckOptionText { get; set; }
 
         bool PickCheckOption { get; set; }

@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
 
             // select
-            using (ObjectPickerDialog dlg = new ObjectPickerDialog())
+            using (IObjectPickerDialog dlg = new ObjectPickerDialog())
             {
                 dlg.Title = Properties.Resources.TITLE_OBJECT_PICKER_ADD_DATA_ITEM;
                 dlg.AddFilter(itemTypeId);
