@@ -7,7 +7,7 @@ using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
-    public interface IInstrument : INotifyPropertyChanged, IOnlineControl
+    public partial interface IInstrument : INotifyPropertyChanged, IOnlineControl
     {
         string Name { get; }
 
@@ -46,6 +46,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Ends the connection the owner holds to the instrument.</summary>
         void DisconnectAsync(object owner);
+
+        /// <summary>Raised when a queued sequence moves between its vault and the instrument.</summary>
+        event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged;
     }
 
     /// <summary>Online control of an instrument: driver data updates.</summary>
@@ -69,6 +72,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
     {
         /// <summary>The instrument's symbol table is read, with its online values.</summary>
         SymbolTableRead,
+
+        /// <summary>The instrument's queue is read (QueueItemsReady).</summary>
+        Queue,
     }
 
     /// <summary>What a screen needs of the instrument it is connected to.</summary>

@@ -28,5 +28,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         Copy,
         [ResourceDescription("LoadAction", typeof(Properties.Resources))]
         Load,
+        [ResourceDescription("RestructureAction", typeof(Properties.Resources))]
+        Restructure,
+        [ResourceDescription("PermanentAction", typeof(Properties.Resources))]
+        Permanent,
     }
 }

@@ -10,26 +10,18 @@ using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Syncfusion.Tools.Windows;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow.HelpMenu;
 using Syncfusion.Windows.Forms.Tools;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Electronic.Signature;
-using Mivotor.Chromeleon.Common.UserManagement.Data.Policies.Screens;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.Logging;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
-using Mivotor.Common.Controls.MultiMessageBar;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator.Guidance;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow
@@ -48,7 +40,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             // The display style is image-only, so the text passed here appears only as the
             // button's automatic tooltip.
-            m_UndoButton = new ToolStripButton(this.UndoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Undo_16x16);
+            m_UndoButton = new ToolStripButton(UndoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Undo_16x16);
 
             // Design is needed so change the display style to image
             m_UndoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
@@ -56,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ribbonControlAdv.Header.AddQuickItem(m_UndoButton);
             m_UndoButton.Click += new EventHandler(UndoButton_Click);
 
-            m_RedoButton = new ToolStripButton(this.RedoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Redo_16x16);
+            m_RedoButton = new ToolStripButton(RedoButtonText(null), global::Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties.Resources.Redo_16x16);
 
             // Design is needed so change the display style to image
             m_RedoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
@@ -300,7 +292,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         private void InitializeFor(IDataItem dataItem, StudioTransactionMode mode, FrameTransactionContext transactionContext)
         {
             m_DataItem = dataItem;
-            if (mode == StudioTransactionMode.DontCreateTransaction)
+            if (mode == StudioTransactionMode.NoTransactionContext)
             {
                 m_TransactionContext = null;
             }
@@ -364,7 +356,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
                 // A ChromatogramCacheMode_StudioSequence entry in the app config takes precedence.
                 // If none is found, the user setting is used.
-                this.Environment.ChromatogramCache.SetMode(sequence, ChromatogramCacheManager.TryGetModeFromAppConfig("ChromatogramCacheMode_StudioSequence") ?? DataPresentationSettings.Default.ChromatogramCacheModeStudioSequence);
+                ChromatogramCacheManager.SetCacheMode(sequence, ChromatogramCacheManager.TryGetModeFromAppConfig("ChromatogramCacheMode_StudioSequence") ?? DataPresentationSettings.Default.ChromatogramCacheModeStudioSequence);
             }
             m_Environment.State.EnvironmentState = EnvironmentState.StudioRunning;
         }
@@ -432,7 +424,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             IDataSource dataSource = ((IDataItem)sequence).DataSource;
             // A null data source is not treated as offline.
-            if (dataSource != null && dataSource.Type == DataSourceType.Offline)
+            if (dataSource != null && dataSource.Type == DataSourceType.BackupFile)
             {
                 // offline sequences cannot be converted
                 return false;
@@ -499,9 +491,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 try
                 {
-                    SaveItemsMode mode = closingWindow ? SaveItemsMode.ClosingStudio : SaveItemsMode.SaveItem;
+                    SaveItemsMode mode = closingWindow ? SaveItemsMode.Closing : SaveItemsMode.CommonSave;
                     SaveItemsResult result = SaveItemHandler.SaveItems(mode);
-                    if (result == SaveItemsResult.Ok || result == SaveItemsResult.Reverted)
+                    if (result == SaveItemsResult.Saved || result == SaveItemsResult.Reverted)
                     {
                         return true;
                     }

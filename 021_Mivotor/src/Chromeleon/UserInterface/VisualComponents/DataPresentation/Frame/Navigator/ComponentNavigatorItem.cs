@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Helpers;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 
@@ -37,7 +35,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			ComponentData = componentData;
 			Text = componentData.Name;
 			Image = componentData.IdentificationStatus.ToImage();
-			ToolTipText = componentData.StatusDescription;
+			ToolTip = componentData.StatusDescription;
 
 			// Without an overlay button, Ctrl, Shift and Space handling and the overlay menu entry
 			// are all turned off for this item.
@@ -196,7 +194,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				Invalidate();
 			}
 
-			ToolTipText = ComponentData.StatusDescription;
+			ToolTip = ComponentData.StatusDescription;
 		}
 
 		#endregion Public Methods

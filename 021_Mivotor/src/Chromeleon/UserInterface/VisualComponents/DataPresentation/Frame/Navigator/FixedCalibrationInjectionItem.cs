@@ -6,10 +6,8 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ReportOptions;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.HelpManager;
 using log4net;
 using Brimerel.Chromeleon.Sdk.Addins;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
@@ -313,7 +311,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 for (int i = indexStart; i <= indexEnd; i++)
                 {
                     var injection = items[i].Injection;
-                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
                 }
             }
             else if (indexEnd < indexStart && indexEnd >= 0 && indexStart < items.Count)
@@ -322,14 +320,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 for (int i = indexStart; i >= indexEnd; i--)
                 {
                     var injection = items[i].Injection;
-                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                    overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
                 }
             }
             else if (indexOffset != 0 && indexStart == indexEnd && indexStart >= 0 && indexStart < items.Count)
             {
                 overlayItems = overlayItems = new List<ChromatogramOverlayItem>();
                 var injection = items[indexStart].Injection;
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
             }
 
             if (overlayItems != null)
@@ -362,7 +360,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             foreach (var item in items)
             {
                 var injection = item.Injection;
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
             }
 
             if (overlayItems != null)
@@ -394,7 +392,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             var selectedItems = new List<ChromatogramOverlayItem>();
             if (ContextHelper.CurrentSample != null)
             {
-                selectedItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample));
+                selectedItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample, null));
             }
 
             // Only temporary items of the fixed-injection type are collected, so overlays of other

@@ -509,6 +509,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string CustomFormulasManager_Title {
+            get {
+                return ResourceManager.GetString("CustomFormulasManager_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         internal static string CustomFormula_CommandAddCustomFormula_Name {
             get {
                 return ResourceManager.GetString("CustomFormula_CommandAddCustomFormula_Name", resourceCulture);
@@ -1834,6 +1843,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             get {
                 object obj = ResourceManager.GetObject("Loading_16x16", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string LoadingControlText {
+            get {
+                return ResourceManager.GetString("LoadingControlText", resourceCulture);
             }
         }
         
