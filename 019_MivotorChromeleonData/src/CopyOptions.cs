@@ -36,8 +36,6 @@ namespace Mivotor.Chromeleon.Data
     /// <summary>The copy takes over the print macro (the report printing) of its source.</summary>
     UsePrintMacro = 1 << 16,
     AddSignatureForInjections = 1 << 17,
-    DoNotCopyAuditTrail = DontCopyAuditTrail,
-    // The name the studio's save-as gives the option of a save-as copy.
-    AutoPromote = SaveAs
+    DoNotCopyAuditTrail = DontCopyAuditTrail
   }
 }

@@ -68,21 +68,13 @@ namespace Mivotor.Common.LogicUtil.Commands
         ShowDisabled,
         Hide,
 
-        // The names the callers of other versions give these three results.
+        // The names the callers of other versions (parts not yet built) give these three results.
         Yes = OK,
         Ok = OK,
         Allowed = OK,
         Executable = OK,
-        CommandIsEnabled = OK,
         No = ShowDisabled,
-        NotExecutable = ShowDisabled,
-        CommandIsDisabled = ShowDisabled,
-        AnotherExecuteMightSucceed = ShowDisabled,
         Unknown = Hide,
-        UnknownCommandType = Hide,
-        InvalidCommand = Hide,
-        NotSupported = Hide,
-        NoCommandIdWrong = Hide,
     }
 
     /// <summary>What a change command does: updates a value, changes a property, executes an action; whether it is undone.</summary>

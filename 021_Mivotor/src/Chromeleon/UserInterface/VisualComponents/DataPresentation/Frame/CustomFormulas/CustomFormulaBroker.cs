@@ -533,9 +533,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         case CommandIdAddCustomFormula:
         case CommandIdRemoveCustomFormula:
         case CommandIdUpdateCustomFormula:
-          return MayExecuteResult.Yes;
+          return MayExecuteResult.OK;
         default:
-          return MayExecuteResult.NotSupported;
+          return MayExecuteResult.Hide;
       }
     }
 

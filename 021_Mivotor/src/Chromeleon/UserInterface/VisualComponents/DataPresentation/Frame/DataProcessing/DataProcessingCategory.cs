@@ -1053,7 +1053,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         /// <summary>
         /// Context command ids are answered by the context helper; only ChangeLayout and
-        /// ChangeLinkedSourceIdOfTarget are handled here. Any other id gives InvalidCommand.
+        /// ChangeLinkedSourceIdOfTarget are handled here. Any other id gives Hide.
         /// </summary>
         MayExecuteResult IChangeCommandTarget.MayExecute(Mivotor.Common.LogicUtil.Commands.IChangeCommand command)
         {

@@ -517,8 +517,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 DoLockedAction(existingItemToOverwrite, existingItemToOverwrite.Delete);
             }
 
-            // Save-as adds AutoPromote to Overwrite; plain copies only overwrite.
-            CopyOptions options = saveAs ? CopyOptions.Overwrite | CopyOptions.AutoPromote : CopyOptions.Overwrite;
+            // Save-as adds SaveAs to Overwrite; plain copies only overwrite.
+            CopyOptions options = saveAs ? CopyOptions.Overwrite | CopyOptions.SaveAs : CopyOptions.Overwrite;
             return item.CopyTo(newParent, newName, options);
         }
 

@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		/// <summary>
 		/// Option commands are enabled only when chromatogram settings exist and support that
-		/// option. Unknown ids return AnotherExecuteMightSucceed, not CommandIsDisabled.
+		/// option. Unknown ids return ShowDisabled.
 		/// </summary>
 		public MayExecuteResult MayExecute(IChangeCommand command)
 		{

@@ -1061,7 +1061,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (saveState.ItemIndependentErrorInfo != null)
             {
                 // SD-20009, only one string per items
-                if (saveState.ItemIndependentErrorInfo.ActualReason == SaveableErrorInfo.Reason.DataVaultIsLegacy)
+                if (saveState.ItemIndependentErrorInfo.ActualReason == SaveableErrorInfo.Reason.CM6Datasource)
                 {
                     vizState = TreeNodeVisualizationState.Warning;
                     frameValidationError = null;

@@ -17,9 +17,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             /// <summary>The items come from a version 6 data source, which is read only.</summary>
             CM6Datasource,
 
-            /// <summary>The items' data vault is a legacy one (a version 6 data source).</summary>
-            DataVaultIsLegacy = CM6Datasource,
-
             /// <summary>The changes do not fit an electronic report of the items.</summary>
             ElectronicReport,
 
