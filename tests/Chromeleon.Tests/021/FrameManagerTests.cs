@@ -96,5 +96,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
             }
         }
+
+        [Fact]
+        public void AnInjectionUriOpensTheStudioOnItsSequenceWithTheInjectionCurrentAndItsFragmentInTheContext()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence = CreateSequence();
+                // the console's URI handlers, as the shell registers them (012 reads ConsoleUriHandlers.xml)
+                var handler = new Mivotor.Chromeleon.Common.UriHandler(Mivotor.Chromeleon.Common.DefaultUriHandlerSet.Console);
+                Uri sample = sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample").Url;
+
+                handler.ProcessUri(new Uri(sample, "#peak=Caffeine"));
+
+                FrameInfo frame = FrameManager.FindFrameOfItem(sequence);
+                Assert.NotNull(frame);
+                Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
+                Assert.Equal("#peak=Caffeine", new DataPresentationContextHelper(frame.Environment.Context).GetOtherData("smp_fragment"));
+                Assert.Throws<Mivotor.Chromeleon.Common.UriActivationException>(() => handler.ProcessUri(new Uri(sequence.Url + "/Missing.smp")));
+            }
+        }
     }
 }
