@@ -38,7 +38,11 @@ namespace Mivotor.Chromeleon.Data.Configuration
                 return new DataVaultServiceConfiguration(Guid.NewGuid());
 
             var reader = new CmDataReader(m_Storage.LoadDocument(mainUserLevel), s_KnownTypes);
-            return reader.Source.ReadKnownObject<DataVaultServiceConfiguration>(RootName, true);
+            var configuration = reader.Source.ReadKnownObject<DataVaultServiceConfiguration>(RootName, true);
+            // A vault's user level is not in the file: it is the level of the file the vault is kept in (Save's level).
+            foreach (var dataVault in configuration.DataVaultConfigurations)
+                dataVault.ConnectionParameters.UserLevel = mainUserLevel;
+            return configuration;
         }
 
         public void Save(DataVaultServiceConfiguration configuration, DataSourceUserLevel userLevel)

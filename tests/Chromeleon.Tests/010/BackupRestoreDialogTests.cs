@@ -144,25 +144,16 @@ namespace Mivotor.BackupRestore.UI.Tests
                 Find<TextBox>(form, "textTargetFile").Text = file;
                 string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"));
 
-                // The backup marks each item "sent to" the file in its audit trail, under a lock. For a vault shared with all
-                // users (as a program reaches it, remotely) the lock needs the vault server's version, which a program's item
-                // cache asks the server's public service for; its transport takes the licence certificate that is not in the
-                // first commit: the progress dialog shows the engine's error and the dialog forgets the file. Once the test
-                // process has used other vaults of the tests, the cache may read the vault with the current user's level the
-                // tests give it; then it takes no such lock and the archive holds the folder.
-                if (error != null)
-                {
-                    Assert.Equal("An error occurred during the backup.", error[0]);
-                    Assert.Contains("Certificate resource was not loaded.", error[1]);
-                    Assert.Equal(string.Empty, form.BackupFilePath);
-                    Assert.False(File.Exists(file));
-                }
-                else
-                {
-                    Assert.Equal(file, form.BackupFilePath);
-                    var names = Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement/@Name").Cast<XmlNode>().Select(name => name.Value).ToList();
-                    Assert.Subset(new HashSet<string>(names), new HashSet<string> { "Samples", "Run 1", "Blank", "Standard" });
-                }
+                // The vault is the current user's (in-process) one, as its configuration keeps it: the backup takes no
+                // lock of a shared vault, marks each item "sent to" the file and writes the archive.
+                Assert.Null(error);
+                Assert.Equal(file, form.BackupFilePath);
+                var names = Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement/@Name").Cast<XmlNode>().Select(name => name.Value).ToList();
+                Assert.Subset(new HashSet<string>(names), new HashSet<string> { "Samples", "Run 1", "Blank", "Standard" });
+            }
+            using (m_Vault.OpenCache())
+            {
+                Assert.Contains(ItemCache.GetItem<IDataItem>(samples).ItemAuditTrail, entry => entry.Operation == ItemOperation.Exported && entry.Description.Contains(file));
             }
         }
 

@@ -60,6 +60,8 @@ namespace Mivotor.Chromeleon.Data.Server.Tests
                         Assert.Equal("Npgsql", read.AdoProvider);
                         Assert.Equal(vault.ConnectionString, read.ConnectionString);
                         Assert.Equal(vault.SchemaName, read.SchemaName);
+                        // the level of the configuration the vault is kept in (the file holds no level of its own)
+                        Assert.Equal(DataSourceUserLevel.Remote, read.UserLevel);
 
                         var client = new DataSourceServiceClient(vaultName);
                         var sequence = Guid.NewGuid();
