@@ -6,6 +6,7 @@ using System.Threading;
 using Brimerel.AIAS1310.AIAS1310;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.InstrumentHost;
+using Mivotor.Common.LogicUtil.TrayLayout;
 using Xunit;
 
 namespace Brimerel.AIAS1310.AIAS1310.Tests
@@ -78,8 +79,9 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
                 Assert.Equal("SamplerStandby", host.GetValue("Sampler.FirmwareState"));
                 // firmware 03.05 or newer gets the dual injection mode at connect
                 Assert.Equal("IfNoAsIsInStandby", host.GetValue("Sampler.ModeDualInjectionSynchronization"));
-                // the tray's description, published where the clients (sequence editor, report) read it
-                Assert.NotEmpty(host.GetValue("Sampler._TrayDescription"));
+                // the tray's description, published where the clients (sequence editor, report) read it, as their parser reads it
+                var tray = new RackDescription(host.GetValue("Sampler._TrayDescription"));
+                Assert.Equal(Enumerable.Range(1, 105).Select(n => n.ToString()), tray.Tubes.Select(tube => tube.PhysicalName));
             }
             finally
             {
