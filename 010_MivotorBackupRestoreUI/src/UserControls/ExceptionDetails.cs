@@ -58,8 +58,8 @@ namespace Mivotor.BackupRestore.UI.UserControls
 		}
 
 		/// <summary>
-		/// Keeps the layout to resize when details are toggled, then makes the control visible. ex
-		/// must not be null, since SetDetailedMessage reads it unconditionally.
+		/// Keeps the layout to resize when details are toggled, then makes the control visible. An
+		/// error without an exception (an item the engine could not retrieve) has no details.
 		/// </summary>
 		internal void ShowExceptionDetails(TableLayoutPanel topParent, string errorMsg, Exception ex)
 		{
@@ -125,14 +125,14 @@ namespace Mivotor.BackupRestore.UI.UserControls
 
 			// Walks the inner exception chain from outermost to innermost, adding one message and
 			// stack trace per level.
-			do
+			while (ex != null)
 			{
 				builder.AppendLine(ex.Message);
 				builder.AppendLine();
 				builder.AppendLine(ex.StackTrace);
 
 				ex = ex.InnerException;
-			} while (ex != null);
+			}
 
 			DetailedErrorMessage = builder.ToString();
 		}

@@ -74,8 +74,9 @@ namespace Mivotor.BackupRestore.UI.Tests
 
         /// <summary>
         /// Clicks the button and, while the progress dialog it opens runs modally, waits for the engine's end: the words
-        /// of the progress dialog's error (its message and details), or null when it closed by itself; an error is closed
-        /// with the dialog's OK button. A question the progress dialog asks (a window of the title) gets the answer.
+        /// of the progress dialog's error (its message, and the details its View Details button shows), or null when it
+        /// closed by itself; an error is closed with the dialog's OK button. A question the progress dialog asks (a window
+        /// of the title) gets the answer.
         /// </summary>
         private static string[] ClickAndWatchProgress(Button button, string question = null, Action<Form> answer = null)
         {
@@ -97,7 +98,8 @@ namespace Mivotor.BackupRestore.UI.Tests
                 var details = Find<UserControls.ExceptionDetails>(progress, "errorDetails");
                 if (details.Visible && close.Enabled)
                 {
-                    error = new[] { details.ShortErrorMessage, details.DetailedErrorMessage };
+                    Find<Button>(details, "btnDetails").PerformClick();
+                    error = new[] { details.ShortErrorMessage, Find<Panel>(details, "panelErrorDetails").Visible ? details.DetailedErrorMessage : null };
                     close.PerformClick();
                 }
                 else if (clock.Elapsed > TimeSpan.FromMinutes(2))
@@ -154,6 +156,39 @@ namespace Mivotor.BackupRestore.UI.Tests
             using (m_Vault.OpenCache())
             {
                 Assert.Contains(ItemCache.GetItem<IDataItem>(samples).ItemAuditTrail, entry => entry.Operation == ItemOperation.Exported && entry.Description.Contains(file));
+            }
+        }
+
+        [Fact]
+        public void ABackupOfAFolderDeletedMeanwhile_NamesTheItemItCouldNotRetrieveAndItsDetailsOpen()
+        {
+            Uri samples = CreateSamples();
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+
+            using (ItemCache cache = m_Vault.OpenCache())
+            using (var form = new BackupOptionsForm(new[] { samples }))
+            {
+                form.Show();
+                var tree = Find<TreeListView>(form, "tlvBackupItems");
+                WaitFor(() => tree.Visible && tree.Nodes.Count > 0);
+                // another client deletes the folder while the dialog shows it
+                using (m_Vault.OpenCache())
+                using (var scope = new CacheTransactionScope())
+                {
+                    ItemCache.GetItem<IDataItem>(samples).Delete();
+                    scope.Complete();
+                }
+                ItemCache.Current = cache;
+
+                Find<TextBox>(form, "textTargetFile").Text = file;
+                string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"));
+
+                // the engine names the item it could not retrieve and goes on without it; View Details opens the details,
+                // empty for an error without an exception; the dialog forgets the file, which holds no item
+                Assert.Equal(string.Format("The item {0} could not be retrieved.", samples), error[0]);
+                Assert.Equal(string.Empty, error[1]);
+                Assert.Equal(string.Empty, form.BackupFilePath);
+                Assert.Empty(Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement").Cast<XmlNode>());
             }
         }
 
