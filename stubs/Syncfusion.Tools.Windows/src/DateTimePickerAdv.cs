@@ -93,6 +93,21 @@ namespace Syncfusion.Windows.Forms.Tools
         /// <summary>The earliest value (kept as set; the base control keeps its own earliest date).</summary>
         public DateTime MinValue { get; set; }
 
+        private DateTime? m_Value;
+
+        /// <summary>The value, from MinValue on; the base control, whose dates begin in 1753, shows an earlier one as its earliest date with the value's time.</summary>
+        public new DateTime Value
+        {
+            get { return m_Value ?? base.Value; }
+            set
+            {
+                if (value < MinValue)
+                    throw new ArgumentOutOfRangeException("value");
+                base.Value = value < MinDate ? MinDate.Date + value.TimeOfDay : value;
+                m_Value = value;
+            }
+        }
+
         public Office2007Theme Office2007Theme { get; set; }
 
         public bool ShowDropButton { get; set; } = true;
@@ -130,6 +145,7 @@ namespace Syncfusion.Windows.Forms.Tools
 
         protected override void OnValueChanged(EventArgs eventargs)
         {
+            m_Value = null;
             if (m_IsNullDate && Focused)
             {
                 IsNullDate = false;

@@ -54,7 +54,7 @@ namespace Chromeleon.Tests.Layout
             "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
             "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
-            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog", "MaintenanceWindowSettingsForm",
             "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
             "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
             "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
@@ -354,6 +354,14 @@ namespace Chromeleon.Tests.Layout
                 Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
                 Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
                 Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as the manager opens it for the computers selected in its grid (here one without a maintenance window yet)
+                Type computer = typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryManager+ComputerData", true);
+                var computers = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(computer));
+                computers.Add(Activator.CreateInstance(computer, true));
+                Open("MaintenanceWindowSettingsForm", (Form)Activator.CreateInstance(typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.MaintenanceWindowSettingsForm", true),
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { computers, null, false }, null));
                 // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
                 // which mono validates again, without end)
                 Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
