@@ -35,6 +35,11 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		Legacy = Chromeleon6Legacy,
 		Local = Chromeleon6Legacy,
 		FileSystem = Chromeleon6Legacy,
-		FileDataSource = Chromeleon6Legacy
+		FileDataSource = Chromeleon6Legacy,
+
+		///<summary>
+		/// The data an instrument keeps itself: a client reads it, but saves nothing into it.
+		///</summary>
+		Instrument = 4
 	}
 }

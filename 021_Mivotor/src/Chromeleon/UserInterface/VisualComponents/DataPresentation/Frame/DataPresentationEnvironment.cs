@@ -1,14 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.ContainedObjects;
-using Mivotor.DataAccess;
-using Mivotor.DataInterfaces;
-using Mivotor.DataItemUtilities;
-using Mivotor.DataTypes;
 using Mivotor.EventsHelper;
-using Mivotor.FrameworkExtensions;
-using Mivotor.Serialization;
 using log4net;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections;
@@ -17,14 +10,11 @@ using Frame=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.F
 using SerializationDataDistributor=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Serialization.SerializationDataDistributor;
 using IDataPresentationDataItems=Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.IDataPresentationDataItems;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.UserProfiles;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Editing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Printing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
@@ -228,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         // The remembered object is only restored if nothing became active during the switch and
         // the object is not hidden. Restoring it records a focus change on the new category's
         // stack.
-        if (ActiveObject == null && dataPresentationObject != null && dataPresentationObject.HiddenState == DataPresentationHiddenState.NotHidden)
+        if (ActiveObject == null && dataPresentationObject != null && dataPresentationObject.HiddenState == HiddenState.Visible)
         {
           ActiveObject = dataPresentationObject;
           ActiveObject.Window.Focus();
@@ -437,9 +427,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     {
       if (command.CommandId == UndoRedoCommandFocusChange)
       {
-        return MayExecuteResult.Yes;
+        return MayExecuteResult.OK;
       }
-      return MayExecuteResult.NoCommandIdWrong;
+      return MayExecuteResult.Hide;
     }
     void IChangeCommandTarget.Execute(IChangeCommand command)
     {
@@ -461,7 +451,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         // Hidden objects, and any replay while no category is active, are skipped without an
         // error.
-        if (ActiveCategory != null && tch.Value != null && tch.Value.HiddenState == DataPresentationHiddenState.NotHidden)
+        if (ActiveCategory != null && tch.Value != null && tch.Value.HiddenState == HiddenState.Visible)
         {
           tch.Value.Window.Focus();
         }

@@ -1,4 +1,5 @@
 using Mivotor.Common.LogicUtil.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Common.LogicUtil.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame
 {
@@ -89,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // An empty id makes IsLinkingActivated false. Commands the target refuses
                         // are skipped without notice.
                         IChangeCommand command = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
-                        if (linkTarget.MayExecute(command) == MayExecuteResult.Ok)
+                        if (linkTarget.MayExecute(command) == MayExecuteResult.OK)
                             linkTarget.Execute(command);
                     }
                 }

@@ -5,9 +5,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.D
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.UserInterface.Forms.Controls;
 using Syncfusion.Windows.Forms.Tools;
-using CheckState = Syncfusion.Windows.Forms.Tools.CheckState;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects
 {
@@ -127,7 +125,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       // The command runs only when MayExecute answers Yes. Otherwise the check box keeps the
       // user's click until the next UpdateControls.
-      if ((command != null) && (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes))
+      if ((command != null) && (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK))
         ChangeCommandTarget.Execute(command);
     }
 
@@ -150,7 +148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
       var command = LinkSettingsCommands.CreateChangeLinkSourceCommand(LinkSourceType.Chromatogram, linkSettings.LinkedSourceId, linkSourceId);
 
-      if (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes)
+      if (ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK)
         ChangeCommandTarget.Execute(command);
     }
 
@@ -238,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // The probe uses the toggled value to ask whether a change would be allowed at all;
             // the check box is enabled only if it would.
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByChromatogramZoomArea(linkSettings.LinkByChromatogramZoomArea, !linkSettings.LinkByChromatogramZoomArea);
-            checkBoxZoomArea.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxZoomArea.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             // A disabled option shows as unchecked even when the stored flag is true.
             checkBoxZoomArea.Checked = linkSettings.LinkByChromatogramZoomArea && checkBoxZoomArea.Enabled;
           }
@@ -247,7 +245,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           if (checkBoxMultiplePeakSelection.Visible)
           {
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByMultiplePeakSelection(linkSettings.LinkByMultiplePeakSelection, !linkSettings.LinkByMultiplePeakSelection);
-            checkBoxMultiplePeakSelection.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxMultiplePeakSelection.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             checkBoxMultiplePeakSelection.Checked = linkSettings.LinkByMultiplePeakSelection && checkBoxMultiplePeakSelection.Enabled;
           }
 
@@ -255,7 +253,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           if (checkBoxChromatogramOverlays.Visible)
           {
             var command = ChromatogramLinkSettingsCommands.CreateChangeLinkByChromatogramOverlays(linkSettings.LinkByChromatogramOverlays, !linkSettings.LinkByChromatogramOverlays);
-            checkBoxChromatogramOverlays.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.Yes;
+            checkBoxChromatogramOverlays.Enabled = ChangeCommandTarget.MayExecute(command) == MayExecuteResult.OK;
             checkBoxChromatogramOverlays.Checked = linkSettings.LinkByChromatogramOverlays && checkBoxChromatogramOverlays.Enabled;
           }
 

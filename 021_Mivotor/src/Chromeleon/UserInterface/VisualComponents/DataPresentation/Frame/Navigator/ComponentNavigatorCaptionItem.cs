@@ -4,12 +4,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.Parameters;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Common;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Evaluation;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
@@ -303,12 +300,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			// The scroll position is captured before the rebuild and restored in the finally
 			// block, so that reloading after a filter, channel or sample change does not jump the
 			// list back to the top.
-			int topIndex = ListBox != null ? ListBox.TopIndex : 0;
+			int topIndex = Owner != null ? Owner.TopIndex : 0;
 
 			try
 			{
-				if (ListBox != null)
-					ListBox.BeginUpdate();
+				if (Owner != null)
+					Owner.BeginUpdate();
 
 				// The group is closed before the sub-items are replaced and reopened afterwards,
 				// so the list box shows the new items instead of stale rows from the old set.
@@ -324,12 +321,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			finally
 			{
-				if (ListBox != null)
+				if (Owner != null)
 				{
-					ListBox.EndUpdate();
+					Owner.EndUpdate();
 					// TopIndex is set after EndUpdate so the restored scroll position applies to
 					// the rebuilt rows.
-					ListBox.TopIndex = topIndex;
+					Owner.TopIndex = topIndex;
 				}
 			}
 		}
@@ -561,7 +558,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					var result = CurrentProcessingMethod.CompositeScoring.Score(chromatogram, component.Component);
 
 					component.IdentificationStatus = ConvertToIdentificationStatus(result.Status);
-					component.StatusDescription = result.Details;
+					component.StatusDescription = result.ReportText;
 				}
 			}
             // Non composite scoring (simple detection)
@@ -576,7 +573,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 	    {
             // Results can arrive after the navigator has been disposed or detached from its list
             // box. In that case they are discarded.
-            if (IsDisposed || ListBox == null)
+            if (IsDisposed || Owner == null)
 		        return; // The item may not exist anymore, so abort updating it
 
 		    if (m_ComponentItemLookupCache == null)
@@ -586,7 +583,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		    if (m_ComponentItemLookupCache.TryGetValue(result.Key, out componentItem))
 		    {
 			    componentItem.ComponentData.IdentificationStatus = ConvertToIdentificationStatus(result.Value.Status);
-			    componentItem.ComponentData.StatusDescription = result.Value.Details;
+			    componentItem.ComponentData.StatusDescription = result.Value.ReportText;
 			    // Refresh component.Name data
 			    componentItem.ComponentData.Name = (string)componentItem.ComponentData.Component.Name;
 
@@ -652,22 +649,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			switch (scoringStatus)
 			{
-				case CompositeScoringResult.ScoringStatus.None:
-					return IdentificationStatus.None;
-
-				case CompositeScoringResult.ScoringStatus.NotDetected:
+				case CompositeScoringResult.ScoringStatus.ComponentNotFound:
 					return IdentificationStatus.NotDetected;
 
-				case CompositeScoringResult.ScoringStatus.Detected:
+				case CompositeScoringResult.ScoringStatus.ComponentFound:
 					return IdentificationStatus.Detected;
 
-				case CompositeScoringResult.ScoringStatus.Failed:
+				case CompositeScoringResult.ScoringStatus.ScoringFailed:
 					return IdentificationStatus.ScoringFailed;
 
-				case CompositeScoringResult.ScoringStatus.OutsideWindow:
+				case CompositeScoringResult.ScoringStatus.ScoringIndeterminate:
 					return IdentificationStatus.NotConfirmed;
 
-				case CompositeScoringResult.ScoringStatus.WithinWindow:
+				case CompositeScoringResult.ScoringStatus.ScoringPassed:
 					return IdentificationStatus.Confirmed;
 
 				default:
@@ -762,7 +756,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             base.OnItemClicked(e);
 
             // click on the filter textbox?
-            if (e.Action == RichListBoxItemEventArgs.ActionType.MouseClick && m_FilterBox != null && e.Control == m_FilterBox)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick && m_FilterBox != null && e.Control == m_FilterBox)
             {
                 // reset filter if filter symbol in filter textbox was clicked
                 if (m_FilterBox.PositionInsideFilterIcon(e.Mouse.Location) && !string.IsNullOrEmpty(FilterString))
@@ -798,7 +792,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 m_FilterTextBoxInplaceEditor = new FilterTextBoxInplaceEditor(filterBox, this);
                 m_FilterTextBoxInplaceEditor.FilterChanged += m_FilterTextBoxInplaceEditor_FilterChanged;
             }
-            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(ListBox);
+            m_FilterTextBoxInplaceEditor.ShowParameterValueEditControl(Owner);
         }
 
         /// <summary>

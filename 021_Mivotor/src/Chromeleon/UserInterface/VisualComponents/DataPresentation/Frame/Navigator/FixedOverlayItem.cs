@@ -60,9 +60,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var overlayData = ContextHelper.CurrentChromatogramOverlays;
                 if (overlayData == null) return false;
                 if (m_OverlayItem == null) return false;
-                // compareFull: true matches the same comparison used when adding and removing, so
+                // permanent: true is the permanence used when adding and removing, so
                 // the button state agrees with ToggleOverlayInjection.
-                return overlayData.ContainsOverlay(m_OverlayItem, compareFull: true);
+                return overlayData.ContainsOverlay(m_OverlayItem, permanent: true);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     {
                         // Marks the entry as unavailable so later reads skip the cache lookup.
                         m_OverlayItemExists = false;
-                        ToolTipText = ex.Message;
+                        ToolTip = ex.Message;
                     }
                 }
                 return null;
@@ -126,13 +126,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                             // The injection exists but lacks this channel; the row is treated as
                             // unavailable and the tooltip names the missing channel.
                             m_OverlayItemExists = false;
-                            ToolTipText = String.Format(Resources.ERROR_CHANNEL_NOT_AVAILABLE, channelName, injection);
+                            ToolTip = String.Format(Resources.ERROR_CHANNEL_NOT_AVAILABLE, channelName, injection);
                         }
                     }
                     catch (Exception ex)
                     {
                         m_OverlayItemExists = false;
-                        ToolTipText = ex.Message;
+                        ToolTip = ex.Message;
                     }
                 }
                 return null;
@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             switch (e.Action)
             {
                 // Handle tail control clicks
-                case RichListBoxItemEventArgs.ActionType.TailControlAction:
+                case RichListBoxItemEventArgs.ActionType.ButtonClick:
                     if (e.Control == m_RemoveButton)
                     {
                         RemoveFromList();
@@ -301,7 +301,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     }
                     break;
                 // Handle item clicks
-                case RichListBoxItemEventArgs.ActionType.ClickAction:
+                case RichListBoxItemEventArgs.ActionType.Click:
                     // Ctrl+click toggles the overlay instead of opening the injection.
                     if (Keyboard.IsControlKeyPressed && m_OverlayButton != null)
                     {
@@ -456,12 +456,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     if (chrom != null)
                     {
                         var sig = chrom.Parent as ISignal;
-                        if (sig != null) ToolTipText = sig.ToString();
+                        if (sig != null) ToolTip = sig.ToString();
                     }
                 }
                 else
                 {
-                    ToolTipText = injection.ToString();
+                    ToolTip = injection.ToString();
                 }
             }
 
@@ -530,7 +530,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				{
 				    // A failed lookup is reported without the error report prompt and leaves the
 				    // overlay unchanged.
-				    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.DoNotReport);
+				    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.SuppressAndContinue);
 				    return;
 				}
 			}
@@ -651,7 +651,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var overlayData = ContextHelper.CurrentChromatogramOverlays;
                 if (overlayData != null)
                 {
-                    ContextHelper.CurrentChromatogramOverlays = overlayData.RemoveOverlay(m_OverlayItem, compareFull: true);
+                    ContextHelper.CurrentChromatogramOverlays = overlayData.RemoveOverlay(m_OverlayItem, permanent: true);
                     nothingToSyn = false;
                 }
             }

@@ -475,7 +475,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     // Locking is allowed only when the injection is not already locked, not from a
                     // file data source, not signed, and a current sequence exists;
                     // ToggleLockInjection depends on that sequence.
-                    m_MenuItemLock.Enabled = (!injection.Locked) && (injection.DataSource.Type != DataSourceType.File) && (!DataItemExtensions.IsSigned(injection)) && (ContextHelper.CurrentSequence != null);
+                    m_MenuItemLock.Enabled = (!injection.Locked) && (injection.DataSource.Type != DataSourceType.BackupFile) && (!injection.IsSigned()) && (ContextHelper.CurrentSequence != null);
                 }
                 else
                 {
@@ -649,7 +649,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 Environment.DataItems.DiscardItemModifications(dataItem);
             }
             // Reloads the injection to update the node.
-            InjectionData.Injection.Reload(ItemReloadOptions.Refresh);
+            InjectionData.Injection.Reload(ItemReloadOptions.None);
 
             // Clears the data processing undo/redo stack.
             IUndoRedo baseLineUndoRedo = Environment.UndoRedo.FindStack("DataProcessing");
@@ -699,7 +699,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
                 for (int i = startIndex; i <= endIndex; i++)
                 {
-                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection));
+                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection, null));
                 }
             }
             else if (endIndex < startIndex && endIndex >= 0 && startIndex < allInjectionItems.Count)
@@ -707,14 +707,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
                 for (int i = startIndex; i >= endIndex; i--)
                 {
-                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection));
+                    temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[i].InjectionData.Injection, null));
                 }
             }
             else if (indexOffset != 0 && startIndex == endIndex && startIndex >= 0 && startIndex < allInjectionItems.Count)
             {
                 // add key down
                 temporaryOverlays = new List<ChromatogramOverlayItem>();
-                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[startIndex].InjectionData.Injection));
+                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, allInjectionItems[startIndex].InjectionData.Injection, null));
             }
 
             // make overlays if any.
@@ -755,7 +755,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             List<ChromatogramOverlayItem> temporaryOverlays = new List<ChromatogramOverlayItem>();
             foreach (InjectionNavigatorItem item in allInjectionItems)
             {
-                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, item.InjectionData.Injection));
+                temporaryOverlays.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, item.InjectionData.Injection, null));
             }
             if (temporaryOverlays != null)
             {
@@ -772,13 +772,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             List<ChromatogramOverlayItem> markedInjections = new List<ChromatogramOverlayItem>();
             if (ContextHelper.CurrentSample != null)
             {
-                markedInjections.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample));
+                markedInjections.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, ContextHelper.CurrentSample, null));
             }
             // Only temporary fixed-injection hints are collected, each at most once; together with
             // the current sample they are toggled as permanent overlays in one step.
             foreach (OverlayHint<ChromatogramOverlayItem> checkItem in currentChromatogramOverlays.Items)
             {
-                if (checkItem.IsTemporary && checkItem.OverlayItem.OverlayType != ChromatogramOverlayItemType.CurrentSelection
+                if (checkItem.IsTemporary && checkItem.OverlayItem.OverlayType != ChromatogramOverlayItemType.CurrentChromatogram
                     && checkItem.OverlayItem.OverlayType == ChromatogramOverlayItemType.CurrentChannelFixedInjection
                     && !markedInjections.Contains(checkItem.OverlayItem))
                 {
@@ -965,7 +965,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (InjectionLockFailedException exception)
             {
-                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.ShowInStatusBar);
+                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageOnly);
             }
             catch (Exception exception)
             {
@@ -981,7 +981,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
             base.OnItemClicked(e);
 
-            if (e.Action == RichListBoxItemEventArgs.ActionType.ClickOnControl)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.ButtonClick)
             {
                 if (SaveButton != null && e.Control == SaveButton)
                 {
@@ -1017,7 +1017,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
 
             // Note, the button itself eats both key and mouse events and passes them to parent.
-            else if (e.Action == RichListBoxItemEventArgs.ActionType.ClickOnItem)
+            else if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
             {
                 // Ctrl adds or removes a temporary hint, Shift overlays a range from the current
                 // injection, and a plain click opens the injection; the modifiers are ignored
@@ -1197,7 +1197,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // Frame callbacks come from the image animator, so they can still fire after the item
             // is disposed, detached from its list box or no longer running; in that case the
             // animation is stopped instead of repainting.
-            if (IsDisposed || m_ReloadProgressImage == null || IsRunning == false || ListBox == null)
+            if (IsDisposed || m_ReloadProgressImage == null || IsRunning == false || Owner == null)
             {
                 if (m_ReloadProgressImage != null)
                 {

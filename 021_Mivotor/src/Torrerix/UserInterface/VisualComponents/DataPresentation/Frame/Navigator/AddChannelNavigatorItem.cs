@@ -2,13 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.RawData;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.RawData;
 using Mivotor.Common.Controls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
 	/// <summary>
 	/// Navigator row whose trailing drop-down button offers a menu to add a UV or MS channel to the
@@ -67,13 +67,13 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
 			// The button's DrawRectangle is relative to this item, so the item's rectangle in the
 			// list box is added to place the menu just below the button.
-			int index = ListBox.Items.IndexOf(this);
-			var bounds = ListBox.GetItemRectangle(index);
+			int index = Owner.Items.IndexOf(this);
+			var bounds = Owner.GetItemRectangle(index);
 
 			var drawRectangle = m_AddChannelButton.DrawRectangle;
 
 			DropDownMenu.Show(
-				ListBox,
+				Owner,
 				new Point(
 					bounds.X + drawRectangle.X,
 					bounds.Y + drawRectangle.Y + drawRectangle.Height),
@@ -118,7 +118,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 			{
 				foreach (var field in currentInjection.SpectralFields)
 				{
-					if (field.Metadata.DetectorType == DetectorType.Spectroscopy)
+					if (field.Metadata.DetectorType == DetectorType.Absorbance)
 					{
 						hasUV = true;
 					}

@@ -4,18 +4,17 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.WeakEvents;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.Actions.FileActions;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.WeakEvents;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
   public class FileNavigatorCaptionItem : NavigatorCaptionItem
   {
@@ -169,24 +168,24 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             IInjectionQueryDataItem iqdi = ContextHelper.CurrentInjectionQuery;
             if (iqdi != null)
             {
-              return UriHelper.ConvertToUri(iqdi.PreferredDataPresentationLayoutName);
+              return UriHelper.ConvertToUri(iqdi.PreferredDataPresentationLayoutName, UriKind.Absolute);
             }
             ISequence sequence = ContextHelper.CurrentSequence;
             if (sequence != null)
             {
-              return UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName);
+              return UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName, UriKind.Absolute);
             }
             break;
           case FileNavigationMode.ReportDefinitions:
             iqdi = ContextHelper.CurrentInjectionQuery;
             if (iqdi != null)
             {
-              return UriHelper.ConvertToUri(iqdi.PreferredReportDefinitionName);
+              return UriHelper.ConvertToUri(iqdi.PreferredReportDefinitionName, UriKind.Absolute);
             }
             sequence = ContextHelper.CurrentSequence;
             if (sequence != null)
             {
-              return UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName);
+              return UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName, UriKind.Absolute);
             }
             break;
         }
@@ -273,16 +272,16 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
           item.Invalidate();
         }
 
-        if (itemData.LoadingState == ExternalObjectLoadingState.Loaded)
+        if (itemData.LoadingState == ExternalObjectLoadingState.Available)
         {
           item.Image = itemData.Image;
-          item.ToolTipText = itemData.ToolTip;
+          item.ToolTip = itemData.ToolTip;
           item.Invalidate();
         }
         else
         {
           item.Image = ImageHelper.CreateImageOverlay(itemData.Image, Resources.NotAvailable_8x8);
-          item.ToolTipText = itemData.ExternalObjectUrl + " is currently not available";
+          item.ToolTip = itemData.ExternalObjectUrl + " is currently not available";
           item.Invalidate();
         }
       }
@@ -339,9 +338,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
       try
       {
-        if (ListBox != null)
+        if (Owner != null)
         {
-          ListBox.BeginUpdate();
+          Owner.BeginUpdate();
         }
 
         List<FileData> dataList = GetAllDataItems();
@@ -382,7 +381,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
           // The top index is read before adding and removing sub items so the scroll position can
           // be put back afterwards.
-          int topIndex = ListBox != null ? ListBox.TopIndex : 0;
+          int topIndex = Owner != null ? Owner.TopIndex : 0;
 
           // Create new controls for items not contained in the list
           AddDataItemsAsSubItems(dataList, currentItem);
@@ -400,7 +399,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
           }
 
           int newCount = SubItems.Count;
-          if (ListBox != null)
+          if (Owner != null)
           {
             bool isGroupOpen = IsGroupOpen;
             // An empty group is closed; a group that goes from no entries to some entries is
@@ -416,16 +415,16 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             // This invalidates the top index, we must set it after this.
             CloseGroup();
             IsGroupOpen = isGroupOpen;
-            ListBox.TopIndex = topIndex;
+            Owner.TopIndex = topIndex;
           }
         }
       }
       finally
       {
-        if (ListBox != null)
+        if (Owner != null)
         {
-          ListBox.EndUpdate();
-          ListBox.Refresh();
+          Owner.EndUpdate();
+          Owner.Refresh();
         }
       }
     }
@@ -462,8 +461,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         // But RichListBox.RemoveItem is declared as public new method (where "new" means "hides the inherited members")
         // and hides also the RichListBoxItem.Remove method that must be called in that case. Hence, to simplify
         // keep the UpdateWindowMode presently always UpdateWindowMode.AutoRepaint and avoid surprises we will call
-        // ListBox.Items directly.
-        ListBox.Items.Remove(subItemToRemove);
+        // Owner.Items directly.
+        Owner.Items.Remove(subItemToRemove);
       }
     }
 
@@ -700,7 +699,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         FileNavigatorItem item = CreateFileNavigatorItem(Environment, fileData, m_ChildrenHaveSaveButtons, m_DataItems, this);
         item.Font = ItemFont;
         item.Selected = (fileData.DataItem == currentDataItem);
-        item.ToolTipText = fileData.ToolTip;
+        item.ToolTip = fileData.ToolTip;
 
         // UpdateItemState re-reads the current and preferred items for every new sub item, though
         // the selection was already set just above from currentDataItem.

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
     /// <summary>
     /// A navigator row drawn as a blue, link-like text with an optional image. A left click or the
@@ -180,7 +180,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
         protected override void OnItemClicked(RichListBoxItemEventArgs e)
         {
-            if (e.Action == RichListBoxItemEventArgs.ActionType.LeftClick)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
             {
                 this.OnRunTask();
             }
@@ -209,15 +209,15 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
             // The ListBox can disappear from us without warning. Handle this situation gracefully.
             //
-            if (this.ListBox == null)
+            if (this.Owner == null)
             {
                 return;
             }
 
             // The row is as wide as the list's client area, so the whole width responds to clicks.
-            e.ItemWidth = ListBox.ClientSize.Width;
+            e.ItemWidth = Owner.ClientSize.Width;
 
-            var font = ListBox.Font;
+            var font = Owner.Font;
             if (Font != null)
             {
                 font = Font;
