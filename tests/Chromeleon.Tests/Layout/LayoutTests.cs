@@ -62,7 +62,7 @@ namespace Chromeleon.Tests.Layout
             "DataPresentationRibbonForm", "DataPresentationControl", "ObjectBox", "ErrorControl", "OutlookMainContextButtons",
             "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
             "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
-            "ChromatogramLinkRibbonToolStripControl",
+            "ChromatogramLinkRibbonToolStripControl", "LibraryReferenceDlg",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -437,6 +437,11 @@ namespace Chromeleon.Tests.Layout
             Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
             Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
             Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
+            // as locking injections opens it (its OK button alone in the last column)
+            Open("LibraryReferenceDlg", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlg("Library References",
+                "Injections using external spectral libraries cannot be locked.", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceInfo[0],
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgButtons.Ok,
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgIcon.Error));
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
