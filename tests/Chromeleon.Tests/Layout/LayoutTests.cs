@@ -54,7 +54,7 @@ namespace Chromeleon.Tests.Layout
             "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
             "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
-            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog", "MaintenanceWindowSettingsForm",
             "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
             "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
             "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
@@ -62,7 +62,7 @@ namespace Chromeleon.Tests.Layout
             "DataPresentationRibbonForm", "DataPresentationControl", "ObjectBox", "ErrorControl", "OutlookMainContextButtons",
             "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
             "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
-            "ChromatogramLinkRibbonToolStripControl",
+            "ChromatogramLinkRibbonToolStripControl", "LibraryReferenceDlg",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -360,6 +360,14 @@ namespace Chromeleon.Tests.Layout
                 Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
                 Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
                 Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as the manager opens it for the computers selected in its grid (here one without a maintenance window yet)
+                Type computer = typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryManager+ComputerData", true);
+                var computers = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(computer));
+                computers.Add(Activator.CreateInstance(computer, true));
+                Open("MaintenanceWindowSettingsForm", (Form)Activator.CreateInstance(typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.MaintenanceWindowSettingsForm", true),
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { computers, null, false }, null));
                 // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
                 // which mono validates again, without end)
                 Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
@@ -429,6 +437,11 @@ namespace Chromeleon.Tests.Layout
             Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
             Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
             Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
+            // as locking injections opens it (its OK button alone in the last column)
+            Open("LibraryReferenceDlg", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlg("Library References",
+                "Injections using external spectral libraries cannot be locked.", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceInfo[0],
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgButtons.Ok,
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgIcon.Error));
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
