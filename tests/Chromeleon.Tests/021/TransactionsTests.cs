@@ -168,5 +168,45 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 Assert.False(Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Blank").SingleInjectionLocked);
             }
         }
+
+        [Fact]
+        public void AnInjectionWhoseMethodScreensAnExternalSpectralLibrary_IsNotLockedAndTheDialogNamesMethodAndLibrary()
+        {
+            Uri sequenceUrl = CreateSequence();
+            var library = new Uri("chrom://otherhost/Vault/Libraries/UV.speclib");
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                Injection(sequence, "Standard").ProcessingMethod.SpectraLibraryScreening.LibraryReferences.Add(new ScreeningLibraryReference(library, true));
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                string[] shown = null;
+                EventHandler answer = null;
+                answer = (sender, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<Utilities.LibraryReferenceDlg>().SingleOrDefault();
+                    if (dialog == null || dialog.Controls.Find("m_CheckingPanel", true).Single().Visible)
+                        return;
+                    Application.Idle -= answer;
+                    var tree = (LidorSystems.IntegralUI.Lists.TreeListView)dialog.Controls.Find("m_AffectedItems", true).Single();
+                    // a method's row names it, its libraries' rows give name and location
+                    shown = tree.Nodes.Cast<LidorSystems.IntegralUI.Lists.TreeListViewNode>()
+                        .SelectMany(node => new[] { node.Text }.Concat(node.Nodes.Cast<LidorSystems.IntegralUI.Lists.TreeListViewNode>()
+                            .Select(child => string.Join(" in ", child.SubItems.Cast<LidorSystems.IntegralUI.Lists.TreeListViewSubItem>().Select(item => item.Text))))).ToArray();
+                    ((Button)dialog.Controls.Find("m_OkButton", true).Single()).PerformClick();
+                };
+                Application.Idle += answer;
+
+                Assert.False(sequence.LockInjections(new[] { Injection(sequence, "Standard") }));
+
+                Assert.False(Injection(sequence, "Standard").SingleInjectionLocked);
+                Assert.Equal(new[] { "Method.procmeth", "UV.speclib in chrom://otherhost/Vault/Libraries" }, shown);
+            }
+        }
     }
 }
