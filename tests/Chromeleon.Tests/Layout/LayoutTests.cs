@@ -63,6 +63,7 @@ namespace Chromeleon.Tests.Layout
             "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
             "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
             "ChromatogramLinkRibbonToolStripControl", "LibraryReferenceDlg",
+            "DataPresentationPropertiesDialog", "PropertyDialogNavigator", "EmptyPropertyDialog", "FullSaveDialog", "DeleteChannelDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -430,13 +431,40 @@ namespace Chromeleon.Tests.Layout
                     { DefaultPaneLayout = environment.MainViewPane.GetCurrentLayout() });
                 // the editor outlines the selected pane's neighbour with a hollow frame laid over it on purpose
                 m_Faults.RemoveAll(fault => fault.StartsWith("LayoutEditorForm/m_SplitContainer///m_PanelOverlay ", StringComparison.Ordinal));
+                // the Studio's property window, its page navigator and the empty page shown while no object gives pages
+                var properties = (Form)environment.PropertyWindow;
+                properties.StartPosition = FormStartPosition.Manual;
+                properties.Show();
+                Application.DoEvents();
+                Check(properties, "DataPresentationPropertiesDialog");
+                properties.Hide();
                 Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                // the save dialog as a save opens it on an edit of the sequence
+                var edited = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url);
+                var context = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.CreateTxContext(edited, this);
+                edited.Injections.Cast<Mivotor.Chromeleon.Data.IInjection>().Single().Comment.Value = "needle rinsed";
+                EventHandler look = null;
+                look = (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.GetType().Name == "FullSaveDialog");
+                    if (dialog == null)
+                        return;
+                    Application.Idle -= look;
+                    Check(dialog, "FullSaveDialog");
+                    dialog.Close();
+                };
+                Application.Idle += look;
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.DoSaveDialog(context, false, false);
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.RollbackAllItems(edited);
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.CloseContext(context, this);
             }
             Open("LinkSourceSelectionDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceSelectionDialog(
                 Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceType.Chromatogram));
             Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
             Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
             Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
+            Open("DeleteChannelDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.DeleteChannelDialog(
+                "Delete the channel UV_VIS_1 of the injection Blank?"));
             // as locking injections opens it (its OK button alone in the last column)
             Open("LibraryReferenceDlg", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlg("Library References",
                 "Injections using external spectral libraries cannot be locked.", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceInfo[0],
