@@ -62,6 +62,25 @@ namespace Mivotor.Chromeleon.Data
         }
 
         /// <summary>
+        /// The layout's XML as the mapper receives it from the row's XML column (older rows keep the layout there); an
+        /// empty column (newer rows keep the compressed column, which LoadData reads) leaves the blob as it is.
+        /// </summary>
+        internal string XmlData
+        {
+            get
+            {
+                return m_BlobData == null ? null : XmlCompressor.Uncompress(m_BlobData);
+            }
+            set
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    m_BlobData = XmlCompressor.Compress(value);
+                }
+            }
+        }
+
+        /// <summary>
         /// Creates the extensible data on demand; the result is null if ExtensibleData holds
         /// another type.
         /// </summary>

@@ -158,26 +158,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         [Fact]
         public void AnInjectionOverlaidByItsButtonOrDroppedFromAnotherSequenceJoinsTheOverlays()
         {
-            Uri other;
-            using (var scope = new CacheTransactionScope())
-            {
-                var injection = new Injection("Reference", new Sequence("Run 2", ItemCache.GetItem<IDataSource>(m_Vault.Url)));
-                injection.Status.Value = (double)InjectionStatus.Finished;
-                AddSignal(injection, "UV_VIS_1");
-                scope.Complete();
-                other = injection.Url;
-            }
+            Uri other = CreateOtherInjection();
             FrameInfo frame = FrameManager.OpenSequenceFrame(CreateSequence(), null, null, null);
             frame.ActivateFrame();
             RichListBox list = Navigator(frame);
 
             Click(list, "Standard", list.Items.OfType<InjectionNavigatorItem>().Single(item => item.Text == "Standard").OverlayButton);
-            var data = new DataObject();
-            Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager.DragDropHelper.SetUriData(data, new[] { other });
-            var drop = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link);
-            foreach (string name in new[] { "OnDragEnter", "OnDragDrop" })
-                typeof(Control).GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(list, new object[] { drop });
+            Drop(list, other);
 
             string[] rows = Rows(Navigator(frame));
             // the overlaid injection's button now takes it out again
@@ -187,6 +174,63 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             Assert.Equal(new[] { "[FixedOverlayCaptionItem]", "Reference" }, rows.SkipWhile(row => row != "[FixedOverlayCaptionItem]").Take(2).ToArray());
             var overlays = new DataPresentationContextHelper(frame.Environment.Context).CurrentChromatogramOverlays;
             Assert.Equal(new[] { "Standard", "Reference" }, overlays.Items.Where(hint => hint.OverlayItem.Injection != null).Select(hint => hint.OverlayItem.Injection.Name).ToArray());
+        }
+
+        /// <summary>The injection "Reference" of the sequence "Run 2" (finished, channel UV_VIS_1), committed.</summary>
+        private Uri CreateOtherInjection()
+        {
+            using (var scope = new CacheTransactionScope())
+            {
+                var injection = new Injection("Reference", new Sequence("Run 2", ItemCache.GetItem<IDataSource>(m_Vault.Url)));
+                injection.Status.Value = (double)InjectionStatus.Finished;
+                AddSignal(injection, "UV_VIS_1");
+                scope.Complete();
+                return injection.Url;
+            }
+        }
+
+        /// <summary>Drops the items onto the navigator as the user drags them there from another window.</summary>
+        private static void Drop(RichListBox list, params Uri[] items)
+        {
+            var data = new DataObject();
+            Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager.DragDropHelper.SetUriData(data, items);
+            var drop = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link);
+            foreach (string name in new[] { "OnDragEnter", "OnDragDrop" })
+                typeof(Control).GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(list, new object[] { drop });
+        }
+
+        /// <summary>
+        /// A change of the visualization (here a fixed overlay) makes the Studio write its view settings ("Default") into
+        /// the sequence; Save All commits them, and the Studio of another client reads them back.
+        /// </summary>
+        [Fact]
+        public void AFixedOverlaySavedWithTheStudiosViewSettings_IsBackWhenAnotherClientOpensTheSequence()
+        {
+            Uri other = CreateOtherInjection();
+            ISequence sequence = CreateSequence();
+            Uri url = sequence.Url;
+            FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
+            frame.ActivateFrame();
+            Drop(Navigator(frame), other);
+
+            // Save All of the Studio's office menu
+            var saveAll = (ToolStripItem)frame.Window.GetType().GetField("officeButtonSaveAll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame.Window);
+            saveAll.PerformClick();
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+
+            using (m_Vault.OpenCache())
+            {
+                ISequence seen = ItemCache.GetItem<ISequence>(url);
+                Assert.Equal(new[] { "Default" }, seen.DataPresentationLayouts.Cast<IDataPresentationLayout>().Select(layout => layout.Name).ToArray());
+                FrameInfo again = FrameManager.OpenSequenceFrame(seen, null, null, null);
+                again.ActivateFrame();
+                string[] rows = Rows(Navigator(again));
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                Assert.Equal(new[] { "[FixedOverlayCaptionItem]", "Reference" }, rows.SkipWhile(row => row != "[FixedOverlayCaptionItem]").Take(2).ToArray());
+                Assert.Equal("Default*", rows.Last());
+            }
+            ItemCache.Current = m_Cache;
         }
     }
 }
