@@ -16,10 +16,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     public class FrameManagerTests : IDisposable
     {
         private readonly DataVault m_Vault = new DataVault();
+        private readonly ItemCache m_Cache;
+
+        public FrameManagerTests()
+        {
+            m_Cache = m_Vault.OpenCache();
+        }
 
         public void Dispose()
         {
+            // the frames roll their transactions back on the vault
             FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Cache.Dispose();
             m_Vault.Dispose();
         }
 
@@ -67,54 +75,45 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         [Fact]
         public void TheStudioOpensOnASequenceAndItsNavigatorListsTheInjectionsTheFirstCurrent()
         {
-            using (m_Vault.OpenCache())
-            {
-                ISequence sequence = CreateSequence();
+            ISequence sequence = CreateSequence();
 
-                FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
-                frame.ActivateFrame();
+            FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
+            frame.ActivateFrame();
 
-                Assert.Same(frame, FrameManager.FindFrameOfItem(sequence));
-                Assert.Equal(new[] { "Blank*", "Standard", "Sample" }, InjectionRows(frame));
-            }
+            Assert.Same(frame, FrameManager.FindFrameOfItem(sequence));
+            Assert.Equal(new[] { "Blank*", "Standard", "Sample" }, InjectionRows(frame));
         }
 
         [Fact]
         public void AnInjectionOfAnOpenSequenceOpensInItsFrameAndBecomesCurrent()
         {
-            using (m_Vault.OpenCache())
-            {
-                ISequence sequence = CreateSequence();
-                FrameInfo frame = FrameManager.OpenFrame(sequence);
-                frame.ActivateFrame();
-                Application.DoEvents();
+            ISequence sequence = CreateSequence();
+            FrameInfo frame = FrameManager.OpenFrame(sequence);
+            frame.ActivateFrame();
+            Application.DoEvents();
 
-                FrameInfo again = FrameManager.OpenFrame(sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample"));
+            FrameInfo again = FrameManager.OpenFrame(sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample"));
 
-                Assert.Same(frame, again);
-                Assert.Single(FrameManager.OpenFrames);
-                Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
-            }
+            Assert.Same(frame, again);
+            Assert.Single(FrameManager.OpenFrames);
+            Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
         }
 
         [Fact]
         public void AnInjectionUriOpensTheStudioOnItsSequenceWithTheInjectionCurrentAndItsFragmentInTheContext()
         {
-            using (m_Vault.OpenCache())
-            {
-                ISequence sequence = CreateSequence();
-                // the console's URI handlers, as the shell registers them (012 reads ConsoleUriHandlers.xml)
-                var handler = new Mivotor.Chromeleon.Common.UriHandler(Mivotor.Chromeleon.Common.DefaultUriHandlerSet.Console);
-                Uri sample = sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample").Url;
+            ISequence sequence = CreateSequence();
+            // the console's URI handlers, as the shell registers them (012 reads ConsoleUriHandlers.xml)
+            var handler = new Mivotor.Chromeleon.Common.UriHandler(Mivotor.Chromeleon.Common.DefaultUriHandlerSet.Console);
+            Uri sample = sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample").Url;
 
-                handler.ProcessUri(new Uri(sample, "#peak=Caffeine"));
+            handler.ProcessUri(new Uri(sample, "#peak=Caffeine"));
 
-                FrameInfo frame = FrameManager.FindFrameOfItem(sequence);
-                Assert.NotNull(frame);
-                Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
-                Assert.Equal("#peak=Caffeine", new DataPresentationContextHelper(frame.Environment.Context).GetOtherData("smp_fragment"));
-                Assert.Throws<Mivotor.Chromeleon.Common.UriActivationException>(() => handler.ProcessUri(new Uri(sequence.Url + "/Missing.smp")));
-            }
+            FrameInfo frame = FrameManager.FindFrameOfItem(sequence);
+            Assert.NotNull(frame);
+            Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
+            Assert.Equal("#peak=Caffeine", new DataPresentationContextHelper(frame.Environment.Context).GetOtherData("smp_fragment"));
+            Assert.Throws<Mivotor.Chromeleon.Common.UriActivationException>(() => handler.ProcessUri(new Uri(sequence.Url + "/Missing.smp")));
         }
     }
 }
