@@ -200,6 +200,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     .Invoke(list, new object[] { drop });
         }
 
+        [Fact]
+        public void TheFixedCalibrationInjectionsOfTheMethodAreListed()
+        {
+            Uri other = CreateOtherInjection();
+            ISequence sequence = CreateSequence();
+            using (var scope = new CacheTransactionScope())
+            {
+                IProcessingMethod method = sequence.ProcessingMethods.Cast<IProcessingMethod>().Single();
+                method.GlobalCalibrationSettings.CalibrationMode = CalibrationMode.Fixed;
+                method.Calibration.FixedInjectionList.Add(ItemCache.GetItem<IInjection>(other));
+                scope.Complete();
+            }
+            FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
+            frame.ActivateFrame();
+
+            string[] rows = Rows(Navigator(frame));
+
+            Assert.Equal(new[] { "[FixedCalibrationInjectionCaptionItem]", "Reference" }, rows.SkipWhile(row => row != "[FixedCalibrationInjectionCaptionItem]").Take(2).ToArray());
+        }
+
         /// <summary>
         /// A change of the visualization (here a fixed overlay) makes the Studio write its view settings ("Default") into
         /// the sequence; Save All commits them, and the Studio of another client reads them back.
