@@ -73,8 +73,11 @@ namespace Mivotor.Chromeleon.InstrumentHost
 
     public IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type)
     {
-      // The clients (sequence editor, report) read a sampler's rack layout as its "_TrayDescription".
-      return CreateProperty(id == StandardPropertyID.RackLayoutDescription ? "_TrayDescription" : id.ToString(), id.ToString(), type);
+      // The clients (sequence editor, report) read a sampler's rack layout as its "_TrayDescription", whichever of
+      // the names the drivers give it.
+      bool tray = id == StandardPropertyID.RackLayoutDescription || id == StandardPropertyID.TrayDescription
+          || id == StandardPropertyID.kStdPropTrayDescription;
+      return CreateProperty(tray ? "_TrayDescription" : id.ToString(), id.ToString(), type);
     }
 
     public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type)

@@ -102,7 +102,7 @@ namespace Brimerel.TriPlusII.CmDDK.Driver.Tests
                 WaitFor(host, () => host.GetValue("Sampler.StatusMessage") == "Idle");
                 Assert.Equal("1.0", host.GetValue("Sampler.FirmwareVersion"));
                 // The tray is read after the status: wait for it rather than race it.
-                WaitFor(host, () => host.GetValue("Sampler.TrayDescription").Contains("VT54 Tray Holder1 Tray 1"));
+                WaitFor(host, () => host.GetValue("Sampler._TrayDescription").Contains("VT54 Tray Holder1 Tray 1"));
             }
             finally
             {
