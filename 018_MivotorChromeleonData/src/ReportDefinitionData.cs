@@ -62,6 +62,26 @@ namespace Mivotor.Chromeleon.Data
       }
 
       /// <summary>
+      /// The definition's XML as the mapper receives it from the row's XML column (older rows keep it there); an empty
+      /// column (newer rows keep the compressed column, which the mapper's LoadData reads) leaves the blob as it is.
+      /// </summary>
+      internal string XmlData
+      {
+         get
+         {
+            return this.m_BlobData == null ? null : XmlCompressor.Uncompress(this.m_BlobData);
+         }
+
+         set
+         {
+            if (!string.IsNullOrEmpty(value))
+            {
+               this.m_BlobData = XmlCompressor.Compress(value);
+            }
+         }
+      }
+
+      /// <summary>
       /// Gets the extensible wrapped in its correct type.
       /// </summary>
       internal CustomFormulasExtensibleItemData ExtensibleReportDefinitionData
