@@ -791,12 +791,6 @@ namespace Mivotor.Chromeleon.Common.Properties {
             }
         }
         
-        internal static string NoPrinterInstalled {
-            get {
-                return ResourceManager.GetString("NoPrinterInstalled", resourceCulture);
-            }
-        }
-        
         internal static string NoAddinRuntimeLicense {
             get {
                 return ResourceManager.GetString("NoAddinRuntimeLicense", resourceCulture);

@@ -13,8 +13,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Formula;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.GroupingSummary;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Unknown;
 
 using Mivotor.Common.Controls;

@@ -10,7 +10,6 @@ using System.Xml;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Model;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;

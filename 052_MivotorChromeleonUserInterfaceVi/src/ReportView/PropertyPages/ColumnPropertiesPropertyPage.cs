@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Services;
-using Mivotor.Chromeleon.Data.ServiceUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.CustomFormulaWizard;

@@ -6,7 +6,6 @@ using System.Windows.Forms.VisualStyles;
 
 using Syncfusion.Windows.Forms.Tools;
 
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.VisualComponentSupport;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;

@@ -1,6 +1,6 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls {
-  using Common.LogicUtil.Commands;
-  using Common.Controls;
+  using Mivotor.Common.LogicUtil.Commands;
+  using Mivotor.Common.Controls;
   using System;
   using Syncfusion.Windows.Forms.Tools;
   using Syncfusion.Windows.Forms.Tools.XPMenus;

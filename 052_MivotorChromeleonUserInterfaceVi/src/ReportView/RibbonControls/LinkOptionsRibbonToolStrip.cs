@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls {
 
   using System.Windows.Forms;

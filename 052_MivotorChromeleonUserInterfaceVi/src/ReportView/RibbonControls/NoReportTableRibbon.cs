@@ -1,6 +1,6 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls
 {
-  using Common.LogicUtil.Commands;
+  using Mivotor.Common.LogicUtil.Commands;
   using Syncfusion.Windows.Forms.Tools;
   using Syncfusion.Windows.Forms.Tools.XPMenus;
 

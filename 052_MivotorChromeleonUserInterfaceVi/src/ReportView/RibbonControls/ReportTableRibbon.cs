@@ -5,8 +5,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
   using Syncfusion.Windows.Forms.Tools;
   using Syncfusion.Windows.Forms.Tools.XPMenus;
   using System.Collections.Generic;
-  using Common.LogicUtil.Commands;
-  using Common.Controls;
+  using Mivotor.Common.LogicUtil.Commands;
+  using Mivotor.Common.Controls;
   using System.Windows.Forms;
 
   /// <summary>

@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.Data;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;

@@ -5,17 +5,10 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.Controls.ObjectPicker;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
 using System.Drawing;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Table.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Table.Contracts;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Table.Model;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Table.Services;
-using Point = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses.Point;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables
 {

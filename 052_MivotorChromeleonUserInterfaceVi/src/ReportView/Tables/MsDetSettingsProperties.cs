@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.Serialization;
-using Mivotor.FrameworkExtensions.Interfaces;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using System.Xml;
 #endregion

@@ -16,7 +16,6 @@ using Mivotor.Common.Utilities.Memoization;
 
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Interface;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;

@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     using System;
     using System.Globalization;
     using Mivotor.Common.Controls;
-    using CommonControls.FormulaManager;
+    using Mivotor.Chromeleon.CommonControls.FormulaManager;
     using Integration;
     using UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
 

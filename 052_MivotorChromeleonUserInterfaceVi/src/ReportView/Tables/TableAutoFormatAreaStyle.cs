@@ -8,6 +8,7 @@ using System.Xml;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization.Cm6Legacy;
+using JetBrains.Annotations;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables
 {

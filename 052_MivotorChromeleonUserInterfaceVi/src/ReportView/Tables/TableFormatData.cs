@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        private Common.Controls.ICellRenderer Renderer
+        private Mivotor.Common.Controls.ICellRenderer Renderer
         {
             get
             {
@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        public Common.Controls.CellHorizontalAlign HorizontalAlign
+        public Mivotor.Common.Controls.CellHorizontalAlign HorizontalAlign
         {
             get
             {
@@ -82,7 +82,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        public Common.Controls.CellVerticalAlign VerticalAlign
+        public Mivotor.Common.Controls.CellVerticalAlign VerticalAlign
         {
             get
             {
@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        public Common.Controls.NumberFormatType NumberFormatType
+        public Mivotor.Common.Controls.NumberFormatType NumberFormatType
         {
             get
             {

@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.Serialization;
-using X = Mivotor.Common.Serialization.Cm6Legacy.ReadXmlUtilities;
 
 #endregion
 

@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
         #endregion
 
-        private static void CopyValueToCell(ICellRenderer renderer, int row, int column, Common.ReportFormula.ReportValue value)
+        private static void CopyValueToCell(ICellRenderer renderer, int row, int column, Mivotor.Common.ReportFormula.ReportValue value)
         {
             if (value == null)
                 return;
@@ -199,14 +199,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        public void SetValue(int row, int column, Common.ReportFormula.ReportValue value)
+        public void SetValue(int row, int column, Mivotor.Common.ReportFormula.ReportValue value)
         {
             // No bounds checks here; invalid positions throw from the list indexer or silently hit
             // a cell in a different row.
             m_Cells[row * m_Columns + column].Value = value;
         }
 
-        public Common.ReportFormula.ReportValue GetValue(int row, int column)
+        public Mivotor.Common.ReportFormula.ReportValue GetValue(int row, int column)
         {
             return m_Cells[row * m_Columns + column].Value;
         }
@@ -335,10 +335,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private bool HasSameReportValueAsPreviousHeaderColumn(int row, int column)
         {
-            Common.ReportFormula.ReportValue currentValue = GetValue(row, column);
+            Mivotor.Common.ReportFormula.ReportValue currentValue = GetValue(row, column);
             if (currentValue != null)
             {
-                Common.ReportFormula.ReportValue previousValue = GetValue(row, column - 1);
+                Mivotor.Common.ReportFormula.ReportValue previousValue = GetValue(row, column - 1);
                 if (previousValue != null)
                 {
                     // Compares the underlying values; null cells never merge.
@@ -355,12 +355,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private class ColSpan // used for header cells
         {
-            private readonly Common.ReportFormula.ReportValue m_Value;
+            private readonly Mivotor.Common.ReportFormula.ReportValue m_Value;
             private readonly int m_Column;
             private readonly int m_Row;
             private int m_NumCols;
 
-            public ColSpan(Common.ReportFormula.ReportValue value, int row, int column, int numCols = 1)
+            public ColSpan(Mivotor.Common.ReportFormula.ReportValue value, int row, int column, int numCols = 1)
             {
                 m_Value = value;
                 m_Column = column;

@@ -7,10 +7,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// </summary>
     public class VirtualRenderCell
     {
-        private Common.ReportFormula.ReportValue m_Value;
+        private Mivotor.Common.ReportFormula.ReportValue m_Value;
         private string m_Format;
 
-        public Common.ReportFormula.ReportValue Value { get { return m_Value; } set { m_Value = value; } }
+        public Mivotor.Common.ReportFormula.ReportValue Value { get { return m_Value; } set { m_Value = value; } }
         public string Format { get { return m_Format; } set { m_Format = value; } }
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
-using Mivotor.ChromeleonFramework.UserInterface;
 using Mivotor.Common.LogicUtil.Commands;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;

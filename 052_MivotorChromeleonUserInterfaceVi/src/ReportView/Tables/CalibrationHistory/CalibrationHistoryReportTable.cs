@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Virtual;
-using Mivotor.Chromeleon.Data.Virtual.ListedDataItemSets;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.Serialization.DataItemProperties;
-using Mivotor.Chromeleon.Functionality.Serialization.Tables.ReportTableProperties;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
@@ -18,7 +14,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.DataAccess.DataPath;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.CalibrationHistory
 {

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.UserControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;

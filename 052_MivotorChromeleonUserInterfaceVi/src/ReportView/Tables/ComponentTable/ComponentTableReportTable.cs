@@ -12,9 +12,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.XmlSerialization;
-using Mivotor.Controls.UserControls;
-using Mivotor.Chromeleon.UserInterface.UserControls;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.ComponentTable
 {

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
   /// <summary>
   /// A report table that knows how display the method data blocks.
   /// </summary>
-  internal class ExtendedReportTable : ReportTableBase, Common.Serialization.ICmSerializable, IPreparePrinting
+  internal class ExtendedReportTable : ReportTableBase, Mivotor.Common.Serialization.ICmSerializable, IPreparePrinting
   {
 
     /// <summary>
@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// <returns>
     /// Always <see langword="null"/> because report formulas are not supported.
     /// </returns>
-    protected override Common.ReportFormula.IReportObject CreateReportContext()
+    protected override Mivotor.Common.ReportFormula.IReportObject CreateReportContext()
     {
       return null;
     }
@@ -107,7 +107,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
       // The row count comes from the stored XML rather than from the method, so the body keeps the
       // saved size until the next render recomputes it.
-      var nofBodyRows = Common.Serialization.Cm6Legacy.ReadXmlUtilities.GetInt(node, "RowCount");
+      var nofBodyRows = Mivotor.Common.Serialization.Cm6Legacy.ReadXmlUtilities.GetInt(node, "RowCount");
       NumberOfBodyRows = nofBodyRows;
       m_NumberOfColumns = NofColumnsCM6;
     }
@@ -291,12 +291,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       if (delta > 0)
       {
         // Insert delta columns
-        Renderer.InsertRange(Common.Controls.ShiftType.Right, new Common.Controls.CellRange(NumberOfColumns, 0, NumberOfColumns + delta - 1, NumberOfRows + DetectAdditionalFooterRows()));
+        Renderer.InsertRange(Mivotor.Common.Controls.ShiftType.Right, new Mivotor.Common.Controls.CellRange(NumberOfColumns, 0, NumberOfColumns + delta - 1, NumberOfRows + DetectAdditionalFooterRows()));
       }
       else if (delta < 0)
       {
         // Otherwise delete the columns
-        Renderer.DeleteRange(Common.Controls.ShiftType.Left, new Common.Controls.CellRange(0, 0, -delta - 1, NumberOfRows + DetectAdditionalFooterRows()));
+        Renderer.DeleteRange(Mivotor.Common.Controls.ShiftType.Left, new Mivotor.Common.Controls.CellRange(0, 0, -delta - 1, NumberOfRows + DetectAdditionalFooterRows()));
       }
       // Updated only after the grid has changed, because the ranges above are computed from the
       // old column count.
@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// Reads the instance's data from a CM data stream.
     /// </summary>
     /// <param name="source">The CM data source.</param>
-    public override void ReadFrom(Common.Serialization.ICmSerializationSource source)
+    public override void ReadFrom(Mivotor.Common.Serialization.ICmSerializationSource source)
     {
       base.ReadFrom(source);
     }
@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// Writes the instance's data to a CM data stream.
     /// </summary>
     /// <param name="target">The CM data target.</param>
-    public override void WriteTo(Common.Serialization.ICmSerializationTarget target)
+    public override void WriteTo(Mivotor.Common.Serialization.ICmSerializationTarget target)
     {
       base.WriteTo(target);
     }
@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// Writes the instance's data to a CM data stream.
     /// </summary>
     /// <param name="target">The CM data target.</param>
-    public override void WriteTo(Common.Serialization.ICmFormattedSerializationTarget target)
+    public override void WriteTo(Mivotor.Common.Serialization.ICmFormattedSerializationTarget target)
     {
       base.WriteTo(target);
     }

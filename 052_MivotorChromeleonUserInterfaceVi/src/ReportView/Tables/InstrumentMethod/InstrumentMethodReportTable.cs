@@ -10,8 +10,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Frame.Printing;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Interface;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.Controls;

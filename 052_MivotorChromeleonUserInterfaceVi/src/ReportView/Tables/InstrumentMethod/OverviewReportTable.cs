@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Mivotor.Chromeleon.Controls;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
@@ -50,7 +49,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// <returns>
     /// Always <see langword="null"/> because report formulas are not supported.
     /// </returns>
-    protected override Common.ReportFormula.IReportObject CreateReportContext()
+    protected override Mivotor.Common.ReportFormula.IReportObject CreateReportContext()
     {
       return null;
     }

@@ -1,18 +1,14 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Common;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FormulaExecutionContext;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PreparePrinting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.InstrumentMethod.Implementation.SmartX;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
-using Mivotor.DataAccess.InstrumentMethods;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.InstrumentMethod
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Mivotor.Common.Extensions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration
@@ -75,7 +74,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 case ColumnInjectionSelectionMode.FirstInjectionWithIdentifiedPeak:
                     return FirstInjectionWithIdentifiedPeakId;
                 default:
-                    throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
+                    throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
             }
         }
 
@@ -118,7 +117,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     // first-identified search happens per row in SelectPeak.
                     return new[] { currentChromatogram };
                 default:
-                    throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
+                    throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
             }
         }
 
@@ -145,7 +144,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 case ColumnInjectionSelectionMode.FirstInjectionWithIdentifiedPeak:
                     return SearchFirstIdentifiedPeak(defaultChromatogram.Channel, row, channelSelection);
                 default:
-                    throw Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
+                    throw Mivotor.Common.Utilities.EnumHelper.NotSupportedEnumerationValueException(Mode);
             }
         }
 

@@ -23,10 +23,9 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
-using Mivotor.Common.LogicUtil.Behaviors;
 using System.Linq;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using ChannelSelectionMode = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration.TableChannelSelectionMode;
+using ChannelSelectionMode = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.TableChannelSelectionMode;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration
 {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.ProcessingMethodData;
-using Mivotor.Chromeleon.UserInterface.AppFramework.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;

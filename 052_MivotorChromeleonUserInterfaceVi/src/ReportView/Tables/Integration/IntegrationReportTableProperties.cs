@@ -11,11 +11,9 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.G
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Common.ReportFormula.Helper;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-using Debug = Mivotor.LogicUtil.Debug;
 
 #endregion
 

@@ -2,7 +2,6 @@
 
 using System;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
-using Mivotor.Chromeleon.UserInterface.PresentationCoreManaged;
 
 using Syncfusion.Windows.Forms.Tools;
 using System.Windows.Forms;

@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities.AuditTrail;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.SieveData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.ReportFormula;

@@ -7,10 +7,6 @@ using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.PeakContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.ChannelContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleListContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
@@ -19,6 +15,7 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsDetectionSettings
@@ -1355,7 +1352,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnSampleChanged(object sender, Data.EventArgs<SampleContextData> e)
+        protected override void OnSampleChanged(object sender, SampleContextData.EventArgs e)
         {
             base.OnSampleChanged(sender, e);
             // Reflect the change
@@ -1368,7 +1365,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnChannelChanged(object sender, Data.EventArgs<ChannelContextData> e)
+        protected override void OnChannelChanged(object sender, ChannelContextData.EventArgs e)
         {
             base.OnChannelChanged(sender, e);
             // Reflect the change
@@ -1381,7 +1378,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnSampleListChanged(object sender, Data.EventArgs<SampleListContextData> e)
+        protected override void OnSampleListChanged(object sender, SampleListContextData.EventArgs e)
         {
             base.OnSampleListChanged(sender, e);
             // Reflect the change
@@ -1394,7 +1391,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The data supplier</param>
         /// <param name="e">Event arguments</param>
-        protected override void OnPeakChanged(object sender, EventArgs<PeakContextData> e)
+        protected override void OnPeakChanged(object sender, PeakContextData.EventArgs e)
         {
             base.OnPeakChanged(sender, e);
 

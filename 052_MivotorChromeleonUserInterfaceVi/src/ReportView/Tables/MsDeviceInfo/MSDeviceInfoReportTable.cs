@@ -6,12 +6,9 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.Serialization.Client;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Serialization.TypeSerializers;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using System.Linq;
-using Mivotor.Chromeleon.Domain.ReportView.ReportEngine.CommonFunctions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsDeviceInfo

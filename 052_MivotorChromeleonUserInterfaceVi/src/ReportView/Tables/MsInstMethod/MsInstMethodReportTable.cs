@@ -6,14 +6,10 @@ using System.Xml;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Serialization.Cm7;
-using Mivotor.Common.Serialization.Support;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Support;
-using Mivotor.Chromeleon.DataPresentationFrame;
 
 #endregion
 

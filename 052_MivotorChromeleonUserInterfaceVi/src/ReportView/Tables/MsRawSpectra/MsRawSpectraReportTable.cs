@@ -6,14 +6,12 @@ using System.Data;
 using System.Linq;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataExtensions;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.UserInterface.Dialogs.ObjectPickers;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Common.Controls;

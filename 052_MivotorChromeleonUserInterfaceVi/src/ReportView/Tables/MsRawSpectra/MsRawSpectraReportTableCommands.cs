@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.LogicUtil.Commands;

@@ -367,9 +367,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private ParentBarItem parentBarItem1;
         private BarItem printerLayoutReportTablePropertiesMenuItem;
         private ToolStripEx toolStripEx1;
-        private Common.Controls.ToolStripNumericUpDownExt m_NumericUpDownStatusLogNumber;
+        private Mivotor.Common.Controls.ToolStripNumericUpDownExt m_NumericUpDownStatusLogNumber;
         private ToolStripComboBoxEx m_ComboBoxComponent;
-        private Common.Controls.ToolStripTextBoxExt m_TextBoxRetTime;
+        private Mivotor.Common.Controls.ToolStripTextBoxExt m_TextBoxRetTime;
         private ToolStripComboBoxEx m_ComboBoxSelection;
         private ToolStripLabel m_LabelRetTime;
 

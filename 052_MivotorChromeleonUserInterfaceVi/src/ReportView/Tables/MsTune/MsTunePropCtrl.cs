@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     }
     #endregion
 
-    private Common.Controls.FormBackgroundPanel formBackgroundPanel1;
+    private Mivotor.Common.Controls.FormBackgroundPanel formBackgroundPanel1;
     private Label m_LabelTitle;
     private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_NumericUpDownSetNumber;
     private Syncfusion.Windows.Forms.Tools.RadioButtonAdv m_RadioButtonSetNo;

@@ -6,6 +6,8 @@ using Brimerel.Chromeleon.SieveData;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.NonTargetedMS
 {
+  using Frame = Brimerel.Chromeleon.SieveData.Frame;
+
   /// <summary>
   /// Orders frames by the value the sort formula yields for each, so frames compare as their
   /// formula results do.

@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.DataView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.QueryResult

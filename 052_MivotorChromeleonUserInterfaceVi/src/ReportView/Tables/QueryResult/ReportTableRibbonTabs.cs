@@ -1,11 +1,9 @@
 using System;
 using System.Data.OleDb;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportObjects;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Common.Controls;

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.ProcessingMethod;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using System;

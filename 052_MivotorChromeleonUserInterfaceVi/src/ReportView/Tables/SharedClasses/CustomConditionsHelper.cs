@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Chromeleon.Authorization;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Chromeleon.Evaluation.InjectionQuery;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 

@@ -5,9 +5,7 @@ using Syncfusion.Windows.Forms.Tools;
 using System.Globalization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Contextual;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Common;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary
 {

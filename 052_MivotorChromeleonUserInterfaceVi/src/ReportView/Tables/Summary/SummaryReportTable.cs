@@ -5,17 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Security;
-using Mivotor.Chromeleon.Functionality.DataAccess;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.SecurityConfiguration;
-using Mivotor.Chromeleon.Functionality.SpectralMethodImplementation;
-using Mivotor.Chromeleon.InstrumentMethodImplementation.ChromatographyMethodVariableProviders;
-using Mivotor.Chromeleon.InstrumentMethodImplementation.InstrumentMethodVariables;
-using Mivotor.Chromeleon.InstrumentMethodInterfaces;
-using Mivotor.Chromeleon.System.DataInterfaces;
-using Mivotor.Chromeleon.System.DataItemUtilities.Identifier;
-using Mivotor.ChromeleonImpl.RawDataInterfaces;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.LogicUtil.Types;
@@ -33,7 +23,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Brimerel.Chromeleon.SieveData.Security.WellKnownServices;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary

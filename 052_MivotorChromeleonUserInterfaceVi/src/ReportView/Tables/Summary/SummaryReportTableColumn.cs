@@ -3,7 +3,6 @@ using System.Linq;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.Operators;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary

@@ -6,7 +6,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 	using Mivotor.Chromeleon.Data;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Reporting;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 	using Common.InjectionQuery;

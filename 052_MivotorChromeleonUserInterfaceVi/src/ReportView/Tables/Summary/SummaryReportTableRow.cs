@@ -1,7 +1,6 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary
 {
 	using Mivotor.Chromeleon.Data;
-	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Reporting;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 
 	/// <summary>

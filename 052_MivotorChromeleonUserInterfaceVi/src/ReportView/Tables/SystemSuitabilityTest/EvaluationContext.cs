@@ -1,13 +1,10 @@
 using System;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.Common;
 using Mivotor.Chromeleon.Evaluation.ReportCategories;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.InjectionQuery;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.ValueTypes;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SystemSuitabilityTest
 {

@@ -4,7 +4,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Common.ReportFormula.ValueTypes;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SystemSuitabilityTest
 {

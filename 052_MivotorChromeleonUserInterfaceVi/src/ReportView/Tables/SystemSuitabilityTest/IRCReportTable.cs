@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Syncfusion.Collections.Generic;
 
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;

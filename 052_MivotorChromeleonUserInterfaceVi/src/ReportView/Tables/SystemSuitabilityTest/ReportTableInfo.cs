@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Business;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SystemSuitabilityTest
 {

@@ -268,7 +268,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             return row;
         }
 
-        public static bool IsCellVisible(Common.Controls.ICellRenderer renderer, int row, int column)
+        public static bool IsCellVisible(Mivotor.Common.Controls.ICellRenderer renderer, int row, int column)
         {
             if (renderer == null)
             {
@@ -300,7 +300,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // marked as modified in that case.
             if (IsCellVisible(renderer, row, column))
             {
-                var newRange = new Common.Controls.CellRange(column, row);
+                var newRange = new Mivotor.Common.Controls.CellRange(column, row);
                 // The renderer writes Entry into the current selection, so the selection has to be
                 // moved to the target cell first.
                 renderer.Selection = newRange;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Trending;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration;
@@ -12,9 +10,9 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.SharedInterfaces;
 using Syncfusion.Windows.Forms.Grid;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.TentativeId
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
@@ -17,6 +16,7 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using EventArgs = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData.EventArgs;
 using ReportViewProperties = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 #endregion
 

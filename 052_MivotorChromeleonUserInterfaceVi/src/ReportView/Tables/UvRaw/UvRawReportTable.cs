@@ -4,10 +4,8 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.P
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Common;
-using Mivotor.Common.CategoryInterfaces.Runtime;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.LogicUtil.Diagnostics;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using System;

@@ -1,7 +1,6 @@
 using System;
-using Mivotor.Common.LogicUtil.Commands;
 
-namespace Mivotor.Common.Controls.Utilities
+namespace Mivotor.Common.LogicUtil.Commands
 {
     /// <summary>
     /// Stands for a change command target that may be replaced or missing: it forwards commands and

@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.ReportFormula;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;

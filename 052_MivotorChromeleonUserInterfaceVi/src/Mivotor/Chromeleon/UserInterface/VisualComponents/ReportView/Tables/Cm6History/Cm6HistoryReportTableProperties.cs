@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
 using Mivotor.Chromeleon.Evaluation;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History;
-using Mivotor.Chromeleon.Evaluation.ReportFormula;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
 using Mivotor.Common.ReportFormula.Categories;

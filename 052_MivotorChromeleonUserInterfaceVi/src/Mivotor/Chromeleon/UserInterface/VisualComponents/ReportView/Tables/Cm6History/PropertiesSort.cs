@@ -5,14 +5,9 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.DataTypes;
-using Mivotor.Common.ContainedObjects;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Common.DataTypeControls;
-using Mivotor.Common.Data.DataPresentationFrame.DataSource.Fields;
 
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
-using Mivotor.Chromeleon.OpenLibrary.Datasource.Legacy;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm6History
 {

@@ -7,9 +7,6 @@ using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.ReportFormula.Editor;
-using Mivotor.DataAccess;
-using Mivotor.UIFramework.UIWidgets;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm6History
 {

@@ -735,7 +735,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Da
         private System.Windows.Forms.RadioButton radioButtonTimeFix;
         private System.Windows.Forms.ComboBox comboBoxTimeRecent;
         private System.Windows.Forms.Timer timerDelayedChange;
-        private Common.Controls.SeparatorLine separatorLine1;
-        private Common.Controls.SeparatorLine separatorLine2;
+        private Mivotor.Common.Controls.SeparatorLine separatorLine1;
+        private Mivotor.Common.Controls.SeparatorLine separatorLine2;
     }
 }

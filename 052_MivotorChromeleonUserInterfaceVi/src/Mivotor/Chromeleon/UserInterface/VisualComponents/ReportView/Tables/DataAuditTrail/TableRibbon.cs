@@ -1,20 +1,15 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.SampleGroup;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Sequence;
-using Mivotor.Chromeleon.Utilities;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.ReportFormula;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.DataAuditTrail;
 using Mivotor.Chromeleon.Data.Utilities;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.DataAuditTrail

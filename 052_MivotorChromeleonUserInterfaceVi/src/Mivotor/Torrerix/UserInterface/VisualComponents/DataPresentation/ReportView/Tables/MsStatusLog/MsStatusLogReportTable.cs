@@ -3,28 +3,24 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.BusinessLogic;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common.Exceptions;
-using Mivotor.Torrerix.Data.FrameworkImpl.Common;
-using Mivotor.Torrerix.Data.Interfaces;
-using Mivotor.Torrerix.DataAccess.DvsDataModel;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ParameterContainer;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.Data.Interfaces;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
 {
   /// <summary>
   /// Report table that shows one entry of the sample's MS status log as field/value rows under a

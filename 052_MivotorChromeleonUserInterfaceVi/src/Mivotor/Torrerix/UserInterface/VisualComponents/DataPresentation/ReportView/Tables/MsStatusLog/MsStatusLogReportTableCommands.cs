@@ -1,9 +1,9 @@
 using System;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.LogicUtil.Commands;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
 {
   /// <summary>
   /// Command IDs and helpers for the table's undoable property changes. The IDs must match the

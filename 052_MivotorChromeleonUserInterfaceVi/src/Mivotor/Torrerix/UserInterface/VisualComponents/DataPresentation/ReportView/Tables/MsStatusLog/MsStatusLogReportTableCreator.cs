@@ -1,7 +1,7 @@
 using System;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsStatusLog
 {
   /// <summary>
   /// Registers the MS status log table type under MsStatusLogReportTable.TableId.
