@@ -7,7 +7,7 @@ using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
-    public interface IInstrument : INotifyPropertyChanged, IOnlineControl
+    public partial interface IInstrument : INotifyPropertyChanged, IOnlineControl
     {
         string Name { get; }
 
@@ -46,12 +46,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Ends the connection the owner holds to the instrument.</summary>
         void DisconnectAsync(object owner);
-
-        /// <summary>The sequences of the instrument's queue (complete once QueueItemsReady).</summary>
-        SafeBindingList<ISequenceQueueUiItem> QueueItems { get; }
-
-        /// <summary>Whether the queue was read from the instrument.</summary>
-        bool QueueItemsReady { get; }
 
         /// <summary>Raised when a queued sequence moves between its vault and the instrument.</summary>
         event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged;

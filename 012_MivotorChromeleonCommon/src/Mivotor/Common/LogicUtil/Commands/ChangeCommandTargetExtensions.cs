@@ -1,6 +1,6 @@
 namespace Mivotor.Common.LogicUtil.Commands
 {
-    /// <summary>Status queries of a command target answered as a typed value.</summary>
+    /// <summary>Status queries of a command target answered as a typed value, and commands executed where the target allows them.</summary>
     public static class ChangeCommandTargetExtensions
     {
         /// <summary>The answer to a status query as a T (its default when the answer is none or another type).</summary>
@@ -8,6 +8,17 @@ namespace Mivotor.Common.LogicUtil.Commands
         {
             object status = target.QueryStatus(statusId, parameter);
             return status is T ? (T)status : default(T);
+        }
+
+        /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
+        public static MayExecuteResult TryExecuteCommand(this IChangeCommandTarget target, IChangeCommand command)
+        {
+            MayExecuteResult result = target.MayExecute(command);
+            if (result == MayExecuteResult.OK)
+            {
+                target.Execute(command);
+            }
+            return result;
         }
     }
 }

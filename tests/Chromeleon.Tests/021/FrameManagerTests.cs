@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Common.Controls;
+using Xunit;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Tests
+{
+    /// <summary>
+    /// The Studio (021) on a data vault of the tests (018's DataVault), opened through the frame manager as the console
+    /// opens a data item (under xvfb): its Data Processing category's navigator, as the user sees it.
+    /// </summary>
+    public class FrameManagerTests : IDisposable
+    {
+        private readonly DataVault m_Vault = new DataVault();
+
+        public void Dispose()
+        {
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Vault.Dispose();
+        }
+
+        /// <summary>The sequence "Run 1" with the injections "Blank", "Standard" and "Sample".</summary>
+        private ISequence CreateSequence()
+        {
+            Uri url;
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                new Injection("Blank", sequence);
+                new Injection("Standard", sequence);
+                new Injection("Sample", sequence);
+                scope.Complete();
+                url = sequence.Url;
+            }
+            return ItemCache.GetItem<ISequence>(url);
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>
+        /// The rows the Data Processing navigator of the frame's window shows below its injections' caption (the current
+        /// injection marked with a star).
+        /// </summary>
+        private static string[] InjectionRows(FrameInfo frame)
+        {
+            for (int i = 0; i < 10; i++)
+                Application.DoEvents();
+            RichListBox list = All(All(frame.Window).OfType<DataProcessingNavigationView>().Single()).OfType<RichListBox>().Single();
+            return list.Items.Cast<RichListBoxItem>()
+                .SkipWhile(item => !(item is Navigator.InjectionNavigatorCaptionItem)).Skip(1)
+                .TakeWhile(item => !(item is Navigator.NavigatorCaptionItem))
+                .Select(item => item.Selected ? item.Text + "*" : item.Text).ToArray();
+        }
+
+        [Fact]
+        public void TheStudioOpensOnASequenceAndItsNavigatorListsTheInjectionsTheFirstCurrent()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence = CreateSequence();
+
+                FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
+                frame.ActivateFrame();
+
+                Assert.Same(frame, FrameManager.FindFrameOfItem(sequence));
+                Assert.Equal(new[] { "Blank*", "Standard", "Sample" }, InjectionRows(frame));
+            }
+        }
+
+        [Fact]
+        public void AnInjectionOfAnOpenSequenceOpensInItsFrameAndBecomesCurrent()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence = CreateSequence();
+                FrameInfo frame = FrameManager.OpenFrame(sequence);
+                frame.ActivateFrame();
+                Application.DoEvents();
+
+                FrameInfo again = FrameManager.OpenFrame(sequence.Injections.Single<IInjection>(injection => injection.Name == "Sample"));
+
+                Assert.Same(frame, again);
+                Assert.Single(FrameManager.OpenFrames);
+                Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
+            }
+        }
+    }
+}
