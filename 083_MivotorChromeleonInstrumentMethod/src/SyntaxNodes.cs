@@ -160,3 +160,19 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
         string Format(ExpressionFormatOptions options);
     }
 }
+
+namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
+{
+    /// <summary>How a parameter list is written out.</summary>
+    [System.Flags]
+    public enum ParameterListFormatOptions
+    {
+        None = 0
+    }
+
+    /// <summary>The parameters of a step written as one expression.</summary>
+    public interface IParameterListExpression
+    {
+        string Format(ParameterListFormatOptions options);
+    }
+}

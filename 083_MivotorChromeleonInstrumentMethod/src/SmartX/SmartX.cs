@@ -48,3 +48,28 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX
         public string SourcePositionId { get; private set; }
     }
 }
+
+namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX
+{
+    /// <summary>The smart procedures whose settings a method holds.</summary>
+    public enum SmartXType
+    {
+        StartUp,
+        Shutdown,
+        Standby
+    }
+
+    /// <summary>The settings a method holds for one smart procedure.</summary>
+    public abstract class SmartXSettings
+    {
+        public abstract SmartXType Type { get; }
+    }
+
+    /// <summary>One smart procedure of a method, with its settings.</summary>
+    public interface ISmartX
+    {
+        SmartXType SmartXType { get; }
+
+        SmartXSettings Settings { get; }
+    }
+}

@@ -7,7 +7,7 @@ namespace Mivotor.Common.Controls
     /// <summary>
     /// A checked list box that highlights the item under the mouse pointer.
     /// </summary>
-    public class HighlightedCheckedListBox : CheckedListBox
+    public class HighlightedCheckedListBox : System.Windows.Forms.CheckedListBox
     {
         private Color m_HighlightColor = SystemColors.Highlight;
         private int m_HotIndex = -1;

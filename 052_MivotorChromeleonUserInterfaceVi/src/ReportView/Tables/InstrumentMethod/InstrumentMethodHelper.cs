@@ -1,5 +1,4 @@
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.InstrumentMethod.SmartX;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.InstrumentMethod
 {

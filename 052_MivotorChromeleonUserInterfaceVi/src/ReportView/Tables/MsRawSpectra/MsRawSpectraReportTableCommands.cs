@@ -4,6 +4,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
+using Mivotor.Chromeleon.Data;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsRawSpectra
 {

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.Business;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SystemSuitabilityTest
 {

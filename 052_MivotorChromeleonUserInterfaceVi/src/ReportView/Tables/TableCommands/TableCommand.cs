@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// back to this one, so executing either command of the pair later reuses the existing partner
     /// instead of building a new one.
     /// </summary>
-    internal abstract class TableCommand : IChangeCommand
+    internal abstract class TableCommand : IInverseChangeCommand
     {
         public const string TableCommandId = "TableCommand";
 
@@ -93,6 +93,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // throw afterwards.
                 m_InverseCommand = value as TableCommand;
             }
+        }
+
+        public string UndoCommandId
+        {
+            get { return TableCommandId; }
+        }
+
+        public string Description
+        {
+            get { return Name; }
+        }
+
+        public string UndoDescription
+        {
+            get { return m_InverseCommand != null ? m_InverseCommand.Name : Name; }
+        }
+
+        public IChangeCommand CreateInverse()
+        {
+            return InverseCommand;
         }
 
         #endregion
