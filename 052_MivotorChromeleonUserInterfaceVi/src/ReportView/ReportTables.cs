@@ -264,7 +264,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 Workbook.DeleteSheet(0);
                 var sheets = new List<ISheet>(Workbook.Sheets);
                 // Empty report
-                var reportTable = new UnknownReportTable("unknown_dummy",
+                IReportTable reportTable = new UnknownReportTable("unknown_dummy",
                                                           ReportViewResources.NAME_BLANK_TABLE);
                 var sheet = sheets[0];
                 reportTable.Renderer = sheet.CellRenderer;

@@ -150,7 +150,7 @@ internal class ReportViewControl : FormulaOneSpreadsheet, IChangeCommandTarget
     {
         HiddenState = now;
 
-        if (now == HiddenState.None)
+        if (now == HiddenState.Visible)
         {
             Invalidate();
             return;
@@ -170,7 +170,7 @@ internal class ReportViewControl : FormulaOneSpreadsheet, IChangeCommandTarget
 
     private void ShowReportTablesIfNotVisible()
     {
-        if (ReportTables.IsDisposed || ReportTables.Visible || HiddenState != HiddenState.None)
+        if (ReportTables.IsDisposed || ReportTables.Visible || HiddenState != HiddenState.Visible)
         {
             return;
         }
@@ -372,7 +372,7 @@ internal class ReportViewControl : FormulaOneSpreadsheet, IChangeCommandTarget
     {
         // Ticks while hidden or not visible do nothing and keep the timer running, so work resumes
         // once the control is shown again.
-        if (!Visible || HiddenState != HiddenState.None)
+        if (!Visible || HiddenState != HiddenState.Visible)
         {
             return;
         }
@@ -544,12 +544,12 @@ internal class ReportViewControl : FormulaOneSpreadsheet, IChangeCommandTarget
         {
             // A view command that may not run reports NoButOtherStateReturned, while a missing
             // table reports NoButNoOtherStateExists.
-            return reportViewCommand.MayExecute(this) ? MayExecuteResult.Yes : MayExecuteResult.NoButOtherStateReturned;
+            return reportViewCommand.MayExecute(this) ? MayExecuteResult.Yes : MayExecuteResult.ShowDisabled;
         }
 
         if (!UpdateCommandTargetTableLink())
         {
-            return MayExecuteResult.NoButNoOtherStateExists;
+            return MayExecuteResult.Hide;
         }
 
         // delegate command to the ReportTable

@@ -403,7 +403,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
     string IPrintableDataPresentationObject.LeftHeader {
       get {
-        return CommonControls.Printing.Utilities.PrintHeaderHelper.GetCurrentSequenceAndInjectionName();
+        return Mivotor.Chromeleon.CommonControls.Printing.Utilities.PrintHeaderHelper.GetCurrentSequenceAndInjectionName();
       }
     }
 

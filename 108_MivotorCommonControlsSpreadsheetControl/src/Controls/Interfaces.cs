@@ -108,7 +108,7 @@ namespace Mivotor.Common.Controls
         /// <summary>The sheet's identifier (it stays when the sheet is renamed).</summary>
         string Id { get; }
 
-        string Name { get; }
+        string Name { get; set; }
 
         int SheetIndex { get; }
 

@@ -47,9 +47,16 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             get { return Engine.Id; }
         }
 
+        /// <summary>The sheet's name; a name TryRenaming refuses throws ArgumentException with its reason.</summary>
         public string Name
         {
             get { return Engine.Name; }
+            set
+            {
+                string errorMessage;
+                if (!TryRenaming(value, out errorMessage))
+                    throw new ArgumentException(errorMessage, "value");
+            }
         }
 
         public int SheetIndex

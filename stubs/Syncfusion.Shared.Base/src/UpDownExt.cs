@@ -37,6 +37,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Default,
             Metro,
             Office2016Colorful,
+            office2007,
         }
 
         public theme Style { get; set; }

@@ -21,6 +21,8 @@ namespace Syncfusion.Windows.Forms
         MetroLike,
         Office2016Colorful,
         OneNote2007,
+        Office2007Black,
+        Professional,
     }
 }
 

@@ -17,6 +17,7 @@ namespace Syncfusion.Windows.Forms.Tools
         Office2007,
         Metro,
         Red,
+        ShellOptionCheck,
     }
 
     public enum CheckBoxAdvStyle
@@ -26,6 +27,7 @@ namespace Syncfusion.Windows.Forms.Tools
         Flat,
         Office2007,
         Metro,
+        Office,
     }
 
     public class RadioButtonAdv : RadioButton, ISupportInitialize

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             IChangeCommandTarget commandTarget = m_ReportView;
             MayExecuteResult mayExecuteResult = commandTarget.MayExecute(command);
 
-            if (mayExecuteResult == MayExecuteResult.CanBeExecuted)
+            if (mayExecuteResult == MayExecuteResult.OK)
             {
                 commandTarget.Execute(command);
             }
@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         public bool CanDeleteTable
         {
-            get { return ((IChangeCommandTarget)m_ReportView).MayExecute(CreateDeleteTableCommand()) == MayExecuteResult.CanBeExecuted; }
+            get { return ((IChangeCommandTarget)m_ReportView).MayExecute(CreateDeleteTableCommand()) == MayExecuteResult.OK; }
         }
 
 

@@ -1004,7 +1004,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// <param name="value">Value set in cell.</param>
     protected void SetCellValue(int row, int column, ReportDateTimeOffset value)
     {
-      Renderer.SetValue(row, column, value.DateTime);
+      Renderer.SetValue(row, column, value.LocalDateTime);
     }
 
     /// <summary>
@@ -1049,7 +1049,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         // A report object is replaced by its default value before the switch, so a reference is
         // never written as itself.
         if (value.IsReportObject)
-          value = value.GetDefaultValue();
+          value = value.ObjectValue.GetDefaultValue();
 
         switch (value.Type)
         {
@@ -1437,7 +1437,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       if (Renderer == null)
         return;
 
-      if (Environment != null && Environment.State.EnvironmentState == EnvironmentState.Shutdown)
+      if (Environment != null && Environment.State.EnvironmentState == EnvironmentState.StudioClosing)
         return;
 
       // Usually the rendering starts clean. But to be safe we clear the saved column infos that might
@@ -2174,7 +2174,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
     /// <summary>
     /// Implementation of IChangeCommandTarget interface
-    /// Checks command id and returns MayExecuteResult.Execute on TableCommand ids, otherwise MayExecuteResult.NotHandled.
+    /// Checks command id and returns MayExecuteResult.OK on TableCommand ids, otherwise MayExecuteResult.Hide.
     /// </summary>
     /// <param name="command">IChangeCommand that inspected.</param>
     /// <returns>Execute for table commands, indicating that the target can modify the table, otherwise NotHandled.</returns>
@@ -2183,9 +2183,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       switch (command.CommandId)
       {
         case "TableCommand":
-          return MayExecuteResult.Execute;
+          return MayExecuteResult.OK;
       }
-      return MayExecuteResult.NotHandled;
+      return MayExecuteResult.Hide;
     }
 
     /// <summary>

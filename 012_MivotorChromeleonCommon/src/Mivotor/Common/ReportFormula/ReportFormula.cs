@@ -353,6 +353,42 @@ namespace Mivotor.Common.ReportFormula
             return descriptions;
         }
 
+        /// <summary>Whether the text is a spreadsheet formula (it begins with '=') rather than a report formula.</summary>
+        public static bool IsSpreadsheetFormula(string text)
+        {
+            return text != null && text.StartsWith("=", StringComparison.Ordinal);
+        }
+
+        /// <summary>Whether the node is a name node of the name (names compare without regard to case).</summary>
+        public static bool IsIdentifier(IFormulaTreeNode node, string identifier)
+        {
+            return node != null && node.Type == FormulaNodeType.Identifier
+                && string.Equals(node.Identifier, identifier, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Whether the node is a name node of one of the names.</summary>
+        public static bool IsIdentifier(IFormulaTreeNode node, IEnumerable<string> identifiers)
+        {
+            return identifiers != null && identifiers.Any(identifier => IsIdentifier(node, identifier));
+        }
+
+        /// <summary>
+        /// The help topic of the variable the formula names first, looked up along its path from the
+        /// context's category; -1 when the formula does not parse or names no known variable.
+        /// </summary>
+        public static int GetReportFormulaHelpId(ReportFormula formula, IReportObject context)
+        {
+            if (formula == null || context == null || formula.ParseError != null)
+                return -1;
+            foreach (IFormulaTreeNode node in formula.FindAllReportCategoryNodes())
+            {
+                IList<IReportVariableDescription> path = GetVariableDescriptionsOnPath(node, context.Description);
+                if (path != null && path.Count > 0)
+                    return path[path.Count - 1].HelpTopic;
+            }
+            return -1;
+        }
+
         /// <summary>The value of a node of a parsed formula in the context.</summary>
         public static ReportValue Evaluate(IReportObject context, IFormulaTreeNode node)
         {

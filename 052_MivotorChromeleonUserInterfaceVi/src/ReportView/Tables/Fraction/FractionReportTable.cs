@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             var mayExecuteResult = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
             // Any answer other than ICanDoIt from the helper is final; only then is the base table
             // asked.
-            if (mayExecuteResult != MayExecuteResult.ICanDoIt)
+            if (mayExecuteResult != MayExecuteResult.OK)
             {
                 return mayExecuteResult;
             }

@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			var result = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
 			// Only commands the helper reports as unknown are passed to the base.
-			return result == MayExecuteResult.CommandUnknown ? base.MayExecute(command) : result;
+			return result == MayExecuteResult.Hide ? base.MayExecute(command) : result;
 		}
 
 		//Used by CmDataContract

@@ -2074,16 +2074,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     return MayExecuteResult.Allowed;
                 case "InsertColumn":
                     if (!IsFreeSpreadsheetColumnAvailable)
-                        return MayExecuteResult.NotAllowed;
+                        return MayExecuteResult.ShowDisabled;
                     return MayExecuteResult.Allowed;
                 case "RemoveColumn":
                     if (CanDeleteColumn(((ChangeCommand<ExpandedColumnsChangeData>)command).Value))
                         return MayExecuteResult.Allowed;
-                    return MayExecuteResult.NotAllowed;
+                    return MayExecuteResult.ShowDisabled;
                 case "EditColumn":
                     if (IsValidColumnIndex((ColumnIndex)SelectedColumnIndex))
                         return MayExecuteResult.Allowed;
-                    return MayExecuteResult.NotAllowed;
+                    return MayExecuteResult.ShowDisabled;
             }
 
             return base.MayExecute(command);

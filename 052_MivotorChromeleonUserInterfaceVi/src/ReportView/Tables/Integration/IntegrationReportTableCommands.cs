@@ -357,7 +357,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			MayExecuteResult result = target.TryExecuteCommand(insertColumnCommand);
 			// The column properties page opens only after a successful insert, so a rejected
 			// insert does not leave an editor open.
-			if (result == MayExecuteResult.Success) {
+			if (result == MayExecuteResult.OK) {
 				// show the column dialog
 				ReportTableExtensions.ShowTableProperties(target, typeof(ColumnPropertiesPropertyPage));
 			}

@@ -13,6 +13,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
+using Cm6Legacy = Mivotor.Common.Serialization.Cm6Legacy;
 
 
 #endregion

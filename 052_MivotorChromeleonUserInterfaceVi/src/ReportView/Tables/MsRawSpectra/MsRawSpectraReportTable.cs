@@ -172,7 +172,7 @@ internal class MsRawSpectraReportTable : ReportTableBase
             case "SetNoiseReductionFromProcessingMethod":
             case "SetExactFilterValue":
             case "SetBaselineCorrection":
-                return MayExecuteResult.WouldWork;
+                return MayExecuteResult.OK;
 
             default:
                 return base.MayExecute(command);

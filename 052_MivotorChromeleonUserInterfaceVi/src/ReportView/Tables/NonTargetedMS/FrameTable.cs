@@ -613,27 +613,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case "FrameQueryDataModel":
 				case "UseDefaultSortOrder":
 				case "SortFormula":
-					return MayExecuteResult.Write;
+					return MayExecuteResult.OK;
 				case "EditColumn":
 					if( !ColumnSelection.IsValidFor( this ) )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				case "InsertColumn":
 					if( !IsFreeSpreadsheetColumnAvailable )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				case "DeleteColumn":
 					// The cast assumes a "DeleteColumn" command always carries
 					// ExpandedColumnsChangeData, the same type Execute expects.
 					if( !CanDeleteColumn(
 						( (ChangeCommand<ExpandedColumnsChangeData>)command ).Value ) )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				default:
 					return base.MayExecute( command );
 			}
 			// EditColumn, InsertColumn and DeleteColumn are allowed once their checks above pass.
-			return MayExecuteResult.Write;
+			return MayExecuteResult.OK;
 		}
 
 		public override void Execute( IChangeCommand command )

@@ -264,7 +264,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 case ReportTableCommands.CommandId_SetConnectionString:
                 case ReportTableCommands.CommandId_SetQuery:
                 case ReportTableCommands.CommandId_SetShowColumnNames:
-                    return MayExecuteResult.Available;
+                    return MayExecuteResult.OK;
                 default:
                     return base.MayExecute(command);
             }

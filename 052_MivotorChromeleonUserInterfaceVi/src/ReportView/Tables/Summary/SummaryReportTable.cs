@@ -1819,7 +1819,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		public override MayExecuteResult MayExecute(IChangeCommand command)
 		{
 			MayExecuteResult hasExecuted = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-			if (hasExecuted != MayExecuteResult.CommandNotHandled)
+			if (hasExecuted != MayExecuteResult.Hide)
 			{
 				return hasExecuted;
 			}
@@ -1834,27 +1834,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case CommandId.DontIncludeInjectionType:
 				case CommandId.SetCustomCondition:
 				case CommandId.SetFixedPeakOfColumn:
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 
 				case CommandId.InsertColumn:
 					if (!IsFreeSpreadsheetColumnAvailable)
 					{
-						return MayExecuteResult.CannotExecute;
+						return MayExecuteResult.ShowDisabled;
 					}
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 
 				case CommandId.RemoveColumn:
 					if (!CanDeleteColumn(((ChangeCommand<ExpandedColumnsChangeData>)command).Value))
 					{
-						return MayExecuteResult.CannotExecute;
+						return MayExecuteResult.ShowDisabled;
 					}
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 				case CommandId.EditColumn:
 				    if (!ColumnSelection.IsValidFor(this))
 				    {
-				        return MayExecuteResult.CannotExecute;
+				        return MayExecuteResult.ShowDisabled;
 				    }
-				    return MayExecuteResult.CanExecute;
+				    return MayExecuteResult.OK;
 
 				default:
 					return base.MayExecute(command);

@@ -129,7 +129,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             if (command.CommandId == IRCReportTableCommands.CommandId_CasesTypesToShow)
             {
-                return MayExecuteResult.YES;
+                return MayExecuteResult.OK;
             }
 
             return base.MayExecute(command);

@@ -178,7 +178,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       MayExecuteResult result = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
       // Anything the helper does not allow outright is returned as is, so the base table is only
       // asked when linking permits execution.
-      if (result != MayExecuteResult.Execute)
+      if (result != MayExecuteResult.OK)
       {
         return result;
       }

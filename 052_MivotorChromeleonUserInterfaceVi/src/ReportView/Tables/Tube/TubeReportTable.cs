@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         public override MayExecuteResult MayExecute(IChangeCommand command)
         {
             MayExecuteResult helperResult = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-            if (helperResult != MayExecuteResult.NotHandled)
+            if (helperResult != MayExecuteResult.Hide)
             {
                 return helperResult;
             }

@@ -69,6 +69,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// Specifies, that a new spectral library was created.
         /// </summary>
         NewSpectralLibrary,
+
+        ActiveViewProperties,
+
+        Refresh,
+
+        Undo,
+
+        Redo
     }
 
 }

@@ -256,7 +256,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         {
             // Without a target nothing can run; callers get CannotExecuteChangeCommand instead of
             // an exception.
-            if (ChangeCommandTarget == null) return MayExecuteResult.CannotExecuteChangeCommand;
+            if (ChangeCommandTarget == null) return MayExecuteResult.ShowDisabled;
 
             return ChangeCommandTarget.TryExecuteCommand(command);
         }
@@ -362,7 +362,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
             // The properties page is opened only when the target reports the insert as executable,
             // so a rejected insert shows no dialog.
             MayExecuteResult result = ChangeCommandTargetLink.TryExecuteCommand(command);
-            if (result == MayExecuteResult.CanExecuteChangeCommand)
+            if (result == MayExecuteResult.OK)
                 ChangeCommandTarget.ShowTableProperties(typeof(PropertyPages.ColumnPropertiesPropertyPage));
         }
         /// <summary>

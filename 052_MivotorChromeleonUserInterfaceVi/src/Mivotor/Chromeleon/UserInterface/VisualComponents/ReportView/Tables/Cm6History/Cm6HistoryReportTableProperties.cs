@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.Evaluation;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;

@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using LidorSystems.IntegralUI;
 using LidorSystems.IntegralUI.Lists;

@@ -1,9 +1,0 @@
-namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Commands
-{
-    internal class ReplaceAllReportViewDataCommand : ReportViewCommand
-    {
-        protected override void DoExecute(ReportViewControl reportView)
-        {
-        }
-    }
-}
