@@ -6,14 +6,12 @@ using System.Globalization;
 using System.Text;
 using System.Xml;
 
-using ComponentModelExtensions;
 
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;

@@ -9,7 +9,6 @@ using Mivotor.Common.Controls;
 using System;
 using System.Drawing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 

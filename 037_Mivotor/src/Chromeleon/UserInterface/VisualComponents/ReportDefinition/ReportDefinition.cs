@@ -5,11 +5,9 @@ using System.Linq;
 using System.Xml;
 using System.Windows.Forms;
 
-using Mivotor.Chromeleon.CommonControls.FormulaManager.Constants;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.UserInterface.ChromeleonComponents.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
@@ -23,7 +21,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetOb
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.LogicUtil.Commands.InverseCommands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;

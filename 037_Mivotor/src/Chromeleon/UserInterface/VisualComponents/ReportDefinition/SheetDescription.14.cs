@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-using Mivotor.Chromeleon.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
-using Mivotor.Chromeleon.LogicUtil;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Constants;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;

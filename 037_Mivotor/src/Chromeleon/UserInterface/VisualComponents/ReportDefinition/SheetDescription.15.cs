@@ -12,12 +12,9 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetOb
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.LogicUtil.Commands.BasicCommands;
-using Mivotor.Common.ProcessingMethod;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-using Mivotor.Chromeleon.CommonControls.FormulaManager.Scanner;
 using Mivotor.Chromeleon.Help;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition

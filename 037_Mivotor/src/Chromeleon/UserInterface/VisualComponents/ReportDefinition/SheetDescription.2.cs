@@ -8,7 +8,6 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition

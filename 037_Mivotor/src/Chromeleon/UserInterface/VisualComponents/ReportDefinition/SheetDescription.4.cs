@@ -6,17 +6,12 @@ using System.Linq;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ProcessingMethod;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
@@ -24,7 +19,6 @@ using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Serialization.Cm6Legacy.Serializer;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

@@ -2,24 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
-using Mivotor.Chromeleon.Dsmm.Documents;
-using Mivotor.Chromeleon.GlobalAccessServer;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.GeneralCharting.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ConverterUtils;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.SheetObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
 using Mivotor.Common.Base;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Utilities.Extensions;
 using Mivotor.Common.Utilities.Memoization;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition

@@ -2,22 +2,9 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
-using Mivotor.Chromeleon.CommonControls.FormulaManager.UI;
-using Mivotor.Chromeleon.Content;
-using Mivotor.Chromeleon.DataPresentationFrame;
-using Mivotor.Chromeleon.ReportFormula.DataBuffers;
-using Mivotor.Chromeleon.ReportFormula.ObjectModel;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ProcessingMethod.BatchService;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.Controls.SpreadsheetControl.Print;
-using Mivotor.Common.Controls.SpreadsheetControl.Renderer;
-using Mivotor.Common.Controls.SpreadsheetControl.Renderer.Formulas;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.Model;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.Serialization.IO;
-using Mivotor.Common.Serialization.SpreadsheetSerializer;
-using Mivotor.Plotting;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

@@ -8,15 +8,11 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchRe
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.Common.UserInterface.Commands;
 using System.Drawing;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
 using Mivotor.Common.Serialization;
-using Mivotor.Serialization;
 using RecalculationModes = Mivotor.Chromeleon.Common.Interface.ReportDefinition.ReportDefinitionCommon.RecalculationModes;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ExternalLinks;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

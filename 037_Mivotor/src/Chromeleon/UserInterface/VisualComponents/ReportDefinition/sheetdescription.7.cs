@@ -11,37 +11,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
     using System.Windows.Forms.VisualStyles;
 
     using Mivotor.Chromeleon.CommonControls.FormulaManager;
-    using Mivotor.Chromeleon.CommonControls.TypeConverter;
-    using Mivotor.Chromeleon.DataItemUtilities;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Shapes;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Charts;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.RenderControl;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
     using Mivotor.Common.Controls;
-    using Mivotor.Common.Controls.General;
-    using Mivotor.Common.Controls.General.Wizard;
-    using Mivotor.Common.Controls.PrintPreview;
     using Mivotor.Common.Controls.SpreadsheetControl;
-    using Mivotor.Common.Framework.Diagnostics.Attributes;
-    using Mivotor.Common.General;
     using Mivotor.Common.LogicUtil.Commands;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
-    using Mivotor.DataInterfaces;
-    using Mivotor.FrameworkExtensions;
-    using Mivotor.InjectionQuery;
-    using Mivotor.ReportCategories;
-    using Mivotor.ReportFormula;
-    using Mivotor.UserManager.UserInterface;
-    using Mivotor.Xml;
 
     using AutoRepeatFunctions = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.AutoRepeatFunctions;
     using Res = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources;

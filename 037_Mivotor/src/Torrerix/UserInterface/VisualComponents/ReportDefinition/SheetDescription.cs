@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {
     using System;
     using System.Collections.Generic;
@@ -6,17 +6,12 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
     using System.Linq;
     using System.Text;
     using System.Windows.Forms;
-    using Mivotor.Torrerix.CommonControls.FormulaManager;
-    using Mivotor.Torrerix.UserInterface.FormulaTools;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.RenderOptions;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.SheetContainers;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.FormulaTools;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheets;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+    using Mivotor.Chromeleon.CommonControls.FormulaManager;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
 

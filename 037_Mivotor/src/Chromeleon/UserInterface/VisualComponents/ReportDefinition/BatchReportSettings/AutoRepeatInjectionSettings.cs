@@ -5,18 +5,14 @@ using System.Linq;
 using System.Xml;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.UtilityServices;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.ObjectModel;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportDefinition.Model;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportDefinition.ReportHierarchy;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {

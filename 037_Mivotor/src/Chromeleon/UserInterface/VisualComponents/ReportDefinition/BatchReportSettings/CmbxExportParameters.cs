@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportC
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
-using Mivotor.FrameworkExtensions.ObjectExtensions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using ISheetDescription = Mivotor.Common.Controls.ISheetDescription;
 using System.Text;

@@ -3,7 +3,6 @@ using System;
 using System.Xml;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Common.Serialization;
-using Mivotor.FrameworkExtensions.ObjectExtensions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using System.Text;
 #endregion

@@ -6,21 +6,15 @@ using System.Drawing;
 using System.Drawing.Imaging;
 
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Serialization.SerMeta;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Controls;
 
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Remoting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Commands;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands
 {

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.General;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.ProcessingMethod;
 using Mivotor.Common.ReportFormula;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext

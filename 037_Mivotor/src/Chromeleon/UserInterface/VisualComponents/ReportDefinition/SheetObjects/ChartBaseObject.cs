@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.G
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.Plotting.Model;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects

@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using Mivotor.Common.Controls;
-using Mivotor.Common.Diagnostics;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects

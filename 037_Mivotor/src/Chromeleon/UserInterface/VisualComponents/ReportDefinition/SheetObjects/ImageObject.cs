@@ -8,7 +8,6 @@ using System.Globalization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Diagnostics;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 

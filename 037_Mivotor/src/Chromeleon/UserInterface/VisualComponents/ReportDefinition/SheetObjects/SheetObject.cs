@@ -9,18 +9,12 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.GroupingHeaders;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.ReportObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.TableReport.SubObjects;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.LogicUtil.Commands.BasicCommands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Serialization.Cm6Legacy.DataTypes;
 
 using ChartTypeListStorage = System.Collections.Generic.List<System.String>;
-using Mivotor.Common.ProcessingMethod;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {

@@ -9,8 +9,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.C
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula;
 

@@ -4,17 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Printing;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using Diagnostics = System.Diagnostics;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
 #endregion
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
 	[CmDataContract(KnownTypes = "GetKnownTypes")]
 	internal class PrintSettings : IPrintSettings, ICM6Deserializable, ICloneable, INotifyPropertyChanged, ICmSerializable, ICmFormattedSerializable

@@ -3,17 +3,17 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Mivotor.Torrerix.Common.InjectionQuery;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities;
+using Mivotor.Chromeleon.Common.InjectionQuery;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using System.Xml;
 
 #endregion
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
 	[CmDataContract(KnownTypes = "GetKnownTypes")]
 	internal class Setup : ISetup, INotifyPropertyChanged, ICM6Deserializable, ICmSerializable, ICmFormattedSerializable

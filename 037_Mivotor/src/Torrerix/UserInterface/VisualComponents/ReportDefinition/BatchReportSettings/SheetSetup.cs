@@ -1,8 +1,8 @@
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 
 using Mivotor.Common.Serialization;
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
     [CmDataContract]
     internal class SheetSetup : Setup, ISheetSetup

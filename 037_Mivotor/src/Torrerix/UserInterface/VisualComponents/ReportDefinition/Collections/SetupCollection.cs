@@ -1,12 +1,12 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections
 {
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.ComponentModel;
 
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
     using Mivotor.Common.Serialization;
 
     /// <summary>

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Globalization;
 
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections
 {
     class SheetDescriptionCollection : ISheetDescriptionCollection
     {

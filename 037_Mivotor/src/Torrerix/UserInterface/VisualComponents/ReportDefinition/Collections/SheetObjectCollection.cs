@@ -1,10 +1,10 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections
 {
     using System.Collections.ObjectModel;
     using System.Linq;
 
     using Mivotor.Common.Controls;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 
     /// <summary>
     /// Objects are keyed by their Id, so adding a second object with an Id already present throws

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Commands
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands
 {
     using Mivotor.Common.Controls;
 

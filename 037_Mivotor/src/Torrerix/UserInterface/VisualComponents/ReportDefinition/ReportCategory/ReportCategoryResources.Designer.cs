@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportCategory {
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportCategory {
     using System;
     
     
@@ -29,7 +29,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Repor
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportCategory.ReportCategoryRes" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportCategory.ReportCategoryRes" +
                                 "ources", typeof(ReportCategoryResources).Assembly);
                     resourceMan = temp;
                 }

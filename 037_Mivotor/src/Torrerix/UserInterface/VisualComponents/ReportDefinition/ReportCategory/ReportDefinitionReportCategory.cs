@@ -1,14 +1,14 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportCategory
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportCategory
 {
     using System;
 
-    using Mivotor.Torrerix.Evaluation.ReportCategories.DataItem;
-    using Mivotor.Torrerix.Help;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem;
+    using Mivotor.Chromeleon.Help;
     using Mivotor.Common.ReportFormula;
     using Mivotor.Common.ReportFormula.Categories;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
-    using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-    using Mivotor.Torrerix.Evaluation.ReportCategories.VersionInfo;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo;
 
     /// <summary>
     /// Singleton category describing the report-definition variables that formulas can reference

@@ -1,15 +1,15 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportCategory
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportCategory
 {
     using System;
     using System.Globalization;
 
-    using Mivotor.Torrerix.Data;
-    using Mivotor.Torrerix.Evaluation.ReportCategories.DataItem;
+    using Mivotor.Chromeleon.Data;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem;
     using Mivotor.Common.ReportFormula;
     using Mivotor.Common.ReportFormula.Categories;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
-    using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-    using Mivotor.Torrerix.Evaluation.ReportCategories.VersionInfo;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo;
 
     public class ReportDefinitionReportObject : DataItemReportObject
     {

@@ -4,19 +4,18 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
-using Mivotor.Torrerix.CommonControls.FormulaManager;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Utilities;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.InjectionQuery;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportContext;
+using Mivotor.Chromeleon.CommonControls.FormulaManager;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
@@ -24,7 +23,7 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {
     [CmDataContract]
     internal class ReportFormulaObject : CellObject, IReportFormulaObject, ICellObject, ISheetObject,
@@ -263,7 +262,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
 
         protected override string LocalizedObjectType
         {
-            get { return Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties.Resources.ReportFormula_DisplayName; }
+            get { return Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources.ReportFormula_DisplayName; }
         }
 
         public override IDataPresentationEnvironment Environment

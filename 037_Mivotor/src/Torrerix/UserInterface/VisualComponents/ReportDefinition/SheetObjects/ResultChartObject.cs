@@ -1,12 +1,10 @@
 using System;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.InjectionResultCharting;
-using Mivotor.Torrerix.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {
     /// <summary>
     /// Serialized through the CmData serializer; Clone relies on that round trip, so every member

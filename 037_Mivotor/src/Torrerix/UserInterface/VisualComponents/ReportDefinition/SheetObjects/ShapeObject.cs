@@ -4,12 +4,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {
     [CmDataContract]
     internal class ShapeObject : GraphicalObject, IShapeObject, IGraphicalObject, ISheetObject, IChangeCommandTarget

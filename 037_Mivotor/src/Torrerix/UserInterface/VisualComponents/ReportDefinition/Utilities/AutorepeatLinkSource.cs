@@ -1,13 +1,13 @@
 using System;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 
 using Mivotor.Common.Controls;
 
-using Grouping = Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+using Grouping = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities
 {
     /// <summary>
     /// Link source for autorepeat grouping. Each instance gets a new GUID id, so two instances

@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Tools;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Document;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.ReportFormula;
 using Formula1 = Mivotor.Common.ReportFormula;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities
 {
     /// <summary>
     /// This class provides helper methods to create batch export tasks

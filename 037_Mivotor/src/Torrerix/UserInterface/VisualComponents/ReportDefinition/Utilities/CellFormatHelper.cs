@@ -4,9 +4,9 @@ using System.Drawing;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities
 {
     /// <summary>
     /// UserInterface helper class for caching and restoring formattings.
