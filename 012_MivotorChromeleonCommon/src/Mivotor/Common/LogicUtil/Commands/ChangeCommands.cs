@@ -20,40 +20,40 @@ namespace Mivotor.Common.LogicUtil.Commands
     /// <summary>
     /// A change command carrying the value it sets and the value that undoes it.
     /// </summary>
-    public class ChangeCommand<T> : IInverseChangeCommand
+    public class ChangeCommand<T> : ChangeCommand<T, T>, IInverseChangeCommand
     {
         public ChangeCommand(ChangeCommandType commandType, string commandId, string undoCommandId, string description, string undoDescription, T value, T undoValue)
-            : this(commandId, undoCommandId, description, undoDescription, value, undoValue)
+            : base(commandType, commandId, undoCommandId, description, undoDescription, value, undoValue)
         {
-            CommandType = commandType;
         }
 
         public ChangeCommand(string commandId, string undoCommandId, string description, string undoDescription, T value, T undoValue)
+            : base(commandId, undoCommandId, description, undoDescription, value, undoValue)
         {
-            CommandId = commandId;
-            UndoCommandId = undoCommandId;
-            Description = description;
-            UndoDescription = undoDescription;
-            Value = value;
-            UndoValue = undoValue;
         }
 
-        public string CommandId { get; private set; }
+        public string UndoCommandId
+        {
+            get { return InverseCommandId; }
+        }
 
-        public string UndoCommandId { get; private set; }
+        public string Description
+        {
+            get { return Name; }
+        }
 
-        public string Description { get; private set; }
+        public string UndoDescription
+        {
+            get { return InverseName; }
+        }
 
-        public string UndoDescription { get; private set; }
-
-        public T Value { get; private set; }
-
-        public T UndoValue { get; private set; }
-
-        public ChangeCommandType CommandType { get; private set; }
+        public T UndoValue
+        {
+            get { return InverseValue; }
+        }
 
         /// <summary>The command that undoes this one: ids, descriptions and values swapped.</summary>
-        public IChangeCommand CreateInverse()
+        protected override ChangeCommand<T, T> CreateInverseCommand()
         {
             return new ChangeCommand<T>(CommandType, UndoCommandId, CommandId, UndoDescription, Description, UndoValue, Value);
         }

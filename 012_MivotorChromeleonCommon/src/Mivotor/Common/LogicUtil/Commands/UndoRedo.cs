@@ -19,6 +19,21 @@ namespace Mivotor.Common.LogicUtil.Commands
     /// </summary>
     public class ChangeCommand<TValue, TInverseValue> : IInverseChangeCommand
     {
+        public ChangeCommand(ChangeCommandType commandType, string commandId, string inverseCommandId, string name, string inverseName, TValue value, TInverseValue inverseValue)
+            : this(commandId, inverseCommandId, name, inverseName, value, inverseValue)
+        {
+            CommandType = commandType;
+        }
+
+        /// <summary>A command made as the inverse of <paramref name="inverseCommand"/>: its own inverse is that command.</summary>
+        protected internal ChangeCommand(string commandId, string inverseCommandId, string name, string inverseName, TValue value, TInverseValue inverseValue, ChangeCommand<TInverseValue, TValue> inverseCommand)
+            : this(commandId, inverseCommandId, name, inverseName, value, inverseValue)
+        {
+            m_InverseCommand = inverseCommand;
+            if (inverseCommand != null)
+                CommandType = inverseCommand.CommandType;
+        }
+
         public ChangeCommand(string commandId, string inverseCommandId, string name, string inverseName, TValue value, TInverseValue inverseValue)
         {
             CommandId = commandId;
@@ -41,6 +56,10 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         public TInverseValue InverseValue { get; private set; }
 
+        public ChangeCommandType CommandType { get; private set; }
+
+        private readonly ChangeCommand<TInverseValue, TValue> m_InverseCommand;
+
         string IChangeCommand.UndoCommandId
         {
             get { return InverseCommandId; }
@@ -56,13 +75,12 @@ namespace Mivotor.Common.LogicUtil.Commands
             get { return InverseName; }
         }
 
-        /// <summary>The command that undoes this one (values swapped, so both types must be the same or the derived class says how).</summary>
-        protected virtual ChangeCommand<TValue, TInverseValue> CreateInverseCommand()
+        /// <summary>The command that undoes this one: ids, names and values swapped (the command this one was made as the inverse of, if any).</summary>
+        protected virtual ChangeCommand<TInverseValue, TValue> CreateInverseCommand()
         {
-            if (typeof(TValue) != typeof(TInverseValue))
-                throw new NotSupportedException("The inverse of a command with values of two types is made by its class.");
-            return new ChangeCommand<TValue, TInverseValue>(InverseCommandId, CommandId, InverseName, Name,
-                (TValue)(object)InverseValue, (TInverseValue)(object)Value);
+            if (m_InverseCommand != null)
+                return m_InverseCommand;
+            return new ChangeCommand<TInverseValue, TValue>(InverseCommandId, CommandId, InverseName, Name, InverseValue, Value, this);
         }
 
         public IChangeCommand CreateInverse()

@@ -931,7 +931,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         /// <summary>
         /// IReportObject implementation that forwards the request to its corresponding parent.
         /// </summary>
-        public Common.ReportFormula.IReportObject CurrentReportContext
+        public Mivotor.Common.ReportFormula.IReportObject CurrentReportContext
         {
             get
             {

@@ -16,8 +16,6 @@ using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using ExcelDataWriter = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Model.ExcelDataWriter;
-using ResourcesKeys = Mivotor.Chromeleon.CommonControls.Properties.Resources;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

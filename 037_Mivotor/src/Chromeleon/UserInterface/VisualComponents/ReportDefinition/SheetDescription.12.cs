@@ -114,7 +114,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         private void PaintFormat( IChangeCommand command )
         {
             CellRangeChangeCommand<CellRangeContent> commandValue = command as CellRangeChangeCommand<CellRangeContent>;
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             Renderer.CellRenderer.Selection = selection;
             CellRange selectionBeforePositionChange = selection;
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         private void UndoPaintFormat( IChangeCommand command )
         {
             CellRangeChangeCommand<CellRangeContent> commandValue = command as CellRangeChangeCommand<CellRangeContent>;
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             Renderer.CellRenderer.Selection = selection;
             if( commandValue.Value != null )
@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             // time, so in that case only the inserted objects are removed.
             if( clearValue.RangeClearedEventArgs != null )
             {
-                Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+                Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
                 //before undoing we need to clear the range. Otherwise the contents saved before the undo 
                 //will alter the contents after undo - they would be in addition to contents before paste
@@ -207,7 +207,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             CellRangeChangeCommand<object> commandValue = command as CellRangeChangeCommand<object>;
             if( commandValue.Value is PasteOption )
             {
-                Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+                Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
                 PasteOption pasteOption = (PasteOption)commandValue.Value;
 
                 // A whole copied sheet replaces this sheet, so formulas are announced as changed
@@ -220,7 +220,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     // is announced.
                     if( (Renderer.LastColumn >= 0) && (Renderer.LastRow >= 0) )
                     {
-                        NotifySpreadsheetFormulasChanged( new Common.Controls.CellRange( Renderer.CellRenderer.MinimumColumn, Renderer.CellRenderer.MinimumRow, Renderer.LastColumn, Renderer.LastRow ) );
+                        NotifySpreadsheetFormulasChanged( new Mivotor.Common.Controls.CellRange( Renderer.CellRenderer.MinimumColumn, Renderer.CellRenderer.MinimumRow, Renderer.LastColumn, Renderer.LastRow ) );
                     }
                 }
                 else if( pasteOption == PasteOption.Formats ||
@@ -458,7 +458,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             CellRangeChangeCommand<RangeMovedEventArgs> commandValue = command as CellRangeChangeCommand<RangeMovedEventArgs>;
 
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             // Example: recorded top 10 and current selection top 7 give rows 3, so the start range
             // is shifted up by 3.
@@ -515,7 +515,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             CellRangeChangeCommand<RangeFilledEventArgs> commandValue = command as CellRangeChangeCommand<RangeFilledEventArgs>;
 
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
             if( commandValue.Value.ContentBeforeEndOfOperation != null )
             {
                 CellRangeContent oldCellRangeContent = Renderer.CellRenderer.SaveCellContents( selection,
@@ -556,7 +556,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             CellRangeChangeCommand<string> commandValue = command as CellRangeChangeCommand<string>;
 
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             var oldFormulaInfo = Renderer.GetFormula( selection.Top, selection.Left );
 
@@ -612,7 +612,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             // Rows use the adjusted current selection, unlike columns, because report table rows
             // above can shift row positions.
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             if( Renderer.HideRows( selection.Top, selection.Height ) )
             {
@@ -625,7 +625,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             SimpleCellRangeChangeCommand commandValue = command as SimpleCellRangeChangeCommand;
 
-            Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
+            Mivotor.Common.Controls.CellRange selection = GetCurrentSelectionFromCommand( commandValue );
 
             if( Renderer.UnhideRows( selection.Top, selection.Height ) )
             {

@@ -14,6 +14,7 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using Mivotor.Common.Utilities.Memoization;
+using ReportFormulaInfo = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.ReportFormulaInfo;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

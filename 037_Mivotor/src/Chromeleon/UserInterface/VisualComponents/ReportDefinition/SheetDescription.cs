@@ -12,14 +12,12 @@ using System.Drawing;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Common.Serialization;
-using RecalculationModes = Mivotor.Chromeleon.Common.Interface.ReportDefinition.ReportDefinitionCommon.RecalculationModes;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {
     /// <summary>
     /// The description of a spreadsheet in a <see cref="ReportDefinition"/>.
     /// </summary>
-    [CmDataContract(KnownTypes = "GetKnownTypes")]
     internal partial class SheetDescription : ISheetDescription, IChangeCommandTarget, ICM6Deserializable, ICloneable, ICmSerializable, IDisposable, IEnvironmentObject, ICmFormattedSerializable, IFormulaCheckObject, IFormulaSupportObject, Mivotor.Common.Controls.SpreadsheetControl.IRequiresSpreadsheetSerializationPreparation
     {
         private const int DefaultGraphicalObjectWidth = 4;

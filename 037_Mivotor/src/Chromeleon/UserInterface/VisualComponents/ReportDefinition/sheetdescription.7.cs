@@ -26,7 +26,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
 
-    using AutoRepeatFunctions = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.AutoRepeatFunctions;
     using Res = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources;
     using VerticalAlignment = System.Windows.Forms.VisualStyles.VerticalAlignment;
 

@@ -14,6 +14,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
+    using ReportFormulaInfo = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.ReportFormulaInfo;
 
     /// <summary>
     /// Represents a sheet description

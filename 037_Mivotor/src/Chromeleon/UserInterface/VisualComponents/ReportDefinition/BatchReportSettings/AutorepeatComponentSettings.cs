@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Xml;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;

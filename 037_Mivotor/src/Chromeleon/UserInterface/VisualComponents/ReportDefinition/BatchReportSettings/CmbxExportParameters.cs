@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utiliti
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
-using ISheetDescription = Mivotor.Common.Controls.ISheetDescription;
 using System.Text;
 #endregion
 

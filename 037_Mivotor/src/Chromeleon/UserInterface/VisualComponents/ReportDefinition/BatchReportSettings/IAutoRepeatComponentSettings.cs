@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using Mivotor.Chromeleon.Data;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings

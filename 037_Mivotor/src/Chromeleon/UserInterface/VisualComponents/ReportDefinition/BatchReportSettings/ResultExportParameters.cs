@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utiliti
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
-using ISheetDescription = Mivotor.Common.Controls.ISheetDescription;
 #endregion
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings

@@ -48,6 +48,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("AutoRepeatAreaDescription_NumberOfLinesToInsert", resourceCulture); }
         }
 
+        internal static string AutoRepeatChannelSettings_RepeatType {
+            get { return ResourceManager.GetString("AutoRepeatChannelSettings_RepeatType", resourceCulture); }
+        }
+
+        internal static string AutoRepeatChannelSettings_SelectedChannels {
+            get { return ResourceManager.GetString("AutoRepeatChannelSettings_SelectedChannels", resourceCulture); }
+        }
+
+        internal static string AutoRepeatChannelSettings_SelectedDetectors {
+            get { return ResourceManager.GetString("AutoRepeatChannelSettings_SelectedDetectors", resourceCulture); }
+        }
+
         internal static string AutoRepeatComponentSettings_RepeatAllComponents {
             get { return ResourceManager.GetString("AutoRepeatComponentSettings_RepeatAllComponents", resourceCulture); }
         }

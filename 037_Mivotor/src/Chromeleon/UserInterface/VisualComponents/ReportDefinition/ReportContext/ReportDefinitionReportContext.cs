@@ -35,7 +35,6 @@ using Mivotor.Common.ReportFormula.Categories;
 using ChannelHelpers = Mivotor.Chromeleon.Functionality.DataItemUtilities.ChannelHelpers;
 using PeakSearch = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration.PeakSearch;
 using Resources = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources;
-using ReportEvaluationEnvironment = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ReportEvaluationEnvironment;
 using ReportMode = Mivotor.Chromeleon.Evaluation.ReportCategories.General.GeneralReportObject.ReportMode;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext

@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
         }
         #endregion implementing DataPresentation.Frame.Presentation.IPrinterLayoutPesentationObject
 
-        #region implementing Common.LogicUtil.Command.IChangeCommandTarget
+        #region implementing Mivotor.Common.LogicUtil.Command.IChangeCommandTarget
 
         /// <summary>
         /// Determines if the specified command can be executed.
@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
 
             return queryStatus;
         }
-        #endregion implementing Common.LogicUtil.Command.IChangeCommandTarget
+        #endregion implementing Mivotor.Common.LogicUtil.Command.IChangeCommandTarget
 
         /// <summary>
         /// Writes the presentation to the specified target.

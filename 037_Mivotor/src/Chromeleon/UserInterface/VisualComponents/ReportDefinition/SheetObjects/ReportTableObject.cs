@@ -21,7 +21,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Propert
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {
     [CmDataContract]
-    class ReportTableObject : CellObject, IReportTableObject
+    class ReportTableObject : CellObject, IReportTableObject, IFormulaSupportObject, IRequiresSpreadsheetSerializationPreparation
     {
         #region Construction and Finalization
 

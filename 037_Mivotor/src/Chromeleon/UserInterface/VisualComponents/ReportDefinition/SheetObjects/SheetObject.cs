@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
     /// registration, link wrappers and disposal state.
     /// </summary>
     [CmDataContract]
-    internal abstract class SheetObject : ISheetObject
+    internal abstract class SheetObject : ISheetObject, IParentAssignable, IDisposable, IEnvironmentSettingObject, ICmSerializable
     {
         /// <summary>
         /// Only the id is a data member; the undo/redo id goes through ReadFrom/WriteTo.
