@@ -243,7 +243,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         return;
       }
 
-      INjAInjectionTypeCondition injectionTypeCondition = condition.InjectionTypeCondition;
+      InjectionTypeCondition injectionTypeCondition = condition.InjectionTypeCondition;
       if (injectionTypeCondition.InjectionTypes != InjectionTypes.None)
       {
         target.WriteProperty(Resources.ExportParameters_InjectionCondition_DisplayName,
@@ -251,14 +251,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         return;
       }
 
-      INjAExtendedInjectionTypeCondition extendedInjectionTypeCondition = condition.ExtendedInjectionTypeCondition;
-      if (extendedInjectionTypeCondition.ExtendedCondition != ExtendedQueryType.None)
+      ExtendedInjectionTypeCondition extendedInjectionTypeCondition = condition.ExtendedInjectionTypeCondition;
+      if (extendedInjectionTypeCondition.ExtendedCondition != ExtendedCondition.None)
       {
         target.WriteProperty(Resources.ExportParameters_InjectionCondition_DisplayName, extendedInjectionTypeCondition.WriteExtendedInjectionTypes());
         return;
       }
 
-      IInjectionQueryCondition injectionQueryCondition = condition.InjectionQueryCondition;
+      InjectionQueryCondition injectionQueryCondition = condition.InjectionQueryCondition;
       // An enabled query with no query object is written as an empty string.
       if (injectionQueryCondition.Enabled)
       {

@@ -25,6 +25,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         /// <summary>
         /// Unknown enum value, to be used as return value for "impossible" enum-result
         /// </summary>
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        /// <summary>
+        /// One export of all injections together (a summary); every sheet is exported.
+        /// </summary>
+        [ResourceDescription("ExecutionMode_Summary", typeof(Resources))]
+        Summary = 3
     }
 }

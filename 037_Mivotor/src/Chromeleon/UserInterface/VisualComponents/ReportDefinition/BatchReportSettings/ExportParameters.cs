@@ -202,13 +202,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                     Resources.ExportParameters_InjectionCondition_DisplayName,
                     Resources.SheetSetupCondition_EachInjection_DisplayName);
             }
-            else if (condition.InjectionTypeCondition.InjectionTypes != InjectionTypeConditionEnum.None)
+            else if (condition.InjectionTypeCondition.InjectionTypes != InjectionTypes.None)
             {
                 target.WriteProperty(
                     Resources.ExportParameters_InjectionCondition_DisplayName,
                     condition.InjectionTypeCondition.WriteInjectionTypes());
             }
-            else if (condition.ExtendedInjectionTypeCondition.ExtendedCondition != ExtendedInjectionTypeConditionEnum.None)
+            else if (condition.ExtendedInjectionTypeCondition.ExtendedCondition != ExtendedCondition.None)
             {
                 target.WriteProperty(
                     Resources.ExportParameters_InjectionCondition_DisplayName,

@@ -108,8 +108,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("AutoRepeatInjectionSettings_IncludeUnspiked", resourceCulture); }
         }
 
+        internal static string AutoRepeatInjectionSettings_IncludeValidation {
+            get { return ResourceManager.GetString("AutoRepeatInjectionSettings_IncludeValidation", resourceCulture); }
+        }
+
         internal static string AutoRepeatInjectionSettings_LimitNumberOfRepeats {
             get { return ResourceManager.GetString("AutoRepeatInjectionSettings_LimitNumberOfRepeats", resourceCulture); }
+        }
+
+        internal static string AutoRepeatInjectionSettings_MaximumNumberOfRepeats {
+            get { return ResourceManager.GetString("AutoRepeatInjectionSettings_MaximumNumberOfRepeats", resourceCulture); }
         }
 
         internal static string AutoRepeatInjectionSettings_OnlyIncludeInjectionsMatchingConditions {
@@ -200,6 +208,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("ERR_RENDER_PLOT", resourceCulture); }
         }
 
+        internal static string ERR_UNKNOWN_REPORTDEFINITION_VAR {
+            get { return ResourceManager.GetString("ERR_UNKNOWN_REPORTDEFINITION_VAR", resourceCulture); }
+        }
+
         internal static string ERR_VALUE_TOO_SMALL {
             get { return ResourceManager.GetString("ERR_VALUE_TOO_SMALL", resourceCulture); }
         }
@@ -212,6 +224,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("ErrorInsertCells", resourceCulture); }
         }
 
+        internal static string ExcelFormula {
+            get { return ResourceManager.GetString("ExcelFormula", resourceCulture); }
+        }
+
+        internal static string ExecutionMode_CurrentInjection {
+            get { return ResourceManager.GetString("ExecutionMode_CurrentInjection", resourceCulture); }
+        }
+
+        internal static string ExecutionMode_CurrentSequence {
+            get { return ResourceManager.GetString("ExecutionMode_CurrentSequence", resourceCulture); }
+        }
+
+        internal static string ExecutionMode_Summary {
+            get { return ResourceManager.GetString("ExecutionMode_Summary", resourceCulture); }
+        }
+
         internal static string ExportParameters_FileNameFormula_DisplayName {
             get { return ResourceManager.GetString("ExportParameters_FileNameFormula_DisplayName", resourceCulture); }
         }
@@ -220,12 +248,68 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("ExportParameters_InjectionCondition_DisplayName", resourceCulture); }
         }
 
+        internal static string ExportSettings_Format_AnDI {
+            get { return ResourceManager.GetString("ExportSettings_Format_AnDI", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_Cmbx {
+            get { return ResourceManager.GetString("ExportSettings_Format_Cmbx", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_Excel {
+            get { return ResourceManager.GetString("ExportSettings_Format_Excel", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_ExternalProgram {
+            get { return ResourceManager.GetString("ExportSettings_Format_ExternalProgram", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_GAML {
+            get { return ResourceManager.GetString("ExportSettings_Format_GAML", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_PDF {
+            get { return ResourceManager.GetString("ExportSettings_Format_PDF", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_Raw {
+            get { return ResourceManager.GetString("ExportSettings_Format_Raw", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_RawDataText {
+            get { return ResourceManager.GetString("ExportSettings_Format_RawDataText", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Format_Text {
+            get { return ResourceManager.GetString("ExportSettings_Format_Text", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Formats_DisplayName {
+            get { return ResourceManager.GetString("ExportSettings_Formats_DisplayName", resourceCulture); }
+        }
+
+        internal static string ExportSettings_Location_DisplayName {
+            get { return ResourceManager.GetString("ExportSettings_Location_DisplayName", resourceCulture); }
+        }
+
         internal static string ExternalLinkSourceNotificationMessage {
             get { return ResourceManager.GetString("ExternalLinkSourceNotificationMessage", resourceCulture); }
         }
 
         internal static string ExternalLinkTargetsNotificationMessage {
             get { return ResourceManager.GetString("ExternalLinkTargetsNotificationMessage", resourceCulture); }
+        }
+
+        internal static string ExternalProgramWaitMode_DoNotWaitForProgramTermination {
+            get { return ResourceManager.GetString("ExternalProgramWaitMode_DoNotWaitForProgramTermination", resourceCulture); }
+        }
+
+        internal static string ExternalProgramWaitMode_WaitForProgramTermination {
+            get { return ResourceManager.GetString("ExternalProgramWaitMode_WaitForProgramTermination", resourceCulture); }
+        }
+
+        internal static string ExternalProgramWaitMode_WaitSpecifiedTime {
+            get { return ResourceManager.GetString("ExternalProgramWaitMode_WaitSpecifiedTime", resourceCulture); }
         }
 
         internal static string FillRangeCommandName {
@@ -272,6 +356,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("MoveObjectCommandName", resourceCulture); }
         }
 
+        internal static string MoveObjectsCommandValue {
+            get { return ResourceManager.GetString("MoveObjectsCommandValue", resourceCulture); }
+        }
+
         internal static string MoveRangeCommandName {
             get { return ResourceManager.GetString("MoveRangeCommandName", resourceCulture); }
         }
@@ -300,8 +388,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("PDFResultExportParameters_UseCompression_DisplayName", resourceCulture); }
         }
 
+        internal static string PlotTypeIsNotSupported {
+            get { return ResourceManager.GetString("PlotTypeIsNotSupported", resourceCulture); }
+        }
+
         internal static string PrintSettings_CreateElectronicReport {
             get { return ResourceManager.GetString("PrintSettings_CreateElectronicReport", resourceCulture); }
+        }
+
+        internal static string PrintSettings_PrintSheetSetups_DisplayName {
+            get { return ResourceManager.GetString("PrintSettings_PrintSheetSetups_DisplayName", resourceCulture); }
         }
 
         internal static string PrintSettings_PrinterSettings_DisplayName {
@@ -352,6 +448,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("ReportFormulaObject_Formula_DisplayName", resourceCulture); }
         }
 
+        internal static string ReportFormulaObject_SignatureVariableValue {
+            get { return ResourceManager.GetString("ReportFormulaObject_SignatureVariableValue", resourceCulture); }
+        }
+
         internal static string ReportFormula_DisplayName {
             get { return ResourceManager.GetString("ReportFormula_DisplayName", resourceCulture); }
         }
@@ -360,8 +460,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("ResizeObjectCommandName", resourceCulture); }
         }
 
+        internal static string ResizeObjectsCommandValue {
+            get { return ResourceManager.GetString("ResizeObjectsCommandValue", resourceCulture); }
+        }
+
         internal static string ResultExportParameters_ExportSheetSetups_DisplayName {
             get { return ResourceManager.GetString("ResultExportParameters_ExportSheetSetups_DisplayName", resourceCulture); }
+        }
+
+        internal static string SetupCollection_UnknownSetupName {
+            get { return ResourceManager.GetString("SetupCollection_UnknownSetupName", resourceCulture); }
+        }
+
+        internal static string SheetDescriptionCollection_UnknownSheet {
+            get { return ResourceManager.GetString("SheetDescriptionCollection_UnknownSheet", resourceCulture); }
         }
 
         internal static string SheetDescription_AutorepeatArea_DisplayName {
@@ -418,6 +530,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
 
         internal static string SheetObject_InvalidRendererAssignment {
             get { return ResourceManager.GetString("SheetObject_InvalidRendererAssignment", resourceCulture); }
+        }
+
+        internal static string SheetSetupCondition_EachInjection_DisplayName {
+            get { return ResourceManager.GetString("SheetSetupCondition_EachInjection_DisplayName", resourceCulture); }
         }
 
         internal static string SheetSetup_Condition_DisplayName {
