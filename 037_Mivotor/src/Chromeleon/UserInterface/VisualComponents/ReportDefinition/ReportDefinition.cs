@@ -1970,7 +1970,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             var cic = LinkSettingsCommands.CreateChangeLinkSourceCommand(targetLinkedSourceInfo.LinkSourceType,
                                                                     targetObject.LinkTargetObject.LinkSettingsCollection[targetLinkedSourceInfo.LinkSourceType].LinkedSourceId,
                                                                     targetLinkedSourceInfo.LinkedSourceId);
-                            if (targetObject.MayExecute(cic) == MayExecuteResult.MayExecutesNow)
+                            if (targetObject.MayExecute(cic) == MayExecuteResult.OK)
                             {
                                 targetObject.Execute(cic);
                             }
@@ -1987,8 +1987,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         /// </summary>
         /// <param name="command">The command.</param>
         /// <returns>
-        /// 	<see cref="MayExecuteResult.MayNotExecute"/> if the instance knows that the command will not be executed.
-        /// 	<see cref="MayExecuteResult.MayExecutesNow"/> if the instance knows that the command will be executed.
+        /// 	<see cref="MayExecuteResult.ShowDisabled"/> if the instance knows that the command will not be executed.
+        /// 	<see cref="MayExecuteResult.OK"/> if the instance knows that the command will be executed.
         /// 	Otherwise <see cref="MayExecuteResult.Unknown"/>.
         /// </returns>
         public MayExecuteResult MayExecute(IChangeCommand command)
@@ -2005,7 +2005,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             //ReSharper disable HardCodedStringLiteral
             if (command.CommandId != "SheetCopy" && Environment != null && DataItem != null && Environment.IsReadOnly(DataItem))
             {
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             if (Renderer != null && Renderer.NumberOfSelectedSheets > 1)
             {
@@ -2014,7 +2014,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     || command.CommandId.StartsWith("ViewOptions", StringComparison.Ordinal) || command.CommandId.StartsWith("AutorepeatArea", StringComparison.Ordinal) 
                     || command.CommandId.StartsWith("Sheet", StringComparison.Ordinal) || command.CommandId == "ReportDefinitionMoveSheet")
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
   
@@ -2022,7 +2022,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 if (CurrentSheet == null)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
                 if (command.CommandId.Equals("SheetInsertChart"))
@@ -2049,19 +2049,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     foreach (ISheetDescription item in SheetCollection)
                     {
-                        if (item.MayExecute(new SimpleChangeCommand("PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup")) != MayExecuteResult.MayExecutesNow)
+                        if (item.MayExecute(new SimpleChangeCommand("PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup")) != MayExecuteResult.OK)
                         {
-                            return MayExecuteResult.MayNotExecute;
+                            return MayExecuteResult.ShowDisabled;
                         }
                     }
                     //all sheets may execute the page setup now.
-                    return MayExecuteResult.MayExecutesNow;
+                    return MayExecuteResult.OK;
                 }
                 if (CurrentSheet != null)
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             if (command.CommandId.StartsWith("ViewOptions", StringComparison.Ordinal))
             {
@@ -2069,7 +2069,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
 
             }
             if (command.CommandId.StartsWith("AutorepeatArea", StringComparison.Ordinal))
@@ -2078,45 +2078,45 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (command.CommandId.Equals("ReportDefinitionInsertSheet", StringComparison.Ordinal))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             if (command.CommandId.Equals("ReportDefinitionRemoveSheet", StringComparison.Ordinal))
             {
                 if (CurrentSheet.Protected)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
                     if (SelectedSheets.Count > 0 && SheetCollection.Count > SelectedSheets.Count)
                     {
-                        return MayExecuteResult.MayExecutesNow;
+                        return MayExecuteResult.OK;
                     }
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
             if (command.CommandId.Equals("ReportDefinitionMoveSheet", StringComparison.Ordinal))
             {
                 if (CurrentSheet.Protected)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
                     if (SheetCollection.Count > 1 && SelectedSheets.Count > 0)
                     {
-                        return MayExecuteResult.MayExecutesNow;
+                        return MayExecuteResult.OK;
                     }
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
             if (command.CommandId.Equals("PrintSettingsUpdatePrintSettings"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             if (command.CommandId.Equals("ExportSettingsUpdateExportSettings"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("ReportDefinitionChangeCurrentSheet"))
@@ -2124,27 +2124,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var changeCommand = command as ChangeCommand<String>;
                 if (!SheetCollection.ContainsKey(changeCommand.Value))
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ReportDefinitionUpdateExternalReferences"))
             {
                 if (!AutoUpdateExternalReferences && UpdateExternalReferencesNeeded && CurrentSheet.HasExternalReferences)
                 {
-                    return MayExecuteResult.MayExecutesNow;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
 
             }
             else if (command.CommandId.Equals("ReportDefinitionChangeAutoUpdateExternalReferences"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ReportDefinitionShowFormulas"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ChangeLinkedSourceIdOfSheetObject"))
             {
@@ -2161,14 +2161,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         IChangeCommand inverseChangeCommand = LinkSettingsCommands.CreateChangeLinkSourceCommand(targetLinkedSourceInfo.LinkSourceType,
                             targetObject.LinkTargetObject.LinkSettingsCollection[targetLinkedSourceInfo.LinkSourceType].LinkedSourceId,
                             targetLinkedSourceInfo.LinkedSourceId);
-                        if (targetObject.MayExecute(inverseChangeCommand) == MayExecuteResult.MayExecutesNow)
+                        if (targetObject.MayExecute(inverseChangeCommand) == MayExecuteResult.OK)
                         {
                             //At least one target object may change its link settings.
-                            return MayExecuteResult.MayExecutesNow;
+                            return MayExecuteResult.OK;
                         }
                     }
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             //ReSharper restore HardCodedStringLiteral
             return MayExecuteResult.Unknown;

@@ -11,7 +11,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
     /// <summary>
     /// this class describes a sheet containing report element
     /// </summary>
-    internal partial class SheetDescription : ISheetDescription, IChangeCommandTarget, Cm6Legacy.ICM6Deserializable, ICloneable, ICmSerializable, IDisposable, BatchReportSettings.IEnvironmentObject, ICmFormattedSerializable, IFormulaCheckObject, IFormulaSupportObject, IRequiresSpreadsheetSerializationPreparation
+    internal partial class SheetDescription : ISheetDescription, IChangeCommandTarget, Mivotor.Common.Serialization.Cm6Legacy.ICM6Deserializable, ICloneable, ICmSerializable, IDisposable, BatchReportSettings.IEnvironmentObject, ICmFormattedSerializable, IFormulaCheckObject, IFormulaSupportObject, IRequiresSpreadsheetSerializationPreparation
     {
         /// <summary>
         /// Returns true when the command may run; an unprotected sheet allows every command.

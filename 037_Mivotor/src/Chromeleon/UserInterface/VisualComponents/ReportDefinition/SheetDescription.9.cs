@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             // Insertion only needs some selection to target; the exact placement is decided when
             // the command runs.
             if (command.CommandId.Equals("SheetTryInsert")) {
-                return GetCurrentSelectionFromCommand(command) != null ? MayExecuteResult.Maybe : MayExecuteResult.No; 
+                return GetCurrentSelectionFromCommand(command) != null ? MayExecuteResult.OK : MayExecuteResult.No; 
             }
 
             // MayExecute() of InsertImageCommand is called twice:
@@ -73,13 +73,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 CellRangeChangeCommand<object> crcc = command as CellRangeChangeCommand<object>;
                 if (crcc != null) {
                     SheetObjectCommandValue sheetObjectCommandValue = crcc.Value as SheetObjectCommandValue;
-                    if (sheetObjectCommandValue != null) { return MayExecuteResult.Maybe; }
+                    if (sheetObjectCommandValue != null) { return MayExecuteResult.OK; }
                 }
                 // Second call: the target must be a cell block, not whole rows or columns, because
                 // an image is placed within a bounded area.
                 CellRange cellRange = this.GetCurrentSelectionFromCommand(command);
                 if (cellRange != null && !this.IsRowSelected(cellRange) && !this.IsColumnSelected(cellRange)) {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 } else {
                     return MayExecuteResult.No;
                 }
@@ -92,14 +92,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 CellRangeChangeCommand<object> crcc = command as CellRangeChangeCommand<object>;
                 if (crcc != null) {
                     SheetObjectCommandValue sheetObjectCommandValue = crcc.Value as SheetObjectCommandValue;
-                    if (sheetObjectCommandValue != null) { return MayExecuteResult.Maybe; }
+                    if (sheetObjectCommandValue != null) { return MayExecuteResult.OK; }
                 }
                 // Whole row or column selections give no bounded area to place a shape in, so they
                 // are refused.
                 CellRange cellRange = this.GetCurrentSelectionFromCommand(command);
                 if (cellRange != null && !this.IsRowSelected(cellRange) && !this.IsColumnSelected(cellRange))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -116,14 +116,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 if (crcc != null)
                 {
                     SheetObjectCommandValue sheetObjectCommandValue = crcc.Value as SheetObjectCommandValue;
-                    if (sheetObjectCommandValue != null) { return MayExecuteResult.Maybe; }
+                    if (sheetObjectCommandValue != null) { return MayExecuteResult.OK; }
                 }
                 // A plot needs a bounded cell block, so whole row or column selections are
                 // refused.
                 CellRange cellRange = this.GetCurrentSelectionFromCommand(command);
                 if (cellRange != null && !this.IsRowSelected(cellRange) && !this.IsColumnSelected(cellRange))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 MayExecuteResult mayExecuteResult = MayInsertCellObject(true, this.GetCurrentSelectionFromCommand(command));
                 if (mayExecuteResult == MayExecuteResult.No) { return mayExecuteResult; }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetInsertReportTableObject"))
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 MayExecuteResult mayExecuteResult = MayInsertCellObject(true, this.GetCurrentSelectionFromCommand(command));
                 if (mayExecuteResult == MayExecuteResult.No) { return mayExecuteResult; }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetInsertReportFormula"))
@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 CellRange cellRange = this.GetCurrentSelectionFromCommand(command);
                 if (cellRange != null && !this.IsRowSelected(cellRange) && !this.IsColumnSelected(cellRange))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 // collection, so a stale or foreign id gives No.
                 if (this.SheetObjectCollection.Contains(sheetObjectCommandValue.ObjectId))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var sheetObjectCommandValue = cellRangeChangeCommand.Value as SheetObjectCommandValue;
                 if (this.SheetObjectCollection.Contains(sheetObjectCommandValue.ObjectId))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var sheetObjectCommandValue = cellRangeChangeCommand.Value as SheetObjectCommandValue;
                 if (this.SheetObjectCollection.Contains(sheetObjectCommandValue.ObjectId))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var sheetObjectCommandValue = cellRangeChangeCommand.Value as SheetObjectCommandValue;
                 if (this.SheetObjectCollection.Contains(sheetObjectCommandValue.ObjectId))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -246,7 +246,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var sheetObjectCommandValue = cellRangeChangeCommand.Value as SheetObjectCommandValue;
                 if (this.SheetObjectCollection.Contains(sheetObjectCommandValue.ObjectId))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -266,7 +266,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     return MayExecuteResult.No;
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             // Column commands are refused only when whole rows are selected; a plain cell block or
@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
                 if (!this.IsRowSelected(cellRange))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
 
                 return MayExecuteResult.No;
@@ -297,12 +297,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("SheetUndoRemoveRows") || command.CommandId.Equals("SheetUndoRemoveColumns"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetSetSelection"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetRowHeight") || command.CommandId.Equals("SheetAutoFitRowHeight"))
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     return MayExecuteResult.No;
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetColumnWidth") || command.CommandId.Equals("SheetDefaultColumnWidth")
@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     return MayExecuteResult.No;
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetSort"))
@@ -352,7 +352,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     }
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetClear"))
@@ -387,17 +387,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     }
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetUndoClear"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetRemoveGraphicalObject") || command.CommandId.Equals("SheetUndoRemoveGraphicalObject"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetRenameSheet"))
@@ -411,7 +411,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     {
                         return MayExecuteResult.No;
                     }
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 string errorMessage;
                 // With a name given, the renderer validates it; an invalid name turns the command
@@ -422,7 +422,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 }
                 else
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
             }
 
@@ -430,7 +430,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 if (GetCurrentSelectionFromCommand(command) != null)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -440,22 +440,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("SheetChangeCellValue"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetMoveRange"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetFillRange"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetReplace"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetCopy"))
@@ -467,7 +467,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return MayExecuteResult.No;
                 }
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetCut"))
@@ -498,7 +498,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     }
                 }
 
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetPaste"))
@@ -511,7 +511,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     if (IsWholeSheetSelected(range))
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                 }
 
@@ -523,7 +523,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
                 // Without a PasteOption no option rules apply, so plain paste is left to the
                 // command.
-                if (!(commandObject.Value is PasteOption)) { return MayExecuteResult.Maybe; }
+                if (!(commandObject.Value is PasteOption)) { return MayExecuteResult.OK; }
 
                 foreach (ISheetObject sheetObject in this.SelectedSheetObjects)
                 {
@@ -536,7 +536,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 if (DataPresentationClipboardHelper.Instance.ContainsPlotData() ||
                     DataPresentationClipboardHelper.Instance.ContainsReportTableData())
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
 
                 // The cast is valid because the value was shown to be a PasteOption above.
@@ -549,7 +549,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     {
                         if (option == PasteOption.PastePicture)
                         {
-                            return MayExecuteResult.Maybe;
+                            return MayExecuteResult.OK;
                         }
                         else
                         {
@@ -566,7 +566,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             return MayExecuteResult.No;
                         }
 
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                 }
 
@@ -575,7 +575,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("SheetUndoPaste"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetPaintFormat") || command.CommandId.Equals("SheetUndoPaintFormat"))
@@ -589,7 +589,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 }
                 if (range != null)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 return MayExecuteResult.No;
             }
@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     if (this.GetCurrentSelectionFromCommand(command) != null)
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                     return MayExecuteResult.No;
                 }
@@ -611,7 +611,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     if (this.Renderer.PageSetup.PrintArea != null)
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                     return MayExecuteResult.No;
                 }
@@ -631,7 +631,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     // For removing/adding column breaks, cells must be in row 0
                     if (IsColumnSelected(cellRange) || cellRange.Top >= 1)
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                 }
 
@@ -643,11 +643,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 // Removing all breaks is offered only while any row or column break exists.
                 if (this.Renderer.PageSetup.RowPageBreaks.Count > 0)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 if (this.Renderer.PageSetup.ColumnPageBreaks.Count > 0)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 return MayExecuteResult.No;
             }
@@ -666,7 +666,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     }
                     if (this.IsRowSelected(cellRange) || this.IsColumnSelected(cellRange))
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                 }
                 else if (cellRangeChangeCommand.Value == false)
@@ -674,7 +674,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     // Clearing titles only makes sense when titles are set.
                     if (this.Renderer.PageSetup.PrintTitles != null)
                     {
-                        return MayExecuteResult.Maybe;
+                        return MayExecuteResult.OK;
                     }
                 }
                 
@@ -683,27 +683,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("PageLayoutMargins"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("PageLayoutOrientation"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("PageLayoutShowPageBreaks"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("PageLayoutPrintScaling"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("PageLayoutPrintGridlines") || command.CommandId.Equals("PageLayoutPrintHeadings"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             // Paper size is never offered from the sheet.
@@ -719,7 +719,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return MayExecuteResult.No;
                 }
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
 
             }
 
@@ -732,12 +732,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("ViewOptionsViewGridlines") || command.CommandId.Equals("ViewOptionsViewHeadings"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("ViewOptionsViewScaleFactor"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetHorizontalAlignmentOfGraphicalObjects")
@@ -750,7 +750,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 // hence two or more.
                 if (this.SelectedGraphicalObjects.Count >= 2) 
                 { 
-                    return MayExecuteResult.Maybe; 
+                    return MayExecuteResult.OK; 
                 }
                 else 
                 { 
@@ -765,7 +765,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var sheetObjectChangeCommand = command as SheetObjectChangeCommand<GraphicalObjectCellRange>;
                 if (this.SheetObjectCollection.Contains(sheetObjectChangeCommand.SheetObjectName))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -786,7 +786,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         return MayExecuteResult.No;
                     }
                 }
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetSelectGraphicalObject"))
@@ -794,7 +794,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var changeCommand = command as ChangeCommand<string>;
                 if (this.SheetObjectCollection.Contains(changeCommand.Value))
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
@@ -806,7 +806,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 if (GetCurrentSelectionFromCommand(command) != null)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 return MayExecuteResult.No;
             }
@@ -817,7 +817,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 if (GetCurrentSelectionFromCommand(command) != null)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
 
                 // Every path after a null selection ends in No, so this test does not change the
@@ -836,7 +836,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 
             if (command.CommandId.Equals("SheetProtection"))
             {
-                return MayExecuteResult.Maybe;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("SheetLockCell"))
@@ -844,7 +844,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 // Cell locking only matters on a protected sheet and needs a selection.
                 if (Protected && GetCurrentSelectionFromCommand(command) != null)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 return MayExecuteResult.No;
             }
@@ -856,14 +856,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 if (Protected && GetCurrentSelectionFromCommand(command) == null
                     && SelectedGraphicalObjects.Count > 0)
                 {
-                    return MayExecuteResult.Maybe;
+                    return MayExecuteResult.OK;
                 }
                 return MayExecuteResult.No;
             }
 
             // Undefined tells the caller this sheet has no rule for the command, which differs
             // from an explicit refusal.
-            return MayExecuteResult.Undefined;
+            return MayExecuteResult.Hide;
         }
     }
 }

@@ -577,7 +577,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             if (curSelection == null)
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             foreach (ISheetObject obj in this.SheetObjectCollection)
@@ -591,7 +591,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         {
                             if (!this.MayInsertCellObject(subRange, cellObject, insertReportTable))
                             {
-                                return MayExecuteResult.MayNot;
+                                return MayExecuteResult.ShowDisabled;
                             }
                         }
                     }
@@ -599,13 +599,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     {
                         if (!this.MayInsertCellObject(curSelection, cellObject, insertReportTable))
                         {
-                            return MayExecuteResult.MayNot;
+                            return MayExecuteResult.ShowDisabled;
                         }
                     }
                 }
             }
 
-            return MayExecuteResult.May;
+            return MayExecuteResult.OK;
         }
 
         /// <summary>
@@ -659,12 +659,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             if (curSelection == null)
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (IsColumnSelected(curSelection))
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             // For an insert, the rows checked are shifted up by one. For example, inserting at
@@ -697,10 +697,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             {
                                 if ((table as ICellObject).Range.Intersect(table2Check).Equals((table as ICellObject).Range))
                                 {
-                                    return MayExecuteResult.May;
+                                    return MayExecuteResult.OK;
                                 }
                                 else
-                                    return MayExecuteResult.MayNot;
+                                    return MayExecuteResult.ShowDisabled;
                             }
                         }
                     }
@@ -715,17 +715,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         {
                             if ((table as ICellObject).Range.Intersect(table2Check).Equals((table as ICellObject).Range))
                             {
-                                return MayExecuteResult.May;
+                                return MayExecuteResult.OK;
                             }
                             else
-                                return MayExecuteResult.MayNot;
+                                return MayExecuteResult.ShowDisabled;
                         }
                     }
                 }
             }
 
             // No report table touches the checked rows, so other cell objects do not block this.
-            return MayExecuteResult.May;
+            return MayExecuteResult.OK;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Com
                     command.CommandId == "Data_MoveUpChartSerie" ||
                     command.CommandId == "Data_RemoveChartSerie"
                     )
-                    return MayExecuteResult.NoDirectApplication;
+                    return MayExecuteResult.ShowDisabled;
             }
 
             return base.MayExecute(command);
@@ -49,8 +49,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Com
                 var mayExecute = target.MayExecute(command);
                 // If any single target refuses direct application, the whole command is dropped
                 // for all targets, even ones already accepted.
-                if (mayExecute == MayExecuteResult.NoDirectApplication) return;
-                if (mayExecute == MayExecuteResult.YesDirectApplication) applicableTargets.Add(target);
+                if (mayExecute == MayExecuteResult.ShowDisabled) return;
+                if (mayExecute == MayExecuteResult.OK) applicableTargets.Add(target);
 
             }
 
@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Com
 
             // The scope is named after the command and its inverse, so undo and redo show one
             // entry for all targets. Disposing the scope closes it even if a target throws.
-            using (var scope = new UndoRedoCommandScope(m_Environment.UndoRedo, command.Name, command.InverseCommand.Name))
+            using (var scope = new UndoRedoCommandScope(m_Environment.UndoRedo, command.Description, command.UndoDescription))
             {
                 foreach (var target in applicableTargets)
                 {

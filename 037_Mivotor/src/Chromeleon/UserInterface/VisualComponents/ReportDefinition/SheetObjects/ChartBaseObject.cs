@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
          PlotInterior plotInterior2 = new PlotInterior(new SolidBrushStyle(Color.Transparent), plotInterior.ChartInterior.Clone() as BrushStyle, PlotBorderStyle.None);
          IChangeCommand command = PlotStyleCommands.CreateChangePlotInteriorCommand(plotInterior, plotInterior2);
          // If the plot refuses the command, nothing is changed and the flag is never set.
-         if (Plot.MayExecute(command) == MayExecuteResult.CanExecute)
+         if (Plot.MayExecute(command) == MayExecuteResult.OK)
          {
             // The flag brackets the call. If Plot.Execute throws, the flag stays set and later
             // interior changes no longer reset Fill.

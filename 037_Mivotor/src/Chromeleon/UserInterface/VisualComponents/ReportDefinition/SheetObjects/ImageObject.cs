@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
          // so a null command returns InvalidArgument instead of throwing.
          if (Renderer == null)
          {
-            return MayExecuteResult.InvalidArgument;
+            return MayExecuteResult.Hide;
          }
          if (command == null)
          {
@@ -185,14 +185,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
          MayExecuteResult res = base.MayExecute(command);
          // Rotate and flip commands are allowed unless the base reports InvalidArgument. All other
          // commands keep the base result.
-         if (res != MayExecuteResult.InvalidArgument)
+         if (res != MayExecuteResult.Hide)
          {
             if (command.CommandId.Equals("RotateLeft90") ||
                 command.CommandId.Equals("RotateRight90") ||
                 command.CommandId.Equals("FlipVertical") ||
                 command.CommandId.Equals("FlipHorizontal"))
             {
-               return MayExecuteResult.CanExecute;
+               return MayExecuteResult.OK;
             }
          }
          return res;

@@ -291,7 +291,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             // the plot, and before the null check on the command.
             if (Renderer == null)
             {
-                return MayExecuteResult.Visible;
+                return MayExecuteResult.OK;
             }
 
             if (command == null)
@@ -302,16 +302,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             MayExecuteResult mayExecute = base.MayExecute(command);
             // Fill colour applies to the shape outline area only, so whenever the base offers
             // ShapeFillColor it is hidden instead of being passed to the plot.
-            if (mayExecute != MayExecuteResult.Visible)
+            if (mayExecute != MayExecuteResult.OK)
             {   //shape fill color command must not be handled by the plot (no color filling inside plot area)
                 if (command.CommandId.Equals("ShapeFillColor"))
                 {
-                    return MayExecuteResult.Invisible;
+                    return MayExecuteResult.Hide;
                 }
             }
             // If the base hides a command, that result wins. Otherwise the plot alone decides the
             // final state.
-            if (mayExecute != MayExecuteResult.Invisible)
+            if (mayExecute != MayExecuteResult.Hide)
             {
                 return Plot.MayExecute(command);
             }

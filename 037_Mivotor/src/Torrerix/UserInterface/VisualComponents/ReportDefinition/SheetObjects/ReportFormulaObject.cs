@@ -528,7 +528,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             }
             if (Renderer == null)
             {
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             if (command == null)
             {
@@ -536,7 +536,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             }
             else if (command.CommandId.Equals("Formula"))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("Channel"))
             {
@@ -544,34 +544,34 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                 // formulas from the current report definition.
                 if (ReportFormula.RequiresChannel(customFormulaSource))
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("Component"))
             {
                 // Pinning a component is offered only when the formula needs a component.
                 if (ReportFormula.RequiresComponent(customFormulaSource))
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.StartsWith("Format", StringComparison.Ordinal))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ShowPropertyPage"))
             {
                 if (Environment != null && Environment.PropertyWindow != null)
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("UpdatePropertyPage"))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             // Unknown tells the caller that this object does not handle the command, which is
             // distinct from Inhibited.

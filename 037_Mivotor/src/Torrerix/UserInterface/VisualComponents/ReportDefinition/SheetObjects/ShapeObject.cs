@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
 
             if (Renderer == null)
             {
-                return MayExecuteResult.Disabled;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (command == null)
@@ -122,9 +122,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             {
                 if (ShapeType == ShapeType.Line)
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
-                return MayExecuteResult.Enabled;
+                return MayExecuteResult.OK;
             }
 
             return base.MayExecute(command);
