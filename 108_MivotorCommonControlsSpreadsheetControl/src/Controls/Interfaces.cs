@@ -414,6 +414,21 @@ namespace Mivotor.Common.Controls
 
         void UpdatePicture(string id, Image picture, int width, int height);
 
+        /// <summary>Shows the picture at the object's own size.</summary>
+        void UpdatePicture(string id, Image picture);
+
+        /// <summary>The area the object covers.</summary>
+        GraphicalObjectCellRange GetObjectArea(string id);
+
+        /// <summary>Moves or sizes the object to the area.</summary>
+        void SetObjectArea(string id, GraphicalObjectCellRange area);
+
+        /// <summary>Draws the object over the others.</summary>
+        void BringToFront(string id);
+
+        /// <summary>Draws the object under the others.</summary>
+        void SendToBack(string id);
+
         Size GetObjectSize(string id);
 
         void SetObjectName(string name, string id);

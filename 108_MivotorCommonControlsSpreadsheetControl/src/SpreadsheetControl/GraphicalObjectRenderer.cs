@@ -53,6 +53,44 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             m_Sheet.Owner.Invalidate();
         }
 
+        public void UpdatePicture(string id, Image picture)
+        {
+            Size size = GetObjectSize(id);
+            UpdatePicture(id, picture, size.Width, size.Height);
+        }
+
+        public GraphicalObjectCellRange GetObjectArea(string id)
+        {
+            F1Object obj = Find(id);
+            return new GraphicalObjectCellRange(obj.Left, obj.Top, obj.Right, obj.Bottom);
+        }
+
+        public void SetObjectArea(string id, GraphicalObjectCellRange area)
+        {
+            F1Object obj = Find(id);
+            obj.Left = area.Left;
+            obj.Top = area.Top;
+            obj.Right = area.Right;
+            obj.Bottom = area.Bottom;
+            m_Sheet.Owner.Invalidate();
+        }
+
+        public void BringToFront(string id)
+        {
+            F1Object obj = Find(id);
+            m_Sheet.Engine.Objects.Remove(obj);
+            m_Sheet.Engine.Objects.Add(obj);
+            m_Sheet.Owner.Invalidate();
+        }
+
+        public void SendToBack(string id)
+        {
+            F1Object obj = Find(id);
+            m_Sheet.Engine.Objects.Remove(obj);
+            m_Sheet.Engine.Objects.Insert(0, obj);
+            m_Sheet.Owner.Invalidate();
+        }
+
         /// <summary>The object's size in pixels of the screen.</summary>
         public Size GetObjectSize(string id)
         {

@@ -324,6 +324,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
             get { return ResourceManager.GetString("GeneralChart", resourceCulture); }
         }
 
+        internal static string GraphicalObject_Position_DisplayName {
+            get { return ResourceManager.GetString("GraphicalObject_Position_DisplayName", resourceCulture); }
+        }
+
         internal static string ImageObject_DisplayName {
             get { return ResourceManager.GetString("ImageObject_DisplayName", resourceCulture); }
         }
