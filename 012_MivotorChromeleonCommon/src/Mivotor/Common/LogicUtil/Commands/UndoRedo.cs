@@ -52,13 +52,19 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         public string InverseName { get; private set; }
 
-        public TValue Value { get; private set; }
+        public TValue Value { get; set; }
 
-        public TInverseValue InverseValue { get; private set; }
+        public TInverseValue InverseValue { get; set; }
 
         public ChangeCommandType CommandType { get; private set; }
 
-        private readonly ChangeCommand<TInverseValue, TValue> m_InverseCommand;
+        private ChangeCommand<TInverseValue, TValue> m_InverseCommand;
+
+        /// <summary>The command that undoes this one (made once; its own inverse is this command).</summary>
+        public ChangeCommand<TInverseValue, TValue> InverseCommand
+        {
+            get { return m_InverseCommand ?? (m_InverseCommand = CreateInverseCommand()); }
+        }
 
         string IChangeCommand.UndoCommandId
         {
@@ -85,7 +91,7 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         public IChangeCommand CreateInverse()
         {
-            return CreateInverseCommand();
+            return InverseCommand;
         }
 
         public override string ToString()

@@ -1958,8 +1958,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                    select sheetObject;
                 var sheetObjectsCopy = sheetObjects.ToList();
 
-                using (var scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Name,
-                                                                command.InverseCommand.Name))
+                using (var scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Description, command.UndoDescription))
                 {
                     foreach (var targetLinkedSourceInfo in changeLinkedSourceId.Value)
                     {

@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 // On a first run, the inverse update, the undo push and the table column deletion
                 // are grouped into one undo step. On redo the block is skipped entirely, so no
                 // undo entry is pushed and table columns are not deleted here.
-                using (UndoRedoCommandScope scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Name, command.InverseCommand.Name))
+                using (UndoRedoCommandScope scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Description, command.UndoDescription))
                 {
                     //Update the inverse Command with the new created Value
                     if (clearCellValues != null)

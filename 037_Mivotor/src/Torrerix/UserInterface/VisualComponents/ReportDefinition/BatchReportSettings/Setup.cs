@@ -210,35 +210,35 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 			// NoInjections becomes an IsNotIn rule over all seven sample types. Any other value
 			// becomes an IsIn rule over the flags that are set; for example, Blank|Standard gives
 			// IsIn [BlankInjection, StandardInjection].
-			if (injTypes == InjectionTypes.NoInjections)
+			if (injTypes == InjectionTypes.None)
 			{
-				rule = new InjectionQueryRule(RuleType.NumberDataField, rightHandSide, ComparisonOperator.IsNotIn);
-				sampleTypes.Add(SampleType.BlankInjection);
-				sampleTypes.Add(SampleType.MatrixInjection);
-				sampleTypes.Add(SampleType.SpikedInjection);
-				sampleTypes.Add(SampleType.StandardInjection);
-				sampleTypes.Add(SampleType.UnknownInjection);
-				sampleTypes.Add(SampleType.UnspikedInjection);
-				sampleTypes.Add(SampleType.ValidateInjection);
+				rule = new InjectionQueryRule(RuleType.Injection, rightHandSide, ComparisonOperator.NotEqual);
+				sampleTypes.Add(SampleType.Blank);
+				sampleTypes.Add(SampleType.Matrix);
+				sampleTypes.Add(SampleType.Spiked);
+				sampleTypes.Add(SampleType.Standard);
+				sampleTypes.Add(SampleType.Unknown);
+				sampleTypes.Add(SampleType.Unspiked);
+				sampleTypes.Add(SampleType.Validation);
 			}
 			else
 			{
-				rule = new InjectionQueryRule(RuleType.NumberDataField, rightHandSide, ComparisonOperator.IsIn);
+				rule = new InjectionQueryRule(RuleType.Injection, rightHandSide, ComparisonOperator.Equal);
 
 				if ((injTypes & InjectionTypes.BlankInjection) == InjectionTypes.BlankInjection)
-					sampleTypes.Add(SampleType.BlankInjection);
+					sampleTypes.Add(SampleType.Blank);
 				if ((injTypes & InjectionTypes.MatrixInjection) == InjectionTypes.MatrixInjection)
-					sampleTypes.Add(SampleType.MatrixInjection);
+					sampleTypes.Add(SampleType.Matrix);
 				if ((injTypes & InjectionTypes.SpikedInjection) == InjectionTypes.SpikedInjection)
-					sampleTypes.Add(SampleType.SpikedInjection);
+					sampleTypes.Add(SampleType.Spiked);
 				if ((injTypes & InjectionTypes.StandardInjection) == InjectionTypes.StandardInjection)
-					sampleTypes.Add(SampleType.StandardInjection);
+					sampleTypes.Add(SampleType.Standard);
 				if ((injTypes & InjectionTypes.UnknownInjection) == InjectionTypes.UnknownInjection)
-					sampleTypes.Add(SampleType.UnknownInjection);
+					sampleTypes.Add(SampleType.Unknown);
 				if ((injTypes & InjectionTypes.UnspikedInjection) == InjectionTypes.UnspikedInjection)
-					sampleTypes.Add(SampleType.UnspikedInjection);
+					sampleTypes.Add(SampleType.Unspiked);
 				if ((injTypes & InjectionTypes.ValidateInjection) == InjectionTypes.ValidateInjection)
-					sampleTypes.Add(SampleType.ValidateInjection);
+					sampleTypes.Add(SampleType.Validation);
 			}
 			Object[] values = new Object[sampleTypes.Count];
 			for (Int32 i = 0; i < sampleTypes.Count; i++)
@@ -256,25 +256,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 			var rules = new List<IInjectionQueryRule>();
 			if ((extCondition & ExtendedCondition.FirstInjection) == ExtendedCondition.FirstInjection) {
 				var firstInjectionRule = new InjectionQueryRule(
-					RuleType.NumberDataField, 
+					RuleType.Injection, 
 					"injnumber",
-					ComparisonOperator.Equals);
+					ComparisonOperator.Equal);
 				firstInjectionRule.Values.AssignValues(1);
 				rules.Add(firstInjectionRule);
 			}
 			if ((extCondition & ExtendedCondition.LastInjection) == ExtendedCondition.LastInjection) {
 				var lastInjectionRule = new InjectionQueryRule(
-					RuleType.NumberDataField, 
+					RuleType.Injection, 
 					"injnumber",
-					ComparisonOperator.Equals);
+					ComparisonOperator.Equal);
 				lastInjectionRule.Values.AssignValues("{seq.nInjections}");
 				rules.Add(lastInjectionRule);
 			}
 			if ((extCondition & ExtendedCondition.LastStandardInjection) == ExtendedCondition.LastStandardInjection) {
 				var lastStandardInjectionRule = new InjectionQueryRule(
-					RuleType.NumberDataField, 
+					RuleType.Injection, 
 					"injnumber",
-					ComparisonOperator.Equals);
+					ComparisonOperator.Equal);
 				lastStandardInjectionRule.Values.AssignValues("{seq.lastInjectionOfStandards}");
 				rules.Add(lastStandardInjectionRule);
 			}
@@ -296,7 +296,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 					target.WriteProperty(
 						Resources.SheetSetup_Condition_DisplayName,
 						Resources.SheetSetupCondition_EachInjection_DisplayName);
-				else if (Condition.InjectionTypeCondition.InjectionTypes != InjectionTypes.NoInjections)
+				else if (Condition.InjectionTypeCondition.InjectionTypes != InjectionTypes.None)
 					target.WriteProperty(
 						Resources.SheetSetup_Condition_DisplayName,
 						Condition.InjectionTypeCondition.WriteInjectionTypes());
