@@ -175,7 +175,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             // Objects are only deleted when cell values are cleared; clearing formats alone keeps
             // them, but formulas in the range are still reported as deleted and an undo command is
             // still built.
-            if ((e.ClearOption & CellRangeClearOptions.ClearValue) == CellRangeClearOptions.ClearValue)
+            if ((e.ClearOption & ClearOption.Values) == ClearOption.Values)
             {
                 // The enumerator is restarted after each delete because DeleteObject changes
                 // SheetObjectCollection; objects outside the range are visited again, so

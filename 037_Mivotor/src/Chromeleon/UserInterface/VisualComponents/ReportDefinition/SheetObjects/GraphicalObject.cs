@@ -211,7 +211,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
             get { return m_Renderer.GetAllObjects().Contains(Id); }
         }
 
-        private void OnObjectSelectionChanged(object sender, ObjectSelectionChangedEventArgs e)
+        private void OnObjectSelectionChanged(object sender, SpreadsheetControl.ObjectSelectionChangedEventArgs e)
         {
             m_Selected = e.SelectedObjects.Contains(Id);
         }
