@@ -12,7 +12,7 @@ namespace Mivotor.Common.Controls
     /// </summary>
     public class CellRange : IEquatable<CellRange>
     {
-        private readonly CellRange[] m_SubRanges;
+        private CellRange[] m_SubRanges;
 
         /// <summary>The single cell at the column and row.</summary>
         public CellRange(int column, int row)
@@ -60,6 +60,18 @@ namespace Mivotor.Common.Controls
             Right = parts.Max(r => r.Right);
             Bottom = parts.Max(r => r.Bottom);
             m_SubRanges = parts.Length > 1 ? parts : new CellRange[0];
+        }
+
+        /// <summary>Makes this range cover what the other covers (its holders see the change).</summary>
+        public void Update(CellRange range)
+        {
+            if (range == null)
+                throw new ArgumentNullException("range");
+            Left = range.Left;
+            Top = range.Top;
+            Right = range.Right;
+            Bottom = range.Bottom;
+            m_SubRanges = range.m_SubRanges;
         }
 
         public int Left { get; private set; }

@@ -31,7 +31,7 @@ namespace Mivotor.Common.Controls
 
         ISheet InsertSheet(int index);
 
-        void DeleteSheet(int index);
+        bool DeleteSheet(int index);
 
         /// <summary>A sheet name like the given one that no sheet has yet.</summary>
         string CreateUniqueSheetName(string name);
@@ -402,7 +402,7 @@ namespace Mivotor.Common.Controls
     public interface ICellRangeRenderer : ICellRenderer, IDisposable
     {
         /// <summary>The range in sheet coordinates.</summary>
-        CellRange Range { get; }
+        CellRange Range { get; set; }
     }
 
     /// <summary>The graphical objects (pictures, shapes) of a sheet, by their identifiers.</summary>

@@ -58,11 +58,11 @@ namespace Mivotor.Common.Controls
             return (PrinterSettings)Settings.Clone();
         }
 
-        /// <summary>Takes over the printer and/or its page settings (paper size, source, orientation) as asked.</summary>
-        public void WritePrinterSettings(PrinterSettings settings, OverwritePageSettings overwrite)
+        /// <summary>Takes over the printer and/or its page settings (paper size, source, orientation) as asked; false without settings.</summary>
+        public bool WritePrinterSettings(PrinterSettings settings, OverwritePageSettings overwrite)
         {
             if (settings == null)
-                return;
+                return false;
             if (overwrite == OverwritePageSettings.Confirm || overwrite == OverwritePageSettings.All)
                 Settings.PrinterName = settings.PrinterName;
             if ((overwrite & OverwritePageSettings.PageSettings) != 0 || (overwrite & OverwritePageSettings.OnlyPaperSizeAndPaperSource) != 0)
@@ -77,6 +77,7 @@ namespace Mivotor.Common.Controls
                         sheet.PageSetup.Orientation = source.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
                 }
             }
+            return true;
         }
 
         internal void WriteOrientation(bool landscape)

@@ -33,9 +33,16 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             get { return m_Sheet; }
         }
 
+        /// <summary>The cells the renderer covers (a range renderer can be moved to other cells).</summary>
         public CellRange Range
         {
             get { return m_Range ?? new CellRange(0, 0, F1Sheet.MaxColumn, F1Sheet.MaxRow); }
+            set
+            {
+                if (value == null)
+                    throw new ArgumentNullException("value");
+                m_Range = value;
+            }
         }
 
         private int RowOffset

@@ -153,7 +153,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             return sheet;
         }
 
-        public void DeleteSheet(int index)
+        /// <summary>Deletes the sheet at the index; true when it was deleted.</summary>
+        public bool DeleteSheet(int index)
         {
             if (index < 0 || index >= m_Sheets.Count)
                 throw new ArgumentOutOfRangeException("index");
@@ -168,6 +169,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             if (index == previous)
                 OnCurrentSheetChanged(previous);
             Invalidate();
+            return true;
         }
 
         public string CreateUniqueSheetName(string name)

@@ -436,7 +436,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
         /// </summary>
         /// <param name="injection"></param>
         /// <returns></returns>
-        public static IDictionary<string, string> GetMacros(IInjection injection)
+        public static IDictionary<string, string> GetMacros(this IInjection injection)
         {
             if (injection != null)
             {

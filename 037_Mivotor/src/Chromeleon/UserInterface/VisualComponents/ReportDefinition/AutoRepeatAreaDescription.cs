@@ -906,7 +906,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 						{
 							if( sheetObject.LinkTargetObject != null )
 							{
-								ChromatogramLinkSettings chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[ LinkSourceType.InjectionCollection ] as ChromatogramLinkSettings;
+								ChromatogramLinkSettings chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[ LinkSourceType.Chromatogram ] as ChromatogramLinkSettings;
 								if( chromatogramLinkSettings != null && chromatogramLinkSettings.IsLinkingActivated &&
 									 chromatogramLinkSettings.LinkByChromatogramZoomArea )
 								{

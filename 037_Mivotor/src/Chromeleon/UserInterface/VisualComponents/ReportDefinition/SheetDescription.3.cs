@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                 // The first blocking object is selected so the user sees why the
                                 // move was refused; later candidates are not checked.
                                 e.Cancel = true;
-                                candidate.Select();
+                                candidate.Select(SelectionType.Replace);
                                 break;
                             }
                             successfullyMovedObjects.Add(candidate);
@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     if (cellObject.IsIncludedByRange(e.EndRange) || cellObject.IntersectsWithRange(e.EndRange) && !e.EndRange.IsIncludedBy(cellObject.Range))
                     {
                         e.Cancel = true;
-                        cellObject.Select();
+                        cellObject.Select(SelectionType.Replace);
                     }
                     allCellObjects.Add(cellObject);
                 }
@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             // The link is cleared by setting an empty source id through a command,
                             // and only where the target allows it; targets that refuse keep their
                             // link.
-                            IChangeCommand command = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
+                            IChangeCommand command = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
                             if (linkTargetObject.MayExecute(command) == MayExecuteResult.Yes)
                             {
                                 linkTargetObject.Execute(command);

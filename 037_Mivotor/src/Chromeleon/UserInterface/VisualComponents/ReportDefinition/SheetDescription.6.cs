@@ -186,7 +186,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             if (selection != null)
             {
                 PlotObject newPlot;
-                if (data.TableType == ReportTableChartingData.ReportTableType.Peak)
+                if (data.TableType == ReportTableChartingData.ReportTableType.IntegrationTable)
                 {
                     var id = Guid.NewGuid();
                     newPlot = new ResultChartObject(id.ToString(), ResultChartObject.ResultChartType.PeakChart, Environment);

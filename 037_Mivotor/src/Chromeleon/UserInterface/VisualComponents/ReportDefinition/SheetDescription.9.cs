@@ -715,7 +715,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             if (command.CommandId.Equals("PageLayoutPageSetup"))
             {
                 // Page setup needs a printer; with none installed the dialog is disabled.
-                if (!PrintEngineUtilities.IsAnyPrinterInstalled())
+                if (!PrintEngineUtilities.IsAnyPrinterInstalled(out _))
                 {
                     return MayExecuteResult.No;
                 }

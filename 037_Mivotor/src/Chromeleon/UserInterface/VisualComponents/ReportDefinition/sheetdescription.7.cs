@@ -269,7 +269,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameHeight();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetMakeSameSizeOfGraphicalObjects"))
@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameSize();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetMakeSameWidthOfGraphicalObjects"))
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameWidth();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetHorizontalAlignmentOfGraphicalObjects"))
@@ -301,7 +301,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.ArrangeHorizontally(objects.Value);
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetVerticalAlignmentOfGraphicalObjects"))
@@ -313,7 +313,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.ArrangeVertically(objects.Value);
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetResizeGraphicalObject") ||

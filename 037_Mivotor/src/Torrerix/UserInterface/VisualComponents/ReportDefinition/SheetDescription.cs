@@ -138,10 +138,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             // Data processing link sources are checked only when no sheet holds a
                             // matching source.
                             var sheetObject = item;
-                            var linkSources = (from linkSource in Environment.GetDataProcessingLinkSources(false).Cast<ILinkSource>()
+                            var linkSources = (from source in Environment.GetDataProcessingLinkSources(false).Cast<ILinkSource>()
                                 from linkSettings in sheetObject.LinkTargetObject.LinkSettingsCollection.Cast<ILinkSettings>()
-                                where linkSettings.LinkedSourceId == linkSource.Id
-                                select linkSource).ToList();
+                                where linkSettings.LinkedSourceId == source.Id
+                                select source).ToList();
 
                             // If nothing matches in data processing either, the source message
                             // stays null.

@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         {
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeUnknown, InjectionTypeCondition.IncludeUnknownInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeStandard, InjectionTypeCondition.IncludeStandardInjections);
-            string includeLocalized = string.Format(CultureInfo.CurrentCulture, Resources.AutoRepeatInjectionSettings_IncludeValidation, SampleType.Validate.ToLocalizedString());               
+            string includeLocalized = string.Format(CultureInfo.CurrentCulture, Resources.AutoRepeatInjectionSettings_IncludeValidation, SampleType.Validation.ToLocalizedString());               
             target.WriteYesNo(includeLocalized, InjectionTypeCondition.IncludeValidationInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeMatrix, InjectionTypeCondition.IncludeMatrixBlankInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeBlank, InjectionTypeCondition.IncludeBlankRunInjections);
@@ -452,11 +452,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                     return InjectionTypeCondition.IncludeUnknownInjections;
                 case Mivotor.Chromeleon.Data.SampleType.Standard:
                     return InjectionTypeCondition.IncludeStandardInjections;
-                case Mivotor.Chromeleon.Data.SampleType.Validate:
+                case Mivotor.Chromeleon.Data.SampleType.Validation:
                     return InjectionTypeCondition.IncludeValidationInjections;
                 case Mivotor.Chromeleon.Data.SampleType.MatrixBlank:
                     return InjectionTypeCondition.IncludeMatrixBlankInjections;
-                case Mivotor.Chromeleon.Data.SampleType.BlankRun:
+                case Mivotor.Chromeleon.Data.SampleType.Blank:
                     return InjectionTypeCondition.IncludeBlankRunInjections;
                 case Mivotor.Chromeleon.Data.SampleType.Spiked:
                     return InjectionTypeCondition.IncludeSpikedInjections;

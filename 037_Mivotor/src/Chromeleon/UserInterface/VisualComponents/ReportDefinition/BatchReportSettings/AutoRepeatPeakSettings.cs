@@ -392,7 +392,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                 // raises no change notifications and does not set IsModified.
                 try
                 {
-                    var query = rf.ToQueryRules(RuleType.AreaOfResult);
+                    var query = rf.ToQueryRules(RuleType.Result);
 
                     // This may throw if the CM6 formula is syntactically invalid:
                     m_CustomCondition = new ResultQueryCondition(query);

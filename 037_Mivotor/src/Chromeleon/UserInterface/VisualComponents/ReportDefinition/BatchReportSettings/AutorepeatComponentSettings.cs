@@ -412,7 +412,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                 // kept as a CM6 formula.
                 try
                 {
-                    var queryRules = reportFormula.ToQueryRules(Chromeleon.Common.InjectionQuery.RuleType.InjectionList);
+                    var queryRules = reportFormula.ToQueryRules(Chromeleon.Common.InjectionQuery.RuleType.Injection);
                     m_CustomCondition = new ResultQueryCondition(queryRules);
                 }
                 catch (ArgumentException)

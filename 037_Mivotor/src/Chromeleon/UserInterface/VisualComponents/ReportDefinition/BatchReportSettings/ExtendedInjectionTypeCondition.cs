@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
             {
                 return false;
             }
-            List<IInjection> injections = injection.Sequence.Injections.ToList();
+            List<IInjection> injections = injection.Sequence.Injections.Cast<IInjection>().ToList();
             ExtendedCondition condition = ExtendedCondition;
             if ((condition & ExtendedCondition.FirstInjection) != 0 && injections.Count > 0 && injections[0].Equals(injection))
             {

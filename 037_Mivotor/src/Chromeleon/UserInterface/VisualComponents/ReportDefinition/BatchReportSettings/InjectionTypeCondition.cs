@@ -241,7 +241,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
       SampleType sampleType = (SampleType)injection.Type.Value.Value;
       // Each sample type is tested against its own flag, so an injection matches when its single
       // type is among the selected ones; the order of the checks does not change the result.
-      if (sampleType == SampleType.BlankRun && IncludeBlankRunInjections)
+      if (sampleType == SampleType.Blank && IncludeBlankRunInjections)
         return true;
 
       if (sampleType == SampleType.MatrixBlank && IncludeMatrixBlankInjections)
@@ -283,7 +283,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
       // writing injection type names
       if (IncludeBlankRunInjections)
       {
-        formattedString.Append(converter.ConvertToString(SampleType.BlankRun));
+        formattedString.Append(converter.ConvertToString(SampleType.Blank));
         formattedString.Append(FormattedEnumerationSeparator);
       }
       if (IncludeMatrixBlankInjections)

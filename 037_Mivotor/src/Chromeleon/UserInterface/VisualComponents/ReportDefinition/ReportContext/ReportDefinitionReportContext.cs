@@ -371,7 +371,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
 
             IChromatogram chrom = GetChromatogram();
             // Without an injection the sample type is taken as unknown.
-            SampleType st = (Injection == null) ? SampleType.Unknown : Injection.Type.Value.Value;
+            SampleType st = (Injection == null) ? SampleType.Unknown : (SampleType)Injection.Type.Value.Value;
             IProcessingMethod pm = GetProcessingMethod();
             var reportObject = new MsDetectionParameterReportObject(pm, chrom, Peak, cmp, compoundname, conf, Channel, st);
             return new ReportValue(reportObject);
@@ -441,11 +441,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
             ReportMode mode;
             if(reportDefinition.BatchMode == BatchReportSettings.BatchMode.OnlineBatch)
             {
-                mode = ReportMode.Online;
+                mode = ReportMode.Queue;
             }
             else
             {
-                mode = ReportMode.Offline;
+                mode = ReportMode.User;
             }
 
             return new ReportValue(new GeneralReportObject(mode));
@@ -541,7 +541,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
                         // Injection is dereferenced here without a check; it is not null whenever
                         // a processing method was found, since GetProcessingMethod returns null
                         // for a null injection.
-                        return (pm == null) ? new ReportValue(new FormulaEvaluationException(Resources.ERR_NO_PROCESSINGMETHOD)) : new ReportValue(new DetectionParameterReportObject(pm, GetChromatogram(), Peak, Channel, Injection.Type.Value.Value));
+                        return (pm == null) ? new ReportValue(new FormulaEvaluationException(Resources.ERR_NO_PROCESSINGMETHOD)) : new ReportValue(new DetectionParameterReportObject(pm, GetChromatogram(), Peak, Channel, (SampleType)Injection.Type.Value.Value));
                     }
                 case ("audit"):
                     // The audit trail falls back from peak to chromatogram to injection, using the
@@ -552,7 +552,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
                     }
                     {
                         IChromatogram chromatogram = GetChromatogram();
-                        return chromatogram != null ? new ReportValue(new AuditTrailReportObject(chromatogram)) : new ReportValue(new AuditTrailReportObject(Injection));
+                        return chromatogram != null ? new ReportValue(new AuditTrailReportObject(chromatogram, null)) : new ReportValue(new AuditTrailReportObject(Injection, null));
                     }
                 case ("precond"):
                     {

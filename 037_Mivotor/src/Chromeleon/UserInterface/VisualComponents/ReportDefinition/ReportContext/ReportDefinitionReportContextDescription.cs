@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
         /// </summary>
         public ReportDefinitionReportContextDescription(IInjection injection, IComponent component, IProcessingMethod procMethod, 
             IInjectionQueryDataItem query, ICustomFormulaSource customFormulaSource)
-            : base("Report Formula")
+            : base("Report Formula", (int)Mivotor.Chromeleon.Help.HelpTopicId.None)
 		{
             // The sequence is derived only from the injection, so it stays null when no injection
             // is given.
@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
             // The "rdf" variable takes no parameters, yields a double and is bound to the neutral
             // report-definition category instance.
             ReportVariableDescription RDFVariableDescription = new ReportVariableDescription("rdf",
-                ReportDefinitionReportCategory.NeutralInstance, ReportVariableParameterDescription.NoParameters, ReportVariableType.Double);
+                ReportDefinitionReportCategory.NeutralInstance, ReportVariableParameterDescription.NoParameters, (int)Mivotor.Chromeleon.Help.HelpTopicId.RepVar_ReportDefinition);
             this.AddVariableDescription(RDFVariableDescription);
             // Global functions are added after all categories and the variable.
             this.AddGlobalFunctionsCategory();

@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                {
                   patternStyle = Fill.PatternStyle;
                }
-               Fill = new FillFormat(Color.White, patternStyle, Fill.PatternColor);
+               Fill = new FillFormat(Color.White, patternStyle, Fill.BackColor);
             }
          }
          // The base handler runs in every case, including when the fill reset is suppressed.

@@ -1148,7 +1148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
             {
                 if (sheetObject.LinkTargetObject != null)
                 {
-                    var chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[LinkSourceType.ChromatogramLinkSource] as ChromatogramLinkSettings;
+                    var chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[LinkSourceType.Chromatogram] as ChromatogramLinkSettings;
                     if (chromatogramLinkSettings != null && !string.IsNullOrEmpty(chromatogramLinkSettings.LinkedSourceId))
                     {
                         linkedSourceId = chromatogramLinkSettings.LinkedSourceId;
@@ -1185,7 +1185,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
             {
                 if (sheetObject.LinkTargetObject != null)
                 {
-                    var chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[LinkSourceType.ChromatogramLinkSource] as ChromatogramLinkSettings;
+                    var chromatogramLinkSettings = sheetObject.LinkTargetObject.LinkSettingsCollection[LinkSourceType.Chromatogram] as ChromatogramLinkSettings;
                     // The original link and sort settings are saved only once per object. A second
                     // grouping pass must not overwrite them with the settings already changed
                     // here.
@@ -1627,7 +1627,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
             var overlayItems = new List<ChromatogramOverlayItem>();
             foreach (var channel in channelGroup.Items)
             {
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.ChannelType, null, channel));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.FixedChannelCurrentInjection, null, channel));
             }
 
             if (!overlayItems.Any())
@@ -1699,7 +1699,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
             var overlayItems = new List<ChromatogramOverlayItem>();
             foreach (var injection in injectionGroup.Items)
             {
-                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.SampleType, injection, null));
+                overlayItems.Add(new ChromatogramOverlayItem(ChromatogramOverlayItemType.CurrentChannelFixedInjection, injection, null));
                 // Injections are marked as reported when their environment is built. This happens
                 // even for the first group, which is only rendered over the original objects.
                 m_AlreadyReportedInjections.Add(injection);

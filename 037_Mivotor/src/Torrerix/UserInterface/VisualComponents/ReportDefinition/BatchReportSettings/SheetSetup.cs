@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
             // selected. Other modes leave IsActiveForCurrentInjection as it was.
             internal set
             {
-                if (value == ExecutionMode.AllDuringInjection)
+                if (value == ExecutionMode.CurrentInjection)
                 {
                     // Parent must be set, so the sheet has to belong to a report's collection
                     // before this mode is assigned.

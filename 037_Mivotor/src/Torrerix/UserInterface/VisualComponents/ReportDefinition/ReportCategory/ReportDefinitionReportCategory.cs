@@ -40,9 +40,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
 
             // Sheet count and current sheet number are numbers with "0" as the example value; the
             // current sheet name is text with "General".
-            AddVariableDescription(new ReportVariableDescription(NumberOfSheetsId, ReportCategoryResources.NUM_SHEETS, ReportCategoryResources.NUM_SHEETS_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId.RepVar_ReportDefinition_numofsheets));
-            AddVariableDescription(new ReportVariableDescription(CurrentSheetNumberId, ReportCategoryResources.CUR_SHEETNUMBER, ReportCategoryResources.CUR_SHEETNUMBER_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, HelpTopicId.RepVar_ReportDefinition_cursheetno));
-            AddVariableDescription(new ReportVariableDescription(CurrentSheetNameId, ReportCategoryResources.CUR_SHEET, ReportCategoryResources.CUR_SHEET_HEADER, ReportValue.ValueType.Text, string.Empty, "General", noParams, HelpTopicId.RepVar_ReportDefinition_cursheetname));
+            AddVariableDescription(new ReportVariableDescription(NumberOfSheetsId, ReportCategoryResources.NUM_SHEETS, ReportCategoryResources.NUM_SHEETS_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, (int)HelpTopicId.RepVar_ReportDefinition_numofsheets));
+            AddVariableDescription(new ReportVariableDescription(CurrentSheetNumberId, ReportCategoryResources.CUR_SHEETNUMBER, ReportCategoryResources.CUR_SHEETNUMBER_HEADER, ReportValue.ValueType.Number, string.Empty, "0", noParams, (int)HelpTopicId.RepVar_ReportDefinition_cursheetno));
+            AddVariableDescription(new ReportVariableDescription(CurrentSheetNameId, ReportCategoryResources.CUR_SHEET, ReportCategoryResources.CUR_SHEET_HEADER, ReportValue.ValueType.Text, string.Empty, "General", noParams, (int)HelpTopicId.RepVar_ReportDefinition_cursheetname));
 
             AddCreationDateTimeVariableDescription(HelpTopicId.RepVar_ReportDefinition_creation_time);
             AddCreationOperatorVariableDescription(HelpTopicId.RepVar_ReportDefinition_creation_operator);
@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
             AddUrlVariableDescription();
             // The version variable is described through the version info category, so its value is
             // an object rather than a plain number or text.
-            AddVariableDescription(new ReportVariableDescription(VersionId, ReportCategoryResources.VERSION, ReportCategoryResources.VERSION_HEADER, VersionInfoReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParams, HelpTopicId.RepVar_ReportDefinition_version));
+            AddVariableDescription(new ReportVariableDescription(VersionId, ReportCategoryResources.VERSION, ReportCategoryResources.VERSION_HEADER, VersionInfoReportCategory.NeutralInstance, "\"\"", Constants.GeneralFormat, noParams, (int)HelpTopicId.RepVar_ReportDefinition_version));
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
     using System.Globalization;
 
     using Mivotor.Chromeleon.Data;
+    using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
     using Mivotor.Chromeleon.Evaluation.ReportCategories.DataItem;
     using Mivotor.Common.ReportFormula;
     using Mivotor.Common.ReportFormula.Categories;

@@ -376,11 +376,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                 {
                     if (ShowGroupMarkers)
                     {
-                        Renderer.SetMarkers(Range, SpreadsheetControl.MarkerType.GroupMarker, GroupMarkerColor);
+                        Renderer.SetMarkers(Range, Mivotor.Common.Controls.SpreadsheetControl.MarkerType.GroupMarker, GroupMarkerColor);
                     }
                     else
                     {
-                        Renderer.SetMarkers(Range, SpreadsheetControl.MarkerType.Border, ObjectMarkerColor);
+                        Renderer.SetMarkers(Range, Mivotor.Common.Controls.SpreadsheetControl.MarkerType.Border, ObjectMarkerColor);
                     }
                 }
                 // Cleared only inside the visible, renderer-and-environment branch. An invisible
@@ -412,8 +412,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.Peaks:
-                case AutorepeatType.PeaksHorizontal:
+                case AutorepeatType.RepeatPeaks:
+                case AutorepeatType.RepeatComponents:
                     // A cell pinned to a component shows the same component in every repeat, so
                     // peak autorepeating is refused. Here a non-null value counts as pinned, even
                     // an empty one.
@@ -422,7 +422,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                         return false;
                     }
                     return true;
-                case AutorepeatType.Channels:
+                case AutorepeatType.RepeatChannels:
                     // A pinned channel would repeat the same value in every channel instance, so
                     // channel autorepeating is refused.
                     if (FixedChannel != null)
@@ -430,11 +430,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                         return false;
                     }
                     return true;
-                case AutorepeatType.Both:
-                case AutorepeatType.PeaksVertical:
-                case AutorepeatType.Samples:
-                case AutorepeatType.SamplesHorizontal:
-                case AutorepeatType.SamplesVertical:
+                case AutorepeatType.RepeatInjections:
                     return true;
                 default:
                     return false;
@@ -891,7 +887,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
         {
             // The validation result is computed against the current context, so the same formula
             // can be valid for one sample, channel or peak and invalid for another.
-            return new ReportFormulaInfo(Formula, new ReportFormulaObjectLocation(this), ReportFormula.Validate(CreateReportContext()));
+            return new Mivotor.Chromeleon.CommonControls.FormulaManager.ReportFormulaInfo(Formula, new ReportFormulaObjectLocation(this), ReportFormula.Validate(CreateReportContext()));
         }
 
         void NotifyFormulasChanged()

@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
 
         public Grouping.LinkSourceType LinkSourceType
         {
-            get { return Grouping.LinkSourceType.General; }
+            get { return Grouping.LinkSourceType.Chromatogram; }
         }
 
         public string Name
