@@ -26,6 +26,9 @@ namespace Mivotor.Common.Controls
 
         ISheet GetSheet(int index);
 
+        /// <summary>The sheet of the id, null when there is none.</summary>
+        ISheet GetSheet(string id);
+
         /// <summary>The sheet of the name, null when there is none.</summary>
         ISheet GetSheetByName(string name);
 

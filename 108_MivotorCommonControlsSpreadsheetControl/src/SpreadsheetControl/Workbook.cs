@@ -136,6 +136,11 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             return index >= 0 && index < m_Sheets.Count ? m_Sheets[index] : null;
         }
 
+        public ISheet GetSheet(string id)
+        {
+            return m_Sheets.FirstOrDefault(sheet => sheet.Id == id);
+        }
+
         public ISheet GetSheetByName(string name)
         {
             return m_Sheets.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));

@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;

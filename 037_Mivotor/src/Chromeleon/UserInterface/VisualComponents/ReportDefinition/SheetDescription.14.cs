@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,8 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,6 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using System.Collections.Generic;

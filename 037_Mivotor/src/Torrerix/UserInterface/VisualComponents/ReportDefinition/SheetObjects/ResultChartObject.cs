@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using System;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.LogicUtil.Commands;
