@@ -68,6 +68,7 @@ namespace Syncfusion.Windows.Forms.Tools
         HorzDouble,
         HorzSingle,
         Vertical,
+        CommandGallery,
     }
 
     /// <summary>A form that hosts a ribbon (a plain form here).</summary>
@@ -768,6 +769,22 @@ namespace Syncfusion.Windows.Forms.Tools
             get { return Strip.ShowItemToolTips; }
             set { Strip.ShowItemToolTips = value; }
         }
+
+        /// <summary>How the column lays out its items (the strip beneath lays them out so).</summary>
+        public ToolStripLayoutStyle LayoutStyle
+        {
+            get { return Strip.LayoutStyle; }
+            set { Strip.LayoutStyle = value; }
+        }
+
+        /// <summary>The rows of a table layout (kept; the items are laid out by the strip beneath).</summary>
+        public int RowCount { get; set; }
+
+        /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
+        public bool GroupedButtons { get; set; }
+
+        /// <summary>Whether the panel uses the ribbon's standard layout (kept; the strip beneath lays out the items).</summary>
+        public bool UseStandardLayout { get; set; }
 
         /// <summary>Whether the column takes its parent strip's back color.</summary>
         public bool Transparent
@@ -1506,6 +1523,15 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 
         public int ImageIndex { get; set; } = -1;
 
+        /// <summary>The item's own image (shown in place of the image list's).</summary>
+        public ImageExt Image { get; set; }
+
+        /// <summary>The tool tip of the item.</summary>
+        public string Tooltip { get; set; }
+
+        /// <summary>Whether the tool tip shows while the item is in a popup menu.</summary>
+        public bool ShowToolTipInPopUp { get; set; } = true;
+
         public object Tag { get; set; }
 
         public event EventHandler Click;
@@ -1520,6 +1546,27 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
         protected virtual void OnClick(EventArgs e)
         {
             Click?.Invoke(this, e);
+        }
+    }
+
+    /// <summary>An image of a bar item: an image converted explicitly, as the items take it.</summary>
+    public class ImageExt
+    {
+        public ImageExt(System.Drawing.Image image)
+        {
+            Image = image;
+        }
+
+        public System.Drawing.Image Image { get; private set; }
+
+        public static explicit operator ImageExt(System.Drawing.Image image)
+        {
+            return image == null ? null : new ImageExt(image);
+        }
+
+        public static implicit operator System.Drawing.Image(ImageExt image)
+        {
+            return image == null ? null : image.Image;
         }
     }
 

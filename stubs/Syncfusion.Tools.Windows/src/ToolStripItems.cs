@@ -90,17 +90,26 @@ namespace Syncfusion.Windows.Forms.Tools
             Color.Green, Color.Cyan, Color.Blue, Color.Navy, Color.Purple, Color.Magenta, Color.Brown, Color.Pink,
         };
 
+        private readonly FlowLayoutPanel m_Panel;
+
         public ColorPickerUIAdv()
         {
-            var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
-            foreach (Color color in s_Colors)
+            m_Panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
+            Controls.Add(m_Panel);
+            SetColors(s_Colors);
+        }
+
+        /// <summary>Offers these colors (a button each, four to a row).</summary>
+        public void SetColors(Color[] colors)
+        {
+            m_Panel.Controls.Clear();
+            foreach (Color color in colors)
             {
                 var button = new Button { BackColor = color, Size = new Size(18, 18), FlatStyle = FlatStyle.Flat, Margin = new Padding(1), Tag = color };
                 button.Click += (sender, e) => PickColor((Color)((Control)sender).Tag);
-                panel.Controls.Add(button);
+                m_Panel.Controls.Add(button);
             }
-            Controls.Add(panel);
-            Size = new Size(4 * 20 + 4, 4 * 20 + 4);
+            Size = new Size(4 * 20 + 4, (colors.Length + 3) / 4 * 20 + 4);
         }
 
         /// <summary>The color offered as the automatic one (Empty: none).</summary>

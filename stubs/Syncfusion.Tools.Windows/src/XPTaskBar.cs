@@ -8,6 +8,14 @@ using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Tools
 {
+    /// <summary>The drawing styles of a task bar.</summary>
+    public enum XPTaskBarStyle
+    {
+        Default,
+        Office2007,
+        Metro
+    }
+
     public class XPTaskBar : Panel, ISupportInitialize
     {
         public XPTaskBar()
@@ -20,6 +28,15 @@ namespace Syncfusion.Windows.Forms.Tools
         public Office2007Theme Office2007ColorScheme { get; set; }
 
         public bool AutoPersistStates { get; set; }
+
+        /// <summary>The colour of the bar's border (kept; the panel draws its BorderStyle).</summary>
+        public Color BorderColor { get; set; }
+
+        /// <summary>The accent colour of the metro style (kept).</summary>
+        public Color MetroColor { get; set; }
+
+        /// <summary>The drawing style of the bar (kept; the boxes draw one style here).</summary>
+        public XPTaskBarStyle Style { get; set; }
 
         public void BeginInit()
         {
@@ -93,8 +110,29 @@ namespace Syncfusion.Windows.Forms.Tools
         public bool Collapsed
         {
             get { return m_Collapsed; }
-            set { m_Collapsed = value; UpdateHeight(); }
+            set
+            {
+                bool changed = m_Collapsed != value;
+                m_Collapsed = value;
+                UpdateHeight();
+                if (changed)
+                {
+                    CollapsedStateChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
         }
+
+        /// <summary>Raised after the box collapsed or expanded.</summary>
+        public event EventHandler CollapsedStateChanged;
+
+        /// <summary>The font of the header's text (the box's font when none is given).</summary>
+        public Font HeaderFont { get; set; }
+
+        /// <summary>The index of the header's image in the bar's image list (-1: none).</summary>
+        public int HeaderImageIndex { get; set; } = -1;
+
+        /// <summary>The colour of the header under the mouse (kept).</summary>
+        public Color HotTrackColor { get; set; }
 
         protected override void OnControlAdded(ControlEventArgs e)
         {
@@ -110,7 +148,7 @@ namespace Syncfusion.Windows.Forms.Tools
             {
                 e.Graphics.FillRectangle(brush, header);
             }
-            TextRenderer.DrawText(e.Graphics, Text, new Font(Font, FontStyle.Bold), new Rectangle(4, 0, Width - 28, HeaderHeight),
+            TextRenderer.DrawText(e.Graphics, Text, new Font(HeaderFont ?? Font, FontStyle.Bold), new Rectangle(4, 0, Width - 28, HeaderHeight),
                 SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
             if (ShowCollapseButton)
             {
