@@ -1,3 +1,5 @@
+using Mivotor.Common.ReportFormula;
+
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Ed
     /// </summary>
     public interface IDefaultHeaderProvider
     {
+        string GetDefaultInjectionHeader(ReportFormula formula);
+
+        string GetDefaultChannelHeader(ReportFormula formula);
+
+        string GetDefaultComponentHeader(ReportFormula formula);
     }
 }
