@@ -639,16 +639,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.Increment:
-                case AutorepeatType.ExtendSeries:
+                case AutorepeatType.RepeatComponents:
+                case AutorepeatType.RepeatPeaks:
                     return false; // not supported by intent
-                case AutorepeatType.SumIntoChart:
-                    // Summing into a chart needs one channel per column, so it is offered only in
+                case AutorepeatType.RepeatChannels:
+                    // Repeating for each channel needs one channel per column, so it is offered only in
                     // selected-channel mode.
                     return Data.Properties.ChannelSelection.Mode == ChannelSelectionMode.SelectedChannel;
-                case AutorepeatType.CopyHeaders:
-                case AutorepeatType.ColorizePrinterLayout:
-                case AutorepeatType.ApplyFormulaSuggestions:
+                case AutorepeatType.RepeatInjections:
+                case AutorepeatType.GroupInjections:
+                case AutorepeatType.GroupChannels:
                     return true;
                 default:
                     return false;

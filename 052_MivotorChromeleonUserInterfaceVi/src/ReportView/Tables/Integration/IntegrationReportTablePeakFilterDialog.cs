@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			InitializeComponent();
 			// The query control must start with the integration rule type before any query model
 			// is assigned to it.
-			m_QueryControl.DefaultRuleType = RuleType.AllForIntegration;
+			m_QueryControl.DefaultRuleType = RuleType.Result;
 		}
 		#endregion
 		#region	Fields

@@ -409,16 +409,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     if (m_IncludeTentativePeaks) // CPR-1323
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInjection);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.MultiplePeakSelection);
                     }
                     else if (m_UsedForComparisonTable || IsFractionTable || IsTubeTable)
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInstrument | ChromatogramLinkOptions.ByInjection |
-                            ChromatogramLinkOptions.BySequence);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ChromatogramZoomArea | ChromatogramLinkOptions.MultiplePeakSelection |
+                            ChromatogramLinkOptions.ChromatogramOverlays);
                     }
                     else
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInstrument | ChromatogramLinkOptions.ByInjection);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ChromatogramZoomArea | ChromatogramLinkOptions.MultiplePeakSelection);
                     }
 
                     m_LinkSettings.LinkByChromatogramZoomArea = true;

@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			var environment = TryGetEnvironment();
 			// Commands run only while the environment is open and are otherwise dropped without
 			// error. A non-null environment implies the link exists.
-			if (environment != null && environment.State.EnvironmentState == EnvironmentState.Open)
+			if (environment != null && environment.State.EnvironmentState == EnvironmentState.StudioRunning)
 			{
 				m_CommandTarget.TryExecuteCommandAndReportErrors(command);
 			}

@@ -214,14 +214,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             InjectionQueryDataModel result = new InjectionQueryDataModel();
             result.AllowFormulaValues = true;
             result.LogicalOperator = LogicalOperator.Or;
-            InjectionQueryRule relativeAreaRejectRule = new InjectionQueryRule(RuleType.Formula, RelativeAreaRejectVariable, ComparisonOperator.GreaterOrEqual);
+            InjectionQueryRule relativeAreaRejectRule = new InjectionQueryRule(RuleType.Result, RelativeAreaRejectVariable, ComparisonOperator.GreaterEqual);
 
             var numericType = (Common.DataTypes.TypeNumeric)relativeAreaRejectRule.Values.ChromeleonType;
             // Digits is set before the value is assigned, and the value is stored with 3 decimals.
             numericType.Digits = 3;
             relativeAreaRejectRule.Values.AssignValues((double)relativeAreaRejectLimit);
 
-            relativeAreaRejectRule.RuleType = RuleType.Formula;
+            relativeAreaRejectRule.RuleType = RuleType.Result;
             result.QueryRules.Add(relativeAreaRejectRule);
             return result;
         }
@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 return null;
 
             IQueryRule rule = conditions.QueryRuleCollection[0];
-            if (rule.Comparison != ComparisonOperator.GreaterOrEqual)
+            if (rule.Comparison != ComparisonOperator.GreaterEqual)
                 return null;
             if (rule.Variable != RelativeAreaRejectVariable)
                 return null;

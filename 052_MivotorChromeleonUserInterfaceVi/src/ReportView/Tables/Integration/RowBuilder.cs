@@ -155,13 +155,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                             continue;
 
                         // data region should be ignored
-                        if (overlayData.HasFixedChannelSpecified && itemHint.OverlayItem.OverlayType == ChromatogramOverlayItemType.Data)
+                        if (overlayData.HasFixedChannelSpecified && itemHint.OverlayItem.OverlayType == ChromatogramOverlayItemType.CurrentChromatogram)
                             continue;
 
                         // An overlay item without its own injection stands for the current sample.
-                        // A Data item stands for the current channel.
+                        // The current chromatogram item stands for the current channel.
                         var injection = itemHint.OverlayItem.Injection != null ? itemHint.OverlayItem.Injection : ContextHelper.CurrentSample;
-                        string channelName = itemHint.OverlayItem.OverlayType == ChromatogramOverlayItemType.Data ? ContextHelper.CurrentChannelName : itemHint.OverlayItem.ChannelName;
+                        string channelName = itemHint.OverlayItem.OverlayType == ChromatogramOverlayItemType.CurrentChromatogram ? ContextHelper.CurrentChannelName : itemHint.OverlayItem.ChannelName;
                         FractionCollectionInformation information = AuditTrailUtilities.EvaluateFractionCollectionInformation(injection, channelName);
                         if (information != null)
                         {

@@ -157,7 +157,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     return IncludeValidationInjections;
                 case SampleType.MatrixBlank:
                     return IncludeMatrixBlankInjections;
-                case SampleType.BlankRun:
+                case SampleType.Blank:
                     return IncludeBlankRunInjections;
                 case SampleType.Spiked:
                     return IncludeSpikedInjections;
@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 case SampleType.MatrixBlank:
                     m_IncludeMatrixBlankInjections = include;
                     break;
-                case SampleType.BlankRun:
+                case SampleType.Blank:
                     m_IncludeBlankRunInjections = include;
                     break;
                 case SampleType.Spiked:
@@ -289,7 +289,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 WriteIncludeInjectionType(target, SampleType.Validation);
                 // The order here differs from the stored order (BlankRun before MatrixBlank); it
                 // affects only the displayed text.
-                WriteIncludeInjectionType(target, SampleType.BlankRun);
+                WriteIncludeInjectionType(target, SampleType.Blank);
                 WriteIncludeInjectionType(target, SampleType.MatrixBlank);
                 WriteIncludeInjectionType(target, SampleType.Spiked);
                 WriteIncludeInjectionType(target, SampleType.Unspiked);

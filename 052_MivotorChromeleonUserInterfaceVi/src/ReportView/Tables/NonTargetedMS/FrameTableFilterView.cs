@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             InitializeComponent();
 
             // details query control
-            m_FrameQueryControl.DefaultRuleType = RuleType.FrameDetails;
+            m_FrameQueryControl.DefaultRuleType = RuleType.Frame;
             m_FrameQueryControl.EmptyQueryText = FrameTableResource.ClickHereToAddRule;
 
             // disabled until initialized

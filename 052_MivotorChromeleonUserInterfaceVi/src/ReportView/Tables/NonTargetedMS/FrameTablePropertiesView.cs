@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 return;
             var environment = ChangeCommandTarget != null ? GetEnvironment() : null;
             var state = environment?.State;
-            if (state == null || state.EnvironmentState != Frame.EnvironmentState.UpToDate)
+            if (state == null || state.EnvironmentState != Frame.EnvironmentState.StudioRunning)
                 return;
             ChangeCommandTarget.TryExecuteCommandAndReportErrors(command);
         }

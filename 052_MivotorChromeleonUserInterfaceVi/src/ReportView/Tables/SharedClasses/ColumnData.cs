@@ -9,17 +9,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// </summary>
     internal class ColumnData
     {
-        public ColumnData(DescriptionIndex descriptionIndex, ReportTableColumnHeader column)
-            : this(descriptionIndex, column, null)
-        {
-        }
-
         public ColumnData(int index, ReportTableColumnHeader column)
             : this(new DescriptionIndex(index), column, null)
         {
         }
 
-        public ColumnData(DescriptionIndex descriptionIndex, ReportTableColumnHeader column, object savedState,
+        public ColumnData(DescriptionIndex descriptionIndex, ReportTableColumnHeader column, object savedState = null,
             ICustomFormulaSource customFormulaSource = null)
         {
             if (column == null)

@@ -51,9 +51,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             get { return false; }
         }
 
-        public int IndexOf(T item)
+        internal DescriptionIndex IndexOf(T item)
+        {
+            return new DescriptionIndex(m_InnerList.IndexOf(item));
+        }
+
+        int IList<T>.IndexOf(T item)
         {
             return m_InnerList.IndexOf(item);
+        }
+
+        internal void Insert(DescriptionIndex index, T item)
+        {
+            m_InnerList.Insert(index.Value, item);
         }
 
         public void Insert(int index, T item)

@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             InitializeComponent();
             // The rule type is hidden in the designer, so new conditions need this default.
-            this.injectionQueryControlCustomConditions.DefaultRuleType = RuleType.Custom;
+            this.injectionQueryControlCustomConditions.DefaultRuleType = RuleType.Injection;
 
             // We use a (more or less) transparent BackColor on this control.
             // Hence the TransparentBackColor style has to be set. This forces

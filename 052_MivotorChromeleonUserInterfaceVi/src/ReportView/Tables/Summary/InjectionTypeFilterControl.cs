@@ -188,7 +188,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void checkBoxInjectionTypeBlankRun_CheckedChanged(object sender, EventArgs e)
         {
-            NotifyInjectionTypeCheckBoxChanged(SampleType.BlankRun, checkBoxInjectionTypeBlankRun.Checked);
+            NotifyInjectionTypeCheckBoxChanged(SampleType.Blank, checkBoxInjectionTypeBlankRun.Checked);
         }
         #endregion
         /// <summary>

@@ -794,17 +794,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			switch (autorepeatType)
 			{
-				case AutorepeatType.All:
-				case AutorepeatType.CurrentSample:
-				case AutorepeatType.CurrentSeqLine:
-				case AutorepeatType.InjScriptRun:
-				case AutorepeatType.InwardRepetition:
-				case AutorepeatType.MixedRepetition:
-				case AutorepeatType.OutwardRepetition:
+				case AutorepeatType.RepeatComponents:
+				case AutorepeatType.RepeatPeaks:
+				case AutorepeatType.GroupInjections:
+				case AutorepeatType.GroupChannels:
+				case AutorepeatType.GroupComponents:
+				case AutorepeatType.GroupPeaks:
 					return true;
-				// Repeating per channel of the current sample is refused when the table has a
+				// Repeating per channel is refused when the table has a
 				// fixed channel, because every row would show that same channel.
-				case AutorepeatType.CurrentSampleChannels:
+				case AutorepeatType.RepeatChannels:
 					{
 						if (this.Data.Properties.HasFixedChannel)
 						{
@@ -812,7 +811,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 						}
 						return true;
                     }
-				case AutorepeatType.CurrentLineCurrentInject:
+				case AutorepeatType.RepeatInjections:
 					return false;
 				default:
 					return false;
@@ -1117,7 +1116,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				return false;
 			}
 			var root = formula.FormulaRootNode;
-			if (root.Type != FormulaNodeType.Dot)
+			if (root.Type != FormulaNodeType.QualifiedIdentifier)
 			{
 				return false;
 			}

@@ -96,15 +96,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void UpdateInjectionTypeFilterControl()
         {
-            // The checkbox names do not all match the sample types: Validation maps to System,
-            // MatrixBlank to Matrix, Unspiked to NotSpiked.
+            // The checkbox names do not all match the sample types: MatrixBlank maps to Matrix,
+            // BlankRun to Blank.
             injectionTypeFilterControl.TypeUnknownChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Unknown);
             injectionTypeFilterControl.TypeStandardChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Standard);
-            injectionTypeFilterControl.TypeValidationChecked = CommandInterface.GetFilterInjectionTypes(SampleType.System);
+            injectionTypeFilterControl.TypeValidationChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Validation);
             injectionTypeFilterControl.TypeMatrixBlankChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Matrix);
             injectionTypeFilterControl.TypeBlankRunChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Blank);
             injectionTypeFilterControl.TypeSpikedChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Spiked);
-            injectionTypeFilterControl.TypeUnspikedChecked = CommandInterface.GetFilterInjectionTypes(SampleType.NotSpiked);
+            injectionTypeFilterControl.TypeUnspikedChecked = CommandInterface.GetFilterInjectionTypes(SampleType.Unspiked);
         }
         #endregion
 

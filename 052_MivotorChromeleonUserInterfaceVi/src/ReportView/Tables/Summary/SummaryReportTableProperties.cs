@@ -373,14 +373,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				{
 					if (this.IsUsedForCalibrationHistory == true)
 					{
-						this.m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByMultiplePeakSelection);
+						this.m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.MultiplePeakSelection);
 						this.m_LinkSettings.LinkByChromatogramZoomArea = false;
 						this.m_LinkSettings.LinkByMultiplePeakSelection = true;
 						this.m_LinkSettings.LinkByChromatogramOverlays = false;
 					}
 					else
 					{
-						this.m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByChromatogramOverlays | ChromatogramLinkOptions.ByMultiplePeakSelection);
+						this.m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ChromatogramOverlays | ChromatogramLinkOptions.MultiplePeakSelection);
 						this.m_LinkSettings.LinkByChromatogramZoomArea = false;
 						this.m_LinkSettings.LinkByMultiplePeakSelection = true;
 						this.m_LinkSettings.LinkByChromatogramOverlays = true;
@@ -427,7 +427,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case SampleType.MatrixBlank:
 					this.IncludeMatrixBlankInjections = include;
 					break;
-				case SampleType.BlankRun:
+				case SampleType.Blank:
 					this.IncludeBlankRunInjections = include;
 					break;
 				case SampleType.Spiked:
@@ -458,7 +458,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case SampleType.MatrixBlank:
 					return this.IncludeMatrixBlankInjections;
 
-				case SampleType.BlankRun:
+				case SampleType.Blank:
 					return this.IncludeBlankRunInjections;
 
 				case SampleType.Spiked:
@@ -619,7 +619,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			this.WriteIncludeInjectionType(target, SampleType.Unknown);
 			this.WriteIncludeInjectionType(target, SampleType.Standard);
 			this.WriteIncludeInjectionType(target, SampleType.Validation);
-			this.WriteIncludeInjectionType(target, SampleType.BlankRun);
+			this.WriteIncludeInjectionType(target, SampleType.Blank);
 			this.WriteIncludeInjectionType(target, SampleType.MatrixBlank);
 			this.WriteIncludeInjectionType(target, SampleType.Spiked);
 			this.WriteIncludeInjectionType(target, SampleType.Unspiked);
