@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             InitializeComponent();
             // Gives the text boxes models before any view model is assigned.
-            FormulaLinesMediator = new FormulaColumnViewModel((ICustomFormulaSource)null);
+            FormulaLinesMediator = new FormulaColumnViewModel((IDefaultHeaderProvider)null);
             AddedFormulaNames = new System.Collections.Generic.List<string>();
             // The format is also copied when the combo's inner text box loses focus.
             m_FormatComboBox.TextBox.LostFocus += OnFormatComboBoxLostFocus;
@@ -826,7 +826,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             IFormulaTreeNode rootFormulaNode = formula.FormulaRootNode;
 
             // Any root other than a variable yields null.
-            if (rootFormulaNode != null && rootFormulaNode.Type == FormulaNodeType.Variable)
+            if (rootFormulaNode != null && rootFormulaNode.Type == FormulaNodeType.QualifiedIdentifier)
             {
                 // the fun is always on the left, the args (comma separated) are built up the right side.
                 return rootFormulaNode.RightNode;

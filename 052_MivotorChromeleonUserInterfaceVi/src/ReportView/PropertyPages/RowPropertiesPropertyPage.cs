@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
+using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Controls;
 using Syncfusion.Windows.Forms.Tools;
 

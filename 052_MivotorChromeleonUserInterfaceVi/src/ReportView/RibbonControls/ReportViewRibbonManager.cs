@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         if (tableReportTabItems != null)
           tabItems.InsertRange(1, tableReportTabItems);
         var ribbonItem = new RibbonItem(manager.m_TabGroup, tabItems);
-        const RibbonLevel ribbonLevel = RibbonLevel.Presence;
+        const RibbonLevel ribbonLevel = RibbonLevel.DataPresentationObjectContext;
         RibbonPresence presence = new RibbonPresence(RibbonId, ribbonLevel, ribbonItem);
         return presence;
       }

@@ -1754,7 +1754,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void OnToolStripButtonCustomFormulasClick(object sender, EventArgs e)
         {
-            var formulaSupportObject = this.ReportViewCommands.CurrentReportTable as CommonControls.FormulaManager.IFormulaSupportObject;
+            var formulaSupportObject = this.ReportViewCommands.CurrentReportTable as Mivotor.Chromeleon.CommonControls.FormulaManager.IFormulaSupportObject;
             if (formulaSupportObject != null)
             {
                 var reportObject = formulaSupportObject.CurrentReportContext;

@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         if (Ribbon != null) {
           var env = Ribbon.Environment;
           if (env != null) {
-            isRunning = env.State.EnvironmentState == Frame.EnvironmentState.Running;
+            isRunning = env.State.EnvironmentState == Frame.EnvironmentState.StudioRunning;
           }
         }
         return isRunning;

@@ -78,10 +78,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             // Controls are refreshed only on a table properties status or when the command target
             // list changes.
-            if (statusId == DataPresentationCommonStatusIds.TableProperties ||
-                statusId == DataPresentationCommonStatusIds.TableProperties ||
-                statusId == DataPresentationCommonStatusIds.TableProperties ||
-                statusId == CommandsStatusIds.CommandTargetListChanged)
+            if (statusId == "TableProperties" ||
+                statusId == "TableProperties" ||
+                statusId == "TableProperties" ||
+                statusId == "CommandTargetListChanged")
             {
                 UpdateAllControls();
             }
@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private IDataPresentationEnvironment GetEnvironment()
         {
             // Asks the view model's command target for the environment through the status ID.
-            return ViewModel.ChangeCommandTarget.QueryStatusObject<IDataPresentationEnvironment>(DataPresentationCommonStatusIds.Environment);
+            return ViewModel.ChangeCommandTarget.QueryStatusObject<IDataPresentationEnvironment>("Environment");
         }
 
         private void toolStripButtonSortByFormula_Click(object sender, EventArgs e)

@@ -52,6 +52,34 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Cu
             m_Name.TextChanged += (sender, e) => m_NameError.Text = string.Empty;
         }
 
+        /// <summary>A wizard whose formula may name the custom formulas of the sequence.</summary>
+        public CustomFormulaCreationWizard(IReportObject reportContext, ISequence sequence)
+            : this(reportContext, new[] { sequence as ICustomFormulaSource })
+        {
+        }
+
+        /// <summary>A wizard whose formula may name the custom formulas of the injection query.</summary>
+        public CustomFormulaCreationWizard(IReportObject reportContext, IInjectionQueryDataItem injectionQuery)
+            : this(reportContext, new[] { injectionQuery as ICustomFormulaSource })
+        {
+        }
+
+        /// <summary>The formula, as the user writes it; it starts as the formula given.</summary>
+        public string Formula
+        {
+            get { return m_Formula.LocalizedFormula; }
+            set { m_Formula.LocalizedFormula = value; }
+        }
+
+        /// <summary>The header formula the new custom formula takes (none: no header).</summary>
+        public string Header { get; set; }
+
+        /// <summary>The unit formula the new custom formula takes (none: no unit).</summary>
+        public string Unit { get; set; }
+
+        /// <summary>The format the new custom formula takes (none: the general format).</summary>
+        public string Format { get; set; }
+
         /// <summary>Names the new formula may not take (besides those of the sources).</summary>
         public ICollection<string> ForbiddenNames { get; set; }
 
@@ -76,7 +104,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Cu
                 return;
             }
             var formula = new ReportFormula(new ParserLocalization(), m_Formula.LocalizedFormula);
-            CustomFormula = new Data.CustomFormula(name, formula.InvariantFormula);
+            CustomFormula = new Data.CustomFormula(name, formula.InvariantFormula,
+                string.IsNullOrEmpty(Header) ? Data.CustomFormula.NoHeader : new ReportFormula(new ParserLocalization(), Header).InvariantFormula,
+                string.IsNullOrEmpty(Unit) ? Data.CustomFormula.NoUnit : new ReportFormula(new ParserLocalization(), Unit).InvariantFormula,
+                string.IsNullOrEmpty(Format) ? FormatUtilities.GeneralFormat : Format, string.Empty);
         }
     }
 }

@@ -10,6 +10,18 @@ namespace Mivotor.Common.LogicUtil.Commands
             return status is T ? (T)status : default(T);
         }
 
+        /// <summary>The answer to a status query as a truth value (false when none).</summary>
+        public static bool QueryStatusBoolean(this IChangeCommandTarget target, string statusId)
+        {
+            return target.QueryStatusObject<bool>(statusId);
+        }
+
+        /// <summary>The answer to a status query as a number (0 when none).</summary>
+        public static int QueryStatusInteger(this IChangeCommandTarget target, string statusId)
+        {
+            return target.QueryStatusObject<int>(statusId);
+        }
+
         /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
         public static MayExecuteResult TryExecuteCommand(this IChangeCommandTarget target, IChangeCommand command)
         {
