@@ -67,6 +67,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
         private readonly ICustomFormulaSource[] m_CustomFormulaSources;
         private readonly TextBox m_Formula;
         private readonly Label m_Error;
+        private IParserLocalization m_ParserLocalization;
 
         public ReducedFormulaEditor(params ICustomFormulaSource[] customFormulaSources)
         {
@@ -86,6 +87,20 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
             set { m_Formula.Text = value ?? string.Empty; }
         }
 
+        /// <summary>The notation the user writes the formula in (by default the current culture's).</summary>
+        public IParserLocalization ParserLocalization
+        {
+            get { return m_ParserLocalization ?? (m_ParserLocalization = new ParserLocalization()); }
+            set { m_ParserLocalization = value; }
+        }
+
+        /// <summary>The formula in the invariant notation.</summary>
+        public string InvariantFormula
+        {
+            get { return new ReportFormula(ParserLocalization, LocalizedFormula).InvariantFormula; }
+            set { LocalizedFormula = new ReportFormula(value) { ParserLocalization = ParserLocalization }.Formula; }
+        }
+
         /// <summary>The report object the formula is checked on.</summary>
         public IReportObject Context { get; set; }
 
@@ -96,7 +111,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
         public string Check()
         {
             string error = null;
-            var formula = new ReportFormula(new ParserLocalization(), LocalizedFormula);
+            var formula = new ReportFormula(ParserLocalization, LocalizedFormula);
             var result = new ReportFormulaValidator { Context = Context }.Validate(formula);
             if (result.Exception != null)
             {

@@ -21,7 +21,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
             ReportValue value;
             try
             {
-                value = formula.ComputeResult(Context);
+                // Variables that gather data answer at once while a formula is being checked.
+                using (new FormulaValidationScope())
+                {
+                    value = formula.ComputeResult(Context);
+                }
             }
             catch (FormulaEvaluationException exception)
             {

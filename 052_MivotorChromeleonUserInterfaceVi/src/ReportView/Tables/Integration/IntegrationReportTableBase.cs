@@ -1005,7 +1005,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     // For single-channel modes the match is by injection only when the target
                     // follows the selected injection; otherwise the first other instance of the
                     // description is taken.
-                    if (targetDescription.InjectionSelection.Mode == TableInjectionSelectionMode.SelectedInjection)
+                    if (targetDescription.InjectionSelection.Mode == ColumnInjectionSelectionMode.SelectedInjection)
                         targetInstance = Columns.FirstOrDefault(ci => ci.Description == targetDescription
                             && ci != sourceInstance
                             && (ci.IsEllipsis || ci.DefaultChromatogramReference.Injection == sourceInstance.DefaultChromatogramReference.Injection));
@@ -1021,7 +1021,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         && (ci.IsEllipsis || ci.DefaultChromatogramReference == sourceInstance.DefaultChromatogramReference));
                     break;
                 case ColumnChannelSelectionMode.ConsolidatedChannelOfDetector:
-                    if (targetDescription.InjectionSelection.Mode == TableInjectionSelectionMode.SelectedInjection)
+                    if (targetDescription.InjectionSelection.Mode == ColumnInjectionSelectionMode.SelectedInjection)
                         targetInstance = Columns.FirstOrDefault(ci => ci.Description == targetDescription
                             && ci != sourceInstance
                             && (ci.IsEllipsis || (ci.DefaultChromatogramReference.Injection == sourceInstance.DefaultChromatogramReference.Injection

@@ -304,13 +304,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             /// <summary>
             /// The union keeps the first spelling it meets, and a is read before b.
             /// a=["UV_2","UV_10"] and b=["uv_2","MS"] give ["UV_2","UV_10","MS"] before sorting.
-            /// The result is then sorted with StringLogicalComparer.
+            /// The result is then sorted in natural order (digit runs as numbers).
             /// </summary>
             public static List<string> SortedUnion(List<string> a, List<string> b)
             {
                 var result = a.Union(b, StringComparer.InvariantCultureIgnoreCase).ToList();
 
-                result.Sort((x, y) => StringLogicalComparer.Compare(x, y));
+                result.Sort((x, y) => x.NaturalCompare(y));
 
                 return result;
             }
@@ -425,7 +425,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private IEnumerable<SpecialCaseComboBox.SpecialCase> GetSingleChannelSpecialCases()
         {
             yield return new SpecialCaseComboBox.SpecialCase(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties.Resources.CHANNEL_SELECTION_DISPLAY_NAME_SELECTED_CHANNEL,
-                                                    ReportTableConstants.DocumentSelectedChannelInvariantName);
+                                                    string.Empty);
         }
 
         /// <summary>

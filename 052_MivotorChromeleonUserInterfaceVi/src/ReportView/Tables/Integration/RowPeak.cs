@@ -28,6 +28,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         /// <summary>
+        /// A reference to the chromatogram alone, with no peak: its cells stay empty.
+        /// </summary>
+        public RowPeak(ChromatogramReference chmRef)
+            : this(chmRef, null, null)
+        {
+        }
+
+        /// <summary>
         /// A row built this way has no chromatogram reference, so Injection and Chromatogram both
         /// return null.
         /// </summary>

@@ -312,19 +312,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 // Each flag is optional. The field initializer supplies the value when a key is
                 // absent, so data saved without a given type flag loads as included.
-                source.ReadBoolean(ShowUnknownId, out m_IncludeUnknownInjections, optional: true);
-                source.ReadBoolean(ShowStandardId, out m_IncludeStandardInjections, optional: true);
-                source.ReadBoolean(ShowValidationId, out m_IncludeValidationInjections, optional: true);
-                source.ReadBoolean(ShowMatrixId, out m_IncludeMatrixBlankInjections, optional: true);
-                source.ReadBoolean(ShowBlankId, out m_IncludeBlankRunInjections, optional: true);
-                source.ReadBoolean(ShowSpikedId, out m_IncludeSpikedInjections, optional: true);
-                source.ReadBoolean(ShowUnspikedId, out m_IncludeUnspikedInjections, optional: true);
+                ReadOptionalBoolean(source, ShowUnknownId, ref m_IncludeUnknownInjections);
+                ReadOptionalBoolean(source, ShowStandardId, ref m_IncludeStandardInjections);
+                ReadOptionalBoolean(source, ShowValidationId, ref m_IncludeValidationInjections);
+                ReadOptionalBoolean(source, ShowMatrixId, ref m_IncludeMatrixBlankInjections);
+                ReadOptionalBoolean(source, ShowBlankId, ref m_IncludeBlankRunInjections);
+                ReadOptionalBoolean(source, ShowSpikedId, ref m_IncludeSpikedInjections);
+                ReadOptionalBoolean(source, ShowUnspikedId, ref m_IncludeUnspikedInjections);
                 // The conditions object is not optional here; the writer always writes this key in
                 // summary mode, even when the value is null.
                 m_CustomConditions = source.ReadKnownObject<InjectionQueryDataModel>(CustomConditionsId, false);
                 // Runs after every load so that conditions read from stored data get the
                 // formula-value setting.
                 CustomConditionsHelper.EnsureAllowFormulaValues(m_CustomConditions);
+            }
+        }
+
+        private static void ReadOptionalBoolean(ICmSerializationSource source, string name, ref bool field)
+        {
+            bool value;
+            if (source.ReadBoolean(name, out value, false))
+            {
+                field = value;
             }
         }
 

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             if (chromatogram != null)
             {
                 m_Injection = chromatogram.Injection;
-                m_Channel = chromatogram.GetChannel();
+                m_Channel = ChannelHelpers.GetChannel(chromatogram);
                 m_Chromatogram = chromatogram;
             }
             else

@@ -280,7 +280,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
 
             throw new FormulaEvaluationException(
-                String.Format(Resources.ERR_INVALID_ARGUMENT_TYPE_2, 1, argument.TypeName));
+                String.Format(Resources.ERR_INVALID_ARGUMENT_TYPE_2, 1, argument.Type));
         }
 
         /// <summary>

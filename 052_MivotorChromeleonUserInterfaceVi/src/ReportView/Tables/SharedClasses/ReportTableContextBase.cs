@@ -249,7 +249,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			string chromataogram = Chromatogram != null ? Chromatogram.Name : string.Empty;
 			// The type value is read without a null check; with no injection it defaults to
 			// Sample.
-			SampleType injectionType = Injection != null ? Injection.Type.Value.Value : SampleType.Sample;
+			SampleType injectionType = Injection != null ? (SampleType)(int)Injection.Type.Value.Value : SampleType.Sample;
 			return new ReportValue(new DetectionParameterReportObject(ProcessingMethod, Chromatogram, Peak, chromataogram, injectionType));
 		}
 
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			}
 
 			string chromataogram = Chromatogram != null ? Chromatogram.Name : string.Empty;
-			SampleType injectionType = Injection != null ? Injection.Type.Value.Value : SampleType.Sample;
+			SampleType injectionType = Injection != null ? (SampleType)(int)Injection.Type.Value.Value : SampleType.Sample;
 			return new ReportValue(new MsDetectionParameterReportObject(ProcessingMethod, Chromatogram, Peak, component, chromatogramName, conformationIndex, chromataogram, injectionType));
 		}
 
@@ -359,8 +359,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			// Audit trail source order: peak, then chromatogram, then injection, and the first one
 			// that is non-null is used.
 			if (Peak != null) return new ReportValue(new AuditTrailReportObject(Peak));
-			if (Chromatogram != null) return new ReportValue(new AuditTrailReportObject(Chromatogram));
-			return new ReportValue(new AuditTrailReportObject(Injection));
+			if (Chromatogram != null) return new ReportValue(new AuditTrailReportObject(Chromatogram, null));
+			return new ReportValue(new AuditTrailReportObject(Injection, null));
 		}
 
 		private ReportValue CreatePreconditionReportObject()
@@ -429,7 +429,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			// Injection is dereferenced without a check, so macros are only available once an
 			// injection is set.
-			get { return Injection.GetMacros(); }
+			get { return InjectionExtensions.GetMacros(Injection); }
 		}
 
 		public void SelectObjectsInStudioContext(DataPresentationContextHelper contextHelper)

@@ -135,8 +135,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         
                         if (description != null)
                         {
-                            header = description.HeaderText;
-                            unit = description.Dimension;
+                            header = description.Header;
+                            unit = description.Unit;
                             format = description.DefaultFormat;
                         }
 
@@ -189,8 +189,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
                 if (description != null)
                 {
-                    string header = description.HeaderText;
-                    string unit = description.Dimension;
+                    string header = description.Header;
+                    string unit = description.Unit;
                     string format = description.DefaultFormat;
 
                     ReportFormula rf = new ReportFormula(defaultFormula);
@@ -248,8 +248,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // A path such as "a.b" gives two members. A description is returned only when
                 // every member resolves, and it is the one for the last member.
                 string[] members = formulaText.Split('.');
-                System.Collections.Generic.List<IReportVariableDescription> descriptions =
-                    FormulaHelper.GetVariableDescriptionsOnPath(context.Description, members);
+                System.Collections.Generic.IList<IReportVariableDescription> descriptions =
+                    FormulaHelper.GetVariableDescriptionsOnPath(new ReportFormula(formulaText).FormulaRootNode, context.Description)
+                    ?? new System.Collections.Generic.List<IReportVariableDescription>();
 
                 if (members.Length == descriptions.Count && members.Length > 0)
                 {

@@ -62,6 +62,11 @@ namespace Mivotor.Common.ReportFormula.Categories
         {
         }
 
+        public ReportVariableDescription(string id, string name, IReportObjectDescription category, IReportVariableParameterDescription parameters, int helpTopicId)
+            : this(id, name, "\"\"", category, "\"\"", string.Empty, parameters, helpTopicId)
+        {
+        }
+
         public ReportVariableDescription(string id, IReportObjectDescription category, int helpTopicId)
             : this(id, category, ReportVariableParameterDescription.NoParameters, helpTopicId)
         {
