@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 () => new RowPropertiesPropertyPage() { ChangeCommandTarget = commandTarget },
                 HelpTopicId.RepTab_CalibrationHistory_HeaderRows);
             tableProperties.Add(ChromatogramLinkSettingsControl.PageCaption,
-                () => new ChromatogramLinkSettingsPropertyPage() { ChangeCommandTarget = commandTarget },
+                () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget },
                 GetChromatogramLinkSettingsHelpTopic());
 
             return tableProperties;

@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
             content.Add(
                 ChromatogramLinkSettingsControl.PageCaption,
-                () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget },
+                () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget },
                 InteractiveMode ? ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing : ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner);
 
             return content;

@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing :
                ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
 
-            propertyPages.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, helpTopicId);
+            propertyPages.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, helpTopicId);
 
             return propertyPages;
         }

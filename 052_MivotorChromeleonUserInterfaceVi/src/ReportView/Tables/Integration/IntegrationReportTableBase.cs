@@ -563,7 +563,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_HeaderRows);
 
             result.Add(ChromatogramLinkSettingsControl.PageCaption,
-                      () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget },
+                      () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget },
                       GetChromatogramLinkSettingsHelpTopic());
 
             return result;

@@ -1,5 +1,6 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses
 {
+    using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Functionality.DataItemUtilities;
     using System;

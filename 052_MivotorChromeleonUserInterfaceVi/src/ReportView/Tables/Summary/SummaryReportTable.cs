@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS, typeof (SummaryReportTableGroupingOptionsDialog), Help.HelpTopicId.RepTab_Summary_SortAndGroup);
 			result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = Commands }, Help.HelpTopicId.RepTab_Summary_ReportColumn);
             result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, Help.HelpTopicId.RepTab_Summary_HeaderRows);
-			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
+			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
             return result;
 		}
 
@@ -990,7 +990,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		void GroupRowHeaders()
 		{
 			var comparer = CreateRowComparer();
-			m_RowGroups = m_Rows.CreateRangesGroupedBy((a, b) => comparer.CompareSortResults(a, b)==0).ToList();
+			m_RowGroups = IndexRange.CreateRangesGroupedBy(m_Rows, (a, b) => comparer.CompareSortResults(a, b)==0).ToList();
 			foreach (var range in m_RowGroups)
 			{
 				foreach (var i in range)

@@ -275,7 +275,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     var channel = ChannelHelpers.TryGetChannel (Injection, column.ChannelName);
                     if (channel != null)
                     {
-                        Chromatogram = Injection.TryGetChromatogramIfInjectedBefore (channel, DateTimeThreshold);
+                        Chromatogram = InjectionExtensions.TryGetChromatogramIfInjectedBefore(Injection, channel, DateTimeThreshold);
                     }
                 }
                 else

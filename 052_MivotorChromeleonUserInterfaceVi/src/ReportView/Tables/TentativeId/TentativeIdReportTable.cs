@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         ? ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing
         : ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
       content.Add(ChromatogramLinkSettingsControl.PageCaption,
-                  () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, helpId);
+                  () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, helpId);
       return content;
     }
 

@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // The chromatogram link help topic depends on whether the table is shown in
             // interactive mode or in the report designer.
             var topicId = InteractiveMode ? ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing : ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
-            propertyWindowContent.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, topicId);
+            propertyWindowContent.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, topicId);
 
             return propertyWindowContent;
         }
