@@ -159,20 +159,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.AllInjectionsInAcquisitionSequence:
-                case AutorepeatType.OfTypeInAcquisitionSequence:
-                case AutorepeatType.AllInjectionsInDataSet:
-                case AutorepeatType.OfTypeInDataSet:
+                case AutorepeatType.RepeatComponents:
+                case AutorepeatType.RepeatPeaks:
+                case AutorepeatType.GroupInjections:
+                case AutorepeatType.GroupChannels:
                     return true;
 
-                case AutorepeatType.InjectionTraceSources:
+                case AutorepeatType.RepeatChannels:
                     if (Data.Properties.HasFixedChannel)
                     {
                         return false;
                     }
                     return true;
 
-                case AutorepeatType.CurrentInjection:
+                case AutorepeatType.RepeatInjections:
                     return false;
 
                 default:

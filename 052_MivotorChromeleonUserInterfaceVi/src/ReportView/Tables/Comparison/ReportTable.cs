@@ -238,10 +238,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (autorepeatType)
             {
-                // Autorepeat is refused for sequences and single samples; every other autorepeat
-                // type is allowed.
-                case AutorepeatType.Sequence:
-                case AutorepeatType.SingleSample:
+                // Autorepeat over injections is refused (the table compares the injections
+                // itself); every other autorepeat type is allowed.
+                case AutorepeatType.RepeatInjections:
+                case AutorepeatType.GroupInjections:
                     return false;
                 default:
                     return true;

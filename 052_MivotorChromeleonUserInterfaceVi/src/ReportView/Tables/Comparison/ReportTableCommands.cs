@@ -113,10 +113,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 // Only columns whose injection differs from the new value are collected, so an
                 // empty result means every selected column already matches.
-                var newDatas = GetChangedPropertyDatas(
+                var newDatas = GetChangedPropertyDatas<string>(
                     GetColumns(ColumnSelection), column => ((IntegrationReportTableColumn)column).Injection, value, ColumnProperty.Injection);
                 if (newDatas.Length <= 0) return;
-                var oldDatas = GetNewPropertyDatas(newDatas, value);
+                var oldDatas = GetNewPropertyDatas<string>(newDatas, value);
 
                 var command = new ChangeCommand<ColumnPropertyData<string>[]>(
                     CommandId_InjectionOfColumn, CommandId_InjectionOfColumn,

@@ -59,12 +59,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             parameterSetContent.Add(
                 Resources.PAGE_NAME_COMPONENT_TABLE_SORT_OPTIONS,
                 typeof(CompTableRprtTableSortOptionsDialog),
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.SortOptions);
+                HelpTopicId.RepTab_ComponentTable_SortAndGroup);
 
             parameterSetContent.Add(
                 Resources.PAGE_NAME_COMPONENT_TABLE_FILTER,
                 typeof(ExtendedChannelFilterPropertiesDialog),
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Filter);
+                HelpTopicId.RepTab_ComponentTable_Channel);
 
             // The column page is created only when it is needed and shares the command object
             // built above.
@@ -73,14 +73,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 () => new ColumnPropertiesPropertyPage {
                     ViewModel = commands
                 },
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Column_Properties);
+                HelpTopicId.RepTab_ComponentTable_ReportColumn);
 
             parameterSetContent.Add(
                 Resources.PAGE_NAME_HEADER_ROWS,
                 () => new RowPropertiesPropertyPage {
                     ChangeCommandTarget = commandTarget
                 },
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Headers);
+                HelpTopicId.RepTab_ComponentTable_HeaderRows);
 
             return parameterSetContent;
         }

@@ -213,7 +213,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
 			// For the classic algorithm only the first setting is checked; for smart detection the
 			// search continues until one supplies a unit.
-			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Chromeleon) {
+			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Classic) {
 				foreach (var item in method.DetectionSettings) {
 					set = SetRetentionTimeColumnHeaderDimension(item);
 					break;
@@ -265,7 +265,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				return rows;
 			}
 
-			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Chromeleon) {
+			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Classic) {
 				// The row count must match exactly what RenderDetectionSettingsReportTableRows
 				// writes, or rows are left empty or overflow.
 				rows = method.DetectionSettings.Count;
@@ -296,7 +296,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			ChangeNumberOfBodyRows(rows);
 
 			var rowIndex = 0;
-			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Chromeleon) {
+			if (method.DetectionAlgorithm == DetectionAlgorithmMode.Classic) {
 				// Settings without a retention time sort as 0 and so come first.
 				var sortedSignals = from s in method.DetectionSettings
 									orderby s.RetentionTime.Value ?? 0
@@ -421,7 +421,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			// The format info is cloned so that turning on units does not change the shared
 			// default format of the value.
-			var info = detectionSetting.ParameterValue.DefaultFormatInfo.Clone() as NumericFormatInfo;
+			var info = ((ICloneable)detectionSetting.ParameterValue.DefaultFormatInfo).Clone() as NumericFormatInfo;
 			info.UseUnits = true;
 			SetBodyCellValue(row, ParameterValueColumnIndex, detectionSetting.ParameterValue.ToString(info));
 		}
@@ -437,7 +437,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			// Non-numeric values have no unit formatting and are shown by their binding text.
 			if (value.DefaultFormatInfo is NumericFormatInfo)
 			{
-				var info = value.DefaultFormatInfo.Clone() as NumericFormatInfo;
+				var info = ((ICloneable)value.DefaultFormatInfo).Clone() as NumericFormatInfo;
 				info.UseUnits = true;
 				SetBodyCellValue(row, ParameterValueColumnIndex, value.ToString(info));
 			}
@@ -513,7 +513,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			base.WriteTo(target);
 			// Only the formatted target also writes the table content itself.
-			target.WriteReportTable(this);
+			target.WriteReportTable(this, null);
 		}
 	}
 

@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }           
 
             bool ret = false;
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 foreach (IDetectionSetting detectionSetting in detectionSettings.ChromeleonClassic)
                 {
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     }
                 }
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 foreach (ISmartDetectionSetting detectionSetting in detectionSettings.Cobra.SmartDetectionSettings)
                 {
@@ -219,11 +219,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 return tableRowsCount;
             }
 
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 tableRowsCount = detectionSettings.ChromeleonClassic.Count;
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 tableRowsCount = detectionSettings.Cobra.SmartDetectionSettings.Count;
                 // If the detection algorithm is Cobra and its method version is V7.2, Mivotor.Cobra.DetectionMethod.CobraDetectionMethod exists.
@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             /* The processing method contains general Cobra settings up to
                version 7.2. */
-            return method.AlgorithmVersions[DetectionAlgorithmMode.Cobra] <=
+            return method.AlgorithmVersions[DetectionAlgorithmMode.Smart] <=
                 KnownAlgorithmVersions.Smart72;
         }
 
@@ -761,7 +761,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             ChromatogramReference chromatogramReference, IMsDetection detectionSettings, int startRow)
         {
             int curRow = startRow;
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 // Settings with no retention time sort as 0.0, so they come first.
                 var orderedItems = detectionSettings.ChromeleonClassic.OrderBy(s => s.RetentionTime.Value ?? 0.0);
@@ -775,7 +775,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     curRow = curRow + 1;
                 }
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 var orderedItems = detectionSettings.Cobra.SmartDetectionSettings.OrderBy(s => s.RetentionTime.Value ?? 0.0);
                 /* Render the Cobra detection settings, if it is Cobra V7.2 (V1) detection method */
@@ -1151,7 +1151,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private void RenderParameterValue(IDetectionSetting detectionSetting, int row)
         {
             // Display the units
-            NumericFormatInfo format = detectionSetting.ParameterValue.DefaultFormatInfo.Clone() as NumericFormatInfo;
+            NumericFormatInfo format = ((ICloneable)detectionSetting.ParameterValue.DefaultFormatInfo).Clone() as NumericFormatInfo;
             // The default format is cloned before setting UseUnits.
             format.UseUnits = true;
             SetBodyCellValue(row, ParameterValueColumnIndex,
@@ -1171,7 +1171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             if (effectiveParameterValue.DefaultFormatInfo is NumericFormatInfo)
             {
                 // Display the units
-                NumericFormatInfo numberFormat = effectiveParameterValue.DefaultFormatInfo.Clone() as NumericFormatInfo;
+                NumericFormatInfo numberFormat = ((ICloneable)effectiveParameterValue.DefaultFormatInfo).Clone() as NumericFormatInfo;
                 numberFormat.UseUnits = true;
                 SetBodyCellValue(row, ParameterValueColumnIndex, effectiveParameterValue.ToString(numberFormat));
             }

@@ -312,12 +312,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         protected override IPropertyWindowContent CreateTableProperties(IChangeCommandTarget commandTarget)
         {
-            return new PropertyWindowContent()
+            var content = new PropertyWindowContent()
                 {
                     ChangeCommandTarget = commandTarget,
                     SourceName = ShortTableName
-                }
-                .Add(ReportView.Properties.Resources.PAGE_NAME_QUERY_RESULTS_PROPERTIES, typeof(ReportTablePropertiesControl), HelpTopicId.PW_PG_QueryResultsTableProperties);
+                };
+            content.Add(ReportView.Properties.Resources.PAGE_NAME_QUERY_RESULTS_PROPERTIES, typeof(ReportTablePropertiesControl), HelpTopicId.PW_PG_QueryResultsTableProperties);
+            return content;
         }
         #endregion
         #region Ribbon

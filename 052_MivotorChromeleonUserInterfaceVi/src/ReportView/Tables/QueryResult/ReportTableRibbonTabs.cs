@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void tableOptionsToolStrip_LauncherClick(object sender, EventArgs e)
         {
-            ReportTableExtensions.ShowTableProperties(ChangeCommandTarget);
+            ReportTableExtensions.ShowTableProperties(ChangeCommandTarget, 0);
         }
 
         private void showColumnNamesCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             if (sender == printerLayoutReportTablePropertiesMenuItem)
             {
-                ReportTableExtensions.ShowTableProperties(ChangeCommandTarget);
+                ReportTableExtensions.ShowTableProperties(ChangeCommandTarget, 0);
             }
         }
         #endregion

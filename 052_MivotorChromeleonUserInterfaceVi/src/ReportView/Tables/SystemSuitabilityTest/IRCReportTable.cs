@@ -414,7 +414,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 SetBodyCellValue(newRow, 2, i.Name);
 
-                foreach (string j in i.ParamValues)
+                foreach (string j in i.DisplayProperties.Values.Cast<object>().Select(Convert.ToString))
                 {
                     SetBodyCellValue(newRow++, 3, j);
                 }
@@ -431,7 +431,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 SetBodyCellValue(newRow, 4, i.Name);
 
-                foreach (string j in i.ParamValues)
+                foreach (string j in i.DisplayProperties.Values.Cast<object>().Select(Convert.ToString))
                 {
                     SetBodyCellValue(newRow++, 5, j);
                 }
@@ -466,9 +466,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             base.ReadFrom(source);
 
-            // mayBeMissing lets tables saved without properties load. They keep the constructor
+            // Not required, so that tables saved without properties load. They keep the constructor
             // defaults, which show SSTCases.
-            source.ReadObject(PropertiesXmlId, Properties, mayBeMissing: true);
+            source.ReadObject(PropertiesXmlId, Properties, false);
         }
 
         public override void WriteTo(ICmSerializationTarget target)

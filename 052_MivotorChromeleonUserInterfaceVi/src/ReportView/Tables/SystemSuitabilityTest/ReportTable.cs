@@ -269,7 +269,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private void RenderAllInjectionsForAllTestsOfProcessingMethod(RowTrackerContext context, IEnumerable<IInjection> injections, IProcessingMethod method, VirtualRenderArea area)
         {
             // AllCases turns on both filters. Each single case type turns on only its own flag.
-            bool automaticCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.AutomaticCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
+            bool automaticCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.SSTCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
             bool unconditionalCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.UnconditionalCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
 
             IEnumerable<ISystemSuitabilityTest> list = method.SystemSuitabilityTests.FilteredTestList(automaticCases, unconditionalCases);
@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
                     // This is the easiest way to add all test cases of all peaks to the list.
                     // Since the set is only a collection pool to get unique tests, it can be done this way.
-                    var automaticCases = typesToShow == CaseTypesToShowEnum.AutomaticCases || typesToShow == CaseTypesToShowEnum.AllCases;
+                    var automaticCases = typesToShow == CaseTypesToShowEnum.SSTCases || typesToShow == CaseTypesToShowEnum.AllCases;
                     var unconditionalCases = typesToShow == CaseTypesToShowEnum.UnconditionalCases || typesToShow == CaseTypesToShowEnum.AllCases;
 
                     foreach (ISystemSuitabilityTest test in method.SystemSuitabilityTests.FilteredTestList(automaticCases, unconditionalCases))
@@ -974,7 +974,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             string header = GetHeader(columnXml);
             string format = ReadXmlUtilities.GetString(columnXml, "Format");
 
-            Column column = new Column(null);
+            Column column = new Column((ICustomFormulaSource)null);
 
             Guid id = ReadXmlUtilities.GetGuid(columnXml, "Id");
 
@@ -1086,8 +1086,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // without them leaves the current Properties and an empty column list in place.
             DoReadOrWrite(source.Conditions, () =>
             {
-                source.ReadObject<ReportTableProperties>(PropertiesXmlId, Properties, optional: true);
-                source.ReadObject<List<Column>>(ColumnXmlId, Columns, optional: true);
+                source.ReadObject<ReportTableProperties>(PropertiesXmlId, Properties, false);
+                source.ReadObject<List<Column>>(ColumnXmlId, Columns, false);
             });
         }
 
@@ -1184,7 +1184,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             IProcessingMethod method = context.ProcessingMethod;
             if (method != null)
             {
-                var automaticCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.AutomaticCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
+                var automaticCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.SSTCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
                 var unconditionalCases = Properties.CaseTypesToShow == CaseTypesToShowEnum.UnconditionalCases || Properties.CaseTypesToShow == CaseTypesToShowEnum.AllCases;
 
                 // Only the first test that passes the case filter is used, so header formulas are

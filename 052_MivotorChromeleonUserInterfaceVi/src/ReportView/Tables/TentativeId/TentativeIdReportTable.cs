@@ -126,7 +126,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
     protected override IReportTableRibbon CreateReportTableRibbon()
     {
-      IReportTableCommands commands = new IntegrationReportTableCommands(this, true);
+      var commands = new IntegrationReportTableCommands(this, true);
       var ribbon = new GenericReportTableRibbon(commands);
       // The accelerators differ by mode so the ribbon tab key does not collide between interactive
       // and printer layout views.
