@@ -11,7 +11,7 @@ namespace Mivotor.Common.Serialization.Cm6Legacy
     /// </summary>
     public static class ReadXmlUtilities
     {
-        public static string GetString(XmlNode node, string name)
+        public static string GetString(this XmlNode node, string name)
         {
             if (node == null)
             {
@@ -26,20 +26,20 @@ namespace Mivotor.Common.Serialization.Cm6Legacy
             return child != null ? child.InnerText : null;
         }
 
-        public static int GetInt(XmlNode node, string name)
+        public static int GetInt(this XmlNode node, string name)
         {
             string value = GetString(node, name);
             return string.IsNullOrEmpty(value) ? 0 : int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
 
-        public static double GetDouble(XmlNode node, string name)
+        public static double GetDouble(this XmlNode node, string name)
         {
             string value = GetString(node, name);
             return string.IsNullOrEmpty(value) ? 0.0 : double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         /// <summary>A flag: "1" or "true" (any case) is true.</summary>
-        public static bool GetBool(XmlNode node, string name)
+        public static bool GetBool(this XmlNode node, string name)
         {
             string value = GetString(node, name);
             if (string.IsNullOrEmpty(value))
@@ -54,7 +54,7 @@ namespace Mivotor.Common.Serialization.Cm6Legacy
             return bool.Parse(value);
         }
 
-        public static Guid GetGuid(XmlNode node, string name)
+        public static Guid GetGuid(this XmlNode node, string name)
         {
             string value = GetString(node, name);
             return string.IsNullOrEmpty(value) ? Guid.Empty : new Guid(value);

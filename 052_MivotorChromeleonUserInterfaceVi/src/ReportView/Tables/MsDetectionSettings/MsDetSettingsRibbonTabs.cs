@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         void OnToolStripDisplaySettings_LauncherClick(object sender, EventArgs e)
         {
-            ChangeCommandTarget.ShowTableProperties();
+            ChangeCommandTarget.ShowTableProperties(0);
         }
 
         void OnCommandTarget_StatusChanged(object sender, StatusChangedEventArgs e)
@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         void OnTablePropertiesItemClick(object sender, EventArgs e)
         {
-            ChangeCommandTarget.ShowTableProperties();
+            ChangeCommandTarget.ShowTableProperties(0);
         }
 
         #endregion

@@ -1333,7 +1333,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             PropertyWindowContent content = new PropertyWindowContent { ChangeCommandTarget = commandTarget };
             content.SourceName = ShortTableName;
             content.Add(Resources.PAGE_NAME_MSDETECTIONSETTINGS_DISPLAYSETTINGS, typeof(MsDetSettingsPropertiesControl),
-                TopicId.ConfigReportPage.Generic);
+                HelpTopicId.RepTab_MsDetectionSettings_DisplaySettings);
 
             return content;
         }

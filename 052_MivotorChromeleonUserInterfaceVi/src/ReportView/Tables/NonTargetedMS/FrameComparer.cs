@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       ReportValue value1 = GetReportValue (frame1);
       ReportValue value2 = GetReportValue (frame2);
 
-      return value1.CompareTo (value2);
+      return ReportValue.Compare(value1, value2);
     }
   }
 }

@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			propertyWindowContent.Add(
 				FrameTableResource.SortOptions,
 				typeof( FrameTableSortOptionsView ),
-				HelpTopicIdsNonTargetedMs.Nta4_1_2Step0 );
+				HelpTopicId.Table_NonTargetedMS_FrameTable_Properties_Filter );
 
 			var commands = new FrameTableCommand( commandTarget );
 			propertyWindowContent.Add(
@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				{
 					ViewModel = commands
 				},
-				HelpTopicIdsNonTargetedMs.Nta4_1_1Step0 );
+				HelpTopicId.Table_NonTargetedMS_FrameTable_Properties_Filter );
 
 			return propertyWindowContent;
 		}

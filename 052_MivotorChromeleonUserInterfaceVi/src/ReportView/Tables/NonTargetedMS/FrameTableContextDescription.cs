@@ -1,5 +1,6 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.NonTargetedMS
 {
+    using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
     using Mivotor.Chromeleon.Help;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 

@@ -1167,7 +1167,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         if (child.Name != "Col")
           continue;
 
-        Cm6HistoryReportTableColumn newColumn = new Cm6HistoryReportTableColumn(null);
+        Cm6HistoryReportTableColumn newColumn = new Cm6HistoryReportTableColumn((ICustomFormulaSource)null);
         Guid id = Common.Serialization.Cm6Legacy.ReadXmlUtilities.GetGuid(child, "Id");
         if (id != Guid.Empty)
         {
@@ -1256,22 +1256,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
       {
         case 0: // Hour
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Hours);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Hours);
           }
           break;
         case 1: // Day
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Days);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Days);
           }
           break;
         case 2: // Week
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Weeks);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Weeks);
           }
           break;
         case 3: // Month
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Months);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Months);
           }
           break;
         default:

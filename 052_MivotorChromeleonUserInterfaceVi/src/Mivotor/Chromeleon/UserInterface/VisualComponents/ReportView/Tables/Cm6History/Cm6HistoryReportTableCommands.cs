@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         public bool CanAppendColumn
         {
             // Appending is an insertion at index NumberOfColumns, one past the last column.
-            get { var table = Table; return table != null && table.CanInsertColumn(table.NumberOfColumns); }
+            get { var table = Table; return table != null && table.CanInsertColumn(((IReportTable)table).NumberOfColumns); }
         }
         /// <summary>
         /// Determines if the user is allowed to create or modify formulas. This may be used to enable or disable ui elements.

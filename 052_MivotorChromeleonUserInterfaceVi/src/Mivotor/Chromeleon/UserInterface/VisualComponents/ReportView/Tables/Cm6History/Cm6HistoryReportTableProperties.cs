@@ -770,7 +770,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
                 // category matches "name".
                 if (string.Compare(ri.Id, variable, true, CultureInfo.InvariantCulture) == 0)
                 {
-                    headerText = ri.HeaderText;
+                    headerText = ri.Header;
                     number_format = ri.DefaultFormat;
                     break;
                 }

@@ -187,34 +187,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
 
             try
             {
-                // Only sequences, custom field results, injections, batch items and instrument
-                // methods can be picked as fixed objects.
+                // Only sequences, injections and instrument methods can be picked as fixed objects.
                 using (IObjectPickerDialog objectPickerDialog = new ObjectPickerDialog())
                 {
                     objectPickerDialog.Title = Resources.FIXED_OBJECT_BROWSER_TITLE;
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.Sequence),
-                        ItemTypeId.Sequence);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.PeakCustomFieldResults),
-                       ItemTypeId.PeakCustomFieldResults);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.OutputCustomFieldResults),
-                       ItemTypeId.OutputCustomFieldResults);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.Injection),
-                       ItemTypeId.Injection);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.BatchInjection),
-                       ItemTypeId.BatchInjection);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.BatchSample),
-                       ItemTypeId.BatchSample);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.InjectionWithDependentVials),
-                       ItemTypeId.InjectionWithDependentVials);
-                    objectPickerDialog.AddFilter(ContainedObjectType.GetTypeIdDescription(ItemTypeId.InstrumentMethod),
-                       ItemTypeId.InstrumentMethod);
-                    objectPickerDialog.DefaultView = ObjectPickerView.Folders;
+                    // The version 6 kinds of custom field results, batch items and injections with
+                    // dependent vials have no item type of their own in the picker.
+                    objectPickerDialog.AddFilter(ItemTypeId.Sequence);
+                    objectPickerDialog.AddFilter(ItemTypeId.Injection);
+                    objectPickerDialog.AddFilter(ItemTypeId.InstrumentMethod);
+                    objectPickerDialog.DefaultView = ObjectPickerView.AllFolders;
                     if (initialUri != null)
                     {
                         objectPickerDialog.InitialUrl = initialUri;
                     }
 
-                    objectPickerDialog.PickMode = PickMode.PickObjects_SingleObjectType;
+                    objectPickerDialog.PickMode = PickMode.Pick;
                     // Objects are not checked for existence, so a Uri to a deleted object can
                     // still be chosen and stored.
                     objectPickerDialog.CheckObjectExists = false;

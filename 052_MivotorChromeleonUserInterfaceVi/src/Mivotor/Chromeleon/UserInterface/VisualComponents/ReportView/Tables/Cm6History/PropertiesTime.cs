@@ -48,20 +48,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         switch (comboBoxTimeRecent.SelectedIndex)
         {
           case 0:
-            rangeType = TimeRangeType.tTimeStamp;
+            rangeType = TimeRangeType.Hours;
             break;
           case 1:
-            rangeType = TimeRangeType.tTime;
+            rangeType = TimeRangeType.Days;
             break;
           case 2:
-            rangeType = TimeRangeType.tRuns;
+            rangeType = TimeRangeType.Weeks;
             break;
           case 3:
-            rangeType = TimeRangeType.tSequences;
+            rangeType = TimeRangeType.Months;
             break;
           // No selection (index -1) falls back to the first unit so a range is always produced.
           default:
-            rangeType = TimeRangeType.tTimeStamp;
+            rangeType = TimeRangeType.Hours;
             break;
         }
         int rangeCount = (int)numericUpDownTimeRecent.Value;
@@ -131,16 +131,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
       int index = 0;
       switch (props.RecentTimeRange.Type)
       {
-        case TimeRangeType.tTimeStamp:
+        case TimeRangeType.Hours:
           index = 0;
           break;
-        case TimeRangeType.tTime:
+        case TimeRangeType.Days:
           index = 1;
           break;
-        case TimeRangeType.tRuns:
+        case TimeRangeType.Weeks:
           index = 2;
           break;
-        case TimeRangeType.tSequences:
+        case TimeRangeType.Months:
           index = 3;
           break;
         default:

@@ -209,7 +209,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       content.SourceName = ShortTableName;
       content.Add(Resources.PAGE_NAME_MS_SCAN_REPORT_PROPERTIES,
                   typeof(MsStatusLogPropCtrl),
-                  HelpTopicIdDataPresentation.AddReportsTableTypesReportTableMsStatusLog);
+                  HelpTopicId.RepTab_MsStatusLog_StatusLogOf);
       return content;
     }
 
