@@ -1559,7 +1559,7 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 
         public System.Drawing.Image Image { get; private set; }
 
-        public static explicit operator ImageExt(System.Drawing.Image image)
+        public static implicit operator ImageExt(System.Drawing.Image image)
         {
             return image == null ? null : new ImageExt(image);
         }

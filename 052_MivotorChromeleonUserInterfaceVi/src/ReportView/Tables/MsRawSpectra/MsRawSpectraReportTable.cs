@@ -389,7 +389,7 @@ internal class MsRawSpectraReportTable : ReportTableBase
                 noiseReduction = m_MsSettings.NoiseReduction;
             }
         }
-        else if(Properties.NoiseReduction.Mode != MsNoiseReductionMode.Off)
+        else if(Properties.NoiseReduction.Mode != MsNoiseReductionMode.None)
         {
             noiseReduction = Properties.NoiseReduction;
         }
@@ -535,7 +535,7 @@ internal class MsRawSpectraReportTable : ReportTableBase
             var delayTimeSettings = Context.SampleContextData.Sample.ProcessingMethod.DelayTimeSettings;
             // All three delays are added to both ends of the window. For example, 0.5 + 0.1 + 0.05
             // = 0.65, so a window of 2.0..2.5 becomes 2.65..3.15.
-            deadTime = delayTimeSettings.DeadTime + delayTimeSettings.SecondDetectorDelayTime + delayTimeSettings.ThirdDetectorDelayTime;
+            deadTime = (delayTimeSettings.DeadTime.Value ?? 0.0) + (delayTimeSettings.SecondDetectorDelayTime.Value ?? 0.0) + (delayTimeSettings.ThirdDetectorDelayTime.Value ?? 0.0);
         }
 
         double startTime = selectionSettings.RetentionTimeStart + deadTime;
@@ -579,7 +579,7 @@ internal class MsRawSpectraReportTable : ReportTableBase
                 // This branch applies only to a mass-spectrum thumbnail that is not drawing the
                 // apex spectrum. An apex thumbnail falls through to the current-peak spectrum
                 // below.
-                if(detectorType == DetectorType.MassSpectrum 
+                if(detectorType == DetectorType.MSScan 
                     && plotStyle.DrawApexSpectrum == false)
                 {
                     // The checks run in a fixed order: first front, second front, second tail,
@@ -587,19 +587,19 @@ internal class MsRawSpectraReportTable : ReportTableBase
                     // drawn.
                     if(plotStyle.DrawFirstFrontSpectrum)
                     {
-                        return TryGetSpectrumOfRelativeHeight(plotStyle.FirstFrontSpectrumPercent, PeakSide.Front, evaluator, baselineCorrection);
+                        return TryGetSpectrumOfRelativeHeight(plotStyle.FirstFrontSpectrumPercent, PeakSide.Left, evaluator, baselineCorrection);
                     }
                     if(plotStyle.DrawSecondFrontSpectrum)
                     {
-                        return TryGetSpectrumOfRelativeHeight(plotStyle.SecondFrontSpectrumPercent, PeakSide.Front, evaluator, baselineCorrection);
+                        return TryGetSpectrumOfRelativeHeight(plotStyle.SecondFrontSpectrumPercent, PeakSide.Left, evaluator, baselineCorrection);
                     }
                     if(plotStyle.DrawSecondTailSpectrum)
                     {
-                        return TryGetSpectrumOfRelativeHeight(plotStyle.SecondTailSpectrumPercent, PeakSide.Tail, evaluator, baselineCorrection);
+                        return TryGetSpectrumOfRelativeHeight(plotStyle.SecondTailSpectrumPercent, PeakSide.Right, evaluator, baselineCorrection);
                     }
                     if(plotStyle.DrawFirstTailSpectrum)
                     {
-                        return TryGetSpectrumOfRelativeHeight(plotStyle.FirstTailSpectrumPercent, PeakSide.Tail, evaluator, baselineCorrection);
+                        return TryGetSpectrumOfRelativeHeight(plotStyle.FirstTailSpectrumPercent, PeakSide.Right, evaluator, baselineCorrection);
                     }
 
                     // When such a thumbnail draws no position at all, the search ends here. Peak

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       m_NoiseReduction = new MsNoiseReduction();
 
       m_SpectrumSelectionSettings = new MassSpectrumSelectionSettings();
-      m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ByScanNumber;
+      m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ScanNumber;
       m_SpectrumSelectionSettings.ScanNumberStart = 1;
       m_SpectrumSelectionSettings.ScanNumberEnd = 1;
       // PeakParameters is created here because WriteTo and the legacy reader dereference it
@@ -216,16 +216,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
               switch (type)
               {
                 case 0:
-                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ByScanNumber;
+                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ScanNumber;
                   break;
                 case 1:
-                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ByRetentionTimeRange;
+                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.RetentionTime;
                   break;
                 case 2:
-                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ByPeakNumber;
+                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.Peak;
                   break;
                 case 3:
-                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.ByPeakName;
+                  this.m_SpectrumSelectionSettings.SelectionType = MassSpectrumSelectionType.Peak;
                   break;
               }
 
@@ -234,19 +234,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
               switch (type2)
               {
                 case 0:
-                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.UseRetentionTime;
+                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.ByRetentionTime;
                   break;
                 case 1:
-                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.UsePeakNumber;
+                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.ByNumber;
                   break;
                 case 2:
-                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.Use1BasedPeakNumber;
+                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.ByNumber;
                   break;
                 case 3:
-                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.UsePeakName;
+                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.ByName;
                   break;
                 case 4:
-                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.UsePeakTable;
+                  this.m_SpectrumSelectionSettings.PeakParameters.Mode = SelectPeakParameters.SelectPeakMode.ByPeakTableNumber;
                   break;
               }
 
@@ -275,13 +275,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
               switch (modeId)
               {
                 case 0:
-                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.Off;
+                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.None;
                   break;
                 case 1:
-                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.Fixed;
+                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.FixedThreshold;
                   break;
                 case 2:
-                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.Relative;
+                  this.m_NoiseReduction.Mode = MsNoiseReductionMode.RelativeThreshold;
                   break;
               }
               this.m_NoiseReduction.RelativeThreshold.Value = ReadXmlUtilities.GetDouble(child, "RelIntensity");

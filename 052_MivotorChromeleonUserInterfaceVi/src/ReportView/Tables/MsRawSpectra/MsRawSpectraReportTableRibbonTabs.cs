@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			// The combo box items are key and name pairs. The Key is the selection type, and code
 			// elsewhere casts SelectedItem back to this pair type.
 			var spectrumSelectionEntries = new List<KeyValuePair<MassSpectrumSelectionType, string>> { new KeyValuePair<MassSpectrumSelectionType, string>(MassSpectrumSelectionType.Interactive, Properties.Resources.MsRawSpectra_Ribbon_Spectrum_Selection_Interactive),
-																							 new KeyValuePair<MassSpectrumSelectionType, string>(MassSpectrumSelectionType.PeakRetentionTime, Properties.Resources.MsRawSpectra_Ribbon_Spectrum_Selection_Peak),
+																							 new KeyValuePair<MassSpectrumSelectionType, string>(MassSpectrumSelectionType.Peak, Properties.Resources.MsRawSpectra_Ribbon_Spectrum_Selection_Peak),
 																							 new KeyValuePair<MassSpectrumSelectionType, string>(MassSpectrumSelectionType.RetentionTime, Properties.Resources.MsRawSpectra_Ribbon_Spectrum_Selection_RetentionTime),
 																							 new KeyValuePair<MassSpectrumSelectionType, string>(MassSpectrumSelectionType.ScanNumber, Properties.Resources.MsRawSpectra_Ribbon_Spectrum_Selection_ScanNo) };
 			m_ComboBoxSpectrumSelection.ComboBox.DataSource = spectrumSelectionEntries;
@@ -135,7 +135,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			case MassSpectrumSelectionType.Interactive:
 				m_TextBoxSpectrumSelection.Visible = false;
 				break;
-			case MassSpectrumSelectionType.PeakRetentionTime:
+			case MassSpectrumSelectionType.Peak:
 				m_TextBoxSpectrumSelection.Visible = false;
 				break;
 			case MassSpectrumSelectionType.RetentionTime:
@@ -167,10 +167,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			case Chromeleon.Data.MsNoiseReductionMode.None:
 				m_RadioButton_NoiseReduction_None.Checked = true;
 				break;
-			case Chromeleon.Data.MsNoiseReductionMode.Relative:
+			case Chromeleon.Data.MsNoiseReductionMode.RelativeThreshold:
 				m_RadioButton_NoiseReduction_Relative.Checked = true;
 				break;
-			case Chromeleon.Data.MsNoiseReductionMode.Fixed:
+			case Chromeleon.Data.MsNoiseReductionMode.FixedThreshold:
 				m_RadioButton_NoiseReduction_Fixed.Checked = true;
 				break;
 			default:
@@ -289,9 +289,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				if (rb == m_RadioButton_NoiseReduction_None)
 					tempSetMode = Chromeleon.Data.MsNoiseReductionMode.None;
 				else if (sender == m_RadioButton_NoiseReduction_Fixed)
-					tempSetMode = Chromeleon.Data.MsNoiseReductionMode.Fixed;
+					tempSetMode = Chromeleon.Data.MsNoiseReductionMode.FixedThreshold;
 				else if (sender == m_RadioButton_NoiseReduction_Relative)
-					tempSetMode = Chromeleon.Data.MsNoiseReductionMode.Relative;
+					tempSetMode = Chromeleon.Data.MsNoiseReductionMode.RelativeThreshold;
 
 				// Writing only on a real change keeps UpdateControls, which checks the radio
 				// buttons, from echoing a command back to the target.
