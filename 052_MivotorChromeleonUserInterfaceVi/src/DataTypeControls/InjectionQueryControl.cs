@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.InjectionQuery;
+using Mivotor.Chromeleon.Common.InjectionQuery.Sieve;
 using Syncfusion.Windows.Forms;
 
 namespace Mivotor.Chromeleon.UserInterface.DataTypeControls

@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       if (delta > 0)
       {
         // Insert delta columns
-        Renderer.InsertRange(Mivotor.Common.Controls.ShiftType.Right, new Mivotor.Common.Controls.CellRange(NumberOfColumns, 0, NumberOfColumns + delta - 1, NumberOfRows + DetectAdditionalFooterRows()));
+        Renderer.InsertRange(Mivotor.Common.Controls.ShiftType.Right, new Mivotor.Common.Controls.CellRange(NumberOfColumns, 0, NumberOfColumns + delta - 1, NumberOfRows + DetectAdditionalFooterRows()), Mivotor.Common.Controls.FixupType.None);
       }
       else if (delta < 0)
       {

@@ -66,13 +66,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       }
       // The first pass only counts rows, so the body can be sized before the second pass writes
       // the values into cells.
-      var context = new RenderBodyContext(this, counterOnly: true);
+      var context = new RenderBodyContext(this, true);
       RenderBody(currentMethod, context);
       // CurrentRowIndex after the counting pass equals the number of rows, since every property
       // row ends with NextRow.
       ChangeNumberOfBodyRows(context.CurrentRowIndex);
 
-      context = new RenderBodyContext(this, counterOnly: false);
+      context = new RenderBodyContext(this, false);
       RenderBody(currentMethod, context);
       base.DoRender();
       if (m_PrintMode)
