@@ -563,7 +563,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 Mivotor.Chromeleon.Help.HelpTopicId.RepTab_Integration_HeaderRows);
 
             result.Add(ChromatogramLinkSettingsControl.PageCaption,
-                      () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget },
+                      () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget },
                       GetChromatogramLinkSettingsHelpTopic());
 
             return result;
@@ -639,16 +639,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.Increment:
-                case AutorepeatType.ExtendSeries:
+                case AutorepeatType.RepeatComponents:
+                case AutorepeatType.RepeatPeaks:
                     return false; // not supported by intent
-                case AutorepeatType.SumIntoChart:
-                    // Summing into a chart needs one channel per column, so it is offered only in
+                case AutorepeatType.RepeatChannels:
+                    // Repeating for each channel needs one channel per column, so it is offered only in
                     // selected-channel mode.
                     return Data.Properties.ChannelSelection.Mode == ChannelSelectionMode.SelectedChannel;
-                case AutorepeatType.CopyHeaders:
-                case AutorepeatType.ColorizePrinterLayout:
-                case AutorepeatType.ApplyFormulaSuggestions:
+                case AutorepeatType.RepeatInjections:
+                case AutorepeatType.GroupInjections:
+                case AutorepeatType.GroupChannels:
                     return true;
                 default:
                     return false;
@@ -1005,7 +1005,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     // For single-channel modes the match is by injection only when the target
                     // follows the selected injection; otherwise the first other instance of the
                     // description is taken.
-                    if (targetDescription.InjectionSelection.Mode == TableInjectionSelectionMode.SelectedInjection)
+                    if (targetDescription.InjectionSelection.Mode == ColumnInjectionSelectionMode.SelectedInjection)
                         targetInstance = Columns.FirstOrDefault(ci => ci.Description == targetDescription
                             && ci != sourceInstance
                             && (ci.IsEllipsis || ci.DefaultChromatogramReference.Injection == sourceInstance.DefaultChromatogramReference.Injection));
@@ -1021,7 +1021,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         && (ci.IsEllipsis || ci.DefaultChromatogramReference == sourceInstance.DefaultChromatogramReference));
                     break;
                 case ColumnChannelSelectionMode.ConsolidatedChannelOfDetector:
-                    if (targetDescription.InjectionSelection.Mode == TableInjectionSelectionMode.SelectedInjection)
+                    if (targetDescription.InjectionSelection.Mode == ColumnInjectionSelectionMode.SelectedInjection)
                         targetInstance = Columns.FirstOrDefault(ci => ci.Description == targetDescription
                             && ci != sourceInstance
                             && (ci.IsEllipsis || (ci.DefaultChromatogramReference.Injection == sourceInstance.DefaultChromatogramReference.Injection

@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS, typeof (SummaryReportTableGroupingOptionsDialog), Help.HelpTopicId.RepTab_Summary_SortAndGroup);
 			result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = Commands }, Help.HelpTopicId.RepTab_Summary_ReportColumn);
             result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, Help.HelpTopicId.RepTab_Summary_HeaderRows);
-			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
+			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
             return result;
 		}
 
@@ -794,17 +794,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			switch (autorepeatType)
 			{
-				case AutorepeatType.All:
-				case AutorepeatType.CurrentSample:
-				case AutorepeatType.CurrentSeqLine:
-				case AutorepeatType.InjScriptRun:
-				case AutorepeatType.InwardRepetition:
-				case AutorepeatType.MixedRepetition:
-				case AutorepeatType.OutwardRepetition:
+				case AutorepeatType.RepeatComponents:
+				case AutorepeatType.RepeatPeaks:
+				case AutorepeatType.GroupInjections:
+				case AutorepeatType.GroupChannels:
+				case AutorepeatType.GroupComponents:
+				case AutorepeatType.GroupPeaks:
 					return true;
-				// Repeating per channel of the current sample is refused when the table has a
+				// Repeating per channel is refused when the table has a
 				// fixed channel, because every row would show that same channel.
-				case AutorepeatType.CurrentSampleChannels:
+				case AutorepeatType.RepeatChannels:
 					{
 						if (this.Data.Properties.HasFixedChannel)
 						{
@@ -812,7 +811,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 						}
 						return true;
                     }
-				case AutorepeatType.CurrentLineCurrentInject:
+				case AutorepeatType.RepeatInjections:
 					return false;
 				default:
 					return false;
@@ -991,7 +990,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		void GroupRowHeaders()
 		{
 			var comparer = CreateRowComparer();
-			m_RowGroups = m_Rows.CreateRangesGroupedBy((a, b) => comparer.CompareSortResults(a, b)==0).ToList();
+			m_RowGroups = IndexRange.CreateRangesGroupedBy(m_Rows, (a, b) => comparer.CompareSortResults(a, b)==0).ToList();
 			foreach (var range in m_RowGroups)
 			{
 				foreach (var i in range)
@@ -1117,7 +1116,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				return false;
 			}
 			var root = formula.FormulaRootNode;
-			if (root.Type != FormulaNodeType.Dot)
+			if (root.Type != FormulaNodeType.QualifiedIdentifier)
 			{
 				return false;
 			}
