@@ -29,7 +29,13 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
         event EventHandler SymbolTableChanged;
 
         /// <summary>The comment (description) of the method.</summary>
-        string Comment { get; }
+        new string Comment { get; }
+
+        /// <summary>When the method's timed steps run.</summary>
+        IMethodRuntimeInfo GetRunTimeInfo();
+
+        /// <summary>The program of the older data system the method was imported from (null when none).</summary>
+        ILegacyMethod LegacyMethod { get; }
 
         /// <summary>Whether the method changed since it was last stored; the owner clears it after storing.</summary>
         bool Modified { get; set; }
@@ -49,5 +55,39 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces
     public interface IMethodDataBlock
     {
         string ID { get; }
+    }
+
+    /// <summary>When a method's timed steps run.</summary>
+    public interface IMethodRuntimeInfo
+    {
+        /// <summary>From the method's start to the time of its last timed step.</summary>
+        MethodTimeRange TimeTableRange { get; }
+    }
+
+    /// <summary>A range of method times.</summary>
+    public struct MethodTimeRange
+    {
+        public MethodTimeRange(MethodTime start, MethodTime end)
+        {
+            Start = start;
+            End = end;
+        }
+
+        public MethodTime Start { get; private set; }
+
+        public MethodTime End { get; private set; }
+
+        /// <summary>How long the range lasts.</summary>
+        public System.TimeSpan GetSpan()
+        {
+            return System.TimeSpan.FromMilliseconds((double)End.Ticks - Start.Ticks);
+        }
+    }
+
+    /// <summary>The program of the older data system a method was imported from.</summary>
+    public interface ILegacyMethod
+    {
+        /// <summary>The lines of the program, each ending with a line break.</summary>
+        string Script { get; }
     }
 }

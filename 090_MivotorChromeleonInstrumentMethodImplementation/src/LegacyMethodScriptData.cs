@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
     /// method it was imported into.
     /// </summary>
     [CmDataContract]
-    public class LegacyMethodScriptData : IMethodDataBlock
+    public class LegacyMethodScriptData : IMethodDataBlock, ILegacyMethod
     {
         /// <summary>The id of the block in the method data.</summary>
         public const string DataId = "com.mivotor.cm6.script";

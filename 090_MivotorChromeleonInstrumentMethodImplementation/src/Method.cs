@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Common.Serialization;
@@ -91,6 +92,8 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
 
         public string DisplayName { get { return m_Comment ?? string.Empty; } }
 
+        public SyntaxNodeType NodeType { get { return SyntaxNodeType.Method; } }
+
         /// <summary>The node the steps hang from.</summary>
         private class MethodNode : SyntaxNode
         {
@@ -98,6 +101,40 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
                 : base(0, method.DisplayName)
             {
             }
+
+            public override SyntaxNodeType NodeType { get { return SyntaxNodeType.Method; } }
+        }
+
+        /// <summary>From the start of the run (or the earliest time before it) to the latest time of a timed step.</summary>
+        public IMethodRuntimeInfo GetRunTimeInfo()
+        {
+            List<MethodTime> times = Tree.ChildNodes.OfType<TimeStepNode>().Select(step => step.Time).Where(time => !time.IsInitial).ToList();
+            MethodTime start = MethodTime.FromMinutes(0);
+            MethodTime end = start;
+            foreach (MethodTime time in times)
+            {
+                if (time.CompareTo(start) < 0)
+                    start = time;
+                if (time.CompareTo(end) > 0)
+                    end = time;
+            }
+            return new RuntimeInfo(new MethodTimeRange(start, end));
+        }
+
+        private class RuntimeInfo : IMethodRuntimeInfo
+        {
+            public RuntimeInfo(MethodTimeRange range)
+            {
+                TimeTableRange = range;
+            }
+
+            public MethodTimeRange TimeTableRange { get; private set; }
+        }
+
+        /// <summary>The script of the older data system's program the method carries (null when none).</summary>
+        public ILegacyMethod LegacyMethod
+        {
+            get { return m_Blocks.OfType<LegacyMethodScriptData>().FirstOrDefault(); }
         }
 
         #endregion

@@ -30,6 +30,8 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
         private readonly IDictionary<string, string> m_Macros;
         private readonly Stack<SyntaxNode> m_Blocks = new Stack<SyntaxNode>();
         private int m_NextId = 1;
+        private TimeStepNode m_LastTime;
+        private SyntaxNode m_LastNode;
 
         private MethodScript(ISymbolTable symbols, IDictionary<string, string> macros)
         {
@@ -57,17 +59,41 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
                 Current.Add(new CommentNode(m_NextId++, line));
                 return;
             }
+            string comment = SplitComment(ref line);
             Match time = s_Time.Match(line);
             if (time.Success)
             {
                 StartTime(MethodTime.FromMinutes(double.Parse(time.Groups[1].Value, CultureInfo.InvariantCulture)), line);
                 line = time.Groups[2].Value.Trim();
                 if (line.Length == 0)
+                {
+                    Current.Comment = comment;
                     return;
+                }
             }
             else if (m_Blocks.Count == 1)
                 StartTime(MethodTime.Initial, line);
             ReadStep(line);
+            if (comment != null)
+                m_LastNode.Comment = comment;
+        }
+
+        /// <summary>Takes a comment that ends the line ("// text" outside texts in quotes) off it; null when there is none.</summary>
+        private static string SplitComment(ref string line)
+        {
+            bool inString = false;
+            for (int i = 0; i + 1 < line.Length; i++)
+            {
+                if (line[i] == '"')
+                    inString = !inString;
+                else if (!inString && line[i] == '/' && line[i + 1] == '/')
+                {
+                    string comment = line.Substring(i + 2).Trim();
+                    line = line.Substring(0, i).Trim();
+                    return comment;
+                }
+            }
+            return null;
         }
 
         /// <summary>A time starts a time step below the method (ending the previous one).</summary>
@@ -82,7 +108,8 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
                     return;
                 m_Blocks.Pop();
             }
-            var step = new TimeStepNode(m_NextId++, time);
+            var step = new TimeStepNode(m_NextId++, time, m_LastTime);
+            m_LastTime = step;
             Current.Add(step);
             m_Blocks.Push(step);
         }
@@ -130,7 +157,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
             Match path = s_Path.Match(line);
             if (!path.Success)
             {
-                Current.Add(new UnresolvedStepNode(m_NextId++, line, line));
+                Add(new UnresolvedStepNode(m_NextId++, line, line, string.Empty));
                 return;
             }
             string symbolPath = path.Groups[1].Value;
@@ -140,17 +167,23 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
             var property = symbol as IProperty;
             var command = symbol as ICommand;
             if (assignment && property != null)
-                Current.Add(new PropertyStepNode(m_NextId++, line, property, Expression(arguments.Substring(1), false)));
+                Add(new PropertyStepNode(m_NextId++, line, property, symbolPath, Expression(arguments.Substring(1), false)));
             else if (!assignment && command != null)
-                Current.Add(new CommandStepNode(m_NextId++, line, command, Parameters(command, arguments, null)));
+                Add(new CommandStepNode(m_NextId++, line, command, symbolPath, arguments, Parameters(command, arguments, null)));
             else
-                Current.Add(new UnresolvedStepNode(m_NextId++, line, symbolPath));
+                Add(new UnresolvedStepNode(m_NextId++, line, symbolPath, assignment ? arguments.Substring(1).Trim() : arguments));
         }
 
         private void Open(SyntaxNode node)
         {
-            Current.Add(node);
+            Add(node);
             m_Blocks.Push(node);
+        }
+
+        private void Add(SyntaxNode node)
+        {
+            Current.Add(node);
+            m_LastNode = node;
         }
 
         /// <summary>Closes the open blocks down to the innermost one of the kind; a line without one is unresolved.</summary>
@@ -158,7 +191,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
         {
             if (!m_Blocks.OfType<T>().Any())
             {
-                Current.Add(new UnresolvedStepNode(m_NextId++, line, line));
+                Add(new UnresolvedStepNode(m_NextId++, line, line, string.Empty));
                 return false;
             }
             while (!(Current is T))
@@ -214,7 +247,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
                     position++;
                 }
                 bool reference = parameter != null && parameter.GetAttribute("Type") == "Reference";
-                parameters.Add(new CommandStepParameter(name, parameter, Expression(expression, reference)));
+                parameters.Add(new CommandStepParameter(name, parameter, Expression(expression, reference), named.Success && expression != part));
             }
             return parameters;
         }

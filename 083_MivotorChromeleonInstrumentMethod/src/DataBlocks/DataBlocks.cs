@@ -10,6 +10,9 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.DataBlocks
     public interface IPlugInDataBlockId
     {
         string GetCustomDataId();
+
+        /// <summary>The name of the device symbol the block belongs to (null or empty when none).</summary>
+        string SymbolName { get; }
     }
 
     /// <summary>A data block of a method editor plug-in, with its binary form for the instrument.</summary>

@@ -63,6 +63,9 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX
     public abstract class SmartXSettings
     {
         public abstract SmartXType Type { get; }
+
+        /// <summary>Writes the settings as formatted data: a node a device (or category), its values below it.</summary>
+        public abstract void WriteTo(Mivotor.Common.Serialization.ICmFormattedSerializationTarget target);
     }
 
     /// <summary>One smart procedure of a method, with its settings.</summary>

@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Tex
       IMethodRuntimeInfo runTimeInfo = Method.Method.GetRunTimeInfo();
       // Minutes from the time-table span; for a 12.5 minute span this prints "12.500 [min]" in the
       // target's number format.
-      double runTime = runTimeInfo.TimeTableRange.GetSpan().Minutes;
+      double runTime = runTimeInfo.TimeTableRange.GetSpan().TotalMinutes;
       target.WritePropertyLine(Resources.InstrumentMethodOverviewRunTime, string.Format(target.Settings.NumberFormat, "{0:N3} [min]", runTime));
       // Instrument and server are merged into one line by a resource format string.
       target.WritePropertyLine(Resources.InstrumentMethodOverviewInstrument, string.Format(Resources.InstrumentMethodOverviewInstrumentFormat, Method.Instrument, Method.Server));

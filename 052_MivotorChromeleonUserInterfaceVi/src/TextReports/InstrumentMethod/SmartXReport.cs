@@ -125,22 +125,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Tex
 
     private static IEnumerable<SmartXType> SmartXTypes()
     {
-      yield return SmartXType.SmartStartUp;
-      yield return SmartXType.SmartShutdown;
-      yield return SmartXType.SmartStandby;
+      yield return SmartXType.StartUp;
+      yield return SmartXType.Shutdown;
+      yield return SmartXType.Standby;
     }
 
     private static string SectionNameFromSmartXType(SmartXType type)
     {
       switch (type)
       {
-        case SmartXType.SmartStartUp:
+        case SmartXType.StartUp:
           return Resources.SmartStartUpSectionName;
 
-        case SmartXType.SmartShutdown:
+        case SmartXType.Shutdown:
           return Resources.SmartShutdownSectionName;
 
-        case SmartXType.SmartStandby:
+        case SmartXType.Standby:
           return Resources.SmartStandbySectionName;
       }
 
