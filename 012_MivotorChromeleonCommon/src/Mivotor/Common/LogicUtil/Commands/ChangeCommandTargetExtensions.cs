@@ -4,12 +4,6 @@ namespace Mivotor.Common.LogicUtil.Commands
     public static class ChangeCommandTargetExtensions
     {
         /// <summary>The answer to a status query as a T (its default when the answer is none or another type).</summary>
-        /// <summary>The target's answer to the status as a boolean (false when it gives none).</summary>
-        public static bool QueryStatusBoolean(this IChangeCommandTarget target, string statusId)
-        {
-            return target.QueryStatusObject<bool>(statusId);
-        }
-
         public static T QueryStatusObject<T>(this IChangeCommandTarget target, string statusId, object parameter = null)
         {
             object status = target.QueryStatus(statusId, parameter);

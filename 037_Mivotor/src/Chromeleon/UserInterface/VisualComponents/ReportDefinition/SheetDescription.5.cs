@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                             // A prohibited change always cancels. The message
                                             // tells the user to use the table properties when the
                                             // table has editable ones.
-                                            if (changeContentResult == DataPresentation.ReportView.CellContentChangeType.Prohibited)
+                                            if (changeContentResult == DataPresentation.ReportView.CellContentChangeType.None)
                                             {
                                                 // Inform the user
                                                 string message = reportTableObject.Table.ReportTable.HasEditableProperties ?
