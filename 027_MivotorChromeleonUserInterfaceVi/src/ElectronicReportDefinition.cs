@@ -1,13 +1,14 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.CombinedFormulaInterpreter;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using System.Collections.Generic;
 using System.Drawing.Printing;
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
@@ -19,7 +20,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.
     ReportContext;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.
     SheetObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.
+using static Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.
     Utilities.CombinedFormulaInterpreter;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;

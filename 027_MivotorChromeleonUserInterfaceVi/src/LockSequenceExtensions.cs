@@ -39,22 +39,21 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 // The request can return without throwing and still leave the lock unobtained, so
                 // the resulting state is checked; stale data is reported separately from a lock
                 // held by someone else.
-                if (seq.LockStatus.CurrentState == LockableItemStates.RecursivelyLockedStale)
+                if (seq.LockStatus.CurrentState == LockableItemStates.LockedStale)
                 {
-                    throw new Data.Locking.RecursiveLockStaleDataException(Resources.SeqLockFailed_StaleData);
+                    throw new RecursiveLockStaleDataException(Resources.SeqLockFailed_StaleData);
                 }
-                if (seq.LockStatus.CurrentState != LockableItemStates.RecursivelyLockedByOwner)
+                if (seq.LockStatus.CurrentState != LockableItemStates.LockedByCurrentInstance)
                 {
-                    throw new Data.Locking.RecursiveLockException(Resources.SeqLockFailed_AlreadyLocked);
+                    throw new RecursiveLockException(Resources.SeqLockFailed_AlreadyLocked);
                 }
             }
             catch (DataVaultServiceException exception)
             {
-                // Only ServiceUnavailable and NoConnection count as communication errors; every
-                // other data vault error is rethrown.
+                // Only a communication error may be ignored; every other data vault error is
+                // rethrown.
                 bool communicationError =
-                    (exception.DataVaultError == DataVaultError.ServiceUnavailable) ||
-                    (exception.DataVaultError == DataVaultError.NoConnection);
+                    exception.DataVaultError == DataVaultError.CommunicationError;
                 if (!(communicationError && Data.Locking.LockingComponent.IgnoreCommunicationErrors(seq)))
                 {
                     throw;
@@ -94,7 +93,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
 
             // Returns true without doing anything when the sequence is not recursively locked by
             // this owner, and also returns true for a null sequence is false only for null.
-            if (seq.LockStatus.CurrentState == LockableItemStates.RecursivelyLockedByOwner)
+            if (seq.LockStatus.CurrentState == LockableItemStates.LockedByCurrentInstance)
             {
                 bool ignoreCommunicationError = false;
 
@@ -118,8 +117,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 catch (DataVaultServiceException exception)
                 {
                     ignoreCommunicationError =
-                        (exception.DataVaultError == Data.Common.Exceptions.DataVaultError.ServiceUnavailable) ||
-                        (exception.DataVaultError == Data.Common.Exceptions.DataVaultError.NoConnection);
+                        exception.DataVaultError == Data.Common.Exceptions.DataVaultError.CommunicationError;
                 }
                 catch (TimeoutException)
                 {
@@ -141,7 +139,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
         {
             // Only a plain lock held by this owner is released; any other state returns true
             // untouched.
-            if (reportDefinition.LockStatus.CurrentState == LockableItemStates.LockedByOwner)
+            if (reportDefinition.LockStatus.CurrentState == LockableItemStates.LockedByCurrentInstance)
             {
                 bool ignoreCommunicationError = false;
 
@@ -152,8 +150,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 catch (DataVaultServiceException exception)
                 {
                     ignoreCommunicationError =
-                        (exception.DataVaultError == Data.Common.Exceptions.DataVaultError.ServiceUnavailable) ||
-                        (exception.DataVaultError == Data.Common.Exceptions.DataVaultError.NoConnection);
+                        exception.DataVaultError == Data.Common.Exceptions.DataVaultError.CommunicationError;
                 }
                 catch (TimeoutException)
                 {

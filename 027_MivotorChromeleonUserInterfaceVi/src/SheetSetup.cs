@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
         /// </summary>
         public ExecutionMode Mode
         {
-            get { return ExecutionMode.PerInjection; }
+            get { return ExecutionMode.CurrentInjection; }
         }
 
         /// <summary>

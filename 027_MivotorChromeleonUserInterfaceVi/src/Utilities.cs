@@ -1,12 +1,9 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Preferences;
-using Mivotor.Chromeleon.Services;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.ReportCategories.Preferences;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
@@ -76,8 +73,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
         /// the dialog should belong to.
         /// </param>
         /// <returns>
-        /// <see cref="DialogResult.OK"/> if the user chose to proceed despite external library references.<br/>
-        /// <see cref="DialogResult.Cancel"/> otherwise.
+        /// <see cref="DialogResult.Yes"/> if the user chose to proceed despite external library references.<br/>
+        /// <see cref="DialogResult.No"/> otherwise.
         /// </returns>
         public static DialogResult ShowContinueWithExternalLibraryReferencesDlg(IEnumerable<LibraryReferenceInfo> affectedItems, IWin32Window owner = null)
         {
@@ -86,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 Resources.ExternalLibrariesCaption,
                 Resources.ExternalLibrariesQuestion,
                 affectedItems,
-                LibraryReferenceDlgButtons.OKCancel,
+                LibraryReferenceDlgButtons.YesNo,
                 LibraryReferenceDlgIcon.Question))
             {
                 // With a null owner, ShowDialog uses the currently active window as the owner.

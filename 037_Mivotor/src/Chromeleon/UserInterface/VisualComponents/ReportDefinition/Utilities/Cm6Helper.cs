@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
     /// setup is active, its condition on injection types (the flag attributes BlankRunFlag, UnknownFlag, ...)
     /// and its query conditions (the formulas under Conditions/Condition).
     /// </summary>
-    internal static class Cm6Helper
+    public static class Cm6Helper
     {
         private static readonly KeyValuePair<string, InjectionTypes>[] s_TypeFlags =
         {
