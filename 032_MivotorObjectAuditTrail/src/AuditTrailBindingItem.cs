@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Mivotor.Chromeleon.ContainedObjects;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
@@ -14,7 +13,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Mivotor.ObjectAuditTrail.Utilities;
-using Mivotor.Serialization;
 
 namespace Mivotor.ObjectAuditTrail
 {

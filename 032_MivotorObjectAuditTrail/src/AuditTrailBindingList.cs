@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Controls.ProgressControls;
-using Mivotor.Controls.DataGridControls;
 using Mivotor.ObjectAuditTrail.Properties;
 
 namespace Mivotor.ObjectAuditTrail

@@ -5,18 +5,15 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Mapping;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
 using Mivotor.Common;
-using Mivotor.DataItemUtilities.Map;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Collections;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Data.DataItemUtilities;
 
 namespace Mivotor.ObjectAuditTrail
 {

@@ -2,7 +2,6 @@ using System;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.DataBinding;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;

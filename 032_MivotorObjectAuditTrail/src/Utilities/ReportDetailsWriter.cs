@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data;
-using Mivotor.DataCommon;
 using Mivotor.DiffModule.Engine;
 using Mivotor.DiffModule.UI.Report;
 using Mivotor.DiffModule.UI.Report.GridReporter;
