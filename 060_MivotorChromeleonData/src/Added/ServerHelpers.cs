@@ -89,11 +89,13 @@ namespace Mivotor.Chromeleon.Data.Utilities
                 return reader.ReadToEnd();
         }
 
-        /// <summary>The XML document a blob holds.</summary>
+        /// <summary>The XML document a blob holds (an empty document for a blob of an empty document).</summary>
         public static XmlDocument UncompresstoXml(this byte[] blob)
         {
             var document = new XmlDocument();
-            document.LoadXml(Uncompress(blob));
+            string xml = Uncompress(blob);
+            if (xml.Length > 0)
+                document.LoadXml(xml);
             return document;
         }
 

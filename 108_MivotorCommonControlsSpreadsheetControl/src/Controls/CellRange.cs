@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Mivotor.Common.Serialization;
 
 namespace Mivotor.Common.Controls
 {
@@ -10,7 +11,7 @@ namespace Mivotor.Common.Controls
     /// A rectangle of cells, from its left column and top row to its right column and bottom row (zero-based), or a
     /// selection of several such rectangles (its sub-ranges; the bounds are then those of all of them).
     /// </summary>
-    public class CellRange : IEquatable<CellRange>
+    public class CellRange : IEquatable<CellRange>, ICmSerializable
     {
         private CellRange[] m_SubRanges;
 
@@ -60,6 +61,20 @@ namespace Mivotor.Common.Controls
             Right = parts.Max(r => r.Right);
             Bottom = parts.Max(r => r.Bottom);
             m_SubRanges = parts.Length > 1 ? parts : new CellRange[0];
+        }
+
+        /// <summary>Reads the range from its address (A1 notation).</summary>
+        void ICmSerializable.ReadFrom(ICmSerializationSource source)
+        {
+            string address;
+            source.ReadString("Address", out address, true);
+            Update(ParseOrThrow(address));
+        }
+
+        /// <summary>Writes the range as its address (A1 notation).</summary>
+        void ICmSerializable.WriteTo(ICmSerializationTarget target)
+        {
+            target.WriteString("Address", Adress);
         }
 
         /// <summary>Makes this range cover what the other covers (its holders see the change).</summary>

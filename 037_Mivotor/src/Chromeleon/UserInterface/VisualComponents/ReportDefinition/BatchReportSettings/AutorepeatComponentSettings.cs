@@ -539,7 +539,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
             if (resultQueryCondition != null)
             {
                 m_CustomCondition = resultQueryCondition;
-                source.ReadString("CustomCM6ConditionFormula", out m_CustomCM6ConditionFormula);
+                source.ReadString("CustomCM6ConditionFormula", out m_CustomCM6ConditionFormula, false);
                 return;
             }
             
@@ -554,7 +554,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 
             // Oldest layout: a bare formula text, converted like the XML format.
             string s;
-            if (source.ReadString("ResultFormula", out s))
+            if (source.ReadString("ResultFormula", out s, false))
             {
                 ReadOldResultFormula(s);
             }
