@@ -89,6 +89,13 @@ namespace Mivotor.Chromeleon.Data
                 }
             }
 
+            // An electronic report made or made again records this transaction as its last
+            // report update.
+            if (item is ElectronicReport && (options.Insert || options.Update))
+            {
+                options.SetElectronicReportUpdateTxn = true;
+            }
+
             if (item.HashUpdated && !item.Deleted)
             {
                 options.SaveHashes = true;

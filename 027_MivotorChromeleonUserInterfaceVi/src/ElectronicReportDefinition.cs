@@ -374,6 +374,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.
                 electronicReport = dest.Children.ElectronicReports[source.Name];
                 electronicReport.XmlData = xml;
             }
+            else if (dest != null)
+            {
+                electronicReport = new ElectronicReport(source.Name, xml, dest);
+            }
             else
             {
                 electronicReport = new ElectronicReport(source.Name, xml);

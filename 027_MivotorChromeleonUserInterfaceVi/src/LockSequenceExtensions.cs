@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 {
                     throw new RecursiveLockStaleDataException(Resources.SeqLockFailed_StaleData);
                 }
-                if (seq.LockStatus.CurrentState != LockableItemStates.LockedByCurrentInstance)
+                if (seq.LockStatus.CurrentState != LockableItemStates.LockedRecursive)
                 {
                     throw new RecursiveLockException(Resources.SeqLockFailed_AlreadyLocked);
                 }
@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
 
             // Returns true without doing anything when the sequence is not recursively locked by
             // this owner, and also returns true for a null sequence is false only for null.
-            if (seq.LockStatus.CurrentState == LockableItemStates.LockedByCurrentInstance)
+            if (seq.LockStatus.CurrentState == LockableItemStates.LockedRecursive)
             {
                 bool ignoreCommunicationError = false;
 

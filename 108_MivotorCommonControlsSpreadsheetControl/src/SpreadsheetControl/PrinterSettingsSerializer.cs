@@ -6,8 +6,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
 {
     /// <summary>
     /// Printer settings as a base64 text (electronic reports keep the settings they were printed with):
-    /// the printer, copies, collation, duplex, page range and the default page's orientation, colour,
-    /// paper and margins.
+    /// the printer, copies, collation, duplex, page range and, where the printer is known (its page settings
+    /// can be read only then), the default page's orientation, colour, paper and margins.
     /// </summary>
     public static class PrinterSettingsSerializer
     {
@@ -21,7 +21,6 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             using (var stream = new MemoryStream())
             using (var writer = new BinaryWriter(stream))
             {
-                PageSettings page = settings.DefaultPageSettings;
                 writer.Write(FormatVersion);
                 writer.Write(settings.PrinterName ?? string.Empty);
                 writer.Write(settings.Copies);
@@ -30,6 +29,14 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                 writer.Write((int)settings.PrintRange);
                 writer.Write(settings.FromPage);
                 writer.Write(settings.ToPage);
+                writer.Write(settings.IsValid);
+                if (!settings.IsValid)
+                {
+                    writer.Flush();
+                    return Convert.ToBase64String(stream.ToArray());
+                }
+
+                PageSettings page = settings.DefaultPageSettings;
                 writer.Write(page.Landscape);
                 writer.Write(page.Color);
                 writer.Write(page.PaperSize.PaperName ?? string.Empty);
@@ -62,6 +69,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                 settings.PrintRange = (PrintRange)reader.ReadInt32();
                 settings.FromPage = reader.ReadInt32();
                 settings.ToPage = reader.ReadInt32();
+                if (!reader.ReadBoolean() || !settings.IsValid)
+                    return settings;
 
                 PageSettings page = settings.DefaultPageSettings;
                 page.Landscape = reader.ReadBoolean();
