@@ -370,7 +370,7 @@ namespace Mivotor.ObjectAuditTrail
                             // Only combined changes are reported, as PDF, using the grid's current
                             // rows, sorting and grouping.
                             objReporter.GenerateReport(m_Grid, new GridReportSettings(
-                                                            ReportType.Audittrail,
+                                                            ReportType.AuditTrail,
                                                             headerFields,
                                                             ReportFormat.Pdf,
                                                             true,
@@ -1003,7 +1003,7 @@ namespace Mivotor.ObjectAuditTrail
                 if (comparisonPairs != null && comparisonPairs.Length > 0)
                 {
                     CompareBaseControl compareControl = CompareActivator.CreateComparisonControl(comparisonPairs[0]);
-                    compareControl.ReportType = ReportType.Audittrail;
+                    compareControl.ReportType = ReportType.AuditTrail;
 
                     // Pass object header fields to report
                     var headerFields = new List<ReportHeaderField>();

@@ -10,6 +10,18 @@ namespace Mivotor.DiffModule.Engine
     {
         /// <summary>The values are compared as texts.</summary>
         Textual,
+
+        /// <summary>One object shown on its own (its details), not two versions side by side.</summary>
+        Single,
+
+        /// <summary>Two versions of an object's data tree.</summary>
+        Xml,
+
+        /// <summary>Two texts, line by line.</summary>
+        VsText,
+
+        /// <summary>Two eluent (solvent) descriptions.</summary>
+        Eluent,
     }
 
     /// <summary>What became of a node between the two versions.</summary>

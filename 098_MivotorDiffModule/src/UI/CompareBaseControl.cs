@@ -15,6 +15,12 @@ namespace Mivotor.DiffModule.UI
         {
             return new CompareBaseControl(document);
         }
+
+        /// <summary>The control that shows the differences of a pair of versions.</summary>
+        public static CompareBaseControl CreateComparisonControl(ComparisonPair<Mivotor.Common.Serialization.IBaseNode> pair)
+        {
+            return new CompareBaseControl(DiffDocumentFactory.GetDiffDocument(pair));
+        }
     }
 
     /// <summary>

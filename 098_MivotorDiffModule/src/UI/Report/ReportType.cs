@@ -40,5 +40,7 @@ namespace Mivotor.DiffModule.UI.Report
         UseDefaultOptions,
         /// <summary>Every entity, also those no other one refers to.</summary>
         UnreferencedEntities,
+        /// <summary>Only the changes of the versions combined, without the unchanged parts.</summary>
+        OnlyCombinedChanges,
     }
 }
