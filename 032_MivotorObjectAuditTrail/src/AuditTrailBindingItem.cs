@@ -263,7 +263,7 @@ namespace Mivotor.ObjectAuditTrail
 
                     // A deleted trail under a sequence, or a deleted trail on an injection, is
                     // reported with the DeletedRawData text instead of the enum text.
-                    if (logEntry.Operation == ItemOperation.Delete)
+                    if (logEntry.Operation == ItemOperation.Deleted)
                     {
                         m_Operation = Properties.Resources.DeletedRawData;
                     }
@@ -272,7 +272,7 @@ namespace Mivotor.ObjectAuditTrail
                         m_Operation = GetOperation(logEntry, true);
                     }
                 }
-                else if ((item) is IInjection && (logEntry.Operation == ItemOperation.Delete))
+                else if ((item) is IInjection && (logEntry.Operation == ItemOperation.Deleted))
                 {
                     m_DisplayType = GetLocalizedType(typeof(IInjection));
                     m_ItemImageKey = ImageKey_Injection;
@@ -344,7 +344,7 @@ namespace Mivotor.ObjectAuditTrail
                 // A change to an MS channel is shown as a create. The MS flag comes from the
                 // metadata, or else from checking the loaded chromatogram's channel. Every other
                 // operation keeps its own text.
-                if (op == ItemOperation.Change)
+                if (op == ItemOperation.Changed)
                 {
                     if (m_IsMSSignal) // from meta data
                     {
@@ -635,7 +635,7 @@ namespace Mivotor.ObjectAuditTrail
 
             // The checks from here on run after the type branches and can only clear flags. A
             // deleted item has no object audit trail to open.
-            if (logEntry.Operation == ItemOperation.Delete)
+            if (logEntry.Operation == ItemOperation.Deleted)
 		    {
 		        m_CanShowObjectAudittrail = false;
 		    }
@@ -1187,7 +1187,7 @@ namespace Mivotor.ObjectAuditTrail
 				{
                     // involved item count in Sequence parent transaction
 					if (m_InvolvedTypes.Count > 1
-                        && (!m_InvolvedTypes.Contains(typeof(IInjection)) || m_LogEntry.Operation != ItemOperation.Delete))
+                        && (!m_InvolvedTypes.Contains(typeof(IInjection)) || m_LogEntry.Operation != ItemOperation.Deleted))
                     {
                         operation = GetOperation(m_LogEntry, false) + " (" + NumberOfSameItemTypes.ToString() + ")";
                     }
@@ -1217,7 +1217,7 @@ namespace Mivotor.ObjectAuditTrail
 
 				// A non-deleted injection entry shows only its description text. The affected
 				// items are left out.
-				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation != ItemOperation.Delete)
+				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation != ItemOperation.Deleted)
 				{
 					additionalInfo = m_AdditionalInfo;
 				}
@@ -1249,7 +1249,7 @@ namespace Mivotor.ObjectAuditTrail
 
 				// Deleted injections start with whether raw data was contained. Only signal and MS
 				// raw items count as raw data.
-				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation == ItemOperation.Delete)
+				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation == ItemOperation.Deleted)
 				{
 					var isAdditionalInfoEmpty = string.IsNullOrEmpty(additionalInfo);
 

@@ -167,7 +167,7 @@ namespace Mivotor.ObjectAuditTrail
         private void UpdateCm6HistoryLinkItem(AuditTrailBindingItem item)
         {
             var entry = item.AuditTrailEntry;
-            if (entry.Operation != ItemOperation.Change && entry.Operation != ItemOperation.Insert)
+            if (entry.Operation != ItemOperation.Changed && entry.Operation != ItemOperation.Insert)
                 return;
             if (!string.IsNullOrEmpty(entry.RelativePath))
                 return;
@@ -337,8 +337,8 @@ namespace Mivotor.ObjectAuditTrail
                         if (dataItem is IInjection && item.AuditTrailEntry.ItemType == typeof(IInjection))
                         {
                             if (item.AuditTrailEntry.Operation == ItemOperation.Insert ||
-                                item.AuditTrailEntry.Operation == ItemOperation.Paste ||
-                                item.AuditTrailEntry.Operation == ItemOperation.Change)
+                                item.AuditTrailEntry.Operation == ItemOperation.Copied ||
+                                item.AuditTrailEntry.Operation == ItemOperation.Changed)
                             {
                                 // The returned number is used from here on, so the entries added
                                 // for the chromatograms keep the numbering continuous.

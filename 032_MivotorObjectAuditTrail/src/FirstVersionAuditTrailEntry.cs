@@ -66,7 +66,7 @@ namespace Mivotor.ObjectAuditTrail
 
         public ItemOperation Operation
         {
-            get { return ItemOperation.Add; }
+            get { return ItemOperation.Created; }
         }
 
         public string RelativePath

@@ -1429,7 +1429,7 @@ namespace Mivotor.ObjectAuditTrail
             {
                 // An entry for a restored injection restores the sequence without asking. The
                 // false argument is used where the dialog would otherwise supply InjectionsOnly.
-                if (item.AuditTrailEntry.ItemType == typeof(IInjection) && item.AuditTrailEntry.Operation == ItemOperation.ItemRestored)
+                if (item.AuditTrailEntry.ItemType == typeof(IInjection) && item.AuditTrailEntry.Operation == ItemOperation.Restore)
                 {
                     // To restore an injection need to pass injection only
                     newVersion = context.Restore(ss, false);

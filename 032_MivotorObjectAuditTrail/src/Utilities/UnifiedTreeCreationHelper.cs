@@ -194,7 +194,7 @@ namespace Mivotor.ObjectAuditTrail.Utilities
 						// With a single selection or an Add operation, the older side is built
 						// from the chromatogram's previous version, reached through the current
 						// item, instead of from the partner.
-						if (numberOfSelectedItems == 1 || item.AuditTrailEntry.Operation == ItemOperation.Add)
+						if (numberOfSelectedItems == 1 || item.AuditTrailEntry.Operation == ItemOperation.Created)
                         {
                             oldNode = CreateComparisonReportForPreviousChromatogramVersion(item, comparisonPartner);
                         }
