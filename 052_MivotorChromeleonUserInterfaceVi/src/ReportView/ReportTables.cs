@@ -13,8 +13,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Formula;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.GroupingSummary;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Unknown;
 
 using Mivotor.Common.Controls;
@@ -266,7 +264,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 Workbook.DeleteSheet(0);
                 var sheets = new List<ISheet>(Workbook.Sheets);
                 // Empty report
-                var reportTable = new UnknownReportTable("unknown_dummy",
+                IReportTable reportTable = new UnknownReportTable("unknown_dummy",
                                                           ReportViewResources.NAME_BLANK_TABLE);
                 var sheet = sheets[0];
                 reportTable.Renderer = sheet.CellRenderer;
@@ -622,7 +620,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
-        void IDisposable.Dispose()
+        public void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);

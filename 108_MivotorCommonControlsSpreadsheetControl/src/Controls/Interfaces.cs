@@ -26,12 +26,15 @@ namespace Mivotor.Common.Controls
 
         ISheet GetSheet(int index);
 
+        /// <summary>The sheet of the id, null when there is none.</summary>
+        ISheet GetSheet(string id);
+
         /// <summary>The sheet of the name, null when there is none.</summary>
         ISheet GetSheetByName(string name);
 
         ISheet InsertSheet(int index);
 
-        void DeleteSheet(int index);
+        bool DeleteSheet(int index);
 
         /// <summary>A sheet name like the given one that no sheet has yet.</summary>
         string CreateUniqueSheetName(string name);
@@ -108,7 +111,7 @@ namespace Mivotor.Common.Controls
         /// <summary>The sheet's identifier (it stays when the sheet is renamed).</summary>
         string Id { get; }
 
-        string Name { get; }
+        string Name { get; set; }
 
         int SheetIndex { get; }
 
@@ -402,7 +405,7 @@ namespace Mivotor.Common.Controls
     public interface ICellRangeRenderer : ICellRenderer, IDisposable
     {
         /// <summary>The range in sheet coordinates.</summary>
-        CellRange Range { get; }
+        CellRange Range { get; set; }
     }
 
     /// <summary>The graphical objects (pictures, shapes) of a sheet, by their identifiers.</summary>
@@ -413,6 +416,21 @@ namespace Mivotor.Common.Controls
         string CreatePicture(GraphicalObjectCellRange area);
 
         void UpdatePicture(string id, Image picture, int width, int height);
+
+        /// <summary>Shows the picture at the object's own size.</summary>
+        void UpdatePicture(string id, Image picture);
+
+        /// <summary>The area the object covers.</summary>
+        GraphicalObjectCellRange GetObjectArea(string id);
+
+        /// <summary>Moves or sizes the object to the area.</summary>
+        void SetObjectArea(string id, GraphicalObjectCellRange area);
+
+        /// <summary>Draws the object over the others.</summary>
+        void BringToFront(string id);
+
+        /// <summary>Draws the object under the others.</summary>
+        void SendToBack(string id);
 
         Size GetObjectSize(string id);
 

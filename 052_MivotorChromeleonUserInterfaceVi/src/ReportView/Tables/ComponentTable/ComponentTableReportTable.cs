@@ -12,9 +12,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.XmlSerialization;
-using Mivotor.Controls.UserControls;
-using Mivotor.Chromeleon.UserInterface.UserControls;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.ComponentTable
 {
@@ -62,12 +59,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             parameterSetContent.Add(
                 Resources.PAGE_NAME_COMPONENT_TABLE_SORT_OPTIONS,
                 typeof(CompTableRprtTableSortOptionsDialog),
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.SortOptions);
+                HelpTopicId.RepTab_ComponentTable_SortAndGroup);
 
             parameterSetContent.Add(
                 Resources.PAGE_NAME_COMPONENT_TABLE_FILTER,
                 typeof(ExtendedChannelFilterPropertiesDialog),
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Filter);
+                HelpTopicId.RepTab_ComponentTable_Channel);
 
             // The column page is created only when it is needed and shares the command object
             // built above.
@@ -76,14 +73,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 () => new ColumnPropertiesPropertyPage {
                     ViewModel = commands
                 },
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Column_Properties);
+                HelpTopicId.RepTab_ComponentTable_ReportColumn);
 
             parameterSetContent.Add(
                 Resources.PAGE_NAME_HEADER_ROWS,
                 () => new RowPropertiesPropertyPage {
                     ChangeCommandTarget = commandTarget
                 },
-                HelpTopics.DataPresentation.Result_Tables.Component_Table.PropertyWindowPages.Headers);
+                HelpTopicId.RepTab_ComponentTable_HeaderRows);
 
             return parameterSetContent;
         }

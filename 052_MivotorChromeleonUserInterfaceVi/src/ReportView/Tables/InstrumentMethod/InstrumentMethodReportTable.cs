@@ -10,8 +10,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Frame.Printing;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Interface;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.Controls;
@@ -201,12 +199,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             var method = instrumentMethod.Method;
             // Two passes: the first writes the cells and counts rows, then the body is sized to
             // that count; the second pass does not write cells.
-            var context = new RenderBodyContext( this, allowSetCellValue: true);
+            var context = new RenderBodyContext( this, false);
             RenderCm7ScriptBody( method, context);
             // The final row count is only known once the first pass has finished, including the
             // END row.
             ChangeNumberOfBodyRows( context.CurrentRowIndex);
-            context = new RenderBodyContext( this, allowSetCellValue: false);
+            context = new RenderBodyContext( this, true);
             RenderCm7ScriptBody( method, context);
             if ( m_PrintMode) {
                 ApplyCM7PrintLayout();

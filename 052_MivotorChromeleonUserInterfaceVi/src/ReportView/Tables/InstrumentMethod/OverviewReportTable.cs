@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Mivotor.Chromeleon.Controls;
 using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
@@ -50,7 +49,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// <returns>
     /// Always <see langword="null"/> because report formulas are not supported.
     /// </returns>
-    protected override Common.ReportFormula.IReportObject CreateReportContext()
+    protected override Mivotor.Common.ReportFormula.IReportObject CreateReportContext()
     {
       return null;
     }
@@ -67,13 +66,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       }
       // The first pass only counts rows, so the body can be sized before the second pass writes
       // the values into cells.
-      var context = new RenderBodyContext(this, counterOnly: true);
+      var context = new RenderBodyContext(this, true);
       RenderBody(currentMethod, context);
       // CurrentRowIndex after the counting pass equals the number of rows, since every property
       // row ends with NextRow.
       ChangeNumberOfBodyRows(context.CurrentRowIndex);
 
-      context = new RenderBodyContext(this, counterOnly: false);
+      context = new RenderBodyContext(this, false);
       RenderBody(currentMethod, context);
       base.DoRender();
       if (m_PrintMode)

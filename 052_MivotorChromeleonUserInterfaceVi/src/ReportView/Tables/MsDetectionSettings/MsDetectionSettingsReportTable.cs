@@ -7,10 +7,6 @@ using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.PeakContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.ChannelContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleListContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
@@ -19,6 +15,7 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsDetectionSettings
@@ -148,7 +145,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }           
 
             bool ret = false;
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 foreach (IDetectionSetting detectionSetting in detectionSettings.ChromeleonClassic)
                 {
@@ -159,7 +156,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     }
                 }
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 foreach (ISmartDetectionSetting detectionSetting in detectionSettings.Cobra.SmartDetectionSettings)
                 {
@@ -222,11 +219,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 return tableRowsCount;
             }
 
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 tableRowsCount = detectionSettings.ChromeleonClassic.Count;
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 tableRowsCount = detectionSettings.Cobra.SmartDetectionSettings.Count;
                 // If the detection algorithm is Cobra and its method version is V7.2, Mivotor.Cobra.DetectionMethod.CobraDetectionMethod exists.
@@ -281,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             /* The processing method contains general Cobra settings up to
                version 7.2. */
-            return method.AlgorithmVersions[DetectionAlgorithmMode.Cobra] <=
+            return method.AlgorithmVersions[DetectionAlgorithmMode.Smart] <=
                 KnownAlgorithmVersions.Smart72;
         }
 
@@ -764,7 +761,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             ChromatogramReference chromatogramReference, IMsDetection detectionSettings, int startRow)
         {
             int curRow = startRow;
-            if (detectionSettings.Algorithm == DetectionAlgorithmMode.ChromeleonClassic)
+            if (detectionSettings.Algorithm == DetectionAlgorithmMode.Classic)
             {
                 // Settings with no retention time sort as 0.0, so they come first.
                 var orderedItems = detectionSettings.ChromeleonClassic.OrderBy(s => s.RetentionTime.Value ?? 0.0);
@@ -778,7 +775,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     curRow = curRow + 1;
                 }
             }
-            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Cobra)
+            else if (detectionSettings.Algorithm == DetectionAlgorithmMode.Smart)
             {
                 var orderedItems = detectionSettings.Cobra.SmartDetectionSettings.OrderBy(s => s.RetentionTime.Value ?? 0.0);
                 /* Render the Cobra detection settings, if it is Cobra V7.2 (V1) detection method */
@@ -1154,7 +1151,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private void RenderParameterValue(IDetectionSetting detectionSetting, int row)
         {
             // Display the units
-            NumericFormatInfo format = detectionSetting.ParameterValue.DefaultFormatInfo.Clone() as NumericFormatInfo;
+            NumericFormatInfo format = ((ICloneable)detectionSetting.ParameterValue.DefaultFormatInfo).Clone() as NumericFormatInfo;
             // The default format is cloned before setting UseUnits.
             format.UseUnits = true;
             SetBodyCellValue(row, ParameterValueColumnIndex,
@@ -1174,7 +1171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             if (effectiveParameterValue.DefaultFormatInfo is NumericFormatInfo)
             {
                 // Display the units
-                NumericFormatInfo numberFormat = effectiveParameterValue.DefaultFormatInfo.Clone() as NumericFormatInfo;
+                NumericFormatInfo numberFormat = ((ICloneable)effectiveParameterValue.DefaultFormatInfo).Clone() as NumericFormatInfo;
                 numberFormat.UseUnits = true;
                 SetBodyCellValue(row, ParameterValueColumnIndex, effectiveParameterValue.ToString(numberFormat));
             }
@@ -1336,7 +1333,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             PropertyWindowContent content = new PropertyWindowContent { ChangeCommandTarget = commandTarget };
             content.SourceName = ShortTableName;
             content.Add(Resources.PAGE_NAME_MSDETECTIONSETTINGS_DISPLAYSETTINGS, typeof(MsDetSettingsPropertiesControl),
-                TopicId.ConfigReportPage.Generic);
+                HelpTopicId.RepTab_MsDetectionSettings_DisplaySettings);
 
             return content;
         }
@@ -1355,7 +1352,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnSampleChanged(object sender, Data.EventArgs<SampleContextData> e)
+        protected override void OnSampleChanged(object sender, SampleContextData.EventArgs e)
         {
             base.OnSampleChanged(sender, e);
             // Reflect the change
@@ -1368,7 +1365,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnChannelChanged(object sender, Data.EventArgs<ChannelContextData> e)
+        protected override void OnChannelChanged(object sender, ChannelContextData.EventArgs e)
         {
             base.OnChannelChanged(sender, e);
             // Reflect the change
@@ -1381,7 +1378,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The sender object.</param>
         /// <param name="e">The event arguments.</param>
-        protected override void OnSampleListChanged(object sender, Data.EventArgs<SampleListContextData> e)
+        protected override void OnSampleListChanged(object sender, SampleListContextData.EventArgs e)
         {
             base.OnSampleListChanged(sender, e);
             // Reflect the change
@@ -1394,7 +1391,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         /// <param name="sender">The data supplier</param>
         /// <param name="e">Event arguments</param>
-        protected override void OnPeakChanged(object sender, EventArgs<PeakContextData> e)
+        protected override void OnPeakChanged(object sender, PeakContextData.EventArgs e)
         {
             base.OnPeakChanged(sender, e);
 

@@ -4,12 +4,10 @@ using System.Data.OleDb;
 using System.Xml;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportObjects;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
-using Mivotor.Common.Commands;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
@@ -266,7 +264,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 case ReportTableCommands.CommandId_SetConnectionString:
                 case ReportTableCommands.CommandId_SetQuery:
                 case ReportTableCommands.CommandId_SetShowColumnNames:
-                    return MayExecuteResult.Available;
+                    return MayExecuteResult.OK;
                 default:
                     return base.MayExecute(command);
             }
@@ -314,12 +312,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         protected override IPropertyWindowContent CreateTableProperties(IChangeCommandTarget commandTarget)
         {
-            return new PropertyWindowContent()
+            var content = new PropertyWindowContent()
                 {
                     ChangeCommandTarget = commandTarget,
                     SourceName = ShortTableName
-                }
-                .Add(ReportView.Properties.Resources.PAGE_NAME_QUERY_RESULTS_PROPERTIES, typeof(ReportTablePropertiesControl), HelpTopicId.PW_PG_QueryResultsTableProperties);
+                };
+            content.Add(ReportView.Properties.Resources.PAGE_NAME_QUERY_RESULTS_PROPERTIES, typeof(ReportTablePropertiesControl), HelpTopicId.PW_PG_QueryResultsTableProperties);
+            return content;
         }
         #endregion
         #region Ribbon

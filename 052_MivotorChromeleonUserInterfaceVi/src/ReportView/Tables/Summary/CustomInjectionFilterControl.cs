@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Chromeleon.Evaluation.InjectionQuery;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 
@@ -14,7 +13,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             InitializeComponent();
             // The rule type is hidden in the designer, so new conditions need this default.
-            this.injectionQueryControlCustomConditions.DefaultRuleType = RuleType.Custom;
+            this.injectionQueryControlCustomConditions.DefaultRuleType = RuleType.Injection;
 
             // We use a (more or less) transparent BackColor on this control.
             // Hence the TransparentBackColor style has to be set. This forces

@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// back to this one, so executing either command of the pair later reuses the existing partner
     /// instead of building a new one.
     /// </summary>
-    internal abstract class TableCommand : IChangeCommand
+    internal abstract class TableCommand : IInverseChangeCommand
     {
         public const string TableCommandId = "TableCommand";
 
@@ -93,6 +93,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // throw afterwards.
                 m_InverseCommand = value as TableCommand;
             }
+        }
+
+        public string UndoCommandId
+        {
+            get { return TableCommandId; }
+        }
+
+        public string Description
+        {
+            get { return Name; }
+        }
+
+        public string UndoDescription
+        {
+            get { return m_InverseCommand != null ? m_InverseCommand.Name : Name; }
+        }
+
+        public IChangeCommand CreateInverse()
+        {
+            return InverseCommand;
         }
 
         #endregion
@@ -268,7 +288,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             return row;
         }
 
-        public static bool IsCellVisible(Common.Controls.ICellRenderer renderer, int row, int column)
+        public static bool IsCellVisible(Mivotor.Common.Controls.ICellRenderer renderer, int row, int column)
         {
             if (renderer == null)
             {
@@ -300,7 +320,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // marked as modified in that case.
             if (IsCellVisible(renderer, row, column))
             {
-                var newRange = new Common.Controls.CellRange(column, row);
+                var newRange = new Mivotor.Common.Controls.CellRange(column, row);
                 // The renderer writes Entry into the current selection, so the selection has to be
                 // moved to the target cell first.
                 renderer.Selection = newRange;

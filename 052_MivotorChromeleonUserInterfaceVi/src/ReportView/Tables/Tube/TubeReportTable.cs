@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
@@ -17,6 +16,7 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using EventArgs = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData.EventArgs;
 using ReportViewProperties = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 #endregion
 
@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // The chromatogram link help topic depends on whether the table is shown in
             // interactive mode or in the report designer.
             var topicId = InteractiveMode ? ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing : ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
-            propertyWindowContent.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, topicId);
+            propertyWindowContent.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, topicId);
 
             return propertyWindowContent;
         }
@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         public override MayExecuteResult MayExecute(IChangeCommand command)
         {
             MayExecuteResult helperResult = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-            if (helperResult != MayExecuteResult.NotHandled)
+            if (helperResult != MayExecuteResult.Hide)
             {
                 return helperResult;
             }

@@ -1,3 +1,5 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
@@ -9,7 +11,6 @@ using Mivotor.Common.Controls;
 using System;
 using System.Drawing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 

@@ -7,30 +7,15 @@ using System.Linq;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Module;
-using Mivotor.Chromeleon.Segys.Common;
-using Mivotor.Chromeleon.UserInterface.Plotting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Model;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.SheetPlot;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.GlobalResources;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Common.Serialization.Segys;
-using Mivotor.Common.Structs;
-using Mivotor.InjectionResultCharting.Digests;
-using Mivotor.ProcessingMethod;
-using Mivotor.QueryCore.BaseClasses;
-using Mivotor.QueryCore.Logic.Write;
-using Mivotor.ReportView;
-using ExcelDataWriter = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Model.ExcelDataWriter;
-using ResourcesKeys = Mivotor.Chromeleon.CommonControls.Properties.Resources;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {

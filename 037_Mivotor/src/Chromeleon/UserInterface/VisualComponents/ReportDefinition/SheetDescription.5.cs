@@ -1,3 +1,8 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,10 +21,8 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserManager.UserInterface;
@@ -125,7 +128,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                             // A prohibited change always cancels. The message
                                             // tells the user to use the table properties when the
                                             // table has editable ones.
-                                            if (changeContentResult == DataPresentation.ReportView.CellContentChangeType.Prohibited)
+                                            if (changeContentResult == DataPresentation.ReportView.CellContentChangeType.None)
                                             {
                                                 // Inform the user
                                                 string message = reportTableObject.Table.ReportTable.HasEditableProperties ?

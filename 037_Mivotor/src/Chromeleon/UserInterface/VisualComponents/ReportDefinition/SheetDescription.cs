@@ -1,3 +1,6 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using System.Collections.Generic;
@@ -8,22 +11,16 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchRe
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-using Mivotor.Chromeleon.Common.UserInterface.Commands;
 using System.Drawing;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
 using Mivotor.Common.Serialization;
-using Mivotor.Serialization;
-using RecalculationModes = Mivotor.Chromeleon.Common.Interface.ReportDefinition.ReportDefinitionCommon.RecalculationModes;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ExternalLinks;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {
     /// <summary>
     /// The description of a spreadsheet in a <see cref="ReportDefinition"/>.
     /// </summary>
-    [CmDataContract(KnownTypes = "GetKnownTypes")]
     internal partial class SheetDescription : ISheetDescription, IChangeCommandTarget, ICM6Deserializable, ICloneable, ICmSerializable, IDisposable, IEnvironmentObject, ICmFormattedSerializable, IFormulaCheckObject, IFormulaSupportObject, Mivotor.Common.Controls.SpreadsheetControl.IRequiresSpreadsheetSerializationPreparation
     {
         private const int DefaultGraphicalObjectWidth = 4;

@@ -11,39 +11,21 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
     using System.Windows.Forms.VisualStyles;
 
     using Mivotor.Chromeleon.CommonControls.FormulaManager;
-    using Mivotor.Chromeleon.CommonControls.TypeConverter;
-    using Mivotor.Chromeleon.DataItemUtilities;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Shapes;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Charts;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.RenderControl;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
     using Mivotor.Common.Controls;
-    using Mivotor.Common.Controls.General;
-    using Mivotor.Common.Controls.General.Wizard;
-    using Mivotor.Common.Controls.PrintPreview;
     using Mivotor.Common.Controls.SpreadsheetControl;
-    using Mivotor.Common.Framework.Diagnostics.Attributes;
-    using Mivotor.Common.General;
     using Mivotor.Common.LogicUtil.Commands;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
-    using Mivotor.DataInterfaces;
-    using Mivotor.FrameworkExtensions;
-    using Mivotor.InjectionQuery;
-    using Mivotor.ReportCategories;
-    using Mivotor.ReportFormula;
-    using Mivotor.UserManager.UserInterface;
-    using Mivotor.Xml;
 
-    using AutoRepeatFunctions = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.AutoRepeatFunctions;
     using Res = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources;
     using VerticalAlignment = System.Windows.Forms.VisualStyles.VerticalAlignment;
 
@@ -287,7 +269,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameHeight();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetMakeSameSizeOfGraphicalObjects"))
@@ -296,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameSize();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetMakeSameWidthOfGraphicalObjects"))
@@ -305,7 +287,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.MakeSameWidth();
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.ResizeObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetHorizontalAlignmentOfGraphicalObjects"))
@@ -319,7 +301,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.ArrangeHorizontally(objects.Value);
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetVerticalAlignmentOfGraphicalObjects"))
@@ -331,7 +313,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 this.ArrangeVertically(objects.Value);
                 var newValue = this.GetCellRangeOfSelectedGraphicalObjects();
                 this.AddCommandToUndoStack(
-                    this.CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
+                    CreateChangeGraphicalObjectCellRange(oldValue, newValue, Res.MoveObjectsCommandValue));
                 this.IsModified = true;
             }
             else if (command.CommandId.Equals("SheetResizeGraphicalObject") ||
@@ -595,7 +577,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             if (curSelection == null)
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             foreach (ISheetObject obj in this.SheetObjectCollection)
@@ -609,7 +591,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         {
                             if (!this.MayInsertCellObject(subRange, cellObject, insertReportTable))
                             {
-                                return MayExecuteResult.MayNot;
+                                return MayExecuteResult.ShowDisabled;
                             }
                         }
                     }
@@ -617,13 +599,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     {
                         if (!this.MayInsertCellObject(curSelection, cellObject, insertReportTable))
                         {
-                            return MayExecuteResult.MayNot;
+                            return MayExecuteResult.ShowDisabled;
                         }
                     }
                 }
             }
 
-            return MayExecuteResult.May;
+            return MayExecuteResult.OK;
         }
 
         /// <summary>
@@ -677,12 +659,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         {
             if (curSelection == null)
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (IsColumnSelected(curSelection))
             {
-                return MayExecuteResult.MayNot;
+                return MayExecuteResult.ShowDisabled;
             }
 
             // For an insert, the rows checked are shifted up by one. For example, inserting at
@@ -715,10 +697,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             {
                                 if ((table as ICellObject).Range.Intersect(table2Check).Equals((table as ICellObject).Range))
                                 {
-                                    return MayExecuteResult.May;
+                                    return MayExecuteResult.OK;
                                 }
                                 else
-                                    return MayExecuteResult.MayNot;
+                                    return MayExecuteResult.ShowDisabled;
                             }
                         }
                     }
@@ -733,17 +715,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         {
                             if ((table as ICellObject).Range.Intersect(table2Check).Equals((table as ICellObject).Range))
                             {
-                                return MayExecuteResult.May;
+                                return MayExecuteResult.OK;
                             }
                             else
-                                return MayExecuteResult.MayNot;
+                                return MayExecuteResult.ShowDisabled;
                         }
                     }
                 }
             }
 
             // No report table touches the checked rows, so other cell objects do not block this.
-            return MayExecuteResult.May;
+            return MayExecuteResult.OK;
         }
     }
 }

@@ -1167,7 +1167,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         if (child.Name != "Col")
           continue;
 
-        Cm6HistoryReportTableColumn newColumn = new Cm6HistoryReportTableColumn(null);
+        Cm6HistoryReportTableColumn newColumn = new Cm6HistoryReportTableColumn((ICustomFormulaSource)null);
         Guid id = Common.Serialization.Cm6Legacy.ReadXmlUtilities.GetGuid(child, "Id");
         if (id != Guid.Empty)
         {
@@ -1256,22 +1256,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
       {
         case 0: // Hour
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Hours);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Hours);
           }
           break;
         case 1: // Day
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Days);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Days);
           }
           break;
         case 2: // Week
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Weeks);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Weeks);
           }
           break;
         case 3: // Month
           {
-            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Last_XX_Months);
+            properties.RecentTimeRange = new Chromeleon.Common.UserManagement.Data.TimeRange(timeCount, Chromeleon.Common.UserManagement.Data.TimeRangeType.Months);
           }
           break;
         default:
@@ -1432,49 +1432,49 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
       // it's the order as in the CM6 file.
       string[] cm6OperationTypes = new string[]
         {
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CREATED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CREATED_SAVE_AS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_COPIED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_MOVED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_DELETED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_RENAMED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SAVE_MANIPULATIONS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_DELETE_MANIPULATIONS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_START_BATCH,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_END_BATCH,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CREATED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CREATED_SAVE_AS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_COPIED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_MOVED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_DELETED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_RENAMED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SAVE_MANIPULATIONS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_DELETE_MANIPULATIONS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_START_BATCH,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_END_BATCH,
           
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_ABORT_BATCH,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_PRINT_BATCH,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_EXPORT_BATCH,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SAVE_RESULTS_TO_DB,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SAVE_CALIBRATION,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_DISABLE_HISTORY,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_ENABLE_HISTORY,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_ENABLE_HISTORY_NOCOMMENT,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_LOCK_DIR,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_ABORT_BATCH,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_PRINT_BATCH,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_EXPORT_BATCH,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SAVE_RESULTS_TO_DB,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SAVE_CALIBRATION,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_DISABLE_HISTORY,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_ENABLE_HISTORY,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_ENABLE_HISTORY_NOCOMMENT,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_LOCK_DIR,
           
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_UNLOCK_DIR,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGE_ACCESS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_BACKUP,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_RESTORE,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGED_UDC,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SAVE_PEAK_IDENTIFICATION,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_DELETE_PEAK_IDENTIFICATION,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SIGN_RESULTS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_UNDO_SIGN_RESULTS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGE_AVAILABILITY,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGE_SIGN_REQUIREMENTS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_UNLOCK_DIR,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGE_ACCESS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_BACKUP,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_RESTORE,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGED_UDC,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SAVE_PEAK_IDENTIFICATION,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_DELETE_PEAK_IDENTIFICATION,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SIGN_RESULTS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_UNDO_SIGN_RESULTS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGE_AVAILABILITY,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGE_SIGN_REQUIREMENTS,
           
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CHANGE_MULTIPLE,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_RESTORE_VERIFIED,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_OVERWRITTEN,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_DELETED_CONTENT,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_SIGN_PGM_ERROR,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_CREATE_SMP_GUID_COL,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_PROTECT_DATASOURCE,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_START_DIAGNOSTICS,
-          Chromeleon6DataAccess.Mapping.Cm6HistoryConstants.OPERATION_END_DIAGNOSTICS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CHANGE_MULTIPLE,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_RESTORE_VERIFIED,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_OVERWRITTEN,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_DELETED_CONTENT,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_SIGN_PGM_ERROR,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_CREATE_SMP_GUID_COL,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_PROTECT_DATASOURCE,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_START_DIAGNOSTICS,
+          Chromeleon6DataAccess.Cm6HistoryConstants.OPERATION_END_DIAGNOSTICS,
         };
 
       int index = 0;

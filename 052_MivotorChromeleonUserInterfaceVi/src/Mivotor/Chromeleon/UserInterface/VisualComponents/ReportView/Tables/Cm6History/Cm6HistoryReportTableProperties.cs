@@ -7,10 +7,9 @@ using System.Runtime.Serialization;
 
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping;
+using Mivotor.Chromeleon.Data.Chromeleon6DataAccess;
 using Mivotor.Chromeleon.Evaluation;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History;
-using Mivotor.Chromeleon.Evaluation.ReportFormula;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
 using Mivotor.Common.ReportFormula.Categories;
@@ -771,7 +770,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
                 // category matches "name".
                 if (string.Compare(ri.Id, variable, true, CultureInfo.InvariantCulture) == 0)
                 {
-                    headerText = ri.HeaderText;
+                    headerText = ri.Header;
                     number_format = ri.DefaultFormat;
                     break;
                 }
