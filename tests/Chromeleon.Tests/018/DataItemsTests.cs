@@ -84,6 +84,24 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         }
 
         [Fact]
+        public void AReportDefinitionStoredByOneClient_IsReadByAnother()
+        {
+            Uri url;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var folder = new SubFolder("Reports", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                url = new ReportDefinition("Template", "<Report><Sheet name=\"Summary\"/></Report>", folder).Url;
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                Assert.Equal("Summary", ItemCache.GetItem<IReportDefinition>(url).XmlData.SelectSingleNode("/Report/Sheet/@name").Value);
+            }
+        }
+
+        [Fact]
         public void AChangeCommittedByAnotherClient_IsSeenAfterAReload()
         {
             Uri sequenceUrl = CreateSequence();
