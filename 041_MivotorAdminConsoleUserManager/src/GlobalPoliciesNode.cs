@@ -1,6 +1,5 @@
 using System;
 
-using Mivotor.AdminConsole.UserManager.CommonView;
 using Mivotor.AdminConsole.UserManager.Common;
 
 using Mivotor.AdminConsole.UserManager.Policies.Global;

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Mivotor.AdminConsole.UserManager.Common;
-using Mivotor.AdminConsole.UserManager.Data;
-using Mivotor.AdminConsole.UserManager.CommonView;
 
 
 namespace Mivotor.AdminConsole.UserManager

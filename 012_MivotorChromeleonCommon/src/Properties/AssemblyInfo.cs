@@ -6,3 +6,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data.Server")]
 // The data layer waits for the last entry of its locking queue (BackgroundQueue.PeekLast).
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
+// The admin console's user management plug-in reads the shared report, user management and licence
+// administration classes of this assembly.
+[assembly: InternalsVisibleTo("Mivotor.AdminConsole.UserManager")]

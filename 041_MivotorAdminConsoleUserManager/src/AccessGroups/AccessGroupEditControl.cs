@@ -10,8 +10,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
-using Mivotor.CommonControls;
-using Mivotor.LogicUtil;
 
 namespace Mivotor.AdminConsole.UserManager.AccessGroups
 {

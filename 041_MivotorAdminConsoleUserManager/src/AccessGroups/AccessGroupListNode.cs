@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.AdminConsole.UserManager.AccessGroups.AccessGroupEdit;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Mivotor.AdminConsole.UserManager.Properties;
-using Mivotor.Chromeleon.Common.Controls;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using LidorSystems.IntegralUI;
 using LidorSystems.IntegralUI.Lists;

@@ -12,7 +12,6 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms;
 using Mivotor.Common.GridExtensions.Syncfusion;
-using Syncfusion.GridHelperClasses;
 
 namespace Mivotor.AdminConsole.UserManager.Common
 {

@@ -1,11 +1,9 @@
 using System.ServiceModel;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.AdminConsole;
-using Mivotor.Chromeleon.Common.Logging;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
-using Mivotor.Chromeleon.Common.UserManagement.UserInterface;
 using Mivotor.Common.Controls;
 using Mivotor.AdminConsole.UserManager.Properties;
 using System.ComponentModel;

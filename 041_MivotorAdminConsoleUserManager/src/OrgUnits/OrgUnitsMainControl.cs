@@ -5,8 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Common.UserManagement.ExtensionMethods;
-using Mivotor.Chromeleon.Common.UserManagement.Interface;
 
 namespace Mivotor.AdminConsole.UserManager.OrgUnits
 {

@@ -5,7 +5,6 @@ using Mivotor.DiffModule.UI.Report.GridReporter;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.UserManager.UserInterface;
-using Syncfusion.Grid.Grouping;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 
 namespace Mivotor.AdminConsole.UserManager.Report

@@ -12,7 +12,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.Controls;
-using Mivotor.UserManager.UserInterface;
 using LidorSystems.IntegralUI.Lists;
 
 namespace Mivotor.AdminConsole.UserManager.Roles

@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.AdminConsole.UserManager.Common;
-using Mivotor.AdminConsole.UserManager.Common.Helpers;
 using Mivotor.AdminConsole.UserManager.Properties;
 
 namespace Mivotor.AdminConsole.UserManager.Roles

@@ -14,7 +14,7 @@ using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
 using Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView;
 using Mivotor.Chromeleon.Help;
 

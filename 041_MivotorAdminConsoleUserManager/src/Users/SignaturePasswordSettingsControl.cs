@@ -2,7 +2,6 @@ namespace Mivotor.AdminConsole.UserManager.Users
 {
     using Mivotor.Chromeleon.Common.UserManagement.Core;
     using Mivotor.Chromeleon.Common.UserManagement.Data;
-    using Mivotor.Chromeleon.Common.UserManagement.Utility;
     using System;
     using System.Windows.Forms;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Gui.Common;
 using System.Windows.Forms;
 
 namespace Mivotor.AdminConsole.UserManager.Users

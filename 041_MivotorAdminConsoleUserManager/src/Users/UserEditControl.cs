@@ -13,7 +13,6 @@ using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement;
-using Mivotor.Chromeleon.Common.Explorer.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 
 namespace Mivotor.AdminConsole.UserManager.Users

@@ -3,7 +3,6 @@ using Mivotor.AdminConsole.UserManager.Properties;
 using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.UserManager.UserInterface;
-using Mivotor.Common.Resources;
 
 namespace Mivotor.AdminConsole.UserManager.Users
 {

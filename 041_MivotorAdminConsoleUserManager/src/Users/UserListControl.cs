@@ -11,7 +11,7 @@ using Mivotor.AdminConsole.UserManager.Report;
 using Mivotor.AdminConsole.UserManager.Properties;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserManager.UserInterface;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Mivotor.AdminConsole.UserManager.Common.ClientInterfaces;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

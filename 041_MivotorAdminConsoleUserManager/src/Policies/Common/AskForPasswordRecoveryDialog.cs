@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Data.OrgUnit;
+using static Mivotor.Chromeleon.Common.UserManagement.Data.OrgUnit;
 using Mivotor.Chromeleon.Help;
 
 using Mivotor.Chromeleon.UserManager.UserInterface;

@@ -42,14 +42,14 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
                 // collection do not change what is measured; null means no info lines.
                 m_InfoText = value == null ? null : new List<string>(value);
                 int currentInfoTextLineCount = this.InfoTextLineCount;
-                if (previousInfoTextLineCount != currentInfoTextLineCount && this.ListBox != null)
+                if (previousInfoTextLineCount != currentInfoTextLineCount && this.Owner != null)
                 {
                     // Removing the item and inserting it again at the same index makes the list
                     // box measure it again with the new line count.
-                    int itemIndex = this.ListBox.Items.IndexOf(this);
+                    int itemIndex = this.Owner.Items.IndexOf(this);
                     if (itemIndex >= 0)
                     {
-                        RichListBox listBox = this.ListBox;
+                        RichListBox listBox = this.Owner;
                         // Removing the item can shift or clear the selection, so the selected
                         // index is saved and restored after the reinsert.
                         int selectedItemIndex = listBox.SelectedIndex;
@@ -86,13 +86,13 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
             {
                 // Without an owning list box the system caption font is used, so measuring and
                 // drawing always have a font.
-                if (this.ListBox == null)
+                if (this.Owner == null)
                 {
                     return SystemFonts.CaptionFont;
                 }
                 else
                 {
-                    return this.ListBox.Font;
+                    return this.Owner.Font;
                 }
             }
         }
@@ -126,13 +126,13 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
         /// </summary>
         public override void MeasureItem(MeasureItemEventArgs e)
         {
-            if (this.ListBox == null)
+            if (this.Owner == null)
             {
                 return;
             }
 
             // The item always spans the list box's full client width.
-            e.ItemWidth = this.ListBox.ClientSize.Width;
+            e.ItemWidth = this.Owner.ClientSize.Width;
 
             Font captionFont = this.CaptionFont;
             Font infoFont = this.InfoFont;
@@ -220,9 +220,9 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
             {
                 backColor = Syncfusion.Windows.Forms.Office2007Colors.Default.GroupBarSelectedColorDark;
             }
-            else if (this.ListBox != null)
+            else if (this.Owner != null)
             {
-                backColor = this.ListBox.BackColor;
+                backColor = this.Owner.BackColor;
             }
             else
             {
@@ -241,7 +241,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
 
         private void DrawItemForegroundWithInfoText(DrawItemEventArgs e)
         {
-            if (this.ListBox == null)
+            if (this.Owner == null)
             {
                 return;
             }
@@ -303,7 +303,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
 
         private void DrawItemForegroundWithoutInfoText(DrawItemEventArgs e)
         {
-            if (this.ListBox == null)
+            if (this.Owner == null)
             {
                 return;
             }

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Chromeleon.Common.UserManagement.RemotingAccess;
-using Mivotor.Chromeleon.UserManagement;
 
 namespace Mivotor.AdminConsole.UserManager.Policies.Common
 {

@@ -31,7 +31,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override string PrivilegedActionId
             {
-                get { return PrivilegedActions.AdminGlobalPolicies.InjectionLocking; }
+                get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.InjectionLocking; }
             }
 
             public override bool HasSomethingChanged(IEditPoliciesContext context)

@@ -35,7 +35,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override string PrivilegedActionId
             {
-                get { return PrivilegedActions.AdminGlobalPolicies.UserTemplatesLocation; }
+                get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.UserTemplatesLocation; }
             }
 
 

@@ -31,7 +31,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             public override string PrivilegedActionId
             {
-                get { return PrivilegedActions.AdminGlobalPolicies.Watermark; }
+                get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.Watermark; }
             }
 
 

@@ -113,7 +113,60 @@ namespace Mivotor.Common.Controls
             e.ItemHeight = height + 2 * Padding;
         }
 
-        public abstract void DrawItem(DrawItemEventArgs e);
+        /// <summary>
+        /// Draws the item: its background, its content, then its tail controls; an item draws
+        /// itself differently by overriding the parts or this whole method.
+        /// </summary>
+        public virtual void DrawItem(DrawItemEventArgs e)
+        {
+            DrawItemBackground(e);
+            DrawItemForeground(e);
+            foreach (var pair in TailControlBounds(e.Bounds))
+                pair.Key.Draw(e.Graphics, pair.Value);
+            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus)
+                e.DrawFocusRectangle();
+        }
+
+        /// <summary>Fills the item's bounds (the highlight color while selected).</summary>
+        protected virtual void DrawItemBackground(DrawItemEventArgs e)
+        {
+            bool selected = Selected || (e.State & DrawItemState.Selected) == DrawItemState.Selected;
+            Color back = selected ? SystemColors.Highlight : (Owner != null ? Owner.BackColor : SystemColors.Window);
+            using (var brush = new SolidBrush(back))
+                e.Graphics.FillRectangle(brush, e.Bounds);
+        }
+
+        /// <summary>Draws the image and the text, from the left margin on.</summary>
+        protected virtual void DrawItemForeground(DrawItemEventArgs e)
+        {
+            int left = e.Bounds.Left + LeftMargin;
+            if (Image != null)
+            {
+                int top = e.Bounds.Top + (e.Bounds.Height - Image.Height) / 2;
+                e.Graphics.DrawImage(Image, left, top, Image.Width, Image.Height);
+                RecentImageLocation = new Rectangle(left - e.Bounds.Left, top - e.Bounds.Top, Image.Width, Image.Height);
+                left += Image.Width + Padding;
+            }
+            else
+            {
+                RecentImageLocation = Rectangle.Empty;
+            }
+            bool selected = Selected || (e.State & DrawItemState.Selected) == DrawItemState.Selected;
+            Color fore = selected ? SystemColors.HighlightText : (Owner != null ? Owner.ForeColor : SystemColors.WindowText);
+            var textBounds = Rectangle.FromLTRB(left, e.Bounds.Top, Math.Max(left, e.Bounds.Right - Padding), e.Bounds.Bottom);
+            TextRenderer.DrawText(e.Graphics, Text ?? string.Empty, e.Font ?? Control.DefaultFont, textBounds, fore,
+                TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+        }
+
+        /// <summary>The space left of the item's image and text.</summary>
+        public int LeftMargin { get; set; } = Padding;
+
+        /// <summary>Where the tail controls stand within the item's height.</summary>
+        public System.Windows.Forms.VisualStyles.VerticalAlignment TailControlAlignment { get; set; } =
+            System.Windows.Forms.VisualStyles.VerticalAlignment.Center;
+
+        /// <summary>Where the image was drawn last, relative to the item's top left corner (empty when none was).</summary>
+        public Rectangle RecentImageLocation { get; set; }
 
         /// <summary>Repaints the item in its list box.</summary>
         public void Invalidate()
@@ -143,7 +196,10 @@ namespace Mivotor.Common.Controls
             {
                 var control = m_TailControls[i];
                 var size = control.Size;
-                var rect = new Rectangle(right - size.Width, bounds.Top + (bounds.Height - size.Height) / 2, size.Width, size.Height);
+                int top = TailControlAlignment == System.Windows.Forms.VisualStyles.VerticalAlignment.Top ? bounds.Top + Padding
+                    : TailControlAlignment == System.Windows.Forms.VisualStyles.VerticalAlignment.Bottom ? bounds.Bottom - Padding - size.Height
+                    : bounds.Top + (bounds.Height - size.Height) / 2;
+                var rect = new Rectangle(right - size.Width, top, size.Width, size.Height);
                 right = rect.Left - Padding;
                 yield return new KeyValuePair<RichListBoxItemControl, Rectangle>(control, rect);
             }

@@ -35,7 +35,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Data
         {
             get
             {
-                return PrivilegedActions.AdminGlobalPolicies.RemoteDataVaults;
+                return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.RemoteDataVaults;
             }
         }
 

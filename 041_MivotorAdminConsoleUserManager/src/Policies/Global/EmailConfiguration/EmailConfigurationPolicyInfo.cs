@@ -43,7 +43,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.EmailConfiguration
 
 		public override string PrivilegedActionId
 		{
-			get { return PrivilegedActions.AdminGlobalPolicies.EmailConfiguration; }
+			get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.EmailConfiguration; }
 		}
 
 		public override SinglePolicyEditControl CreateEditControl()

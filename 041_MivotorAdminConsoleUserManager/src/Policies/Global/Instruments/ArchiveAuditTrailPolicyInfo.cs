@@ -41,7 +41,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
 
 		public override string PrivilegedActionId
 		{
-			get { return PrivilegedActions.AdminGlobalPolicies.InstrumentAuditTrails; }
+			get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.InstrumentAuditTrails; }
 		}
 
 		#endregion

@@ -39,7 +39,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.License {
 		/// <summary>
 		/// An privileged action id required to edit these policies or null if the policies cannot be edited.
 		/// </summary>
-		public override string PrivilegedActionId => PrivilegedActions.AdminGlobalPolicies.License;
+		public override string PrivilegedActionId => Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.License;
 
 		/// <summary>
 		/// Creates and returns an edit control.

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Common.UserManagement.Policies.Common;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network

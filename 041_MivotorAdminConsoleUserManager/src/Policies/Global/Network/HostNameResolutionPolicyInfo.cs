@@ -38,7 +38,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 
 		public override string PrivilegedActionId
 		{
-			get { return PrivilegedActions.AdminGlobalPolicies.HostNameResolution; }
+			get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.HostNameResolution; }
 		}
 
 		#endregion

@@ -28,7 +28,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.PrivilegedActions
 		/// Wraps one action of a group; with no stored privileged action, both flags start false
 		/// and the default comment null, which HasData treats as "no data".
 		/// </summary>
-		public PrivilegedActionGroupDetail(PrivilegedActionGroup group, PrivilegedActions.ActionInfo action, PrivilegedAction privilegedAction = null)
+		public PrivilegedActionGroupDetail(PrivilegedActionGroup group, Chromeleon.Common.UserManagement.Core.PrivilegedActions.ActionInfo action, PrivilegedAction privilegedAction = null)
 		{
 			if (group == null) { throw new ArgumentNullException("group"); }
 			if (action == null) { throw new ArgumentNullException("action"); }

@@ -36,7 +36,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
         {
             get
             {
-                return PrivilegedActions.AdminGlobalPolicies.DetectionAlgorithmVersion;
+                return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.DetectionAlgorithmVersion;
             }
         }
 

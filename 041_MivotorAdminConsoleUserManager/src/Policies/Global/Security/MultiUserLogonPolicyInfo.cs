@@ -27,7 +27,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Security
 
         public override string PrivilegedActionId
         {
-            get { return PrivilegedActions.AdminGlobalPolicies.MultiUserLogon; }
+            get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.MultiUserLogon; }
         }
 
         /// <summary>

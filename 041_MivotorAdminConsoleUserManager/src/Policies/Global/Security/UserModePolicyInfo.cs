@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using Mivotor.AdminConsole.UserManager.CommonView;
-using Mivotor.AdminConsole.UserManager.LogonUser;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
 using Mivotor.Chromeleon.Common.Report;
 using Mivotor.Chromeleon.Common.UserManagement.Data;

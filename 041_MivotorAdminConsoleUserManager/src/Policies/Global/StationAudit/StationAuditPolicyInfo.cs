@@ -36,7 +36,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.StationAudit
         {
             get
             {
-                return PrivilegedActions.AdminGlobalPolicies.StationAudit;
+                return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.StationAudit;
             }
         }
 

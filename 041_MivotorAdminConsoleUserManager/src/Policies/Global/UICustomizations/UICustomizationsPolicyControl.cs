@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
-using Mivotor.AdminConsole.UserManager.PolicySupport;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 
 namespace Mivotor.AdminConsole.UserManager.Policies.Global.UICustomizations

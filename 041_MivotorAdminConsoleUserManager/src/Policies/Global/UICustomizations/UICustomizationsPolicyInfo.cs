@@ -33,7 +33,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.UICustomizations
         {
             get
             {
-                return PrivilegedActions.AdminGlobalPolicies.UICustomization;
+                return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.UICustomization;
             }
         }
 

@@ -5,7 +5,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
 
     using Mivotor.AdminConsole.UserManager.Policies.Common;
     using Mivotor.Chromeleon.Common.Report;
-    using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+    using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
     using Mivotor.Chromeleon.Common.UserManagement.Data;
     using Mivotor.Chromeleon.Help;
 
