@@ -185,6 +185,22 @@ namespace Mivotor.AdminConsole.UserManager.Common
             }
         }
 
+        /// <summary>
+        /// The node shows the data as its view reads it; nothing is left to refresh.
+        /// </summary>
+        public virtual bool Refresh()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Leaves the exception to the console's own error handling.
+        /// </summary>
+        public virtual bool HandleError( Exception ex )
+        {
+            return false;
+        }
+
         #endregion
 
 
@@ -198,23 +214,23 @@ namespace Mivotor.AdminConsole.UserManager.Common
         {
             // An unmodified node returns at once, so the edit control is never asked.
             if( ! Modified )
-                return SaveModificationsResult.NoChanges;
+                return SaveModificationsResult.NothingToSave;
 
             AskUserResult result = View.AskUserAndSaveChanges();
 
             switch( result )
             {
                 case AskUserResult.NoChanges:
-                    return SaveModificationsResult.NoChanges;
+                    return SaveModificationsResult.NothingToSave;
                 case AskUserResult.Canceled:
                     return SaveModificationsResult.Canceled;
                 case AskUserResult.ChangesDiscarded:
-                    return SaveModificationsResult.RevertedModifications;
+                    return SaveModificationsResult.Reverted;
                 case AskUserResult.ChangesSaved:
-                    return SaveModificationsResult.StoredModifications;
+                    return SaveModificationsResult.Saved;
                 // Any result not listed is reported as an error, not as success.
                 default:
-                    return SaveModificationsResult.ErrorOccurred;
+                    return SaveModificationsResult.Aborted;
             }
         }
 
@@ -324,10 +340,10 @@ namespace Mivotor.AdminConsole.UserManager.Common
             // Both revert and save trust the Modified flag; the control is only called when it is
             // set.
             if( !Modified )
-                return SaveModificationsResult.NoChanges;
+                return SaveModificationsResult.NothingToSave;
 
             View.DiscardChanges();
-            return SaveModificationsResult.RevertedModifications;
+            return SaveModificationsResult.Reverted;
         }
 
 
@@ -338,12 +354,12 @@ namespace Mivotor.AdminConsole.UserManager.Common
         public SaveModificationsResult SaveModifications()
         {
             if( !Modified )
-                return SaveModificationsResult.NoChanges;
+                return SaveModificationsResult.NothingToSave;
 
             // Results are reported as stored without checking the outcome, although the control
             // may return early on invalid input or refused authorization.
             View.DoSaveChanges( null );
-            return SaveModificationsResult.StoredModifications;
+            return SaveModificationsResult.Saved;
         }
         #endregion
     }

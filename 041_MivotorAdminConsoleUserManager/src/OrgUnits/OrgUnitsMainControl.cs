@@ -46,7 +46,7 @@ namespace Mivotor.AdminConsole.UserManager.OrgUnits
 
         public override Mivotor.Chromeleon.Help.HelpTopicId HelpTopic
         {
-            get { return Help.ChromeleonHelpTopicIds.AdminConsole.UserManager.OrgUnits.MainControl; }
+            get { return Mivotor.Chromeleon.Help.HelpTopicId.UserMgr_OrgUnits; }
         }
 
         public override void OnInitializeData()

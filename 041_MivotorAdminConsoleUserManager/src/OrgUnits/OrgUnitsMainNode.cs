@@ -20,7 +20,7 @@ namespace Mivotor.AdminConsole.UserManager.OrgUnits
 
         public override Mivotor.Chromeleon.Help.HelpTopicId HelpTopic
         {
-            get { return Help.ChromeleonHelpTopicIds.AdminConsole.UserManager.OrgUnits.MainControl; }
+            get { return Mivotor.Chromeleon.Help.HelpTopicId.UserMgr_OrgUnits; }
         }
 
         public override bool MayHaveSubPlugins

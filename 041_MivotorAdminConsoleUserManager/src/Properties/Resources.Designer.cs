@@ -239,6 +239,18 @@ namespace Mivotor.AdminConsole.UserManager.Properties {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string BUTTON_REPORT {
+            get {
+                return ResourceManager.GetString("BUTTON_REPORT", resourceCulture);
+            }
+        }
+        
+        internal static string BUTTON_SAVE {
+            get {
+                return ResourceManager.GetString("BUTTON_SAVE", resourceCulture);
+            }
+        }
+        
         internal static string ASK_SAVE_GLOBAL_POLICIES {
             get {
                 return ResourceManager.GetString("ASK_SAVE_GLOBAL_POLICIES", resourceCulture);

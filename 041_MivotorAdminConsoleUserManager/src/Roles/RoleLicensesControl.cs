@@ -252,12 +252,12 @@ namespace Mivotor.AdminConsole.UserManager.Roles {
             catch (UserManagementAccessDeniedException exc) {
                 // Don't change anything.
                 e.NewValue = e.CurrentValue;
-                ChromeleonExceptionHandler.ReportError(exc, ParentForm, ErrorReportMode.ShowAccessDeniedMessage);
+                ChromeleonExceptionHandler.ReportError(exc, ParentForm, ErrorReportMode.WarningReport);
             }
             catch (Exception exc) {
                 // Don't change anything.
                 e.NewValue = e.CurrentValue;
-                ChromeleonExceptionHandler.ReportError(exc, ParentForm, ErrorReportMode.ShowErrorMessage);
+                ChromeleonExceptionHandler.ReportError(exc, ParentForm, ErrorReportMode.MessageBox);
             }
         }
 

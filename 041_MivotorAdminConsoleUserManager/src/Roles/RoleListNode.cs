@@ -223,7 +223,7 @@ namespace Mivotor.AdminConsole.UserManager.Roles
                 return false;
             }
 
-            string fullPath = node.GetPluginPath();
+            IAdminConsolePlugin[] fullPath = node.GetPluginPath();
 
             return AdminConsoleCommands.SelectPlugin(loadEditorDelayed, fullPath);
         }

@@ -415,7 +415,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             {
                 // Errors from authorization or creation are reported and the dialog stays open, so
                 // the input can be corrected and Finish pressed again.
-                ChromeleonExceptionHandler.ReportError( exp, ErrorReportMode.Interactive );
+                ChromeleonExceptionHandler.ReportError( exp, ErrorReportMode.MessageBox );
             }
         }
 

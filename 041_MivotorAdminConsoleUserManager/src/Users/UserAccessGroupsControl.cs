@@ -33,7 +33,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             InitializeComponent();
         }
 
-        public override HelpTopicId HelpTopic => UserManagerHelpTopics.Users_AccessGroupsTab;
+        public override HelpTopicId HelpTopic => HelpTopicId.UserMgr_User_AccessGroups;
 
         private void UpdateListItems()
         {

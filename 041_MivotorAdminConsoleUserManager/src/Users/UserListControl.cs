@@ -542,7 +542,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {
@@ -614,7 +614,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {
@@ -733,7 +733,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {

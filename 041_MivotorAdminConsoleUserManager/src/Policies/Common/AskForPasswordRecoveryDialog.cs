@@ -51,7 +51,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
             // The dialog starts at None so OK stays disabled until a mode is picked. This is set
             // before the handler is attached, so no change event fires here, and
             // UpdateRecoveryMode is called explicitly to set the initial button state.
-            m_ChooseControl.SelectedPasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.None;
+            m_ChooseControl.SelectedPasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.Unspecified;
             m_ChooseControl.SelectedPasswordRecoveryModeChanged += ChooseControl_SelectedPasswordRecoveryModeChanged;
 
             UpdateRecoveryMode();
@@ -85,7 +85,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
 
             // Only an unset mode (None) needs a decision; any other value is left alone and no
             // dialog is shown.
-            if (policies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.None)
+            if (policies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.Unspecified)
             {
                 // Not uninitialized, nothing to do!
                 return false;
@@ -120,7 +120,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
         /// </summary>
         private void UpdateRecoveryMode()
         {
-            buttonOK.Enabled = m_ChooseControl.SelectedPasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.None;
+            buttonOK.Enabled = m_ChooseControl.SelectedPasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.Unspecified;
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
         {
             // The Enter key also reaches this button as AcceptButton, so None is checked again.
             // DialogResult None keeps the dialog open.
-            if (m_ChooseControl.SelectedPasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.None)
+            if (m_ChooseControl.SelectedPasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.Unspecified)
             {
                 this.DialogResult = DialogResult.OK;
             }

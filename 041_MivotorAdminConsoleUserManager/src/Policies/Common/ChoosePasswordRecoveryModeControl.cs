@@ -38,20 +38,20 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
 			// the default.
 			set
 			{
-				radioButtonEnableRecoveryMode.Checked	= (value == UserDatabasePolicies.PasswordRecoveryType.SendToNotificationRecipient);
+				radioButtonEnableRecoveryMode.Checked	= (value == UserDatabasePolicies.PasswordRecoveryType.Enabled);
 				radioButtonDisableRecoveryMode.Checked	= (value == UserDatabasePolicies.PasswordRecoveryType.Disabled);
-				radioButtonRemoveRecoveryMode.Checked	= (value == UserDatabasePolicies.PasswordRecoveryType.Remove);
+				radioButtonRemoveRecoveryMode.Checked	= (value == UserDatabasePolicies.PasswordRecoveryType.Removed);
 			}
 		}
 
 		private UserDatabasePolicies.PasswordRecoveryType GetModeFromRadioButtons()
 		{
 			if (radioButtonEnableRecoveryMode.Checked)
-				return UserDatabasePolicies.PasswordRecoveryType.SendToNotificationRecipient;
+				return UserDatabasePolicies.PasswordRecoveryType.Enabled;
 			else if (radioButtonDisableRecoveryMode.Checked)
 				return UserDatabasePolicies.PasswordRecoveryType.Disabled;
 			else if (radioButtonRemoveRecoveryMode.Checked)
-				return UserDatabasePolicies.PasswordRecoveryType.Remove;
+				return UserDatabasePolicies.PasswordRecoveryType.Removed;
 			else
 				return default(UserDatabasePolicies.PasswordRecoveryType);
 		}

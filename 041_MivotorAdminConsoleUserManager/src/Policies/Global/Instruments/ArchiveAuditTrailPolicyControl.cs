@@ -35,7 +35,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
                 if (item == null)
                 {
                     // With no item selected, callers get Invalid rather than a null dereference.
-                    return TimeRangeType.Invalid;
+                    return TimeRangeType.UnknownEnumValue;
                 }
                 return item.Type;
             }
@@ -78,7 +78,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
             }
         }
 
-        private const TimeRangeType DEFAULT_DELETETIMETYPE = TimeRangeType.Month;
+        private const TimeRangeType DEFAULT_DELETETIMETYPE = TimeRangeType.Months;
         private const int DEFAULT_DELETETIMECOUNT = 3;
 
         /// <summary>
@@ -110,10 +110,10 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
 
             // Initialize combo box items
             comboBoxAuditTrailDeleteTimeType.Items.Clear();
-            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Day));
-            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Week));
-            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Month));
-            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Year));
+            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Days));
+            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Weeks));
+            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Months));
+            comboBoxAuditTrailDeleteTimeType.Items.Add(new ComboBoxTimeRangeTypeItem(TimeRangeType.Years));
 
             // Load the policies set value to control
             if (CurrentPoliciesSet == null)

@@ -36,7 +36,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
 
 		public override HelpTopicId HelpTopic
 		{
-			get { return HelpTopicId_AdminConsole.PoliciesGroup_GlobalPolicyEdit_InstrumentsPolicyGroup_AuditTrail; }
+			get { return HelpTopicId.GlobalPol_InstrumentAuditTrails; }
 		}
 
 		public override string PrivilegedActionId

@@ -37,7 +37,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 
 			// If the stored policy matches none of the three values, all buttons stay unchecked,
 			// and NamePolicy then reads back AsProvided.
-			m_RadioUseNetBIOS.Checked = (currentPolicy == NetworkNamePolicy.NetBios);
+			m_RadioUseNetBIOS.Checked = (currentPolicy == NetworkNamePolicy.UseNetBiosNames);
 			m_RadioUseFQDN.Checked = (currentPolicy == NetworkNamePolicy.FullyQualified);
 			m_RadioUseProvided.Checked = (currentPolicy == NetworkNamePolicy.AsProvided);
 
@@ -50,7 +50,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 			if (context == null)
 				throw new ArgumentNullException("context");
 
-			PolicySet policies = context.CurrentPoliciesSet;
+			PoliciesSet policies = context.CurrentPoliciesSet;
 
 			GlobalPolicies wrapper = new GlobalPolicies(CurrentPoliciesSet);
 
@@ -83,7 +83,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 			{
 				// NetBIOS is tested first, so it wins if more than one button is checked.
 				if (m_RadioUseNetBIOS.Checked)
-					return NetworkNamePolicy.NetBios;
+					return NetworkNamePolicy.UseNetBiosNames;
 
 				if (m_RadioUseFQDN.Checked)
 					return NetworkNamePolicy.FullyQualified;

@@ -33,7 +33,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 
 		public override HelpTopicId HelpTopic
 		{
-			get { return HelpTopicId_AdminConsole.PoliciesGroup_GlobalPolicyEdit_NetworkPolicyGroup_HostNameResolution; }
+			get { return HelpTopicId.GlobalPol_HostNameResolution; }
 		}
 
 		public override string PrivilegedActionId

@@ -152,7 +152,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			// read the current instance through the property.
 			VersionHandling = new Dictionary<ProcessingAction, AlgorithmVersionResult>();
 			VersionHandling[ProcessingAction.CreateSequenceFromWorklist] = policies.AlgorithmVersion_CreateSequenceFromWorklist;
-			VersionHandling[ProcessingAction.CreateSequenceViaEWorkflow] = policies.AlgorithmVersion_CreateSequenceViaEworkflow;
+			VersionHandling[ProcessingAction.CreateSequenceViaEworkflow] = policies.AlgorithmVersion_CreateSequenceViaEworkflow;
 			VersionHandling[ProcessingAction.CreateSequenceViaSaveAs] = policies.AlgorithmVersion_CreateSequenceViaSaveAs;
 			VersionHandling[ProcessingAction.CreateSequenceViaWizard] = policies.AlgorithmVersion_CreateSequenceViaWizard;
 			// Rows are ordered by localized action name, so row order depends on the UI language;
@@ -197,7 +197,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			var policies = new GlobalPolicies(CurrentPoliciesSet);
 			policies.OfferUpgradeForExistingProcessingMethods = m_OfferUpgrade.Checked;
 			policies.AlgorithmVersion_CreateSequenceFromWorklist = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceFromWorklist);
-			policies.AlgorithmVersion_CreateSequenceViaEworkflow = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaEWorkflow);
+			policies.AlgorithmVersion_CreateSequenceViaEworkflow = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaEworkflow);
 			policies.AlgorithmVersion_CreateSequenceViaSaveAs = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaSaveAs);
 			policies.AlgorithmVersion_CreateSequenceViaWizard = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaWizard);
 

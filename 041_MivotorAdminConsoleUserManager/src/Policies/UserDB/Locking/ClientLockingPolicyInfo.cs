@@ -49,7 +49,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Locking
             // as a change in duration.
             return
                 currentPolicies.ClientLockingDuration != originalPolicies.ClientLockingDuration ||
-                currentPolicies.OrgUnitsCanOverrideClientLockingDuration != originalPolicies.OrgUnitsCanOverrideClientLockingDuration;
+                currentPolicies.OrgUnitsCanOverrideClientInactivity != originalPolicies.OrgUnitsCanOverrideClientInactivity;
         }
 
         public override void AddToHtmlReport(IEditPoliciesContext context, HtmlNode htmlNode)
@@ -84,7 +84,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Locking
             // a duration of 0 appears as disabled with time 0.
             ReportHelper.AddYesNoNode(xmlNode, "ClientLockingEnabled", policies.ClientLockingDuration != 0);
             ReportHelper.AddNode(xmlNode, "ClientLockingTime", policies.ClientLockingDuration);
-            ReportHelper.AddYesNoNode(xmlNode, "OverrideClientLocking", policies.OrgUnitsCanOverrideClientLockingDuration);
+            ReportHelper.AddYesNoNode(xmlNode, "OverrideClientLocking", policies.OrgUnitsCanOverrideClientInactivity);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
             UserDatabasePolicies.PasswordRecoveryType type = policies.PasswordRecoveryMode;
             // Remember PermanentlyDisabled here so StoreInputTo writes it back instead of whatever
             // the chooser shows.
-            m_PermanentlyDisabled = (type == UserDatabasePolicies.PasswordRecoveryType.PermanentlyDisabled);
+            m_PermanentlyDisabled = (type == UserDatabasePolicies.PasswordRecoveryType.Removed);
             m_ChooseControl.SelectedPasswordRecoveryMode = type;
             // The base load runs before EnableDisableControls so the enabled state reflects the
             // flag just set.
@@ -67,7 +67,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
             // A permanently disabled mode is kept even if the chooser value differs, so this
             // editor can never lift it.
             if (m_PermanentlyDisabled)
-                policies.PasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.PermanentlyDisabled;
+                policies.PasswordRecoveryMode = UserDatabasePolicies.PasswordRecoveryType.Removed;
             else
                 policies.PasswordRecoveryMode = m_ChooseControl.SelectedPasswordRecoveryMode;
 

@@ -92,7 +92,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
             UserDatabasePolicies originalPolicies = new UserDatabasePolicies(context.OriginalPoliciesSet);
 
             // If already disabled permanently
-            if (originalPolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.DisablePBKDF2Permanently)
+            if (originalPolicies.PasswordRecoveryMode == UserDatabasePolicies.PasswordRecoveryType.Removed)
             {
                 return true;
             }
@@ -100,7 +100,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Logon
             UserDatabasePolicies currentPolicies = new UserDatabasePolicies(context.CurrentPoliciesSet);
 
             // If not disabled for now
-            if (currentPolicies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.DisablePBKDF2Permanently)
+            if (currentPolicies.PasswordRecoveryMode != UserDatabasePolicies.PasswordRecoveryType.Removed)
             {
                 return true;
             }
