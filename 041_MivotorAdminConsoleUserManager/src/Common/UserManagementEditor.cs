@@ -618,6 +618,7 @@ namespace Mivotor.AdminConsole.UserManager.Common
         public void SetGlobalPolicies(Guid orgUnitId, GlobalPolicies policies, IEnumerable<PrivilegedAction> changePrivilegedActions,
             IEnumerable<string> deletePrivilegedActions, PoliciesSet changePrivilegedActionsSettings, UserManagementEditorContext context)
         {
+            GlobalPolicies before = GetGlobalPolicies(orgUnitId);
             var command = new SetGlobalPoliciesCommand();
             if (AreOrgUnitPoliciesSupported)
             {
@@ -641,6 +642,20 @@ namespace Mivotor.AdminConsole.UserManager.Common
             ServiceClient.SetGlobalPolicies(command);
             InvalidateGlobalPolicies(orgUnitId);
             InvalidatePrivilegedActions(orgUnitId);
+
+            // The nodes that show the policies, or depend on the user and org unit modes of the
+            // common org unit, are told.
+            AdminConsoleNotifier notifier = AdminConsoleServices.GetService<AdminConsoleNotifier>();
+            notifier.DoNotify(this, new AdminConsoleNotifierEventArgs(orgUnitId, AdminConsoleNotifierEventIds.NOTIFYID_GLOBAL_POLICIES_CHANGED));
+            if (orgUnitId != OrgUnit.CommonOrgUnit.Id)
+                return;
+            if (before.UserModeEnabled != policies.UserModeEnabled)
+                notifier.DoNotify(this, new AdminConsoleNotifierEventArgs(orgUnitId, AdminConsoleNotifierEventIds.NOTIFYID_USER_MODE_CHANGED, policies.UserModeEnabled));
+            if (before.OrgUnitsEnabled != policies.OrgUnitsEnabled)
+            {
+                m_OrgUnits = null;
+                notifier.DoNotify(this, new AdminConsoleNotifierEventArgs(orgUnitId, AdminConsoleNotifierEventIds.NOTIFYID_ORG_UNIT_MODE_CHANGED, policies.OrgUnitsEnabled));
+            }
         }
 
         public void InvalidateGlobalPolicies(Guid orgUnitId)

@@ -240,8 +240,8 @@ namespace Mivotor.AdminConsole.UserManager.Roles {
             List<Guid> roleIds = new List<Guid>();
             // Records whose role is not in the loaded list are skipped, so stale selections never
             // reach the delete request.
-            foreach (Record r in records) {
-                Guid roleId = (Guid) r[RoleListControl.COL_ID];
+            foreach (Record record in records) {
+                Guid roleId = (Guid) record[RoleListControl.COL_ID];
                 Role role = this.FindRole(roleId);
                 if (role != null) {
                     roleIds.Add(role.Id);

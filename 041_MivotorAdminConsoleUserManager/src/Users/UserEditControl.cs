@@ -323,7 +323,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
       if( orgUnitId1 != orgUnitId2 )
         orgUnitIds.Add( orgUnitId2 );
 
-      PrivilegedAction.PrivilegedActionResult result = Helpers.AuthorizeAndComment( orgUnitIds, PrivilegedActions.AdminUserDatabaseUsers.Modify, null );
+      Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction.PrivilegedActionResult result = Helpers.AuthorizeAndComment( orgUnitIds, PrivilegedActions.AdminUserDatabaseUsers.Modify, null );
       // A refused or cancelled authorization leaves the edits in place and reports failure to the
       // caller.
       if( !result.IsAuthorized )

@@ -180,12 +180,12 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 
 		private AlgorithmVersionResult GetCurrentAlgorithmVersionResult(ProcessingAction action)
 		{
-			return GetCurrentAlgorithmVersionResult(action, AlgorithmVersionResult.UseAvailable);
+			return GetCurrentAlgorithmVersionResult(action, AlgorithmVersionResult.UseLatest);
 		}
 
 		/// <summary>
 		/// Writes the edited values into CurrentPoliciesSet before the base class stores them;
-		/// actions without an entry are stored as UseAvailable.
+		/// actions without an entry are stored as UseLatest.
 		/// </summary>
 		public override bool StoreInputTo(AdminConsole.UserManager.Policies.Common.IEditPoliciesContext context)
 		{

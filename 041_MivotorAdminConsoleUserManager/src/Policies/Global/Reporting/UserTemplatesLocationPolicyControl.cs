@@ -94,7 +94,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Reporting
             objectPickerDialog.InitialUrl = StringToUri(textBoxResultCharts.Text);
           }
 
-          objectPickerDialog.PickMode = PickMode.NamedItem;
+          objectPickerDialog.PickMode = PickMode.OpenItem;
           objectPickerDialog.MultiSelect = false;
           // Every button filters on report templates, and the title and help topic are shared too.
           objectPickerDialog.AddFilter(ItemTypeId.ReportTemplate);

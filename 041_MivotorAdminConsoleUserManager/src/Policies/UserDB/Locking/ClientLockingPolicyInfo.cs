@@ -29,7 +29,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Locking
 
         public override string PrivilegedActionId
         {
-            get { return PrivilegedActions.AdminUserDatabasePolicies.ClientLocking; }
+            get { return PrivilegedActions.AdminUserDatabasePolicies.ClientInactivity; }
         }
 
         public override SinglePolicyEditControl CreateEditControl()
