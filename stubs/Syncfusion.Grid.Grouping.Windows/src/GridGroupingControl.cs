@@ -599,6 +599,38 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool ShowGroupDropArea { get; set; }
 
+        private GridGroupDropArea m_GridGroupDropArea;
+
+        /// <summary>The area columns are dragged to for grouping (its texts; the stand-in draws none).</summary>
+        public GridGroupDropArea GridGroupDropArea
+        {
+            get { return m_GridGroupDropArea ?? (m_GridGroupDropArea = new GridGroupDropArea()); }
+        }
+
+        /// <summary>True once the control's window was destroyed (not only recreated).</summary>
+        public bool IsHandleDestroyed { get; private set; }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            if (!RecreatingHandle)
+            {
+                IsHandleDestroyed = true;
+            }
+            base.OnHandleDestroyed(e);
+        }
+
+        /// <summary>Stops drawing until <see cref="ResumeRedraw"/>.</summary>
+        public void SuspendRedraw()
+        {
+            BeginUpdate();
+        }
+
+        /// <summary>Draws again what changed since <see cref="SuspendRedraw"/>.</summary>
+        public void ResumeRedraw()
+        {
+            EndUpdate(true);
+        }
+
         public bool HorizontalThumbTrack { get; set; }
 
         public int UpdateDisplayFrequency { get; set; }
@@ -792,5 +824,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_TableControl.UpdateScrollBars();
             m_TableControl.Invalidate();
         }
+    }
+
+    /// <summary>The area of a grouping grid that columns are dragged to for grouping.</summary>
+    public class GridGroupDropArea
+    {
+        /// <summary>The text shown while the area holds no column.</summary>
+        public string DragColumnHeaderText { get; set; }
     }
 }

@@ -160,6 +160,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_Columns.FirstOrDefault(c => c.Name == name); }
         }
 
+        /// <summary>The column that shows the field; null where none does.</summary>
+        public GridColumnDescriptor FindByMappingName(string mappingName)
+        {
+            return m_Columns.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
+        }
+
         public int Add(string name)
         {
             return Add(new GridColumnDescriptor(name));
@@ -425,6 +431,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         ApplySelectionColor,
         InvertSelectionColor,
         Focused,
+        AlwaysBlueSelectionColor,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions
@@ -468,6 +475,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowTreeLines { get; set; }
 
         public bool ShowTableIndent { get; set; }
+
+        /// <summary>Whether a record shows a preview row below it (kept as set; the stand-in shows none).</summary>
+        public bool ShowRecordPreviewRow { get; set; }
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>
@@ -488,6 +498,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowSummaries { get; set; } = true;
 
         public bool ShowStackedHeaders { get; set; }
+
+        /// <summary>The group rows shown around a group's records (kept as set; the stand-in shows the caption only).</summary>
+        public bool ShowGroupHeader { get; set; }
+
+        public bool ShowGroupFooter { get; set; }
+
+        public bool ShowEmptyGroups { get; set; }
+
+        public bool ShowCaptionPlusMinus { get; set; } = true;
     }
 
     /// <summary>The descriptor of a grouping grid's table: its columns, their look and the options of its rows.</summary>

@@ -175,9 +175,12 @@ namespace Syncfusion.Grouping
         /// <summary>Compares the column's values; without it they compare by their own order or their text.</summary>
         public IComparer Comparer { get; set; }
 
+        /// <summary>Gives the group a record falls in when the table is grouped by the column; without it the column's text does.</summary>
+        public IGroupByColumnCategorizer Categorizer { get; set; }
+
         public SortColumnDescriptor Clone()
         {
-            return new SortColumnDescriptor(Name, SortDirection) { Comparer = Comparer };
+            return new SortColumnDescriptor(Name, SortDirection) { Comparer = Comparer, Categorizer = Categorizer };
         }
 
         public override string ToString()
@@ -406,6 +409,14 @@ namespace Syncfusion.Grouping
     {
         private readonly List<RecordFilterDescriptor> m_Filters = new List<RecordFilterDescriptor>();
 
+        /// <summary>A collection with the same filters.</summary>
+        public RecordFilterDescriptorCollection Clone()
+        {
+            var clone = new RecordFilterDescriptorCollection();
+            clone.m_Filters.AddRange(m_Filters);
+            return clone;
+        }
+
         internal event EventHandler Changed;
 
         public int Count
@@ -582,4 +593,14 @@ namespace Syncfusion.Grouping
     }
 
     public delegate void TableListChangedEventHandler(object sender, TableListChangedEventArgs e);
+
+    /// <summary>Puts the records of a grouped column into groups by a key of its own.</summary>
+    public interface IGroupByColumnCategorizer
+    {
+        /// <summary>The key of the group the record falls in.</summary>
+        object GetGroupByCategoryKey(SortColumnDescriptor column, bool isForeignKey, Record record);
+
+        /// <summary>0 when the record belongs to the group of <paramref name="category"/>.</summary>
+        int CompareCategoryKey(SortColumnDescriptor column, bool isForeignKey, object category, Record record);
+    }
 }

@@ -114,6 +114,13 @@ namespace Syncfusion.Grouping
             return ParentTable.GetFieldValue(this, fieldName);
         }
 
+        /// <summary>The value of a field of the record.</summary>
+        public object this[string fieldName]
+        {
+            get { return GetValue(fieldName); }
+            set { SetValue(fieldName, value); }
+        }
+
         public object GetValue(FieldDescriptor field)
         {
             return GetValue(field.Name);
@@ -486,10 +493,10 @@ namespace Syncfusion.Grouping
             UnboundFields = new FieldDescriptorCollection(true);
             SortedColumns = new SortColumnDescriptorCollection();
             GroupedColumns = new SortColumnDescriptorCollection();
-            RecordFilters = new RecordFilterDescriptorCollection();
+            m_RecordFilters = new RecordFilterDescriptorCollection();
             SortedColumns.Changed += (sender, e) => OnChanged();
             GroupedColumns.Changed += (sender, e) => OnChanged();
-            RecordFilters.Changed += (sender, e) => OnChanged();
+            m_RecordFilters.Changed += OnRecordFiltersChanged;
             Fields.Changed += (sender, e) => OnChanged();
             UnboundFields.Changed += (sender, e) => OnChanged();
         }
@@ -506,7 +513,25 @@ namespace Syncfusion.Grouping
 
         public SortColumnDescriptorCollection GroupedColumns { get; private set; }
 
-        public RecordFilterDescriptorCollection RecordFilters { get; private set; }
+        private RecordFilterDescriptorCollection m_RecordFilters;
+
+        private void OnRecordFiltersChanged(object sender, EventArgs e)
+        {
+            OnChanged();
+        }
+
+        /// <summary>The filters the records pass; setting them replaces the filters.</summary>
+        public RecordFilterDescriptorCollection RecordFilters
+        {
+            get { return m_RecordFilters; }
+            set
+            {
+                m_RecordFilters.Changed -= OnRecordFiltersChanged;
+                m_RecordFilters = value ?? new RecordFilterDescriptorCollection();
+                m_RecordFilters.Changed += OnRecordFiltersChanged;
+                OnChanged();
+            }
+        }
 
         public bool AllowEdit { get; set; } = true;
 
@@ -834,10 +859,12 @@ namespace Syncfusion.Grouping
                 group.Records.AddRange(records);
                 return;
             }
-            string column = TableDescriptor.GroupedColumns[level].Name;
-            foreach (var part in records.GroupBy(r => Convert.ToString(GetFieldValue(r, column))))
+            SortColumnDescriptor grouped = TableDescriptor.GroupedColumns[level];
+            string column = grouped.Name;
+            IGroupByColumnCategorizer categorizer = grouped.Categorizer;
+            foreach (var part in records.GroupBy(r => categorizer != null ? categorizer.GetGroupByCategoryKey(grouped, false, r) : Convert.ToString(GetFieldValue(r, column))))
             {
-                var child = new Group(this, group, column, GetFieldValue(part.First(), column));
+                var child = new Group(this, group, column, categorizer != null ? part.Key : GetFieldValue(part.First(), column));
                 if (expanded.Contains(child.UniqueGroupIdsToString()))
                 {
                     child.SetExpanded(true, false, false);

@@ -168,6 +168,10 @@ namespace Syncfusion.Windows.Forms.Grid
                 return IsEditing;
             }
             GridCellRendererBase renderer = Renderer;
+            if (m_Grid.RaiseCurrentCellStartEditing())
+            {
+                return false;
+            }
             IsEditing = true;
             if (!renderer.StartEditing())
             {
@@ -294,6 +298,17 @@ namespace Syncfusion.Windows.Forms.Grid
         public event GridCurrentCellMovedEventHandler CurrentCellMoved;
 
         public event CancelEventHandler CurrentCellMoving;
+
+        /// <summary>Raised before the current cell starts editing; cancelling it keeps the cell from editing.</summary>
+        public event CancelEventHandler CurrentCellStartEditing;
+
+        /// <summary>Raises <see cref="CurrentCellStartEditing"/>; true when a handler cancelled it.</summary>
+        internal bool RaiseCurrentCellStartEditing()
+        {
+            var e = new CancelEventArgs();
+            CurrentCellStartEditing?.Invoke(this, e);
+            return e.Cancel;
+        }
 
         public event CancelEventHandler CurrentCellValidating;
 

@@ -389,8 +389,31 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool MarkRowHeader { get; set; }
     }
 
+    /// <summary>Hands out a graphics surface to measure text on.</summary>
+    public interface IGraphicsProvider
+    {
+        Graphics Graphics { get; }
+    }
+
     public class GridModel : IDisposable
     {
+        /// <summary>A surface to measure on: the first shown view's, or one of a bitmap where no view is shown.</summary>
+        public IGraphicsProvider GetGraphicsProvider()
+        {
+            GridControlBase view = m_Views.FirstOrDefault(item => item.IsHandleCreated && !item.IsDisposed);
+            return new GraphicsProvider(view == null ? Graphics.FromImage(new Bitmap(1, 1)) : view.CreateGraphics());
+        }
+
+        private sealed class GraphicsProvider : IGraphicsProvider
+        {
+            public GraphicsProvider(Graphics graphics)
+            {
+                Graphics = graphics;
+            }
+
+            public Graphics Graphics { get; private set; }
+        }
+
         private readonly Dictionary<long, GridStyleInfo> m_Data = new Dictionary<long, GridStyleInfo>();
         private readonly List<GridControlBase> m_Views = new List<GridControlBase>();
         private int m_RowCount;

@@ -237,6 +237,29 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellValueType", value); }
         }
 
+        /// <summary>Whether the grid keeps the cell's value instead of asking for it again (kept as set).</summary>
+        public bool CacheValues
+        {
+            get { return Get("CacheValues", true); }
+            set { Set("CacheValues", value); }
+        }
+
+        /// <summary>The values a check box cell stands for and whether it keeps them.</summary>
+        public GridCheckBoxCellInfo CheckBoxOptions
+        {
+            get
+            {
+                var options = Get<GridCheckBoxCellInfo>("CheckBoxOptions", null);
+                if (options == null)
+                {
+                    options = new GridCheckBoxCellInfo();
+                    Set("CheckBoxOptions", options);
+                }
+                return options;
+            }
+            set { Set("CheckBoxOptions", value); }
+        }
+
         /// <summary>The shown text: as set, or the cell value formatted.</summary>
         public string Text
         {
@@ -498,5 +521,15 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Told of each value set on this style (a cell's style writes its value back to where the cell's data lives).</summary>
         internal Action<string, object> Changed { get; set; }
+    }
+
+    /// <summary>The options of a check box cell.</summary>
+    public class GridCheckBoxCellInfo
+    {
+        public string CheckedValue { get; set; } = "True";
+
+        public string UncheckedValue { get; set; } = "False";
+
+        public bool CacheValues { get; set; } = true;
     }
 }

@@ -11,6 +11,7 @@ namespace Syncfusion.Windows.Forms
         Metro,
         ThemesOffice2007,
         ThemesOffice2007DarkBlue,
+        Office2010,
     }
 
     public enum ButtonAdvBorderStyle

@@ -251,9 +251,9 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
             {
                 // The picker opens at the folder currently typed in the box.
                 dialog.InitialUrl = StringToUri(textBoxArchiveLocation.Text);
-                dialog.PickMode = PickMode.SelectOnlyContainers;
+                dialog.PickMode = PickMode.Pick;
                 dialog.MultiSelect = false;
-                dialog.AddFilter(ItemTypeId.Container);
+                dialog.AddFilter(ItemTypeId.SubFolder);
                 dialog.Title = Properties.Resources.CAPTION_BROWSE_INSTRUMENT_AUDIT_TRAIL_ARCHIVE_FOLDER;
 
                 // The handler is attached before ShowDialog so that help clicks during the modal
