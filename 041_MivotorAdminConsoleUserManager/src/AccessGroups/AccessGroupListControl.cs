@@ -12,7 +12,6 @@ using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.DiffModule.UI.Report;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using GridHelperClasses = Syncfusion.Windows.Forms.Grid.GridHelperClasses;
 using Mivotor.AdminConsole.UserManager.Report;
 
 namespace Mivotor.AdminConsole.UserManager.AccessGroups

@@ -47,8 +47,8 @@ namespace Mivotor.AdminConsole.UserManager.Report
                                     new GridReportSettings(
                                         reportType, headerFields, ReportFormat.Xml, true, DiffOption.AllColumns,
                                         progressNotifier: null,
-                                        reportDetailsWriter: null),
-                                    cellValueReader: null);
+                                        detailsWriter: null),
+                                    getCellDisplayText: null);
         }
     }
 }

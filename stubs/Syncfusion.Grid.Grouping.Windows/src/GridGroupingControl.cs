@@ -347,11 +347,46 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellCloseDropDownHandler, new GridTableControlPopupClosedEventArgs(this, e));
         }
 
+        protected override void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
+        {
+            base.OnPrepareViewStyleInfo(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlPrepareViewStyleInfoHandler, new GridTableControlPrepareViewStyleInfoEventArgs(this, e));
+        }
+
+        protected override void OnCheckBoxClick(GridCellClickEventArgs e)
+        {
+            base.OnCheckBoxClick(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCheckBoxClickHandler, new GridTableControlCellClickEventArgs(this, e));
+        }
+
+        /// <summary>The element shown at a point of the control (null where there is none).</summary>
+        public Element PointToNestedDisplayElement(Point point)
+        {
+            int row, col;
+            if (!PointToRowCol(point, out row, out col) || row < 0 || row >= Table.DisplayElements.Count)
+            {
+                return null;
+            }
+            return Table.DisplayElements[row];
+        }
+
         protected override void OnPushButtonClick(GridCellPushButtonClickEventArgs e)
         {
             base.OnPushButtonClick(e);
             m_Grid.RaiseEvent(m_Grid.TableControlPushButtonClickHandler, new GridTableControlCellPushButtonClickEventArgs(this, e));
         }
+    }
+
+    /// <summary>The color schemes of a grouping grid.</summary>
+    public enum ColorStyles
+    {
+        None,
+        Default,
+        SystemColors,
+        VS2005,
+        Office2007Blue,
+        Office2007Black,
+        Office2007Silver,
     }
 
     public class GridGroupingControl : Control, ISupportInitialize
@@ -488,6 +523,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
 
+        /// <summary>Raised for each cell of the table control before it is drawn, with its style.</summary>
+        public event GridTableControlPrepareViewStyleInfoEventHandler TableControlPrepareViewStyleInfo;
+
+        /// <summary>Raised when a check box cell was clicked (its value toggled).</summary>
+        public event GridTableControlCellClickEventHandler TableControlCheckBoxClick;
+
+        /// <summary>Raised when the source list changed (before the table reads it again).</summary>
+        public event TableListChangedEventHandler SourceListListChanged
+        {
+            add { m_Table.SourceListListChanged += value; }
+            remove { m_Table.SourceListListChanged -= value; }
+        }
+
+        /// <summary>The colors the grid is drawn with (kept as set; the grid draws with the system's colors).</summary>
+        public ColorStyles ColorStyles { get; set; }
+
         internal Delegate TableControlCellDrawnHandler => TableControlCellDrawn;
         internal Delegate TableControlDrawCellDisplayTextHandler => TableControlDrawCellDisplayText;
         internal Delegate TableControlCellMouseDownHandler => TableControlCellMouseDown;
@@ -505,6 +556,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         internal Delegate TableControlCurrentCellShowingDropDownHandler => TableControlCurrentCellShowingDropDown;
         internal Delegate TableControlCurrentCellCloseDropDownHandler => TableControlCurrentCellCloseDropDown;
         internal Delegate TableControlPushButtonClickHandler => TableControlPushButtonClick;
+        internal Delegate TableControlPrepareViewStyleInfoHandler => TableControlPrepareViewStyleInfo;
+        internal Delegate TableControlCheckBoxClickHandler => TableControlCheckBoxClick;
 
         /// <summary>The list whose items are the records.</summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -30,6 +30,17 @@ namespace Syncfusion.Windows.Forms.Grid
         }
     }
 
+    /// <summary>The list a combo box cell drops down: the items from its DataSource.</summary>
+    public class GridComboBoxListBoxPart : ComboBox
+    {
+        /// <summary>How many items show at most without scrolling.</summary>
+        public int DropDownRows
+        {
+            get { return MaxDropDownItems; }
+            set { MaxDropDownItems = Math.Max(1, Math.Min(100, value)); }
+        }
+    }
+
     public class GridComboBoxCellRenderer : GridCellRendererBase
     {
         private ComboBox m_ComboBox;
@@ -55,7 +66,7 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             if (m_ComboBox == null)
             {
-                m_ComboBox = new ComboBox { Visible = false };
+                m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
                 m_ComboBox.DropDown += (sender, e) =>
                 {
                     if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))

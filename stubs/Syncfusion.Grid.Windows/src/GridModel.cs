@@ -77,9 +77,19 @@ namespace Syncfusion.Windows.Forms.Grid
             ResizeToFit(range, GridResizeToFitOptions.None);
         }
 
+        /// <summary>As ResizeToFit.</summary>
+        public void ResizeToFitOptimized(GridRangeInfo range, GridResizeToFitOptions options)
+        {
+            ResizeToFit(range, options);
+        }
+
         public void ResizeToFit(GridRangeInfo range, GridResizeToFitOptions options)
         {
             GridRangeInfo cells = range.ExpandRange(0, 0, m_Model.RowCount, m_Model.ColCount);
+            if ((options & GridResizeToFitOptions.NoColumnHeaders) != 0 && cells.Top < 1 + m_Model.Rows.HeaderCount)
+            {
+                cells = GridRangeInfo.Cells(1 + m_Model.Rows.HeaderCount, cells.Left, cells.Bottom, cells.Right);
+            }
             using (var bitmap = new Bitmap(1, 1))
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
@@ -153,6 +163,9 @@ namespace Syncfusion.Windows.Forms.Grid
         public int HeaderCount { get; set; }
 
         public int FrozenCount { get; set; }
+
+        /// <summary>Which of the rows (or columns) are hidden.</summary>
+        public GridModelHideRowColsIndexer Hidden { get; internal set; }
     }
 
     /// <summary>The selected ranges of a model; each change is asked for (SelectionChanging) and told (SelectionChanged).</summary>
@@ -425,8 +438,8 @@ namespace Syncfusion.Windows.Forms.Grid
             RowHeights = new GridModelRowColSizeIndexer(this, true, 20);
             HideRows = new GridModelHideRowColsIndexer(this);
             HideCols = new GridModelHideRowColsIndexer(this);
-            Rows = new GridModelRowColOperations();
-            Cols = new GridModelRowColOperations();
+            Rows = new GridModelRowColOperations { Hidden = HideRows };
+            Cols = new GridModelRowColOperations { Hidden = HideCols };
             Selections = new GridModelSelections(this);
             CellModels = new GridCellModelCollection(this);
             Options = new GridModelOptions();
@@ -446,16 +459,33 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event EventHandler SizeChanged;
 
+        /// <summary>Asks the number of rows, where the data is not the model's (virtual grid).</summary>
+        public event GridRowColCountEventHandler QueryRowCount;
+
+        /// <summary>Asks the number of columns, where the data is not the model's (virtual grid).</summary>
+        public event GridRowColCountEventHandler QueryColCount;
+
         public virtual int RowCount
         {
-            get { return m_RowCount; }
+            get { return QueriedCount(QueryRowCount, m_RowCount); }
             set { m_RowCount = value; OnSizeChanged(); }
         }
 
         public virtual int ColCount
         {
-            get { return m_ColCount; }
+            get { return QueriedCount(QueryColCount, m_ColCount); }
             set { m_ColCount = value; OnSizeChanged(); }
+        }
+
+        private int QueriedCount(GridRowColCountEventHandler query, int count)
+        {
+            if (query == null)
+            {
+                return count;
+            }
+            var e = new GridRowColCountEventArgs(count);
+            query(this, e);
+            return e.Handled ? e.Count : count;
         }
 
         public GridModelRowColSizeIndexer ColWidths { get; private set; }

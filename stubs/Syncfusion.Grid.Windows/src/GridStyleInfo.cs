@@ -409,6 +409,20 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("BorderMargins", value); }
         }
 
+        /// <summary>When the cell shows its buttons.</summary>
+        public GridShowButtons ShowButtons
+        {
+            get { return Get("ShowButtons", GridShowButtons.Show); }
+            set { Set("ShowButtons", value); }
+        }
+
+        /// <summary>How text that does not fit is cut (kept as set; the text is drawn with an ellipsis).</summary>
+        public System.Drawing.StringTrimming Trimming
+        {
+            get { return Get("Trimming", System.Drawing.StringTrimming.None); }
+            set { Set("Trimming", value); }
+        }
+
         public GridDropDownStyle DropDownStyle
         {
             get { return Get("DropDownStyle", GridDropDownStyle.Editable); }
