@@ -24,11 +24,6 @@ using Mivotor.Chromeleon.CommonControls.Properties;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
-using Brimerel.Chromeleon.ProductInfo;
-using Mivotor.Common.UserInterface;
-using Mivotor.Common.UserInterface.Controls;
-using Mivotor.Chromeleon.Common.UserInterface.Controls;
-using Mivotor.CommonUserInterface.Controls;
 
 #endregion
 
@@ -115,13 +110,13 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             {
                 try
                 {
-                    string[] requestedLicenses = LogonData.RequestedLicenses;
+                    LicenseFlagAssignments requestedLicenses = LogonData.RequestedLicenses;
                     ILicenseInfo licenseInfo = this.LicenseClient.GetLicense(LogonData.LicenseUserIdentification,
                                                                              new FeatureSet(requestedLicenses));
                     // The "InstrumentOperation" count must be at least 1.
                     return licenseInfo.GrantedLicense["InstrumentOperation"] > 0;
                 }
-                catch (LicenseException)
+                catch (Mivotor.Chromeleon.Common.LicenseManagement.LicenseException)
                 {
                     return false;
                 }
@@ -232,7 +227,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             if (sequence.DataPresentationLayouts.Count > 0)
             {
                 m_DataFrameLayout.Items.AddRange(
-                    sequence.DataPresentationLayouts.Select(item => item.Name).ToArray());
+                    sequence.DataPresentationLayouts.Select((IDataPresentationLayout item) => item.Name).ToArray());
             }
 
             Uri uri = UriHelper.ConvertToUri(sequence.PreferredDataPresentationLayoutName, UriKind.Absolute);
@@ -250,7 +245,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             if (sequence.ReportDefinitions.Count > 0)
             {
                 m_ReportDefinition.Items.AddRange(
-                    sequence.ReportDefinitions.Select(item => item.Name).ToArray());
+                    sequence.ReportDefinitions.Select((IReportDefinition item) => item.Name).ToArray());
             }
 
             Uri uri1 = UriHelper.ConvertToUri(sequence.PreferredReportDefinitionName, UriKind.Absolute);
@@ -315,7 +310,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // Downloaded sequences stay read-only whatever the user's rights: every editor and the
             // lock box are disabled, and SetLockControl is skipped so it cannot turn the lock box
             // back on.
-            if (sequence.DataSource.Type == DataSourceType.Download)
+            if (sequence.DataSource.Type == DataSourceType.ExternalServer)
             {
                 this.SetControlsState(false);
                 m_Locked.Enabled = false;
@@ -441,7 +436,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     if (m_Locked.Enabled)
                     {
                         CanPerformResult canPerformResult =
-                            this.ConsoleProxy.CanPerform(this.Sequence, DataItemAction.LockDataItem);
+                            this.ConsoleProxy.CanPerform(this.Sequence, DataItemAction.Lock);
                         m_Locked.Enabled = canPerformResult.Success;
                         if (!canPerformResult.Success)
                         {

@@ -297,6 +297,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatingHandler, new GridTableControlCurrentCellActivatingEventArgs(this, e));
         }
 
+        protected override void OnCurrentCellActivated(EventArgs e)
+        {
+            base.OnCurrentCellActivated(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatedHandler, new GridTableControlEventArgs(this));
+        }
+
         protected override void OnCurrentCellValidateString(GridCurrentCellValidateStringEventArgs e)
         {
             base.OnCurrentCellValidateString(e);
@@ -377,18 +383,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    /// <summary>The color schemes of a grouping grid.</summary>
-    public enum ColorStyles
-    {
-        None,
-        Default,
-        SystemColors,
-        VS2005,
-        Office2007Blue,
-        Office2007Black,
-        Office2007Silver,
-    }
-
     public class GridGroupingControl : Control, ISupportInitialize
     {
         private readonly GridTableDescriptor m_TableDescriptor = new GridTableDescriptor();
@@ -403,6 +397,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Table = new GridTable(m_TableDescriptor);
             m_TableModel = new GridTableModel(this);
             m_Table.TableModel = m_TableModel;
+            m_TableDescriptor.TableModel = m_TableModel;
             m_TableModel.Rows.HeaderCount = 0;
             m_TableModel.Cols.HeaderCount = 0;
             m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
@@ -536,8 +531,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             remove { m_Table.SourceListListChanged -= value; }
         }
 
-        /// <summary>The colors the grid is drawn with (kept as set; the grid draws with the system's colors).</summary>
-        public ColorStyles ColorStyles { get; set; }
+        public event GridTableControlEventHandler TableControlCurrentCellActivated;
+
+        internal Delegate TableControlCurrentCellActivatedHandler => TableControlCurrentCellActivated;
 
         internal Delegate TableControlCellDrawnHandler => TableControlCellDrawn;
         internal Delegate TableControlDrawCellDisplayTextHandler => TableControlDrawCellDisplayText;
@@ -715,6 +711,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public OfficeScrollBars GridOfficeScrollBars { get; set; }
 
         public bool Office2007ScrollBars { get; set; }
+
+        /// <summary>Whether the fields of related tables are shown as columns (no related tables here).</summary>
+        public ShowRelationFields ShowRelationFields { get; set; }
+
+        public ColorStyles ColorStyles { get; set; }
 
         public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
 

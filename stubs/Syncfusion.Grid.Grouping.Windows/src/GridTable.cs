@@ -37,12 +37,23 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return TableModel == null ? null : TableModel.GetTableCellStyle(DisplayElements.IndexOf(element), TableDescriptor.ColumnToColIndex(column));
         }
 
+        /// <summary>The composed style of a cell of the table by its row and column index.</summary>
+        public GridTableCellStyleInfo GetTableCellStyle(int rowIndex, int colIndex)
+        {
+            return TableModel == null ? null : TableModel.GetTableCellStyle(rowIndex, colIndex);
+        }
+
         internal GridTableModel TableModel { get; set; }
 
         /// <summary>The current cell of the control that shows the table (null where none does).</summary>
         public GridCurrentCell CurrentCell
         {
             get { return TableModel == null ? null : TableModel.Views.Select(view => view.CurrentCell).FirstOrDefault(); }
+        }
+
+        protected override Record CreateRecord(object item)
+        {
+            return new GridRecordRow(this, item);
         }
 
         /// <summary>The row before the records where a new record is typed (null when not shown).</summary>
@@ -79,6 +90,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 AddNewRecord = AddNewRecord ?? CreateElement(DisplayElementKind.AddNewRecord);
                 display.Add(AddNewRecord);
             }
+            m_SummaryRows.Clear();
+            foreach (GridSummaryRowDescriptor summaryRow in TableDescriptor.SummaryRows.Where(row => row.Visible))
+            {
+                Element element = CreateElement(DisplayElementKind.Summary);
+                m_SummaryRows[element] = summaryRow;
+                display.Add(element);
+            }
+        }
+
+        private readonly Dictionary<Element, GridSummaryRowDescriptor> m_SummaryRows = new Dictionary<Element, GridSummaryRowDescriptor>();
+
+        /// <summary>The summary row a row of the table shows, or null.</summary>
+        internal GridSummaryRowDescriptor SummaryRowOf(Element element)
+        {
+            GridSummaryRowDescriptor summaryRow;
+            return element != null && m_SummaryRows.TryGetValue(element, out summaryRow) ? summaryRow : null;
         }
 
         /// <summary>The number of rows before the first record or group.</summary>
@@ -229,6 +256,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
+    /// <summary>The row of a grid's table that shows a record (the record itself here).</summary>
+    public class GridRecordRow : Record
+    {
+        internal GridRecordRow(Table table, object data)
+            : base(table, data, DisplayElementKind.Record)
+        {
+        }
+    }
+
     public class GridTableModel : GridModel
     {
         private readonly GridGroupingControl m_Grid;
@@ -264,6 +300,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int GetRowCount()
         {
             return RowCount + 1;
+        }
+
+        protected override int NameToColIndex(string name)
+        {
+            return Table.TableDescriptor.NameToColIndex(name);
         }
 
         public int GetColCount()
@@ -347,6 +388,25 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                         {
                             style.ModifyStyle(column.Appearance.AnyRecordFieldCell);
                             style.ModifyStyle(column.Appearance.AddNewRecordFieldCell);
+                        }
+                    }
+                    break;
+                case DisplayElementKind.Summary:
+                    GridSummaryRowDescriptor summaryRow = table.SummaryRowOf(element);
+                    if (header)
+                    {
+                        style.CellType = GridCellTypeName.Header;
+                        style.ModifyStyle(appearance.RowHeaderCell);
+                    }
+                    else
+                    {
+                        style.CellType = GridCellTypeName.Static;
+                        style.ModifyStyle(appearance.AnySummaryCell);
+                        if (summaryRow != null)
+                        {
+                            style.ModifyStyle(summaryRow.Appearance.AnySummaryCell);
+                            // The title stands in the first column.
+                            style.Text = colIndex == 1 ? summaryRow.Title ?? string.Empty : string.Empty;
                         }
                     }
                     break;
@@ -437,6 +497,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     return header ? GridTableCellType.HeaderCell : GridTableCellType.FilterBarCell;
                 case DisplayElementKind.AddNewRecord:
                     return header ? GridTableCellType.AddNewRecordRowHeaderCell : GridTableCellType.AddNewRecordFieldCell;
+                case DisplayElementKind.Summary:
+                    return header ? GridTableCellType.SummaryCell : colIndex == 1 ? GridTableCellType.SummaryTitleCell : GridTableCellType.SummaryFieldCell;
                 case DisplayElementKind.Record:
                     bool alternate = Table.Records.IndexOf(element.GetRecord()) % 2 == 1;
                     return header

@@ -14,6 +14,13 @@ using System.Linq;
 
 namespace Syncfusion.Grouping
 {
+    public enum ShowRelationFields
+    {
+        Hide,
+        ShowDisplayFields,
+        ShowAllRelatedFields,
+    }
+
     public enum DisplayElementKind
     {
         None,
@@ -150,7 +157,7 @@ namespace Syncfusion.Grouping
         {
         }
 
-        internal Record(Table table, object data, DisplayElementKind kind)
+        protected internal Record(Table table, object data, DisplayElementKind kind)
             : base(table, null, kind)
         {
             m_Data = data;
@@ -572,7 +579,29 @@ namespace Syncfusion.Grouping
 
         public FieldDescriptorCollection UnboundFields { get; private set; }
 
-        public SortColumnDescriptorCollection SortedColumns { get; private set; }
+        /// <summary>The columns the records are sorted by; setting it takes the columns of another collection.</summary>
+        public SortColumnDescriptorCollection SortedColumns
+        {
+            get { return m_SortedColumns; }
+            set
+            {
+                if (m_SortedColumns == null)
+                {
+                    m_SortedColumns = value;
+                    return;
+                }
+                m_SortedColumns.Clear();
+                if (value != null && value != m_SortedColumns)
+                {
+                    foreach (SortColumnDescriptor column in value.ToList())
+                    {
+                        m_SortedColumns.Add(column);
+                    }
+                }
+            }
+        }
+
+        private SortColumnDescriptorCollection m_SortedColumns;
 
         public SortColumnDescriptorCollection GroupedColumns { get; private set; }
 
@@ -822,7 +851,7 @@ namespace Syncfusion.Grouping
                     }
                     else
                     {
-                        record = new Record(this, item);
+                        record = CreateRecord(item);
                     }
                     m_Records.Add(record);
                 }
@@ -877,6 +906,12 @@ namespace Syncfusion.Grouping
 
         protected virtual void AddElementsAfter(List<Element> display)
         {
+        }
+
+        /// <summary>The record of an item of the source list.</summary>
+        protected virtual Record CreateRecord(object item)
+        {
+            return new Record(this, item);
         }
 
         protected Element CreateElement(DisplayElementKind kind)

@@ -43,7 +43,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridComboBoxCellRenderer : GridCellRendererBase
     {
-        private ComboBox m_ComboBox;
+        private GridComboBoxListBoxPart m_ComboBox;
         private GridStyleInfo m_Style;
 
         public GridComboBoxCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
@@ -51,7 +51,7 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
-        public ComboBox ListBoxPart
+        public GridComboBoxListBoxPart ListBoxPart
         {
             get { return m_ComboBox; }
         }

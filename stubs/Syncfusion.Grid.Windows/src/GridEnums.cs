@@ -13,6 +13,15 @@ namespace Syncfusion.Windows.Forms
         Office2010Blue,
         Metro,
     }
+
+    public enum ColorStyles
+    {
+        SystemTheme,
+        Office2007Blue,
+        Office2007Silver,
+        Office2007Black,
+        VS2005,
+    }
 }
 
 namespace Syncfusion.Windows.Forms.Grid

@@ -28,6 +28,13 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridCellAppearance
+    {
+        Flat,
+        Raised,
+        Sunken,
+    }
+
     public enum GridDropDownStyle
     {
         Editable,
@@ -50,6 +57,12 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridBorder
     {
         public GridBorder()
+        {
+        }
+
+        /// <summary>A border of the style in the grid's line color.</summary>
+        public GridBorder(GridBorderStyle style)
+            : this(style, SystemColors.ControlLight)
         {
         }
 
@@ -403,6 +416,36 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("Borders", value); }
         }
 
+        /// <summary>The space between the cell's border and its text.</summary>
+        public GridMarginsInfo TextMargins
+        {
+            get
+            {
+                var margins = Get<GridMarginsInfo>("TextMargins", null);
+                if (margins == null)
+                {
+                    margins = new GridMarginsInfo();
+                    m_Values["TextMargins"] = margins;
+                }
+                return margins;
+            }
+            set { Set("TextMargins", value); }
+        }
+
+        /// <summary>How text too long for the cell is cut.</summary>
+        public StringTrimming Trimming
+        {
+            get { return Get("Trimming", StringTrimming.EllipsisCharacter); }
+            set { Set("Trimming", value); }
+        }
+
+        /// <summary>How the cell's area is drawn (flat, raised or sunken).</summary>
+        public GridCellAppearance CellAppearance
+        {
+            get { return Get("CellAppearance", GridCellAppearance.Flat); }
+            set { Set("CellAppearance", value); }
+        }
+
         public GridMarginsInfo BorderMargins
         {
             get { return Get<GridMarginsInfo>("BorderMargins", null); }
@@ -414,13 +457,6 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return Get("ShowButtons", GridShowButtons.Show); }
             set { Set("ShowButtons", value); }
-        }
-
-        /// <summary>How text that does not fit is cut (kept as set; the text is drawn with an ellipsis).</summary>
-        public System.Drawing.StringTrimming Trimming
-        {
-            get { return Get("Trimming", System.Drawing.StringTrimming.None); }
-            set { Set("Trimming", value); }
         }
 
         public GridDropDownStyle DropDownStyle
