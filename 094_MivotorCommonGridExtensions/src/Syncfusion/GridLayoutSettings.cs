@@ -1,32 +1,23 @@
-using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
-using global::Syncfusion.Grouping;
-using global::Syncfusion.Windows.Forms.Grid.Grouping;
 using Mivotor.Common.Serialization;
+using Syncfusion.Grouping;
+using Syncfusion.Windows.Forms.Grid.Grouping;
 
 namespace Mivotor.Common.GridExtensions.Syncfusion
 {
     /// <summary>
-    /// The layout of a grouping grid as a user leaves it: its shown columns in their order and
-    /// widths, the sorted columns and the grouped columns. Kept in the user profile (CmData) and
-    /// applied to a grid again.
+    /// The layout a user gave a grouping grid: the shown columns in their order and widths, and
+    /// the columns it is sorted and grouped by. It is kept in the user's profile and applied to
+    /// the grid again.
     /// </summary>
     [CmDataContract]
-    public class GridLayoutSettings
+    public class GridLayoutSettings : ICmSerializable
     {
-        /// <summary>Shown columns as "name:width", separated by '|'.</summary>
-        [CmDataMember(MemberName = "Columns")]
-        private string m_Columns = string.Empty;
-
-        /// <summary>Sorted columns as "name:A" or "name:D", separated by '|'.</summary>
-        [CmDataMember(MemberName = "SortedColumns")]
-        private string m_SortedColumns = string.Empty;
-
-        /// <summary>Grouped columns as "name:A" or "name:D", separated by '|'.</summary>
-        [CmDataMember(MemberName = "GroupedColumns")]
-        private string m_GroupedColumns = string.Empty;
+        private readonly List<KeyValuePair<string, int>> m_Columns = new List<KeyValuePair<string, int>>();
+        private readonly List<KeyValuePair<string, ListSortDirection>> m_SortedColumns = new List<KeyValuePair<string, ListSortDirection>>();
+        private readonly List<KeyValuePair<string, ListSortDirection>> m_GroupedColumns = new List<KeyValuePair<string, ListSortDirection>>();
 
         public GridLayoutSettings()
         {
@@ -35,62 +26,94 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
         /// <summary>The layout the grid has now.</summary>
         public GridLayoutSettings(GridGroupingControl grid)
         {
-            if (grid == null)
-                throw new ArgumentNullException("grid");
             GridTableDescriptor descriptor = grid.TableDescriptor;
-            m_Columns = string.Join("|", descriptor.ShownColumns.Select((column, index) =>
-                column.Name + ":" + grid.TableModel.ColWidths[index + 1].ToString(CultureInfo.InvariantCulture)));
-            m_SortedColumns = Join(descriptor.SortedColumns);
-            m_GroupedColumns = Join(descriptor.GroupedColumns);
+            foreach (GridVisibleColumnDescriptor column in descriptor.VisibleColumns)
+            {
+                GridColumnDescriptor columnDescriptor = descriptor.Columns[column.Name];
+                m_Columns.Add(new KeyValuePair<string, int>(column.Name, columnDescriptor == null ? 0 : columnDescriptor.Width));
+            }
+            m_SortedColumns.AddRange(descriptor.SortedColumns.Select(column => new KeyValuePair<string, ListSortDirection>(column.Name, column.SortDirection)));
+            m_GroupedColumns.AddRange(descriptor.GroupedColumns.Select(column => new KeyValuePair<string, ListSortDirection>(column.Name, column.SortDirection)));
         }
 
+        /// <summary>True when the layout groups by a column.</summary>
         public bool HasGroupColumns
         {
-            get { return !string.IsNullOrEmpty(m_GroupedColumns); }
+            get { return m_GroupedColumns.Count > 0; }
         }
 
-        private static string Join(SortColumnDescriptorCollection columns)
-        {
-            return string.Join("|", columns.Select(column => column.Name + ":" + (column.SortDirection == ListSortDirection.Descending ? "D" : "A")));
-        }
-
-        private static string[] Split(string text)
-        {
-            return string.IsNullOrEmpty(text) ? new string[0] : text.Split('|');
-        }
-
-        /// <summary>Gives the grid the layout, for the columns it still has.</summary>
+        /// <summary>Gives the grid this layout; columns the grid does not have are passed over.</summary>
         public void ApplyToGrid(GridGroupingControl grid)
         {
-            if (grid == null)
-                throw new ArgumentNullException("grid");
             GridTableDescriptor descriptor = grid.TableDescriptor;
-            var known = descriptor.Columns.Select(column => column.Name).ToList();
-            if (known.Count == 0)
-                known = descriptor.ShownColumns.Select(column => column.Name).ToList();
-
-            var columns = Split(m_Columns).Select(entry => entry.Split(':')).Where(parts => parts.Length == 2 && known.Contains(parts[0])).ToList();
-            if (columns.Count > 0)
+            var known = m_Columns.Where(column => descriptor.Columns[column.Key] != null).ToList();
+            if (known.Count > 0)
             {
                 descriptor.VisibleColumns.Clear();
-                foreach (string[] column in columns)
-                    descriptor.VisibleColumns.Add(column[0]);
-                for (int index = 0; index < columns.Count; index++)
+                foreach (var column in known)
                 {
-                    int width;
-                    if (int.TryParse(columns[index][1], NumberStyles.Integer, CultureInfo.InvariantCulture, out width) && width > 0)
-                        grid.TableModel.ColWidths[index + 1] = width;
+                    descriptor.VisibleColumns.Add(column.Key);
+                    if (column.Value > 0)
+                    {
+                        descriptor.Columns[column.Key].Width = column.Value;
+                    }
                 }
             }
-            Apply(descriptor.GroupedColumns, m_GroupedColumns, known);
-            Apply(descriptor.SortedColumns, m_SortedColumns, known);
+
+            descriptor.SortedColumns.Clear();
+            foreach (var column in m_SortedColumns.Where(column => descriptor.Columns[column.Key] != null))
+            {
+                descriptor.SortedColumns.Add(column.Key, column.Value);
+            }
+
+            descriptor.GroupedColumns.Clear();
+            foreach (var column in m_GroupedColumns.Where(column => descriptor.Columns[column.Key] != null))
+            {
+                descriptor.GroupedColumns.Add(column.Key, column.Value);
+            }
         }
 
-        private static void Apply(SortColumnDescriptorCollection target, string text, System.Collections.Generic.List<string> known)
+        public void WriteTo(ICmSerializationTarget target)
         {
-            target.Clear();
-            foreach (string[] parts in Split(text).Select(entry => entry.Split(':')).Where(parts => parts.Length == 2 && known.Contains(parts[0])))
-                target.Add(parts[0], parts[1] == "D" ? ListSortDirection.Descending : ListSortDirection.Ascending);
+            ICmSerializationTarget columns = target.AddSubTarget("Columns");
+            foreach (var column in m_Columns)
+            {
+                columns.AddSubTarget(column.Key).WriteInteger("Width", column.Value);
+            }
+            WriteSortColumns(target.AddSubTarget("Sort"), m_SortedColumns);
+            WriteSortColumns(target.AddSubTarget("Group"), m_GroupedColumns);
+        }
+
+        public void ReadFrom(ICmSerializationSource source)
+        {
+            m_Columns.Clear();
+            foreach (ICmSerializationSource column in source.GetSubSource("Columns", true).SubSources)
+            {
+                int width;
+                m_Columns.Add(new KeyValuePair<string, int>(column.Name, column.ReadInteger("Width", out width, false) ? width : 0));
+            }
+            ReadSortColumns(source.GetSubSource("Sort", true), m_SortedColumns);
+            ReadSortColumns(source.GetSubSource("Group", true), m_GroupedColumns);
+        }
+
+        private static void WriteSortColumns(ICmSerializationTarget target, IEnumerable<KeyValuePair<string, ListSortDirection>> columns)
+        {
+            foreach (var column in columns)
+            {
+                target.AddSubTarget(column.Key).WriteString("Direction", column.Value.ToString());
+            }
+        }
+
+        private static void ReadSortColumns(ICmSerializationSource source, List<KeyValuePair<string, ListSortDirection>> columns)
+        {
+            columns.Clear();
+            foreach (ICmSerializationSource column in source.SubSources)
+            {
+                string direction;
+                columns.Add(new KeyValuePair<string, ListSortDirection>(column.Name,
+                    column.ReadString("Direction", out direction, false) && direction == ListSortDirection.Descending.ToString()
+                        ? ListSortDirection.Descending : ListSortDirection.Ascending));
+            }
         }
     }
 }
