@@ -11,10 +11,10 @@ namespace Mivotor.AdminConsole.UserManager.AuditTrail
   /// <summary>
   /// Audit trail view for the admin console that adds a toolbar toggle for hiding logon events.
   /// </summary>
-  internal class UserManagementAuditTrailViewContext : AdminAuditTrailView.AuditTrailViewContext
+  internal class UserManagementAuditTrailViewContext : AuditTrailViewContext
   {
     public UserManagementAuditTrailViewContext()
-      : base(ViewerContextType.ChromeleonAdmin)
+      : base(ViewerContextType.UserManagement)
     {
     }
 

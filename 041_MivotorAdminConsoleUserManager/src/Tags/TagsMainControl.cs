@@ -330,7 +330,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
         return;
       }
 
-      AuditTrailViewContext context = new AuditTrailViewContext( AuditTrailViewContext.ViewerContextType.AdminConsoleTypes );
+      AuditTrailViewContext context = new AuditTrailViewContext( AuditTrailViewContext.ViewerContextType.EWorkflowTags );
 
       // The unit name is appended to the window name only when org units are enabled.
       if( Editor.AreOrgUnitsEnabled )

@@ -171,7 +171,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
 
         private bool CheckValidEmailAndUpdateErrorState()
         {
-            return emailAdd.IsValid;
+            return emailAdd.IsValid();
         }
 
         #endregion

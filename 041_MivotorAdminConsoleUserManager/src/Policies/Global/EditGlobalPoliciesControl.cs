@@ -267,7 +267,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
             }
 
             // Create a new context of the audit trail viewer
-            AuditTrailViewContext viewContext = new AuditTrailViewContext(AuditTrailViewContext.ViewerContextType.Organizations);
+            AuditTrailViewContext viewContext = new AuditTrailViewContext(AuditTrailViewContext.ViewerContextType.GlobalPolicies);
 
             if (Editor.AreOrgUnitsEnabled)
             {

@@ -24,6 +24,12 @@ namespace Mivotor.DiffModule.UI.Report
         LOGON_HISTORY,
         /// <summary>The records of the user management's audit trail slots.</summary>
         UM_SLOT_LOG,
+        /// <summary>The users of the user database (the admin console's user list).</summary>
+        ControlPageTable,
+        /// <summary>The roles of the user database.</summary>
+        UserRoleDetails,
+        /// <summary>The access groups of the user database.</summary>
+        AccessGroupList,
     }
 
     /// <summary>The file format a report is written in.</summary>
@@ -31,6 +37,8 @@ namespace Mivotor.DiffModule.UI.Report
     {
         Html,
         Rtf,
+        /// <summary>An XML document: the header fields and the records, each cell an element.</summary>
+        Xml,
     }
 
     /// <summary>What a report of differences holds.</summary>
@@ -40,5 +48,7 @@ namespace Mivotor.DiffModule.UI.Report
         UseDefaultOptions,
         /// <summary>Every entity, also those no other one refers to.</summary>
         UnreferencedEntities,
+        /// <summary>Every column of the grid, also the hidden ones.</summary>
+        AllColumns,
     }
 }

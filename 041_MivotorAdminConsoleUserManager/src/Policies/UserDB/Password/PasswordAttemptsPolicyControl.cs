@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 
@@ -122,11 +123,11 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
 
             // Both recipients are checked before anything is written, so an invalid address aborts
             // the store with no policy changed.
-            if (!this.textBoxEmailRecipLockAcc.IsValid)
-                throw new System.ArgumentException(this.textBoxEmailRecipLockAcc.ErrorText);
+            if (!this.textBoxEmailRecipLockAcc.IsValid())
+                throw new System.ArgumentException(this.textBoxEmailRecipLockAcc.ErrorText());
 
-            if (!this.textBoxEmailRecipLockSig.IsValid)
-                throw new System.ArgumentException(this.textBoxEmailRecipLockSig.ErrorText);
+            if (!this.textBoxEmailRecipLockSig.IsValid())
+                throw new System.ArgumentException(this.textBoxEmailRecipLockSig.ErrorText());
 
             PoliciesSet poliSet = context.CurrentPoliciesSet;
 
@@ -193,7 +194,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
 
             // Only a valid edit clears the flag; an invalid one keeps the global fallback in
             // effect and raises no change event.
-            if (emailCtrl.IsValid)
+            if (emailCtrl.IsValid())
             {
                 m_LegacyPolicyDisplayed = false;
                 this.RaisePolicySettingsChangedEvent();

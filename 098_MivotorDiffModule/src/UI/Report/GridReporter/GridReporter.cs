@@ -16,8 +16,8 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
 {
     /// <summary>
     /// Reports the records of a grid as they are shown (visible columns, in sort and filter
-    /// order) under a header (title, date, user, computer and the settings' fields), as an HTML
-    /// or RTF file in the report folder.
+    /// order) under a header (title, date, user, computer and the settings' fields), as an HTML,
+    /// RTF or XML file in the report folder (all columns, also hidden ones, where the settings ask).
     /// </summary>
     public class GridReporter
     {
@@ -59,7 +59,10 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
                 throw new ArgumentNullException(nameof(settings));
 
             string[] extraColumns = new[] { ExtraRow1ColumnId, ExtraRow2ColumnId }.Where(id => !string.IsNullOrEmpty(id)).ToArray();
-            List<string> columns = grid.TableDescriptor.VisibleColumns.Select(column => column.Name).Where(name => !extraColumns.Contains(name)).ToList();
+            IEnumerable<string> shownColumns = settings.DiffOption == DiffOption.AllColumns
+                ? grid.TableDescriptor.Columns.Select(column => column.Name)
+                : grid.TableDescriptor.VisibleColumns.Select(column => column.Name);
+            List<string> columns = shownColumns.Where(name => !extraColumns.Contains(name)).ToList();
             List<string> headers = columns.Select(name => HeaderText(grid, name)).ToList();
             List<Record> records = grid.Table.Records.Cast<Record>().ToList();
 
@@ -85,11 +88,13 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
             string title = Title(settings.ReportType);
             string text = settings.Format == ReportFormat.Rtf
                 ? Rtf(title, settings.HeaderFields, headers, rows)
-                : Html(title, settings.HeaderFields, headers, rows);
+                : settings.Format == ReportFormat.Xml
+                    ? Xml(title, settings.HeaderFields, headers, rows)
+                    : Html(title, settings.HeaderFields, headers, rows);
 
             string folder = settings.Folder ?? Path.GetTempPath();
             string file = Path.Combine(folder, string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd_HHmmss}.{2}",
-                settings.ReportType, DateTime.Now, settings.Format == ReportFormat.Rtf ? "rtf" : "html"));
+                settings.ReportType, DateTime.Now, settings.Format == ReportFormat.Rtf ? "rtf" : settings.Format == ReportFormat.Xml ? "xml" : "html"));
             File.WriteAllText(file, text, settings.Format == ReportFormat.Rtf ? Encoding.ASCII : Encoding.UTF8);
 
             if (settings.OpenReport)
@@ -162,6 +167,50 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
             }
             html.AppendLine("</table></body></html>");
             return html.ToString();
+        }
+
+        /// <summary>The report as XML: the title, the header fields, then each record with a cell element per column (named by its header in an attribute).</summary>
+        private static string Xml(string title, IEnumerable<ReportHeaderField> fields, List<string> headers, List<ReportRow> rows)
+        {
+            var text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("Report");
+                writer.WriteAttributeString("title", title);
+                writer.WriteStartElement("Header");
+                foreach (ReportHeaderField field in fields)
+                {
+                    writer.WriteStartElement("Field");
+                    writer.WriteAttributeString("name", field.Name);
+                    writer.WriteString(field.Value ?? string.Empty);
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+                writer.WriteStartElement("Records");
+                foreach (ReportRow row in rows)
+                {
+                    writer.WriteStartElement("Record");
+                    for (int index = 0; index < row.Cells.Count; index++)
+                    {
+                        writer.WriteStartElement("Cell");
+                        writer.WriteAttributeString("column", headers[index]);
+                        writer.WriteString(row.Cells[index]);
+                        writer.WriteEndElement();
+                    }
+                    foreach (string extra in row.Extras)
+                    {
+                        writer.WriteElementString("Extra", extra);
+                    }
+                    if (row.Details != null)
+                    {
+                        writer.WriteElementString("Details", row.Details);
+                    }
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+            }
+            return text.ToString();
         }
 
         private static string Rtf(string title, IEnumerable<ReportHeaderField> fields, List<string> headers, List<ReportRow> rows)
