@@ -184,6 +184,10 @@ namespace Mivotor.Common.Serialization
 			var type = existing is ICmSerializable && !StoredTypeFits(element, declaredType, context)
 				? existing.GetType()
 				: ResolveType(element, declaredType, context, unknownTypeAs);
+			// Where nothing names the type (a user profile's setting keeps its value without the type its wrapper
+			// bore), an object read into is read as its own type.
+			if (type == typeof(object) && existing != null)
+				type = existing.GetType();
 			// A list stored with the type of its objects (List<Entry>) is read into the declared list of a
 			// type they implement (List<IEntry>).
 			var storedItemTypes = GetGenericArguments(type, typeof(IEnumerable<>));

@@ -53,6 +53,25 @@ namespace Chromeleon.Tests.Layout
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
             "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
             "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
+            "AccessDeniedControl", "AccessGroupBasicsControl", "AccessGroupEditControl", "AccessGroupListControl",
+            "AccessGroupMemberListControl", "ArchiveAuditTrailPolicyControl", "AskForPasswordRecoveryDialog",
+            "CharacterSetPolicyControl", "ChoosePasswordRecoveryModeControl", "ConfirmEnableUserModeDialog",
+            "ConfirmLdapChangesDialog", "DetectionAlgorithmVersionPolicyControl", "EditControlBase",
+            "EditGlobalPoliciesControl", "EditUserControlBase", "FurtherAuthenticationPolicyControl",
+            "GlobalPoliciesNotAvailableControl", "HostNameResolutionPolicyControl", "InjectionLockingPolicyControl",
+            "LDAPExceptionsDialog", "LdapLogonPolicyControl", "MainControlNoUserMode",
+            "MinimalPasswordLengthPolicyControl", "MountOrgUnitConflictsDialog", "MountOrgUnitSelectionDialog",
+            "MultiTabViewObjectControl", "MultiUserLogonPolicyControl", "NewOrgUnitDialog", "NewUserDialog",
+            "OrgUnitSelectionControl", "OrgUnitsMainControl", "PasswordAttemptsPolicyControl",
+            "PasswordHistoryPolicyControl", "PasswordRecoveryPolicyControl", "PrivilegedActionsPolicyControl",
+            "RawDataPolicyControl", "RemoteDataVaultsPolicyControl", "RoleBasicsControl", "RoleEditControl",
+            "RoleLicensesControl", "RoleListControl", "RoleLogonControl", "RoleMemberListControl",
+            "SignatureFlagsPolicyControl", "SignaturePasswordSettingsControl", "SignatureProgramsPolicyControl",
+            "SinglePolicyEditControl", "StationAuditPolicyControl", "SubOrgUnitControl", "TagsMainControl",
+            "UICustomizationsPolicyControl", "UserAccessGroupsControl", "UserEditControl", "UserListControl",
+            "UserMainDataControl", "UserModePolicyControl", "UserObjectGridControl", "UserPasswordSettingsControl",
+            "UserRolesControl", "UserTemplatesLocationPolicyControl", "VersionInfoControl", "ViewObjectControl",
+            "WaterMarkPolicyControl",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -323,6 +342,10 @@ namespace Chromeleon.Tests.Layout
                     new Mivotor.DiffModule.Engine.UnifiedXmlDiffDocument(AuditTrailNode("1"), AuditTrailNode("2"), Mivotor.DiffModule.Engine.ComparisonType.Textual),
                     null, null, true));
             }
+
+            // the admin console's user management (041) on the user module in this process: every node's editor (each
+            // policy, each tab), with org units off and on, and the dialogs the editors open
+            Chromeleon.Tests.AdminConsoleUserManager.UserManagerLayouts.OpenAll(Open, Check);
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));

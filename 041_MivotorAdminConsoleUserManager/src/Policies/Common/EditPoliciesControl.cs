@@ -226,10 +226,11 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
             }
             bool editable = IsEditable(item);
             IEditPoliciesContext shown = editable ? m_Context : CreateCommonOrgUnitOnlyContext(m_Context);
-            item.EditControl.InitializePolicyControl(m_Context.ServerInfo, shown);
-            item.EditControl.ReadOnly = !editable;
+            // Shown first: the edit controls defer work to their window's messages while they load.
             item.EditControl.Location = new Point(0, 0);
             m_EditControlPanel.Controls.Add(item.EditControl);
+            item.EditControl.InitializePolicyControl(m_Context.ServerInfo, shown);
+            item.EditControl.ReadOnly = !editable;
             UpdateOverrideCheckBox(item);
         }
 

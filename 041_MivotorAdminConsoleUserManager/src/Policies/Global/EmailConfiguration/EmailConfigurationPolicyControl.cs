@@ -27,8 +27,8 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.EmailConfiguration
             m_TextBoxServer = AddField("Server", PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER, new TextBox(), 1);
             m_NumericUpDownPort = AddField("Port", PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER_PORT, new NumericUpDown { Maximum = 65535, Value = 25 }, 2);
             m_NumericUpDownPort.Width = 80;
-            m_CheckBoxUseSsl = new CheckBox { Name = "m_CheckBoxUseSsl", Text = PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER_ENABLESSL, Location = new Point(8, 100), Size = new Size(430, 22) };
-            m_CheckBoxDefaultCredentials = new CheckBox { Name = "m_CheckBoxDefaultCredentials", Text = PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER_DEFAULT_CREDENTIALS, Location = new Point(8, 126), Size = new Size(430, 22) };
+            m_CheckBoxUseSsl = new CheckBox { Name = "m_CheckBoxUseSsl", Text = PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER_ENABLESSL, Location = new Point(8, 88), Size = new Size(430, 22) };
+            m_CheckBoxDefaultCredentials = new CheckBox { Name = "m_CheckBoxDefaultCredentials", Text = PoliciesResources.HTML_EMAIL_CONFIGURATION_MAIL_SERVER_DEFAULT_CREDENTIALS, Location = new Point(8, 114), Size = new Size(430, 22) };
             m_TextBoxUser = AddField("User", PoliciesResources.HTML_EMAIL_CONFIGURATION_AUTH_USER, new TextBox(), 5);
             m_TextBoxPassword = AddField("Password", PoliciesResources.HTML_EMAIL_CONFIGURATION_AUTH_USER_PASSWORD, new TextBox { UseSystemPasswordChar = true }, 6);
             m_CheckBoxUseSsl.CheckedChanged += OnInputChanged;

@@ -22,13 +22,13 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.License
 
         public LicensePolicyControl()
         {
-            m_CheckBoxEnabled = new CheckBox { Name = "m_CheckBoxEnabled", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTIFICATIONS_ENABLED, AutoSize = true, Location = new Point(8, 10) };
-            m_LabelRecipient = new Label { Name = "m_LabelRecipient", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTIFICATIONS_RECIPIENT, Location = new Point(8, 42), Size = new Size(200, 20) };
-            m_TextBoxRecipient = new TextBox { Name = "m_TextBoxRecipient", Location = new Point(214, 39), Size = new Size(220, 22) };
-            m_LabelNoticePeriod = new Label { Name = "m_LabelNoticePeriod", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTICE_PERIOD, Location = new Point(8, 72), Size = new Size(200, 20) };
-            m_NumericUpDownNoticePeriod = new NumericUpDown { Name = "m_NumericUpDownNoticePeriod", Maximum = 365, Location = new Point(214, 69), Size = new Size(70, 22) };
-            m_LabelResendInterval = new Label { Name = "m_LabelResendInterval", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_RESEND_INTERVAL, Location = new Point(8, 102), Size = new Size(200, 20) };
-            m_NumericUpDownResendInterval = new NumericUpDown { Name = "m_NumericUpDownResendInterval", Maximum = 365, Location = new Point(214, 99), Size = new Size(70, 22) };
+            m_CheckBoxEnabled = new CheckBox { Name = "m_CheckBoxEnabled", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTIFICATIONS_ENABLED, Location = new Point(8, 6), Size = new Size(430, 34) };
+            m_LabelRecipient = new Label { Name = "m_LabelRecipient", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTIFICATIONS_RECIPIENT, Location = new Point(8, 50), Size = new Size(200, 20) };
+            m_TextBoxRecipient = new TextBox { Name = "m_TextBoxRecipient", Location = new Point(214, 47), Size = new Size(220, 22) };
+            m_LabelNoticePeriod = new Label { Name = "m_LabelNoticePeriod", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_NOTICE_PERIOD, Location = new Point(8, 80), Size = new Size(200, 20) };
+            m_NumericUpDownNoticePeriod = new NumericUpDown { Name = "m_NumericUpDownNoticePeriod", Maximum = 365, Location = new Point(214, 77), Size = new Size(70, 22) };
+            m_LabelResendInterval = new Label { Name = "m_LabelResendInterval", Text = PoliciesResources.HTML_LICENSE_GRACE_PERIOD_RESEND_INTERVAL, Location = new Point(8, 110), Size = new Size(200, 20) };
+            m_NumericUpDownResendInterval = new NumericUpDown { Name = "m_NumericUpDownResendInterval", Maximum = 365, Location = new Point(214, 107), Size = new Size(70, 22) };
             m_CheckBoxEnabled.CheckedChanged += OnInputChanged;
             m_TextBoxRecipient.TextChanged += OnInputChanged;
             m_NumericUpDownNoticePeriod.ValueChanged += OnInputChanged;
@@ -36,7 +36,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.License
             Controls.AddRange(new Control[] { m_CheckBoxEnabled, m_LabelRecipient, m_TextBoxRecipient, m_LabelNoticePeriod,
                 m_NumericUpDownNoticePeriod, m_LabelResendInterval, m_NumericUpDownResendInterval });
             Name = "LicensePolicyControl";
-            Size = new Size(446, 132);
+            Size = new Size(446, 140);
         }
 
         protected override void LoadSettingsToControls()

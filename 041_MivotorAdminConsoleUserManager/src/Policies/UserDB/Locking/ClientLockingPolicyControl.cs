@@ -20,14 +20,14 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Locking
         {
             m_CheckBoxEnabled = new CheckBox { Name = "m_CheckBoxEnabled", Text = PoliciesResources.HTML_LOCK_ANY_CLIENT_STATION_THAT_WAITS_FOR, AutoSize = true, Location = new Point(8, 10) };
             m_NumericUpDownMinutes = new NumericUpDown { Name = "m_NumericUpDownMinutes", Minimum = 1, Maximum = 1440, Value = 15, Location = new Point(26, 36), Size = new Size(70, 22) };
-            m_LabelMinutes = new Label { Name = "m_LabelMinutes", Text = PoliciesResources.HTML_MINUTES_WITHOUT_RECEIVING_USER_INPUT, AutoSize = true, Location = new Point(102, 39) };
+            m_LabelMinutes = new Label { Name = "m_LabelMinutes", Text = PoliciesResources.HTML_MINUTES_WITHOUT_RECEIVING_USER_INPUT, Location = new Point(102, 38), Size = new Size(310, 34) };
             m_CheckBoxEnabled.CheckedChanged += OnInputChanged;
             m_NumericUpDownMinutes.ValueChanged += OnInputChanged;
             Controls.Add(m_CheckBoxEnabled);
             Controls.Add(m_NumericUpDownMinutes);
             Controls.Add(m_LabelMinutes);
             Name = "ClientLockingPolicyControl";
-            Size = new Size(420, 70);
+            Size = new Size(420, 76);
         }
 
         protected override void LoadSettingsToControls()

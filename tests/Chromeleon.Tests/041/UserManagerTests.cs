@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.AdminConsole.UserManager;
+using Mivotor.AdminConsole.UserManager.Policies.Common;
+using Mivotor.AdminConsole.UserManager.Policies.Global;
+using Mivotor.AdminConsole.UserManager.Common;
+using Mivotor.AdminConsole.UserManager.Policies.Global.Security;
+using Mivotor.AdminConsole.UserManager.Roles;
+using Mivotor.AdminConsole.UserManager.Users;
+using LidorSystems.IntegralUI.Lists;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Common.Controls;
+using Xunit;
+using static Chromeleon.Tests.AdminConsoleUserManager.UserModuleConsole;
+
+namespace Chromeleon.Tests.AdminConsoleUserManager
+{
+    /// <summary>
+    /// The user management plug-in (041) in the admin console (102), driven as an administrator works it: user mode
+    /// switched on in the global policies, then a role and a user added in the user database's editors and saved; what
+    /// was saved is read back from the user module.
+    /// </summary>
+    public class UserManagerTests
+    {
+        [Fact]
+        public void AdministratorSwitchesUserModeOn_AddsARoleAndAUser_TheUserModuleKeepsThem()
+        {
+            using (var console = new UserModuleConsole())
+            {
+                Assert.False(console.Access.GetGlobalPolicies(OrgUnit.CommonOrgUnit.Id).UserModeEnabled);
+                console.EnableUserMode();
+                Assert.True(console.Access.GetGlobalPolicies(OrgUnit.CommonOrgUnit.Id).UserModeEnabled);
+                Assert.Equal(UserDatabasePolicies.PasswordRecoveryType.Disabled, console.Access.GetUserDatabasePolicies(OrgUnit.CommonOrgUnit.Id).PasswordRecoveryMode);
+
+                // A role, made in the role list and given a privilege in its editor.
+                var roles = Assert.IsType<RoleListControl>(console.Select("User Database", "Roles"));
+                console.Drive<NewRoleDialog>(() => Click(roles, "toolStripButtonCreateRole"), dialog =>
+                {
+                    Field<TextBox>(dialog, "m_TextBoxName").Text = "Reviewer";
+                    Field<TextBox>(dialog, "m_TextBoxDescription").Text = "Reviews the results";
+                    Click(dialog, "m_ButtonOk");
+                });
+                var roleEditor = Assert.IsType<RoleEditControl>(console.Select("User Database", "Roles", "Reviewer"));
+                var privileges = Field<PrivilegesTreeListView>(Field<RoleBasicsControl>(roleEditor, "m_BasicsControl"), "treeListViewPrivileges");
+                TreeListViewNode privilege = privileges.Nodes.Cast<TreeListViewNode>().SelectMany(category => category.Nodes.Cast<TreeListViewNode>())
+                    .Single(node => (string)node.Tag == "ModifyInstrumentMethod");
+                privileges.ToggleCheckState(privilege);
+                Click(roleEditor, "toolStripButtonSave");
+                console.CheckNoMessages();
+
+                Role role = console.Access.AllRoles.Single(r => r.Name == "Reviewer");
+                Assert.Equal("Reviews the results", role.Description);
+                Assert.Equal(OrgUnit.CommonOrgUnit.Id, role.OrgUnit);
+                Assert.Equal(new[] { "ModifyInstrumentMethod" }, role.Privileges.ToArray());
+
+                // A user, made with the new user wizard: name, password, then the role.
+                var users = Assert.IsType<UserListControl>(console.Select("User Database", "Users"));
+                console.Drive<NewUserDialog>(() => Click(users, "toolStripButtonCreateUser"), dialog =>
+                {
+                    var main = Field<UserMainDataControl>(dialog, "m_UserMainDataControl");
+                    Field<TextBox>(main, "textBoxUserName").Text = "jdoe";
+                    Field<TextBox>(main, "textBoxFullName").Text = "Jane Doe";
+                    Click(dialog, "buttonNext");
+                    var password = Field<UserPasswordSettingsControl>(dialog, "m_PasswordControl");
+                    Field<TextBox>(password, "textBoxPassword").Text = "Secret-41";
+                    Field<TextBox>(password, "textBoxRepeatPassword").Text = "Secret-41";
+                    Click(dialog, "buttonNext");
+                    Click(dialog, "buttonNext");
+                    Click(dialog, "buttonNext");
+                    var rolesPage = Field<UserRolesControl>(dialog, "m_UserRolesControl");
+                    Field<ListView>(rolesPage, "listViewRoles").Items.Cast<ListViewItem>().Single(item => item.Text == "Reviewer").Checked = true;
+                    Click(dialog, "buttonFinish");
+                });
+
+                FullUserData user = console.Access.FindFullUserData("jdoe");
+                Assert.NotNull(user);
+                Assert.Equal("Jane Doe", user.FullName);
+                Assert.True(user.VerifyLogonPassword("Secret-41"));
+                Assert.Equal(new[] { role.Id }, user.Roles.ToArray());
+
+                // The console shows the user below the user list; the user's editor opens on it.
+                Assert.IsType<UserEditControl>(console.Select("User Database", "Users", "jdoe (Jane Doe)"));
+                console.CheckNoMessages();
+            }
+        }
+
+        [Fact]
+        public void NamesInUse_AreRefused_AndNothingIsAdded()
+        {
+            using (var console = new UserModuleConsole())
+            {
+                console.EnableUserMode();
+                int roleCount = console.Access.AllRoles.Count();
+                int userCount = console.Access.UserListAllOrgUnits.Count();
+                string existingRole = console.Access.AllRoles.First().Name;
+
+                // The role dialog keeps a name in use: it stays open and marks the name.
+                var roles = Assert.IsType<RoleListControl>(console.Select("User Database", "Roles"));
+                string roleError = null;
+                console.Drive<NewRoleDialog>(() => Click(roles, "toolStripButtonCreateRole"), dialog =>
+                {
+                    Field<TextBox>(dialog, "m_TextBoxName").Text = existingRole;
+                    Click(dialog, "m_ButtonOk");
+                    Assert.True(dialog.Visible);
+                    roleError = Field<ErrorProvider>(dialog, "m_ErrorProvider").GetError(Field<TextBox>(dialog, "m_TextBoxName"));
+                    dialog.Close();
+                });
+                Assert.False(string.IsNullOrEmpty(roleError));
+
+                // The user wizard does not leave its first page with the administrator's name.
+                var users = Assert.IsType<UserListControl>(console.Select("User Database", "Users"));
+                string userError = null;
+                console.Drive<NewUserDialog>(() => Click(users, "toolStripButtonCreateUser"), dialog =>
+                {
+                    var main = Field<UserMainDataControl>(dialog, "m_UserMainDataControl");
+                    Field<TextBox>(main, "textBoxUserName").Text = "CMADMIN";
+                    Click(dialog, "buttonNext");
+                    Assert.Same(main, Field<Control>(dialog, "m_CurrentControl"));
+                    userError = Field<ErrorProvider>(main, "errorProviderUserName").GetError(Field<TextBox>(main, "textBoxUserName"));
+                    dialog.Close();
+                });
+                Assert.False(string.IsNullOrEmpty(userError));
+
+                Assert.Equal(roleCount, console.Access.AllRoles.Count());
+                Assert.Equal(userCount, console.Access.UserListAllOrgUnits.Count());
+            }
+        }
+    }
+}
