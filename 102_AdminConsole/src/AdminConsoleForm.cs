@@ -43,7 +43,8 @@ namespace Mivotor.AdminConsole
             StartPosition = FormStartPosition.CenterScreen;
             KeyPreview = true;
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 260, FixedPanel = FixedPanel.Panel1 };
+            // Sized before the splitter is placed (a splitter beyond the default size would be held back).
+            var split = new SplitContainer { Size = new Size(1000, 650), SplitterDistance = 260, FixedPanel = FixedPanel.Panel1, Dock = DockStyle.Fill };
             m_Tree = new TreeView
             {
                 Dock = DockStyle.Fill,

@@ -72,7 +72,8 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
             m_CheckBoxOverride.CheckedChanged += OnOverrideCheckedChanged;
             m_EditControlPanel = new Panel { Name = "m_EditControlPanel", Dock = DockStyle.Fill, AutoScroll = true };
 
-            m_SplitContainer = new SplitContainer { Name = "m_SplitContainer", Dock = DockStyle.Fill, SplitterDistance = 260, FixedPanel = FixedPanel.Panel1 };
+            // Sized before the splitter is placed (a splitter beyond the default size would be held back).
+            m_SplitContainer = new SplitContainer { Name = "m_SplitContainer", Size = new Size(700, 435), SplitterDistance = 260, FixedPanel = FixedPanel.Panel1, Dock = DockStyle.Fill };
             m_SplitContainer.Panel1.Controls.Add(m_PolicyList);
             m_SplitContainer.Panel2.Controls.Add(m_EditControlPanel);
             m_SplitContainer.Panel2.Controls.Add(m_CheckBoxOverride);
