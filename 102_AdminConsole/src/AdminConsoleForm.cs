@@ -199,14 +199,20 @@ namespace Mivotor.AdminConsole
             if (view != null && m_EditorPanel.Controls.Count == 1 && m_EditorPanel.Controls[0] == view)
                 return;
             m_EditorPanel.SuspendLayout();
-            // The editors belong to their plug-ins: they are taken off the panel, not disposed.
-            m_EditorPanel.Controls.Clear();
-            if (view != null)
+            try
             {
-                view.Dock = DockStyle.Fill;
-                m_EditorPanel.Controls.Add(view);
+                // The editors belong to their plug-ins: they are taken off the panel, not disposed.
+                m_EditorPanel.Controls.Clear();
+                if (view != null)
+                {
+                    view.Dock = DockStyle.Fill;
+                    m_EditorPanel.Controls.Add(view);
+                }
             }
-            m_EditorPanel.ResumeLayout();
+            finally
+            {
+                m_EditorPanel.ResumeLayout();
+            }
         }
 
         public string StatusBarText

@@ -141,7 +141,7 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
                 if (!(node.Tag is Mivotor.Chromeleon.Common.AdminConsole.IAdminConsolePlugin))
                     continue;
                 console.Console.PluginTree.SelectedNode = node;
-                Application.DoEvents();
+                console.WaitForAuditTrails();
                 string path = "AdminConsole/" + node.FullPath;
                 var policies = console.Console.EditorPanel.Controls.Cast<Control>().FirstOrDefault() as EditPoliciesControl;
                 if (policies != null)

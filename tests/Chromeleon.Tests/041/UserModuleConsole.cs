@@ -16,7 +16,9 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
+using Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView;
 using Mivotor.Common.Controls;
+using Mivotor.Common.LogicUtil.Progress;
 using Xunit;
 
 namespace Chromeleon.Tests.AdminConsoleUserManager
@@ -36,6 +38,9 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         private readonly HashSet<Form> m_Handled = new HashSet<Form>();
         private readonly List<string> m_Unexpected = new List<string>();
         private bool m_InTick;
+        private readonly log4net.Appender.MemoryAppender m_Errors = new log4net.Appender.MemoryAppender();
+        private readonly log4net.Repository.Hierarchy.Hierarchy m_Log;
+        private readonly bool m_LogWasConfigured;
 
         public UserModuleConsole()
         {
@@ -52,8 +57,16 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             var services = new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess(Module) } };
             typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, services);
 
+            // The guard looks whenever the messages run dry (in a dialog's own loop too) and every tenth of a second.
             m_Guard.Tick += OnGuardTick;
             m_Guard.Start();
+            Application.Idle += OnGuardTick;
+            // Errors the code reports (ChromeleonExceptionHandler logs each one) are collected.
+            m_Log = (log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository();
+            m_Errors.Threshold = log4net.Core.Level.Error;
+            m_Log.Root.AddAppender(m_Errors);
+            m_LogWasConfigured = m_Log.Configured;
+            m_Log.Configured = true;
             Console = new AdminConsoleForm { StartPosition = FormStartPosition.Manual };
             Console.LoadPlugins();
             Console.Show();
@@ -96,10 +109,36 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         {
             TreeNode node = Node(path);
             Console.PluginTree.SelectedNode = node;
-            Application.DoEvents();
+            WaitForAuditTrails();
             Assert.Same(node, Console.PluginTree.SelectedNode);
             Assert.Equal(1, Console.EditorPanel.Controls.Count);
             return Console.EditorPanel.Controls[0];
+        }
+
+        /// <summary>
+        /// Runs the messages until the audit trails the console shows have read their records: an audit trail's editor
+        /// reads them on a worker shortly after it is shown (behind its own modal progress window), so a next step
+        /// taken before would meet that read (a dialog of its own shown inside the progress window's loop, an org unit
+        /// dismounted under the read).
+        /// </summary>
+        public void WaitForAuditTrails()
+        {
+            Application.DoEvents();
+            bool read = false;
+            WaitFor(() => read = Controls(Console).OfType<AuditTrailControl>().All(control =>
+                !Field<System.Windows.Forms.Timer>(control, "timerLoadData").Enabled
+                && !(Field<ProgressNotifier>(control, "m_LoadingProgressNotifier")?.IsOperationRunning ?? false)));
+            Assert.True(read, "an audit trail is still reading");
+        }
+
+        private static IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Controls(child))
+                    yield return grandChild;
+            }
         }
 
         /// <summary>
@@ -128,12 +167,14 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         public void Unguarded(Action action)
         {
             m_Guard.Stop();
+            Application.Idle -= OnGuardTick;
             try
             {
                 action();
             }
             finally
             {
+                Application.Idle += OnGuardTick;
                 m_Guard.Start();
             }
         }
@@ -141,6 +182,12 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         /// <summary>Fails where a window the test did not expect showed (a message box, say): what it said.</summary>
         public void CheckNoMessages()
         {
+            // The user module writes a user profile (the grids' layouts) encrypted with the licence certificate, which is
+            // not here: it logs that and keeps the profile in memory. Other errors count.
+            foreach (log4net.Core.LoggingEvent error in m_Errors.GetEvents().Where(e => !(e.RenderedMessage.StartsWith("SaveUserProfile ")
+                && e.ExceptionObject != null && e.ExceptionObject.Message == "Certificate resource was not loaded.")))
+                m_Unexpected.Add("error reported: " + error.RenderedMessage + (error.ExceptionObject == null ? "" : " " + error.ExceptionObject));
+            m_Errors.Clear();
             if (m_Unexpected.Count > 0)
             {
                 string text = string.Join("\n", m_Unexpected);
@@ -292,8 +339,11 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             // Closing asks the shown editor to deactivate (a question about unsaved changes is closed by the guard).
             Console.Close();
             Application.DoEvents();
+            Application.Idle -= OnGuardTick;
             m_Guard.Stop();
             m_Guard.Dispose();
+            m_Log.Root.RemoveAppender(m_Errors);
+            m_Log.Configured = m_LogWasConfigured;
             Console.Dispose();
             AdminConsoleServices.ShutDown();
             LogonData.DoLogoff();
