@@ -405,7 +405,8 @@ namespace Mivotor.Chromeleon.Data
 
         public virtual IRedirectInfo RedirectInfo
         {
-            get { return m_DependentRedirectInfo; }
+            // An item's redirect information is its sequence's (none for an item outside a sequence), made when first asked.
+            get { return m_DependentRedirectInfo ?? (m_DependentRedirectInfo = new DependentRedirectInfo(this)); }
         }
 
         [ForwardNestedChangedEvents(false)]
@@ -754,7 +755,18 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         internal virtual void OnCommitted()
         {
+            bool deleted = Deleted;
             CommitStatus();
+            if (deleted && m_Parent != null)
+            {
+                // A stored deletion takes the item out of its parent's children.
+                var list = ((ChildCollection)m_Parent.Children).GetList(GetType(), ParentRelation);
+                int index = list.IndexOf(this);
+                if (list.RemoveInternal(this))
+                {
+                    list.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+                }
+            }
             EventHandler<DataItemCommittedEventArgs> handler = Committed;
             if (handler != null)
             {
@@ -1052,12 +1064,17 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         public bool Reload(ItemReloadOptions options)
         {
-            if (!CanReload())
+            if (!CanReload(false))
             {
                 return false;
             }
             ItemList containingList = ContainingList as ItemList;
-            ReloadAllVersions(options);
+            // The item's own data is dropped only when it is loaded or changed elsewhere; its loaded
+            // children are reloaded either way (another client may have changed them alone).
+            if (CanReload())
+            {
+                ReloadAllVersions(options);
+            }
             foreach (IDataItem child in GetReloadingChildren(options))
             {
                 DataItem item = child as DataItem;

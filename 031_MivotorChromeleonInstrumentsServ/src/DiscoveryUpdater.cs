@@ -2,13 +2,13 @@ using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
+using static Mivotor.Chromeleon.Discovery.Interfaces.Addressing;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Instruments.Services;
 using Mivotor.Common.Utilities;
 using Mivotor.InstrumentServerInterfaces;
 using log4net;
+using Addressing = Mivotor.InstrumentServerInterfaces.Addressing;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
         {
             get
             {
-                return DiscoveryAccess.CertificateVersions.HasFlag(CertificateVersions.V1_15);
+                return DiscoveryAccess.CertificateVersions.HasFlag(CertificateVersions.V1);
             }
         }
 
@@ -368,10 +368,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
             var instruments = WcfInstrumentServer.GetCurrentInstruments();
             var serviceData = GetServiceData(status, InstrumentData.ServerAccessControlList, instruments.Count);
 
-            var serverInfo = new ServiceConnectionInfo(ServiceType.Server);
+            var serverInfo = new ServiceConnectionInfo(ServiceType.ChromeleonServer);
             // The address is built for the V1 binding, while BindingVersions advertises V2.
             var serviceInfo = new DiscoveryServiceInfo(Dns.GetHostName().ToUpper(),
-                Addressing.InstrumentServerServiceUri(myHostName, Addressing.InstrumentBindingVersions.V1, CertificateVersions.V1_15).ToString(), serviceData)
+                Addressing.InstrumentServerServiceUri(myHostName, Addressing.InstrumentBindingVersions.V1, CertificateVersions.V1).ToString(), serviceData)
             {
                 CertificateVersions = DiscoveryAccess.CertificateVersions,
                 BindingVersions = Addressing.InstrumentBindingVersions.V2.ToString(),
@@ -385,12 +385,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // published, marked Offline, instead of disappearing.
             if (status == Status.Online) // purge stale server registrations of this host
             {
-                var purgeInfo = new ServiceConnectionInfo(ServiceType.Server);
+                var purgeInfo = new ServiceConnectionInfo(ServiceType.ChromeleonServer);
                 var comparer = new ServiceInfoComparer();
                 // Removes any other server entry for this host that differs from the one just
                 // published, for example one with an older address. The comparer decides what
                 // counts as the same entry.
-                var defunctInstrumentInfos = new List<DiscoveryServiceInfo>(DiscoveryAccess.GetServices(ServiceType.Server)
+                var defunctInstrumentInfos = new List<DiscoveryServiceInfo>(DiscoveryAccess.GetServices(ServiceType.ChromeleonServer)
                     .Where(item => UriHelper.IsHostMatch(item.Host, myHostName) && !serverInfo.Services.Contains(item, comparer)));
 
                 foreach (var defunctInstrumentInfo in defunctInstrumentInfos)

@@ -11,9 +11,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Instruments.Server.Bridge;
-using Mivotor.Chromeleon.Instruments.Server.Common;
 using Mivotor.Chromeleon.Instruments.Server.Properties;
-using Mivotor.Chromeleon.Instruments.Server.Utilities;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Implementation;
 using Mivotor.InstrumentServerInterfaces;
@@ -113,7 +111,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
         public void CreatePipe() {
             // The pipe only receives; replies go out through Send. 65536 is the buffer size in
             // bytes and 3 is passed straight to Pipe.Create.
-            Pipe.Create(PipeDirection.ReceiveOnly, PipeMode.Message, 65536, 3);
+            Pipe.Create(PipeDirection.In, PipeMode.Message, 65536, 3);
         }
 
         /// <summary>
@@ -185,7 +183,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
                 switch (errorCode) {
 
                     // Handle "The pipe has been ended" Windows error
-                    case Constants.ERROR_BROKEN_PIPE:
+                    case Win32ErrorCodes.ERROR_BROKEN_PIPE:
                         ReconnectPipe(pipeException.ErrorCode);
                         break;
 
@@ -491,7 +489,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
                 string addInfo = command.ParameterValue(InstrumentServerMessageParameterNames.AdditionalInformation);
                 // The checksum is taken from the file when the message is processed, so later
                 // changes to the file are not covered by it.
-                byte[] checksum = Utilities.Utilities.ComputeFileChecksum(configurationFilePath);
+                byte[] checksum = Utilities.ComputeFileChecksum(configurationFilePath);
                 DetailsPair changedProperties = ConfigurationAuditTrailDetails.UncompressAndDeserialize(command.Payload());
                 var record = new AdminAuditTrailRecord();
 

@@ -7,7 +7,6 @@ using System.Threading;
 using log4net;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Clients;
-using Mivotor.Chromeleon.Common.Scheduler.Contracts;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
@@ -15,6 +14,7 @@ using _IServiceFault = Mivotor.Chromeleon.Common.Scheduler.Contracts.Fault.CmSch
 using Mivotor.Chromeleon.Instruments.Server.Properties;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
+using AuditLevel = Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel;
 
 namespace Mivotor.Chromeleon.Instruments.Server
 {
@@ -191,14 +191,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
 							parameters.RemoteItem.ItemName(),
 							message);
 						break;
-					case ItemTypeId.Method:
+					case ItemTypeId.InstrumentMethod:
 						textMessage = string.Format(
 							CultureInfo.CurrentCulture,
 							Resources.ErrorMethodDownloadStartFailedFormat,
 							parameters.RemoteItem.ItemName(),
 							message);
 						break;
-					case ItemTypeId.Startup:
+					case ItemTypeId.StartupMethod:
 						textMessage = string.Format(
 							CultureInfo.CurrentCulture,
 							Resources.ErrorStartupMethodDownloadStartFailedFormat,
@@ -245,7 +245,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 						CultureInfo.InvariantCulture,
 						"SynchronizeRawData {0}",
 						parameters.ControllerVaultItem);
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.Debug);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.InformationMask);
 				}
 				result = base.SynchronizeRawData(parameters);
 				// As with Download, an empty task id is treated as a failed request.
@@ -311,7 +311,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 						CultureInfo.InvariantCulture,
 						"Upload {0}",
 						parameters.ControllerVaultItem);
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.Debug);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, logMessage, AuditLevel.InformationMask);
 				}
 
 				result = base.Upload(parameters);
@@ -404,7 +404,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 				// false is returned; without one it is thrown.
 				if (m_Dispatcher != null)
 				{
-					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, textMessage, AuditLevel.Info);
+					m_Dispatcher.LogAuditTrailMessage(parameters.InstrumentName, textMessage, AuditLevel.Information);
 				}
 				else
 				{

@@ -9,3 +9,5 @@ using System.Runtime.CompilerServices;
 // The admin console's user management plug-in reads the shared report, user management and licence
 // administration classes of this assembly.
 [assembly: InternalsVisibleTo("Mivotor.AdminConsole.UserManager")]
+// The instrument controller checks the instrument access list of the integrations (AccessListChecks) and hosts its services through the WCF host starters.
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.Instruments.Server")]

@@ -487,6 +487,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>The border drawn between the cells of the table.</summary>
         public GridBorder GridLineBorder { get; set; } = new GridBorder(GridBorderStyle.Solid, SystemColors.ControlLight);
 
+        /// <summary>Whether a record shows a preview row below it (no preview rows here).</summary>
+        public bool ShowRecordPreviewRow { get; set; }
+
         public int RowHeaderWidth { get; set; } = 17;
 
         public int ColumnHeaderRowHeight { get; set; } = -1;
@@ -500,9 +503,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowTreeLines { get; set; }
 
         public bool ShowTableIndent { get; set; }
-
-        /// <summary>Whether a record shows a preview row below it (kept as set; the stand-in shows none).</summary>
-        public bool ShowRecordPreviewRow { get; set; }
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>

@@ -31,7 +31,7 @@ namespace Syncfusion.Windows.Forms
 
         public Color GroupBarSelectedColorLight { get; } = ControlPaint.LightLight(SystemColors.Highlight);
 
-        public Color GroupBarSelectedColorDark { get; } = ControlPaint.Light(SystemColors.Highlight);
+        public Color GroupBarSelectedColorDark { get; } = SystemColors.Highlight;
 
         public Color GroupBarItemTextColor { get; } = SystemColors.ControlText;
 

@@ -17,6 +17,9 @@ namespace Mivotor.Common.Controls
         Modal,
         ExceptionDlg,
         WarningReport,
-        SuppressAndContinue
+        SuppressAndContinue,
+        ReportOnceOldErrors,
+        // The name callers give a report the user may go on from (shown as a warning).
+        AllowIgnoreErrors = WarningReport
     }
 }

@@ -7,16 +7,14 @@ using System.Windows.Forms;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Filters;
 using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Functionality;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.DataProcessing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
@@ -288,6 +286,41 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		}
 
 		/// <summary>
+		/// Makes the saved copy the current item of its kind in the window's context (the window that
+		/// presents the sequence or query it was saved into).
+		/// </summary>
+		private static void ActivateItem(IDataItem item, IDataPresentationContext context)
+		{
+			var helper = new DataPresentationContextHelper(context);
+			if (item is IInstrumentMethod)
+				helper.CurrentInstrumentMethod = (IInstrumentMethod)item;
+			else if (item is ISpectraLibrary)
+				helper.CurrentSpectralLibrary = (ISpectraLibrary)item;
+			else if (item is IProcessingMethod)
+				helper.CurrentProcessingMethod = (IProcessingMethod)item;
+			else if (item is IDataPresentationLayout)
+				helper.CurrentDataPresentationLayout = (IDataPresentationLayout)item;
+			else if (item is IReportDefinition)
+				helper.CurrentReportDefinition = (IReportDefinition)item;
+			else if (item is IElectronicReport)
+				helper.CurrentElectronicReport = (IElectronicReport)item;
+			else if (item is ISequenceDefinition)
+				helper.CurrentEWorkflow = (ISequenceDefinition)item;
+		}
+
+		/// <summary>
+		/// Opens the window of the saved copy (its own, or that of the sequence it was saved into with the
+		/// copy shown there, with the layout given, if any).
+		/// </summary>
+		private static FrameInfo ActivateFrame(IParentItem parent, IDataItem item, IDataPresentationLayout layout)
+		{
+			ISequence sequence = parent as ISequence;
+			if (sequence != null && (layout != null || item is IDataPresentationLayout))
+				return FrameManager.OpenSequenceFrame(sequence, null, null, layout ?? (IDataPresentationLayout)item);
+			return FrameManager.OpenFrame(item) ?? (parent is IDataItem ? FrameManager.OpenFrame((IDataItem)parent) : null);
+		}
+
+		/// <summary>
 		/// Returns true with the transaction that holds pending edits of this item, or false with
 		/// null when there is none. It throws ConflictingModificationException when that
 		/// transaction also holds other items, because rolling it back would discard unrelated
@@ -358,8 +391,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ISequence environmentSequence = helper.CurrentSequence;
 			if(environmentSequence != null)
 			{
-				// A sequence whose signature is not valid is treated as read-only in full.
-				if (environmentSequence.ElectronicSignature.Status != SignatureStatus.Valid) return true;
+				// A signed sequence (submitted, reviewed or approved) is read-only in full.
+				if (environmentSequence.ElectronicSignature.Status != SignatureStatus.None) return true;
                 if (item is IChromatogram)
                 {
                     // check if the chromatogram is editable, this may differ from the raw data status
@@ -401,7 +434,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         if(queueItem != null)
                         {
                             // Queue item found
-                            if (queueItem.RunState == SequenceQueueItemState.Running || queueItem.RunState == SequenceQueueItemState.AcquisitionFinished)
+                            if (queueItem.RunState == SequenceQueueItemState.Running || queueItem.RunState == SequenceQueueItemState.Finished)
                             {
                                 // sequence is currently running or being downloaded
                                 return true;
@@ -420,7 +453,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     }
                     // If this is a downloaded sequence from an instrument, and the instrument is connected, EA needs the sequence to be
                     // read-only so that it can handle uploading
-                    if (redirectInfo != null && redirectInfo.RedirectUrl != null && instrument.Connection != Progress.NotConnected)
+                    if (redirectInfo != null && redirectInfo.RedirectUrl != null && instrument.Connection == Progress.Ready)
                     {
                         // sequence is a downloaded copy of a sequence and instrument is connected
                         return true;
