@@ -36,6 +36,8 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         private readonly System.Windows.Forms.Timer m_Guard = new System.Windows.Forms.Timer { Interval = 100 };
         private readonly List<KeyValuePair<Type, Action<Form>>> m_Drivers = new List<KeyValuePair<Type, Action<Form>>>();
         private readonly HashSet<Form> m_Handled = new HashSet<Form>();
+        /// <summary>Windows open before the console (other tests' windows): not the guard's to close.</summary>
+        private readonly HashSet<Form> m_Present = new HashSet<Form>(Application.OpenForms.Cast<Form>());
         private readonly List<string> m_Unexpected = new List<string>();
         private bool m_InTick;
         private readonly log4net.Appender.MemoryAppender m_Errors = new log4net.Appender.MemoryAppender();
@@ -217,7 +219,7 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             try
             {
                 // Progress windows (the audit trail's query) close themselves.
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != Console && f.GetType().Name != "ProgressDialog").ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != Console && !m_Present.Contains(f) && f.GetType().Name != "ProgressDialog").ToList())
                 {
                     if (m_Handled.Contains(form))
                         continue;
