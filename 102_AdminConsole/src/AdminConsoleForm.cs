@@ -245,6 +245,15 @@ namespace Mivotor.AdminConsole
             base.OnFormClosed(e);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            // The editor shown belongs to its plug-in (user, role and access group nodes share one each): it is taken
+            // off the panel, not disposed with the window.
+            if (disposing)
+                m_EditorPanel.Controls.Clear();
+            base.Dispose(disposing);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);

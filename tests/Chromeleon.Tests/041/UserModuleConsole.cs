@@ -46,33 +46,41 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
 
         public UserModuleConsole()
         {
-            typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(m_Folder, "users"));
-            Module = UnitTestInterface.CreateXmlModule();
-            Module.StartUp();
-            LogonData.InstallCustomUserManagementModule(Module);
-            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
-            LogonData.ApplicationType = UserManagementApplicationType.AdminConsole;
-            LogonData.DoLogon("cmadmin", "admin", null, false);
+            try
+            {
+                typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(m_Folder, "users"));
+                Module = UnitTestInterface.CreateXmlModule();
+                Module.StartUp();
+                LogonData.InstallCustomUserManagementModule(Module);
+                LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+                LogonData.ApplicationType = UserManagementApplicationType.AdminConsole;
+                LogonData.DoLogon("cmadmin", "admin", null, false);
 
-            // The console's services start anew, the user service's access being the module's.
-            AdminConsoleServices.ShutDown();
-            var services = new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess(Module) } };
-            typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, services);
+                // The console's services start anew, the user service's access being the module's.
+                AdminConsoleServices.ShutDown();
+                var services = new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess(Module) } };
+                typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, services);
 
-            // The guard looks whenever the messages run dry (in a dialog's own loop too) and every tenth of a second.
-            m_Guard.Tick += OnGuardTick;
-            m_Guard.Start();
-            Application.Idle += OnGuardTick;
-            // Errors the code reports (ChromeleonExceptionHandler logs each one) are collected.
-            m_Log = (log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository();
-            m_Errors.Threshold = log4net.Core.Level.Error;
-            m_Log.Root.AddAppender(m_Errors);
-            m_LogWasConfigured = m_Log.Configured;
-            m_Log.Configured = true;
-            Console = new AdminConsoleForm { StartPosition = FormStartPosition.Manual };
-            Console.LoadPlugins();
-            Console.Show();
-            Application.DoEvents();
+                // The guard looks whenever the messages run dry (in a dialog's own loop too) and every tenth of a second.
+                m_Guard.Tick += OnGuardTick;
+                m_Guard.Start();
+                Application.Idle += OnGuardTick;
+                // Errors the code reports (ChromeleonExceptionHandler logs each one) are collected.
+                m_Log = (log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository();
+                m_Errors.Threshold = log4net.Core.Level.Error;
+                m_Log.Root.AddAppender(m_Errors);
+                m_LogWasConfigured = m_Log.Configured;
+                m_Log.Configured = true;
+                Console = new AdminConsoleForm { StartPosition = FormStartPosition.Manual };
+                Console.LoadPlugins();
+                Console.Show();
+                Application.DoEvents();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>The user service in this process.</summary>
@@ -336,23 +344,48 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Closes the console and undoes what the console set up (the guard, the error log, the services, the logon, the
+        /// module), all of it also where a step fails, so that no later test meets it.
+        /// </summary>
         public void Dispose()
         {
-            // Closing asks the shown editor to deactivate (a question about unsaved changes is closed by the guard).
-            Console.Close();
-            Application.DoEvents();
-            Application.Idle -= OnGuardTick;
-            m_Guard.Stop();
-            m_Guard.Dispose();
-            m_Log.Root.RemoveAppender(m_Errors);
-            m_Log.Configured = m_LogWasConfigured;
-            Console.Dispose();
-            AdminConsoleServices.ShutDown();
-            LogonData.DoLogoff();
-            Module.ShutDown();
-            LogonData.ApplicationType = UserManagementApplicationType.GeneralClient;
-            if (Directory.Exists(m_Folder))
-                Directory.Delete(m_Folder, true);
+            try
+            {
+                // Closing asks the shown editor to deactivate (a question about unsaved changes is closed by the guard).
+                if (Console != null)
+                {
+                    Console.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                Application.Idle -= OnGuardTick;
+                m_Guard.Stop();
+                m_Guard.Dispose();
+                if (m_Log != null)
+                {
+                    m_Log.Root.RemoveAppender(m_Errors);
+                    m_Log.Configured = m_LogWasConfigured;
+                }
+                try
+                {
+                    if (Console != null)
+                        Console.Dispose();
+                }
+                finally
+                {
+                    AdminConsoleServices.ShutDown();
+                    if (LogonData.IsLoggedOn)
+                        LogonData.DoLogoff();
+                    if (Module != null)
+                        Module.ShutDown();
+                    LogonData.ApplicationType = UserManagementApplicationType.GeneralClient;
+                    if (Directory.Exists(m_Folder))
+                        Directory.Delete(m_Folder, true);
+                }
+            }
         }
     }
 }
