@@ -4,18 +4,14 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.AdminConsole.UserManager.AccessGroups.AccessGroupEdit;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserManager.UserInterface;
-using Mivotor.Controls;
 using Mivotor.DiffModule.UI.Report;
-using Mivotor.LogicUtil;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using GridHelperClasses = Syncfusion.Windows.Forms.Grid.GridHelperClasses;
 using Mivotor.AdminConsole.UserManager.Report;
 
 namespace Mivotor.AdminConsole.UserManager.AccessGroups
