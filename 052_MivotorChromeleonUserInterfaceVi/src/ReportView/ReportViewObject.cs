@@ -563,8 +563,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     IEnumerable<ILinkTarget> ILinkTargetPresentationObject.LinkTargets {
       get {
         // A new list is built on each read, so later changes to the tables are not reflected in an
-        // earlier result. Tables that are not link targets are skipped.
+        // earlier result. Tables that are not link targets are skipped. Before the control exists
+        // (the frame asks while it lays out its panes) there are no tables yet.
         IList<ILinkTarget> linkTargetsList = new List<ILinkTarget>();
+        if (m_ReportView == null) {
+          return linkTargetsList;
+        }
         foreach (IReportTable table in m_ReportView.ReportTables.Tables) {
           ILinkTarget target = table as ILinkTarget;
           if (target != null) {
