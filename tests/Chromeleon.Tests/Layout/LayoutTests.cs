@@ -63,6 +63,7 @@ namespace Chromeleon.Tests.Layout
             "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
             "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
             "ChromatogramLinkRibbonToolStripControl",
+            "ReportViewControl", "RowPropertiesPropertyPage", "InsertReportDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -429,6 +430,34 @@ namespace Chromeleon.Tests.Layout
             Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
             Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
             Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
+
+            // the report pane (052) in the Studio, its row property page and its insert dialog
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                        scope.Complete();
+                        url = sequence.Url;
+                    }
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(
+                        Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url));
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    studio.ActivateFrame();
+                    studio.SelectActiveObject(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportViewObject.OBJECT_TYPE_ID);
+                    Application.DoEvents();
+                    Control reportView = studio.Environment.ActiveObject.Window;
+                    Check(reportView, "ReportViewControl");
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+            Open("RowPropertiesPropertyPage", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages.RowPropertiesPropertyPage()));
+            Open("InsertReportDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Dialogs.InsertReportDialog());
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
