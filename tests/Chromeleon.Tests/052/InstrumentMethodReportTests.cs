@@ -38,10 +38,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             return ItemCache.GetItem<IInstrumentMethod>(url);
         }
 
-        private static string Report(IInstrumentMethod method, InstrumentMethodTextReportSettings settings)
+        private static string Report(IInstrumentMethod method, InstrumentMethodTextReportSettings settings, bool localize = false)
         {
             var writer = new StringWriter();
-            TextReportWriter.WriteReport(writer, new TextReportSettings { Localize = false }, new InstrumentMethodReport(method, settings));
+            TextReportWriter.WriteReport(writer, new TextReportSettings { Localize = localize }, new InstrumentMethodReport(method, settings));
             return writer.ToString();
         }
 
@@ -79,6 +79,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     "            If Pump.Pressure > 200",
                     "              Pump.Flow: 1",
                     "            End if"), report);
+            }
+        }
+
+        [Fact]
+        public void ALocalizedReportWritesItsTimesInTheUsersCultureAndAnInvariantOneWithADot()
+        {
+            using (m_Vault.OpenCache())
+            {
+                IInstrumentMethod method = CreateInstrumentMethod("0.000 Sampler.Inject\n12.5 Pump.Flow = 0\n");
+                var settings = new InstrumentMethodTextReportSettings { Components = InstrumentMethodReportComponents.Overview };
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                try
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+
+                    Assert.Contains("Run time: 12,500 [min]", Report(method, settings, true));
+                    Assert.Contains("Run time: 12.500 [min]", Report(method, settings, false));
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
     }
