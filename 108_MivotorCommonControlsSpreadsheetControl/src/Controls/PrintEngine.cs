@@ -29,6 +29,7 @@ namespace Mivotor.Common.Controls
         private readonly Workbook m_Workbook;
         private PrinterSettings m_PrinterSettings;
         private List<Tuple<Sheet, int>> m_Job;
+        private string m_DriverPrinter;
 
         internal WorkbookPrintEngine(Workbook workbook)
         {
@@ -43,8 +44,13 @@ namespace Mivotor.Common.Controls
         /// <summary>The printer the workbook prints on (the default printer until set).</summary>
         public string PrinterName
         {
-            get { return Settings.PrinterName; }
-            set { Settings.PrinterName = value; }
+            get { return m_DriverPrinter ?? Settings.PrinterName; }
+            set
+            {
+                m_DriverPrinter = PrintEngineUtilities.GetDriverPrintController(value) != null ? value : null;
+                if (m_DriverPrinter == null)
+                    Settings.PrinterName = value;
+            }
         }
 
         public PrinterResolution PrinterResolution
@@ -286,6 +292,12 @@ namespace Mivotor.Common.Controls
 
         private void Print(List<Tuple<Sheet, int>> pages)
         {
+            PrintController driver = PrintEngineUtilities.GetDriverPrintController(PrinterName);
+            if (driver != null)
+            {
+                PrintOnDriver(driver, pages);
+                return;
+            }
             using (var document = new PrintDocument())
             {
                 document.PrinterSettings = (PrinterSettings)Settings.Clone();
@@ -301,6 +313,34 @@ namespace Mivotor.Common.Controls
                     e.HasMorePages = next < pages.Count;
                 };
                 document.Print();
+            }
+        }
+
+        /// <summary>Prints the pages on a printer a driver installed in this process (letter pages in hundredths of an inch).</summary>
+        private void PrintOnDriver(PrintController driver, List<Tuple<Sheet, int>> pages)
+        {
+            using (var document = new PrintDocument { DocumentName = string.IsNullOrEmpty(m_Workbook.Title) ? "Workbook" : m_Workbook.Title })
+            {
+                var printArgs = new PrintEventArgs();
+                driver.OnStartPrint(document, printArgs);
+                try
+                {
+                    foreach (Tuple<Sheet, int> page in pages)
+                    {
+                        bool landscape = page.Item1.Engine.PageSetup.Landscape;
+                        var pageBounds = new Rectangle(0, 0, landscape ? 1100 : 850, landscape ? 850 : 1100);
+                        var pageArgs = new PrintPageEventArgs(null, pageBounds, pageBounds, null);
+                        Graphics g = driver.OnStartPage(document, pageArgs);
+                        List<Rectangle> sheetPages = Pages(page.Item1);
+                        DrawPage(g, page.Item1, sheetPages[page.Item2],
+                            new Rectangle(0, 0, (int)(pageBounds.Width * g.DpiX / 100), (int)(pageBounds.Height * g.DpiY / 100)), page.Item2 + 1, sheetPages.Count);
+                        driver.OnEndPage(document, pageArgs);
+                    }
+                }
+                finally
+                {
+                    driver.OnEndPrint(document, printArgs);
+                }
             }
         }
     }

@@ -32,7 +32,16 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
 
         public static bool IsPrinterInstalled(string printerName)
         {
-            return InstalledPrinters.Contains(printerName, StringComparer.OrdinalIgnoreCase);
+            return GetDriverPrintController(printerName) != null || InstalledPrinters.Contains(printerName, StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The print controller of a printer that a driver installed in this process (the application domain's data
+        /// "PrinterDriver:&lt;printer&gt;"; Mono here has no printer system to install it in); null for other printers.
+        /// </summary>
+        public static PrintController GetDriverPrintController(string printerName)
+        {
+            return string.IsNullOrEmpty(printerName) ? null : AppDomain.CurrentDomain.GetData("PrinterDriver:" + printerName) as PrintController;
         }
 
         /// <summary>Whether the printer is installed and its settings are valid.</summary>
@@ -44,6 +53,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                 reason = string.Format("The printer '{0}' is not installed.", printerName);
                 return false;
             }
+            if (GetDriverPrintController(printerName) != null)
+                return true;
             var settings = new PrinterSettings { PrinterName = printerName };
             if (!settings.IsValid)
             {

@@ -6,8 +6,6 @@ using System.Linq;
 
 using Mivotor.Chromeleon.CommonControls.Printing;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.DataPresentation.Frame;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previewing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ProgressNotifiers;
@@ -23,12 +21,12 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportC
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.PresentationWindow.Base;
 using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
 
 using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
+using SheetInfo = Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 {

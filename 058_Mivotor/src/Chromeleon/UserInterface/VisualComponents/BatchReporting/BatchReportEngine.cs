@@ -20,7 +20,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
     using Mivotor.Chromeleon.Common.UserManagement.Core;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.CombinedFormulaInterpreter;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
+    using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
 
     /// <summary>
     /// The base class for print and export report engines.

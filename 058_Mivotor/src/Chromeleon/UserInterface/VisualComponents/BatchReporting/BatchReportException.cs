@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReports;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 {

@@ -7,10 +7,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchRe
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.ReportDefinition;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Exporting.Export;
-using Mivotor.ReportFormula;
 using System;
 using System.Drawing.Printing;
 using System.Linq;

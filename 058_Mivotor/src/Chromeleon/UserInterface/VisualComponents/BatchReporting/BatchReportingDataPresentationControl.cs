@@ -2,15 +2,9 @@ using System;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Reporting;
 using Mivotor.Common.Controls;
-using Mivotor.LogicUtil;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Commands;
-using Mivotor.ReportFormula;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReports;
-using Mivotor.ElectronicReportLogic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Legacy;
 using Mivotor.Chromeleon.Common;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using CDIntfEx;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
-using Mivotor.LogicUtil;
 using log4net;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.Pdf.Parsing;

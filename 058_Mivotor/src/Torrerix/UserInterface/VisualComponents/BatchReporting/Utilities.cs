@@ -1,8 +1,8 @@
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.ReportFormula;
 using System;
@@ -16,7 +16,7 @@ using System.Text;
 using System.Security.Principal;
 using System.Security.AccessControl;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 {
     public delegate IEnumerable<string> SheetsToReportDelegate(IInjection injection);
 

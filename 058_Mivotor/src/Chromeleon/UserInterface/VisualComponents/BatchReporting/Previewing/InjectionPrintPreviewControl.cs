@@ -7,7 +7,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
     using System.Windows.Forms;
 
     using Mivotor.Common.LogicUtil.Commands;
-    using Mivotor.Common.LogicUtil.Runtime;
 
     /// <summary>
     /// The control containing (nearly) all the controls for print preview, 

@@ -1,6 +1,5 @@
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ProgressNotifiers
 {
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Cache;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Properties;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;

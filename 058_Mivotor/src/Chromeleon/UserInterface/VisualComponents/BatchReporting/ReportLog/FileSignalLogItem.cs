@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Exporting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Properties;
 using System.Text;
 

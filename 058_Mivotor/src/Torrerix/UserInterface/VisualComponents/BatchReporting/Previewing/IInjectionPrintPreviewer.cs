@@ -1,7 +1,7 @@
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 using System.Drawing.Printing;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Previewing
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previewing
 {
     /// <summary>
     /// Previewer that also moves between injections and prints with the given printer settings.

@@ -3,7 +3,7 @@ using Mivotor.Common.Controls;
 using System;
 using System.Windows.Forms;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Previewing
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previewing
 {
     /// <summary>
     /// Pages through a rendered workbook one sheet at a time. The Goto methods return false when

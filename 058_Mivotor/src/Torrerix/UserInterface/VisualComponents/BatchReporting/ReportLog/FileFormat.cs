@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.ReportLog
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog
 {
     /// <summary>
     /// Output formats of a report log entry; the numeric values are fixed explicitly.

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.ReportLog
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog
 {
     /// <summary>
     /// Severity of a report log entry, from most to least severe.

@@ -9,13 +9,11 @@ using System.Timers;
 using System.Xml;
 using System.Xml.Linq;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Exceptions;
 using Mivotor.Chromeleon.Common.PrintServer;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Print;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Chromeleon.SystemConfiguration.Client;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using log4net;
 
