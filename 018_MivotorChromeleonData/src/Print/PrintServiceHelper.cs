@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.ServiceModel;
+using Mivotor.Chromeleon.Common.PrintServer;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data.Print
@@ -32,6 +36,49 @@ namespace Mivotor.Chromeleon.Data.Print
         {
             var factory = new ChannelFactory<IPrintServiceServer>(BindingFactory.CreateBinding(address.ToString()), new EndpointAddress(address));
             return factory.CreateChannel();
+        }
+
+        /// <summary>The host of the print service on this computer, open at its address.</summary>
+        public static ServiceHost CreatePrintServiceHost(IPrintServiceServer server)
+        {
+            Uri address = CreateAddress(null);
+            var host = new ServiceHost(server);
+            host.AddServiceEndpoint(typeof(IPrintServiceServer), BindingFactory.CreateBinding(address.ToString()), address);
+            host.Open();
+            return host;
+        }
+
+        /// <summary>
+        /// The printer the print service of this computer offers under <paramref name="alias"/> (the alias itself
+        /// where the service offers none of that name).
+        /// </summary>
+        public static string GetRealPrinterNameFromAlias(this string alias)
+        {
+            IPrintServiceServer service = CreatePrintServiceChannel(CreateAddress(null));
+            try
+            {
+                Dictionary<string, PrinterInfo> printers = service.GetSharedPrinters();
+                PrinterInfo printer;
+                return printers != null && printers.TryGetValue(alias, out printer) ? printer.Name : alias;
+            }
+            finally
+            {
+                ((IClientChannel)service).Abort();
+            }
+        }
+
+        /// <summary>
+        /// Starts the report manager (the program beside this one that reports the injections of a sequence as
+        /// they end) for the sequence; where asked, waits until it ends.
+        /// </summary>
+        public static void CreateReportManager(Uri sequenceUri, bool waitForExit)
+        {
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Brimerel.Chromeleon.ReportManager.exe");
+            using (Process process = Process.Start(new ProcessStartInfo(program, "\"" + sequenceUri + "\"") { UseShellExecute = false }))
+            {
+                if (waitForExit)
+                    process.WaitForExit();
+            }
         }
     }
 }

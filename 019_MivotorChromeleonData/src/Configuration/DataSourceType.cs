@@ -25,6 +25,11 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		///</summary>
 		BackupFile,
 
+		///<summary>
+		/// The online data of an instrument (no data source of this build is of this kind).
+		///</summary>
+		Online,
+
 		// The names the data item code uses for the two kinds.
 		Chromeleon7 = Chromeleon7Database,
 		Chromeleon7DataVault = Chromeleon7Database,

@@ -323,7 +323,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     return null;
                 }
                 // User is only in preview, proceed without error message 
-                seqChanged.Reload(ItemReloadOptions.Refresh);
+                seqChanged.Reload(ItemReloadOptions.None);
             }
 
             bool disposeReport = false;
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     return null;
                 }
                 // User is only in preview, proceed without error message 
-                seqChanged.Reload(ItemReloadOptions.Refresh);
+                seqChanged.Reload(ItemReloadOptions.None);
             }
 
             bool disposeReport = false;
@@ -1084,7 +1084,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 // An electronic report is only considered for a sequence with at least one
                 // injection, and never in the CreateInjectionReport print mode. In every other
                 // case the method returns false with an empty reason.
-                if (injCollection.Sequence.Injections.Count > 0 && printSettings.PrintMode != ExecutionMode.CreateInjectionReport)
+                if (injCollection.Sequence.Injections.Count > 0 && printSettings.PrintMode != ExecutionMode.CurrentInjection)
                 {
                     // If only injection reports are printed, we should not create an electronic report
                     CreateElectronicReportProhibition prohibitionReason =
@@ -1093,15 +1093,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     {
                         switch (prohibitionReason)
                         {
-                            case CreateElectronicReportProhibition.MissingPrivilege:
+                            case CreateElectronicReportProhibition.CreateElectronicReportPrivilegeIsMissing:
                                 reason = Properties.Resources.CreateElectronicReportPrivilegeIsMissing; break;
-                            case CreateElectronicReportProhibition.SequenceChanged:
+                            case CreateElectronicReportProhibition.SequenceHasPendingChanges:
                                 reason = Properties.Resources.SequenceHasAdditionalChanges; break;
-                            case CreateElectronicReportProhibition.SequenceReadOnly:
+                            case CreateElectronicReportProhibition.SequenceIsReadOnly:
                                 reason = Properties.Resources.SequenceIsReadOnly; break;
-                            case CreateElectronicReportProhibition.SequenceSigned:
+                            case CreateElectronicReportProhibition.SequenceIsSigned:
                                 reason = Properties.Resources.SequenceIsSigned; break;
-                            case CreateElectronicReportProhibition.ProcessingConfigurationLegacy:
+                            case CreateElectronicReportProhibition.Chromeleon6LegacySequence:
                                 reason = Properties.Resources.SequenceIsLegacy; break;
                             // An unmapped prohibition still throws, but with an empty message.
                             default:
@@ -1145,7 +1145,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     AccessCheck.CheckPrivilege(seq, "CreateReportTemplate");
 
                     bool revertSequenceLock = false;
-                    if (seq.LockStatus.CurrentState == LockableItemStates.RecursivelyLocked)
+                    if (seq.LockStatus.CurrentState == LockableItemStates.LockedRecursive)
                         revertSequenceLock = true;
 
                     string newReportName = reportDef.Name;
@@ -1232,7 +1232,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     // sees a different reference and therefore disposes it after printing.
                     return ReportDefinitionFactory.CreateReportDefinition(newReportDef, null);
                 }
-                catch (Data.Common.NoDataRowException)
+                catch (Data.NoDataRowException)
                 {
                     // means: external report definition, but is really deleted in the mean time
                     throw new BatchReportException(String.Format(Properties.Resources.ErrorCopyingExternalReportTemplate_Deleted, Uri.UnescapeDataString(reportDef.Url.AbsoluteUri)));

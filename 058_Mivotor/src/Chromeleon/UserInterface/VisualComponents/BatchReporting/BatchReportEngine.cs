@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
     using Mivotor.Chromeleon.Common.UserManagement.Core;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
+    using static Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.CombinedFormulaInterpreter;
     using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
 
     /// <summary>
@@ -624,8 +624,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
             ContextHelper.CurrentSample = injection;
             // The context is reconciled only when both the print mode and the export mode are
             // active. Otherwise only the sample changes.
-            if (m_ReportDescription.PrintSettings.PrintMode != ExecutionMode.None
-            && m_ReportDescription.ExportSettings.ExportMode != ExecutionMode.None)
+            if (m_ReportDescription.PrintSettings.PrintMode != ExecutionMode.UnknownEnumValue
+            && m_ReportDescription.ExportSettings.ExportMode != ExecutionMode.UnknownEnumValue)
             {
                 if (ContextHelper.CurrentPeak == null)
                 {
@@ -721,7 +721,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 }
             }
 
-            report.Render(sheetsToRender, RenderOptions.NotifyUser | RenderOptions.NotifyMissingContext | RenderOptions.NotifyMissingData | RenderOptions.NotifyMissingChannel);
+            report.Render(sheetsToRender, RenderOptions.RenderAllSheetObjects);
         }
 
         /// <summary>
@@ -883,7 +883,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
             }
 
             // if the dataItem is locked (manually) release that lock
-            var wasLocked = dataItem.LockStatus.CurrentState == LockableItemStates.ManualLock;
+            var wasLocked = dataItem.LockStatus.CurrentState == LockableItemStates.Locked;
             var sequence = dataItem as ISequence;
 
             // Locking is similar to audit trail and one cannot be written without the other.
@@ -905,7 +905,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 // settings that we temporarily don't have during a trusted subsystem call.
                 using (var scope = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.RequiresNew, TimeSpan.MaxValue))
                 {
-                    dataItem.AddAuditTrailEntry((reportMode == ReportMode.Print) ? ItemOperation.Print : ItemOperation.Export, entryDescription);
+                    dataItem.AddAuditTrailEntry((reportMode == ReportMode.Print) ? ItemOperation.Printed : ItemOperation.Exported, entryDescription);
                     scope.Complete();
                 }
             }

@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
         /// footer against the length limit, and then writes all six sections back even when a limit
         /// is exceeded.
         /// </summary>
-        internal static void InterpretTorrerixFormulaOfHeaderFooter(ISheet sheet, IReportObject reportContext,
+        internal static void InterpretChromeleonFormulaOfHeaderFooter(ISheet sheet, IReportObject reportContext,
             CombinedFormulaInterpreter.InterpretationOptions options, out string errorMessage)
         {
             IPageSetup pageSetup = sheet.PageSetup;

@@ -268,7 +268,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                         // The print engine counts pages of the current sheet only, so each sheet
                         // must be made current before it is counted.
                         Renderer.CurrentSheetIndex = sheet.SheetIndex;
-                        SheetInfo sheetInfo = injReport.GetSheetInfo(sheet.Name);
+                        Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo sheetInfo = injReport.GetSheetInfo(sheet.Name);
                         // The offset is assigned before the count, so it marks the sheet's first
                         // page, zero-based. A failing sheet keeps an offset but adds no pages.
                         sheetInfo.PageOffset = cleanRelativePageId;
@@ -557,7 +557,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                     var sheetInfo = injReport.GetSheetInfo(sheet.Name);
                     if (sheetInfo != null)
                     {
-                        Utilities.InterpretPagesOfHeaderFooter(sheet, sheetInfo.PageOffset, m_ElectronicReportDefinition.NumberOfPages);
+                        BatchReporting.Utilities.InterpretPagesOfHeaderFooter(sheet, sheetInfo.PageOffset, m_ElectronicReportDefinition.NumberOfPages);
                     }
 
                 }
@@ -673,7 +673,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             // forward walk would have to look one sheet ahead to find the upper bound.
             foreach (ReversedSheetInfoCollection set in ReversedInjectionInfoCollection)
             {
-                foreach (SheetInfo sheetInfo in set.SheetInfos)
+                foreach (Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo sheetInfo in set.SheetInfos)
                 {
                     // Both lists are reversed, so the first sheet whose zero-based offset is at or
                     // below the target is the one holding the page. Example: sheets at offsets 0,
@@ -706,7 +706,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
 
             foreach (IElectronicInjectionReportDefinition injectionReport in m_ElectronicReportDefinition.InjectionReports)
             {
-                foreach (SheetInfo sheetInfo in injectionReport.SheetInfoCollection)
+                foreach (Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo sheetInfo in injectionReport.SheetInfoCollection)
                 {
                     // The injection comparison sits inside the sheet loop, so every sheet of every
                     // report is scanned until the current pair matches.
@@ -827,7 +827,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             }
 
             // act on status
-            if (MayExecuteResult.Enabled == m_ContextHelper.MayExecute(command))
+            if (MayExecuteResult.OK == m_ContextHelper.MayExecute(command))
             {
                 m_ContextHelper.Execute(command);
             }
@@ -899,7 +899,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             // All commands disabled if preview electronic report is not available
             if (m_ElectronicReportDefinition == null)
             {
-                return MayExecuteResult.Disabled;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (command.CommandId.Equals("GotoNextPage"))
@@ -908,33 +908,33 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                 // exists.
                 if (HasNextPage || HasNextInjection)
                 {
-                    return MayExecuteResult.Enabled;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
             else if (command.CommandId.Equals("GotoPreviousPage"))
             {
                 if (HasPreviousPage || HasPreviousInjection)
                 {
-                    return MayExecuteResult.Enabled;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
             else if (command.CommandId.Equals("Print"))
             {
                 if (m_ElectronicReportDefinition != null)
                 {
-                    return MayExecuteResult.Enabled;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
             else if (command.CommandId.Equals("GotoNextInjection"))
@@ -944,20 +944,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                 {
                     if (m_ContextHelper.QueryStatusBoolean("HasNextSample"))
                     {
-                        return MayExecuteResult.Enabled;
+                        return MayExecuteResult.OK;
                     }
                     else
                     {
-                        return MayExecuteResult.Disabled;
+                        return MayExecuteResult.ShowDisabled;
                     }
                 }
                 else if (HasNextInjection)
                 {
-                    return MayExecuteResult.Enabled;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
             else if (command.CommandId.Equals("GotoPreviousInjection"))
@@ -966,25 +966,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                 {
                     if (m_ContextHelper.QueryStatusBoolean("HasPreviousSample"))
                     {
-                        return MayExecuteResult.Enabled;
+                        return MayExecuteResult.OK;
                     }
                     else
                     {
-                        return MayExecuteResult.Disabled;
+                        return MayExecuteResult.ShowDisabled;
                     }
                 }
                 else if (HasPreviousInjection)
                 {
-                    return MayExecuteResult.Enabled;
+                    return MayExecuteResult.OK;
                 }
                 else
                 {
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
             else if (command.CommandId.Equals("GotoSheet"))
             {
-                return MayExecuteResult.Enabled;
+                return MayExecuteResult.OK;
             }
             return base.MayExecute(command);
         }
@@ -1018,10 +1018,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
         private class ReversedSheetInfoCollection
         {
             public IElectronicInjectionReportDefinition InjectionReport { get; private set; }
-            public IEnumerable<SheetInfo> SheetInfos { get; private set; }
+            public IEnumerable<Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo> SheetInfos { get; private set; }
 
             public ReversedSheetInfoCollection(IElectronicInjectionReportDefinition injReport, 
-                IEnumerable<SheetInfo> reversedSheetInfos)
+                IEnumerable<Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.SheetInfo> reversedSheetInfos)
             {
                 InjectionReport = injReport;
                 SheetInfos = reversedSheetInfos;

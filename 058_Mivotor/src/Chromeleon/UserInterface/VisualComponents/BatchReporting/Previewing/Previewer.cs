@@ -383,31 +383,31 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             {
                 // Printing is allowed only when the current sheet has pages.
                 if (PagesOfSheet > 0)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("GotoPage"))
             {
                 ChangeCommand<int> gotoPageCmd = command as ChangeCommand<int>;
                 if (gotoPageCmd.Value > 0 && gotoPageCmd.Value <= PagesOfSheet)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("GotoNextPage"))
             {
                 if (HasNextPage)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("GotoPreviousPage"))
             {
                 if (HasPreviousPage)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("GotoSheet"))
             {
@@ -416,37 +416,37 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                 {
                     // Sheet names are compared exactly with ==, so case must match.
                     if (sheet.Name == gotoSheetCmd.Value)
-                        return MayExecuteResult.CanExecute;
+                        return MayExecuteResult.OK;
                 }
 
-                return MayExecuteResult.Disabled;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("ChangeZoomFactor"))
             {
                 var changeZoomFactorCmd = command as ChangeCommand<double>;
                 if (changeZoomFactorCmd.Value >= MinZoomFactor &&
                     changeZoomFactorCmd.Value <= MaxZoomFactor)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("ZoomIn"))
             {
                 if (m_ZoomFactor < MaxZoomFactor && PagesOfSheet > 0)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("ZoomOut"))
             {
                 if (m_ZoomFactor > MinZoomFactor && PagesOfSheet > 0)
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 else
-                    return MayExecuteResult.Disabled;
+                    return MayExecuteResult.ShowDisabled;
             }
 
-            // Unknown command ids report NotHandled rather than Disabled.
-            return MayExecuteResult.NotHandled;
+            // Unknown command ids report Hide rather than ShowDisabled.
+            return MayExecuteResult.Hide;
         }
 
         public virtual object QueryStatus(string statusId, object parameter)

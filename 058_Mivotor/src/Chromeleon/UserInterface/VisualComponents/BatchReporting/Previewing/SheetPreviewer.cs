@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             // Sheet changes go through the command path so they are undoable and mirrored to the
             // source report definition.
             IChangeCommand changeCommand = CreateChangeSheetCommand(m_SheetReporter.ReportDefinition.CurrentSheet.Name, name);
-            if (this.MayExecute(changeCommand) == MayExecuteResult.CanExecute)
+            if (this.MayExecute(changeCommand) == MayExecuteResult.OK)
             {
                 this.Execute(changeCommand);
             }
@@ -449,7 +449,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             {
                 // One undo scope on the source report definition covers both executions, so a
                 // single undo reverts the change.
-                using (UndoRedoCommandScope scope = new UndoRedoCommandScope(m_ReportDefinitionSource.Environment.UndoRedo, command.Name, command.InverseCommand.Name))
+                using (UndoRedoCommandScope scope = new UndoRedoCommandScope(m_ReportDefinitionSource.Environment.UndoRedo, command.Description, command.UndoDescription))
                 {
                     this.m_HandleReportDefinitionStatusChangedEvent = false;
                     try
@@ -512,7 +512,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
         public override MayExecuteResult MayExecute(IChangeCommand command)
         {
             // Without a report definition every command is allowed, but Execute then does nothing.
-            if (this.ReportDefinition == null) return MayExecuteResult.CanExecute;
+            if (this.ReportDefinition == null) return MayExecuteResult.OK;
 
             if ((command.CommandId.StartsWith("PageLayout", StringComparison.Ordinal)) ||
                 (command.CommandId.StartsWith("AutorepeatArea", StringComparison.Ordinal)) ||
@@ -524,7 +524,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             }
             else if (command.CommandId.Equals("ReportDefinitionChangeCurrentSheet"))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
 
             return base.MayExecute(command);
@@ -557,7 +557,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
             else if (statusId.Equals("ChannelNavigationAvailable"))
             {
                 // Channel navigation is offered only when pages do not already repeat per channel.
-                if (m_ReportDefinitionSource.CurrentSheet.AutoRepeatAreaDescription.AutoRepeatType != AutoRepeatType.Channels && 
+                if (m_ReportDefinitionSource.CurrentSheet.AutoRepeatAreaDescription.AutoRepeatType != AutoRepeatType.RepeatChannels && 
                     !m_ReportDefinitionSource.CurrentSheet.AutoRepeatAreaDescription.CombineWithChannelRepeating) 
                 {
                     return true;

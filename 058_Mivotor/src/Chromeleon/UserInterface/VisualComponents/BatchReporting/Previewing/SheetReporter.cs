@@ -4,7 +4,7 @@ using Mivotor.Common.Controls;
 
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
+using static Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities.CombinedFormulaInterpreter;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
 
 
@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
       using (new GeneralReportInfoScope()) {
         // Only the selected sheets are rendered, together with background pictures, before the
         // per-sheet header and footer infos are built.
-        ReportDefinition.CurrentSheet.Render(RenderOptions.RenderSelectedSheetsOnly | RenderOptions.RenderBackgroundPictures);
+        ReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
       }
 
       InitializeSheetInfoCollection(ReportDefinition);

@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
 
                     s_Log.DebugFormat("Printing to {0}", printerSettings.PrinterName);
 
-                    var definition = Utilities.CreateElectronicReportDefinition(report);
+                    var definition = Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition.Utilities.CreateElectronicReportDefinition(report);
 
                     // Print the e-report
                     BatchPrintEngine printEngine = new BatchPrintEngine();

@@ -267,6 +267,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Prope
             }
         }
         
+        internal static string ExportFormatSLD {
+            get {
+                return ResourceManager.GetString("ExportFormatSLD", resourceCulture);
+            }
+        }
+        
+        internal static string ExportFormatADF {
+            get {
+                return ResourceManager.GetString("ExportFormatADF", resourceCulture);
+            }
+        }
+        
         internal static string ExportFormatExcel {
             get {
                 return ResourceManager.GetString("ExportFormatExcel", resourceCulture);

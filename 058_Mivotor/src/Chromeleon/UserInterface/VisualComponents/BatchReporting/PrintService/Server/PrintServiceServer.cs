@@ -248,14 +248,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
             {
                 // The registered flag goes into each data node; false announces that the service
                 // or alias is going away.
-                XElement dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, m_DiscoveryAccess.Source.DefaultOrgUnit);
+                XElement dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, null, m_DiscoveryAccess.Source.DefaultOrgUnit, false);
 
                 var printServerInfo = new ServiceInfo(Dns.GetHostName(), PrintServiceHelper.CreateAddress(null, null).ToString(), dataNode)
                 {
-                    CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.Version2,
+                    CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.V2,
                 };
 
-                var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.PrintService, new[] { printServerInfo });
+                var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.PrintServer, new[] { printServerInfo });
 
                 m_DiscoveryAccess.PublishAsync(connection, null);
             }
@@ -271,16 +271,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
                 // through stops the remaining aliases but is only logged.
                 foreach (var printerInfo in m_Printers)
                 {
-                    var dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, m_DiscoveryAccess.Source.DefaultOrgUnit);
+                    var dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, null, m_DiscoveryAccess.Source.DefaultOrgUnit, false);
 
                     dataNode.Add(PrinterInfo.ToXml(printerInfo));
 
                     var serverInfo = new ServiceInfo(printerInfo.Value.Alias, PrintServiceHelper.CreateAddress(null, printerInfo.Key).ToString(), dataNode)
                     {
-                        CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.Version2,
+                        CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.V2,
                     };
 
-                    var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.PrinterAlias, new[] { serverInfo });
+                    var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.Printer, new[] { serverInfo });
 
                     m_DiscoveryAccess.PublishAsync(connection, null);
                 }
