@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ProgressNotifiers;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Common.Controls;
+using Mivotor.Common.Controls.ProgressControls;
+using Mivotor.Common.Controls.SpreadsheetControl;
+
+using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
+{
+    /// <summary>
+    /// Exports the reports of a report template for the injections of a sequence, as the template's export
+    /// settings ask: each injection's report as a PDF file, printed on the PDF converter. The log
+    /// (<see cref="Log"/>) tells what was written and what failed.
+    /// </summary>
+    public sealed class BatchExportEngine : BatchReportEngine
+    {
+        private IExportSettings m_ExportSettings;
+
+        public BatchExportEngine()
+            : base(new BatchExportProgressNotifier(null))
+        {
+        }
+
+        public BatchExportEngine(IExportFileProgressDialog progressDialog)
+            : base(new BatchExportProgressNotifier(progressDialog))
+        {
+        }
+
+        private BatchExportProgressNotifier ExportProgressNotifier
+        {
+            get { return (BatchExportProgressNotifier)ProgressNotifier; }
+        }
+
+        /// <summary>What the export wrote and what failed.</summary>
+        public ExportLog Log
+        {
+            get { return ReportLog as ExportLog; }
+        }
+
+        /// <summary>Exports the reports of the sequences, each with its report template and export settings.</summary>
+        public void Export(BatchReportExportSequenceCollection sequenceCollection)
+        {
+            var toExport = sequenceCollection.Cast<BatchReportExportInjectionCollection>()
+                .Where(element => element.ReportDefinition != null && element.ReportExportSettings != null).ToList();
+            if (toExport.Count == 0)
+            {
+                ProgressNotifier.NotifyError(Properties.Resources.NoSequencesToExport);
+                return;
+            }
+            foreach (BatchReportExportInjectionCollection element in toExport)
+            {
+                Export(element.ReportDefinition, element, element.ChannelName, element.ReportExportSettings, BatchMode.Legacy, null);
+                if (ProgressNotifier.HasUserCancelled)
+                    break;
+            }
+        }
+
+        /// <summary>Exports the reports of the template for the injections; the channel is the environment's.</summary>
+        public void Export(IReportDefinition reportDescription, BatchReportInjectionCollection injectionsToExport,
+            IExportSettings exportSettings, BatchMode batchMode, IDataPresentationEnvironment env)
+        {
+            Export(reportDescription, injectionsToExport, env.Context.ChannelContextData.ChannelName, exportSettings, batchMode, env);
+        }
+
+        /// <summary>Exports the reports of the template for the injections and the channel.</summary>
+        public void Export(IReportDefinition reportDescription, BatchReportInjectionCollection injectionsToExport,
+            string channelToReport, IExportSettings exportSettings, BatchMode batchMode)
+        {
+            Export(reportDescription, injectionsToExport, channelToReport, exportSettings, batchMode, null);
+        }
+
+        private void Export(IReportDefinition reportDescription, BatchReportInjectionCollection injectionsToExport,
+            string channelToReport, IExportSettings exportSettings, BatchMode batchMode, IDataPresentationEnvironment env)
+        {
+            if (injectionsToExport.Count == 0)
+            {
+                ProgressNotifier.NotifyError(Properties.Resources.NoInjectionsToExport);
+                return;
+            }
+
+            using (new FormulaOneSideBySideActivationContextScope())
+            {
+                bool isConfiguredRenderer = reportDescription.Renderer != null;
+                string progressLabel = CreateProgressDialogLabel(injectionsToExport);
+                ProgressNotifier.InitializeProgress(Properties.Resources.ProgressTitleExportingInjections, progressLabel, injectionsToExport.Count * 2);
+                m_ExportSettings = exportSettings;
+                try
+                {
+                    CheckPrintExportUnsavedDataPrivilege(reportDescription, injectionsToExport);
+                    Initialize(reportDescription, injectionsToExport, channelToReport, exportSettings, batchMode, env);
+                    using (new GeneralReportInfoScope())
+                    {
+                        BatchReportInfo batchReportInfo = PrepareReporting();
+                        if (batchReportInfo != null && exportSettings.ExportResultsToPDF)
+                            ExportToPdf(batchReportInfo, exportSettings.PDFResultParameters);
+                    }
+                    if (!ProgressNotifier.HasUserCancelled)
+                    {
+                        AddAuditTrailEntry(injectionsToExport, channelToReport, ReportDescription, ReportMode.Export, batchMode, string.Empty);
+                        ExportProgressNotifier.NotifyExportingFinished(progressLabel);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ProgressNotifier.NotifyError(ex.Message);
+                }
+                finally
+                {
+                    if (ProgressNotifier.HasUserCancelled)
+                        ProgressNotifier.NotifyUserCancelled();
+                    if (isConfiguredRenderer)
+                    {
+                        ClearRenderer();
+                    }
+                    else
+                    {
+                        reportDescription.Renderer = null;
+                        DisposeRenderer();
+                    }
+                }
+            }
+        }
+
+        /// <summary>Prints each injection's report on the PDF converter, into the file its file name formula gives.</summary>
+        private void ExportToPdf(BatchReportInfo batchReportInfo, IPDFResultExportParameters parameters)
+        {
+            var converter = new PdfConverter();
+            foreach (BatchReportInjectionInfo injectionInfo in batchReportInfo.InjectionInfos.Values)
+            {
+                if (ProgressNotifier.HasUserCancelled)
+                    return;
+                ContextHelper.CurrentSample = injectionInfo.Injection;
+                string fileName = parameters.InterpretFileName();
+                if (!string.Equals(Path.GetExtension(fileName), ".pdf", StringComparison.OrdinalIgnoreCase))
+                    fileName += ".pdf";
+                try
+                {
+                    ExportProgressNotifier.NotifyExportingInjection(injectionInfo, fileName, FileFormat.Pdf, ProgressNotifier.CurrentProgressValue + 1);
+                    Renderer.ReadFromBlob(Utilities.DecompressBlob(injectionInfo.SpreadsheetBlob));
+                    Utilities.SetWatermarkForPrinting(Renderer);
+                    converter.FileName = fileName;
+                    converter.ActivatePdfConverter(parameters.FontEmbedding, parameters.UseCompression, injectionInfo.InjectionName);
+                    try
+                    {
+                        Renderer.PrintEngine.PrinterName = PdfConverter.PdfConverterName;
+                        Renderer.PrintEngine.StartPrintJob();
+                        foreach (BatchReportSheetInfo sheetInfo in injectionInfo.SheetInfos.Values)
+                        {
+                            ISheet sheet = Renderer.GetSheet(sheetInfo.SheetIndex);
+                            Renderer.CurrentSheetIndex = sheet.SheetIndex;
+                            sheet.PageSetup.PrintArea = sheetInfo.PrintArea;
+                            sheet.PageSetup.PrintTitles = sheetInfo.PrintTitles;
+                            Renderer.PrintEngine.PrintSelectedSheets();
+                        }
+                        Renderer.PrintEngine.EndPrintJob();
+                    }
+                    finally
+                    {
+                        converter.DeactivatePdfConverter();
+                    }
+                    converter.WriteBookmarks(injectionInfo);
+                    ExportProgressNotifier.NotifyExportedInjection(injectionInfo, fileName, FileFormat.Pdf);
+                }
+                catch (Exception ex)
+                {
+                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message);
+                }
+            }
+        }
+
+        protected override IEnumerable<ISheetDescription> GetSheetsToReport(IInjection injection)
+        {
+            return m_ExportSettings.PDFResultParameters.GetSheetsToExport(injection);
+        }
+    }
+}
