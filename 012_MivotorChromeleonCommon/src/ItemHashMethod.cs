@@ -63,6 +63,12 @@ namespace Mivotor.Chromeleon.Common
         /// </summary>
         UnknownEnumValue = 999, // A value that should never be serialized by Chromeleon.  Used to verify that proto-buf objects are being made with the correct concrete types.
 
+        /// <summary>
+        /// Not a method of a stored hash: the hash that compares the audit trail entries of all versions of an item
+        /// with each other to find duplicate versions (the object audit trail's entries hash only for it).
+        /// </summary>
+        CheckDuplicateVersionsInAll = 1000,
+
         // The hash methods since which the processing method objects hash their data as they do: 7.2 data, reference copies, objects that hash themselves in full, visible recalculation steps.
         V7_2 = Method_7_2_0_2884,
         ReferenceCopy = Method_7_2_3,

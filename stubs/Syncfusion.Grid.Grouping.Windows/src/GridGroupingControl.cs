@@ -353,6 +353,29 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellCloseDropDownHandler, new GridTableControlPopupClosedEventArgs(this, e));
         }
 
+        protected override void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
+        {
+            base.OnPrepareViewStyleInfo(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlPrepareViewStyleInfoHandler, new GridTableControlPrepareViewStyleInfoEventArgs(this, e));
+        }
+
+        protected override void OnCheckBoxClick(GridCellClickEventArgs e)
+        {
+            base.OnCheckBoxClick(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCheckBoxClickHandler, new GridTableControlCellClickEventArgs(this, e));
+        }
+
+        /// <summary>The element shown at a point of the control (null where there is none).</summary>
+        public Element PointToNestedDisplayElement(Point point)
+        {
+            int row, col;
+            if (!PointToRowCol(point, out row, out col) || row < 0 || row >= Table.DisplayElements.Count)
+            {
+                return null;
+            }
+            return Table.DisplayElements[row];
+        }
+
         protected override void OnPushButtonClick(GridCellPushButtonClickEventArgs e)
         {
             base.OnPushButtonClick(e);
@@ -495,6 +518,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
 
+        /// <summary>Raised for each cell of the table control before it is drawn, with its style.</summary>
+        public event GridTableControlPrepareViewStyleInfoEventHandler TableControlPrepareViewStyleInfo;
+
+        /// <summary>Raised when a check box cell was clicked (its value toggled).</summary>
+        public event GridTableControlCellClickEventHandler TableControlCheckBoxClick;
+
+        /// <summary>Raised when the source list changed (before the table reads it again).</summary>
+        public event TableListChangedEventHandler SourceListListChanged
+        {
+            add { m_Table.SourceListListChanged += value; }
+            remove { m_Table.SourceListListChanged -= value; }
+        }
+
         public event GridTableControlEventHandler TableControlCurrentCellActivated;
 
         internal Delegate TableControlCurrentCellActivatedHandler => TableControlCurrentCellActivated;
@@ -516,6 +552,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         internal Delegate TableControlCurrentCellShowingDropDownHandler => TableControlCurrentCellShowingDropDown;
         internal Delegate TableControlCurrentCellCloseDropDownHandler => TableControlCurrentCellCloseDropDown;
         internal Delegate TableControlPushButtonClickHandler => TableControlPushButtonClick;
+        internal Delegate TableControlPrepareViewStyleInfoHandler => TableControlPrepareViewStyleInfo;
+        internal Delegate TableControlCheckBoxClickHandler => TableControlCheckBoxClick;
 
         /// <summary>The list whose items are the records.</summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -45,6 +45,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         internal GridTableModel TableModel { get; set; }
 
+        /// <summary>The current cell of the control that shows the table (null where none does).</summary>
+        public GridCurrentCell CurrentCell
+        {
+            get { return TableModel == null ? null : TableModel.Views.Select(view => view.CurrentCell).FirstOrDefault(); }
+        }
+
         protected override Record CreateRecord(object item)
         {
             return new GridRecordRow(this, item);
@@ -152,6 +158,72 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return record;
         }
 
+        private List<GridTable> m_RelatedTables;
+
+        /// <summary>
+        /// The tables of the relations: a table each list property of the records' type (but
+        /// strings) has, whose descriptor is shared by the records' nested tables of that relation.
+        /// </summary>
+        public override IList RelatedTables
+        {
+            get
+            {
+                if (m_RelatedTables == null)
+                {
+                    m_RelatedTables = new List<GridTable>();
+                    foreach (PropertyDescriptor relation in TableDescriptor.Relations())
+                    {
+                        var descriptor = new GridTableDescriptor { Name = relation.Name, ItemType = ElementType(relation.PropertyType) };
+                        m_RelatedTables.Add(new GridTable(descriptor) { RelationName = relation.Name });
+                    }
+                }
+                return m_RelatedTables;
+            }
+        }
+
+        /// <summary>The relation (list property of the parent's records) the table shows.</summary>
+        internal string RelationName { get; private set; }
+
+        internal override List<NestedTable> CreateNestedTables(Record record)
+        {
+            var nested = new List<NestedTable>();
+            object data = record.GetData();
+            foreach (GridTable related in RelatedTables)
+            {
+                PropertyDescriptor property = data == null ? null : TypeDescriptor.GetProperties(data).Find(related.RelationName, false);
+                var child = new GridTable(related.TableDescriptor) { RelationName = related.RelationName, TableModel = TableModel };
+                child.SourceList = property == null ? null : AsList(property.GetValue(data));
+                nested.Add(new GridNestedTable(record, child));
+            }
+            return nested;
+        }
+
+        private static IList AsList(object value)
+        {
+            var list = value as IList;
+            if (list == null && value is IEnumerable)
+            {
+                list = ((IEnumerable)value).Cast<object>().ToList();
+            }
+            return list;
+        }
+
+        internal static Type ElementType(Type listType)
+        {
+            if (listType.IsArray)
+            {
+                return listType.GetElementType();
+            }
+            foreach (Type face in new[] { listType }.Concat(listType.GetInterfaces()))
+            {
+                if (face.IsGenericType && (face.GetGenericTypeDefinition() == typeof(IList<>) || face.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
+                {
+                    return face.GetGenericArguments()[0];
+                }
+            }
+            return typeof(object);
+        }
+
         internal static Type ItemType(IList list)
         {
             if (list == null)
@@ -167,6 +239,20 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 }
             }
             return list.Count > 0 && list[0] != null ? list[0].GetType() : null;
+        }
+    }
+
+    /// <summary>The nested table of a record of a grid table: the grid table of one of the record's related lists.</summary>
+    public class GridNestedTable : NestedTable
+    {
+        internal GridNestedTable(Record parentRecord, GridTable childTable)
+            : base(parentRecord, childTable)
+        {
+        }
+
+        public new GridTable ChildTable
+        {
+            get { return (GridTable)base.ChildTable; }
         }
     }
 

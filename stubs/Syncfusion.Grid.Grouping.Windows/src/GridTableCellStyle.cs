@@ -291,6 +291,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public delegate void GridTableControlCurrentCellShowingDropDownEventHandler(object sender, GridTableControlCurrentCellShowingDropDownEventArgs e);
 
+    public class GridTableControlPrepareViewStyleInfoEventArgs : GridTableControlEventArgs<GridPrepareViewStyleInfoEventArgs>
+    {
+        public GridTableControlPrepareViewStyleInfoEventArgs(GridTableControl tableControl, GridPrepareViewStyleInfoEventArgs inner)
+            : base(tableControl, inner)
+        {
+        }
+    }
+
+    public delegate void GridTableControlPrepareViewStyleInfoEventHandler(object sender, GridTableControlPrepareViewStyleInfoEventArgs e);
+
     public class GridTableControlPopupClosedEventArgs : GridTableControlEventArgs<PopupClosedEventArgs>
     {
         public GridTableControlPopupClosedEventArgs(GridTableControl tableControl, PopupClosedEventArgs inner)

@@ -115,7 +115,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>The field the column shows.</summary>
         public FieldDescriptor FieldDescriptor
         {
-            get { return TableDescriptor == null ? null : TableDescriptor.FindField(MappingName) ?? new FieldDescriptor(Name, MappingName); }
+            get
+            {
+                return TableDescriptor == null ? null : TableDescriptor.FindField(MappingName)
+                    ?? new FieldDescriptor(Name, MappingName) { FieldPropertyType = TableDescriptor.PropertyTypeOf(MappingName) };
+            }
         }
 
         public GridColumnDescriptor Clone()
@@ -445,6 +449,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         InvertSelectionColor,
         Focused,
         AlwaysBlueSelectionColor,
+        OnlyCurrentField,
+        FullRowSelect,
+        FullRowSelectWithText,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions
@@ -453,6 +460,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         WhiteCurrentCell,
         HideCurrentCell,
         MoveCurrentCellWithMouse,
+        ShowCurrentCellBackground,
+        HighlightColorForEntireRow,
     }
 
     public class GridTableOptionsStore
@@ -644,6 +653,32 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return new SortColumnDescriptorCollection();
         }
 
+        /// <summary>The properties of the records' type that are lists (but strings): the relations of the table.</summary>
+        internal IEnumerable<PropertyDescriptor> Relations()
+        {
+            if (ForceEmptyRelations || ItemType == null)
+            {
+                return Enumerable.Empty<PropertyDescriptor>();
+            }
+            return TypeDescriptor.GetProperties(ItemType).Cast<PropertyDescriptor>().Where(IsRelation).ToList();
+        }
+
+        private static bool IsRelation(PropertyDescriptor property)
+        {
+            return property.PropertyType != typeof(string) && property.PropertyType != typeof(byte[])
+                && typeof(IEnumerable).IsAssignableFrom(property.PropertyType);
+        }
+
+        /// <summary>The type of a property of the records (null where it is not known).</summary>
+        internal Type PropertyTypeOf(string name)
+        {
+            object first = FirstItem == null ? null : FirstItem();
+            PropertyDescriptorCollection properties = first != null ? TypeDescriptor.GetProperties(first)
+                : ItemType != null ? TypeDescriptor.GetProperties(ItemType) : null;
+            PropertyDescriptor property = properties == null || string.IsNullOrEmpty(name) ? null : properties.Find(name, false);
+            return property == null ? null : property.PropertyType;
+        }
+
         public SortColumnDescriptorCollection CreateSortColumnDescriptorCollection(params SortColumnDescriptor[] columns)
         {
             var collection = new SortColumnDescriptorCollection();
@@ -668,7 +703,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     : ItemType != null ? TypeDescriptor.GetProperties(ItemType) : null;
                 if (properties != null)
                 {
-                    names.AddRange(properties.Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p => p.Name));
+                    names.AddRange(properties.Cast<PropertyDescriptor>().Where(p => p.IsBrowsable && !IsRelation(p)).Select(p => p.Name));
                 }
             }
             return names.Select(n => new GridColumnDescriptor(n) { TableDescriptor = this }).ToList();

@@ -45,6 +45,12 @@ namespace Syncfusion.Grouping
 
         public Type FieldPropertyType { get; set; }
 
+        /// <summary>The type of the field's values (object where it is not known).</summary>
+        public Type GetPropertyType()
+        {
+            return FieldPropertyType ?? typeof(object);
+        }
+
         /// <summary>Values of an unbound field come from the QueryValue event and go to SaveValue.</summary>
         public bool IsUnbound { get; internal set; }
 
@@ -589,6 +595,12 @@ namespace Syncfusion.Grouping
         public int OldIndex
         {
             get { return Inner.OldIndex; }
+        }
+
+        /// <summary>The property that changed (for a change of an item's property).</summary>
+        public PropertyDescriptor PropertyDescriptor
+        {
+            get { return Inner.PropertyDescriptor; }
         }
     }
 

@@ -4,6 +4,8 @@
 // collapse. The table lists what is shown, row by row, in DisplayElements (headers, captions, records),
 // keeps the selected records and the current record, and reads and writes the records' field values
 // (bound fields through the data's properties, unbound fields through the QueryValue and SaveValue events).
+// A record whose data has lists (relations) has a nested table over each, which expands and collapses with
+// the record; the nested tables are kept as tables of their own and are not listed in DisplayElements.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,11 +85,72 @@ namespace Syncfusion.Grouping
         }
     }
 
+    /// <summary>A table of a record's related list (a relation of the parent table).</summary>
+    public class NestedTable : Element
+    {
+        private readonly Record m_ParentRecord;
+
+        internal NestedTable(Record parentRecord, Table childTable)
+            : base(parentRecord.ParentTable, parentRecord.ParentGroup, DisplayElementKind.Other)
+        {
+            m_ParentRecord = parentRecord;
+            ChildTable = childTable;
+        }
+
+        public override Record ParentRecord
+        {
+            get { return m_ParentRecord; }
+        }
+
+        public Table ChildTable { get; private set; }
+    }
+
     /// <summary>An item of the table's source list.</summary>
     public class Record : Element
     {
         private readonly object m_Data;
         private bool m_Editing;
+        private bool m_Expanded;
+        private List<NestedTable> m_NestedTables;
+
+        /// <summary>Whether the record's nested tables are shown.</summary>
+        public bool IsExpanded
+        {
+            get { return m_Expanded; }
+        }
+
+        /// <summary>Expands or collapses the record (with <paramref name="recursive"/> the records of its nested tables too).</summary>
+        public void SetExpanded(bool expanded, bool recursive, bool notify)
+        {
+            m_Expanded = expanded && NestedTables.Count > 0;
+            if (recursive)
+            {
+                foreach (NestedTable nested in NestedTables)
+                {
+                    foreach (Record child in nested.ChildTable.Records)
+                    {
+                        child.SetExpanded(expanded, true, notify);
+                    }
+                }
+            }
+            if (notify)
+            {
+                ParentTable.Refresh();
+            }
+        }
+
+        /// <summary>The tables of the record's related lists, one a relation of its table.</summary>
+        public IList<NestedTable> NestedTables
+        {
+            get
+            {
+                if (m_NestedTables == null)
+                {
+                    m_NestedTables = ParentTable.CreateNestedTables(this);
+                }
+                return m_NestedTables;
+            }
+        }
 
         internal Record(Table table, object data)
             : this(table, data, DisplayElementKind.Record)
@@ -618,6 +681,8 @@ namespace Syncfusion.Grouping
 
         public event GroupEventHandler GroupCollapsed;
 
+        public event TableListChangedEventHandler SourceListListChanged;
+
         public event TableListChangedEventHandler SourceListListChangedCompleted;
 
         public event EventHandler CurrentRecordChanged;
@@ -998,6 +1063,54 @@ namespace Syncfusion.Grouping
             (expanded ? GroupExpanded : GroupCollapsed)?.Invoke(this, new GroupEventArgs(group));
         }
 
+        /// <summary>The tables of the relations of the records (a table each; their descriptors describe the nested tables).</summary>
+        public virtual IList RelatedTables
+        {
+            get { return new List<Table>(); }
+        }
+
+        internal virtual List<NestedTable> CreateNestedTables(Record record)
+        {
+            return new List<NestedTable>();
+        }
+
+        /// <summary>The current element: the current record.</summary>
+        public Element CurrentElement
+        {
+            get { return CurrentRecord; }
+        }
+
+        public void ExpandAllGroups()
+        {
+            SetAllGroupsExpanded(TopLevelGroup, true);
+            UpdateDisplayElements();
+        }
+
+        public void CollapseAllGroups()
+        {
+            SetAllGroupsExpanded(TopLevelGroup, false);
+            UpdateDisplayElements();
+        }
+
+        private static void SetAllGroupsExpanded(Group group, bool expanded)
+        {
+            foreach (Group child in group.Groups)
+            {
+                child.SetExpanded(expanded, false, false);
+                SetAllGroupsExpanded(child, expanded);
+            }
+        }
+
+        /// <summary>Collapses every record (its nested tables).</summary>
+        public void CollapseAllRecords()
+        {
+            foreach (Record record in Records)
+            {
+                record.SetExpanded(false, true, false);
+            }
+            Refresh();
+        }
+
         /// <summary>Tells the views that what the table shows may have changed.</summary>
         public virtual void Refresh()
         {
@@ -1006,8 +1119,10 @@ namespace Syncfusion.Grouping
 
         private void OnSourceListChanged(object sender, ListChangedEventArgs e)
         {
+            var args = new TableListChangedEventArgs(this, e);
+            SourceListListChanged?.Invoke(this, args);
             TableDirty = true;
-            SourceListListChangedCompleted?.Invoke(this, new TableListChangedEventArgs(this, e));
+            SourceListListChangedCompleted?.Invoke(this, args);
         }
 
         private sealed class GroupCaption : Element

@@ -152,6 +152,12 @@ namespace Syncfusion.Windows.Forms.Grid
             get { return Grid.Model[RowIndex, ColIndex]; }
         }
 
+        /// <summary>The style of the cell the renderer shows now (the current cell's).</summary>
+        public GridStyleInfo CurrentStyle
+        {
+            get { return StyleInfo; }
+        }
+
         public bool IsEditing
         {
             get { return CurrentCell.IsEditing && CurrentCell.Renderer == this; }
@@ -241,9 +247,27 @@ namespace Syncfusion.Windows.Forms.Grid
             return Rectangle.FromLTRB(innerBounds.Left, innerBounds.Top, right, innerBounds.Bottom);
         }
 
+        /// <summary>Whether the buttons show: where the cell has some, as its style's ShowButtons says.</summary>
         protected virtual bool OnQueryShowButtons(int rowIndex, int colIndex, GridStyleInfo style)
         {
-            return m_Buttons.Count > 0;
+            if (m_Buttons.Count == 0)
+            {
+                return false;
+            }
+            bool current = CurrentCell.RowIndex == rowIndex && CurrentCell.ColIndex == colIndex;
+            switch (style.ShowButtons)
+            {
+                case GridShowButtons.Hide:
+                    return false;
+                case GridShowButtons.ShowCurrentRow:
+                    return CurrentCell.RowIndex == rowIndex;
+                case GridShowButtons.ShowCurrentCell:
+                    return current;
+                case GridShowButtons.ShowCurrentCellEditing:
+                    return current && CurrentCell.IsEditing;
+                default:
+                    return true;
+            }
         }
 
         /// <summary>Draws the content: the cell's text (DrawCellDisplayText may replace or draw it).</summary>
@@ -596,6 +620,7 @@ namespace Syncfusion.Windows.Forms.Grid
             if (!Grid.Model.ReadOnly && !style.ReadOnly && style.Enabled)
             {
                 Grid.Model[rowIndex, colIndex].CellValue = !IsChecked(style.CellValue);
+                Grid.RaiseCheckBoxClick(new GridCellClickEventArgs(rowIndex, colIndex, e));
             }
         }
 

@@ -30,6 +30,17 @@ namespace Syncfusion.Windows.Forms.Grid
         }
     }
 
+    /// <summary>The list a combo box cell drops down: the items from its DataSource.</summary>
+    public class GridComboBoxListBoxPart : ComboBox
+    {
+        /// <summary>How many items show at most without scrolling.</summary>
+        public int DropDownRows
+        {
+            get { return MaxDropDownItems; }
+            set { MaxDropDownItems = Math.Max(1, Math.Min(100, value)); }
+        }
+    }
+
     public class GridComboBoxCellRenderer : GridCellRendererBase
     {
         private GridComboBoxListBoxPart m_ComboBox;
@@ -131,17 +142,6 @@ namespace Syncfusion.Windows.Forms.Grid
                 CurrentCell.CancelEdit();
                 Grid.Focus();
             }
-        }
-    }
-
-    /// <summary>The drop-down list of a combo box cell.</summary>
-    public class GridComboBoxListBoxPart : ComboBox
-    {
-        /// <summary>How many rows the open list shows.</summary>
-        public int DropDownRows
-        {
-            get { return MaxDropDownItems; }
-            set { MaxDropDownItems = value; }
         }
     }
 }

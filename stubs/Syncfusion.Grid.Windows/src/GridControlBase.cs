@@ -218,6 +218,54 @@ namespace Syncfusion.Windows.Forms.Grid
             return EndEdit();
         }
 
+        /// <summary>Whether the cell's last validation passed (no error is set on it).</summary>
+        public bool IsValid
+        {
+            get { return string.IsNullOrEmpty(ErrorMessage); }
+        }
+
+        /// <summary>Validates the text being edited (the grid's validation events); an error they set stays in ErrorMessage.</summary>
+        public bool Validate()
+        {
+            if (!IsEditing)
+            {
+                return IsValid;
+            }
+            string text = Renderer.ControlText;
+            if (!m_Grid.RaiseCurrentCellValidateString(text) || !m_Grid.RaiseCurrentCellValidating())
+            {
+                if (string.IsNullOrEmpty(ErrorMessage))
+                {
+                    ErrorMessage = text;
+                }
+                return false;
+            }
+            return IsValid;
+        }
+
+        /// <summary>Marks the cell as not valid, with the text that says why.</summary>
+        public void SetError(string text)
+        {
+            ErrorMessage = text;
+            m_Grid.Invalidate();
+        }
+
+        public void ResetError()
+        {
+            ErrorMessage = null;
+            Exception = null;
+            m_Grid.Invalidate();
+        }
+
+        /// <summary>Shows the text to the user as a warning about the cell.</summary>
+        public void DisplayWarningText(string text)
+        {
+            if (!string.IsNullOrEmpty(text))
+            {
+                MessageBox.Show(m_Grid.FindForm(), text, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+
         public void CancelEdit()
         {
             if (IsEditing)
@@ -592,6 +640,11 @@ namespace Syncfusion.Windows.Forms.Grid
             return true;
         }
 
+        public bool ScrollCellInView(int rowIndex, int colIndex)
+        {
+            return ScrollCellInView(GridRangeInfo.Cell(rowIndex, colIndex));
+        }
+
         public bool ScrollCellInView(GridRangeInfo range, GridScrollCurrentCellReason reason)
         {
             if (reason == GridScrollCurrentCellReason.HScrollWithForceToLeftEdge)
@@ -653,7 +706,30 @@ namespace Syncfusion.Windows.Forms.Grid
         /// <summary>The style a cell is drawn with (a view may add its own look to the model's style).</summary>
         public GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
         {
-            return GetViewStyleInfoCore(rowIndex, colIndex);
+            GridStyleInfo style = GetViewStyleInfoCore(rowIndex, colIndex);
+            OnPrepareViewStyleInfo(new GridPrepareViewStyleInfoEventArgs(rowIndex, colIndex, style));
+            return style;
+        }
+
+        /// <summary>Raised for each cell the view is about to draw, with the style it draws it with.</summary>
+        public event GridPrepareViewStyleInfoEventHandler PrepareViewStyleInfo;
+
+        protected virtual void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
+        {
+            PrepareViewStyleInfo?.Invoke(this, e);
+        }
+
+        /// <summary>Raised when a check box cell was clicked (after its value was toggled).</summary>
+        public event GridCellClickEventHandler CheckBoxClick;
+
+        internal void RaiseCheckBoxClick(GridCellClickEventArgs e)
+        {
+            OnCheckBoxClick(e);
+        }
+
+        protected virtual void OnCheckBoxClick(GridCellClickEventArgs e)
+        {
+            CheckBoxClick?.Invoke(this, e);
         }
 
         protected virtual GridStyleInfo GetViewStyleInfoCore(int rowIndex, int colIndex)
@@ -1339,6 +1415,61 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridModelProperties Properties
         {
             get { return Model.Properties; }
+        }
+
+        public event GridSaveCellInfoEventHandler SaveCellInfo
+        {
+            add { Model.SaveCellInfo += value; }
+            remove { Model.SaveCellInfo -= value; }
+        }
+
+        public event GridRowColCountEventHandler QueryRowCount
+        {
+            add { Model.QueryRowCount += value; }
+            remove { Model.QueryRowCount -= value; }
+        }
+
+        public event GridRowColCountEventHandler QueryColCount
+        {
+            add { Model.QueryColCount += value; }
+            remove { Model.QueryColCount -= value; }
+        }
+
+        public GridModelRowColOperations Cols
+        {
+            get { return Model.Cols; }
+        }
+
+        public GridModelRowColOperations Rows
+        {
+            get { return Model.Rows; }
+        }
+
+        /// <summary>What the mouse does (kept as set; the grid's own mouse handling is unchanged).</summary>
+        public GridControllerOptions ControllerOptions { get; set; } = GridControllerOptions.All;
+
+        public GridCellActivateAction ActivateCurrentCellBehavior
+        {
+            get { return Model.Options.ActivateCurrentCellBehavior; }
+            set { Model.Options.ActivateCurrentCellBehavior = value; }
+        }
+
+        /// <summary>Which cells the designer writes (kept as set).</summary>
+        public GridSerializeCellsBehavior SerializeCellsBehavior { get; set; }
+
+        /// <summary>Whether the box between the scroll bars sizes the grid (kept as set).</summary>
+        public bool SmartSizeBox { get; set; }
+
+        /// <summary>Forgets what was asked of the model, so the cells are asked anew.</summary>
+        public void ResetVolatileData()
+        {
+            Model.Refresh();
+        }
+
+        /// <summary>Ends the edit of the current cell and saves it.</summary>
+        public bool EndEdit()
+        {
+            return CurrentCell.EndEdit();
         }
     }
 

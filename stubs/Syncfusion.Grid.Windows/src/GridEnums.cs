@@ -20,6 +20,7 @@ namespace Syncfusion.Windows.Forms
         Office2007Blue,
         Office2007Silver,
         Office2007Black,
+        VS2005,
     }
 }
 
@@ -50,11 +51,48 @@ namespace Syncfusion.Windows.Forms.Grid
         MetroNoFocus,
     }
 
+    [Flags]
     public enum GridResizeToFitOptions
     {
-        None,
-        IncludeHeaders,
-        NoShrinkSize,
+        None = 0,
+        IncludeHeaders = 1,
+        NoShrinkSize = 2,
+        /// <summary>The header row is not measured.</summary>
+        NoColumnHeaders = 4,
+        /// <summary>Cells inside covered ranges are measured too.</summary>
+        IncludeCellsWithinCoveredRange = 8,
+    }
+
+    /// <summary>What the mouse does in a grid (flags).</summary>
+    [Flags]
+    public enum GridControllerOptions
+    {
+        None = 0,
+        ClickCells = 1,
+        ResizeCells = 2,
+        DragColumnHeader = 4,
+        SelectCells = 8,
+        All = ClickCells | ResizeCells | DragColumnHeader | SelectCells,
+    }
+
+    /// <summary>Which cells a grid writes when it is serialized.</summary>
+    public enum GridSerializeCellsBehavior
+    {
+        SerializeAsRangeStylesIntoCode,
+        SerializeIntoCode,
+        SerializeIntoResource,
+        SerializeAll,
+        SerializeNone,
+    }
+
+    /// <summary>When a cell shows its buttons (e.g. a combo box's drop-down button).</summary>
+    public enum GridShowButtons
+    {
+        Show,
+        ShowCurrentRow,
+        ShowCurrentCell,
+        ShowCurrentCellEditing,
+        Hide,
     }
 
     public enum GridScrollCurrentCellReason

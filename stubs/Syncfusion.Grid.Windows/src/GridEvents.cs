@@ -20,6 +20,25 @@ namespace Syncfusion.Windows.Forms.Grid
         public int ColIndex { get; private set; }
     }
 
+    /// <summary>The style a view draws a cell with, before it draws it (a handler may change it).</summary>
+    public class GridPrepareViewStyleInfoEventArgs : EventArgs
+    {
+        public GridPrepareViewStyleInfoEventArgs(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            Style = style;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+    }
+
+    public delegate void GridPrepareViewStyleInfoEventHandler(object sender, GridPrepareViewStyleInfoEventArgs e);
+
     public class GridCellClickEventArgs : CancelEventArgs
     {
         public GridCellClickEventArgs(int rowIndex, int colIndex, MouseEventArgs mouseEventArgs)
@@ -294,10 +313,26 @@ namespace Syncfusion.Windows.Forms.Grid
 
 namespace Syncfusion.Windows.Forms.Grid
 {
+    /// <summary>The number of rows or columns of a grid whose data is elsewhere (Handled: Count is taken).</summary>
+    public class GridRowColCountEventArgs : EventArgs
+    {
+        public GridRowColCountEventArgs(int count)
+        {
+            Count = count;
+        }
+
+        public int Count { get; set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridRowColCountEventHandler(object sender, GridRowColCountEventArgs e);
+
     public enum GridResizeCellsReason
     {
         MouseMove,
         MouseUp,
+        DoubleClick,
         AutoFitCell,
         AutoFitAllCells,
         AutoFitColumnByMouse,

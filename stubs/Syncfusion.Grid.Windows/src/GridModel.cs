@@ -85,9 +85,19 @@ namespace Syncfusion.Windows.Forms.Grid
             ResizeToFit(range, GridResizeToFitOptions.None);
         }
 
+        /// <summary>As ResizeToFit.</summary>
+        public void ResizeToFitOptimized(GridRangeInfo range, GridResizeToFitOptions options)
+        {
+            ResizeToFit(range, options);
+        }
+
         public void ResizeToFit(GridRangeInfo range, GridResizeToFitOptions options)
         {
             GridRangeInfo cells = range.ExpandRange(0, 0, m_Model.RowCount, m_Model.ColCount);
+            if ((options & GridResizeToFitOptions.NoColumnHeaders) != 0 && cells.Top < 1 + m_Model.Rows.HeaderCount)
+            {
+                cells = GridRangeInfo.Cells(1 + m_Model.Rows.HeaderCount, cells.Left, cells.Bottom, cells.Right);
+            }
             using (var bitmap = new Bitmap(1, 1))
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
@@ -176,6 +186,9 @@ namespace Syncfusion.Windows.Forms.Grid
         public int HeaderCount { get; set; }
 
         public int FrozenCount { get; set; }
+
+        /// <summary>Which of the rows (or columns) are hidden.</summary>
+        public GridModelHideRowColsIndexer Hidden { get; internal set; }
     }
 
     /// <summary>The selected ranges of a model; each change is asked for (SelectionChanging) and told (SelectionChanged).</summary>
@@ -448,8 +461,8 @@ namespace Syncfusion.Windows.Forms.Grid
             RowHeights = new GridModelRowColSizeIndexer(this, true, 20);
             HideRows = new GridModelHideRowColsIndexer(this);
             HideCols = new GridModelHideRowColsIndexer(this, true);
-            Rows = new GridModelRowColOperations { Size = RowHeights };
-            Cols = new GridModelRowColOperations { Size = ColWidths };
+            Rows = new GridModelRowColOperations { Size = RowHeights, Hidden = HideRows };
+            Cols = new GridModelRowColOperations { Size = ColWidths, Hidden = HideCols };
             Selections = new GridModelSelections(this);
             CellModels = new GridCellModelCollection(this);
             Options = new GridModelOptions();
@@ -469,6 +482,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event EventHandler SizeChanged;
 
+        /// <summary>Asks the number of rows, where the data is not the model's (virtual grid).</summary>
+        public event GridRowColCountEventHandler QueryRowCount;
+
+        /// <summary>Asks the number of columns, where the data is not the model's (virtual grid).</summary>
+        public event GridRowColCountEventHandler QueryColCount;
+
         /// <summary>Asked for each column's width; a handler that sets Handled gives it (Size).</summary>
         public event GridRowColSizeEventHandler QueryColWidth;
 
@@ -477,14 +496,25 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public virtual int RowCount
         {
-            get { return m_RowCount; }
+            get { return QueriedCount(QueryRowCount, m_RowCount); }
             set { m_RowCount = value; OnSizeChanged(); }
         }
 
         public virtual int ColCount
         {
-            get { return m_ColCount; }
+            get { return QueriedCount(QueryColCount, m_ColCount); }
             set { m_ColCount = value; OnSizeChanged(); }
+        }
+
+        private int QueriedCount(GridRowColCountEventHandler query, int count)
+        {
+            if (query == null)
+            {
+                return count;
+            }
+            var e = new GridRowColCountEventArgs(count);
+            query(this, e);
+            return e.Handled ? e.Count : count;
         }
 
         public GridModelRowColSizeIndexer ColWidths { get; private set; }

@@ -416,7 +416,6 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("Borders", value); }
         }
 
-        /// <summary>Whether the cell keeps its values (this grid reads them from where they live each time).</summary>
         /// <summary>The space between the cell's border and its text.</summary>
         public GridMarginsInfo TextMargins
         {
@@ -451,6 +450,13 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return Get<GridMarginsInfo>("BorderMargins", null); }
             set { Set("BorderMargins", value); }
+        }
+
+        /// <summary>When the cell shows its buttons.</summary>
+        public GridShowButtons ShowButtons
+        {
+            get { return Get("ShowButtons", GridShowButtons.Show); }
+            set { Set("ShowButtons", value); }
         }
 
         public GridDropDownStyle DropDownStyle

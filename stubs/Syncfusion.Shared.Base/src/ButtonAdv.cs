@@ -101,6 +101,8 @@ namespace Syncfusion.Windows.Forms
         Office2010,
         Metro,
         Default = None,
+        /// <summary>The plain scroll bars.</summary>
+        Standard = None,
     }
 
     public class ButtonAdv : Button

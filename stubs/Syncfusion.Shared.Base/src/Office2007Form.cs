@@ -25,8 +25,16 @@ namespace Syncfusion.Windows.Forms
 
         public Color ComboBoxAdvHotBorderColor { get; } = SystemColors.Highlight;
 
-        public Color GroupBarItemTextColor { get; } = SystemColors.ControlText;
+        public Color GroupBarItemColorLight { get; } = SystemColors.Window;
+
+        public Color GroupBarItemColorDark { get; } = SystemColors.Control;
+
+        public Color GroupBarSelectedColorLight { get; } = ControlPaint.LightLight(SystemColors.Highlight);
 
         public Color GroupBarSelectedColorDark { get; } = SystemColors.Highlight;
+
+        public Color GroupBarItemTextColor { get; } = SystemColors.ControlText;
+
+        public Color GroupBarBorderColor { get; } = SystemColors.ControlDark;
     }
 }

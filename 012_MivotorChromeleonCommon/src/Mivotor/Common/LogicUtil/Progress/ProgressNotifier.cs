@@ -16,6 +16,7 @@ namespace Mivotor.Common.LogicUtil.Progress
     public class ProgressNotifier : IProgressNotifier
     {
         private ProgressDialog m_Dialog;
+        private IProgressDialog m_ProgressDialog;
         private SynchronizationContext m_Context;
         private volatile bool m_Running;
 
@@ -52,7 +53,7 @@ namespace Mivotor.Common.LogicUtil.Progress
 
         public bool IsCancelled
         {
-            get { return m_Dialog != null && m_Dialog.CancelRequested; }
+            get { return (m_Dialog != null && m_Dialog.CancelRequested) || (m_ProgressDialog != null && m_ProgressDialog.HasUserCancelled); }
         }
 
         /// <summary>
@@ -92,6 +93,26 @@ namespace Mivotor.Common.LogicUtil.Progress
             }
         }
 
+        /// <summary>
+        /// Runs <paramref name="operation"/> with <paramref name="argument"/> on the caller's thread; its progress
+        /// (percent of the whole scale) and texts go to <paramref name="dialog"/>.
+        /// </summary>
+        public void RunOperationSync(IProgressDialog dialog, Action<object> operation, object argument)
+        {
+            m_ProgressDialog = dialog;
+            AbsoluteProgressRange = new Range(0, AbsoluteMaximumProgressValue);
+            m_Running = true;
+            try
+            {
+                operation(argument);
+            }
+            finally
+            {
+                m_Running = false;
+                m_ProgressDialog = null;
+            }
+        }
+
         /// <summary>Shows <paramref name="percent"/> of the current range; a text, where given, as the dialog's second line.</summary>
         public void UpdateProgress(double percent, string text)
         {
@@ -100,6 +121,13 @@ namespace Mivotor.Common.LogicUtil.Progress
             if (m_Dialog != null && !m_Dialog.IsDisposed && m_Dialog.IsHandleCreated)
             {
                 m_Dialog.SetProgress(value, AbsoluteMaximumProgressValue, text);
+            }
+
+            if (m_ProgressDialog != null)
+            {
+                if (!string.IsNullOrEmpty(text))
+                    m_ProgressDialog.Line2 = text;
+                m_ProgressDialog.UpdateProgress(value, AbsoluteMaximumProgressValue);
             }
         }
     }
