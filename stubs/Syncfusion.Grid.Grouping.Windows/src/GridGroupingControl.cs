@@ -227,6 +227,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             {
                 return;
             }
+            if (e.KeyCode == Keys.C && e.Control && !CurrentCell.IsEditing && m_Grid.TableModel.CopyToClipboard())
+            {
+                e.Handled = true;
+                return;
+            }
             if (e.KeyCode == Keys.Delete && !CurrentCell.IsEditing)
             {
                 m_Grid.RaiseDeleteKey(e);
@@ -644,6 +649,42 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool CacheRecordValues { get; set; }
 
+        /// <summary>The grouping engine's settings of this grid.</summary>
+        public GridEngine Engine
+        {
+            get { return new GridEngine(this); }
+        }
+
+        // Settings of the engine's work and repainting, kept as set: the stand-in recounts and repaints in full.
+        public bool InvalidateAllWhenListChanged { get; set; } = true;
+
+        public EngineOptimizations AllowedOptimizations { get; set; }
+
+        public EngineCounters CounterLogic { get; set; }
+
+        public bool UseDefaultsForFasterDrawing { get; set; }
+
+        public bool UseLazyUniformChildListRelation { get; set; }
+
+        /// <summary>Writes the table's schema (its columns: name, mapping name, header text, width) as XML.</summary>
+        public void WriteXmlSchema(System.Xml.XmlWriter writer)
+        {
+            writer.WriteStartElement("GridGroupingControl");
+            writer.WriteStartElement("TableDescriptor");
+            foreach (GridColumnDescriptor column in TableDescriptor.Columns)
+            {
+                writer.WriteStartElement("Column");
+                writer.WriteAttributeString("Name", column.Name);
+                writer.WriteAttributeString("MappingName", column.MappingName);
+                writer.WriteAttributeString("HeaderText", column.HeaderText);
+                writer.WriteAttributeString("Width", column.Width.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.Flush();
+        }
+
         public bool TableDirtyOnSourceListReset { get; set; } = true;
 
         public bool ShowGroupDropArea { get; set; }
@@ -885,5 +926,50 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     {
         /// <summary>The text shown while the area holds no column.</summary>
         public string DragColumnHeaderText { get; set; }
+    }
+
+    /// <summary>The grouping engine behind a <see cref="GridGroupingControl"/>: its settings are the control's.</summary>
+    public class GridEngine
+    {
+        private readonly GridGroupingControl m_Grid;
+
+        internal GridEngine(GridGroupingControl grid)
+        {
+            m_Grid = grid;
+        }
+
+        public bool CacheRecordValues
+        {
+            get { return m_Grid.CacheRecordValues; }
+            set { m_Grid.CacheRecordValues = value; }
+        }
+    }
+
+    /// <summary>The work a grouping engine may skip for large lists (flags).</summary>
+    [Flags]
+    public enum EngineOptimizations
+    {
+        None = 0,
+        DisableCounters = 1,
+        RecordsAsDisplayElements = 2,
+        VirtualMode = 4,
+        All = DisableCounters | RecordsAsDisplayElements | VirtualMode,
+    }
+
+    /// <summary>What a grouping engine counts.</summary>
+    public enum EngineCounters
+    {
+        All,
+        YAmount,
+        FilteredRecords,
+    }
+
+    /// <summary>The caption row of a group (the stand-in's tables show no caption rows).</summary>
+    public class GridCaptionRow : Element
+    {
+        internal GridCaptionRow(Table table, Group group)
+            : base(table, group, DisplayElementKind.Caption)
+        {
+        }
     }
 }

@@ -30,6 +30,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         FilterBarCell,
         GroupCaptionCell,
         GroupCaptionPlusMinusCell,
+        GroupExpanderIndentCell,
         SummaryCell,
         SummaryFieldCell,
         SummaryTitleCell,

@@ -45,12 +45,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridTableCellStyleInfo GroupCaptionCell { get; } = new GridTableCellStyleInfo();
 
+        public GridTableCellStyleInfo GroupIndentCell { get; } = new GridTableCellStyleInfo();
+
         public GridTableCellStyleInfo AnySummaryCell { get; } = new GridTableCellStyleInfo();
     }
 
     public class GridColumnDescriptor
     {
         private string m_HeaderText;
+
+        public bool AllowDropDownCell { get; set; } = true;
 
         public GridColumnDescriptor()
         {
@@ -449,6 +453,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         InvertSelectionColor,
         Focused,
         AlwaysBlueSelectionColor,
+        IgnoreCurrentCellStyle,
         OnlyCurrentField,
         FullRowSelect,
         FullRowSelectWithText,
@@ -503,6 +508,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowTreeLines { get; set; }
 
         public bool ShowTableIndent { get; set; }
+
+        /// <summary>What column widths are measured from (kept as set; the stand-in sizes columns itself).</summary>
+        public GridColumnsMaxLengthStrategy ColumnsMaxLengthStrategy { get; set; }
+
+        public int ColumnsMaxLengthFirstNRecords { get; set; } = 100;
+    }
+
+    public enum GridColumnsMaxLengthStrategy
+    {
+        ColumnHeader,
+        FirstNRecords,
+        MaxLength,
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>

@@ -70,7 +70,7 @@ namespace Syncfusion.Grouping
             m_Unbound = unbound;
         }
 
-        internal event EventHandler Changed;
+        public event EventHandler Changed;
 
         public int Count
         {

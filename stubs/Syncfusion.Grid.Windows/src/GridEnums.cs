@@ -61,6 +61,26 @@ namespace Syncfusion.Windows.Forms.Grid
         NoColumnHeaders = 4,
         /// <summary>Cells inside covered ranges are measured too.</summary>
         IncludeCellsWithinCoveredRange = 8,
+        /// <summary>Covered ranges are sized to fit their content too.</summary>
+        ResizeCoveredCells = 16,
+    }
+
+    /// <summary>How thick a cell border is drawn.</summary>
+    public enum GridBorderWeight
+    {
+        ExtraThin,
+        Thin,
+        Medium,
+        Thick,
+    }
+
+    /// <summary>How a cell's image is sized and placed in the cell.</summary>
+    public enum GridImageSizeMode
+    {
+        Normal,
+        CenterImage,
+        StretchImage,
+        AutoSize,
     }
 
     /// <summary>What the mouse does in a grid (flags).</summary>

@@ -72,6 +72,14 @@ namespace Syncfusion.Windows.Forms.Grid
             Color = color;
         }
 
+        public GridBorder(GridBorderStyle style, Color color, GridBorderWeight weight)
+            : this(style, color)
+        {
+            Weight = weight;
+        }
+
+        public GridBorderWeight Weight { get; set; } = GridBorderWeight.Thin;
+
         public static GridBorder Empty
         {
             get { return new GridBorder(GridBorderStyle.None, Color.Empty); }
@@ -493,6 +501,12 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return Get<object>("Tag", null); }
             set { Set("Tag", value); }
+        }
+
+        public GridImageSizeMode ImageSizeMode
+        {
+            get { return Get("ImageSizeMode", GridImageSizeMode.Normal); }
+            set { Set("ImageSizeMode", value); }
         }
 
         public int ImageIndex

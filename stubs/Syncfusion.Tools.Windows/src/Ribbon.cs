@@ -24,6 +24,7 @@ namespace System.Windows.Forms
         None,
         Etched,
         StaticEdge,
+        Solid,
     }
 }
 
@@ -85,6 +86,9 @@ namespace Syncfusion.Windows.Forms.Tools
     public class ToolStripEx : ToolStrip
     {
         private const int LauncherSize = 12;
+
+        /// <summary>How the launcher button is drawn (kept as set; the stand-in draws one kind).</summary>
+        public LauncherStyle LauncherStyle { get; set; }
 
         private bool m_ShowCaption = true;
         private bool m_ShowLauncher;
@@ -1482,6 +1486,14 @@ namespace Syncfusion.Windows.Forms.Tools
             m_ToolTip.SetToolTip(m_CollapseButton, m_Collapsed ? ExpandButtonToolTip : MinimizeButtonToolTip);
         }
     }
+
+    /// <summary>The looks of a tool strip's launcher button.</summary>
+    public enum LauncherStyle
+    {
+        Office12,
+        Office2007,
+        Metro,
+    }
 }
 
 namespace Syncfusion.Windows.Forms.Tools.Events
@@ -1574,4 +1586,5 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
     public class BarItems : List<BarItem>
     {
     }
+
 }

@@ -31,6 +31,8 @@ namespace Mivotor.DiffModule.UI.Report
     {
         Html,
         Rtf,
+        /// <summary>A PDF document (no PDF writer is in the build: GridReporter refuses it).</summary>
+        Pdf,
     }
 
     /// <summary>What a report of differences holds.</summary>

@@ -82,6 +82,9 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
                 });
             }
 
+            if (settings.Format == ReportFormat.Pdf)
+                throw new NotSupportedException("No PDF writer is in this build: a grid report is written as HTML or RTF.");
+
             string title = Title(settings.ReportType);
             string text = settings.Format == ReportFormat.Rtf
                 ? Rtf(title, settings.HeaderFields, headers, rows)
