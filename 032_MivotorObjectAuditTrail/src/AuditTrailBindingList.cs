@@ -86,8 +86,8 @@ namespace Mivotor.ObjectAuditTrail
         /// <param name="timeRangeStart">Time to start reading audit trail information from a time range. Pass null to return all.</param>
         /// <param name="timeRangeEnd">Time to stop reading audit trail information at a time range. Pass null to return all.</param>
         /// <returns>True iff the audittrail read operation was not cancelled.</returns>
-        public bool Initialize(bool includeSubfolders, IProgressDialog progressDialog, DateTime? timeRangeStart,
-                               DateTime? timeRangeEnd)
+        public bool Initialize(bool includeSubfolders, IProgressDialog progressDialog = null, DateTime? timeRangeStart = null,
+                               DateTime? timeRangeEnd = null)
         {
             m_TimeRangeStart = timeRangeStart;
             m_TimeRangeEnd = timeRangeEnd;

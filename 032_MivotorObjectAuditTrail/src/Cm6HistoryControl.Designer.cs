@@ -235,7 +235,7 @@ namespace Mivotor.ObjectAuditTrail
             // m_ToolStripEx
             // 
             this.m_HelpProvider.SetAssociatedHelpTopic(this.m_ToolStripEx, Mivotor.Chromeleon.Help.HelpTopicId.None);
-            this.m_ToolStripEx.BorderStyle = Syncfusion.Windows.Forms.Tools.ToolStripBorderStyle.Solid;
+            this.m_ToolStripEx.BorderStyle = System.Windows.Forms.ToolStripBorderStyle.Solid;
             this.m_ToolStripEx.ForeColor = System.Drawing.Color.MidnightBlue;
             this.m_ToolStripEx.Image = null;
             this.m_ToolStripEx.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {

@@ -24,6 +24,7 @@ using Mivotor.Chromeleon.Help;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ProgressControls;
+using Mivotor.Common.LogicUtil.Progress;
 using Mivotor.Common.Controls.ToolStripItems;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Mivotor.Common.Serialization;
@@ -1133,7 +1134,7 @@ namespace Mivotor.ObjectAuditTrail
             {
                 // The icon is chosen by the extension of the name after RemoveFileExtension has
                 // been applied.
-                icon = NativeMethods.GetIconFromExtension(
+                icon = IconHelper.GetIconFromExtension(
                     Path.GetExtension(AuditTrailBindingItem.RemoveFileExtension(itemName)),
                     false, false);
                 // ToBitmap makes an independent bitmap, so the icon can be disposed in the finally
@@ -1363,9 +1364,10 @@ namespace Mivotor.ObjectAuditTrail
                 var hasLockedInjections = sequenceToRestore.Injections.FirstOrDefault(i => i.SingleInjectionLocked) != null;
                 // Signed, sign-pending and sign-rejected entries all count as signed versions.
                 var signedVersion = (
-                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSigned ||
-                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSignPending ||
-                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSignRejected);
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Approved ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Submitted ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Reviewed ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SignatureRemoved);
 
                 if (hasLockedInjections)
                 {
@@ -1386,9 +1388,10 @@ namespace Mivotor.ObjectAuditTrail
             IElectronicReport eReportItem = dataItemToRestore as IElectronicReport;
             if (eReportItem != null)
             {
-                if (auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSigned ||
-                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSignPending ||
-                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SequenceSignRejected)
+                if (auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Approved ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Submitted ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.Reviewed ||
+                    auditTrailItem.AuditTrailEntry.Operation == ItemOperation.SignatureRemoved)
                 {
                     return Resources.Rollback_SignedEReport;
                 }

@@ -542,7 +542,7 @@ namespace Mivotor.ObjectAuditTrail.Utilities
                     {
                         // Suppresses sheet-change handling while CurrentSheet is switched to each
                         // table's parent sheet for rendering.
-                        using (var suppressSheetChange = new SpreadsheetControl.SuppressCurrentSheetChange(reportDefinition.Renderer))
+                        using (var suppressSheetChange = new Mivotor.Common.Controls.SpreadsheetControl.SuppressCurrentSheetChange(reportDefinition.Renderer))
                         {
                             foreach (var pair in numOfBodyRowsPerTableList)
                             {

@@ -341,7 +341,7 @@ namespace Mivotor.ObjectAuditTrail.Utilities
                     {
                         // Switching the current sheet for each table would raise sheet-change
                         // handling. That handling is suppressed while the tables are rendered.
-                        using (SpreadsheetControl.SuppressCurrentSheetChange suppress = new SpreadsheetControl.SuppressCurrentSheetChange(layout.Renderer))
+                        using (Mivotor.Common.Controls.SpreadsheetControl.SuppressCurrentSheetChange suppress = new Mivotor.Common.Controls.SpreadsheetControl.SuppressCurrentSheetChange(layout.Renderer))
                         {
                             foreach (var pair in numOfBodyRowsPerTableList)
                             {

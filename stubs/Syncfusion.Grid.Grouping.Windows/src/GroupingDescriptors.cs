@@ -70,7 +70,7 @@ namespace Syncfusion.Grouping
             m_Unbound = unbound;
         }
 
-        public event EventHandler Changed;
+        internal event EventHandler Changed;
 
         public int Count
         {
@@ -423,7 +423,16 @@ namespace Syncfusion.Grouping
             return clone;
         }
 
-        internal event EventHandler Changed;
+        internal event EventHandler FiltersChanged;
+
+        /// <summary>Raised after a filter was added or removed, or the filters cleared.</summary>
+        public event ListPropertyChangedEventHandler Changed;
+
+        private void OnChanged(ListPropertyChangedType action, int index, object item)
+        {
+            FiltersChanged?.Invoke(this, EventArgs.Empty);
+            Changed?.Invoke(this, new ListPropertyChangedEventArgs(action, index, item, null));
+        }
 
         public int Count
         {
@@ -443,20 +452,20 @@ namespace Syncfusion.Grouping
         public int Add(RecordFilterDescriptor filter)
         {
             m_Filters.Add(filter);
-            Changed?.Invoke(this, EventArgs.Empty);
+            OnChanged(ListPropertyChangedType.Add, m_Filters.Count - 1, filter);
             return m_Filters.Count - 1;
         }
 
         public void Remove(string name)
         {
             m_Filters.RemoveAll(f => f.Name == name);
-            Changed?.Invoke(this, EventArgs.Empty);
+            OnChanged(ListPropertyChangedType.Remove, -1, name);
         }
 
         public void Clear()
         {
             m_Filters.Clear();
-            Changed?.Invoke(this, EventArgs.Empty);
+            OnChanged(ListPropertyChangedType.Refresh, -1, null);
         }
 
         public IEnumerator<RecordFilterDescriptor> GetEnumerator()

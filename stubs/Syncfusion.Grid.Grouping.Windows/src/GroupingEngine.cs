@@ -566,7 +566,7 @@ namespace Syncfusion.Grouping
             m_RecordFilters = new RecordFilterDescriptorCollection();
             SortedColumns.Changed += (sender, e) => OnChanged();
             GroupedColumns.Changed += (sender, e) => OnChanged();
-            m_RecordFilters.Changed += OnRecordFiltersChanged;
+            m_RecordFilters.FiltersChanged += OnRecordFiltersChanged;
             Fields.Changed += (sender, e) => OnChanged();
             UnboundFields.Changed += (sender, e) => OnChanged();
         }
