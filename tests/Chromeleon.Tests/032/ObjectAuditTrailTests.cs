@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Record = Syncfusion.Grouping.Record;
+using Syncfusion.Windows.Forms.Grid.Grouping;
+using Xunit;
+
+namespace Mivotor.ObjectAuditTrail.Tests
+{
+    /// <summary>
+    /// The audit trail window of an item (032) on a data vault of the tests (018's DataVault), opened through
+    /// <see cref="ObjectAudittrail"/> with the view manager the shell (005) hands it (under xvfb).
+    /// </summary>
+    public class ObjectAuditTrailTests : IDisposable
+    {
+        private readonly DataVault m_Vault = new DataVault();
+        private readonly ItemCache m_Cache;
+
+        public ObjectAuditTrailTests()
+        {
+            m_Cache = m_Vault.OpenCache();
+            // as 005's InstanceController does at start-up
+            ObjectAudittrail.Instance.Initialize(new ObjectAudittrailViewManager());
+        }
+
+        public void Dispose()
+        {
+            ObjectAudittrail.Instance.CloseAllOpenViews();
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            ObjectAudittrail.Instance.Initialize(null);
+            m_Cache.Dispose();
+            m_Vault.Dispose();
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>Clicks OK on the first dialog of the class named that opens, while the caller waits for it.</summary>
+        private static void ConfirmWhenShown(string dialogClass)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.GetType().Name == dialogClass);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void TheAuditTrailOfAChangedSequenceListsItsVersionsAndRestoresTheOlderOne()
+        {
+            Uri url;
+            using (var scope = new CacheTransactionScope())
+            {
+                var created = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url)) { Title = "First" };
+                new Injection("Blank", created);
+                scope.Complete();
+                url = created.Url;
+            }
+            using (var scope = new CacheTransactionScope())
+            {
+                ItemCache.GetItem<ISequence>(url).Title = "Second";
+                scope.Complete();
+            }
+            var sequence = ItemCache.GetItem<ISequence>(url);
+            Assert.Equal(2, sequence.VersionNumber);
+
+            var window = (Form)ObjectAudittrail.Instance.OpenObjectAudittrail(url);
+            Assert.NotNull(window);
+            for (int i = 0; i < 10; i++)
+                Application.DoEvents();
+
+            GridGroupingControl grid = All(window).OfType<GridGroupingControl>().Single();
+            List<Record> records = grid.Table.Records.Cast<Record>().ToList();
+            List<AuditTrailBindingItem> items = records.Select(record => (AuditTrailBindingItem)record.GetData()).ToList();
+            Assert.Equal(new[] { 1, 2 }, items.Where(item => item.DisplayName == "Run 1").Select(item => item.Version).Distinct().OrderBy(v => v));
+
+            // the older version selected, then Restore, confirmed (the whole sequence)
+            Record older = records[items.FindIndex(item => item.DisplayName == "Run 1" && item.Version == 1)];
+            grid.Table.SelectedRecords.Add(older);
+            ToolStripItem restore = All(window).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>())
+                .Single(item => item.Name == "m_ToolStripButtonRestore");
+            Assert.True(restore.Enabled);
+            ConfirmWhenShown("RevertSequence");
+            restore.PerformClick();
+
+            // the sequence holds the older version's data, shown in its window (to be saved there)
+            Assert.Equal("First", sequence.Title);
+            Assert.NotNull(FrameManager.FindFrameOfItem(sequence));
+        }
+    }
+}
