@@ -20,6 +20,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         public CustomFormulasTests()
         {
             m_Cache = m_Vault.OpenCache();
+            // the licence client the shell registers (005, not in the build): it grants nothing; the report pane reads it
+            m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
             m_Vault.AddService<ICustomFormulasManagerCreator>(new CustomFormulasManagerCreator());
             // the console's answers (the shell's, 005, is not in the build): no sequence is read-only
             m_Vault.AddService<Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.IConsoleProxy>(new global::Chromeleon.Tests.CommonControls.PropertiesDialogTests.Console());

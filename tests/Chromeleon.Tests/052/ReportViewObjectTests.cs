@@ -23,9 +23,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
         }
 
+        /// <summary>The client the Studio opens in; its frames close (rolling their transactions back) while it is open.</summary>
+        private ItemCache m_Cache;
+
         public void Dispose()
         {
             FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Cache?.Dispose();
             m_Vault.Dispose();
         }
 
@@ -80,7 +84,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         [Fact]
         public void TheStudioCreatesTheReportPaneFromItsModulesAndShowsItsBlankTable()
         {
-            using (m_Vault.OpenCache())
+            m_Cache = m_Vault.OpenCache();
             {
                 FrameInfo frame = FrameManager.OpenSequenceFrame(CreateSequence(), null, null, null);
                 frame.ActivateFrame();
