@@ -626,5 +626,65 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+
+        /// <summary>052's table property pages, dialogs and ribbon groups that read their layout through ApplyResources; left out:
+        /// those that ask their table (the change command target the table hands them) as soon as they are shown or bound
+        /// (MsRawSpecFilterPropCtrl, MsRawSpectraReportTableRibbonTabs), MsRawSpecSpecSelPropCtrl (062's
+        /// SelectPeakByRetentionTimeControl in it has no layout yet), and the ribbon groups whose tool strips lay out their
+        /// items beyond their group on their own (UvRawRibbonTab, FilterFractionsRibbonToolStrip, MsStatusLogRibbonTab,
+        /// ObjectRibbonToolStrip).</summary>
+        private static readonly string[] ReportTables052 =
+        {
+            "ColumnFormulaRibbonToolStrip", "PropertiesControl", "PropertiesObject", "PropertiesOperation",
+            "PropertiesSort", "PropertiesTime", "PropertiesUser", "SortRibbonToolStrip", "CompTableRprtTableSortOptionsDialog",
+            "FractionReportTablePropertiesControl", "ExtendedChannelFilterPropertiesDialog",
+            "IntegrationReportTableChannelDialog", "IntegrationReportTableGroupingOptionsDialog", "IntegrationReportTablePeakFilterDialog",
+            "IntegrationReportTablePropertiesDialog", "PeakCriteriaRibbonToolStrip", "MsDetSettingsPropertiesControl", "MsDetSettingsRibbonTabs",
+            "MsRawSpecBslCorrPropCtrl", "MsRawSpecNoiseRedPropCtrl",
+            "MsStatusLogPropCtrl", "MsTunePropCtrl", "MsTuneRibbonTab",
+            "FrameTableFilterPropertiesView", "FrameTableFilterView", "FrameTablePropertiesView", "FrameTableSortOptionsView", "ReportTableView",
+            "ReportTablePropertiesControl", "ReportTableRibbonTabs", "ChartingRibbonToolStrip", "GroupStatisticsParameterEditorControl",
+            "CustomInjectionFilterControl", "InjectionFilterRibbonToolStrip", "InjectionTypeFilterControl", "SummaryReportTableGroupingOptionsDialog",
+            "SummaryReportTableInjectionFilterDialog", "CaseFilterRibbonToolStrip", "FilterByCasePropertiesDialog", "FilterResultsPropertiesDialog",
+            "FilterResultsRibbonToolStrip", "GroupingOptionsPropertiesDialog", "GroupingOptionsRibbonToolStrip", "IRCCaseFilterRibbonToolStrip",
+            "IRCFilterByCasePropertiesDialog", "IRCPropertiesDialog", "PropertiesDialog", "TubeReportTablePropertiesControl", "UvRawPropCtrl",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf052sTablesHasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            // the property pages (the table properties dialog creates each page from its type) and ribbon groups (the
+            // tables create them when they are shown) of the report tables, the administrator logged on to the user module in
+            // the process; then the frames table's view, as its presentation object makes it, in the Studio's environment
+            var report = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportViewObject).Assembly;
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    foreach (Type type in report.GetTypes().Where(t => ReportTables052.Contains(t.Name) && t.GetConstructor(Type.EmptyTypes) != null && t.Namespace.Contains(".Tables.")))
+                        Open(type.FullName, Host((Control)Activator.CreateInstance(type)));
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                        scope.Complete();
+                        url = sequence.Url;
+                    }
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(
+                        Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url));
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    studio.ActivateFrame();
+                    Application.DoEvents();
+                    Open("ReportTableView", Host((Control)Activator.CreateInstance(report.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.NonTargetedMS.ReportTableView"), studio.Environment)));
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+
+            string[] unseen = ReportTables052.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
