@@ -252,6 +252,8 @@ namespace Mivotor.Chromeleon.Data
                     }
                     item.LastTransactionNumber = number;
                     item.LastReloadTransactionNumber = number;
+                    // its versions and audit trail now hold this transaction's: read again when asked for
+                    item.DisposeAuditTrail();
                 }
             }
             m_SaveResults.Clear();

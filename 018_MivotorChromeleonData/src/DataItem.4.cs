@@ -600,7 +600,12 @@ namespace Mivotor.Chromeleon.Data
         protected virtual IEnumerable<KeyValuePair<string, DetailsPair>>
             GetDataAuditTrailDescriptionsAndDetails(ItemOperation operation)
         {
-            yield break;
+            // An update is described by the categories of the properties it changed (no entry for none).
+            string description = operation == ItemOperation.Updated ?
+                GetUpdateAuditTrailEntryDescription(ItemStatus.ChangedPropertiesCategories) : null;
+            if (description != null) {
+                yield return new KeyValuePair<string, DetailsPair>(description, null);
+            }
         }
 
         protected virtual string GetUpdateAuditTrailEntryDescription(
