@@ -254,6 +254,8 @@ namespace Mivotor.Chromeleon.Data
                     item.LastReloadTransactionNumber = number;
                     // its versions and audit trail now hold this transaction's: read again when asked for
                     item.DisposeAuditTrail();
+                    // a stored new item is found by its id from now on (an old version's GetCurrentVersion)
+                    ItemCache.AddItem(item);
                 }
             }
             m_SaveResults.Clear();

@@ -56,9 +56,9 @@ namespace Mivotor.Chromeleon.Data
 
         /// <summary>
         /// The query field of a URL that names the transaction number of an item's older version
-        /// (chrom://host?txn=42); URLs of current versions have no query.
+        /// (chrom://host?transaction=42); URLs of current versions have no query.
         /// </summary>
-        internal const string UriQueryTransactionNumberField = "txn";
+        internal const string UriQueryTransactionNumberField = "transaction";
         internal static readonly Version TypeVersionWithPublishedDataVaultInfo = new Version(7, 1, 0, 734);
         internal static readonly Version TypeVersionWithReconfigureDataVault = new Version(7, 1, 0, 741);
         internal static readonly Version TypeVersionWithRawDataHash = new Version(7, 1, 0, 807);

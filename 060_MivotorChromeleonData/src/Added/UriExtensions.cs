@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Data.Common
         /// <summary>
         /// The segments of an item URL, e.g. "chrom://h/Vault/F/Seq%201.seq/3.smp?42" gives
         /// h:DataSourceHost, Vault:DataSource, F:SubFolder, "Seq 1":Sequence, 3:Injection and
-        /// transaction number 42 (the current version when the URL has no query). A name keeps
+        /// transaction number 42 (the current version when the URL has no query; "?transaction=42" gives the same). A name keeps
         /// its extension and counts as a subfolder when no item type carries that extension.
         /// </summary>
         public static ItemUriComponents GetItemUriComponents(this Uri uri)
@@ -58,7 +58,9 @@ namespace Mivotor.Chromeleon.Data.Common
                 segments.Add(new ItemUriSegment(name, type));
             }
 
+            // "?42", or "?transaction=42" as an old version's Url and the audit trail write it
             string query = uri.Query.TrimStart('?');
+            query = query.Substring(query.IndexOf('=') + 1);
             return query.Length == 0
                 ? new ItemUriComponents(segments)
                 : new ItemUriComponents(segments, long.Parse(query, NumberStyles.Integer, CultureInfo.InvariantCulture));

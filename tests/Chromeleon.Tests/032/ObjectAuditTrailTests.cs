@@ -62,9 +62,7 @@ namespace Mivotor.ObjectAuditTrail.Tests
             timer.Start();
         }
 
-        // Unfinished (032's helper ran out of time): the window opens on the vault's sequence, but its grid lists no
-        // entries yet (the binding list or the grid stand-in's binding is still to be followed).
-        [Fact(Skip = "032 unfinished: the audit trail window's grid lists no entries yet")]
+        [Fact]
         public void TheAuditTrailOfAChangedSequenceListsItsVersionsAndRestoresTheOlderOne()
         {
             Uri url;
