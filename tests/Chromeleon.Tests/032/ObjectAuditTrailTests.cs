@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Record = Syncfusion.Grouping.Record;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Xunit;
@@ -103,9 +104,15 @@ namespace Mivotor.ObjectAuditTrail.Tests
             ConfirmWhenShown("RevertSequence");
             restore.PerformClick();
 
-            // the sequence holds the older version's data, shown in its window (to be saved there)
+            // the sequence holds the older version's data, shown in its window, and saved there another client reads it
             Assert.Equal("First", sequence.Title);
             Assert.NotNull(FrameManager.FindFrameOfItem(sequence));
+            Assert.True(sequence.GetTxContext().DoSaveAll(false, null));
+            using (m_Vault.OpenCache())
+            {
+                Assert.Equal("First", ItemCache.GetItem<ISequence>(url).Title);
+            }
+            ItemCache.Current = m_Cache;
         }
     }
 }
