@@ -861,6 +861,7 @@ namespace Mivotor.ObjectAuditTrail
             m_Grid.DataSource = null;
 
             tableLayoutPanel1.Visible = false;
+            m_ErrorMessage.Visible = true;
             m_ErrorMessage.Text = string.Format(
                 "Could not open item {0}\n{1}", m_Location.ToString(), ex.Message);
             m_ToolStrip.Enabled = false;

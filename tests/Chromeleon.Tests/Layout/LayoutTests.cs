@@ -686,5 +686,28 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+
+        /// <summary>
+        /// 032's forms and controls that read their layout through ApplyResources; the version 6 history control (and its
+        /// dialog) not yet: under mono its find box in the tool strip is laid out without width.
+        /// </summary>
+        private static readonly string[] ObjectAuditTrail032 =
+        {
+            "ObjectAuditTrailDialog", "ObjectAuditTrailControl", "CompareForm",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf032HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            foreach (Type type in typeof(Mivotor.ObjectAuditTrail.AuditTrailBindingList).Assembly.GetTypes().Where(t => ObjectAuditTrail032.Contains(t.Name)))
+            {
+                var created = Activator.CreateInstance(type);
+                Open(type.Name, created as Form ?? Host((Control)created));
+            }
+
+            string[] unseen = ObjectAuditTrail032.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
