@@ -150,7 +150,7 @@ namespace Mivotor.Chromeleon.AdminServices.LicenseManagement
             // The legacy host is created only when discovery reports legacy certificate support;
             // otherwise m_CompatibilityHost stays null, which ShutDown allows for.
             if (service.CertificateVersions.HasFlag(
-                Chromeleon.Discovery.Interfaces.Addressing.CertificateVersions.Legacy))
+                Chromeleon.Discovery.Interfaces.Addressing.CertificateVersions.V1))
             {
                 // The compatibility host opens before the V2 host, so legacy clients are served
                 // even if the V2 open fails.

@@ -14,7 +14,6 @@ using Mivotor.Chromeleon.Common.Scheduler.Contracts.Services;
 using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Common.Scheduler.Model;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Brimerel.Chromeleon.ProductInfo;
 using log4net;
 
 namespace Mivotor.Chromeleon.AdminServices.Scheduler
@@ -79,7 +78,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             var createdBy = GetCreatedBy(task);
 
             AuditTrailLogger.Append("TaskCreated", createdBy);
-            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Add, createdBy), "TaskListEntryAdded");
+            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Created, createdBy), "TaskListEntryAdded");
 
             return CreateDefaultResponse(logInfo);
         }
@@ -113,7 +112,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             var changedBy = FormatLastChangedBy(task, SchedulerResources.AuditTrailMessageTaskDisabledBy);
 
             AuditTrailLogger.Append("TaskDisabled", changedBy);
-            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Disable, changedBy), changedBy);
+            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Disabled, changedBy), changedBy);
 
             return CreateDefaultResponse(logInfo);
         }
@@ -142,7 +141,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             var changedBy = FormatLastChangedBy(task, SchedulerResources.AuditTrailMessageTaskEnabledBy);
 
             AuditTrailLogger.Append("TaskEnabled", changedBy);
-            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Enable, changedBy), changedBy);
+            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Enabled, changedBy), changedBy);
 
             return CreateDefaultResponse(logInfo);
         }
@@ -205,7 +204,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             var changedBy = FormatLastChangedBy(task, SchedulerResources.AuditTrailMessageTaskRemovedBy);
 
             AuditTrailLogger.Append("TaskDeleted", changedBy);
-            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Delete, changedBy), "TaskListEntryDeleted");
+            AuditTrailLogger.Append(task, new TaskListOperation(TaskListOperationType.Deleted, changedBy), "TaskListEntryDeleted");
 
             return CreateDefaultResponse(logInfo);
         }
@@ -236,7 +235,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             var changedBy = FormatLastChangedBy(otaTask.DataObject, SchedulerResources.AuditTrailMessageTaskUpdatedBy);
 
             AuditTrailLogger.Append("TaskUpdated", changedBy);
-            AuditTrailLogger.Append(otaTask.DataObject, new TaskListOperation(TaskListOperationType.Update, changedBy), "TaskListEntryUpdated");
+            AuditTrailLogger.Append(otaTask.DataObject, new TaskListOperation(TaskListOperationType.Updated, changedBy), "TaskListEntryUpdated");
 
             return CreateDefaultResponse(logInfo);
         }
@@ -528,7 +527,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             // format they may send.
             var supported = new SupportedTaskVersion
             {
-                TaskCompatibility = TaskCompatibility.NewCompatibilityLedgerFile
+                TaskCompatibility = TaskCompatibility.V1
             };
 
             return new XmlSerializationAdapter<SupportedTaskVersion>(supported);
@@ -674,7 +673,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
 
         public static void NotifyHostClosed()
         {
-            TaskEngineLogger.LogInfo("Host is closed.");
+            TaskEngineLogger.LogInfo("Host is closed.", false);
             // Host events can arrive outside a service call, where no host can be resolved. In
             // that case only the task engine log gets the entry and no audit entry is written.
             if (SchedulerWcfHost != null)
@@ -700,12 +699,12 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
 
         public static void NotifyHostOpening()
         {
-            TaskEngineLogger.LogInfo("Host is opening.");
+            TaskEngineLogger.LogInfo("Host is opening.", false);
         }
 
         public static void NotifyHostFaulted()
         {
-            TaskEngineLogger.LogWarn("Host is faulted.");
+            TaskEngineLogger.LogWarn("Host is faulted.", false);
             if (SchedulerWcfHost != null)
             {
                 AuditTrailLogger.Append("SchedulerServiceFaulted", SchedulerResources.SchedulerServiceFaultedMessage);
@@ -714,12 +713,12 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
 
         public static void NotifyHostClosing(bool unitTest)
         {
-            TaskEngineLogger.LogInfo("Host is closing.");
+            TaskEngineLogger.LogInfo("Host is closing.", unitTest);
 
             // The scheduler's own logon is ended while the host is closing, before the closed
             // notification.
             LogonData.DoLogoff();
-            TaskEngineLogger.LogInfo("Logoff Scheduler done.");
+            TaskEngineLogger.LogInfo("Logoff Scheduler done.", unitTest);
         }
 
         #endregion
@@ -1058,6 +1057,66 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
 
             CloseLogInfoAndLogIt(logInfo);
             return new XmlSerializationAdapter<CleanupXVaultResponse>(cleanupXVaultResponse);
+        }
+        public XmlSerializationAdapter<DiagnosticTaskResponse> SetScheduledDiagnosticTask(XmlSerializationAdapter<DiagnosticTaskInfo> task)
+        {
+            return RunDiagnosticTaskOperation(MethodBase.GetCurrentMethod().Name, response =>
+            {
+                response.Succeeded = InstrumentsTaskEngine.SetScheduledDiagnosticTask(task.DataObject) != null;
+                if (response.Succeeded)
+                {
+                    response.DiagnosticTaskInfo.Add(task.DataObject);
+                }
+            });
+        }
+
+        public XmlSerializationAdapter<DiagnosticTaskResponse> GetScheduledDiagnosticTasks(XmlSerializationAdapter<DiagnosticTaskIdentifier> task)
+        {
+            return RunDiagnosticTaskOperation(MethodBase.GetCurrentMethod().Name, response =>
+            {
+                response.DiagnosticTaskInfo.AddRange(InstrumentsTaskEngine.GetScheduledDiagnosticTasks(task.DataObject));
+                response.Succeeded = true;
+            });
+        }
+
+        public XmlSerializationAdapter<DiagnosticTaskResponse> RemoveScheduledDiagnosticTasks(XmlSerializationAdapter<DiagnosticTaskIdentifier> task)
+        {
+            return RunDiagnosticTaskOperation(MethodBase.GetCurrentMethod().Name, response =>
+            {
+                InstrumentsTaskEngine.RemoveScheduledDiagnosticTasks(task.DataObject);
+                response.Succeeded = true;
+            });
+        }
+
+        public XmlSerializationAdapter<DiagnosticTaskResponse> MoveScheduledDiagnosticTasks(XmlSerializationAdapter<DiagnosticTaskIdentifier> sourceTaskIdentifier, XmlSerializationAdapter<DiagnosticTaskIdentifier> targetTaskIdentifier)
+        {
+            return RunDiagnosticTaskOperation(MethodBase.GetCurrentMethod().Name, response =>
+            {
+                response.Succeeded = InstrumentsTaskEngine.MoveScheduledDiagnosticTasks(sourceTaskIdentifier.DataObject, targetTaskIdentifier.DataObject);
+            });
+        }
+
+        /// <summary>
+        /// Runs a diagnostic task operation of the engine into a new response, logged like the other requests.
+        /// </summary>
+        private static XmlSerializationAdapter<DiagnosticTaskResponse> RunDiagnosticTaskOperation(string methodName, Action<DiagnosticTaskResponse> operation)
+        {
+            var logInfo = AddStartDateTimeToLogInfo(methodName);
+            var response = new DiagnosticTaskResponse();
+
+            try
+            {
+                operation(response);
+            }
+            catch (FaultException<CmSchedulerServiceFault> ex)
+            {
+                LogEndRequestAndFaultException(logInfo, ex);
+
+                throw; // Do not return response - it should be a SOAP exception
+            }
+
+            CloseLogInfoAndLogIt(logInfo);
+            return new XmlSerializationAdapter<DiagnosticTaskResponse>(response);
         }
 #endregion IInstruments
 

@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       ISchedulerWcfHostStarter wcfHostStarter;
       switch (wcfHostName)
       {
-        case InternalWcfHostNames.CmScheduler:
+        case InternalWcfHostNames.SchedulerService:
           wcfHostStarter = new SchedulerWcfHostStarter(certificateVersion);
           break;
         case InternalWcfHostNames.TxpCreationService:
@@ -81,16 +81,16 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       switch (wcfHostName)
       {
         case InternalWcfHostNames.TxpCreationService:
-        case InternalWcfHostNames.CmScheduler:
+        case InternalWcfHostNames.SchedulerService:
           return true;
         default:
           throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
 
-        case InternalWcfHostNames.System: 
-        case InternalWcfHostNames.Instrument:
-        case InternalWcfHostNames.Console:
-        case InternalWcfHostNames.UserManagement:
-        case InternalWcfHostNames.UpdateService:
+        case InternalWcfHostNames.LegacyRawFileServer:
+        case InternalWcfHostNames.RawFileServer:
+        case InternalWcfHostNames.TxpExectionService:
+        case InternalWcfHostNames.DataServiceService:
+        case InternalWcfHostNames.DataProcessingService:
           return false;
       }
     }

@@ -8,3 +8,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Data")]
 // The instrument controller checks the instrument access list of the integrations (AccessListChecks) and hosts its services through the WCF host starters.
 [assembly: InternalsVisibleTo("Mivotor.Chromeleon.Instruments.Server")]
+// The licence, scheduler and TXP creation hosts serve 012's internal licence contract and host through its WCF host starters.
+[assembly: InternalsVisibleTo("Mivotor.Chromeleon.AdminServices")]

@@ -3,11 +3,12 @@ using System.ComponentModel;
 using System.ServiceModel;
 using log4net;
 using Mivotor.Common.Serialization;
-using Mivotor.Torrerix.Common.LicenseManagement;
-using Mivotor.Torrerix.Common.LicenseManagement.Commands;
-using Mivotor.Torrerix.Discovery.Client;
+using Mivotor.Chromeleon.Common.LicenseManagement;
+using Mivotor.Chromeleon.Common.LicenseManagement.Commands;
+using Mivotor.Chromeleon.Discovery.Client;
+using LicenseManager = Mivotor.Chromeleon.Common.LicenseManagement.LicenseManager;
 
-namespace Mivotor.Torrerix.AdminServices.LicenseManagement
+namespace Mivotor.Chromeleon.AdminServices.LicenseManagement
 {
 	/// <summary>
 	/// One instance serves every call, and calls are not serialized, so shared state is guarded by

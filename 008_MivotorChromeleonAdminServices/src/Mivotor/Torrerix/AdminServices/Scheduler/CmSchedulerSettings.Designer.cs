@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.AdminServices.Scheduler {
+namespace Mivotor.Chromeleon.AdminServices.Scheduler {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
