@@ -814,11 +814,15 @@ namespace Mivotor.Chromeleon.Instruments.Server
 			try
 			{
 				// The stop message is not logged here if the loop already logged it, or if the
-				// thread was aborted.
-				if ( !m_LoggedStopMessage && !ThreadHasTerminated )
-					LogStopMessage();
+				// thread was aborted. Without recorders (initialisation failed before it created
+				// them) there is nothing to log to or close.
+				if ( m_RawDataRecorders != null )
+				{
+					if ( !m_LoggedStopMessage && !ThreadHasTerminated )
+						LogStopMessage();
 
-				FinallyCloseAllRawDataRecorders();
+					FinallyCloseAllRawDataRecorders();
+				}
 			}
 			catch ( ThreadAbortException threadAbortException )
 			{

@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.ServiceHost
                 stopWatch.Start();
                 // The event handler is empty, so the subscription serves only to start the persist
                 // thread; discovery events are ignored here.
-                discoveryAccess.SubscribeAsync(ServiceType.DataVaulServer, (object obj, DiscoveryEventArgs args) => { }, null);
+                discoveryAccess.SubscribeAsync(ServiceType.DataServer, (object obj, DiscoveryEventArgs args) => { }, null);
                 stopWatch.Stop();
                 if (!isAsync)
                 {
