@@ -25,6 +25,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		private static readonly string m_XmlNodePanel =			"Panels";
 		private static readonly string m_XmlNodePanelSet =		"PanelSet";
 		private static readonly string m_XmlNodeWorkstation =	"Workstations";
+		private static readonly string m_XmlNodeUpdater =		"Updaters";
 
 		private static readonly string m_XmlAttributeName =		"Name";
 		private static readonly string m_XmlAttributeAddress =		"Address";
@@ -41,6 +42,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		private static readonly string m_XmlSelectPanelSet =	"//PanelSet/" + m_XmlElementServer;
 		private static readonly string m_XmlSelectClient =		"//Clients/" + m_XmlElementServer;
 		private static readonly string m_XmlSelectWorkstation =	"//Workstations/" + m_XmlElementServer;
+		private static readonly string m_XmlSelectUpdater =		"//Updaters/" + m_XmlElementServer;
 
 		private static ServiceInfoComparer m_Comparer =			new ServiceInfoComparer();
 		private static ServiceInfoDataComparer m_DataComparer =	new ServiceInfoDataComparer();
@@ -131,6 +133,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 				{
 					return m_XmlNodeWorkstation;
 				}
+				case ServiceType.Updater:
+					return m_XmlNodeUpdater;
 				default:
 					// Types without a section, such as ServiceType.All, are rejected here.
 					throw new ArgumentOutOfRangeException("type");
@@ -375,6 +379,13 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			{
 				newData = ServiceInfo.WrapServiceDataNode(newData);
 
+				// The node's attributes (whether the service is registered, its version) are taken over as well.
+				bool attributesChanged = !dataNode.Attributes().Select(attribute => attribute.ToString()).SequenceEqual(newData.Attributes().Select(attribute => attribute.ToString()));
+				if (attributesChanged)
+				{
+					dataNode.ReplaceAttributes(newData.Attributes().Select(attribute => new XAttribute(attribute)));
+				}
+
 				// Determine whether the existing data node is basically the same as newData.
 				if (!dataNode.Elements().SequenceEqual(newData.Elements(), m_ElementComparer))
 				{
@@ -393,7 +404,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 				{
 					// Since data wasn't added or changed, no need
 					// to update in Synchronize.
-					dataChanged = false;
+					dataChanged = attributesChanged;
 				}
 			}
 			else
@@ -591,9 +602,10 @@ namespace Mivotor.Chromeleon.Discovery.Client
 					{
 						var dataNode = ServiceInfo.GetServiceDataNode(element);
 
+						// Whether the service is registered (online) is kept in its data node.
 						return new ServiceInfo(nameAttribute.Value,
 							addressAttribute.Value,
-							dataNode);
+							dataNode) { Registered = (bool?)dataNode.Attribute("Registered") ?? false };
 					}
 				}
 			}
@@ -642,6 +654,9 @@ namespace Mivotor.Chromeleon.Discovery.Client
 						break;
 					case ServiceType.Workstation:
 						nodes = document.XPathSelectElements(m_XmlSelectWorkstation);
+						break;
+					case ServiceType.Updater:
+						nodes = document.XPathSelectElements(m_XmlSelectUpdater);
 						break;
 				}
 			}

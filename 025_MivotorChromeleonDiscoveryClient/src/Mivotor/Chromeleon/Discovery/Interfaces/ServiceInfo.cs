@@ -27,7 +27,8 @@ namespace Mivotor.Chromeleon.Discovery.Interfaces
 		public static readonly ReadOnlyCollection<ServiceType> ServiceTypes = Array.AsReadOnly(new[]
 		{
 			ServiceType.DataServer, ServiceType.DataVault, ServiceType.InstrumentServer, ServiceType.Instrument,
-			ServiceType.UserExperiencePanel, ServiceType.UserExperiencePanelSet, ServiceType.Client, ServiceType.Workstation
+			ServiceType.UserExperiencePanel, ServiceType.UserExperiencePanelSet, ServiceType.Client, ServiceType.Workstation,
+			ServiceType.Updater
 		});
 
 		/// <summary>Types whose services other computers reach, so their address must name a real host.</summary>
