@@ -136,6 +136,35 @@ namespace Mivotor.Chromeleon.Common.Addins
       : base(manager, node, state)
     {
     }
+
+    private MenuCommandNode MenuNode
+    {
+      get { return Node as MenuCommandNode; }
+    }
+
+    /// <summary>The name the node gives (its id where it gives none).</summary>
+    public string Name
+    {
+      get { return MenuNode != null && !string.IsNullOrEmpty(MenuNode.Name) ? MenuNode.Name : Node.Id; }
+    }
+
+    public string Description
+    {
+      get { return MenuNode != null ? MenuNode.Description ?? string.Empty : string.Empty; }
+    }
+
+    /// <summary>The image the node names among its add-in's resources (none where it names none).</summary>
+    public System.Drawing.Image Image
+    {
+      get { return MenuNode != null ? MenuNode.GetImage() : null; }
+    }
+
+    /// <summary>Hands the command the context of the view whose menu shows it.</summary>
+    public void AssignCommandContext(ICommandContext context)
+    {
+      if (Instance != null)
+        Instance.CommandContext = context;
+    }
   }
 
   /// <summary>

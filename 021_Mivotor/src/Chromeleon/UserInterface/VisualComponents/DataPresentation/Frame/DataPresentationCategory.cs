@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.DataObjectModel;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
@@ -401,7 +400,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 // When onlyVisibleObjects is false, hidden objects contribute sources too. Objects
                 // whose LinkSources is null are skipped, and duplicates are not removed.
-                if (!onlyVisibleObjects || (dataPresentationObject.HiddenState == HiddenStateType.False))
+                if (!onlyVisibleObjects || (dataPresentationObject.HiddenState == HiddenState.Visible))
                 {
                     var linkSourceContainer = dataPresentationObject as GroupingReportObjects.ILinkSourcePresentationObject;
                     if (linkSourceContainer != null && linkSourceContainer.LinkSources != null)

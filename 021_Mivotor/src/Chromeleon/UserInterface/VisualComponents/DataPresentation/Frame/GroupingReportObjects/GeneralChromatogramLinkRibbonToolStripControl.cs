@@ -10,9 +10,7 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ToolStripItems;
 using Mivotor.Common.LogicUtil.Commands;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.Configuration;
 using System.ComponentModel;
-using Mivotor.ClipboardItems;
 
 #endregion
 
@@ -161,7 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
                 //Only enable the chart link control and split button if a chart is selected and it is linkable.
                 if (ChangeCommandTarget.MayExecute(CreateChangeLinkedSourceIdOfTargetCommand(linkedTargetInfoValue, string.Empty))
-                    == MayExecuteResult.Allowed)
+                    == MayExecuteResult.OK)
                 {
                     checkableToolStripSplitButton.Enabled = true;
                 }
@@ -445,7 +443,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // The old entries go into the command next to the new ones, which lets the change be
             // reverted.
             var changeCommand = CreateChangeLinkedSourceIdOfTargetCommand(oldTargetLinkedSources, newLinkedSourceId);
-            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.Allowed)
+            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
             {
                 ChangeCommandTarget.Execute(changeCommand);
             }
@@ -477,7 +475,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 newTargetLinkedSources.Add(new LinkedTargetInfo(item.LinkTarget, item.LinkSourceType, newLinkedSourceId));
             }
 
-            return new ChangeCommand<IEnumerable<LinkedTargetInfo>, IEnumerable<LinkedTargetInfo>>(
+            return new ChangeCommand<IEnumerable<LinkedTargetInfo>>(
                 "ChangeLinkedSourceIdOfTarget",
                 "ChangeLinkedSourceIdOfTarget",
                 Resources.ChangeCommand_LinkSource,

@@ -4,24 +4,19 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.Chromeleon.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.CommonControls.ClipboardManager.Printing;
 using Mivotor.Chromeleon.CommonControls.MaintenanceWindow;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Toolbars;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.Controls.SpreadsheetControl.SpreadTemplate;
 using Syncfusion.Windows.Forms.Tools;
 using System.Xml.Linq;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.VisualComponents.DataPresentation.Frame.HelpManager;
 using Brimerel.Chromeleon.Sdk.Addins;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow
@@ -177,17 +172,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 			// Only the host part of the instrument URI is used to look up maintenance service
 			// data.
-			XElement serviceDataList = DiscoveryAccess.Instance.GetServiceData(ServiceType.MaintenanceWindow, instrument);
+			XElement serviceDataList = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, instrument);
 			if (serviceDataList != null)
 			{
 
 				MaintenanceState state = MaintenanceWindowService.GetState(serviceDataList);
-				if (state != MaintenanceState.NoMaintenance)
+				if (state != MaintenanceState.None)
 				{
 					string text = MaintenanceWindowService.GetNotification(serviceDataList, instrument);
 					// Only a paused sample queue is shown as an error; every other maintenance
 					// state is a warning.
-					MessageImportance importance = (state == MaintenanceState.ActivePauseSampleQueue) ? MessageImportance.Error : MessageImportance.Warning;
+					MessageImportance importance = (state == MaintenanceState.UnderMaintenance) ? MessageImportance.Error : MessageImportance.Warning;
 
 					// Repeated change events with the same text leave the bar alone, so one notice
 					// is never stacked twice.

@@ -6,8 +6,8 @@ using System.Globalization;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             if (Environment.ActiveObject.ObjectTypeID != objectId) {
                 foreach (IDataPresentationObject dataObject in Environment.Objects) {
-                    if (dataObject.ObjectTypeID == objectId && dataObject.HiddenState == HideState.Unhided) {
+                    if (dataObject.ObjectTypeID == objectId && dataObject.HiddenState == HiddenState.Visible) {
                         Environment.ActiveObject = dataObject;
                         break;
                     }
@@ -493,7 +493,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // preference with pending modifications are assigned without asking.
             if (!(FileData is ExternalFileData) && preferredItem != null && preferredItem.Parent != FileData.DataItem.Parent && !DataTransactionContext.ContainsModifications(preferredItem)) {
                 // Defaults to No, so a stray Enter keeps the existing preference.
-                if (MessageBox.Show(Parent.ListBox, message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No) {
+                if (MessageBox.Show(Parent.Owner, message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No) {
                     return false;
                 }
             }

@@ -167,7 +167,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                   missing.Add(uri);
                 }
               }
-              catch (DataException dataEx)
+              catch (Mivotor.Chromeleon.Data.Exceptions.DataException dataEx)
               {
                 s_Logger.Error(dataEx);
 

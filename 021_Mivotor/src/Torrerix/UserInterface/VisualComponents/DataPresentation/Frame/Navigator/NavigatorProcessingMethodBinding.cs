@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Data;
 using Mivotor.Common.EventBroker;
-using Mivotor.Torrerix.Evaluation.ReportCategories.CompositeScoring;
+using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator
 {
     internal class NavigatorProcessingMethodBinding : IDisposable
     {
@@ -179,7 +181,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
                                     nPLChEvArgs.PropertyChangedEventArgs.PropertyName == "Retention" &&
                                     changedComponent.Retention != null && changedComponent.Retention.IsReferenceComponent)
                                 {
-                                    foreach (IComponent comp in compList)
+                                    foreach (Mivotor.Chromeleon.Data.IComponent comp in compList)
                                     {
                                         if (comp.Retention != null && comp.Retention.ReferenceComponent == changedComponent)
                                         {
