@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 // instead returns silently in that case.
                 if (!HostsAreOpen)
                 {
-                    throw new InvalidOperationException(ErrorMessages.HostsNotOpened);
+                    throw new InvalidOperationException(string.Format(ErrorMessages.HostsNotOpened, HostName));
                 }
                 m_DataVaultServerHostsController.SetReasonForClosing(reason);
                 // The raw file server host is shut down before the data service hosts are closed.
@@ -937,7 +937,8 @@ namespace Mivotor.Chromeleon.Data.Server
             }
             // Regular vaults are expected to have one host per certificate version. With 3 vaults
             // and 2 versions, 6 hosts are expected. Legacy hosting expects one host per vault.
-            int noOfIdentities = Enum.GetValues(typeof(TransportSecurityCertificateVersion)).Length;
+            // The versions themselves: the enum's other members are further names for them and their union.
+            int noOfIdentities = new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 }.Length;
             overAllCtr = isResponsibleForNonPublicDataVaultsOrLegacyDataSources ? overAllCtr : overAllCtr * noOfIdentities;
 
             // Only an excess is logged. Fewer hosts than expected pass without a warning.

@@ -275,9 +275,9 @@ namespace Mivotor.Chromeleon.Data.Server
             IList<TransportSecurityCertificateVersion> webServiceCreators =
                 new List<TransportSecurityCertificateVersion>();
 
-            // Tests every defined enum value against the configured flags, so adding an enum
-            // member can add an endpoint creator.
-            foreach (var allowedCertificateStatus in Enum.GetValues(typeof(TransportSecurityCertificateVersion)))
+            // Tests each certificate version against the configured flags (the enum's other members
+            // are further names for the versions and their union).
+            foreach (var allowedCertificateStatus in new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 })
             {
                 var certificateStatus = (TransportSecurityCertificateVersion) allowedCertificateStatus;
                 if (

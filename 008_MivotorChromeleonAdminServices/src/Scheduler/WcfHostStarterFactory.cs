@@ -43,7 +43,8 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       IDictionary<string, ISchedulerWcfHostStarter> publicWcfHosts = new Dictionary<string, ISchedulerWcfHostStarter>();
       // One starter is created for each allowed certificate version and each host hosted here.
       // With two allowed versions that makes four starters.
-      foreach (TransportSecurityCertificateVersion current in Enum.GetValues(typeof(TransportSecurityCertificateVersion)))
+      // The versions themselves: the enum's other members are further names for them and their union.
+      foreach (TransportSecurityCertificateVersion current in new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 })
       {
         // we only support certificate versions that were allowed
         if (EnhancedSecurityServerStartupConfiguration.IsAllowedCertificateVersion(globalSecurityCertificateVersions, current))

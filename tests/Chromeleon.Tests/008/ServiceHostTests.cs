@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.AdminServices.LicenseManagement;
 using Mivotor.Chromeleon.AdminServices.Scheduler;
 using Mivotor.Chromeleon.AdminServices.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
+using Mivotor.Common.Utilities;
 using Xunit;
 
 namespace Chromeleon.Tests.AdminServices
@@ -58,6 +59,14 @@ namespace Chromeleon.Tests.AdminServices
             var again = new CmUserServiceHost();
             Assert.Throws<DataException>(() => again.StartUp(null));
             again.ShutDown();
+        }
+
+        [Fact]
+        public void Scheduler_HasAPublicHostOfEachServiceForEachAllowedCertificateVersion()
+        {
+            // The certificate version enum also names its versions under other names and their union: two versions.
+            Assert.Equal(4, WcfHostStarterFactory.CreatePublicWcfHosts(TransportSecurityCertificateVersion.ALL).Count);
+            Assert.Equal(2, WcfHostStarterFactory.CreatePublicWcfHosts(TransportSecurityCertificateVersion.V2).Count);
         }
 
         [Fact]

@@ -68,6 +68,19 @@ namespace Mivotor.Chromeleon.ServiceHost.Tests
             Assert.Null(error);
         }
 
+        /// <summary>Whether <paramref name="condition"/> holds within 60 s.</summary>
+        private static bool WaitUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(250);
+            }
+            return true;
+        }
+
         /// <summary>The service of <paramref name="type"/> named <paramref name="name"/> once it satisfies <paramref name="condition"/> (null when it never does).</summary>
         private static ServiceInfo WaitForService(ServiceType type, string name, Func<ServiceInfo, bool> condition)
         {
@@ -105,11 +118,12 @@ namespace Mivotor.Chromeleon.ServiceHost.Tests
                 ServiceInfo found = WaitForService(ServiceType.DataVault, name, service => service != null);
                 Assert.NotNull(found);
                 Assert.Equal(vault.Address, found.Address);
-                Assert.Contains(PublisherManager.GetPublishersOfType(ServiceType.DataVault).Services, service => service.Name == name);
+                // The client's cache may show it before the server has taken the queued request.
+                Assert.True(WaitUntil(() => PublisherManager.GetPublishersOfType(ServiceType.DataVault).Services.Any(service => service.Name == name)));
 
                 Await(callback => DiscoveryAccess.Instance.UnpublishAsync(new ServiceConnectionInfo(ServiceType.DataVault, new[] { found }), callback));
                 Assert.NotNull(WaitForService(ServiceType.DataVault, name, service => service == null));
-                Assert.DoesNotContain(PublisherManager.GetPublishersOfType(ServiceType.DataVault).Services, service => service.Name == name);
+                Assert.True(WaitUntil(() => PublisherManager.GetPublishersOfType(ServiceType.DataVault).Services.All(service => service.Name != name)));
             }
             finally
             {

@@ -115,7 +115,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         {
             IDictionary<string, IWcfHostStarter> wcfHosts = new Dictionary<string, IWcfHostStarter>();
 
-            foreach (TransportSecurityCertificateVersion certificateVersion in Enum.GetValues(typeof(TransportSecurityCertificateVersion)))
+            // The versions themselves: the enum's other members are further names for them and their union.
+            foreach (TransportSecurityCertificateVersion certificateVersion in new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 })
             {
                 // Certificate versions not allowed by the global setting are skipped entirely.
                 if (!EnhancedSecurityServerStartupConfiguration.IsAllowedCertificateVersion(globalSecurityCertificateVersions, certificateVersion)) 
