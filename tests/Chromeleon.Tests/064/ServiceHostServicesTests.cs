@@ -45,8 +45,9 @@ namespace Mivotor.Chromeleon.ServiceHost.Tests
 
         public void Dispose()
         {
-            // The locator file is the machine's: later tests read the location it had.
+            // The locator file is the machine's: later tests read the location it had (once its watcher has reloaded it).
             DiscoveryAccess.Instance.Source = m_PreviousSource;
+            Thread.Sleep(1500);
             LogonData.DoLogoff();
             m_Users.ShutDown();
             if (Directory.Exists(m_Folder))
