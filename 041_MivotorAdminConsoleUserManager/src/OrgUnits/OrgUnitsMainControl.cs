@@ -5,8 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Common.UserManagement.ExtensionMethods;
-using Mivotor.Chromeleon.Common.UserManagement.Interface;
 
 namespace Mivotor.AdminConsole.UserManager.OrgUnits
 {
@@ -48,7 +46,7 @@ namespace Mivotor.AdminConsole.UserManager.OrgUnits
 
         public override Mivotor.Chromeleon.Help.HelpTopicId HelpTopic
         {
-            get { return Help.ChromeleonHelpTopicIds.AdminConsole.UserManager.OrgUnits.MainControl; }
+            get { return Mivotor.Chromeleon.Help.HelpTopicId.UserMgr_OrgUnits; }
         }
 
         public override void OnInitializeData()

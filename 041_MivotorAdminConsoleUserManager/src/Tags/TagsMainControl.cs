@@ -14,7 +14,7 @@ using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
 using Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView;
 using Mivotor.Chromeleon.Help;
 
@@ -330,7 +330,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
         return;
       }
 
-      AuditTrailViewContext context = new AuditTrailViewContext( AuditTrailViewContext.ViewerContextType.AdminConsoleTypes );
+      AuditTrailViewContext context = new AuditTrailViewContext( AuditTrailViewContext.ViewerContextType.EWorkflowTags );
 
       // The unit name is appended to the window name only when org units are enabled.
       if( Editor.AreOrgUnitsEnabled )

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.AdminConsole.UserManager.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Gui.Common;
 using System.Windows.Forms;
 
 namespace Mivotor.AdminConsole.UserManager.Users
@@ -34,7 +33,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             InitializeComponent();
         }
 
-        public override HelpTopicId HelpTopic => UserManagerHelpTopics.Users_AccessGroupsTab;
+        public override HelpTopicId HelpTopic => HelpTopicId.UserMgr_User_AccessGroups;
 
         private void UpdateListItems()
         {

@@ -13,7 +13,6 @@ using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement;
-using Mivotor.Chromeleon.Common.Explorer.UserInterface;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 
 namespace Mivotor.AdminConsole.UserManager.Users
@@ -324,7 +323,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
       if( orgUnitId1 != orgUnitId2 )
         orgUnitIds.Add( orgUnitId2 );
 
-      PrivilegedAction.PrivilegedActionResult result = Helpers.AuthorizeAndComment( orgUnitIds, PrivilegedActions.AdminUserDatabaseUsers.Modify, null );
+      Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction.PrivilegedActionResult result = Helpers.AuthorizeAndComment( orgUnitIds, PrivilegedActions.AdminUserDatabaseUsers.Modify, null );
       // A refused or cancelled authorization leaves the edits in place and reports failure to the
       // caller.
       if( !result.IsAuthorized )

@@ -11,7 +11,7 @@ using Mivotor.AdminConsole.UserManager.Report;
 using Mivotor.AdminConsole.UserManager.Properties;
 using Mivotor.Chromeleon.Common.UserManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
+using static Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegedActions;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserManager.UserInterface;
@@ -542,7 +542,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {
@@ -614,7 +614,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {
@@ -733,7 +733,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
             catch (FaultException ex)
             {
                 ChromeleonExceptionHandler.ReportError(ex,
-                    ParentForm, ErrorReportMode.SingleErrorReport);
+                    ParentForm, ErrorReportMode.MessageBox);
             }
             catch (Exception ex)
             {

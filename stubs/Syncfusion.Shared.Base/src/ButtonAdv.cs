@@ -53,6 +53,25 @@ namespace Syncfusion.Windows.Forms
         Office2010Silver,
         Metro,
         Default = Blue,
+        Black2007,
+        Black2007r2,
+        Black2010,
+        Blue2007,
+        Blue2007r2,
+        Blue2010,
+        DesktopAlternative,
+        LunaBlue,
+        LunaOlive,
+        LunaSilver,
+        Office2007_SilverGreen,
+        Office2007_VistaGlass,
+        Office2007_White,
+        PowerPoint2007,
+        Silver2007,
+        Silver2007r2,
+        Silver2010,
+        Unknown,
+        VistaBlack,
     }
 
     public enum Office2007ColorScheme
@@ -82,6 +101,8 @@ namespace Syncfusion.Windows.Forms
         Office2010,
         Metro,
         Default = None,
+        /// <summary>The plain scroll bars.</summary>
+        Standard = None,
     }
 
     public class ButtonAdv : Button

@@ -74,8 +74,9 @@ namespace Mivotor.BackupRestore.UI.Tests
 
         /// <summary>
         /// Clicks the button and, while the progress dialog it opens runs modally, waits for the engine's end: the words
-        /// of the progress dialog's error (its message and details), or null when it closed by itself; an error is closed
-        /// with the dialog's OK button. A question the progress dialog asks (a window of the title) gets the answer.
+        /// of the progress dialog's error (its message, and the details its View Details button shows), or null when it
+        /// closed by itself; an error is closed with the dialog's OK button. A question the progress dialog asks (a window
+        /// of the title) gets the answer.
         /// </summary>
         private static string[] ClickAndWatchProgress(Button button, string question = null, Action<Form> answer = null)
         {
@@ -97,7 +98,8 @@ namespace Mivotor.BackupRestore.UI.Tests
                 var details = Find<UserControls.ExceptionDetails>(progress, "errorDetails");
                 if (details.Visible && close.Enabled)
                 {
-                    error = new[] { details.ShortErrorMessage, details.DetailedErrorMessage };
+                    Find<Button>(details, "btnDetails").PerformClick();
+                    error = new[] { details.ShortErrorMessage, Find<Panel>(details, "panelErrorDetails").Visible ? details.DetailedErrorMessage : null };
                     close.PerformClick();
                 }
                 else if (clock.Elapsed > TimeSpan.FromMinutes(2))
@@ -144,25 +146,49 @@ namespace Mivotor.BackupRestore.UI.Tests
                 Find<TextBox>(form, "textTargetFile").Text = file;
                 string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"));
 
-                // The backup marks each item "sent to" the file in its audit trail, under a lock. For a vault shared with all
-                // users (as a program reaches it, remotely) the lock needs the vault server's version, which a program's item
-                // cache asks the server's public service for; its transport takes the licence certificate that is not in the
-                // first commit: the progress dialog shows the engine's error and the dialog forgets the file. Once the test
-                // process has used other vaults of the tests, the cache may read the vault with the current user's level the
-                // tests give it; then it takes no such lock and the archive holds the folder.
-                if (error != null)
+                // The vault is the current user's (in-process) one, as its configuration keeps it: the backup takes no
+                // lock of a shared vault, marks each item "sent to" the file and writes the archive.
+                Assert.Null(error);
+                Assert.Equal(file, form.BackupFilePath);
+                var names = Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement/@Name").Cast<XmlNode>().Select(name => name.Value).ToList();
+                Assert.Subset(new HashSet<string>(names), new HashSet<string> { "Samples", "Run 1", "Blank", "Standard" });
+            }
+            using (m_Vault.OpenCache())
+            {
+                Assert.Contains(ItemCache.GetItem<IDataItem>(samples).ItemAuditTrail, entry => entry.Operation == ItemOperation.Exported && entry.Description.Contains(file));
+            }
+        }
+
+        [Fact]
+        public void ABackupOfAFolderDeletedMeanwhile_NamesTheItemItCouldNotRetrieveAndItsDetailsOpen()
+        {
+            Uri samples = CreateSamples();
+            string file = Path.Combine(m_Folder, "samples.cmbx");
+
+            using (ItemCache cache = m_Vault.OpenCache())
+            using (var form = new BackupOptionsForm(new[] { samples }))
+            {
+                form.Show();
+                var tree = Find<TreeListView>(form, "tlvBackupItems");
+                WaitFor(() => tree.Visible && tree.Nodes.Count > 0);
+                // another client deletes the folder while the dialog shows it
+                using (m_Vault.OpenCache())
+                using (var scope = new CacheTransactionScope())
                 {
-                    Assert.Equal("An error occurred during the backup.", error[0]);
-                    Assert.Contains("Certificate resource was not loaded.", error[1]);
-                    Assert.Equal(string.Empty, form.BackupFilePath);
-                    Assert.False(File.Exists(file));
+                    ItemCache.GetItem<IDataItem>(samples).Delete();
+                    scope.Complete();
                 }
-                else
-                {
-                    Assert.Equal(file, form.BackupFilePath);
-                    var names = Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement/@Name").Cast<XmlNode>().Select(name => name.Value).ToList();
-                    Assert.Subset(new HashSet<string>(names), new HashSet<string> { "Samples", "Run 1", "Blank", "Standard" });
-                }
+                ItemCache.Current = cache;
+
+                Find<TextBox>(form, "textTargetFile").Text = file;
+                string[] error = ClickAndWatchProgress(Find<Button>(form, "buttonStart"));
+
+                // the engine names the item it could not retrieve and goes on without it; View Details opens the details,
+                // empty for an error without an exception; the dialog forgets the file, which holds no item
+                Assert.Equal(string.Format("The item {0} could not be retrieved.", samples), error[0]);
+                Assert.Equal(string.Empty, error[1]);
+                Assert.Equal(string.Empty, form.BackupFilePath);
+                Assert.Empty(Restore.ReadArchiveHeader(file).SelectNodes("//ChromeleonElement").Cast<XmlNode>());
             }
         }
 

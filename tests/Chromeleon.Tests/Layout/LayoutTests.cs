@@ -54,7 +54,7 @@ namespace Chromeleon.Tests.Layout
             "CustomVariablesDialog", "CustomVariableManagerControl", "CustomVariablesWizard", "CustomVariableControl",
             "TextControl", "NumericControl", "ListControl", "DateTimeControl", "CustomVariablesBrowser",
             "ManagerForm", "DiscoveryManager", "DiscoveryConnectionProgressDialog", "DiscoveryConnectionControl", "LocatorForm",
-            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog",
+            "DiscoveryLocator", "DetailsForm", "DomainItemsForm", "LocalPublishersUpdateForm", "AddPrinterDialog", "MaintenanceWindowSettingsForm",
             "AuditTrailForm", "AuditTrailControl", "AuditTrailRecordListControl",
             "BackupOptionsForm", "RestoreOptionsForm", "RestoreTreeControl", "ProgressForm", "ProgressTreeControl", "ExceptionDetails",
             "BackupProcedureForm", "RestoreProcedureForm", "ProcedureLinkChecker", "BusyForm", "OverwriteMessageForm",
@@ -62,7 +62,28 @@ namespace Chromeleon.Tests.Layout
             "DataPresentationRibbonForm", "DataPresentationControl", "ObjectBox", "ErrorControl", "OutlookMainContextButtons",
             "DataProcessingNavigationView", "LayoutEditorForm", "SinglePaneControl", "DualPaneControl", "BasePaneControl",
             "LinkSourceSelectionDialog", "ChromatogramLinkSettingsControl", "LinkedObjectsPropertiesControl",
-            "ChromatogramLinkRibbonToolStripControl",
+            "ChromatogramLinkRibbonToolStripControl", "LibraryReferenceDlg",
+            "DataPresentationPropertiesDialog", "PropertyDialogNavigator", "EmptyPropertyDialog", "FullSaveDialog", "DeleteChannelDialog",
+            "AccessDeniedControl", "AccessGroupBasicsControl", "AccessGroupEditControl", "AccessGroupListControl",
+            "AccessGroupMemberListControl", "ArchiveAuditTrailPolicyControl", "AskForPasswordRecoveryDialog",
+            "CharacterSetPolicyControl", "ChoosePasswordRecoveryModeControl", "ConfirmEnableUserModeDialog",
+            "ConfirmLdapChangesDialog", "DetectionAlgorithmVersionPolicyControl", "EditControlBase",
+            "EditGlobalPoliciesControl", "EditUserControlBase", "FurtherAuthenticationPolicyControl",
+            "GlobalPoliciesNotAvailableControl", "HostNameResolutionPolicyControl", "InjectionLockingPolicyControl",
+            "LDAPExceptionsDialog", "LdapLogonPolicyControl", "MainControlNoUserMode",
+            "MinimalPasswordLengthPolicyControl", "MountOrgUnitConflictsDialog", "MountOrgUnitSelectionDialog",
+            "MultiTabViewObjectControl", "MultiUserLogonPolicyControl", "NewOrgUnitDialog", "NewUserDialog",
+            "OrgUnitSelectionControl", "OrgUnitsMainControl", "PasswordAttemptsPolicyControl",
+            "PasswordHistoryPolicyControl", "PasswordRecoveryPolicyControl", "PrivilegedActionsPolicyControl",
+            "RawDataPolicyControl", "RemoteDataVaultsPolicyControl", "RoleBasicsControl", "RoleEditControl",
+            "RoleLicensesControl", "RoleListControl", "RoleLogonControl", "RoleMemberListControl",
+            "SignatureFlagsPolicyControl", "SignaturePasswordSettingsControl", "SignatureProgramsPolicyControl",
+            "SinglePolicyEditControl", "StationAuditPolicyControl", "SubOrgUnitControl", "TagsMainControl",
+            "UICustomizationsPolicyControl", "UserAccessGroupsControl", "UserEditControl", "UserListControl",
+            "UserMainDataControl", "UserModePolicyControl", "UserObjectGridControl", "UserPasswordSettingsControl",
+            "UserRolesControl", "UserTemplatesLocationPolicyControl", "VersionInfoControl", "ViewObjectControl",
+            "WaterMarkPolicyControl",
+            "ReportViewControl", "RowPropertiesPropertyPage", "InsertReportDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -360,6 +381,14 @@ namespace Chromeleon.Tests.Layout
                 Open("DetailsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DetailsForm());
                 Open("DomainItemsForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.DomainItemsForm());
                 Open("LocalPublishersUpdateForm", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.LocalPublishersUpdateForm(discovery) { TargetLocation = discovery.Source });
+                // as the manager opens it for the computers selected in its grid (here one without a maintenance window yet)
+                Type computer = typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.DiscoveryManager+ComputerData", true);
+                var computers = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(computer));
+                computers.Add(Activator.CreateInstance(computer, true));
+                Open("MaintenanceWindowSettingsForm", (Form)Activator.CreateInstance(typeof(Mivotor.Chromeleon.UserInterface.DiscoveryControls.ManagerForm).Assembly
+                    .GetType("Mivotor.Chromeleon.UserInterface.DiscoveryControls.MaintenanceWindowSettingsForm", true),
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { computers, null, false }, null));
                 // as it edits a printer (closing a dialog validates it under mono: a field left invalid sets the active control,
                 // which mono validates again, without end)
                 Open("AddPrinterDialog", new Mivotor.Chromeleon.UserInterface.DiscoveryControls.AddPrinterDialog(
@@ -422,13 +451,76 @@ namespace Chromeleon.Tests.Layout
                     { DefaultPaneLayout = environment.MainViewPane.GetCurrentLayout() });
                 // the editor outlines the selected pane's neighbour with a hollow frame laid over it on purpose
                 m_Faults.RemoveAll(fault => fault.StartsWith("LayoutEditorForm/m_SplitContainer///m_PanelOverlay ", StringComparison.Ordinal));
+                // the Studio's property window, its page navigator and the empty page shown while no object gives pages
+                var properties = (Form)environment.PropertyWindow;
+                properties.StartPosition = FormStartPosition.Manual;
+                properties.Show();
+                Application.DoEvents();
+                Check(properties, "DataPresentationPropertiesDialog");
+                properties.Hide();
                 Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                // the save dialog as a save opens it on an edit of the sequence
+                var edited = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url);
+                var context = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.CreateTxContext(edited, this);
+                edited.Injections.Cast<Mivotor.Chromeleon.Data.IInjection>().Single().Comment.Value = "needle rinsed";
+                EventHandler look = null;
+                look = (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.GetType().Name == "FullSaveDialog");
+                    if (dialog == null)
+                        return;
+                    Application.Idle -= look;
+                    Check(dialog, "FullSaveDialog");
+                    dialog.Close();
+                };
+                Application.Idle += look;
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.DoSaveDialog(context, false, false);
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.RollbackAllItems(edited);
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.DataTransactionContext.CloseContext(context, this);
             }
             Open("LinkSourceSelectionDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceSelectionDialog(
                 Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.LinkSourceType.Chromatogram));
             Open("ChromatogramLinkSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.ChromatogramLinkSettingsControl()));
             Open("LinkedObjectsPropertiesControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkedObjectsPropertiesControl()));
             Open("ChromatogramLinkRibbonToolStripControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ChromatogramLinkRibbonToolStripControl()));
+            Open("DeleteChannelDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.DeleteChannelDialog(
+                "Delete the channel UV_VIS_1 of the injection Blank?"));
+            // as locking injections opens it (its OK button alone in the last column)
+            Open("LibraryReferenceDlg", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlg("Library References",
+                "Injections using external spectral libraries cannot be locked.", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceInfo[0],
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgButtons.Ok,
+                Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities.LibraryReferenceDlgIcon.Error));
+
+            // the admin console's user management (041) on the user module in this process: every node's editor (each
+            // policy, each tab), with org units off and on, and the dialogs the editors open
+            Chromeleon.Tests.AdminConsoleUserManager.UserManagerLayouts.OpenAll(Open, Check);
+            // the report pane (052) in the Studio, its row property page and its insert dialog
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                        scope.Complete();
+                        url = sequence.Url;
+                    }
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(
+                        Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url));
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    studio.ActivateFrame();
+                    studio.SelectActiveObject(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportViewObject.OBJECT_TYPE_ID);
+                    Application.DoEvents();
+                    Control reportView = studio.Environment.ActiveObject.Window;
+                    Check(reportView, "ReportViewControl");
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+            Open("RowPropertiesPropertyPage", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages.RowPropertiesPropertyPage()));
+            Open("InsertReportDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Dialogs.InsertReportDialog());
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));

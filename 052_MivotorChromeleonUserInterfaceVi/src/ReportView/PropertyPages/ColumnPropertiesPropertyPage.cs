@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Services;
-using Mivotor.Chromeleon.Data.ServiceUtilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.CustomFormulaWizard;
@@ -49,7 +47,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             InitializeComponent();
             // Gives the text boxes models before any view model is assigned.
-            FormulaLinesMediator = new FormulaColumnViewModel((ICustomFormulaSource)null);
+            FormulaLinesMediator = new FormulaColumnViewModel((IDefaultHeaderProvider)null);
             AddedFormulaNames = new System.Collections.Generic.List<string>();
             // The format is also copied when the combo's inner text box loses focus.
             m_FormatComboBox.TextBox.LostFocus += OnFormatComboBoxLostFocus;
@@ -828,7 +826,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             IFormulaTreeNode rootFormulaNode = formula.FormulaRootNode;
 
             // Any root other than a variable yields null.
-            if (rootFormulaNode != null && rootFormulaNode.Type == FormulaNodeType.Variable)
+            if (rootFormulaNode != null && rootFormulaNode.Type == FormulaNodeType.QualifiedIdentifier)
             {
                 // the fun is always on the left, the args (comma separated) are built up the right side.
                 return rootFormulaNode.RightNode;

@@ -152,7 +152,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			// read the current instance through the property.
 			VersionHandling = new Dictionary<ProcessingAction, AlgorithmVersionResult>();
 			VersionHandling[ProcessingAction.CreateSequenceFromWorklist] = policies.AlgorithmVersion_CreateSequenceFromWorklist;
-			VersionHandling[ProcessingAction.CreateSequenceViaEWorkflow] = policies.AlgorithmVersion_CreateSequenceViaEworkflow;
+			VersionHandling[ProcessingAction.CreateSequenceViaEworkflow] = policies.AlgorithmVersion_CreateSequenceViaEworkflow;
 			VersionHandling[ProcessingAction.CreateSequenceViaSaveAs] = policies.AlgorithmVersion_CreateSequenceViaSaveAs;
 			VersionHandling[ProcessingAction.CreateSequenceViaWizard] = policies.AlgorithmVersion_CreateSequenceViaWizard;
 			// Rows are ordered by localized action name, so row order depends on the UI language;
@@ -180,12 +180,12 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 
 		private AlgorithmVersionResult GetCurrentAlgorithmVersionResult(ProcessingAction action)
 		{
-			return GetCurrentAlgorithmVersionResult(action, AlgorithmVersionResult.UseAvailable);
+			return GetCurrentAlgorithmVersionResult(action, AlgorithmVersionResult.UseLatest);
 		}
 
 		/// <summary>
 		/// Writes the edited values into CurrentPoliciesSet before the base class stores them;
-		/// actions without an entry are stored as UseAvailable.
+		/// actions without an entry are stored as UseLatest.
 		/// </summary>
 		public override bool StoreInputTo(AdminConsole.UserManager.Policies.Common.IEditPoliciesContext context)
 		{
@@ -197,7 +197,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			var policies = new GlobalPolicies(CurrentPoliciesSet);
 			policies.OfferUpgradeForExistingProcessingMethods = m_OfferUpgrade.Checked;
 			policies.AlgorithmVersion_CreateSequenceFromWorklist = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceFromWorklist);
-			policies.AlgorithmVersion_CreateSequenceViaEworkflow = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaEWorkflow);
+			policies.AlgorithmVersion_CreateSequenceViaEworkflow = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaEworkflow);
 			policies.AlgorithmVersion_CreateSequenceViaSaveAs = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaSaveAs);
 			policies.AlgorithmVersion_CreateSequenceViaWizard = GetCurrentAlgorithmVersionResult(ProcessingAction.CreateSequenceViaWizard);
 

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Virtual;
-using Mivotor.Chromeleon.Data.Virtual.ListedDataItemSets;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.Serialization.DataItemProperties;
-using Mivotor.Chromeleon.Functionality.Serialization.Tables.ReportTableProperties;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
@@ -18,7 +14,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.DataAccess.DataPath;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.CalibrationHistory
 {
@@ -128,7 +123,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 () => new RowPropertiesPropertyPage() { ChangeCommandTarget = commandTarget },
                 HelpTopicId.RepTab_CalibrationHistory_HeaderRows);
             tableProperties.Add(ChromatogramLinkSettingsControl.PageCaption,
-                () => new ChromatogramLinkSettingsPropertyPage() { ChangeCommandTarget = commandTarget },
+                () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget },
                 GetChromatogramLinkSettingsHelpTopic());
 
             return tableProperties;
@@ -164,20 +159,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.AllInjectionsInAcquisitionSequence:
-                case AutorepeatType.OfTypeInAcquisitionSequence:
-                case AutorepeatType.AllInjectionsInDataSet:
-                case AutorepeatType.OfTypeInDataSet:
+                case AutorepeatType.RepeatComponents:
+                case AutorepeatType.RepeatPeaks:
+                case AutorepeatType.GroupInjections:
+                case AutorepeatType.GroupChannels:
                     return true;
 
-                case AutorepeatType.InjectionTraceSources:
+                case AutorepeatType.RepeatChannels:
                     if (Data.Properties.HasFixedChannel)
                     {
                         return false;
                     }
                     return true;
 
-                case AutorepeatType.CurrentInjection:
+                case AutorepeatType.RepeatInjections:
                     return false;
 
                 default:

@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing :
                ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
 
-            propertyPages.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, helpTopicId);
+            propertyPages.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, helpTopicId);
 
             return propertyPages;
         }
@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             var mayExecuteResult = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
             // Any answer other than ICanDoIt from the helper is final; only then is the base table
             // asked.
-            if (mayExecuteResult != MayExecuteResult.ICanDoIt)
+            if (mayExecuteResult != MayExecuteResult.OK)
             {
                 return mayExecuteResult;
             }

@@ -11,11 +11,10 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.G
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
 using Mivotor.Common.ReportFormula;
-using Mivotor.Common.ReportFormula.Helper;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
+using Cm6Legacy = Mivotor.Common.Serialization.Cm6Legacy;
 
-using Debug = Mivotor.LogicUtil.Debug;
 
 #endregion
 
@@ -410,16 +409,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     if (m_IncludeTentativePeaks) // CPR-1323
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInjection);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.MultiplePeakSelection);
                     }
                     else if (m_UsedForComparisonTable || IsFractionTable || IsTubeTable)
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInstrument | ChromatogramLinkOptions.ByInjection |
-                            ChromatogramLinkOptions.BySequence);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ChromatogramZoomArea | ChromatogramLinkOptions.MultiplePeakSelection |
+                            ChromatogramLinkOptions.ChromatogramOverlays);
                     }
                     else
                     {
-                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ByInstrument | ChromatogramLinkOptions.ByInjection);
+                        m_LinkSettings = new ChromatogramLinkSettings(ChromatogramLinkOptions.ChromatogramZoomArea | ChromatogramLinkOptions.MultiplePeakSelection);
                     }
 
                     m_LinkSettings.LinkByChromatogramZoomArea = true;

@@ -1,10 +1,10 @@
 using System;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
+using Mivotor.Chromeleon.Data;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.MsRawSpectra
 {

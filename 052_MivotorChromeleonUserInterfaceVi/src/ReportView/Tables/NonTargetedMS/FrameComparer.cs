@@ -6,6 +6,8 @@ using Brimerel.Chromeleon.SieveData;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.NonTargetedMS
 {
+  using Frame = Brimerel.Chromeleon.SieveData.Frame;
+
   /// <summary>
   /// Orders frames by the value the sort formula yields for each, so frames compare as their
   /// formula results do.
@@ -60,7 +62,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       ReportValue value1 = GetReportValue (frame1);
       ReportValue value2 = GetReportValue (frame2);
 
-      return value1.CompareTo (value2);
+      return ReportValue.Compare(value1, value2);
     }
   }
 }

@@ -4,18 +4,13 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Mivotor.Chromeleon.Common.InjectionQuery.Sieve;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Chromatogram.CursorPeakList;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ToolIcons;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.TablesColumnPropertiesView;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ToolIcons;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
@@ -88,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			propertyWindowContent.Add(
 				FrameTableResource.SortOptions,
 				typeof( FrameTableSortOptionsView ),
-				HelpTopicIdsNonTargetedMs.Nta4_1_2Step0 );
+				HelpTopicId.Table_NonTargetedMS_FrameTable_Properties_Filter );
 
 			var commands = new FrameTableCommand( commandTarget );
 			propertyWindowContent.Add(
@@ -97,7 +92,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				{
 					ViewModel = commands
 				},
-				HelpTopicIdsNonTargetedMs.Nta4_1_1Step0 );
+				HelpTopicId.Table_NonTargetedMS_FrameTable_Properties_Filter );
 
 			return propertyWindowContent;
 		}
@@ -618,27 +613,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case "FrameQueryDataModel":
 				case "UseDefaultSortOrder":
 				case "SortFormula":
-					return MayExecuteResult.Write;
+					return MayExecuteResult.OK;
 				case "EditColumn":
 					if( !ColumnSelection.IsValidFor( this ) )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				case "InsertColumn":
 					if( !IsFreeSpreadsheetColumnAvailable )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				case "DeleteColumn":
 					// The cast assumes a "DeleteColumn" command always carries
 					// ExpandedColumnsChangeData, the same type Execute expects.
 					if( !CanDeleteColumn(
 						( (ChangeCommand<ExpandedColumnsChangeData>)command ).Value ) )
-						return MayExecuteResult.Disabled;
+						return MayExecuteResult.ShowDisabled;
 					break;
 				default:
 					return base.MayExecute( command );
 			}
 			// EditColumn, InsertColumn and DeleteColumn are allowed once their checks above pass.
-			return MayExecuteResult.Write;
+			return MayExecuteResult.OK;
 		}
 
 		public override void Execute( IChangeCommand command )

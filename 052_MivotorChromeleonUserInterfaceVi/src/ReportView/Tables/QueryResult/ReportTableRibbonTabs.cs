@@ -1,11 +1,9 @@
 using System;
 using System.Data.OleDb;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportObjects;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Controls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Common.Controls;
@@ -82,7 +80,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void tableOptionsToolStrip_LauncherClick(object sender, EventArgs e)
         {
-            ReportTableExtensions.ShowTableProperties(ChangeCommandTarget);
+            ReportTableExtensions.ShowTableProperties(ChangeCommandTarget, 0);
         }
 
         private void showColumnNamesCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -95,7 +93,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             if (sender == printerLayoutReportTablePropertiesMenuItem)
             {
-                ReportTableExtensions.ShowTableProperties(ChangeCommandTarget);
+                ReportTableExtensions.ShowTableProperties(ChangeCommandTarget, 0);
             }
         }
         #endregion

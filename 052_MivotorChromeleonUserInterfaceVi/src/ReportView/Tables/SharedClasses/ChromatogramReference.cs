@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.ProcessingMethod;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using System;
@@ -49,7 +48,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             if (chromatogram != null)
             {
                 m_Injection = chromatogram.Injection;
-                m_Channel = chromatogram.GetChannel();
+                m_Channel = ChannelHelpers.GetChannel(chromatogram);
                 m_Chromatogram = chromatogram;
             }
             else

@@ -5,17 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Security;
-using Mivotor.Chromeleon.Functionality.DataAccess;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.SecurityConfiguration;
-using Mivotor.Chromeleon.Functionality.SpectralMethodImplementation;
-using Mivotor.Chromeleon.InstrumentMethodImplementation.ChromatographyMethodVariableProviders;
-using Mivotor.Chromeleon.InstrumentMethodImplementation.InstrumentMethodVariables;
-using Mivotor.Chromeleon.InstrumentMethodInterfaces;
-using Mivotor.Chromeleon.System.DataInterfaces;
-using Mivotor.Chromeleon.System.DataItemUtilities.Identifier;
-using Mivotor.ChromeleonImpl.RawDataInterfaces;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.LogicUtil.Types;
@@ -33,7 +23,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.SharedClasses;
-using Brimerel.Chromeleon.SieveData.Security.WellKnownServices;
 using Wintellect.PowerCollections;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary
@@ -310,7 +299,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			result.Add(Resources.PAGE_NAME_SUMMARY_TABLE_GROUPING_OPTIONS, typeof (SummaryReportTableGroupingOptionsDialog), Help.HelpTopicId.RepTab_Summary_SortAndGroup);
 			result.Add(Resources.PAGE_NAME_REPORT_COLUMN, () => new ColumnPropertiesPropertyPage { ViewModel = Commands }, Help.HelpTopicId.RepTab_Summary_ReportColumn);
             result.Add(Resources.PAGE_NAME_HEADER_ROWS, () => new RowPropertiesPropertyPage { ChangeCommandTarget = commandTarget }, Help.HelpTopicId.RepTab_Summary_HeaderRows);
-			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
+			result.Add(ChromatogramLinkSettingsControl.PageCaption, () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, GetChromatogramLinkSettingsHelpTopic());
             return result;
 		}
 
@@ -805,17 +794,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			switch (autorepeatType)
 			{
-				case AutorepeatType.All:
-				case AutorepeatType.CurrentSample:
-				case AutorepeatType.CurrentSeqLine:
-				case AutorepeatType.InjScriptRun:
-				case AutorepeatType.InwardRepetition:
-				case AutorepeatType.MixedRepetition:
-				case AutorepeatType.OutwardRepetition:
+				case AutorepeatType.RepeatComponents:
+				case AutorepeatType.RepeatPeaks:
+				case AutorepeatType.GroupInjections:
+				case AutorepeatType.GroupChannels:
+				case AutorepeatType.GroupComponents:
+				case AutorepeatType.GroupPeaks:
 					return true;
-				// Repeating per channel of the current sample is refused when the table has a
+				// Repeating per channel is refused when the table has a
 				// fixed channel, because every row would show that same channel.
-				case AutorepeatType.CurrentSampleChannels:
+				case AutorepeatType.RepeatChannels:
 					{
 						if (this.Data.Properties.HasFixedChannel)
 						{
@@ -823,7 +811,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 						}
 						return true;
                     }
-				case AutorepeatType.CurrentLineCurrentInject:
+				case AutorepeatType.RepeatInjections:
 					return false;
 				default:
 					return false;
@@ -1002,7 +990,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		void GroupRowHeaders()
 		{
 			var comparer = CreateRowComparer();
-			m_RowGroups = m_Rows.CreateRangesGroupedBy((a, b) => comparer.CompareSortResults(a, b)==0).ToList();
+			m_RowGroups = IndexRange.CreateRangesGroupedBy(m_Rows, (a, b) => comparer.CompareSortResults(a, b)==0).ToList();
 			foreach (var range in m_RowGroups)
 			{
 				foreach (var i in range)
@@ -1128,7 +1116,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				return false;
 			}
 			var root = formula.FormulaRootNode;
-			if (root.Type != FormulaNodeType.Dot)
+			if (root.Type != FormulaNodeType.QualifiedIdentifier)
 			{
 				return false;
 			}
@@ -1830,7 +1818,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		public override MayExecuteResult MayExecute(IChangeCommand command)
 		{
 			MayExecuteResult hasExecuted = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-			if (hasExecuted != MayExecuteResult.CommandNotHandled)
+			if (hasExecuted != MayExecuteResult.Hide)
 			{
 				return hasExecuted;
 			}
@@ -1845,27 +1833,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				case CommandId.DontIncludeInjectionType:
 				case CommandId.SetCustomCondition:
 				case CommandId.SetFixedPeakOfColumn:
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 
 				case CommandId.InsertColumn:
 					if (!IsFreeSpreadsheetColumnAvailable)
 					{
-						return MayExecuteResult.CannotExecute;
+						return MayExecuteResult.ShowDisabled;
 					}
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 
 				case CommandId.RemoveColumn:
 					if (!CanDeleteColumn(((ChangeCommand<ExpandedColumnsChangeData>)command).Value))
 					{
-						return MayExecuteResult.CannotExecute;
+						return MayExecuteResult.ShowDisabled;
 					}
-					return MayExecuteResult.CanExecute;
+					return MayExecuteResult.OK;
 				case CommandId.EditColumn:
 				    if (!ColumnSelection.IsValidFor(this))
 				    {
-				        return MayExecuteResult.CannotExecute;
+				        return MayExecuteResult.ShowDisabled;
 				    }
-				    return MayExecuteResult.CanExecute;
+				    return MayExecuteResult.OK;
 
 				default:
 					return base.MayExecute(command);

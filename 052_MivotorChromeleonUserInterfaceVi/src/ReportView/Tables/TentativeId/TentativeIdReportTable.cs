@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.OtherContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Trending;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.RibbonControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Integration;
@@ -12,9 +10,9 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportV
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
-using Mivotor.Common.SharedInterfaces;
 using Syncfusion.Windows.Forms.Grid;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.TentativeId
 {
@@ -104,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         ? ChromatogramLinkSettingsControl.HelpTopicId_DataProcessing
         : ChromatogramLinkSettingsControl.HelpTopicId_ReportDesigner;
       content.Add(ChromatogramLinkSettingsControl.PageCaption,
-                  () => new ChromatogramLinkSettingsPropertyPage { ChangeCommandTarget = commandTarget }, helpId);
+                  () => new ChromatogramLinkSettingsControl() { ChangeCommandTarget = commandTarget }, helpId);
       return content;
     }
 
@@ -128,7 +126,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
     protected override IReportTableRibbon CreateReportTableRibbon()
     {
-      IReportTableCommands commands = new IntegrationReportTableCommands(this, true);
+      var commands = new IntegrationReportTableCommands(this, true);
       var ribbon = new GenericReportTableRibbon(commands);
       // The accelerators differ by mode so the ribbon tab key does not collide between interactive
       // and printer layout views.
@@ -180,7 +178,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       MayExecuteResult result = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
       // Anything the helper does not allow outright is returned as is, so the base table is only
       // asked when linking permits execution.
-      if (result != MayExecuteResult.Execute)
+      if (result != MayExecuteResult.OK)
       {
         return result;
       }

@@ -5,11 +5,9 @@ using System.Linq;
 using System.Xml;
 using System.Windows.Forms;
 
-using Mivotor.Chromeleon.CommonControls.FormulaManager.Constants;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.UserInterface.ChromeleonComponents.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
@@ -23,7 +21,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetOb
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.LogicUtil.Commands.InverseCommands;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
@@ -1961,8 +1958,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                    select sheetObject;
                 var sheetObjectsCopy = sheetObjects.ToList();
 
-                using (var scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Name,
-                                                                command.InverseCommand.Name))
+                using (var scope = new UndoRedoCommandScope(Environment.UndoRedo, command.Description, command.UndoDescription))
                 {
                     foreach (var targetLinkedSourceInfo in changeLinkedSourceId.Value)
                     {
@@ -1973,7 +1969,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             var cic = LinkSettingsCommands.CreateChangeLinkSourceCommand(targetLinkedSourceInfo.LinkSourceType,
                                                                     targetObject.LinkTargetObject.LinkSettingsCollection[targetLinkedSourceInfo.LinkSourceType].LinkedSourceId,
                                                                     targetLinkedSourceInfo.LinkedSourceId);
-                            if (targetObject.MayExecute(cic) == MayExecuteResult.MayExecutesNow)
+                            if (targetObject.MayExecute(cic) == MayExecuteResult.OK)
                             {
                                 targetObject.Execute(cic);
                             }
@@ -1990,8 +1986,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
         /// </summary>
         /// <param name="command">The command.</param>
         /// <returns>
-        /// 	<see cref="MayExecuteResult.MayNotExecute"/> if the instance knows that the command will not be executed.
-        /// 	<see cref="MayExecuteResult.MayExecutesNow"/> if the instance knows that the command will be executed.
+        /// 	<see cref="MayExecuteResult.ShowDisabled"/> if the instance knows that the command will not be executed.
+        /// 	<see cref="MayExecuteResult.OK"/> if the instance knows that the command will be executed.
         /// 	Otherwise <see cref="MayExecuteResult.Unknown"/>.
         /// </returns>
         public MayExecuteResult MayExecute(IChangeCommand command)
@@ -2008,7 +2004,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             //ReSharper disable HardCodedStringLiteral
             if (command.CommandId != "SheetCopy" && Environment != null && DataItem != null && Environment.IsReadOnly(DataItem))
             {
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             if (Renderer != null && Renderer.NumberOfSelectedSheets > 1)
             {
@@ -2017,7 +2013,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     || command.CommandId.StartsWith("ViewOptions", StringComparison.Ordinal) || command.CommandId.StartsWith("AutorepeatArea", StringComparison.Ordinal) 
                     || command.CommandId.StartsWith("Sheet", StringComparison.Ordinal) || command.CommandId == "ReportDefinitionMoveSheet")
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
             }
   
@@ -2025,7 +2021,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 if (CurrentSheet == null)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
                 if (command.CommandId.Equals("SheetInsertChart"))
@@ -2052,19 +2048,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     foreach (ISheetDescription item in SheetCollection)
                     {
-                        if (item.MayExecute(new SimpleChangeCommand("PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup")) != MayExecuteResult.MayExecutesNow)
+                        if (item.MayExecute(new SimpleChangeCommand("PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup", "PageLayoutPageSetup")) != MayExecuteResult.OK)
                         {
-                            return MayExecuteResult.MayNotExecute;
+                            return MayExecuteResult.ShowDisabled;
                         }
                     }
                     //all sheets may execute the page setup now.
-                    return MayExecuteResult.MayExecutesNow;
+                    return MayExecuteResult.OK;
                 }
                 if (CurrentSheet != null)
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             if (command.CommandId.StartsWith("ViewOptions", StringComparison.Ordinal))
             {
@@ -2072,7 +2068,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
 
             }
             if (command.CommandId.StartsWith("AutorepeatArea", StringComparison.Ordinal))
@@ -2081,45 +2077,45 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 {
                     return CurrentSheet.MayExecute(command);
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
 
             if (command.CommandId.Equals("ReportDefinitionInsertSheet", StringComparison.Ordinal))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             if (command.CommandId.Equals("ReportDefinitionRemoveSheet", StringComparison.Ordinal))
             {
                 if (CurrentSheet.Protected)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
                     if (SelectedSheets.Count > 0 && SheetCollection.Count > SelectedSheets.Count)
                     {
-                        return MayExecuteResult.MayExecutesNow;
+                        return MayExecuteResult.OK;
                     }
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
             if (command.CommandId.Equals("ReportDefinitionMoveSheet", StringComparison.Ordinal))
             {
                 if (CurrentSheet.Protected)
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
                     if (SheetCollection.Count > 1 && SelectedSheets.Count > 0)
                     {
-                        return MayExecuteResult.MayExecutesNow;
+                        return MayExecuteResult.OK;
                     }
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
             if (command.CommandId.Equals("PrintSettingsUpdatePrintSettings"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             if (command.CommandId.Equals("ExportSettingsUpdateExportSettings"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
 
             if (command.CommandId.Equals("ReportDefinitionChangeCurrentSheet"))
@@ -2127,27 +2123,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                 var changeCommand = command as ChangeCommand<String>;
                 if (!SheetCollection.ContainsKey(changeCommand.Value))
                 {
-                    return MayExecuteResult.MayNotExecute;
+                    return MayExecuteResult.ShowDisabled;
                 }
 
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ReportDefinitionUpdateExternalReferences"))
             {
                 if (!AutoUpdateExternalReferences && UpdateExternalReferencesNeeded && CurrentSheet.HasExternalReferences)
                 {
-                    return MayExecuteResult.MayExecutesNow;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
 
             }
             else if (command.CommandId.Equals("ReportDefinitionChangeAutoUpdateExternalReferences"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ReportDefinitionShowFormulas"))
             {
-                return MayExecuteResult.MayExecutesNow;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ChangeLinkedSourceIdOfSheetObject"))
             {
@@ -2164,14 +2160,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                         IChangeCommand inverseChangeCommand = LinkSettingsCommands.CreateChangeLinkSourceCommand(targetLinkedSourceInfo.LinkSourceType,
                             targetObject.LinkTargetObject.LinkSettingsCollection[targetLinkedSourceInfo.LinkSourceType].LinkedSourceId,
                             targetLinkedSourceInfo.LinkedSourceId);
-                        if (targetObject.MayExecute(inverseChangeCommand) == MayExecuteResult.MayExecutesNow)
+                        if (targetObject.MayExecute(inverseChangeCommand) == MayExecuteResult.OK)
                         {
                             //At least one target object may change its link settings.
-                            return MayExecuteResult.MayExecutesNow;
+                            return MayExecuteResult.OK;
                         }
                     }
                 }
-                return MayExecuteResult.MayNotExecute;
+                return MayExecuteResult.ShowDisabled;
             }
             //ReSharper restore HardCodedStringLiteral
             return MayExecuteResult.Unknown;

@@ -1,22 +1,17 @@
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Classes;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Dialogs;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.FrameworkExtensions;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Framework.UI;
-using Mivotor.HelpManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +64,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                                 // The first blocking object is selected so the user sees why the
                                 // move was refused; later candidates are not checked.
                                 e.Cancel = true;
-                                candidate.Select();
+                                candidate.Select(SelectionType.Replace);
                                 break;
                             }
                             successfullyMovedObjects.Add(candidate);
@@ -146,7 +141,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                     if (cellObject.IsIncludedByRange(e.EndRange) || cellObject.IntersectsWithRange(e.EndRange) && !e.EndRange.IsIncludedBy(cellObject.Range))
                     {
                         e.Cancel = true;
-                        cellObject.Select();
+                        cellObject.Select(SelectionType.Replace);
                     }
                     allCellObjects.Add(cellObject);
                 }
@@ -180,7 +175,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             // Objects are only deleted when cell values are cleared; clearing formats alone keeps
             // them, but formulas in the range are still reported as deleted and an undo command is
             // still built.
-            if ((e.ClearOption & CellRangeClearOptions.ClearValue) == CellRangeClearOptions.ClearValue)
+            if ((e.ClearOption & ClearOption.Values) == ClearOption.Values)
             {
                 // The enumerator is restarted after each delete because DeleteObject changes
                 // SheetObjectCollection; objects outside the range are visited again, so
@@ -283,7 +278,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
                             // The link is cleared by setting an empty source id through a command,
                             // and only where the target allows it; targets that refuse keep their
                             // link.
-                            IChangeCommand command = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
+                            IChangeCommand command = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);
                             if (linkTargetObject.MayExecute(command) == MayExecuteResult.Yes)
                             {
                                 linkTargetObject.Execute(command);

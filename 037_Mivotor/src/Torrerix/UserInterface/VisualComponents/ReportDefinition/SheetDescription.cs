@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 {
     using System;
     using System.Collections.Generic;
@@ -6,19 +6,15 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
     using System.Linq;
     using System.Text;
     using System.Windows.Forms;
-    using Mivotor.Torrerix.CommonControls.FormulaManager;
-    using Mivotor.Torrerix.UserInterface.FormulaTools;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects.RenderOptions;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.SheetContainers;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.FormulaTools;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheets;
-    using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
+    using Mivotor.Chromeleon.CommonControls.FormulaManager;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
+    using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
     using Mivotor.Common.Serialization;
     using Mivotor.Common.Serialization.Cm6Legacy;
+    using ReportFormulaInfo = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects.ReportFormulaInfo;
 
     /// <summary>
     /// Represents a sheet description
@@ -142,10 +138,10 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
                             // Data processing link sources are checked only when no sheet holds a
                             // matching source.
                             var sheetObject = item;
-                            var linkSources = (from linkSource in Environment.GetDataProcessingLinkSources(false).Cast<ILinkSource>()
+                            var linkSources = (from source in Environment.GetDataProcessingLinkSources(false).Cast<ILinkSource>()
                                 from linkSettings in sheetObject.LinkTargetObject.LinkSettingsCollection.Cast<ILinkSettings>()
-                                where linkSettings.LinkedSourceId == linkSource.Id
-                                select linkSource).ToList();
+                                where linkSettings.LinkedSourceId == source.Id
+                                select source).ToList();
 
                             // If nothing matches in data processing either, the source message
                             // stays null.

@@ -5,18 +5,14 @@ using System.Linq;
 using System.Xml;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.UtilityServices;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.Summary;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.ObjectModel;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportDefinition.Model;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportDefinition.ReportHierarchy;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
@@ -257,7 +253,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         {
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeUnknown, InjectionTypeCondition.IncludeUnknownInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeStandard, InjectionTypeCondition.IncludeStandardInjections);
-            string includeLocalized = string.Format(CultureInfo.CurrentCulture, Resources.AutoRepeatInjectionSettings_IncludeValidation, SampleType.Validate.ToLocalizedString());               
+            string includeLocalized = string.Format(CultureInfo.CurrentCulture, Resources.AutoRepeatInjectionSettings_IncludeValidation, SampleType.Validation.ToLocalizedString());               
             target.WriteYesNo(includeLocalized, InjectionTypeCondition.IncludeValidationInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeMatrix, InjectionTypeCondition.IncludeMatrixBlankInjections);
             target.WriteYesNo(Resources.AutoRepeatInjectionSettings_IncludeBlank, InjectionTypeCondition.IncludeBlankRunInjections);
@@ -456,11 +452,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                     return InjectionTypeCondition.IncludeUnknownInjections;
                 case Mivotor.Chromeleon.Data.SampleType.Standard:
                     return InjectionTypeCondition.IncludeStandardInjections;
-                case Mivotor.Chromeleon.Data.SampleType.Validate:
+                case Mivotor.Chromeleon.Data.SampleType.Validation:
                     return InjectionTypeCondition.IncludeValidationInjections;
                 case Mivotor.Chromeleon.Data.SampleType.MatrixBlank:
                     return InjectionTypeCondition.IncludeMatrixBlankInjections;
-                case Mivotor.Chromeleon.Data.SampleType.BlankRun:
+                case Mivotor.Chromeleon.Data.SampleType.Blank:
                     return InjectionTypeCondition.IncludeBlankRunInjections;
                 case Mivotor.Chromeleon.Data.SampleType.Spiked:
                     return InjectionTypeCondition.IncludeSpikedInjections;

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Xml;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.Data;
+using IComponent = Mivotor.Chromeleon.Data.IComponent;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
@@ -411,7 +412,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
                 // kept as a CM6 formula.
                 try
                 {
-                    var queryRules = reportFormula.ToQueryRules(Chromeleon.Common.InjectionQuery.RuleType.InjectionList);
+                    var queryRules = reportFormula.ToQueryRules(Chromeleon.Common.InjectionQuery.RuleType.Injection);
                     m_CustomCondition = new ResultQueryCondition(queryRules);
                 }
                 catch (ArgumentException)
@@ -538,7 +539,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
             if (resultQueryCondition != null)
             {
                 m_CustomCondition = resultQueryCondition;
-                source.ReadString("CustomCM6ConditionFormula", out m_CustomCM6ConditionFormula);
+                source.ReadString("CustomCM6ConditionFormula", out m_CustomCM6ConditionFormula, false);
                 return;
             }
             
@@ -553,7 +554,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 
             // Oldest layout: a bare formula text, converted like the XML format.
             string s;
-            if (source.ReadString("ResultFormula", out s))
+            if (source.ReadString("ResultFormula", out s, false))
             {
                 ReadOldResultFormula(s);
             }

@@ -1,8 +1,8 @@
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Collections;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 
 using Mivotor.Common.Serialization;
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
     [CmDataContract]
     internal class SheetSetup : Setup, ISheetSetup
@@ -38,7 +38,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Batch
             // selected. Other modes leave IsActiveForCurrentInjection as it was.
             internal set
             {
-                if (value == ExecutionMode.AllDuringInjection)
+                if (value == ExecutionMode.CurrentInjection)
                 {
                     // Parent must be set, so the sheet has to belong to a report's collection
                     // before this mode is assigned.

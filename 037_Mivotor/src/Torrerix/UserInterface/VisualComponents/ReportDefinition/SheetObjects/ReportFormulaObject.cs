@@ -4,19 +4,18 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
-using Mivotor.Torrerix.CommonControls.FormulaManager;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Utilities;
-using Mivotor.Torrerix.Evaluation.ReportCategories.Utilities;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.InjectionQuery;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Commands;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.ReportContext;
+using Mivotor.Chromeleon.CommonControls.FormulaManager;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Utilities;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
@@ -24,7 +23,7 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.SheetObjects
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
 {
     [CmDataContract]
     internal class ReportFormulaObject : CellObject, IReportFormulaObject, ICellObject, ISheetObject,
@@ -263,7 +262,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
 
         protected override string LocalizedObjectType
         {
-            get { return Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Properties.Resources.ReportFormula_DisplayName; }
+            get { return Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties.Resources.ReportFormula_DisplayName; }
         }
 
         public override IDataPresentationEnvironment Environment
@@ -377,11 +376,11 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
                 {
                     if (ShowGroupMarkers)
                     {
-                        Renderer.SetMarkers(Range, SpreadsheetControl.MarkerType.GroupMarker, GroupMarkerColor);
+                        Renderer.SetMarkers(Range, Mivotor.Common.Controls.SpreadsheetControl.MarkerType.GroupMarker, GroupMarkerColor);
                     }
                     else
                     {
-                        Renderer.SetMarkers(Range, SpreadsheetControl.MarkerType.Border, ObjectMarkerColor);
+                        Renderer.SetMarkers(Range, Mivotor.Common.Controls.SpreadsheetControl.MarkerType.Border, ObjectMarkerColor);
                     }
                 }
                 // Cleared only inside the visible, renderer-and-environment branch. An invisible
@@ -413,8 +412,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
         {
             switch (autorepeatType)
             {
-                case AutorepeatType.Peaks:
-                case AutorepeatType.PeaksHorizontal:
+                case AutorepeatType.RepeatPeaks:
+                case AutorepeatType.RepeatComponents:
                     // A cell pinned to a component shows the same component in every repeat, so
                     // peak autorepeating is refused. Here a non-null value counts as pinned, even
                     // an empty one.
@@ -423,7 +422,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
                         return false;
                     }
                     return true;
-                case AutorepeatType.Channels:
+                case AutorepeatType.RepeatChannels:
                     // A pinned channel would repeat the same value in every channel instance, so
                     // channel autorepeating is refused.
                     if (FixedChannel != null)
@@ -431,11 +430,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
                         return false;
                     }
                     return true;
-                case AutorepeatType.Both:
-                case AutorepeatType.PeaksVertical:
-                case AutorepeatType.Samples:
-                case AutorepeatType.SamplesHorizontal:
-                case AutorepeatType.SamplesVertical:
+                case AutorepeatType.RepeatInjections:
                     return true;
                 default:
                     return false;
@@ -529,7 +524,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
             }
             if (Renderer == null)
             {
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             if (command == null)
             {
@@ -537,7 +532,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
             }
             else if (command.CommandId.Equals("Formula"))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("Channel"))
             {
@@ -545,34 +540,34 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
                 // formulas from the current report definition.
                 if (ReportFormula.RequiresChannel(customFormulaSource))
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("Component"))
             {
                 // Pinning a component is offered only when the formula needs a component.
                 if (ReportFormula.RequiresComponent(customFormulaSource))
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.StartsWith("Format", StringComparison.Ordinal))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             else if (command.CommandId.Equals("ShowPropertyPage"))
             {
                 if (Environment != null && Environment.PropertyWindow != null)
                 {
-                    return MayExecuteResult.CanExecute;
+                    return MayExecuteResult.OK;
                 }
-                return MayExecuteResult.Inhibited;
+                return MayExecuteResult.ShowDisabled;
             }
             else if (command.CommandId.Equals("UpdatePropertyPage"))
             {
-                return MayExecuteResult.CanExecute;
+                return MayExecuteResult.OK;
             }
             // Unknown tells the caller that this object does not handle the command, which is
             // distinct from Inhibited.
@@ -892,7 +887,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Sheet
         {
             // The validation result is computed against the current context, so the same formula
             // can be valid for one sample, channel or peak and invalid for another.
-            return new ReportFormulaInfo(Formula, new ReportFormulaObjectLocation(this), ReportFormula.Validate(CreateReportContext()));
+            return new Mivotor.Chromeleon.CommonControls.FormulaManager.ReportFormulaInfo(Formula, new ReportFormulaObjectLocation(this), ReportFormula.Validate(CreateReportContext()));
         }
 
         void NotifyFormulasChanged()
