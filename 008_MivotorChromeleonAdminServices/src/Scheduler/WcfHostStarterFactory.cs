@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       ISchedulerWcfHostStarter wcfHostStarter;
       switch (wcfHostName)
       {
-        case InternalWcfHostNames.CmScheduler:
+        case InternalWcfHostNames.SchedulerService:
           wcfHostStarter = new SchedulerWcfHostStarter(certificateVersion);
           break;
         case InternalWcfHostNames.TxpCreationService:
@@ -43,7 +43,8 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       IDictionary<string, ISchedulerWcfHostStarter> publicWcfHosts = new Dictionary<string, ISchedulerWcfHostStarter>();
       // One starter is created for each allowed certificate version and each host hosted here.
       // With two allowed versions that makes four starters.
-      foreach (TransportSecurityCertificateVersion current in Enum.GetValues(typeof(TransportSecurityCertificateVersion)))
+      // The versions themselves: the enum's other members are further names for them and their union.
+      foreach (TransportSecurityCertificateVersion current in new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 })
       {
         // we only support certificate versions that were allowed
         if (EnhancedSecurityServerStartupConfiguration.IsAllowedCertificateVersion(globalSecurityCertificateVersions, current))
@@ -81,16 +82,16 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
       switch (wcfHostName)
       {
         case InternalWcfHostNames.TxpCreationService:
-        case InternalWcfHostNames.CmScheduler:
+        case InternalWcfHostNames.SchedulerService:
           return true;
         default:
           throw new ArgumentOutOfRangeException("wcfHostName", wcfHostName, null);
 
-        case InternalWcfHostNames.System: 
-        case InternalWcfHostNames.Instrument:
-        case InternalWcfHostNames.Console:
-        case InternalWcfHostNames.UserManagement:
-        case InternalWcfHostNames.UpdateService:
+        case InternalWcfHostNames.LegacyRawFileServer:
+        case InternalWcfHostNames.RawFileServer:
+        case InternalWcfHostNames.TxpExectionService:
+        case InternalWcfHostNames.DataServiceService:
+        case InternalWcfHostNames.DataProcessingService:
           return false;
       }
     }
