@@ -84,6 +84,7 @@ namespace Chromeleon.Tests.Layout
             "UserRolesControl", "UserTemplatesLocationPolicyControl", "VersionInfoControl", "ViewObjectControl",
             "WaterMarkPolicyControl",
             "ReportViewControl", "RowPropertiesPropertyPage", "InsertReportDialog",
+            "InjectionPrintPreviewControl",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -521,6 +522,7 @@ namespace Chromeleon.Tests.Layout
             }
             Open("RowPropertiesPropertyPage", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages.RowPropertiesPropertyPage()));
             Open("InsertReportDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Dialogs.InsertReportDialog());
+            Open("InjectionPrintPreviewControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previewing.InjectionPrintPreviewControl()));
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));

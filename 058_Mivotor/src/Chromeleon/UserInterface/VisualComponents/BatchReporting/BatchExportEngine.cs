@@ -11,6 +11,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Common.Controls.SpreadsheetControl;
@@ -102,7 +103,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     Initialize(reportDescription, injectionsToExport, channelToReport, exportSettings, batchMode, env);
                     using (new GeneralReportInfoScope())
                     {
-                        BatchReportInfo batchReportInfo = PrepareReporting();
+                        // The preparation counts the pages on the converter's printer (PrepareReporting names it), so
+                        // the converter is active while it runs.
+                        BatchReportInfo batchReportInfo;
+                        var converter = new PdfConverter();
+                        converter.ActivatePdfConverter(exportSettings.PDFResultParameters.FontEmbedding, exportSettings.PDFResultParameters.UseCompression, progressLabel);
+                        try
+                        {
+                            batchReportInfo = PrepareReporting();
+                        }
+                        finally
+                        {
+                            converter.DeactivatePdfConverter();
+                        }
                         if (batchReportInfo != null && exportSettings.ExportResultsToPDF)
                             ExportToPdf(batchReportInfo, exportSettings.PDFResultParameters);
                     }
@@ -114,7 +127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 }
                 catch (Exception ex)
                 {
-                    ProgressNotifier.NotifyError(ex.Message);
+                    ProgressNotifier.NotifyError(ex.Message); Console.WriteLine("DBG " + ex);
                 }
                 finally
                 {
@@ -142,11 +155,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 if (ProgressNotifier.HasUserCancelled)
                     return;
                 ContextHelper.CurrentSample = injectionInfo.Injection;
-                string fileName = parameters.InterpretFileName();
-                if (!string.Equals(Path.GetExtension(fileName), ".pdf", StringComparison.OrdinalIgnoreCase))
-                    fileName += ".pdf";
                 try
                 {
+                    // The file lies in the export settings' location and folder formula, as the settings' editors show it.
+                    string fileName = BatchReportHelper.InterpretFilePath(m_ExportSettings.Location, m_ExportSettings.DirectoryFormula,
+                        parameters.FileNameFormula, parameters.FileExtension, ReportDescription.CurrentReportContext);
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                     ExportProgressNotifier.NotifyExportingInjection(injectionInfo, fileName, FileFormat.Pdf, ProgressNotifier.CurrentProgressValue + 1);
                     Renderer.ReadFromBlob(Utilities.DecompressBlob(injectionInfo.SpreadsheetBlob));
                     Utilities.SetWatermarkForPrinting(Renderer);
@@ -175,7 +189,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 }
                 catch (Exception ex)
                 {
-                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message);
+                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message); Console.WriteLine("DBG " + ex);
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 
                     foreach (var injectionReportInfo in reportInfo.InjectionInfos)
                     {
-                        WriteInjectionBookmark(pdfDoc, documentBookmarks, injectionReportInfo.Value);
+                        WriteInjectionBookmark(pdfDoc, documentBookmarks, injectionReportInfo.Value, 0);
                     }
                     pdfDoc.Save();
                     PdfConverterLog.Debug("PDF Converter: PDF with bookmarks saved");
@@ -142,7 +142,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                         documentBookmarks = pdfDoc.Bookmarks;
                     }
 
-                    WriteInjectionBookmark(pdfDoc, documentBookmarks, injectionReportInfo);
+                    // The file holds this injection's pages alone; its page offsets count from the batch's first page.
+                    WriteInjectionBookmark(pdfDoc, documentBookmarks, injectionReportInfo, injectionReportInfo.PageOffset);
 
                     pdfDoc.Save();
                     PdfConverterLog.Debug("PDF Converter: PDF with bookmarks saved");
@@ -155,19 +156,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
             }
         }
 
-        private static void WriteInjectionBookmark(PdfLoadedDocument pdfDoc, PdfBookmarkBase pdfBookmarkBase, BatchReportInjectionInfo injectionReportInfo)
+        private static void WriteInjectionBookmark(PdfLoadedDocument pdfDoc, PdfBookmarkBase pdfBookmarkBase, BatchReportInjectionInfo injectionReportInfo, int firstPageOffset)
         {
-            if (injectionReportInfo.PageOffset >= 0 && injectionReportInfo.PageOffset < pdfDoc.Pages.Count)
+            if (injectionReportInfo.PageOffset >= firstPageOffset && injectionReportInfo.PageOffset - firstPageOffset < pdfDoc.Pages.Count)
             {
                 var bookmark = pdfBookmarkBase.Add(injectionReportInfo.InjectionName);
 
-                bookmark.Destination = new PdfDestination(pdfDoc.Pages[injectionReportInfo.PageOffset]);
+                bookmark.Destination = new PdfDestination(pdfDoc.Pages[injectionReportInfo.PageOffset - firstPageOffset]);
 
                 foreach (var reportSheetInfo in injectionReportInfo.SheetInfos)
                 {
                     var subBookmark = bookmark.Add(reportSheetInfo.Value.SheetName);
 
-                    subBookmark.Destination = new PdfDestination(pdfDoc.Pages[reportSheetInfo.Value.PageOffset]); 
+                    subBookmark.Destination = new PdfDestination(pdfDoc.Pages[reportSheetInfo.Value.PageOffset - firstPageOffset]); 
                 }
             }
         }

@@ -135,6 +135,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
                     networkPrefix = @"\\";
                 }
 
+                // A rooted folder where the separator is '/' keeps its root (its leading slash is trimmed below, as a drive's is not).
+                if (networkPrefix.Length == 0 && System.IO.Path.DirectorySeparatorChar == '/' && parentFolderFormula.StartsWith("/"))
+                {
+                    networkPrefix = "/";
+                }
+
                 if (string.IsNullOrEmpty(fileNameFormula) || string.IsNullOrWhiteSpace(fileNameFormula)) // If the 'Report Name' is null, it now uses a zero length string as the output.  AN 70158
                 {
                     // An empty file name would leave the file with no base name, so "_" is used.
