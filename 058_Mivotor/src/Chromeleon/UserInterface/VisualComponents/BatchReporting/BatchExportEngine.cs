@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 }
                 catch (Exception ex)
                 {
-                    ProgressNotifier.NotifyError(ex.Message); Console.WriteLine("DBG " + ex);
+                    ProgressNotifier.NotifyError(ex.Message);
                 }
                 finally
                 {
@@ -189,7 +189,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 }
                 catch (Exception ex)
                 {
-                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message); Console.WriteLine("DBG " + ex);
+                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message);
                 }
             }
         }
