@@ -25,7 +25,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         public void Dispose()
         {
-            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
             m_Vault.Dispose();
         }
 
@@ -93,6 +92,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 var spreadsheet = Assert.IsAssignableFrom<FormulaOneSpreadsheet>(((IDataPresentationObject)report).Window);
                 Assert.True(spreadsheet.Visible);
                 Assert.Equal(new[] { "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
+
+                // closed while the cache is open (outside it the Studio refuses to close and its window stays)
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                Assert.Empty(FrameManager.OpenFrames);
             }
         }
     }
