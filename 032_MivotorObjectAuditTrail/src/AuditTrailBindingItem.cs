@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Mivotor.Chromeleon.ContainedObjects;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Utilities;
@@ -14,7 +13,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Mivotor.ObjectAuditTrail.Utilities;
-using Mivotor.Serialization;
 
 namespace Mivotor.ObjectAuditTrail
 {
@@ -265,7 +263,7 @@ namespace Mivotor.ObjectAuditTrail
 
                     // A deleted trail under a sequence, or a deleted trail on an injection, is
                     // reported with the DeletedRawData text instead of the enum text.
-                    if (logEntry.Operation == ItemOperation.Delete)
+                    if (logEntry.Operation == ItemOperation.Deleted)
                     {
                         m_Operation = Properties.Resources.DeletedRawData;
                     }
@@ -274,7 +272,7 @@ namespace Mivotor.ObjectAuditTrail
                         m_Operation = GetOperation(logEntry, true);
                     }
                 }
-                else if ((item) is IInjection && (logEntry.Operation == ItemOperation.Delete))
+                else if ((item) is IInjection && (logEntry.Operation == ItemOperation.Deleted))
                 {
                     m_DisplayType = GetLocalizedType(typeof(IInjection));
                     m_ItemImageKey = ImageKey_Injection;
@@ -346,7 +344,7 @@ namespace Mivotor.ObjectAuditTrail
                 // A change to an MS channel is shown as a create. The MS flag comes from the
                 // metadata, or else from checking the loaded chromatogram's channel. Every other
                 // operation keeps its own text.
-                if (op == ItemOperation.Change)
+                if (op == ItemOperation.Changed)
                 {
                     if (m_IsMSSignal) // from meta data
                     {
@@ -637,7 +635,7 @@ namespace Mivotor.ObjectAuditTrail
 
             // The checks from here on run after the type branches and can only clear flags. A
             // deleted item has no object audit trail to open.
-            if (logEntry.Operation == ItemOperation.Delete)
+            if (logEntry.Operation == ItemOperation.Deleted)
 		    {
 		        m_CanShowObjectAudittrail = false;
 		    }
@@ -1189,7 +1187,7 @@ namespace Mivotor.ObjectAuditTrail
 				{
                     // involved item count in Sequence parent transaction
 					if (m_InvolvedTypes.Count > 1
-                        && (!m_InvolvedTypes.Contains(typeof(IInjection)) || m_LogEntry.Operation != ItemOperation.Delete))
+                        && (!m_InvolvedTypes.Contains(typeof(IInjection)) || m_LogEntry.Operation != ItemOperation.Deleted))
                     {
                         operation = GetOperation(m_LogEntry, false) + " (" + NumberOfSameItemTypes.ToString() + ")";
                     }
@@ -1219,7 +1217,7 @@ namespace Mivotor.ObjectAuditTrail
 
 				// A non-deleted injection entry shows only its description text. The affected
 				// items are left out.
-				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation != ItemOperation.Delete)
+				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation != ItemOperation.Deleted)
 				{
 					additionalInfo = m_AdditionalInfo;
 				}
@@ -1251,7 +1249,7 @@ namespace Mivotor.ObjectAuditTrail
 
 				// Deleted injections start with whether raw data was contained. Only signal and MS
 				// raw items count as raw data.
-				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation == ItemOperation.Delete)
+				if (m_LogEntry.ItemType == typeof(IInjection) && m_LogEntry.Operation == ItemOperation.Deleted)
 				{
 					var isAdditionalInfoEmpty = string.IsNullOrEmpty(additionalInfo);
 

@@ -12,17 +12,14 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Mivotor.Chromeleon;
-using Mivotor.Chromeleon.AuditTrail;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.ObjectAuditTrail;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserManager.UserInterface;
-using Mivotor.Chromeleon.Report;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
@@ -36,7 +33,6 @@ using Mivotor.DiffModule.UI;
 using Mivotor.DiffModule.UI.Report;
 using Mivotor.DiffModule.UI.Report.GridReporter;
 using Mivotor.ObjectAuditTrail.Properties;
-using Syncfusion.ComponentModel;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
@@ -374,7 +370,7 @@ namespace Mivotor.ObjectAuditTrail
                             // Only combined changes are reported, as PDF, using the grid's current
                             // rows, sorting and grouping.
                             objReporter.GenerateReport(m_Grid, new GridReportSettings(
-                                                            ReportType.Audittrail,
+                                                            ReportType.AuditTrail,
                                                             headerFields,
                                                             ReportFormat.Pdf,
                                                             true,
@@ -1007,7 +1003,7 @@ namespace Mivotor.ObjectAuditTrail
                 if (comparisonPairs != null && comparisonPairs.Length > 0)
                 {
                     CompareBaseControl compareControl = CompareActivator.CreateComparisonControl(comparisonPairs[0]);
-                    compareControl.ReportType = ReportType.Audittrail;
+                    compareControl.ReportType = ReportType.AuditTrail;
 
                     // Pass object header fields to report
                     var headerFields = new List<ReportHeaderField>();
@@ -1433,7 +1429,7 @@ namespace Mivotor.ObjectAuditTrail
             {
                 // An entry for a restored injection restores the sequence without asking. The
                 // false argument is used where the dialog would otherwise supply InjectionsOnly.
-                if (item.AuditTrailEntry.ItemType == typeof(IInjection) && item.AuditTrailEntry.Operation == ItemOperation.ItemRestored)
+                if (item.AuditTrailEntry.ItemType == typeof(IInjection) && item.AuditTrailEntry.Operation == ItemOperation.Restore)
                 {
                     // To restore an injection need to pass injection only
                     newVersion = context.Restore(ss, false);

@@ -136,6 +136,11 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             return index >= 0 && index < m_Sheets.Count ? m_Sheets[index] : null;
         }
 
+        public ISheet GetSheet(string id)
+        {
+            return m_Sheets.FirstOrDefault(sheet => sheet.Id == id);
+        }
+
         public ISheet GetSheetByName(string name)
         {
             return m_Sheets.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -153,7 +158,8 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             return sheet;
         }
 
-        public void DeleteSheet(int index)
+        /// <summary>Deletes the sheet at the index; true when it was deleted.</summary>
+        public bool DeleteSheet(int index)
         {
             if (index < 0 || index >= m_Sheets.Count)
                 throw new ArgumentOutOfRangeException("index");
@@ -168,6 +174,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
             if (index == previous)
                 OnCurrentSheetChanged(previous);
             Invalidate();
+            return true;
         }
 
         public string CreateUniqueSheetName(string name)

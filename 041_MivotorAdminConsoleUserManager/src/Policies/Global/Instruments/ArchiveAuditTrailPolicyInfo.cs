@@ -36,12 +36,12 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
 
 		public override HelpTopicId HelpTopic
 		{
-			get { return HelpTopicId_AdminConsole.PoliciesGroup_GlobalPolicyEdit_InstrumentsPolicyGroup_AuditTrail; }
+			get { return HelpTopicId.GlobalPol_InstrumentAuditTrails; }
 		}
 
 		public override string PrivilegedActionId
 		{
-			get { return PrivilegedActions.AdminGlobalPolicies.InstrumentAuditTrails; }
+			get { return Chromeleon.Common.UserManagement.Core.PrivilegedActions.AdminGlobalPolicies.InstrumentAuditTrails; }
 		}
 
 		#endregion

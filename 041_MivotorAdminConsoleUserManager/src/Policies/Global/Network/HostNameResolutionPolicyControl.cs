@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
-using Mivotor.Common.UserManagement.Policies.Common;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
@@ -38,7 +37,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 
 			// If the stored policy matches none of the three values, all buttons stay unchecked,
 			// and NamePolicy then reads back AsProvided.
-			m_RadioUseNetBIOS.Checked = (currentPolicy == NetworkNamePolicy.NetBios);
+			m_RadioUseNetBIOS.Checked = (currentPolicy == NetworkNamePolicy.UseNetBiosNames);
 			m_RadioUseFQDN.Checked = (currentPolicy == NetworkNamePolicy.FullyQualified);
 			m_RadioUseProvided.Checked = (currentPolicy == NetworkNamePolicy.AsProvided);
 
@@ -51,7 +50,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 			if (context == null)
 				throw new ArgumentNullException("context");
 
-			PolicySet policies = context.CurrentPoliciesSet;
+			PoliciesSet policies = context.CurrentPoliciesSet;
 
 			GlobalPolicies wrapper = new GlobalPolicies(CurrentPoliciesSet);
 
@@ -84,7 +83,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Network
 			{
 				// NetBIOS is tested first, so it wins if more than one button is checked.
 				if (m_RadioUseNetBIOS.Checked)
-					return NetworkNamePolicy.NetBios;
+					return NetworkNamePolicy.UseNetBiosNames;
 
 				if (m_RadioUseFQDN.Checked)
 					return NetworkNamePolicy.FullyQualified;

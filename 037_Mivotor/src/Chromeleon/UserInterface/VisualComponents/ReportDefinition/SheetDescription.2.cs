@@ -1,3 +1,8 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,7 +13,6 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition

@@ -7,9 +7,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportC
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
-using Mivotor.FrameworkExtensions.ObjectExtensions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
-using ISheetDescription = Mivotor.Common.Controls.ISheetDescription;
 using System.Text;
 #endregion
 
@@ -245,7 +243,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         return;
       }
 
-      INjAInjectionTypeCondition injectionTypeCondition = condition.InjectionTypeCondition;
+      InjectionTypeCondition injectionTypeCondition = condition.InjectionTypeCondition;
       if (injectionTypeCondition.InjectionTypes != InjectionTypes.None)
       {
         target.WriteProperty(Resources.ExportParameters_InjectionCondition_DisplayName,
@@ -253,14 +251,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         return;
       }
 
-      INjAExtendedInjectionTypeCondition extendedInjectionTypeCondition = condition.ExtendedInjectionTypeCondition;
-      if (extendedInjectionTypeCondition.ExtendedCondition != ExtendedQueryType.None)
+      ExtendedInjectionTypeCondition extendedInjectionTypeCondition = condition.ExtendedInjectionTypeCondition;
+      if (extendedInjectionTypeCondition.ExtendedCondition != ExtendedCondition.None)
       {
         target.WriteProperty(Resources.ExportParameters_InjectionCondition_DisplayName, extendedInjectionTypeCondition.WriteExtendedInjectionTypes());
         return;
       }
 
-      IInjectionQueryCondition injectionQueryCondition = condition.InjectionQueryCondition;
+      InjectionQueryCondition injectionQueryCondition = condition.InjectionQueryCondition;
       // An enabled query with no query object is written as an empty string.
       if (injectionQueryCondition.Enabled)
       {

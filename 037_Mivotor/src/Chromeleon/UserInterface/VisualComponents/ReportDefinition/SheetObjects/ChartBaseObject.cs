@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.G
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.Plotting.Model;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects
@@ -56,7 +55,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                {
                   patternStyle = Fill.PatternStyle;
                }
-               Fill = new FillFormat(Color.White, patternStyle, Fill.PatternColor);
+               Fill = new FillFormat(Color.White, patternStyle, Fill.BackColor);
             }
          }
          // The base handler runs in every case, including when the fill reset is suppressed.
@@ -84,7 +83,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
          PlotInterior plotInterior2 = new PlotInterior(new SolidBrushStyle(Color.Transparent), plotInterior.ChartInterior.Clone() as BrushStyle, PlotBorderStyle.None);
          IChangeCommand command = PlotStyleCommands.CreateChangePlotInteriorCommand(plotInterior, plotInterior2);
          // If the plot refuses the command, nothing is changed and the flag is never set.
-         if (Plot.MayExecute(command) == MayExecuteResult.CanExecute)
+         if (Plot.MayExecute(command) == MayExecuteResult.OK)
          {
             // The flag brackets the call. If Plot.Execute throws, the flag stays set and later
             // interior changes no longer reset Fill.

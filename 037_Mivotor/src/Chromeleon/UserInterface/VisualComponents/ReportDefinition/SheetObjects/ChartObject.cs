@@ -1,3 +1,6 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
 using System.Diagnostics.CodeAnalysis;
 using System;
 using System.Collections.Generic;
@@ -10,9 +13,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.GroupingReportObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Model;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.SheetCharting.View;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Serialization;
