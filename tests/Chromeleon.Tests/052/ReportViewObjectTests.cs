@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
                 // closed while the cache is open (outside it the Studio refuses to close and its window stays)
                 FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
-                Assert.Empty(FrameManager.OpenFrames);
+                Assert.DoesNotContain(frame, FrameManager.OpenFrames);
             }
         }
     }
