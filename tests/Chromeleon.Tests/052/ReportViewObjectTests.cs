@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 Assert.Equal(new[] { "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
 
                 // closed while the cache is open (outside it the Studio refuses to close and its window stays)
-                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                frame.Close(CloseReason.ApplicationExitCall);
                 Assert.DoesNotContain(frame, FrameManager.OpenFrames);
             }
         }
