@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         [Fact]
-        public void TheStudioCreatesTheReportPaneFromItsModulesAndShowsItsBlankTable()
+        public void TheStudioCreatesTheReportPaneFromItsModulesAndItsRibbonInsertsATableOnASheetOfItsOwn()
         {
             using (m_Vault.OpenCache())
             {
@@ -92,6 +92,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 var spreadsheet = Assert.IsAssignableFrom<FormulaOneSpreadsheet>(((IDataPresentationObject)report).Window);
                 Assert.True(spreadsheet.Visible);
                 Assert.Equal(new[] { "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
+
+                // the ribbon's Insert Integration Table button adds the table on a sheet of its own, made the current one
+                Button(frame.Window, "toolStripButtonInsertIntegrationTable").PerformClick();
+                Pump();
+                Assert.Equal(new[] { "Integration", "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
+                Assert.Equal("Integration", spreadsheet.Workbook.CurrentSheet.Name);
 
                 // closed while the cache is open (outside it the Studio refuses to close and its window stays)
                 frame.Close(CloseReason.ApplicationExitCall);
