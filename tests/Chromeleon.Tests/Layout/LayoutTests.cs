@@ -83,7 +83,7 @@ namespace Chromeleon.Tests.Layout
             "UserMainDataControl", "UserModePolicyControl", "UserObjectGridControl", "UserPasswordSettingsControl",
             "UserRolesControl", "UserTemplatesLocationPolicyControl", "VersionInfoControl", "ViewObjectControl",
             "WaterMarkPolicyControl",
-            "ReportViewControl", "RowPropertiesPropertyPage", "InsertReportDialog",
+            "ReportViewControl", "ColumnPropertiesPropertyPage", "RowPropertiesPropertyPage", "InsertReportDialog",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -516,6 +516,15 @@ namespace Chromeleon.Tests.Layout
                     Application.DoEvents();
                     Control reportView = studio.Environment.ActiveObject.Window;
                     Check(reportView, "ReportViewControl");
+                    // the column page of an integration table's properties, as the property window gets it from the table
+                    var table = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportTableFactory.CreateReportTable(
+                        "integration", studio.Environment, Guid.NewGuid());
+                    var content = table.CreateReportTablePropertyWindowContent();
+                    // as the report view links the content to its current table
+                    ((Mivotor.Common.LogicUtil.Commands.IObjectWithChangeCommandTarget)content).ChangeCommandTarget = (Mivotor.Common.LogicUtil.Commands.IChangeCommandTarget)table;
+                    for (int i = 0; i < content.NumberOfPages; i++)
+                        if (content.GetPageName(i) == "Report column")
+                            Open("ColumnPropertiesPropertyPage", Host(content.GetPage(i)));
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
