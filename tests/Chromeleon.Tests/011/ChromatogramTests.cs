@@ -54,6 +54,41 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         }
 
         /// <summary>
+        /// Classic detection of two Gaussian peaks in a row (area 10, standard deviation 0.05 min, at 1.5
+        /// and 3 min): each rise starts a new summit search, so the second peak is found whole like the
+        /// first (a search that kept the first peak's summit split it at its apex into two peaks of no
+        /// height, or, with the second peak at 3.5 min, never ended).
+        /// </summary>
+        [Fact]
+        public void ClassicDetectionFindsEachOfTwoPeaksWhole()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = new ItemCache();
+            var sequence = new Sequence("Run");
+            var injection = new Injection("Sample 1");
+            sequence.Injections.Add(injection);
+            injection.Status.Value = (double)InjectionStatus.Finished;
+            var method = new ProcessingMethod("Method", sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Classic };
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.RetentionTimeDetermination = RetentionTimeDetermination.Absolute;
+            injection.ProcessingMethod = method;
+            var points = new DataPointList();
+            for (int i = 0; i <= 500; i++)
+            {
+                double time = i * 0.01, value = 5 + 0.02 * Math.Sin(i * 1.7);
+                foreach (double apex in new[] { 1.5, 3.0 })
+                    value += 10 / (0.05 * Math.Sqrt(2 * Math.PI)) * Math.Exp(-Math.Pow((time - apex) / 0.05, 2) / 2);
+                points.Add(new DataPoint(time, value));
+            }
+
+            IPeak[] peaks = new Signal(new NativeSignalReader(points, Metadata("UV_VIS_1")), injection).Chromatogram.Peaks.Cast<IPeak>().ToArray();
+
+            Assert.Equal(new[] { 1.5, 3.0 }, peaks.Select(peak => Math.Round(peak.ApexPoint.X, 2)));
+            Assert.All(peaks, peak => Assert.InRange(peak.Height, 79.5, 80.1));
+            Assert.All(peaks, peak => Assert.InRange(peak.Area, 9.9, 10.1));
+        }
+
+        /// <summary>
         /// A new processing method takes the latest algorithm versions; its Smart (curvature-based)
         /// detection runs as of the method's Smart version, with that version's fixes.
         /// </summary>

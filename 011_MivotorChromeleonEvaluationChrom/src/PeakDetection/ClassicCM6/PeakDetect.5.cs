@@ -407,7 +407,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 			else
 			{
 				// Leaving FLAT records the current point as the provisional peak start.
-				peakStatus = (slope > 0 || !negDetFL) ? PeakDetectStatusEN.UP : PeakDetectStatusEN.NEGUP;
+				peakStatus = (slope > 0 || !negDetFL) ? PeakDetectStatusEN.UPCRV : PeakDetectStatusEN.NEGUPCRV;
 				uanf = uact;
 				peakAnf = abszeit;
 				return (false);
@@ -445,7 +445,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 			// MinValue makes sure the first curvature and left-side value replace these.
 			peakMaxCurve = double.MinValue;
 			leftwidth = leftheight = double.MinValue;
-			peakStatus = negFL ? PeakDetectStatusEN.NEGUPCRV : PeakDetectStatusEN.UPCRV;
+			peakStatus = negFL ? PeakDetectStatusEN.NEGUP : PeakDetectStatusEN.UP;
 
 			return false;
 		}
@@ -945,7 +945,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 				step = oldstep = 0;
 			}
 			peakStatus = pd_parP.item.inhibitInteg ? PeakDetectStatusEN.INHIBITINTEG : checkBlLockStatus() ? PeakDetectStatusEN.FLAT :
-				(negDetFL && slope < 0) ? PeakDetectStatusEN.NEGUP : PeakDetectStatusEN.UP;
+				(negDetFL && slope < 0) ? PeakDetectStatusEN.NEGUPCRV : PeakDetectStatusEN.UPCRV;
 			uanf = uend;
 			peakAnf = peakEnd;
 
