@@ -23,13 +23,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
         }
 
-        /// <summary>The client the Studio opens in; its frames close (rolling their transactions back) while it is open.</summary>
-        private ItemCache m_Cache;
-
         public void Dispose()
         {
-            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
-            m_Cache?.Dispose();
             m_Vault.Dispose();
         }
 
@@ -82,9 +77,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         [Fact]
-        public void TheStudioCreatesTheReportPaneFromItsModulesAndShowsItsBlankTable()
+        public void TheStudioCreatesTheReportPaneFromItsModulesAndItsRibbonInsertsATableOnASheetOfItsOwn()
         {
-            m_Cache = m_Vault.OpenCache();
+            using (m_Vault.OpenCache())
             {
                 FrameInfo frame = FrameManager.OpenSequenceFrame(CreateSequence(), null, null, null);
                 frame.ActivateFrame();
@@ -97,6 +92,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 var spreadsheet = Assert.IsAssignableFrom<FormulaOneSpreadsheet>(((IDataPresentationObject)report).Window);
                 Assert.True(spreadsheet.Visible);
                 Assert.Equal(new[] { "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
+
+                // the ribbon's Insert Integration Table button adds the table on a sheet of its own, made the current one
+                Button(frame.Window, "toolStripButtonInsertIntegrationTable").PerformClick();
+                Pump();
+                Assert.Equal(new[] { "Integration", "Blank table" }, spreadsheet.Workbook.Sheets.Select(sheet => sheet.Name).ToArray());
+                Assert.Equal("Integration", spreadsheet.Workbook.CurrentSheet.Name);
+
+                // closed while the cache is open (outside it the Studio refuses to close and its window stays)
+                frame.Close(CloseReason.ApplicationExitCall);
+                Assert.DoesNotContain(frame, FrameManager.OpenFrames);
             }
         }
     }
