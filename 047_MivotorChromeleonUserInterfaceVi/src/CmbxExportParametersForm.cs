@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Common.Controls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
 using Syncfusion.Windows.Forms;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout

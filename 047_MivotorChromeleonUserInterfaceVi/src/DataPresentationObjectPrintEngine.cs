@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using Mivotor.Chromeleon.CommonControls.Printing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Printing;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Printing.Implementation;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Printing.Views;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Common.Controls;
 

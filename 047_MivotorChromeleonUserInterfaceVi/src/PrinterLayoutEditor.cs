@@ -17,7 +17,6 @@ using Syncfusion.Windows.Forms.Tools.XPMenus;
 
 using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Exceptions;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
@@ -863,7 +862,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				if(CurrentReportDefinition != null && CurrentReportDefinition.CurrentSheet != null)
 				{
 					IChangeCommand command = CreateApplyReportTableColumnSelectionCommand();
-					if (CurrentReportDefinition.CurrentSheet.MayExecute(command) == MayExecuteResult.CanExecute)
+					if (CurrentReportDefinition.CurrentSheet.MayExecute(command) == MayExecuteResult.OK)
 					{
 						CurrentReportDefinition.CurrentSheet.Execute(command);
 					}
@@ -903,7 +902,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				int oldValue = this.CurrentReportDefinition.CurrentSheet.Renderer.ViewOptions.ViewScale;
 				int newValue = oldValue + (int)(e.Delta / 20.0); //zoom in steps 5 percent
 				IChangeCommand command = m_PageLayoutTab.CreateViewScaleFactorCommand(newValue);
-				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 				{
 					this.CurrentReportDefinition.Execute(command);
 				}
@@ -2410,7 +2409,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 								// The command holds a clone of the old settings, so undo still has
 								// the previous values after the command target overwrites them.
 								IChangeCommand command = CreatePrintSettingsCommand(newValue, oldValue.Clone() as IPrintSettings);
-								if (commandTarget.MayExecute(command) == MayExecuteResult.CanExecute)
+								if (commandTarget.MayExecute(command) == MayExecuteResult.OK)
 								{
 									commandTarget.Execute(command);
 								}
@@ -2464,7 +2463,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					IPrintSettings newValue = dlg.EditingObject;
 					IPrintSettings oldValue = commandTarget.QueryStatus("PrintSettingsGetPrintSettings", null) as IPrintSettings; //necessary to get current values
 					IChangeCommand command = CreatePrintSettingsCommand(newValue, oldValue.Clone() as IPrintSettings);
-					if (commandTarget.MayExecute(command) == MayExecuteResult.CanExecute)
+					if (commandTarget.MayExecute(command) == MayExecuteResult.OK)
 					{
 						commandTarget.Execute(command);
 					}
@@ -2560,7 +2559,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 							IExportSettings newValue = resultingSettings;
 							IExportSettings oldValue = this.CurrentReportDefinition.ExportSettings.Clone() as IExportSettings;
 							IChangeCommand command = this.CreateExportSettingsCommand(newValue, oldValue);
-							if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+							if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 							{
 								this.CurrentReportDefinition.Execute(command);
 							}
@@ -2587,7 +2586,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					IExportSettings newValue = dlg.EditingObject;
 					IExportSettings oldValue = this.CurrentReportDefinition.ExportSettings.Clone() as IExportSettings;
 					IChangeCommand command = this.CreateExportSettingsCommand(newValue, oldValue);
-					if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+					if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 					{
 						this.CurrentReportDefinition.Execute(command);
 					}
@@ -3232,7 +3231,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (this.CurrentReportDefinition != null)
 			{
 				IChangeCommand command = FormattingTab.CreateCopyCommand();
-				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 				{
 					this.CurrentReportDefinition.Execute(command);
 				}
@@ -3246,7 +3245,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (this.CurrentReportDefinition != null)
 			{
 				IChangeCommand command = FormattingTab.CreatePasteCommand(PasteOption.PasteAll | PasteOption.PasteObjectsInSheetObjectList, this.CurrentReportDefinition.CurrentSheet, this.CurrentReportDefinition.CurrentSheet.Renderer.CellRenderer.Selection);
-				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 				{
 					this.CurrentReportDefinition.Execute(command);
 				}
@@ -3260,7 +3259,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (this.CurrentReportDefinition != null)
 			{
 				IChangeCommand command = FormattingTab.CreateCutCommand(this.CurrentReportDefinition.CurrentSheet);
-				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.CanExecute)
+				if (this.CurrentReportDefinition.MayExecute(command) == MayExecuteResult.OK)
 				{
 					this.CurrentReportDefinition.Execute(command);
 				}
@@ -3319,20 +3318,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				case "OpenPagePreview":
 					if (!this.InPrintPreviewMode)
 					{
-						return MayExecuteResult.CanExecute;
+						return MayExecuteResult.OK;
 					}
-					return MayExecuteResult.Undefined;
+					return MayExecuteResult.Hide;
 				case "ClosePagePreview":
 					if (this.InPrintPreviewMode)
 					{
-						return MayExecuteResult.CanExecute;
+						return MayExecuteResult.OK;
 					}
-					return MayExecuteResult.Undefined;
+					return MayExecuteResult.Hide;
 				case "ReportDefinitionUpdateExternalReferences":
 				case "ReportDefinitionChangeAutoUpdateExternalReferences":
 					if (this.CurrentReportDefinition == null)
 					{
-						return MayExecuteResult.Undefined;
+						return MayExecuteResult.Hide;
 					}
 					return CurrentReportDefinition.MayExecute(command);
 				default:

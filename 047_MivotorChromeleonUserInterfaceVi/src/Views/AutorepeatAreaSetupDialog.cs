@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Framework;
 using Syncfusion.Windows.Forms;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views

@@ -5,12 +5,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Syncfusion.Grid;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.DataQuery;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;

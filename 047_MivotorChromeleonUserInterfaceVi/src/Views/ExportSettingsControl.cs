@@ -10,11 +10,9 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.PrintSettings;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.PhysicalUnits;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 

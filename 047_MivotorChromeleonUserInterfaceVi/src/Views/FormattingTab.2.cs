@@ -7,22 +7,15 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.BatchReporting.Model;
 using System.Collections.Generic;
 using Syncfusion.Windows.Forms.Grid;
-using Mivotor.ObjectPicker;
-using Mivotor.ChromeleonShell.VisualComponents.PrinterLayout.Dialogs;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using System.Windows.Forms;
 using Mivotor.Common.LogicUtil.Commands;
 using CellVerticalAlign = Mivotor.Common.Controls.CellVerticalAlign;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Controls;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
-using Mivotor.Common.CommonControls.Printing.Utility;
-using Mivotor.ChromeleonShell.VisualComponents.PrinterLayout.Dialogs.ReportTableObject;
-using Mivotor.ChromeleonShell.VisualComponents.PrinterLayout.Utilities;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {

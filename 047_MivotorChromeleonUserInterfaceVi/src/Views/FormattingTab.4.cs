@@ -5,16 +5,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 	using System.Globalization;
 	using System.Windows.Forms;
 
-	using Mivotor.Chromeleon.UserInterface.Resources;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Commands;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 	using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
-	using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Hosts;
 	using Mivotor.Common.Controls;
 	using Mivotor.Common.Controls.SpreadsheetControl;
 	using Mivotor.Common.LogicUtil.Commands;
-	using Syncfusion.Windows.Forms.Tools.ColorPickerUIAdv;
+	using static Syncfusion.Windows.Forms.Tools.ColorPickerUIAdv;
 
 
 	public partial class FormattingTab: UserControl {
@@ -73,7 +71,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			// selection.
 			this.SelectReportTableDataColumns();
 			IChangeCommand command = this.CreateVerticalAlignmentCommand( alignment );
-			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -93,7 +91,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			}
 			this.SelectReportTableDataColumns();
 			IChangeCommand command = this.CreateHorizontalAlignmentCommand( alignment );
-			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}                        
 		}
@@ -103,7 +101,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			// The button's Checked state has already toggled when Click fires, so it gives the
 			// wrap value to apply.
 			IChangeCommand command = this.CreateWordWrapCommand( this.m_BtWrapText.Checked );
-			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -121,7 +119,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				command = this.CreateDecreaseIndentCommand();
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}			
 		}
@@ -146,7 +144,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				IChangeCommand command = this.CreateFontCommand( new Font( this.m_FontNameList.SelectedItem as string, this.m_BackupFont.Size,
 					style, this.m_BackupFont.Unit, this.m_BackupFont.GdiCharSet, this.m_BackupFont.GdiVerticalFont ) );
 
-				if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+				if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 					m_CellFormatCommandTarget.Execute( command );
 				}
 			}
@@ -165,7 +163,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			IChangeCommand command = this.CreateFontCommand( new Font(this.m_BackupFont.FontFamily,
 				this.m_BackupFont.Size, style, this.m_BackupFont.Unit, this.m_BackupFont.GdiCharSet));
 
-			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -187,7 +185,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				IChangeCommand command = this.CreateFontCommand( new Font( this.m_BackupFont.Name, size,
 					this.m_BackupFont.Style, this.m_BackupFont.Unit, this.m_BackupFont.GdiCharSet, this.m_BackupFont.GdiVerticalFont ) );
 
-				if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+				if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 					m_CellFormatCommandTarget.Execute( command );
 				}
 			}
@@ -210,7 +208,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 					IChangeCommand command = this.CreateFontCommand( new Font( this.m_BackupFont.Name, size,
 						this.m_BackupFont.Style, this.m_BackupFont.Unit, this.m_BackupFont.GdiCharSet, this.m_BackupFont.GdiVerticalFont ) );
 
-					if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+					if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 						m_CellFormatCommandTarget.Execute( command );
 						return;
 					}
@@ -240,7 +238,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 					this.m_BackupFont.Unit, this.m_BackupFont.GdiCharSet, this.m_BackupFont.GdiVerticalFont));
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -356,7 +354,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				throw new NotSupportedException( "ToolStripMenuItem click was not handled" );
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 
@@ -399,7 +397,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				command = this.ShowCellFormatDialog( FormatCellsDialogPages.FormatCellsAll, FormatCellsDialogPages.FormatCellsFill );
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -416,7 +414,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				this.m_BtNoBackColor.Checked = false;
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -447,7 +445,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				command = this.CreateDecreaseDecimalsCommand();
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 				// The number-format controls are refreshed only after a command has actually run.
 				this.UpdateCurrentState_NumberFormat();
@@ -470,7 +468,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			// throws for any other text.
 			IChangeCommand command = this.CreateNumberFormatCommand((NumberFormatType)converter.ConvertFromString(this.m_NumberFormatList.SelectedItem as string));
 
-			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 				this.UpdateCurrentState_NumberFormat();
 			}
@@ -525,7 +523,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				this.m_InsertionTab.ShowInsertSheetDialog();
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
                 m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -558,7 +556,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 								IChangeCommand selcommand = this.CreateSelectRowCommand();
 								// The delete command is built even if the selection command is not
 								// allowed.
-								if( m_CellFormatCommandTarget.MayExecute(selcommand) == MayExecuteResult.CanExecute) {
+								if( m_CellFormatCommandTarget.MayExecute(selcommand) == MayExecuteResult.OK) {
 									m_CellFormatCommandTarget.Execute(selcommand);
 								}
 
@@ -570,7 +568,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 								// single selected column about to be deleted
 								// set mutiple(the full) selection
 								IChangeCommand selcommand = this.CreateSelectColumnCommand();
-								if( m_CellFormatCommandTarget.MayExecute(selcommand) == MayExecuteResult.CanExecute) {
+								if( m_CellFormatCommandTarget.MayExecute(selcommand) == MayExecuteResult.OK) {
 									m_CellFormatCommandTarget.Execute(selcommand);
 								}
 
@@ -591,7 +589,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 					command = this.CreateDeleteSheetCommand();
 				}
 			}
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -673,7 +671,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				command = this.CreateHideColumnsCommand();
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}
 		}
@@ -695,7 +693,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				command = this.CreateSortCommand(SortOrder.Descending);
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}                        
 		}
@@ -714,7 +712,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 				m_SheetDialogs.ShowReplaceDialog();
 			}
 
-			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.CanExecute ) {
+			if ( command != null && m_CellFormatCommandTarget.MayExecute( command ) == MayExecuteResult.OK ) {
 				m_CellFormatCommandTarget.Execute( command );
 			}                        
 		}

@@ -9,11 +9,8 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Common.FrameworkExtensions;
 using Mivotor.Common.LogicUtil;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Common.Tools.Patterns.Dispatch;
-using Mivotor.Common.Tools.Patterns.DispatchGuard;
 
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Tools.XPMenus;

@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 if (availableLinkSources_Count == 0)
                     toolStripButtonLink.Enabled = false;
                 else if (ChangeCommandTarget.MayExecute(CreateChangeLinkSourceIdOfSheetObjectCommand(
-                    selectedLinkedSheetObjectInfoCollection, string.Empty)) == MayExecuteResult.CanDo)
+                    selectedLinkedSheetObjectInfoCollection, string.Empty)) == MayExecuteResult.OK)
                 {
                     toolStripButtonLink.Enabled = true;
                 }
@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
             // The command is executed only when it may run. Otherwise nothing changes, and Checked
             // stays as the user set it.
-            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.CanDo)
+            if (ChangeCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
                 ChangeCommandTarget.Execute(changeCommand);
         }
 

@@ -8,6 +8,7 @@ using System.Windows.Forms.VisualStyles;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
 using Mivotor.Common.Controls;
+using SpreadsheetControl = Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
@@ -319,7 +320,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             if (string.IsNullOrEmpty(objId1)) return null;
             var selectObjectCommand = CreateSelectObjectCommand(objId1);
             var mayExecute = m_SheetCommandTarget.MayExecute(selectObjectCommand);
-            if (mayExecute == MayExecuteResult.Enabled)
+            if (mayExecute == MayExecuteResult.OK)
             {
                 m_SheetCommandTarget.Execute(selectObjectCommand);
                 // The old format is read after the object is selected and before the dialog opens,
@@ -352,7 +353,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
             // Front/back are checked against the graphical target, and alignment and sizing
             // against the sheet target.
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("BringToFront")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("BringToFront")) != MayExecuteResult.OK)
             {
                 m_BringToFront.Enabled = false;
             }
@@ -360,7 +361,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 m_BringToFront.Enabled = true;
             }
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SendToBack")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SendToBack")) != MayExecuteResult.OK)
             {
                 m_SendToBack.Enabled = false;
             }
@@ -368,7 +369,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 m_SendToBack.Enabled = true;
             }
-            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetHorizontalAlignmentOfGraphicalObjects")) != MayExecuteResult.Enabled)
+            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetHorizontalAlignmentOfGraphicalObjects")) != MayExecuteResult.OK)
             {
                 toolStripButtonAlignLeft.Enabled = false;
                 toolStripButtonAlignCenter.Enabled = false;
@@ -380,7 +381,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 toolStripButtonAlignCenter.Enabled = true;
                 toolStripButtonAlignRight.Enabled = true;
             }
-            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetVerticalAlignmentOfGraphicalObjects")) != MayExecuteResult.Enabled)
+            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetVerticalAlignmentOfGraphicalObjects")) != MayExecuteResult.OK)
             {
                 toolStripButtonAlignTop.Enabled = false;
                 toolStripButtonAlignMiddle.Enabled = false;
@@ -392,7 +393,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 toolStripButtonAlignMiddle.Enabled = true;
                 toolStripButtonAlignBottom.Enabled = true;
             }
-            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameSizeOfGraphicalObjects")) != MayExecuteResult.Enabled)
+            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameSizeOfGraphicalObjects")) != MayExecuteResult.OK)
             {
                 toolStripButtonMakeSameSize.Enabled = false;
             }
@@ -400,7 +401,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 toolStripButtonMakeSameSize.Enabled = true;
             }
-            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameWidthOfGraphicalObjects")) != MayExecuteResult.Enabled)
+            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameWidthOfGraphicalObjects")) != MayExecuteResult.OK)
             {
                 toolStripButtonMakeSameWidth.Enabled = false;
             }
@@ -408,7 +409,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 toolStripButtonMakeSameWidth.Enabled = true;
             }
-            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameHeightOfGraphicalObjects")) != MayExecuteResult.Enabled)
+            if (m_SheetCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("SheetMakeSameHeightOfGraphicalObjects")) != MayExecuteResult.OK)
             {
                 toolStripButtonMakeSameHeight.Enabled = false;
             }
@@ -428,7 +429,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
             // When refused, return before reading the colour so the fill backup keeps its previous
             // value.
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeFillColor")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeFillColor")) != MayExecuteResult.OK)
             {
                 m_NoShapeFill.Enabled = false;
                 m_SplitShapeFill.ColorPicker.Enabled = false;
@@ -468,7 +469,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // colour over white.
                 var backup = new FormatStyleCommandValue(new LineFormat(m_BackupShapeOutlineColor, m_BackupOutlineStyle, m_BackupOutlineWeight), new FillFormat(m_BackupShapeFillColor, PatternStyle.Solid, Color.White));
                 var mayExecute = m_GraphicalCommandTarget.MayExecute(CreateFormatStyleCommand(new FormatStyleCommandValue(item.LineFormat, item.FillFormat), backup));
-                if (mayExecute == MayExecuteResult.Enabled) checkedItems.Add(item);
+                if (mayExecute == MayExecuteResult.OK) checkedItems.Add(item);
             }
             InitializeFormatStyleGallery(checkedItems);
         }
@@ -482,7 +483,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
             // Unlike the fill button, the outline split button stays enabled below even when
             // colour changes are refused.
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineColor")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineColor")) != MayExecuteResult.OK)
             {
                 m_NoShapeOutline.Enabled = false;
                 m_SplitShapeOutline.ColorPicker.Enabled = false;
@@ -495,7 +496,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 ShapeOutlineColor = outlineColor;
                 m_NoShapeOutline.Checked = outlineColor.IsEmpty;
             }
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineStyle")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineStyle")) != MayExecuteResult.OK)
             {
                 m_DropDownShapeOutlineStyle.Enabled = false;
             }
@@ -505,7 +506,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // The status must be a boxed LineStyle for this cast.
                 ShapeOutlineStyle = (LineStyle)m_GraphicalCommandTarget.QueryStatus("CurrentShapeOutlineStyle", null);
             }
-            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineWeight")) != MayExecuteResult.Enabled)
+            if (m_GraphicalCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ShapeOutlineWeight")) != MayExecuteResult.OK)
             {
                 m_DropDownShapeOutlineWeight.Enabled = false;
             }
@@ -571,7 +572,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 command = CreateSendToBackCommand();
             }
 
-            if (command != null && m_GraphicalCommandTarget.MayExecute(command) == MayExecuteResult.Enabled)
+            if (command != null && m_GraphicalCommandTarget.MayExecute(command) == MayExecuteResult.OK)
             {
                 m_GraphicalCommandTarget.Execute(command);
             }
@@ -621,7 +622,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // Alignment and sizing commands are checked and executed on the sheet target, not
                 // the graphical one.
                 var mayExecuteResult = m_SheetCommandTarget.MayExecute(command);
-                if (mayExecuteResult == MayExecuteResult.Enabled)
+                if (mayExecuteResult == MayExecuteResult.OK)
                 {
                     m_SheetCommandTarget.Execute(command);
                 }
@@ -636,7 +637,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 {
                     var command = GetShapeFillColorCommand(args.Color);
                     var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                    if (mayExecute != MayExecuteResult.Enabled)
+                    if (mayExecute != MayExecuteResult.OK)
                     {
                         // Refused: the fill controls are re-read so the picker shows the real fill
                         // again.
@@ -653,7 +654,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 {
                     var command = GetShapeOutlineColorCommand(args.Color);
                     var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                    if (mayExecute != MayExecuteResult.Enabled)
+                    if (mayExecute != MayExecuteResult.OK)
                     {
                         UpdateShapeOutlineControls();
                     }
@@ -712,7 +713,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 if (command != null)
                 {
                     var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                    if (mayExecute != MayExecuteResult.Enabled)
+                    if (mayExecute != MayExecuteResult.OK)
                     {
                         // A refused change re-reads the target so the controls show the object's
                         // actual outline again.
@@ -748,7 +749,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 if (command != null)
                 {
                     var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                    if (mayExecute != MayExecuteResult.Enabled)
+                    if (mayExecute != MayExecuteResult.OK)
                     {
                         UpdateShapeFillControls();
                     }
@@ -768,7 +769,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 var backup = new FormatStyleCommandValue(new LineFormat(m_BackupShapeOutlineColor, m_BackupOutlineStyle, m_BackupOutlineWeight), new FillFormat(m_BackupShapeFillColor, PatternStyle.Solid, Color.White));
                 var command = CreateFormatStyleCommand(new FormatStyleCommandValue(item.LineFormat, item.FillFormat), backup);
                 var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                if (mayExecute == MayExecuteResult.Enabled)
+                if (mayExecute == MayExecuteResult.OK)
                 {
                     m_GraphicalCommandTarget.Execute(command);
                 }
@@ -788,7 +789,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             if (command != null)
             {
                 var mayExecute = m_GraphicalCommandTarget.MayExecute(command);
-                if (mayExecute != MayExecuteResult.Enabled)
+                if (mayExecute != MayExecuteResult.OK)
                 {
                     UpdateShapeOutlineControls();
                 }

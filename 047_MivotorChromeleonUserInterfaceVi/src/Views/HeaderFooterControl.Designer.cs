@@ -379,8 +379,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private System.Windows.Forms.Label m_LabelFooterCenter;
         private System.Windows.Forms.RichTextBox m_FooterLeft;
         private System.Windows.Forms.Label m_LabelFooterLeft;
-        private Common.Controls.SeparatorLine separatorLineHeader;
-        private Common.Controls.SeparatorLine separatorLineFooter;
+        private Mivotor.Common.Controls.SeparatorLine separatorLineHeader;
+        private Mivotor.Common.Controls.SeparatorLine separatorLineFooter;
         private System.Windows.Forms.Label labelWarning;
         private System.Windows.Forms.Label labelWarningIcon;
         private System.Windows.Forms.ErrorProvider warningProvider;

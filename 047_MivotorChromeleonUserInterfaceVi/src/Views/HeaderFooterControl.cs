@@ -9,8 +9,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {
     public partial class HeaderFooterControl : UserControl, IPageSetupControl
     {
-        private Common.ReportFormula.IReportObject m_ReportContext;
-        private Common.Controls.IPageSetup m_PageSetup;
+        private Mivotor.Common.ReportFormula.IReportObject m_ReportContext;
+        private Mivotor.Common.Controls.IPageSetup m_PageSetup;
         private System.Windows.Forms.RichTextBox m_CurrentTextBox;
         private bool m_AllowFormulaCustomization = true;
 
@@ -22,36 +22,36 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             warningProvider.Icon = Properties.Resources.WarningProvider;
         }
 
-        private void Initialize(Common.Controls.IPageSetup pageSetup)
+        private void Initialize(Mivotor.Common.Controls.IPageSetup pageSetup)
         {
             // Loading does not run the length checks, so the icons stay as they were until
             // ReportContext is set or validation runs.
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderLeft, pageSetup.LeftHeader);
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderCenter, pageSetup.CenterHeader);
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderRight, pageSetup.RightHeader);
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterLeft, pageSetup.LeftFooter);
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterCenter, pageSetup.CenterFooter);
-            Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterRight, pageSetup.RightFooter);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderLeft, pageSetup.LeftHeader);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderCenter, pageSetup.CenterHeader);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_HeaderRight, pageSetup.RightHeader);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterLeft, pageSetup.LeftFooter);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterCenter, pageSetup.CenterFooter);
+            Mivotor.Common.Controls.HeaderFooterParser.FormatToRichTextBox(m_FooterRight, pageSetup.RightFooter);
         }
         
         private bool CheckHeaderLength()
         {
-            return CheckHeaderOrFooterLength(Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderLeft),
-                Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderCenter),
-                Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderRight),
+            return CheckHeaderOrFooterLength(Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderLeft),
+                Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderCenter),
+                Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderRight),
                 separatorLineHeader, Properties.Resources.PageSetup_PageHeader);
         }
 
         private bool CheckFooterLength()
         {
-            return CheckHeaderOrFooterLength(Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterLeft),
-                Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterCenter),
-                Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterRight),
+            return CheckHeaderOrFooterLength(Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterLeft),
+                Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterCenter),
+                Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterRight),
                 separatorLineFooter, Properties.Resources.PageSetup_PageFooter);
         }
 
         private bool CheckHeaderOrFooterLength(string leftHeaderOrFooter, string centerHeaderOrFooter, 
-                                               string rightHeaderOrFooter, Common.Controls.SeparatorLine headerOrFooterSeparatorLine, 
+                                               string rightHeaderOrFooter, Mivotor.Common.Controls.SeparatorLine headerOrFooterSeparatorLine, 
                                                string headerOrFooterCaption)
         {
             // The check without a report context is the hard limit. Failing it shows an error,
@@ -85,7 +85,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         /// <summary>
         /// The report context
         /// </summary>
-        public Common.ReportFormula.IReportObject ReportContext
+        public Mivotor.Common.ReportFormula.IReportObject ReportContext
         {
             // Both checks run again so the icons match the new context. Their results are ignored
             // here because only ValidateControl and Validating act on them.
@@ -117,7 +117,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         #region Refactoring Code
 
         [Browsable(false)]
-        public Common.Controls.IPageSetup PageSetup
+        public Mivotor.Common.Controls.IPageSetup PageSetup
         {
             set 
             {
@@ -307,27 +307,27 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
             if (sender == m_HeaderLeft)
             {
-                m_PageSetup.LeftHeader = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderLeft);
+                m_PageSetup.LeftHeader = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderLeft);
             }
             else if (sender == m_HeaderCenter)
             {
-                m_PageSetup.CenterHeader = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderCenter);
+                m_PageSetup.CenterHeader = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderCenter);
             }
             else if (sender == m_HeaderRight)
             {
-                m_PageSetup.RightHeader = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderRight);
+                m_PageSetup.RightHeader = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_HeaderRight);
             }
             else if (sender == m_FooterLeft)
             {
-                m_PageSetup.LeftFooter = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterLeft);
+                m_PageSetup.LeftFooter = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterLeft);
             }
             else if (sender == m_FooterCenter)
             {
-                m_PageSetup.CenterFooter = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterCenter);
+                m_PageSetup.CenterFooter = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterCenter);
             }
             else if (sender == m_FooterRight)
             {
-                m_PageSetup.RightFooter = Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterRight);
+                m_PageSetup.RightFooter = Mivotor.Common.Controls.HeaderFooterParser.FormatFromRichTextBox(m_FooterRight);
             }   
         }
       

@@ -10,7 +10,6 @@ using Syncfusion.Windows.Forms.Tools.XPMenus;
 
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Commands;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.Model;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ChartingBase.View;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Dialogs;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultCharting;

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Command
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.ReportFormula;
-using Mivotor.DataInterfaces;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 using System;

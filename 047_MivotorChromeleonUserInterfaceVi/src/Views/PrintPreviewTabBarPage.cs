@@ -60,7 +60,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
             if (command != null)
             {
-                if (m_Panel.PrintPreviewer.MayExecute(command) == MayExecuteResult.Enabled)
+                if (m_Panel.PrintPreviewer.MayExecute(command) == MayExecuteResult.OK)
                 {
                     // After a page turn the view jumps back to the top and keeps its horizontal
                     // offset.
@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
             if (command != null)
             {
-                if (m_Panel.PrintPreviewer.MayExecute(command) == MayExecuteResult.Enabled)
+                if (m_Panel.PrintPreviewer.MayExecute(command) == MayExecuteResult.OK)
                 {
                     m_Panel.PrintPreviewer.Execute(command);
 

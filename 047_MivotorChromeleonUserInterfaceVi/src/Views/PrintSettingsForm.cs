@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 	using Mivotor.Chromeleon.Help;
 	using Mivotor.Common.LogicUtil.Commands;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-    using static Mivotor.Common.LogicUtil.Commands.IChangeCommandTarget_Extensions;
+    using static Mivotor.Common.LogicUtil.Commands.ChangeCommandTargetExtensions;
 
     /// <summary>
     /// Printer Settings Form.

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.FramePresenter;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportFormulaEditor;
 using Mivotor.Common.LogicUtil.Commands;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
@@ -59,7 +57,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
         }
 
-        public PropertyWindow.IPropertyWindowContent PropertyWindowContent
+        public DataPresentation.Frame.PropertyWindow.IPropertyWindowContent PropertyWindowContent
         {
             get
             {

@@ -6,10 +6,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
   using System.Drawing;
   using System.Windows.Forms;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-  using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CommandSystem;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-  using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ObjectModel;
-  using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Services;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Utilities;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
@@ -495,7 +492,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
           MayExecuteResult result = m_ReportFormulaChangeCommandTarget.MayExecute(changeCommand);
           // A command is executed only when the target reports it executable. Otherwise the edit
           // is dropped without a message.
-          if (result == MayExecuteResult.IsExecutable)
+          if (result == MayExecuteResult.OK)
             m_ReportFormulaChangeCommandTarget.Execute(changeCommand);
         }
       }
@@ -507,7 +504,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       {
         IChangeCommand changeCommand = CreateChannelCommand;
         MayExecuteResult result = m_ReportFormulaChangeCommandTarget.MayExecute(changeCommand);
-        if (result == MayExecuteResult.IsExecutable)
+        if (result == MayExecuteResult.OK)
           m_ReportFormulaChangeCommandTarget.Execute(changeCommand);
       }
     }
@@ -518,7 +515,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       {
         IChangeCommand changeCommand = CreateComponentCommand;
         MayExecuteResult result = m_ReportFormulaChangeCommandTarget.MayExecute(changeCommand);
-        if (result == MayExecuteResult.IsExecutable)
+        if (result == MayExecuteResult.OK)
           m_ReportFormulaChangeCommandTarget.Execute(changeCommand);
       }
     }
@@ -536,7 +533,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
           "Edit Format", "Edit Format",
           newFormat, m_BackupInvariantNumberFormat);
         MayExecuteResult result = m_CellFormatCommandTarget.MayExecute(changeCommand);
-        if (result == MayExecuteResult.IsExecutable)
+        if (result == MayExecuteResult.OK)
           m_CellFormatCommandTarget.Execute(changeCommand);
       }
     }
@@ -567,7 +564,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
         IChangeCommand changeCommand = CreateChangeCellFormatCommand(newCellContents, oldCellContents);
         var result = m_CellFormatCommandTarget.MayExecute(changeCommand);
-        if (result == MayExecuteResult.IsExecutable)
+        if (result == MayExecuteResult.OK)
           m_CellFormatCommandTarget.Execute(changeCommand);
       }
     }
@@ -677,7 +674,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       MayExecuteResult result = m_ReportFormulaChangeCommandTarget.MayExecute(CreateChannelCommand);
       // When the channel cannot be fixed, the combo shows the placeholder and the backup becomes
       // null.
-      if (result != MayExecuteResult.IsExecutable)
+      if (result != MayExecuteResult.OK)
       {
         m_ChannelSelection.Enabled = false;
         Channel = null;
@@ -706,7 +703,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       }
 
       MayExecuteResult result = m_ReportFormulaChangeCommandTarget.MayExecute(CreateComponentCommand);
-      if (result != MayExecuteResult.IsExecutable)
+      if (result != MayExecuteResult.OK)
       {
         m_ComponentSelection.Enabled = false;
         Component = null;
@@ -727,7 +724,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       // The alignment buttons mirror the model only when alignment can be changed for the
       // selection. Otherwise the panel is disabled and the buttons keep their last state.
       if (m_CellFormatCommandTarget.MayExecute(Utilities.CommandHelper.CreateMayExecuteCommand(
-        "FormatHorizontalAlignment")) == MayExecuteResult.IsExecutable)
+        "FormatHorizontalAlignment")) == MayExecuteResult.OK)
       {
         HorizontalAlignment = (CellHorizontalAlign)m_CellFormatCommandTarget.QueryStatus("FormatCurrentHorizontalAlignment");
         m_HorizontalAlignmentPanel.Enabled = true;
@@ -743,7 +740,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       // The same rule applies to font styles. The current font is read only when FormatFont is
       // executable, and then it replaces the backup font.
       if (m_CellFormatCommandTarget.MayExecute(Utilities.CommandHelper.CreateMayExecuteCommand(
-        "FormatFont")) == MayExecuteResult.IsExecutable)
+        "FormatFont")) == MayExecuteResult.OK)
       {
         CellFont = (Font)m_CellFormatCommandTarget.QueryStatus("FormatCurrentFont");
         m_FontStylePanel.Enabled = true;
@@ -937,7 +934,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       if (sender == m_BtAlignRight) align = CellHorizontalAlign.Right;
 
       IChangeCommand changeCommand = CreateHorizontalAlignmentCommand(align);
-      if (m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.IsExecutable)
+      if (m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
         m_CellFormatCommandTarget.Execute(changeCommand);
     }
 
@@ -956,7 +953,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       // This Font constructor keeps the family and size of m_BackupFont and changes only the
       // style. It needs CellFont to have been set at least once.
       IChangeCommand changeCommand = CreateFontCommand(new Font(m_BackupFont, fontStyle));
-      if (m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.IsExecutable)
+      if (m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
         m_CellFormatCommandTarget.Execute(changeCommand);
     }
 
@@ -975,7 +972,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         changeCommand = CreateDecreaseIndentCommand();
 
       // changeCommand stays null for an unknown sender and is skipped.
-      if (changeCommand != null && m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.IsExecutable)
+      if (changeCommand != null && m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
         m_CellFormatCommandTarget.Execute(changeCommand);
     }
 
@@ -993,7 +990,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       else if (sender == m_BtDecreaseDecimals)
         changeCommand = CreateDecreaseDecimalsCommand();
 
-      if (changeCommand != null && m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.IsExecutable)
+      if (changeCommand != null && m_CellFormatCommandTarget.MayExecute(changeCommand) == MayExecuteResult.OK)
         m_CellFormatCommandTarget.Execute(changeCommand);
     }
 

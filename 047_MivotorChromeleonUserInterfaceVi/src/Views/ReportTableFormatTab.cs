@@ -14,7 +14,6 @@ using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Commands;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;

@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
     /// Tables not under the cursor are outlined in red; the outlined range is returned, and other
     /// sheet objects return null.
     /// </summary>
-    protected override Common.Controls.CellRange SetNormalMarkers(ISheetObject sheetObject)
+    protected override Mivotor.Common.Controls.CellRange SetNormalMarkers(ISheetObject sheetObject)
     {
       IReportTableObject gro = sheetObject as IReportTableObject;
       if (gro != null)
@@ -119,7 +119,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         ScrollToColumn(gro.Range.Left);
         // The cursor is placed on the table's top-left cell, which makes the table the current
         // selection.
-        gro.Parent.Renderer.CellRenderer.Selection = new Common.Controls.CellRange(gro.Range.Left, gro.Range.Top);
+        gro.Parent.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(gro.Range.Left, gro.Range.Top);
       }
     }
 
@@ -135,7 +135,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
       var selectedReportTableObjectList = new List<IReportTableObject>();
 
-      Common.Controls.ICellRenderer cellRenderer = ReportTemplate.CurrentSheet.Renderer.CellRenderer;
+      Mivotor.Common.Controls.ICellRenderer cellRenderer = ReportTemplate.CurrentSheet.Renderer.CellRenderer;
       var curSelection = cellRenderer.Selection;
       if (curSelection != null)
       {

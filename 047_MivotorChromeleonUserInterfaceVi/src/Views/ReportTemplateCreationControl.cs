@@ -9,7 +9,6 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities.QueryClasses;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;

@@ -7,11 +7,9 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Syncfusion.Windows.Forms.Tools;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportDefinition;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
-using Mivotor.Chromeleon.UserInterface.Controls.BatchReporting.TemplateDesigner;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {

@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             this.formBackgroundPanel1.Controls.Add(this.buttonAdvOk);
             resources.ApplyResources(this.formBackgroundPanel1, "formBackgroundPanel1");
             this.formBackgroundPanel1.Name = "formBackgroundPanel1";
-            this.formBackgroundPanel1.Office2007ColorSchema = Syncfusion.Windows.Forms.Office2007Theme.Grey;
+            this.formBackgroundPanel1.Office2007ColorSchema = Syncfusion.Windows.Forms.Office2007Theme.Gray;
             // 
             // resultExportParametersControl
             // 

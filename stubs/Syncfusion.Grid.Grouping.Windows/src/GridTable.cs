@@ -257,7 +257,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     }
 
     /// <summary>The row of a grid's table that shows a record (the record itself here).</summary>
-    public class GridRecordRow : Record
+    public class GridRecordRow : RecordRow
     {
         internal GridRecordRow(Table table, object data)
             : base(table, data, DisplayElementKind.Record)

@@ -105,9 +105,24 @@ namespace Syncfusion.Grouping
         public Table ChildTable { get; private set; }
     }
 
+    /// <summary>A row that shows a record (here the record itself).</summary>
+    public abstract class RecordRow : Record
+    {
+        protected RecordRow(Table table, object data, DisplayElementKind kind)
+            : base(table, data, kind)
+        {
+        }
+    }
+
     /// <summary>An item of the table's source list.</summary>
     public class Record : Element
     {
+        /// <summary>The rows that show the record: the record itself when it is its own row.</summary>
+        public System.Collections.Generic.IList<RecordRow> RecordRows
+        {
+            get { return this is RecordRow row ? new[] { row } : new RecordRow[0]; }
+        }
+
         private readonly object m_Data;
         private bool m_Editing;
         private bool m_Expanded;

@@ -15,6 +15,7 @@ namespace Syncfusion.Windows.Forms
         ThemesOffice2007DarkBlue,
         Office2010,
         Flat,
+        Office2003,
     }
 
     public enum ButtonAdvBorderStyle
@@ -51,6 +52,7 @@ namespace Syncfusion.Windows.Forms
         White,
         VistaGlassExtended,
         Office2010Silver,
+        Gray,
         Metro,
         Default = Blue,
         Black2007,
@@ -114,5 +116,7 @@ namespace Syncfusion.Windows.Forms
         public bool UseVisualStyle { get; set; }
 
         public ButtonAdvBorderStyle BorderStyleAdv { get; set; }
+
+        public bool KeepFocusRectangle { get; set; }
     }
 }

@@ -19,6 +19,14 @@ namespace Syncfusion.Windows.Forms
     {
         public static Office2007Colors Default { get; } = new Office2007Colors();
 
+        /// <summary>The colors of a theme (the system colors here, for every theme).</summary>
+        public static Office2007Colors GetColorTable(Office2007Theme theme)
+        {
+            return Default;
+        }
+
+        public Color FormBackground { get; } = SystemColors.Control;
+
         public Color ColorUIAdvBackColor { get; } = SystemColors.Window;
 
         public Color ComboBoxAdvHotBackColor { get; } = SystemColors.GradientInactiveCaption;

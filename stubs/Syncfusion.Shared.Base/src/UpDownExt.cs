@@ -48,6 +48,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Border3DStyle Border3DStyle { get; set; }
 
+        /// <summary>The tool tip of the mark shown when the text is longer than the box (none here).</summary>
+        public string OverflowIndicatorToolTipText { get; set; }
+
         public Color BorderColor { get; set; }
 
         public Color MetroColor { get; set; }

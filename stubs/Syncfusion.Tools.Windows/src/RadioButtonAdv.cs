@@ -18,6 +18,9 @@ namespace Syncfusion.Windows.Forms.Tools
         Metro,
         Red,
         ShellOptionCheck,
+        Default,
+        Optimistic,
+        UseXPStyles,
     }
 
     public enum CheckBoxAdvStyle
@@ -28,6 +31,8 @@ namespace Syncfusion.Windows.Forms.Tools
         Office2007,
         Metro,
         Office,
+        UseXPStyles,
+        Windows2000,
     }
 
     public class RadioButtonAdv : RadioButton, ISupportInitialize
@@ -41,6 +46,20 @@ namespace Syncfusion.Windows.Forms.Tools
         public Color MetroColor { get; set; }
 
         public bool AutoHeight { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public Color HotBorderColor { get; set; }
+
+        public Color GradientStart { get; set; }
+
+        public Color GradientEnd { get; set; }
+
+        public Color ShadowColor { get; set; }
+
+        public Point ShadowOffset { get; set; }
+
+        public Size ImageCheckBoxSize { get; set; }
 
         /// <summary>Raised when this button's check state changed.</summary>
         public event EventHandler CheckChanged;
@@ -94,6 +113,20 @@ namespace Syncfusion.Windows.Forms.Tools
         public Color MetroColor { get; set; }
 
         public bool AutoHeight { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public Color HotBorderColor { get; set; }
+
+        public Color GradientStart { get; set; }
+
+        public Color GradientEnd { get; set; }
+
+        public Color ShadowColor { get; set; }
+
+        public Point ShadowOffset { get; set; }
+
+        public Size ImageCheckBoxSize { get; set; }
 
         /// <summary>Whether the text wraps within the box's width.</summary>
         public bool WrapText

@@ -69,6 +69,7 @@ namespace Syncfusion.Windows.Forms.Tools
         HorzSingle,
         Vertical,
         CommandGallery,
+        Compact,
     }
 
     /// <summary>A form that hosts a ribbon (a plain form here).</summary>
@@ -1150,6 +1151,18 @@ namespace Syncfusion.Windows.Forms.Tools
             Remove(item);
             if (!string.IsNullOrEmpty(keys))
                 m_Items[keys] = item;
+        }
+
+        /// <summary>The key tip given to an item, or null.</summary>
+        public string GetAccelerator(object item)
+        {
+            return m_Items.Where(pair => pair.Value == item).Select(pair => pair.Key).FirstOrDefault();
+        }
+
+        /// <summary>Gives a ribbon group its key tip (for its drop-down when the ribbon collapses it).</summary>
+        public void SetCollapsedDropDownAccelerator(object group, string keys)
+        {
+            SetAccelerator(group, keys);
         }
 
         /// <summary>Gives the ribbon's application menu button its key tip.</summary>

@@ -26,6 +26,12 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public BorderStyle BorderStyle { get; set; }
 
+        public bool BorderVisible { get; set; }
+
+        public int BorderWidth { get; set; }
+
+        public Color InactiveTabColor { get; set; }
+
         public void BeginInit()
         {
         }

@@ -27,6 +27,18 @@ namespace Syncfusion.Windows.Forms.Tools
         Metro,
     }
 
+    public class TreeNodeAdvEventArgs : EventArgs
+    {
+        public TreeNodeAdvEventArgs(TreeNodeAdv node)
+        {
+            Node = node;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+    }
+
+    public delegate void TreeNodeAdvEventHandler(object sender, TreeNodeAdvEventArgs e);
+
     public class TreeNodeAdvPaintEventArgs : EventArgs
     {
         public TreeNodeAdvPaintEventArgs(TreeNodeAdv node, Graphics graphics)
@@ -210,6 +222,59 @@ namespace Syncfusion.Windows.Forms.Tools
         public int CollapseImageIndex { get; set; } = -1;
 
         public int ExpandImageIndex { get; set; } = -1;
+
+        /// <summary>The images shown left of the node; the first is the node's image.</summary>
+        public int[] LeftImageIndices
+        {
+            get { return ImageIndex >= 0 ? new[] { ImageIndex } : new int[0]; }
+            set { ImageIndex = value != null && value.Length > 0 ? value[0] : -1; SelectedImageIndex = ImageIndex; }
+        }
+
+        public CheckState CheckState
+        {
+            get { return Checked ? CheckState.Checked : CheckState.Unchecked; }
+            set { Checked = value != CheckState.Unchecked; }
+        }
+
+        private bool m_Enabled = true;
+
+        /// <summary>A disabled node is drawn in the gray text color.</summary>
+        public bool Enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; ForeColor = value ? Color.Empty : SystemColors.GrayText; }
+        }
+
+        public bool Expanded
+        {
+            get { return IsExpanded; }
+            set { if (value) Expand(); else Collapse(); }
+        }
+
+        public Syncfusion.Drawing.BrushInfo Background { get; set; }
+
+        public int Height { get; set; }
+
+        public bool ShowCheckBox { get; set; }
+
+        public bool ShowOptionButton { get; set; }
+
+        public bool ShowPlusMinus { get; set; } = true;
+
+        public bool ThemesEnabled { get; set; }
+
+        public bool EnsureDefaultOptionedChild { get; set; }
+
+        /// <summary>The settings the node's children take.</summary>
+        public TreeNodeAdvStyleInfo ChildStyle { get; } = new TreeNodeAdvStyleInfo();
+    }
+
+    /// <summary>Settings of tree nodes (kept; they draw nothing of their own).</summary>
+    public class TreeNodeAdvStyleInfo
+    {
+        public bool EnsureDefaultOptionedChild { get; set; }
+
+        public bool ThemesEnabled { get; set; }
     }
 
     /// <summary>The selected nodes of a tree; changing it selects them.</summary>
@@ -254,6 +319,15 @@ namespace Syncfusion.Windows.Forms.Tools
         public new event EventHandler AfterSelect;
 
         public event TreeNodeAdvPaintEventHandler BeforeNodePaint;
+
+        /// <summary>Raised after a node's check box changed.</summary>
+        public new event TreeNodeAdvEventHandler AfterCheck;
+
+        protected override void OnAfterCheck(TreeViewEventArgs e)
+        {
+            base.OnAfterCheck(e);
+            AfterCheck?.Invoke(this, new TreeNodeAdvEventArgs(e.Node as TreeNodeAdv));
+        }
 
         public TreeNodeAdv Root { get; private set; }
 
@@ -313,6 +387,23 @@ namespace Syncfusion.Windows.Forms.Tools
         public Office2010ColorScheme Office2010ScrollBarsColorScheme { get; set; }
 
         public bool ShowFocusRect { get; set; }
+
+        public Border3DStyle Border3DStyle { get; set; }
+
+        public int GutterSpace { get; set; }
+
+        /// <summary>The images of the nodes' LeftImageIndices.</summary>
+        public ImageList LeftImageList
+        {
+            get { return ImageList; }
+            set { ImageList = value; }
+        }
+
+        public bool ShowCheckBoxes
+        {
+            get { return CheckBoxes; }
+            set { CheckBoxes = value; }
+        }
 
         public TreeStyle Style { get; set; }
 

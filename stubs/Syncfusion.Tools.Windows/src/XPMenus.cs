@@ -18,6 +18,17 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
             get { return m_Items; }
         }
 
+        /// <summary>The indices of the items that begin a group (a separator is shown before them).</summary>
+        public System.Collections.Generic.List<int> SeparatorIndices { get; } = new System.Collections.Generic.List<int>();
+
+        /// <summary>Begins a group at the item (a separator is shown before it).</summary>
+        public void BeginGroupAt(BarItem item)
+        {
+            int index = m_Items.IndexOf(item);
+            if (index >= 0 && !SeparatorIndices.Contains(index))
+                SeparatorIndices.Add(index);
+        }
+
         public Color MetroColor { get; set; }
 
         public bool ShowToolTipInPopUp { get; set; }
@@ -42,16 +53,31 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 
         public ParentBarItem ParentBarItem { get; set; }
 
+        /// <summary>Raised before the menu shows; a handler may fill the items or cancel.</summary>
+        public event CancelMouseEventHandler BeforePopup;
+
+        /// <summary>Raises BeforePopup, then shows the menu unless a handler cancelled it.</summary>
+        internal void ShowContextMenu(Control control, MouseEventArgs mouse)
+        {
+            var e = new CancelMouseEventArgs(mouse);
+            BeforePopup?.Invoke(this, e);
+            if (!e.Cancel)
+                Show(control.PointToScreen(mouse.Location));
+        }
+
         /// <summary>Shows the items at the screen point; a click runs the item.</summary>
         public void Show(Point location)
         {
             if (ParentBarItem == null)
                 return;
             var menu = new ContextMenuStrip();
-            foreach (BarItem item in ParentBarItem.Items)
+            for (int index = 0; index < ParentBarItem.Items.Count; index++)
             {
+                BarItem item = ParentBarItem.Items[index];
                 if (!item.Visible)
                     continue;
+                if (ParentBarItem.SeparatorIndices.Contains(index) && menu.Items.Count > 0)
+                    menu.Items.Add(new ToolStripSeparator());
                 BarItem barItem = item;
                 var menuItem = new ToolStripMenuItem(item.Text) { Enabled = item.Enabled, Checked = item.Checked };
                 menuItem.Click += (sender, e) => barItem.PerformClick();
@@ -59,5 +85,54 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
             }
             menu.Show(location);
         }
+    }
+
+    /// <summary>Shows a pop-up menu when a control is right-clicked.</summary>
+    public class PopupMenusManager : Component
+    {
+        public PopupMenusManager()
+        {
+        }
+
+        public PopupMenusManager(IContainer container)
+        {
+            if (container != null)
+                container.Add(this);
+        }
+
+        public void SetXPContextMenu(Control control, PopupMenu menu)
+        {
+            control.MouseUp += (sender, e) =>
+            {
+                if (e.Button == MouseButtons.Right)
+                    menu.ShowContextMenu(control, e);
+            };
+        }
+    }
+
+    public class CancelMouseEventArgs : CancelEventArgs
+    {
+        public CancelMouseEventArgs(MouseEventArgs mouse)
+        {
+            MouseEventArgs = mouse;
+        }
+
+        public MouseEventArgs MouseEventArgs { get; private set; }
+    }
+
+    public delegate void CancelMouseEventHandler(object sender, CancelMouseEventArgs e);
+
+    /// <summary>Tells that a bar item's pop-up entry was painted.</summary>
+    public class PopupItemPaintEventArgs : EventArgs
+    {
+        public PopupItemPaintEventArgs(Graphics graphics, Rectangle bounds)
+        {
+            Graphics = graphics;
+            Bounds = bounds;
+        }
+
+        public Graphics Graphics { get; private set; }
+
+        public Rectangle Bounds { get; private set; }
     }
 }

@@ -5,13 +5,13 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Mivotor.Common.Controls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
 
 #endregion
 
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 {
     /// <summary>
     /// Navigation panel for the layout designer. It lists injection, channel, component and report

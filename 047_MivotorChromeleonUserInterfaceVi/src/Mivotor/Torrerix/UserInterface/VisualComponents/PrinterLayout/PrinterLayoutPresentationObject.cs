@@ -5,10 +5,10 @@ using System.Drawing;
 
 using Syncfusion.Windows.Forms.Tools;
 
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 {
     /// <summary>
     /// Hosts the PrinterLayoutEditor as a data presentation window. It maps activation to ribbon

@@ -3,14 +3,14 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix.CommonControls.WizardControl;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common;
+using Mivotor.Chromeleon.CommonControls.WizardControl;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Controls;
 
 using Syncfusion.Windows.Forms;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 {
     /// <summary>
     /// Dialog that edits a report template's name and comment. The name is checked against the

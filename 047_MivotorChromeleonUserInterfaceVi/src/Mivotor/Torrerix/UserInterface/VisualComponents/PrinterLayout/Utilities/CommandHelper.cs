@@ -1,6 +1,6 @@
 using Mivotor.Common.LogicUtil.Commands;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Utilities
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Utilities
 {
     internal class CommandHelper
     {

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 
 // Resharper disable once CheckNamespace
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {
     /// <summary>
     /// Setup grid for running an external program. The Name column shows fixed labels for the

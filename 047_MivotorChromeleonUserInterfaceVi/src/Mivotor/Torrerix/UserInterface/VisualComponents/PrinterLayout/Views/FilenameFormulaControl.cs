@@ -1,13 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Mivotor.Torrerix.UserInterface.CommonControls.ReportFormulaEditor;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Utilities;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Properties;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 using Mivotor.Common.Controls;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {
     /// <summary>
     /// Edits the export file-name formula, flags invalid formulas next to the box, and previews the
@@ -147,7 +147,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FilenameFormulaControl));
             this.labelFileNameInfoMessage = new System.Windows.Forms.Label();
-            this.variableFormulaTextBox = new Mivotor.Torrerix.UserInterface.CommonControls.ReportFormulaEditor.VariableFormulaTextBox();
+            this.variableFormulaTextBox = new Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.VariableFormulaTextBox();
             this.separatorLineDestination = new Mivotor.Common.Controls.SeparatorLine();
             this.labelFileNameFormula = new System.Windows.Forms.Label();
             this.panel1 = new System.Windows.Forms.Panel();
@@ -228,7 +228,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label labelFileNameInfoMessage;
-        private Mivotor.Torrerix.UserInterface.CommonControls.ReportFormulaEditor.VariableFormulaTextBox variableFormulaTextBox;
+        private Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.VariableFormulaTextBox variableFormulaTextBox;
         private Mivotor.Common.Controls.SeparatorLine separatorLineDestination;
         private System.Windows.Forms.Label labelFileNameFormula;
         private System.Windows.Forms.Panel panel1;

@@ -2,13 +2,13 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {
     internal class PrintSequences : UserControl
     {

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Properties;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms;
@@ -15,7 +15,7 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 
 // Resharper disable once CheckNamespace
 
-namespace Mivotor.Torrerix.UserInterface.VisualComponents.PrinterLayout.Views
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 {
     /// <summary>
     /// Grid of setups with three columns: a read-only name ("Name"), an on/off check box ("Option",
