@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 		{
 			switch (this.m_EditingObject.AutoRepeatType)
 			{
-			case AutoRepeatType.ChannelRepeatingSimpleRegular:
+			case AutoRepeatType.RepeatInjections:
 				// For the channel-repeating types the channel tab appears only when channel
 				// repeating is combined in. Series repeating always shows it.
 				this.tabPageAdvRepeatChannels.TabVisible = this.m_EditingObject.CombineWithChannelRepeating;
@@ -145,19 +145,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 				this.tabPageAdvRepeatComponents.TabVisible = false;
 				this.tabPageAdvRepeatPeaks.TabVisible = false;
 				return;
-			case AutoRepeatType.ChannelRepeatingByProperty:
+			case AutoRepeatType.RepeatComponents:
 				this.tabPageAdvRepeatChannels.TabVisible = this.m_EditingObject.CombineWithChannelRepeating;
 				this.tabPageAdvRepeatInjections.TabVisible = false;
 				this.tabPageAdvRepeatComponents.TabVisible = true;
 				this.tabPageAdvRepeatPeaks.TabVisible = false;
 				return;
-			case AutoRepeatType.ChannelRepeatingByPeakProperty:
+			case AutoRepeatType.RepeatPeaks:
 				this.tabPageAdvRepeatChannels.TabVisible = this.m_EditingObject.CombineWithChannelRepeating;
 				this.tabPageAdvRepeatInjections.TabVisible = false;
 				this.tabPageAdvRepeatComponents.TabVisible = false;
 				this.tabPageAdvRepeatPeaks.TabVisible = true;
 				return;
-			case AutoRepeatType.SeriesRepeatingSimple:
+			case AutoRepeatType.RepeatChannels:
 				this.tabPageAdvRepeatChannels.TabVisible = true;
 				this.tabPageAdvRepeatInjections.TabVisible = false;
 				this.tabPageAdvRepeatComponents.TabVisible = false;

@@ -43,11 +43,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // Every AutoRepeatType needs an entry here, since SetDefaultSortFormula indexes this
             // dictionary without a fallback and a missing key throws KeyNotFoundException. None
             // maps to an empty formula.
-            m_DefaultSortFormulas.Add(AutoRepeatType.None, string.Empty);
-            m_DefaultSortFormulas.Add(AutoRepeatType.Channel, DefaultChannelSortFormula);
-            m_DefaultSortFormulas.Add(AutoRepeatType.Component, DefaultComponentSortFormula);
-            m_DefaultSortFormulas.Add(AutoRepeatType.Injection, DefaultInjectionSortFormula);
-            m_DefaultSortFormulas.Add(AutoRepeatType.Peak, DefaultPeakSortFormula);
+            m_DefaultSortFormulas.Add(AutoRepeatType.DoNotRepeat, string.Empty);
+            m_DefaultSortFormulas.Add(AutoRepeatType.RepeatChannels, DefaultChannelSortFormula);
+            m_DefaultSortFormulas.Add(AutoRepeatType.RepeatComponents, DefaultComponentSortFormula);
+            m_DefaultSortFormulas.Add(AutoRepeatType.RepeatInjections, DefaultInjectionSortFormula);
+            m_DefaultSortFormulas.Add(AutoRepeatType.RepeatPeaks, DefaultPeakSortFormula);
             // The box shows text in the current thread's formula syntax; the description always
             // holds CultureInvariantText.
             sortFormulaTextBox.Model.ParserLocalization = ReportFormula.CreateCurrentThreadParserLocalization();
@@ -79,22 +79,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             m_AutoRepeatAreaDescription = autoRepeatAreaDescription;
             switch (autoRepeatAreaDescription.AutoRepeatType)
             {
-                case AutoRepeatType.Injection:
+                case AutoRepeatType.RepeatInjections:
                     radioButtonAdvInjections.Checked = true;
                     checkBoxAdvCombineWithChannelRepeating.Enabled = true;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Injections;
                     break;
-                case AutoRepeatType.Component:
+                case AutoRepeatType.RepeatComponents:
                     radioButtonAdvComponents.Checked = true;
                     checkBoxAdvCombineWithChannelRepeating.Enabled = true;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Components;
                     break;
-                case AutoRepeatType.Peak:
+                case AutoRepeatType.RepeatPeaks:
                     radioButtonAdvPeaks.Checked = true;
                     checkBoxAdvCombineWithChannelRepeating.Enabled = true;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Peaks;
                     break;
-                case AutoRepeatType.Channel:
+                case AutoRepeatType.RepeatChannels:
                     radioButtonAdvChannels.Checked = true;
                     checkBoxAdvCombineWithChannelRepeating.Enabled = false;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Channels;
@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         /// </summary>
         private void EnableDisableControls()
         {
-            bool isAutorepeating = m_AutoRepeatAreaDescription.AutoRepeatType != AutoRepeatType.None;
+            bool isAutorepeating = m_AutoRepeatAreaDescription.AutoRepeatType != AutoRepeatType.DoNotRepeat;
             checkBoxAdvInsertNewLines.Enabled = isAutorepeating;
             // Channel repeating cannot be combined with itself, so this stays disabled when
             // Channels is selected.
@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     // The type is stored before the calls below because EnableDisableControls,
                     // SetDefaultSortFormula and CheckSupportAutorepeating all read it from the
                     // description.
-                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.None;
+                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.DoNotRepeat;
                     labelGroupItemType.Text = string.Empty;
                     EnableDisableControls();
                     SetDefaultSortFormula();
@@ -232,7 +232,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (radioButtonAdvInjections.Checked)
                 {
-                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.Injection;
+                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.RepeatInjections;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Injections;
                     EnableDisableControls();
                     SetDefaultSortFormula();
@@ -243,7 +243,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (radioButtonAdvComponents.Checked)
                 {
-                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.Component;
+                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.RepeatComponents;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Components;
                     EnableDisableControls();
                     SetDefaultSortFormula();
@@ -254,7 +254,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (radioButtonAdvPeaks.Checked)
                 {
-                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.Peak;
+                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.RepeatPeaks;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Peaks;
                     EnableDisableControls();
                     SetDefaultSortFormula();
@@ -265,7 +265,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (radioButtonAdvChannels.Checked)
                 {
-                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.Channel;
+                    m_AutoRepeatAreaDescription.AutoRepeatType = AutoRepeatType.RepeatChannels;
                     labelGroupItemType.Text = Properties.Resources.AutoRepeatGeneralSettings_ItemsPerGroupLabel_Channels;
                     EnableDisableControls();
                     SetDefaultSortFormula();

@@ -43,28 +43,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			// untouched.
 			switch (repeatType)
 			{
-				case AutorepeatType.Injections:
+				case AutorepeatType.RepeatInjections:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_RepeatObjects, Resources.AutorepeatObjectType_Injections);
 					break;
-				case AutorepeatType.Channels:
+				case AutorepeatType.RepeatChannels:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_RepeatObjects, Resources.AutorepeatObjectType_Channels);
 					break;
-				case AutorepeatType.Components:
+				case AutorepeatType.RepeatComponents:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_RepeatObjects, Resources.AutorepeatObjectType_Components);
 					break;
-				case AutorepeatType.Peaks:
+				case AutorepeatType.RepeatPeaks:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_RepeatObjects, Resources.AutorepeatObjectType_Peaks);
 					break;
-				case AutorepeatType.InjectionsInGroup:
+				case AutorepeatType.GroupInjections:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_GroupObjects, Resources.AutorepeatObjectType_Injections);
 					break;
-				case AutorepeatType.ChannelsInGroup:
+				case AutorepeatType.GroupChannels:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_GroupObjects, Resources.AutorepeatObjectType_Channels);
 					break;
-				case AutorepeatType.ComponentsInGroup:
+				case AutorepeatType.GroupComponents:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_GroupObjects, Resources.AutorepeatObjectType_Components);
 					break;
-				case AutorepeatType.PeaksInGroup:
+				case AutorepeatType.GroupPeaks:
 					labelInfoText.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AutorepeatingNotSupported_GroupObjects, Resources.AutorepeatObjectType_Peaks);
 					break;
 			}
@@ -82,49 +82,49 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			this.labelInfoText.Text = String.Empty;
 
 			// Autorepeating is OFF
-			if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.Off)
+			if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.DoNotRepeat)
 				return true;
 
 			// Autorepeat channels
-			if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.Channels)
+			if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.RepeatChannels)
 			{
 				if (autorepeatAreaDescription.AutoRepeatGroupSettings.IsGroupingEnabled)
 				{
 					// Channel repeating never checks link conflicts or channel combining.
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.ChannelsInGroup))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.GroupChannels))
 						return false;
 				}
 				else
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Channels))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatChannels))
 						return false;
 				}
 			}
 			// Autorepeat injection
-			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.Injections)
+			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.RepeatInjections)
 			{
 				if (autorepeatAreaDescription.AutoRepeatGroupSettings.IsGroupingEnabled)
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.InjectionsInGroup))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.GroupInjections))
 						return false;
 				}
 				else
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Injections))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatInjections))
 						return false;
 
 					// Combined channel repeating is checked only in ungrouped mode. A failure here
 					// shows the channels message, not the injections one.
-					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Channels))
+					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatChannels))
 						return false;
 				}
 			}
 			// Autorepeat components
-			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.Components)
+			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.RepeatComponents)
 			{
 				if (autorepeatAreaDescription.AutoRepeatGroupSettings.IsGroupingEnabled)
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.ComponentsInGroup))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.GroupComponents))
 						return false;
 
 					// Link conflicts are checked only for grouped components and peaks, and only
@@ -135,19 +135,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 				}
 				else
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Components))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatComponents))
 						return false;
 
-					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Channels))
+					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatChannels))
 						return false;
 				}
 			}
 			// Autorepeat peaks
-			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.Peaks)
+			else if (autorepeatAreaDescription.AutoRepeatType == AutoRepeatType.RepeatPeaks)
 			{
 				if (autorepeatAreaDescription.AutoRepeatGroupSettings.IsGroupingEnabled)
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.PeaksInGroup))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.GroupPeaks))
 						return false;
 
 					if (this.ExistsLinkConflicts(autorepeatAreaDescription))
@@ -155,10 +155,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 				}
 				else
 				{
-					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Peaks))
+					if (!this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatPeaks))
 						return false;
 
-					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.Channels))
+					if (autorepeatAreaDescription.CombineWithChannelRepeating && !this.SupportAutorepeating(autorepeatAreaDescription, AutorepeatType.RepeatChannels))
 						return false;
 				}
 			}
