@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
         {
             PrinterLayoutPresentationObject active = Environment.ActiveObject as PrinterLayoutPresentationObject;
 
-            if (commandUI.CommandType == CommonUICommandType.New)
+            if (commandUI.CommandType == CommonUICommandType.NewReportTemplate)
             {
                 // New is unavailable in an eWorkflow context. Outside it, New needs a sequence or
                 // injection query in context, unless this category is already active.
@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
                         if (this.ContextHelper.CurrentSampleList != null && !active.PrinterLayoutEditor.HasSequenceLoadedForEditing)
                             return true;
                         return false;
-                    case CommonUICommandType.PagePreview:
+                    case CommonUICommandType.PrintPreview:
                         return (!active.InPrintPreviewMode);
                     case CommonUICommandType.SaveAs:
                         commandUI.Text = Resources.SaveAsMenuText;
@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 
         public override bool ExecuteCommonUICommand(CommonUICommandType commandType)
         {
-            if (commandType == CommonUICommandType.New)
+            if (commandType == CommonUICommandType.NewReportTemplate)
             {
                 // When a sequence or injection query is in context, New switches to this category
                 // and delegates to the active presentation object. Otherwise a template is created
@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
                             active.QuickPrint();
                             return true;
                         }
-                    case CommonUICommandType.PagePreview:
+                    case CommonUICommandType.PrintPreview:
                         {
                             active.PagePreview();
                             return true;
@@ -463,7 +463,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
                                 {
                                     // Any other failure is shown modally with both the top-level
                                     // message and the underlying data exception's message.
-                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ApplicationModal, ex.Message + "\n\n" + ex.GetMeaningfulDataException().Message);
+                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Modal, ex.Message + "\n\n" + ex.GetMeaningfulDataException().Message);
                                 }
                             }
                             else

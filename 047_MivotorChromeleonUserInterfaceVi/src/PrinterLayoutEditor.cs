@@ -262,7 +262,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 							this.UpdateReportObjectControls();
 							if (value)
 							{
-								this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+								this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 								if (this.InPrintPreviewMode)
 								{
 									m_SheetPreviewer.RenderCurrentSheet();
@@ -767,7 +767,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 
 
 		/// <summary>
-		/// Ignored while the frame is closing after an init error. A check-in reloads only if the
+		/// Ignored while the frame is closing. A save reloads only if the
 		/// template changed after it was loaded. Other disposal reasons reload whenever the item
 		/// still exists. Reading LastUpdateLogEntry on a deleted item throws
 		/// ItemAlreadyDeletedException, which is what sends the editor to the creation view
@@ -775,11 +775,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 		/// </summary>
 		private void OnDataItem_DataDisposed(object sender, DisposeEventArgs e)
 		{
-			if (m_Environment.State.EnvironmentState != EnvironmentState.ClosingOnInitError)
+			if (m_Environment.State.EnvironmentState != EnvironmentState.StudioClosing)
 			{
 				IReportDefinition report = sender as IReportDefinition;
 				bool reloadReport = false;
-				if (e.Reason == DisposeReason.CheckInChanges)
+				if (e.Reason == DisposeReason.Saved)
 				{
 					try
 					{
@@ -917,13 +917,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 		/// </summary>
 		private void OnBeforePopupContextMenu(object sender, CancelMouseEventArgs e)
 		{
-			((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).Clear();
+			this.popupMenuSpreadSheet.ParentBarItem.Items.Clear();
 			IList<int> listOfPositionForBeginGroups = new List<int>();
 			if (m_FormattingTab.ShouldUpdateRibbonControls)
 			{
 				m_FormattingTab.UpdateCurrentState();
 			}
-			((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).AddRange(m_FormattingTab.ContextMenuItemsClipboard);
+			this.popupMenuSpreadSheet.ParentBarItem.Items.AddRange(m_FormattingTab.ContextMenuItemsClipboard);
 
 			BarItems barItemsInsert = m_InsertionTab.ContextMenuItems;
 			if (barItemsInsert != null)
@@ -932,8 +932,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				{
 					m_InsertionTab.UpdateRibbonControls();
 				}
-				listOfPositionForBeginGroups.Add(((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).Count);
-				((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).AddRange(barItemsInsert);
+				listOfPositionForBeginGroups.Add(this.popupMenuSpreadSheet.ParentBarItem.Items.Count);
+				this.popupMenuSpreadSheet.ParentBarItem.Items.AddRange(barItemsInsert);
 			}
 
 			BarItems barItemsFormatCell = m_FormattingTab.ContextMenuItemsCell;
@@ -941,9 +941,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			{
 				if (barItemsInsert == null)
 				{
-					listOfPositionForBeginGroups.Add(((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).Count);
+					listOfPositionForBeginGroups.Add(this.popupMenuSpreadSheet.ParentBarItem.Items.Count);
 				}
-				((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).AddRange(barItemsFormatCell);
+				this.popupMenuSpreadSheet.ParentBarItem.Items.AddRange(barItemsFormatCell);
 			}
 
 			//Object tools
@@ -954,8 +954,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					BarItems items = entry.Value.PrinterLayoutObjectControls.ContextMenuItems;
 					if (items != null)
 					{
-						listOfPositionForBeginGroups.Add(((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).Count);
-						((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).AddRange(items);
+						listOfPositionForBeginGroups.Add(this.popupMenuSpreadSheet.ParentBarItem.Items.Count);
+						this.popupMenuSpreadSheet.ParentBarItem.Items.AddRange(items);
 					}
 				}
 			}
@@ -964,8 +964,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			BarItems barItemsRest = m_FormattingTab.ContextMenuItemsFormatCells;
 			if (barItemsRest != null)
 			{
-				listOfPositionForBeginGroups.Add(((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).Count);
-				((ArrayList)this.popupMenuSpreadSheet.ParentBarItem.Items).AddRange(barItemsRest);
+				listOfPositionForBeginGroups.Add(this.popupMenuSpreadSheet.ParentBarItem.Items.Count);
+				this.popupMenuSpreadSheet.ParentBarItem.Items.AddRange(barItemsRest);
 			}
 
 			foreach (int index in listOfPositionForBeginGroups)
@@ -1017,7 +1017,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 		/// </summary>
 		void OnEnvironment_Notify(object sender, FrameNotification.EventArgs e)
 		{
-			if (e.Notification.Type == FrameNotification.NotificationType.LockStatusChanged)
+			if (e.Notification.Type == FrameNotification.NotificationType.SequenceReadOnlyStatusChanged)
 			{
 				if (Activated)
 				{
@@ -1028,7 +1028,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					m_CheckSequenceReadOnly = true;
 				}
 			}
-			else if (e.Notification.Type == FrameNotification.NotificationType.DataHasChanged && Activated)
+			else if (e.Notification.Type == FrameNotification.NotificationType.ExternalReportTemplateModified && Activated)
 			{
 				this.CheckShowExternalReportTemplateModifiedMessage();
 			}
@@ -1183,7 +1183,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				MultiChangeCommandTargetLink link = entry.Value.PrinterLayoutObjectControls.ChangeCommandTarget as MultiChangeCommandTargetLink;
 				if (link != null)
 				{
-					link.CommandTargets = new List<IChangeCommandTarget>();
+					link.ClearTargets();
 				}
 
 				entry.Value.IsActivated = false;
@@ -1640,7 +1640,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 						if (tabItems.Count > 0)
 						{
 							RibbonItem ribbonItem = new RibbonItem(toolStripTabGroup, tabItems);
-							ribbonPresence = new RibbonPresence(ribbonPresenceKey, RibbonPosition.Task, ribbonItem);
+							ribbonPresence = new RibbonPresence(ribbonPresenceKey, RibbonLevel.DataPresentationObjectContext, ribbonItem);
 							m_Environment.FrameControls.SetRibbonPresence(ribbonPresence);
 						}
 					}
@@ -1945,12 +1945,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 								{
 									if (!this.LoadSequenceForEditing(this.CurrentReportDefinition.SequenceForEditing))
 									{
-										this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+										this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 									}
 								}
 								else
 								{
-									this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+									this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 								}
 								ISequence sequence = m_ContextHelper.CurrentSequence;
 								if (sequence != null)
@@ -2061,7 +2061,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			}
 			using (ObjectPickerDialog objectPickerDialog = new ObjectPickerDialog())
 			{
-				objectPickerDialog.PickMode = PickMode.Single;
+				objectPickerDialog.PickMode = PickMode.Pick;
 
 				objectPickerDialog.AddFilter(ItemTypeId.Sequence);
 				if (this.CurrentReportDefinition.SequenceForEditing != null)
@@ -2135,7 +2135,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				}
 				m_ContextHelper.CurrentComponent = m_ContextHelper.FindNextComponent();
 
-				this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+				this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 				this.CurrentReportDefinition.SequenceForEditing = sequence.Url;
 				this.HasSequenceLoadedForEditing = true;
 				if (this.SequenceLoadedInStandaloneDesigner != null)
@@ -2243,7 +2243,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					{
 						m_ContextHelper.CurrentSampleList = new List<IInjection>();
 						m_ContextHelper.CurrentSample = null;
-						this.CurrentReportDefinition.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+						this.CurrentReportDefinition.Render(RenderOptions.RenderAllSheetObjects);
 					}
 
 					this.CurrentReportDefinition.SaveToCache();
@@ -2252,7 +2252,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					//Restore the context data
 					m_ContextHelper.CurrentSampleList = currentSampleList;
 					m_ContextHelper.CurrentSample = currentSample;
-					this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+					this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 				}
 			}
 		}
@@ -2296,7 +2296,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (quickPrint)
 			{
 				this.RemoveMultiSheetSelection();
-				this.CurrentReportDefinition.PrintSettings.PrintMode = ExecutionMode.ReportDefinitionOnly;
+				this.CurrentReportDefinition.PrintSettings.PrintMode = ExecutionMode.CurrentInjection;
 				resultingSettings = this.CurrentReportDefinition.PrintSettings;
 			}
 			else
@@ -2349,7 +2349,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 						{
 							printEngine = new BatchPrintEngine(progressDlg);
 							IElectronicReport electronicReport;
-							if (resultingSettings.PrintMode == ExecutionMode.ReportDefinitionOnly)
+							if (resultingSettings.PrintMode == ExecutionMode.CurrentInjection)
 							{
 								electronicReport = printEngine.Print(clonedReportDefinition, this.CreateBatchReportInjectionCollection(resultingSettings.PrintMode), resultingSettings, BatchMode.BatchReport, m_Environment);
 							}
@@ -2364,7 +2364,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 								{
 									electronicReport.Parent = this.CurrentReportDefinition.DataItem.Parent;
 								}
-								this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.CurrentSheetCurrentColumnOnly);
+								this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
 								m_ContextHelper.CurrentElectronicReport = electronicReport;
 								electronicReport.Lock();
 							}
@@ -2379,14 +2379,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 						}
 						if (quickPrint)
 						{
-							this.CurrentReportDefinition.PrintSettings.PrintMode = ExecutionMode.InteractiveSettings;
+							this.CurrentReportDefinition.PrintSettings.PrintMode = ExecutionMode.CurrentSequence;
 						}
                         if (sequence != null && resultingSettings.CreateElectronicReport)
 						{
 							sequence.TryReleaseRecursiveLock();
 						}
 						this.RerenderAllLinkSourceObjects();
-						this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.InvalidRenderTargets);
+						this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects | RenderOptions.RenderOnlyIfChanged);
 					}
 
 					if (printEngine != null && printEngine.Log.LogItems.Count() > 0) //Open dialog also if printing has been aborted
@@ -2419,7 +2419,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				}
 				catch (RecursiveLockException ex)
 				{
-					ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Warning);
+					ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.WarningReport);
 				}
 				catch (Exception ex)
 				{
@@ -2517,7 +2517,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					using (ReportDefinition.IReportDefinition clonedReportDefinition = this.CurrentReportDefinition.Clone() as ReportDefinition.IReportDefinition)
 					{
 						exportEngine = new BatchExportEngine(progressDlg);
-						if (resultingSettings.ExportMode == ExecutionMode.ReportDefinitionOnly)
+						if (resultingSettings.ExportMode == ExecutionMode.CurrentInjection)
 						{
 							exportEngine.Export(clonedReportDefinition, this.CreateBatchReportInjectionCollection(resultingSettings.ExportMode), resultingSettings, BatchMode.BatchReport, m_Environment);
 						}
@@ -2536,7 +2536,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 					}
 
 					this.RerenderAllLinkSourceObjects();
-					this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.InvalidRenderTargets);
+					this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects | RenderOptions.RenderOnlyIfChanged);
 				}
 
 				if (exportEngine != null && exportEngine.Log.LogItems.Count() > 0) //Open dialog also if export has been aborted
@@ -2640,7 +2640,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 						m_PrintPreviewRibbonTab.PrintButtonClicked += this.OnPrintPreviewRibbonTab_PrintButtonClicked;
 					}
 					RibbonItem printPreviewRibbonItems = new RibbonItem(m_PrintPreviewRibbonTab.RibbonTab);
-					printPreviewRibbonPresence = new RibbonPresence(PrinterLayoutEditor.PrintPreviewRibbonPresenceId, RibbonPosition.Dynamic, printPreviewRibbonItems);
+					printPreviewRibbonPresence = new RibbonPresence(PrinterLayoutEditor.PrintPreviewRibbonPresenceId, RibbonLevel.DataPresentationObject, printPreviewRibbonItems);
 					m_Environment.FrameControls.SetRibbonPresence(printPreviewRibbonPresence);
 				}
 				this.CurrentReportDefinition.Visible = false;
@@ -2698,7 +2698,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 				this.RerenderAllLinkSourceObjects();
 				this.CurrentReportDefinition.Visible = true;
 				m_FormulaOneSpreadsheet.Visible = true;
-				this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.InvalidRenderTargets);
+				this.CurrentReportDefinition.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects | RenderOptions.RenderOnlyIfChanged);
 				this.CheckNeedUpdateExternalReferences();
 				this.CheckShowExternalLinkSourceMessage();
 				this.CheckShowExternalLinkTargetsMessage();
@@ -2790,7 +2790,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 						{
 							this.Controls.Add(this.ReadOnlyLabel);
 						}
-						if (m_ContextHelper.CurrentSequence != null && m_ContextHelper.CurrentSequence.ElectronicSignature.Status != SignatureStatus.NoSignature)
+						if (m_ContextHelper.CurrentSequence != null && m_ContextHelper.CurrentSequence.ElectronicSignature.Status != SignatureStatus.None)
 						{
 							this.ReadOnlyLabel.Text = Resources.Wizard_SequenceIsSigned;
 						}
@@ -3080,7 +3080,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			IList<IInjection> injections;
 			// Report-only execution uses a list holding just the current sample, or an empty list
 			// when none is selected.
-			if (executionMode == ExecutionMode.ReportDefinitionOnly) //create dummy injection list
+			if (executionMode == ExecutionMode.CurrentInjection) //create dummy injection list
 			{
 				injections = new List<IInjection>();
 				if (m_ContextHelper.CurrentSample != null)
@@ -3099,7 +3099,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			}
 			else
 			{
-				return new BatchReportInjectionCollection(m_ContextHelper.CurrentInjectionQuery, m_ContextHelper.CurrentSampleList, injections, executionMode==ExecutionMode.ReportDefinitionOnly);
+				return new BatchReportInjectionCollection(m_ContextHelper.CurrentInjectionQuery, m_ContextHelper.CurrentSampleList, injections, executionMode==ExecutionMode.CurrentInjection);
 			}
 		}
 
@@ -3207,7 +3207,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			{
 				if (!object.ReferenceEquals(frameInfo.Window, m_Environment.FrameControls))
 				{
-					frameInfo.Environment.SendNotification(new FrameNotification(FrameNotification.NotificationType.DataHasChanged));
+					frameInfo.Environment.SendNotification(new FrameNotification(FrameNotification.NotificationType.ExternalReportTemplateModified));
 				}
 			}
 		}
@@ -3410,7 +3410,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 
 			if (m_SheetPreviewer != null)
 			{
-				m_SheetPreviewer.Dispose();
+				((IDisposable)m_SheetPreviewer).Dispose();
 			}
 
 			if (m_ReportTemplateCreationControl != null)

@@ -201,6 +201,15 @@ namespace Mivotor.Common.Controls
             Response = response;
         }
 
+        public UserResponseEventArgs(Guid messageId, DialogResult response)
+        {
+            MessageId = messageId;
+            Response = response;
+        }
+
+        /// <summary>The message the user answered (set by a multi-message controller).</summary>
+        public Guid MessageId { get; private set; }
+
         public DialogResult Response { get; private set; }
     }
 
@@ -382,7 +391,7 @@ namespace Mivotor.Common.Controls
 
         private void OnBarUserResponded(object sender, UserResponseEventArgs e)
         {
-            OnUserResponded(e);
+            OnUserResponded(new UserResponseEventArgs(m_Current != null ? m_Current.MessageId : Guid.Empty, e.Response));
         }
     }
 }

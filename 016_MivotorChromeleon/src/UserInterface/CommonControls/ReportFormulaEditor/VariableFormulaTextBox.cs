@@ -33,6 +33,27 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
             set { m_TextBox.Text = value ?? string.Empty; }
         }
 
+        /// <summary>The text box the formula is typed into.</summary>
+        [Browsable(false)]
+        public TextBox FormulaTextBox
+        {
+            get { return m_TextBox; }
+        }
+
+        /// <summary>The look the designer chose (kept; the plain text box draws as the system does).</summary>
+        [DefaultValue(Syncfusion.Windows.Forms.Office2007Theme.Blue)]
+        public Syncfusion.Windows.Forms.Office2007Theme Office2007ColorTheme { get; set; }
+
+        /// <summary>The visual style the designer chose (kept; the plain text box draws as the system does).</summary>
+        [DefaultValue(Syncfusion.Windows.Forms.VisualStyle.Default)]
+        public Syncfusion.Windows.Forms.VisualStyle Style { get; set; }
+
+        /// <summary>Shows <paramref name="text"/> as the tool tip of the text box.</summary>
+        public void SetToolTip(ToolTip toolTip, string text)
+        {
+            toolTip.SetToolTip(m_TextBox, text);
+        }
+
         /// <summary>The report object the formulas refer to.</summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

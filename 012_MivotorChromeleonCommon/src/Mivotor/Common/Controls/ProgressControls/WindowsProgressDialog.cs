@@ -5,15 +5,16 @@ using System.Windows.Forms;
 namespace Mivotor.Common.Controls.ProgressControls
 {
     /// <summary>
-    /// A modeless progress window: a title, two lines of text, a progress bar and a cancel button.
+    /// A modeless progress window: a title, three lines of text, a progress bar and a cancel button.
     /// The caller shows it, updates it from its own thread while work runs elsewhere, and polls
     /// <see cref="HasUserCancelled"/>.
     /// </summary>
-    public class WindowsProgressDialog : IDisposable
+    public class WindowsProgressDialog : IProgressDialog, IDisposable
     {
         private readonly Form m_Form;
         private readonly Label m_Line1;
         private readonly Label m_Line2;
+        private readonly Label m_Line3;
         private readonly ProgressBar m_ProgressBar;
         private readonly Button m_CancelButton;
         private bool m_HasUserCancelled;
@@ -27,23 +28,24 @@ namespace Mivotor.Common.Controls.ProgressControls
                 MaximizeBox = false,
                 ShowInTaskbar = false,
                 StartPosition = FormStartPosition.CenterParent,
-                ClientSize = new Size(400, 130)
+                ClientSize = new Size(400, 154)
             };
             m_Line1 = new Label { Location = new Point(12, 12), Size = new Size(376, 20), AutoEllipsis = true };
             m_Line2 = new Label { Location = new Point(12, 36), Size = new Size(376, 20), AutoEllipsis = true };
-            m_ProgressBar = new ProgressBar { Location = new Point(12, 62), Size = new Size(376, 20) };
-            m_CancelButton = new Button { Location = new Point(313, 95), Size = new Size(75, 25), Text = "Cancel" };
-            m_CancelButton.Click += (sender, e) => m_HasUserCancelled = true;
+            m_Line3 = new Label { Location = new Point(12, 60), Size = new Size(376, 20), AutoEllipsis = true };
+            m_ProgressBar = new ProgressBar { Location = new Point(12, 86), Size = new Size(376, 20) };
+            m_CancelButton = new Button { Location = new Point(313, 119), Size = new Size(75, 25), Text = "Cancel" };
+            m_CancelButton.Click += (sender, e) => Cancel();
             m_Form.FormClosing += (sender, e) =>
             {
                 if (e.CloseReason == CloseReason.UserClosing)
                 {
                     e.Cancel = true;
                     if (CanCancel)
-                        m_HasUserCancelled = true;
+                        Cancel();
                 }
             };
-            m_Form.Controls.AddRange(new Control[] { m_Line1, m_Line2, m_ProgressBar, m_CancelButton });
+            m_Form.Controls.AddRange(new Control[] { m_Line1, m_Line2, m_Line3, m_ProgressBar, m_CancelButton });
             CanCancel = canCancel;
         }
 
@@ -63,6 +65,25 @@ namespace Mivotor.Common.Controls.ProgressControls
         {
             get { return m_Line2.Text; }
             set { SetText(m_Line2, value); }
+        }
+
+        public string Line3
+        {
+            get { return m_Line3.Text; }
+            set { SetText(m_Line3, value); }
+        }
+
+        /// <summary>The words shown (in the third line) once the user has cancelled.</summary>
+        public string CancelMessage { get; set; }
+
+        public int ProgressValue
+        {
+            get { return m_ProgressBar.Value; }
+        }
+
+        public int MaximumProgressValue
+        {
+            get { return m_ProgressBar.Maximum; }
         }
 
         /// <summary>Whether the cancel button is offered.</summary>
@@ -109,6 +130,13 @@ namespace Mivotor.Common.Controls.ProgressControls
             m_ProgressBar.Maximum = Math.Max(total, 1);
             m_ProgressBar.Value = Math.Max(0, Math.Min(completed, m_ProgressBar.Maximum));
             Application.DoEvents();
+        }
+
+        private void Cancel()
+        {
+            m_HasUserCancelled = true;
+            if (!string.IsNullOrEmpty(CancelMessage))
+                SetText(m_Line3, CancelMessage);
         }
 
         private static void SetText(Label label, string text)

@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
             {
                 m_ReportDefinitionItem = new ReportTemplateNavigatorCaptionItem(
                     m_Environment,
-                    FileNavigationMode.DataItemsOnly,
+                    FileNavigationMode.ReportDefinitions,
                     true,
                     m_Environment.DataItems,
                     m_ShowOnlyCurrentReportTemplate);

@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
                             }
 
 
-                            presence = new RibbonPresence("printerlayout", RibbonPresenceType.ModeAlternate, items);
+                            presence = new RibbonPresence("printerlayout", RibbonLevel.DataPresentationObject, items);
             
                             Environment.FrameControls.SetRibbonPresence(presence);
                         }
@@ -127,10 +127,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 
         protected override void OnFrameNotification(FrameNotification notification)
         {
-            // A save notification triggers an editor save only when its Tag is, by ==, the data
+            // A notification that an item is about to be saved triggers an editor save only when its Tag is, by ==, the data
             // item of the editor's current report definition.
             if (m_PrinterLayoutEditor != null &&
-                notification.Type == FrameNotification.NotificationType.ItemSaved &&
+                notification.Type == FrameNotification.NotificationType.SavingItem &&
                 m_PrinterLayoutEditor.CurrentReportDefinition != null &&
                 m_PrinterLayoutEditor.CurrentReportDefinition.DataItem == notification.Tag)
             {
@@ -138,11 +138,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
             }
 
             if (m_PrinterLayoutEditor != null &&
-                notification.Type == FrameNotification.NotificationType.ReportDefinitionEditRequestedOnCachedItem &&
+                notification.Type == FrameNotification.NotificationType.SavingItemAs &&
                 m_PrinterLayoutEditor.CurrentReportDefinition != null &&
                 m_PrinterLayoutEditor.CurrentReportDefinition.DataItem == notification.Tag)
             {
-                // An edit request on a cached item writes the editor's state to the cache instead
+                // A save under another name first writes the editor's state to the cache instead
                 // of saving.
                 m_PrinterLayoutEditor.SaveToCache();
             }
