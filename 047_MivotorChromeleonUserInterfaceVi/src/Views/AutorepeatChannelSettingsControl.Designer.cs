@@ -105,25 +105,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
         private void InitializeRepeatType(ChannelRepeatType channelRepeatType)
         {
-            if (channelRepeatType == ChannelRepeatType.AllChannels)
+            if (channelRepeatType == ChannelRepeatType.RepeatAllChannels)
             {
                 radioButtonAdvRepeatAllChannels.Checked = true;
                 return;
             }
 
-            if (channelRepeatType == ChannelRepeatType.ChannelsWithSameDetector)
+            if (channelRepeatType == ChannelRepeatType.RepeatAllChannelsWithSameDetector)
             {
                 radioButtonAdvRepeatAllChannelsWithSameDetector.Checked = true;
                 return;
             }
 
-            if (channelRepeatType == ChannelRepeatType.ChannelsWithSelectedDetectors)
+            if (channelRepeatType == ChannelRepeatType.RepeatAllChannelsWithSelectedDetectors)
             {
                 radioButtonAdvRepeatAllChannelsWithSelectedDetectors.Checked = true;
                 return;
             }
 
-            if (channelRepeatType == ChannelRepeatType.SelectedChannels)
+            if (channelRepeatType == ChannelRepeatType.RepeatSelectedChannels)
             {
                 radioButtonAdvRepeatSelectedChannels.Checked = true;
             }
@@ -176,20 +176,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
             if (radioButtonAdvRepeatAllChannels.Checked)
             {
-                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.AllChannels;
+                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.RepeatAllChannels;
             }
             else if (radioButtonAdvRepeatAllChannelsWithSameDetector.Checked)
             {
-                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.ChannelsWithSameDetector;
+                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.RepeatAllChannelsWithSameDetector;
             }
             else if (radioButtonAdvRepeatAllChannelsWithSelectedDetectors.Checked)
             {
-                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.ChannelsWithSelectedDetectors;
+                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.RepeatAllChannelsWithSelectedDetectors;
                 isChannelsWithSelectedDetectors = true;
             }
             else if (radioButtonAdvRepeatSelectedChannels.Checked)
             {
-                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.SelectedChannels;
+                m_AutoRepeatChannelSettings.RepeatType = ChannelRepeatType.RepeatSelectedChannels;
                 isSelectedChannels = true;
             }
 

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             InitializeComponent();
 
-            customConditionsControl.DefaultRuleType = RuleType.BelongsToSequence;
+            customConditionsControl.DefaultRuleType = RuleType.Sequence;
         }
         #endregion
         #region  Public methods
@@ -104,15 +104,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             switch (componentRepeatType)
             {
-                case ComponentRepeatType.PerInjection:
+                case ComponentRepeatType.RepeatAllComponents:
                     radioButtonAdvRepeatAllComponents.Checked = true;
                     break;
 
-                case ComponentRepeatType.BasedOnSelectedComponents:
+                case ComponentRepeatType.RepeatSelectedComponents:
                     radioButtonAdvRepeatSelectedComponents.Checked = true;
                     break;
 
-                case ComponentRepeatType.BasedOnQuery:
+                case ComponentRepeatType.RepeatComponentUnderCertainConditions:
                     radioButtonAdvRepeatUnderCertainConditions.Checked = true;
                     break;
             }
@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // ReSharper disable once SwitchStatementMissingSomeCases
             switch (componentRepeatType)
             {
-                case ComponentRepeatType.CustomSequenceAndSample_CM6Legacy:
+                case ComponentRepeatType.RepeatComponentUnderCertainCM6Conditions:
                     radioButtonAdvRepeatUnderCertainCM6CustomConditions.Checked = true;
                     radioButtonAdvRepeatUnderCertainCM6CustomConditions.Visible = true;
                     textBoxCM6CustomConditions.Visible = true;
@@ -163,28 +163,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // tests skip that call, but the warning check below runs on both calls.
             if ((sender == radioButtonAdvRepeatAllComponents) && radioButtonAdvRepeatAllComponents.Checked)
             {
-                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.PerInjection;
+                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.RepeatAllComponents;
                 textBoxCM6CustomConditions.Enabled = false;
                 checkedListBoxComponents.Enabled = false;
                 customConditionsControl.Enabled = false;
             }
             else if ((sender == radioButtonAdvRepeatSelectedComponents) && radioButtonAdvRepeatSelectedComponents.Checked)
             {
-                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.BasedOnSelectedComponents;
+                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.RepeatSelectedComponents;
                 textBoxCM6CustomConditions.Enabled = false;
                 checkedListBoxComponents.Enabled = true;
                 customConditionsControl.Enabled = false;
             }
             else if ((sender == radioButtonAdvRepeatUnderCertainConditions) && radioButtonAdvRepeatUnderCertainConditions.Checked)
             {
-                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.BasedOnQuery;
+                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.RepeatComponentUnderCertainConditions;
                 textBoxCM6CustomConditions.Enabled = false;
                 checkedListBoxComponents.Enabled = false;
                 customConditionsControl.Enabled = true;
             }
             else if ((sender == radioButtonAdvRepeatUnderCertainCM6CustomConditions) && radioButtonAdvRepeatUnderCertainCM6CustomConditions.Checked)
             {
-                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.CustomSequenceAndSample_CM6Legacy;
+                m_AutoRepeatComponentSettings.RepeatType = ComponentRepeatType.RepeatComponentUnderCertainCM6Conditions;
                 textBoxCM6CustomConditions.Enabled = true;
                 checkedListBoxComponents.Enabled = false;
                 customConditionsControl.Enabled = false;

@@ -134,7 +134,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // Sample types not listed here leave the condition unchanged.
             switch (e.InjectionType)
             { 
-                case SampleType.BlankRun:
+                case SampleType.Blank:
                     m_AutoRepeatInjectionSettings.InjectionTypeCondition.IncludeBlankRunInjections = e.Value;
                     break;
                 case SampleType.MatrixBlank:

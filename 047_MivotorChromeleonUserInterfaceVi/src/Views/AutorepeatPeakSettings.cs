@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			InitializeComponent();
 
 			// Set the rule type of the query control to PeakQuery.
-			this.customConditionsControl.DefaultRuleType = Mivotor.Chromeleon.Common.InjectionQuery.RuleType.PeakQuery;
+			this.customConditionsControl.DefaultRuleType = Mivotor.Chromeleon.Common.InjectionQuery.RuleType.Result;
 		}
 
 		#endregion

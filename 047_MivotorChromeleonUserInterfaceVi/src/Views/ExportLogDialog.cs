@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // concatenated files and external programs keep one row per entry.
                 if ((singleFileLogItem != null) && 
                     !fileLogItem.ConcatenateFiles && 
-                    (fileLogItem.FileFormat != FileFormat.Program)) {
+                    (fileLogItem.FileFormat != FileFormat.ExternalProgram)) {
                     ListView.Items.Remove(singleFileLogItem);
                 }
 
@@ -136,7 +136,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     imageKey = ReportLogDialog.GetImageKey(logItem.LogItemType);
                 }
 
-                ListViewItem listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.InjectionResultLog), imageKey, listGroup);
+                ListViewItem listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.GroupByInjections), imageKey, listGroup);
                 listItem.Tag = fileLogItem;
                 ListView.Items.Add(listItem);
             }
@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 ListViewItem oldListLogItem = null;
                 // Program entries have no single output file, so they never replace an earlier
                 // row.
-                if (fileLogItem.FileFormat != FileFormat.Program) {
+                if (fileLogItem.FileFormat != FileFormat.ExternalProgram) {
                     oldListLogItem = GetListViewItem(fileLogItem);
 
                     if (oldListLogItem != null) {
@@ -171,10 +171,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // A concatenated file seen a second time stands for the whole sequence: it gets
                 // the sequence icon and the output file text in place of the removed single row.
                 if (fileLogItem.ConcatenateFiles && (oldListLogItem != null)) {
-                    listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.OutputFormatFile), ImageKey_Sequence, listGroup);
+                    listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.GroupByFileFormats_ConcatenatedFile), ImageKey_Sequence, listGroup);
                 }
                 else {
-                    listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.FileFormatLog), imageKey, listGroup);
+                    listItem = new ListViewItem(fileLogItem.ToString(FileLogItem.OutputFormat.GroupByFileFormats), imageKey, listGroup);
                 }
                 listItem.Tag = fileLogItem;
                 ListView.Items.Add(listItem);
@@ -235,12 +235,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private static String GetImageKey(FileFormat fileFormat) {
             switch (fileFormat)
             {
-                case FileFormat.Excel:
+                case FileFormat.Xls:
                     return ImageKey_Excel;
-                case FileFormat.PDF:
+                case FileFormat.Pdf:
                     return ImageKey_Pdf;
-                case FileFormat.TextRawData:
-                case FileFormat.TextResults:
+                case FileFormat.TxtRawData:
+                case FileFormat.Txt:
                     return ImageKey_Txt;
                 case FileFormat.GAML:
                     return ImageKey_GAML;
@@ -248,7 +248,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     return ImageKey_AnDI;
                 case FileFormat.RAW:
                     return ImageKey_RAW;
-                case FileFormat.Program:
+                case FileFormat.ExternalProgram:
                     return ImageKey_Program;
                 case FileFormat.SLD:
                     return ImageKey_SLD;
@@ -265,13 +265,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private static String GetFileFormatName(FileFormat fileFormat) {
             switch (fileFormat)
             {
-                case FileFormat.Excel:
+                case FileFormat.Xls:
                     return Resources.FileFormat_Excel;
-                case FileFormat.PDF:
+                case FileFormat.Pdf:
                     return Resources.FileFormat_PDF; 
-                case FileFormat.TextResults:
+                case FileFormat.Txt:
                     return Resources.FileFormat_TextResults;
-                case FileFormat.TextRawData:
+                case FileFormat.TxtRawData:
                     return Resources.FileFormat_TextRawData;
                 case FileFormat.GAML:
                     return Resources.FileFormat_GAML;
@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     return Resources.FileFormat_AnDI;
                 case FileFormat.RAW:
                     return Resources.FileFormat_RAW;
-                case FileFormat.Program:
+                case FileFormat.ExternalProgram:
                     return Resources.ExternalProgram;
                 case FileFormat.SLD:
                     return Resources.FileFormat_SLD;
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             if (logItem != null &&
                  !String.IsNullOrEmpty(logItem.FileName) &&
                  logItem.ReportSucceeded && 
-                 logItem.FileFormat != FileFormat.Program &&
+                 logItem.FileFormat != FileFormat.ExternalProgram &&
                  logItem.FileFormat != FileFormat.AnDI &&
                  logItem.FileFormat != FileFormat.RAW &&
                  logItem.FileFormat != FileFormat.SLD) {

@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private IExportSettings m_EditingObject = null;
         private IExportSettings m_BackupExportSettings = null;
         private EditMode m_EditMode = EditMode.EditAndExport;
-        private BatchMode m_BatchMode = BatchMode.NotDefined;
+        private BatchMode m_BatchMode = BatchMode.Execution;
         private IEnumerable<IInjection> m_InjectionCollection;
         private BatchReportExportSequenceCollection m_SequenceCollection;
         private SeparatorLine m_SeparatorLineExportSequences;
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             m_SequenceCollection = sequenceCollection;
             m_EditMode = EditMode.EditAndExport;
-            m_BatchMode = BatchMode.NotDefined;
+            m_BatchMode = BatchMode.Execution;
 
             panelExportFormats.Visible = exportFormatsControlsVisible;
             if (!exportFormatsControlsVisible)
@@ -781,7 +781,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                             m_EditingObject.TextResultParameters.Update(form.EditingObject);
                         }
                         // Update only selection
-                        else if( m_EditingObject.ExportMode == ExecutionMode.BatchWithTemplate)
+                        else if( m_EditingObject.ExportMode == ExecutionMode.CurrentSequence)
                         {
                             // Only sheet activation is taken from the form; sheets are looked up
                             // by name in the form's collection.
@@ -818,7 +818,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         {
                             m_EditingObject.ExcelResultParameters.Update(form.EditingObject);
                         }
-                        else if( m_EditingObject.ExportMode == ExecutionMode.BatchWithTemplate)
+                        else if( m_EditingObject.ExportMode == ExecutionMode.CurrentSequence)
                         {
                             // Update only selection
                             foreach (ISheetSetup fc in m_EditingObject.ExcelResultParameters.SheetSetupCollection)
@@ -840,7 +840,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         {
                             m_EditingObject.PDFResultParameters.Update(form.EditingObject);
                         }
-                        else if( m_EditingObject.ExportMode == ExecutionMode.BatchWithTemplate)
+                        else if( m_EditingObject.ExportMode == ExecutionMode.CurrentSequence)
                         {
                             // Update only selection
                             foreach (ISheetSetup fc in m_EditingObject.PDFResultParameters.SheetSetupCollection)
@@ -862,7 +862,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         {
                             m_EditingObject.ExternalProgramParameters.Update(form.EditingObject);
                         }
-                        else  if( m_EditingObject.ExportMode == ExecutionMode.BatchWithTemplate)
+                        else  if( m_EditingObject.ExportMode == ExecutionMode.CurrentSequence)
                         {
                             // Update only selection
                             foreach (ISetup setup in m_EditingObject.ExternalProgramParameters.SetupCollection)

@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // sequence. The sequence option is then relabelled and given the query icon.
             bool isInjectionQueryBased = (injectionCollection.InjectionQuery != null);
 
-            if (editMode == ExportSettingsControl.EditMode.EditOutput)
+            if (editMode == ExportSettingsControl.EditMode.EditAndExport)
             {
                 this.panelExportMode.Visible = true;
                 // This fires OnCheckChanged, so EditOutput mode starts with ExportMode set to
@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 }
 
                 //change image for verification injection
-                else if ((currentInjection.Type.Value == (double)Data.InjectionType.Verification) &&
+                else if ((currentInjection.Type.Value == (double)Data.InjectionType.Validation) &&
                          (currentInjection.Type.Value != null))
                 {
                     this.labelInjectionImage.Image = Chromeleon.UserInterface.VisualComponents.PrinterLayout.Properties.Resources.InjectionValidation_16x16;
@@ -231,9 +231,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             }
             else if (sender == this.radioButtonCurrentSequence &&
                      this.radioButtonCurrentSequence.Checked &&
-                     this.EditingObject.ExportMode != ExecutionMode.ChromatogramOnlySeq)
+                     this.EditingObject.ExportMode != ExecutionMode.CurrentSequence)
             {
-                this.EditingObject.ExportMode = ExecutionMode.ChromatogramOnlySeq;
+                this.EditingObject.ExportMode = ExecutionMode.CurrentSequence;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             // The sequence-based entry point always edits and exports without recalculation.
             m_EditMode = ExportSettingsControl.EditMode.EditAndExport;
-            m_BatchMode = BatchMode.WithoutRecalculation;
+            m_BatchMode = BatchMode.BatchReport;
             m_SequenceCollection = sequenceCollection;
             // An empty list rather than null, because Initialize and the Environment getter read
             // and copy this list.
@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 this.exportSettingsControl1.Initialize(m_EditMode, m_SelectedReportDefinition, m_InjectionList, m_BatchMode);
                 // Done after Initialize, so it applies to the EditingObject the control holds
                 // after that call.
-                this.EditingExportSettings.ExportMode = ExecutionMode.Batch;
+                this.EditingExportSettings.ExportMode = ExecutionMode.CurrentSequence;
                 this.exportSettingsControl1.OkayButtonEnabled = true;
                 // Clears an error shown by an earlier failed selection.
                 this.reportDefinitionSelectionControl.ShowReportError(null);

@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             List<ISetup> disabledSetup = new List<ISetup>();
 
             // when editing existing batch printer record, we don't want to select a different report mode.
-            if (editMode == ExportSettingsControl.EditMode.EditRecord)
+            if (editMode == ExportSettingsControl.EditMode.OnlyEdit)
             {
                 if (batchMode == BatchMode.OnlineBatch)
                 {
@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             labelWaitTimeUnit.Text = ((Common.DataTypes.ITypeNumeric)m_ExternalProgramParameters.WaitTime.ChromeleonType).DefaultUnit;
             textBoxExtWaitTime.Text = m_ExternalProgramParameters.WaitTime.ToString();
 
-            if (m_ExternalProgramParameters.WaitMode == ExternalProgramWaitMode.WaitForTermination)
+            if (m_ExternalProgramParameters.WaitMode == ExternalProgramWaitMode.WaitForProgramTermination)
             {
                 this.radioButtonAdvWaitForTermination.Checked = true;
             }
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 this.radioButtonAdvWaitSpecifiedTime.Checked = true;
             }
-            else if (m_ExternalProgramParameters.WaitMode == ExternalProgramWaitMode.DoNotWaitForTermination)
+            else if (m_ExternalProgramParameters.WaitMode == ExternalProgramWaitMode.DoNotWaitForProgramTermination)
             {
                 radioButtonAdvDoNotWaitForTermination.Checked = true;
             }
@@ -186,11 +186,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 this.labelWaitTimeUnit.Enabled = false;
                 if (this.radioButtonAdvWaitForTermination.Checked)
                 {
-                    m_ExternalProgramParameters.WaitMode = ExternalProgramWaitMode.WaitForTermination;
+                    m_ExternalProgramParameters.WaitMode = ExternalProgramWaitMode.WaitForProgramTermination;
                 }
                 else if (this.radioButtonAdvDoNotWaitForTermination.Checked)
                 {
-                    m_ExternalProgramParameters.WaitMode = ExternalProgramWaitMode.DoNotWaitForTermination;
+                    m_ExternalProgramParameters.WaitMode = ExternalProgramWaitMode.DoNotWaitForProgramTermination;
                 }
             }
         }

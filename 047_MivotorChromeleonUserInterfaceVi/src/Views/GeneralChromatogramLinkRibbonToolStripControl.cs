@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 IEnumerable<LinkedSheetObjectInfo> selectedLinkedSheetObjectInfoCollection =
                     ChangeCommandTarget.QueryStatusObject<IEnumerable<LinkedSheetObjectInfo>>(
                     "ReportDefinitionSelectedLinkedSheetObjectInfoCollection",
-                    LinkSourceType.Date);
+                    LinkSourceType.Chromatogram);
                 // Pairs every available link source with every selected object that names it. The
                 // result is non-empty when at least one selected object points to a source that is
                 // still available.
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // When no source is found, UpdateControls resets Checked to match the real link
                 // state instead of leaving it wrongly checked. When the button is unchecked, the
                 // id stays empty, which unlinks the objects.
-                ILinkSource io = LinkSettingsControlsHelper.GetLinkSource(LinkSourceType.Date, ChangeCommandTarget);
+                ILinkSource io = LinkSettingsControlsHelper.GetLinkSource(LinkSourceType.Chromatogram, ChangeCommandTarget);
                 if (io == null)
                 {
                     UpdateControls();
@@ -186,7 +186,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // get selected sheet object collection from status bags.
             IEnumerable<LinkedSheetObjectInfo> selectedLinkedSheetObjectInfoCollection = ChangeCommandTarget.QueryStatusObject<IEnumerable<LinkedSheetObjectInfo>>(
                 "ReportDefinitionSelectedLinkedSheetObjectInfoCollection",
-                LinkSourceType.Date);
+                LinkSourceType.Chromatogram);
             IChangeCommand changeCommand = CreateChangeLinkSourceIdOfSheetObjectCommand(selectedLinkedSheetObjectInfoCollection, linkedSourceId);
 
             // The command is executed only when it may run. Otherwise nothing changes, and Checked

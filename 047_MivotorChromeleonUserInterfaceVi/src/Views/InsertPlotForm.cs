@@ -107,7 +107,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
       m_ReportTemplateSelectionControl = new TemplateSelectionControl();
       // force the thumbnails view
-      m_ReportTemplateSelectionControl.ListViewMode = ObjectPickerView.Thumbnails;
+      m_ReportTemplateSelectionControl.ListViewMode = ObjectPickerView.List;
       panelLeft.Controls.Add(m_ReportTemplateSelectionControl);
       m_ReportTemplateSelectionControl.Dock = DockStyle.Fill;
       // Thumbnails are forced to 32 by 32 pixels in the thumbnail view set just above.

@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // Both selection controls are created after InitializeComponent because they are
             // placed into the designer-built panels.
             m_ReportTemplateSelectionControl = new TemplateSelectionControl();
-            m_ReportTemplateSelectionControl.ListViewMode = CommonControls.ObjectPicker.ObjectPickerView.Thumbnails;
+            m_ReportTemplateSelectionControl.ListViewMode = CommonControls.ObjectPicker.ObjectPickerView.List;
             panelLeft.Controls.Add(m_ReportTemplateSelectionControl);
             m_ReportTemplateSelectionControl.Dock = DockStyle.Fill;
             m_ReportTemplateSelectionControl.ThumbnailSize = new System.Drawing.Size(32, 32);

@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     imageKey = GetImageKey(logItem.LogItemType);
                 }
 
-                ListView.Items.Add(new ListViewItem(sheetLogItem.ToString(SheetLogItem.OutputFormat.InjectionResultLog), imageKey, group));
+                ListView.Items.Add(new ListViewItem(sheetLogItem.ToString(SheetLogItem.OutputFormat.GroupByInjections), imageKey, group));
             }
             else if (groupItem == m_GroupBySheet)
             {
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     imageKey = GetImageKey(logItem.LogItemType);
                 }
 
-                ListView.Items.Add(new ListViewItem(sheetLogItem.ToString(SheetLogItem.OutputFormat.SheetLog), imageKey, group));
+                ListView.Items.Add(new ListViewItem(sheetLogItem.ToString(SheetLogItem.OutputFormat.GroupBySheets), imageKey, group));
             }
         }
 

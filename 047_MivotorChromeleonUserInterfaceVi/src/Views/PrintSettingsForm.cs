@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			// sequence; injCollection must not be null here.
 			this.m_IsInjectionQuery = injCollection.InjectionQuery != null;
 
-			if (editMode == PrintSettingsControl.EditMode.Print)
+			if (editMode == PrintSettingsControl.EditMode.EditAndPrint)
 			{
 				this.panelPrintMode.Visible = true;
 				// Checking raises OnCheckChanged, which sets PrintMode to ActiveInjection and
@@ -177,9 +177,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (this.radioButtonCurrentInjection.Checked)
                 {
-                    if (this.EditingObject.PrintMode != ExecutionMode.ActiveInjection)
+                    if (this.EditingObject.PrintMode != ExecutionMode.CurrentInjection)
                     {
-                        this.EditingObject.PrintMode = ExecutionMode.ActiveInjection;
+                        this.EditingObject.PrintMode = ExecutionMode.CurrentInjection;
                         this.printSettingsControl1.ShowCreateElectronicReportCheckbox = false;
                     }
                 }
@@ -189,9 +189,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 if (this.radioButtonCurrentSequence.Checked)
                 {
-                    if (this.EditingObject.PrintMode != ExecutionMode.Sequence)
+                    if (this.EditingObject.PrintMode != ExecutionMode.CurrentSequence)
                     {
-                        this.EditingObject.PrintMode = ExecutionMode.Sequence;
+                        this.EditingObject.PrintMode = ExecutionMode.CurrentSequence;
                         // If the printjob is an Injection Query, the electronic report checkbox should not be shown.
                         if (!this.m_IsInjectionQuery)
                         {

@@ -222,7 +222,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     printSettingsControl1.Initialize(m_EditMode, m_SelectedReportDefinition, m_InjectionList);
                     // Settings edited in this dialog are always for batch printing, and this mode
                     // is set again after every template change.
-                    EditingObject.PrintMode = ExecutionMode.Batch;
+                    EditingObject.PrintMode = ExecutionMode.CurrentSequence;
 
                     printSettingsControl1.OkayButtonEnabled = reportDefinitionSelectionControl.IsReportSelected;
                     reportDefinitionSelectionControl.ShowReportError(null);

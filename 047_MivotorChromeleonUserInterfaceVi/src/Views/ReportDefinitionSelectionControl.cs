@@ -294,8 +294,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
                 } else {
                     dialog.InitialUrl = m_PreviousSelectedUri;
                 }
-                dialog.AddFilter(Data.Common.ItemTypeId.MFLS);
-                dialog.PickMode = CommonControls.ObjectPicker.PickMode.PickSingleItem;
+                dialog.AddFilter(Data.Common.ItemTypeId.ReportDefinition);
+                dialog.PickMode = CommonControls.ObjectPicker.PickMode.Pick;
                 dialog.PickButtonText = Resources.ObjectPicker_Select;
                 dialog.Title = Resources.ObjectPicker_Select;
 

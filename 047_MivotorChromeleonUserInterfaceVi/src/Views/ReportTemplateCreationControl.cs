@@ -292,7 +292,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 SelectedReportTemplate.Environment = env;
                 // The sheet has to be laid out and computed again before the preview is refreshed,
                 // or the preview would still show the old context's data.
-                SelectedReportTemplate.CurrentSheet.Render(RenderOptions.DoPageItemLayout | RenderOptions.Compute);
+                SelectedReportTemplate.CurrentSheet.Render(RenderOptions.RenderAllSheetObjects);
                 m_PreviewControl.Refresh();
             }
         }

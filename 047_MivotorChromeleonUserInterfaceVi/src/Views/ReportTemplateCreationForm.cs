@@ -124,8 +124,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             using (ObjectPickerDialog picker = new ObjectPickerDialog())
             {
                 picker.InitialUrl = m_ParentItem.Url;
-                picker.AddFilter(ItemTypeId.ReportDefinitionType);
-                picker.PickMode = PickMode.PickOrCreate;
+                picker.AddFilter(ItemTypeId.ReportDefinition);
+                picker.PickMode = PickMode.PickLocation;
                 picker.PickButtonText = Resources.PickerCopyReportTemplateButton;
                 picker.Title = Resources.PickerCopyReportTemplateTitle;
                 // Reached only after a template was picked, because the control enables OK only

@@ -74,7 +74,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         if( !name.Equals( this.m_OldName ) )
         {
           WizardHelper.CheckItemName( this.m_ParentItem,
-                                      ItemTypeId.Report,
+                                      ItemTypeId.ReportDefinition,
                                       name,
                                       false );
         }

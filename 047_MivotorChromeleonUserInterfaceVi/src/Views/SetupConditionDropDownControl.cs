@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 var symbolic = node.Tag as string;
                 if (symbolic == NodeValidate)
                 {
-                    node.Text = SampleType.Validate.ToLocalizedString();
+                    node.Text = SampleType.Validation.ToLocalizedString();
                     break;
                 }
             }
@@ -243,31 +243,31 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 }
                 if ((node.Tag as string) == NodeBlank && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.BlankRun;
+                    injectionConditionsToLoad |= InjectionTypes.BlankInjection;
                 }
                 if ((node.Tag as string) == NodeMatrix && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.MatrixBlank;
+                    injectionConditionsToLoad |= InjectionTypes.MatrixInjection;
                 }
                 if ((node.Tag as string) == NodeSpiked && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Spiked;
+                    injectionConditionsToLoad |= InjectionTypes.SpikedInjection;
                 }
                 if ((node.Tag as string) == NodeUnspiked && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Unspiked;
+                    injectionConditionsToLoad |= InjectionTypes.UnspikedInjection;
                 }
                 if ((node.Tag as string) == NodeStandard && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Standard;
+                    injectionConditionsToLoad |= InjectionTypes.StandardInjection;
                 }
                 if ((node.Tag as string) == NodeValidate && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Validation;
+                    injectionConditionsToLoad |= InjectionTypes.ValidateInjection;
                 }
                 if ((node.Tag as string) == NodeUnknown && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Unknown;
+                    injectionConditionsToLoad |= InjectionTypes.UnknownInjection;
                 }
                 if ((node.Tag as string) == NodeLastInjection && node.Checked)
                 {

@@ -149,7 +149,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
                     // View options are applied before rendering so the first paint already uses
                     // the chosen scale without headings or gridlines.
                     UpdateCurrentSheetViewOptions();
-                    m_ReportTemplate.CurrentSheet.Render(RenderOptions.Border | RenderOptions.DataValue);
+                    m_ReportTemplate.CurrentSheet.Render(RenderOptions.RenderCellObjects);
                     EmphasizesSheetObjects();
                     SelectCurrentSheetObject();
                 }

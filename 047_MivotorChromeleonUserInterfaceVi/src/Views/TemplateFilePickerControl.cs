@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 foreach( var file in folder.AssociatedFiles )
                 {
-                    if( file.Type == ShortcutType.Regular )
+                    if( file.Type == ShortcutType.File )
                     {
                         var associatedData = file.GetData();
                         using ( var stream = new MemoryStream( associatedData ) )

@@ -507,7 +507,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 							m_ObjectPickerControl.InitialUrl = url;
 							m_ObjectPickerControl.NavigateToInitialUrl();
 						}
-						else if (templateCategory.View == TemplateCategoryInfo.TemplateView.Thumbnail)
+						else if (templateCategory.View == TemplateCategoryInfo.TemplateView.TemplatePicker)
 						{
 							m_FilePickerControl.Visible = true;
 							m_ObjectPickerControl.Visible = false;

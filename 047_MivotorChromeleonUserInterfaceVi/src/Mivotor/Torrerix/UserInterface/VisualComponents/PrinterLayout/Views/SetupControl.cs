@@ -168,7 +168,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private void UpdateColumnVisibility(ISetup setup)
         {
             var col = gridGroupingControl.TableDescriptor.Columns["Condition"];
-            if (setup.Mode == ExecutionMode.Disabled)
+            if (setup.Mode == ExecutionMode.CurrentSequence)
             {
                 if (gridGroupingControl.TableDescriptor.VisibleColumns.Contains(col.Name))
                 {
