@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
                 && !(HideLockedObjects && item.Locked) && (ShowEWorkflows || typeId != ItemTypeId.EWorkflow);
         }
 
-        private static ItemTypeId GetTypeId(IDataItem item)
+        internal static ItemTypeId GetTypeId(IDataItem item)
         {
             try
             {
@@ -203,7 +203,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             }
         }
 
-        private static TreeNode CreateNode(IParentItem item)
+        internal static TreeNode CreateNode(IParentItem item)
         {
             string imageKey = ContainedObjectType.GetNormalImageKey(item);
             var node = new TreeNode(item.Name) { Tag = item, ImageKey = imageKey, SelectedImageKey = imageKey };
@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             }
         }
 
-        private static IEnumerable<IDataItem> GetChildren(IParentItem parent)
+        internal static IEnumerable<IDataItem> GetChildren(IParentItem parent)
         {
             if (parent == null)
                 return Enumerable.Empty<IDataItem>();
