@@ -26,8 +26,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
     #region Public Interface
 
     public InsertPlotForm(IDataPresentationEnvironment env)
+      : this(env, DefaultPlotPath, PlotSelectionControl.PreviewOptions.OnlyPlotsWithoutResultCharts)
+    {
+    }
+
+    /// <summary>
+    /// The form for the plots of the default template file given (the result chart form passes its own
+    /// file and shows only result charts).
+    /// </summary>
+    protected InsertPlotForm(IDataPresentationEnvironment env, string defaultTemplatePath, PlotSelectionControl.PreviewOptions options)
       : this()
     {
+      m_PlotSelectionControl.Options = options;
       // Insert stays disabled until a plot is picked; the designer sets Button1Enabled to true, so
       // this must run after this() has called InitializeComponent.
       objectCreationFooterControl.Button1Enabled = false;
@@ -47,7 +57,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       m_PlotSelectionControl.PlotSelected += OnPlotSelected;
 
       // Add default plot templates folder
-      AddTemplateCategories();
+      AddTemplateCategories(defaultTemplatePath);
     }
     
     public IPlotObject SelectedPlotObject
@@ -127,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
     /// Adds categories in a fixed order: user folder, default plots, then other sources. The second
     /// argument marks the category to select first, so exactly one of the first two is selected.
     /// </summary>
-    private void AddTemplateCategories()
+    private void AddTemplateCategories(string defaultTemplatePath)
     {
       bool userPlotFolderExist = false;
       // User specific folder
@@ -144,7 +154,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       }
 
       // Default folder
-      m_ReportTemplateSelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.InsertPlots_BraroTec, new Uri(DefaultPlotPath), TemplateCategoryInfo.TemplateView.TemplatePicker), !userPlotFolderExist);
+      m_ReportTemplateSelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.InsertPlots_BraroTec, new Uri(defaultTemplatePath), TemplateCategoryInfo.TemplateView.TemplatePicker), !userPlotFolderExist);
 
       // Other page for future if we want to display other plot such as expected peaks 
       var otherPageUri = ReportTemplateCreationControl.GetOtherTemplatesUrl(ContextHelper);

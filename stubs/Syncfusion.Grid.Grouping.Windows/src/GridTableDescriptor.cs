@@ -503,6 +503,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowTreeLines { get; set; }
 
         public bool ShowTableIndent { get; set; }
+
+        /// <summary>Whether a record with nested rows shows a plus/minus button (kept as set; no nested rows here).</summary>
+        public bool ShowRecordPlusMinus { get; set; } = true;
+
+        /// <summary>Whether the table's indent is drawn as one covered cell (kept as set).</summary>
+        public bool ShowTableIndentAsCoveredRange { get; set; }
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>

@@ -23,6 +23,7 @@ namespace Syncfusion.Windows.Forms
         OneNote2007,
         Office2007Black,
         Professional,
+        Office2003,
     }
 }
 
@@ -34,6 +35,7 @@ namespace Syncfusion.Windows.Forms.Grid
         Solid,
         Dashed,
         Dotted,
+        Flat,
     }
 }
 
