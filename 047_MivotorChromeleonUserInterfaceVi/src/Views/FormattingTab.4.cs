@@ -135,7 +135,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			if ( this.m_FireSelectionEvent && sender == this.m_FontNameList ) {
 				// The style is worked out for the newly selected family from the Bold, Italic and
 				// Underline button states, because a family may not offer every style.
-				FontStyle style = this.GetAvailableFontStyle(
+				FontStyle style = GetAvailableFontStyle(
 					this.m_FontNameList.SelectedItem as string, this.m_BtFontBold.Checked, this.m_BtFontItalic.Checked, this.m_BtFontUnderline.Checked );
 
 				this.SelectReportTableDataColumns();
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 		private void OnFontStyleButtonClick( object sender, EventArgs e ) {
 			// The style is checked against the family of the current backup font, not against the
 			// name list.
-			FontStyle style = this.GetAvailableFontStyle(
+			FontStyle style = GetAvailableFontStyle(
 				this.m_BackupFont.FontFamily.Name, this.m_BtFontBold.Checked, this.m_BtFontItalic.Checked, this.m_BtFontUnderline.Checked );
 
 			this.SelectReportTableDataColumns();

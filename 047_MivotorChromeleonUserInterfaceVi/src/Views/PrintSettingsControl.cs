@@ -198,7 +198,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // The list is cleared first so repeated calls do not duplicate entries.
             this.comboBoxPrinter.Items.Clear();
 
-            if (PrintEngineUtilities.IsAnyPrinterInstalled())
+            if (PrintEngineUtilities.IsAnyPrinterInstalled(out string noPrinterMessage))
             {
                 // Only supported printers are listed, so the list can be empty even when printers
                 // are installed.

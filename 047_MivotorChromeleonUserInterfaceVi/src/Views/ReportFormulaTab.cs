@@ -372,7 +372,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
       // The list holds localized names, while the model stores invariant names. The Channel
       // property converts between the two.
-      string[] availableChannels = Utilities.ChannelHelper.GetAvailableInvariantChannelNames(m_Environment);
+      string[] availableChannels = System.Linq.Enumerable.ToArray(Utilities.ChannelHelper.GetAvailableInvariantChannelNames(m_Environment));
       foreach (string channel in availableChannels)
       {
         m_ChannelSelection.ComboBox.Items.Add(Utilities.ChannelHelper.TryGetChannelLocalizedName(channel));

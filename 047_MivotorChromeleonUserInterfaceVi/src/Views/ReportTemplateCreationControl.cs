@@ -158,14 +158,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 string policyFolderName = TemplateSelectionControl.GetFolderName(LogonData.GlobalPolicies.UserReportTemplatesLocation);
                 if (!string.IsNullOrEmpty(policyFolderName))
                 {
-                    m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(policyFolderName, LogonData.GlobalPolicies.UserReportTemplatesLocation, TemplateCategoryInfo.TemplateView.TemplatePicker), setSelected: true);
+                    m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(policyFolderName, LogonData.GlobalPolicies.UserReportTemplatesLocation, TemplateCategoryInfo.TemplateView.TemplatePicker), isDefault: true);
                     policiesSpecifiedTemplatesFound = true;
                 }
             }
 
             // Always added, whatever the policy. It is selected only when no policy category was
             // added, so at most one of the two starts out selected.
-            m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.CreateReportTemplate_BraroTec, new Uri(DefaultReportTemplatePath), TemplateCategoryInfo.TemplateView.TemplatePicker), setSelected: !policiesSpecifiedTemplatesFound);
+            m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.CreateReportTemplate_BraroTec, new Uri(DefaultReportTemplatePath), TemplateCategoryInfo.TemplateView.TemplatePicker), isDefault: !policiesSpecifiedTemplatesFound);
 
             // Null only when there is no context helper and no root item, and in that case the
             // third category is left out.
@@ -177,7 +177,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 if ((m_CurrentLocation != null) && (otherTemplatesUrl.Equals(ItemCache.RootItem.Url)))
                     otherTemplatesUrl = m_CurrentLocation;
                 // Opened through the object picker rather than listed as thumbnails.
-                m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.CreateReportTemplate_OtherTemplates, otherTemplatesUrl, TemplateCategoryInfo.TemplateView.ObjectPicker), setSelected: false);
+                m_SelectionControl.AddTemplateCategory(new TemplateCategoryInfo(Resources.CreateReportTemplate_OtherTemplates, otherTemplatesUrl, TemplateCategoryInfo.TemplateView.ObjectPicker), isDefault: false);
             }
         }
 

@@ -263,9 +263,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                                 // Gap between icon groups: the extended-type icons start at 112 +
                                 // 8 = 120, the last icon at 160 + 16 = 176.
                                 int interval = 8;
-                                DrawImage(g, new Rectangle(clientRectangle.Left + 112 + interval, clientRectangle.Top, 16, 16), Resources.FirstInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.FirstInjection);
-                                DrawImage(g, new Rectangle(clientRectangle.Left + 128 + interval, clientRectangle.Top, 16, 16), Resources.LastInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.LastInjection);
-                                DrawImage(g, new Rectangle(clientRectangle.Left + 144 + interval, clientRectangle.Top, 16, 16), Resources.LastStandardInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.LastStandardInjection);
+                                DrawImage(g, new Rectangle(clientRectangle.Left + 112 + interval, clientRectangle.Top, 16, 16), Resources.FirstInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.FirstInjection));
+                                DrawImage(g, new Rectangle(clientRectangle.Left + 128 + interval, clientRectangle.Top, 16, 16), Resources.LastInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastInjection));
+                                DrawImage(g, new Rectangle(clientRectangle.Left + 144 + interval, clientRectangle.Top, 16, 16), Resources.LastStandardInjection_16x16, !setupCondition.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastStandardInjection));
                                 DrawImage(g, new Rectangle(clientRectangle.Left + 160 + 2 * interval, clientRectangle.Top, 16, 16), Resources.MoreConditions_16x16, !setupCondition.InjectionQueryCondition.Enabled);
                             }
 						}						

@@ -173,15 +173,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         }
                         if ((node.Tag as string) == NodeLastInjection)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.LastInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastInjection);
                         }
                         if ((node.Tag as string) == NodeFirstInjection)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.FirstInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.FirstInjection);
                         }
                         if ((node.Tag as string) == NodeLastInjectionOfStandards)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.LastStandardInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastStandardInjection);
                         }
                         if ((node.Tag as string) == NodeMoreConditions)
                         {
