@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 var symbolic = node.Tag as string;
                 if (symbolic == NodeValidate)
                 {
-                    node.Text = SampleType.Validate.ToLocalizedString();
+                    node.Text = SampleType.Validation.ToLocalizedString();
                     break;
                 }
             }
@@ -173,15 +173,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         }
                         if ((node.Tag as string) == NodeLastInjection)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.LastInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastInjection);
                         }
                         if ((node.Tag as string) == NodeFirstInjection)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.FirstInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.FirstInjection);
                         }
                         if ((node.Tag as string) == NodeLastInjectionOfStandards)
                         {
-                            node.Checked = value.ExtendedInjectionTypeCondition.LastStandardInjection;
+                            node.Checked = value.ExtendedInjectionTypeCondition.ExtendedCondition.HasFlag(ExtendedCondition.LastStandardInjection);
                         }
                         if ((node.Tag as string) == NodeMoreConditions)
                         {
@@ -243,31 +243,31 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 }
                 if ((node.Tag as string) == NodeBlank && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.BlankRun;
+                    injectionConditionsToLoad |= InjectionTypes.BlankInjection;
                 }
                 if ((node.Tag as string) == NodeMatrix && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.MatrixBlank;
+                    injectionConditionsToLoad |= InjectionTypes.MatrixInjection;
                 }
                 if ((node.Tag as string) == NodeSpiked && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Spiked;
+                    injectionConditionsToLoad |= InjectionTypes.SpikedInjection;
                 }
                 if ((node.Tag as string) == NodeUnspiked && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Unspiked;
+                    injectionConditionsToLoad |= InjectionTypes.UnspikedInjection;
                 }
                 if ((node.Tag as string) == NodeStandard && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Standard;
+                    injectionConditionsToLoad |= InjectionTypes.StandardInjection;
                 }
                 if ((node.Tag as string) == NodeValidate && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Validation;
+                    injectionConditionsToLoad |= InjectionTypes.ValidateInjection;
                 }
                 if ((node.Tag as string) == NodeUnknown && node.Checked)
                 {
-                    injectionConditionsToLoad |= InjectionTypes.Unknown;
+                    injectionConditionsToLoad |= InjectionTypes.UnknownInjection;
                 }
                 if ((node.Tag as string) == NodeLastInjection && node.Checked)
                 {
