@@ -27,6 +27,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.InjectionResultChart
             return new ResultChart(template.PlotType, template.Name);
         }
 
+        /// <summary>
+        /// The templates of the result charts this factory makes: data trending over the injections and over the peaks,
+        /// each named by its plot type.
+        /// </summary>
+        public ResultChartingTemplateCollection GetTemplateCollection()
+        {
+            var templates = new ResultChartingTemplateCollection();
+            foreach (string plotType in new[] { PlotTypes.InjectionsResultCharting, PlotTypes.PeaksResultCharting })
+            {
+                templates.Add(new ResultChartingTemplate(plotType, plotType));
+            }
+            return templates;
+        }
+
         public IPrinterLayoutPresentationPlot CreatePrinterLayoutInjectionChart()
         {
             return new ResultChart(PlotTypes.InjectionsResultCharting, PlotTypes.InjectionsResultCharting);

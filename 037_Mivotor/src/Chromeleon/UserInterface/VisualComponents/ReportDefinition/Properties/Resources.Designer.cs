@@ -551,5 +551,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Pro
         internal static string TextRawDataExportParameters_UseFixedChannel_DisplayName {
             get { return ResourceManager.GetString("TextRawDataExportParameters_UseFixedChannel_DisplayName", resourceCulture); }
         }
+
+        /// <summary>The image of the plot type in the insert dialogs.</summary>
+        internal static System.Drawing.Bitmap CalibrationPlot_32x32 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("CalibrationPlot_32x32", resourceCulture); }
+        }
+
+        /// <summary>The image of the plot type in the insert dialogs.</summary>
+        internal static System.Drawing.Bitmap ChromatogramPlot_32x32 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("ChromatogramPlot_32x32", resourceCulture); }
+        }
+
+        /// <summary>The image of the plot type in the insert dialogs.</summary>
+        internal static System.Drawing.Bitmap SpectraPlot_32x32 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("SpectraPlot_32x32", resourceCulture); }
+        }
     }
 }

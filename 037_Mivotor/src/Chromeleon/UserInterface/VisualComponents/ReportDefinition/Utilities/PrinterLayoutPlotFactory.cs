@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.SheetObjects;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities
@@ -40,6 +42,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
         {
             string plotType;
             return legacyPlotType != null && s_LegacyPlotTypes.TryGetValue(legacyPlotType, out plotType) ? plotType : legacyPlotType;
+        }
+
+        /// <summary>The image (32 x 32) of a plot type in the insert dialogs; null for a type that has none.</summary>
+        public static Image GetImage(string plotType)
+        {
+            switch (plotType)
+            {
+                case PlotTypes.ChromatogramPlot:
+                    return Resources.ChromatogramPlot_32x32;
+                case PlotTypes.CalibrationPlot:
+                    return Resources.CalibrationPlot_32x32;
+                case PlotTypes.SpectraPlot:
+                    return Resources.SpectraPlot_32x32;
+                default:
+                    return null;
+            }
         }
 
         /// <summary>The name of a plot type shown to the user.</summary>
