@@ -55,6 +55,12 @@ namespace Syncfusion.Drawing
     /// <summary>A solid or two-color gradient fill.</summary>
     public class BrushInfo
     {
+        /// <summary>An empty brush (fills nothing visible).</summary>
+        public BrushInfo()
+            : this(Color.Empty)
+        {
+        }
+
         public BrushInfo(Color color)
         {
             BackColor = color;

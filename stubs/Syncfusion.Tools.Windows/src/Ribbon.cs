@@ -1143,6 +1143,12 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
 
+        /// <summary>The accelerator of the form a control lies on (none while the control is on no form).</summary>
+        public SuperAccelerator(Control control)
+            : this(control as Form ?? (control != null ? control.FindForm() : null))
+        {
+        }
+
         public bool Active { get; set; }
 
         /// <summary>Gives an item (a tool strip item, or a control that can be clicked) its key tip.</summary>
