@@ -733,6 +733,26 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public BorderStyle BorderStyle { get; set; }
 
+        /// <summary>The border of the cells (None draws none; the others the default line).</summary>
+        public GridBorderStyle DefaultGridBorderStyle
+        {
+            get { return m_DefaultGridBorderStyle; }
+            set
+            {
+                m_DefaultGridBorderStyle = value;
+                m_TableControl.BorderStyle = value == GridBorderStyle.None ? BorderStyle.None : value == GridBorderStyle.Flat ? BorderStyle.FixedSingle : BorderStyle.Fixed3D;
+                m_TableControl.Invalidate();
+            }
+        }
+
+        private GridBorderStyle m_DefaultGridBorderStyle = GridBorderStyle.Solid;
+
+        /// <summary>Drops the columns, sorting, grouping and relations set on the table descriptor.</summary>
+        public void ResetTableDescriptor()
+        {
+            m_TableDescriptor.Reset();
+        }
+
         public override ContextMenuStrip ContextMenuStrip
         {
             get { return base.ContextMenuStrip; }

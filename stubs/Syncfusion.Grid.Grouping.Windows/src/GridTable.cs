@@ -38,6 +38,17 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>The composed style of a cell of the table by its row and column index.</summary>
+        public GridTableCellStyleInfo GetTableCellStyle(Element element, string fieldName)
+        {
+            return GetTableCellStyle(element, TableDescriptor.GetColumnDescriptor(fieldName));
+        }
+
+        /// <summary>Commits the edit of the current record (its data's IEditableObject.EndEdit).</summary>
+        public bool EndEdit()
+        {
+            return CurrentRecord == null || CurrentRecord.EndEdit();
+        }
+
         public GridTableCellStyleInfo GetTableCellStyle(int rowIndex, int colIndex)
         {
             return TableModel == null ? null : TableModel.GetTableCellStyle(rowIndex, colIndex);
@@ -171,7 +182,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 if (m_RelatedTables == null)
                 {
                     m_RelatedTables = new List<GridTable>();
-                    foreach (PropertyDescriptor relation in TableDescriptor.Relations())
+                    foreach (PropertyDescriptor relation in TableDescriptor.RelationProperties())
                     {
                         var descriptor = new GridTableDescriptor { Name = relation.Name, ItemType = ElementType(relation.PropertyType) };
                         m_RelatedTables.Add(new GridTable(descriptor) { RelationName = relation.Name });
@@ -259,9 +270,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// <summary>The row of a grid's table that shows a record (the record itself here).</summary>
     public class GridRecordRow : RecordRow
     {
+        private GridTableDescriptorAppearance m_Appearance;
+
         internal GridRecordRow(Table table, object data)
             : base(table, data, DisplayElementKind.Record)
         {
+        }
+
+        /// <summary>The look of this row's cells alone, laid over the table's and the columns'.</summary>
+        public GridTableDescriptorAppearance Appearance
+        {
+            get { return m_Appearance ?? (m_Appearance = new GridTableDescriptorAppearance()); }
+        }
+
+        internal bool HasAppearance
+        {
+            get { return m_Appearance != null; }
         }
     }
 
@@ -433,6 +457,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                         style.ModifyStyle(alternate ? appearance.AlternateRecordFieldCell : appearance.RecordFieldCell);
                         style.ModifyStyle(column.Appearance.AnyRecordFieldCell);
                         style.ModifyStyle(alternate ? column.Appearance.AlternateRecordFieldCell : column.Appearance.RecordFieldCell);
+                        var recordRow = record as GridRecordRow;
+                        if (recordRow != null && recordRow.HasAppearance)
+                        {
+                            style.ModifyStyle(recordRow.Appearance.AnyRecordFieldCell);
+                        }
                         if (!descriptor.AllowEdit || column.ReadOnly)
                         {
                             style.ReadOnly = true;

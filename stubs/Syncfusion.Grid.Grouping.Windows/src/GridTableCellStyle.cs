@@ -81,6 +81,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         public GridTableCellStyleInfoIdentity TableCellIdentity { get; private set; }
+
+        public GridTableCellStyleInfoIdentity CellIdentity
+        {
+            get { return TableCellIdentity; }
+        }
     }
 
     public class GridTableCellStyleInfoEventArgs : EventArgs

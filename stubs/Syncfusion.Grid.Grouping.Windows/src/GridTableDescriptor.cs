@@ -107,6 +107,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool AllowGroupByColumn { get; set; } = true;
 
+        /// <summary>Back to the default width.</summary>
+        public void ResetWidth()
+        {
+            Width = -1;
+        }
+
         public GridTableDescriptorAppearance Appearance { get; private set; }
 
         /// <summary>The table descriptor the column belongs to.</summary>
@@ -540,6 +546,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowCaptionPlusMinus { get; set; } = true;
     }
 
+    /// <summary>The relations of a table by name (the list properties of its records while it is not cleared).</summary>
+    public class GridRelationDescriptorCollection : System.Collections.ObjectModel.Collection<string>
+    {
+        internal bool IsCleared { get; private set; }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            IsCleared = true;
+        }
+    }
+
     /// <summary>The descriptor of a grouping grid's table: its columns, their look and the options of its rows.</summary>
     public class GridTableDescriptor : TableDescriptor
     {
@@ -555,6 +573,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             ChildGroupOptions = new GridGroupOptionsStore { ShowCaption = true, ShowAddNewRecordBeforeDetails = false };
             NestedTableGroupOptions = new GridGroupOptionsStore();
             SummaryRows = new GridSummaryRowDescriptorCollection();
+            Relations = new GridRelationDescriptorCollection();
             Changed += (sender, e) => m_Shown = null;
         }
 
@@ -591,6 +610,20 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ForceEmptyVisibleColumns { get; set; }
 
         public bool ForceEmptyRelations { get; set; }
+
+        /// <summary>The relations of the table; cleared, the table shows no nested tables.</summary>
+        public GridRelationDescriptorCollection Relations { get; private set; }
+
+        /// <summary>Back to the columns, sorting, grouping and relations made from the data.</summary>
+        internal void Reset()
+        {
+            Columns.Clear();
+            VisibleColumns.Clear();
+            SortedColumns.Clear();
+            GroupedColumns.Clear();
+            Relations = new GridRelationDescriptorCollection();
+            OnColumnsChanged();
+        }
 
         public bool ShowNestedPropertiesFields { get; set; }
 
@@ -660,9 +693,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>The properties of the records' type that are lists (but strings): the relations of the table.</summary>
-        internal IEnumerable<PropertyDescriptor> Relations()
+        internal IEnumerable<PropertyDescriptor> RelationProperties()
         {
-            if (ForceEmptyRelations || ItemType == null)
+            if (ForceEmptyRelations || Relations.IsCleared || ItemType == null)
             {
                 return Enumerable.Empty<PropertyDescriptor>();
             }

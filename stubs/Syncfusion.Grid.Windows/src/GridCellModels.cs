@@ -19,7 +19,7 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     [Serializable]
-    public abstract class GridCellModelBase : ISerializable
+    public abstract class GridCellModelBase : ISerializable, IDisposable
     {
         protected GridCellModelBase(GridModel grid)
         {
@@ -32,6 +32,17 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public GridModel Grid { get; private set; }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>Frees what a model holds (nothing here; derived models free their own).</summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
 
         /// <summary>The size of each button a renderer adds to its cells.</summary>
         public Size ButtonBarSize { get; set; } = new Size(18, 18);
@@ -303,6 +314,20 @@ namespace Syncfusion.Windows.Forms.Grid
         protected virtual bool NotifyCurrentCellChanging()
         {
             return true;
+        }
+
+        /// <summary>Marks the current cell as changed and tells the grid (its CurrentCellChanged).</summary>
+        protected virtual void NotifyCurrentCellChanged()
+        {
+            CurrentCell.IsModified = true;
+            Grid.RaiseCurrentCellChanged();
+        }
+
+        /// <summary>The part of a cell left for its content (without its buttons).</summary>
+        public Rectangle GetCellClientRectangle(int rowIndex, int colIndex, GridStyleInfo style, bool margins)
+        {
+            Rectangle[] buttons;
+            return Layout(rowIndex, colIndex, style, Grid.RangeInfoToRectangle(GridRangeInfo.Cell(rowIndex, colIndex)), out buttons);
         }
 
         /// <summary>Shows the editor of the current cell.</summary>

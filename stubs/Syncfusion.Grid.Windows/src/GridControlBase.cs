@@ -556,6 +556,11 @@ namespace Syncfusion.Windows.Forms.Grid
             Invalidate();
         }
 
+        public void InvalidateRange(GridRangeInfo range, GridRangeOptions options)
+        {
+            InvalidateRange(range);
+        }
+
         /// <summary>The renderer of the cell's type in this view.</summary>
         public GridCellRendererBase GetCellRenderer(int rowIndex, int colIndex)
         {
@@ -1292,8 +1297,26 @@ namespace Syncfusion.Windows.Forms.Grid
         internal bool RaiseCurrentCellShowingDropDown(Size size)
         {
             var e = new GridCurrentCellShowingDropDownEventArgs(size);
-            OnCurrentCellShowingDropDown(e);
+            RaiseCurrentCellShowingDropDown(e);
             return !e.Cancel;
+        }
+
+        public void RaiseCurrentCellShowingDropDown(GridCurrentCellShowingDropDownEventArgs e)
+        {
+            OnCurrentCellShowingDropDown(e);
+        }
+
+        /// <summary>Raised when the value being edited in the current cell changes.</summary>
+        public event EventHandler CurrentCellChanged;
+
+        internal void RaiseCurrentCellChanged()
+        {
+            OnCurrentCellChanged(EventArgs.Empty);
+        }
+
+        protected virtual void OnCurrentCellChanged(EventArgs e)
+        {
+            CurrentCellChanged?.Invoke(this, e);
         }
 
         protected virtual void OnCurrentCellShowingDropDown(GridCurrentCellShowingDropDownEventArgs e)

@@ -135,4 +135,23 @@ namespace Syncfusion.Windows.Forms.Grid
         SelectRange,
         Clear,
     }
+
+    /// <summary>How a cell's image is sized.</summary>
+    public enum GridImageSizeMode
+    {
+        Normal,
+        Stretch,
+        Tile,
+        Zoom,
+    }
+
+    /// <summary>How a range is widened before it is drawn again.</summary>
+    [Flags]
+    public enum GridRangeOptions
+    {
+        None = 0,
+        MergeCoveredCells = 1,
+        MergeFloatedCells = 2,
+        MergeAllSpannedCells = 3,
+    }
 }

@@ -495,6 +495,19 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("Tag", value); }
         }
 
+        public GridImageSizeMode ImageSizeMode
+        {
+            get { return Get("ImageSizeMode", GridImageSizeMode.Normal); }
+            set { Set("ImageSizeMode", value); }
+        }
+
+        /// <summary>Whether the cell is drawn in the system's visual style.</summary>
+        public bool Themed
+        {
+            get { return Get("Themed", false); }
+            set { Set("Themed", value); }
+        }
+
         public int ImageIndex
         {
             get { return Get("ImageIndex", -1); }
@@ -581,5 +594,8 @@ namespace Syncfusion.Windows.Forms.Grid
         public string UncheckedValue { get; set; } = "False";
 
         public bool CacheValues { get; set; } = true;
+
+        /// <summary>Whether the box is drawn flat instead of 3D.</summary>
+        public bool FlatLook { get; set; }
     }
 }
