@@ -207,7 +207,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // disposed before the renderer.
             if (m_SheetPreviewer != null)
             {
-                m_SheetPreviewer.Dispose();
+                ((IDisposable)m_SheetPreviewer).Dispose();
                 m_SheetPreviewer = null;
             }
             if (m_ReportDefinition != null)

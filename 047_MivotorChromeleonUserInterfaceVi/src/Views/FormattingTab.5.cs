@@ -595,7 +595,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             IList<double> heights = GetRowHeights(entireRows);
             // ClearOption.All captures content and formats. One value is passed as both the new
             // and the old value, so do and undo share the same snapshot.
-            DeleteRangeCommandValue commandValue = new DeleteRangeCommandValue(heights, new RangeClearedEventArgs(entireRows, ClearOption.All, GetCellRangeContent(ClearOption.All, entireRows)));
+            DeleteRangeCommandValue commandValue = new DeleteRangeCommandValue(heights, new RangeClearedEventArgs(entireRows, ClearOption.All, GetCellRangeContent(ClearOption.All, entireRows)), new List<SheetObjectCommandValue>());
             return new CellRangeChangeCommand<DeleteRangeCommandValue>(
                 sheet,
                 entireRows,
@@ -655,7 +655,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // "SheetUndoRemoveColumns" can restore them. When entireColumn is false, only the
             // selected rows of those columns are captured.
             IList<double> widths = GetColumnWidths(cellSelection);
-            DeleteRangeCommandValue commandValue = new DeleteRangeCommandValue(widths, new RangeClearedEventArgs(cellSelection, ClearOption.All, GetCellRangeContent(ClearOption.All, cellSelection)));
+            DeleteRangeCommandValue commandValue = new DeleteRangeCommandValue(widths, new RangeClearedEventArgs(cellSelection, ClearOption.All, GetCellRangeContent(ClearOption.All, cellSelection)), new List<SheetObjectCommandValue>());
             return new CellRangeChangeCommand<DeleteRangeCommandValue>(
                 sheet,
                 cellSelection,
@@ -721,7 +721,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // The captured content is null here because this command is only checked with
             // MayExecute. This avoids reading the range content just to enable or disable a
             // button. Don't execute it, because undo would have nothing to restore.
-            ClearRangeCommandValue clearCommandValue = new ClearRangeCommandValue(new RangeClearedEventArgs(cellRange, clearOption, null));
+            ClearRangeCommandValue clearCommandValue = new ClearRangeCommandValue(new RangeClearedEventArgs(cellRange, clearOption, null), new List<SheetObjectCommandValue>());
             return new CellRangeChangeCommand<ClearRangeCommandValue>(
                 CurrentSheet,
                 cellRange,
@@ -743,7 +743,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // The current content of the range is captured for the given option, so that
             // "SheetUndoClear" can restore it. The same value object serves as both the new and
             // the old value.
-            ClearRangeCommandValue clearCommandValue = new ClearRangeCommandValue(new RangeClearedEventArgs(cellRange, clearOption, GetCellRangeContent(clearOption, cellRange )));
+            ClearRangeCommandValue clearCommandValue = new ClearRangeCommandValue(new RangeClearedEventArgs(cellRange, clearOption, GetCellRangeContent(clearOption, cellRange )), new List<SheetObjectCommandValue>());
             return new CellRangeChangeCommand<ClearRangeCommandValue>(
                 CurrentSheet,
                 cellRange,

@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     m_InsertionTab.Text = m_RibbonMergeContainer.Text;
 
                     // Applied once, right after the panel is assigned.
-                    Mivotor.Common.Controls.ToolStripTabItemExtension.FixTabItemAssignment(m_InsertionTab);
+                    m_InsertionTab.FixTabItemAssignment();
                 }
                 return m_InsertionTab;
             }
@@ -554,7 +554,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 // Inserting a report variable does not result in more than one undo command - not even with the special Number Format handling in the
                 // command ("FormatNumberFormat") for a corner case of clicking "All Chromatogram Formulas..."
-                using (new UndoRedoCommandScope(m_Environment.UndoRedo, insertReportFormulaCommand.Name, insertReportFormulaCommand.InverseCommand.Name))
+                using (new UndoRedoCommandScope(m_Environment.UndoRedo, insertReportFormulaCommand.Description, insertReportFormulaCommand.UndoDescription))
                 {
                     // Set number format first since it involves delayed execution.
                     m_ChangeCommandTarget.Execute(insertNumberFormatCommand);
@@ -1692,7 +1692,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         /// </summary>
         private static IChangeCommand CreateInsertSheetCommand(InsertSheetCommandValue value)
         {
-            return new ChangeCommand<InsertSheetCommandValue>("ReportDefinitionInsertSheet", "ReportDefinitionRemoveSheet", Properties.Resources.InsertSheetCommandName, Properties.Resources.RemoveSheetCommandName, value);
+            return new ChangeCommand<InsertSheetCommandValue>("ReportDefinitionInsertSheet", "ReportDefinitionRemoveSheet", Properties.Resources.InsertSheetCommandName, Properties.Resources.RemoveSheetCommandName, value, value);
         }
         #endregion
 

@@ -234,7 +234,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       {
         this.SelectedPlotObject.Renderer.SetMarkers( this.SelectedPlotObject.Id,
                                                      MarkerType.Grid | MarkerType.Black,
-                                                     PlotSelectionControl.SheetObjectSelectionColor );
+                                                     SheetObjectSelectionColor );
       }
 
       // Re-selecting the same plot raises no event. Clearing the selection to null does raise one.

@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			if (m_SheetPreviewer != null)
 			{
 				m_SheetPreviewer.StatusChanged -= SheetPreviewerOnStatusChanged;
-				m_SheetPreviewer.Dispose();
+				((IDisposable)m_SheetPreviewer).Dispose();
 				m_SheetPreviewer = null;
 			}
 

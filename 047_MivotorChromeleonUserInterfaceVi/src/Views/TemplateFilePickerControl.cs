@@ -265,7 +265,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // list the children of this group:
                 foreach( var item in folder.Children.OrderBy( i => i.Name, new FilePickerItemComparer() ) )
                 {
-                    var reportDefinition = item as ReportDefinition;
+                    var reportDefinition = item as Mivotor.Chromeleon.Data.ReportDefinition;
 
                     if( reportDefinition != null )
                     {

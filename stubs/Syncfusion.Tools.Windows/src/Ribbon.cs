@@ -87,6 +87,9 @@ namespace Syncfusion.Windows.Forms.Tools
     {
         private const int LauncherSize = 12;
 
+        /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
+        public bool GroupedButtons { get; set; }
+
         private bool m_ShowCaption = true;
         private bool m_ShowLauncher;
         private CaptionAlignment m_CaptionAlignment = CaptionAlignment.Bottom;
@@ -851,6 +854,9 @@ namespace Syncfusion.Windows.Forms.Tools
         public string ToolTipText { get; set; }
 
         public object Tag { get; set; }
+
+        /// <summary>Whether the item is the checked one of its gallery (see ToolStripGallery.CheckOnClick).</summary>
+        public bool Checked { get; set; }
     }
 
     /// <summary>The gallery item an event concerns.</summary>
@@ -940,6 +946,9 @@ namespace Syncfusion.Windows.Forms.Tools
         public ToolStripGalleryItemCollection Items { get; private set; }
 
         public string CaptionText { get; set; }
+
+        /// <summary>Whether a click on an item checks it (and unchecks the others).</summary>
+        public bool CheckOnClick { get; set; }
 
         /// <summary>Columns and rows of items shown.</summary>
         public Size Dimensions
@@ -1037,7 +1046,19 @@ namespace Syncfusion.Windows.Forms.Tools
                     button.BackColor = ItemBackColor;
                 if (ShowToolTip && !string.IsNullOrEmpty(item.ToolTipText))
                     m_ToolTip.SetToolTip(button, item.ToolTipText);
-                button.Click += (s, e) => GalleryItemClicked?.Invoke(this, new ToolStripGalleryItemEventArgs(item));
+                if (item.Checked)
+                    button.FlatAppearance.BorderColor = SystemColors.Highlight;
+                button.Click += (s, e) =>
+                {
+                    if (CheckOnClick)
+                    {
+                        foreach (ToolStripGalleryItem other in Items)
+                            other.Checked = other == item;
+                        foreach (Button shown in Host.Controls.OfType<Button>())
+                            shown.FlatAppearance.BorderColor = shown == s ? SystemColors.Highlight : SystemColors.ControlDark;
+                    }
+                    GalleryItemClicked?.Invoke(this, new ToolStripGalleryItemEventArgs(item));
+                };
                 Host.Controls.Add(button);
             }
             Host.ResumeLayout();
@@ -1554,6 +1575,14 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
         public object Tag { get; set; }
 
         public event EventHandler Click;
+
+        /// <summary>Raised after the item's entry in a pop-up menu was painted.</summary>
+        public event PopupItemPaintEventHandler AfterPopupItemPaint;
+
+        internal void RaiseAfterPopupItemPaint(PopupItemPaintEventArgs e)
+        {
+            AfterPopupItemPaint?.Invoke(this, e);
+        }
 
         /// <summary>Runs the item as a click would (nothing while it is disabled).</summary>
         public void PerformClick()

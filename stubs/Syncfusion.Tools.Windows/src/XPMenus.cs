@@ -81,6 +81,7 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
                 BarItem barItem = item;
                 var menuItem = new ToolStripMenuItem(item.Text) { Enabled = item.Enabled, Checked = item.Checked };
                 menuItem.Click += (sender, e) => barItem.PerformClick();
+                menuItem.Paint += (sender, e) => barItem.RaiseAfterPopupItemPaint(new PopupItemPaintEventArgs(e.Graphics, e.ClipRectangle));
                 menu.Items.Add(menuItem);
             }
             menu.Show(location);
@@ -135,4 +136,6 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 
         public Rectangle Bounds { get; private set; }
     }
+
+    public delegate void PopupItemPaintEventHandler(object sender, PopupItemPaintEventArgs e);
 }

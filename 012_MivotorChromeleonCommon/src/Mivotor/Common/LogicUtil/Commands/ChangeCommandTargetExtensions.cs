@@ -22,6 +22,13 @@ namespace Mivotor.Common.LogicUtil.Commands
             return target.QueryStatusObject<int>(statusId);
         }
 
+        /// <summary>The answer to a status query as a floating point number (any number converted; 0 when none).</summary>
+        public static double QueryStatusDouble(this IChangeCommandTarget target, string statusId)
+        {
+            object status = target.QueryStatus(statusId);
+            return status is double ? (double)status : status is System.IConvertible && !(status is string) ? System.Convert.ToDouble(status, System.Globalization.CultureInfo.InvariantCulture) : 0.0;
+        }
+
         /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
         public static MayExecuteResult TryExecuteCommand(this IChangeCommandTarget target, IChangeCommand command)
         {
