@@ -2667,6 +2667,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Proper
             }
         }
         
+        internal static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        internal static string SetupCondition_MoreConditions {
+            get {
+                return ResourceManager.GetString("SetupCondition_MoreConditions", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>

@@ -402,7 +402,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             string triggerFormula = identifiers.GetMatchedString(identifiers.Count - 1);
             ReportFormula reportFormula = new ReportFormula(m_TextBoxFormula.Model.ParserLocalization, triggerFormula);
             IFormulaTreeNode node = reportFormula.FormulaRootNode;
-            if ((node != null) && (node.Type == FormulaNodeType.ExplicitComponent))
+            if ((node != null) && (node.Type == FormulaNodeType.QualifiedIdentifier))
             {
                 triggerFormulaNode = node.RightNode;
             }

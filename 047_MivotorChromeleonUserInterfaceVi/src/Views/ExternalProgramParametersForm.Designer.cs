@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             if (sender == textBoxExtWaitTime)
             {
-                m_ExternalProgramParameters.WaitTime.Parse(textBoxExtWaitTime.Text);
+                m_ExternalProgramParameters.WaitTime.Parse(textBoxExtWaitTime.Text, System.Globalization.CultureInfo.CurrentCulture);
                 textBoxExtWaitTime.Text = m_ExternalProgramParameters.WaitTime.ToString();
                 errorProvider.Clear();
             }
@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
                 if (!result.Success)
                 {
-                    errorProvider.SetError(textBoxExtWaitTime, result.ErrorMessage);
+                    errorProvider.SetError(textBoxExtWaitTime, result.Message);
                     e.Cancel = true;
                 }
             }

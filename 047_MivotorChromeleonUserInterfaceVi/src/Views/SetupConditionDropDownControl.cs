@@ -352,7 +352,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     ((IQueryDataModel)Value.InjectionQueryCondition.InjectionQuery).QueryDataSource = new Data.InjectionReportingList(InjectionList);
                 }
 
-                using (var filterForm = new MoreInjectionConditionForm(Value.InjectionQueryCondition.InjectionQuery, RuleType.Reason, m_InjectionList))
+                using (var filterForm = new MoreInjectionConditionForm(Value.InjectionQueryCondition.InjectionQuery, RuleType.Injection, m_InjectionList))
                 {
                     if (filterForm.ShowDialog(this) == DialogResult.OK)
                     {

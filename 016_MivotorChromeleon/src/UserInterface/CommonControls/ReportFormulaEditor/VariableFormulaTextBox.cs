@@ -18,6 +18,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
         {
             m_TextBox = new TextBox { Name = "m_TextBox", Dock = DockStyle.Fill };
             m_TextBox.TextChanged += (sender, e) => OnFormulaChanged(e);
+            m_TextBox.Enter += (sender, e) =>
+            {
+                if (!string.IsNullOrEmpty(HintTextToClear) && m_TextBox.Text == HintTextToClear)
+                    m_TextBox.Text = string.Empty;
+            };
             Controls.Add(m_TextBox);
             Height = m_TextBox.PreferredHeight;
         }
@@ -32,6 +37,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
             get { return m_TextBox.Text; }
             set { m_TextBox.Text = value ?? string.Empty; }
         }
+
+        /// <summary>A hint shown as the text: it is cleared when the user enters the box while it is still shown.</summary>
+        [DefaultValue(null)]
+        public string HintTextToClear { get; set; }
 
         /// <summary>The text box the formula is typed into.</summary>
         [Browsable(false)]

@@ -27,6 +27,24 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Ed
         /// <summary>Raised when help is requested for the variable at the caret, with its help topic.</summary>
         public event EventHandler<HelpTopicEventArgs> HelpRequested;
 
+        /// <summary>Raised when the caret comes to another known variable of the line (the variable the user is at).</summary>
+        public event EventHandler VariableSelected;
+
+        /// <summary>Whether the user may customize formulas (parameter editors offer it only then).</summary>
+        public bool AllowFormulaCustomization
+        {
+            get { return m_AllowFormulaCustomization; }
+            set
+            {
+                if (m_AllowFormulaCustomization == value)
+                    return;
+                m_AllowFormulaCustomization = value;
+                OnPropertyChanged("AllowFormulaCustomization");
+            }
+        }
+
+        private bool m_AllowFormulaCustomization;
+
         /// <summary>The text as shown, in the form of <see cref="ParserLocalization"/>.</summary>
         public string Text
         {
@@ -113,6 +131,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Ed
                 m_CurrentVariableDescription = value;
                 OnPropertyChanged("CurrentVariableDescription");
                 OnPropertyChanged("CurrentHelpTopic");
+                if (value != null)
+                    VariableSelected?.Invoke(this, EventArgs.Empty);
             }
         }
 
