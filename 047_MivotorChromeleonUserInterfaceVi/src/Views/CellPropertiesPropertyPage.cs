@@ -5,12 +5,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Syncfusion.Grid;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.DataQuery;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
@@ -404,7 +402,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             string triggerFormula = identifiers.GetMatchedString(identifiers.Count - 1);
             ReportFormula reportFormula = new ReportFormula(m_TextBoxFormula.Model.ParserLocalization, triggerFormula);
             IFormulaTreeNode node = reportFormula.FormulaRootNode;
-            if ((node != null) && (node.Type == FormulaNodeType.ExplicitComponent))
+            if ((node != null) && (node.Type == FormulaNodeType.QualifiedIdentifier))
             {
                 triggerFormulaNode = node.RightNode;
             }

@@ -225,7 +225,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 foreach( var file in folder.AssociatedFiles )
                 {
-                    if( file.Type == ShortcutType.Regular )
+                    if( file.Type == ShortcutType.File )
                     {
                         var associatedData = file.GetData();
                         using ( var stream = new MemoryStream( associatedData ) )
@@ -265,7 +265,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // list the children of this group:
                 foreach( var item in folder.Children.OrderBy( i => i.Name, new FilePickerItemComparer() ) )
                 {
-                    var reportDefinition = item as ReportDefinition;
+                    var reportDefinition = item as Mivotor.Chromeleon.Data.ReportDefinition;
 
                     if( reportDefinition != null )
                     {

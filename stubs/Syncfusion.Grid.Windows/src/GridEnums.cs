@@ -155,4 +155,14 @@ namespace Syncfusion.Windows.Forms.Grid
         SelectRange,
         Clear,
     }
+
+    /// <summary>How a range is widened before it is drawn again.</summary>
+    [Flags]
+    public enum GridRangeOptions
+    {
+        None = 0,
+        MergeCoveredCells = 1,
+        MergeFloatedCells = 2,
+        MergeAllSpannedCells = 3,
+    }
 }

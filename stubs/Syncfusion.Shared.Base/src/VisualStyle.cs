@@ -23,6 +23,7 @@ namespace Syncfusion.Windows.Forms
         OneNote2007,
         Office2007Black,
         Professional,
+        Office2003,
     }
 }
 
@@ -34,6 +35,7 @@ namespace Syncfusion.Windows.Forms.Grid
         Solid,
         Dashed,
         Dotted,
+        Flat,
     }
 }
 
@@ -53,6 +55,12 @@ namespace Syncfusion.Drawing
     /// <summary>A solid or two-color gradient fill.</summary>
     public class BrushInfo
     {
+        /// <summary>An empty brush (fills nothing visible).</summary>
+        public BrushInfo()
+            : this(Color.Empty)
+        {
+        }
+
         public BrushInfo(Color color)
         {
             BackColor = color;

@@ -70,6 +70,7 @@ namespace Syncfusion.Windows.Forms.Tools
         HorzSingle,
         Vertical,
         CommandGallery,
+        Compact,
     }
 
     /// <summary>A form that hosts a ribbon (a plain form here).</summary>
@@ -89,6 +90,8 @@ namespace Syncfusion.Windows.Forms.Tools
 
         /// <summary>How the launcher button is drawn (kept as set; the stand-in draws one kind).</summary>
         public LauncherStyle LauncherStyle { get; set; }
+        /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
+        public bool GroupedButtons { get; set; }
 
         private bool m_ShowCaption = true;
         private bool m_ShowLauncher;
@@ -854,6 +857,9 @@ namespace Syncfusion.Windows.Forms.Tools
         public string ToolTipText { get; set; }
 
         public object Tag { get; set; }
+
+        /// <summary>Whether the item is the checked one of its gallery (see ToolStripGallery.CheckOnClick).</summary>
+        public bool Checked { get; set; }
     }
 
     /// <summary>The gallery item an event concerns.</summary>
@@ -943,6 +949,9 @@ namespace Syncfusion.Windows.Forms.Tools
         public ToolStripGalleryItemCollection Items { get; private set; }
 
         public string CaptionText { get; set; }
+
+        /// <summary>Whether a click on an item checks it (and unchecks the others).</summary>
+        public bool CheckOnClick { get; set; }
 
         /// <summary>Columns and rows of items shown.</summary>
         public Size Dimensions
@@ -1040,7 +1049,19 @@ namespace Syncfusion.Windows.Forms.Tools
                     button.BackColor = ItemBackColor;
                 if (ShowToolTip && !string.IsNullOrEmpty(item.ToolTipText))
                     m_ToolTip.SetToolTip(button, item.ToolTipText);
-                button.Click += (s, e) => GalleryItemClicked?.Invoke(this, new ToolStripGalleryItemEventArgs(item));
+                if (item.Checked)
+                    button.FlatAppearance.BorderColor = SystemColors.Highlight;
+                button.Click += (s, e) =>
+                {
+                    if (CheckOnClick)
+                    {
+                        foreach (ToolStripGalleryItem other in Items)
+                            other.Checked = other == item;
+                        foreach (Button shown in Host.Controls.OfType<Button>())
+                            shown.FlatAppearance.BorderColor = shown == s ? SystemColors.Highlight : SystemColors.ControlDark;
+                    }
+                    GalleryItemClicked?.Invoke(this, new ToolStripGalleryItemEventArgs(item));
+                };
                 Host.Controls.Add(button);
             }
             Host.ResumeLayout();
@@ -1146,6 +1167,12 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
 
+        /// <summary>The accelerator of the form a control lies on (none while the control is on no form).</summary>
+        public SuperAccelerator(Control control)
+            : this(control as Form ?? (control != null ? control.FindForm() : null))
+        {
+        }
+
         public bool Active { get; set; }
 
         /// <summary>Gives an item (a tool strip item, or a control that can be clicked) its key tip.</summary>
@@ -1154,6 +1181,18 @@ namespace Syncfusion.Windows.Forms.Tools
             Remove(item);
             if (!string.IsNullOrEmpty(keys))
                 m_Items[keys] = item;
+        }
+
+        /// <summary>The key tip given to an item, or null.</summary>
+        public string GetAccelerator(object item)
+        {
+            return m_Items.Where(pair => pair.Value == item).Select(pair => pair.Key).FirstOrDefault();
+        }
+
+        /// <summary>Gives a ribbon group its key tip (for its drop-down when the ribbon collapses it).</summary>
+        public void SetCollapsedDropDownAccelerator(object group, string keys)
+        {
+            SetAccelerator(group, keys);
         }
 
         /// <summary>Gives the ribbon's application menu button its key tip.</summary>
@@ -1547,6 +1586,14 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
         public object Tag { get; set; }
 
         public event EventHandler Click;
+
+        /// <summary>Raised after the item's entry in a pop-up menu was painted.</summary>
+        public event PopupItemPaintEventHandler AfterPopupItemPaint;
+
+        internal void RaiseAfterPopupItemPaint(PopupItemPaintEventArgs e)
+        {
+            AfterPopupItemPaint?.Invoke(this, e);
+        }
 
         /// <summary>Runs the item as a click would (nothing while it is disabled).</summary>
         public void PerformClick()
