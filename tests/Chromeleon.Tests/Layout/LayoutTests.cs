@@ -631,6 +631,9 @@ namespace Chromeleon.Tests.Layout
                 Open("CustomFormulasList", Host(new Mivotor.Chromeleon.CommonControls.CustomFormulasList.CustomFormulasList()));
                 Open("TemplatePickerWizardPage", Host(new Mivotor.Chromeleon.CommonControls.TemplatePicker.TemplatePickerWizardPage(Mivotor.Chromeleon.Data.Common.ItemTypeId.ProcessingMethod)));
                 Open("DataVaultControl", Host(new Mivotor.Chromeleon.CommonControls.DataVaultControl.DataVaultControl()));
+                // the control asks each vault's lock on a pool thread (for up to two seconds): those asks end while the vault exists
+                for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end; System.Threading.Thread.Sleep(50))
+                    Application.DoEvents();
             }
 
             string[] unseen = CommonControls014.Where(c => !m_Seen.Contains(c)).ToArray();
