@@ -11,7 +11,6 @@ using System.Threading;
 using System.Transactions;
 using System.Windows.Forms;
 using System.Xml;
-using Mivotor.Chromeleon.AddIns;
 using Mivotor.Chromeleon.Common.InjectionQuery;
 using Mivotor.Chromeleon.ConsoleFramework.Properties;
 using Mivotor.CustomFormulaManager.Views;
@@ -23,16 +22,12 @@ using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Math;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.BackupRestore;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportWizard;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition;
@@ -44,6 +39,7 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Common.Utilities;
 using Brimerel.DataImport.Utilities;
+using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
 
 namespace Mivotor.Chromeleon.ConsoleFramework
 {
@@ -316,7 +312,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Full);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
             }
         }
 
@@ -442,7 +438,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
 
             return dataItem.DataSource != null
-                && dataItem.DataSource.Type == DataSourceType.RemoteVault
+                && dataItem.DataSource.Type == DataSourceType.Chromeleon7Database
                 && DataVaultStatusManagerHelper.IsAccessible(dataItem.DataSource)
                 && ContainedObjectsHelper.CanAccessData(dataItem)
                 && !dataItem.Locked && !dataItem.IsSigned();
@@ -458,7 +454,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             // Deleted or locked items are refused with a generic message before the transaction
             // check; copying skips these checks.
             if (item.DataSource == null
-                || item.DataSource.Type != DataSourceType.RemoteVault
+                || item.DataSource.Type != DataSourceType.Chromeleon7Database
                 || !DataVaultStatusManagerHelper.IsAccessible(item.DataSource)
                 || !ContainedObjectsHelper.CanAccessData(item)
                 || item.Deleted
@@ -515,7 +511,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 throw new ArgumentNullException("dataItem");
             }
 
-            return dataItem.DataSource != null && dataItem.DataSource.Type == DataSourceType.LegacyVault;
+            return dataItem.DataSource != null && dataItem.DataSource.Type == DataSourceType.Chromeleon6Legacy;
         }
 
         /// <summary>
@@ -572,7 +568,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Full);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
             }
         }
 
@@ -638,7 +634,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
 
             using (CustomVariablesDialog customVariablesDialog
-                = new CustomVariablesDialog(dataVault, CustomFieldContext.All))
+                = new CustomVariablesDialog(dataVault, CustomFieldContext.Global))
             {
                 customVariablesDialog.ShowDialog(ownerWindow);
             }
@@ -680,7 +676,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             int num = 1;
             // Names are made unique by appending a counter that starts at 2. For example, if the
             // default name and "(2)" are taken, the new name gets " (3)".
-            while (parent.Children.Contains(name, typeof(SpectraLibrary), ParentChildRelationType.RuleType_HAS_A))
+            while (parent.Children.Contains(name, typeof(SpectraLibrary), ParentChildRelationType.GeneralChild))
             {
                 num++;
                 name = Resources.SpectralLibraryDefaultName + " (" + num.ToString() + ")";
@@ -746,7 +742,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             string defaultName = Resources.ViewSettingsDefaultName;
             int num = 1;
             while (parent.Children.Contains(defaultName, typeof(DataPresentationLayout),
-                ParentChildRelationType.RuleType_HAS_A))
+                ParentChildRelationType.GeneralChild))
             {
                 num++;
                 defaultName = Resources.ViewSettingsDefaultName + " (" + num.ToString() + ")";
@@ -854,7 +850,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             // Create an unique query name
             string name = Resources.NewQuery;
             int counter = 1;
-            while (folder.Children.Contains(name, typeof(InjectionQueryDataItem), ParentChildRelationType.RuleType_HAS_A))
+            while (folder.Children.Contains(name, typeof(InjectionQueryDataItem), ParentChildRelationType.GeneralChild))
             {
                 counter++;
                 name = Resources.NewQuery + " (" + counter + ")";
@@ -866,7 +862,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 // The query item is created under a cache transaction that always takes a lock. A
                 // creation failure is reported and leaves info null, so the method returns false.
                 CacheTransactionScope scope
-                    = new CacheTransactionScope(CacheTransactionScopeLockingOption.LockAlways);
+                    = new CacheTransactionScope(CacheTransactionScopeLockingOption.Immediate);
                 try
                 {
                     info = new InjectionQueryDataItem(name, string.Empty, folder);
@@ -882,7 +878,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
             catch (Exception exception)
             {
-                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Full);
+                ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.ExceptionDlg);
                 info = null;
             }
 
@@ -906,7 +902,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 }
                 catch (Exception queryInitException)
                 {
-                    ChromeleonExceptionHandler.ReportError(queryInitException, ErrorReportMode.Full);
+                    ChromeleonExceptionHandler.ReportError(queryInitException, ErrorReportMode.ExceptionDlg);
                 }
             }
 
@@ -920,7 +916,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         public static IInjectionQueryDataModel CreateDefaultComputedQueryModel(IDataSource searchDataSource)
         {
             return CreateDefaultQueryModel(searchDataSource,
-                new InjectionQueryRule(RuleType.Computed, string.Empty,
+                new InjectionQueryRule(RuleType.Result, string.Empty,
                     ComparisonOperator.Equal));
         }
 
@@ -941,7 +937,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             IInjectionQueryRule defaultRule;
             if (parentItem is IDataSource)
             {
-                defaultRule = new InjectionQueryRule(RuleType.SystemField, "seqfolder",
+                defaultRule = new InjectionQueryRule(RuleType.Sequence, "seqfolder",
                                                      ComparisonOperator.StartsWith);
             }
             else if (parentItem is ISubFolder)
@@ -949,8 +945,8 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 // For example, with a vault path "/V" and a subfolder path "/V/A/B", the rule
                 // value is "A/B" after the slashes are trimmed.
                 var subFolder = parentItem.Url.LocalPath.Replace(parentItem.DataSource.Url.LocalPath, string.Empty);
-                defaultRule = new InjectionQueryRule(RuleType.SystemField, "seqfolder",
-                                                     ComparisonOperator.EqualDepth);
+                defaultRule = new InjectionQueryRule(RuleType.Sequence, "seqfolder",
+                                                     ComparisonOperator.Equal);
                 defaultRule.Values.AssignValues(new object[] { subFolder.Trim('/') });
             }
             else
@@ -1049,7 +1045,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         private static IInjectionQueryDataModel CreateSequenceDefaultQueryModel(IFolder folder, string sequenceName)
         {
             IInjectionQueryRule activeRule =
-                new InjectionQueryRule(RuleType.SystemField, "seqname",
+                new InjectionQueryRule(RuleType.Sequence, "seqname",
                     ComparisonOperator.StartsWith);
             activeRule.Values.AssignValues(new object[] { sequenceName });
 
@@ -1074,11 +1070,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                                                      IWin32Window owner)
         {
             CheckReportTemplateAvailability(injectionCollection);
-            // A collection without a sequence comes from an injection query, so the form is opened
-            // in Query mode instead of Legacy mode.
-            var mode = injectionCollection.Sequence == null
-                ? ExportSettingsControl.EditMode.Query
-                : ExportSettingsControl.EditMode.Legacy;
+            var mode = ExportSettingsControl.EditMode.EditAndExport;
 
             using (
                 ExportSettingsFormExtended exportSettingsForm = new ExportSettingsFormExtended(mode,
@@ -1316,9 +1308,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
 
             CheckReportTemplateAvailability(injectionCollection);
-            var mode = injectionCollection.Sequence == null
-                ? PrintSettingsControl.EditMode.Query
-                : PrintSettingsControl.EditMode.Legacy;
+            var mode = PrintSettingsControl.EditMode.EditAndPrint;
 
             using (PrintSettingsFormExtended printSettingsForm =
                 new PrintSettingsFormExtended(mode, injectionCollection))
@@ -1421,14 +1411,14 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                                 }
                                 catch (RecursiveLockException ex)
                                 {
-                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Messagebox);
+                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageBox);
                                 }
                                 catch (Exception ex)
                                 {
                                     // Any other failure happens after the lock was taken, so the
                                     // lock is released before the error is reported.
                                     sequence.TryReleaseRecursiveLock();
-                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Full);
+                                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                                 }
                             }
                             else
@@ -1565,7 +1555,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                     DataVaultBindingList localVaults = new DataVaultBindingList();
                     // Legacy vaults are never treated as dismounted, because discovery does not
                     // report them.
-                    var dismountedDataVaults = localVaults.Where(item => item.Type != DataSourceType.LegacyVault).ToList().Except(existingDataVaults).ToList();
+                    var dismountedDataVaults = localVaults.Where(item => item.Type != DataSourceType.Chromeleon6Legacy).ToList().Except(existingDataVaults).ToList();
                     if (dismountedDataVaults.Count > 0)
                     {
                         // If the user cancels closing the affected items, nothing is reloaded.
@@ -1575,7 +1565,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                         }
                     }
 
-                    var hasMissingHost = ItemCache.RootItem.DataSourceHosts.Any(host => !discoveryInfos.ContainsKey(host.Id));
+                    var hasMissingHost = ItemCache.RootItem.DataSourceHosts.Any<IDataSourceHost>(host => !discoveryInfos.ContainsKey(host.Id));
                     var missingItemsExist = (changedExistingItems || hasMissingHost || missingDataVaultHosts.Count > 0);
                     if (missingItemsExist || dismountedDataVaults.Count > 0)
                     {
@@ -1700,7 +1690,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 // data whose vault is gone.
                 foreach (var item in dirtyItems)
                 {
-                    item.RollbackAllItems();
+                    DataTransactionContext.RollbackAllItems(item);
                 }
 
                 foreach (var frame in affectedFrames)

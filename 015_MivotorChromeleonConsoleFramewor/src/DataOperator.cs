@@ -15,7 +15,6 @@ using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using System.Transactions;
 using Mivotor.Common.Utilities;
 using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.Data.UserInterface;
 
 namespace Mivotor.Chromeleon.ConsoleFramework
 {
@@ -77,7 +76,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                     // pending, the rename joins that outer context and is saved, authorized and
                     // commented with it, so no commit happens here.
                     using (var tx = txContext == null || txContext.AllModifiedDataItems.Count() == 0 ?
-                        new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Eager) :
+                        new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate) :
                         null)
                     {
                         // A sequence is renamed through the sequence interface so its single
@@ -90,7 +89,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                             //synchronize the electronic report's name with the sequence's name.
                             sequence.Name = name;
 
-                            var electronicReport = sequence.ElectronicReports.SingleOrDefault();
+                            var electronicReport = sequence.ElectronicReports.SingleOrDefault<IElectronicReport>();
                             if (electronicReport != null
                                 && !String.Equals(electronicReport.Name, sequence.Name, StringComparison.CurrentCulture))
                             {
@@ -127,7 +126,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 				}
 				catch (Exception ex)
 				{
-					ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Dialog);
+					ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
 					return false;
 				}
 		}
@@ -157,7 +156,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 
 			try
 			{
-                using (var tx = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Eager))
+                using (var tx = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                 {
                     // The toggle happens inside the scope. If authorization fails, the scope is
                     // disposed without Complete and the flag change is rolled back.
@@ -179,7 +178,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 			}
 			catch (Exception ex)
 			{
-				ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Dialog);
+				ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
 			}
 		}
 
@@ -218,7 +217,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 				using (var tx = new CacheTransactionScope(
 				  TransactionScopeOption.Required,
 				  TimeSpan.MaxValue,
-				  CacheTransactionScopeLockingOption.Eager))
+				  CacheTransactionScopeLockingOption.Immediate))
 				{
 					// Both flags are cleared in one transaction with the optional comment, so no
 					// partial state is saved if the commit fails.
@@ -235,7 +234,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 			}
 			catch (Exception ex)
 			{
-				ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Dialog);
+				ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
 				return false;
 			}
 
@@ -319,7 +318,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 			}
 			catch (Exception ex)
 			{
-				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Dialog);
+				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
 			}
 		}
 
@@ -373,7 +372,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 			}
 			catch (Exception ex)
 			{
-				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Dialog);
+				ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
 			}
         }
 
@@ -388,7 +387,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 
 			var dataSource = item.DataSource;
 			// Only the results context is edited here, whatever kind of item was passed.
-			using (var dialog = new CustomVariablesDialog(dataSource, CustomFieldContext.Results))
+			using (var dialog = new CustomVariablesDialog(dataSource, CustomFieldContext.Injection))
 			{
 				dialog.ShowDialog();
 			}

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Common.Extensions;
 
 namespace Mivotor.Chromeleon.ConsoleFramework
 {
@@ -737,7 +736,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         }
 
         // Check whether any of them have changed
-        foreach (var item in DataItem.HaveChangedExternally(collectionToCheck.Distinct()))
+        foreach (var item in collectionToCheck.Distinct().HaveChangedExternally())
         {
           // Distinct above ensures that an item present both in the containing list and as the
           // injection is reloaded only once.

@@ -66,18 +66,18 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         // replaced access stops feeding this list.
         if (m_DiscoveryAccess != null)
         {
-          m_DiscoveryAccess.InstrumentChanged -= OnInstrumentChanged;
+          m_DiscoveryAccess.UnsubscribeAsync(ServiceType.Instrument, OnInstrumentChanged, m_DiscoveryAccess.SilentAsyncCallback);
         }
         
         m_DiscoveryAccess = value;
         
         if (m_DiscoveryAccess != null)
         {
-          m_DiscoveryAccess.InstrumentChanged += OnInstrumentChanged;
+          m_DiscoveryAccess.SubscribeAsync(ServiceType.Instrument, OnInstrumentChanged, m_DiscoveryAccess.SilentAsyncCallback);
 
           // Fills the list from the current services so it is correct before the first change
           // notification arrives.
-          IEnumerable<ServiceInfo> services = m_DiscoveryAccess.GetServiceInfo(InstrumentAccessDiscoveryHelper.Category);
+          IEnumerable<ServiceInfo> services = m_DiscoveryAccess.GetServices(ServiceType.Instrument);
 
           // The result is ignored here, so no event is raised while the list is first filled.
           UpdateRunningSequences(services);
@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
     {
       // Listeners hear only about real changes to the list; an update with no effect raises
       // nothing.
-      if (UpdateRunningSequences(args.ServiceInfoList))
+      if (UpdateRunningSequences(args.Services))
       {
         // Something changed - let listeners know
         m_RunningSequencesChanged.RaiseEvent(this);

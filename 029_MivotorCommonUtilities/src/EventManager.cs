@@ -49,6 +49,12 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>Raises the event from <paramref name="sender"/> with empty arguments.</summary>
+        public void RemoveAll()
+        {
+            lock (m_Sync)
+                m_Handlers.Clear();
+        }
+
         public void RaiseEvent(object sender)
         {
             RaiseEvent(EventArgs.Empty, sender);

@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.Shell {
 					throw new InvalidOperationException(Resources.DataItemActionIsOnlyValidForDataVaultItems);
 
 				if (!CanTakeOffline(dataVault))
-					return new CanPerformResult(LockedDownState.DataVaultIsInUseByDataAcquisition, Resources.DataVaultIsUsedForDataAcquisition);
+					return new CanPerformResult(LockedDownState.InUse, Resources.DataVaultIsUsedForDataAcquisition);
 				else
 					return new CanPerformResult();
 			} else
@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.Shell {
 				//create main groupOperators
 				var parentGroup = new InjectionQueryDataModel(LogicalOperator.Or);
 				//create stringQueryRule for the Injection Status Group
-				var rule1 = new InjectionQueryRule(RuleType.Literal, "injstatus", ComparisonOperator.Equal);
+				var rule1 = new InjectionQueryRule(RuleType.Injection, "injstatus", ComparisonOperator.Equal);
 				// The query is limited to injections whose status equals Running, and each result
 				// is still checked against that status below.
 				rule1.Values.AssignValues(Data.InjectionStatus.Running);
@@ -144,7 +144,7 @@ namespace Mivotor.Chromeleon.Shell {
 						foreach (var injection in queryResults) {
 							// if an injection is Running, the data vault is locked down
 							if (Math.Abs((Double)injection.Status - (Double)Data.InjectionStatus.Running) <= eps) {
-								lockedDownState = LockedDownState.InjectionRunning;
+								lockedDownState = LockedDownState.SequenceRunning;
 								break;
 							}
 						}

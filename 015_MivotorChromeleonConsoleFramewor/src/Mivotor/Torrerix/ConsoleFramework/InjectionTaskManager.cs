@@ -1,5 +1,5 @@
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Common.Utilities;
 using System;
 using System.Collections;
@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 
-namespace Mivotor.Torrerix.ConsoleFramework
+namespace Mivotor.Chromeleon.ConsoleFramework
 {
     /// <summary>
     /// A list of injection tasks providing methods to add, demote, promote and remove tasks.

@@ -13,6 +13,77 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
     /// </summary>
     public class VirtualFileDataObject : DataObject
     {
+        private List<FileDescriptor> m_Files;
+        private string[] m_WrittenFiles;
+
+        /// <summary>
+        /// A file the data object offers, named by <see cref="Name"/>; its contents are written to a stream
+        /// only when a target asks for the file.
+        /// </summary>
+        public class FileDescriptor
+        {
+            public string Name { get; set; }
+
+            public Action<System.IO.Stream> StreamContents { get; set; }
+        }
+
+        /// <summary>
+        /// Whether a target may take the files in the background (false: the target waits while they are
+        /// written).
+        /// </summary>
+        public bool IsAsynchronous { get; set; }
+
+        /// <summary>
+        /// The files the data object offers to other programs (as a file drop: they are written to a
+        /// folder of their own in the temp folder when first asked for).
+        /// </summary>
+        public void SetData(IEnumerable<FileDescriptor> files)
+        {
+            m_Files = files.ToList();
+            m_WrittenFiles = null;
+        }
+
+        public override object GetData(string format, bool autoConvert)
+        {
+            if (m_Files != null && m_Files.Count > 0 && format == DataFormats.FileDrop)
+                return WriteFiles();
+            return base.GetData(format, autoConvert);
+        }
+
+        public override bool GetDataPresent(string format, bool autoConvert)
+        {
+            return (m_Files != null && m_Files.Count > 0 && format == DataFormats.FileDrop) || base.GetDataPresent(format, autoConvert);
+        }
+
+        public override string[] GetFormats(bool autoConvert)
+        {
+            string[] formats = base.GetFormats(autoConvert);
+            return m_Files != null && m_Files.Count > 0 && !formats.Contains(DataFormats.FileDrop)
+                ? formats.Concat(new[] { DataFormats.FileDrop }).ToArray()
+                : formats;
+        }
+
+        private string[] WriteFiles()
+        {
+            if (m_WrittenFiles == null)
+            {
+                string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                System.IO.Directory.CreateDirectory(folder);
+                var written = new List<string>();
+                foreach (FileDescriptor file in m_Files)
+                {
+                    string path = System.IO.Path.Combine(folder, file.Name);
+                    using (var stream = System.IO.File.Create(path))
+                    {
+                        if (file.StreamContents != null)
+                            file.StreamContents(stream);
+                    }
+                    written.Add(path);
+                }
+                m_WrittenFiles = written.ToArray();
+            }
+            return m_WrittenFiles;
+        }
     }
 
     /// <summary>
