@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             IDataObject data = Clipboard.GetDataObject();
             lock (s_Sync)
             {
-                if (s_ClipboardData != null && ReferenceEquals(data, s_ClipboardData))
+                if (s_ClipboardData != null && HoldsSameData(data, s_ClipboardData))
                 {
                     uris = s_ClipboardUris.ToList();
                     isCut = s_IsCut;
@@ -77,6 +77,38 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             uris = listed != null ? listed.ToList() : new List<Uri>();
             isCut = false;
             return uris.Count > 0;
+        }
+
+        /// <summary>
+        /// Whether the clipboard's data is the data object the manager put there: the object itself, or (where
+        /// the clipboard hands out a copy) one that holds each of its formats with an equal value.
+        /// </summary>
+        private static bool HoldsSameData(IDataObject clipboardData, IDataObject data)
+        {
+            if (ReferenceEquals(clipboardData, data))
+                return true;
+            if (clipboardData == null)
+                return false;
+
+            string[] formats = data.GetFormats(false);
+            if (formats.Length == 0)
+                return false;
+
+            foreach (string format in formats)
+            {
+                if (!clipboardData.GetDataPresent(format, false))
+                    return false;
+                object held = clipboardData.GetData(format, false);
+                object own = data.GetData(format, false);
+                var heldList = held as System.Collections.IEnumerable;
+                var ownList = own as System.Collections.IEnumerable;
+                bool same = heldList != null && ownList != null && !(held is string)
+                    ? heldList.Cast<object>().SequenceEqual(ownList.Cast<object>())
+                    : Equals(held, own);
+                if (!same)
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
