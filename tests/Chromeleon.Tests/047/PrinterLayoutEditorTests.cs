@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
+using Mivotor.Common.Controls;
+using Mivotor.Common.Controls.SpreadsheetControl;
+using Xunit;
+using DataReportDefinition = Mivotor.Chromeleon.Data.ReportDefinition;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
+{
+    /// <summary>
+    /// The printer layout editor (047) in the Studio (021) on a report template of a vault of the tests (under xvfb): the
+    /// frame manager opens the template, the Studio creates the category and the editor from its files, a report formula
+    /// is added in a cell and saved through the frame's transaction, and another client reads it back.
+    /// </summary>
+    public class PrinterLayoutEditorTests : IDisposable
+    {
+        private readonly DataVault m_Vault = new DataVault();
+
+        public PrinterLayoutEditorTests()
+        {
+            // the licence client the Studio finds after logon; it grants no feature (the editor without its pro features)
+            m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+        }
+
+        public void Dispose()
+        {
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Vault.Dispose();
+        }
+
+        /// <summary>The sequence "Run 1" with the injection "Sample" and an empty report template "Report", committed.</summary>
+        private Uri CreateReportTemplate()
+        {
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                new Injection("Sample", sequence);
+                var report = new DataReportDefinition("Report", new XmlDocument(), sequence);
+                scope.Complete();
+                return report.Url;
+            }
+        }
+
+        private static void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+                Application.DoEvents();
+        }
+
+        /// <summary>Answers the next dialog the program shows modally by clicking its button of that name.</summary>
+        private static void ClickWhenShown(string buttonName)
+        {
+            EventHandler click = null;
+            click = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                Control[] buttons = dialog == null ? new Control[0] : dialog.Controls.Find(buttonName, true);
+                if (buttons.Length == 0)
+                    return;
+                Application.Idle -= click;
+                ((Button)buttons[0]).PerformClick();
+            };
+            Application.Idle += click;
+        }
+
+        [Fact]
+        public void TheEditorOpensAReportTemplateOfTheVaultAndSavesACellFormula()
+        {
+            Uri reportUrl = CreateReportTemplate();
+            using (m_Vault.OpenCache())
+            {
+                var item = ItemCache.GetItem<Data.IReportDefinition>(reportUrl);
+                FrameInfo frame = FrameManager.OpenReportDefinition(item);
+                Pump();
+
+                var presentationObject = Assert.IsType<PrinterLayoutPresentationObject>(frame.Environment.ActiveObject);
+                PrinterLayoutEditor editor = presentationObject.PrinterLayoutEditor;
+                Assert.Same(item, editor.CurrentReportDefinition.DataItem);
+
+                ISheetDescription sheet = editor.CurrentReportDefinition.CurrentSheet;
+                sheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
+                sheet.AddReportFormulaObject("seq.name");
+                Assert.True(editor.CurrentReportDefinition.IsModified);
+
+                FrameTransactionContext context = item.GetTxContext();
+                Assert.Contains(item, context.AllModifiedDataItems);
+                ClickWhenShown("buttonAdvOk");
+                Assert.True(context.DoSaveDialog(false, false));
+                Assert.False(editor.CurrentReportDefinition.IsModified);
+            }
+
+            using (m_Vault.OpenCache())
+            using (new FormulaOneSideBySideActivationContextScope())
+            {
+                var item = ItemCache.GetItem<Data.IReportDefinition>(reportUrl);
+                var environment = new DataPresentationEnvironment(new DataPresentationControl());
+                new DataPresentationContextHelper(environment.Context).CurrentSequence = (ISequence)item.Parent;
+                using (var spreadsheet = new FormulaOneSpreadsheet())
+                using (IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
+                {
+                    report.Render(RenderOptions.RenderAllSheetObjects);
+                    Assert.Single(report.CurrentSheet.SheetObjectCollection);
+                    Assert.Equal("Run 1", report.CurrentSheet.Renderer.CellRenderer.GetText(0, 0));
+                }
+            }
+        }
+    }
+}
