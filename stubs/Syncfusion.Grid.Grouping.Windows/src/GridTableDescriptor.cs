@@ -45,12 +45,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridTableCellStyleInfo GroupCaptionCell { get; } = new GridTableCellStyleInfo();
 
+        public GridTableCellStyleInfo GroupIndentCell { get; } = new GridTableCellStyleInfo();
+
         public GridTableCellStyleInfo AnySummaryCell { get; } = new GridTableCellStyleInfo();
     }
 
     public class GridColumnDescriptor
     {
         private string m_HeaderText;
+
+        public bool AllowDropDownCell { get; set; } = true;
 
         public GridColumnDescriptor()
         {
@@ -455,6 +459,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         InvertSelectionColor,
         Focused,
         AlwaysBlueSelectionColor,
+        IgnoreCurrentCellStyle,
         OnlyCurrentField,
         FullRowSelect,
         FullRowSelectWithText,
@@ -515,6 +520,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         /// <summary>Whether the table's indent is drawn as one covered cell (kept as set).</summary>
         public bool ShowTableIndentAsCoveredRange { get; set; }
+
+        /// <summary>What column widths are measured from (kept as set; the stand-in sizes columns itself).</summary>
+        public GridColumnsMaxLengthStrategy ColumnsMaxLengthStrategy { get; set; }
+
+        public int ColumnsMaxLengthFirstNRecords { get; set; } = 100;
+    }
+
+    public enum GridColumnsMaxLengthStrategy
+    {
+        ColumnHeader,
+        FirstNRecords,
+        MaxLength,
     }
 
     /// <summary>Which rows a table (or a group) shows around its records.</summary>

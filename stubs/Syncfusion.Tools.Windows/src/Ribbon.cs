@@ -24,6 +24,7 @@ namespace System.Windows.Forms
         None,
         Etched,
         StaticEdge,
+        Solid,
     }
 }
 
@@ -87,6 +88,8 @@ namespace Syncfusion.Windows.Forms.Tools
     {
         private const int LauncherSize = 12;
 
+        /// <summary>How the launcher button is drawn (kept as set; the stand-in draws one kind).</summary>
+        public LauncherStyle LauncherStyle { get; set; }
         /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
         public bool GroupedButtons { get; set; }
 
@@ -1522,6 +1525,14 @@ namespace Syncfusion.Windows.Forms.Tools
             m_ToolTip.SetToolTip(m_CollapseButton, m_Collapsed ? ExpandButtonToolTip : MinimizeButtonToolTip);
         }
     }
+
+    /// <summary>The looks of a tool strip's launcher button.</summary>
+    public enum LauncherStyle
+    {
+        Office12,
+        Office2007,
+        Metro,
+    }
 }
 
 namespace Syncfusion.Windows.Forms.Tools.Events
@@ -1622,4 +1633,5 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
     public class BarItems : List<BarItem>
     {
     }
+
 }

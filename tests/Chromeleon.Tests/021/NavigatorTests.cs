@@ -22,6 +22,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         public NavigatorTests()
         {
             m_Cache = m_Vault.OpenCache();
+            // the licence client the shell registers (005, not in the build): it grants nothing; the report pane reads it
+            m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
         }
 
         public void Dispose()

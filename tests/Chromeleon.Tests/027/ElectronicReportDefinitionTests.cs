@@ -92,8 +92,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
                 Assert.Equal(2, definition.NumberOfPages);
                 Assert.Equal(templateCopiedId, definition.UsedReportTemplateCopiedId);
                 Assert.Equal("Template", definition.GetUsedReportTemplate());
-                Assert.Equal(new[] { "Standard", "Sample" }, definition.InjectionReports
-                    .Select(report => sequence.Injections.Cast<IInjection>().Single(injection => injection.RelativeId == report.RelativeInjectionId).Name));
+                // the vault gives the injection reports in no stated order
+                Assert.Equal(new[] { "Sample", "Standard" }, definition.InjectionReports
+                    .Select(report => sequence.Injections.Cast<IInjection>().Single(injection => injection.RelativeId == report.RelativeInjectionId).Name)
+                    .OrderBy(name => name, StringComparer.Ordinal));
 
                 IInjection sample = sequence.Injections.Cast<IInjection>().Single(injection => injection.Name == "Sample");
                 using (var spreadsheet = new FormulaOneSpreadsheet())

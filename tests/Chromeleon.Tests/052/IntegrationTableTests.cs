@@ -20,9 +20,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     {
         private readonly DataVault m_Vault = new DataVault();
 
+        public IntegrationTableTests()
+        {
+            // the licence client the shell registers (005, not in the build): it grants nothing; the report pane reads it
+            m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+        }
+
+        /// <summary>The client the Studio opens in; its frames close (rolling their transactions back) while it is open.</summary>
+        private ItemCache m_Cache;
+
         public void Dispose()
         {
             FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Cache?.Dispose();
             m_Vault.Dispose();
         }
 
@@ -78,7 +88,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         public void TheIntegrationTableListsThePeaksOfTheCurrentInjection()
         {
             Uri sequenceUrl = CreateSequence();
-            using (m_Vault.OpenCache())
+            m_Cache = m_Vault.OpenCache();
             {
                 FrameInfo frame = FrameManager.OpenSequenceFrame(ItemCache.GetItem<ISequence>(sequenceUrl), null, null, null);
                 frame.ActivateFrame();

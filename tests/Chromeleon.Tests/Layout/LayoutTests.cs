@@ -83,7 +83,8 @@ namespace Chromeleon.Tests.Layout
             "UserMainDataControl", "UserModePolicyControl", "UserObjectGridControl", "UserPasswordSettingsControl",
             "UserRolesControl", "UserTemplatesLocationPolicyControl", "VersionInfoControl", "ViewObjectControl",
             "WaterMarkPolicyControl",
-            "ReportViewControl", "RowPropertiesPropertyPage", "InsertReportDialog",
+            "ReportViewControl", "ColumnPropertiesPropertyPage", "RowPropertiesPropertyPage", "InsertReportDialog",
+            "InjectionPrintPreviewControl",
         };
 
         private static readonly eWorkingMode[] Modes =
@@ -516,11 +517,21 @@ namespace Chromeleon.Tests.Layout
                     Application.DoEvents();
                     Control reportView = studio.Environment.ActiveObject.Window;
                     Check(reportView, "ReportViewControl");
+                    // the column page of an integration table's properties, as the property window gets it from the table
+                    var table = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportTableFactory.CreateReportTable(
+                        "integration", studio.Environment, Guid.NewGuid());
+                    var content = table.CreateReportTablePropertyWindowContent();
+                    // as the report view links the content to its current table
+                    ((Mivotor.Common.LogicUtil.Commands.IObjectWithChangeCommandTarget)content).ChangeCommandTarget = (Mivotor.Common.LogicUtil.Commands.IChangeCommandTarget)table;
+                    for (int i = 0; i < content.NumberOfPages; i++)
+                        if (content.GetPageName(i) == "Report column")
+                            Open("ColumnPropertiesPropertyPage", Host(content.GetPage(i)));
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
             Open("RowPropertiesPropertyPage", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.PropertyPages.RowPropertiesPropertyPage()));
             Open("InsertReportDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Dialogs.InsertReportDialog());
+            Open("InjectionPrintPreviewControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previewing.InjectionPrintPreviewControl()));
 
             string[] unseen = Classes.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
@@ -623,6 +634,89 @@ namespace Chromeleon.Tests.Layout
             }
 
             string[] unseen = CommonControls014.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
+
+        /// <summary>052's table property pages, dialogs and ribbon groups that read their layout through ApplyResources; left out:
+        /// those that ask their table (the change command target the table hands them) as soon as they are shown or bound
+        /// (MsRawSpecFilterPropCtrl, MsRawSpectraReportTableRibbonTabs), MsRawSpecSpecSelPropCtrl (062's
+        /// SelectPeakByRetentionTimeControl in it has no layout yet), and the ribbon groups whose tool strips lay out their
+        /// items beyond their group on their own (UvRawRibbonTab, FilterFractionsRibbonToolStrip, MsStatusLogRibbonTab,
+        /// ObjectRibbonToolStrip).</summary>
+        private static readonly string[] ReportTables052 =
+        {
+            "ColumnFormulaRibbonToolStrip", "PropertiesControl", "PropertiesObject", "PropertiesOperation",
+            "PropertiesSort", "PropertiesTime", "PropertiesUser", "SortRibbonToolStrip", "CompTableRprtTableSortOptionsDialog",
+            "FractionReportTablePropertiesControl", "ExtendedChannelFilterPropertiesDialog",
+            "IntegrationReportTableChannelDialog", "IntegrationReportTableGroupingOptionsDialog", "IntegrationReportTablePeakFilterDialog",
+            "IntegrationReportTablePropertiesDialog", "PeakCriteriaRibbonToolStrip", "MsDetSettingsPropertiesControl", "MsDetSettingsRibbonTabs",
+            "MsRawSpecBslCorrPropCtrl", "MsRawSpecNoiseRedPropCtrl",
+            "MsStatusLogPropCtrl", "MsTunePropCtrl", "MsTuneRibbonTab",
+            "FrameTableFilterPropertiesView", "FrameTableFilterView", "FrameTablePropertiesView", "FrameTableSortOptionsView", "ReportTableView",
+            "ReportTablePropertiesControl", "ReportTableRibbonTabs", "ChartingRibbonToolStrip", "GroupStatisticsParameterEditorControl",
+            "CustomInjectionFilterControl", "InjectionFilterRibbonToolStrip", "InjectionTypeFilterControl", "SummaryReportTableGroupingOptionsDialog",
+            "SummaryReportTableInjectionFilterDialog", "CaseFilterRibbonToolStrip", "FilterByCasePropertiesDialog", "FilterResultsPropertiesDialog",
+            "FilterResultsRibbonToolStrip", "GroupingOptionsPropertiesDialog", "GroupingOptionsRibbonToolStrip", "IRCCaseFilterRibbonToolStrip",
+            "IRCFilterByCasePropertiesDialog", "IRCPropertiesDialog", "PropertiesDialog", "TubeReportTablePropertiesControl", "UvRawPropCtrl",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf052sTablesHasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            // the property pages (the table properties dialog creates each page from its type) and ribbon groups (the
+            // tables create them when they are shown) of the report tables, the administrator logged on to the user module in
+            // the process; then the frames table's view, as its presentation object makes it, in the Studio's environment
+            var report = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.ReportViewObject).Assembly;
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    foreach (Type type in report.GetTypes().Where(t => ReportTables052.Contains(t.Name) && t.GetConstructor(Type.EmptyTypes) != null && t.Namespace.Contains(".Tables.")))
+                        Open(type.FullName, Host((Control)Activator.CreateInstance(type)));
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                        scope.Complete();
+                        url = sequence.Url;
+                    }
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(
+                        Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url));
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    studio.ActivateFrame();
+                    Application.DoEvents();
+                    Open("ReportTableView", Host((Control)Activator.CreateInstance(report.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables.NonTargetedMS.ReportTableView"), studio.Environment)));
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+
+            string[] unseen = ReportTables052.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
+
+        /// <summary>
+        /// 032's forms and controls that read their layout through ApplyResources; the version 6 history control (and its
+        /// dialog) not yet: under mono its find box in the tool strip is laid out without width.
+        /// </summary>
+        private static readonly string[] ObjectAuditTrail032 =
+        {
+            "ObjectAuditTrailDialog", "ObjectAuditTrailControl", "CompareForm",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf032HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            foreach (Type type in typeof(Mivotor.ObjectAuditTrail.AuditTrailBindingList).Assembly.GetTypes().Where(t => ObjectAuditTrail032.Contains(t.Name)))
+            {
+                var created = Activator.CreateInstance(type);
+                Open(type.Name, created as Form ?? Host((Control)created));
+            }
+
+            string[] unseen = ObjectAuditTrail032.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }

@@ -39,6 +39,8 @@ namespace Mivotor.DiffModule.UI.Report
         Rtf,
         /// <summary>An XML document: the header fields and the records, each cell an element.</summary>
         Xml,
+        /// <summary>A PDF document (no PDF writer is in the build: GridReporter refuses it).</summary>
+        Pdf,
     }
 
     /// <summary>What a report of differences holds.</summary>

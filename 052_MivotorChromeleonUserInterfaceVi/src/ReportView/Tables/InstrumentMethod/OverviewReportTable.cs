@@ -122,9 +122,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         context.SetCellValue(ValueColumnIndex, method.Method.Comment);
         context.NextRow();
         var runTimeInfo = method.Method.GetRunTimeInfo();
-        // Minutes is only the minutes part of the TimeSpan. A 90-minute span shows 30.000, because
-        // the hours are dropped.
-        var runTime = runTimeInfo.TimeTableRange.GetSpan().Minutes;
+        var runTime = runTimeInfo.TimeTableRange.GetSpan().TotalMinutes;
         context.SetCellValue(PropertyColumnIndex, Resources.InstrumentMethodOverviewRunTime);
         context.SetCellValue(ValueColumnIndex, string.Format("{0:N3} [min]", runTime));
         context.NextRow();

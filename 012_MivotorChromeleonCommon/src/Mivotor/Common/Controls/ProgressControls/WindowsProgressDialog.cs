@@ -35,14 +35,14 @@ namespace Mivotor.Common.Controls.ProgressControls
             m_Line3 = new Label { Location = new Point(12, 60), Size = new Size(376, 20), AutoEllipsis = true };
             m_ProgressBar = new ProgressBar { Location = new Point(12, 86), Size = new Size(376, 20) };
             m_CancelButton = new Button { Location = new Point(313, 119), Size = new Size(75, 25), Text = "Cancel" };
-            m_CancelButton.Click += (sender, e) => Cancel();
+            m_CancelButton.Click += (sender, e) => m_HasUserCancelled = true;
             m_Form.FormClosing += (sender, e) =>
             {
                 if (e.CloseReason == CloseReason.UserClosing)
                 {
                     e.Cancel = true;
                     if (CanCancel)
-                        Cancel();
+                        m_HasUserCancelled = true;
                 }
             };
             m_Form.Controls.AddRange(new Control[] { m_Line1, m_Line2, m_Line3, m_ProgressBar, m_CancelButton });
@@ -73,14 +73,16 @@ namespace Mivotor.Common.Controls.ProgressControls
             set { SetText(m_Line3, value); }
         }
 
-        /// <summary>The words shown (in the third line) once the user has cancelled.</summary>
+        /// <summary>The words shown once the user has cancelled (in the second line).</summary>
         public string CancelMessage { get; set; }
 
+        /// <summary>The value the progress bar shows.</summary>
         public int ProgressValue
         {
             get { return m_ProgressBar.Value; }
         }
 
+        /// <summary>The end of the progress bar's scale.</summary>
         public int MaximumProgressValue
         {
             get { return m_ProgressBar.Maximum; }
@@ -99,6 +101,8 @@ namespace Mivotor.Common.Controls.ProgressControls
             get
             {
                 Application.DoEvents();
+                if (m_HasUserCancelled && !string.IsNullOrEmpty(CancelMessage))
+                    Line2 = CancelMessage;
                 return m_HasUserCancelled;
             }
         }
@@ -130,13 +134,6 @@ namespace Mivotor.Common.Controls.ProgressControls
             m_ProgressBar.Maximum = Math.Max(total, 1);
             m_ProgressBar.Value = Math.Max(0, Math.Min(completed, m_ProgressBar.Maximum));
             Application.DoEvents();
-        }
-
-        private void Cancel()
-        {
-            m_HasUserCancelled = true;
-            if (!string.IsNullOrEmpty(CancelMessage))
-                SetText(m_Line3, CancelMessage);
         }
 
         private static void SetText(Label label, string text)
