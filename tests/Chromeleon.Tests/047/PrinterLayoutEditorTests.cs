@@ -95,16 +95,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
                 ClickWhenShown("buttonAdvOk");
                 Assert.True(context.DoSaveDialog(false, false));
                 Assert.False(editor.CurrentReportDefinition.IsModified);
+                // closed while the cache is open (outside it the Studio refuses to close and its window stays)
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
             }
 
             using (m_Vault.OpenCache())
             using (new FormulaOneSideBySideActivationContextScope())
             {
                 var item = ItemCache.GetItem<Data.IReportDefinition>(reportUrl);
-                var environment = new DataPresentationEnvironment(new DataPresentationControl());
+                var environment = new DataPresentationEnvironment(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow.DataPresentationControl());
                 new DataPresentationContextHelper(environment.Context).CurrentSequence = (ISequence)item.Parent;
                 using (var spreadsheet = new FormulaOneSpreadsheet())
-                using (IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
+                using (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
                 {
                     report.Render(RenderOptions.RenderAllSheetObjects);
                     Assert.Single(report.CurrentSheet.SheetObjectCollection);
