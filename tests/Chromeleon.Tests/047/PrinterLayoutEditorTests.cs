@@ -35,17 +35,30 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
             m_Vault.Dispose();
         }
 
-        /// <summary>The sequence "Run 1" with the injection "Sample" and an empty report template "Report", committed.</summary>
+        /// <summary>The sequence "Run 1" with the injection "Sample" and a report template "Report" of one empty sheet, as the
+        /// report definition (037) writes it.</summary>
         private Uri CreateReportTemplate()
         {
             using (m_Vault.OpenCache())
-            using (var scope = new CacheTransactionScope())
+            using (new FormulaOneSideBySideActivationContextScope())
             {
-                var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
-                new Injection("Sample", sequence);
-                var report = new DataReportDefinition("Report", new XmlDocument(), sequence);
-                scope.Complete();
-                return report.Url;
+                DataReportDefinition item;
+                using (var scope = new CacheTransactionScope())
+                {
+                    var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                    new Injection("Sample", sequence);
+                    item = new DataReportDefinition("Report", new XmlDocument(), sequence);
+                    scope.Complete();
+                }
+                var environment = new DataPresentationEnvironment(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow.DataPresentationControl());
+                using (var spreadsheet = new FormulaOneSpreadsheet())
+                using (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
+                using (var scope = new CacheTransactionScope())
+                {
+                    Assert.True(report.SaveToCache());
+                    scope.Complete();
+                }
+                return item.Url;
             }
         }
 
@@ -53,6 +66,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
         {
             for (int i = 0; i < 20; i++)
                 Application.DoEvents();
+        }
+
+        /// <summary>The tool strip item of that name in the controls (their strips, the strips' panels and drop-downs).</summary>
+        private static ToolStripItem Item(System.Collections.Generic.IEnumerable<Control> controls, string name)
+        {
+            foreach (Control control in controls)
+            {
+                var items = new System.Collections.Generic.Queue<ToolStripItem>((control as ToolStrip)?.Items.Cast<ToolStripItem>() ?? new ToolStripItem[0]);
+                while (items.Count > 0)
+                {
+                    ToolStripItem item = items.Dequeue();
+                    if (item.Name == name)
+                        return item;
+                    if (item is ToolStripControlHost host && host.Control is ToolStrip strip)
+                        foreach (ToolStripItem inner in strip.Items)
+                            items.Enqueue(inner);
+                }
+                ToolStripItem found = Item(control.Controls.Cast<Control>(), name);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         /// <summary>Answers the next dialog the program shows modally by clicking its button of that name.</summary>
@@ -85,15 +120,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
                 PrinterLayoutEditor editor = presentationObject.PrinterLayoutEditor;
                 Assert.Same(item, editor.CurrentReportDefinition.DataItem);
 
-                ISheetDescription sheet = editor.CurrentReportDefinition.CurrentSheet;
-                sheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
-                sheet.AddReportFormulaObject("seq.name");
+                // the sequence's name, as the insertion tab's sequence formulas offer it, into the first cell
+                editor.CurrentReportDefinition.CurrentSheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
+                var sequenceFormulas = (ToolStripDropDownButton)Item(editor.RibbonTabItems.Select(tab => tab.Panel), "m_DropDownSequenceFormulas");
+                sequenceFormulas.DropDownItems.Cast<ToolStripItem>().Single(formula => formula.Tag is Mivotor.Common.ReportFormula.Categories.IReportVariableDescription variable && variable.Id == "name").PerformClick();
                 Assert.True(editor.CurrentReportDefinition.IsModified);
 
-                FrameTransactionContext context = item.GetTxContext();
-                Assert.Contains(item, context.AllModifiedDataItems);
+                // saved with the Studio's save button, the save dialog's OK
+                Assert.Contains(item, ((IDataItem)item.Parent).GetTxContext().AllModifiedDataItems);
                 ClickWhenShown("buttonAdvOk");
-                Assert.True(context.DoSaveDialog(false, false));
+                ((ToolStripButton)frame.Window.GetType().GetField("m_SaveButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame.Window)).PerformClick();
                 Assert.False(editor.CurrentReportDefinition.IsModified);
                 // closed while the cache is open (outside it the Studio refuses to close and its window stays)
                 FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
@@ -104,7 +140,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
             {
                 var item = ItemCache.GetItem<Data.IReportDefinition>(reportUrl);
                 var environment = new DataPresentationEnvironment(new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow.DataPresentationControl());
-                new DataPresentationContextHelper(environment.Context).CurrentSequence = (ISequence)item.Parent;
+                var sequence = (ISequence)item.Parent;
+                var contextHelper = new DataPresentationContextHelper(environment.Context) { CurrentSequence = sequence };
+                contextHelper.CurrentSampleList = sequence.Injections.Cast<IInjection>().ToList();
+                contextHelper.CurrentSample = contextHelper.CurrentSampleList.Single();
                 using (var spreadsheet = new FormulaOneSpreadsheet())
                 using (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
                 {
