@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
     /// <summary>
     /// The printer layout editor (047) in the Studio (021) on a report template of a vault of the tests (under xvfb): the
     /// frame manager opens the template, the Studio creates the category and the editor from its files, a report formula
-    /// is added in a cell and saved through the frame's transaction, and another client reads it back.
+    /// is inserted in a cell from the insertion tab and saved with the Studio's save button, and another client reads it back.
     /// </summary>
     public class PrinterLayoutEditorTests : IDisposable
     {
