@@ -723,5 +723,44 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+
+        /// <summary>047's forms and controls that read their layout through ApplyResources: the printer layout editor and its
+        /// navigation view in the Studio (its ribbon tabs' groups in the Studio's ribbon), the template properties dialog. Not
+        /// yet: the dialogs and controls of 047 that have no layout yet.</summary>
+        private static readonly string[] PrinterLayout047 =
+        {
+            "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf047HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            // the Studio as the frame manager opens a report template of a sequence
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    Mivotor.Chromeleon.Data.ReportDefinition report;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
+                        report = new Mivotor.Chromeleon.Data.ReportDefinition("Report", new System.Xml.XmlDocument(), sequence);
+                        scope.Complete();
+                    }
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenReportDefinition(report);
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    Application.DoEvents();
+                    Check(studio.Window, "DataPresentationRibbonForm (printer layout)");
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+            Open("ReportDefinitionEditPropertiesForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.ReportDefinitionEditPropertiesForm(null, "Report", "Summary of the run"));
+
+            string[] unseen = PrinterLayout047.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
