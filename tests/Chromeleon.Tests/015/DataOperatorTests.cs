@@ -68,15 +68,16 @@ namespace Mivotor.Chromeleon.ConsoleFramework.Tests
             Assert.Equal(2, ItemCache.GetItem<ISequence>(m_SequenceUrl).Injections.Count);
         }
 
-        /// <summary>Runs the action, closing each window it shows (a message box) and giving their types.</summary>
+        /// <summary>Runs the action, closing each window it opens (a message box) and giving their types.</summary>
         private static List<string> ClosingShownWindows(Action action)
         {
             var shown = new List<string>();
+            var open = Application.OpenForms.Cast<Form>().ToList();
             using (var timer = new Timer { Interval = 100 })
             {
                 timer.Tick += (sender, e) =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Except(open).ToList())
                     {
                         shown.Add(form.GetType().Name);
                         form.Close();
