@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Ribbon;
+using MainWindow = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Utilities;
 using Syncfusion.Windows.Forms.Tools;
@@ -123,7 +124,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             // presentation is active and its control holds a report definition.
             if (commandUI.CommandType == MainWindow.CommonUICommandType.Print ||
                 commandUI.CommandType == MainWindow.CommonUICommandType.PrintPreview ||
-                commandUI.CommandType == MainWindow.CommonUICommandType.ExportPDF)
+                commandUI.CommandType == MainWindow.CommonUICommandType.Export)
             {
                 ElectronicReportPresentationObject reportPresentationObject = Environment.ActiveObject as ElectronicReportPresentationObject;
 
@@ -170,7 +171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 
                 return true;
             }
-            else if (commandType == MainWindow.CommonUICommandType.ExportPDF)
+            else if (commandType == MainWindow.CommonUICommandType.Export)
             {
                 ElectronicReportPresentationObject reportPresentationObject = Environment.ActiveObject as ElectronicReportPresentationObject;
 

@@ -112,7 +112,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             }
 
             // refresh the view to see what we did
-            ListBox.Refresh();
+            if (Owner != null)
+                Owner.Refresh();
         }
 
 

@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             base.OnItemClicked(e);
 
             // Click on the Name of the Injection.
-            if (e.Action == RichListBoxItemEventArgs.ActionType.ItemClicked)
+            if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
                 m_Parent.OnInjectionItemSelected(e);
         }
         #endregion

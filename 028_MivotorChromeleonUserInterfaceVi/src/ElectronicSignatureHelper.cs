@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                     if (frameTx.AllModifiedDataItems.Contains(eReport))
                     {
                         DataItemOperationType opType = frameTx.GetOperationType(eReport);
-                        if (opType == DataItemOperationType.New || opType == DataItemOperationType.ShadowModified)
+                        if (opType == DataItemOperationType.Created || opType == DataItemOperationType.Modified)
                         {
                             m_ProgressNotifier.NotifyError(Resources.ERR_Submit_ElectronicReportWasDiscarded);
                         }

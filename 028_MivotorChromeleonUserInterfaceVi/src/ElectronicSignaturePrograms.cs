@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 				case SignatureStates.Approved:
 					return Policies.SignatureProgramApprove;
 
-				case SignatureStates.NoState:
+				case SignatureStates.None:
 					return Policies.SignatureProgramRemoveSignature;
 
 				default:
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 				case SignatureStates.Approved:
 					return Policies.SignatureProgramApproveParameter;
 
-				case SignatureStates.NoState:
+				case SignatureStates.None:
 					return Policies.SignatureProgramRemoveSignatureParameter;
 
 				default:
@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 			// a caller error and throws rather than silently doing nothing.
 			if (state != SignatureStates.Approved && 
 				state != SignatureStates.Reviewed && state != SignatureStates.Submitted && 
-				state != SignatureStates.NoState)
+				state != SignatureStates.None)
 			{
 				string message = "Signature program execution: Unsupported signature state.";
 				throw new ArgumentException(message);
@@ -165,20 +165,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 			catch (Win32Exception win32Exception)
 			{
 				// raised by the Process call if the file fails to run:
-				ChromeleonExceptionHandler.ReportError(win32Exception, ErrorReportMode.Silent,
+				ChromeleonExceptionHandler.ReportError(win32Exception, ErrorReportMode.SuppressAndContinue,
 					MakeProgramErrorMessage(program, win32Exception));
 			}
 
 			catch (FileNotFoundException fnfException)
 			{
 				// raised by the Process call if the file name is not determining a file:
-				ChromeleonExceptionHandler.ReportError(fnfException, ErrorReportMode.Silent,
+				ChromeleonExceptionHandler.ReportError(fnfException, ErrorReportMode.SuppressAndContinue,
 					MakeProgramErrorMessage(program, fnfException));
 			}
 			catch (Exception ex)
 			{
 			   // To avoid unexpected leftovers:
-					ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Interactive,
+					ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Default,
 						MakeProgramErrorMessage(program, ex));
 			}
 		}

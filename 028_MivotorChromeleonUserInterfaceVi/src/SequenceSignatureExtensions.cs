@@ -18,11 +18,8 @@ using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.LiveChromatogramVisualization;
-using Mivotor.CommonControls;
 using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportUI.ContainedObjects.Templates.Dialogs;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 {
@@ -129,7 +126,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Trace);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.SuppressAndContinue);
             }
 
             // After any exception that was handled this still holds the last assigned result. That
@@ -179,7 +176,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 
                 // Sequences held in a local chromatography directory are treated as legacy data
                 // and cannot be signed.
-                if (seq.DataSource != null && seq.DataSource.Type == DataSourceType.LocalChromatographyDirectory)
+                if (seq.DataSource != null && seq.DataSource.Type == DataSourceType.Chromeleon6Legacy)
                     return ChangeSignatureStateResult.Chromeleon6LegacySequence;
 
                 if (eReport != null && eReport.IsOutOfDate())
@@ -187,7 +184,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 
                 // A sequence without designated signature steps cannot be signed at all, so every
                 // forward transition is refused before the state table below is checked.
-                if (seq.DesignatedSignatureStates == SignatureStatus.Unsigned || seq.DesignatedSignatureStates == SignatureStatus.NoDesignationAvailable)
+                if (seq.DesignatedSignatureStates == SignatureStatus.Unsigned || seq.DesignatedSignatureStates == SignatureStatus.Undefined)
                     return ChangeSignatureStateResult.SequenceHasNoSignatureStepsDefined;
 
                 if (!LogonData.IsUserModeEnabled)
@@ -208,11 +205,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             }
                    
             // check for identical state to new state
-            if (newState == Mivotor.Chromeleon.Data.SignatureStates.None && (seq.ElectronicSignature.Status != SignatureStatus.Unsigned && seq.ElectronicSignature.Status != SignatureStatus.NoDesignationAvailable)||
+            if (newState == Mivotor.Chromeleon.Data.SignatureStates.None && (seq.ElectronicSignature.Status != SignatureStatus.Unsigned && seq.ElectronicSignature.Status != SignatureStatus.Undefined)||
                 (newState == Mivotor.Chromeleon.Data.SignatureStates.Submitted && (seq.ElectronicSignature.Status == SignatureStatus.Unsigned)) ||
-                (newState == Mivotor.Chromeleon.Data.SignatureStates.Reviewed && (seq.ElectronicSignature.Status == SignatureStatus.Submitted) && ((seq.DesignatedSignatureStates == SignatureStatus.Reviewed) || (seq.DesignatedSignatureStates == SignatureStatus.AllSteps))) ||
+                (newState == Mivotor.Chromeleon.Data.SignatureStates.Reviewed && (seq.ElectronicSignature.Status == SignatureStatus.Submitted) && ((seq.DesignatedSignatureStates == SignatureStatus.Reviewed) || (seq.DesignatedSignatureStates == SignatureStatus.SubmittedReviewedApproved))) ||
                 (newState == Mivotor.Chromeleon.Data.SignatureStates.Approved && ((seq.ElectronicSignature.Status == SignatureStatus.Submitted && seq.DesignatedSignatureStates == SignatureStatus.Approved) || 
-                                                                                (seq.ElectronicSignature.Status == SignatureStatus.Reviewed && seq.DesignatedSignatureStates == SignatureStatus.AllSteps))))
+                                                                                (seq.ElectronicSignature.Status == SignatureStatus.Reviewed && seq.DesignatedSignatureStates == SignatureStatus.SubmittedReviewedApproved))))
                 
             {
                 return ChangeSignatureStateResult.Success;
@@ -324,7 +321,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 // added or deleted fails the whole check.
                 if (item is Mivotor.Chromeleon.Data.ISequence)
                 {
-                    if (opTyp == DataItemOperationType.Modify)
+                    if (opTyp == DataItemOperationType.Modified)
                         continue;
                     else
                         return false;
@@ -427,7 +424,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 returnValue.AddRange(new List<string>() { "UndoApprovedResults" });
             }
             // Undo Approve, approved state (partially reviewed attribute)
-            else if (currentState == SignatureStatus.PartiallyReviewedApproved&& newState == DesiredSignatureState.Unsigned)
+            else if (currentState == SignatureStatus.SubmittedApproved&& newState == DesiredSignatureState.Unsigned)
             {
                 returnValue.AddRange(new List<string>() { "UndoApprovedResults" });
             }
@@ -459,7 +456,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                     {
                         AccessCheck.CheckPrivilege(sequence, "UndoApprovedResults");
                     }
-                    else if (sequence.ElectronicSignature.Status == SignatureStatus.PartiallyReviewedApproved)
+                    else if (sequence.ElectronicSignature.Status == SignatureStatus.SubmittedApproved)
                     {
                         AccessCheck.CheckPrivilege(sequence, "UndoApprovedResults");
                     }
@@ -505,12 +502,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                             // A sequence missing from the queue, or in the
                             // NotAvailableInterStanding run state, is taken as already uploaded or
                             // uploading. Signing it would clash with the upload.
-                            if (queueItem == null || queueItem.RunState == Mivotor.Chromeleon.Instruments.Server.SequenceQueueItemState.NotAvailableInterStanding)
+                            if (queueItem == null || queueItem.RunState == Mivotor.InstrumentServerInterfaces.SequenceQueueItemState.Uploading)
                                 return ChangeSignatureStateResult.SequenceUploadedOrUploading;
                         }
                         // This check runs even when the queue items are not ready, so an
                         // instrument that is not fully connected blocks signing.
-                        if (instrument.Connection != Progress.Completed)
+                        if (instrument.Connection != Progress.Ready)
                             return ChangeSignatureStateResult.CouldNotConnectInstrument;
                     }
                 }

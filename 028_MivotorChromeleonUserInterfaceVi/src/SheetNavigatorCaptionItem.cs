@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
         /// Reacts only to the "SheetChanged" and "PrintPreviewerInitialized" statuses; any other
         /// status id is ignored.
         /// </summary>
-        private void OnPreviewer_StatusChanged(object sender, Common.LogicUtil.Commands.StatusChangedEventArgs e)
+        private void OnPreviewer_StatusChanged(object sender, Mivotor.Common.LogicUtil.Commands.StatusChangedEventArgs e)
         {
             if (e.StatusId == "SheetChanged" ||
                 e.StatusId == "PrintPreviewerInitialized")

@@ -1,7 +1,6 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
-using Mivotor.Common.Logging.LogControl;
 using System.Globalization;
 using Mivotor.Common.Controls.ProgressControls;
 

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
-using Mivotor.Common.Logging.LogControl;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportInfo;
 using Mivotor.Common.Controls.ProgressControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ProgressNotifiers;

@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.SystemConfiguration;
-using Mivotor.Chromeleon.Data.SystemConfiguration.Implementation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Utilities;
 using Mivotor.Common.Controls;

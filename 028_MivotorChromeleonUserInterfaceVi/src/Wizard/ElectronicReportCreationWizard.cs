@@ -194,7 +194,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 						  WizardContext.Channel,
 						  ItemCache.GetItem(WizardContext.Location) as IParentItem,
 						  WizardContext.PrintSettings,
-						  BatchMode.ReportOnly);
+						  BatchMode.Execution);
 				}
 
 				if (batchEngine != null && batchEngine.Log.HasError)

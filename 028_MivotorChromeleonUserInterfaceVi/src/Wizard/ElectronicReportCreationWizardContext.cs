@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 		private IParentItem m_Parent;
 		private readonly WizardEnvironment m_WizardEnvironment;
 		private Uri m_Location;
-		private IReportDefinition m_SelectedReportDefinition;
+		private Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition m_SelectedReportDefinition;
 		private IPrintSettings m_PrintSettings;
 		private readonly bool m_UpdateElectronicReport;
 		private readonly IDataPresentationContext m_DataContext;
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
 		/// <summary>
 		/// Gets and sets the selected report definition.
 		/// </summary>
-		public IReportDefinition SelectedReportDefinition
+		public Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition SelectedReportDefinition
 		{
 			get
 			{

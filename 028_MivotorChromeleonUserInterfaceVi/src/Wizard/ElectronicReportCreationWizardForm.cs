@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             this.InitializeComponent();
 
             // The wizard runs in the network client environment under the given parent.
-            this.m_Wizard = new ElectronicReportCreationWizard(WizardEnvironment.NetClient, false, null, parent);
+            this.m_Wizard = new ElectronicReportCreationWizard(WizardEnvironment.Console, false, null, parent);
 
             ElectronicReportCreationWizardContext context = this.m_Wizard.WizardContext;
             // A null URI, as passed by the single-argument constructor, leaves the report without

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.CommonControls.WizardControl;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Enum.BatchReportSettings;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.LicenseEnum;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Properties;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Utility;
 using Mivotor.Common.Controls;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Wizard
@@ -228,7 +226,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 setupControl.Enabled = AccessCheck.HasPrivilege(
                     m_WizardContext.SelectedReportDefinition.DataItem, "ModifyDefaultPrintSettings" ); 
 
-                m_ValidationResult = ValidationResult.Success;
+                m_ValidationResult = ValidationResult.Ok;
                 NotifyPageValidated();
             }
             // Print settings are null means Report Definition Selection not valid.
@@ -237,7 +235,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 // Clearing PrintSettings keeps the settings from an earlier valid template from
                 // surviving a failed selection.
                 m_WizardContext.PrintSettings = null;
-                m_ValidationResult = ValidationResult.CancelWizard;
+                m_ValidationResult = ValidationResult.Failed;
                 NotifyPageValidated();
             }
 
