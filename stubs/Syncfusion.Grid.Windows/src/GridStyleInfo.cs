@@ -454,9 +454,19 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellAppearance", value); }
         }
 
+        /// <summary>The space inside the cell's border (made when first asked for, as the text margins).</summary>
         public GridMarginsInfo BorderMargins
         {
-            get { return Get<GridMarginsInfo>("BorderMargins", null); }
+            get
+            {
+                var margins = Get<GridMarginsInfo>("BorderMargins", null);
+                if (margins == null)
+                {
+                    margins = new GridMarginsInfo();
+                    m_Values["BorderMargins"] = margins;
+                }
+                return margins;
+            }
             set { Set("BorderMargins", value); }
         }
 

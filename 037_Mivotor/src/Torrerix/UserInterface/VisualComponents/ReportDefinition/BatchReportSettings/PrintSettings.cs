@@ -7,6 +7,7 @@ using System.Drawing.Printing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Properties;
 using Mivotor.Common.Controls;
+using Mivotor.Common.Controls.SpreadsheetControl;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Serialization.Cm6Legacy;
 using Diagnostics = System.Diagnostics;
@@ -27,6 +28,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 		private bool m_ArePrinterSettingsModified;
 		private readonly bool m_IsClone;
 		private PrinterSettings m_PrinterSettingsOfClone;
+		// A clone's printer that a driver installed in the process (Mono's PrinterSettings refuses a name its printing
+		// system does not know); null for other printers.
+		private string m_DriverPrinterOfClone;
 		private bool m_CreateElectronicReport;
 		private readonly EnumSerializationAdapter<ExecutionMode> m_PrintMode = new EnumSerializationAdapter<ExecutionMode>(ExecutionMode.CurrentSequence);
 		private OverwritePageSettings m_OverWritePageSettings;
@@ -98,6 +102,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 			{
 				if (m_IsClone)
 				{
+					if (m_DriverPrinterOfClone != null)
+						return m_DriverPrinterOfClone;
 					if (m_PrinterSettingsOfClone == null)
 						return null;
 					return m_PrinterSettingsOfClone.PrinterName;
@@ -108,7 +114,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 			{
 				if (m_IsClone)
 				{
-					m_PrinterSettingsOfClone.PrinterName = value;
+					m_DriverPrinterOfClone = PrintEngineUtilities.GetDriverPrintController(value) != null ? value : null;
+					if (m_DriverPrinterOfClone == null)
+						m_PrinterSettingsOfClone.PrinterName = value;
 				}
 				else
 				{
