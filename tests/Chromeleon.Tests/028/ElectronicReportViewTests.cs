@@ -142,6 +142,38 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             }
         }
 
+        /// <summary>Answers the next dialog the program shows modally by clicking its button of that name.</summary>
+        private static void ClickWhenShown(string buttonName)
+        {
+            EventHandler click = null;
+            click = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                Control[] buttons = dialog == null ? new Control[0] : dialog.Controls.Find(buttonName, true);
+                if (buttons.Length == 0)
+                    return;
+                Application.Idle -= click;
+                ((Button)buttons[0]).PerformClick();
+            };
+            Application.Idle += click;
+        }
+
+        /// <summary>
+        /// The sequence open in the Studio, the electronic report made there by the wizard (into the Studio's transaction
+        /// of the sequence) and saved with the Studio's save button.
+        /// </summary>
+        private static IElectronicReport CreateInStudio(ISequence sequence)
+        {
+            FrameInfo frame = FrameManager.OpenFrame(sequence);
+            Pump();
+            IElectronicReport report = RunWizard(sequence);
+            ClickWhenShown("buttonAdvOk");
+            ((ToolStripButton)frame.Window.GetType().GetField("m_SaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frame.Window)).PerformClick();
+            Pump();
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            return report;
+        }
+
         [Fact]
         public void TheWizardCreatesAnElectronicReportOfTheSequencesInjections()
         {
@@ -149,7 +181,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             using (m_Vault.OpenCache())
             using (new FormulaOneSideBySideActivationContextScope())
             {
-                IElectronicReport created = RunWizard(ItemCache.GetItem<ISequence>(sequenceUrl));
+                IElectronicReport created = CreateInStudio(ItemCache.GetItem<ISequence>(sequenceUrl));
                 Assert.NotNull(created);
             }
 
@@ -180,7 +212,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
             using (new FormulaOneSideBySideActivationContextScope())
             {
                 var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
-                IElectronicReport report = RunWizard(sequence);
+                IElectronicReport report = CreateInStudio(sequence);
 
                 // the Studio opens the report in the electronic report category and its presentation object
                 FrameInfo frame = FrameManager.OpenElectronicReport(report);
