@@ -299,8 +299,11 @@ namespace Mivotor.Chromeleon.Data
                     return false;
 
                 // compare the the ITransactionLogEntrys of the ElectronicReport and the peak
-                // receiver to find out if the ElectronicReport is newer.
-                if ( LastReportUpdateLogEntry.Id == Parent.LastUpdateLogEntry.Id )
+                // receiver to find out if the ElectronicReport is newer. A report that holds no
+                // entry of its own (none of its injection reports changed since it was stored)
+                // stands with its own last update.
+                ITransactionLogEntry reportEntry = LastReportUpdateLogEntry ?? LastUpdateLogEntry;
+                if ( reportEntry.Id == Parent.LastUpdateLogEntry.Id )
                 {
                     return true;
                 }

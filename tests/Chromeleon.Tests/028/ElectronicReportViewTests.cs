@@ -237,6 +237,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 // and the sequence, as the sequence editor (038) asks it
                 Assert.Equal(ChangeSignatureStateResult.NoComplianceToolsLicense, sequence.ChangeSignatureState(report, SignatureStates.Submitted, null));
                 Assert.Equal(SignatureStatus.Unsigned, sequence.ElectronicSignature.Status);
+                // closed while the cache is open (outside it the Studio refuses to close)
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
             }
         }
     }
