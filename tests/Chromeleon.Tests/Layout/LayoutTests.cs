@@ -723,5 +723,68 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+
+        /// <summary>
+        /// 028's forms and controls (with 047's controls its wizard page and logs show, and the layouts of the 047 report
+        /// log dialog it derives from).
+        /// </summary>
+        private static readonly string[] ElectronicReportView028 =
+        {
+            "ElectronicReportCreationWizardForm", "ElectronicReportCreationWizardPage", "SetupControl", "ReportDefinitionSelectionControl",
+            "GeneralPropertiesControl", "FrozenSetupControl", "SignatureStatePropertiesControl", "ElectronicSignatureLogDialog",
+            "ElectronicReportCreationLogDialog", "ReportLogDialog", "ElectronicReportNavigationView", "ElectronicReportViewControl",
+            "ElectronicReportRibbonTab",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf028HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            // the wizard on a sequence of the vault with a report template, as the shell opens it; the property pages and the
+            // logs as their callers make them; the view (its preview), navigation and ribbon tab as the presentation object
+            // makes them, in the environment of the Studio opened on the sequence
+            Assembly view = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.ElectronicReportPresentationObject).Assembly;
+            const string ns = "Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.";
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                using (new Mivotor.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
+                {
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var created = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Sample", created);
+                        new Mivotor.Chromeleon.Data.ReportDefinition("Report", new System.Xml.XmlDocument(), created);
+                        scope.Complete();
+                        url = created.Url;
+                    }
+                    var sequence = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url);
+                    Open("ElectronicReportCreationWizardForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Wizard.ElectronicReportCreationWizardForm(sequence, null));
+                    foreach (string name in new[] { "GeneralPropertiesControl", "FrozenSetupControl", "SignatureStatePropertiesControl" })
+                        Open(name, Host((Control)Activator.CreateInstance(view.GetType(ns + name), true)));
+                    Open("ElectronicSignatureLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.LogControl.ElectronicSignatureLogDialog(
+                        "Log", new Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.ElectronicSignatureLog()));
+                    Open("ElectronicReportCreationLogDialog", (Form)Activator.CreateInstance(view.GetType(ns + "LogControl.ElectronicReportCreationLogDialog"), any, null,
+                        new object[] { new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.PrintLog() }, null));
+
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenFrame(sequence);
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    studio.ActivateFrame();
+                    Application.DoEvents();
+                    var control = (Control)Activator.CreateInstance(view.GetType(ns + "ElectronicReportControl"), any, null, new object[] { studio.Environment }, null);
+                    var ribbon = (Control)control.GetType().GetField("m_RibbonTab", any).GetValue(control);
+                    Open("ElectronicReportRibbonTab", Host(ribbon));
+                    Open("ElectronicReportViewControl", Host(control));
+                    Open("ElectronicReportNavigationView", Host((Control)Activator.CreateInstance(view.GetType(ns + "ElectronicReportNavigationView"), any, null, new object[] { studio.Environment }, null)));
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+
+            string[] unseen = ElectronicReportView028.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
