@@ -1,7 +1,9 @@
 // Stand-in for the Syncfusion tree view (Syncfusion.Tools.Windows: TreeViewAdv, TreeNodeAdv and their
 // collections): a Windows Forms TreeView whose nodes live in ArrayList-based collections, with a
-// selection of several nodes, a root node above the top-level nodes, node images by index and an
-// event before a node's text is drawn. The look settings of the original are kept but draw nothing.
+// selection of several nodes, a root node above the top-level nodes, node images by index, events
+// before and after a node is drawn (a text color set before is used), node paths, the Syncfusion-style
+// select, expand and collapse events and the editing of a node's text (through the tree's label edit).
+// The look settings of the original are kept but draw nothing.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -50,6 +52,15 @@ namespace Syncfusion.Windows.Forms.Tools
         public TreeNodeAdv Node { get; private set; }
 
         public Graphics Graphics { get; private set; }
+
+        /// <summary>The color the node's text is drawn in (set by a BeforeNodePaint handler; empty: the node's own).</summary>
+        public Color ForeColor { get; set; }
+
+        /// <summary>The bounds of the node's text.</summary>
+        public Rectangle Bounds
+        {
+            get { return Node.Bounds; }
+        }
     }
 
     public delegate void TreeNodeAdvPaintEventHandler(object sender, TreeNodeAdvPaintEventArgs e);
@@ -63,6 +74,15 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             Owner = owner as TreeNodeAdv;
             m_Shown = shown;
+        }
+
+        /// <summary>A list of nodes that stay where they are in their tree (as the tree's ExpandedNodes).</summary>
+        internal TreeNodeAdvCollection(System.Collections.Generic.IEnumerable<TreeNodeAdv> nodes)
+        {
+            foreach (TreeNodeAdv node in nodes)
+            {
+                base.Add(node);
+            }
         }
 
         internal TreeNodeAdv Owner { get; private set; }
@@ -121,6 +141,19 @@ namespace Syncfusion.Windows.Forms.Tools
             if (order == SortOrder.Descending)
             {
                 Array.Reverse(nodes);
+            }
+            Clear();
+            AddRange(nodes);
+        }
+
+        /// <summary>Orders the nodes by the comparer (as they are shown too).</summary>
+        public override void Sort(IComparer comparer)
+        {
+            TreeNodeAdv[] nodes = this.Cast<TreeNodeAdv>().ToArray();
+            Array.Sort(nodes, comparer);
+            if (nodes.SequenceEqual(this.Cast<TreeNodeAdv>()))
+            {
+                return;
             }
             Clear();
             AddRange(nodes);
@@ -217,6 +250,72 @@ namespace Syncfusion.Windows.Forms.Tools
             set { m_OpenImgIndex = value; SelectedImageIndex = value; }
         }
 
+        /// <summary>The bounds of the node's image and text.</summary>
+        public Rectangle TextAndImageBounds
+        {
+            get
+            {
+                var tree = TreeView;
+                int image = ImageIndex >= 0 && tree != null && tree.ImageList != null ? tree.ImageList.ImageSize.Width + 3 : 0;
+                return new Rectangle(Bounds.X - image, Bounds.Y, Bounds.Width + image, Bounds.Height);
+            }
+        }
+
+        /// <summary>The depth of the node: the tree's root is 0, its top-level nodes 1.</summary>
+        public new int Level
+        {
+            get { return Parent == null ? 0 : Parent.Level + 1; }
+        }
+
+        public new TreeNodeAdv PrevVisibleNode
+        {
+            get { return base.PrevVisibleNode as TreeNodeAdv; }
+        }
+
+        public bool HasChildren
+        {
+            get { return m_Nodes.Count > 0; }
+        }
+
+        public Color TextColor
+        {
+            get { return ForeColor; }
+            set { ForeColor = value; }
+        }
+
+        /// <summary>Whether the node lies below this one.</summary>
+        public bool IsParent(TreeNodeAdv node)
+        {
+            for (var parent = node == null ? null : node.Parent; parent != null; parent = parent.Parent)
+            {
+                if (parent == this)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Whether the node lies below this one.</summary>
+        public bool HasNode(TreeNodeAdv node)
+        {
+            return IsParent(node);
+        }
+
+        /// <summary>Collapses the node and all below it (the root: all the tree's nodes).</summary>
+        public void CollapseAll()
+        {
+            if (m_RootOf != null)
+            {
+                foreach (TreeNodeAdv node in m_Nodes)
+                {
+                    node.CollapseAll();
+                }
+                return;
+            }
+            Collapse(false);
+        }
+
         public int NoChildrenImgIndex { get; set; } = -1;
 
         public int CollapseImageIndex { get; set; } = -1;
@@ -306,8 +405,11 @@ namespace Syncfusion.Windows.Forms.Tools
         private bool m_UpdatingSelection;
         private bool m_OwnerDrawNodes;
 
+        private TreeNodeAdv m_EditingNode;
+
         public TreeViewAdv()
         {
+            VScrollBar = new Syncfusion.Windows.Forms.ScrollBarWrapper(ScrollVertically);
             Root = new TreeNodeAdv(this, base.Nodes);
             m_Nodes = Root.Nodes;
             m_SelectedNodes = new SelectedNodesCollection(this);
@@ -329,7 +431,272 @@ namespace Syncfusion.Windows.Forms.Tools
             AfterCheck?.Invoke(this, new TreeNodeAdvEventArgs(e.Node as TreeNodeAdv));
         }
 
+        /// <summary>Raised after a node was painted.</summary>
+        public event TreeNodeAdvPaintEventHandler AfterNodePaint;
+
+        /// <summary>Raised before the user selects a node (by mouse or keyboard); it may refuse.</summary>
+        public new event TreeNodeAdvBeforeSelectEventHandler BeforeSelect;
+
+        public new event TreeViewAdvCancelableNodeEventHandler BeforeExpand;
+
+        public new event TreeViewAdvNodeEventHandler AfterExpand;
+
+        public new event TreeViewAdvNodeEventHandler AfterCollapse;
+
+        /// <summary>Raised before a node's text is edited; it may refuse.</summary>
+        public event TreeViewAdvBeforeEditEventHandler BeforeEdit;
+
+        /// <summary>Raised when an edited text is to be taken; it may refuse it (and end or go on editing).</summary>
+        public event TreeNodeAdvCancelableEditEventHandler NodeEditorValidating;
+
+        /// <summary>Raised when an edited text was taken.</summary>
+        public event TreeNodeAdvEditEventHandler NodeEditorValidated;
+
+        /// <summary>Raised when an edit ended without a text to take.</summary>
+        public event TreeNodeAdvEditEventHandler EditCancelled;
+
         public TreeNodeAdv Root { get; private set; }
+
+        public Syncfusion.Windows.Forms.AccelerateScrollingBehavior AccelerateScrolling { get; set; }
+
+        public bool DragOnText { get; set; }
+
+        public bool OwnerDrawNodesBackground { get; set; }
+
+        public bool SortWithChildNodes { get; set; }
+
+        public Syncfusion.Drawing.BrushInfo SelectedNodeBackground { get; set; } = new Syncfusion.Drawing.BrushInfo(SystemColors.Highlight);
+
+        public Color SelectedNodeForeColor { get; set; } = SystemColors.HighlightText;
+
+        public Syncfusion.Drawing.BrushInfo InactiveSelectedNodeBackground { get; set; } = new Syncfusion.Drawing.BrushInfo(SystemColors.Control);
+
+        public Color InactiveSelectedNodeForeColor { get; set; } = SystemColors.ControlText;
+
+        public Syncfusion.Windows.Forms.ScrollBarWrapper VScrollBar { get; private set; }
+
+        /// <summary>The node the right mouse button went down on last.</summary>
+        public TreeNodeAdv RMouseDownNode { get; private set; }
+
+        /// <summary>Whether a node's text is being edited.</summary>
+        public bool IsEditing
+        {
+            get { return m_EditingNode != null; }
+        }
+
+        /// <summary>The expanded nodes, top down.</summary>
+        public TreeNodeAdvCollection ExpandedNodes
+        {
+            get { return new TreeNodeAdvCollection(Expanded(Root.Nodes)); }
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNodeAdv> Expanded(TreeNodeAdvCollection nodes)
+        {
+            foreach (TreeNodeAdv node in nodes)
+            {
+                if (node.IsExpanded)
+                {
+                    yield return node;
+                    foreach (TreeNodeAdv child in Expanded(node.Nodes))
+                    {
+                        yield return child;
+                    }
+                }
+            }
+        }
+
+        public TreeNodeAdv GetNodeAtPoint(Point point)
+        {
+            return GetNodeAt(point) as TreeNodeAdv;
+        }
+
+        /// <summary>The node reached from the top-level nodes through the texts of the path (split at PathSeparator).</summary>
+        public TreeNodeAdv GetNodeFromPath(string path)
+        {
+            TreeNodeAdv node = Root;
+            foreach (string text in path.Split(new[] { PathSeparator }, StringSplitOptions.None))
+            {
+                node = node.Nodes.Cast<TreeNodeAdv>().FirstOrDefault(n => string.Equals(n.Text, text, StringComparison.OrdinalIgnoreCase));
+                if (node == null)
+                {
+                    return null;
+                }
+            }
+            return node == Root ? null : node;
+        }
+
+        public Rectangle NodeToRectangle(TreeNodeAdv node)
+        {
+            return node.Bounds;
+        }
+
+        public void EnsureVisible(TreeNodeAdv node)
+        {
+            if (node != null)
+            {
+                node.EnsureVisible();
+            }
+        }
+
+        public void EnsureVisibleV(TreeNodeAdv node, bool scrollHorizontally)
+        {
+            EnsureVisible(node);
+        }
+
+        public void BeginUpdate(Syncfusion.Windows.Forms.BeginUpdateOptions options)
+        {
+            BeginUpdate();
+        }
+
+        public void EndUpdate(bool redraw)
+        {
+            EndUpdate();
+        }
+
+        /// <summary>Starts editing the node's text.</summary>
+        public void BeginEdit(TreeNodeAdv node)
+        {
+            if (!LabelEdit)
+            {
+                return;
+            }
+            node.EnsureVisible();
+            node.BeginEdit();
+        }
+
+        /// <summary>Ends the edit of a node's text, taking the text entered.</summary>
+        public void EndEdit()
+        {
+            if (m_EditingNode != null)
+            {
+                m_EditingNode.EndEdit(false);
+            }
+        }
+
+        private void ScrollVertically(ScrollEventType type)
+        {
+            if (Root.Nodes.Count == 0)
+            {
+                return;
+            }
+            if (type == ScrollEventType.First)
+            {
+                TopNode = Root.Nodes[0];
+            }
+            else if (type == ScrollEventType.Last)
+            {
+                TreeNode last = Root.Nodes[Root.Nodes.Count - 1];
+                while (last.IsExpanded && last.Nodes.Count > 0)
+                {
+                    last = last.Nodes[last.Nodes.Count - 1];
+                }
+                last.EnsureVisible();
+            }
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+            {
+                RMouseDownNode = GetNodeAtPoint(e.Location);
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
+        {
+            base.OnBeforeSelect(e);
+            var node = e.Node as TreeNodeAdv;
+            var handler = BeforeSelect;
+            if (m_UpdatingSelection || handler == null || node == null || e.Action == TreeViewAction.Unknown)
+            {
+                return;
+            }
+            var action = e.Action == TreeViewAction.ByMouse ? TreeViewAdvAction.ByMouse
+                : e.Action == TreeViewAction.ByKeyboard ? TreeViewAdvAction.ByKeyboard : TreeViewAdvAction.Unknown;
+            var args = new TreeViewAdvCancelableSelectionEventArgs(new[] { node }, action);
+            handler(this, args);
+            e.Cancel |= args.Cancel;
+        }
+
+        protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
+        {
+            base.OnBeforeExpand(e);
+            var node = e.Node as TreeNodeAdv;
+            if (BeforeExpand != null && node != null)
+            {
+                var args = new TreeViewAdvCancelableNodeEventArgs(node);
+                BeforeExpand(this, args);
+                e.Cancel |= args.Cancel;
+            }
+        }
+
+        protected override void OnAfterExpand(TreeViewEventArgs e)
+        {
+            base.OnAfterExpand(e);
+            if (AfterExpand != null && e.Node is TreeNodeAdv node)
+            {
+                AfterExpand(this, new TreeViewAdvNodeEventArgs(node));
+            }
+        }
+
+        protected override void OnAfterCollapse(TreeViewEventArgs e)
+        {
+            base.OnAfterCollapse(e);
+            if (AfterCollapse != null && e.Node is TreeNodeAdv node)
+            {
+                AfterCollapse(this, new TreeViewAdvNodeEventArgs(node));
+            }
+        }
+
+        protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
+        {
+            base.OnBeforeLabelEdit(e);
+            var node = e.Node as TreeNodeAdv;
+            if (BeforeEdit != null && node != null)
+            {
+                var args = new TreeNodeAdvBeforeEditEventArgs(node);
+                BeforeEdit(this, args);
+                e.CancelEdit |= args.Cancel;
+            }
+            if (!e.CancelEdit)
+            {
+                m_EditingNode = node;
+            }
+        }
+
+        /// <summary>
+        /// An edit that ends with a text asks NodeEditorValidating; a text it refuses is not taken (editing goes on
+        /// where it asks so), one it takes is told by NodeEditorValidated. An edit ending without a text is told by
+        /// EditCancelled.
+        /// </summary>
+        protected override void OnAfterLabelEdit(NodeLabelEditEventArgs e)
+        {
+            base.OnAfterLabelEdit(e);
+            var node = e.Node as TreeNodeAdv;
+            m_EditingNode = null;
+            if (node == null || e.CancelEdit)
+            {
+                return;
+            }
+            if (e.Label == null)
+            {
+                EditCancelled?.Invoke(this, new TreeNodeAdvEditEventArgs(node, node.Text));
+                return;
+            }
+            var validating = new TreeNodeAdvCancelableEditEventArgs(node, e.Label);
+            NodeEditorValidating?.Invoke(this, validating);
+            if (validating.Cancel)
+            {
+                e.CancelEdit = true;
+                if (validating.ContinueEditing && !IsDisposed)
+                {
+                    BeginInvoke(new Action(() => BeginEdit(node)));
+                }
+                return;
+            }
+            NodeEditorValidated?.Invoke(this, new TreeNodeAdvEditEventArgs(node, e.Label));
+        }
 
         public new TreeNodeAdvCollection Nodes
         {
@@ -465,12 +832,24 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             var node = e.Node as TreeNodeAdv;
             var handler = BeforeNodePaint;
+            var args = node == null ? null : new TreeNodeAdvPaintEventArgs(node, e.Graphics);
             if (handler != null && node != null)
             {
-                handler(this, new TreeNodeAdvPaintEventArgs(node, e.Graphics));
+                handler(this, args);
             }
-            e.DrawDefault = true;
+            if (args != null && !args.ForeColor.IsEmpty)
+            {
+                TextRenderer.DrawText(e.Graphics, node.Text, node.NodeFont ?? Font, e.Bounds, args.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
+            }
+            else
+            {
+                e.DrawDefault = true;
+            }
             base.OnDrawNode(e);
+            if (AfterNodePaint != null && args != null)
+            {
+                AfterNodePaint(this, args);
+            }
         }
 
         /// <summary>Shows the selection (the last node as the tree's own, the others highlighted) and tells AfterSelect.</summary>
@@ -508,4 +887,101 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
     }
+}
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+    public enum TreeViewAdvAction
+    {
+        Unknown,
+        ByMouse,
+        ByKeyboard,
+    }
+
+    public class TreeViewAdvNodeEventArgs : EventArgs
+    {
+        public TreeViewAdvNodeEventArgs(TreeNodeAdv node)
+        {
+            Node = node;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+    }
+
+    public delegate void TreeViewAdvNodeEventHandler(object sender, TreeViewAdvNodeEventArgs e);
+
+    public class TreeViewAdvCancelableNodeEventArgs : CancelEventArgs
+    {
+        public TreeViewAdvCancelableNodeEventArgs(TreeNodeAdv node)
+        {
+            Node = node;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+    }
+
+    public delegate void TreeViewAdvCancelableNodeEventHandler(object sender, TreeViewAdvCancelableNodeEventArgs e);
+
+    public class TreeViewAdvCancelableSelectionEventArgs : CancelEventArgs
+    {
+        public TreeViewAdvCancelableSelectionEventArgs(TreeNodeAdv[] selectedNodes, TreeViewAdvAction action)
+        {
+            SelectedNodes = Array.AsReadOnly(selectedNodes);
+            Action = action;
+        }
+
+        /// <summary>The nodes to be selected.</summary>
+        public System.Collections.ObjectModel.ReadOnlyCollection<TreeNodeAdv> SelectedNodes { get; private set; }
+
+        public TreeViewAdvAction Action { get; private set; }
+    }
+
+    public delegate void TreeNodeAdvBeforeSelectEventHandler(object sender, TreeViewAdvCancelableSelectionEventArgs e);
+
+    public class TreeNodeAdvBeforeEditEventArgs : CancelEventArgs
+    {
+        public TreeNodeAdvBeforeEditEventArgs(TreeNodeAdv node)
+        {
+            Node = node;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+    }
+
+    public delegate void TreeViewAdvBeforeEditEventHandler(object sender, TreeNodeAdvBeforeEditEventArgs e);
+
+    public class TreeNodeAdvEditEventArgs : EventArgs
+    {
+        public TreeNodeAdvEditEventArgs(TreeNodeAdv node, string label)
+        {
+            Node = node;
+            Label = label;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+
+        /// <summary>The text entered.</summary>
+        public string Label { get; private set; }
+    }
+
+    public delegate void TreeNodeAdvEditEventHandler(object sender, TreeNodeAdvEditEventArgs e);
+
+    public class TreeNodeAdvCancelableEditEventArgs : CancelEventArgs
+    {
+        public TreeNodeAdvCancelableEditEventArgs(TreeNodeAdv node, string label)
+        {
+            Node = node;
+            Label = label;
+        }
+
+        public TreeNodeAdv Node { get; private set; }
+
+        /// <summary>The text entered.</summary>
+        public string Label { get; private set; }
+
+        /// <summary>With Cancel: whether editing goes on (else it ends, the text not taken).</summary>
+        public bool ContinueEditing { get; set; } = true;
+    }
+
+    public delegate void TreeNodeAdvCancelableEditEventHandler(object sender, TreeNodeAdvCancelableEditEventArgs e);
 }

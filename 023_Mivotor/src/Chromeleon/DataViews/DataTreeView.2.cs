@@ -16,7 +16,6 @@ using Mivotor.Chromeleon.CommonControls.ObjectProperties;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Events;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;

@@ -6,30 +6,14 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.AppData;
-using Mivotor.Chromeleon.Data.Xml;
-using Mivotor.Chromeleon.Drivers.Contracts;
-using Mivotor.Chromeleon.FrameworkExtensions;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DragDrop;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Dynamo;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ErrorReporting;
-using Mivotor.Chromeleon.VisualComponents.Utilities;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.DragDrop;
-using Mivotor.DataAccess;
-using Mivotor.DataAccess.Appdata;
-using Mivotor.DataAccess.Data;
-using Mivotor.DataAccess.Xml;
-using Mivotor.DataInterfaces;
 using log4net;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.DataAccess.Appdata;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Xml;
 
 #endregion Using Directives
 

@@ -1,10 +1,10 @@
 using System.Drawing;
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Syncfusion.Windows.Forms.Tools;
 
-namespace Mivotor.Torrerix.DataViews
+namespace Mivotor.Chromeleon.DataViews
 {
     /// <summary>
     /// Tree node bound to one data item; its text and left image follow the item and the data

@@ -1,15 +1,14 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
 
-namespace Mivotor.Torrerix.DataViews
+namespace Mivotor.Chromeleon.DataViews
 {
     /// <summary>
     /// This class exposes a DataTreeView object through a ConsoleObject.
@@ -439,7 +438,7 @@ namespace Mivotor.Torrerix.DataViews
                 catch (Exception e)
                 {
                     // Refresh failures are reported instead of thrown to the caller.
-                    TorrerixExceptionHandler.ReportError (e);
+                    ChromeleonExceptionHandler.ReportError (e);
                 }
             }
         }

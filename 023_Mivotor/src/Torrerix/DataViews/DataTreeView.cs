@@ -3,26 +3,24 @@ using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.Windows.Forms.Tools;
 using Mivotor.Common.Controls;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.CommonControls.ClipboardManager;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using System.Transactions;
-using Mivotor.Torrerix.ConsoleFramework;
+using Mivotor.Chromeleon.ConsoleFramework;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.Data.Common;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.CommonControls;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Common.Configuration;
 using System.ServiceModel;
-using Mivotor.Torrerix.Common.UserManagement.Logon;
-using Mivotor.Torrerix.UserManager.DataInterfaces;
-using Mivotor.Torrerix.Common;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common;
 using Mivotor.EventsHelper;
 using Syncfusion.Drawing;
 using System.Drawing;
-using Mivotor.Torrerix.Data.DataAccess;
 
-namespace Mivotor.Torrerix.DataViews
+namespace Mivotor.Chromeleon.DataViews
 {
     /// <summary>
     /// Provides a Data Tree View
@@ -342,14 +340,14 @@ namespace Mivotor.Torrerix.DataViews
             }
             catch (ArgumentException ae)
             {
-                TorrerixExceptionHandler.ReportError(ae, ErrorReportMode.UserReport);
+                ChromeleonExceptionHandler.ReportError(ae, ErrorReportMode.UserReport);
                 // A rejected argument is shown to the user, and only the label is reverted. Any
                 // other failure reloads the whole tree.
                 nodeToEdit.Text = item.Name;
             }
             catch (Exception ex)
             {
-                TorrerixExceptionHandler.ReportError(ex);
+                ChromeleonExceptionHandler.ReportError(ex);
                 UpdateTree();
             }
             finally
@@ -640,7 +638,7 @@ namespace Mivotor.Torrerix.DataViews
             }
             catch (Exception ex)
             {
-                TorrerixExceptionHandler.ReportError(ex);
+                ChromeleonExceptionHandler.ReportError(ex);
             }
             // This runs after both success and failure, so the right-click highlight is always
             // cleared.
@@ -663,7 +661,7 @@ namespace Mivotor.Torrerix.DataViews
             }
             catch (Exception ex)
             {
-                TorrerixExceptionHandler.ReportError(ex);
+                ChromeleonExceptionHandler.ReportError(ex);
             }
             ResetRMouseAction();
         }
