@@ -30,6 +30,9 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
             }
         }
 
+        /// <summary>What dragging data items onto a folder does when no key chooses it.</summary>
+        public static DragDropOption DragDropOption { get; set; } = DragDropOption.MoveInSameDataVault;
+
         /// <summary>Raised when a setting of the profile changes.</summary>
         public static event PropertyChangedEventHandler PropertyChanged;
     }

@@ -220,6 +220,18 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Prope
             }
         }
         
+        internal static string DeleteItemsPrompt {
+            get {
+                return ResourceManager.GetString("DeleteItemsPrompt", resourceCulture);
+            }
+        }
+        
+        internal static string DeleteRawDataPrompt {
+            get {
+                return ResourceManager.GetString("DeleteRawDataPrompt", resourceCulture);
+            }
+        }
+        
         internal static string XVault {
             get {
                 return ResourceManager.GetString("XVault", resourceCulture);

@@ -45,6 +45,8 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		///<summary>
 		/// The data an instrument keeps itself: a client reads it, but saves nothing into it.
 		///</summary>
-		Instrument = 4
+		Instrument = 4,
+		// A vault of information only (shown even where it is a controller's vault).
+		InfoVault = 5
 	}
 }

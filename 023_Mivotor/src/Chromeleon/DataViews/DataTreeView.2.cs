@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.DataViews
                             // With a console the refresh goes through the console feature. Without
                             // one, only this tree reloads the node.
                             if (ConsoleEnvironment != null)
-                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataTree, ConsoleFeatures.RefreshSelection, parentItem.Url, true);
+                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataNavigator, ConsoleFeatures.RefreshSelection, parentItem.Url, true);
                             else
                                 ReloadNodeItem(parentItem.Url);
                         }
@@ -373,7 +373,7 @@ namespace Mivotor.Chromeleon.DataViews
                 IDataItem item = dataItem.WorkingDataItem();
                 // The selected injection query shows its properties through its own console feature.
                 if (ConsoleEnvironment != null && ConsoleEnvironment.SelectedDataItem == item && ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
-                    ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.InjectionQuery, ConsoleFeatures.ShowProperties);
+                    ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.InjectionQueryView, ConsoleFeatures.ShowProperties);
                 else
                     MethodWrapper.Invoke(DoShowProperties, item, GeneralExceptionHandler);
             }
@@ -566,7 +566,7 @@ namespace Mivotor.Chromeleon.DataViews
                 }
 
                 bool isVaultAccessed = statusManager.IsVaultAccessed;
-                if (@async && !isVaultAccessed && dataVault.Type == DataSourceType.Chromeleon && !dataVault.Url.IsHostLocal() && ConsoleEnvironment != null && !ConsoleEnvironment.IsApplicationExiting)
+                if (@async && !isVaultAccessed && dataVault.Type == DataSourceType.Chromeleon && !dataVault.Url.Host.IsHostLocal() && ConsoleEnvironment != null && !ConsoleEnvironment.IsApplicationExiting)
                 {
                     // For the selected vault, or while the console is loading, the console
                     // performs the check itself.

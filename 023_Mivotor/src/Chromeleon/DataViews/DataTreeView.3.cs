@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.DataViews
         string nodePath = GetNodePath(itemUrl);
         
         // if not local add location
-        if (!UriHelper.IsHostLocal(itemUrl))
+        if (!UriHelper.IsHostLocal(itemUrl.Host))
         {
           // Remote items sit under a node named by the upper-cased host, for example
           // "LABPC2\Vault/Folder".
@@ -607,7 +607,7 @@ namespace Mivotor.Chromeleon.DataViews
         if (nodeItem.RedirectInfo != null)
         {
           // Will have to reload to check.
-          string redirect = nodeItem.RedirectInfo.RedirectUrl;
+          var redirect = nodeItem.RedirectInfo.RedirectUrl;
         }
       }
       catch
@@ -730,7 +730,7 @@ namespace Mivotor.Chromeleon.DataViews
             }
 
             // then reload the node's data item
-            ReloadDataItem(nodeItem, ItemReloadOptions.BypassNodeCheck);
+            ReloadDataItem(nodeItem, ItemReloadOptions.None);
 
             // If no transaction, will just refresh node item.
             ReloadWorkingItem(nodeItem, true);

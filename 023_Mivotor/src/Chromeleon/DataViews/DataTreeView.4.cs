@@ -305,7 +305,7 @@ namespace Mivotor.Chromeleon.DataViews
 
     private void UpdateDataVaultFilterButtons()
     {
-      m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Recent).Count > 0, FilterBarViewOption.Recent);
+      m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Locals).Count > 0, FilterBarViewOption.Local);
       m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Favorites).Count > 0, FilterBarViewOption.Favorites);
     }
 
@@ -390,14 +390,14 @@ namespace Mivotor.Chromeleon.DataViews
       {
         switch (filterBarViewOption)
         {
-          case FilterBarViewOption.Default:
+          case FilterBarViewOption.All:
             DataVaultFilterOption = DataVaultFilterOption.All;
             break;
           case FilterBarViewOption.Favorites:
             DataVaultFilterOption = DataVaultFilterOption.Favorites;
             break;
-          case FilterBarViewOption.Recent:
-            DataVaultFilterOption = DataVaultFilterOption.Recent;
+          case FilterBarViewOption.Local:
+            DataVaultFilterOption = DataVaultFilterOption.Locals;
             break;
         }
       }
@@ -408,7 +408,7 @@ namespace Mivotor.Chromeleon.DataViews
 
     private bool ServiceViewVisibility()
     {
-      return (DataVaultFilterOption == DataVaultFilterOption.Recent) && (!m_DataVaultServiceStatus.ServiceBinding.IsServiceRunning);
+      return (DataVaultFilterOption == DataVaultFilterOption.Locals) && (!m_DataVaultServiceStatus.ServiceBinding.IsServiceRunning);
     }
 
     /// <summary>
@@ -480,7 +480,7 @@ namespace Mivotor.Chromeleon.DataViews
       // second filter change.
       m_FilterBar.PropertyChanged -= OnFilterBarPropertyChanged;
       DataVaultFilterOption = DataVaultFilterOption.All;
-      m_FilterBar.ViewOption = FilterBarViewOption.Default;
+      m_FilterBar.ViewOption = FilterBarViewOption.All;
       m_FilterBar.PropertyChanged += OnFilterBarPropertyChanged;
     }
 
@@ -501,7 +501,7 @@ namespace Mivotor.Chromeleon.DataViews
         {
           // When injections are selected in the console, only those are backed up. The remaining
           // injections are passed as the list to exclude.
-          var dataUrlsToBackup = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.SelectedDataDetails, ConsoleObjectStatus.CurrentStatus);
+          var dataUrlsToBackup = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.DataView, ConsoleObjectStatus.SelectedInjectionUris);
           if (dataUrlsToBackup != null && dataUrlsToBackup.Count() > 0)
             injections = sequence.Injections.Select(injection => injection.Url).Except(dataUrlsToBackup).ToList();
         }
@@ -615,10 +615,10 @@ namespace Mivotor.Chromeleon.DataViews
       {
         // The callback may run after the control is gone, so the disposed check prevents touching
         // the tree. The nodes are reloaded only on a completed paste.
-        if (IsDisposed == false && result == ClipboardOperationResult.Completed && parentUri != null)
+        if (IsDisposed == false && result == ClipboardOperationResult.Success && parentUri != null)
         {
           // Signal the end of the operation on the affected items.
-          DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Create);
+          DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Created);
           ReloadNodeItem(parentUri);
         }
       });
@@ -655,7 +655,7 @@ namespace Mivotor.Chromeleon.DataViews
       GetTreeNode(itemUri, false);
       var formName = FindForm();
       // Check if the item should be recycled.
-      var recycle = ModifierKeys == Keys.None && item.CanRecycle();
+      var recycle = ModifierKeys == Keys.None && RecycleBin.CanRecycle(item);
       Action<ProgressCallbackType, Uri> progressCb = ReportClipboardOperationProgress;
       Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> resultCb = (operationResult, parentUri, affectedUris) =>
       {

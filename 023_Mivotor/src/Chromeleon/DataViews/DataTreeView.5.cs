@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.DataViews
                     // edits are not discarded.
                     if (nodeItem.Transaction == null || forceReload)
                     {
-                        ReloadDataItem(nodeItem, ItemReloadOptions.Full);
+                        ReloadDataItem(nodeItem, ItemReloadOptions.ForceReload);
                         ReloadWorkingItem(nodeItem, forceReload);
                         ModifyTreeNode(nodeItem);
                         EnsureSelectedNode(nodeItem);
@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.DataViews
                 cachedItem.ReloadParent();
                 if (cachedItem.Transaction == null || forceReload)
                 {
-                    ReloadDataItem(cachedItem, RecycleBin.IsInRecycleBin(cachedItem) ? ItemReloadOptions.None : ItemReloadOptions.IncludeChildren);
+                    ReloadDataItem(cachedItem, RecycleBin.IsInRecycleBin(cachedItem) ? ItemReloadOptions.None : ItemReloadOptions.Recursive);
                 }
                 ReloadWorkingItem(cachedItem, forceReload);
             }
@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.DataViews
                 IDataItem workingItem = dataItem.WorkingDataItem();
                 if (workingItem != dataItem && (workingItem.Transaction == null || forceReload))
                 {
-                    ReloadDataItem(workingItem, ItemReloadOptions.IncludeChildren);
+                    ReloadDataItem(workingItem, ItemReloadOptions.Recursive);
                 }
             }
             catch
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.DataViews
         private bool CanDeleteItem(IDataItem item)
         {
             // Only items whose data vault is of the default type can be deleted.
-            if (item == null || item.DataSource == null || ((IDataItem)item.DataSource).DataSource.Type != DataSourceType.Default)
+            if (item == null || item.DataSource == null || ((IDataItem)item.DataSource).DataSource.Type != DataSourceType.Chromeleon7)
             {
                 return false;
             }
@@ -534,7 +534,7 @@ namespace Mivotor.Chromeleon.DataViews
                 }
             }
 
-            canDrop = canDrop && destinationItem != null && destinationItem.DataSource != null && destinationItem.DataSource.Type != DataSourceType.ReadOnly;
+            canDrop = canDrop && destinationItem != null && destinationItem.DataSource != null && destinationItem.DataSource.Type != DataSourceType.BackupFile;
             // A cached result is only stored after a positive check, so a cache hit means the same
             // destination and sources were already accepted and the per-item checks can be
             // skipped.

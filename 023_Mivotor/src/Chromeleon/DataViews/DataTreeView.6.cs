@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.DataViews
                     // not to a move or DropToFolder.
                     if (operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.CopyToFolder)
                     {
-                        CanPerformResult createResult = DataTransactionContext.CanPerform(dataItems, DataItemAction.Create);
+                        CanPerformResult createResult = DataTransactionContext.CanPerform(dataItems, DataItemAction.Copy);
 		                if (!createResult.Success)
 		                {
 		                    MessageBox.Show(FindForm(), createResult.Reason, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -208,7 +208,7 @@ namespace Mivotor.Chromeleon.DataViews
                                         operation == ClipboardOperation.CopyInsteadOfMove)
                                     {
                                         // Update the operation type URI to inform the audit engine
-                                        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.FolderChange);
+                                        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Copied);
                                     }
                                     ReloadNodeItem(parentUri);
                                     

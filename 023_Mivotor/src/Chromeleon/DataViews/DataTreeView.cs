@@ -490,7 +490,7 @@ namespace Mivotor.Chromeleon.DataViews
 
 					// Polls every 2 ms for up to 5000 ms; on timeout the refresh still runs,
 					// because the continuation ignores how the task ended.
-					while (ConsoleHelper.QueryObjectStatus<IDataItem>(ConsoleEnvironment, ConsoleObjectId.SelectedDataItem, ConsoleObjectStatus.Initialized) != null)
+					while (ConsoleHelper.QueryObjectStatus<IDataItem>(ConsoleEnvironment, ConsoleObjectId.DataView, ConsoleObjectStatus.ActiveDataItem) != null)
 					{
 						// Subtraction of TickCount values stays correct across the 32-bit wrap.
 						if (Environment.TickCount - start > 5000)
@@ -592,7 +592,7 @@ namespace Mivotor.Chromeleon.DataViews
 
 			if (ConsoleEnvironment != null)
 			{
-				ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataTree, ConsoleFeatures.DataTreeRefresh);
+				ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh);
 			}
 		}
 
@@ -752,7 +752,7 @@ namespace Mivotor.Chromeleon.DataViews
 					{
 						if (node.DataItem is ISequence sequence && sequence.InstrumentUri != null && !string.IsNullOrEmpty(sequence.InstrumentUri.Host))
 						{
-							UriHelper.CacheDnsHostEntry(sequence.InstrumentUri.Host, false);
+							UriHelper.CacheDnsHostEntries(new[] { sequence.InstrumentUri.Host }, false);
 						}
 					}
 				}
@@ -795,12 +795,12 @@ namespace Mivotor.Chromeleon.DataViews
 			DataVaultFilterOption = LoadDataVaultFilterOption();
 			switch (DataVaultFilterOption)
 			{
-				case DataVaultFilterOption.ActiveDataVaults:
-					m_FilterBar.ViewOption = FilterBarViewOption.Active;
+				case DataVaultFilterOption.Locals:
+					m_FilterBar.ViewOption = FilterBarViewOption.Local;
 					break;
 
-				case DataVaultFilterOption.InactiveDataVaults:
-					m_FilterBar.ViewOption = FilterBarViewOption.Inactive;
+				case DataVaultFilterOption.Favorites:
+					m_FilterBar.ViewOption = FilterBarViewOption.Favorites;
 					break;
 
 				default:

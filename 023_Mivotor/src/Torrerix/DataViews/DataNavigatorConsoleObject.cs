@@ -52,7 +52,7 @@ namespace Mivotor.Chromeleon.DataViews
         {
             get
             {
-                return ConsoleObjectId.DataTreeView;
+                return ConsoleObjectId.DataNavigator;
             }
         }
 
@@ -469,14 +469,14 @@ namespace Mivotor.Chromeleon.DataViews
             if (ConsoleEnvironment.SelectedDataItem is ISequence)
             {
                 ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment,
-                                               ConsoleObjectId.SequenceEditor,
+                                               ConsoleObjectId.DataView,
                                                ConsoleFeatures.SaveAs,
                                                arguments);
             }
             else if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment,
-                                               ConsoleObjectId.InjectionQueryEditor,
+                                               ConsoleObjectId.InjectionQueryView,
                                                ConsoleFeatures.SaveAs,
                                                arguments);
             }
@@ -540,12 +540,12 @@ namespace Mivotor.Chromeleon.DataViews
             if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryView);
             }
             else
             {
                 ConsoleEnvironment.SelectedObject =
-                ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.SequenceEditor);
+                ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.DataView);
             }
 
             // Previous pane only focuses the editor; the next pane activates its editor instead.
@@ -564,12 +564,12 @@ namespace Mivotor.Chromeleon.DataViews
             if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryView);
             }
             else
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.SequenceEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.DataView);
             }
 
             ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.Editor);

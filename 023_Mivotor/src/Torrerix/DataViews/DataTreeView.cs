@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.DataViews
             }
             catch (ArgumentException ae)
             {
-                ChromeleonExceptionHandler.ReportError(ae, ErrorReportMode.UserReport);
+                ChromeleonExceptionHandler.ReportError(ae, ErrorReportMode.MessageOnly);
                 // A rejected argument is shown to the user, and only the label is reverted. Any
                 // other failure reloads the whole tree.
                 nodeToEdit.Text = item.Name;
@@ -462,7 +462,7 @@ namespace Mivotor.Chromeleon.DataViews
         {
             // Disposals caused by this tree's own reload are ignored, and so are reasons other
             // than user request or loss of authorization.
-            if (!m_ReloadingDataItem && (e.Reason == DisposeReason.UserRequested || e.Reason == DisposeReason.AuthorizationOut))
+            if (!m_ReloadingDataItem && (e.Reason == DisposeReason.Reload || e.Reason == DisposeReason.ExternalChange))
             {
                 IFolder item = sender as IFolder;
                 if (item != null)

@@ -6,7 +6,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
     /// <summary>
     /// Copy, paste and delete of data items through the clipboard.
     /// </summary>
-    public static class ClipboardManager
+    public static partial class ClipboardManager
     {
         /// <summary>
         /// Whether the item cannot be replaced: no access, no data source, a legacy source, locked,

@@ -1,0 +1,122 @@
+// Written from the callers in 023 (the data navigator's filter bar).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Mivotor.Common.Controls
+{
+    /// <summary>
+    /// A tool bar above a list: a button for each view (all, local, favorites; one checked) and a box
+    /// for a filter text. A change of the view or of the text is told through PropertyChanged.
+    /// </summary>
+    public class FilterBar : ToolStrip, INotifyPropertyChanged
+    {
+        private readonly Dictionary<FilterBarViewOption, ToolStripButton> m_ViewButtons = new Dictionary<FilterBarViewOption, ToolStripButton>();
+        private readonly ToolStripTextBox m_FilterTextBox;
+        private FilterBarViewOption m_ViewOption;
+        private bool m_FilterTextValid = true;
+
+        public FilterBar()
+        {
+            foreach (FilterBarViewOption option in Enum.GetValues(typeof(FilterBarViewOption)))
+            {
+                var button = new ToolStripButton(option.ToString()) { Tag = option, CheckOnClick = false };
+                button.Click += (sender, e) => ViewOption = (FilterBarViewOption)((ToolStripItem)sender).Tag;
+                m_ViewButtons.Add(option, button);
+                Items.Add(button);
+            }
+            m_FilterTextBox = new ToolStripTextBox { Alignment = ToolStripItemAlignment.Right };
+            m_FilterTextBox.TextChanged += (sender, e) => OnPropertyChanged(nameof(FilterText));
+            Items.Add(m_FilterTextBox);
+            UpdateViewButtons();
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The view shown; setting another one tells PropertyChanged.</summary>
+        [DefaultValue(FilterBarViewOption.All)]
+        public FilterBarViewOption ViewOption
+        {
+            get { return m_ViewOption; }
+            set
+            {
+                if (value == m_ViewOption)
+                {
+                    return;
+                }
+                m_ViewOption = value;
+                UpdateViewButtons();
+                OnPropertyChanged(nameof(ViewOption));
+            }
+        }
+
+        /// <summary>The text the items are filtered by.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string FilterText
+        {
+            get { return m_FilterTextBox.Text; }
+            set { m_FilterTextBox.Text = value ?? string.Empty; }
+        }
+
+        /// <summary>The bar's text is its filter text.</summary>
+        public override string Text
+        {
+            get { return FilterText; }
+            set { FilterText = value; }
+        }
+
+        /// <summary>Whether the filter text matches something; a text that matches nothing is shown on a warning color.</summary>
+        [DefaultValue(true)]
+        public bool FilterTextValid
+        {
+            get { return m_FilterTextValid; }
+            set
+            {
+                m_FilterTextValid = value;
+                m_FilterTextBox.BackColor = value ? SystemColors.Window : Color.MistyRose;
+            }
+        }
+
+        /// <summary>Enables or disables the button of a view.</summary>
+        public void EnableFilterOption(bool enable, FilterBarViewOption option)
+        {
+            m_ViewButtons[option].Enabled = enable;
+        }
+
+        /// <summary>
+        /// Keys of the bar given by its parent: Ctrl+F moves to the filter text, Escape there empties it.
+        /// Returns whether the key was handled.
+        /// </summary>
+        public bool ProcessCmdKey(Keys keyData)
+        {
+            if (keyData == (Keys.Control | Keys.F))
+            {
+                m_FilterTextBox.Focus();
+                m_FilterTextBox.SelectAll();
+                return true;
+            }
+            if (keyData == Keys.Escape && m_FilterTextBox.Focused && FilterText.Length > 0)
+            {
+                FilterText = string.Empty;
+                return true;
+            }
+            return false;
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        private void UpdateViewButtons()
+        {
+            foreach (var pair in m_ViewButtons)
+            {
+                pair.Value.Checked = pair.Key == m_ViewOption;
+            }
+        }
+    }
+}
