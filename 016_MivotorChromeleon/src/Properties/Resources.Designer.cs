@@ -220,12 +220,6 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Prope
             }
         }
         
-        internal static string DeleteItemsPrompt {
-            get {
-                return ResourceManager.GetString("DeleteItemsPrompt", resourceCulture);
-            }
-        }
-        
         internal static string DeleteRawDataPrompt {
             get {
                 return ResourceManager.GetString("DeleteRawDataPrompt", resourceCulture);

@@ -258,7 +258,7 @@ namespace Mivotor.Chromeleon.DataViews
                             // With a console the refresh goes through the console feature. Without
                             // one, only this tree reloads the node.
                             if (ConsoleEnvironment != null)
-                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataNavigator, ConsoleFeatures.RefreshSelection, parentItem.Url, true);
+                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, parentItem.Url, true);
                             else
                                 ReloadNodeItem(parentItem.Url);
                         }

@@ -118,17 +118,17 @@ namespace Mivotor.Chromeleon.DataViews
 
                     if (DataItem.IsParentOfType (type, typeof (ISubFolder)))
                     {
-                        features |= ConsoleFeatures.Edit;
+                        features |= ConsoleFeatures.CreateFolder;
                     }
 
                     if (DataItem.IsParentOfType (type, typeof (ISpectraLibrary)))
                     {
-                        features |= ConsoleFeatures.AddManually;
+                        features |= ConsoleFeatures.CreateSpectralLibrary;
                     }
 
                     if (DataItem.IsParentOfType (type, typeof (DataPresentationLayout)))
                     {
-                        features |= ConsoleFeatures.LayoutsFavorites;
+                        features |= ConsoleFeatures.CreateViewSettings;
                     }
 
                     if (!isWorkingDataSource)
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.DataViews
 
                     if (ConsoleEnvironment.SelectedDataItem is ISequence)
                     {
-                        features |= ConsoleFeatures.CreateCopySequencesInFolder;
+                        features |= ConsoleFeatures.Copy;
                     }
                 }
 
@@ -153,7 +153,7 @@ namespace Mivotor.Chromeleon.DataViews
                 // source.
                 if (!isWorkingDataSource && m_DataTreeView != null && m_DataTreeView.CanDeleteNode ())
                 {
-                    features |= ConsoleFeatures.NetCheckin | ConsoleFeatures.Delete;
+                    features |= ConsoleFeatures.SendTo | ConsoleFeatures.Delete;
                 }
 
                 return features;
@@ -207,7 +207,7 @@ namespace Mivotor.Chromeleon.DataViews
                     else
                     {
                         // Show the customized save dialog box.
-                        ConsoleEnvironment.SelectedCategory = ConsoleCategory.ProcessingMethods;
+                        ConsoleEnvironment.SelectedCategory = ConsoleCategory.Data;
                         canClose = DataTransactionContext.DoSaveDialog (ctx, true, false);
                     }
                 }
@@ -549,7 +549,7 @@ namespace Mivotor.Chromeleon.DataViews
             }
 
             // Previous pane only focuses the editor; the next pane activates its editor instead.
-            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.Focus);
+            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.SelectLastPane);
         }
 
         /// <summary>
@@ -572,7 +572,7 @@ namespace Mivotor.Chromeleon.DataViews
                     ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.DataView);
             }
 
-            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.Editor);
+            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.SelectFirstPane);
         }
 
         /// <summary>

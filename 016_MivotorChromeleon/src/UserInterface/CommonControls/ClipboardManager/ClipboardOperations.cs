@@ -1,14 +1,15 @@
-// Written from the callers in 015, 023 and 038 (the console's and the data navigator's copy, cut, paste,
-// drop, delete and recycle of data items).
+// Written from the callers in 023 and 038 (the data navigator's and the data browser's drop, restore,
+// recycle and raw data deletion of data items), beside the copy, cut, paste and delete of ClipboardManager.2.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Common.Controls;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
 {
-    /// <summary>What is done with the data items of the clipboard or of a drop.</summary>
+    /// <summary>What is done with the data items of a paste or of a drop.</summary>
     public enum ClipboardOperation
     {
         Copy,
@@ -20,24 +21,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         CopyInsteadOfMove,
     }
 
-    public enum ClipboardOperationResult
-    {
-        Success,
-        Failed,
-        Cancelled,
-    }
-
-    /// <summary>What happened to one item during an operation.</summary>
-    public enum ProgressCallbackType
-    {
-        ItemCopied,
-        ItemMoved,
-        ItemDeleted,
-        PasteFailure,
-        PasteCancel,
-    }
-
-    /// <summary>The URIs of data items on the clipboard and what pasting them does.</summary>
+    /// <summary>The URIs of data items to paste and what pasting them does.</summary>
     public class ClipboardData
     {
         public ClipboardData(ClipboardOperation operation, IEnumerable<Uri> uris)
@@ -56,69 +40,11 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
 
     public static partial class ClipboardManager
     {
-        private static ClipboardData s_ClipboardData;
-
-        /// <summary>Puts the items on the clipboard to be copied (the data object goes to the system clipboard).</summary>
-        public static void CopyToClipboard(IEnumerable<Uri> dataUris, DataObject dataObject)
-        {
-            s_ClipboardData = new ClipboardData(ClipboardOperation.Copy, dataUris);
-        }
-
-        /// <summary>Puts the item on the clipboard to be moved on paste.</summary>
-        public static void CutToClipboard(IDataItem dataItem)
-        {
-            if (dataItem == null)
-                throw new ArgumentNullException("dataItem");
-
-            s_ClipboardData = new ClipboardData(ClipboardOperation.Cut, new[] { dataItem.Url });
-            var dataObject = new DataObject();
-            DragDropHelper.SetUriData(dataObject, s_ClipboardData.Uris);
-            Clipboard.SetDataObject(dataObject);
-        }
-
-        /// <summary>Whether the parent takes the items on the clipboard (all still there, each of a type it holds, none the parent itself or above it).</summary>
-        public static bool CanPasteFromClipboard(IParentItem parentItem)
-        {
-            var data = s_ClipboardData;
-            if (parentItem == null || data == null || data.Uris.Count == 0)
-                return false;
-
-            foreach (var uri in data.Uris)
-            {
-                IDataItem item;
-                if (!ItemCache.TryGetItem(uri, out item) || !CanHold(parentItem, item))
-                    return false;
-
-                if (data.Operation == ClipboardOperation.Cut && !CanMoveDataItem(item, parentItem))
-                    return false;
-            }
-            return true;
-        }
-
-        /// <summary>Pastes the items on the clipboard into the parent: copies them, or moves them when they were cut (a cut is pasted once).</summary>
-        public static void PasteFromClipboard(IParentItem parentItem, IWin32Window owner,
-            Action<ProgressCallbackType, Uri> progressCallback,
-            Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
-        {
-            var data = s_ClipboardData;
-            if (data == null)
-            {
-                completeCallback?.Invoke(ClipboardOperationResult.Cancelled, parentItem == null ? null : parentItem.Url, Enumerable.Empty<Uri>());
-                return;
-            }
-            if (data.Operation == ClipboardOperation.Cut)
-                s_ClipboardData = null;
-
-            PasteFromClipboard(parentItem, data, owner, progressCallback, completeCallback);
-        }
-
         /// <summary>Pastes the given items into the parent: moves them when they were cut, else copies them.</summary>
         public static void PasteFromClipboard(IParentItem parentItem, ClipboardData clipboardData, IWin32Window owner,
             Action<ProgressCallbackType, Uri> progressCallback,
             Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
         {
-            if (parentItem == null)
-                throw new ArgumentNullException("parentItem");
             if (clipboardData == null)
                 throw new ArgumentNullException("clipboardData");
 
@@ -128,8 +54,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
 
         /// <summary>
         /// Copies or moves the items into the parent, in one transaction. A drop with no operation chosen moves
-        /// items of the parent's data vault and copies the others. The complete callback gets the parent and the
-        /// items made or moved there.
+        /// the items it can move within the parent's data vault and copies the others. The complete callback gets
+        /// the parent and the items made or moved there.
         /// </summary>
         public static void DropWithProgress(IParentItem parentItem, IEnumerable<Uri> dataUris, IWin32Window owner,
             ClipboardOperation operation,
@@ -142,66 +68,41 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
                 throw new ArgumentNullException("dataUris");
 
             var affected = new List<Uri>();
-            var result = Run(owner, () =>
+            var done = new List<KeyValuePair<ProgressCallbackType, Uri>>();
+            var uris = dataUris.ToList();
+            bool succeeded = RunInTransaction(owner, () =>
             {
-                foreach (var uri in dataUris.ToList())
+                foreach (var uri in uris)
                 {
-                    var item = ItemCache.GetItem<IDataItem>(uri);
+                    var item = ItemCache.GetItem(uri);
                     bool move = operation == ClipboardOperation.MoveToFolder || operation == ClipboardOperation.Cut
-                        || operation == ClipboardOperation.DropToFolder && item.DataSource == parentItem.DataSource && CanMoveDataItem(item, parentItem);
+                        || operation == ClipboardOperation.DropToFolder && CanMoveDataItem(item, parentItem);
                     if (move)
                     {
                         item.Parent = parentItem;
                         affected.Add(item.Url);
-                        progressCallback?.Invoke(ProgressCallbackType.ItemMoved, uri);
+                        done.Add(new KeyValuePair<ProgressCallbackType, Uri>(ProgressCallbackType.ItemMoved, uri));
                     }
                     else
                     {
                         var copy = item.CopyTo(parentItem);
                         affected.Add(copy.Url);
-                        progressCallback?.Invoke(ProgressCallbackType.ItemCopied, copy.Url);
+                        done.Add(new KeyValuePair<ProgressCallbackType, Uri>(ProgressCallbackType.ItemCopied, copy.Url));
                     }
                 }
             });
-            if (result != ClipboardOperationResult.Success)
-                progressCallback?.Invoke(ProgressCallbackType.PasteFailure, parentItem.Url);
-
-            completeCallback?.Invoke(result, parentItem.Url, affected);
+            Finish(succeeded, done, progressCallback, completeCallback, parentItem.Url, affected);
         }
 
         /// <summary>Deletes the items (and all below them) in one transaction, after the user agrees when asked.</summary>
-        public static void DeleteWithProgress(IEnumerable<Uri> dataUris, IWin32Window owner, bool askUser,
+        public static void DeleteWithProgress(IEnumerable<Uri> dataUris, Form ownerForm, bool showConfirmDialog,
             Action<ProgressCallbackType, Uri> progressCallback,
             Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
         {
-            DeleteWithProgress(dataUris.Select(uri => ItemCache.GetItem<IDataItem>(uri)).ToList(), owner, askUser, progressCallback, completeCallback);
-        }
+            if (dataUris == null)
+                throw new ArgumentNullException("dataUris");
 
-        /// <summary>Deletes the items (and all below them) in one transaction, after the user agrees when asked.</summary>
-        public static void DeleteWithProgress(IEnumerable<IDataItem> dataItems, IWin32Window owner, bool askUser,
-            Action<ProgressCallbackType, Uri> progressCallback,
-            Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
-        {
-            var items = dataItems.ToList();
-            var parentUri = items.Count > 0 && items[0].Parent != null ? items[0].Parent.Url : null;
-            if (askUser && !Confirm(owner, Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties.Resources.DeleteItemsPrompt, items))
-            {
-                completeCallback?.Invoke(ClipboardOperationResult.Cancelled, parentUri, Enumerable.Empty<Uri>());
-                return;
-            }
-
-            var affected = new List<Uri>();
-            var result = Run(owner, () =>
-            {
-                foreach (var item in items)
-                {
-                    var uri = item.Url;
-                    item.Delete();
-                    affected.Add(uri);
-                    progressCallback?.Invoke(ProgressCallbackType.ItemDeleted, uri);
-                }
-            });
-            completeCallback?.Invoke(result, parentUri, affected);
+            DeleteWithProgress(dataUris.Select(uri => ItemCache.GetItem(uri)).ToList(), ownerForm, showConfirmDialog, progressCallback, completeCallback);
         }
 
         /// <summary>Moves the items into their data vault's recycle bin, in one transaction.</summary>
@@ -209,7 +110,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             Action<ProgressCallbackType, Uri> progressCallback,
             Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
         {
-            RecycleWithProgress(dataUris.Select(uri => ItemCache.GetItem<IDataItem>(uri)).ToList(), owner, progressCallback, completeCallback);
+            if (dataUris == null)
+                throw new ArgumentNullException("dataUris");
+
+            RecycleWithProgress(dataUris.Select(uri => ItemCache.GetItem(uri)).ToList(), owner, progressCallback, completeCallback);
         }
 
         /// <summary>Moves the items into their data vault's recycle bin, in one transaction.</summary>
@@ -217,10 +121,14 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             Action<ProgressCallbackType, Uri> progressCallback,
             Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
         {
+            if (dataItems == null)
+                throw new ArgumentNullException("dataItems");
+
             var items = dataItems.ToList();
             var parentUri = items.Count > 0 && items[0].Parent != null ? items[0].Parent.Url : null;
             var affected = new List<Uri>();
-            var result = Run(owner, () =>
+            var done = new List<KeyValuePair<ProgressCallbackType, Uri>>();
+            bool succeeded = RunInTransaction(owner, () =>
             {
                 foreach (var item in items)
                 {
@@ -228,26 +136,39 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
                     RecycleBin.EnlistRecycleBinInTransaction(item);
                     RecycleBin.RecycleItem(item, RecycleBin.GetRecycleParentItem(item));
                     affected.Add(uri);
-                    progressCallback?.Invoke(ProgressCallbackType.ItemMoved, uri);
+                    done.Add(new KeyValuePair<ProgressCallbackType, Uri>(ProgressCallbackType.ItemMoved, uri));
                 }
             });
-            completeCallback?.Invoke(result, parentUri, affected);
+            Finish(succeeded, done, progressCallback, completeCallback, parentUri, affected);
         }
 
-        /// <summary>Deletes the raw data (the signals of the injections) of the sequences, after the user agrees when asked.</summary>
-        public static void DeleteRawDataWithProgress(IEnumerable<IDataItem> dataItems, IWin32Window owner, bool askUser,
+        /// <summary>
+        /// Deletes the raw data (the signals of the injections) of the sequences, after the user agrees when asked.
+        /// The complete callback gets the sequences' parent and the sequences.
+        /// </summary>
+        public static void DeleteRawDataWithProgress(IEnumerable<IDataItem> dataItems, IWin32Window owner, bool showConfirmDialog,
             Action<ProgressCallbackType, Uri> progressCallback,
             Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback)
         {
+            if (dataItems == null)
+                throw new ArgumentNullException("dataItems");
+
             var sequences = dataItems.OfType<ISequence>().ToList();
             var parentUri = sequences.Count > 0 && sequences[0].Parent != null ? sequences[0].Parent.Url : null;
-            if (askUser && !Confirm(owner, Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties.Resources.DeleteRawDataPrompt, sequences.Cast<IDataItem>().ToList()))
+            if (showConfirmDialog)
             {
-                completeCallback?.Invoke(ClipboardOperationResult.Cancelled, parentUri, Enumerable.Empty<Uri>());
-                return;
+                var names = string.Join(", ", sequences.Select(sequence => sequence.Name));
+                var prompt = string.Format(ContainedObjects.Properties.Resources.DeleteRawDataPrompt, names);
+                if (MessageBox.Show(owner, prompt, Application.ProductName, MessageBoxButtons.OKCancel,
+                        MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.OK)
+                {
+                    completeCallback?.Invoke(ClipboardOperationResult.Cancelled, parentUri, Enumerable.Empty<Uri>());
+                    return;
+                }
             }
 
-            var result = Run(owner, () =>
+            var done = new List<KeyValuePair<ProgressCallbackType, Uri>>();
+            bool succeeded = RunInTransaction(owner, () =>
             {
                 foreach (var injection in sequences.SelectMany(sequence => sequence.Injections.Cast<IInjection>()))
                 {
@@ -255,26 +176,27 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
                     {
                         var uri = signal.Url;
                         signal.Delete();
-                        progressCallback?.Invoke(ProgressCallbackType.ItemDeleted, uri);
+                        done.Add(new KeyValuePair<ProgressCallbackType, Uri>(ProgressCallbackType.ItemDeleted, uri));
                     }
                 }
             });
-            completeCallback?.Invoke(result, parentUri, sequences.Select(sequence => sequence.Url).ToList());
+            Finish(succeeded, done, progressCallback, completeCallback, parentUri, sequences.Select(sequence => sequence.Url).ToList());
         }
 
-        /// <summary>Whether the item can be moved into the parent: the parent holds its type, is in the same data vault and is neither the item nor below it.</summary>
+        /// <summary>Whether the item can be moved into the parent: the parent holds its type, lies in the same data vault, is not its parent yet and lies neither at nor below the item.</summary>
         public static bool CanMoveDataItem(IDataItem dataItem, IParentItem parentItem)
         {
             return dataItem != null && parentItem != null
                 && dataItem.DataSource == parentItem.DataSource
                 && !ReferenceEquals(dataItem.Parent, parentItem)
-                && CanHold(parentItem, dataItem);
+                && !IsDescendantDataItem(dataItem as IParentItem, parentItem)
+                && parentItem.ChildTypes.Any(type => type.IsInstanceOfType(dataItem));
         }
 
         /// <summary>Whether the item is the parent or lies below it.</summary>
         public static bool IsDescendantDataItem(IParentItem parentItem, IDataItem dataItem)
         {
-            for (var item = dataItem; item != null; item = item.Parent)
+            for (var item = dataItem; item != null && parentItem != null; item = item.Parent)
             {
                 if (ReferenceEquals(item, parentItem))
                     return true;
@@ -282,21 +204,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             return false;
         }
 
-        private static bool CanHold(IParentItem parentItem, IDataItem dataItem)
-        {
-            return !IsDescendantDataItem(dataItem as IParentItem, parentItem)
-                && parentItem.ChildTypes.Any(type => type.IsInstanceOfType(dataItem));
-        }
-
-        private static bool Confirm(IWin32Window owner, string prompt, IList<IDataItem> items)
-        {
-            var names = string.Join(", ", items.Select(item => item.Name));
-            return MessageBox.Show(owner, string.Format(prompt, names), Application.ProductName,
-                MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
-        }
-
-        /// <summary>Runs the work in one cache transaction; an error is shown and rolls all of it back.</summary>
-        private static ClipboardOperationResult Run(IWin32Window owner, Action work)
+        /// <summary>Runs the work in one cache transaction; an error is reported and rolls all of it back.</summary>
+        private static bool RunInTransaction(IWin32Window owner, Action work)
         {
             try
             {
@@ -305,13 +214,32 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
                     work();
                     scope.Complete();
                 }
-                return ClipboardOperationResult.Success;
+                return true;
             }
             catch (Exception exception)
             {
-                MessageBox.Show(owner, exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return ClipboardOperationResult.Failed;
+                ChromeleonExceptionHandler.ReportError(exception, owner);
+                return false;
             }
+        }
+
+        /// <summary>Tells the steps done (once the transaction committed) and the end.</summary>
+        private static void Finish(bool succeeded, IEnumerable<KeyValuePair<ProgressCallbackType, Uri>> done,
+            Action<ProgressCallbackType, Uri> progressCallback,
+            Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> completeCallback, Uri parentUri, IList<Uri> affected)
+        {
+            if (!succeeded)
+            {
+                progressCallback?.Invoke(ProgressCallbackType.PasteFailure, parentUri);
+                completeCallback?.Invoke(ClipboardOperationResult.Failure, parentUri, Enumerable.Empty<Uri>());
+                return;
+            }
+            if (progressCallback != null)
+            {
+                foreach (var step in done)
+                    progressCallback(step.Key, step.Value);
+            }
+            completeCallback?.Invoke(ClipboardOperationResult.Success, parentUri, affected);
         }
     }
 }
