@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.Data
     {
     }
 
-    public interface IInjectionQueryDataItemList
+    public interface IInjectionQueryDataItemList : IItemList<IInjectionQueryDataItem>
     {
     }
 

@@ -557,7 +557,7 @@ namespace Mivotor.Chromeleon.DataViews
             try
             {
                 IDataSource dataVault = vaultNode.DataVault;
-                IDataVaultStatusManager statusManager = dataVault.GetDataVaultStatusManager();
+                IDataVaultStatusManager statusManager = DataVaultStatusManagerHelper.GetDataVaultStatusManager(dataVault);
                 if (statusManager.IsCheckingStatus)
                 {
                     vaultNode.Loading = true;

@@ -963,17 +963,17 @@ namespace Mivotor.Chromeleon.DataViews
             IFolderList folders = folder.Folders;
             // Reference comparison: a reloaded item with the same URL counts as not contained,
             // which the URL check below then catches.
-            return folders.Any(folderItem => folderItem == childItem);
+            return folders.Cast<ISubFolder>().Any(folderItem => folderItem == childItem);
           }
         case ItemTypeId.InjectionQuery:
           {
             IInjectionQueryDataItemList queryItems = folder.InjectionQueryDataItems;
-            return queryItems.Any(queryItem => queryItem == childItem);
+            return queryItems.Cast<IInjectionQueryDataItem>().Any(queryItem => queryItem == childItem);
           }
         case ChromCon.Data.Common.ItemTypeId.Sequence:
           {
             ISequenceList sequenceItems = folder.Sequences;
-            return sequenceItems.Any(sequenceItem => sequenceItem == childItem);
+            return sequenceItems.Cast<ISequence>().Any(sequenceItem => sequenceItem == childItem);
           }
         default:
           // Any other item type is never considered a member, so such child nodes are detached.
@@ -990,17 +990,17 @@ namespace Mivotor.Chromeleon.DataViews
         case ChromCon.Data.Common.ItemTypeId.Folder: // (sub)folders in non-locked state may have been changed
           {
             IFolderList folders = folder.Folders;
-            return folders.Any(folderItem => folderItem.Url == childItemUrl);
+            return folders.Cast<ISubFolder>().Any(folderItem => folderItem.Url == childItemUrl);
           }
         case ItemTypeId.InjectionQuery:
           {
             IInjectionQueryDataItemList queryItems = folder.InjectionQueryDataItems;
-            return queryItems.Any(queryItem => queryItem.Url == childItemUrl);
+            return queryItems.Cast<IInjectionQueryDataItem>().Any(queryItem => queryItem.Url == childItemUrl);
           }
         case ChromCon.Data.Common.ItemTypeId.Sequence:
           {
             ISequenceList sequenceItems = folder.Sequences;
-            return sequenceItems.Any(sequenceItem => sequenceItem.Url == childItemUrl);
+            return sequenceItems.Cast<ISequence>().Any(sequenceItem => sequenceItem.Url == childItemUrl);
           }
         default:
           return false;

@@ -503,7 +503,7 @@ namespace Mivotor.Chromeleon.DataViews
           // injections are passed as the list to exclude.
           var dataUrlsToBackup = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.DataView, ConsoleObjectStatus.SelectedInjectionUris);
           if (dataUrlsToBackup != null && dataUrlsToBackup.Count() > 0)
-            injections = sequence.Injections.Select(injection => injection.Url).Except(dataUrlsToBackup).ToList();
+            injections = sequence.Injections.Cast<IInjection>().Select(injection => injection.Url).Except(dataUrlsToBackup).ToList();
         }
       }
       DataOperator.BackupData(item, injections, FindForm());

@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.DataViews
                 return injection != null
                     && injection.DataSource != null
                     && DataVaultStatusManagerHelper.IsAccessible (injection.DataSource)
-                    && injection.Status == status;
+                    && (InjectionStatus)(int)(injection.Status.Value ?? 0) == status;
             }
             catch
             {
@@ -613,8 +613,8 @@ namespace Mivotor.Chromeleon.DataViews
             {
                 // Skip invalid injections.
 
-                var injections = sequence.Injections
-                    .Where (injection => !TryCheckInjectionStatus (injection, InjectionStatus.Invalid))
+                var injections = sequence.Injections.Cast<IInjection>()
+                    .Where (injection => !TryCheckInjectionStatus (injection, InjectionStatus.UnknownEnumValue))
                     .ToList ();
 
                 ChromatogramPlotCache.RemovePlotImages (injections);

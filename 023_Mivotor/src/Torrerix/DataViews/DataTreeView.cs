@@ -222,7 +222,7 @@ namespace Mivotor.Chromeleon.DataViews
             DataItemNode dataItemNode = e.Node as DataItemNode;
             IDataItem dataItem = dataItemNode.DataItem;
 
-            string newName = e.Label.TrimItemName();
+            string newName = ContainedObjectsHelper.TrimItemName(e.Label);
 
             // An empty name cancels the edit. So does an unchanged name, but only for items that
             // already have a parent. A tentative new folder with no parent is kept, so a new
@@ -275,7 +275,7 @@ namespace Mivotor.Chromeleon.DataViews
 
             try
             {
-                string newName = e.Label.TrimItemName();
+                string newName = ContainedObjectsHelper.TrimItemName(e.Label);
                 // A null Parent marks a folder that DoNewFolder created for the rename but has not
                 // persisted yet. Setting Parent here is what persists it.
                 if (item.Parent == null)

@@ -57,6 +57,19 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             }
         }
 
+        /// <summary>Checks the vault's status on a pool thread; the task gives the manager once the check is done.</summary>
+        public static System.Threading.Tasks.Task<IDataVaultStatusManager> CheckStatusAsync(this IDataVaultStatusManager statusManager)
+        {
+            if (statusManager == null)
+                throw new ArgumentNullException("statusManager");
+
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                statusManager.CheckStatus();
+                return statusManager;
+            });
+        }
+
         /// <summary>
         /// Precondition for the IDataSource extensions below: the source URL must resolve to a
         /// manager, because the result is used without a null check.

@@ -211,5 +211,26 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Properties
                 return ResourceManager.GetString("WaitingUpTo", resourceCulture);
             }
         }
+        internal static string WorklistImported
+        {
+            get
+            {
+                return ResourceManager.GetString("WorklistImported", resourceCulture);
+            }
+        }
+        internal static string WorklistImportFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("WorklistImportFailed", resourceCulture);
+            }
+        }
+        internal static string WorklistFilesFilter
+        {
+            get
+            {
+                return ResourceManager.GetString("WorklistFilesFilter", resourceCulture);
+            }
+        }
     }
 }
