@@ -416,6 +416,8 @@ namespace Syncfusion.Windows.Forms.Tools
             HelpTextControl = new Label { Visible = false };
             ToolTipControl = new Label { Visible = false };
             ShowNodeToolTips = true;
+            // Node paths are joined by a slash (the data navigator builds them from item URLs).
+            PathSeparator = "/";
         }
 
         public new event EventHandler AfterSelect;
