@@ -723,5 +723,20 @@ namespace Chromeleon.Tests.Layout
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+
+        /// <summary>023's data navigator tree and its filter bar, on the tests' vault with the administrator logged on.</summary>
+        private static readonly string[] DataViews023 = { "DataTreeView", "FilterBar" };
+
+        [Fact]
+        public void EveryVisibleControlOf023HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+                Open("DataTreeView", Host(new Mivotor.Chromeleon.DataViews.DataTreeView()));
+
+            string[] unseen = DataViews023.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
     }
 }
