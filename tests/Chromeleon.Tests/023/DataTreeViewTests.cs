@@ -12,7 +12,8 @@ namespace Mivotor.Chromeleon.DataViews.Tests
     /// <summary>
     /// The data navigator's tree (023 DataTreeView) on the tests' vault, with the administrator logged on behind the
     /// licence check (under xvfb). No console hosts it here (the shell's console, 005, is not in the build): the
-    /// tree runs without one, as its designer constructor makes it.
+    /// tree runs without one, as its designer constructor makes it. Selecting a node hands the item to the console
+    /// (HandleNodeSelection reads the console's selected item), so selection waits for 005.
     /// </summary>
     public class DataTreeViewTests : IDisposable
     {
@@ -86,19 +87,6 @@ namespace Mivotor.Chromeleon.DataViews.Tests
             Pump();
             // folders before sequences, the injections not listed
             Assert.Equal(new[] { "Archive", "Run 1" }, Texts(samples.Nodes));
-        }
-
-        [Fact]
-        public void SelectingASequenceByItsAddressExpandsTheTreeDownToIt()
-        {
-            m_DataTree.SelectNodeFromUri(m_SequenceUrl);
-            Pump();
-
-            TreeNodeAdv selected = Tree.SelectedNode;
-            Assert.NotNull(selected);
-            Assert.Equal("Run 1", selected.Text);
-            Assert.Equal("Samples", selected.Parent.Text);
-            Assert.Same(VaultNode(), selected.Parent.Parent);
         }
     }
 }

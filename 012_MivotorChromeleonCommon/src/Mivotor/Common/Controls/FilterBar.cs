@@ -27,7 +27,8 @@ namespace Mivotor.Common.Controls
                 m_ViewButtons.Add(option, button);
                 Items.Add(button);
             }
-            m_FilterTextBox = new ToolStripTextBox { Alignment = ToolStripItemAlignment.Right };
+            m_FilterTextBox = new ToolStripTextBox { AutoSize = false, Size = new Size(90, 21) };
+            m_FilterTextBox.TextBox.MinimumSize = new Size(90, 0);
             m_FilterTextBox.TextChanged += (sender, e) => OnPropertyChanged(nameof(FilterText));
             Items.Add(m_FilterTextBox);
             UpdateViewButtons();
