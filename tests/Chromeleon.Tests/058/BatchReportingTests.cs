@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
@@ -101,6 +102,60 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Tests
                         Assert.Single(bookmark.Outlines);
                     }
                 }
+            }
+        }
+
+        /// <summary>The CUPS queue of .ci/cups-setup, whose device is this file: each job it prints replaces the file.</summary>
+        private const string Printer = "FilePrinter";
+        private const string PrinterFile = "/var/spool/file-printer/FilePrinter.ps";
+
+        /// <summary>
+        /// The report template prints each injection on a page; printed with its print settings naming the CUPS printer
+        /// (every sheet, for all injections) as the report designer (047) prints it, both injections' pages reach the
+        /// printer's file as one job, each page showing its injection's name.
+        /// </summary>
+        [Fact]
+        public void APrintSendsAllInjectionsReportsToThePrinterAsOneJob()
+        {
+            using (m_Vault.OpenCache())
+            using (new FormulaOneSideBySideActivationContextScope())
+            {
+                ISequence sequence = CreateSequence();
+                var environment = new DataPresentationEnvironment(new DataPresentationControl());
+                BatchPrintEngine engine;
+                File.Delete(PrinterFile);
+                using (var spreadsheet = new FormulaOneSpreadsheet())
+                using (IReportDefinition report = ReportDefinitionFactory.CreateReportDefinition(sequence.ReportDefinitions.Cast<Data.IReportDefinition>().Single(), environment, null, spreadsheet.Workbook))
+                using (var injections = new BatchReportInjectionCollection(sequence))
+                {
+                    report.CurrentSheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
+                    report.CurrentSheet.AddReportFormulaObject("smp.name");
+                    IPrintSettings print = report.PrintSettings;
+                    print.PrinterName = Printer;
+                    print.PrintMode = ExecutionMode.Summary;
+                    foreach (ISetup setup in print.SheetSetupCollection)
+                        setup.IsActive = true;
+                    engine = new BatchPrintEngine();
+                    engine.Print(report, injections, sequence.GetResolvedPreferredChannel(), print, BatchMode.BatchReport);
+                }
+
+                Assert.False(engine.Log.HasError, engine.Log.FirstError);
+                // CUPS writes the job after the program handed it over: wait for the PostScript's end
+                string job = null;
+                for (int i = 0; i < 600 && (job == null || !job.Contains("\n%%EOF")); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    job = File.Exists(PrinterFile) ? File.ReadAllText(PrinterFile) : null;
+                }
+                Assert.NotNull(job);
+                Assert.StartsWith("%!PS", job);
+                // one job: its pages, each with the text it shows (the strings of its text operators)
+                string[] pages = job.Split(new[] { "\n%%Page:" }, StringSplitOptions.None).Skip(1).ToArray();
+                Assert.Equal(2, pages.Length);
+                string[] texts = pages.Select(page => string.Concat(page.Split('\n').Where(line => line.EndsWith("TJ") || line.EndsWith("Tj"))
+                    .SelectMany(line => Regex.Matches(line, @"\(([^)]*)\)").Cast<Match>().Select(match => match.Groups[1].Value)))).ToArray();
+                Assert.Contains("Standard", texts[0]);
+                Assert.Contains("Sample", texts[1]);
             }
         }
     }
