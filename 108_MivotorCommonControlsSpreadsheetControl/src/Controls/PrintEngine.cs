@@ -61,7 +61,9 @@ namespace Mivotor.Common.Controls
         /// <summary>A copy of the printer settings.</summary>
         public PrinterSettings ReadPrinterSettings()
         {
-            return (PrinterSettings)Settings.Clone();
+            var copy = (PrinterSettings)Settings.Clone();
+            copy.PrinterName = Settings.PrinterName; // Mono's Clone starts from the default printer
+            return copy;
         }
 
         /// <summary>Takes over the printer and/or its page settings (paper size, source, orientation) as asked; false without settings.</summary>
@@ -231,10 +233,11 @@ namespace Mivotor.Common.Controls
             return 1;
         }
 
-        private void DrawPage(Graphics g, Sheet sheet, Rectangle cells, Rectangle bounds, int pageNumber, int pageCount)
+        /// <summary>Draws a page into bounds given in device units (a printer's page bounds are in hundredths of an inch).</summary>
+        private void DrawPage(Graphics g, Sheet sheet, Rectangle cells, Rectangle bounds, int pageNumber, int pageCount, bool hundredthsOfAnInch = false)
         {
             F1PageSetup p = sheet.Engine.PageSetup;
-            float dpi = g.DpiX;
+            float dpi = hundredthsOfAnInch ? 100 : g.DpiX;
             var area = Rectangle.FromLTRB(bounds.Left + (int)(p.LeftMargin * dpi), bounds.Top + (int)(p.TopMargin * dpi),
                 bounds.Right - (int)(p.RightMargin * dpi), bounds.Bottom - (int)(p.BottomMargin * dpi));
             F1Painter.Draw(g, sheet.Engine, area, cells.Top, cells.Left, cells.Bottom, cells.Right,
@@ -255,7 +258,8 @@ namespace Mivotor.Common.Controls
             for (int i = 0; i < 3; i++)
             {
                 string shown = HeaderFooterParser.Expand(parts[i], sheet.Name, m_Workbook.Title, pageNumber, pageCount);
-                using (var format = new StringFormat { Alignment = alignments[i] })
+                // Mono's printer graphics has no visible area of its own: text clipped to its rectangle would not show
+                using (var format = new StringFormat { Alignment = alignments[i], FormatFlags = g.VisibleClipBounds.IsEmpty ? StringFormatFlags.NoClip : 0 })
                     g.DrawString(shown, font, Brushes.Black, new RectangleF(bounds.Left + 20, y, bounds.Width - 40, font.Height + 2), format);
             }
         }
@@ -300,7 +304,7 @@ namespace Mivotor.Common.Controls
             }
             using (var document = new PrintDocument())
             {
-                document.PrinterSettings = (PrinterSettings)Settings.Clone();
+                document.PrinterSettings = ReadPrinterSettings();
                 document.DocumentName = string.IsNullOrEmpty(m_Workbook.Title) ? "Workbook" : m_Workbook.Title;
                 int next = 0;
                 document.QueryPageSettings += (sender, e) => e.PageSettings.Landscape = pages[next].Item1.Engine.PageSetup.Landscape;
@@ -308,7 +312,7 @@ namespace Mivotor.Common.Controls
                 {
                     Sheet sheet = pages[next].Item1;
                     List<Rectangle> sheetPages = Pages(sheet);
-                    DrawPage(e.Graphics, sheet, sheetPages[pages[next].Item2], e.PageBounds, pages[next].Item2 + 1, sheetPages.Count);
+                    DrawPage(e.Graphics, sheet, sheetPages[pages[next].Item2], e.PageBounds, pages[next].Item2 + 1, sheetPages.Count, true);
                     next++;
                     e.HasMorePages = next < pages.Count;
                 };

@@ -164,6 +164,9 @@ namespace FormulaOneLib
                 format.LineAlignment = valign == F1VAlign.Top ? StringAlignment.Near : valign == F1VAlign.Center ? StringAlignment.Center : StringAlignment.Far;
                 if (f == null || !f.WordWrap)
                     format.FormatFlags |= StringFormatFlags.NoWrap;
+                // Mono's printer graphics has no visible area of its own: text clipped to its rectangle would not show
+                if (g.VisibleClipBounds.IsEmpty)
+                    format.FormatFlags |= StringFormatFlags.NoClip;
                 float indent = f == null ? 0 : f.Indent * 9 * scale;
                 var textRect = RectangleF.FromLTRB(rect.Left + 1 + indent, rect.Top, rect.Right - 1, rect.Bottom);
                 g.DrawString(text, font, brush, textRect, format);
