@@ -128,13 +128,17 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             var parentUri = items.Count > 0 && items[0].Parent != null ? items[0].Parent.Url : null;
             var affected = new List<Uri>();
             var done = new List<KeyValuePair<ProgressCallbackType, Uri>>();
-            bool succeeded = RunInTransaction(owner, () =>
+            // the folders in the recycle bin that take the items are found (or made, in a transaction of their own) first
+            var recycleParents = new List<IParentItem>();
+            bool succeeded = RunInTransaction(owner, () => recycleParents.AddRange(items.Select(RecycleBin.GetRecycleParentItem)), false)
+                && RunInTransaction(owner, () =>
             {
-                foreach (var item in items)
+                for (int i = 0; i < items.Count; i++)
                 {
+                    var item = items[i];
                     var uri = item.Url;
                     RecycleBin.EnlistRecycleBinInTransaction(item);
-                    RecycleBin.RecycleItem(item, RecycleBin.GetRecycleParentItem(item));
+                    RecycleBin.RecycleItem(item, recycleParents[i]);
                     affected.Add(uri);
                     done.Add(new KeyValuePair<ProgressCallbackType, Uri>(ProgressCallbackType.ItemMoved, uri));
                 }
@@ -207,8 +211,19 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         /// <summary>Runs the work in one cache transaction; an error is reported and rolls all of it back.</summary>
         private static bool RunInTransaction(IWin32Window owner, Action work)
         {
+            return RunInTransaction(owner, work, true);
+        }
+
+        /// <summary>Runs the work, in one cache transaction where asked; an error is reported (and rolls the transaction back).</summary>
+        private static bool RunInTransaction(IWin32Window owner, Action work, bool inTransaction)
+        {
             try
             {
+                if (!inTransaction)
+                {
+                    work();
+                    return true;
+                }
                 using (var scope = new CacheTransactionScope())
                 {
                     work();
