@@ -52,8 +52,8 @@ namespace Mivotor.Chromeleon.DataViews.Tests
 
         private static void Pump()
         {
-            // nodes queued while loading are handled when the application is idle
-            var until = DateTime.Now.AddSeconds(1);
+            // nodes queued while loading are handled when the application is idle, a filter text after a second
+            var until = DateTime.Now.AddSeconds(1.5);
             while (DateTime.Now < until)
                 Application.DoEvents();
         }
@@ -72,6 +72,33 @@ namespace Mivotor.Chromeleon.DataViews.Tests
         {
             string name = ItemCache.GetItem<IDataSource>(m_Vault.Url).Name;
             return Tree.Nodes.Cast<TreeNodeAdv>().Single(node => node.Text == name);
+        }
+
+        [Fact]
+        public void AFilterTextKeepsTheVaultsNamingItAndOneNamingNoneIsMarkedInvalidAndFiltersNothing()
+        {
+            m_Vault.CreateVault();
+            m_Form.Controls.Remove(m_DataTree);
+            m_DataTree.Dispose();
+            var dataTree = new DataTreeView { Dock = DockStyle.Fill };
+            m_Form.Controls.Add(dataTree);
+            Pump();
+            var tree = dataTree.Controls.OfType<TreeViewAdv>().Single();
+            var filterBar = dataTree.Controls.OfType<Mivotor.Common.Controls.FilterBar>().Single();
+            Assert.Equal(2, tree.Nodes.Count);
+            // (the selected vault stays listed whatever the filter)
+            string selected = tree.SelectedNode.Text;
+
+            filterBar.FilterText = "no such vault";
+            Pump();
+            Assert.False(filterBar.FilterTextValid);
+            Assert.Equal(2, tree.Nodes.Count);
+
+            filterBar.FilterText = selected;
+            Pump();
+            Assert.True(filterBar.FilterTextValid);
+            Assert.Equal(new[] { selected }, Texts(tree.Nodes));
+            dataTree.Dispose();
         }
 
         [Fact]
