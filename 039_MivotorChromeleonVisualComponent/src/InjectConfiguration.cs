@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.Symbols.Helper;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.SequenceEditorControl;

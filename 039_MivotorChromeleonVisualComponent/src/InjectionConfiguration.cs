@@ -357,8 +357,8 @@ namespace Mivotor.Chromeleon.VisualComponents
       m_StartPositionCtrlNumeric.Enabled = true;
 
       m_ErrorProvider.SetError(m_InjectVolumeCtrl, String.Empty);
-      m_InjectionVolumeRangeCtrl.Text = m_InjectionVolumeType.ToString();
-      m_InjectVolumeCtrl.Text = m_InjectionVolumeType.ToString(m_InjectionVolumeType.Default, FormatInfo.DefaultFormat);
+      m_InjectionVolumeRangeCtrl.Text = m_InjectionVolumeType.FormatRange(NumericFormatInfo.DefaultFormat);
+      m_InjectVolumeCtrl.Text = m_InjectionVolumeType.Format(m_InjectionVolumeType.Default, FormatInfo.DefaultFormat);
 
       m_ErrorProvider.SetError(m_StartPositionCtrl, String.Empty);
       m_ErrorProvider.SetError(m_StartPositionCtrlNumeric, String.Empty);
@@ -385,7 +385,7 @@ namespace Mivotor.Chromeleon.VisualComponents
           m_StartPositionCtrlNumeric.Visible = true;
           m_StartPositionCtrlNumeric.TabIndex = m_StartPositionCtrl.TabIndex;
 
-          m_StartPositionRangeCtrl.Text = m_InjectPositionType.ToString();
+          m_StartPositionRangeCtrl.Text = m_InjectPositionType.FormatRange(NumericFormatInfo.DefaultFormat);
           m_StartPositionCtrlNumeric.Minimum = (int)m_InjectPositionType.Range.Minimum;
           m_StartPositionCtrlNumeric.Maximum = (int)m_InjectPositionType.Range.Maximum;
         }
@@ -399,17 +399,17 @@ namespace Mivotor.Chromeleon.VisualComponents
         m_StartPositionCtrlNumeric.Minimum = (int)m_InjectPositionType.Range.Minimum;
         m_StartPositionCtrlNumeric.Maximum = (int)m_InjectPositionType.Range.Maximum;
 
-        m_StartPositionRangeCtrl.Text = m_InjectPositionType.ToString();
+        m_StartPositionRangeCtrl.Text = m_InjectPositionType.FormatRange(NumericFormatInfo.DefaultFormat);
       }
 
       m_ErrorProvider.SetError(m_NumberOfVialsCtrl, String.Empty);
       m_NumberOfVialsCtrl.Enabled = true;
-      m_VialNumberRangeCtrl.Text = m_NumberOfVialsType.ToString();
-      m_NumberOfVialsCtrl.Text = m_NumberOfVialsType.ToString(m_NumberOfVialsType.Default, FormatInfo.DefaultFormat);
+      m_VialNumberRangeCtrl.Text = m_NumberOfVialsType.FormatRange(NumericFormatInfo.DefaultFormat);
+      m_NumberOfVialsCtrl.Text = m_NumberOfVialsType.Format(m_NumberOfVialsType.Default, FormatInfo.DefaultFormat);
 
       
       m_InjectionsPerVialCtrl.Enabled = true;
-      m_InjectionsPerVialCtrl.Text = m_InjectionsPerVialType.ToString(m_InjectionsPerVialType.Default, FormatInfo.DefaultFormat);
+      m_InjectionsPerVialCtrl.Text = m_InjectionsPerVialType.Format(m_InjectionsPerVialType.Default, FormatInfo.DefaultFormat);
     }
 
     private void InitializeForInjectDevice()
@@ -496,11 +496,11 @@ namespace Mivotor.Chromeleon.VisualComponents
       {
         m_SampleNameCtrl.Text = WizardContext.ConfigurationTemplate.SampleName;
 
-        if(m_NumberOfVialsType.Validate(WizardContext.ConfigurationTemplate.NumberOfVials.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat, acceptEmpty: false).Success)
-          m_NumberOfVialsCtrl.Text = m_NumberOfVialsType.ToString(WizardContext.ConfigurationTemplate.NumberOfVials, FormatInfo.DefaultFormat);
+        if(m_NumberOfVialsType.Validate(WizardContext.ConfigurationTemplate.NumberOfVials.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat).Success)
+          m_NumberOfVialsCtrl.Text = m_NumberOfVialsType.Format(WizardContext.ConfigurationTemplate.NumberOfVials, FormatInfo.DefaultFormat);
 
-        if (m_InjectionsPerVialType.Validate(WizardContext.ConfigurationTemplate.InjectionsPerVial.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat, acceptEmpty: false).Success)
-          m_InjectionsPerVialCtrl.Text = m_InjectionsPerVialType.ToString(WizardContext.ConfigurationTemplate.InjectionsPerVial, FormatInfo.DefaultFormat);
+        if (m_InjectionsPerVialType.Validate(WizardContext.ConfigurationTemplate.InjectionsPerVial.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat).Success)
+          m_InjectionsPerVialCtrl.Text = m_InjectionsPerVialType.Format(WizardContext.ConfigurationTemplate.InjectionsPerVial, FormatInfo.DefaultFormat);
 
         
 
@@ -525,8 +525,8 @@ namespace Mivotor.Chromeleon.VisualComponents
             m_StartPositionCtrlNumeric.Value = value;
         }
 
-        if (m_InjectionVolumeType.Validate(WizardContext.ConfigurationTemplate.InjectionVolume.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat, acceptEmpty: false).Success)
-          m_InjectVolumeCtrl.Text = m_InjectionVolumeType.ToString(WizardContext.ConfigurationTemplate.InjectionVolume, FormatInfo.DefaultFormat);
+        if (m_InjectionVolumeType.Validate(WizardContext.ConfigurationTemplate.InjectionVolume.ToString(CultureInfo.CurrentCulture), FormatInfo.DefaultFormat).Success)
+          m_InjectVolumeCtrl.Text = m_InjectionVolumeType.Format(WizardContext.ConfigurationTemplate.InjectionVolume, FormatInfo.DefaultFormat);
       }
     }
 
@@ -575,10 +575,10 @@ namespace Mivotor.Chromeleon.VisualComponents
       // Validate control text.
       if (propControl.Text.Length > 0)
       {
-        parseResult = type.Validate(propControl.Text, NumericFormatInfo.DefaultFormat, acceptEmpty: false);
+        parseResult = type.Validate(propControl.Text, NumericFormatInfo.DefaultFormat);
         if (parseResult.Success == false)
         {
-          m_ErrorProvider.SetError(errorProviderControl, parseResult.ErrorMessage);
+          m_ErrorProvider.SetError(errorProviderControl, parseResult.Message);
         }
         else
         {
@@ -754,7 +754,7 @@ namespace Mivotor.Chromeleon.VisualComponents
     private void OnSampleNameCtrlValidating(object sender, CancelEventArgs e)
     {
       ValidationResult ret = DataItemArgumentTester.ValidateItemName(m_SampleNameCtrl.Text,
-                                                                      ItemTypeId.VirtualRawDataFile);
+                                                                      ItemTypeId.Injection);
       if (ret.Successful == false)
       {
         m_ErrorProvider.SetError(m_SampleNameCtrl, ret.Message);

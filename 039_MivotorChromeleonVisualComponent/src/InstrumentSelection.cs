@@ -9,17 +9,11 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.Symbols.Helper;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.Symbols.Xml;
-using Mivotor.Chromeleon.Configuration.DataModel;
-using Mivotor.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.Diagnostics;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Setup;
-using Mivotor.Chromeleon.SymbolModelInternal;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.VisualComponents.Properties;
 using Mivotor.Common.Controls;
-using Mivotor.Data;
 using Syncfusion.Windows.Forms;
 
 

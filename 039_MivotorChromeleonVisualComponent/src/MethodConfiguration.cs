@@ -212,7 +212,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 
 			if (this.m_Context.SymbolTableSnapshot != null)
 			{
-				foreach (var device in DeviceHelper.GetAllChannels(this.m_Context.SymbolTableSnapshot, AuditLevel.ReplicationExact))
+				foreach (var device in DeviceHelper.GetAllChannels(this.m_Context.SymbolTableSnapshot))
 				{
 					this.m_InstrumentChannelList.Add(device.Name);
 				}
@@ -334,7 +334,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 				objectPickerDialog.Title = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.PickButtonText = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.AddFilter(ItemTypeId.ReportDefinition);
-				objectPickerDialog.DefaultView = ObjectPickerView.ItemList;
+				objectPickerDialog.DefaultView = ObjectPickerView.List;
 				objectPickerDialog.InstrumentUri = this.m_Context.InstrumentUri;
 
 				// A dialog closed with OK but no selection leaves the field unchanged. Only the
@@ -358,7 +358,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 				objectPickerDialog.Title = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.PickButtonText = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.AddFilter(ItemTypeId.ProcessingMethod);
-				objectPickerDialog.DefaultView = ObjectPickerView.ItemList;
+				objectPickerDialog.DefaultView = ObjectPickerView.List;
 				objectPickerDialog.InstrumentUri = this.m_Context.InstrumentUri;
 
 				if (DialogResult.OK == objectPickerDialog.ShowDialog(this) && objectPickerDialog.SelectedUrls.Count > 0)
@@ -378,8 +378,8 @@ namespace Mivotor.Chromeleon.VisualComponents
 				objectPickerDialog.InitialUrl = this.m_Context.CreateValidUrlForObjectPicker(this.m_PreferredPresentationLayoutCtrl.Text);
 				objectPickerDialog.Title = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.PickButtonText = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
-				objectPickerDialog.AddFilter(ItemTypeId.PresentationLayout);
-				objectPickerDialog.DefaultView = ObjectPickerView.ItemList;
+				objectPickerDialog.AddFilter(ItemTypeId.DataPresentationLayout);
+				objectPickerDialog.DefaultView = ObjectPickerView.List;
 				objectPickerDialog.InstrumentUri = this.m_Context.InstrumentUri;
 
 				if (DialogResult.OK == objectPickerDialog.ShowDialog(this) && objectPickerDialog.SelectedUrls.Count > 0)
@@ -401,7 +401,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 				objectPickerDialog.Title = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.PickButtonText = Mivotor.Chromeleon.VisualComponents.Properties.Resources.Open;
 				objectPickerDialog.AddFilter(ItemTypeId.InstrumentMethod);
-				objectPickerDialog.DefaultView = ObjectPickerView.ItemList;
+				objectPickerDialog.DefaultView = ObjectPickerView.List;
 				objectPickerDialog.InstrumentUri = this.m_Context.InstrumentUri;
 
 				if (DialogResult.OK == objectPickerDialog.ShowDialog(this) && objectPickerDialog.SelectedUrls.Count > 0)

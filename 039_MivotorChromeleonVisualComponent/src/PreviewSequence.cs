@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Transactions;
 using Mivotor.Chromeleon.Common.Notifications;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.VersioningInfo;
 
 namespace Mivotor.Chromeleon.VisualComponents
 {

@@ -7,14 +7,15 @@ using System.Linq;
 using System.Transactions;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Configuration;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.Symbols.Helper;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
@@ -377,11 +378,11 @@ namespace Mivotor.Chromeleon.VisualComponents
                 return;
             }
 
-            // Only the UpdateToLatestAndDenyChange policy changes the method. Every other policy
+            // Only the UseLatest policy changes the method. Every other policy
             // leaves it as copied.
             switch (LogonData.GlobalPolicies.AlgorithmVersion_CreateSequenceViaWizard)
             {
-                case AlgorithmVersionResult.UpdateToLatestAndDenyChange:
+                case AlgorithmVersionResult.UseLatest:
                     {
                         method.ApplyLatestAlgorithmVersion();
                     }
@@ -469,7 +470,7 @@ namespace Mivotor.Chromeleon.VisualComponents
                     PickButtonText = Resources.PickerSaveSequenceButton
                 };
                 objDlg.AddFilter(ItemTypeId.Sequence);
-                objDlg.PickMode = PickMode.Create;
+                objDlg.PickMode = PickMode.PickLocation;
 
                 objDlg.InstrumentUri = m_WizardContext.InstrumentUri;
                 // The picker starts in the startup folder if one was given. Otherwise it uses the
@@ -657,7 +658,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 
                             // ------------------------------------
                             // help to store the items properly, so they will be seen in the file info control
-                            seq.DesignatedSignatureStates = SignatureStatus.Designated;
+                            seq.DesignatedSignatureStates = SignatureStatus.SubmittedReviewedApproved;
                             m_WizardContext.ApplySampleList(seq, false);
                             seq.InstrumentUri = m_WizardContext.Instrument.ApplicationUri;
                             seq.PreferredChannel = m_WizardContext.PreferredChannel;
@@ -697,7 +698,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 
                                     // A failed fixed-level synchronization is only logged. The
                                     // sequence is still created.
-                                    if (copiedMethod.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.UseFixedLevels)
+                                    if (copiedMethod.GlobalCalibrationSettings.CalibrationMode == CalibrationMode.Fixed)
                                     {
                                         var result = copiedMethod.SynchronizeFixedInjections();
                                         if (!result.Successful)

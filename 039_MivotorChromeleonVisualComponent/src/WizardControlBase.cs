@@ -45,7 +45,7 @@ namespace Mivotor.Chromeleon.VisualComponents
             Syncfusion.Windows.Forms.Tools.WizardControlPage wizardControlPage = Parent as Syncfusion.Windows.Forms.Tools.WizardControlPage;
             if (wizardControlPage != null)
             {
-                ((Syncfusion.Windows.Forms.Tools.WizardPage)wizardControlPage).Title = Title;
+                wizardControlPage.Title = Title;
                 // Title and Description are read only here, when the parent changes, so later
                 // changes to an override's value do not reach the page.
                 wizardControlPage.Description = Description;

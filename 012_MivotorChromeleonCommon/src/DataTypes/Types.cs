@@ -272,6 +272,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         /// <summary>The number as text with the digits (and, where asked, the unit) of the type.</summary>
         string Format(double? value, IFormatProvider formatInfo);
+
+        /// <summary>The range as text, "[minimum...maximum]", its limits formatted as values of the type.</summary>
+        string FormatRange(IFormatProvider formatInfo);
     }
 
     [CmDataContract]
@@ -404,6 +407,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 }
             }
             return new ParseResult(ParseError.CouldNotParse, string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number.", text));
+        }
+
+        public string FormatRange(IFormatProvider formatInfo)
+        {
+            return m_Range == null ? string.Empty
+                : string.Format(CultureInfo.InvariantCulture, "[{0}...{1}]", Format(m_Range.Minimum, formatInfo), Format(m_Range.Maximum, formatInfo));
         }
 
         public string Format(double? value, IFormatProvider formatInfo)

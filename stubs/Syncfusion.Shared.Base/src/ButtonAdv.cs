@@ -16,6 +16,7 @@ namespace Syncfusion.Windows.Forms
         Office2010,
         Flat,
         Office2003,
+        Standard,
     }
 
     public enum ButtonAdvBorderStyle

@@ -154,9 +154,18 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public event EventHandler LauncherClick;
 
+        private Font m_CaptionFont;
+
+        /// <summary>The font of the caption (the strip's font when null).</summary>
+        public Font CaptionFont
+        {
+            get { return m_CaptionFont; }
+            set { m_CaptionFont = value; UpdateCaptionSpace(); }
+        }
+
         private int CaptionHeight
         {
-            get { return m_ShowCaption ? Font.Height + 2 : 0; }
+            get { return m_ShowCaption ? (CaptionFont ?? Font).Height + 2 : 0; }
         }
 
         private Rectangle LauncherBounds
@@ -190,7 +199,7 @@ namespace Syncfusion.Windows.Forms.Tools
                 var bounds = new Rectangle(0, top, ClientSize.Width - (m_ShowLauncher ? LauncherSize + 4 : 0), CaptionHeight);
                 TextFormatFlags align = CaptionAlignment == CaptionAlignment.Near || CaptionAlignment == CaptionAlignment.Left ? TextFormatFlags.Left
                     : CaptionAlignment == CaptionAlignment.Far || CaptionAlignment == CaptionAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.HorizontalCenter;
-                TextRenderer.DrawText(e.Graphics, Text, Font, bounds, SystemColors.GrayText, align | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                TextRenderer.DrawText(e.Graphics, Text, CaptionFont ?? Font, bounds, SystemColors.GrayText, align | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
             }
             if (m_ShowLauncher)
             {

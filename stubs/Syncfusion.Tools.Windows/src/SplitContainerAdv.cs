@@ -46,6 +46,7 @@ namespace Syncfusion.Windows.Forms.Tools
             base.Panel1.Controls.Add(Panel1);
             base.Panel2.Controls.Add(Panel2);
             base.SplitterMoved += (s, e) => SplitterMoved?.Invoke(this, new Events.SplitterMoveEventArgs(e.SplitX, e.SplitY));
+            base.SplitterMoving += (s, e) => SplitterMoving?.Invoke(this, new Events.SplitterMoveEventArgs(e.SplitX, e.SplitY));
         }
 
         public new GradientPanel Panel1 { get; private set; }
@@ -53,6 +54,12 @@ namespace Syncfusion.Windows.Forms.Tools
         public new GradientPanel Panel2 { get; private set; }
 
         public Color HotExpandLine { get; set; }
+
+        /// <summary>The brush of the splitter (kept as set; the splitter is drawn as Windows Forms draws it).</summary>
+        public Syncfusion.Drawing.BrushInfo BackgroundColor { get; set; }
+
+        /// <summary>The brush of the splitter under the mouse (kept as set).</summary>
+        public Syncfusion.Drawing.BrushInfo HotBackgroundColor { get; set; }
 
         public Enums.Style Style { get; set; }
 
@@ -65,6 +72,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         /// <summary>Raised once the splitter was moved, with where it stands.</summary>
         public new event Events.SplitterMoveEventHandler SplitterMoved;
+
+        /// <summary>Raised while the splitter is being moved, with where it stands.</summary>
+        public new event Events.SplitterMoveEventHandler SplitterMoving;
 
         public event System.EventHandler OrientationChanged;
 

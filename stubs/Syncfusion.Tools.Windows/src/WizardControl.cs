@@ -3,7 +3,8 @@
 // buttons, shown as the selected page says. The banner may be the caller's panel (BannerPanel) with the
 // caller's title and description labels; the pages may sit in the caller's container (WizardPageContainer).
 // Next goes to the page's NextPage (or the next page of the list), Back to its PreviousPage (or the page
-// shown before). The buttons are ordered by their GridBagLayout positions once these are set.
+// shown before); BeforeNext and the page's ValidatePage may keep the page, BeforePageSelect may keep a page from
+// being shown. The buttons are ordered by their GridBagLayout positions once these are set.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -38,11 +39,11 @@ namespace Syncfusion.Windows.Forms.Tools
             m_Banner.Controls.Add(m_LabelTitle);
             Title = m_LabelTitle;
             Description = m_LabelDescription;
-            HelpButton = new Button { Text = "Help", Visible = false };
-            CancelButton = new Button { Text = "Cancel" };
-            FinishButton = new Button { Text = "Finish" };
-            NextButton = new Button { Text = "Next >" };
-            BackButton = new Button { Text = "< Back" };
+            HelpButton = new ButtonAdv { Text = "Help", Visible = false };
+            CancelButton = new ButtonAdv { Text = "Cancel" };
+            FinishButton = new ButtonAdv { Text = "Finish" };
+            NextButton = new ButtonAdv { Text = "Next >" };
+            BackButton = new ButtonAdv { Text = "< Back" };
             m_ButtonBar.Controls.AddRange(new Control[] { HelpButton, CancelButton, FinishButton, NextButton, BackButton });
             GridBagLayout = new GridBagLayout();
             GridBagLayout.LayoutChanged += (sender, e) => OrderButtons();
@@ -53,6 +54,8 @@ namespace Syncfusion.Windows.Forms.Tools
             NextButton.Click += (sender, e) => OnNext();
             FinishButton.Click += (sender, e) =>
             {
+                if (m_SelectedPage != null && !m_SelectedPage.RaiseValidatePage())
+                    return;
                 m_SelectedPage?.RaiseFinishClick();
                 Finish?.Invoke(this, EventArgs.Empty);
                 FinishButton_Click?.Invoke(this, EventArgs.Empty);
@@ -80,11 +83,60 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public event EventHandler Help;
 
-        public Button BackButton { get; }
-        public Button NextButton { get; }
-        public Button FinishButton { get; }
-        public Button CancelButton { get; }
-        public Button HelpButton { get; }
+        /// <summary>Raised when Next is clicked, before the page is left; a cancel keeps the page.</summary>
+        public event CancelEventHandler BeforeNext;
+
+        /// <summary>Raised before a page is shown; a cancel keeps the page shown before.</summary>
+        public event WizardPageSelectEventHandler BeforePageSelect;
+
+        /// <summary>Whether clicking Back validates the page first (the Back button's CausesValidation).</summary>
+        public bool BackButtonCausesValidation
+        {
+            get { return BackButton.CausesValidation; }
+            set { BackButton.CausesValidation = value; }
+        }
+
+        /// <summary>Whether the banner lays itself out (kept as set).</summary>
+        public bool AutoLayoutBanner { get; set; }
+
+        /// <summary>Whether the title lays itself out (kept as set).</summary>
+        public bool AutoLayoutTitle { get; set; }
+
+        /// <summary>The page shown.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public WizardControlPage SelectedPage
+        {
+            get { return m_SelectedPage; }
+        }
+
+        /// <summary>Adds a page after the others (it is shown once selected).</summary>
+        public void AddPage(WizardControlPage page)
+        {
+            m_Pages = m_Pages.Concat(new[] { page }).ToArray();
+            page.Wizard = this;
+            page.Dock = DockStyle.Fill;
+            page.Visible = false;
+            WizardPageContainer.Controls.Add(page);
+            UpdateState();
+        }
+
+        /// <summary>Removes a page from the wizard.</summary>
+        public void RemovePage(WizardControlPage page)
+        {
+            m_Pages = m_Pages.Where(p => p != page).ToArray();
+            page.Parent?.Controls.Remove(page);
+            if (m_SelectedPage == page)
+            {
+                m_SelectedPage = null;
+            }
+            UpdateState();
+        }
+
+        public ButtonAdv BackButton { get; }
+        public ButtonAdv NextButton { get; }
+        public ButtonAdv FinishButton { get; }
+        public ButtonAdv CancelButton { get; }
+        public ButtonAdv HelpButton { get; }
 
         public GridBagLayout GridBagLayout { get; }
 
@@ -170,6 +222,13 @@ namespace Syncfusion.Windows.Forms.Tools
             get { return m_SelectedPage; }
             set
             {
+                if (value != null && value != m_SelectedPage && BeforePageSelect != null)
+                {
+                    var args = new WizardPageSelectEventArgs(value);
+                    BeforePageSelect(this, args);
+                    if (args.Cancel)
+                        return;
+                }
                 if (m_SelectedPage != null && m_SelectedPage != value)
                     m_SelectedPage.Visible = false;
                 m_SelectedPage = value;
@@ -231,6 +290,10 @@ namespace Syncfusion.Windows.Forms.Tools
             WizardControlPage next = NextOf(m_SelectedPage);
             if (next == null)
                 return;
+            var args = new CancelEventArgs();
+            BeforeNext?.Invoke(this, args);
+            if (args.Cancel || !m_SelectedPage.RaiseValidatePage())
+                return;
             m_SelectedPage.RaiseNextClick();
             m_History.Push(m_SelectedPage);
             SelectedWizardPage = next;
@@ -284,4 +347,17 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
     }
+
+    /// <summary>The page about to be shown (WizardControl.BeforePageSelect); Cancel keeps the page shown before.</summary>
+    public class WizardPageSelectEventArgs : CancelEventArgs
+    {
+        public WizardPageSelectEventArgs(WizardControlPage page)
+        {
+            Page = page;
+        }
+
+        public WizardControlPage Page { get; private set; }
+    }
+
+    public delegate void WizardPageSelectEventHandler(object sender, WizardPageSelectEventArgs e);
 }

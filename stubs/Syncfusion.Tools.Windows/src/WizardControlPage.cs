@@ -40,6 +40,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public event EventHandler BackClick;
 
+        /// <summary>Raised before the page is left by Next or Finish; a cancel keeps the page.</summary>
+        public event CancelEventHandler ValidatePage;
+
         public string Title
         {
             get { return m_Title; }
@@ -97,6 +100,13 @@ namespace Syncfusion.Windows.Forms.Tools
         internal void RaiseFinishClick()
         {
             FinishClick?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal bool RaiseValidatePage()
+        {
+            var args = new CancelEventArgs();
+            ValidatePage?.Invoke(this, args);
+            return !args.Cancel;
         }
 
         internal void RaiseNextClick()
