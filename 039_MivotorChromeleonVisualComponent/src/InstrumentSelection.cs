@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.VisualComponents
                             var connectionResult = connectionDialog.Connect(this,
                                 m_InstrumentList.SelectedInstrument.ServerName,
                                 m_InstrumentList.SelectedInstrument.Name,
-                                ConnectionRequirements.SymbolAvailable);
+                                ConnectionRequirements.SymbolTableRead);
 
                             if (DialogResult.Cancel != connectionResult)
                             {

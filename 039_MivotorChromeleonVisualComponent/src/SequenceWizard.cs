@@ -294,7 +294,7 @@ namespace Mivotor.Chromeleon.VisualComponents
                     connectionDialog.AllowWorkOffline = true;
                     if (DialogResult.Cancel != connectionDialog.Connect(owner,
                             InstrumentUri.PublishedTransportUriFromApplicationUri(instrument.ApplicationUri),
-                            ConnectionRequirements.SymbolTable))
+                            ConnectionRequirements.SymbolTableRead))
                     {
                         m_WizardContext.Instrument = instrument;
                         accepted = CheckSymbolTable(connectionDialog.XmlSymbolTable, owner);

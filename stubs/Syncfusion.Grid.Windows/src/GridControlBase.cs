@@ -76,6 +76,12 @@ namespace Syncfusion.Windows.Forms.Grid
             MoveTo(rowIndex, colIndex);
         }
 
+        /// <summary>Makes the cell current with the given options (SetFocus also focuses the grid).</summary>
+        public void Activate(int rowIndex, int colIndex, GridSetCurrentCellOptions options)
+        {
+            MoveTo(rowIndex, colIndex, options);
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);

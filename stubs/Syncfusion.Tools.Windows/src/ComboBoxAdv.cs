@@ -113,6 +113,28 @@ namespace Syncfusion.Windows.Forms.Tools
 
         private bool m_ReadOnly;
 
+        /// <summary>Sets the text of the combo box (raising TextChanged when it changes; <paramref name="raiseEvents"/> is kept for the callers).</summary>
+        protected void SetText(string text, bool raiseEvents)
+        {
+            base.Text = text;
+        }
+
+        /// <summary>Whether a typed text is taken: any text where new text is allowed, else the text of an item.</summary>
+        protected virtual bool IsTextValid(string text)
+        {
+            return AllowNewText || FindStringExact(text) >= 0;
+        }
+
+        /// <summary>A typed text that is not taken keeps the combo box from being left.</summary>
+        protected override void OnValidating(CancelEventArgs e)
+        {
+            base.OnValidating(e);
+            if (DropDownStyle != ComboBoxStyle.DropDownList && !IsTextValid(Text))
+            {
+                e.Cancel = true;
+            }
+        }
+
         /// <summary>The text part of the combo box (the combo box itself here).</summary>
         public ComboBox TextBox
         {

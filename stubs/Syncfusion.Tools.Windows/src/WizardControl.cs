@@ -142,8 +142,8 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Theme Style { get; set; }
 
-        /// <summary>An image shown in the banner (kept as set).</summary>
-        public Image Banner { get; set; }
+        /// <summary>The picture of the banner (kept as set; the caller's banner panel holds it).</summary>
+        public PictureBox Banner { get; set; }
 
         /// <summary>The caller's banner panel, shown instead of the built-in banner.</summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
