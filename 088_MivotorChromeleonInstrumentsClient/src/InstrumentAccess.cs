@@ -60,14 +60,14 @@ namespace Mivotor.Chromeleon.Instruments.Client
             remove { m_InitializationComplete -= value; }
         }
 
-        /// <summary>Initializes the access and finds the instrument whose application URI is given.</summary>
+        /// <summary>Initializes the access and finds the instrument the URI names (its application URI or the address its service publishes).</summary>
         public bool TryFindInstrument(Uri instrumentUri, out IInstrument instrument)
         {
             Initialize();
             instrument = null;
             foreach (IInstrument candidate in m_Instruments)
             {
-                if (candidate.ApplicationUri != null && candidate.ApplicationUri.Equals(instrumentUri))
+                if (candidate.ApplicationUri != null && InstrumentUri.IsUriMatch(candidate.ApplicationUri, instrumentUri))
                 {
                     instrument = candidate;
                     break;

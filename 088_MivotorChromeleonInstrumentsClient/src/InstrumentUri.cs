@@ -44,6 +44,13 @@ namespace Mivotor.Chromeleon.Instruments.Client
                 && string.Equals(Uri.UnescapeDataString(left.AbsolutePath.Trim('/')), Uri.UnescapeDataString(right.AbsolutePath.Trim('/')), StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>The address the service of the instrument an application URI names publishes; null for a URI that is not an instrument's.</summary>
+        public static Uri PublishedTransportUriFromApplicationUri(Uri applicationUri)
+        {
+            Names names = NamesFromApplicationUri(applicationUri);
+            return names == null ? null : new InstrumentUri(names.Server, names.Instrument).PublishedTransportUri;
+        }
+
         /// <summary>Null for a URI that is not an instrument's.</summary>
         public static Names NamesFromApplicationUri(Uri uri)
         {

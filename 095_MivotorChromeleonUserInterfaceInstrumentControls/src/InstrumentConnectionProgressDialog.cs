@@ -47,6 +47,18 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
         [DefaultValue(false)]
         public bool AllowWorkOffline { get; set; }
 
+        /// <summary>The instrument the last Connect reached and connected to; null when it is not connected (or worked offline).</summary>
+        public IInstrument ConnectedInstrument
+        {
+            get { return m_Instrument != null && IsConnected() ? m_Instrument : null; }
+        }
+
+        /// <summary>The symbols of the instrument the last Connect reached, as far as it knows them; null when it knows none.</summary>
+        public IXmlSymbolTable XmlSymbolTable
+        {
+            get { return m_Instrument == null || m_Instrument.SymbolTable == null ? null : m_Instrument.SymbolTable.XmlSymbolTable; }
+        }
+
         /// <summary>
         /// Connects to the instrument at the application URI until the requirements are met; shows the
         /// progress meanwhile.

@@ -8,10 +8,19 @@ namespace Mivotor.Chromeleon.Common.Symbols.Helper
         /// <summary>The property in which a sampler takes the volume it injects.</summary>
         private const string InjectVolumePropertyName = "Volume";
 
+        /// <summary>The property in which a sampler takes the position it injects from.</summary>
+        private const string InjectPositionPropertyName = "Position";
+
         /// <summary>The inject volume property of the sampler device; null when it has none.</summary>
         public static IProperty GetInjectVolumeProperty(IDevice device)
         {
             return device == null ? null : device.Child(InjectVolumePropertyName) as IProperty;
+        }
+
+        /// <summary>The inject position property of the sampler device; null when it has none.</summary>
+        public static IProperty GetInjectPositionProperty(IDevice device)
+        {
+            return device == null ? null : device.Child(InjectPositionPropertyName) as IProperty;
         }
     }
 }

@@ -54,6 +54,20 @@ namespace Mivotor.Chromeleon.Common.Symbols.Implementation
 
         public ISymbolTable RootSymbol { get { return m_Root; } }
 
+        public IXmlSymbolTable CreateOfflineSymbolTable(bool keepValues)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(((XPathNavigator)m_Root.Node).OuterXml);
+            if (!keepValues)
+            {
+                foreach (XmlAttribute value in document.SelectNodes("//@Value").Cast<XmlAttribute>().ToList())
+                {
+                    value.OwnerElement.RemoveAttribute(value.Name);
+                }
+            }
+            return GetSymbolTable(document);
+        }
+
         internal XmlRootSymbol Root { get { return m_Root; } }
 
         public ResolvePathResult ResolvePath(string path, ResolvePathOptions options, IDictionary<string, string> macros)

@@ -28,6 +28,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
 
         /// <summary>The dotted path of the symbol of an XML node of the table.</summary>
         string FormatPath(System.Xml.XPath.XPathNavigator node, Xml.SymbolPathFormatOption option);
+
+        /// <summary>
+        /// A copy of the table that no longer follows the instrument; with <paramref name="keepValues"/> it keeps the
+        /// values the table holds, else its properties hold none.
+        /// </summary>
+        IXmlSymbolTable CreateOfflineSymbolTable(bool keepValues);
     }
 
     /// <summary>The custom variable properties of a symbol table.</summary>

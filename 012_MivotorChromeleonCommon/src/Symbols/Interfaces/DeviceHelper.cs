@@ -14,10 +14,41 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         /// <summary>The property in which a sampler publishes the description of its trays.</summary>
         private const string TrayDescriptionName = "_TrayDescription";
 
+        /// <summary>The property in which a device tells whether it is connected (1) or not (0).</summary>
+        private const string ConnectedName = "Connected";
+
+        /// <summary>What an inject device must be to be offered (flags).</summary>
+        [System.Flags]
+        public enum InjectDeviceRequirement
+        {
+            None = 0,
+            /// <summary>The device is connected.</summary>
+            IsConnected = 1,
+        }
+
         /// <summary>The devices of the symbol table that inject: those with an Inject command, in the order of the table.</summary>
         public static IEnumerable<IDevice> GetInjectDevices(this ISymbolTable symbolTable)
         {
             return symbolTable.Devices.OfType<IDevice>().Where(device => device.Child(InjectCommandName) != null);
+        }
+
+        /// <summary>The inject devices of the symbol table that meet the requirements.</summary>
+        public static IEnumerable<IDevice> GetInjectDevices(this ISymbolTable symbolTable, InjectDeviceRequirement requirements)
+        {
+            IEnumerable<IDevice> devices = symbolTable.GetInjectDevices();
+            if ((requirements & InjectDeviceRequirement.IsConnected) != 0)
+            {
+                devices = devices.Where(IsConnected);
+            }
+            return devices;
+        }
+
+        private static bool IsConnected(IDevice device)
+        {
+            var connected = device.Child(ConnectedName) as INumericProperty;
+            IValue value = connected == null ? null : connected.OnlineSymbolValue;
+            var number = value as INumericValue;
+            return number != null && number.Value.HasValue && number.Value.Value != 0;
         }
 
         /// <summary>The id of the driver that serves the device (its DriverID property), or null.</summary>
@@ -53,14 +84,22 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         /// </summary>
         public static IEnumerable<RackPosition> GetRackPositions(IDevice device)
         {
-            var trayDescription = device.Child(TrayDescriptionName) as IStringProperty;
-            IValue value = trayDescription == null ? null : trayDescription.OnlineSymbolValue;
-            if (value == null || string.IsNullOrEmpty(value.BindingValue))
+            string trayDefinition;
+            if (!TryGetTrayDefinition(device, out trayDefinition))
             {
                 return Enumerable.Empty<RackPosition>();
             }
 
-            return new RackDescription(value.BindingValue).Tubes.Select(tube => new RackPosition(tube.PositionPrefix, tube.Name));
+            return new RackDescription(trayDefinition).Tubes.Select(tube => new RackPosition(tube.PositionPrefix, tube.Name));
+        }
+
+        /// <summary>The description of the device's trays; false (and null) when the device publishes none.</summary>
+        public static bool TryGetTrayDefinition(IDevice device, out string trayDefinition)
+        {
+            var trayDescription = device.Child(TrayDescriptionName) as IStringProperty;
+            IValue value = trayDescription == null ? null : trayDescription.OnlineSymbolValue;
+            trayDefinition = value == null || string.IsNullOrEmpty(value.BindingValue) ? null : value.BindingValue;
+            return trayDefinition != null;
         }
     }
 }

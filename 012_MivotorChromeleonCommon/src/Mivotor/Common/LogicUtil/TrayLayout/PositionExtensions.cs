@@ -9,6 +9,17 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
         public const char PrefixSeparator = ':';
 
         /// <summary>
+        /// How many positions follow the start position (compared as written, case ignored); -1 when the start
+        /// position is not one of them.
+        /// </summary>
+        public static int AvailablePositions(this System.Collections.Generic.IEnumerable<RackPosition> positions, RackPosition start)
+        {
+            var texts = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(positions, position => position.ToString()));
+            int index = texts.FindIndex(text => string.Equals(text, start.ToString(), System.StringComparison.OrdinalIgnoreCase));
+            return index < 0 ? -1 : texts.Count - index - 1;
+        }
+
+        /// <summary>
         /// The position split into its two parts: element 0 is the position prefix (empty when there is
         /// none), element 1 the physical name of the tube.
         /// </summary>

@@ -15,7 +15,7 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
     /// MeandH, MeandV (every other row or column backwards). Templates: %p% the running number, %x% and %y%
     /// the column and row (from 1), %Cx% and %Cy% them as letters (A, B, ..). Shapes and places are not read.
     /// </summary>
-    public class RackDescription
+    public class RackDescription : IEnumerable<RackPosition>
     {
         private readonly List<TubeDescription> m_Tubes = new List<TubeDescription>();
 
@@ -44,6 +44,17 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
                     }
                 }
             }
+        }
+
+        /// <summary>The positions of the tubes of all trays in the order of the description.</summary>
+        public IEnumerator<RackPosition> GetEnumerator()
+        {
+            return m_Tubes.Select(tube => new RackPosition(tube.PositionPrefix, tube.Name)).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         /// <summary>The tubes of all trays in the order of the description.</summary>

@@ -12,6 +12,14 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
             TubeName = tubeName;
         }
 
+        /// <summary>The position as it is written: "1:A1", or "5" in a tray without a prefix.</summary>
+        public RackPosition(string position)
+        {
+            string[] parts = position.SplitPosition();
+            TrayName = parts[0];
+            TubeName = parts[1];
+        }
+
         /// <summary>The position prefix of the tray (empty for a tray without one).</summary>
         public string TrayName { get; private set; }
 
