@@ -63,6 +63,12 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
         /// Connects to the instrument at the application URI until the requirements are met; shows the
         /// progress meanwhile.
         /// </summary>
+        /// <summary>Connects to the instrument of the instrument server (see the other overload).</summary>
+        public DialogResult Connect(IWin32Window owner, string serverName, string instrumentName, ConnectionRequirements requirements)
+        {
+            return Connect(owner, InstrumentUri.ApplicationUriFromNames(serverName, instrumentName), requirements);
+        }
+
         public DialogResult Connect(IWin32Window owner, Uri instrumentUri, ConnectionRequirements requirements)
         {
             if (instrumentUri == null)
