@@ -95,6 +95,14 @@ namespace Mivotor.Common.Serialization
 			if (IsContract(type))
 			{
 				WriteMembers(element, value, conditions);
+				// A list that is a data contract keeps its items as well, after its members.
+				var contractList = value as IList;
+				if (contractList != null)
+				{
+					var contractItemType = (GetGenericArguments(type, typeof(IEnumerable<>)) ?? new[] { typeof(object) })[0];
+					foreach (var itemValue in contractList)
+						WriteValue(AppendElement(element, ItemElement), itemValue, conditions, contractItemType);
+				}
 				return;
 			}
 			var dictionary = value as IDictionary;
@@ -212,6 +220,14 @@ namespace Mivotor.Common.Serialization
 			{
 				var instance = existing ?? CreateInstance(type);
 				ReadMembers(element, instance, context);
+				var contractList = instance as IList;
+				if (contractList != null)
+				{
+					var contractItemType = (GetGenericArguments(type, typeof(IEnumerable<>)) ?? new[] { typeof(object) })[0];
+					contractList.Clear();
+					foreach (var item in ReadItems(element, contractItemType, context))
+						contractList.Add(item);
+				}
 				return instance;
 			}
 			if (type.IsArray)
