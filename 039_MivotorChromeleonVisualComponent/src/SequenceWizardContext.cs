@@ -33,6 +33,8 @@ namespace Mivotor.Chromeleon.VisualComponents
         private readonly List<ISpectraLibrary> m_SpectralLibraries = new List<ISpectraLibrary>();
         private IInstrument m_Instrument;
         private IDevice m_InjectDevice;
+        private IInstrument m_InstrumentOfInjectDevice;
+        private bool m_InjectDeviceSet;
         private SequenceConfigurationHistory m_ConfigurationTemplate;
 
         public SequenceWizardContext(WizardControl wizardControl, IFolder startUpFolder)
@@ -85,17 +87,20 @@ namespace Mivotor.Chromeleon.VisualComponents
         public ISymbolTable SymbolTableSnapshot { get; set; }
 
         /// <summary>
-        /// Setting another inject device looks up the configuration last used with the instrument and that
-        /// device: InjectDeviceChanged is raised first, then ConfigurationTemplateChanged.
+        /// Setting another inject device (or one of another instrument) looks up the configuration last used with
+        /// the instrument and that device: InjectDeviceChanged is raised first, then ConfigurationTemplateChanged.
         /// </summary>
         public IDevice InjectDevice
         {
             get { return m_InjectDevice; }
             set
             {
-                if (value == m_InjectDevice && m_ConfigurationTemplate != null)
+                // The same device of the same instrument keeps what the pages hold.
+                if (value == m_InjectDevice && m_Instrument == m_InstrumentOfInjectDevice && m_InjectDeviceSet)
                     return;
                 m_InjectDevice = value;
+                m_InstrumentOfInjectDevice = m_Instrument;
+                m_InjectDeviceSet = true;
                 m_ConfigurationTemplate = m_History.Find(InstrumentName, InstrumentServerName, InjectDeviceName);
                 InjectDeviceChanged?.Invoke(this, EventArgs.Empty);
                 ConfigurationTemplateChanged?.Invoke(this, EventArgs.Empty);
