@@ -17,7 +17,6 @@ using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Instruments.Server;
-using Mivotor.Chromeleon.Common.Shared;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;

@@ -5,29 +5,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Common.GridExtensions.Syncfusion;
-using Mivotor.Chromeleon.Board.Core;
 using Mivotor.Common.Controls;
-using Mivotor.CommonControls.Controls;
-using Mivotor.CommonControls.Controls.Syncfusion.SfControlCommon;
-using Mivotor.CommonControls.Controls.Syncfusion.SfGridCommon;
-using Mivotor.CommonControls.Controls.Syncfusion.SfMessageBox;
-using Mivotor.CommonControls.Controls.Syncfusion.SfTabbedMDI;
-using Mivotor.CommonControls.Extensions;
-using Mivotor.Common.Controls.Syncfusion.SfEditGrid;
-using Mivotor.Common.Controls.Syncfusion.SfEditGrid.EditGridExtensions;
-using Mivotor.CommonControls.Controls.Syncfusion.SfDateTimePicker;
-using Mivotor.CommonControls.Controls.Syncfusion.SfComboBox;
-using Mivotor.Controls.TypeConverters;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Instruments.Server;
-using Mivotor.Chromeleon.Common.EquatableData;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Common.Utils.Extensions;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Grouping;
-using Syncfusion.Tools.Windows;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

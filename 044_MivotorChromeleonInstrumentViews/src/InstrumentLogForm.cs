@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Common.Utilities;
 using Syncfusion.Windows.Forms;

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Data;
 using System;
-using Mivotor.Chromeleon.Properties;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

@@ -2,9 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelEditor;
-using Mivotor.Chromeleon.SymbolsInterfaces;
-using Brimerel.Chromeleon.Sdk.Addins.Extensions;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

@@ -1,14 +1,10 @@
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.ContainedObjects.ViewModel;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces.Storage;
-using Mivotor.Chromeleon.Hplc.UserInterface.E_Workflow.E_Connect;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.ProcedureViews;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-using Mivotor.Chromeleon.UserInterface.Ribbon;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 using Mivotor.Common.Configuration;
@@ -20,16 +16,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Mivotor.AcqTcpIp.BaseADProxies;
-using Mivotor.Chromeleon.Common.UserInterface.VisualComponents.Forms;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Hplc.UserInterface.E_Workflow;
-using Mivotor.Chromeleon.Hplc.UserInterface.E_Workflow.E_Wizard;
-using Mivotor.Chromeleon.Users;
-using Mivotor.HtmlHelp.HtmlControls;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls.Shutdown;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls.Startup;
 namespace Mivotor.Chromeleon.InstrumentViews
 {
  /// <summary>

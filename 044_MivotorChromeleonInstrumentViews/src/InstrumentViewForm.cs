@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;

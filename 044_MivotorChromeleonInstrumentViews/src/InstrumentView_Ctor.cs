@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.InstrumentViews.Asm;
-using Mivotor.Chromeleon.StudioAddins.Exchange;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;

@@ -2,11 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Globalization;
 using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.PanelManagement;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.PanelControls;
 using Mivotor.Chromeleon.CommonControls;
-using Mivotor.Chromeleon.Instruments.Client.Common;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

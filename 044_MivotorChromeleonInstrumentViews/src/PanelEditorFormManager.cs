@@ -2,7 +2,6 @@ using System;
 
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Discovery.Client;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelEditor;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 
 namespace Mivotor.Chromeleon.InstrumentViews

@@ -40,20 +40,11 @@ using Mivotor.Common.Utilities;
 using log4net;
 using Mivotor.Chromeleon.CommonControls.MaintenanceWindow;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.ConsoleFramework.Environment;
-using Mivotor.Chromeleon.Functionality.Audit;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls.Server;
-using Mivotor.Common.Controls.BindingValidation;
-using Mivotor.Chromeleon.Instruments.Server.Server_Files.GeneralSyncTypes;
-using Mivotor.Chromeleon.Data.Server.DataVaultConnection;
-using Mivotor.Chromeleon.Configuration.ConfigurationClient;
 using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Discovery.Interfaces;
-using Mivotor.Common.Utilities.Synchronization;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.InstrumentViews;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

@@ -3,11 +3,9 @@ using System;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Common;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.EventsHelper;
 using System.ComponentModel;
-using Mivotor.ConsoleFramework;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Framework;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
@@ -15,8 +14,6 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
-using Mivotor.DataPresentationFrame;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

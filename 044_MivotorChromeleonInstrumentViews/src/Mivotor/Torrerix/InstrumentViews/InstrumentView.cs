@@ -4,33 +4,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Common.Configuration;
-using Mivotor.Torrerix.Common.Configuration.VisualComponents;
-using Mivotor.Torrerix.Common.FrameworkExtensions;
-using Mivotor.Torrerix.Common.Symbols.Interfaces;
-using Mivotor.Torrerix.FrameworkExtensions;
-using Mivotor.Torrerix.InstrumentAccess;
-using Mivotor.Torrerix.Instruments.Client;
-using Mivotor.Torrerix.Instruments.ClientInt.QueryResults;
-using Mivotor.Torrerix.Instruments.Server;
-using Mivotor.Torrerix.Instruments.Server.Symbols;
-using Mivotor.Torrerix.Sdk.HelpManager;
-using Mivotor.Torrerix.SequenceEditorControl;
-using Mivotor.Torrerix.UserInterface.InstrumentControls;
-using Mivotor.Torrerix.UserInterface.Operators;
-using Mivotor.Torrerix.UserInterface.Shared;
-using Mivotor.Torrerix.UserInterface.VisualComponents;
-using Mivotor.Torrerix.UserInterface.VisualComponents.Base;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls.Controls.CurveControls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls.Controls.CurveControls.XYPlot;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement.ControlInitializer;
 using EventsHelper = Mivotor.Common.EventsHelper.EventsHelper;
 using QuickHelpService = Mivotor.Common.EventsHelper.QuickHelpService;
 using Resources = Mivotor.Torrerix.UserInterface.VisualComponents.Resources;
 
-namespace Mivotor.Torrerix.InstrumentViews
+namespace Mivotor.Chromeleon.InstrumentViews
 {
 	/// <summary>
 	/// A control that contains <see cref="OnlinePanelSet"/> based controls to monitor one instrument.

@@ -3,14 +3,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls;
-using Mivotor.Torrerix.InstrumentViews.Properties;
-using Mivotor.Torrerix.Help;
 using Mivotor.Common.Controls;
 using Syncfusion.Drawing;
 
-namespace Mivotor.Torrerix.InstrumentViews
+namespace Mivotor.Chromeleon.InstrumentViews
 {
     /// <summary>
     /// The panel that overlays the host control with a mostly transparent grey window. Used to show the instrument method panel(s) by the Instrument Control Plugin.

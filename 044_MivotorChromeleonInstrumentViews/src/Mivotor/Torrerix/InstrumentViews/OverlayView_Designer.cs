@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.InstrumentViews
+namespace Mivotor.Chromeleon.InstrumentViews
 {
     partial class OverlayView
     {
