@@ -13,7 +13,7 @@ using Mivotor.Common.GridExtensions.Syncfusion;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 

@@ -16,7 +16,7 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;

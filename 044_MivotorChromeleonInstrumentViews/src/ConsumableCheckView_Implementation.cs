@@ -12,7 +12,7 @@ using Mivotor.Common.Controls;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 
 namespace Mivotor.Chromeleon.InstrumentViews

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Mivotor.Common.GridExtensions.Syncfusion;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;

@@ -18,7 +18,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.InstrumentViews

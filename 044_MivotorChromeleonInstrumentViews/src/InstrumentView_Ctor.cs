@@ -311,7 +311,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
         private void OnQueueSmartStartup(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.QueueSequence, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.QueueSequence, null));
         }
 
         private void OnInstrumentMethodSmartStartup(object sender, EventArgs e)
@@ -342,18 +342,18 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
             if (instrumentMethodUri != null)
             {
-                ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.StartWithMethod, instrumentMethodUri));
+                ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.StartWithMethod, instrumentMethodUri));
             }
         }
 
         private void OnSmartShutdown(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.Shutdown, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.Shutdown, null));
         }
 
         private void OnSmartStandby(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.Standby, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.Standby, null));
         }
 
         private void OnStopInstrument(object sender, EventArgs e)

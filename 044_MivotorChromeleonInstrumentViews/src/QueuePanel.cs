@@ -27,7 +27,7 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;

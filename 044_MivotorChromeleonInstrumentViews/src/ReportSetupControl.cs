@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
 using Mivotor.Common.Controls;

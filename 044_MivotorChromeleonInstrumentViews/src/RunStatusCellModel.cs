@@ -125,7 +125,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// </summary>
         internal static bool IsSychronizationError(Instruments.Client.ISequenceQueueUiItem queueItem)
         {
-            return queueItem.RunState == Instruments.Server.SequenceQueueItemState.WaitingForCloudResults && queueItem.SynchronizationStatus != null && !string.IsNullOrEmpty(queueItem.SynchronizationStatus.Error);
+            return queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.WaitingForCloudResults && queueItem.SynchronizationStatus != null && !string.IsNullOrEmpty(queueItem.SynchronizationStatus.Error);
         }
 
         #endregion
@@ -183,9 +183,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     {
                         // The tooltip is offered only for the same states that draw an error or
                         // warning icon in OnDraw.
-                        if (queueItem.RunState == Instruments.Server.SequenceQueueItemState.DownloadError ||
-                            queueItem.RunState == Instruments.Server.SequenceQueueItemState.UploadError ||
-                            queueItem.RunState == Instruments.Server.SequenceQueueItemState.SequenceError ||
+                        if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadError ||
+                            queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadError ||
+                            queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.SequenceError ||
                             RunStatusCellModel.IsSychronizationError(queueItem))
                         {
                             if (ToolTip == null)
@@ -273,14 +273,14 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 var queueItem = style.Tag as Instruments.Client.ISequenceQueueUiItem;
                 if (queueItem != null)
                 {
-                    if (queueItem.RunState == Instruments.Server.SequenceQueueItemState.Downloading ||
-                        queueItem.RunState == Instruments.Server.SequenceQueueItemState.Uploading)
+                    if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.Downloading ||
+                        queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.Uploading)
                     {
                         UpdateProgress(queueItem);
                         // Hosting the shared progress bar as the style's control makes base.OnDraw
                         // paint it into this cell. One bar instance serves every row.
                         style.Control = ProgressBar;
-                        if (queueItem.RunState == Instruments.Server.SequenceQueueItemState.Uploading &&
+                        if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.Uploading &&
                             queueItem.SynchronizationStatus != null &&
                             !queueItem.SynchronizationStatus.Terminated)
                         {
@@ -301,9 +301,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 if (queueItem != null)
                 {
                     Image errorIcon = null;
-                    if (queueItem.RunState == Instruments.Server.SequenceQueueItemState.DownloadError ||
-                        queueItem.RunState == Instruments.Server.SequenceQueueItemState.UploadError ||
-                        queueItem.RunState == Instruments.Server.SequenceQueueItemState.SequenceError)
+                    if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadError ||
+                        queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadError ||
+                        queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.SequenceError)
                     {
                         errorIcon = Properties.Resources.Error_16x16;
                     }
@@ -392,7 +392,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 
                 // A running synchronization takes precedence over the scheduler task status. A
                 // succeeded status reports 1 of 1 (100%) whatever its item counts say.
-                if (queueItem.RunState == Instruments.Server.SequenceQueueItemState.Uploading && 
+                if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.Uploading && 
                     queueItem.SynchronizationStatus != null &&
                     !queueItem.SynchronizationStatus.Terminated)
                 {
@@ -546,7 +546,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 if (e.Button == System.Windows.Forms.MouseButtons.Right)
                 {
                     var queueItem = GetQueueItem(rowIndex);
-                    if (queueItem != null && queueItem.RunState == Instruments.Server.SequenceQueueItemState.Uploading)
+                    if (queueItem != null && queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.Uploading)
                     {
                         // The item's sequence URI is stored on the shared menu item, and
                         // OnCancelUpload reads it back from there.

@@ -7,7 +7,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls;
 using Mivotor.Chromeleon.VisualComponents;
 using Mivotor.Chromeleon.VisualComponents.Procedures;

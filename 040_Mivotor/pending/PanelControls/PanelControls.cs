@@ -82,6 +82,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
     /// <summary>The macros of a panel: name to expression.</summary>
     public class PanelMacrosDictionary : Dictionary<string, string>, ISymbolMacros
     {
+        public PanelMacrosDictionary()
+        {
+        }
+
+        /// <summary>A copy of the macros given (044's macro assignment edits a copy).</summary>
+        public PanelMacrosDictionary(IDictionary<string, string> macros) : base(macros)
+        {
+        }
     }
 
     /// <summary>Resolves the macros of an expression.</summary>
@@ -146,6 +154,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
         public ISymbolTable SymbolTable { get; set; }
 
         public ISymbol Link { get; set; }
+
+        /// <summary>The caption as it is shown: its formula with the name of the linked symbol for {Link} (044's tab texts).</summary>
+        public string FormulaPreview
+        {
+            get { return Link == null || m_Formula == null ? m_Formula : m_Formula.Replace("{Link}", Link.Name); }
+            set { m_Formula = value; }
+        }
+
+        private string m_Formula;
 
         public ExpressionManager ExpressionManager
         {
