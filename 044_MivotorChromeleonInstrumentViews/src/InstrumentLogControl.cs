@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             ( (INotifyPropertyChanged)this.m_Instrument ).PropertyChanged += this.OnInstrumentPropertyChanged;
             // The live tab is visible while the instrument is connected or while its Profile
             // demand is fulfilled.
-            this.m_TabPageLive.TabVisible = this.m_Instrument.Connection == Progress.Connected ||
+            this.m_TabPageLive.TabVisible = this.m_Instrument.Connection == Progress.Ready ||
               ( this.m_Instrument.DemandsFulfilled & ConnectionDemands.Profile ) == ConnectionDemands.Profile;
           }
           else
@@ -216,7 +216,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         {
           this.m_ProgressBarAdv.Value = 0;
         }
-        else if( progress.Progress == Progress.Cancelled || progress.Progress == Progress.Connected )
+        else if( progress.Progress == Progress.Cancelled || progress.Progress == Progress.Ready )
         {
           if( this.m_ProgressBarAdv.Value != this.m_ProgressBarAdv.Maximum )
           {
@@ -322,7 +322,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         if( string.Equals( e.PropertyName, InstrumentPropertyNames.Connection, StringComparison.Ordinal ) ||
           string.Equals( e.PropertyName, ConnectionDemandsFulfillerPropertyNames.DemandsFulfilled, StringComparison.Ordinal ) )
         {
-          this.m_TabPageLive.TabVisible = this.Instrument.Connection == Progress.Connected ||
+          this.m_TabPageLive.TabVisible = this.Instrument.Connection == Progress.Ready ||
             ( this.Instrument.DemandsFulfilled & ConnectionDemands.Profile ) == ConnectionDemands.Profile;
         }
       }

@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // The button also needs a completed connection, while the menu items check only the
             // run state. When the button is disabled, its drop-down cannot be reached anyway.
             m_ButtonMonitorBaseline.Enabled = !savingData
-                && Instrument.Connection == Progress.Done
+                && Instrument.Connection == Progress.Ready
                 && (instrumentOn || instrumentAnalyzing);
 
             m_MonitorBaselineStartMenu.Enabled = !savingData && instrumentOn;

@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // The toolbar is only switched on here, never off: it is enabled when the
                 // instrument is connected or the connection manager reports its requirements met,
                 // and otherwise keeps whatever Enabled state it already had.
-                if (this.Instrument != null && (this.Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Connected || (this.m_ConnectionManager != null && this.m_ConnectionManager.RequirementsMet)))
+                if (this.Instrument != null && (this.Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Ready || (this.m_ConnectionManager != null && this.m_ConnectionManager.RequirementsMet)))
                 {
                     this.m_ToolStripInstrumentView.Enabled = true;
                 }

@@ -578,7 +578,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
      {
       // The connection control is shown while the connection state is anything other than Success,
       // such as pending or failed.
-      ShowConnectionControl(m_Instrument.Connection != Progress.Success);
+      ShowConnectionControl(m_Instrument.Connection != Progress.Ready);
       m_Instrument.PropertyChanged += OnInstrumentPropertyChanged;
       m_Instrument.InjectionStarted += OnInstrumentInjectionStarted;
       m_Instrument.InjectionEnded += OnInstrumentInjectionEnded;

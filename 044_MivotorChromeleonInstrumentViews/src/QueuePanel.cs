@@ -683,7 +683,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 bool hasRunnableSequence = firstRunnableSequence != null;
 
                 m_ButtonReadyCheck.Enabled = hasRunnableSequence;
-                m_SplitButtonStart.Enabled = hasRunnableSequence && Instrument.QueueState == SequenceQueueState.Ready &&
+                m_SplitButtonStart.Enabled = hasRunnableSequence && Instrument.QueueState == QueueState.Inactive &&
                     (Instrument.RunState == InstrumentRunState.Idle ||
                      Instrument.RunState == InstrumentRunState.Shutdown ||
                      Instrument.RunState == InstrumentRunState.Standby ||
@@ -1628,7 +1628,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 UpdateControls();
 
                 // clear the check results (removes a previous error condition when trying to start the queue)
-                if (queueControl.QueueState == SequenceQueueState.Stopped && !String.IsNullOrEmpty(ReadyCheckMessageBarController.Message))
+                if (queueControl.QueueState == QueueState.Inactive && !String.IsNullOrEmpty(ReadyCheckMessageBarController.Message))
                 {
                     ReadyCheckMessageBarController.Message = String.Empty;
                 }
@@ -1801,13 +1801,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
             switch (completionOption)
             {
                 case QueueCompletionOption.DoNothing:
-                    return QueueCompletionOperation.DoNothing;
+                    return QueueCompletionOperation.None;
 
                 case QueueCompletionOption.RunSmartShutdown:
-                    return QueueCompletionOperation.RunSmartShutdown;
+                    return QueueCompletionOperation.Shutdown;
 
                 case QueueCompletionOption.RunSmartStandby:
-                    return QueueCompletionOperation.RunSmartStandby;
+                    return QueueCompletionOperation.Standby;
 
                 case QueueCompletionOption.Unknown:
                     return QueueCompletionOperation.None;
@@ -1824,13 +1824,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 case QueueCompletionOperation.None:
                     return QueueCompletionOption.Unknown;
 
-                case QueueCompletionOperation.DoNothing:
+                case QueueCompletionOperation.None:
                     return QueueCompletionOption.DoNothing;
 
-                case QueueCompletionOperation.RunSmartShutdown:
+                case QueueCompletionOperation.Shutdown:
                     return QueueCompletionOption.RunSmartShutdown;
 
-                case QueueCompletionOperation.RunSmartStandby:
+                case QueueCompletionOperation.Standby:
                     return QueueCompletionOption.RunSmartStandby;
 
                 default:

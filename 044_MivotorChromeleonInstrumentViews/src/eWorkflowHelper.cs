@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     // connected and its queue is ready; otherwise it is only created.
                     if (wizard.CreatedSequence != null &&
                         wizard.RunSequenceAfterCreation &&
-                        instrument.Connection == Progress.Done &&
+                        instrument.Connection == Progress.Ready &&
                         instrument.QueueItemsReady)
                     {
                         instrument.QueueControl.AddQueueItem(wizard.CreatedSequence.Url);

@@ -82,6 +82,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
     public enum ConnectionDemands
     {
         None = 0,
+        /// <summary>The user's profile of the instrument (its panels and settings) is read.</summary>
+        Profile = 1,
     }
 
     /// <summary>The state of the client's connection to an instrument.</summary>
@@ -90,6 +92,11 @@ namespace Mivotor.Chromeleon.Instruments.Client
         None,
         Offline,
         Ready,
+        /// <summary>The connection (or a search of the instrument's audit trail) has started.</summary>
+        Started,
+        /// <summary>The instrument could not be reached.</summary>
+        NotConnected,
+        Cancelled,
     }
 
     /// <summary>An instrument refused or failed an operation.</summary>

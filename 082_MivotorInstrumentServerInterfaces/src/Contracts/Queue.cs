@@ -26,7 +26,9 @@ namespace Mivotor.InstrumentServerInterfaces
         Shutdown,
         CustomChange,
         ReturnToOriginalPosition,
-        ReturnToSafePosition
+        ReturnToSafePosition,
+        /// <summary>The instrument goes to standby (its smart standby runs); 044's queue offers it.</summary>
+        Standby
     }
 
     /// <summary>Where a sequence of the queue stands.</summary>
