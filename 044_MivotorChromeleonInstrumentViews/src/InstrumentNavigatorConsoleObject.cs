@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// </summary>
         protected override ConsoleObjectId ObjectId
         {
-            get { return ConsoleObjectId.ConsoleInstrumentNavigator; }
+            get { return ConsoleObjectId.InstrumentNavigator; }
         }
 
         /// <summary>
@@ -67,10 +67,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // These features match the ImportExternalData, SendTo, ImportFrom and Refresh
                 // overrides below.
                 return
-                    ConsoleFeatures.FileExternalDataImport |
-                        ConsoleFeatures.ActionCommandSendTo |
-                            ConsoleFeatures.ActionMiscImportFrom |
-                                ConsoleFeatures.ActionObjectRefresh;
+                    ConsoleFeatures.ImportExternalData |
+                        ConsoleFeatures.SendTo |
+                            ConsoleFeatures.ImportFrom |
+                                ConsoleFeatures.Refresh;
             }
         }
         #endregion
@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         protected override void ImportFrom (params object[] arguments)
         {
             // Import, refresh and send-to are carried out by the archive pane, not here.
-            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.ConsoleArchivePane, ConsoleFeatures.ActionMiscImportFrom, arguments);
+            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.InstrumentView, ConsoleFeatures.ImportFrom, arguments);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// <param name="arguments">Optional arguments.</param>
         protected override void Refresh (params object[] arguments)
         {
-            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.ConsoleArchivePane, ConsoleFeatures.ActionObjectRefresh, arguments);
+            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.InstrumentView, ConsoleFeatures.Refresh, arguments);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// <param name="arguments">Optional arguments.</param>
         protected override void SendTo (params object[] arguments)
         {
-            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.ConsoleArchivePane, ConsoleFeatures.ActionCommandSendTo, arguments);
+            ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment, ConsoleObjectId.InstrumentView, ConsoleFeatures.SendTo, arguments);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         protected override void SelectPreviousPane (params object[] arguments)
         {
             // Both the previous and the next pane are the archive pane.
-            ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.ConsoleArchivePane);
+            ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InstrumentView);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// <param name="arguments">Optional arguments.</param>
         protected override void SelectNextPane (params object[] arguments)
         {
-            ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.ConsoleArchivePane);
+            ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InstrumentView);
         }
 
         #endregion

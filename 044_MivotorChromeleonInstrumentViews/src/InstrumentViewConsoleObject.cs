@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
 		protected override ConsoleObjectId ObjectId
 		{
-			get { return ConsoleObjectId.Content; }
+			get { return ConsoleObjectId.InstrumentView; }
 		}
 
 
@@ -42,8 +42,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
 			{
 				return ConsoleFeatures.Refresh
 					| ConsoleFeatures.ImportFrom
-					| ConsoleFeatures.SelectPrevious
-					| ConsoleFeatures.SelectNext;
+					| ConsoleFeatures.SelectPreviousPane
+					| ConsoleFeatures.SelectNextPane;
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		/// </summary>
 		protected override void ImportExternalData( params object[] arguments )
 		{
-			ConsoleHelper.InvokeObjectFeature( ConsoleEnvironment, ConsoleObjectId.Content, ConsoleFeatures.ImportFrom, arguments );
+			ConsoleHelper.InvokeObjectFeature( ConsoleEnvironment, ConsoleObjectId.InstrumentView, ConsoleFeatures.ImportFrom, arguments );
 		}
 
 		protected override void Refresh( params object[] arguments )
@@ -86,12 +86,12 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		/// </summary>
 		protected override void SelectPreviousPane( params object[] arguments )
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject( ConsoleObjectId.Explorer );
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject( ConsoleObjectId.InstrumentNavigator );
 		}
 
 		protected override void SelectNextPane( params object[] arguments )
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject( ConsoleObjectId.Explorer );
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject( ConsoleObjectId.InstrumentNavigator );
 		}
 
 		/// <summary>

@@ -2154,7 +2154,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // the nearest InstrumentView ancestor is searched for.
             if (consoleEnvironment != null)
             {
-                consoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.ActiveInstrumentObject, ConsoleFeatures.SwitchPanelContent, InstrumentView.AuditTabName);
+                consoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.InstrumentView, ConsoleFeatures.SwitchPanelContent, InstrumentView.AuditTabName);
             }
             else
             {

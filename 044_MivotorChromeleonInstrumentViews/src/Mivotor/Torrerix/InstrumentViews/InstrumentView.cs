@@ -4,9 +4,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
-using EventsHelper = Mivotor.Common.EventsHelper.EventsHelper;
-using QuickHelpService = Mivotor.Common.EventsHelper.QuickHelpService;
-using Resources = Mivotor.Torrerix.UserInterface.VisualComponents.Resources;
+
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {
@@ -140,7 +141,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		{
 			// Rebuild when there is no panel set or it belongs to a different instrument. An empty
 			// set leaves the property null and hides the tab.
-			if ( HomePanelSet == null || !Mivotor.Torrerix.Instruments.Client.InstrumentUri.IsUriMatch( HomePanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
+			if ( HomePanelSet == null || !Mivotor.Chromeleon.Instruments.Client.InstrumentUri.IsUriMatch( HomePanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
 			{
 				var panelSet = new HomePanelSet( Instrument );
 
@@ -576,7 +577,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		{
 			// Same rule as the home tab: rebuild when absent or attached to another instrument,
 			// and hide the tab when the set is empty.
-			if ( EquilibrationPanelSet == null || !Mivotor.Torrerix.Instruments.Client.InstrumentUri.IsUriMatch( EquilibrationPanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
+			if ( EquilibrationPanelSet == null || !Mivotor.Chromeleon.Instruments.Client.InstrumentUri.IsUriMatch( EquilibrationPanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
 			{
 				var panelSet = new EquilibrationPanelSet( Instrument );
 

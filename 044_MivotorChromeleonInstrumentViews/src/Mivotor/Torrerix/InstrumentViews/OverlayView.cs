@@ -6,6 +6,10 @@ using System.Linq;
 using Mivotor.Common.Controls;
 using Syncfusion.Drawing;
 
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
+
 namespace Mivotor.Chromeleon.InstrumentViews
 {
     /// <summary>
@@ -16,11 +20,11 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// <summary>
         /// the image used to show progress while a panel is gathering data to show the user.
         /// </summary>
-        private static readonly System.Drawing.Image m_UpdateProgressImage = Mivotor.Torrerix.InstrumentViews.Properties.Resources.UpdateProgress;
+        private static readonly System.Drawing.Image m_UpdateProgressImage = Mivotor.Chromeleon.InstrumentViews.Properties.Resources.UpdateProgress;
 
-        private Torrerix.UserInterface.VisualComponents.PanelManagement.IPanelItem m_CurrentItem;
+        private IPanelItem m_CurrentItem;
         private IPanelSet m_CurrentSet;
-        private Torrerix.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
+        private Mivotor.Chromeleon.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
 
         /// <summary>
         /// Constructor

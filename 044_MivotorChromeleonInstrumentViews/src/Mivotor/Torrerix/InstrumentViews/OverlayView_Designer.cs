@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             this.m_PanelLoadProgress = new System.Windows.Forms.Panel();
             this.m_LabelPanelNotFound = new System.Windows.Forms.Label();
             this.m_LabelLoadProgress = new System.Windows.Forms.Label();
-            this.m_SimpleHelpManagerProvider = new Mivotor.Torrerix.Help.SimpleHelpManagerProvider(this.components);
+            this.m_SimpleHelpManagerProvider = new Mivotor.Chromeleon.Help.SimpleHelpManagerProvider(this.components);
             this.m_PanelVisible = new System.Windows.Forms.Panel();
             this.m_PanelEpanelContainer = new System.Windows.Forms.Panel();
             this.m_GradientPanel = new Syncfusion.Windows.Forms.Tools.GradientPanel();
@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_PanelLoadProgress
             // 
             resources.ApplyResources(this.m_PanelLoadProgress, "m_PanelLoadProgress");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelLoadProgress, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelLoadProgress, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PanelLoadProgress.Controls.Add(this.m_LabelPanelNotFound);
             this.m_PanelLoadProgress.Controls.Add(this.m_LabelLoadProgress);
             this.m_PanelLoadProgress.Name = "m_PanelLoadProgress";
@@ -67,20 +67,20 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_LabelPanelNotFound
             // 
             resources.ApplyResources(this.m_LabelPanelNotFound, "m_LabelPanelNotFound");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelPanelNotFound, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelPanelNotFound, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_LabelPanelNotFound.ForeColor = System.Drawing.Color.Red;
             this.m_LabelPanelNotFound.Name = "m_LabelPanelNotFound";
             // 
             // m_LabelLoadProgress
             // 
             resources.ApplyResources(this.m_LabelLoadProgress, "m_LabelLoadProgress");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelLoadProgress, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelLoadProgress, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_LabelLoadProgress.Name = "m_LabelLoadProgress";
             // 
             // m_PanelVisible
             // 
             resources.ApplyResources(this.m_PanelVisible, "m_PanelVisible");
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelVisible, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelVisible, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PanelVisible.BackColor = System.Drawing.SystemColors.Control;
             this.m_PanelVisible.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.m_PanelVisible.Controls.Add(this.m_PanelEpanelContainer);
@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_PanelEpanelContainer
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelEpanelContainer, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PanelEpanelContainer, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PanelEpanelContainer.BackColor = System.Drawing.SystemColors.Control;
             this.m_PanelEpanelContainer.Controls.Add(this.m_PanelLoadProgress);
             resources.ApplyResources(this.m_PanelEpanelContainer, "m_PanelEpanelContainer");
@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_GradientPanel
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_GradientPanel, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_GradientPanel, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_GradientPanel.BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.Vertical, System.Drawing.Color.LightCyan, System.Drawing.Color.Snow);
             this.m_GradientPanel.Controls.Add(this.m_ButtonIconHelp);
             this.m_GradientPanel.Controls.Add(this.m_ButtonIconOK);
@@ -110,17 +110,17 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_PictureBoxCaptionIcon
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PictureBoxCaptionIcon, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_PictureBoxCaptionIcon, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_PictureBoxCaptionIcon.BackColor = System.Drawing.Color.Transparent;
-            this.m_PictureBoxCaptionIcon.Image = global::Mivotor.Torrerix.InstrumentViews.Properties.Resources.Troubleshooting_16x16;
+            this.m_PictureBoxCaptionIcon.Image = global::Mivotor.Chromeleon.InstrumentViews.Properties.Resources.Troubleshooting_16x16;
             resources.ApplyResources(this.m_PictureBoxCaptionIcon, "m_PictureBoxCaptionIcon");
-            this.m_PictureBoxCaptionIcon.InitialImage = global::Mivotor.Torrerix.InstrumentViews.Properties.Resources.Troubleshooting_16x16;
+            this.m_PictureBoxCaptionIcon.InitialImage = global::Mivotor.Chromeleon.InstrumentViews.Properties.Resources.Troubleshooting_16x16;
             this.m_PictureBoxCaptionIcon.Name = "m_PictureBoxCaptionIcon";
             this.m_PictureBoxCaptionIcon.TabStop = false;
             // 
             // m_ButtonIconHelp
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonIconHelp, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonIconHelp, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonIconHelp.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonIconHelp.BackgroundColorActive = new Syncfusion.Drawing.BrushInfo(System.Drawing.Color.Transparent);
             this.m_ButtonIconHelp.BackgroundColorInactive = new Syncfusion.Drawing.BrushInfo(System.Drawing.Color.Transparent);
@@ -143,14 +143,14 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // m_LabelTitle
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelTitle, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_LabelTitle, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this.m_LabelTitle, "m_LabelTitle");
             this.m_LabelTitle.BackColor = System.Drawing.Color.Transparent;
             this.m_LabelTitle.Name = "m_LabelTitle";
             // 
             // m_ButtonIconOK
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonIconOK, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_ButtonIconOK, Mivotor.Chromeleon.Help.HelpTopicId.None);
             this.m_ButtonIconOK.BackColor = System.Drawing.Color.Transparent;
             this.m_ButtonIconOK.BackgroundColorActive = new Syncfusion.Drawing.BrushInfo(System.Drawing.Color.Transparent);
             this.m_ButtonIconOK.BackgroundColorInactive = new Syncfusion.Drawing.BrushInfo(System.Drawing.Color.Transparent);
@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // 
             // OverlayView
             // 
-            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Torrerix.Help.HelpTopicId.None);
+            this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this, Mivotor.Chromeleon.Help.HelpTopicId.None);
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.DarkGray;
