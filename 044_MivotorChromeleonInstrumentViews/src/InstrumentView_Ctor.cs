@@ -467,7 +467,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception ex)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(ex);
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex);
             }
         }
 
@@ -484,7 +484,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMonitorBaselineHelperDataSaved(object sender, Common.Utilities.DataEventArgs<MonitorBaselineHelper.DataSavedEventArg> e)
+        private void OnMonitorBaselineHelperDataSaved(object sender, Mivotor.Common.Utilities.DataEventArgs<MonitorBaselineHelper.DataSavedEventArg> e)
         {
             MonitorBaselineHelper.DataSavedEventArg arg = e.Data;
             try
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {
@@ -528,7 +528,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
 
-        private void OnMultiMessageBarLocalControllerNotificationChanged(object sender, Common.Utilities.DataEventArgs<Common.Controls.NotificationItem> e)
+        private void OnMultiMessageBarLocalControllerNotificationChanged(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.NotificationItem> e)
         {
             Guid guid = e.Data.MessageId;
 
@@ -548,7 +548,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMultiMessageBarLocalControllerLinkClicked(object sender, Common.Utilities.DataEventArgs<Common.Controls.NotificationLinkClickedEventArgs> e)
+        private void OnMultiMessageBarLocalControllerLinkClicked(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.NotificationLinkClickedEventArgs> e)
         {
             try
             {
@@ -568,7 +568,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {
@@ -576,7 +576,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMultiMessageBarLocalControllerButtonClicked(object sender, Common.Utilities.DataEventArgs<Common.Controls.UserResponseEventArgs> e)
+        private void OnMultiMessageBarLocalControllerButtonClicked(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.UserResponseEventArgs> e)
         {
             try
             {
@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {

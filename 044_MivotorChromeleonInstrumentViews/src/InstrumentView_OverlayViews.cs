@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // The overlay is detached while the lock is held and disposed after it is
                 // released, so UI work does not happen under the lock. The manager entry stays in
                 // the map with a null Overlay.
-                Common.Controls.FauxTranslucentPanel overlay = null;
+                Mivotor.Common.Controls.FauxTranslucentPanel overlay = null;
                 lock (m_Overlays)
                 {
                     if (m_Overlays.ContainsKey(instrument))

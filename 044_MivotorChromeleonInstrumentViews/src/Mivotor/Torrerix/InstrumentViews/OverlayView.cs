@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
     /// <summary>
     /// The panel that overlays the host control with a mostly transparent grey window. Used to show the instrument method panel(s) by the Instrument Control Plugin.
     /// </summary>
-    public partial class OverlayView : Common.Controls.FauxTranslucentPanel
+    public partial class OverlayView : Mivotor.Common.Controls.FauxTranslucentPanel
     {
         /// <summary>
         /// the image used to show progress while a panel is gathering data to show the user.
