@@ -53,8 +53,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         /// <summary>The id of the storage manager the panel was read from.</summary>
         string StorageManagerId { get; }
 
+        /// <summary>Where the home tab places the panel: above 0 at the bottom (by number), 0 on the left, -1 on the right.</summary>
+        int Block { get; }
+
         /// <summary>Creates the control panel of the item for the host (its controls bound to InstrumentUrl).</summary>
         ControlPanel GetControlPanel(Control host, IPanelSet panelSet);
+
+        /// <summary>Takes the control panels made for the host off it and disposes them.</summary>
+        void RemoveControlPanelHost(Control host);
     }
 
     /// <summary>The symbol a panel's caption is linked to: its macros resolved in a symbol table.</summary>
@@ -119,6 +125,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         private readonly XmlDocument m_Document;
         private readonly PanelMacrosDictionary m_Macros = new PanelMacrosDictionary();
         private readonly PanelMacrosDictionary m_InternalMacros = new PanelMacrosDictionary();
+        private readonly List<Tuple<Control, ControlPanel>> m_Panels = new List<Tuple<Control, ControlPanel>>();
 
         public PanelItem(XmlDocument document, string managerId)
         {
@@ -131,6 +138,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             Description = root.GetAttribute("Description");
             HelpText = root.GetAttribute("HelpText");
             ModuleId = root.GetAttribute("ModuleId");
+            int block;
+            Block = int.TryParse(root.GetAttribute("Block"), out block) ? block : 0;
             Owner = root.GetAttribute("Owner");
             foreach (XmlElement macro in root.SelectNodes("Macro"))
                 m_Macros[macro.GetAttribute("Name")] = macro.GetAttribute("Value");
@@ -146,6 +155,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         public string StorageManagerId { get; private set; }
 
         public Guid Id { get; private set; }
+
+        public int Block { get; private set; }
 
         public string Name { get; private set; }
 
@@ -191,7 +202,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
                 Macros = new PanelMacrosDictionary(Macros),
             };
             panel.InstrumentUri = InstrumentUrl ?? (panelSet != null ? panelSet.AttachedInstrument : null);
+            if (host != null)
+                m_Panels.Add(Tuple.Create(host, panel));
             return panel;
+        }
+
+        public void RemoveControlPanelHost(Control host)
+        {
+            foreach (var entry in m_Panels.Where(item => item.Item1 == host).ToList())
+            {
+                m_Panels.Remove(entry);
+                if (entry.Item2.Parent != null)
+                    entry.Item2.Parent.Controls.Remove(entry.Item2);
+                entry.Item2.Dispose();
+            }
         }
 
         /// <summary>The document of a panel that shows the symbols given (a path each).</summary>

@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
 
         PanelSetType PanelSetType { get; }
 
-        BindingList<IPanelItem> PanelItems { get; }
+        PanelItemCollection PanelItems { get; }
 
         /// <summary>The instrument the set's panels are bound to.</summary>
         Uri AttachedInstrument { get; set; }
@@ -43,6 +43,29 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
 
         /// <summary>The page a troubleshooting set opens with; null when it has none.</summary>
         string StartUrl { get; }
+    }
+
+    /// <summary>The panels of a set, in the order of their tabs.</summary>
+    public class PanelItemCollection : BindingList<IPanelItem>
+    {
+        /// <summary>The index of the panel with the id, -1 when the set has none.</summary>
+        public int IndexOfId(Guid id)
+        {
+            for (int index = 0; index < Count; index++)
+            {
+                if (this[index].Id == id)
+                    return index;
+            }
+            return -1;
+        }
+
+        /// <summary>Moves the panel at the index to the new index.</summary>
+        public void Move(int index, int newIndex)
+        {
+            IPanelItem item = this[index];
+            RemoveAt(index);
+            Insert(newIndex, item);
+        }
     }
 
     /// <summary>A stored panel set as read from its document (before its panels are loaded).</summary>
@@ -87,7 +110,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
     /// <summary>The panel sets of a storage listing (<see cref="IStorageManager.QueryObjects"/>).</summary>
     public class PanelSetsData
     {
-        public PanelSetsData(string listing)
+        public PanelSetsData(XElement listing)
         {
             PanelSets = StorageListing.Elements(listing, "PanelSet").Select(item => new SinglePanelSetData(item)).ToList();
         }
@@ -98,7 +121,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
     /// <summary>The panels of a storage listing (<see cref="IStorageManager.QueryObjects"/>).</summary>
     public class PanelsData
     {
-        public PanelsData(string listing)
+        public PanelsData(XElement listing)
         {
             Panels = StorageListing.Elements(listing, "Panel")
                 .Select(item => new PanelItem(StorageListing.ToXmlDocument(item), null)).ToList<IPanelItem>();
@@ -110,7 +133,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
     /// <summary>A panel set held in memory.</summary>
     public class PanelSet : IPanelSet
     {
-        private readonly BindingList<IPanelItem> m_PanelItems = new BindingList<IPanelItem>();
+        private readonly PanelItemCollection m_PanelItems = new PanelItemCollection();
         private readonly Dictionary<Guid, IDictionary<string, string>> m_MacroOverrides = new Dictionary<Guid, IDictionary<string, string>>();
 
         public PanelSet(string name, PanelSetType type, IEnumerable<IPanelItem> panelItems)
@@ -160,7 +183,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
 
         public PanelSetType PanelSetType { get; private set; }
 
-        public BindingList<IPanelItem> PanelItems
+        public PanelItemCollection PanelItems
         {
             get { return m_PanelItems; }
         }

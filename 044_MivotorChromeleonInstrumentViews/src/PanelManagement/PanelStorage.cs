@@ -23,7 +23,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         string Id { get; }
 
         /// <summary>The stored documents whose names match the pattern ("*" for all), as one listing.</summary>
-        string QueryObjects(string match);
+        XElement QueryObjects(string match);
+
+        /// <summary>The names of the stored documents.</summary>
+        IEnumerable<string> Names { get; }
+
+        void DeleteObject(string name);
 
         /// <summary>The document stored under the name, or null.</summary>
         XmlDocument LoadObject(string name);
@@ -68,7 +73,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
 
         public string Id { get; private set; }
 
-        public string QueryObjects(string match)
+        public XElement QueryObjects(string match)
         {
             var listing = new XElement("Objects");
             if (Directory.Exists(m_Folder))
@@ -80,7 +85,24 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
                         listing.Add(XElement.Load(file));
                 }
             }
-            return listing.ToString();
+            return listing;
+        }
+
+        public IEnumerable<string> Names
+        {
+            get
+            {
+                return Directory.Exists(m_Folder)
+                    ? Directory.GetFiles(m_Folder, "*.xml").Select(Path.GetFileNameWithoutExtension).OrderBy(item => item, StringComparer.OrdinalIgnoreCase).ToList()
+                    : new List<string>();
+            }
+        }
+
+        public void DeleteObject(string name)
+        {
+            string file = FileOf(name);
+            if (File.Exists(file))
+                File.Delete(file);
         }
 
         public XmlDocument LoadObject(string name)
@@ -257,11 +279,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
     /// <summary>Reads the listings of the storage managers.</summary>
     internal static class StorageListing
     {
-        public static IEnumerable<XElement> Elements(string listing, string name)
+        public static IEnumerable<XElement> Elements(XElement listing, string name)
         {
-            if (string.IsNullOrEmpty(listing))
-                return Enumerable.Empty<XElement>();
-            return XElement.Parse(listing).Elements(name);
+            return listing == null ? Enumerable.Empty<XElement>() : listing.Elements(name);
         }
 
         public static XmlDocument ToXmlDocument(XElement element)
