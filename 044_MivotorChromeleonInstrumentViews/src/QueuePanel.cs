@@ -75,11 +75,11 @@ namespace Mivotor.Chromeleon.InstrumentViews
         private readonly Dictionary<SequenceQueueItemState, Color> m_RunStateColor = new Dictionary<SequenceQueueItemState, Color>
         {
             {SequenceQueueItemState.SequenceRun, Color.LightGreen},
-            {SequenceQueueItemState.SequenceCompletedSuccess, Color.LightGreen},
+            {SequenceQueueItemState.Succeeded, Color.LightGreen},
             {SequenceQueueItemState.SequenceAcquiring, Color.LightGreen},
-            {SequenceQueueItemState.SequenceUploaded, Color.LightGray},
-            {SequenceQueueItemState.SequenceCompletedError, Color.LightSalmon},
-            {SequenceQueueItemState.SequenceQueueRunPaused, Color.Orange},
+            {SequenceQueueItemState.Finished, Color.LightGray},
+            {SequenceQueueItemState.Failed, Color.LightSalmon},
+            {SequenceQueueItemState.Paused, Color.Orange},
         };
 
         private readonly Transactional<bool> m_AwaitingQueueControl = new Transactional<bool>();
@@ -599,10 +599,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
         {
             if (sequence != null && sequence.StartTime != dateTime)
             {
-                if (sequence.RunState == SequenceQueueItemState.SequenceWaiting ||
-                    sequence.RunState == SequenceQueueItemState.SequenceCompletedError ||
-                    sequence.RunState == SequenceQueueItemState.SequenceAborted ||
-                    sequence.RunState == SequenceQueueItemState.SequenceReady)
+                if (sequence.RunState == SequenceQueueItemState.Waiting ||
+                    sequence.RunState == SequenceQueueItemState.Failed ||
+                    sequence.RunState == SequenceQueueItemState.Canceled ||
+                    sequence.RunState == SequenceQueueItemState.Ready)
                 {
                     Action action = () =>
                     {
@@ -674,8 +674,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 m_ButtonMoveDown.Enabled = currentItem != null && !currentItem.IsRunningOrPaused && nextItem != null && !nextItem.IsRunningOrPaused;
                 // Items in a pending upload or download cannot be removed while the transfer runs.
                 m_ButtonRemove.Enabled = currentItem != null && !currentItem.IsRunningOrPaused &&
-                    currentItem.RunState != SequenceQueueItemState.SequenceDownloadPending &&
-                    currentItem.RunState != SequenceQueueItemState.SequenceUploadPending;
+                    currentItem.RunState != SequenceQueueItemState.Downloading &&
+                    currentItem.RunState != SequenceQueueItemState.Uploading;
 
                 // The first item not yet uploaded decides whether start and ready check are
                 // possible. An empty queue, or one that is fully uploaded, disables both.
@@ -689,7 +689,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                      Instrument.RunState == InstrumentRunState.Standby ||
                      Instrument.RunState == InstrumentRunState.PreparingForWarmupConditioningRun ||
                      Instrument.RunState == InstrumentRunState.PreparingForRun ||
-                     (Instrument.RunState == InstrumentRunState.SequenceRun && currentItem != null && currentItem.RunState == SequenceQueueItemState.SequenceQueueRunPaused));
+                     (Instrument.RunState == InstrumentRunState.SequenceRun && currentItem != null && currentItem.RunState == SequenceQueueItemState.Paused));
                 m_ButtonStop.Enabled = Instrument.RunState == InstrumentRunState.SequenceRun ||
                     Instrument.RunState == InstrumentRunState.NonSequenceRun ||
                     Instrument.RunState == InstrumentRunState.WarmupConditioningRun ||
@@ -699,13 +699,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // A queue whose first runnable item ended with an error or abort is offered as
                 // resume rather than start.
                 bool resumable = firstRunnableSequence != null &&
-                    (firstRunnableSequence.RunState == SequenceQueueItemState.SequenceCompletedError ||
-                     firstRunnableSequence.RunState == SequenceQueueItemState.SequenceAborted);
+                    (firstRunnableSequence.RunState == SequenceQueueItemState.Failed ||
+                     firstRunnableSequence.RunState == SequenceQueueItemState.Canceled);
 
                 // The menu is rebuilt every time. Item 0 becomes the default action of the split
                 // button, through DefaultStartMenuItem and UpdateStartButton.
                 m_ContextMenuStart.Items.Clear();
-                if (currentItem != null && currentItem.RunState == SequenceQueueItemState.SequenceQueueRunPaused)
+                if (currentItem != null && currentItem.RunState == SequenceQueueItemState.Paused)
                 {
                     m_ContextMenuStart.Items.Add(m_MenuItemResume);
                 }
@@ -1027,7 +1027,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 ISequence sequence;
                 bool hasSequence = SequenceExtensions.TryGetSequence(sequenceUri, out sequence);
 
-                if (sequenceQueueItem.RunState == SequenceQueueItemState.SequenceDownloadError ||
+                if (sequenceQueueItem.RunState == SequenceQueueItemState.DownloadFailed ||
                     !hasSequence)
                 {
                     // There are situations when the sequence does not exist. For example: 
@@ -1046,7 +1046,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 }
                 else if (ConsoleHelper.EnsureSequenceValidForInstrumentOperation(sequence))
                 {
-                    if (sequenceQueueItem.RunState == SequenceQueueItemState.SequenceUploadError)
+                    if (sequenceQueueItem.RunState == SequenceQueueItemState.UploadFailed)
                     {
                         // require user guidance to decide what to do about sequences that did not upload
                         using (var form = new UploadOptionsForm())
@@ -1105,7 +1105,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
                     bool hasSequence = SequenceExtensions.TryGetSequence(sequenceUri, out sequence);
 
-                    if (sequenceQueueItem.RunState == SequenceQueueItemState.SequenceDownloadError || !hasSequence)
+                    if (sequenceQueueItem.RunState == SequenceQueueItemState.DownloadFailed || !hasSequence)
                     {
                         // Sequence in transition remove silently
                         // There are situations when the sequence does not exist. For example: 
@@ -1124,7 +1124,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     }
                     else if (ConsoleHelper.EnsureSequenceValidForInstrumentOperation(sequence))
                     {
-                        if (sequenceQueueItem.RunState != SequenceQueueItemState.SequenceUploadError)
+                        if (sequenceQueueItem.RunState != SequenceQueueItemState.UploadFailed)
                         {
                             // user might not want to remove the queue item
                             if (!DataVaultFavorites.OriginatesFromControllerVault(sequence))
@@ -1232,10 +1232,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
                     case QueueColumn.StartTime:
                         if (item.RunState == SequenceQueueItemState.SequenceAcquiring ||
-                            item.RunState == SequenceQueueItemState.SequenceCompletedSuccess ||
+                            item.RunState == SequenceQueueItemState.Succeeded ||
                             item.RunState == SequenceQueueItemState.SequenceRun ||
-                            item.RunState == SequenceQueueItemState.SequenceUploaded ||
-                            item.RunState == SequenceQueueItemState.SequenceQueueRunPaused ||
+                            item.RunState == SequenceQueueItemState.Finished ||
+                            item.RunState == SequenceQueueItemState.Paused ||
                             !LogonData.HasPrivilege("QueueControl"))
                         {
                             // This changes the column-wide style, not just this cell. It is set
@@ -1375,10 +1375,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
         {
             if (sequence != null && sequence.Equilibrate != smartStartup)
             {
-                if (sequence.RunState == SequenceQueueItemState.SequenceWaiting ||
-                    sequence.RunState == SequenceQueueItemState.SequenceCompletedError ||
-                    sequence.RunState == SequenceQueueItemState.SequenceAborted ||
-                    sequence.RunState == SequenceQueueItemState.SequenceReady)
+                if (sequence.RunState == SequenceQueueItemState.Waiting ||
+                    sequence.RunState == SequenceQueueItemState.Failed ||
+                    sequence.RunState == SequenceQueueItemState.Canceled ||
+                    sequence.RunState == SequenceQueueItemState.Ready)
                 {
                     Action action = () =>
                         {
@@ -1453,7 +1453,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // The current row decides the resume type. A paused item resumes the paused queue; any
             // other item restarts at the first runnable sequence.
             var sequence = GetQueueItem(m_QueueGrid.CurrentCell.RowIndex);
-            if (sequence.RunState == SequenceQueueItemState.SequenceQueueRunPaused)
+            if (sequence.RunState == SequenceQueueItemState.Paused)
             {
                 ResumePausedQueue();
             }
@@ -1755,8 +1755,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     {
                         // The timer runs while any item is transferring, and stops only when none
                         // is left.
-                        if (newItem.RunState == SequenceQueueItemState.SequenceDownloadPending ||
-                            newItem.RunState == SequenceQueueItemState.SequenceUploadPending)
+                        if (newItem.RunState == SequenceQueueItemState.Downloading ||
+                            newItem.RunState == SequenceQueueItemState.Uploading)
                         {
                             StartRunStatusUpdate();
                         }
@@ -1965,7 +1965,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             get
             {
                 // Returns null on an empty queue.
-                return Instrument.QueueItems.SafeToList().FirstOrDefault(item => item.RunState != SequenceQueueItemState.SequenceUploaded);
+                return Instrument.QueueItems.SafeToList().FirstOrDefault(item => item.RunState != SequenceQueueItemState.Finished);
             }
         }
 
@@ -2096,8 +2096,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 List<ISequenceQueueUiItem> runningItems = 
                     (Instrument != null && Instrument.QueueItemsReady) ?
                         Instrument.QueueItems.Where(item =>
-                            item.RunState == SequenceQueueItemState.SequenceDownloadPending ||
-                            item.RunState == SequenceQueueItemState.SequenceUploadPending).SafeToList() :
+                            item.RunState == SequenceQueueItemState.Downloading ||
+                            item.RunState == SequenceQueueItemState.Uploading).SafeToList() :
                         null;
 
                 if (runningItems == null || runningItems.Count == 0)
@@ -2113,8 +2113,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
             bool hasOtherRunningItems = true;
             if (Instrument != null && Instrument.QueueItemsReady)
             {
-                foreach (var item in Instrument.QueueItems.Where(item => item.RunState == SequenceQueueItemState.SequenceDownloadPending ||
-                            item.RunState == SequenceQueueItemState.SequenceUploadPending).SafeToList())
+                foreach (var item in Instrument.QueueItems.Where(item => item.RunState == SequenceQueueItemState.Downloading ||
+                            item.RunState == SequenceQueueItemState.Uploading).SafeToList())
                 {
                     RefreshQueueItem(item);
                     hasOtherRunningItems = false;
@@ -2182,7 +2182,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
                 // Retrying an upload means removing the failed item, the same as the Retry choice
                 // in RemoveSingleSequence.
-                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.SequenceUploadError)
+                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.UploadFailed)
                 {
                     RemoveQueueItem(Instrument.QueueItems.IndexOf(queueItem));
                 }
@@ -2194,7 +2194,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (Instrument != null)
             {
                 var queueItem = Instrument.QueueItems.FirstOrDefault(item => UriHelper.IsUriMatch(item.SequenceUri, e.Data));
-                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.SequenceUploadPending)
+                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.Uploading)
                 {
                     // The index is taken when the click arrives, before the request runs.
                     int itemIndex = Instrument.QueueItems.IndexOf(queueItem);
@@ -2218,7 +2218,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (Instrument != null)
             {
                 var queueItem = Instrument.QueueItems.FirstOrDefault(item => UriHelper.IsUriMatch(item.SequenceUri, e.Data));
-                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.SequenceDownloadError)
+                if (queueItem != null && queueItem.RunState == SequenceQueueItemState.DownloadFailed)
                 {
                     Action RetryDownload = () =>
                         {

@@ -183,8 +183,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     {
                         // The tooltip is offered only for the same states that draw an error or
                         // warning icon in OnDraw.
-                        if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadError ||
-                            queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadError ||
+                        if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadFailed ||
+                            queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadFailed ||
                             queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.SequenceError ||
                             RunStatusCellModel.IsSychronizationError(queueItem))
                         {
@@ -301,8 +301,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 if (queueItem != null)
                 {
                     Image errorIcon = null;
-                    if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadError ||
-                        queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadError ||
+                    if (queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.DownloadFailed ||
+                        queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.UploadFailed ||
                         queueItem.RunState == InstrumentServerInterfaces.SequenceQueueItemState.SequenceError)
                     {
                         errorIcon = Properties.Resources.Error_16x16;

@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (set.PanelItems.Any ()) {
                 return ((IPanelItemBase)set.PanelItems.First ()).ModuleId;
             } else if (null != set.AttachedInstrument) {
-                return InstrumentUri.NamesFromUri (set.AttachedInstrument).Instrument;
+                return InstrumentUri.NamesFromApplicationUri (set.AttachedInstrument).Instrument;
             }
             return null;
         }

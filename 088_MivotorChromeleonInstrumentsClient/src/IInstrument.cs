@@ -65,6 +65,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public const string Controlled = "Controlled";
         public const string UserWithControl = "UserWithControl";
         public const string Connection = "Connection";
+        public const string RunState = "RunState";
+        public const string Consumables = "Consumables";
     }
 
     /// <summary>What a connection to an instrument must have reached before it counts as made.</summary>
@@ -75,6 +77,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>The instrument's queue is read (QueueItemsReady).</summary>
         Queue,
+
+        /// <summary>The symbol table and the queue are read.</summary>
+        Full,
     }
 
     /// <summary>What a screen needs of the instrument it is connected to.</summary>

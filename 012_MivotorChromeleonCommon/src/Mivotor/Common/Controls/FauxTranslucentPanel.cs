@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace Mivotor.Common.Controls
 {
-    public class FauxTranslucentPanel : Panel
+    public class FauxTranslucentPanel : UserControl
     {
         private double m_Opacity = 1.0;
 

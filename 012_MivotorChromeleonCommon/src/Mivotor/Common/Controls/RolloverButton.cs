@@ -19,7 +19,7 @@ namespace Mivotor.Common.Controls
 
         public enum RoundingRadius
         {
-            RR,
+            RR3,
             Midium,
             Large,
         }
