@@ -1801,13 +1801,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
             switch (completionOption)
             {
                 case QueueCompletionOption.DoNothing:
-                    return QueueCompletionOperation.None;
+                    return QueueCompletionOperation.DoNothing;
 
                 case QueueCompletionOption.RunSmartShutdown:
-                    return QueueCompletionOperation.Shutdown;
+                    return QueueCompletionOperation.RunSmartShutdown;
 
                 case QueueCompletionOption.RunSmartStandby:
-                    return QueueCompletionOperation.Standby;
+                    return QueueCompletionOperation.RunSmartStandby;
 
                 case QueueCompletionOption.Unknown:
                     return QueueCompletionOperation.None;
@@ -1824,13 +1824,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 case QueueCompletionOperation.None:
                     return QueueCompletionOption.Unknown;
 
-                case QueueCompletionOperation.None:
+                case QueueCompletionOperation.DoNothing:
                     return QueueCompletionOption.DoNothing;
 
-                case QueueCompletionOperation.Shutdown:
+                case QueueCompletionOperation.RunSmartShutdown:
                     return QueueCompletionOption.RunSmartShutdown;
 
-                case QueueCompletionOperation.Standby:
+                case QueueCompletionOperation.RunSmartStandby:
                     return QueueCompletionOption.RunSmartStandby;
 
                 default:

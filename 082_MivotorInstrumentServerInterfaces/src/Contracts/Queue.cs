@@ -26,9 +26,7 @@ namespace Mivotor.InstrumentServerInterfaces
         Shutdown,
         CustomChange,
         ReturnToOriginalPosition,
-        ReturnToSafePosition,
-        /// <summary>The instrument goes to standby (its smart standby runs); 044's queue offers it.</summary>
-        Standby
+        ReturnToSafePosition
     }
 
     /// <summary>Where a sequence of the queue stands.</summary>
