@@ -66,6 +66,32 @@ namespace Mivotor.Chromeleon.Instruments.Client
         void ResetQueueItemState(Uri sequenceUri);
 
         void CancelQueueItemUpload(int index);
+
+        /// <summary>The screens that read the instrument's symbol values as they change.</summary>
+        ICollection<ISymbolValueWatcher> SymbolValueWatchers { get; }
+
+        /// <summary>The method the instrument runs when its queue meets an error; null when none is set.</summary>
+        EmergencyMethod EmergencyMethod { get; }
+
+        ReadyCheckResults SetEmergencyMethod(EmergencyMethod emergencyMethod);
+
+        /// <summary>Runs the command of the instrument (its symbol path) with the parameters; ignoreReadyCheck runs it despite its ready check.</summary>
+        ReadyCheckResults ExecuteCommand(string command, IDictionary<string, string> parameters, bool ignoreReadyCheck);
+
+        /// <summary>Runs smart startup, shutdown or standby.</summary>
+        ReadyCheckResults ExecuteSmartStartup(StartSmartXParameters parameters, bool ignoreReadyCheck);
+
+        /// <summary>Records the signals' baseline (an acquisition outside a sequence).</summary>
+        ReadyCheckResults MonitorBaseline(IEnumerable<string> signals, bool resetRetentionTime, bool ignoreReadyCheck);
+
+        void Stop(StopOption option);
+
+        void StopQueue(StopOption option);
+
+        void ResumeSequenceQueue();
+
+        /// <summary>Gives up this client's control of the instrument.</summary>
+        void ReleaseControl();
     }
 
     public partial interface ISequenceQueueUiItem : INotifyPropertyChanged
