@@ -339,6 +339,54 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>The cell becomes the current cell (its renderer reads its value).</summary>
+        protected internal virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        protected internal virtual void OnKeyPress(KeyPressEventArgs e)
+        {
+        }
+
+        protected internal virtual void OnMouseDown(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+        }
+
+        protected internal virtual void OnMouseUp(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+        }
+
+        /// <summary>A mouse operation in the cell ends without its mouse up (the mouse left the grid).</summary>
+        protected internal virtual void OnCancelMode(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cursor over the cell.</summary>
+        protected internal virtual Cursor OnGetCursor(int rowIndex, int colIndex)
+        {
+            return Cursors.Default;
+        }
+
+        protected internal virtual void OnMouseHoverEnter(int rowIndex, int colIndex)
+        {
+        }
+
+        protected internal virtual void OnMouseHoverLeave(int rowIndex, int colIndex, EventArgs e)
+        {
+        }
+
+        /// <summary>Whether the mouse controller given may handle a click in the cell (0: no, else yes).</summary>
+        protected internal virtual int OnHitTest(int rowIndex, int colIndex, MouseEventArgs e, IMouseController controller)
+        {
+            return 0;
+        }
+
+        /// <summary>The bounds inside the style's margins and borders.</summary>
+        protected Rectangle RemoveMargins(Rectangle bounds, GridStyleInfo style)
+        {
+            return GridMargins.RemoveMargins(bounds, Grid.Model.StyleInfoBordersToMargins(style));
+        }
+
         internal bool StartEditing()
         {
             if (!OnStartEditing())

@@ -86,6 +86,12 @@ namespace Syncfusion.Windows.Forms.Grid
             return MoveTo(rowIndex, colIndex, options, false);
         }
 
+        /// <summary>Makes the range's top left cell current.</summary>
+        public bool MoveTo(GridRangeInfo range, GridSetCurrentCellOptions options)
+        {
+            return MoveTo(range.Top, range.Left, options, false);
+        }
+
         /// <summary>Makes the cell current, after the edit of the old one is saved and its renderer allows the move.</summary>
         public bool MoveTo(int rowIndex, int colIndex, GridSetCurrentCellOptions options, bool selectRange)
         {
@@ -115,6 +121,7 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             RowIndex = rowIndex;
             ColIndex = colIndex;
+            m_Grid.GetCellRenderer(rowIndex, colIndex).OnInitialize(rowIndex, colIndex);
             m_Grid.ScrollCellInView(GridRangeInfo.Cell(rowIndex, colIndex));
             if ((options & GridSetCurrentCellOptions.SetFocus) != 0 && m_Grid.CanFocus)
             {
@@ -310,6 +317,8 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_UpdateCount;
         private int m_ToolTipRow = -1;
         private int m_ToolTipCol = -1;
+        private int m_MouseDownRow = -1;
+        private int m_MouseDownCol = -1;
 
         public GridControlBase()
             : this(new GridModel())
@@ -547,6 +556,11 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public void RefreshRange(GridRangeInfo range)
+        {
+            Invalidate();
+        }
+
+        public void RefreshRange(GridRangeInfo range, GridRangeOptions options)
         {
             Invalidate();
         }
@@ -961,6 +975,23 @@ namespace Syncfusion.Windows.Forms.Grid
             UpdateScrollBars();
         }
 
+        /// <summary>The mouse left the grid: the cell it was over is left, a mouse operation in a cell ends.</summary>
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (m_ToolTipRow >= 0 && m_ToolTipRow <= Model.RowCount && m_ToolTipCol <= Model.ColCount)
+            {
+                GetCellRenderer(m_ToolTipRow, m_ToolTipCol).OnMouseHoverLeave(m_ToolTipRow, m_ToolTipCol, e);
+            }
+            if (m_MouseDownRow >= 0 && m_MouseDownRow <= Model.RowCount && m_MouseDownCol <= Model.ColCount)
+            {
+                GetCellRenderer(m_MouseDownRow, m_MouseDownCol).OnCancelMode(m_MouseDownRow, m_MouseDownCol);
+            }
+            m_ToolTipRow = -1;
+            m_ToolTipCol = -1;
+            m_MouseDownRow = -1;
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
@@ -996,6 +1027,9 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 return;
             }
+            m_MouseDownRow = row;
+            m_MouseDownCol = col;
+            GetCellRenderer(row, col).OnMouseDown(row, col, e);
             OnCellSelect(row, col, e);
         }
 
@@ -1042,14 +1076,16 @@ namespace Syncfusion.Windows.Forms.Grid
             if (PointToRowCol(e.Location, out row, out col))
             {
                 Rectangle bounds = CellBounds(row, col);
-                Cursor = row <= Model.Rows.HeaderCount && e.X >= bounds.Right - 3 ? Cursors.VSplit : Cursors.Default;
+                Cursor = row <= Model.Rows.HeaderCount && e.X >= bounds.Right - 3 ? Cursors.VSplit : GetCellRenderer(row, col).OnGetCursor(row, col);
                 if (row != m_ToolTipRow || col != m_ToolTipCol)
                 {
                     if (m_ToolTipRow >= 0)
                     {
                         OnCellMouseHoverLeave(new GridCellMouseEventArgs(m_ToolTipRow, m_ToolTipCol, e));
+                        GetCellRenderer(m_ToolTipRow, m_ToolTipCol).OnMouseHoverLeave(m_ToolTipRow, m_ToolTipCol, e);
                     }
                     OnCellMouseHoverEnter(new GridCellMouseEventArgs(row, col, e));
+                    GetCellRenderer(row, col).OnMouseHoverEnter(row, col);
                     m_ToolTipRow = row;
                     m_ToolTipCol = col;
                     CellToolTip.SetToolTip(this, GetViewStyleInfo(row, col).CellTipText);
@@ -1080,6 +1116,11 @@ namespace Syncfusion.Windows.Forms.Grid
                 return;
             }
             GridCellRendererBase renderer = GetCellRenderer(row, col);
+            if (row == m_MouseDownRow && col == m_MouseDownCol)
+            {
+                renderer.OnMouseUp(row, col, e);
+            }
+            m_MouseDownRow = -1;
             bool button = renderer.HandleClick(row, col, e.Location, e);
             if (!button || renderer.AlwaysRaiseCellClick)
             {
@@ -1156,6 +1197,16 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The keys move the current cell; F2 and Enter edit it; the current cell's renderer sees them first.</summary>
+        /// <summary>A typed character goes to the renderer of the current cell.</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (!e.Handled && CurrentCell.IsActive && CurrentCell.Renderer != null)
+            {
+                CurrentCell.Renderer.OnKeyPress(e);
+            }
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);

@@ -166,3 +166,12 @@ namespace Syncfusion.Windows.Forms.Grid
         MergeAllSpannedCells = 3,
     }
 }
+
+namespace Syncfusion.Windows.Forms
+{
+    /// <summary>A handler of the mouse in a grid (resizing, selecting, dragging data), named for the cells' hit tests.</summary>
+    public interface IMouseController
+    {
+        string Name { get; }
+    }
+}
