@@ -445,7 +445,24 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public virtual void Dispose()
         {
+            if (IsDisposed)
+                return;
+            IsDisposing = true;
+            Dispose(true);
+            IsDisposing = false;
+            IsDisposed = true;
         }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        public bool IsDisposing { get; private set; }
+
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>Whether the cell's value can be edited (a renderer that only shows its value turns it off).</summary>
+        public bool SupportsEditing { get; set; } = true;
     }
 
     /// <summary>Text box cells: the text is edited in a TextBox laid over the cell.</summary>
@@ -572,6 +589,12 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>Draws a text in the bounds as the style aligns it, in the font and color given.</summary>
+        /// <summary>Draws the text as DrawText(g, text, font, bounds, style, textColor, rightToLeft) does; the grid's printing flag changes nothing here.</summary>
+        public static void DrawText(Graphics g, string text, Font font, Rectangle bounds, GridStyleInfo style, Color textColor, bool printing, bool rightToLeft)
+        {
+            DrawText(g, text, font, bounds, style, textColor, rightToLeft);
+        }
+
         public static void DrawText(Graphics g, string text, Font font, Rectangle bounds, GridStyleInfo style, Color textColor, bool rightToLeft)
         {
             if (string.IsNullOrEmpty(text))
@@ -748,6 +771,51 @@ namespace Syncfusion.Windows.Forms.Grid
             if (Grid.Model.GetCellInfo(rowIndex, colIndex).Enabled)
             {
                 Grid.RaisePushButtonClick(rowIndex, colIndex);
+            }
+        }
+    }
+
+    /// <summary>Cells that show a Windows Forms control (the style's Control), drawn into the cell.</summary>
+    [Serializable]
+    public class GridGenericControlCellModel : GridCellModelBase
+    {
+        public GridGenericControlCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridGenericControlCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridGenericControlCellRenderer(control, this);
+        }
+    }
+
+    public class GridGenericControlCellRenderer : GridStaticCellRenderer
+    {
+        public GridGenericControlCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        /// <summary>Draws the style's control (at the cell's size) into the cell; without one the cell draws as a static cell.</summary>
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            Control control = style.Control;
+            if (control == null || clientRectangle.Width <= 0 || clientRectangle.Height <= 0)
+            {
+                base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
+                return;
+            }
+            control.Size = clientRectangle.Size;
+            using (var image = new Bitmap(clientRectangle.Width, clientRectangle.Height))
+            {
+                control.DrawToBitmap(image, new Rectangle(Point.Empty, clientRectangle.Size));
+                g.DrawImageUnscaled(image, clientRectangle.Location);
             }
         }
     }

@@ -704,6 +704,23 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Raises DrawCellDisplayText for a text a renderer draws itself.</summary>
+        public void RaiseDrawCellDisplayText(GridDrawCellDisplayTextEventArgs e)
+        {
+            OnDrawCellDisplayText(e);
+        }
+
+        /// <summary>Whether the grid draws for a printer (it never does here: the grid prints nothing).</summary>
+        public bool PrintingMode
+        {
+            get { return false; }
+        }
+
+        public bool IsRightToLeft()
+        {
+            return RightToLeft == RightToLeft.Yes;
+        }
+
         protected virtual void OnDrawCellDisplayText(GridDrawCellDisplayTextEventArgs e)
         {
             var handler = DrawCellDisplayText;

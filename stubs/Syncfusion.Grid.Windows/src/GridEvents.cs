@@ -119,6 +119,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridDrawCellDisplayTextEventArgs : CancelEventArgs
     {
+        /// <summary>The text of a cell a renderer draws itself (its row and column are not told).</summary>
+        public GridDrawCellDisplayTextEventArgs(Graphics graphics, string displayText, Rectangle textRectangle, GridStyleInfo style)
+            : this(graphics, displayText, textRectangle, style, -1, -1)
+        {
+        }
+
         public GridDrawCellDisplayTextEventArgs(Graphics graphics, string displayText, Rectangle textRectangle, GridStyleInfo style, int rowIndex, int colIndex)
         {
             Graphics = graphics;
@@ -133,7 +139,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public string DisplayText { get; set; }
 
-        public Rectangle TextRectangle { get; private set; }
+        public Rectangle TextRectangle { get; set; }
 
         public GridStyleInfo Style { get; private set; }
 

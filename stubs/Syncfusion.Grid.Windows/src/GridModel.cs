@@ -423,6 +423,9 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool MarkColHeader { get; set; }
 
         public bool MarkRowHeader { get; set; }
+
+        /// <summary>Whether the grid prints in black and white (kept as set).</summary>
+        public bool BlackWhite { get; set; }
     }
 
     /// <summary>Hands out a graphics surface to measure text on.</summary>

@@ -247,6 +247,19 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellValue", value); }
         }
 
+        /// <summary>The control a generic control cell shows.</summary>
+        public Control Control
+        {
+            get { return Get<Control>("Control", null); }
+            set { Set("Control", value); }
+        }
+
+        public RightToLeft RightToLeft
+        {
+            get { return Get("RightToLeft", RightToLeft.Inherit); }
+            set { Set("RightToLeft", value); }
+        }
+
         /// <summary>The name of the base style (GridBaseStyle) the style builds on (kept as set).</summary>
         public string BaseStyle
         {
