@@ -29,6 +29,9 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             Controls.Add(m_List);
         }
 
+        /// <summary>The colour scheme of the list (kept as set).</summary>
+        public Syncfusion.Windows.Forms.Office2007Theme Office2007Theme { get; set; }
+
         /// <summary>The number of results shown.</summary>
         public int ResultCount
         {

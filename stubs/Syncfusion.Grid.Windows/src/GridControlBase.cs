@@ -560,6 +560,11 @@ namespace Syncfusion.Windows.Forms.Grid
             Invalidate();
         }
 
+        internal Rectangle VerticalScrollBarBounds
+        {
+            get { return m_VScroll.Visible ? m_VScroll.Bounds : Rectangle.Empty; }
+        }
+
         public void RefreshRange(GridRangeInfo range, GridRangeOptions options)
         {
             Invalidate();
@@ -1579,6 +1584,12 @@ namespace Syncfusion.Windows.Forms.Grid
         internal GridViewLayout(GridControlBase grid)
         {
             m_Grid = grid;
+        }
+
+        /// <summary>The area of the vertical scroll bar; empty while it is hidden.</summary>
+        public Rectangle VscrollAreaBounds
+        {
+            get { return m_Grid.VerticalScrollBarBounds; }
         }
 
         /// <summary>The row at a point of the client area, -1 where no row is shown.</summary>

@@ -232,6 +232,9 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public GridSortBehavior SortBehavior { get; set; }
 
+        /// <summary>Whether the size box between the scroll bars adapts to them (kept as set).</summary>
+        public bool SmartSizeBox { get; set; }
+
         public int DefaultRowHeight
         {
             get { return Model.RowHeights.DefaultSize; }

@@ -32,6 +32,11 @@ namespace Syncfusion.Windows.Forms.Tools
         }
 
         public int Value { get; private set; }
+
+        /// <summary>The text the bar shows for the value, when a handler sets Handled.</summary>
+        public string Text { get; set; }
+
+        public bool Handled { get; set; }
     }
 
     public delegate void ProgressBarValueChangedEventHandler(object sender, ProgressBarValueChangedEventArgs e);
@@ -42,6 +47,7 @@ namespace Syncfusion.Windows.Forms.Tools
         private int m_Maximum = 100;
         private int m_Value;
         private string m_CustomText;
+        private string m_HandledText;
 
         public ProgressBarAdv()
         {
@@ -72,8 +78,10 @@ namespace Syncfusion.Windows.Forms.Tools
                 if (clamped == m_Value)
                     return;
                 m_Value = clamped;
+                var e = new ProgressBarValueChangedEventArgs(clamped);
+                ValueChanged?.Invoke(this, e);
+                m_HandledText = e.Handled ? e.Text : null;
                 Invalidate();
-                ValueChanged?.Invoke(this, new ProgressBarValueChangedEventArgs(clamped));
             }
         }
 
@@ -131,6 +139,8 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             get
             {
+                if (m_HandledText != null)
+                    return m_HandledText;
                 if (TextStyle == ProgressBarTextStyles.Custom)
                     return m_CustomText ?? Text;
                 if (TextStyle == ProgressBarTextStyles.Value)
