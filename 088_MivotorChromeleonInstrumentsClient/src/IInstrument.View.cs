@@ -67,6 +67,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         void CancelQueueItemUpload(int index);
 
+        /// <summary>Per device name, the consumables the device reports.</summary>
+        IDictionary<string, DeviceConsumablesInfo> DeviceConsumables { get; }
+
         /// <summary>The screens that read the instrument's symbol values as they change.</summary>
         ICollection<ISymbolValueWatcher> SymbolValueWatchers { get; }
 
