@@ -355,7 +355,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             this.m_GridDetails.BackColor = System.Drawing.SystemColors.Window;
             this.m_GridDetails.ChildGroupOptions.ShowAddNewRecordBeforeDetails = false;
             resources.ApplyResources(this.m_GridDetails, "m_GridDetails");
-            this.m_GridDetails.GridOfficeScrollBars = Syncfusion.Windows.Forms.OfficeScrollBars.System;
+            this.m_GridDetails.GridOfficeScrollBars = Syncfusion.Windows.Forms.OfficeScrollBars.Standard;
             this.m_GridDetails.GridVisualStyles = Syncfusion.Windows.Forms.GridVisualStyles.SystemTheme;
             this.m_GridDetails.Name = "m_GridDetails";
             this.m_GridDetails.Office2007ScrollBars = true;

@@ -156,7 +156,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 case DisplayElementKind.ColumnHeader:
                     if (column != null && column.AllowSort && TableDescriptor.TableOptions.AllowSortColumns)
                     {
-                        SortBy(column);
+                        var query = new GridQueryAllowSortColumnEventArgs(column);
+                        m_Grid.RaiseEvent(m_Grid.TableControlQueryAllowSortColumnHandler, query);
+                        if (query.AllowSort)
+                        {
+                            SortBy(column);
+                        }
                     }
                     break;
                 case DisplayElementKind.Caption:
@@ -386,6 +391,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             base.OnPushButtonClick(e);
             m_Grid.RaiseEvent(m_Grid.TableControlPushButtonClickHandler, new GridTableControlCellPushButtonClickEventArgs(this, e));
         }
+
+        protected override void OnCellButtonClicked(GridCellButtonClickedEventArgs e)
+        {
+            base.OnCellButtonClicked(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCellButtonClickedHandler, new GridTableControlCellButtonClickedEventArgs(this, e));
+        }
     }
 
     public class GridGroupingControl : Control, ISupportInitialize
@@ -522,6 +533,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public event GridTableControlPopupClosedEventHandler TableControlCurrentCellCloseDropDown;
 
         public event GridTableControlCellPushButtonClickEventHandler TableControlPushButtonClick;
+
+        public event GridTableControlCellButtonClickedEventHandler TableControlCellButtonClicked;
+
+        /// <summary>Asked before a click on a column header sorts by the column.</summary>
+        public event GridQueryAllowSortColumnEventHandler TableControlQueryAllowSortColumn;
+
+        /// <summary>Asked before a column header is dragged (columns are not dragged in this stand-in, so it is not raised).</summary>
+        public event GridQueryAllowDragColumnEventHandler TableControlQueryAllowDragColumn;
+
+        internal Delegate TableControlCellButtonClickedHandler => TableControlCellButtonClicked;
+
+        internal Delegate TableControlQueryAllowSortColumnHandler => TableControlQueryAllowSortColumn;
 
         /// <summary>Raised for each cell of the table control before it is drawn, with its style.</summary>
         public event GridTableControlPrepareViewStyleInfoEventHandler TableControlPrepareViewStyleInfo;

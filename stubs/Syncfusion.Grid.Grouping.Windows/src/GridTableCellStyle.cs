@@ -37,6 +37,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         IndentBody,
         PushButton,
         ColumnChooserButton,
+        /// <summary>A header over several column headers (this stand-in shows none).</summary>
+        StackedHeaderCell,
     }
 
     /// <summary>Where a cell of a grouping grid is: its row (DisplayElement), its column and its kind.</summary>
@@ -176,6 +178,48 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public T Inner { get; private set; }
     }
+
+    public class GridTableControlCellButtonClickedEventArgs : GridTableControlEventArgs<GridCellButtonClickedEventArgs>
+    {
+        public GridTableControlCellButtonClickedEventArgs(GridTableControl tableControl, GridCellButtonClickedEventArgs inner)
+            : base(tableControl, inner)
+        {
+        }
+    }
+
+    public delegate void GridTableControlCellButtonClickedEventHandler(object sender, GridTableControlCellButtonClickedEventArgs e);
+
+    /// <summary>Whether the column may be sorted by (a handler sets AllowSort to false to refuse).</summary>
+    public class GridQueryAllowSortColumnEventArgs : EventArgs
+    {
+        public GridQueryAllowSortColumnEventArgs(GridColumnDescriptor column)
+        {
+            Column = column;
+            AllowSort = true;
+        }
+
+        public GridColumnDescriptor Column { get; private set; }
+
+        public bool AllowSort { get; set; }
+    }
+
+    public delegate void GridQueryAllowSortColumnEventHandler(object sender, GridQueryAllowSortColumnEventArgs e);
+
+    /// <summary>Whether the column may be dragged (a handler sets AllowDrag to false to refuse).</summary>
+    public class GridQueryAllowDragColumnEventArgs : EventArgs
+    {
+        public GridQueryAllowDragColumnEventArgs(GridColumnDescriptor column)
+        {
+            Column = column;
+            AllowDrag = true;
+        }
+
+        public GridColumnDescriptor Column { get; private set; }
+
+        public bool AllowDrag { get; set; }
+    }
+
+    public delegate void GridQueryAllowDragColumnEventHandler(object sender, GridQueryAllowDragColumnEventArgs e);
 
     public class GridTableControlCellClickEventArgs : GridTableControlEventArgs<GridCellClickEventArgs>
     {

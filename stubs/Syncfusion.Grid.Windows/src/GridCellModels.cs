@@ -424,6 +424,7 @@ namespace Syncfusion.Windows.Forms.Grid
         internal void RaiseButtonClicked(int rowIndex, int colIndex, int button)
         {
             OnButtonClicked(rowIndex, colIndex, button);
+            Grid.RaiseCellButtonClicked(new GridCellButtonClickedEventArgs(rowIndex, colIndex, button));
         }
 
         /// <summary>A mouse click on the cell: a button under the mouse is clicked; true when a button took it.</summary>
@@ -664,8 +665,21 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             if (style.BackgroundImage != null)
             {
-                g.DrawImage(style.BackgroundImage, clientRectangle.Left - (style.BorderMargins != null ? style.BorderMargins.Left : 0) + 2,
-                    clientRectangle.Top + (clientRectangle.Height - style.BackgroundImage.Height) / 2);
+                Image image = style.BackgroundImage;
+                switch (style.BackgroundImageMode)
+                {
+                    case GridBackgroundImageMode.StretchImage:
+                        g.DrawImage(image, clientRectangle);
+                        break;
+                    case GridBackgroundImageMode.CenterImage:
+                        g.DrawImage(image, clientRectangle.Left + (clientRectangle.Width - image.Width) / 2,
+                            clientRectangle.Top + (clientRectangle.Height - image.Height) / 2);
+                        break;
+                    default:
+                        g.DrawImage(image, clientRectangle.Left - (style.BorderMargins != null ? style.BorderMargins.Left : 0) + 2,
+                            clientRectangle.Top + (clientRectangle.Height - image.Height) / 2);
+                        break;
+                }
             }
             base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
         }

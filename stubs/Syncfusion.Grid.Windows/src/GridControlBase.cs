@@ -602,6 +602,19 @@ namespace Syncfusion.Windows.Forms.Grid
             OnPushButtonClick(new GridCellPushButtonClickEventArgs(rowIndex, colIndex));
         }
 
+        /// <summary>Raised when a button of a cell was clicked (after its renderer handled it).</summary>
+        public event GridCellButtonClickedEventHandler CellButtonClicked;
+
+        internal void RaiseCellButtonClicked(GridCellButtonClickedEventArgs e)
+        {
+            OnCellButtonClicked(e);
+        }
+
+        protected virtual void OnCellButtonClicked(GridCellButtonClickedEventArgs e)
+        {
+            CellButtonClicked?.Invoke(this, e);
+        }
+
         protected virtual void OnPushButtonClick(GridCellPushButtonClickEventArgs e)
         {
             var handler = PushButtonClick;

@@ -418,4 +418,23 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     public delegate void PopupClosedEventHandler(object sender, PopupClosedEventArgs e);
+
+    /// <summary>A button of a cell (a cell button of its renderer) was clicked.</summary>
+    public class GridCellButtonClickedEventArgs : EventArgs
+    {
+        public GridCellButtonClickedEventArgs(int rowIndex, int colIndex, int buttonIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            ButtonIndex = buttonIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public int ButtonIndex { get; private set; }
+    }
+
+    public delegate void GridCellButtonClickedEventHandler(object sender, GridCellButtonClickedEventArgs e);
 }

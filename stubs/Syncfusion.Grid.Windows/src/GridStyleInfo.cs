@@ -28,6 +28,14 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridBackgroundImageMode
+    {
+        /// <summary>At its size, at the left of the cell.</summary>
+        Normal,
+        StretchImage,
+        CenterImage,
+    }
+
     public enum GridCellAppearance
     {
         Flat,
@@ -421,6 +429,13 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return Get("AutoSize", false); }
             set { Set("AutoSize", value); }
+        }
+
+        /// <summary>How the background image fills the cell.</summary>
+        public GridBackgroundImageMode BackgroundImageMode
+        {
+            get { return Get("BackgroundImageMode", GridBackgroundImageMode.Normal); }
+            set { Set("BackgroundImageMode", value); }
         }
 
         public Image BackgroundImage
