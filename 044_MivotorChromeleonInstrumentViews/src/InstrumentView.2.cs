@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common.UserManagement;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -20,7 +21,6 @@ using Mivotor.Common.Utilities;
 using log4net;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
-using PanelControlAttributes = Mivotor.PanelManagement.PanelControlAttributes;
 
 
 namespace Mivotor.Chromeleon.InstrumentViews {
@@ -428,7 +428,7 @@ namespace Mivotor.Chromeleon.InstrumentViews {
             }
 
             // Load the custom panel sets and check for compatibility
-            var panelSets = GetCompatiblePanelSets(new CustomPanelSetStorageManager(DiscoveryAccess)).SafeToList(throwOnAbort: false);
+            var panelSets = GetCompatiblePanelSets(new CustomPanelSetStorageManager(DiscoveryAccess)).SafeToList(false);
 
             // The separator is added only when there are custom sets, so none appears twice in a
             // row.

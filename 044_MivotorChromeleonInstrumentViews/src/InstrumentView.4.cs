@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -467,7 +468,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // Procedures on a remote host get " On HOST" appended. An item with an empty name
                 // and a local host is skipped entirely.
                 String itemName = ProcedureName(uri)
-                    + (!UriHelper.IsHostLocal(uri)
+                    + (!UriHelper.IsHostLocal(uri.Host)
                         ? " " + ChromeleonProperties.Resources.On + " " + uri.Host.ToUpper()
                         : String.Empty);
                 if (!String.IsNullOrEmpty(itemName))

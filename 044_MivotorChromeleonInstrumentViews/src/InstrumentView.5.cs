@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using Mivotor.Common.Controls;
-using DataInterfaces = Mivotor.Common.DataInterfaces;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.Discovery.Interfaces;

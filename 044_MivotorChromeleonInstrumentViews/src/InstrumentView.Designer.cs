@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         {
             components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstrumentView));
-            m_ToolStripInstrumentView = new Mivotor.Chromeleon.ToolStripClickThrough();
+            m_ToolStripInstrumentView = new Mivotor.Chromeleon.InstrumentViews.ToolStripClickThrough();
             m_ButtonEworkflow = new System.Windows.Forms.ToolStripDropDownButton();
             m_ButtonSmartStartup = new System.Windows.Forms.ToolStripDropDownButton();
             m_MenuItemQueueSmartStartup = new System.Windows.Forms.ToolStripMenuItem();
@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             m_MenuItemTroubleshoot = new System.Windows.Forms.ToolStripMenuItem();
             m_SeparatorTroubleshooting = new System.Windows.Forms.ToolStripSeparator();
             m_MenuItemDiagnosticsSequence = new System.Windows.Forms.ToolStripMenuItem();
-            m_TabInstrumentView = new Mivotor.Chromeleon.IgnoreExceptionsTabControlAdv();
+            m_TabInstrumentView = new Mivotor.Chromeleon.InstrumentViews.IgnoreExceptionsTabControlAdv();
             m_ContextMenuPanelTabs = new System.Windows.Forms.ContextMenuStrip(this.components);
             m_MenuItemAddPanels = new System.Windows.Forms.ToolStripMenuItem();
             m_MenuItemRemovePanel = new System.Windows.Forms.ToolStripMenuItem();
@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             m_TabPageFilterView = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
             m_OnlineExtractsView = new UserInterface.InstrumentControls.OnlineExtractsView();
             m_TabPageAuditView = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
-            m_InstrumentLogControl = new Mivotor.Chromeleon.InstrumentLogControl();
+            m_InstrumentLogControl = new Mivotor.Chromeleon.InstrumentViews.InstrumentLogControl();
             m_TabPageEquilibration = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
             m_TableLayoutEquilibration = new System.Windows.Forms.TableLayoutPanel();
             m_TabPageQueueView = new Syncfusion.Windows.Forms.Tools.TabPageAdv();

@@ -589,7 +589,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 bool containKey = !savingData.Equals(default(KeyValuePair<IInstrument, MonitorBaselineHelper.InstrumentSavingData>));
                 if(containKey)
                 {
-                    if(e.Data.DialogResult == DialogResult.Retry)
+                    if(e.Data.Response == DialogResult.Retry)
                     {
                         // Retry saves again with the stop option the failed attempt used.
                         MonitorBaselineHelper.SaveInjection(savingData, savingData.Value.StopOption, false);

@@ -52,6 +52,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Starts the queue although its ready check found problems (at the sequence given, null for the first that can run).</summary>
         void ForceSequenceQueueStart(Uri sequenceUri);
+
+        /// <summary>Checks the queue and starts it when the check finds no error; the results follow as ReadyCheckResults.</summary>
+        void StartSequenceQueue();
+
+        /// <summary>Checks whether the queue could start; the results follow as ReadyCheckResults.</summary>
+        void ReadyCheck();
     }
 
     /// <summary>Names of the IQueueControl properties in PropertyChanged.</summary>

@@ -74,19 +74,39 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             }
         }
 
-        /// <summary>Carries the checked request out while the wait cursor shows; its results are shown when it found errors.</summary>
-        public static DialogResult ReadyCheckWithProgressDialog(Func<ReadyCheckResults> checkedRequest)
+        /// <summary>
+        /// Carries a ready-checked request out while the wait cursor shows and returns what its check found;
+        /// the request gets the progress of the check to report to. An exception is shown and gives no results.
+        /// </summary>
+        public static ReadyCheckResults ReadyCheckWithProgressDialog(Func<IReadyCheckController, ReadyCheckResults> request)
         {
             Cursor previous = Cursor.Current;
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                return ReadyCheckWithResultsDialog(checkedRequest, null, AuditLevel.Error);
+                return request(new ReadyCheckProgress());
+            }
+            catch (Exception exception)
+            {
+                HandleException(exception);
+                return new ReadyCheckResults();
             }
             finally
             {
                 Cursor.Current = previous;
             }
         }
+
+        private class ReadyCheckProgress : IReadyCheckController
+        {
+        }
+    }
+}
+
+namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
+{
+    /// <summary>The progress of a ready check a request reports to (ReadyCheckWithProgressDialog hands it in; no caller reports yet).</summary>
+    public interface IReadyCheckController
+    {
     }
 }

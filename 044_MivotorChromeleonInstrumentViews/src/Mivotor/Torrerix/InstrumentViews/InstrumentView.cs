@@ -5,7 +5,10 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.InstrumentControls;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 
@@ -98,7 +101,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 			if ( m_TabPageConnectionView.Visible )
 			{
 				// Tabs are first made visible only while the connection page is still shown.
-				UpdateVisibleTabs( initialAppearance: true );
+				UpdateVisibleTabs( true );
 
 				// enable tool strip
 				m_ToolStripInstrumentView.Enabled = true;

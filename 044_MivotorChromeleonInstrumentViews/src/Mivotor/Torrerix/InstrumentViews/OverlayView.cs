@@ -6,6 +6,7 @@ using System.Linq;
 using Mivotor.Common.Controls;
 using Syncfusion.Drawing;
 
+using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
