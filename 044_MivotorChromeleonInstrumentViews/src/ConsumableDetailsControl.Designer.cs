@@ -5,29 +5,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Common.GridExtensions.Syncfusion;
-using Mivotor.Chromeleon.Board.Core;
 using Mivotor.Common.Controls;
-using Mivotor.CommonControls.Controls;
-using Mivotor.CommonControls.Controls.Syncfusion.SfControlCommon;
-using Mivotor.CommonControls.Controls.Syncfusion.SfGridCommon;
-using Mivotor.CommonControls.Controls.Syncfusion.SfMessageBox;
-using Mivotor.CommonControls.Controls.Syncfusion.SfTabbedMDI;
-using Mivotor.CommonControls.Extensions;
-using Mivotor.Common.Controls.Syncfusion.SfEditGrid;
-using Mivotor.Common.Controls.Syncfusion.SfEditGrid.EditGridExtensions;
-using Mivotor.CommonControls.Controls.Syncfusion.SfDateTimePicker;
-using Mivotor.CommonControls.Controls.Syncfusion.SfComboBox;
-using Mivotor.Controls.TypeConverters;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
-using Mivotor.Chromeleon.Common.EquatableData;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.Common.Utils.Extensions;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Grouping;
-using Syncfusion.Tools.Windows;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {
@@ -370,7 +355,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             this.m_GridDetails.BackColor = System.Drawing.SystemColors.Window;
             this.m_GridDetails.ChildGroupOptions.ShowAddNewRecordBeforeDetails = false;
             resources.ApplyResources(this.m_GridDetails, "m_GridDetails");
-            this.m_GridDetails.GridOfficeScrollBars = Syncfusion.Windows.Forms.OfficeScrollBars.System;
+            this.m_GridDetails.GridOfficeScrollBars = Syncfusion.Windows.Forms.OfficeScrollBars.Standard;
             this.m_GridDetails.GridVisualStyles = Syncfusion.Windows.Forms.GridVisualStyles.SystemTheme;
             this.m_GridDetails.Name = "m_GridDetails";
             this.m_GridDetails.Office2007ScrollBars = true;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common.UserManagement;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -9,33 +10,17 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Discovery.Common.Storage;
 using Mivotor.Chromeleon.Discovery.Interfaces.Storage;
 using Mivotor.Chromeleon.Instruments;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
-using Mivotor.Chromeleon.Integration;
-using Mivotor.Chromeleon.TaskProcessing.DataConverter;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Manager;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.Dialogs;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.Management;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.Management.PanelReconcile.SupportingTypes;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PropertyPageControls.VariablesPropertyPageControl;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.ConsoleFramework;
-using Mivotor.Controls.MultiMessageBar;
-using Mivotor.PanelControlCommonProperties;
-using Mivotor.PanelControls;
-using Mivotor.PanelManagement;
-using Mivotor.Serialization;
 using log4net;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
-using Brimerel.Chromeleon.Interfaces.AcquireAccess;
-using PanelControlAttributes = Mivotor.PanelManagement.PanelControlAttributes;
 
 
 namespace Mivotor.Chromeleon.InstrumentViews {
@@ -443,7 +428,7 @@ namespace Mivotor.Chromeleon.InstrumentViews {
             }
 
             // Load the custom panel sets and check for compatibility
-            var panelSets = GetCompatiblePanelSets(new CustomPanelSetStorageManager(DiscoveryAccess)).SafeToList(throwOnAbort: false);
+            var panelSets = GetCompatiblePanelSets(new CustomPanelSetStorageManager(DiscoveryAccess)).SafeToList(false);
 
             // The separator is added only when there are custom sets, so none appears twice in a
             // row.

@@ -7,51 +7,18 @@ using System.Reflection;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Documents;
-using Mivotor.Common.Panels;
-using Mivotor.Common.Communication;
-using DataInterfaces = Mivotor.Common.DataInterfaces;
-using Mivotor.DataServices.Operators;
-using Mivotor.RawFileServices.Utilities;
-using Mivotor.Serialization;
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.PanelControls;
-using Mivotor.PanelControlCommonProperties;
-using Mivotor.PanelExtensions;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
-using Mivotor.Chromeleon.Installation.Interfaces;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Client.InstrumentFeatures;
-using Mivotor.Chromeleon.Instruments.Interfaces;
-using Mivotor.Chromeleon.KnowledgeBase.Client;
-using Mivotor.Chromeleon.KnowledgeBase.Interfaces;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.VisualComponents;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.TemplateManagement;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.InitialState;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelItems;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelItems.Serialization;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelItems.Navigation;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelItems.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelSets;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement.PanelSets.Serialization;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.HelpManagement;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ObjectPicker;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ObjectPicker.Pickers;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ObjectPicker.ExtensionMethods;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls.InstrumentAccess;
-using Mivotor.Chromeleon.UserInterface.DataCommunication;
-using Mivotor.Chromeleon.UserInterface.DataCommunication.BatchReporting;
 using Mivotor.Chromeleon.Common.Symbols;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
-using Mivotor.DataServices.Data;
 using Mivotor.Common.Utilities;
-using Mivotor.Configuration;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Controls.Deprecated;
 using log4net;
 
 namespace Mivotor.Chromeleon.InstrumentViews
@@ -73,7 +40,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // The toolbar is only switched on here, never off: it is enabled when the
                 // instrument is connected or the connection manager reports its requirements met,
                 // and otherwise keeps whatever Enabled state it already had.
-                if (this.Instrument != null && (this.Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Connected || (this.m_ConnectionManager != null && this.m_ConnectionManager.RequirementsMet)))
+                if (this.Instrument != null && (this.Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Ready || (this.m_ConnectionManager != null && this.m_ConnectionManager.RequirementsMet)))
                 {
                     this.m_ToolStripInstrumentView.Enabled = true;
                 }

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.InstrumentViews.Asm;
-using Mivotor.Chromeleon.StudioAddins.Exchange;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
@@ -313,7 +311,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
         private void OnQueueSmartStartup(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.QueueSequence, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.QueueSequence, null));
         }
 
         private void OnInstrumentMethodSmartStartup(object sender, EventArgs e)
@@ -344,18 +342,18 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
             if (instrumentMethodUri != null)
             {
-                ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.StartWithMethod, instrumentMethodUri));
+                ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.StartWithMethod, instrumentMethodUri));
             }
         }
 
         private void OnSmartShutdown(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.Shutdown, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.Shutdown, null));
         }
 
         private void OnSmartStandby(object sender, EventArgs e)
         {
-            ExecuteSmartX(new Instruments.Server.StartSmartXParameters(Instruments.Server.SmartXOperation.Standby, null));
+            ExecuteSmartX(new InstrumentServerInterfaces.StartSmartXParameters(InstrumentServerInterfaces.SmartXOperation.Standby, null));
         }
 
         private void OnStopInstrument(object sender, EventArgs e)
@@ -469,7 +467,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception ex)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(ex);
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex);
             }
         }
 
@@ -486,7 +484,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMonitorBaselineHelperDataSaved(object sender, Common.Utilities.DataEventArgs<MonitorBaselineHelper.DataSavedEventArg> e)
+        private void OnMonitorBaselineHelperDataSaved(object sender, Mivotor.Common.Utilities.DataEventArgs<MonitorBaselineHelper.DataSavedEventArg> e)
         {
             MonitorBaselineHelper.DataSavedEventArg arg = e.Data;
             try
@@ -518,7 +516,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {
@@ -530,7 +528,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
 
-        private void OnMultiMessageBarLocalControllerNotificationChanged(object sender, Common.Utilities.DataEventArgs<Common.Controls.NotificationItem> e)
+        private void OnMultiMessageBarLocalControllerNotificationChanged(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.NotificationItem> e)
         {
             Guid guid = e.Data.MessageId;
 
@@ -550,7 +548,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMultiMessageBarLocalControllerLinkClicked(object sender, Common.Utilities.DataEventArgs<Common.Controls.NotificationLinkClickedEventArgs> e)
+        private void OnMultiMessageBarLocalControllerLinkClicked(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.NotificationLinkClickedEventArgs> e)
         {
             try
             {
@@ -570,7 +568,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {
@@ -578,7 +576,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
         }
         
-        private void OnMultiMessageBarLocalControllerButtonClicked(object sender, Common.Utilities.DataEventArgs<Common.Controls.UserResponseEventArgs> e)
+        private void OnMultiMessageBarLocalControllerButtonClicked(object sender, Mivotor.Common.Utilities.DataEventArgs<Mivotor.Common.Controls.UserResponseEventArgs> e)
         {
             try
             {
@@ -591,7 +589,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 bool containKey = !savingData.Equals(default(KeyValuePair<IInstrument, MonitorBaselineHelper.InstrumentSavingData>));
                 if(containKey)
                 {
-                    if(e.Data.DialogResult == DialogResult.Retry)
+                    if(e.Data.Response == DialogResult.Retry)
                     {
                         // Retry saves again with the stop option the failed attempt used.
                         MonitorBaselineHelper.SaveInjection(savingData, savingData.Value.StopOption, false);
@@ -605,7 +603,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception exception)
             {
-                Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
+                Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(exception.GetMeaningfulDataException());
             }
             finally
             {

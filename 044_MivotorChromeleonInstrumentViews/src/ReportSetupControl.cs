@@ -7,16 +7,13 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Framework;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.InstrumentViews.Properties;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
-using Mivotor.DataPresentationFrame;
 
 namespace Mivotor.Chromeleon.InstrumentViews
 {

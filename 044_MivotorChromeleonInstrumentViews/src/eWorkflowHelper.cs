@@ -7,7 +7,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.DiscoveryControls;
 using Mivotor.Chromeleon.VisualComponents;
 using Mivotor.Chromeleon.VisualComponents.Procedures;
@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     // connected and its queue is ready; otherwise it is only created.
                     if (wizard.CreatedSequence != null &&
                         wizard.RunSequenceAfterCreation &&
-                        instrument.Connection == Progress.Done &&
+                        instrument.Connection == Progress.Ready &&
                         instrument.QueueItemsReady)
                     {
                         instrument.QueueControl.AddQueueItem(wizard.CreatedSequence.Url);

@@ -28,6 +28,14 @@ namespace Syncfusion.Windows.Forms.Grid
         Bottom,
     }
 
+    public enum GridBackgroundImageMode
+    {
+        /// <summary>At its size, at the left of the cell.</summary>
+        Normal,
+        StretchImage,
+        CenterImage,
+    }
+
     public enum GridCellAppearance
     {
         Flat,
@@ -247,6 +255,26 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellValue", value); }
         }
 
+        /// <summary>The control a generic control cell shows.</summary>
+        public Control Control
+        {
+            get { return Get<Control>("Control", null); }
+            set { Set("Control", value); }
+        }
+
+        public RightToLeft RightToLeft
+        {
+            get { return Get("RightToLeft", RightToLeft.Inherit); }
+            set { Set("RightToLeft", value); }
+        }
+
+        /// <summary>The name of the base style (GridBaseStyle) the style builds on (kept as set).</summary>
+        public string BaseStyle
+        {
+            get { return Get<string>("BaseStyle", null); }
+            set { Set("BaseStyle", value); }
+        }
+
         public bool HasCellValue
         {
             get { return m_Values.ContainsKey("CellValue"); }
@@ -401,6 +429,13 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return Get("AutoSize", false); }
             set { Set("AutoSize", value); }
+        }
+
+        /// <summary>How the background image fills the cell.</summary>
+        public GridBackgroundImageMode BackgroundImageMode
+        {
+            get { return Get("BackgroundImageMode", GridBackgroundImageMode.Normal); }
+            set { Set("BackgroundImageMode", value); }
         }
 
         public Image BackgroundImage

@@ -4,33 +4,15 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Common.Configuration;
-using Mivotor.Torrerix.Common.Configuration.VisualComponents;
-using Mivotor.Torrerix.Common.FrameworkExtensions;
-using Mivotor.Torrerix.Common.Symbols.Interfaces;
-using Mivotor.Torrerix.FrameworkExtensions;
-using Mivotor.Torrerix.InstrumentAccess;
-using Mivotor.Torrerix.Instruments.Client;
-using Mivotor.Torrerix.Instruments.ClientInt.QueryResults;
-using Mivotor.Torrerix.Instruments.Server;
-using Mivotor.Torrerix.Instruments.Server.Symbols;
-using Mivotor.Torrerix.Sdk.HelpManager;
-using Mivotor.Torrerix.SequenceEditorControl;
-using Mivotor.Torrerix.UserInterface.InstrumentControls;
-using Mivotor.Torrerix.UserInterface.Operators;
-using Mivotor.Torrerix.UserInterface.Shared;
-using Mivotor.Torrerix.UserInterface.VisualComponents;
-using Mivotor.Torrerix.UserInterface.VisualComponents.Base;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls.Controls.CurveControls;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls.Controls.CurveControls.XYPlot;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement.ControlInitializer;
-using EventsHelper = Mivotor.Common.EventsHelper.EventsHelper;
-using QuickHelpService = Mivotor.Common.EventsHelper.QuickHelpService;
-using Resources = Mivotor.Torrerix.UserInterface.VisualComponents.Resources;
 
-namespace Mivotor.Torrerix.InstrumentViews
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.InstrumentControls;
+using Mivotor.InstrumentServerInterfaces;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
+
+namespace Mivotor.Chromeleon.InstrumentViews
 {
 	/// <summary>
 	/// A control that contains <see cref="OnlinePanelSet"/> based controls to monitor one instrument.
@@ -119,7 +101,7 @@ namespace Mivotor.Torrerix.InstrumentViews
 			if ( m_TabPageConnectionView.Visible )
 			{
 				// Tabs are first made visible only while the connection page is still shown.
-				UpdateVisibleTabs( initialAppearance: true );
+				UpdateVisibleTabs( true );
 
 				// enable tool strip
 				m_ToolStripInstrumentView.Enabled = true;
@@ -162,7 +144,7 @@ namespace Mivotor.Torrerix.InstrumentViews
 		{
 			// Rebuild when there is no panel set or it belongs to a different instrument. An empty
 			// set leaves the property null and hides the tab.
-			if ( HomePanelSet == null || !Mivotor.Torrerix.Instruments.Client.InstrumentUri.IsUriMatch( HomePanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
+			if ( HomePanelSet == null || !Mivotor.Chromeleon.Instruments.Client.InstrumentUri.IsUriMatch( HomePanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
 			{
 				var panelSet = new HomePanelSet( Instrument );
 
@@ -598,7 +580,7 @@ namespace Mivotor.Torrerix.InstrumentViews
 		{
 			// Same rule as the home tab: rebuild when absent or attached to another instrument,
 			// and hide the tab when the set is empty.
-			if ( EquilibrationPanelSet == null || !Mivotor.Torrerix.Instruments.Client.InstrumentUri.IsUriMatch( EquilibrationPanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
+			if ( EquilibrationPanelSet == null || !Mivotor.Chromeleon.Instruments.Client.InstrumentUri.IsUriMatch( EquilibrationPanelSet.AttachedInstrument, Instrument.ApplicationUri ) )
 			{
 				var panelSet = new EquilibrationPanelSet( Instrument );
 

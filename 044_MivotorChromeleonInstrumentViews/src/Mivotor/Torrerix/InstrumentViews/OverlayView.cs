@@ -3,28 +3,29 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelManagement;
-using Mivotor.Torrerix.UserInterface.VisualComponents.PanelControls;
-using Mivotor.Torrerix.InstrumentViews.Properties;
-using Mivotor.Torrerix.Help;
 using Mivotor.Common.Controls;
 using Syncfusion.Drawing;
 
-namespace Mivotor.Torrerix.InstrumentViews
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
+
+namespace Mivotor.Chromeleon.InstrumentViews
 {
     /// <summary>
     /// The panel that overlays the host control with a mostly transparent grey window. Used to show the instrument method panel(s) by the Instrument Control Plugin.
     /// </summary>
-    public partial class OverlayView : Common.Controls.FauxTranslucentPanel
+    public partial class OverlayView : Mivotor.Common.Controls.FauxTranslucentPanel
     {
         /// <summary>
         /// the image used to show progress while a panel is gathering data to show the user.
         /// </summary>
-        private static readonly System.Drawing.Image m_UpdateProgressImage = Mivotor.Torrerix.InstrumentViews.Properties.Resources.UpdateProgress;
+        private static readonly System.Drawing.Image m_UpdateProgressImage = Mivotor.Chromeleon.InstrumentViews.Properties.Resources.UpdateProgress;
 
-        private Torrerix.UserInterface.VisualComponents.PanelManagement.IPanelItem m_CurrentItem;
+        private IPanelItem m_CurrentItem;
         private IPanelSet m_CurrentSet;
-        private Torrerix.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
+        private Mivotor.Chromeleon.Help.SimpleHelpManagerProvider m_SimpleHelpManagerProvider;
 
         /// <summary>
         /// Constructor
