@@ -7,7 +7,7 @@ namespace Brimerel.Chromeleon.ReportManager
     using Mivotor.Chromeleon.Data.Print;
     using Mivotor.Chromeleon.Functionality.DataItemUtilities;
     using Mivotor.Chromeleon.Instruments.Client;
-    using Mivotor.Chromeleon.Instruments.Server;
+    using Mivotor.InstrumentServerInterfaces;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
     using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
@@ -18,6 +18,7 @@ namespace Brimerel.Chromeleon.ReportManager
     using Mivotor.Common.Controls.SpreadsheetControl;
     using Mivotor.Common.LogicUtil.Commands;
     using log4net;
+    using IReportDefinition = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
 
     /// <summary>
     /// Wraps report definitions stored with a sequence and prints or exports them for one injection
@@ -156,26 +157,26 @@ namespace Brimerel.Chromeleon.ReportManager
                 // but it never removes one.
                 if (printSettings.CreateElectronicReport)
                 {
-                    printOutType |= BatchPrintEngine.PrintOutType.ElectronicReport;
+                    printOutType |= BatchPrintEngine.PrintOutType.CreateElectronicReport;
                 }
 
                 // In per-injection mode, paper printing happens for every call, while the
                 // electronic report is created only once, on the last injection, and covers the
                 // whole sequence.
-                if ((s_Instrument.EnforceReportingOption ? s_Instrument.EnforcedReportingOption : targetSequence.ReportingOption) == ReportingOption.AfterEveryInjection)
+                if ((s_Instrument.EnforceReportingOption ? s_Instrument.EnforcedReportingOption : targetSequence.ReportingOption) == ReportingOption.EndOfInjection)
                 {
-                    if ((printOutType & BatchPrintEngine.PrintOutType.Printer) == BatchPrintEngine.PrintOutType.Printer)
+                    if ((printOutType & BatchPrintEngine.PrintOutType.CreatePrintout) == BatchPrintEngine.PrintOutType.CreatePrintout)
                     {
                         using (var injectionCollection = GetInjectionCollection(injection, targetSequence))
                         {
                             // doesn't matter what batch mode is selected
-                            DoPrint(targetSequence, reportDescription, injectionCollection, channel, printSettings, BatchPrintEngine.PrintOutType.Printer);
+                            DoPrint(targetSequence, reportDescription, injectionCollection, channel, printSettings, BatchPrintEngine.PrintOutType.CreatePrintout);
                         }
                     }
 
                     // If the caller never passes isLastInjection as true, no electronic report is
                     // produced in per-injection mode.
-                    if (isLastInjection && (printOutType & BatchPrintEngine.PrintOutType.ElectronicReport) == BatchPrintEngine.PrintOutType.ElectronicReport)
+                    if (isLastInjection && (printOutType & BatchPrintEngine.PrintOutType.CreateElectronicReport) == BatchPrintEngine.PrintOutType.CreateElectronicReport)
                     {
                         DoCreateElectronicReport(targetSequence, reportDescription, channel, printSettings);
                     }
@@ -232,7 +233,7 @@ namespace Brimerel.Chromeleon.ReportManager
                         using (var injectionCollection = new BatchReportInjectionCollection(targetSequence))
                         {
                             s_Log.DebugFormat("Creating Electronic Report for sequence {0}", targetSequence.Url);
-                            DoPrint(targetSequence, reportDef, injectionCollection, channel, printSettings, BatchPrintEngine.PrintOutType.ElectronicReport);
+                            DoPrint(targetSequence, reportDef, injectionCollection, channel, printSettings, BatchPrintEngine.PrintOutType.CreateElectronicReport);
                             // This log line assumes a save has put at least one electronic report
                             // on the sequence; if none exists, indexing position zero throws.
                             s_Log.InfoFormat("Created Electronic Report {0}", targetSequence.ElectronicReports[0].Url);
@@ -253,7 +254,7 @@ namespace Brimerel.Chromeleon.ReportManager
             var electronicReport = engine.Print(reportDescription, injectionCollection, channel, printSettings, BatchMode.BatchProcessingNoInteraction);
             // The result is saved only when an electronic report was requested and actually
             // produced. In every other case the transaction context is left unclosed.
-            if (targetSequence != null && electronicReport != null && txContext != null && (type & BatchPrintEngine.PrintOutType.ElectronicReport) == BatchPrintEngine.PrintOutType.ElectronicReport)
+            if (targetSequence != null && electronicReport != null && txContext != null && (type & BatchPrintEngine.PrintOutType.CreateElectronicReport) == BatchPrintEngine.PrintOutType.CreateElectronicReport)
             {
                 // The report is attached to the sequence before saving, and both items are saved
                 // in the same call.

@@ -7,7 +7,6 @@ namespace Brimerel.Chromeleon.ReportManager
     using Mivotor.Chromeleon.Common.Addins;
     using Mivotor.Chromeleon.Data;
     using Mivotor.Chromeleon.Discovery.Client;
-    using Mivotor.Chromeleon.Hosting;
     using Mivotor.Chromeleon.Instruments.Client;
     using Mivotor.Common.Utilities;
     using log4net;

@@ -11,14 +11,15 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.InstrumentViews;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 
 using log4net;
+
+using ReportingOption = Mivotor.InstrumentServerInterfaces.ReportingOption;
 
 namespace Brimerel.Chromeleon.ReportManager {
   public static class SequenceMonitor {
@@ -640,7 +641,7 @@ namespace Brimerel.Chromeleon.ReportManager {
           // wait a bit, then refresh the parent from the server and try again
           Thread.Sleep(ReplicationTimeoutMs);
 
-          ((IDataItem)injection.Parent).Reload(ItemReloadOptions.DownloadFromSource);
+          ((IDataItem)injection.Parent).Reload(ItemReloadOptions.IgnoreBuffer);
         }
 
         throw new Exception(string.Format("Waited {0} minutes for replication. It seems stuck.", ReplicationWaitMins));
@@ -691,7 +692,7 @@ namespace Brimerel.Chromeleon.ReportManager {
         // The instrument's enforced option, when on, overrides the sequence's option.
         return ((this.Instrument.EnforceReportingOption
                    ? this.Instrument.EnforcedReportingOption
-                   : info.Sequence.ReportingOption) == ReportingOption.EachInjection);
+                   : info.Sequence.ReportingOption) == ReportingOption.EndOfInjection);
       }
 
       /// <summary>

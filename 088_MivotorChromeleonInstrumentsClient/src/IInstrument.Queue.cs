@@ -44,6 +44,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>Whether the queue runs.</summary>
         Mivotor.InstrumentServerInterfaces.QueueState QueueState { get; }
 
+        /// <summary>The sequences of the queue (the report manager watches its changes).</summary>
+        SafeBindingList<ISequenceQueueUiItem> QueueItems { get; }
+
         /// <summary>What the last ready check of the queue found; null before one ran.</summary>
         Mivotor.InstrumentServerInterfaces.ReadyCheckResults ReadyCheckResults { get; }
 

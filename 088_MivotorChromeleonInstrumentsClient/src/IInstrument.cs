@@ -89,6 +89,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
         None = 0,
         /// <summary>The user's profile of the instrument (its panels and settings) is read.</summary>
         Profile = 1,
+        /// <summary>The instrument's queue and run are watched (injection ends, symbol values).</summary>
+        Monitoring = 2,
     }
 
     /// <summary>The state of the client's connection to an instrument.</summary>

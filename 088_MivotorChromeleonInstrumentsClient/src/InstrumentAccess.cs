@@ -38,6 +38,35 @@ namespace Mivotor.Chromeleon.Instruments.Client
         private EventHandler m_InitializationComplete;
         private bool m_Initialized;
 
+        public InstrumentAccess()
+        {
+        }
+
+        /// <summary>An access that looks for the instruments of the servers the discovery access knows, at once.</summary>
+        public InstrumentAccess(Mivotor.Chromeleon.Discovery.Client.IDiscoveryAccess discoveryAccess)
+        {
+            if (discoveryAccess == null)
+            {
+                throw new ArgumentNullException(nameof(discoveryAccess));
+            }
+            DiscoveryAccess = discoveryAccess;
+            Initialize();
+        }
+
+        /// <summary>Where the instrument servers are looked up; null for an access made without one.</summary>
+        public Mivotor.Chromeleon.Discovery.Client.IDiscoveryAccess DiscoveryAccess { get; private set; }
+
+        /// <summary>What stopped the initialization; null when it completed.</summary>
+        public Exception Exception { get; private set; }
+
+        /// <summary>Drops the instruments found; the next use looks for them again.</summary>
+        public void Reset()
+        {
+            m_Instruments.Clear();
+            Exception = null;
+            m_Initialized = false;
+        }
+
         public IInstrument GetInstrument(Uri publishedTransportUri)
         {
             if (publishedTransportUri == null)

@@ -61,6 +61,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
         private readonly SheetsToReportDelegate m_SheetsToPrintDelegate;
         // Used in modes Preview and FreezeThenPrint
         SignatureVariablePrintContext m_SignatureVariablePrintContext;
+
+        /// <summary>
+        /// What the next prints produce (the report manager, 063, sets it before each print); an electronic report
+        /// is added where the print settings ask for one.
+        /// </summary>
+        public static PrintOutType PrintType { get; set; } = PrintOutType.CreatePrintout;
         #region Constructor
 
         /// <summary>
@@ -352,7 +358,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     CheckPrintPrivileges(reportDescription, injectionsToPrint);
                     CheckPrinter(printSettings.PrinterName);
 
-                    var printOutType = PrintOutType.CreatePrintout;
+                    var printOutType = PrintType;
 
                     // Check if elecronic report is required
                     string reason;
