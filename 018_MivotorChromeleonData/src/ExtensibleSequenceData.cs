@@ -59,6 +59,10 @@ namespace Mivotor.Chromeleon.Data
             FormerExternalDefaultDataPresentationLayout = other.FormerExternalDefaultDataPresentationLayout;
             UsesMSDevice = other.UsesMSDevice;
             NotificationSettings = other.NotificationSettings;
+            PrintReport = other.PrintReport;
+            ExportReport = other.ExportReport;
+            SaveElectronicReport = other.SaveElectronicReport;
+            ReportingOption = other.ReportingOption;
         }
 
         public override object Clone()
@@ -97,6 +101,19 @@ namespace Mivotor.Chromeleon.Data
         [CmDataMember(MemberName = "NotificationSettings")]
         public NotificationSettings NotificationSettings { get; set; }
 
+        /// <summary>The reports of the sequence are printed as its injections end (the report manager reads it).</summary>
+        [CmDataMember(MemberName = "PrintReport", IsRequired = false)]
+        public bool PrintReport { get; set; }
+
+        [CmDataMember(MemberName = "ExportReport", IsRequired = false)]
+        public bool ExportReport { get; set; }
+
+        [CmDataMember(MemberName = "SaveElectronicReport", IsRequired = false)]
+        public bool SaveElectronicReport { get; set; }
+
+        [CmDataMember(MemberName = "ReportingOption", IsRequired = false)]
+        public Mivotor.InstrumentServerInterfaces.ReportingOption ReportingOption { get; set; }
+
         public override bool IsDefault
         {
             get
@@ -116,7 +133,9 @@ namespace Mivotor.Chromeleon.Data
                        && RedirectItemId == Guid.Empty
                        && OriginalItemId == Guid.Empty
                        && UsesMSDevice == false
-                       && NotificationSettings == null;
+                       && NotificationSettings == null
+                       && !PrintReport && !ExportReport && !SaveElectronicReport
+                       && ReportingOption == default(Mivotor.InstrumentServerInterfaces.ReportingOption);
             }
         }
 

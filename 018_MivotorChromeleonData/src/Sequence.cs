@@ -904,6 +904,68 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        /// <summary>The sequence's reports are printed while it runs (kept with its extensible data).</summary>
+        public bool PrintReport
+        {
+            get { return (Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.PrintReport; }
+            set
+            {
+                if ((Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.PrintReport != value)
+                {
+                    SetChanged();
+                    Data.ExtensibleSequenceData.PrintReport = value;
+                    OnPropertyChanged(nameof(PrintReport));
+                }
+            }
+        }
+
+        public bool ExportReport
+        {
+            get { return (Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.ExportReport; }
+            set
+            {
+                if ((Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.ExportReport != value)
+                {
+                    SetChanged();
+                    Data.ExtensibleSequenceData.ExportReport = value;
+                    OnPropertyChanged(nameof(ExportReport));
+                }
+            }
+        }
+
+        public bool SaveElectronicReport
+        {
+            get { return (Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.SaveElectronicReport; }
+            set
+            {
+                if ((Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.SaveElectronicReport != value)
+                {
+                    SetChanged();
+                    Data.ExtensibleSequenceData.SaveElectronicReport = value;
+                    OnPropertyChanged(nameof(SaveElectronicReport));
+                }
+            }
+        }
+
+        public Mivotor.InstrumentServerInterfaces.ReportingOption ReportingOption
+        {
+            get
+            {
+                return (Data != null) && (Data.ExtensibleSequenceData != null)
+                    ? Data.ExtensibleSequenceData.ReportingOption
+                    : default(Mivotor.InstrumentServerInterfaces.ReportingOption);
+            }
+            set
+            {
+                if ((Data != null) && (Data.ExtensibleSequenceData != null) && Data.ExtensibleSequenceData.ReportingOption != value)
+                {
+                    SetChanged();
+                    Data.ExtensibleSequenceData.ReportingOption = value;
+                    OnPropertyChanged(nameof(ReportingOption));
+                }
+            }
+        }
+
         [GlobalizedProperty(DescriptionId = PropertyImported + "_Description", DisplayNameId = ImportedDisplayName)]
         public bool Imported
         {

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Data
 	/// <summary>
 	/// A sequence of injections queued for order, location, and index.
 	/// </summary>
-	public interface ISequence : ILockableItem, IParentItem, ISignableItem, INotificationItem
+	public partial interface ISequence : ILockableItem, IParentItem, ISignableItem, INotificationItem
 	{
 		/// <summary>
 		/// Name of the instrument the sequence is assigned to.

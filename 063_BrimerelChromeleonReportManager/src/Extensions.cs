@@ -11,7 +11,7 @@ namespace Brimerel.Chromeleon.ReportManager
                 throw new ArgumentNullException(nameof(injection));
             // && binds tighter than ||, so a canceled injection counts as finished even without an
             // inject time; success needs both a success status and an inject time.
-            var isInjectionFinished = (injection.InjectTime.Value.HasValue && injection.Status == InjectionStatus.Finished || injection.Status == InjectionStatus.Interrupted);
+            var isInjectionFinished = (injection.InjectTime.Value.HasValue && injection.Status.Value == (double)InjectionStatus.Finished || injection.Status.Value == (double)InjectionStatus.Interrupted);
 
             if (log)
                 s_Log.DebugFormat("{0}: {1} = {2}", nameof(IsInjectionFinished), injection.Url, GetInjectionStatusString(injection));
