@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.Common;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -18,7 +19,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.InstrumentViews
@@ -132,7 +133,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // The button also needs a completed connection, while the menu items check only the
             // run state. When the button is disabled, its drop-down cannot be reached anyway.
             m_ButtonMonitorBaseline.Enabled = !savingData
-                && Instrument.Connection == Progress.Done
+                && Instrument.Connection == Progress.Ready
                 && (instrumentOn || instrumentAnalyzing);
 
             m_MonitorBaselineStartMenu.Enabled = !savingData && instrumentOn;
@@ -467,7 +468,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // Procedures on a remote host get " On HOST" appended. An item with an empty name
                 // and a local host is skipped entirely.
                 String itemName = ProcedureName(uri)
-                    + (!UriHelper.IsHostLocal(uri)
+                    + (!UriHelper.IsHostLocal(uri.Host)
                         ? " " + ChromeleonProperties.Resources.On + " " + uri.Host.ToUpper()
                         : String.Empty);
                 if (!String.IsNullOrEmpty(itemName))

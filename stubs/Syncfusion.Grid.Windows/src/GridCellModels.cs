@@ -339,6 +339,54 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>The cell becomes the current cell (its renderer reads its value).</summary>
+        protected internal virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        protected internal virtual void OnKeyPress(KeyPressEventArgs e)
+        {
+        }
+
+        protected internal virtual void OnMouseDown(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+        }
+
+        protected internal virtual void OnMouseUp(int rowIndex, int colIndex, MouseEventArgs e)
+        {
+        }
+
+        /// <summary>A mouse operation in the cell ends without its mouse up (the mouse left the grid).</summary>
+        protected internal virtual void OnCancelMode(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cursor over the cell.</summary>
+        protected internal virtual Cursor OnGetCursor(int rowIndex, int colIndex)
+        {
+            return Cursors.Default;
+        }
+
+        protected internal virtual void OnMouseHoverEnter(int rowIndex, int colIndex)
+        {
+        }
+
+        protected internal virtual void OnMouseHoverLeave(int rowIndex, int colIndex, EventArgs e)
+        {
+        }
+
+        /// <summary>Whether the mouse controller given may handle a click in the cell (0: no, else yes).</summary>
+        protected internal virtual int OnHitTest(int rowIndex, int colIndex, MouseEventArgs e, IMouseController controller)
+        {
+            return 0;
+        }
+
+        /// <summary>The bounds inside the style's margins and borders.</summary>
+        protected Rectangle RemoveMargins(Rectangle bounds, GridStyleInfo style)
+        {
+            return GridMargins.RemoveMargins(bounds, Grid.Model.StyleInfoBordersToMargins(style));
+        }
+
         internal bool StartEditing()
         {
             if (!OnStartEditing())
@@ -376,6 +424,7 @@ namespace Syncfusion.Windows.Forms.Grid
         internal void RaiseButtonClicked(int rowIndex, int colIndex, int button)
         {
             OnButtonClicked(rowIndex, colIndex, button);
+            Grid.RaiseCellButtonClicked(new GridCellButtonClickedEventArgs(rowIndex, colIndex, button));
         }
 
         /// <summary>A mouse click on the cell: a button under the mouse is clicked; true when a button took it.</summary>
@@ -397,7 +446,24 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public virtual void Dispose()
         {
+            if (IsDisposed)
+                return;
+            IsDisposing = true;
+            Dispose(true);
+            IsDisposing = false;
+            IsDisposed = true;
         }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        public bool IsDisposing { get; private set; }
+
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>Whether the cell's value can be edited (a renderer that only shows its value turns it off).</summary>
+        public bool SupportsEditing { get; set; } = true;
     }
 
     /// <summary>Text box cells: the text is edited in a TextBox laid over the cell.</summary>
@@ -524,6 +590,12 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>Draws a text in the bounds as the style aligns it, in the font and color given.</summary>
+        /// <summary>Draws the text as DrawText(g, text, font, bounds, style, textColor, rightToLeft) does; the grid's printing flag changes nothing here.</summary>
+        public static void DrawText(Graphics g, string text, Font font, Rectangle bounds, GridStyleInfo style, Color textColor, bool printing, bool rightToLeft)
+        {
+            DrawText(g, text, font, bounds, style, textColor, rightToLeft);
+        }
+
         public static void DrawText(Graphics g, string text, Font font, Rectangle bounds, GridStyleInfo style, Color textColor, bool rightToLeft)
         {
             if (string.IsNullOrEmpty(text))
@@ -593,8 +665,21 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             if (style.BackgroundImage != null)
             {
-                g.DrawImage(style.BackgroundImage, clientRectangle.Left - (style.BorderMargins != null ? style.BorderMargins.Left : 0) + 2,
-                    clientRectangle.Top + (clientRectangle.Height - style.BackgroundImage.Height) / 2);
+                Image image = style.BackgroundImage;
+                switch (style.BackgroundImageMode)
+                {
+                    case GridBackgroundImageMode.StretchImage:
+                        g.DrawImage(image, clientRectangle);
+                        break;
+                    case GridBackgroundImageMode.CenterImage:
+                        g.DrawImage(image, clientRectangle.Left + (clientRectangle.Width - image.Width) / 2,
+                            clientRectangle.Top + (clientRectangle.Height - image.Height) / 2);
+                        break;
+                    default:
+                        g.DrawImage(image, clientRectangle.Left - (style.BorderMargins != null ? style.BorderMargins.Left : 0) + 2,
+                            clientRectangle.Top + (clientRectangle.Height - image.Height) / 2);
+                        break;
+                }
             }
             base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
         }
@@ -700,6 +785,51 @@ namespace Syncfusion.Windows.Forms.Grid
             if (Grid.Model.GetCellInfo(rowIndex, colIndex).Enabled)
             {
                 Grid.RaisePushButtonClick(rowIndex, colIndex);
+            }
+        }
+    }
+
+    /// <summary>Cells that show a Windows Forms control (the style's Control), drawn into the cell.</summary>
+    [Serializable]
+    public class GridGenericControlCellModel : GridCellModelBase
+    {
+        public GridGenericControlCellModel(GridModel grid)
+            : base(grid)
+        {
+        }
+
+        protected GridGenericControlCellModel(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public override GridCellRendererBase CreateRenderer(GridControlBase control)
+        {
+            return new GridGenericControlCellRenderer(control, this);
+        }
+    }
+
+    public class GridGenericControlCellRenderer : GridStaticCellRenderer
+    {
+        public GridGenericControlCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
+            : base(grid, cellModel)
+        {
+        }
+
+        /// <summary>Draws the style's control (at the cell's size) into the cell; without one the cell draws as a static cell.</summary>
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            Control control = style.Control;
+            if (control == null || clientRectangle.Width <= 0 || clientRectangle.Height <= 0)
+            {
+                base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
+                return;
+            }
+            control.Size = clientRectangle.Size;
+            using (var image = new Bitmap(clientRectangle.Width, clientRectangle.Height))
+            {
+                control.DrawToBitmap(image, new Rectangle(Point.Empty, clientRectangle.Size));
+                g.DrawImageUnscaled(image, clientRectangle.Location);
             }
         }
     }
