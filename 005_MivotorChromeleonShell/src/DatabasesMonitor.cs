@@ -280,7 +280,7 @@ namespace Mivotor.Chromeleon.Shell
             // none.
             using (var scope = new TransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue))
             {
-                dataVault.AddAuditTrailEntry(ItemOperation.DatabaseSizeWarning, message);
+                dataVault.AddAuditTrailEntry(ItemOperation.GeneralMessage, message);
                 scope.Complete();
             }
         }

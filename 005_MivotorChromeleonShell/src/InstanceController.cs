@@ -668,7 +668,7 @@ namespace Mivotor.Chromeleon.Shell
                         license.LicenseError.ToLocalizedString(),
                         license.LicenseError.GetLocalizedDescription().TrimEnd('.'));
                 }
-                else if (license.Mode != LicenseMode.OfflineDemo)
+                else if (license.Mode != LicenseMode.Demo)
                 {
                     m_LicenseInformation = LicenseClient.GetInformation(
                         new LicenseManagementInformationRequest
@@ -998,7 +998,7 @@ namespace Mivotor.Chromeleon.Shell
             var instrumentAccess = new InstrumentAccess(m_DiscoveryAccess);
             var hostnames = new List<string>();
 
-            foreach (var instrument in instrumentAccess.Instruments.Where((i) => i.Connection == Progress.Success))
+            foreach (var instrument in instrumentAccess.Instruments.Where((i) => i.Connection == Progress.Ready))
             {
                 var hostName = instrument.ApplicationUri.Host;
                 if (!hostnames.Contains(hostName) && !UriHelper.IsHostMatch(hostName, acticeHostName))
@@ -1042,7 +1042,7 @@ namespace Mivotor.Chromeleon.Shell
             {
                 messageFromScheue = MaintenanceWindowService.GetNotification(txpData, hostName);
 
-                if (MaintenanceWindowService.GetState(txpData) == MaintenanceState.Running)
+                if (MaintenanceWindowService.GetState(txpData) == MaintenanceState.UnderMaintenance)
                 {
                     messageImportance = MessageImportance.Warning;
                 }

@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.Shell
                     // rather than a cached result.
                     ILicenseInfo license = LicenseClient.GetLicense(LogonData.LicenseUserIdentification,
                         new FeatureSet(LogonData.RequestedLicenses), true);
-                    return license.LicenseError == LicenseError.Valid;
+                    return license.LicenseError == LicenseError.None;
                 }
                 catch (LicenseException)
                 {

@@ -236,7 +236,7 @@ namespace Mivotor.Chromeleon.Shell
             // Categories other than these three clear the text.
             switch (ConsoleEnvironment.SelectedCategory)
             {
-                case ConsoleCategory.Instruments:
+                case ConsoleCategory.Instrument:
                     SetInstrumentStatusText();
                     break;
                 case ConsoleCategory.Data:

@@ -166,7 +166,7 @@ namespace Mivotor.Chromeleon.Shell
 
                     // With no cached settings, login is never blocked. During an active window
                     // only the message is shown, and the finally block still disposes everything.
-                    if (settings != null && MaintenanceWindowService.CalculateCurrentState(settings) == MaintenanceState.Active)
+                    if (settings != null && MaintenanceWindowService.CalculateCurrentState(settings) == MaintenanceState.UnderMaintenance)
                     {
                         string statement = MaintenanceWindowService.FormatMessageWithDates(Resources.MWLogInErrorDialogMessage, settings.Start, settings.End);
                         MessageBox.Show(statement, Resources.MWLogInErrorDialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);

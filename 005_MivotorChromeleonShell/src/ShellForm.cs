@@ -173,14 +173,14 @@ namespace Mivotor.Chromeleon.Shell {
           case ConsoleCategory.Data:
             // When an injection query is selected, the query list is asked instead of the data
             // list.
-            var objectId = (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem) ? ConsoleObjectId.QueryList : ConsoleObjectId.DataList;
+            var objectId = (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem) ? ConsoleObjectId.InjectionQueryView : ConsoleObjectId.DataView;
 
             var enabledUris = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, objectId, ConsoleObjectStatus.List);
             if (enabledUris != null) {
               uris.AddRange(enabledUris);
             }
 
-            var selectedUris = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, objectId, ConsoleObjectStatus.SelectedMultiple);
+            var selectedUris = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, objectId, ConsoleObjectStatus.SelectedItemUris);
             if (selectedUris != null) {
               uris.AddRange(selectedUris);
             }
@@ -189,8 +189,8 @@ namespace Mivotor.Chromeleon.Shell {
               uris.Add(ConsoleEnvironment.SelectedDataItem.Url);
             }
             break;
-          case ConsoleCategory.Eworkflow:
-            var selectedEworkflowUris = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.ProcedureList, ConsoleObjectStatus.SelectedMultiple);
+          case ConsoleCategory.eWorkflow:
+            var selectedEworkflowUris = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.eWorkflowView, ConsoleObjectStatus.SelectedItemUris);
             if (selectedEworkflowUris != null) {
               uris.AddRange(selectedEworkflowUris);
             }
@@ -491,9 +491,9 @@ namespace Mivotor.Chromeleon.Shell {
       if (e.KeyCode == Keys.F6 && !ConsoleView.VaultStatusViewVisible) {
         ConsoleFeatures feature;
         if (e.Modifiers == Keys.Shift)
-          feature = ConsoleFeatures.AnalyzeFeature;
+          feature = ConsoleFeatures.OpenStudio;
         else if (e.Modifiers == Keys.None)
-          feature = ConsoleFeatures.PreviewFeature;
+          feature = ConsoleFeatures.Preview;
         else
           feature = ConsoleFeatures.None;
 
@@ -667,7 +667,7 @@ namespace Mivotor.Chromeleon.Shell {
       MethodWrapper.Invoke(ConsoleView.CreateElectronicReport, GeneralExceptionHandler);
 
       // The selected object should be the data list view
-      ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataList, ConsoleFeatures.RefreshFeature);
+      ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataView, ConsoleFeatures.Refresh);
     }
 
     /// <summary>
@@ -679,7 +679,7 @@ namespace Mivotor.Chromeleon.Shell {
         ConsoleEnvironment.NavigationPaneWasCollapsed = true;
         ConsoleEnvironment.NavigationPaneNowCollapsed = false;
       }
-      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataFolder, ConsoleFeatures.CreateFolderFeature);
+      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataNavigator, ConsoleFeatures.CreateFolder);
     }
 
     private void OnNewInjectionQuery(object sender, EventArgs e) { 
@@ -688,58 +688,58 @@ namespace Mivotor.Chromeleon.Shell {
         ConsoleEnvironment.NavigationPaneNowCollapsed = false;
       }
 
-      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataFolder, ConsoleFeatures.CreateNormalQueryFeature);
+      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataNavigator, ConsoleFeatures.CreateInjectionQuery);
     }
 
     private void OnNewSpectralLibrary(object sender, EventArgs e) {
-      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataList, ConsoleFeatures.CreateLibraryFeature);
+      InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataView, ConsoleFeatures.CreateSpectralLibrary);
     }
 
     private void OnNewViewSettings(object sender, EventArgs e) {
       if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
         InvokeConsoleObjectFeature(ConsoleCategory.Data, 
-                                   ConsoleObjectId.QueryList, 
-                                   ConsoleFeatures.CreatePresentationNodeFeature);
+                                   ConsoleObjectId.InjectionQueryView, 
+                                   ConsoleFeatures.CreateViewSettings);
       else
         InvokeConsoleObjectFeature(ConsoleCategory.Data, 
-                                   ConsoleObjectId.DataList, 
-                                   ConsoleFeatures.CreatePresentationNodeFeature);
+                                   ConsoleObjectId.DataView, 
+                                   ConsoleFeatures.CreateViewSettings);
     }
 
     private void OnNewEworkflow(object sender, EventArgs eventArgs) {
       if (!InstanceController.AppController.IsInstrumentOperation) {
         MessageBox.Show(this, string.Format(CultureInfo.CurrentCulture, Resources.NoInstrumentOperationLicenseWarning, Resources.EworkflowEditorText, Resources.EworkflowsText), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
       } else {
-        InvokeConsoleObjectFeature(ConsoleCategory.Eworkflow, ConsoleObjectId.ProcedureFolder, ConsoleFeatures.CreateProcedureFeature);
+        InvokeConsoleObjectFeature(ConsoleCategory.eWorkflow, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.CreateEworkflow);
       }
     }
 
     private void OnRename(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.RenameFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Rename);
     }
 
     private void OnUndo(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.UndoFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Undo);
     }
 
     private void OnRedo(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.RedoFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Redo);
     }
 
     private void OnDelete(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.DeleteFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Delete);
     }
 
     private void OnCut(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.CutFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Cut);
     }
 
     private void OnCopy(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.CopyToClipboardFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Copy);
     }
 
     private void OnPaste(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.PasteFromClipboardFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.Paste);
     }
 
     /// <summary>
@@ -753,19 +753,19 @@ namespace Mivotor.Chromeleon.Shell {
       IDataItem selectedDataItem = null;
       IProcedure selectedEworkflow = null;
       switch (selectedObject.ObjectId) {
-        case ConsoleObjectId.DataFolder:
-        case ConsoleObjectId.DataList:
+        case ConsoleObjectId.DataNavigator:
+        case ConsoleObjectId.DataView:
           selectedDataItem = ConsoleEnvironment.SelectedDataItem;
           ConsoleEnvironment.SelectedDataItem = null;
           break;
 
-        case ConsoleObjectId.ProcedureFolder:
-        case ConsoleObjectId.ProcedureList:
+        case ConsoleObjectId.eWorkflowNavigator:
+        case ConsoleObjectId.eWorkflowView:
           selectedEworkflow = ConsoleEnvironment.SelectedEworkflow;
           ConsoleEnvironment.SelectedEworkflow = null;
           break;
       }
-      selectedObject.InvokeFeature(ConsoleFeatures.RefreshFeature);
+      selectedObject.InvokeFeature(ConsoleFeatures.Refresh);
       if (ConsoleEnvironment.SelectedDataItem == null && selectedDataItem != null) {
         ConsoleEnvironment.SelectedDataItem = selectedDataItem;
       } else if (ConsoleEnvironment.SelectedEworkflow == null && selectedEworkflow != null) {
@@ -782,20 +782,20 @@ namespace Mivotor.Chromeleon.Shell {
     }
 
     private void OnEworkflowsCategory(object sender, EventArgs e) {
-      ConsoleEnvironment.SelectedCategory = ConsoleCategory.Eworkflow;
+      ConsoleEnvironment.SelectedCategory = ConsoleCategory.eWorkflow;
     }
 
     #region ToolsMenu
 
     private void OnEditMenuDropDownOpening(object sender, EventArgs e) {
 			var selectedObject = ConsoleEnvironment.SelectedObject;
-      m_MenuItemUndo.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.UndoFeature);
-      m_MenuItemRedo.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.RedoFeature);
-      m_MenuItemCut.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CutFeature);
-      m_MenuItemRename.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.RenameFeature);
-      m_MenuItemDelete.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.DeleteFeature);
-      m_MenuItemPaste.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.PasteFromClipboardFeature);
-      m_MenuItemCopy.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CopyToClipboardFeature);
+      m_MenuItemUndo.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Undo);
+      m_MenuItemRedo.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Redo);
+      m_MenuItemCut.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Cut);
+      m_MenuItemRename.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Rename);
+      m_MenuItemDelete.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Delete);
+      m_MenuItemPaste.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Paste);
+      m_MenuItemCopy.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Copy);
       SetEditDeleteText(selectedObject);
     }
 
@@ -815,12 +815,12 @@ namespace Mivotor.Chromeleon.Shell {
       if (baseToolTip != assistanceText) {
         assistanceText = ((baseToolTip == string.Empty) ? string.Empty : ", ") + assistanceText;
       }
-      var deleteFromRecycleBin = (selectedObject.ObjectId == ConsoleObjectId.DataList || selectedObject.ObjectId == ConsoleObjectId.QueryList) && (!(ConsoleEnvironment.SelectedDataItem is IFolder) || RecycleBin.IsRecycleBin(ConsoleEnvironment.SelectedDataItem));
+      var deleteFromRecycleBin = (selectedObject.ObjectId == ConsoleObjectId.DataView || selectedObject.ObjectId == ConsoleObjectId.InjectionQueryView) && (!(ConsoleEnvironment.SelectedDataItem is IFolder) || RecycleBin.IsRecycleBin(ConsoleEnvironment.SelectedDataItem));
       // In the data list, only the Data Browser specialization counts as a recycle-bin delete.
       // Other specializations run backup, restore and similar actions instead.
-      if (deleteFromRecycleBin && selectedObject.ObjectId == ConsoleObjectId.DataList) {
+      if (deleteFromRecycleBin && selectedObject.ObjectId == ConsoleObjectId.DataView) {
         // Anything else than Data Browser will start back-up/restore etc
-        var specializationName = selectedObject.QueryStatus(ConsoleObjectStatus.MoreActive);
+        var specializationName = selectedObject.QueryStatus(ConsoleObjectStatus.ActivePane);
         if (specializationName == null || specializationName.ToString() != typeof(DataBrowser).Name) {
           deleteFromRecycleBin = false;
         }
@@ -875,7 +875,7 @@ namespace Mivotor.Chromeleon.Shell {
     }
 
     private void OnBackup(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.ExportFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.SendTo);
     }
 
     private void OnRestore(object sender, EventArgs e) {
@@ -894,7 +894,7 @@ namespace Mivotor.Chromeleon.Shell {
             dlg.Multiselect = false;
             break;
 
-          case ConsoleCategory.Eworkflow:
+          case ConsoleCategory.eWorkflow:
             dlg.DefaultExt = eWorkflowBackupFileExtension;
             dlg.FilterIndex = 5;
             dlg.Multiselect = false;
@@ -917,15 +917,15 @@ namespace Mivotor.Chromeleon.Shell {
           switch (fileType) {
             case DataBackupFileExtension:
             case CM6DataBackupFileExtension:
-              InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataFolder, ConsoleFeatures.ImportFeature, dlg.FileNames);
+              InvokeConsoleObjectFeature(ConsoleCategory.Data, ConsoleObjectId.DataNavigator, ConsoleFeatures.ImportFrom, dlg.FileNames);
               break;
 
             case PanelBackupFileExtension:
-              InvokeConsoleObjectFeature(ConsoleCategory.Instrument, ConsoleObjectId.InstrumentList, ConsoleFeatures.ImportFeature, dlg.FileNames);
+              InvokeConsoleObjectFeature(ConsoleCategory.Instrument, ConsoleObjectId.InstrumentView, ConsoleFeatures.ImportFrom, dlg.FileNames);
               break;
 
             case eWorkflowBackupFileExtension:
-              InvokeConsoleObjectFeature(ConsoleCategory.Eworkflow, ConsoleObjectId.ProcedureFolder, ConsoleFeatures.ImportFeature, dlg.FileNames);
+              InvokeConsoleObjectFeature(ConsoleCategory.eWorkflow, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.ImportFrom, dlg.FileNames);
               break;
 
             default:
@@ -941,10 +941,10 @@ namespace Mivotor.Chromeleon.Shell {
 
     private void OnFileMenuOpening(object sender, EventArgs e) {
       var selectedObject = ConsoleEnvironment.SelectedObject;
-      m_MenuItemExport.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.ExportFeature);
-      m_MenuItemImport.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.ImportFeature);
-      m_MenuItemSaveAs.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.SaveAsFeature);
-      m_MenuItemImportExternalData.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.ImportExternalDataFeature);
+      m_MenuItemExport.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.SendTo);
+      m_MenuItemImport.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.ImportFrom);
+      m_MenuItemSaveAs.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.SaveAs);
+      m_MenuItemImportExternalData.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.ImportExternalData);
     }
 
     /// <summary>
@@ -962,23 +962,23 @@ namespace Mivotor.Chromeleon.Shell {
       if (isDataOpen) {
         // isDataOpen excludes controller vaults, while hasDataSource includes them. This lets
         // injection queries be created in a controller vault when the other data items cannot.
-        var consoleObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataFolder);
-        dataSource = consoleObject.QueryStatus(ConsoleObjectStatus.QueryDataSource) as IDataSource;
+        var consoleObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataNavigator);
+        dataSource = consoleObject.QueryStatus(ConsoleObjectStatus.SelectedDataVault) as IDataSource;
         isDataOpen = dataSource != null && !dataSource.IsControllerVault;
         hasDataSource = dataSource != null;
       }
 
       var selectedObject = ConsoleEnvironment.SelectedObject;
-      m_MenuItemNewFolder.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateFolderFeature);
+      m_MenuItemNewFolder.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateFolder);
 
       var folder = ConsoleEnvironment.SelectedDataItem as IFolder;
 
       m_MenuItemNewInjectionQuery.Enabled = hasDataSource &&
-                                            ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateNormalQueryFeature) &&
+                                            ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateInjectionQuery) &&
                                             ConsoleHelper.IsDataEditable(dataSource) &&
                                             (folder == null || ConsoleHelper.IsDataEditable(folder));
-      m_MenuItemNewSpectralLibrary.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateLibraryFeature);
-      m_MenuItemNewViewSettings.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreatePresentationNodeFeature);
+      m_MenuItemNewSpectralLibrary.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateSpectralLibrary);
+      m_MenuItemNewViewSettings.Enabled = isDataOpen && ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.CreateViewSettings);
 
       // Reports
       var sequence = ConsoleEnvironment.SelectedDataItem as ISequence;
@@ -1026,7 +1026,7 @@ namespace Mivotor.Chromeleon.Shell {
         if (sq != null) {
           sq.DataItemGenerated -= OnQualificationDataItemGenerated;
         }
-        ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataFolder, ConsoleFeatures.RefreshFeature);
+        ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh);
       }
     }
 
@@ -1110,7 +1110,7 @@ namespace Mivotor.Chromeleon.Shell {
     }
 
     private void OnSaveAs(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.SaveAsFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.SaveAs);
     }
 
     private void OnQualificationImport(object sender, EventArgs e) {
@@ -1125,7 +1125,7 @@ namespace Mivotor.Chromeleon.Shell {
       m_MenuItemEworkflowView.Enabled = isOperationMode;
 
       var selectedObject = ConsoleEnvironment.SelectedObject;
-      m_MenuItemRefresh.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.RefreshFeature);
+      m_MenuItemRefresh.Enabled = ConsoleHelper.IsFeatureSupported(selectedObject, ConsoleFeatures.Refresh);
     }
 
     #endregion
@@ -1202,7 +1202,7 @@ namespace Mivotor.Chromeleon.Shell {
     }
 
     private void OnImportExternalData(object sender, EventArgs e) {
-      InvokeSelectedObjectFeature(ConsoleFeatures.ImportExternalDataFeature);
+      InvokeSelectedObjectFeature(ConsoleFeatures.ImportExternalData);
     }
 
     private class CustomProfessionalColors : ProfessionalColorTable {

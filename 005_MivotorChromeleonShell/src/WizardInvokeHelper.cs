@@ -352,12 +352,12 @@ namespace Mivotor.Chromeleon.Shell
                 }
                 catch (RecursiveLockException recursiveLockException)
                 {
-                    ChromeleonExceptionHandler.ReportError(recursiveLockException, ErrorReportMode.CanContinue);
+                    ChromeleonExceptionHandler.ReportError(recursiveLockException, ErrorReportMode.WarningReport);
                 }
                 catch (Exception exception)
                 {
                     sequence.TryReleaseRecursiveLock();
-                    ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MustTerminate);
+                    ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Default);
                 }
             }
 

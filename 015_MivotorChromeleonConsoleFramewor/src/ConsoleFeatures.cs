@@ -121,5 +121,9 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// Intent to open Studio/DocumentHandler in Mainframe.
         /// </summary>
         OpenStudio = 0x4000000,
+        /// <summary>
+        /// Shows a preview of the selected object (written from 005's caller: F6 in the console).
+        /// </summary>
+        Preview = 0x8000000,
     }
 }

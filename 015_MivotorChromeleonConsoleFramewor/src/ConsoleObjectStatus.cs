@@ -31,5 +31,10 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// Identifies the data item which is currently open in the item's associated Chromeleon studio (e.g., ScriptEd for streams).
         /// </summary>
         ActiveDataItem,
+
+        /// <summary>
+        /// The URIs of the items the object lists (written from 005's caller: the items handed to an add-in command).
+        /// </summary>
+        List,
     }
 }

@@ -7,7 +7,7 @@ namespace Mivotor.Common
     /// <summary>
     /// P/Invoke declarations of the user32, kernel32 and shell calls used by this assembly.
     /// </summary>
-    internal static class NativeMethods
+    public static partial class NativeMethods
     {
         const uint SHGFI_ICON = 0x100, SHGFI_LARGEICON = 0x0, SHGFI_SMALLICON = 0x1, SHGFI_LINKOVERLAY = 0x8000, SHGFI_USEFILEATTRIBUTES = 0x10;
         const uint FILE_ATTRIBUTE_NORMAL = 0x80;

@@ -14,6 +14,25 @@ namespace Mivotor.Common.Configuration
 
         private const string SettingElement = "Setting";
 
+        private static ICmConfigurator s_UserProfileConfigurator;
+
+        /// <summary>
+        /// The configurator of the logged-on user's profile settings (set by the client once a user with a profile
+        /// has logged on; null before).
+        /// </summary>
+        public static ICmConfigurator UserProfileConfigurator
+        {
+            get { return s_UserProfileConfigurator; }
+        }
+
+        /// <summary>
+        /// Sets the configurator of the logged-on user's profile settings.
+        /// </summary>
+        public static void SetUserProfileConfigurator(ICmConfigurator configurator)
+        {
+            s_UserProfileConfigurator = configurator;
+        }
+
         private static string GetSettingPath(Environment.SpecialFolder root, string sectionName, string settingName)
         {
             return Path.Combine(Environment.GetFolderPath(root), ConfigurationFolder, sectionName, settingName + ".xml");
