@@ -220,6 +220,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Prope
             }
         }
         
+        internal static string DeleteRawDataPrompt {
+            get {
+                return ResourceManager.GetString("DeleteRawDataPrompt", resourceCulture);
+            }
+        }
+        
         internal static string XVault {
             get {
                 return ResourceManager.GetString("XVault", resourceCulture);

@@ -7,25 +7,15 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Windows.Forms;
 using ChromCon = Mivotor.Chromeleon;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.Configuration.ClipboardManager;
-using Mivotor.Chromeleon.Controls;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.DataSourceTypes;
-using Mivotor.Chromeleon.Data.TransactionAccess;
 using Mivotor.Chromeleon.Data.Locking;
-using Mivotor.Chromeleon.DataInterfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DragDrop;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.UserManagement;
-using Mivotor.Common.Log;
 using Mivotor.Common.Controls;
-using Mivotor.Common.IO;
 using Mivotor.Common.Utilities;
 using Syncfusion.Windows.Forms.Tools;
 
@@ -132,7 +122,7 @@ namespace Mivotor.Chromeleon.DataViews
         string nodePath = GetNodePath(itemUrl);
         
         // if not local add location
-        if (!UriHelper.IsHostLocal(itemUrl))
+        if (!UriHelper.IsHostLocal(itemUrl.Host))
         {
           // Remote items sit under a node named by the upper-cased host, for example
           // "LABPC2\Vault/Folder".
@@ -617,7 +607,7 @@ namespace Mivotor.Chromeleon.DataViews
         if (nodeItem.RedirectInfo != null)
         {
           // Will have to reload to check.
-          string redirect = nodeItem.RedirectInfo.RedirectUrl;
+          var redirect = nodeItem.RedirectInfo.RedirectUrl;
         }
       }
       catch
@@ -740,7 +730,7 @@ namespace Mivotor.Chromeleon.DataViews
             }
 
             // then reload the node's data item
-            ReloadDataItem(nodeItem, ItemReloadOptions.BypassNodeCheck);
+            ReloadDataItem(nodeItem, ItemReloadOptions.None);
 
             // If no transaction, will just refresh node item.
             ReloadWorkingItem(nodeItem, true);
@@ -973,17 +963,17 @@ namespace Mivotor.Chromeleon.DataViews
             IFolderList folders = folder.Folders;
             // Reference comparison: a reloaded item with the same URL counts as not contained,
             // which the URL check below then catches.
-            return folders.Any(folderItem => folderItem == childItem);
+            return folders.Cast<ISubFolder>().Any(folderItem => folderItem == childItem);
           }
         case ItemTypeId.InjectionQuery:
           {
             IInjectionQueryDataItemList queryItems = folder.InjectionQueryDataItems;
-            return queryItems.Any(queryItem => queryItem == childItem);
+            return queryItems.Cast<IInjectionQueryDataItem>().Any(queryItem => queryItem == childItem);
           }
         case ChromCon.Data.Common.ItemTypeId.Sequence:
           {
             ISequenceList sequenceItems = folder.Sequences;
-            return sequenceItems.Any(sequenceItem => sequenceItem == childItem);
+            return sequenceItems.Cast<ISequence>().Any(sequenceItem => sequenceItem == childItem);
           }
         default:
           // Any other item type is never considered a member, so such child nodes are detached.
@@ -1000,17 +990,17 @@ namespace Mivotor.Chromeleon.DataViews
         case ChromCon.Data.Common.ItemTypeId.Folder: // (sub)folders in non-locked state may have been changed
           {
             IFolderList folders = folder.Folders;
-            return folders.Any(folderItem => folderItem.Url == childItemUrl);
+            return folders.Cast<ISubFolder>().Any(folderItem => folderItem.Url == childItemUrl);
           }
         case ItemTypeId.InjectionQuery:
           {
             IInjectionQueryDataItemList queryItems = folder.InjectionQueryDataItems;
-            return queryItems.Any(queryItem => queryItem.Url == childItemUrl);
+            return queryItems.Cast<IInjectionQueryDataItem>().Any(queryItem => queryItem.Url == childItemUrl);
           }
         case ChromCon.Data.Common.ItemTypeId.Sequence:
           {
             ISequenceList sequenceItems = folder.Sequences;
-            return sequenceItems.Any(sequenceItem => sequenceItem.Url == childItemUrl);
+            return sequenceItems.Cast<ISequence>().Any(sequenceItem => sequenceItem.Url == childItemUrl);
           }
         default:
           return false;
