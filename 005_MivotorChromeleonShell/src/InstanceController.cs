@@ -871,7 +871,7 @@ namespace Mivotor.Chromeleon.Shell
         private bool DoLogon(ManualResetEvent logonCompletedEvent)
         {
             // while waiting for the initialization thread we can do the login
-            bool isLogonSuccessful = UserInterface.UserInterface.DoLogonDialog(SplashScreen);
+            bool isLogonSuccessful = UserManager.UserInterface.UserInterface.DoLogonDialog(SplashScreen);
 
             if (isLogonSuccessful &&
                 LogonData.IsUserModeEnabled &&
@@ -1034,7 +1034,7 @@ namespace Mivotor.Chromeleon.Shell
 
         internal void SetMaintenanceWindowNotificationMessage(string hostName, bool alwaysRefresh = false)
         {
-            var txpData = DiscoveryAccess.Instance.GetServiceData(ServiceType.MaintenanceWindowDiscoveryProxy, hostName);
+            var txpData = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, hostName);
             var messageFromScheue = string.Empty;
             var messageImportance = MessageImportance.Hidden;
 

@@ -37,6 +37,28 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			return MaintenanceCacheHelper.LoadMaintenanceCacheFile();
 		}
 
+		/// <summary>The computer of the discovery server this process uses.</summary>
+		public string ComputerName
+		{
+			get { return Source.HostName; }
+		}
+
+		/// <summary>
+		/// The data published with the service of the type and name (for a workstation: its host name; the maintenance
+		/// window settings are published with it); null when no such service is known or it publishes none.
+		/// </summary>
+		public System.Xml.Linq.XElement GetServiceData(ServiceType type, string name)
+		{
+			foreach (ServiceInfo service in GetServices(type))
+			{
+				if (service.Name != null && Mivotor.Common.Utilities.UriHelper.IsHostMatch(service.Name, name))
+				{
+					return service.ServiceData;
+				}
+			}
+			return null;
+		}
+
 		public void Initialize(bool resetOnApplicationExit = true)
 		{
 			DiscoveryAccessHelper.Initialize(resetOnApplicationExit);

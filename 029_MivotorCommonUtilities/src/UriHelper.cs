@@ -153,8 +153,15 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>
+        /// True where look-ups that the caller does not wait for run in the background (the desktop client sets it at
+        /// start); otherwise every look-up finishes before the call returns.
+        /// </summary>
+        public static bool AsyncCaching { get; set; }
+
+        /// <summary>
         /// Looks up the addresses of the hosts not looked up yet, so that later connections do not
-        /// look the same host up in parallel; waits for the lookups when <paramref name="wait"/>.
+        /// look the same host up in parallel; waits for the lookups when <paramref name="wait"/> or while
+        /// <see cref="AsyncCaching"/> is off.
         /// </summary>
         public static void CacheDnsHostEntries(IEnumerable<string> hosts, bool wait)
         {
@@ -180,7 +187,7 @@ namespace Mivotor.Common.Utilities
                         s_DnsCache[host] = addresses;
                 }
             };
-            if (wait)
+            if (wait || !AsyncCaching)
                 lookup(null);
             else
                 ThreadPool.QueueUserWorkItem(lookup);

@@ -883,5 +883,77 @@ namespace Mivotor.Chromeleon.Shell.Properties {
                 return ResourceManager.GetString("WarningWithReportingEnabled", resourceCulture);
             }
         }
+    
+        /// <summary>
+        ///   Looks up a localized string similar to Client Locked.
+        /// </summary>
+        internal static string UnlockClientTitle {
+            get {
+                return ResourceManager.GetString("UnlockClientTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The client is locked. {0} can unlock it with the password..
+        /// </summary>
+        internal static string UnlockClientUser {
+            get {
+                return ResourceManager.GetString("UnlockClientUser", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Password:.
+        /// </summary>
+        internal static string UnlockClientPassword {
+            get {
+                return ResourceManager.GetString("UnlockClientPassword", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Comment:.
+        /// </summary>
+        internal static string UnlockClientComment {
+            get {
+                return ResourceManager.GetString("UnlockClientComment", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unlock.
+        /// </summary>
+        internal static string UnlockClientUnlock {
+            get {
+                return ResourceManager.GetString("UnlockClientUnlock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Log Off.
+        /// </summary>
+        internal static string UnlockClientLogoff {
+            get {
+                return ResourceManager.GetString("UnlockClientLogoff", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Exit.
+        /// </summary>
+        internal static string UnlockClientExit {
+            get {
+                return ResourceManager.GetString("UnlockClientExit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        internal static string UnlockClientCancel {
+            get {
+                return ResourceManager.GetString("UnlockClientCancel", resourceCulture);
+            }
+        }
     }
 }

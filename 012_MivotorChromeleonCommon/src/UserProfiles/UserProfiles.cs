@@ -31,7 +31,22 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
         }
 
         /// <summary>What dragging data items onto a folder does when no key chooses it.</summary>
-        public static DragDropOption DragDropOption { get; set; } = DragDropOption.MoveInSameDataVault;
+        public static DragDropOption DragDropOption { get; set; } =
+            Mivotor.Common.Configuration.CmConfiguration.ReadUserSetting(SectionName, nameof(DragDropOption), DragDropOption.MoveInSameDataVault);
+
+        private const string SectionName = "UserProfiles";
+
+        /// <summary>Keeps the profile's settings for the user's next start (005 writes them as a console closes).</summary>
+        public static void WriteUserProfiles()
+        {
+            Mivotor.Common.Configuration.CmConfiguration.TryWriteUserSetting(SectionName, nameof(DragDropOption), DragDropOption);
+        }
+
+        /// <summary>Switches the client into service mode (005: Ctrl+Shift with About).</summary>
+        public static void ServiceModeLogIn()
+        {
+            ServiceMode = true;
+        }
 
         /// <summary>Raised when a setting of the profile changes.</summary>
         public static event PropertyChangedEventHandler PropertyChanged;
