@@ -23,7 +23,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Caching;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
-using Mivotor.Chromeleon.Data.ItemCache;
 using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;

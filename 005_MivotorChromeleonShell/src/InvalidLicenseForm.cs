@@ -2,6 +2,7 @@ namespace Mivotor.Chromeleon.Shell
 {
     using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Common.LicenseManagement;
+    using LicenseException = Mivotor.Chromeleon.Common.LicenseManagement.LicenseException;
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
     using System;
     using System.ComponentModel;

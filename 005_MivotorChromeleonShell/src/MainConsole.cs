@@ -14,7 +14,9 @@ using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.Shell.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.VisualComponents.Procedures;
+using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Controls;
+using Mivotor.Common.Utilities;
 using Syncfusion.Windows.Forms.Tools;
 
 namespace Mivotor.Chromeleon.Shell
@@ -269,7 +271,7 @@ namespace Mivotor.Chromeleon.Shell
 
             if (InstrumentUri.IsValidApplicationUri(url))
             {
-                IInstrument instrument;
+                IInstrument instrument = null;
                 var access = ServiceLocator.GetService<IInstrumentAccess>();
                 if (access != null && access.TryFindInstrument(url, out instrument))
                 {

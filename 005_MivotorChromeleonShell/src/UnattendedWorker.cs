@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.Shell
                 // password are used only when it fails.
                 if (!LogonData.TrySilentLDAPLogon())
                 {
-                    LogonData.DoLogon(User, Password);
+                    LogonData.DoLogon(User, Password, null, false);
                 }
             }
             else

@@ -44,6 +44,12 @@ namespace Mivotor.Common.Utilities
             }
         }
 
+        /// <summary>Runs the action with its argument on the control's thread and waits for it.</summary>
+        public static void SafeInvoke<T>(Control control, Action<T> action, T argument)
+        {
+            SafeInvoke(control, () => action(argument));
+        }
+
         /// <summary>Posts the method to the control's thread without waiting.</summary>
         public static void SafeBeginInvoke(Control control, Delegate method)
         {

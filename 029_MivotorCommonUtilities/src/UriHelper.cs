@@ -33,6 +33,12 @@ namespace Mivotor.Common.Utilities
             return Uri.TryCreate(address, UriKind.Absolute, out uri) ? uri.DnsSafeHost : address;
         }
 
+        /// <summary>True when the host of the URI is this computer.</summary>
+        public static bool IsHostLocal(this Uri uri)
+        {
+            return uri != null && IsHostLocal(uri.Host);
+        }
+
         /// <summary>
         /// True when the host names this computer: its name (short or fully qualified),
         /// "localhost", "." or one of its addresses.

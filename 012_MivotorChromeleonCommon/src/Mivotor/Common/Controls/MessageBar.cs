@@ -19,7 +19,7 @@ namespace Mivotor.Common.Controls
     /// A bar above a view that shows one message, in which <c>&lt;link id=ID&gt;text&lt;/link&gt;</c>
     /// parts are links, with the buttons its controller asks for.
     /// </summary>
-    public class MessageBar : Panel
+    public class MessageBar : UserControl
     {
         private static readonly Regex s_Link = new Regex(@"<link id=""?([^"">]*)""?>(.*?)</link>", RegexOptions.Singleline);
 
