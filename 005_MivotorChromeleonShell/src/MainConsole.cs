@@ -272,8 +272,8 @@ namespace Mivotor.Chromeleon.Shell
             if (InstrumentUri.IsValidApplicationUri(url))
             {
                 IInstrument instrument = null;
-                var access = ServiceLocator.GetService<IInstrumentAccess>();
-                if (access != null && access.TryFindInstrument(url, out instrument))
+                var access = new InstrumentAccess(Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Ambient);
+                if (access.TryFindInstrument(url, out instrument))
                 {
                     SelectedCategory = ConsoleCategory.Instrument;
                     SelectedInstrument = instrument;

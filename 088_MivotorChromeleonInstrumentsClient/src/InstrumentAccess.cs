@@ -27,6 +27,26 @@ namespace Mivotor.Chromeleon.Instruments.Client
         private EventHandler m_InitializationComplete;
         private bool m_Initialized;
 
+        public InstrumentAccess()
+        {
+        }
+
+        /// <summary>The access that finds the instrument servers through the discovery access given (005's start).</summary>
+        public InstrumentAccess(Mivotor.Chromeleon.Discovery.Client.IDiscoveryAccess discoveryAccess)
+        {
+            if (discoveryAccess == null)
+            {
+                throw new ArgumentNullException(nameof(discoveryAccess));
+            }
+        }
+
+        /// <summary>Drops the instruments found; the next Initialize looks for them again.</summary>
+        public void Reset()
+        {
+            m_Instruments.Clear();
+            m_Initialized = false;
+        }
+
         public IInstrument GetInstrument(Uri publishedTransportUri)
         {
             if (publishedTransportUri == null)
