@@ -15,7 +15,6 @@ using Brimerel.DataImport.Utilities;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.Addins;
-using Mivotor.Chromeleon.Common.Extensions;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.MaintenanceWindow;
 

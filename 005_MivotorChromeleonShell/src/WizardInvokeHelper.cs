@@ -11,20 +11,16 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefiniti
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Wizard;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout;
 using Mivotor.Chromeleon.VisualComponents;
-using Mivotor.Chromeleon.Data.DataImport;
-using Mivotor.Chromeleon.Instruments.Configuration.IntegrationStep;
 using Mivotor.Common.Controls;
 using System;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Shell.Properties;
-using Mivotor.Chromeleon.Instruments.Configuration;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using System.Transactions;
 using CommandLine;
 using Transaction = System.Transactions.Transaction;
-using Mivotor.Serialization;
 
 namespace Mivotor.Chromeleon.Shell
 {

@@ -1140,6 +1140,13 @@ namespace Syncfusion.Windows.Forms.Tools
     {
         /// <summary>The color of the Metro look (kept as set).</summary>
         public Color MetroColor { get; set; }
+
+        /// <summary>The docking, as the plain control's <see cref="DockStyle"/>.</summary>
+        public new DockStyleEx Dock
+        {
+            get { return (DockStyleEx)base.Dock; }
+            set { base.Dock = (DockStyle)value; }
+        }
     }
 
     /// <summary>A label of a <see cref="StatusStripEx"/>.</summary>
