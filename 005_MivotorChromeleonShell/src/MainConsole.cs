@@ -126,16 +126,23 @@ namespace Mivotor.Chromeleon.Shell
                 }
 
                 m_SelectedCategory = value;
+                ShowCategory(value);
                 m_SelectingCategory = true;
                 try
                 {
-                    m_GroupBar.SelectedItem = m_GroupBar.GroupBarItems.IndexOf(m_CategoryItems[value]);
+                    // The group bar shows an item's navigator as it selects the item; the navigator is made first
+                    // (an item the bar holds selected already, as its first is when added, is selected anew).
+                    int index = m_GroupBar.GroupBarItems.IndexOf(m_CategoryItems[value]);
+                    if (m_GroupBar.SelectedItem == index)
+                    {
+                        m_GroupBar.SelectedItem = -1;
+                    }
+                    m_GroupBar.SelectedItem = index;
                 }
                 finally
                 {
                     m_SelectingCategory = false;
                 }
-                ShowCategory(value);
                 OnPropertyChanged("SelectedCategory");
             }
         }
