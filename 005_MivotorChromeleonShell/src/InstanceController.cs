@@ -23,7 +23,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Caching;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
-using Mivotor.Chromeleon.Data.ItemCache;
 using Mivotor.Chromeleon.Data.Locking;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
@@ -32,17 +31,16 @@ using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.General;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentViews;
-using Mivotor.Chromeleon.ProcessingMethod.View;
 using Mivotor.Chromeleon.ProcessingMethodWizards;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
+using Mivotor.ObjectAuditTrail;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.ReportContext;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.SpectralView.Models;
 using Mivotor.Chromeleon.UserManager;
-using Mivotor.Chromeleon.VirtualColumn;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
@@ -668,7 +666,7 @@ namespace Mivotor.Chromeleon.Shell
                         license.LicenseError.ToLocalizedString(),
                         license.LicenseError.GetLocalizedDescription().TrimEnd('.'));
                 }
-                else if (license.Mode != LicenseMode.OfflineDemo)
+                else if (license.Mode != LicenseMode.Demo)
                 {
                     m_LicenseInformation = LicenseClient.GetInformation(
                         new LicenseManagementInformationRequest
@@ -871,7 +869,7 @@ namespace Mivotor.Chromeleon.Shell
         private bool DoLogon(ManualResetEvent logonCompletedEvent)
         {
             // while waiting for the initialization thread we can do the login
-            bool isLogonSuccessful = UserInterface.UserInterface.DoLogonDialog(SplashScreen);
+            bool isLogonSuccessful = UserManager.UserInterface.UserInterface.DoLogonDialog(SplashScreen);
 
             if (isLogonSuccessful &&
                 LogonData.IsUserModeEnabled &&
@@ -998,7 +996,7 @@ namespace Mivotor.Chromeleon.Shell
             var instrumentAccess = new InstrumentAccess(m_DiscoveryAccess);
             var hostnames = new List<string>();
 
-            foreach (var instrument in instrumentAccess.Instruments.Where((i) => i.Connection == Progress.Success))
+            foreach (var instrument in instrumentAccess.Instruments.Where((i) => i.Connection == Progress.Ready))
             {
                 var hostName = instrument.ApplicationUri.Host;
                 if (!hostnames.Contains(hostName) && !UriHelper.IsHostMatch(hostName, acticeHostName))
@@ -1034,7 +1032,7 @@ namespace Mivotor.Chromeleon.Shell
 
         internal void SetMaintenanceWindowNotificationMessage(string hostName, bool alwaysRefresh = false)
         {
-            var txpData = DiscoveryAccess.Instance.GetServiceData(ServiceType.MaintenanceWindowDiscoveryProxy, hostName);
+            var txpData = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, hostName);
             var messageFromScheue = string.Empty;
             var messageImportance = MessageImportance.Hidden;
 
@@ -1042,7 +1040,7 @@ namespace Mivotor.Chromeleon.Shell
             {
                 messageFromScheue = MaintenanceWindowService.GetNotification(txpData, hostName);
 
-                if (MaintenanceWindowService.GetState(txpData) == MaintenanceState.Running)
+                if (MaintenanceWindowService.GetState(txpData) == MaintenanceState.UnderMaintenance)
                 {
                     messageImportance = MessageImportance.Warning;
                 }

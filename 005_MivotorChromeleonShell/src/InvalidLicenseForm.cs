@@ -2,6 +2,7 @@ namespace Mivotor.Chromeleon.Shell
 {
     using Mivotor.Chromeleon.Common;
     using Mivotor.Chromeleon.Common.LicenseManagement;
+    using LicenseException = Mivotor.Chromeleon.Common.LicenseManagement.LicenseException;
     using Mivotor.Chromeleon.Common.UserManagement.Logon;
     using System;
     using System.ComponentModel;
@@ -44,7 +45,7 @@ namespace Mivotor.Chromeleon.Shell
                     // rather than a cached result.
                     ILicenseInfo license = LicenseClient.GetLicense(LogonData.LicenseUserIdentification,
                         new FeatureSet(LogonData.RequestedLicenses), true);
-                    return license.LicenseError == LicenseError.Valid;
+                    return license.LicenseError == LicenseError.None;
                 }
                 catch (LicenseException)
                 {

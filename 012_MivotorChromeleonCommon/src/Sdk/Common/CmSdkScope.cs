@@ -1,39 +1,66 @@
-// Written from the callers in 005 (ShellApplication) and 063 (the report manager's Program), shared by both:
-// "Initialize CmSdk, which also initializes Registry" (the add-in registry of the SDK's add-ins).
+// Written from its callers in 005 (ShellApplication) and 063 (Program): the scope in which the SDK's callers (add-ins,
+// programs started beside the client) resolve the client's assemblies from its folder.
 using System;
 using System.IO;
-using log4net;
-using Mivotor.Chromeleon.Common.Addins;
+using System.Reflection;
 
 namespace Brimerel.Chromeleon.Sdk.Common
 {
     /// <summary>
-    /// The SDK's scope in a process: it starts the add-in infrastructure on the SDK's directory (unless the process
-    /// started it already, whose directory then stays) and ends it when disposed, if it started it.
+    /// While the scope is open, an assembly the process cannot find is loaded from the client's folder (the folder
+    /// given, or that of the program). Disposing the scope ends it.
     /// </summary>
     public sealed class CmSdkScope : IDisposable
     {
-        private static readonly ILog s_Log = LogManager.GetLogger(typeof(CmSdkScope));
-        private readonly IAddinScope m_AddinScope = new AddinScope(s_Log);
+        private readonly string m_AssemblyFolder;
+        private bool m_Disposed;
 
-        /// <summary>The SDK in the add-in configuration the process already uses, or else in the program's directory.</summary>
         public CmSdkScope()
+            : this(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(CmSdkScope).Assembly).Location), false, false)
         {
-            m_AddinScope.Initialize(ProgramDirectory, false);
         }
 
-        private static string ProgramDirectory
+        /// <param name="assemblyFolder">The client's folder.</param>
+        /// <param name="preloadAssemblies">Loads every assembly of the folder now.</param>
+        /// <param name="failOnLoadError">A preloaded assembly that does not load ends the constructor with its error.</param>
+        public CmSdkScope(string assemblyFolder, bool preloadAssemblies, bool failOnLoadError)
         {
-            get
+            if (assemblyFolder == null)
             {
-                var entry = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(CmSdkScope).Assembly;
-                return Path.GetDirectoryName(entry.Location);
+                throw new ArgumentNullException("assemblyFolder");
+            }
+
+            m_AssemblyFolder = assemblyFolder;
+            AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
+
+            if (preloadAssemblies)
+            {
+                foreach (string file in Directory.GetFiles(m_AssemblyFolder, "*.dll"))
+                {
+                    try
+                    {
+                        Assembly.LoadFrom(file);
+                    }
+                    catch (Exception ex) when (!failOnLoadError && (ex is BadImageFormatException || ex is FileLoadException))
+                    {
+                    }
+                }
             }
         }
 
         public void Dispose()
         {
-            m_AddinScope.Dispose();
+            if (!m_Disposed)
+            {
+                AppDomain.CurrentDomain.AssemblyResolve -= OnAssemblyResolve;
+                m_Disposed = true;
+            }
+        }
+
+        private Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
+        {
+            string file = Path.Combine(m_AssemblyFolder, new AssemblyName(args.Name).Name + ".dll");
+            return File.Exists(file) ? Assembly.LoadFrom(file) : null;
         }
     }
 }
