@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Serialization;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Common.LogicUtil;
 using Syncfusion.Grouping;

@@ -13,7 +13,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
-using Mivotor.Common.IO;
 using Mivotor.Common.Utilities;
 using log4net;
 

@@ -12,7 +12,6 @@ using Mivotor.Common.Controls;
 using log4net;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using TableFlags = Syncfusion.Grouping.TableFlags;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

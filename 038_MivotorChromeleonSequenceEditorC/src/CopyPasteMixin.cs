@@ -1,8 +1,6 @@
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Properties;
-using Mivotor.Chromeleon.RackView.RackItemViews;
 using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;

@@ -14,14 +14,11 @@ using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Commands;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
 using Mivotor.Common.Controls;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Interop;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 

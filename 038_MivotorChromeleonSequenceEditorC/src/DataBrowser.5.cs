@@ -15,30 +15,23 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.VirtualData;
-using Mivotor.Chromeleon.DiscoveryInterfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.LogicUtil;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Data;
 using Mivotor.Common.Forms;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.GridExtensions;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 using Brimerel.Chromeleon.Sdk.Addins;
 
-using IController = Mivotor.Common.Forms.IController;
 using IInstrument = Mivotor.Chromeleon.Instruments.Client.IInstrument;
-using ILayer = Mivotor.Common.Contexts.ILayer;
 using ISequenceQueueUiItem = Mivotor.Chromeleon.Instruments.Client.ISequenceQueueUiItem;
 
 #endregion

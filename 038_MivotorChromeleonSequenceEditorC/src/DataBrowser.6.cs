@@ -24,7 +24,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
-using Mivotor.Common.Dialogs;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

@@ -19,22 +19,9 @@ using Brimerel.Chromeleon.Sdk.Addins;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataController;
-using Mivotor.Chromeleon.DataController.ContainedObject;
 using Mivotor.Chromeleon.Shell;
-using Mivotor.Chromeleon.Controls.Common;
-using Mivotor.Chromeleon.Controls.DataBrowser;
-using Mivotor.Chromeleon.Curve;
-using Mivotor.Chromeleon.DataPresentation;
-using Mivotor.Chromeleon.Logging;
-using Mivotor.Chromeleon.Print;
-using Mivotor.Chromeleon.Services;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.DataInput;
-using Mivotor.Chromeleon.UserInterface.DataProcess;
-using Mivotor.Chromeleon.Version;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Security;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {

@@ -8,7 +8,6 @@ using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Variables;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

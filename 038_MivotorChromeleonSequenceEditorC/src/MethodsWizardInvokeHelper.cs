@@ -1,11 +1,8 @@
-using Mivotor.Common.UserInterface.CommonControls.Syncfusion;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.InstrumentMethodEditor;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using System.Windows.Forms;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl

@@ -7,9 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Brimerel.Chromeleon.Sdk.Addins;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.Common.Diagnostics;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
@@ -25,7 +23,6 @@ using Mivotor.Common.Utilities;
 using Mivotor.Common.GridExtensions.Syncfusion;
 
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.CustomVariableManager.CustomFieldTypes; 
 using SfGrid = Syncfusion.Windows.Forms.Grid;
 using SfGridGrouping = Syncfusion.Windows.Forms.Grid.Grouping;
 using SfGrouping = Syncfusion.Grouping;

@@ -5,7 +5,6 @@ using Mivotor.Common.Utilities;
 using System.ComponentModel;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Shortcuts;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {
 	/// <summary>

@@ -18,14 +18,12 @@ using Mivotor.Common.Utilities;
 using System.Reflection;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Common.Plotting.Data;
 using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Chromeleon.CommonControls.CustomFormulasList;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.CustomVariableManager;
 using System.Linq;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl

@@ -6,18 +6,13 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Clipboard;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.Grid;
-using Mivotor.Common.Controls.HelpManager;
 using Mivotor.Common.LogicUtil.Commands;
 using Mivotor.Common.Utilities;
-using Mivotor.SequenceEditorControl.Clipboard;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using GridElement = Syncfusion.Windows.Forms.Grid.Grouping.GridElement;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

@@ -6,23 +6,13 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.Misc;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Wizard;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.VirtualPage;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataTypeControls;
-using Mivotor.Chromeleon.Common.ClipboardManagement;
-using Mivotor.UserInterface.Plotting;
 using Syncfusion.Windows.Forms.Grid;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPlotting;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.Common.UserInterface;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.CommonTasks;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.OfflineControl;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

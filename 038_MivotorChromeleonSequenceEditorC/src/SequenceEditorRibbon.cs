@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Syncfusion.Windows.Forms.Tools;

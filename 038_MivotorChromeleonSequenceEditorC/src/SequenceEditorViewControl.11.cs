@@ -23,7 +23,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
   using Syncfusion.Windows.Forms.Grid;
   using Syncfusion.Windows.Forms.Grid.Grouping;
   using Mivotor.Chromeleon.CustomVariableManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
   using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;

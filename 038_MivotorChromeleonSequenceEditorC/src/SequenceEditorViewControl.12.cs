@@ -1,16 +1,10 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Plotting;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.GridExtensions;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Utility;
 using Syncfusion.Grouping;
-using Syncfusion.GroupingExt;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;

@@ -6,7 +6,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
   using Mivotor.Chromeleon.ConsoleFramework;
   using Mivotor.Chromeleon.Data;
   using Mivotor.Chromeleon.CustomVariableManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
   using Mivotor.Common.ReportFormula;
   using Syncfusion.Grouping;
   using Syncfusion.Windows.Forms.Grid;

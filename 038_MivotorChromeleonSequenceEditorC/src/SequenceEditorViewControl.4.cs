@@ -1,24 +1,13 @@
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
   #region Using
-  using Mivotor.Chromeleon.Cm.Chromatogram;
   using Mivotor.Chromeleon.Common.DataTypes;
   using Mivotor.Chromeleon.ConsoleFramework;
   using Mivotor.Chromeleon.Data;
-  using Mivotor.Chromeleon.DataFormulaInterfaces;
-  using Mivotor.Chromeleon.DataInterfaces;
-  using Mivotor.Chromeleon.DataPresentationInterfaces;
-  using Mivotor.Chromeleon.DataTypes;
-  using Mivotor.Chromeleon.InstrumentAccess;
-  using Mivotor.Chromeleon.InstrumentMethodEditor;
   using Mivotor.Chromeleon.Instruments.Client;
   using Mivotor.Chromeleon.SequenceEditorControl.RackView;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.Serialization;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.UndoRedo;
   using Mivotor.Chromeleon.UserInterface.CommonControls;
   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-  using Mivotor.Chromeleon.UserInterface.SymbolControls;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
   using Mivotor.Common.Controls;

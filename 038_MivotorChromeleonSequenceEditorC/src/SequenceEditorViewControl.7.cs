@@ -19,31 +19,18 @@ using Brimerel.Chromeleon.Sdk.Addins;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.CustomVariableManager;
-using Mivotor.Chromeleon.ContainedObjects;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataTypes;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Logging;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.ReportFormula;
-using Mivotor.Chromeleon.ReportFormula.Formula;
 using Mivotor.Chromeleon.SequenceEditorControl.Dialogs;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Gauges;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Interpreter;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot.ChromatogramPlot;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot.Spectrum;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ScrollMap;
 
 using Mivotor.Common.Forms;
-using Mivotor.Common.Tools;
 #endregion
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {

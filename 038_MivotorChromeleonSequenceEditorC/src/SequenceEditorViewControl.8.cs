@@ -32,7 +32,6 @@ using System.Linq;
 using Mivotor.Common.Utilities;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using CellException = Mivotor.Common.GridExtensions.Common.CellException;
 using GridColumnDescriptor = Syncfusion.Windows.Forms.Grid.Grouping.GridColumnDescriptor;
 using GridTableControl = Syncfusion.Windows.Forms.Grid.Grouping.GridTableControl;
 

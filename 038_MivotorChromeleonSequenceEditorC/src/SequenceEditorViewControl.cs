@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.SequenceEditorControl.RackView;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;

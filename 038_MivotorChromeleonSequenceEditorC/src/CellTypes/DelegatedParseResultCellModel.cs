@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.Symbols;
 using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Symbols;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Syncfusion.Windows.Forms.Grid;
 

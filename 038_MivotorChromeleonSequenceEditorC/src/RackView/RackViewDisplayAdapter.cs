@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents;
 using System.Linq;
 using Mivotor.Common.Utilities;

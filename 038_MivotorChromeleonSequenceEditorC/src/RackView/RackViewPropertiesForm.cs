@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using Mivotor.Common.Controls;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl.RackView

@@ -1,26 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brimerel.Torrerix.Sdk.DataPresentation;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame;
-using Brimerel.Torrerix.Sdk;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Brimerel.Chromeleon.Sdk;
 using System.Windows.Forms;
-using Mivotor.Torrerix.Chromatography;
-using Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager;
 using System.Drawing.Printing;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
-using Mivotor.Torrerix.HelpManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData;
 using System.Linq.Expressions;
-using Mivotor.Torrerix.SequenceEditorControl.DataPresentation;
-using Mivotor.Torrerix.CommonControls.FormulaManager.Extensibility.DataPresentation;
-using Mivotor.Torrerix.Reporting;
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.SequenceEditorControl.DataPresentation;
+using Mivotor.Chromeleon.Data;
 using Mivotor.Common.LogicUtil.Commands;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Torrerix.CommonControls.FormulaManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
+using Mivotor.Chromeleon.CommonControls.FormulaManager;
 using Mivotor.Common.Utilities;
 
-namespace Mivotor.Torrerix.SequenceEditorControl
+namespace Mivotor.Chromeleon.SequenceEditorControl
 {
     /// <summary>
     /// Interacts with the model objects and the view to present a sequence to
@@ -179,7 +173,7 @@ namespace Mivotor.Torrerix.SequenceEditorControl
         /// Called when [grid injection selected].
         /// </summary>
         /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="Mivotor.Common.Utilities.DataEventArgs&lt;Mivotor.Torrerix.Data.IInjection&gt;"/> instance containing the event data.</param>
+        /// <param name="e">The <see cref="Mivotor.Common.Utilities.DataEventArgs&lt;Mivotor.Chromeleon.Data.IInjection&gt;"/> instance containing the event data.</param>
         private void OnGridInjectionSelected(object sender, DataEventArgs<IInjection> e)
         {
             ContextHelper.CurrentSample = e.Data;
@@ -199,8 +193,8 @@ namespace Mivotor.Torrerix.SequenceEditorControl
         /// Called when [sample changed].
         /// </summary>
         /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData.EventArgs"/> instance containing the event data.</param>
-        private void OnSampleChanged(object sender, Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData.EventArgs e)
+        /// <param name="e">The <see cref="Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData.EventArgs"/> instance containing the event data.</param>
+        private void OnSampleChanged(object sender, Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.ContextData.SampleContextData.EventArgs e)
         {
             // When this object is active, the change most likely came from its own grid, so moving
             // the current row again is skipped.

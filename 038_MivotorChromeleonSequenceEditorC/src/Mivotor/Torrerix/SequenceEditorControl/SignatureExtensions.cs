@@ -1,6 +1,6 @@
-using Mivotor.Torrerix.Data;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.SequenceEditorControl
+namespace Mivotor.Chromeleon.SequenceEditorControl
 {
     public static class SignatureExtensions
     {

@@ -2,7 +2,7 @@ using Syncfusion.Windows.Forms.Grid;
 using System;
 using System.Runtime.Serialization;
 
-namespace Mivotor.Torrerix.SequenceEditorControl.CellTypes
+namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 {
     [Serializable]
     internal class ValidatedStringCellModel : TypedGridTextBoxCellModel

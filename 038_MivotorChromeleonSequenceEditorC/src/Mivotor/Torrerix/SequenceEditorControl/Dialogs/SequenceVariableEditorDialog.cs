@@ -2,15 +2,15 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.CustomVariableManager;
+using Mivotor.Chromeleon;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.CustomVariableManager;
 
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms;
 
 
-namespace Mivotor.Torrerix.SequenceEditorControl.Dialogs
+namespace Mivotor.Chromeleon.SequenceEditorControl.Dialogs
 {
   /// <summary>
   /// Dialog for editing a custom variable of a sequence.
@@ -19,7 +19,7 @@ namespace Mivotor.Torrerix.SequenceEditorControl.Dialogs
   {
     private Button m_ButtonCancel;
     private Button m_ButtonOk;
-    private Mivotor.Torrerix.CustomVariableManager.CustomVariableControl m_CustomVariableControl;
+    private Mivotor.Chromeleon.CustomVariableManager.CustomVariableControl m_CustomVariableControl;
     private System.Windows.Forms.Panel m_PanelActions;
 
     private ICustomField m_CustomField;
@@ -54,7 +54,7 @@ namespace Mivotor.Torrerix.SequenceEditorControl.Dialogs
     /// <param name="sequence">The sequence.</param>
     /// <param name="customField">The custom field.</param>
     /// <param name="cellStyleInfo">The cell style info.</param>
-    public SequenceVariableEditorDialog(ISequence sequence, Mivotor.Torrerix.Data.ICustomField customField, GridTableCellStyleInfo cellStyleInfo)
+    public SequenceVariableEditorDialog(ISequence sequence, Mivotor.Chromeleon.Data.ICustomField customField, GridTableCellStyleInfo cellStyleInfo)
     {
       InitializeComponent();
       
@@ -122,7 +122,7 @@ namespace Mivotor.Torrerix.SequenceEditorControl.Dialogs
       Mivotor.Common.Controls.FormBackgroundPanel m_FormBackgroundPanel;
       System.Windows.Forms.Label m_Splitter;
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SequenceVariableEditorDialog));
-      this.m_CustomVariableControl = new Mivotor.Torrerix.CustomVariableManager.CustomVariableControl();
+      this.m_CustomVariableControl = new Mivotor.Chromeleon.CustomVariableManager.CustomVariableControl();
       this.m_PanelActions = new System.Windows.Forms.Panel();
       this.m_ButtonOk = new System.Windows.Forms.Button();
       this.m_ButtonCancel = new System.Windows.Forms.Button();
