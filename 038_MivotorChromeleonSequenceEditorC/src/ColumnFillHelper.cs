@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// no parent record, is skipped. The source row is never skipped, whatever the hook
         /// returns.
         /// </summary>
-        private static bool SkipRow(DisplayElementsInTableCollection displayElements, bool sourceRow, int rowIndex)
+        private static bool SkipRow(DisplayElementsCollection displayElements, bool sourceRow, int rowIndex)
         {
             bool result = false;
             if (m_CheckColumnConditionPerRow != null)
@@ -233,7 +233,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // Sort list
             var sortedList = gridRangeInfoList.OfType<GridRangeInfo>().OrderBy(x => x.Top);
 
-            DisplayElementsInTableCollection displayedElements = gridTableControl.Table.DisplayElements;
+            DisplayElementsCollection displayedElements = gridTableControl.Table.DisplayElements;
 
             // Get source record
             Record sourceRecord = displayedElements[sortedList.First().Top].ParentRecord;

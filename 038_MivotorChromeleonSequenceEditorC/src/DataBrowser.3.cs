@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;

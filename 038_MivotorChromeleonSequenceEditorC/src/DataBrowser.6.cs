@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,7 @@
 #region Namespaces
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -41,7 +42,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     /// <summary>
     /// %A control for showing data objects within a data system item.
     /// </summary>
-    [CmDataContractAttribute]
     public partial class DataBrowser : UserControl, IControlCmSerializable, IHostableControl, ICommandContext
     {
         #region Private fields

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.CommonControls.ObjectProperties;

@@ -1,5 +1,8 @@
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
+  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+  using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+  using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   using System;
   using System.Collections.Generic;
   using System.Data;

@@ -8,6 +8,7 @@ using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;

@@ -21,6 +21,8 @@ using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -82,7 +84,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// saves the value of the running session so we can detect a change and unhook and rehook up our event handlers
         /// i.e., its the old value of IDataContext.RunningSession
         /// </summary>
-        private Session m_RunningSession;
 
         private Data.ISequence m_Sequence;
 
@@ -96,20 +97,14 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private List<string> m_columnsProperLayout;
 
         private SequenceEditorViewControl.InjectionLockStates? m_SelectedInjectionLockStates;
-        private Chromeleon.LineCommunications.LineCommMessage m_InconsistentIdleInjectionsMessage;
         private Guid m_InconsistentIdleInjectionsMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_LockStatusMessage;
         private Guid m_LockStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_RedirectStatusMessage;
         private Guid m_RedirectStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_ReinjectStatusMessage;
         private Guid m_ReinjectStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_InjectVolumeMismatchMessage;
         private Guid m_InjectVolumeMismatchMessageId = Guid.Empty;
         private bool? m_IsRunningSequence;
         private bool? m_IsPreparingSequence;
         private readonly Dictionary<string, bool> m_PrivilegeCache = new Dictionary<string, bool>();
-        private Chromeleon.LineCommunications.LineCommMessage m_InconsistentReportValuesMessage;
         private Guid m_InconsistentReportValuesMessageId = Guid.Empty;
         #endregion
 

@@ -1,4 +1,6 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

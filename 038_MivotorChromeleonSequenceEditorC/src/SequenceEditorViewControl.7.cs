@@ -1,6 +1,8 @@
 #region Using directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

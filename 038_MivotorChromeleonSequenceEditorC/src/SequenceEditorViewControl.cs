@@ -1,4 +1,7 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -22,22 +25,13 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     /// <summary>
     /// Main control of the sequence editor.
     /// </summary>
-    [CmDataContract]
     public partial class SequenceEditorViewControl : UserControl, IControlCmSerializable, IHostableControl, ICmSerializable, ICmExtensibleDataObject, Brimerel.Chromeleon.Sdk.Addins.ICommandContext, ISymbolValueWatcher, IDataContext
     {
         #region Fields
 
         private const string RawFileExtensionWithoutDot = "raw";
-        private static readonly string m_AMDISPath = AMDISHelper.GetAmdisPath();
 
-        private static readonly int s_CellTextBorderPadding;
-        private static readonly int s_MinimumRowHeight; // contains minimum cell height (considers all columns)
-        private static readonly int s_MaximumDefaultPositionColumnEnumeration;
-        private static readonly int s_MinimumTemplateUserEnumeration;
-        private static readonly int s_MaximumTemplateUserEnumeration;
 
-        private static readonly System.Collections.Generic.List<Guid> s_ReloadingSequenceIds = new System.Collections.Generic.List<Guid>();
-        private static readonly string s_ReloadWorkingSequenceLinkId = Guid.NewGuid().ToString();
 
         private static log4net.ILog s_Logger;
 
@@ -47,14 +41,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private static readonly Color s_InjectionRunningColor;
         private static readonly Color s_InjectionPreparingColor;
 
-        private IDiscreteValueCollection<double> m_PositionEnumeration;
         private IDiscreteValueCollection<double> m_DefaultPositionEnumeration;
         private IDiscreteValueCollection<double> m_DefaultAsePositionEnumeration;
         private IDiscreteValueCollection<double> m_TemplateUserEnumeration;
 
         private IInstrument m_Instrument;
-        private ITypeNumeric m_InjectVolumeType;
-        private ISequence m_Sequence;
         private IInjectionList m_InjectionList;
         private ICustomFieldCollection m_CustomFields;
         private bool m_ReadOnly;

@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Dialogs
             m_NumericUpDownStep.Enabled = FillColumnRenumberParameters.Renumber;
         }
 
-        private void OnFormatSelection( object sender, Common.Utilities.DataEventArgs<string> e )
+        private void OnFormatSelection( object sender, Mivotor.Common.Utilities.DataEventArgs<string> e )
         {
             // The chosen format is always appended at the end of the text, not at the caret.
             m_TextBoxTemplateFormat.Text += e.Data;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using System.Windows.Forms;
 using Mivotor.Common.Controls;
 

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using Mivotor.Common.Configuration;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl.RackView

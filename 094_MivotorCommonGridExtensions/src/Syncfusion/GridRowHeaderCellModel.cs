@@ -35,8 +35,25 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
         {
         }
 
+        /// <summary>The grouping grid's table control the header belongs to (null in a plain grid).</summary>
+        public global::Syncfusion.Windows.Forms.Grid.Grouping.GridTableControl TableControl
+        {
+            get { return Grid as global::Syncfusion.Windows.Forms.Grid.Grouping.GridTableControl; }
+        }
+
+        /// <summary>The text the header of row <paramref name="rowIndex"/> shows (the style's text).</summary>
+        protected virtual string GetRowHeaderText(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            return style.Text;
+        }
+
         protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
         {
+            string text = GetRowHeaderText(rowIndex, colIndex, style);
+            if (text != style.Text)
+            {
+                style.Text = text;
+            }
             if (Grid.CurrentCell.RowIndex == rowIndex && string.IsNullOrEmpty(style.Text))
             {
                 TextRenderer.DrawText(g, "\u25BA", style.GdipFont, clientRectangle, SystemColors.ControlText,

@@ -7,6 +7,7 @@
 // TableControlXxx, with the table control and the plain grid's arguments.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -24,6 +25,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             : base(model)
         {
             m_Grid = grid;
+            CurrentCellStartEditing += (sender, e) => m_Grid.RaiseTableControlCurrentCellStartEditing(new GridTableControlCancelEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellDeactivated(GridCurrentCellDeactivatedEventArgs e)
+        {
+            base.OnCurrentCellDeactivated(e);
+            m_Grid.RaiseTableControlCurrentCellDeactivated(new GridTableControlCurrentCellDeactivatedEventArgs(this, e));
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            m_Grid.RaiseEvent(m_Grid.TableControlMouseDownHandler, new GridTableControlMouseEventArgs(this, e));
+            base.OnMouseDown(e);
         }
 
         public GridGroupingControl GroupingControl
@@ -199,7 +213,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             string field = column.MappingName ?? column.Name;
             var menu = new ContextMenuStrip();
             menu.Items.Add("(All)", null, (sender, e) => TableDescriptor.RecordFilters.Remove(field));
-            var values = Table.UnsortedRecords.Select(r => r.GetValue(field)).Where(v => v != null)
+            var choices = new GridQueryFilterBarChoicesEventArgs(column);
+            m_Grid.RaiseQueryFilterBarChoices(choices);
+            IEnumerable<object> source = choices.UniqueFilterBarValues != null
+                ? choices.UniqueFilterBarValues
+                : Table.UnsortedRecords.Select(r => r.GetValue(field));
+            var values = source.Where(v => v != null)
                 .GroupBy(v => Convert.ToString(v)).OrderBy(g => g.Key, StringComparer.CurrentCultureIgnoreCase);
             foreach (var value in values)
             {
@@ -299,7 +318,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         protected override void OnCurrentCellActivating(GridCurrentCellActivatingEventArgs e)
         {
             base.OnCurrentCellActivating(e);
-            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellActivatingHandler, new GridTableControlCurrentCellActivatingEventArgs(this, e));
+            m_Grid.RaiseTableControlCurrentCellActivating(new GridTableControlCurrentCellActivatingEventArgs(this, e));
         }
 
         protected override void OnCurrentCellActivated(EventArgs e)
@@ -331,7 +350,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         protected override void OnCurrentCellAcceptedChanges(EventArgs e)
         {
             base.OnCurrentCellAcceptedChanges(e);
-            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellAcceptedChangesHandler, new GridTableControlCancelEventArgs(this, new CancelEventArgs()));
+            m_Grid.RaiseTableControlCurrentCellAcceptedChanges(new GridTableControlCancelEventArgs(this, new CancelEventArgs()));
         }
 
         protected override void OnCurrentCellEditingComplete(EventArgs e)
@@ -398,8 +417,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private int m_UpdateCount;
 
         public GridGroupingControl()
+            : this(null)
         {
-            m_Table = new GridTable(m_TableDescriptor);
+        }
+
+        /// <summary>A grid whose table <paramref name="engine"/> makes (a derived engine makes a derived table).</summary>
+        public GridGroupingControl(GridEngine engine)
+        {
+            m_Table = (engine != null ? engine.CreateTable(m_TableDescriptor, null) as GridTable : null) ?? new GridTable(m_TableDescriptor);
+            if (engine != null)
+            {
+                engine.Attach(this);
+            }
             m_TableModel = new GridTableModel(this);
             m_Table.TableModel = m_TableModel;
             m_TableDescriptor.TableModel = m_TableModel;
@@ -407,6 +436,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_TableModel.Cols.HeaderCount = 0;
             m_TableControl = new GridTableControl(this, m_TableModel) { Dock = DockStyle.Fill };
             m_Table.DisplayElementsChanged += (sender, e) => OnTableChanged();
+            m_Table.GroupExpanded += (sender, e) => OnGroupExpanded(e);
+            m_Table.GroupCollapsed += (sender, e) => OnGroupCollapsed(e);
+            m_Table.SourceListListChangedCompleted += (sender, e) => OnSourceListListChangedCompleted(e);
             m_TableDescriptor.ColumnsChanged += (sender, e) => OnTableChanged();
             Controls.Add(m_TableControl);
             m_TableDescriptor.FirstItem = () => m_Table.SourceList != null && m_Table.SourceList.Count > 0 ? m_Table.SourceList[0] : null;
@@ -913,8 +945,120 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridRangeInfo GetCoveredRange(int rowIndex, int colIndex)
         {
             var e = new GridTableQueryCoveredRangeEventArgs(rowIndex, colIndex, m_Table);
-            QueryCoveredRange?.Invoke(this, e);
+            OnQueryCoveredRange(e);
             return e.Range;
+        }
+
+        /// <summary>Raised when a filter bar cell lists its choices; a handler may give them itself.</summary>
+        public event GridQueryFilterBarChoicesEventHandler QueryFilterBarChoices;
+
+        internal void RaiseQueryFilterBarChoices(GridQueryFilterBarChoicesEventArgs e)
+        {
+            QueryFilterBarChoices?.Invoke(this, e);
+        }
+
+        protected virtual void OnQueryCoveredRange(GridTableQueryCoveredRangeEventArgs e)
+        {
+            QueryCoveredRange?.Invoke(this, e);
+        }
+
+        /// <summary>Raised before the current cell of the table control becomes editable; cancelling keeps it read-only.</summary>
+        public event GridTableControlCancelEventHandler TableControlCurrentCellStartEditing;
+
+        /// <summary>Raised when the current cell of the table control stopped being current.</summary>
+        public event GridTableControlCurrentCellDeactivatedEventHandler TableControlCurrentCellDeactivated;
+
+        /// <summary>Raised when the mouse button goes down over the table control.</summary>
+        public event GridTableControlMouseEventHandler TableControlMouseDown;
+
+        /// <summary>Raised after a record of the source list was added, removed or changed (its record).</summary>
+        public event RecordChangedEventHandler SourceListRecordChanged;
+
+        internal Delegate TableControlMouseDownHandler => TableControlMouseDown;
+
+        internal void RaiseTableControlCurrentCellActivating(GridTableControlCurrentCellActivatingEventArgs e)
+        {
+            OnTableControlCurrentCellActivating(e);
+        }
+
+        protected virtual void OnTableControlCurrentCellActivating(GridTableControlCurrentCellActivatingEventArgs e)
+        {
+            RaiseEvent(TableControlCurrentCellActivatingHandler, e);
+        }
+
+        internal void RaiseTableControlCurrentCellAcceptedChanges(GridTableControlCancelEventArgs e)
+        {
+            OnTableControlCurrentCellAcceptedChanges(e);
+        }
+
+        protected virtual void OnTableControlCurrentCellAcceptedChanges(GridTableControlCancelEventArgs e)
+        {
+            RaiseEvent(TableControlCurrentCellAcceptedChangesHandler, e);
+        }
+
+        internal void RaiseTableControlCurrentCellStartEditing(GridTableControlCancelEventArgs e)
+        {
+            OnTableControlCurrentCellStartEditing(e);
+            e.Inner.Cancel |= e.Cancel;
+        }
+
+        protected virtual void OnTableControlCurrentCellStartEditing(GridTableControlCancelEventArgs e)
+        {
+            TableControlCurrentCellStartEditing?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlCurrentCellDeactivated(GridTableControlCurrentCellDeactivatedEventArgs e)
+        {
+            OnTableControlCurrentCellDeactivated(e);
+        }
+
+        protected virtual void OnTableControlCurrentCellDeactivated(GridTableControlCurrentCellDeactivatedEventArgs e)
+        {
+            TableControlCurrentCellDeactivated?.Invoke(this, e);
+        }
+
+        /// <summary>A group of the table was expanded (the table has raised GroupExpanded).</summary>
+        protected virtual void OnGroupExpanded(GroupEventArgs e)
+        {
+        }
+
+        /// <summary>A group of the table was collapsed (the table has raised GroupCollapsed).</summary>
+        protected virtual void OnGroupCollapsed(GroupEventArgs e)
+        {
+        }
+
+        /// <summary>The table has taken a change of its source list: the record it concerns is told.</summary>
+        protected virtual void OnSourceListListChangedCompleted(TableListChangedEventArgs e)
+        {
+            ListChangedEventArgs inner = e.Inner;
+            if (inner == null)
+            {
+                return;
+            }
+            RecordChangedType action;
+            switch (inner.ListChangedType)
+            {
+                case ListChangedType.ItemAdded:
+                    action = RecordChangedType.Add;
+                    break;
+                case ListChangedType.ItemDeleted:
+                    action = RecordChangedType.Remove;
+                    break;
+                case ListChangedType.ItemChanged:
+                    action = RecordChangedType.Change;
+                    break;
+                default:
+                    return;
+            }
+            Record record = action != RecordChangedType.Remove && inner.NewIndex >= 0
+                ? m_Table.Records.FirstOrDefault(item => item.GetSourceIndex() == inner.NewIndex)
+                : null;
+            OnSourceListRecordChanged(new RecordChangedEventArgs(action, record));
+        }
+
+        protected virtual void OnSourceListRecordChanged(RecordChangedEventArgs e)
+        {
+            SourceListRecordChanged?.Invoke(this, e);
         }
 
         /// <summary>Lays out the rows and columns again after the table or its columns changed.</summary>
@@ -951,18 +1095,44 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// <summary>The grouping engine behind a <see cref="GridGroupingControl"/>: its settings are the control's.</summary>
     public class GridEngine
     {
-        private readonly GridGroupingControl m_Grid;
+        private GridGroupingControl m_Grid;
 
         internal GridEngine(GridGroupingControl grid)
         {
             m_Grid = grid;
         }
 
+        /// <summary>An engine not yet given to a grid (a grid made with it takes it).</summary>
+        public GridEngine()
+        {
+        }
+
+        internal void Attach(GridGroupingControl grid)
+        {
+            m_Grid = grid;
+        }
+
         public bool CacheRecordValues
         {
-            get { return m_Grid.CacheRecordValues; }
-            set { m_Grid.CacheRecordValues = value; }
+            get { return m_Grid != null && m_Grid.CacheRecordValues; }
+            set
+            {
+                if (m_Grid != null)
+                    m_Grid.CacheRecordValues = value;
+            }
         }
+
+        /// <summary>Makes the table of <paramref name="tableDescriptor"/> (a nested one under <paramref name="parentRelationTable"/>).</summary>
+        public virtual Table CreateTable(TableDescriptor tableDescriptor, Table parentRelationTable)
+        {
+            return new GridTable((GridTableDescriptor)tableDescriptor, parentRelationTable as GridTable);
+        }
+    }
+
+    /// <summary>Makes the engines of grids (a derived factory makes a derived engine).</summary>
+    public abstract class GridEngineFactoryBase
+    {
+        public abstract GridEngine CreateEngine();
     }
 
     /// <summary>The work a grouping engine may skip for large lists (flags).</summary>

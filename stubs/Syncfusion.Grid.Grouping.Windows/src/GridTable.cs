@@ -21,6 +21,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        /// <summary>A table of <paramref name="tableDescriptor"/>; nested under <paramref name="relationParentTable"/> when that is given.</summary>
+        public GridTable(GridTableDescriptor tableDescriptor, GridTable relationParentTable)
+            : base(tableDescriptor)
+        {
+            RelationParentTable = relationParentTable;
+        }
+
+        public GridTable RelationParentTable { get; private set; }
+
         public new GridTableDescriptor TableDescriptor
         {
             get { return (GridTableDescriptor)base.TableDescriptor; }

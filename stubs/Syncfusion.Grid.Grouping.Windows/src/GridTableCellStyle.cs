@@ -326,4 +326,53 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     }
 
     public delegate void GridTableControlCellPushButtonClickEventHandler(object sender, GridTableControlCellPushButtonClickEventArgs e);
+
+    public class GridTableControlMouseEventArgs : GridTableControlEventArgs<MouseEventArgs>
+    {
+        public GridTableControlMouseEventArgs(GridTableControl tableControl, MouseEventArgs inner)
+            : base(tableControl, inner)
+        {
+        }
+    }
+
+    public delegate void GridTableControlMouseEventHandler(object sender, GridTableControlMouseEventArgs e);
+
+    public class GridTableControlControlEventArgs : GridTableControlEventArgs<ControlEventArgs>
+    {
+        public GridTableControlControlEventArgs(GridTableControl tableControl, ControlEventArgs inner)
+            : base(tableControl, inner)
+        {
+        }
+    }
+
+    public delegate void GridTableControlControlEventHandler(object sender, GridTableControlControlEventArgs e);
+
+    public class GridTableControlCurrentCellDeactivatedEventArgs : GridTableControlEventArgs<GridCurrentCellDeactivatedEventArgs>
+    {
+        public GridTableControlCurrentCellDeactivatedEventArgs(GridTableControl tableControl, GridCurrentCellDeactivatedEventArgs inner)
+            : base(tableControl, inner)
+        {
+        }
+    }
+
+    public delegate void GridTableControlCurrentCellDeactivatedEventHandler(object sender, GridTableControlCurrentCellDeactivatedEventArgs e);
+
+    /// <summary>The choices a filter bar cell of <see cref="Column"/> lists; a handler may set them (then no values are collected).</summary>
+    public class GridQueryFilterBarChoicesEventArgs : EventArgs
+    {
+        public GridQueryFilterBarChoicesEventArgs(GridColumnDescriptor column)
+        {
+            Column = column;
+            ShouldCreateSummaryDescriptor = true;
+        }
+
+        public GridColumnDescriptor Column { get; private set; }
+
+        public object[] UniqueFilterBarValues { get; set; }
+
+        /// <summary>Whether the grid collects the column's values itself.</summary>
+        public bool ShouldCreateSummaryDescriptor { get; set; }
+    }
+
+    public delegate void GridQueryFilterBarChoicesEventHandler(object sender, GridQueryFilterBarChoicesEventArgs e);
 }

@@ -1136,8 +1136,21 @@ namespace Syncfusion.Grouping
         {
             var args = new TableListChangedEventArgs(this, e);
             SourceListListChanged?.Invoke(this, args);
-            TableDirty = true;
+            if (e.ListChangedType == ListChangedType.ItemChanged)
+            {
+                OnSourceListItemChanged(sender, e, args);
+            }
+            else
+            {
+                TableDirty = true;
+            }
             SourceListListChangedCompleted?.Invoke(this, args);
+        }
+
+        /// <summary>An item of the source list changed: the table is built anew when next shown.</summary>
+        protected virtual void OnSourceListItemChanged(object sender, ListChangedEventArgs e, TableListChangedEventArgs te)
+        {
+            TableDirty = true;
         }
 
         private sealed class GroupCaption : Element

@@ -347,20 +347,83 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             ControlValue = null;
             ControlText = StyleInfo.Text;
+            OnInitialize(RowIndex, ColIndex);
             Rectangle[] buttons;
             Rectangle client = Layout(RowIndex, ColIndex, Grid.Model.GetCellInfo(RowIndex, ColIndex), Grid.RangeInfoToRectangle(GridRangeInfo.Cell(RowIndex, ColIndex)), out buttons);
             OnShowEditor(client);
+            OnBeginEdit();
             return true;
         }
 
         internal bool SaveChanges()
         {
-            return OnSaveChanges();
+            return OnValidate() && OnSaveChanges();
         }
 
         internal void HideEditor()
         {
             OnHideEditor();
+            OnEndEdit();
+        }
+
+        internal void RaiseKeyPress(KeyPressEventArgs e)
+        {
+            OnKeyPress(e);
+        }
+
+        internal void RaiseKeyUp(KeyEventArgs e)
+        {
+            OnKeyUp(e);
+        }
+
+        internal void RaiseActivated()
+        {
+            OnActivated();
+        }
+
+        /// <summary>The renderer is made ready for the cell at <paramref name="rowIndex"/>, <paramref name="colIndex"/> before its editor shows.</summary>
+        protected virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cell's editor has just shown.</summary>
+        protected virtual void OnBeginEdit()
+        {
+        }
+
+        /// <summary>The cell's editor has just hidden.</summary>
+        protected virtual void OnEndEdit()
+        {
+        }
+
+        /// <summary>The cell has just become the current cell.</summary>
+        protected virtual void OnActivated()
+        {
+        }
+
+        /// <summary>Whether the edited text may be saved (before <see cref="OnSaveChanges"/>).</summary>
+        protected virtual bool OnValidate()
+        {
+            return true;
+        }
+
+        protected virtual void OnKeyUp(KeyEventArgs e)
+        {
+        }
+
+        protected virtual void OnKeyPress(KeyPressEventArgs e)
+        {
+        }
+
+        /// <summary>The mouse wheel turned over the current cell; true when the renderer used it.</summary>
+        public virtual bool ProcessMouseWheel(MouseEventArgs e)
+        {
+            return false;
+        }
+
+        /// <summary>Sets the look of the cell before it is drawn.</summary>
+        public virtual void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
+        {
         }
 
         internal bool AllowCurrentCellChange()
@@ -396,6 +459,11 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public virtual void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
         {
         }
     }

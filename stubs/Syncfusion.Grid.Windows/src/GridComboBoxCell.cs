@@ -24,6 +24,20 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>Fills <paramref name="listBox"/> with the cell's choices (its style's choice list).</summary>
+        public virtual void FillWithChoices(ListBox listBox, GridStyleInfo style, out bool exclusive)
+        {
+            exclusive = style.DropDownStyle == GridDropDownStyle.Exclusive;
+            listBox.Items.Clear();
+            if (style.ChoiceList != null)
+            {
+                foreach (string choice in style.ChoiceList)
+                {
+                    listBox.Items.Add(choice);
+                }
+            }
+        }
+
         public override GridCellRendererBase CreateRenderer(GridControlBase control)
         {
             return new GridComboBoxCellRenderer(control, this);
@@ -72,10 +86,21 @@ namespace Syncfusion.Windows.Forms.Grid
                     if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
                     {
                         m_ComboBox.DroppedDown = false;
+                        return;
                     }
+                    OnShowDropDown();
                 };
-                m_ComboBox.DropDownClosed += (sender, e) => Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
-                m_ComboBox.SelectedIndexChanged += (sender, e) => CurrentCell.IsModified = true;
+                m_ComboBox.DropDownClosed += (sender, e) =>
+                {
+                    OnCloseDropDown(PopupCloseType.Done);
+                    Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
+                };
+                m_ComboBox.SelectedIndexChanged += (sender, e) =>
+                {
+                    CurrentCell.IsModified = true;
+                    SynchronizeDisplayText(m_ComboBox.SelectedIndex);
+                };
+                m_ComboBox.SelectionChangeCommitted += (sender, e) => ListBoxMouseUp(m_ComboBox, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                 m_ComboBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
                 m_ComboBox.KeyDown += OnComboBoxKeyDown;
                 Grid.Controls.Add(m_ComboBox);
@@ -90,11 +115,20 @@ namespace Syncfusion.Windows.Forms.Grid
                 m_ComboBox.ValueMember = m_Style.ValueMember;
                 m_ComboBox.DataSource = m_Style.DataSource;
             }
-            else if (m_Style.ChoiceList != null)
+            else
             {
-                foreach (string choice in m_Style.ChoiceList)
+                var comboModel = Model as GridComboBoxCellModel;
+                if (comboModel != null)
                 {
-                    m_ComboBox.Items.Add(choice);
+                    using (var choices = new ListBox())
+                    {
+                        bool exclusive;
+                        comboModel.FillWithChoices(choices, m_Style, out exclusive);
+                        foreach (object choice in choices.Items)
+                        {
+                            m_ComboBox.Items.Add(choice);
+                        }
+                    }
                 }
             }
             m_ComboBox.Bounds = clientRectangle;
@@ -126,6 +160,51 @@ namespace Syncfusion.Windows.Forms.Grid
                     : null;
                 m_ComboBox.Visible = false;
             }
+        }
+
+        /// <summary>Whether the list of the current cell is dropped down.</summary>
+        public bool IsDroppedDown
+        {
+            get { return m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.DroppedDown; }
+        }
+
+        /// <summary>The text of the cell's editor.</summary>
+        protected virtual string TextBoxText
+        {
+            get { return ControlText; }
+            set
+            {
+                base.ControlText = value;
+                if (m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.DropDownStyle == ComboBoxStyle.DropDown)
+                {
+                    m_ComboBox.Text = value;
+                }
+            }
+        }
+
+        /// <summary>The list is about to drop down.</summary>
+        protected virtual void OnShowDropDown()
+        {
+        }
+
+        /// <summary>The list closed up.</summary>
+        protected virtual void OnCloseDropDown(PopupCloseType reason)
+        {
+        }
+
+        /// <summary>The list's item <paramref name="index"/> was selected: its text becomes the editor's.</summary>
+        protected virtual void SynchronizeDisplayText(int index)
+        {
+            if (index >= 0 && index < m_ComboBox.Items.Count)
+            {
+                base.ControlText = m_ComboBox.GetItemText(m_ComboBox.Items[index]);
+            }
+        }
+
+        /// <summary>The user picked an item of the list.</summary>
+        protected virtual void ListBoxMouseUp(object sender, MouseEventArgs e)
+        {
+            SynchronizeDisplayText(m_ComboBox.SelectedIndex);
         }
 
         private void OnComboBoxKeyDown(object sender, KeyEventArgs e)

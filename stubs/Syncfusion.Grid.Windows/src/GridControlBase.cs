@@ -122,6 +122,11 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             m_Grid.Invalidate();
             m_Grid.RaiseCurrentCellActivated();
+            GridCellRendererBase activated = Renderer;
+            if (activated != null)
+            {
+                activated.RaiseActivated();
+            }
             m_Grid.RaiseCurrentCellMoved(rowIndex, colIndex);
             return true;
         }
@@ -156,9 +161,15 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 EndEdit();
             }
+            int rowIndex = RowIndex;
+            int colIndex = ColIndex;
             RowIndex = -1;
             ColIndex = -1;
             m_Grid.Invalidate();
+            if (rowIndex >= 0 && colIndex >= 0)
+            {
+                m_Grid.RaiseCurrentCellDeactivated(new GridCurrentCellDeactivatedEventArgs(rowIndex, colIndex));
+            }
         }
 
         /// <summary>Starts editing the current cell, where its renderer allows it.</summary>
@@ -350,6 +361,19 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Raised before the current cell starts editing; cancelling it keeps the cell from editing.</summary>
         public event CancelEventHandler CurrentCellStartEditing;
+
+        /// <summary>Raised when the current cell stopped being current (it was deactivated).</summary>
+        public event EventHandler<GridCurrentCellDeactivatedEventArgs> CurrentCellDeactivated;
+
+        internal void RaiseCurrentCellDeactivated(GridCurrentCellDeactivatedEventArgs e)
+        {
+            OnCurrentCellDeactivated(e);
+        }
+
+        protected virtual void OnCurrentCellDeactivated(GridCurrentCellDeactivatedEventArgs e)
+        {
+            CurrentCellDeactivated?.Invoke(this, e);
+        }
 
         /// <summary>Raises <see cref="CurrentCellStartEditing"/>; true when a handler cancelled it.</summary>
         internal bool RaiseCurrentCellStartEditing()
@@ -712,7 +736,13 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
         {
             GridStyleInfo style = GetViewStyleInfoCore(rowIndex, colIndex);
-            OnPrepareViewStyleInfo(new GridPrepareViewStyleInfoEventArgs(rowIndex, colIndex, style));
+            var e = new GridPrepareViewStyleInfoEventArgs(rowIndex, colIndex, style);
+            GridCellRendererBase renderer = GetCellRenderer(rowIndex, colIndex);
+            if (renderer != null)
+            {
+                renderer.OnPrepareViewStyleInfo(e);
+            }
+            OnPrepareViewStyleInfo(e);
             return style;
         }
 
@@ -964,7 +994,33 @@ namespace Syncfusion.Windows.Forms.Grid
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (renderer != null && renderer.ProcessMouseWheel(e))
+            {
+                return;
+            }
             TopRowIndex = m_TopRowIndex - Math.Sign(e.Delta) * 3;
+        }
+
+        /// <summary>The current cell's renderer sees the typed character.</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (!e.Handled && renderer != null)
+            {
+                renderer.RaiseKeyPress(e);
+            }
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (!e.Handled && renderer != null)
+            {
+                renderer.RaiseKeyUp(e);
+            }
         }
 
         /// <summary>A click in a cell: the header border starts a resize; otherwise the cell becomes current.</summary>

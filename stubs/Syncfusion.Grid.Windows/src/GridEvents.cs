@@ -412,4 +412,85 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     public delegate void PopupClosedEventHandler(object sender, PopupClosedEventArgs e);
+
+    /// <summary>The cell that stopped being the current cell.</summary>
+    public class GridCurrentCellDeactivatedEventArgs : EventArgs
+    {
+        public GridCurrentCellDeactivatedEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    /// <summary>The rows or columns whose sizes changed (their range).</summary>
+    public class GridRowColSizeChangedEventArgs : EventArgs
+    {
+        public GridRowColSizeChangedEventArgs(int from, int to)
+        {
+            From = from;
+            To = to;
+        }
+
+        public int From { get; private set; }
+
+        public int To { get; private set; }
+    }
+
+    /// <summary>The sizes rows or columns are about to take; cancelling keeps the old ones.</summary>
+    public class GridRowColSizeChangingEventArgs : CancelEventArgs
+    {
+        public GridRowColSizeChangingEventArgs(int from, int to, int[] values)
+        {
+            From = from;
+            To = to;
+            Values = values;
+        }
+
+        public int From { get; private set; }
+
+        public int To { get; private set; }
+
+        public int[] Values { get; private set; }
+    }
+
+    /// <summary>A tool tip about to show over a cell; cancelling shows none.</summary>
+    public class GridActivateToolTipEventArgs : CancelEventArgs
+    {
+        public GridActivateToolTipEventArgs(int rowIndex, int colIndex, GridStyleInfo style)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+            Style = style;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+
+        public GridStyleInfo Style { get; private set; }
+    }
+
+    /// <summary>The text a cell shows for its value (a handler may set another).</summary>
+    public class GridCellTextEventArgs : EventArgs
+    {
+        public GridCellTextEventArgs(GridStyleInfo style, object value, string text)
+        {
+            Style = style;
+            Value = value;
+            Text = text;
+        }
+
+        public GridStyleInfo Style { get; private set; }
+
+        public object Value { get; private set; }
+
+        public string Text { get; set; }
+
+        public bool Handled { get; set; }
+    }
 }

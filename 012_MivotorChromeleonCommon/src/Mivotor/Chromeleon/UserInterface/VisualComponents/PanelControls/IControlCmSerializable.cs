@@ -1,0 +1,38 @@
+// Written from the callers in 038 (the same as 040's copy in pending/PanelControls, which the lead moves to
+// the panel controls' own part; 038 needs only these).
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Common.Serialization;
+
+namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
+{
+    public interface IControlCmSerializable : ICmSerializable, ICmExtensibleDataObject, Mivotor.Common.Forms.IHostableControl
+    {
+        string SerializationId { get; }
+    }
+
+    public class UnknownControl : Control
+    {
+    }
+
+    public static class ControlSerializationHelper
+    {
+        public static List<IControlCmSerializable> GetSerializableControls(Control control)
+        {
+            return control.Controls.OfType<IControlCmSerializable>().ToList();
+        }
+
+        public static void SetSerializableControls(Control control, List<IControlCmSerializable> controls, IDesignerHost host)
+        {
+            control.Controls.Clear();
+            if (controls == null)
+                return;
+            foreach (Control child in controls.OfType<Control>())
+            {
+                control.Controls.Add(child);
+            }
+        }
+    }
+}

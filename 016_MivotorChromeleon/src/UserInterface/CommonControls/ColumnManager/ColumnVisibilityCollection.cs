@@ -1,0 +1,12 @@
+// Written from the callers in 038 (and 034).
+using System.Collections.Generic;
+
+namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
+{
+    /// <summary>The columns of a <see cref="ColumnManagement{T}"/> in their order.</summary>
+    public class ColumnVisibilityCollection : List<ColumnInfo>
+    {
+        /// <summary>The start of the names of columns that show custom variables.</summary>
+        public const string CustomColumnPrefix = "Custom_";
+    }
+}

@@ -1,0 +1,169 @@
+// Stand-in for event arguments and summaries of the Syncfusion grouping engine (Syncfusion.Grid.Grouping.Windows,
+// namespace Syncfusion.Grouping): records added, removed or changed in the source list, edits of the current
+// record, property changes of descriptors, and the statistics a summary row computes over its records.
+using System;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Syncfusion.Grouping
+{
+    /// <summary>What happened to a record of the source list.</summary>
+    public enum RecordChangedType
+    {
+        Add,
+        Remove,
+        Change
+    }
+
+    public class RecordChangedEventArgs : EventArgs
+    {
+        public RecordChangedEventArgs(RecordChangedType action, Record record)
+        {
+            Action = action;
+            Record = record;
+        }
+
+        public RecordChangedType Action { get; private set; }
+
+        /// <summary>The record (null for a removed one).</summary>
+        public Record Record { get; private set; }
+    }
+
+    public delegate void RecordChangedEventHandler(object sender, RecordChangedEventArgs e);
+
+    /// <summary>A property of a descriptor changed; a nested descriptor's change is the inner one.</summary>
+    public class DescriptorPropertyChangedEventArgs : PropertyChangedEventArgs
+    {
+        public DescriptorPropertyChangedEventArgs(string propertyName, object value, EventArgs inner)
+            : base(propertyName)
+        {
+            Value = value;
+            Inner = inner;
+        }
+
+        public object Value { get; private set; }
+
+        public EventArgs Inner { get; private set; }
+    }
+
+    public delegate void DescriptorPropertyChangedEventHandler(object sender, DescriptorPropertyChangedEventArgs e);
+
+    /// <summary>A summary of a column over records: the field it reads and how it reads a record's value.</summary>
+    public class SummaryDescriptor
+    {
+        public SummaryDescriptor(string name, string mappingName)
+        {
+            Name = name;
+            MappingName = mappingName;
+        }
+
+        public string Name { get; set; }
+
+        public string MappingName { get; set; }
+
+        /// <summary>The value of the summary's field in <paramref name="record"/>.</summary>
+        public object GetValue(Record record)
+        {
+            return record == null ? null : record.GetValue(MappingName);
+        }
+    }
+
+    /// <summary>The statistics of numbers (count, sum, mean, minimum, maximum, standard deviation); summaries combine.</summary>
+    public class StatisticsSummary
+    {
+        private readonly double[] m_Values;
+
+        public StatisticsSummary(double[] values)
+        {
+            m_Values = values ?? new double[0];
+        }
+
+        public int Count
+        {
+            get { return m_Values.Length; }
+        }
+
+        public double Sum
+        {
+            get { return m_Values.Sum(); }
+        }
+
+        public double Average
+        {
+            get { return m_Values.Length == 0 ? double.NaN : m_Values.Average(); }
+        }
+
+        public double Minimum
+        {
+            get { return m_Values.Length == 0 ? double.NaN : m_Values.Min(); }
+        }
+
+        public double Maximum
+        {
+            get { return m_Values.Length == 0 ? double.NaN : m_Values.Max(); }
+        }
+
+        /// <summary>The sample standard deviation (NaN for fewer than two values).</summary>
+        public double StdDev
+        {
+            get
+            {
+                if (m_Values.Length < 2)
+                    return double.NaN;
+                double mean = Average;
+                return Math.Sqrt(m_Values.Sum(v => (v - mean) * (v - mean)) / (m_Values.Length - 1));
+            }
+        }
+
+        /// <summary>The statistics of this summary's values and <paramref name="other"/>'s together.</summary>
+        public StatisticsSummary Combine(StatisticsSummary other)
+        {
+            return other == null ? this : new StatisticsSummary(m_Values.Concat(other.m_Values).ToArray());
+        }
+    }
+
+    /// <summary>What was happening to the current record when its context changed.</summary>
+    public enum CurrentRecordAction
+    {
+        EndEditCalled
+    }
+
+    /// <summary>The current record's edit state changed (an edit begun, ended or cancelled).</summary>
+    public class CurrentRecordContextChangeEventArgs : EventArgs
+    {
+        public CurrentRecordContextChangeEventArgs(CurrentRecordAction action, Element record)
+        {
+            Action = action;
+            Record = record;
+        }
+
+        public CurrentRecordAction Action { get; private set; }
+
+        public Element Record { get; private set; }
+    }
+
+    /// <summary>An exception the engine met while it worked on the table.</summary>
+    public class ExceptionRaisedEventArgs : EventArgs
+    {
+        public ExceptionRaisedEventArgs(Exception exception)
+        {
+            Exception = exception;
+        }
+
+        public Exception Exception { get; private set; }
+    }
+}
+
+namespace Syncfusion.GridHelperClasses
+{
+    /// <summary>Writes a grouping grid into another form (a printed sheet); its options say which rows.</summary>
+    public static class GroupingGridConverter
+    {
+        [Flags]
+        public enum ConverterOptions
+        {
+            None = 0,
+            SelectedRowsOnly = 1
+        }
+    }
+}
