@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 if (injection != null && injection.ContainingList == CellModel.InjectionList)
                 {
                     // Render the plot if the injection is successful
-                    if (result.Status == InjectionTaskStatus.Passed && CanCreatePlot(injection, task.Channel))
+                    if (result.Status == InjectionTaskStatus.Succeeded && CanCreatePlot(injection, task.Channel))
                     {
                         ISequence sequence = injection.Sequence;
                         IDictionary<string, object> plotStyles = CellModel.GetPlotStyles(sequence);

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.SequenceEditorControl.Dialogs;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;

@@ -940,7 +940,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 throw new ArgumentNullException("sequenceEditorViewControl");
             }
 
-            var uriItems = new UriItems {ItemOrigin = ItemOrigin.Native};
+            var uriItems = new UriItems {ItemOrigin = ItemOrigin.SequenceSamples};
             GridRangeInfoList gridRangeInfoList = sequenceEditorViewControl.GroupingGrid.TableControl.Selections.GetSelectedRows(true, considerCurrentCell);
             foreach (GridRangeInfo infoList in gridRangeInfoList)
             {

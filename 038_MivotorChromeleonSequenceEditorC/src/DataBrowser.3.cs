@@ -249,7 +249,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 return;
 	        
 	        var mousePos = m_GridDataObjects.TableControl.GridPointToClient(MousePosition);
-	        var rowIndex = m_GridDataObjects.TableControl.ViewLayout.PointToClientRow(mousePos, GridCellSizeKind.VisibleSize);
+	        var rowIndex = m_GridDataObjects.TableControl.ViewLayout.PointToClientRow(mousePos, GridCellSizeKind.VisibleCells);
 	        
 	        // The row index can fall outside the display elements, for example below the last row;
 	        // selection then changes as usual.

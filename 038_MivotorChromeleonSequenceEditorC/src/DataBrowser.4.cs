@@ -373,7 +373,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				{
 					// The callback can arrive after the control is closed, so the refresh runs
 					// only on success and only while the control still exists.
-					if (result == ClipboardOperationResult.Succeeded && !this.IsDisposed)
+					if (result == ClipboardOperationResult.Success && !this.IsDisposed)
 					{
 						DataOperator.RefreshRecycleBin(this);
 					}

@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
         else if (ConsoleEnvironment != null)
         {
-          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.RecycleBin, ConsoleFeatures.ReloadRecycleBin, parentUri, false);
+          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, parentUri, false);
         }
       }
     }
@@ -748,7 +748,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       {
         // Runs even after a refused authorization or a stopped loop, so the recycle bin is
         // reloaded in every case.
-        ConsoleHelper.InvokeObjectFeature(environment, ConsoleObjectId.RecycleBin, ConsoleFeatures.ReloadRecycleBin);
+        ConsoleHelper.InvokeObjectFeature(environment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh);
       }
     }
   }

@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 						// The callback can run after the control was closed or navigated
 						// elsewhere; reloading happens only if the control is still alive and
 						// visible and is showing the folder under which the deletion took place.
-						if (result == ClipboardOperationResult.Completed && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
+						if (result == ClipboardOperationResult.Success && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
 							// Update control content if we're showing the folder in which something
 							// got deleted (or the control content if we're displaying the deleted item directly).
 							ReloadParentItem();

@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// </summary>
         protected override ConsoleObjectId ObjectId
         {
-            get { return ConsoleObjectId.DataItemsPanes; }
+            get { return ConsoleObjectId.DataView; }
         }
 
         /// <summary>
@@ -54,80 +54,80 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // command is withheld.
                 if (RecycleBin.IsRecycleBin(ConsoleEnvironment.SelectedDataItem))
                 {
-                    return ConsoleFeatures.FeatureRefresh;
+                    return ConsoleFeatures.Refresh;
                 }
 
-                var result = ConsoleFeatures.FeatureRefresh | ConsoleFeatures.FeatureImport;
+                var result = ConsoleFeatures.Refresh | ConsoleFeatures.ImportFrom;
 
                 // Export is offered only for a sequence, and edit commands also need the sequence
                 // to be editable.
                 if (ConsoleEnvironment.SelectedDataItem is ISequence)
                 {
-                    result |= ConsoleFeatures.FeatureExport;
+                    result |= ConsoleFeatures.SendTo;
                     if (ConsoleHelper.IsDataEditable(ConsoleEnvironment.SelectedDataItem))
                     {
-                        result |= ConsoleFeatures.DataModificationFeatures;
+                        result |= ConsoleFeatures.CreateSpectralLibrary | ConsoleFeatures.CreateViewSettings | ConsoleFeatures.StartSequence;
                     }
                 }
                 
                 // Open in studio and Save As are withheld for legacy data.
                 if (!ConsoleHelper.IsDataLegacy(ConsoleEnvironment.SelectedDataItem))
                 {
-                    result |= ConsoleFeatures.FeatureOpenStudio | ConsoleFeatures.FeatureSaveAs;
+                    result |= ConsoleFeatures.OpenStudio | ConsoleFeatures.SaveAs;
                 }
 
                 //Add custom commands provided by sequence editor
                 if (m_SequenceEditorConsoleView.EnableCopy)
                 {
-                    result |= ConsoleFeatures.FeatureCopy;
+                    result |= ConsoleFeatures.Copy;
                 }
 
                 if (m_SequenceEditorConsoleView.EnableCut)
                 {
-                    result |= ConsoleFeatures.FeatureCut;
+                    result |= ConsoleFeatures.Cut;
                 }
 
                 if (m_SequenceEditorConsoleView.EnableDelete)
                 {
-                    result |= ConsoleFeatures.FeatureDelete;
+                    result |= ConsoleFeatures.Delete;
                 }
 
                 if (m_SequenceEditorConsoleView.EnableRename)
                 {
-                    result |= ConsoleFeatures.FeatureRename;
+                    result |= ConsoleFeatures.Rename;
                 }
 
                 if (m_SequenceEditorConsoleView.EnablePaste)
                 {
-                    result |= ConsoleFeatures.FeaturePaste;
+                    result |= ConsoleFeatures.Paste;
                 }
 
                 if (m_SequenceEditorConsoleView.EnableRedo)
                 {
-                    result |= ConsoleFeatures.FeatureRedo;
+                    result |= ConsoleFeatures.Redo;
                 }
 
                 if (m_SequenceEditorConsoleView.EnableUndo)
                 {
-                    result |= ConsoleFeatures.FeatureUndo;
+                    result |= ConsoleFeatures.Undo;
                 }
 
                 // The data objects pane's feature set is read every time, because its features can
                 // be merged into this one.
-                IConsoleObject statusInfo = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataObjects);
+                IConsoleObject statusInfo = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataNavigator);
                 ConsoleFeatures statusPanesFeatures = statusInfo.SupportedFeatures;
                 // When the view shows data objects, every feature of that pane is offered here
                 // too, plus Select First Pane.
                 if(m_SequenceEditorConsoleView.View == SequenceEditorConsoleView.ViewType.DataObjects)
                 {
-                    result |= statusPanesFeatures | ConsoleFeatures.FeatureSelectFirstPane;
+                    result |= statusPanesFeatures | ConsoleFeatures.SelectFirstPane;
                 }
 
                 // External data import is passed through from the data objects pane even when the
                 // view is not showing data objects.
-                if ((statusPanesFeatures & ConsoleFeatures.FeatureImportExternalData) == ConsoleFeatures.FeatureImportExternalData)
+                if ((statusPanesFeatures & ConsoleFeatures.ImportExternalData) == ConsoleFeatures.ImportExternalData)
                 {
-                    result |= ConsoleFeatures.FeatureImportExternalData;
+                    result |= ConsoleFeatures.ImportExternalData;
                 }
 
                 return result;
@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         protected override void ImportFrom(params object[] arguments)
         {
             // Import is carried out by the data objects pane, not by this view.
-            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataObjects, ConsoleFeatures.FeatureImport, arguments);
+            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.ImportFrom, arguments);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// <param name="arguments">Additional arguments for command.</param>
         protected override void ImportExternalData(params object[] arguments)
         {
-            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataObjects, ConsoleFeatures.FeatureImportExternalData, arguments);
+            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.ImportExternalData, arguments);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         protected override void Refresh(params object[] arguments)
         {
             // Refresh is delegated to the data objects pane, which then updates this view's data.
-            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataObjects, ConsoleFeatures.FeatureRefresh, arguments);
+            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, arguments);
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // console object.
             if (!m_SequenceEditorConsoleView.SelectPreviousPane())
             {
-                ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataObjects);
+                ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataNavigator);
             }
         }
 
@@ -377,7 +377,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // console object.
             if (!m_SequenceEditorConsoleView.SelectNextPane())
             {
-                ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataObjects);
+                ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.DataNavigator);
             }
         }
 
@@ -428,16 +428,16 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // The null-conditional reads return null while the view has not been created yet.
             switch (status)
             {
-                case ConsoleObjectStatus.SelectedItem:
+                case ConsoleObjectStatus.SelectedInjectionUris:
                     return m_SequenceEditorConsoleView?.SelectedInjectionUris;
 
-                case ConsoleObjectStatus.SelectionList:
+                case ConsoleObjectStatus.SelectedItemUris:
                     return m_SequenceEditorConsoleView?.SelectedItemUris;
 
                 case ConsoleObjectStatus.ActivePane:
                     return m_SequenceEditorConsoleView?.ActivePane;
 
-                case ConsoleObjectStatus.ActiveDataItemPane:
+                case ConsoleObjectStatus.ActiveDataItem:
                     return m_SequenceEditorConsoleView?.ActiveDataItem;
 
                 default:

@@ -33,7 +33,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         IInstrumentMethod instrumentMethod;
         // The default instrument is passed only while the console's Instruments category is
         // selected. The resulting method is not used any further here.
-        TryInvokeInstrumentMethodWizard(owner, consoleEnvironment.SelectedCategory == ConsoleCategory.Instruments ? consoleEnvironment.SelectedInstrument : null, parentItem != null ? parentItem.Url : null, out instrumentMethod);
+        TryInvokeInstrumentMethodWizard(owner, consoleEnvironment.SelectedCategory == ConsoleCategory.Instrument ? consoleEnvironment.SelectedInstrument : null, parentItem != null ? parentItem.Url : null, out instrumentMethod);
       }
     }
     private static bool TryInvokeInstrumentMethodWizard(IWin32Window owner, IInstrument defaultInstrument, System.Uri defaultLocation, out IInstrumentMethod instrumentMethod)
@@ -63,7 +63,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       if (parentItem != null)
       {
         IProcessingMethod processingMethod;
-        var selectedInstrument = consoleEnvironment.SelectedCategory == ConsoleCategory.Instruments ? consoleEnvironment.SelectedInstrument : null;
+        var selectedInstrument = consoleEnvironment.SelectedCategory == ConsoleCategory.Instrument ? consoleEnvironment.SelectedInstrument : null;
         if (TryInvokeProcessingMethodWizard(owner, selectedInstrument, parentItem, out processingMethod) && !ShowInStudio(processingMethod))
         {
           var browsableParentItem = ConsoleHelper.FindNavigableParentItem(processingMethod);

@@ -1,6 +1,7 @@
 #region using directives
 
 using System;
+using Mivotor.InstrumentServerInterfaces;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
@@ -1876,8 +1877,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (consoleEnvironment != null)
             {
                 ConsoleHelper.InvokeObjectFeature(consoleEnvironment,
-                                                  ConsoleObjectId.ModifyDataCommand,
-                                                  ConsoleFeatures.Open,
+                                                  ConsoleObjectId.DataNavigator,
+                                                  ConsoleFeatures.Refresh,
                                                   Sequence.Url,
                                                   false);
             }
@@ -1892,8 +1893,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (consoleEnvironment != null)
             {
                 ConsoleHelper.InvokeObjectFeature(consoleEnvironment,
-                                                  ConsoleObjectId.ModifyDataCommand,
-                                                  ConsoleFeatures.Open,
+                                                  ConsoleObjectId.DataNavigator,
+                                                  ConsoleFeatures.Refresh,
                                                   Sequence.Url,
                                                   false);
             }

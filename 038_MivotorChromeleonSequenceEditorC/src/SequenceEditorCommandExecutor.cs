@@ -132,11 +132,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         // The command is passed by ref, so GetPasteInfo may hand back a different
                         // command object, and that object is the one that gets recorded.
-                        sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.Original);
+                        sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.OriginalValue);
 
                         if (sequenceEditor.OnPaste())
                         {
-                            sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.PostChange);
+                            sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.ModifiedValue);
                             HandleUndoRedo(commandTarget, command);
                         }
                     }
@@ -226,11 +226,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // This follows the same before-and-after pattern as paste. Original values
                         // are collected, the fill runs, and post-change values are collected and
                         // recorded only when FillColumn returns true.
-                        sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.Original);
+                        sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.OriginalValue);
 
                         if (sequenceEditor.FillColumn())
                         {
-                            sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.PostChange);
+                            sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.ModifiedValue);
                             HandleUndoRedo(commandTarget, command);
                         }
                     }

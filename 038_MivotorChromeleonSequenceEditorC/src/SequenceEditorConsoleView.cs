@@ -591,7 +591,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
           // The refresh runs even when clearing threw, so the selector always reloads after a
           // reload request.
-          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.Selector, ConsoleFeatures.Refresh, false);
+          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, false);
         }
       }
     }
@@ -721,7 +721,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         (View == ViewType.Sequence && m_DataBrowser.ContainsFocus))
         m_DataBrowser.BackupSelectedItems();
       else
-        InvokeDataNavigatorFeature(ConsoleFeatures.Backup);
+        InvokeDataNavigatorFeature(ConsoleFeatures.SendTo);
     }
 
     /// <summary>
@@ -1291,7 +1291,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     void InvokeDataNavigatorFeature(ConsoleFeatures feature)
     {
       if (ConsoleEnvironment != null)
-        ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.Selector, feature);
+        ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, feature);
     }
 
     void PrintInjectionList()

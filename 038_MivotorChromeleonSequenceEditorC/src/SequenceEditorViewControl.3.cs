@@ -31,6 +31,7 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.GridHelperClasses;
 using Syncfusion.Windows.Forms.Tools;
 using System;
+using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;

@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 int clientRowIndex, clientColIndex;
                 e.TableControl.ViewLayout.PointToClientRowCol(e.Inner.Location, out clientRowIndex, out clientColIndex,
-                    true, GridCellSizeKind.VisibleSize);
+                    true, GridCellSizeKind.VisibleCells);
                 if (e.TableControl.Selections.Ranges.AnyRangeContains(GridRangeInfo.Row(clientRowIndex)))
                 {
                     GridTableCellStyleInfo cellInfo = e.TableControl.GetTableViewStyleInfo(clientRowIndex, clientColIndex);

@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // The popup is anchored at the header cell's top-right corner using its
                     // visible rectangle, so a partly scrolled-out header still places the menu
                     // beside what the user sees.
-                    var b = args.TableControl.ViewLayout.RangeInfoToRectangle(GridRangeInfo.Cell(args.Inner.RowIndex, args.Inner.ColIndex), GridCellSizeKind.VisibleSize);
+                    var b = args.TableControl.ViewLayout.RangeInfoToRectangle(GridRangeInfo.Cell(args.Inner.RowIndex, args.Inner.ColIndex), GridCellSizeKind.VisibleCells);
                     m_ChromatogramChannelsContextMenu.Show(args.TableControl, new Point(b.Right, b.Top));
                     // Cancelling keeps the grid from treating the header click as a sort or
                     // selection once the channel menu is open.

@@ -45,6 +45,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_Grid; }
         }
 
+        /// <summary>The current cell of the table the user works in (there are no nested tables shown here).</summary>
+        public GridCurrentCell GetNestedCurrentCell()
+        {
+            return CurrentCell;
+        }
+
+        /// <summary>The area the cells take in the control.</summary>
+        public Rectangle GridBounds
+        {
+            get { return ClientRectangle; }
+        }
+
         public GridTable Table
         {
             get { return m_Grid.Table; }

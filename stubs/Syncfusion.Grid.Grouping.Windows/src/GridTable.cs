@@ -30,6 +30,52 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridTable RelationParentTable { get; private set; }
 
+        /// <summary>The height of the record rows (the model's default row height).</summary>
+        public int DefaultRecordRowHeight
+        {
+            get { return TableModel != null ? TableModel.RowHeights.DefaultSize : TableDescriptor.TableOptions.RecordRowHeight; }
+            set
+            {
+                TableDescriptor.TableOptions.RecordRowHeight = value;
+                if (TableModel != null)
+                {
+                    TableModel.RowHeights.DefaultSize = value;
+                }
+            }
+        }
+
+        /// <summary>The height of the column header rows.</summary>
+        public int DefaultColumnHeaderRowHeight
+        {
+            get { return TableDescriptor.TableOptions.ColumnHeaderRowHeight > 0 ? TableDescriptor.TableOptions.ColumnHeaderRowHeight : DefaultRecordRowHeight; }
+            set
+            {
+                TableDescriptor.TableOptions.ColumnHeaderRowHeight = value;
+                if (TableModel != null)
+                {
+                    for (int row = 0; row < DisplayElements.Count; row++)
+                    {
+                        if (DisplayElements[row].Kind == DisplayElementKind.ColumnHeader)
+                        {
+                            TableModel.RowHeights[row] = value;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>The rows the table shows, with those of nested tables (none are shown inside it here).</summary>
+        public DisplayElementsCollection NestedDisplayElements
+        {
+            get { return DisplayElements; }
+        }
+
+        /// <summary>The column shown at the cell (a record row's field column), or null.</summary>
+        public GridColumnDescriptor GetColumnDescriptorAt(int rowIndex, int colIndex)
+        {
+            return TableDescriptor.ColIndexToColumn(colIndex);
+        }
+
         public new GridTableDescriptor TableDescriptor
         {
             get { return (GridTableDescriptor)base.TableDescriptor; }
@@ -325,6 +371,30 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return copy.Handled;
         }
 
+        /// <summary>Asked before the clipboard is pasted (Ctrl+V); Result false refuses the paste.</summary>
+        public event GridCutPasteEventHandler ClipboardCanPaste;
+
+        /// <summary>Raised to paste the clipboard (Ctrl+V); a handler that pastes sets Handled.</summary>
+        public event GridCutPasteEventHandler ClipboardPaste;
+
+        /// <summary>Raises <see cref="ClipboardCanPaste"/> and, where the paste is allowed, <see cref="ClipboardPaste"/>.</summary>
+        internal bool PasteFromClipboard()
+        {
+            var canPaste = new GridCutPasteEventArgs();
+            ClipboardCanPaste?.Invoke(this, canPaste);
+            if (canPaste.Handled && !canPaste.Result)
+                return false;
+            var paste = new GridCutPasteEventArgs();
+            ClipboardPaste?.Invoke(this, paste);
+            return paste.Handled;
+        }
+
+        /// <summary>The clipboard operations of the grid (copy and paste, as Ctrl+C and Ctrl+V do).</summary>
+        public GridTableModelCutPaste CutPaste
+        {
+            get { return new GridTableModelCutPaste(this); }
+        }
+
         public GridTable Table
         {
             get { return m_Grid.Table; }
@@ -587,4 +657,27 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     }
 
     public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
+
+    /// <summary>The clipboard operations of a grouping grid's model.</summary>
+    public class GridTableModelCutPaste
+    {
+        private readonly GridTableModel m_Model;
+
+        internal GridTableModelCutPaste(GridTableModel model)
+        {
+            m_Model = model;
+        }
+
+        /// <summary>Copies the selection (through the model's copy events); true when a handler copied.</summary>
+        public bool Copy()
+        {
+            return m_Model.CopyToClipboard();
+        }
+
+        /// <summary>Pastes the clipboard (through the model's paste events); true when a handler pasted.</summary>
+        public bool Paste()
+        {
+            return m_Model.PasteFromClipboard();
+        }
+    }
 }

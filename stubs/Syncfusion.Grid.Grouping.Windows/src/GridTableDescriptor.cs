@@ -331,20 +331,20 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int Add(GridVisibleColumnDescriptor column)
         {
             m_Columns.Add(column);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Add, m_Columns.Count - 1, column);
             return m_Columns.Count - 1;
         }
 
         public void AddRange(GridVisibleColumnDescriptor[] columns)
         {
             m_Columns.AddRange(columns);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Refresh, -1, null);
         }
 
         public void Insert(int index, GridVisibleColumnDescriptor column)
         {
             m_Columns.Insert(index, column);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Insert, index, column);
         }
 
         public void Insert(int index, string name)
@@ -354,20 +354,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void Remove(string name)
         {
+            int index = IndexOf(name);
             m_Columns.RemoveAll(c => c.Name == name);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Remove, index, name);
         }
 
         public void RemoveAt(int index)
         {
+            GridVisibleColumnDescriptor column = m_Columns[index];
             m_Columns.RemoveAt(index);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Remove, index, column);
         }
 
         public void Clear()
         {
             m_Columns.Clear();
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Refresh, -1, null);
         }
 
         public bool Contains(string name)
@@ -385,7 +387,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             GridVisibleColumnDescriptor column = m_Columns[from];
             m_Columns.RemoveAt(from);
             m_Columns.Insert(Math.Min(to, m_Columns.Count), column);
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Move, to, column);
         }
 
         /// <summary>Replaces the names by those of the other collection.</summary>
@@ -393,13 +395,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
             m_Columns.Clear();
             m_Columns.AddRange(other.Select(c => new GridVisibleColumnDescriptor(c.Name)));
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Refresh, -1, null);
         }
 
         public void LoadDefault()
         {
             m_Columns.Clear();
-            Changed();
+            NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Refresh, -1, null);
         }
 
         public void Dispose()
@@ -417,12 +419,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return GetEnumerator();
         }
 
-        private void Changed()
+        /// <summary>Raised after the shown columns changed: what was done, at which index, to which column.</summary>
+        public event Syncfusion.Collections.ListPropertyChangedEventHandler Changed;
+
+        private void NotifyChanged(Syncfusion.Collections.ListPropertyChangedType action, int index, object item)
         {
             if (m_Owner != null)
             {
                 m_Owner.OnColumnsChanged();
             }
+            Changed?.Invoke(this, new Syncfusion.Collections.ListPropertyChangedEventArgs(action, index, item, null));
         }
     }
 
@@ -696,6 +702,41 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
             int index = Array.IndexOf(ShownColumns, column);
             return index < 0 ? -1 : index + 1;
+        }
+
+        /// <summary>The columns before the first field column (the row header; no group indent columns are laid out here).</summary>
+        public int GetColumnIndentCount()
+        {
+            return 1;
+        }
+
+        /// <summary>The name of the last frozen column (empty: none); the columns up to it stay when the grid scrolls sideways.</summary>
+        public string FrozenColumn
+        {
+            get { return m_FrozenColumn; }
+            set
+            {
+                m_FrozenColumn = value ?? string.Empty;
+                if (TableModel != null)
+                {
+                    int colIndex = NameToColIndex(m_FrozenColumn);
+                    TableModel.Cols.FrozenCount = colIndex < 0 ? 0 : colIndex;
+                }
+            }
+        }
+
+        private string m_FrozenColumn = string.Empty;
+
+        /// <summary>Takes the fields of the records from the item properties of <paramref name="list"/>.</summary>
+        public void SetItemProperties(IList list)
+        {
+            PropertyDescriptorCollection properties = ListBindingHelper.GetListItemProperties(list);
+            Fields.Clear();
+            foreach (PropertyDescriptor property in properties)
+            {
+                Fields.Add(property.Name);
+            }
+            OnColumnsChanged();
         }
 
         public int NameToColIndex(string name)

@@ -243,6 +243,12 @@ namespace Syncfusion.Windows.Forms.Grid
                 return IsValid;
             }
             string text = Renderer.ControlText;
+            GridCellValidateValueInfo rule = m_Grid.Model[RowIndex, ColIndex].ValidateValue;
+            if (!rule.IsValid(text))
+            {
+                ErrorMessage = string.IsNullOrEmpty(rule.ErrorMessage) ? text : rule.ErrorMessage;
+                return false;
+            }
             if (!m_Grid.RaiseCurrentCellValidateString(text) || !m_Grid.RaiseCurrentCellValidating())
             {
                 if (string.IsNullOrEmpty(ErrorMessage))

@@ -44,6 +44,7 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 m_Sizes[index] = Math.Max(0, value);
                 m_Model.OnSizeChanged();
+                m_Model.RaiseRowColSizeChanged(m_Rows, index, index);
             }
         }
 
@@ -66,6 +67,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 m_Sizes.Remove(index);
             }
             m_Model.OnSizeChanged();
+            m_Model.RaiseRowColSizeChanged(m_Rows, from, to);
         }
 
         /// <summary>The summed size from index from to index to.</summary>
@@ -274,6 +276,21 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The selected rows, one range a block of rows.</summary>
+        /// <summary>The selected ranges (the current cell's, when nothing is selected and <paramref name="considerCurrentCell"/>); true when there are any.</summary>
+        public bool GetSelectedRanges(out GridRangeInfoList ranges, bool considerCurrentCell)
+        {
+            ranges = new GridRangeInfoList();
+            foreach (GridRangeInfo range in m_Ranges)
+            {
+                ranges.Add(range);
+            }
+            if (considerCurrentCell && ranges.Count == 0 && m_Model.CurrentCellInfo != null)
+            {
+                ranges.Add(GridRangeInfo.Cell(m_Model.CurrentCellInfo.RowIndex, m_Model.CurrentCellInfo.ColIndex));
+            }
+            return ranges.Count > 0;
+        }
+
         public GridRangeInfoList GetSelectedRows(bool bRangeRowsOnly, bool considerCurrentCell)
         {
             var rows = new SortedSet<int>();
@@ -518,6 +535,21 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public GridModelRowColSizeIndexer ColWidths { get; private set; }
+
+        /// <summary>Raised after column widths changed (the columns' range).</summary>
+        public event EventHandler<GridRowColSizeChangedEventArgs> ColWidthsChanged;
+
+        /// <summary>Raised after row heights changed (the rows' range).</summary>
+        public event EventHandler<GridRowColSizeChangedEventArgs> RowHeightsChanged;
+
+        internal void RaiseRowColSizeChanged(bool rows, int from, int to)
+        {
+            EventHandler<GridRowColSizeChangedEventArgs> handler = rows ? RowHeightsChanged : ColWidthsChanged;
+            if (handler != null)
+            {
+                handler(this, new GridRowColSizeChangedEventArgs(from, to));
+            }
+        }
 
         public GridModelRowColSizeIndexer RowHeights { get; private set; }
 

@@ -235,6 +235,22 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>The rule a cell's edited text must meet (a number, within a range).</summary>
+        public GridCellValidateValueInfo ValidateValue
+        {
+            get
+            {
+                GridCellValidateValueInfo info = Get<GridCellValidateValueInfo>("ValidateValue", null);
+                if (info == null)
+                {
+                    info = new GridCellValidateValueInfo();
+                    Set("ValidateValue", info);
+                }
+                return info;
+            }
+            set { Set("ValidateValue", value); }
+        }
+
         public string CellType
         {
             get { return Get("CellType", GridCellTypeName.TextBox); }
@@ -605,5 +621,32 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Whether the box is drawn flat instead of 3D.</summary>
         public bool FlatLook { get; set; }
+    }
+
+    /// <summary>The rule a cell's edited text must meet: a number (where required) between Minimum and Maximum.</summary>
+    public class GridCellValidateValueInfo
+    {
+        public bool NumberRequired { get; set; }
+
+        public double Minimum { get; set; } = double.NaN;
+
+        public double Maximum { get; set; } = double.NaN;
+
+        public string ErrorMessage { get; set; }
+
+        /// <summary>Whether <paramref name="text"/> meets the rule.</summary>
+        public bool IsValid(string text)
+        {
+            if (!NumberRequired && double.IsNaN(Minimum) && double.IsNaN(Maximum))
+            {
+                return true;
+            }
+            double value;
+            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out value))
+            {
+                return !NumberRequired && string.IsNullOrEmpty(text);
+            }
+            return (double.IsNaN(Minimum) || value >= Minimum) && (double.IsNaN(Maximum) || value <= Maximum);
+        }
     }
 }
