@@ -457,8 +457,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// </summary>
         private static bool IsRecordRowType(GridTableCellType gridTableCellType)
         {
-            return gridTableCellType == GridTableCellType.RecordRow ||
-                   gridTableCellType == GridTableCellType.RecordRowExtended;
+            return gridTableCellType == GridTableCellType.RecordFieldCell ||
+                   gridTableCellType == GridTableCellType.AlternateRecordFieldCell;
         }
         #endregion Private Methods
 

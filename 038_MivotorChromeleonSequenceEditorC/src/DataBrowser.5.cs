@@ -527,7 +527,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				foreach (IContainedObject dataObject in SelectedDataObjects)
 				{
 					TryOpenDataObject(dataObject);
-					if (dataObject.Type.TypeId == ItemTypeId.IFolder || dataObject.Type.TypeId == ItemTypeId.ISequence || dataObject.Type.TypeId == ItemTypeId.IInjectionQuery)
+					if (dataObject.Type.TypeId == ItemTypeId.Folder || dataObject.Type.TypeId == ItemTypeId.Sequence || dataObject.Type.TypeId == ItemTypeId.InjectionQuery)
 					{
 						break;
 					}
@@ -561,17 +561,17 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				Cursor = Cursors.WaitCursor;
 				switch (dataObject.Type.TypeId)
 				{
-					case ItemTypeId.IProcessingMethod:
+					case ItemTypeId.ProcessingMethod:
 					{
 						success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IProcessingMethod);
 					}
 					break;
-					case ItemTypeId.IInstrumentMethod:
+					case ItemTypeId.InstrumentMethod:
 					{
 						success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IInstrumentMethod);
 					}
 					break;
-					case ItemTypeId.IReportDefinition:
+					case ItemTypeId.ReportDefinition:
 					{
 						// External items are edited in the context of the parent sequence or
 						// query, not on their own.
@@ -611,22 +611,22 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 						}
 					}
 					break;
-					case ItemTypeId.IElectronicReport:
+					case ItemTypeId.ElectronicReport:
 						{
 							success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IElectronicReport);
 						}
 						break;
-					case ItemTypeId.ISpectraLibrary:
+					case ItemTypeId.SpectraLibrary:
 						{
 							success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as ISpectraLibrary);
 						}
 						break;
-					case ItemTypeId.IAssociatedFile:
+					case ItemTypeId.AssociatedFile:
 					{
 						success = LaunchAssociatedFile(dataObject.DataItem as IAssociatedFile);
 					}
 					break;
-					case ItemTypeId.IAuditTrail:
+					case ItemTypeId.AuditTrail:
 					{
 						IInstrumentViewer instrumentViewer = ServiceLocator.GetService<IInstrumentViewer>();
 						if (instrumentViewer != null)
@@ -636,7 +636,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 						}
 					}
 					break;
-					case ItemTypeId.IDataPresentationLayout:
+					case ItemTypeId.DataPresentationLayout:
 						{
 							// Layouts inside a plain folder cannot be opened here; the user gets
 							// an information message instead.
@@ -723,12 +723,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 					ItemType type = ItemTypeCollection.KnownTypes[renamedObject.Type.TypeId];
 					switch (type.ItemTypeId)
 					{
-						case Mivotor.Chromeleon.Data.Common.ItemTypeId.IProcessingMethod:
+						case Mivotor.Chromeleon.Data.Common.ItemTypeId.ProcessingMethod:
 						{
 							UpdateProcessingMethodReferences(sequence, oldName, renamedObject.DataItem as IProcessingMethod);
 						}
 						break;
-						case Mivotor.Chromeleon.Data.Common.ItemTypeId.IInstrumentMethod:
+						case Mivotor.Chromeleon.Data.Common.ItemTypeId.InstrumentMethod:
 						{
 							UpdateInstrumentMethodReferences(sequence, oldName, renamedObject.DataItem as IInstrumentMethod);
 						}

@@ -197,7 +197,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       // Moved items keep their operation type.
       if (operation == ClipboardOperation.Copy || operation == ClipboardOperation.Reference || operation == ClipboardOperation.Restore)
       {
-        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Create);
+        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Created);
       }
 
       if (ParentItem.IsTypeVersioned)

@@ -74,18 +74,18 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 		/// The allowed container types in the Data Browser.
 		/// </summary>
 		private static readonly IEnumerable<ItemTypeId> m_DefaultFilter = new ItemTypeId[] {
-			ItemTypeId.FolderItem,
-			ItemTypeId.ProcessingMethodItem,
-			ItemTypeId.ReportDefinitionItem,
-			ItemTypeId.SequenceItem,
-			ItemTypeId.InstrumentMethodItem,
-			ItemTypeId.InjectionQueryItem,
-			ItemTypeId.SpectralLibraryItem,
-			ItemTypeId.DataPresentationLayoutItem,
+			ItemTypeId.Folder,
+			ItemTypeId.ProcessingMethod,
+			ItemTypeId.ReportDefinition,
+			ItemTypeId.Sequence,
+			ItemTypeId.InstrumentMethod,
+			ItemTypeId.InjectionQuery,
+			ItemTypeId.SpectralLibrary,
+			ItemTypeId.DataPresentationLayout,
 			ItemTypeId.ShortcutItem,
 			ItemTypeId.FileDocumentItem,
 			ItemTypeId.GenericFileItem,
-			ItemTypeId.ElectronicReportItem
+			ItemTypeId.ElectronicReport
 		};
 
 		/// <summary>

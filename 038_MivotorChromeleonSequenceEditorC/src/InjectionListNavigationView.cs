@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void InitProcessingMethodsFromEnvironment()
         {
             // Create item    
-            m_ProcessingMethodItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.ProcessingMethod, true);
+            m_ProcessingMethodItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.ProcessingMethods, true);
 
             // Assign fonts and add navigator item
             m_ProcessingMethodItem.Font = m_CaptionFont;
@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void InitInstrumentMethodsFromEnvironment()
         {
             // Create item    
-            m_InstrumentMethodItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.InstrumentMethod, true);
+            m_InstrumentMethodItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.InstrumentMethods, true);
 
             // Assign fonts and add navigator item
             m_InstrumentMethodItem.Font = m_CaptionFont;
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void InitReportDefinitionsFromEnvironment()
         {
             // Create item    
-            m_ReportDefinitionItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.ReportDefinition, true);
+            m_ReportDefinitionItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.ReportDefinitions, true);
 
             // Assign fonts and add navigator item
             m_ReportDefinitionItem.Font = m_CaptionFont;
@@ -158,7 +158,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void InitSpectralLibrariesFromEnvironment()
         {
             // Create item    
-            m_SpectralLibraryItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.SpectralLibrary, true);
+            m_SpectralLibraryItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.SpectralLibraries, true);
 
             // Assign fonts and add navigator item
             m_SpectralLibraryItem.Font = m_CaptionFont;
@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void InitPresentationLayoutsFromEnvironment()
         {
             // Create item    
-            m_PresentationLayoutItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.PresentationLayout, true);
+            m_PresentationLayoutItem = new FileNavigatorCaptionItem(m_Environment, FileNavigationMode.DataPresentationLayouts, true);
 
             // Assign fonts and add navigator item
             m_PresentationLayoutItem.Font = m_CaptionFont;

@@ -1577,37 +1577,37 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     UpdateStatus();
                     break;
 
-                case ChangeSignatureStateResult.PendingChanges:
+                case ChangeSignatureStateResult.SequenceHasPendingChanges:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorPendingChanges);
                     }
                     break;
 
-                case ChangeSignatureStateResult.ReportObsolete:
+                case ChangeSignatureStateResult.ElectronicReportIsOutOfDate:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorReportOutOfDate);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceReadOnly:
+                case ChangeSignatureStateResult.SequenceIsReadOnly:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceReadOnly);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceHasNoSignatureSteps:
+                case ChangeSignatureStateResult.SequenceHasNoSignatureStepsDefined:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceHasNoSignatureSteps);
                     }
                     break;
 
-                case ChangeSignatureStateResult.NoUserMode:
+                case ChangeSignatureStateResult.UserModeIsDisabled:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorUserModeIsDisabled);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceRunning:
+                case ChangeSignatureStateResult.SequenceIsRunning:
                     {
                         // Not covered by UI, but we check for this state, none the less.
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceIsRunning);
@@ -1620,19 +1620,19 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
                     break;
 
-                case ChangeSignatureStateResult.EReportTemplateNotAvailable:
+                case ChangeSignatureStateResult.ExternalReportTemplateNotAvailable:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorExternalReportTemplateNotAvailable);
                     }
                     break;
 
-                case ChangeSignatureStateResult.DataPresentationLayoutNotAvailable:
+                case ChangeSignatureStateResult.ExternalDataPresentationLayoutNotAvailable:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorExternalDataPresentationLayoutNotAvailable);
                     }
                     break;
 
-                case ChangeSignatureStateResult.Cancelled:
+                case ChangeSignatureStateResult.UserCanceled:
                     break;
 
                 default:

@@ -261,10 +261,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var parseResult = customField.TypeDefinition.Validate(controlText, FormatInfo.DefaultFormat, true);
                     if (!parseResult.Success)
                     {
-                        e.TableControl.CurrentCell.ErrorMessage = parseResult.ErrorMessage;
+                        e.TableControl.CurrentCell.ErrorMessage = parseResult.Message;
                         // Setting both the message and the exception, then cancelling, keeps the
                         // cell in edit mode until the text is valid.
-                        e.TableControl.CurrentCell.Exception = new Exception(parseResult.ErrorMessage);
+                        e.TableControl.CurrentCell.Exception = new Exception(parseResult.Message);
                         e.Inner.Cancel = true;
                     }
                 }                

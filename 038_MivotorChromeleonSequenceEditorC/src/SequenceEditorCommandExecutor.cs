@@ -281,7 +281,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The command name tells the forward action apart from its inverse. The inverse
                 // shares this command id but carries the undo name, so any name other than
                 // Resources.InsertRows is treated as undoing an insert.
-                if (command.Name == Resources.InsertRows)
+                if (command.Description == Resources.InsertRows)
                 {
                     sequenceEditor.InsertRows(insertRowsCommand.Value, insertRowsCommand.InverseValue);
                     HandleUndoRedo(commandTarget, command);
@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // This uses the same name test as insert. Undoing an append reuses UndoInsertRows,
                 // because an appended row is undone as an inserted row.
-                if (command.Name == Resources.AppendRow)
+                if (command.Description == Resources.AppendRow)
                 {
                     sequenceEditor.AppendInjection();
                     HandleUndoRedo(commandTarget, command);
@@ -412,7 +412,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.AddConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.RemoveConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, value);
+                        command.Description, command.UndoDescription, value, value);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -487,7 +487,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.RemoveConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.AddConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, value);
+                        command.Description, command.UndoDescription, value, value);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -547,7 +547,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.RenameConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.RenameConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, previousValue);
+                        command.Description, command.UndoDescription, value, previousValue);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -588,8 +588,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.SetConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.SetConcentrationLevel.ToString(),
-                        command.Name,
-                        command.InverseCommand.Name, value, previousValue);
+                        command.Description,
+                        command.UndoDescription, value, previousValue);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }

@@ -948,7 +948,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // has no pending changes; otherwise the status edits go into the current
                         // context without a scope of their own.
                         using (var scope = context != null && context.AllModifiedDataItems.Count() == 0 ? 
-                            new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.WhenReading) : null)
+                            new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Late) : null)
                         {
                             foreach (IInjection injection in errorInjections)
                             {

@@ -230,7 +230,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
                 else
                 {
-                    return (Environment.State.EnvironmentState == EnvironmentState.Destroying);
+                    return (Environment.State.EnvironmentState == EnvironmentState.StudioClosing);
                 }
             }
         }

@@ -637,7 +637,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // A null entry is shown using the type's null text. Other parse failures keep the
                 // raw text so the user can see and correct it.
-                if (result.Error == ParseError.Null)
+                if (result.Error == ParseError.NullString)
                 {
                     e.Style.Text = type.ToString(outVal, FormatInfo.DefaultFormat);
                 }
@@ -652,7 +652,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         private void CustomizeFrozenColumnLine(GridTableCellStyleInfoEventArgs e)
         {
-            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryRow &&
+            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryFieldCell &&
                 e.TableCellIdentity.DisplayElement.Kind == DisplayElementKind.Record)
                 e.Style.Borders.Right = m_ColumnFreezeLine;
         }

@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // change Record and Group Header Color
                 if (displayElement.Kind == DisplayElementKind.Record ||
-                    displayElement.Kind == DisplayElementKind.GroupHeader)
+                    displayElement.Kind == DisplayElementKind.Caption)
                 {
                     ReportColumn reportColumn = ViewLayout.ReportColumns[mappingName];
                     if (reportColumn != null)
@@ -81,7 +81,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                     }
                                 }
                                 break;
-                            case DisplayElementKind.GroupHeader:
+                            case DisplayElementKind.Caption:
                                 {
                                     // change group header color
                                     if (InjectionList != null)

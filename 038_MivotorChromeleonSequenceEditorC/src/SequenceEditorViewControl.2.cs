@@ -574,7 +574,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         using (CacheTransactionScope scope = (txContext != null &&
                                                               txContext.AllModifiedDataItems.Count() == 0) ?
                             new CacheTransactionScope(System.Transactions.TransactionScopeOption.Required,
-                                                 TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Write) : null)
+                                                 TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate) : null)
                         {
                             DialogResult dialogResult = ShowColumnManager(tableCellStyleInfo.TableCellIdentity.Column.Name, rowIndex, columnIndex);
 

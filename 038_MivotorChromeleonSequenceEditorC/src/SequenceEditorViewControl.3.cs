@@ -370,7 +370,7 @@ public partial class SequenceEditorViewControl : UserControl, IControlCmSerializ
       // The service data is looked up on the instrument's host, or on the local host name when no
       // instrument is set; missing data counts as not in maintenance.
       XElement serviceData = DiscoveryAccess.Instance.GetServiceData(ServiceType.ChromeleonMaintenanceWindow, this.Instrument != null ? this.Instrument.ApplicationUri.Host : UriHelper.NetworkAppropriateLocalHostName);
-      if (serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.Maintenance)
+      if (serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.UnderMaintenance)
         return true;
     }
     return false;

@@ -721,7 +721,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                   e.Style.BackColor = Color.Yellow;
                   // The parse error is appended to any tip text already on the cell.
-                  e.Style.CellTipText = e.Style.CellTipText + Environment.NewLine + parseResult.ErrorMessage;
+                  e.Style.CellTipText = e.Style.CellTipText + Environment.NewLine + parseResult.Message;
                 }
               }
               else if (columnName == ColumnsSetupMixin.ColumnNameChromatogramPlot &&

@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (args.Inner.MouseEventArgs.Button == MouseButtons.Left)
             {
 
-                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordRow && !ReadOnly)
+                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordFieldCell && !ReadOnly)
                 {
                     // Appending is refused while the sequence is queued in a maintenance window;
                     // the warning is shown and no row is added.
@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         AddReportColumnTasks(InjectionList[InjectionList.Count - 1], SelectedChannel, ViewLayout.ReportColumns);
                     }
                 }
-                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeader && styleInfo.TableCellIdentity.Column.Name == ColumnsSetupMixin.ColumnNameChromatogramPlot && Sequence.DataSource != null)
+                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeaderCell && styleInfo.TableCellIdentity.Column.Name == ColumnsSetupMixin.ColumnNameChromatogramPlot && Sequence.DataSource != null)
                 {
                     // The popup is anchored at the header cell's top-right corner using its
                     // visible rectangle, so a partly scrolled-out header still places the menu
@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 var gridMousePosition = args.TableControl.PointToClient(Cursor.Position);
 
-                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeader)
+                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeaderCell)
                 {
                     int r, c;
 
@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     args.Inner.Cancel = true;
                     m_AddNewRowContextMenuStrip.Show(args.TableControl, gridMousePosition);
                 }
-                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.SummaryRow)
+                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.SummaryFieldCell)
                 {
                     args.Inner.Cancel = true;
                     m_StatisticsContextMenuStrip.Show(args.TableControl, gridMousePosition);
@@ -252,7 +252,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void OnTableControlDrawCell(object sender, GridTableControlDrawCellEventArgs e)
         {
             var style = e.Inner.Style as GridTableCellStyleInfo;
-            if (style != null && style.TableCellIdentity != null && style.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordRow)
+            if (style != null && style.TableCellIdentity != null && style.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordFieldCell)
             {
                 // The cell background and border are drawn by the normal renderer first; the text
                 // is then drawn over them and the default paint is cancelled.

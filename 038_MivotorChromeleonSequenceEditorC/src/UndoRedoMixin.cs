@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (selections.Count > 0)
             {
                 var transactionContext = DataTransactionContext.GetTxContext(sequenceEditor.Sequence);
-                var modifiedInjections = selections.Where(item => transactionContext.GetOperationType(item.Data) != DataItemOperationType.Delete && IsInjectionModified(item.Data, transactionContext.AllModifiedDataItems)).Select(item => item.Data).ToList();
+                var modifiedInjections = selections.Where(item => transactionContext.GetOperationType(item.Data) != DataItemOperationType.Deleted && IsInjectionModified(item.Data, transactionContext.AllModifiedDataItems)).Select(item => item.Data).ToList();
                 if (modifiedInjections.Count > 0)
                 {
                     MessageBox.Show(sequenceEditor.FindForm(), Resources.DeletionSelectionsHaveModification, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -431,7 +431,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 if (commandName.Equals(SequenceEditorCommands.CommandId.FillColumn.ToString())) {
                     var element = sequenceEditor.GroupingGrid.TableControl.Table.DisplayElements[cell.RowIndex];
                     // For FillColumn, a group caption row moves the start to the next row.
-                    if (element.Kind == DisplayElementKind.GroupRow) {
+                    if (element.Kind == DisplayElementKind.Caption) {
                         rowIndex += 1;
                     }
                     var count = sequenceEditor.GroupingGrid.TableControl.Table.UnsortedRecords.Count;

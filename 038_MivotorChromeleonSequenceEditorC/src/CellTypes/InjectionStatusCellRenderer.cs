@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 
                 // Running and Invalidated are never offered because users cannot choose them.
                 choices.Remove(EnumHelper.GetEnumDescription(InjectionStatus.Running));
-                choices.Remove(EnumHelper.GetEnumDescription(InjectionStatus.Invalidated));
+                choices.Remove(EnumHelper.GetEnumDescription(InjectionStatus.Interrupted));
 
                 InjectionStatusCellModel cellModel = Model as InjectionStatusCellModel;
                 // When ValidateType holds for the row, Idle is also removed from the choices.

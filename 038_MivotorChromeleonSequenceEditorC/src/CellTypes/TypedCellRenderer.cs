@@ -192,8 +192,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 					CurrentCell.ErrorMessage = null;
 					return true;
 				}
-				CurrentCell.ErrorMessage = parseResult.ErrorMessage;
-				CurrentCell.Exception = new Exception(parseResult.ErrorMessage);
+				CurrentCell.ErrorMessage = parseResult.Message;
+				CurrentCell.Exception = new Exception(parseResult.Message);
 				return false;
 			}
 			return base.OnValidate();

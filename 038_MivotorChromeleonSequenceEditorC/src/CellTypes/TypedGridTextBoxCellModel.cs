@@ -111,8 +111,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
                 }
                 else
                 {
-                    this.CurrentCell.ErrorMessage = pr.ErrorMessage;
-                    this.CurrentCell.Exception = new Exception(pr.ErrorMessage);
+                    this.CurrentCell.ErrorMessage = pr.Message;
+                    this.CurrentCell.Exception = new Exception(pr.Message);
                     return false;
                 }
             }
@@ -141,8 +141,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
             }
             else
             {
-                this.CurrentCell.ErrorMessage = pr.ErrorMessage;
-                this.CurrentCell.Exception = new Exception(pr.ErrorMessage);
+                this.CurrentCell.ErrorMessage = pr.Message;
+                this.CurrentCell.Exception = new Exception(pr.Message);
                 return false;
             }
         }

@@ -634,6 +634,16 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public string ErrorMessage { get; set; }
 
+        public bool HasMinimum
+        {
+            get { return !double.IsNaN(Minimum); }
+        }
+
+        public bool HasMaximum
+        {
+            get { return !double.IsNaN(Maximum); }
+        }
+
         /// <summary>Whether <paramref name="text"/> meets the rule.</summary>
         public bool IsValid(string text)
         {

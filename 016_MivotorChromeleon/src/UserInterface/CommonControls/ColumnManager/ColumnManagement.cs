@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
     public abstract class ColumnManagement<T> : ICloneable
     {
         [CmDataMember(MemberName = "Columns", IsRequired = false)]
-        private ColumnVisibilityCollection m_ColumnVisibilityManagement = new ColumnVisibilityCollection();
+        private ColumnVisibilityManagement m_ColumnVisibilityManagement = new ColumnVisibilityManagement();
 
         [CmDataMember(MemberName = "FrozenColumns", IsRequired = false)]
         private int m_FrozenColumns;
@@ -48,9 +48,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
         }
 
         /// <summary>The columns in their order.</summary>
-        public ColumnVisibilityCollection ColumnVisibilityManagement
+        public ColumnVisibilityManagement ColumnVisibilityManagement
         {
-            get { return m_ColumnVisibilityManagement ?? (m_ColumnVisibilityManagement = new ColumnVisibilityCollection()); }
+            get { return m_ColumnVisibilityManagement ?? (m_ColumnVisibilityManagement = new ColumnVisibilityManagement()); }
         }
 
         /// <summary>How many of the first visible columns are frozen (0: none).</summary>

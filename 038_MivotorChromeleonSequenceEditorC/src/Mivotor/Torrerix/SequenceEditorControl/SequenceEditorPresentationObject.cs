@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 switch (commandUI.CommandType)
                 {
                     case CommonUICommandType.Print:
-                    case CommonUICommandType.PrintDirect:
+                    case CommonUICommandType.QuickPrint:
                     case CommonUICommandType.PrintPreview:
                         return true;
                 }
@@ -241,7 +241,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     case CommonUICommandType.Print:
                         result = SequenceEditorView.SequenceEditorControl.Print(false);
                         break;
-                    case CommonUICommandType.PrintDirect:
+                    case CommonUICommandType.QuickPrint:
                         result = SequenceEditorView.SequenceEditorControl.Print(true);
                         break;
                     case CommonUICommandType.PrintPreview:
