@@ -51,6 +51,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return CurrentCell;
         }
 
+        /// <summary>Whether the control is being disposed.</summary>
+        public bool IsDisposing
+        {
+            get { return Disposing; }
+        }
+
+        /// <summary>Whether the cell lies in the part of the grid shown.</summary>
+        public bool IsVisibleCell(int rowIndex, int colIndex)
+        {
+            Rectangle bounds = RangeInfoToRectangle(GridRangeInfo.Cell(rowIndex, colIndex));
+            return !bounds.IsEmpty && ClientRectangle.IntersectsWith(bounds);
+        }
+
         /// <summary>The area the cells take in the control.</summary>
         public Rectangle GridBounds
         {

@@ -56,6 +56,20 @@ namespace Syncfusion.Grouping
 
         public Group ParentGroup { get; internal set; }
 
+        /// <summary>How deep the row's group lies below the table's top group (0 at the top level).</summary>
+        public int GroupLevel
+        {
+            get
+            {
+                int level = 0;
+                for (Group group = ParentGroup; group != null && !group.IsTopLevelGroup; group = group.ParentGroup)
+                {
+                    level++;
+                }
+                return level;
+            }
+        }
+
         /// <summary>The record this row belongs to, if any.</summary>
         public virtual Record ParentRecord
         {

@@ -525,6 +525,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 Grid.Controls.Add(m_TextBox);
             }
             m_TextBox.Bounds = clientRectangle;
+            m_TextBox.MaxLength = StyleInfo.MaxLength > 0 ? StyleInfo.MaxLength : 32767;
             m_TextBox.Text = base.ControlText;
             m_TextBox.Visible = true;
             CurrentCell.IsModified = false;

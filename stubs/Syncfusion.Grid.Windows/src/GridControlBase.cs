@@ -300,6 +300,18 @@ namespace Syncfusion.Windows.Forms.Grid
             return true;
         }
 
+        /// <summary>Tells that the current cell's value changed (it is marked modified).</summary>
+        public void NotifyChanged()
+        {
+            IsModified = true;
+            Invalidate();
+        }
+
+        /// <summary>Moves the cell to the top left cell of the covered range it lies in (cells are not covered here: it stays).</summary>
+        public void AdjustRowColIfCoveredCell(ref int rowIndex, ref int colIndex)
+        {
+        }
+
         public void Refresh()
         {
             m_Grid.Invalidate();

@@ -189,6 +189,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public int FrozenCount { get; set; }
 
+        /// <summary>Freezes the rows (or columns) from <paramref name="from"/> to <paramref name="to"/>: they stay in view when the grid scrolls.</summary>
+        public void FreezeRange(int from, int to)
+        {
+            FrozenCount = Math.Max(0, to);
+        }
+
         /// <summary>Which of the rows (or columns) are hidden.</summary>
         public GridModelHideRowColsIndexer Hidden { get; internal set; }
     }

@@ -82,6 +82,12 @@ namespace Syncfusion.Windows.Forms.Grid
             return new GridRangeInfo(GridRangeInfoType.Cells, row, col, row, col);
         }
 
+        /// <summary>The range of the cells from (top, left) to (bottom, right), whichever way round they are given.</summary>
+        public static GridRangeInfo Auto(int top, int left, int bottom, int right)
+        {
+            return Cells(Math.Min(top, bottom), Math.Min(left, right), Math.Max(top, bottom), Math.Max(left, right));
+        }
+
         public static GridRangeInfo Cells(int top, int left, int bottom, int right)
         {
             return new GridRangeInfo(GridRangeInfoType.Cells, top, left, bottom, right);

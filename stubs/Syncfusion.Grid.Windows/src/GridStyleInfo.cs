@@ -235,6 +235,13 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>The most characters the cell's text may have (0: no limit).</summary>
+        public int MaxLength
+        {
+            get { return Get("MaxLength", 0); }
+            set { Set("MaxLength", value); }
+        }
+
         /// <summary>The rule a cell's edited text must meet (a number, within a range).</summary>
         public GridCellValidateValueInfo ValidateValue
         {

@@ -34,5 +34,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
                 control.Controls.Add(child);
             }
         }
+
+        public static void ReadStandardControlProperties(Control control, ICmSerializationSource source)
+        {
+            string name;
+            if (source.ReadString("Name", out name))
+                control.Name = name;
+        }
+
+        public static void WriteStandardControlProperties(Control control, ICmSerializationTarget target)
+        {
+            target.WriteString("Name", control.Name);
+        }
     }
 }
