@@ -271,7 +271,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             var associatedFile = new AssociatedFile(new FileInfo(path), shortcut);
             // Names are compared ignoring case in the current culture; a clash gets a generated
             // duplicate name rather than replacing the existing attachment.
-            if (sequence.AssociatedFiles.Any(item => string.Equals(item.Name, associatedFile.Name, StringComparison.CurrentCultureIgnoreCase)))
+            if (sequence.AssociatedFiles.Cast<IAssociatedFile>().Any(item => string.Equals(item.Name, associatedFile.Name, StringComparison.CurrentCultureIgnoreCase)))
             {
                 associatedFile.Name = ContainedObjectsHelper.CreateDuplicateName(associatedFile, sequence);
             }

@@ -190,7 +190,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       if (string.Equals(selectedChannel, "MS_Quantitation", StringComparison.OrdinalIgnoreCase))
         return;
 
-      InjectionTaskMaster.Instance.RemoveInjectionTasks(sequence.Injections.Select(item => item.Url), selectedChannel, CreatePlotImageAction,
+      InjectionTaskMaster.Instance.RemoveInjectionTasks(sequence.Injections.Cast<IInjection>().Select(item => item.Url), selectedChannel, CreatePlotImageAction,
         new List<InjectionTaskSubscriber> { TaskSubscriber });
     }
 

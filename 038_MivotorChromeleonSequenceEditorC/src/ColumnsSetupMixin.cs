@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;

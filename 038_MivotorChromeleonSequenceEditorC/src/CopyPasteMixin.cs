@@ -692,7 +692,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 IInjection destinationInjection = record.GetData() as IInjection;
                 // The instrument method can change only on injections that are not finished or
                 // interrupted.
-                if (destinationInjection != null && !destinationInjection.IsFinishedOrInterrupted())
+                if (destinationInjection != null && !InjectionStatusHelper.IsFinishedOrInterrupted(destinationInjection))
                 {
                     // an empty value is valid, since we use silent validation type when paste
                     if (String.IsNullOrEmpty(pasteValue)) return true;
@@ -711,7 +711,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The status of a finished or interrupted injection can be changed only with the
                 // ModifyFinishedInjectionStatus privilege, or when the injection has no raw data.
                 return destinationInjection != null && ValidateInjectionStatus(pasteValue) 
-                       && (!destinationInjection.IsFinishedOrInterrupted() 
+                       && (!InjectionStatusHelper.IsFinishedOrInterrupted(destinationInjection) 
                            || Mivotor.Chromeleon.Data.AccessCheck.HasPrivilege(sequenceEditorViewControl.Sequence, "ModifyFinishedInjectionStatus") 
                            || !HasRawData(destinationInjection.Url));
             }

@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 {
     internal static class InjectionStatusHelper
     {
-        public static bool IsPreparing(IInjection injection)
+        public static bool IsPreparing(this IInjection injection)
         {
             return IsPreparing(injection, SequenceEditorHelper.GetInstrument(injection));
         }
@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// A Preparing stored status also counts as preparing, even when the live check does not
         /// apply.
         /// </summary>
-        public static bool IsPreparing(IInjection injection, IInstrument instrument)
+        public static bool IsPreparing(this IInjection injection, IInstrument instrument)
         {
             // If the instrument has already moved to the next injection, the injection with the PreparingStatus can only be one that is behind the current injection of the instrument.
             // We have seen this scenario in cases of the instrument being deactivated during a Re-run after status refresh commands, since at times the instrument statuses are reported asynchronously.
@@ -43,12 +43,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             return TryGetStatus(injection, out status) && status == InjectionStatus.Preparing;
         }
 
-        public static bool IsRunning(IInjection injection)
+        public static bool IsRunning(this IInjection injection)
         {
             return IsRunning(injection, SequenceEditorHelper.GetInstrument(injection));
         }
 
-        public static bool IsRunning(IInjection injection, IInstrument instrument)
+        public static bool IsRunning(this IInjection injection, IInstrument instrument)
         {
             if (injection.Sequence != null && instrument != null && instrument.Connection == Progress.Completed && instrument.CurrentInjectionUri != null && injection.Sequence.GetInjectionFromSequence(instrument.CurrentInjectionUri) == injection)
             {
@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             return TryGetStatus(injection, out status) && status == InjectionStatus.Running;
         }
 
-        public static bool IsBetweenRunningAndPreparing(IInjection injection)
+        public static bool IsBetweenRunningAndPreparing(this IInjection injection)
         {
             return IsBetweenRunningAndPreparing(injection, SequenceEditorHelper.GetInstrument(injection));
         }
@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// preparing one. For example, with running at 2 and preparing at 5, indices 3 to 5
         /// qualify. The live instrument is used first, then stored statuses.
         /// </summary>
-        public static bool IsBetweenRunningAndPreparing(IInjection injection, IInstrument instrument)
+        public static bool IsBetweenRunningAndPreparing(this IInjection injection, IInstrument instrument)
         {
             IInjection currentRunningInjection = null;
             IInjection nextPreparingInjection = null;
@@ -126,46 +126,46 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 currentInjectionIndex > injections.IndexOf(currentRunningInjection) && currentInjectionIndex <= injections.IndexOf(nextPreparingInjection);
         }
 
-        public static bool IsPreparingOrRunning(IInjection injection)
+        public static bool IsPreparingOrRunning(this IInjection injection)
         {
             return IsPreparingOrRunning(injection, SequenceEditorHelper.GetInstrument(injection));
         }
 
-        public static bool IsPreparingOrRunning(IInjection injection, IInstrument instrument)
+        public static bool IsPreparingOrRunning(this IInjection injection, IInstrument instrument)
         {
             return (IsRunning(injection, instrument) || IsPreparing(injection, instrument));
         }
 
-        public static bool IsFinishedOrInterrupted(IInjection injection)
+        public static bool IsFinishedOrInterrupted(this IInjection injection)
         {
             InjectionStatus status;
             return TryGetStatus(injection, out status) && (status == InjectionStatus.Finished || status == InjectionStatus.Interrupted);
         }
 
-        public static bool IsFinished(IInjection injection)
+        public static bool IsFinished(this IInjection injection)
         {
             InjectionStatus status;
             return TryGetStatus(injection, out status) && (status == InjectionStatus.Finished);
         }
 
-        public static bool IsInterrupted(IInjection injection)
+        public static bool IsInterrupted(this IInjection injection)
         {
             InjectionStatus status;
             return TryGetStatus(injection, out status) && (status == InjectionStatus.Interrupted);
         }
 
-        public static bool IsIdle(IInjection injection)
+        public static bool IsIdle(this IInjection injection)
         {
             InjectionStatus status;
             return TryGetStatus(injection, out status) && (status == InjectionStatus.Idle);
         }
 
-        public static bool IsSynchronizing(IInjection injection)
+        public static bool IsSynchronizing(this IInjection injection)
         {
             return IsSynchronizing(injection, SequenceEditorHelper.GetInstrument(injection));
         }
 
-        public static bool IsSynchronizing(IInjection injection, IInstrument instrument)
+        public static bool IsSynchronizing(this IInjection injection, IInstrument instrument)
         {
             // Needs a completed connection and no open transaction on the injection; otherwise it
             // never counts as synchronizing.
@@ -306,7 +306,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 if (currentRunningInjection == null)
                 {
                     // attempt to find current running injection, among injections in later sequence paragraph.
-                    currentRunningInjection = injections.Skip(injIndex + 1).FirstOrDefault(inj => inj.Status == 2.0);
+                    currentRunningInjection = injections.Cast<IInjection>().Skip(injIndex + 1).FirstOrDefault(inj => inj.Status == 2.0);
                 }
 
                 if (currentRunningInjection != null)
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // Looks for the last 3.0 or 4.0 status before the running injection. The
                         // idle injection must come after it, so it sits in the gap between
                         // completed and running.
-                        var completedInjection = injections.Take(currentInjectionIndex).LastOrDefault(inj => (inj.Status == 3.0 || inj.Status == 4.0));
+                        var completedInjection = injections.Cast<IInjection>().Take(currentInjectionIndex).LastOrDefault(inj => (inj.Status == 3.0 || inj.Status == 4.0));
                         isIdleInjectionSynchronizing = (completedInjection != null && (injIndex > injections.IndexOf(completedInjection)));
                     }
                 }

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 		/// 
 		/// <param name="args">status changed event arguments</param>
 		protected void RaiseStatusChanged(StatusChangedEventArgs args) {
-			EventsHelper.Fire(StatusChanged, this, args);
+			Mivotor.EventsHelper.EventsHelper.Fire(StatusChanged, this, args);
 		}
 
 		#endregion

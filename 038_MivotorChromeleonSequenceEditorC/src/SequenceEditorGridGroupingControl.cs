@@ -281,7 +281,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
          }
          if ( handled )
          {
-            EventsHelper.Fire( m_CommandKeyDownHandler, this, new KeyEventArgs( keyData ) );
+            Mivotor.EventsHelper.EventsHelper.Fire( m_CommandKeyDownHandler, this, new KeyEventArgs( keyData ) );
             return true;
          }
 

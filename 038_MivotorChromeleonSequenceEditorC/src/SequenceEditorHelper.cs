@@ -82,7 +82,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				result = sequence.GetResolvedPreferredChannel();
 				if( string.IsNullOrEmpty( result ) )
 				{
-					var analyzedInjections = sequence.Injections.Where( item => !InjectionStatusHelper.IsIdle( item ) );
+					var analyzedInjections = sequence.Injections.Cast<IInjection>().Where( item => !InjectionStatusHelper.IsIdle( item ) );
 					IList<string> finishedStatusChannelNames;
 					IList<string> allChannelNames;
 					SequenceHelper.GetChannelNames( analyzedInjections, false, out finishedStatusChannelNames,
@@ -486,7 +486,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		{
 			return atRow <= 0 ||
 			       AccessCheck.HasPrivilege( sequence, "AddNewInjection" ) ||
-			       !sequence.Injections.Skip( atRow - 1 ).Take( m_InsertBoundaryCount ).All(
+			       !sequence.Injections.Cast<IInjection>().Skip( atRow - 1 ).Take( m_InsertBoundaryCount ).All(
 			       injection => injection.Status.Value == (int) InjectionStatus.Idle ) ||
 			       sequence.HasItemPrivilege( "AddNewInjection" );
 		}
@@ -931,7 +931,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (sequence != null)
             {
                 var errorInjections =
-                    sequence.Injections.Where(
+                    sequence.Injections.Cast<IInjection>().Where(
                         injection =>
                             { InjectionStatus status;
                                 return InjectionStatusHelper.TryGetStatus(injection, out status) &&
@@ -1009,7 +1009,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		{
 			if( sequence != null && grid != null )
 			{
-				var containsSignals = sequence.Injections
+				var containsSignals = sequence.Injections.Cast<IInjection>()
 					.Any( injection => injection.Signals.Count > 0 );
 
 				if( containsSignals )

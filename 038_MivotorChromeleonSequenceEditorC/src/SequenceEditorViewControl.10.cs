@@ -430,7 +430,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (ConsoleView && InjectionList != null && Instrument != null)
             {
                 // True only when no injection is idle; an empty list also gives true.
-                HasZeroIdleInjections = InjectionList.Reverse().All(injection => !injection.IsIdle());
+                HasZeroIdleInjections = InjectionList.Cast<IInjection>().Reverse().All(injection => !injection.IsIdle());
             }
         }
 
@@ -542,7 +542,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Only idle or pending injections, other than the running one, lose their
                     // cached plots and report values. Finished results keep their cache, and
                     // injections whose status cannot be read are skipped.
-                    var pendingInjections = InjectionList.Where(injection =>
+                    var pendingInjections = InjectionList.Cast<IInjection>().Where(injection =>
                     {
                         InjectionStatus status;
                         return !ReferenceEquals(injection, RunningInjection)

@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The warning is raised if any injection is out of date, either among the passed
                 // items or in the full injection list.
                 if (((dataItems != null) && dataItems.OfType<IInjection>().Any(item => !IsValidReportValue(item))) ||
-                    ((InjectionList != null) && InjectionList.Any(item => !IsValidReportValue(item))))
+                    ((InjectionList != null) && InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item))))
                 {
                     if (refreshGrid)
                     {
@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                         // A group header is coloured when any injection in the
                                         // whole list is out of date, not only the ones in that
                                         // group.
-                                        if (InjectionList.Any(item => !IsValidReportValue(item)))
+                                        if (InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item)))
                                         {
                                             styleInfo.BackColor = s_InvalidReportValueCellColor;
                                         }

@@ -200,7 +200,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             // ready, this list is not running, and some run is still marked as preparing or
             // running on that instrument.
             m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Connected
-                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Any(injection => injection.IsPreparingOrRunning(Instrument));
+                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Cast<IInjection>().Any(injection => injection.IsPreparingOrRunning(Instrument));
 
             var lockStates = this.SelectedInjectionLockStates;
             // Lock and Unlock are shown by flag tests, so both are visible when the selection

@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             get
             {
                 // The result is false when there is no injection list.
-                return InjectionList != null && InjectionList.Any(injection => injection.SingleInjectionLocked);
+                return InjectionList != null && InjectionList.Cast<IInjection>().Any(injection => injection.SingleInjectionLocked);
             }
         }
 
@@ -354,7 +354,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // This is the window of rows ending at the current injection. For example, at list
                 // index 4 with interval 3, curIndex is 5, so the window is Skip(2).Take(3), which
                 // is indices 2, 3 and 4.
-                IEnumerable<IInjection> thisBatch = InjectionList.Skip(curIndex - interval).Take(interval);
+                IEnumerable<IInjection> thisBatch = InjectionList.Cast<IInjection>().Skip(curIndex - interval).Take(interval);
                 int dupsAsSpecified = thisBatch.Count(item => string.Equals(item.Position.BindingValue, curentInjection.Position.BindingValue));
 
                 // If fewer than "interval" rows in the window share the position, the position is

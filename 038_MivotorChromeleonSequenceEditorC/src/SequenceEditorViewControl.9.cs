@@ -578,7 +578,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // The scan starts at the end because idle injections are usually there and a
             // synchronizing one sits just before them, so the loop usually stops after a few rows.
             // Only status values that can be read are counted.
-            foreach( var injection in InjectionList.Reverse() ) // work backwards so we usually stop after the first couple
+            foreach( var injection in InjectionList.Cast<IInjection>().Reverse() ) // work backwards so we usually stop after the first couple
             {
                 if( InjectionStatusHelper.TryGetStatus( injection, out InjectionStatus value ) )
                 {

@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                 // A single locked injection is enough to block data changes for the whole
                 // sequence.
-                if (sequence.Injections.Any(i => i.SingleInjectionLocked))
+                if (sequence.Injections.Cast<IInjection>().Any(i => i.SingleInjectionLocked))
                 {
                     form.DisableDataModifications();
                 }

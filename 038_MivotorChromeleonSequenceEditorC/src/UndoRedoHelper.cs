@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       // Firing is skipped when nobody has subscribed.
       if (m_UndoRedoCleared != null)
       {
-        EventsHelper.Fire(m_UndoRedoCleared, null, new DataEventArgs<Guid>(guid));
+        Mivotor.EventsHelper.EventsHelper.Fire(m_UndoRedoCleared, null, new DataEventArgs<Guid>(guid));
       }
     }
 

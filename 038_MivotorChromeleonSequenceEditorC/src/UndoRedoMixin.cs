@@ -271,7 +271,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // content.
                         if (styleInfo != null && !styleInfo.ReadOnly) {
                             var columnDes = sequenceEditor.GroupingGrid.TableControl.Table.GetColumnDescriptorAt(rowIndex, colIndex);
-                            if (sequenceEditor.ValidatePasteText(String.Empty, columnDes.Name,
+                            if (CopyPasteMixin.ValidatePasteText(sequenceEditor, String.Empty, columnDes.Name,
                                                                                               record)) {
                                 record.SetValue(columnDes.FieldDescriptor, String.Empty);
                             }

@@ -81,6 +81,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     {
         /// <summary>The named value of the value; null when the value has no name.</summary>
         IDiscreteValue<T> Find(T value);
+
+        /// <summary>The named value of the name; null when no value has it.</summary>
+        IDiscreteValue<T> FindByName(string name);
     }
 
     /// <summary>

@@ -1,11 +1,10 @@
-// Stand-in for Syncfusion.Windows.Forms.Tools.ProgressBarAdv and SuperToolTip (Syncfusion.Tools.Windows): a
-// progress bar drawn as a filled bar between Minimum and Maximum with its custom text (or the percentage) over
-// it; the look settings (gradients, tubes, segments) are kept as set and the bar is drawn in the tube colours.
-// The super tool tip is made by its form and holds no tips here.
+// Stand-in for Syncfusion.Windows.Forms.Tools.ProgressBarAdv (Syncfusion.Tools.Windows): a progress bar that shows
+// a text on it. Here a plain bar drawn in the foreground colour with the text (CustomText when TextStyle is
+// Custom, else the percentage) centred on it; the gradient, tube and segment settings are kept as set.
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Tools
@@ -15,17 +14,28 @@ namespace Syncfusion.Windows.Forms.Tools
         Constant,
         Gradient,
         Tube,
-        MultipleColors,
+        Segment,
         WaitingGradient,
-        Image
     }
 
     public enum ProgressBarTextStyles
     {
         Percentage,
         Value,
-        Custom
+        Custom,
     }
+
+    public class ProgressBarValueChangedEventArgs : EventArgs
+    {
+        public ProgressBarValueChangedEventArgs(int value)
+        {
+            Value = value;
+        }
+
+        public int Value { get; private set; }
+    }
+
+    public delegate void ProgressBarValueChangedEventHandler(object sender, ProgressBarValueChangedEventArgs e);
 
     public enum ProgressBarBackgroundStyles
     {
@@ -40,12 +50,15 @@ namespace Syncfusion.Windows.Forms.Tools
         private int m_Minimum;
         private int m_Maximum = 100;
         private int m_Value;
-        private string m_CustomText = string.Empty;
+        private string m_CustomText;
 
         public ProgressBarAdv()
         {
-            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
+            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
+            ForeColor = SystemColors.Highlight;
         }
+
+        public event ProgressBarValueChangedEventHandler ValueChanged;
 
         public int Minimum
         {
@@ -59,30 +72,49 @@ namespace Syncfusion.Windows.Forms.Tools
             set { m_Maximum = value; Invalidate(); }
         }
 
-        /// <summary>The bar's value, kept between Minimum and Maximum.</summary>
         public int Value
         {
             get { return m_Value; }
             set
             {
-                m_Value = Math.Max(m_Minimum, Math.Min(m_Maximum, value));
+                int clamped = Math.Max(m_Minimum, Math.Min(m_Maximum, value));
+                if (clamped == m_Value)
+                    return;
+                m_Value = clamped;
                 Invalidate();
+                ValueChanged?.Invoke(this, new ProgressBarValueChangedEventArgs(clamped));
             }
         }
-
-        public int Step { get; set; }
 
         public string CustomText
         {
             get { return m_CustomText; }
-            set { m_CustomText = value ?? string.Empty; Invalidate(); }
+            set { m_CustomText = value; Invalidate(); }
         }
 
         public ProgressBarTextStyles TextStyle { get; set; }
 
+        public ProgressBarBackgroundStyles BackgroundStyle { get; set; }
+
+        public BorderStyle BorderStyle { get; set; }
+
+        public int Step { get; set; }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
         public ProgressBarStyles ProgressStyle { get; set; }
 
-        public ProgressBarBackgroundStyles BackgroundStyle { get; set; }
+        public bool ThemesEnabled { get; set; }
+
+        public Color FontColor { get; set; } = SystemColors.ControlText;
+
+        public Color BorderColor { get; set; } = SystemColors.ControlDark;
 
         public Color BackGradientStartColor { get; set; }
 
@@ -96,13 +128,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Color BackTubeEndColor { get; set; }
 
-        public Color BorderColor { get; set; }
-
-        public BorderStyle BorderStyle { get; set; }
-
         public bool CustomWaitingRender { get; set; }
 
-        public Color FontColor { get; set; } = SystemColors.ControlText;
+        public bool ForeSegments { get; set; }
 
         public Image ForegroundImage { get; set; }
 
@@ -116,65 +144,42 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool TextShadow { get; set; }
 
-        public bool ThemesEnabled { get; set; }
+        public Color TubeStartColor { get; set; }
 
-        public Color TubeStartColor { get; set; } = SystemColors.Highlight;
-
-        public Color TubeEndColor { get; set; } = SystemColors.Highlight;
+        public Color TubeEndColor { get; set; }
 
         public int WaitingGradientWidth { get; set; }
 
-        public void BeginInit()
+        private string DisplayText
         {
+            get
+            {
+                if (TextStyle == ProgressBarTextStyles.Custom)
+                    return m_CustomText ?? Text;
+                if (TextStyle == ProgressBarTextStyles.Value)
+                    return m_Value.ToString(CultureInfo.CurrentCulture);
+                int range = m_Maximum - m_Minimum;
+                return range <= 0 ? string.Empty : ((m_Value - m_Minimum) * 100 / range).ToString(CultureInfo.CurrentCulture) + " %";
+            }
         }
 
-        public void EndInit()
+        protected override void OnTextChanged(EventArgs e)
         {
+            base.OnTextChanged(e);
+            Invalidate();
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Rectangle client = ClientRectangle;
+            Rectangle bounds = ClientRectangle;
             int range = m_Maximum - m_Minimum;
-            int width = range <= 0 ? 0 : (int)((long)client.Width * (m_Value - m_Minimum) / range);
-            if (width > 0)
-            {
-                var bar = new Rectangle(client.Left, client.Top, width, client.Height);
-                using (var brush = new LinearGradientBrush(client, TubeStartColor, TubeEndColor, LinearGradientMode.Horizontal))
-                {
-                    e.Graphics.FillRectangle(brush, bar);
-                }
-            }
-            if (BorderStyle != BorderStyle.None)
-            {
-                using (var pen = new Pen(BorderColor))
-                {
-                    e.Graphics.DrawRectangle(pen, client.Left, client.Top, client.Width - 1, client.Height - 1);
-                }
-            }
-            string text;
-            switch (TextStyle)
-            {
-                case ProgressBarTextStyles.Custom:
-                    text = m_CustomText;
-                    break;
-                case ProgressBarTextStyles.Value:
-                    text = m_Value.ToString();
-                    break;
-                default:
-                    text = range <= 0 ? string.Empty : string.Format("{0}%", 100L * (m_Value - m_Minimum) / range);
-                    break;
-            }
-            TextRenderer.DrawText(e.Graphics, text, Font, client, FontColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-        }
-    }
-
-    /// <summary>The rich tool tips of a form's controls (none are set here).</summary>
-    public class SuperToolTip : Component
-    {
-        public SuperToolTip(Control owner)
-        {
+            int width = range <= 0 ? 0 : (int)((long)(bounds.Width - 2) * (m_Value - m_Minimum) / range);
+            using (var brush = new SolidBrush(ForeColor))
+                e.Graphics.FillRectangle(brush, bounds.X + 1, bounds.Y + 1, width, bounds.Height - 2);
+            using (var pen = new Pen(BorderColor))
+                e.Graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+            TextRenderer.DrawText(e.Graphics, DisplayText, Font, bounds, FontColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
     }
 }

@@ -107,6 +107,24 @@ namespace Mivotor.Common.LogicUtil.Commands
             OnCommandListChanged();
         }
 
+        /// <summary>Removes the entries (undo and redo) that hold a command of <paramref name="target"/>.</summary>
+        public void Clear(IChangeCommandTarget target)
+        {
+            RemoveEntriesOf(m_Undo, target);
+            RemoveEntriesOf(m_Redo, target);
+            OnCommandListChanged();
+        }
+
+        private static void RemoveEntriesOf(Stack<Entry> stack, IChangeCommandTarget target)
+        {
+            List<Entry> kept = stack.Where(entry => !entry.Commands.Any(pair => ReferenceEquals(pair.Value, target))).ToList();
+            stack.Clear();
+            for (int index = kept.Count - 1; index >= 0; index--)
+            {
+                stack.Push(kept[index]);
+            }
+        }
+
         public void RegisterCommandTarget(IChangeCommandTarget target, Guid id)
         {
             m_Targets[id] = target;
