@@ -270,6 +270,13 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("CellValue", value); }
         }
 
+        /// <summary>The name of the base style (GridBaseStyle) the style builds on (kept as set).</summary>
+        public string BaseStyle
+        {
+            get { return Get<string>("BaseStyle", null); }
+            set { Set("BaseStyle", value); }
+        }
+
         public bool HasCellValue
         {
             get { return m_Values.ContainsKey("CellValue"); }

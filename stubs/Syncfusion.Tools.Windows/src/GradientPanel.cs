@@ -16,6 +16,9 @@ namespace Syncfusion.Windows.Forms.Tools
             SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
         }
 
+        /// <summary>Whether the panel keeps its BackgroundColor under a theme (kept as set).</summary>
+        public bool IgnoreThemeBackground { get; set; }
+
         public BrushInfo BackgroundColor
         {
             get { return m_BackgroundColor; }

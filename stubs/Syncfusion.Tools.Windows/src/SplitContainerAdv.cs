@@ -17,6 +17,15 @@ namespace Syncfusion.Windows.Forms.Tools.Enums
         Office2007,
         Office2010,
         Style9,
+        Lite,
+    }
+
+    /// <summary>The panel a click on the splitter's toggle collapses.</summary>
+    public enum TogglePanelOn
+    {
+        None,
+        Left,
+        Right,
     }
 
     /// <summary>The panel of a split container that keeps its size when the container is resized.</summary>
@@ -53,6 +62,14 @@ namespace Syncfusion.Windows.Forms.Tools
         public new GradientPanel Panel2 { get; private set; }
 
         public Color HotExpandLine { get; set; }
+
+        /// <summary>The fill of the splitter (kept as set; the splitter draws as the plain split container's).</summary>
+        public Syncfusion.Drawing.BrushInfo BackgroundColor { get; set; }
+
+        public Syncfusion.Drawing.BrushInfo HotBackgroundColor { get; set; }
+
+        /// <summary>The panel a click on the splitter would collapse (kept as set).</summary>
+        public Enums.TogglePanelOn TogglePanelOn { get; set; }
 
         public Enums.Style Style { get; set; }
 

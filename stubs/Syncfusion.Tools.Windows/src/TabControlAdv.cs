@@ -97,6 +97,11 @@ namespace Syncfusion.Windows.Forms.Tools
     {
     }
 
+    /// <summary>Tab renderer of the Visual Studio 2008 look (a TabControlAdv.TabStyle value).</summary>
+    public class TabRendererVS2008
+    {
+    }
+
     public class ContextMenuStripEx : ContextMenuStrip
     {
         public enum ContextMenuStyle
