@@ -1278,7 +1278,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
     void OnInsertCustomInjectionColumn(object sender, System.EventArgs e)
     {
-      m_SequenceEditorConsoleControl.ShowCustomVariablesWizard(Mivotor.Chromeleon.CustomVariableManager.CustomFieldContext.Injection, CustomFieldContext.InjectionReport);
+      m_SequenceEditorConsoleControl.ShowCustomVariablesWizard(Mivotor.Chromeleon.CustomVariableManager.CustomFieldContext.Injection, CustomFieldContext.Injection);
     }
     #endregion
 

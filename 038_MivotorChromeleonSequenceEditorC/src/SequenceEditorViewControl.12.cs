@@ -632,10 +632,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // custom fields.
             switch (customFieldContext)
             {
-                case CustomFieldContext.SequenceVariables:
+                case CustomFieldContext.Sequence:
                     customFields = Sequence.Injections.CustomFields;
                     break;
-                case CustomFieldContext.SequenceTemplateVariables:
+                case CustomFieldContext.Sequence:
                     customFields = Sequence.CustomFields;
                     break;
                 default:

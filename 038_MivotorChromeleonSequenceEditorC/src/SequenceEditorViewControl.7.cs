@@ -359,7 +359,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             if (m_CustomColumnsToolStripMenuItem.Tag != null) {
                 GridRangeInfo cell = m_CustomColumnsToolStripMenuItem.Tag as GridRangeInfo;
                 if (cell != null)
-                    this.ShowCustomVariablesWizard(CustomFieldContext.SequenceInjection, CustomFieldContext.InjectionControl, cell.Top, cell.Left);
+                    this.ShowCustomVariablesWizard(CustomFieldContext.Injection, CustomFieldContext.Injection, cell.Top, cell.Left);
             }
         }
 

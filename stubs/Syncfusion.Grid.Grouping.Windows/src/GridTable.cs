@@ -70,6 +70,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return DisplayElements; }
         }
 
+        /// <summary>The rows an element takes in the table's view (one row here), across its columns.</summary>
+        public GridRangeInfo GetElementRangeInfo(Element element)
+        {
+            int row = DisplayElements.IndexOf(element);
+            return row < 0 ? GridRangeInfo.Empty : GridRangeInfo.Cells(row, 0, row, TableDescriptor.ShownColumns.Length);
+        }
+
+        /// <summary>Removes the record's data from the source list.</summary>
+        public void DeleteRecord(Record record)
+        {
+            record.Delete();
+        }
+
         /// <summary>The column shown at the cell (a record row's field column), or null.</summary>
         public GridColumnDescriptor GetColumnDescriptorAt(int rowIndex, int colIndex)
         {

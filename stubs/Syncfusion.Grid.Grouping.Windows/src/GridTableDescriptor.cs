@@ -377,6 +377,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return IndexOf(name) >= 0;
         }
 
+        public int IndexOf(GridVisibleColumnDescriptor column)
+        {
+            return m_Columns.IndexOf(column);
+        }
+
         public int IndexOf(string name)
         {
             return m_Columns.FindIndex(c => c.Name == name);

@@ -16,6 +16,18 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             return new Rectangle(rect.Left + (rect.Width - size.Width) / 2, rect.Top + (rect.Height - size.Height) / 2, size.Width, size.Height);
         }
+
+        public static StringAlignment ConvertToStringAlignment(GridHorizontalAlignment alignment)
+        {
+            return alignment == GridHorizontalAlignment.Center ? StringAlignment.Center
+                : alignment == GridHorizontalAlignment.Right ? StringAlignment.Far : StringAlignment.Near;
+        }
+
+        public static StringAlignment ConvertToStringAlignment(GridVerticalAlignment alignment)
+        {
+            return alignment == GridVerticalAlignment.Middle ? StringAlignment.Center
+                : alignment == GridVerticalAlignment.Bottom ? StringAlignment.Far : StringAlignment.Near;
+        }
     }
 
     [Serializable]

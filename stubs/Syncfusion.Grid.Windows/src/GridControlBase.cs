@@ -76,6 +76,31 @@ namespace Syncfusion.Windows.Forms.Grid
             MoveTo(rowIndex, colIndex);
         }
 
+        public void Activate(int rowIndex, int colIndex, GridSetCurrentCellOptions options)
+        {
+            MoveTo(rowIndex, colIndex, options);
+        }
+
+        /// <summary>Whether the current cell's list is dropped down.</summary>
+        public bool IsDroppedDown
+        {
+            get
+            {
+                var comboBox = Renderer as GridComboBoxCellRenderer;
+                return comboBox != null && comboBox.IsDroppedDown;
+            }
+        }
+
+        /// <summary>Closes the current cell's list, where it is dropped down.</summary>
+        public void CloseDropDown(PopupCloseType reason)
+        {
+            var comboBox = Renderer as GridComboBoxCellRenderer;
+            if (comboBox != null && comboBox.ListBoxPart != null && comboBox.IsDroppedDown)
+            {
+                comboBox.ListBoxPart.DroppedDown = false;
+            }
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -601,6 +626,18 @@ namespace Syncfusion.Windows.Forms.Grid
         public void InvalidateRange(GridRangeInfo range, GridRangeOptions options)
         {
             InvalidateRange(range);
+        }
+
+        /// <summary>The width of the column (as the model holds it).</summary>
+        public int GetColWidth(int colIndex)
+        {
+            return Model.ColWidths[colIndex];
+        }
+
+        /// <summary>The height of the row (as the model holds it).</summary>
+        public int GetRowHeight(int rowIndex)
+        {
+            return Model.RowHeights[rowIndex];
         }
 
         /// <summary>The renderer of the cell's type in this view.</summary>

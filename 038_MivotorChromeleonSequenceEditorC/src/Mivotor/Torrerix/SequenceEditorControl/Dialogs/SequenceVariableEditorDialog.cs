@@ -67,9 +67,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Dialogs
       // Save on OK writes back through the control's Context, so it targets this sequence's data
       // source.
       _Context.DataSource = sequence.DataSource;
-      _Context.CustomFieldType = CustomFieldContext.SequenceVariable;
+      _Context.CustomFieldType = CustomFieldContext.Sequence;
       _Context.FilteredFields = sequence.CustomFields;
-      _Context.ContainerType = CustomFieldContext.SequenceVariable;
+      _Context.ContainerType = CustomFieldContext.Sequence;
       
       m_CustomVariableControl.Initialize(_Context);
       m_CustomVariableControl.ContainerItem = sequence;
