@@ -36,16 +36,46 @@ namespace Mivotor.Chromeleon.Instruments.Client
     }
 
     /// <summary>The queue of an instrument.</summary>
-    public interface IQueueControl
+    public interface IQueueControl : System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>The injection being acquired, null while none is.</summary>
         Uri CurrentInjectionUri { get; }
+
+        /// <summary>Whether the queue runs.</summary>
+        Mivotor.InstrumentServerInterfaces.QueueState QueueState { get; }
+
+        /// <summary>What the last ready check of the queue found; null before one ran.</summary>
+        Mivotor.InstrumentServerInterfaces.ReadyCheckResults ReadyCheckResults { get; }
+
+        /// <summary>Appends the sequence to the queue.</summary>
+        void AddQueueItem(Uri sequenceUri);
+
+        /// <summary>Starts the queue although its ready check found problems (at the sequence given, null for the first that can run).</summary>
+        void ForceSequenceQueueStart(Uri sequenceUri);
+    }
+
+    /// <summary>Names of the IQueueControl properties in PropertyChanged.</summary>
+    public static class QueueControlPropertyNames
+    {
+        public const string QueueState = "QueueState";
+        public const string ReadyCheckResults = "ReadyCheckResults";
+        public const string CompletionOperation = "CompletionOperation";
+        public const string EmergencyMethod = "EmergencyMethod";
     }
 
     /// <summary>What an instrument can do beyond the basics.</summary>
     public enum InstrumentFeature
     {
         /// <summary>Clients may reload the running injection while it is acquired.</summary>
-        InjectionReloading
+        InjectionReloading,
+
+        /// <summary>The instrument runs smart startup (equilibration before its queue).</summary>
+        SmartStartup,
+
+        /// <summary>The instrument records mass spectra (its scans are shown beside the signals).</summary>
+        MasterScans,
+
+        /// <summary>The instrument's panels may show virtual (computed) channels.</summary>
+        VirtualPanelsFeature,
     }
 }

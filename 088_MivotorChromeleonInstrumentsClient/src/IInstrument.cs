@@ -65,6 +65,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public const string Controlled = "Controlled";
         public const string UserWithControl = "UserWithControl";
         public const string Connection = "Connection";
+        public const string RunState = "RunState";
+        public const string Consumables = "Consumables";
     }
 
     /// <summary>What a connection to an instrument must have reached before it counts as made.</summary>
@@ -75,6 +77,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>The instrument's queue is read (QueueItemsReady).</summary>
         Queue,
+
+        /// <summary>The symbol table and the queue are read.</summary>
+        Full,
     }
 
     /// <summary>What a screen needs of the instrument it is connected to.</summary>
@@ -82,6 +87,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
     public enum ConnectionDemands
     {
         None = 0,
+        /// <summary>The user's profile of the instrument (its panels and settings) is read.</summary>
+        Profile = 1,
     }
 
     /// <summary>The state of the client's connection to an instrument.</summary>
@@ -90,6 +97,11 @@ namespace Mivotor.Chromeleon.Instruments.Client
         None,
         Offline,
         Ready,
+        /// <summary>The connection (or a search of the instrument's audit trail) has started.</summary>
+        Started,
+        /// <summary>The instrument could not be reached.</summary>
+        NotConnected,
+        Cancelled,
     }
 
     /// <summary>An instrument refused or failed an operation.</summary>

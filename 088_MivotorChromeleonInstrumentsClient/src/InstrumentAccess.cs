@@ -3,6 +3,8 @@
 // the access reaches no instrument: its list stays empty once initialized.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
@@ -12,7 +14,16 @@ namespace Mivotor.Chromeleon.Instruments.Client
         IInstrument GetInstrument(Uri publishedTransportUri);
 
         /// <summary>The instruments this client reaches (complete once InitializationComplete was raised).</summary>
-        IEnumerable<IInstrument> Instruments { get; }
+        SafeBindingList<IInstrument> Instruments { get; }
+
+        /// <summary>Finds the instrument whose application URI is given.</summary>
+        bool TryFindInstrument(Uri instrumentUri, out IInstrument instrument);
+
+        /// <summary>Finds the instrument server of the host.</summary>
+        bool TryFindServer(string hostName, out IInstrumentServer server);
+
+        /// <summary>Drops the instrument from the list (the user no longer wants to see it).</summary>
+        void RemoveInstrument(IInstrument instrument);
 
         /// <summary>Starts looking for the instruments; InitializationComplete follows.</summary>
         void Initialize();
@@ -23,7 +34,7 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
     public class InstrumentAccess : IInstrumentAccess
     {
-        private readonly List<IInstrument> m_Instruments = new List<IInstrument>();
+        private readonly SafeBindingList<IInstrument> m_Instruments = new SafeBindingList<IInstrument>();
         private EventHandler m_InitializationComplete;
         private bool m_Initialized;
 
@@ -36,7 +47,7 @@ namespace Mivotor.Chromeleon.Instruments.Client
             return null;
         }
 
-        public IEnumerable<IInstrument> Instruments
+        public SafeBindingList<IInstrument> Instruments
         {
             get { return m_Instruments; }
         }
@@ -75,5 +86,41 @@ namespace Mivotor.Chromeleon.Instruments.Client
             }
             return instrument != null;
         }
+
+        /// <summary>Finds the server of the host among the servers of the instruments this client reaches.</summary>
+        public bool TryFindServer(string hostName, out IInstrumentServer server)
+        {
+            Initialize();
+            List<IInstrument> instruments = m_Instruments.Where(candidate => candidate.ApplicationUri != null
+                && UriHelper.IsHostMatch(candidate.ApplicationUri.Host, hostName)).ToList();
+            server = instruments.Count == 0 ? null : new InstrumentServer(hostName, instruments);
+            return server != null;
+        }
+
+        public void RemoveInstrument(IInstrument instrument)
+        {
+            m_Instruments.Remove(instrument);
+        }
+
+        private class InstrumentServer : IInstrumentServer
+        {
+            public InstrumentServer(string name, IEnumerable<IInstrument> instruments)
+            {
+                Name = name;
+                Instruments = instruments.ToList();
+            }
+
+            public string Name { get; private set; }
+
+            public IEnumerable<IInstrument> Instruments { get; private set; }
+        }
+    }
+
+    /// <summary>An instrument server: the computer that controls instruments.</summary>
+    public interface IInstrumentServer
+    {
+        string Name { get; }
+
+        IEnumerable<IInstrument> Instruments { get; }
     }
 }

@@ -45,6 +45,14 @@ namespace Mivotor.Chromeleon.Instruments.Client
         }
 
         /// <summary>Null for a URI that is not an instrument's.</summary>
+        /// <summary>Whether the URI names an instrument (cm-instrument://server/instrument).</summary>
+        public static bool IsValidApplicationUri(Uri uri)
+        {
+            return uri != null && uri.IsAbsoluteUri
+                && string.Equals(uri.Scheme, UriSchemeInstrument, StringComparison.OrdinalIgnoreCase)
+                && !string.IsNullOrEmpty(uri.Host) && uri.AbsolutePath.Trim('/').Length > 0;
+        }
+
         public static Names NamesFromApplicationUri(Uri uri)
         {
             if (uri == null)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Mivotor.Chromeleon.Instruments.Client
 {
     /// <summary>A sequence of an instrument's queue as the client shows it: the sequence and its downloaded copy.</summary>
-    public interface ISequenceQueueUiItem
+    public partial interface ISequenceQueueUiItem
     {
         /// <summary>The sequence queued (in its data vault).</summary>
         Uri SequenceUri { get; }

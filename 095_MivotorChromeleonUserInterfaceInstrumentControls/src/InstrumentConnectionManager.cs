@@ -131,14 +131,74 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
         {
             if (instrument == null || !ReferenceEquals(instrument, m_Connecting) || instrument.Connection != Progress.Ready)
                 return;
-            bool met = m_Requirements == ConnectionRequirements.Queue
-                ? instrument.QueueItemsReady
-                : instrument.SymbolTable != null && instrument.SymbolTable.OnlineValuesReady;
-            if (!met)
+            if (!AreRequirementsMet(instrument, m_Requirements))
                 return;
             instrument.PropertyChanged -= OnInstrumentPropertyChanged;
             m_Connecting = null;
             Complete(instrument, null);
+        }
+
+        private static bool AreRequirementsMet(IInstrument instrument, ConnectionRequirements requirements)
+        {
+            bool queue = instrument.QueueItemsReady;
+            bool symbols = instrument.SymbolTable != null && instrument.SymbolTable.OnlineValuesReady;
+            return requirements == ConnectionRequirements.Queue ? queue
+                : requirements == ConnectionRequirements.Full ? queue && symbols
+                : symbols;
+        }
+
+        /// <summary>Whether the connected instrument (SelectedInstrument) has what the last connection required.</summary>
+        public bool RequirementsMet
+        {
+            get
+            {
+                IInstrument instrument = SelectedInstrument;
+                return instrument != null && instrument.Connection == Progress.Ready && AreRequirementsMet(instrument, m_Requirements);
+            }
+        }
+
+        /// <summary>
+        /// Connects as ConnectAsync(requirements) does; when the requirements are not met within the timeout,
+        /// ConnectionCompleted reports a TimeoutException.
+        /// </summary>
+        public void ConnectAsync(ConnectionRequirements requirements, TimeSpan timeout)
+        {
+            ConnectAsync(requirements);
+            IInstrument connecting = m_Connecting;
+            if (connecting == null)
+                return;
+            var timer = new System.Threading.Timer(state =>
+            {
+                AsyncOperation operation = m_Operation;
+                if (operation == null || !ReferenceEquals(m_Connecting, connecting))
+                    return;
+                operation.Post(ignored =>
+                {
+                    if (!ReferenceEquals(m_Connecting, connecting) || m_Operation == null)
+                        return;
+                    connecting.PropertyChanged -= OnInstrumentPropertyChanged;
+                    m_Connecting = null;
+                    Complete(null, new TimeoutException(string.Format(System.Globalization.CultureInfo.CurrentCulture,
+                        "The instrument {0} did not answer within {1}.", m_Uri, timeout)));
+                }, null);
+            }, null, timeout, System.Threading.Timeout.InfiniteTimeSpan);
+            ConnectionCompleted += DisposeTimer;
+
+            void DisposeTimer(object sender, AsyncCompletedEventArgs e)
+            {
+                ConnectionCompleted -= DisposeTimer;
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>Ends the connection under way or made (the instrument is no longer selected).</summary>
+        public void Disconnect()
+        {
+            CancelConnect();
+            IInstrument selected = SelectedInstrument;
+            SelectedInstrument = null;
+            if (selected != null)
+                selected.DisconnectAsync(this);
         }
 
         private void Complete(IInstrument instrument, Exception error)

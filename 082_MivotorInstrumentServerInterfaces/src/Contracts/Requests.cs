@@ -236,6 +236,12 @@ namespace Mivotor.InstrumentServerInterfaces
         /// <summary>Whether the command started the queue.</summary>
         public bool StartedSequenceQueue { get; set; }
 
+        /// <summary>The findings (044's queue reads them as a list of its own).</summary>
+        public IList<ReadyCheckResultItem> Items
+        {
+            get { return this; }
+        }
+
         /// <summary>Whether a finding is an error (a method or queue with one does not start).</summary>
         public bool HasErrors
         {

@@ -32,12 +32,64 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Color InactiveTabColor { get; set; }
 
+        public Color FixedSingleBorderColor { get; set; }
+
+        /// <summary>Whether the user may drag the tabs into another order (kept as set).</summary>
+        public bool UserMoveTabs { get; set; }
+
+        /// <summary>Raised when a tab page moved to another position.</summary>
+        public event EventHandler TabsOrderChanged;
+
+        private TabPageAdvCollection m_TabPages;
+
+        /// <summary>The pages of the control, as TabPageAdv (null for a page of another kind).</summary>
+        public new TabPageAdvCollection TabPages
+        {
+            get { return m_TabPages ?? (m_TabPages = new TabPageAdvCollection(this)); }
+        }
+
+        internal void RaiseTabsOrderChanged()
+        {
+            TabsOrderChanged?.Invoke(this, EventArgs.Empty);
+        }
+
         public void BeginInit()
         {
         }
 
         public void EndInit()
         {
+        }
+    }
+
+    /// <summary>The pages of a TabControlAdv.</summary>
+    public class TabPageAdvCollection : TabControl.TabPageCollection
+    {
+        private readonly TabControlAdv m_Owner;
+
+        public TabPageAdvCollection(TabControlAdv owner)
+            : base(owner)
+        {
+            m_Owner = owner;
+        }
+
+        public new TabPageAdv this[int index]
+        {
+            get { return base[index] as TabPageAdv; }
+        }
+
+        /// <summary>Moves the page at the index to the new index (the selection stays on it).</summary>
+        public void MoveTabPage(int index, int newIndex)
+        {
+            if (index == newIndex || index < 0 || index >= Count || newIndex < 0 || newIndex >= Count)
+                return;
+            TabPage page = base[index];
+            bool selected = m_Owner.SelectedTab == page;
+            RemoveAt(index);
+            Insert(newIndex, page);
+            if (selected)
+                m_Owner.SelectedTab = page;
+            m_Owner.RaiseTabsOrderChanged();
         }
     }
 
