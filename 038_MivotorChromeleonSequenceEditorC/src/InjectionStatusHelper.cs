@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // If the instrument has already moved to the next injection, the injection with the PreparingStatus can only be one that is behind the current injection of the instrument.
             // We have seen this scenario in cases of the instrument being deactivated during a Re-run after status refresh commands, since at times the instrument statuses are reported asynchronously.
             // See CTKH-16708 for details.
-            if (injection.Sequence != null && instrument != null && instrument.Connection == Progress.Completed && instrument.CurrentInjectionUri != null && instrument.PreparingInjectionUris != null && instrument.PreparingInjectionUris.Any(uri => injection.Sequence.GetInjectionFromSequence(uri) == injection))
+            if (injection.Sequence != null && instrument != null && instrument.Connection == Progress.Ready && instrument.CurrentInjectionUri != null && instrument.PreparingInjectionUris != null && instrument.PreparingInjectionUris.Any(uri => injection.Sequence.GetInjectionFromSequence(uri) == injection))
             {
                 var currentInjection = injection.Sequence.GetInjectionFromSequence(instrument.CurrentInjectionUri);
                 if (currentInjection != null && currentInjection.ContainingList != null)
@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         public static bool IsRunning(this IInjection injection, IInstrument instrument)
         {
-            if (injection.Sequence != null && instrument != null && instrument.Connection == Progress.Completed && instrument.CurrentInjectionUri != null && injection.Sequence.GetInjectionFromSequence(instrument.CurrentInjectionUri) == injection)
+            if (injection.Sequence != null && instrument != null && instrument.Connection == Progress.Ready && instrument.CurrentInjectionUri != null && injection.Sequence.GetInjectionFromSequence(instrument.CurrentInjectionUri) == injection)
             {
                 return true;
             }
@@ -169,7 +169,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // Needs a completed connection and no open transaction on the injection; otherwise it
             // never counts as synchronizing.
-            if ((instrument == null) || (instrument.Connection != Progress.Completed) || (injection.Transaction != null))
+            if ((instrument == null) || (instrument.Connection != Progress.Ready) || (injection.Transaction != null))
             {
                 return false;
             }

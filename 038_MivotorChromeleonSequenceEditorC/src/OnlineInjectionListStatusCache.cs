@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				{
 					// Disconnected or unknown instruments are skipped without touching the cache,
 					// so any older entry stays in place.
-					if ((instrument as IConnectable).Connection == Progress.Completed)
+					if ((instrument as IConnectable).Connection == Progress.Ready)
 					{
 						var sequenceData = (instrument as IQueueControl).GetSequenceData(key.SequenceUri);
 						if (sequenceData != null)

@@ -618,19 +618,19 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     switch (instrument.Connection)
                     {
-                        case Progress.Progressing:
+                        case Progress.Started:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.Connecting;
                             break;
-                        case Progress.Disconnected:
+                        case Progress.Offline:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.NotConnected;
                             break;
-                        case Progress.ErrorOccurred:
+                        case Progress.NotConnected:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.ConnectFailed;
                             break;
-                        case Progress.Connected:
+                        case Progress.Ready:
                             // Only a connected instrument enables the button. The text shows the
                             // run state, prefixed by Starting or Stopping while the queue changes
                             // state.
@@ -788,7 +788,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
 
                 // A connecting instrument overrides whatever status the sequence branch set.
-                if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Progressing)
+                if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Started)
                 {
                     m_PanelStatus.BackgroundColor = m_QueuedColor;
                     m_LabelSequenceStatus.Text = ControlBarResources.SequennceConnecting;
@@ -1102,7 +1102,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 SequenceButtonEnabled = false;
             }
             // for a connected instrument the button is enabled if the sequence has injections
-            else if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Connected)
+            else if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Ready)
             {
                 // On a connected instrument a sequence without injections cannot be run, so the
                 // button stays off.
@@ -1903,7 +1903,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateInstrumentMenu()
         {
             //Check instrument state to see if it is connected
-            bool isConnected = m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Connected;
+            bool isConnected = m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Ready;
             m_MenuItemOpenInstrument.Enabled = isConnected;
             m_MenuItemCommand.Enabled = isConnected;
             // Smart startup from the instrument menu needs a connected instrument that is ready to
@@ -1911,7 +1911,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             m_MenuItemSmartStartup.Enabled = isConnected && m_Controller.Instrument.RunState == InstrumentRunState.ReadyToStart;
 
             bool isConnectFailed = m_Controller.Instrument != null &&
-                                   m_Controller.Instrument.Connection == Progress.ErrorOccurred;
+                                   m_Controller.Instrument.Connection == Progress.NotConnected;
 
             // Connect is shown only after a failed connection attempt.
             m_MenuItemConnectInstrument.Enabled = isConnectFailed;

@@ -753,7 +753,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
               // Color the injection row with the running or preparing color conditionally
               if (Instrument != null &&
-                  Instrument.Connection == Progress.Connected &&
+                  Instrument.Connection == Progress.Ready &&
                   InstrumentQueueItem != null &&
                   InstrumentQueueItem.IsRunningOrPaused &&
                   !InjectionStatusHelper.IsSynchronizing(injection, Instrument))

@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void OnCurrentCellErrorMessage(object sender, GridTableControlCurrentCellErrorMessageEventArgs e)
         {
             // Customize the handling of validation, which is applied only when the instrument is on-line.
-            if (Instrument != null && Instrument.Connection == Progress.Completed && e.TableControl.CurrentCell.HasCurrentCell)
+            if (Instrument != null && Instrument.Connection == Progress.Ready && e.TableControl.CurrentCell.HasCurrentCell)
             {
                 // The special case needs an online instrument, a current cell and typed text;
                 // otherwise the error is shown as usual.

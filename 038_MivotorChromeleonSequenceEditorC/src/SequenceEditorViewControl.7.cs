@@ -199,7 +199,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             // Fixing a running list is offered only when the instrument is connected, its queue is
             // ready, this list is not running, and some run is still marked as preparing or
             // running on that instrument.
-            m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Connected
+            m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Ready
                 && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Cast<IInjection>().Any(injection => injection.IsPreparingOrRunning(Instrument));
 
             var lockStates = this.SelectedInjectionLockStates;

@@ -793,7 +793,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A stored Running or Preparing status shows as unknown while the instrument
                     // connection is terminating, because that status may no longer be current.
-                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Terminating))
+                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Cancelled))
                     //if we get this event and we need to display status, and the instrument is terminating
                     {
                         status = Resources.InjectionStatus_Unknown;

@@ -372,7 +372,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             }
             else if( RunningInjection != null &&
                      ( ( e.PropertyName == InstrumentPropertyNames.Running && !Instrument.Running ) || // instrument stopped running, stop a "running sequence"
-                       ( e.PropertyName == InstrumentPropertyNames.Connection && Instrument.Connection == Progress.Failed ) ) ) // instrument connection failed, stop a "running sequence"
+                       ( e.PropertyName == InstrumentPropertyNames.Connection && Instrument.Connection == Progress.NotConnected ) ) ) // instrument connection failed, stop a "running sequence"
             {
                 // A running-sequence watch ends when the instrument stops running or loses its
                 // connection, because no further injection updates will arrive.
@@ -384,7 +384,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // A redirected sequence whose instrument connection failed is rebuilt so the view
                 // no longer shows the instrument's working copy.
                 if( Instrument != null && 
-                    Instrument.Connection == Progress.Failed && 
+                    Instrument.Connection == Progress.NotConnected && 
                     SequenceViewHost != null && 
                     Sequence != null && 
                     Sequence.IsRedirected() )
@@ -458,7 +458,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
             Instrument = m_InstrumentConnectionManager.SelectedInstrument;
             if( Instrument != null &&
-                Instrument.Connection == Progress.Connected )
+                Instrument.Connection == Progress.Ready )
             {
                 TransferInstrumentParameters();
 
@@ -617,7 +617,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if( hasIdle || hasSynchronizing )
             {
                 if( Instrument != null && 
-                    Instrument.Connection == Progress.Connected && 
+                    Instrument.Connection == Progress.Ready && 
                     InstrumentQueueItem != null && 
                     InstrumentQueueItem.DownloadUri != null && 
                     !UriHelper.IsUriMatch( InstrumentQueueItem.DownloadUri, Sequence.Url ) && 
@@ -779,7 +779,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                                s_ReloadWorkingSequenceLinkId );
                 m_RedirectStatusMessageId = AddMessage( m_RedirectStatusMessageId, reason, MessageImportance.Normal );
             }
-            else if( redirectInfo.RedirectUrl != null && Instrument != null && Instrument.Connection == Progress.Failed )
+            else if( redirectInfo.RedirectUrl != null && Instrument != null && Instrument.Connection == Progress.NotConnected )
             {
                 string reason = Resources.RedirectStatusMessage;
                 m_RedirectStatusMessageId = AddMessage( m_RedirectStatusMessageId, reason, MessageImportance.Normal );
