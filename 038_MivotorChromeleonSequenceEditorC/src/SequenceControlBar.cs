@@ -470,7 +470,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     message = ControlBarResources.UploadFailed;
                     break;
 
-                case SequenceQueueItemState.WaitingForInstrument:
+                case SequenceQueueItemState.Waiting:
                     // Waiting has no message. It only starts the elapsed time display.
                     m_Timer.Enabled = true;
                     break;
@@ -517,7 +517,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateSequenceStatusProgress()
         {
             if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading) ||
-                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing))
+                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading))
             {
                 if (!m_ProgressBar.Visible)
                 {
@@ -547,7 +547,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateSequenceStatusImage()
         {
             Image image;
-            if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Aborted) ||
+            if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Canceled) ||
                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.DownloadFailed) ||
                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.UploadFailed))
             {
@@ -703,7 +703,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             get
             {
                 return (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading
-                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing);
+                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading);
             }
         }
 
@@ -821,10 +821,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // description. A synchronisation that is still running uses a fixed text.
                     if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading
                         || m_Controller.SequenceQueueItemState == SequenceQueueItemState.DownloadFailed
-                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                         || m_Controller.SequenceQueueItemState == SequenceQueueItemState.UploadFailed)
                     {
-                        m_LabelSequenceStatus.Text = m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        m_LabelSequenceStatus.Text = m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                                 && m_Controller.QueueItem.SynchronizationStatus != null
                                 && !m_Controller.QueueItem.SynchronizationStatus.Terminated
                             ? Properties.Resources.QueueItemSynchronizingText
@@ -838,7 +838,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                             m_MenuSequence.Items.Clear();
                             m_MenuSequence.Items.AddRange(m_QueuedMenu);
                         }
-                        else if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        else if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                                  && m_Controller.Instrument.SupportsFeature(InstrumentFeature.EnableUploadUserComment))
                         {
                             m_MenuSequence.Items.Clear();
@@ -1754,7 +1754,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // and then reused.
             if (m_Controller.QueueItem != null && ((RunStateToolTip == null) || !RunStateToolTip.Visible))
             {
-                if (m_Controller.QueueItem.RunState == SequenceQueueItemState.Aborted ||
+                if (m_Controller.QueueItem.RunState == SequenceQueueItemState.Canceled ||
                     m_Controller.QueueItem.RunState == SequenceQueueItemState.DownloadFailed ||
                     m_Controller.QueueItem.RunState == SequenceQueueItemState.UploadFailed ||
                     IsSychronizationError(m_Controller.QueueItem))
