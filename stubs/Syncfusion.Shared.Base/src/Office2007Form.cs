@@ -44,5 +44,11 @@ namespace Syncfusion.Windows.Forms
         public Color GroupBarItemTextColor { get; } = SystemColors.ControlText;
 
         public Color GroupBarBorderColor { get; } = SystemColors.ControlDark;
+
+        public Color GroupBarHeaderTextColor { get; } = SystemColors.ControlText;
+
+        public Color GroupBarHeaderColorLight { get; } = SystemColors.ControlLightLight;
+
+        public Color GroupBarHeaderColorDark { get; } = SystemColors.Control;
     }
 }

@@ -22,6 +22,17 @@ namespace Mivotor.Common.Controls
             }
         }
 
+        /// <summary>The colour scheme of the Office 2007 look the button belongs to (kept for its form; drawn as a plain button).</summary>
+        public Syncfusion.Windows.Forms.Office2007Theme Office2007ColorScheme { get; set; }
+
+        /// <summary>Whether the button shows its focus rectangle when it has the focus.</summary>
+        public bool KeepFocusRectangle { get; set; } = true;
+
+        protected override bool ShowFocusCues
+        {
+            get { return KeepFocusRectangle && base.ShowFocusCues; }
+        }
+
         private bool IsOnArrow(Point location)
         {
             return location.X >= Width - ArrowWidth;
