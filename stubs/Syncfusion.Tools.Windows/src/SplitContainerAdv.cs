@@ -55,6 +55,7 @@ namespace Syncfusion.Windows.Forms.Tools
             base.Panel1.Controls.Add(Panel1);
             base.Panel2.Controls.Add(Panel2);
             base.SplitterMoved += (s, e) => SplitterMoved?.Invoke(this, new Events.SplitterMoveEventArgs(e.SplitX, e.SplitY));
+            base.SplitterMoving += (s, e) => SplitterMoving?.Invoke(this, new Events.SplitterMoveEventArgs(e.SplitX, e.SplitY));
         }
 
         public new GradientPanel Panel1 { get; private set; }
@@ -82,6 +83,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         /// <summary>Raised once the splitter was moved, with where it stands.</summary>
         public new event Events.SplitterMoveEventHandler SplitterMoved;
+
+        /// <summary>Raised while the splitter is being moved, with where it stands.</summary>
+        public new event Events.SplitterMoveEventHandler SplitterMoving;
 
         public event System.EventHandler OrientationChanged;
 
