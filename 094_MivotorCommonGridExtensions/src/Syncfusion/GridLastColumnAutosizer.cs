@@ -20,10 +20,30 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
                 throw new ArgumentNullException("grid");
             }
             m_Grid = grid;
-            m_Grid.SizeChanged += (sender, e) => Resize();
-            m_Grid.TableModel.SizeChanged += (sender, e) => Resize();
-            m_Grid.TableDescriptor.ColumnsChanged += (sender, e) => Resize();
+            m_Grid.SizeChanged += OnChanged;
+            m_Grid.TableModel.SizeChanged += OnChanged;
+            m_Grid.TableDescriptor.ColumnsChanged += OnChanged;
             Resize();
+        }
+
+        /// <summary>Whether the autosizer follows the grid's changes (while false it leaves the last column as it is).</summary>
+        public bool Attached { get; set; } = true;
+
+        /// <summary>Stops following the grid for good.</summary>
+        public void Detach()
+        {
+            Attached = false;
+            m_Grid.SizeChanged -= OnChanged;
+            m_Grid.TableModel.SizeChanged -= OnChanged;
+            m_Grid.TableDescriptor.ColumnsChanged -= OnChanged;
+        }
+
+        private void OnChanged(object sender, EventArgs e)
+        {
+            if (Attached)
+            {
+                Resize();
+            }
         }
 
         public int MinimumLastColumnWidth

@@ -1632,5 +1632,24 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
             return rowIndex;
         }
+
+        /// <summary>The row and column at a point of the client area (-1 where none is shown there).</summary>
+        public bool PointToClientRowCol(Point point, out int rowIndex, out int colIndex, bool allowOutside, GridCellSizeKind kind)
+        {
+            return allowOutside ? m_Grid.PointToRowCol(point, out rowIndex, out colIndex, 1) : m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
+        }
+
+        /// <summary>The client rectangle a range of cells takes.</summary>
+        public Rectangle RangeInfoToRectangle(GridRangeInfo range, GridCellSizeKind kind)
+        {
+            return m_Grid.RangeInfoToRectangle(range);
+        }
+
+        /// <summary>Whether the row is shown in the client area.</summary>
+        public bool IsRowVisible(int rowIndex)
+        {
+            Rectangle bounds = m_Grid.RangeInfoToRectangle(GridRangeInfo.Row(rowIndex));
+            return !bounds.IsEmpty && m_Grid.ClientRectangle.IntersectsWith(bounds);
+        }
     }
 }
