@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 			catch (Exception exception)
 			{
 				// Start failures are reported to the user and give false instead of throwing.
-				ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Interaction);
+				ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageBox);
 				success = false;
 			}
 			finally
@@ -737,7 +737,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				}
 				catch (Exception exception)
 				{
-					ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Interaction);
+					ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageBox);
 				}
 			}
 		}

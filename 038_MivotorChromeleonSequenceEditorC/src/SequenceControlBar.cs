@@ -1209,7 +1209,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                             // when no connection was made.
                             if (connectionDlg.Connect(this,
                                                       dlg.SelectedInstrument.ApplicationUri,
-                                                      ConnectionRequirements.RequireStandardMode) != DialogResult.Cancel)
+                                                      ConnectionRequirements.SymbolTableRead) != DialogResult.Cancel)
                             {
                                 // process the message queue before assigning the instrument
                                 // to ascertain that the active sequence has been reloaded
@@ -1729,7 +1729,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
 
                     // The start here needs a full connection. Working offline is not enough.
-                    if (dlg.Connect(this, m_Controller.Instrument.ApplicationUri, ConnectionRequirements.All) == DialogResult.OK)
+                    if (dlg.Connect(this, m_Controller.Instrument.ApplicationUri, ConnectionRequirements.Full) == DialogResult.OK)
                     {
                         StartCore(() => m_Controller.StartSequence(smartStartup));
                     }

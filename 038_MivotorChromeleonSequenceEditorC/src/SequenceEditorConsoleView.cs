@@ -1386,7 +1386,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       // With no selected sequence the state is 0, which this code treats like Empty and so hides
       // the button.
       SequenceEditorViewControl.InjectionLockStates state = SelectedSequence != null ? m_SequenceEditorConsoleControl.SelectedInjectionLockStates : 0;
-      if (state != SequenceEditorViewControl.InjectionLockStates.Empty)
+      if (state != SequenceEditorViewControl.InjectionLockStates.None)
       {
         m_SplitButtonToggleInjectionLock.Visible = true;
         // When every selected injection is locked the button only unlocks and its drop-down is

@@ -963,7 +963,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
                     catch( Exception exception )
                     {
-                        ChromeleonExceptionHandler.ReportError( exception.GetMeaningfulDataException(), ErrorReportMode.LogOnly );
+                        ChromeleonExceptionHandler.ReportError( exception.GetMeaningfulDataException(), ErrorReportMode.None );
                     }
                 }
             }

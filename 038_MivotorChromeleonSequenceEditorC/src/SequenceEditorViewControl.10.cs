@@ -259,7 +259,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             int currentIndex = RowIndexToSourceIndex(currentGridCell.RowIndex);
             if (currentIndex >= 0)
             {
-                string displayChannelName = DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
+                string displayChannelName = Mivotor.Chromeleon.Functionality.DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
 
                 SequenceEditorHelper.TryOpenDataPresentationFrame(InjectionList[currentIndex], displayChannelName);
             }
@@ -274,7 +274,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // be on a data record when this runs.
             int currentIndex = RowIndexToSourceIndex(currentGridCell.RowIndex);
 
-            string displayChannelName = DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
+            string displayChannelName = Mivotor.Chromeleon.Functionality.DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
 
             SequenceEditorHelper.TryOpenInjectionsComparePresentationFrame(InjectionList[currentIndex], chromatogramBaseList, displayChannelName);
 

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.EventsHelper;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
@@ -370,7 +371,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				}
 				catch (Exception ex)
 				{
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
 				}
 			}
 			return rawFileName;
@@ -421,7 +422,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 					// The command is appended to the message so the user can see which program
 					// failed to start.
 					string message = string.Format("{0}{1}{2}", ex.Message, Environment.NewLine, openCommand);
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways, message);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg, message);
 					bOpened = false;
 				}
 			}
@@ -446,7 +447,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				catch (Exception ex)
 				{
 					string message = string.Format("{0}{1}{2}", ex.Message, Environment.NewLine, openCommand);
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways, message);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg, message);
 					bOpened = false;
 				}
 			}

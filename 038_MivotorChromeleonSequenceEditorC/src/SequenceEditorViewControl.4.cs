@@ -175,7 +175,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
           // reported by the connection.
           RaiseDataContextChanged(DataContextChangeEventType.InstrumentConnectionStarted);
 
-          m_InstrumentConnectionManager.ConnectAsync(ConnectionRequirements.All);
+          m_InstrumentConnectionManager.ConnectAsync(ConnectionRequirements.Full);
         }
         else
         {
@@ -189,7 +189,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       ViewLayout = SequenceEditorViewLayout.LoadLayout(sequence);
 
       // Check if this sequence is newly created and if the desired columns are default columns, assign new column layout.
-      if ((ViewLayout.ViewType == SequenceEditorViewType.Default && 0 == ViewLayout.ColumnVisibilityManagement.Count) ||
+      if ((ViewLayout.ViewType == SequenceEditorViewType.Normal && 0 == ViewLayout.ColumnVisibilityManagement.Count) ||
           sequence.TableLayoutIsDefault)
       {
         SequenceEditorHelper.OptimizeDefaultRowHeight(sequence, GroupingGrid);

@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A failed lock is reported in a mode that ends the operation, unlike the
                     // general errors below.
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ShowAndExit);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 }
                 catch (Exception ex)
                 {

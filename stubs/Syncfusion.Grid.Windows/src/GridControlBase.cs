@@ -102,6 +102,12 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Makes the top left cell of <paramref name="range"/> current.</summary>
+        public bool MoveTo(GridRangeInfo range, GridSetCurrentCellOptions options)
+        {
+            return MoveTo(range.Top, range.Left, options);
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -196,6 +202,12 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 m_Grid.RaiseCurrentCellDeactivated(new GridCurrentCellDeactivatedEventArgs(rowIndex, colIndex));
             }
+        }
+
+        /// <summary>Starts editing the current cell (its editor takes the focus either way here).</summary>
+        public bool BeginEdit(bool focusCellControl)
+        {
+            return BeginEdit();
         }
 
         /// <summary>Starts editing the current cell, where its renderer allows it.</summary>
