@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 			string format = e.ClickedItem.Tag as string;
 			DataEventArgs<string> e1 = new DataEventArgs<string>(format);
 			// Handlers receive a null sender.
-			EventsHelper.Fire<DataEventArgs<string>>(Format, null, e1);
+			Mivotor.EventsHelper.EventsHelper.Fire<DataEventArgs<string>>(Format, null, e1);
 		}
 
 		private void OnEnabledChanged(object sender, EventArgs e) {
