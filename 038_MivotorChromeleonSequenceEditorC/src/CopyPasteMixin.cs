@@ -610,7 +610,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.MSTune))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.BurstCalibration))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Control))
-                || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Suitability))
+                || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.SystemSuitability))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Blank));
         }
 

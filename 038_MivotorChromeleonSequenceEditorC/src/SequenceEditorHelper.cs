@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		/// </summary>
 		public static bool InjectionTypeUsesLevels( SampleType injectionType )
 		{
-			return injectionType == SampleType.Unknown || injectionType == SampleType.QualityControl ||
+			return injectionType == SampleType.Unknown || injectionType == SampleType.Qc ||
 			       injectionType == SampleType.Sample;
 		}
 
