@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         }
 
         /// <summary>The names of the values, as the type writes them with the format info.</summary>
-        public IEnumerable<string> GetChoiceList(IFormatProvider formatInfo)
+        public IList<string> GetChoiceList(IFormatProvider formatInfo)
         {
             var numeric = m_Type as TypeNumeric;
             if (numeric != null)
@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             var text = m_Type as ITypeString;
             if (text != null)
                 return text.DiscreteValues.Select(value => text.DiscreteValues.GetDisplayName(value)).ToList();
-            return Enumerable.Empty<string>();
+            return new List<string>();
         }
     }
 
