@@ -67,6 +67,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             m_GridGroupingControl.TableControlCurrentCellActivated += OnTableControlCurrentCellActivated;
             m_GridGroupingControl.TableControlMouseDown += OnTableControlMouseDown;
             m_GridGroupingControl.CommandKeyDown += OnGridCommandKeyDown;
+            m_GridGroupingControl.CurrentRecordContextChange += OnCurrentRecordContextChange;
 
             // the injections' context menu
             m_OpenToolStripMenuItem.Name = "m_OpenToolStripMenuItem";

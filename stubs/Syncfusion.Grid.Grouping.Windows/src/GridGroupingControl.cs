@@ -526,6 +526,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             remove { m_Table.SourceListListChangedCompleted -= value; }
         }
 
+        /// <summary>Raised when an edit of a record ends (the table's CurrentRecordManager holds the fields it changed).</summary>
+        public event CurrentRecordContextChangeEventHandler CurrentRecordContextChange
+        {
+            add { m_Table.CurrentRecordContextChange += value; }
+            remove { m_Table.CurrentRecordContextChange -= value; }
+        }
+
         public event RecordValueChangingEventHandler RecordValueChanging
         {
             add { m_Table.RecordValueChanging += value; }

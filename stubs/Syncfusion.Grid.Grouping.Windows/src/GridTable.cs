@@ -614,8 +614,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             {
                 return;
             }
+            object originalValue = record.GetValue(field);
             record.SetValue(field, changing.NewValue);
             table.RaiseRecordValueChanged(new RecordValueChangedEventArgs(record, column.Name, column.FieldDescriptor));
+            // The cell's edit ends here: the listeners see the field it changed, then the edit is forgotten.
+            table.CurrentRecordManager.Track(column.FieldDescriptor != null ? column.FieldDescriptor.Name : field, originalValue, record.GetValue(field));
+            table.RaiseCurrentRecordContextChange(new CurrentRecordContextChangeEventArgs(CurrentRecordAction.EndEditCalled, record));
+            table.CurrentRecordManager.Clear();
         }
 
         private GridTableCellType CellType(Element element, int colIndex, int rowIndex)

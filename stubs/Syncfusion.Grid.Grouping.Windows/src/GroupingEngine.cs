@@ -716,6 +716,17 @@ namespace Syncfusion.Grouping
 
         public event EventHandler CurrentRecordChanged;
 
+        /// <summary>What the table knows of the edit of its current record.</summary>
+        public CurrentRecordManager CurrentRecordManager { get; } = new CurrentRecordManager();
+
+        /// <summary>Raised when an edit of a record ends (the fields it changed are in CurrentRecordManager).</summary>
+        public event CurrentRecordContextChangeEventHandler CurrentRecordContextChange;
+
+        internal void RaiseCurrentRecordContextChange(CurrentRecordContextChangeEventArgs e)
+        {
+            CurrentRecordContextChange?.Invoke(this, e);
+        }
+
         /// <summary>Raised when what the table shows changed.</summary>
         public event EventHandler DisplayElementsChanged;
 

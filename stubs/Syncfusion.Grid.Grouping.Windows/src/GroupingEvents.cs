@@ -152,6 +152,102 @@ namespace Syncfusion.Grouping
 
         public Exception Exception { get; private set; }
     }
+    /// <summary>One field of the record being edited: its value before the edit and now, and an error the edit met.</summary>
+    public class CurrentRecordProperty
+    {
+        internal CurrentRecordProperty(string fieldName)
+        {
+            FieldName = fieldName;
+        }
+
+        public string FieldName { get; private set; }
+
+        public bool IsModified { get; internal set; }
+
+        public object OriginalValue { get; internal set; }
+
+        public object ModifiedValue { get; internal set; }
+
+        /// <summary>Whether the edit of the field failed (Exception tells why).</summary>
+        public bool IsError
+        {
+            get { return Exception != null; }
+        }
+
+        public Exception Exception { get; set; }
+    }
+
+    /// <summary>The fields of the record being edited, by field.</summary>
+    public class CurrentRecordPropertyCollection : System.Collections.Generic.IEnumerable<CurrentRecordProperty>
+    {
+        private readonly System.Collections.Generic.Dictionary<string, CurrentRecordProperty> m_Properties =
+            new System.Collections.Generic.Dictionary<string, CurrentRecordProperty>();
+
+        /// <summary>The field's state (unmodified where the edit did not touch it).</summary>
+        public CurrentRecordProperty this[FieldDescriptor field]
+        {
+            get { return this[field.Name]; }
+        }
+
+        public CurrentRecordProperty this[string fieldName]
+        {
+            get
+            {
+                CurrentRecordProperty property;
+                if (!m_Properties.TryGetValue(fieldName, out property))
+                {
+                    property = new CurrentRecordProperty(fieldName);
+                    m_Properties[fieldName] = property;
+                }
+                return property;
+            }
+        }
+
+        internal void Clear()
+        {
+            m_Properties.Clear();
+        }
+
+        public System.Collections.Generic.IEnumerator<CurrentRecordProperty> GetEnumerator()
+        {
+            return m_Properties.Values.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    /// <summary>What the table knows of the edit of its current record: the fields it changed.</summary>
+    public class CurrentRecordManager
+    {
+        public CurrentRecordManager()
+        {
+            Properties = new CurrentRecordPropertyCollection();
+        }
+
+        public CurrentRecordPropertyCollection Properties { get; private set; }
+
+        /// <summary>Notes that the edit changed <paramref name="fieldName"/> from <paramref name="originalValue"/> to <paramref name="modifiedValue"/>.</summary>
+        internal void Track(string fieldName, object originalValue, object modifiedValue)
+        {
+            CurrentRecordProperty property = Properties[fieldName];
+            if (!property.IsModified)
+            {
+                property.OriginalValue = originalValue;
+            }
+            property.ModifiedValue = modifiedValue;
+            property.IsModified = !Equals(property.OriginalValue, modifiedValue);
+        }
+
+        internal void Clear()
+        {
+            Properties.Clear();
+        }
+    }
+
+    public delegate void CurrentRecordContextChangeEventHandler(object sender, CurrentRecordContextChangeEventArgs e);
 }
 
 namespace Syncfusion.GridHelperClasses
