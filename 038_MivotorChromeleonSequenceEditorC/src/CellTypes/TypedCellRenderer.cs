@@ -28,8 +28,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 				var rec = gridTableControl.Table.DisplayElements[RowIndex].ParentRecord;
 				if (rec != null)
 				{
-					var field = gridTableControl.TableDescriptor.ColIndexToField(ColIndex);
-					var column = gridTableControl.TableDescriptor.VisibleColumns[field];
+					var @field = gridTableControl.TableDescriptor.ColIndexToField(ColIndex);
+					var column = gridTableControl.TableDescriptor.VisibleColumns[@field];
 					var desc = gridTableControl.TableDescriptor.Columns[column.Name];
 					return rec.GetValue(desc.Name) as IValue;
 				}

@@ -220,6 +220,17 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Buttons.Add(button);
         }
 
+        public void RemoveButton(GridCellButton button)
+        {
+            if (m_Buttons.Remove(button))
+            {
+                for (int index = 0; index < m_Buttons.Count; index++)
+                {
+                    m_Buttons[index].Index = index;
+                }
+            }
+        }
+
         public virtual bool IsReadOnly()
         {
             return Grid.Model.ReadOnly || Grid.Model.GetCellInfo(RowIndex, ColIndex).ReadOnly;

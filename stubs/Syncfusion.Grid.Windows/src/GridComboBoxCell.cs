@@ -60,9 +60,55 @@ namespace Syncfusion.Windows.Forms.Grid
         private GridComboBoxListBoxPart m_ComboBox;
         private GridStyleInfo m_Style;
 
+        private TextBox m_TextBox;
+
         public GridComboBoxCellRenderer(GridControlBase grid, GridCellModelBase cellModel)
             : base(grid, cellModel)
         {
+            DropDownButton = new GridCellButton(this);
+            AddButton(DropDownButton);
+        }
+
+        /// <summary>A click on the drop-down button edits the cell and drops its list down.</summary>
+        protected override void OnButtonClicked(int rowIndex, int colIndex, int button)
+        {
+            base.OnButtonClicked(rowIndex, colIndex, button);
+            if (!ShowsList || button != Buttons.IndexOf(DropDownButton))
+            {
+                return;
+            }
+            if (!IsEditing)
+            {
+                CurrentCell.BeginEdit();
+            }
+            if (m_ComboBox != null && m_ComboBox.Visible)
+            {
+                m_ComboBox.DroppedDown = true;
+            }
+        }
+
+        /// <summary>The button that drops the list down; while a renderer has removed it, the cell is edited in a plain text box.</summary>
+        public GridCellButton DropDownButton { get; private set; }
+
+        /// <summary>The text box the cell is edited in while it shows no drop-down button.</summary>
+        public TextBox TextBox
+        {
+            get
+            {
+                if (m_TextBox == null)
+                {
+                    m_TextBox = new TextBox { BorderStyle = BorderStyle.None, Visible = false };
+                    m_TextBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
+                    m_TextBox.KeyDown += OnComboBoxKeyDown;
+                    Grid.Controls.Add(m_TextBox);
+                }
+                return m_TextBox;
+            }
+        }
+
+        private bool ShowsList
+        {
+            get { return Buttons.Contains(DropDownButton); }
         }
 
         public GridComboBoxListBoxPart ListBoxPart
@@ -72,12 +118,30 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public override string ControlText
         {
-            get { return m_ComboBox != null && m_ComboBox.Visible ? m_ComboBox.Text : base.ControlText; }
+            get
+            {
+                if (m_TextBox != null && m_TextBox.Visible)
+                {
+                    return m_TextBox.Text;
+                }
+                return m_ComboBox != null && m_ComboBox.Visible ? m_ComboBox.Text : base.ControlText;
+            }
             set { base.ControlText = value; }
         }
 
         protected override void OnShowEditor(Rectangle clientRectangle)
         {
+            if (!ShowsList)
+            {
+                m_Style = StyleInfo;
+                TextBox.Bounds = clientRectangle;
+                TextBox.Text = base.ControlText;
+                TextBox.Visible = true;
+                CurrentCell.IsModified = false;
+                TextBox.Focus();
+                TextBox.SelectAll();
+                return;
+            }
             if (m_ComboBox == null)
             {
                 m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
@@ -152,6 +216,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         protected override void OnHideEditor()
         {
+            if (m_TextBox != null && m_TextBox.Visible)
+            {
+                base.ControlText = m_TextBox.Text;
+                ControlValue = null;
+                m_TextBox.Visible = false;
+            }
             if (m_ComboBox != null && m_ComboBox.Visible)
             {
                 base.ControlText = m_ComboBox.Text;
@@ -209,13 +279,14 @@ namespace Syncfusion.Windows.Forms.Grid
 
         private void OnComboBoxKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter && !m_ComboBox.DroppedDown)
+            bool droppedDown = m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.DroppedDown;
+            if (e.KeyCode == Keys.Enter && !droppedDown)
             {
                 e.Handled = true;
                 CurrentCell.EndEdit();
                 Grid.Focus();
             }
-            else if (e.KeyCode == Keys.Escape && !m_ComboBox.DroppedDown)
+            else if (e.KeyCode == Keys.Escape && !droppedDown)
             {
                 e.Handled = true;
                 CurrentCell.CancelEdit();
