@@ -1822,7 +1822,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // assignment joins them instead and no scope is created.
                 var cacheScope = (frameContext == null
                                   || !frameContext.AllModifiedDataItems.Any())
-                                     ? new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue)
+                                     ? new CacheTransactionScope(TransactionScopeOption.Required)
                                      : null;
                 using (cacheScope)
                 {

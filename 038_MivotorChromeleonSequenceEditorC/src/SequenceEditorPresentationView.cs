@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Only a granted count above zero counts as holding the licence.
                     return info.GrantedLicense["InstrumentOperation"] > 0;
                 }
-                catch (LicenseException)
+                catch (Mivotor.Chromeleon.Common.LicenseManagement.LicenseException)
                 {
                     return false;
                 }
@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // Negative values are ignored and leave the current record unchanged.
                 if (srcRow > -1)
                 {
-                    Syncfusion.Grouping.UnsortedRecordsCollection rcs = this.m_SequenceEditorPresentationControl.GroupingGrid.Table.UnsortedRecords;
+                    Syncfusion.Grouping.RecordsCollection rcs = this.m_SequenceEditorPresentationControl.GroupingGrid.Table.UnsortedRecords;
 
                     // The current row is measured in the unsorted record order, the same order the
                     // requested index uses, so sorting or grouping the grid does not change which

@@ -352,6 +352,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             Insert(index, new GridVisibleColumnDescriptor(name));
         }
 
+        public void Remove(GridVisibleColumnDescriptor column)
+        {
+            int index = m_Columns.IndexOf(column);
+            if (index >= 0)
+            {
+                RemoveAt(index);
+            }
+        }
+
         public void Remove(string name)
         {
             int index = IndexOf(name);

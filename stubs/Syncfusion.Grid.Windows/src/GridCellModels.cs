@@ -152,6 +152,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool SupportsFocusControl { get; set; }
 
+        /// <summary>Whether the cell can be edited (a renderer that only shows its cells turns it off).</summary>
+        public bool SupportsEditing { get; set; } = true;
+
+        /// <summary>Whether the renderer has been disposed.</summary>
+        public bool IsDisposed { get; private set; }
+
         public bool AlwaysRaiseCellClick { get; set; }
 
         public GridCurrentCell CurrentCell
@@ -364,7 +370,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal bool StartEditing()
         {
-            if (!OnStartEditing())
+            if (!SupportsEditing || !OnStartEditing())
             {
                 return false;
             }
@@ -484,6 +490,7 @@ namespace Syncfusion.Windows.Forms.Grid
         public virtual void Dispose()
         {
             Dispose(true);
+            IsDisposed = true;
         }
 
         protected virtual void Dispose(bool disposing)
