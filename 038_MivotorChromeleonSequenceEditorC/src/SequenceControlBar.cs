@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // The window lock keeps the control from repainting while the column widths and texts
             // change.
-            using (var windowLock = new WindowLock(this))
+            using (var windowLock = new RedrawLock(this))
             {
                 m_TableLayoutPanel.SuspendLayout();
                 var instrument = m_Controller.Instrument;
@@ -709,7 +709,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         private void UpdateStatus()
         {
-            using (var windowLock = new WindowLock(this))
+            using (var windowLock = new RedrawLock(this))
             {
                 m_TableLayoutPanel.SuspendLayout();
                 m_ButtonSequence.Show();
