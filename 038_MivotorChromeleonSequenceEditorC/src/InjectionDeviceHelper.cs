@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// </summary>
         /// <param name="positionEnumeration">enumeration of rackpositions</param>
         /// <returns>DiscreteValueCollection</returns>
-        public static DiscreteValueCollection<double> ConvertToDiscreteValueCollection(IEnumerable<RackPosition> positionEnumeration)
+        public static DiscreteValueCollection<double> ConvertToDiscreteValueCollection(this IEnumerable<RackPosition> positionEnumeration)
         {
             var discreteVals = new DiscreteValueCollection<double>();
             var discreteValPos = 0;
