@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.UserInterface.VisualComponents;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using System.Linq;
 using Mivotor.Common.Utilities;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Common.Configuration
@@ -110,6 +111,62 @@ namespace Mivotor.Common.Configuration
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Reads the settings of the Windows user into the object's members that carry
+        /// <see cref="CmConfigurationSettingAttribute"/> (section: the class's <see cref="CmConfigurationSectionAttribute"/>,
+        /// else its type name); false, and the object unchanged, when none of them was stored or readable.
+        /// </summary>
+        public static bool TryLoadUserSettings(object settings)
+        {
+            bool loaded = false;
+            foreach (PropertyInfo property in SettingProperties(settings))
+            {
+                var read = typeof(CmConfiguration).GetMethod("TryRead", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(property.PropertyType);
+                var arguments = new object[] { GetSettingPath(Environment.SpecialFolder.ApplicationData, SectionName(settings, property), SettingName(property)), null };
+                if ((bool)read.Invoke(null, arguments))
+                {
+                    property.SetValue(settings, arguments[1], null);
+                    loaded = true;
+                }
+            }
+            return loaded;
+        }
+
+        /// <summary>Writes the object's settings (as <see cref="TryLoadUserSettings"/> reads them) for the Windows user; false when one cannot be written.</summary>
+        public static bool TrySaveUserSettings(object settings)
+        {
+            bool saved = true;
+            foreach (PropertyInfo property in SettingProperties(settings))
+            {
+                saved &= TryWriteUserSetting(SectionName(settings, property), SettingName(property), property.GetValue(settings, null));
+            }
+            return saved;
+        }
+
+        private static System.Collections.Generic.IEnumerable<PropertyInfo> SettingProperties(object settings)
+        {
+            foreach (PropertyInfo property in settings.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                if (property.CanRead && property.CanWrite && property.IsDefined(typeof(CmConfigurationSettingAttribute), false))
+                    yield return property;
+            }
+        }
+
+        private static string SettingName(PropertyInfo property)
+        {
+            var attribute = (CmConfigurationSettingAttribute)property.GetCustomAttributes(typeof(CmConfigurationSettingAttribute), false)[0];
+            return string.IsNullOrEmpty(attribute.Name) ? property.Name : attribute.Name;
+        }
+
+        private static string SectionName(object settings, PropertyInfo property)
+        {
+            var attribute = (CmConfigurationSettingAttribute)property.GetCustomAttributes(typeof(CmConfigurationSettingAttribute), false)[0];
+            if (!string.IsNullOrEmpty(attribute.SectionName))
+                return attribute.SectionName;
+            var section = (CmConfigurationSectionAttribute)Attribute.GetCustomAttribute(settings.GetType(), typeof(CmConfigurationSectionAttribute), false);
+            return section == null || string.IsNullOrEmpty(section.Name) ? settings.GetType().Name : section.Name;
         }
     }
 }
