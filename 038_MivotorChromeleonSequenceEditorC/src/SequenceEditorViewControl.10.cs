@@ -525,7 +525,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             if (Sequence != null)
             {
-                m_AsyncInvoker.Post(AsyncInvoker.ActionId.ReinitializeGrid, () =>
+                m_AsyncInvoker.Post(AsyncInvoker.ActionId.RefreshGrid, () =>
                 {
                     RefreshGrid();
                     m_InjectionRackView.RefreshRackView();

@@ -900,6 +900,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             }
         }
 
+        /// <summary>Reads the records of the data source again and redraws the grid.</summary>
+        public void Reinitialize()
+        {
+            m_Table.Reload();
+            OnTableChanged();
+        }
+
         public override void Refresh()
         {
             m_Table.EnsureInitialized();
