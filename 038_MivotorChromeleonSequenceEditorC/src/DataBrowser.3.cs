@@ -117,18 +117,18 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
 
                 if (canDrop) {
-	                // The profile option sets the starting effect. Move reports All so the drag
-	                // source may accept any effect, while CopyOrMove picks Move only within one
+	                // The profile option sets the starting effect. AllowAll reports All so the drag
+	                // source may accept any effect, while MoveInSameDataVault picks Move only within one
 	                // vault.
-	                switch (UserProfiles.DragDropOption)          // default value is "CopyOrMove"
+	                switch (UserProfiles.DragDropOption)          // default value is "MoveInSameDataVault"
                     {
-                        case DragDropOption.Move:
+                        case DragDropOption.AllowAll:
 	                        dragDropEffect = DragDropEffects.All;
 	                        break;
-                        case DragDropOption.CopyOrMove:
+                        case DragDropOption.MoveInSameDataVault:
 	                        dragDropEffect = dropMove ? DragDropEffects.Move : DragDropEffects.Copy;
 	                        break;
-                        case DragDropOption.Copy:
+                        case DragDropOption.AlwaysCopy:
                         default:
 	                        dragDropEffect = DragDropEffects.Copy;
 	                        break;

@@ -81,8 +81,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 							case DragDropEffects.All:
 							{
 								operation = isTransferBetweenSources
-									            ? ClipboardOperation.Transfer
-									            : ClipboardOperation.Clone;
+									            ? ClipboardOperation.CopyInsteadOfMove
+									            : ClipboardOperation.DropToFolder;
 							}
 							break;
 
@@ -128,7 +128,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
 						// Copies and transfers also need move permission on every dropped item;
 						// any refusal cancels the whole drop and shows its reason.
-						if (operation == ClipboardOperation.Transfer || operation == ClipboardOperation.Copy)
+						if (operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.Copy)
 						{
 							CanPerformResult result = DataTransactionContext.CanPerform(dropDataItems, DataItemAction.Move);
 							if (!result.Success)

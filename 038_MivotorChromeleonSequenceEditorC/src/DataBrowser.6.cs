@@ -193,9 +193,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       if (result != ClipboardOperationResult.Success || IsDisposed || !Visible || ParentItem == null || !ClipboardManager.IsBaseUri(ParentItem.Url, parentUri))
         return;
 
-      // Copied, referenced and restored items are new to this parent and are tracked as creations.
+      // Copied items and items restored from the recycle bin (MoveToFolder) are new to this parent and are tracked as creations.
       // Moved items keep their operation type.
-      if (operation == ClipboardOperation.Copy || operation == ClipboardOperation.Reference || operation == ClipboardOperation.Restore)
+      if (operation == ClipboardOperation.Copy || operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.MoveToFolder)
       {
         DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Created);
       }
@@ -454,7 +454,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     private void RestoreDataItemUris(IParentItem parentItem, IEnumerable<Uri> itemUris)
     {
       // move data items from recycle bin to parent
-      ClipboardData data = new ClipboardData(ClipboardOperation.Move, itemUris);
+      ClipboardData data = new ClipboardData(ClipboardOperation.MoveToFolder, itemUris);
       ClipboardManager.PasteFromClipboard(parentItem, data, this.FindForm(), ReportClipboardOperationProgress, (result, parentUri, affectedUris) =>
       {
         CompleteClipboardPaste(data.RootDataItems, data.Operation, result, parentUri, affectedUris);

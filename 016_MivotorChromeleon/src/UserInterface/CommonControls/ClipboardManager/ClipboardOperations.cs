@@ -36,6 +36,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         public ClipboardOperation Operation { get; private set; }
 
         public IList<Uri> Uris { get; private set; }
+
+        /// <summary>The data items of the URIs that still exist.</summary>
+        public IEnumerable<IDataItem> RootDataItems
+        {
+            get { return Uris.Where(ItemCache.TryExists).Select(ItemCache.GetItem).ToList(); }
+        }
     }
 
     public static partial class ClipboardManager
