@@ -110,9 +110,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         return;
 
       var items = GetSelectedDataItems();
-      // Cutting uses a different action depending on whether the parent is a folder, so the
-      // transaction rules can differ for moves out of non-folder containers.
-      var action = IsFolder(ParentItem) ? DataItemAction.MoveInFolder : DataItemAction.MoveOutOfFolder;
+      // Cutting is checked as a move, from a folder or any other container.
+      var action = DataItemAction.Move;
       var result = DataTransactionContext.CanPerform(items, action);
 
       if (!result.Success)
@@ -136,7 +135,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         return;
 
       var items = GetSelectedDataItems();
-      var action = IsFolder(ParentItem) ? DataItemAction.DeleteInFolder : DataItemAction.DeleteOutOfFolder;
+      var action = DataItemAction.Delete;
       var canPerformResult = DataTransactionContext.CanPerform(items, action);
 
       if (!canPerformResult.Success)

@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 							if (containedExternalObject != null)
 							{
 								ImageHelper.DrawImage(e.Inner.Graphics, rectangle, Mivotor.Chromeleon.SequenceEditorControl.Properties.Resources.Shortcut_7x7, VerticalAlignment.Bottom);
-								if (containedExternalObject.LoadingState != Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.ExternalObjectLoadingState.Loaded)
+								if (containedExternalObject.LoadingState != Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.ExternalObjectLoadingState.Available)
 								{
 									ImageHelper.DrawImage(e.Inner.Graphics, rectangle, Mivotor.Chromeleon.SequenceEditorControl.Properties.Resources.NotAvailable_8x8, VerticalAlignment.Top);
 								}
@@ -149,7 +149,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				e.Inner.Cancel = !this.CanRename;
 				if (!e.Inner.Cancel && dataObjectFromRowIndex.DataItem != null)
 				{
-					Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.CanPerformResult canPerformResult = DataTransactionContext.CanPerform(dataObjectFromRowIndex.DataItem, Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.DataItemAction.Update);
+					Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.CanPerformResult canPerformResult = DataTransactionContext.CanPerform(dataObjectFromRowIndex.DataItem, Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.DataItemAction.Rename);
 					if (!canPerformResult.Success)
 					{
 						MessageBox.Show(base.FindForm(), canPerformResult.Reason, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
@@ -272,7 +272,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		private void OnParentItemDataDisposed(object sender, DisposeEventArgs e)
 		{
 			// A destroyed parent is not reloaded. Any other dispose reason causes a refresh.
-			if (e.Reason != DisposeReason.Destroyed)
+			if (e.Reason != DisposeReason.Deleted)
 			{
 				this.RefreshData();
 			}
@@ -335,13 +335,13 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		{
 			using (IObjectPickerDialog objectPickerDialog = new ObjectPickerDialog())
 			{
-				objectPickerDialog.PickMode = PickMode.SingleFolder;
+				objectPickerDialog.PickMode = PickMode.PickLocation;
 				objectPickerDialog.PickButtonText = Mivotor.Chromeleon.SequenceEditorControl.Properties.Resources.RestorePickText;
 				objectPickerDialog.Title = this.m_MenuItemRecycleBinRestoreTo.Text;
 				objectPickerDialog.AddFilter(ItemTypeId.Folder);
 				objectPickerDialog.CheckObjectExists = true;
 				objectPickerDialog.MultiSelect = false;
-				objectPickerDialog.DefaultView = ObjectPickerView.VaultTree;
+				objectPickerDialog.DefaultView = ObjectPickerView.AllFolders;
 				// Exactly one folder must come back. Any other count does nothing.
 				if (objectPickerDialog.ShowDialog(base.FindForm()) == DialogResult.OK && objectPickerDialog.SelectedUrls.Count == 1)
 				{
