@@ -393,7 +393,7 @@ namespace Syncfusion.Windows.Forms.Grid
             Controls.Add(m_VScroll);
             Controls.Add(m_HScroll);
             m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
-            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); };
+            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); HorizontalScroll?.Invoke(this, e); };
             Model = model;
         }
 
@@ -490,6 +490,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridCurrentCell CurrentCell { get; private set; }
 
         public ToolTip CellToolTip { get; private set; }
+
+        /// <summary>Raised before the tool tip of the cell under the mouse shows; cancelling shows none.</summary>
+        public event EventHandler<GridActivateToolTipEventArgs> ActivateToolTip;
+
+        /// <summary>Raised when the user scrolls the columns.</summary>
+        public event ScrollEventHandler HorizontalScroll;
 
         public bool WantEnterKey { get; set; } = true;
 
@@ -1176,7 +1182,10 @@ namespace Syncfusion.Windows.Forms.Grid
                     OnCellMouseHoverEnter(new GridCellMouseEventArgs(row, col, e));
                     m_ToolTipRow = row;
                     m_ToolTipCol = col;
-                    CellToolTip.SetToolTip(this, GetViewStyleInfo(row, col).CellTipText);
+                    GridStyleInfo tipStyle = GetViewStyleInfo(row, col);
+                    var activate = new GridActivateToolTipEventArgs(row, col, tipStyle);
+                    ActivateToolTip?.Invoke(this, activate);
+                    CellToolTip.SetToolTip(this, activate.Cancel ? null : tipStyle.CellTipText);
                 }
             }
         }

@@ -38,10 +38,20 @@ namespace Syncfusion.Windows.Forms.Grid
                 }
                 int size;
                 size = m_Sizes.TryGetValue(index, out size) ? size : DefaultSize;
-                return m_Rows ? size : m_Model.QueryColWidthOf(index, size);
+                return m_Rows ? m_Model.QueryRowHeightOf(index, size) : m_Model.QueryColWidthOf(index, size);
             }
             set
             {
+                if (m_Rows)
+                {
+                    var changing = new GridRowColSizeChangingEventArgs(index, index, new[] { value });
+                    m_Model.RaiseRowHeightsChanging(changing);
+                    if (changing.Cancel)
+                    {
+                        return;
+                    }
+                    value = changing.Values[0];
+                }
                 m_Sizes[index] = Math.Max(0, value);
                 m_Model.OnSizeChanged();
                 m_Model.RaiseRowColSizeChanged(m_Rows, index, index);
@@ -513,6 +523,29 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Asked for each column's width; a handler that sets Handled gives it (Size).</summary>
         public event GridRowColSizeEventHandler QueryColWidth;
+
+        /// <summary>Asked for each row's height; a handler that sets Handled gives it (Size).</summary>
+        public event GridRowColSizeEventHandler QueryRowHeight;
+
+        /// <summary>Raised before row heights are set; a handler may change the heights (Values) or cancel.</summary>
+        public event EventHandler<GridRowColSizeChangingEventArgs> RowHeightsChanging;
+
+        internal void RaiseRowHeightsChanging(GridRowColSizeChangingEventArgs e)
+        {
+            RowHeightsChanging?.Invoke(this, e);
+        }
+
+        internal int QueryRowHeightOf(int index, int size)
+        {
+            var handler = QueryRowHeight;
+            if (handler == null)
+            {
+                return size;
+            }
+            var e = new GridRowColSizeEventArgs(index, size);
+            handler(this, e);
+            return e.Handled ? Math.Max(0, e.Size) : size;
+        }
 
         /// <summary>Asked before columns are hidden or shown; cancelling keeps them as they are.</summary>
         public event GridRowColHidingEventHandler ColsHiding;
