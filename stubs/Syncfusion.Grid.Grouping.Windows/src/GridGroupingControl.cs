@@ -101,7 +101,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>The style of a shown cell.</summary>
         public GridTableCellStyleInfo GetTableViewStyleInfo(int rowIndex, int colIndex)
         {
-            return Model.GetTableCellStyle(rowIndex, colIndex);
+            return (GridTableCellStyleInfo)Model.GetCellInfo(rowIndex, colIndex);
         }
 
         protected override GridStyleInfo GetViewStyleInfoCore(int rowIndex, int colIndex)

@@ -448,7 +448,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)
         {
-            return GetTableCellStyle(rowIndex, colIndex);
+            GridTableCellStyleInfo style = GetTableCellStyle(rowIndex, colIndex);
+            style.CellModel = CellModels.ContainsKey(style.CellType) ? CellModels[style.CellType] : null;
+            return style;
         }
 
         /// <summary>The composed style of a table cell; see the file's head.</summary>

@@ -79,6 +79,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridTableCellStyleInfo(GridTableCellStyleInfoIdentity identity)
         {
             TableCellIdentity = identity;
+            Identity = identity;
         }
 
         public GridTableCellStyleInfoIdentity TableCellIdentity { get; private set; }

@@ -173,6 +173,14 @@ namespace Syncfusion.Windows.Forms.Grid
             m_ComboBox.DataSource = null;
             m_ComboBox.Items.Clear();
             m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
+            GridComboSelectionOptions completion = m_Style.AutoCompleteInEditMode;
+            m_ComboBox.AutoCompleteMode = (completion & GridComboSelectionOptions.AutoComplete) != 0
+                ? ((completion & GridComboSelectionOptions.AutoSuggest) != 0 ? AutoCompleteMode.SuggestAppend : AutoCompleteMode.Append)
+                : ((completion & GridComboSelectionOptions.AutoSuggest) != 0 ? AutoCompleteMode.Suggest : AutoCompleteMode.None);
+            if (m_ComboBox.AutoCompleteMode != AutoCompleteMode.None)
+            {
+                m_ComboBox.AutoCompleteSource = AutoCompleteSource.ListItems;
+            }
             if (m_Style.DataSource != null)
             {
                 m_ComboBox.DisplayMember = m_Style.DisplayMember;

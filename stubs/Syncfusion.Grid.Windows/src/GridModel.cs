@@ -666,6 +666,7 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 handler(this, new GridQueryCellInfoEventArgs(rowIndex, colIndex, style));
             }
+            style.CellModel = CellModels.ContainsKey(style.CellType) ? CellModels[style.CellType] : null;
             return style;
         }
 

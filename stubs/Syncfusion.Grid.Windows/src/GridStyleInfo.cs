@@ -507,6 +507,26 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("ShowButtons", value); }
         }
 
+        /// <summary>How the combo box of the cell completes typed text from its list.</summary>
+        public GridComboSelectionOptions AutoCompleteInEditMode
+        {
+            get { return Get("AutoCompleteInEditMode", GridComboSelectionOptions.None); }
+            set { Set("AutoCompleteInEditMode", value); }
+        }
+
+        /// <summary>How an ampersand in the cell's text is drawn.</summary>
+        public System.Drawing.Text.HotkeyPrefix HotkeyPrefix
+        {
+            get { return Get("HotkeyPrefix", System.Drawing.Text.HotkeyPrefix.None); }
+            set { Set("HotkeyPrefix", value); }
+        }
+
+        /// <summary>The model of the cell's type registered in the grid the style was composed for (null for a style not composed by a grid, or a type the grid has not made a model of yet).</summary>
+        public GridCellModelBase CellModel { get; set; }
+
+        /// <summary>Where the cell is (the grid's own identity type; null for a style not composed for a cell).</summary>
+        public object Identity { get; protected set; }
+
         public GridDropDownStyle DropDownStyle
         {
             get { return Get("DropDownStyle", GridDropDownStyle.Editable); }
@@ -682,5 +702,14 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             return (double.IsNaN(Minimum) || value >= Minimum) && (double.IsNaN(Maximum) || value <= Maximum);
         }
+    }
+
+    /// <summary>How a combo box cell completes typed text: appends the rest of a matching item, suggests the matching items.</summary>
+    [Flags]
+    public enum GridComboSelectionOptions
+    {
+        None = 0,
+        AutoComplete = 1,
+        AutoSuggest = 2,
     }
 }
