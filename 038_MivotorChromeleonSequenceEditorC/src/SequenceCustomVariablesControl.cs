@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     allowEdit = (!Sequence.IsSigned()
                         && (!Sequence.Locked)
                           && (!Sequence.ContainsModifiedElectronicReport())
-                        && (!SequenceExtensions.IsReadOnly(this.Sequence)));
+                        && (!Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SequenceExtensions.IsReadOnly(this.Sequence)));
                 }
 
                 return allowEdit;

@@ -628,11 +628,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private CustomVariablesWizard CreateCustomVariablesWizard(CustomFieldContext customFieldContext, CustomFieldContext containerType)
         {
             ICustomFieldCollection customFields = null;
-            // Any context other than sequence or template variables uses the data source's global
+            // Any context other than injection or sequence variables uses the data source's global
             // custom fields.
             switch (customFieldContext)
             {
-                case CustomFieldContext.Sequence:
+                case CustomFieldContext.Injection:
                     customFields = Sequence.Injections.CustomFields;
                     break;
                 case CustomFieldContext.Sequence:

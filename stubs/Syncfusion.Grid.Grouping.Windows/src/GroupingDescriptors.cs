@@ -28,6 +28,13 @@ namespace Syncfusion.Grouping
             MappingName = mappingName;
         }
 
+        /// <summary>A field of the name whose values are of the type.</summary>
+        public FieldDescriptor(string name, Type type)
+            : this(name, name)
+        {
+            FieldPropertyType = type;
+        }
+
         public FieldDescriptor(string name, string mappingName, bool readOnly, string defaultValue)
             : this(name, mappingName)
         {
