@@ -44,7 +44,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             foreach (var injectDevice in injectDevices)
             {
                 IValue trayDescrVal = null;
-                var trayDescription = injectDevice.Child("_TrayDescription") as IProperty;
+                var trayDescription = injectDevice.Child("_TrayDescription") as IStringProperty;
                 if (trayDescription != null)
                 {
                     trayDescrVal = trayDescription.OnlineSymbolValue;
