@@ -13,7 +13,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
-using Mivotor.Common.IO;
 using Mivotor.Common.Utilities;
 using log4net;
 
@@ -272,7 +271,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             var associatedFile = new AssociatedFile(new FileInfo(path), shortcut);
             // Names are compared ignoring case in the current culture; a clash gets a generated
             // duplicate name rather than replacing the existing attachment.
-            if (sequence.AssociatedFiles.Any(item => string.Equals(item.Name, associatedFile.Name, StringComparison.CurrentCultureIgnoreCase)))
+            if (sequence.AssociatedFiles.Cast<IAssociatedFile>().Any(item => string.Equals(item.Name, associatedFile.Name, StringComparison.CurrentCultureIgnoreCase)))
             {
                 associatedFile.Name = ContainedObjectsHelper.CreateDuplicateName(associatedFile, sequence);
             }

@@ -12,7 +12,6 @@ using Mivotor.Common.Controls;
 using log4net;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using TableFlags = Syncfusion.Grouping.TableFlags;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
@@ -174,7 +173,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 if (injection != null && injection.ContainingList == CellModel.InjectionList)
                 {
                     // Render the plot if the injection is successful
-                    if (result.Status == InjectionTaskStatus.Passed && CanCreatePlot(injection, task.Channel))
+                    if (result.Status == InjectionTaskStatus.Succeeded && CanCreatePlot(injection, task.Channel))
                     {
                         ISequence sequence = injection.Sequence;
                         IDictionary<string, object> plotStyles = CellModel.GetPlotStyles(sequence);
@@ -458,8 +457,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// </summary>
         private static bool IsRecordRowType(GridTableCellType gridTableCellType)
         {
-            return gridTableCellType == GridTableCellType.RecordRow ||
-                   gridTableCellType == GridTableCellType.RecordRowExtended;
+            return gridTableCellType == GridTableCellType.RecordFieldCell ||
+                   gridTableCellType == GridTableCellType.AlternateRecordFieldCell;
         }
         #endregion Private Methods
 

@@ -1,8 +1,6 @@
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Properties;
-using Mivotor.Chromeleon.RackView.RackItemViews;
 using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -612,7 +610,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.MSTune))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.BurstCalibration))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Control))
-                || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Suitability))
+                || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.SystemSuitability))
                 || String.Equals(injectionType, EnumHelper.GetEnumDescription(SampleType.Blank));
         }
 
@@ -694,7 +692,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 IInjection destinationInjection = record.GetData() as IInjection;
                 // The instrument method can change only on injections that are not finished or
                 // interrupted.
-                if (destinationInjection != null && !destinationInjection.IsFinishedOrInterrupted())
+                if (destinationInjection != null && !InjectionStatusHelper.IsFinishedOrInterrupted(destinationInjection))
                 {
                     // an empty value is valid, since we use silent validation type when paste
                     if (String.IsNullOrEmpty(pasteValue)) return true;
@@ -713,7 +711,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The status of a finished or interrupted injection can be changed only with the
                 // ModifyFinishedInjectionStatus privilege, or when the injection has no raw data.
                 return destinationInjection != null && ValidateInjectionStatus(pasteValue) 
-                       && (!destinationInjection.IsFinishedOrInterrupted() 
+                       && (!InjectionStatusHelper.IsFinishedOrInterrupted(destinationInjection) 
                            || Mivotor.Chromeleon.Data.AccessCheck.HasPrivilege(sequenceEditorViewControl.Sequence, "ModifyFinishedInjectionStatus") 
                            || !HasRawData(destinationInjection.Url));
             }
@@ -942,7 +940,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 throw new ArgumentNullException("sequenceEditorViewControl");
             }
 
-            var uriItems = new UriItems {ItemOrigin = ItemOrigin.Native};
+            var uriItems = new UriItems {ItemOrigin = ItemOrigin.SequenceSamples};
             GridRangeInfoList gridRangeInfoList = sequenceEditorViewControl.GroupingGrid.TableControl.Selections.GetSelectedRows(true, considerCurrentCell);
             foreach (GridRangeInfo infoList in gridRangeInfoList)
             {

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
@@ -14,14 +15,11 @@ using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Commands;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
 using Mivotor.Common.Controls;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Interop;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 
@@ -112,9 +110,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         return;
 
       var items = GetSelectedDataItems();
-      // Cutting uses a different action depending on whether the parent is a folder, so the
-      // transaction rules can differ for moves out of non-folder containers.
-      var action = IsFolder(ParentItem) ? DataItemAction.MoveInFolder : DataItemAction.MoveOutOfFolder;
+      // Cutting is checked as a move, from a folder or any other container.
+      var action = DataItemAction.Move;
       var result = DataTransactionContext.CanPerform(items, action);
 
       if (!result.Success)
@@ -138,7 +135,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         return;
 
       var items = GetSelectedDataItems();
-      var action = IsFolder(ParentItem) ? DataItemAction.DeleteInFolder : DataItemAction.DeleteOutOfFolder;
+      var action = DataItemAction.Delete;
       var canPerformResult = DataTransactionContext.CanPerform(items, action);
 
       if (!canPerformResult.Success)

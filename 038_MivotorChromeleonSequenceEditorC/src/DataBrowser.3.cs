@@ -1,25 +1,18 @@
 #region Using Directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserProfiles;
-using Mivotor.Chromeleon.CommonControls.ContainedObjectsView;
-using Mivotor.Chromeleon.CommonControls.ObjectExport;
 using Mivotor.Chromeleon.CommonControls.ObjectProperties;
-using Mivotor.Chromeleon.CommonControls.ToolWindow;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Capabilities;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataCommon;
-using Mivotor.Chromeleon.DataCommon.Capabilities;
-using Mivotor.Chromeleon.DataInterfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.FrameworkExtensions;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
@@ -124,18 +117,18 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
 
                 if (canDrop) {
-	                // The profile option sets the starting effect. Move reports All so the drag
-	                // source may accept any effect, while CopyOrMove picks Move only within one
+	                // The profile option sets the starting effect. AllowAll reports All so the drag
+	                // source may accept any effect, while MoveInSameDataVault picks Move only within one
 	                // vault.
-	                switch (UserProfiles.DragDropOption)          // default value is "CopyOrMove"
+	                switch (UserProfiles.DragDropOption)          // default value is "MoveInSameDataVault"
                     {
-                        case DragDropOption.Move:
+                        case DragDropOption.AllowAll:
 	                        dragDropEffect = DragDropEffects.All;
 	                        break;
-                        case DragDropOption.CopyOrMove:
+                        case DragDropOption.MoveInSameDataVault:
 	                        dragDropEffect = dropMove ? DragDropEffects.Move : DragDropEffects.Copy;
 	                        break;
-                        case DragDropOption.Copy:
+                        case DragDropOption.AlwaysCopy:
                         default:
 	                        dragDropEffect = DragDropEffects.Copy;
 	                        break;
@@ -256,7 +249,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 return;
 	        
 	        var mousePos = m_GridDataObjects.TableControl.GridPointToClient(MousePosition);
-	        var rowIndex = m_GridDataObjects.TableControl.ViewLayout.PointToClientRow(mousePos, GridCellSizeKind.VisibleSize);
+	        var rowIndex = m_GridDataObjects.TableControl.ViewLayout.PointToClientRow(mousePos, GridCellSizeKind.VisibleCells);
 	        
 	        // The row index can fall outside the display elements, for example below the last row;
 	        // selection then changes as usual.

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -15,30 +16,23 @@ using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.VirtualData;
-using Mivotor.Chromeleon.DiscoveryInterfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.LogicUtil;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Data;
 using Mivotor.Common.Forms;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.GridExtensions;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 using Brimerel.Chromeleon.Sdk.Addins;
 
-using IController = Mivotor.Common.Forms.IController;
 using IInstrument = Mivotor.Chromeleon.Instruments.Client.IInstrument;
-using ILayer = Mivotor.Common.Contexts.ILayer;
 using ISequenceQueueUiItem = Mivotor.Chromeleon.Instruments.Client.ISequenceQueueUiItem;
 
 #endregion
@@ -87,8 +81,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 							case DragDropEffects.All:
 							{
 								operation = isTransferBetweenSources
-									            ? ClipboardOperation.Transfer
-									            : ClipboardOperation.Clone;
+									            ? ClipboardOperation.CopyInsteadOfMove
+									            : ClipboardOperation.DropToFolder;
 							}
 							break;
 
@@ -134,7 +128,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
 						// Copies and transfers also need move permission on every dropped item;
 						// any refusal cancels the whole drop and shows its reason.
-						if (operation == ClipboardOperation.Transfer || operation == ClipboardOperation.Copy)
+						if (operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.Copy)
 						{
 							CanPerformResult result = DataTransactionContext.CanPerform(dropDataItems, DataItemAction.Move);
 							if (!result.Success)
@@ -336,7 +330,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 			catch (Exception exception)
 			{
 				// Start failures are reported to the user and give false instead of throwing.
-				ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Interaction);
+				ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageBox);
 				success = false;
 			}
 			finally
@@ -533,7 +527,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				foreach (IContainedObject dataObject in SelectedDataObjects)
 				{
 					TryOpenDataObject(dataObject);
-					if (dataObject.Type.TypeId == ItemTypeId.IFolder || dataObject.Type.TypeId == ItemTypeId.ISequence || dataObject.Type.TypeId == ItemTypeId.IInjectionQuery)
+					if (dataObject.Type.TypeId == ItemTypeId.Folder || dataObject.Type.TypeId == ItemTypeId.Sequence || dataObject.Type.TypeId == ItemTypeId.InjectionQuery)
 					{
 						break;
 					}
@@ -567,17 +561,17 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				Cursor = Cursors.WaitCursor;
 				switch (dataObject.Type.TypeId)
 				{
-					case ItemTypeId.IProcessingMethod:
+					case ItemTypeId.ProcessingMethod:
 					{
 						success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IProcessingMethod);
 					}
 					break;
-					case ItemTypeId.IInstrumentMethod:
+					case ItemTypeId.InstrumentMethod:
 					{
 						success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IInstrumentMethod);
 					}
 					break;
-					case ItemTypeId.IReportDefinition:
+					case ItemTypeId.ReportDefinition:
 					{
 						// External items are edited in the context of the parent sequence or
 						// query, not on their own.
@@ -617,22 +611,22 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 						}
 					}
 					break;
-					case ItemTypeId.IElectronicReport:
+					case ItemTypeId.ElectronicReport:
 						{
 							success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as IElectronicReport);
 						}
 						break;
-					case ItemTypeId.ISpectraLibrary:
+					case ItemTypeId.SpectraLibrary:
 						{
 							success = SequenceEditorHelper.TryOpenDataPresentationFrame(dataObject.DataItem as ISpectraLibrary);
 						}
 						break;
-					case ItemTypeId.IAssociatedFile:
+					case ItemTypeId.AssociatedFile:
 					{
 						success = LaunchAssociatedFile(dataObject.DataItem as IAssociatedFile);
 					}
 					break;
-					case ItemTypeId.IAuditTrail:
+					case ItemTypeId.AuditTrail:
 					{
 						IInstrumentViewer instrumentViewer = ServiceLocator.GetService<IInstrumentViewer>();
 						if (instrumentViewer != null)
@@ -642,7 +636,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 						}
 					}
 					break;
-					case ItemTypeId.IDataPresentationLayout:
+					case ItemTypeId.DataPresentationLayout:
 						{
 							// Layouts inside a plain folder cannot be opened here; the user gets
 							// an information message instead.
@@ -729,12 +723,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 					ItemType type = ItemTypeCollection.KnownTypes[renamedObject.Type.TypeId];
 					switch (type.ItemTypeId)
 					{
-						case Mivotor.Chromeleon.Data.Common.ItemTypeId.IProcessingMethod:
+						case Mivotor.Chromeleon.Data.Common.ItemTypeId.ProcessingMethod:
 						{
 							UpdateProcessingMethodReferences(sequence, oldName, renamedObject.DataItem as IProcessingMethod);
 						}
 						break;
-						case Mivotor.Chromeleon.Data.Common.ItemTypeId.IInstrumentMethod:
+						case Mivotor.Chromeleon.Data.Common.ItemTypeId.InstrumentMethod:
 						{
 							UpdateInstrumentMethodReferences(sequence, oldName, renamedObject.DataItem as IInstrumentMethod);
 						}
@@ -743,7 +737,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				}
 				catch (Exception exception)
 				{
-					ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.Interaction);
+					ChromeleonExceptionHandler.ReportError(exception, ErrorReportMode.MessageBox);
 				}
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,7 +25,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
-using Mivotor.Common.Dialogs;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
         else if (ConsoleEnvironment != null)
         {
-          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.RecycleBin, ConsoleFeatures.ReloadRecycleBin, parentUri, false);
+          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, parentUri, false);
         }
       }
     }
@@ -193,11 +193,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       if (result != ClipboardOperationResult.Success || IsDisposed || !Visible || ParentItem == null || !ClipboardManager.IsBaseUri(ParentItem.Url, parentUri))
         return;
 
-      // Copied, referenced and restored items are new to this parent and are tracked as creations.
+      // Copied items and items restored from the recycle bin (MoveToFolder) are new to this parent and are tracked as creations.
       // Moved items keep their operation type.
-      if (operation == ClipboardOperation.Copy || operation == ClipboardOperation.Reference || operation == ClipboardOperation.Restore)
+      if (operation == ClipboardOperation.Copy || operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.MoveToFolder)
       {
-        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Create);
+        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Created);
       }
 
       if (ParentItem.IsTypeVersioned)
@@ -454,7 +454,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     private void RestoreDataItemUris(IParentItem parentItem, IEnumerable<Uri> itemUris)
     {
       // move data items from recycle bin to parent
-      ClipboardData data = new ClipboardData(ClipboardOperation.Move, itemUris);
+      ClipboardData data = new ClipboardData(ClipboardOperation.MoveToFolder, itemUris);
       ClipboardManager.PasteFromClipboard(parentItem, data, this.FindForm(), ReportClipboardOperationProgress, (result, parentUri, affectedUris) =>
       {
         CompleteClipboardPaste(data.RootDataItems, data.Operation, result, parentUri, affectedUris);
@@ -748,7 +748,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       {
         // Runs even after a refused authorization or a stopped loop, so the recycle bin is
         // reloaded in every case.
-        ConsoleHelper.InvokeObjectFeature(environment, ConsoleObjectId.RecycleBin, ConsoleFeatures.ReloadRecycleBin);
+        ConsoleHelper.InvokeObjectFeature(environment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh);
       }
     }
   }

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,22 +20,9 @@ using Brimerel.Chromeleon.Sdk.Addins;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataController;
-using Mivotor.Chromeleon.DataController.ContainedObject;
 using Mivotor.Chromeleon.Shell;
-using Mivotor.Chromeleon.Controls.Common;
-using Mivotor.Chromeleon.Controls.DataBrowser;
-using Mivotor.Chromeleon.Curve;
-using Mivotor.Chromeleon.DataPresentation;
-using Mivotor.Chromeleon.Logging;
-using Mivotor.Chromeleon.Print;
-using Mivotor.Chromeleon.Services;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.DataInput;
-using Mivotor.Chromeleon.UserInterface.DataProcess;
-using Mivotor.Chromeleon.Version;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Security;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {
@@ -86,18 +74,18 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 		/// The allowed container types in the Data Browser.
 		/// </summary>
 		private static readonly IEnumerable<ItemTypeId> m_DefaultFilter = new ItemTypeId[] {
-			ItemTypeId.FolderItem,
-			ItemTypeId.ProcessingMethodItem,
-			ItemTypeId.ReportDefinitionItem,
-			ItemTypeId.SequenceItem,
-			ItemTypeId.InstrumentMethodItem,
-			ItemTypeId.InjectionQueryItem,
-			ItemTypeId.SpectralLibraryItem,
-			ItemTypeId.DataPresentationLayoutItem,
+			ItemTypeId.Folder,
+			ItemTypeId.ProcessingMethod,
+			ItemTypeId.ReportDefinition,
+			ItemTypeId.Sequence,
+			ItemTypeId.InstrumentMethod,
+			ItemTypeId.InjectionQuery,
+			ItemTypeId.SpectralLibrary,
+			ItemTypeId.DataPresentationLayout,
 			ItemTypeId.ShortcutItem,
 			ItemTypeId.FileDocumentItem,
 			ItemTypeId.GenericFileItem,
-			ItemTypeId.ElectronicReportItem
+			ItemTypeId.ElectronicReport
 		};
 
 		/// <summary>
@@ -297,7 +285,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 						// The callback can run after the control was closed or navigated
 						// elsewhere; reloading happens only if the control is still alive and
 						// visible and is showing the folder under which the deletion took place.
-						if (result == ClipboardOperationResult.Completed && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
+						if (result == ClipboardOperationResult.Success && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
 							// Update control content if we're showing the folder in which something
 							// got deleted (or the control content if we're displaying the deleted item directly).
 							ReloadParentItem();

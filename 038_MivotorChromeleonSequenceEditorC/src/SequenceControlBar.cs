@@ -1,6 +1,7 @@
 #region using directives
 
 using System;
+using Mivotor.InstrumentServerInterfaces;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
@@ -17,7 +18,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
@@ -470,7 +470,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     message = ControlBarResources.UploadFailed;
                     break;
 
-                case SequenceQueueItemState.WaitingForInstrument:
+                case SequenceQueueItemState.Waiting:
                     // Waiting has no message. It only starts the elapsed time display.
                     m_Timer.Enabled = true;
                     break;
@@ -517,7 +517,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateSequenceStatusProgress()
         {
             if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading) ||
-                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing))
+                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading))
             {
                 if (!m_ProgressBar.Visible)
                 {
@@ -547,7 +547,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateSequenceStatusImage()
         {
             Image image;
-            if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Aborted) ||
+            if ((m_Controller.SequenceQueueItemState == SequenceQueueItemState.Canceled) ||
                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.DownloadFailed) ||
                (m_Controller.SequenceQueueItemState == SequenceQueueItemState.UploadFailed))
             {
@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // The window lock keeps the control from repainting while the column widths and texts
             // change.
-            using (var windowLock = new WindowLock(this))
+            using (var windowLock = new RedrawLock(this))
             {
                 m_TableLayoutPanel.SuspendLayout();
                 var instrument = m_Controller.Instrument;
@@ -618,19 +618,19 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     switch (instrument.Connection)
                     {
-                        case Progress.Progressing:
+                        case Progress.Started:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.Connecting;
                             break;
-                        case Progress.Disconnected:
+                        case Progress.Offline:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.NotConnected;
                             break;
-                        case Progress.ErrorOccurred:
+                        case Progress.NotConnected:
                             SequenceButtonEnabled = false;
                             m_LabelInstrumentStatus.Text = ControlBarResources.ConnectFailed;
                             break;
-                        case Progress.Connected:
+                        case Progress.Ready:
                             // Only a connected instrument enables the button. The text shows the
                             // run state, prefixed by Starting or Stopping while the queue changes
                             // state.
@@ -703,13 +703,13 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             get
             {
                 return (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading
-                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing);
+                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading);
             }
         }
 
         private void UpdateStatus()
         {
-            using (var windowLock = new WindowLock(this))
+            using (var windowLock = new RedrawLock(this))
             {
                 m_TableLayoutPanel.SuspendLayout();
                 m_ButtonSequence.Show();
@@ -788,7 +788,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
 
                 // A connecting instrument overrides whatever status the sequence branch set.
-                if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Progressing)
+                if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Started)
                 {
                     m_PanelStatus.BackgroundColor = m_QueuedColor;
                     m_LabelSequenceStatus.Text = ControlBarResources.SequennceConnecting;
@@ -821,10 +821,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // description. A synchronisation that is still running uses a fixed text.
                     if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Downloading
                         || m_Controller.SequenceQueueItemState == SequenceQueueItemState.DownloadFailed
-                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        || m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                         || m_Controller.SequenceQueueItemState == SequenceQueueItemState.UploadFailed)
                     {
-                        m_LabelSequenceStatus.Text = m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        m_LabelSequenceStatus.Text = m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                                 && m_Controller.QueueItem.SynchronizationStatus != null
                                 && !m_Controller.QueueItem.SynchronizationStatus.Terminated
                             ? Properties.Resources.QueueItemSynchronizingText
@@ -838,7 +838,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                             m_MenuSequence.Items.Clear();
                             m_MenuSequence.Items.AddRange(m_QueuedMenu);
                         }
-                        else if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Synchronizing
+                        else if (m_Controller.SequenceQueueItemState == SequenceQueueItemState.Uploading
                                  && m_Controller.Instrument.SupportsFeature(InstrumentFeature.EnableUploadUserComment))
                         {
                             m_MenuSequence.Items.Clear();
@@ -1102,7 +1102,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 SequenceButtonEnabled = false;
             }
             // for a connected instrument the button is enabled if the sequence has injections
-            else if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Connected)
+            else if (m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Ready)
             {
                 // On a connected instrument a sequence without injections cannot be run, so the
                 // button stays off.
@@ -1209,7 +1209,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                             // when no connection was made.
                             if (connectionDlg.Connect(this,
                                                       dlg.SelectedInstrument.ApplicationUri,
-                                                      ConnectionRequirements.RequireStandardMode) != DialogResult.Cancel)
+                                                      ConnectionRequirements.SymbolTableRead) != DialogResult.Cancel)
                             {
                                 // process the message queue before assigning the instrument
                                 // to ascertain that the active sequence has been reloaded
@@ -1577,37 +1577,37 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     UpdateStatus();
                     break;
 
-                case ChangeSignatureStateResult.PendingChanges:
+                case ChangeSignatureStateResult.SequenceHasPendingChanges:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorPendingChanges);
                     }
                     break;
 
-                case ChangeSignatureStateResult.ReportObsolete:
+                case ChangeSignatureStateResult.ElectronicReportIsOutOfDate:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorReportOutOfDate);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceReadOnly:
+                case ChangeSignatureStateResult.SequenceIsReadOnly:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceReadOnly);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceHasNoSignatureSteps:
+                case ChangeSignatureStateResult.SequenceHasNoSignatureStepsDefined:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceHasNoSignatureSteps);
                     }
                     break;
 
-                case ChangeSignatureStateResult.NoUserMode:
+                case ChangeSignatureStateResult.UserModeIsDisabled:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorUserModeIsDisabled);
                     }
                     break;
 
-                case ChangeSignatureStateResult.SequenceRunning:
+                case ChangeSignatureStateResult.SequenceIsRunning:
                     {
                         // Not covered by UI, but we check for this state, none the less.
                         ShowErrorMessage(ControlBarResources.SignErrorSequenceIsRunning);
@@ -1620,19 +1620,19 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
                     break;
 
-                case ChangeSignatureStateResult.EReportTemplateNotAvailable:
+                case ChangeSignatureStateResult.ExternalReportTemplateNotAvailable:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorExternalReportTemplateNotAvailable);
                     }
                     break;
 
-                case ChangeSignatureStateResult.DataPresentationLayoutNotAvailable:
+                case ChangeSignatureStateResult.ExternalDataPresentationLayoutNotAvailable:
                     {
                         ShowErrorMessage(ControlBarResources.SignErrorExternalDataPresentationLayoutNotAvailable);
                     }
                     break;
 
-                case ChangeSignatureStateResult.Cancelled:
+                case ChangeSignatureStateResult.UserCanceled:
                     break;
 
                 default:
@@ -1729,7 +1729,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
 
                     // The start here needs a full connection. Working offline is not enough.
-                    if (dlg.Connect(this, m_Controller.Instrument.ApplicationUri, ConnectionRequirements.All) == DialogResult.OK)
+                    if (dlg.Connect(this, m_Controller.Instrument.ApplicationUri, ConnectionRequirements.Full) == DialogResult.OK)
                     {
                         StartCore(() => m_Controller.StartSequence(smartStartup));
                     }
@@ -1754,7 +1754,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // and then reused.
             if (m_Controller.QueueItem != null && ((RunStateToolTip == null) || !RunStateToolTip.Visible))
             {
-                if (m_Controller.QueueItem.RunState == SequenceQueueItemState.Aborted ||
+                if (m_Controller.QueueItem.RunState == SequenceQueueItemState.Canceled ||
                     m_Controller.QueueItem.RunState == SequenceQueueItemState.DownloadFailed ||
                     m_Controller.QueueItem.RunState == SequenceQueueItemState.UploadFailed ||
                     IsSychronizationError(m_Controller.QueueItem))
@@ -1822,7 +1822,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // assignment joins them instead and no scope is created.
                 var cacheScope = (frameContext == null
                                   || !frameContext.AllModifiedDataItems.Any())
-                                     ? new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue)
+                                     ? new CacheTransactionScope(TransactionScopeOption.Required)
                                      : null;
                 using (cacheScope)
                 {
@@ -1877,8 +1877,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (consoleEnvironment != null)
             {
                 ConsoleHelper.InvokeObjectFeature(consoleEnvironment,
-                                                  ConsoleObjectId.ModifyDataCommand,
-                                                  ConsoleFeatures.Open,
+                                                  ConsoleObjectId.DataNavigator,
+                                                  ConsoleFeatures.Refresh,
                                                   Sequence.Url,
                                                   false);
             }
@@ -1893,8 +1893,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (consoleEnvironment != null)
             {
                 ConsoleHelper.InvokeObjectFeature(consoleEnvironment,
-                                                  ConsoleObjectId.ModifyDataCommand,
-                                                  ConsoleFeatures.Open,
+                                                  ConsoleObjectId.DataNavigator,
+                                                  ConsoleFeatures.Refresh,
                                                   Sequence.Url,
                                                   false);
             }
@@ -1903,7 +1903,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void UpdateInstrumentMenu()
         {
             //Check instrument state to see if it is connected
-            bool isConnected = m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Connected;
+            bool isConnected = m_Controller.Instrument != null && m_Controller.Instrument.Connection == Progress.Ready;
             m_MenuItemOpenInstrument.Enabled = isConnected;
             m_MenuItemCommand.Enabled = isConnected;
             // Smart startup from the instrument menu needs a connected instrument that is ready to
@@ -1911,7 +1911,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             m_MenuItemSmartStartup.Enabled = isConnected && m_Controller.Instrument.RunState == InstrumentRunState.ReadyToStart;
 
             bool isConnectFailed = m_Controller.Instrument != null &&
-                                   m_Controller.Instrument.Connection == Progress.ErrorOccurred;
+                                   m_Controller.Instrument.Connection == Progress.NotConnected;
 
             // Connect is shown only after a failed connection attempt.
             m_MenuItemConnectInstrument.Enabled = isConnectFailed;

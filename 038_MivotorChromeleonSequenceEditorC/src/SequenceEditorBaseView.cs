@@ -5,7 +5,6 @@ using Mivotor.Common.Utilities;
 using System.ComponentModel;
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Shortcuts;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {
 	/// <summary>
@@ -38,7 +37,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 		/// 
 		/// <param name="args">status changed event arguments</param>
 		protected void RaiseStatusChanged(StatusChangedEventArgs args) {
-			EventsHelper.Fire(StatusChanged, this, args);
+			Mivotor.EventsHelper.EventsHelper.Fire(StatusChanged, this, args);
 		}
 
 		#endregion

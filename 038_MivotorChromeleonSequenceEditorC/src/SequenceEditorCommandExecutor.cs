@@ -132,11 +132,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         // The command is passed by ref, so GetPasteInfo may hand back a different
                         // command object, and that object is the one that gets recorded.
-                        sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.Original);
+                        sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.OriginalValue);
 
                         if (sequenceEditor.OnPaste())
                         {
-                            sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.PostChange);
+                            sequenceEditor.GetPasteInfo(ref command, rangeInfoList, RecordDataHelper.ValueType.ModifiedValue);
                             HandleUndoRedo(commandTarget, command);
                         }
                     }
@@ -226,11 +226,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // This follows the same before-and-after pattern as paste. Original values
                         // are collected, the fill runs, and post-change values are collected and
                         // recorded only when FillColumn returns true.
-                        sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.Original);
+                        sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.OriginalValue);
 
                         if (sequenceEditor.FillColumn())
                         {
-                            sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.PostChange);
+                            sequenceEditor.CollectSelectedCellsValues(command, rangeInfoList, RecordDataHelper.ValueType.ModifiedValue);
                             HandleUndoRedo(commandTarget, command);
                         }
                     }
@@ -281,7 +281,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The command name tells the forward action apart from its inverse. The inverse
                 // shares this command id but carries the undo name, so any name other than
                 // Resources.InsertRows is treated as undoing an insert.
-                if (command.Name == Resources.InsertRows)
+                if (command.Description == Resources.InsertRows)
                 {
                     sequenceEditor.InsertRows(insertRowsCommand.Value, insertRowsCommand.InverseValue);
                     HandleUndoRedo(commandTarget, command);
@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // This uses the same name test as insert. Undoing an append reuses UndoInsertRows,
                 // because an appended row is undone as an inserted row.
-                if (command.Name == Resources.AppendRow)
+                if (command.Description == Resources.AppendRow)
                 {
                     sequenceEditor.AppendInjection();
                     HandleUndoRedo(commandTarget, command);
@@ -412,7 +412,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.AddConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.RemoveConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, value);
+                        command.Description, command.UndoDescription, value, value);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -487,7 +487,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.RemoveConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.AddConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, value);
+                        command.Description, command.UndoDescription, value, value);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -547,7 +547,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.RenameConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.RenameConcentrationLevel.ToString(),
-                        command.Name, command.InverseCommand.Name, value, previousValue);
+                        command.Description, command.UndoDescription, value, previousValue);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }
@@ -588,8 +588,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     var undoRedo = new ChangeCommand<ConcentrationLevelUndoRedoCommandValue>(
                         SequenceEditorCommands.CommandId.SetConcentrationLevel.ToString(),
                         SequenceEditorCommands.CommandId.SetConcentrationLevel.ToString(),
-                        command.Name,
-                        command.InverseCommand.Name, value, previousValue);
+                        command.Description,
+                        command.UndoDescription, value, previousValue);
 
                     sequenceEditor.UndoRedo.AddCommand(undoRedo, commandTarget);
                 }

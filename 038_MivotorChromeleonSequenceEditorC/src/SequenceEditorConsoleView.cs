@@ -18,14 +18,12 @@ using Mivotor.Common.Utilities;
 using System.Reflection;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Common.Plotting.Data;
 using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Chromeleon.CommonControls.CustomFormulasList;
 using Mivotor.Chromeleon.UserManager.UserInterface;
 using Mivotor.Chromeleon.CustomVariableManager;
 using System.Linq;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
@@ -593,7 +591,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
           // The refresh runs even when clearing threw, so the selector always reloads after a
           // reload request.
-          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.Selector, ConsoleFeatures.Refresh, false);
+          ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, false);
         }
       }
     }
@@ -723,7 +721,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         (View == ViewType.Sequence && m_DataBrowser.ContainsFocus))
         m_DataBrowser.BackupSelectedItems();
       else
-        InvokeDataNavigatorFeature(ConsoleFeatures.Backup);
+        InvokeDataNavigatorFeature(ConsoleFeatures.SendTo);
     }
 
     /// <summary>
@@ -1280,7 +1278,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
     void OnInsertCustomInjectionColumn(object sender, System.EventArgs e)
     {
-      m_SequenceEditorConsoleControl.ShowCustomVariablesWizard(Mivotor.Chromeleon.CustomVariableManager.CustomFieldContext.Injection, CustomFieldContext.InjectionReport);
+      m_SequenceEditorConsoleControl.ShowCustomVariablesWizard(Mivotor.Chromeleon.CustomVariableManager.CustomFieldContext.Injection, CustomFieldContext.Injection);
     }
     #endregion
 
@@ -1293,7 +1291,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     void InvokeDataNavigatorFeature(ConsoleFeatures feature)
     {
       if (ConsoleEnvironment != null)
-        ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.Selector, feature);
+        ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataNavigator, feature);
     }
 
     void PrintInjectionList()
@@ -1388,7 +1386,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       // With no selected sequence the state is 0, which this code treats like Empty and so hides
       // the button.
       SequenceEditorViewControl.InjectionLockStates state = SelectedSequence != null ? m_SequenceEditorConsoleControl.SelectedInjectionLockStates : 0;
-      if (state != SequenceEditorViewControl.InjectionLockStates.Empty)
+      if (state != SequenceEditorViewControl.InjectionLockStates.None)
       {
         m_SplitButtonToggleInjectionLock.Visible = true;
         // When every selected injection is locked the button only unlocks and its drop-down is

@@ -6,23 +6,13 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.Misc;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.Wizard;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.VirtualPage;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataTypeControls;
-using Mivotor.Chromeleon.Common.ClipboardManagement;
-using Mivotor.UserInterface.Plotting;
 using Syncfusion.Windows.Forms.Grid;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPlotting;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.Chromeleon.Common.UserInterface;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.CommonTasks;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.OfflineControl;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
@@ -103,7 +93,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Only a granted count above zero counts as holding the licence.
                     return info.GrantedLicense["InstrumentOperation"] > 0;
                 }
-                catch (LicenseException)
+                catch (Mivotor.Chromeleon.Common.LicenseManagement.LicenseException)
                 {
                     return false;
                 }
@@ -133,7 +123,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // Negative values are ignored and leave the current record unchanged.
                 if (srcRow > -1)
                 {
-                    Syncfusion.Grouping.UnsortedRecordsCollection rcs = this.m_SequenceEditorPresentationControl.GroupingGrid.Table.UnsortedRecords;
+                    Syncfusion.Grouping.RecordsCollection rcs = this.m_SequenceEditorPresentationControl.GroupingGrid.Table.UnsortedRecords;
 
                     // The current row is measured in the unsorted record order, the same order the
                     // requested index uses, so sorting or grouping the grid does not change which
@@ -240,7 +230,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
                 else
                 {
-                    return (Environment.State.EnvironmentState == EnvironmentState.Destroying);
+                    return (Environment.State.EnvironmentState == EnvironmentState.StudioClosing);
                 }
             }
         }

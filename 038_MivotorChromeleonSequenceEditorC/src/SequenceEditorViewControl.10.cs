@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
@@ -13,32 +14,17 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.Configuration.Logic.Constants;
-using Mivotor.Chromeleon.Configuration.Logic.IcsFile;
-using Mivotor.Chromeleon.ContainedObjects;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery;
-using Mivotor.Chromeleon.Exporting.Dandp.ElectronicReportDefinition.Reports;
-using Mivotor.Chromeleon.Exporting.Dandp.ReportFunctions;
 using Mivotor.Chromeleon.Functionality;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Client.Provider;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.ServerIcsFile.Configuration;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DataTypeControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.HelpSystem;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Logon;
-using Mivotor.Chromeleon.UserInterface.CommonControls.SetupControls;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Framework;
-using Mivotor.Common.Functionality;
-using Mivotor.Common.Resources;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using log4net;
@@ -273,7 +259,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             int currentIndex = RowIndexToSourceIndex(currentGridCell.RowIndex);
             if (currentIndex >= 0)
             {
-                string displayChannelName = DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
+                string displayChannelName = Mivotor.Chromeleon.Functionality.DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
 
                 SequenceEditorHelper.TryOpenDataPresentationFrame(InjectionList[currentIndex], displayChannelName);
             }
@@ -288,7 +274,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // be on a data record when this runs.
             int currentIndex = RowIndexToSourceIndex(currentGridCell.RowIndex);
 
-            string displayChannelName = DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
+            string displayChannelName = Mivotor.Chromeleon.Functionality.DataItemUtilities.ChannelHelpers.GetChannelName(item.Text);
 
             SequenceEditorHelper.TryOpenInjectionsComparePresentationFrame(InjectionList[currentIndex], chromatogramBaseList, displayChannelName);
 
@@ -444,7 +430,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (ConsoleView && InjectionList != null && Instrument != null)
             {
                 // True only when no injection is idle; an empty list also gives true.
-                HasZeroIdleInjections = InjectionList.Reverse().All(injection => !injection.IsIdle());
+                HasZeroIdleInjections = InjectionList.Cast<IInjection>().Reverse().All(injection => !injection.IsIdle());
             }
         }
 
@@ -539,7 +525,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             if (Sequence != null)
             {
-                m_AsyncInvoker.Post(AsyncInvoker.ActionId.ReinitializeGrid, () =>
+                m_AsyncInvoker.Post(AsyncInvoker.ActionId.RefreshGrid, () =>
                 {
                     RefreshGrid();
                     m_InjectionRackView.RefreshRackView();
@@ -556,7 +542,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Only idle or pending injections, other than the running one, lose their
                     // cached plots and report values. Finished results keep their cache, and
                     // injections whose status cannot be read are skipped.
-                    var pendingInjections = InjectionList.Where(injection =>
+                    var pendingInjections = InjectionList.Cast<IInjection>().Where(injection =>
                     {
                         InjectionStatus status;
                         return !ReferenceEquals(injection, RunningInjection)
@@ -651,7 +637,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // A null entry is shown using the type's null text. Other parse failures keep the
                 // raw text so the user can see and correct it.
-                if (result.Error == ParseError.Null)
+                if (result.Error == ParseError.NullString)
                 {
                     e.Style.Text = type.ToString(outVal, FormatInfo.DefaultFormat);
                 }
@@ -666,7 +652,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         private void CustomizeFrozenColumnLine(GridTableCellStyleInfoEventArgs e)
         {
-            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryRow &&
+            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryFieldCell &&
                 e.TableCellIdentity.DisplayElement.Kind == DisplayElementKind.Record)
                 e.Style.Borders.Right = m_ColumnFreezeLine;
         }

@@ -1,19 +1,14 @@
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Plotting;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.GridExtensions;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.Configuration;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Utility;
 using Syncfusion.Grouping;
-using Syncfusion.GroupingExt;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
@@ -33,7 +28,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The warning is raised if any injection is out of date, either among the passed
                 // items or in the full injection list.
                 if (((dataItems != null) && dataItems.OfType<IInjection>().Any(item => !IsValidReportValue(item))) ||
-                    ((InjectionList != null) && InjectionList.Any(item => !IsValidReportValue(item))))
+                    ((InjectionList != null) && InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item))))
                 {
                     if (refreshGrid)
                     {
@@ -70,7 +65,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // change Record and Group Header Color
                 if (displayElement.Kind == DisplayElementKind.Record ||
-                    displayElement.Kind == DisplayElementKind.GroupHeader)
+                    displayElement.Kind == DisplayElementKind.Caption)
                 {
                     ReportColumn reportColumn = ViewLayout.ReportColumns[mappingName];
                     if (reportColumn != null)
@@ -86,7 +81,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                     }
                                 }
                                 break;
-                            case DisplayElementKind.GroupHeader:
+                            case DisplayElementKind.Caption:
                                 {
                                     // change group header color
                                     if (InjectionList != null)
@@ -94,7 +89,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                         // A group header is coloured when any injection in the
                                         // whole list is out of date, not only the ones in that
                                         // group.
-                                        if (InjectionList.Any(item => !IsValidReportValue(item)))
+                                        if (InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item)))
                                         {
                                             styleInfo.BackColor = s_InvalidReportValueCellColor;
                                         }
@@ -633,14 +628,14 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private CustomVariablesWizard CreateCustomVariablesWizard(CustomFieldContext customFieldContext, CustomFieldContext containerType)
         {
             ICustomFieldCollection customFields = null;
-            // Any context other than sequence or template variables uses the data source's global
+            // Any context other than injection or sequence variables uses the data source's global
             // custom fields.
             switch (customFieldContext)
             {
-                case CustomFieldContext.SequenceVariables:
+                case CustomFieldContext.Injection:
                     customFields = Sequence.Injections.CustomFields;
                     break;
-                case CustomFieldContext.SequenceTemplateVariables:
+                case CustomFieldContext.Sequence:
                     customFields = Sequence.CustomFields;
                     break;
                 default:

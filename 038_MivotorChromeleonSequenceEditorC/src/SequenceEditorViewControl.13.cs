@@ -1,4 +1,7 @@
 using System;
+using Mivotor.EventsHelper;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,64 +13,29 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Syncfusion.Collections;
-using Syncfusion.Data;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Syncfusion.Windows.Forms.Printing;
 using Syncfusion.Windows.Forms.Tools;
-using Syncfusion.Windows.Forms.Tools.Docking;
 using Syncfusion.Windows.Forms.Tools.Events;
 using Syncfusion.Grouping;
 using System.ComponentModel.Design.Serialization;
-using Syncfusion.IO;
-using Mivotor.ApplicationInfrastructure.Environment;
-using Mivotor.CommonControls.UndoRedo;
 using Mivotor.Chromeleon;
-using Mivotor.Chromeleon.AsyncFramework;
-using Mivotor.Chromeleon.BatchReporting;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.Controls;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.ColumnManager;
-using Mivotor.Chromeleon.Data.ReportFormula;
-using Mivotor.Chromeleon.Extensions;
-using Mivotor.Chromeleon.Functionality.ContainedObjects;
-using Mivotor.Chromeleon.Functionality.Exporting;
-using Mivotor.Chromeleon.Functionality.Printing;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Logging;
-using Mivotor.Chromeleon.Processing.Client;
-using Mivotor.Chromeleon.Processing.ProcessingMethodControls;
-using Mivotor.Chromeleon.Resources.UserInterfaceConcepts;
-using Mivotor.Chromeleon.Systems.Client;
-using Mivotor.Chromeleon.Systems.Client.ReportFormula;
-using Mivotor.Chromeleon.Systems.Common.ProcessingMethod;
-using Mivotor.Chromeleon.Systems.Client.Jobs;
-using Mivotor.Chromeleon.Systems.Jobs;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.UndoRedo;
-using Mivotor.Chromeleon.UserInterface.InjectionLog;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Processing;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
-using Mivotor.Chromeleon.UserShell;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.Syncfusion;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Machine.CaptureMode;
-using Mivotor.Common.PluginContracts;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Utilities;
 using Brimerel.Chromeleon.Sdk.Addins;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
@@ -403,7 +371,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				}
 				catch (Exception ex)
 				{
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
 				}
 			}
 			return rawFileName;
@@ -454,7 +422,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 					// The command is appended to the message so the user can see which program
 					// failed to start.
 					string message = string.Format("{0}{1}{2}", ex.Message, Environment.NewLine, openCommand);
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways, message);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg, message);
 					bOpened = false;
 				}
 			}
@@ -479,7 +447,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				catch (Exception ex)
 				{
 					string message = string.Format("{0}{1}{2}", ex.Message, Environment.NewLine, openCommand);
-					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ReportAlways, message);
+					Mivotor.Common.Controls.ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg, message);
 					bOpened = false;
 				}
 			}

@@ -1,44 +1,28 @@
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Configuration;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Security;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Licence;
-using Mivotor.Chromeleon.Project.Utilities;
 using Mivotor.Chromeleon.SequenceEditorControl.CellTypes;
-using Mivotor.Chromeleon.SequenceEditorControl.Drawing;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.SequenceEditorControl.Serialization;
-using Mivotor.Chromeleon.SequenceEditorControl.ToolBarButtons;
-using Mivotor.Chromeleon.Storage.Utilities;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DataItemPicker;
-using Mivotor.Chromeleon.UserInterface.CommonControls.SequenceEditorControl;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Utilities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Personalities;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.InstrumentView.Sequences;
 using Mivotor.Common;
-using Mivotor.Common.ClipboardManagement;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Forms;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Common.Utilities.Collections;
-using Mivotor.Common.Utilities.Extensions.IO;
 using Syncfusion.Grouping;
-using Syncfusion.GridHelperClasses;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -49,9 +33,6 @@ using System.Security.Principal;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Brimerel.Chromeleon.Sdk.Addins;
-using Mivotor.Chromeleon.Common.DataAccess.Sessions;
-using Mivotor.ErrorUtil;
-using Mivotor.Common.ErrorUtil;
 
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
@@ -103,7 +84,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// saves the value of the running session so we can detect a change and unhook and rehook up our event handlers
         /// i.e., its the old value of IDataContext.RunningSession
         /// </summary>
-        private Session m_RunningSession;
 
         private Data.ISequence m_Sequence;
 
@@ -117,20 +97,14 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private List<string> m_columnsProperLayout;
 
         private SequenceEditorViewControl.InjectionLockStates? m_SelectedInjectionLockStates;
-        private Chromeleon.LineCommunications.LineCommMessage m_InconsistentIdleInjectionsMessage;
         private Guid m_InconsistentIdleInjectionsMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_LockStatusMessage;
         private Guid m_LockStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_RedirectStatusMessage;
         private Guid m_RedirectStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_ReinjectStatusMessage;
         private Guid m_ReinjectStatusMessageId = Guid.Empty;
-        private Chromeleon.LineCommunications.LineCommMessage m_InjectVolumeMismatchMessage;
         private Guid m_InjectVolumeMismatchMessageId = Guid.Empty;
         private bool? m_IsRunningSequence;
         private bool? m_IsPreparingSequence;
         private readonly Dictionary<string, bool> m_PrivilegeCache = new Dictionary<string, bool>();
-        private Chromeleon.LineCommunications.LineCommMessage m_InconsistentReportValuesMessage;
         private Guid m_InconsistentReportValuesMessageId = Guid.Empty;
         #endregion
 
@@ -600,7 +574,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         using (CacheTransactionScope scope = (txContext != null &&
                                                               txContext.AllModifiedDataItems.Count() == 0) ?
                             new CacheTransactionScope(System.Transactions.TransactionScopeOption.Required,
-                                                 TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Write) : null)
+                                                 TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate) : null)
                         {
                             DialogResult dialogResult = ShowColumnManager(tableCellStyleInfo.TableCellIdentity.Column.Name, rowIndex, columnIndex);
 

@@ -1,24 +1,16 @@
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
+  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+  using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+  using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   #region Using
-  using Mivotor.Chromeleon.Cm.Chromatogram;
   using Mivotor.Chromeleon.Common.DataTypes;
   using Mivotor.Chromeleon.ConsoleFramework;
   using Mivotor.Chromeleon.Data;
-  using Mivotor.Chromeleon.DataFormulaInterfaces;
-  using Mivotor.Chromeleon.DataInterfaces;
-  using Mivotor.Chromeleon.DataPresentationInterfaces;
-  using Mivotor.Chromeleon.DataTypes;
-  using Mivotor.Chromeleon.InstrumentAccess;
-  using Mivotor.Chromeleon.InstrumentMethodEditor;
   using Mivotor.Chromeleon.Instruments.Client;
   using Mivotor.Chromeleon.SequenceEditorControl.RackView;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.Serialization;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.UndoRedo;
   using Mivotor.Chromeleon.UserInterface.CommonControls;
   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-  using Mivotor.Chromeleon.UserInterface.SymbolControls;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
   using Mivotor.Common.Controls;
@@ -183,7 +175,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
           // reported by the connection.
           RaiseDataContextChanged(DataContextChangeEventType.InstrumentConnectionStarted);
 
-          m_InstrumentConnectionManager.ConnectAsync(ConnectionRequirements.All);
+          m_InstrumentConnectionManager.ConnectAsync(ConnectionRequirements.Full);
         }
         else
         {
@@ -197,7 +189,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       ViewLayout = SequenceEditorViewLayout.LoadLayout(sequence);
 
       // Check if this sequence is newly created and if the desired columns are default columns, assign new column layout.
-      if ((ViewLayout.ViewType == SequenceEditorViewType.Default && 0 == ViewLayout.ColumnVisibilityManagement.Count) ||
+      if ((ViewLayout.ViewType == SequenceEditorViewType.Normal && 0 == ViewLayout.ColumnVisibilityManagement.Count) ||
           sequence.TableLayoutIsDefault)
       {
         SequenceEditorHelper.OptimizeDefaultRowHeight(sequence, GroupingGrid);
@@ -729,7 +721,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                   e.Style.BackColor = Color.Yellow;
                   // The parse error is appended to any tip text already on the cell.
-                  e.Style.CellTipText = e.Style.CellTipText + Environment.NewLine + parseResult.ErrorMessage;
+                  e.Style.CellTipText = e.Style.CellTipText + Environment.NewLine + parseResult.Message;
                 }
               }
               else if (columnName == ColumnsSetupMixin.ColumnNameChromatogramPlot &&
@@ -761,7 +753,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
               // Color the injection row with the running or preparing color conditionally
               if (Instrument != null &&
-                  Instrument.Connection == Progress.Connected &&
+                  Instrument.Connection == Progress.Ready &&
                   InstrumentQueueItem != null &&
                   InstrumentQueueItem.IsRunningOrPaused &&
                   !InjectionStatusHelper.IsSynchronizing(injection, Instrument))

@@ -1,4 +1,6 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -6,56 +8,26 @@ using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Business.Instrument.Base;
-using Mivotor.Chromeleon.Business.Instrument.ExecutionPlan.ExecutionMonitoring;
-using Mivotor.Chromeleon.Business.Instrument.InstrumentEvents.Base;
-using Mivotor.Chromeleon.Common.DataAccess.Base;
-using Mivotor.Chromeleon.Common.DataAccess.DataHandler;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.DataTypes.Base;
-using Mivotor.Chromeleon.Console.ServiceLocator;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.SequenceEditorControl.CellTypes;
-using Mivotor.Chromeleon.SequenceEditorControl.Export;
-using Mivotor.Chromeleon.SequenceEditorControl.InjectionEditor;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Client.Base;
-using Mivotor.Chromeleon.Instruments.Client.Data.Base;
-using Mivotor.Chromeleon.Instruments.Client.Instrument.Base;
-using Mivotor.Chromeleon.Instruments.Client.Instrument.Base.Commands;
-using Mivotor.Chromeleon.Instruments.Client.Instrument.Base.Editors;
-using Mivotor.Chromeleon.Instruments.DataTypeControls.Editors;
-using Mivotor.Chromeleon.Instruments.Client.Sequence.Base;
-using Mivotor.Chromeleon.Instruments.Client.SequenceMonitoring;
-using Mivotor.Chromeleon.Instruments.Client.SequenceMonitoring.Base;
-using Mivotor.Chromeleon.Shell.Plugin.Base;
-using Mivotor.Chromeleon.Symbols.Base;
-using Mivotor.Chromeleon.Common.Debug;
-using Mivotor.Chromeleon.Common.DataTypes.AsExtensions;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Printing;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Authorization;
-using Mivotor.Chromeleon.UserInterface.CommonControls.UserManager;
 using System.Xml.Linq;
 using Mivotor.Common.LogicUtil.Types;
-using Mivotor.Chromeleon.Instruments.Client.Profile.Base;
 using Mivotor.Common.Forms;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.Interop.Data.Base;
 using Syncfusion.Collections;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Brimerel.Chromeleon.Sdk.Addins;
-using CollectionChangedEventArgs = Syncfusion.Collections.CollectionChangedEventArgs;
 using DisplayElementKind = Syncfusion.Grouping.DisplayElementKind;
-using Mivotor.Chromeleon.Instruments.Client.Base.Data;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
@@ -219,7 +191,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 int clientRowIndex, clientColIndex;
                 e.TableControl.ViewLayout.PointToClientRowCol(e.Inner.Location, out clientRowIndex, out clientColIndex,
-                    true, GridCellSizeKind.VisibleSize);
+                    true, GridCellSizeKind.VisibleCells);
                 if (e.TableControl.Selections.Ranges.AnyRangeContains(GridRangeInfo.Row(clientRowIndex)))
                 {
                     GridTableCellStyleInfo cellInfo = e.TableControl.GetTableViewStyleInfo(clientRowIndex, clientColIndex);
@@ -359,7 +331,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void OnCurrentCellErrorMessage(object sender, GridTableControlCurrentCellErrorMessageEventArgs e)
         {
             // Customize the handling of validation, which is applied only when the instrument is on-line.
-            if (Instrument != null && Instrument.Connection == Progress.Completed && e.TableControl.CurrentCell.HasCurrentCell)
+            if (Instrument != null && Instrument.Connection == Progress.Ready && e.TableControl.CurrentCell.HasCurrentCell)
             {
                 // The special case needs an online instrument, a current cell and typed text;
                 // otherwise the error is shown as usual.
@@ -367,7 +339,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // IN-15067 and IN-15078: Allow scientist continue to edit when inject volume's unit is not matching with the unit defined for valve.
                     ParseException exception = e.TableControl.CurrentCell.Exception as ParseException;
-                    if (exception != null && exception.ParseResult != null && exception.ParseResult.Error == ParseError.WrongType)
+                    if (exception != null && exception.Result != null && exception.Result.Error == ParseError.CantParseAsType)
                     {
                         GridTableCellStyleInfo styleInfo = e.TableControl.GetTableViewStyleInfo(e.TableControl.CurrentCell.RowIndex, e.TableControl.CurrentCell.ColIndex);
                         if (styleInfo != null && styleInfo.TableCellIdentity != null && styleInfo.TableCellIdentity.Column != null &&

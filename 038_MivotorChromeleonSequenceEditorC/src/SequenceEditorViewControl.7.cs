@@ -1,6 +1,8 @@
 #region Using directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,31 +21,18 @@ using Brimerel.Chromeleon.Sdk.Addins;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.CustomVariableManager;
-using Mivotor.Chromeleon.ContainedObjects;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.DataTypes;
 using Mivotor.Chromeleon.Evaluation.Spectrum;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Logging;
 using Mivotor.Chromeleon.RawData;
-using Mivotor.Chromeleon.ReportFormula;
-using Mivotor.Chromeleon.ReportFormula.Formula;
 using Mivotor.Chromeleon.SequenceEditorControl.Dialogs;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Gauges;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Interpreter;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot.ChromatogramPlot;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Plot.Spectrum;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ScrollMap;
 
 using Mivotor.Common.Forms;
-using Mivotor.Common.Tools;
 #endregion
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {
@@ -210,8 +199,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             // Fixing a running list is offered only when the instrument is connected, its queue is
             // ready, this list is not running, and some run is still marked as preparing or
             // running on that instrument.
-            m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Connected
-                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Any(injection => injection.IsPreparingOrRunning(Instrument));
+            m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Ready
+                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Cast<IInjection>().Any(injection => injection.IsPreparingOrRunning(Instrument));
 
             var lockStates = this.SelectedInjectionLockStates;
             // Lock and Unlock are shown by flag tests, so both are visible when the selection
@@ -370,7 +359,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             if (m_CustomColumnsToolStripMenuItem.Tag != null) {
                 GridRangeInfo cell = m_CustomColumnsToolStripMenuItem.Tag as GridRangeInfo;
                 if (cell != null)
-                    this.ShowCustomVariablesWizard(CustomFieldContext.SequenceInjection, CustomFieldContext.InjectionControl, cell.Top, cell.Left);
+                    this.ShowCustomVariablesWizard(CustomFieldContext.Injection, CustomFieldContext.Injection, cell.Top, cell.Left);
             }
         }
 

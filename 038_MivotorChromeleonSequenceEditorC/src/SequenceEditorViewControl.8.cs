@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
@@ -32,7 +33,6 @@ using System.Linq;
 using Mivotor.Common.Utilities;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using CellException = Mivotor.Common.GridExtensions.Common.CellException;
 using GridColumnDescriptor = Syncfusion.Windows.Forms.Grid.Grouping.GridColumnDescriptor;
 using GridTableControl = Syncfusion.Windows.Forms.Grid.Grouping.GridTableControl;
 
@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A failed lock is reported in a mode that ends the operation, unlike the
                     // general errors below.
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ShowAndExit);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 }
                 catch (Exception ex)
                 {
@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             get
             {
                 // The result is false when there is no injection list.
-                return InjectionList != null && InjectionList.Any(injection => injection.SingleInjectionLocked);
+                return InjectionList != null && InjectionList.Cast<IInjection>().Any(injection => injection.SingleInjectionLocked);
             }
         }
 
@@ -354,7 +354,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // This is the window of rows ending at the current injection. For example, at list
                 // index 4 with interval 3, curIndex is 5, so the window is Skip(2).Take(3), which
                 // is indices 2, 3 and 4.
-                IEnumerable<IInjection> thisBatch = InjectionList.Skip(curIndex - interval).Take(interval);
+                IEnumerable<IInjection> thisBatch = InjectionList.Cast<IInjection>().Skip(curIndex - interval).Take(interval);
                 int dupsAsSpecified = thisBatch.Count(item => string.Equals(item.Position.BindingValue, curentInjection.Position.BindingValue));
 
                 // If fewer than "interval" rows in the window share the position, the position is
@@ -793,7 +793,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A stored Running or Preparing status shows as unknown while the instrument
                     // connection is terminating, because that status may no longer be current.
-                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Terminating))
+                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Cancelled))
                     //if we get this event and we need to display status, and the instrument is terminating
                     {
                         status = Resources.InjectionStatus_Unknown;

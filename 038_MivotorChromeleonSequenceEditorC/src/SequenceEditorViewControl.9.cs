@@ -1,50 +1,29 @@
 #region Using directives
 
 using System;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 
-using Mivotor.Chromeleon.ClipboardUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Extensions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
-using Mivotor.Chromeleon.Spectrum;
 using Mivotor.Chromeleon.SequenceEditorControl.CellTypes;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.SymbolsInterfaces;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Common.Controls;
-using Mivotor.Common.EventArguments;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Interfaces.Symbols;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataItemUtilities;
 using Mivotor.EventsHelper;
-using Mivotor.FrameworkExtensions;
-using Mivotor.GridExtensions;
-using Mivotor.GridExtensions.Elements;
-using Mivotor.InstrumentAccess;
-using Mivotor.InstrumentControls;
-using Mivotor.InstrumentMethodEditor;
-using Mivotor.InstrumentMethodEditor.Serialization;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.LogicUtil;
-using Mivotor.RawDataInterfaces;
-using Mivotor.ReportFormula;
-using Mivotor.SymbolsInterfaces;
-using Mivotor.UserManager.PrivilegeManagement;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.VisualComponents.DataPresentation.Frame.Services;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
-using Mivotor.VisualComponents.DataPresentation.FrameExtensions;
 
 using log4net;
 
@@ -394,7 +373,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             }
             else if( RunningInjection != null &&
                      ( ( e.PropertyName == InstrumentPropertyNames.Running && !Instrument.Running ) || // instrument stopped running, stop a "running sequence"
-                       ( e.PropertyName == InstrumentPropertyNames.Connection && Instrument.Connection == Progress.Failed ) ) ) // instrument connection failed, stop a "running sequence"
+                       ( e.PropertyName == InstrumentPropertyNames.Connection && Instrument.Connection == Progress.NotConnected ) ) ) // instrument connection failed, stop a "running sequence"
             {
                 // A running-sequence watch ends when the instrument stops running or loses its
                 // connection, because no further injection updates will arrive.
@@ -406,7 +385,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // A redirected sequence whose instrument connection failed is rebuilt so the view
                 // no longer shows the instrument's working copy.
                 if( Instrument != null && 
-                    Instrument.Connection == Progress.Failed && 
+                    Instrument.Connection == Progress.NotConnected && 
                     SequenceViewHost != null && 
                     Sequence != null && 
                     Sequence.IsRedirected() )
@@ -480,7 +459,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
             Instrument = m_InstrumentConnectionManager.SelectedInstrument;
             if( Instrument != null &&
-                Instrument.Connection == Progress.Connected )
+                Instrument.Connection == Progress.Ready )
             {
                 TransferInstrumentParameters();
 
@@ -600,7 +579,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // The scan starts at the end because idle injections are usually there and a
             // synchronizing one sits just before them, so the loop usually stops after a few rows.
             // Only status values that can be read are counted.
-            foreach( var injection in InjectionList.Reverse() ) // work backwards so we usually stop after the first couple
+            foreach( var injection in InjectionList.Cast<IInjection>().Reverse() ) // work backwards so we usually stop after the first couple
             {
                 if( InjectionStatusHelper.TryGetStatus( injection, out InjectionStatus value ) )
                 {
@@ -639,7 +618,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if( hasIdle || hasSynchronizing )
             {
                 if( Instrument != null && 
-                    Instrument.Connection == Progress.Connected && 
+                    Instrument.Connection == Progress.Ready && 
                     InstrumentQueueItem != null && 
                     InstrumentQueueItem.DownloadUri != null && 
                     !UriHelper.IsUriMatch( InstrumentQueueItem.DownloadUri, Sequence.Url ) && 
@@ -801,7 +780,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                                s_ReloadWorkingSequenceLinkId );
                 m_RedirectStatusMessageId = AddMessage( m_RedirectStatusMessageId, reason, MessageImportance.Normal );
             }
-            else if( redirectInfo.RedirectUrl != null && Instrument != null && Instrument.Connection == Progress.Failed )
+            else if( redirectInfo.RedirectUrl != null && Instrument != null && Instrument.Connection == Progress.NotConnected )
             {
                 string reason = Resources.RedirectStatusMessage;
                 m_RedirectStatusMessageId = AddMessage( m_RedirectStatusMessageId, reason, MessageImportance.Normal );

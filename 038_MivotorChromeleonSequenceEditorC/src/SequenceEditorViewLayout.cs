@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
@@ -7,9 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Property;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Syncfusion.Grouping;
@@ -435,7 +434,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                 // A single locked injection is enough to block data changes for the whole
                 // sequence.
-                if (sequence.Injections.Any(i => i.SingleInjectionLocked))
+                if (sequence.Injections.Cast<IInjection>().Any(i => i.SingleInjectionLocked))
                 {
                     form.DisableDataModifications();
                 }

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.ConsoleFramework;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using Mivotor.Chromeleon.UserInterface.VisualComponents;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using System.Linq;
 using Mivotor.Common.Utilities;
 

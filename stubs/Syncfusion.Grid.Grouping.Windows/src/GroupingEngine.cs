@@ -56,6 +56,20 @@ namespace Syncfusion.Grouping
 
         public Group ParentGroup { get; internal set; }
 
+        /// <summary>How deep the row's group lies below the table's top group (0 at the top level).</summary>
+        public int GroupLevel
+        {
+            get
+            {
+                int level = 0;
+                for (Group group = ParentGroup; group != null && !group.IsTopLevelGroup; group = group.ParentGroup)
+                {
+                    level++;
+                }
+                return level;
+            }
+        }
+
         /// <summary>The record this row belongs to, if any.</summary>
         public virtual Record ParentRecord
         {
@@ -702,6 +716,17 @@ namespace Syncfusion.Grouping
 
         public event EventHandler CurrentRecordChanged;
 
+        /// <summary>What the table knows of the edit of its current record.</summary>
+        public CurrentRecordManager CurrentRecordManager { get; } = new CurrentRecordManager();
+
+        /// <summary>Raised when an edit of a record ends (the fields it changed are in CurrentRecordManager).</summary>
+        public event CurrentRecordContextChangeEventHandler CurrentRecordContextChange;
+
+        internal void RaiseCurrentRecordContextChange(CurrentRecordContextChangeEventArgs e)
+        {
+            CurrentRecordContextChange?.Invoke(this, e);
+        }
+
         /// <summary>Raised when what the table shows changed.</summary>
         public event EventHandler DisplayElementsChanged;
 
@@ -1136,8 +1161,21 @@ namespace Syncfusion.Grouping
         {
             var args = new TableListChangedEventArgs(this, e);
             SourceListListChanged?.Invoke(this, args);
-            TableDirty = true;
+            if (e.ListChangedType == ListChangedType.ItemChanged)
+            {
+                OnSourceListItemChanged(sender, e, args);
+            }
+            else
+            {
+                TableDirty = true;
+            }
             SourceListListChangedCompleted?.Invoke(this, args);
+        }
+
+        /// <summary>An item of the source list changed: the table is built anew when next shown.</summary>
+        protected virtual void OnSourceListItemChanged(object sender, ListChangedEventArgs e, TableListChangedEventArgs te)
+        {
+            TableDirty = true;
         }
 
         private sealed class GroupCaption : Element

@@ -16,6 +16,18 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             return new Rectangle(rect.Left + (rect.Width - size.Width) / 2, rect.Top + (rect.Height - size.Height) / 2, size.Width, size.Height);
         }
+
+        public static StringAlignment ConvertToStringAlignment(GridHorizontalAlignment alignment)
+        {
+            return alignment == GridHorizontalAlignment.Center ? StringAlignment.Center
+                : alignment == GridHorizontalAlignment.Right ? StringAlignment.Far : StringAlignment.Near;
+        }
+
+        public static StringAlignment ConvertToStringAlignment(GridVerticalAlignment alignment)
+        {
+            return alignment == GridVerticalAlignment.Middle ? StringAlignment.Center
+                : alignment == GridVerticalAlignment.Bottom ? StringAlignment.Far : StringAlignment.Near;
+        }
     }
 
     [Serializable]
@@ -140,6 +152,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool SupportsFocusControl { get; set; }
 
+        /// <summary>Whether the cell can be edited (a renderer that only shows its cells turns it off).</summary>
+        public bool SupportsEditing { get; set; } = true;
+
+        /// <summary>Whether the renderer has been disposed.</summary>
+        public bool IsDisposed { get; private set; }
+
         public bool AlwaysRaiseCellClick { get; set; }
 
         public GridCurrentCell CurrentCell
@@ -206,6 +224,17 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             button.Index = m_Buttons.Count;
             m_Buttons.Add(button);
+        }
+
+        public void RemoveButton(GridCellButton button)
+        {
+            if (m_Buttons.Remove(button))
+            {
+                for (int index = 0; index < m_Buttons.Count; index++)
+                {
+                    m_Buttons[index].Index = index;
+                }
+            }
         }
 
         public virtual bool IsReadOnly()
@@ -389,26 +418,89 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal bool StartEditing()
         {
-            if (!OnStartEditing())
+            if (!SupportsEditing || !OnStartEditing())
             {
                 return false;
             }
             ControlValue = null;
             ControlText = StyleInfo.Text;
+            OnInitialize(RowIndex, ColIndex);
             Rectangle[] buttons;
             Rectangle client = Layout(RowIndex, ColIndex, Grid.Model.GetCellInfo(RowIndex, ColIndex), Grid.RangeInfoToRectangle(GridRangeInfo.Cell(RowIndex, ColIndex)), out buttons);
             OnShowEditor(client);
+            OnBeginEdit();
             return true;
         }
 
         internal bool SaveChanges()
         {
-            return OnSaveChanges();
+            return OnValidate() && OnSaveChanges();
         }
 
         internal void HideEditor()
         {
             OnHideEditor();
+            OnEndEdit();
+        }
+
+        internal void RaiseKeyPress(KeyPressEventArgs e)
+        {
+            OnKeyPress(e);
+        }
+
+        internal void RaiseKeyUp(KeyEventArgs e)
+        {
+            OnKeyUp(e);
+        }
+
+        internal void RaiseActivated()
+        {
+            OnActivated();
+        }
+
+        /// <summary>The renderer is made ready for the cell at <paramref name="rowIndex"/>, <paramref name="colIndex"/> before its editor shows.</summary>
+        protected virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cell's editor has just shown.</summary>
+        protected virtual void OnBeginEdit()
+        {
+        }
+
+        /// <summary>The cell's editor has just hidden.</summary>
+        protected virtual void OnEndEdit()
+        {
+        }
+
+        /// <summary>The cell has just become the current cell.</summary>
+        protected virtual void OnActivated()
+        {
+        }
+
+        /// <summary>Whether the edited text may be saved (before <see cref="OnSaveChanges"/>).</summary>
+        protected virtual bool OnValidate()
+        {
+            return true;
+        }
+
+        protected virtual void OnKeyUp(KeyEventArgs e)
+        {
+        }
+
+        protected virtual void OnKeyPress(KeyPressEventArgs e)
+        {
+        }
+
+        /// <summary>The mouse wheel turned over the current cell; true when the renderer used it.</summary>
+        public virtual bool ProcessMouseWheel(MouseEventArgs e)
+        {
+            return false;
+        }
+
+        /// <summary>Sets the look of the cell before it is drawn.</summary>
+        public virtual void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
+        {
         }
 
         internal bool AllowCurrentCellChange()
@@ -523,6 +615,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 Grid.Controls.Add(m_TextBox);
             }
             m_TextBox.Bounds = clientRectangle;
+            m_TextBox.MaxLength = StyleInfo.MaxLength > 0 ? StyleInfo.MaxLength : 32767;
             m_TextBox.Text = base.ControlText;
             m_TextBox.Visible = true;
             CurrentCell.IsModified = false;

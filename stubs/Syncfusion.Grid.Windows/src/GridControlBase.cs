@@ -82,6 +82,32 @@ namespace Syncfusion.Windows.Forms.Grid
             MoveTo(rowIndex, colIndex, options);
         }
 
+        /// <summary>Whether the current cell's list is dropped down.</summary>
+        public bool IsDroppedDown
+        {
+            get
+            {
+                var comboBox = Renderer as GridComboBoxCellRenderer;
+                return comboBox != null && comboBox.IsDroppedDown;
+            }
+        }
+
+        /// <summary>Closes the current cell's list, where it is dropped down.</summary>
+        public void CloseDropDown(PopupCloseType reason)
+        {
+            var comboBox = Renderer as GridComboBoxCellRenderer;
+            if (comboBox != null && comboBox.ListBoxPart != null && comboBox.IsDroppedDown)
+            {
+                comboBox.ListBoxPart.DroppedDown = false;
+            }
+        }
+
+        /// <summary>Makes the top left cell of <paramref name="range"/> current.</summary>
+        public bool MoveTo(GridRangeInfo range, GridSetCurrentCellOptions options)
+        {
+            return MoveTo(range.Top, range.Left, options);
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -135,6 +161,11 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             m_Grid.Invalidate();
             m_Grid.RaiseCurrentCellActivated();
+            GridCellRendererBase activated = Renderer;
+            if (activated != null)
+            {
+                activated.RaiseActivated();
+            }
             m_Grid.RaiseCurrentCellMoved(rowIndex, colIndex);
             return true;
         }
@@ -169,9 +200,21 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 EndEdit();
             }
+            int rowIndex = RowIndex;
+            int colIndex = ColIndex;
             RowIndex = -1;
             ColIndex = -1;
             m_Grid.Invalidate();
+            if (rowIndex >= 0 && colIndex >= 0)
+            {
+                m_Grid.RaiseCurrentCellDeactivated(new GridCurrentCellDeactivatedEventArgs(rowIndex, colIndex));
+            }
+        }
+
+        /// <summary>Starts editing the current cell (its editor takes the focus either way here).</summary>
+        public bool BeginEdit(bool focusCellControl)
+        {
+            return BeginEdit();
         }
 
         /// <summary>Starts editing the current cell, where its renderer allows it.</summary>
@@ -245,6 +288,12 @@ namespace Syncfusion.Windows.Forms.Grid
                 return IsValid;
             }
             string text = Renderer.ControlText;
+            GridCellValidateValueInfo rule = m_Grid.Model[RowIndex, ColIndex].ValidateValue;
+            if (!rule.IsValid(text))
+            {
+                ErrorMessage = string.IsNullOrEmpty(rule.ErrorMessage) ? text : rule.ErrorMessage;
+                return false;
+            }
             if (!m_Grid.RaiseCurrentCellValidateString(text) || !m_Grid.RaiseCurrentCellValidating())
             {
                 if (string.IsNullOrEmpty(ErrorMessage))
@@ -296,6 +345,18 @@ namespace Syncfusion.Windows.Forms.Grid
             return true;
         }
 
+        /// <summary>Tells that the current cell's value changed (it is marked modified).</summary>
+        public void NotifyChanged()
+        {
+            IsModified = true;
+            Invalidate();
+        }
+
+        /// <summary>Moves the cell to the top left cell of the covered range it lies in (cells are not covered here: it stays).</summary>
+        public void AdjustRowColIfCoveredCell(ref int rowIndex, ref int colIndex)
+        {
+        }
+
         public void Refresh()
         {
             m_Grid.Invalidate();
@@ -341,7 +402,7 @@ namespace Syncfusion.Windows.Forms.Grid
             Controls.Add(m_VScroll);
             Controls.Add(m_HScroll);
             m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
-            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); };
+            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); HorizontalScroll?.Invoke(this, e); };
             Model = model;
         }
 
@@ -365,6 +426,19 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Raised before the current cell starts editing; cancelling it keeps the cell from editing.</summary>
         public event CancelEventHandler CurrentCellStartEditing;
+
+        /// <summary>Raised when the current cell stopped being current (it was deactivated).</summary>
+        public event EventHandler<GridCurrentCellDeactivatedEventArgs> CurrentCellDeactivated;
+
+        internal void RaiseCurrentCellDeactivated(GridCurrentCellDeactivatedEventArgs e)
+        {
+            OnCurrentCellDeactivated(e);
+        }
+
+        protected virtual void OnCurrentCellDeactivated(GridCurrentCellDeactivatedEventArgs e)
+        {
+            CurrentCellDeactivated?.Invoke(this, e);
+        }
 
         /// <summary>Raises <see cref="CurrentCellStartEditing"/>; true when a handler cancelled it.</summary>
         internal bool RaiseCurrentCellStartEditing()
@@ -425,6 +499,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridCurrentCell CurrentCell { get; private set; }
 
         public ToolTip CellToolTip { get; private set; }
+
+        /// <summary>Raised before the tool tip of the cell under the mouse shows; cancelling shows none.</summary>
+        public event EventHandler<GridActivateToolTipEventArgs> ActivateToolTip;
+
+        /// <summary>Raised when the user scrolls the columns.</summary>
+        public event ScrollEventHandler HorizontalScroll;
 
         public bool WantEnterKey { get; set; } = true;
 
@@ -584,6 +664,18 @@ namespace Syncfusion.Windows.Forms.Grid
         public void InvalidateRange(GridRangeInfo range, GridRangeOptions options)
         {
             InvalidateRange(range);
+        }
+
+        /// <summary>The width of the column (as the model holds it).</summary>
+        public int GetColWidth(int colIndex)
+        {
+            return Model.ColWidths[colIndex];
+        }
+
+        /// <summary>The height of the row (as the model holds it).</summary>
+        public int GetRowHeight(int rowIndex)
+        {
+            return Model.RowHeights[rowIndex];
         }
 
         /// <summary>The renderer of the cell's type in this view.</summary>
@@ -767,7 +859,13 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridStyleInfo GetViewStyleInfo(int rowIndex, int colIndex)
         {
             GridStyleInfo style = GetViewStyleInfoCore(rowIndex, colIndex);
-            OnPrepareViewStyleInfo(new GridPrepareViewStyleInfoEventArgs(rowIndex, colIndex, style));
+            var e = new GridPrepareViewStyleInfoEventArgs(rowIndex, colIndex, style);
+            GridCellRendererBase renderer = GetCellRenderer(rowIndex, colIndex);
+            if (renderer != null)
+            {
+                renderer.OnPrepareViewStyleInfo(e);
+            }
+            OnPrepareViewStyleInfo(e);
             return style;
         }
 
@@ -1036,7 +1134,33 @@ namespace Syncfusion.Windows.Forms.Grid
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (renderer != null && renderer.ProcessMouseWheel(e))
+            {
+                return;
+            }
             TopRowIndex = m_TopRowIndex - Math.Sign(e.Delta) * 3;
+        }
+
+        /// <summary>The current cell's renderer sees the typed character.</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (!e.Handled && renderer != null)
+            {
+                renderer.RaiseKeyPress(e);
+            }
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            GridCellRendererBase renderer = CurrentCell.Renderer;
+            if (!e.Handled && renderer != null)
+            {
+                renderer.RaiseKeyUp(e);
+            }
         }
 
         /// <summary>A click in a cell: the header border starts a resize; otherwise the cell becomes current.</summary>
@@ -1129,7 +1253,10 @@ namespace Syncfusion.Windows.Forms.Grid
                     GetCellRenderer(row, col).OnMouseHoverEnter(row, col);
                     m_ToolTipRow = row;
                     m_ToolTipCol = col;
-                    CellToolTip.SetToolTip(this, GetViewStyleInfo(row, col).CellTipText);
+                    GridStyleInfo tipStyle = GetViewStyleInfo(row, col);
+                    var activate = new GridActivateToolTipEventArgs(row, col, tipStyle);
+                    ActivateToolTip?.Invoke(this, activate);
+                    CellToolTip.SetToolTip(this, activate.Cancel ? null : tipStyle.CellTipText);
                 }
             }
         }
@@ -1617,6 +1744,25 @@ namespace Syncfusion.Windows.Forms.Grid
             int rowIndex, colIndex;
             m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
             return rowIndex;
+        }
+
+        /// <summary>The row and column at a point of the client area (-1 where none is shown there).</summary>
+        public bool PointToClientRowCol(Point point, out int rowIndex, out int colIndex, bool allowOutside, GridCellSizeKind kind)
+        {
+            return allowOutside ? m_Grid.PointToRowCol(point, out rowIndex, out colIndex, 1) : m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
+        }
+
+        /// <summary>The client rectangle a range of cells takes.</summary>
+        public Rectangle RangeInfoToRectangle(GridRangeInfo range, GridCellSizeKind kind)
+        {
+            return m_Grid.RangeInfoToRectangle(range);
+        }
+
+        /// <summary>Whether the row is shown in the client area.</summary>
+        public bool IsRowVisible(int rowIndex)
+        {
+            Rectangle bounds = m_Grid.RangeInfoToRectangle(GridRangeInfo.Row(rowIndex));
+            return !bounds.IsEmpty && m_Grid.ClientRectangle.IntersectsWith(bounds);
         }
     }
 }

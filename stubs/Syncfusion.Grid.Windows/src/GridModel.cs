@@ -38,12 +38,23 @@ namespace Syncfusion.Windows.Forms.Grid
                 }
                 int size;
                 size = m_Sizes.TryGetValue(index, out size) ? size : DefaultSize;
-                return m_Rows ? size : m_Model.QueryColWidthOf(index, size);
+                return m_Rows ? m_Model.QueryRowHeightOf(index, size) : m_Model.QueryColWidthOf(index, size);
             }
             set
             {
+                if (m_Rows)
+                {
+                    var changing = new GridRowColSizeChangingEventArgs(index, index, new[] { value });
+                    m_Model.RaiseRowHeightsChanging(changing);
+                    if (changing.Cancel)
+                    {
+                        return;
+                    }
+                    value = changing.Values[0];
+                }
                 m_Sizes[index] = Math.Max(0, value);
                 m_Model.OnSizeChanged();
+                m_Model.RaiseRowColSizeChanged(m_Rows, index, index);
             }
         }
 
@@ -66,6 +77,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 m_Sizes.Remove(index);
             }
             m_Model.OnSizeChanged();
+            m_Model.RaiseRowColSizeChanged(m_Rows, from, to);
         }
 
         /// <summary>The summed size from index from to index to.</summary>
@@ -187,6 +199,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public int FrozenCount { get; set; }
 
+        /// <summary>Freezes the rows (or columns) from <paramref name="from"/> to <paramref name="to"/>: they stay in view when the grid scrolls.</summary>
+        public void FreezeRange(int from, int to)
+        {
+            FrozenCount = Math.Max(0, to);
+        }
+
         /// <summary>Which of the rows (or columns) are hidden.</summary>
         public GridModelHideRowColsIndexer Hidden { get; internal set; }
     }
@@ -274,6 +292,21 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The selected rows, one range a block of rows.</summary>
+        /// <summary>The selected ranges (the current cell's, when nothing is selected and <paramref name="considerCurrentCell"/>); true when there are any.</summary>
+        public bool GetSelectedRanges(out GridRangeInfoList ranges, bool considerCurrentCell)
+        {
+            ranges = new GridRangeInfoList();
+            foreach (GridRangeInfo range in m_Ranges)
+            {
+                ranges.Add(range);
+            }
+            if (considerCurrentCell && ranges.Count == 0 && m_Model.CurrentCellInfo != null)
+            {
+                ranges.Add(GridRangeInfo.Cell(m_Model.CurrentCellInfo.RowIndex, m_Model.CurrentCellInfo.ColIndex));
+            }
+            return ranges.Count > 0;
+        }
+
         public GridRangeInfoList GetSelectedRows(bool bRangeRowsOnly, bool considerCurrentCell)
         {
             var rows = new SortedSet<int>();
@@ -494,6 +527,29 @@ namespace Syncfusion.Windows.Forms.Grid
         /// <summary>Asked for each column's width; a handler that sets Handled gives it (Size).</summary>
         public event GridRowColSizeEventHandler QueryColWidth;
 
+        /// <summary>Asked for each row's height; a handler that sets Handled gives it (Size).</summary>
+        public event GridRowColSizeEventHandler QueryRowHeight;
+
+        /// <summary>Raised before row heights are set; a handler may change the heights (Values) or cancel.</summary>
+        public event EventHandler<GridRowColSizeChangingEventArgs> RowHeightsChanging;
+
+        internal void RaiseRowHeightsChanging(GridRowColSizeChangingEventArgs e)
+        {
+            RowHeightsChanging?.Invoke(this, e);
+        }
+
+        internal int QueryRowHeightOf(int index, int size)
+        {
+            var handler = QueryRowHeight;
+            if (handler == null)
+            {
+                return size;
+            }
+            var e = new GridRowColSizeEventArgs(index, size);
+            handler(this, e);
+            return e.Handled ? Math.Max(0, e.Size) : size;
+        }
+
         /// <summary>Asked before columns are hidden or shown; cancelling keeps them as they are.</summary>
         public event GridRowColHidingEventHandler ColsHiding;
 
@@ -521,6 +577,21 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public GridModelRowColSizeIndexer ColWidths { get; private set; }
+
+        /// <summary>Raised after column widths changed (the columns' range).</summary>
+        public event EventHandler<GridRowColSizeChangedEventArgs> ColWidthsChanged;
+
+        /// <summary>Raised after row heights changed (the rows' range).</summary>
+        public event EventHandler<GridRowColSizeChangedEventArgs> RowHeightsChanged;
+
+        internal void RaiseRowColSizeChanged(bool rows, int from, int to)
+        {
+            EventHandler<GridRowColSizeChangedEventArgs> handler = rows ? RowHeightsChanged : ColWidthsChanged;
+            if (handler != null)
+            {
+                handler(this, new GridRowColSizeChangedEventArgs(from, to));
+            }
+        }
 
         public GridModelRowColSizeIndexer RowHeights { get; private set; }
 
@@ -598,6 +669,7 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 handler(this, new GridQueryCellInfoEventArgs(rowIndex, colIndex, style));
             }
+            style.CellModel = CellModels.ContainsKey(style.CellType) ? CellModels[style.CellType] : null;
             return style;
         }
 

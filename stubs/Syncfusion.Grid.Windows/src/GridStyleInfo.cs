@@ -243,6 +243,29 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>The most characters the cell's text may have (0: no limit).</summary>
+        public int MaxLength
+        {
+            get { return Get("MaxLength", 0); }
+            set { Set("MaxLength", value); }
+        }
+
+        /// <summary>The rule a cell's edited text must meet (a number, within a range).</summary>
+        public GridCellValidateValueInfo ValidateValue
+        {
+            get
+            {
+                GridCellValidateValueInfo info = Get<GridCellValidateValueInfo>("ValidateValue", null);
+                if (info == null)
+                {
+                    info = new GridCellValidateValueInfo();
+                    Set("ValidateValue", info);
+                }
+                return info;
+            }
+            set { Set("ValidateValue", value); }
+        }
+
         public string CellType
         {
             get { return Get("CellType", GridCellTypeName.TextBox); }
@@ -512,6 +535,26 @@ namespace Syncfusion.Windows.Forms.Grid
             set { Set("ShowButtons", value); }
         }
 
+        /// <summary>How the combo box of the cell completes typed text from its list.</summary>
+        public GridComboSelectionOptions AutoCompleteInEditMode
+        {
+            get { return Get("AutoCompleteInEditMode", GridComboSelectionOptions.None); }
+            set { Set("AutoCompleteInEditMode", value); }
+        }
+
+        /// <summary>How an ampersand in the cell's text is drawn.</summary>
+        public System.Drawing.Text.HotkeyPrefix HotkeyPrefix
+        {
+            get { return Get("HotkeyPrefix", System.Drawing.Text.HotkeyPrefix.None); }
+            set { Set("HotkeyPrefix", value); }
+        }
+
+        /// <summary>The model of the cell's type registered in the grid the style was composed for (null for a style not composed by a grid, or a type the grid has not made a model of yet).</summary>
+        public GridCellModelBase CellModel { get; set; }
+
+        /// <summary>Where the cell is (the grid's own identity type; null for a style not composed for a cell).</summary>
+        public object Identity { get; protected set; }
+
         public GridDropDownStyle DropDownStyle
         {
             get { return Get("DropDownStyle", GridDropDownStyle.Editable); }
@@ -650,5 +693,51 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Whether the box is drawn flat instead of 3D.</summary>
         public bool FlatLook { get; set; }
+    }
+
+    /// <summary>The rule a cell's edited text must meet: a number (where required) between Minimum and Maximum.</summary>
+    public class GridCellValidateValueInfo
+    {
+        public bool NumberRequired { get; set; }
+
+        public double Minimum { get; set; } = double.NaN;
+
+        public double Maximum { get; set; } = double.NaN;
+
+        public string ErrorMessage { get; set; }
+
+        public bool HasMinimum
+        {
+            get { return !double.IsNaN(Minimum); }
+        }
+
+        public bool HasMaximum
+        {
+            get { return !double.IsNaN(Maximum); }
+        }
+
+        /// <summary>Whether <paramref name="text"/> meets the rule.</summary>
+        public bool IsValid(string text)
+        {
+            if (!NumberRequired && double.IsNaN(Minimum) && double.IsNaN(Maximum))
+            {
+                return true;
+            }
+            double value;
+            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out value))
+            {
+                return !NumberRequired && string.IsNullOrEmpty(text);
+            }
+            return (double.IsNaN(Minimum) || value >= Minimum) && (double.IsNaN(Maximum) || value <= Maximum);
+        }
+    }
+
+    /// <summary>How a combo box cell completes typed text: appends the rest of a matching item, suggests the matching items.</summary>
+    [Flags]
+    public enum GridComboSelectionOptions
+    {
+        None = 0,
+        AutoComplete = 1,
+        AutoSuggest = 2,
     }
 }

@@ -2,6 +2,7 @@
 // a text on it. Here a plain bar drawn in the foreground colour with the text (CustomText when TextStyle is
 // Custom, else the percentage) centred on it; the gradient, tube and segment settings are kept as set.
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
@@ -41,7 +42,15 @@ namespace Syncfusion.Windows.Forms.Tools
 
     public delegate void ProgressBarValueChangedEventHandler(object sender, ProgressBarValueChangedEventArgs e);
 
-    public class ProgressBarAdv : Control
+    public enum ProgressBarBackgroundStyles
+    {
+        None,
+        Gradient,
+        VerticalGradient,
+        Tube
+    }
+
+    public class ProgressBarAdv : Control, ISupportInitialize
     {
         private int m_Minimum;
         private int m_Maximum = 100;
@@ -92,6 +101,20 @@ namespace Syncfusion.Windows.Forms.Tools
         }
 
         public ProgressBarTextStyles TextStyle { get; set; }
+
+        public ProgressBarBackgroundStyles BackgroundStyle { get; set; }
+
+        public BorderStyle BorderStyle { get; set; }
+
+        public int Step { get; set; }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
 
         public ProgressBarStyles ProgressStyle { get; set; }
 

@@ -64,10 +64,9 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public Color HotExpandLine { get; set; }
 
-        /// <summary>The brush of the splitter (kept as set; the splitter is drawn as Windows Forms draws it).</summary>
+        /// <summary>The fill of the splitter (kept as set; the splitter draws as the plain split container's).</summary>
         public Syncfusion.Drawing.BrushInfo BackgroundColor { get; set; }
 
-        /// <summary>The brush of the splitter under the mouse (kept as set).</summary>
         public Syncfusion.Drawing.BrushInfo HotBackgroundColor { get; set; }
 
         /// <summary>The panel a click on the splitter would collapse (kept as set).</summary>
