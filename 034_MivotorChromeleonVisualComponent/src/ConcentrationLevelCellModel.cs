@@ -4,10 +4,7 @@ using System.Runtime.Serialization;
 using Syncfusion.Windows.Forms.Grid;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Serialization;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Mivotor.SymbolsInterfaces;
-using Mivotor.GridExtensions;
 
 using Symbols = Mivotor.Chromeleon.VisualComponents.Symbols.Procedures;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.HelpManager;
 using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

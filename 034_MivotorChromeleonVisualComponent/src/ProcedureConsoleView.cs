@@ -12,7 +12,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.Extensions;
 using Mivotor.Common.Utilities;
 using System;
 using System.Collections.Generic;

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.Common.Symbols.Interfaces;
-using Mivotor.Chromeleon.COMMON.Lib;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Data.Common.Queries;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportData;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.LogicUtil.TrayLayout;

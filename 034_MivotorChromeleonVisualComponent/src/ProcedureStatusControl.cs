@@ -5,7 +5,6 @@ using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.UserInterface.CommonControls.UIElements;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

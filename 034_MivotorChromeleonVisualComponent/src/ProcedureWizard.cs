@@ -11,18 +11,15 @@ using Mivotor.Chromeleon.Common.Symbols.Helper;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.UserInterface;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.UserNotification;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Security;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 

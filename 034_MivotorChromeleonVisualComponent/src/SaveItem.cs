@@ -1,4 +1,3 @@
-using Mivotor.Chromeleon.Client.EWorkflow;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;

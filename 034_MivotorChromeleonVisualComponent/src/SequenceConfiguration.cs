@@ -2,16 +2,11 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Mivotor.Chromeleon.Common.Interfaces;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Interfaces;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.Procedure.Scpi;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
-using Mivotor.Chromeleon.Utils;
-using Mivotor.Chromeleon.VisualComponents.Forms;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Syncfusion.Windows.Forms.Tools;
 

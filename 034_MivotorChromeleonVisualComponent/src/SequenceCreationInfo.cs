@@ -8,7 +8,6 @@ using Syncfusion.Windows.Forms.Grid;
 
 using Mivotor.Common.Controls;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
-using Mivotor.ProcedureServices;
 using System.Text;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

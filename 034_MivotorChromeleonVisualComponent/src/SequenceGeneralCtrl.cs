@@ -23,7 +23,6 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     using Mivotor.Common.GridExtensions.Syncfusion;
     using Mivotor.Chromeleon.Instruments.Client;
     using Common.Symbols.Interfaces;
-    using CustomFormulaManager;
     using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.CustomFormulaWizard;
 
     using Syncfusion.Grouping;

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Mivotor.Chromeleon.Common.Controls.ColumnManager;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.ProcedureUIImpl.Properties;
 using log4net;
 using ColumnInfo = Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager.ColumnInfo;
 

@@ -9,23 +9,13 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using System.Linq;
 using log4net.Core;
-using Syncfusion.GridHelperClasses;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.ControlUtilities;
-using Mivotor.DiscoveryInterfaces;
-using Mivotor.HelpManager;
-using Mivotor.Chromeleon.ControlUtilities.Data;
-using Mivotor.Chromeleon.HelpOrder;
-using Mivotor.Chromeleon.Plugins;
-using Mivotor.Chromeleon.Symbols;
 using log4net;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data;
-using ProcedureLibrary;
-using GridGroupingControlExtension;
 #endregion Using directives
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

@@ -13,17 +13,11 @@ using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Procedures;
 using Mivotor.Chromeleon.SequenceEditorControl;
-using Mivotor.Chromeleon.UserInterface.Commands;
 using Mivotor.Common.LogicUtil.TrayLayout;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataPresentationFrame;
-using Mivotor.FrameworkExtensions;
-using DragExecuter;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

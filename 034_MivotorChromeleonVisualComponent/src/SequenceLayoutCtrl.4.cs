@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Windows.Forms;
-using Mivotor.Framework;
 using log4net;
-using Syncfusion.Grid.Grouping.Windows;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;
 using System;

@@ -1,11 +1,6 @@
-using Mivotor.ChromatographyDataStudio.TableStyleInfo;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.UI.Grid;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.SequenceEditorControl;
-using Mivotor.Chromeleon.UserInterface.Extensions;
-using Mivotor.Chromeleon.UserInterface.Wizard;
 using Mivotor.Common.Utilities;
 using log4net;
 using System;
@@ -15,13 +10,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Threading;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
-using Syncfusion.Styles;
-using Mivotor.Chromeleon.VisualComponents.Procedures.Utility;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

@@ -146,16 +146,6 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
     #region TypedCellRenderer
 
-    /// <summary>
-    /// Defines state of overall cell - or simple TextBox or ComboBox or hidden.
-    /// </summary>
-    public enum CellState
-    {
-        TextBox,        // control is visible as simple text box
-        ComboBox,       // control is visible as combo box
-        Invisible       // the text box is hidden
-    }
-
     #region NumericCellRenderer
 
     public class TypedCellRenderer : GridComboBoxCellRenderer

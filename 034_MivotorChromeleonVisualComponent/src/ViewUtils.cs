@@ -10,13 +10,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         UnknownError
     }
     /// <summary>
-    /// Kind of editor a grid cell uses.
+    /// Kind of editor a grid cell uses: text box, combo box, or hidden.
     /// </summary>
     public enum CellState
     {
         ComboBox,
         EditableComboBox,
         TextBox,
-        Calendar
+        Calendar,
+        Invisible       // the text box is hidden
     }
 }

@@ -5,7 +5,6 @@ using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DataTypes;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 

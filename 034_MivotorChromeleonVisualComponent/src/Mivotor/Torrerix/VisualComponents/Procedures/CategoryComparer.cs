@@ -1,10 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Common.DataTypes;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Common.DataTypes;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
 	/// <summary>
 	/// Orders category strings by the sequence of the discrete values of the Category type, not

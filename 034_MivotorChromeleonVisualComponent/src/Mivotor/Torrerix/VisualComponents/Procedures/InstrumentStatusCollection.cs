@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
    using System;
    using System.Collections.Generic;
@@ -6,12 +6,10 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
    using System.Diagnostics.CodeAnalysis;
    using System.Linq;
    using System.Reflection;
-   using Mivotor.Torrerix.Data;
-   using Mivotor.Torrerix.Instruments.Client;
-   using Mivotor.Torrerix.InstrumentServerInterfaces;
-   using Mivotor.Torrerix.UserInterface.InstrumentControls;
+   using Mivotor.Chromeleon.Data;
+   using Mivotor.Chromeleon.Instruments.Client;
+   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
    using Mivotor.Common.Configuration;
-   using Mivotor.Common.Resources;
    using Mivotor.Common.Serialization;
    using Mivotor.Common.Utilities;
 

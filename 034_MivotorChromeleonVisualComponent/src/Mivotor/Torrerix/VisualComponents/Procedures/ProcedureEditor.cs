@@ -10,21 +10,19 @@ using System.Windows.Forms;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.Torrerix.Common.Scheduler.Clients;
-using Mivotor.Torrerix.Common.Scheduler.Exceptions;
-using Mivotor.Torrerix.Common.UserManagement.Core;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Data.Common.Exceptions;
-using Mivotor.Torrerix.Data.Locking;
-using Mivotor.Torrerix.Help;
-using Mivotor.Torrerix.Help.ContextualHelp;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.DataTypeControls;
-using Mivotor.Torrerix.UserManager.UserInterface;
-using Mivotor.Torrerix.VisualComponents.Variables;
+using Mivotor.Chromeleon.Common.Scheduler.Clients;
+using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common.Exceptions;
+using Mivotor.Chromeleon.Data.Locking;
+using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.DataTypeControls;
+using Mivotor.Chromeleon.UserManager.UserInterface;
 using log4net;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
     public class ProcedureEditor : Syncfusion.Windows.Forms.Office2007Form
     {
@@ -434,7 +432,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 						}
 						catch (Exception exception)
 						{
-							TorrerixExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
+							ChromeleonExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
 							s_Logger.Error(exception.Message, exception);
 						}
 					}
@@ -511,7 +509,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 							}
 							catch (Exception exception)
 							{
-								TorrerixExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
+								ChromeleonExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
 								return false;
 							}
 						}
@@ -552,7 +550,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 					}
 					catch (Exception exception)
 					{
-						TorrerixExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
+						ChromeleonExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
                         s_Logger.Error(exception.Message, exception);
 						return false;
 					}
@@ -764,7 +762,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
             }
             catch (Exception exception)
             {
-                TorrerixExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
+                ChromeleonExceptionHandler.ReportError(exception, Properties.Resources.SaveProcedureFailed);
                 s_Logger.Error(exception.Message, exception);
                 return false;
             }
@@ -1172,11 +1170,11 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 			this.m_SaveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.m_HelpItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.m_SequenceGeneralPage = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
-			this.m_SequenceGeneralCtrl = new Mivotor.Torrerix.VisualComponents.Procedures.SequenceGeneralCtrl();
+			this.m_SequenceGeneralCtrl = new Mivotor.Chromeleon.VisualComponents.Procedures.SequenceGeneralCtrl();
 			this.m_SequenceLayoutPage = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
-			this.m_SequenceLayout = new Mivotor.Torrerix.VisualComponents.Procedures.SequenceLayoutCtrl();
+			this.m_SequenceLayout = new Mivotor.Chromeleon.VisualComponents.Procedures.SequenceLayoutCtrl();
 			this.m_ProcedureGeneralPage = new Syncfusion.Windows.Forms.Tools.TabPageAdv();
-			this.m_ProcedureGeneralCtrl = new Mivotor.Torrerix.VisualComponents.Procedures.ProcedureGeneralCtrl();
+			this.m_ProcedureGeneralCtrl = new Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureGeneralCtrl();
 			this.m_TabControl = new Syncfusion.Windows.Forms.Tools.TabControlAdv();
 			this.m_Process = new System.Diagnostics.Process();
 			this.m_MessageBar = new Mivotor.Common.Controls.MessageBar();
@@ -1206,14 +1204,14 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 			// 
 			// m_SaveMenuItem
 			// 
-			this.m_SaveMenuItem.Image = global::Mivotor.Torrerix.VisualComponents.Procedures.Properties.Resources.Save_16x16;
+			this.m_SaveMenuItem.Image = global::Mivotor.Chromeleon.VisualComponents.Procedures.Properties.Resources.Save_16x16;
 			this.m_SaveMenuItem.Name = "m_SaveMenuItem";
 			resources.ApplyResources(this.m_SaveMenuItem, "m_SaveMenuItem");
 			this.m_SaveMenuItem.Click += OnSaveToolStripMenuItemClick;
 			// 
 			// m_SaveAsMenuItem
 			// 
-			this.m_SaveAsMenuItem.Image = global::Mivotor.Torrerix.VisualComponents.Procedures.Properties.Resources.Save_16x16;
+			this.m_SaveAsMenuItem.Image = global::Mivotor.Chromeleon.VisualComponents.Procedures.Properties.Resources.Save_16x16;
 			this.m_SaveAsMenuItem.Name = "m_SaveAsMenuItem";
 			resources.ApplyResources(this.m_SaveAsMenuItem, "m_SaveAsMenuItem");
 			this.m_SaveAsMenuItem.Click += OnSaveAsToolStripMenuItemClick;
@@ -1222,7 +1220,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 			// 
 			this.m_HelpItem.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
 			this.m_HelpItem.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-			this.m_HelpItem.Image = global::Mivotor.Torrerix.VisualComponents.Procedures.Properties.Resources.Help;
+			this.m_HelpItem.Image = global::Mivotor.Chromeleon.VisualComponents.Procedures.Properties.Resources.Help;
 			this.m_HelpItem.Name = "m_HelpItem";
 			resources.ApplyResources(this.m_HelpItem, "m_HelpItem");
 			this.m_HelpItem.Click += OnHelpItemClick;
@@ -1294,12 +1292,12 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 			// m_Process
 			// 
 			this.m_Process.EnableRaisingEvents = true;
-			this.m_Process.StartInfo.Domain = global::Mivotor.Torrerix.VisualComponents.Procedures.Properties.Resources.String1;
+			this.m_Process.StartInfo.Domain = global::Mivotor.Chromeleon.VisualComponents.Procedures.Properties.Resources.String1;
 			this.m_Process.StartInfo.LoadUserProfile = false;
 			this.m_Process.StartInfo.Password = null;
 			this.m_Process.StartInfo.StandardErrorEncoding = null;
 			this.m_Process.StartInfo.StandardOutputEncoding = null;
-			this.m_Process.StartInfo.UserName = global::Mivotor.Torrerix.VisualComponents.Procedures.Properties.Resources.String1;
+			this.m_Process.StartInfo.UserName = global::Mivotor.Chromeleon.VisualComponents.Procedures.Properties.Resources.String1;
 			this.m_Process.SynchronizingObject = this;
 			// 
 			// m_MessageBar

@@ -2,16 +2,12 @@ using System;
 using System.Windows.Forms;
 using System.Globalization;
 
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Discovery;
-using Mivotor.Torrerix.InstrumentAccess;
-using Mivotor.Torrerix.ObjectPicker;
-using Mivotor.Torrerix.DiscoveryControls;
-using Mivotor.Torrerix.CustomFormulaManager;
-using Mivotor.Torrerix.Common;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Discovery;
+using Mivotor.Chromeleon.Common;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
 	/// <summary>
 	/// ProcedureNavigatorConsoleObject class for the console framework

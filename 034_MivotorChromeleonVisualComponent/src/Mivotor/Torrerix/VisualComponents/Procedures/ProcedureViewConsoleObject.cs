@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Discovery;
-using Mivotor.Torrerix.InstrumentAccess;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.DiscoveryControls;
-using Mivotor.Torrerix.CustomFormulaManager;
-using Mivotor.Torrerix.ObjectPicker;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Discovery;
+using Mivotor.Chromeleon.Data;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
 	/// <summary>
 	/// ProcedureViewConsoleObject class for the console framework

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
     /// <summary>
     /// Implements interface for transaction handling in a data presentation
@@ -66,11 +66,11 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
         /// </summary>
         /// <param name="mode">Contains the information that determines whether this method requires confirmation by the user or not.</param>
         /// <returns>
-        /// <para><see cref="F:Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Ok"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Ok"/>: 
         /// Items saved successfully.</para>
-        /// <para><see cref="F:Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Error"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Error"/>: 
         /// Items could not be saved due to an error.</para>
-        /// <para><see cref="F:Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Canceled"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Canceled"/>: 
         /// Save request was canceled by the user.</para>
         /// </returns>
         public SaveItemsResult SaveItems(SaveItemsMode mode)
