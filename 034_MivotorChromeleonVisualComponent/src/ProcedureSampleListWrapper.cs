@@ -4,6 +4,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Text;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Common;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.CommonControls.ObjectProperties;
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
     internal partial class SequenceGeneralCtrl

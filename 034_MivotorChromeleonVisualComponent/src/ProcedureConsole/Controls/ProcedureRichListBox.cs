@@ -20,6 +20,7 @@ using Mivotor.Common;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Discovery.Client;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Controls
 {

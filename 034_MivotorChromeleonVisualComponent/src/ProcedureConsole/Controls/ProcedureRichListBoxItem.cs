@@ -11,6 +11,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
+using Mivotor.Chromeleon.Discovery.Client;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Controls
 {

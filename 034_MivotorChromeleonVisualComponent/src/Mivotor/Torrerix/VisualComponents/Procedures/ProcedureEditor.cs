@@ -567,7 +567,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 // be reported as Modified.
                 var changeType = m_Context.Mode == ProcedureEditorMode.Creation
                                      ? ProcedureChangedType.Added
-                                     : ProcedureChangedType.Modified;
+                                     : ProcedureChangedType.Changed;
 
                 OnProcedureChanged(new ProcedureChangedEventArgs(m_Context.Procedure, this, changeType));
 
