@@ -1,25 +1,18 @@
 #region Using Directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserProfiles;
-using Mivotor.Chromeleon.CommonControls.ContainedObjectsView;
-using Mivotor.Chromeleon.CommonControls.ObjectExport;
 using Mivotor.Chromeleon.CommonControls.ObjectProperties;
-using Mivotor.Chromeleon.CommonControls.ToolWindow;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Capabilities;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataCommon;
-using Mivotor.Chromeleon.DataCommon.Capabilities;
-using Mivotor.Chromeleon.DataInterfaces;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.FrameworkExtensions;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,7 +25,6 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
-using Mivotor.Common.Dialogs;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,22 +20,9 @@ using Brimerel.Chromeleon.Sdk.Addins;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
-using Mivotor.Chromeleon.DataController;
-using Mivotor.Chromeleon.DataController.ContainedObject;
 using Mivotor.Chromeleon.Shell;
-using Mivotor.Chromeleon.Controls.Common;
-using Mivotor.Chromeleon.Controls.DataBrowser;
-using Mivotor.Chromeleon.Curve;
-using Mivotor.Chromeleon.DataPresentation;
-using Mivotor.Chromeleon.Logging;
-using Mivotor.Chromeleon.Print;
-using Mivotor.Chromeleon.Services;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
-using Mivotor.Chromeleon.UserInterface.DataInput;
-using Mivotor.Chromeleon.UserInterface.DataProcess;
-using Mivotor.Chromeleon.Version;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Security;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl {

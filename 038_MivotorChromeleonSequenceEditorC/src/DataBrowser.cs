@@ -1,6 +1,7 @@
 #region Namespaces
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,32 +14,15 @@ using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.Events;
 using Mivotor.Chromeleon.Functionality;
-using Mivotor.Chromeleon.Functionality.Calibration;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.ElectronicReports;
-using Mivotor.Chromeleon.Functionality.FileTransfer;
-using Mivotor.Chromeleon.Functionality.InstrumentSetup;
-using Mivotor.Chromeleon.Functionality.ProcessingMethod;
-using Mivotor.Chromeleon.Functionality.ProcessingMethod.Input;
-using Mivotor.Chromeleon.Functionality.ProcessingMethod.Input.Configuration;
-using Mivotor.Chromeleon.Functionality.Report;
-using Mivotor.Chromeleon.Functionality.ReportFormula;
-using Mivotor.Chromeleon.Functionality.SequenceState;
-using Mivotor.Chromeleon.Functionality.Sequences;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.Dialogs;
-using Mivotor.Chromeleon.UserInterface.DialogServices.Extensions;
-using Mivotor.Chromeleon.UserInterface.Exporting;
-using Mivotor.Chromeleon.UserInterface.InstrumentMethodEditor;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Serialisation;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Addins;
@@ -58,7 +42,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     /// <summary>
     /// %A control for showing data objects within a data system item.
     /// </summary>
-    [CmDataContractAttribute]
     public partial class DataBrowser : UserControl, IControlCmSerializable, IHostableControl, ICommandContext
     {
         #region Private fields

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -7,9 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Brimerel.Chromeleon.Sdk.Addins;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.Common.Diagnostics;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
@@ -25,7 +24,6 @@ using Mivotor.Common.Utilities;
 using Mivotor.Common.GridExtensions.Syncfusion;
 
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.CustomVariableManager.CustomFieldTypes; 
 using SfGrid = Syncfusion.Windows.Forms.Grid;
 using SfGridGrouping = Syncfusion.Windows.Forms.Grid.Grouping;
 using SfGrouping = Syncfusion.Grouping;
@@ -207,7 +205,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         //Handled ClipboardCanPaste event to avoid Cut Paste the cells and records of grid using 
         //Control+X and Control+C to avoid exception raised.
-        private void OnGridClipboardCanPaste(object sender, Syncfusion.Windows.Forms.Grid.GridCutPasteEventArgs e)
+        private void OnGridClipboardCanPaste(object sender, Syncfusion.Windows.Forms.Grid.Grouping.GridCutPasteEventArgs e)
         {
             // Marking the event handled with a false result blocks every paste into the grid,
             // whatever the clipboard holds.

@@ -1,5 +1,8 @@
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
+  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+  using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+  using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   using System;
   using System.Collections.Generic;
   using System.Data;
@@ -23,7 +26,6 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
   using Syncfusion.Windows.Forms.Grid;
   using Syncfusion.Windows.Forms.Grid.Grouping;
   using Mivotor.Chromeleon.CustomVariableManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
   using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;

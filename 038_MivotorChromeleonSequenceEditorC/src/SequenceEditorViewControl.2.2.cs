@@ -1,12 +1,14 @@
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {
+  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
+  using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
+  using Mivotor.Chromeleon.UserInterface.InstrumentControls;
   using System;
   using System.Collections.Generic;
   using System.Linq;
   using Mivotor.Chromeleon.ConsoleFramework;
   using Mivotor.Chromeleon.Data;
   using Mivotor.Chromeleon.CustomVariableManager;
-  using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
   using Mivotor.Common.ReportFormula;
   using Syncfusion.Grouping;
   using Syncfusion.Windows.Forms.Grid;

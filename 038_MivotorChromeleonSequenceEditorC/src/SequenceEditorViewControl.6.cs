@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
@@ -7,10 +8,8 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-using Mivotor.Chromeleon.UserInterface.MethodControls;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Forms;
 using Mivotor.Chromeleon.Common;

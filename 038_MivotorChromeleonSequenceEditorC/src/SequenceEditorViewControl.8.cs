@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
@@ -32,7 +33,6 @@ using System.Linq;
 using Mivotor.Common.Utilities;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using CellException = Mivotor.Common.GridExtensions.Common.CellException;
 using GridColumnDescriptor = Syncfusion.Windows.Forms.Grid.Grouping.GridColumnDescriptor;
 using GridTableControl = Syncfusion.Windows.Forms.Grid.Grouping.GridTableControl;
 

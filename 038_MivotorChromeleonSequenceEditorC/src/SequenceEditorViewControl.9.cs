@@ -1,50 +1,28 @@
 #region Using directives
 
 using System;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 
-using Mivotor.Chromeleon.ClipboardUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Common.Extensions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Functionality;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
-using Mivotor.Chromeleon.Spectrum;
 using Mivotor.Chromeleon.SequenceEditorControl.CellTypes;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.SymbolsInterfaces;
 using Mivotor.Chromeleon.UserInterface;
 using Mivotor.Common.Controls;
-using Mivotor.Common.EventArguments;
-using Mivotor.Common.Extensions;
 using Mivotor.Common.Forms;
-using Mivotor.Common.Interfaces.Symbols;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
-using Mivotor.DataItemUtilities;
 using Mivotor.EventsHelper;
-using Mivotor.FrameworkExtensions;
-using Mivotor.GridExtensions;
-using Mivotor.GridExtensions.Elements;
-using Mivotor.InstrumentAccess;
-using Mivotor.InstrumentControls;
-using Mivotor.InstrumentMethodEditor;
-using Mivotor.InstrumentMethodEditor.Serialization;
 using Mivotor.InstrumentServerInterfaces;
-using Mivotor.LogicUtil;
-using Mivotor.RawDataInterfaces;
-using Mivotor.ReportFormula;
-using Mivotor.SymbolsInterfaces;
-using Mivotor.UserManager.PrivilegeManagement;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.VisualComponents.DataPresentation.Frame.Services;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Utilities;
-using Mivotor.VisualComponents.DataPresentation.FrameExtensions;
 
 using log4net;
 

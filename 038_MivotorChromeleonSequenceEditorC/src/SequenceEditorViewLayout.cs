@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
@@ -7,9 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Mivotor.Chromeleon.CustomVariableManager;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Property;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Serialization;
 using Syncfusion.Grouping;

@@ -1,6 +1,6 @@
 using System;
-using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
+using System.Windows.Forms;
 using Mivotor.Common.Controls;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl.RackView
