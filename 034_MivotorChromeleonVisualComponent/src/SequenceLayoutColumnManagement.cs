@@ -12,6 +12,7 @@ using Mivotor.Common.Serialization;
 using Mivotor.InstrumentServerInterfaces;
 using log4net;
 using ColumnInfo = Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager.ColumnInfo;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

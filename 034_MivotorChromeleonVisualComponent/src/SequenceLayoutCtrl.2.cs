@@ -16,6 +16,7 @@ using Syncfusion.Windows.Forms.Tools;
 using log4net;
 using Mivotor.Common.Serialization;
 using Mivotor.Chromeleon.Data;
+using Syncfusion.GridHelperClasses;
 #endregion Using directives
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

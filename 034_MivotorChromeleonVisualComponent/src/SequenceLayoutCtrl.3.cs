@@ -19,6 +19,7 @@ using Mivotor.Common.ReportFormula;
 using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

@@ -14,6 +14,7 @@ using System.Threading;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
