@@ -6,7 +6,6 @@ using Syncfusion.Windows.Forms.Grid;
 using Mivotor.Chromeleon.Data;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 
-using Symbols = Mivotor.Chromeleon.VisualComponents.Symbols.Procedures;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Utilities;

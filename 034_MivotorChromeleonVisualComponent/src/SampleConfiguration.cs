@@ -21,7 +21,6 @@ using Syncfusion.Windows.Forms.Tools.Enums;
 using Syncfusion.Windows.Forms.Tools.Events;
 
 using FixedPanel = Syncfusion.Windows.Forms.Tools.Enums.FixedPanel;
-using Version = Mivotor.Common.LogicUtil.TrayLayout.Version;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         private readonly ProcedureEditorContext m_Context;
         private readonly IConsoleSchedulerClient m_ConsoleSchedulerAccess;
     	private DataItemTransactionContext m_TransactionContext;
-        private readonly SimpleMessageBarController m_MessageBarController;
+        private readonly MultiMessageBarController m_MessageBarController;
         private readonly HelpManager m_HelpManager = new HelpManager();
         private static readonly ILog s_Logger = LogManager.GetLogger(typeof(ProcedureEditor));
 
@@ -68,7 +68,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 		    Icon = Properties.Resources.ProcedureIcon;
 
-		    m_MessageBarController = new SimpleMessageBarController(m_MessageBar);
+		    m_MessageBarController = new MultiMessageBarController(m_MessageBar);
 		    m_MessageBarController.NotificationLinkClicked += OnMessageBarControllerNotificationLinkClicked;
 
 		    ApplyViewSettings();
