@@ -74,18 +74,18 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 		/// The allowed container types in the Data Browser.
 		/// </summary>
 		private static readonly IEnumerable<ItemTypeId> m_DefaultFilter = new ItemTypeId[] {
-			ItemTypeId.FolderItem,
-			ItemTypeId.ProcessingMethodItem,
-			ItemTypeId.ReportDefinitionItem,
-			ItemTypeId.SequenceItem,
-			ItemTypeId.InstrumentMethodItem,
-			ItemTypeId.InjectionQueryItem,
-			ItemTypeId.SpectralLibraryItem,
-			ItemTypeId.DataPresentationLayoutItem,
+			ItemTypeId.Folder,
+			ItemTypeId.ProcessingMethod,
+			ItemTypeId.ReportDefinition,
+			ItemTypeId.Sequence,
+			ItemTypeId.InstrumentMethod,
+			ItemTypeId.InjectionQuery,
+			ItemTypeId.SpectralLibrary,
+			ItemTypeId.DataPresentationLayout,
 			ItemTypeId.ShortcutItem,
 			ItemTypeId.FileDocumentItem,
 			ItemTypeId.GenericFileItem,
-			ItemTypeId.ElectronicReportItem
+			ItemTypeId.ElectronicReport
 		};
 
 		/// <summary>
@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 						// The callback can run after the control was closed or navigated
 						// elsewhere; reloading happens only if the control is still alive and
 						// visible and is showing the folder under which the deletion took place.
-						if (result == ClipboardOperationResult.Completed && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
+						if (result == ClipboardOperationResult.Success && !IsDisposed && Visible && ParentItem != null && ClipboardManager.IsBaseUri(ParentItem.Url, parentUri)) {
 							// Update control content if we're showing the folder in which something
 							// got deleted (or the control content if we're displaying the deleted item directly).
 							ReloadParentItem();

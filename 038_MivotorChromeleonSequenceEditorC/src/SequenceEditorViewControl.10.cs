@@ -430,7 +430,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (ConsoleView && InjectionList != null && Instrument != null)
             {
                 // True only when no injection is idle; an empty list also gives true.
-                HasZeroIdleInjections = InjectionList.Reverse().All(injection => !injection.IsIdle());
+                HasZeroIdleInjections = InjectionList.Cast<IInjection>().Reverse().All(injection => !injection.IsIdle());
             }
         }
 
@@ -542,7 +542,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Only idle or pending injections, other than the running one, lose their
                     // cached plots and report values. Finished results keep their cache, and
                     // injections whose status cannot be read are skipped.
-                    var pendingInjections = InjectionList.Where(injection =>
+                    var pendingInjections = InjectionList.Cast<IInjection>().Where(injection =>
                     {
                         InjectionStatus status;
                         return !ReferenceEquals(injection, RunningInjection)
@@ -637,7 +637,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // A null entry is shown using the type's null text. Other parse failures keep the
                 // raw text so the user can see and correct it.
-                if (result.Error == ParseError.Null)
+                if (result.Error == ParseError.NullString)
                 {
                     e.Style.Text = type.ToString(outVal, FormatInfo.DefaultFormat);
                 }
@@ -652,7 +652,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         private void CustomizeFrozenColumnLine(GridTableCellStyleInfoEventArgs e)
         {
-            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryRow &&
+            if (e.TableCellIdentity.TableCellType != GridTableCellType.SummaryFieldCell &&
                 e.TableCellIdentity.DisplayElement.Kind == DisplayElementKind.Record)
                 e.Style.Borders.Right = m_ColumnFreezeLine;
         }

@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // The warning is raised if any injection is out of date, either among the passed
                 // items or in the full injection list.
                 if (((dataItems != null) && dataItems.OfType<IInjection>().Any(item => !IsValidReportValue(item))) ||
-                    ((InjectionList != null) && InjectionList.Any(item => !IsValidReportValue(item))))
+                    ((InjectionList != null) && InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item))))
                 {
                     if (refreshGrid)
                     {
@@ -65,7 +65,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 // change Record and Group Header Color
                 if (displayElement.Kind == DisplayElementKind.Record ||
-                    displayElement.Kind == DisplayElementKind.GroupHeader)
+                    displayElement.Kind == DisplayElementKind.Caption)
                 {
                     ReportColumn reportColumn = ViewLayout.ReportColumns[mappingName];
                     if (reportColumn != null)
@@ -81,7 +81,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                     }
                                 }
                                 break;
-                            case DisplayElementKind.GroupHeader:
+                            case DisplayElementKind.Caption:
                                 {
                                     // change group header color
                                     if (InjectionList != null)
@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                                         // A group header is coloured when any injection in the
                                         // whole list is out of date, not only the ones in that
                                         // group.
-                                        if (InjectionList.Any(item => !IsValidReportValue(item)))
+                                        if (InjectionList.Cast<IInjection>().Any(item => !IsValidReportValue(item)))
                                         {
                                             styleInfo.BackColor = s_InvalidReportValueCellColor;
                                         }
@@ -632,10 +632,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // custom fields.
             switch (customFieldContext)
             {
-                case CustomFieldContext.SequenceVariables:
+                case CustomFieldContext.Sequence:
                     customFields = Sequence.Injections.CustomFields;
                     break;
-                case CustomFieldContext.SequenceTemplateVariables:
+                case CustomFieldContext.Sequence:
                     customFields = Sequence.CustomFields;
                     break;
                 default:

@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 int clientRowIndex, clientColIndex;
                 e.TableControl.ViewLayout.PointToClientRowCol(e.Inner.Location, out clientRowIndex, out clientColIndex,
-                    true, GridCellSizeKind.VisibleSize);
+                    true, GridCellSizeKind.VisibleCells);
                 if (e.TableControl.Selections.Ranges.AnyRangeContains(GridRangeInfo.Row(clientRowIndex)))
                 {
                     GridTableCellStyleInfo cellInfo = e.TableControl.GetTableViewStyleInfo(clientRowIndex, clientColIndex);
@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // IN-15067 and IN-15078: Allow scientist continue to edit when inject volume's unit is not matching with the unit defined for valve.
                     ParseException exception = e.TableControl.CurrentCell.Exception as ParseException;
-                    if (exception != null && exception.ParseResult != null && exception.ParseResult.Error == ParseError.WrongType)
+                    if (exception != null && exception.ParseResult != null && exception.ParseResult.Error == ParseError.CantParseAsType)
                     {
                         GridTableCellStyleInfo styleInfo = e.TableControl.GetTableViewStyleInfo(e.TableControl.CurrentCell.RowIndex, e.TableControl.CurrentCell.ColIndex);
                         if (styleInfo != null && styleInfo.TableCellIdentity != null && styleInfo.TableCellIdentity.Column != null &&

@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (args.Inner.MouseEventArgs.Button == MouseButtons.Left)
             {
 
-                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordRow && !ReadOnly)
+                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordFieldCell && !ReadOnly)
                 {
                     // Appending is refused while the sequence is queued in a maintenance window;
                     // the warning is shown and no row is added.
@@ -68,12 +68,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         AddReportColumnTasks(InjectionList[InjectionList.Count - 1], SelectedChannel, ViewLayout.ReportColumns);
                     }
                 }
-                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeader && styleInfo.TableCellIdentity.Column.Name == ColumnsSetupMixin.ColumnNameChromatogramPlot && Sequence.DataSource != null)
+                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeaderCell && styleInfo.TableCellIdentity.Column.Name == ColumnsSetupMixin.ColumnNameChromatogramPlot && Sequence.DataSource != null)
                 {
                     // The popup is anchored at the header cell's top-right corner using its
                     // visible rectangle, so a partly scrolled-out header still places the menu
                     // beside what the user sees.
-                    var b = args.TableControl.ViewLayout.RangeInfoToRectangle(GridRangeInfo.Cell(args.Inner.RowIndex, args.Inner.ColIndex), GridCellSizeKind.VisibleSize);
+                    var b = args.TableControl.ViewLayout.RangeInfoToRectangle(GridRangeInfo.Cell(args.Inner.RowIndex, args.Inner.ColIndex), GridCellSizeKind.VisibleCells);
                     m_ChromatogramChannelsContextMenu.Show(args.TableControl, new Point(b.Right, b.Top));
                     // Cancelling keeps the grid from treating the header click as a sort or
                     // selection once the channel menu is open.
@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 var gridMousePosition = args.TableControl.PointToClient(Cursor.Position);
 
-                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeader)
+                if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.ColumnHeaderCell)
                 {
                     int r, c;
 
@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     args.Inner.Cancel = true;
                     m_AddNewRowContextMenuStrip.Show(args.TableControl, gridMousePosition);
                 }
-                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.SummaryRow)
+                else if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.SummaryFieldCell)
                 {
                     args.Inner.Cancel = true;
                     m_StatisticsContextMenuStrip.Show(args.TableControl, gridMousePosition);
@@ -252,7 +252,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void OnTableControlDrawCell(object sender, GridTableControlDrawCellEventArgs e)
         {
             var style = e.Inner.Style as GridTableCellStyleInfo;
-            if (style != null && style.TableCellIdentity != null && style.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordRow)
+            if (style != null && style.TableCellIdentity != null && style.TableCellIdentity.TableCellType == GridTableCellType.AddNewRecordFieldCell)
             {
                 // The cell background and border are drawn by the normal renderer first; the text
                 // is then drawn over them and the default paint is cancelled.
@@ -662,7 +662,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 IInjection injection = InjectionList[recordIndex];
                 // Only evaluated signals are opened for comparison.
-                SequenceEditorHelper.TryOpenChannelsComparePresentationFrame(injection, injection.Signals.Where(signal => signal.Metadata.IsEvaluated).Select(signal => signal.Name));
+                SequenceEditorHelper.TryOpenChannelsComparePresentationFrame(injection, injection.Signals.Cast<ISignal>().Where(signal => signal.Metadata.IsEvaluated).Select(signal => signal.Name));
             }
         }
 

@@ -200,7 +200,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             // ready, this list is not running, and some run is still marked as preparing or
             // running on that instrument.
             m_MenuItemFixRunningSequence.Visible = Instrument != null && Instrument.Connection == Progress.Connected
-                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Any(injection => injection.IsPreparingOrRunning(Instrument));
+                && Instrument.QueueItemsReady && !IsSequenceRunning && InjectionList.Cast<IInjection>().Any(injection => injection.IsPreparingOrRunning(Instrument));
 
             var lockStates = this.SelectedInjectionLockStates;
             // Lock and Unlock are shown by flag tests, so both are visible when the selection
@@ -359,7 +359,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
             if (m_CustomColumnsToolStripMenuItem.Tag != null) {
                 GridRangeInfo cell = m_CustomColumnsToolStripMenuItem.Tag as GridRangeInfo;
                 if (cell != null)
-                    this.ShowCustomVariablesWizard(CustomFieldContext.SequenceInjection, CustomFieldContext.InjectionControl, cell.Top, cell.Left);
+                    this.ShowCustomVariablesWizard(CustomFieldContext.Injection, CustomFieldContext.Injection, cell.Top, cell.Left);
             }
         }
 

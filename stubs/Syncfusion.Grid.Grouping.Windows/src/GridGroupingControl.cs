@@ -45,6 +45,31 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_Grid; }
         }
 
+        /// <summary>The current cell of the table the user works in (there are no nested tables shown here).</summary>
+        public GridCurrentCell GetNestedCurrentCell()
+        {
+            return CurrentCell;
+        }
+
+        /// <summary>Whether the control is being disposed.</summary>
+        public bool IsDisposing
+        {
+            get { return Disposing; }
+        }
+
+        /// <summary>Whether the cell lies in the part of the grid shown.</summary>
+        public bool IsVisibleCell(int rowIndex, int colIndex)
+        {
+            Rectangle bounds = RangeInfoToRectangle(GridRangeInfo.Cell(rowIndex, colIndex));
+            return !bounds.IsEmpty && ClientRectangle.IntersectsWith(bounds);
+        }
+
+        /// <summary>The area the cells take in the control.</summary>
+        public Rectangle GridBounds
+        {
+            get { return ClientRectangle; }
+        }
+
         public GridTable Table
         {
             get { return m_Grid.Table; }

@@ -16,6 +16,18 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             return new Rectangle(rect.Left + (rect.Width - size.Width) / 2, rect.Top + (rect.Height - size.Height) / 2, size.Width, size.Height);
         }
+
+        public static StringAlignment ConvertToStringAlignment(GridHorizontalAlignment alignment)
+        {
+            return alignment == GridHorizontalAlignment.Center ? StringAlignment.Center
+                : alignment == GridHorizontalAlignment.Right ? StringAlignment.Far : StringAlignment.Near;
+        }
+
+        public static StringAlignment ConvertToStringAlignment(GridVerticalAlignment alignment)
+        {
+            return alignment == GridVerticalAlignment.Middle ? StringAlignment.Center
+                : alignment == GridVerticalAlignment.Bottom ? StringAlignment.Far : StringAlignment.Near;
+        }
     }
 
     [Serializable]
@@ -525,6 +537,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 Grid.Controls.Add(m_TextBox);
             }
             m_TextBox.Bounds = clientRectangle;
+            m_TextBox.MaxLength = StyleInfo.MaxLength > 0 ? StyleInfo.MaxLength : 32767;
             m_TextBox.Text = base.ControlText;
             m_TextBox.Visible = true;
             CurrentCell.IsModified = false;

@@ -82,6 +82,26 @@ namespace Syncfusion.Windows.Forms.Grid
             MoveTo(rowIndex, colIndex, options);
         }
 
+        /// <summary>Whether the current cell's list is dropped down.</summary>
+        public bool IsDroppedDown
+        {
+            get
+            {
+                var comboBox = Renderer as GridComboBoxCellRenderer;
+                return comboBox != null && comboBox.IsDroppedDown;
+            }
+        }
+
+        /// <summary>Closes the current cell's list, where it is dropped down.</summary>
+        public void CloseDropDown(PopupCloseType reason)
+        {
+            var comboBox = Renderer as GridComboBoxCellRenderer;
+            if (comboBox != null && comboBox.ListBoxPart != null && comboBox.IsDroppedDown)
+            {
+                comboBox.ListBoxPart.DroppedDown = false;
+            }
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -249,6 +269,12 @@ namespace Syncfusion.Windows.Forms.Grid
                 return IsValid;
             }
             string text = Renderer.ControlText;
+            GridCellValidateValueInfo rule = m_Grid.Model[RowIndex, ColIndex].ValidateValue;
+            if (!rule.IsValid(text))
+            {
+                ErrorMessage = string.IsNullOrEmpty(rule.ErrorMessage) ? text : rule.ErrorMessage;
+                return false;
+            }
             if (!m_Grid.RaiseCurrentCellValidateString(text) || !m_Grid.RaiseCurrentCellValidating())
             {
                 if (string.IsNullOrEmpty(ErrorMessage))
@@ -298,6 +324,18 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool NotifyChanging()
         {
             return true;
+        }
+
+        /// <summary>Tells that the current cell's value changed (it is marked modified).</summary>
+        public void NotifyChanged()
+        {
+            IsModified = true;
+            Invalidate();
+        }
+
+        /// <summary>Moves the cell to the top left cell of the covered range it lies in (cells are not covered here: it stays).</summary>
+        public void AdjustRowColIfCoveredCell(ref int rowIndex, ref int colIndex)
+        {
         }
 
         public void Refresh()
@@ -589,6 +627,18 @@ namespace Syncfusion.Windows.Forms.Grid
         public void InvalidateRange(GridRangeInfo range, GridRangeOptions options)
         {
             InvalidateRange(range);
+        }
+
+        /// <summary>The width of the column (as the model holds it).</summary>
+        public int GetColWidth(int colIndex)
+        {
+            return Model.ColWidths[colIndex];
+        }
+
+        /// <summary>The height of the row (as the model holds it).</summary>
+        public int GetRowHeight(int rowIndex)
+        {
+            return Model.RowHeights[rowIndex];
         }
 
         /// <summary>The renderer of the cell's type in this view.</summary>

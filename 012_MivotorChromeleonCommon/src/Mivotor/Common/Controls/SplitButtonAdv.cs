@@ -1,56 +1,60 @@
-// Written from the callers in 038 (the run bar's sequence and instrument buttons).
+// Written from the callers in 044 (queue start, report setup, consumables approval): a button with an arrow part
+// that opens its ContextMenuStrip below it; a click on the rest raises Click.
+using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Syncfusion.Windows.Forms;
 
 namespace Mivotor.Common.Controls
 {
-    /// <summary>
-    /// A button with a drop-down part at its right: a click on the button part raises Click, a click
-    /// on the arrow shows the button's <see cref="Control.ContextMenuStrip"/> below it. Its tool tip
-    /// text shows when the mouse rests on it.
-    /// </summary>
-    public class SplitButtonAdv : ButtonAdv
+    public class SplitButtonAdv : Button
     {
-        private const int ArrowWidth = 14;
+        private const int ArrowWidth = 16;
         private readonly ToolTip m_ToolTip = new ToolTip();
-        private string m_ToolTipText = string.Empty;
+        private string m_ToolTipText;
 
         public string ToolTipText
         {
             get { return m_ToolTipText; }
             set
             {
-                m_ToolTipText = value ?? string.Empty;
-                m_ToolTip.SetToolTip(this, m_ToolTipText);
+                m_ToolTipText = value;
+                m_ToolTip.SetToolTip(this, value);
             }
         }
 
-        protected override void OnMouseUp(MouseEventArgs mevent)
+        private bool IsOnArrow(Point location)
         {
-            if (mevent.Button == MouseButtons.Left && mevent.X >= Width - ArrowWidth && ContextMenuStrip != null)
+            return location.X >= Width - ArrowWidth;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left && ContextMenuStrip != null && IsOnArrow(e.Location))
             {
                 ContextMenuStrip.Show(this, new Point(0, Height));
                 return;
             }
-            base.OnMouseUp(mevent);
+            base.OnMouseDown(e);
         }
 
-        protected override void OnClick(System.EventArgs e)
+        protected override void OnClick(EventArgs e)
         {
-            Point point = PointToClient(MousePosition);
-            if (point.X >= Width - ArrowWidth && ContextMenuStrip != null)
+            Point location = PointToClient(Cursor.Position);
+            if (ContextMenuStrip != null && IsOnArrow(location) && ClientRectangle.Contains(location))
                 return;
             base.OnClick(e);
         }
 
-        protected override void OnPaint(PaintEventArgs pevent)
+        protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(pevent);
-            int x = Width - ArrowWidth / 2 - 3;
-            int y = Height / 2 - 1;
-            pevent.Graphics.FillPolygon(Enabled ? SystemBrushes.ControlText : SystemBrushes.GrayText,
-                new[] { new Point(x, y), new Point(x + 7, y), new Point(x + 3, y + 4) });
+            base.OnPaint(e);
+            if (ContextMenuStrip == null)
+                return;
+            int x = Width - ArrowWidth;
+            ControlPaint.DrawBorder3D(e.Graphics, x, 4, 1, Height - 8, Border3DStyle.Etched, Border3DSide.Left);
+            var middle = new Point(x + ArrowWidth / 2, Height / 2);
+            using (var brush = new SolidBrush(Enabled ? ForeColor : SystemColors.GrayText))
+                e.Graphics.FillPolygon(brush, new[] { new Point(middle.X - 3, middle.Y - 1), new Point(middle.X + 4, middle.Y - 1), new Point(middle.X, middle.Y + 3) });
         }
 
         protected override void Dispose(bool disposing)
