@@ -908,9 +908,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     private void UpdateFilterBar()
     {
       bool enableLocal = m_InstrumentGrid.InstrumentStatusCollection.AllInstruments.ToList().LocalInstruments().Any();
-      m_FilterBar.EnableFilterOption(enableLocal, FilterBarViewOption.LocalInstruments);
+      m_FilterBar.EnableFilterOption(enableLocal, FilterBarViewOption.Local);
       bool enableFavoriteInstruments = m_InstrumentGrid.InstrumentStatusCollection.AllInstruments.ToList().FavoriteInstruments().Any();
-      m_FilterBar.EnableFilterOption(enableFavoriteInstruments, FilterBarViewOption.FavoriteInstruments);
+      m_FilterBar.EnableFilterOption(enableFavoriteInstruments, FilterBarViewOption.Favorites);
 
       // Updating the view option of the filter bar when it says so
       if (m_FilterBar.ViewOption != m_InstrumentGrid.InstrumentStatusCollection.FilterOption)

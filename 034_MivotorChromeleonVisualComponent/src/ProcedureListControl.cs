@@ -980,7 +980,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_MenuItemAddToFavorites.Enabled = itemEnabled && !m_ProcedureRichListBox.IsSelectedProcedureFavorite;
             // In the favorites view every listed item is a favorite, so removal is allowed for any
             // selected item.
-            if (ViewOption == FilterBarViewOption.Favorite)
+            if (ViewOption == FilterBarViewOption.Favorites)
             {
                 m_MenuItemRemoveFromFavorites.Enabled = m_ProcedureRichListBox.SelectedItem != null;
             }
@@ -1981,7 +1981,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         private void UpdateFilterBar()
         {
             m_FilterBar.EnableFilterOption(m_ProcedureRichListBox.HasLocalProcedures, FilterBarViewOption.Local);
-            m_FilterBar.EnableFilterOption(m_ProcedureRichListBox.HasFavoriteProcedures, FilterBarViewOption.Favorite);
+            m_FilterBar.EnableFilterOption(m_ProcedureRichListBox.HasFavoriteProcedures, FilterBarViewOption.Favorites);
             // The filter bar's PropertyChanged handler is detached while its view option is synced
             // from the list. Otherwise OnFilterBarPropertyChanged would set ViewOption back and
             // write the user setting again.

@@ -296,13 +296,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         protected override void OnCellDrawn(GridDrawCellEventArgs e)
         {
             base.OnCellDrawn(e);
-            m_Grid.RaiseEvent(m_Grid.TableControlCellDrawnHandler, new GridTableControlDrawCellEventArgs(this, e));
+            m_Grid.RaiseTableControlCellDrawn(new GridTableControlDrawCellEventArgs(this, e));
         }
 
         protected override void OnDrawCellDisplayText(GridDrawCellDisplayTextEventArgs e)
         {
             base.OnDrawCellDisplayText(e);
-            m_Grid.RaiseEvent(m_Grid.TableControlDrawCellDisplayTextHandler, new GridTableControlDrawCellDisplayTextEventArgs(this, e));
+            m_Grid.RaiseTableControlDrawCellDisplayText(new GridTableControlDrawCellDisplayTextEventArgs(this, e));
         }
 
         protected override void OnCellMouseDown(GridCellMouseEventArgs e)
@@ -405,7 +405,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         protected override void OnPrepareViewStyleInfo(GridPrepareViewStyleInfoEventArgs e)
         {
             base.OnPrepareViewStyleInfo(e);
-            m_Grid.RaiseEvent(m_Grid.TableControlPrepareViewStyleInfoHandler, new GridTableControlPrepareViewStyleInfoEventArgs(this, e));
+            m_Grid.RaiseTableControlPrepareViewStyleInfo(new GridTableControlPrepareViewStyleInfoEventArgs(this, e));
         }
 
         protected override void OnCheckBoxClick(GridCellClickEventArgs e)
@@ -944,6 +944,36 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         protected virtual void OnTableControlDrawCell(GridTableControlDrawCellEventArgs e)
         {
             TableControlDrawCell?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlCellDrawn(GridTableControlDrawCellEventArgs e)
+        {
+            OnTableControlCellDrawn(e);
+        }
+
+        protected virtual void OnTableControlCellDrawn(GridTableControlDrawCellEventArgs e)
+        {
+            TableControlCellDrawn?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlDrawCellDisplayText(GridTableControlDrawCellDisplayTextEventArgs e)
+        {
+            OnTableControlDrawCellDisplayText(e);
+        }
+
+        protected virtual void OnTableControlDrawCellDisplayText(GridTableControlDrawCellDisplayTextEventArgs e)
+        {
+            TableControlDrawCellDisplayText?.Invoke(this, e);
+        }
+
+        internal void RaiseTableControlPrepareViewStyleInfo(GridTableControlPrepareViewStyleInfoEventArgs e)
+        {
+            OnTableControlPrepareViewStyleInfo(e);
+        }
+
+        protected virtual void OnTableControlPrepareViewStyleInfo(GridTableControlPrepareViewStyleInfoEventArgs e)
+        {
+            TableControlPrepareViewStyleInfo?.Invoke(this, e);
         }
 
         internal void RaiseTableControlKeyDown(GridTableControlKeyEventArgs e)

@@ -63,6 +63,22 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public abstract GridCellRendererBase CreateRenderer(GridControlBase control);
 
+        /// <summary>The text a cell of this kind shows for <paramref name="value"/>: the value formatted as the style says.</summary>
+        public virtual string GetFormattedText(GridStyleInfo style, object value, int textInfo)
+        {
+            var formatted = new GridStyleInfo(style);
+            formatted.ResetValue("Text");
+            formatted.CellValue = value;
+            return formatted.Text;
+        }
+
+        /// <summary>Stores <paramref name="text"/> as the value of a cell of this kind; false where it is not taken.</summary>
+        public virtual bool ApplyFormattedText(GridStyleInfo style, string text, int textInfo)
+        {
+            style.CellValue = text;
+            return true;
+        }
+
         /// <summary>The size the cell needs: its content (OnQueryPrefferedClientSize) and margins.</summary>
         public virtual Size CalculatePreferredCellSize(Graphics g, int rowIndex, int colIndex, GridStyleInfo style, GridQueryBounds queryBounds)
         {
@@ -200,7 +216,7 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The current cell's value: the edited one while editing, else the stored one.</summary>
-        public object GetCellValue()
+        public virtual object GetCellValue()
         {
             if (IsEditing)
             {
@@ -234,8 +250,14 @@ namespace Syncfusion.Windows.Forms.Grid
             for (int index = 0; index < m_Buttons.Count && index < buttons.Length; index++)
             {
                 m_Buttons[index].Bounds = buttons[index];
-                m_Buttons[index].Draw(g, rowIndex, colIndex, CurrentCell.RowIndex == rowIndex && CurrentCell.ColIndex == colIndex, style);
+                OnDrawCellButton(m_Buttons[index], g, rowIndex, colIndex, CurrentCell.RowIndex == rowIndex && CurrentCell.ColIndex == colIndex, style);
             }
+        }
+
+        /// <summary>Draws one of the cell's buttons.</summary>
+        protected virtual void OnDrawCellButton(GridCellButton button, Graphics g, int rowIndex, int colIndex, bool bActive, GridStyleInfo style)
+        {
+            button.Draw(g, rowIndex, colIndex, bActive, style);
         }
 
         internal Rectangle Layout(int rowIndex, int colIndex, GridStyleInfo style, Rectangle cellRectangle, out Rectangle[] buttons)
@@ -307,8 +329,12 @@ namespace Syncfusion.Windows.Forms.Grid
         /// <summary>Stores the edited value in the cell.</summary>
         protected virtual bool OnSaveChanges()
         {
-            Grid.Model[RowIndex, ColIndex].CellValue = ControlValue ?? ControlText;
-            return true;
+            if (ControlValue != null)
+            {
+                Grid.Model[RowIndex, ColIndex].CellValue = ControlValue;
+                return true;
+            }
+            return Model.ApplyFormattedText(Grid.Model[RowIndex, ColIndex], ControlText, -1);
         }
 
         protected virtual void OnButtonClicked(int rowIndex, int colIndex, int button)

@@ -119,6 +119,23 @@ namespace Syncfusion.Windows.Forms.Tools
             base.Text = text;
         }
 
+        protected override void OnSelectedIndexChanged(System.EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            UpdateText(true);
+        }
+
+        /// <summary>Shows the text of the selected item; false where no item is selected and the text stays.</summary>
+        public virtual bool UpdateText(bool fireEvent)
+        {
+            if (SelectedIndex < 0)
+            {
+                return false;
+            }
+            SetText(GetItemText(SelectedItem), fireEvent);
+            return true;
+        }
+
         /// <summary>Whether a typed text is taken: any text where new text is allowed, else the text of an item.</summary>
         protected virtual bool IsTextValid(string text)
         {

@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     #region Public Properties
 
-    [DefaultValue(FilterBarViewOption.ShowAll)]
+    [DefaultValue(FilterBarViewOption.All)]
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     public FilterBarViewOption ViewOption
@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         if (value != m_ViewOption)
         {
           // A zero value maps to ShowAll.
-          m_ViewOption = (value == 0) ? FilterBarViewOption.ShowAll : value;
+          m_ViewOption = (value == 0) ? FilterBarViewOption.All : value;
           FillList();
         }
       }
@@ -1400,10 +1400,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       // The value returned is a lazy query, so it reads ViewOption and FilterText when FillList
       // enumerates it.
       HasLocalProcedures = workingProcedures.Any(procedure =>
-        FilterProcedure(procedure, FilterBarViewOption.ShowLocal, string.Empty));
+        FilterProcedure(procedure, FilterBarViewOption.Local, string.Empty));
 
       HasFavoriteProcedures = workingProcedures.Any(procedure =>
-        FilterProcedure(procedure, FilterBarViewOption.ShowFavorites, string.Empty));
+        FilterProcedure(procedure, FilterBarViewOption.Favorites, string.Empty));
 
       var filtered =
         workingProcedures.Where(procedure =>
@@ -1444,11 +1444,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       switch (filterOption)
       {
-        case FilterBarViewOption.ShowLocal:
+        case FilterBarViewOption.Local:
           passes = UriHelper.IsHostLocal(uri);
           break;
 
-        case FilterBarViewOption.ShowFavorites:
+        case FilterBarViewOption.Favorites:
           passes = FavoriteProcedures.Contains(uri);
           break;
       }

@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
          if (!CmConfiguration.TryReadUserSetting(ProcedureConsoleView.eWorkflowConsolePreferencesSection, m_InstrumentFilterSettingName, out m_FilterOption))
          {
             // This default is used when no setting was saved or it could not be read.
-            m_FilterOption = new EnumSerializationAdapter<Mivotor.Common.Controls.FilterBarViewOption>(Mivotor.Common.Controls.FilterBarViewOption.FilterInstrumentsForActiveReportLocally);
+            m_FilterOption = new EnumSerializationAdapter<Mivotor.Common.Controls.FilterBarViewOption>(Mivotor.Common.Controls.FilterBarViewOption.Local);
          }
       }
 
@@ -131,11 +131,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // instruments.
             switch (this.FilterOption)
             {
-               case Mivotor.Common.Controls.FilterBarViewOption.ShowOnlyFavorites:
+               case Mivotor.Common.Controls.FilterBarViewOption.Favorites:
                   instruments = InstrumentFavorites.FavoriteInstruments(allInstruments);
                   break;
 
-               case Mivotor.Common.Controls.FilterBarViewOption.FilterInstrumentsForActiveReportLocally:
+               case Mivotor.Common.Controls.FilterBarViewOption.Local:
                   instruments = InstrumentFavorites.LocalInstruments(allInstruments);
                   break;
 
