@@ -557,5 +557,54 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             ((System.ComponentModel.ISupportInitialize)(this.m_ErrorProvider)).EndInit();
             this.ResumeLayout(false);
         }
+
+        private System.ComponentModel.IContainer components;
+        private Syncfusion.Windows.Forms.Tools.SplitContainerAdv m_SplitContainer;
+        private Mivotor.Common.Controls.CustomTableLayoutPanel customTableLayoutPanel1;
+        private System.Windows.Forms.Label label13;
+        private CustomGridGroupingControl m_GridCtrl;
+        private Syncfusion.Windows.Forms.Tools.CheckBoxAdv m_UseBracketAfterHeader;
+        private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_NumberOfAlternatingBrackets;
+        private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_MaxBracketsPerSequence;
+        private System.Windows.Forms.Label label1;
+        private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_MaxSamplesPerBracket;
+        private System.Windows.Forms.Label label15;
+        private System.Windows.Forms.Panel m_PreviewPanel;
+        private Mivotor.Common.Controls.CustomTableLayoutPanel customTableLayoutPanel2;
+        private System.Windows.Forms.Label label2;
+        private Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl m_PreviewGrid;
+        private Syncfusion.Windows.Forms.Tools.NumericUpDownExt m_PreviewNumberOfSamples;
+        private Syncfusion.Windows.Forms.Tools.ComboBoxAdv m_StartPosition;
+        private System.Windows.Forms.Button buttonTryLaunch;
+        private Mivotor.Common.Controls.SplitButtonAdv m_ButtonInstrument;
+        private System.Windows.Forms.ContextMenuStrip m_MenuInstrument;
+        private System.Windows.Forms.ToolStripMenuItem m_MenuItemAssignInstrument;
+        private System.Windows.Forms.Label labelStartPosition;
+        private Syncfusion.Windows.Forms.Tools.ToolStripEx m_ToolStrip;
+        private System.Windows.Forms.ToolStripLabel toolStripLabel1;
+        private System.Windows.Forms.ToolStripButton toolStripButton1;
+        private Syncfusion.Windows.Forms.Tools.ContextMenuStripEx m_ColumnHeaderContexMenuStrip;
+        private System.Windows.Forms.ToolStripMenuItem m_ColumnManagerToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_CustomColumnsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_InsertReportColumn;
+        private System.Windows.Forms.ToolStripMenuItem m_InsertCustomColumn;
+        private System.Windows.Forms.ToolStripMenuItem m_ModifyCustomColumn;
+        private System.Windows.Forms.ToolStripMenuItem m_DeleteCustomColumn;
+        private System.Windows.Forms.ToolStripMenuItem m_OptimizeColumnWidthsToolStripMenuItem;
+        private Syncfusion.Windows.Forms.Tools.ContextMenuStripEx m_CellContextMenuStrip;
+        private System.Windows.Forms.ToolStripMenuItem m_FillDownToolStripMenuItem;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
+        private System.Windows.Forms.ToolStripMenuItem m_CellCopyToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_CellPasteToolStripMenuItem;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
+        private System.Windows.Forms.ToolStripMenuItem m_CellInsertNewToolStripMenuItem;
+        private Syncfusion.Windows.Forms.Tools.ContextMenuStripEx m_RowHeaderContextMenuStrip;
+        private System.Windows.Forms.ToolStripMenuItem m_RowCopyToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_RowCutToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_RowPasteToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem m_RowDeleteToolStripMenuItem;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
+        private System.Windows.Forms.ToolStripMenuItem m_RowInsertToolStripMenuItem;
+        private System.Windows.Forms.ErrorProvider m_ErrorProvider;
 	}
 }
