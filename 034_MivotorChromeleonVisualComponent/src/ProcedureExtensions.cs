@@ -96,9 +96,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 case ProcedureState.InDevelopment:
                     return "RunEWorkflowInDevelopment";
-                case ProcedureState.ReadyToUse:
+                case ProcedureState.ReadyForUse:
                     return "RunEWorkflowReadyForUse";
-                case ProcedureState.ReleasedForRoutineUse:
+                case ProcedureState.ApprovedForUse:
                     return "ExecuteEWorkflow";
                 case ProcedureState.Retired:
                     return "RunEWorkflowRetired";
@@ -398,7 +398,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             // A shallow reload makes the Children lookup below see sequences that were created
             // since the last load.
-            ItemCache.Reload(sequenceLocation.Url, ItemReloadOptions.Shallow);
+            ItemCache.Reload(sequenceLocation.Url, ItemReloadOptions.None);
 
             // The name lookup is ordinal and case-sensitive.
             ISequence loadedSequence = sequenceLocation.Children.Sequences.FirstOrDefault<ISequence>(seq => seq.Name.Equals(sequenceName));
@@ -1882,7 +1882,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // RepeatedPositions, even one with zero injections. That keeps the list aligned with
             // the blocks that MapPositions and ApplyInjectionNames walk.
             IEnumerable<IProcedureSample> samplesInCategory =
-                context.SequenceLayout.Samples.Where(
+                context.SequenceLayout.Samples.Where<IProcedureSample>(
                     sample =>
                     sample.Category.Value.Equals(category.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
@@ -1924,7 +1924,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // appended, and the comparison is case-sensitive. Example: block 2 matches the
             // category text "Calibrationbracket1" followed by "2".
             IEnumerable<IProcedureSample> alternatingBrackets =
-                context.SequenceLayout.Samples.Where(
+                context.SequenceLayout.Samples.Where<IProcedureSample>(
                     sample =>
                     sample.Category.Value.Equals(SampleCategory.Calibrationbracket1.ToString() +
                                                  currentBlockNumber.ToString()));
@@ -2143,7 +2143,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // already refers to that name, see ContainsInstrumentMethod.
             if (ContainsInstrumentMethod(sequence, method))
             {
-                var injections = sequence.Injections.Where(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
+                var injections = sequence.Injections.Where<IInjection>(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
 
                 // Names referenced only by older injections, without a saved method behind them,
                 // are also treated as taken.
@@ -2153,7 +2153,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 var newMethodName = GetUniqueName(sequence, method.Name, ItemTypeId.InstrumentMethod, missCachedUnsavedNames, foundNames);
                 //There are two cases:
                 //a) we skipped existing im's, so maybe we have to use the same one. 
-                var sameInstruments = sequence.InstrumentMethods.Where(im => (im.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(im.Name)).ToList();
+                var sameInstruments = sequence.InstrumentMethods.Where<IInstrumentMethod>(im => (im.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(im.Name)).ToList();
                 string newName = null;
                 if (sameInstruments.Count > 0)
                 {
@@ -2168,7 +2168,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else
                 {
-                    method.CopyTo(sequence, newMethodName, CopyOptions.OverwriteIfConflicting);
+                    method.CopyTo(sequence, newMethodName, CopyOptions.Overwrite);
                 }
                 // Injections that referred to the source name are switched to the chosen name.
                 // With forceNameUpdate every new injection is switched.
@@ -2182,7 +2182,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             else
             {
-                method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting);
+                method.CopyTo(sequence, CopyOptions.Overwrite);
                 foreach (var injection in addedInjections)
                 {
                     if (forceNameUpdate)
@@ -2205,7 +2205,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             IProcessingMethod foundMethod = method;
             if (ContainsProcessingMethod(sequence, method))
             {
-                var injections = sequence.Injections.Where(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
+                var injections = sequence.Injections.Where<IInjection>(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
 
                 var missCachedUnsavedNames = injections.Where(inj => !string.IsNullOrEmpty((string)inj.ProcessingMethodName) && inj.ProcessingMethod == null).Select(inj => inj.ProcessingMethodName.Value).Distinct();
                 //Make sure that there is no interference with purely cached PM's in the sequence
@@ -2213,7 +2213,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 var newMethodName = GetUniqueName(sequence, method.Name, ItemTypeId.ProcessingMethod, missCachedUnsavedNames, foundNames);
                 //There are two cases:
                 //a) we skipped existing pm's, so maybe we have to use the same one. 
-                var sameInstruments = sequence.ProcessingMethods.Where(pm => (pm.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(pm.Name)).ToList();
+                var sameInstruments = sequence.ProcessingMethods.Where<IProcessingMethod>(pm => (pm.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(pm.Name)).ToList();
                 string newName = null;
                 if (sameInstruments.Count > 0)
                 {
@@ -2234,7 +2234,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else
                 {
-                    foundMethod = method.CopyTo(sequence, newMethodName, CopyOptions.OverwriteIfConflicting) as IProcessingMethod;
+                    foundMethod = method.CopyTo(sequence, newMethodName, CopyOptions.Overwrite) as IProcessingMethod;
                     brandNew = true;
                 }
                 foreach (var injection in addedInjections)
@@ -2247,7 +2247,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             else
             {
-                foundMethod = method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting) as IProcessingMethod;
+                foundMethod = method.CopyTo(sequence, CopyOptions.Overwrite) as IProcessingMethod;
                 brandNew = true;
                 foreach (var injection in addedInjections)
                 {
@@ -2280,7 +2280,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 return;
             }
             Common.UserManagement.Data.AlgorithmVersionResult policy = LogonData.GlobalPolicies.AlgorithmVersion_CreateSequenceViaEworkflow;
-            if (policy == Common.UserManagement.Data.AlgorithmVersionResult.Latest)
+            if (policy == Common.UserManagement.Data.AlgorithmVersionResult.UseLatest)
             {
                 s_Logger.Info("Try to apply the latest algorithm version");
                 ProcessingMethodExtensions.ApplyLatestAlgorithmVersion(method);
@@ -2498,7 +2498,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 if (!ContainsChild(sequence, method))
                 {
-                    method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting);
+                    method.CopyTo(sequence, CopyOptions.Overwrite);
                 }
                 else
                 {
@@ -2576,7 +2576,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 if (existingField == null)
                 {
                     // does not exist in sequence, we add it...
-                    if (sequence.Injections.Any(inj => inj.SingleInjectionLocked))
+                    if (sequence.Injections.Any<IInjection>(inj => inj.SingleInjectionLocked))
                     {
                         //Check for locked injections, we can't add the field
                         s_Logger.ErrorFormat(Resources.AddFieldInjectionLocked);
@@ -2696,7 +2696,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         return false;
                     }
 
-                    if (sequence.Injections.Any(inj => inj.SingleInjectionLocked))
+                    if (sequence.Injections.Any<IInjection>(inj => inj.SingleInjectionLocked))
                     {
                         // check for injections being locked...
                         s_Logger.ErrorFormat("The sequence: '{0}' contains locked injections. Adding new injection custom variables is not possible.", sequence.Url);

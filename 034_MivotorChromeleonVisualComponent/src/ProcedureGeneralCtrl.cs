@@ -1850,7 +1850,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 case ShortcutType.ProcessingMethod:
                     discreteValuesItem = m_Context.Procedure.SequenceDefinition.Layout.Fields["ProcessingMethodName"].TypeDefinitionCollection["ProcessingMethodName"] as ITypeString;
-                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.ProcessingMethodName.Value.Equals(methodName));
+                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.ProcessingMethodName.Value.Equals(methodName));
                     foreach (var sample in samples)
                     {
                         if (!string.IsNullOrEmpty(sample.ProcessingMethodName.Value))
@@ -1866,7 +1866,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     break;
                 case ShortcutType.InstrumentMethod:
                     discreteValuesItem = m_Context.Procedure.SequenceDefinition.Layout.Fields["InstrumentMethodName"].TypeDefinitionCollection["InstrumentMethodName"] as ITypeString;
-                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.InstrumentMethodName.Value.Equals(methodName));
+                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.InstrumentMethodName.Value.Equals(methodName));
                     foreach (var sample in samples)
                     {
                         sample.InstrumentMethodName.Value = string.Empty;
@@ -1940,7 +1940,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         {
             m_AssociatedFiles.Items.Clear();
             AttachementInfo attachementInfo;
-            foreach (var item in m_Context.Procedure.SequenceDefinition.AssociatedFiles.OrderBy(assFile => assFile.Name).ThenBy(assFile => Path.GetExtension(assFile.Name)))
+            foreach (var item in m_Context.Procedure.SequenceDefinition.AssociatedFiles.OrderBy<IAssociatedFile, string>(assFile => assFile.Name).ThenBy(assFile => Path.GetExtension(assFile.Name)))
             {
                 attachementInfo = new AttachementInfo(m_AssociatedFiles, item);
                 m_AssociatedFiles.Items.Add(attachementInfo);

@@ -79,7 +79,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeHeaderBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.Header.ToString()).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.Header.ToString()).Count();
             }
 
 			return 0;
@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeHeaderBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Footer.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Footer.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
             }
 
 			return 0;
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeBracketBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.MainBracket.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.MainBracket.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
             }
 
 			return 0;
@@ -144,7 +144,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			IList<int> sampleslCount = new List<int>();
 			for (int currentNumber = 1; currentNumber <= numberOfAlternatingBrackets; currentNumber++)
 			{
-				sampleslCount.Add(m_Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Bracket.ToString() + currentNumber.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count());
+				sampleslCount.Add(m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Bracket.ToString() + currentNumber.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count());
 			}
 
 			return sampleslCount;
@@ -288,7 +288,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			#endregion
 
 			#region Calculate the possible and necessary sample block count
-			int sampleBlockSampleCount = m_Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.Unknown.ToString()).Count();
+			int sampleBlockSampleCount = m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.Unknown.ToString()).Count();
 			IList<int> alternatingBracketBlockSampleCount = GetAlternatingBracketBlocksSampleCount();
 
 			// We now do the special calculations

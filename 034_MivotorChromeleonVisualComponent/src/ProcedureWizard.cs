@@ -301,7 +301,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     // The cache is reloaded so the existence check below sees the current content
                     // of the target, not a cached child list.
                     Data.ItemCache.Reload(creationTarget.Url);
-                    bool sequenceExistsInDataVault = creationTarget.Children.Sequences.Any(seq => seq.Name.Equals(sequenceName));
+                    bool sequenceExistsInDataVault = creationTarget.Children.Sequences.Any<ISequence>(seq => seq.Name.Equals(sequenceName));
 
                     List<string> actions = new List<string> { "CreateSequenceViaEWorkflow" };
                     // The extra ModifySequence right is requested only when an existing sequence

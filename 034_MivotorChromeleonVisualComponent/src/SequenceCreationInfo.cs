@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         private void OnGridPrepareViewStyleInfo(object sender, GridPrepareViewStyleInfoEventArgs e)
         {
-            e.Style.Borders.All = new GridBorder(GridBorderStyle.Standard);
+            e.Style.Borders.All = new GridBorder(GridBorderStyle.Solid);
             e.Style.TextMargins.Left = 2;
             e.Style.TextMargins.Right = 2;
             e.Style.TextMargins.Top = 2;

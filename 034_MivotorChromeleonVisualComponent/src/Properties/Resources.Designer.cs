@@ -68,12 +68,20 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return ResourceManager.GetString("Apply", resourceCulture); }
         }
 
+        internal static System.Drawing.Bitmap Browse {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("Browse", resourceCulture); }
+        }
+
         internal static string CaptionItemNone {
             get { return ResourceManager.GetString("CaptionItemNone", resourceCulture); }
         }
 
         internal static System.Drawing.Bitmap ChangeInstrument_16x16 {
             get { return (System.Drawing.Bitmap)ResourceManager.GetObject("ChangeInstrument_16x16", resourceCulture); }
+        }
+
+        internal static System.Drawing.Bitmap Clear_16x16 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("Clear_16x16", resourceCulture); }
         }
 
         internal static string ClickHereToReloadMessage {
@@ -468,6 +476,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return ResourceManager.GetString("ModifyProcedureSampleName", resourceCulture); }
         }
 
+        internal static string MulitSelectPasteError {
+            get { return ResourceManager.GetString("MulitSelectPasteError", resourceCulture); }
+        }
+
         internal static string NameHeaderText {
             get { return ResourceManager.GetString("NameHeaderText", resourceCulture); }
         }
@@ -540,12 +552,20 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return ResourceManager.GetString("OverwriteFailed", resourceCulture); }
         }
 
+        internal static string PasteErrorCaption {
+            get { return ResourceManager.GetString("PasteErrorCaption", resourceCulture); }
+        }
+
         internal static System.Drawing.Bitmap Paste_16x16 {
             get { return (System.Drawing.Bitmap)ResourceManager.GetObject("Paste_16x16", resourceCulture); }
         }
 
         internal static string PathWithEmptyDataVault {
             get { return ResourceManager.GetString("PathWithEmptyDataVault", resourceCulture); }
+        }
+
+        internal static string PickerSelectMethodTitle {
+            get { return ResourceManager.GetString("PickerSelectMethodTitle", resourceCulture); }
         }
 
         internal static string PickerSelectPickButtonText {
@@ -596,6 +616,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return (System.Drawing.Bitmap)ResourceManager.GetObject("Procedure", resourceCulture); }
         }
 
+        internal static string ProcedureAssignmentFailed {
+            get { return ResourceManager.GetString("ProcedureAssignmentFailed", resourceCulture); }
+        }
+
         internal static string ProcedureEditorCaption {
             get { return ResourceManager.GetString("ProcedureEditorCaption", resourceCulture); }
         }
@@ -630,6 +654,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
 
         internal static System.Drawing.Bitmap ReadOnly {
             get { return (System.Drawing.Bitmap)ResourceManager.GetObject("ReadOnly", resourceCulture); }
+        }
+
+        internal static string ReplaceItemsCaption {
+            get { return ResourceManager.GetString("ReplaceItemsCaption", resourceCulture); }
+        }
+
+        internal static string ReplaceItemsQuestion {
+            get { return ResourceManager.GetString("ReplaceItemsQuestion", resourceCulture); }
         }
 
         internal static System.Drawing.Bitmap ReportDefinition {
@@ -724,6 +756,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return ResourceManager.GetString("SequenceConfigurationTitle", resourceCulture); }
         }
 
+        internal static string SequenceContainsPendingChanges {
+            get { return ResourceManager.GetString("SequenceContainsPendingChanges", resourceCulture); }
+        }
+
         internal static string SequenceCreationFailed {
             get { return ResourceManager.GetString("SequenceCreationFailed", resourceCulture); }
         }
@@ -742,6 +778,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
 
         internal static string SequenceCreationNoInstrument {
             get { return ResourceManager.GetString("SequenceCreationNoInstrument", resourceCulture); }
+        }
+
+        internal static string SequenceCreationNoSamplerStartPosition {
+            get { return ResourceManager.GetString("SequenceCreationNoSamplerStartPosition", resourceCulture); }
         }
 
         internal static string SequenceCreationSucceeded {
@@ -780,8 +820,16 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return ResourceManager.GetString("SequenceLocationUriInvalid", resourceCulture); }
         }
 
+        internal static string SequenceLocked {
+            get { return ResourceManager.GetString("SequenceLocked", resourceCulture); }
+        }
+
         internal static string SequenceMethodAddFailed {
             get { return ResourceManager.GetString("SequenceMethodAddFailed", resourceCulture); }
+        }
+
+        internal static string SequenceNameExists {
+            get { return ResourceManager.GetString("SequenceNameExists", resourceCulture); }
         }
 
         internal static string SequenceNameFormulaEvaluationFailed {
@@ -802,6 +850,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
 
         internal static string SequenceTransactionLockExceptionCaption {
             get { return ResourceManager.GetString("SequenceTransactionLockExceptionCaption", resourceCulture); }
+        }
+
+        internal static string SequenceWrongInstrument {
+            get { return ResourceManager.GetString("SequenceWrongInstrument", resourceCulture); }
         }
 
         internal static System.Drawing.Bitmap Shortcut {

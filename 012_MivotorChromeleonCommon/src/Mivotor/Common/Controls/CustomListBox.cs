@@ -1,6 +1,8 @@
 // Written from the callers in 034 (the eWorkflow editor's lists of instruments, methods and files).
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Mivotor.Common.Controls
@@ -31,6 +33,12 @@ namespace Mivotor.Common.Controls
         public Color HighlightColor { get; set; }
 
         public Color HighlightTextColor { get; set; }
+
+        /// <summary>The indices of the selected items, in ascending order.</summary>
+        public new IList<int> SelectedIndices
+        {
+            get { return base.SelectedIndices.Cast<int>().ToList(); }
+        }
 
         /// <summary>Shows an item's tool tip only for the selected item.</summary>
         public bool ToolTipOnSelectedIndexOnly { get; set; }
