@@ -26,6 +26,7 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
@@ -735,7 +736,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     return EvaluationResult.Success;
                 }
                 ReportContext.ProcedureReportContext procedureContext = instrument == null ? new ReportContext.ProcedureReportContext(procedure) : new ReportContext.ProcedureReportContext(procedure, instrument);
-                if (!FormatFormulaInterpreter.IsInterpretableWithoutReportFormulaErrors(procedure.SequenceDefinition.Description, procedureContext, out sequenceDescription))
+                if (!FormatFormulaInterpreter.IsInterpretableWithoutReportFormulaErrors(procedure.SequenceDefinition.Description, procedureContext, out sequenceDescription, FormatFormulaOptions.None))
                 {
                     evaluationResult = EvaluationResult.FormulaEvaluationFailed;
                 }
@@ -943,7 +944,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
             invalidPath += string.Join("/",
-                    splittedPath.Select(folder => DataItemArgumentTester.SanitiseFolderName(folder, ReplacementCharacter)).ToArray());
+                    splittedPath.Select(folder => DataItemArgumentTester.SanitiseItemName(folder, ItemTypeId.Folder, ReplacementCharacter)).ToArray());
 
             return invalidPath;
         }
@@ -1331,7 +1332,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             for (int i = 1; i < segments.Length; i++) //begin after host, which is in segments[0] 
             {
                 string folderToValidate = segments[i].Trim(new char[] { '/' });
-                result = DataItemArgumentTester.ValidateFolderName(folderToValidate);
+                result = DataItemArgumentTester.ValidateItemName(folderToValidate, ItemTypeId.Folder);
 
                 if (!result.Successful)
                 {
@@ -2853,7 +2854,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     var newSeqCfValue = sequence.CustomFieldValues.GetByMappingName(newCustomField.MappingName);
                     var procCfValue = procedure.SequenceDefinition.CustomFieldValues.GetByMappingName(newCustomField.MappingName);
 
-                    newSeqCfValue.Value.Parse(procCfValue.Value.ToString());
+                    newSeqCfValue.Value.Parse(procCfValue.Value.ToString(), CultureInfo.CurrentCulture);
                     //We sure that the definition in the sequence and eW match because we have added the fields, so no checks are need!
                 }
                 else
@@ -2901,7 +2902,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     doc.LoadXml(layout.TableLayout);
                     Mivotor.Common.Serialization.CmDataReader reader = new Mivotor.Common.Serialization.CmDataReader(doc, new[] { typeof(SequenceLayoutColumnManagement) });
 
-                    if (!reader.Source.ReadObject("SequenceLayoutColumnManagement", columnManagement, false, ref columnManagement))
+                    if (!reader.Source.ReadObject("SequenceLayoutColumnManagement", columnManagement, false, out columnManagement))
                     {
                         columnManagement = null;
                     }
