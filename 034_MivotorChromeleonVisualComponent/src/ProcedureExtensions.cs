@@ -124,8 +124,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             string trayDefinition;
             if (DeviceHelper.TryGetTrayDefinition(injectDevice, out trayDefinition))
             {
-                RackDescription rackDescription = new RackDescription(RackType.RackGsv, trayDefinition);
-                enumerator = rackDescription.GetEnumeratorWithStartPosition(rackDescription.FirstPosition);
+                RackDescription rackDescription = new RackDescription(trayDefinition);
+                enumerator = rackDescription.GetEnumerator();
             }
             else
             {

@@ -21,6 +21,14 @@ namespace Mivotor.Chromeleon.Common.Symbols.Helper
             m_Device = device;
         }
 
+        /// <summary>The numbered positions from <paramref name="first"/> to <paramref name="last"/>, as a sampler without a tray description numbers them.</summary>
+        public static IEnumerator<RackPosition> GetDefaultPositionEnumerator(int first, int last)
+        {
+            return Enumerable.Range(first, System.Math.Max(0, last - first + 1))
+                .Select(number => new RackPosition(string.Empty, number.ToString(CultureInfo.InvariantCulture)))
+                .GetEnumerator();
+        }
+
         /// <summary>Whether the sampler's position property gives any positions.</summary>
         public bool PositionsAvailables
         {
