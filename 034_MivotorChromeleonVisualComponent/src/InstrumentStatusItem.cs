@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         // no service data is found, the maintenance check is skipped.
         var maintenanceWindowService = DiscoveryAccess.Instance.GetServiceData(ServiceType.InstrumentController, Instrument.ApplicationUri.Host);
         if (maintenanceWindowService != null &&
-            MaintenanceWindowService.GetState(maintenanceWindowService) == MaintenanceState.On)
+            MaintenanceWindowService.GetState(maintenanceWindowService) == MaintenanceState.UnderMaintenance)
         {
           return Resources.InstrumentUnderMaintenance;
         }

@@ -399,7 +399,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       m_ButtonRetry.Enabled = false;
       try
       {
-        IConsoleObject procedureListControlObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ConsoleObjectProcedureListId);
+        IConsoleObject procedureListControlObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
         ProcedureListControl procedureListControl = procedureListControlObject.Control as ProcedureListControl;
         procedureListControl.RetrySelectedProcedure();
       }
@@ -516,7 +516,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       var appServerData = DiscoveryAccess.Instance.GetServiceData(Discovery.Interfaces.ServiceType.ApplicationServer, serverHostName);
       if (appServerData != null)
       {
-        if (MaintenanceWindowService.GetState(appServerData) == MaintenanceState.Maintenance)
+        if (MaintenanceWindowService.GetState(appServerData) == MaintenanceState.UnderMaintenance)
         {
           MessageBox.Show(MaintenanceWindowService.GetNotification(appServerData, serverHostName), Assembly.GetEntryAssembly().GetName().Name,
             MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -551,8 +551,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
           // Then execute the worksheet if requested.
           if (procedureWizard.RunSequenceAfterCreation)
           {
-            ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.ConsoleObjectSequenceListId,
-              ConsoleFeatures.LazyExecuteSequence, sequenceUri);
+            ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataView,
+              ConsoleFeatures.StartSequence, sequenceUri);
           }
         }
       }
@@ -771,7 +771,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       // Default: no error message
       var errorText = string.Empty;
 
-      IConsoleObject pLCObj = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ConsoleObjectProcedureListId);
+      IConsoleObject pLCObj = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
       ProcedureListControl pLC = pLCObj.Control as ProcedureListControl;
 
       if (procedure == null || !AccessCheck.HasAccess(procedure))

@@ -1971,7 +1971,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 // Asks the console's current view to refresh its procedure display. Does nothing
                 // when no environment is set.
-                ConsoleEnvironment.InvokeObjectFeature(ConsoleObjectId.CurrentView, ConsoleFeatures.EWorkflowRefresh);
+                ConsoleEnvironment.InvokeObjectFeature(ConsoleObjectId.eWorkflowView, ConsoleFeatures.Refresh);
             }
         }
 

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 case ShortcutType.ProcessingMethod:
                     return ItemTypeCollection.KnownTypes[ItemTypeId.ProcessingMethod].Name;
                 case ShortcutType.Report:
-                    return ItemTypeCollection.KnownTypes[ItemTypeId.Report].Name;
+                    return ItemTypeCollection.KnownTypes[ItemTypeId.ReportDefinition].Name;
                 default:
                     // Unmapped kinds fall back to the enum member name, so new kinds still show
                     // something instead of throwing.

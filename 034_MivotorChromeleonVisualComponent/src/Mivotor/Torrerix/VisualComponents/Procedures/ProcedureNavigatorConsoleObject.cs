@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <summary>
 		/// Id of the console object
 		/// </summary>
-		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.PmNavigator; } }
+		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.eWorkflowNavigator; } }
 
 		/// <summary>
 		/// Supported features on this pane
@@ -54,15 +54,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 				ConsoleFeatures features = 
 					ConsoleFeatures.ImportExternalData |
 						ConsoleFeatures.ImportFrom |
-						ConsoleFeatures.PropertyGeneral |
-						ConsoleFeatures.NewView;
+						ConsoleFeatures.ShowProperties |
+						ConsoleFeatures.CreateEworkflow;
                 // Rename, Delete and ExportTo act on the selected procedure, so they are offered
                 // only when one exists.
                 if ( ConsoleEnvironment.SelectedEworkflow != null )
                 {
                     features |= ConsoleFeatures.Rename |
                                 ConsoleFeatures.Delete |
-                                ConsoleFeatures.ExportTo;
+                                ConsoleFeatures.SendTo;
                 }
                 return features;
 			}
@@ -162,7 +162,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         #region Essentual features - only one real object will handle them
 		/// <summary>
-		/// Feature handler for ConsoleFeatures.NewView
+		/// Feature handler for ConsoleFeatures.CreateEworkflow
 		/// Just refreshes the procedure list
 		/// </summary>
 		/// <param name="arguments">Not used</param>
@@ -208,7 +208,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		{
 			// Both previous and next lead to the procedure view, as this console has only the two
 			// panes.
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ProcedureView);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowView);
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <param name="arguments">Not used</param>
 		protected override void SelectNextPane(params object[] arguments)
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ProcedureView);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowView);
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <summary>
 		/// Id of the console object
 		/// </summary>
-		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.ProcedureView; } }
+		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.eWorkflowView; } }
 
 		/// <summary>
 		/// Supported features on this pane
@@ -49,19 +49,19 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			{
 				ConsoleFeatures features = 
 					ConsoleFeatures.ImportFrom |
-					ConsoleFeatures.PropertyGeneral |
-					ConsoleFeatures.NewView;
+					ConsoleFeatures.ShowProperties |
+					ConsoleFeatures.CreateEworkflow;
                 // Rename, Delete and ExportTo need a selected procedure, as in the navigator pane.
                 if ( ConsoleEnvironment.SelectedEworkflow != null )
                 {
                     features |= ConsoleFeatures.Rename |
                                 ConsoleFeatures.Delete |
-                                ConsoleFeatures.ExportTo;
+                                ConsoleFeatures.SendTo;
                 }
                 // ImportExternalData is handled by the navigator, so this pane offers it only when
                 // the navigator does; this assumes the navigator object is registered, as a null
                 // result would throw here.
-                IConsoleObject navigatorView = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.PmNavigator);
+                IConsoleObject navigatorView = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
                 ConsoleFeatures navigatorViewFeatures = navigatorView.SupportedFeatures;
                 
                 if ((navigatorViewFeatures & ConsoleFeatures.ImportExternalData) == ConsoleFeatures.ImportExternalData)
@@ -103,7 +103,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		{
 			// Delete, import and rename are forwarded to the navigator pane so both panes act on
 			// the same selection and share one implementation.
-			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.PmNavigator, ConsoleFeatures.Delete, arguments);
+			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.Delete, arguments);
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <param name="arguments">Filename to restore</param>
 		protected override void ImportFrom(params object[] arguments)
 		{
-			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.PmNavigator, ConsoleFeatures.ImportFrom, arguments);
+			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.ImportFrom, arguments);
 		}
 
         /// <summary>
@@ -122,13 +122,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// <param name="arguments">Arguments specified to the import</param>
         protected override void ImportExternalData(params object[] arguments)
         {
-            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.PmNavigator, ConsoleFeatures.ImportExternalData, arguments);
+            ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.ImportExternalData, arguments);
         }
         #endregion
 
         #region Essentual features - only one real object will handle them
 		/// <summary>
-		/// Feature handler for ConsoleFeatures.NewView
+		/// Feature handler for ConsoleFeatures.CreateEworkflow
 		/// Just refreshes the procedure view
 		/// </summary>
 		/// <param name="arguments">Not used</param>
@@ -143,7 +143,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <param name="arguments">Not used</param>
 		protected override void Rename(params object[] arguments)
 		{
-			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.PmNavigator, ConsoleFeatures.Rename, arguments);
+			ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.eWorkflowNavigator, ConsoleFeatures.Rename, arguments);
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <param name="arguments">Not used</param>
 		protected override void SelectPreviousPane(params object[] arguments)
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.PmNavigator);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
 		}
 
 		/// <summary>
@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 		/// <param name="arguments">Not used</param>
 		protected override void SelectNextPane(params object[] arguments)
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.PmNavigator);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
 		}
 
 		/// <summary>
