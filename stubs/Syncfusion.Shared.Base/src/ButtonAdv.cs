@@ -17,6 +17,7 @@ namespace Syncfusion.Windows.Forms
         Flat,
         Office2003,
         Standard,
+        WindowsXP,
     }
 
     public enum ButtonAdvBorderStyle

@@ -1,6 +1,5 @@
 // Written from the callers in 034 (the filters of the eWorkflow list: types, states, tags, data vaults).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -24,8 +23,6 @@ namespace Mivotor.Common.Controls
             ToolTipTitleSelected = string.Empty;
         }
 
-        public event EventHandler ItemCheckChanged;
-
         /// <summary>The text of the option that stands for all items (the first item).</summary>
         public string All
         {
@@ -44,18 +41,6 @@ namespace Mivotor.Common.Controls
 
         public string ToolTipTitleSelected { get; set; }
 
-        /// <summary>The checked items, the option <see cref="All"/> included when it is checked.</summary>
-        public IEnumerable<object> CheckedItems
-        {
-            get
-            {
-                return Enumerable.Range(0, Items.Count)
-                    .Where(i => GetItemCheckState(i) == CheckState.Checked)
-                    .Select(i => Items[i])
-                    .ToList();
-            }
-        }
-
         /// <summary>Removes all items but the option <see cref="All"/>, and all checks.</summary>
         public new void ClearItems()
         {
@@ -64,14 +49,8 @@ namespace Mivotor.Common.Controls
             UpdateToolTip();
         }
 
-        protected override void OnSelectionChangeCommitted(EventArgs e)
+        protected override void OnItemCheckChanged(int index, EventArgs e)
         {
-            int index = SelectedIndex;
-            base.OnSelectionChangeCommitted(e);
-            if (index < 0)
-            {
-                return;
-            }
             if (GetItemCheckState(index) == CheckState.Checked)
             {
                 if (index == 0)
@@ -87,10 +66,7 @@ namespace Mivotor.Common.Controls
                 }
             }
             UpdateToolTip();
-            if (ItemCheckChanged != null)
-            {
-                ItemCheckChanged(this, EventArgs.Empty);
-            }
+            base.OnItemCheckChanged(index, e);
         }
 
         protected override void OnMouseEnter(EventArgs e)

@@ -21,6 +21,21 @@ namespace Mivotor.Common.Controls
             DrawMode = DrawMode.OwnerDrawFixed;
         }
 
+        /// <summary>Raised when the user checks or unchecks an item.</summary>
+        public event EventHandler ItemCheckChanged;
+
+        /// <summary>The checked items, in their order.</summary>
+        public IEnumerable<object> CheckedItems
+        {
+            get
+            {
+                return Enumerable.Range(0, Items.Count)
+                    .Where(i => GetItemCheckState(i) == CheckState.Checked)
+                    .Select(i => Items[i])
+                    .ToList();
+            }
+        }
+
         /// <summary>Removes all items and their checks.</summary>
         public void ClearItems()
         {
@@ -68,8 +83,16 @@ namespace Mivotor.Common.Controls
             if (index >= 0)
             {
                 SetItemChecked(index, GetItemCheckState(index) != CheckState.Checked);
+                OnItemCheckChanged(index, EventArgs.Empty);
             }
             base.OnSelectionChangeCommitted(e);
+        }
+
+        /// <summary>Raises <see cref="ItemCheckChanged"/> after the user changed the check of the item at <paramref name="index"/>.</summary>
+        protected virtual void OnItemCheckChanged(int index, EventArgs e)
+        {
+            if (ItemCheckChanged != null)
+                ItemCheckChanged(this, e);
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
