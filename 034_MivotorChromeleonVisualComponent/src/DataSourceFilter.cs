@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			DataSource = dataSource;
 			// Local vaults show only the item name; remote ones get an upper-case host prefix, as
 			// in HOST/name.
-			DisplayName = UriHelper.IsHostLocal(DataSource.Url) ? DataSource.Url.ItemName() : String.Format(CultureInfo.CurrentCulture, "{0}/{1}", DataSource.Url.Host.ToUpper(), DataSource.Url.ItemName());
+			DisplayName = UriHelper.IsHostLocal(DataSource.Url.Host) ? DataSource.Url.ItemName() : String.Format(CultureInfo.CurrentCulture, "{0}/{1}", DataSource.Url.Host.ToUpper(), DataSource.Url.ItemName());
 		}
 
 		public string DisplayName { get; set; }

@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         if (!m_IsControllerLocal.HasValue)
         {
-          m_IsControllerLocal = UriHelper.IsHostLocal(Instrument.ApplicationUri);
+          m_IsControllerLocal = UriHelper.IsHostLocal(Instrument.ApplicationUri.Host);
         }
         return m_IsControllerLocal.Value;
       }

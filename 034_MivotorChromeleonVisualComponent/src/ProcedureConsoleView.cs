@@ -712,7 +712,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       if (SelectedProcedure != null && instrumentStatus != null && instrumentStatus.Instrument != null)
       {
         string instrumentAndServerName = instrumentStatus.Instrument.Name +
-                                         (UriHelper.IsHostLocal(instrumentStatus.Instrument.ApplicationUri)
+                                         (UriHelper.IsHostLocal(instrumentStatus.Instrument.ApplicationUri.Host)
                                             ? string.Empty
                                             : " " + Resources.On + " " + instrumentStatus.Instrument.ServerName.ToUpper());
 

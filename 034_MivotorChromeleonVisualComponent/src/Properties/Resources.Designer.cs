@@ -352,12 +352,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Properties {
             get { return (System.Drawing.Bitmap)ResourceManager.GetObject("InstrumentRemoteOnline_16x16", resourceCulture); }
         }
 
-        internal static string InstrumentRemoteRunning_16x16 {
-            get { return ResourceManager.GetString("InstrumentRemoteRunning_16x16", resourceCulture); }
+        internal static System.Drawing.Bitmap InstrumentRemoteRunning_16x16 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("InstrumentRemoteRunning_16x16", resourceCulture); }
         }
 
-        internal static string InstrumentRunning_16x16 {
-            get { return ResourceManager.GetString("InstrumentRunning_16x16", resourceCulture); }
+        internal static System.Drawing.Bitmap InstrumentRunning_16x16 {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("InstrumentRunning_16x16", resourceCulture); }
         }
 
         internal static string InstrumentStatusConnecting {

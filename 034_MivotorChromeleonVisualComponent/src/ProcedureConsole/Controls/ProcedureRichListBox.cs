@@ -648,7 +648,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
           filterDataVaults += "\n";
         }
 
-        filterDataVaults += UriHelper.IsHostLocal(uri)
+        filterDataVaults += UriHelper.IsHostLocal(uri.Host)
           ? uri.ItemName()
           : string.Format(CultureInfo.CurrentCulture,
             "{0}/{1}", uri.Host.ToUpper(), uri.ItemName());
@@ -1445,7 +1445,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       switch (filterOption)
       {
         case FilterBarViewOption.Local:
-          passes = UriHelper.IsHostLocal(uri);
+          passes = UriHelper.IsHostLocal(uri.Host);
           break;
 
         case FilterBarViewOption.Favorites:
@@ -1517,8 +1517,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         case ProcedureListControl.EWorkflowGroupingOption.ByDataVault:
           #region Group by Data Vault
           {
-            var firstIsLocal = UriHelper.IsHostLocal(firstProcedure.ProcedureUri);
-            var secondIsLocal = UriHelper.IsHostLocal(secondProcedure.ProcedureUri);
+            var firstIsLocal = UriHelper.IsHostLocal(firstProcedure.ProcedureUri.Host);
+            var secondIsLocal = UriHelper.IsHostLocal(secondProcedure.ProcedureUri.Host);
 
             if (firstIsLocal && !secondIsLocal)
             {

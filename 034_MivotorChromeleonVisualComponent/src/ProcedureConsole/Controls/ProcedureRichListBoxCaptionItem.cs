@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 				throw new ArgumentNullException("dataVaultUri");
 
 			DataVaultUri = dataVaultUri;
-			Text = UriHelper.IsHostLocal(DataVaultUri) ? DataVaultUri.ItemName() : String.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}/{1}", DataVaultUri.Host.ToUpper(), DataVaultUri.ItemName());
+			Text = UriHelper.IsHostLocal(DataVaultUri.Host) ? DataVaultUri.ItemName() : String.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}/{1}", DataVaultUri.Host.ToUpper(), DataVaultUri.ItemName());
 		}
 
 		public ProcedureRichListBoxCaptionItem(ProcedureState state)
