@@ -427,14 +427,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     public IRichListBoxItem GetItemAtPoint(Point clientPoint)
     {
-      int nIndex, nSubIndex, nWidth;
+      int nIndex = IndexFromPoint(clientPoint);
 
-      if (!HitTest(clientPoint.X, clientPoint.Y, out nIndex, out nSubIndex,
-        out nWidth))
+      if (nIndex < 0 || nIndex >= Items.Count)
       {
         return null;
       }
-      return Items[nIndex];
+      return Items[nIndex] as IRichListBoxItem;
     }
 
     public void EditSelectedItem()
@@ -891,7 +890,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         case ProcedureListControl.EWorkflowGroupingOption.ByDataVault:
           #region Group by Data Vault
           {
-            Uri dataVaultUri = procedure.ProcedureUri.GetDataVaultUri();
+            Uri dataVaultUri = ContainedObjectsHelper.GetDataVaultUri(procedure.ProcedureUri);
             var captionItem = Items.OfType<ProcedureRichListBoxCaptionItem>().FirstOrDefault(
               item => UriHelper.IsUriMatch(item.DataVaultUri, dataVaultUri));
             if (captionItem == null)
@@ -1346,7 +1345,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       if (InitialProcedureUri != null)
       {
         // Make sure the vault is logged in.
-        Uri uri = InitialProcedureUri.GetDataVaultUri();
+        Uri uri = ContainedObjectsHelper.GetDataVaultUri(InitialProcedureUri);
         if (uri != null)
         {
           var statusManager = DataVaultStatusManagerHelper.GetDataVaultStatusManager(uri);
@@ -1419,7 +1418,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       Uri uri = procedure.ProcedureUri;
 
       // Must at least be a dataVault.
-      Uri dataVaultUri = uri.GetDataVaultUri();
+      Uri dataVaultUri = ContainedObjectsHelper.GetDataVaultUri(uri);
       if (dataVaultUri == null)
       {
         return false;
@@ -1479,7 +1478,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       if (passes && m_FilterDataVault.Count > 0)
       {
-        passes = m_FilterDataVault.Contains(procedure.ProcedureUri.GetDataVaultUri());
+        passes = m_FilterDataVault.Contains(ContainedObjectsHelper.GetDataVaultUri(procedure.ProcedureUri));
       }
 
       return passes;
@@ -1616,7 +1615,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
           }
 
           // Reassigning the tooltip text makes it refresh after a size change.
-          item.ToolTipText = item.ToolTipText;
+          item.ToolTip = item.ToolTip;
         }
       }
     }

@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 		{
 			if (e.Action == RichListBoxItemEventArgs.ActionType.MouseDown)
 			{
-				ProcedureRichListBox listBox = ListBox as ProcedureRichListBox;
+				ProcedureRichListBox listBox = Owner as ProcedureRichListBox;
 				m_SubItemSelected = SubItems.Contains(listBox.SelectedProcedureItem);
 				base.OnItemClicked(e);
 			}
@@ -64,35 +64,35 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 				if (m_SubItemSelected)
 				{
 					int index = FindNearestSubItemIndex();
-					if (index != ListBox.SelectedIndex && index >= 0 && index < ListBox.Items.Count)
-						ListBox.SelectedIndex = index;
+					if (index != Owner.SelectedIndex && index >= 0 && index < Owner.Items.Count)
+						Owner.SelectedIndex = index;
 				}
 			}
 		}
 
 		private int FindNearestSubItemIndex()
 		{
-			int selectedIndex = ListBox.Items.IndexOf(this);
+			int selectedIndex = Owner.Items.IndexOf(this);
 			int prevIndex;
 			bool prevStop = false;
 			for (prevIndex = selectedIndex - 1; prevIndex >= 0; prevIndex--)
 			{
-				if (ListBox.Items[prevIndex] is ProcedureRichListBoxItem)
+				if (Owner.Items[prevIndex] is ProcedureRichListBoxItem)
 				{
 					prevStop = true;
 					break;
 				}
 			}
 
-			int endIndex = prevStop ? selectedIndex + (selectedIndex - prevIndex) : ListBox.Items.Count;
-			if (endIndex > ListBox.Items.Count)
-				endIndex = ListBox.Items.Count;
+			int endIndex = prevStop ? selectedIndex + (selectedIndex - prevIndex) : Owner.Items.Count;
+			if (endIndex > Owner.Items.Count)
+				endIndex = Owner.Items.Count;
 
 			int nextIndex;
 			bool nextStop = false;
 			for (nextIndex = selectedIndex + 1; nextIndex < endIndex; nextIndex++)
 			{
-				if (ListBox.Items[nextIndex] is ProcedureRichListBoxItem)
+				if (Owner.Items[nextIndex] is ProcedureRichListBoxItem)
 				{
 					nextStop = true;
 					break;

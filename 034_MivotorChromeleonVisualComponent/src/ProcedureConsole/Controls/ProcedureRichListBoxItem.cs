@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			if (grouping == ProcedureListControl.EWorkflowGroupingOption.ByDataVault)
 			{
 				Text = ProcedureName;
-				ToolTipText = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+				ToolTip = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 				return;
 			}
 
@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			else
 				Text = UniqueName;
 
-			ToolTipText = UniqueName + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+			ToolTip = UniqueName + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 		}
 
 		public void Update(IProcedure procedure)
@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			
 			
 			Text = ProcedureName;
-			ToolTipText = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+			ToolTip = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 		}
 
 		public Uri ProcedureUri { get; private set; }
@@ -171,13 +171,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 		{
 			base.OnItemClicked(e);
 
-			if (e.Action == RichListBoxItemEventArgs.ActionType.MouseClick)
+			if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
 			{
 				if (m_EditFirstClickTick > 0)
 				{
 					if (Environment.TickCount - m_EditFirstClickTick < m_EditClickTimeout)
 					{
-						ProcedureRichListBox listBox = ListBox as ProcedureRichListBox;
+						ProcedureRichListBox listBox = Owner as ProcedureRichListBox;
 						if (this == listBox.SelectedItem)
 							listBox.EditSelectedItem();
 
