@@ -24,6 +24,7 @@ using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using log4net;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
@@ -977,7 +978,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// </summary>
         private SaveItemsResult SaveStudioMethod(FrameIdentifier ident, IDataItem item, SaveItemsMode mode)
         {
-            SaveItemsResult result = SaveItemsResult.Failed;
+            SaveItemsResult result = SaveItemsResult.Aborted;
 
             bool saveItem = true;
 
@@ -993,12 +994,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 if (dialogResult == DialogResult.Cancel)
                 {
                     saveItem = false;
-                    result = SaveItemsResult.Cancel;
+                    result = SaveItemsResult.UserCancelled;
                 }
                 else if (dialogResult == DialogResult.No)
                 {
                     saveItem = false;
-                    result = SaveItemsResult.Reset;
+                    result = SaveItemsResult.Reverted;
                 }
             }
 
@@ -1032,7 +1033,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         var repMethod = item as IReportDefinition;
                         methodSaved = AddMethod<IReportDefinition>(repMethod, m_Context.Procedure.SequenceDefinition.AssociatedReportDefinitions, false, true, true);
                         break;
-                    case ShortcutType.SpectraLibrary:
+                    case ShortcutType.SpectralLibrary:
                         var slibMethod = item as ISpectraLibrary;
                         methodSaved = AddMethod<ISpectraLibrary>(slibMethod, m_Context.Procedure.SequenceDefinition.AssociatedSpectralLibraries, false, true, true);
                         break;
@@ -1044,7 +1045,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                 if (methodSaved)
                 {
-                    result = SaveItemsResult.OK;
+                    result = SaveItemsResult.Saved;
                 }
             }
 
@@ -1083,7 +1084,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         dataItem = repItem.Method;
                         objectPicker.AddFilter(ItemTypeId.ReportDefinition);
                         break;
-                    case ShortcutType.SpectraLibrary:
+                    case ShortcutType.SpectralLibrary:
                         var slibItem = shortcutItem as IAssociatedMethod<ISpectraLibrary>;
                         dataItem = slibItem.Method;
                         objectPicker.AddFilter(ItemTypeId.SpectraLibrary);
@@ -1188,7 +1189,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             var repItem = method as IAssociatedMethod<IReportDefinition>;
                             item = repItem.Method;
                             break;
-                        case ShortcutType.SpectraLibrary:
+                        case ShortcutType.SpectralLibrary:
                             var slibItem = method as IAssociatedMethod<ISpectraLibrary>;
                             item = slibItem.Method;
                             break;
@@ -1518,7 +1519,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             case ShortcutType.DataPresentationLayout:
                                 ((System.Collections.IList)m_Context.Procedure.SequenceDefinition.AssociatedDataPresentationLayouts).Remove(item.ShortcutItem);
                                 break;
-                            case ShortcutType.SpectraLibrary:
+                            case ShortcutType.SpectralLibrary:
                                 ((System.Collections.IList)m_Context.Procedure.SequenceDefinition.AssociatedSpectralLibraries).Remove(item.ShortcutItem);
                                 break;
                             default:
@@ -2017,7 +2018,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.ProcessingMethod.ToString(), Resources.ProcessingMethod);
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.ReportDefinition.ToString(), Resources.ReportDefinition);
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.DataPresentationLayout.ToString(), Resources.Presentation);
-            m_AssociatedMethods.ImageList.Images.Add(ShortcutType.SpectraLibrary.ToString(), Resources.SpectralLibrary);
+            m_AssociatedMethods.ImageList.Images.Add(ShortcutType.SpectralLibrary.ToString(), Resources.SpectralLibrary);
             // The count is captured before the loop, so overlay images added inside it are not
             // processed again.
             var count = m_AssociatedMethods.ImageList.Images.Count;
@@ -3046,7 +3047,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             case ShortcutType.DataPresentationLayout:
                                 HandleShortcutToolTip<IDataPresentationLayout>(exists);
                                 break;
-                            case ShortcutType.SpectraLibrary:
+                            case ShortcutType.SpectralLibrary:
                                 HandleShortcutToolTip<ISpectraLibrary>(exists);
                                 break;
                             default:

@@ -66,23 +66,23 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// </summary>
         /// <param name="mode">Contains the information that determines whether this method requires confirmation by the user or not.</param>
         /// <returns>
-        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Ok"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Saved"/>: 
         /// Items saved successfully.</para>
-        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Error"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Aborted"/>: 
         /// Items could not be saved due to an error.</para>
-        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.Canceled"/>: 
+        /// <para><see cref="F:Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions.SaveItemsResult.UserCancelled"/>: 
         /// Save request was canceled by the user.</para>
         /// </returns>
         public SaveItemsResult SaveItems(SaveItemsMode mode)
         {
-            SaveItemsResult result = SaveItemsResult.Ok;
+            SaveItemsResult result = SaveItemsResult.Saved;
             if (IsModified)
             {
-                // Only reached while modified, so an unmodified item is reported as Ok without
+                // Only reached while modified, so an unmodified item is reported as Saved without
                 // invoking the save callback.
                 result = m_SaveHandler(m_Identifier, m_Item, mode);
-                // Ok and Error reset IsModified
-                if (result == SaveItemsResult.Ok || result == SaveItemsResult.Error)
+                // Saved and Aborted reset IsModified
+                if (result == SaveItemsResult.Saved || result == SaveItemsResult.Aborted)
                 {
                     IsModified = false;
                 }
