@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // This must follow BuildWizardOrder so the pages it added are present when the control
             // tree is walked.
             DefineRunContext(this, m_Context);
-            if (Data.ProcedureExtensions.HasLinkedItems(m_Context.Procedure))
+            if (m_Context.Procedure.HasLinkedItems())
             {
                 using (LinkedItemsDialog linkedItemsDialog = new LinkedItemsDialog(m_Context.Procedure, m_Context.Log))
                 {

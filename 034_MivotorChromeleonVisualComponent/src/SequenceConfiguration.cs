@@ -9,6 +9,7 @@ using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Syncfusion.Windows.Forms.Tools;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
