@@ -214,7 +214,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     using (var instrumentConnector = new InstrumentConnectionProgressDialog())
                     {
                         var dlgResult = instrumentConnector.Connect(this, instrument.ServerName,
-                            instrument.Name, ConnectionRequirements.LiveSymbols);
+                            instrument.Name, ConnectionRequirements.SymbolTableRead);
 
                         if (dlgResult == DialogResult.OK)
                         {

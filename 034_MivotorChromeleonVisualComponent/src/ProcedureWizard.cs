@@ -158,7 +158,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     using (InstrumentConnectionProgressDialog dialog = new InstrumentConnectionProgressDialog())
                     {
                         if (DialogResult.OK == dialog.Connect(owner, assInst.InstrumentServerName,
-                                                            assInst.InstrumentName, ConnectionRequirements.BaseScreenImageRequired))
+                                                            assInst.InstrumentName, ConnectionRequirements.SymbolTableRead))
                         {
                             if (TryNext(dialog.ConnectedInstrument, owner))
                             {
@@ -502,7 +502,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 using (var dlg = new InstrumentConnectionProgressDialog())
                 {
                     dlg.AllowWorkOffline = false;
-                    if (DialogResult.Cancel != dlg.Connect(this, instrument.ApplicationUri, ConnectionRequirements.BaseScreenImageRequired))
+                    if (DialogResult.Cancel != dlg.Connect(this, instrument.ApplicationUri, ConnectionRequirements.SymbolTableRead))
                     {
                         return TryNextNoReconnect(instrument, parent);
                     }
