@@ -103,7 +103,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
 
             var formatInfo = new FormatInfo(FormatInfo.DefaultFormat) { CultureInvariant = false };
-            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo);
+            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo).ToList();
             foreach (var identifier in identifiers)
             {
                 m_ProcedureTypes.Items.Add(identifier);
@@ -231,7 +231,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             FormatInfo formatInfo = new FormatInfo(FormatInfo.DefaultFormat);
             formatInfo.CultureInvariant = false;
-            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo);
+            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo).ToList();
             foreach (var ct in identifiers)
             {
                 m_ProcedureTypes.Items.Add(ct);

@@ -38,6 +38,15 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             m_UseUnits = useUnits;
         }
 
+        /// <summary>A format with the settings of <paramref name="format"/>.</summary>
+        public FormatInfo(FormatInfo format)
+        {
+            m_CultureInvariant = format.m_CultureInvariant;
+            m_UseNames = format.m_UseNames;
+            m_UseUnits = format.m_UseUnits;
+            m_Culture = format.m_Culture;
+        }
+
         public FormatInfo(CultureInfo culture)
         {
             m_Culture = culture;
