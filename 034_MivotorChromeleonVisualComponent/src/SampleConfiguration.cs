@@ -779,13 +779,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         int pos = m_SampleConfigLayoutPanel.GetRow(m_NumberOfSamples);
         if (pos >= 0)
         {
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
 
         pos = m_SampleConfigLayoutPanel.GetRow(m_NumberOfSamplesLabel);
         if (pos >= 0)
         {
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
       }
 
@@ -796,7 +796,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         if (pos >= 0)
         {
           // The run-after-creation option is offered only on the last page of the wizard.
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
       }
 
@@ -1170,7 +1170,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         ParseResult parseResult = m_SamplerPositionsType.Validate(currPos, FormatInfo.DefaultFormat, false);
         if (!parseResult.Success)
         {
-          m_ErrorProvider.SetError(m_PositionContainer, parseResult.ErrorMessage);
+          m_ErrorProvider.SetError(m_PositionContainer, parseResult.Message);
           e.Cancel = true;
         }
       }
