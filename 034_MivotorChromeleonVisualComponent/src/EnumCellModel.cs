@@ -259,7 +259,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     ControlValue = result;
                 }
 
-                CurrentCell.CloseDropDown(Syncfusion.Windows.Forms.PopupCloseType.Done);
+                CurrentCell.CloseDropDown(PopupCloseType.Done);
                 return;
             }//if
 

@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     newVal.Parse(newText, DefaultFormat);
 
                     ControlValue = newVal.ToString(DefaultFormat);
-                    CurrentCell.CloseDropDown(Syncfusion.Windows.Forms.PopupCloseType.Done);
+                    CurrentCell.CloseDropDown(PopupCloseType.Done);
                 }
             }
             else

@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                     this.ControlValue = cloned.ToString(DefaultFormat);
                     // Choosing an item commits the text and closes the drop-down at once.
-                    CurrentCell.CloseDropDown(Syncfusion.Windows.Forms.PopupCloseType.Done);
+                    CurrentCell.CloseDropDown(PopupCloseType.Done);
                 }
             }
             else
@@ -374,8 +374,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else
                 {
-                    CurrentCell.ErrorMessage = pResult.ErrorMessage;
-                    CurrentCell.Exception = new Exception(pResult.ErrorMessage);
+                    CurrentCell.ErrorMessage = pResult.Message;
+                    CurrentCell.Exception = new Exception(pResult.Message);
                     return false;
                 }
             }
@@ -459,7 +459,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 // As a side effect this replaces DefaultFormat with the value's own format,
                 // culture-specific, before the list or text is built.
-                DefaultFormat = new FormatInfo(val.DefaultFormatInfo);
+                DefaultFormat = new FormatInfo(FormatInfo.From(val.DefaultFormatInfo));
                 DefaultFormat.CultureInvariant = false;
                 if (val.ChromeleonType.UserInterfaceHelper != null)
                 {
