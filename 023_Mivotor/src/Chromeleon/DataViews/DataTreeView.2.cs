@@ -16,7 +16,6 @@ using Mivotor.Chromeleon.CommonControls.ObjectProperties;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Events;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -259,7 +258,7 @@ namespace Mivotor.Chromeleon.DataViews
                             // With a console the refresh goes through the console feature. Without
                             // one, only this tree reloads the node.
                             if (ConsoleEnvironment != null)
-                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataTree, ConsoleFeatures.RefreshSelection, parentItem.Url, true);
+                                ConsoleEnvironment.LazyInvokeObjectFeature(ConsoleObjectId.DataNavigator, ConsoleFeatures.Refresh, parentItem.Url, true);
                             else
                                 ReloadNodeItem(parentItem.Url);
                         }
@@ -374,7 +373,7 @@ namespace Mivotor.Chromeleon.DataViews
                 IDataItem item = dataItem.WorkingDataItem();
                 // The selected injection query shows its properties through its own console feature.
                 if (ConsoleEnvironment != null && ConsoleEnvironment.SelectedDataItem == item && ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
-                    ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.InjectionQuery, ConsoleFeatures.ShowProperties);
+                    ConsoleHelper.InvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.InjectionQueryView, ConsoleFeatures.ShowProperties);
                 else
                     MethodWrapper.Invoke(DoShowProperties, item, GeneralExceptionHandler);
             }
@@ -558,7 +557,7 @@ namespace Mivotor.Chromeleon.DataViews
             try
             {
                 IDataSource dataVault = vaultNode.DataVault;
-                IDataVaultStatusManager statusManager = dataVault.GetDataVaultStatusManager();
+                IDataVaultStatusManager statusManager = DataVaultStatusManagerHelper.GetDataVaultStatusManager(dataVault);
                 if (statusManager.IsCheckingStatus)
                 {
                     vaultNode.Loading = true;
@@ -567,7 +566,7 @@ namespace Mivotor.Chromeleon.DataViews
                 }
 
                 bool isVaultAccessed = statusManager.IsVaultAccessed;
-                if (@async && !isVaultAccessed && dataVault.Type == DataSourceType.Chromeleon && !dataVault.Url.IsHostLocal() && ConsoleEnvironment != null && !ConsoleEnvironment.IsApplicationExiting)
+                if (@async && !isVaultAccessed && dataVault.Type == DataSourceType.Chromeleon && !dataVault.Url.Host.IsHostLocal() && ConsoleEnvironment != null && !ConsoleEnvironment.IsApplicationExiting)
                 {
                     // For the selected vault, or while the console is loading, the console
                     // performs the check itself.

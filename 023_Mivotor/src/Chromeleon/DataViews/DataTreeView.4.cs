@@ -6,21 +6,13 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Chromeleon.License;
-using Mivotor.Chromeleon.Common.Controls;
-using Mivotor.Chromeleon.Common.Exporting;
-using Mivotor.Chromeleon.Common.UserManager.UserProfiles;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.RecordingActions;
 using Mivotor.Chromeleon.DataViews;
 using Mivotor.Chromeleon.DataViews.Properties;
-using Mivotor.Chromeleon.Functionality.Configuration;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Functionality.Serialization;
-using Mivotor.Chromeleon.ObjectHolders;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -33,7 +25,6 @@ using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 
 using DataItemAction = Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.DataItemAction;
-using FileSequence = Mivotor.Chromeleon.Data.FileSequence;
 using ContextMenu = System.Windows.Forms.ContextMenu;
 using DragEventArgs = System.Windows.Forms.DragEventArgs;
 using DragEventHandler = System.Windows.Forms.DragEventHandler;
@@ -314,7 +305,7 @@ namespace Mivotor.Chromeleon.DataViews
 
     private void UpdateDataVaultFilterButtons()
     {
-      m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Recent).Count > 0, FilterBarViewOption.Recent);
+      m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Locals).Count > 0, FilterBarViewOption.Local);
       m_FilterBar.EnableFilterOption(GetFilteredDataVaults(DataVaultFilterOption.Favorites).Count > 0, FilterBarViewOption.Favorites);
     }
 
@@ -399,14 +390,14 @@ namespace Mivotor.Chromeleon.DataViews
       {
         switch (filterBarViewOption)
         {
-          case FilterBarViewOption.Default:
+          case FilterBarViewOption.All:
             DataVaultFilterOption = DataVaultFilterOption.All;
             break;
           case FilterBarViewOption.Favorites:
             DataVaultFilterOption = DataVaultFilterOption.Favorites;
             break;
-          case FilterBarViewOption.Recent:
-            DataVaultFilterOption = DataVaultFilterOption.Recent;
+          case FilterBarViewOption.Local:
+            DataVaultFilterOption = DataVaultFilterOption.Locals;
             break;
         }
       }
@@ -417,7 +408,7 @@ namespace Mivotor.Chromeleon.DataViews
 
     private bool ServiceViewVisibility()
     {
-      return (DataVaultFilterOption == DataVaultFilterOption.Recent) && (!m_DataVaultServiceStatus.ServiceBinding.IsServiceRunning);
+      return (DataVaultFilterOption == DataVaultFilterOption.Locals) && (!m_DataVaultServiceStatus.ServiceBinding.IsServiceRunning);
     }
 
     /// <summary>
@@ -489,7 +480,7 @@ namespace Mivotor.Chromeleon.DataViews
       // second filter change.
       m_FilterBar.PropertyChanged -= OnFilterBarPropertyChanged;
       DataVaultFilterOption = DataVaultFilterOption.All;
-      m_FilterBar.ViewOption = FilterBarViewOption.Default;
+      m_FilterBar.ViewOption = FilterBarViewOption.All;
       m_FilterBar.PropertyChanged += OnFilterBarPropertyChanged;
     }
 
@@ -510,9 +501,9 @@ namespace Mivotor.Chromeleon.DataViews
         {
           // When injections are selected in the console, only those are backed up. The remaining
           // injections are passed as the list to exclude.
-          var dataUrlsToBackup = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.SelectedDataDetails, ConsoleObjectStatus.CurrentStatus);
+          var dataUrlsToBackup = ConsoleHelper.QueryObjectStatus<IEnumerable<Uri>>(ConsoleEnvironment, ConsoleObjectId.DataView, ConsoleObjectStatus.SelectedInjectionUris);
           if (dataUrlsToBackup != null && dataUrlsToBackup.Count() > 0)
-            injections = sequence.Injections.Select(injection => injection.Url).Except(dataUrlsToBackup).ToList();
+            injections = sequence.Injections.Cast<IInjection>().Select(injection => injection.Url).Except(dataUrlsToBackup).ToList();
         }
       }
       DataOperator.BackupData(item, injections, FindForm());
@@ -624,10 +615,10 @@ namespace Mivotor.Chromeleon.DataViews
       {
         // The callback may run after the control is gone, so the disposed check prevents touching
         // the tree. The nodes are reloaded only on a completed paste.
-        if (IsDisposed == false && result == ClipboardOperationResult.Completed && parentUri != null)
+        if (IsDisposed == false && result == ClipboardOperationResult.Success && parentUri != null)
         {
           // Signal the end of the operation on the affected items.
-          DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Create);
+          DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Created);
           ReloadNodeItem(parentUri);
         }
       });
@@ -664,7 +655,7 @@ namespace Mivotor.Chromeleon.DataViews
       GetTreeNode(itemUri, false);
       var formName = FindForm();
       // Check if the item should be recycled.
-      var recycle = ModifierKeys == Keys.None && item.CanRecycle();
+      var recycle = ModifierKeys == Keys.None && RecycleBin.CanRecycle(item);
       Action<ProgressCallbackType, Uri> progressCb = ReportClipboardOperationProgress;
       Action<ClipboardOperationResult, Uri, IEnumerable<Uri>> resultCb = (operationResult, parentUri, affectedUris) =>
       {

@@ -13,24 +13,12 @@ using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
-using Mivotor.Chromeleon.Data.ContainedObjects;
-using Mivotor.Chromeleon.Data.Extensions.Interfaces;
-using Mivotor.Chromeleon.Functionality.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Chromeleon.Presentation.Data.ContainedObjects.DataVaultStatusManagement;
-using Mivotor.Chromeleon.Presentation.Data.ContainedObjects.Utilities;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
-using Mivotor.DataAccess;
-using Mivotor.DataAccess.DataImportBackup;
-using Mivotor.FrameworkExtensions;
-using Mivotor.FrameworkExtensions.ContextExtensions;
-using Mivotor.UserManager.Client.Common;
-using Mivotor.UserManager.Client.Common.Interfaces;
-using Mivotor.UserManager.Client.Common.LogOn;
 using log4net;
 using SD = System.Drawing;
 using Syncfusion.Windows.Forms;
@@ -74,7 +62,7 @@ namespace Mivotor.Chromeleon.DataViews
                     // edits are not discarded.
                     if (nodeItem.Transaction == null || forceReload)
                     {
-                        ReloadDataItem(nodeItem, ItemReloadOptions.Full);
+                        ReloadDataItem(nodeItem, ItemReloadOptions.ForceReload);
                         ReloadWorkingItem(nodeItem, forceReload);
                         ModifyTreeNode(nodeItem);
                         EnsureSelectedNode(nodeItem);
@@ -88,7 +76,7 @@ namespace Mivotor.Chromeleon.DataViews
                 cachedItem.ReloadParent();
                 if (cachedItem.Transaction == null || forceReload)
                 {
-                    ReloadDataItem(cachedItem, RecycleBin.IsInRecycleBin(cachedItem) ? ItemReloadOptions.None : ItemReloadOptions.IncludeChildren);
+                    ReloadDataItem(cachedItem, RecycleBin.IsInRecycleBin(cachedItem) ? ItemReloadOptions.None : ItemReloadOptions.Recursive);
                 }
                 ReloadWorkingItem(cachedItem, forceReload);
             }
@@ -108,7 +96,7 @@ namespace Mivotor.Chromeleon.DataViews
                 IDataItem workingItem = dataItem.WorkingDataItem();
                 if (workingItem != dataItem && (workingItem.Transaction == null || forceReload))
                 {
-                    ReloadDataItem(workingItem, ItemReloadOptions.IncludeChildren);
+                    ReloadDataItem(workingItem, ItemReloadOptions.Recursive);
                 }
             }
             catch
@@ -299,7 +287,7 @@ namespace Mivotor.Chromeleon.DataViews
         private bool CanDeleteItem(IDataItem item)
         {
             // Only items whose data vault is of the default type can be deleted.
-            if (item == null || item.DataSource == null || ((IDataItem)item.DataSource).DataSource.Type != DataSourceType.Default)
+            if (item == null || item.DataSource == null || ((IDataItem)item.DataSource).DataSource.Type != DataSourceType.Chromeleon7)
             {
                 return false;
             }
@@ -546,7 +534,7 @@ namespace Mivotor.Chromeleon.DataViews
                 }
             }
 
-            canDrop = canDrop && destinationItem != null && destinationItem.DataSource != null && destinationItem.DataSource.Type != DataSourceType.ReadOnly;
+            canDrop = canDrop && destinationItem != null && destinationItem.DataSource != null && destinationItem.DataSource.Type != DataSourceType.BackupFile;
             // A cached result is only stored after a positive check, so a cache hit means the same
             // destination and sources were already accepted and the per-item checks can be
             // skipped.

@@ -6,30 +6,14 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.AppData;
-using Mivotor.Chromeleon.Data.Xml;
-using Mivotor.Chromeleon.Drivers.Contracts;
-using Mivotor.Chromeleon.FrameworkExtensions;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.DragDrop;
-using Mivotor.Chromeleon.UserInterface.CommonControls.Dynamo;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.ErrorReporting;
-using Mivotor.Chromeleon.VisualComponents.Utilities;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.DragDrop;
-using Mivotor.DataAccess;
-using Mivotor.DataAccess.Appdata;
-using Mivotor.DataAccess.Data;
-using Mivotor.DataAccess.Xml;
-using Mivotor.DataInterfaces;
 using log4net;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.DataAccess.Appdata;
 using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.Xml;
 
 #endregion Using Directives
 
@@ -195,7 +179,7 @@ namespace Mivotor.Chromeleon.DataViews
                     // not to a move or DropToFolder.
                     if (operation == ClipboardOperation.CopyInsteadOfMove || operation == ClipboardOperation.CopyToFolder)
                     {
-                        CanPerformResult createResult = DataTransactionContext.CanPerform(dataItems, DataItemAction.Create);
+                        CanPerformResult createResult = DataTransactionContext.CanPerform(dataItems, DataItemAction.Copy);
 		                if (!createResult.Success)
 		                {
 		                    MessageBox.Show(FindForm(), createResult.Reason, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -224,7 +208,7 @@ namespace Mivotor.Chromeleon.DataViews
                                         operation == ClipboardOperation.CopyInsteadOfMove)
                                     {
                                         // Update the operation type URI to inform the audit engine
-                                        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.FolderChange);
+                                        DataOperator.UpdateOperationType(affectedUris, DataItemOperationType.Copied);
                                     }
                                     ReloadNodeItem(parentUri);
                                     

@@ -1,15 +1,14 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Functionality.DataItemUtilities;
-using Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager;
-using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;
 
-namespace Mivotor.Torrerix.DataViews
+namespace Mivotor.Chromeleon.DataViews
 {
     /// <summary>
     /// This class exposes a DataTreeView object through a ConsoleObject.
@@ -53,7 +52,7 @@ namespace Mivotor.Torrerix.DataViews
         {
             get
             {
-                return ConsoleObjectId.DataTreeView;
+                return ConsoleObjectId.DataNavigator;
             }
         }
 
@@ -119,17 +118,17 @@ namespace Mivotor.Torrerix.DataViews
 
                     if (DataItem.IsParentOfType (type, typeof (ISubFolder)))
                     {
-                        features |= ConsoleFeatures.Edit;
+                        features |= ConsoleFeatures.CreateFolder;
                     }
 
                     if (DataItem.IsParentOfType (type, typeof (ISpectraLibrary)))
                     {
-                        features |= ConsoleFeatures.AddManually;
+                        features |= ConsoleFeatures.CreateSpectralLibrary;
                     }
 
                     if (DataItem.IsParentOfType (type, typeof (DataPresentationLayout)))
                     {
-                        features |= ConsoleFeatures.LayoutsFavorites;
+                        features |= ConsoleFeatures.CreateViewSettings;
                     }
 
                     if (!isWorkingDataSource)
@@ -146,7 +145,7 @@ namespace Mivotor.Torrerix.DataViews
 
                     if (ConsoleEnvironment.SelectedDataItem is ISequence)
                     {
-                        features |= ConsoleFeatures.CreateCopySequencesInFolder;
+                        features |= ConsoleFeatures.Copy;
                     }
                 }
 
@@ -154,7 +153,7 @@ namespace Mivotor.Torrerix.DataViews
                 // source.
                 if (!isWorkingDataSource && m_DataTreeView != null && m_DataTreeView.CanDeleteNode ())
                 {
-                    features |= ConsoleFeatures.NetCheckin | ConsoleFeatures.Delete;
+                    features |= ConsoleFeatures.SendTo | ConsoleFeatures.Delete;
                 }
 
                 return features;
@@ -208,7 +207,7 @@ namespace Mivotor.Torrerix.DataViews
                     else
                     {
                         // Show the customized save dialog box.
-                        ConsoleEnvironment.SelectedCategory = ConsoleCategory.ProcessingMethods;
+                        ConsoleEnvironment.SelectedCategory = ConsoleCategory.Data;
                         canClose = DataTransactionContext.DoSaveDialog (ctx, true, false);
                     }
                 }
@@ -439,7 +438,7 @@ namespace Mivotor.Torrerix.DataViews
                 catch (Exception e)
                 {
                     // Refresh failures are reported instead of thrown to the caller.
-                    TorrerixExceptionHandler.ReportError (e);
+                    ChromeleonExceptionHandler.ReportError (e);
                 }
             }
         }
@@ -470,14 +469,14 @@ namespace Mivotor.Torrerix.DataViews
             if (ConsoleEnvironment.SelectedDataItem is ISequence)
             {
                 ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment,
-                                               ConsoleObjectId.SequenceEditor,
+                                               ConsoleObjectId.DataView,
                                                ConsoleFeatures.SaveAs,
                                                arguments);
             }
             else if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleHelper.InvokeObjectFeature (ConsoleEnvironment,
-                                               ConsoleObjectId.InjectionQueryEditor,
+                                               ConsoleObjectId.InjectionQueryView,
                                                ConsoleFeatures.SaveAs,
                                                arguments);
             }
@@ -541,16 +540,16 @@ namespace Mivotor.Torrerix.DataViews
             if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryView);
             }
             else
             {
                 ConsoleEnvironment.SelectedObject =
-                ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.SequenceEditor);
+                ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.DataView);
             }
 
             // Previous pane only focuses the editor; the next pane activates its editor instead.
-            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.Focus);
+            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.SelectLastPane);
         }
 
         /// <summary>
@@ -565,15 +564,15 @@ namespace Mivotor.Torrerix.DataViews
             if (ConsoleEnvironment.SelectedDataItem is IInjectionQueryDataItem)
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.InjectionQueryView);
             }
             else
             {
                 ConsoleEnvironment.SelectedObject =
-                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.SequenceEditor);
+                    ConsoleEnvironment.GetConsoleObject (ConsoleObjectId.DataView);
             }
 
-            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.Editor);
+            ConsoleEnvironment.SelectedObject.InvokeFeature (ConsoleFeatures.SelectFirstPane);
         }
 
         /// <summary>
@@ -600,7 +599,7 @@ namespace Mivotor.Torrerix.DataViews
                 return injection != null
                     && injection.DataSource != null
                     && DataVaultStatusManagerHelper.IsAccessible (injection.DataSource)
-                    && injection.Status == status;
+                    && (InjectionStatus)(int)(injection.Status.Value ?? 0) == status;
             }
             catch
             {
@@ -614,8 +613,8 @@ namespace Mivotor.Torrerix.DataViews
             {
                 // Skip invalid injections.
 
-                var injections = sequence.Injections
-                    .Where (injection => !TryCheckInjectionStatus (injection, InjectionStatus.Invalid))
+                var injections = sequence.Injections.Cast<IInjection>()
+                    .Where (injection => !TryCheckInjectionStatus (injection, InjectionStatus.UnknownEnumValue))
                     .ToList ();
 
                 ChromatogramPlotCache.RemovePlotImages (injections);
