@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		/// </summary>
 		public static bool InjectionTypeUsesLevels( SampleType injectionType )
 		{
-			return injectionType == SampleType.Unknown || injectionType == SampleType.QualityControl ||
+			return injectionType == SampleType.Unknown || injectionType == SampleType.Qc ||
 			       injectionType == SampleType.Sample;
 		}
 
@@ -963,7 +963,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     }
                     catch( Exception exception )
                     {
-                        ChromeleonExceptionHandler.ReportError( exception.GetMeaningfulDataException(), ErrorReportMode.LogOnly );
+                        ChromeleonExceptionHandler.ReportError( exception.GetMeaningfulDataException(), ErrorReportMode.None );
                     }
                 }
             }

@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private void OnCurrentCellErrorMessage(object sender, GridTableControlCurrentCellErrorMessageEventArgs e)
         {
             // Customize the handling of validation, which is applied only when the instrument is on-line.
-            if (Instrument != null && Instrument.Connection == Progress.Completed && e.TableControl.CurrentCell.HasCurrentCell)
+            if (Instrument != null && Instrument.Connection == Progress.Ready && e.TableControl.CurrentCell.HasCurrentCell)
             {
                 // The special case needs an online instrument, a current cell and typed text;
                 // otherwise the error is shown as usual.
@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // IN-15067 and IN-15078: Allow scientist continue to edit when inject volume's unit is not matching with the unit defined for valve.
                     ParseException exception = e.TableControl.CurrentCell.Exception as ParseException;
-                    if (exception != null && exception.ParseResult != null && exception.ParseResult.Error == ParseError.CantParseAsType)
+                    if (exception != null && exception.Result != null && exception.Result.Error == ParseError.CantParseAsType)
                     {
                         GridTableCellStyleInfo styleInfo = e.TableControl.GetTableViewStyleInfo(e.TableControl.CurrentCell.RowIndex, e.TableControl.CurrentCell.ColIndex);
                         if (styleInfo != null && styleInfo.TableCellIdentity != null && styleInfo.TableCellIdentity.Column != null &&

@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A failed lock is reported in a mode that ends the operation, unlike the
                     // general errors below.
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ShowAndExit);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 }
                 catch (Exception ex)
                 {
@@ -793,7 +793,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 {
                     // A stored Running or Preparing status shows as unknown while the instrument
                     // connection is terminating, because that status may no longer be current.
-                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Terminating))
+                    if (Instrument != null && (Instrument.Connection == Mivotor.Chromeleon.Instruments.Client.Progress.Cancelled))
                     //if we get this event and we need to display status, and the instrument is terminating
                     {
                         status = Resources.InjectionStatus_Unknown;

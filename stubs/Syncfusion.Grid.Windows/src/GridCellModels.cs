@@ -168,6 +168,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool SupportsFocusControl { get; set; }
 
+        /// <summary>Whether the cell can be edited (a renderer that only shows its cells turns it off).</summary>
+        public bool SupportsEditing { get; set; } = true;
+
+        /// <summary>Whether the renderer has been disposed.</summary>
+        public bool IsDisposed { get; private set; }
+
         public bool AlwaysRaiseCellClick { get; set; }
 
         public GridCurrentCell CurrentCell
@@ -234,6 +240,17 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             button.Index = m_Buttons.Count;
             m_Buttons.Add(button);
+        }
+
+        public void RemoveButton(GridCellButton button)
+        {
+            if (m_Buttons.Remove(button))
+            {
+                for (int index = 0; index < m_Buttons.Count; index++)
+                {
+                    m_Buttons[index].Index = index;
+                }
+            }
         }
 
         public virtual bool IsReadOnly()
@@ -379,7 +396,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal bool StartEditing()
         {
-            if (!OnStartEditing())
+            if (!SupportsEditing || !OnStartEditing())
             {
                 return false;
             }
@@ -499,6 +516,7 @@ namespace Syncfusion.Windows.Forms.Grid
         public virtual void Dispose()
         {
             Dispose(true);
+            IsDisposed = true;
         }
 
         protected virtual void Dispose(bool disposing)

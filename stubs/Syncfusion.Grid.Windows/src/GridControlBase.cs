@@ -102,6 +102,12 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Makes the top left cell of <paramref name="range"/> current.</summary>
+        public bool MoveTo(GridRangeInfo range, GridSetCurrentCellOptions options)
+        {
+            return MoveTo(range.Top, range.Left, options);
+        }
+
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -196,6 +202,12 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 m_Grid.RaiseCurrentCellDeactivated(new GridCurrentCellDeactivatedEventArgs(rowIndex, colIndex));
             }
+        }
+
+        /// <summary>Starts editing the current cell (its editor takes the focus either way here).</summary>
+        public bool BeginEdit(bool focusCellControl)
+        {
+            return BeginEdit();
         }
 
         /// <summary>Starts editing the current cell, where its renderer allows it.</summary>
@@ -1631,6 +1643,25 @@ namespace Syncfusion.Windows.Forms.Grid
             int rowIndex, colIndex;
             m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
             return rowIndex;
+        }
+
+        /// <summary>The row and column at a point of the client area (-1 where none is shown there).</summary>
+        public bool PointToClientRowCol(Point point, out int rowIndex, out int colIndex, bool allowOutside, GridCellSizeKind kind)
+        {
+            return allowOutside ? m_Grid.PointToRowCol(point, out rowIndex, out colIndex, 1) : m_Grid.PointToRowCol(point, out rowIndex, out colIndex);
+        }
+
+        /// <summary>The client rectangle a range of cells takes.</summary>
+        public Rectangle RangeInfoToRectangle(GridRangeInfo range, GridCellSizeKind kind)
+        {
+            return m_Grid.RangeInfoToRectangle(range);
+        }
+
+        /// <summary>Whether the row is shown in the client area.</summary>
+        public bool IsRowVisible(int rowIndex)
+        {
+            Rectangle bounds = m_Grid.RangeInfoToRectangle(GridRangeInfo.Row(rowIndex));
+            return !bounds.IsEmpty && m_Grid.ClientRectangle.IntersectsWith(bounds);
         }
     }
 }
