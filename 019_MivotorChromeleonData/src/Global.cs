@@ -739,7 +739,12 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         None = 5,
         Unknown = None,
-        Sample = SampleBlock
+        Sample = SampleBlock,
+
+        /// <summary>
+        /// The item is a standard of a layout (its category text is Standard1 to Standard5)
+        /// </summary>
+        Standard = 6
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

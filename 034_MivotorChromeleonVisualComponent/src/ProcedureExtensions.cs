@@ -1446,9 +1446,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             //append the header part
             if (appendHeader)
             {
-                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Header);
+                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.SequenceHeader);
 
-                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Header.ToString(), blockTypeNumbers);
+                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.SequenceHeader.ToString(), blockTypeNumbers);
 
                 addedInjections.AddRange(newInjections);
             }
@@ -1465,8 +1465,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         // may be an alternating one.
                         if (context.SequenceLayout.UseBracketAfterSequenceHeader)
                         {
-                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             insideBracket = true;
                         }
@@ -1491,15 +1491,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                         if (!insideBracket || numberOfAlternatingBrackets == 0)
                         {
-                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             insideBracket = true;
                         }
                         else
                         {
                             IEnumerable<IInjection> newInjections = AppendAlternatingBracketData(context, currentBlockNumber);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString() + currentBlockNumber, blockTypeNumbers);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString() + currentBlockNumber, blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             currentBlockNumber++;
 
@@ -1519,14 +1519,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         {
                             if (!insideBracket || numberOfAlternatingBrackets == 0)
                             {
-                                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                                 addedInjections.AddRange(newInjections);
                             }
                             else
                             {
                                 IEnumerable<IInjection> newInjections = AppendAlternatingBracketData(context, currentBlockNumber);
-                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString() + currentBlockNumber, blockTypeNumbers);
+                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString() + currentBlockNumber, blockTypeNumbers);
                                 addedInjections.AddRange(newInjections);
                             }
                         }
@@ -1536,8 +1536,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             if (appendFooter)
             {
-                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Footer);
-                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Footer.ToString(), blockTypeNumbers);
+                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.SequenceFooter);
+                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.SequenceFooter.ToString(), blockTypeNumbers);
                 addedInjections.AddRange(newInjections);
             }
 
@@ -1921,13 +1921,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         private static IEnumerable<IInjection> AppendAlternatingBracketData(InjectionListCreationContext context, int currentBlockNumber)
         {
             var addedInjections = new List<IInjection>();
-            // The alternating category is the Calibrationbracket1 name with the block number
-            // appended, and the comparison is case-sensitive. Example: block 2 matches the
-            // category text "Calibrationbracket1" followed by "2".
+            // The alternating category is the bracket's name with the block number appended (as
+            // the layout calculations count them), and the comparison is case-sensitive. Example:
+            // block 2 matches the category text "Bracket2".
             IEnumerable<IProcedureSample> alternatingBrackets =
                 context.SequenceLayout.Samples.Where<IProcedureSample>(
                     sample =>
-                    sample.Category.Value.Equals(SampleCategory.Calibrationbracket1.ToString() +
+                    sample.Category.Value.Equals(SampleCategory.Bracket.ToString() +
                                                  currentBlockNumber.ToString()));
 
             foreach (IProcedureSample procedureSample in alternatingBrackets)

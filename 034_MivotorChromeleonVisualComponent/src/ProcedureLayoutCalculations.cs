@@ -79,7 +79,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeHeaderBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.Header.ToString()).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && smp.Category.Value == SampleCategory.SequenceHeader.ToString()).Count();
             }
 
 			return 0;
@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeHeaderBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Footer.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.SequenceFooter.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
             }
 
 			return 0;
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (includeBracketBlock == true)
 			{
-                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.MainBracket.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
+                return m_Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.Position == string.Empty && string.Equals(smp.Category.Value, SampleCategory.Bracket.ToString(), StringComparison.InvariantCultureIgnoreCase)).Count();
             }
 
 			return 0;

@@ -760,7 +760,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       foreach (var sample in m_Context.Procedure.SequenceDefinition.Layout.Samples)
       {
         // Sample categories are compared by name, ignoring case.
-        if (string.Equals(sample.Category.Value, SampleCategory.Qualitative.ToString(), StringComparison.InvariantCultureIgnoreCase))
+        if (string.Equals(sample.Category.Value, SampleCategory.SampleBlock.ToString(), StringComparison.InvariantCultureIgnoreCase))
         {
           m_ShowNumberOfSamples = true;
           break;

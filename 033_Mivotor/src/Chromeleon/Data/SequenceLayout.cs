@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Common.Serialization;
 
@@ -15,6 +17,25 @@ namespace Mivotor.Chromeleon.Data
         public const string PropertyMaxSamplesPerBracket = "MaxSamplesPerBracket";
         public const string PropertyMaxBrackets = "MaxBrackets";
         public const string PropertyNumberOfAlternatingBrackets = "NumberOfAlternatingBrackets";
+
+        private static readonly IList<IWildcard> s_SampleNameWildcards = new List<IWildcard>
+        {
+            new Wildcard("#n", "Injection number"),
+            new Wildcard("#p", "Sampler position"),
+            new Wildcard("#i", "Injection volume"),
+            new Wildcard("#r", "Replicate number"),
+            new Wildcard("#y", "Number of the sample type"),
+            new Wildcard("#b", "Block number"),
+            new Wildcard("##", "#")
+        }.AsReadOnly();
+
+        /// <summary>
+        /// The wildcards a sample name of the layout may hold, replaced in this order when a sequence is created.
+        /// </summary>
+        public static IList<IWildcard> SampleNameWildcards
+        {
+            get { return s_SampleNameWildcards; }
+        }
 
         private static readonly IFieldCollection s_OriginalDefaultFieldCollection = CreateOriginalDefaultFieldCollection();
 
