@@ -152,19 +152,19 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         switch (Instrument.Connection)
         {
-          case Progress.Ok:
+          case Progress.Ready:
             return EnumHelper.GetEnumDescription(Instrument.RunState);
-          case Progress.Progress:
+          case Progress.Started:
             return IsControllerLocal
               ? Resources.InstrumentStatusConnecting
               : Resources.InstrumentStatusRemoteConnecting;
-          case Progress.Fail:
+          case Progress.NotConnected:
             return IsControllerLocal
               ? Resources.InstrumentStatusDisconnected
               : Resources.InstrumentStatusRemoteDisconnected;
           // Not yet connected: a registered instrument reads as disconnected, an unregistered one
           // as unknown, each in its local or remote wording.
-          case Progress.NotStartedYet:
+          case Progress.None:
             if (IsControllerLocal)
             {
               return Instrument.Registered
@@ -293,7 +293,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         // Only the Ok connection shows an online or running image. Connecting, failed and
         // not-started instruments all get the offline image.
-        if (Instrument.Connection == Progress.Ok)
+        if (Instrument.Connection == Progress.Ready)
         {
           var instrumentRunState = Instrument.RunState;
           // Every run state other than On uses the running image.
@@ -331,15 +331,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     {
       get
       {
-        // Red covers every connection state other than Ok and Progress. The colour depends only on
+        // Red covers every connection state other than Ready and Started. The colour depends only on
         // Connection and RunState, so it does not reflect the no-access or maintenance texts.
         var color = Color.Red;
-        if (Instrument.Connection == Progress.Ok)
+        if (Instrument.Connection == Progress.Ready)
         {
           // Black means Ok and On. Any other run state with an Ok connection is green.
           color = Instrument.RunState == InstrumentRunState.On ? Color.Black : Color.Green;
         }
-        else if (Instrument.Connection == Progress.Progress)
+        else if (Instrument.Connection == Progress.Started)
         {
           color = Color.Blue;
         }

@@ -486,7 +486,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       // Connect/Reconnect if not already connected
       if (instrumentStatus != null && instrumentStatus.Instrument != null)
       {
-        if (instrumentStatus.Instrument.Connection == Progress.Failed)
+        if (instrumentStatus.Instrument.Connection == Progress.NotConnected)
         {
           // Disconnect first if previous connection has failed
           instrumentStatus.Instrument.DisconnectAsync(m_InstrumentGrid.InstrumentStatusCollection);

@@ -463,7 +463,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             if (m_Context.SymbolTableSnapshot != null)
             {
                 var injectDevices = DeviceHelper.GetInjectDevices(m_Context.SymbolTableSnapshot,
-                                                            DeviceHelper.InjectDeviceRequirement.Open
+                                                            DeviceHelper.InjectDeviceRequirement.IsConnected
                                                             | DeviceHelper.InjectDeviceRequirement.NonSimulation).ToList();
                 if (injectDevices.Count() > 0)
                 {
@@ -496,8 +496,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // A reconnect is attempted only for a user disconnect or a failed connection, and
             // working offline is not allowed. Either way TryNextNoReconnect decides the outcome
             // and fails when no symbol table is present.
-            if (instrument.Connection == Progress.DisconnectedByUser ||
-                instrument.Connection == Progress.Failed)
+            if (instrument.Connection == Progress.Cancelled ||
+                instrument.Connection == Progress.NotConnected)
             {
                 using (var dlg = new InstrumentConnectionProgressDialog())
                 {
@@ -576,10 +576,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         }
                         else
                         {
-                            var instrumentUri = new InstrumentUri(m_StartUpInstrument.ApplicationUri);
+                            var instrumentTransportUri = InstrumentUri.PublishedTransportUriFromApplicationUri(m_StartUpInstrument.ApplicationUri);
 
-                            bool isInstrumentAvailable = DiscoveryAccess.Ambient.GetServices(ServiceType.System).Any(
-                                item => UriHelper.IsUriMatch(instrumentUri.PublishedTransportUri, new Uri(item.Address)) &&
+                            bool isInstrumentAvailable = DiscoveryAccess.Ambient.GetServices(ServiceType.Instrument).Any(
+                                item => UriHelper.IsUriMatch(instrumentTransportUri, new Uri(item.Address)) &&
                                         LogonData.HasAccess(item.Acl));
                             if (isInstrumentAvailable == false)
                             {

@@ -294,22 +294,22 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
               ISequence sequence = sequenceList.FirstOrDefault(seq => seq.Name.Equals(sequenceName));
               if (sequence != null)
               {
-                m_NewRackViewSequence = new Data.Sequence(sequence, "");
-                m_NewSequenceEditorViewSequence = new Data.Sequence(sequence, "");
+                m_NewRackViewSequence = new Data.Sequence(sequence, "", null);
+                m_NewSequenceEditorViewSequence = new Data.Sequence(sequence, "", null);
 
                 for (int i = 0; i < m_NewRackViewSequence.Injections.Count; i++)
                 {
                   // Status is held as a double, so it is compared with the enum value cast to
                   // double.
-                  if (m_NewRackViewSequence.Injections[i].Status.Value == (double)SequenceStatus.Finished
-                    || m_NewRackViewSequence.Injections[i].Status.Value == (double)SequenceStatus.Interrupted )
+                  if (m_NewRackViewSequence.Injections[i].Status.Value == (double)InjectionStatus.Finished
+                    || m_NewRackViewSequence.Injections[i].Status.Value == (double)InjectionStatus.Interrupted )
                   {
                     //we remember the copiedId so that we can set their background to grey afterwards
                     m_FinishedOrInterruptedInjections.Add(
                       new KeyValuePair<Guid, string>(m_NewRackViewSequence.Injections[i].CopiedId, m_NewRackViewSequence.Injections[i].Position.Value));
 
                     // Set the finished or interrupted injection to Pending
-                    m_NewRackViewSequence.Injections[i].Status.Value = (double)SequenceStatus.Pending;
+                    m_NewRackViewSequence.Injections[i].Status.Value = (double)InjectionStatus.Idle;
                   }
                 }
 
@@ -630,7 +630,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // Process finished injections: Set color, make them empty
             for (int i = m_NumberOfExisitngInjections; i < m_NewRackViewSequence.Injections.Count; i++)
             {
-              m_NewRackViewSequence.Injections[i].Status.Value = (double)SequenceStatus.Finished;
+              m_NewRackViewSequence.Injections[i].Status.Value = (double)InjectionStatus.Finished;
             }
 
             // Formatting is reset before the tubes are formatted again, so tubes from an earlier
@@ -685,7 +685,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       string rackDefinition = string.Empty;
       if (m_Context.SelectedInjectDevice != null)
       {
-        m_Context.SelectedInjectDevice.TryGetTrayDefinition(out rackDefinition);
+        DeviceHelper.TryGetTrayDefinition(m_Context.SelectedInjectDevice, out rackDefinition);
       }
       m_RackViewControl.SetRackDescription(rackDefinition, true);
       m_RackViewControl.ShowRackCaption = false;
@@ -1201,7 +1201,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         // A tray definition from the device takes precedence; otherwise positions come from the
         // sampler itself.
-        if (device.TryGetTrayDefinition(out rackDefinition))
+        if (DeviceHelper.TryGetTrayDefinition(device, out rackDefinition))
         {
           m_RackEnumerable = new RackDescription(rackDefinition);
         }
