@@ -137,7 +137,17 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("Retired", typeof(Enums))]
         Retired,
         [ResourceDescription("Unknown", typeof(Enums))]
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // The states of an eWorkflow's runs and checks that the eWorkflow list shows and filters by
+        // (a lifecycle stage above is what the procedure stores); numbered after UnknownEnumValue so
+        // the stored stages keep their numbers.
+        Executing = 5,
+        Suspended = 6,
+        Obsolete = 7,
+        ValidationError = 8,
+        Pending = 9,
+        Completed = 10
     }
 
     public enum ParentChildRelationType

@@ -368,15 +368,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         // Only Ready, Editing, ValidationError and Executing are recognised. Any
                         // other stored name leaves filteredString empty, so no item is checked and
                         // no filter is added.
-                        if (string.Compare(item, ProcedureState.Ready.ToString(), StringComparison.Ordinal) == 0)
+                        if (string.Compare(item, ProcedureState.ReadyForUse.ToString(), StringComparison.Ordinal) == 0)
                         {
-                            filteredString = converter.ConvertTo(ProcedureState.Ready, typeof(string)) as string;
-                            m_ProcedureRichListBox.AddStateFilter(ProcedureState.Ready);
+                            filteredString = converter.ConvertTo(ProcedureState.ReadyForUse, typeof(string)) as string;
+                            m_ProcedureRichListBox.AddStateFilter(ProcedureState.ReadyForUse);
                         }
-                        else if (string.Compare(item, ProcedureState.Editing.ToString(), StringComparison.Ordinal) == 0)
+                        else if (string.Compare(item, ProcedureState.InDevelopment.ToString(), StringComparison.Ordinal) == 0)
                         {
-                            filteredString = converter.ConvertTo(ProcedureState.Editing, typeof(string)) as string;
-                            m_ProcedureRichListBox.AddStateFilter(ProcedureState.Editing);
+                            filteredString = converter.ConvertTo(ProcedureState.InDevelopment, typeof(string)) as string;
+                            m_ProcedureRichListBox.AddStateFilter(ProcedureState.InDevelopment);
                         }
                         else if (string.Compare(item, ProcedureState.ValidationError.ToString(), StringComparison.Ordinal) == 0)
                         {
@@ -2204,8 +2204,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_ProcedureRichListBox.ClearStateFilter();
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(ProcedureState));
             // Display strings are computed once, then compared ordinally with the checked entries.
-            string validatedString = converter.ConvertTo(ProcedureState.Ready, typeof(string)) as string;
-            string editingString = converter.ConvertTo(ProcedureState.Editing, typeof(string)) as string;
+            string validatedString = converter.ConvertTo(ProcedureState.ReadyForUse, typeof(string)) as string;
+            string editingString = converter.ConvertTo(ProcedureState.InDevelopment, typeof(string)) as string;
             string errorString = converter.ConvertTo(ProcedureState.ValidationError, typeof(string)) as string;
             string invalidExecutedString = converter.ConvertTo(ProcedureState.Executing, typeof(string)) as string;
 
@@ -2223,11 +2223,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                 if (string.Compare(stateString, validatedString, StringComparison.Ordinal) == 0)
                 {
-                    m_ProcedureRichListBox.AddStateFilter(ProcedureState.Ready);
+                    m_ProcedureRichListBox.AddStateFilter(ProcedureState.ReadyForUse);
                 }
                 else if (string.Compare(stateString, editingString, StringComparison.Ordinal) == 0)
                 {
-                    m_ProcedureRichListBox.AddStateFilter(ProcedureState.Editing);
+                    m_ProcedureRichListBox.AddStateFilter(ProcedureState.InDevelopment);
                 }
                 else if (string.Compare(stateString, errorString, StringComparison.Ordinal) == 0)
                 {

@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			State = state;
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(ProcedureState));
 			Text = converter.ConvertTo(state, typeof(string)) as string;
-			if (State == ProcedureState.None)
+			if (State == ProcedureState.UnknownEnumValue)
 				Text = Resources.CaptionItemNone;
 		}
 

@@ -158,13 +158,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			if (String.Compare(ProcedureState.Completed.ToString(), stateString, StringComparison.Ordinal) == 0)
 				return ProcedureState.Completed;
 
-			if (String.Compare(ProcedureState.Running.ToString(), stateString, StringComparison.Ordinal) == 0)
-				return ProcedureState.Running;
+			if (String.Compare(ProcedureState.Executing.ToString(), stateString, StringComparison.Ordinal) == 0)
+				return ProcedureState.Executing;
 
 			if (String.Compare(ProcedureState.Suspended.ToString(), stateString, StringComparison.Ordinal) == 0)
 				return ProcedureState.Suspended;
 
-			return ProcedureState.None;
+			return ProcedureState.UnknownEnumValue;
 		}
 
 		protected override void OnItemClicked(RichListBoxItemEventArgs e)
