@@ -664,7 +664,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     /// <value>The current connected instrument.</value>
     private IInstrument CurrentConnectedInstrument
     {
-      get { return CurrentInstrument != null && CurrentInstrument.Connection == Progress.Succeeded ? CurrentInstrument : null; }
+      get { return CurrentInstrument != null && CurrentInstrument.Connection == Progress.Ready ? CurrentInstrument : null; }
     }
 
     /// <summary>
@@ -716,7 +716,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                             ? string.Empty
                                             : " " + Resources.On + " " + instrumentStatus.Instrument.ServerName.ToUpper());
 
-        if (instrumentStatus.Instrument.Connection == Progress.Succeeded)
+        if (instrumentStatus.Instrument.Connection == Progress.Ready)
         {
           // update the start controls
           m_LabelProcedureStart.Text = string.Format(CultureInfo.CurrentCulture, Resources.RunProcedureOnInstrumentText,

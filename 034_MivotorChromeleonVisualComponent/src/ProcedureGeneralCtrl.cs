@@ -1131,7 +1131,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                 }
                                 // The copy starts with a fresh audit trail and version history
                                 // instead of inheriting the template's.
-                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.ResetAuditTrail | CopyOptions.ResetVersionHistory);
+                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.DontCopyAuditTrail | CopyOptions.ResetVersionHistory);
                                 ts.Complete();
                                 // The next Save As starts in the folder used last; it is only
                                 // updated after a successful copy.
@@ -2918,7 +2918,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         SelfConnect = true;
                         ImageIndex = ImageList.Images.IndexOfKey(InstrumentOffline);
                     }
-                    else if (Instrument.Connection == Progress.Connected)
+                    else if (Instrument.Connection == Progress.Ready)
                     {
                         ImageIndex = ImageList.Images.IndexOfKey(InstrumentOnline);
                     }
@@ -2967,7 +2967,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 if (Instrument != null && ImageList != null && e.PropertyName == InstrumentPropertyNames.Connection)
                 {
-                    var key = Instrument.Connection == Progress.Connected ? InstrumentOnline : InstrumentOffline;
+                    var key = Instrument.Connection == Progress.Ready ? InstrumentOnline : InstrumentOffline;
                     ImageIndex = ImageList.Images.IndexOfKey(key);
                     if (ListBox != null)
                     {

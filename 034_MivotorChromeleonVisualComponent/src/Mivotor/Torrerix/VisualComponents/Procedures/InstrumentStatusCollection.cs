@@ -363,7 +363,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             foreach (InstrumentStatusItem instrumentStatusItem in this.Items)
             {
                // There is a known 5 minute delay before realizing an ungraceful disconnect.
-               if (instrumentStatusItem.Instrument.Connection == Progress.Complete)
+               if (instrumentStatusItem.Instrument.Connection == Progress.Ready)
                {
                   instrumentStatusItem.Instrument.DisconnectAsync(this);
                }

@@ -384,7 +384,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 							// the old one is kept until the save result is known so it can be
 							// restored on failure.
 							var newProcedure = m_Context.Procedure.CopyTo(null, saveDialog.ProcedureName,
-										 CopyOptions.OverwriteIfExists | CopyOptions.CopyAssociations) as IProcedure;
+										 CopyOptions.Overwrite | CopyOptions.CopyAssociations) as IProcedure;
 
 							var transactionContext = ItemCache.TransactionContext as MultiTransactionContext;
 							var oldTransactionContext = TransactionContext;
