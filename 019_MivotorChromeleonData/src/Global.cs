@@ -137,7 +137,17 @@ namespace Mivotor.Chromeleon.Data
         [ResourceDescription("Retired", typeof(Enums))]
         Retired,
         [ResourceDescription("Unknown", typeof(Enums))]
-        UnknownEnumValue
+        UnknownEnumValue,
+
+        // The states of an eWorkflow's runs and checks that the eWorkflow list shows and filters by
+        // (a lifecycle stage above is what the procedure stores); numbered after UnknownEnumValue so
+        // the stored stages keep their numbers.
+        Executing = 5,
+        Suspended = 6,
+        Obsolete = 7,
+        ValidationError = 8,
+        Pending = 9,
+        Completed = 10
     }
 
     public enum ParentChildRelationType
@@ -739,7 +749,12 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         None = 5,
         Unknown = None,
-        Sample = SampleBlock
+        Sample = SampleBlock,
+
+        /// <summary>
+        /// The item is a standard of a layout (its category text is Standard1 to Standard5)
+        /// </summary>
+        Standard = 6
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

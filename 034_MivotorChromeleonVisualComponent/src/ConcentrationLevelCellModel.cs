@@ -4,12 +4,8 @@ using System.Runtime.Serialization;
 using Syncfusion.Windows.Forms.Grid;
 
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Serialization;
 using Syncfusion.Windows.Forms.Grid.Grouping;
-using Mivotor.SymbolsInterfaces;
-using Mivotor.GridExtensions;
 
-using Symbols = Mivotor.Chromeleon.VisualComponents.Symbols.Procedures;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.HelpManager;
 using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
@@ -260,7 +259,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     ControlValue = result;
                 }
 
-                CurrentCell.CloseDropDown(Syncfusion.Windows.Forms.PopupCloseType.Done);
+                CurrentCell.CloseDropDown(PopupCloseType.Done);
                 return;
             }//if
 

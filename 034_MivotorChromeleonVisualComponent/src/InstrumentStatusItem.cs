@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.Globalization;
 using Mivotor.Common.Utilities;
@@ -71,7 +70,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         if (!m_IsControllerLocal.HasValue)
         {
-          m_IsControllerLocal = UriHelper.IsHostLocal(Instrument.ApplicationUri);
+          m_IsControllerLocal = UriHelper.IsHostLocal(Instrument.ApplicationUri.Host);
         }
         return m_IsControllerLocal.Value;
       }
@@ -146,26 +145,26 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         // no service data is found, the maintenance check is skipped.
         var maintenanceWindowService = DiscoveryAccess.Instance.GetServiceData(ServiceType.InstrumentController, Instrument.ApplicationUri.Host);
         if (maintenanceWindowService != null &&
-            MaintenanceWindowService.GetState(maintenanceWindowService) == MaintenanceState.On)
+            MaintenanceWindowService.GetState(maintenanceWindowService) == MaintenanceState.UnderMaintenance)
         {
           return Resources.InstrumentUnderMaintenance;
         }
 
         switch (Instrument.Connection)
         {
-          case Progress.Ok:
+          case Progress.Ready:
             return EnumHelper.GetEnumDescription(Instrument.RunState);
-          case Progress.Progress:
+          case Progress.Started:
             return IsControllerLocal
               ? Resources.InstrumentStatusConnecting
               : Resources.InstrumentStatusRemoteConnecting;
-          case Progress.Fail:
+          case Progress.NotConnected:
             return IsControllerLocal
               ? Resources.InstrumentStatusDisconnected
               : Resources.InstrumentStatusRemoteDisconnected;
           // Not yet connected: a registered instrument reads as disconnected, an unregistered one
           // as unknown, each in its local or remote wording.
-          case Progress.NotStartedYet:
+          case Progress.None:
             if (IsControllerLocal)
             {
               return Instrument.Registered
@@ -294,7 +293,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         // Only the Ok connection shows an online or running image. Connecting, failed and
         // not-started instruments all get the offline image.
-        if (Instrument.Connection == Progress.Ok)
+        if (Instrument.Connection == Progress.Ready)
         {
           var instrumentRunState = Instrument.RunState;
           // Every run state other than On uses the running image.
@@ -332,15 +331,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     {
       get
       {
-        // Red covers every connection state other than Ok and Progress. The colour depends only on
+        // Red covers every connection state other than Ready and Started. The colour depends only on
         // Connection and RunState, so it does not reflect the no-access or maintenance texts.
         var color = Color.Red;
-        if (Instrument.Connection == Progress.Ok)
+        if (Instrument.Connection == Progress.Ready)
         {
           // Black means Ok and On. Any other run state with an Ok connection is green.
           color = Instrument.RunState == InstrumentRunState.On ? Color.Black : Color.Green;
         }
-        else if (Instrument.Connection == Progress.Progress)
+        else if (Instrument.Connection == Progress.Started)
         {
           color = Color.Blue;
         }

@@ -7,12 +7,10 @@ using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Instruments.Server;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Controls.Extensions;
 using Mivotor.Common.Utilities;
 using System;
 using System.Collections.Generic;
@@ -401,7 +399,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       m_ButtonRetry.Enabled = false;
       try
       {
-        IConsoleObject procedureListControlObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ConsoleObjectProcedureListId);
+        IConsoleObject procedureListControlObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
         ProcedureListControl procedureListControl = procedureListControlObject.Control as ProcedureListControl;
         procedureListControl.RetrySelectedProcedure();
       }
@@ -488,7 +486,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       // Connect/Reconnect if not already connected
       if (instrumentStatus != null && instrumentStatus.Instrument != null)
       {
-        if (instrumentStatus.Instrument.Connection == Progress.Failed)
+        if (instrumentStatus.Instrument.Connection == Progress.NotConnected)
         {
           // Disconnect first if previous connection has failed
           instrumentStatus.Instrument.DisconnectAsync(m_InstrumentGrid.InstrumentStatusCollection);
@@ -518,7 +516,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       var appServerData = DiscoveryAccess.Instance.GetServiceData(Discovery.Interfaces.ServiceType.ApplicationServer, serverHostName);
       if (appServerData != null)
       {
-        if (MaintenanceWindowService.GetState(appServerData) == MaintenanceState.Maintenance)
+        if (MaintenanceWindowService.GetState(appServerData) == MaintenanceState.UnderMaintenance)
         {
           MessageBox.Show(MaintenanceWindowService.GetNotification(appServerData, serverHostName), Assembly.GetEntryAssembly().GetName().Name,
             MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -553,8 +551,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
           // Then execute the worksheet if requested.
           if (procedureWizard.RunSequenceAfterCreation)
           {
-            ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.ConsoleObjectSequenceListId,
-              ConsoleFeatures.LazyExecuteSequence, sequenceUri);
+            ConsoleHelper.LazyInvokeObjectFeature(ConsoleEnvironment, ConsoleObjectId.DataView,
+              ConsoleFeatures.StartSequence, sequenceUri);
           }
         }
       }
@@ -666,7 +664,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     /// <value>The current connected instrument.</value>
     private IInstrument CurrentConnectedInstrument
     {
-      get { return CurrentInstrument != null && CurrentInstrument.Connection == Progress.Succeeded ? CurrentInstrument : null; }
+      get { return CurrentInstrument != null && CurrentInstrument.Connection == Progress.Ready ? CurrentInstrument : null; }
     }
 
     /// <summary>
@@ -714,11 +712,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       if (SelectedProcedure != null && instrumentStatus != null && instrumentStatus.Instrument != null)
       {
         string instrumentAndServerName = instrumentStatus.Instrument.Name +
-                                         (UriHelper.IsHostLocal(instrumentStatus.Instrument.ApplicationUri)
+                                         (UriHelper.IsHostLocal(instrumentStatus.Instrument.ApplicationUri.Host)
                                             ? string.Empty
                                             : " " + Resources.On + " " + instrumentStatus.Instrument.ServerName.ToUpper());
 
-        if (instrumentStatus.Instrument.Connection == Progress.Succeeded)
+        if (instrumentStatus.Instrument.Connection == Progress.Ready)
         {
           // update the start controls
           m_LabelProcedureStart.Text = string.Format(CultureInfo.CurrentCulture, Resources.RunProcedureOnInstrumentText,
@@ -773,7 +771,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       // Default: no error message
       var errorText = string.Empty;
 
-      IConsoleObject pLCObj = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ConsoleObjectProcedureListId);
+      IConsoleObject pLCObj = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowNavigator);
       ProcedureListControl pLC = pLCObj.Control as ProcedureListControl;
 
       if (procedure == null || !AccessCheck.HasAccess(procedure))
@@ -910,9 +908,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     private void UpdateFilterBar()
     {
       bool enableLocal = m_InstrumentGrid.InstrumentStatusCollection.AllInstruments.ToList().LocalInstruments().Any();
-      m_FilterBar.EnableFilterOption(enableLocal, FilterBarViewOption.LocalInstruments);
+      m_FilterBar.EnableFilterOption(enableLocal, FilterBarViewOption.Local);
       bool enableFavoriteInstruments = m_InstrumentGrid.InstrumentStatusCollection.AllInstruments.ToList().FavoriteInstruments().Any();
-      m_FilterBar.EnableFilterOption(enableFavoriteInstruments, FilterBarViewOption.FavoriteInstruments);
+      m_FilterBar.EnableFilterOption(enableFavoriteInstruments, FilterBarViewOption.Favorites);
 
       // Updating the view option of the filter bar when it says so
       if (m_FilterBar.ViewOption != m_InstrumentGrid.InstrumentStatusCollection.FilterOption)

@@ -26,6 +26,7 @@ using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
@@ -96,9 +97,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 case ProcedureState.InDevelopment:
                     return "RunEWorkflowInDevelopment";
-                case ProcedureState.ReadyToUse:
+                case ProcedureState.ReadyForUse:
                     return "RunEWorkflowReadyForUse";
-                case ProcedureState.ReleasedForRoutineUse:
+                case ProcedureState.ApprovedForUse:
                     return "ExecuteEWorkflow";
                 case ProcedureState.Retired:
                     return "RunEWorkflowRetired";
@@ -123,8 +124,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             string trayDefinition;
             if (DeviceHelper.TryGetTrayDefinition(injectDevice, out trayDefinition))
             {
-                RackDescription rackDescription = new RackDescription(RackType.RackGsv, trayDefinition);
-                enumerator = rackDescription.GetEnumeratorWithStartPosition(rackDescription.FirstPosition);
+                RackDescription rackDescription = new RackDescription(trayDefinition);
+                enumerator = rackDescription.GetEnumerator();
             }
             else
             {
@@ -398,7 +399,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             // A shallow reload makes the Children lookup below see sequences that were created
             // since the last load.
-            ItemCache.Reload(sequenceLocation.Url, ItemReloadOptions.Shallow);
+            ItemCache.Reload(sequenceLocation.Url, ItemReloadOptions.None);
 
             // The name lookup is ordinal and case-sensitive.
             ISequence loadedSequence = sequenceLocation.Children.Sequences.FirstOrDefault<ISequence>(seq => seq.Name.Equals(sequenceName));
@@ -735,7 +736,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     return EvaluationResult.Success;
                 }
                 ReportContext.ProcedureReportContext procedureContext = instrument == null ? new ReportContext.ProcedureReportContext(procedure) : new ReportContext.ProcedureReportContext(procedure, instrument);
-                if (!FormatFormulaInterpreter.IsInterpretableWithoutReportFormulaErrors(procedure.SequenceDefinition.Description, procedureContext, out sequenceDescription))
+                if (!FormatFormulaInterpreter.IsInterpretableWithoutReportFormulaErrors(procedure.SequenceDefinition.Description, procedureContext, out sequenceDescription, FormatFormulaOptions.None))
                 {
                     evaluationResult = EvaluationResult.FormulaEvaluationFailed;
                 }
@@ -943,7 +944,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
             invalidPath += string.Join("/",
-                    splittedPath.Select(folder => DataItemArgumentTester.SanitiseFolderName(folder, ReplacementCharacter)).ToArray());
+                    splittedPath.Select(folder => DataItemArgumentTester.SanitiseItemName(folder, ItemTypeId.Folder, ReplacementCharacter)).ToArray());
 
             return invalidPath;
         }
@@ -1331,7 +1332,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             for (int i = 1; i < segments.Length; i++) //begin after host, which is in segments[0] 
             {
                 string folderToValidate = segments[i].Trim(new char[] { '/' });
-                result = DataItemArgumentTester.ValidateFolderName(folderToValidate);
+                result = DataItemArgumentTester.ValidateItemName(folderToValidate, ItemTypeId.Folder);
 
                 if (!result.Successful)
                 {
@@ -1445,9 +1446,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             //append the header part
             if (appendHeader)
             {
-                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Header);
+                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.SequenceHeader);
 
-                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Header.ToString(), blockTypeNumbers);
+                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.SequenceHeader.ToString(), blockTypeNumbers);
 
                 addedInjections.AddRange(newInjections);
             }
@@ -1464,8 +1465,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         // may be an alternating one.
                         if (context.SequenceLayout.UseBracketAfterSequenceHeader)
                         {
-                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             insideBracket = true;
                         }
@@ -1490,15 +1491,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                         if (!insideBracket || numberOfAlternatingBrackets == 0)
                         {
-                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                            IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             insideBracket = true;
                         }
                         else
                         {
                             IEnumerable<IInjection> newInjections = AppendAlternatingBracketData(context, currentBlockNumber);
-                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString() + currentBlockNumber, blockTypeNumbers);
+                            newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString() + currentBlockNumber, blockTypeNumbers);
                             addedInjections.AddRange(newInjections);
                             currentBlockNumber++;
 
@@ -1518,14 +1519,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         {
                             if (!insideBracket || numberOfAlternatingBrackets == 0)
                             {
-                                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.CalibrationBracket0);
-                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString(), blockTypeNumbers);
+                                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Bracket);
+                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString(), blockTypeNumbers);
                                 addedInjections.AddRange(newInjections);
                             }
                             else
                             {
                                 IEnumerable<IInjection> newInjections = AppendAlternatingBracketData(context, currentBlockNumber);
-                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.CalibrationBracket0.ToString() + currentBlockNumber, blockTypeNumbers);
+                                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Bracket.ToString() + currentBlockNumber, blockTypeNumbers);
                                 addedInjections.AddRange(newInjections);
                             }
                         }
@@ -1535,8 +1536,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             if (appendFooter)
             {
-                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.Footer);
-                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.Footer.ToString(), blockTypeNumbers);
+                IEnumerable<IInjection> newInjections = AppendCategoryData(context, SampleCategory.SequenceFooter);
+                newInjections = ApplyInjectionBlockName(newInjections, SampleCategory.SequenceFooter.ToString(), blockTypeNumbers);
                 addedInjections.AddRange(newInjections);
             }
 
@@ -1882,7 +1883,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // RepeatedPositions, even one with zero injections. That keeps the list aligned with
             // the blocks that MapPositions and ApplyInjectionNames walk.
             IEnumerable<IProcedureSample> samplesInCategory =
-                context.SequenceLayout.Samples.Where(
+                context.SequenceLayout.Samples.Where<IProcedureSample>(
                     sample =>
                     sample.Category.Value.Equals(category.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
@@ -1920,13 +1921,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         private static IEnumerable<IInjection> AppendAlternatingBracketData(InjectionListCreationContext context, int currentBlockNumber)
         {
             var addedInjections = new List<IInjection>();
-            // The alternating category is the Calibrationbracket1 name with the block number
-            // appended, and the comparison is case-sensitive. Example: block 2 matches the
-            // category text "Calibrationbracket1" followed by "2".
+            // The alternating category is the bracket's name with the block number appended (as
+            // the layout calculations count them), and the comparison is case-sensitive. Example:
+            // block 2 matches the category text "Bracket2".
             IEnumerable<IProcedureSample> alternatingBrackets =
-                context.SequenceLayout.Samples.Where(
+                context.SequenceLayout.Samples.Where<IProcedureSample>(
                     sample =>
-                    sample.Category.Value.Equals(SampleCategory.Calibrationbracket1.ToString() +
+                    sample.Category.Value.Equals(SampleCategory.Bracket.ToString() +
                                                  currentBlockNumber.ToString()));
 
             foreach (IProcedureSample procedureSample in alternatingBrackets)
@@ -2143,7 +2144,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // already refers to that name, see ContainsInstrumentMethod.
             if (ContainsInstrumentMethod(sequence, method))
             {
-                var injections = sequence.Injections.Where(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
+                var injections = sequence.Injections.Where<IInjection>(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
 
                 // Names referenced only by older injections, without a saved method behind them,
                 // are also treated as taken.
@@ -2153,7 +2154,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 var newMethodName = GetUniqueName(sequence, method.Name, ItemTypeId.InstrumentMethod, missCachedUnsavedNames, foundNames);
                 //There are two cases:
                 //a) we skipped existing im's, so maybe we have to use the same one. 
-                var sameInstruments = sequence.InstrumentMethods.Where(im => (im.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(im.Name)).ToList();
+                var sameInstruments = sequence.InstrumentMethods.Where<IInstrumentMethod>(im => (im.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(im.Name)).ToList();
                 string newName = null;
                 if (sameInstruments.Count > 0)
                 {
@@ -2168,7 +2169,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else
                 {
-                    method.CopyTo(sequence, newMethodName, CopyOptions.OverwriteIfConflicting);
+                    method.CopyTo(sequence, newMethodName, CopyOptions.Overwrite);
                 }
                 // Injections that referred to the source name are switched to the chosen name.
                 // With forceNameUpdate every new injection is switched.
@@ -2182,7 +2183,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             else
             {
-                method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting);
+                method.CopyTo(sequence, CopyOptions.Overwrite);
                 foreach (var injection in addedInjections)
                 {
                     if (forceNameUpdate)
@@ -2205,7 +2206,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             IProcessingMethod foundMethod = method;
             if (ContainsProcessingMethod(sequence, method))
             {
-                var injections = sequence.Injections.Where(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
+                var injections = sequence.Injections.Where<IInjection>(inj => (addedInjections.FirstOrDefault(ai => ai.Id.Equals(inj.Id))) == null).Select(inj => inj);
 
                 var missCachedUnsavedNames = injections.Where(inj => !string.IsNullOrEmpty((string)inj.ProcessingMethodName) && inj.ProcessingMethod == null).Select(inj => inj.ProcessingMethodName.Value).Distinct();
                 //Make sure that there is no interference with purely cached PM's in the sequence
@@ -2213,7 +2214,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 var newMethodName = GetUniqueName(sequence, method.Name, ItemTypeId.ProcessingMethod, missCachedUnsavedNames, foundNames);
                 //There are two cases:
                 //a) we skipped existing pm's, so maybe we have to use the same one. 
-                var sameInstruments = sequence.ProcessingMethods.Where(pm => (pm.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(pm.Name)).ToList();
+                var sameInstruments = sequence.ProcessingMethods.Where<IProcessingMethod>(pm => (pm.LastUpdateLogEntry.StartTime - method.LastUpdateLogEntry.StartTime).Duration() <= TimeSpan.FromMilliseconds(10) && foundNames.Contains(pm.Name)).ToList();
                 string newName = null;
                 if (sameInstruments.Count > 0)
                 {
@@ -2234,7 +2235,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else
                 {
-                    foundMethod = method.CopyTo(sequence, newMethodName, CopyOptions.OverwriteIfConflicting) as IProcessingMethod;
+                    foundMethod = method.CopyTo(sequence, newMethodName, CopyOptions.Overwrite) as IProcessingMethod;
                     brandNew = true;
                 }
                 foreach (var injection in addedInjections)
@@ -2247,7 +2248,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             else
             {
-                foundMethod = method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting) as IProcessingMethod;
+                foundMethod = method.CopyTo(sequence, CopyOptions.Overwrite) as IProcessingMethod;
                 brandNew = true;
                 foreach (var injection in addedInjections)
                 {
@@ -2280,7 +2281,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 return;
             }
             Common.UserManagement.Data.AlgorithmVersionResult policy = LogonData.GlobalPolicies.AlgorithmVersion_CreateSequenceViaEworkflow;
-            if (policy == Common.UserManagement.Data.AlgorithmVersionResult.Latest)
+            if (policy == Common.UserManagement.Data.AlgorithmVersionResult.UseLatest)
             {
                 s_Logger.Info("Try to apply the latest algorithm version");
                 ProcessingMethodExtensions.ApplyLatestAlgorithmVersion(method);
@@ -2498,7 +2499,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 if (!ContainsChild(sequence, method))
                 {
-                    method.CopyTo(sequence, CopyOptions.OverwriteIfConflicting);
+                    method.CopyTo(sequence, CopyOptions.Overwrite);
                 }
                 else
                 {
@@ -2576,7 +2577,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 if (existingField == null)
                 {
                     // does not exist in sequence, we add it...
-                    if (sequence.Injections.Any(inj => inj.SingleInjectionLocked))
+                    if (sequence.Injections.Any<IInjection>(inj => inj.SingleInjectionLocked))
                     {
                         //Check for locked injections, we can't add the field
                         s_Logger.ErrorFormat(Resources.AddFieldInjectionLocked);
@@ -2696,7 +2697,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         return false;
                     }
 
-                    if (sequence.Injections.Any(inj => inj.SingleInjectionLocked))
+                    if (sequence.Injections.Any<IInjection>(inj => inj.SingleInjectionLocked))
                     {
                         // check for injections being locked...
                         s_Logger.ErrorFormat("The sequence: '{0}' contains locked injections. Adding new injection custom variables is not possible.", sequence.Url);
@@ -2853,7 +2854,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     var newSeqCfValue = sequence.CustomFieldValues.GetByMappingName(newCustomField.MappingName);
                     var procCfValue = procedure.SequenceDefinition.CustomFieldValues.GetByMappingName(newCustomField.MappingName);
 
-                    newSeqCfValue.Value.Parse(procCfValue.Value.ToString());
+                    newSeqCfValue.Value.Parse(procCfValue.Value.ToString(), CultureInfo.CurrentCulture);
                     //We sure that the definition in the sequence and eW match because we have added the fields, so no checks are need!
                 }
                 else
@@ -2901,7 +2902,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     doc.LoadXml(layout.TableLayout);
                     Mivotor.Common.Serialization.CmDataReader reader = new Mivotor.Common.Serialization.CmDataReader(doc, new[] { typeof(SequenceLayoutColumnManagement) });
 
-                    if (!reader.Source.ReadObject("SequenceLayoutColumnManagement", columnManagement, false, ref columnManagement))
+                    if (!reader.Source.ReadObject("SequenceLayoutColumnManagement", columnManagement, false, out columnManagement))
                     {
                         columnManagement = null;
                     }

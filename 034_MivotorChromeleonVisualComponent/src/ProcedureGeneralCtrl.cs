@@ -24,6 +24,7 @@ using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common;
 using Mivotor.Common.Controls;
 using log4net;
+using Mivotor.Chromeleon.Data.Exceptions;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
@@ -102,7 +103,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
 
             var formatInfo = new FormatInfo(FormatInfo.DefaultFormat) { CultureInvariant = false };
-            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo);
+            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo).ToList();
             foreach (var identifier in identifiers)
             {
                 m_ProcedureTypes.Items.Add(identifier);
@@ -230,7 +231,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             FormatInfo formatInfo = new FormatInfo(FormatInfo.DefaultFormat);
             formatInfo.CultureInvariant = false;
-            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo);
+            var identifiers = m_Context.Procedure.Type.ChromeleonType.UserInterfaceHelper.GetChoiceList(formatInfo).ToList();
             foreach (var ct in identifiers)
             {
                 m_ProcedureTypes.Items.Add(ct);
@@ -977,7 +978,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// </summary>
         private SaveItemsResult SaveStudioMethod(FrameIdentifier ident, IDataItem item, SaveItemsMode mode)
         {
-            SaveItemsResult result = SaveItemsResult.Failed;
+            SaveItemsResult result = SaveItemsResult.Aborted;
 
             bool saveItem = true;
 
@@ -993,12 +994,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 if (dialogResult == DialogResult.Cancel)
                 {
                     saveItem = false;
-                    result = SaveItemsResult.Cancel;
+                    result = SaveItemsResult.UserCancelled;
                 }
                 else if (dialogResult == DialogResult.No)
                 {
                     saveItem = false;
-                    result = SaveItemsResult.Reset;
+                    result = SaveItemsResult.Reverted;
                 }
             }
 
@@ -1032,7 +1033,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         var repMethod = item as IReportDefinition;
                         methodSaved = AddMethod<IReportDefinition>(repMethod, m_Context.Procedure.SequenceDefinition.AssociatedReportDefinitions, false, true, true);
                         break;
-                    case ShortcutType.SpectraLibrary:
+                    case ShortcutType.SpectralLibrary:
                         var slibMethod = item as ISpectraLibrary;
                         methodSaved = AddMethod<ISpectraLibrary>(slibMethod, m_Context.Procedure.SequenceDefinition.AssociatedSpectralLibraries, false, true, true);
                         break;
@@ -1044,7 +1045,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                 if (methodSaved)
                 {
-                    result = SaveItemsResult.OK;
+                    result = SaveItemsResult.Saved;
                 }
             }
 
@@ -1083,7 +1084,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         dataItem = repItem.Method;
                         objectPicker.AddFilter(ItemTypeId.ReportDefinition);
                         break;
-                    case ShortcutType.SpectraLibrary:
+                    case ShortcutType.SpectralLibrary:
                         var slibItem = shortcutItem as IAssociatedMethod<ISpectraLibrary>;
                         dataItem = slibItem.Method;
                         objectPicker.AddFilter(ItemTypeId.SpectraLibrary);
@@ -1130,7 +1131,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                 }
                                 // The copy starts with a fresh audit trail and version history
                                 // instead of inheriting the template's.
-                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.ResetAuditTrail | CopyOptions.ResetVersionHistory);
+                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.DontCopyAuditTrail | CopyOptions.ResetVersionHistory);
                                 ts.Complete();
                                 // The next Save As starts in the folder used last; it is only
                                 // updated after a successful copy.
@@ -1188,7 +1189,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             var repItem = method as IAssociatedMethod<IReportDefinition>;
                             item = repItem.Method;
                             break;
-                        case ShortcutType.SpectraLibrary:
+                        case ShortcutType.SpectralLibrary:
                             var slibItem = method as IAssociatedMethod<ISpectraLibrary>;
                             item = slibItem.Method;
                             break;
@@ -1518,7 +1519,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             case ShortcutType.DataPresentationLayout:
                                 ((System.Collections.IList)m_Context.Procedure.SequenceDefinition.AssociatedDataPresentationLayouts).Remove(item.ShortcutItem);
                                 break;
-                            case ShortcutType.SpectraLibrary:
+                            case ShortcutType.SpectralLibrary:
                                 ((System.Collections.IList)m_Context.Procedure.SequenceDefinition.AssociatedSpectralLibraries).Remove(item.ShortcutItem);
                                 break;
                             default:
@@ -1850,7 +1851,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 case ShortcutType.ProcessingMethod:
                     discreteValuesItem = m_Context.Procedure.SequenceDefinition.Layout.Fields["ProcessingMethodName"].TypeDefinitionCollection["ProcessingMethodName"] as ITypeString;
-                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.ProcessingMethodName.Value.Equals(methodName));
+                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.ProcessingMethodName.Value.Equals(methodName));
                     foreach (var sample in samples)
                     {
                         if (!string.IsNullOrEmpty(sample.ProcessingMethodName.Value))
@@ -1866,7 +1867,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     break;
                 case ShortcutType.InstrumentMethod:
                     discreteValuesItem = m_Context.Procedure.SequenceDefinition.Layout.Fields["InstrumentMethodName"].TypeDefinitionCollection["InstrumentMethodName"] as ITypeString;
-                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where(smp => smp.InstrumentMethodName.Value.Equals(methodName));
+                    samples = m_Context.Procedure.SequenceDefinition.Layout.Samples.Where<IProcedureSample>(smp => smp.InstrumentMethodName.Value.Equals(methodName));
                     foreach (var sample in samples)
                     {
                         sample.InstrumentMethodName.Value = string.Empty;
@@ -1940,7 +1941,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         {
             m_AssociatedFiles.Items.Clear();
             AttachementInfo attachementInfo;
-            foreach (var item in m_Context.Procedure.SequenceDefinition.AssociatedFiles.OrderBy(assFile => assFile.Name).ThenBy(assFile => Path.GetExtension(assFile.Name)))
+            foreach (var item in m_Context.Procedure.SequenceDefinition.AssociatedFiles.OrderBy<IAssociatedFile, string>(assFile => assFile.Name).ThenBy(assFile => Path.GetExtension(assFile.Name)))
             {
                 attachementInfo = new AttachementInfo(m_AssociatedFiles, item);
                 m_AssociatedFiles.Items.Add(attachementInfo);
@@ -2017,7 +2018,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.ProcessingMethod.ToString(), Resources.ProcessingMethod);
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.ReportDefinition.ToString(), Resources.ReportDefinition);
             m_AssociatedMethods.ImageList.Images.Add(ShortcutType.DataPresentationLayout.ToString(), Resources.Presentation);
-            m_AssociatedMethods.ImageList.Images.Add(ShortcutType.SpectraLibrary.ToString(), Resources.SpectralLibrary);
+            m_AssociatedMethods.ImageList.Images.Add(ShortcutType.SpectralLibrary.ToString(), Resources.SpectralLibrary);
             // The count is captured before the loop, so overlay images added inside it are not
             // processed again.
             var count = m_AssociatedMethods.ImageList.Images.Count;
@@ -2917,7 +2918,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         SelfConnect = true;
                         ImageIndex = ImageList.Images.IndexOfKey(InstrumentOffline);
                     }
-                    else if (Instrument.Connection == Progress.Connected)
+                    else if (Instrument.Connection == Progress.Ready)
                     {
                         ImageIndex = ImageList.Images.IndexOfKey(InstrumentOnline);
                     }
@@ -2966,7 +2967,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 if (Instrument != null && ImageList != null && e.PropertyName == InstrumentPropertyNames.Connection)
                 {
-                    var key = Instrument.Connection == Progress.Connected ? InstrumentOnline : InstrumentOffline;
+                    var key = Instrument.Connection == Progress.Ready ? InstrumentOnline : InstrumentOffline;
                     ImageIndex = ImageList.Images.IndexOfKey(key);
                     if (ListBox != null)
                     {
@@ -3046,7 +3047,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                             case ShortcutType.DataPresentationLayout:
                                 HandleShortcutToolTip<IDataPresentationLayout>(exists);
                                 break;
-                            case ShortcutType.SpectraLibrary:
+                            case ShortcutType.SpectralLibrary:
                                 HandleShortcutToolTip<ISpectraLibrary>(exists);
                                 break;
                             default:

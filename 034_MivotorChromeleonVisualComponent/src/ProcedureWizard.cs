@@ -11,18 +11,15 @@ using Mivotor.Chromeleon.Common.Symbols.Helper;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserProfiles;
 using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.UserInterface;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.UserInterface.CommonControls;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
-using Mivotor.Chromeleon.UserInterface.CommonControls.UserNotification;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
-using Mivotor.Common.Security;
 using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 
@@ -126,7 +123,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // This must follow BuildWizardOrder so the pages it added are present when the control
             // tree is walked.
             DefineRunContext(this, m_Context);
-            if (Data.ProcedureExtensions.HasLinkedItems(m_Context.Procedure))
+            if (m_Context.Procedure.HasLinkedItems())
             {
                 using (LinkedItemsDialog linkedItemsDialog = new LinkedItemsDialog(m_Context.Procedure, m_Context.Log))
                 {
@@ -161,7 +158,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     using (InstrumentConnectionProgressDialog dialog = new InstrumentConnectionProgressDialog())
                     {
                         if (DialogResult.OK == dialog.Connect(owner, assInst.InstrumentServerName,
-                                                            assInst.InstrumentName, ConnectionRequirements.BaseScreenImageRequired))
+                                                            assInst.InstrumentName, ConnectionRequirements.SymbolTableRead))
                         {
                             if (TryNext(dialog.ConnectedInstrument, owner))
                             {
@@ -304,7 +301,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     // The cache is reloaded so the existence check below sees the current content
                     // of the target, not a cached child list.
                     Data.ItemCache.Reload(creationTarget.Url);
-                    bool sequenceExistsInDataVault = creationTarget.Children.Sequences.Any(seq => seq.Name.Equals(sequenceName));
+                    bool sequenceExistsInDataVault = creationTarget.Children.Sequences.Any<ISequence>(seq => seq.Name.Equals(sequenceName));
 
                     List<string> actions = new List<string> { "CreateSequenceViaEWorkflow" };
                     // The extra ModifySequence right is requested only when an existing sequence
@@ -466,7 +463,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             if (m_Context.SymbolTableSnapshot != null)
             {
                 var injectDevices = DeviceHelper.GetInjectDevices(m_Context.SymbolTableSnapshot,
-                                                            DeviceHelper.InjectDeviceRequirement.Open
+                                                            DeviceHelper.InjectDeviceRequirement.IsConnected
                                                             | DeviceHelper.InjectDeviceRequirement.NonSimulation).ToList();
                 if (injectDevices.Count() > 0)
                 {
@@ -499,13 +496,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // A reconnect is attempted only for a user disconnect or a failed connection, and
             // working offline is not allowed. Either way TryNextNoReconnect decides the outcome
             // and fails when no symbol table is present.
-            if (instrument.Connection == Progress.DisconnectedByUser ||
-                instrument.Connection == Progress.Failed)
+            if (instrument.Connection == Progress.Cancelled ||
+                instrument.Connection == Progress.NotConnected)
             {
                 using (var dlg = new InstrumentConnectionProgressDialog())
                 {
                     dlg.AllowWorkOffline = false;
-                    if (DialogResult.Cancel != dlg.Connect(this, instrument.ApplicationUri, ConnectionRequirements.BaseScreenImageRequired))
+                    if (DialogResult.Cancel != dlg.Connect(this, instrument.ApplicationUri, ConnectionRequirements.SymbolTableRead))
                     {
                         return TryNextNoReconnect(instrument, parent);
                     }
@@ -579,10 +576,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         }
                         else
                         {
-                            var instrumentUri = new InstrumentUri(m_StartUpInstrument.ApplicationUri);
+                            var instrumentTransportUri = InstrumentUri.PublishedTransportUriFromApplicationUri(m_StartUpInstrument.ApplicationUri);
 
-                            bool isInstrumentAvailable = DiscoveryAccess.Ambient.GetServices(ServiceType.System).Any(
-                                item => UriHelper.IsUriMatch(instrumentUri.PublishedTransportUri, new Uri(item.Address)) &&
+                            bool isInstrumentAvailable = DiscoveryAccess.Ambient.GetServices(ServiceType.Instrument).Any(
+                                item => UriHelper.IsUriMatch(instrumentTransportUri, new Uri(item.Address)) &&
                                         LogonData.HasAccess(item.Acl));
                             if (isInstrumentAvailable == false)
                             {

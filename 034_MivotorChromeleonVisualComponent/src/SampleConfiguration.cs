@@ -10,9 +10,7 @@ using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
 using Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Chromeleon.Procedure;
 using Mivotor.Chromeleon.UserInterface.InstrumentControls;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.TrayLayout;
 using Syncfusion.Grouping;
@@ -23,7 +21,7 @@ using Syncfusion.Windows.Forms.Tools.Enums;
 using Syncfusion.Windows.Forms.Tools.Events;
 
 using FixedPanel = Syncfusion.Windows.Forms.Tools.Enums.FixedPanel;
-using Version = Mivotor.Common.LogicUtil.TrayLayout.Version;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.RackView;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
@@ -296,22 +294,22 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
               ISequence sequence = sequenceList.FirstOrDefault(seq => seq.Name.Equals(sequenceName));
               if (sequence != null)
               {
-                m_NewRackViewSequence = new Data.Sequence(sequence, "");
-                m_NewSequenceEditorViewSequence = new Data.Sequence(sequence, "");
+                m_NewRackViewSequence = new Data.Sequence(sequence, "", null);
+                m_NewSequenceEditorViewSequence = new Data.Sequence(sequence, "", null);
 
                 for (int i = 0; i < m_NewRackViewSequence.Injections.Count; i++)
                 {
                   // Status is held as a double, so it is compared with the enum value cast to
                   // double.
-                  if (m_NewRackViewSequence.Injections[i].Status.Value == (double)SequenceStatus.Finished
-                    || m_NewRackViewSequence.Injections[i].Status.Value == (double)SequenceStatus.Interrupted )
+                  if (m_NewRackViewSequence.Injections[i].Status.Value == (double)InjectionStatus.Finished
+                    || m_NewRackViewSequence.Injections[i].Status.Value == (double)InjectionStatus.Interrupted )
                   {
                     //we remember the copiedId so that we can set their background to grey afterwards
                     m_FinishedOrInterruptedInjections.Add(
                       new KeyValuePair<Guid, string>(m_NewRackViewSequence.Injections[i].CopiedId, m_NewRackViewSequence.Injections[i].Position.Value));
 
                     // Set the finished or interrupted injection to Pending
-                    m_NewRackViewSequence.Injections[i].Status.Value = (double)SequenceStatus.Pending;
+                    m_NewRackViewSequence.Injections[i].Status.Value = (double)InjectionStatus.Idle;
                   }
                 }
 
@@ -632,7 +630,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // Process finished injections: Set color, make them empty
             for (int i = m_NumberOfExisitngInjections; i < m_NewRackViewSequence.Injections.Count; i++)
             {
-              m_NewRackViewSequence.Injections[i].Status.Value = (double)SequenceStatus.Finished;
+              m_NewRackViewSequence.Injections[i].Status.Value = (double)InjectionStatus.Finished;
             }
 
             // Formatting is reset before the tubes are formatted again, so tubes from an earlier
@@ -687,7 +685,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       string rackDefinition = string.Empty;
       if (m_Context.SelectedInjectDevice != null)
       {
-        m_Context.SelectedInjectDevice.TryGetTrayDefinition(out rackDefinition);
+        DeviceHelper.TryGetTrayDefinition(m_Context.SelectedInjectDevice, out rackDefinition);
       }
       m_RackViewControl.SetRackDescription(rackDefinition, true);
       m_RackViewControl.ShowRackCaption = false;
@@ -762,7 +760,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       foreach (var sample in m_Context.Procedure.SequenceDefinition.Layout.Samples)
       {
         // Sample categories are compared by name, ignoring case.
-        if (string.Equals(sample.Category.Value, SampleCategory.Qualitative.ToString(), StringComparison.InvariantCultureIgnoreCase))
+        if (string.Equals(sample.Category.Value, SampleCategory.SampleBlock.ToString(), StringComparison.InvariantCultureIgnoreCase))
         {
           m_ShowNumberOfSamples = true;
           break;
@@ -781,13 +779,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         int pos = m_SampleConfigLayoutPanel.GetRow(m_NumberOfSamples);
         if (pos >= 0)
         {
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
 
         pos = m_SampleConfigLayoutPanel.GetRow(m_NumberOfSamplesLabel);
         if (pos >= 0)
         {
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
       }
 
@@ -798,7 +796,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         if (pos >= 0)
         {
           // The run-after-creation option is offered only on the last page of the wizard.
-          this.RemoveRow(m_SampleConfigLayoutPanel, pos);
+          m_SampleConfigLayoutPanel.RemoveRow(pos);
         }
       }
 
@@ -1172,7 +1170,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         ParseResult parseResult = m_SamplerPositionsType.Validate(currPos, FormatInfo.DefaultFormat, false);
         if (!parseResult.Success)
         {
-          m_ErrorProvider.SetError(m_PositionContainer, parseResult.ErrorMessage);
+          m_ErrorProvider.SetError(m_PositionContainer, parseResult.Message);
           e.Cancel = true;
         }
       }
@@ -1203,7 +1201,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         // A tray definition from the device takes precedence; otherwise positions come from the
         // sampler itself.
-        if (device.TryGetTrayDefinition(out rackDefinition))
+        if (DeviceHelper.TryGetTrayDefinition(device, out rackDefinition))
         {
           m_RackEnumerable = new RackDescription(rackDefinition);
         }

@@ -20,6 +20,7 @@ using Mivotor.Common;
 using Mivotor.Common.Configuration;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
+using Mivotor.Chromeleon.Discovery.Client;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Controls
 {
@@ -144,7 +145,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     #region Public Properties
 
-    [DefaultValue(FilterBarViewOption.ShowAll)]
+    [DefaultValue(FilterBarViewOption.All)]
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     public FilterBarViewOption ViewOption
@@ -155,7 +156,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         if (value != m_ViewOption)
         {
           // A zero value maps to ShowAll.
-          m_ViewOption = (value == 0) ? FilterBarViewOption.ShowAll : value;
+          m_ViewOption = (value == 0) ? FilterBarViewOption.All : value;
           FillList();
         }
       }
@@ -426,14 +427,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     public IRichListBoxItem GetItemAtPoint(Point clientPoint)
     {
-      int nIndex, nSubIndex, nWidth;
+      int nIndex = IndexFromPoint(clientPoint);
 
-      if (!HitTest(clientPoint.X, clientPoint.Y, out nIndex, out nSubIndex,
-        out nWidth))
+      if (nIndex < 0 || nIndex >= Items.Count)
       {
         return null;
       }
-      return Items[nIndex];
+      return Items[nIndex] as IRichListBoxItem;
     }
 
     public void EditSelectedItem()
@@ -647,7 +647,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
           filterDataVaults += "\n";
         }
 
-        filterDataVaults += UriHelper.IsHostLocal(uri)
+        filterDataVaults += UriHelper.IsHostLocal(uri.Host)
           ? uri.ItemName()
           : string.Format(CultureInfo.CurrentCulture,
             "{0}/{1}", uri.Host.ToUpper(), uri.ItemName());
@@ -890,7 +890,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         case ProcedureListControl.EWorkflowGroupingOption.ByDataVault:
           #region Group by Data Vault
           {
-            Uri dataVaultUri = procedure.ProcedureUri.GetDataVaultUri();
+            Uri dataVaultUri = ContainedObjectsHelper.GetDataVaultUri(procedure.ProcedureUri);
             var captionItem = Items.OfType<ProcedureRichListBoxCaptionItem>().FirstOrDefault(
               item => UriHelper.IsUriMatch(item.DataVaultUri, dataVaultUri));
             if (captionItem == null)
@@ -1345,7 +1345,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       if (InitialProcedureUri != null)
       {
         // Make sure the vault is logged in.
-        Uri uri = InitialProcedureUri.GetDataVaultUri();
+        Uri uri = ContainedObjectsHelper.GetDataVaultUri(InitialProcedureUri);
         if (uri != null)
         {
           var statusManager = DataVaultStatusManagerHelper.GetDataVaultStatusManager(uri);
@@ -1399,10 +1399,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       // The value returned is a lazy query, so it reads ViewOption and FilterText when FillList
       // enumerates it.
       HasLocalProcedures = workingProcedures.Any(procedure =>
-        FilterProcedure(procedure, FilterBarViewOption.ShowLocal, string.Empty));
+        FilterProcedure(procedure, FilterBarViewOption.Local, string.Empty));
 
       HasFavoriteProcedures = workingProcedures.Any(procedure =>
-        FilterProcedure(procedure, FilterBarViewOption.ShowFavorites, string.Empty));
+        FilterProcedure(procedure, FilterBarViewOption.Favorites, string.Empty));
 
       var filtered =
         workingProcedures.Where(procedure =>
@@ -1418,7 +1418,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
       Uri uri = procedure.ProcedureUri;
 
       // Must at least be a dataVault.
-      Uri dataVaultUri = uri.GetDataVaultUri();
+      Uri dataVaultUri = ContainedObjectsHelper.GetDataVaultUri(uri);
       if (dataVaultUri == null)
       {
         return false;
@@ -1443,11 +1443,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       switch (filterOption)
       {
-        case FilterBarViewOption.ShowLocal:
-          passes = UriHelper.IsHostLocal(uri);
+        case FilterBarViewOption.Local:
+          passes = UriHelper.IsHostLocal(uri.Host);
           break;
 
-        case FilterBarViewOption.ShowFavorites:
+        case FilterBarViewOption.Favorites:
           passes = FavoriteProcedures.Contains(uri);
           break;
       }
@@ -1478,7 +1478,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       if (passes && m_FilterDataVault.Count > 0)
       {
-        passes = m_FilterDataVault.Contains(procedure.ProcedureUri.GetDataVaultUri());
+        passes = m_FilterDataVault.Contains(ContainedObjectsHelper.GetDataVaultUri(procedure.ProcedureUri));
       }
 
       return passes;
@@ -1516,8 +1516,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         case ProcedureListControl.EWorkflowGroupingOption.ByDataVault:
           #region Group by Data Vault
           {
-            var firstIsLocal = UriHelper.IsHostLocal(firstProcedure.ProcedureUri);
-            var secondIsLocal = UriHelper.IsHostLocal(secondProcedure.ProcedureUri);
+            var firstIsLocal = UriHelper.IsHostLocal(firstProcedure.ProcedureUri.Host);
+            var secondIsLocal = UriHelper.IsHostLocal(secondProcedure.ProcedureUri.Host);
 
             if (firstIsLocal && !secondIsLocal)
             {
@@ -1615,7 +1615,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
           }
 
           // Reassigning the tooltip text makes it refresh after a size change.
-          item.ToolTipText = item.ToolTipText;
+          item.ToolTip = item.ToolTip;
         }
       }
     }

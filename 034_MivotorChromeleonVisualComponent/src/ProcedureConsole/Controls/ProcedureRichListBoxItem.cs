@@ -11,6 +11,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
+using Mivotor.Chromeleon.Discovery.Client;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Controls
 {
@@ -58,7 +59,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			if (grouping == ProcedureListControl.EWorkflowGroupingOption.ByDataVault)
 			{
 				Text = ProcedureName;
-				ToolTipText = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+				ToolTip = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 				return;
 			}
 
@@ -68,7 +69,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			else
 				Text = UniqueName;
 
-			ToolTipText = UniqueName + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+			ToolTip = UniqueName + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 		}
 
 		public void Update(IProcedure procedure)
@@ -89,7 +90,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			
 			
 			Text = ProcedureName;
-			ToolTipText = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
+			ToolTip = Text + "\n" + Resources.StateText + ": " + stateDescription + "\n" + Resources.TypeText + ": " + localizedType;
 		}
 
 		public Uri ProcedureUri { get; private set; }
@@ -157,26 +158,26 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 			if (String.Compare(ProcedureState.Completed.ToString(), stateString, StringComparison.Ordinal) == 0)
 				return ProcedureState.Completed;
 
-			if (String.Compare(ProcedureState.Running.ToString(), stateString, StringComparison.Ordinal) == 0)
-				return ProcedureState.Running;
+			if (String.Compare(ProcedureState.Executing.ToString(), stateString, StringComparison.Ordinal) == 0)
+				return ProcedureState.Executing;
 
 			if (String.Compare(ProcedureState.Suspended.ToString(), stateString, StringComparison.Ordinal) == 0)
 				return ProcedureState.Suspended;
 
-			return ProcedureState.None;
+			return ProcedureState.UnknownEnumValue;
 		}
 
 		protected override void OnItemClicked(RichListBoxItemEventArgs e)
 		{
 			base.OnItemClicked(e);
 
-			if (e.Action == RichListBoxItemEventArgs.ActionType.MouseClick)
+			if (e.Action == RichListBoxItemEventArgs.ActionType.Click)
 			{
 				if (m_EditFirstClickTick > 0)
 				{
 					if (Environment.TickCount - m_EditFirstClickTick < m_EditClickTimeout)
 					{
-						ProcedureRichListBox listBox = ListBox as ProcedureRichListBox;
+						ProcedureRichListBox listBox = Owner as ProcedureRichListBox;
 						if (this == listBox.SelectedItem)
 							listBox.EditSelectedItem();
 

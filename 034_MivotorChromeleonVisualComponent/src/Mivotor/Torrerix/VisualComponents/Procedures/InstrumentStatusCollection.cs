@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
    using System;
    using System.Collections.Generic;
@@ -6,12 +6,10 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
    using System.Diagnostics.CodeAnalysis;
    using System.Linq;
    using System.Reflection;
-   using Mivotor.Torrerix.Data;
-   using Mivotor.Torrerix.Instruments.Client;
-   using Mivotor.Torrerix.InstrumentServerInterfaces;
-   using Mivotor.Torrerix.UserInterface.InstrumentControls;
+   using Mivotor.Chromeleon.Data;
+   using Mivotor.Chromeleon.Instruments.Client;
+   using Mivotor.Chromeleon.UserInterface.InstrumentControls;
    using Mivotor.Common.Configuration;
-   using Mivotor.Common.Resources;
    using Mivotor.Common.Serialization;
    using Mivotor.Common.Utilities;
 
@@ -42,7 +40,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
          if (!CmConfiguration.TryReadUserSetting(ProcedureConsoleView.eWorkflowConsolePreferencesSection, m_InstrumentFilterSettingName, out m_FilterOption))
          {
             // This default is used when no setting was saved or it could not be read.
-            m_FilterOption = new EnumSerializationAdapter<Mivotor.Common.Controls.FilterBarViewOption>(Mivotor.Common.Controls.FilterBarViewOption.FilterInstrumentsForActiveReportLocally);
+            m_FilterOption = new EnumSerializationAdapter<Mivotor.Common.Controls.FilterBarViewOption>(Mivotor.Common.Controls.FilterBarViewOption.Local);
          }
       }
 
@@ -133,11 +131,11 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
             // instruments.
             switch (this.FilterOption)
             {
-               case Mivotor.Common.Controls.FilterBarViewOption.ShowOnlyFavorites:
+               case Mivotor.Common.Controls.FilterBarViewOption.Favorites:
                   instruments = InstrumentFavorites.FavoriteInstruments(allInstruments);
                   break;
 
-               case Mivotor.Common.Controls.FilterBarViewOption.FilterInstrumentsForActiveReportLocally:
+               case Mivotor.Common.Controls.FilterBarViewOption.Local:
                   instruments = InstrumentFavorites.LocalInstruments(allInstruments);
                   break;
 
@@ -365,7 +363,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
             foreach (InstrumentStatusItem instrumentStatusItem in this.Items)
             {
                // There is a known 5 minute delay before realizing an ungraceful disconnect.
-               if (instrumentStatusItem.Instrument.Connection == Progress.Complete)
+               if (instrumentStatusItem.Instrument.Connection == Progress.Ready)
                {
                   instrumentStatusItem.Instrument.DisconnectAsync(this);
                }

@@ -2,16 +2,12 @@ using System;
 using System.Windows.Forms;
 using System.Globalization;
 
-using Mivotor.Torrerix.ConsoleFramework;
-using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.Discovery;
-using Mivotor.Torrerix.InstrumentAccess;
-using Mivotor.Torrerix.ObjectPicker;
-using Mivotor.Torrerix.DiscoveryControls;
-using Mivotor.Torrerix.CustomFormulaManager;
-using Mivotor.Torrerix.Common;
+using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Discovery;
+using Mivotor.Chromeleon.Common;
 
-namespace Mivotor.Torrerix.VisualComponents.Procedures
+namespace Mivotor.Chromeleon.VisualComponents.Procedures
 {
 	/// <summary>
 	/// ProcedureNavigatorConsoleObject class for the console framework
@@ -44,7 +40,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 		/// <summary>
 		/// Id of the console object
 		/// </summary>
-		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.PmNavigator; } }
+		protected override ConsoleObjectId ObjectId { get { return ConsoleObjectId.eWorkflowNavigator; } }
 
 		/// <summary>
 		/// Supported features on this pane
@@ -58,15 +54,15 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 				ConsoleFeatures features = 
 					ConsoleFeatures.ImportExternalData |
 						ConsoleFeatures.ImportFrom |
-						ConsoleFeatures.PropertyGeneral |
-						ConsoleFeatures.NewView;
+						ConsoleFeatures.ShowProperties |
+						ConsoleFeatures.CreateEworkflow;
                 // Rename, Delete and ExportTo act on the selected procedure, so they are offered
                 // only when one exists.
                 if ( ConsoleEnvironment.SelectedEworkflow != null )
                 {
                     features |= ConsoleFeatures.Rename |
                                 ConsoleFeatures.Delete |
-                                ConsoleFeatures.ExportTo;
+                                ConsoleFeatures.SendTo;
                 }
                 return features;
 			}
@@ -166,7 +162,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 
         #region Essentual features - only one real object will handle them
 		/// <summary>
-		/// Feature handler for ConsoleFeatures.NewView
+		/// Feature handler for ConsoleFeatures.CreateEworkflow
 		/// Just refreshes the procedure list
 		/// </summary>
 		/// <param name="arguments">Not used</param>
@@ -212,7 +208,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 		{
 			// Both previous and next lead to the procedure view, as this console has only the two
 			// panes.
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ProcedureView);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowView);
 		}
 
 		/// <summary>
@@ -221,7 +217,7 @@ namespace Mivotor.Torrerix.VisualComponents.Procedures
 		/// <param name="arguments">Not used</param>
 		protected override void SelectNextPane(params object[] arguments)
 		{
-			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.ProcedureView);
+			ConsoleEnvironment.SelectedObject = ConsoleEnvironment.GetConsoleObject(ConsoleObjectId.eWorkflowView);
 		}
 
 		/// <summary>
