@@ -484,11 +484,6 @@ namespace Syncfusion.Windows.Forms.Grid
             OnActivated();
         }
 
-        /// <summary>The renderer is made ready for the cell at <paramref name="rowIndex"/>, <paramref name="colIndex"/> before its editor shows.</summary>
-        protected virtual void OnInitialize(int rowIndex, int colIndex)
-        {
-        }
-
         /// <summary>The cell's editor has just shown.</summary>
         protected virtual void OnBeginEdit()
         {
@@ -511,10 +506,6 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         protected virtual void OnKeyUp(KeyEventArgs e)
-        {
-        }
-
-        protected virtual void OnKeyPress(KeyPressEventArgs e)
         {
         }
 
@@ -578,10 +569,6 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool IsDisposing { get; private set; }
 
-        public bool IsDisposed { get; private set; }
-
-        /// <summary>Whether the cell's value can be edited (a renderer that only shows its value turns it off).</summary>
-        public bool SupportsEditing { get; set; } = true;
     }
 
     /// <summary>Text box cells: the text is edited in a TextBox laid over the cell.</summary>

@@ -102,12 +102,6 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
-        /// <summary>Makes the top left cell of <paramref name="range"/> current.</summary>
-        public bool MoveTo(GridRangeInfo range, GridSetCurrentCellOptions options)
-        {
-            return MoveTo(range.Top, range.Left, options);
-        }
-
         public bool MoveTo(int rowIndex, int colIndex)
         {
             return MoveTo(rowIndex, colIndex, GridSetCurrentCellOptions.None);
@@ -1365,16 +1359,6 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The keys move the current cell; F2 and Enter edit it; the current cell's renderer sees them first.</summary>
-        /// <summary>A typed character goes to the renderer of the current cell.</summary>
-        protected override void OnKeyPress(KeyPressEventArgs e)
-        {
-            base.OnKeyPress(e);
-            if (!e.Handled && CurrentCell.IsActive && CurrentCell.Renderer != null)
-            {
-                CurrentCell.Renderer.OnKeyPress(e);
-            }
-        }
-
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
