@@ -70,7 +70,7 @@ namespace Mivotor.Common.Controls
             if (settings == null)
                 return false;
             if (overwrite == OverwritePageSettings.Confirm || overwrite == OverwritePageSettings.All)
-                Settings.PrinterName = settings.PrinterName;
+                PrinterName = settings.PrinterName;
             if ((overwrite & OverwritePageSettings.PageSettings) != 0 || (overwrite & OverwritePageSettings.OnlyPaperSizeAndPaperSource) != 0)
             {
                 PageSettings source = settings.DefaultPageSettings;

@@ -166,12 +166,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
         {
             FrameInfo frame = FrameManager.OpenFrame(sequence);
             Pump();
-            IElectronicReport report = RunWizard(sequence);
-            ClickWhenShown("buttonAdvOk");
-            ((ToolStripButton)frame.Window.GetType().GetField("m_SaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frame.Window)).PerformClick();
-            Pump();
-            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
-            return report;
+            try
+            {
+                IElectronicReport report = RunWizard(sequence);
+                ClickWhenShown("buttonAdvOk");
+                ((ToolStripButton)frame.Window.GetType().GetField("m_SaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frame.Window)).PerformClick();
+                Pump();
+                return report;
+            }
+            finally
+            {
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            }
         }
 
         [Fact]
@@ -215,30 +221,36 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 IElectronicReport report = CreateInStudio(sequence);
 
                 // the Studio opens the report in the electronic report category and its presentation object
-                FrameInfo frame = FrameManager.OpenElectronicReport(report);
-                Pump();
-                var presentation = Assert.IsType<ElectronicReportPresentationObject>(frame.Environment.ActiveObject);
-                var view = (Control)typeof(ElectronicReportPresentationObject).GetProperty("ElectronicReportView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(presentation);
+                try
+                {
+                    FrameInfo frame = FrameManager.OpenElectronicReport(report);
+                    Pump();
+                    var presentation = Assert.IsType<ElectronicReportPresentationObject>(frame.Environment.ActiveObject);
+                    var view = (Control)typeof(ElectronicReportPresentationObject).GetProperty("ElectronicReportView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(presentation);
 
-                // its ribbon offers no signature step, and says why
-                var tab = ((System.Collections.Generic.IEnumerable<Syncfusion.Windows.Forms.Tools.ToolStripTabItem>)view.GetType().GetProperty("RibbonTabItems").GetValue(view)).Single();
-                ToolStripItem submit = Find<ToolStrip>(tab.Panel, strip => strip.Items.ContainsKey("toolStripButtonChangeSignStatus")).Items["toolStripButtonChangeSignStatus"];
-                Assert.False(submit.Enabled);
-                Assert.Equal("No Compliance Tools license.", submit.ToolTipText);
+                    // its ribbon offers no signature step, and says why
+                    var tab = ((System.Collections.Generic.IEnumerable<Syncfusion.Windows.Forms.Tools.ToolStripTabItem>)view.GetType().GetProperty("RibbonTabItems").GetValue(view)).Single();
+                    ToolStripItem submit = Find<ToolStrip>(tab.Panel, strip => strip.Items.ContainsKey("toolStripButtonChangeSignStatus")).Items["toolStripButtonChangeSignStatus"];
+                    Assert.False(submit.Enabled);
+                    Assert.Equal("No Compliance Tools license.", submit.ToolTipText);
 
-                // the submission asked of the view all the same (as the ribbon asks it) is refused: the message bar says so
-                var target = (IChangeCommandTarget)view;
-                var command = new ChangeCommand<SignatureStates>("Signature_ChangeSignStatus", "Signature_ChangeSignStatus", "Submit", "Submit",
-                    SignatureStates.Submitted, SignatureStates.Unsigned);
-                Assert.Equal(MayExecuteResult.ShowDisabled, target.MayExecute(command));
-                target.Execute(command);
-                Assert.True(frame.Environment.FrameControls.MessageBarController.ContainsMessage(
-                    "No Compliance Tools license.  Electronic Signatures could not be signed, verified or removed."));
-                // and the sequence, as the sequence editor (038) asks it
-                Assert.Equal(ChangeSignatureStateResult.NoComplianceToolsLicense, sequence.ChangeSignatureState(report, SignatureStates.Submitted, null));
-                Assert.Equal(SignatureStatus.Unsigned, sequence.ElectronicSignature.Status);
-                // closed while the cache is open (outside it the Studio refuses to close)
-                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                    // the submission asked of the view all the same (as the ribbon asks it) is refused: the message bar says so
+                    var target = (IChangeCommandTarget)view;
+                    var command = new ChangeCommand<SignatureStates>("Signature_ChangeSignStatus", "Signature_ChangeSignStatus", "Submit", "Submit",
+                        SignatureStates.Submitted, SignatureStates.Unsigned);
+                    Assert.Equal(MayExecuteResult.ShowDisabled, target.MayExecute(command));
+                    target.Execute(command);
+                    Assert.True(frame.Environment.FrameControls.MessageBarController.ContainsMessage(
+                        "No Compliance Tools license.  Electronic Signatures could not be signed, verified or removed."));
+                    // and the sequence, as the sequence editor (038) asks it
+                    Assert.Equal(ChangeSignatureStateResult.NoComplianceToolsLicense, sequence.ChangeSignatureState(report, SignatureStates.Submitted, null));
+                    Assert.Equal(SignatureStatus.Unsigned, sequence.ElectronicSignature.Status);
+                }
+                finally
+                {
+                    // closed while the cache is open (outside it the Studio refuses to close)
+                    FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
             }
         }
     }
