@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             BackColor = SystemColors.Window;
 
             // read the preferred instrument from user settings
-            CmConfiguration.TryReadUserSetting(m_Preferences, m_PreferredInstrument, default(Uri), ref m_InitialUri);
+            CmConfiguration.TryReadUserSetting(m_Preferences, m_PreferredInstrument, default(Uri), out m_InitialUri);
             // These override designer values: the list shows no toolbar and waits 300 ms before
             // reporting a selection, instead of 1 ms.
             m_InstrumentList.UpdatesPreferences = true;
@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     }
 
                     // Get a collection of the local instruments.
-                    var locals = items.Where(item => UriHelper.IsHostLocal(item.ApplicationUri));
+                    var locals = items.Where(item => UriHelper.IsHostLocal(item.ApplicationUri.Host));
 
                     // Use the first of the locals, or first in the entire list if no locals.
                     if (locals.Count() > 0)
@@ -397,7 +397,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         [Conditional("AutoConnectLocalInstruments")]
         private void ConnectIfLocal(IInstrument instrument)
         {
-            if (UriHelper.IsHostLocal(instrument.ApplicationUri))
+            if (UriHelper.IsHostLocal(instrument.ApplicationUri.Host))
             {
                 instrument.ConnectAsync(this);
             }
