@@ -32,7 +32,7 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>Runs the action on the control's thread and waits for it.</summary>
-        public static void SafeInvoke(Control control, Action action)
+        public static void SafeInvoke(this Control control, Action action)
         {
             if (control.InvokeRequired)
             {

@@ -124,3 +124,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
         IEnumerable<IInstrument> Instruments { get; }
     }
 }
+
+namespace Mivotor.Chromeleon.Instruments.Client
+{
+    /// <summary>The instrument access a screen shows in the designer (written from 044's navigator): it reaches no instrument.</summary>
+    public class InstrumentAccessStub : InstrumentAccess
+    {
+        public static readonly InstrumentAccessStub Default = new InstrumentAccessStub();
+    }
+}
