@@ -994,7 +994,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             ISequence existingSequence = folder.Sequences.FirstOrDefault(item => item.Name == selectedSequenceName);
             if (existingSequence == null)
             {
-                folder.Reload(ItemReloadOptions.Default);
+                folder.Reload(ItemReloadOptions.None);
                 existingSequence = folder.Sequences.FirstOrDefault(item => item.Name == selectedSequenceName);
             }
 
@@ -1053,7 +1053,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                                     // of using the instances captured from the calling thread.
                                     targetSequence = ItemCache.GetItem(sequence.Url) as ISequence;
                                     IFolder selectedFolder = GetOrCreateFolder(selectedFolderUri);
-                                    targetSequence.CopyTo(selectedFolder, selectedSequenceName, CopyOptions.Default);
+                                    targetSequence.CopyTo(selectedFolder, selectedSequenceName, CopyOptions.None);
                                 }
                                 else
                                 {

@@ -100,7 +100,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     IDataItem parentItem;
                     if( ItemCache.TryGetItem( parentUri, out parentItem ) )
                     {
-                        parentItem.Reload( ItemReloadOptions.Force );
+                        parentItem.Reload( ItemReloadOptions.ForceReload );
                         break;
                     }
                 }
