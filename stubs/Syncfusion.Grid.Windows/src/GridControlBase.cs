@@ -355,7 +355,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event GridCurrentCellMovedEventHandler CurrentCellMoved;
 
-        public event CancelEventHandler CurrentCellMoving;
+        public event GridCurrentCellMovingEventHandler CurrentCellMoving;
 
         /// <summary>Raised before the current cell starts editing; cancelling it keeps the cell from editing.</summary>
         public event CancelEventHandler CurrentCellStartEditing;
@@ -1296,7 +1296,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal bool RaiseCurrentCellMoving(int rowIndex, int colIndex)
         {
-            var e = new CancelEventArgs();
+            var e = new GridCurrentCellMovingEventArgs(rowIndex, colIndex);
             OnCurrentCellMoving(e);
             if (e.Cancel)
             {
@@ -1438,9 +1438,10 @@ namespace Syncfusion.Windows.Forms.Grid
         protected virtual void OnCurrentCellMoving(CancelEventArgs e)
         {
             var handler = CurrentCellMoving;
-            if (handler != null)
+            var moving = e as GridCurrentCellMovingEventArgs;
+            if (handler != null && moving != null)
             {
-                handler(this, e);
+                handler(this, moving);
             }
         }
 

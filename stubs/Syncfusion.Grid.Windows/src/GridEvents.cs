@@ -437,4 +437,20 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     public delegate void GridCellButtonClickedEventHandler(object sender, GridCellButtonClickedEventArgs e);
+
+    /// <summary>The current cell is about to move to the cell given (a handler cancels the move).</summary>
+    public class GridCurrentCellMovingEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellMovingEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public delegate void GridCurrentCellMovingEventHandler(object sender, GridCurrentCellMovingEventArgs e);
 }
