@@ -121,7 +121,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 var args = !m_IsMainFormClosing 
                     ? e 
                     : new FormClosedEventArgs(CloseReason.FormOwnerClosing);
-                EventsHelper.Fire(m_FormClosedHandler, form, args);
+                Mivotor.EventsHelper.EventsHelper.Fire(m_FormClosedHandler, form, args);
 
                 if (m_FormList.Contains(form))
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Mivotor.Common.Utilities;
+using Mivotor.EventsHelper;
 using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.InstrumentViews
