@@ -1,5 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Common.UserManagement;
+using Logon = Mivotor.Chromeleon.Common.UserManagement.Logon;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,5 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Common;
+using UserProfiles = Mivotor.Chromeleon.Common.UserProfiles;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;

@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
         /// they are shown; with a request that ignores the check, the user may carry that one out instead
         /// (DialogResult.Ignore). OK when the check found nothing of that level, Abort when the request failed.
         /// </summary>
-        public static DialogResult ReadyCheckWithResultsDialog(Func<ReadyCheckResults> checkedRequest, Func<ReadyCheckResults> ignoringRequest, AuditLevel level)
+        public static DialogResult ReadyCheckWithResultsDialog(Func<ReadyCheckResults> checkedRequest, Func<ReadyCheckResults> ignoringRequest = null, AuditLevel level = AuditLevel.Error)
         {
             ReadyCheckResults results;
             try
