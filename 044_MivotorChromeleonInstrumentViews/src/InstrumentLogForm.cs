@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_StatusStrip
             // 
             m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(m_StatusStrip, Mivotor.Chromeleon.Help.HelpTopicId.None);
-            m_StatusStrip.Dock = Syncfusion.Windows.Forms.Tools.DockStyleEx.Bottom;
+            m_StatusStrip.Dock = System.Windows.Forms.DockStyle.Bottom;
             m_StatusStrip.Items.AddRange(new ToolStripItem[] {
             m_LabelRowCount});
             resources.ApplyResources(m_StatusStrip, "m_StatusStrip");

@@ -124,8 +124,22 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool NoneButtonVisible { get; set; }
 
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (EnableNullKeys && EnableNullDate && (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back))
+            {
+                IsNullDate = true;
+                e.Handled = true;
+                return;
+            }
+            base.OnKeyDown(e);
+        }
+
         /// <summary>Whether the picker may hold no date (IsNullDate), shown as NullString.</summary>
         public bool EnableNullDate { get; set; }
+
+        /// <summary>Whether Delete or Backspace clears the date (when EnableNullDate allows no date).</summary>
+        public bool EnableNullKeys { get; set; }
 
         public string NullString { get; set; } = string.Empty;
 
