@@ -121,5 +121,9 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// Intent to open Studio/DocumentHandler in Mainframe.
         /// </summary>
         OpenStudio = 0x4000000,
+        /// <summary>
+        /// Switch the content (tab) an object's panel shows.
+        /// </summary>
+        SwitchPanelContent = 0x8000000,
     }
 }

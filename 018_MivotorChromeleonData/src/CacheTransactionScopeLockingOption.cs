@@ -24,6 +24,16 @@ namespace Mivotor.Chromeleon.Data
         /// <remarks>
         /// Locks will be held until end of the top-level transaction
         /// </remarks>
-        Late
+        Late,
+
+        /// <summary>
+        /// Synchronous access; no locks are acquired for the scope
+        /// </summary>
+        Sync,
+
+        /// <summary>
+        /// The scope neither locks nor validates items shared with other transactions
+        /// </summary>
+        DisableSharedValidation
     }
 }

@@ -49,6 +49,8 @@ namespace Mivotor.Chromeleon.Data
 
     // A Dispose because the transaction the item's data changed in ended (committed or aborted), and one because every instance of the item is replaced.
     CommitOrAbort = 8,
-    ReplaceAllInstances = 9
+    ReplaceAllInstances = 9,
+    // A Dispose because the item's parent was disposed.
+    ParentDisposed = 10
   }
 }

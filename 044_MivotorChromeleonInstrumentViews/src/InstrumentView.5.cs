@@ -200,17 +200,17 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 return;
             }
             string host = this.m_Instrument.ApplicationUri.Host;
-            XElement serviceData = DiscoveryExtensions.GetServiceData(Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance, Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.MaintenanceWindowStatusService, host);
+            XElement serviceData = DiscoveryExtensions.GetServiceData(Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance, Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.Workstation, host);
             if (serviceData != null)
             {
                 MaintenanceState state = MaintenanceWindowService.GetState(serviceData);
-                if (state != MaintenanceState.Disabled)
+                if (state != MaintenanceState.None)
                 {
                     string notification = MaintenanceWindowService.GetNotification(serviceData, host);
                     MessageImportance documentDocumentState = MessageImportance.Information;
                     // A state that blocks instrument connections is raised to Hazardous. Every
-                    // other state that is not Disabled shows as Information.
-                    if (state == MaintenanceState.ActiveBlockInstrumentConnection)
+                    // other state that is not None shows as Information.
+                    if (state == MaintenanceState.UnderMaintenance)
                     {
                         documentDocumentState = MessageImportance.Hazardous;
                     }
@@ -228,7 +228,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 }
                 else
                 {
-                    // Disabled is treated the same as having no service data, so the cleanup below
+                    // None is treated the same as having no service data, so the cleanup below
                     // removes any notice still showing.
                     serviceData = null;
                 }
@@ -264,8 +264,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
         private bool ShowErrorIfUnderMaintenance()
         {
             string name = (this.m_Instrument != null) ? this.m_Instrument.ApplicationUri.Host : UriHelper.NetworkAppropriateLocalHostName;
-            XElement serviceData = DiscoveryExtensions.GetServiceData(Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance, Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.MaintenanceWindowStatusService, name);
-            if (serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.ActiveBlockInstrumentConnection)
+            XElement serviceData = DiscoveryExtensions.GetServiceData(Mivotor.Chromeleon.Discovery.Client.DiscoveryAccess.Instance, Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.Workstation, name);
+            if (serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.UnderMaintenance)
             {
                 // The entry assembly's name is used as the dialog caption.
                 MessageBox.Show(MaintenanceWindowService.GetNotification(serviceData, name), Assembly.GetEntryAssembly().GetName().Name, MessageBoxButtons.OK, MessageBoxIcon.Hand);

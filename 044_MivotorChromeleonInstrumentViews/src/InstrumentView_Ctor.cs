@@ -327,7 +327,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 dialog.AddFilter(Chromeleon.Data.Common.ItemTypeId.InstrumentMethod);
                 dialog.Title = Properties.Resources.OpenInstrumentMethodTitle;
                 dialog.PickButtonText = Properties.Resources.OpenText;
-                dialog.PickMode = ObjectPicker.PickMode.Single;
+                dialog.PickMode = ObjectPicker.PickMode.OpenItem;
                 dialog.MultiSelect = false;
                 // CheckObjectExists limits the result to an existing instrument method, and only
                 // the first selected URL is used.

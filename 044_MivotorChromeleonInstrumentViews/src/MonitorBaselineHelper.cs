@@ -401,9 +401,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
             dialog.Title = Resources.SaveSequenceAs;
             dialog.PickButtonText = Resources.OK;
-            dialog.DefaultView = ObjectPickerView.Standard;
+            dialog.DefaultView = ObjectPickerView.List;
             dialog.MultiSelect = false;
-            dialog.PickMode = PickMode.Files;
+            dialog.PickMode = PickMode.PickLocation;
             // PickCheckOption starts unchecked, so a destination is saved as a preference only
             // when the user ticks the option each time.
             dialog.OverwritePrompt = false;
@@ -1042,7 +1042,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                         try
                         {
                             // Raise the cache transaction level to handle any item operation.
-                            using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Exclusive))
+                            using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                             {
                                 // With no matching sequence, the whole source sequence is copied
                                 // under the chosen name. Otherwise only the current injection is
@@ -1135,7 +1135,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (!ItemCache.TryGetItem(folderUri, out folder))
             {
                 // Raise the cache transaction level to handle any item operation.
-                using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Exclusive))
+                using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                 {
                     folder = ItemCache.GetOrCreateItem(folderUri);
                     transactionScope.Complete();

@@ -258,9 +258,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             else
             {
-                var serviceData = DiscoveryAccess.Instance.GetServiceData(ServiceType.MaintenanceWindowService, m_Instrument.ApplicationUri.Host);
+                var serviceData = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, m_Instrument.ApplicationUri.Host);
 
-                m_IsUnderMaintenance = serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.Started;
+                m_IsUnderMaintenance = serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.UnderMaintenance;
             }
 
             UpdateControls();
@@ -319,7 +319,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 objectPicker.HideReadOnlyDataVaults = true;
                 objectPicker.InitialName = sequence.Name;
                 objectPicker.PickButtonText = Properties.Resources.SpecifyUploadButton;
-                objectPicker.PickMode = PickMode.MultiLevelSave;
+                objectPicker.PickMode = PickMode.PickLocation;
                 objectPicker.Text = Properties.Resources.SpecifyUploadCaption;
 
                 if (DialogResult.OK == objectPicker.ShowDialog(owner))
@@ -776,7 +776,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 {
                     objectPicker.Title = Properties.Resources.QueueViewAddCommandText;
                     objectPicker.AddFilter(ItemTypeId.DataVault);
-                    objectPicker.DefaultView = ObjectPickerView.DataVaultSearch;
+                    objectPicker.DefaultView = ObjectPickerView.List;
                     objectPicker.PickButtonText = Properties.Resources.QueueViewAddCommandText;
                     objectPicker.MultiSelect = true;
                     objectPicker.InitialUrl = m_InitialUrl;
@@ -956,7 +956,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                                         }
                                         catch (Exception ex)
                                         {
-                                            ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.Dialog);
+                                            ChromeleonExceptionHandler.ReportError(ex.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
                                             continue;
                                         }
                                     }
@@ -1549,7 +1549,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (!m_ManualColumnSizing)
             {
                 // Only set manual sizing flag if column is explicitly being resized.
-                if (e.Reason == GridResizeCellsReason.MouseDoubleClicked || e.Reason == GridResizeCellsReason.MouseDragged || e.Reason == GridResizeCellsReason.ResizedFromCode)
+                if (e.Reason == GridResizeCellsReason.DoubleClick || e.Reason == GridResizeCellsReason.MouseUp || e.Reason == GridResizeCellsReason.ResizedFromCode)
                 {
                     m_ManualColumnSizing = true;
                 }
@@ -2045,10 +2045,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 }
 
                 objectPicker.InitialUrl = url;
-                objectPicker.AddFilter(ItemTypeId.Method);
+                objectPicker.AddFilter(ItemTypeId.InstrumentMethod);
                 objectPicker.Title = Properties.Resources.OpenInstrumentMethodTitle;
                 objectPicker.PickButtonText = Properties.Resources.OpenText;
-                objectPicker.PickMode = PickMode.SingleItemLoad;
+                objectPicker.PickMode = PickMode.OpenItem;
                 objectPicker.MultiSelect = false;
                 objectPicker.CheckObjectExists = true;
                 objectPicker.InstrumentUri = (Instrument != null) ? Instrument.ApplicationUri : null;

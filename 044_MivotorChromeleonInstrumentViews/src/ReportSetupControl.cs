@@ -335,7 +335,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception x)
             {
-                ChromeleonExceptionHandler.ReportError(x, ErrorReportMode.ShowMessageBox, x.Message);
+                ChromeleonExceptionHandler.ReportError(x, ErrorReportMode.MessageBox, x.Message);
 
                 // The handler is detached while the box is restored to the stored value. Without
                 // this, the restore would run this method again and could claim or release
@@ -473,7 +473,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (Exception x)
             {
-                ChromeleonExceptionHandler.ReportError(x, ErrorReportMode.ShowMessageBox, x.Message);
+                ChromeleonExceptionHandler.ReportError(x, ErrorReportMode.MessageBox, x.Message);
 
                 m_CheckBoxExportReport.CheckStateChanged -= OnExportReportCheckChanged;
                 // The handler is detached so restoring the stored value does not run this method

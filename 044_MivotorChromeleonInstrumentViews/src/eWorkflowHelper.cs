@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (DataException ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, owner as Form, ErrorReportMode.Log);
+                ChromeleonExceptionHandler.ReportError(ex, owner as Form, ErrorReportMode.SuppressAndContinue);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 case ProcedureState.ReadyForUse:
                     privilege = "RunEWorkflowReadyForUse";
                     break;
-                case ProcedureState.Active:
+                case ProcedureState.ApprovedForUse:
                     privilege = "ExecuteEWorkflow";
                     break;
                 case ProcedureState.Retired:
@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             catch (Exception ex)
             {
                 // Any failure while the wizard runs is shown without logging.
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.NoLogging);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
             }
         }
        
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 catch (MissingPrivilegeException ex)
                 {
                     privileged = false;
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.NoLogging);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
                 }
             }
             return privileged;

@@ -26,7 +26,10 @@ namespace Mivotor.InstrumentServerInterfaces
         Shutdown,
         CustomChange,
         ReturnToOriginalPosition,
-        ReturnToSafePosition
+        ReturnToSafePosition,
+        DoNothing,
+        RunSmartShutdown,
+        RunSmartStandby
     }
 
     /// <summary>Where a sequence of the queue stands.</summary>
@@ -49,7 +52,16 @@ namespace Mivotor.InstrumentServerInterfaces
         Uploading,
         UploadFailed,
         NoAnalysisRequired,
-        PreProcessingSkipped
+        PreProcessingSkipped,
+        SequenceRun,
+        SequenceAcquiring,
+        SequenceError,
+        Failing,
+        DeviceSynchronizationError,
+        MethodSynchronizationError,
+        WaitingForCloudResults,
+        InTransit,
+        TransitionError
     }
 
     /// <summary>When the sequences of a queue are uploaded to their vault.</summary>
@@ -418,6 +430,8 @@ namespace Mivotor.InstrumentServerInterfaces
         ThisController,
         OtherController,
         Released,
-        Stolen
+        Stolen,
+        Client,
+        Unclaimed
     }
 }

@@ -256,13 +256,16 @@ namespace Mivotor.InstrumentServerInterfaces
         StartupEquilibration,
         StartupTransient,
         Shutdown,
-        ShutdownEquilibration
+        ShutdownEquilibration,
+        QueueSequence,
+        StartWithMethod,
+        Standby
     }
 
     [DataContract]
     public class StartSmartXParameters
     {
-        public StartSmartXParameters(SmartXOperation operation, Uri url, bool isWanImprovedClient)
+        public StartSmartXParameters(SmartXOperation operation, Uri url, bool isWanImprovedClient = false)
         {
             Operation = operation;
             Url = url;

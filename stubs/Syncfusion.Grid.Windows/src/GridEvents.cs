@@ -344,6 +344,7 @@ namespace Syncfusion.Windows.Forms.Grid
         AutoFitColumnByMouse,
         AutoFitColumnByMenu,
         Reset,
+        ResizedFromCode,
     }
 
     public class GridCurrentCellValidateStringEventArgs : CancelEventArgs
