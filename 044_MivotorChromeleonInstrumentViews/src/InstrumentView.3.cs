@@ -454,8 +454,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
       {
         string commandName =
           m_SystemPath +
-            (acquisitionOn ? StandardCommandID.AcquisitionOn.ToString() :
-                             StandardCommandID.AcquisitionOff.ToString());
+            (acquisitionOn ? Mivotor.Chromeleon.Symbols.StandardCommandID.AcquisitionOn.ToString() :
+                             Mivotor.Chromeleon.Symbols.StandardCommandID.AcquisitionOff.ToString());
         var parameters = new Dictionary<string, string>();
 
         DialogResult dialogResult = InstrumentRequestWrapper.ReadyCheckWithResultsDialog(

@@ -21,6 +21,7 @@ using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Replication;
+using Mivotor.Chromeleon.Data.Common.Replication.Exceptions;
 using Mivotor.Chromeleon.Data.Replication;
 using Mivotor.Chromeleon.Data.Server.Replication;
 using Mivotor.Chromeleon.Data;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.InstrumentServerInterfaces;

@@ -49,6 +49,18 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool AllowFloating { get; set; }
 
+        /// <summary>The value of a cell of this model was changed by an edit (raised once the edit is saved).</summary>
+        public event GridCellEventHandler ActiveTextChanged;
+
+        protected internal virtual void OnActiveTextChanged(GridCellEventArgs e)
+        {
+            GridCellEventHandler handler = ActiveTextChanged;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
         public abstract GridCellRendererBase CreateRenderer(GridControlBase control);
 
         /// <summary>The size the cell needs: its content (OnQueryPrefferedClientSize) and margins.</summary>
@@ -341,6 +353,11 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>The cell becomes the current cell (its renderer reads its value).</summary>
         protected internal virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cell stops being the current cell (after its edit ended).</summary>
+        protected internal virtual void OnDeactived(int rowIndex, int colIndex)
         {
         }
 

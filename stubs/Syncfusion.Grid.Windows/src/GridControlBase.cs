@@ -39,6 +39,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool IsEditing { get; private set; }
 
+        /// <summary>Whether the cell is the current cell.</summary>
+        public bool HasCurrentCellAt(int rowIndex, int colIndex)
+        {
+            return IsActive && RowIndex == rowIndex && ColIndex == colIndex;
+        }
+
         public bool IsModified { get; set; }
 
         /// <summary>The error of the last failed save of the current cell, and its message.</summary>
@@ -119,6 +125,10 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 return false;
             }
+            if (IsActive)
+            {
+                m_Grid.GetCellRenderer(RowIndex, ColIndex).OnDeactived(RowIndex, ColIndex);
+            }
             RowIndex = rowIndex;
             ColIndex = colIndex;
             m_Grid.GetCellRenderer(rowIndex, colIndex).OnInitialize(rowIndex, colIndex);
@@ -162,6 +172,10 @@ namespace Syncfusion.Windows.Forms.Grid
             else
             {
                 EndEdit();
+            }
+            if (IsActive)
+            {
+                m_Grid.GetCellRenderer(RowIndex, ColIndex).OnDeactived(RowIndex, ColIndex);
             }
             RowIndex = -1;
             ColIndex = -1;
@@ -214,6 +228,7 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Grid.Invalidate();
             if (saved)
             {
+                renderer.Model.OnActiveTextChanged(new GridCellEventArgs(RowIndex, ColIndex));
                 m_Grid.RaiseCurrentCellAcceptedChanges();
             }
             m_Grid.RaiseCurrentCellEditingComplete();

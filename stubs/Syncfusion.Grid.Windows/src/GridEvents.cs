@@ -7,6 +7,8 @@ using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Grid
 {
+    public delegate void GridCellEventHandler(object sender, GridCellEventArgs e);
+
     public class GridCellEventArgs : EventArgs
     {
         public GridCellEventArgs(int rowIndex, int colIndex)

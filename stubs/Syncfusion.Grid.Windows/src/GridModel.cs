@@ -168,6 +168,13 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Whether the column of the name (of a model that names its columns) is hidden.</summary>
+        public bool this[string name]
+        {
+            get { return this[m_Model.NameToColIndex(name)]; }
+            set { this[m_Model.NameToColIndex(name)] = value; }
+        }
+
         public void SetRange(int from, int to, bool hide)
         {
             for (int index = from; index <= to; index++)

@@ -341,6 +341,8 @@ namespace Mivotor.Chromeleon.Symbols
   public enum StandardCommandID
   {
     Reset,
+    AcquisitionOn,
+    AcquisitionOff,
   }
 
   /// <summary>Licensed features a driver may need.</summary>

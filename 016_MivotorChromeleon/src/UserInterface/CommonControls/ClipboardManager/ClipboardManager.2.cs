@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Common.Controls;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
 {
@@ -203,6 +205,53 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             }
 
             Complete(completeCallback, ClipboardOperationResult.Success, parent.Url, affected);
+        }
+
+        /// <summary>
+        /// Copies (or, with move, moves) the item at the source URL to the target URL (its parent and name) in
+        /// one transaction, under the wait cursor; a failure rolls back and is reported over the owner.
+        /// </summary>
+        /// <returns>Success for a copy, MoveInX for a move to another data vault, Failure when it failed.</returns>
+        public static ClipboardOperationResult CopyWithProgress(IWin32Window owner, Uri sourceUri, Uri targetUri, bool move)
+        {
+            if (sourceUri == null)
+                throw new ArgumentNullException("sourceUri");
+            if (targetUri == null)
+                throw new ArgumentNullException("targetUri");
+
+            Cursor previous = Cursor.Current;
+            Cursor.Current = Cursors.WaitCursor;
+            try
+            {
+                using (var scope = new CacheTransactionScope())
+                {
+                    IDataItem item = ItemCache.GetItem(sourceUri);
+                    var parent = (IParentItem)ItemCache.GetItem(targetUri.ParentUri());
+                    if (move)
+                    {
+                        item.Parent = parent;
+                        item.Name = targetUri.ItemName();
+                    }
+                    else
+                    {
+                        item.CopyTo(parent, targetUri.ItemName());
+                    }
+                    scope.Complete();
+                }
+            }
+            catch (Exception ex)
+            {
+                ChromeleonExceptionHandler.ReportError(ex, owner);
+                return ClipboardOperationResult.Failure;
+            }
+            finally
+            {
+                Cursor.Current = previous;
+            }
+
+            return move && !UriHelper.IsUriMatch(sourceUri.GetDataVaultUrl(), targetUri.GetDataVaultUrl())
+                ? ClipboardOperationResult.MoveInX
+                : ClipboardOperationResult.Success;
         }
 
         /// <summary>

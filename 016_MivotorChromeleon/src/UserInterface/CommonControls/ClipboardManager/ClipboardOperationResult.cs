@@ -12,6 +12,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         Cancelled,
 
         /// <summary>The operation failed; its changes were rolled back.</summary>
-        Failure
+        Failure,
+
+        /// <summary>The item was moved (not copied) to its target in another data vault.</summary>
+        MoveInX
     }
 }
