@@ -68,6 +68,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        public GridColumnDescriptor(string name, string mappingName)
+            : this(name, mappingName, name)
+        {
+        }
+
         public GridColumnDescriptor(string name, string mappingName, string headerText)
             : this()
         {

@@ -122,6 +122,27 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Whether the mouse is over this button of the cell.</summary>
+        public bool IsHovering(int rowIndex, int colIndex)
+        {
+            return Grid.IsMouseOverCell(rowIndex, colIndex) && Bounds.Contains(Grid.PointToClient(Control.MousePosition));
+        }
+
+        /// <summary>Whether the left mouse button is held down on this button of the cell.</summary>
+        public bool IsMouseDown(int rowIndex, int colIndex)
+        {
+            return (Control.MouseButtons & MouseButtons.Left) != 0 && Grid.IsMouseDownInCell(rowIndex, colIndex) && IsHovering(rowIndex, colIndex);
+        }
+
+        /// <summary>Draws the button's face in the state given.</summary>
+        public void DrawButton(Graphics g, Rectangle bounds, ButtonState state, GridStyleInfo style)
+        {
+            if (bounds.Width > 0 && bounds.Height > 0)
+            {
+                ControlPaint.DrawButton(g, bounds, state);
+            }
+        }
+
         internal void PerformClick(int rowIndex, int colIndex)
         {
             OnClicked(new GridCellEventArgs(rowIndex, colIndex));
@@ -218,6 +239,23 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             button.Index = m_Buttons.Count;
             m_Buttons.Add(button);
+        }
+
+        /// <summary>The button at the index, null where the cells have no such button.</summary>
+        public GridCellButton GetButton(int index)
+        {
+            return index >= 0 && index < m_Buttons.Count ? m_Buttons[index] : null;
+        }
+
+        public void RemoveButton(GridCellButton button)
+        {
+            if (button != null && m_Buttons.Remove(button))
+            {
+                for (int index = 0; index < m_Buttons.Count; index++)
+                {
+                    m_Buttons[index].Index = index;
+                }
+            }
         }
 
         public virtual bool IsReadOnly()

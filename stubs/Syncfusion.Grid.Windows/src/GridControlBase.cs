@@ -331,6 +331,18 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_ResizeStartWidth;
         private int m_UpdateCount;
         private int m_ToolTipRow = -1;
+
+        /// <summary>Whether the mouse is over the cell (the cell it last entered).</summary>
+        internal bool IsMouseOverCell(int rowIndex, int colIndex)
+        {
+            return m_ToolTipRow == rowIndex && m_ToolTipCol == colIndex;
+        }
+
+        /// <summary>Whether a mouse button went down in the cell and is not yet up.</summary>
+        internal bool IsMouseDownInCell(int rowIndex, int colIndex)
+        {
+            return m_MouseDownRow == rowIndex && m_MouseDownCol == colIndex;
+        }
         private int m_ToolTipCol = -1;
         private int m_MouseDownRow = -1;
         private int m_MouseDownCol = -1;
