@@ -148,6 +148,11 @@ namespace Mivotor.Common.Utilities
             return enumerable.SafeToList(false);
         }
 
+        public static T[] SafeToArray<T>(this IEnumerable<T> enumerable)
+        {
+            return enumerable.SafeToArray(false);
+        }
+
         /// <summary>
         /// Iterate over an enumerable attempting to apply an acton to each member.
         /// If the provided enumerable's size or contents change during enumeration, the method will retry.

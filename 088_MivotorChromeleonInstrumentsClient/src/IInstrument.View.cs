@@ -84,6 +84,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>Runs smart startup, shutdown or standby.</summary>
         ReadyCheckResults ExecuteSmartStartup(StartSmartXParameters parameters, bool ignoreReadyCheck);
 
+        /// <summary>The signals (channels) the instrument records.</summary>
+        IEnumerable<ISignal> Signals { get; }
+
         /// <summary>Records the signals' baseline (an acquisition outside a sequence).</summary>
         ReadyCheckResults MonitorBaseline(IEnumerable<string> signals, bool resetRetentionTime, bool ignoreReadyCheck);
 
@@ -180,6 +183,16 @@ namespace Mivotor.Chromeleon.Instruments.Client
         ShuttingDown,
         Shutdown,
         Stop,
+    }
+
+    /// <summary>A signal (channel) an instrument records.</summary>
+    public interface ISignal
+    {
+        /// <summary>The signal's name in the instrument's symbol table.</summary>
+        string Name { get; }
+
+        /// <summary>How the signal is audited; NoAuditForceSuggested signals are offered only in service mode.</summary>
+        Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel AuditLevel { get; }
     }
 
     /// <summary>A message of an instrument's audit trail.</summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Mivotor.Common.Serialization;
 
 namespace Mivotor.Common.Configuration
@@ -94,6 +96,74 @@ namespace Mivotor.Common.Configuration
                 return true;
             value = defaultValue;
             return false;
+        }
+
+        /// <summary>
+        /// Reads the user settings of the object's fields and properties marked with
+        /// CmConfigurationSettingAttribute (stored under their section: the attribute's, else the class's
+        /// CmConfigurationSectionAttribute name, else the type name). A member with no stored setting keeps
+        /// its value. False for no object.
+        /// </summary>
+        public static bool TryLoadUserSettings(object settingObject)
+        {
+            if (settingObject == null)
+                return false;
+            MethodInfo tryRead = typeof(CmConfiguration).GetMethod("TryRead", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (KeyValuePair<MemberInfo, string> setting in GetSettingPaths(settingObject.GetType()))
+            {
+                var field = setting.Key as FieldInfo;
+                var property = setting.Key as PropertyInfo;
+                Type type = field != null ? field.FieldType : property.PropertyType;
+                object[] arguments = { setting.Value, null };
+                if (!(bool)tryRead.MakeGenericMethod(type).Invoke(null, arguments))
+                    continue;
+                if (field != null)
+                    field.SetValue(settingObject, arguments[1]);
+                else
+                    property.SetValue(settingObject, arguments[1], null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Writes the user settings of the object's marked fields and properties (see TryLoadUserSettings);
+        /// false for no object or when one cannot be written.
+        /// </summary>
+        public static bool TrySaveUserSettings(object settingObject)
+        {
+            if (settingObject == null)
+                return false;
+            try
+            {
+                foreach (KeyValuePair<MemberInfo, string> setting in GetSettingPaths(settingObject.GetType()))
+                {
+                    var field = setting.Key as FieldInfo;
+                    Write(setting.Value, field != null ? field.GetValue(settingObject) : ((PropertyInfo)setting.Key).GetValue(settingObject, null));
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private static IEnumerable<KeyValuePair<MemberInfo, string>> GetSettingPaths(Type type)
+        {
+            var section = Attribute.GetCustomAttribute(type, typeof(CmConfigurationSectionAttribute), false) as CmConfigurationSectionAttribute;
+            string sectionName = section != null && !String.IsNullOrEmpty(section.Name) ? section.Name : type.Name;
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            var members = new List<MemberInfo>(type.GetFields(flags));
+            members.AddRange(type.GetProperties(flags));
+            foreach (MemberInfo member in members)
+            {
+                var setting = Attribute.GetCustomAttribute(member, typeof(CmConfigurationSettingAttribute), false) as CmConfigurationSettingAttribute;
+                if (setting == null)
+                    continue;
+                yield return new KeyValuePair<MemberInfo, string>(member, GetSettingPath(Environment.SpecialFolder.ApplicationData,
+                    !String.IsNullOrEmpty(setting.SectionName) ? setting.SectionName : sectionName,
+                    !String.IsNullOrEmpty(setting.Name) ? setting.Name : member.Name));
+            }
         }
 
         /// <summary>

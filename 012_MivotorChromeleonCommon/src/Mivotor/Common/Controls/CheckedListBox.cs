@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -61,6 +62,21 @@ namespace Mivotor.Common.Controls
         public new ItemCollection Items
         {
             get { return m_Items; }
+        }
+
+        /// <summary>The selected items, in their order (the list box itself holds only their texts).</summary>
+        public new IList<ICheckedListBoxItem> SelectedItems
+        {
+            get
+            {
+                var selected = new List<ICheckedListBoxItem>();
+                foreach (int index in SelectedIndices)
+                {
+                    if (index >= 0 && index < m_Items.Count)
+                        selected.Add(m_Items[index]);
+                }
+                return selected;
+            }
         }
 
         /// <summary>The images the items name by their <see cref="IListBoxItem.ImageIndex"/>.</summary>
