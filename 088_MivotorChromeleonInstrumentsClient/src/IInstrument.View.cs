@@ -251,6 +251,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         public DateTime Day { get; private set; }
 
+        /// <summary>Where the day's log is read from.</summary>
+        public Uri Url { get; set; }
+
         /// <summary>Whether the day's log was searched.</summary>
         public bool Checked { get; set; }
 

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Mivotor.Chromeleon.Common.UserProfiles
 {
@@ -32,6 +35,35 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
 
         /// <summary>What dragging data items onto a folder does when no key chooses it.</summary>
         public static DragDropOption DragDropOption { get; set; } = DragDropOption.MoveInSameDataVault;
+
+        private static readonly Dictionary<Uri, List<Uri>> s_LaunchedEworkflows = new Dictionary<Uri, List<Uri>>();
+
+        /// <summary>Notes that the user launched the eWorkflow on the instrument (it becomes the most recent one there).</summary>
+        public static void AddLaunchedEworkflow(Uri instrumentUri, Uri eworkflowUri)
+        {
+            if (instrumentUri == null || eworkflowUri == null)
+                return;
+            lock (s_LaunchedEworkflows)
+            {
+                List<Uri> launched;
+                if (!s_LaunchedEworkflows.TryGetValue(instrumentUri, out launched))
+                    s_LaunchedEworkflows[instrumentUri] = launched = new List<Uri>();
+                launched.Remove(eworkflowUri);
+                launched.Insert(0, eworkflowUri);
+            }
+        }
+
+        /// <summary>The eWorkflows the user launched on the instrument, the most recent first.</summary>
+        public static IEnumerable<Uri> GetLaunchedEworkflows(Uri instrumentUri)
+        {
+            lock (s_LaunchedEworkflows)
+            {
+                List<Uri> launched;
+                return instrumentUri != null && s_LaunchedEworkflows.TryGetValue(instrumentUri, out launched)
+                    ? launched.ToList()
+                    : new List<Uri>();
+            }
+        }
 
         /// <summary>Raised when a setting of the profile changes.</summary>
         public static event PropertyChangedEventHandler PropertyChanged;
