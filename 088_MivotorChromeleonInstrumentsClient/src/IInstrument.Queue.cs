@@ -58,6 +58,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Checks whether the queue could start; the results follow as ReadyCheckResults.</summary>
         void ReadyCheck();
+
+        /// <summary>Which client prints and exports the reports of the queue's runs.</summary>
+        Mivotor.InstrumentServerInterfaces.PrintingOwner PrintingOwner { get; }
+
+        /// <summary>Claims (Client) or gives up (Unclaimed) the printing of the queue's reports.</summary>
+        void SetPrintingOwner(Mivotor.InstrumentServerInterfaces.PrintingOwner printingOwner);
     }
 
     /// <summary>Names of the IQueueControl properties in PropertyChanged.</summary>
