@@ -877,6 +877,12 @@ namespace Mivotor.Chromeleon.InstrumentViews.Properties {
             }
         }
 
+        internal static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+
         internal static string OK {
             get {
                 return ResourceManager.GetString("OK", resourceCulture);
