@@ -883,6 +883,24 @@ namespace Mivotor.Chromeleon.InstrumentViews.Properties {
             }
         }
 
+        internal static string StopOptionNone {
+            get {
+                return ResourceManager.GetString("StopOptionNone", resourceCulture);
+            }
+        }
+
+        internal static string StopOptionPauseQueue {
+            get {
+                return ResourceManager.GetString("StopOptionPauseQueue", resourceCulture);
+            }
+        }
+
+        internal static string StopOptionStopNow {
+            get {
+                return ResourceManager.GetString("StopOptionStopNow", resourceCulture);
+            }
+        }
+
         internal static string OK {
             get {
                 return ResourceManager.GetString("OK", resourceCulture);
