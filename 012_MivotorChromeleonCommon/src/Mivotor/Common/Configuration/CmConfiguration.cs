@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Mivotor.Common.Serialization;
@@ -99,74 +98,6 @@ namespace Mivotor.Common.Configuration
         }
 
         /// <summary>
-        /// Reads the user settings of the object's fields and properties marked with
-        /// CmConfigurationSettingAttribute (stored under their section: the attribute's, else the class's
-        /// CmConfigurationSectionAttribute name, else the type name). A member with no stored setting keeps
-        /// its value. False for no object.
-        /// </summary>
-        public static bool TryLoadUserSettings(object settingObject)
-        {
-            if (settingObject == null)
-                return false;
-            MethodInfo tryRead = typeof(CmConfiguration).GetMethod("TryRead", BindingFlags.NonPublic | BindingFlags.Static);
-            foreach (KeyValuePair<MemberInfo, string> setting in GetSettingPaths(settingObject.GetType()))
-            {
-                var field = setting.Key as FieldInfo;
-                var property = setting.Key as PropertyInfo;
-                Type type = field != null ? field.FieldType : property.PropertyType;
-                object[] arguments = { setting.Value, null };
-                if (!(bool)tryRead.MakeGenericMethod(type).Invoke(null, arguments))
-                    continue;
-                if (field != null)
-                    field.SetValue(settingObject, arguments[1]);
-                else
-                    property.SetValue(settingObject, arguments[1], null);
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// Writes the user settings of the object's marked fields and properties (see TryLoadUserSettings);
-        /// false for no object or when one cannot be written.
-        /// </summary>
-        public static bool TrySaveUserSettings(object settingObject)
-        {
-            if (settingObject == null)
-                return false;
-            try
-            {
-                foreach (KeyValuePair<MemberInfo, string> setting in GetSettingPaths(settingObject.GetType()))
-                {
-                    var field = setting.Key as FieldInfo;
-                    Write(setting.Value, field != null ? field.GetValue(settingObject) : ((PropertyInfo)setting.Key).GetValue(settingObject, null));
-                }
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-
-        private static IEnumerable<KeyValuePair<MemberInfo, string>> GetSettingPaths(Type type)
-        {
-            var section = Attribute.GetCustomAttribute(type, typeof(CmConfigurationSectionAttribute), false) as CmConfigurationSectionAttribute;
-            string sectionName = section != null && !String.IsNullOrEmpty(section.Name) ? section.Name : type.Name;
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-            var members = new List<MemberInfo>(type.GetFields(flags));
-            members.AddRange(type.GetProperties(flags));
-            foreach (MemberInfo member in members)
-            {
-                var setting = Attribute.GetCustomAttribute(member, typeof(CmConfigurationSettingAttribute), false) as CmConfigurationSettingAttribute;
-                if (setting == null)
-                    continue;
-                yield return new KeyValuePair<MemberInfo, string>(member, GetSettingPath(Environment.SpecialFolder.ApplicationData,
-                    !String.IsNullOrEmpty(setting.SectionName) ? setting.SectionName : sectionName,
-                    !String.IsNullOrEmpty(setting.Name) ? setting.Name : member.Name));
-            }
-        }
-
-        /// <summary>
         /// Writes a setting of the Windows user; false when it cannot be written.
         /// </summary>
         public static bool TryWriteUserSetting(string sectionName, string settingName, object value)
@@ -180,6 +111,62 @@ namespace Mivotor.Common.Configuration
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Reads the settings of the Windows user into the object's members that carry
+        /// <see cref="CmConfigurationSettingAttribute"/> (section: the class's <see cref="CmConfigurationSectionAttribute"/>,
+        /// else its type name); false, and the object unchanged, when none of them was stored or readable.
+        /// </summary>
+        public static bool TryLoadUserSettings(object settings)
+        {
+            bool loaded = false;
+            foreach (PropertyInfo property in SettingProperties(settings))
+            {
+                var read = typeof(CmConfiguration).GetMethod("TryRead", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(property.PropertyType);
+                var arguments = new object[] { GetSettingPath(Environment.SpecialFolder.ApplicationData, SectionName(settings, property), SettingName(property)), null };
+                if ((bool)read.Invoke(null, arguments))
+                {
+                    property.SetValue(settings, arguments[1], null);
+                    loaded = true;
+                }
+            }
+            return loaded;
+        }
+
+        /// <summary>Writes the object's settings (as <see cref="TryLoadUserSettings"/> reads them) for the Windows user; false when one cannot be written.</summary>
+        public static bool TrySaveUserSettings(object settings)
+        {
+            bool saved = true;
+            foreach (PropertyInfo property in SettingProperties(settings))
+            {
+                saved &= TryWriteUserSetting(SectionName(settings, property), SettingName(property), property.GetValue(settings, null));
+            }
+            return saved;
+        }
+
+        private static System.Collections.Generic.IEnumerable<PropertyInfo> SettingProperties(object settings)
+        {
+            foreach (PropertyInfo property in settings.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                if (property.CanRead && property.CanWrite && property.IsDefined(typeof(CmConfigurationSettingAttribute), false))
+                    yield return property;
+            }
+        }
+
+        private static string SettingName(PropertyInfo property)
+        {
+            var attribute = (CmConfigurationSettingAttribute)property.GetCustomAttributes(typeof(CmConfigurationSettingAttribute), false)[0];
+            return string.IsNullOrEmpty(attribute.Name) ? property.Name : attribute.Name;
+        }
+
+        private static string SectionName(object settings, PropertyInfo property)
+        {
+            var attribute = (CmConfigurationSettingAttribute)property.GetCustomAttributes(typeof(CmConfigurationSettingAttribute), false)[0];
+            if (!string.IsNullOrEmpty(attribute.SectionName))
+                return attribute.SectionName;
+            var section = (CmConfigurationSectionAttribute)Attribute.GetCustomAttribute(settings.GetType(), typeof(CmConfigurationSectionAttribute), false);
+            return section == null || string.IsNullOrEmpty(section.Name) ? settings.GetType().Name : section.Name;
         }
     }
 }
