@@ -69,13 +69,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public const string Consumables = "Consumables";
     }
 
-    /// <summary>Names, in PropertyChanged, of the properties of what fulfils a screen's connection demands (the instrument).</summary>
-    public static class ConnectionDemandsFulfillerPropertyNames
-    {
-        /// <summary>IInstrument.DemandsFulfilled.</summary>
-        public const string DemandsFulfilled = "DemandsFulfilled";
-    }
-
     /// <summary>What a connection to an instrument must have reached before it counts as made.</summary>
     public enum ConnectionRequirements
     {
