@@ -125,5 +125,9 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// Shows a preview of the selected object (written from 005's caller: F6 in the console).
         /// </summary>
         Preview = 0x8000000,
+        /// <summary>
+        /// Switch the content (tab) an object's panel shows.
+        /// </summary>
+        SwitchPanelContent = 0x10000000,
     }
 }

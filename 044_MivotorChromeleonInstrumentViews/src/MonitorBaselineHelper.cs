@@ -12,6 +12,7 @@ using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
@@ -401,9 +402,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
             dialog.Title = Resources.SaveSequenceAs;
             dialog.PickButtonText = Resources.OK;
-            dialog.DefaultView = ObjectPickerView.Standard;
+            dialog.DefaultView = ObjectPickerView.List;
             dialog.MultiSelect = false;
-            dialog.PickMode = PickMode.Files;
+            dialog.PickMode = PickMode.PickLocation;
             // PickCheckOption starts unchecked, so a destination is saved as a preference only
             // when the user ticks the option each time.
             dialog.OverwritePrompt = false;
@@ -994,7 +995,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             ISequence existingSequence = folder.Sequences.FirstOrDefault(item => item.Name == selectedSequenceName);
             if (existingSequence == null)
             {
-                folder.Reload(ItemReloadOptions.Default);
+                folder.Reload(ItemReloadOptions.None);
                 existingSequence = folder.Sequences.FirstOrDefault(item => item.Name == selectedSequenceName);
             }
 
@@ -1042,7 +1043,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                         try
                         {
                             // Raise the cache transaction level to handle any item operation.
-                            using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Exclusive))
+                            using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                             {
                                 // With no matching sequence, the whole source sequence is copied
                                 // under the chosen name. Otherwise only the current injection is
@@ -1053,7 +1054,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                                     // of using the instances captured from the calling thread.
                                     targetSequence = ItemCache.GetItem(sequence.Url) as ISequence;
                                     IFolder selectedFolder = GetOrCreateFolder(selectedFolderUri);
-                                    targetSequence.CopyTo(selectedFolder, selectedSequenceName, CopyOptions.Default);
+                                    targetSequence.CopyTo(selectedFolder, selectedSequenceName, CopyOptions.None);
                                 }
                                 else
                                 {
@@ -1135,7 +1136,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             if (!ItemCache.TryGetItem(folderUri, out folder))
             {
                 // Raise the cache transaction level to handle any item operation.
-                using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Exclusive))
+                using (CacheTransactionScope transactionScope = new CacheTransactionScope(TransactionScopeOption.Required, TimeSpan.MaxValue, CacheTransactionScopeLockingOption.Immediate))
                 {
                     folder = ItemCache.GetOrCreateItem(folderUri);
                     transactionScope.Complete();

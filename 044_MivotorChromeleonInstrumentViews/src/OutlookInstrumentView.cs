@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             BackColor = SystemColors.Window;
 
             // read the preferred instrument from user settings
-            CmConfiguration.TryReadUserSetting(m_Preferences, m_PreferredInstrument, default(Uri), ref m_InitialUri);
+            CmConfiguration.TryReadUserSetting(m_Preferences, m_PreferredInstrument, default(Uri), out m_InitialUri);
             // These override designer values: the list shows no toolbar and waits 300 ms before
             // reporting a selection, instead of 1 ms.
             m_InstrumentList.UpdatesPreferences = true;
@@ -340,7 +340,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     }
 
                     // Get a collection of the local instruments.
-                    var locals = items.Where(item => UriHelper.IsHostLocal(item.ApplicationUri));
+                    var locals = items.Where(item => UriHelper.IsHostLocal(item.ApplicationUri.Host));
 
                     // Use the first of the locals, or first in the entire list if no locals.
                     if (locals.Count() > 0)
@@ -397,7 +397,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         [Conditional("AutoConnectLocalInstruments")]
         private void ConnectIfLocal(IInstrument instrument)
         {
-            if (UriHelper.IsHostLocal(instrument.ApplicationUri))
+            if (UriHelper.IsHostLocal(instrument.ApplicationUri.Host))
             {
                 instrument.ConnectAsync(this);
             }
@@ -518,7 +518,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             bool anyItemSelected = (hit.Item != null);
             // In the favorites view, every shown item is a favorite, so Add is disabled and Remove
             // is enabled outright.
-            bool favoritesViewSelected = (FilterBarViewOption.Favorites == m_InstrumentList.ViewOption);
+            bool favoritesViewSelected = (Mivotor.Chromeleon.UserInterface.InstrumentControls.FilterBarViewOption.Favorites == m_InstrumentList.ViewOption);
 
             m_MenuItemAddToFavorites.Enabled = anyItemSelected &&
                                                     !favoritesViewSelected &&

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.Exceptions;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.InstrumentServerInterfaces;
@@ -55,7 +56,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             }
             catch (DataException ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, owner as Form, ErrorReportMode.Log);
+                ChromeleonExceptionHandler.ReportError(ex, owner as Form, ErrorReportMode.SuppressAndContinue);
             }
         }
 
@@ -75,7 +76,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 case ProcedureState.ReadyForUse:
                     privilege = "RunEWorkflowReadyForUse";
                     break;
-                case ProcedureState.Active:
+                case ProcedureState.ApprovedForUse:
                     privilege = "ExecuteEWorkflow";
                     break;
                 case ProcedureState.Retired:
@@ -110,7 +111,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             catch (Exception ex)
             {
                 // Any failure while the wizard runs is shown without logging.
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.NoLogging);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
             }
         }
        
@@ -148,7 +149,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 catch (MissingPrivilegeException ex)
                 {
                     privileged = false;
-                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.NoLogging);
+                    ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.MessageOnly);
                 }
             }
             return privileged;

@@ -84,6 +84,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>Runs smart startup, shutdown or standby.</summary>
         ReadyCheckResults ExecuteSmartStartup(StartSmartXParameters parameters, bool ignoreReadyCheck);
 
+        /// <summary>The signals (channels) the instrument records.</summary>
+        IEnumerable<ISignal> Signals { get; }
+
         /// <summary>Records the signals' baseline (an acquisition outside a sequence).</summary>
         ReadyCheckResults MonitorBaseline(IEnumerable<string> signals, bool resetRetentionTime, bool ignoreReadyCheck);
 
@@ -182,6 +185,16 @@ namespace Mivotor.Chromeleon.Instruments.Client
         Stop,
     }
 
+    /// <summary>A signal (channel) an instrument records.</summary>
+    public interface ISignal
+    {
+        /// <summary>The signal's name in the instrument's symbol table.</summary>
+        string Name { get; }
+
+        /// <summary>How the signal is audited; NoAuditForceSuggested signals are offered only in service mode.</summary>
+        Mivotor.Chromeleon.Common.Symbols.Interfaces.AuditLevel AuditLevel { get; }
+    }
+
     /// <summary>A message of an instrument's audit trail.</summary>
     public interface IInstrumentLogItem
     {
@@ -237,6 +250,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         }
 
         public DateTime Day { get; private set; }
+
+        /// <summary>Where the day's log is read from.</summary>
+        public Uri Url { get; set; }
 
         /// <summary>Whether the day's log was searched.</summary>
         public bool Checked { get; set; }

@@ -61,6 +61,18 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool AllowFloating { get; set; }
 
+        /// <summary>The value of a cell of this model was changed by an edit (raised once the edit is saved).</summary>
+        public event GridCellEventHandler ActiveTextChanged;
+
+        protected internal virtual void OnActiveTextChanged(GridCellEventArgs e)
+        {
+            GridCellEventHandler handler = ActiveTextChanged;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
         public abstract GridCellRendererBase CreateRenderer(GridControlBase control);
 
         /// <summary>The text a cell of this kind shows for <paramref name="value"/>: the value formatted as the style says.</summary>
@@ -135,6 +147,27 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 TextRenderer.DrawText(g, Text, Control.DefaultFont, Bounds, SystemColors.ControlText,
                     TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
+        }
+
+        /// <summary>Whether the mouse is over this button of the cell.</summary>
+        public bool IsHovering(int rowIndex, int colIndex)
+        {
+            return Grid.IsMouseOverCell(rowIndex, colIndex) && Bounds.Contains(Grid.PointToClient(Control.MousePosition));
+        }
+
+        /// <summary>Whether the left mouse button is held down on this button of the cell.</summary>
+        public bool IsMouseDown(int rowIndex, int colIndex)
+        {
+            return (Control.MouseButtons & MouseButtons.Left) != 0 && Grid.IsMouseDownInCell(rowIndex, colIndex) && IsHovering(rowIndex, colIndex);
+        }
+
+        /// <summary>Draws the button's face in the state given.</summary>
+        public void DrawButton(Graphics g, Rectangle bounds, ButtonState state, GridStyleInfo style)
+        {
+            if (bounds.Width > 0 && bounds.Height > 0)
+            {
+                ControlPaint.DrawButton(g, bounds, state);
             }
         }
 
@@ -242,9 +275,15 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Buttons.Add(button);
         }
 
+        /// <summary>The button at the index, null where the cells have no such button.</summary>
+        public GridCellButton GetButton(int index)
+        {
+            return index >= 0 && index < m_Buttons.Count ? m_Buttons[index] : null;
+        }
+
         public void RemoveButton(GridCellButton button)
         {
-            if (m_Buttons.Remove(button))
+            if (button != null && m_Buttons.Remove(button))
             {
                 for (int index = 0; index < m_Buttons.Count; index++)
                 {
@@ -396,6 +435,11 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>The cell becomes the current cell (its renderer reads its value).</summary>
         protected internal virtual void OnInitialize(int rowIndex, int colIndex)
+        {
+        }
+
+        /// <summary>The cell stops being the current cell (after its edit ended).</summary>
+        protected internal virtual void OnDeactived(int rowIndex, int colIndex)
         {
         }
 

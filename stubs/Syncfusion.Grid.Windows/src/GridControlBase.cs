@@ -39,6 +39,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool IsEditing { get; private set; }
 
+        /// <summary>Whether the cell is the current cell.</summary>
+        public bool HasCurrentCellAt(int rowIndex, int colIndex)
+        {
+            return IsActive && RowIndex == rowIndex && ColIndex == colIndex;
+        }
+
         public bool IsModified { get; set; }
 
         /// <summary>The error of the last failed save of the current cell, and its message.</summary>
@@ -145,6 +151,10 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 return false;
             }
+            if (IsActive)
+            {
+                m_Grid.GetCellRenderer(RowIndex, ColIndex).OnDeactived(RowIndex, ColIndex);
+            }
             RowIndex = rowIndex;
             ColIndex = colIndex;
             m_Grid.GetCellRenderer(rowIndex, colIndex).OnInitialize(rowIndex, colIndex);
@@ -196,6 +206,10 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             int rowIndex = RowIndex;
             int colIndex = ColIndex;
+            if (IsActive)
+            {
+                m_Grid.GetCellRenderer(RowIndex, ColIndex).OnDeactived(RowIndex, ColIndex);
+            }
             RowIndex = -1;
             ColIndex = -1;
             m_Grid.Invalidate();
@@ -257,6 +271,7 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Grid.Invalidate();
             if (saved)
             {
+                renderer.Model.OnActiveTextChanged(new GridCellEventArgs(RowIndex, ColIndex));
                 m_Grid.RaiseCurrentCellAcceptedChanges();
             }
             m_Grid.RaiseCurrentCellEditingComplete();
@@ -377,6 +392,18 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_ResizeStartWidth;
         private int m_UpdateCount;
         private int m_ToolTipRow = -1;
+
+        /// <summary>Whether the mouse is over the cell (the cell it last entered).</summary>
+        internal bool IsMouseOverCell(int rowIndex, int colIndex)
+        {
+            return m_ToolTipRow == rowIndex && m_ToolTipCol == colIndex;
+        }
+
+        /// <summary>Whether a mouse button went down in the cell and is not yet up.</summary>
+        internal bool IsMouseDownInCell(int rowIndex, int colIndex)
+        {
+            return m_MouseDownRow == rowIndex && m_MouseDownCol == colIndex;
+        }
         private int m_ToolTipCol = -1;
         private int m_MouseDownRow = -1;
         private int m_MouseDownCol = -1;
@@ -416,7 +443,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event GridCurrentCellMovedEventHandler CurrentCellMoved;
 
-        public event CancelEventHandler CurrentCellMoving;
+        public event GridCurrentCellMovingEventHandler CurrentCellMoving;
 
         /// <summary>Raised before the current cell starts editing; cancelling it keeps the cell from editing.</summary>
         public event CancelEventHandler CurrentCellStartEditing;
@@ -1413,7 +1440,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         internal bool RaiseCurrentCellMoving(int rowIndex, int colIndex)
         {
-            var e = new CancelEventArgs();
+            var e = new GridCurrentCellMovingEventArgs(rowIndex, colIndex);
             OnCurrentCellMoving(e);
             if (e.Cancel)
             {
@@ -1555,9 +1582,10 @@ namespace Syncfusion.Windows.Forms.Grid
         protected virtual void OnCurrentCellMoving(CancelEventArgs e)
         {
             var handler = CurrentCellMoving;
-            if (handler != null)
+            var moving = e as GridCurrentCellMovingEventArgs;
+            if (handler != null && moving != null)
             {
-                handler(this, e);
+                handler(this, moving);
             }
         }
 

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 
 namespace Syncfusion.Windows.Forms.Grid
 {
+    public delegate void GridCellEventHandler(object sender, GridCellEventArgs e);
+
     public class GridCellEventArgs : EventArgs
     {
         public GridCellEventArgs(int rowIndex, int colIndex)
@@ -344,6 +346,7 @@ namespace Syncfusion.Windows.Forms.Grid
         AutoFitColumnByMouse,
         AutoFitColumnByMenu,
         Reset,
+        ResizedFromCode,
     }
 
     public class GridCurrentCellValidateStringEventArgs : CancelEventArgs
@@ -518,4 +521,20 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool Handled { get; set; }
     }
+
+    /// <summary>The current cell is about to move to the cell given (a handler cancels the move).</summary>
+    public class GridCurrentCellMovingEventArgs : CancelEventArgs
+    {
+        public GridCurrentCellMovingEventArgs(int rowIndex, int colIndex)
+        {
+            RowIndex = rowIndex;
+            ColIndex = colIndex;
+        }
+
+        public int RowIndex { get; private set; }
+
+        public int ColIndex { get; private set; }
+    }
+
+    public delegate void GridCurrentCellMovingEventHandler(object sender, GridCurrentCellMovingEventArgs e);
 }
