@@ -80,35 +80,6 @@ namespace Mivotor.Chromeleon.Common.UserProfiles
             }
         }
 
-        private static readonly Dictionary<Uri, List<Uri>> s_LaunchedEworkflows = new Dictionary<Uri, List<Uri>>();
-
-        /// <summary>Notes that the user launched the eWorkflow on the instrument (it becomes the most recent one there).</summary>
-        public static void AddLaunchedEworkflow(Uri instrumentUri, Uri eworkflowUri)
-        {
-            if (instrumentUri == null || eworkflowUri == null)
-                return;
-            lock (s_LaunchedEworkflows)
-            {
-                List<Uri> launched;
-                if (!s_LaunchedEworkflows.TryGetValue(instrumentUri, out launched))
-                    s_LaunchedEworkflows[instrumentUri] = launched = new List<Uri>();
-                launched.Remove(eworkflowUri);
-                launched.Insert(0, eworkflowUri);
-            }
-        }
-
-        /// <summary>The eWorkflows the user launched on the instrument, the most recent first.</summary>
-        public static IEnumerable<Uri> GetLaunchedEworkflows(Uri instrumentUri)
-        {
-            lock (s_LaunchedEworkflows)
-            {
-                List<Uri> launched;
-                return instrumentUri != null && s_LaunchedEworkflows.TryGetValue(instrumentUri, out launched)
-                    ? launched.ToList()
-                    : new List<Uri>();
-            }
-        }
-
         /// <summary>Raised when a setting of the profile changes.</summary>
         public static event PropertyChangedEventHandler PropertyChanged;
     }
