@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     dialogResult = Mivotor.Chromeleon.UserInterface.InstrumentControls.InstrumentRequestWrapper.ReadyCheckWithResultsDialog(
                         () => Instrument.ExecuteCommand(SelectedConsumable.TrackCommand, m_Parameters, true),
                         null,
-                        AuditLevel.High);
+                        AuditLevel.Information);
                 }
 
                 if (DialogResult.OK == dialogResult)
@@ -308,7 +308,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     dialogResult = Mivotor.Chromeleon.UserInterface.InstrumentControls.InstrumentRequestWrapper.ReadyCheckWithResultsDialog(
                         () => Instrument.ExecuteCommand(SelectedConsumable.UpdateDetailsCommand, m_Parameters, true),
                         null,
-                        AuditLevel.High);
+                        AuditLevel.Information);
                 }
 
                 m_SpinPanel.Visible = false;

@@ -461,7 +461,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         DialogResult dialogResult = InstrumentRequestWrapper.ReadyCheckWithResultsDialog(
           () => this.Instrument.ExecuteCommand(commandName, parameters, false),
           () => this.Instrument.ExecuteCommand(commandName, parameters, true),
-          AuditLevel.SystemRequest);
+          AuditLevel.Error);
         // Only Cancel counts as failure; any other dialog result is treated as the command having
         // been sent.
         return dialogResult != DialogResult.Cancel;

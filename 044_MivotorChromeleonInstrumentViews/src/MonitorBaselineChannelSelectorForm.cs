@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         DialogResult = InstrumentRequestWrapper.ReadyCheckWithResultsDialog(
           () => Instrument.MonitorBaseline(selectedSignals, m_ResetRetentionTime.Checked, false),
           () => Instrument.MonitorBaseline(selectedSignals, m_ResetRetentionTime.Checked, true),
-          AuditLevel.Normal);
+          AuditLevel.Warning);
       }
       Close();
     }

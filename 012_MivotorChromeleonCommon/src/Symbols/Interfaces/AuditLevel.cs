@@ -20,12 +20,6 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         SevereError = 4,
         // A signal that is audited only when forced (hidden from the user outside service mode).
         NoAuditForceSuggested = -5,
-        // Audit levels of an instrument command: the least level of the findings of its ready check
-        // that are shown to the user before it runs.
-        High = Information,
-        Normal = Warning,
-        ModerateAudit = Warning,
-        SystemRequest = Error,
         // The least severity a message of the audit trail has.
         CmtInformation = Information
     }

@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 				DialogResult result = InstrumentRequestWrapper.ReadyCheckWithResultsDialog(
 					() => Instrument.ExecuteSmartStartup( parameters, false ),
 					() => Instrument.ExecuteSmartStartup( parameters, true ),
-					AuditLevel.ModerateAudit );
+					AuditLevel.Warning );
 
 				// for compatibility with the known behaviour we check whether the user clicked the Ignore button and then switch to the Equilibration View anyway
 				if ( DialogResult.Ignore == result )
