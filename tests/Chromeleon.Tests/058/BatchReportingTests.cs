@@ -56,10 +56,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Tests
 
         /// <summary>
         /// The report template's sheet shows the injection's name; its export settings (PDF of every sheet, into the
-        /// folder and the sequence's folder, named by the injection) are exported as the report designer (047) exports them.
+        /// folder and the sequence's folder, named by the injection; and text of the same) are exported as the report
+        /// designer (047) exports them.
         /// </summary>
         [Fact]
-        public void AnExportToPdfWritesEachInjectionsReportWithItsBookmarks()
+        public void AnExportToPdfAndTextWritesEachInjectionsReport()
         {
             using (m_Vault.OpenCache())
             using (new FormulaOneSideBySideActivationContextScope())
@@ -85,6 +86,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Tests
                     export.ExportMode = ExecutionMode.Summary;  // every sheet, switched on for all injections
                     foreach (ISetup setup in export.PDFResultParameters.SheetSetupCollection)
                         setup.IsActive = true;
+                    export.ExportResultsToText = true;
+                    export.TextResultParameters.FileNameFormula = "{smp.name}";
                     engine = new BatchExportEngine();
                     engine.Export(report, injections, sequence.GetResolvedPreferredChannel(), export, BatchMode.BatchReport);
                 }
@@ -101,6 +104,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Tests
                         Assert.Equal(injection, bookmark.Title);
                         Assert.Single(bookmark.Outlines);
                     }
+                    Assert.Equal(injection, File.ReadAllLines(Path.Combine(m_Folder, "Run 1", injection + ".txt")).First());
                 }
             }
         }

@@ -22,7 +22,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 {
     /// <summary>
     /// Exports the reports of a report template for the injections of a sequence, as the template's export
-    /// settings ask: each injection's report as a PDF file, printed on the PDF converter. The log
+    /// settings ask: each injection's report as a PDF file, printed on the PDF converter, and as a text file of its
+    /// sheets' cell texts. The log
     /// (<see cref="Log"/>) tells what was written and what failed.
     /// </summary>
     public sealed class BatchExportEngine : BatchReportEngine
@@ -118,6 +119,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                         }
                         if (batchReportInfo != null && exportSettings.ExportResultsToPDF)
                             ExportToPdf(batchReportInfo, exportSettings.PDFResultParameters);
+                        if (batchReportInfo != null && exportSettings.ExportResultsToText)
+                            ExportToText(batchReportInfo, exportSettings.TextResultParameters);
                     }
                     if (!ProgressNotifier.HasUserCancelled)
                     {
@@ -190,6 +193,42 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                 catch (Exception ex)
                 {
                     ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Pdf, ex.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes each injection's report sheets into the file its file name formula gives: each sheet's used range,
+        /// a line a row, the cells' texts separated by tabs.
+        /// </summary>
+        private void ExportToText(BatchReportInfo batchReportInfo, IResultExportParameters parameters)
+        {
+            foreach (BatchReportInjectionInfo injectionInfo in batchReportInfo.InjectionInfos.Values)
+            {
+                if (ProgressNotifier.HasUserCancelled)
+                    return;
+                ContextHelper.CurrentSample = injectionInfo.Injection;
+                try
+                {
+                    string fileName = BatchReportHelper.InterpretFilePath(m_ExportSettings.Location, m_ExportSettings.DirectoryFormula,
+                        parameters.FileNameFormula, parameters.FileExtension, ReportDescription.CurrentReportContext);
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                    ExportProgressNotifier.NotifyExportingInjection(injectionInfo, fileName, FileFormat.Txt, ProgressNotifier.CurrentProgressValue + 1);
+                    Renderer.ReadFromBlob(Utilities.DecompressBlob(injectionInfo.SpreadsheetBlob));
+                    using (var writer = new StreamWriter(fileName))
+                    {
+                        foreach (BatchReportSheetInfo sheetInfo in injectionInfo.SheetInfos.Values)
+                        {
+                            ISheet sheet = Renderer.GetSheet(sheetInfo.SheetIndex);
+                            for (int row = 0; row <= sheet.LastRow; row++)
+                                writer.WriteLine(string.Join("\t", Enumerable.Range(0, sheet.LastColumn + 1).Select(column => sheet.CellRenderer.GetText(row, column))));
+                        }
+                    }
+                    ExportProgressNotifier.NotifyExportedInjection(injectionInfo, fileName, FileFormat.Txt);
+                }
+                catch (Exception ex)
+                {
+                    ExportProgressNotifier.NotifyExportInjectionError(injectionInfo.Injection, FileFormat.Txt, ex.Message);
                 }
             }
         }
