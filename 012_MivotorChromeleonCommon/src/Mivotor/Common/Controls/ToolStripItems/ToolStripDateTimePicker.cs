@@ -11,6 +11,16 @@ namespace Mivotor.Common.Controls.ToolStripItems
         {
         }
 
+        /// <summary>
+        /// Mono's host disposes its control from the finalizer as well, when the picker's font may be gone already
+        /// (its layout then threw on the finalizer thread and ended the process): only a Dispose call disposes it.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                base.Dispose(disposing);
+        }
+
         public DateTimePicker DateTimePicker
         {
             get { return (DateTimePicker)Control; }
