@@ -60,11 +60,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
         void SetText(string text);
     }
 
-    public interface IControlCmSerializable : ICmSerializable, ICmExtensibleDataObject, Mivotor.Common.Forms.IHostableControl
-    {
-        string SerializationId { get; }
-    }
-
     public class SymbolTableChangedEventArgs : EventArgs
     {
         public SymbolTableChangedEventArgs(ISymbolTable symbolTable)
@@ -174,11 +169,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
     {
     }
 
-    /// <summary>Stands for a serialized control whose type is not known here.</summary>
-    public class UnknownControl : Control
-    {
-    }
-
     /// <summary>Shows in the property grid only the properties the type lets be browsed.</summary>
     public class PropertiesDeluxeHideTypeConverter : TypeConverter
     {
@@ -240,38 +230,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             }
             expression = null;
             return false;
-        }
-    }
-
-    /// <summary>Reads and writes the properties every panel control has, and its child controls.</summary>
-    public static class ControlSerializationHelper
-    {
-        public static List<IControlCmSerializable> GetSerializableControls(Control control)
-        {
-            return control.Controls.OfType<IControlCmSerializable>().ToList();
-        }
-
-        public static void SetSerializableControls(Control control, List<IControlCmSerializable> controls, IDesignerHost host)
-        {
-            control.Controls.Clear();
-            if (controls == null)
-                return;
-            foreach (Control child in controls.OfType<Control>())
-            {
-                control.Controls.Add(child);
-            }
-        }
-
-        public static void ReadStandardControlProperties(Control control, ICmSerializationSource source)
-        {
-            string name;
-            if (source.ReadString("Name", out name))
-                control.Name = name;
-        }
-
-        public static void WriteStandardControlProperties(Control control, ICmSerializationTarget target)
-        {
-            target.WriteString("Name", control.Name);
         }
     }
 

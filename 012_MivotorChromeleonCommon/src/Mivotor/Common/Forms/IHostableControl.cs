@@ -1,4 +1,4 @@
-// Written from the callers in 038 (and 040, which compiles its own copy in pending/ until the lead moves it).
+// Written from the callers in 038 and 040.
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 

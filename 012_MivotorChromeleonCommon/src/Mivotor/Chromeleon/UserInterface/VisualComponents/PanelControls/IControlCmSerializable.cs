@@ -1,5 +1,4 @@
-// Written from the callers in 038 (the same as 040's copy in pending/PanelControls, which the lead moves to
-// the panel controls' own part; 038 needs only these).
+// Written from the callers in 038 and 040 (040's pending/PanelControls uses them from here).
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Linq;
