@@ -43,7 +43,10 @@ namespace Mivotor.Chromeleon.Data.Common
             if (uri == null)
                 throw new ArgumentNullException("uri");
 
-            var segments = new List<ItemUriSegment> { new ItemUriSegment(uri.Host, ItemTypeId.DataSourceHost) };
+            // the root's "chrom:" names no host: no segments
+            var segments = new List<ItemUriSegment>();
+            if (uri.Host.Length > 0)
+                segments.Add(new ItemUriSegment(uri.Host, ItemTypeId.DataSourceHost));
             foreach (var segment in uri.Segments.Skip(1))
             {
                 string name = Uri.UnescapeDataString(segment.TrimEnd('/'));
