@@ -24,6 +24,8 @@ using Mivotor.Chromeleon.UserManager.UserInterface.Logon;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Utilities;
 using Xunit;
+using AutoRepeatType = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.AutoRepeatType;
+using IAutoRepeatAreaDescription = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IAutoRepeatAreaDescription;
 
 namespace Chromeleon.Tests.Layout
 {
@@ -730,6 +732,8 @@ namespace Chromeleon.Tests.Layout
         private static readonly string[] PrinterLayout047 =
         {
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
+            "AutorepeatAreaSetupDialog", "AutorepeatGeneralSettings", "AutorepeatChannelSettingsControl", "AutorepeatInjectionSettings",
+            "AutorepeatComponentSettings", "AutorepeatPeakSettings", "AutorepeatPreviewControl", "AutorepeatInfoBox",
         };
 
         [Fact]
@@ -753,6 +757,29 @@ namespace Chromeleon.Tests.Layout
                     studio.Window.StartPosition = FormStartPosition.Manual;
                     Application.DoEvents();
                     Check(studio.Window, "DataPresentationRibbonForm (printer layout)");
+
+                    // the editor's dialogs, made as its ribbon tabs make them
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                    var editor = all(studio.Window).OfType<Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.PrinterLayoutEditor>().First();
+                    var sheet = editor.CurrentReportDefinition.CurrentSheet;
+                    // the autorepeat area dialog on the sheet's area, for each kind of repeating (each shows its own tabs); the area
+                    // holds custom conditions (empty queries), as one read from a template does: the query controls of 052 take
+                    // no area without them. A cell of the area pinned to a component: its components can't be repeated (the
+                    // pages' info box tells so).
+                    sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0);
+                    sheet.AddReportFormulaObject("smp.name").FixedComponent = "Peak 1";
+                    sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0, 4, 2);
+                    foreach (var type in new[] { AutoRepeatType.RepeatInjections, AutoRepeatType.RepeatComponents, AutoRepeatType.RepeatPeaks })
+                    {
+                        var area = (IAutoRepeatAreaDescription)((ICloneable)sheet.AutoRepeatAreaDescription).Clone();
+                        area.AutoRepeatType = type;
+                        area.CombineWithChannelRepeating = true;
+                        area.AutoRepeatInjectionSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.InjectionQueryCondition(false, new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        area.AutoRepeatComponentSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        area.AutoRepeatPeakSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        Open("AutorepeatAreaSetupDialog (" + type + ")", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.AutorepeatAreaSetupDialog(area, new Mivotor.Common.Controls.CellRange(0, 0, 4, 2)));
+                    }
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
