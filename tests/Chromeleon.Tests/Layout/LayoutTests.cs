@@ -25,6 +25,8 @@ using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Utilities;
 using Xunit;
 using AutoRepeatType = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.AutoRepeatType;
+using BatchMode = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.BatchMode;
+using ExportEditMode = Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsControl.EditMode;
 using IAutoRepeatAreaDescription = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IAutoRepeatAreaDescription;
 
 namespace Chromeleon.Tests.Layout
@@ -734,6 +736,9 @@ namespace Chromeleon.Tests.Layout
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
             "AutorepeatAreaSetupDialog", "AutorepeatGeneralSettings", "AutorepeatChannelSettingsControl", "AutorepeatInjectionSettings",
             "AutorepeatComponentSettings", "AutorepeatPeakSettings", "AutorepeatPreviewControl", "AutorepeatInfoBox",
+            "ExportSettingsForm", "ExportSettingsControl", "ExportSettingsFormExtended", "ExportSequences", "ExcelResultExportParameters",
+            "GAMLExportParametersForm", "FilenameFormulaControl",
+            "ExportLogDialog",
         };
 
         [Fact]
@@ -746,11 +751,13 @@ namespace Chromeleon.Tests.Layout
                 using (vault.OpenCache())
                 {
                     Mivotor.Chromeleon.Data.ReportDefinition report;
+                    Uri sequenceUrl;
                     using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
                     {
                         var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
                         new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
                         report = new Mivotor.Chromeleon.Data.ReportDefinition("Report", new System.Xml.XmlDocument(), sequence);
+                        sequenceUrl = sequence.Url;
                         scope.Complete();
                     }
                     var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenReportDefinition(report);
@@ -780,6 +787,27 @@ namespace Chromeleon.Tests.Layout
                         area.AutoRepeatPeakSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
                         Open("AutorepeatAreaSetupDialog (" + type + ")", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.AutorepeatAreaSetupDialog(area, new Mivotor.Common.Controls.CellRange(0, 0, 4, 2)));
                     }
+
+                    // the export settings of the editor (to edit them: the export itself, with its scope, not yet: 037's sheet
+                    // setups of the GAML, AnDI and CMBX exports have sheets of no report, and the scope of the current injection
+                    // reads their report), the parameters of their formats and the external program, the log of an export; the
+                    // export of the sequence from the console (its sequences list)
+                    Assembly views = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm).Assembly;
+                    const string ns = "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.";
+                    const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    object helper = Field(editor, "m_ContextHelper");
+                    var sample = (Mivotor.Chromeleon.Data.IInjection)helper.GetType().GetProperty("CurrentSample").GetValue(helper, null);
+                    Func<Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection> injections = () => (Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection)
+                        editor.GetType().GetMethod("CreateBatchReportInjectionCollection", any, null, Type.EmptyTypes, null).Invoke(editor, null);
+                    var export = new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm(ExportEditMode.OnlyEdit, editor.CurrentReportDefinition, injections(), sample, BatchMode.BatchReport);
+                    var settings = export.EditingObject;
+                    Open("GAMLExportParametersForm", (Form)Activator.CreateInstance(views.GetType(ns + "GAMLExportParametersForm"), any, null, new object[] { settings.GAMLExportParameters, injections() }, null));
+                    Open("ExcelResultExportParameters", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExcelResultExportParameters(settings.ExcelResultParameters, injections()));
+                    // (the external program's parameters not yet: 037's wait time has no numeric type, whose unit the form shows)
+                    Open("ExportSettingsForm", export);
+                    Open("ExportLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.ExportLog()));
+                    Open("ExportSettingsFormExtended", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsFormExtended(
+                        new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportExportSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) })));
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
