@@ -738,7 +738,8 @@ namespace Chromeleon.Tests.Layout
             "AutorepeatComponentSettings", "AutorepeatPeakSettings", "AutorepeatPreviewControl", "AutorepeatInfoBox",
             "ExportSettingsForm", "ExportSettingsControl", "ExportSettingsFormExtended", "ExportSequences", "ExcelResultExportParameters",
             "GAMLExportParametersForm", "FilenameFormulaControl",
-            "ExportLogDialog",
+            "ExportLogDialog", "PrintSequences", "InsertSheetForm", "InsertPlotForm", "InsertReportTableForm", "InsertPlotObjectControl",
+            "InsertSheetObjectControl", "CellPropertiesPropertyPage", "MarginSettingsControl", "HeaderFooterControl",
         };
 
         [Fact]
@@ -775,7 +776,8 @@ namespace Chromeleon.Tests.Layout
                     // no area without them. A cell of the area pinned to a component: its components can't be repeated (the
                     // pages' info box tells so).
                     sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0);
-                    sheet.AddReportFormulaObject("smp.name").FixedComponent = "Peak 1";
+                    var formula = sheet.AddReportFormulaObject("smp.name");
+                    formula.FixedComponent = "Peak 1";
                     sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0, 4, 2);
                     foreach (var type in new[] { AutoRepeatType.RepeatInjections, AutoRepeatType.RepeatComponents, AutoRepeatType.RepeatPeaks })
                     {
@@ -788,13 +790,34 @@ namespace Chromeleon.Tests.Layout
                         Open("AutorepeatAreaSetupDialog (" + type + ")", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.AutorepeatAreaSetupDialog(area, new Mivotor.Common.Controls.CellRange(0, 0, 4, 2)));
                     }
 
+                    Assembly views = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm).Assembly;
+                    const string ns = "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.";
+                    const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    var environment = (Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.IDataPresentationEnvironment)Field(editor, "m_Environment");
+
+                    // the property page of the sheet's report formula, as the property window gets it from the formula's controls
+                    var content = (Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow.IPropertyWindowContent)Activator.CreateInstance(
+                        views.GetType(ns + "ReportFormulaPropertyWindowContent"), any, null, new object[] { environment }, null);
+                    content.GetType().GetProperty("ChangeCommandTarget").SetValue(content, formula, null);
+                    Open("CellPropertiesPropertyPage", Host(content.GetPage(0)));
+
+                    // the margins and the header and footer pages of the page setup, on a copy of the sheet's page setup, as the
+                    // page setup dialog gives it them
+                    var pageSetup = (Mivotor.Common.Controls.IPageSetup)Activator.CreateInstance(views.GetType(ns + "SheetlessPageSetup"), any, null,
+                        new[] { sheet.QueryStatus("PageLayoutCurrentPageSetup", null) }, null);
+                    Open("MarginSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.MarginSettingsControl { PageSetup = pageSetup }));
+                    Open("HeaderFooterControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.HeaderFooterControl
+                    {
+                        PageSetup = pageSetup,
+                        ReportContext = editor.CurrentReportDefinition.CurrentReportContext,
+                        AllowFormulaCustomization = true,
+                        Environment = environment,
+                    }));
+
                     // the export settings of the editor (to edit them: the export itself, with its scope, not yet: 037's sheet
                     // setups of the GAML, AnDI and CMBX exports have sheets of no report, and the scope of the current injection
                     // reads their report), the parameters of their formats and the external program, the log of an export; the
                     // export of the sequence from the console (its sequences list)
-                    Assembly views = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm).Assembly;
-                    const string ns = "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.";
-                    const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
                     object helper = Field(editor, "m_ContextHelper");
                     var sample = (Mivotor.Chromeleon.Data.IInjection)helper.GetType().GetProperty("CurrentSample").GetValue(helper, null);
                     Func<Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection> injections = () => (Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection)
@@ -808,6 +831,17 @@ namespace Chromeleon.Tests.Layout
                     Open("ExportLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.ExportLog()));
                     Open("ExportSettingsFormExtended", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsFormExtended(
                         new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportExportSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) })));
+                    // the print settings' list of the sequences to print, as the print settings of the console make it
+                    Open("PrintSequences", Host((Control)Activator.CreateInstance(views.GetType(ns + "PrintSequences"), any, null, new object[] {
+                        new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportPrintSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) }) }, null)));
+
+                    // the insert forms of the ribbon's insertion tab on the editor's environment (their template lists load another
+                    // report in the editor: they come last), the plot dialog of the service mode
+                    Open("InsertSheetForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertSheetForm(environment));
+                    Open("InsertPlotForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertPlotForm(environment));
+                    Open("InsertReportTableForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertReportTableForm(environment));
+                    Open("InsertPlotObjectControl", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertPlotObjectControl());
+
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
