@@ -729,9 +729,9 @@ namespace Chromeleon.Tests.Layout
         /// <summary>047's forms and controls that read their layout through ApplyResources: the printer layout editor and its
         /// navigation view in the Studio (its ribbon tabs' groups in the Studio's ribbon), the template properties dialog, the
         /// editor's dialogs (autorepeat area, page setup pages, cell property page, export log, the service mode's plot dialog).
-        /// Not yet: the export settings and their parameters, the console's export and the insert forms (each leaves a report
-        /// view of 052 whose timer reads the vault after it is closed), the external program's parameters (037's wait time has no
-        /// numeric type).</summary>
+        /// Not yet: the export settings and their parameters, the console's export and the insert forms (after them the Studios
+        /// of the next tests fail: timers of this Studio's navigator items (021) and report view (052), still alive, read the
+        /// closed vault), the external program's parameters (037's wait time has no numeric type).</summary>
         private static readonly string[] PrinterLayout047 =
         {
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
@@ -813,8 +813,8 @@ namespace Chromeleon.Tests.Layout
                         Environment = environment,
                     }));
 
-                    // the log of an export (the export settings and their parameters, the console's export and the insert forms
-                    // not yet: each leaves a report view of 052 whose timer reads the vault after it is closed, and the next tests fail)
+                    // the log of an export (the export settings and their parameters, the console's export and the insert forms not
+                    // yet: see above)
                     Open("ExportLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.ExportLog()));
 
                     // the print settings' list of the sequences to print, as the print settings of the console make it
