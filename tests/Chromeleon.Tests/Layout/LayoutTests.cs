@@ -24,6 +24,8 @@ using Mivotor.Chromeleon.UserManager.UserInterface.Logon;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Utilities;
 using Xunit;
+using AutoRepeatType = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.AutoRepeatType;
+using IAutoRepeatAreaDescription = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IAutoRepeatAreaDescription;
 
 namespace Chromeleon.Tests.Layout
 {
@@ -725,11 +727,18 @@ namespace Chromeleon.Tests.Layout
         }
 
         /// <summary>047's forms and controls that read their layout through ApplyResources: the printer layout editor and its
-        /// navigation view in the Studio (its ribbon tabs' groups in the Studio's ribbon), the template properties dialog. Not
-        /// yet: the dialogs and controls of 047 that have no layout yet.</summary>
+        /// navigation view in the Studio (its ribbon tabs' groups in the Studio's ribbon), the template properties dialog, the
+        /// editor's dialogs (autorepeat area, page setup pages, cell property page, export log, the service mode's plot dialog).
+        /// Not yet: the export settings and their parameters, the console's export and the insert forms (after them the Studios
+        /// of the next tests fail: timers of this Studio's navigator items (021) and report view (052), still alive, read the
+        /// closed vault), the external program's parameters (037's wait time has no numeric type).</summary>
         private static readonly string[] PrinterLayout047 =
         {
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
+            "AutorepeatAreaSetupDialog", "AutorepeatGeneralSettings", "AutorepeatChannelSettingsControl", "AutorepeatInjectionSettings",
+            "AutorepeatComponentSettings", "AutorepeatPeakSettings", "AutorepeatPreviewControl", "AutorepeatInfoBox",
+            "ExportLogDialog", "PrintSequences", "InsertPlotObjectControl", "InsertSheetObjectControl", "CellPropertiesPropertyPage",
+            "MarginSettingsControl", "HeaderFooterControl",
         };
 
         [Fact]
@@ -742,17 +751,79 @@ namespace Chromeleon.Tests.Layout
                 using (vault.OpenCache())
                 {
                     Mivotor.Chromeleon.Data.ReportDefinition report;
+                    Uri sequenceUrl;
                     using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
                     {
                         var sequence = new Mivotor.Chromeleon.Data.Sequence("Run 1", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
                         new Mivotor.Chromeleon.Data.Injection("Blank", sequence);
                         report = new Mivotor.Chromeleon.Data.ReportDefinition("Report", new System.Xml.XmlDocument(), sequence);
+                        sequenceUrl = sequence.Url;
                         scope.Complete();
                     }
                     var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenReportDefinition(report);
                     studio.Window.StartPosition = FormStartPosition.Manual;
                     Application.DoEvents();
                     Check(studio.Window, "DataPresentationRibbonForm (printer layout)");
+
+                    // the editor's dialogs, made as its ribbon tabs make them
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                    var editor = all(studio.Window).OfType<Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.PrinterLayoutEditor>().First();
+                    var sheet = editor.CurrentReportDefinition.CurrentSheet;
+                    // the autorepeat area dialog on the sheet's area, for each kind of repeating (each shows its own tabs); the area
+                    // holds custom conditions (empty queries), as one read from a template does: the query controls of 052 take
+                    // no area without them. A cell of the area pinned to a component: its components can't be repeated (the
+                    // pages' info box tells so).
+                    sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0);
+                    var formula = sheet.AddReportFormulaObject("smp.name");
+                    formula.FixedComponent = "Peak 1";
+                    sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0, 4, 2);
+                    foreach (var type in new[] { AutoRepeatType.RepeatInjections, AutoRepeatType.RepeatComponents, AutoRepeatType.RepeatPeaks })
+                    {
+                        var area = (IAutoRepeatAreaDescription)((ICloneable)sheet.AutoRepeatAreaDescription).Clone();
+                        area.AutoRepeatType = type;
+                        area.CombineWithChannelRepeating = true;
+                        area.AutoRepeatInjectionSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.InjectionQueryCondition(false, new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        area.AutoRepeatComponentSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        area.AutoRepeatPeakSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
+                        Open("AutorepeatAreaSetupDialog (" + type + ")", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.AutorepeatAreaSetupDialog(area, new Mivotor.Common.Controls.CellRange(0, 0, 4, 2)));
+                    }
+
+                    Assembly views = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm).Assembly;
+                    const string ns = "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.";
+                    const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    var environment = (Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.IDataPresentationEnvironment)Field(editor, "m_Environment");
+
+                    // the property page of the sheet's report formula, as the property window gets it from the formula's controls
+                    var content = (Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow.IPropertyWindowContent)Activator.CreateInstance(
+                        views.GetType(ns + "ReportFormulaPropertyWindowContent"), any, null, new object[] { environment }, null);
+                    content.GetType().GetProperty("ChangeCommandTarget").SetValue(content, formula, null);
+                    Open("CellPropertiesPropertyPage", Host(content.GetPage(0)));
+
+                    // the margins and the header and footer pages of the page setup, on a copy of the sheet's page setup, as the
+                    // page setup dialog gives it them
+                    var pageSetup = (Mivotor.Common.Controls.IPageSetup)Activator.CreateInstance(views.GetType(ns + "SheetlessPageSetup"), any, null,
+                        new[] { sheet.QueryStatus("PageLayoutCurrentPageSetup", null) }, null);
+                    Open("MarginSettingsControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.MarginSettingsControl { PageSetup = pageSetup }));
+                    Open("HeaderFooterControl", Host(new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.HeaderFooterControl
+                    {
+                        PageSetup = pageSetup,
+                        ReportContext = editor.CurrentReportDefinition.CurrentReportContext,
+                        AllowFormulaCustomization = true,
+                        Environment = environment,
+                    }));
+
+                    // the log of an export (the export settings and their parameters, the console's export and the insert forms not
+                    // yet: see above)
+                    Open("ExportLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.ExportLog()));
+
+                    // the print settings' list of the sequences to print, as the print settings of the console make it
+                    Open("PrintSequences", Host((Control)Activator.CreateInstance(views.GetType(ns + "PrintSequences"), any, null, new object[] {
+                        new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportPrintSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) }) }, null)));
+
+                    // the plot dialog of the service mode
+                    Open("InsertPlotObjectControl", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertPlotObjectControl());
+
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
             }
