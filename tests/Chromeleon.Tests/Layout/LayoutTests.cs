@@ -730,6 +730,9 @@ namespace Chromeleon.Tests.Layout
         private static readonly string[] PrinterLayout047 =
         {
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
+            "ReportTemplateCreationForm", "ReportTemplateCreationControl", "TemplateSelectionControl", "TemplateFilePickerControl",
+            "ReportTemplatePreviewControl", "ReportTemplateRenamingDialog", "PrintLogDialog", "SheetObjectSelectionControl",
+            "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl",
         };
 
         [Fact]
@@ -757,6 +760,33 @@ namespace Chromeleon.Tests.Layout
                 }
             }
             Open("ReportDefinitionEditPropertiesForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.ReportDefinitionEditPropertiesForm(null, "Report", "Summary of the run"));
+
+            // the new report template wizard and the renaming of a template, as the category and the navigator open them on a
+            // sequence of the vault; the print log as the editor shows it; the object selections of the insert forms
+            const string views = "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.";
+            Assembly printerLayout = typeof(Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintLogDialog).Assembly;
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            {
+                vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
+                using (vault.OpenCache())
+                {
+                    Uri url;
+                    using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
+                    {
+                        var created = new Mivotor.Chromeleon.Data.Sequence("Run 2", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
+                        new Mivotor.Chromeleon.Data.Injection("Sample", created);
+                        scope.Complete();
+                        url = created.Url;
+                    }
+                    var sequence = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url);
+                    Open("ReportTemplateCreationForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ReportTemplateCreationForm(sequence, null));
+                    Open("ReportTemplateRenamingDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ReportTemplateRenamingDialog(sequence, "Report"));
+                }
+            }
+            Open("PrintLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.PrintLog()));
+            // the template list the selection shows for a category of template files (none is installed here)
+            foreach (string name in new[] { "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl", "TemplateFilePickerControl" })
+                Open(name, Host((Control)Activator.CreateInstance(printerLayout.GetType(views + name), true)));
 
             string[] unseen = PrinterLayout047.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
