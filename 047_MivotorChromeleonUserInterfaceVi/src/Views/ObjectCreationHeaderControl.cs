@@ -36,9 +36,24 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         protected override void OnParentChanged(System.EventArgs e)
         {
             base.OnParentChanged(e);
+            FollowForm();
+        }
+
+        /// <summary>A header inside a control that joins its form later takes the title once it is shown.</summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            FollowForm();
+        }
+
+        private Form m_Form;
+
+        private void FollowForm()
+        {
             Form form = FindForm();
-            if (form != null)
+            if (form != null && form != m_Form)
             {
+                m_Form = form;
                 m_Title.Text = form.Text;
                 form.TextChanged += (sender, args) => m_Title.Text = form.Text;
             }
