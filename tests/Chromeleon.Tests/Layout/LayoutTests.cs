@@ -733,6 +733,10 @@ namespace Chromeleon.Tests.Layout
             "ReportTemplateCreationForm", "ReportTemplateCreationControl", "TemplateSelectionControl", "TemplateFilePickerControl",
             "ReportTemplatePreviewControl", "ReportTemplateRenamingDialog", "PrintLogDialog", "SheetObjectSelectionControl",
             "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl",
+            "PrintSettingsForm", "PrintSettingsControl", "PrintSettingsFormExtended", "PDFResultExportParametersForm",
+            "TextResultExportParametersForm", "ResultExportParametersControl", "TextRawDataExportParametersForm", "SelectChannelsControl",
+            "RawFormatExportParametersForm", "CmbxExportParametersForm", "SelectInjCondControl", "MoveCopySheetControl", "PageSetupDialog",
+            "PageSettingsControl", "SheetSettingsControl", "MarginsVisualizationControl", "SetupConditionDropDownControl",
         };
 
         [Fact]
@@ -770,22 +774,59 @@ namespace Chromeleon.Tests.Layout
                 vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
                 using (vault.OpenCache())
                 {
-                    Uri url;
+                    Uri url, reportUrl;
                     using (var scope = new Mivotor.Chromeleon.Data.CacheTransactionScope())
                     {
                         var created = new Mivotor.Chromeleon.Data.Sequence("Run 2", Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IDataSource>(vault.Url));
                         new Mivotor.Chromeleon.Data.Injection("Sample", created);
+                        reportUrl = new Mivotor.Chromeleon.Data.ReportDefinition("Report", new System.Xml.XmlDocument(), created).Url;
                         scope.Complete();
                         url = created.Url;
                     }
                     var sequence = Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(url);
                     Open("ReportTemplateCreationForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ReportTemplateCreationForm(sequence, null));
                     Open("ReportTemplateRenamingDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ReportTemplateRenamingDialog(sequence, "Report"));
+
+                    // the editor's print, page setup and sheet dialogs and the export settings' format dialogs, as they open
+                    // them on the editor's report template and injections
+                    var studio = Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.OpenReportDefinition(
+                        Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.IReportDefinition>(reportUrl));
+                    studio.Window.StartPosition = FormStartPosition.Manual;
+                    Application.DoEvents();
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = k => new[] { k }.Concat(k.Controls.Cast<Control>().SelectMany(all));
+                    var editor = all(studio.Window).OfType<Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.PrinterLayoutEditor>().First();
+                    const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    var injections = (Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection)editor.GetType()
+                        .GetMethod("CreateBatchReportInjectionCollection", any, null, Type.EmptyTypes, null).Invoke(editor, null);
+                    var definition = editor.CurrentReportDefinition;
+                    Open("MoveCopySheetControl", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.MoveCopySheetControl(
+                        (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Collections.ISheetDescriptionCollection)definition.QueryStatus("ReportDefinitionSheetCollection", null)));
+                    Open("PageSetupDialog", (Form)Activator.CreateInstance(printerLayout.GetType(views + "PageSetupDialog"), any, null, new object[] {
+                        Activator.CreateInstance(printerLayout.GetType(views + "SheetlessPageSetup"), any, null, new[] { definition.QueryStatus("PageLayoutCurrentPageSetup", null) }, null),
+                        definition.QueryStatus("ReportDefinitionCurrentReportContext", null), Mivotor.Common.LogicUtil.Commands.ChangeCommandTargetExtensions.QueryStatusBoolean(definition, "ReportDefinitionAllowFormulaCustomization"),
+                        Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PageSetupPages.PageSettings, studio.Environment }, null));
+                    var export = (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.IExportSettings)definition.ExportSettings.Clone();
+                    Open("TextResultExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType(views + "TextResultExportParametersForm"), any, null, new object[] { export.TextResultParameters, injections }, null));
+                    Open("TextRawDataExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType(views + "TextRawDataExportParametersForm"), any, null, new object[] { export.TextRawDataParameters }, null));
+                    Open("PDFResultExportParametersForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PDFResultExportParametersForm(export.PDFResultParameters, injections));
+                    Open("RawFormatExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType(views + "RawFormatExportParametersForm"), any, null, new object[] { export.RawFormatExportParameters }, null));
+                    Open("CmbxExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.CmbxExportParametersForm"),
+                        any, null, new object[] { export.CmbxExportParameters, injections }, null));
+                    Open("PrintSettingsForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsForm(
+                        Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.EditAndPrint, definition, injections, injections[0]));
+                    Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+
+                    // the console's print of a sequence
+                    using (var batch = new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection(sequence))
+                        Open("PrintSettingsFormExtended", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsFormExtended(
+                            Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.EditAndPrint, batch));
                 }
             }
             Open("PrintLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.PrintLog()));
             // the template list the selection shows for a category of template files (none is installed here)
-            foreach (string name in new[] { "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl", "TemplateFilePickerControl" })
+            // and the drop-down of a sheet condition cell of the sheet setup grids
+            foreach (string name in new[] { "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl", "TemplateFilePickerControl", "SetupConditionDropDownControl" })
                 Open(name, Host((Control)Activator.CreateInstance(printerLayout.GetType(views + name), true)));
 
             string[] unseen = PrinterLayout047.Where(c => !m_Seen.Contains(c)).ToArray();
