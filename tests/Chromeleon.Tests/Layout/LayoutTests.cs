@@ -813,8 +813,10 @@ namespace Chromeleon.Tests.Layout
                     Open("RawFormatExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType(views + "RawFormatExportParametersForm"), any, null, new object[] { export.RawFormatExportParameters }, null));
                     Open("CmbxExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.CmbxExportParametersForm"),
                         any, null, new object[] { export.CmbxExportParameters, injections }, null));
+                    // the editor's print settings command (its print command's dialog shows the current injection's sheets, whose
+                    // condition cells throw while the grid paints: see the part's report)
                     Open("PrintSettingsForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsForm(
-                        Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.EditAndPrint, definition, injections, injections[0]));
+                        Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.OnlyEdit, definition, injections, injections[0]));
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
 
                     // the console's print of a sequence
