@@ -278,6 +278,37 @@ namespace Mivotor.Chromeleon.VisualComponents
             }
         }
 
+        // The report settings (ISequence.Reporting.cs, read by the report manager) are kept with the preview only:
+        // it is never queued or saved, so no report is made of it.
+        bool m_PrintReport;
+        bool m_ExportReport;
+        bool m_SaveElectronicReport;
+        Mivotor.InstrumentServerInterfaces.ReportingOption m_ReportingOption;
+
+        bool ISequence.PrintReport
+        {
+            get { return m_PrintReport; }
+            set { m_PrintReport = value; }
+        }
+
+        bool ISequence.ExportReport
+        {
+            get { return m_ExportReport; }
+            set { m_ExportReport = value; }
+        }
+
+        bool ISequence.SaveElectronicReport
+        {
+            get { return m_SaveElectronicReport; }
+            set { m_SaveElectronicReport = value; }
+        }
+
+        Mivotor.InstrumentServerInterfaces.ReportingOption ISequence.ReportingOption
+        {
+            get { return m_ReportingOption; }
+            set { m_ReportingOption = value; }
+        }
+
         bool ISequence.TableLayoutIsDefault
         {
             // Always true, so a table bound to this sequence uses the default layout; TableLayout

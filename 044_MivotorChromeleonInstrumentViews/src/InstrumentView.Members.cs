@@ -39,6 +39,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             m_MonitorBaselinePreferences = new MonitorBaselinePreferences();
             m_MonitorBaselinePreferences.DataChanged += OnMonitorBaselinePreferencesDataChanged;
 
+            m_MessageBarController = new InstrumentMessageBarController(m_InstrumentMessageBar);
             m_MultiMessageBarLocalController = new InstrumentMultiMessageBarController(m_MessageBarLocal);
             m_MultiMessageBarLocalController.OnNotificationChanged += OnMultiMessageBarLocalControllerNotificationChanged;
             m_MultiMessageBarLocalController.OnLinkClicked += OnMultiMessageBarLocalControllerLinkClicked;

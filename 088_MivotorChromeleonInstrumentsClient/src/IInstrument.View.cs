@@ -98,6 +98,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Gives up this client's control of the instrument.</summary>
         void ReleaseControl();
+
+        /// <summary>The extracts (channels computed from the mass spectra as they come) started on the instrument.</summary>
+        SafeBindingList<SingleOnlineExtractRequest> OnlineExtracts { get; }
+
+        /// <summary>The spectra the instrument has delivered of the injection that runs.</summary>
+        SafeBindingList<SingleSpectrumData> Spectra { get; }
     }
 
     public partial interface ISequenceQueueUiItem : INotifyPropertyChanged

@@ -8,7 +8,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
     /// How an editor shows the values of a type: a numeric type without a range and a text type that
     /// name their values are edited from the list of those names; other types are typed in.
     /// </summary>
-    public sealed class TypeUserInterfaceHelper
+    public class TypeUserInterfaceHelper
     {
         private readonly IType m_Type;
 
@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         extension(IType type)
         {
             /// <summary>How an editor shows the values of the type.</summary>
-            public TypeUserInterfaceHelper UserInterfaceHelper => new TypeUserInterfaceHelper(type);
+            public TypeUserInterfaceHelper UserInterfaceHelper => type is ITypeNumeric numeric ? new TypeNumericUserInterfaceHelper(numeric) : new TypeUserInterfaceHelper(type);
         }
     }
 }

@@ -25,15 +25,6 @@ namespace Mivotor.Chromeleon.Data
         bool UseTypeInEditor { get; }
     }
 
-    /// <summary>The texts a value can be chosen from.</summary>
-    public interface IChoiceCollection : IList<string>
-    {
-    }
-
-    public class ChoiceCollection : Collection<string>, IChoiceCollection
-    {
-    }
-
     /// <summary>
     /// Marks a handler of change events of held objects, which runs in the context (thread, item
     /// cache) the event is raised in.

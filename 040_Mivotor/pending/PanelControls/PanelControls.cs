@@ -20,6 +20,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
     public interface IControlPanel
     {
         IInstrument Instrument { get; }
+
+        /// <summary>Whether the panel is the one a view opened (not a sub panel opened from it).</summary>
+        bool IsMainPanel { get; }
+
+        /// <summary>Closes the panel: its controls no longer follow the instrument.</summary>
+        void Close();
     }
 
     /// <summary>A control placed on a control panel; the panel passes its changes on.</summary>

@@ -48,6 +48,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             }
         }
 
+        /// <summary>Whether the panel is the one its view opened; a sub panel opened from it sets false.</summary>
+        public bool IsMainPanel { get; set; } = true;
+
+        /// <summary>Detaches the panel from its instrument: its values are cleared and no longer follow the instrument.</summary>
+        public void Close()
+        {
+            InstrumentUri = null;
+        }
+
         public PanelMacrosDictionary Macros
         {
             get { return m_Macros; }
