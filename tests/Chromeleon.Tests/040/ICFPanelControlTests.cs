@@ -60,6 +60,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public string UserWithControl { get { return "tester"; } }
             public ISymbolTable SymbolTable { get; set; }
             IInstrument IControlPanel.Instrument { get { return this; } }
+            /// <summary>The test's panel is the one opened, no sub panel.</summary>
+            bool IControlPanel.IsMainPanel { get { return true; } }
+            /// <summary>A closed panel follows no driver data.</summary>
+            void IControlPanel.Close() { m_Updates.Clear(); }
             public void CheckControl() { }
             public void TakeControl() { }
             public void DisconnectAsync(object owner) { }
