@@ -1,7 +1,6 @@
 // Namespace Mivotor.Chromeleon.Instruments.Client: what the report manager (063) reads of an instrument: the
 // reporting settings the instrument enforces on the sequences it runs, and what its connection has provided.
-// Written from the callers in 063 (SequenceMonitor, BatchReporter). Compiled with IInstrument.View.cs
-// (-p:WithInstrumentViewMembers=true) until the test classes implementing IInstrument have these members.
+// Written from the callers in 063 (SequenceMonitor, BatchReporter).
 using Mivotor.InstrumentServerInterfaces;
 
 namespace Mivotor.Chromeleon.Instruments.Client

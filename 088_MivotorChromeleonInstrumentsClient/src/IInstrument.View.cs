@@ -1,7 +1,6 @@
 // Namespace Mivotor.Chromeleon.Instruments.Client: what the instrument views (044) and the report manager (063)
 // read of an instrument beyond the basics: its run state, its server, its audit trail and the operations on its
-// queue. Written from the callers in 044. Compiled only with -p:WithInstrumentViewMembers=true until the test
-// classes that implement IInstrument (tests/Chromeleon.Tests/040, Layout) implement these members too.
+// queue. Written from the callers in 044.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

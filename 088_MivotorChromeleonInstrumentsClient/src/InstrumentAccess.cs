@@ -1,6 +1,7 @@
 // Stands in for the instrument access of the instruments client (its connections to the instruments
 // of the instrument servers, found through discovery). No instrument server runs with this build, so
-// the access reaches no instrument: its list stays empty once initialized.
+// each instrument its discovery access publishes is reached as an InstrumentStandIn (none without a
+// discovery access).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,7 +74,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
             {
                 throw new ArgumentNullException(nameof(publishedTransportUri));
             }
-            return null;
+            Initialize();
+            return m_Instruments.FirstOrDefault(candidate => candidate.ApplicationUri != null && InstrumentUri.IsUriMatch(candidate.ApplicationUri, publishedTransportUri));
         }
 
         public SafeBindingList<IInstrument> Instruments
@@ -86,6 +88,15 @@ namespace Mivotor.Chromeleon.Instruments.Client
             if (m_Initialized)
                 return;
             m_Initialized = true;
+            if (DiscoveryAccess != null)
+            {
+                foreach (var service in DiscoveryAccess.GetServices(Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.Instrument))
+                {
+                    Uri address;
+                    if (Uri.TryCreate(service.Address, UriKind.Absolute, out address) && address.AbsolutePath.Trim('/').Length > 0)
+                        m_Instruments.Add(new InstrumentStandIn(address.Host, Uri.UnescapeDataString(address.AbsolutePath.Trim('/'))));
+                }
+            }
             m_InitializationComplete?.Invoke(this, EventArgs.Empty);
         }
 

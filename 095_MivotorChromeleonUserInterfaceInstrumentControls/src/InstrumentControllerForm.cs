@@ -2,7 +2,6 @@
 // navigator): the command dialog of an instrument. It lists the commands of the instrument's symbol table (those of
 // the instrument itself and of its devices); the user picks one, fills in its parameters and runs it, through the
 // ready check of the command (its findings are shown, and the user may run it despite them).
-// Compiled with 088's instrument view members (-p:WithInstrumentViewMembers=true), as it runs IInstrument.ExecuteCommand.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -42,35 +42,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         private static int s_instrument = 12;
 
         /// <summary>The client's instrument: the panels' requests go to the driver as the instrument server passes them on.</summary>
-        private class Instrument : IInstrument, IControlPanel
+        private class Instrument : InstrumentStandIn, IControlPanel
         {
             internal readonly ServerHost Host;
             private readonly List<Tuple<string, EventHandler<DataEventArgs<string>>>> m_Updates = new List<Tuple<string, EventHandler<DataEventArgs<string>>>>();
 
-            internal Instrument(ServerHost host) { Host = host; }
+            internal Instrument(ServerHost host) : base(null, "Instrument") { Host = host; }
 
-            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
-            public string Name { get { return "Instrument"; } }
-            public Uri ApplicationUri { get { return null; } }
-            public string UniqueName { get { return Name; } }
-            public Progress Connection { get { return Progress.Ready; } }
-            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
-            public void ConnectAsync(object owner) { }
-            public bool Controlled { get { return true; } }
-            public string UserWithControl { get { return "tester"; } }
-            public ISymbolTable SymbolTable { get; set; }
             IInstrument IControlPanel.Instrument { get { return this; } }
             /// <summary>The test's panel is the one opened, no sub panel.</summary>
             bool IControlPanel.IsMainPanel { get { return true; } }
             /// <summary>A closed panel follows no driver data.</summary>
             void IControlPanel.Close() { m_Updates.Clear(); }
-            public void CheckControl() { }
-            public void TakeControl() { }
-            public void DisconnectAsync(object owner) { }
-            public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
-            public bool Running { get { return false; } } public Uri CurrentInjectionUri { get { return null; } } public IQueueControl QueueControl { get { return null; } } public bool SupportsFeature(InstrumentFeature feature) { return false; } public void FlushRawData() { } public event EventHandler<InjectionsChangedEventArgs> PreparingInjectionsChanged { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionStarted { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionEnded { add { } remove { } }
 
-            public string RequestExternalDriverData(string deviceName, string request)
+            public override string RequestExternalDriverData(string deviceName, string request)
             {
                 Assert.Equal("LC", deviceName);
                 string reply;
@@ -78,17 +63,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 return reply;
             }
 
-            public string ExecuteExternalDriverCommand(string deviceName, string command)
+            public override string ExecuteExternalDriverCommand(string deviceName, string command)
             {
                 return RequestExternalDriverData(deviceName, command);
             }
 
-            public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler)
+            public override void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler)
             {
                 m_Updates.Add(Tuple.Create(request, handler));
             }
 
-            public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler)
+            public override void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler)
             {
                 m_Updates.RemoveAll(u => u.Item1 == request && u.Item2 == handler);
             }

@@ -191,27 +191,9 @@ namespace Chromeleon.Tests.Layout
             owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new[] { argument });
         }
 
-        private class Instrument : IInstrument
+        private class Instrument : InstrumentStandIn
         {
-            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
-            public string Name { get { return "Instrument"; } }
-            public Uri ApplicationUri { get { return null; } }
-            public string UniqueName { get { return Name; } }
-            public Progress Connection { get { return Progress.Ready; } }
-            public System.Collections.Generic.IEnumerable<IDevice> Devices { get { return new IDevice[0]; } }
-            public void ConnectAsync(object owner) { }
-            public bool Controlled { get { return true; } }
-            public string UserWithControl { get { return "tester"; } }
-            public ISymbolTable SymbolTable { get { return null; } }
-            public void CheckControl() { }
-            public void TakeControl() { }
-            public void DisconnectAsync(object owner) { }
-            public Mivotor.Common.Utilities.SafeBindingList<ISequenceQueueUiItem> QueueItems { get { return null; } } public bool QueueItemsReady { get { return false; } } public event EventHandler<SequenceTransitEventArgs> SequenceTransitStateChanged { add { } remove { } }
-            public bool Running { get { return false; } } public Uri CurrentInjectionUri { get { return null; } } public IQueueControl QueueControl { get { return null; } } public bool SupportsFeature(InstrumentFeature feature) { return false; } public void FlushRawData() { } public event EventHandler<InjectionsChangedEventArgs> PreparingInjectionsChanged { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionStarted { add { } remove { } } public event EventHandler<InjectionChangedEventArgs> InjectionEnded { add { } remove { } }
-            public string ExecuteExternalDriverCommand(string deviceName, string command) { return null; }
-            public void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
-            public void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler) { }
-            public string RequestExternalDriverData(string deviceName, string request) { return null; }
+            internal Instrument() : base(null, "Instrument") { }
         }
 
         private class GC : ISymbol

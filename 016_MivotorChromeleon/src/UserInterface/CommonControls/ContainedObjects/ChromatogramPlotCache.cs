@@ -12,6 +12,7 @@ using Mivotor.Chromeleon.Common.Symbols.Interfaces;
 using Mivotor.Chromeleon.Common.Symbols.Xml;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;
 using Mivotor.Common.Plotting;

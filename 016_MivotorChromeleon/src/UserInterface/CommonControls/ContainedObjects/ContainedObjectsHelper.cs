@@ -21,6 +21,7 @@ using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Configuration;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Properties;
 using Mivotor.Chromeleon.UserManager.UserInterface;

@@ -9,6 +9,7 @@ using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Mivotor.Common.Controls;

@@ -16,6 +16,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using Mivotor.Chromeleon.Instruments.Client;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 using Mivotor.InstrumentServerInterfaces;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Environment;
 using Mivotor.Chromeleon.UserManager.UserInterface;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 using Mivotor.Common.Utilities;
 
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
