@@ -249,7 +249,7 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>Registers host names given in full, which need no look-up of their canonical form.</summary>
-        public static void AddFixedHostNames(string[] hostNames)
+        public static void AddFixedHostNames(params string[] hostNames)
         {
             lock (s_FixedHostNames)
             {

@@ -1,6 +1,7 @@
-// Where panels and panel sets are kept, written from their callers in 044: each storage manager is a folder of XML
-// documents (one a panel or panel set). Default holds the panels shipped beside the program (folder Panels),
-// Local the user's own, Custom the panels and sets shared on this computer.
+// Where panels and panel sets are kept, written from their callers in 044 (and 005's, which registers the stores'
+// names as host names): each storage manager is a folder of XML documents (one a panel or panel set). Default holds
+// the panels shipped beside the program (folder Panels), Local the user's own, Custom the panels and sets shared on
+// this computer, Cache those kept as last read, Domain those shared in the domain.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         private static readonly PanelStorageManager m_Local = new PanelStorageManager("Local",
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Chromeleon", "Panels"));
 
+        private static readonly PanelStorageManager m_Cache = new PanelStorageManager("Cache",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Chromeleon", "PanelCache"));
+
+        private static readonly PanelStorageManager m_Domain = new PanelStorageManager("Domain",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Chromeleon", "DomainPanels"));
+
         private readonly string m_Folder;
 
         public PanelStorageManager(string id, string folder)
@@ -71,6 +78,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             get { return m_Local; }
         }
 
+        /// <summary>The panels kept on this computer as they were last read from elsewhere (written from 005's caller).</summary>
+        public static PanelStorageManager Cache
+        {
+            get { return m_Cache; }
+        }
+
+        /// <summary>The panels shared in the domain (written from 005's caller).</summary>
+        public static PanelStorageManager Domain
+        {
+            get { return m_Domain; }
+        }
+
+        /// <summary>The name of the store; the host of the addresses of its panels (see <see cref="SinglePanelData"/>).</summary>
         public string Id { get; private set; }
 
         public XElement QueryObjects(string match)
@@ -126,6 +146,22 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             foreach (char invalid in Path.GetInvalidFileNameChars())
                 name = name.Replace(invalid, '_');
             return Path.Combine(m_Folder, name + ".xml");
+        }
+    }
+
+    /// <summary>A panel as its store addresses it (written from 005's caller, which registers the host of the address).</summary>
+    public static class SinglePanelData
+    {
+        /// <summary>The scheme of the addresses of panels.</summary>
+        public const string PanelScheme = "cm-panel";
+
+        /// <summary>The host of the addresses of panels.</summary>
+        public const string PanelHost = "panels";
+
+        /// <summary>The address of the panel of the name (cm-panel://panels/name).</summary>
+        public static string PanelAddress(string name)
+        {
+            return new UriBuilder(PanelScheme, PanelHost) { Path = name }.Uri.ToString();
         }
     }
 
