@@ -84,13 +84,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             get { return m_Cache; }
         }
 
-        /// <summary>The panels shared in the domain (written from 005's caller).</summary>
+        /// <summary>
+        /// The panels shared in the domain (written from 005's caller). The discovery server keeps the domain's items
+        /// (025's IDomainItemStorageManager), reached only through the licence certificate: here they are a folder of
+        /// the computer's common data.
+        /// </summary>
         public static PanelStorageManager Domain
         {
             get { return m_Domain; }
         }
 
-        /// <summary>The name of the store; the host of the addresses of its panels (see <see cref="SinglePanelData"/>).</summary>
+        /// <summary>The name of the store; registered as a fixed host name (as are the panels' addresses, 025's SinglePanelData).</summary>
         public string Id { get; private set; }
 
         public XElement QueryObjects(string match)
@@ -146,22 +150,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             foreach (char invalid in Path.GetInvalidFileNameChars())
                 name = name.Replace(invalid, '_');
             return Path.Combine(m_Folder, name + ".xml");
-        }
-    }
-
-    /// <summary>A panel as its store addresses it (written from 005's caller, which registers the host of the address).</summary>
-    public static class SinglePanelData
-    {
-        /// <summary>The scheme of the addresses of panels.</summary>
-        public const string PanelScheme = "cm-panel";
-
-        /// <summary>The host of the addresses of panels.</summary>
-        public const string PanelHost = "panels";
-
-        /// <summary>The address of the panel of the name (cm-panel://panels/name).</summary>
-        public static string PanelAddress(string name)
-        {
-            return new UriBuilder(PanelScheme, PanelHost) { Path = name }.Uri.ToString();
         }
     }
 
