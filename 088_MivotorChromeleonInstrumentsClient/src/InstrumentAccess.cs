@@ -1,7 +1,7 @@
 // Stands in for the instrument access of the instruments client (its connections to the instruments
 // of the instrument servers, found through discovery). No instrument server runs with this build, so
-// each instrument its discovery access publishes is reached as an InstrumentStandIn (none without a
-// discovery access).
+// each instrument its discovery access publishes is reached as an InstrumentStandIn; every access of the process
+// reaches the stand-ins any of them found.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,6 +36,7 @@ namespace Mivotor.Chromeleon.Instruments.Client
     public class InstrumentAccess : IInstrumentAccess
     {
         private readonly SafeBindingList<IInstrument> m_Instruments = new SafeBindingList<IInstrument>();
+        private readonly HashSet<IInstrument> m_Removed = new HashSet<IInstrument>();
         private EventHandler m_InitializationComplete;
         private bool m_Initialized;
 
@@ -64,6 +65,7 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public void Reset()
         {
             m_Instruments.Clear();
+            m_Removed.Clear();
             Exception = null;
             m_Initialized = false;
         }
@@ -83,20 +85,29 @@ namespace Mivotor.Chromeleon.Instruments.Client
             get { return m_Instruments; }
         }
 
+        /// <summary>
+        /// Lists the instruments its discovery access publishes, once; each call also lists those another access of
+        /// the process reached since (every access reaches the same instruments).
+        /// </summary>
         public void Initialize()
         {
-            if (m_Initialized)
-                return;
-            m_Initialized = true;
-            if (DiscoveryAccess != null)
+            if (!m_Initialized && DiscoveryAccess != null)
             {
                 foreach (var service in DiscoveryAccess.GetServices(Mivotor.Chromeleon.Discovery.Interfaces.ServiceType.Instrument))
                 {
                     Uri address;
                     if (Uri.TryCreate(service.Address, UriKind.Absolute, out address) && address.AbsolutePath.Trim('/').Length > 0)
-                        m_Instruments.Add(new InstrumentStandIn(address.Host, Uri.UnescapeDataString(address.AbsolutePath.Trim('/'))));
+                        InstrumentStandIn.Of(address.Host, Uri.UnescapeDataString(address.AbsolutePath.Trim('/')));
                 }
             }
+            foreach (InstrumentStandIn instrument in InstrumentStandIn.All)
+            {
+                if (!m_Instruments.Contains(instrument) && !m_Removed.Contains(instrument))
+                    m_Instruments.Add(instrument);
+            }
+            if (m_Initialized)
+                return;
+            m_Initialized = true;
             m_InitializationComplete?.Invoke(this, EventArgs.Empty);
         }
 
@@ -139,6 +150,7 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         public void RemoveInstrument(IInstrument instrument)
         {
+            m_Removed.Add(instrument);
             m_Instruments.Remove(instrument);
         }
 

@@ -16,6 +16,10 @@ namespace Mivotor.Chromeleon.Instruments.Client
 {
     public class InstrumentStandIn : IInstrument, IQueueControl
     {
+        // One stand-in an instrument, as one instrument server keeps one queue an instrument for all its clients:
+        // every instrument access of the process reaches the same stand-in.
+        private static readonly Dictionary<string, InstrumentStandIn> s_Instruments = new Dictionary<string, InstrumentStandIn>(StringComparer.OrdinalIgnoreCase);
+
         private readonly SafeBindingList<ISequenceQueueUiItem> m_QueueItems = new SafeBindingList<ISequenceQueueUiItem>();
         private readonly SafeBindingList<IInstrumentLogItem> m_EventLog = new SafeBindingList<IInstrumentLogItem>();
         private readonly Dictionary<IList<IInstrumentLogItem>, EventLogFilter> m_EventLists = new Dictionary<IList<IInstrumentLogItem>, EventLogFilter>();
@@ -43,6 +47,34 @@ namespace Mivotor.Chromeleon.Instruments.Client
             Name = name;
             ApplicationUri = string.IsNullOrEmpty(serverName) ? null : InstrumentUri.ApplicationUriFromNames(serverName, name);
             UserCanTakeControl = true;
+        }
+
+        /// <summary>The stand-in of the instrument of the server (made on first use).</summary>
+        public static InstrumentStandIn Of(string serverName, string name)
+        {
+            lock (s_Instruments)
+            {
+                string key = InstrumentUri.ApplicationUriFromNames(serverName, name).ToString();
+                InstrumentStandIn instrument;
+                if (!s_Instruments.TryGetValue(key, out instrument))
+                {
+                    instrument = new InstrumentStandIn(serverName, name);
+                    s_Instruments.Add(key, instrument);
+                }
+                return instrument;
+            }
+        }
+
+        /// <summary>The stand-ins made so far by <see cref="Of"/>.</summary>
+        public static IList<InstrumentStandIn> All
+        {
+            get
+            {
+                lock (s_Instruments)
+                {
+                    return s_Instruments.Values.ToList();
+                }
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -74,8 +106,18 @@ namespace Mivotor.Chromeleon.Instruments.Client
             get { return m_Connection; }
         }
 
-        /// <summary>The instrument's symbols; none (null) until a test or the caller gives it some.</summary>
-        public virtual ISymbolTable SymbolTable { get; set; }
+        private ISymbolTable m_SymbolTable;
+
+        /// <summary>The instrument's symbols (those of its configuration); none (null) until they are given.</summary>
+        public virtual ISymbolTable SymbolTable
+        {
+            get { return m_SymbolTable; }
+            set
+            {
+                m_SymbolTable = value;
+                OnPropertyChanged(nameof(SymbolTable));
+            }
+        }
 
         public IEnumerable<IDevice> Devices
         {
