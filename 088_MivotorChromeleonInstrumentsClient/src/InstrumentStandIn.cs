@@ -96,9 +96,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         public string ServerName { get; private set; }
 
-        /// <summary>The description of the instrument's configuration: as set, empty at first (no configuration is read).</summary>
-        public string Description { get; set; } = string.Empty;
-
         public Uri ApplicationUri { get; private set; }
 
         public Progress Connection
@@ -240,18 +237,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public Uri CurrentInjectionUri
         {
             get { return m_QueueItems.OfType<QueueItem>().Where(item => item.IsRunningOrPaused).Select(item => item.CurrentInjectionUri).FirstOrDefault(); }
-        }
-
-        /// <summary>The injections the queue prepares next: none, as the stand-in runs nothing.</summary>
-        public IEnumerable<Uri> PreparingInjectionUris
-        {
-            get { return m_QueueItems.OfType<QueueItem>().Where(item => item.IsRunningOrPaused && item.CurrentInjectionUri != null).Select(item => item.CurrentInjectionUri).ToList(); }
-        }
-
-        /// <summary>The status of each injection of the running sequence; null while none runs (always, in the stand-in).</summary>
-        public IReadOnlyDictionary<int, int> CurrentInjectionListStatus
-        {
-            get { return Running ? new Dictionary<int, int>() : null; }
         }
 
         public IQueueControl QueueControl
