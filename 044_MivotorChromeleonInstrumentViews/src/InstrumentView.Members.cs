@@ -193,9 +193,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 return;
             if (e.Error != null)
             {
+                m_QueueView.Instrument = null;
                 m_ConnectionControl.Fail(e.Error.Message);
                 return;
             }
+            // The queue tab shows the queue of the instrument now connected (its queue is read: the connection
+            // required it).
+            m_QueueView.Instrument = Instrument;
             m_TabPageConnectionView.TabVisible = false;
             UpdateVisibleTabs(true);
             BuildView();
