@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             m_ButtonPrevious = new Button { Name = "m_ButtonPrevious", AutoSize = true, Visible = false };
             m_ButtonNext = new Button { Name = "m_ButtonNext", AutoSize = true, Visible = false };
             m_LabelError = new Label { Name = "m_LabelError", AutoSize = true, Visible = false, ForeColor = System.Drawing.Color.DarkRed };
-            m_PanelButtons = new FlowLayoutPanel { Name = "m_PanelButtons", Dock = DockStyle.Bottom, AutoSize = true };
+            m_PanelButtons = new FlowLayoutPanel { Name = "m_PanelButtons", Dock = DockStyle.Bottom, AutoSize = true, Visible = false };
             m_PanelButtons.Controls.Add(m_ButtonPrevious);
             m_PanelButtons.Controls.Add(m_ButtonNext);
             m_PanelButtons.Controls.Add(m_LabelError);
@@ -100,16 +100,35 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             set { m_ButtonNext.Text = value; }
         }
 
+        private bool m_ShowPreviousLogButton;
+        private bool m_ShowNextLogButton;
+
         public bool ShowPreviousLogButton
         {
-            get { return m_ButtonPrevious.Visible; }
-            set { m_ButtonPrevious.Visible = value; }
+            get { return m_ShowPreviousLogButton; }
+            set
+            {
+                m_ShowPreviousLogButton = value;
+                m_ButtonPrevious.Visible = value;
+                UpdateButtonPanel();
+            }
         }
 
         public bool ShowNextLogButton
         {
-            get { return m_ButtonNext.Visible; }
-            set { m_ButtonNext.Visible = value; }
+            get { return m_ShowNextLogButton; }
+            set
+            {
+                m_ShowNextLogButton = value;
+                m_ButtonNext.Visible = value;
+                UpdateButtonPanel();
+            }
+        }
+
+        /// <summary>The row below the grid shows while it holds a button or an error.</summary>
+        private void UpdateButtonPanel()
+        {
+            m_PanelButtons.Visible = m_ShowPreviousLogButton || m_ShowNextLogButton || !string.IsNullOrEmpty(m_LabelError.Text);
         }
 
         public bool EnablePreviousLogButton
@@ -129,6 +148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
         {
             m_LabelError.Text = message ?? string.Empty;
             m_LabelError.Visible = !string.IsNullOrEmpty(message);
+            UpdateButtonPanel();
         }
 
         /// <summary>Keeps the grid off the data source while the list is refilled (EndRebind binds it again).</summary>
