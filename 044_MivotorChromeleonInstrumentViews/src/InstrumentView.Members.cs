@@ -39,6 +39,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             m_MonitorBaselinePreferences = new MonitorBaselinePreferences();
             m_MonitorBaselinePreferences.DataChanged += OnMonitorBaselinePreferencesDataChanged;
 
+            m_MessageBarController = new InstrumentMessageBarController(m_InstrumentMessageBar);
             m_MultiMessageBarLocalController = new InstrumentMultiMessageBarController(m_MessageBarLocal);
             m_MultiMessageBarLocalController.OnNotificationChanged += OnMultiMessageBarLocalControllerNotificationChanged;
             m_MultiMessageBarLocalController.OnLinkClicked += OnMultiMessageBarLocalControllerLinkClicked;
@@ -192,9 +193,13 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 return;
             if (e.Error != null)
             {
+                m_QueueView.Instrument = null;
                 m_ConnectionControl.Fail(e.Error.Message);
                 return;
             }
+            // The queue tab shows the queue of the instrument now connected (its queue is read: the connection
+            // required it).
+            m_QueueView.Instrument = Instrument;
             m_TabPageConnectionView.TabVisible = false;
             UpdateVisibleTabs(true);
             BuildView();

@@ -1,7 +1,6 @@
 // Namespace Mivotor.Chromeleon.Instruments.Client: what the instrument views (044) and the report manager (063)
 // read of an instrument beyond the basics: its run state, its server, its audit trail and the operations on its
-// queue. Written from the callers in 044. Compiled only with -p:WithInstrumentViewMembers=true until the test
-// classes that implement IInstrument (tests/Chromeleon.Tests/040, Layout) implement these members too.
+// queue. Written from the callers in 044.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -98,6 +97,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Gives up this client's control of the instrument.</summary>
         void ReleaseControl();
+
+        /// <summary>The extracts (channels computed from the mass spectra as they come) started on the instrument.</summary>
+        SafeBindingList<SingleOnlineExtractRequest> OnlineExtracts { get; }
+
+        /// <summary>The spectra the instrument has delivered of the injection that runs.</summary>
+        SafeBindingList<SingleSpectrumData> Spectra { get; }
     }
 
     public partial interface ISequenceQueueUiItem : INotifyPropertyChanged

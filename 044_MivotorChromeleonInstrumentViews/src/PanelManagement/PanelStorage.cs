@@ -1,6 +1,7 @@
-// Where panels and panel sets are kept, written from their callers in 044: each storage manager is a folder of XML
-// documents (one a panel or panel set). Default holds the panels shipped beside the program (folder Panels),
-// Local the user's own, Custom the panels and sets shared on this computer.
+// Where panels and panel sets are kept, written from their callers in 044 (and 005's, which registers the stores'
+// names as host names): each storage manager is a folder of XML documents (one a panel or panel set). Default holds
+// the panels shipped beside the program (folder Panels), Local the user's own, Custom the panels and sets shared on
+// this computer, Cache those kept as last read, Domain those shared in the domain.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
         private static readonly PanelStorageManager m_Local = new PanelStorageManager("Local",
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Chromeleon", "Panels"));
 
+        private static readonly PanelStorageManager m_Cache = new PanelStorageManager("Cache",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Chromeleon", "PanelCache"));
+
+        private static readonly PanelStorageManager m_Domain = new PanelStorageManager("Domain",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Chromeleon", "DomainPanels"));
+
         private readonly string m_Folder;
 
         public PanelStorageManager(string id, string folder)
@@ -71,6 +78,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement
             get { return m_Local; }
         }
 
+        /// <summary>The panels kept on this computer as they were last read from elsewhere (written from 005's caller).</summary>
+        public static PanelStorageManager Cache
+        {
+            get { return m_Cache; }
+        }
+
+        /// <summary>
+        /// The panels shared in the domain (written from 005's caller). The discovery server keeps the domain's items
+        /// (025's IDomainItemStorageManager), reached only through the licence certificate: here they are a folder of
+        /// the computer's common data.
+        /// </summary>
+        public static PanelStorageManager Domain
+        {
+            get { return m_Domain; }
+        }
+
+        /// <summary>The name of the store; registered as a fixed host name (as are the panels' addresses, 025's SinglePanelData).</summary>
         public string Id { get; private set; }
 
         public XElement QueryObjects(string match)
