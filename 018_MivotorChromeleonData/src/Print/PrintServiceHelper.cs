@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
+using System.Xml;
 using Mivotor.Chromeleon.Common.PrintServer;
+using Mivotor.Common.Serialization;
 using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Data.Print
@@ -60,6 +62,47 @@ namespace Mivotor.Chromeleon.Data.Print
                 Dictionary<string, PrinterInfo> printers = service.GetSharedPrinters();
                 PrinterInfo printer;
                 return printers != null && printers.TryGetValue(alias, out printer) ? printer.Name : alias;
+            }
+            finally
+            {
+                ((IClientChannel)service).Abort();
+            }
+        }
+
+        /// <summary>
+        /// The printer alias the sequence's report prints to: the printer that the print settings stored with the
+        /// report definition name, where the print service of this computer offers a printer under that name (an
+        /// alias it resolves through <see cref="GetRealPrinterNameFromAlias"/>); null where the print settings name
+        /// no printer, the service offers none of that name or no print service runs on this computer.
+        /// </summary>
+        public static string GetPriorityPrinterAlias(this ISequence sequence, IReportDefinition reportDefinition)
+        {
+            if (sequence == null)
+                throw new ArgumentNullException("sequence");
+            if (reportDefinition == null)
+                throw new ArgumentNullException("reportDefinition");
+            string printerName = null;
+            XmlDocument xml = reportDefinition.XmlData;
+            if (xml != null && xml.DocumentElement != null)
+            {
+                // Written as the report definition writes itself (ReportDefinition/PrintSettings); a version 6
+                // definition has no such element and names no printer.
+                ICmSerializationSource printSettings = new CmDataReader(xml).Source.GetSubSource("ReportDefinition", false);
+                printSettings = printSettings == null ? null : printSettings.GetSubSource("PrintSettings", false);
+                if (printSettings != null)
+                    printSettings.ReadString("PrinterName", out printerName, false);
+            }
+            if (string.IsNullOrEmpty(printerName))
+                return null;
+            IPrintServiceServer service = CreatePrintServiceChannel(CreateAddress(null));
+            try
+            {
+                Dictionary<string, PrinterInfo> printers = service.GetSharedPrinters();
+                return printers != null && printers.ContainsKey(printerName) ? printerName : null;
+            }
+            catch (EndpointNotFoundException)
+            {
+                return null;
             }
             finally
             {
