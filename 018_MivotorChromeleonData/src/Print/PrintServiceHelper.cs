@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.Xml;
 using Mivotor.Chromeleon.Common.PrintServer;
@@ -94,19 +95,22 @@ namespace Mivotor.Chromeleon.Data.Print
             }
             if (string.IsNullOrEmpty(printerName))
                 return null;
-            IPrintServiceServer service = CreatePrintServiceChannel(CreateAddress(null));
+            IPrintServiceServer service = null;
             try
             {
+                service = CreatePrintServiceChannel(CreateAddress(null));
                 Dictionary<string, PrinterInfo> printers = service.GetSharedPrinters();
                 return printers != null && printers.ContainsKey(printerName) ? printerName : null;
             }
-            catch (EndpointNotFoundException)
+            catch (Exception e) when (e is EndpointNotFoundException || e is SocketException)
             {
+                // No print service listens on this computer (Mono's transport refuses the connection as it is made).
                 return null;
             }
             finally
             {
-                ((IClientChannel)service).Abort();
+                if (service != null)
+                    ((IClientChannel)service).Abort();
             }
         }
 

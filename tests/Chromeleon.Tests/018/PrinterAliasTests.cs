@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 ISequence none = CreateSequence("None", null);
                 Assert.Null(GetPriorityPrinterAlias(named));  // no print service runs here yet
 
-                var server = new PrintServiceServer(DiscoveryAccess.Instance, true);
+                var server = new PrintServiceServer(DiscoveryAccess.Instance);
                 System.ServiceModel.ServiceHost host = PrintServiceHelper.CreatePrintServiceHost(server);
                 try
                 {
