@@ -859,7 +859,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         Int32 pasteFieldKind = groupingGrid.TableControl.TableDescriptor.ColIndexToField(columnIndex);
                         String columnName = groupingGrid.TableDescriptor.VisibleColumns[pasteFieldKind].Name;
-                        DisplayElement displayElement = groupingGrid.Table.DisplayElements[rowIndex];
+                        Element displayElement = groupingGrid.Table.DisplayElements[rowIndex];
 
                         Record record = displayElement.GetRecord();
                         // Caption, summary and other non-record rows in the range are skipped, but

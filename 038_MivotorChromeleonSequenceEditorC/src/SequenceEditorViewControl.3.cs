@@ -330,7 +330,7 @@ public partial class SequenceEditorViewControl : UserControl, IControlCmSerializ
     GridRangeInfoList selectedRows = tableControl.Selections.GetSelectedRows(bRowsOnly, false);
     List<IdData<int, IInjection>> deletionSelections = new List<IdData<int, IInjection>>();
     bool hasUndeletable = false;
-    foreach (GridRangeInfo gridRangeInfo in (CollectionBase) selectedRows)
+    foreach (GridRangeInfo gridRangeInfo in selectedRows)
     {
       for (int index = gridRangeInfo.Top; index <= gridRangeInfo.Bottom; ++index)
       {

@@ -697,7 +697,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
         else if (gridTableCellStyleInfoIdentity.DisplayElement.Kind == DisplayElementKind.Record)
         {
-          RecordEntry record = gridTableCellStyleInfoIdentity.DisplayElement.ParentRecord;
+          Record record = gridTableCellStyleInfoIdentity.DisplayElement.ParentRecord;
           if (record != null)
           {
             IInjection injection = record.GetData() as IInjection;

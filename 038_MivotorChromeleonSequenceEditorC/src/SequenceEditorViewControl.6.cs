@@ -373,7 +373,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // A double click on a column border is cancelled and replaced by a reset to the
             // default width followed by fit-to-content including headers, and then room is made
             // for an icon column.
-            if (e.Reason.Equals(GridResizeCellsReason.DblClick))
+            if (e.Reason.Equals(GridResizeCellsReason.DoubleClick))
             {
                 e.Cancel = true;
                 int fieldIndex = GroupingGrid.TableDescriptor.ColIndexToField(e.Columns.Left);

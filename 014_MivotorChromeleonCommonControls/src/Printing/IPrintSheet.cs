@@ -45,6 +45,11 @@ namespace Mivotor.Chromeleon.CommonControls.Printing
         /// </summary>
         int WriteGridGroupingControl(GridGroupingControl grid, int row, bool includeUnits);
 
+        /// <summary>
+        /// options chooses whether only the selected rows are printed (with units).
+        /// </summary>
+        int WriteGridGroupingControl(GridGroupingControl grid, int row, Syncfusion.GridHelperClasses.GroupingGridConverter.ConverterOptions options);
+
         int WriteObject(IPrintableObject printableObject, int row);
 
         /// <summary>

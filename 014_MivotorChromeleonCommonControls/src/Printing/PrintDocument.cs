@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Controls.SpreadsheetControl;
 using Syncfusion.Grouping;
+using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 
 namespace Mivotor.Chromeleon.CommonControls.Printing
@@ -228,6 +229,20 @@ namespace Mivotor.Chromeleon.CommonControls.Printing
         /// </summary>
         public int WriteGridGroupingControl(GridGroupingControl grid, int row, bool includeUnits)
         {
+            return WriteGridGroupingControl(grid, row, includeUnits, false);
+        }
+
+        public int WriteGridGroupingControl(GridGroupingControl grid, int row, Syncfusion.GridHelperClasses.GroupingGridConverter.ConverterOptions options)
+        {
+            return WriteGridGroupingControl(grid, row, true, (options & Syncfusion.GridHelperClasses.GroupingGridConverter.ConverterOptions.SelectedRowsOnly) != 0);
+        }
+
+        /// <summary>
+        /// Writes the grid's visible columns (a header row, then a row a record, or a row a selected record).
+        /// </summary>
+        private int WriteGridGroupingControl(GridGroupingControl grid, int row, bool includeUnits, bool selectedRowsOnly)
+        {
+            GridRangeInfoList selectedRows = selectedRowsOnly ? grid.TableModel.Selections.GetSelectedRows(true, false) : null;
             GridTableDescriptor descriptor = grid.TableDescriptor;
             List<GridColumnDescriptor> columns = descriptor.VisibleColumns
                 .Select(visible => descriptor.Columns.FirstOrDefault(column => column.Name == visible.Name))
@@ -250,6 +265,14 @@ namespace Mivotor.Chromeleon.CommonControls.Printing
             row++;
             foreach (Record record in grid.Table.Records)
             {
+                if (selectedRows != null)
+                {
+                    int recordRow = grid.Table.DisplayElements.IndexOf(record);
+                    if (!selectedRows.Any(range => range.Top <= recordRow && recordRow <= range.Bottom))
+                    {
+                        continue;
+                    }
+                }
                 for (int i = 0; i < columns.Count; i++)
                 {
                     object value = record.GetValue(columns[i].MappingName ?? columns[i].Name);

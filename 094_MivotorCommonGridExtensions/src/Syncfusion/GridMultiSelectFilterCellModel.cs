@@ -13,6 +13,8 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
     /// <summary>
     /// The filter bar cell type of the grouping grids: a click lists the column's values with check boxes;
     /// the records shown are those whose value is one of the checked ones (all when none is checked).
+    /// Once columns are named as drop-down columns (<see cref="AddDropDownColumn"/>), only those list their
+    /// values; a click on another column's filter cell asks for a text its records' values must contain.
     /// </summary>
     [Serializable]
     public class GridMultiSelectFilterCellModel : GridStaticCellModel
@@ -25,6 +27,20 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
         protected GridMultiSelectFilterCellModel(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
+        }
+
+        private readonly HashSet<string> m_DropDownColumns = new HashSet<string>();
+
+        /// <summary>Makes the filter cell of the column <paramref name="name"/> list the column's values.</summary>
+        public void AddDropDownColumn(string name)
+        {
+            m_DropDownColumns.Add(name);
+        }
+
+        /// <summary>Whether the filter cell of the column <paramref name="name"/> lists the column's values.</summary>
+        public bool IsDropDownColumn(string name)
+        {
+            return m_DropDownColumns.Count == 0 || m_DropDownColumns.Contains(name);
         }
 
         public override GridCellRendererBase CreateRenderer(GridControlBase control)
@@ -59,6 +75,32 @@ namespace Mivotor.Common.GridExtensions.Syncfusion
             string field = column.MappingName ?? column.Name;
             RecordFilterDescriptorCollection filters = tableControl.TableDescriptor.RecordFilters;
             RecordFilterDescriptor current = filters[field];
+            Rectangle cellBounds = Grid.RangeInfoToRectangle(GridRangeInfo.Cell(rowIndex, colIndex));
+            var model = (GridMultiSelectFilterCellModel)Model;
+            if (!model.IsDropDownColumn(column.Name))
+            {
+                string currentText = current == null ? string.Empty : string.Join(string.Empty, current.Conditions.Select(c => Convert.ToString(c.CompareValue).Trim('*')));
+                var textBox = new ToolStripTextBox { Text = currentText, AutoSize = false, Width = Math.Max(120, Grid.Model.ColWidths[colIndex]) };
+                var textDropDown = new ToolStripDropDown { Padding = Padding.Empty };
+                textDropDown.Items.Add(textBox);
+                textBox.KeyDown += (sender, args) =>
+                {
+                    if (args.KeyCode == Keys.Enter)
+                    {
+                        textDropDown.Close();
+                    }
+                };
+                textDropDown.Closed += (sender, args) =>
+                {
+                    filters.Remove(field);
+                    if (textBox.Text.Length > 0)
+                    {
+                        filters.Add(new RecordFilterDescriptor(field, new[] { new FilterCondition(FilterCompareOperator.Like, "*" + textBox.Text + "*") }));
+                    }
+                };
+                textDropDown.Show(Grid, new Point(cellBounds.Left, cellBounds.Bottom));
+                return;
+            }
             var checkedValues = new HashSet<string>(current == null ? Enumerable.Empty<string>() : current.Conditions.Select(c => Convert.ToString(c.CompareValue)));
             var values = tableControl.Table.UnsortedRecords.Select(r => r.GetValue(field)).Where(v => v != null)
                 .GroupBy(v => Convert.ToString(v)).OrderBy(g => g.Key, StringComparer.CurrentCultureIgnoreCase).ToList();

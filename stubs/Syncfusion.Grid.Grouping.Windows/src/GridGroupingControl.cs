@@ -281,6 +281,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 e.Handled = true;
                 return;
             }
+            if (e.KeyCode == Keys.X && e.Control && !CurrentCell.IsEditing && m_Grid.TableModel.CutToClipboard())
+            {
+                e.Handled = true;
+                return;
+            }
             if (e.KeyCode == Keys.Delete && !CurrentCell.IsEditing)
             {
                 m_Grid.RaiseDeleteKey(e);
@@ -413,6 +418,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseTableControlPrepareViewStyleInfo(new GridTableControlPrepareViewStyleInfoEventArgs(this, e));
         }
 
+        protected override void OnCurrentCellControlGotFocus(ControlEventArgs e)
+        {
+            base.OnCurrentCellControlGotFocus(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellControlGotFocusHandler, new GridTableControlControlEventArgs(this, e));
+        }
+
+        protected override void OnCurrentCellControlLostFocus(ControlEventArgs e)
+        {
+            base.OnCurrentCellControlLostFocus(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellControlLostFocusHandler, new GridTableControlControlEventArgs(this, e));
+        }
+
         protected override void OnCheckBoxClick(GridCellClickEventArgs e)
         {
             base.OnCheckBoxClick(e);
@@ -451,6 +468,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private readonly GridTableControl m_TableControl;
         private object m_DataSource;
         private int m_UpdateCount;
+        private readonly GridEngine m_Engine;
 
         public GridGroupingControl()
             : this(null)
@@ -461,10 +479,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridGroupingControl(GridEngine engine)
         {
             m_Table = (engine != null ? engine.CreateTable(m_TableDescriptor, null) as GridTable : null) ?? new GridTable(m_TableDescriptor);
-            if (engine != null)
-            {
-                engine.Attach(this);
-            }
+            m_Engine = engine ?? new GridEngine();
+            m_Engine.Attach(this);
+            m_TableDescriptor.GroupedColumns.Changed += (sender, e) => m_Engine.RaisePropertyChanged(
+                new DescriptorPropertyChangedEventArgs("TableDescriptor", m_TableDescriptor,
+                    new DescriptorPropertyChangedEventArgs("GroupedColumns", m_TableDescriptor.GroupedColumns, e)));
             m_TableModel = new GridTableModel(this);
             m_Table.TableModel = m_TableModel;
             m_TableDescriptor.TableModel = m_TableModel;
@@ -481,6 +500,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         public event GridTableCellStyleInfoEventHandler QueryCellStyleInfo;
+
+        /// <summary>Asked for the text a cell shows for its value (the table model's event).</summary>
+        public event GridCellTextEventHandler QueryCellFormattedText
+        {
+            add { m_TableModel.QueryCellFormattedText += value; }
+            remove { m_TableModel.QueryCellFormattedText -= value; }
+        }
 
         public event GridTableQueryCoveredRangeEventHandler QueryCoveredRange;
 
@@ -607,6 +633,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public event GridQueryAllowDragColumnEventHandler TableControlQueryAllowDragColumn;
 
         internal Delegate TableControlCellButtonClickedHandler => TableControlCellButtonClicked;
+
+        /// <summary>The control the current cell is edited in got the focus.</summary>
+        public event GridTableControlControlEventHandler TableControlCurrentCellControlGotFocus;
+
+        /// <summary>The control the current cell is edited in lost the focus.</summary>
+        public event GridTableControlControlEventHandler TableControlCurrentCellControlLostFocus;
+
+        internal Delegate TableControlCurrentCellControlGotFocusHandler => TableControlCurrentCellControlGotFocus;
+
+        internal Delegate TableControlCurrentCellControlLostFocusHandler => TableControlCurrentCellControlLostFocus;
 
         internal Delegate TableControlQueryAllowSortColumnHandler => TableControlQueryAllowSortColumn;
 
@@ -739,7 +775,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>The grouping engine's settings of this grid.</summary>
         public GridEngine Engine
         {
-            get { return new GridEngine(this); }
+            get { return m_Engine; }
         }
 
         // Settings of the engine's work and repainting, kept as set: the stand-in recounts and repaints in full.
@@ -1185,13 +1221,28 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     }
 
     /// <summary>The grouping engine behind a <see cref="GridGroupingControl"/>: its settings are the control's.</summary>
-    public class GridEngine
+    /// <summary>The base of grouping engines: the list the engine's table shows.</summary>
+    public abstract class GridEngineBase
+    {
+        /// <summary>The list the engine's grid shows (null before it is given one).</summary>
+        public abstract object DataSource { get; }
+    }
+
+    public class GridEngine : GridEngineBase
     {
         private GridGroupingControl m_Grid;
 
-        internal GridEngine(GridGroupingControl grid)
+        /// <summary>Raised when a descriptor of the engine's table changes (a grouping change comes as the table descriptor's, whose inner change is the grouped columns').</summary>
+        public event DescriptorPropertyChangedEventHandler PropertyChanged;
+
+        internal void RaisePropertyChanged(DescriptorPropertyChangedEventArgs e)
         {
-            m_Grid = grid;
+            PropertyChanged?.Invoke(this, e);
+        }
+
+        public override object DataSource
+        {
+            get { return m_Grid == null ? null : m_Grid.DataSource; }
         }
 
         /// <summary>An engine not yet given to a grid (a grid made with it takes it).</summary>

@@ -122,7 +122,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return TableModel == null ? null : TableModel.GetTableCellStyle(rowIndex, colIndex);
         }
 
-        internal GridTableModel TableModel { get; set; }
+        public GridTableModel TableModel { get; internal set; }
+
+        /// <summary>The grouping engine of the grid that shows the table (null where none does).</summary>
+        public GridEngine Engine
+        {
+            get { return TableModel == null ? null : TableModel.Grid.Engine; }
+        }
 
         /// <summary>The current cell of the control that shows the table (null where none does).</summary>
         public GridCurrentCell CurrentCell
@@ -384,6 +390,40 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return copy.Handled;
         }
 
+        /// <summary>Asked before the selection is cut (Ctrl+X); Result false refuses the cut.</summary>
+        public event GridCutPasteEventHandler ClipboardCanCut;
+
+        /// <summary>
+        /// Raises <see cref="ClipboardCanCut"/> with the selected ranges and, where the cut is allowed, copies the
+        /// selection (<see cref="CopyToClipboard"/>); the stand-in leaves the cut cells' values as they are.
+        /// </summary>
+        internal bool CutToClipboard()
+        {
+            var canCut = new GridCutPasteEventArgs(new GridRangeInfoList(Selections.Ranges));
+            ClipboardCanCut?.Invoke(this, canCut);
+            if (canCut.Handled && !canCut.Result)
+                return false;
+            return CopyToClipboard();
+        }
+
+        /// <summary>The grid that shows this model.</summary>
+        internal GridGroupingControl Grid
+        {
+            get { return m_Grid; }
+        }
+
+        /// <summary>The renderer of the current cell (null when no cell is current).</summary>
+        public GridCellRendererBase CurrentCellRenderer
+        {
+            get { return m_Grid.TableControl.CurrentCell.Renderer; }
+        }
+
+        /// <summary>The column shown at the cell (a record row's field column), or null.</summary>
+        public GridColumnDescriptor GetColumnDescriptorAt(int rowIndex, int colIndex)
+        {
+            return Table.GetColumnDescriptorAt(rowIndex, colIndex);
+        }
+
         /// <summary>Asked before the clipboard is pasted (Ctrl+V); Result false refuses the paste.</summary>
         public event GridCutPasteEventHandler ClipboardCanPaste;
 
@@ -414,7 +454,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>The view showing this model.</summary>
-        public GridTableControl ActiveGridView
+        public new GridTableControl ActiveGridView
         {
             get { return m_Grid.TableControl; }
         }
@@ -671,6 +711,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
     public class GridCutPasteEventArgs : EventArgs
     {
+        public GridCutPasteEventArgs()
+            : this(new GridRangeInfoList())
+        {
+        }
+
+        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
+        {
+            RangeList = rangeList;
+        }
+
+        /// <summary>The ranges the operation works on.</summary>
+        public GridRangeInfoList RangeList { get; private set; }
+
         public bool Handled { get; set; }
 
         public bool Result { get; set; } = true;

@@ -42,7 +42,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     }
 
     /// <summary>Where a cell of a grouping grid is: its row (DisplayElement), its column and its kind.</summary>
-    public class GridTableCellStyleInfoIdentity
+    public class GridTableCellStyleInfoIdentity : GridStyleInfoIdentity
     {
         public GridTableCellStyleInfoIdentity(GridTable table, Element displayElement, GridColumnDescriptor column, GridTableCellType tableCellType, int rowIndex, int colIndex)
         {
@@ -66,10 +66,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridColumnDescriptor Column { get; private set; }
 
         public GridTableCellType TableCellType { get; private set; }
-
-        public int RowIndex { get; private set; }
-
-        public int ColIndex { get; private set; }
     }
 
     public class GridTableCellStyleInfo : GridStyleInfo
@@ -86,7 +82,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public GridTableCellStyleInfoIdentity TableCellIdentity { get; private set; }
 
-        public GridTableCellStyleInfoIdentity CellIdentity
+        public new GridTableCellStyleInfoIdentity CellIdentity
         {
             get { return TableCellIdentity; }
         }

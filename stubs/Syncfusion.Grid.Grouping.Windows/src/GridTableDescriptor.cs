@@ -657,7 +657,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridRelationDescriptorCollection Relations { get; private set; }
 
         /// <summary>Back to the columns, sorting, grouping and relations made from the data.</summary>
-        internal void Reset()
+        public void Reset()
         {
             Columns.Clear();
             VisibleColumns.Clear();

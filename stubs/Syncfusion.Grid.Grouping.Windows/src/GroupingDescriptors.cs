@@ -142,6 +142,12 @@ namespace Syncfusion.Grouping
             return m_Fields.IndexOf(field);
         }
 
+        /// <summary>Back to the fields the data gives (an empty collection takes the data's properties).</summary>
+        public void Reset()
+        {
+            Clear();
+        }
+
         internal void SetFrom(IEnumerable<FieldDescriptor> fields)
         {
             m_Fields.Clear();
@@ -519,6 +525,12 @@ namespace Syncfusion.Grouping
         public string FieldName { get; private set; }
 
         public FieldDescriptor FieldDescriptor { get; private set; }
+
+        /// <summary>The name of the column whose value changes.</summary>
+        public string Column
+        {
+            get { return FieldName; }
+        }
 
         public object NewValue { get; set; }
     }

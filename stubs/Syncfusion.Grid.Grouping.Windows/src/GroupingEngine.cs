@@ -33,6 +33,8 @@ namespace Syncfusion.Grouping
         NewRecord,
         Summary,
         Other,
+        /// <summary>A record not yet loaded (the stand-in loads all records, so no row is of this kind).</summary>
+        VirtualRecord,
     }
 
     /// <summary>One row of what a table shows.</summary>
@@ -68,6 +70,12 @@ namespace Syncfusion.Grouping
                 }
                 return level;
             }
+        }
+
+        /// <summary>The row that shows this element (each element is its own row here).</summary>
+        public Element ParentDisplayElement
+        {
+            get { return this; }
         }
 
         /// <summary>The record this row belongs to, if any.</summary>
@@ -195,6 +203,18 @@ namespace Syncfusion.Grouping
         public override Record ParentRecord
         {
             get { return this; }
+        }
+
+        /// <summary>The row that shows the record (the record itself here).</summary>
+        public Element ParentElement
+        {
+            get { return this; }
+        }
+
+        /// <summary>The group whose records list holds this record (the table's top-level group where it is not grouped).</summary>
+        public Group ParentDetails
+        {
+            get { return ParentGroup ?? ParentTable.TopLevelGroup; }
         }
 
         /// <summary>The row that shows the record.</summary>

@@ -61,6 +61,9 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool AllowFloating { get; set; }
 
+        /// <summary>Whether cells of the model may merge with neighbours of equal value (kept as set: the stand-in merges no cells).</summary>
+        public bool AllowMerging { get; set; } = true;
+
         /// <summary>The value of a cell of this model was changed by an edit (raised once the edit is saved).</summary>
         public event GridCellEventHandler ActiveTextChanged;
 
@@ -81,7 +84,8 @@ namespace Syncfusion.Windows.Forms.Grid
             var formatted = new GridStyleInfo(style);
             formatted.ResetValue("Text");
             formatted.CellValue = value;
-            return formatted.Text;
+            var e = new GridCellTextEventArgs(style, value, formatted.Text);
+            return Grid != null && Grid.RaiseQueryCellFormattedText(e) ? e.Text : formatted.Text;
         }
 
         /// <summary>Stores <paramref name="text"/> as the value of a cell of this kind; false where it is not taken.</summary>

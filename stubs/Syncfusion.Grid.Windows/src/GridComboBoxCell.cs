@@ -24,6 +24,9 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>Whether a double click on a cell selects the next choice (kept as set: the stand-in's cells change their choice only through the list).</summary>
+        public bool AllowDoubleClickChangeSelectedIndex { get; set; } = true;
+
         /// <summary>Fills <paramref name="listBox"/> with the cell's choices (its style's choice list).</summary>
         public virtual void FillWithChoices(ListBox listBox, GridStyleInfo style, out bool exclusive)
         {
@@ -52,6 +55,19 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             get { return MaxDropDownItems; }
             set { MaxDropDownItems = Math.Max(1, Math.Min(100, value)); }
+        }
+
+        /// <summary>The item the dropped list scrolls to (here the list's selected item, kept within the items).</summary>
+        public int TopIndex
+        {
+            get { return Math.Max(0, SelectedIndex); }
+            set
+            {
+                if (Items.Count > 0)
+                {
+                    SelectedIndex = Math.Max(0, Math.Min(Items.Count - 1, value));
+                }
+            }
         }
     }
 

@@ -425,9 +425,54 @@ namespace Syncfusion.Windows.Forms.Grid
             m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
             m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); HorizontalScroll?.Invoke(this, e); };
             Model = model;
+            int dragTopRow = 0;
+            var dragScroll = new IntelliMouseDragScroll(this);
+            MouseDown += (sender, e) => dragTopRow = m_TopRowIndex;
+            dragScroll.DragScroll += (sender, e) => TopRowIndex = dragTopRow + e.Dy / Math.Max(1, Model.RowHeights.DefaultSize);
         }
 
         public event GridCellClickEventHandler CellClick;
+
+        /// <summary>The control a cell is edited in (a control the grid holds, not its scroll bars) got the focus.</summary>
+        public event ControlEventHandler CurrentCellControlGotFocus;
+
+        /// <summary>The control a cell is edited in lost the focus.</summary>
+        public event ControlEventHandler CurrentCellControlLostFocus;
+
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (e.Control != m_VScroll && e.Control != m_HScroll)
+            {
+                e.Control.GotFocus += (sender, args) => OnCurrentCellControlGotFocus(new ControlEventArgs((Control)sender));
+                e.Control.LostFocus += (sender, args) => OnCurrentCellControlLostFocus(new ControlEventArgs((Control)sender));
+            }
+        }
+
+        protected virtual void OnCurrentCellControlGotFocus(ControlEventArgs e)
+        {
+            CurrentCellControlGotFocus?.Invoke(this, e);
+        }
+
+        protected virtual void OnCurrentCellControlLostFocus(ControlEventArgs e)
+        {
+            CurrentCellControlLostFocus?.Invoke(this, e);
+        }
+
+        /// <summary>The part of the grid's client area where cells show (without the shown scroll bars).</summary>
+        public Rectangle GetVisibleBounds()
+        {
+            Rectangle bounds = ClientRectangle;
+            if (m_VScroll.Visible)
+            {
+                bounds.Width -= m_VScroll.Width;
+            }
+            if (m_HScroll.Visible)
+            {
+                bounds.Height -= m_HScroll.Height;
+            }
+            return bounds;
+        }
 
         public event GridCellClickEventHandler CellDoubleClick;
 

@@ -113,6 +113,8 @@ namespace Syncfusion.Windows.Forms.Grid
         ShowCurrentCell,
         ShowCurrentCellEditing,
         Hide,
+        /// <summary>The buttons always show (as Show).</summary>
+        Normal,
     }
 
     public enum GridScrollCurrentCellReason
@@ -154,6 +156,8 @@ namespace Syncfusion.Windows.Forms.Grid
         SetCurrentCell,
         SelectRange,
         Clear,
+        MouseMove,
+        MouseUp,
     }
 
     /// <summary>How a range is widened before it is drawn again.</summary>

@@ -522,6 +522,8 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool Handled { get; set; }
     }
 
+    public delegate void GridCellTextEventHandler(object sender, GridCellTextEventArgs e);
+
     /// <summary>The current cell is about to move to the cell given (a handler cancels the move).</summary>
     public class GridCurrentCellMovingEventArgs : CancelEventArgs
     {

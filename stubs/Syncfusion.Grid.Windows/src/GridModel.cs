@@ -214,6 +214,14 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Which of the rows (or columns) are hidden.</summary>
         public GridModelHideRowColsIndexer Hidden { get; internal set; }
+
+        internal bool IsRows { get; set; }
+
+        /// <summary>The range of the rows (or columns) from <paramref name="from"/> to <paramref name="to"/>.</summary>
+        public GridRangeInfo CreateRangeFromTo(int from, int to)
+        {
+            return IsRows ? GridRangeInfo.Rows(from, to) : GridRangeInfo.Cols(from, to);
+        }
     }
 
     /// <summary>The selected ranges of a model; each change is asked for (SelectionChanging) and told (SelectionChanged).</summary>
@@ -504,7 +512,7 @@ namespace Syncfusion.Windows.Forms.Grid
             RowHeights = new GridModelRowColSizeIndexer(this, true, 20);
             HideRows = new GridModelHideRowColsIndexer(this);
             HideCols = new GridModelHideRowColsIndexer(this, true);
-            Rows = new GridModelRowColOperations { Size = RowHeights, Hidden = HideRows };
+            Rows = new GridModelRowColOperations { Size = RowHeights, Hidden = HideRows, IsRows = true };
             Cols = new GridModelRowColOperations { Size = ColWidths, Hidden = HideCols };
             Selections = new GridModelSelections(this);
             CellModels = new GridCellModelCollection(this);
@@ -516,6 +524,16 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public event GridQueryCellInfoEventHandler QueryCellInfo;
+
+        /// <summary>Asked for the text a cell shows for its value (a handler that sets Handled gives the text).</summary>
+        public event GridCellTextEventHandler QueryCellFormattedText;
+
+        /// <summary>Raises <see cref="QueryCellFormattedText"/>; true when a handler gave the text.</summary>
+        public bool RaiseQueryCellFormattedText(GridCellTextEventArgs e)
+        {
+            QueryCellFormattedText?.Invoke(this, e);
+            return e.Handled;
+        }
 
         public event GridSaveCellInfoEventHandler SaveCellInfo;
 
@@ -636,6 +654,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public IList<GridControlBase> Views
         {
             get { return m_Views; }
+        }
+
+        /// <summary>The view showing this model (the first one), or null.</summary>
+        public GridControlBase ActiveGridView
+        {
+            get { return m_Views.Count > 0 ? m_Views[0] : null; }
         }
 
         /// <summary>The style of a cell; values set on it are kept (or written to where the cell's data lives).</summary>

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Syncfusion.Windows.Forms.Grid
 {
@@ -216,6 +217,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool Contains(GridRangeInfo range)
         {
             return m_Ranges.Contains(range);
+        }
+
+        /// <summary>The ranges of the list of the kind <paramref name="rangeType"/> (whole rows for Rows).</summary>
+        public GridRangeInfoList GetRowRanges(GridRangeInfoType rangeType)
+        {
+            return new GridRangeInfoList(m_Ranges.Where(r => r.RangeType == rangeType));
         }
 
         public bool AnyRangeContains(GridRangeInfo range)

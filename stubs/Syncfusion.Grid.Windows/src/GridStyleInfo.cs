@@ -98,8 +98,19 @@ namespace Syncfusion.Windows.Forms.Grid
         public Color Color { get; set; }
     }
 
+    /// <summary>Where a cell whose style was composed lies.</summary>
+    public class GridStyleInfoIdentity
+    {
+        public int RowIndex { get; protected set; }
+
+        public int ColIndex { get; protected set; }
+    }
+
     public class GridBordersInfo
     {
+        /// <summary>Whether the borders' drawing objects are kept between paints (the stand-in makes them each paint).</summary>
+        public bool CacheValues { get; set; } = true;
+
         public GridBorder Top { get; set; }
 
         public GridBorder Bottom { get; set; }
@@ -554,6 +565,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         /// <summary>Where the cell is (the grid's own identity type; null for a style not composed for a cell).</summary>
         public object Identity { get; protected set; }
+
+        /// <summary>The row and column of the cell (null for a style not composed for a cell).</summary>
+        public GridStyleInfoIdentity CellIdentity
+        {
+            get { return Identity as GridStyleInfoIdentity; }
+        }
 
         public GridDropDownStyle DropDownStyle
         {

@@ -113,6 +113,9 @@ namespace Syncfusion.Windows.Forms
     {
         public ButtonAppearance Appearance { get; set; }
 
+        /// <summary>The kind of button (kept as set: the stand-in draws every kind as a plain button; its owner opens a drop-down on click).</summary>
+        public Syncfusion.Windows.Forms.Tools.ButtonTypes ButtonType { get; set; }
+
         public Office2007Theme Office2007ColorScheme { get; set; }
 
         public bool UseVisualStyle { get; set; }
@@ -120,5 +123,15 @@ namespace Syncfusion.Windows.Forms
         public ButtonAdvBorderStyle BorderStyleAdv { get; set; }
 
         public bool KeepFocusRectangle { get; set; }
+    }
+}
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+    /// <summary>The kinds of <see cref="Syncfusion.Windows.Forms.ButtonAdv"/>.</summary>
+    public enum ButtonTypes
+    {
+        Normal,
+        DropDown,
     }
 }

@@ -36,6 +36,8 @@ namespace Syncfusion.Windows.Forms.Grid
         Dashed,
         Dotted,
         Flat,
+        /// <summary>A heavy line (drawn as a solid one of the border's weight).</summary>
+        BoldTriple,
     }
 }
 
