@@ -39,6 +39,10 @@ namespace Mivotor.Chromeleon.Data
     /// A Dispose because the stored data of the item changed.
     /// </summary>
     PermanentDataModified,
+    /// <summary>
+    /// A Dispose because the owner of the item (the item holding it) was disposed.
+    /// </summary>
+    DataOwnerDisposed,
     DataReload = Reload,
     Recached = Reload,
     SwitchVersion = Revert,

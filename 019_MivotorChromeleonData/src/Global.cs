@@ -291,6 +291,10 @@ namespace Mivotor.Chromeleon.Data
 
         // Names the processing method objects use; where an existing value means the same, the name stands for it.
         Sample = Unknown,
+        Control = Validation,
+        MSCalibration = Standard,
+        MSTune = Standard,
+        BurstCalibration = Standard,
         MatrixBlank = Matrix,
         Spike = Spiked
     }

@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             base.Environment_Notify(sender, e);
             // The ribbon exists only when the frame has a ribbon, so activation is ignored without
             // one.
-            if (e.Notification.Type == NotificationType.DataPresentationObjectActivated && m_SequenceEditorRibbon != null)
+            if (e.Notification.Type == FrameNotification.NotificationType.ActiveObjectChanged && m_SequenceEditorRibbon != null)
             {
                 SequenceEditorPresentationObject sequenceEditorPresentationObject =
                     e.Notification.DataPresentationObject as SequenceEditorPresentationObject;
@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 m_SequenceEditorRibbon = new SequenceEditorRibbon();
                 m_SequenceEditorRibbon.Environment = Environment;
                 IRibbonItem item = new RibbonItem(null, m_SequenceEditorRibbon.HomeRibbonTab);
-                IRibbonPresence ribbonPresence = new RibbonPresence(SequenceEditorRibbon.RibbonID, RibbonLevel.Application, item);
+                IRibbonPresence ribbonPresence = new RibbonPresence(SequenceEditorRibbon.RibbonID, RibbonLevel.DataPresentationCategory, new[] { item });
                 HomeRibbonTabs = ribbonPresence;
             }
             // Called after HomeRibbonTabs is assigned so the base class can show the tabs built

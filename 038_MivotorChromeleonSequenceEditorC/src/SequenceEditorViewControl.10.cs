@@ -17,6 +17,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Discovery;
 using Mivotor.Chromeleon.Functionality;
+using Mivotor.Chromeleon.Functionality.DataItemUtilities;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -228,7 +229,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             var names = new List<string>();
             // Throws if the column has no entry in m_MethodsAvailable, so callers must pass only
             // columns whose method lists were loaded.
-            ItemList methods = m_MethodsAvailable[columnName];
+            System.Collections.IList methods = m_MethodsAvailable[columnName];
             foreach (IDataItem method in methods)
             {
                 names.Add(method.Name);
@@ -539,7 +540,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 if (InjectionList != null)
                 {
-                    // Only idle or pending injections, other than the running one, lose their
+                    // Only idle injections, other than the running one, lose their
                     // cached plots and report values. Finished results keep their cache, and
                     // injections whose status cannot be read are skipped.
                     var pendingInjections = InjectionList.Cast<IInjection>().Where(injection =>
@@ -548,7 +549,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         return !ReferenceEquals(injection, RunningInjection)
                                &&
                                injection.TryGetStatus(out status) &&
-                               (status == InjectionStatus.Idle || status == InjectionStatus.Pending);
+                               status == InjectionStatus.Idle;
                     }).ToList();
 
                     ChromatogramPlotCache.RemovePlotImages(pendingInjections);

@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private readonly EventManager m_SaveModifications = new EventManager();
         private readonly EventManager m_SequencePropertyChanged = new EventManager();
 
-        private System.Collections.Generic.Dictionary<string, Data.ItemList> m_MethodsAvailable = new Dictionary<string, Data.ItemList>();
+        private System.Collections.Generic.Dictionary<string, System.Collections.IList> m_MethodsAvailable = new Dictionary<string, System.Collections.IList>();
         private readonly List<string> m_GroupedColumns = new List<string>();
         private readonly GridBorder m_ColumnFreezeLine = new GridBorder(GridBorderStyle.BoldTriple, SystemColors.ActiveCaption, GridBorderWeight.Thick);
         private List<string> m_columnsProperLayout;
@@ -717,9 +717,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // The indexer throws KeyNotFoundException when no method list has been registered for
             // columnName.
-            ItemList methodsAvailable = m_MethodsAvailable[columnName];
+            System.Collections.IList methodsAvailable = m_MethodsAvailable[columnName];
 
-            IEnumerable<string> names = from x in methodsAvailable select x.Name;
+            IEnumerable<string> names = from IDataItem x in methodsAvailable select x.Name;
             return names.Any(x => x == methodName);
         }
         #endregion custom columns

@@ -363,13 +363,13 @@ public partial class SequenceEditorViewControl : UserControl, IControlCmSerializ
 
   internal bool IsSequenceQueuedInMaintenanceWindow()
   {
-    // The maintenance window is checked only for a queue item that is paused or pending a pause;
+    // The maintenance window is checked only for a queue item that is paused;
     // any other state, or no queue item, gives false.
-    if (this.InstrumentQueueItem != null && (this.InstrumentQueueItem.RunState == SequenceQueueItemState.Paused || this.InstrumentQueueItem.RunState == SequenceQueueItemState.PendingPauseFromRunning || this.InstrumentQueueItem.RunState == SequenceQueueItemState.PendingPauseFromPreparing))
+    if (this.InstrumentQueueItem != null && this.InstrumentQueueItem.RunState == SequenceQueueItemState.Paused)
     {
       // The service data is looked up on the instrument's host, or on the local host name when no
       // instrument is set; missing data counts as not in maintenance.
-      XElement serviceData = DiscoveryAccess.Instance.GetServiceData(ServiceType.ChromeleonMaintenanceWindow, this.Instrument != null ? this.Instrument.ApplicationUri.Host : UriHelper.NetworkAppropriateLocalHostName);
+      XElement serviceData = DiscoveryAccess.Instance.GetServiceData(ServiceType.Workstation, this.Instrument != null ? this.Instrument.ApplicationUri.Host : UriHelper.NetworkAppropriateLocalHostName);
       if (serviceData != null && MaintenanceWindowService.GetState(serviceData) == MaintenanceState.UnderMaintenance)
         return true;
     }

@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       }
       else
       {
-        if (e.ModificationType == DataItemListModificationType.ItemsDeleted)
+        if (e.ModificationType == DataItemListModificationType.Removed)
         {
           // If the pollng task was running and the underlying changes are
           // not executed by the polling task, enable it.

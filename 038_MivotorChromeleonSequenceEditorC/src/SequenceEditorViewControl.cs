@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                        InjectionList == null ||
                        this.ReadOnlyAlways ||
                        m_ReadOnly ||
-                       !SequenceHasPrivilege(nameof(UserPublicSequencePrivilegeNames.ModifySequence));
+                       !SequenceHasPrivilege(Mivotor.Chromeleon.Common.UserManagement.Core.PrivilegeIDs.ModifySequence);
             }
             private set
             {

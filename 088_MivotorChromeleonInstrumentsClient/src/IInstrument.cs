@@ -67,6 +67,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public const string Connection = "Connection";
         public const string RunState = "RunState";
         public const string Consumables = "Consumables";
+        public const string SymbolTable = "SymbolTable";
+        public const string Running = "Running";
     }
 
     /// <summary>What a connection to an instrument must have reached before it counts as made.</summary>

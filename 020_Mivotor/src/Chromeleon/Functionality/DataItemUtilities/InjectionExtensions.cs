@@ -17,6 +17,16 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
     public static class InjectionExtensions
     {
         /// <summary>
+        /// Reads the status of <paramref name="injection"/>; false when the injection has no status value.
+        /// </summary>
+        public static bool TryGetStatus(this IInjection injection, out InjectionStatus status)
+        {
+            double? value = injection == null || injection.Status == null ? null : injection.Status.Value;
+            status = value.HasValue ? (InjectionStatus)(int)value.Value : InjectionStatus.Idle;
+            return value.HasValue;
+        }
+
+        /// <summary>
         /// Gets the IProcessingMethod associated with <paramref name="injection"/>.
         /// </summary>
         /// <param name="injection">The object to examine.</param>

@@ -74,6 +74,7 @@ namespace Mivotor.Common.LogicUtil.Commands
         Allowed = OK,
         Executable = OK,
         No = ShowDisabled,
+        TargetCannotExecute = ShowDisabled,
         Unknown = Hide,
     }
 

@@ -135,6 +135,11 @@ namespace Mivotor.Common.LogicUtil.Commands
             m_Targets.Remove(id);
         }
 
+        public Guid FindCommandTargetId(IChangeCommandTarget target)
+        {
+            return m_Targets.Where(pair => ReferenceEquals(pair.Value, target)).Select(pair => pair.Key).FirstOrDefault();
+        }
+
         private void Run(IEnumerable<KeyValuePair<IChangeCommand, IChangeCommandTarget>> commands, bool inverse)
         {
             UndoRedoInProgress = true;
@@ -274,6 +279,11 @@ namespace Mivotor.Common.LogicUtil.Commands
         {
             if (m_Active != null)
                 m_Active.UnregisterCommandTarget(id);
+        }
+
+        public Guid FindCommandTargetId(IChangeCommandTarget target)
+        {
+            return m_Active != null ? m_Active.FindCommandTargetId(target) : Guid.Empty;
         }
 
         public void Dispose()

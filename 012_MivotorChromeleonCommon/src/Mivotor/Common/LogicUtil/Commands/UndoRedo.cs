@@ -129,6 +129,9 @@ namespace Mivotor.Common.LogicUtil.Commands
 
         void UnregisterCommandTarget(Guid id);
 
+        /// <summary>The id <paramref name="target"/> is registered under; Guid.Empty when it is not registered.</summary>
+        Guid FindCommandTargetId(IChangeCommandTarget target);
+
         bool UndoRedoInProgress { get; }
 
         string NextUndoCommandName { get; }

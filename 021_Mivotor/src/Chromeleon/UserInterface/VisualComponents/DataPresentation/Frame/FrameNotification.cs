@@ -172,7 +172,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             /// <summary>
             /// Notification indicating that an external data presentation layout was modified and therefore to be reloaded
             /// </summary>
-            ExternalDataPresentationLayoutModified
+            ExternalDataPresentationLayoutModified,
+
+            /// <summary>
+            /// The undo history of the active object is to be cleared.
+            /// </summary>
+            ResetUndoRedo,
+
+            /// <summary>
+            /// A trace control of the frame is closing.
+            /// </summary>
+            TraceControlClosing
         }
     }
 }
