@@ -433,7 +433,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // Every condition must hold: a channel name, a valid data URI, an injection that is
             // not deleted, and an accessible data source.
-            return !string.IsNullOrEmpty(channelName) && injection.Url.IsValidDataUri() && !injection.Deleted &&
+            return !string.IsNullOrEmpty(channelName) && SequenceEditorHelper.IsValidDataUri(injection.Url) && !injection.Deleted &&
                    injection.DataSource != null && DataVaultStatusManagerHelper.IsAccessible(injection.DataSource);
         }
 

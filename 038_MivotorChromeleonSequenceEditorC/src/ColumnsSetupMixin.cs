@@ -424,7 +424,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             foreach (var kvp in m_UnboundColumns)
             {
-                if (kvp.Key == ColumnNameSingleInjectionLocked && !Logon.LogonData.GlobalPolicies.EnableLockInjections)
+                if (kvp.Key == ColumnNameSingleInjectionLocked && !LogonData.GlobalPolicies.EnableLockInjections)
                 {
                     continue;
                 }

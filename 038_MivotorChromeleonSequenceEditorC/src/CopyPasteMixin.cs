@@ -1100,7 +1100,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             IValue value = record.GetValue(columnName) as IValue;
             if (value != null && value.DefaultFormatInfo != null)
             {
-                return value.DefaultFormatInfo;
+                return FormatInfo.From(value.DefaultFormatInfo);
             }
             else
             {

@@ -831,8 +831,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         private void OnInsertCustomColumn(object sender, EventArgs e)
         {
-            // Offers custom variables for both the injection and sample-load contexts.
-            this.SequenceEditorControl.ShowCustomVariablesWizard(CustomFieldContext.Injection, CustomFieldContext.SampleLoad);
+            // Offers the injection custom variables of the sequence.
+            this.SequenceEditorControl.ShowCustomVariablesWizard(CustomFieldContext.Injection, CustomFieldContext.Sequence);
         }
 
         private void OnEditCustomColumn(object sender, EventArgs e)

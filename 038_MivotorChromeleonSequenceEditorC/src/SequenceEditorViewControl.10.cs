@@ -640,7 +640,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 // raw text so the user can see and correct it.
                 if (result.Error == ParseError.NullString)
                 {
-                    e.Style.Text = type.ToString(outVal, FormatInfo.DefaultFormat);
+                    e.Style.Text = type.Format(outVal, FormatInfo.DefaultFormat);
                 }
             }
         }

@@ -465,7 +465,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
                 if (e.TableCellIdentity.Column.Name == ColumnsSetupMixin.ColumnNameInjectionName &&
                     GroupingGrid.TableDescriptor.Columns.Contains(ColumnsSetupMixin.ColumnNameInjectionType)
-                    && ViewLayout != null && ViewLayout.ViewType == SequenceEditorViews.Default)
+                    && ViewLayout != null && ViewLayout.ViewType == SequenceEditorViewType.Normal)
                 {
                     CustomizeInjectionNameCell(e);
                 }

@@ -662,7 +662,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             {
                 IInjection injection = InjectionList[recordIndex];
                 // Only evaluated signals are opened for comparison.
-                SequenceEditorHelper.TryOpenChannelsComparePresentationFrame(injection, injection.Signals.Cast<ISignal>().Where(signal => signal.Metadata.IsEvaluated).Select(signal => signal.Name));
+                SequenceEditorHelper.TryOpenChannelsComparePresentationFrame(injection, injection.Signals.Cast<Mivotor.Chromeleon.Data.ISignal>().Where(signal => signal.Metadata.IsEvaluated).Select(signal => signal.Name));
             }
         }
 

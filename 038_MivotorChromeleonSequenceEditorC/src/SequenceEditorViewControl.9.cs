@@ -152,7 +152,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // type checks.
             if( !e.IsSourceRow )
             {
-                e.ProcessColumn = FillColumnEnumerator.ColumnCellFiller( e.ColumnName, e.DestinationRecord ) == FillColumnEnumerator.CellFillResult.CanBeFilled
+                e.ProcessColumn = FillColumnEnumerator.ColumnCellFiller( e.ColumnName, e.DestinationRecord ) == ColumnFillHelper.Result.Process
                     ? ColumnFillHelper.Result.Process
                     : ColumnFillHelper.Result.DontProcess;
             }
@@ -193,7 +193,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             var typeNumeric = m_InjectVolumeType;
             var parseResult = typeNumeric != null
                 ? typeNumeric.TryParse( volumeText, out double? _, CellTypes.TypedGridTextBoxCellRenderer.DefaultNumericFormatInfo, false )
-                : new ParseResult();
+                : ParseResult.Successful;
 
             return parseResult;
         }

@@ -237,6 +237,16 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         }
     }
 
+    /// <summary>What the digits of a numeric type count.</summary>
+    public enum PrecisionMode
+    {
+        /// <summary>The digits after the decimal point.</summary>
+        DecimalPlaces,
+
+        /// <summary>The significant digits.</summary>
+        SignificantDigits,
+    }
+
     /// <summary>
     /// How numbers are written and read: the culture, and whether the unit of the type is appended.
     /// </summary>
@@ -256,6 +266,33 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             UseUnits = useUnits;
         }
+
+        /// <summary>The current culture (at the time of use); the digits of the type count as <paramref name="precision"/> says.</summary>
+        public NumericFormatInfo(bool useUnits, PrecisionMode precision)
+        {
+            UseUnits = useUnits;
+            Precision = precision;
+        }
+
+        /// <summary>Whether the digits of the type are decimal places or significant digits.</summary>
+        public PrecisionMode Precision
+        {
+            get { return m_Precision; }
+            set { m_Precision = value; }
+        }
+
+        [CmDataMember(MemberName = "Precision", IsRequired = false)]
+        private PrecisionMode m_Precision;
+
+        /// <summary>Numbers written with significant digits are written in scientific notation (1.23E+004).</summary>
+        public bool Scientific
+        {
+            get { return m_Scientific; }
+            set { m_Scientific = value; }
+        }
+
+        [CmDataMember(MemberName = "Scientific", IsRequired = false)]
+        private bool m_Scientific;
 
         /// <summary>The text of the current culture (the culture at the time of use).</summary>
         public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);

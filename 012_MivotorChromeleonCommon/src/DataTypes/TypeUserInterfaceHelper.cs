@@ -30,6 +30,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
+        /// <summary>The values are typed in (the type does not restrict them to a list of names).</summary>
+        public bool UseTypeInEditor
+        {
+            get { return !UseChoiceList; }
+        }
+
         /// <summary>The names of the values, as the type writes them with the format info.</summary>
         public IList<string> GetChoiceList(IFormatProvider formatInfo)
         {

@@ -427,7 +427,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (discreteValue != null)
                 return m_DiscreteValues.GetDisplayName(discreteValue);
             var numericFormat = formatInfo as NumericFormatInfo;
-            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R" : "F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string digits = Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R"
+                : numericFormat != null && numericFormat.Precision == PrecisionMode.SignificantDigits ? (numericFormat.Scientific ? "E" : "G") + digits
+                : "F" + digits;
             string text = value.Value.ToString(pattern, NumericFormatInfo.CultureOf(formatInfo));
             if (format != null && format.UseUnits && m_DefaultUnit.Length > 0)
                 text += " " + m_DefaultUnit;

@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 				var type = typedVal.ChromeleonType;
                 if(CurrentCell.NotifyChanging())
                 {
-				    Grid.Model[RowIndex, ColIndex].CellValue = type.Format(ControlText, new FormatInfo(typedVal.DefaultFormatInfo));
+				    Grid.Model[RowIndex, ColIndex].CellValue = type.Format(ControlText, new FormatInfo(FormatInfo.From(typedVal.DefaultFormatInfo)));
 				    CurrentCell.NotifyChanged();
     				return true;
                 }

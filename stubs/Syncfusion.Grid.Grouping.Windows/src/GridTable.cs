@@ -486,6 +486,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return ColCount + 1;
         }
 
+        /// <summary>The style of a table cell; values set on it are written to the cell's record.</summary>
+        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
+        }
+
         public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)
         {
             GridTableCellStyleInfo style = GetTableCellStyle(rowIndex, colIndex);

@@ -177,6 +177,15 @@ namespace Syncfusion.Grouping
         public Exception Exception { get; set; }
     }
 
+    /// <summary>The error of a field of the record being edited (its message is the one shown for the cell).</summary>
+    public class CellException : Exception
+    {
+        public CellException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
     /// <summary>The fields of the record being edited, by field.</summary>
     public class CurrentRecordPropertyCollection : System.Collections.Generic.IEnumerable<CurrentRecordProperty>
     {

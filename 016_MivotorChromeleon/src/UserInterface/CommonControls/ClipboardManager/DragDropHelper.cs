@@ -128,23 +128,36 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         /// <summary>An image listing the items' names (one a line) in the given font, to show while they are dragged.</summary>
         public static Bitmap CreatePictorialDragImage(IEnumerable<IDataItem> dataItems, Font font)
         {
+            return CreatePictorialDragImage(dataItems.Select(item => new KeyValuePair<string, Bitmap>(item.Name ?? string.Empty, null)), font);
+        }
+
+        /// <summary>An image listing the names (one a line, each after its icon where it has one) in the given font, to show while they are dragged.</summary>
+        public static Bitmap CreatePictorialDragImage(IEnumerable<KeyValuePair<string, Bitmap>> namedImages, Font font)
+        {
             font = font ?? Control.DefaultFont;
-            List<string> names = dataItems.Select(item => item.Name ?? string.Empty).ToList();
+            List<KeyValuePair<string, Bitmap>> items = namedImages.ToList();
+            int iconWidth = items.Where(item => item.Value != null).Select(item => item.Value.Width + 2).DefaultIfEmpty(0).Max();
             Size size = Size.Empty;
-            foreach (string name in names)
+            foreach (var item in items)
             {
-                Size text = TextRenderer.MeasureText(name, font);
-                size = new Size(Math.Max(size.Width, text.Width), size.Height + text.Height);
+                Size text = TextRenderer.MeasureText(item.Key ?? string.Empty, font);
+                int height = Math.Max(text.Height, item.Value == null ? 0 : item.Value.Height);
+                size = new Size(Math.Max(size.Width, iconWidth + text.Width), size.Height + height);
             }
             var image = new Bitmap(Math.Max(1, size.Width + 4), Math.Max(1, size.Height + 4));
             using (Graphics graphics = Graphics.FromImage(image))
             {
                 graphics.Clear(SystemColors.Window);
                 int y = 2;
-                foreach (string name in names)
+                foreach (var item in items)
                 {
-                    TextRenderer.DrawText(graphics, name, font, new Point(2, y), SystemColors.WindowText);
-                    y += TextRenderer.MeasureText(name, font).Height;
+                    if (item.Value != null)
+                    {
+                        graphics.DrawImage(item.Value, 2, y);
+                    }
+                    string name = item.Key ?? string.Empty;
+                    TextRenderer.DrawText(graphics, name, font, new Point(2 + iconWidth, y), SystemColors.WindowText);
+                    y += Math.Max(TextRenderer.MeasureText(name, font).Height, item.Value == null ? 0 : item.Value.Height);
                 }
             }
             return image;

@@ -73,8 +73,20 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
     }
 
     /// <summary>Reads the ranges a plot's styles give (see <see cref="ChromatogramPlotCache.StyleKey"/>).</summary>
-    internal static class PlotViewSettingsHelper
+    public static class PlotViewSettingsHelper
     {
+        /// <summary>Whether the time or signal range of two plots' styles differ.</summary>
+        public static bool IsDifferentTimeSignalRange(IDictionary<string, object> oldStyles, IDictionary<string, object> newStyles)
+        {
+            return IsDifferentTimeSignalRange(GetTimeRange(oldStyles), GetSignalRange(oldStyles), newStyles);
+        }
+
+        /// <summary>Whether the time or signal range a plot was drawn with differ from those of <paramref name="newStyles"/>.</summary>
+        public static bool IsDifferentTimeSignalRange(Range timeRange, Range signalRange, IDictionary<string, object> newStyles)
+        {
+            return !timeRange.Equals(GetTimeRange(newStyles)) || !signalRange.Equals(GetSignalRange(newStyles));
+        }
+
         public static Range GetTimeRange(IDictionary<string, object> styles)
         {
             return GetRange(styles, ChromatogramPlotCache.StyleKey.TimeRange);
