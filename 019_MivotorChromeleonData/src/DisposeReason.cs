@@ -51,6 +51,9 @@ namespace Mivotor.Chromeleon.Data
     CommitOrAbort = 8,
     ReplaceAllInstances = 9,
     // A Dispose because the item's parent was disposed.
-    ParentDisposed = 10
+    ParentDisposed = 10,
+    // A Dispose because the item moved to another parent (the sequence's custom variables keep
+    // their data then).
+    Move = 11
   }
 }

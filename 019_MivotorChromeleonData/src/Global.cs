@@ -94,6 +94,10 @@ namespace Mivotor.Chromeleon.Data
         Approved = SubmittedReviewedApproved,
         ReviewApproved = SubmittedApproved,
 
+        // A signature that rejected the item (the sequence control bar names it; no signature of
+        // this build sets it).
+        Rejected = 0x8,
+
         /// <summary>
         /// Reserved for future use.
         /// </summary>

@@ -239,6 +239,26 @@ namespace Mivotor.Common.Utilities
             }
         }
 
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, IPHostEntry> s_HostEntries =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, IPHostEntry>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The DNS entry of the host, resolved once and kept for the process (refresh resolves it
+        /// again); null where it cannot be resolved (nothing is kept then).
+        /// </summary>
+        public static IPHostEntry CacheDnsHostEntry(this string host, bool refresh)
+        {
+            if (string.IsNullOrEmpty(host))
+                return null;
+            IPHostEntry entry;
+            if (!refresh && s_HostEntries.TryGetValue(host, out entry))
+                return entry;
+            entry = DnsHostEntry(host);
+            if (entry != null)
+                s_HostEntries[host] = entry;
+            return entry;
+        }
+
         /// <summary>The host name without its domain ("lab01" of "lab01.example.com"); an address stays as it is.</summary>
         public static string NonQualifiedName(string host)
         {

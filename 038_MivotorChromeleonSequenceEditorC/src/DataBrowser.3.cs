@@ -627,7 +627,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (m_ChildCollectionNames.Contains(e.PropertyName))
             {
                 // Indicates if the property was modified by adding or removing a child collection element.
-                var args = e as NestedPropertyChangedEventArgs;
+                var args = e as Mivotor.Chromeleon.Common.NestedPropertyChangedEventArgs;
                 
                 if (args?.InnerArgs is ListChangedEventArgs listChanged && 
                     (listChanged.ListChangedType == ListChangedType.ItemAdded ||

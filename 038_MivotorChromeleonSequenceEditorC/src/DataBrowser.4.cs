@@ -566,8 +566,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 							flag = false;
 							break;
 						}
-						// A recycle bin can never be moved or copied.
-						if (itemTypeFromUri.ItemTypeId == ItemTypeId.RecycleBin)
+						// A recycle bin (here a folder of the vault) can never be moved or copied.
+						if (Data.RecycleBin.IsRecycleBin(uri))
 						{
 							flag = false;
 							break;

@@ -20,6 +20,7 @@ using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
+using Syncfusion.Collections;
 using Brimerel.Chromeleon.Sdk.Addins;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
@@ -70,7 +71,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
     /// </summary>
     private void CompleteRename(IContainedObject renamedObject)
     {
-      if (renamedObject.Type.TypeId == ItemTypeIdList.Sequence || renamedObject.Type.TypeId == ItemTypeIdList.Injection)
+      if (renamedObject.Type.TypeId == ItemTypeId.Sequence || renamedObject.Type.TypeId == ItemTypeId.Injection)
       {
         // update sequence references
         ISequence parentSequence = ParentItem as ISequence;
@@ -385,7 +386,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         IDataItem dataItem;
         // URIs that no longer resolve to an item are skipped silently, so the result can be
         // shorter than the input.
-        if (DataItemManager.TryGetRawItem(childUri, out dataItem))
+        if (ItemCache.TryGetItem(childUri, out dataItem))
           yield return dataItem;
       }
       yield break;
@@ -481,6 +482,19 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
           yield return (IInjection)injection;
       }
       yield break;
+    }
+
+    /// <summary>
+    /// Whether the injection's processing or instrument method is one of the items: injections bind
+    /// their methods by name (ignoring case, as IsNameInUseBySequence compares them).
+    /// </summary>
+    private static bool InUseBySequence(IEnumerable<IDataItem> dataItems, IInjection injection)
+    {
+      return dataItems.Any(item =>
+        (item is IProcessingMethod && injection.ProcessingMethodName != null &&
+         string.Equals(injection.ProcessingMethodName.BindingValue, item.Name, StringComparison.CurrentCultureIgnoreCase)) ||
+        (item is IInstrumentMethod && injection.InstrumentMethodName != null &&
+         string.Equals(injection.InstrumentMethodName.BindingValue, item.Name, StringComparison.CurrentCultureIgnoreCase)));
     }
 
     /// <summary>

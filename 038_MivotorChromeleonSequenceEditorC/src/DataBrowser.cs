@@ -434,8 +434,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     // Idle and activation monitoring and the refresh timer are stopped before the
                     // parent is swapped. Otherwise a callback could fire against the old parent
                     // while the new one is being loaded.
-                    MonitorFormActivated(monitor: false);
-                    MonitorApplicationIdle(monitor: false);
+                    MonitorFormActivated(false);
+                    MonitorApplicationIdle(false);
                     m_TimerRefresh.Stop();
 
                     // Extended data mode is switched on only for a parent whose Id is already in
@@ -504,7 +504,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         if (!ExtendedDataMode)
                         {
-                            MonitorApplicationIdle(monitor: true);
+                            MonitorApplicationIdle(true);
                         }
                         // Each parent Id is stored once. The list only grows for as long as the
                         // control lives.

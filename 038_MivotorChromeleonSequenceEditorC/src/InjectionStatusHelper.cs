@@ -306,7 +306,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 if (currentRunningInjection == null)
                 {
                     // attempt to find current running injection, among injections in later sequence paragraph.
-                    currentRunningInjection = injections.Cast<IInjection>().Skip(injIndex + 1).FirstOrDefault(inj => inj.Status == 2.0);
+                    currentRunningInjection = injections.Cast<IInjection>().Skip(injIndex + 1).FirstOrDefault(inj => inj.Status.Value == 2.0);
                 }
 
                 if (currentRunningInjection != null)
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         // Looks for the last 3.0 or 4.0 status before the running injection. The
                         // idle injection must come after it, so it sits in the gap between
                         // completed and running.
-                        var completedInjection = injections.Cast<IInjection>().Take(currentInjectionIndex).LastOrDefault(inj => (inj.Status == 3.0 || inj.Status == 4.0));
+                        var completedInjection = injections.Cast<IInjection>().Take(currentInjectionIndex).LastOrDefault(inj => (inj.Status.Value == 3.0 || inj.Status.Value == 4.0));
                         isIdleInjectionSynchronizing = (completedInjection != null && (injIndex > injections.IndexOf(completedInjection)));
                     }
                 }

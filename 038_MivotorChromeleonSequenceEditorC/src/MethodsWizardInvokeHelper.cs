@@ -1,8 +1,10 @@
 using Mivotor.Chromeleon.ConsoleFramework;
+using Mivotor.Chromeleon.InstrumentMethodEditor;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.SequenceEditorControl.Properties;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using System.Windows.Forms;
 

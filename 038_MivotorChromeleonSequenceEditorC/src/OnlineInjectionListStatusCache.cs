@@ -126,7 +126,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 					// so any older entry stays in place.
 					if ((instrument as IConnectable).Connection == Progress.Ready)
 					{
-						var sequenceData = (instrument as IQueueControl).GetSequenceData(key.SequenceUri);
+						var sequenceData = instrument.QueueControl.GetSequenceData(key.SequenceUri);
 						if (sequenceData != null)
 						{
 							// The status is copied into a new dictionary, so readers never share

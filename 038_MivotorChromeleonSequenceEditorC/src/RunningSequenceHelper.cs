@@ -74,9 +74,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 							m_DataContext.SelectedChannel = "TIC";
 							return;
 						}
-						else if (instrument.Signals.Count > 0)
+						else if (instrument.Signals.Any())
 						{
-							var defaultSignal = instrument.Signals[0];
+							var defaultSignal = instrument.Signals.First();
 							m_DataContext.SelectedChannel = defaultSignal.Name;
 							return;
 						}

@@ -28,6 +28,7 @@ using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.U
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
+using SequenceQueueState = Mivotor.InstrumentServerInterfaces.QueueState;
 
 #endregion
 

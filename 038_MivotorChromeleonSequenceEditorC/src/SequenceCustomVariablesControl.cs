@@ -628,7 +628,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             //These will be the CustomVariables columns that always be visible.
             foreach (var record in this.m_GridCustomVariables.Table.Records)
             {
-                var currentCustomField = record.GetData() as IField;
+                var currentCustomField = record.GetData() as ICustomField;
                 if (currentCustomField != null )
                 {
                     if (currentCustomField.ShortName != customField.ShortName )

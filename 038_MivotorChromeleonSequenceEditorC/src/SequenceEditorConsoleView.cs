@@ -703,7 +703,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       {
         if (sequence != null && ConsoleEnvironment != null)
         {
-          m_SequenceEditorConsoleControl.Sequence.RollbackAllItems();
+          DataTransactionContext.RollbackAllItems(m_SequenceEditorConsoleControl.Sequence);
 
           // let DataNavigator know about the new item
           if (m_TransactionContext == null || m_TransactionContext.AllModifiedDataItems.Any() == false)

@@ -22,6 +22,7 @@ using Mivotor.Common.Utilities;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Grouping;
 using ClipboardManager = Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager;
+using ISignal = Mivotor.Chromeleon.Data.ISignal;
 
 namespace Mivotor.Chromeleon.SequenceEditorControl
 {

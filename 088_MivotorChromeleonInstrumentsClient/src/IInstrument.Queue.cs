@@ -67,6 +67,27 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>Claims (Client) or gives up (Unclaimed) the printing of the queue's reports.</summary>
         void SetPrintingOwner(Mivotor.InstrumentServerInterfaces.PrintingOwner printingOwner);
+
+        /// <summary>The status of each injection of the running sequence, by the injection's relative id; null while none runs.</summary>
+        System.Collections.Generic.IReadOnlyDictionary<int, int> CurrentInjectionListStatus { get; }
+
+        /// <summary>What the queue holds of the sequence; null when the sequence is not in the queue.</summary>
+        QueueSequenceData GetSequenceData(Uri sequenceUri);
+    }
+
+    /// <summary>What an instrument's queue holds of a sequence (written from the callers in 038).</summary>
+    public class QueueSequenceData
+    {
+        public QueueSequenceData(Uri sequenceUri, System.Collections.Generic.IReadOnlyDictionary<int, int> injectionListStatus)
+        {
+            SequenceUri = sequenceUri;
+            InjectionListStatus = injectionListStatus;
+        }
+
+        public Uri SequenceUri { get; private set; }
+
+        /// <summary>The status of each injection (an InjectionStatus value), by the injection's relative id.</summary>
+        public System.Collections.Generic.IReadOnlyDictionary<int, int> InjectionListStatus { get; private set; }
     }
 
     /// <summary>Names of the IQueueControl properties in PropertyChanged.</summary>
@@ -92,5 +113,8 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         /// <summary>The instrument's panels may show virtual (computed) channels.</summary>
         VirtualPanelsFeature,
+
+        /// <summary>The user may comment a sequence while its data are uploaded.</summary>
+        EnableUploadUserComment,
     }
 }

@@ -18,6 +18,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>What the instrument does now.</summary>
         InstrumentRunState RunState { get; }
 
+        /// <summary>The injections the queue prepares next (null before the instrument told them).</summary>
+        IEnumerable<Uri> PreparingInjectionUris { get; }
+
         /// <summary>Whether the instrument's queue runs.</summary>
         QueueState QueueState { get; }
 
@@ -183,6 +186,11 @@ namespace Mivotor.Chromeleon.Instruments.Client
         ShuttingDown,
         Shutdown,
         Stop,
+        /// <summary>Waits for a condition before the run goes on.</summary>
+        Waiting,
+        // The names the sequence control bar (038) gives: an idle instrument is ready to start; warming up is the warm-up run.
+        ReadyToStart = Idle,
+        Warmup = WarmupConditioningRun,
     }
 
     /// <summary>A signal (channel) an instrument records.</summary>

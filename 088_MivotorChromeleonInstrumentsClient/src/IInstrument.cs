@@ -7,15 +7,12 @@ using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.Instruments.Client
 {
-    public partial interface IInstrument : INotifyPropertyChanged, IOnlineControl
+    public partial interface IInstrument : INotifyPropertyChanged, IOnlineControl, IConnectable
     {
         string Name { get; }
 
         /// <summary>The name that tells the instrument apart from those of other servers.</summary>
         string UniqueName { get; }
-
-        /// <summary>How far this client's connection to the instrument has come.</summary>
-        Progress Connection { get; }
 
         /// <summary>The instrument's devices (from its symbol table once connected).</summary>
         IEnumerable<IDevice> Devices { get; }
@@ -57,6 +54,13 @@ namespace Mivotor.Chromeleon.Instruments.Client
         void SubscribeToExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler);
 
         void UnsubscribeFromExternalDriverDataUpdates(string deviceName, string request, EventHandler<DataEventArgs<string>> handler);
+    }
+
+    /// <summary>What can be connected to (an instrument): how far this client's connection has come.</summary>
+    public interface IConnectable
+    {
+        /// <summary>How far this client's connection to the instrument has come.</summary>
+        Progress Connection { get; }
     }
 
     /// <summary>Names of the IInstrument properties in PropertyChanged.</summary>

@@ -31,6 +31,11 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             RetryUpload,
             InstrumentLog,
             HelpDesk,
+            /// <summary>Removes the sequence whose upload failed from the queue.</summary>
+            DeleteFailed,
+            // The names the sequence control bar (038) gives the same links.
+            DisplayAuditTrail = InstrumentLog,
+            ShowHelpTopic = HelpDesk,
         }
 
         private readonly Label m_LabelState = new Label { Name = "m_LabelState", AutoSize = true, MaximumSize = new Size(360, 0) };
@@ -89,7 +94,10 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             if (m_QueueItem.RunState == SequenceQueueItemState.DownloadFailed)
                 AddLink(LinkId.RetryDownload, "Retry download");
             if (m_QueueItem.RunState == SequenceQueueItemState.UploadFailed)
+            {
                 AddLink(LinkId.RetryUpload, "Retry upload");
+                AddLink(LinkId.DeleteFailed, "Remove from the queue");
+            }
             AddLink(LinkId.InstrumentLog, "Show instrument audit trail");
             AddLink(LinkId.HelpDesk, "Contact the help desk");
         }

@@ -125,6 +125,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public ILocalizationService LocalizationService { get; private set; }
 
+        /// <summary>Whether there are values and every one has a name.</summary>
+        public bool HasNamedValuesOnly
+        {
+            get { return Count > 0 && this.All(discreteValue => !string.IsNullOrEmpty(discreteValue.Name)); }
+        }
+
         /// <summary>The named value of the value; null when the value has no name.</summary>
         public IDiscreteValue<T> Find(T value)
         {

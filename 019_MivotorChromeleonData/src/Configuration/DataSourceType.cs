@@ -47,6 +47,13 @@ namespace Mivotor.Chromeleon.Data.Configuration
 		///</summary>
 		Instrument = 4,
 		// A vault of information only (shown even where it is a controller's vault).
-		InfoVault = 5
+		InfoVault = 5,
+		// The ordinary data vault, as the sequence editor's console names it.
+		Standard = Chromeleon7Database,
+		// A recycle bin and a secondary accumulation (data gathered by a second client) kept as data
+		// sources of their own: no data source of this build is of these kinds (the recycle bin is a
+		// folder of its vault).
+		RecycleBin = 6,
+		SecondaryAccumulation = 7
 	}
 }

@@ -116,6 +116,13 @@ namespace Mivotor.Chromeleon.Data.Common
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
         // The method a smart start-up runs.
-        StartupMethod = 77
+        StartupMethod = 77,
+        // Item types the data browser's filters name (038) that no item of this build has: shortcuts,
+        // file documents and other files, the recycle bin as an item of its own, PCI devices.
+        ShortcutItem = 63,
+        FileDocumentItem = 64,
+        GenericFileItem = 65,
+        RecycleBinItem = 66,
+        PciDevice = 67
     }
 }

@@ -374,6 +374,12 @@ namespace Mivotor.Chromeleon.Data.Common
             get { return m_Types[typeId]; }
         }
 
+        /// <summary>The item type of the id; false when no known type has it.</summary>
+        public bool TryGetType(ItemTypeId typeId, out ItemType itemType)
+        {
+            return m_Types.TryGetValue(typeId, out itemType);
+        }
+
         /// <summary>
         /// The item type of an item interface or of a class implementing one: the exact interface
         /// first, else the most derived interface the type implements (a data source is a folder,

@@ -16,7 +16,12 @@ namespace Mivotor.InstrumentServerInterfaces
         ExecutingWakeUp,
         ExecutingSmartStartup,
         ExecutingSmartShutdown,
-        ExecutingSmartStandby
+        ExecutingSmartStandby,
+        // The queue on its way to run or to stop (the sequence control bar, 038, shows them; the
+        // queue of this build changes state at once and reports neither), and the stopped queue.
+        Starting,
+        Stopping,
+        Stopped = Inactive
     }
 
     /// <summary>What the instrument does once the queue is done.</summary>

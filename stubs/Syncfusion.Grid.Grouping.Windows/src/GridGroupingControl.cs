@@ -383,6 +383,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid.RaiseTableControlCurrentCellAcceptedChanges(new GridTableControlCancelEventArgs(this, new CancelEventArgs()));
         }
 
+        protected override void OnCurrentCellRejectedChanges(EventArgs e)
+        {
+            base.OnCurrentCellRejectedChanges(e);
+            m_Grid.RaiseEvent(m_Grid.TableControlCurrentCellRejectedChangesHandler, new GridTableControlEventArgs(this));
+        }
+
         protected override void OnCurrentCellEditingComplete(EventArgs e)
         {
             base.OnCurrentCellEditingComplete(e);
@@ -590,6 +596,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public event GridTableControlEventHandler TableControlCurrentCellEditingComplete;
 
+        /// <summary>Raised when the edit of the current cell is cancelled.</summary>
+        public event GridTableControlEventHandler TableControlCurrentCellRejectedChanges;
+
         public event GridTableControlKeyEventHandler TableControlCurrentCellKeyDown;
 
         public event GridTableControlCurrentCellShowingDropDownEventHandler TableControlCurrentCellShowingDropDown;
@@ -640,6 +649,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         internal Delegate TableControlCurrentCellErrorMessageHandler => TableControlCurrentCellErrorMessage;
         internal Delegate TableControlCurrentCellAcceptedChangesHandler => TableControlCurrentCellAcceptedChanges;
         internal Delegate TableControlCurrentCellEditingCompleteHandler => TableControlCurrentCellEditingComplete;
+        internal Delegate TableControlCurrentCellRejectedChangesHandler => TableControlCurrentCellRejectedChanges;
         internal Delegate TableControlCurrentCellKeyDownHandler => TableControlCurrentCellKeyDown;
         internal Delegate TableControlCurrentCellShowingDropDownHandler => TableControlCurrentCellShowingDropDown;
         internal Delegate TableControlCurrentCellCloseDropDownHandler => TableControlCurrentCellCloseDropDown;
@@ -1227,17 +1237,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public abstract GridEngine CreateEngine();
     }
 
-    /// <summary>The work a grouping engine may skip for large lists (flags).</summary>
-    [Flags]
-    public enum EngineOptimizations
-    {
-        None = 0,
-        DisableCounters = 1,
-        RecordsAsDisplayElements = 2,
-        VirtualMode = 4,
-        All = DisableCounters | RecordsAsDisplayElements | VirtualMode,
-    }
-
     /// <summary>What a grouping engine counts.</summary>
     public enum EngineCounters
     {
@@ -1253,5 +1252,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             : base(table, group, DisplayElementKind.Caption)
         {
         }
+    }
+}
+
+namespace Syncfusion.Grouping
+{
+    /// <summary>The work a grouping engine may skip for large lists (flags).</summary>
+    [Flags]
+    public enum EngineOptimizations
+    {
+        None = 0,
+        DisableCounters = 1,
+        RecordsAsDisplayElements = 2,
+        VirtualMode = 4,
+        All = DisableCounters | RecordsAsDisplayElements | VirtualMode,
     }
 }

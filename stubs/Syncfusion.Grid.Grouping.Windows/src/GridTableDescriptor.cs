@@ -68,6 +68,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        /// <summary>A column showing the field (named as the field).</summary>
+        public GridColumnDescriptor(FieldDescriptor field)
+            : this(field.Name, field.Name, field.Name)
+        {
+        }
+
         public GridColumnDescriptor(string name, string mappingName)
             : this(name, mappingName, name)
         {
@@ -183,6 +189,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridColumnDescriptor FindByMappingName(string mappingName)
         {
             return m_Columns.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
+        }
+
+        /// <summary>The column that shows the field (its mapping name is the field's name); null where none does.</summary>
+        public GridColumnDescriptor FindByField(FieldDescriptor field)
+        {
+            return field == null ? null : FindByMappingName(field.Name);
         }
 
         public int Add(string name)
@@ -488,6 +500,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         OnlyCurrentField,
         FullRowSelect,
         FullRowSelectWithText,
+        UseTableGridSystemView,
+        UseTableGridSystemInactiveView,
+        ColorsTakenFromGridControlStyleInfo,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions

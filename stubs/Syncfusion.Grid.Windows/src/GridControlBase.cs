@@ -345,6 +345,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 Renderer.HideEditor();
                 IsEditing = false;
                 m_Grid.Invalidate();
+                m_Grid.RaiseCurrentCellRejectedChanges();
             }
         }
 
@@ -1617,6 +1618,19 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 handler(this, e);
             }
+        }
+
+        /// <summary>Raised when the edit of the current cell is cancelled (its changes are thrown away).</summary>
+        public event EventHandler CurrentCellRejectedChanges;
+
+        internal void RaiseCurrentCellRejectedChanges()
+        {
+            OnCurrentCellRejectedChanges(EventArgs.Empty);
+        }
+
+        protected virtual void OnCurrentCellRejectedChanges(EventArgs e)
+        {
+            CurrentCellRejectedChanges?.Invoke(this, e);
         }
 
         internal void RaiseCurrentCellAcceptedChanges()

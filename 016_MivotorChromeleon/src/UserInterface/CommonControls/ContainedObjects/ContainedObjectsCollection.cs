@@ -172,6 +172,18 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       get { return m_SortProperty; }
     }
 
+    /// <summary>The property the list is sorted by; null while it is unsorted.</summary>
+    public PropertyDescriptor SortProperty
+    {
+      get { return SortPropertyCore; }
+    }
+
+    /// <summary>The direction of the list's sort.</summary>
+    public ListSortDirection SortDirection
+    {
+      get { return SortDirectionCore; }
+    }
+
     /// <summary>
     /// Gets a value indicating if sorting is supported or not.
     /// </summary>
@@ -438,12 +450,13 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                 isPermitted = id == itemType.ItemTypeId;
                 if (!isPermitted)
                 {
-                  ItemType listItemType = ItemTypeCollection.KnownTypes[id];
                   // Besides an exact id match, a type is allowed when its interface derives from a
-                  // filtered type's interface.
-                  isPermitted =
-                    DataItem.IsParentOfType(itemType.InterfaceType, listItemType.InterfaceType) ||
-                    DataItem.IsAncestorOfType(itemType.InterfaceType, listItemType.InterfaceType);
+                  // filtered type's interface. A filtered type no item of this build has (038's
+                  // shortcut and file types) matches no other type.
+                  ItemType listItemType;
+                  isPermitted = ItemTypeCollection.KnownTypes.TryGetType(id, out listItemType) &&
+                    (DataItem.IsParentOfType(itemType.InterfaceType, listItemType.InterfaceType) ||
+                    DataItem.IsAncestorOfType(itemType.InterfaceType, listItemType.InterfaceType));
                 }
 
                 if (isPermitted)
