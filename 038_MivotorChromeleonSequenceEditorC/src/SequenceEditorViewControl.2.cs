@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         #region construction
 
         /// <summary>
-        /// Hooks the column fill processing callbacks
+        /// Hooks the column fill processing callbacks and the report columns' context
         /// </summary>
         static SequenceEditorViewControl()
         {
@@ -120,6 +120,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             ColumnFillHelper.CheckColumnConditionPerRow += OnCheckRunningOrPreparingRow;
             ColumnFillHelper.CheckColumnConditionPerCell += OnProcessColumn;
             ColumnFillHelper.SourceRowConditions += OnInvokeColumnDialogs;
+            // The report columns' values and headers are evaluated in the injection's context on the channel.
+            ReportColumnCache.ContextFactory = ReportColumnContext.Create;
         }
 
         /// <summary>

@@ -203,6 +203,25 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
 
         /// <summary>
+        /// Takes the column order and visibility, the frozen columns, the row heights and the statistics setting of
+        /// <paramref name="edited"/> (the column manager's edited copy); the report columns are updated by the
+        /// caller from what the dialog added, edited and removed.
+        /// </summary>
+        private void Update(SequenceEditorViewLayout edited)
+        {
+            if (edited == null)
+            {
+                return;
+            }
+            ColumnVisibilityManagement.Clear();
+            ColumnVisibilityManagement.AddRange(edited.ColumnVisibilityManagement.Select(column => (ColumnInfo)column.Clone()));
+            FrozenColumns = edited.FrozenColumns;
+            HeaderRowHeight = edited.HeaderRowHeight;
+            TableRowHeight = edited.TableRowHeight;
+            GlobalStatistics = edited.GlobalStatistics;
+        }
+
+        /// <summary>
         /// If the imported types are custom column types with special type definitions,
         /// we need to load the actually used type infos from the injection's custom fields 
         /// to be able to present the user the correct type options in property dialog and column manager

@@ -58,6 +58,30 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Prope
             }
         }
         
+        internal static string SummaryAverage {
+            get {
+                return ResourceManager.GetString("SummaryAverage", resourceCulture);
+            }
+        }
+        
+        internal static string SummaryMaximum {
+            get {
+                return ResourceManager.GetString("SummaryMaximum", resourceCulture);
+            }
+        }
+        
+        internal static string SummaryMinimum {
+            get {
+                return ResourceManager.GetString("SummaryMinimum", resourceCulture);
+            }
+        }
+        
+        internal static string SummaryStdDev {
+            get {
+                return ResourceManager.GetString("SummaryStdDev", resourceCulture);
+            }
+        }
+        
         internal static string DatabaseName {
             get {
                 return ResourceManager.GetString("DatabaseName", resourceCulture);

@@ -1178,6 +1178,54 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Properties {
             }
         }
         
+        internal static string CancelButtonText {
+            get {
+                return ResourceManager.GetString("CancelButtonText", resourceCulture);
+            }
+        }
+        
+        internal static string OKButtonText {
+            get {
+                return ResourceManager.GetString("OKButtonText", resourceCulture);
+            }
+        }
+        
+        internal static string ReportColumnSummary {
+            get {
+                return ResourceManager.GetString("ReportColumnSummary", resourceCulture);
+            }
+        }
+        
+        internal static string ReportColumnWizardTitle {
+            get {
+                return ResourceManager.GetString("ReportColumnWizardTitle", resourceCulture);
+            }
+        }
+        
+        internal static string ColumnManagerTitle {
+            get {
+                return ResourceManager.GetString("ColumnManagerTitle", resourceCulture);
+            }
+        }
+        
+        internal static string MoveDownButtonText {
+            get {
+                return ResourceManager.GetString("MoveDownButtonText", resourceCulture);
+            }
+        }
+        
+        internal static string MoveUpButtonText {
+            get {
+                return ResourceManager.GetString("MoveUpButtonText", resourceCulture);
+            }
+        }
+        
+        internal static string RemoveReportColumnButtonText {
+            get {
+                return ResourceManager.GetString("RemoveReportColumnButtonText", resourceCulture);
+            }
+        }
+        
         internal static string SequenceEditor_ColumnLocation_Formula {
             get {
                 return ResourceManager.GetString("SequenceEditor_ColumnLocation_Formula", resourceCulture);

@@ -187,7 +187,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private readonly Dictionary<Element, GridSummaryRowDescriptor> m_SummaryRows = new Dictionary<Element, GridSummaryRowDescriptor>();
 
         /// <summary>The summary row a row of the table shows, or null.</summary>
-        internal GridSummaryRowDescriptor SummaryRowOf(Element element)
+        public GridSummaryRowDescriptor SummaryRowOf(Element element)
         {
             GridSummaryRowDescriptor summaryRow;
             return element != null && m_SummaryRows.TryGetValue(element, out summaryRow) ? summaryRow : null;
@@ -490,12 +490,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int GetColCount()
         {
             return ColCount + 1;
-        }
-
-        /// <summary>The style of a table cell; values set on it are written to the cell's record.</summary>
-        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
-        {
-            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
         }
 
         public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)

@@ -2,13 +2,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Common.Serialization;
+using Syncfusion.Windows.Forms.Grid.Grouping;
 
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
 {
-    /// <summary>
-    /// The report columns of a layout, by id. Shell: the members its callers use beyond these are still
-    /// to be written (see 038's report).
-    /// </summary>
+    /// <summary>The report columns of a layout, by id.</summary>
     [CmDataContract]
     public class ReportColumnCollection : List<ReportColumn>
     {
@@ -21,6 +19,26 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
         public bool Contains(string id)
         {
             return this[id] != null;
+        }
+
+        /// <summary>The columns whose values the summary rows sum up.</summary>
+        public IList<ReportColumn> SummaryColumns
+        {
+            get { return this.Where(column => column.Summary).ToList(); }
+        }
+
+        /// <summary>Adds <paramref name="column"/> and shows it in <paramref name="grid"/> at the visible index <paramref name="insertIndex"/>.</summary>
+        public void Add(int insertIndex, GridGroupingControl grid, ReportColumn column)
+        {
+            Add(column);
+            column.UpdateGrid(insertIndex, grid, true);
+        }
+
+        /// <summary>Removes <paramref name="column"/> and its column from <paramref name="grid"/>.</summary>
+        public void Remove(GridGroupingControl grid, ReportColumn column)
+        {
+            Remove(column);
+            column.RemoveFromGrid(grid);
         }
     }
 }
