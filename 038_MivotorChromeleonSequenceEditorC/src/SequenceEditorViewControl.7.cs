@@ -265,9 +265,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void OnPrintSequenceToolStripMenuItemClick(object sender, EventArgs e) {
-            using (var dialog = new PrintSequenceDialog()) {
-                dialog.ShowDialog(this.FindForm());
-            }
+            ConsoleHelper.PrintSequence(this.Sequence, this.FindForm());
         }
 
         private void OnShowAuditTrailClick(object sender, EventArgs e) {
@@ -276,7 +274,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
 
         private void OnExportMenuItemClick(object sender, EventArgs e) {
             IList<IInjection> injections;
-            injections = GetSelectedInjections(includeGhosts: true);
+            injections = GetSelectedInjections(false);
 
             using (var injCol = new BatchReportInjectionCollection(this.Sequence, injections))
                 ConsoleHelper.ExportInjections(injCol, this.FindForm());

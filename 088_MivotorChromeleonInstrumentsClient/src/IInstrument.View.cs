@@ -113,6 +113,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         bool IsRunningOrPaused { get; }
 
+        /// <summary>Whether the sequence runs (acquires) now.</summary>
+        bool IsRunning { get; }
+
         /// <summary>Whether the user has looked at the sequence since it ended.</summary>
         bool SequenceVisited { get; set; }
 

@@ -82,6 +82,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.Prope
             }
         }
         
+        internal static string NoMSRawData {
+            get {
+                return ResourceManager.GetString("NoMSRawData", resourceCulture);
+            }
+        }
+        
         internal static string DatabaseName {
             get {
                 return ResourceManager.GetString("DatabaseName", resourceCulture);

@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
       return String.Empty;
     }
 
-    private static bool WriteRawItemToFile(IMSRawItem rawItem, string filePath, bool showProgress)
+    internal static bool WriteRawItemToFile(IMSRawItem rawItem, string filePath, bool showProgress)
     {
       // Writes to a .tmp sibling first, so a cancelled or interrupted export never leaves a
       // partial .raw file that IsRawFileCached would accept.
