@@ -66,8 +66,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodContro
         }
 
         /// <summary>
-        /// Creates the processing method in the parent item in a transaction of its own, replacing a
-        /// method of the same name the parent holds; the transaction commits the new method.
+        /// Creates the processing method in the parent item in a transaction of its own. A method of
+        /// the same name the parent holds is replaced: it keeps its place, and its content becomes that
+        /// of a new method (an item list holds one item of a name, deleted or not, until the
+        /// transaction commits). The transaction commits the method.
         /// </summary>
         public IProcessingMethod CreateOrReplaceProcessingMethodUsingTransaction()
         {
@@ -76,14 +78,17 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodContro
 
             using (var scope = new CacheTransactionScope())
             {
-                IProcessingMethod existing = ExistingProcessingMethod;
-                if (existing != null)
+                IProcessingMethod processingMethod = ExistingProcessingMethod;
+                if (processingMethod != null)
                 {
                     if (!AllowReplace)
-                        throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "A processing method named \"{0}\" exists already.", existing.Name));
-                    existing.Delete();
+                        throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "A processing method named \"{0}\" exists already.", processingMethod.Name));
+                    processingMethod.UpdateFrom(new ProcessingMethod(processingMethod.Name));
                 }
-                IProcessingMethod processingMethod = CreateProcessingMethod();
+                else
+                {
+                    processingMethod = CreateProcessingMethod();
+                }
                 scope.Complete();
                 return processingMethod;
             }
