@@ -70,8 +70,8 @@ namespace Mivotor.Chromeleon.InstrumentMethodEditor
             string name = m_TextName.Text.Trim();
             if (!DataItemArgumentTester.IsValidItemName(name))
                 return string.Format(CultureInfo.CurrentCulture, "\"{0}\" is not a valid name for an instrument method.", name);
-            if (!Uri.TryCreate(m_TextInstrument.Text.Trim(), UriKind.Absolute, out instrumentUri))
-                return "Choose the instrument the method runs on.";
+            if (!Uri.TryCreate(m_TextInstrument.Text.Trim(), UriKind.Absolute, out instrumentUri) || !InstrumentUri.IsValidApplicationUri(instrumentUri))
+                return "Choose the instrument the method runs on (cm-instrument://server/instrument).";
             Uri locationUri;
             IDataItem item;
             if (!Uri.TryCreate(m_TextLocation.Text.Trim(), UriKind.Absolute, out locationUri) || !ItemCache.TryGetItem(locationUri, out item)
