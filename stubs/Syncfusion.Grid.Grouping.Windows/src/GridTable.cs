@@ -372,6 +372,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid = grid;
         }
 
+        /// <summary>The style of a cell of the table (its identity tells the record and column); values set on it are kept.</summary>
+        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
+        }
+
         /// <summary>Asked before the selection is copied (Ctrl+C); Result false refuses the copy.</summary>
         public event GridCutPasteEventHandler ClipboardCanCopy;
 
