@@ -50,7 +50,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             m_PasteAddNewRowToolStripMenuItem = new ToolStripMenuItem();
             m_StatisticsContextMenuStrip = new ContextMenuStrip();
             m_CopyStatToolStripMenuItem = new ToolStripMenuItem();
+            components = new System.ComponentModel.Container();
+            m_InstrumentConnectionManager = new Mivotor.Chromeleon.UserInterface.InstrumentControls.InstrumentConnectionManager(components);
             SuspendLayout();
+
+            // the connection to the sequence's instrument (made when a sequence is shown)
+            m_InstrumentConnectionManager.ConnectionCompleted += OnInstrumentConnectionCompleted;
 
             // the injection table
             m_GridGroupingControl.Name = "m_GridGroupingControl";

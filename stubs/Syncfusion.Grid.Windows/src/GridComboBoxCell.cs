@@ -129,7 +129,44 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public GridComboBoxListBoxPart ListBoxPart
         {
-            get { return m_ComboBox; }
+            get
+            {
+                EnsureListBoxPart();
+                return m_ComboBox;
+            }
+        }
+
+        /// <summary>Creates the list box part (hidden, in the grid) the first time it is needed.</summary>
+        private void EnsureListBoxPart()
+        {
+            if (m_ComboBox != null)
+            {
+                return;
+            }
+            m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
+            m_ComboBox.DropDown += (sender, e) =>
+            {
+                if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
+                {
+                    m_ComboBox.DroppedDown = false;
+                    return;
+                }
+                OnShowDropDown();
+            };
+            m_ComboBox.DropDownClosed += (sender, e) =>
+            {
+                OnCloseDropDown(PopupCloseType.Done);
+                Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
+            };
+            m_ComboBox.SelectedIndexChanged += (sender, e) =>
+            {
+                CurrentCell.IsModified = true;
+                SynchronizeDisplayText(m_ComboBox.SelectedIndex);
+            };
+            m_ComboBox.SelectionChangeCommitted += (sender, e) => ListBoxMouseUp(m_ComboBox, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            m_ComboBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
+            m_ComboBox.KeyDown += OnComboBoxKeyDown;
+            Grid.Controls.Add(m_ComboBox);
         }
 
         public override string ControlText
@@ -158,33 +195,7 @@ namespace Syncfusion.Windows.Forms.Grid
                 TextBox.SelectAll();
                 return;
             }
-            if (m_ComboBox == null)
-            {
-                m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
-                m_ComboBox.DropDown += (sender, e) =>
-                {
-                    if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
-                    {
-                        m_ComboBox.DroppedDown = false;
-                        return;
-                    }
-                    OnShowDropDown();
-                };
-                m_ComboBox.DropDownClosed += (sender, e) =>
-                {
-                    OnCloseDropDown(PopupCloseType.Done);
-                    Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
-                };
-                m_ComboBox.SelectedIndexChanged += (sender, e) =>
-                {
-                    CurrentCell.IsModified = true;
-                    SynchronizeDisplayText(m_ComboBox.SelectedIndex);
-                };
-                m_ComboBox.SelectionChangeCommitted += (sender, e) => ListBoxMouseUp(m_ComboBox, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-                m_ComboBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
-                m_ComboBox.KeyDown += OnComboBoxKeyDown;
-                Grid.Controls.Add(m_ComboBox);
-            }
+            EnsureListBoxPart();
             m_Style = StyleInfo;
             m_ComboBox.DataSource = null;
             m_ComboBox.Items.Clear();
