@@ -1043,8 +1043,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         public static Boolean HasInjectionClipboardData()
         {
             DataFormats.Format dataFormat = System.Windows.Forms.DataFormats.GetFormat(SequenceEditorViewControl.ClipboardFormat);
+            // An empty clipboard gives no data object under Mono (an empty one under Windows).
             IDataObject dataObject = Clipboard.GetDataObject();
-            return dataObject.GetDataPresent(dataFormat.Name);
+            return dataObject != null && dataObject.GetDataPresent(dataFormat.Name);
         }
 
         /// <summary>
@@ -1054,8 +1055,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         public static Boolean HasTextClipboardData()
         {
             DataFormats.Format dataFormat = System.Windows.Forms.DataFormats.GetFormat(DataFormats.Text);
+            // An empty clipboard gives no data object under Mono (an empty one under Windows).
             IDataObject dataObject = Clipboard.GetDataObject();
-            return dataObject.GetDataPresent(dataFormat.Name);
+            return dataObject != null && dataObject.GetDataPresent(dataFormat.Name);
         }
 
         /// <summary>

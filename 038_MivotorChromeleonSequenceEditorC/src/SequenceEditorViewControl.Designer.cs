@@ -60,6 +60,10 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // the injection table
             m_GridGroupingControl.Name = "m_GridGroupingControl";
             m_GridGroupingControl.Dock = DockStyle.Fill;
+            // The row for new injections stands below them: the editor's row arithmetic (fill, paste, insert) takes
+            // the records to lie right below the caption and the column headers.
+            m_GridGroupingControl.TopLevelGroupOptions.ShowAddNewRecordBeforeDetails = false;
+            m_GridGroupingControl.TopLevelGroupOptions.ShowAddNewRecordAfterDetails = true;
             m_GridGroupingControl.ContextMenuStrip = m_TableContextMenuStrip;
             m_GridGroupingControl.QueryCellStyleInfo += OnQueryCellStyleInfo;
             m_GridGroupingControl.QueryValue += OnGridQueryValue;

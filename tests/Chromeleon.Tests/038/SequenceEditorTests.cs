@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Common.LicenseManagement;
+using Mivotor.Chromeleon.Common.LicenseManagement.Stubs;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Xunit;
+
+namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
+{
+    /// <summary>
+    /// The sequence editor (038) on a data vault of the tests (under xvfb), in the Studio (021) as it opens a sequence's
+    /// injections: rows inserted and a column filled with the editor's ribbon, saved with the Studio's save button and read
+    /// back by another client, the fill undone with the Studio's undo button.
+    /// </summary>
+    public class SequenceEditorTests : IDisposable
+    {
+        private readonly DataVault m_Vault = new DataVault();
+
+        public SequenceEditorTests()
+        {
+            // the licence client the program finds after logon: it grants no feature (no instrument control here)
+            m_Vault.AddService<ILicenseClient>(LicenseClientStub.NoFeatures);
+        }
+
+        public void Dispose()
+        {
+            m_Vault.Dispose();
+        }
+
+        /// <summary>The sequence "Run 1" with the injections "Blank" (comment "Run A") and "Sample" (no comment).</summary>
+        private Uri CreateSequence()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence;
+                using (var scope = new CacheTransactionScope())
+                {
+                    sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                    new Injection("Blank", sequence).Comment.Value = "Run A";
+                    new Injection("Sample", sequence);
+                    scope.Complete();
+                }
+                return sequence.Url;
+            }
+        }
+
+        private static void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+                Application.DoEvents();
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static string[] Comments(ISequence sequence)
+        {
+            return sequence.Injections.Cast<IInjection>().Select(injection => injection.Comment.Value ?? string.Empty).ToArray();
+        }
+
+        /// <summary>Answers the next dialog the program shows modally by clicking its button of that name.</summary>
+        private static void ClickWhenShown(string buttonName)
+        {
+            EventHandler click = null;
+            click = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                Control[] buttons = dialog == null ? new Control[0] : dialog.Controls.Find(buttonName, true);
+                if (buttons.Length == 0)
+                    return;
+                Application.Idle -= click;
+                ((Button)buttons[0]).PerformClick();
+            };
+            Application.Idle += click;
+        }
+
+        [Fact]
+        public void TheEditorInsertsInjectionsFillsAColumnAndSavesUndoRestoresTheColumn()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                try
+                {
+                    // as the Studio opens a sequence's injections (FrameUriHandler): the window shown, the category of
+                    // the sequence editor selected
+                    FrameInfo frame = FrameManager.OpenFrame(sequence);
+                    frame.ActivateFrame();
+                    Pump();
+                    frame.SelectActiveCategory("SequenceEditor");
+                    Pump();
+                    var category = (InjectionListPresentationCategory)frame.Environment.ActiveCategory;
+                    var presentation = frame.Environment.Objects.OfType<SequenceEditorPresentationObject>().Single();
+                    // the user clicks into the editor: its box makes it the active object (ObjectBox_Enter)
+                    frame.Environment.ActiveObject = presentation;
+                    Pump();
+                    var view = (Control)typeof(SequenceEditorPresentationObject)
+                        .GetProperty("SequenceEditorView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(presentation);
+                    var editor = Field<SequenceEditorViewControl>(view, "m_SequenceEditorPresentationControl");
+                    Assert.Same(sequence, editor.Sequence);
+                    var ribbon = Field<object>(category, "m_SequenceEditorRibbon");
+
+                    IInjection blank = sequence.Injections[0], sample = sequence.Injections[1];
+                    // two rows inserted with the ribbon's insert button (at the top: nothing is selected)
+                    Field<ToolStripSplitButton>(ribbon, "m_SplitButtonInsertRows").PerformButtonClick();
+                    Field<ToolStripSplitButton>(ribbon, "m_SplitButtonInsertRows").PerformButtonClick();
+                    Pump();
+                    Assert.Equal(4, sequence.Injections.Count);
+                    Assert.Equal(new[] { blank, sample }, sequence.Injections.Cast<IInjection>().Skip(2));
+
+                    // the comment column filled down from Blank's cell with the ribbon's fill button
+                    var table = editor.GroupingGrid.Table;
+                    int row = table.UnsortedRecords.Single(record => record.GetData() == blank).GetRowIndex();
+                    int col = editor.GroupingGrid.TableDescriptor.NameToColIndex("Comment");
+                    Assert.True(col > 0, "the editor shows no comment column");
+                    // the user clicks Blank's comment cell: it becomes the current cell, nothing stays selected
+                    editor.GroupingGrid.TableControl.Selections.Clear();
+                    editor.GroupingGrid.TableControl.CurrentCell.MoveTo(row, col);
+                    string[] before = Comments(sequence);
+                    Field<ToolStripButton>(ribbon, "m_ButtonFillDown").PerformClick();
+                    Pump();
+                    Assert.Equal(string.Empty, before[3]);
+                    Assert.Equal(new[] { before[0], before[1], "Run A", "Run A" }, Comments(sequence));
+
+                    // undone with the Studio's undo button: the column is as before the fill
+                    Field<ToolStripButton>(frame.Window, "m_UndoButton").PerformClick();
+                    Pump();
+                    Assert.Equal(before, Comments(sequence));
+
+                    // filled again, and saved with the Studio's save button (its save dialog confirmed)
+                    editor.GroupingGrid.TableControl.CurrentCell.MoveTo(row, col);
+                    Field<ToolStripButton>(ribbon, "m_ButtonFillDown").PerformClick();
+                    Pump();
+                    ClickWhenShown("buttonAdvOk");
+                    Field<ToolStripButton>(frame.Window, "m_SaveButton").PerformClick();
+                    Pump();
+                }
+                finally
+                {
+                    // closed while the cache is open (outside it the Studio refuses to close)
+                    FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+
+            // another client reads the saved sequence back: four injections, the filled comments
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                Assert.Equal(4, sequence.Injections.Count);
+                Assert.Equal(new[] { "Run A", "Run A" }, Comments(sequence).Skip(2));
+            }
+        }
+    }
+}
