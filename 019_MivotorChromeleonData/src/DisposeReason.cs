@@ -39,6 +39,10 @@ namespace Mivotor.Chromeleon.Data
     /// A Dispose because the stored data of the item changed.
     /// </summary>
     PermanentDataModified,
+    /// <summary>
+    /// A Dispose because the owner of the item (the item holding it) was disposed.
+    /// </summary>
+    DataOwnerDisposed,
     DataReload = Reload,
     Recached = Reload,
     SwitchVersion = Revert,
@@ -51,6 +55,9 @@ namespace Mivotor.Chromeleon.Data
     CommitOrAbort = 8,
     ReplaceAllInstances = 9,
     // A Dispose because the item's parent was disposed.
-    ParentDisposed = 10
+    ParentDisposed = 10,
+    // A Dispose because the item moved to another parent (the sequence's custom variables keep
+    // their data then).
+    Move = 11
   }
 }

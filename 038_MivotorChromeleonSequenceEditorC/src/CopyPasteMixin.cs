@@ -859,7 +859,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         Int32 pasteFieldKind = groupingGrid.TableControl.TableDescriptor.ColIndexToField(columnIndex);
                         String columnName = groupingGrid.TableDescriptor.VisibleColumns[pasteFieldKind].Name;
-                        DisplayElement displayElement = groupingGrid.Table.DisplayElements[rowIndex];
+                        Element displayElement = groupingGrid.Table.DisplayElements[rowIndex];
 
                         Record record = displayElement.GetRecord();
                         // Caption, summary and other non-record rows in the range are skipped, but
@@ -1043,8 +1043,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         public static Boolean HasInjectionClipboardData()
         {
             DataFormats.Format dataFormat = System.Windows.Forms.DataFormats.GetFormat(SequenceEditorViewControl.ClipboardFormat);
+            // An empty clipboard gives no data object under Mono (an empty one under Windows).
             IDataObject dataObject = Clipboard.GetDataObject();
-            return dataObject.GetDataPresent(dataFormat.Name);
+            return dataObject != null && dataObject.GetDataPresent(dataFormat.Name);
         }
 
         /// <summary>
@@ -1054,8 +1055,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         public static Boolean HasTextClipboardData()
         {
             DataFormats.Format dataFormat = System.Windows.Forms.DataFormats.GetFormat(DataFormats.Text);
+            // An empty clipboard gives no data object under Mono (an empty one under Windows).
             IDataObject dataObject = Clipboard.GetDataObject();
-            return dataObject.GetDataPresent(dataFormat.Name);
+            return dataObject != null && dataObject.GetDataPresent(dataFormat.Name);
         }
 
         /// <summary>
@@ -1100,7 +1102,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             IValue value = record.GetValue(columnName) as IValue;
             if (value != null && value.DefaultFormatInfo != null)
             {
-                return value.DefaultFormatInfo;
+                return FormatInfo.From(value.DefaultFormatInfo);
             }
             else
             {

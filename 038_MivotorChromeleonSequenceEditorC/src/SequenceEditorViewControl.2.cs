@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private readonly EventManager m_SaveModifications = new EventManager();
         private readonly EventManager m_SequencePropertyChanged = new EventManager();
 
-        private System.Collections.Generic.Dictionary<string, Data.ItemList> m_MethodsAvailable = new Dictionary<string, Data.ItemList>();
+        private System.Collections.Generic.Dictionary<string, System.Collections.IList> m_MethodsAvailable = new Dictionary<string, System.Collections.IList>();
         private readonly List<string> m_GroupedColumns = new List<string>();
         private readonly GridBorder m_ColumnFreezeLine = new GridBorder(GridBorderStyle.BoldTriple, SystemColors.ActiveCaption, GridBorderWeight.Thick);
         private List<string> m_columnsProperLayout;
@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         #region construction
 
         /// <summary>
-        /// Hooks the column fill processing callbacks
+        /// Hooks the column fill processing callbacks and the report columns' context
         /// </summary>
         static SequenceEditorViewControl()
         {
@@ -120,6 +120,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             ColumnFillHelper.CheckColumnConditionPerRow += OnCheckRunningOrPreparingRow;
             ColumnFillHelper.CheckColumnConditionPerCell += OnProcessColumn;
             ColumnFillHelper.SourceRowConditions += OnInvokeColumnDialogs;
+            // The report columns' values and headers are evaluated in the injection's context on the channel.
+            ReportColumnCache.ContextFactory = ReportColumnContext.Create;
         }
 
         /// <summary>
@@ -717,9 +719,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             // The indexer throws KeyNotFoundException when no method list has been registered for
             // columnName.
-            ItemList methodsAvailable = m_MethodsAvailable[columnName];
+            System.Collections.IList methodsAvailable = m_MethodsAvailable[columnName];
 
-            IEnumerable<string> names = from x in methodsAvailable select x.Name;
+            IEnumerable<string> names = from IDataItem x in methodsAvailable select x.Name;
             return names.Any(x => x == methodName);
         }
         #endregion custom columns

@@ -50,11 +50,20 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             m_PasteAddNewRowToolStripMenuItem = new ToolStripMenuItem();
             m_StatisticsContextMenuStrip = new ContextMenuStrip();
             m_CopyStatToolStripMenuItem = new ToolStripMenuItem();
+            components = new System.ComponentModel.Container();
+            m_InstrumentConnectionManager = new Mivotor.Chromeleon.UserInterface.InstrumentControls.InstrumentConnectionManager(components);
             SuspendLayout();
+
+            // the connection to the sequence's instrument (made when a sequence is shown)
+            m_InstrumentConnectionManager.ConnectionCompleted += OnInstrumentConnectionCompleted;
 
             // the injection table
             m_GridGroupingControl.Name = "m_GridGroupingControl";
             m_GridGroupingControl.Dock = DockStyle.Fill;
+            // The row for new injections stands below them: the editor's row arithmetic (fill, paste, insert) takes
+            // the records to lie right below the caption and the column headers.
+            m_GridGroupingControl.TopLevelGroupOptions.ShowAddNewRecordBeforeDetails = false;
+            m_GridGroupingControl.TopLevelGroupOptions.ShowAddNewRecordAfterDetails = true;
             m_GridGroupingControl.ContextMenuStrip = m_TableContextMenuStrip;
             m_GridGroupingControl.QueryCellStyleInfo += OnQueryCellStyleInfo;
             m_GridGroupingControl.QueryValue += OnGridQueryValue;
