@@ -36,5 +36,11 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// The URIs of the items the object lists (written from 005's caller: the items handed to an add-in command).
         /// </summary>
         List,
+
+        /// <summary>
+        /// The URIs of the instruments that carry out the console's work (written from 034's caller: the eWorkflow
+        /// console answers with its current instrument).
+        /// </summary>
+        QueryImplementorUris,
     }
 }

@@ -12,10 +12,29 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     public class DataItemTransactionContext : ITransactionContext
     {
+        /// <summary>How the context takes the locks of the items changed in it.</summary>
+        public enum LockingBehavior
+        {
+            /// <summary>The first change starts the transaction and sends its lock request in the background; the result arrives later.</summary>
+            StartsTransaction,
+            /// <summary>The lock request is made at once, so a lock held elsewhere shows in the lock status
+            /// before the change goes on (and the commit fails).</summary>
+            FailsIfDataItemLocked
+        }
+
         private readonly IDataItem m_DataItem;
         private readonly bool m_IncludeChildren;
+        private readonly LockingBehavior m_LockingBehavior;
+
+        /// <summary>Raised when the lock state of the context's transaction changes.</summary>
+        public event EventHandler<LockingChangedEventArgs> LockingChanged;
 
         public DataItemTransactionContext(IDataItem dataItem, bool includeChildren)
+            : this(dataItem, includeChildren, LockingBehavior.StartsTransaction)
+        {
+        }
+
+        public DataItemTransactionContext(IDataItem dataItem, bool includeChildren, LockingBehavior lockingBehavior)
         {
             if (dataItem == null)
             {
@@ -23,6 +42,7 @@ namespace Mivotor.Chromeleon.Data
             }
             m_DataItem = dataItem;
             m_IncludeChildren = includeChildren;
+            m_LockingBehavior = lockingBehavior;
         }
 
         /// <summary>The transaction the item's changes go into.</summary>
@@ -55,12 +75,17 @@ namespace Mivotor.Chromeleon.Data
             }
             var atomicLock = new AtomicLock(item, status);
             LockingGranularityHelper.CollectAppropriateDataItemsForLock(item, parent as IDataItem, status, atomicLock);
-            LockingComponent.AddLocksToTransaction(atomicLock, Transaction, true);
+            LockingComponent.AddLocksToTransaction(atomicLock, Transaction, m_LockingBehavior != LockingBehavior.FailsIfDataItemLocked);
             return true;
         }
 
         public void NotifyLockChanged(Transaction t, ITransactionLockStatus status)
         {
+            var handler = LockingChanged;
+            if (handler != null && t == Transaction)
+            {
+                handler(this, new LockingChangedEventArgs(t, status));
+            }
         }
 
         private bool IsInContext(IDataItem item, IParentItem parent)

@@ -143,7 +143,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         // The maintenance state is looked up by the host of the instrument's application URI. When
         // no service data is found, the maintenance check is skipped.
-        var maintenanceWindowService = DiscoveryAccess.Instance.GetServiceData(ServiceType.InstrumentController, Instrument.ApplicationUri.Host);
+        var maintenanceWindowService = DiscoveryAccess.Instance.GetServiceData(ServiceType.InstrumentServer, Instrument.ApplicationUri.Host);
         if (maintenanceWindowService != null &&
             MaintenanceWindowService.GetState(maintenanceWindowService) == MaintenanceState.UnderMaintenance)
         {

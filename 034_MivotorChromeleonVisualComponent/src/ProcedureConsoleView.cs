@@ -12,6 +12,7 @@ using Mivotor.Chromeleon.UserInterface.InstrumentControls;
 using Mivotor.Chromeleon.VisualComponents.Procedures.Properties;
 using Mivotor.Common.Controls;
 using Mivotor.Common.Utilities;
+using Mivotor.InstrumentServerInterfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -322,7 +323,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         if (instrumentStatus != null && instrumentStatus.Instrument != null &&
             instrumentStatus.Instrument.RunState == InstrumentRunState.Idle)
         {
-          var parameters = new StartSmartXParameters(SmartXOperation.BaseMethod,
+          var parameters = new StartSmartXParameters(SmartXOperation.StartWithMethod,
             SelectedProcedure.GetSmartStartupBaseMethod());
 
           // define functions for pre-ready check and actual request
@@ -332,7 +333,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             () => instrumentStatus.Instrument.ExecuteSmartStartup(parameters, true);
 
           // perform pre-start ready check, then actual request.
-          InstrumentRequestWrapper.ReadyCheckWithResultsDialog(preStartFunc, startFunc, AuditLevel.Operational);
+          InstrumentRequestWrapper.ReadyCheckWithResultsDialog(preStartFunc, startFunc, AuditLevel.Warning);
         }
       }
     }
@@ -380,7 +381,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
           m_MenuItemSmartStartup.Enabled =
             CurrentConnectedInstrument != null &&
             CurrentConnectedInstrument.RunState == InstrumentRunState.Idle &&
-            CurrentConnectedInstrument.SupportsFeature(InstrumentFeature.SmartXStartup) &&
+            CurrentConnectedInstrument.SupportsFeature(InstrumentFeature.SmartStartup) &&
             SelectedProcedure != null &&
             SelectedProcedure.SmartStartupBaseMethodAvailable &&
             !IsProcedureModified(SelectedProcedure);
@@ -409,16 +410,16 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       }
     }
 
-    private void OnMessageBarUserResponded(object sender, Mivotor.Common.Utilities.DataEventArgs<DialogResult> e)
+    private void OnMessageBarUserResponded(object sender, UserResponseEventArgs e)
     {
       // User ignored or dismissed warning about more than n instruments; don't show it again while this main window is open.
       InstrumentAutoConnectState = AutoConnectState.Ignore;
     }
 
-    private void OnMessageBarLinkClicked(object sender, Mivotor.Common.Utilities.DataEventArgs<string> e)
+    private void OnMessageBarLinkClicked(object sender, NotificationLinkClickedEventArgs e)
     {
       // Note: we check for the expected link, not the undocumented String.Empty
-      if (e.Data == m_ConnectAllInstrumentLinkId)
+      if (e.LinkId == m_ConnectAllInstrumentLinkId)
       {
         // User wants to connect all instruments; fulfill request then stop showing warning about more than n instruments
         InstrumentAutoConnectState = AutoConnectState.ConnectAll;
@@ -513,7 +514,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       var serverHostName = instrument != null ? instrument.ApplicationUri.Host : UriHelper.NetworkAppropriateLocalHostName;
 
       // Check, if the application server is known to be in maintenance mode.
-      var appServerData = DiscoveryAccess.Instance.GetServiceData(Discovery.Interfaces.ServiceType.ApplicationServer, serverHostName);
+      var appServerData = DiscoveryAccess.Instance.GetServiceData(Discovery.Interfaces.ServiceType.ChromeleonServer, serverHostName);
       if (appServerData != null)
       {
         if (MaintenanceWindowService.GetState(appServerData) == MaintenanceState.UnderMaintenance)
@@ -1042,7 +1043,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       this.m_InstrumentGrid.Office2007ScrollBars = true;
       this.m_InstrumentGrid.Office2007ScrollBarsColorScheme = Syncfusion.Windows.Forms.Office2007ColorScheme.Default;
       this.m_InstrumentGrid.ShowNestedPropertiesFields = false;
-      this.m_InstrumentGrid.ShowRelationFields = Syncfusion.Grouping.ShowRelationFields.None;
+      this.m_InstrumentGrid.ShowRelationFields = Syncfusion.Grouping.ShowRelationFields.Hide;
       this.m_InstrumentGrid.TableDescriptor.AllowEdit = false;
       this.m_InstrumentGrid.TableDescriptor.AllowNew = false;
       this.m_InstrumentGrid.TableDescriptor.AllowRemove = false;

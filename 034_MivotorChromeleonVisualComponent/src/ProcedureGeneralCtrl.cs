@@ -987,7 +987,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             // The question is asked only for automatic saves, such as when the window is closing,
             // and only while the window is still tracked here. Explicit saves skip it.
-            if (mode == SaveItemsMode.Auto && frameInfo != null)
+            if (mode == SaveItemsMode.Closing && frameInfo != null)
             {
                 var text = string.Format(Resources.StudioItemModified, ident.Type.ToDisplayString(), item.Name);
                 var dialogResult = MessageBox.Show(frameInfo.Window, text, Resources.StudioModifiedCaption, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
@@ -1007,9 +1007,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             {
                 if (frameInfo != null)
                 {
-                    // Other views in the editor window are told that the item changed before it is
-                    // copied back into the template.
-                    frameInfo.Environment.SendNotification(new FrameNotification(FrameNotification.NotificationType.ItemUpdated, frameInfo.Environment.ActiveObject, item));
+                    // Other views in the editor window are told that the item is about to be saved, so
+                    // they store their pending changes before it is copied back into the template.
+                    frameInfo.Environment.SendNotification(new FrameNotification(FrameNotification.NotificationType.SavingItem, frameInfo.Environment.ActiveObject, item));
                 }
                 bool methodSaved;
                 switch (ident.Type)
@@ -1058,7 +1058,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             try
             {
                 Cursor = Cursors.WaitCursor;
-                var objectPicker = new ObjectPickerDialog { HideReadOnlyDataVaults = true, HideLockedObjects = true, Title = Resources.SaveMethodAsTitle, PickButtonText = Resources.SaveButtonText, OverwritePrompt = true, PickMode = PickMode.Save };
+                var objectPicker = new ObjectPickerDialog { HideReadOnlyDataVaults = true, HideLockedObjects = true, Title = Resources.SaveMethodAsTitle, PickButtonText = Resources.SaveButtonText, OverwritePrompt = true, PickMode = PickMode.PickLocation };
 
 
                 IDataItem dataItem = null;
@@ -1131,7 +1131,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                 }
                                 // The copy starts with a fresh audit trail and version history
                                 // instead of inheriting the template's.
-                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.DontCopyAuditTrail | CopyOptions.ResetVersionHistory);
+                                dataItem.CopyTo(parent, Uri.UnescapeDataString(name), CopyOptions.DontCopyAuditTrail);
                                 ts.Complete();
                                 // The next Save As starts in the folder used last; it is only
                                 // updated after a successful copy.
@@ -2912,7 +2912,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     // A disconnected instrument is connected by this entry, so that its state can
                     // be shown. SelfConnect records that, so Unsubscribe disconnects only what
                     // this entry connected.
-                    if (Instrument.Connection == Progress.Disconnected)
+                    if (Instrument.Connection == Progress.None)
                     {
                         Instrument.ConnectAsync(this);
                         SelfConnect = true;

@@ -174,7 +174,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			if (
                 style != null && 
                 style.TableCellIdentity != null && 
-				style.TableCellIdentity.TableCellType == GridTableCellType.GroupCaption
+				style.TableCellIdentity.TableCellType == GridTableCellType.GroupCaptionCell
 			)
 			{
 				// Group caption cells lose their top border before the base draws them.

@@ -707,7 +707,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             if (!File.Exists(filePath))
             {
                 var ex = new FileNotFoundException();
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.WithHelpLink);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 return;
             }
 
@@ -1187,7 +1187,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     using (var transaction = new CacheTransactionScope(
                         TransactionScopeOption.Required,
                         TimeSpan.MaxValue,
-                        CacheTransactionScopeLockingOption.LockOnWrite))
+                        CacheTransactionScopeLockingOption.Late))
                     {
                         // Authorization and the audit comment prompt happen inside the
                         // transaction, so the comment the user types is attached to this exact
@@ -1221,7 +1221,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 catch (Exception error)
                 {
-                    ChromeleonExceptionHandler.ReportError(error.GetMeaningfulDataException(), ErrorReportMode.WithHelpLink);
+                    ChromeleonExceptionHandler.ReportError(error.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
                 }
                 finally
                 {
@@ -1764,9 +1764,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(ProcedureState));
                     string displayString = converter.ConvertTo(state, typeof(string)) as string;
-                    // Error is never offered as a filter state, and states without a display
+                    // The unknown state is never offered as a filter state, and states without a display
                     // string are skipped.
-                    if (displayString != null && state != ProcedureState.Error)
+                    if (displayString != null && state != ProcedureState.UnknownEnumValue)
                     {
                         int i = m_StateComboBox.Items.Add(displayString);
                         m_StateComboBox.SetItemCheckState(i, CheckState.Unchecked);
@@ -1868,7 +1868,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             var newItems = new Dictionary<Uri, int>();
             // Controller vaults, and any vault the binding list hides, are never offered as
             // filters.
-            foreach (var dataVault in m_ProcedureRichListBox.DataVaultMap.Values.Where(dataVault => dataVault.Type != Data.Configuration.DataSourceType.Controller && !dataVault.IsControllerVault && DataVaultBindingList.CanShowDataVault(dataVault)))
+            foreach (var dataVault in m_ProcedureRichListBox.DataVaultMap.Values.Where(dataVault => dataVault.Type != Data.Configuration.DataSourceType.Instrument && !dataVault.IsControllerVault && DataVaultBindingList.CanShowDataVault(dataVault)))
             {
                 var source = new DataSourceFilter(dataVault);
                 m_DataVaultsComboBox.DisplayMember = "DisplayName";
@@ -2007,7 +2007,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 using (CacheTransactionScope cacheTransactionScope = new CacheTransactionScope(
                     TransactionScopeOption.Required,
                     TimeSpan.MaxValue,
-                    CacheTransactionScopeLockingOption.LockOnWrite))
+                    CacheTransactionScopeLockingOption.Late))
                 {
                     // m_UserComment is cleared in DeleteSelectedProcedure before the deferred
                     // call. An empty value here therefore means no comment has been gathered yet,
@@ -2042,7 +2042,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             catch (Exception error)
             {
-                ChromeleonExceptionHandler.ReportError(error.GetMeaningfulDataException(), ErrorReportMode.WithHelpLink);
+                ChromeleonExceptionHandler.ReportError(error.GetMeaningfulDataException(), ErrorReportMode.ExceptionDlg);
             }
             finally
             {

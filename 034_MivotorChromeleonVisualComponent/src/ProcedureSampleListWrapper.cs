@@ -398,7 +398,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 return;
             }
 
-            foreach (var customField in m_InnerList.CustomFields)
+            foreach (ICustomField customField in m_InnerList.CustomFields)
             {
                 if (!sample.CustomFieldValues.ContainsMappingName(customField.MappingName))
                 {
@@ -409,7 +409,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         /// <summary>
         /// Returns the item's position among the visible samples, ordered first by SampleCategory
-        /// declaration order and then by their order in this list. getCut is skipped, and Standard
+        /// declaration order and then by their order in this list. None is skipped, and Standard
         /// is expanded to Standard1 to Standard5. Example: with A (Standard1) and B (Standard2)
         /// here and a new Standard1 item after them, the order is A, new, B, so the result is 1.
         /// Returns -1 when the item's category matches none of these.
@@ -420,7 +420,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             foreach (SampleCategory category in Enum.GetValues(typeof(SampleCategory)))
             {
-                if (category == SampleCategory.getCut)
+                if (category == SampleCategory.None)
                 {
                     continue;
                 }

@@ -12,24 +12,24 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     {
         /// <summary>
         /// Each known kind uses the name of its matching item type, so the UI text stays in line
-        /// with item type naming. Device maps to the instrument configuration type.
+        /// with item type naming. A file shortcut is named by the associated file type.
         /// </summary>
         public static string ToDisplayString(this ShortcutType type)
         {
             switch (type)
             {
-                case ShortcutType.Data:
-                    return ItemTypeCollection.KnownTypes[ItemTypeId.Data].Name;
-                case ShortcutType.Device:
-                    return ItemTypeCollection.KnownTypes[ItemTypeId.InstrumentConfiguration].Name;
+                case ShortcutType.File:
+                    return ItemTypeCollection.KnownTypes[ItemTypeId.AssociatedFile].Name;
                 case ShortcutType.InstrumentMethod:
                     return ItemTypeCollection.KnownTypes[ItemTypeId.InstrumentMethod].Name;
-                case ShortcutType.Layout:
+                case ShortcutType.DataPresentationLayout:
                     return ItemTypeCollection.KnownTypes[ItemTypeId.DataPresentationLayout].Name;
                 case ShortcutType.ProcessingMethod:
                     return ItemTypeCollection.KnownTypes[ItemTypeId.ProcessingMethod].Name;
-                case ShortcutType.Report:
+                case ShortcutType.ReportDefinition:
                     return ItemTypeCollection.KnownTypes[ItemTypeId.ReportDefinition].Name;
+                case ShortcutType.SpectralLibrary:
+                    return ItemTypeCollection.KnownTypes[ItemTypeId.SpectraLibrary].Name;
                 default:
                     // Unmapped kinds fall back to the enum member name, so new kinds still show
                     // something instead of throwing.

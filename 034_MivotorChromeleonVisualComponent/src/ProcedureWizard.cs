@@ -645,7 +645,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             }
             catch (Exception ex)
             {
-                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ShowChromeleonJournalView);
+                ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.ExceptionDlg);
                 return;
             }
 

@@ -200,7 +200,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     picker.Title = Resources.PickerSelectSequenceLocationTitle;
                     picker.PickButtonText = Resources.PickerSelectPickButtonText;
                     picker.PickMode = PickMode.FolderOnly;
-                    picker.DefaultView = ObjectPickerView.Browse;
+                    picker.DefaultView = ObjectPickerView.List;
                     picker.AddFilter(ItemTypeId.Folder);
 
                     if (picker.ShowDialog(this) == DialogResult.OK)

@@ -15,6 +15,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
         /// <summary>The name of the instrument server the instrument runs on.</summary>
         string ServerName { get; }
 
+        /// <summary>The description the instrument's configuration gives it; empty when it has none.</summary>
+        string Description { get; }
+
         /// <summary>What the instrument does now.</summary>
         InstrumentRunState RunState { get; }
 

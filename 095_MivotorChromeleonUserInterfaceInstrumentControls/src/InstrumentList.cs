@@ -8,6 +8,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Common.Configuration;
+using Mivotor.Common.Controls;
+using Mivotor.Common.Utilities;
 
 namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
 {
@@ -16,13 +18,8 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
     {
         None,
         Favorites,
-    }
-
-    /// <summary>Which instruments the list shows.</summary>
-    public enum FilterBarViewOption
-    {
-        All,
-        Favorites,
+        /// <summary>The instruments in the order of their servers (the instrument controller's host).</summary>
+        Server,
     }
 
     /// <summary>The instruments the user marked as favorites (kept in the user's settings).</summary>
@@ -48,6 +45,20 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             return instrument != null && Load().Contains(Key(instrument));
         }
 
+        /// <summary>The instruments of the list that the user marked as favorites.</summary>
+        public static IEnumerable<IInstrument> FavoriteInstruments(this IEnumerable<IInstrument> instruments)
+        {
+            HashSet<string> favorites = Load();
+            return instruments.Where(instrument => instrument != null && favorites.Contains(Key(instrument))).ToList();
+        }
+
+        /// <summary>The instruments of the list whose instrument controller runs on this computer.</summary>
+        public static IEnumerable<IInstrument> LocalInstruments(this IEnumerable<IInstrument> instruments)
+        {
+            return instruments.Where(instrument => instrument != null && instrument.ApplicationUri != null
+                                                   && UriHelper.IsHostLocal(instrument.ApplicationUri.Host)).ToList();
+        }
+
         public static void SetFavorite(IInstrument instrument, bool favorite)
         {
             if (instrument == null)
@@ -70,16 +81,153 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             Server = 0x02,
             Status = 0x04,
             Favorites = 0x08,
+            /// <summary>The instrument's name (shown in the first column always).</summary>
+            Name = 0x10,
         }
 
         private ColumnOptions m_VisibleColumns = ColumnOptions.Server | ColumnOptions.Status;
+        private readonly InstrumentSelector m_Filter = new InstrumentSelector();
+        private readonly Timer m_SelectionTimer = new Timer { Interval = 1 };
+        private readonly bool m_FilledByOwner;
+        private IInstrumentAccess m_InstrumentAccess;
 
+        /// <summary>A list that shows the instruments of its <see cref="InstrumentAccess"/> (the client's, unless one is given).</summary>
         public InstrumentSelectorListView()
+            : this(false)
         {
+        }
+
+        internal InstrumentSelectorListView(bool filledByOwner)
+        {
+            m_FilledByOwner = filledByOwner;
             View = View.Details;
             FullRowSelect = true;
             HideSelection = false;
             UpdateColumns();
+            m_SelectionTimer.Tick += (sender, e) =>
+            {
+                m_SelectionTimer.Stop();
+                base.OnSelectedIndexChanged(EventArgs.Empty);
+            };
+        }
+
+        /// <summary>The condition an instrument must meet to be shown (all are shown while it has none).</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false)]
+        public InstrumentSelector Filter
+        {
+            get { return m_Filter; }
+        }
+
+        /// <summary>The instruments shown; the client's instrument access when none is set before the list shows.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false)]
+        public IInstrumentAccess InstrumentAccess
+        {
+            get { return m_InstrumentAccess; }
+            set
+            {
+                if (m_InstrumentAccess == value)
+                    return;
+                if (m_InstrumentAccess != null)
+                    m_InstrumentAccess.Instruments.ListChanged -= OnInstrumentsChanged;
+                m_InstrumentAccess = value;
+                if (m_InstrumentAccess != null)
+                {
+                    m_InstrumentAccess.Instruments.ListChanged += OnInstrumentsChanged;
+                    m_InstrumentAccess.Initialize();
+                }
+                FillFromAccess();
+            }
+        }
+
+        /// <summary>The order of the rows (by server, favorites first, or by name).</summary>
+        public GroupingOption Grouping { get; set; }
+
+        /// <summary>How long (ms) the selection rests before SelectedIndexChanged tells of it.</summary>
+        public int SelectionDelay
+        {
+            get { return m_SelectionTimer.Interval; }
+            set { m_SelectionTimer.Interval = Math.Max(1, value); }
+        }
+
+        /// <summary>The instrument of the selected row (set: selects its row, null clears the selection).</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false)]
+        public IInstrument SelectedInstrument
+        {
+            get { return SelectedItems.Count > 0 ? (IInstrument)SelectedItems[0].Tag : null; }
+            set
+            {
+                foreach (ListViewItem item in Items)
+                {
+                    bool selected = value != null && item.Tag == value;
+                    if (item.Selected != selected)
+                        item.Selected = selected;
+                }
+            }
+        }
+
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            if (m_FilledByOwner)
+            {
+                base.OnSelectedIndexChanged(e);
+                return;
+            }
+            m_SelectionTimer.Stop();
+            m_SelectionTimer.Start();
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (!m_FilledByOwner && m_InstrumentAccess == null && !DesignMode)
+                InstrumentAccess = new InstrumentAccess();
+        }
+
+        private void OnInstrumentsChanged(object sender, ListChangedEventArgs e)
+        {
+            if (IsDisposed)
+                return;
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(FillFromAccess));
+                return;
+            }
+            FillFromAccess();
+        }
+
+        private void FillFromAccess()
+        {
+            IEnumerable<IInstrument> instruments = m_InstrumentAccess == null ? Enumerable.Empty<IInstrument>() : m_InstrumentAccess.Instruments.ToList();
+            switch (Grouping)
+            {
+                case GroupingOption.Server:
+                    instruments = instruments.OrderBy(instrument => instrument.ApplicationUri != null ? instrument.ApplicationUri.Host : string.Empty, StringComparer.CurrentCultureIgnoreCase)
+                                             .ThenBy(instrument => instrument.Name, StringComparer.CurrentCultureIgnoreCase);
+                    break;
+                case GroupingOption.Favorites:
+                    instruments = instruments.OrderByDescending(InstrumentFavorites.IsFavorite).ThenBy(instrument => instrument.Name, StringComparer.CurrentCultureIgnoreCase);
+                    break;
+                default:
+                    instruments = instruments.OrderBy(instrument => instrument.Name, StringComparer.CurrentCultureIgnoreCase);
+                    break;
+            }
+            IInstrument selected = SelectedInstrument;
+            Fill(instruments.ToList());
+            SelectedInstrument = selected;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_InstrumentAccess != null)
+                    m_InstrumentAccess.Instruments.ListChanged -= OnInstrumentsChanged;
+                m_SelectionTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>Raised when the rows were filled again (Reset) or changed.</summary>
@@ -116,6 +264,8 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             Items.Clear();
             foreach (IInstrument instrument in instruments)
             {
+                if (m_Filter.Match != null && !m_Filter.Match(instrument))
+                    continue;
                 var cells = new List<string> { instrument.Name };
                 if ((m_VisibleColumns & ColumnOptions.Server) != 0)
                     cells.Add(instrument.ApplicationUri != null ? instrument.ApplicationUri.Host : string.Empty);
@@ -134,7 +284,7 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
 
     public class InstrumentList : UserControl, INotifyPropertyChanged
     {
-        private readonly InstrumentSelectorListView m_ListView = new InstrumentSelectorListView { Name = "m_ListView", Dock = DockStyle.Fill };
+        private readonly InstrumentSelectorListView m_ListView = new InstrumentSelectorListView(true) { Name = "m_ListView", Dock = DockStyle.Fill };
         private readonly TextBox m_TextBoxFilter = new TextBox { Name = "m_TextBoxFilter", Dock = DockStyle.Top };
         private readonly ToolStrip m_ToolStrip = new ToolStrip { Name = "m_ToolStrip", Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
         private readonly Timer m_SelectionTimer = new Timer { Interval = 1 };

@@ -63,6 +63,19 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             get { return m_Instruments.SelectedItem as IInstrument; }
         }
 
+        /// <summary>Whether the user may pick several instruments.</summary>
+        public bool MultiSelect
+        {
+            get { return m_Instruments.SelectionMode == SelectionMode.MultiExtended; }
+            set { m_Instruments.SelectionMode = value ? SelectionMode.MultiExtended : SelectionMode.One; }
+        }
+
+        /// <summary>The instruments the user picked, in the order of the list.</summary>
+        public System.Collections.Generic.IEnumerable<IInstrument> SelectedInstruments
+        {
+            get { return m_Instruments.SelectedItems.OfType<IInstrument>().ToList(); }
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

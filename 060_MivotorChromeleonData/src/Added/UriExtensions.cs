@@ -66,6 +66,15 @@ namespace Mivotor.Chromeleon.Data.Common
                 : new ItemUriComponents(segments, long.Parse(query, NumberStyles.Integer, CultureInfo.InvariantCulture));
         }
 
+        /// <summary>The name of the data vault an item URL points into: its unescaped first path segment, e.g. "Vault" for "cmdv://h/Vault/F/Seq" (empty without path).</summary>
+        public static string DataVaultName(this Uri itemUri)
+        {
+            if (itemUri == null)
+                throw new ArgumentNullException("itemUri");
+
+            return itemUri.Segments.Length < 2 ? string.Empty : Uri.UnescapeDataString(itemUri.Segments[1].TrimEnd('/'));
+        }
+
         /// <summary>The unescaped last path segment with its extension, e.g. "Seq 1.seq" for "cmdv://h/v/f/Seq%201.seq".</summary>
         public static string ItemNameWithExtension(this Uri uri)
         {

@@ -116,6 +116,8 @@ namespace Mivotor.Chromeleon.Data.Common
         NoIdTypeId = 999,
         UnknownEnumValue = 1000,
         // The method a smart start-up runs.
-        StartupMethod = 77
+        StartupMethod = 77,
+        // An eluotropic series of solvents (the eWorkflow editor names it among the method types; no vault item has this type).
+        EluotropicSeries = 78
     }
 }

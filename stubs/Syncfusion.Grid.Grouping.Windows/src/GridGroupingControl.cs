@@ -1137,7 +1137,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     action = RecordChangedType.Remove;
                     break;
                 case ListChangedType.ItemChanged:
-                    action = RecordChangedType.Change;
+                    action = inner.PropertyDescriptor != null ? RecordChangedType.PropertyChanged : RecordChangedType.Change;
                     break;
                 default:
                     return;

@@ -73,6 +73,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        /// <summary>A column showing the field (named and mapped like it).</summary>
+        public GridColumnDescriptor(Syncfusion.Grouping.FieldDescriptor field)
+            : this(field.Name, field.Name)
+        {
+        }
+
         public GridColumnDescriptor(string name, string mappingName, string headerText)
             : this()
         {
@@ -488,6 +494,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         OnlyCurrentField,
         FullRowSelect,
         FullRowSelectWithText,
+        /// <summary>Selected records are drawn in the colors of the table's current cell.</summary>
+        UseTableCurrentCellColorOptions,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions

@@ -264,9 +264,9 @@ namespace Syncfusion.Grouping
             return true;
         }
 
-        public bool IsCurrent()
+        public bool IsCurrent
         {
-            return ParentTable.CurrentRecord == this;
+            get { return ParentTable.CurrentRecord == this; }
         }
 
         public bool IsEditing
@@ -780,6 +780,10 @@ namespace Syncfusion.Grouping
                 {
                     m_CurrentRecord = value;
                     CurrentRecordChanged?.Invoke(this, EventArgs.Empty);
+                    if (value != null)
+                    {
+                        RaiseCurrentRecordContextChange(new CurrentRecordContextChangeEventArgs(CurrentRecordAction.Selected, value));
+                    }
                     Refresh();
                 }
             }

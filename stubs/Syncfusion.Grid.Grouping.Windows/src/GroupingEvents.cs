@@ -12,7 +12,9 @@ namespace Syncfusion.Grouping
     {
         Add,
         Remove,
-        Change
+        Change,
+        /// <summary>A property of the record's object changed (the source list told which one).</summary>
+        PropertyChanged
     }
 
     public class RecordChangedEventArgs : EventArgs
@@ -125,7 +127,9 @@ namespace Syncfusion.Grouping
     /// <summary>What was happening to the current record when its context changed.</summary>
     public enum CurrentRecordAction
     {
-        EndEditCalled
+        EndEditCalled,
+        /// <summary>Another record became the current one.</summary>
+        Selected
     }
 
     /// <summary>The current record's edit state changed (an edit begun, ended or cancelled).</summary>
@@ -140,6 +144,12 @@ namespace Syncfusion.Grouping
         public CurrentRecordAction Action { get; private set; }
 
         public Element Record { get; private set; }
+
+        /// <summary>The table of the record.</summary>
+        public Table Table
+        {
+            get { return Record == null ? null : Record.ParentTable; }
+        }
     }
 
     /// <summary>An exception the engine met while it worked on the table.</summary>

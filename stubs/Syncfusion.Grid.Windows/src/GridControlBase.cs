@@ -756,6 +756,14 @@ namespace Syncfusion.Windows.Forms.Grid
             return PointToRowCol(point, out rowIndex, out colIndex);
         }
 
+        /// <summary>The cell at a point of the client area as a range (row or column -1 outside the cells).</summary>
+        public GridRangeInfo PointToRangeInfo(Point point, int allowOutside)
+        {
+            int rowIndex, colIndex;
+            PointToRowCol(point, out rowIndex, out colIndex, allowOutside);
+            return GridRangeInfo.Cell(rowIndex, colIndex);
+        }
+
         /// <summary>The bounds of a range in the client area (empty where it is not shown).</summary>
         public Rectangle RangeInfoToRectangle(GridRangeInfo range)
         {
@@ -1287,7 +1295,7 @@ namespace Syncfusion.Windows.Forms.Grid
             base.OnMouseUp(e);
             if (m_ResizeCol >= 0)
             {
-                int width = Math.Max(4, m_ResizeStartWidth + e.X - m_ResizeStartX);
+                int width = Math.Max(MinResizeColSize, m_ResizeStartWidth + e.X - m_ResizeStartX);
                 var resizing = new GridResizingColumnsEventArgs(GridRangeInfo.Col(m_ResizeCol), width);
                 OnResizingColumns(resizing);
                 if (!resizing.Cancel)
@@ -1385,10 +1393,48 @@ namespace Syncfusion.Windows.Forms.Grid
             return base.IsInputKey(keyData);
         }
 
-        /// <summary>The keys move the current cell; F2 and Enter edit it; the current cell's renderer sees them first.</summary>
+        /// <summary>The narrowest a column can be made by dragging its border.</summary>
+        public int MinResizeColSize { get; set; } = 4;
+
+        /// <summary>Copies the text of the selected cells (a tab between cells, a line a row) unless ClipboardCanCopy forbids it.</summary>
+        public bool CopySelectionToClipboard()
+        {
+            if (Model.Selections.Count == 0 || !Model.RaiseClipboardCanCopy())
+                return false;
+            var text = new System.Text.StringBuilder();
+            foreach (GridRangeInfo range in Model.Selections)
+            {
+                bool wholeRows = range.RangeType == GridRangeInfoType.Rows || range.RangeType == GridRangeInfoType.Table;
+                int top = range.RangeType == GridRangeInfoType.Cols || range.RangeType == GridRangeInfoType.Table ? 1 : range.Top;
+                int bottom = range.RangeType == GridRangeInfoType.Cols || range.RangeType == GridRangeInfoType.Table ? Model.RowCount : range.Bottom;
+                int left = wholeRows ? 1 : range.Left;
+                int right = wholeRows ? Model.ColCount : range.Right;
+                for (int row = top; row <= bottom; row++)
+                {
+                    for (int col = left; col <= right; col++)
+                    {
+                        if (col > left)
+                            text.Append('\t');
+                        text.Append(GetViewStyleInfo(row, col).Text);
+                    }
+                    text.AppendLine();
+                }
+            }
+            if (text.Length == 0)
+                return false;
+            Clipboard.SetText(text.ToString());
+            return true;
+        }
+
+        /// <summary>The keys move the current cell; F2 and Enter edit it; Ctrl+C copies the selection; the current cell's renderer sees them first.</summary>
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
+            if (!e.Handled && e.Control && e.KeyCode == Keys.C)
+            {
+                e.Handled = CopySelectionToClipboard();
+                return;
+            }
             if (e.Handled || !CurrentCell.IsActive)
             {
                 return;
@@ -1768,6 +1814,21 @@ namespace Syncfusion.Windows.Forms.Grid
         public Rectangle RangeInfoToRectangle(GridRangeInfo range, GridCellSizeKind kind)
         {
             return m_Grid.RangeInfoToRectangle(range);
+        }
+
+        /// <summary>How many rows (the header rows included) are shown in the client area.</summary>
+        public int VisibleRows
+        {
+            get
+            {
+                int count = 0;
+                for (int rowIndex = 0; rowIndex <= m_Grid.Model.RowCount; rowIndex++)
+                {
+                    if (IsRowVisible(rowIndex))
+                        count++;
+                }
+                return count;
+            }
         }
 
         /// <summary>Whether the row is shown in the client area.</summary>

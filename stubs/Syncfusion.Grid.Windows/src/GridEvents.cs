@@ -286,6 +286,22 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
 
+    /// <summary>Asks whether the grid may cut, copy or paste: Handled with Result false forbids it.</summary>
+    public class GridCutPasteEventArgs : EventArgs
+    {
+        public GridCutPasteEventArgs()
+        {
+            Result = true;
+        }
+
+        /// <summary>Whether the clipboard operation goes ahead (read only where Handled is set).</summary>
+        public bool Result { get; set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
+
     public class GridResizingRowsEventArgs : CancelEventArgs
     {
         public GridResizingRowsEventArgs(GridRangeInfo rows, int height)

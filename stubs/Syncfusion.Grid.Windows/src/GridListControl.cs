@@ -18,6 +18,7 @@ namespace Syncfusion.Windows.Forms.Grid
         private PropertyDescriptorCollection m_Properties = new PropertyDescriptorCollection(new PropertyDescriptor[0]);
         private bool m_MultiColumn;
         private int m_SelectedIndex = -1;
+        private bool m_ShowColumnHeader = true;
 
         public GridListControl()
         {
@@ -49,6 +50,31 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool AutoSizeColumns { get; set; } = true;
 
         public bool FillLastColumn { get; set; }
+
+        /// <summary>The images items show (a cell whose style names an image index draws it).</summary>
+        public ImageList ImageList { get; set; }
+
+        /// <summary>The height of an item's row.</summary>
+        public int ItemHeight
+        {
+            get { return m_Grid.Model.RowHeights.DefaultSize; }
+            set
+            {
+                m_Grid.Model.RowHeights.DefaultSize = value;
+                Rebuild();
+            }
+        }
+
+        /// <summary>Whether the header row shows the columns' names (with MultiColumn).</summary>
+        public bool ShowColumnHeader
+        {
+            get { return m_ShowColumnHeader; }
+            set
+            {
+                m_ShowColumnHeader = value;
+                Rebuild();
+            }
+        }
 
         public bool ThemesEnabled { get; set; }
 
@@ -147,7 +173,7 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Grid.Model.Rows.HeaderCount = 0;
             m_Grid.Model.RowCount = m_Items.Count;
             m_Grid.Model.ColCount = columns ? m_Properties.Count : 1;
-            m_Grid.Model.RowHeights[0] = columns ? m_Grid.Model.RowHeights.DefaultSize : 0;
+            m_Grid.Model.RowHeights[0] = columns && m_ShowColumnHeader ? m_Grid.Model.RowHeights.DefaultSize : 0;
             m_Grid.Invalidate();
         }
 
@@ -167,6 +193,10 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             object item = m_Items[index];
             e.Style.CellType = GridCellTypeName.Static;
+            if (ImageList != null)
+            {
+                e.Style.ImageList = ImageList;
+            }
             e.Style.CellValue = columns ? m_Properties[e.ColIndex - 1].GetValue(item) : GetMember(item, DisplayMember);
         }
 

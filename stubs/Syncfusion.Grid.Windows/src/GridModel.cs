@@ -517,6 +517,17 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event GridQueryCellInfoEventHandler QueryCellInfo;
 
+        /// <summary>Raised before the grid copies its selected cells to the clipboard; a handler may forbid it.</summary>
+        public event GridCutPasteEventHandler ClipboardCanCopy;
+
+        /// <summary>Whether the selected cells may be copied to the clipboard (the handlers of ClipboardCanCopy decide).</summary>
+        internal bool RaiseClipboardCanCopy()
+        {
+            var e = new GridCutPasteEventArgs();
+            ClipboardCanCopy?.Invoke(this, e);
+            return !e.Handled || e.Result;
+        }
+
         public event GridSaveCellInfoEventHandler SaveCellInfo;
 
         public event GridSelectionChangingEventHandler SelectionChanging;

@@ -76,6 +76,19 @@ namespace Syncfusion.Windows.Forms
         Silver2010,
         Unknown,
         VistaBlack,
+        Colorful,
+        AutoAccentColor,
+        Normal,
+    }
+
+    /// <summary>The states a themed button draws: the mouse over it, pressed, selected (focused or default).</summary>
+    [System.Flags]
+    public enum ButtonAdvState
+    {
+        Default = 0,
+        Hot = 1,
+        Pressed = 2,
+        Selected = 4,
     }
 
     public enum Office2007ColorScheme
@@ -120,5 +133,44 @@ namespace Syncfusion.Windows.Forms
         public ButtonAdvBorderStyle BorderStyleAdv { get; set; }
 
         public bool KeepFocusRectangle { get; set; }
+
+        /// <summary>The state the button draws, kept from the mouse and the focus.</summary>
+        protected ButtonAdvState State { get; set; }
+
+        protected override void OnMouseEnter(System.EventArgs e)
+        {
+            State |= ButtonAdvState.Hot;
+            base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(System.EventArgs e)
+        {
+            State &= ~(ButtonAdvState.Hot | ButtonAdvState.Pressed);
+            base.OnMouseLeave(e);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs mevent)
+        {
+            State |= ButtonAdvState.Pressed;
+            base.OnMouseDown(mevent);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs mevent)
+        {
+            State &= ~ButtonAdvState.Pressed;
+            base.OnMouseUp(mevent);
+        }
+
+        protected override void OnGotFocus(System.EventArgs e)
+        {
+            State |= ButtonAdvState.Selected;
+            base.OnGotFocus(e);
+        }
+
+        protected override void OnLostFocus(System.EventArgs e)
+        {
+            State &= ~ButtonAdvState.Selected;
+            base.OnLostFocus(e);
+        }
     }
 }

@@ -51,6 +51,22 @@ namespace Syncfusion.Windows.Forms.Tools
         Right,
     }
 
+    /// <summary>How a strip's caption is drawn: as a caption bar, or as a plain label (kept as set).</summary>
+    public enum CaptionStyle
+    {
+        Caption,
+        Label,
+        None,
+    }
+
+    /// <summary>Where the text of a strip's caption stands in it (kept as set).</summary>
+    public enum CaptionTextStyle
+    {
+        Left,
+        Center,
+        Right,
+    }
+
     /// <summary>The picture drawn behind a ribbon's header (kept as set).</summary>
     public enum RibbonHeaderImage
     {
@@ -92,6 +108,10 @@ namespace Syncfusion.Windows.Forms.Tools
         public LauncherStyle LauncherStyle { get; set; }
         /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
         public bool GroupedButtons { get; set; }
+        /// <summary>How the caption is drawn (kept as set; the stand-in draws its text only).</summary>
+        public CaptionStyle CaptionStyle { get; set; }
+        /// <summary>Where the caption's text stands (kept as set; the stand-in aligns it by CaptionAlignment).</summary>
+        public CaptionTextStyle CaptionTextStyle { get; set; }
 
         private bool m_ShowCaption = true;
         private bool m_ShowLauncher;

@@ -38,7 +38,8 @@ namespace Syncfusion.Windows.Forms.Tools
             string text = info.Body.Text ?? string.Empty;
             if (!string.IsNullOrEmpty(info.Footer.Text))
             {
-                text = string.IsNullOrEmpty(text) ? info.Footer.Text : text + "\n" + info.Footer.Text;
+                string separator = info.Separator ? "\n\u2014\n" : "\n";
+                text = string.IsNullOrEmpty(text) ? info.Footer.Text : text + separator + info.Footer.Text;
             }
             toolTip.SetToolTip(control, text);
         }
@@ -78,6 +79,9 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             get { return m_Footer; }
         }
+
+        /// <summary>Whether a line parts the footer from the body.</summary>
+        public bool Separator { get; set; }
     }
 
     /// <summary>A part of a rich tool tip: its text and how it is drawn.</summary>

@@ -17,6 +17,9 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
         /// <summary>The property in which a device tells whether it is connected (1) or not (0).</summary>
         private const string ConnectedName = "Connected";
 
+        /// <summary>The property in which a device tells whether it only simulates the hardware (1) or not (0).</summary>
+        private const string SimulationName = "Simulation";
+
         /// <summary>What an inject device must be to be offered (flags).</summary>
         [System.Flags]
         public enum InjectDeviceRequirement
@@ -24,6 +27,12 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             None = 0,
             /// <summary>The device is connected.</summary>
             IsConnected = 1,
+            /// <summary>The device is no simulation (it publishes no Simulation property of 1).</summary>
+            NonSimulation = 2,
+            /// <summary>Devices without autosampler support (that publish no trays) are left out.</summary>
+            NoAutosamplerSupport = 4,
+            /// <summary>Manual injection valves (inject devices without trays or a sampler's tray description) are left out.</summary>
+            NoManualInject = 8,
         }
 
         /// <summary>The devices of the symbol table that inject: those with an Inject command, in the order of the table.</summary>
@@ -40,7 +49,23 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
             {
                 devices = devices.Where(IsConnected);
             }
+            if ((requirements & InjectDeviceRequirement.NonSimulation) != 0)
+            {
+                devices = devices.Where(device => !IsSimulated(device));
+            }
+            if ((requirements & (InjectDeviceRequirement.NoAutosamplerSupport | InjectDeviceRequirement.NoManualInject)) != 0)
+            {
+                devices = devices.Where(device => device.Child(TrayDescriptionName) != null);
+            }
             return devices;
+        }
+
+        private static bool IsSimulated(IDevice device)
+        {
+            var simulation = device.Child(SimulationName) as INumericProperty;
+            IValue value = simulation == null ? null : simulation.OnlineSymbolValue;
+            var number = value as INumericValue;
+            return number != null && number.Value.HasValue && number.Value.Value != 0;
         }
 
         private static bool IsConnected(IDevice device)

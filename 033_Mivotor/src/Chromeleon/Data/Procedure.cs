@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.Data
             return clone;
         }
 
-        internal static ReadOnlyDictionary<string, ReadOnlyDictionary<string, IType>> FieldTypes
+        public static ReadOnlyDictionary<string, ReadOnlyDictionary<string, IType>> FieldTypes
         {
             get { return m_DefaultTypes; }
         }

@@ -1266,9 +1266,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
         {
           Items.Remove(itemTemp);
         }
-        else
+        else if (itemTemp is OutlookStyleRichListBoxCaptionItem)
         {
-          itemTemp.IsGroupOpen = true;
+          ((OutlookStyleRichListBoxCaptionItem)itemTemp).IsGroupOpen = true;
         }
       }
     }
@@ -1360,7 +1360,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       var vaults = new DataVaultBindingList()
         .Where(item => item.IsAccessible() &&
-          item.Type == Data.Configuration.DataSourceType.eChrom &&
+          item.Type == Data.Configuration.DataSourceType.Chromeleon7Database &&
           !item.IsControllerVault).ToList();
       foreach (var vault in vaults)
       {

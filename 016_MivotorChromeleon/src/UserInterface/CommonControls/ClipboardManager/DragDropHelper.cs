@@ -102,13 +102,13 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             dataObject.SetText(list);
         }
 
-        public static bool GetUriDataPresent(IDataObject data)
+        public static bool GetUriDataPresent(this IDataObject data)
         {
             return data != null && data.GetDataPresent(UriListFormat);
         }
 
         /// <summary>The URIs in the data (null when it holds none).</summary>
-        public static IEnumerable<Uri> GetUriData(IDataObject data)
+        public static IEnumerable<Uri> GetUriData(this IDataObject data)
         {
             if (!GetUriDataPresent(data))
                 return null;
@@ -128,8 +128,14 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         /// <summary>An image listing the items' names (one a line) in the given font, to show while they are dragged.</summary>
         public static Bitmap CreatePictorialDragImage(IEnumerable<IDataItem> dataItems, Font font)
         {
+            return CreateDragImage(dataItems.Select(item => item.Name), font);
+        }
+
+        /// <summary>An image listing the names (one a line) in the given font, to show while their items are dragged.</summary>
+        public static Bitmap CreateDragImage(IEnumerable<string> itemNames, Font font)
+        {
             font = font ?? Control.DefaultFont;
-            List<string> names = dataItems.Select(item => item.Name ?? string.Empty).ToList();
+            List<string> names = itemNames.Select(name => name ?? string.Empty).ToList();
             Size size = Size.Empty;
             foreach (string name in names)
             {

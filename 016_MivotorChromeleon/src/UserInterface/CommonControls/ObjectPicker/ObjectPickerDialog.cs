@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         public ObjectPickerDialog()
         {
             m_Tree = new TreeView { Dock = DockStyle.Left, Width = 240, HideSelection = false, ImageList = ContainedObjectType.ImageList };
-            m_List = new ListView { Dock = DockStyle.Fill, View = View.List, HideSelection = false, MultiSelect = false, SmallImageList = ContainedObjectType.ImageList };
+            m_List = new ListView { Dock = DockStyle.Fill, View = View.List, HideSelection = false, MultiSelect = false, SmallImageList = ContainedObjectType.ImageList, LargeImageList = ContainedObjectType.ImageList };
             m_PickButton = new Button { Text = "OK", Size = new Size(90, 25), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
             m_CancelButton = new Button { Text = "Cancel", Size = new Size(90, 25), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
             m_Name = new TextBox { Dock = DockStyle.Fill };
@@ -88,6 +88,9 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
 
         /// <summary>Whether data vaults the user cannot write to are left out.</summary>
         public bool HideReadOnlyDataVaults { get; set; }
+
+        /// <summary>Whether the data vaults of the legacy (Chromeleon 6) file system are left out.</summary>
+        public bool HideLegacyDataVaults { get; set; }
 
         public ObjectPickerView DefaultView { get; set; }
 
@@ -150,6 +153,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             m_Filters.Add(typeId);
         }
 
+        /// <summary>Offers items of these types (with others added before).</summary>
+        public void AddFilter(params ItemTypeId[] typeIds)
+        {
+            m_Filters.AddRange(typeIds);
+        }
+
         /// <summary>Leaves out items of these types, even where a filter offers them.</summary>
         public void AddExcludeFilter(params ItemTypeId[] typeIds)
         {
@@ -160,7 +169,21 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         {
             base.OnLoad(e);
             m_List.MultiSelect = MultiSelect && PickMode == PickMode.Pick;
-            m_List.View = View.List;
+            switch (DefaultView)
+            {
+                case ObjectPickerView.Tiles:
+                    m_List.View = View.Tile;
+                    break;
+                case ObjectPickerView.BigIcon:
+                    m_List.View = View.LargeIcon;
+                    break;
+                case ObjectPickerView.Details:
+                    m_List.View = View.Details;
+                    break;
+                default:
+                    m_List.View = View.List;
+                    break;
+            }
             m_NamePanel.Visible = PickMode == PickMode.PickLocation;
             m_PickCheckOption.Visible = !string.IsNullOrEmpty(PickCheckOptionText);
             m_Name.Text = InitialName ?? string.Empty;
@@ -170,7 +193,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
             {
                 foreach (IDataSource dataSource in new DataVaultBindingList())
                 {
-                    if (DataVaultBindingList.CanShowDataVault(dataSource) && !(HideReadOnlyDataVaults && ContainedObjectsHelper.IsReadOnly(dataSource)))
+                    if (DataVaultBindingList.CanShowDataVault(dataSource) && !(HideReadOnlyDataVaults && ContainedObjectsHelper.IsReadOnly(dataSource))
+                        && !(HideLegacyDataVaults && dataSource.Type == Mivotor.Chromeleon.Data.Configuration.DataSourceType.Chromeleon6Legacy))
                         m_Tree.Nodes.Add(CreateNode(dataSource));
                 }
                 if (DefaultView == ObjectPickerView.AllFolders)
@@ -301,6 +325,17 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
                 return;
             }
             var container = m_Tree.SelectedNode?.Tag as IDataItem;
+            if (PickMode == PickMode.FolderOnly)
+            {
+                IDataItem folder = m_List.SelectedItems.Cast<ListViewItem>().Select(listItem => (IDataItem)listItem.Tag).FirstOrDefault(item => item is IParentItem) ?? container;
+                if (folder == null)
+                    return;
+                m_SelectedUrls.Clear();
+                m_SelectedUrls.Add(folder.Url);
+                SelectedParentUrl = folder.Parent?.Url;
+                DialogResult = DialogResult.OK;
+                return;
+            }
             List<IDataItem> picked = m_List.SelectedItems.Cast<ListViewItem>().Select(listItem => (IDataItem)listItem.Tag).ToList();
             // A container the filters offer is picked from the tree when nothing in the list is selected.
             if (picked.Count == 0 && container != null && m_Filters.Count > 0 && IsOffered(container))

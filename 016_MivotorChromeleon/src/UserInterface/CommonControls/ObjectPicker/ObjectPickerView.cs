@@ -9,6 +9,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         List,
         AllFolders,
         /// <summary>The list with its details.</summary>
-        Details
+        Details,
+        /// <summary>The items as tiles (large icon, name beside it).</summary>
+        Tiles,
+        /// <summary>The items as large icons.</summary>
+        BigIcon
     }
 }

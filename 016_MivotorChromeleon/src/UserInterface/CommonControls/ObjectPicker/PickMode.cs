@@ -11,6 +11,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker
         SingleValue,
         OpenItem,
         /// <summary>Picks a container and a name there (to save an item as).</summary>
-        PickLocation
+        PickLocation,
+        /// <summary>Picks one container: the folder (or vault) selected in the list or, without one, in the tree.</summary>
+        FolderOnly
     }
 }

@@ -619,8 +619,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
          get
          {
-            // The demands are fixed, instrument and status, whatever the list contains.
-            return ConnectionDemands.Instrument | ConnectionDemands.Status;
+            // The demands are fixed whatever the list contains: the instruments' run and queue status is watched.
+            return ConnectionDemands.Monitoring;
          }
 
          private set

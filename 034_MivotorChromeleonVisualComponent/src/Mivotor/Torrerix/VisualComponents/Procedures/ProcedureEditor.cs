@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     // Only an unavailable data store or a communication error may be ignored, and
                     // only when the locking component allows it for this procedure; every other
                     // error propagates to the caller.
-                    var commonIssue = error.DataVaultError == DataVaultError.DataVaultDown
+                    var commonIssue = error.DataVaultError == DataVaultError.ServerTechnicalProblem
                                       || error.DataVaultError == DataVaultError.CommunicationError;
                     if (!commonIssue || !LockingComponent.IgnoreCommunicationErrors(procedure))
                     {
@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                 // With the default lock behaviour the save would fail at commit, so the user is
                 // told who holds the lock and pointed to Save As instead.
-                if (procedure.TransactionLockStatus.CurrentState == TransactionLockStates.Locked)
+                if (procedure.TransactionLockStatus.CurrentState == TransactionLockStates.LockedByOtherInstance)
                 {
                     var message = string.Format(Properties.Resources.LockedTrySaveAs,
                                                 procedure.TransactionLockStatus.OtherInstance.UserName,
@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;
                 }
-                if (procedure.TransactionLockStatus.CurrentState == TransactionLockStates.Stale)
+                if (procedure.TransactionLockStatus.CurrentState == TransactionLockStates.StaleData)
                 {
                     MessageBox.Show(this,
                                     Properties.Resources.StaleTrySaveAs, Properties.Resources.SaveProcedureFailed,
@@ -384,7 +384,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 							// the old one is kept until the save result is known so it can be
 							// restored on failure.
 							var newProcedure = m_Context.Procedure.CopyTo(null, saveDialog.ProcedureName,
-										 CopyOptions.Overwrite | CopyOptions.CopyAssociations) as IProcedure;
+										 CopyOptions.Overwrite) as IProcedure;
 
 							var transactionContext = ItemCache.TransactionContext as MultiTransactionContext;
 							var oldTransactionContext = TransactionContext;
@@ -890,7 +890,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// </summary>
         private void OnTransactionContextLockingChanged(object sender, LockingChangedEventArgs e)
         {
-            if (e.Status.CurrentState == TransactionLockStates.Locked)
+            if (e.Status.CurrentState == TransactionLockStates.LockedByOtherInstance)
             {
                 if (!m_MessageBarController.ContainsMessage(m_LockMessage))
                 {
@@ -902,7 +902,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     m_SaveMenuItem.Image = Properties.Resources.Save_Warning_16x16;
                 }
             }
-            else if (e.Status.CurrentState == TransactionLockStates.Stale)
+            else if (e.Status.CurrentState == TransactionLockStates.StaleData)
             {
                 if (!m_MessageBarController.ContainsMessage(m_StaleMessage))
                 {
