@@ -202,12 +202,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         // than the live list.
         if (Instrument.QueueItems.Count > 0)
         {
-          // Items that are still stopping count as executing. For example, 2 Executing plus 1
-          // Stopping gives 3.
+          // Paused items count as executing. For example, 2 Running plus 1 Paused gives 3.
           var itemsInQueue = Instrument.QueueItems.SafeToArray().Count(queueItem =>
-            queueItem.RunState == SequenceQueueItemState.Executing ||
-            queueItem.RunState == SequenceQueueItemState.Stopping ||
-            queueItem.RunState == SequenceQueueItemState.StoppingImmediately);
+            queueItem.RunState == Mivotor.InstrumentServerInterfaces.SequenceQueueItemState.Running ||
+            queueItem.RunState == Mivotor.InstrumentServerInterfaces.SequenceQueueItemState.Paused);
           // With no executing item the text stays empty, even when the queue has entries.
           if (itemsInQueue > 0)
           {
@@ -296,8 +294,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         if (Instrument.Connection == Progress.Ready)
         {
           var instrumentRunState = Instrument.RunState;
-          // Every run state other than On uses the running image.
-          if (instrumentRunState == InstrumentRunState.On)
+          // Every run state other than Idle uses the running image.
+          if (instrumentRunState == InstrumentRunState.Idle)
           {
             imageToDraw = IsControllerLocal
               ? Resources.InstrumentOnline
@@ -336,8 +334,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         var color = Color.Red;
         if (Instrument.Connection == Progress.Ready)
         {
-          // Black means Ok and On. Any other run state with an Ok connection is green.
-          color = Instrument.RunState == InstrumentRunState.On ? Color.Black : Color.Green;
+          // Black means Ok and Idle. Any other run state with an Ok connection is green.
+          color = Instrument.RunState == InstrumentRunState.Idle ? Color.Black : Color.Green;
         }
         else if (Instrument.Connection == Progress.Started)
         {

@@ -44,6 +44,7 @@ namespace Syncfusion.Windows.Forms.Tools
         Default,
         Office2007,
         Metro,
+        WinXPLunaLightBlue,
     }
 
     public class SplitContainerAdv : SplitContainer

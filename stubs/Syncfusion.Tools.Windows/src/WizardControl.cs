@@ -102,6 +102,9 @@ namespace Syncfusion.Windows.Forms.Tools
         /// <summary>Whether the title lays itself out (kept as set).</summary>
         public bool AutoLayoutTitle { get; set; }
 
+        /// <summary>Whether the description lays itself out (kept as set).</summary>
+        public bool AutoLayoutDescription { get; set; }
+
         /// <summary>The page shown.</summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public WizardControlPage SelectedPage
