@@ -583,7 +583,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                         LogonData.HasAccess(item.Acl));
                             if (isInstrumentAvailable == false)
                             {
-                                m_StartUpInstrument = new InstrumentStub(null, TimeSpan.FromTicks(1));
+                                m_StartUpInstrument = new InstrumentStandIn(null, m_StartUpInstrument.Name);
                                 m_ShowInstrumentConfigurationPage = false;
                                 throw new InstrumentException(Properties.Resources.NoRunEWorkFlowOnInstrument);
                             }
