@@ -64,6 +64,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         public string ServerName { get; private set; }
 
+        /// <summary>The description of the instrument's configuration; none (empty) unless the caller gives one.</summary>
+        public string Description { get; set; } = string.Empty;
+
         public Uri ApplicationUri { get; private set; }
 
         public Progress Connection

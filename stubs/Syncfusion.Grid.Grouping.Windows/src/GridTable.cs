@@ -366,18 +366,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid = grid;
         }
 
-        /// <summary>Asked before the selection is copied (Ctrl+C); Result false refuses the copy.</summary>
-        public event GridCutPasteEventHandler ClipboardCanCopy;
-
         /// <summary>Raised to copy the selection (Ctrl+C); a handler that copies sets Handled.</summary>
         public event GridCutPasteEventHandler ClipboardCopy;
 
         /// <summary>Raises <see cref="ClipboardCanCopy"/> and, where the copy is allowed, <see cref="ClipboardCopy"/>.</summary>
         internal bool CopyToClipboard()
         {
-            var canCopy = new GridCutPasteEventArgs();
-            ClipboardCanCopy?.Invoke(this, canCopy);
-            if (canCopy.Handled && !canCopy.Result)
+            // The grid model's ClipboardCanCopy is asked first; a refusal there refuses the copy.
+            if (!RaiseClipboardCanCopy())
                 return false;
             var copy = new GridCutPasteEventArgs();
             ClipboardCopy?.Invoke(this, copy);
@@ -667,16 +663,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return (group.IsExpanded ? "\u25BC " : "\u25BA ") + group.Name + ": " + Convert.ToString(group.Category) + " - " + records + (records == 1 ? " Item" : " Items");
         }
     }
-
-    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
-    public class GridCutPasteEventArgs : EventArgs
-    {
-        public bool Handled { get; set; }
-
-        public bool Result { get; set; } = true;
-    }
-
-    public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
 
     /// <summary>The clipboard operations of a grouping grid's model.</summary>
     public class GridTableModelCutPaste

@@ -286,7 +286,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
 
-    /// <summary>Asks whether the grid may cut, copy or paste: Handled with Result false forbids it.</summary>
+    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer (Handled with Result false forbids it).</summary>
     public class GridCutPasteEventArgs : EventArgs
     {
         public GridCutPasteEventArgs()

@@ -521,7 +521,7 @@ namespace Syncfusion.Windows.Forms.Grid
         public event GridCutPasteEventHandler ClipboardCanCopy;
 
         /// <summary>Whether the selected cells may be copied to the clipboard (the handlers of ClipboardCanCopy decide).</summary>
-        internal bool RaiseClipboardCanCopy()
+        protected internal bool RaiseClipboardCanCopy()
         {
             var e = new GridCutPasteEventArgs();
             ClipboardCanCopy?.Invoke(this, e);
