@@ -859,7 +859,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         Int32 pasteFieldKind = groupingGrid.TableControl.TableDescriptor.ColIndexToField(columnIndex);
                         String columnName = groupingGrid.TableDescriptor.VisibleColumns[pasteFieldKind].Name;
-                        DisplayElement displayElement = groupingGrid.Table.DisplayElements[rowIndex];
+                        Element displayElement = groupingGrid.Table.DisplayElements[rowIndex];
 
                         Record record = displayElement.GetRecord();
                         // Caption, summary and other non-record rows in the range are skipped, but
@@ -1100,7 +1100,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             IValue value = record.GetValue(columnName) as IValue;
             if (value != null && value.DefaultFormatInfo != null)
             {
-                return value.DefaultFormatInfo;
+                return FormatInfo.From(value.DefaultFormatInfo);
             }
             else
             {

@@ -68,6 +68,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        /// <summary>A column showing the field (named as the field).</summary>
+        public GridColumnDescriptor(FieldDescriptor field)
+            : this(field.Name, field.Name, field.Name)
+        {
+        }
+
         public GridColumnDescriptor(string name, string mappingName)
             : this(name, mappingName, name)
         {
@@ -189,6 +195,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridColumnDescriptor FindByMappingName(string mappingName)
         {
             return m_Columns.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
+        }
+
+        /// <summary>The column that shows the field (its mapping name is the field's name); null where none does.</summary>
+        public GridColumnDescriptor FindByField(FieldDescriptor field)
+        {
+            return field == null ? null : FindByMappingName(field.Name);
         }
 
         public int Add(string name)
@@ -496,6 +508,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         FullRowSelectWithText,
         /// <summary>Selected records are drawn in the colors of the table's current cell.</summary>
         UseTableCurrentCellColorOptions,
+        UseTableGridSystemView,
+        UseTableGridSystemInactiveView,
+        ColorsTakenFromGridControlStyleInfo,
     }
 
     public enum GridListBoxSelectionCurrentCellOptions
@@ -665,7 +680,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridRelationDescriptorCollection Relations { get; private set; }
 
         /// <summary>Back to the columns, sorting, grouping and relations made from the data.</summary>
-        internal void Reset()
+        public void Reset()
         {
             Columns.Clear();
             VisibleColumns.Clear();

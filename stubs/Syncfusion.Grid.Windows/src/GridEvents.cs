@@ -290,9 +290,18 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridCutPasteEventArgs : EventArgs
     {
         public GridCutPasteEventArgs()
+            : this(new GridRangeInfoList())
         {
+        }
+
+        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
+        {
+            RangeList = rangeList;
             Result = true;
         }
+
+        /// <summary>The ranges the operation works on.</summary>
+        public GridRangeInfoList RangeList { get; private set; }
 
         /// <summary>Whether the clipboard operation goes ahead (read only where Handled is set).</summary>
         public bool Result { get; set; }
@@ -537,6 +546,8 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool Handled { get; set; }
     }
+
+    public delegate void GridCellTextEventHandler(object sender, GridCellTextEventArgs e);
 
     /// <summary>The current cell is about to move to the cell given (a handler cancels the move).</summary>
     public class GridCurrentCellMovingEventArgs : CancelEventArgs
