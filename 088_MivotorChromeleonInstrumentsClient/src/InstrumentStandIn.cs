@@ -200,6 +200,25 @@ namespace Mivotor.Chromeleon.Instruments.Client
             get { return m_QueueItems.OfType<QueueItem>().Where(item => item.IsRunningOrPaused).Select(item => item.CurrentInjectionUri).FirstOrDefault(); }
         }
 
+        /// <summary>The injections the queue prepares next: none, the stand-in prepares nothing for its queue.</summary>
+        public IEnumerable<Uri> PreparingInjectionUris
+        {
+            get { return Enumerable.Empty<Uri>(); }
+        }
+
+        /// <summary>The status of each injection of the running sequence, none of which has run here; null while no sequence runs.</summary>
+        public IReadOnlyDictionary<int, int> CurrentInjectionListStatus
+        {
+            get { return m_QueueItems.OfType<QueueItem>().Any(item => item.IsRunningOrPaused) ? new Dictionary<int, int>() : null; }
+        }
+
+        /// <summary>The sequence as the queue holds it (no injection of it has run here); null when it is not in the queue.</summary>
+        public QueueSequenceData GetSequenceData(Uri sequenceUri)
+        {
+            ISequenceQueueUiItem item = m_QueueItems.FirstOrDefault(queueItem => queueItem.SequenceUri != null && UriHelper.IsUriMatch(queueItem.SequenceUri, sequenceUri));
+            return item == null ? null : new QueueSequenceData(item.SequenceUri, new Dictionary<int, int>());
+        }
+
         public IQueueControl QueueControl
         {
             get { return this; }
