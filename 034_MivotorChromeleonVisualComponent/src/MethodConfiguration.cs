@@ -6,7 +6,9 @@ using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Help;
+using Mivotor.Chromeleon.InstrumentMethodEditor;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
 using Mivotor.Common.Controls;
 using Syncfusion.Windows.Forms.Tools;
 
