@@ -754,7 +754,12 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>
         /// The item is a standard of a layout (its category text is Standard1 to Standard5)
         /// </summary>
-        Standard = 6
+        Standard = 6,
+
+        /// <summary>
+        /// No category of a sample: a layout skips it when it orders its samples by category
+        /// </summary>
+        getCut = 7
     };
 
     // Reflection and serialization of CIS/COM objects relies on this enum,

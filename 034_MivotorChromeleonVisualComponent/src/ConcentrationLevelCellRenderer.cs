@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         // record.
                         SampleType st = (SampleType)Mivotor.Common.Utilities.EnumHelper.GetEnumValue(sampleType, typeof(SampleType));
 
-                        if (st == SampleType.Calibration || st == SampleType.CalibrationVerification)
+                        if (st == SampleType.Calibration || st == SampleType.Validation)
                         {
                             GridStyleInfo procMethStyle = grid.Model[RowIndex, procMethRelInd];
                             string procMethName = procMethStyle.Text;

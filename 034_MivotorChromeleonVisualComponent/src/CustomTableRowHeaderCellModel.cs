@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         protected override void OnDrawDisplayText(Graphics g, Rectangle textRectangle, int rowIndex, int colIndex, GridStyleInfo style)
         {
             bool bIsDrawn = false;
-            Element e = TableControl.Table.DisplayElements[style.CellIdentity.RowIndex];
+            Element e = TableControl.Table.DisplayElements[((GridTableCellStyleInfo)style).CellIdentity.RowIndex];
             if (e != null && e.Kind == DisplayElementKind.Record && e.ParentRecord != null)
             {
                 Record record = e.GetRecord();
@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         protected virtual string GetRowHeaderText(int rowIndex, int colIndex, GridStyleInfo style)
         {
-            Element e = TableControl.Table.DisplayElements[style.CellIdentity.RowIndex];
+            Element e = TableControl.Table.DisplayElements[((GridTableCellStyleInfo)style).CellIdentity.RowIndex];
             if (e.IsRecord())
             {
                 Record record = e.GetRecord();

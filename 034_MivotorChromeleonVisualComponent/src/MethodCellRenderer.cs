@@ -52,7 +52,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             IValue value = GetCurrentValue();
             if (value != null)
             {
-                IChoiceCollection strings = value.ChromeleonType.UserInterfaceHelper.GetChoiceList(DefaultFormat);
+                IList<string> strings = value.ChromeleonType.UserInterfaceHelper.GetChoiceList(DefaultFormat);
                 // The placeholder is added only when the type offers choices. It goes first, and
                 // any existing empty choice is removed first so "no value" appears exactly once.
                 if (strings.Count > 0)

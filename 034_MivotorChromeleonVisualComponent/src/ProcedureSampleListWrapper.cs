@@ -398,7 +398,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 return;
             }
 
-            foreach (var customField in m_InnerList.CustomFields)
+            foreach (ICustomField customField in m_InnerList.CustomFields)
             {
                 if (!sample.CustomFieldValues.ContainsMappingName(customField.MappingName))
                 {

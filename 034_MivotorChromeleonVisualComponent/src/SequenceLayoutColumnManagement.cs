@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     {
       // Without a layout, the default field set supplies the fixed columns and the layout and
       // custom field loops below are skipped.
-      var fields = sequenceLayout == null ? SequenceLayout.DefaultFieldCollection : sequenceLayout.Fields;
+      var fields = sequenceLayout == null ? SequenceLayout.OriginalDefaultFieldCollection : sequenceLayout.Fields;
 
       // If the resource has no caption for this key, the key itself becomes the header text.
       var columnHeader = SequenceEditorControl.Properties.ColumnCaptionText.ResourceManager.GetString(SequenceEditorControl.ColumnsSetupMixin.ChromatogramPlotCellType)
@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         SequenceEditorViewLayout sequenceEditorColManagement = SequenceEditorViewLayout.LoadLayout(sequence);
         // Only custom columns of the stored layout are used to override columns here.
-        List<IColumnVisibilityManagement> customColumnVisibilityManagement = sequenceEditorColManagement.ColumnVisibilityManagement.Where(c => c.IsCustom).ToList();
+        List<ColumnInfo> customColumnVisibilityManagement = sequenceEditorColManagement.ColumnVisibilityManagement.Where(c => c.IsCustom).ToList();
         var columnManager = new SequenceEditorViewLayout
                             {
                               FrozenColumns = FrozenColumns,
@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
               }
               // The header is always rebuilt from the field's short name with the custom prefix,
               // overwriting any saved header text.
-              colInfo.HeaderText = Mivotor.Common.Controls.ColumnVisibilityManagement.CustomColumnPrefix + field.ShortName;
+              colInfo.HeaderText = Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager.ColumnVisibilityManagement.CustomColumnPrefix + field.ShortName;
 
               // Types are copied only when the field is first attached; later type changes come
               // through UpdateColumnInfoType.
@@ -478,6 +478,58 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
           }
           colInfo.Types = typeCollection;
         }
+      }
+    }
+
+    /// <summary>
+    /// Whether a column of the layout shows <paramref name="field"/> (a column is kept under its field's mapping name).
+    /// </summary>
+    private bool ContainsField(IField field)
+    {
+      return ColumnVisibilityManagement.Any(column => column.OriginalName == field.MappingName);
+    }
+
+    /// <summary>
+    /// Puts the column <paramref name="colInfo"/> on the grid: its descriptor (bound to the column's binding name; the
+    /// chromatogram plot and the locked injection columns show no field of the samples and are unbound) takes the
+    /// column's header, width, cell type, font, alignment and read-only state; a visible column is shown after the
+    /// columns shown so far.
+    /// </summary>
+    private static void AddColumnInfo(Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl gridCtrl, ColumnInfo colInfo, bool visible)
+    {
+      var descriptor = gridCtrl.TableDescriptor;
+      string mappingName = string.IsNullOrEmpty(colInfo.GridBindingName) ? colInfo.OriginalName : colInfo.GridBindingName;
+      var column = descriptor.Columns[colInfo.OriginalName];
+      if (column == null)
+      {
+        column = new Syncfusion.Windows.Forms.Grid.Grouping.GridColumnDescriptor(colInfo.OriginalName, mappingName, colInfo.HeaderText);
+        descriptor.Columns.Add(column);
+      }
+      bool unbound = colInfo.OriginalName == SequenceEditorControl.ColumnsSetupMixin.ChromatogramPlotCellType
+                     || colInfo.OriginalName == SequenceEditorControl.ColumnsSetupMixin.ColumnNameSingleInjectionLocked;
+      if (unbound && !descriptor.UnboundFields.Contains(mappingName))
+      {
+        descriptor.UnboundFields.Add(mappingName);
+      }
+      column.MappingName = mappingName;
+      column.HeaderText = colInfo.HeaderText;
+      if (colInfo.Width > 0)
+      {
+        column.Width = colInfo.Width;
+      }
+      column.ReadOnly = colInfo.ReadOnly;
+      if (!string.IsNullOrEmpty(colInfo.CellType))
+      {
+        column.Appearance.AnyRecordFieldCell.CellType = colInfo.CellType;
+      }
+      if (colInfo.CellFont != null)
+      {
+        column.Appearance.AnyRecordFieldCell.Font = colInfo.CellFont;
+      }
+      column.Appearance.AnyRecordFieldCell.HorizontalAlignment = colInfo.HorizontalAlignment;
+      if (visible && !descriptor.VisibleColumns.Contains(colInfo.OriginalName))
+      {
+        descriptor.VisibleColumns.Add(colInfo.OriginalName);
       }
     }
 

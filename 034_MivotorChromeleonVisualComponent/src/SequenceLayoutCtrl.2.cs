@@ -130,7 +130,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     GridTableCellStyleInfo styleInfo = m_GridCtrl.TableControl.GetTableViewStyleInfo(range.Top, range.Left);
                     if (styleInfo != null)
                     {
-                        if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.RowHeader || styleInfo.TableCellIdentity.TableCellType == GridTableCellType.Status)
+                        if (styleInfo.TableCellIdentity.TableCellType == GridTableCellType.RecordRowHeaderCell || styleInfo.TableCellIdentity.TableCellType == GridTableCellType.AlternateRecordRowHeaderCell)
                         {
                             canCopy = false;
                         }

@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 }
                 else if (colDescriptor.Name.Equals("Name"))
                 {
-                    ValidationResult nameValidation = DataItemArgumentTester.ValidateItemName(pasteValue, ItemTypeId.Sample);   
+                    ValidationResult nameValidation = DataItemArgumentTester.ValidateItemName(pasteValue, ItemTypeId.ProcedureSample);   
                     if(nameValidation.Successful)
                         validationResult = true;
                 }
@@ -375,7 +375,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             if (curCell.Renderer != null)
             {
                 GridTableCellStyleInfo tableCellStyleInfo = m_GridCtrl.TableControl.GetTableViewStyleInfo(curCell.RowIndex, curCell.ColIndex);
-                if (tableCellStyleInfo == null || tableCellStyleInfo.TableCellIdentity.TableCellType != GridTableCellType.DataCell &&
+                if (tableCellStyleInfo == null || tableCellStyleInfo.TableCellIdentity.TableCellType != GridTableCellType.AlternateRecordFieldCell &&
                     tableCellStyleInfo.TableCellIdentity.TableCellType != GridTableCellType.RecordFieldCell &&
                     tableCellStyleInfo.TableCellIdentity.TableCellType != GridTableCellType.RecordRowHeaderCell)
                     return false;
@@ -504,7 +504,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                                     // method clears the level, and a new method that
                                                     // lacks the current level also clears it, so no row
                                                     // is left with a level its method does not define.
-                                                    if (sampleType == SampleType.Standard || sampleType == SampleType.CheckStandard)
+                                                    if (sampleType == SampleType.Standard || sampleType == SampleType.Validation)
                                                     {
                                                         if (string.IsNullOrEmpty(newFillProcMethName))
                                                         {
@@ -529,7 +529,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                                     // Only standards and check standards keep a
                                                     // concentration level; changing a row to any other
                                                     // type clears it first.
-                                                    if (sampleType != SampleType.Standard && sampleType != SampleType.CheckStandard)
+                                                    if (sampleType != SampleType.Standard && sampleType != SampleType.Validation)
                                                     {
                                                         string procLvl = rec.GetValue(concLvlColDescrip.FieldDescriptor) as string;
                                                         if (!string.IsNullOrEmpty(procLvl))

@@ -211,8 +211,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         // Switching to any type other than blank or unknown clears an existing
                         // concentration level. The record is then redrawn so the cell shows it as
                         // read-only and empty.
-                        if ( sampleType != SampleType.blank &&
-                             sampleType != SampleType.unknown )
+                        if ( sampleType != SampleType.Blank &&
+                             sampleType != SampleType.Unknown )
                         {
                             string concLevel = record.GetValue ( "ConcentrationLevel_BindingValue" ) as string;
                             if ( !String.IsNullOrEmpty ( concLevel ) )
@@ -369,7 +369,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         if ( procedureSample.Type.Value != null )
                         {
                             var sampleType = (SampleType)(int)procedureSample.Type.Value.Value;
-                            if ( sampleType != SampleType.unknown && sampleType != SampleType.blank )
+                            if ( sampleType != SampleType.Unknown && sampleType != SampleType.Blank )
                             {
                                 SetStyleReadOnly ( e.Style );
                             }

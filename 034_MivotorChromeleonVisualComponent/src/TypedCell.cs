@@ -510,7 +510,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             IValue val = GetCurrentValue();
             if (val != null)
             {
-                IChoiceCollection choices = val.ChromeleonType.UserInterfaceHelper.GetChoiceList(DefaultFormat);
+                IList<string> choices = val.ChromeleonType.UserInterfaceHelper.GetChoiceList(DefaultFormat);
                 // When null is allowed, any empty choice is replaced by the placeholder entry,
                 // which goes first in the list.
                 if (choices.Count > 0 && val.ChromeleonType.AllowNullValue)

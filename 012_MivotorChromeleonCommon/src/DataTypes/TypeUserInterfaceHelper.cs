@@ -30,6 +30,16 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
+        /// <summary>A value may be typed in: all but a numeric type without a range, whose values are its names only.</summary>
+        public bool UseTypeInEditor
+        {
+            get
+            {
+                var numeric = m_Type as ITypeNumeric;
+                return numeric == null || numeric.Range != null || numeric.DiscreteValues.Count == 0;
+            }
+        }
+
         /// <summary>The names of the values, as the type writes them with the format info.</summary>
         public IList<string> GetChoiceList(IFormatProvider formatInfo)
         {

@@ -45,6 +45,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_Grid; }
         }
 
+        /// <summary>Draws the rows of <paramref name="element"/> (a record, a caption) again.</summary>
+        public void InvalidateElement(Element element)
+        {
+            GridRangeInfo range = Table.GetElementRangeInfo(element);
+            if (!range.IsEmpty)
+            {
+                InvalidateRange(range);
+            }
+        }
+
         /// <summary>The current cell of the table the user works in (there are no nested tables shown here).</summary>
         public GridCurrentCell GetNestedCurrentCell()
         {
@@ -943,6 +953,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_TableModel.ColWidths.ResizeToFit(GridRangeInfo.Table(), GridResizeToFitOptions.NoShrinkSize);
         }
 
+        /// <summary>Raised when a value typed into a cell is refused by its record; a handler that cancels keeps the exception from being thrown on.</summary>
+        public event ExceptionRaisedEventHandler ExceptionRaised;
+
+        internal void RaiseExceptionRaised(ExceptionRaisedEventArgs e)
+        {
+            ExceptionRaised?.Invoke(this, e);
+        }
+
         internal void RaiseQueryCellStyleInfo(GridTableCellStyleInfoEventArgs e)
         {
             OnQueryCellStyleInfo(e);
@@ -1252,6 +1270,21 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         internal GridCaptionRow(Table table, Group group)
             : base(table, group, DisplayElementKind.Caption)
         {
+            ParentSection = new GridCaptionSection(group);
         }
+
+        /// <summary>The caption section of the group the row captions.</summary>
+        public GridCaptionSection ParentSection { get; private set; }
+    }
+
+    /// <summary>The caption part of a group.</summary>
+    public class GridCaptionSection
+    {
+        internal GridCaptionSection(Group group)
+        {
+            ParentGroup = group;
+        }
+
+        public Group ParentGroup { get; private set; }
     }
 }

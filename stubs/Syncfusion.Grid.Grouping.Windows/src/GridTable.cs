@@ -21,6 +21,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
+        /// <summary>New groups start expanded where the top-level group options say so.</summary>
+        protected override bool NewGroupsExpanded
+        {
+            get { return ((GridTableDescriptor)TableDescriptor).TopLevelGroupOptions.IsExpandedInitialValue; }
+        }
+
         /// <summary>A table of <paramref name="tableDescriptor"/>; nested under <paramref name="relationParentTable"/> when that is given.</summary>
         public GridTable(GridTableDescriptor tableDescriptor, GridTable relationParentTable)
             : base(tableDescriptor)
@@ -617,7 +623,21 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 return;
             }
             object originalValue = record.GetValue(field);
-            record.SetValue(field, changing.NewValue);
+            try
+            {
+                record.SetValue(field, changing.NewValue);
+            }
+            catch (Exception ex)
+            {
+                // The grid's listeners may deal with a value the record refuses; else it is thrown on.
+                var raised = new ExceptionRaisedEventArgs(ex);
+                m_Grid.RaiseExceptionRaised(raised);
+                if (!raised.Cancel)
+                {
+                    throw;
+                }
+                return;
+            }
             table.RaiseRecordValueChanged(new RecordValueChangedEventArgs(record, column.Name, column.FieldDescriptor));
             // The cell's edit ends here: the listeners see the field it changed, then the edit is forgotten.
             table.CurrentRecordManager.Track(column.FieldDescriptor != null ? column.FieldDescriptor.Name : field, originalValue, record.GetValue(field));

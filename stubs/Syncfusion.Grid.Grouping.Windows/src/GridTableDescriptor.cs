@@ -116,6 +116,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public bool AllowGroupByColumn { get; set; } = true;
 
+        /// <summary>The column's index among the shown columns (0 the first); below minus the indent count where it is not shown.</summary>
+        public int GetRelativeColumnIndex()
+        {
+            int colIndex = TableDescriptor == null ? -1 : TableDescriptor.ColumnToColIndex(this);
+            return colIndex < 0 ? -1 - (TableDescriptor == null ? 0 : TableDescriptor.GetColumnIndentCount()) : colIndex - TableDescriptor.GetColumnIndentCount();
+        }
+
         /// <summary>Back to the default width.</summary>
         public void ResetWidth()
         {
@@ -586,6 +593,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool ShowEmptyGroups { get; set; }
 
         public bool ShowCaptionPlusMinus { get; set; } = true;
+
+        /// <summary>Whether groups start expanded when they first show.</summary>
+        public bool IsExpandedInitialValue { get; set; }
     }
 
     /// <summary>The relations of a table by name (the list properties of its records while it is not cleared).</summary>

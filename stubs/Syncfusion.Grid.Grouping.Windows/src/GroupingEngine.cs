@@ -538,6 +538,12 @@ namespace Syncfusion.Grouping
 
         public List<Record> Records { get; private set; }
 
+        /// <summary>The elements the group holds: its caption, its groups and its records.</summary>
+        public int GetChildCount()
+        {
+            return 1 + Groups.Count + Records.Count;
+        }
+
         public bool IsExpanded
         {
             get { return m_Expanded; }
@@ -983,16 +989,23 @@ namespace Syncfusion.Grouping
         private Group BuildGroups()
         {
             var expanded = new HashSet<string>();
+            var known = new HashSet<string>();
             if (m_TopLevelGroup != null)
             {
-                CollectExpanded(m_TopLevelGroup, expanded);
+                CollectExpanded(m_TopLevelGroup, expanded, known);
             }
             var top = new Group(this, null, null, null);
-            Fill(top, m_Filtered, 0, expanded);
+            Fill(top, m_Filtered, 0, expanded, known);
             return top;
         }
 
-        private void Fill(Group group, List<Record> records, int level, HashSet<string> expanded)
+        /// <summary>Whether a group that was not shown before starts expanded.</summary>
+        protected virtual bool NewGroupsExpanded
+        {
+            get { return false; }
+        }
+
+        private void Fill(Group group, List<Record> records, int level, HashSet<string> expanded, HashSet<string> known)
         {
             if (level >= TableDescriptor.GroupedColumns.Count)
             {
@@ -1005,24 +1018,26 @@ namespace Syncfusion.Grouping
             foreach (var part in records.GroupBy(r => categorizer != null ? categorizer.GetGroupByCategoryKey(grouped, false, r) : Convert.ToString(GetFieldValue(r, column))))
             {
                 var child = new Group(this, group, column, categorizer != null ? part.Key : GetFieldValue(part.First(), column));
-                if (expanded.Contains(child.UniqueGroupIdsToString()))
+                string id = child.UniqueGroupIdsToString();
+                if (expanded.Contains(id) || (NewGroupsExpanded && !known.Contains(id)))
                 {
                     child.SetExpanded(true, false, false);
                 }
                 group.Groups.Add(child);
-                Fill(child, part.ToList(), level + 1, expanded);
+                Fill(child, part.ToList(), level + 1, expanded, known);
             }
         }
 
-        private static void CollectExpanded(Group group, HashSet<string> expanded)
+        private static void CollectExpanded(Group group, HashSet<string> expanded, HashSet<string> known)
         {
             foreach (Group child in group.Groups)
             {
+                known.Add(child.UniqueGroupIdsToString());
                 if (child.IsExpanded)
                 {
                     expanded.Add(child.UniqueGroupIdsToString());
                 }
-                CollectExpanded(child, expanded);
+                CollectExpanded(child, expanded, known);
             }
         }
 

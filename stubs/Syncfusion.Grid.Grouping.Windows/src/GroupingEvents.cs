@@ -151,7 +151,12 @@ namespace Syncfusion.Grouping
         }
 
         public Exception Exception { get; private set; }
+
+        /// <summary>Set by a handler that has dealt with the exception: it is not thrown on.</summary>
+        public bool Cancel { get; set; }
     }
+
+    public delegate void ExceptionRaisedEventHandler(object sender, ExceptionRaisedEventArgs e);
     /// <summary>One field of the record being edited: its value before the edit and now, and an error the edit met.</summary>
     public class CurrentRecordProperty
     {
@@ -244,6 +249,12 @@ namespace Syncfusion.Grouping
         internal void Clear()
         {
             Properties.Clear();
+        }
+
+        /// <summary>Forgets what is known of the current record's edit (after the columns changed).</summary>
+        public void Reinititalize()
+        {
+            Clear();
         }
     }
 

@@ -377,6 +377,11 @@ namespace Syncfusion.Windows.Forms.Grid
             Grid.DrawText(g, style.Text, clientRectangle, style, rowIndex, colIndex);
         }
 
+        /// <summary>The renderer's pop-up (a list, a drop-down) is about to show.</summary>
+        protected virtual void OnShowDropDown()
+        {
+        }
+
         protected virtual bool OnStartEditing()
         {
             return !IsReadOnly();
@@ -691,7 +696,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         private void OnTextBoxKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter)
+            if (Grid.RaiseCurrentCellControlKeyMessage(e.KeyData))
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+            }
+            else if (e.KeyCode == Keys.Enter)
             {
                 e.Handled = true;
                 e.SuppressKeyPress = true;

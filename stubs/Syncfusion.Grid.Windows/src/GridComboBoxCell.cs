@@ -19,6 +19,9 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>Whether a double click on the cell selects the next item of its list.</summary>
+        public bool AllowDoubleClickChangeSelectedIndex { get; set; } = true;
+
         protected GridComboBoxCellModel(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
@@ -47,6 +50,22 @@ namespace Syncfusion.Windows.Forms.Grid
     /// <summary>The list a combo box cell drops down: the items from its DataSource.</summary>
     public class GridComboBoxListBoxPart : ComboBox
     {
+        /// <summary>The item the open list shows at its top (the list scrolls to it: it is highlighted); kept within the items.</summary>
+        public int TopIndex
+        {
+            get { return DroppedDown && SelectedIndex >= 0 ? SelectedIndex : m_TopIndex; }
+            set
+            {
+                m_TopIndex = Math.Max(0, Math.Min(value, Items.Count - 1));
+                if (DroppedDown && Items.Count > 0)
+                {
+                    SelectedIndex = m_TopIndex;
+                }
+            }
+        }
+
+        private int m_TopIndex;
+
         /// <summary>How many items show at most without scrolling.</summary>
         public int DropDownRows
         {
@@ -67,6 +86,26 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             DropDownButton = new GridCellButton(this);
             AddButton(DropDownButton);
+            grid.CellDoubleClick += OnGridCellDoubleClick;
+        }
+
+        /// <summary>A double click on a cell of this renderer that shows a list selects the list's next item (after the last, the first), where the model allows it.</summary>
+        private void OnGridCellDoubleClick(object sender, GridCellClickEventArgs e)
+        {
+            var comboModel = Model as GridComboBoxCellModel;
+            if (comboModel == null || !comboModel.AllowDoubleClickChangeSelectedIndex || !ShowsList || IsReadOnly()
+                || CurrentCell.Renderer != this || CurrentCell.RowIndex != e.RowIndex || CurrentCell.ColIndex != e.ColIndex)
+            {
+                return;
+            }
+            if (!IsEditing)
+            {
+                CurrentCell.BeginEdit();
+            }
+            if (m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.Items.Count > 0)
+            {
+                m_ComboBox.SelectedIndex = (m_ComboBox.SelectedIndex + 1) % m_ComboBox.Items.Count;
+            }
         }
 
         /// <summary>A click on the drop-down button edits the cell and drops its list down.</summary>
@@ -172,7 +211,7 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Style = StyleInfo;
             m_ComboBox.DataSource = null;
             m_ComboBox.Items.Clear();
-            m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
+            m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive || DisableTextBox ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
             GridComboSelectionOptions completion = m_Style.AutoCompleteInEditMode;
             m_ComboBox.AutoCompleteMode = (completion & GridComboSelectionOptions.AutoComplete) != 0
                 ? ((completion & GridComboSelectionOptions.AutoSuggest) != 0 ? AutoCompleteMode.SuggestAppend : AutoCompleteMode.Append)
@@ -240,6 +279,9 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Whether the cell's text cannot be typed (its value is chosen from the list only).</summary>
+        public bool DisableTextBox { get; set; }
+
         /// <summary>Whether the list of the current cell is dropped down.</summary>
         public bool IsDroppedDown
         {
@@ -261,7 +303,7 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The list is about to drop down.</summary>
-        protected virtual void OnShowDropDown()
+        protected override void OnShowDropDown()
         {
         }
 
@@ -287,6 +329,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         private void OnComboBoxKeyDown(object sender, KeyEventArgs e)
         {
+            if (Grid.RaiseCurrentCellControlKeyMessage(e.KeyData))
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                return;
+            }
             bool droppedDown = m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.DroppedDown;
             if (e.KeyCode == Keys.Enter && !droppedDown)
             {

@@ -423,7 +423,18 @@ namespace Syncfusion.Windows.Forms.Grid
             Controls.Add(m_VScroll);
             Controls.Add(m_HScroll);
             m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
-            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); HorizontalScroll?.Invoke(this, e); };
+            m_HScroll.Scroll += (sender, e) =>
+            {
+                int leftColIndex = FirstScrollableCol + m_HScroll.Value;
+                if (leftColIndex != m_LeftColIndex && !RaiseLeftColChanging(leftColIndex))
+                {
+                    m_HScroll.Value = Math.Max(0, m_LeftColIndex - FirstScrollableCol);
+                    return;
+                }
+                m_LeftColIndex = leftColIndex;
+                Invalidate();
+                HorizontalScroll?.Invoke(this, e);
+            };
             Model = model;
         }
 
@@ -594,12 +605,55 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Raised before the first scrolled column changes (Index: the new one); cancelling keeps the grid where it is.</summary>
+        public event GridRowColIndexChangingEventHandler LeftColChanging;
+
+        /// <summary>Raised before the grid scrolls sideways (Position: the pixels scrolled past then); cancelling keeps it where it is.</summary>
+        public event GridScrollPositionChangingEventHandler HScrollPixelPosChanging;
+
+        /// <summary>Raised for a key pressed in the control that edits the current cell (the key in the message's WParam); a handler that sets Handled keeps the key from the control.</summary>
+        public event GridCurrentCellControlKeyMessageEventHandler CurrentCellControlKeyMessage;
+
+        /// <summary>Asks the listeners whether the grid may scroll so that <paramref name="leftColIndex"/> is the first scrolled column.</summary>
+        private bool RaiseLeftColChanging(int leftColIndex)
+        {
+            var indexChanging = new GridRowColIndexChangingEventArgs(leftColIndex);
+            LeftColChanging?.Invoke(this, indexChanging);
+            if (indexChanging.Cancel)
+            {
+                return false;
+            }
+            int position = 0;
+            for (int col = FirstScrollableCol; col < leftColIndex; col++)
+            {
+                position += Model.ColWidths[col];
+            }
+            var positionChanging = new GridScrollPositionChangingEventArgs(position);
+            HScrollPixelPosChanging?.Invoke(this, positionChanging);
+            return !positionChanging.Cancel;
+        }
+
+        /// <summary>Tells the listeners of a key pressed in the current cell's editing control; true where one handled it.</summary>
+        internal bool RaiseCurrentCellControlKeyMessage(Keys keyData)
+        {
+            const int WM_KEYDOWN = 0x0100;
+            var message = Message.Create(IsHandleCreated ? Handle : IntPtr.Zero, WM_KEYDOWN, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
+            var e = new GridCurrentCellControlKeyMessageEventArgs(message);
+            CurrentCellControlKeyMessage?.Invoke(this, e);
+            return e.Handled;
+        }
+
         public int LeftColIndex
         {
             get { return m_LeftColIndex; }
             set
             {
-                m_LeftColIndex = Math.Max(FirstScrollableCol, Math.Min(value, Math.Max(FirstScrollableCol, Model.ColCount)));
+                int leftColIndex = Math.Max(FirstScrollableCol, Math.Min(value, Math.Max(FirstScrollableCol, Model.ColCount)));
+                if (leftColIndex != m_LeftColIndex && !RaiseLeftColChanging(leftColIndex))
+                {
+                    return;
+                }
+                m_LeftColIndex = leftColIndex;
                 UpdateScrollBars();
                 Invalidate();
             }

@@ -154,6 +154,8 @@ namespace Syncfusion.Windows.Forms.Grid
         SetCurrentCell,
         SelectRange,
         Clear,
+        /// <summary>The mouse is dragged over cells with a button down.</summary>
+        MouseMove,
     }
 
     /// <summary>How a range is widened before it is drawn again.</summary>

@@ -537,4 +537,46 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     public delegate void GridCurrentCellMovingEventHandler(object sender, GridCurrentCellMovingEventArgs e);
+
+    /// <summary>A row or column index is about to change to <see cref="Index"/>.</summary>
+    public class GridRowColIndexChangingEventArgs : CancelEventArgs
+    {
+        public GridRowColIndexChangingEventArgs(int index)
+        {
+            Index = index;
+        }
+
+        public int Index { get; private set; }
+    }
+
+    public delegate void GridRowColIndexChangingEventHandler(object sender, GridRowColIndexChangingEventArgs e);
+
+    /// <summary>A scroll position (in pixels) is about to change to <see cref="Position"/>.</summary>
+    public class GridScrollPositionChangingEventArgs : CancelEventArgs
+    {
+        public GridScrollPositionChangingEventArgs(int position)
+        {
+            Position = position;
+        }
+
+        public int Position { get; private set; }
+    }
+
+    public delegate void GridScrollPositionChangingEventHandler(object sender, GridScrollPositionChangingEventArgs e);
+
+    /// <summary>A key message for the control that edits the current cell.</summary>
+    public class GridCurrentCellControlKeyMessageEventArgs : EventArgs
+    {
+        public GridCurrentCellControlKeyMessageEventArgs(Message msg)
+        {
+            Msg = msg;
+        }
+
+        public Message Msg { get; private set; }
+
+        /// <summary>Set by a handler that dealt with the key: the control does not get it.</summary>
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridCurrentCellControlKeyMessageEventHandler(object sender, GridCurrentCellControlKeyMessageEventArgs e);
 }

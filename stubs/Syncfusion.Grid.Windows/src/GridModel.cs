@@ -498,6 +498,16 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_RowCount;
         private int m_ColCount;
 
+        /// <summary>The view of the model the user works in: the one holding the focus, else the first not disposed.</summary>
+        public GridControlBase ActiveGridView
+        {
+            get
+            {
+                return m_Views.FirstOrDefault(view => !view.IsDisposed && view.ContainsFocus)
+                    ?? m_Views.FirstOrDefault(view => !view.IsDisposed);
+            }
+        }
+
         public GridModel()
         {
             ColWidths = new GridModelRowColSizeIndexer(this, false, 65);

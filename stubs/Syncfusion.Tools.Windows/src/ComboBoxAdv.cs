@@ -164,6 +164,38 @@ namespace Syncfusion.Windows.Forms.Tools
             get { return this; }
         }
 
+        /// <summary>The list box of the combo box's items (the combo box itself here).</summary>
+        public ComboBoxAdv ListBox
+        {
+            get { return this; }
+        }
+
+        /// <summary>The button that drops the list down: the right end of the box.</summary>
+        public DropDownButtonPart DropDownButton
+        {
+            get { return new DropDownButtonPart(this); }
+        }
+
+        /// <summary>The drop-down button of a combo box: where it is drawn.</summary>
+        public class DropDownButtonPart
+        {
+            private readonly ComboBoxAdv m_Owner;
+
+            internal DropDownButtonPart(ComboBoxAdv owner)
+            {
+                m_Owner = owner;
+            }
+
+            public Rectangle Bounds
+            {
+                get
+                {
+                    int width = SystemInformation.VerticalScrollBarWidth;
+                    return new Rectangle(m_Owner.Width - width, 0, width, m_Owner.Height);
+                }
+            }
+        }
+
         public Color FlatBorderColor { get; set; }
 
         public Border3DStyle Border3DStyle { get; set; }

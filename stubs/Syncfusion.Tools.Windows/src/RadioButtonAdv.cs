@@ -33,6 +33,7 @@ namespace Syncfusion.Windows.Forms.Tools
         Office,
         UseXPStyles,
         Windows2000,
+        Office2010,
     }
 
     public class RadioButtonAdv : RadioButton, ISupportInitialize

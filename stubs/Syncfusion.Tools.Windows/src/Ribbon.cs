@@ -105,6 +105,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Black,
             Managed,
             Office2007,
+            Office2007Blue,
         }
 
         public ToolStripEx()

@@ -18,6 +18,7 @@ namespace Syncfusion.Windows.Forms.Tools.Enums
         Office2010,
         Style9,
         Lite,
+        Office2013,
     }
 
     /// <summary>The panel a click on the splitter's toggle collapses.</summary>

@@ -154,6 +154,11 @@ namespace Syncfusion.Windows.Forms.Tools
     {
     }
 
+    /// <summary>Tab renderer of the Visual Studio 2005 look (a TabControlAdv.TabStyle value).</summary>
+    public class TabRendererWhidbey
+    {
+    }
+
     public class ContextMenuStripEx : ContextMenuStrip
     {
         public enum ContextMenuStyle
@@ -161,6 +166,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Default,
             Office2007,
             Metro,
+            Office2010TaskBar,
         }
 
         public ContextMenuStyle Style { get; set; }

@@ -64,6 +64,26 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
             m_GridBindingName = customField.MappingName + (bindingSuffix ?? string.Empty);
         }
 
+        /// <summary>The column of a field: named after its mapping name, its long name as header; a custom variable's column where the field is one.</summary>
+        public ColumnInfo(IField field, bool visible, int width, string cellType, bool readOnly, string bindingSuffix)
+            : this(field, field.LongName, field.MappingName, field.ShortName, visible, width, field is ICustomField, cellType, null, GridHorizontalAlignment.Left, readOnly)
+        {
+            m_GridBindingName = field.MappingName + (bindingSuffix ?? string.Empty);
+        }
+
+        /// <summary>The editable column of a field (see the constructor above).</summary>
+        public ColumnInfo(IField field, bool visible, int width, string cellType, string bindingSuffix)
+            : this(field, visible, width, cellType, false, bindingSuffix)
+        {
+        }
+
+        /// <summary>A column that shows no field of the data (its cells are filled by the grid's owner).</summary>
+        public ColumnInfo(string headerText, string name, string description, bool visible, int width, bool isCustom,
+            string cellType, GridFontInfo cellFont, GridHorizontalAlignment horizontalAlignment, bool readOnly)
+            : this(null, headerText, name, description, visible, width, isCustom, cellType, cellFont, horizontalAlignment, readOnly)
+        {
+        }
+
         public ColumnInfo(IField field, string headerText, string name, string description, bool visible, int width, bool isCustom,
             string cellType, GridFontInfo cellFont, GridHorizontalAlignment horizontalAlignment, bool readOnly)
         {
@@ -82,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
         }
 
         /// <summary>The field the column shows (not kept when the layout is stored).</summary>
-        public IField Field { get; private set; }
+        public IField Field { get; set; }
 
         public string OriginalName
         {

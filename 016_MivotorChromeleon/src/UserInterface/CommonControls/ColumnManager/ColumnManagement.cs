@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
     /// on a grid.
     /// </summary>
     [CmDataContract]
-    public abstract class ColumnManagement<T> : ICloneable
+    public abstract class ColumnManagement<T> : ICloneable, ICmSerializable
     {
         [CmDataMember(MemberName = "Columns", IsRequired = false)]
         private ColumnVisibilityManagement m_ColumnVisibilityManagement = new ColumnVisibilityManagement();
@@ -94,5 +94,19 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
         }
 
         public abstract object Clone();
+
+        /// <summary>
+        /// Called by the reader after the stored members are read (by their attributes): columns the reader
+        /// could not make (stored types it does not know) are dropped. A derived layout mends what it reads.
+        /// </summary>
+        public virtual void ReadFrom(ICmSerializationSource source)
+        {
+            ColumnVisibilityManagement.RemoveAll(column => column == null);
+        }
+
+        /// <summary>Called by the writer after the members are written (by their attributes); a column layout writes nothing besides them.</summary>
+        public virtual void WriteTo(ICmSerializationTarget target)
+        {
+        }
     }
 }

@@ -4,7 +4,7 @@ using Syncfusion.Windows.Forms.Grid;
 namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
 {
     /// <summary>What a column layout keeps of one column.</summary>
-    public interface IColumnVisibilityManagement
+    public interface IColumnVisibilityManagement : System.ICloneable
     {
         /// <summary>The column's name in the grid.</summary>
         string OriginalName { get; }
