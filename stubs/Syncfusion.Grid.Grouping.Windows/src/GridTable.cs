@@ -420,7 +420,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>The view showing this model.</summary>
-        public GridTableControl ActiveGridView
+        public new GridTableControl ActiveGridView
         {
             get { return m_Grid.TableControl; }
         }
