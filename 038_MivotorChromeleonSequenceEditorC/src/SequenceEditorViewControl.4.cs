@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
       }
       else
       {
-        if (e.ModificationType == DataItemListModificationType.ItemsDeleted)
+        if (e.ModificationType == DataItemListModificationType.Removed)
         {
           // If the pollng task was running and the underlying changes are
           // not executed by the polling task, enable it.
@@ -697,7 +697,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
         else if (gridTableCellStyleInfoIdentity.DisplayElement.Kind == DisplayElementKind.Record)
         {
-          RecordEntry record = gridTableCellStyleInfoIdentity.DisplayElement.ParentRecord;
+          Record record = gridTableCellStyleInfoIdentity.DisplayElement.ParentRecord;
           if (record != null)
           {
             IInjection injection = record.GetData() as IInjection;

@@ -30,14 +30,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             }
         }
 
-        /// <summary>A value may be typed in: all but a numeric type without a range, whose values are its names only.</summary>
+        /// <summary>The values are typed in (the type does not restrict them to a list of names).</summary>
         public bool UseTypeInEditor
         {
-            get
-            {
-                var numeric = m_Type as ITypeNumeric;
-                return numeric == null || numeric.Range != null || numeric.DiscreteValues.Count == 0;
-            }
+            get { return !UseChoiceList; }
         }
 
         /// <summary>The names of the values, as the type writes them with the format info.</summary>

@@ -125,6 +125,12 @@ namespace Mivotor.Chromeleon.Common.DataTypes
 
         public ILocalizationService LocalizationService { get; private set; }
 
+        /// <summary>Whether there are values and every one has a name.</summary>
+        public bool HasNamedValuesOnly
+        {
+            get { return Count > 0 && this.All(discreteValue => !string.IsNullOrEmpty(discreteValue.Name)); }
+        }
+
         /// <summary>The named value of the value; null when the value has no name.</summary>
         public IDiscreteValue<T> Find(T value)
         {
@@ -427,7 +433,10 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (discreteValue != null)
                 return m_DiscreteValues.GetDisplayName(discreteValue);
             var numericFormat = formatInfo as NumericFormatInfo;
-            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R" : "F" + Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string digits = Math.Max(0, m_Digits).ToString(CultureInfo.InvariantCulture);
+            string pattern = numericFormat != null && !numericFormat.LimitDigits ? "R"
+                : numericFormat != null && numericFormat.Precision == PrecisionMode.SignificantDigits ? (numericFormat.Scientific ? "E" : "G") + digits
+                : "F" + digits;
             string text = value.Value.ToString(pattern, NumericFormatInfo.CultureOf(formatInfo));
             if (format != null && format.UseUnits && m_DefaultUnit.Length > 0)
                 text += " " + m_DefaultUnit;

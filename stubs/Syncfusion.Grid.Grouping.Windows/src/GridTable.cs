@@ -128,7 +128,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return TableModel == null ? null : TableModel.GetTableCellStyle(rowIndex, colIndex);
         }
 
-        internal GridTableModel TableModel { get; set; }
+        public GridTableModel TableModel { get; internal set; }
+
+        /// <summary>The grouping engine of the grid that shows the table (null where none does).</summary>
+        public GridEngine Engine
+        {
+            get { return TableModel == null ? null : TableModel.Grid.Engine; }
+        }
 
         /// <summary>The current cell of the control that shows the table (null where none does).</summary>
         public GridCurrentCell CurrentCell
@@ -372,6 +378,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid = grid;
         }
 
+        /// <summary>The style of a cell of the table (its identity tells the record and column); values set on it are kept.</summary>
+        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
+        }
+
         /// <summary>Asked before the selection is copied (Ctrl+C); Result false refuses the copy.</summary>
         public event GridCutPasteEventHandler ClipboardCanCopy;
 
@@ -388,6 +400,40 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             var copy = new GridCutPasteEventArgs();
             ClipboardCopy?.Invoke(this, copy);
             return copy.Handled;
+        }
+
+        /// <summary>Asked before the selection is cut (Ctrl+X); Result false refuses the cut.</summary>
+        public event GridCutPasteEventHandler ClipboardCanCut;
+
+        /// <summary>
+        /// Raises <see cref="ClipboardCanCut"/> with the selected ranges and, where the cut is allowed, copies the
+        /// selection (<see cref="CopyToClipboard"/>); the stand-in leaves the cut cells' values as they are.
+        /// </summary>
+        internal bool CutToClipboard()
+        {
+            var canCut = new GridCutPasteEventArgs(new GridRangeInfoList(Selections.Ranges));
+            ClipboardCanCut?.Invoke(this, canCut);
+            if (canCut.Handled && !canCut.Result)
+                return false;
+            return CopyToClipboard();
+        }
+
+        /// <summary>The grid that shows this model.</summary>
+        internal GridGroupingControl Grid
+        {
+            get { return m_Grid; }
+        }
+
+        /// <summary>The renderer of the current cell (null when no cell is current).</summary>
+        public GridCellRendererBase CurrentCellRenderer
+        {
+            get { return m_Grid.TableControl.CurrentCell.Renderer; }
+        }
+
+        /// <summary>The column shown at the cell (a record row's field column), or null.</summary>
+        public GridColumnDescriptor GetColumnDescriptorAt(int rowIndex, int colIndex)
+        {
+            return Table.GetColumnDescriptorAt(rowIndex, colIndex);
         }
 
         /// <summary>Asked before the clipboard is pasted (Ctrl+V); Result false refuses the paste.</summary>
@@ -450,6 +496,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int GetColCount()
         {
             return ColCount + 1;
+        }
+
+        /// <summary>The style of a table cell; values set on it are written to the cell's record.</summary>
+        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
         }
 
         public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)
@@ -691,6 +743,19 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
     public class GridCutPasteEventArgs : EventArgs
     {
+        public GridCutPasteEventArgs()
+            : this(new GridRangeInfoList())
+        {
+        }
+
+        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
+        {
+            RangeList = rangeList;
+        }
+
+        /// <summary>The ranges the operation works on.</summary>
+        public GridRangeInfoList RangeList { get; private set; }
+
         public bool Handled { get; set; }
 
         public bool Result { get; set; } = true;

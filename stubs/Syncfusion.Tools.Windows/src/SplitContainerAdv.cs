@@ -19,6 +19,7 @@ namespace Syncfusion.Windows.Forms.Tools.Enums
         Style9,
         Lite,
         Office2013,
+        Office2000,
     }
 
     /// <summary>The panel a click on the splitter's toggle collapses.</summary>
