@@ -123,6 +123,8 @@ namespace Mivotor.Chromeleon.Data.Common
         FileDocumentItem = 64,
         GenericFileItem = 65,
         RecycleBinItem = 66,
-        PciDevice = 67
+        PciDevice = 67,
+        // An eluotropic series of solvents (the eWorkflow editor names it among the method types; no vault item has this type).
+        EluotropicSeries = 78
     }
 }

@@ -284,9 +284,9 @@ namespace Syncfusion.Grouping
             return true;
         }
 
-        public bool IsCurrent()
+        public bool IsCurrent
         {
-            return ParentTable.CurrentRecord == this;
+            get { return ParentTable.CurrentRecord == this; }
         }
 
         public bool IsEditing
@@ -806,6 +806,10 @@ namespace Syncfusion.Grouping
                 {
                     m_CurrentRecord = value;
                     CurrentRecordChanged?.Invoke(this, EventArgs.Empty);
+                    if (value != null)
+                    {
+                        RaiseCurrentRecordContextChange(new CurrentRecordContextChangeEventArgs(CurrentRecordAction.Selected, value));
+                    }
                     Refresh();
                 }
             }

@@ -102,13 +102,13 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             dataObject.SetText(list);
         }
 
-        public static bool GetUriDataPresent(IDataObject data)
+        public static bool GetUriDataPresent(this IDataObject data)
         {
             return data != null && data.GetDataPresent(UriListFormat);
         }
 
         /// <summary>The URIs in the data (null when it holds none).</summary>
-        public static IEnumerable<Uri> GetUriData(IDataObject data)
+        public static IEnumerable<Uri> GetUriData(this IDataObject data)
         {
             if (!GetUriDataPresent(data))
                 return null;
