@@ -247,6 +247,23 @@ namespace Mivotor.Chromeleon.Instruments.Client
             Log("Raw data flush requested; no acquisition runs.", AuditLevel.Information);
         }
 
+        /// <summary>The description the instrument's configuration gives it (kept as set; empty: none).</summary>
+        public string Description { get; set; } = string.Empty;
+
+        /// <summary>The injections the queue prepares next: none is told (the stand-in runs nothing).</summary>
+        public IEnumerable<Uri> PreparingInjectionUris { get; private set; }
+
+        /// <summary>The status of the running sequence's injections: none runs here.</summary>
+        public IReadOnlyDictionary<int, int> CurrentInjectionListStatus { get; private set; }
+
+        /// <summary>What the queue holds of the sequence (no injection of it has run here); null when it is not in the queue.</summary>
+        public QueueSequenceData GetSequenceData(Uri sequenceUri)
+        {
+            return m_QueueItems.Any(item => item.SequenceUri == sequenceUri)
+                ? new QueueSequenceData(sequenceUri, new Dictionary<int, int>())
+                : null;
+        }
+
         public void AddQueueItem(Uri sequenceUri)
         {
             if (sequenceUri == null)

@@ -498,12 +498,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return ColCount + 1;
         }
 
-        /// <summary>The style of a table cell; values set on it are written to the cell's record.</summary>
-        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
-        {
-            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
-        }
-
         public override GridStyleInfo GetCellInfo(int rowIndex, int colIndex)
         {
             GridTableCellStyleInfo style = GetTableCellStyle(rowIndex, colIndex);
@@ -739,29 +733,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return (group.IsExpanded ? "\u25BC " : "\u25BA ") + group.Name + ": " + Convert.ToString(group.Category) + " - " + records + (records == 1 ? " Item" : " Items");
         }
     }
-
-    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
-    public class GridCutPasteEventArgs : EventArgs
-    {
-        public GridCutPasteEventArgs()
-            : this(new GridRangeInfoList())
-        {
-        }
-
-        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
-        {
-            RangeList = rangeList;
-        }
-
-        /// <summary>The ranges the operation works on.</summary>
-        public GridRangeInfoList RangeList { get; private set; }
-
-        public bool Handled { get; set; }
-
-        public bool Result { get; set; } = true;
-    }
-
-    public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
 
     /// <summary>The clipboard operations of a grouping grid's model.</summary>
     public class GridTableModelCutPaste

@@ -79,12 +79,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
         }
 
-        /// <summary>A column showing the field (named and mapped like it).</summary>
-        public GridColumnDescriptor(Syncfusion.Grouping.FieldDescriptor field)
-            : this(field.Name, field.Name)
-        {
-        }
-
         public GridColumnDescriptor(string name, string mappingName, string headerText)
             : this()
         {

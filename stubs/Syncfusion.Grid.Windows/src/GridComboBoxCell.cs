@@ -27,9 +27,6 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
-        /// <summary>Whether a double click on a cell selects the next choice (kept as set: the stand-in's cells change their choice only through the list).</summary>
-        public bool AllowDoubleClickChangeSelectedIndex { get; set; } = true;
-
         /// <summary>Fills <paramref name="listBox"/> with the cell's choices (its style's choice list).</summary>
         public virtual void FillWithChoices(ListBox listBox, GridStyleInfo style, out bool exclusive)
         {
@@ -53,21 +50,6 @@ namespace Syncfusion.Windows.Forms.Grid
     /// <summary>The list a combo box cell drops down: the items from its DataSource.</summary>
     public class GridComboBoxListBoxPart : ComboBox
     {
-        /// <summary>The item the open list shows at its top (the list scrolls to it: it is highlighted); kept within the items.</summary>
-        public int TopIndex
-        {
-            get { return DroppedDown && SelectedIndex >= 0 ? SelectedIndex : m_TopIndex; }
-            set
-            {
-                m_TopIndex = Math.Max(0, Math.Min(value, Items.Count - 1));
-                if (DroppedDown && Items.Count > 0)
-                {
-                    SelectedIndex = m_TopIndex;
-                }
-            }
-        }
-
-        private int m_TopIndex;
 
         /// <summary>How many items show at most without scrolling.</summary>
         public int DropDownRows

@@ -286,18 +286,25 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
 
-    /// <summary>Asks whether the grid may cut, copy or paste: Handled with Result false forbids it.</summary>
+    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
     public class GridCutPasteEventArgs : EventArgs
     {
         public GridCutPasteEventArgs()
+            : this(new GridRangeInfoList())
         {
-            Result = true;
         }
 
-        /// <summary>Whether the clipboard operation goes ahead (read only where Handled is set).</summary>
-        public bool Result { get; set; }
+        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
+        {
+            RangeList = rangeList;
+        }
+
+        /// <summary>The ranges the operation works on.</summary>
+        public GridRangeInfoList RangeList { get; private set; }
 
         public bool Handled { get; set; }
+
+        public bool Result { get; set; } = true;
     }
 
     public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);

@@ -677,12 +677,6 @@ namespace Syncfusion.Windows.Forms.Grid
             get { return m_Views; }
         }
 
-        /// <summary>The view showing this model (the first one), or null.</summary>
-        public GridControlBase ActiveGridView
-        {
-            get { return m_Views.Count > 0 ? m_Views[0] : null; }
-        }
-
         /// <summary>The style of a cell; values set on it are kept (or written to where the cell's data lives).</summary>
         public GridStyleInfo this[int rowIndex, int colIndex]
         {
