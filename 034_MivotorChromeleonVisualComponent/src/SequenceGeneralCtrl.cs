@@ -1409,9 +1409,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     objectPickerForm.Title = Resources.DataPickerSelectSequenceLocation;
                     objectPickerForm.PickButtonText = Resources.DataPickerSelect;
 
-                    objectPickerForm.AddFilter(ItemTypeId.RootXFolder);
-                    objectPickerForm.DefaultView = ObjectPickerView.XFolderView;
-                    objectPickerForm.PickMode = PickMode.Norm;
+                    objectPickerForm.AddFilter(ItemTypeId.Folder);
+                    objectPickerForm.DefaultView = ObjectPickerView.AllFolders;
+                    objectPickerForm.PickMode = PickMode.Pick;
 
                     if (DialogResult.OK == objectPickerForm.ShowDialog(this) && objectPickerForm.SelectedUrls.Count > 0)
                     {
