@@ -64,9 +64,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
 
         public string ServerName { get; private set; }
 
-        /// <summary>The description of the instrument's configuration; none (empty) unless the caller gives one.</summary>
-        public string Description { get; set; } = string.Empty;
-
         public Uri ApplicationUri { get; private set; }
 
         public Progress Connection
@@ -200,25 +197,6 @@ namespace Mivotor.Chromeleon.Instruments.Client
             get { return m_QueueItems.OfType<QueueItem>().Where(item => item.IsRunningOrPaused).Select(item => item.CurrentInjectionUri).FirstOrDefault(); }
         }
 
-        /// <summary>The injections the queue prepares next: none, the stand-in prepares nothing for its queue.</summary>
-        public IEnumerable<Uri> PreparingInjectionUris
-        {
-            get { return Enumerable.Empty<Uri>(); }
-        }
-
-        /// <summary>The status of each injection of the running sequence, none of which has run here; null while no sequence runs.</summary>
-        public IReadOnlyDictionary<int, int> CurrentInjectionListStatus
-        {
-            get { return m_QueueItems.OfType<QueueItem>().Any(item => item.IsRunningOrPaused) ? new Dictionary<int, int>() : null; }
-        }
-
-        /// <summary>The sequence as the queue holds it (no injection of it has run here); null when it is not in the queue.</summary>
-        public QueueSequenceData GetSequenceData(Uri sequenceUri)
-        {
-            ISequenceQueueUiItem item = m_QueueItems.FirstOrDefault(queueItem => queueItem.SequenceUri != null && UriHelper.IsUriMatch(queueItem.SequenceUri, sequenceUri));
-            return item == null ? null : new QueueSequenceData(item.SequenceUri, new Dictionary<int, int>());
-        }
-
         public IQueueControl QueueControl
         {
             get { return this; }
@@ -267,6 +245,23 @@ namespace Mivotor.Chromeleon.Instruments.Client
         public void FlushRawData()
         {
             Log("Raw data flush requested; no acquisition runs.", AuditLevel.Information);
+        }
+
+        /// <summary>The description the instrument's configuration gives it (kept as set; empty: none).</summary>
+        public string Description { get; set; } = string.Empty;
+
+        /// <summary>The injections the queue prepares next: none is told (the stand-in runs nothing).</summary>
+        public IEnumerable<Uri> PreparingInjectionUris { get; private set; }
+
+        /// <summary>The status of the running sequence's injections: none runs here.</summary>
+        public IReadOnlyDictionary<int, int> CurrentInjectionListStatus { get; private set; }
+
+        /// <summary>What the queue holds of the sequence (no injection of it has run here); null when it is not in the queue.</summary>
+        public QueueSequenceData GetSequenceData(Uri sequenceUri)
+        {
+            return m_QueueItems.Any(item => item.SequenceUri == sequenceUri)
+                ? new QueueSequenceData(sequenceUri, new Dictionary<int, int>())
+                : null;
         }
 
         public void AddQueueItem(Uri sequenceUri)

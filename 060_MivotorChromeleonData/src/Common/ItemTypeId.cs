@@ -117,14 +117,14 @@ namespace Mivotor.Chromeleon.Data.Common
         UnknownEnumValue = 1000,
         // The method a smart start-up runs.
         StartupMethod = 77,
-        // An eluotropic series of solvents (the eWorkflow editor names it among the method types; no vault item has this type).
-        EluotropicSeries = 78,
         // Item types the data browser's filters name (038) that no item of this build has: shortcuts,
         // file documents and other files, the recycle bin as an item of its own, PCI devices.
         ShortcutItem = 63,
         FileDocumentItem = 64,
         GenericFileItem = 65,
         RecycleBinItem = 66,
-        PciDevice = 67
+        PciDevice = 67,
+        // An eluotropic series of solvents (the eWorkflow editor names it among the method types; no vault item has this type).
+        EluotropicSeries = 78
     }
 }

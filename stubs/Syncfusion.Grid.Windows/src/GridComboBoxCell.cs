@@ -19,13 +19,13 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
+        /// <summary>Whether a double click on the cell selects the next item of its list.</summary>
+        public bool AllowDoubleClickChangeSelectedIndex { get; set; } = true;
+
         protected GridComboBoxCellModel(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
         }
-
-        /// <summary>Whether a double click on a cell selects the next choice (kept as set: the stand-in's cells change their choice only through the list).</summary>
-        public bool AllowDoubleClickChangeSelectedIndex { get; set; } = true;
 
         /// <summary>Fills <paramref name="listBox"/> with the cell's choices (its style's choice list).</summary>
         public virtual void FillWithChoices(ListBox listBox, GridStyleInfo style, out bool exclusive)
@@ -50,6 +50,7 @@ namespace Syncfusion.Windows.Forms.Grid
     /// <summary>The list a combo box cell drops down: the items from its DataSource.</summary>
     public class GridComboBoxListBoxPart : ComboBox
     {
+
         /// <summary>How many items show at most without scrolling.</summary>
         public int DropDownRows
         {
@@ -83,6 +84,26 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             DropDownButton = new GridCellButton(this);
             AddButton(DropDownButton);
+            grid.CellDoubleClick += OnGridCellDoubleClick;
+        }
+
+        /// <summary>A double click on a cell of this renderer that shows a list selects the list's next item (after the last, the first), where the model allows it.</summary>
+        private void OnGridCellDoubleClick(object sender, GridCellClickEventArgs e)
+        {
+            var comboModel = Model as GridComboBoxCellModel;
+            if (comboModel == null || !comboModel.AllowDoubleClickChangeSelectedIndex || !ShowsList || IsReadOnly()
+                || CurrentCell.Renderer != this || CurrentCell.RowIndex != e.RowIndex || CurrentCell.ColIndex != e.ColIndex)
+            {
+                return;
+            }
+            if (!IsEditing)
+            {
+                CurrentCell.BeginEdit();
+            }
+            if (m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.Items.Count > 0)
+            {
+                m_ComboBox.SelectedIndex = (m_ComboBox.SelectedIndex + 1) % m_ComboBox.Items.Count;
+            }
         }
 
         /// <summary>A click on the drop-down button edits the cell and drops its list down.</summary>
@@ -188,7 +209,7 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Style = StyleInfo;
             m_ComboBox.DataSource = null;
             m_ComboBox.Items.Clear();
-            m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
+            m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive || DisableTextBox ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
             GridComboSelectionOptions completion = m_Style.AutoCompleteInEditMode;
             m_ComboBox.AutoCompleteMode = (completion & GridComboSelectionOptions.AutoComplete) != 0
                 ? ((completion & GridComboSelectionOptions.AutoSuggest) != 0 ? AutoCompleteMode.SuggestAppend : AutoCompleteMode.Append)
@@ -256,6 +277,9 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Whether the cell's text cannot be typed (its value is chosen from the list only).</summary>
+        public bool DisableTextBox { get; set; }
+
         /// <summary>Whether the list of the current cell is dropped down.</summary>
         public bool IsDroppedDown
         {
@@ -277,7 +301,7 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>The list is about to drop down.</summary>
-        protected virtual void OnShowDropDown()
+        protected override void OnShowDropDown()
         {
         }
 
@@ -303,6 +327,12 @@ namespace Syncfusion.Windows.Forms.Grid
 
         private void OnComboBoxKeyDown(object sender, KeyEventArgs e)
         {
+            if (Grid.RaiseCurrentCellControlKeyMessage(e.KeyData))
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                return;
+            }
             bool droppedDown = m_ComboBox != null && m_ComboBox.Visible && m_ComboBox.DroppedDown;
             if (e.KeyCode == Keys.Enter && !droppedDown)
             {

@@ -506,6 +506,16 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_RowCount;
         private int m_ColCount;
 
+        /// <summary>The view of the model the user works in: the one holding the focus, else the first not disposed.</summary>
+        public GridControlBase ActiveGridView
+        {
+            get
+            {
+                return m_Views.FirstOrDefault(view => !view.IsDisposed && view.ContainsFocus)
+                    ?? m_Views.FirstOrDefault(view => !view.IsDisposed);
+            }
+        }
+
         public GridModel()
         {
             ColWidths = new GridModelRowColSizeIndexer(this, false, 65);
@@ -665,12 +675,6 @@ namespace Syncfusion.Windows.Forms.Grid
         public IList<GridControlBase> Views
         {
             get { return m_Views; }
-        }
-
-        /// <summary>The view showing this model (the first one), or null.</summary>
-        public GridControlBase ActiveGridView
-        {
-            get { return m_Views.Count > 0 ? m_Views[0] : null; }
         }
 
         /// <summary>The style of a cell; values set on it are kept (or written to where the cell's data lives).</summary>

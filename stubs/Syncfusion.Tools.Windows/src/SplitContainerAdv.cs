@@ -18,6 +18,7 @@ namespace Syncfusion.Windows.Forms.Tools.Enums
         Office2010,
         Style9,
         Lite,
+        Office2013,
         Office2000,
     }
 

@@ -166,6 +166,7 @@ namespace Syncfusion.Windows.Forms.Tools
             Default,
             Office2007,
             Metro,
+            Office2010TaskBar,
         }
 
         public ContextMenuStyle Style { get; set; }
