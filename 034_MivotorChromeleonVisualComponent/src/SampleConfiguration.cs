@@ -435,7 +435,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         IEnumerator<RackPosition> rackPosEnumerator = PositionHelper.GetDefaultPositionEnumerator(pos, 99999);
         while (rackPosEnumerator.MoveNext())
         {
-          m_StartPosition.Items.Add(rackPosEnumerator.ToString());
+          m_StartPosition.Items.Add(rackPosEnumerator.Current.ToString());
         }
 
         if (m_Context.SampleStartPosition != null && m_Context.SampleStartPosition != string.Empty)

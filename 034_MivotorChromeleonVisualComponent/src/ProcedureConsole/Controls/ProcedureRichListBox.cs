@@ -1258,8 +1258,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     private void RemoveUnusedTagCaptionItems()
     {
-      // Exclude the Procedure caption item, if it is empty.
-      foreach (IRichListBoxItem itemTemp in Items)
+      // Exclude the Procedure caption item, if it is empty. The items are walked in a copy: removing a
+      // caption and opening one change the list box's items.
+      foreach (IRichListBoxItem itemTemp in Items.Cast<IRichListBoxItem>().ToList())
       {
         var captionItem = itemTemp as ProcedureRichListBoxCaptionItem;
         if (captionItem != null && itemTemp.SubItems.Count <= 0)
