@@ -92,7 +92,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
             }
         }
 
-        /// <summary>Saves the eWorkflow "Assay": a header blank and a sample of two injections, its sequence "Assay run" in the folder Runs.</summary>
+        /// <summary>
+        /// Saves the eWorkflow "Assay": a header blank and a sample of two injections, up to ten samples (two brackets of five),
+        /// its sequence "Assay run" in the folder Runs.
+        /// </summary>
         private Uri SaveEWorkflow(Action<ISequenceDefinition> adjust)
         {
             using (m_Vault.OpenCache())
@@ -102,6 +105,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
                 ISequenceDefinition definition = procedure.SequenceDefinition;
                 definition.SequenceName = "Assay run";
                 definition.SequenceLocation = m_VaultUrl + "/Runs";
+                definition.Layout.MaxBrackets = 2;
+                definition.Layout.MaxSamplesPerBracket = 5;
                 var blank = new ProcedureSample("Blank", definition.Layout);
                 blank.Category.Value = SampleCategory.SequenceHeader.ToString();
                 blank.NumberOfInjections.Value = 1;
