@@ -424,7 +424,18 @@ namespace Syncfusion.Windows.Forms.Grid
             Controls.Add(m_VScroll);
             Controls.Add(m_HScroll);
             m_VScroll.Scroll += (sender, e) => { m_TopRowIndex = FirstScrollableRow + m_VScroll.Value; Invalidate(); };
-            m_HScroll.Scroll += (sender, e) => { m_LeftColIndex = FirstScrollableCol + m_HScroll.Value; Invalidate(); HorizontalScroll?.Invoke(this, e); };
+            m_HScroll.Scroll += (sender, e) =>
+            {
+                int leftColIndex = FirstScrollableCol + m_HScroll.Value;
+                if (leftColIndex != m_LeftColIndex && !RaiseLeftColChanging(leftColIndex))
+                {
+                    m_HScroll.Value = Math.Max(0, m_LeftColIndex - FirstScrollableCol);
+                    return;
+                }
+                m_LeftColIndex = leftColIndex;
+                Invalidate();
+                HorizontalScroll?.Invoke(this, e);
+            };
             Model = model;
             int dragTopRow = 0;
             var dragScroll = new IntelliMouseDragScroll(this);
@@ -640,12 +651,55 @@ namespace Syncfusion.Windows.Forms.Grid
             }
         }
 
+        /// <summary>Raised before the first scrolled column changes (Index: the new one); cancelling keeps the grid where it is.</summary>
+        public event GridRowColIndexChangingEventHandler LeftColChanging;
+
+        /// <summary>Raised before the grid scrolls sideways (Position: the pixels scrolled past then); cancelling keeps it where it is.</summary>
+        public event GridScrollPositionChangingEventHandler HScrollPixelPosChanging;
+
+        /// <summary>Raised for a key pressed in the control that edits the current cell (the key in the message's WParam); a handler that sets Handled keeps the key from the control.</summary>
+        public event GridCurrentCellControlKeyMessageEventHandler CurrentCellControlKeyMessage;
+
+        /// <summary>Asks the listeners whether the grid may scroll so that <paramref name="leftColIndex"/> is the first scrolled column.</summary>
+        private bool RaiseLeftColChanging(int leftColIndex)
+        {
+            var indexChanging = new GridRowColIndexChangingEventArgs(leftColIndex);
+            LeftColChanging?.Invoke(this, indexChanging);
+            if (indexChanging.Cancel)
+            {
+                return false;
+            }
+            int position = 0;
+            for (int col = FirstScrollableCol; col < leftColIndex; col++)
+            {
+                position += Model.ColWidths[col];
+            }
+            var positionChanging = new GridScrollPositionChangingEventArgs(position);
+            HScrollPixelPosChanging?.Invoke(this, positionChanging);
+            return !positionChanging.Cancel;
+        }
+
+        /// <summary>Tells the listeners of a key pressed in the current cell's editing control; true where one handled it.</summary>
+        internal bool RaiseCurrentCellControlKeyMessage(Keys keyData)
+        {
+            const int WM_KEYDOWN = 0x0100;
+            var message = Message.Create(IsHandleCreated ? Handle : IntPtr.Zero, WM_KEYDOWN, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
+            var e = new GridCurrentCellControlKeyMessageEventArgs(message);
+            CurrentCellControlKeyMessage?.Invoke(this, e);
+            return e.Handled;
+        }
+
         public int LeftColIndex
         {
             get { return m_LeftColIndex; }
             set
             {
-                m_LeftColIndex = Math.Max(FirstScrollableCol, Math.Min(value, Math.Max(FirstScrollableCol, Model.ColCount)));
+                int leftColIndex = Math.Max(FirstScrollableCol, Math.Min(value, Math.Max(FirstScrollableCol, Model.ColCount)));
+                if (leftColIndex != m_LeftColIndex && !RaiseLeftColChanging(leftColIndex))
+                {
+                    return;
+                }
+                m_LeftColIndex = leftColIndex;
                 UpdateScrollBars();
                 Invalidate();
             }
@@ -800,6 +854,14 @@ namespace Syncfusion.Windows.Forms.Grid
         public bool PointToRowCol(Point point, out int rowIndex, out int colIndex, int allowOutside)
         {
             return PointToRowCol(point, out rowIndex, out colIndex);
+        }
+
+        /// <summary>The cell at a point of the client area as a range (row or column -1 outside the cells).</summary>
+        public GridRangeInfo PointToRangeInfo(Point point, int allowOutside)
+        {
+            int rowIndex, colIndex;
+            PointToRowCol(point, out rowIndex, out colIndex, allowOutside);
+            return GridRangeInfo.Cell(rowIndex, colIndex);
         }
 
         /// <summary>The bounds of a range in the client area (empty where it is not shown).</summary>
@@ -1333,7 +1395,7 @@ namespace Syncfusion.Windows.Forms.Grid
             base.OnMouseUp(e);
             if (m_ResizeCol >= 0)
             {
-                int width = Math.Max(4, m_ResizeStartWidth + e.X - m_ResizeStartX);
+                int width = Math.Max(MinResizeColSize, m_ResizeStartWidth + e.X - m_ResizeStartX);
                 var resizing = new GridResizingColumnsEventArgs(GridRangeInfo.Col(m_ResizeCol), width);
                 OnResizingColumns(resizing);
                 if (!resizing.Cancel)
@@ -1431,10 +1493,48 @@ namespace Syncfusion.Windows.Forms.Grid
             return base.IsInputKey(keyData);
         }
 
-        /// <summary>The keys move the current cell; F2 and Enter edit it; the current cell's renderer sees them first.</summary>
+        /// <summary>The narrowest a column can be made by dragging its border.</summary>
+        public int MinResizeColSize { get; set; } = 4;
+
+        /// <summary>Copies the text of the selected cells (a tab between cells, a line a row) unless ClipboardCanCopy forbids it.</summary>
+        public bool CopySelectionToClipboard()
+        {
+            if (Model.Selections.Count == 0 || !Model.RaiseClipboardCanCopy())
+                return false;
+            var text = new System.Text.StringBuilder();
+            foreach (GridRangeInfo range in Model.Selections)
+            {
+                bool wholeRows = range.RangeType == GridRangeInfoType.Rows || range.RangeType == GridRangeInfoType.Table;
+                int top = range.RangeType == GridRangeInfoType.Cols || range.RangeType == GridRangeInfoType.Table ? 1 : range.Top;
+                int bottom = range.RangeType == GridRangeInfoType.Cols || range.RangeType == GridRangeInfoType.Table ? Model.RowCount : range.Bottom;
+                int left = wholeRows ? 1 : range.Left;
+                int right = wholeRows ? Model.ColCount : range.Right;
+                for (int row = top; row <= bottom; row++)
+                {
+                    for (int col = left; col <= right; col++)
+                    {
+                        if (col > left)
+                            text.Append('\t');
+                        text.Append(GetViewStyleInfo(row, col).Text);
+                    }
+                    text.AppendLine();
+                }
+            }
+            if (text.Length == 0)
+                return false;
+            Clipboard.SetText(text.ToString());
+            return true;
+        }
+
+        /// <summary>The keys move the current cell; F2 and Enter edit it; Ctrl+C copies the selection; the current cell's renderer sees them first.</summary>
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
+            if (!e.Handled && e.Control && e.KeyCode == Keys.C)
+            {
+                e.Handled = CopySelectionToClipboard();
+                return;
+            }
             if (e.Handled || !CurrentCell.IsActive)
             {
                 return;
@@ -1827,6 +1927,21 @@ namespace Syncfusion.Windows.Forms.Grid
         public Rectangle RangeInfoToRectangle(GridRangeInfo range, GridCellSizeKind kind)
         {
             return m_Grid.RangeInfoToRectangle(range);
+        }
+
+        /// <summary>How many rows (the header rows included) are shown in the client area.</summary>
+        public int VisibleRows
+        {
+            get
+            {
+                int count = 0;
+                for (int rowIndex = 0; rowIndex <= m_Grid.Model.RowCount; rowIndex++)
+                {
+                    if (IsRowVisible(rowIndex))
+                        count++;
+                }
+                return count;
+            }
         }
 
         /// <summary>Whether the row is shown in the client area.</summary>

@@ -286,6 +286,30 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
 
+    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer (Handled with Result false forbids it).</summary>
+    public class GridCutPasteEventArgs : EventArgs
+    {
+        public GridCutPasteEventArgs()
+            : this(new GridRangeInfoList())
+        {
+        }
+
+        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
+        {
+            RangeList = rangeList;
+        }
+
+        /// <summary>The ranges the operation works on.</summary>
+        public GridRangeInfoList RangeList { get; private set; }
+
+        public bool Handled { get; set; }
+
+        /// <summary>Whether the clipboard operation goes ahead (read only where Handled is set).</summary>
+        public bool Result { get; set; } = true;
+    }
+
+    public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
+
     public class GridResizingRowsEventArgs : CancelEventArgs
     {
         public GridResizingRowsEventArgs(GridRangeInfo rows, int height)
@@ -539,4 +563,46 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     public delegate void GridCurrentCellMovingEventHandler(object sender, GridCurrentCellMovingEventArgs e);
+
+    /// <summary>A row or column index is about to change to <see cref="Index"/>.</summary>
+    public class GridRowColIndexChangingEventArgs : CancelEventArgs
+    {
+        public GridRowColIndexChangingEventArgs(int index)
+        {
+            Index = index;
+        }
+
+        public int Index { get; private set; }
+    }
+
+    public delegate void GridRowColIndexChangingEventHandler(object sender, GridRowColIndexChangingEventArgs e);
+
+    /// <summary>A scroll position (in pixels) is about to change to <see cref="Position"/>.</summary>
+    public class GridScrollPositionChangingEventArgs : CancelEventArgs
+    {
+        public GridScrollPositionChangingEventArgs(int position)
+        {
+            Position = position;
+        }
+
+        public int Position { get; private set; }
+    }
+
+    public delegate void GridScrollPositionChangingEventHandler(object sender, GridScrollPositionChangingEventArgs e);
+
+    /// <summary>A key message for the control that edits the current cell.</summary>
+    public class GridCurrentCellControlKeyMessageEventArgs : EventArgs
+    {
+        public GridCurrentCellControlKeyMessageEventArgs(Message msg)
+        {
+            Msg = msg;
+        }
+
+        public Message Msg { get; private set; }
+
+        /// <summary>Set by a handler that dealt with the key: the control does not get it.</summary>
+        public bool Handled { get; set; }
+    }
+
+    public delegate void GridCurrentCellControlKeyMessageEventHandler(object sender, GridCurrentCellControlKeyMessageEventArgs e);
 }

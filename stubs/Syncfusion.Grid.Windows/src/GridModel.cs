@@ -506,6 +506,16 @@ namespace Syncfusion.Windows.Forms.Grid
         private int m_RowCount;
         private int m_ColCount;
 
+        /// <summary>The view of the model the user works in: the one holding the focus, else the first not disposed.</summary>
+        public GridControlBase ActiveGridView
+        {
+            get
+            {
+                return m_Views.FirstOrDefault(view => !view.IsDisposed && view.ContainsFocus)
+                    ?? m_Views.FirstOrDefault(view => !view.IsDisposed);
+            }
+        }
+
         public GridModel()
         {
             ColWidths = new GridModelRowColSizeIndexer(this, false, 65);
@@ -524,6 +534,17 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         public event GridQueryCellInfoEventHandler QueryCellInfo;
+
+        /// <summary>Raised before the grid copies its selected cells to the clipboard; a handler may forbid it.</summary>
+        public event GridCutPasteEventHandler ClipboardCanCopy;
+
+        /// <summary>Whether the selected cells may be copied to the clipboard (the handlers of ClipboardCanCopy decide).</summary>
+        protected internal bool RaiseClipboardCanCopy()
+        {
+            var e = new GridCutPasteEventArgs();
+            ClipboardCanCopy?.Invoke(this, e);
+            return !e.Handled || e.Result;
+        }
 
         /// <summary>Asked for the text a cell shows for its value (a handler that sets Handled gives the text).</summary>
         public event GridCellTextEventHandler QueryCellFormattedText;
@@ -654,12 +675,6 @@ namespace Syncfusion.Windows.Forms.Grid
         public IList<GridControlBase> Views
         {
             get { return m_Views; }
-        }
-
-        /// <summary>The view showing this model (the first one), or null.</summary>
-        public GridControlBase ActiveGridView
-        {
-            get { return m_Views.Count > 0 ? m_Views[0] : null; }
         }
 
         /// <summary>The style of a cell; values set on it are kept (or written to where the cell's data lives).</summary>

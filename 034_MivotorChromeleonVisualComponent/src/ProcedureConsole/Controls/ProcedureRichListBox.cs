@@ -1258,17 +1258,18 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
     private void RemoveUnusedTagCaptionItems()
     {
-      // Exclude the Procedure caption item, if it is empty.
-      foreach (IRichListBoxItem itemTemp in Items)
+      // Exclude the Procedure caption item, if it is empty. The items are walked in a copy: removing a
+      // caption and opening one change the list box's items.
+      foreach (IRichListBoxItem itemTemp in Items.Cast<IRichListBoxItem>().ToList())
       {
         var captionItem = itemTemp as ProcedureRichListBoxCaptionItem;
         if (captionItem != null && itemTemp.SubItems.Count <= 0)
         {
           Items.Remove(itemTemp);
         }
-        else
+        else if (itemTemp is OutlookStyleRichListBoxCaptionItem)
         {
-          itemTemp.IsGroupOpen = true;
+          ((OutlookStyleRichListBoxCaptionItem)itemTemp).IsGroupOpen = true;
         }
       }
     }
@@ -1360,7 +1361,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       var vaults = new DataVaultBindingList()
         .Where(item => item.IsAccessible() &&
-          item.Type == Data.Configuration.DataSourceType.eChrom &&
+          item.Type == Data.Configuration.DataSourceType.Chromeleon7Database &&
           !item.IsControllerVault).ToList();
       foreach (var vault in vaults)
       {

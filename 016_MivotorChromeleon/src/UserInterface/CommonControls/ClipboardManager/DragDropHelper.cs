@@ -102,13 +102,13 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             dataObject.SetText(list);
         }
 
-        public static bool GetUriDataPresent(IDataObject data)
+        public static bool GetUriDataPresent(this IDataObject data)
         {
             return data != null && data.GetDataPresent(UriListFormat);
         }
 
         /// <summary>The URIs in the data (null when it holds none).</summary>
-        public static IEnumerable<Uri> GetUriData(IDataObject data)
+        public static IEnumerable<Uri> GetUriData(this IDataObject data)
         {
             if (!GetUriDataPresent(data))
                 return null;
@@ -129,6 +129,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
         public static Bitmap CreatePictorialDragImage(IEnumerable<IDataItem> dataItems, Font font)
         {
             return CreatePictorialDragImage(dataItems.Select(item => new KeyValuePair<string, Bitmap>(item.Name ?? string.Empty, null)), font);
+        }
+
+        /// <summary>An image listing the names (one a line) in the given font, to show while their items are dragged.</summary>
+        public static Bitmap CreateDragImage(IEnumerable<string> itemNames, Font font)
+        {
+            return CreatePictorialDragImage(itemNames.Select(name => new KeyValuePair<string, Bitmap>(name ?? string.Empty, null)), font);
         }
 
         /// <summary>An image listing the names (one a line, each after its icon where it has one) in the given font, to show while they are dragged.</summary>
