@@ -131,6 +131,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ClipboardManager
             return CreatePictorialDragImage(dataItems.Select(item => new KeyValuePair<string, Bitmap>(item.Name ?? string.Empty, null)), font);
         }
 
+        /// <summary>An image listing the names (one a line) in the given font, to show while their items are dragged.</summary>
+        public static Bitmap CreateDragImage(IEnumerable<string> itemNames, Font font)
+        {
+            return CreatePictorialDragImage(itemNames.Select(name => new KeyValuePair<string, Bitmap>(name ?? string.Empty, null)), font);
+        }
+
         /// <summary>An image listing the names (one a line, each after its icon where it has one) in the given font, to show while they are dragged.</summary>
         public static Bitmap CreatePictorialDragImage(IEnumerable<KeyValuePair<string, Bitmap>> namedImages, Font font)
         {
