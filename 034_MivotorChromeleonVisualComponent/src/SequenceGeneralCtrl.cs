@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                         {
                             // 3D channels are left out; the preferred channel list holds only
                             // channels that are not 3D, merged without case-sensitive duplicates.
-                            foreach (IChannel channel in instrumentMethod.Method.GetUsedChannels().Where(channel => !channel.Is3DChannel))
+                            foreach (var channel in instrumentMethod.Method.GetUsedChannels().Where(channel => !channel.Is3DChannel))
                             {
                                 if (!channels.Any(s => s.Equals(channel.Name, StringComparison.OrdinalIgnoreCase)))
                                 {
