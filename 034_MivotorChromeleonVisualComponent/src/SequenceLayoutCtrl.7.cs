@@ -157,6 +157,15 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         {
             string left = Convert.ToString(x);
             string right = Convert.ToString(y);
+            string stored;
+            if (left != null && m_LocalizedToValueCategoryMapper.TryGetValue(left, out stored))
+            {
+                left = stored;
+            }
+            if (right != null && m_LocalizedToValueCategoryMapper.TryGetValue(right, out stored))
+            {
+                right = stored;
+            }
             int leftIndex = m_CategoryOrder.FindIndex(category => string.Equals(category, left, StringComparison.OrdinalIgnoreCase));
             int rightIndex = m_CategoryOrder.FindIndex(category => string.Equals(category, right, StringComparison.OrdinalIgnoreCase));
             if (leftIndex < 0 || rightIndex < 0)
@@ -233,18 +242,6 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_CategoryOrder.Add(SampleCategory.SampleBlock.ToString());
             m_CategoryOrder.Add(SampleCategory.SequenceFooter.ToString());
 
-            m_CategoryColors.Clear();
-            m_LocalizedToValueCategoryMapper.Clear();
-            m_CategoryColors[string.Empty] = SystemColors.Control;
-            m_LocalizedToValueCategoryMapper[string.Empty] = SampleCategory.SampleBlock.ToString();
-            IEnumerable<string> categories = m_CategoryOrder.Concat(samples.Cast<IProcedureSample>().Select(sample => sample.Category.Value))
-                .Where(category => !string.IsNullOrEmpty(category)).Distinct(StringComparer.OrdinalIgnoreCase);
-            foreach (string category in categories)
-            {
-                m_CategoryColors[category] = s_CategoryPalette[m_CategoryColors.Count % s_CategoryPalette.Length];
-                m_LocalizedToValueCategoryMapper[category] = category;
-            }
-
             // Placeholders of categories that now hold samples, or are no longer the layout's, go.
             foreach (IProcedureSample hidden in m_HiddenSamples.ToList())
             {
@@ -260,8 +257,33 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     && !m_HiddenSamples.Any(sample => sample.Category.Value == name))
                 {
                     var placeholder = new ProcedureSample(Resources.NewProcedureSampleRow);
-                    placeholder.Category.Value = name;
+                    placeholder.Category.UncheckedValue = name;
                     m_HiddenSamples.Add(placeholder);
+                }
+            }
+            // A grid made anew (ReinitializeGrid) shows the layout's samples only: the placeholders join it.
+            if (m_DataSource != null)
+            {
+                foreach (IProcedureSample hidden in m_HiddenSamples.Where(sample => !m_DataSource.Contains(sample)).ToList())
+                {
+                    m_DataSource.Add(hidden);
+                }
+            }
+
+            // The groups show the categories as their text (BindingValue) gives them: the colors and the
+            // stored categories are kept by that text.
+            m_CategoryColors.Clear();
+            m_LocalizedToValueCategoryMapper.Clear();
+            m_CategoryColors[string.Empty] = SystemColors.Control;
+            m_LocalizedToValueCategoryMapper[string.Empty] = SampleCategory.SampleBlock.ToString();
+            foreach (IProcedureSample sample in samples.Cast<IProcedureSample>().Concat(m_HiddenSamples))
+            {
+                string shown = sample.Category.BindingValue ?? string.Empty;
+                if (!m_CategoryColors.ContainsKey(shown))
+                {
+                    int order = m_CategoryOrder.FindIndex(category => string.Equals(category, sample.Category.Value, StringComparison.OrdinalIgnoreCase));
+                    m_CategoryColors[shown] = s_CategoryPalette[(order < 0 ? m_CategoryColors.Count + m_CategoryOrder.Count : order) % s_CategoryPalette.Length];
+                    m_LocalizedToValueCategoryMapper[shown] = sample.Category.Value;
                 }
             }
         }
@@ -789,11 +811,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             else if (sender == m_CellPasteToolStripMenuItem)
             {
                 ClipboardPaste();
+                SetUpGroups(CurrentProcedure.SequenceDefinition.Layout.Samples, CurrentProcedure.SequenceDefinition.Layout.NumberOfAlternatingBrackets);
                 UpdatePreview();
             }
             else if (sender == m_CellInsertNewToolStripMenuItem)
             {
                 InsertRow();
+                SetUpGroups(CurrentProcedure.SequenceDefinition.Layout.Samples, CurrentProcedure.SequenceDefinition.Layout.NumberOfAlternatingBrackets);
                 UpdatePreview();
             }
         }
