@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ColumnManager
         /// injection and report object name what the values are taken from; <paramref name="refresh"/> draws the
         /// grid again.
         /// </summary>
-        public void UpdateHeaderText(string channelName, GridGroupingControl grid, IInjection injection, IReportObject reportObject, bool refresh)
+        public void UpdateHeaderText(string channelName, GridGroupingControl grid, IInjection injection, IReportObject reportObject, bool refresh = true)
         {
             GridColumnDescriptor column = grid.TableDescriptor.Columns[m_Id];
             if (column == null)
