@@ -193,7 +193,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private readonly Dictionary<Element, GridSummaryRowDescriptor> m_SummaryRows = new Dictionary<Element, GridSummaryRowDescriptor>();
 
         /// <summary>The summary row a row of the table shows, or null.</summary>
-        internal GridSummaryRowDescriptor SummaryRowOf(Element element)
+        public GridSummaryRowDescriptor SummaryRowOf(Element element)
         {
             GridSummaryRowDescriptor summaryRow;
             return element != null && m_SummaryRows.TryGetValue(element, out summaryRow) ? summaryRow : null;
