@@ -378,24 +378,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Grid = grid;
         }
 
-        /// <summary>The style of a cell of the table (its identity tells the record and column); values set on it are kept.</summary>
-        public new GridTableCellStyleInfo this[int rowIndex, int colIndex]
-        {
-            get { return (GridTableCellStyleInfo)base[rowIndex, colIndex]; }
-        }
-
-        /// <summary>Asked before the selection is copied (Ctrl+C); Result false refuses the copy.</summary>
-        public event GridCutPasteEventHandler ClipboardCanCopy;
-
         /// <summary>Raised to copy the selection (Ctrl+C); a handler that copies sets Handled.</summary>
         public event GridCutPasteEventHandler ClipboardCopy;
 
         /// <summary>Raises <see cref="ClipboardCanCopy"/> and, where the copy is allowed, <see cref="ClipboardCopy"/>.</summary>
         internal bool CopyToClipboard()
         {
-            var canCopy = new GridCutPasteEventArgs();
-            ClipboardCanCopy?.Invoke(this, canCopy);
-            if (canCopy.Handled && !canCopy.Result)
+            // The grid model's ClipboardCanCopy is asked first; a refusal there refuses the copy.
+            if (!RaiseClipboardCanCopy())
                 return false;
             var copy = new GridCutPasteEventArgs();
             ClipboardCopy?.Invoke(this, copy);

@@ -286,7 +286,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public delegate void GridResizingColumnsEventHandler(object sender, GridResizingColumnsEventArgs e);
 
-    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
+    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer (Handled with Result false forbids it).</summary>
     public class GridCutPasteEventArgs : EventArgs
     {
         public GridCutPasteEventArgs()
@@ -304,6 +304,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public bool Handled { get; set; }
 
+        /// <summary>Whether the clipboard operation goes ahead (read only where Handled is set).</summary>
         public bool Result { get; set; } = true;
     }
 

@@ -535,6 +535,17 @@ namespace Syncfusion.Windows.Forms.Grid
 
         public event GridQueryCellInfoEventHandler QueryCellInfo;
 
+        /// <summary>Raised before the grid copies its selected cells to the clipboard; a handler may forbid it.</summary>
+        public event GridCutPasteEventHandler ClipboardCanCopy;
+
+        /// <summary>Whether the selected cells may be copied to the clipboard (the handlers of ClipboardCanCopy decide).</summary>
+        protected internal bool RaiseClipboardCanCopy()
+        {
+            var e = new GridCutPasteEventArgs();
+            ClipboardCanCopy?.Invoke(this, e);
+            return !e.Handled || e.Result;
+        }
+
         /// <summary>Asked for the text a cell shows for its value (a handler that sets Handled gives the text).</summary>
         public event GridCellTextEventHandler QueryCellFormattedText;
 
@@ -543,17 +554,6 @@ namespace Syncfusion.Windows.Forms.Grid
         {
             QueryCellFormattedText?.Invoke(this, e);
             return e.Handled;
-        }
-
-        /// <summary>Raised before the grid copies its selected cells to the clipboard; a handler may forbid it.</summary>
-        public event GridCutPasteEventHandler ClipboardCanCopy;
-
-        /// <summary>Whether the selected cells may be copied to the clipboard (the handlers of ClipboardCanCopy decide).</summary>
-        internal bool RaiseClipboardCanCopy()
-        {
-            var e = new GridCutPasteEventArgs();
-            ClipboardCanCopy?.Invoke(this, e);
-            return !e.Handled || e.Result;
         }
 
         public event GridSaveCellInfoEventHandler SaveCellInfo;
