@@ -586,6 +586,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
                 get { return m_RunState == SequenceQueueItemState.Running || m_RunState == SequenceQueueItemState.Paused; }
             }
 
+            /// <summary>Whether the sequence runs now (not paused).</summary>
+            public bool IsRunning
+            {
+                get { return m_RunState == SequenceQueueItemState.Running; }
+            }
+
             public bool SequenceVisited { get; set; }
 
             /// <summary>No scheduler processes the results here.</summary>
