@@ -29,6 +29,7 @@ using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Discovery.Interfaces.Storage;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Cache;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.General;
+using Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.InstrumentViews;
 using Mivotor.Chromeleon.ProcessingMethodWizards;

@@ -121,6 +121,18 @@ namespace Brimerel.Chromeleon.SieveData
     {
         /// <summary>A frame has no MS/MS spectrum.</summary>
         [Description("A frame has no MS/MS spectrum.")]
-        FrameNoMsMsError
+        FrameNoMsMsError,
+        /// <summary>The injection holds no results.</summary>
+        [Description("No results.")]
+        NoResults,
+        /// <summary>The results were made with other parameters than the current ones.</summary>
+        [Description("The results were made with other parameters.")]
+        ParametersChanged,
+        /// <summary>The results hold no frame.</summary>
+        [Description("No frames.")]
+        NoFrames,
+        /// <summary>The results are valid for the current parameters.</summary>
+        [Description("OK")]
+        Valid
     }
 }
