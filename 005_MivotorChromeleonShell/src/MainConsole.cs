@@ -375,7 +375,7 @@ namespace Mivotor.Chromeleon.Shell
 
             if (accepted && parsed.OpenStudio && SelectedCategory == ConsoleCategory.Data)
             {
-                ConsoleHelper.InvokeObjectFeature(this, ConsoleObjectId.DataView, ConsoleFeatures.OpenStudio, parsed.ChannelName);
+                ConsoleHelper.InvokeObjectFeature(this, ConsoleObjectId.DataView, ConsoleFeatures.OpenStudio, parsed);
             }
             return accepted;
         }
