@@ -205,7 +205,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
         //Handled ClipboardCanPaste event to avoid Cut Paste the cells and records of grid using 
         //Control+X and Control+C to avoid exception raised.
-        private void OnGridClipboardCanPaste(object sender, Syncfusion.Windows.Forms.Grid.Grouping.GridCutPasteEventArgs e)
+        private void OnGridClipboardCanPaste(object sender, Syncfusion.Windows.Forms.Grid.GridCutPasteEventArgs e)
         {
             // Marking the event handled with a false result blocks every paste into the grid,
             // whatever the clipboard holds.

@@ -714,29 +714,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    /// <summary>The arguments of a clipboard event of a grid: whether a handler took it and its answer.</summary>
-    public class GridCutPasteEventArgs : EventArgs
-    {
-        public GridCutPasteEventArgs()
-            : this(new GridRangeInfoList())
-        {
-        }
-
-        public GridCutPasteEventArgs(GridRangeInfoList rangeList)
-        {
-            RangeList = rangeList;
-        }
-
-        /// <summary>The ranges the operation works on.</summary>
-        public GridRangeInfoList RangeList { get; private set; }
-
-        public bool Handled { get; set; }
-
-        public bool Result { get; set; } = true;
-    }
-
-    public delegate void GridCutPasteEventHandler(object sender, GridCutPasteEventArgs e);
-
     /// <summary>The clipboard operations of a grouping grid's model.</summary>
     public class GridTableModelCutPaste
     {
