@@ -518,7 +518,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             bool anyItemSelected = (hit.Item != null);
             // In the favorites view, every shown item is a favorite, so Add is disabled and Remove
             // is enabled outright.
-            bool favoritesViewSelected = (Mivotor.Chromeleon.UserInterface.InstrumentControls.FilterBarViewOption.Favorites == m_InstrumentList.ViewOption);
+            bool favoritesViewSelected = (Mivotor.Common.Controls.FilterBarViewOption.Favorites == m_InstrumentList.ViewOption);
 
             m_MenuItemAddToFavorites.Enabled = anyItemSelected &&
                                                     !favoritesViewSelected &&

@@ -93,6 +93,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             public IValue OnlineSymbolValue { get; set; }
             public IEnumerable<ISymbol> Devices { get { return m_Children.Values; } }
             public IXmlSymbolTable XmlSymbolTable { get { return null; } }
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
             public IEnumerable<ISymbol> Children { get { return m_Children.Values; } }
             public SymbolType Type { get { return SymbolType.Device; } }
             public ISymbol Child(string name) { ISymbol child; return m_Children.TryGetValue(name, out child) ? child : null; }

@@ -4,6 +4,7 @@
 // Type ("Numeric" or "String", with Min, Max, Digits, Unit or MaxLength) and its Value where known.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
@@ -381,5 +382,8 @@ namespace Mivotor.Chromeleon.Common.Symbols.Implementation
         public IEnumerable<ISymbol> Devices { get { return Symbols.OfType<XmlDevice>().Where(device => device.Type != SymbolType.System); } }
 
         public IXmlSymbolTable XmlSymbolTable { get { return Table; } }
+
+        /// <summary>The table's values are read with it and do not change afterwards: it raises no change.</summary>
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -45,7 +45,8 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
     }
 
     /// <summary>The symbols of one instrument.</summary>
-    public interface ISymbolTable
+    /// <summary>An instrument's symbol table; PropertyChanged tells "OnlineValuesReady" once its online values are there.</summary>
+    public interface ISymbolTable : INotifyPropertyChanged
     {
         IEnumerable<ISymbol> Devices { get; }
 
