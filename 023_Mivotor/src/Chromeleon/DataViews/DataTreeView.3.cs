@@ -335,6 +335,14 @@ namespace Mivotor.Chromeleon.DataViews
           DataTransactionContext.CloseContext(txc, ConsoleEnvironment);
         }
 
+        // A sequence or query is edited in the console in a transaction context of its own, opened
+        // as it is selected (the context of the item left is closed above; a deleted node's is
+        // recreated the same way); an open context is reused.
+        if ((item is ISequence || item is IInjectionQueryDataItem) && DataTransactionContext.OpenCount(item) == 0)
+        {
+          DataTransactionContext.CreateTxContext(item, ConsoleEnvironment);
+        }
+
         // set selected item in console                
         try
         {
