@@ -127,9 +127,45 @@ namespace Syncfusion.Windows.Forms.Grid
             get { return Buttons.Contains(DropDownButton); }
         }
 
+        /// <summary>The list part of the cell's editor (made with the renderer's first use of it, as a renderer's constructor may set it up).</summary>
         public GridComboBoxListBoxPart ListBoxPart
         {
-            get { return m_ComboBox; }
+            get { return ComboBox; }
+        }
+
+        private GridComboBoxListBoxPart ComboBox
+        {
+            get
+            {
+                if (m_ComboBox == null)
+                {
+                    m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
+                    m_ComboBox.DropDown += (sender, e) =>
+                    {
+                        if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
+                        {
+                            m_ComboBox.DroppedDown = false;
+                            return;
+                        }
+                        OnShowDropDown();
+                    };
+                    m_ComboBox.DropDownClosed += (sender, e) =>
+                    {
+                        OnCloseDropDown(PopupCloseType.Done);
+                        Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
+                    };
+                    m_ComboBox.SelectedIndexChanged += (sender, e) =>
+                    {
+                        CurrentCell.IsModified = true;
+                        SynchronizeDisplayText(m_ComboBox.SelectedIndex);
+                    };
+                    m_ComboBox.SelectionChangeCommitted += (sender, e) => ListBoxMouseUp(m_ComboBox, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                    m_ComboBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
+                    m_ComboBox.KeyDown += OnComboBoxKeyDown;
+                    Grid.Controls.Add(m_ComboBox);
+                }
+                return m_ComboBox;
+            }
         }
 
         public override string ControlText
@@ -158,35 +194,8 @@ namespace Syncfusion.Windows.Forms.Grid
                 TextBox.SelectAll();
                 return;
             }
-            if (m_ComboBox == null)
-            {
-                m_ComboBox = new GridComboBoxListBoxPart { Visible = false };
-                m_ComboBox.DropDown += (sender, e) =>
-                {
-                    if (!Grid.RaiseCurrentCellShowingDropDown(new Size(m_ComboBox.DropDownWidth, m_ComboBox.DropDownHeight)))
-                    {
-                        m_ComboBox.DroppedDown = false;
-                        return;
-                    }
-                    OnShowDropDown();
-                };
-                m_ComboBox.DropDownClosed += (sender, e) =>
-                {
-                    OnCloseDropDown(PopupCloseType.Done);
-                    Grid.RaiseCurrentCellCloseDropDown(PopupCloseType.Done);
-                };
-                m_ComboBox.SelectedIndexChanged += (sender, e) =>
-                {
-                    CurrentCell.IsModified = true;
-                    SynchronizeDisplayText(m_ComboBox.SelectedIndex);
-                };
-                m_ComboBox.SelectionChangeCommitted += (sender, e) => ListBoxMouseUp(m_ComboBox, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-                m_ComboBox.TextChanged += (sender, e) => CurrentCell.IsModified = true;
-                m_ComboBox.KeyDown += OnComboBoxKeyDown;
-                Grid.Controls.Add(m_ComboBox);
-            }
             m_Style = StyleInfo;
-            m_ComboBox.DataSource = null;
+            ComboBox.DataSource = null;
             m_ComboBox.Items.Clear();
             m_ComboBox.DropDownStyle = m_Style.DropDownStyle == GridDropDownStyle.Exclusive ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
             GridComboSelectionOptions completion = m_Style.AutoCompleteInEditMode;
