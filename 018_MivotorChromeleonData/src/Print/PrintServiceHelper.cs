@@ -37,8 +37,23 @@ namespace Mivotor.Chromeleon.Data.Print
         /// <summary>A client of the print service at <paramref name="address"/>.</summary>
         public static IPrintServiceServer CreatePrintServiceChannel(Uri address)
         {
-            var factory = new ChannelFactory<IPrintServiceServer>(BindingFactory.CreateBinding(address.ToString()), new EndpointAddress(address));
+            var factory = new ChannelFactory<IPrintServiceServer>(CreateBinding(address), new EndpointAddress(address));
             return factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The binding of the print service's address. Mono's transaction flow element leaves a completed transaction
+        /// scope on the thread that opens a host or calls through the channel (the data layer then refuses that thread's
+        /// next vault operation); the contract flows no transactions, so on Mono the binding goes without it.
+        /// </summary>
+        private static System.ServiceModel.Channels.Binding CreateBinding(Uri address)
+        {
+            System.ServiceModel.Channels.Binding binding = BindingFactory.CreateBinding(address.ToString());
+            if (Type.GetType("Mono.Runtime") == null)
+                return binding;
+            var elements = binding.CreateBindingElements();
+            elements.Remove<System.ServiceModel.Channels.TransactionFlowBindingElement>();
+            return new System.ServiceModel.Channels.CustomBinding(elements);
         }
 
         /// <summary>The host of the print service on this computer, open at its address.</summary>
@@ -46,7 +61,7 @@ namespace Mivotor.Chromeleon.Data.Print
         {
             Uri address = CreateAddress(null);
             var host = new ServiceHost(server);
-            host.AddServiceEndpoint(typeof(IPrintServiceServer), BindingFactory.CreateBinding(address.ToString()), address);
+            host.AddServiceEndpoint(typeof(IPrintServiceServer), CreateBinding(address), address);
             host.Open();
             return host;
         }
