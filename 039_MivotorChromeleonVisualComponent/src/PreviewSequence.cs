@@ -545,10 +545,9 @@ namespace Mivotor.Chromeleon.VisualComponents
             throw new NotSupportedException();
         }
 
-        /// <summary>The preview is never stored, so never deleted (the sequence editor asks before it saves its layout).</summary>
         bool IDataItem.Deleted
         {
-            get { return false; }
+            get { throw new NotSupportedException(); }
         }
 
         string IDataItem.Extension

@@ -912,10 +912,8 @@ namespace Syncfusion.Grouping
             m_Records.Clear();
             if (m_SourceList != null)
             {
-                // The list is read through its indexer (some sources bound to a grid give no plain enumerator).
-                for (int index = 0; index < m_SourceList.Count; index++)
+                foreach (object item in m_SourceList)
                 {
-                    object item = m_SourceList[index];
                     Record record;
                     if (item != null && old.TryGetValue(item, out record))
                     {

@@ -36,16 +36,15 @@ namespace Mivotor.Common.ReportFormula
         }
 
         /// <summary>
-        /// True when every formula of the text can be evaluated; else false.
+        /// True when every formula of the text can be evaluated; else false, and
         /// <paramref name="formulaInsufficientPart"/> holds the text with the formulas that could
-        /// be evaluated filled in and the others kept as written (on success the whole filled text,
-        /// which 034's callers take as the result).
+        /// be evaluated filled in and the others kept as written.
         /// </summary>
         public static bool IsInterpretableWithoutReportFormulaErrors(string formula, IReportObject context, out string formulaInsufficientPart, FormatFormulaOptions options)
         {
             string failedPart;
             string result = Interpret(formula, context, false, out failedPart);
-            formulaInsufficientPart = result;
+            formulaInsufficientPart = failedPart != null ? result : null;
             return failedPart == null;
         }
 
