@@ -737,15 +737,23 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             ExpandAllGroups(true);
         }
 
+        /// <summary>The custom variable whose column the menu was opened on, with the layout's custom variables; null without one.</summary>
+        private ICustomField GetContextCustomField(out ICustomFieldCollection customFields)
+        {
+            customFields = null;
+            if (m_ContextColumn == null || CurrentProcedure == null)
+            {
+                return null;
+            }
+            customFields = CurrentProcedure.SequenceDefinition.Layout.CustomFields;
+            return customFields.FirstOrDefault(field => field.MappingName == m_ContextColumn.Name) as ICustomField;
+        }
+
         /// <summary>Renames the custom variable whose column the menu was opened on (its short name, which its column shows).</summary>
         private void OnEditCustomColumn(object sender, EventArgs e)
         {
-            if (m_ContextColumn == null || CurrentProcedure == null)
-            {
-                return;
-            }
-            ICustomFieldCollection customFields = CurrentProcedure.SequenceDefinition.Layout.CustomFields;
-            ICustomField customField = customFields.FirstOrDefault(field => field.MappingName == m_ContextColumn.Name) as ICustomField;
+            ICustomFieldCollection customFields;
+            ICustomField customField = GetContextCustomField(out customFields);
             if (customField == null)
             {
                 return;
@@ -770,12 +778,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         /// <summary>Removes the custom variable whose column the menu was opened on from the layout's samples, after asking.</summary>
         private void OnDeleteCustomColumn(object sender, EventArgs e)
         {
-            if (m_ContextColumn == null || CurrentProcedure == null)
-            {
-                return;
-            }
-            ICustomFieldCollection customFields = CurrentProcedure.SequenceDefinition.Layout.CustomFields;
-            ICustomField customField = customFields.FirstOrDefault(field => field.MappingName == m_ContextColumn.Name) as ICustomField;
+            ICustomFieldCollection customFields;
+            ICustomField customField = GetContextCustomField(out customFields);
             if (customField == null)
             {
                 return;
