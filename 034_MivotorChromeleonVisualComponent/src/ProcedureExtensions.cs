@@ -623,7 +623,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 formattedLocation = Uri.TryCreate(formattedLocation, UriKind.Absolute, out formattedLocationUri) ? formattedLocationUri.LocalPath.Trim('/') : formattedLocation.Trim('/');
 
                 string dataVaultName = string.Empty;
-                string[] splitParts = formattedLocation.Split(new char[] { Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+                string[] splitParts = formattedLocation.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                 if (splitParts.Length > 0)
                 {
                     // The first path segment is treated as the data vault name.
@@ -1383,7 +1383,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 Uri uri = new Uri(sequenceLocation);
                 if (!string.IsNullOrEmpty(uri.AbsolutePath))
                 {
-                    string[] splitParts = uri.AbsolutePath.Split(new char[] { Path.AltDirectorySeparatorChar },
+                    string[] splitParts = uri.AbsolutePath.Split(new char[] { '/' },
                                                                  StringSplitOptions.RemoveEmptyEntries);
                     if (splitParts.Length > 0)
                     {

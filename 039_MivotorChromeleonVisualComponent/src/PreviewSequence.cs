@@ -545,9 +545,10 @@ namespace Mivotor.Chromeleon.VisualComponents
             throw new NotSupportedException();
         }
 
+        /// <summary>The preview is never stored, so never deleted (the sequence editor asks before it saves its layout).</summary>
         bool IDataItem.Deleted
         {
-            get { throw new NotSupportedException(); }
+            get { return false; }
         }
 
         string IDataItem.Extension

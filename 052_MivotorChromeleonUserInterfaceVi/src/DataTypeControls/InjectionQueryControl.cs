@@ -51,13 +51,14 @@ namespace Mivotor.Chromeleon.UserInterface.DataTypeControls
         /// <summary>Raised when a rule is added, changed or removed.</summary>
         public event EventHandler QueryChanged;
 
-        /// <summary>The query the control edits (the control changes it in place).</summary>
+        /// <summary>The query the control edits (the control changes it in place); with none given, an empty query of
+        /// injections (the autorepeat pages of a new area, whose custom conditions hold no query, set its options).</summary>
         public IQueryDataModel QueryModel
         {
             get { return m_QueryModel; }
             set
             {
-                m_QueryModel = value;
+                m_QueryModel = value ?? new InjectionQueryDataModel();
                 FillRows();
             }
         }

@@ -507,8 +507,15 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             GridTableDescriptorAppearance appearance = descriptor.Appearance;
             Element element = rowIndex >= 0 && rowIndex < table.DisplayElements.Count ? table.DisplayElements[rowIndex] : null;
             GridColumnDescriptor column = descriptor.ColIndexToColumn(colIndex);
-            GridTableCellType type = CellType(element, colIndex, rowIndex);
+            // a column index past the shown columns (the Option column of a setup grid that shows only conditions, or one a
+            // handler hid while the grid paints) holds no cell of the table: nothing in it can be entered
+            bool outside = column == null && colIndex != 0;
+            GridTableCellType type = outside ? GridTableCellType.None : CellType(element, colIndex, rowIndex);
             var style = new GridTableCellStyleInfo(new GridTableCellStyleInfoIdentity(table, element, column, type, rowIndex, colIndex));
+            if (outside)
+            {
+                style.Enabled = false;
+            }
             style.ModifyStyle(TableStyle);
             style.ModifyStyle(appearance.AnyCell);
             if (element == null)

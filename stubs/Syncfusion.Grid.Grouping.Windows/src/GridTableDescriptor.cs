@@ -332,19 +332,34 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             m_Owner = owner;
         }
 
+        /// <summary>The names shown: while none are set, those of all the table's columns (the grid shows them all then).</summary>
+        private List<GridVisibleColumnDescriptor> Shown
+        {
+            get { return m_Columns.Count > 0 || m_Owner == null ? m_Columns : m_Owner.Columns.Select(c => new GridVisibleColumnDescriptor(c.Name)).ToList(); }
+        }
+
+        /// <summary>Before a name is removed, inserted or moved, the names shown while none were set become the set ones.</summary>
+        private void SetShown()
+        {
+            if (m_Columns.Count == 0)
+            {
+                m_Columns.AddRange(Shown);
+            }
+        }
+
         public int Count
         {
-            get { return m_Columns.Count; }
+            get { return Shown.Count; }
         }
 
         public GridVisibleColumnDescriptor this[int index]
         {
-            get { return m_Columns[index]; }
+            get { return Shown[index]; }
         }
 
         public GridVisibleColumnDescriptor this[string name]
         {
-            get { return m_Columns.FirstOrDefault(c => c.Name == name); }
+            get { return Shown.FirstOrDefault(c => c.Name == name); }
         }
 
         public int Add(string name)
@@ -367,6 +382,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void Insert(int index, GridVisibleColumnDescriptor column)
         {
+            SetShown();
             m_Columns.Insert(index, column);
             NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Insert, index, column);
         }
@@ -378,6 +394,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void Remove(GridVisibleColumnDescriptor column)
         {
+            SetShown();
             int index = m_Columns.IndexOf(column);
             if (index >= 0)
             {
@@ -387,6 +404,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void Remove(string name)
         {
+            SetShown();
             int index = IndexOf(name);
             m_Columns.RemoveAll(c => c.Name == name);
             NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Remove, index, name);
@@ -394,6 +412,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void RemoveAt(int index)
         {
+            SetShown();
             GridVisibleColumnDescriptor column = m_Columns[index];
             m_Columns.RemoveAt(index);
             NotifyChanged(Syncfusion.Collections.ListPropertyChangedType.Remove, index, column);
@@ -417,11 +436,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public int IndexOf(string name)
         {
-            return m_Columns.FindIndex(c => c.Name == name);
+            return Shown.FindIndex(c => c.Name == name);
         }
 
         public void Move(int from, int to)
         {
+            SetShown();
             GridVisibleColumnDescriptor column = m_Columns[from];
             m_Columns.RemoveAt(from);
             m_Columns.Insert(Math.Min(to, m_Columns.Count), column);
@@ -449,7 +469,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public IEnumerator<GridVisibleColumnDescriptor> GetEnumerator()
         {
-            return m_Columns.GetEnumerator();
+            return Shown.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -912,8 +912,10 @@ namespace Syncfusion.Grouping
             m_Records.Clear();
             if (m_SourceList != null)
             {
-                foreach (object item in m_SourceList)
+                // The list is read through its indexer (some sources bound to a grid give no plain enumerator).
+                for (int index = 0; index < m_SourceList.Count; index++)
                 {
+                    object item = m_SourceList[index];
                     Record record;
                     if (item != null && old.TryGetValue(item, out record))
                     {

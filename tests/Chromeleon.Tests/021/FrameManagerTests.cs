@@ -113,6 +113,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             FrameInfo frame = FrameManager.FindFrameOfItem(sequence);
             Assert.NotNull(frame);
+            // an injection opens in the sequence editor's category; its current injection is the navigator's too
+            Assert.Equal("SequenceEditor", frame.Environment.ActiveCategory.ObjectTypeID);
+            frame.SelectActiveCategory("DataProcessing");
             Assert.Equal(new[] { "Blank", "Standard", "Sample*" }, InjectionRows(frame));
             Assert.Equal("#peak=Caffeine", new DataPresentationContextHelper(frame.Environment.Context).GetOtherData("smp_fragment"));
             Assert.Throws<Mivotor.Chromeleon.Common.UriActivationException>(() => handler.ProcessUri(new Uri(sequence.Url + "/Missing.smp")));

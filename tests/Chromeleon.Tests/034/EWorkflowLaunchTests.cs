@@ -101,10 +101,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
             using (m_Vault.OpenCache())
             using (var scope = new CacheTransactionScope())
             {
-                var procedure = new Procedure("Assay", ItemCache.GetItem<IDataSource>(m_VaultUrl));
+                var dataSource = ItemCache.GetItem<IDataSource>(m_VaultUrl);
+                var procedure = new Procedure("Assay", dataSource);
                 ISequenceDefinition definition = procedure.SequenceDefinition;
                 definition.SequenceName = "Assay run";
-                definition.SequenceLocation = m_VaultUrl + "/Runs";
+                // As the eWorkflow editor writes it (SequenceGeneralCtrl.ApplyPath): "/<data vault>/<path>".
+                definition.SequenceLocation = string.Format("/{0}/Runs", (string)dataSource.Name);
                 definition.Layout.MaxBrackets = 2;
                 definition.Layout.MaxSamplesPerBracket = 5;
                 var blank = new ProcedureSample("Blank", definition.Layout);

@@ -24,6 +24,8 @@ using Mivotor.Chromeleon.UserManager.UserInterface.Logon;
 using Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction;
 using Mivotor.Common.Utilities;
 using Xunit;
+using BatchMode = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.BatchMode;
+using ExportEditMode = Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsControl.EditMode;
 using AutoRepeatType = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.AutoRepeatType;
 using IAutoRepeatAreaDescription = Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IAutoRepeatAreaDescription;
 
@@ -710,10 +712,9 @@ namespace Chromeleon.Tests.Layout
 
         /// <summary>047's forms and controls that read their layout through ApplyResources: the printer layout editor and its
         /// navigation view in the Studio (its ribbon tabs' groups in the Studio's ribbon), the template properties dialog, the
-        /// editor's dialogs (autorepeat area, page setup pages, cell property page, export log, the service mode's plot dialog).
-        /// Not yet: the export settings and their parameters, the console's export and the insert forms (after them the Studios
-        /// of the next tests fail: timers of this Studio's navigator items (021) and report view (052), still alive, read the
-        /// closed vault), the external program's parameters (037's wait time has no numeric type).</summary>
+        /// editor's dialogs (autorepeat area, page setup pages, cell property page, the export settings as its Export opens them
+        /// with the parameters of their formats and the external program, export log, the insert forms, print settings in both
+        /// modes, the service mode's plot dialog), the console's export and print.</summary>
         private static readonly string[] PrinterLayout047 =
         {
             "PrinterLayoutEditor", "PrinterLayoutNavigationView", "ReportDefinitionEditPropertiesForm",
@@ -728,11 +729,23 @@ namespace Chromeleon.Tests.Layout
             "TextResultExportParametersForm", "ResultExportParametersControl", "TextRawDataExportParametersForm", "SelectChannelsControl",
             "RawFormatExportParametersForm", "CmbxExportParametersForm", "SelectInjCondControl", "MoveCopySheetControl", "PageSetupDialog",
             "PageSettingsControl", "SheetSettingsControl", "MarginsVisualizationControl", "SetupConditionDropDownControl",
+            "ExportSettingsForm", "ExportSettingsControl", "ExportSettingsFormExtended", "ExportSequences", "ExcelResultExportParameters",
+            "GAMLExportParametersForm", "FilenameFormulaControl", "InsertSheetForm", "InsertPlotForm", "InsertReportTableForm",
+            "ExternalProgramParametersForm", "ExternalProgramSetupControl",
         };
 
         [Fact]
         public void EveryVisibleControlOf047HasASizeLiesInsideItsParentAndOverlapsNoSibling()
         {
+            // an exception in a form's handler is a fault (mono's own handling would close every open form, the Studio
+            // too, behind the frame manager's back: its navigator's timers then read the closed vault in the next tests);
+            // not the one of the console's export destination check, as mono reads no access rules of a folder
+            System.Threading.ThreadExceptionEventHandler thrown = (sender, e) =>
+            {
+                if (!(e.Exception is PlatformNotSupportedException))
+                    m_Faults.Add(e.Exception.ToString());
+            };
+            Application.ThreadException += thrown;
             // the Studio as the frame manager opens a report template of a sequence
             using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
             {
@@ -759,10 +772,9 @@ namespace Chromeleon.Tests.Layout
                     all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
                     var editor = all(studio.Window).OfType<Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.PrinterLayoutEditor>().First();
                     var sheet = editor.CurrentReportDefinition.CurrentSheet;
-                    // the autorepeat area dialog on the sheet's area, for each kind of repeating (each shows its own tabs); the area
-                    // holds custom conditions (empty queries), as one read from a template does: the query controls of 052 take
-                    // no area without them. A cell of the area pinned to a component: its components can't be repeated (the
-                    // pages' info box tells so).
+                    // the autorepeat area dialog on the sheet's new area (its custom conditions hold no query yet), for each kind
+                    // of repeating (each shows its own tabs). A cell of the area pinned to a component: its components can't be
+                    // repeated (the pages' info box tells so).
                     sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0);
                     var formula = sheet.AddReportFormulaObject("smp.name");
                     formula.FixedComponent = "Peak 1";
@@ -772,9 +784,6 @@ namespace Chromeleon.Tests.Layout
                         var area = (IAutoRepeatAreaDescription)((ICloneable)sheet.AutoRepeatAreaDescription).Clone();
                         area.AutoRepeatType = type;
                         area.CombineWithChannelRepeating = true;
-                        area.AutoRepeatInjectionSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.InjectionQueryCondition(false, new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
-                        area.AutoRepeatComponentSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
-                        area.AutoRepeatPeakSettings.CustomCondition = new Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.ResultQueryCondition(new Mivotor.Chromeleon.Common.InjectionQuery.InjectionQueryDataModel());
                         Open("AutorepeatAreaSetupDialog (" + type + ")", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.AutorepeatAreaSetupDialog(area, new Mivotor.Common.Controls.CellRange(0, 0, 4, 2)));
                     }
 
@@ -802,15 +811,36 @@ namespace Chromeleon.Tests.Layout
                         Environment = environment,
                     }));
 
-                    // the log of an export (the export settings and their parameters, the console's export and the insert forms not
-                    // yet: see above)
+                    // the export settings of the editor, the parameters of their formats and the external program as the settings
+                    // open them, the log of an export; the export of the sequence from the console (its sequences list)
+                    object helper = Field(editor, "m_ContextHelper");
+                    var sample = (Mivotor.Chromeleon.Data.IInjection)helper.GetType().GetProperty("CurrentSample").GetValue(helper, null);
+                    Func<Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection> injections = () => (Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportInjectionCollection)
+                        editor.GetType().GetMethod("CreateBatchReportInjectionCollection", any, null, Type.EmptyTypes, null).Invoke(editor, null);
+                    // (to a folder not yet made: mono reads no access rules of a folder, which the form checks on one that exists)
+                    editor.CurrentReportDefinition.ExportSettings.Location = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                    var export = new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsForm(ExportEditMode.EditAndExport, editor.CurrentReportDefinition, injections(), sample, BatchMode.BatchReport);
+                    var settings = export.EditingObject;
+                    Open("GAMLExportParametersForm", (Form)Activator.CreateInstance(views.GetType(ns + "GAMLExportParametersForm"), any, null, new object[] { settings.GAMLExportParameters, injections() }, null));
+                    Open("ExcelResultExportParameters", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExcelResultExportParameters(settings.ExcelResultParameters, injections()));
+                    Open("ExternalProgramParametersForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExternalProgramParametersForm(
+                        settings.ExternalProgramParameters, injections(), ExportEditMode.EditAndExport, BatchMode.BatchReport));
+                    Open("ExportSettingsForm", export);
                     Open("ExportLogDialog", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportLogDialog(new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog.ExportLog()));
+                    Open("ExportSettingsFormExtended", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ExportSettingsFormExtended(
+                        new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportExportSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) })));
 
                     // the print settings' list of the sequences to print, as the print settings of the console make it
                     Open("PrintSequences", Host((Control)Activator.CreateInstance(views.GetType(ns + "PrintSequences"), any, null, new object[] {
                         new Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.BatchReportPrintSequenceCollection(new[] { Mivotor.Chromeleon.Data.ItemCache.GetItem<Mivotor.Chromeleon.Data.ISequence>(sequenceUrl) }) }, null)));
 
-                    // the plot dialog of the service mode
+                    // the insert forms of the ribbon's insertion tab on the editor's environment (their template lists load another
+                    // report in the editor: they come last), the plot dialog of the service mode
+                    // (the sequence's report as the editor saves it: the template lists read the report of a saved template)
+                    editor.CurrentReportDefinition.GetType().GetMethod("SaveToCache").Invoke(editor.CurrentReportDefinition, null);
+                    Open("InsertSheetForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertSheetForm(environment));
+                    Open("InsertPlotForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertPlotForm(environment));
+                    Open("InsertReportTableForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertReportTableForm(environment));
                     Open("InsertPlotObjectControl", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.InsertPlotObjectControl());
 
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
@@ -866,10 +896,11 @@ namespace Chromeleon.Tests.Layout
                     Open("RawFormatExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType(viewNamespace + "RawFormatExportParametersForm"), any, null, new object[] { export.RawFormatExportParameters }, null));
                     Open("CmbxExportParametersForm", (Form)Activator.CreateInstance(printerLayout.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.CmbxExportParametersForm"),
                         any, null, new object[] { export.CmbxExportParameters, injections }, null));
-                    // the editor's print settings command (its print command's dialog shows the current injection's sheets, whose
-                    // condition cells throw while the grid paints: see the part's report)
+                    // the editor's print settings command and its print command's dialog
                     Open("PrintSettingsForm", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsForm(
                         Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.OnlyEdit, definition, injections, injections[0]));
+                    Open("PrintSettingsForm (EditAndPrint)", new Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsForm(
+                        Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.PrintSettingsControl.EditMode.EditAndPrint, definition, injections, injections[0]));
                     Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
 
                     // the console's print of a sequence
@@ -884,6 +915,7 @@ namespace Chromeleon.Tests.Layout
             foreach (string name in new[] { "PlotSelectionControl", "SheetSelectionControl", "ReportTableSelectionControl", "TemplateFilePickerControl", "SetupConditionDropDownControl" })
                 Open(name, Host((Control)Activator.CreateInstance(printerLayout.GetType(viewNamespace + name), true)));
 
+            Application.ThreadException -= thrown;
             string[] unseen = PrinterLayout047.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));

@@ -214,6 +214,8 @@ namespace Mivotor.Chromeleon.Data
             var fields = (FieldCollection)SampleDefaults.OriginalPropertyFields.Clone();
             fields.Add(new Field(ProcedureSampleData.PropertyNumberOfInjections, "Number Of Injections", "Number Of Injections",
                 ProcedureDefaults.CloneTypes(ProcedureSampleData.PropertyNumberOfInjections)));
+            // The sample's name (the item's own, no typed value): 034's layout columns and launch name it.
+            fields.Add(new Field("Name", "Name", "Name"));
             return fields;
         }
     }

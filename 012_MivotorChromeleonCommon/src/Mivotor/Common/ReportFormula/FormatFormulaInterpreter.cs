@@ -36,15 +36,16 @@ namespace Mivotor.Common.ReportFormula
         }
 
         /// <summary>
-        /// True when every formula of the text can be evaluated; else false, and
+        /// True when every formula of the text can be evaluated; else false.
         /// <paramref name="formulaInsufficientPart"/> holds the text with the formulas that could
-        /// be evaluated filled in and the others kept as written.
+        /// be evaluated filled in and the others kept as written (on success the whole filled text,
+        /// which 034's callers take as the result).
         /// </summary>
         public static bool IsInterpretableWithoutReportFormulaErrors(string formula, IReportObject context, out string formulaInsufficientPart, FormatFormulaOptions options)
         {
             string failedPart;
             string result = Interpret(formula, context, false, out failedPart);
-            formulaInsufficientPart = failedPart != null ? result : null;
+            formulaInsufficientPart = result;
             return failedPart == null;
         }
 

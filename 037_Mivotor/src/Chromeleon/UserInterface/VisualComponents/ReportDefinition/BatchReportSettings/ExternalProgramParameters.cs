@@ -28,7 +28,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         private string m_Arguments = string.Empty;
         private EnumSerializationAdapter<ExternalProgramWaitMode> m_WaitMode =
             new EnumSerializationAdapter<ExternalProgramWaitMode>(ExternalProgramWaitMode.WaitForProgramTermination);
-        private readonly NumericValue m_WaitTime = new NumericValue();
+        // the wait time in seconds, never negative (the parameters form shows the type's unit beside it)
+        private readonly NumericValue m_WaitTime = new NumericValue(new TypeNumeric(new Range<double>(0, double.MaxValue), 0, 0, Mivotor.Common.PhysicalUnits.GetLocalizedName(Mivotor.Common.PhysicalUnits.Unit.Seconds)));
         private bool m_IsModified;
 
         public ExternalProgramParameters(IExportSettings exportSettings)

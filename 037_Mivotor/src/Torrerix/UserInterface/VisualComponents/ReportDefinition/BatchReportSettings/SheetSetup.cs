@@ -38,10 +38,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
             // selected. Other modes leave IsActiveForCurrentInjection as it was.
             internal set
             {
-                if (value == ExecutionMode.CurrentInjection)
+                // The sheet a format's parameters make up for themselves (GAML, CMBX) belongs to no
+                // report: it has no selection to take and keeps its flag.
+                if (value == ExecutionMode.CurrentInjection && this.SheetDescription.Parent != null)
                 {
-                    // Parent must be set, so the sheet has to belong to a report's collection
-                    // before this mode is assigned.
                     if (this.SheetDescription.Parent.SelectedSheets.Contains(this.SheetDescription))
                         this.IsActiveForCurrentInjection = true;
                     else
