@@ -268,10 +268,11 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
             int exit;
             try
             {
-                // The README's example: the inject waits until the sampler has connected.
+                // The README's example (with more time for the driver: the simulated inject takes 8 s, longer on a loaded machine):
+                // the inject waits until the sampler has connected.
                 exit = Mivotor.Chromeleon.InstrumentHost.Program.Main(new[] { Path.Combine(Folder, "Brimerel.AIAS1310.AIAS1310.dll"),
                     "--config", Path.Combine(Folder, "..", "..", "004", "AIAS1310Simulation.xml"),
-                    "--set", "Sampler.Position=3", "--set", "Sampler.Volume=1.5", "--run", "Sampler.Inject", "--wait", "15" });
+                    "--set", "Sampler.Position=3", "--set", "Sampler.Volume=1.5", "--run", "Sampler.Inject", "--wait", "30" });
             }
             finally
             {

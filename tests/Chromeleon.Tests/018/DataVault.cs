@@ -28,6 +28,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         private readonly string m_PreviousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly ServiceLocatorScope m_Services = new ServiceLocatorScope();
         private readonly List<PostgreSqlVault> m_Schemas = new List<PostgreSqlVault>();
+        private readonly List<Uri> m_Urls = new List<Uri>();
         private readonly ICmUserModule m_Users;
 
         public DataVault()
@@ -63,7 +64,9 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             var settings = new Chromeleon7DataVaultSettingsAndConfiguration { FileRootPath = Path.Combine(m_Folder, "raw", schema.SchemaName), ItemAuditTrailEnabled = true, VersioningEnabled = true };
             using (OpenCache())
             {
-                return ItemCache.GetHost("localhost").CreateDataSource("unittest" + schema.SchemaName, parameters, settings).Url;
+                Uri url = ItemCache.GetHost("localhost").CreateDataSource("unittest" + schema.SchemaName, parameters, settings).Url;
+                m_Urls.Add(url);
+                return url;
             }
         }
 
@@ -84,6 +87,16 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
         public void Dispose()
         {
+            // the in-process server forgets the vaults (later tests list the vaults it serves)
+            using (OpenCache())
+            {
+                foreach (Uri url in m_Urls)
+                {
+                    IDataSource vault;
+                    if (ItemCache.TryGetItem(url, out vault))
+                        vault.Unmount(true);
+                }
+            }
             ItemCache.Current = null;
             LogonData.DoLogoff();
             m_Users.ShutDown();
