@@ -1,5 +1,10 @@
-        // To join tests/Chromeleon.Tests/Layout/LayoutTests.cs (inside class LayoutTests) once 005 is in the test build.
+using System.Linq;
+using Xunit;
 
+namespace Chromeleon.Tests.Layout
+{
+    public partial class LayoutTests
+    {
         /// <summary>005's forms and controls that read their layout from their .resx, with the administrator logged on to the tests' vault.</summary>
         private static readonly string[] Shell005 =
         {
@@ -23,8 +28,11 @@
                 Open("InvalidLicenseForm", new Mivotor.Chromeleon.Shell.InvalidLicenseForm());
                 Open("LicensesNotGrantedForm", new Mivotor.Chromeleon.Shell.LicensesNotGrantedForm());
             }
+            AllowStacked038();
 
             string[] unseen = Shell005.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
             Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
+    }
+}
