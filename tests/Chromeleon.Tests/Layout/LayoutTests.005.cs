@@ -28,7 +28,7 @@ namespace Chromeleon.Tests.Layout
                 Open("InvalidLicenseForm", new Mivotor.Chromeleon.Shell.InvalidLicenseForm());
                 Open("LicensesNotGrantedForm", new Mivotor.Chromeleon.Shell.LicensesNotGrantedForm());
             }
-            AllowStacked038();
+            Allow038();
 
             string[] unseen = Shell005.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
