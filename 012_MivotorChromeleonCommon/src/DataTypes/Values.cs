@@ -76,6 +76,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             return NumericFormatInfo.CurrentCultureFormat;
         }
 
+        /// <summary>The value as text; bindable, so that a list of items with values binds it as a column of its own (Comment_BindingValue).</summary>
+        [Bindable(true)]
         public string BindingValue
         {
             get { return Format(StoredValue, DefaultFormatInfo); }

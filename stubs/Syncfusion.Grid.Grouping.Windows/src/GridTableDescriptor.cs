@@ -140,13 +140,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>The table descriptor the column belongs to.</summary>
         public GridTableDescriptor TableDescriptor { get; internal set; }
 
-        /// <summary>The field the column shows.</summary>
+        /// <summary>The field the column shows: the records' field named by the column's mapping name.</summary>
         public FieldDescriptor FieldDescriptor
         {
             get
             {
                 return TableDescriptor == null ? null : TableDescriptor.FindField(MappingName)
-                    ?? new FieldDescriptor(Name, MappingName) { FieldPropertyType = TableDescriptor.PropertyTypeOf(MappingName) };
+                    ?? new FieldDescriptor(MappingName ?? Name) { FieldPropertyType = TableDescriptor.PropertyTypeOf(MappingName) };
             }
         }
 

@@ -3,7 +3,8 @@
 // are sorted by its sort columns, and are grouped by its group columns into groups that expand and
 // collapse. The table lists what is shown, row by row, in DisplayElements (headers, captions, records),
 // keeps the selected records and the current record, and reads and writes the records' field values
-// (bound fields through the data's properties, unbound fields through the QueryValue and SaveValue events).
+// (bound fields through the properties of the items, as the list names them where it is an ITypedList,
+// unbound fields through the QueryValue and SaveValue events).
 // A record whose data has lists (relations) has a nested table over each, which expands and collapses with
 // the record; the nested tables are kept as tables of their own and are not listed in DisplayElements.
 using System;
@@ -1097,9 +1098,16 @@ namespace Syncfusion.Grouping
             return string.Compare(Convert.ToString(x), Convert.ToString(y), StringComparison.CurrentCultureIgnoreCase);
         }
 
-        private static PropertyDescriptor FindProperty(object data, string mapping)
+        /// <summary>The property of the records named <paramref name="mapping"/>: of the source list's item properties where it is a typed list, else of the data.</summary>
+        private PropertyDescriptor FindProperty(object data, string mapping)
         {
-            return string.IsNullOrEmpty(mapping) ? null : TypeDescriptor.GetProperties(data).Find(mapping, false);
+            if (string.IsNullOrEmpty(mapping))
+            {
+                return null;
+            }
+            var typedList = m_SourceList as ITypedList;
+            return (typedList == null ? null : typedList.GetItemProperties(null).Find(mapping, false))
+                ?? TypeDescriptor.GetProperties(data).Find(mapping, false);
         }
 
         private static object ConvertTo(object value, Type type)

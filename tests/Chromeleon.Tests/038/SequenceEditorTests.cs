@@ -165,11 +165,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
             }
         }
 
-        [Fact(Skip = "The undo of a fill writes nothing under the Syncfusion grouping stand-in: 038's undo data (UndoRedoMixin." +
-            "CollectSelectedCellsValues, GridDataChangeCommand.Execute) names a field by its mapping name (Comment_BindingValue), " +
-            "which the stand-in's Record.SetValue does not resolve (it finds properties on the injection, not in the list's " +
-            "ITypedList, so the value goes to SaveValue and is dropped), while the fill writes through the column's fallback " +
-            "FieldDescriptor named Comment (stubs/Syncfusion.Grid.Grouping.Windows GridColumnDescriptor.FieldDescriptor)")]
+        [Fact]
         public void UndoRestoresAFilledColumn()
         {
             Uri sequenceUrl = CreateSequence();
