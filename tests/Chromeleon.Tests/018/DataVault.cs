@@ -33,6 +33,11 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
         public DataVault()
         {
+            // As in a new process: no vault host counts as failed from an earlier test (the data layer refuses
+            // a host that failed for five minutes, without asking it again).
+            var failedHosts = typeof(ItemCache).Assembly.GetType("Mivotor.Chromeleon.Data.RootAdapter")
+                .GetField("s_FailedHosts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            failedHosts.GetType().GetMethod("Clear").Invoke(failedHosts, null);
             typeof(CmUserFileAccess).GetField("m_RootFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(m_Folder, "users"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_Folder, "data"));
             m_Users = UnitTestInterface.CreateXmlModule();
@@ -98,6 +103,9 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 }
             }
             ItemCache.Current = null;
+            // the caches a test's program left behind end now: the last one stops the in-process server
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             LogonData.DoLogoff();
             m_Users.ShutDown();
             m_Services.Dispose();
