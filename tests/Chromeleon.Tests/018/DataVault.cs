@@ -75,6 +75,35 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             }
         }
 
+        /// <summary>The in-process server forgets the vaults (later tests list the vaults it serves).</summary>
+        public static void Unmount(IEnumerable<Uri> urls)
+        {
+            using (var cache = new ItemCache())
+            {
+                ItemCache.Current = cache;
+                ItemCache.IsUnitTest = true;
+                foreach (Uri url in urls)
+                {
+                    IDataSource vault;
+                    if (ItemCache.TryGetItem(url, out vault))
+                        vault.Unmount(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Closes and opens again the in-process data vault server where it runs, as a new process starts it, so that it
+        /// reads the server configuration a test saved (caches an earlier test's program left behind keep it running).
+        /// </summary>
+        public static void RestartInProcessServer()
+        {
+            Type controller = typeof(ItemCache).Assembly.GetType("Mivotor.Chromeleon.Data.DataServiceController");
+            if (controller.GetField("s_Controller", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null)
+                return;
+            controller.GetMethod("StopService").Invoke(null, null);
+            controller.GetMethod("StartService").Invoke(null, null);
+        }
+
         /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
         public void AddService<T>(T service)
         {
@@ -92,16 +121,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
         public void Dispose()
         {
-            // the in-process server forgets the vaults (later tests list the vaults it serves)
-            using (OpenCache())
-            {
-                foreach (Uri url in m_Urls)
-                {
-                    IDataSource vault;
-                    if (ItemCache.TryGetItem(url, out vault))
-                        vault.Unmount(true);
-                }
-            }
+            Unmount(m_Urls);
             ItemCache.Current = null;
             // the caches a test's program left behind end now: the last one stops the in-process server
             GC.Collect();

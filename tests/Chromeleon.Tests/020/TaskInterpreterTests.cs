@@ -56,6 +56,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
 
         public void Dispose()
         {
+            Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.Unmount(m_Schemas.Select(schema => new Uri("chrom://localhost/unittest" + schema.SchemaName)));
             ItemCache.Current = null;
             LogonData.DoLogoff();
             m_Users.ShutDown();

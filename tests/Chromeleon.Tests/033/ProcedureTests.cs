@@ -62,6 +62,7 @@ namespace Mivotor.Chromeleon.Data.Procedures.Tests
 
         public void Dispose()
         {
+            Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.Unmount(new[] { m_VaultUrl });
             ItemCache.Current = null;
             LogonData.DoLogoff();
             m_Users.ShutDown();

@@ -40,6 +40,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
 
         public void Dispose()
         {
+            DataVault.Unmount(new[] { m_VaultUrl });
             m_Vault.Dispose();
             m_Schema.Dispose();
         }

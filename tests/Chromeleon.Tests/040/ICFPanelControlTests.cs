@@ -167,7 +167,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
                 values.Items.Cast<ListViewItem>().First(i => i.Text == "Quat Pump").Selected = true;
                 Find<Button>(control, "Power").PerformClick();
-                Assert.Equal("On", Row(values, "Quat Pump", "Power"));
+                Wait(() => Row(values, "Quat Pump", "Power") == "On" ? values : null);
                 string reply = instrument.RequestExternalDriverData("LC", "<Root><CustomXML>GET PUMP1 Power</CustomXML></Root>");
                 Assert.Equal("<Reply><Success>On</Success></Reply>", reply);
 
