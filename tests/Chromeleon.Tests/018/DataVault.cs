@@ -91,19 +91,6 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             }
         }
 
-        /// <summary>
-        /// Closes and opens again the in-process data vault server where it runs, as a new process starts it, so that it
-        /// reads the server configuration a test saved (caches an earlier test's program left behind keep it running).
-        /// </summary>
-        public static void RestartInProcessServer()
-        {
-            Type controller = typeof(ItemCache).Assembly.GetType("Mivotor.Chromeleon.Data.DataServiceController");
-            if (controller.GetField("s_Controller", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null)
-                return;
-            controller.GetMethod("StopService").Invoke(null, null);
-            controller.GetMethod("StartService").Invoke(null, null);
-        }
-
         /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
         public void AddService<T>(T service)
         {

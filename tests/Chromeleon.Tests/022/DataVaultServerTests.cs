@@ -49,7 +49,6 @@ namespace Mivotor.Chromeleon.Data.Server.Tests
 
                     var owner = new LockingIdentity("operator", Guid.NewGuid(), Guid.NewGuid(), Environment.MachineName);
                     var other = new LockingIdentity("reviewer", Guid.NewGuid(), Guid.NewGuid(), Environment.MachineName);
-                    Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.RestartInProcessServer();
                     using (var cache = new ItemCache())
                     {
                         // The program's data layer in unit test mode reaches this computer's server in
