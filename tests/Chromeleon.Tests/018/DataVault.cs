@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.FileAccess;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
+using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.Tests;
 using Mivotor.Chromeleon.Data.Configuration;
@@ -108,6 +109,11 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
         public void Dispose()
         {
+            // The console's background injection tasks end, as at the program's exit (their worker's cache kept the
+            // in-process server running); a later test's program gets a task master of its own.
+            InjectionTaskMaster.Terminate();
+            typeof(InjectionTaskMaster).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+                new Lazy<InjectionTaskMaster>(() => (InjectionTaskMaster)Activator.CreateInstance(typeof(InjectionTaskMaster), true)));
             Unmount(m_Urls);
             ItemCache.Current = null;
             // the caches a test's program left behind end now: the last one stops the in-process server
