@@ -182,7 +182,8 @@ namespace Mivotor.Chromeleon.Data
 
         /// <summary>
         /// chrom://host/data vault/folder/name.ext, with the transaction number as query for an
-        /// old version; null for an item outside a data vault.
+        /// old version; for an item outside a data vault (a new one not yet placed) its path alone,
+        /// chrom:/name.ext.
         /// </summary>
         public virtual Uri Url
         {
@@ -191,7 +192,7 @@ namespace Mivotor.Chromeleon.Data
                 IDataSourceHost host = Host;
                 if (host == null || DataSource == null)
                 {
-                    return null;
+                    return new Uri(DataSourceHost.UrlSchema + ":/" + Path);
                 }
                 string url = host.Url.GetLeftPart(UriPartial.Authority) + "/" + Path;
                 if (VersionTransactionNumber != CurrentVersionTransactionNumber)

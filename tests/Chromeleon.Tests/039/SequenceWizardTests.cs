@@ -1,6 +1,3 @@
-// Draft of 039's job test (out of the build: fails as yet). The wizard now opens and reaches Finish; Finish stops at
-// SequenceWizard.cs:790 (seq.Url.AbsolutePath): 018's DataItem.Url is null for a sequence not yet given a parent, and the
-// wizard reads the new sequence's file name from it before it sets the parent.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -31,9 +28,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
                 using (vault.OpenCache())
                 using (var wizard = new SequenceWizard(ItemCache.GetItem<IFolder>(vault.Url), instrument))
                 {
-                    // The pages' values (two vials, two injections each, 5 µl, the name template), then Finish;
-                    // the picker that asks for the sequence's place gets its name.
-                    var context = (SequenceWizardContext)Field(wizard, "m_WizardContext");
+                    // The user fills the injections page (two vials from position 3, two injections
+                    // each, 5 µl, a name template), goes on to the last page, gives a title and
+                    // finishes; the picker that asks for the sequence's place gets its name.
                     var pickerTimer = new Timer { Interval = 200 };
                     pickerTimer.Tick += (sender, e) =>
                     {
@@ -45,23 +42,38 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
                             ((Button)Field(picker, "m_PickButton")).PerformClick();
                         }
                     };
+                    Exception failure = null;
                     var timer = new Timer { Interval = 200 };
                     timer.Tick += (sender, e) =>
                     {
                         if (!wizard.Visible)
                             return;
                         timer.Stop();
-                        context.InjectionNameTemplate = "Vial #p-#r";
-                        context.NumberOfVials = 2;
-                        context.InjectionsPerVial = 2;
-                        context.StartPosition = "3";
-                        context.InjectVolume = 5;
-                        context.SequenceTitle = "Made by the wizard";
+                        try
+                        {
+                        Find(wizard, "m_SampleNameCtrl").Text = "Vial #p-#r";
+                        Find(wizard, "m_NumberOfVialsCtrl").Text = "2";
+                        Find(wizard, "m_InjectionsPerVialCtrl").Text = "2";
+                        Find(wizard, "m_InjectVolumeCtrl").Text = "5";
+                        Control position = Find(wizard, "m_StartPositionCtrl");
+                        (position.Visible ? position : Find(wizard, "m_StartPositionCtrlNumeric")).Text = "3";
+                        ((Button)Find(wizard, "nextButton")).PerformClick();
+                        ((Button)Find(wizard, "nextButton")).PerformClick();
+                        Find(wizard, "m_SequenceTitleCtrl").Text = "Made by the wizard";
                         pickerTimer.Start();
-                        typeof(SequenceWizard).GetMethod("OnWizardControlFinish", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wizard, new object[] { wizard, EventArgs.Empty });
+                        ((Button)Find(wizard, "finishButton")).PerformClick();
+                        }
+                        catch (Exception ex)
+                        {
+                            failure = ex;
+                        }
+                        if (wizard.Visible)   // no sequence made: the wizard stays open
+                            ((Button)Find(wizard, "cancelButton")).PerformClick();
                     };
                     timer.Start();
-                    Assert.Equal(DialogResult.OK, wizard.ShowDialog());
+                    DialogResult result = wizard.ShowDialog();
+                    Assert.Null(failure);
+                    Assert.Equal(DialogResult.OK, result);
                     timer.Dispose();
                     pickerTimer.Dispose();
                     sequenceUrl = wizard.SequenceUri;
@@ -71,6 +83,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
                 {
                     var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
                     Assert.Equal("Run 1", sequence.Name);
+                    Assert.Equal(vault.Url, sequence.Parent.Url);
                     Assert.Equal("Made by the wizard", sequence.Title);
                     Assert.Equal(instrument.ApplicationUri, sequence.InstrumentUri);
                     IInjection[] injections = sequence.Injections.Cast<IInjection>().ToArray();
@@ -81,15 +94,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
             }
         }
 
+        private static Control Find(Control owner, string name)
+        {
+            return owner.Controls.Find(name, true).Single();
+        }
+
         private static object Field(object owner, string name)
         {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field != null)
-                    return field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
     }
 }
