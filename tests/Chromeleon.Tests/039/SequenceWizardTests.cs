@@ -51,17 +51,17 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
                         timer.Stop();
                         try
                         {
-                        Find(wizard, "m_SampleNameCtrl").Text = "Vial #p-#r";
-                        Find(wizard, "m_NumberOfVialsCtrl").Text = "2";
-                        Find(wizard, "m_InjectionsPerVialCtrl").Text = "2";
-                        Find(wizard, "m_InjectVolumeCtrl").Text = "5";
-                        Control position = Find(wizard, "m_StartPositionCtrl");
-                        (position.Visible ? position : Find(wizard, "m_StartPositionCtrlNumeric")).Text = "3";
-                        ((Button)Find(wizard, "nextButton")).PerformClick();
-                        ((Button)Find(wizard, "nextButton")).PerformClick();
-                        Find(wizard, "m_SequenceTitleCtrl").Text = "Made by the wizard";
-                        pickerTimer.Start();
-                        ((Button)Find(wizard, "finishButton")).PerformClick();
+                            Find(wizard, "m_SampleNameCtrl").Text = "Vial #p-#r";
+                            Find(wizard, "m_NumberOfVialsCtrl").Text = "2";
+                            Find(wizard, "m_InjectionsPerVialCtrl").Text = "2";
+                            Find(wizard, "m_InjectVolumeCtrl").Text = "5";
+                            Control position = Find(wizard, "m_StartPositionCtrl");
+                            (position.Visible ? position : Find(wizard, "m_StartPositionCtrlNumeric")).Text = "3";
+                            ((Button)Find(wizard, "nextButton")).PerformClick();
+                            ((Button)Find(wizard, "nextButton")).PerformClick();
+                            Find(wizard, "m_SequenceTitleCtrl").Text = "Made by the wizard";
+                            pickerTimer.Start();
+                            ((Button)Find(wizard, "finishButton")).PerformClick();
                         }
                         catch (Exception ex)
                         {
