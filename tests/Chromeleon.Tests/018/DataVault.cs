@@ -92,6 +92,21 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             }
         }
 
+        /// <summary>
+        /// Ends the caches a test's program left behind, as its exit does (the last one stops the in-process server, so
+        /// that a later test's server reads the configuration that test saved): the console's background injection
+        /// tasks end (a later program gets a task master of its own), and caches no one holds are finalized.
+        /// </summary>
+        public static void EndCaches()
+        {
+            InjectionTaskMaster.Terminate();
+            typeof(InjectionTaskMaster).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+                new Lazy<InjectionTaskMaster>(() => (InjectionTaskMaster)Activator.CreateInstance(typeof(InjectionTaskMaster), true)));
+            ItemCache.Current = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
         /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
         public void AddService<T>(T service)
         {
@@ -109,16 +124,8 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
         public void Dispose()
         {
-            // The console's background injection tasks end, as at the program's exit (their worker's cache kept the
-            // in-process server running); a later test's program gets a task master of its own.
-            InjectionTaskMaster.Terminate();
-            typeof(InjectionTaskMaster).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
-                new Lazy<InjectionTaskMaster>(() => (InjectionTaskMaster)Activator.CreateInstance(typeof(InjectionTaskMaster), true)));
             Unmount(m_Urls);
-            ItemCache.Current = null;
-            // the caches a test's program left behind end now: the last one stops the in-process server
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            EndCaches();
             LogonData.DoLogoff();
             m_Users.ShutDown();
             m_Services.Dispose();
