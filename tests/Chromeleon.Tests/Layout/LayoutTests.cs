@@ -36,7 +36,7 @@ namespace Chromeleon.Tests.Layout
     /// the program opens them (under xvfb): each visible control has a size, lies inside its parent and overlaps none of
     /// its visible siblings.
     /// </summary>
-    public class LayoutTests
+    public partial class LayoutTests
     {
         /// <summary>Every such class; CustomMethodCtrl is left out: its editor needs WPF, which mono does not have.</summary>
         private static readonly string[] Classes =
