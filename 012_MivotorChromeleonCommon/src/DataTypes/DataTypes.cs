@@ -294,6 +294,9 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         [CmDataMember(MemberName = "Scientific", IsRequired = false)]
         private bool m_Scientific;
 
+        /// <summary>A numeric format of the current culture (a new one each time).</summary>
+        public static new NumericFormatInfo DefaultFormat => new NumericFormatInfo();
+
         /// <summary>The text of the current culture (the culture at the time of use).</summary>
         public static NumericFormatInfo CurrentCultureFormat => new NumericFormatInfo(CultureInfo.CurrentCulture, false);
 

@@ -152,10 +152,37 @@ namespace Syncfusion.Windows.Forms.Tools
             }
         }
 
-        /// <summary>The text part of the combo box (the combo box itself here).</summary>
+        private TextPart m_TextPart;
+
+        /// <summary>
+        /// The text part of the combo box: its text is the box's own (set without the box's Text, which a derived box
+        /// may override to set this part's text too), its loss of focus the box's.
+        /// </summary>
         public ComboBox TextBox
         {
-            get { return this; }
+            get { return m_TextPart ?? (m_TextPart = new TextPart(this)); }
+        }
+
+        private sealed class TextPart : ComboBox
+        {
+            private readonly ComboBoxAdv m_Owner;
+
+            internal TextPart(ComboBoxAdv owner)
+            {
+                m_Owner = owner;
+                owner.LostFocus += (sender, e) => OnLostFocus(e);
+            }
+
+            public override string Text
+            {
+                get { return m_Owner.GetBaseText(); }
+                set { m_Owner.SetText(value, true); }
+            }
+        }
+
+        private string GetBaseText()
+        {
+            return base.Text;
         }
 
         /// <summary>The list part of the combo box (the combo box itself here).</summary>

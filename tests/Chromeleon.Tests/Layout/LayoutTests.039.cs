@@ -29,9 +29,16 @@ namespace Chromeleon.Tests.Layout
                 var folder = ItemCache.GetItem<IFolder>(vault.Url);
                 // the wizard as the console starts it on a folder: without an instrument (its instrument page first), on an
                 // instrument of two samplers (it asks for the inject device first), on an extraction system; each page in turn
-                SequenceWizard(folder, null, "SequenceWizard");
-                SequenceWizard(folder, Instrument039("LC039", "<Device Name=\"Sampler\"><Command Name=\"Inject\"/></Device><Device Name=\"Sampler2\"><Command Name=\"Inject\"/></Device>"), "SequenceWizard (LC)");
-                SequenceWizard(folder, Instrument039("ASE039", "<Device Name=\"ASE\"><Command Name=\"Inject\"/><Property Name=\"CellPosition\" Value=\"1\"/><Property Name=\"VialPosition\" Value=\"1\"/></Device>"), "SequenceWizard (ASE)");
+                foreach (var start in new[]
+                {
+                    Tuple.Create("SequenceWizard", (IInstrument)null),
+                    Tuple.Create("SequenceWizard (LC)", Instrument039("LC039", "<Device Name=\"Sampler\"><Command Name=\"Inject\"/></Device><Device Name=\"Sampler2\"><Command Name=\"Inject\"/></Device>")),
+                    Tuple.Create("SequenceWizard (ASE)", Instrument039("ASE039", "<Device Name=\"ASE\"><Command Name=\"Inject\"/><Property Name=\"CellPosition\" Value=\"1\"/><Property Name=\"VialPosition\" Value=\"1\"/></Device>")),
+                })
+                {
+                    var wizard = new SequenceWizard(folder, start.Item2);
+                    ModalWizard(wizard, () => wizard.ShowDialog(), start.Item1);
+                }
             }
 
             string[] unseen = SequenceWizard039.Where(c => !m_Seen.Contains(c)).ToArray();
@@ -49,12 +56,12 @@ namespace Chromeleon.Tests.Layout
         }
 
         /// <summary>
-        /// Shows the wizard as its caller does (modal), checks the inject device selection it asks first and each page (selected
+        /// Shows a wizard as its caller does (modal), checks an inject device selection it asks first and each page (selected
         /// in turn: its pages' fields start empty, which Next refuses), then cancels it.
         /// </summary>
-        private void SequenceWizard(IFolder folder, IInstrument instrument, string what)
+        private void ModalWizard(Form wizard, Action showDialog, string what, string skippedPage = null)
         {
-            using (var wizard = new SequenceWizard(folder, instrument))
+            using (wizard)
             using (var timer = new Timer { Interval = 100 })
             {
                 timer.Tick += (sender, e) =>
@@ -70,7 +77,7 @@ namespace Chromeleon.Tests.Layout
                         return;
                     timer.Stop();
                     var pages = (WizardControl)Field(wizard, "m_WizardControl");
-                    foreach (WizardControlPage page in pages.WizardPages)
+                    foreach (WizardControlPage page in pages.WizardPages.Where(page => page.Controls[0].GetType().Name != skippedPage))
                     {
                         pages.SelectedWizardPage = page;
                         Application.DoEvents();
@@ -79,7 +86,7 @@ namespace Chromeleon.Tests.Layout
                     pages.CancelButton.PerformClick();
                 };
                 timer.Start();
-                wizard.ShowDialog();
+                showDialog();
             }
         }
     }

@@ -27,8 +27,8 @@ namespace Mivotor.Common.Controls
 
         public event EventHandler SelectedItemDoubleClicked;
 
-        /// <summary>The images the items name by their <see cref="IListBoxItem.ImageIndex"/>.</summary>
-        public ImageList ImageList { get; set; }
+        /// <summary>The images the items name by their <see cref="IListBoxItem.ImageIndex"/> (the list's own, which its owners fill).</summary>
+        public ImageList ImageList { get; set; } = new ImageList();
 
         public Color HighlightColor { get; set; }
 

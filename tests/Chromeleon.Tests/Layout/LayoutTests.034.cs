@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.VisualComponents.Procedures;
+using Xunit;
+
+namespace Chromeleon.Tests.Layout
+{
+    public partial class LayoutTests
+    {
+        /// <summary>
+        /// 034's forms and controls that read their layout through ApplyResources; not yet: the navigator list (its filter table
+        /// overflows the collapsed filter pane), the console view (its filter bar grows past its tool panel), the editor (the
+        /// signature properties and the footer option of the sequence page lie outside their cells) and the launch wizard's
+        /// sample page (its fields get no width in their table).
+        /// </summary>
+        private static readonly string[] Procedures034 =
+        {
+            "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog", "ProcedureWizard", "DescriptionPage",
+            "MethodConfiguration", "SequenceConfiguration", "SequenceCreationInfo",
+        };
+
+        [Fact]
+        public void EveryVisibleControlOf034HasASizeLiesInsideItsParentAndOverlapsNoSibling()
+        {
+            using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
+            using (vault.OpenCache())
+            {
+                Open("ProcedureStatusControl", Host(new ProcedureStatusControl()));
+                Open("AssociatedFilesControl", Host(new AssociatedFilesControl()));
+                Open("SaveProcedureDialog", new SaveProcedureDialog());
+                Open("ShortcutDialog", new ShortcutDialog());
+                Open("SequenceCreationInfo", (Form)Activator.CreateInstance(typeof(ProcedureWizard).Assembly.GetType("Mivotor.Chromeleon.VisualComponents.Procedures.SequenceCreationInfo"),
+                    false, new ICreationInfoItem[0]));
+                // the launch wizard of an eWorkflow (its description shown at launch, a sample of two injections, up to ten samples)
+                // on an instrument of one sampler, as the instrument view's eWorkflows start it (its instrument page shows only
+                // without an instrument, which no caller does)
+                using (new CacheTransactionScope())
+                {
+                    var procedure = new Procedure("Assay") { Description = "Assay of the day's samples", ShowDescriptionAtLaunch = true };
+                    procedure.SequenceDefinition.Layout.MaxBrackets = 2;
+                    procedure.SequenceDefinition.Layout.MaxSamplesPerBracket = 5;
+                    new ProcedureSample("Unknown", procedure.SequenceDefinition.Layout).NumberOfInjections.Value = 2;
+                    var wizard = new ProcedureWizard(procedure, Instrument039("LC034", "<Device Name=\"Sampler\"><Command Name=\"Inject\"/></Device>"));
+                    ModalWizard(wizard, () => wizard.ShowDialog(), "ProcedureWizard", "SampleConfiguration");
+                }
+            }
+
+            string[] unseen = Procedures034.Where(c => !m_Seen.Contains(c)).ToArray();
+            Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
+        }
+    }
+}
