@@ -1516,7 +1516,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 buttonCollapseExpand.Image = Properties.Resources.Collapse;
 
                 // to remove the m_TableLayoutFilter
-                m_TableLayoutFilter.Controls.Remove(m_TableLayoutFilter);
+                m_TableLayoutList.Controls.Remove(m_TableLayoutFilter);
 
                 // to add small icons for different filter
                 int i = 0;

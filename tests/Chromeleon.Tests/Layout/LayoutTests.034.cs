@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Mivotor.Chromeleon.Common.AdminConsole;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
 using Mivotor.Chromeleon.VisualComponents.Procedures;
@@ -11,15 +15,14 @@ namespace Chromeleon.Tests.Layout
     public partial class LayoutTests
     {
         /// <summary>
-        /// 034's forms and controls that read their layout through ApplyResources; not yet: the navigator list (its filter table
-        /// overflows the collapsed filter pane), the console view (its filter bar grows past its tool panel), the editor (the
-        /// signature properties and the footer option of the sequence page lie outside their cells) and the launch wizard's
-        /// sample page (its fields get no width in their table).
+        /// 034's forms and controls that read their layout through ApplyResources; not yet: the console view (its filter bar
+        /// grows past its tool panel), the editor (the signature properties and the footer option of the sequence page lie
+        /// outside their cells) and the launch wizard's sample page (its fields get no width in their table).
         /// </summary>
         private static readonly string[] Procedures034 =
         {
-            "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog", "ProcedureWizard", "DescriptionPage",
-            "MethodConfiguration", "SequenceConfiguration", "SequenceCreationInfo",
+            "ProcedureListControl", "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog",
+            "ProcedureWizard", "DescriptionPage", "MethodConfiguration", "SequenceConfiguration", "SequenceCreationInfo",
         };
 
         [Fact]
@@ -28,6 +31,13 @@ namespace Chromeleon.Tests.Layout
             using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
             using (vault.OpenCache())
             {
+                // the navigator list as the console's eWorkflow category makes it (its tag filter reads the user's tags through
+                // the user service's access: here on the user module in this process)
+                AdminConsoleServices.ShutDown();
+                typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+                    new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess((ICmUserModule)Field(vault, "m_Users")) } });
+                Open("ProcedureListControl", Host(new ProcedureListControl()));
+                AdminConsoleServices.ShutDown();
                 Open("ProcedureStatusControl", Host(new ProcedureStatusControl()));
                 Open("AssociatedFilesControl", Host(new AssociatedFilesControl()));
                 Open("SaveProcedureDialog", new SaveProcedureDialog());
