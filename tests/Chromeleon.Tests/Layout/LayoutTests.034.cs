@@ -15,13 +15,13 @@ namespace Chromeleon.Tests.Layout
     public partial class LayoutTests
     {
         /// <summary>
-        /// 034's forms and controls that read their layout through ApplyResources; not yet: the console view (its filter bar
-        /// grows past its tool panel), the editor (the signature properties and the footer option of the sequence page lie
-        /// outside their cells) and the launch wizard's sample page (its fields get no width in their table).
+        /// 034's forms and controls that read their layout through ApplyResources; not yet: the editor (the signature properties
+        /// and the footer option of the sequence page lie outside their cells) and the launch wizard's sample page (its fields
+        /// get no width in their table).
         /// </summary>
         private static readonly string[] Procedures034 =
         {
-            "ProcedureListControl", "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog",
+            "ProcedureListControl", "ProcedureConsoleView", "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog",
             "ProcedureWizard", "DescriptionPage", "MethodConfiguration", "SequenceConfiguration", "SequenceCreationInfo",
         };
 
@@ -31,15 +31,14 @@ namespace Chromeleon.Tests.Layout
             using (var vault = new Mivotor.Chromeleon.Data.DataItems.Tests.DataVault())
             using (vault.OpenCache())
             {
-                // the navigator list as the console's eWorkflow category makes it (its tag filter reads the user's tags through
-                // the user service's access: here on the user module in this process)
+                // the navigator list and the detail pane as the console's eWorkflow category makes them (the list's tag filter
+                // reads the user's tags through the user service's access: here on the user module in this process)
                 AdminConsoleServices.ShutDown();
                 typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
                     new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess((ICmUserModule)Field(vault, "m_Users")) } });
                 Open("ProcedureListControl", Host(new ProcedureListControl()));
                 AdminConsoleServices.ShutDown();
-                Open("ProcedureStatusControl", Host(new ProcedureStatusControl()));
-                Open("AssociatedFilesControl", Host(new AssociatedFilesControl()));
+                Open("ProcedureConsoleView", Host(new ProcedureConsoleView()));
                 Open("SaveProcedureDialog", new SaveProcedureDialog());
                 Open("ShortcutDialog", new ShortcutDialog());
                 Open("SequenceCreationInfo", (Form)Activator.CreateInstance(typeof(ProcedureWizard).Assembly.GetType("Mivotor.Chromeleon.VisualComponents.Procedures.SequenceCreationInfo"),
