@@ -62,6 +62,7 @@ namespace Chromeleon.Tests.Layout
                         Check(((Control)view).Controls.OfType<ConsumableCheckView>().Single(), "ConsumableCheckView");
                         form.Close();
                     }
+                    instrument.RemoveQueueItem(0);   // the stand-in lives on in the process; its queue named this vault
                 }
                 Open("InstrumentChangeConfirmationDialog", (Form)Activator.CreateInstance(views.GetType("Mivotor.Chromeleon.InstrumentViews.InstrumentChangeConfirmationDialog"), true));
                 Open("MonitorBaselineChannelSelectorForm", new MonitorBaselineChannelSelectorForm { Instrument = instrument });
