@@ -262,24 +262,18 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
         [Fact]
         public void TheCommandLineInjectsWithoutWaitingForTheConnectionFirst()
         {
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            int exit;
-            try
+            // The README's example, as a program of its own: the inject waits until the sampler has connected.
+            var start = new ProcessStartInfo(Path.Combine(Folder, "Mivotor.Chromeleon.InstrumentHost.exe"),
+                "Brimerel.AIAS1310.AIAS1310.dll --config ../../004/AIAS1310Simulation.xml " +
+                "--set Sampler.Position=3 --set Sampler.Volume=1.5 --run Sampler.Inject --wait 15")
+            { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process host = Process.Start(start))
             {
-                // The README's example (with more time for the driver: the simulated inject takes 8 s, longer on a loaded machine):
-                // the inject waits until the sampler has connected.
-                exit = Mivotor.Chromeleon.InstrumentHost.Program.Main(new[] { Path.Combine(Folder, "Brimerel.AIAS1310.AIAS1310.dll"),
-                    "--config", Path.Combine(Folder, "..", "..", "004", "AIAS1310Simulation.xml"),
-                    "--set", "Sampler.Position=3", "--set", "Sampler.Volume=1.5", "--run", "Sampler.Inject", "--wait", "30" });
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Equal(0, host.ExitCode);
+                Assert.Contains("audit Message Sampler: inject response", output);
             }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Equal(0, exit);
-            Assert.Contains("audit Message Sampler: inject response", output.ToString());
         }
     }
 }
