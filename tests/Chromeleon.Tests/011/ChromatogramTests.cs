@@ -18,9 +18,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
     {
         private const double PeakTime = 2.0;
 
+        private ItemCache m_Cache;
+
         public void Dispose()
         {
-            ItemCache.Current.Dispose();
+            // the test's own cache (the one current at the end may be another's)
+            m_Cache.Dispose();
             ItemCache.Current = null;
         }
 
@@ -29,7 +32,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         {
             // The user mode is off (every privilege granted), as in the data importer's tests.
             LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
-            ItemCache.Current = new ItemCache();
+            ItemCache.Current = m_Cache = new ItemCache();
             var sequence = new Sequence("Run");
             var injection = new Injection("Sample 1");
             sequence.Injections.Add(injection);
@@ -63,7 +66,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         public void ClassicDetectionFindsEachOfTwoPeaksWhole()
         {
             LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
-            ItemCache.Current = new ItemCache();
+            ItemCache.Current = m_Cache = new ItemCache();
             var sequence = new Sequence("Run");
             var injection = new Injection("Sample 1");
             sequence.Injections.Add(injection);
@@ -95,7 +98,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         [Fact]
         public void SmartDetectionRunsAsOfTheMethodsSmartVersion()
         {
-            ItemCache.Current = new ItemCache();
+            ItemCache.Current = m_Cache = new ItemCache();
             var method = new ProcessingMethod("Method", new Sequence("Run"));
 
             var version = AlgorithmVersion.GetCobraVersion(method);

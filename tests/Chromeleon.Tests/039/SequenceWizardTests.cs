@@ -34,8 +34,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Tests
                     var pickerTimer = new Timer { Interval = 200 };
                     pickerTimer.Tick += (sender, e) =>
                     {
-                        ObjectPickerDialog picker = Application.OpenForms.OfType<ObjectPickerDialog>().FirstOrDefault();
-                        if (picker != null && picker.Visible)
+                        ObjectPickerDialog picker = Application.OpenForms.OfType<ObjectPickerDialog>().FirstOrDefault(form => form.Visible);
+                        if (picker != null)
                         {
                             pickerTimer.Stop();
                             ((TextBox)Field(picker, "m_Name")).Text = "Run 1";

@@ -23,11 +23,12 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration.Tests
         private const double HeightPerArea = 1.0 / (0.05 * 2.5066282746310002);
 
         private readonly string[] m_Levels;
+        private readonly ItemCache m_Cache;
 
         public CalibrationRun(params string[] levels)
         {
             LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
-            ItemCache.Current = new ItemCache();
+            ItemCache.Current = m_Cache = new ItemCache();
             Sequence = new Sequence("Run");
             Method = new ProcessingMethod("Assay", Sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Classic };
             Method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
@@ -43,7 +44,8 @@ namespace Mivotor.Chromeleon.Evaluation.Calibration.Tests
 
         public void Dispose()
         {
-            ItemCache.Current.Dispose();
+            // the run's own cache (the one current at the end may be another's)
+            m_Cache.Dispose();
             ItemCache.Current = null;
         }
 
