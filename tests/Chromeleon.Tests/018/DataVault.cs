@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         /// <summary>
         /// Ends the caches a test's program left behind, as its exit does (the last one stops the in-process server, so
         /// that a later test's server reads the configuration that test saved): the console's background injection
-        /// tasks end (a later program gets a task master of its own), and caches no one holds are finalized.
+        /// tasks end, and a later program gets a task master of its own.
         /// </summary>
         public static void EndCaches()
         {
@@ -103,8 +103,6 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             typeof(InjectionTaskMaster).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
                 new Lazy<InjectionTaskMaster>(() => (InjectionTaskMaster)Activator.CreateInstance(typeof(InjectionTaskMaster), true)));
             ItemCache.Current = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
         }
 
         /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
