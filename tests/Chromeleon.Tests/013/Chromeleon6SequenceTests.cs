@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
                     new LegacyDataVaultConnectionParameters { Name = DataSourceName }));
                 new DataVaultServiceConfigurationManager(new DataVaultServiceConfigurationStorage(), true).Save(configuration, DataSourceUserLevel.Remote);
 
-                Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.EndCaches();
+                Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.StopInProcessServer();
                 using (var cache = new ItemCache())
                 {
                     // The data layer's unit test mode reaches this computer's data vault server

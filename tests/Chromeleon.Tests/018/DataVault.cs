@@ -105,6 +105,17 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             ItemCache.Current = null;
         }
 
+        /// <summary>
+        /// As at a new process's start, before a test opens its first cache: the caches that one-shot programs run in
+        /// earlier tests left to their exit (063's monitor) count no more, and the in-process server is stopped.
+        /// </summary>
+        public static void StopInProcessServer()
+        {
+            EndCaches();
+            typeof(ItemCache).GetField("s_CurrentInstances", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
+            typeof(ItemCache).Assembly.GetType("Mivotor.Chromeleon.Data.DataServiceController").GetMethod("StopService").Invoke(null, null);
+        }
+
         /// <summary>Adds a service to the vault's scope of services (opening it closed any scope opened before).</summary>
         public void AddService<T>(T service)
         {

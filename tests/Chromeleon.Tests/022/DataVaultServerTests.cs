@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Data.Server.Tests
 
                     var owner = new LockingIdentity("operator", Guid.NewGuid(), Guid.NewGuid(), Environment.MachineName);
                     var other = new LockingIdentity("reviewer", Guid.NewGuid(), Guid.NewGuid(), Environment.MachineName);
-                    Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.EndCaches();
+                    Mivotor.Chromeleon.Data.DataItems.Tests.DataVault.StopInProcessServer();
                     using (var cache = new ItemCache())
                     {
                         // The program's data layer in unit test mode reaches this computer's server in
