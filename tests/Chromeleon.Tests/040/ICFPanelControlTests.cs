@@ -176,7 +176,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 Wait(() => { instrument.Update(); return Find<Label>(control, "State").Text == "Online, Idle" && Row(values, "Quat Pump", "Power") == "On" ? values : null; });
                 Assert.Equal("Off", Row(values, "Detector", "Power"));
                 Connected.Value = 0;
-                Wait(() => { instrument.Update(); return Row(values, "Quat Pump", "Power") == "Off" ? values : null; });
+                instrument.Update();
+                Assert.Equal("Off", Row(values, "Quat Pump", "Power"));
             }
             finally
             {
