@@ -118,16 +118,21 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             return new Instrument(host);
         }
 
-        /// <summary>Places the control on a shown panel of the instrument and lets the UI run until the condition holds.</summary>
+        /// <summary>
+        /// Places the control on a shown panel of the instrument, its window made before the symbol table starts the
+        /// framework's initialization thread: Mono's Control.Invoke runs the call on the calling thread while the
+        /// control itself has no window, even when its form has one (.NET marshals to the form's thread), so the
+        /// vendor view would get its window on that thread.
+        /// </summary>
         private static Form Open(Control control, Instrument instrument, Symbol table)
         {
             var form = new Form();
             form.Controls.Add(control);
             form.Show();
+            control.Visible = true;
             instrument.SymbolTable = table;
             ((INeedsPanelInfo)control).OwnerPanel = instrument;
             ((IPanelControl)control).OnSymbolTableChanged(instrument, new SymbolTableChangedEventArgs(table));
-            control.Visible = true;
             return form;
         }
 
