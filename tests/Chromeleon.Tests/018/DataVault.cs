@@ -106,8 +106,8 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
         }
 
         /// <summary>
-        /// As at a new process's start, before a test opens its first cache: the caches that one-shot programs run in
-        /// earlier tests left to their exit (063's monitor) count no more, and the in-process server is stopped.
+        /// As at a program's exit or a new process's start, when no cache of the test is open: the caches that one-shot
+        /// programs run in the tests left to their exit (063's monitor) count no more, and the in-process server is stopped.
         /// </summary>
         public static void StopInProcessServer()
         {

@@ -20,9 +20,14 @@ namespace Brimerel.Chromeleon.ReportManager.Tests
     {
         private readonly DataVault m_Vault = new DataVault();
 
+        /// <summary>
+        /// The monitor's cache is left to the program's exit, which keeps the in-process server running: it ends here
+        /// as at that exit, so that a later test's server is its own.
+        /// </summary>
         public void Dispose()
         {
             m_Vault.Dispose();
+            DataVault.StopInProcessServer();
         }
 
         /// <summary>Runs the program's Main with the arguments and returns what it logged.</summary>
