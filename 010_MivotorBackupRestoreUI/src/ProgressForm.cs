@@ -143,8 +143,8 @@ namespace Mivotor.BackupRestore.UI
         private void SetCurrentAction(string itemActionText, int? itemImageIndex)
         {
             // Engine events can arrive on a worker thread, so the update is marshalled onto the UI
-            // thread and waits for it to complete.
-            if (lblCurrentAction.InvokeRequired)
+            // thread and waits for it to complete. The check is the form's own, whose Invoke is used.
+            if (InvokeRequired)
             {
                 base.Invoke(
                     new AddItemActionTextDelegate(SetCurrentAction),
