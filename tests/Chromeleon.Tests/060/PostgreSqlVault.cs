@@ -47,11 +47,16 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
             return commandManager;
         }
 
-        /// <summary>Rolls back and closes the vault's connections, which may hold locks, then drops it.</summary>
+        /// <summary>
+        /// Rolls back and closes the vault's connections, which may hold locks, then drops it. The idle connections
+        /// that the process's pools keep (the test's and the in-process server's, a pool for each vault's connection
+        /// string) are closed as well: otherwise those of ended vaults add up to the server's connection limit.
+        /// </summary>
         public void Dispose()
         {
             m_Connections.ForEach(connection => connection.Dispose());
             ExecuteAsOwner("DROP SCHEMA " + SchemaName + " CASCADE");
+            Npgsql.NpgsqlConnection.ClearAllPools();
         }
 
         private readonly List<ConnectionManager> m_Connections = new List<ConnectionManager>();
