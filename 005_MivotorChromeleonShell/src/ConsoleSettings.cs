@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.Shell
             }
 
             IsMaximized = CmConfiguration.ReadUserSetting(SectionName, "IsMaximized", false);
-            NavigatorWidth = CmConfiguration.ReadUserSetting(SectionName, "NavigatorWidth", 0);
+            NavigatorWidth = CmConfiguration.ReadUserSetting(SectionName, "NavigatorWidth", 240);
             IsCategoryBarCollapsed = CmConfiguration.ReadUserSetting(SectionName, "IsCategoryBarCollapsed", false);
             ConsoleCategory category;
             if (Enum.TryParse(CmConfiguration.ReadUserSetting(SectionName, "SelectedCategory", string.Empty), out category)

@@ -297,7 +297,8 @@ namespace Mivotor.Chromeleon.Shell
             else
             {
                 SelectedCategory = ConsoleCategory.Data;
-                SelectedDataItem = item;
+                // as a click does: the navigator opens a sequence's transaction context before it selects the item
+                ConsoleHelper.InvokeObjectFeature(this, ConsoleObjectId.DataNavigator, ConsoleFeatures.SelectItem, item);
             }
         }
 

@@ -133,6 +133,7 @@ namespace Mivotor.Chromeleon.Shell.Tests
             SequenceEditorViewControl editor = All(window).OfType<SequenceEditorViewControl>().Single(control => control.Visible);
             Assert.NotNull(editor.Sequence);
             Assert.Equal(m_SequenceUrl, editor.Sequence.Url);
+            Assert.Equal(new[] { "Blank", "Standard" }, editor.GroupingGrid.Table.Records.Select(record => ((IInjection)record.GetData()).Name));
         }
 
         [Fact]
