@@ -843,6 +843,15 @@ namespace Syncfusion.Windows.Forms.Tools
             {
                 TextRenderer.DrawText(e.Graphics, node.Text, node.NodeFont ?? Font, e.Bounds, args.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
             }
+            else if (node != null && !node.BackColor.IsEmpty)
+            {
+                // a highlighted node: Mono's default drawing leaves out the node's own background
+                using (var brush = new SolidBrush(node.BackColor))
+                {
+                    e.Graphics.FillRectangle(brush, e.Bounds);
+                }
+                TextRenderer.DrawText(e.Graphics, node.Text, node.NodeFont ?? Font, e.Bounds, node.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
+            }
             else
             {
                 e.DrawDefault = true;
