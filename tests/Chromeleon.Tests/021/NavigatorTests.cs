@@ -254,5 +254,41 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             ItemCache.Current = m_Cache;
         }
+
+        /// <summary>
+        /// New view settings made in the Studio (New, View Settings of its office menu) start from the default layout
+        /// beside the program; Save All commits them, and the Studio of another client opens the sequence with them.
+        /// </summary>
+        [Fact]
+        public void NewViewSettingsMadeInTheStudio_AreSavedAndTheSequenceOpensWithThemInAnotherClient()
+        {
+            ISequence sequence = CreateSequence();
+            Uri url = sequence.Url;
+            FrameInfo frame = FrameManager.OpenSequenceFrame(sequence, null, null, null);
+            frame.ActivateFrame();
+            Navigator(frame);
+
+            // New, View Settings and then Save, Save All of the Studio's office menu (opening it updates its commands)
+            var menu = All(frame.Window).OfType<Syncfusion.Windows.Forms.Tools.RibbonControlAdv>().Single().OfficeMenu;
+            foreach (var button in new[] { new[] { "officeDropDownButtonNew", "officeButtonNewViewSettings" }, new[] { "officeSplitButtonSave", "officeButtonSaveAll" } })
+            {
+                menu.Show(frame.Window, System.Drawing.Point.Empty);
+                ((ToolStripDropDownItem)menu.MainPanel.Items[button[0]]).DropDownItems[button[1]].PerformClick();
+                menu.Close();
+            }
+            FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+
+            using (m_Vault.OpenCache())
+            {
+                ISequence seen = ItemCache.GetItem<ISequence>(url);
+                Assert.Equal(new[] { "Default" }, seen.DataPresentationLayouts.Cast<IDataPresentationLayout>().Select(layout => layout.Name).ToArray());
+                FrameInfo again = FrameManager.OpenSequenceFrame(seen, null, null, null);
+                again.ActivateFrame();
+                string[] rows = Rows(Navigator(again));
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                Assert.Equal("Default*", rows.Last());
+            }
+            ItemCache.Current = m_Cache;
+        }
     }
 }
