@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Data;
@@ -7,6 +8,8 @@ using Mivotor.Chromeleon.Data.DataItems.Tests;
 using Mivotor.Chromeleon.UserInterface.DataTypeControls.ObjectAudittrail;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using Record = Syncfusion.Grouping.Record;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Xunit;
@@ -63,10 +66,9 @@ namespace Mivotor.ObjectAuditTrail.Tests
             timer.Start();
         }
 
-        [Fact]
-        public void TheAuditTrailOfAChangedSequenceListsItsVersionsAndRestoresTheOlderOne()
+        /// <summary>Opens the audit trail window of a sequence saved with the title "First", then changed to "Second", once it lists its entries.</summary>
+        private Form OpenAuditTrailOfAChangedSequence(out Uri url, out GridGroupingControl grid)
         {
-            Uri url;
             using (var scope = new CacheTransactionScope())
             {
                 var created = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url)) { Title = "First" };
@@ -79,17 +81,31 @@ namespace Mivotor.ObjectAuditTrail.Tests
                 ItemCache.GetItem<ISequence>(url).Title = "Second";
                 scope.Complete();
             }
-            var sequence = ItemCache.GetItem<ISequence>(url);
-            Assert.Equal("Second", sequence.Title);
+            Assert.Equal("Second", ItemCache.GetItem<ISequence>(url).Title);
 
             var window = (Form)ObjectAudittrail.Instance.OpenObjectAudittrail(url);
             Assert.NotNull(window);
-            GridGroupingControl grid = All(window).OfType<GridGroupingControl>().Single();
+            grid = All(window).OfType<GridGroupingControl>().Single();
             for (int i = 0; i < 100 && grid.Table.Records.Count == 0; i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(50);
             }
+            return window;
+        }
+
+        private static ToolStripItem ToolStripItem(Form window, string name)
+        {
+            return All(window).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Name == name);
+        }
+
+        [Fact]
+        public void TheAuditTrailOfAChangedSequenceListsItsVersionsAndRestoresTheOlderOne()
+        {
+            Uri url;
+            GridGroupingControl grid;
+            Form window = OpenAuditTrailOfAChangedSequence(out url, out grid);
+            var sequence = ItemCache.GetItem<ISequence>(url);
 
             List<Record> records = grid.Table.Records.Cast<Record>().ToList();
             List<AuditTrailBindingItem> items = records.Select(record => (AuditTrailBindingItem)record.GetData()).ToList();
@@ -98,8 +114,7 @@ namespace Mivotor.ObjectAuditTrail.Tests
             // the older version selected, then Restore, confirmed (the whole sequence)
             Record older = records[items.FindIndex(item => item.DisplayName == "Run 1" && item.Version == 1)];
             grid.Table.SelectedRecords.Add(older);
-            ToolStripItem restore = All(window).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>())
-                .Single(item => item.Name == "m_ToolStripButtonRestore");
+            ToolStripItem restore = ToolStripItem(window, "m_ToolStripButtonRestore");
             Assert.True(restore.Enabled);
             ConfirmWhenShown("RevertSequence");
             restore.PerformClick();
@@ -113,6 +128,31 @@ namespace Mivotor.ObjectAuditTrail.Tests
                 Assert.Equal("First", ItemCache.GetItem<ISequence>(url).Title);
             }
             ItemCache.Current = m_Cache;
+        }
+
+        [Fact]
+        public void TheAuditTrailReportOfAChangedSequenceWritesAPdf()
+        {
+            Form window = OpenAuditTrailOfAChangedSequence(out _, out _);
+            string[] before = Directory.GetFiles(Path.GetTempPath(), "AuditTrail_*.pdf");
+
+            // Report, its options confirmed as they stand
+            ConfirmWhenShown("AuditTrailReportOptionsForm");
+            ToolStripItem(window, "m_ToolStripButtonShowReport").PerformClick();
+
+            string file = Assert.Single(Directory.GetFiles(Path.GetTempPath(), "AuditTrail_*.pdf").Except(before));
+            try
+            {
+                using (PdfDocument pdf = PdfReader.Open(file, PdfDocumentOpenMode.Import))
+                {
+                    Assert.Equal("Audit Trail", pdf.Info.Title);
+                    Assert.Equal(1, pdf.PageCount);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

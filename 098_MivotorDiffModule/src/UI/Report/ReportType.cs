@@ -39,7 +39,7 @@ namespace Mivotor.DiffModule.UI.Report
         Rtf,
         /// <summary>An XML document: the header fields and the records, each cell an element.</summary>
         Xml,
-        /// <summary>A PDF document (no PDF writer is in the build: GridReporter refuses it).</summary>
+        /// <summary>A PDF document, printed on the PDF converter printer.</summary>
         Pdf,
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -8,7 +10,9 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using CDIntfEx;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Common.Controls.SpreadsheetControl;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 
@@ -17,10 +21,13 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
     /// <summary>
     /// Reports the records of a grid as they are shown (visible columns, in sort and filter
     /// order) under a header (title, date, user, computer and the settings' fields), as an HTML,
-    /// RTF or XML file in the report folder (all columns, also hidden ones, where the settings ask).
+    /// RTF, XML or PDF file in the report folder (all columns, also hidden ones, where the settings ask).
     /// </summary>
     public class GridReporter
     {
+        /// <summary>The printer the PDF converter driver installs for grid reports.</summary>
+        private const string PdfPrinterName = "Grid Report PDF Converter";
+
         /// <summary>A column whose text is written in a row of its own below each record (not in the table).</summary>
         public string ExtraRow1ColumnId { get; set; }
 
@@ -85,9 +92,6 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
                 });
             }
 
-            if (settings.Format == ReportFormat.Pdf)
-                throw new NotSupportedException("No PDF writer is in this build: a grid report is written as HTML or RTF.");
-
             string title = Title(settings.ReportType);
             string text = settings.Format == ReportFormat.Rtf
                 ? Rtf(title, settings.HeaderFields, headers, rows)
@@ -97,8 +101,11 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
 
             string folder = settings.Folder ?? Path.GetTempPath();
             string file = Path.Combine(folder, string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd_HHmmss}.{2}",
-                settings.ReportType, DateTime.Now, settings.Format == ReportFormat.Rtf ? "rtf" : settings.Format == ReportFormat.Xml ? "xml" : "html"));
-            File.WriteAllText(file, text, settings.Format == ReportFormat.Rtf ? Encoding.ASCII : Encoding.UTF8);
+                settings.ReportType, DateTime.Now, settings.Format == ReportFormat.Pdf ? "pdf" : settings.Format == ReportFormat.Rtf ? "rtf" : settings.Format == ReportFormat.Xml ? "xml" : "html"));
+            if (settings.Format == ReportFormat.Pdf)
+                Pdf(file, title, settings.HeaderFields, headers, rows);
+            else
+                File.WriteAllText(file, text, settings.Format == ReportFormat.Rtf ? Encoding.ASCII : Encoding.UTF8);
 
             if (settings.OpenReport)
             {
@@ -141,6 +148,68 @@ namespace Mivotor.DiffModule.UI.Report.GridReporter
                 settings.DetailsWriter.WriteDetailsToXml(record, writer, settings.DiffOption);
             }
             return text.Length == 0 ? null : (CustomDetailsText == null ? string.Empty : CustomDetailsText + Environment.NewLine) + text;
+        }
+
+        /// <summary>
+        /// Prints the report on the PDF converter printer (CDIntfEx, as the batch export prints on it) into
+        /// <paramref name="file"/>: landscape letter pages with the title, the header fields, the table (a column of
+        /// equal width a header, cells wrapped) and each record's extra rows and details across the page.
+        /// </summary>
+        private static void Pdf(string file, string title, IEnumerable<ReportHeaderField> fields, List<string> headers, List<ReportRow> rows)
+        {
+            var lines = new List<Tuple<string[], bool>> { Tuple.Create(new[] { title }, true) };
+            lines.AddRange(fields.Select(field => Tuple.Create(new[] { field.Name + ": " + field.Value }, false)));
+            lines.Add(Tuple.Create(headers.ToArray(), true));
+            foreach (ReportRow row in rows)
+            {
+                lines.Add(Tuple.Create(row.Cells.ToArray(), false));
+                lines.AddRange(row.Extras.Concat(new[] { row.Details }.Where(details => details != null)).Select(extra => Tuple.Create(new[] { extra }, false)));
+            }
+
+            var converter = new CDIntfExClass { DefaultFileName = file, DocumentTitle = title };
+            converter.DriverInit(PdfPrinterName);
+            try
+            {
+                PrintController driver = PrintEngineUtilities.GetDriverPrintController(PdfPrinterName);
+                using (var document = new PrintDocument { DocumentName = title })
+                using (var font = new Font("Arial", 8))
+                using (var bold = new Font(font, FontStyle.Bold))
+                {
+                    var printArgs = new PrintEventArgs();
+                    var pageBounds = new Rectangle(0, 0, 1100, 850);
+                    driver.OnStartPrint(document, printArgs);
+                    try
+                    {
+                        for (int next = 0; next < lines.Count;)
+                        {
+                            var pageArgs = new PrintPageEventArgs(null, pageBounds, pageBounds, null);
+                            Graphics graphics = driver.OnStartPage(document, pageArgs);
+                            float margin = graphics.DpiX / 2, width = pageBounds.Width * graphics.DpiX / 100 - 2 * margin, bottom = pageBounds.Height * graphics.DpiY / 100 - margin;
+                            for (float y = margin; next < lines.Count; next++)
+                            {
+                                string[] cells = lines[next].Item1;
+                                Font lineFont = lines[next].Item2 ? bold : font;
+                                float cellWidth = width / cells.Length;
+                                float height = cells.Max(cell => graphics.MeasureString(cell, lineFont, (int)cellWidth).Height);
+                                if (y + height > bottom && y > margin)
+                                    break;
+                                for (int index = 0; index < cells.Length; index++)
+                                    graphics.DrawString(cells[index], lineFont, Brushes.Black, new RectangleF(margin + index * cellWidth, y, cellWidth, height));
+                                y += height;
+                            }
+                            driver.OnEndPage(document, pageArgs);
+                        }
+                    }
+                    finally
+                    {
+                        driver.OnEndPrint(document, printArgs);
+                    }
+                }
+            }
+            finally
+            {
+                converter.DriverEnd();
+            }
         }
 
         private static string Html(string title, IEnumerable<ReportHeaderField> fields, List<string> headers, List<ReportRow> rows)
