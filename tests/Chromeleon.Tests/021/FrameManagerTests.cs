@@ -84,6 +84,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             Assert.Same(frame, FrameManager.FindFrameOfItem(sequence));
             Assert.Equal(new[] { "Blank*", "Standard", "Sample" }, InjectionRows(frame));
+            // the category buttons below the navigator read the categories' names
+            Assert.Equal(new[] { "Data Processing", "Printer Layout", "Electronic Report", "Injection List" },
+                All(frame.Window).OfType<Syncfusion.Windows.Forms.Tools.GroupBar>().Single().GroupBarItems.Select(item => item.Text).ToArray());
         }
 
         [Fact]
