@@ -767,9 +767,19 @@ namespace Syncfusion.Windows.Forms.Grid
             Invalidate();
         }
 
-        internal Rectangle VerticalScrollBarBounds
+        /// <summary>The area of the cells that scroll vertically: the cell area below the header and frozen rows.</summary>
+        internal Rectangle VerticalScrollAreaBounds
         {
-            get { return m_VScroll.Visible ? m_VScroll.Bounds : Rectangle.Empty; }
+            get
+            {
+                Rectangle area = GridRectangle;
+                int top = 0;
+                for (int row = 0; Model != null && row < FirstScrollableRow && row <= Model.RowCount; row++)
+                {
+                    top += Model.RowHeights[row];
+                }
+                return new Rectangle(area.Left, area.Top + top, area.Width, Math.Max(0, area.Height - top));
+            }
         }
 
         public void RefreshRange(GridRangeInfo range, GridRangeOptions options)
@@ -1903,10 +1913,10 @@ namespace Syncfusion.Windows.Forms.Grid
             m_Grid = grid;
         }
 
-        /// <summary>The area of the vertical scroll bar; empty while it is hidden.</summary>
+        /// <summary>The area of the rows that scroll vertically (the whole width of the cells, below the header and frozen rows).</summary>
         public Rectangle VscrollAreaBounds
         {
-            get { return m_Grid.VerticalScrollBarBounds; }
+            get { return m_Grid.VerticalScrollAreaBounds; }
         }
 
         /// <summary>The row at a point of the client area, -1 where no row is shown.</summary>

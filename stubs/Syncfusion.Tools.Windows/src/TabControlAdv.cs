@@ -124,9 +124,21 @@ namespace Syncfusion.Windows.Forms.Tools
                     return;
                 }
                 m_Owner = owner;
-                // The pages' order as the control had them when a tab was first hidden: a page shown
-                // again goes back among the shown ones in that order.
-                List<TabPage> order = s_Orders.GetValue(owner, control => control.TabPages.Cast<TabPage>().ToList());
+                // The pages' order as the control has them, each hidden page after the one it followed
+                // (pages added since are taken in): a page shown again goes back among the shown ones there.
+                List<TabPage> order = s_Orders.GetValue(owner, control => new List<TabPage>());
+                List<TabPage> pages = owner.TabPages.Cast<TabPage>().ToList();
+                int at = 0;
+                foreach (TabPage page in order)
+                {
+                    if (pages.Contains(page))
+                        at = pages.IndexOf(page) + 1;
+                    else if (!page.IsDisposed)
+                        pages.Insert(at++, page);
+                }
+                order.Clear();
+                order.AddRange(pages);
+                TabPage selected = owner.SelectedTab;
                 if (!value && Parent == owner)
                 {
                     owner.TabPages.Remove(this);
@@ -137,7 +149,34 @@ namespace Syncfusion.Windows.Forms.Tools
                     int index = owner.TabPages.Cast<TabPage>().Count(page => order.IndexOf(page) < position);
                     owner.TabPages.Insert(index, this);
                 }
+                else
+                {
+                    return;
+                }
+                // The page the user saw stays selected and alone shown (the Forms control keeps the index, not
+                // the page, when a tab goes in before it); when its own tab is hidden, the one the control chose.
+                TabPage shown = selected != null && selected.Parent == owner ? selected : owner.SelectedTab;
+                if (shown != null && owner.SelectedTab != shown)
+                {
+                    owner.SelectedTab = shown;
+                }
+                foreach (Control page in owner.TabPages)
+                {
+                    page.Visible = page == shown;
+                }
             }
+        }
+
+        /// <summary>Shows the page's tab (TabVisible); which page shows its controls stays the tab control's choice.</summary>
+        public new void Show()
+        {
+            TabVisible = true;
+        }
+
+        /// <summary>Hides the page's tab (TabVisible).</summary>
+        public new void Hide()
+        {
+            TabVisible = false;
         }
 
         private static readonly ConditionalWeakTable<TabControl, List<TabPage>> s_Orders = new ConditionalWeakTable<TabControl, List<TabPage>>();

@@ -59,7 +59,17 @@ namespace Mivotor.Chromeleon.InstrumentViews.Tests
                     GridDataBoundGrid grid = QueueGrid(form);
                     for (DateTime end = DateTime.Now.AddSeconds(20); grid.Model.RowCount < 2 && DateTime.Now < end; Thread.Sleep(50))
                         Application.DoEvents();
+                    // The user opens the queue tab: its page alone shows, the sequences in it, each path readable.
+                    object view = Field(form, "m_InstrumentView");
+                    var tabs = (TabControl)Field(view, "m_TabInstrumentView");
+                    var queuePage = (TabPage)Field(view, "m_TabPageQueueView");
+                    tabs.SelectedTab = queuePage;
+                    for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end; Thread.Sleep(50))
+                        Application.DoEvents();
+                    Assert.Equal(new[] { queuePage }, tabs.TabPages.Cast<TabPage>().Where(page => page.Visible));
+                    Assert.True(grid.Visible);
                     Assert.Equal(new[] { first.ToString(), second.ToString() }, Enumerable.Range(1, grid.Model.RowCount).Select(row => grid.Model[row, 2].Text));
+                    Assert.InRange(grid.Model.ColWidths[2], TextRenderer.MeasureText(first.LocalPath, grid.Font).Width, grid.Width);
                 }
             }
         }
