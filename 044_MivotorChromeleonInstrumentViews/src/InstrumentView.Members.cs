@@ -200,8 +200,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // The queue tab shows the queue of the instrument now connected (its queue is read: the connection
             // required it).
             m_QueueView.Instrument = Instrument;
-            m_TabPageConnectionView.TabVisible = false;
-            UpdateVisibleTabs(true);
+            // the view is built while the connection tab is still shown: it shows the instrument's tabs in its place
             BuildView();
         }
 
