@@ -63,6 +63,7 @@ namespace Mivotor.Chromeleon.InstrumentViews.Tests
                     object view = Field(form, "m_InstrumentView");
                     var tabs = (TabControl)Field(view, "m_TabInstrumentView");
                     var queuePage = (TabPage)Field(view, "m_TabPageQueueView");
+                    Assert.Equal("Home", tabs.SelectedTab.Text);
                     tabs.SelectedTab = queuePage;
                     for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end; Thread.Sleep(50))
                         Application.DoEvents();
