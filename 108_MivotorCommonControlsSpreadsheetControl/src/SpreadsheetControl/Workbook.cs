@@ -9,7 +9,7 @@ using FormulaOneLib;
 namespace Mivotor.Common.Controls.SpreadsheetControl
 {
     /// <summary>The workbook of a <see cref="FormulaOneSpreadsheet"/>: the wrapper over the engine's book.</summary>
-    internal sealed class Workbook : IWorkbook
+    internal sealed class Workbook : IWorkbook, IDisposable
     {
         private static readonly Color[] s_Palette =
         {
@@ -334,5 +334,15 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
         }
 
         private bool m_UseFormatPainterCursor;
+
+        /// <summary>Disposes what the workbook holds: the book's watermark picture and the control it was made for (a
+        /// renderer made without a window, as the batch report engine makes one, is held by nothing else).</summary>
+        public void Dispose()
+        {
+            if (m_Book.Watermark != null)
+                m_Book.Watermark.Dispose();
+            if (Control != null)
+                Control.Dispose();
+        }
     }
 }

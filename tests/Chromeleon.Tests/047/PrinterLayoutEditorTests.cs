@@ -22,6 +22,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
     public class PrinterLayoutEditorTests : IDisposable
     {
         private readonly DataVault m_Vault = new DataVault();
+        private readonly string m_Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "047-" + Guid.NewGuid().ToString("N"));
+        private readonly System.Collections.Generic.List<EventHandler> m_Answers = new System.Collections.Generic.List<EventHandler>();
 
         public PrinterLayoutEditorTests()
         {
@@ -32,12 +34,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
         public void Dispose()
         {
             FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            m_Answers.ForEach(answer => Application.Idle -= answer);
             m_Vault.Dispose();
+            if (System.IO.Directory.Exists(m_Folder))
+                System.IO.Directory.Delete(m_Folder, true);
         }
 
-        /// <summary>The sequence "Run 1" with the injection "Sample" and a report template "Report" of one empty sheet, as the
-        /// report definition (037) writes it.</summary>
-        private Uri CreateReportTemplate()
+        /// <summary>The sequence "Run 1" with the injection "Sample" and a report template "Report" of one empty sheet (or
+        /// as <paramref name="fill"/> makes it), as the report definition (037) writes it.</summary>
+        private Uri CreateReportTemplate(Action<Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition> fill = null)
         {
             using (m_Vault.OpenCache())
             using (new FormulaOneSideBySideActivationContextScope())
@@ -55,6 +60,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
                 using (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition report = ReportDefinition.Utilities.ReportDefinitionFactory.CreateReportDefinition(item, environment, null, spreadsheet.Workbook))
                 using (var scope = new CacheTransactionScope())
                 {
+                    fill?.Invoke(report);
                     Assert.True(report.SaveToCache());
                     scope.Complete();
                 }
@@ -91,19 +97,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
         }
 
         /// <summary>Answers the next dialog the program shows modally by clicking its button of that name.</summary>
-        private static void ClickWhenShown(string buttonName)
+        private void ClickWhenShown(string buttonName)
         {
-            EventHandler click = null;
-            click = (sender, e) =>
+            WhenShown(dialog => dialog.Controls.Find(buttonName, true).Length > 0, dialog => ((Button)dialog.Controls.Find(buttonName, true)[0]).PerformClick());
+        }
+
+        /// <summary>Answers the next dialog the program shows modally for which <paramref name="isDialog"/> holds.</summary>
+        private void WhenShown(Predicate<Form> isDialog, Action<Form> answer)
+        {
+            EventHandler idle = null;
+            idle = (sender, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-                Control[] buttons = dialog == null ? new Control[0] : dialog.Controls.Find(buttonName, true);
-                if (buttons.Length == 0)
+                if (dialog == null || !isDialog(dialog))
                     return;
-                Application.Idle -= click;
-                ((Button)buttons[0]).PerformClick();
+                Application.Idle -= idle;
+                answer(dialog);
             };
-            Application.Idle += click;
+            Application.Idle += idle;
+            m_Answers.Add(idle);
         }
 
         [Fact]
@@ -151,6 +163,71 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
                     Assert.Single(report.CurrentSheet.SheetObjectCollection);
                     Assert.Equal("Run 1", report.CurrentSheet.Renderer.CellRenderer.GetText(0, 0));
                 }
+            }
+        }
+
+        /// <summary>
+        /// The editor's Export of the current injection (its export dialog's default there) as PDF into a folder: the file
+        /// holds the sheets selected in the editor (the first and the last of three, each showing the injection's name), one
+        /// page each under the injection's bookmark, and the export log opens listing the file.
+        /// </summary>
+        [Fact]
+        public void TheEditorExportsTheSelectedSheetsOfTheCurrentInjectionToPdfAndOpensTheExportLog()
+        {
+            Uri reportUrl = CreateReportTemplate(report =>
+            {
+                report.InsertSheet(1);
+                report.InsertSheet(2);
+                foreach (ISheetDescription sheet in report.SheetCollection)
+                {
+                    report.CurrentSheet = sheet;
+                    sheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
+                    sheet.AddReportFormulaObject("smp.name");
+                }
+            });
+            string[] selected;
+            string[] logged = null;
+            using (m_Vault.OpenCache())
+            {
+                FrameInfo frame = FrameManager.OpenReportDefinition(ItemCache.GetItem<Data.IReportDefinition>(reportUrl));
+                Pump();
+                PrinterLayoutEditor editor = ((PrinterLayoutPresentationObject)frame.Environment.ActiveObject).PrinterLayoutEditor;
+                var sheets = editor.CurrentReportDefinition.SheetCollection.ToList();
+                Assert.Equal(3, sheets.Count);
+                // the first and the last sheet selected (as a click and a control-click on their tabs select them)
+                editor.CurrentReportDefinition.CurrentSheet = sheets[0];
+                editor.CurrentReportDefinition.SelectedSheets = new[] { sheets[0], sheets[2] };
+                selected = editor.CurrentReportDefinition.SelectedSheets.Select(sheet => sheet.Name).ToArray();
+                Assert.Equal(2, selected.Length);
+
+                // the export dialog opens on the current injection: PDF, into the folder, OK
+                WhenShown(dialog => dialog is Views.ExportSettingsForm, settings =>
+                {
+                    ((Syncfusion.Windows.Forms.Tools.CheckBoxAdv)settings.Controls.Find("checkBoxPDFFormat", true)[0]).Checked = true;
+                    settings.Controls.Find("textBoxLocation", true)[0].Text = m_Folder;
+                    ((Syncfusion.Windows.Forms.ButtonAdv)settings.Controls.Find("buttonOkay", true)[0]).PerformClick();
+                });
+                // the export log: its lines, then closed
+                WhenShown(dialog => dialog is Views.ExportLogDialog, log =>
+                {
+                    logged = ((ListView)log.Controls.Find("listView", true)[0]).Items.Cast<ListViewItem>().Select(line => line.Text).ToArray();
+                    log.Close();
+                });
+                // the question whether to keep the changed export settings: No
+                WhenShown(dialog => dialog.GetType().DeclaringType == typeof(MessageBox), question => question.DialogResult = DialogResult.No);
+                editor.Export();
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            }
+
+            string file = Assert.Single(System.IO.Directory.GetFiles(m_Folder, "*.pdf", System.IO.SearchOption.AllDirectories));
+            Assert.NotNull(logged);
+            Assert.Contains(logged, line => line.Contains(System.IO.Path.GetFileName(file)));
+            using (PdfSharp.Pdf.PdfDocument pdf = PdfSharp.Pdf.IO.PdfReader.Open(file, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(2, pdf.PageCount);
+                PdfSharp.Pdf.PdfOutline injection = Assert.Single(pdf.Outlines);
+                Assert.Equal("Sample", injection.Title);
+                Assert.Equal(selected, injection.Outlines.Select(sheet => sheet.Title).ToArray());
             }
         }
     }

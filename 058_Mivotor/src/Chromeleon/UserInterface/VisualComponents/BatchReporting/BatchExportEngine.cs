@@ -235,7 +235,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 
         protected override IEnumerable<ISheetDescription> GetSheetsToReport(IInjection injection)
         {
-            return m_ExportSettings.PDFResultParameters.GetSheetsToExport(injection);
+            // The sheets of the report rendered here, whose settings took over the given ones (PrepareReporting), as the
+            // print engine takes them from its print settings: the given settings may belong to another copy of the report.
+            return ReportDescription.ExportSettings.PDFResultParameters.GetSheetsToExport(injection);
         }
     }
 }

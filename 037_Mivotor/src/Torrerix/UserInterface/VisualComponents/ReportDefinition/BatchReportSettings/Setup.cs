@@ -84,7 +84,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 		}
 
 		/// <summary>
-		/// In CurrentSequence mode the flag is per injection: setting it neither marks the setup
+		/// In CurrentInjection mode the flag is per injection: setting it neither marks the setup
 		/// modified nor touches the saved IsActive. In the other modes the saved flag is used and a
 		/// change marks the setup modified.
 		/// </summary>
@@ -92,13 +92,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 		{
 			get
 			{
-				if (Mode == ExecutionMode.CurrentSequence)
+				if (Mode == ExecutionMode.CurrentInjection)
 					return m_IsActiveForCurrentInjection;
 				return m_IsActive;
 			}
 			set
 			{
-				if (Mode == ExecutionMode.CurrentSequence)
+				if (Mode == ExecutionMode.CurrentInjection)
 				{
 					if (m_IsActiveForCurrentInjection != value)
 					{
@@ -149,9 +149,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
 		{
 			if (!IsActive)
 				return false;
-			// At this point IsActive has already returned true, so in CurrentSequence mode the
+			// At this point IsActive has already returned true, so in CurrentInjection mode the
 			// result is true and Condition is never evaluated.
-			if (Mode == ExecutionMode.CurrentSequence)
+			if (Mode == ExecutionMode.CurrentInjection)
 				return IsActiveForCurrentInjection;
 			return Condition.Evaluate(injection, null, null);
 		}

@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Bat
         public override ExecutionMode Mode
         {
             get { return base.Mode; }
-            // Switching to AllDuringInjection marks the sheet active only if its report has it
+            // Switching to CurrentInjection marks the sheet active only if its report has it
             // selected. Other modes leave IsActiveForCurrentInjection as it was.
             internal set
             {
