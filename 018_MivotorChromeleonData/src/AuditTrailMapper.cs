@@ -211,9 +211,9 @@ namespace Mivotor.Chromeleon.Data
         // ----------------------------------------------------------------------
         protected override FileIdentification.FileType RawFileType
         {
-            // Audit trails are identified by the extended file type only, so the plain type stays
-            // Unknown.
-            get { return FileIdentification.FileType.Unknown; }
+            // A plain raw file, as the replication gives audit trails; the extended file type
+            // tells its kind.
+            get { return FileIdentification.FileType.RawFile; }
         }
 
         protected override FileIdentification.FileTypeEx RawFileTypeEx

@@ -36,9 +36,9 @@ namespace Mivotor.Chromeleon.Data
 
     protected override FileIdentification.FileType RawFileType
     {
-      // Custom raw items have no classic file type; they are identified only by the extended type
-      // below.
-      get { return FileIdentification.FileType.Unspecified; }
+      // A plain raw file, as the replication gives custom raw items; the extended type below
+      // tells its kind.
+      get { return FileIdentification.FileType.RawFile; }
     }
 
     protected override FileIdentification.FileTypeEx RawFileTypeEx

@@ -261,7 +261,7 @@ namespace Mivotor.Chromeleon.Data
 
 		override protected FileIdentification.FileType RawFileType
 		{
-			get { return FileIdentification.FileType.Spectrum; }
+			get { return FileIdentification.FileType.RawFile; }
 		}
 
 		override protected FileIdentification.FileTypeEx RawFileTypeEx

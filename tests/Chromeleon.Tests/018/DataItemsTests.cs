@@ -83,6 +83,33 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
             }
         }
 
+        /// <summary>
+        /// A custom raw item of an injection (as 011's chromatogram cache and 020's sieve results
+        /// store their bytes) is saved with its file and read back by another client.
+        /// </summary>
+        [Fact]
+        public void ACustomRawItemOfAnInjection_IsReadBackWithItsBytes()
+        {
+            Uri sequenceUrl = CreateSequence();
+            var bytes = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                new CustomRawItem(new MemoryStream(bytes), "ChromatogramCacheData", Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Standard"));
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                ICustomRawItem item;
+                Assert.True(((Injection)Injection(ItemCache.GetItem<ISequence>(sequenceUrl), "Standard")).CustomRawItems.TryGetValue("ChromatogramCacheData", out item));
+                Assert.True(item.HasFile);
+                var read = new MemoryStream();
+                item.WriteBinaryDataTo(new BinaryWriter(read));
+                Assert.Equal(bytes, read.ToArray());
+            }
+        }
+
         [Fact]
         public void AReportDefinitionStoredByOneClient_IsReadByAnother()
         {
