@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Mivotor.BackupRestore.Engine;
 using Mivotor.Chromeleon.Data;
@@ -167,6 +168,36 @@ namespace Mivotor.BackupRestore.Engine.Tests
                 var folder = ItemCache.GetItem<IParentItem>(m_Vault.Url).Children.OfType<ISubFolder>().Single(f => f.Name == "Samples");
                 var sequence = folder.Children.OfType<ISequence>().Single();
                 Assert.Equal(new[] { blankName, "Standard" }, sequence.Injections.Cast<IDataItem>().Select(i => i.Name).OrderBy(n => n));
+            }
+        }
+
+        /// <summary>
+        /// A version 6 archive (.cmb) is imported as 069's importer starts it: the engine gets the data vault name
+        /// registry of the program's services and goes on to make the temporary version 6 data source, which stops
+        /// where it copies its empty Access database template: that resource is not in the build.
+        /// </summary>
+        [Fact]
+        public void AVersion6Archive_StopsAtTheMissingAccessDatabaseTemplate()
+        {
+            string archive = Path.Combine(m_Folder, "cmb");
+            Directory.CreateDirectory(Path.Combine(archive, "data", "Project", "Assay.seq"));
+            File.WriteAllText(Path.Combine(archive, "catalogue.xml"),
+                @"<Archive Title='Assay' BackupDate='2009-04-01T10:00:00+02:00' Moniker='DIR::\Cm6Data\Project'>" +
+                @"<Item Name='Assay.seq' Title='Assay' Moniker='SEQ::\Cm6Data\Project\Assay.seq' Path='Project\Assay.seq' OriginalSize='1' Type='cmDirType_SEQ'/></Archive>");
+            File.WriteAllText(Path.Combine(archive, "data", "Project", "Assay.seq", "sequence.xml"), "<Sequence Title='Assay'><Sample RawID='1' Name='Blank'/></Sequence>");
+            string file = Path.Combine(m_Folder, "assay.cmb");
+            ZipFile.CreateFromDirectory(archive, file);
+
+            using (m_Vault.OpenCache())
+            using (var restore = Restore.GetRestoreEngine(file, true))
+            {
+                ErrorOccurredEventArgs error = null;
+                restore.ErrorOccurred += (sender, e) => error = e;
+                restore.Start(m_Vault.Url, new OverwriteOptions(OverwriteActions.Yes, true), false);
+
+                Assert.Equal("Import error", error.Message);
+                Assert.Equal("input", Assert.IsType<ArgumentNullException>(error.Exception).ParamName);
+                Assert.Contains("TemporaryChromeleon6DataSource.CopyResourceData", error.Exception.StackTrace);
             }
         }
     }
