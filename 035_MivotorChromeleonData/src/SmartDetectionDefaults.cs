@@ -208,6 +208,16 @@ namespace Mivotor.Chromeleon.Data
                 values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, "%"));
             foreach (var name in new[] { SmartDetectionParameterName.MinimumBaselineBoxWidth, SmartDetectionParameterName.MinimumSignalNoiseRatio })
                 values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, string.Empty));
+            // The further ones 011 reads, at the value with which they remove or change nothing: no
+            // lift-off or touch-down threshold (the tangential baseline's own 0), no minimum width,
+            // height or area, no maximum width, riders up to the main peak's height.
+            foreach (var name in new[] { SmartDetectionParameterName.FrontingSensitivityFactor, SmartDetectionParameterName.TailingSensitivityFactor })
+                values.Add(name.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, "%"));
+            values.Add(SmartDetectionParameterName.MinimumWidth.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, UnitMin));
+            values.Add(SmartDetectionParameterName.MaximumWidth.ToString(), new DTypes.TypeNumeric(null, double.PositiveInfinity, 3, UnitMin));
+            values.Add(SmartDetectionParameterName.MinimumHeight.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, UnitSignal));
+            values.Add(SmartDetectionParameterName.MinimumArea.ToString(), new DTypes.TypeNumeric(null, 0.0, 3, UnitSignalMin));
+            values.Add(SmartDetectionParameterName.MaximumRiderRatio.ToString(), new DTypes.TypeNumeric(null, 100.0, 3, "%"));
 
             // Only algorithm versions at or above Smart72SR3 get these three parameters, so the
             // OriginalInstance field set never lists them. An older method upgraded to the current

@@ -92,6 +92,33 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         }
 
         /// <summary>
+        /// Smart (curvature-based) detection of a Gaussian peak, with the Smart detection parameters at
+        /// their defaults (the type table gives a default to every parameter the detection reads).
+        /// </summary>
+        [Fact]
+        public void SmartDetectionFindsThePeak()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = m_Cache = new ItemCache();
+            var sequence = new Sequence("Run");
+            var injection = new Injection("Sample 1");
+            sequence.Injections.Add(injection);
+            injection.Status.Value = (double)InjectionStatus.Finished;
+            var method = new ProcessingMethod("Method", sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Smart };
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.RetentionTimeDetermination = RetentionTimeDetermination.Absolute;
+            injection.ProcessingMethod = method;
+
+            IChromatogram chromatogram = new Signal(new NativeSignalReader(GaussianPeak(), Metadata("UV_VIS_1")), injection).Chromatogram;
+
+            Assert.Null(chromatogram.Error);
+            IPeak peak = Assert.Single(chromatogram.Peaks);
+            Assert.InRange(peak.ApexPoint.X, PeakTime - 0.02, PeakTime + 0.02);
+            Assert.InRange(peak.Height, 99, 101);
+            Assert.InRange(peak.Area, 12.4, 12.7);
+        }
+
+        /// <summary>
         /// A new processing method takes the latest algorithm versions; its Smart (curvature-based)
         /// detection runs as of the method's Smart version, with that version's fixes.
         /// </summary>

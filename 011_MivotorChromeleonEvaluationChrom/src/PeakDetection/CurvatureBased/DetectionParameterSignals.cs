@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 InitialConsiderVoidPeak = ToBool(GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.ConsiderVoidPeak));
                 InitialSmoothingFilterWidth = GetNumericDefault(levelThresholdTypeCollection, SmartDetectionParameterName.CobraSmoothingWidth);
                 var numericRangeTypeCollection = smartDetection.SmartDetectionSettings.FieldCollection["NumericRangeParameterValue"];
-                var baselineNoiseDefaultType = (Mivotor.Chromeleon.Common.DataTypes.ITypeNumericRange)numericRangeTypeCollection.TypeDefinitionCollection[SmartDetectionParameterName.BaselineNoiseRange.ToString()];
+                var baselineNoiseDefaultType = (Mivotor.Chromeleon.Common.DataTypes.ITypeNumericRange)numericRangeTypeCollection.TypeDefinitionCollection[SmartDetectionParameterName.BaselineNoiseTimeWindow.ToString()];
                 InitialBaselineNoiseRange = ToRange(baselineNoiseDefaultType.DefaultMinimum, baselineNoiseDefaultType.DefaultMaximum);
             }
             else
@@ -385,7 +385,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                             SmoothingFilterWidth = level;
                         }
                         break;
-                    case SmartDetectionParameterName.BaselineNoiseRange:
+                    case SmartDetectionParameterName.BaselineNoiseTimeWindow:
                         // The range value comes from EffectiveParameterValue rather than
                         // ParameterValue, and it goes through ToRange, so a negative bound clears
                         // the range.
