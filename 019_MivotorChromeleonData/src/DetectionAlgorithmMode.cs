@@ -35,9 +35,10 @@ namespace Mivotor.Chromeleon.Data
     /// </summary>
     UnknownEnumValue,
 
-    // Detection modes the processing method objects name that have no value above.
+    // Detection modes the processing method objects name that have no value above; AiAdvisor, the
+    // mode whose version a method's smart detections follow, stands for Smart.
     GeneralExcludeAndAshPeaks = 6,
-    AiAdvisor = 7,
+    AiAdvisor = Smart,
     LCM = 8
   }
 }

@@ -637,7 +637,7 @@ namespace Mivotor.Chromeleon.Data
         UnknownEnumValue = 2,
 
         // Names the processing method objects use; where an existing value means the same, the name stands for it.
-        Cm6 = 3
+        Cm6 = Absolute
     }
 
     // Reflection and serialization of CIS objects relies on this enum,

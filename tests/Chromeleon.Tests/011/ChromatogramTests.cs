@@ -5,6 +5,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection;
 using Mivotor.Chromeleon.RawData;
+using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
@@ -89,6 +90,32 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             Assert.Equal(new[] { 1.5, 3.0 }, peaks.Select(peak => Math.Round(peak.ApexPoint.X, 2)));
             Assert.All(peaks, peak => Assert.InRange(peak.Height, 79.5, 80.1));
             Assert.All(peaks, peak => Assert.InRange(peak.Area, 9.9, 10.1));
+        }
+
+        /// <summary>
+        /// A processing method made as the processing method wizard (038) makes it and left at its
+        /// defaults (detection and retention time determination) finds the peak. Blank run subtraction
+        /// is turned off: its default, SameVial, is a mode 011 does not handle.
+        /// </summary>
+        [Fact]
+        public void AMethodMadeByTheWizardFindsThePeak()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = m_Cache = new ItemCache();
+            var sequence = new Sequence("Run");
+            var injection = new Injection("Sample 1");
+            sequence.Injections.Add(injection);
+            injection.Status.Value = (double)InjectionStatus.Finished;
+            var method = new ProcessingMethodCreationWizardContext(sequence, null, true) { SelectedName = "Method" }
+                .CreateOrReplaceProcessingMethodUsingTransaction();
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            injection.ProcessingMethod = method;
+
+            IChromatogram chromatogram = new Signal(new NativeSignalReader(GaussianPeak(), Metadata("UV_VIS_1")), injection).Chromatogram;
+
+            Assert.Null(chromatogram.Error);
+            IPeak peak = Assert.Single(chromatogram.Peaks);
+            Assert.InRange(peak.ApexPoint.X, PeakTime - 0.02, PeakTime + 0.02);
         }
 
         /// <summary>
