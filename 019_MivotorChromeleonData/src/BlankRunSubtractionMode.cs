@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.Data
     None = NoBlankRunSubtraction,
     FixedInjection = SubtractFixedInjection,
     Fixed = SubtractFixedInjection,
-    SameVial = 4,
+    SameVial = NoBlankRunSubtraction,
     All = SubtractRecentInjection
   }
 }

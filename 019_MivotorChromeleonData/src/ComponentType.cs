@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.Data
 
     // Names the processing method objects use; where an existing value means the same, the name stands for it.
     Unknown = UnknownEnumValue,
-    Normal = 7,
+    Normal = Auto,
     Peak = Normal,
     InternalStandard = 8,
     ExternalStandard = 9,

@@ -94,8 +94,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
 
         /// <summary>
         /// A processing method made as the processing method wizard (038) makes it and left at its
-        /// defaults (detection and retention time determination) finds the peak. Blank run subtraction
-        /// is turned off: its default, SameVial, is a mode 011 does not handle.
+        /// defaults (detection, retention time determination, blank run subtraction, a new component's
+        /// type) finds the peak and identifies it.
         /// </summary>
         [Fact]
         public void AMethodMadeByTheWizardFindsThePeak()
@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             injection.Status.Value = (double)InjectionStatus.Finished;
             var method = new ProcessingMethodCreationWizardContext(sequence, null, true) { SelectedName = "Method" }
                 .CreateOrReplaceProcessingMethodUsingTransaction();
-            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.Components.CreateComponent("Caffeine").Retention.Time.Value = PeakTime;
             injection.ProcessingMethod = method;
 
             IChromatogram chromatogram = new Signal(new NativeSignalReader(GaussianPeak(), Metadata("UV_VIS_1")), injection).Chromatogram;
@@ -116,6 +116,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             Assert.Null(chromatogram.Error);
             IPeak peak = Assert.Single(chromatogram.Peaks);
             Assert.InRange(peak.ApexPoint.X, PeakTime - 0.02, PeakTime + 0.02);
+            Assert.Equal("Caffeine", peak.Name);
         }
 
         /// <summary>
