@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
@@ -8,6 +9,8 @@ using Mivotor.Chromeleon.Data.DataItems.Tests;
 using Mivotor.Chromeleon.DataViews;
 using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Syncfusion.Windows.Forms.Grid;
+using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 using Xunit;
 
@@ -134,6 +137,14 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.NotNull(editor.Sequence);
             Assert.Equal(m_SequenceUrl, editor.Sequence.Url);
             Assert.Equal(new[] { "Blank", "Standard" }, editor.GroupingGrid.Table.Records.Select(record => ((IInjection)record.GetData()).Name));
+            // the names are read in the column drawn right after the plot's (the first field column), wide enough for them
+            GridTableControl table = editor.GroupingGrid.TableControl;
+            int row = editor.GroupingGrid.Table.Records[1].GetRowIndex(), name = editor.GroupingGrid.TableDescriptor.NameToColIndex("Name");
+            Assert.Equal(2, name);
+            Rectangle cell = table.RangeInfoToRectangle(GridRangeInfo.Cell(row, name));
+            Assert.Equal(table.RangeInfoToRectangle(GridRangeInfo.Cell(row, name - 1)).Right, cell.Left);
+            Assert.True(table.GridRectangle.Contains(cell) && cell.Width > TextRenderer.MeasureText("Standard", table.Font).Width);
+            Assert.Equal("Standard", table.GetViewStyleInfo(row, name).Text);
         }
 
         [Fact]
