@@ -131,6 +131,7 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
+        [Bindable(true)]
         public virtual string Name
         {
             get

@@ -1237,6 +1237,8 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             if (m_HScroll.Visible)
             {
+                // columns frozen since (a later first scrollable column) are not shown twice
+                m_LeftColIndex = Math.Max(m_LeftColIndex, FirstScrollableCol);
                 m_HScroll.Maximum = Math.Max(0, cols - 1);
                 m_HScroll.LargeChange = 1;
                 m_HScroll.Value = Math.Max(0, Math.Min(m_LeftColIndex - FirstScrollableCol, m_HScroll.Maximum));
