@@ -607,6 +607,14 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public RibbonSystemText SystemText { get; private set; }
 
+        /// <summary>Disposes the application menu with the ribbon: the menu is a window of its own, no child control.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                OfficeMenu.Dispose();
+            base.Dispose(disposing);
+        }
+
         /// <summary>The text of the application menu button.</summary>
         public string MenuButtonText
         {
