@@ -195,7 +195,7 @@ namespace Mivotor.BackupRestore.Engine.Tests
                 restore.ErrorOccurred += (sender, e) => error = e;
                 restore.Start(m_Vault.Url, new OverwriteOptions(OverwriteActions.Yes, true), false);
 
-                Assert.Equal("Import error", error.Message);
+                Assert.Equal("The import failed.", error.Message);
                 Assert.Equal("input", Assert.IsType<ArgumentNullException>(error.Exception).ParamName);
                 Assert.Contains("TemporaryChromeleon6DataSource.CopyResourceData", error.Exception.StackTrace);
             }
