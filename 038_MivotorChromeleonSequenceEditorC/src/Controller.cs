@@ -230,11 +230,14 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         {
             if (m_Sequence == null || m_Sequence.InstrumentUri == null)
                 return;
-            IConsoleEnvironment consoleEnvironment = Application.OpenForms.OfType<IConsoleEnvironmentProvider>()
-                .Select(provider => provider.ConsoleEnvironment).FirstOrDefault(environment => environment != null);
-            if (consoleEnvironment == null)
+            Form console = Application.OpenForms.Cast<Form>()
+                .FirstOrDefault(form => form is IConsoleEnvironmentProvider && ((IConsoleEnvironmentProvider)form).ConsoleEnvironment != null);
+            if (console == null)
                 return;
-            consoleEnvironment.InvokeObjectFeature(ConsoleObjectId.InstrumentNavigator, ConsoleFeatures.SelectItem, m_Sequence.InstrumentUri);
+            IConsoleEnvironment consoleEnvironment = ((IConsoleEnvironmentProvider)console).ConsoleEnvironment;
+            // the console's window comes to the front on the instrument
+            console.Activate();
+            consoleEnvironment.NavigateToItem(m_Sequence.InstrumentUri);
             if (!string.IsNullOrEmpty(tabName))
                 consoleEnvironment.InvokeObjectFeature(ConsoleObjectId.InstrumentView, ConsoleFeatures.SelectItem, tabName);
         }

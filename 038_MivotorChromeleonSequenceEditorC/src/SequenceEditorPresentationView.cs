@@ -302,7 +302,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
                         // The new frame is switched to the injection list category before it is
                         // activated, so it opens showing the same kind of view.
-                        newframe.SelectActiveCategory(Resources.InjectionListCategoryName);
+                        newframe.SelectActiveCategory(CategoryIdentifier.SequenceEditorCategory);
                         newframe.ActivateFrame();
                         // Deferred with BeginInvoke so the old frame is not closed while the
                         // environment is still raising the notification that reached this handler.

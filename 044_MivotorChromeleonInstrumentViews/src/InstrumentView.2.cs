@@ -402,8 +402,9 @@ namespace Mivotor.Chromeleon.InstrumentViews {
                 }
                 CurrentPanelSet = panelSet;
                 // The selected tab's text is remembered so the rebuilt view can reselect it; the
-                // connection tab is never remembered and yields an empty name.
-                DefaultTabName = m_TabInstrumentView.SelectedTab != null && m_TabInstrumentView.SelectedTab != m_TabPageConnectionView ? m_TabInstrumentView.SelectedTab.Text : string.Empty;
+                // connection tab is never remembered: the tab asked for while connecting stays.
+                if (m_TabInstrumentView.SelectedTab != null && m_TabInstrumentView.SelectedTab != m_TabPageConnectionView)
+                    DefaultTabName = m_TabInstrumentView.SelectedTab.Text;
                
                 if (buildView) {
                     BuildView();

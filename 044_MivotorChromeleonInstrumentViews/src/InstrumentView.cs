@@ -576,9 +576,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
      m_MonitorBaselinePreferences.Instrument = value;
      if (m_Instrument != null)
      {
-      // The connection control is shown while the connection state is anything other than Success,
-      // such as pending or failed.
-      ShowConnectionControl(m_Instrument.Connection != Progress.Ready);
+      // The connection control is shown while the instrument connects (an instrument connected
+      // already completes at once); one that could not be reached shows its error.
+      ShowConnectionControl(m_Instrument.Connection != Progress.NotConnected);
       m_Instrument.PropertyChanged += OnInstrumentPropertyChanged;
       m_Instrument.InjectionStarted += OnInstrumentInjectionStarted;
       m_Instrument.InjectionEnded += OnInstrumentInjectionEnded;

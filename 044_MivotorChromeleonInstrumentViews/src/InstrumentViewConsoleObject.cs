@@ -114,9 +114,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
 
 		protected override void SelectItem( params object[] arguments )
 		{
-			// Only the first argument is used, as a tab name; an empty argument list does nothing.
-			if ( arguments.Length > 0 )
-				m_InstrumentView.TrySwitchToTab( arguments.First().ToString() );
+			// Only the first argument is used, as a tab name; an empty argument list does nothing. A tab
+			// of a view still connecting is shown when the view is built.
+			if ( arguments.Length > 0 && !m_InstrumentView.TrySwitchToTab( arguments.First().ToString() ) )
+				m_InstrumentView.DefaultTabName = arguments.First().ToString();
 		}
 	}
 }

@@ -980,13 +980,12 @@ namespace Syncfusion.Windows.Forms.Grid
         {
         }
 
-        /// <summary>Draws the style's control (at the cell's size) into the cell; without one the cell draws as a static cell.</summary>
+        /// <summary>Draws the style's control (at the cell's size) into the cell; without one the cell has no content of its own (its renderer draws the text).</summary>
         protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
         {
             Control control = style.Control;
             if (control == null || clientRectangle.Width <= 0 || clientRectangle.Height <= 0)
             {
-                base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
                 return;
             }
             control.Size = clientRectangle.Size;

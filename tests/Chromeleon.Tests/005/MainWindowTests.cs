@@ -2,11 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.ConsoleFramework;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
 using Mivotor.Chromeleon.DataViews;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.Discovery.Interfaces;
+using Mivotor.Chromeleon.InstrumentViews;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.InstrumentControls;
+using Mivotor.InstrumentServerInterfaces;
+using Mivotor.Common.Utilities;
 using Mivotor.Chromeleon.SequenceEditorControl;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Syncfusion.Windows.Forms.Grid;
@@ -145,6 +153,69 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Equal(table.RangeInfoToRectangle(GridRangeInfo.Cell(row, name - 1)).Right, cell.Left);
             Assert.True(table.GridRectangle.Contains(cell) && cell.Width > TextRenderer.MeasureText("Standard", table.Font).Width);
             Assert.Equal("Standard", table.GetViewStyleInfo(row, name).Text);
+        }
+
+        /// <summary>
+        /// The sequence, cancelled in the queue of the instrument LC1 (published in discovery): the sequence pane's run
+        /// state tool tip offers the instrument's audit trail; its link opens the instrument's view on that page.
+        /// </summary>
+        [Fact]
+        public void TheRunStateToolTipsAuditTrailLinkOpensTheInstrumentViewOnItsAuditTrailPage()
+        {
+            Exception error = null;
+            using (var done = new System.Threading.ManualResetEvent(false))
+            {
+                var service = new ServiceInfo("LC1", "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/LC1", null);
+                DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, new[] { service }), result =>
+                {
+                    result.CheckAsyncResult(() => { }, e => error = e);
+                    done.Set();
+                });
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "publishing never completed");
+            }
+            Assert.Null(error);
+            IInstrument instrument;
+            Assert.True(new InstrumentAccess(DiscoveryAccess.Instance).TryFindInstrument(
+                InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), "LC1"), out instrument));
+            var symbols = new System.Xml.XmlDocument();
+            symbols.LoadXml("<Symbols><Device Name=\"Pump\"><Property Name=\"Flow\" Value=\"1.5\"/></Device></Symbols>");
+            ((InstrumentStandIn)instrument).SymbolTable = Mivotor.Chromeleon.Common.Symbols.Implementation.XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
+            using (var scope = new CacheTransactionScope())
+            {
+                ItemCache.GetItem<ISequence>(m_SequenceUrl).InstrumentUri = instrument.ApplicationUri;
+                scope.Complete();
+            }
+            instrument.AddQueueItem(m_SequenceUrl);
+            // the instrument reports the sequence cancelled
+            object queued = instrument.QueueItems.Single();
+            queued.GetType().GetMethod("UpdateRunState").Invoke(queued, new object[] { SequenceQueueItemState.Canceled });
+            ShellForm window = Open();
+            FrameInfo studio = FrameManager.OpenFrame(ItemCache.GetItem<ISequence>(m_SequenceUrl));
+            studio.ActivateFrame();
+            studio.SelectActiveCategory("SequenceEditor");
+            Pump();
+
+            // behind the instrument operation licence (not granted here): the Studio's injection list shows its run
+            // control bar with the sequence, as it does where the licence is granted; the mouse enters its run state,
+            // the tool tip's audit trail link is clicked
+            SequenceControlBar bar = All(studio.Window).OfType<SequenceControlBar>().Single();
+            bar.Visible = true;
+            bar.Sequence = ItemCache.GetItem<ISequence>(m_SequenceUrl);
+            Pump();
+            var status = (Control)typeof(SequenceControlBar).GetField("m_LabelSequenceStatus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar);
+            typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(status, new object[] { EventArgs.Empty });
+            LinkLabel link = All(Application.OpenForms.OfType<RunStateToolTip>().Single(tip => tip.Visible)).OfType<LinkLabel>()
+                .Single(label => (RunStateToolTip.LinkId)label.Tag == RunStateToolTip.LinkId.DisplayAuditTrail);
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+
+            var view = All(window).OfType<InstrumentView>().Single();
+            var tabs = (TabControlAdv)typeof(InstrumentView).GetField("m_TabInstrumentView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+            for (DateTime end = DateTime.Now.AddSeconds(20); tabs.SelectedTab.Name == "m_TabPageConnectionView" && DateTime.Now < end; )
+                Pump();
+            Assert.Equal(ConsoleCategory.Instrument, window.ConsoleEnvironment.SelectedCategory);
+            Assert.Same(instrument, view.Instrument);
+            Assert.Equal("m_TabPageAuditView", tabs.SelectedTab.Name);
+            Assert.True(tabs.SelectedTab.Visible);
         }
 
         [Fact]

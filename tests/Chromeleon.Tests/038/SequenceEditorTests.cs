@@ -166,6 +166,48 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
         }
 
         [Fact]
+        public void SaveSequenceAsInTheStudio_OpensTheCopyInItsOwnFrameOnTheInjectionList()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            {
+                try
+                {
+                    FrameInfo frame;
+                    object ribbon;
+                    OpenEditor(ItemCache.GetItem<ISequence>(sequenceUrl), out frame, out ribbon);
+                    // the picker that asks for the copy's place gets its name
+                    EventHandler answer = null;
+                    answer = (sender, e) =>
+                    {
+                        var picker = Application.OpenForms.OfType<UserInterface.CommonControls.ObjectPicker.ObjectPickerDialog>().FirstOrDefault(form => form.Visible);
+                        if (picker == null)
+                            return;
+                        Application.Idle -= answer;
+                        Field<TextBox>(picker, "m_Name").Text = "Run 1 copy";
+                        Field<Button>(picker, "m_PickButton").PerformClick();
+                    };
+                    Application.Idle += answer;
+
+                    // Save, Save Sequence As of the Studio's office menu
+                    var menu = Field<Syncfusion.Windows.Forms.Tools.RibbonControlAdv>(frame.Window, "ribbonControlAdv").OfficeMenu;
+                    menu.Show(frame.Window, System.Drawing.Point.Empty);
+                    ((ToolStripDropDownItem)menu.MainPanel.Items["officeSplitButtonSave"]).DropDownItems["officeButtonSaveAsSequence"].PerformClick();
+                    menu.Close();
+                    Pump();
+
+                    FrameInfo copy = FrameManager.OpenFrames.Single();
+                    Assert.Equal("Run 1 copy", new DataPresentationContextHelper(copy.Environment.Context).CurrentSequence.Name);
+                    Assert.Equal("SequenceEditor", copy.Environment.ActiveCategory.ObjectTypeID);
+                }
+                finally
+                {
+                    FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+        }
+
+        [Fact]
         public void UndoRestoresAFilledColumn()
         {
             Uri sequenceUrl = CreateSequence();

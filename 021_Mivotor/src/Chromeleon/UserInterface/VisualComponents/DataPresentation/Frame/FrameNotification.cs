@@ -180,9 +180,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             ResetUndoRedo,
 
             /// <summary>
-            /// A trace control of the frame is closing.
+            /// The other version's name of SaveSequenceAs, under which the sequence editor's view handles it.
             /// </summary>
-            TraceControlClosing
+            TraceControlClosing = SaveSequenceAs
         }
     }
 }
