@@ -126,8 +126,9 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         /// </summary>
         Preview = 0x8000000,
         /// <summary>
-        /// Switch the content (tab) an object's panel shows.
+        /// Switch the content (tab) an object's panel shows: the other version's name of SelectItem, which the
+        /// instrument view's console object takes as the tab to show.
         /// </summary>
-        SwitchPanelContent = 0x10000000,
+        SwitchPanelContent = SelectItem,
     }
 }

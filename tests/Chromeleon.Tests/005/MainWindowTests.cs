@@ -62,6 +62,8 @@ namespace Mivotor.Chromeleon.Shell.Tests
             FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
             if (m_Window != null)
             {
+                // the window saves its category on closing: the next test's window opens on Data again
+                m_Window.ConsoleEnvironment.SelectedCategory = ConsoleCategory.Data;
                 m_Window.Close();
                 m_Window.Dispose();
             }
@@ -155,17 +157,13 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Equal("Standard", table.GetViewStyleInfo(row, name).Text);
         }
 
-        /// <summary>
-        /// The sequence, cancelled in the queue of the instrument LC1 (published in discovery): the sequence pane's run
-        /// state tool tip offers the instrument's audit trail; its link opens the instrument's view on that page.
-        /// </summary>
-        [Fact]
-        public void TheRunStateToolTipsAuditTrailLinkOpensTheInstrumentViewOnItsAuditTrailPage()
+        /// <summary>The instrument LC5 published in discovery, the sequence assigned to it, queued on it and cancelled there.</summary>
+        private IInstrument CancelledInTheQueueOfLC5()
         {
             Exception error = null;
             using (var done = new System.Threading.ManualResetEvent(false))
             {
-                var service = new ServiceInfo("LC1", "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/LC1", null);
+                var service = new ServiceInfo("LC5", "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/LC5", null);
                 DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, new[] { service }), result =>
                 {
                     result.CheckAsyncResult(() => { }, e => error = e);
@@ -176,7 +174,7 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Null(error);
             IInstrument instrument;
             Assert.True(new InstrumentAccess(DiscoveryAccess.Instance).TryFindInstrument(
-                InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), "LC1"), out instrument));
+                InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), "LC5"), out instrument));
             var symbols = new System.Xml.XmlDocument();
             symbols.LoadXml("<Symbols><Device Name=\"Pump\"><Property Name=\"Flow\" Value=\"1.5\"/></Device></Symbols>");
             ((InstrumentStandIn)instrument).SymbolTable = Mivotor.Chromeleon.Common.Symbols.Implementation.XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
@@ -187,8 +185,30 @@ namespace Mivotor.Chromeleon.Shell.Tests
             }
             instrument.AddQueueItem(m_SequenceUrl);
             // the instrument reports the sequence cancelled
-            object queued = instrument.QueueItems.Single();
+            object queued = instrument.QueueItems.Single(item => item.SequenceUri == m_SequenceUrl);
             queued.GetType().GetMethod("UpdateRunState").Invoke(queued, new object[] { SequenceQueueItemState.Canceled });
+            return instrument;
+        }
+
+        /// <summary>The tabs of the console's instrument view, once it has connected.</summary>
+        private static TabControlAdv InstrumentViewTabs(ShellForm window, IInstrument instrument)
+        {
+            var view = All(window).OfType<InstrumentView>().Single();
+            Assert.Same(instrument, view.Instrument);
+            var tabs = (TabControlAdv)typeof(InstrumentView).GetField("m_TabInstrumentView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+            for (DateTime end = DateTime.Now.AddSeconds(20); tabs.SelectedTab.Name == "m_TabPageConnectionView" && DateTime.Now < end; )
+                Pump();
+            return tabs;
+        }
+
+        /// <summary>
+        /// The sequence, cancelled in the queue of the instrument LC5: the Studio's run state tool tip offers the
+        /// instrument's audit trail; its link opens the console's instrument view on that page.
+        /// </summary>
+        [Fact]
+        public void TheRunStateToolTipsAuditTrailLinkOpensTheInstrumentViewOnItsAuditTrailPage()
+        {
+            IInstrument instrument = CancelledInTheQueueOfLC5();
             ShellForm window = Open();
             FrameInfo studio = FrameManager.OpenFrame(ItemCache.GetItem<ISequence>(m_SequenceUrl));
             studio.ActivateFrame();
@@ -208,12 +228,32 @@ namespace Mivotor.Chromeleon.Shell.Tests
                 .Single(label => (RunStateToolTip.LinkId)label.Tag == RunStateToolTip.LinkId.DisplayAuditTrail);
             typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
 
-            var view = All(window).OfType<InstrumentView>().Single();
-            var tabs = (TabControlAdv)typeof(InstrumentView).GetField("m_TabInstrumentView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-            for (DateTime end = DateTime.Now.AddSeconds(20); tabs.SelectedTab.Name == "m_TabPageConnectionView" && DateTime.Now < end; )
-                Pump();
+            TabControlAdv tabs = InstrumentViewTabs(window, instrument);
             Assert.Equal(ConsoleCategory.Instrument, window.ConsoleEnvironment.SelectedCategory);
-            Assert.Same(instrument, view.Instrument);
+            Assert.Equal("m_TabPageAuditView", tabs.SelectedTab.Name);
+            Assert.True(tabs.SelectedTab.Visible);
+        }
+
+        /// <summary>The queue page of the console's instrument view: its run state cell's instrument log link shows the audit trail page.</summary>
+        [Fact]
+        public void TheQueuesRunStateInstrumentLogLinkShowsTheAuditTrailPage()
+        {
+            IInstrument instrument = CancelledInTheQueueOfLC5();
+            ShellForm window = Open();
+            window.ConsoleEnvironment.NavigateToItem(instrument.ApplicationUri);
+            TabControlAdv tabs = InstrumentViewTabs(window, instrument);
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPageAdv>().Single(page => page.Name == "m_TabPageQueueView");
+            Pump();
+
+            // the link of the run state cell's tool tip (its renderer hands the click to the cell model)
+            var grid = All(tabs.SelectedTab).OfType<GridDataBoundGrid>().Single(control => control.Name == "m_QueueGrid");
+            object model = grid.Model.CellModels["RunStatusCellType"];
+            model.GetType().GetMethod("InvokeToolTipAction", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(model, new object[] { RunStateToolTip.LinkId.InstrumentLog, m_SequenceUrl });
+            // the console switches the tab when the program's message loop is next idle
+            Application.RaiseIdle(EventArgs.Empty);
+            Pump();
+
             Assert.Equal("m_TabPageAuditView", tabs.SelectedTab.Name);
             Assert.True(tabs.SelectedTab.Visible);
         }
