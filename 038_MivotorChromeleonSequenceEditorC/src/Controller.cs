@@ -235,7 +235,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (console == null)
                 return;
             IConsoleEnvironment consoleEnvironment = ((IConsoleEnvironmentProvider)console).ConsoleEnvironment;
-            // the console's window comes to the front on the instrument
+            // The console's window comes to the front on the instrument.
             console.Activate();
             consoleEnvironment.NavigateToItem(m_Sequence.InstrumentUri);
             if (!string.IsNullOrEmpty(tabName))

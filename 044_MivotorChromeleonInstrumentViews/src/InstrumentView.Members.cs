@@ -200,7 +200,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // The queue tab shows the queue of the instrument now connected (its queue is read: the connection
             // required it).
             m_QueueView.Instrument = Instrument;
-            // the view is built while the connection tab is still shown: it shows the instrument's tabs in its place
+            // The view is built while the connection tab is still shown: it shows the instrument's tabs in its place.
             BuildView();
         }
 

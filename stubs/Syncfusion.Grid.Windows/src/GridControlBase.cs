@@ -1237,7 +1237,7 @@ namespace Syncfusion.Windows.Forms.Grid
             }
             if (m_HScroll.Visible)
             {
-                // columns frozen since (a later first scrollable column) are not shown twice
+                // Columns frozen since (a later first scrollable column) are not shown twice.
                 m_LeftColIndex = Math.Max(m_LeftColIndex, FirstScrollableCol);
                 m_HScroll.Maximum = Math.Max(0, cols - 1);
                 m_HScroll.LargeChange = 1;
