@@ -115,6 +115,22 @@ namespace Chromeleon.Tests.AdminServices
             Assert.Equal(1, result.NewWrongPasswordCounterValue);
         }
 
+        /// <summary>A user whose role grants the user database privilege but who holds no admin rights may not create roles.</summary>
+        [Fact]
+        public void CreatingARoleWithoutTheRightToManageRoles_IsRefusedWithTheAccessDeniedMessage()
+        {
+            var role = new Role("Reviewers", Privileges.AllPrivileges);
+            m_Module.ManageRoles(new ManageRolesCommand { Create = new[] { role } });
+            var user = new UserData { Name = "anna", FullName = "anna Lab" };
+            user.SetLogonPassword("Secret123!");
+            m_Module.CreateUser(new CreateUserCommand { UserData = new FullUserData(user, null, new[] { role.Id }) });
+            LogonData.DoLogoff();
+            LogonData.DoLogon("anna", "Secret123!", null, false);
+
+            var error = Assert.Throws<UserManagementAdminAccessDeniedException>(() => CreateRole("Auditors"));
+            Assert.Equal("You do not have enough administration rights: You are not allowed to manage roles.", error.Message);
+        }
+
         [Fact]
         public void DeletingTheBuiltInSchedulerAccount_IsRefused()
         {

@@ -127,5 +127,52 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
                 Assert.Equal(userCount, console.Access.UserListAllOrgUnits.Count());
             }
         }
+
+        /// <summary>
+        /// With user mode on, the report button of a role's editor writes the user database report (XML, HTML and the HTML's background image)
+        /// where the administrator saves it.
+        /// </summary>
+        [Fact]
+        public void TheUserDatabaseReport_IsWrittenWhereTheAdministratorSavesIt()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "udb-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                using (var console = new UserModuleConsole())
+                {
+                    console.EnableUserMode();
+                    var role = Assert.IsType<RoleEditControl>(console.Select("User Database", "Roles", "Full Access"));
+                    console.Unguarded(() =>
+                    {
+                        // The save dialog (a file dialog's window) is answered with the report's path.
+                        Timer answer = new Timer { Interval = 200 };
+                        answer.Tick += (sender, e) =>
+                        {
+                            Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
+                            if (form == null)
+                                return;
+                            answer.Stop();
+                            var dialog = Field<FileDialog>(form, "owner");
+                            Field<ComboBox>(dialog, "fileNameComboBox").Text = System.IO.Path.Combine(folder, "Users.xml");
+                            Field<Button>(dialog, "openSaveButton").PerformClick();
+                        };
+                        answer.Start();
+                        Click(role, "toolStripButtonReport");
+                        answer.Dispose();
+                    });
+                    // The one error: the written page is not opened, as no program opens files here.
+                    var error = Assert.ThrowsAny<Exception>(() => console.CheckNoMessages());
+                    Assert.Contains("Users.html could not be opened", error.Message);
+                }
+                Assert.Contains("Full Access", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Users.html")));
+                Assert.Contains("cmadmin", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Users.xml")));
+                Assert.NotEmpty(System.IO.Directory.GetFiles(folder, "Background.jpg", System.IO.SearchOption.AllDirectories));
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
     }
 }
