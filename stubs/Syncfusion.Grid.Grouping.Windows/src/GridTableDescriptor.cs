@@ -2,7 +2,7 @@
 // GridTableDescriptor, GridColumnDescriptor and their collections, the appearance styles of the table's
 // kinds of cells, and the table and group options). A column shows one field (its MappingName); the
 // shown columns are VisibleColumns when set, else all Columns, else (unless ForceEmptyColumns) one column
-// per field or per public property of the records' data.
+// per field or per public property of the records' data; Columns read before any is added holds those.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -171,31 +171,51 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     {
         private readonly GridTableDescriptor m_Owner;
         private readonly List<GridColumnDescriptor> m_Columns = new List<GridColumnDescriptor>();
+        private bool m_Loaded;
 
         internal GridColumnDescriptorCollection(GridTableDescriptor owner)
         {
             m_Owner = owner;
         }
 
+        /// <summary>
+        /// The columns; read before any was added, cleared or loaded, it holds the data's default columns (unless
+        /// ForceEmptyColumns) once the data is known.
+        /// </summary>
+        private List<GridColumnDescriptor> Loaded
+        {
+            get
+            {
+                if (!m_Loaded && !m_Owner.ForceEmptyColumns)
+                {
+                    m_Columns.AddRange(m_Owner.DefaultColumns());
+                    m_Loaded = m_Columns.Count > 0;
+                    if (m_Loaded)
+                        m_Owner.OnColumnsChanged();
+                }
+                return m_Columns;
+            }
+        }
+
         public int Count
         {
-            get { return m_Columns.Count; }
+            get { return Loaded.Count; }
         }
 
         public GridColumnDescriptor this[int index]
         {
-            get { return m_Columns[index]; }
+            get { return Loaded[index]; }
         }
 
         public GridColumnDescriptor this[string name]
         {
-            get { return m_Columns.FirstOrDefault(c => c.Name == name); }
+            get { return Loaded.FirstOrDefault(c => c.Name == name); }
         }
 
         /// <summary>The column that shows the field; null where none does.</summary>
         public GridColumnDescriptor FindByMappingName(string mappingName)
         {
-            return m_Columns.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
+            return Loaded.FirstOrDefault(c => (c.MappingName ?? c.Name) == mappingName);
         }
 
         /// <summary>The column that shows the field (its mapping name is the field's name); null where none does.</summary>
@@ -212,6 +232,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int Add(GridColumnDescriptor column)
         {
             column.TableDescriptor = m_Owner;
+            m_Loaded = true;
             m_Columns.Add(column);
             m_Owner.OnColumnsChanged();
             return m_Columns.Count - 1;
@@ -223,6 +244,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             {
                 column.TableDescriptor = m_Owner;
                 m_Columns.Add(column);
+                m_Loaded = true;
             }
             m_Owner.OnColumnsChanged();
         }
@@ -230,25 +252,27 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public void Insert(int index, GridColumnDescriptor column)
         {
             column.TableDescriptor = m_Owner;
+            m_Loaded = true;
             m_Columns.Insert(index, column);
             m_Owner.OnColumnsChanged();
         }
 
         public void Remove(string name)
         {
-            m_Columns.RemoveAll(c => c.Name == name);
+            Loaded.RemoveAll(c => c.Name == name);
             m_Owner.OnColumnsChanged();
         }
 
         public void Remove(GridColumnDescriptor column)
         {
-            m_Columns.Remove(column);
+            Loaded.Remove(column);
             m_Owner.OnColumnsChanged();
         }
 
         public void Clear()
         {
             m_Columns.Clear();
+            m_Loaded = true;
             m_Owner.OnColumnsChanged();
         }
 
@@ -259,24 +283,25 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public int IndexOf(string name)
         {
-            return m_Columns.FindIndex(c => c.Name == name);
+            return Loaded.FindIndex(c => c.Name == name);
         }
 
         public int IndexOf(GridColumnDescriptor column)
         {
-            return m_Columns.IndexOf(column);
+            return Loaded.IndexOf(column);
         }
 
         public void LoadDefault()
         {
             m_Columns.Clear();
+            m_Loaded = true;
             m_Columns.AddRange(m_Owner.DefaultColumns());
             m_Owner.OnColumnsChanged();
         }
 
         public IEnumerator<GridColumnDescriptor> GetEnumerator()
         {
-            return m_Columns.GetEnumerator();
+            return Loaded.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -128,6 +128,23 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             }
         }
 
+        /// <summary>The privileged actions policy's grid heads its columns with their names in words, its flags as check boxes.</summary>
+        [Fact]
+        public void ThePrivilegedActionsPolicyGrid_HeadsItsColumnsInWords()
+        {
+            using (var console = new UserModuleConsole())
+            {
+                var editor = Assert.IsType<EditGlobalPoliciesControl>(console.Select("Global Policies"));
+                var items = Field<List<PolicyEditorItem>>(editor, "m_Items");
+                Field<RichListBox>(editor, "m_PolicyList").SelectedIndex = items.FindIndex(item => item.EditorInfo.GetType().Name == "PrivilegedActionsPolicyInfo");
+                Application.DoEvents();
+                var grid = Field<Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl>(items.Single(item => item.EditControl != null && item.EditControl.GetType().Name == "PrivilegedActionsPolicyControl").EditControl, "m_GridActions");
+                var columns = grid.TableDescriptor.ShownColumns;
+                Assert.Equal(new[] { "Group", "Authorization Required", "Comment Required", "Default Comment" }, columns.Select(c => c.HeaderText).ToArray());
+                Assert.Equal("CheckBox", columns[1].Appearance.AnyRecordFieldCell.CellType);
+            }
+        }
+
         /// <summary>
         /// With user mode on, the report button of a role's editor writes the user database report (XML, HTML and the HTML's background image)
         /// where the administrator saves it.
