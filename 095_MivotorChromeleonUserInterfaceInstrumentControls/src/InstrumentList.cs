@@ -492,6 +492,14 @@ namespace Mivotor.Chromeleon.UserInterface.InstrumentControls
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SelectedInstrument"));
         }
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // The list keeps its own access (the client's) where its owner gives none.
+            if (m_InstrumentAccess == null && !DesignMode)
+                InstrumentAccess = new InstrumentAccess();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
