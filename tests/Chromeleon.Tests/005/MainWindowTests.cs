@@ -157,14 +157,14 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Equal("Standard", table.GetViewStyleInfo(row, name).Text);
         }
 
-        /// <summary>The instrument LC5 published in discovery, the sequence assigned to it, queued on it and cancelled there.</summary>
-        private IInstrument CancelledInTheQueueOfLC5()
+        /// <summary>The instruments of these names published in discovery on this host, as the console reaches them, each with the symbols of a pump.</summary>
+        private static IInstrument[] Published(params string[] names)
         {
             Exception error = null;
             using (var done = new System.Threading.ManualResetEvent(false))
             {
-                var service = new ServiceInfo("LC5", "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/LC5", null);
-                DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, new[] { service }), result =>
+                var services = names.Select(name => new ServiceInfo(name, "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/" + name, null)).ToArray();
+                DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, services), result =>
                 {
                     result.CheckAsyncResult(() => { }, e => error = e);
                     done.Set();
@@ -172,12 +172,22 @@ namespace Mivotor.Chromeleon.Shell.Tests
                 Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "publishing never completed");
             }
             Assert.Null(error);
-            IInstrument instrument;
-            Assert.True(new InstrumentAccess(DiscoveryAccess.Instance).TryFindInstrument(
-                InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), "LC5"), out instrument));
+            var access = new InstrumentAccess(DiscoveryAccess.Instance);
             var symbols = new System.Xml.XmlDocument();
             symbols.LoadXml("<Symbols><Device Name=\"Pump\"><Property Name=\"Flow\" Value=\"1.5\"/></Device></Symbols>");
-            ((InstrumentStandIn)instrument).SymbolTable = Mivotor.Chromeleon.Common.Symbols.Implementation.XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
+            return names.Select(name =>
+            {
+                IInstrument instrument;
+                Assert.True(access.TryFindInstrument(InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), name), out instrument));
+                ((InstrumentStandIn)instrument).SymbolTable = Mivotor.Chromeleon.Common.Symbols.Implementation.XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
+                return instrument;
+            }).ToArray();
+        }
+
+        /// <summary>The instrument LC5 published in discovery, the sequence assigned to it, queued on it and cancelled there.</summary>
+        private IInstrument CancelledInTheQueueOfLC5()
+        {
+            IInstrument instrument = Published("LC5").Single();
             using (var scope = new CacheTransactionScope())
             {
                 ItemCache.GetItem<ISequence>(m_SequenceUrl).InstrumentUri = instrument.ApplicationUri;
@@ -256,6 +266,36 @@ namespace Mivotor.Chromeleon.Shell.Tests
 
             Assert.Equal("m_TabPageAuditView", tabs.SelectedTab.Name);
             Assert.True(tabs.SelectedTab.Visible);
+        }
+
+        /// <summary>
+        /// The console's Instruments category: its navigator's list fills the pane below its top border line and shows the
+        /// instruments; the one not selected, picked there, opens in the instrument view, whose tabs fill it below its toolbar.
+        /// </summary>
+        [Fact]
+        public void TheInstrumentsNavigatorListsTheInstrumentsAndOnePickedOpensInTheInstrumentView()
+        {
+            IInstrument[] instruments = Published("LC5", "LC6");
+            ShellForm window = Open();
+            window.ConsoleEnvironment.SelectedCategory = ConsoleCategory.Instrument;
+            Pump();
+
+            var navigator = All(window).OfType<OutlookInstrumentView>().Single();
+            InstrumentList list = All(navigator).OfType<InstrumentList>().Single();
+            Assert.Equal(new Rectangle(0, 1, navigator.ClientSize.Width, navigator.ClientSize.Height - 1), list.Bounds);
+            ListView rows = All(list).OfType<ListView>().Single();
+            Assert.Equal(2, rows.Items.Cast<ListViewItem>().Count(item => instruments.Contains(item.Tag)));
+            IInstrument picked = instruments.Single(instrument => instrument != window.ConsoleEnvironment.SelectedInstrument);
+            ListViewItem row = rows.Items.Cast<ListViewItem>().Single(item => item.Tag == picked);
+            Assert.True(rows.ClientRectangle.Contains(row.GetBounds(ItemBoundsPortion.Label)));
+            row.Selected = true;   // as the user's click selects it
+            Pump();
+
+            Assert.Same(picked, window.ConsoleEnvironment.SelectedInstrument);
+            TabControlAdv tabs = InstrumentViewTabs(window, picked);
+            Assert.True(tabs.SelectedTab.Visible);
+            Assert.Equal(tabs.Parent.ClientSize.Height, tabs.Bottom);
+            Assert.Equal(tabs.Parent.ClientSize.Width, tabs.Right);
         }
 
         [Fact]
