@@ -285,7 +285,7 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Equal(new Rectangle(0, 1, navigator.ClientSize.Width, navigator.ClientSize.Height - 1), list.Bounds);
             ListView rows = All(list).OfType<ListView>().Single();
             Assert.Equal(2, rows.Items.Cast<ListViewItem>().Count(item => instruments.Contains(item.Tag)));
-            IInstrument picked = instruments.Single(instrument => instrument != window.ConsoleEnvironment.SelectedInstrument);
+            IInstrument picked = instruments.Last(instrument => instrument != window.ConsoleEnvironment.SelectedInstrument);
             ListViewItem row = rows.Items.Cast<ListViewItem>().Single(item => item.Tag == picked);
             Assert.True(rows.ClientRectangle.Contains(row.GetBounds(ItemBoundsPortion.Label)));
             row.Selected = true;   // as the user's click selects it
