@@ -102,8 +102,8 @@ namespace Chromeleon.Tests.Layout
             }
 
             string[] unseen = ReportCategories062.Where(c => !m_Seen.Contains(c)).ToArray();
-            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
     }
 }
