@@ -190,7 +190,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
             {
                 formula = new Mivotor.Common.ReportFormula.ReportFormula(text);
             }
-            if (formula.ParseError == null)
+            // An empty formula (the evaluate variable's default) parses to no node.
+            if (formula.ParseError == null && formula.FormulaRootNode != null)
             {
                 var root = formula.FormulaRootNode;
                 if (root.Type == FormulaNodeType.Identifier)
