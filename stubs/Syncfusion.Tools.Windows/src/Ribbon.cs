@@ -518,36 +518,111 @@ namespace Syncfusion.Windows.Forms.Tools
         public string QuickAccessMinimizeRibbon { get; set; } = "Minimize the Ribbon";
     }
 
-    /// <summary>A column of the application menu: its items under its text.</summary>
+    /// <summary>A column of the application menu: its items stacked under its text (the menu sizes it).</summary>
     public class OfficeMenuPanel : ToolStrip
     {
         public OfficeMenuPanel()
         {
+            // undocked first: undocking a strip (under mono) sets its layout back to a row
+            Dock = DockStyle.None;
             LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow;
             GripStyle = ToolStripGripStyle.Hidden;
-            Dock = DockStyle.None;
-            AutoSize = true;
+            AutoSize = false;
+        }
+
+        /// <summary>The text heads the column, above its items.</summary>
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            Padding = new Padding(Padding.Left, string.IsNullOrEmpty(Text) ? 0 : Font.Height + 6, Padding.Right, Padding.Bottom);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (!string.IsNullOrEmpty(Text))
+            {
+                using (var bold = new Font(Font, FontStyle.Bold))
+                    TextRenderer.DrawText(e.Graphics, Text, bold, new Rectangle(4, 2, ClientSize.Width - 8, Font.Height + 2), ForeColor, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+            }
+        }
+
+        /// <summary>
+        /// A press on a split button's arrow opens or closes its drop down (mono looks for the arrow in the strip's top
+        /// row only, so it missed the arrows of all items of the column but the first).
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs mea)
+        {
+            var split = GetItemAt(mea.Location) as ToolStripSplitButton;
+            if (split == null || mea.Button != MouseButtons.Left || mea.X < split.Bounds.Right - split.DropDownButtonWidth)
+            {
+                base.OnMouseDown(mea);
+                return;
+            }
+            if (split.DropDown.Visible)
+                split.HideDropDown();
+            else
+                split.ShowDropDown();
         }
     }
 
     /// <summary>The application menu of a ribbon: the main panel's items beside the auxiliary panel's (recent items).</summary>
     public class OfficeMenu : ToolStripDropDown
     {
+        private readonly Panel m_Columns = new Panel { Margin = Padding.Empty };
+        private readonly ToolStripControlHost m_Host;
+
         public OfficeMenu()
         {
             MainPanel = new OfficeMenuPanel();
             AuxPanel = new OfficeMenuPanel();
-            var host = new TableLayoutPanel { AutoSize = true, ColumnCount = 2, RowCount = 1, Margin = Padding.Empty };
-            host.Controls.Add(MainPanel, 0, 0);
-            host.Controls.Add(AuxPanel, 1, 0);
-            Items.Add(new ToolStripControlHost(host) { AutoSize = true, Margin = Padding.Empty });
-            MainPanel.ItemClicked += (s, e) => Close(ToolStripDropDownCloseReason.ItemClicked);
-            AuxPanel.ItemClicked += (s, e) => Close(ToolStripDropDownCloseReason.ItemClicked);
+            m_Columns.Controls.Add(MainPanel);
+            m_Columns.Controls.Add(AuxPanel);
+            m_Host = new ToolStripControlHost(m_Columns) { AutoSize = false, ControlAlign = ContentAlignment.TopLeft, Margin = Padding.Empty, Padding = Padding.Empty };
+            Items.Add(m_Host);
+            foreach (OfficeMenuPanel panel in new[] { MainPanel, AuxPanel })
+            {
+                panel.ItemClicked += OnItemClicked;
+                panel.ItemAdded += (s, e) =>
+                {
+                    var dropDownItem = e.Item as ToolStripDropDownItem;
+                    if (dropDownItem == null)
+                        return;
+                    dropDownItem.DropDownDirection = ToolStripDropDownDirection.Right;
+                    dropDownItem.DropDown.ItemClicked += OnItemClicked;
+                };
+            }
+        }
+
+        /// <summary>An item run closes the menu; an item that opened its drop down (its arrow clicked) leaves it open.</summary>
+        private void OnItemClicked(object sender, ToolStripItemClickedEventArgs e)
+        {
+            var dropDownItem = e.ClickedItem as ToolStripDropDownItem;
+            if (dropDownItem == null || !dropDownItem.DropDown.Visible)
+                Close(ToolStripDropDownCloseReason.ItemClicked);
         }
 
         public OfficeMenuPanel MainPanel { get; private set; }
 
         public OfficeMenuPanel AuxPanel { get; private set; }
+
+        /// <summary>After the Opening handlers changed the items: the two columns side by side, as tall as the taller, the menu sized to them.</summary>
+        protected override void OnOpening(CancelEventArgs e)
+        {
+            base.OnOpening(e);
+            Size main = ColumnSize(MainPanel), aux = ColumnSize(AuxPanel);
+            int height = Math.Max(main.Height, aux.Height);
+            MainPanel.Bounds = new Rectangle(0, 0, main.Width, height);
+            AuxPanel.Bounds = new Rectangle(main.Width, 0, aux.Width, height);
+            m_Columns.Size = new Size(main.Width + aux.Width, height);
+            m_Host.Size = m_Columns.Size;
+        }
+
+        private static Size ColumnSize(OfficeMenuPanel panel)
+        {
+            Size preferred = panel.GetPreferredSize(Size.Empty);
+            return new Size(Math.Max(preferred.Width, panel.MinimumSize.Width), Math.Max(preferred.Height, panel.MinimumSize.Height));
+        }
     }
 
     /// <summary>

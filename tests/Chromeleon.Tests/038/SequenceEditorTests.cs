@@ -59,6 +59,28 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
+        /// <summary>
+        /// Clicks the item with the mouse at its middle (at <paramref name="across"/> of its width): the point lies in
+        /// its strip's window as it shows on screen, inside every parent, and the strip takes the click there.
+        /// </summary>
+        private static void ClickAsShown(ToolStripItem item, double across)
+        {
+            ToolStrip strip = item.Owner;
+            Pump();
+            var point = new System.Drawing.Point(item.Bounds.Left + (int)(item.Bounds.Width * across), item.Bounds.Top + item.Bounds.Height / 2);
+            for (Control shown = strip; shown != null; shown = shown.Parent)
+            {
+                Assert.True(shown.Visible && shown.RectangleToScreen(shown.ClientRectangle).Contains(strip.PointToScreen(point)),
+                    "'" + item.Text + "' does not show: it lies outside " + shown.GetType().Name + " " + shown.RectangleToScreen(shown.ClientRectangle));
+            }
+            foreach (string handler in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(strip, new object[] { new MouseEventArgs(handler == "OnMouseMove" ? MouseButtons.None : MouseButtons.Left, handler == "OnMouseUp" ? 1 : 0, point.X, point.Y, 0) });
+            }
+            Pump();
+        }
+
         private static string[] Comments(ISequence sequence)
         {
             return sequence.Injections.Cast<IInjection>().Select(injection => injection.Comment.Value ?? string.Empty).ToArray();
@@ -189,11 +211,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
                     };
                     Application.Idle += answer;
 
-                    // Save, Save Sequence As of the Studio's office menu
+                    // the Studio's office menu opened with its button, Save's arrow and Save Sequence As clicked where they show
                     var menu = Field<Syncfusion.Windows.Forms.Tools.RibbonControlAdv>(frame.Window, "ribbonControlAdv").OfficeMenu;
-                    menu.Show(frame.Window, System.Drawing.Point.Empty);
-                    ((ToolStripDropDownItem)menu.MainPanel.Items["officeSplitButtonSave"]).DropDownItems["officeButtonSaveAsSequence"].PerformClick();
-                    menu.Close();
+                    ClickAsShown(menu.OwnerItem, 0.5);
+                    var save = (ToolStripSplitButton)menu.MainPanel.Items["officeSplitButtonSave"];
+                    ClickAsShown(save, 1 - save.DropDownButtonWidth / 2.0 / save.Width);
+                    ClickAsShown(save.DropDownItems["officeButtonSaveAsSequence"], 0.5);
                     Pump();
 
                     FrameInfo copy = FrameManager.OpenFrames.Single();
