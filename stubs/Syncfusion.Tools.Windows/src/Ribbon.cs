@@ -864,9 +864,10 @@ namespace Syncfusion.Windows.Forms.Tools
         public ToolStripPanelItem()
             : base(new ToolStrip
             {
+                // undocked first: undocking a strip (under mono) sets its layout back to a row
+                Dock = DockStyle.None,
                 LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow,
                 GripStyle = ToolStripGripStyle.Hidden,
-                Dock = DockStyle.None,
                 AutoSize = true,
                 Padding = Padding.Empty,
             })
