@@ -518,8 +518,30 @@ namespace Syncfusion.Windows.Forms.Tools
         public string QuickAccessMinimizeRibbon { get; set; } = "Minimize the Ribbon";
     }
 
+    /// <summary>A tool strip whose items stand in a column (the application menu's columns, a ribbon group's stacked items).</summary>
+    public class ToolStripColumn : ToolStrip
+    {
+        /// <summary>
+        /// A press on a split button's arrow opens or closes its drop down (mono looks for the arrow in the strip's top
+        /// row only, so it missed the arrows of all items of the column but the first).
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs mea)
+        {
+            var split = GetItemAt(mea.Location) as ToolStripSplitButton;
+            if (split == null || mea.Button != MouseButtons.Left || mea.X < split.Bounds.Right - split.DropDownButtonWidth)
+            {
+                base.OnMouseDown(mea);
+                return;
+            }
+            if (split.DropDown.Visible)
+                split.HideDropDown();
+            else
+                split.ShowDropDown();
+        }
+    }
+
     /// <summary>A column of the application menu: its items stacked under its text (the menu sizes it).</summary>
-    public class OfficeMenuPanel : ToolStrip
+    public class OfficeMenuPanel : ToolStripColumn
     {
         public OfficeMenuPanel()
         {
@@ -545,24 +567,6 @@ namespace Syncfusion.Windows.Forms.Tools
                 using (var bold = new Font(Font, FontStyle.Bold))
                     TextRenderer.DrawText(e.Graphics, Text, bold, new Rectangle(4, 2, ClientSize.Width - 8, Font.Height + 2), ForeColor, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
             }
-        }
-
-        /// <summary>
-        /// A press on a split button's arrow opens or closes its drop down (mono looks for the arrow in the strip's top
-        /// row only, so it missed the arrows of all items of the column but the first).
-        /// </summary>
-        protected override void OnMouseDown(MouseEventArgs mea)
-        {
-            var split = GetItemAt(mea.Location) as ToolStripSplitButton;
-            if (split == null || mea.Button != MouseButtons.Left || mea.X < split.Bounds.Right - split.DropDownButtonWidth)
-            {
-                base.OnMouseDown(mea);
-                return;
-            }
-            if (split.DropDown.Visible)
-                split.HideDropDown();
-            else
-                split.ShowDropDown();
         }
     }
 
@@ -862,7 +866,7 @@ namespace Syncfusion.Windows.Forms.Tools
         private bool m_Transparent;
 
         public ToolStripPanelItem()
-            : base(new ToolStrip
+            : base(new ToolStripColumn
             {
                 // undocked first: undocking a strip (under mono) sets its layout back to a row
                 Dock = DockStyle.None,
