@@ -14,15 +14,12 @@ namespace Chromeleon.Tests.Layout
 {
     public partial class LayoutTests
     {
-        /// <summary>
-        /// 034's forms and controls that read their layout through ApplyResources; not yet: the editor (the signature properties
-        /// and the footer option of the sequence page lie outside their cells) and the launch wizard's sample page (its fields
-        /// get no width in their table).
-        /// </summary>
+        /// <summary>034's forms and controls that read their layout through ApplyResources.</summary>
         private static readonly string[] Procedures034 =
         {
             "ProcedureListControl", "ProcedureConsoleView", "ProcedureStatusControl", "AssociatedFilesControl", "SaveProcedureDialog", "ShortcutDialog",
-            "ProcedureWizard", "DescriptionPage", "MethodConfiguration", "SequenceConfiguration", "SequenceCreationInfo",
+            "ProcedureWizard", "DescriptionPage", "MethodConfiguration", "SequenceConfiguration", "SampleConfiguration", "SequenceCreationInfo",
+            "ProcedureEditor", "ProcedureGeneralCtrl", "SequenceGeneralCtrl", "SequenceLayoutCtrl",
         };
 
         [Fact]
@@ -37,6 +34,8 @@ namespace Chromeleon.Tests.Layout
                 typeof(AdminConsoleServices).GetField("m_InstalledServices", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
                     new Dictionary<Type, IAdminConsoleService> { { typeof(CmUserAccess), new CmUserAccess((ICmUserModule)Field(vault, "m_Users")) } });
                 Open("ProcedureListControl", Host(new ProcedureListControl()));
+                // the editor of a new eWorkflow, as the navigator's create command opens it (its general page reads the tags the same way)
+                Open("ProcedureEditor", new ProcedureEditor());
                 AdminConsoleServices.ShutDown();
                 Open("ProcedureConsoleView", Host(new ProcedureConsoleView()));
                 Open("SaveProcedureDialog", new SaveProcedureDialog());
@@ -53,7 +52,7 @@ namespace Chromeleon.Tests.Layout
                     procedure.SequenceDefinition.Layout.MaxSamplesPerBracket = 5;
                     new ProcedureSample("Unknown", procedure.SequenceDefinition.Layout).NumberOfInjections.Value = 2;
                     var wizard = new ProcedureWizard(procedure, Instrument039("LC034", "<Device Name=\"Sampler\"><Command Name=\"Inject\"/></Device>"));
-                    ModalWizard(wizard, () => wizard.ShowDialog(), "ProcedureWizard", "SampleConfiguration");
+                    ModalWizard(wizard, () => wizard.ShowDialog(), "ProcedureWizard");
                 }
             }
 
