@@ -81,7 +81,8 @@ namespace Chromeleon.Tests.Layout
                         try
                         {
                             IReportVariableDescription variable;
-                            if (variables.TryGetValue(type, out variable))
+                            // a fraction's editors read their channels from the fraction's tube, which a template's cell is not: alone
+                            if (variables.TryGetValue(type, out variable) && !type.Namespace.EndsWith(".Fraction.ParameterControls"))
                             {
                                 // as the cell and column property pages open an editor: the dialog with the variable's defaults
                                 var call = new VariableCall(report.CurrentReportContext, null, variable, variable.Id);
@@ -101,9 +102,9 @@ namespace Chromeleon.Tests.Layout
                     }
             }
 
+            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
             string[] unseen = ReportCategories062.Where(c => !m_Seen.Contains(c)).ToArray();
             Assert.True(unseen.Length == 0, "not shown: " + string.Join(", ", unseen));
-            Assert.True(m_Faults.Count == 0, m_Faults.Count + " faults:\n" + string.Join("\n", m_Faults));
         }
     }
 }
