@@ -864,6 +864,7 @@ namespace Syncfusion.Windows.Forms.Tools
     public class ToolStripPanelItem : ToolStripControlHost
     {
         private bool m_Transparent;
+        private int m_RowCount;
 
         public ToolStripPanelItem()
             : base(new ToolStripColumn
@@ -902,8 +903,16 @@ namespace Syncfusion.Windows.Forms.Tools
             set { Strip.LayoutStyle = value; }
         }
 
-        /// <summary>The rows of a table layout (kept; the items are laid out by the strip beneath).</summary>
-        public int RowCount { get; set; }
+        /// <summary>The rows of the panel: one lays its items side by side; more stack them (in one column here).</summary>
+        public int RowCount
+        {
+            get { return m_RowCount; }
+            set
+            {
+                m_RowCount = value;
+                Strip.LayoutStyle = value == 1 ? ToolStripLayoutStyle.HorizontalStackWithOverflow : ToolStripLayoutStyle.VerticalStackWithOverflow;
+            }
+        }
 
         /// <summary>Whether the buttons are drawn as one group (kept; each draws itself here).</summary>
         public bool GroupedButtons { get; set; }
