@@ -111,10 +111,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
         [Browsable(false)]
         public bool IsDetached { get; set; }
 
-        /// <summary>The number of tabs after the panel tabs.</summary>
+        /// <summary>The number of fixed tabs (no panel item in their Tag), the one before the panel tabs and those after them, hidden ones among them.</summary>
         private int SystemTabsCount
         {
-            get { return m_SystemTabs.Count(tab => m_TabInstrumentView.TabPages.Contains(tab)); }
+            get { return m_TabInstrumentView.TabPages.Cast<TabPageAdv>().Count(tab => tab.Tag == null); }
         }
 
         /// <summary>The overlay shown on the current instrument, null when none is.</summary>

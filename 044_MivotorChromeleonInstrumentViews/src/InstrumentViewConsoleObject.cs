@@ -115,9 +115,12 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		protected override void SelectItem( params object[] arguments )
 		{
 			// Only the first argument is used, as a tab name; an empty argument list does nothing. A tab
-			// of a view still connecting is shown when the view is built.
-			if ( arguments.Length > 0 && !m_InstrumentView.TrySwitchToTab( arguments.First().ToString() ) )
+			// of a view still connecting is hidden: it is shown when the view is built.
+			if ( arguments.Length > 0 )
+			{
 				m_InstrumentView.DefaultTabName = arguments.First().ToString();
+				m_InstrumentView.TrySwitchToTab( arguments.First().ToString() );
+			}
 		}
 	}
 }

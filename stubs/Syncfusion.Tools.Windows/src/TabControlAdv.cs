@@ -2,7 +2,6 @@
 // (Syncfusion.Tools.Windows): themed tab control, tab page and context menu. Here the plain Windows Forms
 // controls; the theme settings are kept but draw nothing of their own.
 using System;
-using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -42,10 +41,59 @@ namespace Syncfusion.Windows.Forms.Tools
 
         private TabPageAdvCollection m_TabPages;
 
-        /// <summary>The pages of the control, as TabPageAdv (null for a page of another kind).</summary>
+        /// <summary>The pages in their order, those whose tab is hidden (TabVisible) among them; the Forms control holds the shown ones.</summary>
+        internal readonly List<TabPage> Pages = new List<TabPage>();
+
+        /// <summary>The pages of the control, as TabPageAdv (null for a page of another kind), shown or not.</summary>
         public new TabPageAdvCollection TabPages
         {
             get { return m_TabPages ?? (m_TabPages = new TabPageAdvCollection(this)); }
+        }
+
+        /// <summary>The index of the selected page among all the pages (a page whose tab is hidden is not selected).</summary>
+        public new int SelectedIndex
+        {
+            get { return Pages.IndexOf(SelectedTab); }
+            set { SelectedTab = value < 0 ? null : Pages[value]; }
+        }
+
+        /// <summary>The selected page (a page whose tab is hidden is not selected).</summary>
+        public new TabPage SelectedTab
+        {
+            get { return base.SelectedTab; }
+            set
+            {
+                if (value == null || value.Parent == this)
+                    base.SelectedTab = value;
+            }
+        }
+
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            var page = e.Control as TabPage;
+            if (page != null && !Pages.Contains(page))
+                Pages.Add(page);
+            base.OnControlAdded(e);
+        }
+
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            var page = e.Control as TabPageAdv;
+            if (page == null || page.TabVisible)
+                Pages.Remove(e.Control as TabPage);
+            base.OnControlRemoved(e);
+        }
+
+        /// <summary>Shows a page of the control again: its tab goes in among the shown ones where the page is among all.</summary>
+        internal void ShowTab(TabPage page)
+        {
+            base.TabPages.Insert(Pages.TakeWhile(other => other != page).Count(other => other.Parent == this), page);
+        }
+
+        /// <summary>Hides the tab of a page of the control (the page stays among its pages).</summary>
+        internal void HideTab(TabPage page)
+        {
+            base.TabPages.Remove(page);
         }
 
         internal void RaiseTabsOrderChanged()
@@ -62,8 +110,8 @@ namespace Syncfusion.Windows.Forms.Tools
         }
     }
 
-    /// <summary>The pages of a TabControlAdv.</summary>
-    public class TabPageAdvCollection : TabControl.TabPageCollection
+    /// <summary>The pages of a TabControlAdv, those whose tab is hidden among them in their place.</summary>
+    public class TabPageAdvCollection : TabControl.TabPageCollection, System.Collections.IEnumerable
     {
         private readonly TabControlAdv m_Owner;
 
@@ -73,9 +121,65 @@ namespace Syncfusion.Windows.Forms.Tools
             m_Owner = owner;
         }
 
+        public new int Count
+        {
+            get { return m_Owner.Pages.Count; }
+        }
+
         public new TabPageAdv this[int index]
         {
-            get { return base[index] as TabPageAdv; }
+            get { return m_Owner.Pages[index] as TabPageAdv; }
+        }
+
+        public new bool Contains(TabPage page)
+        {
+            return m_Owner.Pages.Contains(page);
+        }
+
+        public new int IndexOf(TabPage page)
+        {
+            return m_Owner.Pages.IndexOf(page);
+        }
+
+        public new void Add(TabPage page)
+        {
+            Insert(Count, page);
+        }
+
+        public new void Insert(int index, TabPage page)
+        {
+            m_Owner.Pages.Insert(index, page);
+            var adv = page as TabPageAdv;
+            if (adv == null || adv.TabVisible)
+                m_Owner.ShowTab(page);
+        }
+
+        public new void Remove(TabPage page)
+        {
+            m_Owner.Pages.Remove(page);
+            if (page.Parent == m_Owner)
+                m_Owner.HideTab(page);
+        }
+
+        public new void RemoveAt(int index)
+        {
+            Remove(m_Owner.Pages[index]);
+        }
+
+        public new void Clear()
+        {
+            m_Owner.Pages.Clear();
+            base.Clear();
+        }
+
+        public new System.Collections.IEnumerator GetEnumerator()
+        {
+            return m_Owner.Pages.ToList().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         /// <summary>Moves the page at the index to the new index (the selection stays on it).</summary>
@@ -83,7 +187,7 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             if (index == newIndex || index < 0 || index >= Count || newIndex < 0 || newIndex >= Count)
                 return;
-            TabPage page = base[index];
+            TabPage page = m_Owner.Pages[index];
             bool selected = m_Owner.SelectedTab == page;
             RemoveAt(index);
             Insert(newIndex, page);
@@ -112,42 +216,27 @@ namespace Syncfusion.Windows.Forms.Tools
 
         public bool ThemesEnabled { get; set; }
 
-        /// <summary>Whether the page's tab is shown: a hidden page is taken out of its tab control and put back in its place when shown.</summary>
+        /// <summary>Whether the page's tab is shown: a hidden page keeps its place among its tab control's pages, only its tab is taken out.</summary>
         public bool TabVisible
         {
-            get { return m_Owner == null || Parent == m_Owner; }
+            get { return !m_Hidden; }
             set
             {
-                var owner = Parent as TabControl ?? m_Owner;
-                if (owner == null)
+                var owner = Parent as TabControlAdv ?? m_Owner;
+                if (owner == null || !owner.Pages.Contains(this))
                 {
                     return;
                 }
                 m_Owner = owner;
-                // The pages' order as the control has them, each hidden page after the one it followed
-                // (pages added since are taken in): a page shown again goes back among the shown ones there.
-                List<TabPage> order = s_Orders.GetValue(owner, control => new List<TabPage>());
-                List<TabPage> pages = owner.TabPages.Cast<TabPage>().ToList();
-                int at = 0;
-                foreach (TabPage page in order)
-                {
-                    if (pages.Contains(page))
-                        at = pages.IndexOf(page) + 1;
-                    else if (!page.IsDisposed)
-                        pages.Insert(at++, page);
-                }
-                order.Clear();
-                order.AddRange(pages);
+                m_Hidden = !value;
                 TabPage selected = owner.SelectedTab;
                 if (!value && Parent == owner)
                 {
-                    owner.TabPages.Remove(this);
+                    owner.HideTab(this);
                 }
                 else if (value && Parent != owner)
                 {
-                    int position = order.IndexOf(this);
-                    int index = owner.TabPages.Cast<TabPage>().Count(page => order.IndexOf(page) < position);
-                    owner.TabPages.Insert(index, this);
+                    owner.ShowTab(this);
                 }
                 else
                 {
@@ -160,7 +249,7 @@ namespace Syncfusion.Windows.Forms.Tools
                 {
                     owner.SelectedTab = shown;
                 }
-                foreach (Control page in owner.TabPages)
+                foreach (Control page in ((TabControl)owner).TabPages)
                 {
                     page.Visible = page == shown;
                 }
@@ -179,8 +268,8 @@ namespace Syncfusion.Windows.Forms.Tools
             TabVisible = false;
         }
 
-        private static readonly ConditionalWeakTable<TabControl, List<TabPage>> s_Orders = new ConditionalWeakTable<TabControl, List<TabPage>>();
-        private TabControl m_Owner;
+        private TabControlAdv m_Owner;
+        private bool m_Hidden;
     }
 
     /// <summary>Tab renderer of the Office 2007 look (a TabControlAdv.TabStyle value).</summary>

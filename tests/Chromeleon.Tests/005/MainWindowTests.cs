@@ -296,6 +296,15 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.True(tabs.SelectedTab.Visible);
             Assert.Equal(tabs.Parent.ClientSize.Height, tabs.Bottom);
             Assert.Equal(tabs.Parent.ClientSize.Width, tabs.Right);
+
+            // then the other one: the view shows its tabs, whole and in their order (the panel tab after Home)
+            IInstrument other = instruments.Single(instrument => instrument != picked);
+            rows.Items.Cast<ListViewItem>().Single(item => item.Tag == other).Selected = true;
+            Pump();
+            tabs = InstrumentViewTabs(window, other);
+            Assert.Equal(new[] { "Home", "Pump", "Status", "Audit Trail", "Equilibration", "Queue" }, ((TabControl)tabs).TabPages.Cast<TabPage>().Select(tab => tab.Text));
+            Assert.DoesNotContain(tabs.TabPages.Cast<TabPage>(), tab => tab.IsDisposed);
+            Assert.True(tabs.SelectedTab.Visible);
         }
 
         [Fact]
