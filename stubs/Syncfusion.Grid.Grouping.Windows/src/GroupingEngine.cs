@@ -492,6 +492,12 @@ namespace Syncfusion.Grouping
             : base(items)
         {
         }
+
+        /// <summary>The row at the index; null where the table shows no row (the row -1 of a current cell the grid has not).</summary>
+        public new Element this[int index]
+        {
+            get { return index >= 0 && index < Count ? base[index] : null; }
+        }
     }
 
     public class GroupsInDetailsCollection : IEnumerable<Group>, IEnumerable
