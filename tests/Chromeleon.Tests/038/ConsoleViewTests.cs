@@ -121,5 +121,44 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
                 Assert.Equal(new[] { "Caffeine" }, associated.Select(item => item.DataItem.Name));
             }
         }
+
+        /// <summary>Going from a sequence with injections to one without: the pane shows the second, not a load error.</summary>
+        [Fact]
+        public void TheConsoleSelectingASequenceWithoutInjectionsAfterOneWithThem_ShowsIt()
+        {
+            Uri[] sequenceUrls;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var folder = new SubFolder("Samples", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                var run1 = new Sequence("Run 1", folder);
+                new Injection("Blank", run1);
+                sequenceUrls = new[] { run1.Url, new Sequence("Run 2", folder).Url };
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            using (var form = new Form())
+            {
+                var console = new Console();
+                var view = new SequenceEditorConsoleView(console) { Dock = DockStyle.Fill };
+                form.Controls.Add(view);
+                form.Show();
+                var grid = (GridGroupingControl)view.QueryStatus("SequenceEditorGrid", null);
+                foreach (Uri url in sequenceUrls)
+                {
+                    // selected in the navigator, in a transaction context of its own; the user works in the grid
+                    var sequence = ItemCache.GetItem<ISequence>(url);
+                    DataTransactionContext.CreateTxContext(sequence, console);
+                    console.SelectedDataItem = sequence;
+                    Application.DoEvents();
+                    grid.TableControl.CurrentCell.MoveTo(grid.Table.DisplayElements.Count - 1, 2);
+                }
+
+                Assert.Empty(grid.Table.Records);
+                Assert.DoesNotContain(Descendants(view), control => control is LinkLabel && control.Visible);
+                Assert.Equal(sequenceUrls[1], Descendants(view).OfType<DataBrowser>().Single().ParentItem.Url);
+            }
+        }
     }
 }
