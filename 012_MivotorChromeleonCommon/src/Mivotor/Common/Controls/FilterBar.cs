@@ -13,6 +13,8 @@ namespace Mivotor.Common.Controls
     /// </summary>
     public class FilterBar : ToolStrip, INotifyPropertyChanged
     {
+        private const int PreferredFilterTextWidth = 90;
+        private const int MinimumFilterTextWidth = 50;
         private readonly Dictionary<FilterBarViewOption, ToolStripButton> m_ViewButtons = new Dictionary<FilterBarViewOption, ToolStripButton>();
         private readonly ToolStripTextBox m_FilterTextBox;
         private FilterBarViewOption m_ViewOption;
@@ -20,15 +22,17 @@ namespace Mivotor.Common.Controls
 
         public FilterBar()
         {
+            // the items stay on the bar: Mono lays out an item back from the overflow at its place in the overflow's
+            // drop-down, over the buttons, and leaves the text box unshown
+            CanOverflow = false;
             foreach (FilterBarViewOption option in Enum.GetValues(typeof(FilterBarViewOption)))
             {
-                var button = new ToolStripButton(option.ToString()) { Tag = option, CheckOnClick = false };
+                var button = new ToolStripButton(option.ToString()) { Tag = option, CheckOnClick = false, Overflow = ToolStripItemOverflow.Never };
                 button.Click += (sender, e) => ViewOption = (FilterBarViewOption)((ToolStripItem)sender).Tag;
                 m_ViewButtons.Add(option, button);
                 Items.Add(button);
             }
-            m_FilterTextBox = new ToolStripTextBox { AutoSize = false, Size = new Size(90, 21) };
-            m_FilterTextBox.TextBox.MinimumSize = new Size(90, 0);
+            m_FilterTextBox = new ToolStripTextBox { AutoSize = false, Size = new Size(PreferredFilterTextWidth, 21), Overflow = ToolStripItemOverflow.Never };
             m_FilterTextBox.TextChanged += (sender, e) => OnPropertyChanged(nameof(FilterText));
             Items.Add(m_FilterTextBox);
             UpdateViewButtons();
@@ -105,6 +109,40 @@ namespace Mivotor.Common.Controls
                 return true;
             }
             return false;
+        }
+
+        /// <summary>The bar prefers the width of its items with the filter text box at its preferred width.</summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size size = base.GetPreferredSize(proposedSize);
+            if (m_FilterTextBox != null)
+            {
+                size.Width -= m_FilterTextBox.Width - PreferredFilterTextWidth;
+            }
+            return size;
+        }
+
+        /// <summary>
+        /// The filter text box takes the width the view buttons leave, at least MinimumFilterTextWidth (the layout
+        /// takes the width the text box prefers, which is pinned to it).
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            if (m_FilterTextBox != null)
+            {
+                int width = DisplayRectangle.Width - m_FilterTextBox.Margin.Horizontal;
+                foreach (var button in m_ViewButtons.Values)
+                {
+                    width -= button.GetPreferredSize(Size.Empty).Width + button.Margin.Horizontal;
+                }
+                var size = new Size(Math.Max(width, MinimumFilterTextWidth), 0);
+                if (m_FilterTextBox.TextBox.MinimumSize != size)
+                {
+                    m_FilterTextBox.TextBox.MinimumSize = m_FilterTextBox.TextBox.MaximumSize = size;
+                    m_FilterTextBox.Width = size.Width;
+                }
+            }
+            base.OnLayout(e);
         }
 
         protected virtual void OnPropertyChanged(string propertyName)
