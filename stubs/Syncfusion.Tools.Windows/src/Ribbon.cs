@@ -545,7 +545,7 @@ namespace Syncfusion.Windows.Forms.Tools
     {
         public OfficeMenuPanel()
         {
-            // undocked first: undocking a strip (under mono) sets its layout back to a row
+            // Undocked first: undocking a strip (under Mono) sets its layout back to a row.
             Dock = DockStyle.None;
             LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow;
             GripStyle = ToolStripGripStyle.Hidden;
@@ -869,7 +869,7 @@ namespace Syncfusion.Windows.Forms.Tools
         public ToolStripPanelItem()
             : base(new ToolStripColumn
             {
-                // undocked first: undocking a strip (under mono) sets its layout back to a row
+                // Undocked first: undocking a strip (under Mono) sets its layout back to a row.
                 Dock = DockStyle.None,
                 LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow,
                 GripStyle = ToolStripGripStyle.Hidden,

@@ -22,8 +22,8 @@ namespace Mivotor.Common.Controls
 
         public FilterBar()
         {
-            // the items stay on the bar: Mono lays out an item back from the overflow at its place in the overflow's
-            // drop-down, over the buttons, and leaves the text box unshown
+            // The items stay on the bar: Mono lays out an item back from the overflow at its place in the overflow's
+            // drop-down, over the buttons, and leaves the text box unshown.
             CanOverflow = false;
             foreach (FilterBarViewOption option in Enum.GetValues(typeof(FilterBarViewOption)))
             {
