@@ -522,7 +522,7 @@ namespace Syncfusion.Windows.Forms.Tools
     public class ToolStripColumn : ToolStrip
     {
         /// <summary>
-        /// A press on a split button's arrow opens or closes its drop down (mono looks for the arrow in the strip's top
+        /// A press on a split button's arrow opens or closes its drop down (Mono looks for the arrow in the strip's top
         /// row only, so it missed the arrows of all items of the column but the first).
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs mea)
