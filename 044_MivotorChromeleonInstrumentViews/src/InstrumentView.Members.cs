@@ -52,8 +52,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
             MonitorBaselineHelper.OnUpdateView += OnMonitorBaselineHelperUpdateView;
             MonitorBaselineHelper.DataSaved += OnMonitorBaselineHelperDataSaved;
 
-            // The tabs that hold no panel: the queue, the audit trail, the filter view and the connection.
-            m_SystemTabs.AddRange(new[] { m_TabPageQueueView, m_TabPageAuditView, m_TabPageFilterView, m_TabPageConnectionView });
+            // The fixed tabs: those the view fills from its own sets (home, status, equilibration), the queue, the audit
+            // trail, the filter view and the connection.
+            m_SystemTabs.AddRange(new[] { m_TabPageHome, m_TabPageStatus, m_TabPageEquilibration, m_TabPageQueueView, m_TabPageAuditView, m_TabPageFilterView, m_TabPageConnectionView });
             m_LabelNoSelection.Visible = true;
         }
 

@@ -296,6 +296,7 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.True(tabs.SelectedTab.Visible);
             Assert.Equal(tabs.Parent.ClientSize.Height, tabs.Bottom);
             Assert.Equal(tabs.Parent.ClientSize.Width, tabs.Right);
+            ShowsItsPanelSets(tabs);
 
             // then the other one: the view shows its tabs, whole and in their order (the panel tab after Home)
             IInstrument other = instruments.Single(instrument => instrument != picked);
@@ -305,6 +306,21 @@ namespace Mivotor.Chromeleon.Shell.Tests
             Assert.Equal(new[] { "Home", "Pump", "Status", "Audit Trail", "Equilibration", "Queue" }, ((TabControl)tabs).TabPages.Cast<TabPage>().Select(tab => tab.Text));
             Assert.DoesNotContain(tabs.TabPages.Cast<TabPage>(), tab => tab.IsDisposed);
             Assert.True(tabs.SelectedTab.Visible);
+            ShowsItsPanelSets(tabs);
+        }
+
+        /// <summary>The user opens Home, Status and Equilibration in turn: each shows the pump's panel, its flow readable.</summary>
+        private static void ShowsItsPanelSets(TabControlAdv tabs)
+        {
+            foreach (string name in new[] { "m_TabPageHome", "m_TabPageStatus", "m_TabPageEquilibration" })
+            {
+                TabPageAdv page = tabs.TabPages.Cast<TabPageAdv>().Single(tab => tab.Name == name);
+                tabs.SelectedTab = page;
+                Pump();
+                Assert.Same(page, tabs.SelectedTab);
+                Label flow = All(page).OfType<Label>().Single(label => label.Text == "Pump.Flow");
+                Assert.True(flow.Visible && page.ClientRectangle.Contains(page.RectangleToClient(flow.RectangleToScreen(flow.ClientRectangle))), name);
+            }
         }
 
         [Fact]

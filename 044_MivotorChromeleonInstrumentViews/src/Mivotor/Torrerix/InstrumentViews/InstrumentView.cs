@@ -214,9 +214,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
 				TableLayoutPanel leftTableLayout = AddHomeLeftBlock( homePanelSet, podIndices );
 				TableLayoutPanel rightTableLayout = AddHomeRightBlock( homePanelSet, podIndices );
 
-				// Left and right blocks may have added columns, so the general panel is stretched
-				// over every column that now exists.
-				m_TableLayoutHomeTop.SetColumnSpan( m_TableLayoutHomeTop.GetControlFromPosition( 0, 0 ), m_TableLayoutHomeTop.ColumnCount );
+				// Left and right blocks may have added columns, so the general panel (where the
+				// program's panels hold one) is stretched over every column that now exists.
+				if ( homeGeneralPanel != null )
+					m_TableLayoutHomeTop.SetColumnSpan( homeGeneralPanel, m_TableLayoutHomeTop.ColumnCount );
 				// With right and bottom blocks but no left block, the style list of the bottom
 				// layout gets a filling percent style at index 0 and its AutoSize styles shift one
 				// place right. ColumnCount is then resynced to the style count.
