@@ -79,8 +79,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
             foreach (ProcedureState state in ProcedureStateConverter.GetStandardValues())
             {
-                // Obsolete is never offered as a lifecycle stage here.
-                if (state != ProcedureState.Obsolete)
+                // Only the lifecycle stages (those before UnknownEnumValue) are offered here; Obsolete and
+                // the run states of the eWorkflow list are not.
+                if (state < ProcedureState.UnknownEnumValue)
                 {
                     m_ProcedureStates.Labels.Add(m_ProcedureStateConverter.ConvertToString(state));
                 }
