@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Mivotor.Chromeleon.InstrumentViews
@@ -34,6 +35,22 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 && ( message.Result == (System.IntPtr) MA_ACTIVATEANDEAT ) )
             {
                 message.Result = (System.IntPtr) MA_ACTIVATE;
+            }
+        }
+
+        /// <summary>
+        /// Under Mono an item that comes back from the overflow is handed back to the strip after the strip
+        /// has placed it, and the overflow's drop-down, laid out again with its former items, moves it to its
+        /// place in the drop-down: it is drawn over the first items of the strip. The strip is then laid out
+        /// once more, so that every item stands at its own place.
+        /// </summary>
+        protected override void OnLayout( LayoutEventArgs e )
+        {
+            var overflowItems = Items.Cast<ToolStripItem>().Where( item => item.Placement == ToolStripItemPlacement.Overflow ).ToList();
+            base.OnLayout( e );
+            if( overflowItems.Any( item => item.Placement == ToolStripItemPlacement.Main ) )
+            {
+                base.OnLayout( e );
             }
         }
     }
