@@ -20,7 +20,7 @@ namespace Chromeleon.Tests.Layout
             "InstrumentViewForm", "InstrumentView", "QueueViewExtended", "QueueView", "QueuePanel", "ReportSetupControl",
             "InstrumentLogControl", "ConsumableCheckView", "ConsumableDetailsControl", "InstrumentLogForm",
             "InstrumentChangeConfirmationDialog", "MonitorBaselineChannelSelectorForm", "UploadOptionsForm", "eWorkflowManagerForm",
-            "OutlookInstrumentView", "AssignMacrosForm", "OverlayView", "MonitorBaselinePreferencesForm",
+            "OutlookInstrumentView", "AssignMacrosForm", "OverlayView", "MonitorBaselinePreferencesForm", "TroubleshootingView",
         };
 
         [Fact]
@@ -77,6 +77,7 @@ namespace Chromeleon.Tests.Layout
                 Open("AssignMacrosForm", (Form)Activator.CreateInstance(typeof(AssignMacrosForm), any, null,
                     new object[] { new Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls.PanelMacrosDictionary(), states, Guid.NewGuid() }, null));
                 Open("OverlayView", Host(new OverlayView()));
+                Open("TroubleshootingView", Host(new TroubleshootingView { StartUrl = "about:blank", PanelSetProvider = () => null }));
                 // the baseline preferences with no width stored: .NET clamps the width 0 it is given to its minimum size, mono does not
                 var preferences = (Form)Activator.CreateInstance(views.GetType("Mivotor.Chromeleon.InstrumentViews.MonitorBaselinePreferencesForm"), any, null,
                     new[] { Activator.CreateInstance(views.GetType("Mivotor.Chromeleon.InstrumentViews.MonitorBaselinePreferences"), new object[] { instrument }) }, null);
