@@ -222,8 +222,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction.ParameterContr
 		private void OnGreatestComboBoxValidated(object sender, System.EventArgs e)
 		{
 			GreatestComboBoxItem item = this.m_GreatestComboBox.SelectedItem as GreatestComboBoxItem;
-			if (item != null && this.Parameters != null)
+			if (item != null)
 			{
+				// Unlike the other handlers, this one does not check Parameters for null first.
 				this.Parameters.Selection = item.Value;
 			}
 		}

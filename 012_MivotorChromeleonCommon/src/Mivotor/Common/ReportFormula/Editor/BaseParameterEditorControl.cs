@@ -9,8 +9,8 @@ namespace Mivotor.Common.ReportFormula.Editor
     /// The base of the controls that edit the parameters of a variable call: the editor is
     /// prepared for the variable (<see cref="InitializeFor"/>), given the context the formula is
     /// computed in (<see cref="SetContext"/>), shows the parameters it is handed
-    /// (<see cref="Parameters"/>) and writes the edited values back into them when they are
-    /// read. Each change the user makes raises <see cref="ParameterChanged"/>.
+    /// (<see cref="Parameters"/>) and writes the edited values into them as each change is made
+    /// or when they are read. Each change the user makes raises <see cref="ParameterChanged"/>.
     /// </summary>
     public class BaseParameterEditorControl : UserControl
     {
@@ -55,8 +55,10 @@ namespace Mivotor.Common.ReportFormula.Editor
         public bool AllowFormulaCustomization { get; set; }
 
         /// <summary>
-        /// The edited parameters: setting them shows them in the controls; getting them writes
-        /// the values of the controls into them first.
+        /// The edited parameters: setting them shows them in the controls, then hands them to
+        /// <see cref="GetValues"/>, so that an editor whose controls write each change as it is made
+        /// has them before the user's changes; getting them writes the values of the controls into
+        /// them first.
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -82,6 +84,7 @@ namespace Mivotor.Common.ReportFormula.Editor
                     {
                         IsInitializing = false;
                     }
+                    GetValues(value);
                 }
             }
         }
@@ -107,7 +110,7 @@ namespace Mivotor.Common.ReportFormula.Editor
         {
         }
 
-        /// <summary>Writes the values of the controls into the parameters.</summary>
+        /// <summary>Writes the values of the controls into the parameters, or keeps them to write each change into as it is made.</summary>
         protected virtual void GetValues(IParameterContainer parameters)
         {
         }
