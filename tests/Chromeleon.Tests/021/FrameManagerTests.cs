@@ -11,7 +11,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 {
     /// <summary>
     /// The Studio (021) on a data vault of the tests (018's DataVault), opened through the frame manager as the console
-    /// opens a data item (under xvfb): its Data Processing category's navigator, as the user sees it.
+    /// opens a data item (under xvfb): its Data Processing category's navigator and the ribbon's tabs of the categories
+    /// picked, as the user sees them.
     /// </summary>
     public class FrameManagerTests : IDisposable
     {
@@ -87,6 +88,25 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             // the category buttons below the navigator read the categories' names
             Assert.Equal(new[] { "Data Processing", "Printer Layout", "Electronic Report", "Injection List" },
                 All(frame.Window).OfType<Syncfusion.Windows.Forms.Tools.GroupBar>().Single().GroupBarItems.Select(item => item.Text).ToArray());
+        }
+
+        [Fact]
+        public void TheRibbonShowsTheTabsOfEachCategoryPickedWhateverTheOrder()
+        {
+            FrameInfo frame = FrameManager.OpenSequenceFrame(CreateSequence(), null, null, null);
+            frame.ActivateFrame();
+            var bar = All(frame.Window).OfType<Syncfusion.Windows.Forms.Tools.GroupBar>().Single();
+            var ribbon = All(frame.Window).OfType<Syncfusion.Windows.Forms.Tools.RibbonControlAdv>().Single();
+
+            // the category buttons below the navigator clicked in this order: the ribbon's tabs after each
+            var shown = new List<string>();
+            foreach (string category in new[] { "Printer Layout", "Electronic Report", "Injection List", "Data Processing" })
+            {
+                All(bar).OfType<Button>().Single(button => button.Text == category).PerformClick();
+                Application.DoEvents();
+                shown.Add(string.Join(", ", ribbon.Header.MainItems.Cast<ToolStripItem>().Select(tab => tab.Text)));
+            }
+            Assert.Equal(new[] { "Home, Insert, Page Layout", "Electronic Report", "Home", "Data Processing" }, shown);
         }
 
         [Fact]

@@ -245,13 +245,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             OnLayoutChanged(EventArgs.Empty);
             if (layout != null && Environment != null)
             {
-                // When nothing is active yet, the first visible object in collection order becomes
-                // active, so keyboard focus always lands on a view.
+                // When nothing is active yet, the first visible object of this layout in collection
+                // order becomes active, so keyboard focus always lands on a view. An error object
+                // keeps the Visible state it starts with even in a box of another layout.
                 if (Environment.ActiveObject == null)
                 {
                     foreach (MainWindow.ObjectBox box in AllObjectBoxes)
                     {
-                        if (box.DataPresentationObject.HiddenState == Frame.HiddenState.Visible)
+                        if (box.IsPlacedAtFrame && box.DataPresentationObject.HiddenState == Frame.HiddenState.Visible)
                         {
                             Environment.ActiveObject = box.DataPresentationObject;
                             break;
