@@ -21,7 +21,10 @@ namespace Mivotor.Common.Controls.ProgressControls
             m_Panel = panel;
         }
 
-        /// <summary>Shows the text and the running bar (a second start only changes the text).</summary>
+        /// <summary>
+        /// Shows the text and the running bar (a second start only changes the text); they are painted
+        /// before the work that follows runs.
+        /// </summary>
         public void StartProgress(string text)
         {
             if (m_Overlay == null)
@@ -34,7 +37,7 @@ namespace Mivotor.Common.Controls.ProgressControls
                 m_Overlay.BringToFront();
             }
             m_Text.Text = text;
-            m_Panel.Update();
+            Application.DoEvents();
         }
 
         /// <summary>Removes the text and the bar.</summary>
