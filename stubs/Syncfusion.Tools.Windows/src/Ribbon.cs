@@ -858,16 +858,15 @@ namespace Syncfusion.Windows.Forms.Tools
     }
 
     /// <summary>
-    /// An item of a tool strip that stacks its own items in a column (the small buttons of a ribbon
-    /// group); the items are those of the strip it hosts.
+    /// An item of a tool strip that lays its own items out in columns of <see cref="RowCount"/> rows, the
+    /// columns side by side (the small buttons of a ribbon group); the items are those of the strip it hosts.
     /// </summary>
     public class ToolStripPanelItem : ToolStripControlHost
     {
         private bool m_Transparent;
-        private int m_RowCount;
 
         public ToolStripPanelItem()
-            : base(new ToolStripColumn
+            : base(new PanelStrip
             {
                 // Undocked first: undocking a strip (under Mono) sets its layout back to a row.
                 Dock = DockStyle.None,
@@ -880,9 +879,9 @@ namespace Syncfusion.Windows.Forms.Tools
             AutoSize = true;
         }
 
-        private ToolStrip Strip
+        private PanelStrip Strip
         {
-            get { return (ToolStrip)Control; }
+            get { return (PanelStrip)Control; }
         }
 
         public ToolStripItemCollection Items
@@ -896,21 +895,22 @@ namespace Syncfusion.Windows.Forms.Tools
             set { Strip.ShowItemToolTips = value; }
         }
 
-        /// <summary>How the column lays out its items (the strip beneath lays them out so).</summary>
+        /// <summary>The layout style of the strip beneath (kept; the panel lays its items out in its rows).</summary>
         public ToolStripLayoutStyle LayoutStyle
         {
             get { return Strip.LayoutStyle; }
             set { Strip.LayoutStyle = value; }
         }
 
-        /// <summary>The rows of the panel: one lays its items side by side; more stack them (in one column here).</summary>
+        /// <summary>The rows of the panel (three by default): one lays its items side by side.</summary>
+        [DefaultValue(3)]
         public int RowCount
         {
-            get { return m_RowCount; }
+            get { return Strip.RowCount; }
             set
             {
-                m_RowCount = value;
-                Strip.LayoutStyle = value == 1 ? ToolStripLayoutStyle.HorizontalStackWithOverflow : ToolStripLayoutStyle.VerticalStackWithOverflow;
+                Strip.RowCount = value;
+                Strip.PerformLayout();
             }
         }
 
@@ -939,20 +939,10 @@ namespace Syncfusion.Windows.Forms.Tools
                 Strip.BackColor = newParent.BackColor;
         }
 
-        /// <summary>The column of the items: as wide as the widest, as high as all of them.</summary>
+        /// <summary>The columns of the items side by side, each as wide as its widest item, each row as high as its highest.</summary>
         public override Size GetPreferredSize(Size constrainingSize)
         {
-            int width = 0;
-            int height = 0;
-            foreach (ToolStripItem item in Strip.Items)
-            {
-                if (!item.Available)
-                    continue;
-                Size size = item.GetPreferredSize(Size.Empty);
-                width = Math.Max(width, size.Width + item.Margin.Horizontal);
-                height += size.Height + item.Margin.Vertical;
-            }
-            return new Size(width + Strip.Padding.Horizontal, height + Strip.Padding.Vertical);
+            return Strip.Arrange(false) + Strip.Padding.Size;
         }
 
         protected override void OnBoundsChanged()
@@ -969,6 +959,77 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             if (disposing)
                 base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The strip of a panel item: it places its items in columns of <see cref="RowCount"/> rows, a column's
+        /// items under each other and the columns side by side (Mono's stack layouts give one row or one column,
+        /// and move the items that do not fit into the overflow, where they are not seen).
+        /// </summary>
+        private sealed class PanelStrip : ToolStripColumn
+        {
+            private static readonly System.Windows.Forms.Layout.LayoutEngine s_Layout = new GridLayout();
+
+            public int RowCount { get; set; } = 3;
+
+            public override System.Windows.Forms.Layout.LayoutEngine LayoutEngine
+            {
+                get { return s_Layout; }
+            }
+
+            /// <summary>
+            /// The size an item takes: a panel item its preferred size, another at least its size (a hosted control that
+            /// Mono gives no preferred size keeps its own, a combo box gets its height).
+            /// </summary>
+            private static Size SizeOf(ToolStripItem item)
+            {
+                Size preferred = item.GetPreferredSize(Size.Empty);
+                return item is ToolStripPanelItem ? preferred : new Size(Math.Max(item.Width, preferred.Width), Math.Max(item.Height, preferred.Height));
+            }
+
+            /// <summary>The size of the columns side by side; with <paramref name="place"/> the items are placed in them.</summary>
+            internal Size Arrange(bool place)
+            {
+                ToolStripItem[] items = Items.Cast<ToolStripItem>().Where(item => item.Available).ToArray();
+                Size[] sizes = items.Select(SizeOf).ToArray();
+                int rows = Math.Max(1, RowCount);
+                var widths = new int[(items.Length + rows - 1) / rows];
+                var heights = new int[Math.Min(rows, items.Length)];
+                for (int i = 0; i < items.Length; i++)
+                {
+                    widths[i / rows] = Math.Max(widths[i / rows], sizes[i].Width + items[i].Margin.Horizontal);
+                    heights[i % rows] = Math.Max(heights[i % rows], sizes[i].Height + items[i].Margin.Vertical);
+                }
+                if (place)
+                {
+                    // Each item at the left of its column, in the middle of its row.
+                    int x = DisplayRectangle.Left;
+                    int y = DisplayRectangle.Top;
+                    for (int i = 0; i < items.Length; i++)
+                    {
+                        if (i % rows == 0 && i > 0)
+                        {
+                            x += widths[i / rows - 1];
+                            y = DisplayRectangle.Top;
+                        }
+                        if (items[i].Size != sizes[i])
+                            items[i].Size = sizes[i];
+                        int middle = (heights[i % rows] - sizes[i].Height - items[i].Margin.Vertical) / 2;
+                        SetItemLocation(items[i], new Point(x + items[i].Margin.Left, y + middle + items[i].Margin.Top));
+                        y += heights[i % rows];
+                    }
+                }
+                return new Size(widths.Sum(), heights.Sum());
+            }
+
+            private sealed class GridLayout : System.Windows.Forms.Layout.LayoutEngine
+            {
+                public override bool Layout(object container, LayoutEventArgs layoutEventArgs)
+                {
+                    ((PanelStrip)container).Arrange(true);
+                    return false;
+                }
+            }
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 
@@ -27,6 +28,17 @@ namespace Mivotor.Common.Controls
         {
             get { return SelectedItem as Enum; }
             set { SelectedItem = value; }
+        }
+
+        /// <summary>
+        /// With formatting enabled a value reads as its type's converter gives it (its description); Mono formats it
+        /// by its name.
+        /// </summary>
+        protected override void OnFormat(ListControlConvertEventArgs e)
+        {
+            base.OnFormat(e);
+            if (e.Value is Enum)
+                e.Value = TypeDescriptor.GetConverter(e.Value).ConvertToString(e.Value);
         }
     }
 
