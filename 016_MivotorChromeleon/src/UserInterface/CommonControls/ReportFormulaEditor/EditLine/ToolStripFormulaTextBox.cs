@@ -16,6 +16,8 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Ed
             : base(new FormulaTextBox())
         {
             FormulaTextBox.FormulaChanged += (sender, e) => FormulaChanged?.Invoke(this, e);
+            // The box is one line of its text box in the font the strip hands it.
+            FormulaTextBox.FontChanged += (sender, e) => Height = FormulaTextBox.InnerControl.PreferredHeight;
         }
 
         /// <summary>Raised when the user committed a changed formula.</summary>
