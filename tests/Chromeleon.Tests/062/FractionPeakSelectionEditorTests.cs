@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tables;
 using Mivotor.Common.Controls;
 using Mivotor.Common.LogicUtil.Commands;
 using Xunit;
@@ -17,7 +18,8 @@ namespace Chromeleon.Tests.ReportCategories
     /// <summary>
     /// The fraction peak selection editor (062) as the column page (052) of a fraction table, made for the Studio's
     /// environment of a sequence as the report pane makes its tables, opens it for a formula's frac.peak (under xvfb):
-    /// the greatest peak by height chosen in it and confirmed with OK is in the column's formula.
+    /// the greatest peak by height chosen in it and confirmed with OK is in the column's formula, and the committed
+    /// line in the table's column.
     /// </summary>
     public class FractionPeakSelectionEditorTests : IDisposable
     {
@@ -77,7 +79,8 @@ namespace Chromeleon.Tests.ReportCategories
 
                     // the fraction's peak written as the column's formula, the caret put on the peak
                     const string formula = "frac.peak(\"Nearest\").area";
-                    FormulaLineViewModel line = ((FormulaTextBox)Field(page, "m_FormulaTextBox")).Model;
+                    var box = (FormulaTextBox)Field(page, "m_FormulaTextBox");
+                    FormulaLineViewModel line = box.Model;
                     line.Text = formula;
                     line.CaretPosition = formula.IndexOf("peak", StringComparison.Ordinal) + 2;
                     var button = (Button)Field(page, "m_ParameterButton");
@@ -103,6 +106,10 @@ namespace Chromeleon.Tests.ReportCategories
                     button.PerformClick();
                     Application.Idle -= answer;
                     Assert.Equal("frac.peak(\"By Height\").area", line.Text);
+
+                    // the line committed as Enter or leaving it commits it: the table's column takes the formula
+                    box.Commit();
+                    Assert.Equal("frac.peak(\"By Height\").area", ((ReportTableColumnHeader)((IChangeCommandTarget)table).QueryStatus("ColumnHeader", 0)).GetFormula());
                     ((IDisposable)content).Dispose();
                 }
                 FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);

@@ -216,9 +216,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         public override MayExecuteResult MayExecute(IChangeCommand command)
         {
             var mayExecuteResult = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-            // Any answer other than ICanDoIt from the helper is final; only then is the base table
-            // asked.
-            if (mayExecuteResult != MayExecuteResult.OK)
+            // The helper's answer to a link command is final; the commands it does not know (Hide)
+            // go to the base table.
+            if (mayExecuteResult != MayExecuteResult.Hide)
             {
                 return mayExecuteResult;
             }

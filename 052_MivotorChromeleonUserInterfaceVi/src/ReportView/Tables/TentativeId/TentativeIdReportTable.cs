@@ -176,9 +176,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     public override MayExecuteResult MayExecute(IChangeCommand command)
     {
       MayExecuteResult result = m_LinkTargetChangeCommandTargetHelper.MayExecute(command);
-      // Anything the helper does not allow outright is returned as is, so the base table is only
-      // asked when linking permits execution.
-      if (result != MayExecuteResult.OK)
+      // The helper's answer to a link command is final; the commands it does not know (Hide) go
+      // to the base table.
+      if (result != MayExecuteResult.Hide)
       {
         return result;
       }
