@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		/// <summary>
 		/// Option commands are enabled only when chromatogram settings exist and support that
-		/// option. Unknown ids return ShowDisabled.
+		/// option. Unknown ids return Hide, so that another target may take them.
 		/// </summary>
 		public MayExecuteResult MayExecute(IChangeCommand command)
 		{
@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					return MayExecuteResult.OK;
 			}
 
-			return MayExecuteResult.ShowDisabled;
+			return MayExecuteResult.Hide;
 		}
 
 		/// <summary>
