@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
 		private void OnAdductChanged(object sender, EventArgs e)
         {
-			if (!m_Binding && m_Parameters != null)
+			if (!m_Binding)
 			{
 			    m_Parameters.AdductValue = m_AdductControl.AdductValue;
                 // When the adduct comes from the injection, there is no fixed adduct whose charges
@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
         private void OnMsFilterChanged(object sender, EventArgs e)
         {
-            if (!m_Binding && m_Parameters != null)
+            if (!m_Binding)
             {
                 m_Parameters.MsFilter = m_MsFilterControl.SpectrumFilter;
                 // The charge list depends on the filter, so it is rebuilt on every filter change

@@ -93,7 +93,14 @@ namespace Chromeleon.Tests.Layout
                                 Open(name + " (" + variable.Id + ")", dialog);
                             }
                             else
-                                Open(name, Host((Control)Activator.CreateInstance(type, true)));
+                            {
+                                var control = (Control)Activator.CreateInstance(type, true);
+                                // the mass detected editor, which no variable names, with the parameters a dialog hands it
+                                if (name == "MassDetectedParameterEditorControl")
+                                    ((Mivotor.Common.ReportFormula.Editor.BaseParameterEditorControl)control).Parameters =
+                                        (IParameterContainer)Activator.CreateInstance(type.Assembly.GetType(type.Namespace + ".MassDetectedParameters"), true);
+                                Open(name, Host(control));
+                            }
                         }
                         catch (Exception e)
                         {
