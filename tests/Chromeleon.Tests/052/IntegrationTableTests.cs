@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Data.DataItems.Tests;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Common.Controls;
+using Mivotor.Common.LogicUtil.Commands;
 using Xunit;
 
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView.Tests
@@ -122,6 +123,54 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     Assert.InRange(Convert.ToDouble(cells.GetValue(first, 3)), 9.8, 10.2);
                     Assert.Equal("Beta", cells.GetText(first + peaks.Length - 1, 1));
                 }
+            }
+        }
+
+        [Fact]
+        public void TheFractionTablesPropertiesOpenAndAChannelPickedOnTheFilterPageReachesTheTable()
+        {
+            Uri sequenceUrl = CreateSequence();
+            m_Cache = m_Vault.OpenCache();
+            FrameInfo frame = FrameManager.OpenSequenceFrame(ItemCache.GetItem<ISequence>(sequenceUrl), null, null, null);
+            frame.ActivateFrame();
+            for (int i = 0; i < 10; i++)
+                Application.DoEvents();
+
+            // as the report pane hands the property window a table's content: the table is its command target
+            IReportTable table = ReportTableFactory.CreateReportTable("fraction", frame.Environment, Guid.NewGuid());
+            using (var spreadsheet = new FormulaOneSpreadsheet())
+            {
+                table.Renderer = spreadsheet.Workbook.Sheets.First().CellRenderer;
+                Func<Frame.PropertyWindow.IPropertyWindowContent> properties = () =>
+                {
+                    var content = table.CreateReportTablePropertyWindowContent();
+                    ((IObjectWithChangeCommandTarget)content).ChangeCommandTarget = (IChangeCommandTarget)table;
+                    return content;
+                };
+                var window = properties();
+                using (var form = new Form())
+                {
+                    // every page opens (the Filter page selects the table's channel selection when it gets its target)
+                    for (int i = 0; i < window.NumberOfPages; i++)
+                        form.Controls.Add(window.GetPage(i));
+                    form.Show();
+                    ComboBox channels = All(window.GetPage(0)).OfType<ComboBox>().Single();
+                    Assert.Equal(3, channels.Items.Count);
+                    channels.SelectedIndex = 2;
+                }
+                // the table took the channel: a new Filter page shows it
+                ComboBox shown = All(properties().GetPage(0)).OfType<ComboBox>().Single();
+                Assert.Equal("UV_VIS_1", shown.Text);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
             }
         }
     }

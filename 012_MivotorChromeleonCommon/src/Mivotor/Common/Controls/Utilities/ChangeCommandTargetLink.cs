@@ -45,9 +45,12 @@ namespace Mivotor.Common.LogicUtil.Commands
             return m_CommandTarget != null ? m_CommandTarget.MayExecute(command) : MayExecuteResult.ShowDisabled;
         }
 
-        /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
+        /// <summary>Executes the command when the target allows it; tells what the target answered. A null command (a builder's
+        /// "nothing changed") does nothing and answers Hide.</summary>
         public MayExecuteResult TryExecuteCommand(IChangeCommand command)
         {
+            if (command == null)
+                return MayExecuteResult.Hide;
             MayExecuteResult result = MayExecute(command);
             if (result == MayExecuteResult.OK)
                 m_CommandTarget.Execute(command);

@@ -29,9 +29,12 @@ namespace Mivotor.Common.LogicUtil.Commands
             return status is double ? (double)status : status is System.IConvertible && !(status is string) ? System.Convert.ToDouble(status, System.Globalization.CultureInfo.InvariantCulture) : 0.0;
         }
 
-        /// <summary>Executes the command when the target allows it; tells what the target answered.</summary>
+        /// <summary>Executes the command when the target allows it; tells what the target answered. A null command (a builder's
+        /// "nothing changed") does nothing and answers Hide.</summary>
         public static MayExecuteResult TryExecuteCommand(this IChangeCommandTarget target, IChangeCommand command)
         {
+            if (command == null)
+                return MayExecuteResult.Hide;
             MayExecuteResult result = target.MayExecute(command);
             if (result == MayExecuteResult.OK)
             {
