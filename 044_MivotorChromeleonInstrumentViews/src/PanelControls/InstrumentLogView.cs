@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PanelControls
             Controls.Add(m_PanelButtons);
             m_ButtonPrevious.Click += (sender, e) => ShowPreviousLog?.Invoke(this, EventArgs.Empty);
             m_ButtonNext.Click += (sender, e) => ShowNextLog?.Invoke(this, EventArgs.Empty);
-            // a long error wraps within the row
+            // A long error wraps within the row.
             m_PanelButtons.SizeChanged += (sender, e) => m_LabelError.MaximumSize = new System.Drawing.Size(Math.Max(0, m_PanelButtons.ClientSize.Width - m_LabelError.Margin.Horizontal), 0);
         }
 

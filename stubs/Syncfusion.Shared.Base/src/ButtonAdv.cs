@@ -129,16 +129,6 @@ namespace Syncfusion.Windows.Forms
         /// <summary>The kind of button: a drop-down button draws its arrow on the right (its owner opens the drop-down on click).</summary>
         public Syncfusion.Windows.Forms.Tools.ButtonTypes ButtonType { get; set; }
 
-        protected override void OnPaint(PaintEventArgs pevent)
-        {
-            base.OnPaint(pevent);
-            if (ButtonType != Syncfusion.Windows.Forms.Tools.ButtonTypes.DropDown)
-                return;
-            int x = Width - 12, y = Height / 2 - 1;
-            using (var brush = new System.Drawing.SolidBrush(Enabled ? ForeColor : System.Drawing.SystemColors.GrayText))
-                pevent.Graphics.FillPolygon(brush, new[] { new System.Drawing.Point(x - 3, y - 1), new System.Drawing.Point(x + 4, y - 1), new System.Drawing.Point(x, y + 3) });
-        }
-
         public Office2007Theme Office2007ColorScheme { get; set; }
 
         public bool UseVisualStyle { get; set; }
@@ -149,6 +139,16 @@ namespace Syncfusion.Windows.Forms
 
         /// <summary>The state the button draws, kept from the mouse and the focus.</summary>
         protected ButtonAdvState State { get; set; }
+
+        protected override void OnPaint(PaintEventArgs pevent)
+        {
+            base.OnPaint(pevent);
+            if (ButtonType != Syncfusion.Windows.Forms.Tools.ButtonTypes.DropDown)
+                return;
+            int x = Width - 12, y = Height / 2 - 1;
+            using (var brush = new System.Drawing.SolidBrush(Enabled ? ForeColor : System.Drawing.SystemColors.GrayText))
+                pevent.Graphics.FillPolygon(brush, new[] { new System.Drawing.Point(x - 3, y - 1), new System.Drawing.Point(x + 4, y - 1), new System.Drawing.Point(x, y + 3) });
+        }
 
         protected override void OnMouseEnter(System.EventArgs e)
         {
