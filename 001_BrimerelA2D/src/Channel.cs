@@ -521,9 +521,9 @@ namespace Brimerel.A2D
 
         public void Disconnect()
         {
-            m_A2D = null;
             ForceNoMoreChannelData();
             QueryDisconnectAcquiring();
+            m_A2D = null;
         }
 
         /// <summary>
