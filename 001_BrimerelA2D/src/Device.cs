@@ -140,7 +140,7 @@ namespace Brimerel.A2D
       m_Screens.Create(ddk, m_IDevice, m_DevChannel1, m_DevChannel2, configuration);
 
       Boolean signalingChannel1 = configuration.Channels[0].SendReadySignal;
-      Boolean signalingChannel2 = configuration.Channels[1].SendReadySignal;
+      Boolean signalingChannel2 = configuration.Channels[1].SendReadySignal && configuration.Is2ChannelDevice;
 
       // Relays 1 and 2 carry the ready signal for channels 1 and 2 when that channel sends it, so
       // no symbol is created for them here. The same skip rule must hold in CreatePorts, which
