@@ -121,10 +121,9 @@ namespace Brimerel.A2D
         private int CurrentScreenIndex
         {
             // The index grows and shrinks without bound as the user steps through screens, so it
-            // is reduced modulo the screen count here. Math.Abs keeps a negative index in range,
-            // but it maps it by mirror rather than by wrap: with 19 screens, index -1 gives 1
-            // (Home2), not 18.
-            get { return Math.Abs(m_ScreenIndex%(int) Screen.NumberOfScreens); }
+            // is reduced modulo the screen count here. A negative index wraps around: with 19
+            // screens, index -1 gives 18.
+            get { return ((m_ScreenIndex%(int) Screen.NumberOfScreens) + (int) Screen.NumberOfScreens)%(int) Screen.NumberOfScreens; }
         }
 
         // This is used by the driver (software) thread.
@@ -261,9 +260,8 @@ namespace Brimerel.A2D
             #endregion
 
             #region State
-            // The range 0..5 covers the State values up to Acquiring. PortAcquiring is 6, so its
-            // named value lies outside this range.
-            ITypeInt typeState = ddk.CreateInt(0, 5);
+            // The range covers the State values up to and including PortAcquiring.
+            ITypeInt typeState = ddk.CreateInt(0, (int) State.PortAcquiring);
             typeState.AddNamedValue(Properties.Resources.A2D_Idle, (int) State.Idle);
             typeState.AddNamedValue(Properties.Resources.A2D_Monitoring, (int) State.Monitoring);
             typeState.AddNamedValue(Properties.Resources.A2D_WaitInject, (int) State.WaitInject);
