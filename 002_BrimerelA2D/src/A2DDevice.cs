@@ -1559,7 +1559,7 @@ namespace Brimerel.A2D
         private static string SerialNumberFromPath(string path)
         {
             int endIndex = path.LastIndexOf("#", StringComparison.InvariantCultureIgnoreCase);
-            int startIndex = path.LastIndexOf("#", endIndex, StringComparison.InvariantCultureIgnoreCase) + 1;
+            int startIndex = path.LastIndexOf("#", endIndex - 1, StringComparison.InvariantCultureIgnoreCase) + 1;
             return path.Substring(startIndex, endIndex - startIndex);
         }
 
