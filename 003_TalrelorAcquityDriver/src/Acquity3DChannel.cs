@@ -307,9 +307,9 @@ namespace Talrelor.Acquity.Driver
 		{
 			try
 			{
-				// A negative buffer length means setup has not produced a valid layout yet, so
-				// data stays queued.
-				if (m_MinBufferLength < 0)
+				// A zero or negative buffer length means setup has not produced a valid layout yet,
+				// so data stays queued.
+				if (m_MinBufferLength <= 0)
 				{
 					//wait for new data
 					return;
@@ -378,7 +378,7 @@ namespace Talrelor.Acquity.Driver
 					{
 						// Compute spline of every WL
 						m_SmoothingSpline.cubSplineSmooth(byteToFloatBuf,
-                                                          (int)m_3DChannel.MinimumWavelengthProperty.Value.Value*ConvertNmToPointZeroOneNmUnit,
+                                                          (int)(m_3DChannel.MinimumWavelengthProperty.Value.Value*ConvertNmToPointZeroOneNmUnit),
                                                           (int)(m_3DChannel.BunchWidthProperty.Value.Value * 100), m_NumberOfSpectra,
                                                           smoothedData);
 						for (int k = 0; k <= m_NumberOfSpectra; k++)
