@@ -589,7 +589,7 @@ namespace Talrelor.Acquity.Driver
                 return;
             }
 
-            var target = UnitUtils.FindForNonLocalizedName(unit.Replace(" ", string.Empty));
+            var target = UnitUtils.FindForNonLocalizedName((unit ?? string.Empty).Replace(" ", string.Empty));
 
             Unit targetUnit;
             // A known unit reported by the channel list wins over the unit passed in when they
