@@ -249,9 +249,8 @@ namespace Talrelor.Acquity.Driver
             }
             m_FileNotFoundErrorSend = false;
             m_HeaderList = null;
-            // Cleared here, so a later WriteData does not write the XML header again until
-            // OpenDemoDataStream sets it.
-            m_ActiveChannelsNotStored = false;
+            // Set here, so a later WriteData writes the XML header before any data record.
+            m_ActiveChannelsNotStored = true;
 
             m_PosAfterAcquityHeaderData = 0;
         }
