@@ -775,7 +775,7 @@ namespace Talrelor.Acquity.Driver
                     }
                 }
             }
-            if (args.RunContext.IsPreExecCheck && GetDeviceState != AcquitySystemState.Idle)
+            if (args.RunContext != null && args.RunContext.IsPreExecCheck && GetDeviceState != AcquitySystemState.Idle)
             {
                 DumpAuditMessage(AuditLevel.Error, Resources.Err_ManualExecutionNotAllowedDuringRun);
             }
