@@ -23,7 +23,7 @@ namespace Talrelor.Acquity.Driver
         /// </summary>
         private const double ConvertNmToOneTenthNm = 10.0f;
         /// <summary>
-        /// A spectrum whose time stamp is less than this far past the first accepted stamp is
+        /// A spectrum whose time stamp is less than this far past the last accepted stamp is
         /// dropped, in the header's own time unit.
         /// </summary>
         private const double MinTimeSpanBetweenDataPoints = 0.000005;
@@ -613,7 +613,7 @@ namespace Talrelor.Acquity.Driver
 
                 double timeStamp = DataConversion.BytesToFloat32(rawBytes, byteOffset);
                 byteOffset += Defines.SNumberOfBytesPerFloat;
-                // The first spectrum of a run only sets the reference time stamp. Later ones
+                // Each accepted spectrum becomes the reference time stamp. Later ones
                 // closer to that reference than the minimum span are dropped.
                 if (Double.IsNaN(m_LastTimeStampOfSpectrum))
                 {
@@ -627,6 +627,7 @@ namespace Talrelor.Acquity.Driver
                     }
                     return;
                 }
+                m_LastTimeStampOfSpectrum = timeStamp;
 
                 // Converts the header time unit to minutes.
                 var retention = new RetentionTime(timeStamp*m_TimeConversionFactor);
