@@ -55,9 +55,9 @@ namespace Talrelor.Acquity.Driver
         internal AcquitySystemState UpdateSystemState(AcquitySystemState state)
         {
             // A run start counts as detected only on the step into RunStart. It compares against
-            // the state before the previous update, since this check runs before the history
+            // the state set by the previous update, since this check runs before the history
             // shifts.
-            if (m_LastState != AcquitySystemState.RunStart && state == AcquitySystemState.RunStart)
+            if (m_CurrentState != AcquitySystemState.RunStart && state == AcquitySystemState.RunStart)
             {
                 m_StartRunDetected = true;
             }
