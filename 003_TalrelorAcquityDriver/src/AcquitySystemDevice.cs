@@ -727,7 +727,10 @@ namespace Talrelor.Acquity.Driver
                 {
                     // A sample moniker that is not a valid path leaves the sequence name empty,
                     // and the request is still sent.
-                    seqName = Path.GetFileNameWithoutExtension(SequenceFrom(args.SequencePreflight.RunningSample.LocalUrl));
+                    if (args.SequencePreflight != null && args.SequencePreflight.RunningSample != null)
+                    {
+                        seqName = Path.GetFileNameWithoutExtension(SequenceFrom(args.SequencePreflight.RunningSample.LocalUrl));
+                    }
                 }
                 catch (ArgumentException)
                 {
