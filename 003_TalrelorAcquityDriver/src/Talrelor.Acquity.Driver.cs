@@ -544,7 +544,14 @@ namespace Talrelor.Acquity.Driver
                 // Init. An exception here skips every close below and ends in the audit message.
                 if (m_Mutex!=null)
                 {
-                    m_Mutex.ReleaseMutex();
+                    try
+                    {
+                        m_Mutex.ReleaseMutex();
+                    }
+                    finally
+                    {
+                        m_Mutex.Close();
+                    }
                 }
                 if (m_WhConnectDisconnectOngoing != null)
                 {
@@ -721,8 +728,9 @@ namespace Talrelor.Acquity.Driver
                 case SendRecieveCommands.CreateDemoComandInstance:                    
                     outputString = new CmdResponse(Result.Failed).ToStringForSendRecieve();
                     // Any earlier temporary instance is closed and replaced by a new demo
-                    // instance, whatever the operation mode.
-                    if (m_TempComInstForConfiguration != null)
+                    // instance, whatever the operation mode; a reused live connection is replaced
+                    // but not closed.
+                    if (m_TempComInstForConfiguration != null && m_TempComInstForConfiguration != m_CommunicationInstance)
                     {
                         m_TempComInstForConfiguration.CloseComm();
                     }
@@ -854,7 +862,8 @@ namespace Talrelor.Acquity.Driver
             {
                 if (extractedDevices != null)
                 {
-                    if (extractedDevices.Count == m_ConnectedDevices.Count && extractedDevices.Count > 0)
+                    createNewInstance = extractedDevices.Count != m_ConnectedDevices.Count || extractedDevices.Count == 0;
+                    if (!createNewInstance)
                     {
                         var deviceDictionary = m_ConfigHelper.GetConnectedDevicesDictionaryFromString(extractedDevices);
                         // check if values from here fits to decisions made during drivers instance creation                        
@@ -1023,6 +1032,10 @@ namespace Talrelor.Acquity.Driver
             }
                 // catch exception in case of null reference - some not fully valid configuration version
             catch (ArgumentNullException)
+            {
+                sp = null;
+            }
+            catch (NullReferenceException)
             {
                 sp = null;
             }
@@ -1216,6 +1229,10 @@ namespace Talrelor.Acquity.Driver
 
                     if (newConfig != null)
                     {   
+                        if (m_AcqConfig == null)
+                        {
+                            m_AcqConfig = newConfig;
+                        }
                         m_AcqConfig.Driver = newConfig.Driver;
                         
                         if (m_AcqConfig.Driver != null)
@@ -2152,6 +2169,7 @@ namespace Talrelor.Acquity.Driver
         /// </summary>
         private CmdResponse ExecutedCommad(Cmd cmd, int waitTimeInMs, object[] parameters)
         {
+            bool lockTaken = false;
             // A link that is down fails at once, without touching the section.
             if (!m_CommunicationInstance.IsCommGood())
             {
@@ -2170,8 +2188,10 @@ namespace Talrelor.Acquity.Driver
                 CmdResponse response;
                 if (m_WhSyncWorkerAndDirectCalls.EnterCriticalSection(waitTimeInMs))
                 {
+                    lockTaken = true;
                     response = m_CommunicationInstance.ExceuteCmd(cmd, parameters);
 
+                    lockTaken = false;
                     m_WhSyncWorkerAndDirectCalls.ExitCriticalSection();
                     return response;
                 }
@@ -2186,7 +2206,10 @@ namespace Talrelor.Acquity.Driver
             }
             finally
             {
-                 m_WhSyncWorkerAndDirectCalls.ExitCriticalSection();
+                if (lockTaken)
+                {
+                    m_WhSyncWorkerAndDirectCalls.ExitCriticalSection();
+                }
             }
         }
 

@@ -20,8 +20,8 @@ namespace Talrelor.Acquity.Driver.Tests
 
         /// <summary>
         /// Starts the driver on its default configuration (demo mode) or the given one, on the given
-        /// instrument: one driver a timebase (a named mutex), and the mutex of an ended driver lives
-        /// on in the process, so each test takes its own timebase.
+        /// instrument: one driver a timebase (a named mutex) at a time; each test takes its own
+        /// timebase.
         /// </summary>
         private static InstrumentHost Start(int instrument, string configuration = null)
         {
@@ -70,6 +70,21 @@ namespace Talrelor.Acquity.Driver.Tests
 
                 host.Run("Acquity.Stop");
                 host.Run("Acquity.Reset");
+                Assert.Equal("Ready", WaitFor(host, "Acquity.SystemState", "Ready"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
+        public void DriverStartsAgainOnItsTimebaseAfterExit()
+        {
+            Start(256).Stop();
+            InstrumentHost host = Start(256);
+            try
+            {
                 Assert.Equal("Ready", WaitFor(host, "Acquity.SystemState", "Ready"));
             }
             finally
