@@ -3320,9 +3320,7 @@ namespace Brimerel.AIAS1310.AIAS1310
             if (sampleDoubleParameter != null)
             {
                 double uiValue = System.Convert.ToDouble(sampleDoubleParameter.Value);
-                // The parameter value is multiplied by Volume.Factor here, and SetVolume
-                // multiplies by Volume.Factor again.
-                uiValue *= m_SymbolTable.Volume.Factor;
+                // SetVolume scales the parameter value by Volume.Factor.
 
                 // if the seq specifies "Volume" (DirectlyOrViaQueue) , "is manual" or "ready = 1" is set
                 SetVolume(args.RunContext.IsManual, uiValue);
@@ -3531,7 +3529,7 @@ namespace Brimerel.AIAS1310.AIAS1310
             {
                 // The old value is held in a nullable enum only to get its name. The first update
                 // from null is not logged as a change.
-                EnumEvent? oldEvent = (EnumEvent?)(m_SymbolTable.StateFirmware.Value);
+                StatusFirmware? oldEvent = (StatusFirmware?)(m_SymbolTable.StateFirmware.Value);
                 if (oldEvent != null)
                 {
                     m_Tracer.DumpWithTime("AIAS1310: Firmware status changed: " + System.Enum.GetName(typeof(StatusFirmware), oldEvent) + " --> " + System.Enum.GetName(typeof(StatusFirmware), eStateFirmware));

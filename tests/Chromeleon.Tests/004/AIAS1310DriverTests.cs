@@ -186,6 +186,26 @@ namespace Brimerel.AIAS1310.AIAS1310.Tests
         }
 
         [Fact]
+        public void InjectVolumeIsScaledOnceForTheHalfMicrolitreSyringe()
+        {
+            // The driver keeps the syringe size in the registry under the device name: a name of its own.
+            InstrumentHost host = Start(Config(true).Replace(">Sampler<", ">Syringe05<"));
+            try
+            {
+                WaitFor(host, () => host.GetValue("Syringe05.Ready") == "Ready", 10);
+                host.Set("Syringe05.SyringeVolume", "0.5");
+                WaitFor(host, () => host.GetValue("Syringe05.Ready") == "Ready", 5);
+                host.Run("Syringe05.Inject", "Volume=0.2");
+                WaitFor(host, () => Audited(host, "Stop RunInjecting") && host.GetValue("Syringe05.Ready") == "Ready", 25);
+                Assert.Equal("0.2", host.GetValue("Syringe05.Volume"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void StopInjectInterruptsTheInjection()
         {
             InstrumentHost host = StartReady();
