@@ -400,8 +400,9 @@ namespace Brimerel.AIAS1310.AIAS1310
                 if (m_IsRetryingToConnect)
                 {
                     ThreadProcessRetryConnect_Stop();
+                    m_AIAS1310Device.PretendConnectedSet(false);
                 }
-                else if ((m_AIAS1310Device != null) && (m_AIAS1310Device.IsConnected()))
+                if ((m_AIAS1310Device != null) && (m_AIAS1310Device.IsConnected()))
                 {
                     m_AIAS1310Device.OnDisconnect();
                 }
