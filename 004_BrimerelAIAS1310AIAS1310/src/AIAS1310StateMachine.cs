@@ -165,15 +165,16 @@ namespace Brimerel.AIAS1310.AIAS1310
 
         public void ThreadProcessEvent()
         {
+            BlockingEventQueue queue = m_StateMachineEventQueue;
             while (true)
             {
                 object obj;
                 // Dequeue blocks until an event arrives. It returns false when Quit is called from
                 // Stop or when the queue fails; in both cases the thread ends.
-                bool commandOk = m_StateMachineEventQueue.Dequeue(out obj);
+                bool commandOk = queue.Dequeue(out obj);
                 if (commandOk==false)
                 {
-                    if (FlagRunThreadProcessEvents == false)
+                    if (FlagRunThreadProcessEvents == false || queue != m_StateMachineEventQueue)
                     {
                       // Stop clears this flag before calling Quit, so a false dequeue after Stop
                       // is the normal way the thread exits.
@@ -686,6 +687,12 @@ namespace Brimerel.AIAS1310.AIAS1310
                HandleFatalError(status);
                 return;
             }
+            else if ((status.enumEvent.HasValue) && (status.enumEvent.Value == EnumEvent.ErrorFirmware))
+            {
+                // The firmware error was reported when it was polled; the standby wait would poll
+                // and report it again.
+                return;
+            }
             // On an urgent interrupt the standby wait is skipped; any later action comes from the
             // urgent event.
             if (bUrgentInterrupt)
@@ -1075,6 +1082,10 @@ namespace Brimerel.AIAS1310.AIAS1310
                         return status;
                     }
                     if ((status.enumEvent.HasValue) && (status.enumEvent.Value == EnumEvent.FirmwareSignalsInjected))
+                    {
+                        return status;
+                    }
+                    if ((status.enumEvent.HasValue) && (status.enumEvent.Value == EnumEvent.ErrorFirmware))
                     {
                         return status;
                     }
