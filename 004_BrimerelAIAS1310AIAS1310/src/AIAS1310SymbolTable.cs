@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Mivotor.Chromeleon.Symbols;
 
 
@@ -48,12 +49,12 @@ namespace Brimerel.AIAS1310.AIAS1310
         }
 
         /// <summary>
-        /// Double.Parse uses the current culture, so a configured value such as "0.5" depends on
-        /// the machine's decimal separator.
+        /// Double.Parse uses the invariant culture, so a configured value such as "0.5" does not
+        /// depend on the machine's decimal separator.
         /// </summary>
         public SyringeValues(string sConfiguredVolumeName)
         {
-            VolumeSyringeName = Double.Parse(sConfiguredVolumeName);
+            VolumeSyringeName = Double.Parse(sConfiguredVolumeName, CultureInfo.InvariantCulture);
             Init(VolumeSyringeName);
         }
 
