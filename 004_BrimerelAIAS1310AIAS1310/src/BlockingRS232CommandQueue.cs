@@ -42,6 +42,14 @@ namespace Brimerel.AIAS1310.AIAS1310
                 // To reduce the response time, we do not allow duplicated status requests to 
                 // be returned more than once,
                 Command cmd = (Command)t;
+                // The base class may have emptied the list without resetting the counter, so the
+                // counter is resynchronised when no Status command is actually queued.
+                if (cmd.GetCommandId() == CommandId.Status && m_CountStatus != 0
+                    && !Exists(o => ((Command)o).GetCommandId() == CommandId.Status))
+                {
+                    m_CountStatus = 0;
+                }
+
                 // A second Status request reports Ok but is dropped, so callers cannot tell that
                 // it was skipped.
                 if (cmd.GetCommandId() == CommandId.Status && m_CountStatus != 0)
