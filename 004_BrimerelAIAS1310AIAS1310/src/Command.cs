@@ -589,9 +589,8 @@ namespace Brimerel.AIAS1310.AIAS1310
 
                 Int32 iCommandId = Convert.ToInt32(m_eCommandId);
 
-                // This has no "00" padding, so a one-digit id gives a 6-character string rather
-                // than 7.
-                string sCommandId = iCommandId.ToString(CultureInfo.InvariantCulture);
+                // The "00" padding keeps a one-digit id at two characters, so the string has 7.
+                string sCommandId = iCommandId.ToString("00", CultureInfo.InvariantCulture);
 
                 // Fill it up with 0000
                 sCommand = sCommand.PadLeft(M_NUM_CHARS_AFTER_CMDID, '0');
@@ -740,8 +739,8 @@ namespace Brimerel.AIAS1310.AIAS1310
                 string sCommandId = iCommandId.ToString("00", CultureInfo.InvariantCulture);
 
                 // Fill it up with 0000
-                sCommand = sCommand.PadLeft(6, '0');
-                // The string is already 6 zeros, so this padding step has no effect.
+                sCommand = sCommand.PadLeft(M_NUM_CHARS_AFTER_CMDID, '0');
+                // The string is already 4 zeros, so this padding step has no effect.
                 sCommand = sCommand.PadLeft(M_NUM_CHARS_AFTER_CMDID, '0');
 
                 string sCommandComplete = "#" + sCommandId + sCommand;
