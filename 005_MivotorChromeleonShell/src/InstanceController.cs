@@ -961,8 +961,9 @@ namespace Mivotor.Chromeleon.Shell
                 // Clears the reference so that the disposed cache is never seen as current.
                 ItemCache.Current = null;
             }
-            catch
+            catch (Exception ex)
             {
+                s_Log.Error("error during initialization", ex);
             }
         }
 
