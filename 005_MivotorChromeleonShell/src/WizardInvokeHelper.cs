@@ -339,6 +339,11 @@ namespace Mivotor.Chromeleon.Shell
                                     }
                                 }
                             }
+
+                            if (electronicReport == null)
+                            {
+                                sequence.TryReleaseRecursiveLock();
+                            }
                         }
                         else
                         {
