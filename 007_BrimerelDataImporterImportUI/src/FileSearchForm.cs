@@ -142,7 +142,11 @@ namespace Brimerel.DataImporter.ImportUI
             // DialogResult before using Files or SequenceArrangementDialog.
             Files = m_BackgroundWorker.Files;
             SequenceArrangementDialog = m_BackgroundWorker.SequenceArrangementDialog;
-            DialogResult = runWorkerCompletedEventArgs.Cancelled ? DialogResult.Cancel : DialogResult.OK;
+            if (runWorkerCompletedEventArgs.Error != null)
+            {
+                MessageBox.Show(this, runWorkerCompletedEventArgs.Error.Message, Resources.ErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            DialogResult = runWorkerCompletedEventArgs.Cancelled || runWorkerCompletedEventArgs.Error != null ? DialogResult.Cancel : DialogResult.OK;
             Close();
         }
 
