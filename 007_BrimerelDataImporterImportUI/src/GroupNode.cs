@@ -226,9 +226,9 @@ namespace Brimerel.DataImporter.ImportUI
 
 			var groupDestination = destination;
 
-			// When the files disagree, the first file's destination wins over the one passed in;
-			// when they all agree, the passed destination is used.
-			if (destinations.Length > 1)
+			// When the files all agree, their common destination is used; when they disagree, the
+			// passed destination is used.
+			if (destinations.Length == 1)
 			{
 				groupDestination = destinations[0];
 			}
