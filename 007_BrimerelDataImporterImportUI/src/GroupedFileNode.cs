@@ -35,6 +35,7 @@ namespace Brimerel.DataImporter.ImportUI
 			// them with the other node's possibly different name.
 			m_Name = other.Name;
 			m_Source = other.Source;
+			MethodFolder = other.MethodFolder;
 			Text = m_Name;
 		}
 
