@@ -86,7 +86,7 @@ namespace Brimerel.DataImporter.ImportUI
 
         public override int GetHashCode()
         {
-            return Plugin.GetHashCode();
+            return ReferenceEquals(Plugin, null) ? 0 : Plugin.GetHashCode();
         }
 
         public static bool operator ==(ImportPluginWrapper lhs, ImportPluginWrapper rhs)
@@ -368,6 +368,7 @@ namespace Brimerel.DataImporter.ImportUI
             // ToArray runs every folder search dialog before any folder result is turned into
             // tasks. A cancel there skips only the remaining folders; data from folders already
             // searched is still processed below.
+            var handledPlugins = new HashSet<IImportPluginInfo>();
             foreach (FolderNodeData data in GetFilesInFolders(folders).ToArray())
             {
                 IImportPluginInfo plugin = data.Plugin;
@@ -427,8 +428,13 @@ namespace Brimerel.DataImporter.ImportUI
                 else
                 {
                     // The plugin receives every folder node in the dialog, not only the folder
-                    // this entry came from. It is called once for each entry that reaches this
+                    // this entry came from. It is called once for each plugin that reaches this
                     // branch.
+                    if (!handledPlugins.Add(plugin))
+                    {
+                        continue;
+                    }
+
                     IList<FolderNodeInfo> folderNodes = folders.Select(folderNode => folderNode.FolderNodeInfo).ToList();
 
                     IList<ImportTask> tempTaskList = importPlugin.PluginSpecificFolderHandling(folderNodes, plugin);

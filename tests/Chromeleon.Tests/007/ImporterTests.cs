@@ -77,6 +77,22 @@ namespace Chromeleon.Tests.DataImport
             Assert.All(tasks, t => Assert.Equal(destination, t.Destination));
         }
 
+        /// <summary>Two folders of ChemStation sample folders give one task a sequence, each once.</summary>
+        [Fact]
+        public void TwoChemStationFoldersGiveEachSequenceOnce()
+        {
+            string[] folders = new[] { "A", "B" }.Select(f => Path.Combine(m_Folder, f)).ToArray();
+            foreach (string folder in folders)
+            {
+                string sample = Path.Combine(folder, "Seq" + Path.GetFileName(folder), "S1.D");
+                Directory.CreateDirectory(sample);
+                ImportTestFiles.WriteChemStationSignal(Path.Combine(sample, "DAD1A.ch"));
+            }
+
+            var tasks = ImportTasks(new Uri("chrom://localhost/Vault/Import"), folders);
+            Assert.Equal(new[] { "SeqA", "SeqB" }, tasks.Select(t => t.Name).OrderBy(n => n));
+        }
+
         /// <summary>
         /// The progress dialog's worker runs each task in a process of the importer, which takes the task
         /// from the worker's service and reports back: a task whose vault cannot be reached (on another
