@@ -11,6 +11,9 @@ namespace Brimerel.DataImporter.ImportUI
         static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, 
             ref SHFILEINFO psfi, uint cbFileInfo, SHGFI uFlags);
 
+        [DllImport("user32.dll", SetLastError = true)]
+        static extern bool DestroyIcon(IntPtr hIcon);
+
         public static Icon GetSmallIcon(string pszPath)
         {
             // The shell's file type icons exist only on Windows; elsewhere there is none.
@@ -23,7 +26,12 @@ namespace Brimerel.DataImporter.ImportUI
             // UseFileAttributes makes the shell look up the icon by the path's extension alone, so
             // the file need not exist; 0 is passed as its attributes.
             SHGetFileInfo(pszPath, 0, ref shinfo, (uint) cbFileInfo, SHGFI.Icon | SHGFI.SmallIcon | SHGFI.UseFileAttributes);
-            return Icon.FromHandle(shinfo.hIcon);
+            using (var shellIcon = Icon.FromHandle(shinfo.hIcon))
+            {
+                var ownedIcon = (Icon) shellIcon.Clone();
+                DestroyIcon(shinfo.hIcon);
+                return ownedIcon;
+            }
         }
 
         /// <summary>
