@@ -214,13 +214,13 @@ namespace Brimerel.DataImporter.ImportUI
 					break;
 
 				case TaskState.Cancelled:
-					progressDialogTreeNode.SetComplete(false);
+					Invoke(new Action(() => progressDialogTreeNode.SetComplete(false)));
 					break;
 
 				// Every state other than Started and Cancelled, including failures, marks the node
 				// as complete.
 				default:
-					progressDialogTreeNode.SetComplete(true);
+					Invoke(new Action(() => progressDialogTreeNode.SetComplete(true)));
 					break;
 			}
 		}
