@@ -103,15 +103,15 @@ namespace Brimerel.DataImporter.ImportUI
 
             var first = selected.Min(n => n.Index);
             var last = selected.Max(n => n.Index);
-            // The count is taken from the first node's parent, so the down limit applies to that
-            // node's siblings.
+            // The count is taken from the first node's parent; the down limit is checked against
+            // each node's own siblings.
             var parent = selected[0].Parent;
             var count = parent.Nodes.Count;
 
             // Up is allowed unless a selected node is already first; down unless one is already
             // last.
             moveUpControl.Enabled = first > 0;
-            moveDownControl.Enabled = last < count - 1;
+            moveDownControl.Enabled = last < count - 1 && selected.All(n => n.Index < n.Parent.Nodes.Count - 1);
         }
     }
 }
