@@ -131,6 +131,19 @@ namespace Chromeleon.Tests.AdminServices
             Assert.Equal("You do not have enough administration rights: You are not allowed to manage roles.", error.Message);
         }
 
+        /// <summary>An unchanged role ahead of a renamed one in the change list does not stop the rename.</summary>
+        [Fact]
+        public void ARoleChangeAfterAnUnchangedRole_IsApplied()
+        {
+            CreateRole("Reviewers");
+            CreateRole("Auditors");
+            var roles = m_Module.GetCmUserData(new GetCmUserDataCommand { WantRoles = true }).Roles;
+            var renamed = new Role(roles.Single(role => role.Name == "Auditors")) { Name = "Inspectors" };
+            m_Module.ManageRoles(new ManageRolesCommand { Change = new[] { new Role(roles.Single(role => role.Name == "Reviewers")), renamed } });
+
+            Assert.Contains(m_Module.GetCmUserData(new GetCmUserDataCommand { WantRoles = true }).Roles, role => role.Name == "Inspectors");
+        }
+
         [Fact]
         public void DeletingTheBuiltInSchedulerAccount_IsRefused()
         {

@@ -816,14 +816,14 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 
             foreach (Role role in Command.Change)
             {
-                // Stops the whole change loop at the first role that is missing or equal to its
-                // request. Roles later in the list are not processed.
+                // Skips a role that is missing or equal to its request. Roles later in the list
+                // are still processed.
                 Role originalRole = Module.FindRole(role.Id);
                 if (originalRole == null)
-                    return;
+                    continue;
 
                 if (originalRole.Equals(role))
-                    return;
+                    continue;
 
                 // A copy is registered because the module's role object is changed in place below.
                 // Registering it directly would make before and after identical.
