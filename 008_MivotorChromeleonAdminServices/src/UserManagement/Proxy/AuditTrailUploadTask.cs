@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
       public AuditTrailUploadTask(ProxyModule proxyModule) {
          m_ProxyModule = proxyModule;
          this.SuspendTask(STARTUP_MODE_DURATION);
-         m_OrgUnitsSynchronized = true;
+         m_OrgUnitsSynchronized = false;
       }
 
       bool IsSuspended {
@@ -114,8 +114,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy {
          }
 
          try {
-            // The flag starts true, so org units are refreshed here only after it has been reset
-            // to false.
+            // The flag starts false, so org units are refreshed here once before the first
+            // filtering.
             if (m_ProxyModule.AreOrgUnitsSupportedByCentralServer && !m_OrgUnitsSynchronized) {
                this.RefreshListOfOrgUnits();
                m_OrgUnitsSynchronized = true;
