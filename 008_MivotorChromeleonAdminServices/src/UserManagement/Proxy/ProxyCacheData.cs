@@ -537,6 +537,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
                     var logMessage = string.Format("Clearing NFP-Cache after reconfiguration from {0} to {1}", m_ComputerName, computerName);
                     Log.Warn(logMessage);
                     Clear();
+                    m_CachedLDAPPasswordHashs = new Dictionary<Guid, String>();
+                    m_AdminRights = new Dictionary<Guid, ComData.UserAdminRights>();
                     m_ComputerName = computerName;
                     RequestDelayedSave();
                     changed = true;
