@@ -90,6 +90,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 
 		public GlobalPolicies TryGetGlobalPoliciesOfOrgUnit(Guid orgUnitId)
 		{
+			lock (this)
+			{
 			if (m_GlobalPolicies == null)
 			{
 				return null;
@@ -102,6 +104,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 		    // Wraps the stored set; the returned object refers to the cached set, which CacheData
 		    // relies on when it merges into it.
 		    return new GlobalPolicies(policies);
+			}
 		}
 
 		public void LoadOld()
