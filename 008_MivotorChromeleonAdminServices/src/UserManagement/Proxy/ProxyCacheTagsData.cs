@@ -124,9 +124,12 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 
             // Removing first replaces the category as a whole. With null tags the category stays
             // removed, yet the cache is still marked dirty.
-            Tags.Remove(category);
-            if (tags != null) Tags.Add(category, tags);
-            m_Dirty = true;
+            lock (this)
+            {
+                Tags.Remove(category);
+                if (tags != null) Tags.Add(category, tags);
+                m_Dirty = true;
+            }
         }
     }
 }
