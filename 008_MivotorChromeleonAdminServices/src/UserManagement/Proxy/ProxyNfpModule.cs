@@ -1623,7 +1623,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
             if (result.Profiles != null)
             {
                 NfpProfileFileAccess.WriteProfiles(result.Profiles.Values);
-                if (m_GlobalPolicies.UserModeEnabled)
+                if (GlobalPolicies.UserModeEnabled)
                 {
                     return;
                 }
