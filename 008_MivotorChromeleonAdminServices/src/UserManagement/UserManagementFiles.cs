@@ -410,6 +410,11 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement
             if (fileName == null)
                 throw new ArgumentNullException("fileName");
 
+            if (!string.Equals(Path.GetExtension(fileName), ".CmUserProfile", StringComparison.OrdinalIgnoreCase))
+            {
+                isNfpProfile = false;
+                return null;
+            }
             string idString = Path.GetFileNameWithoutExtension(fileName);
             // The private EndsWith extension is chosen here over string.EndsWith because the
             // static class's own method wins within this class; it throws on a null idString, and
