@@ -145,6 +145,17 @@ namespace Chromeleon.Tests.AdminServices
         }
 
         [Fact]
+        public void MakingAUserNonInteractive_IsStored()
+        {
+            CreateUser("anna");
+            var anna = new FullUserData(m_Module.GetCmUserData(new GetCmUserDataCommand { WantFullUserDataByName = "anna" }).FullUserDataList.Single());
+            anna.IsInteractive = false;
+            m_Module.ChangeUser(new ChangeUserCommand(anna, true, false, false));
+
+            Assert.False(m_Module.GetCmUserData(new GetCmUserDataCommand { WantFullUserDataByName = "anna" }).FullUserDataList.Single().IsInteractive);
+        }
+
+        [Fact]
         public void DeletingTheBuiltInSchedulerAccount_IsRefused()
         {
             var error = Assert.Throws<UserManagementException>(() => m_Module.DeleteUser(new DeleteUserCommand(UserManagerConst.USER_ID_SCHEDULER)));

@@ -747,8 +747,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 		/// </summary>
 		private static bool ChangedFieldsContainAdminOnlyFields(BulkChangeUserCommand command)
 		{
-			// ChangeLogonPasswordMustBeChanged and ChangeSignaturePasswordMustBeChanged, the
-			// signature Locked flag and the password hashes are not listed. Alone they need no
+			// ChangeLogonPasswordMustBeChanged and ChangeSignaturePasswordMustBeChanged and the
+			// password hashes are not listed. Alone they need no
 			// admin rights when users change only themselves.
 			return (command.ChangeName
 					  || command.ChangeFullName
@@ -762,6 +762,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 					  || command.ChangeLogonPasswordCantBeChanged
 					  || command.ChangeLogonPasswordUseLDAP
 					  || command.ChangeSignaturePasswordChangeInterval
+					  || command.ChangeSignaturePasswordLocked
 					  || command.ChangeSignaturePasswordCantBeChanged
 					  || command.ChangeSignaturePasswordUseLDAP
 					  || command.ChangeAccessGroupMembership
@@ -1100,6 +1101,11 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 					retired = true;
 				}
 				foundUser.IsRetired = user.IsRetired;
+			}
+			// change interactive state
+			if (Command.ChangeInteractive)
+			{
+				foundUser.IsInteractive = user.IsInteractive;
 			}
 			//change default role
 			if (Command.ChangeDefaultRole)
