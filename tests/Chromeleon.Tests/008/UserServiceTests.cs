@@ -144,6 +144,18 @@ namespace Chromeleon.Tests.AdminServices
             Assert.Contains(m_Module.GetCmUserData(new GetCmUserDataCommand { WantRoles = true }).Roles, role => role.Name == "Inspectors");
         }
 
+        /// <summary>An unchanged access group ahead of a renamed one in the change list does not stop the rename.</summary>
+        [Fact]
+        public void AnAccessGroupChangeAfterAnUnchangedGroup_IsApplied()
+        {
+            m_Module.ManageAccessGroups(new ManageAccessGroupsCommand { Create = new[] { new AccessGroup("Lab"), new AccessGroup("QA") } });
+            var groups = m_Module.GetCmUserData(new GetCmUserDataCommand { WantAccessGroups = true }).AccessGroups;
+            var renamed = new AccessGroup(groups.Single(group => group.Name == "QA")) { Name = "QC" };
+            m_Module.ManageAccessGroups(new ManageAccessGroupsCommand { Change = new[] { new AccessGroup(groups.Single(group => group.Name == "Lab")), renamed } });
+
+            Assert.Contains(m_Module.GetCmUserData(new GetCmUserDataCommand { WantAccessGroups = true }).AccessGroups, group => group.Name == "QC");
+        }
+
         [Fact]
         public void MakingAUserNonInteractive_IsStored()
         {

@@ -583,6 +583,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 					{
 						RegisterAffectedUser(user);
 						user.RemoveAccessGroup(group.Id);
+						Module.MarkOrgUnitDataAsDirty(user.OrgUnit);
 					}
 				}
 			}
@@ -660,12 +661,12 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 				var currentAccessGroup = Module.FindAccessGroup(ag.Id);
 				if (currentAccessGroup == null)
 				{
-					return;
+					continue;
 				}
 
 				if (currentAccessGroup.Equals(ag))
 				{
-					return;
+					continue;
 				}
 
 				// The copy is registered, not the live object. The fields assigned below would
