@@ -168,6 +168,28 @@ namespace Chromeleon.Tests.AdminServices
         }
 
         [Fact]
+        public void APrivilegedActionDeletedOnItsOwn_IsGoneFromTheSavedDatabase()
+        {
+            Guid common = OrgUnit.CommonOrgUnit.Id;
+            string id = PrivilegedActions.ProcessingMethod.Modify;
+            m_Module.SetGlobalPolicies(new SetGlobalPoliciesCommand { OrgUnitId = common, ChangePrivilegedActions = new[] { new PrivilegedAction(id, true) } });
+            UnitTestInterface.SaveDirtyDataOf(m_Module);
+            m_Module.SetGlobalPolicies(new SetGlobalPoliciesCommand { OrgUnitId = common, DeletePrivilegedActions = new[] { id } });
+            UnitTestInterface.SaveDirtyDataOf(m_Module);
+
+            ICmUserModule reloaded = StartModule();
+            try
+            {
+                var actions = reloaded.ManagePrivilegedActions(new ManagePrivilegedActionsCommand { WantPrivilegedActions = new[] { common } }).PrivilegedActions[common];
+                Assert.DoesNotContain(actions, action => action.Id == id);
+            }
+            finally
+            {
+                reloaded.ShutDown();
+            }
+        }
+
+        [Fact]
         public void DeletingTheBuiltInSchedulerAccount_IsRefused()
         {
             var error = Assert.Throws<UserManagementException>(() => m_Module.DeleteUser(new DeleteUserCommand(UserManagerConst.USER_ID_SCHEDULER)));

@@ -147,6 +147,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 				}
 			}
 			moduleData.PrivilegedActions = newList;
+			Module.MarkPrivilegedActionDataAsDirty(ouid);
 
 			// mimic logic of readback
 			this.m_NewPrivilegedActions = CopyPrivilegedActionsOfOrgUnitModule();
