@@ -401,9 +401,8 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
                     this.m_OldFiles.Add(fullPathName);
                 }
             }
-            // Update calls MoveOldFilesToBackupFolder again with the same list; moving only if the
-            // file exists makes the second pass do nothing.
-            this.MoveToBackupFolder(this.m_OldFiles);
+            // Update calls MoveOldFilesToBackupFolder with this list after the new data files are
+            // written.
         }
 
 
@@ -553,6 +552,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
             {
                 foreach (var orgUnit in m_OldData.OrgUnits)
                 {
+                    info = commonOrgUnitInfo;
                     if (orgUnit.IsCommonOrgUnit == false)
                     {
                         // Each non-common org unit gets a free directory name plus its audit trail
