@@ -2527,15 +2527,21 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
                 {
                     if (data.PrivilegedActions.Count > 0)
                     {
-                        List<PrivilegedAction> actions = data.PrivilegedActions.First().Value;
-                        data.PrivilegedActions.TryGetValue(orgUnitId, out actions);
+                        List<PrivilegedAction> actions;
+                        if (!data.PrivilegedActions.TryGetValue(orgUnitId, out actions))
+                        {
+                            actions = data.PrivilegedActions.First().Value;
+                        }
                         moduleData.PrivilegedActions = actions;
                     }
 
                     if (data.PrivilegedActionSettings.Count > 0)
                     {
-                        PoliciesSet actionSettings = data.PrivilegedActionSettings.First().Value;
-                        data.PrivilegedActionSettings.TryGetValue(orgUnitId, out actionSettings);
+                        PoliciesSet actionSettings;
+                        if (!data.PrivilegedActionSettings.TryGetValue(orgUnitId, out actionSettings))
+                        {
+                            actionSettings = data.PrivilegedActionSettings.First().Value;
+                        }
                         moduleData.PrivilegedActionSettings = actionSettings;
                     }
                 }
