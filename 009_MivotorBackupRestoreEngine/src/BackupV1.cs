@@ -17,6 +17,7 @@ namespace Mivotor.BackupRestore.Engine
     public class BackupV1 : Backup
     {
         private readonly System.Collections.Generic.Dictionary<System.Uri, int> m_BackedUpLibraries;
+        private readonly System.Collections.Generic.HashSet<System.Uri> m_SkippedItems;
         private int m_ProgressItemCounter = 0;
 
         /// <summary>
@@ -27,6 +28,7 @@ namespace Mivotor.BackupRestore.Engine
             : base(isUnitTest)
         {
             m_BackedUpLibraries = new System.Collections.Generic.Dictionary<System.Uri, int>();
+            m_SkippedItems = new System.Collections.Generic.HashSet<System.Uri>();
         }
 
         public override void Start(System.Collections.Generic.IEnumerable<System.Uri> backupItems,
@@ -200,6 +202,11 @@ namespace Mivotor.BackupRestore.Engine
                     {
                         m_XmlHeader = CreateHeader("1.0", "7.1.1");
                         BackupDataItems();
+                        if (!KeepRunning)
+                        {
+                            RaiseEventBackupCancelled();
+                            return;
+                        }
                         // The index has to be added last, because every backup method adds its
                         // element to m_XmlHeader while it runs. An earlier write would leave items
                         // out of the index.
@@ -240,6 +247,7 @@ namespace Mivotor.BackupRestore.Engine
                     // counted for each kind of item.
                     m_ProgressStep = 100.0 / m_ItemCount;
                     m_BackedUpLibraries.Clear();
+                    m_SkippedItems.Clear();
                     m_XmlHeader = CreateHeader("1.0", "7.1.1");
                     // The archive is first built in a temporary file. FinishBackup moves it to the
                     // user's path only after a run that was not cancelled, so an interrupted
@@ -252,6 +260,7 @@ namespace Mivotor.BackupRestore.Engine
 
                     // Originals are deleted only after the archive has been closed. This means
                     // every item is already in the temporary file before anything is removed.
+                    bool anyDeleted = false;
                     if (DeleteOriginals)
                     {
                         //all the items are in the archive so we can now delete them
@@ -259,28 +268,29 @@ namespace Mivotor.BackupRestore.Engine
                         {
                             // A cancellation stops the deletions partway through. Items that were
                             // already deleted stay deleted, and the temporary archive is then
-                            // discarded by the cancel path.
+                            // kept and moved to the destination.
                             if (!KeepRunning)
                             {
                                 break;
                             }
                             IDataItem found;
-                            if (ItemCache.TryGetItem(uri, out found))
+                            if (!m_SkippedItems.Contains(uri) && ItemCache.TryGetItem(uri, out found))
                             {
                                 // Each item is deleted in its own transaction. A failure rolls
                                 // back only that item's deletion, and the exception ends the loop.
                                 using (var transaction = new System.Transactions.TransactionScope())
                                 {
                                     found.Delete();
+                                    anyDeleted = true;
                                     transaction.Complete();
                                 }
                             }
                         }
                     }
 
-                    // Cancellation is checked again after the deletions. A run cancelled at any
-                    // point, even after a complete archive, produces no file at the destination.
-                    if (!KeepRunning)
+                    // Cancellation is checked again after the deletions. A run cancelled before any
+                    // original was deleted produces no file at the destination.
+                    if (!KeepRunning && !anyDeleted)
                     {
                         RaiseEventBackupCancelled();
                         CleanUpBackup();
@@ -324,12 +334,14 @@ namespace Mivotor.BackupRestore.Engine
                 if (!ItemCache.TryGetItem(m_DataItemsToBackup[i], out item))
                 {
                      RaiseEventErrorOccurred(string.Format(BackupRestore.Engine.Properties.Resource.BackupErrorItemRetrievalFailed, m_DataItemsToBackup[i]), null);
+                     m_SkippedItems.Add(m_DataItemsToBackup[i]);
                      continue;
                 }
 
                 // Items in the recycle bin are skipped silently and add no progress step.
                 if (RecycleBin.IsInRecycleBin(item.Url))
                 {
+                    m_SkippedItems.Add(m_DataItemsToBackup[i]);
                     continue;
                 }
                 RaiseEventItemProcessing(new ItemProcessingEventArgs(item));
@@ -1196,9 +1208,12 @@ namespace Mivotor.BackupRestore.Engine
                         BackupChromatogram(item.Chromatogram, signalElement);
                     }
                 }
-                // This runs even when the chromatogram was not written. A null chromatogram makes
-                // CreateCacheDataFileEntry throw, and that failure is handled by the catch below.
-                BackupCacheData("ChmCacheDataFilename", signalElement, item.Chromatogram);
+                // This runs even when the chromatogram was not written, as long as the signal has
+                // a chromatogram.
+                if (item.Chromatogram != null)
+                {
+                    BackupCacheData("ChmCacheDataFilename", signalElement, item.Chromatogram);
+                }
                 parentElement.AppendChild(signalElement);
             }
             catch (CmExportException)

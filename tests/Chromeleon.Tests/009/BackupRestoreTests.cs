@@ -200,5 +200,32 @@ namespace Mivotor.BackupRestore.Engine.Tests
                 Assert.Contains("TemporaryChromeleon6DataSource.CopyResourceData", error.Exception.StackTrace);
             }
         }
+
+        /// <summary>With "delete originals", an item the backup skipped (one in the recycle bin) is not deleted.</summary>
+        [Fact]
+        public void DeleteOriginals_KeepsAnItemTheBackupSkipped()
+        {
+            Uri samples = CreateSamples();
+            Uri recycled;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var vault = ItemCache.GetItem<IDataSource>(m_Vault.Url);
+                RecycleBin.TryCreateRecycleBinFolder(vault);
+                recycled = new SubFolder("Old", RecycleBin.GetRecycleBinFolder(vault)).Url;
+                scope.Complete();
+            }
+
+            using (var backup = Backup.GetBackupEngine(true))
+            {
+                backup.Start(new[] { samples, recycled }, Path.Combine(m_Folder, "samples.cmbx"), options: BackupOptions.IncludeAllData | BackupOptions.DeleteOriginal, async: false);
+            }
+
+            using (m_Vault.OpenCache())
+            {
+                Assert.False(ItemCache.Exists(samples));
+                Assert.True(ItemCache.Exists(recycled));
+            }
+        }
     }
 }
