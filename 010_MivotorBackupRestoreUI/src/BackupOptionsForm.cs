@@ -357,6 +357,13 @@ namespace Mivotor.BackupRestore.UI
             // The form may have been closed while the worker ran; in that case nothing is built.
             if (!IsDisposed)
             {
+                if (e.Error != null)
+                {
+                    ChromeleonExceptionHandler.ReportError(e.Error, ErrorReportMode.Default, Resources.ErrorDuringInit);
+                    DialogResult = DialogResult.Abort;
+                    Close();
+                    return;
+                }
                 m_CardLayout.SelectedCard = m_TreeCardName;
                 IEnumerable<NodeWrapper> rootNodes = e.Result as IEnumerable<NodeWrapper>;
                 BuildGuiTree(rootNodes);

@@ -192,6 +192,30 @@ namespace Mivotor.BackupRestore.UI.Tests
             }
         }
 
+        /// <summary>An item gone before the dialog reads it: the dialog reports the error and closes with Abort.</summary>
+        [Fact]
+        public void TheBackupDialogOfAnItemThatIsGone_ClosesWithAbort()
+        {
+            Exception thrown = null;
+            System.Threading.ThreadExceptionEventHandler handler = (sender, e) => thrown = e.Exception;
+            Application.ThreadException += handler;
+            try
+            {
+                using (m_Vault.OpenCache())
+                using (var form = new BackupOptionsForm(new[] { new Uri(m_Vault.Url + "/Gone") }))
+                {
+                    form.Show();
+                    WaitFor(() => thrown != null || !form.Visible);
+                    Assert.Null(thrown);
+                    Assert.Equal(DialogResult.Abort, form.DialogResult);
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= handler;
+            }
+        }
+
         [Fact]
         public void TheRestoreDialog_ShowsTheArchiveAsATreeAndRestoresItIntoAnotherFolderByItsStartButton()
         {
