@@ -275,7 +275,14 @@ namespace Mivotor.BackupRestore.UI
             // empty label, so the text is empty only when no known card is selected.
             if (!string.IsNullOrEmpty(clipboardText))
             {
-                Clipboard.SetText(clipboardText);
+                try
+                {
+                    Clipboard.SetText(clipboardText);
+                }
+                catch (Exception)
+                {
+                    // The clipboard may be held by another process; the copy is skipped.
+                }
             }
         }
 
