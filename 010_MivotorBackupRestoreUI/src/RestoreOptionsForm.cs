@@ -163,7 +163,7 @@ namespace Mivotor.BackupRestore.UI
                     lblDateCreatedValue.Text = dateTimeCreated;
                     lblCreatedInValue.Text = createdInValue;
                     lblArchiveVersionValue.Text = archiveVersion;
-                    rbOriginalLocation.Enabled = restoreToOrginalLoc;
+                    rbOriginalLocation.Enabled = restoreToOrginalLoc && !txtOrignalLocation.Text.EndsWith(".seq");
 
                     // Calling the handler directly syncs the enabled states, because
                     // CheckedChanged does not fire when rbOther is already checked by the
