@@ -170,6 +170,11 @@ namespace Mivotor.BackupRestore.UI
         {
             //  clean all
             m_treeListViewRestoreItems.Nodes.Clear();
+            ExternalLibrariesUri.Clear();
+            LibrariesUri.Clear();
+            LinkedObjectsUri.Clear();
+            ExternalLibrariesNode = null;
+            LinkedObjectsNode = null;
             m_treeListViewRestoreItems.ImageList = TreeImages;
             m_treeListViewRestoreItems.SuspendUpdate(true);
             m_treeListViewRestoreItems.SuspendLayout();
@@ -189,7 +194,8 @@ namespace Mivotor.BackupRestore.UI
                 // Linked items are not counted and get no ancestor folders.
                 int nodesCountWithoutIgnoredItems = rootNode.ChildNodes.Cast<XmlNode>().Count(node => !node.IsLinked());
                 // With more than one item, each gets its ancestor folders first. Otherwise the
-                // first child goes straight to the root. If there are no children, ChildNodes[0]
+                // first non-linked child, or the first child if all are linked, goes straight to
+                // the root. If there are no children, ChildNodes[0]
                 // is null and CreateTreeNode returns at once.
                 if (nodesCountWithoutIgnoredItems > 1)
                 {
@@ -207,7 +213,7 @@ namespace Mivotor.BackupRestore.UI
                 else
                 {
                     //  only one restore item, no parent entity node needs to be created
-                    CreateTreeNode(rootNode.ChildNodes[0], null, externalLibrariesNodes);
+                    CreateTreeNode(rootNode.ChildNodes.Cast<XmlNode>().FirstOrDefault(node => !node.IsLinked()) ?? rootNode.ChildNodes[0], null, externalLibrariesNodes);
                 }
 
                 // Libraries are read after the tree is built, so those already collected from
@@ -648,11 +654,11 @@ namespace Mivotor.BackupRestore.UI
                 backupfolderlist.Add(path);
             }
             //  traverse the full path
-            for (int j = 0; j < minfolderdepth; j++)
+            bool diverged = false;
+            for (int j = 0; j < minfolderdepth && !diverged; j++)
             {
-                // Every path is compared with the first one, and later depths overwrite earlier
-                // results, so the deepest differing depth below minfolderdepth decides the value.
-                // For [pc,v,A,x] and [pc,v,B,y], depth 2 gives 1 and then depth 3 gives 3.
+                // Every path is compared with the first one, and the loop stops after the first
+                // depth at which they differ. For [pc,v,A,x] and [pc,v,B,y], depth 2 gives 1.
                 foreach (var path1 in backupfolderlist)
                 {
                     //  compare the first level folder since the drives would always be different
@@ -670,6 +676,7 @@ namespace Mivotor.BackupRestore.UI
                         {
                             commonAncestor = j - 1;
                         }
+                        diverged = true;
                     }
                 }
             }
@@ -704,8 +711,8 @@ namespace Mivotor.BackupRestore.UI
             // Once any root child, linked ones included, is not a SubFolder, itemexist stays true
             // and the result becomes minfolderdepth. In the example above that gives 4.
             // CreateAncestor then starts at index 3 of [pc,vault,A], finds no token and returns
-            // null, so both items sit at the root. If both are SubFolders the result stays 3, and
-            // a single root folder "A" holds them.
+            // null, so both items sit at the root. If both are SubFolders the result stays 1, and
+            // a single root folder "pc" holds them.
             if (rootNode.ChildNodes.Count > 0)
             {
                 bool itemexist = false;
@@ -1093,6 +1100,10 @@ namespace Mivotor.BackupRestore.UI
                 headerNode.SelectedImageIndex = headerNode.ImageIndex;
                 headerNode.Checked = true;
                 m_treeListViewRestoreItems.Nodes.Add(headerNode);
+                if (uriList == ExternalLibrariesUri)
+                    ExternalLibrariesNode = headerNode;
+                else
+                    LinkedObjectsNode = headerNode;
             }
 
             long linkedItemsSize = 0;
