@@ -19,7 +19,7 @@ namespace Mivotor.BackupRestore.UI.UserControls
 
         private ProgressDialogTreeNode Node
         {
-            get { return (ProgressDialogTreeNode)treeView.Nodes[0]; }
+            get { return treeView.Nodes.Count > 0 ? (ProgressDialogTreeNode)treeView.Nodes[treeView.Nodes.Count - 1] : null; }
         }
 
         public bool NotificationOccurred
