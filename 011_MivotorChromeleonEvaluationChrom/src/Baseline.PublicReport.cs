@@ -93,7 +93,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
         /// <summary>
         /// Drops points whose X does not exceed the previous point's X, leaving strictly increasing
-        /// time. Example: X = 0, 0, 2 gives 0, 2. The first point is added only if point 1
+        /// time. Example: X = 0, 0, 2 gives 0, 2. The first point is added only if a later point
         /// survives, so X = 0, 0, 0 gives an empty baseline.
         /// </summary>
         public Baseline CreateWithoutEmptySegments()
@@ -108,13 +108,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
                     var currentPoint = this[i];
                     if (Accuracy.LessOrEqual(currentPoint.X, previousTime))
                     {
-                        // Setting previousTime to the dropped point's X means later points are
-                        // compared against it, not against the last point kept.
-                        previousTime = currentPoint.X;
+                        // previousTime stays at the last kept point's X, so later points are
+                        // compared against it, not against the dropped point.
                         continue;
                     }
 
-                    if (i == 1)
+                    if (baseline.Count == 0)
                     {
                         baseline.Add(this[0]);
                     }

@@ -24,7 +24,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         public void Dispose()
         {
             // the test's own cache (the one current at the end may be another's)
-            m_Cache.Dispose();
+            m_Cache?.Dispose();
             ItemCache.Current = null;
         }
 
@@ -159,6 +159,17 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             var version = AlgorithmVersion.GetCobraVersion(method);
             Assert.Equal(KnownAlgorithmVersions.Smart72SR5, version.Version);
             Assert.True(version.Contains(CobraFix.CM7_20715_UsePeakCenterForBuildingPeakGroups));
+        }
+
+        /// <summary>
+        /// Removing empty segments keeps the start point when only the second point repeats its time.
+        /// </summary>
+        [Fact]
+        public void BaselineWithoutEmptySegmentsKeepsItsStart()
+        {
+            var baseline = new Baseline(new[] { new DataPoint(0, 5), new DataPoint(0, 6), new DataPoint(2, 5) });
+
+            Assert.Equal(new[] { 0.0, 2.0 }, baseline.CreateWithoutEmptySegments().Select(point => point.X));
         }
 
         /// <summary>
