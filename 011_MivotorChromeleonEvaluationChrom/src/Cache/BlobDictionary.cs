@@ -48,9 +48,14 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
                         // Entries loaded here are slices sharing the input array, so the caller
                         // must not change that array afterwards. A duplicate key makes Add throw,
                         // which the general catch below wraps.
+                        if (length < 0 || length > stream.Length - stream.Position)
+                        {
+                            throw ChromatogramSerializationException.InvalidData();
+                        }
+
                         m_Entries.Add(key, new Entry(key, bytes, (int)stream.Position, length));
-                        // Skips the payload without copying it. Seeking past the end does not
-                        // throw, so a too-short array only fails at the next read.
+                        // Skips the payload without copying it. The length was checked above, so
+                        // the seek stays within the array.
                         stream.Seek(length, SeekOrigin.Current);
                     }
                 }
