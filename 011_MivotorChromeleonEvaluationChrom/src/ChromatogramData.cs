@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             : base(item)
         {
             // Chromatogram is null when the item is not a Chromatogram.
-            ChromatogramModel = new ChromatogramModel(Chromatogram, Chromatogram.ContextNavigationStrategy);
+            ChromatogramModel = new ChromatogramModel(Chromatogram, Chromatogram != null ? Chromatogram.ContextNavigationStrategy : new DefaultContextSearchStrategy());
             XmlData = string.Empty;
             // A new object counts as unmodified, so an empty, valid cache is consistent.
             IsXmlDataValid = true;
