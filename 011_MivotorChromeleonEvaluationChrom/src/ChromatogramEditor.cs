@@ -706,27 +706,29 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
                 }
             }
 
-            Peak mainPeakToAdd = CreatePeakWithoutBaseline(startTime, endTime);
-            // The peak is inserted before the baselines are trimmed, because trimming searches the
-            // peak list for neighbouring peaks.
-            RemoveOrphanedBaselineSegments(startTime, endTime);
+            using (CreateChangingScope(ChangeType.Manipulate)) {
+                Peak mainPeakToAdd = CreatePeakWithoutBaseline(startTime, endTime);
+                // The peak is inserted before the baselines are trimmed, because trimming searches the
+                // peak list for neighbouring peaks.
+                RemoveOrphanedBaselineSegments(startTime, endTime);
 
-            // A new main peak gets a fresh two-point baseline only when no baseline covers its
-            // center. Inside a main peak it becomes a rider with a straight rider baseline over
-            // its own range.
-            if (mainPeak == null) {
-                IBaseline baseline = this.Chromatogram.GetBaseline(centerTime);
-                if (baseline == null) {
-                    CreateBaseline(startTime, endTime);
+                // A new main peak gets a fresh two-point baseline only when no baseline covers its
+                // center. Inside a main peak it becomes a rider with a straight rider baseline over
+                // its own range.
+                if (mainPeak == null) {
+                    IBaseline baseline = this.Chromatogram.GetBaseline(centerTime);
+                    if (baseline == null) {
+                        CreateBaseline(startTime, endTime);
+                    }
                 }
-            }
-            else {
-                mainPeakToAdd.RiderBaseline =
-                    new RiderBaseline(mainPeakToAdd.StartPoint, mainPeakToAdd.EndPoint);
-                MarkAsManipulated(mainPeak);
-            }
+                else {
+                    mainPeakToAdd.RiderBaseline =
+                        new RiderBaseline(mainPeakToAdd.StartPoint, mainPeakToAdd.EndPoint);
+                    MarkAsManipulated(mainPeak);
+                }
 
-            return mainPeakToAdd;
+                return mainPeakToAdd;
+            }
         }
 
         private void RemoveOrphanedBaselineSegments(double startTime, double endTime) {
