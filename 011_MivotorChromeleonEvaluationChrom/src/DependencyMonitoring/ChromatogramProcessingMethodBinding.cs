@@ -391,15 +391,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
 
         /// <summary>
         /// Changes to ChromelType or BindingValue at the root are treated as non-value changes and
-        /// ignored. The property name must not be null here, because Equals is called on it.
+        /// ignored. A null property name counts as a value change.
         /// </summary>
         private static bool IsValueChange(PropertyChangedEventArgs args)
         {
             var rootCauseArgs = GetRootCauseEventArgs(args);
             var propertyName = rootCauseArgs.PropertyName;
 
-            if (propertyName.Equals("ChromelType")
-                || propertyName.Equals("BindingValue"))
+            if (string.Equals(propertyName, "ChromelType")
+                || string.Equals(propertyName, "BindingValue"))
             {
                 return false;
             }
