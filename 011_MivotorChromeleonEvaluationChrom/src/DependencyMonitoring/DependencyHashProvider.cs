@@ -984,8 +984,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                         if (referencePeakChromatogram != null)
                         {
                             var provider = referencePeakChromatogram.TryGetDependencyHashProvider();
-                            // The provider is used without a null check.
-                            hashOfReferenceChromatogram = provider.ComputeComponentMatchHash(referencePeakChromatogram, writer.Version);
+                            if (provider != null)
+                            {
+                                hashOfReferenceChromatogram = provider.ComputeComponentMatchHash(referencePeakChromatogram, writer.Version);
+                            }
                         }
                         if (hashOfReferenceChromatogram != null)
                         {
