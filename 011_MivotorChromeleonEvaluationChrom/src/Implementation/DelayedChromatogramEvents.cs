@@ -64,12 +64,17 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation
                 var chro = m_ChromatogramsToIndex
                     .OrderBy(kvp => kvp.Value);
 
-                foreach (var entry in chro)
-                    entry.Key.RaisePendingChangedEventsImmediately();
-
-                // Cleared after raising, so any registration made by a handler still lands in this
-                // batch's dictionary during the loop and is not raised.
-                s_Current = null;
+                try
+                {
+                    foreach (var entry in chro)
+                        entry.Key.RaisePendingChangedEventsImmediately();
+                }
+                finally
+                {
+                    // Cleared after raising, so any registration made by a handler still lands in this
+                    // batch's dictionary during the loop and is not raised.
+                    s_Current = null;
+                }
             }
         }
 

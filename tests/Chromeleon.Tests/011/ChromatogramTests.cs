@@ -3,6 +3,7 @@ using System.Linq;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
 using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
+using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
@@ -170,6 +171,34 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
             var baseline = new Baseline(new[] { new DataPoint(0, 5), new DataPoint(0, 6), new DataPoint(2, 5) });
 
             Assert.Equal(new[] { 0.0, 2.0 }, baseline.CreateWithoutEmptySegments().Select(point => point.X));
+        }
+
+        /// <summary>
+        /// A changed-event handler that throws while a batch of delayed events is raised still ends
+        /// the batch, so later changed events are raised again.
+        /// </summary>
+        [Fact]
+        public void AThrowingHandlerEndsTheBatchOfDelayedEvents()
+        {
+            var events = new ChromatogramEvents(new ThrowingPublisher());
+            events.SetAllEventsPending(true);
+            var batch = new DelayedChromatogramEvents();
+            DelayedChromatogramEvents.Register(events);
+
+            Assert.Throws<InvalidOperationException>(() => batch.Dispose());
+            Assert.False(DelayedChromatogramEvents.IsDelaying);
+        }
+
+        private class ThrowingPublisher : IChromatogramEventsPublisher
+        {
+            public ChromatogramModel Model => null;
+            public ChromatogramState State => default(ChromatogramState);
+            public bool IsPeakListLocked => false;
+            public bool ArePrimaryResultsLocked => false;
+            public EventHandler PeakListChanged => (sender, e) => throw new InvalidOperationException();
+            public EventHandler PrimaryResultsChanged => null;
+            public EventHandler ComponentAssignmentsChanged => null;
+            public void NotifyOtherChromatogramsAboutChange() { }
         }
 
         /// <summary>
