@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
             var additionalValues = (IAdditionalValueCollection)peak;
 
             // Manual does not need the peak list guid list -> use components only
-            if (manualReferenceTime.HasValue)
+            if (manualReferenceTime.HasValue && manualComponentName != null)
             {
                 var component = TryGetComponentByName(manualComponentName);
                 if (component != null)
