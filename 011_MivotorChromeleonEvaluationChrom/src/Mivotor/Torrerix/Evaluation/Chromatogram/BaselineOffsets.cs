@@ -82,9 +82,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         private static DataPoint CreateOffsetPoint(DataPoint point, ChromatogramSignalReader signal)
         {
             double original_x = point.X;
-            // Uses the signal point at or before x, while restoration uses the nearest one, so a
-            // point between samples may be read back against a different sample.
-            int index = signal.IndexAtOrBefore(original_x);
+            // Uses the signal point nearest to x, the same one that restoration reads back against.
+            int index = signal.IndexOfNearestPointAlongX(original_x);
             DataPoint signalPoint = signal[index];
 
             double original_y = point.Y;
