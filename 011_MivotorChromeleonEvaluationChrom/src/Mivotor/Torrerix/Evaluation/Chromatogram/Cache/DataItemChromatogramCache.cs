@@ -628,10 +628,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 				var sequence = method.Sequence;
 				if (sequence != null && pendingTransactionCache.TryGetValue(sequence, out value))
 				{
-					// The sequence entry is set to false after it is read. Later methods in the
-					// same sequence that do not already have a cached result are then not blocked
-					// by it.
-					pendingTransactionCache[sequence] = false;
+					// The sequence entry keeps its value after it is read, so later methods in the
+					// same sequence are blocked by it as well.
+					pendingTransactionCache[sequence] = value;
 				}
 			}
 
