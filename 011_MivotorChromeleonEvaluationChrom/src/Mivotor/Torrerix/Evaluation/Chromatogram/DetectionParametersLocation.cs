@@ -156,8 +156,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
         {
             var ms = TryGetMassTraceSettings(processingMethod, traceId, componentCopiedId);
             return ms != null
-                ? new DetectionParametersLocation(ms.Detection.Algorithm, traceId, componentCopiedId
-                    , ms.UseDefaultDetection)
+                ? new DetectionParametersLocation(
+                    ms.UseDefaultDetection ? processingMethod.MsDetection.Algorithm : ms.Detection.Algorithm
+                    , traceId, componentCopiedId, ms.UseDefaultDetection)
                 : CreateForMsChannel(processingMethod);
         }
 
