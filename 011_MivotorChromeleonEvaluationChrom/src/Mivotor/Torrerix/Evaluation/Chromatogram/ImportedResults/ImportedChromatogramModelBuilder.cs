@@ -183,13 +183,17 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
             // relabel if needed - for example for imported dataaset
             if (m_ImportedResults != null)
             {
-                // Positional relabelling: the i-th imported peak is paired with model.Peaks[i],
-                // which holds only while LoadPeaks has skipped no entry; a peak without a
-                // description shifts every later pairing, and fewer model peaks than imported ones
-                // makes the index run past the list.
+                // Positional relabelling: the i-th imported peak with a description is paired with
+                // model.Peaks[i]; peaks without a description are skipped here as in LoadPeaks, so
+                // the pairing follows the peaks that were added to the model.
                 int i = 0;
                 foreach (IImportedPeak pk in m_ImportedResults.ChromResults.PeakResults.Peaks)
                 {
+                    if (pk.PeakDescription == null)
+                    {
+                        continue;
+                    }
+
                     ((Peak)model.Peaks[i]).ComponentAssignment = m_ComponentAssignmentCreator.CreateComponentAssignment(pk);
 
                     i++;
