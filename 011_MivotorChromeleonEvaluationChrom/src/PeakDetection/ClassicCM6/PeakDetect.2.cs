@@ -181,6 +181,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                     if ((prevPeak.type & RIDERUP) != 0)
                     {
                         iStart--;
+                        iCaptured--;
                     }
                 }
                 index = iEnd;
@@ -315,7 +316,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 if ((nextPeak.type & ANFisBLfree) == 0)
                 {
                     nextPeak.type |= ANF_BL;
-                    if (nextPeak.end.X < startTime)
+                    if (nextPeak.start.X > endTime)
                     {
                         nextPeak.type |= ANF;
                     }
