@@ -605,7 +605,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             if ((peak.type & IsRIDER) == 0)
             {
                 // Up-riders move the search start to their end, and down-riders move the search
-                // end to their end. This keeps the main peak's apex from being taken inside a
+                // end to their start. This keeps the main peak's apex from being taken inside a
                 // rider.
                 for (int i = 0; i < m_peakList.Count; i++)
                 {
@@ -617,7 +617,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                         if ((otherPeak.type & RIDERUP) != 0)
                             startTime = Math.Max(otherPeak.end.X, startTime);
                         else if ((otherPeak.type & RIDERDOWN) != 0)
-                            endTime = Math.Min(otherPeak.end.X, endTime);
+                            endTime = Math.Min(otherPeak.start.X, endTime);
                     }
                 }
             }
@@ -964,6 +964,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             else
             {
                 IBaseline modelBaseline = GetBaseline(peak.max.X);
+                if (modelBaseline == null)
+                    return;
                 // The baseline points at or just outside the peak limits bound a straight line,
                 // which is used as the reference for the height levels.
                 int startIndex =
