@@ -656,7 +656,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 			if (zeitMaxCurve > peakMax)
 			{
 				zeitMaxCurve = peakMax;
-				zeitMaxCurveIdx = abszeitIdx;
+				zeitMaxCurveIdx = peakMaxIdx;
 				umaxCurve = umax;
 			}
 			// Both thresholds are a tenth of the measured maxima, clamped to the min and max
@@ -1165,7 +1165,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 					nextpeak.start.X = curpeak.end.X = minx;
 					nextpeak.start.Y = curpeak.end.Y = miny;
 				}
-				if ((curpeak.type & 2) == 0)
+				if ((curpeak.type & 2) != 0)
 				{
 					forced = true;
 					curpeak.type &= ~(2 | 8);
@@ -1208,7 +1208,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 
 
 				// Move start point of actual peak
-				curpeak.start.X = prevpeak.end.Y = minx;
+				curpeak.start.X = prevpeak.end.X = minx;
 				curpeak.start.Y = prevpeak.end.Y = miny;
 			}
 			if ((curpeak.type & 1) != 0)
