@@ -1219,7 +1219,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                             break;  // loop on splines
                     }
                 }
-            } while (sectionIdx < blSplineList.Count && mtmpSplineWeight < PACURVE);
+            } while (sectionIdx >= blSplineList.Count && mtmpSplineWeight < PACURVE);
 
             // A weight that grew to about 1e-9 or more is replaced by a fixed 1e-5.
             if (mtmpSplineWeight >= 9.9E-10)
