@@ -326,7 +326,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                         minPeakArea.AddIfNewValue(startTime, level);
                         break;
                     case SmartDetectionParameterName.MinimumBaselineBoxWidth:
-                        minBaselineBoxWidth.AddIfNewValue(startTime, level);
+                        minBaselineBoxWidth.AddIfNewValue(startTime, level / 100);
                         break;
                     case SmartDetectionParameterName.MinimumHeight:
                         minPeakHeight.AddIfNewValue(startTime, level);
