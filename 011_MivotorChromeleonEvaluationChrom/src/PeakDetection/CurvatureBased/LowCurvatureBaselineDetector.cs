@@ -314,9 +314,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         if (i > 0)
           minTime = baselines[i - 1][1].X;
 
-        // The right neighbour is used only while i < Count - 2, so the last two baselines both
-        // reach to the signal end; overlaps that result are removed afterwards.
-        if (i < baselines.Count - 2)
+        // The right neighbour limits every baseline but the last, which reaches to the signal end;
+        // any remaining overlaps are removed afterwards.
+        if (i < baselines.Count - 1)
           maxTime = baselines[i + 1][0].X;
 
         var limits = new DataPointLine(minTime, endTimeLastBaseline, maxTime, endTimeLastBaseline);
