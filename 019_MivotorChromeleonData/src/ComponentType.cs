@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.Data
   [TypeConverter(typeof(EnumDescriptionConverter))]
   public enum ComponentType
   {
-    // A peak forced to start free of the baseline and end free of it (Smart detection).
+    // A peak forced to start free of the baseline and to end on a baseline node (Smart detection).
     RightBaselineNode = 20,
     /// <summary>
     /// Zero is the unknown value and has no localized description, so a default-initialized

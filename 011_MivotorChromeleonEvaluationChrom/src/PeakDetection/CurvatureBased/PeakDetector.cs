@@ -464,7 +464,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                                     break;
                                 case ComponentType.RightBaselineNode:
                                     ForceStartIsBaselineFree(result, peak);
-                                    ForceEndIsBaselineFree(result, peak);
+                                    ForceEndIsBaselineNode(result, peak);
                                     break;
                                 case ComponentType.MainBaseline:
                                     ForceStartIsBaselineFree(result, peak);
