@@ -203,14 +203,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                 {
                     var lastIndex = Widths[i - 1];
                     var nextWidth = Widths[i];
+                    var firstOffset = i == 1 ? lastIndex : lastIndex + 1;
 
                     // Inner loop computes terms which only depend on the filter width difference between
                     // last computation and the actual computation. 
                     for (var direction = -1; direction <= 1; direction += 2)
                     {
-                        // Offset runs from the previous width inclusive, so boundary points at
-                        // lastIndex are summed again on every step.
-                        for (var offset = lastIndex; offset <= nextWidth; offset++)
+                        // Offset runs from the previous width inclusive on the first step only, so
+                        // boundary points at lastIndex are summed once.
+                        for (var offset = firstOffset; offset <= nextWidth; offset++)
                         {
                             var yOffset = index + direction*offset;
                             var p = m_Cache[yOffset];
@@ -230,9 +231,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                         }
                     }
 
-                    // Counts both sides of the range lastIndex..nextWidth, matching the points
+                    // Counts both sides of the range firstOffset..nextWidth, matching the points
                     // just added.
-                    weightSum += 2*(nextWidth - lastIndex + 1);
+                    weightSum += 2*(nextWidth - firstOffset + 1);
                     var auxN = sumXn;
 
                     var invWeight = 1.0/weightSum;
