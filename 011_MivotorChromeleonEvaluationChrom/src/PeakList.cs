@@ -21,8 +21,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 
         public IPeak GetPeakByName(string name)
         {
-            // Matching is ordinal and case-sensitive, and a peak with a null Name throws here.
-            return this.FirstOrDefault(peak => peak.Name.Equals(name));
+            // Matching is ordinal and case-sensitive, and a peak with a null Name never matches.
+            return this.FirstOrDefault(peak => peak.Name != null && peak.Name.Equals(name));
         }
 
         public IList<IPeak> GetPeaksAt(double time)
