@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                 SpectrumStatistics result = null;
                 // Stays null until InitializePeakSpectrum has run. After that the statistics are
                 // computed once and cached.
-                if (IsPeakSpectrumInitialized)
+                if (IsPeakSpectrumInitialized && PeakSpectrum != null)
                 {
                     if (m_PeakSpectrumStatistics == null)
                     {
