@@ -160,7 +160,7 @@ namespace Mivotor.Chromeleon.Common.AdminConsole
       {
         // Falls back to CodeBase, the location before shadow copying; if the file is missing there
         // too, the exception propagates.
-        dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+        dir = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
         xml.Load(Path.Combine(dir, ConfigFileName));
       }
 
@@ -172,6 +172,8 @@ namespace Mivotor.Chromeleon.Common.AdminConsole
       ReadPluginClassInfoFromNodes(xml.SelectNodes("Plugins/AuditTrailVisualizer"),
                                    AdminConsolePluginClassInfo.PluginType.AuditTrailVisualizer,
                                    dir);
+      if (s_Plugins == null)
+        s_Plugins = new Dictionary<AdminConsolePluginClassInfo.PluginType, List<AdminConsolePluginClassInfo>>();
     }
   }
 }
