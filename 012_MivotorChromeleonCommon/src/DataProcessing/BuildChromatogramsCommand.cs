@@ -92,7 +92,7 @@ namespace Mivotor.Chromeleon.Common.DataProcessing
             ParameterType = other.ParameterType;
             ParameterData = other.ParameterData;
             ParameterName = other.ParameterName;
-            SerializableInjectionUris = new List<string>(other.SerializableInjectionUris);
+            SerializableInjectionUris = other.SerializableInjectionUris == null ? null : new List<string>(other.SerializableInjectionUris);
             ResultId = other.ResultId;
         }
         #endregion
