@@ -67,7 +67,9 @@ namespace Mivotor.Chromeleon.Common.DataProcessing
         {
             // The URI list is copied, but Conditions and InjectionIdsToConditionsMapping are
             // shared with the source. A change to either one shows in both commands.
-            SerializableInjectionUris = new List<string>(other.SerializableInjectionUris);
+            SerializableInjectionUris = other.SerializableInjectionUris == null
+                ? null
+                : new List<string>(other.SerializableInjectionUris);
             SerializedDeconvolutionParameters = other.SerializedDeconvolutionParameters;
             Conditions = other.Conditions;
             InjectionIdsToConditionsMapping = other.InjectionIdsToConditionsMapping;
