@@ -437,15 +437,19 @@ namespace Mivotor.Chromeleon.Common.DataVaultUnavailability
 			{
 				if (unavailability.TimeZone != null)
 				{
-					var ofsServerStartingTime = GetUnavailabilityTimeInLocalTime(unavailability, currentLocalTime);
-					var ofsServerEndingTime = ofsServerStartingTime.Add(unavailability.Duration);
-					// The day check uses the local weekday, and both bounds are exclusive. A
-					// window that crosses midnight is not matched after midnight.
-					if (unavailability.Days.Contains(currentLocalTime.DayOfWeek) &&
-					    currentLocalTime > ofsServerStartingTime &&
-					    currentLocalTime < ofsServerEndingTime)
+					var serverNow = TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(currentLocalTime, DateTimeKind.Unspecified), TimeZoneInfo.Local, unavailability.TimeZone);
+					// The day check uses the server weekday of each window start, and both bounds are
+					// exclusive. Windows started on earlier days that still run are matched too.
+					for (var daysBack = 0; daysBack <= (unavailability.StartTime + unavailability.Duration).Days; daysBack++)
 					{
-						return true;
+						var ofsServerStartingTime = serverNow.Date.AddDays(-daysBack).Add(unavailability.StartTime);
+						var ofsServerEndingTime = ofsServerStartingTime.Add(unavailability.Duration);
+						if (unavailability.Days.Contains(serverNow.Date.AddDays(-daysBack).DayOfWeek) &&
+						    serverNow > ofsServerStartingTime &&
+						    serverNow < ofsServerEndingTime)
+						{
+							return true;
+						}
 					}
 				}
 				return false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Common;
+using Mivotor.Chromeleon.Common.DataVaultUnavailability;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
@@ -91,6 +92,20 @@ namespace Mivotor.Chromeleon.Common.Tests
             Assert.Equal(new[] { reviewer.Id, admin.Id }, read.Select(entry => entry.Role.Id));
             Assert.Equal(new List<AccessControlEntryType> { AccessControlEntryType.Allow, AccessControlEntryType.Deny }, read.Select(entry => entry.EntryType).ToList());
             Assert.Empty(AccessControlHelper.StringToAcl(AccessControlHelper.AclToString(null)));
+        }
+    }
+
+    public class UnavailabilityScheduleTests
+    {
+        [Fact]
+        public void WindowPastMidnightIsStillDownAfterMidnight()
+        {
+            var schedule = new UnavailabilitySchedule(new[] { DayOfWeek.Monday }, TimeSpan.FromHours(23), TimeSpan.FromHours(3));
+            var monday = new DateTime(2024, 1, 15);
+
+            Assert.True(schedule.IsCurrentlyDown(monday.AddHours(23.5)));
+            Assert.True(schedule.IsCurrentlyDown(monday.AddHours(24.5)));
+            Assert.False(schedule.IsCurrentlyDown(monday.AddHours(26.5)));
         }
     }
 
