@@ -356,13 +356,16 @@ namespace Mivotor.Chromeleon.Common.LicenseManagement
 
         /// <summary>
         /// The timer is stopped before saving so that a BufferedSave arriving during Save starts a
-        /// new delay. The save happens outside the lock.
+        /// new delay. The save happens under lock(m_NfpCache).
         /// </summary>
         private void OnSaveTimerElapsed(object sender, ElapsedEventArgs e)
         {
             if (m_Disposed) return;
             m_SaveTimer.Stop();
-            m_NfpCache.Save();
+            lock (m_NfpCache)
+            {
+                m_NfpCache.Save();
+            }
         }
 
         /// <summary>
