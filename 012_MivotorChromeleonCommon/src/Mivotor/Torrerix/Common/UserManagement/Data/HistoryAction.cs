@@ -233,7 +233,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
         [HistoryActionAttribute(Category = Category_OrgUnits)]
         public const string RawFileServerEvent = "RawFileServerEvent";
 		/// <summary>Contains all actions</summary>
-		private static List<string> m_AllActions;
+		private static volatile List<string> m_AllActions;
 		/// <summary>Contains all actions with their associated category</summary>
 		private static Dictionary<string, string> m_LookupCategory;
 		/// <summary>
@@ -327,10 +327,10 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 		/// </summary>
 		private static void Initialize()
 		{
-			// m_AllActions is assigned first, and it is the field EnsureInitialized tests; a
-			// thread reading it without the lock can therefore see it non-null while the
-			// dictionaries are still unassigned or being filled.
-			m_AllActions = new List<string>();
+			// m_AllActions is assigned last, and it is the field EnsureInitialized tests; a
+			// thread reading it without the lock therefore sees it non-null only after the
+			// dictionaries are assigned and filled.
+			var allActions = new List<string>();
 			m_LookupCategory = new Dictionary<string, string>();
 			m_Categories = new Dictionary<string, HistoryActionCategory>();
 			Type type = typeof(HistoryAction);
@@ -355,7 +355,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 						if (val != fieldInfo.Name)
 							continue;
 
-						m_AllActions.Add(val);
+						allActions.Add(val);
 
 						var category = attribute.Category;
 						// Uses the indexer rather than Add, so a repeated value overwrites instead
@@ -379,6 +379,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 					}
 				}
 			}
+			m_AllActions = allActions;
 		}
 
 		/// <summary>
