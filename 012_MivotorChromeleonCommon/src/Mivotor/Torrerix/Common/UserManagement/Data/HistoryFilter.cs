@@ -274,9 +274,9 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 						// unknown, nothing matches.
 						foreach (string a in HistoryAction.GetAllCategoryActions(c))
 						{
-							// Add throws on a duplicate key, so a category listed twice makes
-							// Matches throw.
-							m_AllowedActionDict.Add(a, 0);
+							// The indexer overwrites a duplicate key, so a category listed twice
+							// adds its actions only once.
+							m_AllowedActionDict[a] = 0;
 						}
 					}
 
