@@ -1013,6 +1013,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
       {
         record = m_Records[settingName];
         record.SetValue(settingObject);
+        record.LastChanged = DateTime.Now;
       }
       else
       {
@@ -1112,6 +1113,11 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
     /// </summary>
     public void WriteTo(ICmSerializationTarget target)
     {
+      if (m_Records == null)
+      {
+        return;
+      }
+
       List<UserProfileRecord> records = new List<UserProfileRecord>(m_Records.Values);
       if (records.Count > 0)
       {
