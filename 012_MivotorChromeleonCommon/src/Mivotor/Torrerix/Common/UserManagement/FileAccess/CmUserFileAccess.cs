@@ -1636,7 +1636,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.FileAccess
 				throw new ArgumentNullException("profileId");
 			}
 
-			string pathName = GetUserProfileFilePathName(orgUnitMountInfo, profileId);
+			string pathName = GetUserProfileNFPLocation(profileId);
 			return ReadUserProfile(pathName);
 		}
 
