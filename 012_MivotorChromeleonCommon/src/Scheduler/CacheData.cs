@@ -127,6 +127,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
         public void ReplaceDownTimes(IEnumerable<DownTime> downTimes)
         {
             m_DownTimes.Clear();
+            m_CurrentDowntime = null;
             foreach (var downTime in downTimes)
             {
                 AddDownTime(downTime);
