@@ -332,6 +332,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Clients
             {
                 //handle to null
             }
+            catch (InstrumentsTcpAddressException)
+            {
+                //handle to null
+            }
             catch (TimeoutException)
             {
                 //handle to null
