@@ -9,6 +9,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Actions
         { }
 
         private CleanupKeptRawData(CleanupKeptRawData other)
+            : base(other)
         {
         }
 
