@@ -6,6 +6,7 @@ using Mivotor.Chromeleon.Common.DataVaultUnavailability;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings;
 using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
@@ -194,6 +195,20 @@ namespace Mivotor.Chromeleon.Common.Tests
 
             Assert.Equal(new[] { "low", "high", "mid" }, new[] { queue.DequeueNext(), queue.DequeueNext(), queue.DequeueNext() }.Select(job => job.Identifier));
             Assert.Throws<EmptyQueueException>(() => queue.DequeueNext());
+        }
+    }
+
+    public class SchedulerTaskDataTests
+    {
+        [Fact]
+        public void SmartXSettingsCloneKeepsTicketAndStatus()
+        {
+            var settings = new SmartXSettings { UniqueTicketIdentifier = "T1", DownloadStatus = InstrumentsItemSubStatus.Done };
+
+            var clone = (SmartXSettings)settings.Clone();
+
+            Assert.Equal("T1", clone.UniqueTicketIdentifier);
+            Assert.Equal(InstrumentsItemSubStatus.Done, clone.DownloadStatus);
         }
     }
 }

@@ -24,6 +24,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings
         private SmartXSettings(SmartXSettings other)
             : base(other)
         {
+            m_EnumSerializationAdapterDownloadStatus = new EnumSerializationAdapter<InstrumentsItemSubStatus>();
             UniqueTicketIdentifier = other.UniqueTicketIdentifier;
             DownloadStatus = other.DownloadStatus;
             DownloadMessage = other.DownloadMessage;
