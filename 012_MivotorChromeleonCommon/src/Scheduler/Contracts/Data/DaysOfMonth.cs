@@ -55,7 +55,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
             else
             {
                 // Example: '32' passes the regex on its '3' but is rejected here.
-                if (Int32.Parse(stringDay) > 31)
+                int dayNumber;
+                if (!Int32.TryParse(stringDay, out dayNumber) || dayNumber > 31)
                 {
                     return;
                 }
