@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 		{
 			// Message and device name are strings and the Uri is immutable, so sharing them keeps
 			// the copy independent.
-			DiagnosticReadyCheckResultItem clone = new DiagnosticReadyCheckResultItem(this.Message, this.Level, this.SourceUrl , this.DeviceName);
+			DiagnosticReadyCheckResultItem clone = new DiagnosticReadyCheckResultItem { Message = this.Message, Level = this.Level, SourceUrl = this.SourceUrl, DeviceName = this.DeviceName };
 			// Not a constructor argument, so it is copied separately.
 			clone.SourcePositionId = this.SourcePositionId;
 			return clone;
