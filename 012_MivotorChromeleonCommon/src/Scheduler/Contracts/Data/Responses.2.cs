@@ -46,7 +46,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
 		#region Properties
 
-		// Not marked CmDataMember, so Removed is not part of the data contract shown here.
+		// Marked CmDataMember, so Removed is part of the data contract shown here.
+		[CmDataMember]
 		public bool Removed { get; set; }
 
 		#endregion
