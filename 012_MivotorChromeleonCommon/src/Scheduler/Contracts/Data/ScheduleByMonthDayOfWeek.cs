@@ -25,6 +25,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
         /// Gets or sets the weeks the task should triggered in the formerly choosen month
         /// </summary>
 #endif
+        [CmDataMemberAttribute]
         public Weeks Weeks { get; set; }
 
 #if !DP3332
