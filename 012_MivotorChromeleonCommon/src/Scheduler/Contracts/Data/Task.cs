@@ -280,11 +280,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
             if (memento == null)
                 return;
 
-            // The memento's objects are assigned directly, not copied, so restoring the same
-            // memento twice makes both tasks share one instance.
-            RegistrationInfo = memento.RegistrationInfo;
-            Settings = memento.Settings;
-            Definition = memento.Definition;
+            // The memento's objects are copied, so the task and the memento never share an instance.
+            RegistrationInfo = memento.RegistrationInfo == null ? null : memento.RegistrationInfo.Clone() as TaskRegistrationInfo;
+            Settings = memento.Settings == null ? null : memento.Settings.Clone() as TaskSettings;
+            Definition = memento.Definition == null ? null : memento.Definition.Clone() as TaskDefinition;
         }
 
         /// <summary>
