@@ -20,8 +20,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Trigger
         /// </summary>
         private Weekly(CalendarTrigger other) : base(other)
         {
-            // The interval is reset to 1 here and is not taken from the source.
-            m_ScheduleByWeek = new ScheduleByWeek { DaysOfWeek = DaysOfWeek.Today(), WeeksInterval = 1 };
+            // The interval is taken from the source.
+            m_ScheduleByWeek = new ScheduleByWeek { DaysOfWeek = DaysOfWeek.Today(), WeeksInterval = ((ScheduleByWeek)other.ScheduleType).WeeksInterval };
 
             // Removes the default "today" so only the source's days remain selected.
             m_ScheduleByWeek.DaysOfWeek.None();
