@@ -51,15 +51,16 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
             {
                 // Example: '5' already fails the regex; '41' passes on its '4' but parses to 41
                 // and is rejected.
-                if (System.Int32.Parse(stringWeek) > 4)
+                int number;
+                if (!System.Int32.TryParse(stringWeek, out number) || number < 1 || number > 4)
                 {
                     return;
                 }
             }
 
-            if (!m_SelectedWeeks.Contains(week))
+            if (!m_SelectedWeeks.Contains(stringWeek))
             {
-                m_SelectedWeeks.Add(week);
+                m_SelectedWeeks.Add(stringWeek);
             }
         }
 
