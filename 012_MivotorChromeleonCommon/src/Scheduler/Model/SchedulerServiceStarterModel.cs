@@ -291,9 +291,9 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Model
 				{
 					var win32Exception = ex.InnerException as Win32Exception;
 					Console.WriteLine(win32Exception.ErrorCode);
-					// An error code of 0x80004005 does not produce an error message; the others
+					// Win32 error 1056 does not produce an error message; the others
 					// are shown with the machine name.
-					if (win32Exception.ErrorCode == unchecked((int)0x80004005))
+					if (win32Exception.NativeErrorCode == 1056)
 					{
 						displayMessage = false;
 					}
