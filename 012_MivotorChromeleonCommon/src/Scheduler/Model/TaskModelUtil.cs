@@ -97,8 +97,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Model
                     foreach (var ahTrigger in dateTimeTriggers)
                     {
                         TaskTrigger localTrigger = ahTrigger;
-                        // Disabled date/time triggers and every manual trigger are dropped, so the
-                        // definition keeps only enabled date/time triggers.
+                        // Disabled date/time triggers are dropped; manual triggers are added back
+                        // after the enabled date/time triggers.
                         if (localTrigger.Enabled)
                         {
                             // A trigger that cannot be moved forward is logged and kept unchanged.
@@ -115,6 +115,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Model
                     foreach (TaskTrigger scheduleTrigger in updatedTriggers)
                     {
                         task.Definition.AddTaskTrigger(scheduleTrigger);
+                    }
+                    foreach (TaskTrigger manualTrigger in manualTriggers)
+                    {
+                        task.Definition.AddTaskTrigger(manualTrigger);
                     }
                 }
                 logger.Debug("Modification:" + (task.Settings.Enabled ? "Task enabled." : "Task disabled."));
