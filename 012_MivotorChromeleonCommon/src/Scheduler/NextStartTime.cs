@@ -379,14 +379,14 @@ namespace Mivotor.Chromeleon.Common.Scheduler
     }
 
     /// <summary>
-    /// Compares the raw trigger StartBoundry against LastUpdateSend converted to the server zone.
+    /// Compares the trigger StartBoundry and LastUpdateSend, both converted to the server zone.
     /// Both this check and the received-at-or-after-sent check must hold.
     /// </summary>
     private static bool IsStartable(TaskDefinition taskDefinition, TimeZoneInfo serverTimeZoneInfo)
     {
       var lastUpdateSend = ConvertToLocalServerTime(taskDefinition.LastUpdateSend, serverTimeZoneInfo);
       var lastUpdateReceived = ConvertToLocalServerTime(taskDefinition.LastUpdateReceived, serverTimeZoneInfo);
-      var hasTrigger = taskDefinition.Triggers.Any(taskTrigger => taskTrigger.Enabled && taskTrigger.StartBoundry >= lastUpdateSend);
+      var hasTrigger = taskDefinition.Triggers.Any(taskTrigger => taskTrigger.Enabled && ConvertToLocalServerTime(taskTrigger.StartBoundry, serverTimeZoneInfo) >= lastUpdateSend);
       var refreshState = lastUpdateReceived >= lastUpdateSend;
       return refreshState && hasTrigger;
     }
