@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
             // IsBlocked makes the reset happen once per instance, even if several Failed or
             // Finished statuses follow.
-            if (Status.ItemInstanceInfo.Status == TaskStatus.Failed || Status.ItemInstanceInfo.Status == TaskStatus.Finished)
+            if (Status.ItemInstanceInfo != null && (Status.ItemInstanceInfo.Status == TaskStatus.Failed || Status.ItemInstanceInfo.Status == TaskStatus.Finished))
             {
                 // this task uses item for log messages -> should not be null
                 if (!IsBlocked)
