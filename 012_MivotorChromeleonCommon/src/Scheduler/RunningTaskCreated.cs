@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
         {
             // Item and ItemInstanceInfo are cloned before use, and the clone starts with
             // IsStartingSoon true.
-            IRunningTaskStatus clone = new RunningTaskCreated((Task)Item.Clone(), (TaskInstanceInfo)ItemInstanceInfo.Clone());
+            IRunningTaskStatus clone = new RunningTaskCreated(Item == null ? null : (Task)Item.Clone(), (TaskInstanceInfo)ItemInstanceInfo.Clone());
             return clone;
         }
 
