@@ -65,12 +65,12 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
         public override object Clone()
         {
-            IRunningTaskStatus result = new RunningTaskStarted((Task)(Item.Clone()), (TaskInstanceInfo)(ItemInstanceInfo.Clone()));
+            IRunningTaskStatus result = new RunningTaskStarted((Task)(Item.Clone()), (TaskInstanceInfo)(ItemInstanceInfo.Clone()), Machine);
             return result;
         }
 
         /// <summary>
-        /// Needs Machine to be set; the two-argument constructor and Clone pass null, and then
+        /// Needs Machine to be set; the two-argument constructor passes null, and then
         /// EngineTime throws.
         /// </summary>
         private void UpdateTaskInfoInstance(TaskInstanceInfo taskInstanceInfo)
