@@ -99,8 +99,9 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                 lock (m_SyncWorkers)
                 {
                     // TryStopInstance releases the lock before this line runs, so the entry could
-                    // be gone by now. The indexer throws KeyNotFoundException if it is.
-                    if (this.m_Workers[task.Identifier].CanBeRemoved)
+                    // be gone by now. Nothing is removed here if it is.
+                    RunningTask worker;
+                    if (this.m_Workers.TryGetValue(task.Identifier, out worker) && worker.CanBeRemoved)
                     {
                         this.m_Workers.Remove(task.Identifier);
                         this.m_TaskDataQueues.ExtRemoveTaskData(task);
