@@ -8,8 +8,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler
     {
         /// <summary>
         /// Moves StartBoundry forward to the next run after currentDateTime. Returns false for
-        /// manual triggers and when the monthly search reaches an unselected month or finds no
-        /// usable day. Otherwise it returns true.
+        /// manual triggers, for weekly triggers with no selected day, and when the monthly search
+        /// reaches an unselected month or finds no usable day. Otherwise it returns true.
         /// </summary>
         public static bool UpdateCyclicTrigger(TaskTrigger activeTrigger, DateTime currentDateTime)
         {
@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                 var curWeekOfTheYear = GetWeekNumber(currentDateTime, currentCulture);
                 var nextday = (currentDateTime.TimeOfDay > settingsTime) ? 1 : 0;//like if current=09-10,saved=09-09,then initialize nextday=1 otherwise 0
                 DayOfWeek currentDayOfWeek = currentDateTime.AddDays(nextday).DayOfWeek;
-                while (!weeklySchedule.DaysOfWeek.IsSelectedDay(currentDayOfWeek))//select next date from current date
+                while (!weeklySchedule.DaysOfWeek.IsSelectedDay(currentDayOfWeek) && nextday < 8)//select next date from current date
                 {
                     nextday++;
                     try
@@ -85,6 +85,10 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                     catch (System.ArgumentException)//if date exceeds maximum
                     {
                     }
+                }
+                if (!weeklySchedule.DaysOfWeek.IsSelectedDay(currentDayOfWeek))
+                {
+                    return false;
                 }
                 var nextTime = currentDateTime.AddDays(nextday);
                 var nextTimeWeek = GetWeekNumber(currentDateTime, currentCulture);

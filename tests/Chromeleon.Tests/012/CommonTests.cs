@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.DataVaultUnavailability;
 using Mivotor.Chromeleon.Common.LicenseManagement;
 using Mivotor.Chromeleon.Common.Scheduler;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data;
 using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.AdditionalSettings;
+using Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.Trigger;
 using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
@@ -200,6 +202,19 @@ namespace Mivotor.Chromeleon.Common.Tests
 
     public class SchedulerTaskDataTests
     {
+        [Fact]
+        public void WeeklyTriggerWithoutDaysIsNotMoved()
+        {
+            var trigger = new Weekly { StartBoundry = DateTime.Now.AddDays(-1), Enabled = true };
+            ((ScheduleByWeek)trigger.ScheduleType).DaysOfWeek.None();
+            var moved = true;
+            var search = new Thread(() => moved = StartBoundryUpdater.UpdateCyclicTrigger(trigger, DateTime.Now)) { IsBackground = true };
+            search.Start();
+
+            Assert.True(search.Join(TimeSpan.FromSeconds(10)));
+            Assert.False(moved);
+        }
+
         [Fact]
         public void SmartXSettingsCloneKeepsTicketAndStatus()
         {
