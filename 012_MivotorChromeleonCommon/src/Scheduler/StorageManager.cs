@@ -183,9 +183,13 @@ namespace Mivotor.Chromeleon.Common.Scheduler
             if (task == null) {
                 return;
             }
-            // EndInvoke rethrows any exception from WriteToDisk, which then skips the state change
-            // below.
-            task.EndInvoke (ar);
+            // EndInvoke rethrows any exception from WriteToDisk; it is traced and the state change
+            // below still runs.
+            try {
+                task.EndInvoke (ar);
+            } catch (Exception ex) {
+                Trace.TraceError ("StorageManager failed to write data: {0}", ex);
+            }
             bool isLocked = false;
             try {
                 Monitor.Enter (s_SyncLockObject, ref isLocked);
