@@ -666,8 +666,11 @@ namespace Mivotor.Chromeleon.Common.Scheduler
       {
         var firstOrDefault = taskDataObject.Definition.Triggers.FirstOrDefault();
         // A non-cyclic task has its first trigger pushed to DateTime.MaxValue, so it will not
-        // start until it is set again; a task with no triggers would throw here.
-        firstOrDefault.StartBoundry = DateTime.MaxValue;
+        // start until it is set again; a task with no triggers is left without a trigger change.
+        if (firstOrDefault != null)
+        {
+          firstOrDefault.StartBoundry = DateTime.MaxValue;
+        }
       }
 
       // LastUpdateReceived is one second past now, the same offset used for observed tasks.
@@ -1166,6 +1169,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
       lock (SyncMetaDataList)
       {
+        m_TaskMetaDataList.QueueChanged -= OnMetaDataQueueChanged;
         m_TaskMetaDataList.Clear();
         // Setting the list to null makes the Ext save and disable methods do nothing afterwards;
         // most of the other members would throw.
