@@ -170,14 +170,14 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                 return false;
             }
 
-            // One disabled trigger aborts the whole update, but triggers earlier in the list keep
-            // the EndBoundry already set on them.
+            // One disabled trigger aborts the whole update before any trigger is changed.
+            if (triggers.Any(t => !t.Enabled))
+            {
+                return false;
+            }
+
             foreach (var trigger in triggers)
             {
-                if (!trigger.Enabled)
-                {
-                    return false;
-                }
                 trigger.EndBoundry = schedulerEngineTime.Now;
             }
 
@@ -355,9 +355,9 @@ namespace Mivotor.Chromeleon.Common.Scheduler
             if (nextStart <= schedulerEngineTime.Now ||
                 nextStart == DateTime.MaxValue)
             {
-                // A finished task is checked against ExpiresOnFailure, not ExpiresOnSuccess.
+                // A finished task is checked against ExpiresOnSuccess.
                 if (taskInstanceInfo.Status == TaskStatus.Finished &&
-                    !task.Settings.ExpiresOnFailure)
+                    !task.Settings.ExpiresOnSuccess)
                 {
                     canSetStart = true;
                 }
