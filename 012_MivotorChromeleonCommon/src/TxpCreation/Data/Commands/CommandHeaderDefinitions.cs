@@ -30,9 +30,6 @@ namespace Mivotor.Chromeleon.Common.TxpCreation.Data.Commands
 
 
     [ProtoContract]
-    [ProtoInclude(103, typeof(RemoveXVaultSequenceCommand))]
-    [ProtoInclude(102, typeof(SetRedirectInfoCommand))]
-    [ProtoInclude(101, typeof(RequestTxpCommand))]
     public class TxpCreationServiceCommand
     {
         #region methods
