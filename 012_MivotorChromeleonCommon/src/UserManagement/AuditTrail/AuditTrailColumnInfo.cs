@@ -111,9 +111,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.AuditTrail
                     m_DefaultWidth = 160;
                     break;
                 case COLUMN_ID_USER_ID:
-                    // This reuses the date-time header resource, so the user id column shows the
-                    // same header as the time column.
-                    m_HeaderText = UserManagementResources.AUDIT_COL_HEADER_DATE_TIME;
+                    // The user id column keeps the id as its header.
+                    m_HeaderText = id;
                     m_DefaultWidth = 80;
                     break;
                 case COLUMN_ID_USER:
