@@ -26,13 +26,13 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Commands
     }
 
     /// <summary>
-    /// This overload does not set m_LogonRole, so it stays Guid.Empty and the logonRole argument is
-    /// not used.
+    /// This overload also stores the silent LDAP logon flag; a null role maps to Guid.Empty.
     /// </summary>
     public LogonCommand(string userName, string password, Role logonRole, bool silentLdapLogon)
     {
       m_UserName = userName;
       m_Password = password;
+      m_LogonRole = (logonRole == null) ? Guid.Empty : logonRole.Id;
       m_SilentLdapLogon = silentLdapLogon;
     }
 
@@ -44,12 +44,13 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Commands
     }
 
     /// <summary>
-    /// Here, too, only the silent flag is stored, and m_LogonRole stays Guid.Empty.
+    /// Here, too, the silent flag is stored together with the role id.
     /// </summary>
     public LogonCommand(string userName, string password, Guid logonRoleId, bool silentLdapLogon)
     {
       m_UserName = userName;
       m_Password = password;
+      m_LogonRole = logonRoleId;
       m_SilentLdapLogon = silentLdapLogon;
     }
 
