@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Core
                 // Don't allow ANY password for 'Instrument', 'Scheduler'
                 return false;
             }
-            else if (policies.LdapLogonEnabled)
+            else if (policies.LdapLogonEnabled && user.SignaturePassword.UseLDAP)
             {
                 return VerifyLDAPPasswordForAllDomains(policies.LdapDomains, user.Name, password);
             }
