@@ -249,8 +249,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             // exception, unlike CopyFrom, which throws on null.
             if (null != policiesToCopy)
             {
-                // Copies field by field, so the two enum adapters end up shared by reference with
-                // the source rather than rebuilt.
+                // Copies field by field; the two enum adapters are rebuilt rather than shared
+                // with the source.
                 CopyFrom(policiesToCopy);
             }
             else
@@ -420,11 +420,10 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
         public LogonUserNameDefault LogonUserNameDefault
         {
             // Relies on the adapter being non-null, which every constructor and
-            // ClearToDefaultPolicies ensure. CopyFrom(Policies) copies whatever reference the
-            // source holds.
+            // ClearToDefaultPolicies ensure. CopyFrom(Policies) gives a new adapter, or null if
+            // the source holds null.
             get { return m_LogonUserNameDefault.Value; }
-            // Writes into the adapter instance. After CopyFrom(Policies) that instance is shared
-            // with the source object, so the source sees the change too.
+            // Writes into the adapter instance, which belongs to this object only.
             set { m_LogonUserNameDefault.Value = value; }
         }   // public LogonUserNameDefault LogonUserNameDefault
 
@@ -543,8 +542,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
         /// </summary>
         public LIMSReadyType LIMSTransferReady
         {
-            // Same rule as LogonUserNameDefault: this needs a non-null adapter, and after
-            // CopyFrom(Policies) the adapter is shared with the source object.
+            // Same rule as LogonUserNameDefault: this needs a non-null adapter, and
+            // CopyFrom(Policies) gives this object its own adapter.
             get { return m_LIMSTransferReady.Value; }
             // Changes the adapter in place rather than replacing it.
             set { m_LIMSTransferReady.Value = value; }
@@ -684,9 +683,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             // to this method, to the PoliciesSet overload, to ClearToDefaultPolicies and to
             // ToPoliciesSet, or it is silently dropped on copy.
             m_MinimalPasswordLength = policiesToCopy.m_MinimalPasswordLength;
-            // Copies the reference to the adapter, not its value, so both objects share one
-            // adapter until one of them is given a new one.
-            m_LogonUserNameDefault = policiesToCopy.m_LogonUserNameDefault;
+            // Copies the adapter, stored name included, so the two objects do not share one.
+            m_LogonUserNameDefault = EnumSerializationAdapter<LogonUserNameDefault>.CreateCopy(policiesToCopy.m_LogonUserNameDefault);
             m_LDAPLogonEnabled = policiesToCopy.m_LDAPLogonEnabled;
             m_LdapDomains = policiesToCopy.m_LdapDomains;
             m_SilentLDAPLogonAllowed = policiesToCopy.m_SilentLDAPLogonAllowed;
@@ -694,8 +692,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             m_SubmitterApproverDifferent = policiesToCopy.m_SubmitterApproverDifferent;
             m_ReviewerApproverDifferent = policiesToCopy.m_ReviewerApproverDifferent;
             m_UndoSignNeedsPassword = policiesToCopy.m_UndoSignNeedsPassword;
-            // Also a shared adapter reference, like m_LogonUserNameDefault.
-            m_LIMSTransferReady = policiesToCopy.m_LIMSTransferReady;
+            // Also a new adapter, like m_LogonUserNameDefault.
+            m_LIMSTransferReady = EnumSerializationAdapter<LIMSReadyType>.CreateCopy(policiesToCopy.m_LIMSTransferReady);
             m_ClientLockingDuration = policiesToCopy.m_ClientLockingDuration;
             m_ConsoleClosingDuration = policiesToCopy.m_ConsoleClosingDuration;
             m_WrongPasswordRetryLimit = policiesToCopy.m_WrongPasswordRetryLimit;
@@ -794,6 +792,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             m_LIMSTransferReady           = new EnumSerializationAdapter<LIMSReadyType>(LIMSReadyType.Never);
             // Zero here means no idle time has been configured for locking the workstation.
             m_ClientLockingDuration       = 0;
+            m_ConsoleClosingDuration      = 0;
             // Default of 5 wrong lock-screen passwords, the same value as the field initializer.
             m_WrongPasswordRetryLimit     = DEFAULT_WRONG_PASSWORD_RETRY_LIMIT;
             m_NotifyAccountLocked         = false;
