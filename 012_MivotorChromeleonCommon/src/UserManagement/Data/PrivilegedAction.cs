@@ -120,9 +120,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                     }
                 }
 
-                // Returns null for an unregistered id, despite the summary saying the id is
-                // returned.
-                return this.m_Name;
+                // Returns the id for an unregistered id, as the summary says.
+                return this.m_Name ?? this.m_Id;
             }
         }
 
