@@ -13,6 +13,7 @@ using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
+using ProtoBuf;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Common.Tests
@@ -95,6 +96,18 @@ namespace Mivotor.Chromeleon.Common.Tests
             Assert.Equal(new[] { reviewer.Id, admin.Id }, read.Select(entry => entry.Role.Id));
             Assert.Equal(new List<AccessControlEntryType> { AccessControlEntryType.Allow, AccessControlEntryType.Deny }, read.Select(entry => entry.EntryType).ToList());
             Assert.Empty(AccessControlHelper.StringToAcl(AccessControlHelper.AclToString(null)));
+        }
+    }
+
+    public class TimeRangeTests
+    {
+        [Fact]
+        public void HoursRangeKeepsItsUnitOnTheWire()
+        {
+            var read = Serializer.DeepClone(new TimeRange(2, TimeRangeType.Hours));
+
+            Assert.Equal(TimeRangeType.Hours, read.Type);
+            Assert.Equal(TimeSpan.FromHours(2), read.ToTimeSpan());
         }
     }
 

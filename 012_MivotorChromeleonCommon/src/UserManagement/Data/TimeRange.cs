@@ -157,8 +157,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 
         /// <summary>
         /// The stored number comes from TimeRangeSerializationType, so stored data does not depend
-        /// on the TimeRangeType numbering. Hours has no case in the getter and is written as
-        /// UnknownEnumValue.
+        /// on the TimeRangeType numbering.
         /// </summary>
         [ProtoMember(2, IsRequired = true)]
         private int ProtoSerialization_TimeRangeType
@@ -173,6 +172,8 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                         return (int)TimeRangeSerializationType.Seconds;
                     case TimeRangeType.Minutes:
                         return (int)TimeRangeSerializationType.Minutes;
+                    case TimeRangeType.Hours:
+                        return (int)TimeRangeSerializationType.Hours;
                     case TimeRangeType.Days:
                         return (int)TimeRangeSerializationType.Days;
                     case TimeRangeType.Weeks:
@@ -193,7 +194,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             set
             {
                 int eValue = value;
-                // Any number that is not recognised, and the Hours value, read back as
+                // Any number that is not recognised reads back as
                 // UnknownEnumValue, which makes ToTimeSpan, AddTo and SubtractFrom throw.
                 switch ( eValue )
                 {
@@ -208,6 +209,9 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                         break;
                     case (int)TimeRangeSerializationType.Minutes:
                         m_Type = new EnumSerializationAdapter<TimeRangeType>(TimeRangeType.Minutes);
+                        break;
+                    case (int)TimeRangeSerializationType.Hours:
+                        m_Type = new EnumSerializationAdapter<TimeRangeType>(TimeRangeType.Hours);
                         break;
                     case (int)TimeRangeSerializationType.Days:
                         m_Type = new EnumSerializationAdapter<TimeRangeType>(TimeRangeType.Days);

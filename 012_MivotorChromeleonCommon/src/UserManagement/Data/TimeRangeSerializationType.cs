@@ -13,6 +13,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
         Weeks = 5,
         Months = 6,
         Years = 7,
-        Unlimited = 8
+        Unlimited = 8,
+        Hours = 9
     }
 }
