@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
 			m_EmailAddress = userDataToCopy.EmailAddress;
 			m_LogonPassword = new PasswordData(userDataToCopy.LogonPassword);
 			m_SignaturePassword = new PasswordData(userDataToCopy.SignaturePassword);
-			m_RecentPasswordHashs = userDataToCopy.m_RecentPasswordHashs;
+			m_RecentPasswordHashs = userDataToCopy.m_RecentPasswordHashs == null ? null : new List<string>(userDataToCopy.m_RecentPasswordHashs);
 			m_Retired = userDataToCopy.m_Retired;
 			m_Interactive = userDataToCopy.m_Interactive;
 			m_OrgUnit = userDataToCopy.OrgUnit;
