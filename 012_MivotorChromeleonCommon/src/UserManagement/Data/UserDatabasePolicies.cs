@@ -396,6 +396,13 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                     OrgUnitsCanOverrideSignaturePrograms != other.OrgUnitsCanOverrideSignaturePrograms;
             if (different)
                 result.Add(PolicyDisplayName_SignaturePrograms);
+
+            different =
+                    EnforceAuthenticationForLockInjections != other.EnforceAuthenticationForLockInjections ||
+                    EnforceAuthenticationForUnlockInjections != other.EnforceAuthenticationForUnlockInjections ||
+                    OrgUnitsCanOverrideFurtherAuthentication != other.OrgUnitsCanOverrideFurtherAuthentication;
+            if (different)
+                result.Add(PolicyDisplayName_FurtherAuthentication);
             // Compares the mapped enum, so two different unknown stored numbers both read as
             // Unspecified and count as equal.
             different = PasswordRecoveryMode != other.PasswordRecoveryMode;
