@@ -340,9 +340,10 @@ namespace Mivotor.Chromeleon.Common.UserManagement.FileAccess
                     {
                         throw new Exception("CopyFile: Cannot copy file \"" + pathNameFrom + "\" to \"" + pathNameTo + "\". The target folder not exists.");
                     }
-                    // The copy is made through the text form of the content, so it gets a fresh
+                    // The copy is made from a clone of the byte content, so it gets a fresh
                     // write time instead of the source's.
-                    m_Files[localPathTo] = new FileObject(pathNameTo, localDirNameTo, m_Files[localPathFrom].FileContentAsString);
+                    var contentFrom = m_Files[localPathFrom].FileContent;
+                    m_Files[localPathTo] = new FileObject(pathNameTo, localDirNameTo, contentFrom == null ? null : (byte[])contentFrom.Clone());
                     return;
                 }
                 throw new Exception("CopyFile: Cannot overwrite file \"" + pathNameTo + "\".");
