@@ -2282,8 +2282,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
             }
             var setting = new UserProfileRecord(settingName, settingObject);
             var command = new ManageUserProfilesCommand();
-            var id = MakeProfileUserIdFromLoggedOnUser();
-            command.AddRecordToWrite(id, setting);
+            command.AddRecordToWrite(profileId, setting);
             ServiceConnection.ManageUserProfiles(command);
         }
 
@@ -2421,9 +2420,12 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
                 var auditTrailRecord = new AdminAuditTrailRecord(true);
                 auditTrailRecord.Operation = "FailedLogon";
                 auditTrailRecord.AdditionalInformation = comment;
-                auditTrailRecord.UserId = m_GlobalLogonUserData.User.Id;
-                auditTrailRecord.UserName = m_GlobalLogonUserData.User.Name;
-                auditTrailRecord.AffectedObject = m_GlobalLogonUserData.User.Name;
+                if (m_GlobalLogonUserData != null)
+                {
+                    auditTrailRecord.UserId = m_GlobalLogonUserData.User.Id;
+                    auditTrailRecord.UserName = m_GlobalLogonUserData.User.Name;
+                    auditTrailRecord.AffectedObject = m_GlobalLogonUserData.User.Name;
+                }
                 var auditTrailSlot = new AdminAuditTrailSlot("Logon", orgUnit);
                 AdminAuditTrail.AddRecord(auditTrailSlot, auditTrailRecord, null, true, true);
             }
