@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
 
 		
 		/// <summary>
-		/// All members except RefreshUserDatabasePolicies take this lock.
+		/// All members take this lock.
 		/// </summary>
 		private static readonly object m_Sync = new object();
 
@@ -139,31 +139,33 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
 		/// <param name="freshPolicies">The fresh policies for the specified org units or null. In the latter case just resets the effective policy.</param>
 		internal static void RefreshUserDatabasePolicies(Guid orgUnitId, UserDatabasePolicies freshPolicies = null)
 		{
-            // This method does not lock m_Sync, so it must not run at the same time as other
-            // members of this cache.
-            if (freshPolicies == null)
+            // This method locks m_Sync like the other members of this cache.
+			lock (m_Sync)
 			{
-				if (m_UserDatabasePolicies != null)
+				if (freshPolicies == null)
 				{
-					m_UserDatabasePolicies.Remove(orgUnitId);
+					if (m_UserDatabasePolicies != null)
+					{
+						m_UserDatabasePolicies.Remove(orgUnitId);
+					}
 				}
-			}
-			else
-			{
-				if (m_UserDatabasePolicies == null)
+				else
 				{
-					m_UserDatabasePolicies = new Dictionary<Guid, UserDatabasePolicies>();
+					if (m_UserDatabasePolicies == null)
+					{
+						m_UserDatabasePolicies = new Dictionary<Guid, UserDatabasePolicies>();
+					}
+
+					m_UserDatabasePolicies[orgUnitId] = freshPolicies;
 				}
+				
 
-				m_UserDatabasePolicies[orgUnitId] = freshPolicies;
-			}
-			
-
-			// The effective entry is always dropped, so the next lookup must derive it again from
-			// the fresh policies.
-			if (m_EffectiveUserDatabasePolicies != null)
-			{
-				m_EffectiveUserDatabasePolicies.Remove(orgUnitId);
+				// The effective entry is always dropped, so the next lookup must derive it again from
+				// the fresh policies.
+				if (m_EffectiveUserDatabasePolicies != null)
+				{
+					m_EffectiveUserDatabasePolicies.Remove(orgUnitId);
+				}
 			}
 		}
 	}
