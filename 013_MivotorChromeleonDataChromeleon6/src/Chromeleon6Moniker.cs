@@ -125,9 +125,8 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                     // Example: "CHM::\ds\f\sub\:R1\chrom" gives RawDataId "R1", Path "f/sub" and
                     // Name "chrom". The leading ':' is stripped from the raw data id.
                     m_RawDataId = fileHirachy[fileHirachy.Length - 2].TrimStart(new[] { ':' });
-                    // With exactly four segments, a chromatogram has a raw data id but no path,
-                    // and the third segment is dropped.
-                    if (fileHirachy.Length > 4)
+                    // With exactly four segments, the path is the single folder segment.
+                    if (fileHirachy.Length > 3)
                     {
                         m_Path = fileHirachy[1];
                         for (int i = 2; i < fileHirachy.Length - 2; i++)

@@ -53,6 +53,14 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         }
 
         [Fact]
+        public void ChromatogramMonikerKeepsItsOneFolder()
+        {
+            var moniker = new Chromeleon6Moniker(@"CHM::\Cm6Data\Assay.seq\:2\UV_VIS_1");
+            Assert.Equal("Assay.seq", moniker.Path);
+            Assert.Equal(@"Assay.seq\UV_VIS_1", moniker.PathName);
+        }
+
+        [Fact]
         public void SequenceIsReadWithItsInjections()
         {
             // The data folder of this computer's user, where the program keeps the vaults its own
