@@ -571,8 +571,8 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                 // InvalidCastException.
                 string name = ((DataItem) source).CreateCopyName(targetParent);
                 // If no item with the same name and type exists, Throw is kept only as a
-                // placeholder. It never triggers a throw, because it is only checked for SkipItem,
-                // Overwrite and Cancel.
+                // placeholder. It never triggers a throw, because Throw is only checked when such
+                // an item exists.
                 var overwriteAction = OverwriteOption.Throw;
                 IDataItem existingItem;
                 if (targetParent.Children.TryGetValue(name, source.GetType(), ParentChildRelationType.All,
@@ -582,6 +582,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                     if (overwriteAction == OverwriteOption.Cancel)
                     {
                         CopyCanceled = true;
+                    }
+                    else if (overwriteAction == OverwriteOption.Throw)
+                    {
+                        throw new InvalidOperationException();
                     }
                 }
 
