@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
             int offsetInSeconds = reader.ReadInt32();
             // The offset is stored in seconds, e.g. 3600 becomes +01:00.
-            this.BackupDateTimeOffset = new DateTimeOffset(dateTimeUtc, TimeSpan.FromSeconds(offsetInSeconds));
+            this.BackupDateTimeOffset = new DateTimeOffset(dateTimeUtc, TimeSpan.Zero).ToOffset(TimeSpan.FromSeconds(offsetInSeconds));
 
             string monikerInUtf16 = reader.ReadString();
             this.OriginalLocationMoniker = new Chromeleon6Moniker(monikerInUtf16);

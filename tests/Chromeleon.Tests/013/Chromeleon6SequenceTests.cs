@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
@@ -58,6 +59,18 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
             var moniker = new Chromeleon6Moniker(@"CHM::\Cm6Data\Assay.seq\:2\UV_VIS_1");
             Assert.Equal("Assay.seq", moniker.Path);
             Assert.Equal(@"Assay.seq\UV_VIS_1", moniker.PathName);
+        }
+
+        [Fact]
+        public void ArchiveKeepsItsBackupTime()
+        {
+            string file = Path.Combine(m_Folder, "assay.cmb");
+            using (var zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("catalogue.xml").Open()))
+            {
+                writer.Write(@"<Archive Title='Assay' BackupDate='2009-04-01T10:00:00+02:00' Moniker='DIR::\Cm6Data\Project'/>");
+            }
+            Assert.Equal("2009-04-01T10:00:00.0000000+02:00", new CmbArchiveDirectory(file).BackupDateTimeOffset.ToString("o"));
         }
 
         [Fact]
