@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.InjectionQuery
             {"injcomment", new ColumnInfo("smp_comment",
                     InjectionResources.Comment_DisplayName, typeof(string))},
             {"injtype", new ColumnInfo("smp_type",
-                    InjectionResources.Type_DisplayName, typeof(Cm6SampleType))},
+                    InjectionResources.Type_DisplayName, typeof(string))},
             { "injstatus", new ColumnInfo( "smp_status", 
                     InjectionResources.Status_DisplayName, typeof(string)
             )},
@@ -243,8 +243,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.InjectionQuery
                 else
                 {
                     // Any property type other than int, double or string stops decoding with an
-                    // exception. That includes the DateTime columns and the enum-typed injtype in
-                    // the injection map.
+                    // exception. That includes the DateTime columns.
                     throw new DataException("unsupported data type");
                 }
             }
