@@ -695,9 +695,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                             fractionsCombined.Add(fractionInfo);
                             fractionInfo = null;
                         }
-                        else if (info.StartTime >= fractionInfo.StartTime && info.EndTime > fractionInfo.EndTime)
+                        else if (info.StartTime >= fractionInfo.StartTime)
                         {
-                            fractionInfo.EndTime = info.EndTime;
+                            if (info.EndTime > fractionInfo.EndTime)
+                                fractionInfo.EndTime = info.EndTime;
                             foreach (string tubePosition in info.TubePositions)
                             {
                                 if (!fractionInfo.TubePositions.Contains(tubePosition))
