@@ -328,6 +328,16 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			private void BuildItemData()
 			{
 				BuildRetentionTimesAndSpectra();
+				if (m_Metadata == null)
+				{
+					m_Metadata = new SpectralFieldMetadata();
+					m_Metadata.DetectorType = m_ObjLocation.FieldType;
+					m_Metadata.IsTimeContinuous = false;
+					m_Metadata.RawSpectraKind = RawSpectraKind.Individual;
+					m_Metadata.ScanAxis = new Axis(string.Empty, string.Empty);
+					m_Metadata.SignalAxis = new Axis(string.Empty, string.Empty);
+					m_Metadata.TimeAxis = new Axis("min", string.Empty);
+				}
 				CollectStructuredMetadata();
 				m_Metadata.Name = m_Data.Item.Name;
 				m_Data.Metadata = m_Metadata;
@@ -630,7 +640,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
 				// An unparsable BackgroundID is logged and removed, so it is neither written out
 				// nor used when matching backgrounds.
-				var guidString = Properties.FirstOrDefault(i => string.Equals(i.Name, BackgroundID_ShortName));
+				var guidString = Properties.FirstOrDefault(i => string.Equals(i.ShortName, BackgroundID_ShortName));
 				if (guidString != null)
 				{
 					try
