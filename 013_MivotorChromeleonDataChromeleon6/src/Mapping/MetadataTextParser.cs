@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             string valueFull = text.Substring(valueStart, valueEnd - valueStart + 1).TrimStart(' ');
             // Trailing separators are trimmed; for "a=1, b=2" the first value becomes "1" rather
             // than "1, ".
-            string valueCut = valueFull.TrimEnd(' ', ',', ';', ':', '=');
+            string valueCut = valueFull.TrimEnd(' ', ',', ';', ':', '=', '\t', '\r', '\n');
 
             return valueCut;
         }

@@ -74,6 +74,14 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Tests
         }
 
         [Fact]
+        public void CommentNumberBeforeALineBreakStaysANumber()
+        {
+            var items = new Mapping.MetadataTextParser().Parse("Flow: 1.5 mL/min\r\nTemp: 30");
+            Assert.Equal(1.5, items[0].NumericValue);
+            Assert.Equal("mL/min", items[0].Unit);
+        }
+
+        [Fact]
         public void SequenceIsReadWithItsInjections()
         {
             // The data folder of this computer's user, where the program keeps the vaults its own
