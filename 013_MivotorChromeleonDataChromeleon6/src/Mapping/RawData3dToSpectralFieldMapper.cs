@@ -458,7 +458,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             // having been set by LoadData.
             if (DetectorType.ElectrochemicalArray == cm7Data.Metadata.DetectorType)
             {
-                double retentionTimeInSeconds = cm6TimeToSeconds*retentionTime*60;
+                double retentionTimeInSeconds = retentionTime*60;
                 AddAmperometryMetadata(metadata, cm6Data, spectrumIndex, retentionTimeInSeconds);
             }
 
