@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         }
 
         /// <summary>
-        /// Reuses the highest signature log entry only when its time or user matches the update
+        /// Reuses the highest signature log entry only when both its time and user match the update
         /// data; otherwise a fresh entry is built, so an unrelated signer is never attributed to
         /// this update.
         /// </summary>
@@ -67,10 +67,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             ITransactionLogEntry entryOfLastSigner = sequenceData.ElectronicSignature.GetLogEntryOfHighestSignatureState();
             if(entryOfLastSigner != null)
             {
-                // Either match is enough: the start time or an ordinal, case-sensitive user name
+                // Both must match: the start time and an ordinal, case-sensitive user name
                 // comparison.
                 if(entryOfLastSigner.StartTime.DateTime.Equals(updateDate)
-                   || entryOfLastSigner.User.Name.Equals(updateOperator, StringComparison.Ordinal))
+                   && entryOfLastSigner.User.Name.Equals(updateOperator, StringComparison.Ordinal))
                 {
                     return entryOfLastSigner;
                 }
