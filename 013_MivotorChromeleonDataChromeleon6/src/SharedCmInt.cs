@@ -13,13 +13,21 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
     public static class SharedCmInt
     {
         /// <summary>
-        /// One SDK instance per thread, while the logon flags are shared by all threads.
+        /// One SDK instance per thread, each with its own logon flags.
         /// </summary>
         [ThreadStatic]
         private static CmInt sm_CmInt;
 
+        [ThreadStatic]
         private static Boolean sm_SuccessfulLogon;
+        [ThreadStatic]
         private static Boolean sm_Initialized;
+
+        /// <summary>
+        /// Why the SDK was rejected; the SDK stays loaded with the changed FPU state, so every
+        /// later creation on any thread fails the same way instead of checking again.
+        /// </summary>
+        private static Exception sm_SdkRejection;
 
         internal static CmInt Instance
         {
@@ -51,6 +59,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
         private static void CreateCmIntAndLoadSDK()
         {
+            if (sm_SdkRejection != null)
+            {
+                throw new Chromeleon6SDKException(Resources.ErrorCM6SDKCannotBeLoaded, sm_SdkRejection);
+            }
             try
             {
                 if (sm_CmInt == null)
@@ -85,6 +97,11 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                 }
                 else
                 {
+                    sm_CmInt = null;
+                    if (e is NotSupportedException)
+                    {
+                        sm_SdkRejection = e;
+                    }
                     throw new Chromeleon6SDKException(Resources.ErrorCM6SDKCannotBeLoaded, e);
                 }
             }
