@@ -204,7 +204,18 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             var worker = new RestoreWorker(this, cmbFileName, selectedMonikers);
             using (var logReader = new LogReader(worker.LogFileName))
             {
-                var workerThread = new Thread(worker.DoRestore);
+                Exception restoreError = null;
+                var workerThread = new Thread(() =>
+                {
+                    try
+                    {
+                        worker.DoRestore();
+                    }
+                    catch (Exception ex)
+                    {
+                        restoreError = ex;
+                    }
+                });
                 workerThread.Name = "RestoreWorker";
                 workerThread.Start();
 
@@ -224,6 +235,12 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
 
                 // read remaining log entries, after cmb import signaled termination
                 logReader.ReadToEnd();
+
+                if (restoreError != null)
+                {
+                    // The worker's own exception reaches the caller, with its stack trace.
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(restoreError).Throw();
+                }
             }
         }
 
