@@ -239,33 +239,36 @@ namespace Mivotor.Chromeleon.CommonControls.DataVaultControl
                     {
                         wrapper.CheckAvailability();
                     }
-                    // Items.Add here and the selection changes below run on the pool thread, not
-                    // inside SafeInvoke.
-                    m_DataSourcesComboBox.Items.Add(wrapper);
-                    if (null != selectedWrapper)
+                    // Items.Add here and the selection changes below run inside SafeInvoke on the
+                    // UI thread.
+                    ControlHelper.SafeInvoke(this.m_DataSourcesComboBox, delegate
                     {
-                        bool multipleLocalFoundInList = false;
-                        foreach (DataVaultUiWrapper comboBoxItem in (from object item in m_DataSourcesComboBox.Items select item as DataVaultUiWrapper).Where(wr => null != wr && wr.Equals(selectedWrapper)))
+                        m_DataSourcesComboBox.Items.Add(wrapper);
+                        if (null != selectedWrapper)
                         {
-                            m_DataSourcesComboBox.SelectedItem = comboBoxItem;
-                            multipleLocalFoundInList = true;
-                            break;
-                        }
-                        // If the earlier selection is not in the list, it is added back so the
-                        // user's choice survives the refresh.
-                        if (!multipleLocalFoundInList)
-                        {
-                            m_DataSourcesComboBox.Items.Add(selectedWrapper);
-                            m_DataSourcesComboBox.SelectedItem = selectedWrapper;
-                        }
+                            bool multipleLocalFoundInList = false;
+                            foreach (DataVaultUiWrapper comboBoxItem in (from object item in m_DataSourcesComboBox.Items select item as DataVaultUiWrapper).Where(wr => null != wr && wr.Equals(selectedWrapper)))
+                            {
+                                m_DataSourcesComboBox.SelectedItem = comboBoxItem;
+                                multipleLocalFoundInList = true;
+                                break;
+                            }
+                            // If the earlier selection is not in the list, it is added back so the
+                            // user's choice survives the refresh.
+                            if (!multipleLocalFoundInList)
+                            {
+                                m_DataSourcesComboBox.Items.Add(selectedWrapper);
+                                m_DataSourcesComboBox.SelectedItem = selectedWrapper;
+                            }
 
-                    }
-                    else
-                    {
-                        m_DataSourcesComboBox.SelectedItem = wrapper;
-                    }
-                    RefreshDataSourceImages();
-                    this.Invalidate(true);
+                        }
+                        else
+                        {
+                            m_DataSourcesComboBox.SelectedItem = wrapper;
+                        }
+                        RefreshDataSourceImages();
+                        this.Invalidate(true);
+                    });
                 }
 
                 // The list is built outside SafeInvoke because the lock checks can wait up to two
