@@ -724,6 +724,7 @@ namespace Mivotor.Chromeleon.CommonControls.ExtractChannel
         void textBoxAdvChannelName_TextChanged(object sender, EventArgs e)
         {
             // Clear the auto-generate flag, the user is now in charge
+            m_ChannelName = textBoxAdvChannelName.Text;
             if (m_AutoGenerateChannelName)
             {
                 m_AutoGenerateChannelName = false;
