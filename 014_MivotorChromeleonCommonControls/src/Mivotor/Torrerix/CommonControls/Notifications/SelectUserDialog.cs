@@ -216,10 +216,10 @@ namespace Mivotor.Chromeleon.CommonControls.Notifications
       // Read the ID from the combo rather than LogonData, because the combo may hold a unit other
       // than the active one.
       m_OrgUnitFilter = SelectedOrgUnit.Id;
-      LoadItemsToList();
-      // Selection is cleared after the reload, so the reload still marks previously selected users
-      // who appear in the new unit.
+      // Selection is cleared before the reload, so the reload shows no users as selected.
       SelectedUsers.Clear();
+      LoadItemsToList();
+      buttonAdvOK.Enabled = SelectedUsers.Count > 0;
     }
 
     private void richListBoxUserAndGroups_SelectedIndexChanged(object sender, EventArgs e)
