@@ -370,7 +370,7 @@ namespace Mivotor.Torrerix.CommonControls.PlotControls
           // selection whose column or row vanished is cleared before the layout starts.
           BuildTableModel();
 
-          if (this.PlotPool.SelectedPlotItem != null &&
+          if (this.PlotPool != null && this.PlotPool.SelectedPlotItem != null &&
             // May be the selected column not exist in new layout.
             (this.m_ColumnDefinitions.Any(
             item => item.Key == this.PlotPool.SelectedPlotItem.ColumnKey) == false ||
