@@ -544,9 +544,9 @@ namespace Mivotor.Torrerix.CommonControls.PlotControls
 
         private void UpdateScrollBars(int visibleColumnCount, int visibleRowCount)
         {
-            // With a single column definition and wrapping, the range collapses to the visible
+            // With a single row definition and wrapping, the range collapses to the visible
             // count, leaving no horizontal range.
-            int colCount = Host.ColumnDefinitions.Count == 1 && Host.WrapColumns ? visibleColumnCount : Host.ColumnDefinitions.Count;
+            int colCount = Host.RowDefinitions.Count == 1 && Host.WrapColumns ? visibleColumnCount : Host.ColumnDefinitions.Count;
 
             // The horizontal bar is never shown while wrapping. Visibility is switched on the
             // bar's parent.
