@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
         {
             // A null result, from failure or a missing folder, leaves the progress image visible
             // rather than showing an empty grid.
-            if (!IsDisposed && !e.Cancelled && e.Result != null)
+            if (!IsDisposed && !e.Cancelled && e.Error == null && e.Result != null)
             {
                 m_GridListFolderItem.DataSource = e.Result;
                 m_PictureBoxProgress.Visible = false;
