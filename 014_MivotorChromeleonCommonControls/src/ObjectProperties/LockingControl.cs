@@ -406,7 +406,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             gridGroupingControl1.TableModel.ColWidths.ResizeToFit( GridRangeInfo.Table() );
             // The width of the date column after fitting becomes the minimum width the autosizer
             // leaves for the last column.
-            int column4W = gridGroupingControl1.TableModel.ColWidths[ "LockDate" ];
+            int column4W = gridGroupingControl1.TableModel.ColWidths[ gridGroupingControl1.TableDescriptor.NameToColIndex( "LockDate" ) ];
             gridLastColumnAutosizer = new GridLastColumnAutosizer( gridGroupingControl1 );
             gridLastColumnAutosizer.MinimumLastColumnWidth = column4W;
 
