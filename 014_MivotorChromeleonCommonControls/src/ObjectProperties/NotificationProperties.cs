@@ -167,7 +167,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                             throw new InvalidOperationException(Properties.Resources.NotificationErrNoRecipientCancelled);
                     }
                 }
-                m_NotificationItem.NotificationSettings = m_Settings;
+                m_NotificationItem.NotificationSettings = new NotificationSettings(m_Settings);
             }
         }
 
