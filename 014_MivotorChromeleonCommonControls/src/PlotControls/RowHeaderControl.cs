@@ -38,6 +38,8 @@ namespace Mivotor.Chromeleon.CommonControls.PlotControls
         protected override void OnPaintBackground(PaintEventArgs pevent)
         {
             // Darkening by only 0.05 keeps the horizontal gradient faint.
+            if (ClientRectangle.Width <= 0 || ClientRectangle.Height <= 0)
+                return;
             using (LinearGradientBrush b = new LinearGradientBrush(ClientRectangle, BackColor, ControlPaint.Dark(BackColor, 0.05f), 180))
             {
                 pevent.Graphics.FillRectangle(b, ClientRectangle);
