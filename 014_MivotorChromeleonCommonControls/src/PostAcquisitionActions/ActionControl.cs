@@ -40,7 +40,6 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             parentControl.Click += handler;
             foreach (Control c in parentControl.Controls)
             {
-                c.Click += handler;
                 NestedAddClick(c, handler);
             }
         }
@@ -50,7 +49,6 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             parentControl.Click -= handler;
             foreach (Control c in parentControl.Controls)
             {
-                c.Click -= handler;
                 NestedRemoveClick(c, handler);
             }
         }
