@@ -48,7 +48,8 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                 var converter = TypeDescriptor.GetConverter(typeof(SampleType));
                 // The combo holds the converter's own string forms, so converting back gives the
                 // matching SampleType.
-                var value = converter.ConvertFromString(m_cbaInjType.SelectedItem as string);
+                var text = m_cbaInjType.SelectedItem as string;
+                var value = text == null ? null : converter.ConvertFromString(text);
                 if (value != null)
                     return (SampleType)value;
 
