@@ -273,7 +273,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             {
                 // In the Validating handler an unparsable factor cancels the focus change. The
                 // Leave handler below stores the value but only flags the error.
-                Action.FactorA = Convert.ToDouble(m_tbFactorA.Text);
+                Action.FactorA = Convert.ToDouble(m_tbFactorA.Text, CultureInfo.InvariantCulture);
                 m_errorProvider.SetError(m_tbFactorA, string.Empty);
             }
             catch (Exception)
@@ -287,7 +287,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             try
             {
-                Action.FactorA = Convert.ToDouble(m_tbFactorA.Text);
+                Action.FactorA = Convert.ToDouble(m_tbFactorA.Text, CultureInfo.InvariantCulture);
                 m_errorProvider.SetError(m_tbFactorA, string.Empty);
             }
             catch (Exception)
@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             try
             {
-                Action.FactorB = Convert.ToDouble(m_tbFactorB.Text);
+                Action.FactorB = Convert.ToDouble(m_tbFactorB.Text, CultureInfo.InvariantCulture);
                 m_errorProvider.SetError(m_tbFactorB, string.Empty);
             }
             catch (Exception)
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
         {
             try
             {
-                Action.FactorB = Convert.ToDouble(m_tbFactorB.Text);
+                Action.FactorB = Convert.ToDouble(m_tbFactorB.Text, CultureInfo.InvariantCulture);
                 m_errorProvider.SetError(m_tbFactorB, string.Empty);
             }
             catch (Exception)
@@ -402,7 +402,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
 
         private void OnFixedSampleChannelTextChanged(object sender, EventArgs e)
         {
-            if (string.Compare(Action.FixedSampleAndChannel, m_tbFixedSampleChannel.Text) != 0)
+            if (string.Compare(ConciseFixedSampleAndChannel, m_tbFixedSampleChannel.Text) != 0)
             {
                 NewChannelNameProposal();
                 ValidateCurrentSampleChannel();
