@@ -488,7 +488,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
                                 var t = thisField.TypeDefinitionCollection[rec.MappingName] as ITypeNumeric;
                                 var entry = m_localData.Find(x => x.MappingName == rec.MappingName);
 
-                                entry.FieldStringValue = new StringValue(new TypeString(255, t.Default.ToString()));
+                                entry.FieldStringValue = new StringValue(new TypeString(255, thisField.TypeDefinitionCollection[rec.MappingName].UserInterfaceHelper.UseChoiceList ? t.DefaultUnit : t.Default.ToString()));
                             }
 
                             if (thisField.TypeDefinitionCollection[rec.MappingName] is ITypeDateTime)
