@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
 			// The minimum of -1 widens the designer range to take the action's bandwidth; these
 			// limits must be set before Value, or an out-of-range bandwidth would be rejected.
 			m_nudBandwidth.Minimum = -1;
-			m_nudBandwidth.Maximum = 999;
+			m_nudBandwidth.Maximum = Math.Max(m_nudBandwidth.Maximum, 999);
 			m_nudBandwidth.Value = Action.Bandwidth;
 
 			// The wavelength range comes from ScanMin and ScanMax, so the value is set again in

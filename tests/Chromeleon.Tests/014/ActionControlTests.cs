@@ -15,6 +15,14 @@ namespace Chromeleon.Tests.CommonControls
     public class ActionControlTests
     {
         [Fact]
+        public void AStoredBandwidthOf1000OpensAndStays()
+        {
+            var stored = new ExtractFrom3DAction(new StringValue(), new StringValue(), 254, 1000, false);
+            using (var control = new ExtractFrom3DControl(stored))
+                Assert.Equal(1000, ((ExtractFrom3DAction)control.BaseAction).Bandwidth);
+        }
+
+        [Fact]
         public void AFractionalFactorLeftUnchangedKeepsItsValueUnderACommaCulture()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
