@@ -792,10 +792,9 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
             else
             {
                 var lastEntry = m_localData[m_localData.Count - 1];
-                // This also clears the flag on the existing last row, so later edits to that row
-                // will overwrite the name the user typed.
-                lastEntry.ChannelNameEdited = false;
                 entry = new FilterPropertiesInfoEntry(lastEntry); // Make a copy
+                // Only the copy has its flag cleared; the existing last row keeps the name the user typed.
+                entry.ChannelNameEdited = false;
             }
 
             var suggestedName = ProposedChannelName(entry);
