@@ -185,7 +185,7 @@ namespace Mivotor.Chromeleon.CommonControls.TemplatePicker
         /// </summary>
         public IDataItem SelectedDataItem
         {
-            get { return m_SelectedButton != null ? m_SelectedButton.Tag as IDataItem : null; }
+            get { var item = m_SelectedButton != null ? m_SelectedButton.Tag as ExistingDataCategoryItem : null; return item != null ? item.DataItem : null; }
         }
 
         private void OnXmlTemplateButtonClick(object sender, EventArgs e)
