@@ -702,7 +702,16 @@ namespace Mivotor.Chromeleon.ConsoleFramework
 
             // The constructor attaches the new item to parent. The returned object is not needed
             // here.
-            new SpectraLibrary(name, parent);
+            try
+            {
+                new SpectraLibrary(name, parent);
+            }
+            catch
+            {
+                if (ts != null)
+                    ts.Dispose();
+                throw;
+            }
 
             // Set comment on transaction.
             if (ts != null)
@@ -794,7 +803,16 @@ namespace Mivotor.Chromeleon.ConsoleFramework
                 }
             }
 
-            new DataPresentationLayout(defaultName, doc.OuterXml, parent);
+            try
+            {
+                new DataPresentationLayout(defaultName, doc.OuterXml, parent);
+            }
+            catch
+            {
+                if (ts != null)
+                    ts.Dispose();
+                throw;
+            }
 
             // Set comment on transaction.
             if (ts != null)
