@@ -456,8 +456,8 @@ namespace Mivotor.Chromeleon.ConsoleFramework
     {
       lock (m_WorkerLock)
       {
-        // In Started or Running nothing is signalled, because the worker keeps pulling task lists
-        // until TryExtractTaskList fails.
+        // In Started nothing is signalled, because the worker has not begun pulling task lists yet.
+        // In Running the resume event is set so that a task added after the last list is not missed.
         switch (WorkerState)
         {
           case State.Stopped:
@@ -482,6 +482,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
             }
             break;
 
+          case State.Running:
           case State.Waiting:
             {
               // The AutoResetEvent releases the waiting worker once. WaitAny returns 0 and the
@@ -502,8 +503,10 @@ namespace Mivotor.Chromeleon.ConsoleFramework
       // creates a new thread and a new resume event.
       lock (m_WorkerLock)
       {
+        var resumeRequested = false;
         if (m_ResumeEvent != null)
         {
+          resumeRequested = m_ResumeEvent.WaitOne(0);
           m_ResumeEvent.Dispose();
           m_ResumeEvent = null;
         }
@@ -511,6 +514,11 @@ namespace Mivotor.Chromeleon.ConsoleFramework
         m_Worker = null;
 
         WorkerState = State.Stopped;
+
+        if (resumeRequested && !m_TerminateEvent.WaitOne(0))
+        {
+          StartWork();
+        }
       }
     }
 
@@ -645,7 +653,7 @@ namespace Mivotor.Chromeleon.ConsoleFramework
           ItemCache.Flush();
 
           // Waiting must be set before WaitAny, because StartWork signals the resume event only in
-          // this state. The loop ends on termination or after 30 seconds with no resume signal.
+          // the Running and Waiting states. The loop ends on termination or after 30 seconds with no resume signal.
           WorkerState = State.Waiting;
         }
         while (WaitHandle.WaitAny(waitHandles, s_DefaultWaitTime) == 0);
