@@ -251,8 +251,12 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
       {
          var startTime = m_UserDefinedUnavailability.StartTime;
          var duration = endTime - startTime;
-         // An end at or before the start does not wrap past midnight. For example, start 22:00 and
-         // end 02:00 gives -20 hours, which becomes 00:00:01.
+         // An end before the start wraps past midnight. For example, start 22:00 and end 02:00
+         // gives 4 hours. An end equal to the start becomes 00:00:01.
+         if (duration < TimeSpan.Zero)
+         {
+            duration = duration + TimeSpan.FromDays(1);
+         }
          if (duration <= TimeSpan.Zero)
          {
             duration = new TimeSpan(0, 0, 1);
