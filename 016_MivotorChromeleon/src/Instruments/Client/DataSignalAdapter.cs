@@ -105,12 +105,12 @@ namespace Mivotor.Chromeleon.Instruments.Client
             /// </returns>
             public int IndexAtOrAfter(double x)
             {
-                // The value from GetIndexBelow is passed on unchanged, and IndexAtOrBefore below
-                // returns one less. So the two results always differ by one: if this returns 5,
-                // IndexAtOrBefore returns 4.
+                // The value from GetIndexBelow is passed on, capped at the cached Count, and
+                // IndexAtOrBefore below returns one less. So the two results always differ by one:
+                // if this returns 5, IndexAtOrBefore returns 4.
                 var indexBelow = m_InstrumentSignal.Data.GetIndexBelow(x);
 
-                return indexBelow;
+                return Math.Min(indexBelow, this.m_Count);
             }
 
             /// <summary>
@@ -125,9 +125,9 @@ namespace Mivotor.Chromeleon.Instruments.Client
             /// </returns>
             public int IndexAtOrBefore(double x)
             {
-                var indexBelow = m_InstrumentSignal.Data.GetIndexBelow(x);
+                var indexBelow = Math.Min(m_InstrumentSignal.Data.GetIndexBelow(x), this.m_Count);
 
-                // One less than the GetIndexBelow value, so a value of 0 gives -1.
+                // One less than the capped GetIndexBelow value, so a value of 0 gives -1.
                 return indexBelow - 1;
             }
 
