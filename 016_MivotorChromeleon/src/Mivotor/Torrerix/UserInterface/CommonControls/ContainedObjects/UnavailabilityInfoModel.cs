@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             get
             {
                 // An empty schedule counts as no settings, the same as null.
-                return Unavailability != null && !m_Unavailability.IsEmpty;
+                return Unavailability != null && !Unavailability.IsEmpty;
             }
         }
 
@@ -324,7 +324,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
         internal Exception AskGlobalDiscovery()
         {
             // The discovery services give the schedule through the discovery access provider the
-            // program registers; without one (or without an answer) the data vault is asked.
+            // program registers; without one (or without an answer) the error is returned.
             UnavailabilitySchedule unavailability;
             Exception exception;
             if (!UnavailabilitySchedule.TryLoadViaDiscovery(ServiceLocator.GetService<IDiscoveryAccessProvider>(), m_DataSourceUri, out unavailability, out exception))
@@ -511,12 +511,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
 
         public override void Transfer()
         {
-            // The discovery service is tried first even with a connected store. The store itself
-            // is asked only if discovery throws, and then only the store's exception is kept.
-            InnerException = InfoModel.AskGlobalDiscovery();
+            // The connected store is asked first. The discovery service is asked only if the
+            // store throws, and then only the discovery exception is kept.
+            InnerException = InfoModel.AskDataVaultServer();
             if (InnerException != null)
             {
-                InnerException = InfoModel.AskDataVaultServer();
+                InnerException = InfoModel.AskGlobalDiscovery();
             }
 
             base.Transfer();
