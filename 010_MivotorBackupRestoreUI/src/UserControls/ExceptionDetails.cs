@@ -209,7 +209,13 @@ namespace Mivotor.BackupRestore.UI.UserControls
 			}
 			else
 			{
-				Clipboard.SetText(DetailedErrorMessage);
+				try
+				{
+					Clipboard.SetText(DetailedErrorMessage);
+				}
+				catch
+				{
+				}
 			}
 		}
 
