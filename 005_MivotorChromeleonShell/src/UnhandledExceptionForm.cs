@@ -186,7 +186,14 @@ namespace Mivotor.Chromeleon.Shell
             // string.
             if (exceptionInfo.Length > 0)
             {
-                Clipboard.SetText(exceptionInfo.ToString(), TextDataFormat.UnicodeText);
+                try
+                {
+                    Clipboard.SetText(exceptionInfo.ToString(), TextDataFormat.UnicodeText);
+                }
+                catch (Exception)
+                {
+                    // The clipboard may be held by another process; the copy is skipped.
+                }
             }
         }
 
