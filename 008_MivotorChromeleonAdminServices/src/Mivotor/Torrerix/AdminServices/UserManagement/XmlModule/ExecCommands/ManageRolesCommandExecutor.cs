@@ -697,6 +697,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
                     {
                         RegisterAffectedUser(userData);
                         userData.RemoveRole(role.Id);
+                        Module.MarkOrgUnitDataAsDirty(userData.OrgUnit);
                         // Don't register original role if the role is not affected otherwise.
                         // This is because role members normally are not visible in auditrail
                         // requests.
