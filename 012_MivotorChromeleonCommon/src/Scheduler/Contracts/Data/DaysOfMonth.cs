@@ -33,8 +33,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
 
         public void Select(String day)
         {
-            // Checks run on the trimmed text, while the argument as passed is what gets stored and
-            // compared.
+            // Checks run on the trimmed text, and the trimmed text is what gets stored and compared.
             String stringDay = day.Trim();
 
             if (!m_Regex.IsMatch(stringDay))
@@ -56,15 +55,15 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data
             {
                 // Example: '32' passes the regex on its '3' but is rejected here.
                 int dayNumber;
-                if (!Int32.TryParse(stringDay, out dayNumber) || dayNumber > 31)
+                if (!Int32.TryParse(stringDay, out dayNumber) || dayNumber < 1 || dayNumber > 31)
                 {
                     return;
                 }
             }
 
-            if (!m_SelectedDays.Contains(day))
+            if (!m_SelectedDays.Contains(stringDay))
             {
-                m_SelectedDays.Add(day);
+                m_SelectedDays.Add(stringDay);
             }
         }
 
