@@ -23,6 +23,8 @@ namespace Mivotor.Chromeleon.CommonControls.PlotControls
     {
       // Gradient from BackColor at the top to 5% darker at the bottom, angle 90; the brush is
       // released after each paint.
+      if (ClientRectangle.Width <= 0 || ClientRectangle.Height <= 0)
+        return;
       using (LinearGradientBrush linearGradientBrush = new LinearGradientBrush(ClientRectangle, BackColor, ControlPaint.Dark(BackColor, .05f), 90f))
         pevent.Graphics.FillRectangle(linearGradientBrush, ClientRectangle);
     }
