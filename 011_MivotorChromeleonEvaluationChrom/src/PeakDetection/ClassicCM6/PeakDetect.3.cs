@@ -851,10 +851,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 		{			
 			if (double.IsNaN(p.left_tngt.X) || double.IsNaN(p.right_tngt.X) || double.IsNaN(p.left_tngt.Y) || double.IsNaN(p.right_tngt.Y) || double.IsNaN(p.left_tngt_slope) || double.IsNaN(p.right_tngt_slope))
 				return false;
-			// Needs the baseline segment under the max. If the max lies outside every segment, the
-			// last segment is used.
+			// Needs the baseline segment under the max. If the max lies after every segment, the
+			// last segment is used; before the first one there is none.
 			IBaseline bl = GetBaseline(p.max.X);
-			if (bl.Count < 2)
+			if (bl == null || bl.Count < 2)
 				return false;
 			DataPoint blsi = bl[0];
 			DataPoint blsf = bl[1];
