@@ -32,8 +32,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler
     }
 
     /// <summary>
-    /// Returns one window per listed weekday, each starting at the next occurrence of that day on
-    /// or after the local time derived from now. Returns an empty list when loading fails or the
+    /// Returns one window per listed weekday, in local time: the window of that server weekday
+    /// that still runs at now, or else the next one. Returns an empty list when loading fails or the
     /// schedule is empty, never null.
     /// </summary>
     public static IEnumerable<DownTime> GetDownTimes(IDiscoveryAccessProvider discoveryAccessProvider, Uri requestedDataVaultUrl, DateTime now)
@@ -52,17 +52,19 @@ namespace Mivotor.Chromeleon.Common.Scheduler
       }
       else if (unavailability != null && !unavailability.IsEmpty)
       {
-        DateTime localTime = unavailability.GetUnavailabilityTimeInLocalTime(now);
+        DateTime serverNow = TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(now, DateTimeKind.Unspecified), TimeZoneInfo.Local, unavailability.TimeZone);
 
         foreach (DayOfWeek dayOfWeek in unavailability.Days)
         {
-          var startTime = localTime;
-          // Advances at most six days; for example, from a Thursday time, Monday is reached after
-          // four steps, keeping the same time of day.
-          while (startTime.DayOfWeek != dayOfWeek)
+          // Starts a day back in server time, so a window that began yesterday and still runs past
+          // midnight is found; the listed days are server weekdays. It advances at most seven days,
+          // keeping the same time of day.
+          var serverStartTime = serverNow.Date.AddDays(-1).Add(unavailability.StartTime);
+          while (serverStartTime.DayOfWeek != dayOfWeek || serverStartTime.Add(unavailability.Duration) <= serverNow)
           {
-            startTime = startTime.AddDays(1);
+            serverStartTime = serverStartTime.AddDays(1);
           }
+          var startTime = TimeZoneInfo.ConvertTime(serverStartTime, unavailability.TimeZone, TimeZoneInfo.Local);
 
           var downTime = new DownTime { StartBoundry = startTime };
           // The end is the start plus the duration, so a window can run into the next day.
