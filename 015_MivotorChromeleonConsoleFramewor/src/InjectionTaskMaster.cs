@@ -653,7 +653,8 @@ namespace Mivotor.Chromeleon.ConsoleFramework
           ItemCache.Flush();
 
           // Waiting must be set before WaitAny, because StartWork signals the resume event only in
-          // the Running and Waiting states. The loop ends on termination or after 30 seconds with no resume signal.
+          // the Running and Waiting states. The loop ends on termination or after 30 seconds with no
+          // resume signal.
           WorkerState = State.Waiting;
         }
         while (WaitHandle.WaitAny(waitHandles, s_DefaultWaitTime) == 0);

@@ -92,18 +92,18 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 		{
 			lock (this)
 			{
-			if (m_GlobalPolicies == null)
-			{
-				return null;
-			}
-		    PoliciesSet policies;
-		    if (!m_GlobalPolicies.TryGetValue(orgUnitId, out policies))
-		    {
-		        return null;
-		    }
-		    // Wraps the stored set; the returned object refers to the cached set, which CacheData
-		    // relies on when it merges into it.
-		    return new GlobalPolicies(policies);
+				if (m_GlobalPolicies == null)
+				{
+					return null;
+				}
+			    PoliciesSet policies;
+			    if (!m_GlobalPolicies.TryGetValue(orgUnitId, out policies))
+			    {
+			        return null;
+			    }
+			    // Wraps the stored set; the returned object refers to the cached set, which CacheData
+			    // relies on when it merges into it.
+			    return new GlobalPolicies(policies);
 			}
 		}
 

@@ -626,11 +626,11 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 			if (AreChromatogramsDependingOnOtherInjections(method))
 			{
 				var sequence = method.Sequence;
-				if (sequence != null && pendingTransactionCache.TryGetValue(sequence, out value))
+				if (sequence != null)
 				{
 					// The sequence entry keeps its value after it is read, so later methods in the
 					// same sequence are blocked by it as well.
-					pendingTransactionCache[sequence] = value;
+					pendingTransactionCache.TryGetValue(sequence, out value);
 				}
 			}
 
