@@ -518,12 +518,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             {
                 if (data != null && data.Length > 0)
                 {
-                    using (var stream = new MemoryStream(data))
-                    {
-                        // Returning disposes the stream, which GDI+ may still need for some image
-                        // formats. Any exception gives a null result.
-                        return Image.FromStream(stream);
-                    }
+                    // The stream is not disposed here, because GDI+ may still need it for the
+                    // image's lifetime. Any exception gives a null result.
+                    var stream = new MemoryStream(data);
+                    return Image.FromStream(stream);
                 }
             }
             catch
