@@ -427,7 +427,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
           // unless external objects are requested.
           if (!ShowExternalObjects && !ReferenceEquals(dataItem.Parent, ParentItem))  // check if we are a child layout
           {
-            return true;
+            return false;
           }
         }
 
