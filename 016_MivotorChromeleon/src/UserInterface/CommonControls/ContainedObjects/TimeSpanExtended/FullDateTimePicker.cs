@@ -113,11 +113,10 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.TimeS
         {
             get
             {
-                // DateTime equality compares ticks and ignores Kind. So this is true for a Utc
-                // value, and also whenever the local offset at that instant is zero. It reads the
+                // This is true only for a value whose Kind is Utc. It reads the
                 // stored value without calling ControlsToData, so it reflects the last Value get
                 // or set, not unread picker edits.
-                return (this.m_CurrentValue.ToUniversalTime() == this.m_CurrentValue);
+                return (this.m_CurrentValue.Kind == DateTimeKind.Utc);
             }
         }
         /// <summary>Gets or sets whether the UTC prompt checkbox is hidden or shown</summary>
@@ -185,10 +184,12 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.TimeS
         private void ControlsToData()
         {
             // Only the date part of the date picker and the time of day of the time picker are
-            // used. The result takes its Kind from the date picker's value.
+            // used. The result is Utc when the UTC checkbox is checked, otherwise it takes its
+            // Kind from the date picker's value, with Local in place of Utc.
             DateTime tmp = this.dateTimePickerDate.Value.Date;
             tmp = tmp.Add(this.dateTimePickerTime.Value.TimeOfDay);
-            this.m_CurrentValue = tmp;
+            DateTimeKind kind = tmp.Kind == DateTimeKind.Utc ? DateTimeKind.Local : tmp.Kind;
+            this.m_CurrentValue = DateTime.SpecifyKind(tmp, this.utcCheckBox.Checked ? DateTimeKind.Utc : kind);
         }
         /// <summary>copies the data from the underlying storage to the controls</summary>
         private void DataToControls()
@@ -200,6 +201,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects.TimeS
             // Value set can notify the host twice.
             this.dateTimePickerDate.Value = this.m_CurrentValue.Date;
             this.dateTimePickerTime.Value = new DateTime(ticks);
+            this.utcCheckBox.Checked = (this.m_CurrentValue.Kind == DateTimeKind.Utc);
         }
         /// <summary>raise the value changed event</summary>
         private void InvokeValueChanged(EventArgs e)
