@@ -307,7 +307,8 @@ namespace Mivotor.Chromeleon.CustomVariableManager
                     // may have changed since the last validation.
                     CustomVariableManagerHelper.Rename(m_CustomField, Context.FilteredFields, m_VariableName.Text, m_TextBoxDescription.Text);
                     Commit(dataSource);
-                    return true;
+                    return m_TransactionContext != null && m_TransactionContext.Transaction != null &&
+                           m_TransactionContext.Transaction.TransactionInformation.Status == TransactionStatus.Committed;
                 }
                 return false;
             }
@@ -384,11 +385,16 @@ namespace Mivotor.Chromeleon.CustomVariableManager
 
             try
             {
-                // The transaction is created only on the first commit and the context is kept in
-                // the field afterwards.
+                // The context is created only on the first commit and kept in the field
+                // afterwards; a transaction that is no longer active is replaced.
                 if (m_TransactionContext == null)
                 {
                     CreateTransaction(dataSource);
+                }
+                else if (m_TransactionContext.Transaction == null ||
+                         m_TransactionContext.Transaction.TransactionInformation.Status != TransactionStatus.Active)
+                {
+                    m_TransactionContext.Transaction = new CommittableTransaction(TimeSpan.MaxValue);
                 }
 
                 ((CommittableTransaction)m_TransactionContext.Transaction).Commit();
