@@ -299,10 +299,9 @@ namespace Mivotor.Chromeleon.CustomVariableManager
                     customFields.Add(field.MappingName, field);
                 }
 
-                // A short name already in use, the field's own current name included, only blocks
-                // the rename when the description is unchanged; when the description differs the
-                // rename goes ahead even with a duplicate name.
-                if (!CustomVariableManagerHelper.IsShortNameUsed(variableName, customFields) || (description != unmaskedDescription))
+                // A short name already in use blocks the rename, unless the name is kept as it is
+                // and only the description changes.
+                if ((variableName == customField.ShortName) || !CustomVariableManagerHelper.IsShortNameUsed(variableName, customFields))
                 {
                     // The rename goes through a new one-item collection, not through the
                     // collection that was passed in.
