@@ -493,7 +493,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             // The result is read only when the run was neither cancelled nor failed, because
             // RunWorkerCompletedEventArgs.Result throws in those cases. A cancelled run's result
             // is thrown away even though it was computed.
-            if (!e.Cancelled && !IsDisposed)
+            if (!e.Cancelled && !m_PendingRequest && !IsDisposed)
             {
                 if (e.Error != null)
                 {
@@ -522,7 +522,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             }
             else
             {
-                // This branch replays a request that came in while the cancelled run was still
+                // This branch replays a request that came in while the earlier run was still
                 // going. The restart can only happen after the old run has completed, because the
                 // worker cannot start again while busy.
                 if (m_PendingRequest)
