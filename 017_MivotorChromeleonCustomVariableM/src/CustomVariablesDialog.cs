@@ -116,10 +116,11 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             if (e != null)
             {
                 this.m_ButtonOk.Enabled = e.Data;
-                // Add stays enabled while the list is empty, even when the state is invalid, so
-                // the user can still create a first variable.
-                this.m_ButtonAdd.Enabled = (this.m_CustomVariableManagerControl.Count <= 0) || e.Data;
-                this.m_ButtonDelete.Enabled = e.Data;
+                // For a user with the modify privilege, Add stays enabled while the list is empty,
+                // even when the state is invalid, so the user can still create a first variable.
+                bool canModify = Chromeleon.Common.UserManagement.Logon.LogonData.HasPrivilege("ModifyDataVaultCustomVariables");
+                this.m_ButtonAdd.Enabled = canModify && ((this.m_CustomVariableManagerControl.Count <= 0) || e.Data);
+                this.m_ButtonDelete.Enabled = canModify && e.Data;
             }
         }
 
