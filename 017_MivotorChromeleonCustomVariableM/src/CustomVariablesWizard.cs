@@ -373,6 +373,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
         {
             if (disposing)
             {
+                CustomVariableManagerHelper.StateChanged -= OnStateChanged;
                 if (components != null)
                 {
                     components.Dispose();
