@@ -235,7 +235,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             var first = m_EmptyValueRow.Visible ? 0 : 1; //If the empty row is visible, skip it.
             for (var i = first; i <= m_GridControl.RowCount - 1; i++)
             {
-                var strValue = m_GridControl[0, i].Value as string ?? string.Empty;
+                var strValue = (m_GridControl[0, i].Value as string ?? string.Empty).Trim();
 
                 //Trim any user whitespace
                 m_GridControl[0, i].Value = strValue.Trim();
@@ -496,10 +496,12 @@ namespace Mivotor.Chromeleon.CustomVariableManager
                 for (var i = firstRow; i < m_GridControl.RowCount; i++)
                 {
                     var discreteValue = m_GridControl[0, i].Tag as DiscreteValue<double>;
-                    // The default survives only if a visible row matches both its name and its
-                    // number.
-                    if (defaultValue.Name == discreteValue.Name && defaultValue.Value.EpsilonEquals(discreteValue.Value))
+                    // The default survives if a visible row matches its number; the row's current
+                    // name is taken over.
+                    if (defaultValue.Value.EpsilonEquals(discreteValue.Value))
                     {
+                        m_DefaultValue.Text = m_GridControl[0, i].Value as string;
+                        m_DefaultValue.Tag = discreteValue;
                         return;
                     }
                 }
