@@ -183,7 +183,9 @@ namespace Mivotor.Chromeleon.CustomVariableManager
 
       if (IsDefaultValueValid())
       {
-        m_TypeNumeric.Default = Convert.ToDouble(m_NumericDefault.Value);
+        m_TypeNumeric.Default = string.IsNullOrEmpty(m_NumericDefault.Text)
+          ? (double?)null
+          : Convert.ToDouble(m_NumericDefault.Value);
         m_TypeChangedEventManager.RaiseEvent(this);
       }
 
