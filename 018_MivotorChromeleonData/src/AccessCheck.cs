@@ -527,6 +527,10 @@ namespace Mivotor.Chromeleon.Data
       {
         // the following users always have full rights for all items
 
+        // check whether user is IS
+        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_INSTRUMENT_SERVER)
+          return true;
+
         // check whether user is SCHEDULER
         if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_SCHEDULER)
           return true;
