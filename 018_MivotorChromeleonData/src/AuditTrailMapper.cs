@@ -685,7 +685,14 @@ namespace Mivotor.Chromeleon.Data
                     if (nextReadPosition - readPosition != previousChunkSize)
 				        chunk = new byte[nextReadPosition - readPosition];
 
-				    rawStream.Read(chunk, 0, chunk.Length);
+                    int filled = 0;
+                    while (filled < chunk.Length)
+                    {
+                        int read = rawStream.Read(chunk, filled, chunk.Length - filled);
+                        if (read <= 0)
+                            throw new EndOfStreamException();
+                        filled += read;
+                    }
 
                     // The server may issue or change the transaction id. It is saved on the item
                     // after each chunk, together with the resume position, so a failure can
