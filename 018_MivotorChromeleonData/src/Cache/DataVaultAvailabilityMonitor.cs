@@ -603,7 +603,7 @@ namespace Mivotor.Chromeleon.Data.Cache
             {
                // Entries for this machine and for loopback hosts never expire and stay in the
                // cache indefinitely.
-               if (!uri.DnsSafeHost.Equals(Environment.MachineName) && !uri.IsLoopback)
+               if (!uri.DnsSafeHost.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase) && !uri.IsLoopback)
                {
                   IAccessInfo info = m_DataVaultAvailabilityCache.Read(uri.GetDataVaultUrl());
                   if (timeLimit > info.LastUpdate)
