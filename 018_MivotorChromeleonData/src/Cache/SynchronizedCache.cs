@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.Data.Cache
 
                   // A host that matches the machine name or is loopback counts as local. Such
                   // entries are also the ones RemoveOlderThan never removes.
-                  if (uriToAdd.DnsSafeHost.Equals(Environment.MachineName) || uriToAdd.IsLoopback)
+                  if (uriToAdd.DnsSafeHost.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase) || uriToAdd.IsLoopback)
                   {
                      InsertConnectedBeforeDisconnected(keyValuePair, localCurrentlyAvailable, uriToAdd);
                   }
