@@ -210,10 +210,9 @@ namespace Mivotor.Chromeleon.Data {
         if ((e.PropertyName == string.Empty) || e.PropertyName.Equals("DefaultUnit")) {
           // The TypeDefinition for a custom field has changed, so update the SymbolManager.
 
-          ICustomField cf = CustomFields.OfType<ICustomField>().FirstOrDefault(cf_ => cf_.TypeDefinition == (sender as Chromeleon.Common.DataTypes.IType));
-          // Only the first field using this type definition is refreshed; other fields that share
-          // the same instance keep their old symbol.
-          if (cf != null) {
+          // Every field using this type definition is refreshed, including fields that share
+          // the same instance.
+          foreach (ICustomField cf in CustomFields.OfType<ICustomField>().Where(cf_ => cf_.TypeDefinition == (sender as Chromeleon.Common.DataTypes.IType))) {
             HandleCustomFieldPropertyChanged(cf);
           }
         }
