@@ -370,6 +370,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 using (new RawFileOperationScope())
                 {
+				    Stream inputStream = null;
 				    try
 				    {
 				        // Integrity checking of the source is switched off only while its stream
@@ -379,7 +380,7 @@ namespace Mivotor.Chromeleon.Data
 
 				        // get data from current source item
 				        var sourceDataAdapter = sourceDataSource.ConnectionAdapter as DbConnectionAdapter;
-				        Stream inputStream = CustomRawItemMapper.GetStreamFromFile(sourceItem, sourceDataAdapter);
+				        inputStream = CustomRawItemMapper.GetStreamFromFile(sourceItem, sourceDataAdapter);
 
 				        // set new data source (current source may be sceneries, need store data in common raw file)
 				        // if item was copied, its parent still contains only fileId,
@@ -405,6 +406,8 @@ namespace Mivotor.Chromeleon.Data
 				    }
 				    finally
 				    {
+				        if (inputStream != null)
+				            inputStream.Dispose();
 				        sourceItem.SkipIntegrityCheck = false;
 				    }
 				}
@@ -506,8 +509,8 @@ namespace Mivotor.Chromeleon.Data
 
 			using (new RawFileOperationScope())
 			{
-                var stream = DownloadCustomRawFile();
-                stream.CopyTo(writer.BaseStream);
+                using (var stream = DownloadCustomRawFile())
+                    stream.CopyTo(writer.BaseStream);
 			}
 		}
 
