@@ -70,7 +70,7 @@ namespace Mivotor.Chromeleon.Data
       // Pinned before the read so the data cannot be released while it is being filled.
       m_DataReference.Strength = ReferenceStrength.Hard;
       TData data;
-      source.ReadObject("Data", Data, true, out data);
+      source.ReadObject("Data", m_DataReference.Target, true, out data);
       // Back-reference from the data to its owning item, needed before the data is published.
       data.Item = this;
 
