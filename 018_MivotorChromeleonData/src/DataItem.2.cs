@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.Data
 				else
 				{
 					var parentItem = Parent as DataItem;
-					sequence = parentItem.GetCurrentSequence();
+					sequence = (parentItem != null) ? parentItem.GetCurrentSequence() : null;
 				}
 			}
 			return (sequence);
@@ -528,7 +528,7 @@ namespace Mivotor.Chromeleon.Data
 				else if (parent != null)
 				{
 					// Moved within same parent-child relation (just swap)
-					ItemList itemList = ((ChildCollection) parent.Children).GetList(this.GetType(), ParentChildRelationType.None);
+					ItemList itemList = ((ChildCollection) parent.Children).GetList(this.GetType(), ParentRelation);
 					int _oldIndex = itemList.IndexOf(this);
 					itemList.MoveInternal(index, this);
 					// Raise an event on the new list
