@@ -519,7 +519,7 @@ namespace Mivotor.Chromeleon.Data
                 }
 
                 // Each pass must remove at least one entry, or the loop stops. A pass that removes
-                // nothing ends the loop unless the copy was aborted. This keeps an inconsistent
+                // nothing ends the loop. This keeps an inconsistent
                 // history from looping forever.
                 while (childrenMap.Count > 0)
                 {
@@ -581,9 +581,9 @@ namespace Mivotor.Chromeleon.Data
                             }
                         }
                     }
-                    // An aborted copy keeps looping while entries remain, because each pass still
-                    // removes matched children from the map.
-                    if (!copyAborted.Aborted && childrenMap.Count == childrenCount)
+                    // An aborted copy keeps looping while each pass still removes matched
+                    // children from the map.
+                    if (childrenMap.Count == childrenCount)
                     {
                         break;
                     }
@@ -659,10 +659,13 @@ namespace Mivotor.Chromeleon.Data
                                         IDataItemVersionInfo nextOriginVersionInfo = orderedVersions[skipOverIndex];
                                         bool isNextVersionCurrent = IsCurrentVersion && nextOriginVersionInfo.InvalidationLogEntry == null;
                                         long nextVersionCreateTransactionNumber = isNextVersionCurrent ? CurrentVersionTransactionNumber : nextOriginVersionInfo.CreationTransactionNumber;
-                                        // This lookup assumes every later version was loaded. A
-                                        // version that was skipped or not found is missing from
-                                        // the map, and the indexer then throws.
-                                        IDataItem nextOriginVersion = originalVersions[nextVersionCreateTransactionNumber];
+                                        // A later version that was skipped or not found is
+                                        // missing from the map, and the merge stops there.
+                                        IDataItem nextOriginVersion;
+                                        if (!originalVersions.TryGetValue(nextVersionCreateTransactionNumber, out nextOriginVersion))
+                                        {
+                                            break;
+                                        }
                                         ChildCollection nextChildrenCollection = (nextOriginVersion as IParentItem).Children as ChildCollection;
                                         ItemList nextChildrenList = nextChildrenCollection.GetList(itemOrder.Type, itemOrder.RelationType);
                                         bool equalRelativeIds = true;
