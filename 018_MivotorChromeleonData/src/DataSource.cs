@@ -670,6 +670,7 @@ namespace Mivotor.Chromeleon.Data
             // ConnectionParametersPropertyChanged. Edits to this clone are therefore not caught,
             // unlike clones made in the constructor or the getter.
             m_ConnectionParameters = connectionParameters.Clone() as DataVaultConnectionParameters;
+            m_IsControllerVault = null;
         }
 
         /// <summary>
@@ -679,7 +680,8 @@ namespace Mivotor.Chromeleon.Data
         {
             get
             {
-                // The result is computed once and cached until DisposeDataForReload resets it. The
+                // The result is computed once and cached until DisposeDataForReload or
+                // SetConnectionParameters resets it. The
                 // host is asked only when no parameters are cached and the cache isn't in setup.
                 // Otherwise, or when the host call fails, the flag comes from the connection
                 // parameters.
