@@ -199,11 +199,15 @@ namespace Mivotor.Chromeleon.Data
 
                     // Pass 1 drops later entries that share an Id with an earlier entry but differ
                     // in name (case-sensitive). The earlier entry wins, so a non-public or legacy
-                    // vault, added before the public list, is kept over its public twin. Entries
-                    // with the same Id and the same name are left in place.
-                    if (dataItemInfo.Id == itemToCompare.Id && !dataItemInfo.Name.Equals(itemToCompare.Name))
+                    // vault, added before the public list, is kept over its public twin. Later
+                    // entries with the same Id and the same name are dropped too, without logging.
+                    if (dataItemInfo.Id == itemToCompare.Id)
                     {
-                        Log.ErrorFormat(CultureInfo.CurrentCulture, "[{0}] LoadChildren: \"Duplicate data vault id\" Id=\"{1}\" Name1=\"{2}\" Name2=\"{3}\"", Cache.CacheId, dataItemInfo.Id, dataItemInfo.Name, itemToCompare.Name);
+                        if (!dataItemInfo.Name.Equals(itemToCompare.Name))
+                        {
+                            Log.ErrorFormat(CultureInfo.CurrentCulture, "[{0}] LoadChildren: \"Duplicate data vault id\" Id=\"{1}\" Name1=\"{2}\" Name2=\"{3}\"", Cache.CacheId, dataItemInfo.Id, dataItemInfo.Name, itemToCompare.Name);
+                        }
+
                         result.RemoveAt(k);
                         // Step back so the entry that moved into slot k after RemoveAt is compared
                         // too; without this, one of two neighbouring duplicates would be skipped.
