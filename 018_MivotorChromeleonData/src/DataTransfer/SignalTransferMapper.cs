@@ -81,7 +81,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
                 }
 
                 // GetMetadata can return null when the signal has no MetaData, writer or reader;
-                // the reads below would then throw.
+                // the reads below are then skipped.
                 ISignalMetadata metadata = this.GetMetadata(signalData);
                 AxisDataMapper axisDataMapper = new AxisDataMapper();
 
@@ -104,27 +104,33 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
                 data.RawFileId = rawFileId;
                 data.RawFileHash = rawFileHash;
 
-                // Hold periods travel together with StepMin and StepMax as one XML string in
-                // Metadata.
-                string holdPeriods = this.SerializeHoldPeriods(metadata);
-                data.Metadata = holdPeriods;
-                data.DataPointCount = metadata.DataPointCount;
-                data.TimeAxis = axisDataMapper.ObjectToTransfer(metadata.TimeAxis);
-                data.SignalAxis = axisDataMapper.ObjectToTransfer(metadata.SignalAxis);
-                data.Label = metadata.Label;
-                data.IsEvaluated = metadata.IsEvaluated;
-                data.IsContinuous = metadata.IsContinuous;
-                data.IsFinished = metadata.IsFinished;
-                data.DetectorDevice = metadata.DetectorDevice;
-                data.DriverId = metadata.DriverId;
-                data.User = metadata.User;
-                data.LegacyDetectorRangeMax = metadata.LegacyDetectorRangeMax;
-                data.LegacyFactor = metadata.LegacyFactor;
+                if (metadata != null)
+                {
+                    // Hold periods travel together with StepMin and StepMax as one XML string in
+                    // Metadata.
+                    string holdPeriods = this.SerializeHoldPeriods(metadata);
+                    data.Metadata = holdPeriods;
+                    data.DataPointCount = metadata.DataPointCount;
+                    data.TimeAxis = axisDataMapper.ObjectToTransfer(metadata.TimeAxis);
+                    data.SignalAxis = axisDataMapper.ObjectToTransfer(metadata.SignalAxis);
+                    data.Label = metadata.Label;
+                    data.IsEvaluated = metadata.IsEvaluated;
+                    data.IsContinuous = metadata.IsContinuous;
+                    data.IsFinished = metadata.IsFinished;
+                    data.DetectorDevice = metadata.DetectorDevice;
+                    data.DriverId = metadata.DriverId;
+                    data.User = metadata.User;
+                    data.LegacyDetectorRangeMax = metadata.LegacyDetectorRangeMax;
+                    data.LegacyFactor = metadata.LegacyFactor;
+                }
 
                 // if this is Chromeleon 7.3 or higher, transfer additional data (will be null in versions before)
                 if (signalData.Item.CurrentTypeVersion >= Signal.TypeVersionWithAdditionalData)
                 {
-                    this.AssignAdditionalDataFromMetadata(signalData.AdditionalData, metadata);
+                    if (metadata != null)
+                    {
+                        this.AssignAdditionalDataFromMetadata(signalData.AdditionalData, metadata);
+                    }
                     byte[] additionalData = this.CompressAdditionalData(signalData.AdditionalData);
                     data.AdditionalData = additionalData;
                 }
