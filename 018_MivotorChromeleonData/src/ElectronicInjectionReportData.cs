@@ -102,10 +102,10 @@ namespace Mivotor.Chromeleon.Data
 
             // The spreadsheet is written only when the target defines SerializeRawData; otherwise
             // it is left out entirely.
-            if (target.Conditions.GetDefinedValue("SerializeRawData") != null)
+            if (target.Conditions.GetDefinedValue("SerializeRawData") != null && m_CompressedSpreadsheet != null)
             {
                 // Base64 keeps the binary image intact inside a string field. A null spreadsheet
-                // makes Convert throw here.
+                // is left out, and reading it back yields null.
                 var asString = Convert.ToBase64String(m_CompressedSpreadsheet);
                 target.WriteString("CompressedSpreadsheet", asString);
             }
