@@ -25,12 +25,7 @@ namespace Mivotor.Chromeleon.Data
         internal ExtendedItemDeletedArgs(T item, int index)
             : base(ListChangedType.ItemDeleted, index, index)
         {
-            // A null item is rejected, so AffectedItem is never null for a reference type.
-            if(item == null)
-            {
-                throw new ArgumentNullException("item");
-            }
-
+            // A null item is accepted, so AffectedItem may be null for a reference type.
             m_AffectedItem = item;
         }
         #endregion
