@@ -406,14 +406,14 @@ namespace Mivotor.Chromeleon.Data
                 throw new ArgumentNullException("fieldB");
             }
 
-            // Only the three names and the number of type definitions are compared; the keys and
-            // values of the definitions are not looked at. Two fields with matching names and one
-            // definition each compare true even if those definitions differ. A null name on fieldA
-            // throws NullReferenceException.
+            // The three names, the number of type definitions and each definition's key and value
+            // are compared. A null name on fieldA throws NullReferenceException.
             if (fieldA.MappingName.Equals(fieldB.MappingName)
                 && fieldA.LongName.Equals(fieldB.LongName)
                 && fieldA.ShortName.Equals(fieldB.ShortName)
-                && fieldA.TypeDefinitionCollection.Count == fieldB.TypeDefinitionCollection.Count)
+                && fieldA.TypeDefinitionCollection.Count == fieldB.TypeDefinitionCollection.Count
+                && fieldA.TypeDefinitionCollection.All(curEntry => fieldB.TypeDefinitionCollection.ContainsKey(curEntry.Key)
+                    && object.Equals(curEntry.Value, fieldB.TypeDefinitionCollection[curEntry.Key])))
             {
                 return true;
             }
