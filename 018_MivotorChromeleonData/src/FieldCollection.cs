@@ -310,10 +310,10 @@ namespace Mivotor.Chromeleon.Data
    {
     if (src.Name == "Item")
     {
-     // Items.Add bypasses InsertItem, so loaded fields get no PropertyChanged subscription and no
-     // CollectionChanged is raised.
+     // Add goes through InsertItem, which subscribes to PropertyChanged, checks the mapping name
+     // and raises CollectionChanged.
      IField item = src.ReadKnownObject<IField>(string.Empty, true);
-     Items.Add(item);
+     Add(item);
     }
    }
   }
