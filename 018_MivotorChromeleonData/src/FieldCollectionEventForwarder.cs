@@ -37,9 +37,9 @@ namespace Mivotor.Chromeleon.Data
 
         public override void ReplaceInnerObject(object innerObject)
         {
-            // Anything other than an ICustomFieldCollection becomes null here and is rejected with
+            // Anything other than an IFieldCollection becomes null here and is rejected with
             // ArgumentNullException.
-            ReplaceCollection(innerObject as ICustomFieldCollection);
+            ReplaceCollection(innerObject as IFieldCollection);
         }
 
         #endregion
@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.Data
 
         #region Private
 
-        void ReplaceCollection(ICustomFieldCollection fieldCollection)
+        void ReplaceCollection(IFieldCollection fieldCollection)
         {
             if (fieldCollection == null)
             {
