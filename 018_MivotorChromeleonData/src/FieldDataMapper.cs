@@ -121,8 +121,8 @@ namespace Mivotor.Chromeleon.Data
                 // Get the type ID:
                 Type commonFieldDataType = null;
                 // The value type is the shared runtime type of all definitions. Mixed types give
-                // object, and an empty collection leaves it null, which then goes to the
-                // KnownTypes lookup.
+                // object, and an empty collection leaves it null, which is looked up as object
+                // in KnownTypes.
                 foreach (IType fieldType in types.Values)
                 {
                     Type thisType = fieldType.GetType();
@@ -144,7 +144,7 @@ namespace Mivotor.Chromeleon.Data
                 fieldData.ShortName = field.ShortName;
                 fieldData.LongName = field.LongName;
                 fieldData.ItemType = itemType;
-                fieldData.ValueType = ValueTypeCollection.KnownTypes[commonFieldDataType].ValueTypeId;
+                fieldData.ValueType = ValueTypeCollection.KnownTypes[commonFieldDataType ?? typeof(object)].ValueTypeId;
                 fieldData.IsCustomValue = customField != null;
                 fieldData.DefinitionData = definitionData;
             }
