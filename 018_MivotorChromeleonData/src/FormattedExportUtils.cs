@@ -431,11 +431,8 @@ namespace Mivotor.Chromeleon.Data
                     // write out the list values
                     foreach (IDiscreteValue<double> list in typeNumeric.DiscreteValues)
                     {
-                        if (list.Value != 1.0)
-                        {
-                            string discreteValuePropertyName = GetNameOf(() => FormattedSerializationIDs.ListValue);
-                            target.WriteProperty(discreteValuePropertyName, list.Name);
-                        }
+                        string discreteValuePropertyName = GetNameOf(() => FormattedSerializationIDs.ListValue);
+                        target.WriteProperty(discreteValuePropertyName, list.Name);
                     }
                 }
                 return;
