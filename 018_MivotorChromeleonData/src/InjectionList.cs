@@ -509,8 +509,8 @@ namespace Mivotor.Chromeleon.Data
         }
         
         /// <summary>
-        /// This overload resolves injection custom fields only; component fields must go through
-        /// the static overload.
+        /// This overload resolves injection and component custom fields through the static
+        /// overload.
         /// </summary>
         ICustomField ISupportDataBaseQuery.GetCustomField(QueryableType itemType, string shortName, ValueTypeId dataType)
         {
@@ -518,12 +518,12 @@ namespace Mivotor.Chromeleon.Data
             {
                 throw new StringArgumentNullOrEmptyException("shortName");
             }
-            else if (itemType != QueryableType.Injection)
+            else if (itemType != QueryableType.Injection && itemType != QueryableType.Component)
             {
                throw new ArgumentException();
             }
 
-            return GetCustomField(this.CustomFields, shortName);
+            return GetCustomField(this, itemType, shortName, dataType);
         }
 
         /// <summary>
