@@ -199,9 +199,9 @@ namespace Mivotor.Chromeleon.Data
                 return;
             }
 
-            // Events that come while tracking is stopped, such as when no sequence or symbol table
+            // Saved notices that come while tracking is stopped, such as when no sequence or symbol table
             // is known, are ignored.
-            if (!m_IsTrackingSequence)
+            if (!m_IsTrackingSequence && e.Reason == DisposeReason.Saved)
             {
                 return;
             }
