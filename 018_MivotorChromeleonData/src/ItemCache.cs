@@ -2079,7 +2079,7 @@ namespace Mivotor.Chromeleon.Data
             int result = 0;
             foreach (WeakReference reference in Items.Values)
             {
-                IParentItemInternal item = (IParentItemInternal)reference.Target;
+                IParentItemInternal item = reference.Target as IParentItemInternal;
                 if (item != null && item.ChildrenLoadedNoRenew)
                 {
                     result++;
