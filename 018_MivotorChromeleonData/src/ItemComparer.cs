@@ -47,12 +47,12 @@ namespace Mivotor.Chromeleon.Data
                 result = ((IComparable)xValue).CompareTo(yValue);
             }
             // If values don't implement IComparable but are equivalent
-            else if (xValue.Equals(yValue))
+            else if (object.Equals(xValue, yValue))
             {
                 result = 0;
             }
             // Values don't implement IComparable and are not equivalent, so compare as string values
-            else result = xValue.ToString().CompareTo(yValue.ToString());
+            else result = Convert.ToString(xValue).CompareTo(Convert.ToString(yValue));
             return result;
         }
 
