@@ -28,6 +28,8 @@ namespace Mivotor.Chromeleon.Data
             base.SetItemData(data, resultRow);
 
             LockableItemData itemData = data as LockableItemData;
+            CommandManager.CheckResultColumn(resultRow, DatabaseSchema.ContainerLockedColumn, typeof(bool));
+            itemData.Locked = (bool)resultRow[DatabaseSchema.ContainerLockedColumn];
             // Records the lock state as loaded so a later change can be told apart from the stored
             // one.
             itemData.SavedLockedState = itemData.Locked;
