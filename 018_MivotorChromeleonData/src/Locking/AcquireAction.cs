@@ -72,8 +72,8 @@ namespace Mivotor.Chromeleon.Data.Locking
         }
 
         /// <summary>
-        /// A missing service client returns without setting a result or an error, so DoHandleResult
-        /// falls through to the success branch with no server tree to apply.
+        /// A missing service client is recorded as a communication error, so DoHandleResult
+        /// takes the error branch.
         /// </summary>
         protected override void DoExecute()
         {
@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.Data.Locking
                 {
                     DataSourceServiceClient dataSourceServiceClient = DataVaultClient.DataSourceServiceClient;
 
-                    if (dataSourceServiceClient == null) return;
+                    if (dataSourceServiceClient == null) throw new InvalidOperationException("Data source service client is not available.");
                     AcquireResult = dataSourceServiceClient.AcquireLocks(AcquireCommand);
                 }
             }
