@@ -85,6 +85,10 @@ namespace Mivotor.Chromeleon.Data.Locking
                     {
                         GetInfoResult = client.GetInfo(GetInfoCommand);
                     }
+                    else
+                    {
+                        CommunicationError = new InvalidOperationException("Data source service client is not available.");
+                    }
                 }
             }
             catch (Exception e)
