@@ -145,12 +145,12 @@ namespace Mivotor.Chromeleon.Data.Locking
             ItemCache.AssureCurrentExists();
             ItemCache.Current.CheckThread();
 
-            // If any item is still held by a locking transaction, nothing is released at all;
-            // those locks stay until the transaction lets them go.
+            // Items still held by a locking transaction are left out; those locks stay until the
+            // transaction lets them go.
             bool noneHeldByTransaction = dataItems.All(item => ((DataItem)item).ItemStatus.LockingTransaction == null);
             if (!noneHeldByTransaction)
             {
-                return;
+                dataItems = dataItems.Where(item => ((DataItem)item).ItemStatus.LockingTransaction == null).ToList();
             }
 
             ExceptionHandlerSynchronizer sync = new ExceptionHandlerSynchronizer();
@@ -520,10 +520,10 @@ namespace Mivotor.Chromeleon.Data.Locking
                 for (DataItem curItem = item; ;)
                 {
                     T newCommandItem;
-                    // If the command item was newly created the walk stops here; only an existing
-                    // command item continues upward.
-                    var wasCreated = GetOrCreateCommandItem(createdCommandItems, creatorDelegate, curItem, curCommandItem, out newCommandItem);
-                    if (wasCreated)
+                    // If the command item already existed the walk stops here; only a newly
+                    // created command item continues upward.
+                    var existed = GetOrCreateCommandItem(createdCommandItems, creatorDelegate, curItem, curCommandItem, out newCommandItem);
+                    if (existed)
                     {
                         break;
                     }
