@@ -258,8 +258,8 @@ namespace Mivotor.Chromeleon.Data.Locking
         /// </summary>
         internal IEnumerable<IDataVaultClient> Queues
         {
-            // Returns the map's live value collection, not a copy.
-            get { return m_Queues.Values; }
+            // Returns a copy of the map's values taken under the lock.
+            get { lock (m_Synch) { return m_Queues.Values.ToList(); } }
         }
 
         /// <summary>
