@@ -387,8 +387,9 @@ namespace Mivotor.Chromeleon.Data {
         throw new ArgumentNullException("writer");
       }
       using (new RawFileOperationScope()) {
-        var stream = DownloadMSFile();
-        stream.CopyTo(writer.BaseStream);
+        using (var stream = DownloadMSFile()) {
+          stream.CopyTo(writer.BaseStream);
+        }
       }
     }
 
@@ -639,7 +640,7 @@ namespace Mivotor.Chromeleon.Data {
           // read. The finally block turns the check back on even if loading or uploading throws.
           sourceItem.SkipIntegrityCheck = true;
           var dataSourceAdapter = dataSource.ConnectionAdapter as IDataSourceAdapter;
-          var stream = dataSourceAdapter.LoadMSRawData(sourceItem);
+          using (var stream = dataSourceAdapter.LoadMSRawData(sourceItem)) {
           var rawFileDataSource = GetCurrentRawFileDataSource();
           if (rawFileDataSource != null && Transaction != null) {
             MoveRawDataToFile(stream, rawFileDataSource);
@@ -649,6 +650,7 @@ namespace Mivotor.Chromeleon.Data {
           }
           else {
             MoveRawDataToTempFile(stream);
+          }
           }
         }
         finally {
