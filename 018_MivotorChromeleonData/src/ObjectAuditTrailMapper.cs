@@ -95,9 +95,9 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // entries can have more than one relation, but we need
                     // to look at the element of current interest only...
-                    if (data.Relations.Count != 1)
+                    if (data.Relations.Count == 0)
                     {
-                        throw new ArgumentException("Audit trail entry must have exactly one relation.");
+                        throw new ArgumentException("Audit trail entry must have at least one relation.");
                     }
                     var relation = data.Relations[0];
 
