@@ -399,13 +399,13 @@ namespace Mivotor.Chromeleon.Data
                 var oldChild = childPair.Second as DataItem;
 
                 // Both sides exist but their versions differ, so the recursion descends through
-                // the current child against the same oldVersion.
+                // the current child against the child's old version.
                 if (newChild != null && oldChild != null && newChild.VersionNumber != oldChild.VersionNumber)
                 {
                     var newParentChild = oldChild as IParentItemInternal;
                     if (newParentChild != null)
                     {
-                        result.AddRange(newParentChild.GetRevertingChildrenRecursively(oldVersion, revertChild));
+                        result.AddRange(newParentChild.GetRevertingChildrenRecursively(newChild, revertChild));
                     }
                 }
                 else if (newChild == null)
