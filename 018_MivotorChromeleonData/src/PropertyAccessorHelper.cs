@@ -93,9 +93,12 @@ namespace Mivotor.Chromeleon.Data
             var value = obj;
             foreach (var property in m_PropertyChain)
             {
-                // A null value partway along the chain is passed on as the target of the next
-                // property read.
+                // A null value partway along the chain makes the whole chain yield null.
                 value = property.GetValue(value, null);
+                if (value == null)
+                {
+                    return null;
+                }
             }
             return m_InnerProperty.GetValue(value);
         }
