@@ -114,7 +114,7 @@ namespace ProxyDelegates
                         // the method directly.
                         iLGenerator.Emit(field.IsFamilyOrAssembly ? OpCodes.Callvirt : OpCodes.Call, method);
                         iLGenerator.Emit(OpCodes.Ret);
-                        fieldDelegate = dynamicMethod.CreateDelegate(type);
+                        fieldDelegate = dynamicMethod.CreateDelegate(field.FieldType);
                     }
 
                     field.SetValue((object) null, fieldDelegate);
