@@ -70,12 +70,11 @@ namespace Mivotor.Chromeleon.Data
             DataItem dataItemImpl = dataItem as DataItem;
             if (dataItemImpl != null && dataItemImpl.CacheTransaction != null)
             {
-                // Assumes the data source already has a recycle bin folder; a null result would
-                // fail on the next line.
+                // The data source may have no recycle bin folder; then there is nothing to enlist.
                 DataItem recycleBinImpl = GetRecycleBinFolder(dataItem.DataSource) as DataItem;
                 // Enlist only once, so later items in the same transaction reuse the bin's
                 // existing enlistment.
-                if (recycleBinImpl.CacheTransaction == null)
+                if (recycleBinImpl != null && recycleBinImpl.CacheTransaction == null)
                 {
                     recycleBinImpl.CacheTransaction = dataItemImpl.CacheTransaction;
                     dataItemImpl.CacheTransaction.Enlist(recycleBinImpl);
@@ -179,6 +178,10 @@ namespace Mivotor.Chromeleon.Data
             }
             try
             {
+                if (GetRecycleBinFolder(dataVault) != null)
+                {
+                    return true;
+                }
                 // Any failure, including a name clash with an existing folder, is reported as
                 // false rather than thrown.
                 CreateFolder(dataVault, s_RecycleBinFolderName, null);
