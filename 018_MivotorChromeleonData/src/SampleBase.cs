@@ -1697,10 +1697,8 @@ namespace Mivotor.Chromeleon.Data
 			// it can lower the version.
 			if (presentSchemaVersion >= TypeVersionWithCacheData)
 				return;
-			if (CurrentTypeVersion != TypeVersionWithCacheData)
-				return;
-
-			Data.CacheData.SetStrongReferenceTo(null);
+			if (CurrentTypeVersion == TypeVersionWithCacheData)
+				Data.CacheData.SetStrongReferenceTo(null);
 
 			if (presentSchemaVersion >= TypeVersionWithInjectionGuid)
 				return;
@@ -1743,7 +1741,7 @@ namespace Mivotor.Chromeleon.Data
 		void AssureImportedCm6DataLoaded()
 		{
 			// Imported data is loaded only when marked pending, and only on demand.
-			if (Data.AdditionalItemData.IsCm6ImportPending)
+			if (Data.AdditionalItemData?.IsCm6ImportPending == true)
 				LoadData(ImportedCm6DataCategory);
 		}
 
