@@ -119,8 +119,8 @@ namespace Mivotor.Chromeleon.Data
 
     /// <summary>
     /// Copy constructor for Copy. Every value object is cloned so the copy can be edited without
-    /// touching the source; all fields must already be set, because Clone is called on each without
-    /// a null check.
+    /// touching the source; all fields except the injection time must already be set, because Clone
+    /// is called on each of them without a null check.
     /// </summary>
     internal SampleData( SampleData data, DataItem item )
       : base( data, item )
@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.Data
       m_Status = (NumericValue)data.m_Status.Clone();
       m_Position = (StringValue)data.m_Position.Clone();
       m_InjectVolume = (NumericValue)data.m_InjectVolume.Clone();
-      m_InjectTime = (DateTimeOffsetValue)data.m_InjectTime.Clone();
+      m_InjectTime = data.m_InjectTime != null ? (DateTimeOffsetValue)data.m_InjectTime.Clone() : null;
       m_SpikeGroup = (StringValue)data.m_SpikeGroup.Clone();
       m_ProcessingMethodName = (StringValue)data.m_ProcessingMethodName.Clone();
       m_InstrumentMethodName = (StringValue)data.m_InstrumentMethodName.Clone();
