@@ -621,7 +621,7 @@ namespace Mivotor.Chromeleon.Data
                 command.Insert(offset, '(');
                 command.AppendFormat(CultureInfo.InvariantCulture, "INNER JOIN {0} ON {1} = {2}) WHERE {3} <> 0 AND {4} = '{5}' ",
                     SyntaxHelper.GetQualifiedTableName(DatabaseSchema.TypeDefinitionTable),
-                    SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, SequenceItemJoinAlias),
+                    SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.VersionIdColumn, SequenceVersionJoinAlias),
                     SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.TypeDefinitionTypeItemIdColumn),
                     SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.TypeDefinitionCustomFieldColumn),
                     SyntaxHelper.GetQualifiedColumnName(DatabaseSchema.TypeDefinitionTypeCollectionColumn),
