@@ -344,9 +344,9 @@ namespace Mivotor.Chromeleon.Data
         fieldCol.AddComplementaryTypeInformation(m_InjectionFields, false);
       }
 
-      // This can become null when the stream has no InjectionFields entry. Every later use of
+      // When the stream has no InjectionFields entry, the current collection is kept. Every later use of
       // m_InjectionFields in ReadFrom checks for null first.
-      m_InjectionFields = fieldCol;
+      m_InjectionFields = fieldCol ?? m_InjectionFields;
       // required to make conversion of version 6.x InjectTime
       // (inherits DateTime = no time zone aware) to 7.x (inherits DateTimeOffset = time zone aware).
       if (m_InjectionFields != null && m_InjectionFields.Contains("InjectTime"))
