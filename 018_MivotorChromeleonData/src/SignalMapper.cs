@@ -171,8 +171,9 @@ namespace Mivotor.Chromeleon.Data
                 }
                 else
                 {
-                    // Without signal-info support, present raw data cannot be deserialized.
-                    throw new DataAdapterException(ErrorMessages.UnknownDataFormat);
+                    // Without signal-info support, the present raw data is in the original format.
+                    signalData.SignalReader = NativeSignalReader.Create(new MemoryStream(signalData.RawData),
+                                                                      signalData.MetaData, false);
                 }
             }
 
@@ -335,7 +336,7 @@ namespace Mivotor.Chromeleon.Data
                     // Negotiate the file format with the file service.
                     GetSignalInformationResult info
                         = client.GetSignalInformation(fileIdentification, false, supportedFormats, transactionId,
-                                                      false);
+                                                      signal.SkipIntegrityCheck);
                     negotiationResult = info.Result;
 
                     // No data format was possible.
