@@ -195,8 +195,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
 				// Only the first MS raw item's detector is compared, so the TIC is added only if
 				// that item belongs to the requested device.
 				var msItem = injection.MSRawItems.FirstOrDefault();
-				var mshMetadata = msItem.Metadata;
-				if (string.Equals(mshMetadata.DetectorDevice, detectorDevice, StringComparison.CurrentCultureIgnoreCase))
+				var mshMetadata = msItem != null ? msItem.Metadata : null;
+				if (mshMetadata != null && string.Equals(mshMetadata.DetectorDevice, detectorDevice, StringComparison.CurrentCultureIgnoreCase))
 					AddMsChannelIfNotAlreadyExist(channels);
 			}
 
