@@ -538,9 +538,9 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
             var dataObject = injection as Injection;
             if (dataObject != null && dataObject.Data != null && dataObject.Data.ExtensibleInjectionData != null)
             {
-                // The dictionary holds a List, so a sequence that is not a List is stored as null;
+                // The dictionary holds a List, so a sequence that is not a List is copied into one;
                 // the entry for channel is replaced, not merged.
-                dataObject.Data.ExtensibleInjectionData.TentativePeaks[channel] = modifiedPeaks as List<TentativePeak>;
+                dataObject.Data.ExtensibleInjectionData.TentativePeaks[channel] = modifiedPeaks as List<TentativePeak> ?? modifiedPeaks?.ToList();
 
                 // SetChanged is called only when the data was actually written, so nothing is
                 // marked dirty for other injection types.
