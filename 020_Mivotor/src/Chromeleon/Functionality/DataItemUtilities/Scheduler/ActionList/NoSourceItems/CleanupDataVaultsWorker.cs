@@ -57,9 +57,9 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                         {
                             if (ItemCacheAdapter.IsOnline(dataSource.Url))
                             {
-                                // Only controller vaults are cleaned, and only when the action
-                                // asks for that; with the flag off nothing is cleaned.
-                                if (m_CleanupDataVaults.CleanupXVaultsOnly && dataSource.IsControllerVault)
+                                // With the flag on only controller vaults are cleaned; with the
+                                // flag off every vault is cleaned.
+                                if (!m_CleanupDataVaults.CleanupXVaultsOnly || dataSource.IsControllerVault)
                                 {
                                     bool deleted;
                                     RunCleanup(new RunCleanupParams(dataSource, m_CleanupDataVaults.CleanupEmptyFolders,
@@ -120,9 +120,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                         {
                             RunCleanup(new RunCleanupParams(child as IFolder, runCleanupParams.CleanupEmptyFolders,
                                 runCleanupParams.CleanupLeavingsOfRemoteSequences), out deleted);
-                            // Only the last subfolder's result is kept, so an earlier removal can
-                            // be hidden by a later folder that removed nothing.
-                            removedInner = deleted;
+                            // Any subfolder removal is kept, even when a later folder removed nothing.
+                            removedInner = removedInner || deleted;
                         }
                     }
                     else
