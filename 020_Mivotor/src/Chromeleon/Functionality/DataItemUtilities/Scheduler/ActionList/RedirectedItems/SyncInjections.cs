@@ -367,10 +367,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                         {
                             if (master.TimeAxis != null && slave.TimeAxis != null)
                             {
-                                // Both conditions must hold: the time axis length differs and the
-                                // finished flag differs. A signal whose length changed but whose
-                                // finished flag matches, or the reverse, is left as it is.
-                                if (slave.TimeAxis.Max.CompareTo(master.TimeAxis.Max) != 0 &&
+                                // Either condition is enough: the time axis length differs or the
+                                // finished flag differs. A signal is left as it is only when both
+                                // the length and the finished flag match.
+                                if (slave.TimeAxis.Max.CompareTo(master.TimeAxis.Max) != 0 ||
                                     master.IsFinished != slave.IsFinished)
                                 {
                                     Messages.Add("Overwrite signal " + slaveSignal.Name);
