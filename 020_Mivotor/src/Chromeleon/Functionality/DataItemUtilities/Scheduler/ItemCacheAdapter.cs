@@ -545,8 +545,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
         // 10:05; a duplicate ending 10:03 is older and is overwritten.
         if (overwriteOptions == CopyOptions.CopyIfNewer)
         {
-          DateTimeOffset lastUpdateDuplicate = duplicateItem.LastUpdateLogEntry.StartTime + duplicateItem.LastUpdateLogEntry.Duration;
-          DateTimeOffset lastUpdateSourceItem = dataItemSource.LastUpdateLogEntry.StartTime + dataItemSource.LastUpdateLogEntry.Duration;
+          DateTimeOffset lastUpdateDuplicate = duplicateItem.LastUpdateLogEntry == null ? DateTimeOffset.MinValue :
+            duplicateItem.LastUpdateLogEntry.StartTime + duplicateItem.LastUpdateLogEntry.Duration;
+          DateTimeOffset lastUpdateSourceItem = dataItemSource.LastUpdateLogEntry == null ? DateTimeOffset.MinValue :
+            dataItemSource.LastUpdateLogEntry.StartTime + dataItemSource.LastUpdateLogEntry.Duration;
 
           // A newer child anywhere below the source also counts, so a folder whose own entry is
           // old is still copied when any content changed.
