@@ -252,16 +252,17 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
 
         private void UpdateDataItemsOfInstanceInfo(Task task, TaskInstanceInfo taskInstanceInfo)
         {
-            try
+            foreach (TaskObjectHandle objectHandle in task.Definition.ObjectHandles)
             {
-                foreach (TaskObjectHandle objectHandle in task.Definition.ObjectHandles)
+                try
                 {
                     AddObjectHandlesToInstanceInfo(ref taskInstanceInfo, objectHandle);
                 }
-            }
-            catch (Chromeleon6SDKException)
-            {
-                // ignored, because CM6 legacy item does not exist
+                catch (Chromeleon6SDKException exception)
+                {
+                    // CM6 legacy item does not exist; the error is recorded and the remaining handles are still added
+                    LogErrorCode(taskInstanceInfo, exception);
+                }
             }
         }
 
