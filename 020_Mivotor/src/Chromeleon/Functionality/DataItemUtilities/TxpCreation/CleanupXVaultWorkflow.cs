@@ -82,6 +82,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
           // Every ItemCache static call below resolves through this per-thread cache, so it has to
           // be set before the first lookup.
           ItemCache.Current = threadItemCache;
+          try
+          {
             // check parent folder first, because mostly this exists no more on the second run
             if (!IsParentFolderExistend(parentFolderUri))
           {
@@ -108,8 +110,12 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
             // see if the cleanup has been performed synchronously
             LogSequenceExistence(url);
 
+          }
+          finally
+          {
             // Reset current cache instance on thread.
             ItemCache.Current = null;
+          }
         }
       }
       catch (Exception ex)
