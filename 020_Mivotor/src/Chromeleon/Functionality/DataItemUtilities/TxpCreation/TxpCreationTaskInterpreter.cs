@@ -374,6 +374,10 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.TxpCreation
             RollbackRedirectInfo(txp.SequenceUri);
           }
         }
+        finally
+        {
+          dataBaseAccess.Dispose();
+        }
       }
       else
       {
