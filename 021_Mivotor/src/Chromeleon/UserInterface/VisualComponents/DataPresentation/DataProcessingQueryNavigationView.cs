@@ -335,6 +335,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation {
                     m_PresentationLayoutItem.Dispose();
                 }
 
+                if (m_ContextHelper != null) {
+                    m_ContextHelper.Context.OnOtherDataObjectChanged -= new System.EventHandler<OtherContextData.EventArgs>(Context_OnOtherDataObjectChanged);
+                }
+
                 if (components != null) {
                     components.Dispose();
                 }
