@@ -1044,7 +1044,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation
             {
                 string[] Ids = (toolStripButtonShowDataTrending.Tag as string).Split(',');
                 var currentLayout = CurrentPaneLayout;
-                if (!currentLayout.ContainsPaneWithOneOfTheIds(Ids))
+                if (currentLayout == null || !currentLayout.ContainsPaneWithOneOfTheIds(Ids))
                 {
                     var newLayoutWithPaneAdded = LayoutManager.LayoutPaneCombinationManager.FindOrCreateLayoutWithAdditionalPanes(CurrentPaneLayout, Ids); 
                     // The scope groups the layout change as a single undo step, named after
