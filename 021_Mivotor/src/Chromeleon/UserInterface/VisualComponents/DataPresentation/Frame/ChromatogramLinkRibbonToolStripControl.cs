@@ -86,6 +86,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         private void OnLauncherClick(object sender, EventArgs e)
         {
+            if (ChangeCommandTarget == null)
+                return;
             IDataPresentationEnvironment env = ChangeCommandTarget.QueryStatus(LinkTargetCommands.QueryId_Environment) as IDataPresentationEnvironment;
             if (env == null)
                 return;
