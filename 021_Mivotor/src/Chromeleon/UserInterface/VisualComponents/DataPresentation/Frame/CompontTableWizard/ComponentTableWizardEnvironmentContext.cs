@@ -61,7 +61,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 m_PeakContextData = value;
                 // Peak data is re-pointed at this context, because it may have been created
                 // against another context.
-                m_PeakContextData.DataPresentationContext = this;
+                if (m_PeakContextData != null)
+                {
+                    m_PeakContextData.DataPresentationContext = this;
+                }
                 OnPeakChanged(new PeakContextData.EventArgs(m_PeakContextData));
             }
         }
