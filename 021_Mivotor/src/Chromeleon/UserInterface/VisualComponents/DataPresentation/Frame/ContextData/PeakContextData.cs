@@ -235,10 +235,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     return null;
                 }
 
-                // CurrentInjection can be null while the context is set, in which case this call
-                // throws; the summary's "could be null" covers only the result of
-                // TryGetChromatogram.
-                return CurrentInjection.TryGetChromatogram( CurrentChannel );
+                // CurrentInjection can be null while the context is set, in which case null is
+                // returned.
+                IInjection sample = CurrentInjection;
+                if ( sample == null )
+                {
+                    return null;
+                }
+
+                return sample.TryGetChromatogram( CurrentChannel );
             }
         }
         // Methods ------------------------------------------------------------
