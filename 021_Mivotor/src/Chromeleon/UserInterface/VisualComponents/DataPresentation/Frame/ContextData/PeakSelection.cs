@@ -624,10 +624,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             foreach (IPeak item in peaks)
             {
-                // Matches any identification whose RelativeId equals the given id, not only
-                // unidentified groups. A component with the same id would match too. An
-                // identification that is not an ISimpleItem throws NullReferenceException.
-                if ((item.AssignedPeakIdentification != null)
+                // Matches only unidentified groups whose RelativeId equals the given id. A
+                // group that is not an ISimpleItem throws NullReferenceException.
+                if ((item.AssignedPeakIdentification is IUnidentifiedPeakGroup)
                     && ((item.AssignedPeakIdentification as ISimpleItem).RelativeId ==
                     unidentifiedPeakGroupId))
                 {
