@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     private void RemoveCustomFormulaFromAllSources(string formulaName)
     {
       // The removals below are wrapped in one scope so that they undo as a single step. Each
-      // command is run directly here and not passed to AddCommand.
+      // command is run directly here and then passed to AddCommand.
       if (UndoRedo != null)
         UndoRedo.BeginCommandScope(Resources.CustomFormula_CommandRemoveCustomFormula_Name,
           Resources.CustomFormula_CommandRemoveCustomFormula_Name);
@@ -253,7 +253,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           IChangeCommand command = CreateRemoveCustomFormulaCommand(formula, key);
 
           if (command != null)
+          {
             Execute(command);
+
+            if (UndoRedo != null)
+              UndoRedo.AddCommand(command, this);
+          }
         }
       }
 
@@ -319,7 +324,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
           IChangeCommand command = CreateUpdateCustomFormulaCommand(formula, key);
 
           if (command != null)
+          {
             Execute(command);
+
+            if (UndoRedo != null)
+              UndoRedo.AddCommand(command, this);
+          }
         }
       }
 
