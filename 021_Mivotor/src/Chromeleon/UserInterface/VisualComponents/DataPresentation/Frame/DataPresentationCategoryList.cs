@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 // CodeBase is a URI, so its folder is turned back into a path. That path is also
                 // passed to every CategoryItem, so this fallback changes where category assemblies
                 // are looked for as well.
-                path = new Uri(path).AbsolutePath;
+                path = new Uri(path).LocalPath;
                 fileNameWithPath = Path.Combine(path, fileName);
                 document.Load(fileNameWithPath);
                 s_Log.Error(ex.Message);
