@@ -976,7 +976,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			var selection = multiplePeakSelectionData.GetSelectedPeaks(chromatogram);
 			// An empty selection returns null, the same as no selection, so callers treat it as
 			// "no filter".
-			if ((selection != null) && selection.Any() == false)
+			if ((selection == null) || selection.Any() == false)
 			{
 				return null;
 			}
@@ -3093,9 +3093,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		public IChangeCommand CreateChannelCommand(IChannel channel)
 		{
 			IChannel oldChannel = this.CurrentChannel;
-			// The channel argument and the current channel are dereferenced directly, so both must
-			// be set.
-			return new ChangeCommand<IChannel>(ChangeCommandType.Update, CommandId_SelectChannel, CommandId_SelectChannel, string.Format("Select Channel \"{0}\"", channel.ChannelName), string.Format("Select Channel \"{0}\"", oldChannel.ChannelName), channel, oldChannel);
+			// The current channel is dereferenced directly, so it must be set; a missing channel
+			// argument is shown with an empty name.
+			return new ChangeCommand<IChannel>(ChangeCommandType.Update, CommandId_SelectChannel, CommandId_SelectChannel, string.Format("Select Channel \"{0}\"", (channel != null) ? channel.ChannelName : string.Empty), string.Format("Select Channel \"{0}\"", oldChannel.ChannelName), channel, oldChannel);
 		}
 
 		/// <summary>
