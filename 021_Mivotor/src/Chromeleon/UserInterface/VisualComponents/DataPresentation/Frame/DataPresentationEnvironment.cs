@@ -396,10 +396,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         {
           return;
         }
+        EnvironmentState oldState = m_EnvironmentState;
         m_EnvironmentState = value;
         if (m_EnvironmentStateChanged != null)
         {
-          EnvironmentStateEventArgs args = new EnvironmentStateEventArgs(value, m_EnvironmentState);
+          EnvironmentStateEventArgs args = new EnvironmentStateEventArgs(value, oldState);
           m_EnvironmentStateChanged(this, args);
         }
       }
