@@ -123,7 +123,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             catch (FileNotFoundException)
             {
                 // if file is not found try the current directory of our DLL
-                path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 document.Load(Path.Combine(path, ConfigFileName));
             }
             
