@@ -145,11 +145,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			public FixedOverlayInjection( FixedOverlayInjection other )
 			{
 				// Rebuilds the Uri from its string so the clone holds its own instance.
-				Injection = new Uri( other.Injection.ToString() );
+				Injection = other.Injection == null ? null : new Uri( other.Injection.ToString() );
 				IsOverlaid = other.IsOverlaid;
 				Channel = other.Channel;
 
-				m_CachedName = other.Name;
+				m_CachedName = other.Injection == null ? other.m_CachedName : other.Name;
 			}
 
 			[CmDataMember]
