@@ -30,6 +30,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       if (other == null)
         throw new ArgumentNullException("other");
 
+      m_SupportedLinkOptions = other.m_SupportedLinkOptions;
       Update(other);
     }
     #endregion
@@ -263,7 +264,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     #region Private fields
 
     /// <summary>
-    /// This is set only by the public constructor and has no setter afterwards.
+    /// This is set only by the constructors and has no setter afterwards.
     /// </summary>
     private ChromatogramLinkOptions m_SupportedLinkOptions;
     private bool m_LinkByChromatogramZoomArea;
