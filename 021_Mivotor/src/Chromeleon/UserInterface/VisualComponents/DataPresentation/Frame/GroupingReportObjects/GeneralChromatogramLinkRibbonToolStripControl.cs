@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 }
 
                 //Get information of whether the current pane supports chart linking and is linkable.
-                object isPanePresentationObjectLinkable = (bool) ChangeCommandTarget.QueryStatus("IsSelectedPaneLinked", LinkSourceType.Chromatogram);
+                object isPanePresentationObjectLinkable = ChangeCommandTarget.QueryStatus("IsSelectedPaneLinked", LinkSourceType.Chromatogram);
 
                 //Exit because the command status is insufficient.
                 if (isPanePresentationObjectLinkable == null)
