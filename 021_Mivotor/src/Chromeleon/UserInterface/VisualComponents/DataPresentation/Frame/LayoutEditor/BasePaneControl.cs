@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			else if (e.Data.GetDataPresent(typeof(SinglePaneControl)))
 			{
 				IPane lSinglePane = (e.Data.GetData(typeof(SinglePaneControl)) as IPane);
-				if (lSinglePane != null)
+				if (lSinglePane != null && !ReferenceEquals(lSinglePane, this))
 				{
 					// Each pane is cleared before it takes the other's module, so both modules end
 					// up assigned to their new pane. Example: this pane holds M1 and the dragged
