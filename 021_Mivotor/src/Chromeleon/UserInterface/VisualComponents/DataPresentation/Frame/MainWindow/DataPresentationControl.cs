@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 // The ratio is taken against the two panels only, without the splitter bar, to
                 // match how LoadSplitterToControl applies it. It is clamped to the range 0..1. If
-                // both panels have zero size it becomes NaN, which the clamp does not catch.
+                // both panels have zero size it becomes NaN, which the clamp sets to 0.
                 total = splitter.Panel1.Width + splitter.Panel2.Width;
                 orientation = Orientation.Vertical;
             }
@@ -448,7 +448,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             double relativeDistance = distance / total;
 
             // Clip the value from 0 to 1.
-            if (relativeDistance < 0)
+            if (double.IsNaN(relativeDistance) || relativeDistance < 0)
             {
                 relativeDistance = 0;
             }
