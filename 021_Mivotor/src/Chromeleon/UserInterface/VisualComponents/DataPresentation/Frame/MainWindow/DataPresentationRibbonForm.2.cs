@@ -667,7 +667,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (e.CloseReason == CloseReason.ApplicationExitCall)
             {
                 //If the reason for closing came from Chromeleon we clean up without asking.
-                m_TransactionContext.RollbackAllOpenTransactions();
+                m_TransactionContext?.RollbackAllOpenTransactions();
             }
             else if (e.CloseReason == CloseReason.UserClosing)
             {
@@ -725,7 +725,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (closeReason == CloseReason.ApplicationExitCall)
             {
                 m_Environment.State.EnvironmentState = EnvironmentState.StudioClosing;
-                m_TransactionContext.RollbackAllOpenTransactions();
+                m_TransactionContext?.RollbackAllOpenTransactions();
             }
             this.Close();
         }
