@@ -435,13 +435,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				reportDefinition = query.ReportDefinitions[0];
 			}
 			ContextHelper.CurrentReportDefinition = reportDefinition;
-
-			IDataPresentationLayout layout = query.PreferredDataPresentationLayout;
-			if ((layout == null) && (query.DataPresentationLayouts.Count > 0))
-			{
-				layout = query.DataPresentationLayouts[0];
-			}
-			ContextHelper.CurrentDataPresentationLayout = layout;
 		}
 
 		/// <summary>
