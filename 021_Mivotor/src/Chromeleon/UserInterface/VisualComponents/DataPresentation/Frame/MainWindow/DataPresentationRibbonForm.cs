@@ -445,13 +445,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 var width = Bounds.Width;
                 var height = Bounds.Height;
 
-                if (top < 0)
+                if (top < virtualScreen.Top)
                 {
-                    top = 0;
+                    top = virtualScreen.Top;
                 }
-                if (left < 0)
+                if (left < virtualScreen.Left)
                 {
-                    left = 0;
+                    left = virtualScreen.Left;
                 }
                 if (width > virtualScreen.Width)
                 {
