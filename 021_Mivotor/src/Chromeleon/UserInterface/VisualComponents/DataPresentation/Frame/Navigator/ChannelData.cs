@@ -565,7 +565,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     // Excludes injections already handled above so their signals and methods are
                     // not scanned twice.
                     var secondaryOverlayInjectionList =
-                        overlayInjectionList.Where(inj => !injectionList.Contains(inj));
+                        overlayInjectionList.Where(inj => injectionList == null || !injectionList.Contains(inj));
 
                     foreach (var inj in secondaryOverlayInjectionList)
                     {
