@@ -164,7 +164,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 // Detectors are collected in order of first appearance; the final order comes from
                 // the sort below.
-                if (!distinctDetectors.Contains(channel.Device))
+                if (!distinctDetectors.Contains(channel.Device, StringComparer.CurrentCultureIgnoreCase))
                 {
                     distinctDetectors.Add(channel.Device);
                 }
