@@ -322,6 +322,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				if (disposing)
 				{
 					Common.UserProfiles.UserProfiles.PropertyChanged -= UserProfiles_PropertyChanged;
+					Environment.Context.OnChannelChanged -= Context_OnChannelChanged;
+					Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+					Environment.Context.OnSampleListChanged -= Context_OnSampleListChanged;
+					Environment.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
 					m_QuantitationMassTraceObserver.Dispose();
 				}
 
