@@ -223,8 +223,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				if (m_ProcessingMethodBinding != null)
 					m_ProcessingMethodBinding.Dispose();
 
-				if (value != null)
-					m_ProcessingMethodBinding = new NavigatorProcessingMethodBinding(value, this);
+				m_ProcessingMethodBinding = value != null ? new NavigatorProcessingMethodBinding(value, this) : null;
 			}
 		}
 
@@ -908,6 +907,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			{
 				if (disposing)
 				{
+					Environment.Context.OnPeakChanged -= Context_OnPeakChanged;
+					Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+					Environment.Context.OnChannelChanged -= Context_OnChannelChanged;
+					Environment.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
+
 					if (m_Injection != null)
 					{
 						m_Injection.PropertyChanged -= CurrentInjection_PropertyChanged;
