@@ -208,11 +208,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			m_MenuItemOpen.Enabled = !IsCurrentComponent;
 			MultiPeakSelectionData overlayData = ContextHelper.CurrentMultiPeakSelection;
 			m_MenuItemOverlay.Checked = IsPinnedIn(overlayData);
-			// The overlay entry is never re-enabled here, so after the printer layout category has
-			// been active once it stays disabled on this item.
+			// The overlay entry is disabled while the printer layout category is active.
 			if (Environment.ActiveCategory.ObjectTypeID == "PrinterLayout")
 			{
 				m_MenuItemOverlay.Enabled = false;
+			}
+			else
+			{
+				m_MenuItemOverlay.Enabled = true;
 			}
 		}
 
@@ -269,8 +272,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			// Plain Space acts on the item's selection state: on a selected item it pins the
 			// current component together with all temporary highlights, otherwise it toggles a
-			// temporary highlight. The Ctrl+Space branch that follows is never reached, since
-			// plain Space is matched first.
+			// temporary highlight. Ctrl+Space always toggles a temporary highlight.
 			if (!e.Key.Alt && !e.Key.Shift)
 			{
 				if (OverlayButton != null)
@@ -280,7 +282,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 						SelectComponent();
 						e.Handled = true;
 					}
-					else if (e.Key.KeyCode == Keys.Space)
+					else if (!e.Key.Control && e.Key.KeyCode == Keys.Space)
 					{
 						if (Selected)
 						{
