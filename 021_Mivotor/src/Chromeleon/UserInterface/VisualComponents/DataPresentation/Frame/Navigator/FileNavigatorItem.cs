@@ -841,6 +841,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         /// </summary>
         protected override void Dispose(bool disposing) {
             if (!IsDisposed) {
+                if (disposing && SaveButton != null) {
+                    DataItems.SaveableStateUpdated -= DataItems_SaveableStateUpdated;
+                }
                 if (disposing && m_ContextMenu != null) {
                     m_ContextMenu.Dispose();
                     m_ContextMenu = null;
