@@ -357,7 +357,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             if (!IsDisposed)
             {
                 if (disposing)
+                {
                     UnsubscribeFromProcessingMethodEvents(m_ProcessingMethod);
+                    ContextHelper.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
+                    ContextHelper.Context.OnSampleChanged -= Context_OnSampleChanged;
+                }
                 base.Dispose(disposing);
             }
         }
