@@ -41,7 +41,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         /// <summary>
         /// Subscribes to overlay changes on the shared context, so the button and highlight follow
-        /// edits made from other items. This handler is never unsubscribed in Dispose.
+        /// edits made from other items. This handler is unsubscribed in Dispose.
         /// </summary>
         public FixedCalibrationInjectionItem(IDataPresentationEnvironment environment, FixedCalibrationInjectionCaptionItem parent) :
             base(environment, parent)
@@ -67,6 +67,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 throw new ArgumentNullException("injection");
             }
             Injection = injection;
+            UpdateOverlayButton(ContextHelper.CurrentChromatogramOverlays);
         }
 
         #endregion constructors & destructor
@@ -638,6 +639,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 if (disposing)
                 {
+                    Environment.Context.OnOtherDataObjectChanged -= new EventHandler<OtherContextData.EventArgs>(Context_OnOtherDataObjectChanged);
                     if (m_ContextMenu != null)
                     {
                         m_ContextMenu.Dispose();
