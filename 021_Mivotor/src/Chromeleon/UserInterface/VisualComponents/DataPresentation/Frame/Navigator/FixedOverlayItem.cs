@@ -560,10 +560,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		public void OpenInjection()
 		{
-            if (OverlayItem == null) return;
             // A fixed chromatogram selects both the chromatogram and its injection; other overlay
             // types select only the injection.
-            if (OverlayItem.OverlayType == ChromatogramOverlayItemType.FixedChromatogram)
+            if (OverlayItem != null && OverlayItem.OverlayType == ChromatogramOverlayItemType.FixedChromatogram)
             {
                 var current = Chromatogram;
                 if (current != null)
