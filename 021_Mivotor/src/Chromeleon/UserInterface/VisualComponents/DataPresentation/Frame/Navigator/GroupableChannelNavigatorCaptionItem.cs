@@ -559,6 +559,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             {
                 if (disposing)
                 {
+                    Environment.Context.OnChannelChanged -= Context_OnChannelChanged;
+                    Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+                    Environment.Context.OnSampleListChanged -= Context_OnSampleListChanged;
+                    Environment.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
                     UserProfiles.PropertyChanged -= UserProfiles_PropertyChanged;
 
                     // The observer is released here. m_GroupButtonDropDownMenu is set to null, so
