@@ -65,8 +65,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         public InjectionNavigatorCaptionItem(IDataPresentationEnvironment environment, bool saveButtonsEnabled, bool overlayButtonsEnabled, bool filterTextBoxEnabled)
             : base(environment)
         {
-            // These handlers are never removed in Dispose, so the context keeps a reference to
-            // this item for as long as it lives.
+            // These handlers are removed in Dispose, so the context keeps a reference to
+            // this item until it is disposed.
             environment.Context.OnSampleChanged += Context_OnSampleChanged;
             environment.Context.OnOtherDataObjectChanged += Context_OnOtherDataObjectChanged;
             environment.Context.OnSampleListChanged += Context_OnSampleListChanged;
@@ -174,6 +174,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+                Environment.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
+                Environment.Context.OnSampleListChanged -= Context_OnSampleListChanged;
+                Environment.DataItems.SaveableStateUpdated -= DataItems_SaveableStateUpdated;
+            }
+
             if (disposing && m_RunningSequenceReloader != null)
             {
                 m_RunningSequenceReloader.StartedInjectionReloaded -= new EventHandler<InjectionChangedEventArgs>(OnStartedInjectionReloaded);
