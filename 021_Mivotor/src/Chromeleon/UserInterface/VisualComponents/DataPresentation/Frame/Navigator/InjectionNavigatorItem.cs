@@ -459,11 +459,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             m_MenuItemDiscard.Enabled = modified;
 
             // Overlays are turned off in the printer layout and electronic report categories; the
-            // item is not re-enabled in the other categories.
+            // item is enabled again in the other categories.
             if ((this.Environment.ActiveCategory.ObjectTypeID == "PrinterLayout")
                 || (this.Environment.ActiveCategory.ObjectTypeID == "ElectronicReport"))
             {
                 m_MenuItemOverlay.Enabled = false;
+            }
+            else
+            {
+                m_MenuItemOverlay.Enabled = true;
             }
 
             if (m_MenuItemLock != null)
