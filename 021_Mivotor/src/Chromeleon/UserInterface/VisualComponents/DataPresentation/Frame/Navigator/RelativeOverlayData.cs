@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 				newOverlayItem = new ContextData.ChromatogramOverlayItem(ChromatogramOverlayItemType.FixedChannelCurrentInjection, null, foundChannel);
 			} else if (foundInjection != null && foundChannel != null) {
 				// overlay with fixed injection and fixed channel
-				newOverlayItem = new ContextData.ChromatogramOverlayItem(ChromatogramOverlayItemType.FixedChannelCurrentInjection, foundInjection, foundChannel);
+				newOverlayItem = new ContextData.ChromatogramOverlayItem(ChromatogramOverlayItemType.FixedChromatogram, foundInjection, foundChannel);
 			}
 			return newOverlayItem;
 		}
