@@ -262,6 +262,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         private static IRibbonItem FindItemByIndexInPresence(
             IRibbonPresence presence, int index)
         {
+            if (presence.RibbonItems == null)
+            {
+                return null;
+            }
             int i = 0;
             foreach (IRibbonItem item in presence.RibbonItems)
             {
@@ -293,6 +297,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         private static IRibbonItem FindRibbonItemInPresence(IRibbonPresence presence,
             ToolStripTabItem item)
         {
+            if (presence.RibbonItems == null)
+            {
+                return null;
+            }
             foreach (IRibbonItem ribbonItem in presence.RibbonItems)
             {
                 if (ribbonItem.TabItems.Contains(item))
