@@ -81,9 +81,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
 		private void SetPresence(IRibbonPresence presence)
 		{
-			// The old entry is only removed from the table; its tabs and group already in the
-			// ribbon are not taken out, so replacing a presence adds the new items alongside the
-			// old ones.
+			// The old entry is removed from the table and its tabs and group already in the
+			// ribbon are hidden, so replacing a presence shows only the new items.
+			IRibbonPresence oldPresence = FindPresence(presence.OwnerTypeId);
+			if (oldPresence != null && oldPresence != presence)
+			{
+				ShowPresence(oldPresence, false);
+				m_CurrentlyVisiblePresences.Remove(oldPresence);
+			}
 			RemovePresence(presence.OwnerTypeId);
 
 			m_Presences.Add(presence.OwnerTypeId, presence);
