@@ -976,6 +976,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			catch (MissingPrivilegeMultiException exc)
 			{
 				MissingPrivilegeExceptionHandler.ReportMissingPrivileges(exc);
+				return false;
 			}
 			catch (Exception ex)
 			{
