@@ -837,7 +837,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 					if (enumerable.Any(t => !(t is NullRedirectInfo))) {
 						foreach (IRedirectInfo redirectToMatch in enumerable) {
 							List<CommittableTransaction> singleRedirectTransactions = new List<CommittableTransaction>();
-							foreach (CommittableTransaction transaction in transactions) {
+							foreach (CommittableTransaction transaction in committableTransactions) {
 								foreach (IDataItem item in transaction.PendingItems()) {
 									IRedirectInfo redirectInfo = ExtractRedirectInfo(item) ?? nullRedirectInfo;
 									if (ReplicationParametersCreator.AreEqual(redirectInfo, redirectToMatch)) {
