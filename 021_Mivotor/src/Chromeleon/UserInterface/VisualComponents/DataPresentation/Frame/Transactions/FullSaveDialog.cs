@@ -1563,6 +1563,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 			}
 			catch (ObjectValidationException ex)
 			{
+				EnvironmentState = m_InitialEnvironmentState;
 				ex.ReportValidationError();
 			}
 			catch (MissingPrivilegeMultiException ex)
