@@ -45,8 +45,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 // raise events through this wrapper.
                 if (m_TransactionContext != null)
                 {
-                    // The setter moves only three handlers; ValidationRequested, attached in
-                    // Initialize, stays on the first context and is not attached to the new one.
+                    // The setter moves all four handlers, including ValidationRequested, to the
+                    // new context.
+                    m_TransactionContext.ValidationRequested -= OnTransactionContextValidationRequested;
                     m_TransactionContext.ModifiedDataItemListChanged -= OnModifiedDataItemListChanged;
                     m_TransactionContext.SavingItem -= OnTransactionContextSavingItem;
                     m_TransactionContext.SaveableStateUpdated -= OnSaveableStateUpdated;
@@ -61,6 +62,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     m_TransactionContext.ModifiedDataItemListChanged += OnModifiedDataItemListChanged;
                     m_TransactionContext.SavingItem += OnTransactionContextSavingItem;
                     m_TransactionContext.SaveableStateUpdated += OnSaveableStateUpdated;
+                    m_TransactionContext.ValidationRequested += OnTransactionContextValidationRequested;
                 }
             }
         }
