@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         public SingeDataItemSaveItemHandler() { }
         public SingeDataItemSaveItemHandler(IDataItem item)
         {
-            this.m_DataItem = item;
+            this.DataItem = item;
         }
 
         private IDataItem m_DataItem;
