@@ -532,12 +532,30 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		protected virtual void Dispose(bool disposing)
 		{
 			// Disposes the rows but leaves them in the parent list. Context and data-item event
-			// handlers stay subscribed after this.
+			// handlers are unsubscribed.
 			if (disposing && (m_ParentList != null))
 			{
 				foreach (FileNavigatorItem nitem in m_ParentList.Items)
 				{
 					nitem.Dispose();
+				}
+			}
+
+			if (disposing)
+			{
+				if (m_ContextHelper != null)
+				{
+					m_ContextHelper.ProcessingMethodChanged -= Context_ProcessingMethodChanged;
+					m_ContextHelper.DataPresentationLayoutChanged -= Context_DataPresentationLayoutChanged;
+					m_ContextHelper.ReportDefinitionChanged -= Context_ReportDefinitionChanged;
+					m_ContextHelper.ElectronicReportChanged -= Context_ElectronicReportChanged;
+					m_ContextHelper.InstrumentMethodChanged -= Context_InstrumentMethodChanged;
+					m_ContextHelper.SpectralLibraryChanged -= Context_SpectralLibraryChanged;
+				}
+				if (m_Environment != null)
+				{
+					m_Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+					m_Environment.DataItems.ModifiedDataItemListChanged -= DataItems_ModifiedDataItemListChanged;
 				}
 			}
 
