@@ -308,15 +308,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
             private void AddChildren(IParentItem item)
             {
-                if (AddIfNew(item))
+                if (item != null)
                 {
                     foreach (var child in item.Children)
                     {
-                        // Children go straight into Items and only recurse through AddChildren. A
-                        // child that is not a parent item gets no entry in DataItemVersions, and
-                        // AddChildren(null) adds nothing because AddIfNew rejects null.
-                        m_Items.Add(child);
-                        AddChildren(child as IParentItem);
+                        // Each child goes into Items and DataItemVersions through AddIfNew, and a
+                        // new child recurses through AddChildren. AddChildren(null) adds nothing.
+                        if (AddIfNew(child))
+                            AddChildren(child as IParentItem);
                     }
                 }
             }
