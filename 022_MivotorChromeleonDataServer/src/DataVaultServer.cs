@@ -151,6 +151,7 @@ namespace Mivotor.Chromeleon.Data.Server
 		private readonly IDataVaultServerHostsController m_DataVaultServerHostsController;
 		private readonly IDataVaultServiceConfigurationManager m_DataVaultServiceConfigurationManager;
 		private DataVaultServerController m_HostController;
+		private readonly object m_HostControllerSyncRoot = new object();
 
 		#endregion
 
@@ -177,9 +178,8 @@ namespace Mivotor.Chromeleon.Data.Server
 
 		protected override DataVaultServerController HostController
 		{
-			// Created on first use without locking, so two threads arriving together could each
-			// build one.
-			get { return m_HostController ?? (m_HostController = new DataVaultServerController(m_DataVaultServiceConfigurationManager, DataVaultServerHostsController)); }
+			// Created on first use under a lock, so two threads arriving together get the same one.
+			get { lock (m_HostControllerSyncRoot) return m_HostController ?? (m_HostController = new DataVaultServerController(m_DataVaultServiceConfigurationManager, DataVaultServerHostsController)); }
 		}
 		
 		protected override IDataVaultServerHostsController DataVaultServerHostsController
