@@ -219,8 +219,8 @@ namespace Mivotor.Chromeleon.Data.Server
                     var existingReservedRelativeIds = GetExistingReservedRelativeIds(m_DataVaultServerHostsController.Hosts);
                     var hostList = CreateDataVaultServiceHostList(info, configuration, existingReservedRelativeIds);
                     // If OpenHost fails with an inner DuplicatePublicationException, the exception
-                    // is swallowed. Any other exception propagates. Either way, when the failure
-                    // happens inside the loop, the remaining hosts are not opened and the
+                    // is swallowed for that host and the remaining hosts are still opened. Any
+                    // other exception propagates, so the remaining hosts are not opened and the
                     // configuration is not saved.
                     try
                     {
@@ -229,7 +229,17 @@ namespace Mivotor.Chromeleon.Data.Server
                             // A newly mounted vault is always published from the database.
                             host.ForcePublishFromDb = true;
                             InitializeEndpointsAddToHostList(host);
-                            m_DataVaultServerHostsController.OpenHost(host);
+                            try
+                            {
+                                m_DataVaultServerHostsController.OpenHost(host);
+                            }
+                            catch (Exception openEx)
+                            {
+                                if (!(openEx.InnerException is DuplicatePublicationException))
+                                {
+                                    throw;
+                                }
+                            }
                         }
 
                         // The configuration is persisted only after every host of the vault has
