@@ -322,10 +322,12 @@ namespace Mivotor.Chromeleon.Data.Server
         Log.ErrorFormat("[{0}] CreateDiscoveryServiceConnectionInfo\r\n{1}", PublishedName, exc.ExtendedMessage(Environment.StackTrace));
         GetDiscoveryServiceInfoFromDiscovery(!aclAvailable, !procedureInfoAvailable, !rawFileInfoAvailable, false);
       }
-
-      // Runs on success and after a caught failure. It accepts a null manager for the cases where
-      // no connection was made.
-      CloseOpenConnection(manager);
+      finally
+      {
+        // Runs on success and after any failure. It accepts a null manager for the cases where
+        // no connection was made.
+        CloseOpenConnection(manager);
+      }
     }
     /// <summary>
     ///   Reads the unavailability schedule.
