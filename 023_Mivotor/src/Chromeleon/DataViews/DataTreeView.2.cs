@@ -118,14 +118,14 @@ namespace Mivotor.Chromeleon.DataViews
 
                 IDataItem dataItem = emptyNode.DataItem;
                 IDataItem item = dataItem.WorkingDataItem();
-                // An active downtime disables every item but Properties. The recycle bin and
-                // access checks below may still change these states, and the general rules further
-                // down reset them.
+                // An active downtime disables every item but Properties, and the checks and
+                // general rules below are skipped.
                 if (item.IsActiveDowntime())
                 {
                     // Disable all menu items for active downtimes.
                     m_ContextMenu.Items.Cast<ToolStripItem>().ToList().ForEach(s => s.Enabled = false);
                     m_PropertiesMenuItem.Enabled = true;
+                    return;
                 }
 
                 // The recycle bin only updates Empty Recycle Bin, and only when the bin holds
