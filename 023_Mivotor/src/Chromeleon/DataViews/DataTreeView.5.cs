@@ -578,7 +578,7 @@ namespace Mivotor.Chromeleon.DataViews
                         // recycled and must be movable there.
                         canDrop = sourceItem != destinationItem
                             && sourceItem.Parent != destinationItem
-                            && !destinationItem.Url.AbsolutePath.Contains(sourceItem.Url.AbsolutePath, StringComparison.CurrentCultureIgnoreCase)
+                            && !(destinationItem.Url.AbsolutePath.TrimEnd('/') + "/").StartsWith(sourceItem.Url.AbsolutePath.TrimEnd('/') + "/", StringComparison.CurrentCultureIgnoreCase)
                             && DataItem.IsParentOfType(destinationItem.GetType(), sourceItem.GetType())
                             && (!isRecycleBin || (!RecycleBin.IsInRecycleBin(sourceItem) && ClipboardManager.CanMoveDataItem(sourceItem, destinationParent)));
                         if (!canDrop)
