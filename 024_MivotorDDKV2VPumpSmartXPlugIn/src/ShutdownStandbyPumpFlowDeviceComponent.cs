@@ -91,12 +91,12 @@ namespace Mivotor.DDK.V2.VPump.SmartXPlugIn
                                                             ShutdownParentNode,
                                                             CustomGradientNode);
 
-            // Unlike the standby pressure component, this one is given no flow settings as its
-            // last argument.
+            // Like the standby pressure component, this one is given the ramp-down final flow
+            // settings as its last argument.
             var PressureShutdown = new PumpPressureComponent(PlugIn.SmartShutdown,
                                                            DeviceSymbol,
                                                            ShutdownParentNode,
-                                                           null);
+                                                           RampDownFlow.FinalFlowSettings);
             PressureShutdown.LowerLimitSettings.HelpText = Properties.Resources.ShutdownPressureLowerLimitHelpText;
             PressureShutdown.UpperLimitSettings.HelpText = Properties.Resources.ShutdownPressureUpperLimitHelpText;
         }
