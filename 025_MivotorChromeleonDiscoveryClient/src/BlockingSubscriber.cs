@@ -21,6 +21,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
     private bool m_Disposed = false;
     private AutoResetEvent m_CompletionEvent = new AutoResetEvent(false);
     private readonly object m_CompletionEventSyncLock = new object();
+    private int m_OperationId = 0;
 
     public BlockingSubscriber(IDiscoveryAccess discoveryAccess)
     {
@@ -142,11 +143,17 @@ namespace Mivotor.Chromeleon.Discovery.Client
     {
       // Handlers live in instance fields, so only one operation at a time may run on this
       // instance.
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
+      int operationId;
+      lock (m_CompletionEventSyncLock)
+      {
+        operationId = ++m_OperationId;
+        m_CompletionEvent.Reset();
+        SuccessHandler = successHandler;
+        FailHandler = failHandler;
+      }
       // A completion that arrives before the wait starts stays signalled on the AutoResetEvent and
       // is not lost.
-      DiscoveryAccess.SubscribeAsync(type, handler, Callback);
+      DiscoveryAccess.SubscribeAsync(type, handler, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -170,9 +177,15 @@ namespace Mivotor.Chromeleon.Discovery.Client
     }
     public void Unsubscribe(ServiceType type, EventHandler<DiscoveryEventArgs> handler, Action successHandler, Action<Exception> failHandler)
     {
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
-      DiscoveryAccess.UnsubscribeAsync(type, handler, Callback);
+      int operationId;
+      lock (m_CompletionEventSyncLock)
+      {
+        operationId = ++m_OperationId;
+        m_CompletionEvent.Reset();
+        SuccessHandler = successHandler;
+        FailHandler = failHandler;
+      }
+      DiscoveryAccess.UnsubscribeAsync(type, handler, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -213,6 +226,18 @@ namespace Mivotor.Chromeleon.Discovery.Client
               m_CompletionEvent.Set();
             }
           }
+        }
+      }
+    }
+
+    private void Callback(IAsyncResult asyncResult, int operationId)
+    {
+      lock (this)
+      {
+        lock (m_CompletionEventSyncLock)
+        {
+          if (operationId == m_OperationId)
+            Callback(asyncResult);
         }
       }
     }
