@@ -522,9 +522,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
         static void RetryAction(Action action, string description)
         {
-            // The loop runs only once, so the retry branch is never reached. The first failure is
-            // logged and thrown again.
-            for (int i = 0; i < 1; i++)
+            // The action is tried up to m_Retries times. The last failure is logged and thrown again.
+            for (int i = 0; i < m_Retries; i++)
             {
                 try
                 {
@@ -1483,6 +1482,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                             new XAttribute(m_PollingAttribute, source.Polling),
                             new XAttribute(m_PollingIntervalAttribute, source.PollingInterval.TotalSeconds),
                             new XAttribute(m_DefaultOrgUnitAttribute, source.DefaultOrgUnit),
+                            new XAttribute(m_DefaultOrgUnitIdAttribute, source.DefaultOrgUnitId),
                             new XAttribute(m_CertificatesAttribute, source.CertificateVersions),
                             new XAttribute(m_VersionAttribute, source.Version));
 
