@@ -32,6 +32,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
         internal static XElement LoadMaintenanceCacheFile()
         {
+            lock (m_SaveLock)
+            {
             if (s_MaintenanceCacheInitialized)
                 return s_LocalMainenanceCache;
 
@@ -79,6 +81,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     Thread.Sleep(s_RetryDelay);
             }
             return null;
+            }
         }
 
         internal static void SaveMaintenanceCacheFile(XDocument doc)
