@@ -73,9 +73,13 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			foreach (ServiceType serviceType in ServiceInfo.MovableServiceTypes)
 			{
 				IEnumerable<XElement> nodes = GetNodesOfType(doc, serviceType);
-				// Convert returns null for a malformed node, so this assumes every node of a
-				// movable type has a Name and Connection/Address.
-				IEnumerable<XElement> badHosts = nodes.Where(item => Convert(item).HasPoorlySpecifiedHost);
+				// Convert returns null for a malformed node, which is skipped here and left in
+				// place.
+				IEnumerable<XElement> badHosts = nodes.Where(item =>
+				{
+					var info = Convert(item);
+					return (null != info) && info.HasPoorlySpecifiedHost;
+				});
 				// The matches are copied to a list before any node is removed, because the query
 				// reads the live tree and removing nodes while it is still being enumerated would
 				// change the sequence under it.
@@ -94,7 +98,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 			{
 				IEnumerable<XElement> nodes = GetNodesOfType(doc, serviceType);
 				// Only canonical hosts are registered; each service type adds its own batch.
-				var hosts = nodes.Select(item => Convert(item)).Where(item => item.IsHostCanonical).Select(item => item.UriHost);
+				var hosts = nodes.Select(item => Convert(item)).OfType<ServiceInfo>().Where(item => item.IsHostCanonical).Select(item => item.UriHost);
 				UriHelper.AddFixedHostNames(hosts.ToArray());
 			}
 		}
