@@ -13,6 +13,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 		#region Private Data
 
 		private XDocument m_ServicesXml;
+		private readonly object m_SyncRoot = new object();
 		/// <summary>
 		/// Volatile so that the unlocked first check in Instance sees a fully constructed object.
 		/// </summary>
@@ -95,21 +96,20 @@ namespace Mivotor.Chromeleon.Discovery.Client
                 return false;
             }
 
-            // The lock object is the document itself; OnUpdateConfigurationData swaps the
-            // document, so a caller locking the new document does not block one still holding the
-            // old.
-            lock (m_ServicesXml)
+            // A dedicated lock object guards the document, since OnUpdateConfigurationData swaps
+            // the document itself.
+            bool removed = false;
+            lock (m_SyncRoot)
             {
                 foreach (ServiceInfo serviceInfo in info.Services)
                 {
-                    // Stops at the first removed service; any further services in info are not
-                    // removed in this call.
+                    // Every service in info is removed; the result reports whether any was.
                     if (PersistServiceHelper.RemoveService(m_ServicesXml, info.ServiceType, serviceInfo))
-                        return true;
+                        removed = true;
                 }
             }
 
-            return false;
+            return removed;
         }
 
         /// <summary>
@@ -124,21 +124,25 @@ namespace Mivotor.Chromeleon.Discovery.Client
                 return false;
             }
 
-            lock (m_ServicesXml)
+            bool changed = false;
+            lock (m_SyncRoot)
             {
                 foreach (ServiceInfo serviceInfo in info.Services)
                 {
                     // Update if the service already exists
                     if (PersistServiceHelper.UpdateService(m_ServicesXml, info.ServiceType, serviceInfo))
-                        return true;
+                    {
+                        changed = true;
+                        continue;
+                    }
 
                     // Not already existing? Add new service:
                     if (PersistServiceHelper.AddService(m_ServicesXml, info.ServiceType, serviceInfo))
-                        return true;
+                        changed = true;
                 }
             }
 
-            return false;
+            return changed;
         }
 
         #endregion
@@ -175,7 +179,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
         private void OnUpdateConfigurationData(object sender, ServiceInfoProviderEventsArgs e)
         {
-            lock (m_ServicesXml)
+            lock (m_SyncRoot)
             {
                 // Null or empty configuration data clears all stored services.
                 if (string.IsNullOrEmpty(e.ConfigurationData))
