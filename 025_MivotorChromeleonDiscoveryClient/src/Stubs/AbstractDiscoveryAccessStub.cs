@@ -397,7 +397,12 @@ namespace Mivotor.Chromeleon.Discovery.Client.Stubs
 			// iteration.
 			lock (s_Subscribers)
 			{
-				foreach (EventHandler<DiscoveryEventArgs> callback in Subscribers(type))
+				List<EventHandler<DiscoveryEventArgs>> callbacks = Subscribers(type).ToList();
+				if (type != ServiceType.All)
+				{
+					callbacks.AddRange(Subscribers(ServiceType.All));
+				}
+				foreach (EventHandler<DiscoveryEventArgs> callback in callbacks)
 				{
 					// Exceptions from one callback are swallowed inside NotifySingleSubscriber, so
 					// later subscribers are still notified.
