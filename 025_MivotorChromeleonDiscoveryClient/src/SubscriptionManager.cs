@@ -84,8 +84,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
         {
             try
             {
-                // Read errors of other kinds, such as SerializationException, are not caught here
-                // and would escape the static constructor.
+                // Read errors of other kinds are not caught here and would escape the static
+                // constructor.
                 string path = m_PersistPath;
                 if (File.Exists(path))
                 {
@@ -113,6 +113,10 @@ namespace Mivotor.Chromeleon.Discovery.Client
                 LogHelper.Log.Error(e);
             }
             catch (XmlException e)
+            {
+                LogHelper.Log.Error(e);
+            }
+            catch (SerializationException e)
             {
                 LogHelper.Log.Error(e);
             }
@@ -199,6 +203,10 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     LogHelper.Log.Error(e);
                 }
                 catch (XmlException e)
+                {
+                    LogHelper.Log.Error(e);
+                }
+                catch (InvalidOperationException e)
                 {
                     LogHelper.Log.Error(e);
                 }
