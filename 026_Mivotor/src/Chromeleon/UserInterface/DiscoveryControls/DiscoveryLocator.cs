@@ -28,12 +28,11 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
     public DiscoveryLocator (IDiscoveryAccess discoveryAccess)
     {
       InitializeComponent ();
-      DiscoveryAccess = discoveryAccess;
-      // This runs while the bounds are still the designer's 1..600. Setting the bounds afterwards
-      // makes NumericUpDown move the loaded Value into the new range.
-      UpdateProperties ();
       m_NumericUpDownInterval.Minimum = (decimal) DiscoveryLocation.MinimumPollingInterval.TotalSeconds;
       m_NumericUpDownInterval.Maximum = (decimal) DiscoveryLocation.MaximumPollingInterval.TotalSeconds;
+      DiscoveryAccess = discoveryAccess;
+      // The real bounds are set before loading, so the stored Value is kept within them.
+      UpdateProperties ();
     }
 
     [Browsable (true)]
@@ -169,7 +168,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
       set
       {
         // NumericUpDown.Value throws when set outside Minimum..Maximum, so the value is clamped
-        // first; with the bounds 1..600 from the designer, 900 s becomes 600 and 0 s becomes 1.
+        // first to the bounds set in the constructor.
         var seconds = (decimal) value.TotalSeconds;
         if (seconds > m_NumericUpDownInterval.Maximum)
           seconds = m_NumericUpDownInterval.Maximum;
@@ -262,7 +261,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             if (id != null && id.HostName == address.HostName)
             {
               changes = ChangeType.Alias;
-              if (DefaultOrgUnit != DiscoveryAccess.Source.DefaultOrgUnit)
+              if ((DefaultOrgUnit == OrgUnit.CommonOrgUnit.Name ? string.Empty : DefaultOrgUnit) != (DiscoveryAccess.Source.DefaultOrgUnit ?? string.Empty))
                 changes = ChangeType.OrgUnit;
               else if (ReceivingPush != DiscoveryAccess.Source.ReceivingPush ||
                        Polling != DiscoveryAccess.Source.Polling ||
