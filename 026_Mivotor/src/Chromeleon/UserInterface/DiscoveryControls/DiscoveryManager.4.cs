@@ -215,8 +215,8 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                         if (element != null)
                         {
                             // FirstAttribute is null when the Status element has no attributes,
-                            // and reading its Value would then throw.
-                            string status = element.FirstAttribute.Value;
+                            // and the Unknown text is then used.
+                            string status = element.FirstAttribute != null ? element.FirstAttribute.Value : Resources.Unknown;
                             PrinterStatus = status;
                         }
                         else
