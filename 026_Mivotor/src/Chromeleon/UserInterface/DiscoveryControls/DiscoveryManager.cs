@@ -499,6 +499,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
           // A report needs a grid to report on, so it is hidden when no tab matches.
           return currentGrid != null;
         case SupportedAction.SaveChanges:
+        case SupportedAction.RollbackChanges:
         case SupportedAction.ShowDiscoveryAuditTrail:
         case SupportedAction.ShowStationAuditTrail:
           // These actions do not depend on the selected tab.
