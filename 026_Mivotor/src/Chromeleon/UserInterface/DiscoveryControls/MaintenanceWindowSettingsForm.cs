@@ -651,9 +651,9 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             }
 
             var settingsStart = new DateTimeOffset(startDate);
-            // A disabled end picker means open-ended and is stored as DateTimeOffset.MaxValue,
+            // A checked open-ended box is stored as DateTimeOffset.MaxValue,
             // which SetEndTimePicker recognises when the dialog opens again.
-            var settingsEnd = m_FullDateTimePickerEnd.Enabled ? new DateTimeOffset(endDate) : DateTimeOffset.MaxValue;
+            var settingsEnd = !m_CheckBoxOpenEnded.Checked ? new DateTimeOffset(endDate) : DateTimeOffset.MaxValue;
             int days = 0, hours = 0;
             int.TryParse(m_ComboBoxDays.Text, out days);
             int.TryParse(m_ComboBoxHours.Text, out hours);
