@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             {
                 if (m_DiscoveryAccess == null)
                 {
-                    DiscoveryAccess = Client.DiscoveryAccess.Ambient;
+                    m_DiscoveryAccess = Client.DiscoveryAccess.Ambient;
                 }
                 return m_DiscoveryAccess;
             }
