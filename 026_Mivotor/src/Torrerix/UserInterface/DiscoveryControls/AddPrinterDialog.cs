@@ -121,10 +121,17 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
         m_textBoxAlias.Text = m_FixedAliasName;
         m_textBoxAlias.Enabled = false;
         Text = Properties.Resources.EditPrinterTitle;
-        // FindItemWithText matches the start of the text, so a printer whose name begins with
-        // m_PreviousPrinter but sorts first may be selected instead. If nothing matches, no
-        // printer is preselected and validation asks for one.
-        ListViewItem previousPrinterItem = m_listViewPrinters.FindItemWithText(m_PreviousPrinter);
+        // Only a printer whose whole name equals m_PreviousPrinter is selected. If nothing matches,
+        // no printer is preselected and validation asks for one.
+        ListViewItem previousPrinterItem = null;
+        foreach (ListViewItem item in m_listViewPrinters.Items)
+        {
+          if (string.Equals(item.Text, m_PreviousPrinter, StringComparison.OrdinalIgnoreCase))
+          {
+            previousPrinterItem = item;
+            break;
+          }
+        }
         if (previousPrinterItem != null)
         {
           int index = m_listViewPrinters.Items.IndexOf(previousPrinterItem);
