@@ -733,8 +733,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.
                     }
                 }
             }
-            // Can be null at this point, and WriteTo enumerates this collection without a null
-            // check.
+            // Can be null at this point; WriteTo then writes an empty collection.
             m_SetupCollection = setupCollection;
             source.ReadInteger("NumberOfPages", ref m_NumberOfPages);
             source.ReadBoolean("IsCM6ElectronicReport", out m_IsCM6ElectronicReport);
@@ -772,7 +771,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.
             }
 
             var sheetSetupsTarget = target.AddSubTarget("SheetSetupCollection");
-            foreach (var item in m_SetupCollection)
+            foreach (var item in m_SetupCollection ?? Enumerable.Empty<ISetup>())
             {
                 var sheetSetupTarget =
                     sheetSetupsTarget.AddSubTarget("SheetSetup");
