@@ -27,6 +27,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
         private SheetNavigatorCaptionItem m_SheetItem;
         private Font m_CaptionFont;
         private Font m_ItemFont;
+        private Font m_BoldItemFont;
         private IContainer components = null;
         #endregion
 
@@ -74,6 +75,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
         /// </summary>
         /// <param name="electronicReportView"></param>
         public void Initialize(ElectronicReportControl electronicReportView) {
+            if (m_ElectronicReportView != null) {
+                m_ElectronicReportView.ElectronicReportDefinitionChanged -= OnElectronicReportView_ElectronicReportDefinitionChanged;
+                m_ElectronicReportView.ElectronicInjectionReportChanged -= OnElectronicReportView_ElectronicInjectionReportChanged;
+                m_ElectronicReportView.ElectronicReportSignatureStatusChanged -= OnElectronicReportView_ElectronicReportSignatureStatusChanged;
+            }
             m_ElectronicReportView = electronicReportView;
 
             m_ElectronicReportView.ElectronicReportDefinitionChanged += OnElectronicReportView_ElectronicReportDefinitionChanged;
@@ -173,8 +179,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 ElectronicReportInjectionNavigatorCaptionItem eReportItem = m_InjectionItem as ElectronicReportInjectionNavigatorCaptionItem;
                 if (eReportItem != null) {
                     // Every injection listed from the report is in the report, so all of them are
-                    // shown in bold. This creates a new Font each time the method runs.
-                    eReportItem.ItemFont = new Font(m_ItemFont, FontStyle.Bold);
+                    // shown in bold, in the one bold font this view keeps.
+                    eReportItem.ItemFont = m_BoldItemFont ?? (m_BoldItemFont = new Font(m_ItemFont, FontStyle.Bold));
                 }
             }
         }
@@ -206,7 +212,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                         // Matching uses the relative id because the navigator's injection data and
                         // the report's InjectionInfo are different types.
                         if (inject.InjectionData.Injection.RelativeId == info.RelativeInjectionId) {
-                            newFont = new Font(item.Font, FontStyle.Bold);
+                            newFont = m_BoldItemFont ?? (m_BoldItemFont = new Font(m_ItemFont, FontStyle.Bold));
                             break;
                         }
                     }
@@ -356,9 +362,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 components.Dispose();
 
             if (disposing) {
-                // Only the caption font is disposed here. The item font belongs to the control's
-                // Font property.
+                // Only the caption and bold fonts are disposed here. The item font belongs to the
+                // control's Font property.
                 Dispose(m_CaptionFont);
+                Dispose(m_BoldItemFont);
                 Dispose(m_InjectionItem);
                 Dispose(m_ElectronicReportItem);
                 Dispose(m_SheetItem);
