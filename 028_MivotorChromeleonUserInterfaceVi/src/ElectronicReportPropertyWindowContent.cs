@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
           m_SignatureStatePropertiesControl = new SignatureStatePropertiesControl();
           if (this.ElectronicReport != null)
           {
-            m_SignatureStatePropertiesControl.SignableDataItem = this.ElectronicReport.DataItem;
+            m_SignatureStatePropertiesControl.SignableDataItem = this.ElectronicReport.DataItem.Parent as ISignableItem;
           }
           else
           {
