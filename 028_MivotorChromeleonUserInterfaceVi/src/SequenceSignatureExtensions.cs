@@ -99,9 +99,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 catch (ChangeSignatureStateFailedException ex)
                 {
                     // A failed change, such as a missing privilege in the dialog or a broken
-                    // separation of duties rule, is shown as a plain message. returnResult keeps
-                    // the value it had before the exception, so it is Success if the exception
-                    // came during the change itself.
+                    // separation of duties rule, is shown as a plain message, and the change is
+                    // reported as failed.
+                    returnResult = ChangeSignatureStateResult.UnknownError;
                     seq.TryReleaseRecursiveLock();
                     ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.Message);
                 }
@@ -109,6 +109,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 {
                     seq.TryReleaseRecursiveLock();
                     ChromeleonExceptionHandler.ReportError(ex);
+                    returnResult = ChangeSignatureStateResult.UnknownError;
                 }
             }
             catch (Mivotor.Chromeleon.Common.UserManagement.Core.MissingPrivilegeException ex)
@@ -116,6 +117,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 // Raised by CheckSignPrivilege before any lock is taken, so there is nothing to
                 // release here.
                 MissingPrivilegeExceptionHandler.ReportMissingPrivilege(ex);
+                returnResult = ChangeSignatureStateResult.UnknownError;
             }
             catch (RecursiveLockException ex)
             {
@@ -129,9 +131,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportView
                 ChromeleonExceptionHandler.ReportError(ex, ErrorReportMode.SuppressAndContinue);
             }
 
-            // After any exception that was handled this still holds the last assigned result. That
-            // is usually the Success from CanChangeSignatureState, so callers must not read it as
-            // proof that the change happened.
+            // After some handled exceptions, such as a lock failure, this still holds the last
+            // assigned result. That is usually the Success from CanChangeSignatureState, so callers
+            // must not read it as proof that the change happened.
             return returnResult;
         }
 
