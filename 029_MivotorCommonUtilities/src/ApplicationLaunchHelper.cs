@@ -127,7 +127,10 @@ namespace Mivotor.Common.Utilities
 				// and unsubscribe.
 				exitEventHandler = new EventHandler((object sender, EventArgs args) =>
 				{
-					process.Dispose();
+					lock (process)
+					{
+						process.Dispose();
+					}
 					process.Exited -= exitEventHandler;
 				});
 				// The handler is subscribed before Start so an early exit is still seen. Exited
@@ -141,8 +144,11 @@ namespace Mivotor.Common.Utilities
 				// failure faults the returned task.
 				return Task.Factory.StartNew(() =>
 				{
-					process.Start();
-					WaitForMainWnd(process);
+					lock (process)
+					{
+						process.Start();
+						WaitForMainWnd(process);
+					}
 				});
 			}
 			else
