@@ -174,17 +174,24 @@ namespace Mivotor.Common.Utilities
 
             while (true)
             {
+                bool inAction = false;
                 try
                 {
                     // After a retry the action runs again from the first item, so items done
                     // before the failure are processed twice.
                     foreach (var item in enumerable)
                     {
+                        inAction = true;
                         action(item);
+                        inAction = false;
                     }
                 }
                 catch (InvalidOperationException)
                 {
+                    if (inAction)
+                    {
+                        throw;
+                    }
                     // Race condition iterating the list
                     // Try again to process
                     continue;
