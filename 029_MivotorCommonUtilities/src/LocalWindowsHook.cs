@@ -74,7 +74,7 @@ namespace Mivotor.Common.Utilities
                 // passed on below.
                 try
                 {
-                    code = HookProc( code, wParam, lParam );
+                    HookProc( code, wParam, lParam );
                 }
                 catch( Exception )
                 {
