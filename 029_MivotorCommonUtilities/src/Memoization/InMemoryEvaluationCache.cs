@@ -33,25 +33,25 @@ namespace Mivotor.Common.Utilities.Memoization
 
         Tresult IEvaluationCache.Get<Targ, Tresult>(Targ arg, Func<Targ, Tresult> func)
         {
-            // The key pairs the delegate's method with the argument, so two different functions
+            // The key pairs the delegate's method and target with the argument, so two different functions
             // called with the same value do not share an entry.
-            return Get<Tresult>(new Key(func.Method, arg), () => func(arg));
+            return Get<Tresult>(new Key(func.Method, func.Target, arg), () => func(arg));
 
         }
 
         Tresult IEvaluationCache.Get<Targ1, Targ2, Tresult>(Targ1 arg1, Targ2 arg2, Func<Targ1, Targ2, Tresult> func)
         {
-            return Get<Tresult>(new Key(func.Method, arg1, arg2), () => func(arg1, arg2));
+            return Get<Tresult>(new Key(func.Method, func.Target, arg1, arg2), () => func(arg1, arg2));
         }
 
         Tresult IEvaluationCache.Get<Targ1, Targ2, Targ3, Tresult>(Targ1 arg1, Targ2 arg2, Targ3 arg3, Func<Targ1, Targ2, Targ3, Tresult> func)
         {
-            return Get<Tresult>(new Key(func.Method, arg1, arg2, arg3), () => func(arg1, arg2, arg3));
+            return Get<Tresult>(new Key(func.Method, func.Target, arg1, arg2, arg3), () => func(arg1, arg2, arg3));
         }
 
         Tresult IEvaluationCache.Get<Targ1, Targ2, Targ3, Targ4, Tresult>(Targ1 arg1, Targ2 arg2, Targ3 arg3, Targ4 arg4, Func<Targ1, Targ2, Targ3, Targ4, Tresult> func)
         {
-            return Get<Tresult>(new Key(func.Method, arg1, arg2, arg3, arg4), () => func(arg1, arg2, arg3, arg4));
+            return Get<Tresult>(new Key(func.Method, func.Target, arg1, arg2, arg3, arg4), () => func(arg1, arg2, arg3, arg4));
 
         }
 
@@ -68,8 +68,8 @@ namespace Mivotor.Common.Utilities.Memoization
                 {
                     // XOR makes the hash independent of argument order and makes equal pairs
                     // cancel, for example (a, a) hashes to 0. Equals still compares position by
-                    // position. A null argument throws here.
-                    m_HashCode ^= values[i].GetHashCode();
+                    // position. A null argument hashes to 0.
+                    m_HashCode ^= values[i] == null ? 0 : values[i].GetHashCode();
                 }
             }
 
@@ -90,7 +90,7 @@ namespace Mivotor.Common.Utilities.Memoization
                 {
                     // Comparison uses each value's own Equals, so reference types without value
                     // equality only hit when the same instance is passed again.
-                    if (m_Values[i].Equals(key.m_Values[i]) == false)
+                    if (object.Equals(m_Values[i], key.m_Values[i]) == false)
                         return false;
                 }
                 return true;
