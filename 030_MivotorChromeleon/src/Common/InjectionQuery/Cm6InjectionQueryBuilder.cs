@@ -332,6 +332,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             sqlExpression.Append("(");
             var formattedValues = GetSqlFormattedValues(rule);
             var chromeleonType = rule.Values.ChromeleonType;
+            var position = 0;
             foreach(var formattedValue in formattedValues)
             {
                 if (chromeleonType is DataTypes.TypeString || chromeleonType is DataTypes.TypeNumeric)
@@ -343,9 +344,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                     throw new ArgumentException("Type does not support is any and is not any operator");
                 }
 
-                // The comma is decided by string equality with the last value, so a value equal in
-                // text to the last one gets no comma after it.
-                if (formattedValue != formattedValues.Last())
+                // The comma is decided by position, so every value except the last one gets a
+                // comma after it.
+                if (++position < formattedValues.Count)
                 {
                     sqlExpression.Append(",");
                 }
