@@ -209,10 +209,9 @@ public class InjectionQueryDataModel : IInjectionQueryDataModel, IQueryDataModel
     /// <returns>The hash code for this object instance.</returns>
     public override int GetHashCode()
     {
-        // Because base.GetHashCode is object identity, two models that are Equal usually get
-        // different hash codes, so they do not match as dictionary keys.
-        return base.GetHashCode()
-            ^ LogicalOperator.GetHashCode()
+        // Built from the same values that Equals compares, so models that are Equal get the same
+        // hash code.
+        return LogicalOperator.GetHashCode()
             ^ QueryRules.GetHashCode();
     }
 
@@ -232,10 +231,12 @@ public class InjectionQueryDataModel : IInjectionQueryDataModel, IQueryDataModel
     public static void LoadInjectionQueryFromXml(IDataSource dataVault, string xmlData,
         out IInjectionQueryDataModel quickSearchQuery, out IInjectionQueryDataModel computedQuery)
     {
-        // An empty or null XML string throws, despite the parameter notes.
+        // An empty or null XML string gives two null queries.
         if (string.IsNullOrEmpty(xmlData))
         {
-            throw new ArgumentNullException("xmlData");
+            quickSearchQuery = null;
+            computedQuery = null;
+            return;
         }
 
         quickSearchQuery = null;
