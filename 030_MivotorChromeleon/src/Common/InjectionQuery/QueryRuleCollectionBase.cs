@@ -319,9 +319,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
         public override int GetHashCode()
         {
-            // The base object hash is included, so two collections that compare equal can still
-            // return different hash codes.
-            int hashCode = base.GetHashCode() ^ LogicalOperator.GetHashCode();
+            // The hash combines the operator and the rules, so collections that compare equal
+            // return the same hash code.
+            int hashCode = LogicalOperator.GetHashCode();
             foreach (T ruleCollection in m_QueryRules)
             {
                 hashCode ^= ruleCollection.GetHashCode();
