@@ -535,16 +535,17 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
             if (!string.IsNullOrEmpty(value))
             {
                 DateTime dateValue;
-                // Dates are checked before numbers and use the current culture, so text that fits
-                // both patterns becomes a date.
-                if (DateTime.TryParse(value, out dateValue))
+                CultureInfo parseCulture = formatInfo.Culture;
+                // Dates are checked before numbers and use the culture given by the format info, so
+                // text that fits both patterns becomes a date.
+                if (DateTime.TryParse(value, parseCulture, DateTimeStyles.None, out dateValue))
                 {
                     itemType = new TypeDateTime();
                 }
                 else
                 {
                     double doubleValue;
-                    if (double.TryParse(value, out doubleValue))
+                    if (double.TryParse(value, NumberStyles.Float, parseCulture, out doubleValue))
                     {
                         // With no decimal part, the digit count falls back to 3. For example, "15"
                         // gets 3 digits, and "15.125" gets 3 from its fraction, not a count of 5
