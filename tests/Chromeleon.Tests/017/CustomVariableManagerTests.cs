@@ -211,5 +211,46 @@ namespace Chromeleon.Tests.CustomVariableManager
 
             Assert.Empty(VariablesReadByAnotherClient());
         }
+
+        [Fact]
+        public void RenamingAVariableToTheNameOfAnotherWithANewDescription_IsRefused()
+        {
+            var lot = new CustomField("m1", "Lot", "Lot number_m1", new TypeString(255, ""), typeof(IInjection));
+            var batch = new CustomField("m2", "Batch", "Batch number_m2", new TypeString(255, ""), typeof(IInjection));
+
+            CustomVariableManagerHelper.Rename(batch, new CustomFieldCollection { lot, batch }, "Lot", "Batch of the lot");
+
+            Assert.Equal("Batch", batch.ShortName);
+        }
+
+        [Fact]
+        public void AStateChange_DoesNotEnableAddAndDeleteForAUserWithoutTheModifyPrivilege()
+        {
+            var users = (ICmUserModule)typeof(DataVault).GetField("m_Users", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Vault);
+            var role = new Role("Read only", Privileges.AllPrivileges.Where(privilege => privilege != Privileges.ModifyDataVaultCustomVariables));
+            users.ManageRoles(new ManageRolesCommand { Create = new[] { role } });
+            var user = new UserData { Name = "anna", FullName = "Anna Lab" };
+            user.SetLogonPassword("Secret123!");
+            users.CreateUser(new CreateUserCommand { UserData = new FullUserData(user, null, new[] { role.Id }) });
+            LogonData.DoLogoff();
+            LogonData.DoLogon("anna", "Secret123!", null, false);
+
+            using (var steps = new User().Then<CustomVariablesDialog>(dialog =>
+            {
+                try
+                {
+                    CustomVariableManagerHelper.RaiseStateChangedEvent(this, true);
+                    Assert.False(Field<Button>(dialog, "m_ButtonAdd").Enabled);
+                    Assert.False(Field<Button>(dialog, "m_ButtonDelete").Enabled);
+                }
+                finally
+                {
+                    Field<Button>(dialog, "m_ButtonCancel").PerformClick();
+                }
+            }))
+            {
+                ShowManager(steps);
+            }
+        }
     }
 }
