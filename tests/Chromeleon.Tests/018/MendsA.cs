@@ -1,0 +1,26 @@
+using System.ComponentModel;
+using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Common.Serialization;
+using Xunit;
+
+namespace Mivotor.Chromeleon.Data.DataItems.Tests
+{
+    /// <summary>
+    /// Lists and field collections of 018 outside a vault.
+    /// </summary>
+    public class MendsATests
+    {
+        [Fact]
+        public void AnEmptyEntryOfAnExtendedBindingList_IsRemovedWithItsDeletion()
+        {
+            var list = new ExtendedBindingList<string> { "a", null };
+            ListChangedEventArgs deleted = null;
+            list.ListChanged += (sender, e) => deleted = e;
+
+            list.RemoveAt(1);
+
+            Assert.Equal(new[] { "a" }, list);
+            Assert.Equal(ListChangedType.ItemDeleted, deleted.ListChangedType);
+        }
+    }
+}
