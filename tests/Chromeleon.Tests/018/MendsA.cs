@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Common.Serialization;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -21,6 +20,15 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
             Assert.Equal(new[] { "a" }, list);
             Assert.Equal(ListChangedType.ItemDeleted, deleted.ListChangedType);
+        }
+
+        [Fact]
+        public void FieldsWhoseTypeDefinitionsDiffer_AreNotTheSame()
+        {
+            var field = new Field("Lot", "Lot", "Lot number", new TypeString(32));
+
+            Assert.True(Field.CompareField(field, new Field("Lot", "Lot", "Lot number", new TypeString(32))));
+            Assert.False(Field.CompareField(field, new Field("Lot", "Lot", "Lot number", new TypeString(8))));
         }
     }
 }
