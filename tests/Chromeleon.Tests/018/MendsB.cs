@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -32,6 +35,22 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 GC.KeepAlive(sequence.PreferredChannel); // loads the sequence's data
                 Assert.True(sequence.Locked);
             }
+        }
+    }
+
+    public class ItemComparerTests
+    {
+        public class Row
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void ARowWithoutAValue_SortsBeforeTheOthers()
+        {
+            var rows = new List<Row> { new Row { Name = "b" }, new Row(), new Row { Name = "a" } };
+            rows.Sort(new ItemComparer<Row>(TypeDescriptor.GetProperties(typeof(Row))["Name"], ListSortDirection.Ascending));
+            Assert.Equal(new[] { null, "a", "b" }, rows.Select(row => row.Name));
         }
     }
 }
