@@ -51,39 +51,43 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities
             {
                 ItemCache.Current = _cache;
 
-                using (new RawFileOperationScope())
+                try
                 {
-                    DataSource dataSource;
-                    if (ItemCache.TryGetItem(dataVaultUri, out dataSource))
+                    using (new RawFileOperationScope())
                     {
-                        DbConnectionAdapter connectionAdapter = dataSource.ConnectionAdapter as DbConnectionAdapter;
-                        if (connectionAdapter != null)
+                        DataSource dataSource;
+                        if (ItemCache.TryGetItem(dataVaultUri, out dataSource))
                         {
-                            IRawFileClient rawFileClient = connectionAdapter.RawFileServerClient;
-                            foreach (var fileInfo in preloadingFileInfo)
+                            DbConnectionAdapter connectionAdapter = dataSource.ConnectionAdapter as DbConnectionAdapter;
+                            if (connectionAdapter != null)
                             {
-                                // One server request per file. An exception here ends the task and
-                                // the remaining files are not loaded.
-                                MSFileInformationResult result = rawFileClient.GetMSFileInformation(fileInfo.Value, false);
-                                MSFileHeader fileHeaderWrapper = MSConvertHelper.ConvertOutput(result.MSDeviceInformation, result.SampleInformation);
-
-                                // The key/value pair is copied into a local so each invoked
-                                // closure captures its own file's data.
-                                KeyValuePair<Uri, MSFileHeader> info = new KeyValuePair<Uri, MSFileHeader>(fileInfo.Key, fileHeaderWrapper);
-
-                                if (!synchronizeInvoker(() => UpdateMSRawItemFileHeader(info)))
+                                IRawFileClient rawFileClient = connectionAdapter.RawFileServerClient;
+                                foreach (var fileInfo in preloadingFileInfo)
                                 {
-                                    // abort, if calling thread returned 'false', i.e. it is probably terminating
-                                    break;
+                                    // One server request per file. An exception here ends the task and
+                                    // the remaining files are not loaded.
+                                    MSFileInformationResult result = rawFileClient.GetMSFileInformation(fileInfo.Value, false);
+                                    MSFileHeader fileHeaderWrapper = MSConvertHelper.ConvertOutput(result.MSDeviceInformation, result.SampleInformation);
+
+                                    // The key/value pair is copied into a local so each invoked
+                                    // closure captures its own file's data.
+                                    KeyValuePair<Uri, MSFileHeader> info = new KeyValuePair<Uri, MSFileHeader>(fileInfo.Key, fileHeaderWrapper);
+
+                                    if (!synchronizeInvoker(() => UpdateMSRawItemFileHeader(info)))
+                                    {
+                                        // abort, if calling thread returned 'false', i.e. it is probably terminating
+                                        break;
+                                    }
                                 }
                             }
                         }
                     }
                 }
+                finally
+                {
+                    ItemCache.Current = null;
+                }
             }
-            // Cleared only after the cache is disposed. If an exception is thrown earlier, Current
-            // still refers to the disposed cache.
-            ItemCache.Current = null;
         }
 
         private static void UpdateMSRawItemFileHeader(KeyValuePair<Uri, MSFileHeader> fileHeaderInfo)
