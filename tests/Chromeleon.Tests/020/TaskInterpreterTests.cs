@@ -133,6 +133,23 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
             }
         }
 
+        [Fact]
+        public void CleanupTaskNotLimitedToControllerVaultsCleansOtherVaults()
+        {
+            Uri vault = CreateVault(false);
+            CreateFolder(vault, "Empty");
+
+            Task task = InstrumentsTaskFactory.CreateCleanupXVaultTaskDefinition();
+            ((CleanupDataVaults)task.Definition.Actions.Single()).CleanupXVaultsOnly = false;
+            TaskInstanceInfo info = Run(task);
+
+            Assert.NotEqual(TaskStatus.Failed, info.Status);
+            using (OpenCache())
+            {
+                Assert.Empty(ItemCache.GetItem<IDataSource>(vault).Children);
+            }
+        }
+
         /// <summary>Runs the task to its end as the scheduler does, with the interpreter its factory makes.</summary>
         private static TaskInstanceInfo Run(Task task, List<string> messages = null)
         {
