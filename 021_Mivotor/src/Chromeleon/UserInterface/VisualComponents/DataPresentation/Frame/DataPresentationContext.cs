@@ -125,15 +125,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
       remove { m_OnOtherDataObjectChanged -= value; }
     }
     /// <summary>
-    /// The reference check makes assigning the current object silent. A new object must not be
-    /// null, because its back reference is set before the change event is raised.
+    /// The reference check makes assigning the current object silent. A new object gets its back
+    /// reference before the change event is raised; null is stored as it is.
     /// </summary>
     PeakContextData IDataPresentationContext.PeakContextData {
       get { return m_PeakData; }
       set {
         if (ReferenceEquals(m_PeakData, value)) { return; }
         m_PeakData = value;
-        m_PeakData.DataPresentationContext = this;
+        if (m_PeakData != null) { m_PeakData.DataPresentationContext = this; }
         OnPeakChanged(new PeakContextData.EventArgs(m_PeakData));
       }
     }
