@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             catch (FileNotFoundException)
             {
                 // If we are running from shadow copy made by VSTS, the location will be incorrect.
-                dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                dir = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 // Falls back to the CodeBase directory when the file is missing from Location. A
                 // second failure propagates to KnownModules.
                 xmldoc.Load(Path.Combine(dir, s_ConfigFileName));
