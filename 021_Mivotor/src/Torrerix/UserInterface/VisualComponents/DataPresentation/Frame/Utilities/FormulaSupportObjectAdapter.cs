@@ -146,7 +146,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                         // Falls back to the CodeBase directory when the file is not next to the
                         // loaded assembly. A second failure is not caught and ends the whole
                         // reload.
-                        currentAssemblyLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                        currentAssemblyLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                         asm = Assembly.LoadFrom(Path.Combine(currentAssemblyLocation, module.Item2));
                     }
                     var presentationObjectType = asm.GetType(module.Item3);
@@ -223,7 +223,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             }
             catch (FileNotFoundException)
             {
-                currentAssemblyLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                currentAssemblyLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 xmlDocument.Load(Path.Combine(currentAssemblyLocation, ModulesFileName));
             }
             XmlNodeList dataModuleNode = xmlDocument.SelectNodes("Datapresentation/Modules/Module");
