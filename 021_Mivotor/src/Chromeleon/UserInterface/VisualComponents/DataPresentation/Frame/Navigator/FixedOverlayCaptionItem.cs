@@ -20,14 +20,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 		{
 			Text = Resources.NAME_CAPTION_FIXED_OVERLAYS;
 
-			// These handlers are never detached here, so the context keeps this item alive for as
-			// long as the context lives.
+			// These handlers are detached in Dispose.
 			ContextHelper.Context.OnSampleChanged += Context_OnSampleChanged;
 			ContextHelper.Context.OnOtherDataObjectChanged += Context_OnOtherDataObjectChanged;
 
 			// Populate once at construction so the caption is correct before any context event
 			// fires.
 			Sync();
+		}
+
+		protected override void Dispose( bool disposing )
+		{
+			if (disposing)
+			{
+				ContextHelper.Context.OnSampleChanged -= Context_OnSampleChanged;
+				ContextHelper.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
+			}
+			base.Dispose( disposing );
 		}
 
 		#endregion
