@@ -78,6 +78,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             LoadInjectionItems();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+                Environment.Context.OnOtherDataObjectChanged -= Context_OnOtherDataObjectChanged;
+            }
+
+            base.Dispose(disposing);
+        }
+
 	    private void Context_OnOtherDataObjectChanged(object sender, OtherContextData.EventArgs e)
         {
             // Overlay changes refresh overlay and selection state only; a navigation group change
