@@ -768,12 +768,21 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
 
     /// <summary>
     /// Stopping and detaching the timer keeps a pending tick from rebuilding after disposal. The
-    /// context and data item event subscriptions made in the constructor are not removed here.
+    /// context and data item event subscriptions made in the constructor are removed here.
     /// </summary>
     protected override void Dispose(bool disposing)
     {
       if (disposing)
       {
+        ContextHelper.ProcessingMethodChanged -= Context_ProcessingMethodChanged;
+        ContextHelper.DataPresentationLayoutChanged -= Context_DataPresentationLayoutChanged;
+        ContextHelper.ReportDefinitionChanged -= Context_ReportDefinitionChanged;
+        ContextHelper.ElectronicReportChanged -= Context_ElectronicReportChanged;
+        ContextHelper.InstrumentMethodChanged -= Context_InstrumentMethodChanged;
+        ContextHelper.SpectralLibraryChanged -= Context_SpectralLibraryChanged;
+        Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+        Environment.DataItems.ModifiedDataItemListChanged -= DataItems_ModifiedDataItemListChanged;
+
         if (m_MainItemObserver != null)
         {
           m_MainItemObserver.UnregisterAnyPropertyChangeHandler();
