@@ -15,6 +15,7 @@ namespace Mivotor.Chromeleon.Data.Server
         private readonly IDataVaultServiceConfigurationManager m_DataVaultServiceConfigurationManager;
         private readonly IDataVaultServerHostsController m_InProcessDataVaultServerHostsController;
         private DataVaultServerController m_HostController;
+        private readonly object m_HostControllerSyncRoot = new object();
 
 
         public InProcessDataVaultServerController()
@@ -35,8 +36,9 @@ namespace Mivotor.Chromeleon.Data.Server
             {
                 // The host controller is created on first access, after the constructor has set
                 // both fields it depends on; accessing it earlier is not possible since both
-                // fields are assigned in the constructor.
-                return m_HostController ?? (m_HostController = new DataVaultServerController(
+                // fields are assigned in the constructor. The lock lets two threads arriving
+                // together get the same one.
+                lock (m_HostControllerSyncRoot) return m_HostController ?? (m_HostController = new DataVaultServerController(
                     m_DataVaultServiceConfigurationManager,
                     DataVaultServerHostsController));
             }
