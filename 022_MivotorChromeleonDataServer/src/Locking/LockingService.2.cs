@@ -303,11 +303,8 @@ namespace Mivotor.Chromeleon.Data.Server.Locking
       lock( root )
       {
         var timeProvider = ServiceLocator.GetService<ITimeProvider>();
-        // Without a time provider the cleanup is skipped, unlike DoHeartBeat, which falls back to
-        // the system clock.
-        if( null == timeProvider )
-          return;
-        var time = timeProvider.Now;
+        // Without a time provider the cleanup falls back to the system clock, like DoHeartBeat.
+        var time = null == timeProvider ? DateTimeOffset.Now : timeProvider.Now;
         var cleanUpTraversal = new CleanUpTraversal( m_RootItem, time, this );
         cleanUpTraversal.Execute();
 
