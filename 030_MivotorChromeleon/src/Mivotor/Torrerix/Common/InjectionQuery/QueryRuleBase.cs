@@ -281,12 +281,12 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         /// </summary>
         public override int GetHashCode()
         {
-            // Mixes in base.GetHashCode() and the per-instance Key, so two rules that Equals calls
-            // equal still hash differently; hashed collections will not match them as equal.
-            int hashCode = base.GetHashCode() ^ Key.GetHashCode() ^ RuleType.GetHashCode();
+            // Built only from values that Equals compares, the variable without regard to case as
+            // there, so two rules that Equals calls equal hash alike.
+            int hashCode = RuleType.GetHashCode();
             if (Variable != null)
             {
-                hashCode = hashCode ^ Variable.GetHashCode();
+                hashCode = hashCode ^ StringComparer.CurrentCultureIgnoreCase.GetHashCode(Variable);
             }
             return (hashCode ^ Comparison.GetHashCode());
         }
