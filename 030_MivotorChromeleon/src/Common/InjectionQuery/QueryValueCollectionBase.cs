@@ -444,9 +444,9 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
         {
             EnsureValueIntegrity();
 
-            // The hash starts from the object identity, so two collections that Equals treats as
-            // equal can still give different hash codes.
-            var hashCode = base.GetHashCode();
+            // The hash is built from the values alone, so two collections that Equals treats as
+            // equal give the same hash code.
+            var hashCode = 0;
 
             foreach (var value in m_Values)
             {
