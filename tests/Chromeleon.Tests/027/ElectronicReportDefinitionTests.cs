@@ -107,6 +107,41 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefi
         }
 
         [Fact]
+        public void AStoredElectronicReportWithoutSheetSetups_IsSavedAgain()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            using (new FormulaOneSideBySideActivationContextScope())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                var template = new DataReportDefinition("Template", new XmlDocument(), sequence);
+                using (var spreadsheet = new FormulaOneSpreadsheet())
+                using (UIReportDefinition report = ReportDefinitionFactory.CreateReportDefinition(template, new DataPresentationEnvironment(new DataPresentationControl()), null, spreadsheet.Workbook))
+                {
+                    IElectronicReport item = Utilities.CreateElectronicReportDefinition(template, "UV_VIS_1", report.PrintSettings, 1, true, sequence)
+                        .CreateOrUpdateAndAssignElectronicReportDataItem(sequence, sequence);
+                    // the stored data holds no sheet setup entries
+                    var xml = new XmlDocument();
+                    xml.LoadXml(item.XmlData);
+                    foreach (XmlNode setup in xml.SelectNodes("//SheetSetupCollection/*").Cast<XmlNode>().ToList())
+                        setup.ParentNode.RemoveChild(setup);
+                    item.XmlData = xml.OuterXml;
+                }
+                scope.Complete();
+            }
+
+            using (m_Vault.OpenCache())
+            using (new FormulaOneSideBySideActivationContextScope())
+            using (new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                IElectronicReport item = sequence.ElectronicReports.Cast<IElectronicReport>().Single();
+                Assert.Same(item, Utilities.CreateElectronicReportDefinition(item).CreateOrUpdateAndAssignElectronicReportDataItem(sequence, sequence));
+            }
+        }
+
+        [Fact]
         public void ARecursiveLockOnTheSequence_RefusesAnotherClientUntilItIsReleased()
         {
             Uri sequenceUrl = CreateSequence();
