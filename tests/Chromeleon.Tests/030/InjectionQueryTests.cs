@@ -85,6 +85,18 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             }
         }
 
+        [Fact]
+        public void AnIsAnyRuleRepeatingItsLastValue_GivesAVersion6InListOfEveryValue()
+        {
+            var rule = new InjectionQueryRule(RuleType.Injection, "injcomment", ComparisonOperator.Any);
+            rule.Values.AssignValues("a", "b", "a");
+            using (m_Vault.OpenCache())
+            {
+                var query = new InjectionQueryDataItem("query", Xml(LogicalOperator.And, rule));
+                Assert.Contains("('a','b','a')", ((IInjectionQueryBuilder)new Cm6InjectionQueryBuilder()).GetQuery(query));
+            }
+        }
+
         private static InjectionQueryRule Rule(RuleType type, string variable, ComparisonOperator comparison, string value)
         {
             var rule = new InjectionQueryRule(type, variable, comparison);
