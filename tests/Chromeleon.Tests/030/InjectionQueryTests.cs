@@ -97,6 +97,14 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             }
         }
 
+        [Fact]
+        public void AnEmptyStoredQueryState_LoadsAsNoQueries()
+        {
+            InjectionQueryDataModel.LoadInjectionQueryFromXml(string.Empty, out IInjectionQueryDataModel quickSearch, out IInjectionQueryDataModel computed);
+            Assert.Null(quickSearch);
+            Assert.Null(computed);
+        }
+
         private static InjectionQueryRule Rule(RuleType type, string variable, ComparisonOperator comparison, string value)
         {
             var rule = new InjectionQueryRule(type, variable, comparison);
