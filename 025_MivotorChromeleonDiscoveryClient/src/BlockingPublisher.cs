@@ -111,11 +111,10 @@ namespace Mivotor.Chromeleon.Discovery.Client
     {
       // Handlers live in instance fields, so an instance serves one operation at a time. An
       // overlapping call replaces the handlers the earlier call reports to.
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
+      int operationId = BeginOperation(successHandler, failHandler);
       // The callback may fire before the wait below starts. The AutoResetEvent stays signalled
       // until it is consumed, so that completion is not lost.
-      DiscoveryAccess.PublishAsync(info, Callback);
+      DiscoveryAccess.PublishAsync(info, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -138,9 +137,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
     public void PublishExternal(ServiceConnectionInfo info, DiscoveryLocation location, Action successHandler, Action<Exception> failHandler)
     {
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
-      DiscoveryAccess.PublishExternalAsync(info, location, Callback);
+      int operationId = BeginOperation(successHandler, failHandler);
+      DiscoveryAccess.PublishExternalAsync(info, location, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -165,9 +163,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
     public void Unpublish(ServiceConnectionInfo info, Action successHandler, Action<Exception> failHandler)
     {
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
-      DiscoveryAccess.UnpublishAsync(info, Callback);
+      int operationId = BeginOperation(successHandler, failHandler);
+      DiscoveryAccess.UnpublishAsync(info, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -187,9 +184,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
 
     public void UnpublishExternal(ServiceConnectionInfo info, DiscoveryLocation location, Action successHandler, Action<Exception> failHandler)
     {
-      SuccessHandler = successHandler;
-      FailHandler = failHandler;
-      DiscoveryAccess.UnpublishExternalAsync(info, location, Callback);
+      int operationId = BeginOperation(successHandler, failHandler);
+      DiscoveryAccess.UnpublishExternalAsync(info, location, asyncResult => Callback(asyncResult, operationId));
       // If we fail to complete within the timeout, take error action
       if (!m_CompletionEvent.WaitOne(Timeout))
       {
@@ -230,6 +226,33 @@ namespace Mivotor.Chromeleon.Discovery.Client
               m_CompletionEvent.Set();
             }
           }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Starts an operation: clears a signal a timed-out operation left and numbers the operation,
+    /// so a late callback of an earlier one is ignored.
+    /// </summary>
+    private int BeginOperation(Action successHandler, Action<Exception> failHandler)
+    {
+      lock (m_CompletionEventSyncLock)
+      {
+        m_CompletionEvent.Reset();
+        SuccessHandler = successHandler;
+        FailHandler = failHandler;
+        return ++m_OperationId;
+      }
+    }
+
+    private void Callback(IAsyncResult asyncResult, int operationId)
+    {
+      lock (this)
+      {
+        lock (m_CompletionEventSyncLock)
+        {
+          if (operationId == m_OperationId)
+            Callback(asyncResult);
         }
       }
     }
@@ -339,6 +362,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
     private bool m_Disposed;
     private AutoResetEvent m_CompletionEvent = new AutoResetEvent(false);
     private readonly object  m_CompletionEventSyncLock = new object();
+    private int m_OperationId;
     private static readonly ServiceType[] s_LocalServices =
       new[]
         {
