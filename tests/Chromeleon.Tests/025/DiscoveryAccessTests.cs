@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
         public void SourceIsReadBackFromTheLocatorFile()
         {
             var access = StartInMemory();
-            var location = new DiscoveryLocation(FactoryType.WcfBased, "127.0.0.1", false, true, TimeSpan.FromSeconds(45), "Lab");
+            var location = new DiscoveryLocation(FactoryType.WcfBased, "127.0.0.1", false, true, TimeSpan.FromSeconds(45), "Lab") { DefaultOrgUnitId = Guid.NewGuid() };
             // Let the file watcher finish reloading what earlier tests saved.
             System.Threading.Thread.Sleep(1500);
 
