@@ -56,5 +56,15 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
                 Assert.Empty(heard);
             });
         }
+
+        [Fact]
+        public void SubscriberToAllHearsOfLaterPublish()
+        {
+            Listening(ServiceType.All, (stub, heard) =>
+            {
+                stub.PublishAsync(Updaters("siiupdater1"), stub.SilentAsyncCallback);
+                Assert.Contains(ServiceType.Updater, heard);
+            });
+        }
     }
 }
