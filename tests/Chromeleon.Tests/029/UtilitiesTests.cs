@@ -152,6 +152,28 @@ namespace Mivotor.Common.Utilities.Tests
             }
             Assert.Throws<ArgumentNullException>(() => new EvaluationCacheScope(null));
         }
+
+        [Fact]
+        public void SameMethodOnAnotherObjectIsEvaluatedAgain()
+        {
+            var two = new Multiplier { Factor = 2 };
+            var three = new Multiplier { Factor = 3 };
+            using (new EvaluationCacheScope())
+            {
+                Assert.Equal(8, EvaluationCache.Get(4, two.Times));
+                Assert.Equal(12, EvaluationCache.Get(4, three.Times));
+            }
+        }
+
+        class Multiplier
+        {
+            public int Factor;
+
+            public int Times(int value)
+            {
+                return value * Factor;
+            }
+        }
     }
 
     public class ParseHelperTests
