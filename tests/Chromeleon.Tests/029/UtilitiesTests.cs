@@ -176,6 +176,25 @@ namespace Mivotor.Common.Utilities.Tests
         }
     }
 
+    public class CollectionExtensionsTests
+    {
+        [Fact]
+        public void SafeForEachPassesOnTheActionsOwnError()
+        {
+            int calls = 0;
+            // Past a few calls the action gives up with another error, so a retrying loop ends.
+            Action<int> action = item =>
+            {
+                if (++calls > 5)
+                    throw new TimeoutException();
+                throw new InvalidOperationException("refused");
+            };
+
+            Assert.Throws<InvalidOperationException>(() => new[] { 1, 2 }.SafeForEach(action));
+            Assert.Equal(1, calls);
+        }
+    }
+
     public class ParseHelperTests
     {
         [Fact]
