@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
     /// <summary>
     /// Lists and field collections of 018 outside a vault.
     /// </summary>
-    public class MendsATests
+    public class FieldsAndListsTests
     {
         [Fact]
         public void AnEmptyEntryOfAnExtendedBindingList_IsRemovedWithItsDeletion()

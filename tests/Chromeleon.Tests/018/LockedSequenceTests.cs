@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
 {
-    /// <summary>Cases for mends of issue 65 in 018 (second half).</summary>
-    public class MendsBTests : IDisposable
+    /// <summary>A sequence's lock flag as stored in the tests' vault.</summary>
+    public class LockedSequenceTests : IDisposable
     {
         private readonly DataVault m_Vault = new DataVault();
 

@@ -14,12 +14,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
     /// The Studio's (021) custom formula broker on a sequence of the tests' vault, its chromatogram link settings and
     /// its channel groups.
     /// </summary>
-    public class MendsA : IDisposable
+    public class StudioContextTests : IDisposable
     {
         private readonly DataVault m_Vault = new DataVault();
         private readonly ItemCache m_Cache;
 
-        public MendsA()
+        public StudioContextTests()
         {
             m_Cache = m_Vault.OpenCache();
         }
