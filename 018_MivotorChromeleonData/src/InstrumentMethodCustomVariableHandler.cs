@@ -199,8 +199,8 @@ namespace Mivotor.Chromeleon.Data
                 return;
             }
 
-            // Saved notices that come while tracking is stopped, such as when no sequence or symbol table
-            // is known, are ignored.
+            // Saved notices that come while tracking is stopped, such as when no sequence or symbol
+            // table is known, are ignored.
             if (!m_IsTrackingSequence && e.Reason == DisposeReason.Saved)
             {
                 return;

@@ -72,7 +72,8 @@ namespace Mivotor.Chromeleon.Data
         {
             // Clone copies AutoFilters, RetentionTimes and ChannelLabels and clones the device
             // identification. UserText is assigned, so both headers share the same list. It throws
-            // NullReferenceException if any of the three copied members is null; an unset device identification stays null.
+            // NullReferenceException if any of the three copied members is null; an unset device
+            // identification stays null.
             return new MSFileHeader
             {
                 AutoFilters = new List<string>(AutoFilters),

@@ -53,8 +53,9 @@ namespace Mivotor.Chromeleon.Data
         public override string GetLocalizedString(string key)
         {
             var localizedString = key;
-            // This matches any key, other than the plain "Unknown" key, that contains the text "Unknown". If the rest does not parse as
-            // an integer, the key is returned untranslated.
+            // This matches any key, other than the plain "Unknown" key, that contains the text
+            // "Unknown". If the rest does not parse as an integer, the key is returned
+            // untranslated.
             if (key != SampleCategory.Unknown.ToString() && key.Contains(SampleCategory.Unknown.ToString()))
             {
                 // Check if it contains the "unkown sample type" value and an additional numeric value

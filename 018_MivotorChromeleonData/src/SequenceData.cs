@@ -344,8 +344,8 @@ namespace Mivotor.Chromeleon.Data
         fieldCol.AddComplementaryTypeInformation(m_InjectionFields, false);
       }
 
-      // When the stream has no InjectionFields entry, the current collection is kept. Every later use of
-      // m_InjectionFields in ReadFrom checks for null first.
+      // When the stream has no InjectionFields entry, the current collection is kept. Every later
+      // use of m_InjectionFields in ReadFrom checks for null first.
       m_InjectionFields = fieldCol ?? m_InjectionFields;
       // required to make conversion of version 6.x InjectTime
       // (inherits DateTime = no time zone aware) to 7.x (inherits DateTimeOffset = time zone aware).

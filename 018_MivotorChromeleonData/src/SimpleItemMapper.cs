@@ -125,7 +125,8 @@ namespace Mivotor.Chromeleon.Data
           var orderCreationMax = (long)dataroowsList[idIndex][DatabaseSchema.ItemOrderCreateTransactionNumberColumn];
           var orderCreationCurrent = (long)dataroows[DatabaseSchema.ItemOrderCreateTransactionNumberColumn];
           // A row wins if its version was created later, or if the versions match and its item
-          // order was created later. With rows (50, 50) and (53, 50), the row from 53 replaces the one from 50.
+          // order was created later. With rows (50, 50) and (53, 50), the row from 53 replaces the
+          // one from 50.
           if (creationMax < creationCurrent || (creationMax == creationCurrent && orderCreationMax < orderCreationCurrent))
           {
             dataroowsList.RemoveAt(idIndex);
