@@ -139,7 +139,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Logon
 		/// <param name="freshPolicies">The fresh policies for the specified org units or null. In the latter case just resets the effective policy.</param>
 		internal static void RefreshUserDatabasePolicies(Guid orgUnitId, UserDatabasePolicies freshPolicies = null)
 		{
-            // This method locks m_Sync like the other members of this cache.
+			// This method locks m_Sync like the other members of this cache.
 			lock (m_Sync)
 			{
 				if (freshPolicies == null)
