@@ -108,8 +108,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Sieve
         }
 
         /// <summary>
-        /// Change detection ignores case, so a case-only change keeps the old spelling and raises
-        /// no event, although execution compares names case-sensitively.
+        /// Change detection compares names case-sensitively, as execution does.
         /// </summary>
         public override string Variable
         {
@@ -119,7 +118,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Sieve
             }
             set
             {
-                if (!string.Equals(value, m_Variable, StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(value, m_Variable, StringComparison.Ordinal))
                 {
                     m_Variable = value;
                     RaisePropertyChanged(PropertyNameVariable);
