@@ -204,7 +204,7 @@ namespace Mivotor.Chromeleon.Data.Common
         {
             // One slot for the constant plus one per value, which equals one more than the number
             // of values; callers use this to place the next expression's offset.
-            get { return ParameterNames.Count() + 1; }
+            get { return ParameterNames.Count(); }
         }
 
         private string QueryOperator { get; set; }
