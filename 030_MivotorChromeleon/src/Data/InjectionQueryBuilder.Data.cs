@@ -170,6 +170,10 @@ namespace Mivotor.Chromeleon.Data
 
         public override string GetExpressionText()
         {
+            if (!Values.Any())
+            {
+                return QueryOperator == ComparisonOperator.Equal || QueryOperator == ComparisonOperator.Any ? "(1 = 0)" : "(1 = 1)";
+            }
             var bld = new System.Text.StringBuilder();
             bld.AppendFormat("(");
             // One positional placeholder per value is emitted, numbered from ParameterOffset, so
@@ -193,10 +197,11 @@ namespace Mivotor.Chromeleon.Data
             {
                 // With zero in the set, the positive operators also accept NULL and the negative
                 // ones require non-NULL, so a Clear request covers unsigned rows.
-                string nullCheck = QueryOperator == ComparisonOperator.Equal || QueryOperator == ComparisonOperator.Any ? "IS NULL" : "IS NOT NULL";
-                return string.Format("({0} {1} {2} OR {0} {3})",
+                bool positive = QueryOperator == ComparisonOperator.Equal || QueryOperator == ComparisonOperator.Any;
+                string nullCheck = positive ? "IS NULL" : "IS NOT NULL";
+                return string.Format("({0} {1} {2} {4} {0} {3})",
                        GetQualifiedColumnName(TableAlias, Column),
-                       SqlQueryOperator, bld.ToString(), nullCheck);
+                       SqlQueryOperator, bld.ToString(), nullCheck, positive ? "OR" : "AND");
             }
             // NOT IN never matches a NULL column, so NULL rows are added explicitly to keep
             // unsigned records in a negative search.
