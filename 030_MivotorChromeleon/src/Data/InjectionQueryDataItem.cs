@@ -333,6 +333,7 @@ namespace Mivotor.Chromeleon.Data
                 // see the new value.
                 SetChanged();
                 Data.XmlData = value;
+                m_SearchDataVaultUris = null;
 
                 OnPropertyChanged(XmlDataCategory);
             }
