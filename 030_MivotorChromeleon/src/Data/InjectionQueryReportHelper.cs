@@ -338,7 +338,7 @@ namespace Mivotor.Chromeleon.Data;
             DateTimeOffset dateTimeOffset;
             if (TryGetDateTimeOffset(value, out dateTimeOffset))
             {
-                return string.Format("time({1}{0}{2}{0}{3}{0}{4}{0}{5}{0}{6}{0}{7})", CultureInfo.TextInfo.ListSeparator,
+                return string.Format(CultureInfo, "time({1}{0}{2}{0}{3}{0}{4}{0}{5}{0}{6}{0}{7})", CultureInfo.TextInfo.ListSeparator,
                                      dateTimeOffset.Year, dateTimeOffset.Month, dateTimeOffset.Day,
                                      dateTimeOffset.Hour, dateTimeOffset.Minute, dateTimeOffset.Second,
                                      dateTimeOffset.Offset.TotalHours);
