@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             try
             {
                 // Open mutex without ownership
-                s_Mutex = Mutex.OpenExisting(InstrumentServer.ConfigurationMutexName, MutexRights.Synchronize);
+                s_Mutex = Mutex.OpenExisting(InstrumentServer.ConfigurationMutexName, MutexRights.Synchronize | MutexRights.Modify);
             }
             catch (WaitHandleCannotBeOpenedException exception)
             {
