@@ -102,13 +102,16 @@ namespace Mivotor.Chromeleon.Instruments.Server
       InstrumentData data;
       // Any non-empty name that is missing creates and stores a new entry, so reading through the
       // indexer can grow the collection.
-      m_DataObjects.TryGetValue(instrument, out data);
-
-      // Create a new entry if none exists.
-      if (data == null)
+      lock (m_DataObjects)
       {
-        data = new InstrumentData(instrument);
-        m_DataObjects.Add(instrument, data);
+        m_DataObjects.TryGetValue(instrument, out data);
+
+        // Create a new entry if none exists.
+        if (data == null)
+        {
+          data = new InstrumentData(instrument);
+          m_DataObjects.Add(instrument, data);
+        }
       }
 
       return data;
