@@ -693,9 +693,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // The status is stored as a double; the int cast truncates it before comparing
                 // with the enum, so a value like 2.0 maps to the enum member with value 2.
                 InjectionStatus injectionStatus = (InjectionStatus)(int)injection.Status;
-                // Injections in Error are treated like Running ones, so both end up Interrupted
-                // and make the method return true.
-                if (injectionStatus == InjectionStatus.Running || injectionStatus == InjectionStatus.Error)
+                // Only Running injections end up Interrupted and make the method return true;
+                // other states such as Error are kept.
+                if (injectionStatus == InjectionStatus.Running)
                 {
                     injection.Status.Value = (double)InjectionStatus.Interrupted;
                     result = true;
