@@ -576,8 +576,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // The scan filter and mass limits are compiled inside the cycle, so they are
                 // evaluated anew on every cycle.
                 ProcessExpression(scanFilterParameter);
-                ProcessExpression(minMassParameter);
-                ProcessExpression(maxMassParameter);
+                if (minMassParameter != null)
+                    ProcessExpression(minMassParameter);
+                else
+                    m_CodeGenerator.EmitPushEmpty();
+                if (maxMassParameter != null)
+                    ProcessExpression(maxMassParameter);
+                else
+                    m_CodeGenerator.EmitPushEmpty();
 
                 m_CodeGenerator.EmitStoreOnlineExtractCycle();
                 m_CodeGenerator.EmitJump(m_OnlineExtractCycleLocation);
