@@ -3117,12 +3117,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 {
                     UpdateUpload(item, itemIndex);
                 }
-                else if (item.State == SequenceQueueItemState.UploadFailed &&
-                    item.DestinationUrl != null)
-                {
-                    item.State = SequenceQueueItemState.Uploading;
-                    CompleteSuccessfulUpload(item, itemIndex, null);
-                }
+                // A failed upload stays in the queue as UploadFailed until the user resets or
+                // removes the item.
             }
         }
 
