@@ -109,9 +109,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // The != check is ordinal and case-sensitive, so "GC1" to "gc1" still takes the
             // remove-and-add path and stores the new spelling. Removing first lets that re-add
             // succeed under the case-insensitive key. If newName already belongs to a different
-            // queue, Add throws after the old entry has been removed and renamed.
+            // queue, an ArgumentException is thrown before anything is removed or renamed.
             if (queue != null && oldName != newName)
             {
+                InstrumentServerQueue existing;
+                if (m_Queues.TryGetValue( newName, out existing ) && existing != queue)
+                {
+                    throw new ArgumentException( "An instrument with this name already exists.", "newName" );
+                }
                 m_Queues.Remove( oldName );
                 queue.RenameInstrument( newName );
                 m_Queues.Add( newName, queue );
