@@ -1083,8 +1083,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
         private IList<InstrumentServerMessage> EmergencyMethodMessages()
         {
             IList<InstrumentServerMessage> resultMessages;
-            // No emergency method or no original URL means no messages.
-            if ((EmergencyMethod == null) || EmergencyMethod.OriginalUrl == null)
+            // No emergency method or no local URL means no messages.
+            if ((EmergencyMethod == null) || EmergencyMethod.LocalUrl == null)
             {
                 resultMessages = new List<InstrumentServerMessage>(0);
             }
