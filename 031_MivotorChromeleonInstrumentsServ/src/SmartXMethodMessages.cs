@@ -70,8 +70,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
                              Justification = "A SmartX method creation or compilation error should be returned as a ready-check result message.")]
       public static void Add(IList<InstrumentServerMessage> messages, SmartXMethodType methodType, InstrumentMethodCheckParameters parameters)
          {
-         // These are read outside the try block, so a null InstrumentMethod or Instrument is not
-         // turned into a result message.
+         // These are read outside the try block, so a null InstrumentMethod is not turned into a
+         // result message. A null Instrument is allowed; the messages then get no instrument name.
          var baseMethod = parameters.InstrumentMethod;
          var instrument = parameters.Instrument;
 
@@ -122,11 +122,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
          // When ready checking the method prior to sending it to the server we need to specify
          // which instrument server should verify the SmartX method because the script might refer to an expression
          // that is only available on a specific instrument server.
-         foreach (InstrumentServerMessage message in messages)
+         if (instrument != null)
             {
-            // This stamps every message in the list, including any the caller added before this
-            // call.
-            message.Instrument = instrument.Name;
+            foreach (InstrumentServerMessage message in messages)
+               {
+               // This stamps every message in the list, including any the caller added before this
+               // call.
+               message.Instrument = instrument.Name;
+               }
             }
          }
 
