@@ -254,8 +254,8 @@ namespace Mivotor.Chromeleon.Instruments.Server
             //    on the currently executing run client (through IScriptService).
             //
             // If none of these conditions applies, then the locally installed SmartX method is used.
-            if (InstrumentDataItemUtilities.IsTransient(baseMethodUrl)
-                || !ItemCache.Reload(baseMethodUrl, ItemReloadOptions.None) && !ItemCache.Exists(baseMethodUrl))
+            if (!InstrumentDataItemUtilities.IsTransient(baseMethodUrl)
+                && !ItemCache.Reload(baseMethodUrl, ItemReloadOptions.None) && !ItemCache.Exists(baseMethodUrl))
                 {
                 String errorMessage;
                 // A method under an X-vault location gets a message saying the downloaded method
