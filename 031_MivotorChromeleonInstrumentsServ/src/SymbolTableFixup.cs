@@ -92,7 +92,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
             // This selects every attribute of that name in the whole document, at any depth.
             string xpath = "//@" + attributeName;
             // for each selected attribute
+            var selected = new List<XPathNavigator>();
             foreach (XPathNavigator attrNav in nav.Select(xpath))
+                selected.Add(attrNav.Clone());
+            foreach (XPathNavigator attrNav in selected)
                 attrNav.DeleteSelf(); // note: deletes only the selected attribute, not the whole element
         }
     }
