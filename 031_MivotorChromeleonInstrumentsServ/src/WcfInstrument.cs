@@ -1529,7 +1529,6 @@ namespace Mivotor.Chromeleon.Instruments.Server
                 // "GetSequenceQueue" command. If the user data would be sent to the RTK in this
                 // case the check would be done even before the command is really issued.
                 if (message.Type != "GetSequenceQueue" &&
-                    message.Type != "ResetSequenceQueueItemState" &&
                     message.Type != "GetSequenceData")
                 {
                     message.SetParameter("User", Utilities.SerializeToString(UserData));                    
