@@ -397,11 +397,11 @@ namespace Mivotor.ObjectAuditTrail
                     recursionLevel++;
                     foreach (IDataItem child in folder.Children)
                     {
+                        int countBefore = Count;
                         try
                         {
-                            // Each child starts numbering from this item's starting number, not
-                            // from the last number used. RemoveDuplicates renumbers only when it
-                            // removed something.
+                            // Each child starts numbering after the last number used by the
+                            // previous items.
                             if (child.HasAccess() &&
                                 !AddLogEntries(child, number, includeSubfolders, recursionLevel, progressDialog, ref minEntryTime, ref maxEntryTime))
                                 return false;
@@ -410,6 +410,7 @@ namespace Mivotor.ObjectAuditTrail
                         {
                             // Darkloading audittrail access is not possible
                         }
+                        number += Count - countBefore;
                     }
                 }
             }
