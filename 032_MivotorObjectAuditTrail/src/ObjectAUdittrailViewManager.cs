@@ -23,7 +23,7 @@ namespace Mivotor.ObjectAuditTrail
             if (!ItemCache.TryGetItem(dataItemUri, out dataItem))
                 return false;
 
-            return (dataItem.DataSource as IDataItem).DataSource.Type == DataSourceType.Chromeleon6;
+            return dataItem.DataSource.Type == DataSourceType.Chromeleon6;
         }
 
         private Uri CheckAndCorrectDataItemUrl(Uri dataItemUrl)
