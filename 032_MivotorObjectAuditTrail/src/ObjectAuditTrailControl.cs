@@ -488,7 +488,7 @@ namespace Mivotor.ObjectAuditTrail
                 ShowChangesEnabled = false;
 
                 // Set tooltips for disabled options
-                var item = (from i in m_BindingList where i.CanHaveDetails select i).FirstOrDefault();
+                var item = m_BindingList == null ? null : (from i in m_BindingList where i.CanHaveDetails select i).FirstOrDefault();
                 if (item != null)
                 {
                     m_ContextMenuItemCompare.ToolTipText = Resources.NoDetailsHint_WrongSelection;
