@@ -640,7 +640,7 @@ namespace Mivotor.ObjectAuditTrail.Utilities
 			LoadAuditTrailItems(new Uri(auditTrailItemName), firstAuditItemNr, secondAuditItemNr, out currentAuditTrailBindingList, out auditTrail1, out auditTrail2);
 
 			string infoMessage;
-            var comparisonPair = CreateComparisonReport(auditTrail1, auditTrail2, false, out infoMessage, isSystemTest);
+            var comparisonPair = CreateComparisonReport(auditTrail1, auditTrail2, excludeCellFormatComparison, out infoMessage, isSystemTest);
 			return comparisonPair;
 		}
 
