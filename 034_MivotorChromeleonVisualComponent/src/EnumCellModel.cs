@@ -180,7 +180,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         {
             object val = Grid.Model[RowIndex, ColIndex].CellValue;
 
-            // This assumes the cell already holds a value. A null cell value throws here.
+            // An empty cell has no type to convert to, so the base class validates it.
+            if (val == null)
+            {
+                return base.OnValidate();
+            }
             Type type = val.GetType();
 
             TypeConverter converter = TypeDescriptor.GetConverter(type);
@@ -229,7 +233,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
         {
             // Delete and Backspace are swallowed so an enum cell cannot be cleared to an empty
             // value that could not convert back.
-            if (e.KeyCode == System.Windows.Forms.Keys.Delete || e.KeyCode == System.Windows.Forms.Keys.Back)
+            if (m_State != CellState.TextBox && (e.KeyCode == System.Windows.Forms.Keys.Delete || e.KeyCode == System.Windows.Forms.Keys.Back))
             {
                 e.Handled = true;
             }
