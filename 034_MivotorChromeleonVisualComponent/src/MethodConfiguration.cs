@@ -317,8 +317,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			if (dialog.ShowDialog(this) != DialogResult.OK)
 				return;
 
+			m_Context.SpectralLibraries.Clear();
 			m_Context.ProcessingMethod = dialog.Context.CreateProcessingMethod();
 			m_ProcessingMethods.Text = dialog.Context.SelectedName.Trim();
+			this.SetToolTip(m_ProcessingMethods, string.Empty);
 		}
 
 		private void OnBrowseInstrumentMethodClick(object sender, EventArgs e)
@@ -339,6 +341,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
 			if (method != null)
 			{
+				m_Context.SpectralLibraries.Clear();
 				ApplySpectralLibraryReferences(method);
 				m_Context.ProcessingMethod = method;
 				m_ProcessingMethods.Text = method.Name;
