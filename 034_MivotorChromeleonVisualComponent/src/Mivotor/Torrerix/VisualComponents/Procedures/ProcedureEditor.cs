@@ -528,7 +528,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 						parentItem = m_Context.Procedure.Parent as IDataSource;
 
 						// Check for data system privilege before saving a procedure
-						AccessCheck.CheckPrivilege(parentItem, "CreateEWorkflow");
+						AccessCheck.CheckPrivilege(parentItem, "ModifyEWorkflow");
 
 						if (parentItem.Locked)
 					    {
@@ -758,6 +758,11 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     s_Logger.Info("eWorkflow successfully saved");
 
                     ClearMessageBar();
+                }
+                else
+                {
+                    s_Logger.Error("Transaction was not committed");
+                    return false;
                 }
             }
             catch (Exception exception)
