@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 			}
 
 			// and ask again if we have been at the available positions at some point
-            int requiredSampleBlockWithBracketPosition = isLastSampleBlock == true ? requiredSampleBlockPositions : requiredSampleBlockPositions + currentBracketSampleCount;
+            int requiredSampleBlockWithBracketPosition = requiredSampleBlockPositions;
             if (m_NumberOfPossibleSampleBlocksRequested == true && requiredSampleBlockWithBracketPosition > m_AvailablePositions)
             {
                 m_NumberOfPossibleSampleBlocks = m_NumberSampleBlocksMax - 1;
