@@ -66,6 +66,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 base.Add(sample);
             }
 
+            // Hidden samples are shown as well; InsertItem keeps them out of the sequence layout.
+            foreach (IProcedureSample hidden in m_HiddenSamples)
+            {
+                base.Add(hidden);
+            }
+
             // These handlers are attached only after the initial load, so the load raises nothing
             // back into this list through them.
             m_HiddenSamples.ListChanged += OnHiddenSamplesListChanged;
@@ -78,9 +84,13 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
         protected override object AddNewCore()
         {
-            // The sample is created by the inner list's AddNew; this override does not add it to
-            // this list itself.
+            // The sample is created by the inner list's AddNew and then added to this list, since
+            // inner list additions are not mirrored here.
             var result = (m_InnerList as IBindingList).AddNew() as IProcedureSample;
+            if (result != null)
+            {
+                Add(result);
+            }
             return result;
         }
 
