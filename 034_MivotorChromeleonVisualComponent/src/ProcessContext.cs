@@ -125,6 +125,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     if (m_Watcher != null)
                     {
                         m_Watcher.Changed -= OnWatcherChanged;
+                        m_Watcher.EnableRaisingEvents = false;
+                        m_Watcher.Dispose();
                     }
 
                     if (!string.IsNullOrEmpty(TempFile))
