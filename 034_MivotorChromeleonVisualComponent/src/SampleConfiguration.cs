@@ -515,6 +515,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       }
       else
       {
+        NextEnabled = true;
         m_ErrorProvider.SetError(m_NumberOfSamples, string.Empty);
         m_NumberOfSamplesRange.Text = "[1..." + maxPossibleRepeats + "]";
         m_NumberOfSamples.Minimum = 1;
@@ -680,7 +681,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     private void InitializeRackView()
     {
       // The description is cleared before the device's tray is applied. The click handler is
-      // attached on each call, and this method runs every time the page becomes visible.
+      // detached before it is attached, as this method runs every time the page becomes visible.
       m_RackViewControl.SetRackDescription(string.Empty, true);
       string rackDefinition = string.Empty;
       if (m_Context.SelectedInjectDevice != null)
@@ -698,6 +699,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       m_RackViewControl.EnableRotation = true;
       m_RackViewControl.ShowToolTip = true;
       m_RackViewControl.ToolTipInformation = RackViewCustomControl.GetDefaultToolTipTemplate();
+      m_RackViewControl.ClickedOnTube -= OnRackViewControlClickedOnTube;
       m_RackViewControl.ClickedOnTube += OnRackViewControlClickedOnTube;
 
       DrawStyle rackStyle = new PlotAreaStyle();
