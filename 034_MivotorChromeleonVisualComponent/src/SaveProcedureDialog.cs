@@ -417,7 +417,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
       {
         // Items are keyed by procedure name, and ListView key lookup ignores case. So "abc" counts
         // as existing when "ABC" is listed.
-        if (m_ProcedureListView.Items.ContainsKey(m_ProcedureNameCtrl.Text))
+        if (m_ProcedureListView.Items.ContainsKey(m_ProcedureNameCtrl.Text.Trim()))
         {
           // Answering No leaves the dialog open so the name can be changed.
           if ((MessageBox.Show(
@@ -439,8 +439,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     private void CloseWithOk()
     {
       DialogResult = DialogResult.OK;
-      // The untrimmed text is stored, although validation checked the trimmed form.
-      ProcedureName = m_ProcedureNameCtrl.Text;
+      // The trimmed text is stored, the same form that validation checked.
+      ProcedureName = m_ProcedureNameCtrl.Text.Trim();
       Close();
     }
 
