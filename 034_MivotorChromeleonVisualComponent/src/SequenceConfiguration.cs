@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 // location.
                 m_Context.Procedure.TryGetLocationUriString(m_Context.SelectedInstrument, out locationUriString, null);
                 Uri.TryCreate(locationUriString, UriKind.Absolute, out m_SequenceLocationUri);
-                this.m_SequenceLocation.Text = Uri.UnescapeDataString(locationUriString);
+                this.m_SequenceLocation.Text = Uri.UnescapeDataString(locationUriString ?? String.Empty);
                 this.m_SequenceLocationLabel.Text = Resources.PredefinedSequenceLocationLabel;
                 toolTip.Separator = true;
                 toolTip.Footer.Text = this.m_SequenceLocation.Text;
@@ -205,14 +205,14 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
 
                     if (picker.ShowDialog(this) == DialogResult.OK)
                     {
-                        // The text shows the unescaped path, but only a location that passes
-                        // validation is stored in m_SequenceLocationUri, so a rejected pick leaves
-                        // the previous Uri in use.
+                        // The text shows the unescaped path, and the picked Uri is stored in
+                        // m_SequenceLocationUri even when rejected, so page validation checks the
+                        // location that is displayed.
                         this.m_SequenceLocation.Text = Uri.UnescapeDataString(picker.SelectedUrls[0].ToString());
+                        m_SequenceLocationUri = picker.SelectedUrls[0];
                         string validationError;
                         if (m_Context.ValidateSequenceLocation(picker.SelectedUrls[0].ToString(), out validationError))
                         {
-                            m_SequenceLocationUri = picker.SelectedUrls[0];
                             this.m_ErrorProvider.SetError(this.m_SequenceLocation, String.Empty);
                         }
                         else
