@@ -109,6 +109,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     private SequenceLayoutColumnManagement(SequenceLayoutColumnManagement colManagement)
       : base(colManagement)
     {
+      m_ReportColumns = colManagement.m_ReportColumns;
     }
 
     /// <summary>
@@ -539,8 +540,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
     /// <returns>A copy of the object.</returns>
     public override object Clone()
     {
-      // Copying is done by the base copy constructor. m_ReportColumns is not passed on here, so
-      // the copy starts with its own initializer collection.
+      // Copying is done by the copy constructor. m_ReportColumns is passed on there, so the copy
+      // shares the same report column collection instance.
       return new SequenceLayoutColumnManagement(this);
     }
   }
