@@ -464,93 +464,103 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                                     m_GridCtrl.Refresh();
 
                                     m_GridCtrl.BeginUpdate();
-
-                                    // determine the next record following the current record
-                                    int nextRecIndex = m_GridCtrl.Table.Records.IndexOf(curRec) + 1;
-                                    // Only records after the current one are changed; records
-                                    // above it keep their values.
-                                    for (int index = nextRecIndex; index < m_GridCtrl.Table.Records.Count; index++)
+                                    try
                                     {
-                                        var rec = m_GridCtrl.Table.Records[index];
-                                        if (rec != null && IsCellWritable(rec, colDescriptor))
+                                        // determine the next record following the current record
+                                        int nextRecIndex = m_GridCtrl.Table.Records.IndexOf(curRec) + 1;
+                                        // Only records after the current one are changed; records
+                                        // above it keep their values.
+                                        for (int index = nextRecIndex; index < m_GridCtrl.Table.Records.Count; index++)
                                         {
-                                            IProcedureSample procSample = rec.GetData() as IProcedureSample;
-                                            if (procSample != null && !m_HiddenSamples.Contains(procSample))
+                                            var rec = m_GridCtrl.Table.Records[index];
+                                            if (rec != null && IsCellWritable(rec, colDescriptor))
                                             {
-                                                // begin record editing
-                                                rec.BeginEdit();
-
-                                                // fill value for corresponding column
-                                                if (colDescriptor.Name.Equals("ConcentrationLevel"))
+                                                IProcedureSample procSample = rec.GetData() as IProcedureSample;
+                                                if (procSample != null && !m_HiddenSamples.Contains(procSample))
                                                 {
-                                                    string cellValString = cellValue as string;
-                                                    string processMethodName = rec.GetValue(procMethNameColDescrip.FieldDescriptor) as string;
-                                                    // A level is written only where the row's own
-                                                    // processing method defines it; other rows keep
-                                                    // their old level.
-                                                    if (!string.IsNullOrEmpty(processMethodName) && cellValString != null)
+                                                    // begin record editing
+                                                    rec.BeginEdit();
+                                                    try
                                                     {
-                                                        if (ContainsLevel(cellValString, processMethodName))
-                                                            rec.SetValue(colDescriptor.MappingName, cellValString);
-                                                    }
-                                                }
-                                                else if (colDescriptor.Name.Equals("ProcessingMethodName"))
-                                                {
-                                                    string newFillProcMethName = cellValue as string;
-                                                    string procLvl = rec.GetValue(concLvlColDescrip.FieldDescriptor) as string;
-                                                    string sType = rec.GetValue(typeColDescrip.FieldDescriptor) as string;
-                                                    var sampleType = (SampleType)EnumHelper.GetEnumValue(sType, typeof(SampleType));
-                                                    // For standards and check standards, clearing the
-                                                    // method clears the level, and a new method that
-                                                    // lacks the current level also clears it, so no row
-                                                    // is left with a level its method does not define.
-                                                    if (sampleType == SampleType.Standard || sampleType == SampleType.Validation)
-                                                    {
-                                                        if (string.IsNullOrEmpty(newFillProcMethName))
+                                                        // fill value for corresponding column
+                                                        if (colDescriptor.Name.Equals("ConcentrationLevel"))
                                                         {
-                                                            if (!string.IsNullOrEmpty(procLvl))
-                                                                rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
+                                                            string cellValString = cellValue as string;
+                                                            string processMethodName = rec.GetValue(procMethNameColDescrip.FieldDescriptor) as string;
+                                                            // A level is written only where the row's own
+                                                            // processing method defines it; other rows keep
+                                                            // their old level.
+                                                            if (!string.IsNullOrEmpty(processMethodName) && cellValString != null)
+                                                            {
+                                                                if (ContainsLevel(cellValString, processMethodName))
+                                                                    rec.SetValue(colDescriptor.MappingName, cellValString);
+                                                            }
+                                                        }
+                                                        else if (colDescriptor.Name.Equals("ProcessingMethodName"))
+                                                        {
+                                                            string newFillProcMethName = cellValue as string;
+                                                            string procLvl = rec.GetValue(concLvlColDescrip.FieldDescriptor) as string;
+                                                            string sType = rec.GetValue(typeColDescrip.FieldDescriptor) as string;
+                                                            var sampleType = (SampleType)EnumHelper.GetEnumValue(sType, typeof(SampleType));
+                                                            // For standards and check standards, clearing the
+                                                            // method clears the level, and a new method that
+                                                            // lacks the current level also clears it, so no row
+                                                            // is left with a level its method does not define.
+                                                            if (sampleType == SampleType.Standard || sampleType == SampleType.Validation)
+                                                            {
+                                                                if (string.IsNullOrEmpty(newFillProcMethName))
+                                                                {
+                                                                    if (!string.IsNullOrEmpty(procLvl))
+                                                                        rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
+                                                                }
+                                                                else
+                                                                {
+                                                                    // ContainsLevel returns false for an empty level, so
+                                                                    // an empty level is set to empty again here.
+                                                                    if (!ContainsLevel(procLvl, newFillProcMethName))
+                                                                        rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
+                                                                }
+                                                            }
+                                                    
+                                                            rec.SetValue(colDescriptor.MappingName, cellValue);
+                                                        }
+                                                        else if (colDescriptor.Name.Equals("Type"))
+                                                        {
+                                                            string newType = cellValue as string;
+                                                            var sampleType = (SampleType)EnumHelper.GetEnumValue(newType, typeof(SampleType));
+                                                            // Only standards and check standards keep a
+                                                            // concentration level; changing a row to any other
+                                                            // type clears it first.
+                                                            if (sampleType != SampleType.Standard && sampleType != SampleType.Validation)
+                                                            {
+                                                                string procLvl = rec.GetValue(concLvlColDescrip.FieldDescriptor) as string;
+                                                                if (!string.IsNullOrEmpty(procLvl))
+                                                                    rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
+                                                            }
+                                                            rec.SetValue(colDescriptor.MappingName, cellValue);
                                                         }
                                                         else
-                                                        {
-                                                            // ContainsLevel returns false for an empty level, so
-                                                            // an empty level is set to empty again here.
-                                                            if (!ContainsLevel(procLvl, newFillProcMethName))
-                                                                rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
-                                                        }
+                                                            rec.SetValue(colDescriptor.MappingName, cellValue);
                                                     }
-                                                    
-                                                    rec.SetValue(colDescriptor.MappingName, cellValue);
-                                                }
-                                                else if (colDescriptor.Name.Equals("Type"))
-                                                {
-                                                    string newType = cellValue as string;
-                                                    var sampleType = (SampleType)EnumHelper.GetEnumValue(newType, typeof(SampleType));
-                                                    // Only standards and check standards keep a
-                                                    // concentration level; changing a row to any other
-                                                    // type clears it first.
-                                                    if (sampleType != SampleType.Standard && sampleType != SampleType.Validation)
+                                                    catch
                                                     {
-                                                        string procLvl = rec.GetValue(concLvlColDescrip.FieldDescriptor) as string;
-                                                        if (!string.IsNullOrEmpty(procLvl))
-                                                            rec.SetValue(concLvlColDescrip.FieldDescriptor, string.Empty);
+                                                        rec.CancelEdit();
+                                                        throw;
                                                     }
-                                                    rec.SetValue(colDescriptor.MappingName, cellValue);
+                                                    // end editing to save changes
+                                                    rec.EndEdit();
                                                 }
-                                                else
-                                                    rec.SetValue(colDescriptor.MappingName, cellValue);
-                                                // end editing to save changes
-                                                rec.EndEdit();
                                             }
                                         }
+                                        // move to the cell where all typing has occurred
+                                        m_GridCtrl.TableControl.CurrentCell.MoveTo(saveRow, saveCol);
                                     }
-                                    // move to the cell where all typing has occurred
-                                    m_GridCtrl.TableControl.CurrentCell.MoveTo(saveRow, saveCol);
-
-                                    // The grid update only opened on the success path is closed
-                                    // here; an exception thrown between BeginUpdate and this call
-                                    // goes to the catch block without it.
-                                    m_GridCtrl.EndUpdate(true);
+                                    finally
+                                    {
+                                        // The grid update only opened on the success path is closed
+                                        // here, also when an exception is thrown after BeginUpdate.
+                                        m_GridCtrl.EndUpdate(true);
+                                    }
                                 }
                                 else
                                 {
