@@ -461,7 +461,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 // culture-specific, before the list or text is built.
                 DefaultFormat = new FormatInfo(FormatInfo.From(val.DefaultFormatInfo));
                 DefaultFormat.CultureInvariant = false;
-                if (val.ChromeleonType.UserInterfaceHelper != null)
+                if (val.ChromeleonType != null && val.ChromeleonType.UserInterfaceHelper != null)
                 {
                     if (val.ChromeleonType.UserInterfaceHelper.UseChoiceList)
                     {
