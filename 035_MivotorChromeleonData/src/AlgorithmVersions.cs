@@ -361,9 +361,8 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="mode">detection mode</param>
         public bool IsLatest(DetectionAlgorithmMode mode)
         {
-            // The mode must have an entry, otherwise the dictionary throws KeyNotFoundException.
-            // Unlike the indexer, there is no fallback to Unknown here.
-            var current = m_Versions[mode];
+            // A missing mode compares as Unknown, as in the indexer.
+            var current = this[mode];
             var latest = KnownAlgorithmVersions.GetLatest(mode);
             return latest == current;
         }
