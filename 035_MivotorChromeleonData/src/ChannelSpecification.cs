@@ -152,9 +152,8 @@ namespace Mivotor.Chromeleon.Data
                     if (string.Equals(name, ChannelSpecificationMode.Predefined.ToLocalizedString(), StringComparison.CurrentCultureIgnoreCase))
                     {
                         Mode = ChannelSpecificationMode.Predefined;
-                        // In the Predefined case the name is set to the localized mode text
-                        // itself, not cleared.
-                        m_Name.Parse(name);
+                        // In the Predefined case the name is cleared.
+                        m_Name.Value = string.Empty;
                     }
                 }
                 else
