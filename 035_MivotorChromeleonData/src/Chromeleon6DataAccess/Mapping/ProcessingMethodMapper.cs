@@ -472,7 +472,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
                 {
                     var childSet = method.Children as ChildCollection;
                     var fixedInjections = childSet.GetList(typeof(IInjection), ParentChildRelationType.FixedBlankRunSubtractionInjection) as IInjectionList;
-                    cm7BlankSubtraction.FixedInjection = fixedInjections[0];
+                    if (fixedInjections.Count > 0)
+                    {
+                        cm7BlankSubtraction.FixedInjection = fixedInjections[0];
+                    }
                 }
             }
             catch (COMException comException)
