@@ -224,7 +224,7 @@ namespace Mivotor.Chromeleon.Data
             m_LeftLimit = other.LeftLimit.Clone() as NumericValue;
             m_RightLimit = other.RightLimit.Clone() as NumericValue;
             m_RetentionIndex = other.RetentionIndex.Clone() as NumericValue;
-            m_ConcentrationUnit = other.ConcentrationUnit.Clone() as StringValue;
+            m_ConcentrationUnit = other.m_ConcentrationUnit.Clone() as StringValue;
             m_LowerConfidenceLimit = other.LowerConfidenceLimit.Clone() as NumericValue;
             m_UpperConfidenceLimit = other.UpperConfidenceLimit.Clone() as NumericValue;
             m_Retention = new Retention(other.Retention as Retention, this);
@@ -1066,8 +1066,12 @@ namespace Mivotor.Chromeleon.Data
             // saved component without a tolerance entry still ends up with a non-null collection;
             // every other member is read as required.
             m_ConcentrationTolerances = source.ReadObject<CustomFieldValueCollection>(PropertyConcentrationTolerances, m_ConcentrationTolerances ?? new CustomFieldValueCollection());
+            m_ReferenceSpectrumSettings.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+            m_PropertyList.RemoveAll(item => item.Property == m_ReferenceSpectrumSettings);
             m_ReferenceSpectrumSettings = source.ReadKnownObject<ReferenceSpectrumSettings>(PropertyReferenceSpectrumSettings, true);
             m_ReferenceSpectrumSettings.Parent = this;
+            m_ReferenceSpectrumSettings.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+            m_PropertyList.Add(new NotifyPropertyHelper(m_ReferenceSpectrumSettings, PropertyReferenceSpectrumSettings));
             // Additional data is read as optional, so it stays null when the saved data has none,
             // and every user of it checks for null.
             m_AdditionalData = source.ReadKnownObject<ComponentAdditionalData>(AdditionalDataId, false);
