@@ -84,8 +84,9 @@ namespace Mivotor.Chromeleon.Data
             CasId = other.CasId.Clone() as StringValue;
             ChemicalFormula = other.ChemicalFormula.Clone() as StringValue;
             // A new settings object is built rather than shared, so changes to the copy's
-            // reference spectrum do not reach the source.
-            ReferenceMassSpectrumSettingsImpl =
+            // reference spectrum do not reach the source. Data read without these settings has
+            // none, and neither has its copy.
+            ReferenceMassSpectrumSettingsImpl = other.ReferenceMassSpectrumSettings == null ? null :
                 new ReferenceMassSpectrumSettings(other.ReferenceMassSpectrumSettings as ReferenceMassSpectrumSettings);
             MassTraceExtractionSettingsImpl = new MassTraceExtractionSettings(other.MassTraceExtractionSettings);
             Charge = other.Charge.Clone() as NumericValue;
@@ -99,8 +100,14 @@ namespace Mivotor.Chromeleon.Data
 
         internal IComponent MassSpectrumParent
         {
-            get { return ReferenceMassSpectrumSettingsImpl.Parent; }
-            set { ReferenceMassSpectrumSettingsImpl.Parent = value; }
+            get { return ReferenceMassSpectrumSettingsImpl == null ? null : ReferenceMassSpectrumSettingsImpl.Parent; }
+            set
+            {
+                if (ReferenceMassSpectrumSettingsImpl != null)
+                {
+                    ReferenceMassSpectrumSettingsImpl.Parent = value;
+                }
+            }
         }
 
         #endregion
@@ -125,7 +132,10 @@ namespace Mivotor.Chromeleon.Data
             ChemicalFormula.ChangeType(
                 ProcessingMethod.GetChromelType("ChemicalFormula", @"ChemicalFormula", fColl,
                     ComponentDefaults.Instance, cloneTypes), true, checkValues);
-            ReferenceMassSpectrumSettingsImpl.ApplyParent(list, cloneTypes, checkValues);
+            if (ReferenceMassSpectrumSettingsImpl != null)
+            {
+                ReferenceMassSpectrumSettingsImpl.ApplyParent(list, cloneTypes, checkValues);
+            }
             MassTraceExtractionSettingsImpl.ApplyParent(list, cloneTypes, checkValues);
             Charge.ChangeType(
                 ProcessingMethod.GetChromelType("Charge", @"Charge", fColl, ComponentDefaults.Instance, cloneTypes),
@@ -221,7 +231,8 @@ namespace Mivotor.Chromeleon.Data
                    && IsValidRequiresReferencePeak(fieldCollection)
                    && IsValidRetentionStandardRatioTolerance(fieldCollection)
                    && MassTraceExtractionSettingsImpl.IsValid(peakIdentificationList)
-                   && ReferenceMassSpectrumSettingsImpl.IsValid(peakIdentificationList);
+                   && (ReferenceMassSpectrumSettingsImpl == null
+                       || ReferenceMassSpectrumSettingsImpl.IsValid(peakIdentificationList));
         }
 
         #endregion
@@ -342,10 +353,11 @@ namespace Mivotor.Chromeleon.Data
                         ((ITypeNumeric)RequiresReferencePeak.ChromeleonType).Default
                         && RetentionStandardRatioTolerance.Value ==
                         ((ITypeNumeric)RetentionStandardRatioTolerance.ChromeleonType).Default
-                        && ReferenceSpectrumSettings.CompareReferenceSpectrumSettings(
-                            ReferenceMassSpectrumSettingsImpl,
-                            new ReferenceMassSpectrumSettings(ReferenceMassSpectrumSettings.Parent),
-                            false, true))
+                        && (ReferenceMassSpectrumSettingsImpl == null
+                            || ReferenceSpectrumSettings.CompareReferenceSpectrumSettings(
+                                ReferenceMassSpectrumSettingsImpl,
+                                new ReferenceMassSpectrumSettings(ReferenceMassSpectrumSettings.Parent),
+                                false, true)))
                     {
                         // Mass trace settings are only at their default when the extraction window
                         // equals a new window and the trace list is empty; one list entry is
