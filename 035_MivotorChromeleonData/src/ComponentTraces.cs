@@ -409,9 +409,9 @@ namespace Mivotor.Chromeleon.Data
 
             if (massTraceSettings.UseDefaultSmoothing)
             {
-                // Default smoothing dereferences the processing method without a null check,
-                // unlike the tolerance lookup above.
-                IMsSettings msSettings = processingMethod.MsSettings;
+                // Default smoothing is skipped when there is no processing method, like the
+                // tolerance lookup above.
+                IMsSettings msSettings = processingMethod != null ? processingMethod.MsSettings : null;
 
                 if (msSettings != null)
                 {
