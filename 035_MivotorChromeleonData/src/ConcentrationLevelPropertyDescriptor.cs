@@ -73,6 +73,9 @@ namespace Mivotor.Chromeleon.Data
 			Component c = component as Component;
 			if (c != null)
 			{
+				if (!c.ConcentrationValues.ContainsMappingName(m_CustomField.MappingName))
+					return;
+
 				var p = c.ConcentrationValues.GetByMappingName(m_CustomField.MappingName);
 				NumericValue nv = value as NumericValue;
 				NumericValue nc = p.Value as NumericValue;
