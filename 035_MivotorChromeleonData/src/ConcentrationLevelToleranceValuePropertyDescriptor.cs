@@ -65,6 +65,8 @@ namespace Mivotor.Chromeleon.Data
             Component comp = component as Component;
             if( comp == null ) 
                 return;
+            if( ! comp.ConcentrationTolerances.ContainsMappingName( m_CustomField.MappingName))
+                return;
             ICustomFieldValue fieldValue = (ICustomFieldValue)comp.ConcentrationTolerances.GetByMappingName( m_CustomField.MappingName );
             if( this.Name.EndsWith( "_BindingValue" ) )
             {
