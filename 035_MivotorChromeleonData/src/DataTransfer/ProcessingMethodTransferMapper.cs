@@ -423,6 +423,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 			foreach (var conditionKVP in method.Calibration.Conditions)
 			{
 				armedChannelsList.Clear();
+				restrictionsToRemove.Clear();
 				// The armed channels are rebuilt from each injection's own signals, so a channel
 				// name is valid only for the injection that records it.
 				foreach (var signal in conditionKVP.Key.Signals)
