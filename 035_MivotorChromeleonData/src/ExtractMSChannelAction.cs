@@ -220,9 +220,19 @@ namespace Mivotor.Chromeleon.Data
 
         public override object Clone()
         {
-            // The clone gets the same collection and list references as this action, so changes
-            // made through either one show in both.
-            return new ExtractMSChannelAction(this.FilterProperties, this.ColumnSizes);
+            // The clone gets its own collection, entries and list, so changes to it leave this
+            // action unchanged.
+            FilterPropertiesInfoCollection filters = null;
+            if (this.FilterProperties != null)
+            {
+                filters = new FilterPropertiesInfoCollection();
+                foreach (FilterPropertiesInfoEntry filterInfo in this.FilterProperties)
+                {
+                    filters.Add(new FilterPropertiesInfoEntry(filterInfo));
+                }
+            }
+            List<int> sizes = this.ColumnSizes == null ? null : new List<int>(this.ColumnSizes);
+            return new ExtractMSChannelAction(filters, sizes);
         }
 
         public override void AddToHash(Mivotor.Chromeleon.Common.IHashWriter writer)
