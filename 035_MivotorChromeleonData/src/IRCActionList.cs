@@ -75,9 +75,9 @@ namespace Mivotor.Chromeleon.Data {
           }
           else {
             // A type mismatch cannot be updated in place, so the entry at this index is replaced
-            // by the other list's own instance, not a clone.
+            // by a clone of the other list's instance.
             this.RemoveAt(i);
-            this.Insert(i, otherActions[i]);
+            this.Insert(i, otherActions[i].Clone() as IRCAction);
           }
         }
         return;
