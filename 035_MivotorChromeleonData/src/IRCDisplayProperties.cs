@@ -51,9 +51,9 @@ namespace Mivotor.Chromeleon.Data
     {
       get
       {
-        // The single-argument constructor leaves TooltipProperty null, so reading TooltipString
-        // then throws.
-        return TooltipProperty.ToString();
+        // The single-argument constructor leaves TooltipProperty null, so there is
+        // no tooltip text then.
+        return TooltipProperty == null ? null : TooltipProperty.ToString();
       }
     }
 
