@@ -37,7 +37,8 @@ namespace Mivotor.Chromeleon.Data
       m_PassActions = new IRCActionList();
       m_FailActions = new IRCActionList();
 
-      // The copy gets no UniqueID of its own here; m_UniqueID keeps the default empty Guid.
+      // The copy gets a UniqueID of its own.
+      m_UniqueID = Guid.NewGuid();
       this.Update( other );
       // Subscribed after Update, so the copy's list changes do not raise events during
       // construction.
