@@ -134,8 +134,8 @@ namespace Mivotor.Chromeleon.Data
 			if (createVersion == null)
 				return null;
 
-			// The cast to IParentItem throws for versions that are not parent items.
-			return (IParentItem)item.GetVersion(createVersion.Number);
+			// The version is returned as a plain data item, whatever its concrete kind.
+			return (IDataItem)item.GetVersion(createVersion.Number);
 		}
 
 		internal static string GetProcessingMethodNameOrNull(this IInjection injection)
