@@ -46,8 +46,12 @@ namespace Mivotor.Chromeleon.Data
             {
                 try
                 {
-                    // A null SourceInjection throws a NullReferenceException here, and the catch
-                    // below does not handle it. Only a malformed URI falls back to the raw value.
+                    // A null SourceInjection is shown as an empty name. Only a malformed URI falls
+                    // back to the raw value.
+                    if (this.SourceInjection == null)
+                    {
+                        return string.Empty;
+                    }
                     if (this.SourceInjection.Value != null)
                     {
                         Uri injUri = new Uri(this.SourceInjection);
