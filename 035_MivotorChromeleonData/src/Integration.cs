@@ -493,8 +493,8 @@ namespace Mivotor.Chromeleon.Data
         #region INotifyPropertyChanged Members
 
         /// <summary>
-        /// Handlers added or removed during an edit go to the backup object, not to this one. They
-        /// receive no events from this instance after the edit ends.
+        /// Handlers added or removed during an edit are attached to or detached from this instance,
+        /// as outside an edit.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged
 		{
@@ -502,7 +502,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				if (m_Editing)
 				{
-					m_Backup.PropertyChanged += value;
+					m_PropertyChanged += value;
 				}
 				else
 				{
@@ -513,7 +513,7 @@ namespace Mivotor.Chromeleon.Data
 			{
 				if (m_Editing)
 				{
-					m_Backup.PropertyChanged -= value;
+					m_PropertyChanged -= value;
 				}
 				else
 				{
