@@ -320,6 +320,7 @@ namespace Mivotor.Chromeleon.Data
                 if (m_SearchType.Value != value)
                 {
                     m_SearchType.Value = value;
+                    NotifyPropertyChanged(PropertySearchType);
                 }
             }
         }
