@@ -748,7 +748,7 @@ namespace Mivotor.Chromeleon.Data
 
                     if (field.TypeDefinition != null)
                     {
-                        result = type.Validate(val.Value.ToString(FormatInfo.InvariantCultureFormat), FormatInfo.InvariantCultureFormat);
+                        result = field.TypeDefinition.Validate(val.Value.ToString(FormatInfo.InvariantCultureFormat), FormatInfo.InvariantCultureFormat);
                         if (!result.Success)
                         {
                             return false;
@@ -802,14 +802,16 @@ namespace Mivotor.Chromeleon.Data
 
                         // Discrete properties are compared in order, so the same names in a
                         // different order make the items unequal.
-                        while (enumA.MoveNext() && enumB.MoveNext())
+                        bool hasA;
+                        bool hasB;
+                        while ((hasA = enumA.MoveNext()) & (hasB = enumB.MoveNext()))
                         {
                             if (!enumA.Current.Equals(enumB.Current))
                             {
                                 return false;
                             }
                         }
-                        return true;
+                        return hasA == hasB;
                     }
                 }
             }
