@@ -175,7 +175,17 @@ namespace Mivotor.Chromeleon.Data
             // parse leaves this object unchanged. For disable text, Mode, Option and the injection
             // count keep the fresh instance's defaults, and Update then writes those defaults back
             // here.
-            PreviousRetention para = new PreviousRetention(m_Parent);
+            PreviousRetention para;
+            if (m_Parent != null)
+            {
+                para = new PreviousRetention(m_Parent);
+            }
+            else
+            {
+                para = new PreviousRetention();
+                para.m_NumberOfInjectionsForAverageValue = new NumericValue(ProcessingMethod.GetChromelType("PreviousRetention", "PreviousRetention.NumberOfInjectionsForAverageValue", null, ComponentDefaults.Instance, false) as ITypeNumeric);
+                para.m_EventNotificationHelper.HookEventNotifications();
+            }
 
             result = null;
 
