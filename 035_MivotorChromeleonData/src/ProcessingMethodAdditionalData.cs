@@ -515,7 +515,7 @@ namespace Mivotor.Chromeleon.Data
             }
             if (m_NormalityUnit != null)
             {
-                m_NormalityUnit.PropertyChanged -= OnPropertyChanged;
+                m_NormalityUnit.PropertyChanged -= OnNormalityUnitChanged;
             }
             if (m_SieveParameters != null)
             {
