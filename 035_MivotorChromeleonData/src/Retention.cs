@@ -1400,9 +1400,10 @@ namespace Mivotor.Chromeleon.Data
                 return 0;
             }
 
-            // The first sibling in standard mode whose stored ratio is epsilon-equal to this one
-            // supplies the time.
+            // The first sibling in standard mode, not itself named by a GUID, whose stored ratio
+            // is epsilon-equal to this one supplies the time.
             var spottedComponent = compList.FirstOrDefault(item =>
+                   !RetentionTimeStandardHelper.IsGuid(item.Name) &&
                    item.Retention.Interpretation == RetentionInterpretation.RetentionTimeStandard &&
                    item.Retention.Time.Value.Value.EpsilonEquals((double)m_Time));
 
