@@ -112,6 +112,7 @@ namespace Mivotor.Chromeleon.Data
             finally
             {
                 m_Parameters.RaiseListChangedEvents = true;
+                m_Parameters.ResetBindings();
             }
         }
 
