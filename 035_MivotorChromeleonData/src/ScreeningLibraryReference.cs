@@ -196,10 +196,9 @@ namespace Mivotor.Chromeleon.Data
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            hash = hash ^ IsActive.GetHashCode();
-            if(Url != null)
-                hash = hash ^ Url.GetHashCode();
+            int hash = IsActive.GetHashCode();
+            if(Url != null && !Url.IsAbsoluteUri)
+                hash = hash ^ StringComparer.OrdinalIgnoreCase.GetHashCode(GetItemNameWithoutExtension(Url));
             return hash;
         }
 
