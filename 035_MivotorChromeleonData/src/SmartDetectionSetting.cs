@@ -81,6 +81,7 @@ namespace Mivotor.Chromeleon.Data
                     UnHookEventNotification(m_NumericRangeParameterValue);
                     m_NumericRangeParameterValue = value;
                     HookUpEventNotification(m_NumericRangeParameterValue, PropertyNumericRangeParameterValue);
+                    UpdateEffectiveParameterValue();
                 }
             }
         }
