@@ -408,8 +408,8 @@ namespace Mivotor.Chromeleon.Data
                 // loading the stored XML.
                 settingsXmlDocument.XmlResolver = null;
                 settingsXmlDocument.LoadXml(settingsXml);
-                // m_KnownTypeList is passed as is; it is filled only by GetKnownTypes, so it may
-                // still be null here.
+                // m_KnownTypeList is filled by GetKnownTypes before it is passed to the reader.
+                GetKnownTypes();
                 var settingsReader = new CmDataReader(settingsXmlDocument, m_KnownTypeList);
                 base.ReadFrom(settingsReader.Source);
             }
