@@ -276,11 +276,11 @@ namespace Mivotor.Chromeleon.RawData
 				if (times.Length > 0)
 				{
 					var startTime = originalRetentionTimeParams[i].Item1.GetValueOrDefault();
-					var endTime = originalRetentionTimeParams[i].Item2.GetValueOrDefault();
+					var endTime = originalRetentionTimeParams[i].Item2.GetValueOrDefault(double.MaxValue);
 
 					// Trimming only happens when the requested range is narrower than the data. A
-					// null start or end reads as 0 through GetValueOrDefault, so a null end with
-					// data after time 0 trims the trace down to its first point or so.
+					// null start reads as 0 and a null end as the largest double, so an open end
+					// never narrows the trace.
 					if (startTime > times.First() || endTime < times.Last())
 					{
 						// The start index is taken at or before the start time and the end index
@@ -475,17 +475,16 @@ namespace Mivotor.Chromeleon.RawData
 				var brimerelSetting = setting.ConvertInput(out startTime, out endTime, out algorithmVersion);
 				chromatogramSettings.Add(brimerelSetting);
 
-				// A null start time counts as 0 in the comparison, but the null itself can also be
-				// stored as the smallest start. In that case the bulk start becomes -1, which
-				// means from the first scan.
-				if ((smallestRetentionTimeStart == null) || (smallestRetentionTimeStart.Value > startTime.GetValueOrDefault()))
+				// A null start time is kept as the smallest start once stored. In that case the
+				// bulk start becomes -1, which means from the first scan.
+				if ((chromatogramSettings.Count == 1) || (smallestRetentionTimeStart != null && (startTime == null || smallestRetentionTimeStart.Value > startTime.Value)))
 				{
 					smallestRetentionTimeStart = startTime;
 				}
 
-				// A null end time likewise can become the largest end, which means up to the last
-				// scan.
-				if ((largestRetentionTimeEnd == null) || (largestRetentionTimeEnd.Value < endTime.GetValueOrDefault()))
+				// A null end time is likewise kept as the largest end once stored, which means up to
+				// the last scan.
+				if ((chromatogramSettings.Count == 1) || (largestRetentionTimeEnd != null && (endTime == null || largestRetentionTimeEnd.Value < endTime.Value)))
 				{
 					largestRetentionTimeEnd = endTime;
 				}
