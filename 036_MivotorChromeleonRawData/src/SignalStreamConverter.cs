@@ -317,9 +317,9 @@ namespace Mivotor.Chromeleon.RawData
             if (encoding == null)
             {
                 // When the minimum and maximum steps are equal, the source is equidistant and the
-                // values-only difference encoding is chosen. Otherwise time and value are both
+                // values-only plain encoding is chosen. Otherwise time and value are both
                 // kept.
-                encoding = (signal.StepMin == signal.StepMax) ? DataPointEncoding.SignalValueAsInt64Difference : DataPointEncoding.BothValuesAsInt64SecondDifference;
+                encoding = (signal.StepMin == signal.StepMax) ? DataPointEncoding.SignalValueAsPlainDouble : DataPointEncoding.BothValuesAsPlainDouble;
             }
 
             // Only the three listed encodings create a codec. For any other value, all three codec
