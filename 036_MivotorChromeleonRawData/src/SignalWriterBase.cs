@@ -901,10 +901,10 @@ namespace Mivotor.Chromeleon.RawData
 
       // Closing the stream we used for data point storage below.
       // But prevent output stream from being closed, which is stored in the member Codec.Writer.BaseStream property.
-      if (disposing && m_DataPointStream != null)
+      if (disposing && m_DataPointStream != null && this.CloseStreamTogetherWithSignal)
       {
-        // The stream is disposed regardless of CloseStreamTogetherWithSignal; only DetachStream
-        // keeps a caller's stream out of this. The finalizer path skips it, since the stream may
+        // The stream is disposed only when CloseStreamTogetherWithSignal is true; DetachStream
+        // also keeps a caller's stream out of this. The finalizer path skips it, since the stream may
         // already have been finalized.
         m_DataPointStream.Dispose();
       }
