@@ -36,7 +36,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
                     return ReportDefinitionReportContext.GetGeneralCategoryValue(m_ReportDefinition);
                 case "rdf":
                     // This needs a non-null report definition, although the constructor accepts
-                    // null.
+                    // null; without one the identifier goes to the base context.
+                    if (m_ReportDefinition == null)
+                        break;
                     return ReportDefinitionReportContext.GetReportDefinitionCategoryValue(m_ReportDefinition, m_ReportDefinition.CurrentSheet);
             }
 
