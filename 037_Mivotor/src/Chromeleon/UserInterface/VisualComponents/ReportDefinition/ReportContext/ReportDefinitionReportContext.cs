@@ -579,7 +579,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Rep
                     return new ReportValue(new ImportedChromatogramReportObject(GetChromatogram(), iqdi, ncfs));
 
                 case ("cf"):
-                    return new ReportValue(new CustomFormulasReportObject(Injection.Sequence, iqdi, this, ncfs));
+                    return new ReportValue(new CustomFormulasReportObject(Injection?.Sequence, iqdi, this, ncfs));
                 case ("peptide"):
                 {
                     IChromatogram chromatogram = GetChromatogram();
