@@ -1051,7 +1051,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             if (checkFormulaObject != null && RequiresFormulasDeletedNotification)
             {
                 deletedFormulaLocations =
-                    from f in checkFormulaObject.GetFormulas() select f.Location;
+                    (from f in checkFormulaObject.GetFormulas() select f.Location).ToList();
             }
 
             if (m_Renderer != null && sheetDescription.Renderer != null)
