@@ -405,11 +405,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             ICellRangeChangeCommand cellRangeCommand = command as ICellRangeChangeCommand;
             if (cellRangeCommand != null)
             {
-                // A command that carries a null range returns null, not the current selection;
-                // only commands that are not range commands fall back to the view selection.
+                // A command that carries a null range falls back to the current view selection,
+                // as do commands that are not range commands.
                 if (cellRangeCommand.Range == null)
                 {
-                    return cellRangeCommand.Range;
+                    return Renderer.CellRenderer.Selection;
                 }
                 else
                 {
