@@ -122,6 +122,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             if (copySelection != null)
             {
                 // Formats are saved before the paste so that undo can restore them.
+                selectionBeforePositionChange = new CellRange( selection.Left, selection.Top,
+                                                               selection.Left + Math.Max( selection.Width, copySelection.Width ) - 1,
+                                                               selection.Top + Math.Max( selection.Height, copySelection.Height ) - 1 );
                 CellRangeContent contentBeforePaste = Renderer.CellRenderer.SaveCellContents( selectionBeforePositionChange, ContentOption.FormattingOnly, true );
                 CopyPasteHelper.Instance.PasteFromClipboard( PasteOption.Formats, this, ref selection );
 
