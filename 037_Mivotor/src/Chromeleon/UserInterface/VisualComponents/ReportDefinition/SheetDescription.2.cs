@@ -457,7 +457,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
             {
                 // Formula locations are captured before the object is disposed, because they
                 // cannot be read afterwards; they are reported only after removal.
-                formulas = formulaCheckObj.GetFormulas().Select(s => s.Location);
+                formulas = formulaCheckObj.GetFormulas().Select(s => s.Location).ToList();
             }
 
 
