@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 				if (cellObject != null && cellObject.IntersectsWithRange(clickedCellRange))
 				{
 					// nuke out if sheet is read only
-					if (Environment.IsReadOnly(Parent.DataItem) || (Protected && cellObject.Renderer.IsActiveCellProtected))
+					if ((Environment != null && Environment.IsReadOnly(Parent.DataItem)) || (Protected && cellObject.Renderer.IsActiveCellProtected))
 						break;
 
 					// Check for report formula (There can't be two sheet objects at the same position.)
