@@ -183,6 +183,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                         newRanges.Add(oldSelection);
                     }
                 }
+                newRanges.Add(Range);
             }
             else
             {
