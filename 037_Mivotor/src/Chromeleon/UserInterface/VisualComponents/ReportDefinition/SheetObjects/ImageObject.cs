@@ -283,22 +283,36 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.She
                   if (imageObjectA.Image.Height == imageObjectB.Image.Height &&
                       imageObjectA.Image.Width == imageObjectB.Image.Width)
                   {
-                     Bitmap objABitmap = imageObjectA.Image as Bitmap;
-                     Bitmap objBBitmap = imageObjectB.Image as Bitmap;
+                     Bitmap objABitmap = imageObjectA.Image as Bitmap ?? new Bitmap(imageObjectA.Image);
+                     Bitmap objBBitmap = imageObjectB.Image as Bitmap ?? new Bitmap(imageObjectB.Image);
 
-                     // Pixels are read through Bitmap. This path expects both images to be
-                     // bitmaps.
-                     for (int widthIndex = 0; widthIndex < imageObjectA.Image.Width; widthIndex++)
+                     // Pixels are read through Bitmap. Images that are not bitmaps are drawn
+                     // into temporary bitmaps first.
+                     try
                      {
-                        for (int heightIndex = 0; heightIndex < imageObjectA.Image.Height; heightIndex++)
+                        for (int widthIndex = 0; widthIndex < imageObjectA.Image.Width; widthIndex++)
                         {
-                           if (objABitmap.GetPixel(widthIndex, heightIndex) != objBBitmap.GetPixel(widthIndex, heightIndex))
+                           for (int heightIndex = 0; heightIndex < imageObjectA.Image.Height; heightIndex++)
                            {
-                              return false;
+                              if (objABitmap.GetPixel(widthIndex, heightIndex) != objBBitmap.GetPixel(widthIndex, heightIndex))
+                              {
+                                 return false;
+                              }
                            }
                         }
+                        return true;
                      }
-                     return true;
+                     finally
+                     {
+                        if (!ReferenceEquals(objABitmap, imageObjectA.Image))
+                        {
+                           objABitmap.Dispose();
+                        }
+                        if (!ReferenceEquals(objBBitmap, imageObjectB.Image))
+                        {
+                           objBBitmap.Dispose();
+                        }
+                     }
                   }
                }
                else if (imageObjectA.Image == null && imageObjectB.Image == null)
