@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
 
         private readonly IList<ReportFormulaInfo> m_AutorepeatedReportTimeOperatorFormulaList;
 
-        private bool m_IsClear;
+        private bool m_IsClear = true;
 
         private int m_CurrentInjectionCounter;
         private int m_CurrentChannelCounter;
