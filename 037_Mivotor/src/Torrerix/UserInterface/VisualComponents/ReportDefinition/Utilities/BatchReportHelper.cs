@@ -239,7 +239,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Uti
                 // Interpret the file name
                 string formulaReportName = CombinedFormulaInterpreter.InterpretFormula(fileNameFormula, reportContext).Trim();
 
-                if (string.IsNullOrEmpty(fileNameFormula))  // If the 'Report Name' is null, it now uses a zero length string as the output.  AN 70158
+                if (string.IsNullOrEmpty(formulaReportName))  // If the 'Report Name' is null, it now uses a zero length string as the output.  AN 70158
                 {
                     formulaReportName = "_";
                 }
