@@ -223,12 +223,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
 			var gridTableStyleInfo = CurrentTypedValue;
 			if (gridTableStyleInfo != null)
 			{
-				// This choice list is read before UserInterfaceHelper is checked for null, so the
-				// null test below can't guard that call.
-				var choiceList = gridTableStyleInfo.ChromeleonType.UserInterfaceHelper.GetChoiceList(FormatInfo.DefaultFormat);
+				// The choice list is null when the value has no type or no UserInterfaceHelper.
+				var choiceList = gridTableStyleInfo.ChromeleonType?.UserInterfaceHelper?.GetChoiceList(FormatInfo.DefaultFormat);
                 // A list box is used only when there is more than one choice and both the grid and
                 // the cell are editable. Otherwise the cell is a plain text box.
-                if (gridTableStyleInfo.ChromeleonType.UserInterfaceHelper != null 
+                if (choiceList != null 
                     && choiceList.Count > 1 
                     && !Grid.Model.ReadOnly 
                     && !CurrentStyle.ReadOnly)
