@@ -96,11 +96,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.CellTypes
         protected override bool OnValidate()
         {
             var typedValue = CurrentTypedValue;
-            if (typedValue != null)
+            if (typedValue != null && typedValue.ChromeleonType != null)
             {
                 var type = typedValue.ChromeleonType;
-                // Unlike OnSaveChanges, a value without a ChromeleonType is not checked here;
-                // type.Validate would throw.
+                // As in OnSaveChanges, a value without a ChromeleonType is not checked here;
+                // it falls back to the base validation.
                 var format = type is ITypeNumeric ? DefaultNumericFormatInfo : typedValue.DefaultFormatInfo;
                 var pr = type.Validate(this.ControlText, format);
 
