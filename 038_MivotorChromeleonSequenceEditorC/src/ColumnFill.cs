@@ -275,10 +275,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                 }
                 else
                 {
-                    // The dialog result is always stored on the first enumerator (the position
-                    // column), whichever of the three columns was clicked.
-                    m_FillColumnEnumerators[0].m_FillColumnRenumberParameters.CopyFrom(fillColumn.FillColumnRenumberParameters);
-                    m_FillColumnEnumerators[0].Start = fillColumn.FillColumnRenumberParameters.Start;
+                    // The dialog result is stored on the enumerator of the column that was clicked.
+                    fillColumnEnumerator.m_FillColumnRenumberParameters.CopyFrom(fillColumn.FillColumnRenumberParameters);
+                    fillColumnEnumerator.Start = fillColumn.FillColumnRenumberParameters.Start;
 
                     // The source cell is rewritten only when the chosen start differs from its
                     // current index, or when it is zero. That covers the case where the current
