@@ -32,6 +32,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private static Action<ColumnFillProcessingArgs> m_CheckColumnConditionPerCell;
         private static Action<ColumnFillProcessingArgs> m_CheckColumnConditionPerRow;
 
+        /// <summary>
+        /// Set by SkipRow when the row hook ends the whole fill.
+        /// </summary>
+        private static bool m_RowFillCancelled;
+
         public static Action<ColumnFillProcessingArgs> SourceRowConditions
         {
             get { return m_SourceRowConditions; }
@@ -204,6 +209,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         private static bool SkipRow(DisplayElementsCollection displayElements, bool sourceRow, int rowIndex)
         {
             bool result = false;
+            m_RowFillCancelled = false;
             if (m_CheckColumnConditionPerRow != null)
             {
                 result = true;
@@ -216,6 +222,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     {
                         var rowArgs = new ColumnFillProcessingArgs(record, sourceRow);
                         m_CheckColumnConditionPerRow(rowArgs);
+                        m_RowFillCancelled = rowArgs.ProcessColumn == Result.Cancel;
                         result = rowArgs.ProcessColumn == Result.DontProcess && !sourceRow;
                     }
                 }
@@ -225,8 +232,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         }
 
         /// <summary>
-        /// The top row of the earliest range is the source. Every later record row in all ranges
-        /// becomes a destination.
+        /// The first record row of the earliest range is the source. Every later record row in all
+        /// ranges becomes a destination.
         /// </summary>
         private static bool FillPerSelections(GridTableControl gridTableControl, GridRangeInfoList gridRangeInfoList)
         {
@@ -236,7 +243,16 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             DisplayElementsCollection displayedElements = gridTableControl.Table.DisplayElements;
 
             // Get source record
-            Record sourceRecord = displayedElements[sortedList.First().Top].ParentRecord;
+            Record sourceRecord = sortedList
+                .SelectMany(r => Enumerable.Range(r.Top, Math.Max(0, r.Bottom - r.Top + 1)))
+                .Select(i => displayedElements[i])
+                .Where(e => e != null && e.Kind == DisplayElementKind.Record)
+                .Select(e => e.ParentRecord)
+                .FirstOrDefault(r => r != null);
+            if (sourceRecord == null)
+            {
+                return true;
+            }
 
             // Finish editing Source record
             if (sourceRecord.IsEditing)
@@ -268,7 +284,12 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                         continue;
                     }
 
-                    if (!SkipRow(displayedElements, sourceRow, rowIndex))
+                    bool skipRow = SkipRow(displayedElements, sourceRow, rowIndex);
+                    if (m_RowFillCancelled)
+                    {
+                        return false;
+                    }
+                    if (!skipRow)
                     {
                         if (!ProcessColumns(gridTableControl, rangeInfo, rowIndex, sourceRow, sourceRecord))
                         {
