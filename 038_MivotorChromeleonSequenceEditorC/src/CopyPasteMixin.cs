@@ -64,7 +64,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             if (IsOverlappedPasteFromBottom(sequenceEditorViewControl.InjectionList, pasteOvers, selectedRecords.First().GetSourceIndex()))
             {
                 selectedRecordsEnumerator =
-                    selectedRecords.Reverse()
+                    selectedRecords.Take(pasteOvers.Count())
+                                   .Reverse()
                                    .GetEnumerator();
                 pasteOversInRightOrder = pasteOvers.Reverse();
             }
