@@ -507,8 +507,14 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				this.m_GridDataObjects.BeginUpdate();
 				// Change tracking and grid updates are suspended during the add, so adding many
 				// files causes one refresh instead of one per file.
-				AssociatedFileManager.AddAssociatedFiles(this.ParentItem, filePaths, shortcut, this);
-				this.m_GridDataObjects.EndUpdate(false);
+				try
+				{
+					AssociatedFileManager.AddAssociatedFiles(this.ParentItem, filePaths, shortcut, this);
+				}
+				finally
+				{
+					this.m_GridDataObjects.EndUpdate(false);
+				}
 				this.RefreshData();
 				this.m_GridDataObjects.TableControl.Select();
 			}
