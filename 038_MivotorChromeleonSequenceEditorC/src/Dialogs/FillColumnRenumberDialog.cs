@@ -99,8 +99,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Dialogs
         {
             // Setting Checked on the Renumber button raises OnRadioButtonRenumberCheckedChanged,
             // which writes Renumber back and enables or disables the inputs.
-            m_RadioButtonRenumber.Checked = FillColumnRenumberParameters.Renumber;
-            m_RadioButtonCopy.Checked = !FillColumnRenumberParameters.Renumber;
+            m_RadioButtonRenumber.Checked = FillColumnRenumberParameters.Renumber || !m_RadioButtonCopy.Enabled;
+            m_RadioButtonCopy.Checked = !m_RadioButtonRenumber.Checked;
             // NumericUpDown throws if Value is outside Minimum..Maximum (1..999). Loaded Interval
             // and Step must stay in that range.
             m_NumericUpDownInjections.Value = Convert.ToDecimal(Injections, CultureInfo.CurrentCulture);
