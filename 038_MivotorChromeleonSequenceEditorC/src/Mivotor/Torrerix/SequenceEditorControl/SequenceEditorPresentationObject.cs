@@ -309,40 +309,40 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
                     break;
                 }
             }
-            else if (viewLayout.ColumnVisibilityManagement.Count <= m_ViewLayout.ColumnVisibilityManagement.Count)
+            else
             {
-                // possibly a changed formula
+                // possibly a changed or added formula
                 var columnIndex = 0;
-                foreach (var column in m_ViewLayout.ColumnVisibilityManagement)
+                foreach (var column in viewLayout.ColumnVisibilityManagement)
                 {
-                    // Columns are matched by id rather than by position, so a column that exists
-                    // only in the new layout is never compared here and gives no changed entry.
+                    // Columns are matched by id rather than by position; a column that exists
+                    // only in the new layout reports all of its formulas as changed.
                     var originalFormulaColumn = m_ViewLayout.ReportColumns.FirstOrDefault(c => c.Id == column.OriginalName);
                     var modifiedFormulaColumn = viewLayout.ReportColumns.FirstOrDefault(c => c.Id == column.OriginalName);
 
-                    if (originalFormulaColumn != null && modifiedFormulaColumn != null)
+                    if (modifiedFormulaColumn != null)
                     {
                         // check the formulas
-                        if (!String.Equals(originalFormulaColumn.Formula, modifiedFormulaColumn.Formula,
+                        if (originalFormulaColumn == null || !String.Equals(originalFormulaColumn.Formula, modifiedFormulaColumn.Formula,
                             StringComparison.OrdinalIgnoreCase))
                         {
                             addedFormulaInfo.Add(new ReportFormulaInfo(modifiedFormulaColumn.Formula,
                                 new SequenceEditorFormulaLocation(columnIndex, SequenceEditorFormulaLocation.ColumnLocation.Formula)));
                         }
-                        if (!String.Equals(originalFormulaColumn.HeaderFormula, modifiedFormulaColumn.HeaderFormula,
+                        if (originalFormulaColumn == null || !String.Equals(originalFormulaColumn.HeaderFormula, modifiedFormulaColumn.HeaderFormula,
                             StringComparison.OrdinalIgnoreCase))
                         {
                             addedFormulaInfo.Add(new ReportFormulaInfo(modifiedFormulaColumn.HeaderFormula,
                                 new SequenceEditorFormulaLocation(columnIndex, SequenceEditorFormulaLocation.ColumnLocation.Header)));
                         }
-                        if (!String.Equals(originalFormulaColumn.UnitFormula, modifiedFormulaColumn.UnitFormula,
+                        if (originalFormulaColumn == null || !String.Equals(originalFormulaColumn.UnitFormula, modifiedFormulaColumn.UnitFormula,
                             StringComparison.OrdinalIgnoreCase))
                         {
                             addedFormulaInfo.Add(new ReportFormulaInfo(modifiedFormulaColumn.UnitFormula,
                                 new SequenceEditorFormulaLocation(columnIndex, SequenceEditorFormulaLocation.ColumnLocation.Unit)));
                         }
                     }
-                    // The index counts every column in the old visibility list, not only formula
+                    // The index counts every column in the new visibility list, not only formula
                     // columns, so locations match grid column positions.
                     columnIndex++;
                 }
