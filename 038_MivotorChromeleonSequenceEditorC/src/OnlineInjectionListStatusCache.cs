@@ -156,7 +156,11 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 		{
 			lock (this)
 			{
-				this.m_InjectionListStatusTask = null;
+				this.m_InjectionListStatusTask = !s_WorkStack.IsEmpty
+					? Task
+						.Run(new Action(GetInjectionListStatus))
+						.ContinueWith(this.CompleteInjectionListStatus)
+					: null;
 			}
 		}
 	}
