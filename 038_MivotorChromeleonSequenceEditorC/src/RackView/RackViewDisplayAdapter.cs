@@ -220,8 +220,13 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.RackView
         if (!Guid.TryParse(trayDescription, out instrumentMethodId))
           return true;    //The cached string is a tray description
         // For an entry holding a Guid, the result is true when the injection has no instrument
-        // method, and then the Guid text itself comes back as the description.
-        return injection.InstrumentMethod == null || m_RackDescriptionCache.TryGetValue(instrumentMethodId, out trayDescription);    //The cached string is an IMSet Guid. Need to use that ID to get the real description.
+        // method, and then the description is empty.
+        if (injection.InstrumentMethod == null)
+        {
+          trayDescription = string.Empty;
+          return true;
+        }
+        return m_RackDescriptionCache.TryGetValue(instrumentMethodId, out trayDescription);    //The cached string is an IMSet Guid. Need to use that ID to get the real description.
       }
     }
 
