@@ -208,9 +208,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 				// destination is no longer in the list and IndexOf would not find it.
 				injectionPositionIndex = sequence.Injections.IndexOf( injectionDestination );
 				if(copyMethods) {
-					// Methods are copied onto the destination, not onto the new injection, and the
-					// destination is then detached from the sequence.
-					ClipboardManager.ClipboardManager.CopyInjectionMethods( injectionSource, injectionDestination );
+					// Methods are copied onto the new injection before the destination is detached
+					// from the sequence.
+					ClipboardManager.ClipboardManager.CopyInjectionMethods( injectionSource, newInjection );
 				}
 
 				//if we do not remove injectionDestination object from sequence, we will get an exception, because SequenceEditorForm group by gives wrong results since right, we have two injections with same primary key
@@ -503,9 +503,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 			{
 				// No previous injection exists at row 0 or when atRow is at or past the end.
 				var injectionBefore = ( atRow > 0 && atRow < sequence.Injections.Count ? sequence.Injections[ atRow - 1 ] : null );
-				var injectionAfter = sequence.Injections[ atRow ];
+				var injectionAfter = ( atRow < sequence.Injections.Count ? sequence.Injections[ atRow ] : null );
 
-				var isAfterFinishedOrInterrupted = InjectionStatusHelper.IsFinishedOrInterrupted( injectionAfter );
+				var isAfterFinishedOrInterrupted = injectionAfter != null && InjectionStatusHelper.IsFinishedOrInterrupted( injectionAfter );
 				if( injectionBefore == null && isAfterFinishedOrInterrupted ||
 				    injectionBefore != null && InjectionStatusHelper.IsFinishedOrInterrupted( injectionBefore ) &&
 				    isAfterFinishedOrInterrupted )
