@@ -277,7 +277,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // the same sequence, since the setter ignores an unchanged value.
             this.Sequence = null;
 
-            this.Sequence = ContextHelper.CurrentSequence;
+            this.Sequence = ContextHelper != null ? ContextHelper.CurrentSequence : null;
         }
 
         /// <summary>
