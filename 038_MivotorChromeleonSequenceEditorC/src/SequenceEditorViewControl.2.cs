@@ -519,7 +519,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
             // Any index that is not inside the list falls back to the first injection, for example
             // -1 from a header row or Count after a deletion.
-            if (injIndex <= 0 || injIndex >= InjectionList.Count)
+            if (InjectionList == null || injIndex <= 0 || injIndex >= InjectionList.Count)
             {
                 injIndex = 0;
             }
