@@ -380,9 +380,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl {
         private void OnCustomColumnDropDownOpening(object sender, EventArgs e) {
             bool isCustomFieldsOrReportColumn = true;
             var cell = m_CustomColumnsToolStripMenuItem.Tag as GridRangeInfo;
-            // This assumes the header menu already stored a cell in the Tag. A null Tag fails
-            // here.
-            GridTableCellStyleInfo styleInfo = this.GroupingGrid.TableControl.GetTableViewStyleInfo(cell.Top, cell.Left);
+            // The header menu normally stored a cell in the Tag. With a null Tag no style is read
+            // and the column is treated as a custom-field column.
+            GridTableCellStyleInfo styleInfo = cell != null ? this.GroupingGrid.TableControl.GetTableViewStyleInfo(cell.Top, cell.Left) : null;
             if (styleInfo != null && styleInfo.TableCellIdentity != null &&
                 styleInfo.TableCellIdentity.Column != null) {
                 isCustomFieldsOrReportColumn = CustomColumnManager.IsCustomFieldColumn(styleInfo.TableCellIdentity.Column);
