@@ -729,7 +729,7 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             finally
             {
                 GroupingGrid.Enabled = true;
-                GroupingGrid.TableControl.Leave -= OnTableControlLeave;
+                GroupingGrid.TableControl.Leave += OnTableControlLeave;
             }
 
             var presentError = from x in ((Table) GroupingGrid.Table).CurrentRecordManager.Properties.OfType<CurrentRecordProperty>()
@@ -826,7 +826,8 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
         /// <returns></returns>
         private bool ShowPasteWarning()
         {
-            // The warning text includes the number of currently selected rows.
+            // The warning text includes the number of currently selected rows. True (the user
+            // answers No) cancels the paste; see CopyPasteMixin.ClipboardPasteInjections.
             var message = string.Format(CultureInfo.CurrentCulture, Resources.InjectionPasteWarningFormat, ColumnsSetupMixin.GetSelectedRowCount(this));
             return (SequenceEditorHelper.ShowYesNoMessageBox(FindForm(), message) == DialogResult.No);
         }
