@@ -537,9 +537,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
 
             if (field != null)
             {
-                // The long name is used as the abbreviation; it stays empty when the column maps
+                // The short name is used as the abbreviation; it stays empty when the column maps
                 // to neither a standard nor a custom field.
-                abbrName = field.LongName;
+                abbrName = field.ShortName;
             }
 
             // A width of -1 means the grid has no explicit width; known columns then take a value
