@@ -280,10 +280,14 @@ namespace Mivotor.Chromeleon.VisualComponents
       if (!string.IsNullOrEmpty(WizardContext.StartPosition)
         && AseInstrumentHelper.TryGetPosition(WizardContext.StartPosition, out cellPosition, out vialPosition))
       {
-        // Setting Value outside Minimum..Maximum throws, so a stored position must lie inside the
-        // ranges set above.
-        m_NumericStartCellPosition.Value = cellPosition;
-        m_NumericStartVialPosition.Value = vialPosition;
+        // Setting Value outside Minimum..Maximum throws, so a stored position outside the ranges
+        // set above falls back to the minimum.
+        m_NumericStartCellPosition.Value = cellPosition >= m_NumericStartCellPosition.Minimum && cellPosition <= m_NumericStartCellPosition.Maximum
+          ? cellPosition
+          : m_NumericStartCellPosition.Minimum;
+        m_NumericStartVialPosition.Value = vialPosition >= m_NumericStartVialPosition.Minimum && vialPosition <= m_NumericStartVialPosition.Maximum
+          ? vialPosition
+          : m_NumericStartVialPosition.Minimum;
       }
       else
       {
@@ -364,8 +368,12 @@ namespace Mivotor.Chromeleon.VisualComponents
           && AseInstrumentHelper.TryGetPosition(WizardContext.ConfigurationTemplate.StartPosition, out cellPosition, out vialPosition))
 
         {
-          m_NumericStartCellPosition.Value = cellPosition;
-          m_NumericStartVialPosition.Value = vialPosition;
+          m_NumericStartCellPosition.Value = cellPosition >= m_NumericStartCellPosition.Minimum && cellPosition <= m_NumericStartCellPosition.Maximum
+            ? cellPosition
+            : m_NumericStartCellPosition.Minimum;
+          m_NumericStartVialPosition.Value = vialPosition >= m_NumericStartVialPosition.Minimum && vialPosition <= m_NumericStartVialPosition.Maximum
+            ? vialPosition
+            : m_NumericStartVialPosition.Minimum;
         }
         else
         {
