@@ -486,11 +486,12 @@ namespace Mivotor.Chromeleon.VisualComponents
 		{
 			if (this.m_ProcessingMethodCtrl.Text.Length > 0)
 			{
-				var uri = new Uri(this.m_ProcessingMethodCtrl.Text);
+				var uri = this.m_ProcessingMethodCtrl.Tag as Uri;
 
 				var procMethod = (ItemCache.GetItem(uri) as IProcessingMethod);
 				this.m_Context.ProcessingMethod = procMethod;
 
+				this.m_Context.SpectralLibraries.Clear();
 				this.ApplySpectralLibraryReferences(procMethod);
 			}
 			else
@@ -504,7 +505,7 @@ namespace Mivotor.Chromeleon.VisualComponents
 		{
 			if (this.m_InstrumentMethodCtrl.Text.Length > 0)
 			{
-				var uri = new Uri(this.m_InstrumentMethodCtrl.Text);
+				var uri = this.m_InstrumentMethodCtrl.Tag as Uri;
 				this.m_Context.InstrumentMethod = (ItemCache.GetItem(uri) as IInstrumentMethod);
 			}
 			else
