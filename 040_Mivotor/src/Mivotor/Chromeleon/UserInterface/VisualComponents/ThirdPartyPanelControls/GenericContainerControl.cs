@@ -895,10 +895,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 // plug-in can already query the instrument when SetAdditionalInformation reaches
                 // it.
                 InitializeGenericContainerUI(RequestExternalDriverData, ExecuteExternalDriverCommand);
-                // Invoke runs these steps on the UI thread while this thread still holds
-                // m_HostedUserControlLock; SetInitialThirdPartyData takes the same lock on the UI
-                // thread, so the UI thread must not be waiting for this lock at that moment.
-                Invoke(new Action<string>(SetInitialThirdPartyData), m_InitialThirdPartyData);
+                // The setup data is passed on this thread, which already holds
+                // m_HostedUserControlLock, so SetInitialThirdPartyData can re-enter it; only adding
+                // the view is run on the UI thread through Invoke.
+                SetInitialThirdPartyData(m_InitialThirdPartyData);
                 Invoke(new Action<UserControl>(AddHostedUserControl), HostedUserControl);                
             }
         }
