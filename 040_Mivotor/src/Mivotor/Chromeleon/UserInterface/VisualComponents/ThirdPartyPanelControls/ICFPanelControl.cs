@@ -575,7 +575,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                     }
 
                     UpdateStatusUIEnabled();
-                    SetUpdateStatusSettings();
+                    if (m_ConnectedValue != null)
+                    {
+                        SetUpdateStatusSettings();
+                    }
                 }
             }
             else
