@@ -148,10 +148,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         {
             // Convert to percentage format is 0.0 - 1.0
             double value = GetDoubleValue(symbol, propertyName);
-            // The reading is divided by 100 and then rounded to one decimal place. For example, 87
-            // becomes 0.87, which rounds to 0.9. A missing value (-1) gives -0.01, which rounds to
-            // 0 (or -0).
-            return Math.Round(value / 100, 1);
+            // The reading is divided by 100. For example, 87 becomes 0.87. A missing value (-1)
+            // gives -0.01.
+            return value / 100;
         }
 
         /// <summary>
