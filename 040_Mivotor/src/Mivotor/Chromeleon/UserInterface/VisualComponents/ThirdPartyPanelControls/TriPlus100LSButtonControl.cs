@@ -884,7 +884,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 m_MethodViewManager.IsUseNetService = false;
                 m_MethodViewManager.ServerName = m_ServerName;
 
-                m_MethodViewManager.Initialize();
+                try
+                {
+                    m_MethodViewManager.Initialize();
+                }
+                catch
+                {
+                    // A manager that failed to initialize is not kept, so the next click
+                    // builds it again.
+                    m_MethodViewManager = null;
+                    throw;
+                }
 
                 m_MethodViewManager.MethodEditorManager.ConfigurationData = new TriPlusIIConfigurationData();
 
@@ -965,7 +975,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
 
                 INumericProperty instIDValue = m_Device.Child("InstID") as INumericProperty;
-                if (instIDValue != null && instIDValue.OnlineSymbolValue != null)
+                if (instIDValue != null && instIDValue.OnlineSymbolValue is INumericValue && (instIDValue.OnlineSymbolValue as INumericValue).Value != null)
                 {
                     // The value is truncated to int by the cast. Example: a reading of 3.0 gives
                     // an instrument id of 3.
@@ -973,7 +983,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 }
 
                  IStringProperty serverAddressValue = m_Device.Child("ServerAddress") as IStringProperty;
-                if (serverAddressValue != null)
+                if (serverAddressValue != null && serverAddressValue.OnlineSymbolValue != null)
                 {                    
                     // This replaces the "localhost" default, but only for a manager created after
                     // this point.
