@@ -845,6 +845,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 this.StatusUI.Shutdown();
                 this.StatusUI.Dispose();
                 this.StatusUI = null;
+                this.m_SetOfflineStatus = true;
             }
         }
 
@@ -1151,7 +1152,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         {
             // A Connected value without a number changes nothing. Only a transition acts: 0 shuts
             // the view down once, and any nonzero value initializes it once.
-            if (m_ConnectedValue.Value.HasValue == true)
+            if (m_ConnectedValue != null && m_ConnectedValue.Value.HasValue == true)
             {
                 if (m_ConnectedValue.Value == 0)
                 {
