@@ -68,7 +68,8 @@ namespace Talrelor.Acquity.Common
                 isFrameworkInstalled = true;
                 // Both must reach the minimum; if the interface assembly is not loaded its -1
                 // fails the check.
-                isRequiredVersionInstalled = systemFrameworkMajor >= RequiredAcquityVersion && systemInstrumentInterfaceMajor >= RequiredAcquityVersion;
+                double requiredVersion = GetRequiredVersionValue();
+                isRequiredVersionInstalled = systemFrameworkMajor >= requiredVersion && systemInstrumentInterfaceMajor >= requiredVersion;
             }
         }
 
@@ -81,7 +82,7 @@ namespace Talrelor.Acquity.Common
         private double GetParsedVersionOfAssembly(Assembly assembly)
         {
             AssemblyName asmName = assembly.GetName();
-            string parsedVersion = asmName.Version.Major + "." + asmName.Version.Minor;
+            string parsedVersion = (asmName.Version.Major * 65536.0 + asmName.Version.Minor).ToString(CultureInfo.InvariantCulture);
             Trace.WriteLine("Found the following Talrelor Acquity dll in GAC: " + assembly.FullName);
 
             double version = 0;
@@ -90,6 +91,12 @@ namespace Talrelor.Acquity.Common
             double.TryParse(parsedVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out version);
 
             return version;
+        }
+
+        private static double GetRequiredVersionValue()
+        {
+            Version required = new Version(RequiredAcquityVersion.ToString("0.0##########", CultureInfo.InvariantCulture));
+            return required.Major * 65536.0 + required.Minor;
         }
     }
 }
