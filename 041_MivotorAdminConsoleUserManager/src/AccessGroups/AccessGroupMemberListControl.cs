@@ -88,13 +88,14 @@ namespace Mivotor.AdminConsole.UserManager.AccessGroups
 				listViewMembers.ListViewItemSorter = null;
 
 				// Get the member list.
-				m_Members = CmUserAccess.GetAccessGroupMembers(AccessGroup.Id);
+				m_Members = AccessGroup != null ? CmUserAccess.GetAccessGroupMembers(AccessGroup.Id) : null;
 
 				// The values are never read; the dictionary only gives fast lookups of current
 				// member ids.
 				var members = new Dictionary<Guid, int>();
-				foreach (var id in m_Members.UserIds)
-					members[id] = 1;
+				if (m_Members != null)
+					foreach (var id in m_Members.UserIds)
+						members[id] = 1;
 
 				// add all other members with check marks set as necessary
 				var items = new List<ItemCheckList.Item>();
