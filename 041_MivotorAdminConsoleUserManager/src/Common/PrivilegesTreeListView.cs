@@ -264,6 +264,7 @@ namespace Mivotor.AdminConsole.UserManager.Common
                 this.UpdateCategoryNodeCheckState(node.Parent);
             }
 
+            m_ChangingCheckStatesMyself = false;
             base.OnAfterCheck(e);
         }
 
