@@ -196,6 +196,10 @@ namespace Mivotor.AdminConsole.UserManager.OrgUnits
 			else if (result == DialogResult.Yes)
 			{
 				DoSaveChanges (null);
+				if (HasSomethingChanged ())
+				{
+					return AskUserResult.Canceled;
+				}
 				return AskUserResult.ChangesSaved;
 			}
 			else
