@@ -349,15 +349,15 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
         }
 
         /// <summary>
-        /// In the common unit, or when this unit does not actually override, the common set is
-        /// active; only an allowed and set override returns the current set.
+        /// In the common unit, or with an allowed and set override, the current set is active;
+        /// otherwise the common set is.
         /// </summary>
         protected PoliciesSet Report_GetActivePolicySet(IEditPoliciesContext context)
         {
             bool inCommonMode = context.OrgUnitId == OrgUnit.CommonOrgUnit.Id;
             if (inCommonMode)
             {
-                return context.CommonPoliciesSet;
+                return context.CurrentPoliciesSet;
             }
 
             bool allowed = this.CommonOrgUnitOverrideFlag(context);
