@@ -353,8 +353,16 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Common
 
         protected override void DrawItemForeground(DrawItemEventArgs e)
         {
-            // Draws a 16-pixel icon and a vertically centred caption.
-            this.DrawItemForegroundWithoutInfoText(e);
+            // With info lines, draws a 32-pixel icon, the caption and the info lines; otherwise a
+            // 16-pixel icon and a vertically centred caption.
+            if (this.InfoTextLineCount > 0)
+            {
+                this.DrawItemForegroundWithInfoText(e);
+            }
+            else
+            {
+                this.DrawItemForegroundWithoutInfoText(e);
+            }
         }
 
         private void DrawInfoTextLine(Graphics graphics, int x, int y, string text, Font font, Brush brush)
