@@ -97,6 +97,13 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
 
             try
             {
+                // Set before writing so a notification or StartEditPolicies call during the save
+                // does not replace the context, and HasSomethingChanged reports false meanwhile.
+                m_SaveOperationInProgress = true;
+                // Flushes the active editor's pending values into the policies set before it and
+                // the privileged actions are read for the save.
+                SaveDataOfActiveEditorItem();
+
                 // The recovery prompt is needed only when user mode goes from off to on for the
                 // common org unit; the check must read both sets before the save reloads the
                 // context.
@@ -113,13 +120,6 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
                     }
                 }
                 
-                // Set before writing so a notification or StartEditPolicies call during the save
-                // does not replace the context, and HasSomethingChanged reports false meanwhile.
-                m_SaveOperationInProgress = true;
-                // Flushes the active editor's pending values into the policies set before it and
-                // the privileged actions are read for the save.
-                SaveDataOfActiveEditorItem();
-
                 List<string> privilegedActionDeletions = null;
                 List<PrivilegedAction> privilegedActionChanges = null;
                 PoliciesSet privilegedActionChangesSettings = null;
@@ -163,6 +163,11 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global
                 }
 
                 // Otherwise, pass exception along
+                throw;
+            }
+            catch (Exception)
+            {
+                m_SaveOperationInProgress = false;
                 throw;
             }
         }
