@@ -194,8 +194,13 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
             else
             {
                 policy.ArchiveAuditTrails = true;
-                // new Uri throws UriFormatException when the text is not an absolute URI.
-                policy.ArchiveAuditTrailsLocation = new Uri(textBoxArchiveLocation.Text);
+                // A location that is not an absolute URI makes the input invalid.
+                Uri location;
+                if (!Uri.TryCreate(textBoxArchiveLocation.Text, UriKind.Absolute, out location))
+                {
+                    return false;
+                }
+                policy.ArchiveAuditTrailsLocation = location;
 
                 if (!checkBoxDeleteAuditTrails.Checked)
                 {
@@ -207,7 +212,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Instruments
                 }
             }
 
-            // Every path that does not throw reports success.
+            // Every path that reaches here reports success.
             return true;
         }
 
