@@ -123,7 +123,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 
 		/// <summary>
 		/// Wires the virtual grid: row, column and cell data come from the query events rather than
-		/// stored cells. It runs on every settings load, so each load attaches the handlers again.
+		/// stored cells. It runs on every settings load, so each load detaches the handlers before attaching them.
 		/// </summary>
 		private void Initialize()
 		{
@@ -131,6 +131,10 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			// XOR toggles the ResizeCells flag; it turns resizing off only while the flag is set
 			// beforehand.
 			m_Actions.ControllerOptions ^= GridControllerOptions.ResizeCells;
+			m_Actions.QueryRowCount -= OnActionsQueryRowCount;
+			m_Actions.QueryColCount -= OnActionsQueryColCount;
+			m_Actions.QueryCellInfo -= OnActionsQueryCellInfo;
+			m_Actions.SaveCellInfo -= OnActionsSaveCellInfo;
 			m_Actions.QueryRowCount += OnActionsQueryRowCount;
 			m_Actions.QueryColCount += OnActionsQueryColCount;
 			m_Actions.QueryCellInfo += OnActionsQueryCellInfo;
@@ -139,6 +143,7 @@ namespace Mivotor.AdminConsole.UserManager.Policies.Global.Processing
 			// Drops cached cell styles so rows reflect the freshly loaded VersionHandling.
 			m_Actions.ResetVolatileData();
 			AutoSizeFirstColumn();
+			this.m_Actions.CurrentCellCloseDropDown -= OnActionsCurrentCellCloseDropDown;
 			this.m_Actions.CurrentCellCloseDropDown += OnActionsCurrentCellCloseDropDown;
 		}
 
