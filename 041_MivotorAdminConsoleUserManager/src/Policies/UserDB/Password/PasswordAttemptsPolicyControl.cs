@@ -88,8 +88,8 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
 
 
             // Falls back to the global recipient only when a notification is on and both per-lock
-            // addresses are empty; if that global value is also empty, the text boxes keep
-            // whatever they held before.
+            // addresses are empty; if that global value is also empty, the text boxes show
+            // the empty per-lock addresses.
             if ((userDatabaseSettings.NotifyAccountLocked || userDatabaseSettings.NotifyAccountSignatureLocked) &&
                 (String.IsNullOrEmpty(userDatabaseSettings.NotifyAccountLockedEmail) && string.IsNullOrEmpty(userDatabaseSettings.NotifySignatureLockedEmail)))
             {
@@ -102,6 +102,11 @@ namespace Mivotor.AdminConsole.UserManager.Policies.UserDB.Password
                     // from writing it into the per-lock settings or clearing the global value.
                     textBoxEmailRecipLockAcc.Text = textBoxEmailRecipLockSig.Text = globalPolicies.ObsoleteEmailConfigRecipientEmailAddress;
                     m_LegacyPolicyDisplayed = true;
+                }
+                else
+                {
+                    this.textBoxEmailRecipLockAcc.Text = userDatabaseSettings.NotifyAccountLockedEmail;
+                    this.textBoxEmailRecipLockSig.Text = userDatabaseSettings.NotifySignatureLockedEmail;
                 }
             }
             else
