@@ -467,7 +467,6 @@ namespace Mivotor.AdminConsole.UserManager.Report
 				row.AddTableCell(user.Name);
 				row.AddTableCell(user.FullName);
 				row.AddTableCell(user.JobTitle);
-				row.AddTableCell(user.EmailAddress);
 				row.AddTableCell(user.UserStateDisplayText);
 
 				if (useLdap)
