@@ -197,7 +197,12 @@ namespace Mivotor.AdminConsole.UserManager.Roles
         {
             var report = new UserDatabaseReport();
             // OrgUnit is null when no role is loaded or the editor cannot find its org unit.
-            report.Create(OrgUnit.Id);
+            var orgUnit = OrgUnit;
+            if (orgUnit == null)
+            {
+                return;
+            }
+            report.Create(orgUnit.Id);
         }
 
         #region Component Designer generated code
