@@ -123,19 +123,19 @@ namespace Mivotor.AdminConsole.UserManager.Tags
       m_OrgUnitSupportDisabled = !Editor.AreOrgUnitsEnabled;
 
       // Fill in the tags for the current workspace
-      IEnumerable<Tag> t = Editor.GetTagsOfOrgUnit( m_OrgUnit.Id ).OrderBy( tag => tag.Name );
+      IEnumerable<Tag> t = Editor.GetTagsOfOrgUnit( CurrentOrgUnitId ).OrderBy( tag => tag.Name );
 
       listViewTags.Items.Clear();
 
       // The current unit's own tags come first and are editable. They are sorted by name.
-      AddTagsToListView( t, m_OrgUnit.Name, false );
+      AddTagsToListView( t, CurrentOrgUnitName, false );
 
       // Adjust the column width so that it uses up all the available width
       listViewTags.Columns[0].AutoResize( ColumnHeaderAutoResizeStyle.HeaderSize );
 
       // Add tags from other workspaces if the current workspace is Common;
       // or add the Common tags if the current workspace is not Common (tags from Common are read only).
-      if( m_OrgUnit.Id == OrgUnit.CommonOrgUnit.Id )
+      if( CurrentOrgUnitId == OrgUnit.CommonOrgUnit.Id )
       {
         // Common lists every other unit's tags, sorted by unit name, as read-only groups.
         foreach( OrgUnit o in Editor.OrgUnits.OrderBy( oU => oU.Name ) )
@@ -232,7 +232,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
           // Rows whose Tag is not a Tag object are skipped.
           tag = item.Tag as Tag;
 
-          if( tag != null )
+          if( tag != null && item.ForeColor != ListViewReadOnlyRows.ReadOnlyColor )
           {
             tagsToDelete.Add( new Tuple<Guid, Tag>( CurrentOrgUnitId, tag ) );
           }
