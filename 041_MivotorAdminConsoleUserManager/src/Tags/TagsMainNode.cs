@@ -32,7 +32,7 @@ namespace Mivotor.AdminConsole.UserManager.Tags
       m_OrgUnit = orgUnit;
 
       // The Common unit shows the plain node name. Other units add their name in parentheses.
-      if( orgUnit.Id == OrgUnit.CommonOrgUnit.Id )
+      if( OrgUnitId == OrgUnit.CommonOrgUnit.Id )
       {
         Name = Resources.NODE_NAME_TAGS;
       }
