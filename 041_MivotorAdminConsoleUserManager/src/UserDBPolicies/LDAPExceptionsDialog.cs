@@ -166,8 +166,6 @@ namespace Mivotor.AdminConsole.UserManager.UserDBPolicies
           if (userData.LogonPassword.UseLDAP == false)
           {
             userDataList.Add(userData);
-            userData.LogonPassword.UseLDAP = true;
-            userData.SignaturePassword.UseLDAP = true;
           }
         }
       }
@@ -184,8 +182,6 @@ namespace Mivotor.AdminConsole.UserManager.UserDBPolicies
           if (userData.LogonPassword.UseLDAP == true)
           {
             userDataList.Add(userData);
-            userData.LogonPassword.UseLDAP = false;
-            userData.SignaturePassword.UseLDAP = false;
           }
         }
       }
@@ -217,6 +213,14 @@ namespace Mivotor.AdminConsole.UserManager.UserDBPolicies
       if (!result.IsAuthorized)
       {
         return false;
+      }
+
+      // Each collected user moves to the other list, so its stored flag is inverted.
+      foreach (UserData user in userDataList)
+      {
+        bool useLDAP = !user.LogonPassword.UseLDAP;
+        user.LogonPassword.UseLDAP = useLDAP;
+        user.SignaturePassword.UseLDAP = useLDAP;
       }
 
       // The comment entered during authorization is passed along with the change.
