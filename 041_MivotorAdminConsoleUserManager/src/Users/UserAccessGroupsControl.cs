@@ -79,9 +79,9 @@ namespace Mivotor.AdminConsole.UserManager.Users
             finally
             {
                 // Reset in finally so every exit, including the early returns, leaves the control
-                // unmodified and reacting to ticks again.
+                // reacting to ticks again with its modified state matching the rebuilt list.
                 m_Initializing = false;
-                ModifiedState = false;
+                ModifiedState = HasSomethingChanged();
             }
         }
 
