@@ -85,8 +85,8 @@ namespace Mivotor.AdminConsole.UserManager.Users
 
         private void SetOrgUnitName()
         {
-            // The null check matters when called from EditorNotify_OrgUnitChanged, because
-            // FindOrgUnit may have set m_OrgUnit to null there.
+            // The null check is only a guard; EditorNotify_OrgUnitChanged keeps the previous
+            // unit when FindOrgUnit finds none.
             if (m_OrgUnit == null || m_OrgUnit.IsCommonOrgUnit)
             {
                 Name = Properties.Resources.NODE_NAME_USER_LIST;
@@ -302,7 +302,11 @@ namespace Mivotor.AdminConsole.UserManager.Users
         {
             if (m_OrgUnit != null)
             {
-                m_OrgUnit = Editor.FindOrgUnit(m_OrgUnit.Id);
+                OrgUnit found = Editor.FindOrgUnit(m_OrgUnit.Id);
+                if (found != null)
+                {
+                    m_OrgUnit = found;
+                }
                 SetOrgUnitName();
             }
         }
