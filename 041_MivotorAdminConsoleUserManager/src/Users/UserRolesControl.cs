@@ -205,6 +205,7 @@ namespace Mivotor.AdminConsole.UserManager.Users
 				// check changes.
 				if ( forceSelectUserDefaultRole || (comboBoxDefaultRole.SelectedIndex < 0) )
 				{
+					comboBoxDefaultRole.SelectedIndex = -1;
 					CurrentlySelectedDefaultRoleId = User.DefaultLogonRole;
 				}
 			}
