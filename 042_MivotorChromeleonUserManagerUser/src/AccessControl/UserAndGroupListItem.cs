@@ -132,7 +132,9 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AccessControl
                 // Der Typ ist für beide Elemente identisch oder es wird nur
                 // nach dem Identity-Namen sortiert:
                 // Namen via Current Culture vergleichen.
-                return String.Compare(x.Identity.Name, y.Identity.Name, true);
+                return m_Ascending
+                    ? String.Compare(x.Identity.Name, y.Identity.Name, true)
+                    : String.Compare(y.Identity.Name, x.Identity.Name, true);
             }
 
             #endregion
