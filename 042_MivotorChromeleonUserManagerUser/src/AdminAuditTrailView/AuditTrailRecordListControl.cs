@@ -170,9 +170,10 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
 
             newColumn.Appearance.AnyRecordFieldCell.CellType = cellType;
 
-            // The name must not already exist in GridData, since DataColumnCollection.Add throws
-            // DuplicateNameException; only the grid columns are cleared when the context changes.
-            GridData.Columns.Add(name, valueType);
+            // A name that already exists in GridData is kept, since only the grid columns are
+            // cleared when the context changes.
+            if (!GridData.Columns.Contains(name))
+                GridData.Columns.Add(name, valueType);
 
             return newColumn;
         }
@@ -306,7 +307,8 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             foreach (var kvp in records.Records)
             {
                 // Counts entries up front so each row's share of the progress bar is known.
-                entryCount += kvp.Value.Count;
+                if (kvp.Value != null)
+                    entryCount += kvp.Value.Count;
             }
 
             #endregion
