@@ -298,11 +298,17 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.Logon
             if (NoRoleSelection)
                 return false;
 
-            string userName = LogonData.CleanUpUserNameFromInput(textBoxUserName.Text);
-            var userData = LogonData.FindFullUserData(userName);
-            if (userData != null)
+            try
             {
-                return SelectRoleIfInComboBox(userData.DefaultLogonRole);
+                string userName = LogonData.CleanUpUserNameFromInput(textBoxUserName.Text);
+                var userData = LogonData.FindFullUserData(userName);
+                if (userData != null)
+                {
+                    return SelectRoleIfInComboBox(userData.DefaultLogonRole);
+                }
+            }
+            catch
+            {
             }
             return false;
         }
