@@ -249,7 +249,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.PrivilegedAction
             // DialogResult.None keeps the modal dialog open so the user can correct the input.
             // This uses the comment control's own IsCommentRequired, not this dialog's
             // CommentRequired.
-            DialogResult result = (authorizationValid && ((m_CommentControl.IsCommentRequired && m_CommentControl.IsCommentValid) || (!m_CommentControl.IsCommentRequired))) ? DialogResult.OK : DialogResult.None;
+            DialogResult result = (authorizationValid && (ShowAuthorizationOnly || (m_CommentControl.IsCommentRequired && m_CommentControl.IsCommentValid) || (!m_CommentControl.IsCommentRequired))) ? DialogResult.OK : DialogResult.None;
             if (result == DialogResult.OK)
             {
                 // Recent comments and the result are stored only on success, so a rejected OK
