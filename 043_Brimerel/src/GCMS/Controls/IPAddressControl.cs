@@ -32,7 +32,7 @@ namespace Brimerel.GCMS.Controls
             get
             {
                 string sIP = string.Format("{0}.{1}.{2}.{3}"
-                    , txtBox1.Text, txtBox2.Text, txtBox3.Text, txtBox4.Text);
+                    , txtBox1.Value, txtBox2.Value, txtBox3.Value, txtBox4.Value);
                 return System.Net.IPAddress.Parse(sIP);
             }
             set
