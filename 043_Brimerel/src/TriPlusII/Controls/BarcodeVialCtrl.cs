@@ -41,10 +41,11 @@ namespace Brimerel.TriPlusII.Controls
             // swallowed, so fields assigned before the failing line keep their new values.
             try
             {
+                // The tray box accepts typed text. Non-numeric text makes int.Parse throw, and no
+                // field is then changed.
+                int trayPosition = int.Parse(comboBoxTrayPosition.Text);
                 dataInfo.MethodObjects.Syringe_Module = (SyringeModule)comboBoxSyringID.SelectedItem.Tag;
-                // The tray box accepts typed text. Non-numeric text makes int.Parse throw, and the
-                // rack is then left unchanged.
-                dataInfo.TrayPosition = int.Parse(comboBoxTrayPosition.Text);
+                dataInfo.TrayPosition = trayPosition;
                 dataInfo.MethodObjects.Rack_Module = (RackModule)comboBoxRackID.SelectedItem.Tag;
             }
             catch (Exception ex)
