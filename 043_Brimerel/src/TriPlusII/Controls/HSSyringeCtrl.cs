@@ -148,7 +148,7 @@ namespace Brimerel.TriPlusII.Controls
 		}
 
 		/// <summary>
-		/// Empty or non-numeric text throws, is logged and reports false, the same as unchanged.
+		/// Empty or non-numeric text throws, is logged and reports true, since it cannot match a stored value.
 		/// Values are compared exactly, with no tolerance.
 		/// </summary>
 		public override bool IsModified(TriPlusIIMethodData dataInfo)
@@ -224,6 +224,7 @@ namespace Brimerel.TriPlusII.Controls
 			catch (Exception ex)
 			{
 				LogUtility.LogError(ex);
+				return true;
 			}
 
 			return false;
