@@ -156,8 +156,10 @@ namespace Brimerel.TriPlusII.Controls
 				{
 					return true;
 				}
-				// Dry time is compared as a number, so "5.0" and 5 count as equal.
-				if (Double.Parse(this.cboDryTime.Text) != dataInfo.PostWashData.HSDryTime)
+				// Dry time is compared as a number, so "5.0" and 5 count as equal. Text that does
+				// not parse counts as changed.
+				double dryTime;
+				if (!Double.TryParse(this.cboDryTime.Text, out dryTime) || dryTime != dataInfo.PostWashData.HSDryTime)
 				{
 					return true;
 				}
