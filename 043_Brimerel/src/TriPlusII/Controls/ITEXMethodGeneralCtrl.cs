@@ -136,8 +136,8 @@ namespace Brimerel.TriPlusII.Controls
         /// <returns>True:modified; False:unmodified</returns>
         public override bool IsModified(TriPlusIIMethodData dataInfo)
         {
-            // Any exception, including a parse failure, is logged and the method falls through to
-            // report unmodified.
+            // Any exception, including a parse failure, is logged and the method reports
+            // modified.
             try
             {
                 if (dataInfo == null)
@@ -223,6 +223,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception ex)
             {
                 LogUtility.LogError(ex);
+                return true;
             }
 
             return false;
