@@ -50,20 +50,24 @@ namespace Brimerel.TriPlusII.Controls
         {
             try
             {
+                // double.Parse throws on text that is not a number; all values are parsed before
+                // any field is written, so a failure leaves every field at its previous value.
+                double agitatorStandbyTemp = double.Parse(cboAgitatorStandbyTemp.Text);
+                double syringeStandbyTemp = double.Parse(cboSyringeStandbyTemp.Text);
+                double trapStandbyTemp = double.Parse(cboTrapStandbyTemp.Text);
+                double anticipatedEndIncubationTime = double.Parse(cboAnticipatedEndIncubationTime.Text);
                 dataInfo.SyringeWaitForReadinessFlag = chkSyringeWaitForReadinessFlag.Checked;
                 dataInfo.AgitatorWaitForReadinessFlag = chkAgitatorWaitForReadinessFlag.Checked;
-                // double.Parse throws on text that is not a number; fields before the failing one
-                // are already written, and the rest keep their previous values.
-                dataInfo.AgitatorStandbyTemp = double.Parse(cboAgitatorStandbyTemp.Text);
+                dataInfo.AgitatorStandbyTemp = agitatorStandbyTemp;
                 dataInfo.AgitatorStandbyTempFlag = chkAgitatorStandbyTempFlag.Checked;
-                dataInfo.SyringeStandbyTemp = double.Parse(cboSyringeStandbyTemp.Text);
+                dataInfo.SyringeStandbyTemp = syringeStandbyTemp;
                 dataInfo.SyringeStandbyTempFlag = chkSyringeStandbyTempFlag.Checked;
-                dataInfo.TrapStandbyTemp = double.Parse(cboTrapStandbyTemp.Text);
+                dataInfo.TrapStandbyTemp = trapStandbyTemp;
                 dataInfo.TrapStandbyTempFlag = chkTrapStandbyTempFlag.Checked;
                 // The selected index is cast straight to eITEXGCSyncMode, so the item order set in
                 // Init must match the enum's numeric values.
                 dataInfo.ITEXSynchroType = (eITEXGCSyncMode)cbo_ITEXStartSync.SelectedIndex;
-                dataInfo.AnticipatedEndIncubationTime = double.Parse(cboAnticipatedEndIncubationTime.Text);
+                dataInfo.AnticipatedEndIncubationTime = anticipatedEndIncubationTime;
             }
             catch (Exception e)
             {
