@@ -171,8 +171,9 @@ namespace Brimerel.TriPlusII.Controls
       }
       catch (Exception exception)
       {
-        // A field that cannot be parsed ends the check, and the panel then reports no change.
+        // A field that cannot be parsed ends the check, and the panel then reports a change.
         LogUtility.LogError(exception);
+        return true;
       }
       return false;
     }
