@@ -72,16 +72,18 @@ namespace Brimerel.TriPlusII.Controls
         {
             var items = comboBox.Items;
             var idx = -1;
+            var found = false;
             foreach (var item in items)
             {
                 ++idx;
                 // Matches item text ignoring case.
                 if (string.Compare(item.Text, value, true) == 0)
                 {
+                    found = true;
                     break;
                 }
             }
-            if (idx >= 0)
+            if (found && idx >= 0)
             {
                 comboBox.SelectedIndex = idx;
             }
@@ -91,6 +93,7 @@ namespace Brimerel.TriPlusII.Controls
         {
             var items = comboBox.Items;
             var idx = -1;
+            var found = false;
             foreach (var item in items)
             {
                 ++idx;
@@ -98,10 +101,11 @@ namespace Brimerel.TriPlusII.Controls
                 // so every Tag must hold a Module.
                 if (string.Compare(((Module)item.Tag).Address, module.Address, true) == 0)
                 {
+                    found = true;
                     break;
                 }
             }
-            if (idx >= 0)
+            if (found && idx >= 0)
             {
                 comboBox.SelectedIndex = idx;
             }
