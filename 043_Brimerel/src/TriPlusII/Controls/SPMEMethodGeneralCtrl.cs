@@ -283,11 +283,11 @@ namespace Brimerel.TriPlusII.Controls
             }
             catch (Exception ex)
             {
-                // A parse failure is logged and reported as not modified.
+                // A parse failure is logged and reported as modified.
                 LogUtility.LogError(ex);
             }
 
-            return false;
+            return true;
         }
 
         #endregion
