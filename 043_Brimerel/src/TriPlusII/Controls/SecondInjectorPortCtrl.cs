@@ -818,7 +818,7 @@ namespace Brimerel.TriPlusII.Controls
                 AddItemsToComboBox(ref comboBoxSamplePullupSpeed, numbers);
                 numberListForMaxAspirateFlowRate = numbers;
             }
-            SetSelectedIndex(ref comboBoxSamplePullupSpeed, m_dataInfo.FirstInjectorData.SamplePullupSpeedString);
+            SetSelectedIndex(ref comboBoxSamplePullupSpeed, item.SamplePullupSpeedString);
         }
 
         /// <summary>
