@@ -117,7 +117,7 @@ namespace Brimerel.TriPlusII.Controls
                     return false;
                 }
 
-                if (comboBoxSynchroType.SelectedIndex != (int)dataInfo.SynchroType)
+                if (0 != String.Compare(comboBoxSynchroType.Text, EnumToStringUtility.EnumToString(dataInfo.SynchroType), StringComparison.CurrentCulture))
                 {
                     return true;
                 }
@@ -313,7 +313,7 @@ namespace Brimerel.TriPlusII.Controls
                 this.comboBoxSynchroType.Items.Add(EnumToStringUtility.EnumToString(eGCSyncMode.Delayed));
             }
 
-            this.SetSelectedIndex(ref this.comboBoxSynchroType, m_dataInfo.SynchroType.ToString());
+            this.SetSelectedIndex(ref this.comboBoxSynchroType, EnumToStringUtility.EnumToString(m_dataInfo.SynchroType));
 
             if (m_dataInfo.TrayType == eTrayType.Tray)
             {
