@@ -281,9 +281,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
                var match = regex.Match(DefinedMacros[macro]);
                if(match.Success)
                    {
-                  // FindString returns the first item whose text starts with the name, ignoring
+                  // FindStringExact returns the first item whose text equals the name, ignoring
                   // case, or -1 if none does.
-                  index = combo.FindString(match.Groups["name"].Value);
+                  index = combo.FindStringExact(match.Groups["name"].Value);
                    }
                }
 
