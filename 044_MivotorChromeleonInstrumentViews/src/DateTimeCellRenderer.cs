@@ -55,8 +55,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             m_DateTimePicker.EnableNullDate = true;
             m_DateTimePicker.EnableNullKeys = true;
             m_DateTimePicker.NullString = Properties.Resources.NoDelayStart;
-            // Dates before today cannot be picked; the bound is read once, when the renderer is
-            // created.
+            // Dates before today cannot be picked; the bound is renewed each time editing starts.
             m_DateTimePicker.MinValue = DateTime.Today;
 
             // Add a control into grid's control collection
@@ -117,6 +116,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // Only a DateTimeOffset cell value is loaded; any other value, including a plain
             // DateTime, opens the editor as "no delayed start".
             var v = style.CellValue as DateTimeOffset?;
+
+            // The lower bound is today, or the stored date if that lies earlier, so it can still be shown
+            var today = DateTime.Today;
+            m_DateTimePicker.MinValue = v != null && v.Value.DateTime < today ? v.Value.DateTime : today;
 
             // Set the initial value of this control to the
             // value stored in the cell
