@@ -368,6 +368,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
     {
       // Inner exceptions are preferred where present, since the outer one may only wrap the actual
       // read failure.
+      if( null == m_LastProgress.DailyLogs )
+        return;
+
       IEnumerable<Exception> exceptions =
         ( from item in m_LastProgress.DailyLogs select item.Exception ).OfType<Exception>().
         Select( item => item.InnerException ?? item );
@@ -386,7 +389,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
         // Detaching the historical list ends its subscription to the instrument when the control
         // is disposed.
         if( null != this.m_Instrument )
+        {
+          ( (INotifyPropertyChanged)this.m_Instrument ).PropertyChanged -= this.OnInstrumentPropertyChanged;
           this.m_Instrument.DetachEventList( this.m_HistoricalLog );
+        }
 
         if( null != this.m_InstrumentLogView )
           this.m_InstrumentLogView.Dispose();
