@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         /// </summary>
         private Uri m_WorkingInstrumentLogUri;
         /// <summary>
-        /// True only when OnLoad found a sequence grandparent or siblings under the view's parent;
+        /// True only when OnLoad found a sequence grandparent or siblings under the log's parent;
         /// UpdateInstrumentLogView skips button state and title work otherwise.
         /// </summary>
         private bool m_ShowLogSkipButtons;
@@ -142,7 +142,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     m_InstrumentLogView.NextLogButtonText = Properties.Resources.NextInjectionCaption;
                     m_ShowLogSkipButtons = true;
                 }
-                else if (m_InstrumentLogView.Parent.HasChildren)
+                else if (InstrumentLog.Parent != null &&
+                    InstrumentLog.Parent.Children.OfType<IAuditTrail>().Count() > 1)
                 {
                     m_InstrumentLogView.PreviousLogButtonText = Properties.Resources.PreviousDayCaption;
                     m_InstrumentLogView.NextLogButtonText = Properties.Resources.NextDayCaption;
