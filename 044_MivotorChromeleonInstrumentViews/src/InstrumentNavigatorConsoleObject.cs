@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                 // ignored.
                 if (arguments[0] is Uri uri)
                 {
-                    m_InstrumentListControl.SelectInstrument(uri);
+                    ((OutlookInstrumentView)Control).SelectInstrument(uri);
                 }
             }
         }
