@@ -84,11 +84,12 @@ namespace Mivotor.Chromeleon.InstrumentViews
           this.StartupPlotPanelItem.InstrumentUrl = this.Instrument.ApplicationUri;
           var controlPanel = this.StartupPlotPanelItem.GetControlPanel(m_TableLayoutEquilibration, null);
           controlPanel.Dock = DockStyle.Fill;
-          // The plot occupies column 1 starting at row 0 and spans every row except the last one.
-          // When a startup log was added, that last row is the log's, and the log spans both
-          // columns. With no log, the plot still stops one row short of the full table height.
+          // The plot occupies column 1 starting at row 0. When a startup log was added, it spans
+          // every row except the last one, which is the log's, and the log spans both columns.
+          // With no log, the plot spans the full table height, and always at least one row.
           m_TableLayoutEquilibration.Controls.Add(controlPanel, 1, 0);
-          m_TableLayoutEquilibration.SetRowSpan(controlPanel, m_TableLayoutEquilibration.RowStyles.Count - 1);
+          var plotRowSpan = m_TableLayoutEquilibration.RowStyles.Count - (this.StartupLogView != null ? 1 : 0);
+          m_TableLayoutEquilibration.SetRowSpan(controlPanel, Math.Max(1, plotRowSpan));
         }
         m_TableLayoutEquilibration.ResumeLayout(false);
         m_TableLayoutEquilibration.PerformLayout();
