@@ -118,6 +118,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
     private void InitResetRetentionTime()
     {
       IValue serviceModeRetVal;
+      if (Instrument == null)
+      {
+        return;
+      }
       Instrument.SymbolTable.TryGetOnlineSymbolValue("System.Retention", 0, out serviceModeRetVal);
 
       INumericValue retentionTime = serviceModeRetVal as INumericValue;
