@@ -202,6 +202,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // m_Instrument starts as null, so passing null skips Read entirely and the static
             // values stay as they were.
             Instrument = instrument;
+            DataSaved += new EventHandler (OnDataSaved);
         }
 
         #endregion
