@@ -478,9 +478,15 @@ namespace Mivotor.Chromeleon.InstrumentViews
         {
             // Deletion acts on the single selected instrument, since the list is built with
             // MultiSelect false.
+            IInstrument selected = m_InstrumentList.SelectedInstrument;
+            if (selected == null || selected.Registered)
+            {
+                return;
+            }
+
             if (DialogResult.Yes == MessageBox.Show(this, Resources.DeleteInstrumentPrompt, Resources.DeleteInstrumentCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation))
             {
-                InstrumentAccess.RemoveInstrument(m_InstrumentList.SelectedInstrument);
+                InstrumentAccess.RemoveInstrument(selected);
             }
         }
 
