@@ -109,6 +109,10 @@ namespace Mivotor.Chromeleon.InstrumentViews
                         RegisterEvents();
                     }
 
+                    // The handler is detached from the previously selected settings object.
+                    if (QueueReportSettings != null)
+                        QueueReportSettings.PropertyChanged -= OnQueueReportSettingsChanged;
+
                     //  Save a reference to the report settings for currently selected instrument.
                     QueueReportSettings = ReportInfo.Single(x => x.Instrument == m_Instrument);
 
