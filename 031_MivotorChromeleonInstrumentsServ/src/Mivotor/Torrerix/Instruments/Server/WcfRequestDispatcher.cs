@@ -1314,38 +1314,14 @@ namespace Mivotor.Chromeleon.Instruments.Server
         /// Performs a reset sequence queue item state command.
         /// </summary>
         /// <param name="message">The command message containing id of the corresponding queue item.</param>
-        [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes",
-            Justification = "Only a FaultException can be thrown later via WCF. So only the error text is sent to the WCF thread.")]
         private void ResetSequenceQueueItemState(InstrumentServerMessage message)
         {
-            string instrument = message.Instrument;
-            string pipeId = message.ResponsePipeId;
-            InstrumentServerMessage response = new InstrumentServerMessage("ResetSequenceQueueItemStateResult", instrument);
-            WcfResponseDispatcher pipe = GetConnectedResponsePipe(pipeId);
-
-            try
-            {
-                // This command extracts no user data and checks no privilege, unlike the other
-                // queue item commands.
-                InstrumentServerQueue queue = m_Queues.GetQueue(instrument);
-                ExecuteResetSequenceQueueItemState(queue, message);
-                response.SetParameter("Success", true);
-            }
-            catch (Exception exception)
-            {
-                // InvalidOperationException is the only type kept out of the error log here. It is
-                // still reported to the client.
-                if (!(exception is InvalidOperationException))
-                    sm_Log.Error(exception.Message, exception);
-                SetErrorInResponse(response, exception);
-            }
-            finally
-            {
-                pipe.Send(response);
-            }
+            PerformQueueModification(message, ExecuteResetSequenceQueueItemState,
+                "ResetSequenceQueueItemStateResult");
         }
 
-        private static void ExecuteResetSequenceQueueItemState(InstrumentServerQueue queue, InstrumentServerMessage message)
+        private static void ExecuteResetSequenceQueueItemState(InstrumentServerQueue queue, InstrumentServerMessage message,
+            LogonUserData userData)
         {
             int index = message.ParameterValue("Index", -24);
             string etag = message.ParameterValue("ETag");
