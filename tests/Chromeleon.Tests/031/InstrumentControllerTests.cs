@@ -200,6 +200,22 @@ namespace Mivotor.Chromeleon.Instruments.Server.Tests
         }
 
         [Fact]
+        public void ResettingAQueueItem_WithoutControlOfTheInstrument_IsRefused()
+        {
+            Uri good = CreateSequence(Acquisition, "Blank");
+            StartDataThread();
+            IWcfInstrument instrument = Connect();
+            instrument.TakeControl();
+            instrument.AddSequenceQueueItem(good);
+            instrument.ReleaseControl();
+
+            Exception refused = Record.Exception(() => instrument.ResetSequenceQueueItemState(0, InstrumentServerQueue.NoChangeIdCheck));
+
+            Assert.NotNull(refused);
+            Assert.Contains("ControlMissingFault", refused.GetType().FullName);
+        }
+
+        [Fact]
         public void ARunsDataBlock_IsRecordedIntoTheInjectionsSignal()
         {
             Uri sequenceUrl = CreateSequence(Acquisition, "Blank");
