@@ -131,6 +131,34 @@ namespace Mivotor.ObjectAuditTrail.Tests
         }
 
         [Fact]
+        public void TheAuditTrailOfAFolderWithItsSubfolders_NumbersEachEntryOnce()
+        {
+            Uri url;
+            using (var scope = new CacheTransactionScope())
+            {
+                var folder = new SubFolder("Samples", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                new Injection("Blank", new Sequence("Run 1", folder) { Title = "First" });
+                new Injection("Standard", new Sequence("Run 2", folder) { Title = "First" });
+                scope.Complete();
+                url = folder.Url;
+            }
+            // each sequence saved again, so that it has two versions
+            IFolder samples = ItemCache.GetItem<IFolder>(url);
+            using (var scope = new CacheTransactionScope())
+            {
+                foreach (ISequence sequence in samples.Children.OfType<ISequence>())
+                    sequence.Title = "Second";
+                scope.Complete();
+            }
+
+            var list = new AuditTrailBindingList(samples);
+            Assert.True(list.Initialize(true));
+
+            Assert.NotEmpty(list);
+            Assert.Equal(Enumerable.Range(1, list.Count), list.Select(item => item.Number).OrderBy(number => number));
+        }
+
+        [Fact]
         public void TheAuditTrailReportOfAChangedSequenceWritesAPdf()
         {
             Form window = OpenAuditTrailOfAChangedSequence(out _, out _);
