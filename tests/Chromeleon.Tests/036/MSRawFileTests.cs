@@ -93,6 +93,22 @@ namespace Mivotor.Chromeleon.RawData.Tests
         }
 
         [Fact]
+        public void OpenEndedSignalsKeepTheirScansInABulkExtraction()
+        {
+            using (var raw = RawDataAccess.OpenFile(Write()))
+            {
+                var ms = new DeviceIdentification(DeviceIdentification.DeviceTypeMS, 1);
+
+                var late = CommonCoreToWcfConverter.ConvertOutput(RawDataAccess.ExtractSignals(raw, ms, new[] { new SignalSettings(1, 1.0, 1.6), new SignalSettings(1, 2.1, null) }, null));
+                var early = CommonCoreToWcfConverter.ConvertOutput(RawDataAccess.ExtractSignals(raw, ms, new[] { new SignalSettings(1, null, 1.2), new SignalSettings(1, 2.1, 2.6) }, null));
+
+                // A trace without an end runs to the last scan from its start; one without a start begins at the first scan.
+                Assert.Equal(new[] { 2.0, 2.5 }, late[1].Times);
+                Assert.Equal(new[] { 1.0, 1.5 }, early[0].Times);
+            }
+        }
+
+        [Fact]
         public void AverageScanTakesTheScansMatchingThePartialFilter()
         {
             using (var raw = RawDataAccess.OpenFile(Write()))
