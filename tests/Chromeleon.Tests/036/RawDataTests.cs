@@ -47,6 +47,18 @@ namespace Mivotor.Chromeleon.RawData.Tests
         }
 
         [Fact]
+        public void SignalCopiedWithoutAGivenEncodingReadsBack()
+        {
+            var writer = new SignalWriterDoubleDoublePoints(Creation(), Guid.NewGuid(), new Version("7.0.0.179"), null);
+            writer.AppendPoints(Points);
+
+            var copy = new SignalWriterForDataAccess(Read(writer), Guid.NewGuid(), null);
+            copy.WriteEntireSignal();
+
+            Assert.Equal(Points, Read(copy).ToArray());
+        }
+
+        [Fact]
         public void IntegerSignalValuesAreScaledOnEquidistantTimes()
         {
             var writer = new SignalWriterInt64Values(Creation(), Guid.NewGuid(), 0.5, 1, 10, 1, 4);
