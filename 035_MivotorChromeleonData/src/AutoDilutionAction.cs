@@ -238,9 +238,21 @@ namespace Mivotor.Chromeleon.Data
         /// <returns></returns>
         public override object Clone()
         {
-            // Passes the same collection instance, so the clone and the original share their
-            // injection properties.
-            return new AutoDilutionAction(InjectionProperties, MaxReinjections, UseAutomaticMode,
+            // The clone gets its own collection and entries, so changes to it leave this action
+            // unchanged.
+            InjectionPropertiesInfoCollection injectionProperties = null;
+            if (InjectionProperties != null)
+            {
+                injectionProperties = new InjectionPropertiesInfoCollection();
+                foreach (InjectionPropertiesInfoEntry entry in InjectionProperties)
+                {
+                    injectionProperties.Add(new InjectionPropertiesInfoEntry(entry.RecType, entry.MappingName,
+                        entry.FieldStringValue == null ? null : entry.FieldStringValue.Clone() as StringValue,
+                        entry.FieldNumericValue == null ? null : entry.FieldNumericValue.Clone() as NumericValue,
+                        entry.FieldDateTimeValue == null ? null : entry.FieldDateTimeValue.Clone() as DateTimeValue));
+                }
+            }
+            return new AutoDilutionAction(injectionProperties, MaxReinjections, UseAutomaticMode,
                                           SelectedDilutionTechnique);
         }
         #endregion
