@@ -670,22 +670,12 @@ namespace Mivotor.Chromeleon.Data
         {
             add
             {
-                // Handlers added or removed while editing go to the backup's event, not to this
-                // instance's.
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged += value;
-                    return;
-                }
+                // Handlers added or removed while editing go to this instance's event, as outside
+                // an edit.
                 m_PropertyChanged += value;
             }
             remove
             {
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged -= value;
-                    return;
-                }
                 m_PropertyChanged -= value;
             }
         }
