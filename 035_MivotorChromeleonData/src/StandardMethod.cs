@@ -879,37 +879,22 @@ namespace Mivotor.Chromeleon.Data
 		/// </summary>
 		/// <remarks>
 		/// <para>
-		/// If the standard method is in edit mode (see <see cref="BeginEdit"/>),
-		/// the event handler 
+		/// In edit mode (see <see cref="BeginEdit"/>) as outside it, the event handler
 		/// <paramref name="value" /> is added to the <see cref="PropertyChanged" /> event
-		/// of the original object stored while <see cref="BeginEdit"/> was invoked.  
+		/// of this object.
 		/// </para>
 		/// </remarks>
 		public event PropertyChangedEventHandler PropertyChanged
 		{
-			// While editing, handlers attach to the backup object, not to this one.
+			// While editing, handlers attach to this object, as outside an edit.
 			add
 			{
-				if( m_Editing )
-				{
-					m_Backup.PropertyChanged += value;
-				}
-				else
-				{
-					m_PropertyChanged += value;
-				}
+				m_PropertyChanged += value;
 			}
 
 			remove
 			{
-				if( m_Editing )
-				{
-					m_Backup.PropertyChanged -= value;
-				}
-				else
-				{
-					m_PropertyChanged -= value;
-				}
+				m_PropertyChanged -= value;
 			}
 		}
 
@@ -1050,8 +1035,7 @@ namespace Mivotor.Chromeleon.Data
 		/// </summary>
 		public void CancelEdit( )
 		{
-			// Pending edits live only in the backup, so dropping it discards them. Handlers added
-			// while editing were attached to the backup and are dropped with it.
+			// Pending edits live only in the backup, so dropping it discards them.
 			m_Editing = false;
 			Channel.CancelEdit();
 
