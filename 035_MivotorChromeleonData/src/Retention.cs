@@ -1699,29 +1699,15 @@ namespace Mivotor.Chromeleon.Data
         /// <summary>Event queue for all listeners interested in PropertyChanged events.</summary>
         public event PropertyChangedEventHandler PropertyChanged
         {
-            // While editing, handlers are attached to or removed from the backup and not to this
-            // object.
+            // While editing, handlers are attached to or removed from this object, as outside an
+            // edit.
             add
             {
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged += value;
-                }
-                else
-                {
-                    m_PropertyChanged += value;
-                }
+                m_PropertyChanged += value;
             }
             remove
             {
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged -= value;
-                }
-                else
-                {
-                    m_PropertyChanged -= value;
-                }
+                m_PropertyChanged -= value;
             }
         }
 
