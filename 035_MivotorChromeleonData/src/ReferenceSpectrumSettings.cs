@@ -298,19 +298,13 @@ namespace Mivotor.Chromeleon.Data
 		{
 			add
 			{
-				// Handlers added or removed during an edit belong to the backup and are not moved
-				// back to this instance when the edit ends.
-				if ( m_Editing )
-					m_Backup.PropertyChanged += value;
-				else
-					m_PropertyChanged += value;
+				// Handlers added or removed during an edit belong to this instance, as outside an
+				// edit.
+				m_PropertyChanged += value;
 			}
 			remove
 			{
-				if ( m_Editing )
-					m_Backup.PropertyChanged -= value;
-				else
-					m_PropertyChanged -= value;
+				m_PropertyChanged -= value;
 			}
 		}
 
