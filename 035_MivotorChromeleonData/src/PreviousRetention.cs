@@ -82,24 +82,12 @@ namespace Mivotor.Chromeleon.Data
         {
             add
             {
-                // While an edit is open, subscriptions go to the backup, because property changes
-                // made during the edit happen on the backup.
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged += value;
-                    return;
-                }
-
+                // While an edit is open, subscriptions go to this object as outside an edit; the
+                // changes made during the edit reach them when EndEdit applies them here.
                 m_PropertyChanged += value;
             }
             remove
             {
-                if (m_Editing)
-                {
-                    m_Backup.PropertyChanged -= value;
-                    return;
-                }
-
                 m_PropertyChanged -= value;
             }
         }
