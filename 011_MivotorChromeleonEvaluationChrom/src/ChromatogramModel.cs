@@ -1188,8 +1188,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			var xmlDoc = new System.Xml.XmlDocument();
 			xmlDoc.LoadXml(xml);
 
-			// m_KnownTypeList is filled lazily by GetKnownTypes, so it may still be null here if
-			// no serialization has run yet.
+			// m_KnownTypeList is filled by GetKnownTypes before it is passed to the reader.
+			GetKnownTypes();
 			var reader = new CmDataReader(xmlDoc, m_KnownTypeList);
 			// ReadObject must fill this instance in place; getting a different object back counts
 			// as a failure.
