@@ -755,7 +755,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
                     INumericProperty instIDProperty = m_Device.Child("InstID") as INumericProperty;
                     int instID = 0;
-                    if (instIDProperty != null && instIDProperty.OnlineSymbolValue != null)
+                    if (instIDProperty != null && instIDProperty.OnlineSymbolValue is INumericValue && (instIDProperty.OnlineSymbolValue as INumericValue).Value != null)
                     {
                         double? valInstID = (instIDProperty.OnlineSymbolValue as INumericValue).Value;
                         // The numeric InstID is cast to int, which truncates it; 2.9 becomes 2.
@@ -763,9 +763,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                     }
                     IStringProperty servAddressProperty = m_Device.Child("ServerAddress") as IStringProperty;
                     string servAdress = "";
-                    // Without a ServerAddress property, the address stays empty, and the router
-                    // address then starts with ":".
-                    if (servAddressProperty != null)
+                    // Without a ServerAddress property or online value, the address stays empty,
+                    // and the router address then starts with ":".
+                    if (servAddressProperty != null && servAddressProperty.OnlineSymbolValue != null)
                         servAdress = servAddressProperty.OnlineSymbolValue.BindingValue;
 
                     LogUtility.LogMessage("TriPlusRSHStatusControl::CollectData - InstID:" + instID + " ViewID:" + m_ViewID);
