@@ -879,8 +879,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 m_MethodViewManager.IsUseNetService = false;
                 m_MethodViewManager.ServerName = m_ServerName;
                 // Initialize runs before ConfigurationData is set and before the barcode handler
-                // is attached, so both go onto the initialized managers.
-                m_MethodViewManager.Initialize();
+                // is attached, so both go onto the initialized managers. A manager that failed to
+                // initialize is not kept, so the next command builds it again.
+                try
+                {
+                    m_MethodViewManager.Initialize();
+                }
+                catch
+                {
+                    m_MethodViewManager = null;
+                    throw;
+                }
                 m_MethodViewManager.MethodEditorManager.ConfigurationData = new TriPlusIIConfigurationData();
                 // Barcode reads finish asynchronously. The result is audited from the callback,
                 // not from LaunchCommand.
@@ -945,12 +954,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 {
                     m_IsDisableHandheld = isDisableHandheld.OnlineSymbolValue as INumericValue;
                 }
-                if (m_Device.Child("InstID") is INumericProperty instId && instId.OnlineSymbolValue != null)
+                if (m_Device.Child("InstID") is INumericProperty instId && instId.OnlineSymbolValue is INumericValue && (instId.OnlineSymbolValue as INumericValue).Value != null)
                 {
                     // The numeric value is truncated to an int, so 3.0 gives 3.
                     m_InstID = (int)(instId.OnlineSymbolValue as INumericValue).Value.Value;
                 }
-                if (m_Device.Child("ServerAddress") is IStringProperty serverAddress)
+                if (m_Device.Child("ServerAddress") is IStringProperty serverAddress && serverAddress.OnlineSymbolValue != null)
                 {
                     m_ServerName = serverAddress.OnlineSymbolValue.BindingValue;
                 }
