@@ -616,7 +616,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
                     INumericProperty symInstID = m_Device.Child("InstID") as INumericProperty;
                     int instID = 0;
-                    if (symInstID != null && symInstID.OnlineSymbolValue != null)
+                    if (symInstID != null && symInstID.OnlineSymbolValue is INumericValue && (symInstID.OnlineSymbolValue as INumericValue).Value != null)
                     {
                         instID = (int)((symInstID.OnlineSymbolValue as INumericValue).Value.Value);
                     }
@@ -624,7 +624,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                     IStringProperty symServerName = m_Device.Child("ServerAddress") as IStringProperty;
 
                     string serverName = "";
-                    if (symServerName != null)
+                    if (symServerName != null && symServerName.OnlineSymbolValue != null)
                     {
                         serverName = symServerName.OnlineSymbolValue.BindingValue;
                     }
@@ -707,6 +707,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 StatusUI.Shutdown();
                 StatusUI.Dispose();
                 StatusUI = null;
+                m_SetOfflineStatus = true;
             }
         }
 
@@ -917,10 +918,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
         private void SetUpdateStatusSettings()
         {
-            // Nothing happens while the connected value has no reading. Only a change between zero
+            // Nothing happens without a connected value or its reading. Only a change between zero
             // and nonzero acts: zero shuts the status view down once, and nonzero initializes it
             // once. m_SetOfflineStatus starts true, so the first nonzero reading initializes.
-            if (m_ConnectedValue.Value.HasValue)
+            if (m_ConnectedValue != null && m_ConnectedValue.Value.HasValue)
             {
                 if (m_ConnectedValue.Value.Value == 0)
                 {
