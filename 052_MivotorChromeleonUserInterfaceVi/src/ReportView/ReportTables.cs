@@ -472,7 +472,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             IEnumerable<IFormulaLocation> deletedFormulaLocationsOnTable = null;
             var singleTableAsCheckObject = table as IFormulaCheckObject;
             if (singleTableAsCheckObject != null)
-                deletedFormulaLocationsOnTable = singleTableAsCheckObject.GetFormulas().Select(s => s.Location);
+                deletedFormulaLocationsOnTable = singleTableAsCheckObject.GetFormulas().Select(s => s.Location).ToList();
             // The table is unregistered and disposed before its sheet is deleted.
             DestroyTable(table);
             Workbook.DeleteSheet(index);
