@@ -103,5 +103,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.Tes
                 }
             }
         }
+
+        [Fact]
+        public void AnExportFileNameWhoseFormulaGivesNothingIsAnUnderscore()
+        {
+            string fileName = BatchReportHelper.InterpretFilePath("exports", "", "{\"\"}", "pdf", null);
+            Assert.Equal("_.pdf", System.IO.Path.GetFileName(fileName));
+        }
     }
 }
