@@ -192,6 +192,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         }
 
         [Fact]
+        public void TheStatusPanelShowsTheModulesOfADeviceWithoutAConnectedValue()
+        {
+            Instrument instrument = Start();
+            var control = new ICFPanelControl();
+            var device = new Symbol { Name = "LC" }.Add("DriverID", new StringValue { Value = "Mivotor.Agilent.ICF.System" })
+                .Add("ThirdPartyData", new StringValue { Value = Modules });
+            Form form = Open(control, instrument, new Symbol().Add(device));
+            try
+            {
+                var values = Wait(() => { var found = Find<ListView>(control, "Values"); return found != null && found.Items.Count > 0 ? found : null; });
+                Assert.Equal("Off", Row(values, "Quat Pump", "Power"));
+            }
+            finally
+            {
+                form.Dispose();
+                instrument.Host.Stop();
+            }
+        }
+
+        [Fact]
         public void WithoutTheFrameworkSystemDeviceThePanelsSaySo()
         {
             var instrument = new Instrument(null);
