@@ -231,6 +231,47 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
         }
 
         [Fact]
+        public void PastingOneInjectionOverTwoRows_TheLastLocked_OverwritesTheFirstRow()
+        {
+            Uri sequenceUrl;
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var created = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                foreach (string name in new[] { "Blank", "Sample", "Standard", "Check" })
+                    new Injection(name, created);
+                created.Injections[3].SingleInjectionLocked = true;
+                scope.Complete();
+                sequenceUrl = created.Url;
+            }
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                try
+                {
+                    FrameInfo frame;
+                    object ribbon;
+                    SequenceEditorViewControl editor = OpenEditor(sequence, out frame, out ribbon);
+                    var table = editor.GroupingGrid.Table;
+                    Func<int, int> row = index => table.UnsortedRecords.Single(record => record.GetData() == sequence.Injections[index]).GetRowIndex();
+
+                    // "Blank" copied; the rows of "Standard" and the locked "Check" selected; pasted (the paste that deletes surplus rows)
+                    editor.GroupingGrid.TableControl.Selections.Clear();
+                    editor.GroupingGrid.TableControl.Selections.SelectRange(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Rows(row(2), row(3)), true);
+                    typeof(SequenceEditorViewControl).Assembly.GetType("Mivotor.Chromeleon.SequenceEditorControl.CopyPasteMixin")
+                        .GetMethod("PasteWithDelete", BindingFlags.Static | BindingFlags.NonPublic)
+                        .Invoke(null, new object[] { editor, new[] { sequence.Injections[0].Url }, false, false, (Action)(() => { }), (Action<ISequence>)(s => { }) });
+
+                    Assert.Equal(new[] { "Blank", "Sample", "Blank", "Check" }, sequence.Injections.Cast<IInjection>().Select(injection => injection.Name));
+                }
+                finally
+                {
+                    FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+                }
+            }
+        }
+
+        [Fact]
         public void UndoRestoresAFilledColumn()
         {
             Uri sequenceUrl = CreateSequence();
