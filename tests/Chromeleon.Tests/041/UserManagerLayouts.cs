@@ -121,7 +121,7 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
         }
 
         /// <summary>Ticks the org unit mode in the global policies' user mode policy and saves.</summary>
-        private static void SwitchOrgUnitsOn(UserModuleConsole console)
+        internal static void SwitchOrgUnitsOn(UserModuleConsole console)
         {
             var policies = (EditPoliciesControl)console.Select("Global Policies");
             var items = Field<List<PolicyEditorItem>>(policies, "m_Items");

@@ -6,6 +6,7 @@ using Mivotor.AdminConsole.UserManager;
 using Mivotor.AdminConsole.UserManager.Policies.Common;
 using Mivotor.AdminConsole.UserManager.Policies.Global;
 using Mivotor.AdminConsole.UserManager.Common;
+using Mivotor.AdminConsole.UserManager.OrgUnits;
 using Mivotor.AdminConsole.UserManager.Policies.Global.Security;
 using Mivotor.AdminConsole.UserManager.Roles;
 using Mivotor.AdminConsole.UserManager.Users;
@@ -190,6 +191,43 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             {
                 System.IO.Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// An org unit's name cleared cannot be saved: answering Yes to saving it reports the leaving cancelled (the
+        /// edit kept), not the changes saved.
+        /// </summary>
+        [Fact]
+        public void AnOrgUnitNameThatCannotBeSaved_IsNotReportedAsSaved()
+        {
+            using (var console = new UserModuleConsole())
+            {
+                console.EnableUserMode();
+                UserManagerLayouts.SwitchOrgUnitsOn(console);
+                TreeNode orgUnits = console.Console.PluginTree.Nodes.Cast<TreeNode>().Single();
+                console.Console.PluginTree.SelectedNode = orgUnits;
+                Application.DoEvents();
+                Control orgUnitsEditor = console.Console.EditorPanel.Controls[0];
+                console.Drive<NewOrgUnitDialog>(() => Click(orgUnitsEditor, "toolStripButtonCreateOrgUnit"), dialog =>
+                {
+                    Field<TextBox>(dialog, "textBoxOrgUnitName").Text = "Laboratory B";
+                    Click(dialog, "buttonOK");
+                });
+                var unit = Assert.IsType<SubOrgUnitControl>(console.Select(orgUnits.Text, "Laboratory B"));
+                Field<TextBox>(unit, "textBoxOrgUnitName").Text = string.Empty;
+
+                // Yes to the question whether to save, then OK to the message that the unit cannot be saved.
+                Func<string, Action<Form>> answer = text => form => Buttons(form).First(button => button.Text.Replace("&", "") == text).PerformClick();
+                AskUserResult result = AskUserResult.NoChanges;
+                console.Drive(() => console.Drive(() => result = unit.AskUserAndSaveChanges(), answer("OK")), answer("Yes"));
+                Assert.Equal(AskUserResult.Canceled, result);
+                Assert.Equal("Laboratory B", console.Access.AllOrgUnits.Single(o => !o.IsCommonOrgUnit).Name);
+            }
+        }
+
+        private static IEnumerable<Button> Buttons(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(child => (child is Button ? new[] { (Button)child } : new Button[0]).Concat(Buttons(child)));
         }
     }
 }
