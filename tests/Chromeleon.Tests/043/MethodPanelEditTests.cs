@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Windows.Forms;
+using Brimerel.GCMS.Controls;
+using Brimerel.TriPlusII.Controls;
+using Brimerel.TriPlusII.DataObjects;
+using Xunit;
+
+namespace Brimerel.TriPlusII.Controls.Tests
+{
+    /// <summary>What the method panels report and write back after the user edits them.</summary>
+    public class MethodPanelEditTests
+    {
+        private static Control Box(Control panel, string name)
+        {
+            return panel.Controls.Find(name, true).Single();
+        }
+
+        [Theory]
+        [InlineData(typeof(ITEXMethodGeneralCtrl), eWorkingMode.ITEX, "dblTextBoxExtAspirateFlow")]
+        [InlineData(typeof(ITEXSyringeCtrl), eWorkingMode.ITEX, "cboSyringeTemperature")]
+        [InlineData(typeof(SPMEMethodGeneralCtrl), eWorkingMode.SPME, "comboBoxSPMEExtractTime")]
+        [InlineData(typeof(HSSyringeCtrl), eWorkingMode.GC_HeadSpace, "cboSyringeTemperature")]
+        [InlineData(typeof(HSWashesCtrl), eWorkingMode.GC_HeadSpace, "cboDryTime")]
+        public void ANumberBoxTheUserClearedCountsAsAChange(System.Type panelType, eWorkingMode mode, string box)
+        {
+            var method = new TriPlusIIMethodData { WorkingMode = mode };
+            var panel = (MethodBaseCtrl)System.Activator.CreateInstance(panelType);
+            panel.SetData(method);
+            Assert.False(panel.IsModified(method));
+
+            Box(panel, box).Text = "";
+            Assert.True(panel.IsModified(method));
+        }
+    }
+}
