@@ -31,5 +31,22 @@ namespace Brimerel.TriPlusII.Controls.Tests
             Box(panel, box).Text = "";
             Assert.True(panel.IsModified(method));
         }
+
+        [Fact]
+        public void TheSyncPanelShowsAndKeepsTheStoredStartMode()
+        {
+            foreach (var mode in new[] { eGCSyncMode.Delayed, eGCSyncMode.None })
+            {
+                var method = new TriPlusIIMethodData { WorkingMode = eWorkingMode.GC_Liquids, SynchroType = mode };
+                var panel = new SyncCtrl();
+                panel.SetData(method);
+                Assert.False(panel.IsModified(method));
+
+                var target = (TriPlusIIMethodData)method.Clone();
+                target.SynchroType = eGCSyncMode.Standard;
+                panel.GetData(ref target);
+                Assert.Equal(mode, target.SynchroType);
+            }
+        }
     }
 }
