@@ -48,5 +48,18 @@ namespace Brimerel.TriPlusII.Controls.Tests
                 Assert.Equal(mode, target.SynchroType);
             }
         }
+
+        [Fact]
+        public void TextThatIsNoNumberLeavesTheMethodUnchanged()
+        {
+            var method = new TriPlusIIMethodData { WorkingMode = eWorkingMode.ITEX, AgitatorStandbyTemp = 40 };
+            var sync = new ITEXSyncCtrl();
+            sync.SetData(method);
+            Box(sync, "cboTrapStandbyTemp").Text = "x";
+            var target = (TriPlusIIMethodData)method.Clone();
+            target.AgitatorStandbyTemp = 60;
+            sync.GetData(ref target);
+            Assert.Equal(60, target.AgitatorStandbyTemp);
+        }
     }
 }
