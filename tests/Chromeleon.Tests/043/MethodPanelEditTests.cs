@@ -61,5 +61,16 @@ namespace Brimerel.TriPlusII.Controls.Tests
             sync.GetData(ref target);
             Assert.Equal(60, target.AgitatorStandbyTemp);
         }
+
+        [Fact]
+        public void AnAddressFieldWithALeadingZeroIsReadAsADecimalNumber()
+        {
+            var address = new IPAddressControl();
+            ((TextBox)Box(address, "txtBox1")).Text = "192";
+            ((TextBox)Box(address, "txtBox2")).Text = "168";
+            ((TextBox)Box(address, "txtBox3")).Text = "010";
+            ((TextBox)Box(address, "txtBox4")).Text = "08";
+            Assert.Equal("192.168.10.8", address.IPAddress.ToString());
+        }
     }
 }
