@@ -119,6 +119,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception ex)
             {
                 LogUtility.LogError(ex);
+                return true;
             }
             return false;
         }
