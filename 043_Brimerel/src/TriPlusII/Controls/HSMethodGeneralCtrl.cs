@@ -135,7 +135,7 @@ namespace Brimerel.TriPlusII.Controls
         /// <summary>
         /// Most fields are compared as text against the stored string forms, so the combo text must
         /// be formatted the same way as those strings. The syringe volume is the exception and is
-        /// compared as a number. A null argument or a logged exception reports no change.
+        /// compared as a number. A null argument reports no change, a logged exception a change.
         /// </summary>
         public override bool IsModified(TriPlusIIMethodData dataInfo)
         {
@@ -211,6 +211,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (System.Exception exp)
             {
                 LogUtility.LogError(exp);
+                return true;
             }
             return false;
 
