@@ -469,6 +469,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception exc)
             {
                 LogUtility.LogError(exc);
+                return true;
             }
 
             return false;
