@@ -198,6 +198,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception e)
             {
                 LogUtility.LogError(e);
+                return true;
             }
 
             return false;
