@@ -295,7 +295,7 @@ namespace Brimerel.TriPlusII.Controls
 			try
 			{
 				// The first differing field returns true. A parse exception is logged and reported
-				// as unmodified.
+				// as modified.
 				if (dataInfo == null)
 					return false;
 
@@ -324,6 +324,7 @@ namespace Brimerel.TriPlusII.Controls
 			catch (Exception err)
 			{
 				LogUtility.LogError(err);
+				return true;
 			}
 
 			return false;
