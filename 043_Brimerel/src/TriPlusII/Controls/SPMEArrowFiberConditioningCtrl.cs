@@ -129,8 +129,9 @@ namespace Brimerel.TriPlusII.Controls
 			}
 			catch (Exception ex)
 			{
-				// Any exception falls through to return false, so the panel reports no change.
+				// Any exception is logged and reported as a change.
 				LogUtility.LogError(ex);
+				return true;
 			}
 
 			return false;
