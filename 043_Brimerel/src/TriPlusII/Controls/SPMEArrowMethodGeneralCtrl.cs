@@ -241,9 +241,9 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception ex)
             {
                 LogUtility.LogError(ex);
+                return true;
             }
-            // This is reached when every field matches, when dataInfo is null, or after a logged
-            // exception.
+            // This is reached when every field matches or when dataInfo is null.
             return false;
         }
         #endregion
