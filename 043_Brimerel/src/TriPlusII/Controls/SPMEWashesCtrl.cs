@@ -162,10 +162,10 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception ex)
             {
                 LogUtility.LogError(ex);
+                return true;
             }
 
-            // Reached when nothing differs or when a parse above threw; in the second case the
-            // remaining checks are skipped.
+            // Reached when nothing differs; a parse above that threw reports a change.
             return false;
         }
 
