@@ -292,6 +292,7 @@ namespace Brimerel.TriPlusII.Controls
             catch (Exception ex)
             {
                 LogUtility.LogError(ex);
+                return true;
             }
 
             // Reached when every compared field matches the data.
