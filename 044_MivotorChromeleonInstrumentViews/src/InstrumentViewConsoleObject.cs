@@ -118,8 +118,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
 			// of a view still connecting is hidden: it is shown when the view is built.
 			if ( arguments.Length > 0 )
 			{
-				m_InstrumentView.DefaultTabName = arguments.First().ToString();
-				m_InstrumentView.TrySwitchToTab( arguments.First().ToString() );
+				var instrumentView = (InstrumentView)Control;
+				instrumentView.DefaultTabName = arguments.First().ToString();
+				instrumentView.TrySwitchToTab( arguments.First().ToString() );
 			}
 		}
 	}
