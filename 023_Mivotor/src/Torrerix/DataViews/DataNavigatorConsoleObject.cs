@@ -500,7 +500,7 @@ namespace Mivotor.Chromeleon.DataViews
 
                 if (dataItem != null)
                 {
-                    m_DataTreeView.SelectNodeFromUri (dataItem.Url);
+                    ((DataTreeView)Control).SelectNodeFromUri (dataItem.Url);
                 }
                 else
                 {
@@ -508,7 +508,7 @@ namespace Mivotor.Chromeleon.DataViews
 
                     if (uri != null)
                     {
-                        m_DataTreeView.SelectNodeFromUri (uri);
+                        ((DataTreeView)Control).SelectNodeFromUri (uri);
                     }
                 }
             }
