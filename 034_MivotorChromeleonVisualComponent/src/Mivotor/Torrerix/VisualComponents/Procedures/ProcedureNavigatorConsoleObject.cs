@@ -230,7 +230,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             // as it is.
             if (arguments.Length > 0 && (arguments[0] as IProcedure) != null)
             {
-                m_ProcedureListControl.SelectProcedure(arguments[0] as IProcedure);
+                ((ProcedureListControl)Control).SelectProcedure(arguments[0] as IProcedure);
             }
 		}
 		#endregion
