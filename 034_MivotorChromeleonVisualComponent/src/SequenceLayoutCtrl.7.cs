@@ -261,14 +261,6 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     m_HiddenSamples.Add(placeholder);
                 }
             }
-            // A grid made anew (ReinitializeGrid) shows the layout's samples only: the placeholders join it.
-            if (m_DataSource != null)
-            {
-                foreach (IProcedureSample hidden in m_HiddenSamples.Where(sample => !m_DataSource.Contains(sample)).ToList())
-                {
-                    m_DataSource.Add(hidden);
-                }
-            }
 
             // The groups show the categories as their text (BindingValue) gives them: the colors and the
             // stored categories are kept by that text.
