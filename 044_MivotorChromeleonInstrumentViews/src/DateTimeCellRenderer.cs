@@ -117,7 +117,8 @@ namespace Mivotor.Chromeleon.InstrumentViews
             // DateTime, opens the editor as "no delayed start".
             var v = style.CellValue as DateTimeOffset?;
 
-            // The lower bound is today, or the stored date if that lies earlier, so it can still be shown
+            // The lower bound is today, or the stored date if that lies earlier, so it can still be
+            // shown.
             var today = DateTime.Today;
             m_DateTimePicker.MinValue = v != null && v.Value.DateTime < today ? v.Value.DateTime : today;
 
