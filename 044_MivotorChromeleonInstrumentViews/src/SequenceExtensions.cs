@@ -47,23 +47,21 @@ namespace Mivotor.Chromeleon.InstrumentViews
             //Is the sequence in a dataVault, if so, check dataVault is actually accessible
             var vaultUri = ContainedObjectsHelper.GetDataVaultUri( sequenceUri );
             IDataVaultStatusManager statusMgr = DataVaultStatusManagerHelper.GetDataVaultStatusManager( vaultUri );
-            // With no status manager for the vault, the sequence is reported as not found and the
-            // cache is not consulted.
-            if( null == statusMgr )
+            // With no status manager for the vault, the sequence is not in a vault, so the vault
+            // checks are skipped and the cache is consulted directly.
+            if( null != statusMgr )
             {
-                return false;
-            }
-
-            // CheckStatus is called only while the vault has not yet been accessed. The
-            // accessibility test below then decides the result.
-            if( false == statusMgr.IsVaultAccessed )
-            {
-                statusMgr.CheckStatus();
-            }
-            //If unaccessible , return false
-            if( false == DataVaultStatusManagerHelper.IsDataVaultAccessible( sequenceUri ) )
-            {
-                return false;
+                // CheckStatus is called only while the vault has not yet been accessed. The
+                // accessibility test below then decides the result.
+                if( false == statusMgr.IsVaultAccessed )
+                {
+                    statusMgr.CheckStatus();
+                }
+                //If unaccessible , return false
+                if( false == DataVaultStatusManagerHelper.IsDataVaultAccessible( sequenceUri ) )
+                {
+                    return false;
+                }
             }
 
             //Loading the injections of the sequence can fail if the sequence is cached
