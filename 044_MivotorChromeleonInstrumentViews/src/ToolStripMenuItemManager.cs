@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
         public ToolStripItemCollection CreateMenuItems (IEnumerable<IPanelSet> panelSets, MenuItemCreator creator)
         {
             var items = new ToolStripItemCollection(Owner, new ToolStripItem[0]);
-            var deviceGroups = from panelSet in panelSets group panelSet by DeviceGrouping (panelSet);
+            var deviceGroups = from panelSet in panelSets group panelSet by (DeviceGrouping (panelSet) ?? string.Empty);
             foreach (var deviceGroup in deviceGroups) {
                 if (m_ExpandMap.ContainsKey (deviceGroup.Key) == false) {
                     m_ExpandMap [deviceGroup.Key] = true;
