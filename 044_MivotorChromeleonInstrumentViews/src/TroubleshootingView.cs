@@ -143,7 +143,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
                     // three matches give columns 0, 1 and 2 of row 0.
                     m_TableLayoutPods.ColumnCount = 0;
                     m_TableLayoutPods.RowCount = 1;
-                    m_TableLayoutPods.RowStyles.Add (new ColumnStyle (SizeType.AutoSize));
+                    m_TableLayoutPods.RowStyles.Add (new RowStyle (SizeType.AutoSize));
                     // GetControlPanel runs lazily inside the loop, once per matching item, in the
                     // panel set's item order.
                     foreach (var panel in panelItemList.Select (item => item.GetControlPanel (m_TableLayoutPods, panelSet))) {
