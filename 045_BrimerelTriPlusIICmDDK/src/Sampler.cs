@@ -448,6 +448,7 @@ namespace Brimerel.TriPlusII.CmDDK
             {
                 string lockMsg = isLocked ? " " + Properties.Resources.ERR_LockOperation : "";
                 m_Device.AuditMessage(AuditLevel.Error, Properties.Resources.Err_InjectionFailed + lockMsg);
+                m_Device.DelayTermination = false;
             }
         }
 
@@ -744,7 +745,7 @@ namespace Brimerel.TriPlusII.CmDDK
                         ISamplePreflight sampleItem = item as ISamplePreflight;
                         if (injectCommandStep != null)
                         {
-                            if ((CheckBlankInjectParameterInPgm(injectCommandStep) || sampleItem.SampleType != SampleType.Blank))
+                            if ((CheckBlankInjectParameterInPgm(injectCommandStep) || sampleItem == null || sampleItem.SampleType != SampleType.Blank))
                             {
                                 hasWaitInject = true;
                             }
@@ -1522,13 +1523,10 @@ namespace Brimerel.TriPlusII.CmDDK
                             // the sample finished.
                             if (m_IsWaitForInjectResponse)
                             {
-                                int currentIndex = m_CurrentSequence.RunningSample.Number;
                                 // do not show this error message for HS/SPME cases.
                                 TriPlusIIMethodData methodData = null;
-                                // The list is indexed by the sample Number, while SaveSequence
-                                // appends one entry per sample from zero; the two only line up
-                                // when sample numbers start at zero and run without gaps.
-                                methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(m_SequenceInfo.InstrumentMethodData[currentIndex]);
+                                // The method is read from the running sample's own run context.
+                                methodData = MethodUtility.Deserialize<TriPlusIIMethodData>(GetDataBlob(m_CurrentSequence.RunningSample.RunContext));
                                 if (methodData != null &&
                                     (methodData.WorkingMode == eWorkingMode.GC_HeadSpace ||
                                     methodData.WorkingMode == eWorkingMode.SPME ||
