@@ -289,6 +289,16 @@ namespace Brimerel.TriPlusII.CmDDK
 			catch(Exception ex)
 			{
 				LogUtility.LogError (ex);
+				// Keep checking the instrument connection after a failed tick.
+				try
+				{
+					SetupTimer(m_VirtualInstrumentManager.TriPlusIIStatusData);
+				}
+				catch(Exception exSetup)
+				{
+					LogUtility.LogError (exSetup);
+					m_timer.Enabled = true;
+				}
 			}
 		}
 
