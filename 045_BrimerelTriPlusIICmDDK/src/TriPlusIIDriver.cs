@@ -141,9 +141,9 @@ namespace Brimerel.TriPlusII.CmDDK
             }
             catch (WaitHandleCannotBeOpenedException)
             {
-                // Creating the mutex with initiallyOwned true, and keeping it in a field, holds
-                // the name for as long as this driver lives. That is what blocks later instances.
-                m_Mutex = new Mutex(true, mutexName);
+                // Keeping the mutex in a field holds the name until Exit closes it. That is what
+                // blocks later instances; it is not owned, so closing it frees the name.
+                m_Mutex = new Mutex(false, mutexName);
                 LogUtility.LogMessage(
                     string.Format("Init of driver: creating mutex with name: {0}", mutexName));
             }
@@ -182,6 +182,12 @@ namespace Brimerel.TriPlusII.CmDDK
             {
                 m_ServiceHostManager.StopServices();
                 m_ServiceHostManager = null;
+            }
+
+            if (m_Mutex != null)
+            {
+                m_Mutex.Close();
+                m_Mutex = null;
             }
         }
         
