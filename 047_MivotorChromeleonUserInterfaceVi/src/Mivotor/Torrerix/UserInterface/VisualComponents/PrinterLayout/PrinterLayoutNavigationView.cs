@@ -269,10 +269,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
             }
 
             // Rebuild the report definition caption
-            m_NavigationList.Items.Remove(m_ReportDefinitionItem);
-            // Removing and re-adding moves the report template caption after any caption created
-            // just above, keeping it last as in the constructor.
-            m_NavigationList.Items.Add(m_ReportDefinitionItem);
+            if (m_ReportDefinitionItem == null)
+            {
+                InitReportDefinitionsFromEnvironment();
+                InitItemFont();
+            }
+            else
+            {
+                m_NavigationList.Items.Remove(m_ReportDefinitionItem);
+                // Removing and re-adding moves the report template caption after any caption created
+                // just above, keeping it last as in the constructor.
+                m_NavigationList.Items.Add(m_ReportDefinitionItem);
+            }
         }
         #endregion
 
