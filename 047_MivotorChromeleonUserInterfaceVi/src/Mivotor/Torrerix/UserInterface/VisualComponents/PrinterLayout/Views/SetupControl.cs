@@ -274,10 +274,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             var parentRecord = gridGroupingControl.Table.DisplayElements[cur.RowIndex].ParentRecord;
             if (parentRecord != null && cur.Renderer.ControlValue != null && cur.Renderer.ControlValue is bool)
             {
-                // "Option" maps to IsActive. The inverse of the renderer's value is written and
-                // the edit committed at once, because the Condition cell's read-only state depends
+                // "Option" maps to IsActive. The renderer's value is written and the edit
+                // committed at once, because the Condition cell's read-only state depends
                 // on IsActive.
-                parentRecord.SetValue("Option", !(bool)cur.Renderer.ControlValue);
+                parentRecord.SetValue("Option", (bool)cur.Renderer.ControlValue);
                 gridGroupingControl.Table.EndEdit();
             }
         }
