@@ -156,9 +156,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
         {
             get
             {
-                // This dereferences the navigation view, so it assumes LoadNavigationView has
-                // already created it.
-                if (m_PrinterLayoutNavigationView.PrinterLayoutEditor.InCreateReportTemplateMode)
+                // The navigation view exists only when LoadNavigationView has created it.
+                if (m_PrinterLayoutNavigationView != null && m_PrinterLayoutNavigationView.PrinterLayoutEditor.InCreateReportTemplateMode)
                 {
                     return HelpTopicId.NewReportTemplate;
                 }
@@ -240,8 +239,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
                     if (parentFolder != null)
                     {
                         // This fails early with MissingPrivilegeException before the wizard runs,
-                        // and that exception is not caught here.
-                        LogonData.CheckPrivilege("CreateReportTemplate");
+                        // and that exception is reported here.
+                        try
+                        {
+                            LogonData.CheckPrivilege("CreateReportTemplate");
+                        }
+                        catch (MissingPrivilegeException ex)
+                        {
+                            ChromeleonExceptionHandler.ReportError(ex);
+                            return true;
+                        }
                         IReportDefinition reportTemplate = CreateReportByWizard(null, parentFolder, null);
                         if (reportTemplate != null)
                         {
