@@ -2934,7 +2934,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (m_Environment != null && !this.InPrintPreviewMode)
 			{
 				IMultiMessageBarController controller = m_Environment.FrameControls.MessageBarController;
-				string notificationMessage = CurrentReportDefinition.QueryStatus("SheetExternalLinkSourceNotificationMessage") as string;
+				string notificationMessage = CurrentReportDefinition != null ? CurrentReportDefinition.QueryStatus("SheetExternalLinkSourceNotificationMessage") as string : null;
 				if (String.IsNullOrEmpty(notificationMessage) && controller.ContainsMessage(m_MsgId_ExternalLinkSource))
 				{
 					controller.ClearMessage(m_MsgId_ExternalLinkSource);
@@ -2999,7 +2999,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
 			if (m_Environment != null && !this.InPrintPreviewMode)
 			{
 				IMultiMessageBarController controller = m_Environment.FrameControls.MessageBarController;
-				string notificationMessage = CurrentReportDefinition.QueryStatus("SheetExternalLinkTargetsNotificationMessage") as string;
+				string notificationMessage = CurrentReportDefinition != null ? CurrentReportDefinition.QueryStatus("SheetExternalLinkTargetsNotificationMessage") as string : null;
 				if (String.IsNullOrEmpty(notificationMessage) && controller.ContainsMessage(m_MsgId_ExternalLinkTargets))
 				{
 					controller.ClearMessage(m_MsgId_ExternalLinkTargets);
