@@ -166,14 +166,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
                     InitChannelControl();
 
-                    DataPresentationContextHelper dataPresentationContextHelper = new DataPresentationContextHelper(Environment.Context);
+                    if (m_Environment != null)
+                    {
+                        DataPresentationContextHelper dataPresentationContextHelper = new DataPresentationContextHelper(Environment.Context);
 
-                    m_TextBoxFormula.CustomFormulaSource = GetCustomFormulaSource();
-                    m_TextBoxFormula.CustomFormulaSourceManager = dataPresentationContextHelper.CurrentCustomFormulaSourceManager;
+                        m_TextBoxFormula.CustomFormulaSource = GetCustomFormulaSource();
+                        m_TextBoxFormula.CustomFormulaSourceManager = dataPresentationContextHelper.CurrentCustomFormulaSourceManager;
 
-                    // Custom formula creation is disabled while the current sequence is signed or
-                    // contains a modified electronic report.
-                    m_ButtonCustomFormula.Enabled = CanEditFormulas;
+                        // Custom formula creation is disabled while the current sequence is signed or
+                        // contains a modified electronic report.
+                        m_ButtonCustomFormula.Enabled = CanEditFormulas;
+                    }
                 }
             }
         }
@@ -204,7 +207,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 // The order matters here. InitControls needs the new target to resolve the report
                 // context, UpdateValues copies the target's values into the controls, and
                 // availability comes last because it depends on the formula text just loaded.
-                m_ChangeCommandTarget.StatusChanged += OnChangeCommandTargetStatusChanged;
+                if (m_ChangeCommandTarget != null)
+                    m_ChangeCommandTarget.StatusChanged += OnChangeCommandTargetStatusChanged;
 
                 InitControls();
                 UpdateValues();
@@ -262,6 +266,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 
         private void InitFormatControl()
         {
+            m_ComboBoxFormat.Items.Clear();
             m_ComboBoxFormat.Items.AddRange(FormulaColumnViewModel.GetStandardFormats(allowLocaleFormats: true).ToArray());
         }
 
