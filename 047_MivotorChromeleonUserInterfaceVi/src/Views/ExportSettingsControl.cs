@@ -751,11 +751,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 dialog.SelectedPath = textBoxLocation.Text;
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
+                    string previousLocation = textBoxLocation.Text;
+                    textBoxLocation.Text = dialog.SelectedPath;
                     if (CheckLocation(dialog.SelectedPath))
                     {
-                        textBoxLocation.Text = dialog.SelectedPath;
-
                         SetLocation(textBoxLocation.Text);
+                    }
+                    else
+                    {
+                        textBoxLocation.Text = previousLocation;
                     }
                 }
             }
