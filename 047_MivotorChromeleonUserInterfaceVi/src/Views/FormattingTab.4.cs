@@ -224,9 +224,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 		/// </summary>
 		private void OnFontSizingButtonClick( object sender, EventArgs e ) {
 			IChangeCommand command = null;
-			// The step starts from the combo box text, not from m_BackupFont.Size. With "10" in
-			// the box, increase gives 11 and decrease gives 9.
-			float size = (float)Convert.ToDouble( this.m_FontSizeList.Text, CultureInfo.InvariantCulture );
+			// The step starts from the combo box text, and from m_BackupFont.Size only when that
+			// text is not a number. With "10" in the box, increase gives 11 and decrease gives 9.
+			double parsedSize;
+			float size = double.TryParse( this.m_FontSizeList.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedSize )
+				? (float)parsedSize : this.m_BackupFont.Size;
 			if ( sender == this.m_BtFontSizeIncrease ) {
 				this.SelectReportTableDataColumns();
 				command = this.CreateFontCommand( new Font(this.m_BackupFont.Name, size + 1, this.m_BackupFont.Style, 
