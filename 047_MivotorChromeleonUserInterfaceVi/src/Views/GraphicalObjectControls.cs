@@ -84,9 +84,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             get
             {
-                // Reads the field without creating the tab, so RibbonControl or
-                // ChangeCommandTarget must be used first, or this throws.
-                return m_RibbonControl.ContextMenuItems;
+                // Goes through RibbonControl, so the tab is created if it does not exist yet.
+                return this.RibbonControl.ContextMenuItems;
             }
         }
         #endregion
