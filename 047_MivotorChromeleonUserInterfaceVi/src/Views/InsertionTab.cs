@@ -1008,6 +1008,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             {
                 m_BtInsertBlankSheet.Enabled = false;
             }
+            else
+            {
+                m_BtInsertBlankSheet.Enabled = true;
+            }
 
             if (m_ChangeCommandTarget.MayExecute(CommandHelper.CreateMayExecuteCommand("ReportDefinitionInsertSheet")) != MayExecuteResult.Allowed)
             {
