@@ -68,7 +68,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     return;
 
                 Rectangle area = ClientRectangle;
-                float sheetScale = Math.Min(area.Width/paperWidth, area.Height/paperHeight);
+                float sheetScale = m_PageSetup.Orientation == PageOrientation.Portrait
+                    ? Math.Min(area.Width/paperWidth, area.Height/paperHeight)
+                    : Math.Min(area.Width/paperHeight, area.Height/paperWidth);
                 if (m_PageSetup.Orientation == PageOrientation.Portrait)
                 {
                     paperWidth = (float) (pageSettings.PaperSize.Width/100.0)*sheetScale;
