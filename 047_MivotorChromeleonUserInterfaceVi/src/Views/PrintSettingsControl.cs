@@ -148,6 +148,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                     }
 
                     this.comboBoxPrinter.SelectedItem = m_EditingObject.PrinterName;
+                    m_SelectedPrinterIndex = this.comboBoxPrinter.SelectedIndex;
                 }
 
                 checkBoxCreateElectronicReport.Checked = m_EditingObject.CreateElectronicReport;
