@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
                 if (value == null) {
                     comboBoxChannel.SelectedItem = Resources.DefaultChannel;
                 } else {
-                    comboBoxChannel.SelectedItem = value;
+                    comboBoxChannel.SelectedItem = ChannelHelper.TryGetChannelLocalizedName(value);
                 }
             }
         }
