@@ -432,6 +432,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
     {
       // This asks the formula target to refresh its property page after a change on the ribbon or
       // in the context.
+      if (m_ReportFormulaChangeCommandTarget == null)
+        return;
       var command = new ChangeCommand<bool>("UpdatePropertyPage", "UpdatePropertyPage", "not used", "not used", true, false);
       ReportFormulaChangeCommandTarget.TryExecuteCommand(command);
     }
@@ -1157,6 +1159,15 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
     {
       if (disposing)
       {
+        if (m_Environment != null && m_Environment.Context != null)
+        {
+          m_Environment.Context.OnChannelChanged -= OnChannelChanged;
+          m_Environment.Context.OnSampleChanged -= OnSampleChanged;
+        }
+        if (m_CellFormatCommandTarget != null)
+          m_CellFormatCommandTarget.StatusChanged -= OnCommandTargetStatusChanged;
+        if (m_ReportFormulaChangeCommandTarget != null)
+          m_ReportFormulaChangeCommandTarget.StatusChanged -= OnReportFormulaCommandTargetStatusChanged;
         if (components != null)
         {
           components.Dispose();
