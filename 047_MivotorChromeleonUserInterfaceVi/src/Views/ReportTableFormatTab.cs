@@ -975,7 +975,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             IChangeCommand command = null;
             // The size for both buttons comes from the combo box text, not from m_BackupFont.
-            float oldFontSize = (float)Convert.ToDouble(m_FontSizeList.Text, CultureInfo.InvariantCulture);
+            float oldFontSize = (float)Convert.ToDouble(m_FontSizeList.Text, CultureInfo.CurrentCulture);
 
             if (sender == m_BtFontSizeIncrease)
             {
