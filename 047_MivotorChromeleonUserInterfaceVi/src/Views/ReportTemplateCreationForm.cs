@@ -121,6 +121,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         /// </summary>
         private void OkButtonClicked(object sender, EventArgs eventArgs)
         {
+            if (SelectedReportTemplate == null)
+            {
+                return;
+            }
+
             using (ObjectPickerDialog picker = new ObjectPickerDialog())
             {
                 picker.InitialUrl = m_ParentItem.Url;
@@ -128,9 +133,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                 picker.PickMode = PickMode.PickLocation;
                 picker.PickButtonText = Resources.PickerCopyReportTemplateButton;
                 picker.Title = Resources.PickerCopyReportTemplateTitle;
-                // Reached only after a template was picked, because the control enables OK only
-                // for a non-null selection. The footer does start with OK enabled, though, before
-                // anything is picked.
+                // Reached only after a template was picked; the footer starts with OK enabled
+                // before anything is picked, so the handler returns early in that case.
                 picker.InitialName = SelectedReportTemplate.DataItem.Name;
                 picker.InstrumentUri = m_InstrumentUri;
                 picker.HideLockedObjects = true;
