@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
 			m_SheetConditionsControl.Size = new Size(rectCell.Width + DropDownButton.Bounds.Width, m_SheetConditionsControl.Size.Height);
 			// Edit a clone so changes made in the popup do not alter the stored cell value before
 			// they are committed.
-			m_SheetConditionsControl.Value = (ControlValue as SetupCondition).Clone() as SetupCondition;
+			m_SheetConditionsControl.Value = (ControlValue is SetupCondition) ? (ControlValue as SetupCondition).Clone() as SetupCondition : null;
 			Size requestSize =  m_SheetConditionsControl.Size;
 			GridCurrentCellShowingDropDownEventArgs showingDropDownArgs = new GridCurrentCellShowingDropDownEventArgs(requestSize);
 			// Lets grid handlers veto the drop-down or change the requested size before it is
