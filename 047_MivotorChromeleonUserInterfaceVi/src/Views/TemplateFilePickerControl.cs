@@ -245,6 +245,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
                         	        {
                             	        image = AddBorder( image, Color.Black, 1 );
                         	        }
+                                    else
+                                    {
+                                        var source = image;
+                                        image = new Bitmap( source );
+                                        source.Dispose();
+                                    }
 
                                     largeImageList.Images.Add( fileName, image );
                                 }
