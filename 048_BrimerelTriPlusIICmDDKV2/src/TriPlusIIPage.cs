@@ -70,7 +70,7 @@ namespace Brimerel.TriPlusII.CmDDKV2
                 // method.
                 if (dataBytes != null)
                 {
-                    m_MethodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBytes);
+                    m_MethodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBytes) ?? m_MethodData;
                 }
 
                 m_MethodViewManager.MethodEditorManager.MethodData = m_MethodData;
