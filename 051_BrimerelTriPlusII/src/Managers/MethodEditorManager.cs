@@ -218,8 +218,12 @@ namespace Brimerel.TriPlusII.Managers
         }
         public void Save(Brimerel.GCMS.Win32.IStorage storage)
         {
-            // SaveUI(true) returns early when the editor data cannot be saved. The stored
-            // m_method, which may be older data, is then still written to storage.
+            // When the editor data cannot be saved, nothing is written and an IOException is
+            // thrown.
+            if (!CanBeSaved())
+            {
+                throw new System.IO.IOException(Brimerel.TriPlusII.Utilities.ResourceUtility.GetString("Manager_CannotSaveData"));
+            }
             SaveUI(true);
             if (!Brimerel.TriPlusII.Utilities.MethodUtility.SaveMethod<Brimerel.TriPlusII.DataObjects.TriPlusIIMethodData>(storage, m_method))
             {
@@ -278,10 +282,9 @@ namespace Brimerel.TriPlusII.Managers
             }
             catch (System.Exception exception)
             {
-                // Load returns true when an exception is thrown, even though nothing was loaded.
-                // Only a false result from LoadTemplate reports failure, and that path also shows
-                // a message box.
-                ret = true;
+                // Load returns false when an exception is thrown. A false result from
+                // LoadTemplate also reports failure, and that path also shows a message box.
+                ret = false;
                 Brimerel.TriPlusII.Utilities.LogUtility.LogError(exception);
             }
             return ret;
