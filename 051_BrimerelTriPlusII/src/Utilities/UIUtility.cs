@@ -166,6 +166,7 @@ namespace Brimerel.TriPlusII.Utilities
                 catch (Exception ex)
                 {
                     LogUtility.LogError(ex);
+                    m_statusMonitorDialogThread = null;
                 }
                 finally
                 {
