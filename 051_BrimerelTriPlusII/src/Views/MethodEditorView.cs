@@ -208,9 +208,14 @@ namespace Brimerel.TriPlusII.Views
                 // instance.
                 m_dataInfo = (TriPlusIIMethodData)m_savedDataInfo.Clone();
 
-                this.ResetUI(m_dataInfo, isInitUI);
-
-                m_Init = false;
+                try
+                {
+                    this.ResetUI(m_dataInfo, isInitUI);
+                }
+                finally
+                {
+                    m_Init = false;
+                }
             }
             catch (Exception ex)
             {
