@@ -437,6 +437,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
       base.OnSampleChanged(sender, e);
 
       if (TableData.SourceObject.SourceType == Cm6HistoryReportTableProperties.HistorySourceType.CurrentSequence ||
+          TableData.SourceObject.SourceType == Cm6HistoryReportTableProperties.HistorySourceType.CurrentInjection ||
           TableData.SourceObject.SourceType == Cm6HistoryReportTableProperties.HistorySourceType.CurrentInjectionIncludingQuantification)
       {
         RenderIfVisible();
