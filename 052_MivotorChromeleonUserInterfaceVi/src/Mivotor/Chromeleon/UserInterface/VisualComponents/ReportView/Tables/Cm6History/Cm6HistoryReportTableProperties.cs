@@ -62,6 +62,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
 
             // The user filter is shared by reference, not cloned; its members have getters only.
             m_Users = other.m_Users;
+
+            m_HideOperations = other.m_HideOperations == null ? null : new List<string>(other.m_HideOperations);
+            VisibleAdditionalHeaderRows = other.VisibleAdditionalHeaderRows;
         }
 
         [CmDataMember(MemberName = @"Columns", KnownType = typeof(Cm6HistoryReportTableColumn))]
