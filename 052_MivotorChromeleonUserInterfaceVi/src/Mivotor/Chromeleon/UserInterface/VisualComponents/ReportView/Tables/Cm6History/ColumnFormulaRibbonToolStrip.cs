@@ -31,6 +31,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         /// </summary>
         private bool m_Initializing;
         private ICustomFormulaSource m_CustomFormulaSource;
+        private IChangeCommandTarget m_CustomFormulaSourceTarget;
+        private bool m_CustomFormulaSourceLayoutMode;
 
         #region ' Component Designer generated code '
 
@@ -181,7 +183,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
                     var customFormulaSourceManager = contextHelper.CurrentCustomFormulaSourceManager;
 
                     // Both boxes share one source. GetCustomFormulaSource caches it after the
-                    // first non-null lookup.
+                    // first non-null lookup for the current target and layout mode.
                     this.toolStripFormulaTextBoxFormula.CustomFormulaSource
                         = this.GetCustomFormulaSource();
                     this.toolStripFormulaTextBoxFormula.CustomFormulaSourceManager
@@ -225,14 +227,20 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
         private ICustomFormulaSource GetCustomFormulaSource()
         {
             // A null result is not cached, so the lookup is repeated on the next call.
-            if (m_CustomFormulaSource == null)
+            IChangeCommandTarget target = this.ChangeCommandTarget;
+            bool layoutMode = this.Commands.Table.LayoutModeEnabled;
+            if (m_CustomFormulaSource == null
+                || m_CustomFormulaSourceTarget != target
+                || m_CustomFormulaSourceLayoutMode != layoutMode)
             {
+                m_CustomFormulaSourceTarget = target;
+                m_CustomFormulaSourceLayoutMode = layoutMode;
                 IDataPresentationEnvironment environment = this.GetEnvironment();
                 DataPresentationContextHelper contextHelper = new DataPresentationContextHelper(environment.Context);
                 // In layout mode the report definition supplies the custom formulas; otherwise the
                 // data presentation layout does. If the object does not implement
                 // ICustomFormulaSource, the result is null.
-                if (this.Commands.Table.LayoutModeEnabled)
+                if (layoutMode)
                 {
                     m_CustomFormulaSource = contextHelper.CurrentReportDefinition as ICustomFormulaSource;
                 }
