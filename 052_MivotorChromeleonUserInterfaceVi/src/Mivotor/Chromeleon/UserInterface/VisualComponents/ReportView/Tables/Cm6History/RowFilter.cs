@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Cm
 
 			if ( m_NotAllowedOperations != null )
 			{
-				if ( m_NotAllowedOperations.ContainsKey(entry.OperationId.ToUpperInvariant()) )
+				if ( entry.OperationId != null && m_NotAllowedOperations.ContainsKey(entry.OperationId.ToUpperInvariant()) )
 				{
 					return false;
 				}
