@@ -121,8 +121,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Da
                 return;
             }
 
-            comboBoxObjectType.SelectedIndex = SourceTypeToComboIndex(props.SourceType);
             UpdateInteractiveMode();
+            // Without interactive mode the view-settings entry is gone; its index then clears the
+            // selection.
+            int index = SourceTypeToComboIndex(props.SourceType);
+            comboBoxObjectType.SelectedIndex = index < comboBoxObjectType.Items.Count ? index : -1;
         }
 
         /// <summary>
@@ -188,6 +191,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Da
         /// <param name="props">new data</param>
         private void LoadTimeDataToControls(DataAuditTrailReportTableProperties props)
         {
+            if (null == props)
+            {
+                EnableDisableTimeRestrictionControls();
+                return;
+            }
+
             // Every mode sets all three radio buttons explicitly so the group matches props.
             if (props.IsUnlimitedTimeRange)
             {
