@@ -147,6 +147,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Da
                 // Setting the same target again does nothing and skips the control refresh.
                 if (value == ChangeCommandTarget) return;
 
+                m_CustomFormulaSource = null;
+
                 // The commands object and its StatusChanged subscription are created only once;
                 // later targets are handed to that same object so the handler is never attached
                 // twice.
@@ -392,8 +394,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ReportView.Tables.Da
         /// </returns>
         private ICustomFormulaSource GetCustomFormulaSource()
         {
-            // The source is looked up once and cached for the ribbon's lifetime; a later change of
-            // target or of layout mode does not refresh it.
+            // The source is looked up once per command target and cached; a change of layout
+            // mode without a change of target does not refresh it.
             if (m_CustomFormulaSource == null)
             {
                 var environment = GetEnvironment();
