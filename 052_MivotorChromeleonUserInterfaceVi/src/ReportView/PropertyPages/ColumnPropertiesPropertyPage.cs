@@ -178,6 +178,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void InitFormatComboBox()
         {
+            if (m_FormatComboBox.Items.Count > 0)
+            {
+                return;
+            }
+
             var items = FormulaColumnViewModel.GetStandardFormats(true).Cast<object>().ToArray();
             m_FormatComboBox.Items.AddRange(items);
         }
