@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // Falls back to the directory of CodeBase when the file is not found next to
                 // Location, for example when the assembly was loaded from a shadow copy; a second
                 // miss propagates to the caller.
-                path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 configFile.Load(Path.Combine(path, ConfigFileName));
             }
 
