@@ -69,10 +69,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         break;
 
                     case "IsReplacingWithSingleVariableFormula":
-                        // Formula, header and unit go here unchanged. Empty values are not turned
-                        // into NoValue on this path.
-                        model.ReplaceColumnSettingsWith(formulaLinesMediator.CultureInvariantFormula,
-                            formulaLinesMediator.CultureInvariantHeader, formulaLinesMediator.CultureInvariantUnit,
+                        // Formula, header and unit are written as on the single-property path, with
+                        // empty values turned into NoValue.
+                        model.ReplaceColumnSettingsWith(GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantFormula),
+                            GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantHeader), GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantUnit),
                             formulaLinesMediator.CultureInvariantFormat,
                             formulaLinesMediator.CultureInvariantInjectionHeader,
                             formulaLinesMediator.CultureInvariantChannelHeader,
