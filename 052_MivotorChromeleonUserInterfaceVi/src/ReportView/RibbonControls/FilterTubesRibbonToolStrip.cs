@@ -68,8 +68,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             switch (statusId)
             {
-                // Only these two status ids refresh the strip; all other ids are ignored.
+                // Only these status ids refresh the strip; all other ids are ignored.
                 case "TableProperties":
+                case "IntegrationTableProperties":
                 case "CommandTargetListChanged":
                     UpdateAllControls();
                     break;
