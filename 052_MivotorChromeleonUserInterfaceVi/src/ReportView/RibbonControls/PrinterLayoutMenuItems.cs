@@ -100,6 +100,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 // Column properties are turned off for the IRC table.
                 columnPropertiesItem.Enabled = false;
             }
+            else
+            {
+                columnPropertiesItem.Enabled = true;
+            }
 
             if (trendingResult != null)
             {
