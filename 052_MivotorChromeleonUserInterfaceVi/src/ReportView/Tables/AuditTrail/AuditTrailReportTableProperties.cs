@@ -45,7 +45,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         /// <summary>
-        /// The level, run, precondition and time-of-day settings are taken from the template. The
+        /// The level, run, precondition, time-of-day and device settings are taken from the template. The
         /// new instance starts with its own adapter, no Changed subscribers and no extension data.
         /// </summary>
         public AuditTrailReportTableProperties(AuditTrailReportTableProperties template)
@@ -55,6 +55,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             m_ShowRun = template.m_ShowRun;
             m_ShowDayTime = template.m_ShowDayTime;
             m_DayTimeFormat = template.m_DayTimeFormat;
+            m_ShowDevice = template.m_ShowDevice;
         }
 
         public AuditLevel AuditLevel
