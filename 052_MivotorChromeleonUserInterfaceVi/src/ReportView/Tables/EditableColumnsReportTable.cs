@@ -346,7 +346,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 for (int col = 0; col < NumberOfDescriptions; col++)
                 {
-                    ReportTableColumnHeader colData = GetColumnHeader((ColumnIndex)col);
+                    ReportTableColumnHeader colData = GetColumnHeader(new DescriptionIndex(col));
                     if (colData != null)
                     {
                         foreach (int r in GetColumnIndices(new DescriptionIndex(col)))
@@ -1405,7 +1405,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             public SavedColumnState(EditableColumnsReportTable table, ColumnIndex columnIndex, int numFooterRows)
             {
                 // Save entire column.
-                CellRange range = new CellRange(columnIndex.Value, 0, columnIndex.Value, table.NumberOfRows + numFooterRows);
+                CellRange range = new CellRange(columnIndex.Value, 0, columnIndex.Value, table.NumberOfRows + numFooterRows - 1);
                 m_Contents = table.Renderer.SaveCellContents(range,
                     ContentOption.All & ~ContentOption.FormattedText, true);
                 m_NumberOfBodyRows = table.NumberOfBodyRows;
