@@ -232,7 +232,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // The root node produces no row; only its descendants do.
             if( target.Parent != null )
             {
-                if( !m_PrintMode )
+                if( !m_PrintMode && !context.QueryRowCountOnly )
                 {
                     // Raw column 0 is the section column in screen mode; it is blanked on every
                     // settings row.
