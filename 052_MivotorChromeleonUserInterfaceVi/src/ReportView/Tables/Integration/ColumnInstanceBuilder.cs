@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
 		public List<ColumnInstance> CreateColumnInstances(IList<ChromatogramReference> chromatograms, ChromatogramReference currentChromatogram, int maximumNumberOfInstances)
 		{
-			return CreateColumnInstances(chromatograms, currentChromatogram, i => 255);
+			return CreateColumnInstances(chromatograms, currentChromatogram, i => maximumNumberOfInstances);
 		}
 
 		public List<ColumnInstance> CreateColumnInstances(IList<ChromatogramReference> chromatograms, ChromatogramReference currentChromatogram, Func<int, int> computeLimit)
@@ -141,7 +141,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			ColumnChannelSelection channelSelection = instance.ChannelSelection;
 			ColumnChannelSelectionMode mode = channelSelection.Mode;
-			if(mode == ColumnChannelSelectionMode.SelectedChannel || mode == ColumnChannelSelectionMode.AllChannels)
+			if((mode == ColumnChannelSelectionMode.SelectedChannel || mode == ColumnChannelSelectionMode.AllChannels) && instance.DefaultChromatogramReference != null)
 			{
 				return new ColumnChannelSelection(ColumnChannelSelectionMode.FixedChannel, instance.DefaultChromatogramReference.ChannelName);
 			}
