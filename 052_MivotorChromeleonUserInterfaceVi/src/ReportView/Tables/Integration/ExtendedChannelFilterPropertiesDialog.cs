@@ -60,10 +60,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // controls as they are.
             if (e.StatusId == "TableProperties" || e.StatusId == "CommandTargetListChanged")
             {
-                // Unlike UpdateControls, this runs without the updating flag, so a selection
-                // change raised during the reload is not suppressed.
-                this.LoadChannelList();
-                this.SelectCurrentChannel();
+                // Like UpdateControls, this runs with the updating flag, so a selection
+                // change raised during the reload is suppressed.
+                try
+                {
+                    m_UpdatingControls = true;
+                    this.LoadChannelList();
+                    this.SelectCurrentChannel();
+                }
+                finally
+                {
+                    m_UpdatingControls = false;
+                }
             }
         }
 
