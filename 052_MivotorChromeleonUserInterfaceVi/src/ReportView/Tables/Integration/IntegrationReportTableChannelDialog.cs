@@ -390,11 +390,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         this.comboBoxFixedChannel.PopulateWithChannels(GetSingleChannelSpecialCases(), m_ViewModel.AllAvailableChannels);
 
                         break;
+                    case ViewModel.PropertyAvailableEvaluationChannels:
+                        CheckChannelItems(m_ChannelListBox, m_ViewModel.SelectedEvaluationChannels, m_ViewModel.AvailableEvaluationChannels);
+                        break;
                     case ViewModel.PropertyDisplayedEvaluationChannels:
                         PopulateListView(m_ChannelListBox, m_ViewModel.DisplayedEvaluationChannels);
 
                         CheckChannelItems(m_ChannelListBox, m_ViewModel.SelectedEvaluationChannels, m_ViewModel.AvailableEvaluationChannels);
 
+                        break;
+                    case ViewModel.PropertyAvailableEvaluationDetectors:
+                        CheckDetectorItems(m_DetectorListBox, m_ViewModel.SelectedEvaluationDetectors, m_ViewModel.AvailableEvaluationDetectors);
                         break;
                     case ViewModel.PropertyDisplayedEvaluationDetectors:
                         PopulateListView(m_DetectorListBox, m_ViewModel.DisplayedEvaluationDetectors);
