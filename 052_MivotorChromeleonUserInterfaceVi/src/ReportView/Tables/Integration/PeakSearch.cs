@@ -374,7 +374,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 string globalChannel = "All_Channels";
                 foreach (var pi in ids)
                 {
-                    if (IdEquals(pi.Channel, globalChannel))
+                    if (IdEquals(pi.Channel.Value, globalChannel))
                         yield return pi;
                 }
             }
@@ -475,13 +475,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     // For global or MS quantitation components, only a same-named component that
                     // has a quantification mass trace is used.
-                    if (HasQuantificationMassTraceSpecified(component))
+                    if (chromatogram.ProcessingMethod != null && HasQuantificationMassTraceSpecified(component))
                     {
                         // try to use the quantification trace of a component with the same name
                         realPeakIdentification = GetPeakIdentificationsOfName(chromatogram.ProcessingMethod.Components, component.Name).FirstOrDefault(HasQuantificationMassTraceSpecified);
                     }
                 }
-                else if (!onlyComponentTraces)
+                else if (!onlyComponentTraces && chromatogram.ProcessingMethod != null)
                 {
                     realPeakIdentification = FindPeakIdentificationForChannel(chromatogram.ProcessingMethod.Components, component.Name, new Channel(channel));
                 }
