@@ -418,7 +418,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     var rows = GetPeakRows(chm.Chromatogram).ToList();
                     Guid key = chm.Channel.TraceId.Value;
-                    if (!processedChannels.ContainsKey(key))
+                    if (!addToTablePeaks)
+                    {
+                        ConsolidateMsQuantiationPeakRows(target, chm, rows, addToTablePeaks);
+                    }
+                    else if (!processedChannels.ContainsKey(key))
                     {
                         target.AddRange(rows);
                         processedChannels.Add(key, rows);
