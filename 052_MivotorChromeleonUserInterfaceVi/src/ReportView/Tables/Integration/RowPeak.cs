@@ -141,7 +141,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
             else
             {
-                return new RowPeak(ChromatogramReference, Peak, defaultIdentification);
+                return ChromatogramReference == null
+                    ? new RowPeak(defaultIdentification)
+                    : new RowPeak(ChromatogramReference, Peak, defaultIdentification);
             }
         }
 
