@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		}
 		public IntegrationReportTableColumn(IntegrationReportTableColumn other) : base(other)
 		{
-			Injection = other.Injection;
+			m_Injection = other.m_Injection;
 			CustomFormulaSource = other.CustomFormulaSource;
 		}
 
