@@ -108,6 +108,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
  
       MsRawSpectraReportTableProperties p = MsRawSpectraReportTableCommands.GetProperties(ChangeCommandTarget);
 
+      if (p == null)
+      {
+        return;
+      }
+
       NoiseReductionSettings s = new NoiseReductionSettings(p.NoiseReduction);
       s.UseProcessingMethod = p.NoiseReductionFromProcessingMethod;
       m_NoiseReductionControl.NoiseReductionSettings = s;
