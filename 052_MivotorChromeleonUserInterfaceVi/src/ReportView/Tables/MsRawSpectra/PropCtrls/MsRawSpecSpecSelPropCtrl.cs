@@ -234,7 +234,13 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     {
       MsRawSpectraReportTableProperties p = MsRawSpectraReportTableCommands.GetProperties(ChangeCommandTarget);
 
-      if (!EqualSettings(p.SpectrumSelectionSettings, m_SpectrumSelectionControl.SelectionSettings))
+      MassSpectrumSelectionSettings stored = new MassSpectrumSelectionSettings(p.SpectrumSelectionSettings);
+      if (stored.PeakParameters == null)
+      {
+        stored.PeakParameters = new SelectPeakParameters();
+      }
+
+      if (!EqualSettings(stored, m_SpectrumSelectionControl.SelectionSettings))
       {
         MsRawSpectraReportTableCommands.SetSpectrumSelectionValue(ChangeCommandTarget, new MassSpectrumSelectionSettings(m_SpectrumSelectionControl.SelectionSettings));
       }
