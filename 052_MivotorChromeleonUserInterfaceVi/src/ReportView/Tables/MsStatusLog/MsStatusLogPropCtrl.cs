@@ -112,7 +112,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             // UpdateUserInput writes the stored number back into this control, which raises
             // ValueChanged again. Comparing with the stored value first keeps that echo from
             // sending a second command. The (int) cast drops any fraction.
-            if (properties.StatusLogNumber != (int)m_NumericUpDownStatusLogNumber.Value)
+            if ((properties != null) && (properties.StatusLogNumber != (int)m_NumericUpDownStatusLogNumber.Value))
             {
                 MsStatusLogReportTableCommands.SetScanNumer(
                     ChangeCommandTarget,
@@ -336,12 +336,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     // summed delays and rounded to 3 decimals. For example, first entry 1.2345
                     // with delays 0.1 + 0.05 gives low 1.0845, rounded to 1.085 (or 1.084 under
                     // banker's rounding on the exact binary value).
-                    double low = Math.Round(log.Entries[0].RetentionTime - deadTime, 3);
-                    double high = Math.Round(log.Entries[log.Entries.Length - 1].RetentionTime - deadTime, 3); ;
-                    m_LabelRetentionTimeRange.Text = string.Format(
-                        Resources.MsStatusLog_PropertiesControl_RetentionTimeRange,
-                        low,
-                        high);
+                    if (log.Entries.Length > 0)
+                    {
+                        double low = Math.Round(log.Entries[0].RetentionTime - deadTime, 3);
+                        double high = Math.Round(log.Entries[log.Entries.Length - 1].RetentionTime - deadTime, 3); ;
+                        m_LabelRetentionTimeRange.Text = string.Format(
+                            Resources.MsStatusLog_PropertiesControl_RetentionTimeRange,
+                            low,
+                            high);
+                    }
+                    else
+                    {
+                        m_LabelRetentionTimeRange.Text = string.Empty;
+                    }
 
                 }
                 else
