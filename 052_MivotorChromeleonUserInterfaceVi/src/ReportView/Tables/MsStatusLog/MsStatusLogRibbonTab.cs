@@ -218,11 +218,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void OnCommandTargetStatusChanged(object sender, StatusChangedEventArgs e)
         {
-            // Subscribes to the context events on every status change without unsubscribing, so
-            // repeated status changes add further handlers and each sample or channel change then
-            // refreshes once per subscription.
+            // Subscribes to the context events on every status change, removing any earlier
+            // subscription first so that repeated status changes add no further handlers.
             if (Environment != null && Environment.Context != null)
             {
+                Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+                Environment.Context.OnChannelChanged -= Context_OnChannelChanged;
                 Environment.Context.OnSampleChanged += Context_OnSampleChanged;
                 Environment.Context.OnChannelChanged += Context_OnChannelChanged;
             }
@@ -261,8 +262,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         private void OnNumericUpDownValueChanged(object sender, EventArgs e)
         {
             // The up-down maximum is 9999999999, above int.MaxValue, so a value past 2147483647
-            // makes this cast overflow; values from 1 to 2147483647 convert exactly.
-            int value = (int)m_NumericUpDownStatusLogNumber.NumericUpDown.Value;
+            // is limited to int.MaxValue; values from 1 to 2147483647 convert exactly.
+            int value = (int)Math.Min(m_NumericUpDownStatusLogNumber.NumericUpDown.Value, int.MaxValue);
             MsStatusLogReportTableProperties property = MsStatusLogReportTableCommands.GetProperties(ChangeCommandTarget);
             // Writes only when the number differs, because UpdateUserInput sets the text
             // programmatically and would otherwise echo every refresh back as a change command.
@@ -309,14 +310,17 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         {
             if (ChangeCommandTarget != null)
             {
-                // The property object is read without a null check below, so a target without MS
-                // status log properties throws here.
+                // Nothing is sent while the target has no MS status log properties.
                 MsStatusLogPropCtrl.SelectionType comboBoxItem = m_ComboBoxSelection.ComboBox.SelectedItem as MsStatusLogPropCtrl.SelectionType;
                 if (comboBoxItem == null)
                 {
                     return;
                 }
                 MsStatusLogReportTableProperties property = MsStatusLogReportTableCommands.GetProperties(ChangeCommandTarget);
+                if (property == null)
+                {
+                    return;
+                }
 
                 if (comboBoxItem.Type == MsStatusLogReportTableProperties.StatusLogSelectionType.Component)
                 {
@@ -355,6 +359,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             if(disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if(disposing && Environment != null && Environment.Context != null)
+            {
+                Environment.Context.OnSampleChanged -= Context_OnSampleChanged;
+                Environment.Context.OnChannelChanged -= Context_OnChannelChanged;
             }
             base.Dispose(disposing);
         }
