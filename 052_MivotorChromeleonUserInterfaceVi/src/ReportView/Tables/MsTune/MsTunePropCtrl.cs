@@ -127,11 +127,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             | Syncfusion.Windows.Forms.Office2007Theme.LunaOlive) 
             | Syncfusion.Windows.Forms.Office2007Theme.LunaSilver)));
       resources.ApplyResources(this.m_NumericUpDownSetNumber, "m_NumericUpDownSetNumber");
-      this.m_NumericUpDownSetNumber.Maximum = new decimal(new int[] {
-            1410065407,
-            2,
-            0,
-            0});
+      this.m_NumericUpDownSetNumber.Maximum = new decimal(int.MaxValue);
       this.m_NumericUpDownSetNumber.MetroColor = System.Drawing.Color.FromArgb(((int)(((byte)(17)))), ((int)(((byte)(158)))), ((int)(((byte)(218)))));
       this.m_NumericUpDownSetNumber.Minimum = new decimal(new int[] {
             1,
