@@ -34,9 +34,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     {
       // Required for Windows Form Designer support
       InitializeComponent();
-      // The range is set here on the inner NumericUpDown, 1 to 9999999999. The value handler is
+      // The range is set here on the inner NumericUpDown, 1 to int.MaxValue. The value handler is
       // also attached to the inner control, not to the tool strip host.
-      m_NumericUpDownSetNumber.NumericUpDown.Maximum = 9999999999;
+      m_NumericUpDownSetNumber.NumericUpDown.Maximum = int.MaxValue;
       m_NumericUpDownSetNumber.NumericUpDown.Minimum = 1;
       m_NumericUpDownSetNumber.NumericUpDown.ValueChanged += new EventHandler(OnNumericUpDown_ValueChanged);
 
