@@ -45,6 +45,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     if (setUp)
                     {
                         m_CommandTarget.CommandTarget = value;
+                        m_CommandTarget.StatusChanged -= OnCommandTargetStatusChanged;
+                        m_CommandTarget.StatusChanged += OnCommandTargetStatusChanged;
                     }
                 }
 
