@@ -534,7 +534,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     {
       int rendererRow = m_Renderer.SheetRowToRendererRow(e.Row);
       int rendererColumn = m_Renderer.SheetColumnToRendererColumn(e.Column);
-      OnClick(rendererRow, rendererColumn);
+      OnRightClick(rendererRow, rendererColumn);
     }
 
     private void Sheet_RightDoubleClick(object sender, RowColumnEventArgs e)
@@ -826,7 +826,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     private static string ToInvariantFormula(string localizedFormula)
     {
       ReportFormula formula = new ReportFormula(ReportFormula.CreateCurrentThreadParserLocalization(), localizedFormula);
-      if (formula.ParseError != null)
+      if (formula.ParseError == null)
         return formula.InvariantFormula;
       else
         return localizedFormula;
@@ -2704,7 +2704,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     {
       int footerRows = this.NumberOfFooterRows + this.DetectAdditionalFooterRows();
       // The range covers the table plus any extra footer rows found below it.
-      CellRange range = new CellRange(0, 0, this.NumberOfColumns, this.NumberOfRows + footerRows);
+      CellRange range = new CellRange(0, 0, this.NumberOfColumns - 1, this.NumberOfRows - this.NumberOfFooterRows + footerRows - 1);
       return new TableFormatInfo(this.NumberOfBodyRows, Renderer.SaveCellContents(range, option, true));
     }
     #endregion // Table Import and Export
