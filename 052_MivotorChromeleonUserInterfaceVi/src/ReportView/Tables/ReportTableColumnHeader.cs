@@ -457,15 +457,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       {
         return formula;
       }
-      else if ( formula != null )
+      else if ( !string.IsNullOrEmpty( formula ) )
       {
-        // Other stored text gets an '=' prefix, e.g. "" becomes "=", so an empty row reads back as
-        // "=".
+        // Other non-empty stored text gets an '=' prefix.
         return '=' + formula;
       }
       else
       {
-        // Null only when nothing was ever set for this row.
+        // Null when nothing was ever set for this row, or empty when an empty formula was set.
         return string.Empty;
       }
     }
