@@ -275,7 +275,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             SelectionUpdater.ShiftForInsertColumns(range, type != FixupType.NoFormulaFixups);
             // The last existing column of the group is copied into the new columns so they take on
             // its formatting.
-            if (leftColumnIndex > 0 && oldNumColumns != 0)
+            if (leftColumnIndex >= 0 && oldNumColumns != 0)
             {
                 Renderer.CopyRange(new CellRange(leftColumnIndex, 0, leftColumnIndex, maxRow),
                     new CellRange(leftColumnIndex+1, 0, rightColumnIndex, maxRow));
