@@ -61,6 +61,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
         private void m_UseFormulaRadioButton_CheckChanged(object sender, EventArgs e)
         {
+            bool useFormulaChecked = this.m_UseFormulaRadioButton.Checked;
+            this.m_ColumnNumericUpDown.Enabled = !useFormulaChecked;
+            this.m_FormulaTextBox.Enabled = useFormulaChecked;
+            this.m_OpenFormulaEditorButton.Enabled = useFormulaChecked;
             this.OnParameterChanged();
         }
 
