@@ -255,9 +255,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 
 		private ReportValue CreateMsDetectionParameterReportObject(IReportVariableArguments arguments)
 		{
-			// The check allows only 0 or 2 arguments, so a 3-argument call is reported as an error
-			// here even though the code below handles a third argument.
-			if (arguments.Count > 3 || (arguments.Count != 0 && arguments.Count != 2))
+			// The check allows 0, 2 or 3 arguments; any other count is reported as an error.
+			if (arguments.Count > 3 || arguments.Count == 1)
 			{
 				ReportUtilities.Error(Resources.ERR_WRONG_NUMBER_OF_ARGUMENTS);
 			}
