@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             catch (FileNotFoundException)
             {
                 // This may happen when using shadow copies
-                directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                directory = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 // Retries the load from the CodeBase directory. If this load fails too, its
                 // exception is not caught here.
                 m_TableData.Load(Path.Combine(directory, ConfigFileName));
