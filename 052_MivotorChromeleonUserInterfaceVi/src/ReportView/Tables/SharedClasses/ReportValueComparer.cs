@@ -131,11 +131,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     return Less;
 
                 case ReportValue.ValueType.Numeric:
-                    // Math.Sign turns the difference into -1, 0 or 1. If a value is NaN, the
-                    // difference is NaN and Math.Sign throws ArithmeticException. Two very large
-                    // values of opposite sign can overflow to infinity, but the sign still comes
-                    // out right.
-                    return Math.Sign(x.NumericValue - y.NumericValue);
+                    // CompareTo gives -1, 0 or 1 and orders NaN before every other number, with
+                    // two NaN values comparing as equal. Infinities compare without a subtraction.
+                    return x.NumericValue.CompareTo(y.NumericValue);
 
                 case ReportValue.ValueType.Time:
                     return DateTime.Compare(x.TimeValue, y.TimeValue);
