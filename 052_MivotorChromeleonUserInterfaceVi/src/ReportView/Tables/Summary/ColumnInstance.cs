@@ -257,7 +257,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 {
                     // order columns like in the layout info
                     var col = descriptions.FirstOrDefault(c => c.ColumnId == guid);
-                    yield return CreateDefaultInstance(col);
+                    if (col != null)
+                    {
+                        yield return CreateDefaultInstance(col);
+                    }
                 }
             }
             else
