@@ -141,6 +141,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         /// </summary>
         void UpdateStatus ()
         {
+            if (ChangeCommandTarget == null)
+                return;
+
             var properties = CommandInterface.TableProperties;
 
             // Group options
