@@ -122,7 +122,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 customInjectionFilterControl.CustomConditionsEnabled = false;
                 // The control keeps its previous model and only turns conditions off, so old
                 // conditions show again if the user re-enables them.
-                customInjectionFilterControl.QueryModel.AllowFormulaValues = true;
+                if (customInjectionFilterControl.QueryModel != null)
+                    customInjectionFilterControl.QueryModel.AllowFormulaValues = true;
             }
             else
             {
