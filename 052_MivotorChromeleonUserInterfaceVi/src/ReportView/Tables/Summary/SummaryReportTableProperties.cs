@@ -655,10 +655,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 				}
 				else
 				{
-					// The replacing object was not created by the property getter, so it has no
-					// forwarding handler attached here, and its later changes do not raise Changed
-					// on this object.
+					// The replacing object was not created by the property getter, so the
+					// forwarding handler is moved from the old object to it here.
+					this.m_LinkSettings.PropertyChanged -= new PropertyChangedEventHandler(OnLinkSettings_PropertyChanged);
 					this.m_LinkSettings = linkSettings;
+					this.m_LinkSettings.PropertyChanged += new PropertyChangedEventHandler(OnLinkSettings_PropertyChanged);
 				}
 			}
 			finally
