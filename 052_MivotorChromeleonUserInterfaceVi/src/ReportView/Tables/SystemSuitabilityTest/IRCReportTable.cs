@@ -332,8 +332,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             foreach (ISystemSuitabilityTest i in processingMethod.SystemSuitabilityTests.FilteredTestList(showSSTCases, showUnconditionalCases))
             {
                 Mivotor.Chromeleon.Data.SystemSuitabilityTest test = (Mivotor.Chromeleon.Data.SystemSuitabilityTest)i;
-                // Rendering advances by ParamValues. These totals therefore match the drawn rows
-                // only while each action has as many DisplayProperties as ParamValues.
+                // Rendering advances by DisplayProperties, so these totals count them as well.
                 int j = test.IRCStep.PassActions.Sum(action => action.DisplayProperties.Count);
                 int k = test.IRCStep.FailActions.Sum(action => action.DisplayProperties.Count);
 
