@@ -368,6 +368,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             context.TestCase = data.Test;
 
             IChromatogram chromatogram = GetChromatogramOrNull(data, injection);
+            context.BasePeak = null;
 
             if (chromatogram != null)
             {
@@ -799,7 +800,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 if (IsValidColumnIndex(index))
                 {
                     Columns.RemoveAt(index);
-                    Renderer.DeleteRange(ShiftType.Up, new CellRange(index, 0, index, lastRow));
+                    Renderer.DeleteRange(ShiftType.Left, new CellRange(index, 0, index, lastRow));
                 }
             }
 
