@@ -72,8 +72,16 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         public AdditionalHeaderRows VisibleAdditionalHeaderRows
         {
             get { return m_VisibleAdditionalHeaderRows.Value; }
-            // Unlike the other setters, this one never raises Changed.
-            set { m_VisibleAdditionalHeaderRows.Value = value; }
+            // Like the other setters, this one raises Changed only on a real change.
+            set
+            {
+                var adapter = m_VisibleAdditionalHeaderRows;
+                if (adapter.Value != value)
+                {
+                    adapter.Value = value;
+                    OnChanged();
+                }
+            }
         }
 
         #endregion
