@@ -215,6 +215,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 target.BackgroundColor = source.BackgroundColor;
             if (source.TextColor != Color.Transparent)
                 target.TextColor = source.TextColor;
+            if (source.ChangeFontStyle)
+            {
+                target.ChangeFontStyle = true;
+                target.Bold = source.Bold;
+                target.Italic = source.Italic;
+            }
 
             if (source.OutlineBorder != null)
                 target.OutlineBorder = source.OutlineBorder;
@@ -357,10 +363,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                 throw new BadImageFormatException("Invalid color \"" + colorString + "\".", ex);
             }
 
-            // The parsed value has no alpha bits, so FromArgb gives alpha 0. For example "FF0000"
-            // gives 0x00FF0000, a red that is fully transparent and not equal to
-            // Color.Transparent.
-            return Color.FromArgb(colorValue);
+            // The parsed value has no alpha bits, so the color is made fully opaque. For example
+            // "FF0000" gives an opaque red.
+            return Color.FromArgb(255, Color.FromArgb(colorValue));
         }
 
         private static bool ParseBool(string boolString, bool defaultValue)
