@@ -103,10 +103,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			base.DoRender();
 			if (this.m_ContentBeforeModification == null)
 			{
-				// The first render snapshots the first row (the only range the warning overwrites)
-				// before anything is cleared. The null check makes this happen once, so later
-				// renders never snapshot the warning itself.
-				this.m_ContentBeforeModification = this.Renderer.SaveCellContents(this.ClearableRange, ContentOption.Formula | ContentOption.Data | ContentOption.NumberFormat | ContentOption.ColorsAndFonts, false);
+				// The first render snapshots all rows (the values below are blanked, and the warning
+				// overwrites the first row) before anything is cleared. The null check makes this
+				// happen once, so later renders never snapshot the warning itself.
+				this.m_ContentBeforeModification = this.Renderer.SaveCellContents(new CellRange(0, 0, this.NumberOfColumns - 1, Math.Max(this.NumberOfRows, 1) - 1), ContentOption.Formula | ContentOption.Data | ContentOption.NumberFormat | ContentOption.ColorsAndFonts, false);
 				// After the snapshot, every cell without a formula is blanked so that the original
 				// values do not show. Cells holding formulas keep them.
 				this.ClearValues();
@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			}
 		}
 		/// <summary>
-		/// Before saving, the snapshot is put back so the stored table keeps the original first row
+		/// Before saving, the snapshot is put back so the stored table keeps the original rows
 		/// rather than the warning.
 		/// </summary>
 		void IRequiresSpreadsheetSerializationPreparation.PrepareForSerialization()
@@ -148,13 +148,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 			}
 		}
 		/// <summary>
-		/// After saving, the warning is shown again. It is skipped if nothing was ever snapshotted,
-		/// because then nothing was restored.
+		/// After saving, the restored values are blanked and the warning is shown again. It is
+		/// skipped if nothing was ever snapshotted, because then nothing was restored.
 		/// </summary>
 		void IRequiresSpreadsheetSerializationPreparation.UndoPrepareForSerialization()
 		{
 			if (this.m_ContentBeforeModification != null)
 			{
+				this.ClearValues();
 				this.RenderWarningMessage();
 			}
 		}
