@@ -289,6 +289,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       // 
       this.printerLayoutReportTablePropertiesMenuItem.ID = "Table Properties";
       resources.ApplyResources(this.printerLayoutReportTablePropertiesMenuItem, "printerLayoutReportTablePropertiesMenuItem");
+      this.printerLayoutReportTablePropertiesMenuItem.Click += new System.EventHandler(this.OnPrinterLayoutReportTablePropertiesMenuItem_Click);
       // 
       // UvReportTableRibbonTabs
       // 
