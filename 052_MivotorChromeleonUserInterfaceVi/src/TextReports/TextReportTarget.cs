@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Tex
         // text made only of line breaks writes nothing.
         string[] lines = value.Split(m_LineSeparators, StringSplitOptions.RemoveEmptyEntries);
         if (lines.Length == 1)
-          Write(value);
+          Write(lines[0]);
         else if (lines.Length > 1)
         {
           // Continuation lines are aligned under the first line's start column, e.g. after "Name:
