@@ -64,6 +64,13 @@ namespace Brimerel.Distribution.Helper
                 // Raised before Start, so handlers run even if Start then throws.
                 RaiseProcessBeginEvent();
                 process.Start();
+                // Output that is not logged is still drained, so a full pipe cannot stall the
+                // program either.
+                if (!parameter.LogConsoleOutput)
+                {
+                    process.StandardOutput.ReadToEndAsync();
+                    process.StandardError.ReadToEndAsync();
+                }
 
                 Logger.WriteLine("[INFO] Waiting for process to exit");
                 do
@@ -76,18 +83,15 @@ namespace Brimerel.Distribution.Helper
                     {
                         try
                         {
-                            // ReadToEnd blocks until the stream closes, so in practice the first
-                            // pass reads all of stdout before stderr.
+                            // ReadToEnd blocks until the stream closes, so stderr is drained in the
+                            // background while the first pass reads all of stdout.
+                            var stdErrRead = process.StandardError.ReadToEndAsync();
                             Logger.WriteLine(string.Format(CultureInfo.InvariantCulture, "[INFO] stdout: {0} ",
                                                            process.StandardOutput.EndOfStream
                                                                ? string.Empty
                                                                : process.StandardOutput.ReadToEnd()));
-                            // When LogConsoleOutput is false, the redirected streams are never
-                            // read.
                             Logger.WriteLine(string.Format(CultureInfo.InvariantCulture, "[INFO] stderr: {0} ",
-                                                           process.StandardError.EndOfStream
-                                                               ? string.Empty
-                                                               : process.StandardError.ReadToEnd()));
+                                                           stdErrRead.Result));
                         }
                         catch (Exception e)
                         {
