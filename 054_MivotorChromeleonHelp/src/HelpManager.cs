@@ -114,7 +114,12 @@ namespace Mivotor.Chromeleon.Help
         public bool DisplayTocId(Control ctrl, HelpTopicId actId)
         {
             s_Logger.Info("Display the table of contents for the Chromeleon online help");
-            return ExecuteCommand(ctrl, HtmlHelpCommand.HH_DISPLAY_TOC, (int)actId);
+            bool shown = ExecuteCommand(ctrl, HtmlHelpCommand.HH_DISPLAY_TOC, 0);
+            if (shown && (int)actId != 0)
+            {
+                shown = ExecuteCommand(ctrl, HtmlHelpCommand.HH_HELP_CONTEXT, (int)actId);
+            }
+            return shown;
         }
 
         public bool DisplayIndex(Control ctrl)
