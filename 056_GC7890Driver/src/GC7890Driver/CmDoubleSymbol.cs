@@ -247,7 +247,9 @@ namespace GC7890Driver
         {
             // The cached value is set alongside the property so that the first status update sees
             // no change unless the instrument reports a different value.
-            m_DoubleProperty.Update(newValue);
+            m_DoubleProperty.Update(newValue.HasValue
+                ? GC7890Toolbox.UnitConverter.ConvertValue(newValue.Value, m_sDriverUnit, m_sSymbolUnit)
+                : (double?)null);
             w = newValue;
         }
 
