@@ -143,7 +143,10 @@ namespace GC7890Driver
 
         internal void InitialUpdate(int? newValue)
         {
-            m_IntProperty.Update(newValue);
+            if (newValue != null)
+                m_IntProperty.Update((int)UnitConverter.ConvertValue((double)newValue, m_sDriverUnit, m_sSymbolUnit));
+            else
+                m_IntProperty.Update(newValue);
             // Records the value sent so that UpdateSymbolValue only reports later changes.
             w = newValue;
         }
