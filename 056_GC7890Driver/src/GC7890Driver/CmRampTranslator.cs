@@ -185,9 +185,9 @@ namespace GC7890Driver
         m_InitialHoldTime += m_TranslatorTableList[index].Duration;
         index = index + 1;
       }
-      // The last segment never starts a target entry of its own; it is used only as the hold after
-      // the ramp before it. If the last segment is a ramp, it is not written to the target list.
-      while (index < (m_TranslatorTableList.Count - 1))
+      // A trailing zero-rate segment never starts a target entry of its own; it is used only as
+      // the hold after the ramp before it. A trailing ramp gets its own entry with no hold.
+      while (index < m_TranslatorTableList.Count)
       {
         entry1 = new TargetTableElement();
         entry1.Rate = m_TranslatorTableList[index].Rate;
@@ -195,7 +195,7 @@ namespace GC7890Driver
         index = index + 1;
         // A zero-rate segment after a ramp becomes that entry's hold time and is consumed.
         // Example: ramp, hold 5, ramp gives two entries with holds of 5 and 0.
-        if (m_TranslatorTableList[index].Rate == 0.0)
+        if (index < m_TranslatorTableList.Count && m_TranslatorTableList[index].Rate == 0.0)
         {
           // calculate the sum of iso hold and ince the index
           entry1.HoldTime = m_TranslatorTableList[index].Duration;
