@@ -69,7 +69,7 @@ namespace GC7890Driver
                     IBroadcastStep BStep = step as IBroadcastStep;
                     if (BStep != null)
                     {
-                        if (BStep.Broadcast == Broadcast.Prerun || BStep.Broadcast == Broadcast.SingleSignOn)
+                        if (BStep.Broadcast == Broadcast.Inject)
                         {
                             broadcast = true;
                         }
@@ -79,8 +79,8 @@ namespace GC7890Driver
                     {
                         if (PStep.Property == this.m_StringProperty)
                         {
-                            // As with the integer symbol, an EVENT symbol stops scanning once a
-                            // prerun or single sign-on broadcast step has been passed.
+                            // An EVENT symbol stops scanning once an inject broadcast step has
+                            // been passed.
                             if (this.SemanticType == semanticType.EVENT)
                             {
                                 if (broadcast == true)
