@@ -458,6 +458,11 @@ namespace GC7890Driver
                             "GC_Method.GC.AuxPressure[" + auxDeviceConnected.MethodIndex + "].Pressure.State",
                             "GC_Method.GC.AuxPressure[" + auxDeviceConnected.MethodIndex + "].Pressure.State");
                         this.m_FlowCtrl.InvalidateOldValue();
+
+                        this.m_FlowMode.CustomizeSymbol(
+                            "GC_Method.GC.Column[" + m_StrColumnPos + "].Setpoints.Mode",
+                            "GC_Method.GC.Column[" + m_StrColumnPos + "].Setpoints.Mode");
+                        this.m_FlowMode.InvalidateOldValue();
                     }
                     else
                     {
