@@ -1424,7 +1424,7 @@ namespace GC7890Driver
         }
 
         /// <summary>
-        /// Only stops the reader. The data socket and the status subscription are left as they are.
+        /// Stops the reader, removes the status subscription and closes the data socket.
         /// </summary>
         public void Dispose()
         {
@@ -1434,6 +1434,14 @@ namespace GC7890Driver
             if(m_reader != null)
             {
                 m_reader.Stop();
+            }
+
+            DeviceManager.StatusManager.OnNewSymbolStatus -= OnGCStatusUpdate;
+
+            if (m_DataSocket != null)
+            {
+                m_DataSocket.Close();
+                m_DataSocket = null;
             }
         }
 
