@@ -406,6 +406,7 @@ namespace GC7890Driver
             else
             {
                 m_MainDevice = null;
+                return;
             }
 
             // Every child device is registered under the main device's DDK pointer, so the main
