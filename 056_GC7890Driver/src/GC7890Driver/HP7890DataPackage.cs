@@ -145,7 +145,7 @@ namespace GC7890Driver
          {
             // Only the root element is serialized, so any XML declaration is dropped before
             // deserializing.
-            MemoryStream dataStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(m_Doc.ChildNodes[0].OuterXml));
+            MemoryStream dataStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(m_Doc.DocumentElement.OuterXml));
 
             if (dataStream != null)
             {
