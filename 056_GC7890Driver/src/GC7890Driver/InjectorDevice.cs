@@ -761,12 +761,12 @@ namespace GC7890Driver
             m_DdkDevicePointer.AuditMessage(AuditLevel.Error, InjectorResources.MSG_INVALID_POSITION);
           }
         }
-        else if (iargs.NewValue.Value > trayInfo.Positions || iargs.NewValue.Value < 1 || !alsInfo.CompatibleWithTray)
+        else if ((trayInfo != null) && (iargs.NewValue.Value > trayInfo.Positions || iargs.NewValue.Value < 1 || !alsInfo.CompatibleWithTray))
         {
           m_DdkDevicePointer.AuditMessage(AuditLevel.Error, InjectorResources.MSG_INVALID_POSITION);
         }
         // does the tray exists at all?
-        else if ((m_DeviceManager.SamplerDevice == null)
+        else if ((trayInfo == null) || (m_DeviceManager.SamplerDevice == null)
           || (!m_DeviceManager.SamplerDevice.Config.TrayConfiguration.ExtendedConfiguration.Installed))
         {
           m_DdkDevicePointer.AuditMessage(AuditLevel.Error, InjectorResources.MSG_NO_TRAY_INSTALLED);
@@ -987,7 +987,7 @@ namespace GC7890Driver
       // The tray is drawn only when it is installed in the configuration, reported present, and
       // compatible with this injector. The turret is drawn independently.
       if ((m_DeviceManager.SamplerDevice.Config.TrayConfiguration.ExtendedConfiguration.Installed)
-        && (trayInfo.Present)
+        && (trayInfo != null) && (trayInfo.Present)
         && (alsInfo.CompatibleWithTray))
       {
         switch (trayInfo.Positions)
