@@ -425,10 +425,10 @@ namespace GC7890Driver
 			{
 				return;
 			}
-			// Each flag starts true when that injector slot is empty, so an absent second injector
-			// never blocks the bracket test and only the present one decides.
-			bool insideInitDoneBracket1 = injectors[0] == null;
-			bool insideInitDoneBracket2 = injectors[1] == null;
+			// Each flag starts false; an absent second injector never opens a bracket, so only
+			// the present one decides.
+			bool insideInitDoneBracket1 = false;
+			bool insideInitDoneBracket2 = false;
 			bool noMatch = false;
 			List<ICommand> allSamplePrepCommands = GetAllSamplePrepCommands();
 			 
