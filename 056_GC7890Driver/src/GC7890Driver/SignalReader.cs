@@ -276,8 +276,13 @@ namespace GC7890Driver
 							PrintServiceAuditMessage(ex.StackTrace);
 						}
 					}
-					// The short sleep keeps the loop from spinning when a receive returns no
-					// bytes.
+					else
+					{
+						m_keepgoingDataThread = false;
+						m_channel.NoMoreData();
+						m_channel.AuditMessage(AuditLevel.ServiceAudit, "data connection closed by instrument.");
+					}
+					// The short sleep paces the loop between receives.
 					Thread.Sleep(10);
 				}
 			}
