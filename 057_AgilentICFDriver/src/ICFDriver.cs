@@ -59,8 +59,8 @@ namespace Agilent.ICF.Driver
         private IICMethod m_IcfMethod;
         private IICPretreatment m_IcfPretreatment;
         internal LoggingService m_loggingService;
-        private bool m_keepgoingManualAcquisitionThread = false;
-        private bool m_keepgoingStatusPollThread = false;
+        private volatile bool m_keepgoingManualAcquisitionThread = false;
+        private volatile bool m_keepgoingStatusPollThread = false;
         private bool m_previousConnectionStateOK = false;
         private string m_previousStatus;
         internal ICFGenericDevice[] m_MyGenericDevices = new ICFGenericDevice[0];
@@ -1079,8 +1079,10 @@ namespace Agilent.ICF.Driver
                 throw new Exception(Agilent.ICF.Driver.Properties.Resources.ERR_Connect);
             }
 
-            // Worker threads start only after all devices are connected; each sets its own
-            // keep-going flag when it begins running.
+            // Worker threads start only after all devices are connected; their keep-going flags
+            // are set before they are started.
+            m_keepgoingStatusPollThread = true;
+            m_keepgoingManualAcquisitionThread = true;
             m_StatusPollThread = new Thread(StatusPollThreadBody); // create worker thread
             m_StatusPollThread.Name = "ICFDriver.StatusPollThread";
             m_StatusPollThread.Start();
@@ -1813,7 +1815,6 @@ namespace Agilent.ICF.Driver
 
         private void StatusPollThreadBody()
         {
-            m_keepgoingStatusPollThread = true;
             try
             {
                 while (m_keepgoingStatusPollThread)
@@ -1867,7 +1868,6 @@ namespace Agilent.ICF.Driver
 
         private void ManualAcquisitionThreadBody()
         {
-            m_keepgoingManualAcquisitionThread = true;
             try
             {
                 while (m_keepgoingManualAcquisitionThread)
