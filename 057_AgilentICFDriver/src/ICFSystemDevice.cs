@@ -2150,7 +2150,7 @@ namespace Agilent.ICF.Driver
                             sampleEntry.RunMode = runMode;
 
                             sampleEntry.ClearFractionCollectorInfo();
-                            foreach (IICFractionCollectionInfo entry in PreflightInfoExtractor.FractionCollectionInfos(this.FractionCollectors(), firstSample.RunContext))
+                            foreach (IICFractionCollectionInfo entry in PreflightInfoExtractor.FractionCollectionInfos(this.FractionCollectors(), samplePreflight.RunContext))
                             {
                                 sampleEntry.SetFractionCollectorInfo(
                                     entry.DeviceID,
