@@ -202,10 +202,9 @@ namespace Agilent.ICF.Driver
                         MyInjection nextInjection = new MyInjection();
                         string position = m_nextSample.Position;
                         double volume = m_nextSample.InjectVolume;
-                        // Overrides are taken from the current sample's run context, not the next
-                        // sample's, so an override set for this run also applies to the next
-                        // injection.
-                        var customData = m_currSample.RunContext.CustomData as ICFDriverCustomData;
+                        // Overrides are taken from the next sample's run context, so each injection
+                        // uses the overrides set for its own run.
+                        var customData = m_nextSample.RunContext.CustomData as ICFDriverCustomData;
                         if( customData != null )
                         {
                             var injectorCustomData = customData.InjectorDeviceCustomData;
