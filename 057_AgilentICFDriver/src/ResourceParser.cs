@@ -83,10 +83,10 @@ namespace Agilent.ICF.Driver
             {
                 string v = ((IICResourcePropertyValueString)value).Value;
 
-                // When display names are off, a string that matches an entry of the first
+                // When display names are on, a string that matches an entry of the first
                 // possible-value list is shown by that entry's DisplayName; unmatched strings are
                 // shown raw.
-                if (!useDisplayNames && description != null)
+                if (useDisplayNames && description != null)
                 {
                     foreach (IICResourcePropertyContraint constraint in description.Constraints)
                     {
