@@ -53,14 +53,6 @@ namespace Agilent.ICF.Driver
 
         public void Dispose()
         {
-            // The last ad-hoc sample is disposed first. Its Disposed handler throws if that sample
-            // is still running or still acquiring data.
-            if (m_lastAdHocSample != null)
-            {
-                m_lastAdHocSample.Dispose();
-                m_lastAdHocSample = null;
-            }
-
             m_control.ControlAbort -= new ControlAbortEventHandler(m_control_ControlAbort);
             m_control.AdHocRunStart -= new AdHocRunStartEventHandler(m_control_AdHocRunStart);
 
@@ -72,6 +64,14 @@ namespace Agilent.ICF.Driver
                     m_sampleThread.Abort();
                 }
                 m_sampleThread = null;
+            }
+
+            // The last ad-hoc sample is disposed last. Its Disposed handler throws if that sample
+            // is still running or still acquiring data.
+            if (m_lastAdHocSample != null)
+            {
+                m_lastAdHocSample.Dispose();
+                m_lastAdHocSample = null;
             }
         }
 
@@ -119,17 +119,20 @@ namespace Agilent.ICF.Driver
         {
             if (runID != null)
             {
-                foreach (Sample sample in m_completeSamples)
+                lock (this)
                 {
-                    if (sample.RunID.ID == runID.ID)
+                    foreach (Sample sample in m_completeSamples)
                     {
-                        return sample;
+                        if (sample.RunID.ID == runID.ID)
+                        {
+                            return sample;
+                        }
                     }
-                }
 
-                if (m_currentSample != null && m_currentSample.RunID.ID == runID.ID)
-                {
-                    return m_currentSample;
+                    if (m_currentSample != null && m_currentSample.RunID.ID == runID.ID)
+                    {
+                        return m_currentSample;
+                    }
                 }
             }
             return null;
@@ -999,6 +1002,7 @@ namespace Agilent.ICF.Driver
                         if (dev != null)
                         {
                             m_spectrumSignals.Add(new Signal("Spectrum", info, this, dev));                            
+                            m_spectrumTraceAcquisitionComplete = false;
                         }
                         else
                         {
@@ -1006,15 +1010,15 @@ namespace Agilent.ICF.Driver
                             if (dev2 != null)
                             {
                                 m_spectrumSignals.Add(new Signal("ScanWriter", info, this, dev2));
+                                m_spectrumTraceAcquisitionComplete = false;
                             }
                             else
                             {
                                 AddReport("Spectrum Signal " + SignalName(info) + " without corresponding CM device");
                             }
                         }
-                        // Spectrum acquisition counts as pending whenever the method acquires a
-                        // spectrum signal, whether or not a device was found for it.
-                        m_spectrumTraceAcquisitionComplete = false;
+                        // Spectrum acquisition counts as pending only when a device was found
+                        // for an acquired spectrum signal.
                     }
                     AddReport("Spectrum Signal " + SignalName(info) + " = " + (info.Acquire ? "acquire" : "ignore"));
                 }
