@@ -110,12 +110,15 @@ namespace Agilent.ICF.Driver
                 }
                 catch (System.Exception e)
                 {
-                    // After an exception the sequence is dropped without reaching Complete, and
-                    // CanRunSequenceChanged is not raised on this path.
+                    // After an exception the sequence is reported, set to Complete and dropped,
+                    // and CanRunSequenceChanged is raised.
                     if (m_currentSequence != null)
                     {
                         m_currentSequence.AddReport("Exception: " + e.Message);
+                        m_currentSequence.ChangeState(SequenceState.Complete);
                         m_currentSequence = null;
+
+                        if (CanRunSequenceChanged != null) CanRunSequenceChanged(this, EventArgs.Empty);
                     }
                 }
             }
@@ -144,9 +147,10 @@ namespace Agilent.ICF.Driver
             m_currentSequence.AddReport(Resources.MSG_WaitSampleEngineAcceptNewRun);
 
             ISample sample = null;
-            // Retries every 100 ms until the sample engine accepts the run. Failures are reported
-            // and retried, so a run that keeps failing repeats its report about ten times a second
-            // until the thread is terminated.
+            // Retries every 100 ms until the sample engine accepts the run. An occupied engine is
+            // reported and retried, so a run that stays occupied repeats its report about ten times
+            // a second until the thread is terminated. Any other failure is reported and ends the
+            // sequence.
             while (!m_terminateThread && sample == null)
             {
                 if (m_sampleEngine.CanRunSample)
@@ -172,7 +176,7 @@ namespace Agilent.ICF.Driver
                     catch (System.Exception e)
                     {
                         m_currentSequence.AddReport(ExceptionHelper.Format(e));
-                        sample = null;
+                        throw;
                     }
                 }
 
