@@ -1223,13 +1223,18 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                             seq.TryReleaseRecursiveLock();
                         }
 
-                        // save the data, we are currently in the nested transaction for the QueryInfo...
-                        DataTransactionContext.GetTxContext(seq).SaveItems(itemsToSave, Properties.Resources.CopyReportTemplateComment, false);
-
-                        // restore the lock
-                        if (revertSequenceLock)
+                        try
                         {
-                            seq.LockRecursive();
+                            // save the data, we are currently in the nested transaction for the QueryInfo...
+                            DataTransactionContext.GetTxContext(seq).SaveItems(itemsToSave, Properties.Resources.CopyReportTemplateComment, false);
+                        }
+                        finally
+                        {
+                            // restore the lock
+                            if (revertSequenceLock)
+                            {
+                                seq.LockRecursive();
+                            }
                         }
                         
                     }
