@@ -156,7 +156,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
             this.m_ReportExportSettingsOriginal = this.ReportDefinition.QueryStatus("ExportSettingsGetExportSettings", null) as IExportSettings;
             // Clones so that wizard edits stay off the report definition's own settings; the
             // original is kept for restoring defaults.
-            this.m_ReportExportSettings = (this.m_ReportExportSettingsOriginal as ICloneable).Clone() as IExportSettings;
+            ICloneable cloneableSettings = this.m_ReportExportSettingsOriginal as ICloneable;
+            this.m_ReportExportSettings = cloneableSettings != null ? cloneableSettings.Clone() as IExportSettings : null;
         }
 
         #endregion Protected Methods
