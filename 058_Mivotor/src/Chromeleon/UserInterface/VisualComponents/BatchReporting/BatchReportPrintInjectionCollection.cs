@@ -90,7 +90,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
             IPrintSettings currentSettings = this.ReportDefinition.QueryStatus("PrintSettingsGetPrintSettings", null) as IPrintSettings;
             // A null or non-cloneable result leaves the settings null, which makes CanPrintReport
             // false.
-            this.m_ReportPrintSettings = (currentSettings as ICloneable).Clone() as IPrintSettings;
+            ICloneable cloneableSettings = currentSettings as ICloneable;
+            this.m_ReportPrintSettings = cloneableSettings != null ? cloneableSettings.Clone() as IPrintSettings : null;
         }
 
         /// <summary>
