@@ -166,6 +166,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
 
                 foreach (var reportSheetInfo in injectionReportInfo.SheetInfos)
                 {
+                    if (reportSheetInfo.Value.PageOffset < firstPageOffset || reportSheetInfo.Value.PageOffset - firstPageOffset >= pdfDoc.Pages.Count)
+                    {
+                        continue;
+                    }
+
                     var subBookmark = bookmark.Add(reportSheetInfo.Value.SheetName);
 
                     subBookmark.Destination = new PdfDestination(pdfDoc.Pages[reportSheetInfo.Value.PageOffset - firstPageOffset]); 
