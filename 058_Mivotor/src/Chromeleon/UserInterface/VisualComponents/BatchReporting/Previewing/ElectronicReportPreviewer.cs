@@ -224,6 +224,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                 foreach (InjectionInfo injInfoLoop in electronicReportDefinition.InjectionInfos)
                 {
                     IElectronicInjectionReportDefinition injReport = electronicReportDefinition.GetInjectionReport(injInfoLoop.RelativeInjectionId);
+                    if (injReport == null)
+                    {
+                        continue;
+                    }
 
                     try
                     {
@@ -360,6 +364,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                     {
                         // Settings are applied in the same order of precedence as in Initialize,
                         // so the page counts here match the stored offsets.
+                        if (!String.IsNullOrEmpty(m_PreviewPrinterName))
+                        {
+                            Renderer.PrintEngine.PrinterName = m_PreviewPrinterName;
+                        }
+
                         if (m_PrinterSettings != null)
                         {
                             Renderer.PrintEngine.WritePrinterSettings(m_PrinterSettings, OverwritePageSettings.PageSettings);
@@ -368,11 +377,6 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
                         {
                             // Initialize custom paper format : no need to set the paper source of the printer.
                             Renderer.PrintEngine.WritePrinterSettings(m_ElectronicReportDefinition.PrinterSettings, OverwritePageSettings.All);
-                        }
-
-                        if (!String.IsNullOrEmpty(m_PreviewPrinterName))
-                        {
-                            Renderer.PrintEngine.PrinterName = m_PreviewPrinterName;
                         }
 
                         // Header and footer page numbers need the offsets and NumberOfPages from
