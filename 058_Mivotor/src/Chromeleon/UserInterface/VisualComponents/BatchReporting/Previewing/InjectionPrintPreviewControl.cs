@@ -305,15 +305,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Previ
         {
             IChangeCommand changeCommand = null;
 
-            // Down and Up flip the page before the base handling runs; the base call still
-            // happens, so scrolling can take place as well.
-            if (keyData == Keys.Next || keyData == Keys.Down)
+            // Down and Up flip the page only when the page cannot scroll further in that
+            // direction; otherwise they scroll it, as the mouse wheel does.
+            if (keyData == Keys.Next ||
+                (keyData == Keys.Down &&
+                 (!VerticalScroll.Visible || VerticalScroll.Value >= VerticalScroll.Maximum - VerticalScroll.LargeChange + 1)))
             {
                 changeCommand = CreateNextPageCommand();
             }
-            else if (keyData == Keys.Prior || keyData == Keys.Up)
+            else if (keyData == Keys.Prior ||
+                     (keyData == Keys.Up && (!VerticalScroll.Visible || VerticalScroll.Value <= VerticalScroll.Minimum)))
             {
                 changeCommand = CreatePreviousPageCommand();
+            }
+            else if (keyData == Keys.Down || keyData == Keys.Up)
+            {
+                // The scrollable control does not scroll on arrow keys by itself.
+                AutoScrollPosition = new Point(HorizontalScroll.Value,
+                    VerticalScroll.Value + (keyData == Keys.Down ? VerticalScroll.SmallChange : -VerticalScroll.SmallChange));
+                m_PreviewPanel.Invalidate(true);
+                m_OldVerticalScrollValue = VerticalScroll.Value;
             }
 
             if (changeCommand != null)
