@@ -202,9 +202,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting
                     {
                         int startPage = currentPage;
                         var IndexOfPage = headerFooterSection.IndexOf("&P", startIndex, StringComparison.Ordinal);
-                        // A match at index 0 counts as not found, so a section that starts with
-                        // "&P" falls through to the plain replacement below.
-                        if (IndexOfPage > 0)
+                        // A negative index means no further "&P" was found in the section.
+                        if (IndexOfPage >= 0)
                         {
                             // Clamped so "&P" at the very end reads its own last character instead
                             // of running past the string.
