@@ -207,11 +207,14 @@ namespace Mivotor.Chromeleon.Data.Common.Caching.Keys
                                (!String.IsNullOrEmpty(parameter.AutoFilter) ? parameter.AutoFilter.GetHashCode() : 0) ^
                                parameter.FragmentMass.GetHashCode();
 
-                // MassRanges must not be null here, though equality accepts null ranges.
-                foreach (var massRange in parameter.MassRanges)
+                // Null MassRanges are skipped, matching equality, which accepts null ranges.
+                if (parameter.MassRanges != null)
                 {
-                    hashCode = hashCode * 23 + massRange.High.GetHashCode();
-                    hashCode = hashCode * 23 + massRange.Low.GetHashCode();
+                    foreach (var massRange in parameter.MassRanges)
+                    {
+                        hashCode = hashCode * 23 + massRange.High.GetHashCode();
+                        hashCode = hashCode * 23 + massRange.Low.GetHashCode();
+                    }
                 }
 
                 hashCode = hashCode * 23 + parameter.StartTime.GetHashCode();
@@ -294,10 +297,10 @@ namespace Mivotor.Chromeleon.Data.Common.Caching.Keys
 
             if (result)
             {
-                // Keys whose retention times are null are never equal, even to themselves through
-                // another instance.
-                result &= Parameters.RetentionTimes != null && other.Parameters.RetentionTimes != null;
-                if (result)
+                // Retention times must be both null, or both set and equal in count and order.
+                result &= (Parameters.RetentionTimes == null && other.Parameters.RetentionTimes == null) ||
+                          (Parameters.RetentionTimes != null && other.Parameters.RetentionTimes != null);
+                if (result && Parameters.RetentionTimes != null)
                 {
                     int count = Parameters.RetentionTimes.Count();
                     result &= (count == other.Parameters.RetentionTimes.Count());
