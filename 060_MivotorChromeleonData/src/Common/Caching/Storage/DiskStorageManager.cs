@@ -67,6 +67,7 @@ namespace Mivotor.Chromeleon.Data.Common.Caching.Storage
                 if (deleted)
                 {
                     deletedSize += k.FileSize;
+                    Interlocked.Add(ref m_DiskUsage, -k.FileSize);
                     if (deletedSize >= sizeToDelete)
                     {
                         break;
