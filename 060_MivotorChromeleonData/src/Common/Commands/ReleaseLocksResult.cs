@@ -28,12 +28,12 @@ namespace Mivotor.Chromeleon.Data.Common.Commands
         {
             get
             {
-                // Unknown wire values read as Success, yet a freshly created object defaults to
-                // Error; the two are not the same value.
+                // Unknown wire values read as Error, the same value a freshly created object
+                // defaults to.
                 ReleaseLocksResultType result = m_Result.Value;
                 if (result == ReleaseLocksResultType.UnknownEnumValue)
                 {
-                    result = ReleaseLocksResultType.Success;
+                    result = ReleaseLocksResultType.Error;
                 }
                 return result;
             }
