@@ -402,9 +402,8 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
             try
             {
                 var accessTestCommand = new AccessTestCommand(m_InstallCommand.Datasource);
-                // This handshake gets the raw argument, which may be null, while the access test
-                // uses the stored command's datasource.
-                var extHandshake = new HandShakeCommand(m_ClientVersion, installCommand, accessTestCommand);
+                // This handshake and the access test both use the stored command.
+                var extHandshake = new HandShakeCommand(m_ClientVersion, m_InstallCommand, accessTestCommand);
                 result = ServiceChannel.Connect(new XmlSerializationAdapter<HandShakeCommand>(extHandshake)).DataObject;
                 ServerFeatures = result.ServerFeatures;
             }
