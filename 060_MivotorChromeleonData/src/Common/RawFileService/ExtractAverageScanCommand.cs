@@ -27,7 +27,8 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
                 throw new ArgumentNullException("scanNumberRange");
             }
             DeviceIdentification = deviceIdentification;
-            ScanNumberRange = scanNumberRange as Range<int>;
+            // Any other IRange<int> is copied into a Range<int>, so the range is always sent.
+            ScanNumberRange = scanNumberRange as Range<int> ?? new Range<int>(scanNumberRange.Minimum, scanNumberRange.Maximum);
             Filter = filter;
             MassOptions = massOptions;
             DelayTime = delayTime;
