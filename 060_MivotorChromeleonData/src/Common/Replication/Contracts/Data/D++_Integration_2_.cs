@@ -750,11 +750,12 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
 
         private static void AddUniqueKeyValue(IDictionary<Guid, Guid> itemIdItemIdMap, Guid oldItemId, Guid newItemId)
         {
-            // A target id that is already used by another key is only logged, not rejected. An
+            // A target id that is already used by another key is logged and rejected. An
             // existing key is overwritten rather than added a second time.
             if (itemIdItemIdMap.Values.Contains(newItemId))
             {
                 s_Log.Debug("New Item Id [" + newItemId + "] is already assigned.");
+                throw new InvalidOperationException("New Item Id [" + newItemId + "] is already assigned.");
             }
             itemIdItemIdMap[oldItemId] = newItemId;
         }
