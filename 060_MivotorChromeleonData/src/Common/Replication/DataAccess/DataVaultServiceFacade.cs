@@ -62,11 +62,19 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
     /// <param name="deferred">if set to <c>true</c> the transaction will be replicated with low priority.</param>
     public void UpdateReplicationTransaction(Guid txnId, bool deferred)
     {
-      // Opens, updates and commits in one call. If the update throws, no Rollback is issued here.
+      // Opens, updates and commits in one call. If the update throws, the transaction is rolled back.
       ThrowExceptionIfDisposing();
 
       m_DataVaultService.BeginTransaction();
-      m_DataVaultService.UpdateReplicationTransaction(txnId, deferred);
+      try
+      {
+        m_DataVaultService.UpdateReplicationTransaction(txnId, deferred);
+      }
+      catch
+      {
+        m_DataVaultService.Rollback();
+        throw;
+      }
       m_DataVaultService.Commit();
     }
     
