@@ -84,8 +84,10 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                         String.Format(ErrorMessages.XVaultRedirectInfoCheck_CheckActiveRedirectInfo__0_linked_with__1_linked_with__2_,
                             txpItemId.XVaultItemUrl, txpItemId.RedirectedItemUrl, redirectInfo.OriginalUrl));
 
-                // A redirect URL without an original URL is treated as an inconsistent link.
-                if (redirectInfo.RedirectUrl != null && redirectInfo.OriginalUrl == null)
+                // When there is a redirect URL, it must match the package's target, compared as text
+                // without regard to case.
+                if (redirectInfo.RedirectUrl != null &&
+                    String.Compare(redirectInfo.RedirectUrl.ToString(), netVaultRedirectUri.ToString(), StringComparison.OrdinalIgnoreCase) != 0)
                     throw new InvalidOperationException(
                         String.Format(ErrorMessages.XVaultRedirectInfoCheck_CheckActiveRedirectInfo__0_linked_with__1_linked_with__2_,
                             txpItemId.XVaultItemUrl, txpItemId.RedirectedItemUrl, redirectInfo.RedirectUrl));
