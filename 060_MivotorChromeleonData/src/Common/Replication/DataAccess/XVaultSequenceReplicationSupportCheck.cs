@@ -108,9 +108,9 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                 return false;
             }
 
-            // Only the presence of an XVault item id is checked here; the redirect info check is
-            // left to CheckIfSequenceReplicationIsEnabled(Guid).
-            return Guid.Empty != m_Txp.XVaultSequenceItemId;
+            // The XVault item id and its redirect info are checked by
+            // CheckIfSequenceReplicationIsEnabled(Guid).
+            return CheckIfSequenceReplicationIsEnabled(m_Txp.XVaultSequenceItemId);
         }
     }
 }
