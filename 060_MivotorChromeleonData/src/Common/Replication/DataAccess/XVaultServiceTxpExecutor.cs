@@ -107,9 +107,20 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                         };
                     }
                     // if rollback went wrong it stands that the transaction cannot be processed
-                    else if (!result.TransactionIsAlreadyRollbacked && commitExecutor != null)
+                    else
                     {
-                        commitExecutor.Rollback();
+                        // A failed result keeps its own error; only one still reading as successful
+                        // is turned into a failure.
+                        if (result.Success)
+                        {
+                            result.Success = false;
+                            result.ErrorMessage = ex.Message;
+                        }
+                        if (!result.TransactionIsAlreadyRollbacked && commitExecutor != null)
+                        {
+                            commitExecutor.Rollback();
+                            result.TransactionIsAlreadyRollbacked = true;
+                        }
                     }
                 }
                 catch (Exception ex1)
