@@ -493,9 +493,9 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
       IList<IDataItemInfo> dataItemInfos = new List<IDataItemInfo>();
       foreach (IDataItemInfo dataItemInfo in hosts)
       {
-        // Exact, case-sensitive match: entries differing only in case are not listed, so a name
-        // flagged as a duplicate can yield an empty list.
-        if (dataItemInfo.Name == info.Name && dataItemInfo.Id != info.Id)
+        // Case-insensitive match, like the OrdinalIgnoreCase set that found the duplicate, so
+        // entries differing only in case are listed.
+        if (string.Equals(dataItemInfo.Name, info.Name, StringComparison.OrdinalIgnoreCase) && dataItemInfo.Id != info.Id)
         {
           dataItemInfos.Add(dataItemInfo);
         }
