@@ -115,11 +115,12 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
 			for (;;)
 			{
 				count++;
+				FileStream fs = null;
 				try
 				{
 					// Only IOException is retried. Any other exception from opening or reading
 					// goes straight to the caller.
-					var fs = new FileStream(fullPath, mode, access, share);
+					fs = new FileStream(fullPath, mode, access, share);
 					if (access.HasFlag(FileAccess.Read))
 					{
 						// Required for Network Drive
@@ -133,6 +134,10 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
 				}
 				catch (IOException ioException)
 				{
+					if (fs != null)
+					{
+						fs.Dispose();
+					}
 					if (count > retries)
 					{
 						s_Log.Error(string.Format("WaitForFile {0} giving up after 10 tries", fullPath), ioException);
@@ -221,9 +226,9 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
                         chunkLength = len > maxChunkSize ? maxChunkSize : len;
                     }
                 }
-                else
+                else if (requested > 0)
                 {
-                    offsets.Add(length);
+                    offsets.Add(requested);
                 }
             }
             return offsets;
