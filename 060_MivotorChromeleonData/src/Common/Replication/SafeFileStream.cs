@@ -124,7 +124,15 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
       }
 
       // Open the stream and save a local reference to it.
-      m_Stream = File.Open (Path, FileMode, FileAccess, FileShare);
+      try
+      {
+        m_Stream = File.Open (Path, FileMode, FileAccess, FileShare);
+      }
+      catch
+      {
+        m_Mutex.ReleaseMutex ();
+        throw;
+      }
     }
 
     /// <summary> Closes this stream. </summary>
