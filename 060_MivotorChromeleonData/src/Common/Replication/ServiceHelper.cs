@@ -137,7 +137,10 @@ namespace Mivotor.Chromeleon.Data.Common.Replication
                 {
                     s_Logger.Error(commException);
                     ReConnect();
+                    return;
                 }
+
+                throw;
             }
         }
 
