@@ -114,6 +114,8 @@ namespace Mivotor.Chromeleon.Data
             foreach (var id in Storage.Get(uncachedIds))
             {
                 var identity = Mapper.TransferToObject(id);
+                if (identity == null)
+                    continue;
                 identities.Add(identity.Id, identity);
                 IdentityCache.AddIfNotContained(identity);
             }
