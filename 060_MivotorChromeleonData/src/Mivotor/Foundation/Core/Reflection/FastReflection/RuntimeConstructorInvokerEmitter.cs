@@ -68,7 +68,7 @@ namespace Mivotor.Foundation.Core.Reflection.FastReflection
                     // instance to return.
                     gen.Emit(OpCodes.Newobj, constructor);
                     gen.Emit(OpCodes.Ret);
-                    var instance = emittedMethod.CreateDelegate(type);
+                    var instance = emittedMethod.CreateDelegate(delegateType.FieldType);
                     delegateType.SetValue(null, instance);
                 }
                 catch (Exception)
