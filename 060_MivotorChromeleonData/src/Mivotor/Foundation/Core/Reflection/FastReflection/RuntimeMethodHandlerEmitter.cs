@@ -99,8 +99,8 @@ namespace Mivotor.Foundation.Core.Reflection.FastReflection
                         gen.Emit(delegateType.IsFamilyOrAssembly ? OpCodes.Callvirt : OpCodes.Call, method);
                         gen.Emit(OpCodes.Ret);
 
-                        // Created with the owner type as delegate type, not the field type.
-                        instance = emittedMethod.CreateDelegate(type);
+                        // Created with the field type as delegate type.
+                        instance = emittedMethod.CreateDelegate(delegateType.FieldType);
                     }
                     delegateType.SetValue(null, instance);
                 }
