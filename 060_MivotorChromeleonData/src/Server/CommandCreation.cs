@@ -281,7 +281,7 @@ namespace Mivotor.Chromeleon.Data.Server
                     where += " AND ";
                 }
 
-                where += expr.GetExpressionText();
+                where += "(" + expr.GetExpressionText() + ")";
 
                 // Added after the SET parameters, matching the placeholder numbering chosen by the
                 // caller.
@@ -440,7 +440,7 @@ namespace Mivotor.Chromeleon.Data.Server
                     where += " AND ";
                 }
 
-                where += expr.GetExpressionText();
+                where += "(" + expr.GetExpressionText() + ")";
 
                 parameters.AddRange(expr.GetCommandParameters());
             }
