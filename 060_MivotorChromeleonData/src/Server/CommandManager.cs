@@ -60,8 +60,9 @@ namespace Mivotor.Chromeleon.Data.Server
 
         /// <summary>
         /// Orders tables so that a master table comes before the tables whose foreign keys
-        /// reference it. For each position, it swaps in the first later item that must precede the
-        /// current one, then moves on to the next position. Items that compare as 0 keep their
+        /// reference it. For each position, it swaps in a later item that must precede the
+        /// current one and scans the later items again, a bounded number of times, then moves on
+        /// to the next position. Items that compare as 0 keep their
         /// input order.
         /// </summary>
         private static ICollection<T> SortTables<T>(IEnumerable<T> tables, Comparison<T> comparison)
@@ -71,6 +72,8 @@ namespace Mivotor.Chromeleon.Data.Server
             
             for (int rank = 0; rank < count - 1; rank++)
             {
+                int swaps = 0;
+
                 for (int i = rank + 1; i < count; i++)
                 {
                     // A result greater than 0 means list[i] must come before list[rank]. Example:
@@ -78,12 +81,13 @@ namespace Mivotor.Chromeleon.Data.Server
                     // becomes [Master, Child].
                     int r = comparison(list[rank], list[i]);
 
-                    if (r > 0)
+                    if (r > 0 && swaps < count - rank)
                     {
                         T swap = list[rank];
                         list[rank] = list[i];
                         list[i] = swap;
-                        break;
+                        swaps++;
+                        i = rank;
                     }
                 }
             }
