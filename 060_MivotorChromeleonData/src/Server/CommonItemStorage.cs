@@ -902,9 +902,8 @@ namespace Mivotor.Chromeleon.Data.Server
             {
                 IList<QueryExpression> queryExpressions = CreateLoadChildrenExpressions(offset, parentId,
                     unorderedOrVersionedTypes, versionTransactionNumber, true, false);
-                // The offset is carried forward only after the unordered branches. The ordered
-                // branches reuse the offset reached here, so each SELECT's parameters are numbered
-                // from that point.
+                // The offset is carried forward after each branch, so each SELECT's parameters are
+                // numbered from where the previous one ended.
                 offset = queryExpressions.Last().NextParameterOffset;
                 string query = CommandManager.CreateSelectCommandText(queryExpressions, unorderedColumns, noOrderColumns, null);
                 commandText = query;
@@ -927,6 +926,7 @@ namespace Mivotor.Chromeleon.Data.Server
             {
                 IList<QueryExpression> queryExpressions = CreateLoadChildrenExpressions(offset, parentId,
                     versionedOrderedTypes, versionTransactionNumber, true, true);
+                offset = queryExpressions.Last().NextParameterOffset;
                 string query = CommandManager.CreateSelectCommandText(queryExpressions, orderedColumns, noOrderColumns, null);
                 if (commandText.Length > 0)
                 {
