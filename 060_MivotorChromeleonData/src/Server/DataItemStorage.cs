@@ -154,10 +154,9 @@ namespace Mivotor.Chromeleon.Data.Server
             itemData.ParentId = (Guid) values[DatabaseSchema.VersionParentIdColumn];
             itemData.ParentRelation =
                 (ParentChildRelationType) values[DatabaseSchema.VersionParentRelationTypeColumn];
-            // This is a strict comparison, so the copied id is read only for schemas newer than
-            // VersionWithCopiedId. MoveRenameVersion writes the column from that version onward
-            // (>=).
-            if (schemaVersion > SchemaVersions.VersionWithCopiedId)
+            // The copied id is read from VersionWithCopiedId onward. MoveRenameVersion writes the
+            // column from that version onward as well (>=).
+            if (schemaVersion >= SchemaVersions.VersionWithCopiedId)
             {
                 itemData.CopiedId = (Guid) values[DatabaseSchema.VersionCopiedIdColumn];
             }
