@@ -138,17 +138,17 @@ namespace Mivotor.Chromeleon.Data.Server
             }
 
             // Data Presentation Layouts store XmlData instead of CompData
-            if (version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns)
+            if (version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns
+                && DatabaseSchema.IsUsedBySchema(DatabaseSchema.DataPresentationLayoutCompDataColumn, schemaVersion))
             {
                 // Keeps the XmlData slot filled so the values stay aligned with the columns. This
-                // test uses the item's TypeVersion, while the column list depends only on the
-                // schema version.
+                // test uses the item's TypeVersion and whether the schema has the CompData column.
                 yield return string.Empty; // to be safe: it should not be referenced
             }
             else
             {
-                // Item versions older than VersionWithCompressedColumns get their blob written as
-                // uncompressed XML text.
+                // Item versions older than VersionWithCompressedColumns, or schemas without the
+                // CompData column, get their blob written as uncompressed XML text.
                 string uncompressedXml = XmlCompressor.Uncompress(dataPresentationLayoutVersion.BlobData);
                 yield return uncompressedXml;
             }
