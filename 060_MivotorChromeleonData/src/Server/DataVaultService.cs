@@ -499,6 +499,7 @@ namespace Mivotor.Chromeleon.Data.Server
             // The grouping query is deferred and is evaluated again on each attempt.
             this.TryOperation(attempt =>
             {
+                fileIds.Clear();
                 this.ConnectionManager.Open();
                 this.UpdateOutdatedProperties();
 
