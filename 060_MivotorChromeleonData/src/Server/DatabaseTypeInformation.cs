@@ -423,9 +423,9 @@ namespace Mivotor.Chromeleon.Data.Server
             if( value == null )
                 return DBNull.Value;
 
-            // ChangeType here uses the current culture, so converting text to or from numbers
-            // depends on the thread's culture.
-            return Convert.ChangeType( value, CommandType );
+            // ChangeType here uses the invariant culture, so converting text to or from numbers
+            // does not depend on the thread's culture.
+            return Convert.ChangeType( value, CommandType, CultureInfo.InvariantCulture );
         }
 
         /// <seealso cref="CommandTypeConverter.ConvertFromDatabase" />
@@ -434,7 +434,7 @@ namespace Mivotor.Chromeleon.Data.Server
             if( value is DBNull )
                 return null;
 
-            return Convert.ChangeType( value, ApplicationType );
+            return Convert.ChangeType( value, ApplicationType, CultureInfo.InvariantCulture );
         }
 
         #endregion Convert
