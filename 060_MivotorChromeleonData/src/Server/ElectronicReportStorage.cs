@@ -74,7 +74,10 @@ namespace Mivotor.Chromeleon.Data.Server
         protected override string DeleteVersion(VersionRecord currentVersion, bool isOnlyVersion, CopiedItemPath basePath, IList<CopiedItemPath> rawDataToKeep, Version schemaVersion)
         {
             // Signature rows are removed before their version so none are left without a version.
-            SignatureStorage.Delete(new[] { currentVersion.VersionId });
+            if (SignatureStorage.IsSignatureSupportedBySchema(schemaVersion))
+            {
+                SignatureStorage.Delete(new[] { currentVersion.VersionId });
+            }
 
             return base.DeleteVersion(currentVersion, isOnlyVersion, basePath, rawDataToKeep, schemaVersion);
         }
@@ -83,7 +86,10 @@ namespace Mivotor.Chromeleon.Data.Server
         {
             // Batch form: signatures of all given versions are deleted before the versions
             // themselves.
-            SignatureStorage.Delete(versionIds);
+            if (SignatureStorage.IsSignatureSupportedBySchema(schemaVersion))
+            {
+                SignatureStorage.Delete(versionIds);
+            }
 
             base.DeleteVersionsSpecial(versionIds, schemaVersion, hint, attempt);
         }
