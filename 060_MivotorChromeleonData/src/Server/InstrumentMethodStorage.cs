@@ -52,16 +52,19 @@ namespace Mivotor.Chromeleon.Data.Server
 			foreach(object value in base.GetVersionValues(version, statementTypes, schemaVersion))
 				yield return value;
 			// Chooses what goes in the XML column from the item's TypeVersion, while the column
-			// list is chosen by schemaVersion. The two can differ: an XML value is yielded even
-			// when the schema has no XML column.
-			if(version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns)
-				yield return string.Empty;
-			else
+			// list is chosen by schemaVersion. The two can differ, so an XML value is yielded only
+			// when the schema has an XML column.
+			if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.InstrumentMethodXmlDataColumn, schemaVersion))
 			{
-				// Items older than the compressed-column version also store their method as
-				// uncompressed XML.
-				string xmlData = XmlCompressor.Uncompress(instrumentMethod.BlobData);
-				yield return xmlData;
+				if(version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns)
+					yield return string.Empty;
+				else
+				{
+					// Items older than the compressed-column version also store their method as
+					// uncompressed XML.
+					string xmlData = XmlCompressor.Uncompress(instrumentMethod.BlobData);
+					yield return xmlData;
+				}
 			}
 
 			if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.InstrumentMethodCompDataColumn, schemaVersion))
