@@ -51,15 +51,15 @@ namespace Mivotor.Chromeleon.Data.Server
                 // The set is copied before the child is added so that sibling branches do not see
                 // each other's path. With a single shared set, a type visited in one branch would
                 // be skipped in unrelated branches.
-                typesOnPath = new HashSet<ItemTypeId>(typesOnPath);
-                typesOnPath.Add(childType);
+                HashSet<ItemTypeId> childPath = new HashSet<ItemTypeId>(typesOnPath);
+                childPath.Add(childType);
 
                 ItemTypeInfo childInfo = ItemTypeInfoCollection.Types[childType];
                 // Versioning is inherited downwards: once any type on the path is versioned, every
                 // deeper type is reported.
                 bool parentIsVersioned = pathIsVersioned || childInfo.IsVersioned;
 
-                foreach (ItemTypeId childOfChildType in GetChildTypesForVersioningRecursively(childType, parentIsVersioned, typesOnPath))
+                foreach (ItemTypeId childOfChildType in GetChildTypesForVersioningRecursively(childType, parentIsVersioned, childPath))
                 {
                     yield return childOfChildType;
                 }
