@@ -571,9 +571,10 @@ namespace Mivotor.Chromeleon.Data.Server
                 temp.Add(data);
             }
 
-            // The last open partition is always added, even when no rows were selected. In that
-            // case the list is empty.
-            transactionPartition.Add(temp);
+            // The last open partition is added only when it holds rows. When no rows were
+            // selected, nothing is added.
+            if (temp.Count > 0)
+                transactionPartition.Add(temp);
 
             // perform changes: merges/splits child combined with it's order
             List<ItemOrderTransferData> delete = new List<ItemOrderTransferData>();
@@ -664,10 +665,10 @@ namespace Mivotor.Chromeleon.Data.Server
 
                 IEnumerable<DataColumn> columns = from value in valueMap select value.Key;
 
+                ExecuteFullBatch(commands, ref paramCountOffset, valueMap.Count);
+
                 IEnumerable<CommandParameter> cmdParameters =
                     CommandManager.GetParametersFromColumnValues(valueMap.ToList(), paramCountOffset);
-
-                ExecuteFullBatch(commands, ref paramCountOffset, valueMap.Count);
 
                 string deleteCommandText = CommandManager.CreateDeleteCommandText(columns, paramCountOffset);
                 commands.Add(new KeyValuePair<string, IEnumerable<CommandParameter>>(deleteCommandText, cmdParameters));
