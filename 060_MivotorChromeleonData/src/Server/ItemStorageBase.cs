@@ -221,7 +221,10 @@ namespace Mivotor.Chromeleon.Data.Server
 			// item values that are updated on logical updates
 			// Note the order must match GetCommonItemColumnsForUpdate().
 
-			results.Add(item.LastUpdateTransactionLogId);
+			if (schemaVersion >= SchemaVersions.VersionWithRefactoredTransactionColumns)
+			{
+				results.Add(item.LastUpdateTransactionLogId);
+			}
 
 			// A missing last-update number (zero or negative) falls back to the current
 			// transaction number.
@@ -246,7 +249,14 @@ namespace Mivotor.Chromeleon.Data.Server
 			// item values that are only written on insert
 			// Note the order must match GetCommonItemColumns() @'only written on insert'.
 
-			results.Add(item.CreateTransactionLogId);
+			if (schemaVersion >= SchemaVersions.VersionWithRefactoredTransactionColumns)
+			{
+				results.Add(item.CreateTransactionLogId);
+			}
+			else
+			{
+				results.Add(context.NewTransactionNumber);
+			}
 
 			if (schemaVersion >= SchemaVersions.VersionWithElectronicReport)
 			{
