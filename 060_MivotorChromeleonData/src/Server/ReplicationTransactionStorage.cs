@@ -358,7 +358,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
         /// <summary>
         /// Sets the deferred flag of the transaction with this id. The deferred column is written
-        /// without checking whether this schema version supports deferring.
+        /// only when this schema version supports deferring.
         /// </summary>
         public void UpdateTransaction(Guid txnId, bool deferred, Version schemaVersion)
         {
@@ -370,6 +370,11 @@ namespace Mivotor.Chromeleon.Data.Server
             if (schemaVersion < SchemaVersions.VersionWithWanReplication)
             {
                 throw new DataCompatibilityException(ErrorMessages.ReplicationNotSupportedByDataVault);
+            }
+
+            if (!SchemaSupportsDeferring(schemaVersion))
+            {
+                return;
             }
 
             var columnValuesToSet = new Dictionary<DataColumn, object> { { DatabaseSchema.ReplicationDeferredColumn, deferred } };
