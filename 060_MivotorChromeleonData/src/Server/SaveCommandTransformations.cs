@@ -1414,8 +1414,8 @@ namespace Mivotor.Chromeleon.Data.Server
                         // But it could be from another client or service for different task!, We do not take any risk
                         // and make the deferred save larger! A revert algorithm might address separate downloads!
                         ReplaceCurrentTransactionNumber(
-                            immediateCmd,
-                            deferredCmd.CurrentTransactionLog.Number);
+                            deferredCmd,
+                            immediateCmd.CurrentTransactionLog.Number);
                     }
                     else
                     {
@@ -1531,7 +1531,7 @@ namespace Mivotor.Chromeleon.Data.Server
                     }
 
                     // update the data first found
-                    LogicalVersionTransferData data = defferedLogicalVersionData ?? immediateLogivalVersionData;
+                    LogicalVersionTransferData data = immediateLogivalVersionData ?? defferedLogicalVersionData;
 
                     // The new logical version entry is raised to at least the shared transaction
                     // number. It is never lowered; covertedTransactionLogNr stays 0 when the
