@@ -40,7 +40,7 @@ namespace Mivotor.Chromeleon.Data.Server
     private const string AddForeignKeyFormat =
       "ALTER TABLE {0} ADD CONSTRAINT {1} FOREIGN KEY ({2}) REFERENCES {3} ({4}){5}";
 
-    private const string DropPrimaryKeyFormat = "ALTER TABLE {0} DROP CONSTRAINT PK_{0}";
+    private const string DropPrimaryKeyFormat = "ALTER TABLE {0} DROP CONSTRAINT {1}";
 
     private const string DropForeignKeyFormat = "ALTER TABLE {0} DROP CONSTRAINT {1}";
 
@@ -352,6 +352,11 @@ namespace Mivotor.Chromeleon.Data.Server
       // The index name is built the same way as the primary key name, "PK_" followed by the table
       // name.
       string primaryKeyName = String.Format(PrimaryKeyNameFormat, table.TableName);
+      if (primaryKeyName.Length > 30)
+      {
+        primaryKeyName = primaryKeyName.Substring(0, 30);
+      }
+
       return DisallowPageLocksCommandText(table, primaryKeyName);
     }
 
@@ -663,9 +668,18 @@ namespace Mivotor.Chromeleon.Data.Server
         throw new ArgumentNullException("tableName");
       }
 
-      // The table name is quoted for the table reference and, through the same placeholder, also
-      // forms the "PK_" constraint name.
-      return String.Format(DropPrimaryKeyFormat, SyntaxHelper.GetQuotedIdentifier(tableName));
+      // The table name is quoted for the table reference; the "PK_" constraint name is cut to 30
+      // characters as when the key was added.
+      string constraintName = String.Format(PrimaryKeyNameFormat, tableName);
+      if (constraintName.Length > 30)
+      {
+        constraintName = constraintName.Substring(0, 30);
+      }
+
+      return String.Format(
+        DropPrimaryKeyFormat,
+        SyntaxHelper.GetQuotedIdentifier(tableName),
+        SyntaxHelper.GetQuotedIdentifier(constraintName));
     }
 
     private string DropForeignKeyCommandText(string tableName, string constraintName)
