@@ -458,6 +458,7 @@ namespace Mivotor.Chromeleon.Data.Server
       // storage the version id column is added as well.
       var columns = GetKeyColumns(GetColumns(schemaVersion)).ToList();
       if (common) columns.Add(DatabaseSchema.VersionIdColumn); // Only add the GUID column for the common storage!!!
+      if (columns.Count == 0) return;
       // With an IN list per column, the chunk size is divided by the column count to keep the
       // parameter total near ChunkSize.
       var chunkSize = ChunkSize / columns.Count;
