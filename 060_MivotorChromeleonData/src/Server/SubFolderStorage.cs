@@ -177,9 +177,9 @@ namespace Mivotor.Chromeleon.Data.Server
 
         private void UpdateChildPaths(string oldPath, string newPath)
         {
-            // '%' and '_' are LIKE wildcards. If the old path contains them, the else branch
+            // '%', '_' and '[' are LIKE wildcards. If the old path contains them, the else branch
             // matches the prefix by SUBSTRING instead of LIKE.
-            bool noSpecialChars = oldPath.IndexOfAny(new[] { '%', '_' }) == -1;
+            bool noSpecialChars = oldPath.IndexOfAny(new[] { '%', '_', '[' }) == -1;
 
             string lenExpr = string.Format(CultureInfo.InvariantCulture,
                                            DatabaseAttributes.StrLenExpressionFormat,
