@@ -132,6 +132,14 @@ namespace Brimerel.TriPlusII.CmDDK.Driver.Tests
         }
 
         [Fact]
+        public void TheDriverStartsAgainOnItsInstrumentAfterItWasStopped()
+        {
+            Start(10, Config(361)).Stop();
+            InstrumentHost host = Start(10, Config(362));
+            host.Stop();
+        }
+
+        [Fact]
         public void ConfigurationRequestsAreAnswered()
         {
             InstrumentHost host = Start(5, Config(356));
