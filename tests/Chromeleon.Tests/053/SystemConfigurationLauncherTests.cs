@@ -35,6 +35,25 @@ namespace Brimerel.Distribution.Helper.Tests
         }
 
         [Fact]
+        public void LoggedOutputOfAProgramThatFillsItsErrorPipeDoesNotHangTheLaunch()
+        {
+            string folder;
+            MakeScript(out folder);
+            string script = Path.Combine(folder, "noisy.sh");
+            // More on stderr than a pipe holds, while stdout is still open; the writer gives up
+            // after a minute, so that a launch that hangs ends all the same.
+            File.WriteAllText(script, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' e | timeout 60 cat >&2\necho done\nexit 3\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            string xml = "<ProcessParameter><Executable>" + script + "</Executable><WaitTime>1</WaitTime>" +
+                         "<LogConsoleOutput>true</LogConsoleOutput></ProcessParameter>";
+
+            var launch = System.Threading.Tasks.Task.Run(() => SystemConfigurationLauncher.Main(new[] { xml }));
+
+            Assert.True(launch.Wait(TimeSpan.FromSeconds(20)), "the launch hangs");
+            Assert.Equal(3, launch.Result);
+        }
+
+        [Fact]
         public void BlockedBundleActionSucceedsWithoutRunningTheProgram()
         {
             string folder;
