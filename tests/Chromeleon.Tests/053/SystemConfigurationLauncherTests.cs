@@ -34,8 +34,10 @@ namespace Brimerel.Distribution.Helper.Tests
             Assert.Equal(new[] { folder, "a b", "c d", "e" }, File.ReadAllLines(Path.Combine(folder, "out.txt")));
         }
 
-        [Fact]
-        public void LoggedOutputOfAProgramThatFillsItsErrorPipeDoesNotHangTheLaunch()
+        [Theory]
+        [InlineData("true")]
+        [InlineData("false")]
+        public void AProgramThatFillsItsErrorPipeDoesNotHangTheLaunch(string logConsoleOutput)
         {
             string folder;
             MakeScript(out folder);
@@ -45,7 +47,7 @@ namespace Brimerel.Distribution.Helper.Tests
             File.WriteAllText(script, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' e | timeout 60 cat >&2\necho done\nexit 3\n");
             Process.Start("chmod", "+x " + script).WaitForExit();
             string xml = "<ProcessParameter><Executable>" + script + "</Executable><WaitTime>1</WaitTime>" +
-                         "<LogConsoleOutput>true</LogConsoleOutput></ProcessParameter>";
+                         "<LogConsoleOutput>" + logConsoleOutput + "</LogConsoleOutput></ProcessParameter>";
 
             var launch = System.Threading.Tasks.Task.Run(() => SystemConfigurationLauncher.Main(new[] { xml }));
 
