@@ -588,11 +588,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             this.m_NumericUpDownStatusLogNumber.BorderColor = System.Drawing.Color.FromArgb(((int)(((byte)(177)))), ((int)(((byte)(197)))), ((int)(((byte)(218)))));
             this.m_NumericUpDownStatusLogNumber.ColorScheme = ((Syncfusion.Windows.Forms.Office2007Theme)(((Syncfusion.Windows.Forms.Office2007Theme.Office2007_White | Syncfusion.Windows.Forms.Office2007Theme.Office2007_VistaGlass) 
             | Syncfusion.Windows.Forms.Office2007Theme.Office2007_SilverGreen)));
-            this.m_NumericUpDownStatusLogNumber.Maximum = new decimal(new int[] {
-            1410065407,
-            2,
-            0,
-            0});
+            this.m_NumericUpDownStatusLogNumber.Maximum = new decimal(int.MaxValue);
             this.m_NumericUpDownStatusLogNumber.MetroColor = System.Drawing.Color.FromArgb(((int)(((byte)(17)))), ((int)(((byte)(158)))), ((int)(((byte)(218)))));
             this.m_NumericUpDownStatusLogNumber.Minimum = new decimal(new int[] {
             1,
