@@ -240,6 +240,10 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     }
                     MsStatusLogReportTableProperties properties =
                         MsStatusLogReportTableCommands.GetProperties(ChangeCommandTarget);
+                    if (properties == null)
+                    {
+                        return;
+                    }
 
                     if (selection.Type == MsStatusLogReportTableProperties.StatusLogSelectionType.Component)
                     {
