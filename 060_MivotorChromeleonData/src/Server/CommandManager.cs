@@ -1886,7 +1886,7 @@ namespace Mivotor.Chromeleon.Data.Server
                     expressionText += " AND ";
                 }
                 
-                expressionText += expression.GetExpressionText();
+                expressionText += "(" + expression.GetExpressionText() + ")";
                 
                 parameterOffset = expression.NextParameterOffset;
             }
@@ -1976,7 +1976,7 @@ namespace Mivotor.Chromeleon.Data.Server
                     whereText += " AND ";
                 }
 
-                whereText += parameter.GetExpressionText();
+                whereText += "(" + parameter.GetExpressionText() + ")";
             }
             
             // Without restrictions, the DELETE has no WHERE clause and removes every row of the
