@@ -46,9 +46,10 @@ namespace Mivotor.Chromeleon.Data.Server
                 yield return value;
             }
 
-            // From VersionWithCompressedColumns on, the XML text is stored empty; older versions
-            // store the blob uncompressed into XML.
-            if (version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns)
+            // From VersionWithCompressedColumns on, the XML text is stored empty; older versions,
+            // or schemas without the CompData column, store the blob uncompressed into XML.
+            if (version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns
+                && DatabaseSchema.IsUsedBySchema(DatabaseSchema.ReportDefinitionCompDataColumn, schemaVersion))
             {
                 yield return string.Empty;
             }
