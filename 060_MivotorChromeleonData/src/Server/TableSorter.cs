@@ -19,8 +19,8 @@ namespace Mivotor.Chromeleon.Data.Server
 		/// <summary>
 		/// The comparison only relates tables linked by a direct foreign key and calls the rest
 		/// equal, so the order is not transitive. This selection-style exchange is used because it
-		/// compares every pair i&lt;j. Cost is O(n²), and with cyclic foreign keys the result is
-		/// unspecified.
+		/// compares every pair i&lt;j, and again after each exchange, a bounded number of times.
+		/// Cost is O(n³) at most, and with cyclic foreign keys the result is unspecified.
 		/// </summary>
 		private static IList<T> SortTables<T>(IEnumerable<T> tables, Comparison<T> comparison)
 		{
@@ -32,14 +32,18 @@ namespace Mivotor.Chromeleon.Data.Server
 
 			for (var i = 0; i < count - 1; i++)
 			{
+				var swaps = 0;
+
 				for (var j = i + 1; j < count; j++)
 				{
-					if (comparison(sorted[i], sorted[j]) > 0)
+					if (comparison(sorted[i], sorted[j]) > 0 && swaps < count - i)
 					{
-						// Exchange elements
+						// Exchange elements and compare the new one with all later ones again
 						var temp = sorted[i];
 						sorted[i] = sorted[j];
 						sorted[j] = temp;
+						swaps++;
+						j = i;
 					}
 				}
 			}
