@@ -231,7 +231,10 @@ namespace Mivotor.Chromeleon.Data.Server
 		{
 			// Signature rows are deleted before the version itself, so no signature is left
 			// pointing at a removed version.
-			SignatureStorage.Delete(new Guid[] { currentVersion.VersionId });
+			if (SignatureStorage.IsSignatureSupportedBySchema(schemaVersion))
+			{
+				SignatureStorage.Delete(new Guid[] { currentVersion.VersionId });
+			}
 			return base.DeleteVersion(currentVersion, isOnlyVersion, basePath, rawDataToKeep, schemaVersion);
 		}
 
@@ -241,7 +244,10 @@ namespace Mivotor.Chromeleon.Data.Server
 		{
 			// Signatures go first here as well, for the same reason as when a single version is
 			// deleted.
-			SignatureStorage.Delete(versionIds);
+			if (SignatureStorage.IsSignatureSupportedBySchema(schemaVersion))
+			{
+				SignatureStorage.Delete(versionIds);
+			}
 
 			base.DeleteVersionsSpecial(versionIds, schemaVersion, hint, attempt);
 		}
