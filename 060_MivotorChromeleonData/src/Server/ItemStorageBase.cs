@@ -145,9 +145,9 @@ namespace Mivotor.Chromeleon.Data.Server
 			results.Add(DatabaseSchema.VersionTypeColumn);
 			results.Add(DatabaseSchema.VersionParentIdColumn);
 			results.Add(DatabaseSchema.VersionParentRelationTypeColumn);
-			// Strictly greater: a schema exactly at VersionWithCopiedId has no copied-id column.
+			// The copied-id column exists from VersionWithCopiedId onward.
 			// GetCommonVersionValues uses the same comparison.
-			if (schemaVersion > SchemaVersions.VersionWithCopiedId)
+			if (schemaVersion >= SchemaVersions.VersionWithCopiedId)
 				results.Add(DatabaseSchema.VersionCopiedIdColumn);
 			results.Add(DatabaseSchema.VersionRelativeIdColumn);
 
@@ -341,7 +341,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			results.Add(item.TypeId);
 			results.Add(item.ParentId);
 			results.Add(item.ParentRelation);
-			if (schemaVersion > SchemaVersions.VersionWithCopiedId)
+			if (schemaVersion >= SchemaVersions.VersionWithCopiedId)
 				results.Add(item.CopiedId);
 			results.Add(item.RelativeId);
 
