@@ -56,12 +56,13 @@ namespace Mivotor.Chromeleon.Data.Server
 			// when the schema has an XML column.
 			if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.InstrumentMethodXmlDataColumn, schemaVersion))
 			{
-				if(version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns)
+				if(version.TypeVersion >= SchemaVersions.VersionWithCompressedColumns
+					&& DatabaseSchema.IsUsedBySchema(DatabaseSchema.InstrumentMethodCompDataColumn, schemaVersion))
 					yield return string.Empty;
 				else
 				{
-					// Items older than the compressed-column version also store their method as
-					// uncompressed XML.
+					// Items older than the compressed-column version, or schemas without the CompData
+					// column, store their method as uncompressed XML.
 					string xmlData = XmlCompressor.Uncompress(instrumentMethod.BlobData);
 					yield return xmlData;
 				}
