@@ -227,7 +227,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views 
 			// The step starts from the combo box text, and from m_BackupFont.Size only when that
 			// text is not a number. With "10" in the box, increase gives 11 and decrease gives 9.
 			double parsedSize;
-			float size = double.TryParse( this.m_FontSizeList.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedSize )
+			float size = double.TryParse( this.m_FontSizeList.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out parsedSize )
 				? (float)parsedSize : this.m_BackupFont.Size;
 			if ( sender == this.m_BtFontSizeIncrease ) {
 				this.SelectReportTableDataColumns();
