@@ -974,8 +974,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         private void OnFontSizingButtonClick(object sender, EventArgs e)
         {
             IChangeCommand command = null;
-            // The size for both buttons comes from the combo box text, not from m_BackupFont.
-            float oldFontSize = (float)Convert.ToDouble(m_FontSizeList.Text, CultureInfo.CurrentCulture);
+            // The size for both buttons comes from the combo box text, and from m_BackupFont only
+            // when that text is not a number.
+            double parsedSize;
+            float oldFontSize = double.TryParse(m_FontSizeList.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out parsedSize)
+                ? (float)parsedSize : m_BackupFont.Size;
 
             if (sender == m_BtFontSizeIncrease)
             {
