@@ -167,6 +167,42 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
         }
 
         /// <summary>
+        /// The font size buttons of the editor's formatting tab under a culture with a decimal comma: they step from the size
+        /// in the size box as the box shows it ("10,5"), and from the cell's font when the box holds no number.
+        /// </summary>
+        [Fact]
+        public void TheFontSizeButtonStepsFromTheShownSizeOrTheCellsFont()
+        {
+            Uri reportUrl = CreateReportTemplate();
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            using (m_Vault.OpenCache())
+            {
+                FrameInfo frame = FrameManager.OpenReportDefinition(ItemCache.GetItem<Data.IReportDefinition>(reportUrl));
+                Pump();
+                PrinterLayoutEditor editor = ((PrinterLayoutPresentationObject)frame.Environment.ActiveObject).PrinterLayoutEditor;
+                editor.CurrentReportDefinition.CurrentSheet.Renderer.CellRenderer.Selection = new CellRange(0, 0);
+                var size = (ToolStripComboBox)Item(editor.RibbonTabItems.Select(tab => tab.Panel), "m_FontSizeList");
+                ToolStripItem increase = Item(editor.RibbonTabItems.Select(tab => tab.Panel), "m_BtFontSizeIncrease");
+                try
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                    size.Text = "10,5";
+                    increase.PerformClick();
+                    Assert.Equal(11.5f, ((System.Drawing.Font)editor.CurrentReportDefinition.QueryStatus("FormatCurrentFont")).Size);
+
+                    size.Text = "";
+                    increase.PerformClick();
+                    Assert.Equal(12.5f, ((System.Drawing.Font)editor.CurrentReportDefinition.QueryStatus("FormatCurrentFont")).Size);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            }
+        }
+
+        /// <summary>
         /// The editor's Export of the current injection (its export dialog's default there) as PDF into a folder: the file
         /// holds the sheets selected in the editor (the first and the last of three, each showing the injection's name), one
         /// page each under the injection's bookmark, and the export log opens listing the file.
