@@ -100,5 +100,49 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
                 FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
             }
         }
+
+        /// <summary>
+        /// The cell's page follows the selection as the property window passes it on: a formula cell, another one, then
+        /// none (a cell without a formula). Its format list keeps the standard formats once each.
+        /// </summary>
+        [Fact]
+        public void TheCellPageFollowsTheSelectedFormulaCellsAndNoneWithoutRepeatingItsFormats()
+        {
+            using (m_Vault.OpenCache())
+            {
+                DataReportDefinition item;
+                using (var scope = new CacheTransactionScope())
+                {
+                    var sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                    new Injection("Sample", sequence);
+                    item = new DataReportDefinition("Report", new XmlDocument(), sequence);
+                    scope.Complete();
+                }
+                FrameInfo frame = FrameManager.OpenReportDefinition(item);
+                Application.DoEvents();
+                PrinterLayoutEditor editor = ((PrinterLayoutPresentationObject)frame.Environment.ActiveObject).PrinterLayoutEditor;
+                var sheet = editor.CurrentReportDefinition.CurrentSheet;
+                sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(0, 0);
+                var first = sheet.AddReportFormulaObject("smp.name");
+                sheet.Renderer.CellRenderer.Selection = new Mivotor.Common.Controls.CellRange(1, 0);
+                var second = sheet.AddReportFormulaObject("seq.name");
+
+                var content = (IPropertyWindowContent)Activator.CreateInstance(typeof(PrinterLayoutEditor).Assembly.GetType(
+                    "Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.ReportFormulaPropertyWindowContent"), Any, null, new[] { Field(editor, "m_Environment") }, null);
+                PropertyInfo target = content.GetType().GetProperty("ChangeCommandTarget");
+                target.SetValue(content, first, null);
+                Control page = content.GetPage(0);
+                var formats = (ComboBox)Field(page, "m_ComboBoxFormat");
+                Assert.NotEmpty(formats.Items);
+                string[] shown = formats.Items.Cast<object>().Select(format => format.ToString()).ToArray();
+
+                target.SetValue(content, second, null);
+                target.SetValue(content, null, null);
+                Assert.Equal(shown, formats.Items.Cast<object>().Select(format => format.ToString()).ToArray());
+
+                ((IDisposable)content).Dispose();
+                FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
+            }
+        }
     }
 }
