@@ -197,14 +197,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
             SetHeaderCellValue( 1, 1, Resources.UNIT_MIN);
             var method = instrumentMethod.Method;
-            // Two passes: the first writes the cells and counts rows, then the body is sized to
-            // that count; the second pass does not write cells.
-            var context = new RenderBodyContext( this, false);
+            // Two passes: the first only counts rows, then the body is sized to that count; the
+            // second pass writes the cells.
+            var context = new RenderBodyContext( this, true);
             RenderCm7ScriptBody( method, context);
             // The final row count is only known once the first pass has finished, including the
             // END row.
             ChangeNumberOfBodyRows( context.CurrentRowIndex);
-            context = new RenderBodyContext( this, true);
+            context = new RenderBodyContext( this, false);
             RenderCm7ScriptBody( method, context);
             if ( m_PrintMode) {
                 ApplyCM7PrintLayout();
