@@ -263,6 +263,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
 		{
 			if( disposing )
 			{
+				m_EnvironmentEventRegistration.Environment = null;
 				if(components != null)
 				{
 					components.Dispose();
