@@ -174,6 +174,28 @@ namespace Agilent.ICF.Driver.Tests
         }
 
         [Fact]
+        public void ARunCompletesWhenASpectrumSignalHasNoChannel()
+        {
+            // The detector also offers a spectrum, for which the configuration has no 3D channel.
+            string modules = Modules.Replace("<Signal Kind=\"Monitor\" ID=\"VWD1A_MON\" />",
+                "<Signal Kind=\"Monitor\" ID=\"VWD1A_MON\" /><Signal Kind=\"Spectrum\" ID=\"VWD1S\" />");
+            InstrumentHost host = Start(Config(modules: modules));
+            try
+            {
+                host.Execute("run LC.TurnOn");
+                Assert.StartsWith("OK Run1", Answer(host, "START"));
+                for (int i = 0; i < 100 && !host.AuditTrail.Contains("Message LC: State changed to 'Complete'"); i++)
+                    Thread.Sleep(100);
+                Assert.Contains("Message LC: State changed to 'Complete'", host.AuditTrail);
+                Assert.Equal(30, host.Data("UV_VIS_1").Count);
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void TheInjectionVolumeIsLimitedByTheSamplerAndAProgramChecksItAtTheVial()
         {
             InstrumentHost host = Start(Config());
