@@ -170,6 +170,30 @@ namespace GC7890Driver.Tests
         }
 
         [Fact]
+        public void FidWithoutGasControlsStillChecksItsFlameAtAcquisition()
+        {
+            // Without EPC the FID has no fuel or utility flow control.
+            string noEpc = DemoConfig.Replace("<Port>9602</Port>", "<Port>9614</Port>")
+                .Replace("<EPCConfig><ExtendedConfiguration><Installed>true</Installed>", "<EPCConfig><ExtendedConfiguration><Installed>false</Installed>");
+            InstrumentHost host = Start(noEpc);
+            try
+            {
+                host.RunProgram(new[]
+                {
+                    "0 set FID.Flame=Off",
+                    "0 run FID.AcquisitionOn",
+                    "0 broadcast Inject",
+                    "0.02 run FID.AcquisitionOff",
+                });
+                Assert.Contains(host.AuditTrail, e => e.StartsWith("Warning FID:") && e.Contains("Flame"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void OlderConfigurationIsUpdatedAndConnects()
         {
             InstrumentHost host = Start(DemoConfig.Replace("Version=\"3\"", "Version=\"2\""));
