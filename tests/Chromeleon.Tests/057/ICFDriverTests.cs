@@ -57,9 +57,6 @@ namespace Agilent.ICF.Driver.Tests
         {
             InstrumentHost host = Host(log);
             host.Start(InstrumentHost.LoadDriver(Path.Combine(Folder, "Agilent.ICF.Driver.dll")), configuration);
-            // The driver's worker threads set their keep-going flags only once they run; a disconnect
-            // before that would wait for them for ever, so they get that moment.
-            Thread.Sleep(300);
             return host;
         }
 
