@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
 using Mivotor.Chromeleon.Common.TxpCreation.Data.Commands;
@@ -8,6 +9,7 @@ using Mivotor.Chromeleon.Data.Common.Caching;
 using Mivotor.Chromeleon.Data.Common.Commands;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data.Commands;
+using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Common.Serialization;
 using ProtoBuf;
 using Xunit;
@@ -77,6 +79,22 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
             Assert.IsType<GetServerInfoCommand>(read.CommandHeader);
             Assert.True(read.CommandHeader.IsUsingBinarySerializedChunks);
             Assert.Equal(new byte[] { 1, 2, 3 }, read.CommandData.Bytes);
+        }
+
+        [Fact]
+        public void MergedDeferredRawFileSaveKeepsTheHigherImmediateTransactionNumber()
+        {
+            Guid signalId = Guid.NewGuid();
+            var immediate = new SaveCommand { CurrentTransactionLog = new TransactionLogData { Number = 10 } };
+            immediate.LogicalVersionData.Add(new LogicalVersionTransferData { ItemId = signalId, CreateTransactionNumber = 3 });
+            var deferred = new SaveCommand { DeferredReplication = true, CurrentTransactionLog = new TransactionLogData { Number = 5 } };
+            deferred.ItemTransactionOptions.Add(signalId, new ItemTransactionOptions { MustBeSaved = true, Update = true });
+            deferred.LogicalVersionData.Add(new LogicalVersionTransferData { ItemId = signalId, CreateTransactionNumber = 5 });
+
+            immediate.MergeDeferredRawFileCommand(deferred);
+
+            Assert.Equal(10, immediate.CurrentTransactionLog.Number);
+            Assert.Equal(10, immediate.LogicalVersionData.Single().CreateTransactionNumber);
         }
     }
 }

@@ -201,5 +201,79 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
                 { DatabaseSchema.VersionParentRelationTypeColumn, 0 }
             });
         }
+
+        [Fact]
+        public void RowsOfAChainOfTablesAreInsertedMasterFirst()
+        {
+            using (var vault = new PostgreSqlVault())
+            {
+                CommandManager commandManager = vault.Create();
+                Guid user = Guid.NewGuid(), transaction = Guid.NewGuid();
+
+                // Given child-first: replication transaction -> transaction -> identity.
+                commandManager.Insert(new Dictionary<DataColumn, object>
+                {
+                    { DatabaseSchema.ReplicationTransactionIdColumn, transaction },
+                    { DatabaseSchema.ReplicationSourceItemIdColumn, Guid.NewGuid() },
+                    { DatabaseSchema.ReplicationOrderNoColumn, 1 },
+                    { DatabaseSchema.ReplicationDeferredColumn, false },
+                    { DatabaseSchema.TransactionIdColumn, transaction },
+                    { DatabaseSchema.TransactionNumberColumn, 5L },
+                    { DatabaseSchema.TransactionDataSourceNameColumn, "PgVault" },
+                    { DatabaseSchema.TransactionStartTimeColumn, DateTime.UtcNow },
+                    { DatabaseSchema.TransactionStartTimeLocalColumn, DateTime.Now },
+                    { DatabaseSchema.TransactionDurationColumn, 0.5 },
+                    { DatabaseSchema.TransactionUserIdColumn, user },
+                    { DatabaseSchema.TransactionClientComputerColumn, "localhost" },
+                    { DatabaseSchema.TransactionCommentColumn, string.Empty },
+                    { DatabaseSchema.IdentityTypeColumn, (int)IdentityType.User },
+                    { DatabaseSchema.IdentityIdColumn, user },
+                    { DatabaseSchema.IdentityNameColumn, "Operator" }
+                });
+
+                Assert.Equal(1, commandManager.SelectScalar<int>("SELECT COUNT(*) FROM CR_REPLICATION_TRANSACTION"));
+            }
+        }
+
+        [Fact]
+        public void AnEmptyChildOrderOfAVersionedParentIsAppendedOnPostgreSql()
+        {
+            using (var vault = new PostgreSqlVault())
+            {
+                CommandManager commandManager = vault.Create();
+                Guid transaction = AddTransaction(commandManager), folder = Guid.NewGuid(), sequence = Guid.NewGuid();
+                AddObject(commandManager, folder, transaction);
+                AddObject(commandManager, sequence, transaction);
+                commandManager.Insert(new Dictionary<DataColumn, object>
+                {
+                    { DatabaseSchema.VersionIdColumn, Guid.NewGuid() },
+                    { DatabaseSchema.VersionItemIdColumn, sequence },
+                    { DatabaseSchema.VersionTypeVersionColumn, string.Empty },
+                    { DatabaseSchema.VersionCreateTransactionNumberColumn, 5L },
+                    { DatabaseSchema.VersionInvalidateTransactionNumberColumn, long.MaxValue },
+                    { DatabaseSchema.VersionLastSiblingsTransactionNumberColumn, 5L },
+                    { DatabaseSchema.VersionCreateTransactionIdColumn, transaction },
+                    { DatabaseSchema.VersionInvalidateTransactionIdColumn, transaction },
+                    { DatabaseSchema.VersionCommentColumn, string.Empty },
+                    { DatabaseSchema.VersionNameColumn, "Seq" },
+                    { DatabaseSchema.VersionUniqueNameColumn, "SEQ" },
+                    { DatabaseSchema.VersionTypeColumn, (int)ItemTypeId.Sequence },
+                    { DatabaseSchema.VersionParentIdColumn, folder },
+                    { DatabaseSchema.VersionRelativeIdColumn, 1 },
+                    { DatabaseSchema.VersionCopiedIdColumn, Guid.NewGuid() },
+                    { DatabaseSchema.VersionParentRelationTypeColumn, 100 }
+                });
+                var context = new SaveOperationContext(new TransactionLogData { Id = transaction, Number = 6 }, 6, ApplicationHint.General,
+                    new TemporaryTransactionNumbers(), new Dictionary<Guid, IList<CopiedItemPath>>(), 0, true);
+                var orders = new Dictionary<ChildCollectionKey, IList<ItemOrderTransferData>>
+                {
+                    { new ChildCollectionKey(sequence, ItemTypeId.Injection, ParentChildRelationType.GeneralChild), new List<ItemOrderTransferData>() }
+                };
+
+                new ItemOrderStorage(commandManager, new ItemInfoTools(commandManager)).Append(orders, context);
+
+                Assert.Equal(0, commandManager.SelectScalar<int>("SELECT COUNT(*) FROM " + DatabaseSchema.ItemOrderTable.TableName));
+            }
+        }
     }
 }

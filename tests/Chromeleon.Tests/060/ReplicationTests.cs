@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Mivotor.Chromeleon.Data.Common.Replication;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
@@ -9,10 +10,10 @@ using Xunit;
 namespace Mivotor.Chromeleon.Data.Common.Tests
 {
     /// <summary>
-    /// The x-vault's checks of a transaction package (replication, 060) on an x-vault database that holds the
-    /// sequence and its redirect info.
+    /// Replication (060): the x-vault's checks of a transaction package on an x-vault database that holds the
+    /// sequence and its redirect info, and the chunks a file is sent in.
     /// </summary>
-    public class MendsH6Tests
+    public class ReplicationTests
     {
         private static readonly Uri XVaultUrl = new Uri("cmdata://localhost/XVault/Sequence");
         private static readonly Uri NetVaultUrl = new Uri("cmdata://localhost/NetVault/Sequence");
@@ -88,6 +89,15 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
             public void CleanupReplicationTransactions(Guid xVaultSequenceItemId) { throw new NotSupportedException(); }
             public DataVaultProperties GetDataVaultProperties() { throw new NotSupportedException(); }
             public void BeginTransaction() { throw new NotSupportedException(); }
+        }
+
+        [Theory]
+        [InlineData(4, 10, 0, new long[] { 4, 4, 2 })]
+        [InlineData(4, 10, 8, new long[] { 2 })]
+        [InlineData(4, 10, 10, new long[0])]
+        public void FileDataChunksCoverOnlyWhatIsLeftFromThePosition(int maxChunkSize, long length, long position, long[] expected)
+        {
+            Assert.Equal(expected, ReplicationHelper.GetFileDataChunkLengths(maxChunkSize, length, position).ToArray());
         }
     }
 }

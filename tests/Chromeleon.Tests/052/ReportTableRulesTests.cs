@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// The report tables' (052) sorting of numeric cells and the formulas of their column headers, and the property
     /// lines of the text reports.
     /// </summary>
-    public class MendsH4Tests
+    public class ReportTableRulesTests
     {
         /// <summary>A column of a report table; the tables' own columns are internal.</summary>
         private class TableColumn : ReportTableColumnHeader

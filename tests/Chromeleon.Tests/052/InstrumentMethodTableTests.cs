@@ -16,14 +16,14 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
     /// registry for the Studio's environment of the sequence (021, under xvfb) and rendered into a sheet of the
     /// spreadsheet wrapper (108), as the report pane does.
     /// </summary>
-    public class MendsH3Tests : IDisposable
+    public class InstrumentMethodTableTests : IDisposable
     {
         private readonly DataVault m_Vault = new DataVault();
 
         /// <summary>The client the Studio opens in; its frames close (rolling their transactions back) while it is open.</summary>
         private ItemCache m_Cache;
 
-        public MendsH3Tests()
+        public InstrumentMethodTableTests()
         {
             m_Vault.AddService<Mivotor.Chromeleon.Common.LicenseManagement.ILicenseClient>(Mivotor.Chromeleon.Common.LicenseManagement.Stubs.LicenseClientStub.NoFeatures);
         }
