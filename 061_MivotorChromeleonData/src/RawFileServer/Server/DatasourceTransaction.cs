@@ -158,7 +158,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                                     s_Log.DebugFormat("rolled back transaction {0}", Id);
                                 }
                                 // The original exception is rethrown after the finally block has
-                                // released the locks and disposed the handles.
+                                // released the locks and, if rolled back, disposed the handles.
                                 throw exception;
                             }
 
@@ -189,9 +189,11 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                                 Monitor.Exit(file.SyncObject);
                             }
 
-                            // Dispose all handles (i.e. release ownerships)
-                            foreach (EntityHandle handle in handles) {
-                                handle.Dispose();
+                            // Dispose all handles (i.e. release ownerships) unless the transaction stays active
+                            if (exception == null || rollbackOnError) {
+                                foreach (EntityHandle handle in handles) {
+                                    handle.Dispose();
+                                }
                             }
                         }
 
