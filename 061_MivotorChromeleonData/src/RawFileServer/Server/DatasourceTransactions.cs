@@ -137,11 +137,11 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
 				// if commit fails, because of a bug, or because of corrupt data, the client cannot close the
 				// transaction, so it remains forever. So we close it in case of an error. If the error is
 				// recoverable, the close operation will fail, and the client must retry the commit!
-				if (transactionWithTimeStamp.Transaction.Status == DatasourceTransaction.TransactionStatus.Active)
+				if (transactionWithTimeStamp.Transaction.Status != DatasourceTransaction.TransactionStatus.Active)
 				{
-					// Remove only while still Active: a rolled-back or committed transaction no
+					// Remove only when no longer Active: a rolled-back or committed transaction no
 					// longer needs tracking, but one that failed and is still active must stay
-					// dropped so it cannot linger forever.
+					// tracked so the client can retry the commit.
 					lock (SyncRoot)
 					{
 						m_Transactions.Remove (transactionId);
