@@ -129,7 +129,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
       try {
         writer.XmlDocument.Save(m_FileName + FILE_TEMP_EXTENSION_DOT);
       } catch (Exception) {
-        RenameTempFileToFile();
+        Delete(false, true);
         throw;
       }
 
