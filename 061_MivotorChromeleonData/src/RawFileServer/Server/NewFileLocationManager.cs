@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using Mivotor.Chromeleon.Data.Common;
 using Mivotor.Chromeleon.Data.Common.RawFileService;
 using log4net;
@@ -60,9 +59,9 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
       }
 
       m_Datasource = datasource;
-      // Leftover .rsv files from aborted creations are removed in the background, so this cleanup
-      // can run at the same time as the first allocations.
-      Task.Run(() => CleanUpAllReservations());
+      // Leftover .rsv files from aborted creations are removed before the manager is used, so this
+      // cleanup cannot run at the same time as the first allocations.
+      CleanUpAllReservations();
     }
 
     internal void GetOrCreateTempSpectraPaths(Guid itemId, Guid transactionPackageId, Guid rawFileId,
@@ -230,6 +229,9 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
           stream = new FileStream(reservationFileName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.ReadWrite);
         }
         catch (IOException) {
+          if (!File.Exists(reservationFileName)) {
+            throw;
+          }
           stream = null;
         }
       } while (stream == null); // id was considered unique, so try to hold it
@@ -294,7 +296,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server {
           File.Delete(reservation);
         }
       }
-      catch (IOException exc) {
+      catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException) {
         lock (s_Lock) {
           s_Log.DebugFormat("Network path probably offline/unreachable: {0}", exc.Message);
         }
