@@ -327,6 +327,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
           }
 
           FileStream file = MainFile.GetOrOpen();
+          file.Seek(0, SeekOrigin.End);
           dataStream.CopyTo(file);
         }
         else
@@ -340,6 +341,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
           }
 
           var file = TransactionFile.GetOrOpen();
+          file.Seek(0, SeekOrigin.End);
           dataStream.CopyTo(file);
         }
       }
