@@ -172,10 +172,11 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
       if (!m_TempReadStreams.TryGetValue(targetFormat, out tempFile))
       {
         tempFile = new TempReadFile();
-        // The entry is registered before the conversion runs, so a conversion that throws still
-        // leaves a partly filled file here, which is returned as is on the next request.
+        // The entry is registered before the conversion runs; a conversion that throws removes and
+        // closes it again, so the next request converts anew.
         m_TempReadStreams.Add(targetFormat, tempFile);
-
+        try
+        {
         var source = MainFile.GetOrOpen();
         source.Seek(0, SeekOrigin.Begin); // Make sure all bytes are read during conversion.
         Stream sourceStream = source; 
@@ -200,6 +201,13 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
           SignalStreamConverter.Convert(sourceStream, null, tempFile.GetOrOpen(), targetFormat.Encoding);
         }
         
+        }
+        catch
+        {
+          m_TempReadStreams.Remove(targetFormat);
+          tempFile.Close();
+          throw;
+        }
         // Remember status at export, assuming everything in a file before is unchanged. 
         tempFile.LastCommittedLength = tempFile.Length;
       }
