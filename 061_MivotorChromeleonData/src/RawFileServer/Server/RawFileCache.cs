@@ -1024,13 +1024,25 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
         foreach ( DictionaryEntry de in list )
         {
           var entry = (CacheEntry)de.Value;
-          // In-use entries are skipped and do not count toward the amount freed.
-          if ( entry.InUse ) // Can't remove files which are currently in use.
+          bool lockTaken = false;
+          try
           {
-            continue;
+            Monitor.TryEnter(entry, ref lockTaken);
+            // In-use entries and entries held by another thread are skipped and do not count toward the amount freed.
+            if ( !lockTaken || entry.InUse ) // Can't remove files which are currently in use.
+            {
+              continue;
+            }
+            RemoveEntry((Guid)de.Key, entry);
+            sizeSaved += entry.FileSize;
           }
-          RemoveEntry((Guid)de.Key, entry);
-          sizeSaved += entry.FileSize;
+          finally
+          {
+            if ( lockTaken )
+            {
+              Monitor.Exit(entry);
+            }
+          }
           if ( sizeSaved >= totalNecessary )
           {
             break;
