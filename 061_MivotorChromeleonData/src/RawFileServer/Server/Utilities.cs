@@ -28,9 +28,13 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
             // The audit trail check may have moved the stream, so rewind before reading the first
             // eight bytes.
             stream.Seek(0, SeekOrigin.Begin);
+            // A stream shorter than eight bytes cannot match either header, so it is reported as
+            // unknown without reading.
+            if (stream.Length < sizeof(long))
+                {
+                return Common.RawFileService.FileIdentification.FileTypeEx.UnknownEnumValue;
+                }
             var stm = new BinaryReader(stream);
-            // Throws if the stream holds fewer than eight bytes, because this read comes before
-            // the length check below.
             long binaryHeader = stm.ReadInt64();
             if (binaryHeader == msBinaryHeader)
                 {
