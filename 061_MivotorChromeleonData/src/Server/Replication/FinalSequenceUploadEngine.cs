@@ -192,6 +192,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 case FinalSequenceUploadStatus.Instantiated:
                 case FinalSequenceUploadStatus.RemovingRedirectInfoOriginalSequence:
+                case FinalSequenceUploadStatus.TemporaryError:
                     return CancelOperation();
 
                 // Error states report cancel as accepted without changing state.
