@@ -391,7 +391,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
             {
                 try
                 {
-                    IFileInformation fileInfo = RawFileServerCoreModule.Instance.GetFileInfo(fileId, Guid.Empty, false);
+                    IFileInformation fileInfo = RawFileServerCoreModule.Instance.GetFileInfo(fileId, transactionId, false);
                     result = fileInfo.Size;
                 }
                 catch (DataAdapterException)
