@@ -414,8 +414,9 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       {
         s_Log.Error(string.Format("NetworkVault Executor ID='{2}', Uri='{0}', Txp='{3}', XVault triggered: {4} ; Failed to execute save command for '{0}' on '{1}'.", txp.SequenceUri, m_NetVaultUri, m_InstanceId, txp.TransactionId,txp.TriggerOnly), ex);
         errorMessage = ex.Message;
-        // The caller treats any failure here as already rolled back and skips its own database
-        // rollback, although this catch does not roll back itself.
+        // The database save transaction is rolled back here, so the caller skips its own database
+        // rollback.
+        NetVaultDatabaseAccess.Rollback();
         rollbacked = true;
         return false;
       }
