@@ -89,9 +89,9 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       }
       finally
       {
-        // Rolls back only when no exception was thrown and nothing was committed; on a failure the
-        // connection is disposed without an explicit rollback.
-        if (!failed && !txCommitted)
+        // Rolls back when an exception was thrown and nothing was committed, then disposes the
+        // connection.
+        if (failed && !txCommitted && dataBaseAccess != null)
         {
           dataBaseAccess.Rollback();
         }
