@@ -180,8 +180,8 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     catch (EndpointNotFoundException)
                     {
                         // Once the retries run out, the exception is swallowed and the loop ends
-                        // with result still null; VerifyResult then logs an unknown failure and
-                        // Send still returns true.
+                        // with result still null; VerifyResult then reports an unknown failure and
+                        // Send returns false.
                         if (retries > 0)
                         {
                             s_Log.WarnFormat("Retry of XVault clean up. Left retries of 3: {0} - [{1}]", retries, txpItemId);
@@ -199,9 +199,9 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
                 // evaluate result
                 VerifyResult(out error, result, xVaultSequenceUri);
-                // Returns true even when VerifyResult reported an error; the error text is only
-                // passed back through the out parameter.
-                return true;
+                // Returns false when VerifyResult reported an error; the error text is passed
+                // back through the out parameter.
+                return string.IsNullOrEmpty(error);
             }
             catch (Exception e)
             {
@@ -239,9 +239,10 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 return;
             }
 
-            // A null result, or one with no recognised type and no error, is logged only and
-            // leaves the error empty.
+            // A null result, or one with no recognised type and no error, is logged and
+            // reported as an unknown error.
             s_Log.ErrorFormat("Cleanup of XVault sequence '{0}' failed. Error :unknown", xVaultSequenceUri);
+            error = string.Format("Cleanup of XVault sequence '{0}' failed. Error :unknown", xVaultSequenceUri);
         }
 
         /// <summary>
