@@ -34,10 +34,10 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
     {
       // The period int.MaxValue effectively makes this one-shot; each tick rearms it after the
       // worker finishes, so runs never overlap and the pause counts from the end of a run.
-      m_Timer = new Timer(OnTick, null, (int) 0, int.MaxValue);
-      // Created after the timer starts with due time 0, so a very fast first tick could see it
-      // still null.
+      // Created before the timer is armed, so the first tick always sees it.
       m_Stopped = new ManualResetEvent(false);
+      m_Timer = new Timer(OnTick, null, Timeout.Infinite, int.MaxValue);
+      m_Timer.Change((int) 0, int.MaxValue);
     }
 
     /// <summary>
