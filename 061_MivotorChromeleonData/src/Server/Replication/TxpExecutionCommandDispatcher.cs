@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     }
                     else
                     {
-                        throw new System.NullReferenceException("ITxpExecution Facade is not instanceiated.");
+                        return facade;
                     }
                 }
             }
