@@ -82,7 +82,14 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
         private void TimerCallback(object state)
         {
-            WatchFolders();
+            try
+            {
+                WatchFolders();
+            }
+            catch (Exception ex)
+            {
+                s_Log.Error("Folder scan for sequence engines failed", ex);
+            }
         }
 
         private void WatchFolders()
@@ -186,14 +193,15 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                     // This is cleared under the lock before the engines stop, so scans and
                     // triggers already waiting on the lock see it and do nothing.
                     IsRunning = false;
+                    var engines = m_Sequences.Values.ToList();
+                    // After clearing, lookups fail with SequenceNotFoundException and
+                    // CanOperate returns false until engines are recreated.
+                    m_Sequences.Clear();
                     // create task to stop all sequencesEngines
                     return Task.Factory.StartNew(() =>
                         {
                             // stop all sequences
-                            pendingTasks.AddRange(m_Sequences.Values.Select(sequenceEngine => sequenceEngine.StopAsync()));
-                            // After clearing, lookups fail with SequenceNotFoundException and
-                            // CanOperate returns false until engines are recreated.
-                            m_Sequences.Clear();
+                            pendingTasks.AddRange(engines.Select(sequenceEngine => sequenceEngine.StopAsync()));
                             // wait until all finished
                             Task.WaitAll(pendingTasks.ToArray());
                         });
