@@ -56,14 +56,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
             {
                 return false;
             }
-            // Paths compare case-insensitively here, while GetHashCode uses the case-sensitive
-            // string hash.
+            // Paths compare case-insensitively here, and GetHashCode uses the matching
+            // case-insensitive string hash.
             return string.Equals(FullPath, other.FullPath, StringComparison.InvariantCultureIgnoreCase);
         }
 
         public override int GetHashCode()
         {
-            return FullPath.GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(FullPath);
         }
 
         public override string ToString()
