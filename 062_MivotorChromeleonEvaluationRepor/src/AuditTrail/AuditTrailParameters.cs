@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
 
@@ -38,7 +39,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
                 double time;
 
                 // search based on time
-                if(double.TryParse(arguments[0], out time))
+                if(double.TryParse(arguments[0], NumberStyles.Float | NumberStyles.AllowThousands, localization.NumberFormat, out time))
                 {
                     Time = time;
 
