@@ -22,7 +22,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
         {
             AuditTrailParameters parameters = (AuditTrailParameters)iparameters;
 
-            // A null Time shows as an empty box, and an empty box leaves Time unchanged in
+            // A null Time shows as an empty box, and an empty box sets Time to null in
             // GetValues.
             if (parameters.Time != null)
             {
@@ -50,11 +50,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
             AuditTrailParameters parameters = (AuditTrailParameters)iparameters;
 
             double value;
-            // Empty or unparsable text leaves the previous Time untouched; a cleared box never
-            // resets it to null.
+            // Unparsable text leaves the previous Time untouched; a cleared box resets it to
+            // null.
             if (!string.IsNullOrEmpty(textBoxRetentionTime.Text) && double.TryParse(textBoxRetentionTime.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out value))
             {
                 parameters.Time = value;
+            }
+            else if (string.IsNullOrEmpty(textBoxRetentionTime.Text))
+            {
+                parameters.Time = null;
             }
 
             AuditTrailSearchDirection searchDirection;
