@@ -43,7 +43,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
                         // A dependent control is enabled only while the enum's current value
                         // equals the value named in the dependent's ConditionAttribute, so a value
                         // loaded from the container sets which sub-controls are active.
-                        dependent.Control.Enabled = value.Equals(dependent.ConditionAttribute.Value);
+                        if (dependent.Control != null)
+                        {
+                            dependent.Control.Enabled = value.Equals(dependent.ConditionAttribute.Value);
+                        }
                     }
                 }
                 else if (p.Control is NumericUpDownExt)
@@ -80,13 +83,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
                     if (p.Property.PropertyType.Equals(typeof(int)))
                     {
                         // The displayed double is truncated toward zero for int properties, so 2.7
-                        // is stored as 2. A property type that is neither int nor double leaves
-                        // value null.
+                        // is stored as 2. A property type that is neither int nor double is
+                        // skipped.
                         value = (int) val;
                     }
-                    if (p.Property.PropertyType.Equals(typeof(double)))
+                    else if (p.Property.PropertyType.Equals(typeof(double)))
                     {
                         value = val;
+                    }
+                    else
+                    {
+                        continue;
                     }
                 }
                 else if (p.Control is TextBox)
@@ -97,8 +104,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
                 {
                     value = (p.Control as IParameterControl).Value;
                 }
-                // This runs for every parameter, including one whose Control is null or matches no
-                // branch, in which case null is written to the property.
+                else
+                {
+                    continue;
+                }
+                // A parameter whose Control is null or matches no branch is skipped above and
+                // keeps its stored value.
                 p.Property.SetValue(parameters, value, null);
             }
         }
