@@ -119,8 +119,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
 
                     RadioButtonAdv radioButton;
                     // Buttons are cached per enum value and reused on every rebuild, so only the
-                    // first creation sets their location, width, text and handler; later rebuilds
-                    // re-add them unchanged.
+                    // first creation sets their width, text and handler; every rebuild sets their
+                    // location before re-adding them.
                     if (!m_RadioButtons.TryGetValue(enumValue, out radioButton))
                     {
                         radioButton = new RadioButtonAdv();
@@ -142,6 +142,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
                         radioButton.CheckChanged += radioButton_CheckChanged;
                     }
 
+                    radioButton.Location = new Point(0, buttonY);
                     radioButtonsPanel.Controls.Add(radioButton);
                     // buttonY accumulates button height, optional sub control height and the extra
                     // gap, e.g. two 20 pixel buttons with gap 5 end at 50.
