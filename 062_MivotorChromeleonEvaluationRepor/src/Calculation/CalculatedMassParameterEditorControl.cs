@@ -159,6 +159,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Calculation
     /// @brief Store the formula input from the UI in the parameters.
     private void UpdateParameterFormula()
     {
+      if (m_Params == null)
+        return;
       if (m_RadioButtonFixedFormula.Checked)
       {
         m_Params.Formula = m_TextBoxFixedFormula.Text;
