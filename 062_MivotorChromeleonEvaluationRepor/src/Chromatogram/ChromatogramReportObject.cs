@@ -279,9 +279,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 					var confirmationCount = 0;
 					foreach (var traceId in component.MassTraceExtractionSettings.MassTraceSettingsList)
 					{
-						// QuanPeak is dereferenced here without the null check used above, so a
-						// null QuanPeak throws once the settings list is not empty.
-						if (component.MassTraceExtractionSettings.QuanPeak.Id == traceId.Id)
+						// The quantification trace is skipped; when QuanPeak is null, every
+						// trace counts as a confirmation trace.
+						if (component.MassTraceExtractionSettings.QuanPeak != null && component.MassTraceExtractionSettings.QuanPeak.Id == traceId.Id)
 							continue;
 
 						// The confirmation number counts the non-quantification traces up to and
