@@ -21,10 +21,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                     && chromatogram.SignalReader.Metadata != null)
                 {
                     var metadataItems = chromatogram.SignalReader.Metadata.MetadataItems;
-                    // First throws if no item has this short name; the match ignores case.
-                    IMetadataItem metadataItem = metadataItems.First(i => string.Equals(i.ShortName, Name,
+                    // If no item has this short name the base result is used; the match ignores case.
+                    IMetadataItem metadataItem = metadataItems.FirstOrDefault(i => string.Equals(i.ShortName, Name,
                                                                                         StringComparison.OrdinalIgnoreCase));
-                    return metadataItem.Unit.Quote();
+                    if (metadataItem != null)
+                        return metadataItem.Unit.Quote();
                 }
             }
             return base.GetUnitFormula(call);
