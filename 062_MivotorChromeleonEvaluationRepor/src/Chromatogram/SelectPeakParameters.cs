@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
         /// Writes nothing once the result already holds an error, so only the first failure is
         /// reported. Returns 0 on any failure.
         /// </summary>
-        private double GetNumber(ParameterParseResult result, string mode, string[] argument, int index)
+        private double GetNumber(ParameterParseResult result, string mode, string[] argument, int index, IParserLocalization localization)
         {
             if (result.IsSuccess)
             {
@@ -143,9 +143,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 else
                 {
                     double val = 0;
-                    // Uses the current culture, not localization.NumberFormat, so a locale with a
-                    // decimal comma can reject text written by ToArgumentStrings.
-                    if (double.TryParse(argument[index], out val))
+                    // Uses localization.NumberFormat, matching ToArgumentStrings.
+                    if (double.TryParse(argument[index], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, localization.NumberFormat, out val))
                     {
                         return val;
                     }
@@ -209,7 +208,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                             {
                                 // An omitted number means 1, the value ToArgumentStrings leaves
                                 // out.
-                                Number = arguments.Length > 1 ? (int)GetNumber(result, "Number", arguments, 1) : 1;
+                                Number = arguments.Length > 1 ? (int)GetNumber(result, "Number", arguments, 1, localization) : 1;
                             }
                             break;
 
@@ -221,10 +220,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 
                             case SelectPeakMode.ByRetentionTime:
                             {
-                                RetentionTime = GetNumber(result, "RetentionTime", arguments, 1);
+                                RetentionTime = GetNumber(result, "RetentionTime", arguments, 1, localization);
                                 // A missing window also reports "RetentionTime" as the expected
                                 // parameter.
-                                Window = GetNumber(result, "RetentionTime", arguments, 2);
+                                Window = GetNumber(result, "RetentionTime", arguments, 2, localization);
                                 // An argument such as "RF" gives Relative and Full. A missing one
                                 // returns an empty string, which gives Absolute and Nearest.
                                 ParameterString = GetString(result, "ParameterString", arguments, 3);
@@ -238,7 +237,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                             case SelectPeakMode.ByGreatestHeight:
                             {
                                 // The cast drops any fraction, so "2.7" gives 2.
-                                Number = (int)GetNumber(result, "Number", arguments, 1);
+                                Number = (int)GetNumber(result, "Number", arguments, 1, localization);
                             }
                             break;
                         }
