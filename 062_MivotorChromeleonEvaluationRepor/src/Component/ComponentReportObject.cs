@@ -231,7 +231,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             {
                 return ReportUtilities.Error(ReportUtilityResources.ERR_INVALID_PARAMETER_COUNT);
             }
-            if (!arguments[0].IsString || (arguments.Count == 2 && !arguments[1].IsNumeric))
+            if (arguments.Count >= 1 && !arguments[0].IsString || (arguments.Count == 2 && !arguments[1].IsNumeric))
             {
                 return ReportUtilities.Error(ReportUtilityResources.ERR_INVALID_PARAMETER_TYPE);
             }
@@ -317,7 +317,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
 
             // The peak is looked up only when the injection has a signal on the component's
             // channel. Otherwise the detection object gets a null chromatogram and peak.
-            if (Injection.Signals.TryGetValue(Component.Channel, out signal))
+            if (Injection != null && Injection.Signals.TryGetValue(Component.Channel, out signal))
             {
                 chromatogram = signal.Chromatogram;
             }
@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             {
                 return ReportUtilities.Error(ReportUtilityResources.ERR_INVALID_PARAMETER_COUNT);
             }
-            if (!arguments[0].IsString || (arguments.Count == 2 && !arguments[1].IsNumeric))
+            if (arguments.Count >= 1 && !arguments[0].IsString || (arguments.Count == 2 && !arguments[1].IsNumeric))
             {
                 return ReportUtilities.Error(ReportUtilityResources.ERR_INVALID_PARAMETER_TYPE);
             }
