@@ -45,12 +45,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
             }
 
             var threshold = CompositeScoringExtensions.GetAmountRatioThreshold(parameters);
-            double value = (double)threshold.Value;
+            double value = (threshold != null) ? ((double?)threshold.Value).GetValueOrDefault() : 0.0;
 
             // The threshold has to lie between 0.1 and 50 inclusive, within epsilon tolerance.
             // Outside that range this throws instead of recording an error, so a bad method
             // setting surfaces as an exception, not as a failed score.
-            if (threshold != null && (!value.EpsilonGreaterOrEqual(s_ToleranceLowLimit) || !value.EpsilonLessOrEqual(s_ToleranceHighLimit))) {
+            if (threshold != null && threshold.Value.HasValue && (!value.EpsilonGreaterOrEqual(s_ToleranceLowLimit) || !value.EpsilonLessOrEqual(s_ToleranceHighLimit))) {
                 throw new ArgumentOutOfRangeException("parameters");
             }
 
@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
                 // The band is symmetric around zero. With threshold 20: reference 100 and
                 // confirming 130 gives 30%, which fails. Confirming 85 gives -15%, which passes.
                 // Without a threshold value, no band check is done.
-                if (Math.Abs(value2Ds) > ((double?) threshold.Value).GetValueOrDefault() && threshold.Value.HasValue) {
+                if (threshold != null && threshold.Value.HasValue && Math.Abs(value2Ds) > ((double?) threshold.Value).GetValueOrDefault()) {
                     // amount difference is greater than threshold - error
                     result = false;
 
