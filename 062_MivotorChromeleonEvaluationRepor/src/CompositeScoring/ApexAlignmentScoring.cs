@@ -115,9 +115,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
         // Confirming indexes are counted from zero after the quantification channel, so traces
         // with one shift by one.
         var channelIndex = (traces.QuantificationChannel != null) ? (confirmingTraceIndex + 1) : confirmingTraceIndex;
-        // errorDescription is overwritten per charge state, so only the error from the last trace
-        // processed survives.
-        var peak = CompositeScoringExtensions.GetConfirmationPeak(injection, traces, channelIndex, out errorDescription);
+        // errorDescription keeps the first lookup error found across the charge states.
+        string traceErrorDescription;
+        var peak = CompositeScoringExtensions.GetConfirmationPeak(injection, traces, channelIndex, out traceErrorDescription);
+        if (string.IsNullOrEmpty(errorDescription))
+          errorDescription = traceErrorDescription;
         if (peak != null)
         {
           peakApexes.Add(peak.ApexPoint.X);
