@@ -131,10 +131,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
     internal static class ConfirmingPeakIndexParameter {
         #region Factory
         private static IReportVariableParameterDescription CreateParameter(Type parameterContainerType, bool isParameterOptional) {
-            // An optional parameter maps to 0 and a required one to 1 in the description's second
+            // An optional parameter maps to 0 and a required one to 1 in the description's first
             // argument.
             var paramUsage = isParameterOptional ? 0 : 1;
-            return new ReportVariableParameterDescription(1, paramUsage) {
+            return new ReportVariableParameterDescription(paramUsage, 1) {
                 ParameterContainerType = parameterContainerType,
                 EditorControlType = typeof(AutoDialog.AutoParameterEditorControl)
             };
