@@ -159,7 +159,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
                             traceSettings.SignalExtraction.AutoFilter);
                         // A deviation that cannot be measured (null) counts as a failure, just
                         // like one above the tolerance mass.
-                        if (!massAccuracy.HasValue || massAccuracy.Value > toleranceMass)
+                        if (!massAccuracy.HasValue || Math.Abs(massAccuracy.Value) > toleranceMass)
                         {
                             errorDescription = string.Format(CultureInfo.CurrentCulture,
                                 CompositeScoringResources.FormatMassAccuracyError,
@@ -249,9 +249,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
                                            tolerantMassRange.Low.EpsilonLessOrEqual(dataPointMax);
                 bool highInDataPointRange = tolerantMassRange.High.EpsilonGreaterOrEqual(dataPointMin) && 
                                             tolerantMassRange.High.EpsilonLessOrEqual(dataPointMax);
-                // Either end inside the data span is enough. The clamping below then limits the
-                // search to the overlap.
-                if (lowInDataPointRange || highInDataPointRange)
+                // Either end inside the data span, or the whole span inside the range, is enough.
+                // The clamping below then limits the search to the overlap.
+                if (lowInDataPointRange || highInDataPointRange ||
+                    (tolerantMassRange.Low.EpsilonLessOrEqual(dataPointMin) && tolerantMassRange.High.EpsilonGreaterOrEqual(dataPointMax)))
                 {
                     // find the data points that fall into the tolerant mass range
                     double low = Math.Max(tolerantMassRange.Low, dataPointMin);
@@ -260,12 +261,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring
                     double high = Math.Min(tolerantMassRange.High, dataPointMax);
                     int highIndex = centroidDataPoints.IndexAtOrBefore(high);
                     
-                    // may happen if the data point range of the mass spec is smaller than the tolerant mass range
+                    // may happen if no data point falls into the tolerant mass range
                     if (highIndex < lowIndex)
                     {
-                        int swap = lowIndex;
-                        lowIndex = highIndex;
-                        highIndex = swap;
+                        highIndex = lowIndex - 1;
                     }
 
                     // get the data point with maximum intensity in the given mass range
