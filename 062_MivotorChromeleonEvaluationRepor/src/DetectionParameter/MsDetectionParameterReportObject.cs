@@ -340,11 +340,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 
 		private ReportValue CreateClassicDetectionParameterReportValue(string identifier, DetectionParameterName classicName, IMsDetection settings)
 		{
-			foreach (var ds in settings.ChromeleonClassic)
+			foreach (var ds in settings.ChromeleonClassic.Reverse().OrderByDescending(s => s.RetentionTime.Value ?? 0))
 			{
-				// The first entry in list order that has this parameter name and passes the time,
-				// channel and injection checks wins. The list is not sorted by time first, so the
-				// result depends on the stored order.
+				// The latest entry that has this parameter name and passes the time, channel and
+				// injection checks wins. Of entries at the same time the last stored wins, as in detection.
 				if (ds.ParameterName == classicName && CheckDetectionSetting(ds))
 				{
 					return CreateReportValue(ds.ParameterValue);
@@ -363,9 +362,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 
 		private ReportValue CreateCobraDetectionParameterReportValue(string identifier, SmartDetectionParameterName cobraName, IMsDetection settings)
 		{
-			// The first qualifying Cobra entry in stored order wins, which follows the same rule
-			// as the classic lookup.
-			foreach (var ds in settings.Cobra.SmartDetectionSettings)
+			// The latest qualifying Cobra entry wins, which follows the same rule as the classic
+			// lookup.
+			foreach (var ds in settings.Cobra.SmartDetectionSettings.Reverse().OrderByDescending(s => s.RetentionTime.Value ?? 0))
 			{
 				if (ds.ParameterName == cobraName && CheckDetectionSetting(ds))
 				{
