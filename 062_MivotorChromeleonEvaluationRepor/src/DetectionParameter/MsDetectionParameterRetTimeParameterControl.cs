@@ -33,6 +33,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
         {
             // Unlike FillControls, this cast throws if the container is of another type.
             m_Parameters = (MsDetectionParameterParameters)parameters;
+            m_Parameters.RetentionTime = (double)m_NumericUpDownRetentionTime.Value;
         }
 
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Method is internal and argument is checked higher up the callstack.")]
