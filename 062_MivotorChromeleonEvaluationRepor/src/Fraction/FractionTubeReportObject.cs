@@ -397,7 +397,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 return ReportUtilities.Error(FractionVariableResources.ERR_NO_CHROMATOGRAM);
             }
 
-            if (!arguments[0].IsString)
+            if (arguments.Count > 0 && !arguments[0].IsString)
             {
                 return ReportUtilities.Error(FractionVariableResources.ERR_PARAMETER_WRONG_TYPE);
             }
