@@ -235,7 +235,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.IntactDeconvolution
                 return ReportValue.NA;
             }
 
-            if (arguments.Count <= 0)
+            if (arguments.Count <= 0 && !m_AllowAnyMatchedCharge)
             {
                 return InvalidParameterCountError(1);
             }
@@ -244,7 +244,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.IntactDeconvolution
             Brimerel.Chromeleon.IntactDeconvolutionData.Results.ChargeState desiredCharge = null;
             // The charge argument is 1-based: 1 selects the first matched charge, 2 the second.
             // Fractional values are truncated by the cast, so 2.7 selects the second.
-            var chargeNumber = (int)arguments[0].NumericValue;
+            var chargeNumber = arguments.Count > 0 ? (int)arguments[0].NumericValue : 0;
             // Zero selects the first matched charge only when the owner allowed it; otherwise zero
             // and negative numbers fall through and yield NA.
             if (m_AllowAnyMatchedCharge && chargeNumber == 0)
