@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.IntactDeconvolution
             // or two for the percentage fit factors.
             AddVariableDescription(ChargeId, IntactDeconvolutionResources.ChargeId_Name, IntactDeconvolutionResources.ChargeId_Header, ReportValue.ValueType.Numeric, "\"\"", "0", NoParameters, HelpTopicId.ScriptingReferenceIntactDeconvolutionMatchedChargeCharge);
             AddVariableDescription(IntensityId, GetDisplayName("Intensity"), GetDescription("Intensity"), ReportValue.ValueType.Numeric, "\"counts\"", "0.0000", NoParameters, HelpTopicId.ScriptingReferenceIntactDeconvolutionMatchedChargeIntensity);
-            AddVariableDescription(MeasuredMassId, GetDisplayName("MeasuredMass"), GetDescription("MeasuredMass"), ReportValue.ValueType.Numeric, "\"m/z\"", "0.0000", NoParameters, HelpTopicId.ScriptingReferenceIntactDeconvolutionMatchedChargeMeasuredMass);
+            AddVariableDescription(MeasuredMassId, GetDisplayName("MeasuredMass"), GetDescription("MeasuredMass"), ReportValue.ValueType.Numeric, "\"amu\"", "0.0000", NoParameters, HelpTopicId.ScriptingReferenceIntactDeconvolutionMatchedChargeMeasuredMass);
             // Measured m/z shares the help topic of measured mass, so both variables open the same
             // help page.
             AddVariableDescription(MeasuredMzId, GetDisplayName("MeasuredMz"), GetDescription("MeasuredMz"), ReportValue.ValueType.Numeric, "\"m/z\"", "0.0000", NoParameters, HelpTopicId.ScriptingReferenceIntactDeconvolutionMatchedChargeMeasuredMass);
