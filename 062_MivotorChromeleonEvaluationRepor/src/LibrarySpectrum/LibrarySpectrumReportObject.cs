@@ -69,6 +69,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.LibrarySpectrum
 					case "injection":
 						return new ReportValue(new InjectionReportObject(LibrarySpectrum.OriginalInjection, m_Query, m_CustomFormulaSource, null));
 					case "injUrl":
+						if (LibrarySpectrum.OriginalInjectionUrl == null)
+							return new ReportValue(new FormulaEvaluationException());
 						return new ReportValue(LibrarySpectrum.OriginalInjectionUrl.ToString());
 					case "acqTime":
 					case "injTime":
