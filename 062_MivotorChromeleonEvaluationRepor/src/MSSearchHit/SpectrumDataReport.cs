@@ -141,7 +141,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
             case ComputeValueType.Intensity:
                 // Averages the m/z of the selected points. Mass mode is not accepted here and
                 // falls through to the invalid-value error.
-                double mass = GetDataPoints(valueType, valueOrdinal).Average(point => point.X);
+                var points = GetDataPoints(valueType, valueOrdinal).ToList();
+                if (points.Count == 0)
+                    return new Errorable<SpectrumDataReportObject>(ReportUtilities.InvalidParameterValueException(valueOrdinal.ToString()));
+                double mass = points.Average(point => point.X);
                 return new ReportValue(mass);
             default:
                 return new Errorable<SpectrumDataReportObject>(ReportUtilities.InvalidParameterValueException(arguments[0].StringValue));
