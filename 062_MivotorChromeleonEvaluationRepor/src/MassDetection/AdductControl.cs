@@ -97,6 +97,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassDetection
             if (!m_Binding)
             {
                 InitializeAdductControl();
+
+                if (m_RadioButtonSelectAdduct.Checked)
+                {
+                    this.AdductValue = m_ComboBoxAdduct.Text;
+                }
             }
         }
 
