@@ -48,6 +48,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassDetection
         protected override void GetValues(IParameterContainer parameters)
         {
             this.m_Parameters = parameters as OutputFormatParameters;
+            if (m_Parameters != null)
+            {
+                m_Parameters.OutputFormatOption = m_OutputOptionControl.OutputFormatOption;
+            }
         }
 
         /// <summary>
@@ -55,7 +59,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassDetection
         /// </summary>
         private void OnOutputOptionChanged(object sender, EventArgs e)
         {
-            if (!m_Binding)
+            if (!m_Binding && m_Parameters != null)
             {
                 m_Parameters.OutputFormatOption = m_OutputOptionControl.OutputFormatOption;
             }
