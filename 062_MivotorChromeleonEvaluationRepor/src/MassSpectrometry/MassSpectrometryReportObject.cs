@@ -133,8 +133,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
           {
             string channel;
 
-            // The cache key holds the injection id plus the channel name when it parses as a Guid,
-            // else the peak number. Without a peak it holds only the id, so run-wide and per-peak
+            // The cache key holds the injection id plus the channel name and peak number when the
+            // name parses as a Guid, else the peak number. Without a peak it holds only the id, so run-wide and per-peak
             // counts are kept apart.
             if (Peak != null)
             {
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
               }
               else
               {
-                channel = Chromatogram.Channel.ChannelName;
+                channel = Chromatogram.Channel.ChannelName + Peak.Number.ToString(CultureInfo.CurrentCulture);
               }
             }
             else
@@ -289,7 +289,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
               // so "Pressure:" matches "pressure".
               if (header != null && string.Equals(header.Label.Trim(s_TrimChars), fieldName, StringComparison.InvariantCultureIgnoreCase))
               {
-                value = log.Entries[(int)retrieveOptionValue - 1].Values[fieldIndex];
+                var entryIndex = (int)retrieveOptionValue - 1;
+                if (entryIndex >= 0 && entryIndex < log.Entries.Count())
+                {
+                  value = log.Entries[entryIndex].Values[fieldIndex];
+                }
                 break;
               }
 
@@ -313,8 +317,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
             // takes the apex of the first peak whose name matches, ignoring case.
             if (string.Equals("Selected", retrieveOptionName, StringComparison.InvariantCultureIgnoreCase))
             {
-              var apexPoint = selectedPeak.ApexPoint;
-              retrieveTime = apexPoint.X;
+              if (selectedPeak != null)
+              {
+                var apexPoint = selectedPeak.ApexPoint;
+                retrieveTime = apexPoint.X;
+              }
             }
             else
             {
@@ -634,7 +641,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 
     /// <summary>
     /// Strings are quoted, numbers are written with the invariant parser format, and times are
-    /// written with the current culture. Each argument keeps its position.
+    /// written with the invariant culture. Each argument keeps its position.
     /// </summary>
     internal static string[] ToParameterArguments(IReportVariableArguments arguments)
     {
@@ -653,7 +660,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
         }
         else if (argValue.IsTime)
         {
-          parameters[i] = argValue.TimeValue.ToString(CultureInfo.CurrentCulture);
+          parameters[i] = argValue.TimeValue.ToString(CultureInfo.InvariantCulture);
         }
         else
         {
