@@ -213,7 +213,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
 							return new MassSpectrumFilterSettings()
 							{
 								FilterMode = mode,
-								ExactFilter = FormulaHelper.Unquote(arguments[i + 1]).Trim()
+								ExactFilter = FormulaHelper.ValueText(arguments[i + 1])
 							};
 						}
 						else
