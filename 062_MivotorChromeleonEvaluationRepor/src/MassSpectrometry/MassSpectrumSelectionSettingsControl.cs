@@ -326,7 +326,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
       // whole, so empty text parses to 0.
       string[] values = (!String.IsNullOrEmpty(separator)) ? text.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries) : new[] { text };
 
-      T start = valueParser(values[0]);
+      T start = valueParser(values.Length > 0 ? values[0] : String.Empty);
       T end = values.Length > 1 ? valueParser(values[1]) : start;
 
       // The end is kept only if it is greater than the start. "5-3" gives the range 5 to 5, not 3
