@@ -65,6 +65,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                 if (value != m_NoiseReductionSettings)
                 {
                     m_NoiseReductionSettings = value;
+                    m_OriginalNoiseReduction = null;
                     if (m_NoiseReductionSettings != null)
                     {
                         BindControls(m_NoiseReductionSettings);
