@@ -278,7 +278,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
             // With no injection or no MS raw data, the field list stays empty after the clear
             // above.
             if (injection == null || injection.MSRawItems.Count < 1)
+            {
+                m_ComboBox_Fields.Text = prevSelText;
                 return;
+            }
 
             // Field names come only from the first raw data item's status log.
             var statusLog = injection.MSRawItems[0].GetStatusLog();
