@@ -129,7 +129,15 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
         {
             string[] ret;
             // Writes the shortest form that Parse reads back to the same numbers. With both
-            // numbers at their defaults, only the field is written.
+            // numbers at their defaults and no ionization mode, only the field is written.
+            if (!string.IsNullOrEmpty(IonizationMode))
+            {
+                ret = DataSetNumber == DefaultSetNumber
+                    ? new string[] { TuneDataField, IonizationMode }
+                    : new string[] { TuneDataField, IonizationMode, DataSetNumber.ToString(System.Globalization.CultureInfo.CurrentCulture) };
+                return ret;
+            }
+
             if (DataSetNumber == DefaultSetNumber && ValueNumber == DefaultValueNumber)
             {
                 ret = new string[] { TuneDataField };
