@@ -59,6 +59,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
             // Both OnValidating and UpdateParameters test this field for null, so an unrelated
             // container type leaves the editor inert.
             m_Parameters = parameters as IntensityParameters;
+            if (m_Parameters == null)
+            {
+                return;
+            }
             // The radio button captions are built from the Relative flag, so they name either
             // intensity or relative intensity.
             string valueText = m_Parameters.Relative
@@ -171,6 +175,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
             // Range mode is derived from the value type rather than stored, so a parameter set
             // with masses but another value type is shown in ordinal mode.
             m_RadioButtonRange.Checked = parameters.ValueType == ComputeValueType.Mass;
+            m_RadioButtonOrdinal.Checked = !m_RadioButtonRange.Checked;
         }
         #endregion
 
