@@ -48,6 +48,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
         public override ParameterParseResult Parse(string[] args, IParserLocalization localization)
         {
             ComputeValueType valueType;
+            Masses.Clear();
             // Overwrite if mass provide
             if (args.Length >= 2 && ChoiceHelper.TryParse(StringHelper.Unquote(args[0]), out valueType) && valueType == ComputeValueType.Mass)
             {
@@ -66,8 +67,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
                 }
             }
             // If no mass was read, the base parser handles the arguments, including a "Mass"
-            // choice with no masses after it. Masses left over from an earlier parse also keep
-            // this path closed.
+            // choice with no masses after it. Masses left over from an earlier parse are
+            // cleared first.
             if (!Masses.Any())
             {
                 return base.Parse(args, localization);
