@@ -73,9 +73,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrum
                 case "rel_intensity":
                     return ComputeRelativeIntensity(arguments);
                 case "resolution":
-                    return new ReportValue(MassSpectrum.Scan.MassResolution);
+                    return MassSpectrum.Scan != null ? new ReportValue(MassSpectrum.Scan.MassResolution) : new ReportValue("n.a.");
                 case "type":
-                    return new ReportValue(MassSpectrum.Scan.ScanType);
+                    return MassSpectrum.Scan != null ? new ReportValue(MassSpectrum.Scan.ScanType) : new ReportValue("n.a.");
                 case "TIC":
                     return ComputeTotalIonCurrent(arguments);
                 case "baselineCorrected":
