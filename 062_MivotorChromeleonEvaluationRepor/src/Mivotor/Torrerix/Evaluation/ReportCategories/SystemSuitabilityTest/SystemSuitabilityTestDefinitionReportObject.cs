@@ -343,6 +343,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
         /// </summary>
         private ReportValue ComputeRoundDigits()
         {
+            if (Test.IsUnconditional)
+            {
+                return new ReportValue(string.Empty);
+            }
 
             double digits = Test.Condition.NumberOfDecimalPlaces.Value ?? -1;
             if (!NumericExtensions.EpsilonGreaterOrEqual(digits, 0))
