@@ -197,9 +197,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS
         SieveResults sieveResults = this.Injection.GetSieveResults(true);
         if ((sieveResults != null) && (sieveResults.Frames != null))
         {
-          // ElementAtOrDefault is zero-based, so frame number 1 selects the second element and the
-          // first element is never reachable; numbers past the end give null and then "n.a.".
-          Frame frame = sieveResults.Frames.ElementAtOrDefault(frameNumber);
+          // ElementAtOrDefault is zero-based, so frame number 1 selects the first element; numbers
+          // past the end give null and then "n.a.".
+          Frame frame = sieveResults.Frames.ElementAtOrDefault(frameNumber - 1);
           if (frame != null)
           {
             return new ReportValue(new FrameReportObject(frame));
