@@ -87,7 +87,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             confChannel = AmountRatioScoring.GetChromatogram(m_Injection, channelName);
           }
 
-          if (confChannel == null)
+          if (confChannel == null || confChannel.ProcessingMethod == null ||
+              confChannel.ProcessingMethod.CompositeScoring == null)
             return ReportUtilities.Error(PeakVariableResources.ERR_NO_CHROMATOGRAM);
 
           var compositeScoring = confChannel.ProcessingMethod.CompositeScoring;
