@@ -108,8 +108,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         {
             ParameterParseResult result = new ParameterParseResult(this, arguments);
 
-            // When there are no arguments, the current filter, baseline mode and noise settings
-            // are left as they are.
+            // When there are no arguments, the filter, baseline mode and noise settings return to
+            // the values of a new container.
             if (arguments.Length > 0)
             {
                 SpectrumFilter = MassSpectrumParameters.GetSpectrumFilter(arguments);
@@ -117,6 +117,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 // Numbers in the noise settings are parsed with the formula's number format, the
                 // same format ToArgumentStrings writes them with.
                 NoiseReductionSettings = NoiseReductionSettings.FromFormula(arguments, localization.NumberFormat);
+            }
+            else
+            {
+                SpectrumFilter = null;
+                BaselineCorrection = UVSpectrumParameters.BaselineCorrectionMode.BaselineCorrection;
+                NoiseReductionSettings = new NoiseReductionSettings();
             }
 
             return result;
