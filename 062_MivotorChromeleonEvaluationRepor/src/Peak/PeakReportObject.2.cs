@@ -471,6 +471,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 return CheckForAdditionalValue(ImportCategory.MethodParameters, identifier);
 
             var procMethod = CurrentProcessingMethod;
+            if (procMethod == null)
+                return ReportUtilities.Error(PeakVariableResources.ERR_NO_PROCESSING_METHOD);
             var settings = procMethod.Calibration.GenerateCalibrationSettings(CurrentInjection);
             var refInjectVolume = CalibrationHelper.GetReferenceInjectVolume(procMethod, settings, null);
             return CreateReportValue(refInjectVolume, identifier);
