@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 					str = BaseImportSupport.BuildName(str, standards, mode, refPeakAlgorithm);
 				}
 
-				this.CheckForAdditionalValue(str);
+				return this.CheckForAdditionalValue(str);
 			}
 
 			var retIdxEval = new RetentionIndexEvaluator(this.CurrentInjection, this.CurrentChromatogram, this.CustomFormulaSource, this.Query);
