@@ -245,6 +245,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             MethodChromatogram quantificationChromatogram = CurrentInjection.TryGetChromatogram(quantificationMassTraceChannel);
             MethodChromatogram confirmationChromatogram = CurrentInjection.TryGetChromatogram(confirmationMassTraceChannel);
 
+            if (quantificationChromatogram == null || confirmationChromatogram == null)
+                return ReportUtilities.Error(PeakVariableResources.ERR_NO_CHROMATOGRAM);
+
             Data.IPeak quantificationPeak = PeakHelper.TryFindAssignedPeak(Component, quantificationChromatogram.Peaks);
             Data.IPeak confirmationPeak = PeakHelper.TryFindAssignedPeak(Component, confirmationChromatogram.Peaks);
 
