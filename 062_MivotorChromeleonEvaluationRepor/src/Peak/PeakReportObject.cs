@@ -993,10 +993,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				if ((val != null) && ImportedCategoryHelper.CreateReportValueFromObject(val, out res))
 					return res;
 			}
-			// Checks the backing field, not the PeakIdentification property, so the identification
-			// is not lazily loaded here; for a peak created from IPeak whose identification has
-			// not yet been read, this branch is skipped.
-			if (category == ImportCategory.Calibration && m_PeakIdentification != null)
+			// Reads the PeakIdentification property, so the identification is lazily loaded here
+			// and the backing field is populated before the imported calibration lookup.
+			if (category == ImportCategory.Calibration && PeakIdentification != null)
 			{
 				return GetImportedCalibrationGroupValue(variable);
 			}
