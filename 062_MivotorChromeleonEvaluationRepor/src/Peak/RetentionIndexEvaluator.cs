@@ -106,8 +106,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
 			//which points to use: extrapolate at either end or interpolate in current range or throw error
 			int index;
-			// The first element is read before any count check, so an empty point list fails here
-			// and not with ERR_NOT_ENOUGH_POINTS.
+			// The point list must not be empty before its first element is read, so an empty
+			// point list fails with ERR_NOT_ENOUGH_POINTS.
+			AssertEnoughPoints(1, pointList);
 			if (apexTime < pointList[0].X) // assumes pointList is sorted
 			{
 				if (extrapolate)
