@@ -99,6 +99,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         public double Time { get; set; }
         public int NumPoints { get; set; }
 
+        private IParserLocalization parseLocalization;
+
         /// <summary>
         /// Defaults equal the formula with only a mode given; ToArgumentStrings leaves out the
         /// noise method and interval part when they still hold these values.
@@ -130,9 +132,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         private double TryGetNumeric(ParameterParseResult result, string argument)
         {
             double value;
-            // The argument is parsed with the current culture, while ToArgumentStrings writes
-            // numbers with the localization format and the injection number invariantly.
-            if (!double.TryParse(argument, out value))
+            // The argument is parsed with the localization format, as ToArgumentStrings writes
+            // numbers with it and the injection number invariantly.
+            if (!double.TryParse(argument, NumberStyles.Float | NumberStyles.AllowThousands, parseLocalization.NumberFormat, out value))
             {
                 result.Error = "numeric value expected";
             }
@@ -147,6 +149,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // Resetting first means values from an earlier parse never survive into a shorter
             // argument list.
             InitializeDefaults();
+            parseLocalization = localization;
 
             if (arguments.Length > 0)
             {
