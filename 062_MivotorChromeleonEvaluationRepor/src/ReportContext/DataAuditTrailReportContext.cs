@@ -83,11 +83,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
                 IItemAuditTrailEntry entry = ItemAuditTrailEntry;
                 if (entry == null) {
                     // With no entry or no transaction log entry, the start time is
-                    // DateTime.MinValue converted to DateTimeOffset rather than null.
-                    return DateTime.MinValue;
+                    // DateTimeOffset.MinValue rather than null.
+                    return DateTimeOffset.MinValue;
                 }
                 if (entry.TransactionLogEntry == null) {
-                    return DateTime.MinValue;
+                    return DateTimeOffset.MinValue;
                 }
                 return entry.TransactionLogEntry.StartTime;
             }
