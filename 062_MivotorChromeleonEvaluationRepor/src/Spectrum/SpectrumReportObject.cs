@@ -126,8 +126,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
         return new ReportValue (max.X);
       }
 
-      // Ordinal, case-sensitive comparison with the raw identifier. If the caller spelled the name
-      // differently, this count check does not run for it.
+      // Ordinal, case-sensitive comparison with the canonical id that GetValue passes in.
       if (identifier.Equals ("scanValue") && arguments.Count != 1)
       {
         return InvalidParameterCountError (1);
@@ -395,8 +394,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
       SpectrumReportCategory category = SpectrumReportCategory.UVInstance as SpectrumReportCategory;
 
       // Resolves the caller's spelling to the category's canonical id. The map below is keyed
-      // case-sensitively, so the canonical id must be used for the lookup. The raw identifier is
-      // still passed to GetScanValue and GetSignalValue, and they compare it case-sensitively.
+      // case-sensitively, so the canonical id must be used for the lookup. GetScanValue and
+      // GetSignalValue also get the canonical id.
       string id = category.GetIdCaseInsensitively (identifier);
 
       if (id != null)
@@ -465,10 +464,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
               return new ReportValue (SpectrumUtilities.ComputePeakPurityIndex (Spectrum));
             case 11:
             case 12:
-              return GetScanValue (identifier, arguments);
+              return GetScanValue (id, arguments);
             case 13:
             case 14:
-              return GetSignalValue (identifier, arguments);
+              return GetSignalValue (id, arguments);
             case 15:
               return new ReportValue (NoiseEstimation.FromIndexRange (Spectrum, 0, Spectrum.Count - 1).Range);
             case 16:
