@@ -166,6 +166,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 			if (!TestCase.IsUnconditional)
 			{
 				TestCaseResult testCaseResult = GetFirstTestCaseResultOrResultOfBasePeak();
+				if (testCaseResult == null)
+				{
+					return ReportUtilities.Error(SystemSuitabilityTestVariableResources.ERR_NO_TESTS_EXECUTED);
+				}
+
 				return new ReportValue(new ReportValueListReportObject(testCaseResult.AggregatedValues));
 			}
 			else
@@ -234,6 +239,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 			if (!TestCase.IsUnconditional)
 			{
 				TestCaseResult testCaseResult = GetFirstTestCaseResultOrResultOfBasePeak();
+				if (testCaseResult == null)
+				{
+					return ReportUtilities.Error(SystemSuitabilityTestVariableResources.ERR_NO_TESTS_EXECUTED);
+				}
+
 				return selector(testCaseResult.AggregatedValues);
 			}
 			else
@@ -285,7 +295,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 		{
 			if (!TestCase.IsUnconditional)
 			{
-				return GetFirstTestCaseResultOrResultOfBasePeak().TestValue;
+				TestCaseResult testCaseResult = GetFirstTestCaseResultOrResultOfBasePeak();
+				if (testCaseResult == null)
+				{
+					return ReportUtilities.Error(SystemSuitabilityTestVariableResources.ERR_NO_TESTS_EXECUTED);
+				}
+
+				return testCaseResult.TestValue;
 			}
 			else
 			{
@@ -302,8 +318,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
 
 			// Without a base peak only the first result is used, so aggregated values and the test
 			// value for a per-peak test come from whichever peak the runner enumerates first;
-			// First throws if the runner yields no result.
-			return Runner.EnumerateResults(BaseInjection, false).First();
+			// null is returned if the runner yields no result.
+			return Runner.EnumerateResults(BaseInjection, false).FirstOrDefault();
 		}
 
 		private ReportValue ComputePeakResult()
