@@ -40,8 +40,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                         ReplaceIdentifiers(node.RightNode);
                     }
                     // Parameters are visited for every node, so identifiers inside function
-                    // arguments are converted too.
-                    ReplaceIdentifiersInParameters(node);
+                    // arguments are converted too; a bare identifier has its parameters visited
+                    // when it is replaced.
+                    if (node.Type != FormulaNodeType.Identifier)
+                    {
+                        ReplaceIdentifiersInParameters(node);
+                    }
                 }
             }
 
