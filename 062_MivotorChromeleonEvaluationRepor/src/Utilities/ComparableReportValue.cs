@@ -59,11 +59,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                 case ReportValue.ValueType.Double:
                     double n1 = Value.NumericValue;
                     double n2 = other.Value.NumericValue;
-                    // NaN compares neither equal nor greater, so NaN sorts below every number, and
-                    // two NaNs never fall through to the tie-breaker.
-                    if (n1 == n2)
+                    // NaN sorts below every number, and two NaNs fall through to the tie-breaker.
+                    if (n1 == n2 || (double.IsNaN(n1) && double.IsNaN(n2)))
                         return CompareObjects(other);
-                    if (n1 > n2)
+                    if (n1 > n2 || double.IsNaN(n2))
                         return +1;
                     return -1;
                 case ReportValue.ValueType.Time:
