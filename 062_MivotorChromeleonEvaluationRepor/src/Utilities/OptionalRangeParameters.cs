@@ -49,9 +49,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
             if (argc >= 2)
             {
-                // HasRange is set even when a value fails to parse; Start and End then stay 0, and
-                // a range of 0-0 is written back.
-                HasRange = true;
+                // HasRange is set only when both values parse; otherwise Start and End stay 0, and
+                // no range is written back.
+                HasRange = false;
 
                 double val1, val2;
                 if (double.TryParse(arguments[start], NumberStyles.Float, localization.NumberFormat, out val1)
