@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.Utilities;
 using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext;
@@ -606,9 +607,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
 				if (customFormula != null)
 				{
-					// Replaces every occurrence of "cf.<name>" in the invariant text, including
-					// occurrences inside a longer name that starts with the same text.
-					substitutedFormula.Replace(customFormulaVarPrefix + customFormulaName, customFormula.Formula);
+					// Replaces every occurrence of "cf.<name>" in the invariant text that is not
+					// part of a longer name starting with the same text.
+					var substitutedText = Regex.Replace(substitutedFormula.ToString(),
+					                                    Regex.Escape(customFormulaVarPrefix + customFormulaName) + @"(?!\w)",
+					                                    m => customFormula.Formula);
+					substitutedFormula.Clear().Append(substitutedText);
 				}
 			}
 
