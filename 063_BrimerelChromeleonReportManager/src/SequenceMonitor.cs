@@ -404,8 +404,8 @@ namespace Brimerel.Chromeleon.ReportManager {
           try {
             s_Log.DebugFormat("ProcessInjections: {0}", injectionUri);
             if (!this.InjectionBelongsToSequence(injectionUri)) {
-              // Returning here leaves this pass. The popped URIs that follow are not pushed back.
-              return;
+              // Skipping here moves on to the next popped URI of this pass.
+              continue;
             }
 
             s_Log.DebugFormat("ProcessInjections: Injection belongs to sequence.");
