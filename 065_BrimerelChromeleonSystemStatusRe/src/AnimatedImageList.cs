@@ -30,15 +30,21 @@ namespace Brimerel.Chromeleon.SystemStatusReport
 
 		public void AddImage(string key, Image image)
 		{
-			m_ImageList.Images.Add(key, image);
+			lock (m_ImageList)
+			{
+				m_ImageList.Images.Add(key, image);
+			}
 		}
 
 		public void AddAnimatedImage(string key, Image image)
 		{
-			m_ImageList.Images.Add(key, image);
-			// An image can be registered only once; adding the same Image again throws on this
-			// dictionary.
-			m_AnimatedImages.Add(image, key);
+			lock (m_ImageList)
+			{
+				m_ImageList.Images.Add(key, image);
+				// An image can be registered only once; adding the same Image again throws on this
+				// dictionary.
+				m_AnimatedImages.Add(image, key);
+			}
 
 			ImageAnimator.Animate(image, OnFrameChanged);
 		}
