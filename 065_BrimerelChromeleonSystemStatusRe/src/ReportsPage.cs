@@ -212,12 +212,19 @@ namespace Brimerel.Chromeleon.SystemStatusReport
 		/// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
 		private void CheckInstrumentAuditTrailsCheckedChanged(object sender, EventArgs e)
 		{
-			// Three cases only record the box's state: unchecking, an existing logon, or stopped
-			// required services. CheckServicesStatus runs only when checking while logged off. If
-			// it fails, it has already shown its warning and no logon is tried.
-			if (!checkBoxInstrumentAuditTrails.Checked || LogonData.IsLoggedOn || !CheckServicesStatus())
+			// Two cases only record the box's state: unchecking or an existing logon.
+			// CheckServicesStatus runs only when checking while logged off. If it fails, it has
+			// already shown its warning, no logon is tried and the box is unchecked.
+			if (!checkBoxInstrumentAuditTrails.Checked || LogonData.IsLoggedOn)
 			{
 				m_RequiredReports[Resources.ReportsPage_AuditTrailsTitle] = checkBoxInstrumentAuditTrails.Checked;
+				return;
+			}
+
+			if (!CheckServicesStatus())
+			{
+				// The nested CheckedChanged call records false.
+				checkBoxInstrumentAuditTrails.Checked = false;
 				return;
 			}
 
