@@ -150,7 +150,7 @@ namespace Brimerel.DataImport.AnDiImportPlugin
                     {
                         var injection = injections[i];
 
-                        if (injection.ProcessingMethod != null)
+                        if (injection.ProcessingMethod != null && !ReferenceEquals(injection.ProcessingMethod, method))
                         {
                             foreach (var comp in injection.ProcessingMethod.Components)
                             {
