@@ -69,15 +69,15 @@ namespace Brimerel.DataImport.AnDiImportPlugin
             }
             finally
             {
-                // An empty output is removed, yet the FileInfo is still returned, so callers
-                // receive a path that no longer exists.
+                // An empty output is removed, and no file is returned for it.
                 if (gamlFile.Exists && gamlFile.Length == 0)
                 {
                     gamlFile.Delete();
                 }
             }
 
-            return gamlFile;
+            gamlFile.Refresh();
+            return gamlFile.Exists ? gamlFile : null;
         }
     }
 }
