@@ -153,12 +153,11 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
 
             // Return import tasks
             List<ImportTask> result = new List<ImportTask>();
-            // Groups by sequence name only, not by path, so two parent folders with the same name
-            // anywhere under the scanned roots merge into one task that takes its destination and
-            // method folder from whichever entry comes first.
-            foreach (var sequenceGroup in sequenceFileDict.Where(x => !x.Value.FullSequence).GroupBy(y => y.Value.SequenceName))
+            // Groups by the full path of the parent folder, so each parent folder becomes its own
+            // task named after that folder, even when folder names repeat under the scanned roots.
+            foreach (var sequenceGroup in sequenceFileDict.Where(x => !x.Value.FullSequence).GroupBy(y => y.Value.SequenceFileInfo.Directory.Parent.FullName))
             {
-                ImportTask importTask = new ImportTask(sequenceGroup.Select(x => x.Value.SequenceFileInfo).ToArray(), sequenceGroup.FirstOrDefault().Value.Destination, plugin, sequenceGroup.Key, sequenceGroup.FirstOrDefault().Value.MethodFolder, null, null);
+                ImportTask importTask = new ImportTask(sequenceGroup.Select(x => x.Value.SequenceFileInfo).ToArray(), sequenceGroup.FirstOrDefault().Value.Destination, plugin, sequenceGroup.FirstOrDefault().Value.SequenceName, sequenceGroup.FirstOrDefault().Value.MethodFolder, null, null);
                 result.Add(importTask);
             }
 
