@@ -178,10 +178,10 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
               string processingMethodName = m_MethodFolder.Substring(m_MethodFolder.LastIndexOf("\\") + 1);
               m_CsImporter = new CsImport();
 
-              // When the path has no dot, the suffix test starts at index 0. Substring throws if
-              // fewer characters than the suffix length follow that index.
+              // When the path has no dot, the suffix test starts at index 0. All text from that
+              // index to the end of the path must equal the suffix.
               int index = m_MethodFolder.LastIndexOf('.') == -1 ? 0 : m_MethodFolder.LastIndexOf('.');
-              if (string.Equals(m_MethodFolder.Substring(index, Resources.MethodDirectorySuffix.Length), Resources.MethodDirectorySuffix, StringComparison.InvariantCultureIgnoreCase))
+              if (string.Equals(m_MethodFolder.Substring(index), Resources.MethodDirectorySuffix, StringComparison.InvariantCultureIgnoreCase))
               {
                 // We have a *.M folder directly
                 processingMethod = new ProcessingMethod(processingMethodName, m_Sequence);
@@ -198,7 +198,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
                 string csMethodFolder = csMethodDirectory == null ? null : csMethodDirectory.FullName;
                 if (!string.IsNullOrEmpty(csMethodFolder))
                 {
-                  processingMethod = new ProcessingMethod(processingMethodName);
+                  processingMethod = new ProcessingMethod(processingMethodName, m_Sequence);
                   m_CsImporter.ImportQuantMethod(csMethodFolder);
                   this.AddProcessingMethodData(processingMethod);
                 }
@@ -314,7 +314,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
         }
 
         int index = m_MethodFolder.LastIndexOf('.') == -1 ? 0 : m_MethodFolder.LastIndexOf('.');
-        if (string.Equals(m_MethodFolder.Substring(index, Resources.MethodDirectorySuffix.Length), Resources.MethodDirectorySuffix, StringComparison.InvariantCultureIgnoreCase))
+        if (string.Equals(m_MethodFolder.Substring(index), Resources.MethodDirectorySuffix, StringComparison.InvariantCultureIgnoreCase))
         {
           // We have a *.M folder directly
           return methodFolder;
@@ -428,9 +428,9 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
         {
           SpectrumCreationData spectrumCreationData = new SpectrumCreationData();
           spectrumCreationData.TimeUnit = "Min";
-          // The second assignment overrides the first, so the time unit stored is hundredths of a
-          // second.
-          spectrumCreationData.TimeUnit = "1/100sec";
+          // The second assignment repeats the first, so the time unit stored is minutes, matching
+          // the converted retention time.
+          spectrumCreationData.TimeUnit = "Min";
           spectrumCreationData.SignalAxisUnit = libSpec.Dimension;
           spectrumCreationData.Comment = libSpec.Comment;
           // This converts hundredths of a second to minutes, for example 9000 / 6000 gives 1.5.
