@@ -21,13 +21,14 @@ namespace Brimerel.DataImport.ChromeleonImportPlugin
 
     protected override List<ImportPluginResult> Import(IEnumerable<FileInfo> files, IParentItem parent)
     {
+      m_Results.Clear();
       //Logon Check
       if (!Logon.LogonData.HasPrivilege("ImportChromeleonData"))
       {
         ImportHelper.RaiseImportEvent(this, ImportEventArgs.GeneralError(Resources.NoPrivilege_CMBX));
         // m_Results is still empty at this point, so the host gets an empty list along with the
         // privilege error.
-        return m_Results;
+        return new List<ImportPluginResult>(m_Results);
       }
       //import files into parent
       var resolvedFiles = files.ToArray();
@@ -66,9 +67,9 @@ namespace Brimerel.DataImport.ChromeleonImportPlugin
         }
       }
 
-      // m_Results is a field that is never cleared, so a second Import on the same instance also
-      // returns the items from earlier calls.
-      return m_Results;
+      // m_Results is cleared at the start of each Import, and a copy is returned so that a later
+      // Import on the same instance does not alter a list already handed to the host.
+      return new List<ImportPluginResult>(m_Results);
     }
 
     /// <summary>
