@@ -148,9 +148,8 @@ namespace Brimerel.DataImport.Utilities
                 // it doesn't exist yet, so get it's parent and create it
                 string parentUrl = parent.AbsoluteUri;
                 string parentName = parent.Segments[parent.Segments.Length - 1];
-                // The first occurrence of the last segment is removed from the URL. If the same
-                // text appears earlier in the path, that earlier text is removed instead.
-                string parentPath = parentUrl.Remove(parentUrl.IndexOf(parentName, StringComparison.InvariantCulture), parentName.Length);
+                // The last occurrence of the last segment is removed from the URL.
+                string parentPath = parentUrl.Remove(parentUrl.LastIndexOf(parentName, StringComparison.InvariantCulture), parentName.Length);
                 Uri parentUri = new Uri(parentPath);
 
                 IParentItem grandParentFolder = GetOrCreateParent(parentUri);
@@ -167,9 +166,10 @@ namespace Brimerel.DataImport.Utilities
         public static string GetValidName(ItemTypeId typeId, IParentItem parent, string name)
         {
             int i = 1;
-            // Only the first candidate is sanitised. Later candidates are built from the raw name
+            // The name is sanitised once. Later candidates are built from the sanitised name
             // plus a counter.
             string generatedName = DataItemArgumentTester.SanitiseItemName(name, typeId, string.Empty);
+            string baseName = generatedName;
             Uri uri = GetDestinationUri(parent, generatedName, typeId);
 
             IDataItem foundItem;
@@ -178,7 +178,7 @@ namespace Brimerel.DataImport.Utilities
             // format.
             while (ItemCache.TryGetItem(uri, out foundItem))
             {
-                generatedName = string.Format(Resources.ImportHelper_NameFormat, name, i++);
+                generatedName = string.Format(Resources.ImportHelper_NameFormat, baseName, i++);
                 uri = GetDestinationUri(parent, generatedName, typeId);
             }
 
