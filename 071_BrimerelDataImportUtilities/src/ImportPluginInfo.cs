@@ -186,7 +186,14 @@ namespace Brimerel.DataImport.Utilities
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int hash = Name.GetHashCode();
+				hash = hash * 31 + (Id == null ? 0 : Id.GetHashCode());
+				hash = hash * 31 + (AddinId == null ? 0 : AddinId.GetHashCode());
+				hash = hash * 31 + (AddinVersion == null ? 0 : AddinVersion.GetHashCode());
+				return hash;
+			}
 		}
 	}
 }
