@@ -101,8 +101,8 @@ namespace Brimerel.DataImport.Utilities
     /// Copy constructor.
     /// </summary>
     public UnixDateTime(UnixDateTime other)
-      : this(other.Seconds)
     {
+      m_Offset = other.m_Offset;
     }
 
 
@@ -246,9 +246,9 @@ namespace Brimerel.DataImport.Utilities
     /// </summary>
     public bool Equals(DateTime other)
     {
-      // DateTime.Equals compares ticks only and ignores Kind, so a local DateTime is not converted
-      // first. It matches only if its raw ticks equal this UTC value.
-      return DateTime.Equals(other);
+      // DateTime.Equals compares ticks only and ignores Kind, so the other value is converted to
+      // UTC first, the same way the DateTime constructor does.
+      return DateTime.Equals(other.ToUniversalTime());
     }
 
 
@@ -274,7 +274,7 @@ namespace Brimerel.DataImport.Utilities
     public static explicit operator double(UnixDateTime d)
     {
       // Going to double and back through the double constructor keeps only whole milliseconds of
-      // the offset; the copy constructor takes the same path.
+      // the offset.
       return d.Seconds;
     }
 
@@ -607,6 +607,11 @@ namespace Brimerel.DataImport.Utilities
 
     object IConvertible.ToType(Type conversionType, IFormatProvider provider)
     {
+      if (conversionType != null && conversionType.IsInstanceOfType(this))
+        return this;
+      if (conversionType != null && (conversionType.IsEnum || Type.GetTypeCode(conversionType) == TypeCode.Object))
+        throw new InvalidCastException();
+
       // For the built-in target types ChangeType dispatches to the matching IConvertible methods
       // above.
       object result = Convert.ChangeType(this, conversionType, provider);
