@@ -446,8 +446,8 @@ namespace Brimerel.TriPlusII.DataObjects
             }
 
             // The second-injection block runs only when this method is a double injection. If the
-            // original was double and this one is not, nothing from this block is audited, not
-            // even the change of injection type.
+            // original was double and this one is not, only the change of injection type is
+            // audited, by the else branch below.
             if (InjectorType == eInjectionType.Double)
             {
                 // Inside the Double branch, a type change can only mean the original was a
@@ -649,6 +649,13 @@ namespace Brimerel.TriPlusII.DataObjects
                             string.Format("{0:n3}", this.SecondInjectorData.ViscosityDelay),
                             string.Format("{0:n3}", originalMethod.SecondInjectorData.ViscosityDelay)));
                 }
+            }
+            else if (this.InjectorType != originalMethod.InjectorType)
+            {
+                retlist.Add(new AuditDataInfo(
+                            ResourceUtility.GetString("Method_Parameter_SingleDoubleInjectionType"),
+                            EnumToStringUtility.EnumToString(this.InjectorType),
+                            EnumToStringUtility.EnumToString(originalMethod.InjectorType)));
             }
             // The enrichment and needle/filling settings below are audited for both single and
             // double injection.
