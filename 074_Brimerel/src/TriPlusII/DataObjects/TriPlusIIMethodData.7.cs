@@ -33,8 +33,8 @@ namespace Brimerel.TriPlusII.DataObjects
             if (String.Compare(newMethodName, originalMethodName, true) != 0)
             {
                 AuditDataInfo auditDataInfo = new AuditDataInfo(ResourceUtility.GetString("Method_Parameter_WorkingMode"),
-                                                                originalMethodName,
-                                                                newMethodName);
+                                                                newMethodName,
+                                                                originalMethodName);
                 auditedData.Add(auditDataInfo);
                 return auditedData;
             }
