@@ -651,8 +651,8 @@ namespace Brimerel.TriPlusII.DataObjects
         /// <returns>TRUE if no error reported; otherwise false.</returns>
         public static Boolean LoadTemplate(String fileName, TriPlusIIInstObjectData methodObjects, ref TriPlusIIMethodData method)
         {
-            // The catch below sets this to true again, so an exception while loading still reports
-            // success; only a missing file or a failed MethodUtility.Load reports false.
+            // A missing file, a failed MethodUtility.Load or an exception while loading reports
+            // false.
             bool fReturn = true;
             try
             {
@@ -727,9 +727,9 @@ namespace Brimerel.TriPlusII.DataObjects
             }
             catch (Exception ex)
             {
-                // An exception is logged but still reported as success; the method may be the
+                // An exception is logged and reported as failure; the method may be the
                 // blank one or one that was only partly updated.
-                fReturn = true;
+                fReturn = false;
                 LogUtility.LogError(ex);
             }
             return fReturn;
