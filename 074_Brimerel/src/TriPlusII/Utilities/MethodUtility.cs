@@ -164,9 +164,8 @@ namespace Brimerel.TriPlusII.Utilities
                 {
 
                     Write<T>(data, m);
-                    // GetBuffer hands back the internal buffer, which can be longer than the bytes
-                    // written (Length). The extra bytes at the end are unused zeros.
-                    return m.GetBuffer();
+                    // ToArray copies exactly the bytes written (Length).
+                    return m.ToArray();
                 }
                 catch (Exception ex)
                 {
@@ -319,6 +318,7 @@ namespace Brimerel.TriPlusII.Utilities
                 byte[] temp = new byte[sizeOfLeft];
                 fileStream.Write(temp, 0, sizeOfLeft);
                 retValue = Write<T>(data, fileStream);
+                fileStream.Flush();
             }
             catch (Exception ex)
             {
@@ -377,7 +377,7 @@ namespace Brimerel.TriPlusII.Utilities
         {
             try
             {
-                using (FileStream fileStream = new FileStream(fileName, FileMode.OpenOrCreate))
+                using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
                 {
                     bool isSuccessful = Write<T>(data, fileStream);
                     if (!isSuccessful)
@@ -407,7 +407,7 @@ namespace Brimerel.TriPlusII.Utilities
         {
             try
             {
-                using (FileStream fileStream = new FileStream(fileName, FileMode.OpenOrCreate))
+                using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
                 {
                     bool isSuccessful = WriteText<T>(data, fileStream);
                     if (!isSuccessful)
