@@ -78,19 +78,20 @@ namespace Brimerel.TriPlusII.Utilities
                         // leaves parsedValue at 0.
                         if (value.ToString() != "")
                             Int32.TryParse(value.ToString(), out parsedValue);
+                        value = parsedValue;
                     }
                 }
             }
 
-            return null;
+            return value;
         }
     }
 
     /// <summary>
-    /// Targets are declared as classes and properties, while the utility above reads the attribute
+    /// Targets are declared as classes, properties and fields; the utility above reads the attribute
     /// from fields.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class SourceMapAtribute : Attribute
     {
         private string propertyName;
