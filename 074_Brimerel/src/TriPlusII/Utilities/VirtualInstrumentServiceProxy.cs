@@ -226,14 +226,15 @@ namespace Brimerel.TriPlusII.Utilities
         public string ValidateMethod(ChannelFactory<ITriPlusIIVirtualInstrument> channelFactory, string methodFileName, string sequenceFileName, int sequenceRow)
         {
             // An empty string is the success value of ValidateMethod. It is also returned when
-            // there is no factory or the call fails, so a missing or failed channel looks like a
-            // method that passed validation.
+            // there is no factory, so a missing channel looks like a method that passed
+            // validation.
             var retValue = string.Empty;
             if (channelFactory == null)
             {
                 return retValue;
             }
 
+            retValue = "Method validation could not be completed.";
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,
@@ -858,6 +859,7 @@ namespace Brimerel.TriPlusII.Utilities
                 return retValue;
             }
 
+            retValue = "Method validation could not be completed.";
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,
