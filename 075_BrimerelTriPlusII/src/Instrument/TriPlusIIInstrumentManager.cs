@@ -3731,13 +3731,16 @@ namespace Brimerel.TriPlusII.Instrument
                 sampleInfoValue.ExecutionLog = jobInfo.GetExecutionLog();
                 sampleInfoValue.ResultState = jobInfo.JobResult;
 
-                if (m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic.Keys.Contains(jobInfo.JobId))
+                lock (m_Lock)
                 {
-                    m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic[jobInfo.JobId] = sampleInfoValue;
-                }
-                else
-                {
-                    m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic.Add(jobInfo.JobId, sampleInfoValue);
+                    if (m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic.Keys.Contains(jobInfo.JobId))
+                    {
+                        m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic[jobInfo.JobId] = sampleInfoValue;
+                    }
+                    else
+                    {
+                        m_TriPlusIIVirInstData.SampleInfo.SampleInfoValueDic.Add(jobInfo.JobId, sampleInfoValue);
+                    }
                 }
             }
             catch (Exception ex)
