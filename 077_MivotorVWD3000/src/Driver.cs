@@ -1237,7 +1237,13 @@ namespace Mivotor.VWD3000
         {
             string driverDLLPath=stateInfo as string;
             // This runs on a thread-pool thread and uses the current Comm object.
-            Comm.PerformDownload(driverDLLPath);
+            IVWD3000_Comm comm=Comm;
+            if (comm == null)
+            {
+                Trace.WriteLine("VWD3000_Driver::DownloadFirmwareThread(): not connected");
+                return;
+            }
+            comm.PerformDownload(driverDLLPath);
         }
         #endregion
 
