@@ -186,29 +186,39 @@ namespace Mivotor.VWD3000
                 case 2:
                     break;
                 case 3:
-                    // This overwrites m_a[0..2] and m_b[1..2] from pass 1 locally, so the filter
-                    // then runs only this section. The device copy keeps pass 1 in A[0..4] and
+                    // This cascades the section with pass 1 locally into m_a[0..4] and m_b[1..4],
+                    // so the filter runs both sections. The device copy keeps pass 1 in A[0..4] and
                     // this section in A[5..7].
                     U = Math.Tan(0.522 
                         * SlewTime / ResponseTimeS);
-                    m_a[0] = 9.14013089027793 * U * U / (1 
+                    double a0 = 9.14013089027793 * U * U / (1 
                         + 5.7924212056407445 * U + 9.14013089027793 * U * U);
-                    m_a[1] = 2 * m_a[0];
-                    m_a[2] = m_a[0];
-                    m_b[1] = 2 * (1 - 9.14013089027793
+                    double a1 = 2 * a0;
+                    double a2 = a0;
+                    double b1 = 2 * (1 - 9.14013089027793
                         * U * U) / (1 + 5.7924212056407445
                         * U + 9.14013089027793 * U * U);
-                    m_b[2] = - (1 - 5.7924212056407445
+                    double b2 = - (1 - 5.7924212056407445
                         * U + 9.14013089027793 * U * U) / (1 + 5.7924212056407445
                         * U + 9.14013089027793 * U * U);
-                    Device.IirCoefficientsA[5].Update(m_a[0]);
-                    Device.IirCoefficientsA[6].Update(m_a[1]);
-                    Device.IirCoefficientsA[7].Update(m_a[2]);
+                    double p0 = m_a[0], p1 = m_a[1], p2 = m_a[2], q1 = m_b[1], q2 = m_b[2];
+                    m_a[0] = p0 * a0;
+                    m_a[1] = p0 * a1 + p1 * a0;
+                    m_a[2] = p0 * a2 + p1 * a1 + p2 * a0;
+                    m_a[3] = p1 * a2 + p2 * a1;
+                    m_a[4] = p2 * a2;
+                    m_b[1] = q1 + b1;
+                    m_b[2] = q2 + b2 - q1 * b1;
+                    m_b[3] = -(q1 * b2 + q2 * b1);
+                    m_b[4] = -(q2 * b2);
+                    Device.IirCoefficientsA[5].Update(a0);
+                    Device.IirCoefficientsA[6].Update(a1);
+                    Device.IirCoefficientsA[7].Update(a2);
                     Device.IirCoefficientsA[8].Update(0.0);
                     Device.IirCoefficientsA[9].Update(0.0);
                     Device.IirCoefficientsA[10].Update(0.0);
-                    Device.IirCoefficientsB[6].Update( m_b[1]);
-                    Device.IirCoefficientsB[7].Update( m_b[2]);
+                    Device.IirCoefficientsB[6].Update( b1);
+                    Device.IirCoefficientsB[7].Update( b2);
                     Device.IirCoefficientsB[8].Update(0.0);
                     Device.IirCoefficientsB[9].Update(0.0);
                     Device.IirCoefficientsB[10].Update(0.0);
