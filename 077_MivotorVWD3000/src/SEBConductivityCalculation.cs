@@ -237,6 +237,7 @@ namespace Mivotor.VWD3000
             #region OnPointFactory
             m_cmd_OnePointFactoryCalibration = parent.CreateCommand("CondOnePointFactoryCalibration", Resources.hidCondOnePointFactoryCalibration);
             m_cmd_OnePointFactoryCalibration.AddParameter("Conductivity", Resources.hidSetCalibrationCond, typeCond);
+            m_cmd_OnePointFactoryCalibration.AddParameter("Temperature", Resources.hidSetCalibrationTemp, calibTempType);
             m_cmd_OnePointFactoryCalibration.AuditLevel = AuditLevel.Method | AuditLevel.ContentChange;
             m_cmd_OnePointFactoryCalibration.OnCommand += new CommandEventHandler(OnePointFactoryCalibration_OnCommand);
             #endregion
@@ -911,7 +912,7 @@ namespace Mivotor.VWD3000
                 m_dev.AuditMessage(AuditLevel.Error, Resources.ErrorCondSensorNotAvailable);
                 m_prop_calibrationProgress.Update(2);
             }
-            else if (m_prop_CalibPoint1Status.Value  == 0 || m_prop_CalibPoint2Status.Value == 0 )
+            else if (m_prop_CalibPoint1Status.Value  != 1 || m_prop_CalibPoint2Status.Value != 1 )
             {
                 m_dev.AuditMessage(AuditLevel.Error, Resources.ErrorCondMissingCalibrationPoints);
                 m_prop_calibrationProgress.Update(2);
@@ -950,7 +951,7 @@ namespace Mivotor.VWD3000
                     m_dev.AuditMessage(AuditLevel.DirectUserAction | AuditLevel.Method, message);
 
                     double referenceMillS = 2.0E-4;
-                    if ( m_prop_RhoRefMilliSiemens.Value  != null)
+                    if ( m_prop_RhoRefMilliSiemens.Value  != null && m_prop_RhoRefMilliSiemens.Value != 0.0)
                         referenceMillS =  m_prop_RhoRefMilliSiemens.Value.Value * 1.0E-3;
                     double c0 = conductivityValues[high] * conductivityRaw[low] - conductivityValues[low] * conductivityRaw[high];
                     double c1 = conductivityValues[low] * Math.Log10(conductivityRaw[low] / referenceMillS)  * conductivityRaw[high]
