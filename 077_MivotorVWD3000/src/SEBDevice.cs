@@ -585,6 +585,7 @@ namespace Mivotor.VWD3000 {
 					m_condCalculation.SaveErrorMessage(calculationError);
 				}
 			} else {
+				output += ",-";
 				m_condCalculation.SaveErrorMessage(Resources.ErrorCondOverload);
 			}
 
