@@ -108,7 +108,7 @@ namespace Mivotor.VWD3000
 			typeCalibrated.AddNamedValue("NotCalibrated", 0);
 			typeCalibrated.AddNamedValue("Calibrated", 1);
 
-			ITypeInt typeWithError = m_ddk.CreateInt(0, 1);
+			ITypeInt typeWithError = m_ddk.CreateInt(0, 2);
 			typeWithError.AddNamedValue("NotAvailable", 0);
 			typeWithError.AddNamedValue("Available", 1);
 			typeWithError.AddNamedValue("Error", 2);
@@ -838,7 +838,7 @@ namespace Mivotor.VWD3000
 		private void OnPreflightSetLimitation(SetPropertyEventArgs e)
 		{
 			if (!e.RunContext.UserInfo.MayChangePerformanceLimit)
-				m_dev.AuditMessage(AuditLevel.Warning, Mivotor.VWD3000.Properties.Resources.privilege_performance_limits);
+				m_dev.AuditMessage(AuditLevel.Error, Mivotor.VWD3000.Properties.Resources.privilege_performance_limits);
 		}
 
 		private void OnSetOffsetLowerLimit(SetPropertyEventArgs e)
