@@ -150,9 +150,12 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Cleanup(bool signalToDDK)
 		{
-			m_writer.Stop();
-			m_reader.Stop();
-			m_comm.Close();
+			if (m_writer != null)
+				m_writer.Stop();
+			if (m_reader != null)
+				m_reader.Stop();
+			if (m_comm != null)
+				m_comm.Close();
 			m_pingPong = null;
 			m_lastId = null;
 			if (signalToDDK)
