@@ -806,7 +806,7 @@ namespace Mivotor.VWD3000
 						this.m_prop_VISLampOperationTimeWarning.Update(num2);
 						this.m_prop_VISLampOperationTimeLimit.Update(num4);
 					}
-					if (array.GetLength(0) == 4)
+					if (array.GetLength(0) >= 5)
 					{
 						if (array[0] == "U")
 						{
