@@ -577,11 +577,11 @@ namespace Mivotor.VWD3000
         }
         private void On_24B(SetPropertyEventArgs e)
         {
-            TaskSend( "Avrg", Int32FromIntEventArgs(e) );
+            TaskSend( "Avrg", "," + Int32FromIntEventArgs(e) + ",," );
         }
         private void On_24C(SetPropertyEventArgs e)
         {
-            TaskSend( "Avrg", Int32FromIntEventArgs(e) );
+            TaskSend( "Avrg", ",," + Int32FromIntEventArgs(e) + "," );
         }
     }
 }
