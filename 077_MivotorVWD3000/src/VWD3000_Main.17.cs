@@ -240,6 +240,11 @@ namespace Mivotor.VWD3000
                 throw new ArgumentException(Resources.ae_internalError_expressionHasUndefinedValue);
             if (m_prop_ScanStepDuration.Value == null)
                 throw new ArgumentException(Resources.ae_internalError_expressionHasUndefinedValue);
+            if (this.ScanInProgress)
+            {
+                this.Device.AuditMessage(AuditLevel.Message, Resources.Not_while_Scan);
+                return;
+            }
             if (m_scanBL.Count == 0)
             {
                 this.Device.AuditMessage(AuditLevel.Warning, Resources.No_baseline_spectrum);
