@@ -268,6 +268,10 @@ namespace Mivotor.VWD3000
                         m_scanCur.Add(Spec.WavelengthMaximum, 1, 0, 0, 1);
                     }
 
+                    // sometimes, crosscal delets first point of the scan
+                    if (m_scanCur.Count != m_scanBL.Count)
+                        throw new Exception(Resources.ScanSize_differs);
+
                     double[] pomMeasm = new double[m_scanCur.Count];
                     double pomAvgMeasm = 0;
                     double[] pomRef = new double[m_scanCur.Count];
