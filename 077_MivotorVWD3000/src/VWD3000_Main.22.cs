@@ -23,9 +23,9 @@ namespace Mivotor.VWD3000
             double Dm = Dm1 + 0.01 * Deltam * (i - 1);
             double Dr = Dr1 + 0.01 * Deltar * (i - 1);
 
-            // R / N is uint division, so the quotient is truncated before f scales it. For
-            // example, R = 1000, N = 3 and f = 2 give 333*2 = 666, not 666.67.
-            double Fm = f * (R / N);
+            // M / N is uint division, so the quotient is truncated before f scales it. For
+            // example, M = 1000, N = 3 and f = 2 give 333*2 = 666, not 666.67.
+            double Fm = f * (M / N);
 
             double Dl = 0;
 
