@@ -119,10 +119,10 @@ namespace Mivotor.VWD3000
 			m_prop_206= Device.CreateProperty("LastGMIResult", Properties.Resources.hidLastGMIResult, type_l_206);
 			m_prop_206.AuditLevel = AuditLevel.Security;
 
-			ITypeDouble type_d_PeakAt280 = DDK.CreateDouble(190, 900, 1);
+			ITypeDouble type_d_PeakAt280 = DDK.CreateDouble(0, 900, 1);
 			type_d_PeakAt280.Unit = conv.PhysUnitName(UnitConversion.PhysUnitEnum.Nanometre);
-			// The line width is given the same 190..900 nm range as the peak positions, so any
-			// width below 190 nm falls outside the accepted range.
+			// The line width is given a 0..900 nm range, since a width is not bounded below by
+			// the 190 nm minimum of the peak positions.
 			m_prop_211 = Device.CreateProperty("LastPeakLinewidth", Properties.Resources.hidLastPeakLinewidth, type_d_PeakAt280);
 			m_prop_211.AuditLevel = AuditLevel.Security;
 
