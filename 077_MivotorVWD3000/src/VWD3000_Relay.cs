@@ -122,13 +122,17 @@ namespace Mivotor.VWD3000
                 {
                     throw new ArgumentException(Mivotor.VWD3000.Properties.Resources.ae_internalError_expressionHasUndefinedValue);
                 }
-                // On with a duration schedules a return to Off; the timer is armed before the
-                // relay is switched on.
-                SwitchAfter(dur.Value.Value, 0);
             }
 
             // change state to On
             Task_RelSwitch(1);
+
+            // On with a duration schedules a return to Off; the timer is armed after the
+            // relay is switched on.
+            if (dur != null)
+            {
+                SwitchAfter(dur.Value.Value, 0);
+            }
         }
         //=======================================================================
         //
