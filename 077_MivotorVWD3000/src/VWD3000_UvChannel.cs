@@ -554,12 +554,12 @@ namespace Mivotor.VWD3000
                         Int64 t = m_iir_xa[10].Retention - m_iir_xa[9].Retention;
                         double dt = ((double)t) / 1000.0;
 
-                        double b11 = 1 - Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
-                        double b12 = 1 - Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
-                        double b13 = 1 - Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
+                        double b11 = Math.Pow(1 - Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS)), 2);
+                        double b12 = 0.0;
+                        double b13 = 0.0;
 
-                        double a11 = Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
-                        double a12 = Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
+                        double a11 = 2 * Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS));
+                        double a12 = -Math.Pow(Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS)), 2);
 
                         Driver.Main.IirCoefficientsA[0].Update(b11);
                         Driver.Main.IirCoefficientsA[1].Update(b12);
