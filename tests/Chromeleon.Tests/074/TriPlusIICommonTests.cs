@@ -76,6 +76,17 @@ namespace Brimerel.TriPlusII.Common.Tests
             }
         }
 
+        [Fact]
+        public void ChangeFromDoubleToSingleInjectionIsAudited()
+        {
+            var original = new TriPlusIIMethodData { WorkingMode = eWorkingMode.GC_Liquids, InjectorType = eInjectionType.Double };
+            var edited = (TriPlusIIMethodData)original.Clone();
+            edited.InjectorType = eInjectionType.Single;
+
+            Assert.Contains(GetLines(edited, original), l => l.NewValue == EnumToStringUtility.EnumToString(eInjectionType.Single)
+                                                          && l.OldValue == EnumToStringUtility.EnumToString(eInjectionType.Double));
+        }
+
         static List<AuditDataInfo> GetLines(TriPlusIIMethodData edited, TriPlusIIMethodData original)
         {
             var lines = new List<AuditDataInfo>();
