@@ -87,6 +87,18 @@ namespace Brimerel.TriPlusII.Common.Tests
                                                           && l.OldValue == EnumToStringUtility.EnumToString(eInjectionType.Double));
         }
 
+        [Fact]
+        public void SwitchToACustomMethodAuditsTheNewNameAsTheNewValue()
+        {
+            var original = new TriPlusIIMethodData { WorkingMode = eWorkingMode.GC_HeadSpace };
+            var edited = (TriPlusIIMethodData)original.Clone();
+            edited.WorkingMode = eWorkingMode.CustomMethod;
+
+            AuditDataInfo line = Assert.Single(GetLines(edited, original));
+            Assert.Equal(edited.GetMethodName(), line.NewValue);
+            Assert.Equal(original.GetMethodName(), line.OldValue);
+        }
+
         static List<AuditDataInfo> GetLines(TriPlusIIMethodData edited, TriPlusIIMethodData original)
         {
             var lines = new List<AuditDataInfo>();
