@@ -99,6 +99,31 @@ namespace Brimerel.TriPlusII.Common.Tests
             Assert.Equal(original.GetMethodName(), line.OldValue);
         }
 
+        [Fact]
+        public void MethodSavedOverALongerFileLoadsBackAsSaved()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tpm");
+            try
+            {
+                var longer = new TriPlusIIMethodData { WorkingMode = eWorkingMode.GC_HeadSpace };
+                for (int i = 0; i < 200; i++) longer.MethodDescription += Guid.NewGuid();
+                Assert.True(MethodUtility.Save(file, longer));
+                var shorter = new TriPlusIIMethodData { WorkingMode = eWorkingMode.ITEX };
+                Assert.True(MethodUtility.Save(file, shorter));
+
+                bool loaded = false;
+                TriPlusIIMethodData back = MethodUtility.Load<TriPlusIIMethodData>(file, ref loaded);
+
+                Assert.True(loaded);
+                Assert.Equal(eWorkingMode.ITEX, back.WorkingMode);
+                Assert.Equal(MethodUtility.Serialize<TriPlusIIMethodData>(shorter).Length, new FileInfo(file).Length);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         static List<AuditDataInfo> GetLines(TriPlusIIMethodData edited, TriPlusIIMethodData original)
         {
             var lines = new List<AuditDataInfo>();
