@@ -240,5 +240,20 @@ namespace Brimerel.TriPlusII.Common.Tests
             Assert.True(proxy.IsCommunicationException(factory));
             Assert.False(proxy.IsCommunicationException(null));
         }
+
+        [Fact]
+        public void ValidationThatCannotReachTheServiceDoesNotPass()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var factory = ServiceUtility.CreateChannelFactory<ITriPlusIIVirtualInstrument>(
+                "net.tcp://127.0.0.1:" + port + "/Brimerel.Services.TriPlusII/ITriPlusIIVirtualInstrument", null, TimeSpan.FromSeconds(5), false, false);
+            var proxy = new VirtualInstrumentServiceProxy();
+
+            Assert.NotEqual(string.Empty, proxy.ValidateMethodForRun(factory, "Liquid_Injection", new Dictionary<string, DataValue>(), ""));
+            Assert.NotEqual(string.Empty, proxy.ValidateMethod(factory, "method", "sequence", 1));
+        }
     }
 }
