@@ -835,6 +835,7 @@ namespace Brimerel.TriPlusII.Utilities
                 return retValue;
             }
 
+            retValue = "Method validation could not be completed.";
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,
