@@ -12,8 +12,8 @@ namespace Mivotor.VWD3000
     {
         private void On_24D(SetPropertyEventArgs e)
         {
-            // Sends the property value unchanged as the Avrg argument.
-            TaskSend("Avrg", Int32FromIntEventArgs(e));
+            // Channel D fills only the fourth slot of Avrg.
+            TaskSend("Avrg", ",,," + Int32FromIntEventArgs(e));
         }
 
         private void On_25(SetPropertyEventArgs e)
