@@ -148,12 +148,17 @@ namespace Mivotor.VWD3000
                 {
                     throw new ArgumentException(Mivotor.VWD3000.Properties.Resources.ae_internalError_expressionHasUndefinedValue);
                 }
-                // Off with a duration schedules a return to On after the given seconds.
-                SwitchAfter(dur.Value.Value, 1);
             }
 
             // change state to Off
             Task_RelSwitch(0);
+
+            // Off with a duration schedules a return to On after the given seconds; the timer is
+            // armed after the relay is switched off.
+            if (dur != null)
+            {
+                SwitchAfter(dur.Value.Value, 1);
+            }
         }
 
         //=======================================================================
