@@ -148,7 +148,7 @@ namespace Mivotor.VWD3000
             calibrationStatus.AddNamedValue("NotCalibrated", 0);
             calibrationStatus.AddNamedValue("Calibrated", 1);
 
-            ITypeInt calibrationAvailable = m_ddk.CreateInt(0, 1);
+            ITypeInt calibrationAvailable = m_ddk.CreateInt(0, 2);
             calibrationAvailable.AddNamedValue("NotAvailable", 0);
             calibrationAvailable.AddNamedValue("Available", 1);
             calibrationAvailable.AddNamedValue("Error", 2);
