@@ -109,7 +109,7 @@ namespace Mivotor.VWD3000
             tint8.AddNamedValue("Initialized", 1);
             m_prop_36 = Device.CreateProperty("GratingMotor", Mivotor.VWD3000.Properties.Resources.hidGratingMotor, tint8);
             m_prop_36.AuditLevel = AuditLevel.Exclusive;
-            var tint9 = DDK.CreateInt(0, 1);
+            var tint9 = DDK.CreateInt(-2, 2);
             tint9.AddNamedValue("Unknown", -2);
             tint9.AddNamedValue("Initialized", -1);
             tint9.AddNamedValue("Running", 0);
@@ -117,7 +117,7 @@ namespace Mivotor.VWD3000
             tint9.AddNamedValue("Error", 2);
             m_prop_WvlCalibStatus = Device.CreateProperty("WvlCalibStatus", Mivotor.VWD3000.Properties.Resources.hidWvlCalibStatus, tint9);
             m_prop_WvlCalibStatus.AuditLevel = AuditLevel.Traceable;
-            var tint10 = DDK.CreateInt(0, 1);
+            var tint10 = DDK.CreateInt(-2, 2);
             tint10.AddNamedValue("Unknown", -2);
             tint10.AddNamedValue("Initialized", -1);
             tint10.AddNamedValue("Running", 0);
