@@ -160,6 +160,30 @@ namespace Mivotor.VWD3000.Tests
         }
 
         [Fact]
+        public void BesselFilterKeepsTheSignalBounded()
+        {
+            InstrumentHost host = Start(Config("VWD-3400", "SIM-BESSEL", "off", "", 1));
+            double[] signal;
+            try
+            {
+                WaitFor(host, "UV.FirmwareVersion", "3.10");
+                host.Run("UV.Autozero");
+                WaitFor(host, "UV_VIS_1.BaselineAbsorbance", "0.05");
+                host.Set("UV.FilterType", "Bessel");
+                signal = Acquire(host, 2.6);
+            }
+            finally
+            {
+                host.Stop();
+            }
+            // The second-order filter smooths the 400 mAU peak like the low-pass one; it neither
+            // amplifies the signal nor runs away.
+            Assert.True(signal.Length > 15, "points: " + signal.Length);
+            Assert.InRange(signal.Min(), -1.0, 1.0);
+            Assert.InRange(signal.Max(), 10.0, 400.0);
+        }
+
+        [Fact]
         public void HardwareBrowsingFindsTheAttachedDetector()
         {
             InstrumentHost host = Start(Config("VWD-3400", "SIM-BROWSE", "off", "", 1));
