@@ -184,6 +184,25 @@ namespace Mivotor.VWD3000.Tests
         }
 
         [Fact]
+        public void AverageOfOneChannelReachesItsSlot()
+        {
+            InstrumentHost host = Start(Config("VWD-3400", "SIM-AVERAGE", "off", "", 1));
+            try
+            {
+                WaitFor(host, "UV.FirmwareVersion", "3.10");
+                // The detector answers with the averages of all four channels; only B is set.
+                host.Set("UV.AdcAverage_B", "7");
+                Assert.Equal("7", WaitFor(host, "UV.AdcAverage_B", "7"));
+                Assert.NotEqual("7", host.GetValue("UV.AdcAverage_A"));
+                Assert.NotEqual("7", host.GetValue("UV.AdcAverage_C"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void HardwareBrowsingFindsTheAttachedDetector()
         {
             InstrumentHost host = Start(Config("VWD-3400", "SIM-BROWSE", "off", "", 1));
