@@ -203,6 +203,24 @@ namespace Mivotor.VWD3000.Tests
         }
 
         [Fact]
+        public void LampCounterReplySetsTheLampHours()
+        {
+            InstrumentHost host = Start(Config("VWD-3400", "", "off", "", 1));
+            try
+            {
+                var driver = (Mivotor.VWD3000.Driver)host.Driver;
+                // Warning and limit in quarter hours, then operating and burning time as h:mm.
+                driver.OnTextModeResponse(">WCnt=U,40,80,12:30,3:15\n");
+                Assert.Equal("3.25", host.GetValue("UV.UVLampOnTime"));
+                Assert.Empty(host.AuditTrail.Where(e => e.Contains("Unknown response")));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void HardwareBrowsingFindsTheAttachedDetector()
         {
             InstrumentHost host = Start(Config("VWD-3400", "SIM-BROWSE", "off", "", 1));
