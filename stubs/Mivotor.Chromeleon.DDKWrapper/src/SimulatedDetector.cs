@@ -28,7 +28,7 @@ namespace Mivotor.Chromeleon.DDKWrapper
             { "Dummy", "0,0,0,0" }, { "LPwrOn", "0,0" }, { "WSvc", "0,0,." }, { "WMS", "0,0" },
             { "FCtrlE", "E,0,0,0,0" }, { "FCtrlL", "L,0,0,0,-" }, { "WGDO", "O,0:00,0:00" }, { "WGDU", "U,0,0,0,0,0,0,0,0,0" }, { "WGDV", "V,0,0,0,0,0,0,0,0,0" },
             { "WIDO", "O,.,1,.,0,0" }, { "WIDU", "U,.,.,.,0,0,0,0:00" }, { "WIDV", "V,.,.,.,0,0,0,0:00" }, { "WIDf", "f,0,0,0,100,100" },
-            { "WIDM", "M,." }, { "WIDF", "F,.,.,.,." }, { "WQual", "0,0,0,.,\"\"" }, { "WCntS", "S,0:00,0:00,0,0,0:00" }, { "WCntU", "U,0,0,0,0" }, { "WCntV", "V,0,0,0,0" },
+            { "WIDM", "M,." }, { "WIDF", "F,.,.,.,." }, { "WQual", "0,0,0,.,\"\"" }, { "WCntS", "S,0:00,0:00,0,0,0:00" }, { "WCntU", "U,0,0,0:00,0:00" }, { "WCntV", "V,0,0,0:00,0:00" },
             { "WCntO", "O,0:00,0,0,0:00" }, { "WCntF", "F,0:00,0,0,0:00" }, { "WCntM", "M,0,0,0,0" },
         };
         private readonly StringBuilder m_line = new StringBuilder();
