@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 {
                     // Switching back to a single trace takes the number still shown in the box, by
                     // default 1.
-                    m_Parameters.TraceNumber = (int)m_TraceNoNumericUpDown.Value;
+                    m_Parameters.TraceNumber = (int)Math.Min(m_TraceNoNumericUpDown.Value, int.MaxValue);
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         {
             if (m_Parameters != null)
             {
-                m_Parameters.TraceNumber = (int)m_TraceNoNumericUpDown.Value;
+                m_Parameters.TraceNumber = (int)Math.Min(m_TraceNoNumericUpDown.Value, int.MaxValue);
             }
         }
 
