@@ -594,7 +594,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Fraction
                 return ReportUtilities.Error(FractionVariableResources.ERR_NO_CHROMATOGRAM);
 
             //Check if first argument is a string, which determines the peak.
-            if (!arguments[0].IsString)
+            if (arguments.Count > 0 && !arguments[0].IsString)
                 return ReportUtilities.Error(FractionVariableResources.ERR_PARAMETER_WRONG_TYPE);
 
             string channelName;
