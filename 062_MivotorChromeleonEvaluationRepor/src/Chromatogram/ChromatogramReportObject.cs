@@ -1015,8 +1015,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 				return errorableResults.ToReportValue();
 			var results = errorableResults.Value;
 
-			// The first argument is required and used without a count check, so calling autoNoise
-			// with no arguments throws.
+			// The first argument is required; calling autoNoise with no arguments is a parameter
+			// count error.
+			if (arguments.Count < 1)
+				return InvalidParameterCountError(1, 2);
 			switch (arguments[0].StringValue.ToLower())
 			{
 				case "actual":
@@ -1070,6 +1072,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			if (errorableResults.HasError)
 				return errorableResults.ToReportValue();
 
+			// The time is required; without it this is a parameter count error.
+			if (arguments.Count < 1)
+				return InvalidParameterCountError(1);
 			var results = errorableResults.Value;
 			var derivatives = results.CreateDynamicDerivatives(Chromatogram.SignalReader);
 			// Times before the first derivative point cannot be mapped to an index, so they give a
