@@ -58,6 +58,28 @@ namespace Chromeleon.Tests.ChemStationImport
             }
         }
 
+        /// <summary>
+        /// Sequence folders of the same name in two folders given to the importer stay two sequences,
+        /// each with the sample folders of its own folder.
+        /// </summary>
+        [Fact]
+        public void SequenceFoldersOfOneNameInTwoFoldersGiveATaskEach()
+        {
+            string[] folders = new[] { "A", "B" }.Select(f => Path.Combine(m_Folder, f)).ToArray();
+            foreach (string folder in folders)
+            {
+                string sample = Path.Combine(folder, "Seq", "S1.D");
+                Directory.CreateDirectory(sample);
+                ImportTestFiles.WriteChemStationSignal(Path.Combine(sample, "DAD1A.ch"));
+            }
+
+            var tasks = ImporterTests.ImportTasks(new Uri("chrom://localhost/Vault/Import"), folders);
+
+            Assert.Equal(2, tasks.Count);
+            Assert.All(tasks, task => Assert.Equal("Seq", task.Name));
+            Assert.Equal(folders, tasks.Select(task => Assert.Single(task.Files).Directory.Parent.Parent.FullName).OrderBy(f => f));
+        }
+
         /// <summary>A file that is no ChemStation signal file is refused with the plug-in's message.</summary>
         [Fact]
         public void FileOfAnotherFormatIsRefusedWithThePluginMessage()
