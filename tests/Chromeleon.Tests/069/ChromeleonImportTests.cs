@@ -80,5 +80,25 @@ namespace Chromeleon.Tests.ChromeleonImport
                 Assert.Equal(ImportTestFiles.Values, injection.Signals.Values.Single().SignalReader.Select(p => p.Y));
             }
         }
+
+        /// <summary>
+        /// Two archives imported together are restored one after the other by the same plug-in, and
+        /// each import gives only the items of its own archive.
+        /// </summary>
+        [Fact]
+        public void EachOfTwoArchivesGivesOnlyItsOwnItems()
+        {
+            using (var vault = new ImportVault())
+            {
+                string first = BackUpSequence(vault);
+                string second = Path.Combine(m_Folder, "run2.cmbx");
+                File.Copy(first, second);
+                var tasks = ImporterTests.ImportTasks(vault.FolderUrl, first, second);
+                Assert.Equal(2, tasks.Count);
+
+                foreach (ImportTask task in tasks)
+                    Assert.Single(task.Run());
+            }
+        }
     }
 }
