@@ -80,6 +80,34 @@ namespace Chromeleon.Tests.ChemStationImport
             Assert.Equal(folders, tasks.Select(task => Assert.Single(task.Files).Directory.Parent.Parent.FullName).OrderBy(f => f));
         }
 
+        /// <summary>
+        /// A method folder given for sample folders is a method (*.M) folder only when its path ends in
+        /// ".M": a project folder such as "Lab.Methods" without a method folder in it gives no method,
+        /// and the samples are imported without one.
+        /// </summary>
+        [Fact]
+        public void ProjectFolderWithADotMInItsNameIsNoMethodFolder()
+        {
+            string[] files = new[] { "S1.D", "S2.D" }.Select(f => Path.Combine(m_Folder, "Seq", f, "DAD1A.ch")).ToArray();
+            foreach (string file in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                ImportTestFiles.WriteChemStationSignal(file);
+            }
+            string project = Path.Combine(m_Folder, "Lab.Methods");
+            Directory.CreateDirectory(project);
+            using (var vault = new ImportVault())
+            {
+                IImportPluginInfo plugin = new ImportAddinManager().GetImportPlugins().Single(p => p.Id == "ChemStationImporter");
+                var task = new ImportTask(files.Select(f => new FileInfo(f)), vault.FolderUrl, plugin, "Seq", project, null, null);
+                Assert.Single(task.Run());
+
+                ISequence sequence = vault.ImportedSequence();
+                Assert.Equal(2, sequence.Injections.Count);
+                Assert.All(sequence.Injections.Cast<IInjection>(), injection => Assert.Null(injection.ProcessingMethod));
+            }
+        }
+
         /// <summary>A file that is no ChemStation signal file is refused with the plug-in's message.</summary>
         [Fact]
         public void FileOfAnotherFormatIsRefusedWithThePluginMessage()
