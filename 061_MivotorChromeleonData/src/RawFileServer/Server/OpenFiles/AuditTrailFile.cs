@@ -47,6 +47,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         if(Appended && m_CommittedLength.HasValue)
           source = new SubStream(mainFile, m_CommittedLength.Value);
 
+        try
+        {
         switch(FileId.TypeEx)
         {
           case FileIdentification.FileTypeEx.UncompressedAuditTrail:
@@ -55,6 +57,13 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
           case FileIdentification.FileTypeEx.CompressedAuditTrail:
             AuditTrailCompression.Uncompress(source, readFile);
             break;
+        }
+        }
+        catch
+        {
+          // A conversion that throws closes the partly filled file, so the next read converts anew.
+          m_TempReadFile.Close();
+          throw;
         }
         // Records the converted length so that Rollback can cut the temp read file back to it.
         m_TempReadFile.LastCommittedLength = m_TempReadFile.Length;
