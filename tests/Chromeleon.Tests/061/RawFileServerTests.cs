@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
 using Brimerel.Chromeleon;
 using Mivotor.Chromeleon.Common;
 using Mivotor.Chromeleon.Data.Common;
@@ -57,6 +59,67 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
                 RawFileServerCoreModule.Instance.InstallDatasource(new InstallDatasourceCommand(vault, false));
                 scope.Dispose();
                 Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void AuditTrailAppendedAfterAReadFollowsTheEarlierBlocks()
+        {
+            using (var vault = new Vault())
+            {
+                FileIdentification file = vault.CreateAuditTrail();
+                byte[] first = Encoding.UTF8.GetBytes("<CmData><Message>first</Message></CmData>");
+                byte[] second = Encoding.UTF8.GetBytes("<CmData><Message>second</Message></CmData>");
+                vault.AddAndCommit(file, first);
+
+                // A client reads the start of the trail before the next messages are appended.
+                Assert.Equal(first.Take(5), vault.Service.GetFileData(new GetFileDataCommand(file, 0, 5, Guid.Empty)).Data);
+                vault.AddAndCommit(file, second);
+
+                Assert.Equal(first.Concat(second), vault.Service.GetFileData(new GetFileDataCommand(file, 0, 1000, Guid.Empty)).Data);
+            }
+        }
+
+        /// <summary>A data vault in a folder of its own, connected through the raw file service.</summary>
+        private sealed class Vault : IDisposable
+        {
+            private readonly string m_Root = Path.Combine(Path.GetTempPath(), "061-vault-" + Guid.NewGuid().ToString("N"));
+            private readonly ServiceLocatorScope m_Scope = new ServiceLocatorScope();
+
+            public readonly string Name = "Vault" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            public readonly RawFileServiceExtImplementation Service = new RawFileServiceExtImplementation();
+
+            public Vault()
+            {
+                Directory.CreateDirectory(m_Root);
+                m_Scope.AddService<ITimeProvider>(new StandardTimeProvider());
+                var install = new InstallDatasourceCommand(new DatasourceDiscoveryInformation(Name, Guid.NewGuid(), m_Root, SchemaVersions.VersionWithCompressedAuditTrail));
+                Service.Connect(new XmlSerializationAdapter<HandShakeCommand>(new HandShakeCommand(ProductInfo.DataLayerVersion, install)));
+            }
+
+            public FileIdentification CreateAuditTrail()
+            {
+                var created = Service.CreateFile(new XmlSerializationAdapter<CreateFileCommand>(
+                    new CreateFileCommand(Name, Guid.Empty, FileIdentification.FileType.RawFile, FileIdentification.FileTypeEx.UncompressedAuditTrail))).DataObject;
+                Finish(created.TransactionId, true, true);
+                return created.NewFile;
+            }
+
+            public void AddAndCommit(FileIdentification file, byte[] data)
+            {
+                Finish(Service.AddFileData(new AddFileDataCommand(file, Guid.Empty, data)).TransactionId, true, true);
+            }
+
+            public void Finish(Guid transactionId, bool commit, bool rollback)
+            {
+                Service.FinishTransaction(new XmlSerializationAdapter<FinishTransactionCommand>(new FinishTransactionCommand(Name, transactionId, commit, rollback)));
+            }
+
+            public void Dispose()
+            {
+                RawFileServerCoreModule.Instance.InstallDatasource(new InstallDatasourceCommand(Name, false));
+                m_Scope.Dispose();
+                Directory.Delete(m_Root, true);
             }
         }
 
