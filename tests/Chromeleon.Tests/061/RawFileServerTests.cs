@@ -80,6 +80,31 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
             }
         }
 
+        [Fact]
+        public void CommitThatFailsWithoutRollbackLeavesTheTransactionToTheClient()
+        {
+            using (var vault = new Vault())
+            {
+                FileIdentification file = vault.CreateAuditTrail();
+                byte[] trail = Encoding.UTF8.GetBytes("<CmData><Message>first</Message></CmData>");
+                vault.AddAndCommit(file, trail);
+
+                // Data in the compressed form that holds no audit trail block cannot be committed.
+                var compressed = new FileIdentification(vault.Name, file.FileId, null, FileIdentification.FileTypeEx.CompressedAuditTrail);
+                Guid transactionId = vault.Service.AddFileData(new AddFileDataCommand(compressed, Guid.Empty, new byte[] { 1, 2, 3, 4 })).TransactionId;
+                Assert.ThrowsAny<Exception>(() => vault.Finish(transactionId, true, false));
+
+                // The transaction stays open, so the client can roll it back; the file is then free.
+                vault.Finish(transactionId, false, true);
+                InstalledDatasource datasource = RawFileServerCoreModule.Instance.Unittest_Datasources[vault.Name.ToUpperInvariant()];
+                using (var handle = datasource.OpenEntities.GetOrOpenEntity(file))
+                {
+                    Assert.Equal(1, handle.Entity.AccessingThreads);
+                }
+                Assert.Equal(trail, vault.Service.GetFileData(new GetFileDataCommand(file, 0, 1000, Guid.Empty)).Data);
+            }
+        }
+
         /// <summary>A data vault in a folder of its own, connected through the raw file service.</summary>
         private sealed class Vault : IDisposable
         {
