@@ -105,6 +105,12 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.Tests
             }
         }
 
+        [Fact]
+        public void ContentShorterThanAHeaderIsOfUnknownType()
+        {
+            Assert.Equal(FileIdentification.FileTypeEx.UnknownEnumValue, Utilities.AnalyzeContent(new MemoryStream(new byte[] { 1, 2, 3, 4 })));
+        }
+
         /// <summary>A data vault in a folder of its own, connected through the raw file service.</summary>
         private sealed class Vault : IDisposable
         {
