@@ -998,6 +998,8 @@ namespace Agilent.ICF.Driver
                 {
                     if (info.Acquire)
                     {
+                        // Spectrum acquisition counts as pending only when a device was found
+                        // for an acquired spectrum signal.
                         ICFSpectrumSignalForDADDevice dev = m_myDriver.FindChannel3D(info);
                         if (dev != null)
                         {
@@ -1017,8 +1019,6 @@ namespace Agilent.ICF.Driver
                                 AddReport("Spectrum Signal " + SignalName(info) + " without corresponding CM device");
                             }
                         }
-                        // Spectrum acquisition counts as pending only when a device was found
-                        // for an acquired spectrum signal.
                     }
                     AddReport("Spectrum Signal " + SignalName(info) + " = " + (info.Acquire ? "acquire" : "ignore"));
                 }

@@ -428,9 +428,6 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
         {
           SpectrumCreationData spectrumCreationData = new SpectrumCreationData();
           spectrumCreationData.TimeUnit = "Min";
-          // The second assignment repeats the first, so the time unit stored is minutes, matching
-          // the converted retention time.
-          spectrumCreationData.TimeUnit = "Min";
           spectrumCreationData.SignalAxisUnit = libSpec.Dimension;
           spectrumCreationData.Comment = libSpec.Comment;
           // This converts hundredths of a second to minutes, for example 9000 / 6000 gives 1.5.

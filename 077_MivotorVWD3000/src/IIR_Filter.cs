@@ -5,8 +5,9 @@ namespace Mivotor.VWD3000
     
     /// <summary>
     /// Cascaded IIR smoothing of the detector signal. Taps a[0..5] and b[1..5] are applied to up to
-    /// five past inputs and outputs. Pass 1 fills the low taps, and pass 2 fills a[5..7] and
-    /// b[6..7] for filter 3. The history and coefficients are guarded by thisLock.
+    /// five past inputs and outputs. Pass 1 fills the low taps, and for filter 3 pass 2 cascades a
+    /// second section into them (the device copy keeps that section in A[5..7] and B[6..7]). The
+    /// history and coefficients are guarded by thisLock.
     /// </summary>
     internal class IIR_Filter
     {
@@ -160,8 +161,8 @@ namespace Mivotor.VWD3000
         
         /// <summary>
         /// Only filter 3 has a second section here; other known filter values leave its
-        /// coefficients as they are. It must run after pass 1, because pass 1 has already reset the
-        /// values it overwrites.
+        /// coefficients as they are. It must run once, right after pass 1, because it cascades onto
+        /// the section that pass 1 has just written.
         /// </summary>
         internal void CalculateCoefficientsForPass2(double ResponseTimeS, double DataCollectionRateHz)
         {

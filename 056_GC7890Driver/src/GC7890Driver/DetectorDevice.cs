@@ -1424,7 +1424,8 @@ namespace GC7890Driver
         }
 
         /// <summary>
-        /// Stops the reader, removes the status subscription and closes the data socket.
+        /// Stops the reader and closes the data socket; the status subscription goes with the
+        /// status manager, which DeviceManager.Dispose disposes next.
         /// </summary>
         public void Dispose()
         {
@@ -1435,8 +1436,6 @@ namespace GC7890Driver
             {
                 m_reader.Stop();
             }
-
-            DeviceManager.StatusManager.OnNewSymbolStatus -= OnGCStatusUpdate;
 
             if (m_DataSocket != null)
             {

@@ -109,9 +109,13 @@ namespace GC7890Driver
                 // make the FuelFlowCtrl symbol dependend on the FID flame
 
                 if (m_FuelFlowCtrl != null)
+                {
                     m_FlameCtrl.Attach(m_FuelFlowCtrl.OnPropertyCallback, null);
+                }
                 if (m_UtilFlowCtrl != null)
+                {
                     m_FlameCtrl.Attach(m_UtilFlowCtrl.OnPropertyCallback, null);
+                }
 
                 m_FlameCtrl.InitialUpdate((int)(OnOffState.Off));
                 // Initial lit offset of 5 must lie within the configured

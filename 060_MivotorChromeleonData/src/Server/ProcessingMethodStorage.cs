@@ -168,14 +168,10 @@ namespace Mivotor.Chromeleon.Data.Server
 			{
 				yield return tempValue;
 			}
-			// After all of the base values, one for each column GetVersionColumns adds: an empty
-			// string, then false, and false again for the obsolete column if the schema uses it.
+			// After all of the base values, two more follow in this order: an empty string, then
+			// false.
 			yield return string.Empty;
 			yield return false;
-			if (DatabaseSchema.IsUsedBySchema(DatabaseSchema.ProcessingMethodScreeningSearchInAllSpectraLibrariesColumnObsolete, schemaVersion))
-			{
-				yield return false;
-			}
 		}
 
 		protected override bool IsLinkSource => true;

@@ -128,7 +128,6 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
 
                         radioButton.Office2007ColorScheme = Office2007Theme.Managed;
                         radioButton.Style = RadioButtonAdvStyle.Standard;
-                        radioButton.Location = new Point(0, buttonY);
                         radioButton.Width = radioButtonsPanel.Width;
                         radioButton.Text = buttonText;
                         radioButton.Tag = enumValue;

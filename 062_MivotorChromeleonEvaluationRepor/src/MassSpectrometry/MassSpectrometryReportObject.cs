@@ -134,8 +134,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
             string channel;
 
             // The cache key holds the injection id plus the channel name and peak number when the
-            // name parses as a Guid, else the peak number. Without a peak it holds only the id, so run-wide and per-peak
-            // counts are kept apart.
+            // name parses as a Guid, else the peak number. Without a peak it holds only the id, so
+            // run-wide and per-peak counts are kept apart.
             if (Peak != null)
             {
               Guid guidName;

@@ -99,8 +99,6 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         public double Time { get; set; }
         public int NumPoints { get; set; }
 
-        private IParserLocalization parseLocalization;
-
         /// <summary>
         /// Defaults equal the formula with only a mode given; ToArgumentStrings leaves out the
         /// noise method and interval part when they still hold these values.
@@ -129,12 +127,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         /// On failure this sets the error and returns 0, which the caller still stores; the error
         /// ends the parse loop.
         /// </summary>
-        private double TryGetNumeric(ParameterParseResult result, string argument)
+        private double TryGetNumeric(ParameterParseResult result, string argument, IParserLocalization localization)
         {
             double value;
             // The argument is parsed with the localization format, as ToArgumentStrings writes
             // numbers with it and the injection number invariantly.
-            if (!double.TryParse(argument, NumberStyles.Float | NumberStyles.AllowThousands, parseLocalization.NumberFormat, out value))
+            if (!double.TryParse(argument, NumberStyles.Float | NumberStyles.AllowThousands, localization.NumberFormat, out value))
             {
                 result.Error = "numeric value expected";
             }
@@ -149,7 +147,6 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // Resetting first means values from an earlier parse never survive into a shorter
             // argument list.
             InitializeDefaults();
-            parseLocalization = localization;
 
             if (arguments.Length > 0)
             {
@@ -206,7 +203,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                             break;
                         case State.InjectionNumber:
                             // A fractional number is truncated toward zero by the cast.
-                            InjectionNumber = (int) TryGetNumeric(result, argument);
+                            InjectionNumber = (int) TryGetNumeric(result, argument, localization);
                             state = State.NoiseOrIntervalMode;
                             break;
 
@@ -256,7 +253,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                             }
                             break;
                         case State.Factor:
-                            Factor = TryGetNumeric(result, argument);
+                            Factor = TryGetNumeric(result, argument, localization);
                             state = State.Width;
                             break;
                         case State.Width:
@@ -265,19 +262,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                             state = State.Final;
                             break;
                         case State.Start:
-                            Start = TryGetNumeric(result, argument);
+                            Start = TryGetNumeric(result, argument, localization);
                             state = State.End;
                             break;
                         case State.End:
-                            End = TryGetNumeric(result, argument);
+                            End = TryGetNumeric(result, argument, localization);
                             state = State.Final;
                             break;
                         case State.Time:
-                            Time = TryGetNumeric(result, argument);
+                            Time = TryGetNumeric(result, argument, localization);
                             state = State.NumPoints;
                             break;
                         case State.NumPoints:
-                            NumPoints = (int) TryGetNumeric(result, argument);
+                            NumPoints = (int) TryGetNumeric(result, argument, localization);
                             state = State.Final;
                             break;
                         default:

@@ -32,10 +32,10 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
     public void Start()
     {
-      // The period int.MaxValue effectively makes this one-shot; each tick rearms it after the
-      // worker finishes, so runs never overlap and the pause counts from the end of a run.
       // Created before the timer is armed, so the first tick always sees it.
       m_Stopped = new ManualResetEvent(false);
+      // The period int.MaxValue effectively makes this one-shot; each tick rearms it after the
+      // worker finishes, so runs never overlap and the pause counts from the end of a run.
       m_Timer = new Timer(OnTick, null, Timeout.Infinite, int.MaxValue);
       m_Timer.Change((int) 0, int.MaxValue);
     }

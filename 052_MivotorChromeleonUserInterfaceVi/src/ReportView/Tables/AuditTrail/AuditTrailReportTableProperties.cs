@@ -45,8 +45,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         /// <summary>
-        /// The level, run, precondition, time-of-day and device settings are taken from the template. The
-        /// new instance starts with its own adapter, no Changed subscribers and no extension data.
+        /// The level, run, precondition, time-of-day and device settings are taken from the
+        /// template. The new instance starts with its own adapter, no Changed subscribers and no
+        /// extension data.
         /// </summary>
         public AuditTrailReportTableProperties(AuditTrailReportTableProperties template)
         {

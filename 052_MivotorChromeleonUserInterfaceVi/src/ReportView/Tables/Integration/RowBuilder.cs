@@ -402,7 +402,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         /// <summary>
-        /// The first chromatogram of each TraceId adds all its rows as they are. Later
+        /// Without addToTablePeaks every chromatogram only attaches its peaks to the existing rows.
+        /// Otherwise the first chromatogram of each TraceId adds all its rows as they are. Later
         /// chromatograms of the same trace are matched only against that trace's rows. Their new
         /// rows are added to both lists, so the trace's row set stays complete.
         /// </summary>

@@ -49,15 +49,15 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
 
         try
         {
-        switch(FileId.TypeEx)
-        {
-          case FileIdentification.FileTypeEx.UncompressedAuditTrail:
-            AuditTrailCompression.Compress(source, readFile);
-            break;
-          case FileIdentification.FileTypeEx.CompressedAuditTrail:
-            AuditTrailCompression.Uncompress(source, readFile);
-            break;
-        }
+          switch(FileId.TypeEx)
+          {
+            case FileIdentification.FileTypeEx.UncompressedAuditTrail:
+              AuditTrailCompression.Compress(source, readFile);
+              break;
+            case FileIdentification.FileTypeEx.CompressedAuditTrail:
+              AuditTrailCompression.Uncompress(source, readFile);
+              break;
+          }
         }
         catch
         {

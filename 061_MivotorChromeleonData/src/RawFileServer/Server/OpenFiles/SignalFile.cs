@@ -177,30 +177,29 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
         m_TempReadStreams.Add(targetFormat, tempFile);
         try
         {
-        var source = MainFile.GetOrOpen();
-        source.Seek(0, SeekOrigin.Begin); // Make sure all bytes are read during conversion.
-        Stream sourceStream = source; 
-        // While appending, only the committed prefix is converted, so other transactions see a
-        // result that does not depend on how the uncommitted data was chunked.
-        if (Appended && m_CommittedLength != null)
-        {
-          // In case of appending there may be new data in the stream which was not already read from the disk/flushed. 
-          // Furthermore, if the conversion is large rest of the data could also be written to the disk (e.g. eventlog).
-          // Without this if clause, the committed length would not have a meaning and the generated data might differ
-          // according to the chunking. 
-          sourceStream = new SubStream(source, m_CommittedLength.Value);
-        }
+          var source = MainFile.GetOrOpen();
+          source.Seek(0, SeekOrigin.Begin); // Make sure all bytes are read during conversion.
+          Stream sourceStream = source; 
+          // While appending, only the committed prefix is converted, so other transactions see a
+          // result that does not depend on how the uncommitted data was chunked.
+          if (Appended && m_CommittedLength != null)
+          {
+            // In case of appending there may be new data in the stream which was not already read from the disk/flushed. 
+            // Furthermore, if the conversion is large rest of the data could also be written to the disk (e.g. eventlog).
+            // Without this if clause, the committed length would not have a meaning and the generated data might differ
+            // according to the chunking. 
+            sourceStream = new SubStream(source, m_CommittedLength.Value);
+          }
 
-        // Unittest_Convert is a special conversion for testing TransferSegmentHandler#Read without the wcf implementation.
-        if (Format.Encoding == -1)
-        {
-          Unittest_Convert(sourceStream, tempFile.GetOrOpen());
-        }
-        else
-        {
-          SignalStreamConverter.Convert(sourceStream, null, tempFile.GetOrOpen(), targetFormat.Encoding);
-        }
-        
+          // Unittest_Convert is a special conversion for testing TransferSegmentHandler#Read without the wcf implementation.
+          if (Format.Encoding == -1)
+          {
+            Unittest_Convert(sourceStream, tempFile.GetOrOpen());
+          }
+          else
+          {
+            SignalStreamConverter.Convert(sourceStream, null, tempFile.GetOrOpen(), targetFormat.Encoding);
+          }
         }
         catch
         {

@@ -277,8 +277,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout
             else
             {
                 m_NavigationList.Items.Remove(m_ReportDefinitionItem);
-                // Removing and re-adding moves the report template caption after any caption created
-                // just above, keeping it last as in the constructor.
+                // Removing and re-adding moves the report template caption after any caption
+                // created just above, keeping it last as in the constructor.
                 m_NavigationList.Items.Add(m_ReportDefinitionItem);
             }
         }
