@@ -111,6 +111,12 @@ namespace Mivotor.Chromeleon.Data
             List<DataItem> items = TransactionedItems.ToList();
             foreach (DataItem item in items)
             {
+                // An item moved out of its parent without a new one (Parent set to null) leaves the
+                // vault: it is stored, and audited, as deleted (the Studio counts it so, too).
+                if (item.Moved && !item.Recursive && item.ParentInternal == null)
+                {
+                    item.Deleted = true;
+                }
                 item.OnCommitting();
             }
 

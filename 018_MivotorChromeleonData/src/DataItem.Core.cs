@@ -382,7 +382,8 @@ namespace Mivotor.Chromeleon.Data
         {
             get
             {
-                DataItem parent = m_Parent as DataItem;
+                // An item moved out of its parent is still stored through its old one.
+                DataItem parent = (m_Parent ?? (OldParentIsValid ? OldParent : null)) as DataItem;
                 return parent == null ? null : parent.ConnectionAdapter;
             }
         }

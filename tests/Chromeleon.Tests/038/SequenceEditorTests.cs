@@ -263,11 +263,23 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
                         .Invoke(null, new object[] { editor, new[] { sequence.Injections[0].Url }, false, false, (Action)(() => { }), (Action<ISequence>)(s => { }) });
 
                     Assert.Equal(new[] { "Blank", "Sample", "Blank", "Check" }, sequence.Injections.Cast<IInjection>().Select(injection => injection.Name));
+
+                    // saved with the Studio's save button (its save dialog confirmed)
+                    ClickWhenShown("buttonAdvOk");
+                    Field<ToolStripButton>(frame.Window, "m_SaveButton").PerformClick();
+                    Pump();
                 }
                 finally
                 {
                     FrameManager.CloseAllOpenFrames(CloseReason.ApplicationExitCall);
                 }
+            }
+
+            // another client reads the pasted-over row back; the overwritten injection is gone
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                Assert.Equal(new[] { "Blank", "Sample", "Blank", "Check" }, sequence.Injections.Cast<IInjection>().Select(injection => injection.Name));
             }
         }
 
