@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Help
         {
             s_Logger.Info("Display the table of contents for the Chromeleon online help");
             bool shown = ExecuteCommand(ctrl, HtmlHelpCommand.HH_DISPLAY_TOC, 0);
-            if (shown && (int)actId != 0)
+            if (shown && actId != HelpTopicId.None)
             {
                 shown = ExecuteCommand(ctrl, HtmlHelpCommand.HH_HELP_CONTEXT, (int)actId);
             }

@@ -45,8 +45,8 @@ namespace Brimerel.DataImport.AnDiImportPlugin
         }
 
         /// <summary>
-        /// Writes the XML to a new temporary file and returns it. The caller owns that file and
-        /// must delete it.
+        /// Writes the XML to a new temporary file and returns it, or null when nothing was written
+        /// (the empty file is deleted). The caller owns a returned file and must delete it.
         /// </summary>
         private static FileInfo ConvertAnDiFile(IGRAMSFileConvert fileConvert, string sourcePath)
         {

@@ -435,7 +435,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
       if (m_ReportFormulaChangeCommandTarget == null)
         return;
       var command = new ChangeCommand<bool>("UpdatePropertyPage", "UpdatePropertyPage", "not used", "not used", true, false);
-      ReportFormulaChangeCommandTarget.TryExecuteCommand(command);
+      m_ReportFormulaChangeCommandTarget.TryExecuteCommand(command);
     }
 
     private void InitAcceleratorKeys()

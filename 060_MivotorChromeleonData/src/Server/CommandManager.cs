@@ -62,8 +62,7 @@ namespace Mivotor.Chromeleon.Data.Server
         /// Orders tables so that a master table comes before the tables whose foreign keys
         /// reference it. For each position, it swaps in a later item that must precede the
         /// current one and scans the later items again, a bounded number of times, then moves on
-        /// to the next position. Items that compare as 0 keep their
-        /// input order.
+        /// to the next position.
         /// </summary>
         private static ICollection<T> SortTables<T>(IEnumerable<T> tables, Comparison<T> comparison)
         {

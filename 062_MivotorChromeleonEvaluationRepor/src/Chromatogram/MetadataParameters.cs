@@ -21,9 +21,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                     && chromatogram.SignalReader.Metadata != null)
                 {
                     var metadataItems = chromatogram.SignalReader.Metadata.MetadataItems;
-                    // If no item has this short name the base result is used; the match ignores case.
+                    // If no item has this short name, the base result is used; the match ignores
+                    // case.
                     IMetadataItem metadataItem = metadataItems.FirstOrDefault(i => string.Equals(i.ShortName, Name,
-                                                                                        StringComparison.OrdinalIgnoreCase));
+                                                                                                 StringComparison.OrdinalIgnoreCase));
                     if (metadataItem != null)
                         return metadataItem.Unit.Quote();
                 }

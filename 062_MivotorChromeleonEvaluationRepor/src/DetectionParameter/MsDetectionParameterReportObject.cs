@@ -343,7 +343,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 			foreach (var ds in settings.ChromeleonClassic.Reverse().OrderByDescending(s => s.RetentionTime.Value ?? 0))
 			{
 				// The latest entry that has this parameter name and passes the time, channel and
-				// injection checks wins. Of entries at the same time the last stored wins, as in detection.
+				// injection checks wins. Of entries at the same time the last stored wins, as in
+				// detection.
 				if (ds.ParameterName == classicName && CheckDetectionSetting(ds))
 				{
 					return CreateReportValue(ds.ParameterValue);

@@ -143,7 +143,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
                 // falls through to the invalid-value error.
                 var points = GetDataPoints(valueType, valueOrdinal).ToList();
                 if (points.Count == 0)
-                    return new Errorable<SpectrumDataReportObject>(ReportUtilities.InvalidParameterValueException(valueOrdinal.ToString()));
+                    return new Errorable<SpectrumDataReportObject>(ReportUtilities.InvalidParameterValueException(valueOrdinal));
                 double mass = points.Average(point => point.X);
                 return new ReportValue(mass);
             default:

@@ -290,7 +290,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
               if (header != null && string.Equals(header.Label.Trim(s_TrimChars), fieldName, StringComparison.InvariantCultureIgnoreCase))
               {
                 var entryIndex = (int)retrieveOptionValue - 1;
-                if (entryIndex >= 0 && entryIndex < log.Entries.Count())
+                if (entryIndex >= 0 && entryIndex < log.Entries.Length)
                 {
                   value = log.Entries[entryIndex].Values[fieldIndex];
                 }

@@ -72,7 +72,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                         // Formula, header and unit are written as on the single-property path, with
                         // empty values turned into NoValue.
                         model.ReplaceColumnSettingsWith(GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantFormula),
-                            GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantHeader), GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantUnit),
+                            GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantHeader),
+                            GetFormulaOrNoValue(formulaLinesMediator.CultureInvariantUnit),
                             formulaLinesMediator.CultureInvariantFormat,
                             formulaLinesMediator.CultureInvariantInjectionHeader,
                             formulaLinesMediator.CultureInvariantChannelHeader,

@@ -189,7 +189,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                                 Monitor.Exit(file.SyncObject);
                             }
 
-                            // Dispose all handles (i.e. release ownerships) unless the transaction stays active
+                            // Dispose all handles (i.e. release ownerships) unless the transaction
+                            // stays active
                             if (exception == null || rollbackOnError) {
                                 foreach (EntityHandle handle in handles) {
                                     handle.Dispose();

@@ -1028,7 +1028,8 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
           try
           {
             Monitor.TryEnter(entry, ref lockTaken);
-            // In-use entries and entries held by another thread are skipped and do not count toward the amount freed.
+            // In-use entries and entries held by another thread are skipped and do not count
+            // toward the amount freed.
             if ( !lockTaken || entry.InUse ) // Can't remove files which are currently in use.
             {
               continue;

@@ -106,7 +106,6 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                             TransactionIsAlreadyRollbacked = true
                         };
                     }
-                    // if rollback went wrong it stands that the transaction cannot be processed
                     else
                     {
                         // A failed result keeps its own error; only one still reading as successful
@@ -116,6 +115,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
                             result.Success = false;
                             result.ErrorMessage = ex.Message;
                         }
+                        // if rollback went wrong it stands that the transaction cannot be processed
                         if (!result.TransactionIsAlreadyRollbacked && commitExecutor != null)
                         {
                             commitExecutor.Rollback();
