@@ -1,5 +1,5 @@
 // Written from the callers in 023 and 038 (the data navigator's and the data browser's drop, restore,
-// recycle and raw data deletion of data items), beside the copy, cut, paste and delete of ClipboardManager.2.cs.
+// recycle and raw data deletion of data items), beside the copy, cut, paste and delete of ClipboardManager.CopyPaste.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
