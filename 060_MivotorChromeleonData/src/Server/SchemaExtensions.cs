@@ -221,7 +221,7 @@ namespace Mivotor.Chromeleon.Data.Server
             column.ExtendedProperties[RecalledSchemaVersionPropertyKey] = version;
         }
 
-        // IsUsedBySchema is DatabaseSchema.IsUsedBySchema (DatabaseSchema.2.cs; one copy is built).
+        // IsUsedBySchema is DatabaseSchema.IsUsedBySchema (DatabaseSchema.ExtensionMethods.cs; one copy is built).
 
         public static string ColumnType(this DataColumn column)
         {
