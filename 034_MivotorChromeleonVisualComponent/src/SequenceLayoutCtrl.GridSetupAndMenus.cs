@@ -1,9 +1,9 @@
 // The constructor of SequenceLayoutCtrl and the handlers and helpers its designer part and its other
-// pieces (SequenceLayoutCtrl.cs to SequenceLayoutCtrl.6.cs) call and none of them holds, written from
-// those callers: the grid's cell models, table style, groups by sample category (with a hidden
-// placeholder sample for each category that holds none, so that samples can be inserted there), the
-// chromatogram and placeholder columns, the preview pane, the instrument the preview places samples on,
-// the context menus of the grid.
+// pieces (SequenceLayoutCtrl.cs and its Clipboard, InsertAndFill, ValidateAndDispose, Fields and
+// Initialize pieces) call and none of them holds, written from those callers: the grid's cell models,
+// table style, groups by sample category (with a hidden placeholder sample for each category that holds
+// none, so that samples can be inserted there), the chromatogram and placeholder columns, the preview
+// pane, the instrument the preview places samples on, the context menus of the grid.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,6 @@
 // The fields and state of SequenceLayoutCtrl that its other pieces use and none of them declares,
-// written from their callers in SequenceLayoutCtrl.cs to SequenceLayoutCtrl.4.cs.
+// written from their callers in SequenceLayoutCtrl.cs, SequenceLayoutCtrl.Clipboard.cs,
+// SequenceLayoutCtrl.InsertAndFill.cs and SequenceLayoutCtrl.ValidateAndDispose.cs.
 using System.Collections.Generic;
 using System.ComponentModel;
 using log4net;

@@ -1,6 +1,7 @@
 // The set-up of SequenceLayoutCtrl from its editor context and the handlers its designer part and
 // its pieces subscribe that no piece held, written from their callers (the designer part,
-// Dispose in SequenceLayoutCtrl.4.cs, ReinitializeControls and UpdatePreview in SequenceLayoutCtrl.3.cs).
+// Dispose in SequenceLayoutCtrl.ValidateAndDispose.cs, ReinitializeControls and UpdatePreview in
+// SequenceLayoutCtrl.InsertAndFill.cs).
 using System;
 using System.Xml;
 using Mivotor.Chromeleon.Data;
