@@ -1,481 +1,188 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Globalization;
+using System.Linq;
+using Mivotor.Chromeleon.Data.Common;
+
+
 
 namespace Mivotor.Chromeleon.Data.Server
 {
-    /// <summary>
-    /// Identifies an application-side column type, with IsLong marking unbounded strings and byte
-    /// arrays; two instances are equal when both the type and the flag match.
-    /// </summary>
-    class ApplicationDataType
-    {
-        #region Initialisation
-
-        /// <summary>
-        /// Creates a new instance of the <see cref="ApplicationDataType"/> class.
-        /// </summary>
-        /// <param name="type">
-        /// The type of application data.
-        /// </param>
-        /// <param name="isLong">
-        /// true if the data is a long string (BLOB) otherwise false.
-        /// </param>
-        /// <exception cref="ArgumentNullException">
-        /// <paramref name="type"/> is a null reference.
-        /// </exception>
-        public ApplicationDataType( Type type, bool isLong )
-        {
-            if( type == null )
-                throw new ArgumentNullException( "type" );
-
-            m_Type = type;
-            m_IsLong = isLong;
-        }
-
-        /// <summary>
-        /// Creates a new instance of the ApplicationDataType class.
-        /// </summary>
-        /// <param name="column">
-        /// The column with the application data.
-        /// </param>
-        /// <exception cref="ArgumentNullException">
-        /// <paramref name="column"/> is a null reference.
-        /// </exception>
-        public ApplicationDataType( DataColumn column )
-        {
-            if( column == null )
-                throw new ArgumentNullException( "column" );
-
-            m_Type = column.DataType;
-            m_IsLong = false;
-
-            if( m_Type == typeof( string ) ||
-                m_Type == typeof( byte[] ) )
-            {
-                // MaxLength -1 means the length is unlimited, so only unbounded string or binary
-                // columns count as long.
-                if( column.MaxLength == -1 )
-                    m_IsLong = true;
-            }
-        }
-
-        #endregion Initialisation
-
-        #region Properties
-
-        /// <summary>
-        /// Gets the Type of the application data.
-        /// </summary>
-        public Type Type
-        {
-            get
-            {
-                return m_Type;
-            }
-        }
-
-        /// <summary>
-        /// Gets a flag that indicates whether the data is a long string (BLOB).
-        /// </summary>
-        public bool IsLong
-        {
-            get
-            {
-                return m_IsLong;
-            }
-        }
-
-        #endregion Properties
-
-        #region Methods
-
-        /// <seealso cref="M:System.Object.Equals" />
-        public override bool Equals( object obj )
-        {
-            ApplicationDataType other = obj as ApplicationDataType;
-            return other != null
-                && Type == other.Type
-                && IsLong == other.IsLong;
-        }
-
-        /// <seealso cref="M:System.Object.GetHashCode" />
-        public override int GetHashCode()
-        {
-            int hashCode = Type.GetHashCode();
-            // Flipping bits keeps the long and short variants of one type from sharing a hash
-            // code.
-            if( IsLong )
-                hashCode = hashCode ^ 0x5a5a5a5a;
-
-            return hashCode;
-        }
-
-        /// <seealso cref="M:System.Object.ToString" />
-        public override string ToString()
-        {
-            return string.Format( CultureInfo.InvariantCulture, "{0}{1}",
-                IsLong ? "long " : string.Empty,
-                Type
-                );
-        }
-
-        #endregion Methods
-
-        #region Fields
-
-        private readonly Type m_Type;
-        private readonly bool m_IsLong;
-
-        #endregion
-    }
-
-    /// <summary>
-    /// Base class for converters that translate values between an application type and the type
-    /// passed to database commands.
-    /// </summary>
-    abstract class CommandTypeConverter : ICommandTypeConverter
-    {
-        #region Initialisation
-
-        protected CommandTypeConverter()
-        {
-        }
-
-        #endregion Initialisation
-
-        #region Convert
-
-        /// <summary>
-        /// Converts an application object into the DB-object.
-        /// </summary>
-        /// <param name="value">
-        /// The application object.
-        /// </param>
-        /// <returns>
-        /// The DB-object
-        /// </returns>
-        /// <remarks>
-        /// This method is called before executing SQL commands.
-        /// It converts user values into DB-supported ones.
-        /// </remarks>
-        public abstract object ConvertToDatabase( object value );
-
-        /// <summary>
-        /// Converts a DB-object into the application object.
-        /// </summary>
-        /// <param name="value">
-        /// The DB-object.
-        /// <remarks>
-        /// This method is called after execution of SQL commands.
-        /// It converts DB-supported values back into user values.
-        /// </remarks>
-        /// </param>
-        /// <returns>
-        /// The application object
-        /// </returns>
-        public abstract object ConvertFromDatabase( object value );
-
-        #endregion Convert
-
-        #region Properties
-
-        /// <summary>
-        /// Gets the Type of application objects the converter handles.
-        /// </summary>
-        public abstract Type ApplicationType { get; }
-
-        /// <summary>
-        /// Gets the Type of DB-objects the converter handles.
-        /// </summary>
-        public abstract Type CommandType { get; }
-
-        /// <summary>
-        /// Gets the DbType for DB-objects.
-        /// </summary>
-        public abstract DbType DbType { get; }
-
-        #endregion Properties
-
-        #region Methods
-
-        /// <seealso cref="M:System.Object.ToString" />
-        public override string ToString()
-        {
-            return string.Format( CultureInfo.InvariantCulture,
-                    "{0} Type:{1} CommandType:{2} DbType:{3}",
-                    GetType().Name,
-                    ApplicationType.Name,
-                    CommandType.Name,
-                    DbType
-                    );
-        }
-
-        #endregion Methods
-
-        #region Fields
-
-        /// <summary>
-        /// Command types a DbType can be derived from; any other command type makes GetDbType throw
-        /// ArgumentException.
-        /// </summary>
-        private static readonly Dictionary<System.Type, DbType> s_DbTypes = new Dictionary<System.Type, DbType>
-    {
-      { typeof( bool ), DbType.Boolean  },
-      { typeof( int ), DbType.Int32 },
-      { typeof( long ), DbType.Int64 },
-      { typeof( decimal ), DbType.Decimal },
-      { typeof( double ), DbType.Double },
-      { typeof( Guid ), DbType.Guid  },
-      { typeof( string ), DbType.String },
-      { typeof( DateTime ), DbType.DateTime },
-      { typeof( byte[] ), DbType.Binary },
-      };
-
-        #endregion
-
-        /// <summary>
-        /// Does nothing by default; derived converters can override it to set a provider-specific
-        /// type on the parameter.
-        /// </summary>
-        public virtual void SetProviderType( IDbDataParameter parameter ) { }
-
-
-        /// <summary>
-        /// Creates the converter for the given application and command types.
-        /// </summary>
-        public static CommandTypeConverter CreateConverter( ConnectionManager connection, Type applicationType, Type commandType, DatabaseAttributes attributes )
-        {
-            if( connection == null )
-                throw new System.ArgumentNullException( "connection" );
-            if( applicationType == null )
-                throw new System.ArgumentNullException( "applicationType" );
-            if( commandType == null )
-                throw new System.ArgumentNullException( "commandType" );
-            if( attributes == null )
-                throw new System.ArgumentNullException( "attributes" );
-
-            // both types are equal, so use an equal types commands converter:
-            if( applicationType == commandType )
-            {
-                // use OraComConvert if both types are equal and string
-                if( applicationType == typeof( string ) && attributes.DatabaseSystem == DatabaseSystem.Oracle )
-                    return new CommandTypeOracleStringConverter( connection.ProviderHelper as OracleProviderHelper );
-
-                // use OraComConvert if both types are equal and binary
-                else if( applicationType == typeof( byte[] ) && attributes.DatabaseSystem == DatabaseSystem.Oracle )
-                    return new CommandTypeOracleBlobConverter( connection.ProviderHelper as OracleProviderHelper );
-
-                else if( applicationType == typeof( string ) && attributes.DatabaseSystem == DatabaseSystem.PostgreSql )
-                    return new CommandTypePostgreSqlStringConverter( connection.ProviderHelper as PostgreSqlProviderHelper );
-
-                else if( applicationType == typeof( DateTime ) )
-                    return new CommandTypeDateTimeWithGranularityConverter( attributes.DateTimeResolution );
-
-                // use Oracle or Default if type is double
-                else if( applicationType == typeof( double ) && attributes.DatabaseSystem == DatabaseSystem.Oracle )
-                    return new CommandTypeOracleDoubleConverter( connection.ProviderHelper as OracleProviderHelper );
-
-                else if( applicationType == typeof( double ) )
-                    return new CommandTypeDoubleConverter();
-                else
-                    return new CommandTypeEqualTypesConverter( applicationType );
-            }
-
-            if( applicationType == typeof( Guid ) && commandType == typeof( byte[] ) )
-                return new CommandTypeGuidToBinaryConverter();
-
-            // make an convertible types converter
-            if( typeof( IConvertible ).IsAssignableFrom( applicationType )
-              && typeof( IConvertible ).IsAssignableFrom( commandType ) )
-            {
-                return new CommandTypeConvertibleTypesConverter( applicationType, commandType );
-            }
-
-            throw new System.NotSupportedException();
-        }
-
-        protected static DbType GetDbType( Type commandType )
-        {
-            if( commandType == null )
-                throw new System.ArgumentNullException( "commandType" );
-
-            DbType value;
-            if( !s_DbTypes.TryGetValue( commandType, out value ) )
-                throw new System.ArgumentException();
-
-            return value;
-        }
-    }
-
-    /// <summary>
-    /// Keeps one converter per application type, taken from the type mappings.
-    /// </summary>
-    class CommandTypeConverters
-    {
-        #region Initialisation
-
-        public CommandTypeConverters( ConnectionManager connection, DatabaseTypeInformation typeInformation, DatabaseAttributes attributes )
-        {
-            if( connection == null )
-                throw new System.ArgumentNullException( "connection" );
-
-            if( typeInformation == null )
-                throw new System.ArgumentNullException( "typeInformation" );
-
-            if( attributes == null )
-                throw new System.ArgumentNullException( "attributes" );
-
-            Converters = new Dictionary<Type, CommandTypeConverter>();
-            List<Type> handledTypes = new List<Type>();
-
-            foreach( DatabaseTypeMapping iter in typeInformation.TypeMappings )
-            {
-                // Only the first mapping listed for an application type is used; later mappings
-                // for that type are ignored.
-                if( !handledTypes.Contains( iter.ApplicationType ) )
-                {
-                    CommandTypeConverter converter = CommandTypeConverter.CreateConverter( connection, iter.ApplicationType, iter.CommandType, attributes );
-                    Converters.Add( iter.ApplicationType, converter );
-                    handledTypes.Add( iter.ApplicationType );
-                };
-            }
-        }
-
-        #endregion Initialisation
-
-        #region Methods
-
-        /// <summary>
-        /// Gets the converter for the given application type.
-        /// </summary>
-        /// <param name="applicationType">
-        /// The type of application objects.
-        /// </param>
-        /// <returns>
-        /// The CommandTypeConverter for the given application type
-        /// </returns>
-        /// <exception cref="ArgumentNullException">
-        /// <paramref name="applicationType" /> is a null reference.
-        /// </exception>
-        /// <exception cref="ArgumentException">
-        /// The converter for <paramref name="applicationType" /> isn't registered.
-        /// </exception>
-        public CommandTypeConverter GetConverter( Type applicationType )
-        {
-            if( applicationType == null )
-                throw new System.ArgumentNullException( "applicationType" );
-
-            CommandTypeConverter converter;
-            if( !Converters.TryGetValue( applicationType, out converter ) )
-                throw new System.ArgumentException();
-
-            return converter;
-        }
-
-        #endregion Methods
-
-        #region Properties
-
-        IDictionary<Type, CommandTypeConverter> Converters { get; set; }
-
-        #endregion
-    }
-
-    /// <summary>
-    /// Converts between two IConvertible types with Convert.ChangeType in both directions. Null
-    /// maps to DBNull and back, and an impossible or overflowing conversion throws.
-    /// </summary>
-    class CommandTypeConvertibleTypesConverter : CommandTypeConverter
-    {
-        #region Initialisation
-
-        public CommandTypeConvertibleTypesConverter( Type applicationType, Type commandType )
-        {
-            if( applicationType == null )
-                throw new System.ArgumentNullException( "applicationType" );
-
-            if( commandType == null )
-                throw new System.ArgumentNullException( "commandType" );
-
-            if( !typeof( IConvertible ).IsAssignableFrom( applicationType ) )
-                throw new System.ArgumentException();
-
-            if( !typeof( IConvertible ).IsAssignableFrom( commandType ) )
-                throw new System.ArgumentException();
-
-            m_ApplicationType = applicationType;
-            m_CommandType = commandType;
-            // Throws ArgumentException for a command type that has no DbType entry, so such a
-            // converter is never built.
-            m_DbType = GetDbType( m_CommandType );
-        }
-
-        #endregion Initialisation
-
-        #region Convert
-
-        /// <seealso cref="CommandTypeConverter.ConvertToDatabase" />
-        public override object ConvertToDatabase( object value )
-        {
-            if( value == null )
-                return DBNull.Value;
-
-            // ChangeType here uses the invariant culture, so converting text to or from numbers
-            // does not depend on the thread's culture.
-            return Convert.ChangeType( value, CommandType, CultureInfo.InvariantCulture );
-        }
-
-        /// <seealso cref="CommandTypeConverter.ConvertFromDatabase" />
-        public override object ConvertFromDatabase( object value )
-        {
-            if( value is DBNull )
-                return null;
-
-            return Convert.ChangeType( value, ApplicationType, CultureInfo.InvariantCulture );
-        }
-
-        #endregion Convert
-
-        #region Properties
-
-        /// <seealso cref="CommandTypeConverter.ApplicationType" />
-        public override Type ApplicationType
-        {
-            get
-            {
-                return m_ApplicationType;
-            }
-        }
-
-        /// <seealso cref="CommandTypeConverter.CommandType" />
-        public override Type CommandType
-        {
-            get
-            {
-                return m_CommandType;
-            }
-        }
-
-        /// <seealso cref="CommandTypeConverter.DbType" />
-        public override DbType DbType
-        {
-            get
-            {
-                return m_DbType;
-            }
-        }
-
-        #endregion Properties
-
-        #region Fields
-
-        private readonly Type m_ApplicationType;
-        private readonly Type m_CommandType;
-        private readonly DbType m_DbType;
-
-        #endregion
-    }
+	/// <summary>
+	/// This class describes how to map application types to
+	/// database-specific types. It will be created through the
+	/// SchemaManager instance which is unique for each connection.
+	/// The SchemaManager, when given an application type, must
+	/// be able to produce a database-specific type to produce a column.
+	/// </summary>
+	/// <remarks>
+	/// This class is at the moment informed with information from the database,
+	/// in a simplistic way.
+	/// <para>
+	/// Note that there are way more application than database types which
+	/// is why this class maps from an a small number of application types
+	/// to a larger number of database types.
+	/// </para>
+	/// </remarks>
+	internal class DatabaseTypeInformation
+	{
+		#region Construction
+		/// <summary>
+		/// Initializes the instance, making it ready to return connection-specific type information.
+		/// </summary>
+		/// <param name="attributes">The database attributes.</param>
+		/// <param name="schema">The database schema.</param>
+		/// <remarks>To construct this type, the schema must already be loaded with the database schema.</remarks>
+		public DatabaseTypeInformation(DatabaseAttributes attributes, Schema schema)
+		{
+			if (attributes == null)
+				throw new ArgumentNullException("attributes");
+			
+			if (schema == null)
+				throw new ArgumentNullException("schema");
+		
+			Initialize(attributes, schema);
+		}
+		#endregion
+
+		#region Public Methods
+		public IEnumerable<DatabaseTypeMapping> TypeMappings
+		{
+			get { return TypeDictionary.Values; }
+		}
+
+		public DatabaseTypeMapping GetTypeMapping(DataColumn column)
+		{
+			if (column == null)
+				throw new ArgumentNullException("column");
+
+			ApplicationDataType type = new ApplicationDataType(column);
+			return GetTypeMapping(type);
+		}
+		#endregion Public Methods
+
+		#region Private Properties
+
+		private IDictionary<ApplicationDataType, DatabaseTypeMapping> TypeDictionary
+		{
+			get { return m_TypeDictionary; }
+		}
+
+
+		#endregion Private Properties
+		#region Private Methods
+
+		// Name of the extended column property holding the database column type.
+		private const string ColumnTypePropertyName = "ColumnType";
+
+		// Dictionary of example columns per ApplicationDataType (this is used when there are more than one mapping per type)
+		private static readonly Dictionary<ApplicationDataType, DataColumn> s_ExampleColumns =
+			new Dictionary<ApplicationDataType, DataColumn>
+				{{new ApplicationDataType(typeof(DateTime), false), DatabaseSchema.TransactionStartTimeColumn},
+				 {new ApplicationDataType(typeof(string), true), DatabaseSchema.ItemQueryXmlDataColumn},
+				 {new ApplicationDataType(typeof(byte[]), true), DatabaseSchema.VersionDisplaySettingsColumn}};
+
+		// List of required type-mappings to create a type mapping dictionary
+		private static readonly List<ApplicationDataType> s_RequiredTypes =
+			new List<ApplicationDataType>
+				{
+					new ApplicationDataType (typeof(int), false),
+					new ApplicationDataType (typeof(long), false),
+					new ApplicationDataType (typeof(string), false),
+					new ApplicationDataType (typeof(string), true),
+					new ApplicationDataType (typeof(Guid), false),
+					new ApplicationDataType (typeof(bool), false),
+					new ApplicationDataType (typeof(double), false),
+					new ApplicationDataType (typeof(DateTime), false),
+					new ApplicationDataType (typeof(byte[]), true)
+				};
+		// The list of required types
+		public static IList<ApplicationDataType> RequiredTypes
+		{
+			get { return s_RequiredTypes; }
+		}
+
+		/// <summary>
+		/// Every required type must have at least one supported mapping, otherwise mappings[0]
+		/// throws. Add throws on duplicate required types.
+		/// </summary>
+		private void Initialize(DatabaseAttributes attributes, Schema schema)
+		{
+			foreach (ApplicationDataType dbType in RequiredTypes)
+			{
+				List<DatabaseTypeMapping> mappings =
+					attributes.SupportedTypeMappings.Where(
+						mapping =>
+						mapping.ApplicationType == dbType.Type &&
+						mapping.IsLong == dbType.IsLong).ToList();
+				
+				// With several candidates and an example column, the type already used by that
+				// column in the existing database wins, so new columns match old ones.
+				if (mappings.Count > 1)
+				{
+					// We have multiple choises, see if we find one from the first column we match
+					DataColumn exampleColumn;
+					if (ExampleColumns.TryGetValue(dbType, out exampleColumn))
+					{
+						// We have an example column
+						DatabaseTypeMapping mapping = FindUsedTypeMapping(dbType, exampleColumn, mappings, schema);
+						TypeDictionary.Add(dbType, mapping);						
+						continue;
+					}
+				}
+				
+				TypeDictionary.Add(dbType, mappings[0]);
+			}
+		}
+
+		private static DatabaseTypeMapping FindUsedTypeMapping(ApplicationDataType applicationType, DataColumn referenceColumn, IList<DatabaseTypeMapping> supportedMappings, Schema schema)
+		{
+			// If the example table is not in the schema yet, e.g. a new database, the first
+			// supported mapping is used.
+			if (schema.DataSet.Tables.Contains(referenceColumn.Table.TableName))
+			{
+				DataTable existingTable = schema.DataSet.Tables[referenceColumn.Table.TableName];
+				// The column is assumed present once its table exists; a missing column would make
+				// the next line throw.
+				DataColumn existingColumn = existingTable.Columns[referenceColumn.ColumnName];
+				string typeName = existingColumn.ExtendedProperties[ColumnTypePropertyName] as string;
+				// Can return null when the stored type name matches none of the candidates, and
+				// that null is then stored in the dictionary.
+				DatabaseTypeMapping usedMapping = supportedMappings.FirstOrDefault(
+					mapping =>
+					mapping.ApplicationType == applicationType.Type &&
+					mapping.IsLong == applicationType.IsLong &&
+					0 == String.Compare(mapping.DatabaseTypeName, typeName, StringComparison.OrdinalIgnoreCase));
+				return usedMapping;
+			}
+			
+			return supportedMappings[0];
+		}
+
+		// Gets database type to use in the connection associated with the schema manager by the
+		// given application type.
+		private DatabaseTypeMapping GetTypeMapping(ApplicationDataType type)
+		{
+			DatabaseTypeMapping mapping;
+			bool isMapped = TypeDictionary.TryGetValue(type, out mapping);
+			if(isMapped)
+				return mapping;
+
+			// The message adds the long-type note when the requested type is long.
+			throw new ArgumentException(String.Format(CultureInfo.CurrentCulture, ErrorMessages.TypeNotSupportedInDatabase, type.Type.Name, (type.IsLong ? ErrorMessages.LongTypeAnnotation : String.Empty)));	
+		}
+		#endregion
+
+		#region Private Fields
+
+		private readonly Dictionary<ApplicationDataType, DatabaseTypeMapping> m_TypeDictionary = new Dictionary<ApplicationDataType, DatabaseTypeMapping>();
+
+		private Dictionary<ApplicationDataType, DataColumn> ExampleColumns
+		{
+			get { return s_ExampleColumns; }
+		}
+
+		#endregion
+	}
 }
