@@ -191,7 +191,7 @@ namespace Brimerel.A2D
       {
         dev.DownloadFirmware();
       }
-      ((USBDevice)dev).Dispose();
+      dev.Dispose();
       // The 2 s pause after each box gives time for a box that has just received firmware to come
       // back on USB before the next step. It applies even when no firmware was sent.
       Thread.Sleep(2000);

@@ -75,7 +75,7 @@ namespace Brimerel.A2D
                     // Positions run from 1 to 9999; the handler starts at the minimum position and
                     // the minimum volume.
                     ITypeInt posType = ddk.CreateInt(1, 9999);
-                    ITypeDouble volumeType = ddk.CreateDouble(MinimumInjectionVolume, (double)Single.MaxValue, 1);
+                    ITypeDouble volumeType = ddk.CreateDouble(MinimumInjectionVolume, Single.MaxValue, 1);
                     volumeType.Unit = uc.PhysUnitName(UnitConversion.PhysUnitEnum.physUnitUlitres);
 
                     // Injector 1 hangs its handler on the owner device itself; injector 2 gets a

@@ -26,7 +26,7 @@ namespace Brimerel.A2D
                 string.Format(Resources.DescFormat_InputState, m_InputNumber),
                 symType);
             m_SymInput.Writeable = false;
-            ((ISymbol)m_SymInput).AuditLevel = ~AuditLevel.Expression;
+            m_SymInput.AuditLevel = ~AuditLevel.Expression;
 
             // Throws for input number 0 or one past the configured inputs, since the index is
             // number minus one.

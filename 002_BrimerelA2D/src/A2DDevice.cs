@@ -25,7 +25,7 @@ namespace Brimerel.A2D
         internal const int RIF2_PRODUCT_ID_V4 = USBV40_PRODUCT_ID + 1;
         internal const int RIF2_PRODUCT_ID_V5 = USBV50_PRODUCT_ID + 1;
         internal const int CPUCS_REG_V1V2 = 0x7F92;
-        internal const int CPUCS_REG_V3 = unchecked((int)0xE600);
+        internal const int CPUCS_REG_V3 = unchecked(0xE600);
         internal const int MAX_INTERNAL_ADDRESS = 0x3FFF;
         internal const int ANCHOR_LOAD_INTERNAL = 0xA0;
         internal const int ANCHOR_LOAD_EXTERNAL = 0xA3;
@@ -414,7 +414,7 @@ namespace Brimerel.A2D
             get
             {
                 VendorRead(RIF2_GET_RELAYS, m_OneByteBuffer);
-                return (int)m_OneByteBuffer[0];
+                return m_OneByteBuffer[0];
             }
             set
             {
@@ -499,7 +499,7 @@ namespace Brimerel.A2D
             get
             {
                 VendorRead(RIF2_GET_INPUTS, m_OneByteBuffer);
-                return ((int)m_OneByteBuffer[0]);
+                return m_OneByteBuffer[0];
             }
         }
 
@@ -583,7 +583,7 @@ namespace Brimerel.A2D
                 // into the channel 1 bits (4–5).
                 if(A2DVersion < 5)
                     m_OneByteBuffer[0] |= (byte)((m_OneByteBuffer[0] & 0x3) << 4);
-                return (int)m_OneByteBuffer[0];
+                return m_OneByteBuffer[0];
             }
         }
 
@@ -1147,7 +1147,7 @@ namespace Brimerel.A2D
             {
                 // The private field is used so that a status poll never creates the second
                 // channel.
-                LedStates? ledStateChannel2 = (m_Channel2 != null) ? (LedStates?)m_Channel2.LedState : null;
+                LedStates? ledStateChannel2 = (m_Channel2 != null) ? m_Channel2.LedState : null;
                 int relays = Relays;
                 // The reads are spaced 50 ms apart, with a 50 ms wait between loops. A full status
                 // pass therefore takes about 200 ms.
@@ -1189,7 +1189,7 @@ namespace Brimerel.A2D
                         buttonBuffer[0] |= (byte)((buttonBuffer[0] & 0x3) << 4);
                     lock(m_StatusBlockQueueSync)
                     {
-                        m_PreviousStatusBlock = new StatusMonitorBlock(m_PreviousStatusBlock, (int)buttonBuffer[0]);
+                        m_PreviousStatusBlock = new StatusMonitorBlock(m_PreviousStatusBlock, buttonBuffer[0]);
                         if(m_PreviousStatusBlock.SomethingChanged)
                         {
                             m_StatusBlockQueue.Enqueue(m_PreviousStatusBlock);

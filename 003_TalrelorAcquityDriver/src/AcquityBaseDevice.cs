@@ -232,7 +232,7 @@ namespace Talrelor.Acquity.Driver
             var standProps = GetNamesOfStandardProperties();
             object created = typeof(TConfig) == typeof(StringProperty) ? CreateStringProperties(standProps, (IList<StringProperty>)properties, ddk, dev)
                 : typeof(TConfig) == typeof(NumericProperty) ? CreateNumericProperties(standProps, (IList<NumericProperty>)properties, ddk, dev)
-                : (object)CreateBooleanProperties(standProps, (IList<BooleanProperty>)properties, ddk, dev);
+                : CreateBooleanProperties(standProps, (IList<BooleanProperty>)properties, ddk, dev);
             return created as Dictionary<TConfig, TProperty>;
         }
 
@@ -957,7 +957,7 @@ namespace Talrelor.Acquity.Driver
             {
                 // Enum.IsDefined is case-sensitive, so the case-insensitive Parse that follows
                 // only ever sees exact names. The out id is meaningful only when true is returned.
-                if (Enum.IsDefined(typeof(StandardPropertyID), (string)newPropName))
+                if (Enum.IsDefined(typeof(StandardPropertyID), newPropName))
                 {
                     id = (StandardPropertyID)Enum.Parse(typeof(StandardPropertyID),
                                                     newPropName, true);

@@ -214,14 +214,14 @@ namespace Talrelor.Acquity.Driver
                if (null != p)
                {
                   var value = step.ParameterValue(p) as IIntParameterValue;
-                  position = value == null ? (int?)null : value.Value;
+                  position = value == null ? null : value.Value;
                }
 
                p = step.Command.FindParameter("Volume");
                if (null != p)
                {
                   var value = step.ParameterValue(p) as IDoubleParameterValue;
-                  volume = value == null ? (double?)null : value.Value;
+                  volume = value == null ? null : value.Value;
                }
 
                // True even when neither Position nor Volume was found on the command.

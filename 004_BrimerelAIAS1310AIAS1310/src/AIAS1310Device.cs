@@ -493,7 +493,7 @@ namespace Brimerel.AIAS1310.AIAS1310
 
             #region inject handler
 
-            ITypeDouble itypeSampleVolueStandard = cmDDK.CreateDouble(0.0, aSyringeValues.MaxVolume, (int)aSyringeValues.Digits);
+            ITypeDouble itypeSampleVolueStandard = cmDDK.CreateDouble(0.0, aSyringeValues.MaxVolume, aSyringeValues.Digits);
             itypeSampleVolueStandard.Unit = UnitConversionEx.PhysUnitName(UnitConversion.PhysUnitEnum.UL);
 
             // Positions allow up to 155 at first. SetSyringeVolume narrows the limit to the
@@ -2897,7 +2897,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                     dConvertedValue = (m_SymbolTable.Volume.Property.Value.Value * iAirVolumeOldFactor) / syringeValues.Factor;
 
                     // Update PropertyElement.
-                    ITypeDouble sampleVolPropertyDouble = m_Driver.m_DDK.CreateDouble(0.0, syringeValues.MaxVolume, (int)syringeValues.Digits);
+                    ITypeDouble sampleVolPropertyDouble = m_Driver.m_DDK.CreateDouble(0.0, syringeValues.MaxVolume, syringeValues.Digits);
                     sampleVolPropertyDouble.Unit = UnitConversionEx.PhysUnitName(UnitConversion.PhysUnitEnum.UL);
                     // The position type is rebuilt with the current tray limit, because
                     // UpdateDataTypes replaces both types together.
@@ -3928,7 +3928,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                         // The version is built as main + sub/100. Example: bytes 3 and 5 give
                         // 3.05, formatted as "03.05". SetModeOfDualInjectionSynchronization
                         // compares against exactly this value.
-                        var row = (double) resultByteValMainVersion + (((double) resultByteValSubVersion) / 100);
+                        var row = resultByteValMainVersion + (((double) resultByteValSubVersion) / 100);
 
                         // The displayed string uses the UI culture and may contain a comma. The
                         // Version object must parse invariant "03.05", which becomes Major 3,

@@ -792,7 +792,7 @@ namespace Brimerel.AIAS1310.AIAS1310
                 }
                 getCMD.SetResponseString(sResponse);
                 ushort Max = 0;
-                ((Command)getCMD).ExtractResponse(out Max);
+                getCMD.ExtractResponse(out Max);
                 // An unknown tray size is reported as an error rather than stored in the
                 // configuration.
                 if (!AIAS1310Device.IsValidTrayType(Max))

@@ -69,7 +69,7 @@ namespace Brimerel.DataImporter.ImportUI
                 return;
             try
             {
-                treeView.BeginInvoke((Action)(() =>
+                treeView.BeginInvoke((() =>
                 {
                     if (!m_Updating || treeView.IsDisposed)
                         return;

@@ -586,9 +586,9 @@ namespace Brimerel.DataImporter.ImportUI
 
             // Only changes to the top-level node collection raise this event. Changes inside
             // groups do not.
-            add { ((ArrayListExt)treeViewItems.Nodes).CollectionChanged += value; }
+            add { treeViewItems.Nodes.CollectionChanged += value; }
 
-            remove { ((ArrayListExt)treeViewItems.Nodes).CollectionChanged -= value; }
+            remove { treeViewItems.Nodes.CollectionChanged -= value; }
 
         }
 

@@ -105,7 +105,7 @@ namespace Brimerel.DataImporter.ImportUI
 
       // ArrayList.Clone is shallow: the node objects are shared, and only which nodes belong to
       // the list is fixed.
-      m_DefaultNodes = ((ArrayList)treeViewSequences.Nodes).Clone() as ICollection;
+      m_DefaultNodes = treeViewSequences.Nodes.Clone() as ICollection;
     }
 
     /// <summary>
@@ -115,11 +115,11 @@ namespace Brimerel.DataImporter.ImportUI
     /// </summary>
     private void GetUniqueSequenceNames()
     {
-      for (var i = 0; i < ((ArrayList) treeViewSequences.Nodes).Count; i++)
+      for (var i = 0; i < treeViewSequences.Nodes.Count; i++)
       {
         var currentNode = treeViewSequences.Nodes[i] as SequenceTreeNodeAdv;
         var origname = currentNode.Text;
-        for (var j = i + 1; j < ((ArrayList) treeViewSequences.Nodes).Count; j++)
+        for (var j = i + 1; j < treeViewSequences.Nodes.Count; j++)
         {
           var otherNode = treeViewSequences.Nodes[j] as SequenceTreeNodeAdv;
           if (String.CompareOrdinal(otherNode.Text, origname) == 0)
@@ -375,7 +375,7 @@ namespace Brimerel.DataImporter.ImportUI
     private void ButtonRemoveFileClick(object sender, EventArgs e)
     {
       var selectedTreeNodes = treeViewSequences.SelectedNodes;
-      var cloned = ((ArrayList)selectedTreeNodes).Clone() as SelectedNodesCollection;
+      var cloned = selectedTreeNodes.Clone() as SelectedNodesCollection;
       // It's not safe to remove nodes inside a "foreach" loop over a collection that's going to change.
       // Instead, iterate a cloned collection
       foreach (TreeNodeAdv node in cloned)

@@ -40,7 +40,7 @@ namespace Brimerel.DataImporter.ImportUI
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
             // Each enum member's name becomes a list entry, in Enum.GetValues order.
-            var readableProcTypes = ((IEnumerable)
+            var readableProcTypes = (
                 Enum.GetValues(typeof(ProcedureType))).Cast<ProcedureType>()
                 .Select(type => type.ToString()).ToList();
             return new StandardValuesCollection(readableProcTypes);

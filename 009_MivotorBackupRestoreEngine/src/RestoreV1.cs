@@ -1184,7 +1184,7 @@ namespace Mivotor.BackupRestore.Engine
         {
             try
             {
-                var item = (SpectralField)CreateDataItem<SpectralField>(node);
+                var item = CreateDataItem<SpectralField>(node);
                 item.Parent = parentItem;
 
                 var entryName = node.Attributes["RawDataFilename"].Value;
@@ -1217,7 +1217,7 @@ namespace Mivotor.BackupRestore.Engine
             {
                 var reader = CreateReader<SpectralField>(node);
                 var source = reader.Source;
-                var item = (MSRawItem)source.ReadKnownObject<MSRawItem>(string.Empty, true);
+                var item = source.ReadKnownObject<MSRawItem>(string.Empty, true);
                 item.Parent = parentItem;
 
                 var entryName = node.Attributes["RawDataFilename"].Value;
@@ -1248,7 +1248,7 @@ namespace Mivotor.BackupRestore.Engine
             {
                 var reader = CreateReader<SpectralField>(node);
                 var source = reader.Source;
-                var item = (CustomRawItem)source.ReadKnownObject<CustomRawItem>(string.Empty, true);
+                var item = source.ReadKnownObject<CustomRawItem>(string.Empty, true);
                 item.Parent = parentItem;
 
                 var entryName = node.Attributes["RawDataFilename"].Value;
@@ -1330,7 +1330,7 @@ namespace Mivotor.BackupRestore.Engine
         {
             try
             {
-                var signal = (Signal)CreateDataItem<Signal>(node);
+                var signal = CreateDataItem<Signal>(node);
                 signal.Parent = parentItem;
 
                 var entryName = node.Attributes["RawDataFilename"].Value;
@@ -1572,14 +1572,14 @@ namespace Mivotor.BackupRestore.Engine
         {
             try
             {
-                var injection = (Mivotor.Chromeleon.Data.Injection)CreateDataItem<Mivotor.Chromeleon.Data.Injection>(node);
+                var injection = CreateDataItem<Mivotor.Chromeleon.Data.Injection>(node);
                 //if we restore a loaded injection we need to change the injection state to part load
                 {//special handling for having a status code indicating that data has to be read back from LC device
                  //in this case no data has to be backed up -> status can be set SAVED_PARTIAL
                     if ((injection.Status.Value != null)
                         && (
-                            (injection.Status.Value.Value == (double)(int)(INJECTION_STATUS_CODE.INJ_READ_TRACE))
-                            || (injection.Status.Value.Value == (double)(int)(INJECTION_STATUS_CODE.INJ_READ_CLEAN))
+                            (injection.Status.Value.Value == (int)(INJECTION_STATUS_CODE.INJ_READ_TRACE))
+                            || (injection.Status.Value.Value == (int)(INJECTION_STATUS_CODE.INJ_READ_CLEAN))
                             ))
                     {
                         // special storage type to force re-read of data from device 

@@ -522,7 +522,7 @@ namespace Mivotor.BackupRestore.UI
             if (InvokeRequired)
             {
                 // We are NOT in GUI thread: so do a BeginInvoke
-                BeginInvoke((Action)CleanUpAndClose);
+                BeginInvoke(CleanUpAndClose);
             }
             else
             {

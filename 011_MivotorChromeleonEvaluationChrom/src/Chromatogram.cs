@@ -374,7 +374,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
 			if ( copyChild == null ) throw new ArgumentNullException( "copyChild" );
 			if ( name != parent.Name ) throw new ArgumentException( Resources.CannotRenameChromatogram );
 
-			var newChromatogram = new Chromatogram((IChromatogram)this, name, parent);
+			var newChromatogram = new Chromatogram(this, name, parent);
 			newChromatogram.InvalidateComponentAssignments();
 			return newChromatogram;
 		}

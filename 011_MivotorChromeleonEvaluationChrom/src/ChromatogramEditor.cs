@@ -465,7 +465,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram {
             RiderBaseline lastSegment = CreateSubSegmentOrNull(original, gapEndTime, original.EndPoint.X);
 
             IEnumerable<IPeak> peaksOfRider = Chromatogram.Peaks
-                .Where(p => (object)p.RiderBaseline == original);
+                .Where(p => p.RiderBaseline == original);
 
             // Ensure affected peaks gets a valid baseline, fix their manipulated flags and hashes
             foreach (Peak p in peaksOfRider) {

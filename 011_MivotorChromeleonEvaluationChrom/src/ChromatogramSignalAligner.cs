@@ -233,7 +233,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram
             if (Signal != null && chromatogramModel != null)
             {
                 isAligned = chromatogramModel.Peaks.All(peak => IsAligned(peak))
-                    && chromatogramModel.Baselines.All(baseline => IsAligned((IEnumerable<DataPoint>) baseline));
+                    && chromatogramModel.Baselines.All(baseline => IsAligned(baseline));
             }
 
             return isAligned;

@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                 throw new ArgumentNullException(nameof(parentItem));
             }
             Connect();
-            return ItemAdapter((IDataItem)parentItem).LoadChildren(parentItem);
+            return ItemAdapter(parentItem).LoadChildren(parentItem);
         }
 
         public override void LoadData(IDataItem item)

@@ -257,7 +257,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             try
             {
                 // Creates an ICmObjLocation instance for the Cm6 Api functions.
-                cmObjLocation = (ICmObjLocation)objLocation.CreateCmObjLocation();
+                cmObjLocation = objLocation.CreateCmObjLocation();
 
                 // Ignore report elements which are always signed implicitly by Chromeleon.
                 if (item is IElectronicReport && cmObjLocation.Type == CmDirType.dtReport)

@@ -331,7 +331,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
             {
                 // A parent's children are unsigned only when they are signed themselves. The
                 // parent must be signed, otherwise the method already threw.
-                signableItem.ElectronicSignature.Remove((SignatureUserToken)null, Properties.Resources.CM6_SIGNATURE_REMOVED_COMMENT, false);
+                signableItem.ElectronicSignature.Remove(null, Properties.Resources.CM6_SIGNATURE_REMOVED_COMMENT, false);
                 var parent = signableItem as IParentItem;
                 if (parent != null)
                 {
@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess
                     {
                         if (IsSigned(item))
                         {
-                            item.ElectronicSignature.Remove((SignatureUserToken)null, Properties.Resources.CM6_SIGNATURE_REMOVED_COMMENT, false);
+                            item.ElectronicSignature.Remove(null, Properties.Resources.CM6_SIGNATURE_REMOVED_COMMENT, false);
                         }
                     }
                 }

@@ -23,11 +23,11 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             // instance of that type or subscribing throws InvalidCastException.
             add
             {
-                ((SafeEventManager<EventHandler, EventArgs>)m_TypeChangedEventManager).Add(value);
+                m_TypeChangedEventManager.Add(value);
             }
             remove
             {
-                ((SafeEventManager<EventHandler, EventArgs>)m_TypeChangedEventManager).Remove(value);
+                m_TypeChangedEventManager.Remove(value);
             }
         }
 
@@ -37,12 +37,12 @@ namespace Mivotor.Chromeleon.CustomVariableManager
         {
             add
             {
-                ((SafeEventManager<EventHandler, EventArgs>)m_ControlModifiedEventManager).Add(value);
+                m_ControlModifiedEventManager.Add(value);
             }
 
             remove
             {
-                ((SafeEventManager<EventHandler, EventArgs>)m_ControlModifiedEventManager).Remove(value);
+                m_ControlModifiedEventManager.Remove(value);
             }
         }
 

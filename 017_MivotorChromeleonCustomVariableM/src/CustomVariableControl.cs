@@ -369,7 +369,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
         private void CreateTransaction(IDataSource dataSource)
         {
             // dataSource must also be an IDataItem, or this cast throws InvalidCastException.
-            m_TransactionContext = new DataItemTransactionContext((IDataItem)dataSource, false);
+            m_TransactionContext = new DataItemTransactionContext(dataSource, false);
 
             // Requires ItemCache.TransactionContext to be a MultiTransactionContext; the new
             // context is registered as a sub-context of it.

@@ -171,7 +171,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
             foreach (ICustomField cf in cvw.SelectedCustomFields)
             {
               // Clones are added so renaming them leaves the wizard's selected fields unchanged.
-              fieldCollection.Add(((ICloneable)cf).Clone() as ICustomField);
+              fieldCollection.Add(cf.Clone() as ICustomField);
             }
 
             RenameCustomField(fieldCollection, 1);

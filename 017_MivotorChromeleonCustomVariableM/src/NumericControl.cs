@@ -184,7 +184,7 @@ namespace Mivotor.Chromeleon.CustomVariableManager
       if (IsDefaultValueValid())
       {
         m_TypeNumeric.Default = string.IsNullOrEmpty(m_NumericDefault.Text)
-          ? (double?)null
+          ? null
           : Convert.ToDouble(m_NumericDefault.Value);
         m_TypeChangedEventManager.RaiseEvent(this);
       }

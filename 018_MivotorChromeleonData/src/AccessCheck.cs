@@ -528,15 +528,15 @@ namespace Mivotor.Chromeleon.Data
         // the following users always have full rights for all items
 
         // check whether user is IS
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_INSTRUMENT_SERVER)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_INSTRUMENT_SERVER)
           return true;
 
         // check whether user is SCHEDULER
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_SCHEDULER)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_SCHEDULER)
           return true;
 
         // check whether user is QU
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_QUALIFICATION)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_QUALIFICATION)
           return true;
       }
 
@@ -649,15 +649,15 @@ namespace Mivotor.Chromeleon.Data
         // the following users always have full rights for all items
 
         // check whether user is IS
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_INSTRUMENT_SERVER)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_INSTRUMENT_SERVER)
           return true;
 
         // check whether user is SCHEDULER
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_SCHEDULER)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_SCHEDULER)
           return true;
 
         // check whether user is QU
-        if(((Identity)LogonData.LoggedOnUser).Id == UserManagerConst.USER_ID_QUALIFICATION)
+        if(LogonData.LoggedOnUser.Id == UserManagerConst.USER_ID_QUALIFICATION)
           return true;
       }
 

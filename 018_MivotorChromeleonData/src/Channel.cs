@@ -239,7 +239,7 @@ namespace Mivotor.Chromeleon.Data
             Channel c = obj as Channel;
             // The cast selects the Channel == operator. It returns true when c is null, which
             // happens when obj is not a Channel.
-            if (c == ((Channel)null))
+            if (c == null)
                 return false;
 
             // Guid? does not convert to IChannel, so these calls resolve to object.Equals(object,

@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.Data
                     }
                     else
                     {
-                        return (IDataItem)itemList[index];
+                        return itemList[index];
                     }
                 }
                 throw new ArgumentOutOfRangeException("index");

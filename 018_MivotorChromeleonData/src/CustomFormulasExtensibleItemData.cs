@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // The cast must succeed for every element; a formula not usable as ICustomFormula
                 // fails the whole copy.
-                var copy = new CustomFormula((ICustomFormula)formula);
+                var copy = new CustomFormula(formula);
                 copies.Add(copy);
             }
 

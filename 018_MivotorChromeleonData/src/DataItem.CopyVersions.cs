@@ -492,7 +492,7 @@ namespace Mivotor.Chromeleon.Data
                     // The current version of copy must not contain any data that does not belong to it.
                     IParentItem cloneAsParent = clone as IParentItem;
 
-                    foreach (IDataItem child in ((IParentItem)self).Children)
+                    foreach (IDataItem child in self.Children)
                     {
                         if (childrenMap.ContainsKey(child.Id))
                         {
@@ -607,7 +607,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     orderedVersions = sortedVersionInfos.ToList();
                 }
-                foreach (Type childType in ((IParentItem)self).ChildTypes)
+                foreach (Type childType in self.ChildTypes)
                 {
                     foreach (ParentChildRelationType childRelationType in GetChildRelations(childType))
                     {

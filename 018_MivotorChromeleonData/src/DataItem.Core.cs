@@ -374,7 +374,7 @@ namespace Mivotor.Chromeleon.Data
             get
             {
                 IDataSource dataSource = DataSource;
-                return dataSource == null ? null : ((IDataItem)dataSource).Host;
+                return dataSource == null ? null : dataSource.Host;
             }
         }
 

@@ -407,7 +407,7 @@ namespace Mivotor.Chromeleon.Data
     {
         get
         {
-            return (ItemData)m_DataReference.Target;
+            return m_DataReference.Target;
         }
     }
 

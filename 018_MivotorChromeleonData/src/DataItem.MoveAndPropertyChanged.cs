@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.Data
 		/// <returns>A non-null IEnumerable.</returns>
 		internal virtual IEnumerable<IIdentity> GetAdditionalReferencedIdentities()
 		{
-			return (AccessControlList != null ? ((AccessControlListData) AccessControlList).GetReferencedIdentities() : new List<IIdentity>());
+			return (AccessControlList != null ? AccessControlList.GetReferencedIdentities() : new List<IIdentity>());
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Data
 		/// <returns>A non-null collection of roles.</returns>
 		internal virtual IEnumerable<IRole> GetReferencedRoles()
 		{
-			return (AccessControlList != null ? ((AccessControlListData) AccessControlList).GetReferencedRoles() : new List<IRole>());
+			return (AccessControlList != null ? AccessControlList.GetReferencedRoles() : new List<IRole>());
 		}
 
 		/// <summary>
@@ -492,7 +492,7 @@ namespace Mivotor.Chromeleon.Data
 						// The item is inserted into the target list only if the parent has the
 						// same version transaction number or is not Inserted. Otherwise m_Parent
 						// still changes, but no list entry is added.
-						if (((IDataItem) parent).VersionTransactionNumber == VersionTransactionNumber
+						if (parent.VersionTransactionNumber == VersionTransactionNumber
 							|| !((parent as DataItem).Inserted))
 							targetList.InsertInternal(index, this);
 					}
@@ -565,7 +565,7 @@ namespace Mivotor.Chromeleon.Data
 				if (parent.Children.TryGetValue(name, type, relationType, out existingItem) && Id != existingItem.Id)
 				{
 					throw new InvalidOperationException(string.Format(Resources.Error_DataItem_AssureNameIsUnique_TheParentItemAlreadyContainsAnItemOfTypeWithName,
-						((IDataItem) parent).Url, name, type.Name));
+						parent.Url, name, type.Name));
 				}
 			}
 		}

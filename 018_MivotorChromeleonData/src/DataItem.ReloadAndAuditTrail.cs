@@ -424,7 +424,7 @@ namespace Mivotor.Chromeleon.Data
             var ancestors = GetVersionedAncestors();
 
             // special case: the sequence name is displayed too
-            if (Parent is ISequenceDefinition && ((IDataItem)Parent).Parent is IProcedure) {
+            if (Parent is ISequenceDefinition && Parent.Parent is IProcedure) {
                 ancestors.Add((IDataItem)((IDataItem)Parent).Parent);
             }
             return ancestors;
@@ -446,7 +446,7 @@ namespace Mivotor.Chromeleon.Data
             if (OldParentIsValid) {
                 IDataItem parent = OldParent;
                 if (parent is ISequenceDefinition && parent.Parent is IProcedure) {
-                    ancestors.Add((IDataItem)parent.Parent);
+                    ancestors.Add(parent.Parent);
                 }
             }
             return ancestors;
@@ -858,7 +858,7 @@ namespace Mivotor.Chromeleon.Data
 
         protected virtual bool GetLocked()
         {
-            return Parent != null && ((IDataItem)Parent).Locked;
+            return Parent != null && Parent.Locked;
         }
 
         /// <remarks>
@@ -1393,7 +1393,7 @@ namespace Mivotor.Chromeleon.Data
             Type dataItemType = ItemTypeCollection.KnownTypes[GetType()].InterfaceType;
             // New entries use -1 as number and transaction and no log entry, since they are not
             // stored yet.
-            auditTrail.Add(new ItemAuditTrailEntry(-1, operation, (ITransactionLogEntry)null, -1,
+            auditTrail.Add(new ItemAuditTrailEntry(-1, operation, null, -1,
                 description, dataItemType, string.Empty));
         }
 

@@ -150,7 +150,7 @@ namespace Mivotor.Chromeleon.Data
                         // built from the grandparent, so the entry names the sequence's container.
                         if (this.Parent is ISequenceDefinition && this.Parent.Parent != null)
                         {
-                            toUrl = ((IDataItem)this.Parent.Parent).Url.CreateChildUri(Url.ItemNameWithExtension());
+                            toUrl = this.Parent.Parent.Url.CreateChildUri(Url.ItemNameWithExtension());
                         }
                         else
                         {

@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Data
 
                 // The computed path is never used. The call only has whatever side effects
                 // CreateAuditTrailRelationPath itself has.
-                if (Parent != null && ((IDataItem)Parent).IsTypeVersioned)
+                if (Parent != null && Parent.IsTypeVersioned)
                 {
                     string path = CreateAuditTrailRelationPath(Parent);
                 }
@@ -392,7 +392,7 @@ namespace Mivotor.Chromeleon.Data
                         bool oldPathInRecycleBin = RecycleBin.IsInRecycleBin(oldParentUrl);
                         string oldPath = oldPathInRecycleBin ? RecycleBin.DisplayName : oldParentUrl.ToString();
 
-                        Uri parentUrl = ((IDataItem)Parent).Url;
+                        Uri parentUrl = Parent.Url;
                         bool newPathInRecycleBin = RecycleBin.IsInRecycleBin(parentUrl);
                         string path = newPathInRecycleBin ? RecycleBin.DisplayName : parentUrl.ToString();
 

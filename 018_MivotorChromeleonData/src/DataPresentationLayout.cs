@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Data
             // If the sequence carries any electronic signature, the stored version is kept.
             // Raising it would change what the signature was computed over.
             ISequence signingSequence = GetCurrentSequence() ?? OldSequence;
-            if (signingSequence != null && ((ISignableItem) signingSequence).ElectronicSignature.Status != SignatureStatus.None)
+            if (signingSequence != null && signingSequence.ElectronicSignature.Status != SignatureStatus.None)
             {
                 // must be one of the original types or else it can't have a signature
                 return BaseData.StoredTypeVersion;

@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Data
                 m_Type = DataSourceType.Chromeleon7DataVault;
             }
 
-            Data.Settings = (DataVaultSettings)((DataVaultSettings)settings).Clone();
+            Data.Settings = (DataVaultSettings)(settings).Clone();
 
             // Move the node to the user supplied parent.
             MoveToInternal(-1, parent, ParentChildRelationType.DefaultXmlChild);
@@ -521,7 +521,7 @@ namespace Mivotor.Chromeleon.Data
             // Unmounting acts on the server outside the item transaction model. An ambient
             // transaction, or a transaction on this item or its parent, would leave the local tree
             // and the server out of step.
-            if (Transaction.Current != null || Transaction != null || ((IDataItem)Parent).Transaction != null)
+            if (Transaction.Current != null || Transaction != null || Parent.Transaction != null)
             {
                 throw new InvalidOperationException(ErrorMessages.DataSourceOperationsMustNotHaveTransaction);
             }
@@ -615,7 +615,7 @@ namespace Mivotor.Chromeleon.Data
                 throw new ArgumentException(ErrorMessages.CannotChangeConnParamLegacyDataVault);
             }
 
-            if (Transaction.Current != null || Transaction != null || ((IDataItem)Parent).Transaction != null)
+            if (Transaction.Current != null || Transaction != null || Parent.Transaction != null)
             {
                 throw new InvalidOperationException(ErrorMessages.DataSourceOperationsMustNotHaveTransaction);
             }
@@ -634,7 +634,7 @@ namespace Mivotor.Chromeleon.Data
 
             // At most one controller vault is allowed per host. This data source is left out of
             // the check so that it can be reconfigured while staying a controller vault.
-            if (chromeleon7DataVaultConnectionParameters.IsControllerVault && Host.DataSources.Any<IDataSource>(dataSource => ((IDataItem)dataSource).Id != Id && dataSource.IsControllerVault))
+            if (chromeleon7DataVaultConnectionParameters.IsControllerVault && Host.DataSources.Any<IDataSource>(dataSource => dataSource.Id != Id && dataSource.IsControllerVault))
             {
                 throw new InvalidOperationException(ErrorMessages.MoreThanOneControllerVault);
             }
@@ -889,7 +889,7 @@ namespace Mivotor.Chromeleon.Data
                 throw new NotInAnyAccessGroupException();
             }
 
-            if (Transaction.Current != null || Transaction != null || ((IDataItem)Parent).Transaction != null)
+            if (Transaction.Current != null || Transaction != null || Parent.Transaction != null)
             {
                 throw new InvalidOperationException(ErrorMessages.DataSourceOperationsMustNotHaveTransaction);
             }
@@ -1155,7 +1155,7 @@ namespace Mivotor.Chromeleon.Data
         {
             get
             {
-                Uri hostUrl = Parent == null ? null : ((IDataItem)Parent).Url;
+                Uri hostUrl = Parent == null ? null : Parent.Url;
                 if (hostUrl == null)
                 {
                     return null;
@@ -1252,7 +1252,7 @@ namespace Mivotor.Chromeleon.Data
         {
             // Discovery info is published only when access control changed and the host supports
             // published vault info.
-            if (AccessControlChanged && Parent != null && ((IDataItem)Parent).CurrentTypeVersion >= DataSourceHost.TypeVersionWithPublishedDataVaultInfo)
+            if (AccessControlChanged && Parent != null && Parent.CurrentTypeVersion >= DataSourceHost.TypeVersionWithPublishedDataVaultInfo)
             {
                 DataSourceAdapter.DataSourceService.PublishDiscoveryInfo();
             }
@@ -1282,14 +1282,14 @@ namespace Mivotor.Chromeleon.Data
                     distributedDiscoveryRequired = true;
                     break;
                 }
-                if (item is ISequenceDefinition && item.Parent is IProcedure && ((IDataItem)item.Parent).Parent is IDataSource)
+                if (item is ISequenceDefinition && item.Parent is IProcedure && item.Parent.Parent is IDataSource)
                 {
                     distributedDiscoveryRequired = true;
                     break;
                 }
             }
 
-            if (distributedDiscoveryRequired && Parent != null && ((IDataItem)Parent).CurrentTypeVersion >= DataSourceHost.TypeVersionWithPublishedDataVaultInfo)
+            if (distributedDiscoveryRequired && Parent != null && Parent.CurrentTypeVersion >= DataSourceHost.TypeVersionWithPublishedDataVaultInfo)
             {
                 DataSourceAdapter.DataSourceService.PublishDiscoveryInfo();
             }

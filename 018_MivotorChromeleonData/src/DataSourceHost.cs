@@ -316,7 +316,7 @@ namespace Mivotor.Chromeleon.Data
 
             // We need the info because the complete DataItem is not in the cache
             var dataSourceInfo = new DataItemInfo(dataSource.Id, dataSource.CopiedId, ItemTypeId.DataSource,
-                dataSource.Name, ((IDataItem)dataSource.Parent).Id, dataSource.RelativeIdInternal);
+                dataSource.Name, dataSource.Parent.Id, dataSource.RelativeIdInternal);
             // The vault is registered with the host only after its schema exists; if this throws,
             // the schema created above stays in place.
             DataSourceHostAdapter.CreateDataSource(dataSourceInfo, connectionParameters);
@@ -498,7 +498,7 @@ namespace Mivotor.Chromeleon.Data
                     // Assumes the parent is a RootItem; any other parent makes rootItem null and
                     // the next access throws NullReferenceException.
                     var rootItem = (Parent as RootItem);
-                    var dataSourceHostInfo = new DataItemInfo(Id, CopiedId, ItemTypeId.DataVaultServer, Name, ((IDataItem)Parent).Id, RelativeIdInternal);
+                    var dataSourceHostInfo = new DataItemInfo(Id, CopiedId, ItemTypeId.DataVaultServer, Name, Parent.Id, RelativeIdInternal);
                     //the parentAdapter is not directly available via DataSourceHostAdapter because
                     //there is rarely a host:
                     //if you are connected to the server or user access service, the RootItem will never have a Host pointing to it.

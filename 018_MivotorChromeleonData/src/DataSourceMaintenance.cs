@@ -332,7 +332,7 @@ namespace Mivotor.Chromeleon.Data
                 throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.ErrorVaultAlreadyMountedFormat, info.Name));
             }
 
-            if (!ignoreWrongServer && info.ParentId != Guid.Empty && info.ParentId != ((IDataItem)host).Id)
+            if (!ignoreWrongServer && info.ParentId != Guid.Empty && info.ParentId != host.Id)
             {
                 s_Log.WarnFormat("Mounting data vault \"{0}\" that was mounted on server \"{1}\".", info.Name, info.ServerName);
             }

@@ -118,7 +118,7 @@ namespace Mivotor.Chromeleon.Data
             var folder = item as SubFolder;
             if (folder != null)
             {
-                if (((IParentItem) (item as IParentItemInternal)).ChildrenLoaded)
+                if (((item as IParentItemInternal)).ChildrenLoaded)
                 {
                     deletedItems += folder.Children.Count;
 
@@ -140,7 +140,7 @@ namespace Mivotor.Chromeleon.Data
             var sequence = item as Sequence;
             if (sequence != null)
             {
-                if (((IParentItem) (item as IParentItemInternal)).ChildrenLoaded)
+                if (((item as IParentItemInternal)).ChildrenLoaded)
                 {
                     deletedItems += sequence.Children.Count;
 
@@ -152,7 +152,7 @@ namespace Mivotor.Chromeleon.Data
                         var idx = Math.Min(1, sequence.Injections.Count - 1);
                         IInjection injection = sequence.Injections[idx];
 
-                        if (((IParentItem) (injection as IParentItemInternal)).ChildrenLoaded)
+                        if (((injection as IParentItemInternal)).ChildrenLoaded)
                         {
                             // Each signal counts as two items but only one file.
                             deletedItems += sequence.Injections.Count * injection.Signals.Count * 2;
@@ -163,8 +163,8 @@ namespace Mivotor.Chromeleon.Data
                             deletedFiles += sequence.Injections.Count * injection.SpectralFields.Count;
                             deletedItems += sequence.Injections.Count * injection.MSRawItems.Count;
                             deletedFiles += sequence.Injections.Count * injection.MSRawItems.Count;
-                            deletedItems += sequence.Injections.Count * ((IParentItem) (injection)).Children.CustomRawItems.Count;
-                            deletedFiles += sequence.Injections.Count * ((IParentItem) (injection)).Children.CustomRawItems.Count;
+                            deletedItems += sequence.Injections.Count * ((injection)).Children.CustomRawItems.Count;
+                            deletedFiles += sequence.Injections.Count * ((injection)).Children.CustomRawItems.Count;
                         }
                         else
                         {

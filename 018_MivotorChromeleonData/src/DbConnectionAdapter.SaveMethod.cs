@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.Data
 				foreach (KeyValuePair<ISequence, IList<IDataItem>> changedSequence in allChangedItemSequences)
 				{
 					var items = new List<Guid>(changedSequence.Value.Select(i => i.Id));
-					command.ChangedSequenceItems.Add(((IDataItem)changedSequence.Key).Id, items);
+					command.ChangedSequenceItems.Add(changedSequence.Key.Id, items);
 				}
 
 				// gather explicit locking info from actual item options:

@@ -51,7 +51,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // The log entry is cast to ICloneable to get an independent copy; an entry that
                 // does not implement ICloneable throws here.
-                m_LastReportUpdateLogEntry = (ITransactionLogEntry) ((ICloneable) data.m_LastReportUpdateLogEntry).Clone();
+                m_LastReportUpdateLogEntry = (ITransactionLogEntry) data.m_LastReportUpdateLogEntry.Clone();
             }
 
             // The signature is rebuilt for the new item from the source signature rather than

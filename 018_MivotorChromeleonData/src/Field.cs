@@ -182,7 +182,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Every type definition must implement ICloneable, or the cast throws
                 // InvalidCastException. A clone that is not an IType is stored as a null value.
-                m_TypeDefinitionCollection.Add(curEntry.Key, ((ICloneable)curEntry.Value).Clone() as IType);
+                m_TypeDefinitionCollection.Add(curEntry.Key, curEntry.Value.Clone() as IType);
             }
 
             this.TypeDefinitionCollectionInternal.DictionaryChanged += OnTypeDefinitionCollectionInternalChanged;

@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.Data
             // renewal and an original exists. Otherwise the current data is exported, so original
             // can still yield current values.
             if (original && item.DataLoadedNoRenew && item.Data.OriginalData != null)
-                return (IBaseNode)item.Data.OriginalData;
+                return item.Data.OriginalData;
 
             return GetFormattedInjectionDataExport(item);
         }
@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.Data
         private static IBaseNode GetFormattedDataVaultDataExport(DataSource item, bool original)
         {
             if (original && item.DataLoadedNoRenew && item.Data.OriginalData != null)
-                return (IBaseNode)item.Data.OriginalData;
+                return item.Data.OriginalData;
 
             return GetFormattedDataVaultDataExport(item);
         }

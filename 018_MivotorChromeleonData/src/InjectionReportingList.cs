@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Data
 
         public new IEnumerator<IInjection> GetEnumerator()
         {
-            return (IEnumerator<IInjection>)base.GetEnumerator();
+            return base.GetEnumerator();
         }
 
         #endregion

@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.Data
 			if( entry.m_TransactionLogEntry == null )
 				m_TransactionLogEntry = null;
 			else
-				m_TransactionLogEntry = (ITransactionLogEntry)( (ICloneable)entry.m_TransactionLogEntry ).Clone();
+				m_TransactionLogEntry = (ITransactionLogEntry)( entry.m_TransactionLogEntry ).Clone();
 
 			m_TransactionNumber = entry.m_TransactionNumber;
 			// The compressed bytes are shared with the source, not copied.

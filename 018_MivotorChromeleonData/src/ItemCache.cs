@@ -209,8 +209,8 @@ namespace Mivotor.Chromeleon.Data
             set
             {
                 Log.DebugFormat("[{0}] SetCurrent PreviousCache=\"{1}\" CurrentThread=\"{2}\"",
-                                value == null ? "null" : (object)value.m_CacheId,
-                                s_CurrentCache == null ? "null" : (object)s_CurrentCache.m_CacheId,
+                                value == null ? "null" : value.m_CacheId,
+                                s_CurrentCache == null ? "null" : s_CurrentCache.m_CacheId,
                                 Thread.CurrentThread.ManagedThreadId);
                 if (s_CurrentCache != null)
                 {
@@ -958,7 +958,7 @@ namespace Mivotor.Chromeleon.Data
             // The versioned data source is built top down: root of that version, then a clone of
             // the original parent, then the data source below it.
             IRootItem versionedRoot = GetRootItem(versionTransactionNumber);
-            IDataItem originalParent = ((IDataItem)originalDataSource).Parent;
+            IDataItem originalParent = originalDataSource.Parent;
             IParentItem versionedParent = GetVersionedClone(originalParent, versionTransactionNumber, versionedRoot) as IParentItem;
             IDataSource versionedDataSource = GetVersionedClone(originalDataSource, versionTransactionNumber, versionedParent) as IDataSource;
             return versionedDataSource;
@@ -1827,7 +1827,7 @@ namespace Mivotor.Chromeleon.Data
                     segmentItemExists = false;
                     // Child relations are tried in the order GetChildRelations yields them, and
                     // the first relation holding a child of that name and type wins.
-                    foreach (ParentChildRelationType relation in ((IDataItem)parentItem).GetChildRelations(itemClassType))
+                    foreach (ParentChildRelationType relation in parentItem.GetChildRelations(itemClassType))
                     {
                         segmentItemExists = parentItem.Children.TryGetValue(itemName, itemClassType, relation, out item);
                         // found something! we should stop searching!
@@ -1960,7 +1960,7 @@ namespace Mivotor.Chromeleon.Data
                 }
                 else
                 {
-                    foreach (ParentChildRelationType relation in ((IDataItem)parentItem).GetChildRelations(itemClassType))
+                    foreach (ParentChildRelationType relation in parentItem.GetChildRelations(itemClassType))
                     {
                         segmentItemExists = parentItem.Children.TryGetValue(itemName, itemClassType, relation, out item);
                         // found something! we should stop searching!
@@ -2026,7 +2026,7 @@ namespace Mivotor.Chromeleon.Data
 
             // The given parent must already belong to the target version, so the clone is not
             // attached across versions.
-            if (parent != null && ((IDataItem)parent).VersionTransactionNumber != versionTransactionNumber)
+            if (parent != null && parent.VersionTransactionNumber != versionTransactionNumber)
             {
                 throw new ArgumentException();
             }

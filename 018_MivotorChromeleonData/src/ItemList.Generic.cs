@@ -54,7 +54,7 @@ namespace Mivotor.Chromeleon.Data
 			// Copies Count items starting at arrayIndex; the array must have room for arrayIndex +
 			// Count elements, otherwise this throws partway through after some slots are written.
 			for( int i = 0; i < Count; i++ )
-				array[i + arrayIndex] = ( (TItem)this[i] );
+				array[i + arrayIndex] = ( this[i] );
 		}
 
 		/// <summary>

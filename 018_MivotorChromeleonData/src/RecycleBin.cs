@@ -161,7 +161,7 @@ namespace Mivotor.Chromeleon.Data
                 throw new ArgumentNullException("dataVault");
             }
             // Assumes every data source is also a folder; otherwise this cast throws.
-            IFolder dataVaultImpl = (IFolder)dataVault;
+            IFolder dataVaultImpl = dataVault;
             return dataVaultImpl.Folders.FirstOrDefault<ISubFolder>(child => { return child.Name == s_RecycleBinFolderName; });
         }
 

@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Data
 
             // The sequence's redirect info is used, not the item's own, so every item in a
             // sequence gets the same base type.
-            var info = ((IDataItem) item.Sequence).RedirectInfo;
+            var info = item.Sequence.RedirectInfo;
             if (null == info)
             {
                 return RedirectionType.NotRedirected;

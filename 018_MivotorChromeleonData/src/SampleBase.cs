@@ -311,17 +311,17 @@ namespace Mivotor.Chromeleon.Data
 		}
 
 		protected SampleBase(IInjection injection, string name)
-			: base((IDataItem)injection, name)
+			: base(injection, name)
 		{
 		}
 
 		internal SampleBase(IInjection injection, System.Guid id, string name, IDataItemVersionInfo versionInfo)
-			: base((IDataItem)injection, id, name, versionInfo)
+			: base(injection, id, name, versionInfo)
 		{
 		}
 
 		internal SampleBase(IInjection injection, long versionTransactionNumber)
-			: base((IDataItem)injection, versionTransactionNumber)
+			: base(injection, versionTransactionNumber)
 		{
 		}
 
@@ -1412,7 +1412,7 @@ namespace Mivotor.Chromeleon.Data
 					for (var i = 0; i < customFieldValues.Count; i++)
 					{
 						var oldCustomFieldValue = customFieldValues[i];
-						var newCustomFieldValue = (CustomFieldValue)((ICloneable)oldCustomFieldValue).Clone();
+						var newCustomFieldValue = (CustomFieldValue)(oldCustomFieldValue).Clone();
 						customFieldValues[i] = newCustomFieldValue;
 					}
 				}

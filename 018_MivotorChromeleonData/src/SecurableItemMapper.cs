@@ -31,7 +31,7 @@ namespace Mivotor.Chromeleon.Data
             ConnectionAdapter.Connect();
             ConnectionAdapter.AssertSchemaReadCompatibility();
 
-            return AccessControlMapper.Load(((IDataItem)item).Id);
+            return AccessControlMapper.Load(item.Id);
         }
 
         /// <summary>

@@ -1930,7 +1930,7 @@ namespace Mivotor.Chromeleon.Data
 
             var info = new GlobalizedPropertyAttributeInfo(typeof(Injection));
 
-            foreach (PropertyDescriptor item in ((ITypedList)Injections).GetItemProperties(null))
+            foreach (PropertyDescriptor item in Injections.GetItemProperties(null))
             {
                 if (!item.Name.EndsWith("_Value", StringComparison.OrdinalIgnoreCase)
                     && !item.Name.EndsWith("_BindingValue", StringComparison.OrdinalIgnoreCase)

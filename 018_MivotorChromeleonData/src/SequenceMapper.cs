@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.Data
         foreach (IDataItem item in children)
         {
           var seq = (Sequence) item;
-          var data = (SequenceData) seq.Data;
+          var data = seq.Data;
           var signature = data.ElectronicSignature;
 
           // Dictionary.Add throws on a duplicate id, so each child in the list must have a
@@ -111,7 +111,7 @@ namespace Mivotor.Chromeleon.Data
       if (PresentSchemaVersion >= SchemaVersions.VersionWithElectronicSignature)
       {
         var sequence = (Sequence) item;
-        var data = (SequenceData) sequence.Data;
+        var data = sequence.Data;
         var electronicSignature = data.ElectronicSignature;
 
         ElectronicSignatureMapper.Load (item.Id, item.VersionTransactionNumber, electronicSignature);

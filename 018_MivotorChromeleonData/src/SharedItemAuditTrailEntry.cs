@@ -192,7 +192,7 @@ namespace Mivotor.Chromeleon.Data
                 deflateStream.Write(ascii.GetBytes("DATD"), 0, ascii.GetByteCount("DATD"));
 
                 // write format version
-                deflateStream.WriteByte((byte)1);
+                deflateStream.WriteByte(1);
 
                 // add the details pair to the stream
                 ProtoBufImpl.Serialize(deflateStream, details);

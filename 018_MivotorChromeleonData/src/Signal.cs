@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.Data
 			Data.MetaData = new Mivotor.Chromeleon.RawData.SignalMetadata(reader.Metadata);
 			if (LogonData.IsLoggedOn)
 			{
-				Data.MetaData.User = ((Identity)LogonData.LoggedOnUser).Name;
+				Data.MetaData.User = LogonData.LoggedOnUser.Name;
 			}
 
 			// The ghost's chromatogram is moved to this signal and detached from the ghost. This
@@ -58,7 +58,7 @@ namespace Mivotor.Chromeleon.Data
 			Data.VolatileSignalReader = reader;
 			reader.Metadata = Data.MetaData;
 			((IChromatogramInternal)ghostSignal.Chromatogram).Context = null;
-			((IDataItem)ghostSignal.Chromatogram).Parent = this;
+			ghostSignal.Chromatogram.Parent = this;
 			ghostSignal.Chromatogram = null;
 			this.MoveToInternal(-1, injection, ParentChildRelationType.Child);
 		}

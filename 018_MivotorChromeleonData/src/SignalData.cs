@@ -178,9 +178,9 @@ namespace Mivotor.Chromeleon.Data {
       GetDataObjects(out metaData, out encodedPoints);
       writer.Write(RawDataTag);
       writer.Write(1);
-      writer.Write((int)0); // Deprecated instrument configuration panel ID
+      writer.Write(0); // Deprecated instrument configuration panel ID
       if(encodedPoints != null) {
-        writer.Write((int)encodedPoints.Length);
+        writer.Write(encodedPoints.Length);
         writer.Write(encodedPoints);
       } else {
         writer.Write(0);
@@ -209,7 +209,7 @@ namespace Mivotor.Chromeleon.Data {
           reader.ReadBytes(deprecatedConfigurationId);
         }
       }
-      int length = (int)reader.ReadInt32();
+      int length = reader.ReadInt32();
       // A zero length leaves RawData as it was rather than setting it to empty.
       if(length > 0) {
         byte[] encodedPoints = reader.ReadBytes(length);
@@ -276,7 +276,7 @@ namespace Mivotor.Chromeleon.Data {
       } else if(data.SignalWriter != null) {
         MetaData = data.SignalWriter.MetadataClone();
       } else if(data.SignalReader != null) {
-        MetaData = ((ICloneable)data.SignalReader.Metadata).Clone() as SignalMetadata;
+        MetaData = data.SignalReader.Metadata.Clone() as SignalMetadata;
       }
 
       FileId = fileId;

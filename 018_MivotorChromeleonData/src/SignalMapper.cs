@@ -611,7 +611,7 @@ namespace Mivotor.Chromeleon.Data
                 // should be saved, as of due to data manager operations. If the original stream 
                 // is available, e.g. after a data manager load operation, use the old stream.
                 SignalWriterForDataAccess writer = new SignalWriterForDataAccess(signalData.SignalReader,
-                                                                                 ((IDataItem)signalData.Signal.Parent).Id,
+                                                                                 signalData.Signal.Parent.Id,
                                                                                  signalData.EncodingForReader);
                 writer.WriteEntireSignal();
                 returnBlob = writer.DataPointStreamByteArray();
@@ -719,7 +719,7 @@ namespace Mivotor.Chromeleon.Data
             using (new PerformanceTimer("LoadSignalBlob", signal.Url.ToString(), s_PerfLog))
             {
                 // RAW data is only cached for networked clients.
-                bool shouldUseSignalCache = !((IDataItem)signal.DataSource).Host.IsLocalHost &&
+                bool shouldUseSignalCache = !signal.DataSource.Host.IsLocalHost &&
                                             (signal.Chromatogram.Injection.Status.Value == 3.0);
 
                 // AppSetting name: UseSharedRawDataCache, true or false if set. Default: true

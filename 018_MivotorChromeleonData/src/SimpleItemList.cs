@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Data
 		{
 			// This direct cast throws for an item that does not implement INotifyPropertyChanged,
 			// so the null check below never catches that case.
-			INotifyPropertyChanged inotify = (INotifyPropertyChanged)item;
+			INotifyPropertyChanged inotify = item;
 			if( inotify != null )
 			{
 				inotify.PropertyChanged += new PropertyChangedEventHandler( CustomPropertyChanged );

@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.Data.Server
             // are further names for the versions and their union).
             foreach (var allowedCertificateStatus in new[] { TransportSecurityCertificateVersion.V1, TransportSecurityCertificateVersion.V2 })
             {
-                var certificateStatus = (TransportSecurityCertificateVersion) allowedCertificateStatus;
+                var certificateStatus = allowedCertificateStatus;
                 if (
                     EnhancedSecurityServerStartupConfiguration.IsAllowedCertificateVersion(publiCertificateVersions,
                                                                                            certificateStatus))

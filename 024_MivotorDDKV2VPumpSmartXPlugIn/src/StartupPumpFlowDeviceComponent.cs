@@ -198,11 +198,11 @@ namespace Mivotor.DDK.V2.VPump.SmartXPlugIn
             INumericProperty purgeTimeSymbol = DeviceSymbol.Child("PurgeTime") as INumericProperty;
             INumericProperty purgeSymbol = DeviceSymbol.Child("Purge") as INumericProperty;
 
-            double? purgeFlow = m_NeedsManualPurge ? (double?)manualPurgeFlow : null;
+            double? purgeFlow = m_NeedsManualPurge ? manualPurgeFlow : null;
             ISmartXPropertyNode purgeFlowSettings = SmartX.Settings.CreatePropertyNode(purgeFlowSymbol, Properties.Resources.StartupSettingsPurgeFlow, purgeFlow);
             purgeFlowSettings.HelpText = Properties.Resources.StartupSettingsPurgeFlowHelpText;
 
-            double? maxPurgeTime = m_NeedsManualPurge ? (double?)manualPurgeTime : null;
+            double? maxPurgeTime = m_NeedsManualPurge ? manualPurgeTime : null;
             m_purgeTimeSettings = SmartX.Settings.CreatePropertyNode(purgeTimeSymbol, Properties.Resources.StartupSettingsPurgeTime, maxPurgeTime);
             m_purgeTimeSettings.HelpText = Properties.Resources.StartupSettingsPurgeTimeHelpText;
 

@@ -421,7 +421,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
             IDictionary<ServiceType, bool> subscribedTypes = SubscribedTypes(subscriberInfo);
             // Returns null for a type the subscriber never stated, letting callers tell "not
             // stated" apart from an explicit false.
-            return subscribedTypes.ContainsKey(type) ? subscribedTypes[type] : (bool?)null;
+            return subscribedTypes.ContainsKey(type) ? subscribedTypes[type] : null;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Mivotor.Common.Utilities
         
         public ChannelWrapper(Uri uri, Func<Uri, TChannel> factory, Action<TChannel> connect, Action<TChannel> initializeChannel)
         {
-            if ((Uri)null == uri)
+            if (null == uri)
             {
                 throw new ArgumentNullException("uri");
             }

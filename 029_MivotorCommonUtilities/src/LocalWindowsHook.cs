@@ -22,7 +22,7 @@ namespace Mivotor.Common.Utilities
         public LocalWindowsHook(HookType hookType)
                                 : this(
                                      hookType,
-                                     ( Func<int, IntPtr, IntPtr, int> ) null)
+                                     null)
         {
         }
 

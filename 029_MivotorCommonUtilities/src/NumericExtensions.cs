@@ -36,7 +36,7 @@ namespace Mivotor.Common.Utilities
         /// <returns>machine epsilon double</returns>
         public static double MachineEpsilon(this double instanceValue)
         {
-            return (double)MachineEpsilonDouble;
+            return MachineEpsilonDouble;
         }
 
         #region EpsilonEquals

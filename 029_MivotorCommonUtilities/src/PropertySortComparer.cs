@@ -57,11 +57,11 @@ namespace Mivotor.Common.Utilities
             {
                 return 0;
             }
-            if ((object)x == null)
+            if (x == null)
             {
                 return -DirectionFactor;
             }
-            if ((object)y == null)
+            if (y == null)
             {
                 return DirectionFactor;
             }

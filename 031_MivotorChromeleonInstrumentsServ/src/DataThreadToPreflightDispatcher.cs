@@ -366,12 +366,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
       // Assumes the instrument has a queue; the error branch and the transient clean-up both
       // dereference it.
       var queue = this.m_Queues.GetQueue(message.Instrument);
-      if (localUrl != (System.Uri)null)
+      if (localUrl != null)
       {
         // Both URLs are stripped so the forwarded reply carries neither of them.
         message.RemoveParameter("LocalUrl");
       }
-      if (originalUrl != (System.Uri)null)
+      if (originalUrl != null)
       {
         message.RemoveParameter("OriginalUrl");
       }
@@ -399,7 +399,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
       {
         EmergencyMethod emergencyMethod;
         // Without an original URL the local file is itself the method.
-        if (originalUrl == (System.Uri)null)
+        if (originalUrl == null)
         {//same file
           emergencyMethod = new EmergencyMethod(localUrl);
         }

@@ -241,7 +241,7 @@ namespace Mivotor.Chromeleon.Instruments.Server {
 								m_CodeGenerator.EmitCastStringToEnumProperty(symbolReference);
 							}
 							else if (context.CurrentNode is ICommandStepNode) {
-								var command = ((ISymbolStepNode)(context.CurrentNode as ICommandStepNode)).Symbol as ICommand;
+								var command = ((context.CurrentNode as ICommandStepNode)).Symbol as ICommand;
 								var commandReference = m_GetSymbolReferenceFunc(command);
 								m_CodeGenerator.EmitCastStringToEnumParameter(commandReference, context.ResultSymbol.Name);
 							}

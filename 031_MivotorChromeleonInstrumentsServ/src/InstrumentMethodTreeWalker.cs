@@ -1075,7 +1075,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             if ((parameter == null) || (parameter.Expression == null))
                 m_CodeGenerator.EmitPushEmpty();
             else
-                ProcessExpression(parameter.Expression, (ISymbol)null);
+                ProcessExpression(parameter.Expression, null);
         }
 
         private void ProcessTriggerCondition(IValueExpression conditionExpression, double hysteresis)
@@ -1085,7 +1085,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             m_Hysteresis = hysteresis;
             try
             {
-                ProcessExpression(conditionExpression, (ISymbol)null);
+                ProcessExpression(conditionExpression, null);
             }
             finally
             {
@@ -1106,7 +1106,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
 
             m_CodeGenerator.DefineLabel(start); // for loop entry point
             // The condition is re-evaluated at the start label on every pass.
-            ProcessExpression(node.ConditionExpression, (ISymbol)null); // emit code that pushes the condition result on the stack
+            ProcessExpression(node.ConditionExpression, null); // emit code that pushes the condition result on the stack
 
             var formattedExpression = node.ConditionExpression.Format(ExpressionFormatOptions.RemoveComments);
             m_CodeGenerator.EmitConditionAuditTrailMessage(19726600, formattedExpression);
@@ -1199,7 +1199,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
             var exitIfElseIfLabel = m_CodeGenerator.CreateLabel();
 
             var conditionExpression = conditionNode.ConditionExpression;
-            ProcessExpression(conditionExpression, (ISymbol)null);
+            ProcessExpression(conditionExpression, null);
 
             var messageNumber =
                 (ifNode != null) ? 19726604 : 19726605;

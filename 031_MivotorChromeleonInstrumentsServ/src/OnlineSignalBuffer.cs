@@ -64,12 +64,12 @@ namespace Mivotor.Chromeleon.Instruments.Server
     {
       // X is the time of a point, so index 0 holds the oldest buffered time; null when nothing has
       // been appended yet.
-      get { return (m_Points.Count == 0) ? null : (double?)m_Points[0].X; }
+      get { return (m_Points.Count == 0) ? null : m_Points[0].X; }
     }
 
     public double? BufferedEndTime
     {
-      get { return (m_Points.Count == 0) ? null : (double?)m_Points[m_Points.Count - 1].X; }
+      get { return (m_Points.Count == 0) ? null : m_Points[m_Points.Count - 1].X; }
     }
 
     public bool ContainsAllPoints
@@ -109,10 +109,10 @@ namespace Mivotor.Chromeleon.Instruments.Server
         // signal file.
 
         ISignalReader signalPoints = Signal.SignalReader;
-        points = GetPoints((IDataPointList)signalPoints, startTime, maxPointCount);
+        points = GetPoints(signalPoints, startTime, maxPointCount);
         // A reference check tells whether the helper returned the reader itself, which must never
         // be changed by appending to it.
-        pointsAreSignalReader = (points == (IDataPointList)signalPoints);
+        pointsAreSignalReader = (points == signalPoints);
       }
 
       IDataPointList list;

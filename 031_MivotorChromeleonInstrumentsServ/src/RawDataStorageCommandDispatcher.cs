@@ -493,7 +493,7 @@ namespace Mivotor.Chromeleon.Instruments.Server
                         // The payload layout is an Int32 point count followed by X and Y doubles
                         // for each point, all in the machine's native byte order. The kernel reads
                         // it in that order, so the order must not change.
-                        list.AddRange(BitConverter.GetBytes((Int32)firstChunk.Count()));
+                        list.AddRange(BitConverter.GetBytes(firstChunk.Count()));
 
                         foreach (var point in firstChunk)
                         {

@@ -814,9 +814,9 @@ namespace Mivotor.Chromeleon.Instruments.Server
             bool isOwner = commandMessage.Type == "CheckSequenceQueue";
             if (isOwner)
             {
-                Guid currentUserId = ((Identity)this.UserData.User).Id;
+                Guid currentUserId = this.UserData.User.Id;
                 bool currentUserHasControl = this.InstrumentData.ControllingUserData != null &&
-                    ((Identity)this.InstrumentData.ControllingUserData.User).Id == currentUserId;
+                    this.InstrumentData.ControllingUserData.User.Id == currentUserId;
                 if (currentUserHasControl)
                 {
                     try

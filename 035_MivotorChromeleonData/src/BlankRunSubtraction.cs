@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Data
                 // The fixed injection is the first method-related injection child of the
                 // processing method, not a field of this object. Children must be a
                 // ChildCollection, or this dereferences null.
-                IInjectionList list = (((IParentItem)ProcessingMethod).Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
+                IInjectionList list = (ProcessingMethod.Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
                 if (list.Count > 0)
                 {
                     return list[0];
@@ -115,7 +115,7 @@ namespace Mivotor.Chromeleon.Data
                 BlankRunSubtractionMode saveMode = SubtractionMode;
                 try
                 {
-                    IInjectionList fixedBlankRunInjections = (((IParentItem)ProcessingMethod).Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
+                    IInjectionList fixedBlankRunInjections = (ProcessingMethod.Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
 
                     if (value == null)
                     {
@@ -193,13 +193,13 @@ namespace Mivotor.Chromeleon.Data
                 // Mode is never set directly in this method. It changes only through the list
                 // handler as the list is cleared and the clone is created. If the list is null,
                 // nothing is copied, but PropertyChanged is still raised.
-                IInjectionList currentFixedBlankRunInjections = (((IParentItem)ProcessingMethod).Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
+                IInjectionList currentFixedBlankRunInjections = (ProcessingMethod.Children as ChildCollection).GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
                 if (currentFixedBlankRunInjections != null)
                 {
                     // clean all
                     currentFixedBlankRunInjections.Clear();
                     // and clone a new one
-                    new Injection(injection, injection.Name, (IParentItem)ProcessingMethod, ParentChildRelationType.Method, CopyChild);
+                    new Injection(injection, injection.Name, ProcessingMethod, ParentChildRelationType.Method, CopyChild);
                 }
 
             }
@@ -258,9 +258,9 @@ namespace Mivotor.Chromeleon.Data
             // that case.
             if (ProcessingMethod != null)
             {
-                ((IDataItem)ProcessingMethod).DataDisposing += new EventHandler<DisposeEventArgs>(OnProcessingMethodDataDisposing);
-                ((IParentItem)ProcessingMethod).ChildrenDisposing += new EventHandler<DisposeEventArgs>(OnChildrenDisposing);
-                ((IParentItem)ProcessingMethod).ChildrenDisposed += new EventHandler<DisposeEventArgs>(OnChildrenDisposed);
+                ProcessingMethod.DataDisposing += new EventHandler<DisposeEventArgs>(OnProcessingMethodDataDisposing);
+                ProcessingMethod.ChildrenDisposing += new EventHandler<DisposeEventArgs>(OnChildrenDisposing);
+                ProcessingMethod.ChildrenDisposed += new EventHandler<DisposeEventArgs>(OnChildrenDisposed);
 
                 // Without this subscription, adding or removing fixed injections from outside
                 // would leave SubtractionMode stale.
@@ -276,9 +276,9 @@ namespace Mivotor.Chromeleon.Data
         {
             if (ProcessingMethod != null)
             {
-                ((IDataItem)ProcessingMethod).DataDisposing -= new EventHandler<DisposeEventArgs>(OnProcessingMethodDataDisposing);
-                ((IParentItem)ProcessingMethod).ChildrenDisposing -= new EventHandler<DisposeEventArgs>(OnChildrenDisposing);
-                ((IParentItem)ProcessingMethod).ChildrenDisposed -= new EventHandler<DisposeEventArgs>(OnChildrenDisposed);
+                ProcessingMethod.DataDisposing -= new EventHandler<DisposeEventArgs>(OnProcessingMethodDataDisposing);
+                ProcessingMethod.ChildrenDisposing -= new EventHandler<DisposeEventArgs>(OnChildrenDisposing);
+                ProcessingMethod.ChildrenDisposed -= new EventHandler<DisposeEventArgs>(OnChildrenDisposed);
 
                 UnHookInjectionListEvents(ProcessingMethod);
             }
@@ -291,7 +291,7 @@ namespace Mivotor.Chromeleon.Data
                 return;
             }
 
-            ChildCollection children = ((IParentItem)processingMethod).Children as ChildCollection;
+            ChildCollection children = processingMethod.Children as ChildCollection;
             if (children != null)
             {
                 IInjectionList fixedBlankRunInjections = children.GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
@@ -309,7 +309,7 @@ namespace Mivotor.Chromeleon.Data
                 return;
             }
 
-            ChildCollection children = ((IParentItem)processingMethod).Children as ChildCollection;
+            ChildCollection children = processingMethod.Children as ChildCollection;
             if (children != null)
             {
                 IInjectionList fixedBlankRunInjections = children.GetList(typeof(IInjection), ParentChildRelationType.Method) as IInjectionList;
@@ -390,7 +390,7 @@ namespace Mivotor.Chromeleon.Data
             if (!source.ReadGuid("FixedInjectionGuid", ref fixedInjectionGuid, false))
                 fixedInjectionGuid = CopiedIdConversions.RelativeId2CopiedId(fixedInjectionId);
 
-            ChildCollection children = ((IParentItem)m_ProcessingMethod).Children as ChildCollection;
+            ChildCollection children = m_ProcessingMethod.Children as ChildCollection;
             ItemList itemList = children.GetList(typeof(IInjection), ParentChildRelationType.Method);
             IInjectionList fixedInjections = itemList as IInjectionList;
             // Validation happens only with exactly one stored injection. With none, or more than
@@ -442,7 +442,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Writes an explicit null so the heading still appears when no fixed injection is
                 // set.
-                target.WriteProperty(fixedInjectionName, (string)null);
+                target.WriteProperty(fixedInjectionName, null);
             }
             else
             {

@@ -262,7 +262,7 @@ namespace Mivotor.Chromeleon.Data
                     {
                         if (coefficient.Value.HasValue)
                         {
-                            parts.Add(coefficient.ToString((IFormatProvider)formatInfo));
+                            parts.Add(coefficient.ToString(formatInfo));
                         }
                     }
                     break;

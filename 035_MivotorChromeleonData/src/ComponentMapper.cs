@@ -294,7 +294,7 @@ namespace Mivotor.Chromeleon.Data
             base.SetLinks(item, links);
 
             var component = item as IComponent;
-            var componentList = ((IPeakIdentification)component).Parent as IComponentList;
+            var componentList = component.Parent as IComponentList;
 
             var referenceComponentLink = ItemLinkHelper.GetCheckedLink(
                 links, LinkUsage.ReferenceCompForRetentionOffset, LinkType.Link);

@@ -237,7 +237,7 @@ namespace Mivotor.Chromeleon.Data
             double? rt = component.Retention.AbsoluteRetentionTime;
             // A missing width counts as zero, so the window collapses to the retention time itself
             // rather than becoming unbounded.
-            double width = (double?)component.Window.Width.Value ?? 0;
+            double width = component.Window.Width.Value ?? 0;
 
             double? halfW;
 
@@ -250,7 +250,7 @@ namespace Mivotor.Chromeleon.Data
                 // A percent window is taken relative to the retention time: rt 8.0 at 5 percent
                 // gives a half-width of 0.4. A missing retention time yields 0 here, but the
                 // window is then dropped below because rt is null.
-                halfW = (((double?)component.Retention.AbsoluteRetentionTime ?? 0) * width) / 100;
+                halfW = ((component.Retention.AbsoluteRetentionTime ?? 0) * width) / 100;
             }
             else
             {
@@ -309,7 +309,7 @@ namespace Mivotor.Chromeleon.Data
             // Either the component's retention window or the explicit extraction window is used
             if (window.UseRetentionWindow)
             {
-                width = (double?)component.Window.Width.Value ?? 0;
+                width = component.Window.Width.Value ?? 0;
 
                 if (component.Window.Interpretation == WindowInterpretation.RetentionTimeUnits)
                 {
@@ -319,7 +319,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // The percent is taken of the chosen centre, which may be the extraction time
                     // rather than the retention time.
-                    halfW = (((double?)(rt) ?? 0) * width) / 100;
+                    halfW = (((rt) ?? 0) * width) / 100;
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace Mivotor.Chromeleon.Data
             }
             else // Explicit extraction window of this component mass trace
             {
-                width = (double?)(window.ExtractionWindow.Value) ?? 0;
+                width = (window.ExtractionWindow.Value) ?? 0;
 
                 if (window.ExtractionWindowInterpretation == WindowInterpretation.RetentionTimeUnits)
                 {
@@ -336,7 +336,7 @@ namespace Mivotor.Chromeleon.Data
                 }
                 else if (window.ExtractionWindowInterpretation == WindowInterpretation.Percent)
                 {
-                    halfW = (((double?)(rt) ?? 0) * width) / 100;
+                    halfW = (((rt) ?? 0) * width) / 100;
                 }
                 else
                 {

@@ -84,8 +84,8 @@ namespace Mivotor.Chromeleon.Data
             }
 
             // clone properties
-            m_PassThreshold = ((ICloneable)other.PassThreshold).Clone() as NumericValue;
-            m_FailThreshold = ((ICloneable)other.FailThreshold).Clone() as NumericValue;
+            m_PassThreshold = other.PassThreshold.Clone() as NumericValue;
+            m_FailThreshold = other.FailThreshold.Clone() as NumericValue;
             Subscribe();
         }
 

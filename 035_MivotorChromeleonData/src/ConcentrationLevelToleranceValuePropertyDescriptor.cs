@@ -56,7 +56,7 @@ namespace Mivotor.Chromeleon.Data
             // mapping name.
             if( ! comp.ConcentrationTolerances.ContainsMappingName( m_CustomField.MappingName))
                 return null;
-            ICustomFieldValue fieldValue = (ICustomFieldValue)comp.ConcentrationTolerances.GetByMappingName( m_CustomField.MappingName );
+            ICustomFieldValue fieldValue = comp.ConcentrationTolerances.GetByMappingName( m_CustomField.MappingName );
             return ( this.Name.EndsWith( "_BindingValue" ) ? fieldValue.Value.BindingValue : fieldValue.Value );
         }
 
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Data
                 return;
             if( ! comp.ConcentrationTolerances.ContainsMappingName( m_CustomField.MappingName))
                 return;
-            ICustomFieldValue fieldValue = (ICustomFieldValue)comp.ConcentrationTolerances.GetByMappingName( m_CustomField.MappingName );
+            ICustomFieldValue fieldValue = comp.ConcentrationTolerances.GetByMappingName( m_CustomField.MappingName );
             if( this.Name.EndsWith( "_BindingValue" ) )
             {
                 // A value that is not a string is assigned as null.

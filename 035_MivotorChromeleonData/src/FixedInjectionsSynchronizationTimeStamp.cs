@@ -198,7 +198,7 @@ namespace Mivotor.Chromeleon.Data
 					{
 						// The looked-up user is wrapped in a new UserData rather than returned as
 						// is.
-						user = new UserData((UserData)LogonData.GetFullUserData(this.UserId));
+						user = new UserData(LogonData.GetFullUserData(this.UserId));
 					}
 					catch (Chromeleon.Common.UserManagement.Core.UserManagementException)
 					{

@@ -64,7 +64,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Entries are written in list order, each under its own mapping name; an empty
                 // collection writes nothing.
-                target.WriteObject(entry.MappingName, (ICmFormattedSerializable)entry);
+                target.WriteObject(entry.MappingName, entry);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.Data
         {
             // Hashing follows list order, so reordering entries changes the hash.
             foreach (var entry in this)
-                writer.WriteObject((IHashable)entry);
+                writer.WriteObject(entry);
         }
 
         #endregion

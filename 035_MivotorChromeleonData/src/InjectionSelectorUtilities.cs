@@ -135,7 +135,7 @@ namespace Mivotor.Chromeleon.Data
 				return null;
 
 			// The version is returned as a plain data item, whatever its concrete kind.
-			return (IDataItem)item.GetVersion(createVersion.Number);
+			return item.GetVersion(createVersion.Number);
 		}
 
 		internal static string GetProcessingMethodNameOrNull(this IInjection injection)

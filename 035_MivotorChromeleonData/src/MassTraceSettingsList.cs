@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.Data
 			var ret = new MassTraceSettingsList();
 			// Items are snapshotted before cloning, and each is cloned through ICloneable, so an
 			// item that does not implement it throws.
-			ret.AddMany(Items.SafeToList().Select(item => ((ICloneable)item).Clone() as IMassTraceSettings));
+			ret.AddMany(Items.SafeToList().Select(item => item.Clone() as IMassTraceSettings));
 			return ret;
 		}
 	}

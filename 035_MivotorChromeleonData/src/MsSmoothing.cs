@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.Data
                     // A clone is stored, so the caller's instance is never shared with this object
                     // and later edits to it do not reach these settings. Only the clone is
                     // subscribed to.
-                    m_NumberOfPoints = value != null ? ((ICloneable)value).Clone() as NumericValue : null;
+                    m_NumberOfPoints = value != null ? value.Clone() as NumericValue : null;
 
                     if (m_NumberOfPoints != null)
                     {

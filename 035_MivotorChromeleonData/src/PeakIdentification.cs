@@ -362,7 +362,7 @@ namespace Mivotor.Chromeleon.Data
             if (m_Parent != null)
             {
                 PropertyDescriptor descriptor =
-                    ((ITypedList)m_Parent).GetItemProperties(null)[propertyName];
+                    m_Parent.GetItemProperties(null)[propertyName];
 
                 if (descriptor == null)
                 {
@@ -415,7 +415,7 @@ namespace Mivotor.Chromeleon.Data
             if (m_Parent != null)
             {
                 PropertyDescriptor descriptor =
-                    ((ITypedList)m_Parent).GetItemProperties(null)[propertyName];
+                    m_Parent.GetItemProperties(null)[propertyName];
 
                 if (descriptor == null)
                 {

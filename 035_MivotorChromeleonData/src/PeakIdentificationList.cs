@@ -45,8 +45,8 @@ namespace Mivotor.Chromeleon.Data
         {
             // The copy constructor clones both collections and skips FillFieldDefinition, so the
             // copy keeps the source's columns rather than the defaults.
-            m_FieldCollection = ((ICloneable)other.FieldCollection).Clone() as FieldCollection;
-            m_CustomFieldCollection = ((ICloneable)other.CustomFieldCollection).Clone() as CustomFieldCollection;
+            m_FieldCollection = other.FieldCollection.Clone() as FieldCollection;
+            m_CustomFieldCollection = other.CustomFieldCollection.Clone() as CustomFieldCollection;
             // Hooked after cloning so the events come from the copy's own custom field collection.
             HookEventNotifications();
         }
@@ -167,14 +167,14 @@ namespace Mivotor.Chromeleon.Data
 
         private void CustomHookPropertyChanged(T item)
         {
-            System.ComponentModel.INotifyPropertyChanged inpc = (System.ComponentModel.INotifyPropertyChanged)item;
+            System.ComponentModel.INotifyPropertyChanged inpc = item;
             if (inpc != null)
                 inpc.PropertyChanged += new PropertyChangedEventHandler(CustomPropertyChanged);
         }
 
         private void CustomUnHookPropertyChanged(T item)
         {
-            System.ComponentModel.INotifyPropertyChanged inpc = (System.ComponentModel.INotifyPropertyChanged)item;
+            System.ComponentModel.INotifyPropertyChanged inpc = item;
             if (inpc != null)
                 inpc.PropertyChanged -= new PropertyChangedEventHandler(CustomPropertyChanged);
         }
@@ -579,7 +579,7 @@ namespace Mivotor.Chromeleon.Data
             target.WriteObject("CustomFieldCollection", this.CustomFieldCollection);
             foreach (T item in Items)
             {
-                IPeakIdentification peak = (IPeakIdentification)item;
+                IPeakIdentification peak = item;
                 // Each item goes into its own sub-target named after T's type. ReadFrom matches on
                 // that name.
                 target.AddSubTarget(typeof(T).Name).WriteObject(string.Empty, peak);
@@ -593,9 +593,9 @@ namespace Mivotor.Chromeleon.Data
         {
             foreach (T item in Items)
             {
-                IPeakIdentification peak = (IPeakIdentification)item;
+                IPeakIdentification peak = item;
                 // Formatted output is keyed by item name and also gets the item's RelativeId.
-                target.WriteObject(peak.Name.ToString(), peak as ICmFormattedSerializable, ((ISimpleItem)peak).RelativeId.ToString());
+                target.WriteObject(peak.Name.ToString(), peak as ICmFormattedSerializable, peak.RelativeId.ToString());
             }
         }
 
@@ -702,7 +702,7 @@ namespace Mivotor.Chromeleon.Data
                     {
                         if (field.MappingName == "Channel")
                         {
-                            IField clonedField = ((ICloneable)field).Clone() as IField;
+                            IField clonedField = field.Clone() as IField;
                             ITypeString typeChannel = clonedField.TypeDefinitionCollection["Channel"] as ITypeString;
                             if (typeChannel != null)
                             {
@@ -720,7 +720,7 @@ namespace Mivotor.Chromeleon.Data
                         }
                         else if (manuals.Contains(field.MappingName))
                         {
-                            IField clonedField = ((ICloneable)field).Clone() as IField;
+                            IField clonedField = field.Clone() as IField;
                             // Manual calibration coefficients are hashed with adjusted digits for
                             // older submit versions.
                             FixCalibrationManualHash(clonedField, writer.SubmitVersion);

@@ -83,7 +83,7 @@ namespace Mivotor.Chromeleon.Data
         /// </summary>
         private ProcessingMethod(IProcessingMethod processingMethod, string name, IParentItem parent,
             Predicate<IDataItem> copyChild, CopyProgressCallback progressCallback, DataItem.CopyAborted copyAborted)
-            : base((IDataItem) processingMethod, name)
+            : base(processingMethod, name)
         {
             // Full copy order: copy data, pass 1 against the source data, attach to the parent,
             // copy children, copy referenced custom formulas, then pass 2 and load or create
@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="parent"></param>
         /// <param name="versionInfo"></param>
         internal ProcessingMethod(IProcessingMethod processingMethod, Guid id, string name, IParentItem parent, IDataItemVersionInfo versionInfo) :
-            base((IDataItem) processingMethod, id, name, versionInfo)
+            base(processingMethod, id, name, versionInfo)
         {
             // Version copy by ID: children are not copied here, and pass 2 is left to
             // InitDataAfterVersionCopy.
@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.Data
         /// <param name="versionTransactionNumber"></param>
         /// <param name="parent"></param>
         internal ProcessingMethod(IProcessingMethod processingMethod, long versionTransactionNumber, IParentItem parent)
-            : base((IDataItem) processingMethod, versionTransactionNumber)
+            : base(processingMethod, versionTransactionNumber)
         {
             // Version copy by transaction number; unlike the other copy constructors, it opens no
             // UpdateFlagCopyScope.

@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.Data
 
         /// <summary>Settings (for reading stored data).</summary>
         internal UVSettings()
-            : this((IProcessingMethod)null)
+            : this(null)
         {
         }
 
@@ -349,7 +349,7 @@ namespace Mivotor.Chromeleon.Data
         private bool m_InhibitIntegrationForTic;
 
         internal MsSettings()
-            : this((IProcessingMethod)null)
+            : this(null)
         {
         }
 

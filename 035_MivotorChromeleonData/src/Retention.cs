@@ -1278,7 +1278,7 @@ namespace Mivotor.Chromeleon.Data
             else
             {
                 retentionTimeStandardSignal = retentionTimeStandard.Signals.
-                     FirstOrDefault<ISignal>(item => ((ISignal)item).Metadata.IsEvaluated);
+                     FirstOrDefault<ISignal>(item => item.Metadata.IsEvaluated);
             }
 
             var calcRtInCurRts = retentionTimeStandardSignal == null || retentionTimeStandardSignal.Chromatogram == null ? null : RetentionTimeStandardHelper.GetExpectedRetentionTime(retentionTimeStandardSignal.Chromatogram.Peaks, Parent);

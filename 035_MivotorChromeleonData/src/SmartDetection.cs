@@ -304,7 +304,7 @@ namespace Mivotor.Chromeleon.Data
         {
             get 
             { 
-                return UseSmart72Sr3Settings ? (ISmartDetectionSettingList) m_SmartSettingList72Sr3 : m_SmartSettingList72; 
+                return UseSmart72Sr3Settings ? m_SmartSettingList72Sr3 : m_SmartSettingList72; 
             }
         }
 

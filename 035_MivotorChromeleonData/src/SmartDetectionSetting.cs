@@ -193,7 +193,7 @@ namespace Mivotor.Chromeleon.Data
             // kind exposes the scalar ParameterValue, so the bindable wrapper must be refreshed
             // whenever the name, ParameterValue or the range changes.
             m_BindableEffectiveParameterValue.InnerValue = ParameterName != SmartDetectionParameterName.BaselineNoiseTimeWindow
-                ? (IValue)ParameterValue
+                ? ParameterValue
                 : NumericRangeParameterValue;
         }
 
@@ -654,15 +654,15 @@ namespace Mivotor.Chromeleon.Data
                 // handlers are attached, so this initial load never writes back.
                 CopyFromSetting();
 
-                ((INotifyPropertyChanged)StartTime).PropertyChanged += OnStartTimePropertyChanged;
-                ((INotifyPropertyChanged)EndTime).PropertyChanged += OnEndTimePropertyChanged;
+                StartTime.PropertyChanged += OnStartTimePropertyChanged;
+                EndTime.PropertyChanged += OnEndTimePropertyChanged;
 
-                ((INotifyPropertyChanged)m_NumericRange).PropertyChanged += OnSettingRangePropertyChanged;
+                m_NumericRange.PropertyChanged += OnSettingRangePropertyChanged;
             }
 
             public void UnhookEvents()
             {
-                    ((INotifyPropertyChanged)m_NumericRange).PropertyChanged -= OnSettingRangePropertyChanged;
+                    m_NumericRange.PropertyChanged -= OnSettingRangePropertyChanged;
             }
 
             private void OnSettingRangePropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)

@@ -288,7 +288,7 @@ namespace Mivotor.Chromeleon.Data
                     {
                         // Starts as a clone of the original collection, so changes to it never
                         // reach OriginalDefaultFieldCollection.
-                        s_FieldCollection = ((ICloneable)OriginalDefaultFieldCollection).Clone() as FieldCollection;
+                        s_FieldCollection = OriginalDefaultFieldCollection.Clone() as FieldCollection;
                     }
 
                     return s_FieldCollection;

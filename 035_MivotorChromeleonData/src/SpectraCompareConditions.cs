@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Data {
             if (componentList != null) {
 				// A component list is expected to be an IPeakIdentificationList; any other type
 				// makes this cast throw InvalidCastException.
-				parentGlobalFields = ((IPeakIdentificationList)componentList).FieldCollection;
+				parentGlobalFields = componentList.FieldCollection;
 				// Inside a component list the range type is looked up under the reference spectrum
 				// field name, not the plain property name.
 				wavelengthRangeProperty = "ReferenceSpectrumSettings_SpectraMatchConditions_WavelengthRange";
@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.Data {
 		internal virtual void ApplyParent(IComponentList componentList, bool cloneTypes, bool checkValues) {
 			var parentGlobalFields = default(IFieldCollection);
 			if (componentList != null) {
-				parentGlobalFields = ((IPeakIdentificationList)componentList).FieldCollection;
+				parentGlobalFields = componentList.FieldCollection;
 				m_ProcessingMethod = componentList.Parent;
 			}
 
@@ -338,7 +338,7 @@ namespace Mivotor.Chromeleon.Data {
 
             // 1. Wavelength Search Range
             if (componentList != null) {
-                main = ((IPeakIdentificationList)componentList).FieldCollection;
+                main = componentList.FieldCollection;
             }
 
             type = ProcessingMethod.GetChromelType("ReferenceSpectrumSettings_SpectraMatchConditions_WavelengthRange", TypeWavelengthRange, main, SpectraCompareDefaults.Instance, false);

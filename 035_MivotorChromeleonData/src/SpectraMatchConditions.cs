@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // The component list is cast to IPeakIdentificationList, so any list passed here
                 // must also implement that interface or the cast throws.
-                fields = ((IPeakIdentificationList)componentList).FieldCollection;
+                fields = componentList.FieldCollection;
                 // With a component list the type is resolved under the component-level field id
                 // and the list's field collection; without one it falls back to the plain property
                 // name and no fields, so the defaults supply the type.
@@ -107,7 +107,7 @@ namespace Mivotor.Chromeleon.Data
             IFieldCollection fields = null;
             if (list != null)
             {
-                fields = ((IPeakIdentificationList)list).FieldCollection;
+                fields = list.FieldCollection;
             }
             // The existing NumericValue is retyped in place rather than replaced, so its event
             // hook stays valid; checkValues is passed through so the caller decides whether the
@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Data
             IFieldCollection fields = null;
             if (list != null)
             {
-                fields = ((IPeakIdentificationList)list).FieldCollection;
+                fields = list.FieldCollection;
             }
             IType threshold = null;
             ParseResult threshold_result = null;

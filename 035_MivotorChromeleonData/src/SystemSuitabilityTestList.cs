@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.UnexpectedParameterType, typeof(ProcessingMethodData)));
             }
-            return (IList)methodData.SystemSuitabilityTests;
+            return methodData.SystemSuitabilityTests;
         }
 
         protected override ISimpleItem NewItem(Guid id, Guid copiedId, int relativeId)

@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.RawData
             base.ReadBlockHeader();
             // The block end position bounds the decoder so it stops at this block and never reads
             // into the next one.
-            long num = base.BlockStartPosition + ((long) base.BlockLength);
+            long num = base.BlockStartPosition + base.BlockLength;
             this.m_Decoder = new Chromeleon6RawDataDecoder(base.Reader, num);
             this.m_Decoder.MoveToFirstPoint();
             this.m_FirstPoint = true;

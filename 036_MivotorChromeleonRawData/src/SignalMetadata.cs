@@ -297,7 +297,7 @@ namespace Mivotor.Chromeleon.RawData
             }
 
             // copy all member data
-            m_DataPointCount = ((IDataPointList)signal).Count;
+            m_DataPointCount = signal.Count;
             if (signal.TimeAxis != null)
             {
                 m_TimeAxis = signal.TimeAxis.Clone() as Axis;

@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.RawData
         /// <exception cref="System.ArgumentNullException"> Invalid argument.</exception>
         [SuppressMessage("Microsoft.Design", "CA1002:DoNotExposeGenericLists", Justification = "The data point list should not be copied to enhance performance. It might be huge.")]
         protected SignalReaderBaseWithPoints(DataPointList dataPoints, SignalCreationMetadata creationMetadata)
-            : base((SignalMetadata)null)
+            : base(null)
         {
             if (dataPoints == null)
             {

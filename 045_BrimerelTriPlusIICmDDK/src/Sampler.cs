@@ -136,9 +136,9 @@ namespace Brimerel.TriPlusII.CmDDK
 
             // Create the tray desciption property
             ITypeString typeString = m_DDK.CreateString(10000);
-            m_TrayDesciptionProperty = (IStringProperty)Device.CreateStandardProperty(
+            m_TrayDesciptionProperty = Device.CreateStandardProperty(
                 StandardPropertyID.TrayDescription, typeString);
-            ((ISymbol)m_TrayDesciptionProperty).AuditLevel = (AuditLevel)StandardPropertyUserLevel.UserWrite;
+            m_TrayDesciptionProperty.AuditLevel = (AuditLevel)StandardPropertyUserLevel.UserWrite;
 
             m_InjectHandler = m_Device.CreateInjectHandler(typeDouble, typeInt);
 
@@ -191,7 +191,7 @@ namespace Brimerel.TriPlusII.CmDDK
             notReadyReady.AddNamedValue("NotReady", 0);
             notReadyReady.AddNamedValue("Ready", 1);
 
-            m_ReadyProperty = (IIntProperty)m_Device.CreateStandardProperty(
+            m_ReadyProperty = m_Device.CreateStandardProperty(
                 StandardPropertyID.Ready,
                 notReadyReady);
             // Starts as NotReady; it goes to Ready only once a sample was prepared in

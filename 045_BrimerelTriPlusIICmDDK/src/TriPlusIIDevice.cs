@@ -49,17 +49,17 @@ namespace Brimerel.TriPlusII.CmDDK
 				m_ConfigDataInfoProperty = m_Device.CreateProperty("ConfigurationData", "", cmDDK.CreateString("Configuration Data".Length));
 				// Clears the Verbose and Info bits and keeps every other audit level, so these
 				// configuration symbols are kept out of routine audit output.
-				m_ConfigDataInfoProperty.AuditLevel = (AuditLevel)~(AuditLevel.Verbose | AuditLevel.Info);
+				m_ConfigDataInfoProperty.AuditLevel = ~(AuditLevel.Verbose | AuditLevel.Info);
 				m_ConfigDataInfoProperty.Update("Configuration Data");
 
 				m_ServerNameProperty = m_Device.CreateProperty("ServerAddress", "", cmDDK.CreateString(1024));
-				m_ServerNameProperty.AuditLevel = (AuditLevel) ~(AuditLevel.Verbose | AuditLevel.Info);
+				m_ServerNameProperty.AuditLevel = ~(AuditLevel.Verbose | AuditLevel.Info);
 
 				// InstID only accepts values from 300 to 400; Initialize writes
 				// AppEnvironment.InstID here, so an ID outside that range fails there and is only
 				// logged.
 				m_InstIDProperty = m_Device.CreateProperty("InstID", "", cmDDK.CreateInt(300, 400));
-				m_InstIDProperty.AuditLevel = (AuditLevel) ~(AuditLevel.Verbose | AuditLevel.Info);
+				m_InstIDProperty.AuditLevel = ~(AuditLevel.Verbose | AuditLevel.Info);
 
 
 				m_StatusMessageProperty = m_Device.CreateProperty("StatusMessage", "Status message", cmDDK.CreateString(1024));

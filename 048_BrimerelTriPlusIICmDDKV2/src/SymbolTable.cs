@@ -22,7 +22,7 @@ namespace Brimerel.TriPlusII.CmDDKV2
             double? value = GetDoubleProperty(symbol, propName);
             // Convert.ToInt32 rounds to the nearest integer, with ties to even (2.5 → 2, 3.5 → 4),
             // and throws on overflow.
-            return (value == null) ? (int?)null : Convert.ToInt32(value.Value);
+            return (value == null) ? null : Convert.ToInt32(value.Value);
         }
 
         public static double? GetDoubleProperty(ISymbol symbol, string propName)

@@ -43,10 +43,10 @@ namespace Agilent.ICF.Driver
             m_device.AcquisitionOnCommand.OnPreflightCommand += new CommandEventHandler(AcquisitionOnCommand_OnPreflightCommand);
             m_device.AcquisitionOffCommand.OnCommand += new CommandEventHandler(AcquisitionOffCommand_OnCommand);
             m_device.AcquisitionOffCommand.OnPreflightCommand += new CommandEventHandler(AcquisitionOffCommand_OnPreflightCommand);
-            ((IDevice)m_device).OnTransferPreflightToRun += new PreflightEventHandler(OnTransferPreflightToRun);
+            m_device.OnTransferPreflightToRun += new PreflightEventHandler(OnTransferPreflightToRun);
             m_device.OnDataFinished += new DataFinishedEventHandler(OnDataFinished);
 
-            ((ISymbol)m_device).StoreAdditionalInformation(chmaux_SignalID);
+            m_device.StoreAdditionalInformation(chmaux_SignalID);
             // An aux signal always makes the channel non-integrable; otherwise integrability
             // follows the chm signal, which must then be non-null or this line throws.
             if (signalInfoAux != null)
@@ -115,8 +115,8 @@ namespace Agilent.ICF.Driver
         {
             if (args.RunContext.IsSample && args.RetentionTime.HundredthSeconds != 0)
             {
-                ((IDevice)m_device).AuditMessage(AuditLevel.Warning,
-                    string.Format(Resources.WARN_WrongAcqOnTime, ((ISymbol)m_device).Name));
+                m_device.AuditMessage(AuditLevel.Warning,
+                    string.Format(Resources.WARN_WrongAcqOnTime, m_device.Name));
             }
 
             if (args.RunContext.IsSemanticCheck) return;
@@ -126,14 +126,14 @@ namespace Agilent.ICF.Driver
                 // one cannot take part and the run is aborted.
                 if (m_signalInfoMon == null)
                 {
-                    ((IDevice)m_device).AuditMessage(AuditLevel.Abort, Resources.ERR_ChannelNotAvailableForManAcq);
+                    m_device.AuditMessage(AuditLevel.Abort, Resources.ERR_ChannelNotAvailableForManAcq);
                 }
             }
             else if (args.RunContext.IsSample)
             {
                 if (m_signalInfoAux == null && m_signalInfoChm == null)
                 {
-                    ((IDevice)m_device).AuditMessage(AuditLevel.Abort, Resources.ERR_ChannelNotAvailableForPgmAcq);
+                    m_device.AuditMessage(AuditLevel.Abort, Resources.ERR_ChannelNotAvailableForPgmAcq);
                 }
             }
         }
@@ -145,8 +145,8 @@ namespace Agilent.ICF.Driver
             double? stopTime = m_driver.StopTimeFromMethod(args.RunContext, DeviceID());
             if ( stopTime != null && args.RetentionTime.Minutes != stopTime.Value )
             {
-                string strMessage = string.Format(Resources.WARN_WrongAcqOffTime, stopTime.Value, DisplayName(), ((ISymbol)m_device).Name);
-                ((IDevice)m_device).AuditMessage(AuditLevel.Warning, strMessage);
+                string strMessage = string.Format(Resources.WARN_WrongAcqOffTime, stopTime.Value, DisplayName(), m_device.Name);
+                m_device.AuditMessage(AuditLevel.Warning, strMessage);
             }
         }
 
@@ -302,7 +302,7 @@ namespace Agilent.ICF.Driver
         public void UnexpectedData(string runID)
         {
             string msg = string.Format(Resources.WARN_UnexpectedData, runID);
-            ((IDevice)m_device).AuditMessage(AuditLevel.Warning, msg);
+            m_device.AuditMessage(AuditLevel.Warning, msg);
         }
 
         public void UpdateData(bool autozero, int timestamp, int[] data)
@@ -345,7 +345,7 @@ namespace Agilent.ICF.Driver
 
         public void ReportLine(string line)
         {
-            ((IDevice)m_device).AuditMessage(AuditLevel.Message, line);
+            m_device.AuditMessage(AuditLevel.Message, line);
         }
         #region IAuditTrailProcessor
         /// <summary>
@@ -363,23 +363,23 @@ namespace Agilent.ICF.Driver
             int digits,
             GradientCurve curve)
         {
-            ((IDevice)m_device).AuditGradientStart(time, auditLevel, propertyName, duration, start, end, unit, digits, curve);
+            m_device.AuditGradientStart(time, auditLevel, propertyName, duration, start, end, unit, digits, curve);
         }
         public void AuditMessage(AuditLevel auditLevel, string messageText)
         {
-            ((IDevice)m_device).AuditMessage(auditLevel, messageText);
+            m_device.AuditMessage(auditLevel, messageText);
         }
         public void AuditSetProperty(RetentionTime time, AuditLevel auditLevel, string propertyName, int value)
         {
-            ((IDevice)m_device).AuditSetProperty(time, auditLevel, propertyName, value);
+            m_device.AuditSetProperty(time, auditLevel, propertyName, value);
         }
         public void AuditSetProperty(RetentionTime time, AuditLevel auditLevel, string propertyName, string value)
         {
-            ((IDevice)m_device).AuditSetProperty(time, auditLevel, propertyName, value);
+            m_device.AuditSetProperty(time, auditLevel, propertyName, value);
         }
         public void AuditSetProperty(RetentionTime time, AuditLevel auditLevel, string propertyName, double value, string unit, int digits)
         {
-            ((IDevice)m_device).AuditSetProperty(time, auditLevel, propertyName, value, unit, digits);
+            m_device.AuditSetProperty(time, auditLevel, propertyName, value, unit, digits);
         }
         public void WriteTubeInformation(
             int? fractionID, string fractionPosition, double? fractionVolume,
@@ -387,7 +387,7 @@ namespace Agilent.ICF.Driver
             FractionTriggerReason fractionStartReason, FractionTriggerReason fractionEndReason,
             PeakDetectorFractionInfo[] peakDetectorInfos)
         {
-            ((IDevice)m_device).WriteTubeInformation(
+            m_device.WriteTubeInformation(
             fractionID, fractionPosition, fractionVolume,
             maximumVolume, fractionStartTime, fractionEndTime,
             fractionStartReason, fractionEndReason,

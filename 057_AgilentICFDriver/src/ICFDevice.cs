@@ -150,13 +150,13 @@ namespace Agilent.ICF.Driver
         {
             if (ResolvedMethod != null)
             {
-                ((IDisposable)ResolvedMethod).Dispose ();
+                ResolvedMethod.Dispose ();
                 ResolvedMethod = null;
             }
 
             if (ResolvedPretreatment != null)
             {
-                ((IDisposable)ResolvedPretreatment).Dispose ();
+                ResolvedPretreatment.Dispose ();
                 ResolvedPretreatment = null;
             }
         }

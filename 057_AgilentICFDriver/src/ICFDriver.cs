@@ -1735,7 +1735,7 @@ namespace Agilent.ICF.Driver
             // against the previous one.
             m_SystemDevice.ChangedConfiguration = newConfiguration;
 
-            ((IICSoftConfigHandling)m_IcfControl).UpdateConfiguration(newConfiguration);
+            m_IcfControl.UpdateConfiguration(newConfiguration);
             ((IICSoftConfigHandling)m_IcfMethod).UpdateConfiguration(newConfiguration);
             ((IICSoftConfigHandling)m_IcfPretreatment).UpdateConfiguration(newConfiguration);
             m_IcfConfiguration = newConfiguration;

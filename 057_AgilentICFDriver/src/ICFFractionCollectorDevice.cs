@@ -130,7 +130,7 @@ namespace Agilent.ICF.Driver
             bool anyChanges = false;
             
             // View iC's settings
-            IICResourcesProvider resourceProvider = ((IICResourceServices)m_driver.Control).GetResourcesProvider(DeviceID);
+            IICResourcesProvider resourceProvider = m_driver.Control.GetResourcesProvider(DeviceID);
             if (resourceProvider != null)
             {
                 IICResources[] methodResources=resourceProvider.GetResources();
@@ -262,7 +262,7 @@ namespace Agilent.ICF.Driver
         /// <returns>returns current value as a string</returns>
         private string ParseStatusValue(string resourceID)
         {
-            IICResourcesProvider result = ((IICResourceServices)m_driver.Control).GetResourcesProvider(DeviceID);
+            IICResourcesProvider result = m_driver.Control.GetResourcesProvider(DeviceID);
             if (result != null)
             {
                 // These are the resources for a given method

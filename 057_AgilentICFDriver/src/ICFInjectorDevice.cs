@@ -472,7 +472,7 @@ namespace Agilent.ICF.Driver
         internal void OnStatusChanged(IICMethod method)
         {
             bool trayHasChanged = false;
-            IICResourcesProvider resourceProvider = ((IICResourceServices)m_driver.Control).GetResourcesProvider(this.DeviceID);
+            IICResourcesProvider resourceProvider = m_driver.Control.GetResourcesProvider(this.DeviceID);
             if (resourceProvider != null)
             {
                 IICResources[] resources = resourceProvider.GetResources();
@@ -819,7 +819,7 @@ namespace Agilent.ICF.Driver
                         strbld.Append(",");
                     }
                     string msg = strbld.ToString();
-                    msg = msg.TrimEnd(new char[] { (char)',' });
+                    msg = msg.TrimEnd(new char[] { ',' });
                     m_device.AuditMessage(AuditLevel.kAuditLevelMinor, msg);
                     try
                     {
@@ -844,7 +844,7 @@ namespace Agilent.ICF.Driver
         /// </summary>
         private string ParseStatusValue(string resourceID)
         {
-            IICResourcesProvider resourceProvider = ((IICResourceServices)m_driver.Control).GetResourcesProvider(this.DeviceID);
+            IICResourcesProvider resourceProvider = m_driver.Control.GetResourcesProvider(this.DeviceID);
             if (resourceProvider != null)
             {
                 IICResources[] resources = resourceProvider.GetResources();
@@ -1496,7 +1496,7 @@ namespace Agilent.ICF.Driver
                     {
                         for (int col = 1; col <= 24; col++)
                         {
-                            char rowchr = (char)((int)'A' + row - 1);
+                            char rowchr = (char)('A' + row - 1);
                             string loc = string.Format(ctx, "P{0}-{1}-{2}", i, rowchr, col);
                             m_NamedValuesMap.Add(nrLocs, loc);
                             nrLocs++;

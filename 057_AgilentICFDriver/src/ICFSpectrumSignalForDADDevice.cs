@@ -38,7 +38,7 @@ namespace Agilent.ICF.Driver
 
             m_device.AcquisitionOnCommand.OnPreflightCommand += new CommandEventHandler(AcquisitionOnCommand_OnPreflightCommand);
 
-            ((ISymbol)m_device).StoreAdditionalInformation(signalInfo.ID);
+            m_device.StoreAdditionalInformation(signalInfo.ID);
         }
 
         private void AcquisitionOnCommand_OnPreflightCommand(CommandEventArgs args)
@@ -47,7 +47,7 @@ namespace Agilent.ICF.Driver
             // applies to every run type.
             if (args.RetentionTime.HundredthSeconds != 0)
             {
-                ((IDevice)m_device).AuditMessage(AuditLevel.Error, Resources.ERR_AcqOnNotAtNull);
+                m_device.AuditMessage(AuditLevel.Error, Resources.ERR_AcqOnNotAtNull);
             }
         }
 
@@ -79,7 +79,7 @@ namespace Agilent.ICF.Driver
         public void UnexpectedData(string runID)
         {
             string msg = string.Format(Resources.WARN_UnexpectedData, runID);
-            ((IDevice)m_device).AuditMessage(AuditLevel.Warning, msg);
+            m_device.AuditMessage(AuditLevel.Warning, msg);
         }
 
         public void UpdateData(bool autozero, int timestamp, int[] data)
@@ -122,7 +122,7 @@ namespace Agilent.ICF.Driver
 
         public void ReportLine(string line)
         {
-            ((IDevice)m_device).AuditMessage(AuditLevel.Message, line);
+            m_device.AuditMessage(AuditLevel.Message, line);
         }
     }
 }

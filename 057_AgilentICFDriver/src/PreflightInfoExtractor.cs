@@ -272,7 +272,7 @@ namespace Agilent.ICF.Driver
             {
                 if( device != null )
                 {
-                    fractionCollectInfos[index] = (IICFractionCollectionInfo)
+                    fractionCollectInfos[index] = 
                         new MyFractionCollectionInfo( device.DeviceID );
                     // With no run context, or no start-location override for a device, its entry
                     // keeps only the device ID.

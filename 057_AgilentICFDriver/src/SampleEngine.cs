@@ -1613,7 +1613,7 @@ namespace Agilent.ICF.Driver
                                 ICFChromSignalDevice chromDevice = m_myDriver.FindChannel2DChm(fractionResultData.PeakDetectorInfos[i].PeakDetector.ID);
                                 if (chromDevice != null)
                                 {
-                                    info[i].PeakDetectorDeviceName = ((ISymbol)chromDevice.AsIChannel()).Name;
+                                    info[i].PeakDetectorDeviceName = chromDevice.AsIChannel().Name;
                                 }
                                 else
                                 {
@@ -1621,7 +1621,7 @@ namespace Agilent.ICF.Driver
                                 }
                             }
                             proc.WriteTubeInformation(fractionResultData.FractionID, fractionResultData.Location,
-                                fractionResultData.VolumeSpecified ? fractionResultData.Volume : (double?)null, null,
+                                fractionResultData.VolumeSpecified ? fractionResultData.Volume : null, null,
                                 fractionResultData.StartTime / 60, fractionResultData.EndTime / 60, fractionResultData.StartReason, fractionResultData.EndReason,
                                 info);
                         }
@@ -1654,7 +1654,7 @@ namespace Agilent.ICF.Driver
                                     // written as text.
                                     proc.AuditSetProperty(new RetentionTime(), AuditLevel.Information,
                                         symbol,
-                                        (double)intValue.Value,
+                                        intValue.Value,
                                         uom,
                                         0);
                                 }

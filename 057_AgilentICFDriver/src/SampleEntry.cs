@@ -317,11 +317,11 @@ namespace Agilent.ICF.Driver
             }
             IICInjection IICInjectionInfo.Injection
             {
-	            get { return (IICInjection)m_injection; }
+	            get { return m_injection; }
             }
             IICInjection IICInjectionInfo.NextInjection
             {
-                get { return (IICInjection)m_nextInjection; }
+                get { return m_nextInjection; }
             }
 
             string IICInjectionInfo2.InjectorID
@@ -330,11 +330,11 @@ namespace Agilent.ICF.Driver
             }
             IICInjection IICInjectionInfo2.Injection
             {
-                get { return (IICInjection)m_injection; }
+                get { return m_injection; }
             }
             IICInjection IICInjectionInfo2.NextInjection
             {
-                get { return (IICInjection)m_nextInjection; }
+                get { return m_nextInjection; }
             }
             string IICInjectionInfo2.DeviceID
             {

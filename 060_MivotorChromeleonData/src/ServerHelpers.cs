@@ -156,7 +156,7 @@ namespace Mivotor.Chromeleon.Data.Server
 
         protected override void SetValueToObject(object item, object value)
         {
-            base.SetValueToObject(item, m_Nullable && (value == null || value is DBNull) ? (object)Guid.Empty : value);
+            base.SetValueToObject(item, m_Nullable && (value == null || value is DBNull) ? Guid.Empty : value);
         }
     }
 }

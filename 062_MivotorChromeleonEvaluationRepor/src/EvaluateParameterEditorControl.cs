@@ -65,10 +65,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
             // pushes its category and variable into the controls.
             m_Model.PropertyChanged += Model_PropertyChanged;
 
-            ((Control)m_SequenceRadioButton).Tag =  m_Model.SequenceCategory;
-            ((Control)m_InjectionRadioButton).Tag = m_Model.InjectionCategory;
-            ((Control)m_ComponentRadioButton).Tag = m_Model.ComponentCategory;
-            ((Control)m_UnidentifiedPeakGroupRadioButton).Tag = m_Model.UnidentifiedPeakGroupCategory;
+            m_SequenceRadioButton.Tag =  m_Model.SequenceCategory;
+            m_InjectionRadioButton.Tag = m_Model.InjectionCategory;
+            m_ComponentRadioButton.Tag = m_Model.ComponentCategory;
+            m_UnidentifiedPeakGroupRadioButton.Tag = m_Model.UnidentifiedPeakGroupCategory;
 
             // Each Tag must already hold a Category, or the cast throws. Buttons for levels with
             // no custom variables are disabled.
@@ -109,7 +109,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
         {
             // Buttons are matched by reference to the category object in their Tag. If none
             // matches, the variable list is cleared.
-            var currentRadioButton = m_RadioButtons.FirstOrDefault(rb => ReferenceEquals(((Control)rb).Tag, m_Model.CurrentCategory));
+            var currentRadioButton = m_RadioButtons.FirstOrDefault(rb => ReferenceEquals(rb.Tag, m_Model.CurrentCategory));
             if(currentRadioButton != null)
             {
                 m_CustomVariableListBox.SetItems(m_Model.CurrentCategory.Variables);
@@ -139,7 +139,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
             // button updates the model.
             if (rb.Checked)
             {
-                m_Model.SelectCategoryAndDefaultVariable((EvaluateParameterEditorViewModel.Category)((Control)rb).Tag);
+                m_Model.SelectCategoryAndDefaultVariable((EvaluateParameterEditorViewModel.Category)(rb).Tag);
                 OnParameterChanged();
             }
         }

@@ -377,7 +377,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                             // injection becomes the inject time; later ones are ignored.
                             if (!setAcqTime && iifData.AcquisitionTime != 0)
                             {
-                                UnixDateTime unixTime = (UnixDateTime)(double)iifData.AcquisitionTime; // Convert from double to UnixDateTime
+                                UnixDateTime unixTime = (UnixDateTime)iifData.AcquisitionTime; // Convert from double to UnixDateTime
                                 injection.InjectTime.Value = unixTime.DateTime;
                                 setAcqTime = true;
                             }

@@ -146,8 +146,8 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             {
                 try
                 {
-                    var columnID = ((IField)cusVal.CustomField).ShortName;
-                    var propertyName = ((IField)cusVal.CustomField).MappingName;
+                    var columnID = cusVal.CustomField.ShortName;
+                    var propertyName = cusVal.CustomField.MappingName;
                     
                     var prop = type.GetProperty(propertyName, PropertyBindingFlags);
                     if (prop != null)

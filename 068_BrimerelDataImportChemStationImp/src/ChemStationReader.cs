@@ -446,7 +446,7 @@ namespace Brimerel.DataImport.ChemStationImportPlugin
             // The wavelength is stepped from the minimum, then divided by 10. For a minimum of
             // 2000 and a step of 20, point 3 gives (2000 + 60) / 10 = 206.
             dataPoint.X = ((libSpec.WavelengthMin + i * libSpec.GetWavelengthIncrementAsDouble()) / 10);
-            dataPoint.Y = (double)libSpec.DataPoints[i];
+            dataPoint.Y = libSpec.DataPoints[i];
             dataPointList.Add(dataPoint);
           }
 

@@ -63,7 +63,7 @@ namespace Brimerel.DataImport.ChromeleonImportPlugin
           restore.Notification += RestoreEngineOnNotification;
           // The restore runs inside the using block, so every handler above must be attached
           // before Start and has fired before the engine is disposed.
-          restore.Start(((IDataItem)parent).Url, new OverwriteOptions(OverwriteActions.Yes, true), false, null);
+          restore.Start(parent.Url, new OverwriteOptions(OverwriteActions.Yes, true), false, null);
         }
       }
 

@@ -190,7 +190,7 @@ namespace Brimerel.DataImport.Utilities
             // Despite the variable name, this is the file name: the item name plus the type's
             // extension.
             string extension = string.Format("{0}.{1}", name, ItemTypeInfoCollection.Types[typeId].Extension);
-            string path = Path.Combine(((IDataItem)parentItem).Url.AbsoluteUri, extension);
+            string path = Path.Combine(parentItem.Url.AbsoluteUri, extension);
             return new Uri(path);
         }
 

@@ -106,7 +106,7 @@ namespace Brimerel.DataImport.Utilities
                     // Procedures are attached to the parent's DataSource rather than to the folder
                     // itself, unlike the other item types.
                     if (proc.Parent == null)
-                        proc.Parent = (IParentItem)parent.DataSource;
+                        proc.Parent = parent.DataSource;
 
                     if (!String.IsNullOrEmpty(eWorkflowType))
                     {

@@ -648,7 +648,7 @@ namespace Brimerel.DataImport.Utilities
       if (info == null)
         throw new ArgumentNullException("info");
       // The key "Offset" must match the one read by the deserializing constructor.
-      info.AddValue("Offset", (object)m_Offset, typeof(TimeSpan));
+      info.AddValue("Offset", m_Offset, typeof(TimeSpan));
     }
 
     #endregion

@@ -64,7 +64,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                             // AddNew goes through IBindingList so the new processing method is
                             // created inside the sequence's own collection; the "as" cast means
                             // the name is only set when the item really is an IProcessingMethod.
-                            var procmeth = ((IBindingList)sequence.ProcessingMethods).AddNew() as IProcessingMethod;
+                            var procmeth = sequence.ProcessingMethods.AddNew() as IProcessingMethod;
                             if (procmeth != null) procmeth.Name = XcaliburSequenceConverter.DefaultProcessingMethodName;
                             var converter = new XcaliburRawFileConverter(rawFile, sequence);
                             // Reading Injection is what runs the conversion; the injection is

@@ -128,7 +128,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             m_Sequence.Parent = m_ParentItem;
             
             // Create the Processing method
-            var newProcessingMethod = ((IBindingList)m_Sequence.ProcessingMethods).AddNew() as IProcessingMethod;
+            var newProcessingMethod = m_Sequence.ProcessingMethods.AddNew() as IProcessingMethod;
             if (newProcessingMethod != null)
             {
                 newProcessingMethod.Name = m_ProcessingMethodName;
@@ -224,7 +224,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             m_Sequence.Parent = m_ParentItem;
             
             // Create the Processing method
-            var newProcessingMethod = ((IBindingList)m_Sequence.ProcessingMethods).AddNew() as IProcessingMethod;
+            var newProcessingMethod = m_Sequence.ProcessingMethods.AddNew() as IProcessingMethod;
 
             var xFilePath = m_XSequence.FileName;
             string sequenceName = Path.GetFileNameWithoutExtension(xFilePath);

@@ -148,7 +148,7 @@ namespace Mivotor.VWD3000
               if (valToken.HasValue)
               {
                 // The board sends integers in hundredths, so 1234 becomes 12.34.
-                m_rSwitch = (double)(valToken.Value / 100.0);
+                m_rSwitch = (valToken.Value / 100.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 2);
@@ -156,25 +156,25 @@ namespace Mivotor.VWD3000
               {
                 // This field comes in thousandths: 10000 becomes 10.0, the same as the Vac
                 // default.
-                m_vac = (double)(valToken.Value / 1000.0);
+                m_vac = (valToken.Value / 1000.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 3);
               if (valToken.HasValue)
               {
-                m_dummyFactor = (double)(valToken.Value / 100.0);
+                m_dummyFactor = (valToken.Value / 100.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 4);
               if (valToken.HasValue)
               {
-                m_NtcFactor_pH = (double)(valToken.Value / 100.0);
+                m_NtcFactor_pH = (valToken.Value / 100.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 5);
               if (valToken.HasValue)
               {
-                m_NtcFactor_Cond = (double)(valToken.Value / 100.0);
+                m_NtcFactor_Cond = (valToken.Value / 100.0);
               }
 
               // The date field is only taken when present and not "*" or "-", which leave the
@@ -201,7 +201,7 @@ namespace Mivotor.VWD3000
               if (valToken.HasValue)
               {
                 // The property type only allows 0 or 1.
-                m_prop_isValid.Update((int)valToken.Value);
+                m_prop_isValid.Update(valToken.Value);
               }
               break;
             }
@@ -230,19 +230,19 @@ namespace Mivotor.VWD3000
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 4);
               if (valToken.HasValue)
               {
-                m_Offset1 = (double)(valToken.Value / 100.0);
+                m_Offset1 = (valToken.Value / 100.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 5);
               if (valToken.HasValue)
               {
-                m_Offset2 = (double)(valToken.Value / 100.0);
+                m_Offset2 = (valToken.Value / 100.0);
               }
 
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 6);
               if (valToken.HasValue)
               {
-                m_Offset3 = (double)(valToken.Value / 100.0);
+                m_Offset3 = (valToken.Value / 100.0);
               }
 
               // In a "C" reply the date and status sit one slot later than in "B", at 7 and 8.
@@ -265,7 +265,7 @@ namespace Mivotor.VWD3000
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 8);
               if (valToken.HasValue)
               {
-                m_prop_isValid.Update((int)valToken.Value);
+                m_prop_isValid.Update(valToken.Value);
               }
               break;
             }
@@ -276,7 +276,7 @@ namespace Mivotor.VWD3000
               if (valToken.HasValue)
               {
                 // The pH offset comes in thousandths of a millivolt: -1500 becomes -1.5 mV.
-                m_OffsetpH_mV = (double)(valToken.Value / 1000.0);
+                m_OffsetpH_mV = (valToken.Value / 1000.0);
               }
 
               // In a "p" reply the date is at 2 and the status at 3.
@@ -299,7 +299,7 @@ namespace Mivotor.VWD3000
               valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 3);
               if (valToken.HasValue)
               {
-                m_prop_isValid.Update((int)valToken.Value);
+                m_prop_isValid.Update(valToken.Value);
               }
               break;
             }

@@ -132,30 +132,30 @@ namespace Mivotor.VWD3000
         valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 2);
         if (valToken.HasValue)
         {
-          m_prop_BoardVersion.Update((int)valToken.Value);
+          m_prop_BoardVersion.Update(valToken.Value);
         }
         valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 3);
         if (valToken.HasValue)
         {
-          m_NrGains = (int)valToken.Value; ;
+          m_NrGains = valToken.Value; ;
         }
 
         valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 4);
         if (valToken.HasValue)
         {
-          m_DummyResistance = (double)(valToken.Value / 100.0);
+          m_DummyResistance = (valToken.Value / 100.0);
         }
 
         valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 5);
         if (valToken.HasValue)
         {
-          m_NTCResistancePH = (double)(valToken.Value / 100.0);
+          m_NTCResistancePH = (valToken.Value / 100.0);
         }
 
         valToken = SEBDevice.ParseInt32FromParameterArray(tokens, 6);
         if (valToken.HasValue)
         {
-          m_NTCResistanceConductivity = (double)(valToken.Value / 100.0);
+          m_NTCResistanceConductivity = (valToken.Value / 100.0);
         }
       }
     }
@@ -187,7 +187,7 @@ namespace Mivotor.VWD3000
 
             // Without the board bit the status is NotAvailable. With it, one of the tests failed,
             // so the status is Error.
-            m_prop_BoardStatus.Update((int)(((availability & SEBAvailable.board) == 0) ? (int)SEBStatus.NotAvailable : (int)SEBStatus.Error));
+            m_prop_BoardStatus.Update((((availability & SEBAvailable.board) == 0) ? (int)SEBStatus.NotAvailable : (int)SEBStatus.Error));
           }
           // The unknown-ID warning is logged on every status reply that carries the bit, not only
           // on a change.

@@ -500,8 +500,8 @@ namespace Mivotor.VWD3000
 
             for (i=0; i<WAVELENGTHS; ++i)
             {
-                numberOfSamples[i]=(byte)response[pointOffset+0];
-                stage[i]=(byte)response[pointOffset+1];
+                numberOfSamples[i]=response[pointOffset+0];
+                stage[i]=response[pointOffset+1];
                 intensity[i]=(UInt32)(response[pointOffset+2]*256*256*256+response[pointOffset+3]*256*256+response[pointOffset+4]*256+response[pointOffset+5]);
                 drift[i]=(UInt32)(response[pointOffset+6]*256*256*256+response[pointOffset+7]*256*256+response[pointOffset+8]*256+response[pointOffset+9]);
                 // The signal is an unsigned 16-bit value in tenths. For example, 0x01F4 = 500

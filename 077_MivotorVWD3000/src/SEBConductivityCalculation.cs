@@ -571,7 +571,7 @@ namespace Mivotor.VWD3000
 
                             double Rrs = 0x200000 * (m_gain[index].Value) - counts * m_rSwitch.Value;
 
-                            Rho_Siemens = (double)counts / Rrs;
+                            Rho_Siemens = counts / Rrs;
 
                             Rho_Siemens = Rho_Siemens - (boardOffset * 1.0E-6);
                             //calculate for temperature

@@ -251,7 +251,7 @@ namespace Mivotor.VWD3000
 
             // Multiplied in long arithmetic so large timestamps do not overflow int. For example,
             // 1500 becomes 1,500,000,000.
-            long microSeconds = ((long)timestampMilliSeconds) * 1000L * 1000L;
+            long microSeconds = timestampMilliSeconds * 1000L * 1000L;
             // The cast truncates toward zero. With a factor of 0.001, 250 becomes 250000.
             m_channel.UpdateDataEx(new DataPointInt64(microSeconds, (long)(conductance / (double)m_channel.SignalFactorProperty.Value)));
         }

@@ -661,7 +661,7 @@ namespace Mivotor.VWD3000 {
 
 			int gain = response[25];
 
-			int gainFlags = (int)response[26];
+			int gainFlags = response[26];
 
 			double factory_gain_scale = 1.0;
 			// Gain flag bit 1 selects the board's factory voltage ratio as the scale for the

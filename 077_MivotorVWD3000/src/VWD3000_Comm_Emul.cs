@@ -39,7 +39,7 @@ namespace Mivotor.VWD3000
                     {
                         long ticks = DateTime.FromBinary(reader.ReadInt64()).Ticks;
                         int len = reader.ReadInt32();
-                        object record = len < 0 ? (object)reader.ReadString() : reader.ReadBytes(len);
+                        object record = len < 0 ? reader.ReadString() : reader.ReadBytes(len);
                         m_records.Add(new KeyValuePair<long, object>(ticks, record));
                     }
                 }

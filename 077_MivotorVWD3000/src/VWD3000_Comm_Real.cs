@@ -382,7 +382,7 @@ namespace Mivotor.VWD3000
 						offset = rt.HundredthSeconds;
                     // The offset is in hundredths of a second and is multiplied by 10. For
                     // example, an offset of 150 hundredths (1.5 s) is passed as 1500.
-                    this.Driver.OnBinaryModeResponse(bytesR, offset * (int)10);
+                    this.Driver.OnBinaryModeResponse(bytesR, offset * 10);
 				}
                 else
                 {
@@ -582,7 +582,7 @@ namespace Mivotor.VWD3000
 							{
 								m_comm.Driver.Main.Device.AuditMessage(AuditLevel.Message, ex.Message);
 							}
-							m_comm.Comm.DisconnectNoResponse(5 * 60 * (int)1000);
+							m_comm.Comm.DisconnectNoResponse(5 * 60 * 1000);
 						}
 					}
 					catch (ConfigurationErrorException ex)

@@ -93,7 +93,7 @@ namespace Mivotor.VWD3000
             Device.SignalFactorProperty.Update(m_signalFactor);
             // Acquisition state starts at 0 on connect, so isAcqRunning reports false until
             // acquisition sets it.
-            Device.AcquisitionStateProperty.Update((int)0);
+            Device.AcquisitionStateProperty.Update(0);
         }
         //=======================================================================
         //
@@ -166,7 +166,7 @@ namespace Mivotor.VWD3000
         {
 		    // The average uses the raw value, not the scaled one sent as data. Example: points 10
 		    // and 20 give sum 30, count 2, average 15.
-		    double dChlData = (double)chlData;
+		    double dChlData = chlData;
             m_AverageSum += dChlData;
             m_AverageNum++;
             m_prop_Average.Update(m_AverageSum/m_AverageNum);

@@ -118,7 +118,7 @@ namespace Mivotor.VWD3000
       bool[] wavelChanging = new bool[4]; 
       // Steps are processed in program order, so each check sees the lamp and wavelength state as
       // of that step.
-      var rc = ((IBatchEntryPreflight)(args.SamplePreflight)).RunContext;
+      var rc = ((args.SamplePreflight)).RunContext;
 
       foreach (IProgramStep step in rc.ProgramSteps)
       {
@@ -363,7 +363,7 @@ namespace Mivotor.VWD3000
       if(intw != null) 
       {
         int? int_Warning = intw.Value;
-        _warning = int_Warning == null ? (double?)null : (double)int_Warning;
+        _warning = int_Warning == null ? null : (double)int_Warning;
       }
 
       double? _limit = null;
@@ -376,7 +376,7 @@ namespace Mivotor.VWD3000
       if(intl != null) 
       {
         int? int_Limit = intl.Value;
-        _limit = int_Limit == null ? (double?)null : (double)int_Limit;
+        _limit = int_Limit == null ? null : (double)int_Limit;
       }
 
       // A limit of 0 turns the limit check off. Lifted comparisons with a null operand are false
@@ -436,7 +436,7 @@ namespace Mivotor.VWD3000
       if(intw != null) 
       {
         int? int_Warning = intw.Value;
-        _warning = int_Warning == null ? (double?)null : (double)int_Warning;
+        _warning = int_Warning == null ? null : (double)int_Warning;
       }
 
       double? _limit = null;
@@ -449,7 +449,7 @@ namespace Mivotor.VWD3000
       if(intl != null) 
       {
         int? int_Limit = intl.Value;
-        _limit = int_Limit == null ? (double?)null : (double)int_Limit;
+        _limit = int_Limit == null ? null : (double)int_Limit;
       }
 
       // A limit of 0 turns the limit check off. Here a reading below the limit is the bad case,

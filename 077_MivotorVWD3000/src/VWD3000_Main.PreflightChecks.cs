@@ -468,14 +468,14 @@ namespace Mivotor.VWD3000
             if (e.RunContext.IsReadyCheck == true)
             {
                 PreflightTracker tracker = new PreflightTracker(e.RunContext);
-                newDCR = (double?)tracker.PreconditionValue(m_prop_DCR);
+                newDCR = tracker.PreconditionValue(m_prop_DCR);
 
                 uint i = 0;
                 foreach (double? value in wavelengths)
                 {
                     if (Driver.Channel(i) != null)
                     {
-                        wavelengths[i] = (double?)tracker.PreconditionValue(Driver.Channel(i).PropWavelength);
+                        wavelengths[i] = tracker.PreconditionValue(Driver.Channel(i).PropWavelength);
                     }
                     i++;
                 }
@@ -674,7 +674,7 @@ namespace Mivotor.VWD3000
 
                 // The recommended rate is the reciprocal of band stops per 1000, floored to one
                 // decimal. 335 gives 2.985, floored to 2.9. 200 gives exactly 5.0.
-                double recDCR = 1 / (((double)minBandStops / 1000d));
+                double recDCR = 1 / ((minBandStops / 1000d));
                 recDCR = Math.Floor(recDCR * 10.0) / 10.0;
 
                 //Recommend the next instrument filter setting.
@@ -733,7 +733,7 @@ namespace Mivotor.VWD3000
             if (e.RunContext.IsReadyCheck == true)
             {
                 PreflightTracker tracker = new PreflightTracker(e.RunContext);
-                newDCR = (double?)tracker.PreconditionValue(m_prop_DCR);
+                newDCR = tracker.PreconditionValue(m_prop_DCR);
             }
             bool acqOn = false;
 
@@ -763,7 +763,7 @@ namespace Mivotor.VWD3000
                         Device.AuditMessage(AuditLevel.Information, Resources.Cannot_perform_ready_check);
                         return;
                     }
-                    newDCR = (double?)dpv.Value.Value;
+                    newDCR = dpv.Value.Value;
 
                     if (acqOn == true)
                     {

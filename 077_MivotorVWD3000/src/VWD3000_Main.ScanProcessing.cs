@@ -48,7 +48,7 @@ namespace Mivotor.VWD3000
 
                     // The spline is sized to the number of raw points. The arrays below are filled
                     // from the same count.
-                    CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline((int)m_scanCur.Count);
+                    CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline(m_scanCur.Count);
                     double[] lambdas = new double[m_scanCur.Count];
                     // This array has one more element than there are points. The last element
                     // stays zero.
@@ -74,8 +74,8 @@ namespace Mivotor.VWD3000
                         // The data are sums over nsumm samples, so the offset is scaled by the
                         // same count before it is subtracted. With 8 samples, 808 is removed from
                         // the sum.
-                        offsm *= (double)(nsumm);
-                        offsr *= (double)(nsumm);
+                        offsm *= (nsumm);
+                        offsr *= (nsumm);
 
                         pomm[i] -= offsm;
                         pomr[i] -= offsr;
@@ -209,7 +209,7 @@ namespace Mivotor.VWD3000
                         if (pomMeasm[i] > maxval) pomMeasm[i] = maxval;
                     }
 
-					CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline((int)m_scanCur.Count);
+					CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline(m_scanCur.Count);
 
 					double[] lambdas = new double[m_scanCur.Count];
 					UInt32[] lmbr = new UInt32[m_scanCur.Count + 1];
@@ -324,10 +324,10 @@ namespace Mivotor.VWD3000
                     m_prop_HolmiumOxideRatioAverageM.Update(pomAvgMeasm / m_scanCur.Count);
                     m_prop_HolmiumOxideRatioAverageR.Update(pomAvgRef / m_scanCur.Count);
 
-                    CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline((int)m_scanCur.Count);
+                    CmHelpers.SmoothingSpline s = new CmHelpers.SmoothingSpline(m_scanCur.Count);
                     // A second spline instance is used for the reference channel. The first one is
                     // reused for absorbance, with its tables set again.
-                    CmHelpers.SmoothingSpline sr = new CmHelpers.SmoothingSpline((int)m_scanCur.Count);
+                    CmHelpers.SmoothingSpline sr = new CmHelpers.SmoothingSpline(m_scanCur.Count);
 
                     double[] lambdas = new double[m_scanCur.Count];
                     UInt32[] lmbr = new UInt32[m_scanCur.Count + 1];

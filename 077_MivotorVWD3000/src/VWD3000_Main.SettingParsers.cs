@@ -22,7 +22,7 @@ namespace Mivotor.VWD3000
                 // first reply. The external-standby audit is written only on a transition from 0
                 // or null, and not on the very first one: m_auditStandby is false until this block
                 // has run once.
-                if (((int?)m_prop_13.Value) == 0 || !m_prop_13.Value.HasValue)
+                if (m_prop_13.Value == 0 || !m_prop_13.Value.HasValue)
                 {
                     if (m_auditStandby)
                     {
@@ -44,11 +44,11 @@ namespace Mivotor.VWD3000
                 // The two ifs run in sequence and read the current value each time. 0 becomes 3,
                 // then the second test sees 3 and does nothing, so the changes never chain. 1
                 // becomes 2. Any other value, including null, is left as it is.
-                if (((int?)m_prop_13.Value) == 0)
+                if (m_prop_13.Value == 0)
                 {
                     m_prop_13.Update((int?)3);
                 }
-                if (((int?)m_prop_13.Value) == 1)
+                if (m_prop_13.Value == 1)
                 {
                     m_prop_13.Update((int?)2);
                 }

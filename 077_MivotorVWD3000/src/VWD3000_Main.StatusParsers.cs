@@ -16,7 +16,7 @@ namespace Mivotor.VWD3000
 		switch (newValue)
 		{
 		    case "-":
-			m_prop_124.Update((int?)null);
+			m_prop_124.Update(null);
 			break;
 		    case "rA":
 			m_prop_124.Update((int?)0);
@@ -65,14 +65,14 @@ namespace Mivotor.VWD3000
 	    {
 		// "-" means no value and is stored as null, not 0.
 		if (newValue == "-")
-		    m_prop_125.Update((int?)null);
+		    m_prop_125.Update(null);
 		else
 		    m_prop_125.Update(ParseInt32(newValue));
 	    }
 	    internal void Parse_126(string newValue) 
 	    {
 		if (newValue == "-")
-		    m_prop_126.Update((int?)null);
+		    m_prop_126.Update(null);
 		else
 		    m_prop_126.Update(ParseInt32(newValue));
 	    }
@@ -83,7 +83,7 @@ namespace Mivotor.VWD3000
 		switch (newValue)
 		{
 		    case "-":
-			m_prop_127.Update((int?)null);
+			m_prop_127.Update(null);
 			break;
 		    case "m":
 			m_prop_127.Update((int?)0);
@@ -112,7 +112,7 @@ namespace Mivotor.VWD3000
 		switch (newValue)
 		{
 		    case "-":
-			m_prop_128.Update((int?)null);
+			m_prop_128.Update(null);
 			break;
 		    case "m":
 			m_prop_128.Update((int?)0);
@@ -283,9 +283,9 @@ namespace Mivotor.VWD3000
 		m_prop_160.Update(baselineTR);
 		// The property is stored even when the channel does not exist. The channel only receives
 		// the offset if it is present.
-		if (this.Driver.Channel((uint)0) != null)
+		if (this.Driver.Channel(0) != null)
 		{
-		    this.Driver.Channel((uint)0).AutozeroTR= baselineTR;
+		    this.Driver.Channel(0).AutozeroTR= baselineTR;
 		}
 	    }
 	    internal void Parse_161(string newValue) 
@@ -296,9 +296,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_161(int? baselineTR)
 	    {
 		m_prop_161.Update(baselineTR);
-		if (this.Driver.Channel((uint)1) != null)
+		if (this.Driver.Channel(1) != null)
 		{
-		    this.Driver.Channel((uint)1).AutozeroTR= baselineTR;
+		    this.Driver.Channel(1).AutozeroTR= baselineTR;
 		}
 	    }
 	    internal void Parse_162(string newValue) 
@@ -309,9 +309,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_162(int? baselineTR)
 	    {
 		m_prop_162.Update(baselineTR);
-		if (this.Driver.Channel((uint)2) != null)
+		if (this.Driver.Channel(2) != null)
 		{
-		    this.Driver.Channel((uint)2).AutozeroTR= baselineTR;
+		    this.Driver.Channel(2).AutozeroTR= baselineTR;
 		}
 	    }
 	    internal void Parse_163(string newValue) 
@@ -322,9 +322,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_163(int? baselineTR)
 	    {
 		m_prop_163.Update(baselineTR);
-		if (this.Driver.Channel((uint)3) != null)
+		if (this.Driver.Channel(3) != null)
 		{
-		    this.Driver.Channel((uint)3).AutozeroTR= baselineTR;
+		    this.Driver.Channel(3).AutozeroTR= baselineTR;
 		}
 	    }
 	    internal void Parse_164(string newValue) 
@@ -335,9 +335,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_164(int? baselineAU)
 	    {
 		m_prop_164.Update(baselineAU);
-		if (this.Driver.Channel((uint)0) != null)
+		if (this.Driver.Channel(0) != null)
 		{
-		    this.Driver.Channel((uint)0).AutozeroAU = baselineAU;
+		    this.Driver.Channel(0).AutozeroAU = baselineAU;
 		}
 	    }
 	    internal void Parse_165(string newValue) 
@@ -348,9 +348,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_165(int? baselineAU)
 	    {
 		m_prop_165.Update(baselineAU);
-		if (this.Driver.Channel((uint)1) != null)
+		if (this.Driver.Channel(1) != null)
 		{
-		    this.Driver.Channel((uint)1).AutozeroAU= baselineAU;
+		    this.Driver.Channel(1).AutozeroAU= baselineAU;
 		}
 	    }
 	    internal void Parse_166(string newValue) 
@@ -361,9 +361,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_166(int? baselineAU)
 	    {
 		m_prop_166.Update(baselineAU);
-		if (this.Driver.Channel((uint)2) != null)
+		if (this.Driver.Channel(2) != null)
 		{
-		    this.Driver.Channel((uint)2).AutozeroAU= baselineAU;
+		    this.Driver.Channel(2).AutozeroAU= baselineAU;
 		}
 	    }
 	    internal void Parse_167(string newValue) 
@@ -374,9 +374,9 @@ namespace Mivotor.VWD3000
 	    internal void Update_167(int? baselineAU)
 	    {
 		m_prop_167.Update(baselineAU);
-		if (this.Driver.Channel((uint)3) != null)
+		if (this.Driver.Channel(3) != null)
 		{
-		    this.Driver.Channel((uint)3).AutozeroAU= baselineAU;
+		    this.Driver.Channel(3).AutozeroAU= baselineAU;
 		}
 	    }
 	    internal void Parse_169(string newValue) 

@@ -225,10 +225,10 @@ namespace Mivotor.VWD3000
 					IDoubleProperty prop_GMUC_R = this.m_prop_GMUC_R;
 					// The device sends tenths as integers, so 123 becomes 12.3. An unparsable
 					// field becomes null.
-					double? num = (double?)ParseInt32(array[0]);
+					double? num = ParseInt32(array[0]);
 					prop_GMUC_R.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
 					IDoubleProperty prop_GMUC_M2 = this.m_prop_GMUC_M;
-					double? num2 = (double?)ParseInt32(array[1]);
+					double? num2 = ParseInt32(array[1]);
 					prop_GMUC_M2.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
 				}
 				else
@@ -622,10 +622,10 @@ namespace Mivotor.VWD3000
 			}
 			this.Parse_143(array[0]);
 			IDoubleProperty prop_RdyChk_LampTempDelta = this.m_prop_RdyChk_LampTempDelta;
-			double? num = (double?)ParseInt32(array[1]);
+			double? num = ParseInt32(array[1]);
 			prop_RdyChk_LampTempDelta.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
 			IDoubleProperty prop_RdyChk_Drift = this.m_prop_RdyChk_Drift;
-			double? num2 = (double?)ParseInt32(array[3]);
+			double? num2 = ParseInt32(array[3]);
 			prop_RdyChk_Drift.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
 			this.m_prop_RdyChk_EquilTime.Update(ParseInt32(array[4]));
 			this.Parse_179(array[5]);
@@ -667,17 +667,17 @@ namespace Mivotor.VWD3000
 				throw new FormatException();
 			}
 			IDoubleProperty prop_SO1TransmissionLimit = this.m_prop_SO1TransmissionLimit;
-			double? num = (double?)ParseInt32(array[0]);
+			double? num = ParseInt32(array[0]);
 			prop_SO1TransmissionLimit.Update((num != null) ? new double?((double)num.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO1AttenuationLimit = this.m_prop_SO1AttenuationLimit;
-			double? num2 = (double?)ParseInt32(array[1]);
+			double? num2 = ParseInt32(array[1]);
 			prop_SO1AttenuationLimit.Update((num2 != null) ? new double?((double)num2.GetValueOrDefault()) : null);
 			this.m_prop_SO1AttenuationLimitString.Update(array[1]);
 			IDoubleProperty prop_SO2TransmissionLimit = this.m_prop_SO2TransmissionLimit;
-			double? num3 = (double?)ParseInt32(array[2]);
+			double? num3 = ParseInt32(array[2]);
 			prop_SO2TransmissionLimit.Update((num3 != null) ? new double?((double)num3.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO2AttenuationLimit = this.m_prop_SO2AttenuationLimit;
-			double? num4 = (double?)ParseInt32(array[3]);
+			double? num4 = ParseInt32(array[3]);
 			prop_SO2AttenuationLimit.Update((num4 != null) ? new double?((double)num4.GetValueOrDefault()) : null);
 			this.m_prop_SO2AttenuationLimitString.Update(array[3]);
 		}
@@ -793,9 +793,9 @@ namespace Mivotor.VWD3000
 					// Lamp times arrive in quarter units, so 10 becomes 2.5. The same first two
 					// value fields serve both UV and VIS, and the tag chooses the target.
 					int? num = ParseInt32(array[1]);
-					double? num2 = (double?)((num != null) ? new double?(num.GetValueOrDefault() / 4.0) : null);
+					double? num2 = ((num != null) ? new double?(num.GetValueOrDefault() / 4.0) : null);
 					int? num3 = ParseInt32(array[2]);
-					double? num4 = (double?)((num3 != null) ? new double?(num3.GetValueOrDefault() / 4.0) : null);
+					double? num4 = ((num3 != null) ? new double?(num3.GetValueOrDefault() / 4.0) : null);
 					if (a == "U")
 					{
 						this.m_prop_UVLampOperationTimeWarning.Update(num2);
@@ -856,9 +856,9 @@ namespace Mivotor.VWD3000
 				this.Parse_117(array[3]);
 				int? num7 = ParseInt32(array[4]);
 				int? num8 = ParseInt32(array[7]);
-				double? num9 = (double?)((num8 != null) ? new double?(num8.GetValueOrDefault() / 10.0) : null);
+				double? num9 = ((num8 != null) ? new double?(num8.GetValueOrDefault() / 10.0) : null);
 				int? num10 = ParseInt32(array[8]);
-				double? num11 = (double?)((num10 != null) ? new double?(num10.GetValueOrDefault() / 10.0) : null);
+				double? num11 = ((num10 != null) ? new double?(num10.GetValueOrDefault() / 10.0) : null);
 				int? num12 = ParseInt32(array[9]);
 				this.m_prop_UV_Operation.Update(num7);
 				this.m_prop_UV_MaxTemp.Update(num9);
@@ -872,9 +872,9 @@ namespace Mivotor.VWD3000
 				this.Parse_119(array[2]);
 				int? num = ParseInt32(array[4]);
 				int? num2 = ParseInt32(array[7]);
-				double? num3 = (double?)((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
+				double? num3 = ((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
 				int? num4 = ParseInt32(array[8]);
-				double? num5 = (double?)((num4 != null) ? new double?(num4.GetValueOrDefault() / 10.0) : null);
+				double? num5 = ((num4 != null) ? new double?(num4.GetValueOrDefault() / 10.0) : null);
 				int? num6 = ParseInt32(array[9]);
 				this.m_prop_VIS_Operation.Update(num);
 				this.m_prop_VIS_MaxTemp.Update(num3);
@@ -1080,7 +1080,7 @@ namespace Mivotor.VWD3000
 				char c = value[0];
 				if (char.IsDigit(c))
 				{
-					num = num * 10 + (int)(c - '0');
+					num = num * 10 + (c - '0');
 				}
 				else if (c == '.')
 				{

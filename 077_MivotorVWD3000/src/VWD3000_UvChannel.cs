@@ -94,7 +94,7 @@ namespace Mivotor.VWD3000
             m_prop_Wavelength = Device.CreateStandardProperty(StandardPropertyID.Wavelength, tWavelength);
             // The default wavelength differs per channel: channel 1 starts at 225, channel 4 at
             // 300.
-            m_prop_Wavelength.Update((double)(200 + 25 * m_channel_id));
+            m_prop_Wavelength.Update((200 + 25 * m_channel_id));
             m_prop_Wavelength.OnSetProperty += new SetPropertyEventHandler(On_Wavelength);
             Device.AddPropertyToChannelInfo(m_prop_Wavelength);
 
@@ -234,7 +234,7 @@ namespace Mivotor.VWD3000
             if (!x1.HasValue)
                 throw new ArgumentException(Resources.ae_internalError_expressionHasUndefinedValue);
             double y = (double) x.NewValue;
-            return (Int32) (Math.Round(y, decimals, MidpointRounding.AwayFromZero) * Math.Pow(10.0, (double)decimals));
+            return (Int32) (Math.Round(y, decimals, MidpointRounding.AwayFromZero) * Math.Pow(10.0, decimals));
         }
 
         private void On_AcquisitionOn(CommandEventArgs e)
@@ -316,7 +316,7 @@ namespace Mivotor.VWD3000
                     // A missing DCR gives no step, and the current step is kept.
                     Nullable<double> y = x.HasValue ? 
                                         (1.0 / (double) x.GetValueOrDefault()) :
-                                        (Nullable<double>) null;
+                                        null;
                     
                     if (y.HasValue)
                     {
@@ -324,7 +324,7 @@ namespace Mivotor.VWD3000
                         // entry; DCR 5 gives step 0.2, or 20.
                         int z = (int) ((double) y * 100.0);
                         Nullable<double> d = Device.StepProperty.Value;
-                        Nullable<double> q = d.HasValue ? (((double) d.GetValueOrDefault()) * 100.0) : (Nullable<double>) null;
+                        Nullable<double> q = d.HasValue ? (((double) d.GetValueOrDefault()) * 100.0) : null;
                         if (z != (int) q)
                         {
                             Device.StepProperty.Update((double)y);
@@ -345,7 +345,7 @@ namespace Mivotor.VWD3000
 
             Nullable<double> y = x.HasValue ? 
                                 (1.0 / (double) x.Value) :
-                                (Nullable<double>) null;
+                                null;
 
             PreflightTracker t = new PreflightTracker(e.RunContext);
             Nullable<double> z = t.AssignedValue(Device.StepProperty);
@@ -514,7 +514,7 @@ namespace Mivotor.VWD3000
                         // dt is the time since the previous sample in seconds, assuming
                         // millisecond timestamps.
                         Int64 t = m_iir_xa[10].Retention - m_iir_xa[9].Retention;
-                        double dt = ((double)t) / 1000.0;
+                        double dt = t / 1000.0;
 
                         // First-order exponential smoothing with b + a = 1, so a constant input
                         // passes unchanged. With dt 0.1 s and response 1 s, a = exp(-0.22) ≈
@@ -552,7 +552,7 @@ namespace Mivotor.VWD3000
                 case  2:
                     {
                         Int64 t = m_iir_xa[10].Retention - m_iir_xa[9].Retention;
-                        double dt = ((double)t) / 1000.0;
+                        double dt = t / 1000.0;
 
                         double b11 = Math.Pow(1 - Math.Exp(-2.2 * dt / (double)(Driver.Main.ResponseTimeS)), 2);
                         double b12 = 0.0;

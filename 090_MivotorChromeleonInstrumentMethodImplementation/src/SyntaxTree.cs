@@ -320,7 +320,7 @@ namespace Mivotor.Chromeleon.InstrumentMethod.Implementation
 
         public double? ValueAsConstantDouble
         {
-            get { return HasValidConstantValue && RootNode.ValueType == ExpressionValueType.Number ? RootNode.ConstantNumber : (double?)null; }
+            get { return HasValidConstantValue && RootNode.ValueType == ExpressionValueType.Number ? RootNode.ConstantNumber : null; }
         }
 
         public string ValueAsConstantString

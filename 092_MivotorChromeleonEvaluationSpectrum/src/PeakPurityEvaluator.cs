@@ -90,7 +90,7 @@ namespace Mivotor.Chromeleon.Evaluation.Spectrum
                 return;
             }
             double mean = list.Average();
-            double? rsd = mean == 0 ? (double?)null : StandardDeviation(list, mean) / mean;
+            double? rsd = mean == 0 ? null : StandardDeviation(list, mean) / mean;
             set(mean, rsd);
         }
 

@@ -1139,7 +1139,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
                     logInfo += customizedSyncParameters.DataObject.ToString();
                 }
 
-                ((IInstrumentAuditTrailTaskScheduleEngine)InstrumentsTaskEngine).AddOrUpdateInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
+                InstrumentsTaskEngine.AddOrUpdateInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
 
             }
             catch (FaultException<CmSchedulerServiceFault> ex)
@@ -1168,7 +1168,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
                     logInfo += customizedSyncParameters.DataObject.ToString();
                 }
 
-                ((IInstrumentAuditTrailTaskScheduleEngine)InstrumentsTaskEngine).RemoveInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
+                InstrumentsTaskEngine.RemoveInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
                 // The end line is written only on success. A fault logs the error line instead.
                 CloseLogInfoAndLogIt(logInfo);
             }
@@ -1196,7 +1196,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
                     logInfo += cancelTaskParameter.DataObject.ToString();
                 }
 
-                ((ITaskInstanceController)InstrumentsTaskEngine).SendStopTaskInstanceRequest(
+                InstrumentsTaskEngine.SendStopTaskInstanceRequest(
                     new Task {Identifier = cancelTaskParameter.DataObject.TaskIdentifier});
 
                 CloseLogInfoAndLogIt(logInfo);
@@ -1222,7 +1222,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
             {
                 // The status is fetched before the parameters are added to the log line, so the
                 // line only grows if the lookup succeeds.
-                CustomizedSyncStatusInfo customizedSyncParametersTaskStatus = ((IInstrumentAuditTrailTaskScheduleEngine)InstrumentsTaskEngine).GetTaskStatusOfInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
+                CustomizedSyncStatusInfo customizedSyncParametersTaskStatus = InstrumentsTaskEngine.GetTaskStatusOfInstrumentAuditTrailSynchronization(customizedSyncParameters.DataObject);
                 if (customizedSyncParameters.DataObject != null)
                 {
                      logInfo += customizedSyncParameters.DataObject.ToString();                     
@@ -1253,7 +1253,7 @@ namespace Mivotor.Chromeleon.AdminServices.Scheduler
 
             try
             {
-                IList<CustomizedSyncParameters> customizedSyncParameterses = ((IInstrumentAuditTrailTaskScheduleEngine)InstrumentsTaskEngine).GetTaskStatusListOfInstrumentAuditTrailSynchronization();
+                IList<CustomizedSyncParameters> customizedSyncParameterses = InstrumentsTaskEngine.GetTaskStatusListOfInstrumentAuditTrailSynchronization();
                 // Copied into the response's own list, which the response object provides.
                 foreach (CustomizedSyncParameters customizedSyncParameterse in customizedSyncParameterses)
                 {

@@ -179,8 +179,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
             // ToDictionary throws on duplicate keys, so two components that share a CopiedId make
             // the read fail.
             return System.Linq.Enumerable.ToDictionary(
-                (System.Collections.Generic.IEnumerable<Data.IComponent>)processingMethod.Components,
-                component => ((Data.ISimpleItem)component).CopiedId);
+                processingMethod.Components,
+                component => component.CopiedId);
         }
 
         internal static void WritePeak(System.IO.BinaryWriter writer, Peak peak, System.Collections.Generic.Dictionary<Data.IRiderBaseline, int> riderBaselineToId)
@@ -400,7 +400,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
         private static void WriteManuallyAssignedComponent(System.IO.BinaryWriter writer, ComponentAssignment assignment)
         {
             writer.Write(assignment.ManualComponentAssignment.ReferenceTime);
-            WriteGuid(writer, ((Data.ISimpleItem)assignment.AssignedComponent).CopiedId);
+            WriteGuid(writer, assignment.AssignedComponent.CopiedId);
             WriteExpectedWindow(writer, assignment);
         }
 
@@ -543,7 +543,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
         internal static void WriteBaseline(System.IO.BinaryWriter writer, Data.IBaseline baseline)
         {
             // Assumes every baseline also implements IDataPointList; the cast throws otherwise.
-            RawData.IDataPointList points = (RawData.IDataPointList)baseline;
+            RawData.IDataPointList points = baseline;
             int count = points.Count;
             Write7BitEncodedInt(writer, count);
             for (int i = 0; i < count; i++)

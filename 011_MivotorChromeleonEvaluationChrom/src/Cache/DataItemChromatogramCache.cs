@@ -210,7 +210,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 					existingCustomRawItem.SetChanged();
 
 					// ReSharper disable once SuspiciousTypeConversion.Global
-					((ISerializableBinaryData)customRawItem).ReadBinaryDataFrom(reader);
+					customRawItem.ReadBinaryDataFrom(reader);
 				}
 			}
 		}
@@ -321,7 +321,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Cache
 						using (var writer = new BinaryWriter(ms))
 						{
 							// ReSharper disable once SuspiciousTypeConversion.Global
-							((ISerializableBinaryData)customRawItem).WriteBinaryDataTo(writer);
+							customRawItem.WriteBinaryDataTo(writer);
 						}
 
 						blobDictionary = new BlobDictionary(ms.ToArray());

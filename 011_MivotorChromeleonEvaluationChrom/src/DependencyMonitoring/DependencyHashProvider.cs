@@ -1416,7 +1416,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.DependencyMonitoring
                 {
                     // The library's last update time is written as UTC ticks, so updating a
                     // library invalidates the screening.
-                    writer.Write((double) logEntry.StartTime.UtcTicks);
+                    writer.Write(logEntry.StartTime.UtcTicks);
                 }
             }
         }

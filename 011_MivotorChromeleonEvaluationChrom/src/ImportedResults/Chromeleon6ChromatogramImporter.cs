@@ -636,7 +636,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
       double x = GetDoubleAttribute(attributes, "Time");
       double y = GetDoubleAttribute(attributes, "Value");
       return double.IsNaN(x) || double.IsNaN(y)
-               ? (DataPoint?) null
+               ? null
                : new DataPoint(x - delayTime, y);
     }
 
@@ -783,7 +783,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
         sample = sampleLocation.SampleData();
         blankRunInjection = MappingHelper.GetAssociatedBlankRunInjection(sample);
         // Null means there is no associated blank run.
-        return blankRunInjection == null ? (DateTime?) null : blankRunInjection.InjectTime;
+        return blankRunInjection == null ? null : blankRunInjection.InjectTime;
       }
       finally
       {

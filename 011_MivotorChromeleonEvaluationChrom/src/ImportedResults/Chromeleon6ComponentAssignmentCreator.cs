@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
                 var component = TryGetComponentByName(manualComponentName);
                 if (component != null)
                 {
-                    var manualAssignment = new ManualComponentAssignment(manualReferenceTime.Value, ((ISimpleItem)component).CopiedId);
+                    var manualAssignment = new ManualComponentAssignment(manualReferenceTime.Value, component.CopiedId);
                     // Only the component-backed manual branch carries over the imported retention
                     // window.
                     var retentionWindow = GetRetentionWindow(additionalValues);
@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
                 return new ComponentAssignment(
                     components.FirstOrDefault(),
                     retentionWindow,
-                    components.Select(c => ((ISimpleItem)c).CopiedId).ToArray()
+                    components.Select(c => c.CopiedId).ToArray()
                     );
             }
 

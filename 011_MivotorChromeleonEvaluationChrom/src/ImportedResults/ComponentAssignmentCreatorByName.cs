@@ -76,8 +76,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
                 {
                     // The manual assignment stores the component's CopiedId when the name
                     // resolves, and the raw name otherwise.
-                    var manualAssignment = new ManualComponentAssignment(manualReferenceTime.Value, ((ISimpleItem)component).CopiedId);
-                    var assignment = new ComponentAssignment(manualAssignment, component, (RetentionWindow)null, false);
+                    var manualAssignment = new ManualComponentAssignment(manualReferenceTime.Value, component.CopiedId);
+                    var assignment = new ComponentAssignment(manualAssignment, component, null, false);
                     return assignment;
                 }
                 else
@@ -127,7 +127,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.ImportedResults
             }
             // Matching is exact and case-sensitive, and with duplicate names the first component
             // in channel order wins.
-            return AvailableComponents.FirstOrDefault(c => (string)((IPeakIdentification)c).Name == peakName);
+            return AvailableComponents.FirstOrDefault(c => (string)c.Name == peakName);
         }
     }
 }

@@ -493,7 +493,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
                 {
                     // Casts assume the component sits in a component list owned by a processing
                     // method; otherwise this throws.
-                    var procMethod = (((IPeakIdentification) component).Parent as IComponentList).Parent;
+                    var procMethod = (component.Parent as IComponentList).Parent;
 
                     var rtStanChromatogram = GetValidRetentionTimeStandardChromatogram(procMethod);
 

@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.Common.DataProcessing
 		{
 			if(m_MSSignalData.ContainsKey(injectionId))
 			{
-				return (IEnumerable<MSSignalData>)m_MSSignalData[injectionId];
+				return m_MSSignalData[injectionId];
 			}
 			else
 			{

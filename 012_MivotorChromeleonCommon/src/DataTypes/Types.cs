@@ -464,8 +464,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public override void AddToHash(IHashWriter writer)
         {
             base.AddToHash(writer);
-            writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Minimum);
-            writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Maximum);
+            writer.WriteDouble(m_Range == null ? null : m_Range.Minimum);
+            writer.WriteDouble(m_Range == null ? null : m_Range.Maximum);
             writer.WriteDouble(m_Default);
             writer.WriteInt(m_Digits);
             writer.WriteString(m_DefaultUnit);
@@ -676,7 +676,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         {
             if (type == null)
                 throw new ArgumentNullException(nameof(type));
-            return new TypeDateTime(type.AllowNullValue, type.IsValueReadOnly, type.Default.HasValue ? type.Default.Value.LocalDateTime : (DateTime?)null);
+            return new TypeDateTime(type.AllowNullValue, type.IsValueReadOnly, type.Default.HasValue ? type.Default.Value.LocalDateTime : null);
         }
 
         public ParseResult ValidateValue(DateTime? value)
@@ -763,7 +763,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
             if (type == null)
                 throw new ArgumentNullException(nameof(type));
             return new TypeDateTimeOffset(type.AllowNullValue, type.IsValueReadOnly,
-                type.Default.HasValue ? TypeSystemUtilities.CreateOffsetWithRangeCheck(type.Default.Value) : (DateTimeOffset?)null);
+                type.Default.HasValue ? TypeSystemUtilities.CreateOffsetWithRangeCheck(type.Default.Value) : null);
         }
 
         public ParseResult ValidateValue(DateTimeOffset? value)
@@ -959,8 +959,8 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         public override void AddToHash(IHashWriter writer)
         {
             base.AddToHash(writer);
-            writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Minimum);
-            writer.WriteDouble(m_Range == null ? (double?)null : m_Range.Maximum);
+            writer.WriteDouble(m_Range == null ? null : m_Range.Minimum);
+            writer.WriteDouble(m_Range == null ? null : m_Range.Maximum);
             writer.WriteInt(m_Digits);
             writer.WriteString(m_DefaultUnit);
             writer.WriteDouble(m_DefaultMinimum);

@@ -398,11 +398,11 @@ namespace Mivotor.Chromeleon.Common.DataTypes
         /// <summary>The stored time without constraint checks, with whether its offset is unknown; null without a time.</summary>
         public Mivotor.Chromeleon.Data.DateTimeOffsetEx? UncheckedValueEx
         {
-            get { return UncheckedValue.HasValue ? new Mivotor.Chromeleon.Data.DateTimeOffsetEx(UncheckedValue.Value, m_OffsetIsUnknown) : (Mivotor.Chromeleon.Data.DateTimeOffsetEx?)null; }
+            get { return UncheckedValue.HasValue ? new Mivotor.Chromeleon.Data.DateTimeOffsetEx(UncheckedValue.Value, m_OffsetIsUnknown) : null; }
             set
             {
                 m_OffsetIsUnknown = value.HasValue && value.Value.OffsetIsUnknown;
-                UncheckedValue = value.HasValue ? value.Value.DateTimeOffset : (DateTimeOffset?)null;
+                UncheckedValue = value.HasValue ? value.Value.DateTimeOffset : null;
             }
         }
 
@@ -413,7 +413,7 @@ namespace Mivotor.Chromeleon.Common.DataTypes
                 throw new ArgumentNullException(nameof(value));
             var typeDateTime = value.ChromeleonType as ITypeDateTime;
             var result = new DateTimeOffsetValue(typeDateTime == null ? null : TypeDateTimeOffset.FromTypeDateTime(typeDateTime), offsetIsUnknown);
-            result.m_Value = value.UncheckedValue.HasValue ? TypeSystemUtilities.CreateOffsetWithRangeCheck(value.UncheckedValue.Value) : (DateTimeOffset?)null;
+            result.m_Value = value.UncheckedValue.HasValue ? TypeSystemUtilities.CreateOffsetWithRangeCheck(value.UncheckedValue.Value) : null;
             return result;
         }
 

@@ -226,7 +226,7 @@ namespace Mivotor.Chromeleon.Common.Report
 
         public HtmlNode AddNode(string name)
         {
-            return AddNode(name, (string)null);
+            return AddNode(name, null);
         }
 
         public HtmlNode AddNodeWithAttribute(string name, string text, string attributeName, string attributeValue)
@@ -240,7 +240,7 @@ namespace Mivotor.Chromeleon.Common.Report
 
         public HtmlNode AddTextNode()
         {
-            return AddNode(null, (string)null);
+            return AddNode(null, null);
         }
 
         public HtmlNode AddTextNode(string text)

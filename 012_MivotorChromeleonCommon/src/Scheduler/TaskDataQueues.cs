@@ -776,7 +776,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
         if (auditTrailLogger != null)
         {
           var task = GetCorrespondingTask(taskInstanceInfo);
-          auditTrailLogger.Append(task, (ITaskInstanceInfo)taskInstanceInfo, "TaskInstanceAborted");
+          auditTrailLogger.Append(task, taskInstanceInfo, "TaskInstanceAborted");
         }
       }
     }

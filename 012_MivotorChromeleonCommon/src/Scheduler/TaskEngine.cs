@@ -42,7 +42,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler
 
                 // The same clock is passed to the unavailability cache below, so the engine and
                 // the cache always share one time source.
-                EngineTime = unitTest ? (ISchedulerEngineTime) new UnitTestTime() : new DefaultSystemTime();
+                EngineTime = unitTest ? new UnitTestTime() : new DefaultSystemTime();
                 // This must come after EngineTime and the audit trail are set, because it takes
                 // both.
                 DataVaultUnavailabilityDataCache = new SchedulerUnavailabilityDataCache(unitTest, EngineTime, m_SchedulerAuditTrail);

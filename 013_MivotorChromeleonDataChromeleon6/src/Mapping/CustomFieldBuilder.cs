@@ -178,7 +178,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         {
             // The invariant culture keeps a string such as "1.5" from being parsed by the
             // machine's locale.
-            return (value != null) ? (double?)Convert.ToDouble(value, CultureInfo.InvariantCulture) : null;
+            return (value != null) ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : null;
         }
 
         private static double ToDouble(object value, double defaultValue)

@@ -231,7 +231,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
             var injection = (Injection) item;
             SampleData data = injection.Data;
             // Cache data is not taken from the older system; a null strong reference is stored.
-            data.CacheData.SetStrongReferenceTo((byte[]) null);
+            data.CacheData.SetStrongReferenceTo(null);
         }
 
         private void LoadImportedCm6Data(IDataItem item)

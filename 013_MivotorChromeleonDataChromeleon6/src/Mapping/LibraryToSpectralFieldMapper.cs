@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		public ValuePair<int> LoadFieldSpectra (ISpectralField field, int required)
 		{
 			LoadSpectraRetentionTimes(field);
-			var data = (SpectralFieldData)((DataItem<SpectralFieldData>)field).Data;
+			var data = ((DataItem<SpectralFieldData>)field).Data;
 			return new ValuePair<int> { First = 0, Second = data.SpectraData.Count };
 		}
 
@@ -233,10 +233,10 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
 			private void InitializeLoading (ISpectralField spectralField)
 			{
-				m_Data = (SpectralFieldData)((DataItem<SpectralFieldData>)spectralField).Data;
+				m_Data = ((DataItem<SpectralFieldData>)spectralField).Data;
 				m_ObjLocation =
-					(LibraryToSpectralFieldObjLocation)m_Mapper.ConnectionAdapter.ObjLocationGuidMapping.GetObjLocation(((IDataItem)spectralField).Id);
-				m_Injection = ((IDataItem)spectralField).Parent as IInjection;
+					(LibraryToSpectralFieldObjLocation)m_Mapper.ConnectionAdapter.ObjLocationGuidMapping.GetObjLocation(spectralField.Id);
+				m_Injection = spectralField.Parent as IInjection;
 				if (m_Injection == null)
 				{
 					throw new Chromeleon6MappingException();
@@ -581,7 +581,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 				{
 					var metadataItem = new MetadataItem(item);
 
-					m_Metadata.AddToStructuredSpectrumMetadata((IMetadataItem)metadataItem);
+					m_Metadata.AddToStructuredSpectrumMetadata(metadataItem);
 				}
 			}
 		}

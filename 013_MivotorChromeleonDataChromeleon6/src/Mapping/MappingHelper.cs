@@ -63,7 +63,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 
 		public static double? ConvertCm6InvalidDoubleToNull(this double value)
 		{
-			return IsInvalid(value) ? (double?)null : value;
+			return IsInvalid(value) ? null : value;
 		}
 
 		public static bool ToBool(this int v)
@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 		internal static double? GetValueOrNull(this DiscreteValueCollection<double> values, string name)
 		{
 			var value = values.FindByName(name);
-			return value != null ? value.Value : (double?)null;
+			return value != null ? value.Value : null;
 		}
 
 		internal static void Add(this DiscreteValueCollection<double> values, double value, string name)
@@ -263,7 +263,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			if (!string.IsNullOrEmpty(value))
 			{
 				var typeNumeric = (ITypeNumeric)numericValue.ChromeleonType;
-				var discreteValues = (DiscreteValueCollection<double>)typeNumeric.DiscreteValues;
+				var discreteValues = typeNumeric.DiscreteValues;
 
 				// An existing label reuses its code. An unknown label is appended to the type's
 				// discrete values, so the list type grows as the import runs.

@@ -139,7 +139,7 @@ namespace Mivotor.Chromeleon.Data.Common
             // service object must implement both contracts.
             UseServiceImpl<IDataSourceService, object>(service => 
                 {
-                    ((ILockingService)service).LogOffClient(new XmlSerializationAdapter<LogOffCommand>(command)); 
+                    service.LogOffClient(new XmlSerializationAdapter<LogOffCommand>(command)); 
                     return null;
                 });
         }

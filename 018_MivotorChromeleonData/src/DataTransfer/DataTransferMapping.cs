@@ -638,7 +638,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
             {
                 // Each access control entry is mapped on its own and added to the list the result
                 // already owns, so the result's list must be non-null after creation.
-                foreach (var entry in ((ISecurableObject)securableItem).AccessControlList)
+                foreach (var entry in securableItem.AccessControlList)
                 {
                     var entryData = AccessControlMapper.ObjectToTransfer(entry);
 

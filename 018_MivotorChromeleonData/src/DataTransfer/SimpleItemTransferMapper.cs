@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 			// Links and custom values stay null, not empty, unless the subclass opts in through
 			// IsLinkSource or HasCustomValues.
 			transferData.Links = IsLinkSource ? GetLinks(simpleItem) : null;
-			transferData.CustomValues = HasCustomValues ? (IDictionary<string, IList<CustomValueTransferData>>)GetCustomValueData(simpleItem) : null;
+			transferData.CustomValues = HasCustomValues ? GetCustomValueData(simpleItem) : null;
 
 			// If the item is not a SimpleItem, the cast yields null and the blob helper throws
 			// ArgumentNullException.

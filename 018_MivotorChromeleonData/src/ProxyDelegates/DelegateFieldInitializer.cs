@@ -117,7 +117,7 @@ namespace ProxyDelegates
                         fieldDelegate = dynamicMethod.CreateDelegate(field.FieldType);
                     }
 
-                    field.SetValue((object) null, fieldDelegate);
+                    field.SetValue(null, fieldDelegate);
                 }
                 catch (Exception)
                 {

@@ -153,7 +153,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
             {
                 // Every formula must also implement ICmFormattedSerializable, or this cast throws
                 // InvalidCastException.
-                objectBlockTarget.WriteObject(Resources.CustomFormula_Formatted, (ICmFormattedSerializable)customFormula);
+                objectBlockTarget.WriteObject(Resources.CustomFormula_Formatted, customFormula);
             }
         }
     }

@@ -558,7 +558,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // Only a definition whose parent is this very query is stored by name; any
                     // other is stored by absolute URI.
-                    var parent = ((IDataItem) value).Parent as InjectionQueryDataItem;
+                    var parent = value.Parent as InjectionQueryDataItem;
 
                     if (parent == this)
                     {
@@ -672,7 +672,7 @@ namespace Mivotor.Chromeleon.Data
                 }
                 else
                 {
-                    var parent = ((IDataItem) value).Parent as InjectionQueryDataItem;
+                    var parent = value.Parent as InjectionQueryDataItem;
 
                     if (parent == this)
                     {

@@ -77,7 +77,7 @@ namespace Mivotor.Chromeleon.Data
             {
                 // Only a text can be empty without being null.
                 return column.DataType == typeof(string)
-                    ? (QueryExpression)new ColumnOperatorEmptyExpression(metadata, tableAlias, column, comparison, parameterOffset)
+                    ? new ColumnOperatorEmptyExpression(metadata, tableAlias, column, comparison, parameterOffset)
                     : new ColumnOperatorExpression(metadata, tableAlias, column, SqlComparsion, parameterOffset);
             }
 
@@ -103,7 +103,7 @@ namespace Mivotor.Chromeleon.Data
             if (comparison == ComparisonOperator.Empty || comparison == ComparisonOperator.NotEmpty)
             {
                 return m_Binding.PropertyType == typeof(string)
-                    ? (QueryExpression)new ConstantOperatorEmptyExpression(metadata, null, comparison, parameterOffset)
+                    ? new ConstantOperatorEmptyExpression(metadata, null, comparison, parameterOffset)
                     : new ConstantOperatorExpression(metadata, null, SqlComparsion, parameterOffset);
             }
 

@@ -119,25 +119,25 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
             if (text == "0" || text.Equals("false", StringComparison.OrdinalIgnoreCase))
                 return false;
             long number;
-            return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number != 0 : (bool?)null;
+            return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number != 0 : null;
         }
 
         public int? ParameterValueAsInt(string name)
         {
             int value;
-            return int.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
+            return int.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : null;
         }
 
         public long? ParameterValueAsInt64(string name)
         {
             long value;
-            return long.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (long?)null;
+            return long.TryParse(ParameterValue(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : null;
         }
 
         public double? ParameterValueAsDouble(string name)
         {
             double value;
-            return double.TryParse(ParameterValue(name), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null;
+            return double.TryParse(ParameterValue(name), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : null;
         }
 
         /// <summary>The parameter as a number, or (when the message lacks it) the value of another parameter.</summary>
@@ -168,7 +168,7 @@ namespace Mivotor.Chromeleon.Instruments.Server.Bridge
                 return value;
             long fileTime;
             return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out fileTime)
-                ? DateTimeOffset.FromFileTime(fileTime) : (DateTimeOffset?)null;
+                ? DateTimeOffset.FromFileTime(fileTime) : null;
         }
 
         #endregion

@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 			if (calibrationComponent != null) {
 				// The component is cast to ISimpleItem to get its Id, so every calibration
 				// component must also implement ISimpleItem.
-				ItemLinkHelper.AddLink(ret, LinkUsage.Calibration, ((ISimpleItem)calibrationComponent).Id);
+				ItemLinkHelper.AddLink(ret, LinkUsage.Calibration, calibrationComponent.Id);
 			}
 
 			// Return the links

@@ -334,7 +334,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
 			}
 			else
 			{
-				var seq=((IDataItem) method).Parent as ISequence;
+				var seq=method.Parent as ISequence;
 				if (seq != null)
 				{
 					injectionList=seq.Injections;

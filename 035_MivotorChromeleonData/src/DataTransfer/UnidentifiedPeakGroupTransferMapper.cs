@@ -99,7 +99,7 @@ namespace Mivotor.Chromeleon.Data.DataTransfer
             // The key names the custom field collection this record's values are stored under, so
             // it must match what readers look up.
             yield return new KeyValuePair<string, ICustomFieldValueCollection>(
-                "UnidentifiedPeakGroups.CustomFieldCollection", ((ICustomFieldCompatible)peak).CustomFieldValues);
+                "UnidentifiedPeakGroups.CustomFieldCollection", peak.CustomFieldValues);
         }
     }
 }

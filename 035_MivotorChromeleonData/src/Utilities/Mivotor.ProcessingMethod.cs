@@ -32,7 +32,7 @@ namespace Mivotor.Chromeleon.Data.Utilities
           var textAlgorithm = algorithm.ToLocalizedString();
           var description = string.Format(
               Properties.ProcessingMethodResources.DetectionAlgorithmVersionUpgrade, textAlgorithm, oldVersion, algorithmVersion);
-          ((IDataItem)method).AddAuditTrailEntry(ItemOperation.Modify, description);
+          method.AddAuditTrailEntry(ItemOperation.Modify, description);
         }
       }
     }

@@ -144,7 +144,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // no node to append to.
             var comparisonInfo = IBaseNodeTreeUtils.FindFirstChildByObjectType("ComparisonInfo", mergedNode.RootNode);
             if (detailsNode.ChildNodes.Any())
-                ((IBaseNode)comparisonInfo).AppendChild(detailsNode.ChildNodes.First());
+                comparisonInfo.AppendChild(detailsNode.ChildNodes.First());
 
             return mergedNode.RootNode;
         }

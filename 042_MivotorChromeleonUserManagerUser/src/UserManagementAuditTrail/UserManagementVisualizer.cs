@@ -327,10 +327,10 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.UserManagementAuditTrail
 			}
 
 			// Localize the settings details in the old and new version.
-			IBaseNodeTreeUtils.LocalizeIBaseNodeTree((IBaseNodeTextLocalizer)successfulLocalizer, details.OriginalVersion);
+			IBaseNodeTreeUtils.LocalizeIBaseNodeTree(successfulLocalizer, details.OriginalVersion);
 			// The same localizer is applied to both versions, so old and new details use identical
 			// names for comparison.
-			IBaseNodeTreeUtils.LocalizeIBaseNodeTree((IBaseNodeTextLocalizer)successfulLocalizer, details.ChangedVersion);
+			IBaseNodeTreeUtils.LocalizeIBaseNodeTree(successfulLocalizer, details.ChangedVersion);
 			return details;
 		}
 

@@ -146,7 +146,7 @@ namespace Brimerel.TriPlusII.Managers
             m_MethodEditorView.Initialize();
             // Reading Handle forces the native window to be created before it is re-parented.
             var handle = m_MethodEditorView.Handle;
-            Brimerel.GCMS.Win32.User32.SetParent(handle, (System.IntPtr)hParent);
+            Brimerel.GCMS.Win32.User32.SetParent(handle, hParent);
             return handle;
         }
         public void SetVisual(System.IntPtr handle)

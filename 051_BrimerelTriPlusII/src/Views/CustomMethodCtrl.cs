@@ -215,7 +215,7 @@ namespace Brimerel.TriPlusII.Views
                         {
                             if (dataInfo.MethodParameterValues[i].Value == null || string.IsNullOrEmpty(dataInfo.MethodParameterValues[i].Value.ToString()))
                             {
-                                paraCollection.SetValue(dataInfo.MethodParameterNames[i], (Uri)null);
+                                paraCollection.SetValue(dataInfo.MethodParameterNames[i], null);
                             }
                             else
                             {

@@ -35,7 +35,7 @@ namespace Brimerel.TriPlusII.Views
         /// </summary>
         public byte[] GetData()
         {
-            return ((UserControlDataPacket)this.syringeExchangeWizardControl.Configuration.SaveResult()).ToByteArray();
+            return this.syringeExchangeWizardControl.Configuration.SaveResult().ToByteArray();
         }
 
         public void SetData(byte[] data)

@@ -53,7 +53,7 @@ internal class AuxEPCDevice : CmDevice, IPressureControlDevice, IControlDevice
 
 	internal override TimebaseLocation InstalledOnTimebase
 	{
-		get { return ((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument;}
+		get { return Config.ExtendedConfiguration.InstalledOnInstrument;}
 	}
 	
 	internal int MethodIndex
@@ -78,7 +78,7 @@ internal class AuxEPCDevice : CmDevice, IPressureControlDevice, IControlDevice
 	/// </summary>
 	public static AuxEPCDevice CreateDevice(IDDK ddk, AuxEPCConfig AuxEPCCfg, DeviceManager DeviceMgr)
 	{
-		if (((ExtendedConfig)AuxEPCCfg.ExtendedConfiguration).Installed == false) {
+		if (AuxEPCCfg.ExtendedConfiguration.Installed == false) {
 			return null;
 		}
 		
@@ -148,7 +148,7 @@ internal class AuxEPCDevice : CmDevice, IPressureControlDevice, IControlDevice
 		m_PressVal = new CmDoubleSymbol(m_DDK, m_PressStruct, StandardPropertyID.ActualValue, "Value", InletResources.HID_PRESSVAL,
 		                                minPress, maxPress, 4,
 		                                SymbolUnitPressure, null, null,
-		                                m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+		                                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 		
 		// The actual value is read per module and channel, while method values below use the flat
 		// index.
@@ -158,7 +158,7 @@ internal class AuxEPCDevice : CmDevice, IPressureControlDevice, IControlDevice
 		                                InletResources.HID_PRESSNOM,
 		                                minPress, maxPress, 4,
 		                                SymbolUnitPressure, null, null,
-		                                m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+		                                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 		
 		m_PressNom.CustomizeSymbol(@"GC_Method.GC.AuxPressure[" + MethodIndex + @"].Pressure.InitialValue",
 		                           @"GC_Method.GC.AuxPressure[" + MethodIndex + @"].Pressure.InitialValue");
@@ -268,7 +268,7 @@ internal class AuxEPCDevice : CmDevice, IPressureControlDevice, IControlDevice
 		});
 		
 		if (foundAuxEPCCfg != null &&
-			((ExtendedConfig)foundAuxEPCCfg.ExtendedConfiguration).Installed) {
+			foundAuxEPCCfg.ExtendedConfiguration.Installed) {
 			
 			Standard2FixedConfig fixedCfg = (Standard2FixedConfig)foundAuxEPCCfg.FixedConfiguration;
 			

@@ -103,7 +103,7 @@ namespace GC7890Driver
                 {
                     // The cache holds the raw driver-unit value, not the converted one, so change
                     // detection compares like with like.
-                    this.w = (propValue != null) ? ((double?)propValue.GetValueOrDefault()) : null;
+                    this.w = (propValue != null) ? propValue.GetValueOrDefault() : null;
                     double driverUnitValue = (double)Convert.ToDouble(propValue);
                     // With a null symbol unit, as in the subclasses below, the value is assumed to
                     // pass through unconverted.

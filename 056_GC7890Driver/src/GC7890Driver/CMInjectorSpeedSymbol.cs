@@ -82,7 +82,7 @@ namespace GC7890Driver
             if (hasPropertyChanged || syringeHasChanged)
             {
                 this.m_OldSyringe = this.m_Syringe.DoubleProperty.Value ?? DUMMY_SYRINGE_SIZE;
-                this.w = (double?)propValue;
+                this.w = propValue;
 
                 double CDSValue;
 

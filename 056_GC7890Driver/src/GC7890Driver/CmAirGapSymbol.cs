@@ -75,7 +75,7 @@ namespace GC7890Driver
             {
                 m_OldSyringe = syringevalue;
 
-                w = (double)newVal;
+                w = newVal;
 
                 // Update symbol from instrument (unit is uL / (100uL syringe))
                 double value = ConvertGCtoCM(w.Value, m_Syringe.DoubleProperty);

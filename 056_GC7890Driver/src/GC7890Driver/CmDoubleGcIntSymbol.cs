@@ -42,7 +42,7 @@ namespace GC7890Driver
             // cache old value
             if ((this.w == null) || (this.w.Value != propValue))
             {
-                this.w = (double?)propValue;
+                this.w = propValue;
                 #region Difference Science
 
                 double CDSValue = UnitConverter.ConvertValue(propValue, this.m_sDriverUnit, this.m_sSymbolUnit);

@@ -249,7 +249,7 @@ namespace GC7890Driver
             // no change unless the instrument reports a different value.
             m_DoubleProperty.Update(newValue.HasValue
                 ? GC7890Toolbox.UnitConverter.ConvertValue(newValue.Value, m_sDriverUnit, m_sSymbolUnit)
-                : (double?)null);
+                : null);
             w = newValue;
         }
 
@@ -360,7 +360,7 @@ namespace GC7890Driver
                     // property is set to null and the audit trail records it as not readable.
                     m_DoubleProperty.Update(w);
                     m_DoubleProperty.Device.AuditMessage(
-                        (AuditLevel)0,
+                        0,
                         string.Format(Properties.Resources.MSG_PROPERTY_NOT_READABLE, Preflighting.BuildQualifiedSymbolName(m_DoubleProperty, m_ParentDevice)));
                 }
             }
@@ -569,7 +569,7 @@ namespace GC7890Driver
 
             // If the instrument bits do not overlap, the symbol is skipped, unless the map is 0,
             // which allows all instruments.
-            if (((Int64)(Data.PreflightEventArguments.RunContext.InstrumentID & m_InstrumentMap)) == 0
+            if (((Data.PreflightEventArguments.RunContext.InstrumentID & m_InstrumentMap)) == 0
                  && m_InstrumentMap != 0)
                 return false;
 

@@ -176,7 +176,7 @@ namespace GC7890Driver
             m_IntProperty.Update(newValue);
             // Sets the cached value without unit conversion, so the next status update shows a
             // change only if the instrument reports something different.
-            w = (newValue != null) ? (double?)newValue : null;
+            w = (newValue != null) ? newValue : null;
         }
 
         public override void CustomizeSymbol(AuditLevel level)

@@ -92,7 +92,7 @@ namespace GC7890Driver
             // configuration is of another type.
             get
             {
-                return ((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument;
+                return Config.ExtendedConfiguration.InstalledOnInstrument;
             }
         }
 
@@ -113,7 +113,7 @@ namespace GC7890Driver
         {
             // A column that is not marked installed gets no device, so callers must handle a null
             // return.
-            if (!((GC7890ConfigHelper.ExtendedConfig)ColumnCfg.ExtendedConfiguration).Installed)
+            if (!ColumnCfg.ExtendedConfiguration.Installed)
             {
                 return null;
             }
@@ -142,9 +142,9 @@ namespace GC7890Driver
             {
                 //  D E V I C E
                 m_DdkDevicePointer = base.CreateDevice(
-                    ((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).DeviceName,
+                    Config.ExtendedConfiguration.DeviceName,
                     Properties.ColumnResources.HID_COLUMN,
-                    ((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument);
+                    Config.ExtendedConfiguration.InstalledOnInstrument);
                 
                 // Must be set before any Create* call, because every column reflection path is
                 // built from this index.
@@ -674,7 +674,7 @@ namespace GC7890Driver
                     SymbolUnitPressure,                                 // unit
                     null,                                               // no states
                     null,
-                    m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                    m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             // Uses the default inlet position "0" until a connection is applied.
             this.m_PressVal.CustomizeSymbol("GC_Status.Inlet[" + m_StrInletPos + "].EPC.PressureActual");
@@ -693,7 +693,7 @@ namespace GC7890Driver
                     SymbolUnitPressure,                                 // unit
                     null,                                               // no states
                     null,
-                    m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                    m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             // The setpoint reflection paths are set later in RefreshInletProperty, because they
             // depend on the connected inlet.
@@ -763,7 +763,7 @@ namespace GC7890Driver
                     SymbolUnitFlow,                                       // unit
                     null,                                               // no states
                     null,
-                    m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                    m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             // The column flow paths are known at creation, because they depend only on the column
             // index.
@@ -783,7 +783,7 @@ namespace GC7890Driver
                     SymbolUnitFlow,                                       // unit
                     null,                                               // no states
                     null,
-                    m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                    m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
 
             this.m_FlowNom.CustomizeSymbol(
@@ -865,7 +865,7 @@ namespace GC7890Driver
                 SymbolUnitDistance,
                 null,                                                   // no states
                 null,
-                m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
             );
             // Geometry is configuration data: it is read from the effective configuration and
             // written to the GC configuration.
@@ -892,7 +892,7 @@ namespace GC7890Driver
                 "m",
                 null,                                                   // no states
                 null,
-                m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
             );
             this.m_Length.CustomizeSymbol(
                 "EffectiveConfiguration.Variable.Column[" + m_StrColumnPos + "].NominalLength",
@@ -916,7 +916,7 @@ namespace GC7890Driver
                 SymbolUnitDistance,
                 null,                                                   // no states
                 null,
-                m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
             );
             this.m_FilmThickness.CustomizeSymbol(
                 "EffectiveConfiguration.Variable.Column[" + m_StrColumnPos + "].FilmThickness",

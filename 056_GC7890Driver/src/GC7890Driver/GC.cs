@@ -68,7 +68,7 @@ namespace GC7890Driver
         {
             get
             {
-                return ((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument;
+                return this.Config.ExtendedConfiguration.InstalledOnInstrument;
             }
         }
 
@@ -102,7 +102,7 @@ namespace GC7890Driver
         {            
             // Returns null for an oven that is not installed; callers have to handle a missing
             // oven device.
-            if (!((ExtendedConfig)OvenCfg.ExtendedConfiguration).Installed)
+            if (!OvenCfg.ExtendedConfiguration.Installed)
             {
                 return null;
             }
@@ -232,7 +232,7 @@ namespace GC7890Driver
             OvenConfig ovenCfg = configManager.GetOvenConfig();
             // A missing oven configuration or one marked not installed fails the comparison with
             // an error audit, whatever the base result was.
-            if (ovenCfg != null && ((ExtendedConfig)ovenCfg.ExtendedConfiguration).Installed)
+            if (ovenCfg != null && ovenCfg.ExtendedConfiguration.Installed)
             {
                 // The base result is combined with && after the call, so the cryo check always
                 // runs and audits even when the base comparison already failed.
@@ -254,17 +254,17 @@ namespace GC7890Driver
             m_TempStruct = m_DdkDevicePointer.CreateStruct("Temperature", Properties.OvenResources.HID_TEMP);
 
             // create symbol Temperature/Value
-            m_TempVal = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.IsController, "Value", Properties.OvenResources.HID_TEMPVAL, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+            m_TempVal = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.IsController, "Value", Properties.OvenResources.HID_TEMPVAL, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
             this.m_TempVal.CustomizeSymbol("GC_Status.Oven.Actual");
 			
             // create symbol Temperature/Nominal
-            m_TempNom = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.SetPoint, "Nominal", Properties.OvenResources.HID_TEMPNOM, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+            m_TempNom = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.SetPoint, "Nominal", Properties.OvenResources.HID_TEMPNOM, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
             this.m_TempNom.CustomizeSymbol("GC_Method.GC.Oven.Setpoints.Temperature.InitialValue"
                 , "GC_Method.GC.Oven.Setpoints.Temperature.InitialValue");
             this.m_TempNom.CustomizeSymbol(true);
 
             // create symbol Temperature/UpperLimit
-            m_UpperLimit = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.GcHeatLimit, "UpperLimit", Properties.OvenResources.HID_TEMPUPPERLIMIT, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+            m_UpperLimit = new CmDoubleSymbol(this.m_DDK, this.m_TempStruct, StandardPropertyID.GcHeatLimit, "UpperLimit", Properties.OvenResources.HID_TEMPUPPERLIMIT, this.Config.ExtendedConfiguration.MinTemperature, this.Config.ExtendedConfiguration.MaxTemperature, 1, this.SymbolUnitTemperature, null, null, this.m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
             this.m_UpperLimit.CustomizeSymbol("EffectiveConfiguration.Variable.Oven.MaximumTemperature"
                 , "GC_Config.Variable.Oven.MaximumTemperature");
             this.m_UpperLimit.CustomizeSymbol(true);
@@ -309,7 +309,7 @@ namespace GC7890Driver
         {
             // Equilibration time uses two decimals in minutes and is limited by the configured
             // minimum and maximum.
-            this.m_EquilTime = new CmDoubleSymbol(this.m_DDK, this.m_DdkDevicePointer, null, "EquilibrationTime", Properties.OvenResources.HID_EQUILTIME, this.Config.ExtendedConfiguration.MinEquilibrationTime, this.Config.ExtendedConfiguration.MaxEquilibrationTime, 2, "min", null, null, this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+            this.m_EquilTime = new CmDoubleSymbol(this.m_DDK, this.m_DdkDevicePointer, null, "EquilibrationTime", Properties.OvenResources.HID_EQUILTIME, this.Config.ExtendedConfiguration.MinEquilibrationTime, this.Config.ExtendedConfiguration.MaxEquilibrationTime, 2, "min", null, null, this.m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
             this.m_EquilTime.CustomizeSymbol("GC_Method.GC.Oven.Setpoints.EquilibrationTime"
                 , "GC_Method.GC.Oven.Setpoints.EquilibrationTime");
             this.m_EquilTime.CustomizeSymbol(true);
@@ -337,7 +337,7 @@ namespace GC7890Driver
         {
             // Cryo timeout uses the same minute unit and two decimal precision, limited by the
             // configured cryo timeout range.
-            this.m_CryoTimeout = new CmDoubleSymbol(this.m_DDK, this.m_DdkDevicePointer, null, "CryoTimeout", Properties.OvenResources.HID_CRYOTIMEOUT, this.Config.ExtendedConfiguration.MinCryoTimeout, this.Config.ExtendedConfiguration.MaxCryoTimeout, 2, "min", null, null, this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+            this.m_CryoTimeout = new CmDoubleSymbol(this.m_DDK, this.m_DdkDevicePointer, null, "CryoTimeout", Properties.OvenResources.HID_CRYOTIMEOUT, this.Config.ExtendedConfiguration.MinCryoTimeout, this.Config.ExtendedConfiguration.MaxCryoTimeout, 2, "min", null, null, this.m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
             this.m_CryoTimeout.CustomizeSymbol("GC_Method.GC.Oven.Setpoints.Timeout", "GC_Method.GC.Oven.Setpoints.Timeout");
             this.m_CryoTimeout.CustomizeSymbol(true);
             this.m_CryoTimeout.InitialUpdate(0.0);

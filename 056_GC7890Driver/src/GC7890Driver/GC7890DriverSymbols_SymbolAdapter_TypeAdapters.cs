@@ -280,7 +280,7 @@ namespace GC7890Driver
             foreach (var inj in DeviceManager.GetDeviceManager.InjectorDeviceList)
             {
                 var cfg = inj.Config;
-                if (((ExtendedConfig)cfg.ExtendedConfiguration).Installed)
+                if (cfg.ExtendedConfiguration.Installed)
                 {
                     noALS = false;
                 }
@@ -529,7 +529,7 @@ namespace GC7890Driver
 
     internal class CmColumnFlowModeSymbol : CmEnumSymbol
     {
-        public enum ControlMode : int { PressureCtrl = (int)0, FlowCtrl }
+        public enum ControlMode : int { PressureCtrl = 0, FlowCtrl }
 
         public CmColumnFlowModeSymbol(IDDK ddk, IDevice ParentDevice, StandardPropertyID? StandardPropID,
             string sDeviceName, string sHelpString, int Min, int Max, string sSymbolUnit, Type enumType)
@@ -577,7 +577,7 @@ namespace GC7890Driver
                 if (Data.PreflightEventArguments.RunContext.IsManual)
                 {
                     // Any value other than pressure control maps to constant flow.
-                    ColumnFlowModeEnum newMethodValue = (int)NewValueInDriverUnits == (int)ControlMode.PressureCtrl ? ColumnFlowModeEnum.Constant_pressure : ColumnFlowModeEnum.Constant_flow;
+                    ColumnFlowModeEnum newMethodValue = NewValueInDriverUnits == (int)ControlMode.PressureCtrl ? ColumnFlowModeEnum.Constant_pressure : ColumnFlowModeEnum.Constant_flow;
                     PropertyReflector<ColumnFlowModeEnum> pr = new PropertyReflector<ColumnFlowModeEnum>();
                     return pr.AssignPropertyValueByReflection(m_sReflectionPropertyAssignmentQualifier, Data, newMethodValue);
                 }

@@ -61,7 +61,7 @@ namespace GC7890Driver
 
     internal override TimebaseLocation InstalledOnTimebase
     {
-      get { return ((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument; }
+      get { return Config.ExtendedConfiguration.InstalledOnInstrument; }
     }
 
     //numbers for definition/creation of the injector Symbols
@@ -228,7 +228,7 @@ namespace GC7890Driver
 
         // Publishes the injector position as a small device attribute, holding the enum value cast
         // to a char.
-        device.AddSmall((short)1055, (char)m_InjectorPosition);
+        device.AddSmall(1055, (char)m_InjectorPosition);
       #endregion
 
         #region property definition
@@ -309,7 +309,7 @@ namespace GC7890Driver
         , unit  // driver unit
         , new string[] { "Default" }
         , new int[] { 0 }
-        , m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)  
+        , m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)  
         );
       //customize
       //construct the list of items summary and for each Vial type.
@@ -353,7 +353,7 @@ namespace GC7890Driver
         , unit  // driver unit
         , null //user type
         , null
-        , m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)
+        , m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
         );
 
       //customize
@@ -393,7 +393,7 @@ namespace GC7890Driver
         , unit  // driver unit
         , null
         , null
-        , m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument)   
+        , m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)   
         );
       //customize
       StringBuilder sb = new StringBuilder("GC_Method.Sampler." + m_ReflectorLocation);
@@ -426,7 +426,7 @@ namespace GC7890Driver
           GC7890Client.GC7890LimitsAndValues.GetPresets("Injector", "dispense"), new Converter<double, int>(
             delegate(double input) { return Convert.ToInt32(input); }
           )),
-          m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+          m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
       m_InjectionSpeed.CustomizeSymbol(true);
       m_InjectionSpeed.CustomizeSymbol(AUDIT_LEVEL_METHOD);
 
@@ -506,7 +506,7 @@ namespace GC7890Driver
       syringe_volume.Writeable = true;
       // Create the customized Syringe  symbol.
       m_Syringe = new CmDoubleSymbol(
-        syringe_volume, m_DeviceManager.GetInstrumentMap(((ExtendedConfig)this.Config.ExtendedConfiguration).InstalledOnInstrument));
+        syringe_volume, m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument));
 
       m_Syringe.CustomizeSymbol(true);
       StringBuilder sb = new StringBuilder("Variable.ALS.");
@@ -658,7 +658,7 @@ namespace GC7890Driver
       m_InjectHandler.InjectCommand.OnCommand += OnInject;
       m_InjectHandler.InjectCommand.OnPreflightCommand += InjectCommand_OnPreflightCommand;
       m_VolumeWrapper = new CmInjectVolumeSymbol(m_InjectHandler.VolumeProperty,
-        m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument),
+        m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument),
         Config.FixedConfiguration.NumberOfSampleStops, false, this);
       m_VolumeWrapper.Syringe = m_Syringe;
       string volumePath = "GC_Method.Sampler." + m_ReflectorLocation + "Injection.Volume";

@@ -91,7 +91,7 @@ namespace GC7890Driver
             double maxAirGap = localPresets[localPresets.Length - 1] * MAX_AIR_GAP_FACTOR;
 
             symbol = new CmAirGapSymbol(m_DDK, m_DdkDevicePointer, symbolName, InjectorResources.HID_AIRGAP,
-                                        0.0, maxAirGap, m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                                        0.0, maxAirGap, m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 
             // The syringe defines a volume factor for these symbols at runtime.
             symbol.Syringe = m_Syringe;
@@ -109,7 +109,7 @@ namespace GC7890Driver
         {
             symbol = new CmInjectVolumeSymbol(m_DDK, m_DdkDevicePointer, symbolName,
                 String.Format(InjectorResources.HID_LxVOLUME, reflectionIndex + 1),
-                m_InjectHandler.VolumeProperty, m_Syringe.DoubleProperty, m_DeviceManager.GetInstrumentMap(((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument),
+                m_InjectHandler.VolumeProperty, m_Syringe.DoubleProperty, m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument),
                 Config.FixedConfiguration.NumberOfSampleStops, true, this);
 
             // The syringe defines a volume factor for these symbols at runtime.
@@ -155,7 +155,7 @@ namespace GC7890Driver
             bool match = base.CompareConfig(configManager);
 
             InjectorConfig injector = configManager.GetInjectorConfig().Find(config => Config.ExtendedConfiguration.Location == config.ExtendedConfiguration.Location);
-            if (injector != null && ((GC7890ConfigHelper.ExtendedConfig)injector.ExtendedConfiguration).Installed)
+            if (injector != null && injector.ExtendedConfiguration.Installed)
             {
                 // The strings are compared as case-insensitive text, so this works as a date check
                 // only while both keep the yyyy-mm-dd form. Any version that sorts before the

@@ -62,11 +62,11 @@ namespace GC7890Driver
                 // Gas saver flow is only relevant while the gas saver symbol is On. m_GasSaver
                 // must already exist here, so CreateGasSaver has to run before this Attach.
                 m_GasSaverFlow.Attach(new DependendPropertyCallback(this.m_GasSaver.OnPropertyCallback_OnOff),
-                                                (object)Agilent.Analytical.WS7890.Client.OnOffState.On);
+                                                Agilent.Analytical.WS7890.Client.OnOffState.On);
                 CreateGasSaverTime();
                 // Gas saver time has the same On dependency on m_GasSaver as the flow.
                 m_GasSaverTime.Attach(new DependendPropertyCallback(this.m_GasSaver.OnPropertyCallback_OnOff),
-                                                (object)Agilent.Analytical.WS7890.Client.OnOffState.On);
+                                                Agilent.Analytical.WS7890.Client.OnOffState.On);
 
                 CreatePurgeFlow();
                 CreatePurgeTime();
@@ -102,7 +102,7 @@ namespace GC7890Driver
 
             m_Mode.CustomizeSymbol(true);
             // The default mode is enumValues[1], which is Splitless (1).
-            m_Mode.InitialUpdate((int)enumValues[1]);
+            m_Mode.InitialUpdate(enumValues[1]);
         }
 
         void CreateSplitRatio()
@@ -119,7 +119,7 @@ namespace GC7890Driver
             m_SplitRatio.CustomizeSymbol(true);
             // The default split ratio is 1. Split ratio is only accepted in Split (0) and
             // PulsedSplit (2).
-            m_SplitRatio.InitialUpdate((double)1);
+            m_SplitRatio.InitialUpdate(1);
         }
         void CreatePurgeFlow()
         {
@@ -134,7 +134,7 @@ namespace GC7890Driver
 
             m_PurgeFlow.CustomizeSymbol(true);
             // Purge settings default to 0 and are accepted only in modes 1, 3 and 4.
-            m_PurgeFlow.InitialUpdate((double)0);
+            m_PurgeFlow.InitialUpdate(0);
         }
 
         void CreatePurgeTime()
@@ -149,7 +149,7 @@ namespace GC7890Driver
                                         "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeTime");
 
             m_PurgeTime.CustomizeSymbol(true);
-            m_PurgeTime.InitialUpdate((double)0);
+            m_PurgeTime.InitialUpdate(0);
         }
 
         void CreatePulsePressure()
@@ -165,7 +165,7 @@ namespace GC7890Driver
 
             m_PulsePressure.CustomizeSymbol(true);
             // Pulse settings default to 0 and are accepted only in pulsed modes 2 and 3.
-            m_PulsePressure.InitialUpdate((double)0);
+            m_PulsePressure.InitialUpdate(0);
         }
 
         void CreatePulseTime()
@@ -180,7 +180,7 @@ namespace GC7890Driver
                                         "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PulseTime");
 
             m_PulseTime.CustomizeSymbol(true);
-            m_PulseTime.InitialUpdate((double)0);
+            m_PulseTime.InitialUpdate(0);
         }
 
         private void CreateGasSaver()
@@ -207,7 +207,7 @@ namespace GC7890Driver
                                            "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Flow");
 
             m_GasSaverFlow.CustomizeSymbol(true);
-            m_GasSaverFlow.InitialUpdate((double)0);
+            m_GasSaverFlow.InitialUpdate(0);
         }
 
         void CreateGasSaverTime()
@@ -223,7 +223,7 @@ namespace GC7890Driver
                                            "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Time");
 
             m_GasSaverTime.CustomizeSymbol(true);
-            m_GasSaverTime.InitialUpdate((double)0);
+            m_GasSaverTime.InitialUpdate(0);
         }
 
         void CreateVentEndTime()
@@ -238,7 +238,7 @@ namespace GC7890Driver
                                           "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.VentTime");
 
             m_VentEndTime.CustomizeSymbol(true);
-            m_VentEndTime.InitialUpdate((double)0);
+            m_VentEndTime.InitialUpdate(0);
         }
 
         void CreateVentFlow()
@@ -253,7 +253,7 @@ namespace GC7890Driver
                                        "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.VentFlow");
 
             m_VentFlow.CustomizeSymbol(true);
-            m_VentFlow.InitialUpdate((double)0);
+            m_VentFlow.InitialUpdate(0);
         }
 
         void CreateVentPressure()
@@ -268,7 +268,7 @@ namespace GC7890Driver
                                            "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.VentPressure");
 
             m_VentPressure.CustomizeSymbol(true);
-            m_VentPressure.InitialUpdate((double)0);
+            m_VentPressure.InitialUpdate(0);
         }
 
 

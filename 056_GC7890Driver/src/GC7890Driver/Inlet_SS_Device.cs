@@ -114,7 +114,7 @@ namespace GC7890Driver
                 "Mode",
                 InletResources.HID_SS_MODE,
                 nums[0],
-                nums[(int)nums.Length - 1],
+                nums[nums.Length - 1],
                 "",
                 strArray,
                 nums);
@@ -140,13 +140,13 @@ namespace GC7890Driver
                 null, 
                 "SplitRatio", 
                 InletResources.HID_SPLITRATIO,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinSplitRatio,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxSplitRatio,
+                Config.ExtendedConfiguration.MinSplitRatio,
+                Config.ExtendedConfiguration.MaxSplitRatio,
                 1,
                 "", 
                 null, 
                 null,
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_SplitRatio.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.SplitRatio",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.SplitRatio"
@@ -167,13 +167,13 @@ namespace GC7890Driver
                 null, 
                 "PurgeFlow", 
                 InletResources.HID_PURGEFLOW,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinPurgeFlow,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxPurgeFlow, 
+                Config.ExtendedConfiguration.MinPurgeFlow,
+                Config.ExtendedConfiguration.MaxPurgeFlow, 
                 1, 
                 this.SymbolUnitFlow,
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_PurgeFlow.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeFlow",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeFlow"
@@ -192,13 +192,13 @@ namespace GC7890Driver
                 null, 
                 "PurgeTime", 
                 InletResources.HID_PURGETIME,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinPurgeTime,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxPurgeTime, 
+                Config.ExtendedConfiguration.MinPurgeTime,
+                Config.ExtendedConfiguration.MaxPurgeTime, 
                 2, 
                 "min",
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_PurgeTime.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeTime",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeTime"
@@ -217,13 +217,13 @@ namespace GC7890Driver
                 null, 
                 "PulsePressure", 
                 InletResources.HID_PULSEPRESSURE,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinPressure,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxPressure, 
+                Config.ExtendedConfiguration.MinPressure,
+                Config.ExtendedConfiguration.MaxPressure, 
                 2, 
                 this.SymbolUnitPressure,
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_PulsePressure.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PulsePressure",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PulsePressure"
@@ -240,13 +240,13 @@ namespace GC7890Driver
                 null, 
                 "PulseTime", 
                 InletResources.HID_PULSETIME,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinPulseTime,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxPulseTime, 
+                Config.ExtendedConfiguration.MinPulseTime,
+                Config.ExtendedConfiguration.MaxPulseTime, 
                 2, 
                 "min",
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_PulseTime.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PulseTime",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PulseTime"
@@ -281,13 +281,13 @@ namespace GC7890Driver
                 null, 
                 "GasSaverFlow", 
                 InletResources.HID_GASSAVERFLOW,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinGasSaverFlow,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxGasSaverFlow, 
+                Config.ExtendedConfiguration.MinGasSaverFlow,
+                Config.ExtendedConfiguration.MaxGasSaverFlow, 
                 2, 
                 this.SymbolUnitFlow,
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_GasSaverFlow.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Flow",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Flow"
@@ -304,13 +304,13 @@ namespace GC7890Driver
                 null, 
                 "GasSaverTime", 
                 InletResources.HID_GASSAVERTIME,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MinGasSaverTime,
-                ((ExtendedConfig)Config.ExtendedConfiguration).MaxGasSaverTime, 
+                Config.ExtendedConfiguration.MinGasSaverTime,
+                Config.ExtendedConfiguration.MaxGasSaverTime, 
                 2, 
                 "min",
                 null, 
                 null, 
-                this.m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+                this.m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
             m_GasSaverTime.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Time",
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Time"

@@ -118,7 +118,7 @@ namespace GC7890Driver
 												"",
 												null,
 												null,
-												m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+												m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 			m_SplitRatio.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.SplitRatio",
 															"GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.SplitRatio");
 			m_SplitRatio.CustomizeSymbol(true);
@@ -150,7 +150,7 @@ namespace GC7890Driver
 												SymbolUnitFlow,
 												null,
 												null,
-												m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+												m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 
 			m_GasSaverFlow.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Flow",
 											"GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Flow");
@@ -172,7 +172,7 @@ namespace GC7890Driver
 												"min",
 												null,
 												null,
-												m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+												m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 			m_GasSaverTime.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Time",
 															"GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.GasSaver.Time");
 			m_GasSaverTime.CustomizeSymbol(true);
@@ -193,7 +193,7 @@ namespace GC7890Driver
 												SymbolUnitFlow,
 												null,
 												null,
-												m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+												m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 			m_PurgeFlow.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeFlow",
 											"GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeFlow");
 			m_PurgeFlow.CustomizeSymbol(true);
@@ -213,7 +213,7 @@ namespace GC7890Driver
 											"min",
 											null,
 											null,
-											m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+											m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 			m_PurgeTime.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeTime",
 										"GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.PurgeTime");
 			m_PurgeTime.CustomizeSymbol(true);
@@ -233,7 +233,7 @@ namespace GC7890Driver
 												"min",
 												null,
 												null,
-												m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument));
+												m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument));
 			// SamplingEnd maps to the method's VIInjectTime setpoint. The symbol name and the
 			// method path differ on purpose, so keep both when renaming.
 			m_SamplingEnd.CustomizeSymbol("GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Operation.VIInjectTime",

@@ -33,7 +33,7 @@ namespace GC7890Driver
 
         internal override TimebaseLocation InstalledOnTimebase
         {
-            get { return ((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument; }
+            get { return Config.ExtendedConfiguration.InstalledOnInstrument; }
         }
 
         #endregion
@@ -53,10 +53,10 @@ namespace GC7890Driver
         {
             try
             {
-                if (!((ExtendedConfig)Config.ExtendedConfiguration).Installed)
+                if (!Config.ExtendedConfiguration.Installed)
                     return false;
 
-                long map = m_DeviceManager.GetInstrumentMap(((ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument);
+                long map = m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument);
                 long[] map2 = new long[] { m_DeviceManager.GetInstrumentMap(TimebaseLocation.FRONT), m_DeviceManager.GetInstrumentMap(TimebaseLocation.BACK) };
                 string[] labels = new string[] { "Front", "Back" };
                 // When either track has no instrument mapped, or this device serves at most one
@@ -66,10 +66,10 @@ namespace GC7890Driver
                 // 0b0100.
                 if (map2[0] == 0 || map2[1] == 0 || (map & (map - 1)) == 0)
                 {
-                    m_DdkDevicePointer = m_DDK.CreateDevice(((ExtendedConfig)Config.ExtendedConfiguration).DeviceName, MainResources.HID_MAIN_DEVICE);
+                    m_DdkDevicePointer = m_DDK.CreateDevice(Config.ExtendedConfiguration.DeviceName, MainResources.HID_MAIN_DEVICE);
                 }
                 else
-                    m_DdkDevicePointer = m_DDK.CreateGCDualDevice(((ExtendedConfig)Config.ExtendedConfiguration).DeviceName, MainResources.HID_MAIN_DEVICE, map2, labels, new CompareProgramsEventHandler(OnComparePrograms));
+                    m_DdkDevicePointer = m_DDK.CreateGCDualDevice(Config.ExtendedConfiguration.DeviceName, MainResources.HID_MAIN_DEVICE, map2, labels, new CompareProgramsEventHandler(OnComparePrograms));
                 // Each Create call below hangs its symbol on m_DdkDevicePointer, so the device
                 // must exist before any of them runs.
                 m_DdkDevicePointer.ImmediateNotReady = true;

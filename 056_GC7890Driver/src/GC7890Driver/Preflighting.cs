@@ -1460,7 +1460,7 @@ namespace GC7890Driver
             IProgramStep[] progList = new IProgramStep[steps.Count];
             for (int i = 0; i < steps.Count; i++)
             {
-                progList[i] = (IProgramStep)steps[i];
+                progList[i] = steps[i];
             }
             return progList;
         }

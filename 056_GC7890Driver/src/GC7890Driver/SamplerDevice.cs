@@ -22,12 +22,12 @@ namespace GC7890Driver
         {
             // A sampler that is not installed gets no device object, so callers must handle a null
             // return.
-            if (false == ((GC7890ConfigHelper.ExtendedConfig)SamplerCfg.ExtendedConfiguration).Installed)
+            if (false == SamplerCfg.ExtendedConfiguration.Installed)
                 return null;
 
             // The tray model selects the subclass. Any unlisted model falls back to the generic
             // SamplerDevice.
-            string strModel = ((GC7890ConfigHelper.StandardFixedConfig)SamplerCfg.TrayConfiguration.FixedConfiguration).Model;
+            string strModel = SamplerCfg.TrayConfiguration.FixedConfiguration.Model;
 
             switch (strModel)
             {
@@ -110,7 +110,7 @@ namespace GC7890Driver
 
         internal override GC7890Client.TimebaseLocation InstalledOnTimebase
         {
-            get { return ((GC7890ConfigHelper.ExtendedConfig)Config.ExtendedConfiguration).InstalledOnInstrument; }
+            get { return Config.ExtendedConfiguration.InstalledOnInstrument; }
         }
 
         void CreateStopInjectCmd()
@@ -228,25 +228,25 @@ namespace GC7890Driver
 
             GC7890ConfigHelper.SamplerConfig samplerConfig = configManager.GetSamplerConfig();
             if (null != samplerConfig &&
-                ((GC7890ConfigHelper.ExtendedConfig)samplerConfig.ExtendedConfiguration).Installed)
+                samplerConfig.ExtendedConfiguration.Installed)
             {
                 if (false == GC7890Helper.ConfigCompareHelper.CheckModelName(m_DdkDevicePointer, Config.ControllerConfiguration.ExtendedConfiguration.Model
                     , samplerConfig.ControllerConfiguration.ExtendedConfiguration.Model, Properties.Resources.DEVICE))
                     compareState = false;
                 // The controller must be reported as installed by the instrument.
-                if (false == ((GC7890ConfigHelper.ExtendedConfig)samplerConfig.ControllerConfiguration.ExtendedConfiguration).Installed)
+                if (false == samplerConfig.ControllerConfiguration.ExtendedConfiguration.Installed)
                 {
                     m_DdkDevicePointer.AuditMessage(AuditLevel.Trace, Properties.SamplerResources.ERR_CONTROLLER_NOT_INSTALLED);
                     compareState = false;
                 }
 
                 // The tray is checked only when it is configured locally.
-                if (((GC7890ConfigHelper.ExtendedConfig)Config.TrayConfiguration.ExtendedConfiguration).Installed)
+                if (Config.TrayConfiguration.ExtendedConfiguration.Installed)
                 {
                     if (false == GC7890Helper.ConfigCompareHelper.CheckModelName(m_DdkDevicePointer, Config.TrayConfiguration.ExtendedConfiguration.Model
                         , samplerConfig.TrayConfiguration.ExtendedConfiguration.Model, Properties.Resources.DEVICE))
                         compareState = false;
-                    if (false == ((GC7890ConfigHelper.ExtendedConfig)samplerConfig.TrayConfiguration.ExtendedConfiguration).Installed)
+                    if (false == samplerConfig.TrayConfiguration.ExtendedConfiguration.Installed)
                     {
                         m_DdkDevicePointer.AuditMessage(AuditLevel.Trace, Properties.SamplerResources.ERR_TRAY_NOT_INSTALLED);
                         compareState = false;

@@ -308,14 +308,14 @@ namespace GC7890Driver
 			m_PrepCmdHeat.AddParameter(DURATION_PARAMETER, SamplerResources.HID_CMD_HEAT_PARAM_DURATION, DurationType);
 			
 			//don't perform sequence checks for program file if entering the command with GC off
-			((ISymbol)m_PrepCmdHeat).AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
+			m_PrepCmdHeat.AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
 			m_PrepCmdHeat.OnCommand += new CommandEventHandler(PrepCmdHeat_OnCommand);
 		}
 		private void CreatePrepCmdReturnAll()
 		{
 			m_PrepCmdReturnAll = m_DdkDevicePointer.CreateCommand("ReturnAll", SamplerResources.HID_CMD_RETURN_ALL);
 			//don't perform sequence checks for program file if entering the command with GC off
-			((ISymbol)m_PrepCmdReturnAll).AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
+			m_PrepCmdReturnAll.AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
 			m_PrepCmdReturnAll.OnCommand += new CommandEventHandler(PrepCmdReturnAll_OnCommand);
 		}
 
@@ -345,7 +345,7 @@ namespace GC7890Driver
 			m_PrepCmdMix.AddParameter(SPEED_PARAMETER, SamplerResources.HID_CMD_MIX_PARAM_SPEED, SpeedType);
 
 			//don't perform sequence checks for program file if entering the command with GC off
-			((ISymbol)m_PrepCmdMix).AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
+			m_PrepCmdMix.AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
 
 			m_PrepCmdMix.OnCommand += new CommandEventHandler(PrepCmdMix_OnCommand);
 		}
@@ -364,7 +364,7 @@ namespace GC7890Driver
 			m_PrepCmdMove.AddParameter(TO_PARAMETER, SamplerResources.HID_CMD_MOVE_PARAM_TO, PositionsType);
 			
 			//don't perform sequence checks for program file if entering the command with GC off
-			((ISymbol)m_PrepCmdMove).AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
+			m_PrepCmdMove.AuditLevel = AuditLevelConst.SequenceCheckExcludingAllocateAndOffline;
 			m_PrepCmdMove.OnCommand += new CommandEventHandler(PrepCmdMove_OnCommand);
 		}
 		#endregion Create Symbols/Commands

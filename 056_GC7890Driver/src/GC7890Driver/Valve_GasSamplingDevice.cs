@@ -89,7 +89,7 @@ namespace GC7890Driver
                 // The cast result is not checked, so a device pointer that lacks
                 // IAttributeDefinition throws here and the method returns false.
                 attributeDef.AddSmall(1055,
-                                        (char)Config.ExtendedConfiguration.GCSide);
+                                        Config.ExtendedConfiguration.GCSide);
 
             }
             catch (Exception ex)

@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.Data.Common
     /// <summary>
     /// 0x4000 sets the version nibble of the third group to 4.
     /// </summary>
-    private const Int16 CopiedGuidWord2 = unchecked((Int16)0x4000);
+    private const Int16 CopiedGuidWord2 = unchecked(0x4000);
     private static readonly Byte[] s_CopiedGuidBytes = new Byte[] { 0x80, 0x0, 0xae, 0xf8, 0x84, 0x9c, 0xcc, 0xdc };
   }
 }

@@ -563,7 +563,7 @@ namespace Mivotor.Chromeleon.Data.Common
             // A missing time gives null whatever the flag holds.
             get => m_InjectTimeOffset.HasValue
                 ? new DateTimeOffsetEx(m_InjectTimeOffset.Value, m_InjectTimeUnknownOffset)
-                : (DateTimeOffsetEx?)null;
+                : null;
             set
             {
                 // Both fields are written together, so the flag always matches the stored time.

@@ -717,12 +717,12 @@ namespace Mivotor.Chromeleon.Data.Server
                 // Query the existing version create transaction numbers from the database
                 ColumnOperatorInExpression physicalIn
                     = new ColumnOperatorInExpression(Metadata, "PHY", DatabaseSchema.VersionItemIdColumn, "IN",
-                        (IEnumerable<object>)itemIds, 0);
+                        itemIds, 0);
                 // The logical IN list continues numbering after the physical one, so both lists
                 // share one parameter sequence in the UNION query.
                 ColumnOperatorInExpression logicalIn
                     = new ColumnOperatorInExpression(Metadata, "LOG", DatabaseSchema.LogicalVersionItemIdColumn, "IN",
-                        (IEnumerable<object>)itemIds, physicalIn.NextParameterOffset);
+                        itemIds, physicalIn.NextParameterOffset);
 
                 List<string> versionArgs = new List<string>();
                 versionArgs.Add("PHY");

@@ -151,7 +151,7 @@ namespace Mivotor.Chromeleon.Data.Server
                                     List<KeyValuePair<DataColumn, object>> values = new List<KeyValuePair<DataColumn, object>>();
                                     // ItemTypeId.None is stored as NULL, and FromResultSet maps
                                     // NULL back to None.
-                                    object itemType = field.ItemType == ItemTypeId.None ? null : (object)field.ItemType;
+                                    object itemType = field.ItemType == ItemTypeId.None ? null : field.ItemType;
 
                                     values.Add(new KeyValuePair<DataColumn, object>(DatabaseSchema.TypeDefinitionTypeItemIdColumn, itemId));
                                     values.Add(new KeyValuePair<DataColumn, object>(DatabaseSchema.TypeDefinitionTypeCollectionColumn, typeCollection));

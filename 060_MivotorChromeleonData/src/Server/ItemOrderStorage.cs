@@ -586,7 +586,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 // A partition whose last row is still open (final invalidate number) describes the
                 // child's current position. Any other partition is closed history.
                 if (partitionGroup.Last().InvalidateTransactionNumber ==
-                    (long)Common.TransactionConstants.FinalTransactionNumber)
+                    Common.TransactionConstants.FinalTransactionNumber)
                 {
                     var lastTrans = partitionGroup.Last();
                     // If the open row was not created by this transaction, its create number is

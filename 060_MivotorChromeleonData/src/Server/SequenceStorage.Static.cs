@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Data.Server
 			items[DatabaseSchema.SequenceOriginalUrlColumn] = originalUrl;
 			// An empty Guid is stored as a database null, so "no redirect user" reads back as null
 			// and not as an all-zero ID.
-			items[DatabaseSchema.SequenceRedirectUserColumn] = (version.RedirectUser == Guid.Empty) ? null : (Object) version.RedirectUser;
+			items[DatabaseSchema.SequenceRedirectUserColumn] = (version.RedirectUser == Guid.Empty) ? null : version.RedirectUser;
 			items[DatabaseSchema.SequenceOriginalDataVaultInfoColumn] = version.OriginalDataVaultInfo;
 			items[DatabaseSchema.VersionExtensionDataColumn] = oldBlob;
 

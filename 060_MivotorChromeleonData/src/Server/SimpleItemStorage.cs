@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Data.Server
                 foreach (var commandText in CommandManager.CreateInsertCommandTexts(columnsWithoutPrimaryKey, index))
                 {
                   parameterCollectionsEnumerator.MoveNext();
-                  var commandParameters = (IEnumerable<CommandParameter>)parameterCollectionsEnumerator.Current;
+                  var commandParameters = parameterCollectionsEnumerator.Current;
                   commandList.Add(new KeyValuePair<string, IEnumerable<CommandParameter>>(commandText, commandParameters));
                 }
                 index += columnValues.Count;

@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
       this.m_ComboBox.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(234)))), ((int)(((byte)(242)))), ((int)(((byte)(251)))));
       this.m_ComboBox.IgnoreThemeBackground = true;
       this.m_ComboBox.Name = "m_ComboBox";
-      this.m_ComboBox.Office2007ColorTheme = ((Syncfusion.Windows.Forms.Office2007Theme)(((Syncfusion.Windows.Forms.Office2007Theme.Silver | Syncfusion.Windows.Forms.Office2007Theme.Blue)
+      this.m_ComboBox.Office2007ColorTheme = ((((Syncfusion.Windows.Forms.Office2007Theme.Silver | Syncfusion.Windows.Forms.Office2007Theme.Blue)
             | Syncfusion.Windows.Forms.Office2007Theme.Black)));
       this.m_ComboBox.Style = Syncfusion.Windows.Forms.VisualStyle.Windows7;
       // 

@@ -87,7 +87,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AutoDialog
       resources.ApplyResources(this.m_NumericUpDown, "m_NumericUpDown");      
       this.m_NumericUpDown.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(234)))), ((int)(((byte)(242)))), ((int)(((byte)(251)))));
       this.m_NumericUpDown.BorderColor = System.Drawing.Color.FromArgb(((int)(((byte)(177)))), ((int)(((byte)(197)))), ((int)(((byte)(218)))));
-      this.m_NumericUpDown.ColorScheme = ((Syncfusion.Windows.Forms.Office2007Theme)(((Syncfusion.Windows.Forms.Office2007Theme.Silver | Syncfusion.Windows.Forms.Office2007Theme.Blue)
+      this.m_NumericUpDown.ColorScheme = ((((Syncfusion.Windows.Forms.Office2007Theme.Silver | Syncfusion.Windows.Forms.Office2007Theme.Blue)
             | Syncfusion.Windows.Forms.Office2007Theme.Black)));
       this.m_NumericUpDown.DecimalPlaces = 3;
       this.m_NumericUpDown.Increment = new decimal(new int[] {

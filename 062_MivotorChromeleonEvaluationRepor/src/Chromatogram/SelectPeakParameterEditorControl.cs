@@ -31,12 +31,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
 			this.modeComboBox.SelectedIndex = 0;
 			// Card names here must match the strings used in SelectSubControl and
 			// GetPreferredHeight, otherwise selecting a card shows nothing.
-			this.cardLayout.SetCardName((Control) this.m_ConditionTextBox, "ByConditionCardName");
-			this.cardLayout.SetCardName((Control) this.m_PeakComboBox, "ByPeakNameCardName");
-			this.cardLayout.SetCardName((Control) this.m_GroupComboBox, "ByGroupNameCardName");
-			this.cardLayout.SetCardName((Control) this.m_NumericUpDown, "ByNumberCardName");
-			this.cardLayout.SetCardName((Control) this.m_EmptyPanel, "EmptyCardName");
-			this.cardLayout.SetCardName((Control) this.m_SelectPeakByRetentionTimeControl, "ByRetentionTimeCardName");
+			this.cardLayout.SetCardName(this.m_ConditionTextBox, "ByConditionCardName");
+			this.cardLayout.SetCardName(this.m_PeakComboBox, "ByPeakNameCardName");
+			this.cardLayout.SetCardName(this.m_GroupComboBox, "ByGroupNameCardName");
+			this.cardLayout.SetCardName(this.m_NumericUpDown, "ByNumberCardName");
+			this.cardLayout.SetCardName(this.m_EmptyPanel, "EmptyCardName");
+			this.cardLayout.SetCardName(this.m_SelectPeakByRetentionTimeControl, "ByRetentionTimeCardName");
 		}
 
 		/// <summary>

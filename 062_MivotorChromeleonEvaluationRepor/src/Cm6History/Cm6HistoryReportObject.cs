@@ -307,7 +307,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
       }
 
       // Versions are reported as numbers so formulas can compare and compute with them.
-      return new ReportValue((double)m_HistoryEntry.Version);
+      return new ReportValue(m_HistoryEntry.Version);
     }
 
     private ReportValue CalculateTime(IReportVariableArguments arguments)
@@ -374,7 +374,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Cm6History
         return CreateNoDetailError();
       }
 
-      return new ReportValue((double)m_HistoryDetail.Number);
+      return new ReportValue(m_HistoryDetail.Number);
     }
 
     private ReportValue CalculateDetailObject(IReportVariableArguments arguments)

@@ -386,7 +386,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Component
             {
                 return ReportUtilities.Error(ComponentVariableResources.ERR_COMPONENT_NOT_PART_OF_PROCESSINGMETHOD);
             }
-            return new ReportValue((double)(pos + 1));
+            return new ReportValue((pos + 1));
         }
 
 

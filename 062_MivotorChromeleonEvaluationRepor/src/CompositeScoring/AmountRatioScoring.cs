@@ -45,7 +45,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
             }
 
             var threshold = CompositeScoringExtensions.GetAmountRatioThreshold(parameters);
-            double value = (threshold != null) ? ((double?)threshold.Value).GetValueOrDefault() : 0.0;
+            double value = (threshold != null) ? threshold.Value.GetValueOrDefault() : 0.0;
 
             // The threshold has to lie between 0.1 and 50 inclusive, within epsilon tolerance.
             // Outside that range this throws instead of recording an error, so a bad method
@@ -101,7 +101,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.CompositeScoring {
                 // The band is symmetric around zero. With threshold 20: reference 100 and
                 // confirming 130 gives 30%, which fails. Confirming 85 gives -15%, which passes.
                 // Without a threshold value, no band check is done.
-                if (threshold != null && threshold.Value.HasValue && Math.Abs(value2Ds) > ((double?) threshold.Value).GetValueOrDefault()) {
+                if (threshold != null && threshold.Value.HasValue && Math.Abs(value2Ds) > threshold.Value.GetValueOrDefault()) {
                     // amount difference is greater than threshold - error
                     result = false;
 

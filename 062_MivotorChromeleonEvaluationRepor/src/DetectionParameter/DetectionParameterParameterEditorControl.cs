@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 
         protected override void GetValues(IParameterContainer parameters)
         {
-            ((OptionalTimeParameterDescription) parameters).Time = m_HasTimeCheckBox.Checked ? m_TimeNumericUpDown.GetDisplayedValue() : (double?) null;
+            ((OptionalTimeParameterDescription) parameters).Time = m_HasTimeCheckBox.Checked ? m_TimeNumericUpDown.GetDisplayedValue() : null;
         }
 
         protected override void OnContextChanged()

@@ -324,7 +324,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
     {
       // A null mode means no method is known, so both the Chromeleon6 block and the Cobra block
       // below are registered; with a method, only the block for its algorithm is added.
-      DetectionAlgorithmMode? mode = method == null ? null : ( DetectionAlgorithmMode? ) method.DetectionAlgorithm;
+      DetectionAlgorithmMode? mode = method == null ? null : method.DetectionAlgorithm;
       Builder builder = new Builder ( this, method, useSuffix );
 
       builder.AddVariable ( MinimumAreaId, DisplayType.Numeric, DetectionParameterName.MinimumArea, HelpTopicId.RepVar_DetectionParameter_minArea );

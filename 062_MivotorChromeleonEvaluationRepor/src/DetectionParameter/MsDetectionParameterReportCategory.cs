@@ -465,7 +465,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 // timeDependent chooses between the shared retention-time parameters and
                 // NoParameters.
                 IReportVariableParameterDescription parameters = timeDependent
-                                                                     ? (IReportVariableParameterDescription) m_TimeParameters
+                                                                     ? m_TimeParameters
                                                                  : NoParameters;
                 IReportVariableDescription setting = new ReportVariableDescription(id, name,
                                                                    ReportUtilities.QuoteHeader(name),
@@ -485,7 +485,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 string unit, format;
                 GetUnitAndFormat(type, valueType, out unit, out format);
                 IReportVariableParameterDescription parameters = timeDependent
-                                                                     ? (IReportVariableParameterDescription)m_TimeParameters
+                                                                     ? m_TimeParameters
                                                                  : NoParameters;
                 IReportVariableDescription setting = new ReportVariableDescription(id, name,
                                                                    ReportUtilities.QuoteHeader(name),
@@ -504,7 +504,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 string unit, format;
                 GetUnitAndFormat(type, valueType, out unit, out format);
                 IReportVariableParameterDescription parameters = timeDependent
-                                                                     ? (IReportVariableParameterDescription)m_TimeParameters
+                                                                     ? m_TimeParameters
                                                                  : NoParameters;
                 IReportVariableDescription setting = new ReportVariableDescription(id, name,
                                                                    ReportUtilities.QuoteHeader(name),
@@ -526,7 +526,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
                 if (hasParameters)
                 {
                     parameters = timeDependent
-                                     ? (IReportVariableParameterDescription)m_TimeParameters
+                                     ? m_TimeParameters
                                      : NoParameters;
                 }
                 string name = AppendHint(attributeInfo.GetPropertyAttributeValue(propertyName, GlobalizedPropertyAttributeType.DisplayName), DetectionParameterVariableResources.OnlyForCobraDetectionAlgorithnm);

@@ -139,7 +139,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.DetectionParameter
 				rv = new ReportValue(string.Empty);
 			else
 			{
-				ITypeNumeric tnum = ((IValue)value).ChromeleonType as ITypeNumeric;
+				ITypeNumeric tnum = value.ChromeleonType as ITypeNumeric;
 				if (tnum != null)
 				{
 					// A value that matches one of the type's named discrete values is reported as

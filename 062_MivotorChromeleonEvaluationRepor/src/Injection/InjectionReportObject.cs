@@ -142,11 +142,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
                 case "$num_all_peaks":
                     return ComputeNumAllPeaks(arguments);
                 case "$custom_raw_item_cache_size":
-                    return new ReportValue((double)ChromatogramCacheManager.GetCustomRawItemCacheSize(Injection));
+                    return new ReportValue(ChromatogramCacheManager.GetCustomRawItemCacheSize(Injection));
                 case "$cache_size":
-                    return new ReportValue((double)ChromatogramCacheManager.GetItemCacheSize(Injection));
+                    return new ReportValue(ChromatogramCacheManager.GetItemCacheSize(Injection));
                 case "$total_cache_size":
-                    return new ReportValue((double)ChromatogramCacheManager.GetRecursiveCacheSize(Injection));
+                    return new ReportValue(ChromatogramCacheManager.GetRecursiveCacheSize(Injection));
             }
 
             // Identifiers not listed above are looked up among the injection's custom fields, or
@@ -267,7 +267,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
                     {
                         return InvalidParameterCountError(1);
                     }
-                    channel = this.Injection.TryGetChannel((string)this.Injection.ResolveMacro(channelName));
+                    channel = this.Injection.TryGetChannel(this.Injection.ResolveMacro(channelName));
                 }
             }
             // An unresolved channel leaves channel null; the error then names the requested
@@ -339,7 +339,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
 
         private ReportValue ComputeNumber()
         {
-            IItemList containingList = ((IDataItem)Injection).ContainingList;
+            IItemList containingList = Injection.ContainingList;
             if (containingList == null)
             {
                 return ReportUtilities.Error(InjectionVariableResources.ERR_NO_CONTAINING_LIST);
@@ -350,7 +350,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
                 return ReportUtilities.Error(InjectionVariableResources.ERR_INJECTION_NOT_FOUND);
             }
             // The number is one-based: the first injection in its list reports 1.
-            return new ReportValue((double)(num + 1));
+            return new ReportValue((num + 1));
         }
 
         private ReportValue ComputeLockStatus()

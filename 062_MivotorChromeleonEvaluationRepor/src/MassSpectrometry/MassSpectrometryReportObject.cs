@@ -601,7 +601,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
         return new ReportValue(e);
       }
 
-      return new ReportValue((double)spectraCount);
+      return new ReportValue(spectraCount);
     }
 
     /// <summary>

@@ -191,12 +191,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MassSpectrometry
                 var typeRelPercent = noiseReduction.RelativeThreshold.ChromeleonType as ITypeNumeric;
                 m_UpDownRelativePercent.Minimum = (decimal)typeRelPercent.Range.Minimum;
                 m_UpDownRelativePercent.Maximum = (decimal)typeRelPercent.Range.Maximum;
-                m_UpDownRelativePercent.Value = (noiseReduction.RelativeThreshold.Value.HasValue) ? (decimal)noiseReduction.RelativeThreshold.Value.Value : (decimal)s_DefaultRelativeThreshold;
+                m_UpDownRelativePercent.Value = (noiseReduction.RelativeThreshold.Value.HasValue) ? (decimal)noiseReduction.RelativeThreshold.Value.Value : s_DefaultRelativeThreshold;
 
                 var typeFixMass = noiseReduction.FixedThreshold.ChromeleonType as ITypeNumeric;
                 m_UpDownFixedMassNumber.Minimum = (decimal)typeFixMass.Range.Minimum;
                 m_UpDownFixedMassNumber.Maximum = (decimal)typeFixMass.Range.Maximum;
-                m_UpDownFixedMassNumber.Value = (noiseReduction.FixedThreshold.Value.HasValue) ? (decimal)noiseReduction.FixedThreshold.Value.Value : (decimal)s_DefaultFixedThreshold;
+                m_UpDownFixedMassNumber.Value = (noiseReduction.FixedThreshold.Value.HasValue) ? (decimal)noiseReduction.FixedThreshold.Value.Value : s_DefaultFixedThreshold;
 
                 m_ButtonNone.Enabled = !noiseReductionSettings.UseProcessingMethod;
                 m_ButtonFixed.Enabled = !noiseReductionSettings.UseProcessingMethod;

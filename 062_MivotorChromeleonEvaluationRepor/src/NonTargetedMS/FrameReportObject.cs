@@ -35,10 +35,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS {
                 // Integer frame fields are cast to double because each variable is declared as a
                 // Decimal report value.
                 case FrameReportCategory.FrameId:
-                    return new ReportValue( (double)Frame.FrameId );
+                    return new ReportValue( Frame.FrameId );
 
                 case FrameReportCategory.ComponentId:
-                    return new ReportValue( (double)Frame.ComponentId );
+                    return new ReportValue( Frame.ComponentId );
 
                 case FrameReportCategory.MassId:
                     return new ReportValue( Frame.Mass );
@@ -56,19 +56,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.NonTargetedMS {
                     return new ReportValue( Frame.ComponentScore );
 
                 case FrameReportCategory.BaseComponentId:
-                    return new ReportValue( (double)Frame.BaseComponent );
+                    return new ReportValue( Frame.BaseComponent );
 
                 case FrameReportCategory.PatternRecognitionElementId:
-                    return new ReportValue( (double)Frame.PatternRecognitionElement );
+                    return new ReportValue( Frame.PatternRecognitionElement );
 
                 case FrameReportCategory.PatternRecognitionRootId:
-                    return new ReportValue( (double)Frame.PatternRecognitionRoot );
+                    return new ReportValue( Frame.PatternRecognitionRoot );
 
                 case FrameReportCategory.PatternRecognitionSizeId:
-                    return new ReportValue( (double)Frame.PatternRecognitionSize );
+                    return new ReportValue( Frame.PatternRecognitionSize );
 
                 case FrameReportCategory.ChargeId:
-                    return new ReportValue( (double)Frame.Charge );
+                    return new ReportValue( Frame.Charge );
 
                 case FrameReportCategory.MolecularWeightId:
                     return new ReportValue( Frame.MolecularWeight );

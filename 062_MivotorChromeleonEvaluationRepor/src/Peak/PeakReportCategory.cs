@@ -477,7 +477,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         /// </summary>
         private IReportVariableParameterDescription CreateWidthParameterDescriptions()
         {
-            return (IReportVariableParameterDescription)new ReportVariableParameterDescription(1, 1)
+            return new ReportVariableParameterDescription(1, 1)
             {
                 ParameterContainerType = typeof(WidthParameters),
                 EditorControlType = typeof(WidthParameterEditorControl)
@@ -605,12 +605,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         {
             List<IReportVariableDescription> objList = new List<IReportVariableDescription>();
             ReportVariableDescription variableDescription1 = new ReportVariableDescription(peakId, PeakReportCategory.ResultsInstance, ReportVariableParameterDescription.NoParameters, PeakReportCategory.ResultsInstance.HelpTopic);
-            objList.Add((IReportVariableDescription)variableDescription1);
+            objList.Add(variableDescription1);
             ReportVariableDescription variableDescription2 = new ReportVariableDescription(peakId, PeakReportCategory.CalibrationInstance, ReportVariableParameterDescription.NoParameters, PeakReportCategory.CalibrationInstance.HelpTopic);
-            objList.Add((IReportVariableDescription)variableDescription2);
+            objList.Add(variableDescription2);
             ReportVariableDescription variableDescription3 = new ReportVariableDescription(peakId, PeakReportCategory.PurityAndIdentificationInstance, ReportVariableParameterDescription.NoParameters, PeakReportCategory.PurityAndIdentificationInstance.HelpTopic);
-            objList.Add((IReportVariableDescription)variableDescription3);
-            return (IEnumerable<IReportVariableDescription>)objList;
+            objList.Add(variableDescription3);
+            return objList;
         }
     }
 }

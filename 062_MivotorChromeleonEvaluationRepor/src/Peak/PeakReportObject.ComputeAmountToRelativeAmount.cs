@@ -449,7 +449,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             // number is shown one-based.
             if (num == -1)
                 return new ReportValue(new FormulaEvaluationException(PeakVariableResources.ERR_PEAK_NOT_PART_OF_A_CHROMATOGRAM));
-            return new ReportValue((double)(num + 1));
+            return new ReportValue((num + 1));
         }
 
         private ReportValue ComputePpi()

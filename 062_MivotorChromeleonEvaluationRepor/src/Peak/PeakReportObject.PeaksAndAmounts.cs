@@ -253,7 +253,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak {
 			// Calibrations are cached per processing method, injection, identification and
 			// channel, because calibrating can be expensive; errors are cached too, as part of the
 			// Errorable.
-			return EvaluationCache.Get(processingMethod, injection, peakIdentification, channel, (p, i, pi, chl) => new Errorable<CalibrationResult>(CalibrationHelper.Calibrate(p, i, pi, chl, (IList<ICalibrationSetting>)null, false)));
+			return EvaluationCache.Get(processingMethod, injection, peakIdentification, channel, (p, i, pi, chl) => new Errorable<CalibrationResult>(CalibrationHelper.Calibrate(p, i, pi, chl, null, false)));
 		}
 
 		private Errorable<CalibrationResult> GetCalibration(IPeakIdentification peakIdentification, IChromatogram chromatogram) {

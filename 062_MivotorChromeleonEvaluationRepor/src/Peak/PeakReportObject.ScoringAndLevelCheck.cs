@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 			// Component and injection may be null. A null chromatogram makes the injection null as
 			// well.
 			CompositeScoreReportObject reportObject = new CompositeScoreReportObject(component, injection, chromatogram);
-			return new ReportValue((IReportObject)reportObject);
+			return new ReportValue(reportObject);
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				}
 			}
 			TentativeIdReportObject reportObject = new TentativeIdReportObject(Peak, hits, searchCacheFilter);
-			return new ReportValue((IReportObject)reportObject);
+			return new ReportValue(reportObject);
 		}
 
 		private static Range GetLevelToleranceExpectedAmountRange(IPeak peak, double amountTolerancePercent)

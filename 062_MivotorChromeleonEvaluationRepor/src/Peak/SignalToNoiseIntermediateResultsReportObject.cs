@@ -71,7 +71,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 
                 // Names the category does not resolve return an error value rather than throwing.
                 default:
-                    return new ReportValue ((Exception) ReportUtilities.UnknownVariableException (
+                    return new ReportValue (ReportUtilities.UnknownVariableException (
                         PeakVariableResources.SIGNAL_TO_NOISE_INTERMEDIATE_RESULTS, identifier));
             }
         }

@@ -99,12 +99,12 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
 				if (detectionSetting.ParameterName != DetectionParameterName.InhibitIntegration)
 					continue;
 
-				double retentionTime = ((IDetectionSettingBase)detectionSetting).RetentionTime.Value.Value;
+				double retentionTime = detectionSetting.RetentionTime.Value.Value;
 
 				// A parameter value of 0.5 or more switches inhibiting on and anything below
 				// switches it off. Repeated "on" or "off" settings do not start or close a second
 				// range.
-				if (((IDetectionSettingBase)detectionSetting).ParameterValue.Value.Value < 0.5)
+				if (detectionSetting.ParameterValue.Value.Value < 0.5)
 				{
 					if (isInhibitingIntegration)
 					{

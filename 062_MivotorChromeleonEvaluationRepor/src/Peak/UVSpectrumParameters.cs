@@ -91,7 +91,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             if (BaselineCorrection == BaselineCorrectionMode.BaselineCorrection)
                 return new string[0];
 
-            return new string[] { ( (string) BaselineCorrection.ToFormulaString ().Quote () ) };
+            return new string[] { ( BaselineCorrection.ToFormulaString ().Quote () ) };
         }
 
         #endregion

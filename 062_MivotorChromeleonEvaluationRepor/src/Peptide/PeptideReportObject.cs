@@ -170,7 +170,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
             int chargeStates = componentList.Count( component =>
                 component.Group.Value == groupName && component.Charge.Value.HasValue );
 
-            return new ReportValue( (double) chargeStates );
+            return new ReportValue( chargeStates );
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
             var realIsoDistrib = GetCachedRealIsoDistrib();
             if ( realIsoDistrib.Error != null )
                 return realIsoDistrib.Error;
-            return new ReportValue( (double) realIsoDistrib.PeakRatioTargets.Count );
+            return new ReportValue( realIsoDistrib.PeakRatioTargets.Count );
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peptide
         private ReportValue ComputeNumberSimIsoDistrib()
         {
             var simIsoDistrib = GetCachedSimIsoDistrib();
-            return new ReportValue( (double) simIsoDistrib.Count );
+            return new ReportValue( simIsoDistrib.Count );
         }
 
         /// <summary>

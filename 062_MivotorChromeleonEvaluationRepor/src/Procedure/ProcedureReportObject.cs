@@ -98,7 +98,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Procedure
         }
       }
       // Reached for ids the category does not know and for known ids that no case above handles.
-      return (ReportValue)ReportObjectBase.UnknownVariableError(ProcedureVariableResources.NAME_PROCEDURE_CATEGORY, identifier);
+      return ReportObjectBase.UnknownVariableError(ProcedureVariableResources.NAME_PROCEDURE_CATEGORY, identifier);
     }
   }
 }

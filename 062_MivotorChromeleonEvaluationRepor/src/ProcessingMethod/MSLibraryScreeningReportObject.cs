@@ -246,7 +246,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
             if (arguments.Count > 0) return InvalidParameterCountError(0);
             // Cast to double so the count is delivered as a report number like the other numeric
             // variables.
-            return new ReportValue((double)MSLibraryScreening.LibraryReferences.Count);
+            return new ReportValue(MSLibraryScreening.LibraryReferences.Count);
         }
 
         /// <summary>

@@ -191,7 +191,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ProcessingMethod
                 return InvalidParameterCountError(0);
             }
             // The count is reported as a double because report values are numeric, not integer.
-            return new ReportValue((double)SpectraLibraryScreening.LibraryReferences.Count);
+            return new ReportValue(SpectraLibraryScreening.LibraryReferences.Count);
         }
 
         private ReportValue ComputeMatch(IReportVariableArguments arguments)

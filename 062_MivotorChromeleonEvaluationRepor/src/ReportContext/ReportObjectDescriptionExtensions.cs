@@ -57,7 +57,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddComponentCategory(this ReportObjectDescription target, IComponent component)
     {
-      ICustomFieldCollection fields = (ICustomFieldCollection) null;
+      ICustomFieldCollection fields = null;
       // With no component, the category is built without custom fields rather than failing; a
       // non-null component is expected to have a non-null Parent.
       if (component != null)
@@ -67,7 +67,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddComponentCategory(this ReportObjectDescription target, IProcessingMethod processingMethod)
     {
-      ICustomFieldCollection fields = (ICustomFieldCollection) null;
+      ICustomFieldCollection fields = null;
       // A null processing method yields a component category without custom fields.
       if (processingMethod != null)
         fields = processingMethod.Components.CustomFieldCollection;
@@ -106,7 +106,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public static void AddUnidentifiedPeakGroupCategory(this ReportObjectDescription target, IProcessingMethod processingMethod)
     {
-      ICustomFieldCollection fields = (ICustomFieldCollection) null;
+      ICustomFieldCollection fields = null;
       // A null processing method yields a peak group category without custom fields.
       if (processingMethod != null)
         fields = processingMethod.UnidentifiedPeakGroups.CustomFieldCollection;
@@ -224,14 +224,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       if (reportObjectDescription.Variables.Any())
       {
         ReportVariableDescription variable = new ReportVariableDescription(id, reportObjectDescription, (int) helpTopic);
-        target.AddVariableDescription((IReportVariableDescription) variable);
+        target.AddVariableDescription(variable);
       }
     }
 
     private static void AddVariable(this ReportObjectDescription target, string id, IReportObjectDescription reportObjectDescription, Mivotor.Chromeleon.Help.HelpTopicId helpTopic)
     {
       ReportVariableDescription variableDescription = new ReportVariableDescription(id, reportObjectDescription, (int) helpTopic);
-      target.AddVariableDescription((IReportVariableDescription) variableDescription);
+      target.AddVariableDescription(variableDescription);
     }
 
     public static void AddMassSpectrometryCategory(this ReportObjectDescription target)
@@ -280,7 +280,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       IEnumerable<IReportVariableDescription> variableDescriptions = ImportedPeakReportCategory.CreateGroupedVariableDescriptions("peak_imported", injection);
       // Groups whose descriptions contain no variables are dropped, so empty imported groups are
       // not offered.
-      target.AddVariableDescriptions(variableDescriptions.Where<IReportVariableDescription>((Func<IReportVariableDescription, bool>) (d => d.ReturnObjectDescription.Variables.Any<IReportVariableDescription>())));
+      target.AddVariableDescriptions(variableDescriptions.Where<IReportVariableDescription>((d => d.ReturnObjectDescription.Variables.Any<IReportVariableDescription>())));
     }
 
     public static void AddImportedChromatogramCategory(this ReportObjectDescription target, IChromatogram chromatogram)

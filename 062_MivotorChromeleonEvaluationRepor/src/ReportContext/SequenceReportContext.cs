@@ -42,13 +42,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
     /// offer flag differs.
     /// </summary>
     public SequenceReportContext(bool offerSequenceCategory)
-      : this((ISequence) null)
+      : this(null)
     {
       this.m_OfferSequenceCategory = offerSequenceCategory;
     }
 
     public SequenceReportContext()
-      : this((ISequence) null)
+      : this(null)
     {
     }
 
@@ -73,7 +73,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
 
     public void UpdateDescription()
     {
-      this.m_Description = (IReportObjectDescription) null;
+      this.m_Description = null;
     }
 
     public override ReportValue GetValue(string identifier, IReportVariableArguments arguments)
@@ -84,16 +84,16 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       switch (str)
       {
         case "seq":
-          return new ReportValue((IReportObject) new SequenceReportObject(this.m_Sequence));
+          return new ReportValue(new SequenceReportObject(this.m_Sequence));
         case "gen":
-          return new ReportValue((IReportObject) new GeneralReportObject());
+          return new ReportValue(new GeneralReportObject());
         default:
           // Any other identifier goes to the global functions; if they return null, the value
           // carries an UnknownReportVariableException instead of throwing.
           reportValue = GlobalFunctionsReportObject.TryGetValue(identifier, arguments);
           break;
       }
-      return reportValue ?? new ReportValue((System.Exception) new UnknownReportVariableException(identifier));
+      return reportValue ?? new ReportValue(new UnknownReportVariableException(identifier));
     }
 
     private IReportObjectDescription CreateReportDescription(ISequence sequence)
@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       if (sequence != null || this.m_OfferSequenceCategory)
         ReportObjectDescriptionExtensions.AddSequenceCategory(objectDescription, sequence);
       ReportObjectDescriptionExtensions.AddGlobalFunctionsCategory(objectDescription);
-      return (IReportObjectDescription) objectDescription;
+      return objectDescription;
     }
   }
 }

@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       ReportObjectDescriptionExtensions.AddPeakCategories(objectDescription);
       ReportObjectDescriptionExtensions.AddLibrarySpectrumCategories(objectDescription);
       ReportObjectDescriptionExtensions.AddSpectrumCategory(objectDescription);
-      return (IReportObjectDescription) objectDescription;
+      return objectDescription;
     }
 
     public override IReportObjectDescription Description
@@ -70,22 +70,22 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       switch (str1)
       {
         case "gen":
-          return new ReportValue((IReportObject) new GeneralReportObject());
+          return new ReportValue(new GeneralReportObject());
         case "peak":
-          return new ReportValue((IReportObject) new PeakReportObject(this.Peak, this.m_Query, this.m_CustomFormulaSource));
+          return new ReportValue(new PeakReportObject(this.Peak, this.m_Query, this.m_CustomFormulaSource));
         case "libSpec":
 case "libspec":
-          return new ReportValue((IReportObject) new LibrarySpectrumReportObject(this.LibrarySpectrum, this.m_Query, this.m_CustomFormulaSource));
+          return new ReportValue(new LibrarySpectrumReportObject(this.LibrarySpectrum, this.m_Query, this.m_CustomFormulaSource));
         case "uvSpectrum":
 case "uvspectrum":
-          return new ReportValue((IReportObject) new SpectrumReportObject(this.Spectrum));
+          return new ReportValue(new SpectrumReportObject(this.Spectrum));
         default:
           // Other identifiers go to the global functions, although this context's description does
           // not list that category.
           reportValue = GlobalFunctionsReportObject.TryGetValue(identifier, arguments);
           break;
       }
-      return reportValue ?? new ReportValue((Exception) new UnknownReportVariableException(identifier));
+      return reportValue ?? new ReportValue(new UnknownReportVariableException(identifier));
     }
   }
 }

@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 				case "$num_cache_write_registrations":
 					// Counts are converted to double so the report value is numeric rather than
 					// integral.
-					return new ReportValue((double)ChromatogramCacheManager.GetNumberOfCacheWriteRegistrations(
+					return new ReportValue(ChromatogramCacheManager.GetNumberOfCacheWriteRegistrations(
 						Sequence));
 				case "$num_cache_hits":
 					return
@@ -201,7 +201,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 						ComputeCacheStatistics(s => s.NumberOfTries);
 				case "$total_cache_size":
 					return
-						new ReportValue((double)ChromatogramCacheManager.GetRecursiveCacheSize(Sequence));
+						new ReportValue(ChromatogramCacheManager.GetRecursiveCacheSize(Sequence));
 				// Unknown identifiers are looked up as custom field names; if none matches, an
 				// error value is returned naming the sequence category.
 				default:

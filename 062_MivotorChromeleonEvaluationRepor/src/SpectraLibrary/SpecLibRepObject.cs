@@ -107,7 +107,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SpectraLibrary
 
             // Reports carry numbers as double, so the integer count is widened; for example, 12
             // spectra report as 12.0.
-            return new ReportValue((double)SpectraLibrary.Spectra.Count);
+            return new ReportValue(SpectraLibrary.Spectra.Count);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Spectrum
             if (!rangeSet)
             {
                 // Same fallback limits as the range editor uses.
-                numericUpDown.SetDecimalRange((decimal)1, 999);
+                numericUpDown.SetDecimalRange(1, 999);
             }
         }
 

@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
         private static bool? Ordered(ReportValue value, ReportValue reference, Func<int, bool> test)
         {
             int? order = Order(value, reference);
-            return order.HasValue ? test(order.Value) : (bool?)null;
+            return order.HasValue ? test(order.Value) : null;
         }
 
         private static int? Order(ReportValue value, ReportValue reference)

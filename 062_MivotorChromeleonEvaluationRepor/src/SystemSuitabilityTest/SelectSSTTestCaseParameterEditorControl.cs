@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.SystemSuitabilityTest
             var method = this.Context.TryGetProcessingMethod();
             if (method != null && method.SystemSuitabilityTests != null && method.SystemSuitabilityTests.Count > 0)
             {
-                nameValueItems = method.SystemSuitabilityTests.Select(tc => (string)tc.Name.Value).Distinct().ToArray();
+                nameValueItems = method.SystemSuitabilityTests.Select(tc => tc.Name.Value).Distinct().ToArray();
                 numTestCases = method.SystemSuitabilityTests.Count;
             }
             SetComboBoxItems(nameValueItems);

@@ -134,7 +134,7 @@ namespace Mivotor.Chromeleon.Evaluation.SystemSuitabilityTest
             IInjection baseInjection)
         {
             var collected = new List<IInjection>();
-            IList<IDataItem> list = ((IDataItem)baseInjection).ContainingList;
+            IList<IDataItem> list = baseInjection.ContainingList;
             int index = list == null ? -1 : list.IndexOf(baseInjection);
             IEnumerable<IInjection> candidates = index < 0
                 ? new[] { baseInjection }

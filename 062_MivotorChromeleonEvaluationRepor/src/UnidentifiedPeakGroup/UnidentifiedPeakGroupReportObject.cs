@@ -163,7 +163,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.UnidentifiedPeakGroup
 
             // The number is 1-based: sorted index 0 is reported as 1, and index 4 as 5. It is
             // returned as a double to match the Number type the category declares.
-            return new ReportValue( (double)( id + 1 ) );
+            return new ReportValue( ( id + 1 ) );
         }
     }
 }

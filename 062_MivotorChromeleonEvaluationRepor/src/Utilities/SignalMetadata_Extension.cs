@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
           // Explicit mass ranges take precedence; the ranges parsed from the scan filter are only
           // a fallback when none are set.
           IEnumerable<IMassRange> massRanges = sigExtractionParams.MassRanges.Any() ? sigExtractionParams.MassRanges
-            : (IEnumerable<IMassRange>)sd.Ranges.Select(item => new MassRange(item.Low, item.High));
+            : sd.Ranges.Select(item => new MassRange(item.Low, item.High));
           string massLabel = massRanges.GetLocalizedMassRangeLabel(injection);
           // For SRM filters the text becomes precursor>product, where the precursor side lists
           // each precursor mass as a zero-width range.

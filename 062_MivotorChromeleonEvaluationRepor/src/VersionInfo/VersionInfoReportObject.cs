@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.VersionInfo
             switch (varName)
             {
                 case VersionInfoReportCategory.NumberId:
-                    return new ReportValue((double)m_Number);
+                    return new ReportValue(m_Number);
                 case VersionInfoReportCategory.ComputerNameId:
                     return new ReportValue(m_CreationLogEntry?.ClientComputer ?? string.Empty);
                 case VersionInfoReportCategory.DataVaultId:

@@ -66,7 +66,7 @@ namespace Brimerel.DataImport.CsDataReader
         Func<string[], double?> number = names =>
         {
           string value = text(names);
-          return value == null ? (double?)null : double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+          return value == null ? null : double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
         };
 
         string dataFile = text(new[] { "datafile" });

@@ -1442,7 +1442,7 @@ namespace Brimerel.TriPlusII.Instrument
                         {
                             if ((methodParameters[str].Value == null) || string.IsNullOrEmpty(methodParameters[str].Value.ToString()))
                             {
-                                retValue.SetValue(str, (Uri)null);
+                                retValue.SetValue(str, null);
                             }
                             else
                             {

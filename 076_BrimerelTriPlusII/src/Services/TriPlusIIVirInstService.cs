@@ -2199,7 +2199,7 @@ namespace Brimerel.TriPlusII.Services
                         {
                             //Trigger event
                             string[] s = { userName, disposedSyringe };
-                            DataEventArgs args = new DataEventArgs("", (object)s);
+                            DataEventArgs args = new DataEventArgs("", s);
                             m_syringeExchanged(this, args);
                         }
                     }
@@ -2367,7 +2367,7 @@ namespace Brimerel.TriPlusII.Services
         {
             try
             {
-                return (bool)m_instrument.IsBarcodeDisable();
+                return m_instrument.IsBarcodeDisable();
             }
             catch (System.Exception ex)
             {
@@ -2399,7 +2399,7 @@ namespace Brimerel.TriPlusII.Services
         {
             try
             {
-                return (bool)m_instrument.IsOverlappedMethod(methodName);
+                return m_instrument.IsOverlappedMethod(methodName);
             }
             catch (System.Exception ex)
             {
@@ -2421,7 +2421,7 @@ namespace Brimerel.TriPlusII.Services
 
             try
             {
-                return (bool)m_instrument.IsRunningXcaliburSequence();
+                return m_instrument.IsRunningXcaliburSequence();
             }
             catch (System.Exception ex)
             {
@@ -2439,7 +2439,7 @@ namespace Brimerel.TriPlusII.Services
 
             try
             {
-                return (bool)m_instrument.IsHasSampleIndexParameter(scriptName, methodScript);
+                return m_instrument.IsHasSampleIndexParameter(scriptName, methodScript);
             }
             catch (System.Exception ex)
             {

@@ -164,7 +164,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
         public object GetValue(int row, int column)
         {
             F1Cell cell = Peek(row, column);
-            return cell == null || cell.Value == null ? (object)string.Empty : cell.Value;
+            return cell == null || cell.Value == null ? string.Empty : cell.Value;
         }
 
         public string GetText(int row, int column)

@@ -241,7 +241,7 @@ namespace Mivotor.Common.Controls.SpreadsheetControl
                 {
                     int col = column;
                     double width = Engine.Cells.Where(c => c.Item2 == col && c.Item1 >= part.Top && c.Item1 <= part.Bottom)
-                        .Select(c => (double)c.Item3.FormattedText.Length * (c.Item3.HasFormat ? c.Item3.Format.FontSize / 10.0 : 1.0))
+                        .Select(c => c.Item3.FormattedText.Length * (c.Item3.HasFormat ? c.Item3.Format.FontSize / 10.0 : 1.0))
                         .DefaultIfEmpty(Engine.DefaultColumnWidth).Max();
                     Engine.ColumnWidths[column] = Math.Max(1, width + 1);
                 }

@@ -130,7 +130,7 @@ namespace Agilent.InstrumentControl.Framework
         if (m_Node.Attributes["Min"] == null)
           return new IICResourcePropertyContraint[0];
         double min = Xml.Number(m_Node, "Min", double.MinValue), max = Xml.Number(m_Node, "Max", double.MaxValue);
-        return new IICResourcePropertyContraint[] { this is IntDescription ? (IICResourcePropertyContraint)new IntLimit((int)min, (int)max) : new DoubleLimit(min, max) };
+        return new IICResourcePropertyContraint[] { this is IntDescription ? new IntLimit((int)min, (int)max) : new DoubleLimit(min, max) };
       }
     }
 

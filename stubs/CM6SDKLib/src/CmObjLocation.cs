@@ -309,7 +309,7 @@ namespace CM6SDKLib
             }
             var text = CmStore.Attr(result, "Value");
             double number;
-            return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? (object)number : text;
+            return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? number : text;
         }
 
         public ICmRawData RawData()
@@ -420,7 +420,7 @@ namespace CM6SDKLib
             for (int i = 0; i < m_Segments.Count && node != null; i++)
             {
                 bool last = i == m_Segments.Count - 1;
-                node = node.Step(m_Segments[i], last && !anyType ? m_Type : (CmDirType?)null);
+                node = node.Step(m_Segments[i], last && !anyType ? m_Type : null);
             }
             if (node != null && !anyType && node.Type != m_Type && !(m_Type == CmDirType.cmDirType_CHM && node.Type == CmDirType.cmDirType_RAW))
             {

@@ -304,7 +304,7 @@ namespace CM6SDKLib
                 {
                     return null;
                 }
-                return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : text;
+                return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : text;
             }
         }
     }
@@ -383,7 +383,7 @@ namespace CM6SDKLib
 
         private double? Optional(string name)
         {
-            return m_Element.Attribute(name) == null ? (double?)null : CmStore.Double(m_Element, name);
+            return m_Element.Attribute(name) == null ? null : CmStore.Double(m_Element, name);
         }
 
         public string LibFilePath { get { return CmStore.Attr(m_Element, "LibFilePath"); } }
@@ -623,7 +623,7 @@ namespace CM6SDKLib
 
         private static object Number(XElement element, string name)
         {
-            return element.Attribute(name) == null ? null : (object)CmStore.Double(element, name);
+            return element.Attribute(name) == null ? null : CmStore.Double(element, name);
         }
 
         public string PeakName { get { return CmStore.Attr(m_Element, "PeakName"); } }

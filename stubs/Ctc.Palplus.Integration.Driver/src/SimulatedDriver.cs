@@ -545,7 +545,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
                     if (unit != null)
                         parameters.SetValue(entry.Key, number, unit);
                     else
-                        parameters.SetValue(entry.Key, (object)number);
+                        parameters.SetValue(entry.Key, number);
                 }
                 else if (Uri.TryCreate(entry.Value, UriKind.Absolute, out address))
                 {
@@ -553,7 +553,7 @@ namespace Ctc.Palplus.Integration.Driver.Implementation
                 }
                 else
                 {
-                    parameters.SetValue(entry.Key, (object)entry.Value);
+                    parameters.SetValue(entry.Key, entry.Value);
                 }
             }
             SetMethodParameters(name, parameters);

@@ -64,7 +64,7 @@ namespace GC7890Client
     public static int? IndexFromLocationStr(string location)
     {
       int index = Array.FindIndex(s_Locations, l => string.Equals(l, location, StringComparison.OrdinalIgnoreCase));
-      return index < 0 ? (int?)null : index;
+      return index < 0 ? null : index;
     }
   }
 

@@ -245,11 +245,11 @@ namespace GCONVERT2Lib
                 {
                     Position = variable.Begin + slice * recordSize;
                     if (variable.Type == 2)
-                        text.Append((string)ValuesKeepingNul(perSlice));
+                        text.Append(ValuesKeepingNul(perSlice));
                     else
                         numbers.AddRange((double[])Values(variable.Type, perSlice));
                 }
-                variable.Values = variable.Type == 2 ? (object)text.ToString() : numbers.ToArray();
+                variable.Values = variable.Type == 2 ? text.ToString() : numbers.ToArray();
             }
 
             private string ValuesKeepingNul(int count)

@@ -217,7 +217,7 @@ namespace Mivotor.Chromeleon.DDKWrapper
             frame[3] = 0x04;                       // FVWD4, not begin of scan; status bytes stay 0
             PutBigEndian(frame, 7, 4, (uint)ms);
             // Counts that give the absorbance: log10((R - N*Dark) / (M - N*Dark)) = A.
-            uint reference = (uint)(Samples * (Dark + ReferenceLight));
+            uint reference = (Samples * (Dark + ReferenceLight));
             uint measurement = (uint)(Samples * (Dark + ReferenceLight * Math.Pow(10, -Absorbance(ms / 1000.0))));
             string[] wavelengths = Value("GMP").Split(',');
             for (int i = 0; i < 4; ++i)

@@ -195,7 +195,7 @@ namespace Mivotor.Chromeleon.InstrumentHost
           return value;
         if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
           return null;
-        return value < type.Minimum || value > type.Maximum ? (double?)null : value;
+        return value < type.Minimum || value > type.Maximum ? null : value;
       }
     }
 

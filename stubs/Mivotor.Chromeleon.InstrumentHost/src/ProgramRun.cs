@@ -181,9 +181,9 @@ namespace Mivotor.Chromeleon.InstrumentHost
         m_Property = property;
         m_Text = text;
         object value = ((HostType)property.DataType).Parse(text);
-        Value = value is int ? (IPropertyValue)new IntValue { Property = property, Value = (int)value }
+        Value = value is int ? new IntValue { Property = property, Value = (int)value }
           : value is double ? new DoubleValue { Property = property, Value = (double)value }
-          : (IPropertyValue)new StringValue { Property = property, Value = (string)value };
+          : new StringValue { Property = property, Value = (string)value };
       }
 
       public IProperty Property { get { return m_Property; } }

@@ -202,7 +202,7 @@ namespace Mivotor.Chromeleon.Kernel
       try
       {
         double value;
-        return double.TryParse(host.GetValue(path), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null;
+        return double.TryParse(host.GetValue(path), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : null;
       }
       catch (Exception)
       {

@@ -129,8 +129,8 @@ namespace Mivotor.Chromeleon.Kernel
       else
       {
         element.Add(new XAttribute("Internal-Type", doubleType != null ? "double" : "long"), new XAttribute("Type", "Numeric"));
-        double? minimum = doubleType != null ? doubleType.Minimum : intType == null ? null : (double?)intType.Minimum;
-        double? maximum = doubleType != null ? doubleType.Maximum : intType == null ? null : (double?)intType.Maximum;
+        double? minimum = doubleType != null ? doubleType.Minimum : intType == null ? null : intType.Minimum;
+        double? maximum = doubleType != null ? doubleType.Maximum : intType == null ? null : intType.Maximum;
         if (minimum.HasValue)
           element.Add(new XAttribute("Min", minimum.Value.ToString("R", CultureInfo.InvariantCulture)));
         if (maximum.HasValue)

@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.Kernel
       }
       string value = m_Value(symbol.Path);
       double number;
-      m_Stack.Push(!text && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : value);
+      m_Stack.Push(!text && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : value);
     }
 
     private void Binary(InstrumentMethodOpcode opcode)

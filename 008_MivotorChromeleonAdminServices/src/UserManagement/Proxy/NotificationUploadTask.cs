@@ -142,7 +142,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.Proxy
 
 		private void SuspendTask(int seconds)
 		{
-			m_TaskSupendedUntil = seconds > 0 ? DateTime.Now + new TimeSpan(0, 0, seconds) : (DateTime?)null;
+			m_TaskSupendedUntil = seconds > 0 ? DateTime.Now + new TimeSpan(0, 0, seconds) : null;
 		}
 
 		public void OnNfpModeSwitchedOff()

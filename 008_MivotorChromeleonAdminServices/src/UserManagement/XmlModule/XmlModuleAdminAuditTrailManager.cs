@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
             var mountInfo = m_Module.FindOrgUnitMountInfo(orgUnitId);
             if (mountInfo == null)
             {
-                throw new UserManagementException(UserManagementResources.ERR_INVALID_ORG_UNIT, (int)UserManagementErrorCode.InvalidOrgUnit);
+                throw new UserManagementException(UserManagementResources.ERR_INVALID_ORG_UNIT, UserManagementErrorCode.InvalidOrgUnit);
             }
 
             string path = CmUserFileAccess.GetUserAuditTrailFolderPathName(mountInfo);
@@ -52,7 +52,7 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule
             var mountInfo = m_Module.FindOrgUnitMountInfo(orgUnitId);
             if (mountInfo == null)
             {
-                throw new UserManagementException(UserManagementResources.ERR_INVALID_ORG_UNIT, (int)UserManagementErrorCode.InvalidOrgUnit);
+                throw new UserManagementException(UserManagementResources.ERR_INVALID_ORG_UNIT, UserManagementErrorCode.InvalidOrgUnit);
             }
 
             string path = CmUserFileAccess.GetUserAuditTrailFolderPathName(mountInfo);

@@ -807,7 +807,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                 for (inttype peakIdx = 0; peakIdx < m_peakList.Count; peakIdx++)
                 {
                     ClassicPeak rPeak = m_peakList[peakIdx];
-                    if ((rPeak.type & (inttype)IsRIDER) != 0)
+                    if ((rPeak.type & IsRIDER) != 0)
                     {
                         ClassicPeak mPeak = GetMainPeak(rPeak);
                         if (mPeak == null)

@@ -1002,7 +1002,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 					ClassicPeak lastpeak = m_peakList[j];
 					blSlope = ((lastpeak.type & ENDisBLfree) != 0
 						? lastpeak.end_bl : lastpeak.end.Y);
-					blSlope -= (double)ublKnot;
+					blSlope -= ublKnot;
 
 					blSlope /= ((double)lastpeak.end.X - (double)blKnot);
 

@@ -255,7 +255,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             // own retention time up to the next setting's time.
             for (int i = 0; i < pd_parP.parList.Count; i++)
             {
-                Mivotor.Chromeleon.Data.IDetectionSetting parListItem = (Mivotor.Chromeleon.Data.IDetectionSetting)pd_parP.parList[i];
+                Mivotor.Chromeleon.Data.IDetectionSetting parListItem = pd_parP.parList[i];
                 if (parListItem.ParameterName == Mivotor.Chromeleon.Data.DetectionParameterName.PeakShoulderThreshold)
                 {
                     shoulderSensParList.Add(parListItem);
@@ -469,7 +469,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                     // move to the first shoulder inserted in front of it.
                     if (peak.max.X == nextPeak.max.X)
                     {
-                        peak.type &= ~(int)MAINANFTYPES;
+                        peak.type &= ~MAINANFTYPES;
                     }
 
                     m_peakList.Insert(m_peakList.IndexOf(peak), newPeak);
@@ -576,7 +576,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                     peak.end = newPeak.start;
                     if (peak.max.X == nextPeak.max.X)
                     {
-                        peak.type &= ~(int)MAINENDTYPES;
+                        peak.type &= ~MAINENDTYPES;
                     }
 
                     m_peakList.Insert(m_peakList.IndexOf(peak) + 1, newPeak);
@@ -713,7 +713,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 
                 if (skimMode == (int)SkimFunctionModeEN.skimBT_ONLY)
                 {
-                    curPeak.type |= (int)RIDERSKIM_BT;
+                    curPeak.type |= RIDERSKIM_BT;
                 }
 
                 if (curPeak == leftRider)
@@ -1013,7 +1013,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                         }
                         else
                         {
-                            firstPeak.type &= ~(int)RIDERSKIM_AB; // ... its not an:AB Type Skim...
+                            firstPeak.type &= ~RIDERSKIM_AB; // ... its not an:AB Type Skim...
                         }
 
                         if (firstPeak == lastPeak)
@@ -1105,7 +1105,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
 
                 if (skimMode == (int)SkimFunctionModeEN.skimBT_ONLY)
                 {
-                    curPeak.type |= (int)RIDERSKIM_BT;
+                    curPeak.type |= RIDERSKIM_BT;
                 }
 
                 if (curPeak == rightRider)
@@ -1386,7 +1386,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
                         }
                         else
                         {
-                            firstPeak.type &= ~(int)RIDERSKIM_AB; // ... its not an ...AB Type Skim ...
+                            firstPeak.type &= ~RIDERSKIM_AB; // ... its not an ...AB Type Skim ...
                         }
 
                         if (firstPeak == lastPeak)

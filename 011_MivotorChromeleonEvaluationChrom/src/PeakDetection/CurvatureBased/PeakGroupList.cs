@@ -62,7 +62,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 		{
 			var baselineType = GetBaselineTypeOfPeak(peak);
 			var grouping = m_Result.DetectionParameterSignals.PeakGrouping == null 
-				? Grouping.Off : (Grouping)m_Result.DetectionParameterSignals.PeakGrouping.At(peak.ApexPoint.X);
+				? Grouping.Off : m_Result.DetectionParameterSignals.PeakGrouping.At(peak.ApexPoint.X);
 			var group = new PeakGroup(peak, baselineType, grouping);
 			// Groups are appended, so callers must create them in retention-time order for
 			// neighbours to be adjacent.

@@ -640,7 +640,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
         {
             // Lazy iterator. Limits are changed on the group's own peak objects while the caller
             // enumerates.
-            foreach (var peak in (IEnumerable<Peak>)group)
+            foreach (var peak in group)
             {
                 // message: Fixing from CM-11296 to ignore groups. CM-12845
                 if (dontClipFixedPeakGroups && group.Grouping == Grouping.Fixed)
@@ -701,7 +701,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
                     baseline[1] = rbl.End;
                 }
 
-                foreach (var peak in (IEnumerable<Peak>)group)
+                foreach (var peak in group)
                 {
                     // Peak limits are clipped to the baseline span before snapping to the grid.
                     var start = Math.Max(baseline[0].X, peak.StartPoint.X);

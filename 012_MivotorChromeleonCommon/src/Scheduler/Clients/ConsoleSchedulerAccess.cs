@@ -131,7 +131,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Clients
         private ConsoleScheduler GetConsoleScheduler()
         {
             var tcpUri = GetServerAddress();
-            if ((Uri)null != tcpUri)
+            if (null != tcpUri)
             {
                 Binding binding = GetBinding(tcpUri);
                 var endpointAddress = GetEndpointAddress(tcpUri);

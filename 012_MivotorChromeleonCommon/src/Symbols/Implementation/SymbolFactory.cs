@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Common.Symbols.Implementation
         public static void UpdatePropertyValueFromCustomFieldValue(IProperty property, object value)
         {
             var typed = value as IValue;
-            UpdatePropertyValue(property, typed != null ? (object)typed.BindingValue : value);
+            UpdatePropertyValue(property, typed != null ? typed.BindingValue : value);
         }
 
         /// <summary>Sets the property's value (null removes it).</summary>

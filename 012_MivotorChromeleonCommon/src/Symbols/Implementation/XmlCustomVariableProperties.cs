@@ -97,11 +97,11 @@ namespace Mivotor.Chromeleon.Common.Symbols.Implementation
                 PropertySource source;
                 if (!Enum.TryParse((string)variable.Attribute("Source"), out source))
                     throw new FormatException("A custom variable names no source: " + variable);
-                IType type = (string)variable.Attribute("Type") == "String" ? (IType)new TypeString() : new TypeNumeric();
+                IType type = (string)variable.Attribute("Type") == "String" ? new TypeString() : new TypeNumeric();
                 var info = new CustomVariableInfo((string)variable.Attribute("Name"), source, type);
                 string value = (string)variable.Attribute("Value");
                 if (value != null)
-                    info.Value = type is ITypeString ? (object)value : double.Parse(value, CultureInfo.InvariantCulture);
+                    info.Value = type is ITypeString ? value : double.Parse(value, CultureInfo.InvariantCulture);
                 AddProperties(info);
             }
         }

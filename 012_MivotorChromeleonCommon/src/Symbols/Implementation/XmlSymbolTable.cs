@@ -352,7 +352,7 @@ namespace Mivotor.Chromeleon.Common.Symbols.Implementation
                 if (numeric == null)
                     return new StringValue((ITypeString)ValueType) { UncheckedValue = text };
                 double number;
-                return new NumericValue(numeric) { UncheckedValue = double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : (double?)null };
+                return new NumericValue(numeric) { UncheckedValue = double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : null };
             }
         }
 

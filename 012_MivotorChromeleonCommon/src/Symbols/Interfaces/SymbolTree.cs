@@ -48,7 +48,7 @@ namespace Mivotor.Chromeleon.Common.Symbols.Interfaces
                         return number.Value;
                     double parsed;
                     return value != null && double.TryParse(value.BindingValue, System.Globalization.NumberStyles.Float,
-                        System.Globalization.CultureInfo.InvariantCulture, out parsed) ? parsed : (double?)null;
+                        System.Globalization.CultureInfo.InvariantCulture, out parsed) ? parsed : null;
                 }
             }
         }

@@ -297,7 +297,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Core
 			{
 				if (random != null)
 				{
-					((IDisposable)random).Dispose();
+					random.Dispose();
 				}
 			}
 		}

@@ -599,7 +599,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
             }
             // Cast to object so the null check is a reference test, whatever operators the adapter
             // type defines. A missing adapter gives a record with a null value.
-            if (null == (object)value)
+            if (null == value)
             {
                 return new PoliciesRecord(name, (string)null);
             }

@@ -728,7 +728,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                 if(string.IsNullOrEmpty(value)){
                     // An empty or null wire value means "no differences from the defaults", so the
                     // role gets exactly the default-enabled privileges, not an empty set.
-                    AssignWithRespectToDefaultValues((IEnumerable<string>)null);
+                    AssignWithRespectToDefaultValues(null);
                 } else {
                     AssignWithRespectToDefaultValues(value.Split(','));
                 }
@@ -764,7 +764,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Data
                 // Assign is also used for null or empty input, so the role ends with no
                 // privileges.
                 if(string.IsNullOrEmpty(value)){
-                    Assign((IEnumerable<string>)null);
+                    Assign(null);
                 } else {
                     Assign(value.Split(','));
                 }

@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.Common.UserManagement.Service {
         /// <summary>
         /// No name means the local computer, as RemoteComputerName reports.
         /// </summary>
-        public CmUserRemoteModule() : this((string) null) {
+        public CmUserRemoteModule() : this(null) {
         }
 
         public CmUserRemoteModule(string remoteComputerName) {

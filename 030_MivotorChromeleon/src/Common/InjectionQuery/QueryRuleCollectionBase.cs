@@ -300,7 +300,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
 
         public System.Collections.Generic.IEnumerator<IQueryRule> GetEnumerator()
         {
-            return (IEnumerator<IQueryRule>)m_QueryRules.OfType<IQueryRule>().GetEnumerator();
+            return m_QueryRules.OfType<IQueryRule>().GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

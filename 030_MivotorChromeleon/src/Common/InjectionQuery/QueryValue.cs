@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery
                 if (DateTimeValue != null)         { return DateTimeValue.Value; }
                 // Only the DateTime part of the offset value is returned, so the offset itself is
                 // dropped.
-                if (DateTimeOffsetValue != null)   { return (DateTimeOffsetValue.Value == null ? null : (object)DateTimeOffsetValue.Value.Value.DateTime); }
+                if (DateTimeOffsetValue != null)   { return (DateTimeOffsetValue.Value == null ? null : DateTimeOffsetValue.Value.Value.DateTime); }
                 if (StringValue != null)           { return StringValue.Value; }
                 throw new InvalidOperationException("Value not supported.");
             }

@@ -96,7 +96,7 @@ namespace Mivotor.Chromeleon.Data {
 					AssociatedInstrument associatedInstrument = subSource.ReadKnownObject<AssociatedInstrument>(String.Empty, true);
 					// A stored duplicate makes reading throw part way, leaving the entries read so
 					// far in the list.
-					this.Add((IAssociatedInstrument)associatedInstrument);
+					this.Add(associatedInstrument);
 				}
 			}
 		}

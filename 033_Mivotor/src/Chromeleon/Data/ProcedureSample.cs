@@ -86,7 +86,7 @@ namespace Mivotor.Chromeleon.Data
         protected override void InitDataAfterNew()
         {
             base.InitDataAfterNew();
-            Data.Initialize((IProcedureSample)this);
+            Data.Initialize(this);
         }
 
         protected override ProcedureSampleData NewData()

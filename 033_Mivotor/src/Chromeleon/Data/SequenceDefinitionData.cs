@@ -117,7 +117,7 @@ namespace Mivotor.Chromeleon.Data
 		/// Copy constructor
 		/// </summary>
 		internal SequenceDefinitionData(SequenceDefinitionData other, DataItem item)
-			: base((ItemData)other, item)
+			: base(other, item)
 		{
 			m_Description = other.Description;
 			m_SequenceName = other.SequenceName;
@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.Data
 
 			// The 'as' casts give null rather than throwing if Clone returns another type. The
 			// loop below would then fail on m_CustomFields.
-			m_CustomFields = ((ICloneable)other.CustomFields).Clone() as CustomFieldCollection;
+			m_CustomFields = other.CustomFields.Clone() as CustomFieldCollection;
 			m_CustomFieldValues = new CustomFieldValueCollection();
 			// Values are rebuilt by walking the cloned field definitions, so a value in the source
 			// whose mapping name has no field is dropped, and each kept value is repointed at the
@@ -148,7 +148,7 @@ namespace Mivotor.Chromeleon.Data
 				// return something that can be cast to ICloneable; the copy assumes every field
 				// has a value.
 				var customFieldvalueOther = other.CustomFieldValues.GetByMappingName(customField.MappingName);
-				var customFieldValueNew = ((ICloneable)customFieldvalueOther).Clone() as ICustomFieldValue;
+				var customFieldValueNew = customFieldvalueOther.Clone() as ICustomFieldValue;
 				((CustomFieldValue)customFieldValueNew).CustomField = customField;
 
 				// The typed value keeps its own ChromeleonType, which is reset to the cloned

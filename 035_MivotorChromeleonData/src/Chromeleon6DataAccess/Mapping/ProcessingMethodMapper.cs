@@ -495,11 +495,11 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
         private static void MapDelayTimeSettings(CmQntGeneral cm6QntGeneral, ProcessingMethodData methodData)
         {
             var cm7Delay = methodData.DelayTimeSettings;
-            cm7Delay.DeadTime.SetAndAdjustRange((double?)cm6QntGeneral.DeadTime);
+            cm7Delay.DeadTime.SetAndAdjustRange(cm6QntGeneral.DeadTime);
             cm7Delay.SecondDetector.Set(cm6QntGeneral.DelayDetector1);
-            cm7Delay.SecondDetectorDelayTime.SetAndAdjustRange((double?)cm6QntGeneral.DelayTime1);
+            cm7Delay.SecondDetectorDelayTime.SetAndAdjustRange(cm6QntGeneral.DelayTime1);
             cm7Delay.ThirdDetector.Set(cm6QntGeneral.DelayDetector2);
-            cm7Delay.ThirdDetectorDelayTime.SetAndAdjustRange((double?)cm6QntGeneral.DelayTime2);
+            cm7Delay.ThirdDetectorDelayTime.SetAndAdjustRange(cm6QntGeneral.DelayTime2);
         }
 
 

@@ -269,7 +269,7 @@ namespace Brimerel.TriPlusII.Controls
                 // also feeds the conditioning port combo.
                 if ( mod.Type == eInjectorType.Arrow )
                 {
-                    injectorModuleList.Add( ( Module )mod );
+                    injectorModuleList.Add( mod );
                 }
             }
 
@@ -300,7 +300,7 @@ namespace Brimerel.TriPlusII.Controls
             }
             foreach ( InjectorModule mod in injectorModuleList )
             {
-                conditioningPortList.Add( ( Module )mod );
+                conditioningPortList.Add( mod );
             }
             MethodConfigurationUtility.SetupCombobox( ref this.comboBoxFiberConditioningPort, new InjectorModule(), dataInfo.MethodObjects.FiberConditioningPort_Module, conditioningPortList.ToArray() );
             // Enabled is read after SetupCombobox has run. When it is false, the combo shows the

@@ -85,11 +85,11 @@ namespace Brimerel.TriPlusII.Controls
                 }
                 // Port and syringe are matched by item text, so each item's text must equal its
                 // module's ModuleID.
-                if (string.Compare(this.comboBoxFiberConditioningPort.SelectedItem.Text, ((Module)dataInfo.MethodObjects.FiberConditioningPort_Module).ModuleID()) != 0)
+                if (string.Compare(this.comboBoxFiberConditioningPort.SelectedItem.Text, dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID()) != 0)
                 {
                     return true;
                 }
-                if (string.Compare(this.comboBoxSyringID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID()) != 0)
+                if (string.Compare(this.comboBoxSyringID.SelectedItem.Text, dataInfo.MethodObjects.Syringe_Module.ModuleID()) != 0)
                 {
                     return true;
                 }
@@ -101,7 +101,7 @@ namespace Brimerel.TriPlusII.Controls
                 }
                 // Temperature is compared as a number but loaded as an int. A stored 60.5 shows as
                 // "60" and so reports a change.
-                if (double.Parse(this.comboBoxConditioningTemperature.Text) != (double)dataInfo.FirstInjectorData.SPMEConditioningTemperature)
+                if (double.Parse(this.comboBoxConditioningTemperature.Text) != dataInfo.FirstInjectorData.SPMEConditioningTemperature)
                 {
                     return true;
                 }
@@ -128,7 +128,7 @@ namespace Brimerel.TriPlusII.Controls
                     return;
                 }
                 MethodConfigurationUtility.SetupComboboxSyringe(ref this.comboBoxSyringID, new SyringeModule(), dataInfo.MethodObjects.Syringe_Module, dataInfo);
-                base.SetSelectedIndex2(ref this.comboBoxSyringID, ((Brimerel.TriPlusII.DataObjects.Module)dataInfo.MethodObjects.Syringe_Module).ModuleID());
+                base.SetSelectedIndex2(ref this.comboBoxSyringID, dataInfo.MethodObjects.Syringe_Module.ModuleID());
                 List<Module> modules = new List<Module>();
                 // The port can be any conditioning station, arrow conditioning station or
                 // injector, gathered in that order.
@@ -145,7 +145,7 @@ namespace Brimerel.TriPlusII.Controls
                     modules.Add(injector);
                 }
                 MethodConfigurationUtility.SetupCombobox(ref this.comboBoxFiberConditioningPort, new InjectorModule(), dataInfo.MethodObjects.FiberConditioningPort_Module, modules.ToArray());
-                base.SetSelectedIndex2(ref this.comboBoxFiberConditioningPort, ((Brimerel.TriPlusII.DataObjects.Module)dataInfo.MethodObjects.FiberConditioningPort_Module).ModuleID());
+                base.SetSelectedIndex2(ref this.comboBoxFiberConditioningPort, dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID());
                 base.SetSelectedIndex(ref this.comboBoxConditioningDesorbTime, dataInfo.FirstInjectorData.SPMEConditioningDesorbTimeString);
                 // The value is truncated to int because the temperature list holds only whole
                 // degrees.

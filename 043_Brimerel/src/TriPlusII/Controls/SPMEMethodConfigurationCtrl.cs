@@ -269,21 +269,21 @@ namespace Brimerel.TriPlusII.Controls
                 if (m_IsUIOverride)
                 {
                     //  we can set even if one of the modules is disabled.
-                    SetSelectedIndex2(ref comboBoxInjectionTypeA, ((Module)dataInfo.MethodObjects.InjectorPortA_Module).ModuleID());
+                    SetSelectedIndex2(ref comboBoxInjectionTypeA, dataInfo.MethodObjects.InjectorPortA_Module.ModuleID());
                 }
                 else
                 {
-                    SetSelectedIndex(ref comboBoxInjectionTypeA, ((Module)dataInfo.MethodObjects.InjectorPortA_Module).ModuleID());
+                    SetSelectedIndex(ref comboBoxInjectionTypeA, dataInfo.MethodObjects.InjectorPortA_Module.ModuleID());
                 }
 
                 MethodConfigurationUtility.SetupCombobox(ref comboBoxInjectionTypeB, new InjectorModule(), dataInfo.MethodObjects.InjectorPortB_Module, dataInfo.InstrumentObjects.Injectors.ToArray());
-                SetSelectedIndex(ref comboBoxInjectionTypeB, ((Module)dataInfo.MethodObjects.InjectorPortB_Module).ModuleID());
+                SetSelectedIndex(ref comboBoxInjectionTypeB, dataInfo.MethodObjects.InjectorPortB_Module.ModuleID());
 
                 MethodConfigurationUtility.SetupCombobox(ref comboBoxInjectionTypeC, new InjectorModule(), dataInfo.MethodObjects.InjectorPortC_Module, dataInfo.InstrumentObjects.Injectors.ToArray());
-                SetSelectedIndex(ref comboBoxInjectionTypeC, ((Module)dataInfo.MethodObjects.InjectorPortC_Module).ModuleID());
+                SetSelectedIndex(ref comboBoxInjectionTypeC, dataInfo.MethodObjects.InjectorPortC_Module.ModuleID());
 
                 MethodConfigurationUtility.SetupCombobox(ref comboBoxInjectionTypeD, new InjectorModule(), dataInfo.MethodObjects.InjectorPortD_Module, dataInfo.InstrumentObjects.Injectors.ToArray());
-                SetSelectedIndex(ref comboBoxInjectionTypeD, ((Module)dataInfo.MethodObjects.InjectorPortD_Module).ModuleID());
+                SetSelectedIndex(ref comboBoxInjectionTypeD, dataInfo.MethodObjects.InjectorPortD_Module.ModuleID());
 
                 // Candidates are listed in this order: conditioning stations, then arrow
                 // conditioning stations, then injectors. A module found in more than one
@@ -304,7 +304,7 @@ namespace Brimerel.TriPlusII.Controls
                 MethodConfigurationUtility.SetupCombobox(ref comboBoxFiberConditioningPort, new InjectorModule(), dataInfo.MethodObjects.FiberConditioningPort_Module, list.ToArray());
                 if (comboBoxFiberConditioningPort.Enabled)
                 {
-                    SetSelectedIndex(ref comboBoxFiberConditioningPort, ((Module)dataInfo.MethodObjects.FiberConditioningPort_Module).ModuleID());
+                    SetSelectedIndex(ref comboBoxFiberConditioningPort, dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID());
                 }
                 else
                 {
@@ -317,17 +317,17 @@ namespace Brimerel.TriPlusII.Controls
                 if (m_IsUIOverride)
                 {
                     //  we can set even if one of the modules is disabled.
-                    SetSelectedIndex2(ref comboBoxSyringID, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID());
+                    SetSelectedIndex2(ref comboBoxSyringID, dataInfo.MethodObjects.Syringe_Module.ModuleID());
                 }
                 else
                 {
-                    SetSelectedIndex(ref comboBoxSyringID, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID());
+                    SetSelectedIndex(ref comboBoxSyringID, dataInfo.MethodObjects.Syringe_Module.ModuleID());
                 }
 
                 MethodConfigurationUtility.SetupCombobox(ref comboBoxPreWashStationID, new WashStationModule(), dataInfo.MethodObjects.PreWashStation_Module, dataInfo.InstrumentObjects.WashStations.ToArray());
                 if (comboBoxPreWashStationID.Enabled)
                 {
-                    SetSelectedIndex(ref comboBoxPreWashStationID, ((Module)dataInfo.MethodObjects.PreWashStation_Module).ModuleID());
+                    SetSelectedIndex(ref comboBoxPreWashStationID, dataInfo.MethodObjects.PreWashStation_Module.ModuleID());
                 }
                 else
                 {
@@ -341,11 +341,11 @@ namespace Brimerel.TriPlusII.Controls
                     if (m_IsUIOverride)
                     {
                         //  we can set even if one of the modules is disabled.
-                        SetSelectedIndex2(ref comboBoxAgitatorID, ((Module)dataInfo.MethodObjects.Agitator_Module).ModuleID());
+                        SetSelectedIndex2(ref comboBoxAgitatorID, dataInfo.MethodObjects.Agitator_Module.ModuleID());
                     }
                     else
                     {
-                        SetSelectedIndex(ref comboBoxAgitatorID, ((Module)dataInfo.MethodObjects.Agitator_Module).ModuleID());
+                        SetSelectedIndex(ref comboBoxAgitatorID, dataInfo.MethodObjects.Agitator_Module.ModuleID());
                     }
                 }
                 else
@@ -367,7 +367,7 @@ namespace Brimerel.TriPlusII.Controls
                     MethodConfigurationUtility.SetupCombobox(ref comboBoxIntStandardStationID, new WashStationModule(), dataInfo.MethodObjects.IntStandardStation_Module, list2.ToArray());
                     if (comboBoxIntStandardStationID.Enabled)
                     {
-                        SetSelectedIndex(ref comboBoxIntStandardStationID, ((Module)dataInfo.MethodObjects.IntStandardStation_Module).ModuleID());
+                        SetSelectedIndex(ref comboBoxIntStandardStationID, dataInfo.MethodObjects.IntStandardStation_Module.ModuleID());
                     }
                     else
                     {
@@ -393,31 +393,31 @@ namespace Brimerel.TriPlusII.Controls
 
             try
             {
-                if (string.Compare(comboBoxInjectionTypeA.SelectedItem.Text, ((Module)dataInfo.MethodObjects.InjectorPortA_Module).ModuleID()) != 0)
+                if (string.Compare(comboBoxInjectionTypeA.SelectedItem.Text, dataInfo.MethodObjects.InjectorPortA_Module.ModuleID()) != 0)
                     return true;
 
-                if (string.Compare(comboBoxInjectionTypeB.SelectedItem.Text, ((Module)dataInfo.MethodObjects.InjectorPortB_Module).ModuleID()) != 0)
+                if (string.Compare(comboBoxInjectionTypeB.SelectedItem.Text, dataInfo.MethodObjects.InjectorPortB_Module.ModuleID()) != 0)
                     return true;
 
-                if (string.Compare(comboBoxInjectionTypeC.SelectedItem.Text, ((Module)dataInfo.MethodObjects.InjectorPortC_Module).ModuleID()) != 0)
+                if (string.Compare(comboBoxInjectionTypeC.SelectedItem.Text, dataInfo.MethodObjects.InjectorPortC_Module.ModuleID()) != 0)
                     return true;
 
-                if (string.Compare(comboBoxInjectionTypeD.SelectedItem.Text, ((Module)dataInfo.MethodObjects.InjectorPortD_Module).ModuleID()) != 0)
+                if (string.Compare(comboBoxInjectionTypeD.SelectedItem.Text, dataInfo.MethodObjects.InjectorPortD_Module.ModuleID()) != 0)
                     return true;
 
-                if (comboBoxFiberConditioningPort.Enabled && string.Compare(comboBoxFiberConditioningPort.SelectedItem.Text, ((Module)dataInfo.MethodObjects.FiberConditioningPort_Module).ModuleID()) != 0)
+                if (comboBoxFiberConditioningPort.Enabled && string.Compare(comboBoxFiberConditioningPort.SelectedItem.Text, dataInfo.MethodObjects.FiberConditioningPort_Module.ModuleID()) != 0)
                     return true;
 
-                if (string.Compare(comboBoxSyringID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID()) != 0)
+                if (string.Compare(comboBoxSyringID.SelectedItem.Text, dataInfo.MethodObjects.Syringe_Module.ModuleID()) != 0)
                     return true;
 
-                if (comboBoxPreWashStationID.Enabled && string.Compare(comboBoxPreWashStationID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.PreWashStation_Module).ModuleID()) != 0)
+                if (comboBoxPreWashStationID.Enabled && string.Compare(comboBoxPreWashStationID.SelectedItem.Text, dataInfo.MethodObjects.PreWashStation_Module.ModuleID()) != 0)
                     return true;
 
-                if (comboBoxAgitatorID.Enabled && string.Compare(comboBoxAgitatorID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.Agitator_Module).ModuleID()) != 0)
+                if (comboBoxAgitatorID.Enabled && string.Compare(comboBoxAgitatorID.SelectedItem.Text, dataInfo.MethodObjects.Agitator_Module.ModuleID()) != 0)
                     return true;
 
-                if (comboBoxIntStandardStationID.Enabled && string.Compare(comboBoxIntStandardStationID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.IntStandardStation_Module).ModuleID()) != 0)
+                if (comboBoxIntStandardStationID.Enabled && string.Compare(comboBoxIntStandardStationID.SelectedItem.Text, dataInfo.MethodObjects.IntStandardStation_Module.ModuleID()) != 0)
                     return true;
             }
             catch (Exception ex)

@@ -116,7 +116,7 @@ namespace Brimerel.TriPlusII.Controls
                     return false;
                 }
 
-                if(String.Compare(comboBoxSyringID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID()) != 0)
+                if(String.Compare(comboBoxSyringID.SelectedItem.Text, dataInfo.MethodObjects.Syringe_Module.ModuleID()) != 0)
                 {
                     return true;
                 }
@@ -126,7 +126,7 @@ namespace Brimerel.TriPlusII.Controls
                     return true;
                 }
 
-                if(String.Compare(comboBoxWashStationID.SelectedItem.Text, ((Module)dataInfo.MethodObjects.PreWashStation_Module).ModuleID()) != 0)
+                if(String.Compare(comboBoxWashStationID.SelectedItem.Text, dataInfo.MethodObjects.PreWashStation_Module.ModuleID()) != 0)
                 {
                     return true;
                 }
@@ -164,7 +164,7 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                 // Compared as a number rather than text, so "5" and "5.0" count as equal.
-                if(Double.Parse(cboDryTime.Text) != (double) dataInfo.PostWashData.HSDryTime)
+                if(Double.Parse(cboDryTime.Text) != dataInfo.PostWashData.HSDryTime)
                 {
                     return true;
                 }
@@ -194,10 +194,10 @@ namespace Brimerel.TriPlusII.Controls
                 }
 
                 MethodConfigurationUtility.SetupComboboxSyringe(ref this.comboBoxSyringID, new SyringeModule(), dataInfo.MethodObjects.Syringe_Module, dataInfo);
-                SetSelectedIndex2(ref this.comboBoxSyringID, ((Module)dataInfo.MethodObjects.Syringe_Module).ModuleID());
+                SetSelectedIndex2(ref this.comboBoxSyringID, dataInfo.MethodObjects.Syringe_Module.ModuleID());
 
-                MethodConfigurationUtility.SetupCombobox(ref this.comboBoxWashStationID, new WashStationModule(), dataInfo.MethodObjects.PreWashStation_Module, (Module[])dataInfo.InstrumentObjects.WashStations.ToArray());
-                SetSelectedIndex2(ref this.comboBoxWashStationID, ((Module)dataInfo.MethodObjects.PreWashStation_Module).ModuleID());
+                MethodConfigurationUtility.SetupCombobox(ref this.comboBoxWashStationID, new WashStationModule(), dataInfo.MethodObjects.PreWashStation_Module, dataInfo.InstrumentObjects.WashStations.ToArray());
+                SetSelectedIndex2(ref this.comboBoxWashStationID, dataInfo.MethodObjects.PreWashStation_Module.ModuleID());
 
                 // Setting SelectedIndex raises SelectedIndexChanged when the index changes.
                 this.comboBoxNumberOfSolvents.SelectedIndex = (int)dataInfo.NumberOfSolvents;

@@ -234,7 +234,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
             {
                 // BitConverter gives "0A-FF"; removing the dashes leaves the compact form the
                 // getter expects. An empty array stores an empty string, which reads back as null.
-                m_RawFileHash = value == null ? (String)null : BitConverter.ToString(value).Replace("-", "");
+                m_RawFileHash = value == null ? null : BitConverter.ToString(value).Replace("-", "");
             }
         }
 

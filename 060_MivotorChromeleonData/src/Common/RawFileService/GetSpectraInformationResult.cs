@@ -69,7 +69,7 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
 					byte[] byteArray = Convert.FromBase64String(m_RetentionTimeArrayAsBase64);
 					// Trailing bytes that do not fill a whole double are ignored, e.g. 20 bytes
 					// give 2 values.
-					int count = (int)(byteArray.Length / 8);
+					int count = (byteArray.Length / 8);
 					m_RetentionTimesData = new double[count];
 					int i = 0;
 					for (int j = 0; j < count; j++)

@@ -815,7 +815,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server
                     // The buffer is capped to the bytes left. With length 1000, StartPosition 900
                     // and MaxNumberOfBytes 4096, 100 bytes are read. A StartPosition equal to the
                     // length yields an empty array.
-                    buffer = new byte[Math.Min((long)command.MaxNumberOfBytes, remainingBytes)];
+                    buffer = new byte[Math.Min(command.MaxNumberOfBytes, remainingBytes)];
                     bytesRead = fileStream.Read(buffer, 0, buffer.Length);
                 }
                 // Trims to the count Read returned, which can be less than requested.

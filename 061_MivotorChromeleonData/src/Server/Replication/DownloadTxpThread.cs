@@ -584,7 +584,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 			{
 				OriginalUrl = null,
 				RedirectUrl = download.ControllerUrl,
-				User = (Mivotor.Chromeleon.Common.UserManagement.Data.IIdentity)Mivotor.Chromeleon.Common.UserManagement.Logon.LogonData.LoggedOnUser,
+				User = Mivotor.Chromeleon.Common.UserManagement.Logon.LogonData.LoggedOnUser,
 				UsesMSDevice = download.UsesMSDevice,
 				OriginalItemId = download.Txp.NetVaultSequenceItemId,
 				RedirectedItemId = newSeqId,

@@ -37,7 +37,7 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
       // The period int.MaxValue effectively makes this one-shot; each tick rearms it after the
       // worker finishes, so runs never overlap and the pause counts from the end of a run.
       m_Timer = new Timer(OnTick, null, Timeout.Infinite, int.MaxValue);
-      m_Timer.Change((int) 0, int.MaxValue);
+      m_Timer.Change(0, int.MaxValue);
     }
 
     /// <summary>

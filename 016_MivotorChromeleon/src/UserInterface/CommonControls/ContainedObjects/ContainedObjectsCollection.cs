@@ -108,7 +108,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
           RaiseListChangedEvents = false;
           if (m_ParentItem != null)
             {
-              IDataSource dataSource = ((IDataItem) m_ParentItem).DataSource;
+              IDataSource dataSource = m_ParentItem.DataSource;
               try
               {
                 // The list is populated if the data vault has never been accessed or is currently
@@ -118,7 +118,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
                     DataVaultStatusManagerHelper.IsAccessible(dataSource)))
                 {
                   // check resource lock for entire data item
-                  if (Data.AccessCheck.HasAccess((IDataItem) m_ParentItem))
+                  if (Data.AccessCheck.HasAccess(m_ParentItem))
                   {
                     PopulateList(m_ParentItem);
                     // PopulateList raises its own reset or sort, so a second reset is skipped

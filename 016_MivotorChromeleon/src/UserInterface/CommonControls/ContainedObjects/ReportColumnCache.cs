@@ -88,7 +88,7 @@ namespace Mivotor.Chromeleon.UserInterface.CommonControls.ContainedObjects
             {
                 return null;
             }
-            return value.IsNumeric ? (object)value.NumericValue : value.ToString();
+            return value.IsNumeric ? value.NumericValue : value.ToString();
         }
 
         /// <summary>The numeric value of <paramref name="column"/> for the injection on the channel; false when it is not computed or not a number.</summary>

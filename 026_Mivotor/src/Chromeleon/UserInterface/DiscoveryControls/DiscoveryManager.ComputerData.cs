@@ -135,13 +135,13 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 // receives as null. Example: last update at 10:00:00 and now 10:02:30 gives an age
                 // of 2 minutes 30 seconds.
                 DateTimeOffset now = DateTimeOffset.Now;
-                InstrumentPublishAge = InstrumentsLastUpdated.HasValue ? now - InstrumentsLastUpdated.Value : (TimeSpan?)null;
+                InstrumentPublishAge = InstrumentsLastUpdated.HasValue ? now - InstrumentsLastUpdated.Value : null;
                 DisplayedInstrumentPublishAge = ServiceInfoData.FormatPublishAge(InstrumentPublishAge);
-                DataPublishAge = DataLastUpdated.HasValue ? now - DataLastUpdated.Value : (TimeSpan?)null;
+                DataPublishAge = DataLastUpdated.HasValue ? now - DataLastUpdated.Value : null;
                 DisplayedDataPublishAge = ServiceInfoData.FormatPublishAge(DataPublishAge);
-                UpdaterPublishAge = UpdaterLastUpdated.HasValue ? now - UpdaterLastUpdated.Value : (TimeSpan?)null;
+                UpdaterPublishAge = UpdaterLastUpdated.HasValue ? now - UpdaterLastUpdated.Value : null;
                 DisplayedUpdaterPublishAge = ServiceInfoData.FormatPublishAge(UpdaterPublishAge);
-                PrintServerPublishAge = PrintServerLastUpdated.HasValue ? now - PrintServerLastUpdated.Value : (TimeSpan?)null;
+                PrintServerPublishAge = PrintServerLastUpdated.HasValue ? now - PrintServerLastUpdated.Value : null;
                 DisplayedPrintServerPublishAge = ServiceInfoData.FormatPublishAge(PrintServerPublishAge);
             }
 

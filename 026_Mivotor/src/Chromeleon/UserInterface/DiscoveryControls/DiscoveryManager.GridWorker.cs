@@ -303,7 +303,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                         try
                         {
                             Grid.BeginUpdate();
-                            RestoreGroupExpansions(((Table)Grid.Table).TopLevelGroup.Groups);
+                            RestoreGroupExpansions(Grid.Table.TopLevelGroup.Groups);
                         }
                         finally
                         {

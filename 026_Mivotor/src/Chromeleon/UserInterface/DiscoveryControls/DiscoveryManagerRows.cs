@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
                 OrgUnit = serviceInfo.OrgUnit;
                 ComputerName = serviceInfo.Host;
                 Online = serviceInfo.Registered;
-                PublishAge = serviceInfo.LastUpdated.HasValue ? DateTimeOffset.Now - serviceInfo.LastUpdated.Value : (TimeSpan?)null;
+                PublishAge = serviceInfo.LastUpdated.HasValue ? DateTimeOffset.Now - serviceInfo.LastUpdated.Value : null;
                 DisplayedPublishAge = FormatPublishAge(PublishAge);
             }
 

@@ -105,7 +105,7 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
             // 
             // DomainItemsForm
             // 
-            m_HelpManagerProvider.SetAssociatedHelpTopic(this, (HelpTopicId)0);
+            m_HelpManagerProvider.SetAssociatedHelpTopic(this, 0);
             resources.ApplyResources(this, "$this");
             AutoScaleMode = AutoScaleMode.Font;
             Controls.Add(m_DataGridView);

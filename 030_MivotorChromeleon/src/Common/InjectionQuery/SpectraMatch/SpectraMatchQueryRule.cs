@@ -94,7 +94,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
         // have a collection bound to this rule.
         if (this.m_Values == null)
           this.m_Values = new SpectraMatchQueryValueCollection(this);
-        return (IQueryValueCollection) this.m_Values;
+        return this.m_Values;
       }
     }
 
@@ -102,7 +102,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
     {
       get
       {
-        return (IQueryRuleCollection) this.Children;
+        return this.Children;
       }
     }
 
@@ -113,7 +113,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
         // Created lazily with this rule as parent, so child rules always have a parent chain for
         // formula and value lookups.
         if (this.m_Children == null)
-          this.m_Children = new SpectraMatchQueryRuleCollection((IQueryParent) this);
+          this.m_Children = new SpectraMatchQueryRuleCollection(this);
         return this.m_Children;
       }
     }
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
             // Unknown variables fall back to String, so they get string comparisons without Like
             // and NotLike.
             default:
-              comparisonOperators = QueryRuleBase.StringComparisons.Where<ComparisonOperator>((Func<ComparisonOperator, bool>) (item =>
+              comparisonOperators = QueryRuleBase.StringComparisons.Where<ComparisonOperator>((item =>
               {
                 if (item != ComparisonOperator.Like)
                   return item != ComparisonOperator.NotLike;
@@ -201,13 +201,13 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           if (SpectraMatchQueryRule.s_VariableComparisons == null)
           {
             SpectraMatchQueryRule.s_VariableComparisons = new Dictionary<string, IEnumerable<ComparisonOperator>>();
-            SpectraMatchQueryRule.s_VariableComparisons.Add("RelativeMaximumDeviation", (IEnumerable<ComparisonOperator>) new ComparisonOperator[2]
+            SpectraMatchQueryRule.s_VariableComparisons.Add("RelativeMaximumDeviation", new ComparisonOperator[2]
             {
               ComparisonOperator.Less,
               ComparisonOperator.LessEqual
             });
           }
-          return (IDictionary<string, IEnumerable<ComparisonOperator>>) SpectraMatchQueryRule.s_VariableComparisons;
+          return SpectraMatchQueryRule.s_VariableComparisons;
         }
       }
     }
@@ -247,7 +247,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
     /// </summary>
     private static IEnumerable<Type> GetKnownTypes()
     {
-      return (IEnumerable<Type>) new Type[1]
+      return new Type[1]
       {
         typeof (SpectraMatchQueryRuleCollection)
       };
@@ -289,7 +289,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           double result;
           // An evaluated result for a numeric value is left bare only if it parses as a number in
           // the current culture, e.g. "12.5" stays, "n/a" becomes quoted.
-          if (double.TryParse(s, NumberStyles.Number, (IFormatProvider) CultureInfo.CurrentCulture, out result))
+          if (double.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out result))
             return s;
           else
             return StringHelper.Quote(s);
@@ -352,7 +352,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           foreach (QueryValue queryValue in (IEnumerable<QueryValue>) this.Values)
           {
             stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} = {1}", (object) this.GetFormattedVariable(context), (object) SpectraMatchQueryRule.GetFormattedValue(queryValue, cultureInvariant, context));
-            if (num < Enumerable.Count<QueryValue>((IEnumerable<QueryValue>) this.Values))
+            if (num < Enumerable.Count<QueryValue>(this.Values))
               stringBuilder.Append(" | ");
             ++num;
           }
@@ -411,7 +411,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           foreach (QueryValue queryValue in (IEnumerable<QueryValue>) this.Values)
           {
             stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} <> {1}", (object) this.GetFormattedVariable(context), (object) SpectraMatchQueryRule.GetFormattedValue(queryValue, cultureInvariant, context));
-            if (num < Enumerable.Count<QueryValue>((IEnumerable<QueryValue>) this.Values))
+            if (num < Enumerable.Count<QueryValue>(this.Values))
               stringBuilder.Append(" & ");
             ++num;
           }
@@ -437,7 +437,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           break;
       }
       // Comparisons not handled above, such as None, produce "()".
-      return string.Format("({0})", (object) stringBuilder.ToString());
+      return string.Format("({0})", stringBuilder.ToString());
     }
 
     /// <summary>
@@ -462,7 +462,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
     {
       // Rebinds the children to this rule after deserialization so their parent chain points here.
       if (this.Children.Parent != this)
-        this.Children.Parent = (IQueryParent) this;
+        this.Children.Parent = this;
       // The initializer binds the loaded collection to this rule, which its comparison and value
       // types depend on.
       SpectraMatchQueryValueCollection initializer = new SpectraMatchQueryValueCollection(this);
@@ -474,7 +474,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       // Nothing is written when there are no values, so a reader will leave the property unset.
       if (!this.Values.HasValues)
         return;
-      target.WriteObject(PropertyNameValues, (object) this.Values);
+      target.WriteObject(PropertyNameValues, this.Values);
     }
 
     /// <summary>

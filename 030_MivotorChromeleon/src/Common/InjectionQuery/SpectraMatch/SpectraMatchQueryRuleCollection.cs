@@ -34,12 +34,12 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
         return;
       // Each added rule gets this collection as parent, giving it access to formula permissions
       // and value providers.
-      queryRule.Parent = (IQueryParent) this;
+      queryRule.Parent = this;
     }
 
     private static IEnumerable<Type> GetKnownTypes()
     {
-      return (IEnumerable<Type>) new Type[1]
+      return new Type[1]
       {
         typeof (SpectraMatchQueryRule)
       };
@@ -53,7 +53,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
     {
       CultureInfo cultureInfo = cultureInvariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture;
       StringBuilder stringBuilder = new StringBuilder();
-      IEnumerable<ISupportFormula> source = Enumerable.Cast<ISupportFormula>((IEnumerable) this);
+      IEnumerable<ISupportFormula> source = Enumerable.Cast<ISupportFormula>(this);
       int num = Enumerable.Count<ISupportFormula>(source);
       if (num > 0)
       {
@@ -74,12 +74,12 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       this.QueryRules = source.ReadKnownObject<List<SpectraMatchQueryRule>>("QueryRules", false) ?? new List<SpectraMatchQueryRule>();
       // Deserialized rules have no parent yet, so they are re-parented here.
       foreach (SpectraMatchQueryRule queryRule in this.QueryRules)
-        queryRule.Parent = (IQueryParent) this;
+        queryRule.Parent = this;
     }
 
     public void WriteTo(ICmSerializationTarget target)
     {
-      target.WriteObject("QueryRules", (object) this.QueryRules);
+      target.WriteObject("QueryRules", this.QueryRules);
     }
 
     public IEnumerable<string> GetPossibleValues(string variable)

@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
 
     private IType CreateNumericValueType()
     {
-      IType type = (IType) null;
+      IType type = null;
       if (this.QueryRule != null)
       {
         // Fixes display precision per variable: one digit for RelativeMaximumDeviation, two for
@@ -45,13 +45,13 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
         {
           TypeNumeric typeNumeric = new TypeNumeric();
           typeNumeric.Digits = 1;
-          type = (IType) typeNumeric;
+          type = typeNumeric;
         }
         else if (this.QueryRule.Variable == "RetentionIndex")
         {
           TypeNumeric typeNumeric = new TypeNumeric();
           typeNumeric.Digits = 2;
-          type = (IType) typeNumeric;
+          type = typeNumeric;
         }
       }
       return (IType) (type ?? (IType) new TypeNumeric());
@@ -116,13 +116,13 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           type = this.CreateNumericValueType();
           break;
         case Common.InjectionQuery.SpectraMatch.ValueType.DateTime:
-          type = (IType) new TypeDateTime();
+          type = new TypeDateTime();
           break;
         default:
-          type = (IType) new TypeString();
+          type = new TypeString();
           break;
       }
-      return new QueryValue(type, (IQueryValueOwner) this);
+      return new QueryValue(type, this);
     }
 
     protected override void RaiseValuesChanged()
@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       else
       {
         this.m_DeserializedValues.Clear();
-        foreach (ICmSerializationSource serializationSource in Enumerable.Where<ICmSerializationSource>(source.SubSources, (Func<ICmSerializationSource, bool>) (item => item.Name == "ValueItem")))
+        foreach (ICmSerializationSource serializationSource in Enumerable.Where<ICmSerializationSource>(source.SubSources, (item => item.Name == "ValueItem")))
         {
           string serializedData;
           if (serializationSource.ReadString(string.Empty, out serializedData, false))
@@ -187,7 +187,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       if (this.Comparison == ComparisonOperator.DuringPrevious || this.Comparison == ComparisonOperator.NotDuringPrevious)
       {
         target.WriteInteger("DuringPreviousIntervall", this.DuringPreviousInterval);
-        target.WriteObject("DuringPreviousIdentifier", (object) new EnumSerializationAdapter<DuringPreviousIdentifier>(this.DuringPrevious));
+        target.WriteObject("DuringPreviousIdentifier", new EnumSerializationAdapter<DuringPreviousIdentifier>(this.DuringPrevious));
       }
       else
       {

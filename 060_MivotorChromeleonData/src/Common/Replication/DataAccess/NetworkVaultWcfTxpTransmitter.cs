@@ -34,7 +34,7 @@ namespace Mivotor.Chromeleon.Data.Common.Replication.DataAccess
         }
 
         public NetworkVaultWcfTxpTransmitter(IReplicationFactory factory,
-            TransactionPackage networkVaultCompatibleTxp, int maxChunkSize = (int) 1024*1024*1)
+            TransactionPackage networkVaultCompatibleTxp, int maxChunkSize = 1024*1024*1)
         {
             if (factory == null) throw new ArgumentNullException("factory");
             if (networkVaultCompatibleTxp == null) throw new ArgumentNullException("networkVaultCompatibleTxp");

@@ -226,7 +226,7 @@ namespace Mivotor.Chromeleon.Data.RawFileServer.Server.OpenFiles
     {
       // Size 16 selects MD5 and any other value SHA256; both streams are hashed from position 0
       // with one algorithm instance.
-      HashAlgorithm hashAlg = (size == 16) ? (HashAlgorithm)MD5.Create() : SHA256.Create();
+      HashAlgorithm hashAlg = (size == 16) ? MD5.Create() : SHA256.Create();
       var idxStream = m_IndexFile.GetOrOpen();
       idxStream.Seek(0, SeekOrigin.Begin);
       var indexHash = hashAlg.ComputeHash(idxStream);

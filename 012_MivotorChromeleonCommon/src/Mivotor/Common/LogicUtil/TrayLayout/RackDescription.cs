@@ -116,7 +116,7 @@ namespace Mivotor.Common.LogicUtil.TrayLayout
         private static int? ParseInt(string text)
         {
             int value;
-            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
+            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : null;
         }
 
         /// <summary>The names of the tubes of a group as an enum{..} or name{..} element gives them.</summary>

@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
 					{
 						// When cache mode is off, measuring is skipped and the run goes straight
 						// to cleanup, which then removes the whole cache if the vault exists.
-						newState = cacheAlgorithmState.Context.CacheModeOn ? (ICacheAlgorithmState)new CacheSizeComputed(cacheAlgorithmState.Context)
+						newState = cacheAlgorithmState.Context.CacheModeOn ? new CacheSizeComputed(cacheAlgorithmState.Context)
                                                                              : new ObserveCacheLimits(cacheAlgorithmState.Context);
 					}
 					break;

@@ -649,7 +649,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
     private static bool IsThisLocalScheduler(ILockStatus lockStatus)
     {
       if (lockStatus.OtherInstance.HostName.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase) &&
-          ((Identity)LogonData.LoggedOnUser).Id.Equals(lockStatus.OtherInstance.UserId))
+          LogonData.LoggedOnUser.Id.Equals(lockStatus.OtherInstance.UserId))
       {
         return true;
       }

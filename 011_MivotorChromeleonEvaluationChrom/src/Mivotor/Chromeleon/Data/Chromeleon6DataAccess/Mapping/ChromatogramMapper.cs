@@ -122,7 +122,7 @@ namespace Mivotor.Chromeleon.Data.Chromeleon6DataAccess.Mapping
 			// A blank run time without a DateTimeOffset is converted using the DateTime's Kind, so
 			// a local or unspecified value gets the local offset.
 			m.BlankRunInjectionTime = ( dateTime != null )
-				? (DateTimeOffset?) new DateTimeOffset( (DateTime) dateTime )
+				? new DateTimeOffset( (DateTime) dateTime )
 				: null;
 
 			var updater = new ChromatogramUpdater(

@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
             m_TaskInstanceErrorCode = new ErrorCode
             {
                 // ReSharper disable once PossibleInvalidCastException
-                Value = (TaskInstanceErrorCode)TaskInstanceErrorCode.FatalErrorException,
+                Value = TaskInstanceErrorCode.FatalErrorException,
                 Message = exception.ErrorCode.Message
             };
         }

@@ -183,7 +183,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.TaskInter
 
             // The object cast forces a reference null test, bypassing any overloaded equality
             // operator on ErrorCode.
-            if ((object)firstError == null)
+            if (firstError == null)
             {
                 return string.Empty;
             }

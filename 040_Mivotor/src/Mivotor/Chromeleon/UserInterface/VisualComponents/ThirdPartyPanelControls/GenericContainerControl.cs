@@ -797,7 +797,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                             // Receive control drivers to be able to send command strings.
                             if (m_MainDevice != null)
                             {
-                                ((IOnlineControl)MyInstrument).SubscribeToExternalDriverDataUpdates(
+                                MyInstrument.SubscribeToExternalDriverDataUpdates(
                                     m_MainDevice.Name, GetConfigurationCommand, OnReceivedNewConfiguration);
                             }
                         }
@@ -814,7 +814,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 {
                     if (MyInstrument != null && m_MainDevice != null)
                     {
-                        ((IOnlineControl)MyInstrument).UnsubscribeFromExternalDriverDataUpdates(
+                        MyInstrument.UnsubscribeFromExternalDriverDataUpdates(
                             m_MainDevice.Name, GetConfigurationCommand, OnReceivedNewConfiguration);
                     }
                 }

@@ -663,7 +663,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
             // it as an initialization failure.
             this.Invoke((Action<string>)((arg) => ((IICConfigHandling)statusUI).Configuration = arg), m_InitOptions);
 
-            this.Invoke((Action<UserControl>)AddStatusUIControl, statusUI);
+            this.Invoke(AddStatusUIControl, statusUI);
 
         }
 
@@ -720,7 +720,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
 
                     if (loops <= 50)
                     {
-                        this.Invoke((Action<string>)this.SetErrorLabelWorker, message);
+                        this.Invoke(this.SetErrorLabelWorker, message);
                     }
                     else
                     {

@@ -356,8 +356,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
         {
             if (args.Data != null)
             {
-                ShowIf.SymbolMacros = (ISymbolMacros)args.Data;
-                EnableIf.SymbolMacros = (ISymbolMacros)args.Data;
+                ShowIf.SymbolMacros = args.Data;
+                EnableIf.SymbolMacros = args.Data;
             }
         }
 

@@ -968,7 +968,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ThirdPartyPanelContr
                 if (m_MethodViewManager != null && m_MethodViewManager.MethodEditorManager != null &&
                     m_MethodViewManager.MethodEditorManager.ConfigurationData != null)
                 {
-                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType = (eTriPlusType)0;
+                    m_MethodViewManager.MethodEditorManager.ConfigurationData.TriPlusType = 0;
                 }
             }
             else

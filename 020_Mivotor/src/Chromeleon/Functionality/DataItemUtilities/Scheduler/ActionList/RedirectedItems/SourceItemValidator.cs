@@ -172,7 +172,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.ActionLis
                     string.Format(
                         CultureInfo.CurrentCulture,
                         Resources.MissingPrevilegesForDownloading,
-                        ((UserData)LogonData.LoggedOnUser).FullName,
+                        LogonData.LoggedOnUser.FullName,
                         dataItemSource
                         )
                     );
