@@ -699,12 +699,12 @@ namespace Mivotor.VWD3000
 		internal void ParseError(string response, string propertyID)
 		{
 			string[] contentsArray = response.Split(',');
-			int? num = ParseInt32(contentsArray[0]);
+			int? errorCode = ParseInt32(contentsArray[0]);
 			string errorLevel = contentsArray[1];
 			string eCode = contentsArray[2].Trim(new char[] { '\"' });
-			// A localized text is looked up as "errCode<num>". If there is none, the quoted code
+			// A localized text is looked up as "errCode<errorCode>". If there is none, the quoted code
 			// sent by the device is used instead.
-			string errorText = Resources.ResourceManager.GetString("errCode" + num.ToString(), Resources.Culture);
+			string errorText = Resources.ResourceManager.GetString("errCode" + errorCode.ToString(), Resources.Culture);
 			if (errorText == null)
 			{
 				errorText = eCode;
@@ -734,10 +734,10 @@ namespace Mivotor.VWD3000
 
 			// ErrorText and ErrorCode are set only when the number parsed. An unparseable number
 			// is still logged but leaves the last stored error in place.
-			if (num != null)
+			if (errorCode != null)
 			{
 				this.ErrorText = errorText;
-				this.ErrorCode = (int)num;
+				this.ErrorCode = (int)errorCode;
 			}
 		}
 		/// <summary>

@@ -19,160 +19,160 @@ namespace Mivotor.VWD3000
             StringBuilder builder = new StringBuilder();
             // Starts as ready and is only ever cleared below, so any one blocking condition is
             // enough to report not ready.
-            bool flag = true;
+            bool isReady = true;
             // A value of 1 in this property alone blocks readiness, whatever the diagnostic flags
             // say.
             if ((this.m_prop_13.Value == 1))
             {
                 builder.Append(Resources.nrc0);
-                flag = false;
+                isReady = false;
             }
             // Each running diagnostic or device action adds its own cause and blocks readiness, so
             // several may be listed at once.
             if (this.m_ADCTestInProgress)
             {
                 builder.Append(Resources.nrc20);
-                flag = false;
+                isReady = false;
             }
             if (this.m_AZDInProgress)
             {
                 builder.Append(Resources.nrc1);
-                flag = false;
+                isReady = false;
             }
             if (this.m_AZTInProgress)
             {
                 builder.Append(Resources.nrc2);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMCalInProgress)
             {
                 builder.Append(Resources.nrc3);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMChkInProgress)
             {
                 builder.Append(Resources.nrc27);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMDarkInProgress)
             {
                 builder.Append(Resources.nrc1f);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMIInProgress)
             {
                 builder.Append(Resources.nrc4);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMTstInProgress)
             {
                 builder.Append(Resources.nrc22);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMStd1InProgress)
             {
                 builder.Append(Resources.nrc26);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMSO1InProgress)
             {
                 builder.Append(Resources.nrc23);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMSO2InProgress)
             {
                 builder.Append(Resources.nrc24);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FTestInProgress)
             {
                 builder.Append(Resources.nrc29);
-                flag = false;
+                isReady = false;
             }
             if (this.m_FMUVInProgress)
             {
                 builder.Append(Resources.nrc25);
-                flag = false;
+                isReady = false;
             }
             if (this.m_GMCalInProgress)
             {
                 builder.Append(Resources.nrc5);
-                flag = false;
+                isReady = false;
             }
             if (this.m_GMChkInProgress)
             {
                 builder.Append(Resources.nrc28);
-                flag = false;
+                isReady = false;
             }
             if (this.m_GMIInProgress)
             {
                 builder.Append(Resources.nrc6);
-                flag = false;
+                isReady = false;
             }
             if (this.m_GMTstInProgress)
             {
                 builder.Append(Resources.nrc7);
-                flag = false;
+                isReady = false;
             }
             if (this.m_GMUCInProgress)
             {
                 builder.Append(Resources.nrc21);
-                flag = false;
+                isReady = false;
             }
             if (this.m_IDetInProgress)
             {
                 builder.Append(Resources.nrc8);
-                flag = false;
+                isReady = false;
             }
             if (this.m_LDInProgress)
             {
                 builder.Append(Resources.nrc1c);
-                flag = false;
+                isReady = false;
             }
             if (this.m_LVInProgress)
             {
                 builder.Append(Resources.nrc1d);
-                flag = false;
+                isReady = false;
             }
             if (this.m_PeakInProgress)
             {
                 builder.Append(Resources.nrc9);
-                flag = false;
+                isReady = false;
             }
             if (this.m_StopInProgress)
             {
                 builder.Append(Resources.nrc2d);
-                flag = false;
+                isReady = false;
             }
             if (this.m_RDSDCInProgress)
             {
                 builder.Append(Resources.nrca);
-                flag = false;
+                isReady = false;
             }
             if (this.m_ScanInProgress)
             {
                 builder.Append(Resources.nrcb);
-                flag = false;
+                isReady = false;
             }
             if (this.m_ResetInProgress)
             {
                 builder.Append(Resources.nrc1e);
-                flag = false;
+                isReady = false;
             }
             if (this.m_WRDInProgress)
             {
                 builder.Append(Resources.nrc2a);
-                flag = false;
+                isReady = false;
             }
             if (this.m_WSPTInProgress)
             {
                 builder.Append(Resources.nrc2b);
-                flag = false;
+                isReady = false;
             }
             if (this.m_WUPInProgress)
             {
                 builder.Append(Resources.nrc2c);
-                flag = false;
+                isReady = false;
             }
             // Status and error bits are only evaluated when this property holds a string beginning
             // with "0x"; otherwise only the in-progress checks above apply.
@@ -220,7 +220,7 @@ namespace Mivotor.VWD3000
                         if ((this.m_prop_acqState.Value == 1))
                         {
                             this.Device.AuditMessage(AuditLevel.Warning, Resources.wavelength_mismatch);
-                            flag = false;
+                            isReady = false;
                         }
                     }
                     if ((this.m_statusBits.Value & 0x100) == 0)
@@ -250,7 +250,7 @@ namespace Mivotor.VWD3000
                             this.Device.AuditMessage(AuditLevel.Error, Resources.Critical_module_failure);
                             this.m_showCMF = false;
                         }
-                        flag = false;
+                        isReady = false;
                     }
                     else
                     {
@@ -265,7 +265,7 @@ namespace Mivotor.VWD3000
                     if ((this.m_statusBits.Value & 0x8000) == 0)
                     {
                         builder.Append(Resources.nrc1b);
-                        flag = false;
+                        isReady = false;
                     }
                 }
                 // Error bits are active-high, the reverse of the status bits: a set bit means a
@@ -276,47 +276,47 @@ namespace Mivotor.VWD3000
                     if ((this.m_errorBits.Value & 1) == 1)
                     {
                         builder.Append(Resources.errorFGPA);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 2) == 2)
                     {
                         builder.Append(Resources.errorDAC);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 4) == 4)
                     {
                         builder.Append(Resources.errorI2C);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x10) == 0x10)
                     {
                         builder.Append(Resources.errorADC);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x20) == 0x20)
                     {
                         builder.Append(Resources.errorMotor);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x40) == 0x40)
                     {
                         builder.Append(Resources.warnNoLamp);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x100) == 0x100)
                     {
                         builder.Append(Resources.errorLampHouseFan);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x200) == 0x200)
                     {
                         builder.Append(Resources.errorElectronicsFan);
-                        flag = false;
+                        isReady = false;
                     }
                     if ((this.m_errorBits.Value & 0x400) == 0x400)
                     {
                         builder.Append(Resources.warnNoFlowCell);
-                        flag = false;
+                        isReady = false;
                     }
                 }
             }
@@ -329,7 +329,7 @@ namespace Mivotor.VWD3000
             // The causes are published before the ready flag, and an empty string is published
             // when there is nothing to report.
             this.m_prop_RdyChk_Causes.Update(builder.ToString());
-            this.m_prop_ready.Update(new int?(flag ? 1 : 0));
+            this.m_prop_ready.Update(new int?(isReady ? 1 : 0));
         }
 
         

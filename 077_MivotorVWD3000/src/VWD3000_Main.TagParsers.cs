@@ -37,13 +37,13 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_Feature_Capabilities(string response)
 		{
-			int? num = ParseInt32(response);
-			this.m_prop_featureCapabilities.Update(num);
+			int? featureCapabilities = ParseInt32(response);
+			this.m_prop_featureCapabilities.Update(featureCapabilities);
 			try
 			{
-				if (num.HasValue)
+				if (featureCapabilities.HasValue)
 				{
-					Microsoft.Win32.Registry.SetValue(this.m_driver.Cfg.RegKey(), this.m_driver.Cfg.RegValue(), num.Value);
+					Microsoft.Win32.Registry.SetValue(this.m_driver.Cfg.RegKey(), this.m_driver.Cfg.RegValue(), featureCapabilities.Value);
 				}
 			}
 			catch
@@ -216,20 +216,20 @@ namespace Mivotor.VWD3000
 			}
 			else
 			{
-				string[] array = response.Split(new char[]
+				string[] contentsArray = response.Split(new char[]
 				{
 					','
 				});
-				if (array.GetLength(0) == 2)
+				if (contentsArray.GetLength(0) == 2)
 				{
 					IDoubleProperty prop_GMUC_R = this.m_prop_GMUC_R;
 					// The device sends tenths as integers, so 123 becomes 12.3. An unparsable
 					// field becomes null.
-					double? num = ParseInt32(array[0]);
-					prop_GMUC_R.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
+					double? zeroOrderReference = ParseInt32(contentsArray[0]);
+					prop_GMUC_R.Update((zeroOrderReference != null) ? new double?(zeroOrderReference.GetValueOrDefault() / 10.0) : null);
 					IDoubleProperty prop_GMUC_M2 = this.m_prop_GMUC_M;
-					double? num2 = ParseInt32(array[1]);
-					prop_GMUC_M2.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
+					double? zeroOrderMeasurement = ParseInt32(contentsArray[1]);
+					prop_GMUC_M2.Update((zeroOrderMeasurement != null) ? new double?(zeroOrderMeasurement.GetValueOrDefault() / 10.0) : null);
 				}
 				else
 				{
@@ -262,36 +262,36 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_GMP(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 1 && array[0] == "OK")
+			if (contentsArray.GetLength(0) == 1 && contentsArray[0] == "OK")
 			{
 				return;
 			}
-			if (array[0] != ".")
+			if (contentsArray[0] != ".")
 			{
-				this.Parse_38(array[0]);
+				this.Parse_38(contentsArray[0]);
 			}
-			if (array.GetLength(0) == 1)
+			if (contentsArray.GetLength(0) == 1)
 			{
 				return;
 			}
-			if (array[1] != ".")
+			if (contentsArray[1] != ".")
 			{
-				this.Parse_39(array[1]);
+				this.Parse_39(contentsArray[1]);
 			}
-			if (array[2] != ".")
+			if (contentsArray[2] != ".")
 			{
-				this.Parse_40(array[2]);
+				this.Parse_40(contentsArray[2]);
 			}
-			if (array[3] != ".")
+			if (contentsArray[3] != ".")
 			{
-				this.Parse_41(array[3]);
+				this.Parse_41(contentsArray[3]);
 			}
 			// The fifth field is always parsed, even when it is ".".
-			this.Parse_44(array[4]);
+			this.Parse_44(contentsArray[4]);
 		}
 
 		/// <summary>
@@ -300,30 +300,30 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_FMS(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) <= 0)
+			if (contentsArray.GetLength(0) <= 0)
 			{
 				throw new FormatException();
 			}
-			int? num = ParseInt32(array[0]);
-			if (((num != null) ? new int?(num.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && num != null)
+			int? statusForBit8 = ParseInt32(contentsArray[0]);
+			if (((statusForBit8 != null) ? new int?(statusForBit8.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && statusForBit8 != null)
 			{
 				this.m_prop_FilterCalibration.Update(2);
 			}
 			else
 			{
-				int? num2 = ParseInt32(array[0]);
-				if (((num2 != null) ? new int?(num2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && num2 != null)
+				int? statusForBit2 = ParseInt32(contentsArray[0]);
+				if (((statusForBit2 != null) ? new int?(statusForBit2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && statusForBit2 != null)
 				{
 					this.m_prop_FilterCalibration.Update(1);
 				}
 				else
 				{
-					int? num3 = ParseInt32(array[0]);
-					if (((num3 != null) ? new int?(num3.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && num3 != null)
+					int? statusForBit1 = ParseInt32(contentsArray[0]);
+					if (((statusForBit1 != null) ? new int?(statusForBit1.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && statusForBit1 != null)
 					{
 						this.m_prop_FilterCalibration.Update(-1);
 					}
@@ -341,30 +341,30 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_GMS(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) != 3)
+			if (contentsArray.GetLength(0) != 3)
 			{
 				throw new FormatException();
 			}
-			int? num = ParseInt32(array[0]);
-			if (((num != null) ? new int?(num.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && num != null)
+			int? statusForBit8 = ParseInt32(contentsArray[0]);
+			if (((statusForBit8 != null) ? new int?(statusForBit8.GetValueOrDefault() & 8) : null).GetValueOrDefault() == 8 && statusForBit8 != null)
 			{
 				this.m_prop_WvlCalibStatus.Update(2);
 			}
 			else
 			{
-				int? num2 = ParseInt32(array[0]);
-				if (((num2 != null) ? new int?(num2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && num2 != null)
+				int? statusForBit2 = ParseInt32(contentsArray[0]);
+				if (((statusForBit2 != null) ? new int?(statusForBit2.GetValueOrDefault() & 2) : null).GetValueOrDefault() == 2 && statusForBit2 != null)
 				{
 					this.m_prop_WvlCalibStatus.Update(1);
 				}
 				else
 				{
-					int? num3 = ParseInt32(array[0]);
-					if (((num3 != null) ? new int?(num3.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && num3 != null)
+					int? statusForBit1 = ParseInt32(contentsArray[0]);
+					if (((statusForBit1 != null) ? new int?(statusForBit1.GetValueOrDefault() & 1) : null).GetValueOrDefault() == 1 && statusForBit1 != null)
 					{
 						this.m_prop_WvlCalibStatus.Update(-1);
 					}
@@ -379,11 +379,11 @@ namespace Mivotor.VWD3000
 
 		internal void Parse_GMRM(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_65(array[0]);
+			this.Parse_65(contentsArray[0]);
 		}
 
 		internal void Parse_GMMC(string response)
@@ -398,80 +398,80 @@ namespace Mivotor.VWD3000
 
 		internal void Parse_In1(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_106(array[0]);
+			this.Parse_106(contentsArray[0]);
 		}
 
 		internal void Parse_In2(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_107(array[0]);
+			this.Parse_107(contentsArray[0]);
 		}
 
 		internal void Parse_In3(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_108(array[0]);
+			this.Parse_108(contentsArray[0]);
 		}
 
 		internal void Parse_In4(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_109(array[0]);
+			this.Parse_109(contentsArray[0]);
 		}
 
 		internal void Parse_LI(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_153(array[0]);
-			this.Parse_156(array[1]);
+			this.Parse_153(contentsArray[0]);
+			this.Parse_156(contentsArray[1]);
 		}
 
 		internal void Parse_LILim(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_243(array[0]);
-			this.Parse_68(array[1]);
-			this.Parse_244(array[2]);
-			this.Parse_69(array[3]);
+			this.Parse_243(contentsArray[0]);
+			this.Parse_68(contentsArray[1]);
+			this.Parse_244(contentsArray[2]);
+			this.Parse_69(contentsArray[3]);
 		}
 
 		internal void Parse_LPwrOn(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.m_prop_UVAutoOn.Update(ParseInt32(array[0]));
-			this.m_prop_VISAutoOn.Update(ParseInt32(array[1]));
+			this.m_prop_UVAutoOn.Update(ParseInt32(contentsArray[0]));
+			this.m_prop_VISAutoOn.Update(ParseInt32(contentsArray[1]));
 		}
 
 		internal void Parse_LkMode(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.m_prop_240.Update(ParseInt32(array[0]));
-			this.m_prop_241.Update(ParseInt32(array[1]));
+			this.m_prop_240.Update(ParseInt32(contentsArray[0]));
+			this.m_prop_241.Update(ParseInt32(contentsArray[1]));
 		}
 
 		internal void Parse_MfgID(string response)
@@ -485,74 +485,74 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_Out1(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				this.Parse_90(array[1]);
+				this.Parse_90(contentsArray[1]);
 				return;
 			}
-			if (array.GetLength(0) != 1)
+			if (contentsArray.GetLength(0) != 1)
 			{
 				throw new FormatException();
 			}
-			this.Parse_90(array[0]);
+			this.Parse_90(contentsArray[0]);
 		}
 
 		internal void Parse_Out2(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				this.Parse_91(array[1]);
+				this.Parse_91(contentsArray[1]);
 				return;
 			}
-			if (array.GetLength(0) != 1)
+			if (contentsArray.GetLength(0) != 1)
 			{
 				throw new FormatException();
 			}
-			this.Parse_91(array[0]);
+			this.Parse_91(contentsArray[0]);
 		}
 
 		internal void Parse_Out3(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				this.Parse_92(array[1]);
+				this.Parse_92(contentsArray[1]);
 				return;
 			}
-			if (array.GetLength(0) != 1)
+			if (contentsArray.GetLength(0) != 1)
 			{
 				throw new FormatException();
 			}
-			this.Parse_92(array[0]);
+			this.Parse_92(contentsArray[0]);
 		}
 
 		internal void Parse_Out4(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				this.Parse_93(array[1]);
+				this.Parse_93(contentsArray[1]);
 				return;
 			}
-			if (array.GetLength(0) != 1)
+			if (contentsArray.GetLength(0) != 1)
 			{
 				throw new FormatException();
 			}
-			this.Parse_93(array[0]);
+			this.Parse_93(contentsArray[0]);
 		}
 
 		/// <summary>
@@ -560,28 +560,28 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_RDDC(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 3)
+			if (contentsArray.GetLength(0) == 3)
 			{
-				this.Parse_176(array[0]);
-				this.Parse_177(array[1]);
-				this.Parse_218(array[2]);
+				this.Parse_176(contentsArray[0]);
+				this.Parse_177(contentsArray[1]);
+				this.Parse_218(contentsArray[2]);
 				return;
 			}
-			if (array.GetLength(0) != 7)
+			if (contentsArray.GetLength(0) != 7)
 			{
 				throw new FormatException();
 			}
-			this.Parse_176(array[0]);
-			this.Parse_177(array[1]);
-			this.Parse_218(array[2]);
-			this.Parse_169(array[3]);
-			this.Parse_170(array[4]);
-			this.Parse_223(array[5]);
-			this.Parse_224(array[6]);
+			this.Parse_176(contentsArray[0]);
+			this.Parse_177(contentsArray[1]);
+			this.Parse_218(contentsArray[2]);
+			this.Parse_169(contentsArray[3]);
+			this.Parse_170(contentsArray[4]);
+			this.Parse_223(contentsArray[5]);
+			this.Parse_224(contentsArray[6]);
 		}
 
 		/// <summary>
@@ -612,23 +612,23 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_RdyChk(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) != 6)
+			if (contentsArray.GetLength(0) != 6)
 			{
 				throw new FormatException();
 			}
-			this.Parse_143(array[0]);
+			this.Parse_143(contentsArray[0]);
 			IDoubleProperty prop_RdyChk_LampTempDelta = this.m_prop_RdyChk_LampTempDelta;
-			double? num = ParseInt32(array[1]);
-			prop_RdyChk_LampTempDelta.Update((num != null) ? new double?(num.GetValueOrDefault() / 10.0) : null);
+			double? lampTempDelta = ParseInt32(contentsArray[1]);
+			prop_RdyChk_LampTempDelta.Update((lampTempDelta != null) ? new double?(lampTempDelta.GetValueOrDefault() / 10.0) : null);
 			IDoubleProperty prop_RdyChk_Drift = this.m_prop_RdyChk_Drift;
-			double? num2 = ParseInt32(array[3]);
-			prop_RdyChk_Drift.Update((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
-			this.m_prop_RdyChk_EquilTime.Update(ParseInt32(array[4]));
-			this.Parse_179(array[5]);
+			double? drift = ParseInt32(contentsArray[3]);
+			prop_RdyChk_Drift.Update((drift != null) ? new double?(drift.GetValueOrDefault() / 10.0) : null);
+			this.m_prop_RdyChk_EquilTime.Update(ParseInt32(contentsArray[4]));
+			this.Parse_179(contentsArray[5]);
 		}
 
 		/// <summary>
@@ -636,20 +636,20 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_SN(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				this.m_prop_7.Update(array[0]);
+				this.m_prop_7.Update(contentsArray[0]);
 				return;
 			}
-			if (array.GetLength(0) != 1)
+			if (contentsArray.GetLength(0) != 1)
 			{
 				throw new FormatException();
 			}
-			this.m_prop_7.Update(array[0]);
+			this.m_prop_7.Update(contentsArray[0]);
 		}
 
 		/// <summary>
@@ -658,28 +658,28 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_SOTL(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) != 4)
+			if (contentsArray.GetLength(0) != 4)
 			{
 				throw new FormatException();
 			}
 			IDoubleProperty prop_SO1TransmissionLimit = this.m_prop_SO1TransmissionLimit;
-			double? num = ParseInt32(array[0]);
-			prop_SO1TransmissionLimit.Update((num != null) ? new double?((double)num.GetValueOrDefault()) : null);
+			double? so1TransmissionLimit = ParseInt32(contentsArray[0]);
+			prop_SO1TransmissionLimit.Update((so1TransmissionLimit != null) ? new double?((double)so1TransmissionLimit.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO1AttenuationLimit = this.m_prop_SO1AttenuationLimit;
-			double? num2 = ParseInt32(array[1]);
-			prop_SO1AttenuationLimit.Update((num2 != null) ? new double?((double)num2.GetValueOrDefault()) : null);
-			this.m_prop_SO1AttenuationLimitString.Update(array[1]);
+			double? so1AttenuationLimit = ParseInt32(contentsArray[1]);
+			prop_SO1AttenuationLimit.Update((so1AttenuationLimit != null) ? new double?((double)so1AttenuationLimit.GetValueOrDefault()) : null);
+			this.m_prop_SO1AttenuationLimitString.Update(contentsArray[1]);
 			IDoubleProperty prop_SO2TransmissionLimit = this.m_prop_SO2TransmissionLimit;
-			double? num3 = ParseInt32(array[2]);
-			prop_SO2TransmissionLimit.Update((num3 != null) ? new double?((double)num3.GetValueOrDefault()) : null);
+			double? so2TransmissionLimit = ParseInt32(contentsArray[2]);
+			prop_SO2TransmissionLimit.Update((so2TransmissionLimit != null) ? new double?((double)so2TransmissionLimit.GetValueOrDefault()) : null);
 			IDoubleProperty prop_SO2AttenuationLimit = this.m_prop_SO2AttenuationLimit;
-			double? num4 = ParseInt32(array[3]);
-			prop_SO2AttenuationLimit.Update((num4 != null) ? new double?((double)num4.GetValueOrDefault()) : null);
-			this.m_prop_SO2AttenuationLimitString.Update(array[3]);
+			double? so2AttenuationLimit = ParseInt32(contentsArray[3]);
+			prop_SO2AttenuationLimit.Update((so2AttenuationLimit != null) ? new double?((double)so2AttenuationLimit.GetValueOrDefault()) : null);
+			this.m_prop_SO2AttenuationLimitString.Update(contentsArray[3]);
 		}
 
 		/// <summary>
@@ -696,28 +696,28 @@ namespace Mivotor.VWD3000
 				}
 				return;
 			}
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			if (array.GetLength(0) != 4)
+			if (contentsArray.GetLength(0) != 4)
 			{
 				return;
 			}
-			this.Parse_52(array[0]);
-			this.Parse_53(array[1]);
-			this.Parse_54(array[2]);
-			this.Parse_55(array[3]);
+			this.Parse_52(contentsArray[0]);
+			this.Parse_53(contentsArray[1]);
+			this.Parse_54(contentsArray[2]);
+			this.Parse_55(contentsArray[3]);
 		}
 
 		internal void Parse_TC(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_111(array[0]);
-			this.Parse_112(array[1]);
+			this.Parse_111(contentsArray[0]);
+			this.Parse_112(contentsArray[1]);
 		}
 
 		/// <summary>
@@ -726,21 +726,21 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_TInt(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_TIntSingle(array[0]);
-			this.Parse_20(array[0]);
-			this.Parse_21(array[1]);
-			this.Parse_22(array[2]);
-			this.Parse_23(array[3]);
-			if (array.GetLength(0) == 8)
+			this.Parse_TIntSingle(contentsArray[0]);
+			this.Parse_20(contentsArray[0]);
+			this.Parse_21(contentsArray[1]);
+			this.Parse_22(contentsArray[2]);
+			this.Parse_23(contentsArray[3]);
+			if (contentsArray.GetLength(0) == 8)
 			{
-				this.Parse_230(array[4]);
-				this.Parse_231(array[5]);
-				this.Parse_232(array[6]);
-				this.Parse_233(array[7]);
+				this.Parse_230(contentsArray[4]);
+				this.Parse_231(contentsArray[5]);
+				this.Parse_232(contentsArray[6]);
+				this.Parse_233(contentsArray[7]);
 			}
 		}
 
@@ -750,82 +750,82 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_WCnt(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			string a = array[0];
-			if (a == null)
+			string tag = contentsArray[0];
+			if (tag == null)
 			{
 				throw new FormatException();
 			}
-			if (a != "S")
+			if (tag != "S")
 			{
-				if (!(a == "U") && !(a == "V"))
+				if (!(tag == "U") && !(tag == "V"))
 				{
-					if (!(a == "O"))
+					if (!(tag == "O"))
 					{
-						if (!(a == "F"))
+						if (!(tag == "F"))
 						{
-							if (!(a == "M"))
+							if (!(tag == "M"))
 							{
 								throw new FormatException();
 							}
-							this.Parse_251(array[1]);
-							this.Parse_252(array[2]);
-							this.Parse_253(array[3]);
-							this.Parse_254(array[4]);
+							this.Parse_251(contentsArray[1]);
+							this.Parse_252(contentsArray[2]);
+							this.Parse_253(contentsArray[3]);
+							this.Parse_254(contentsArray[4]);
 						}
 						else
 						{
-							this.Parse_249(array[1]);
-							this.Parse_250(array[4]);
+							this.Parse_249(contentsArray[1]);
+							this.Parse_250(contentsArray[4]);
 						}
 					}
 					else
 					{
-						this.Parse_247(array[1]);
-						this.Parse_248(array[4]);
+						this.Parse_247(contentsArray[1]);
+						this.Parse_248(contentsArray[4]);
 					}
 				}
 				else
 				{
 					// Lamp times arrive in quarter units, so 10 becomes 2.5. The same first two
 					// value fields serve both UV and VIS, and the tag chooses the target.
-					int? num = ParseInt32(array[1]);
-					double? num2 = ((num != null) ? new double?(num.GetValueOrDefault() / 4.0) : null);
-					int? num3 = ParseInt32(array[2]);
-					double? num4 = ((num3 != null) ? new double?(num3.GetValueOrDefault() / 4.0) : null);
-					if (a == "U")
+					int? warningQuarters = ParseInt32(contentsArray[1]);
+					double? operationTimeWarning = ((warningQuarters != null) ? new double?(warningQuarters.GetValueOrDefault() / 4.0) : null);
+					int? limitQuarters = ParseInt32(contentsArray[2]);
+					double? operationTimeLimit = ((limitQuarters != null) ? new double?(limitQuarters.GetValueOrDefault() / 4.0) : null);
+					if (tag == "U")
 					{
-						this.m_prop_UVLampOperationTimeWarning.Update(num2);
-						this.m_prop_UVLampOperationTimeLimit.Update(num4);
+						this.m_prop_UVLampOperationTimeWarning.Update(operationTimeWarning);
+						this.m_prop_UVLampOperationTimeLimit.Update(operationTimeLimit);
 					}
 					else
 					{
-						this.m_prop_VISLampOperationTimeWarning.Update(num2);
-						this.m_prop_VISLampOperationTimeLimit.Update(num4);
+						this.m_prop_VISLampOperationTimeWarning.Update(operationTimeWarning);
+						this.m_prop_VISLampOperationTimeLimit.Update(operationTimeLimit);
 					}
-					if (array.GetLength(0) >= 5)
+					if (contentsArray.GetLength(0) >= 5)
 					{
-						if (array[0] == "U")
+						if (contentsArray[0] == "U")
 						{
-							this.Parse_134(array[3]);
-							this.Parse_245(array[4]);
+							this.Parse_134(contentsArray[3]);
+							this.Parse_245(contentsArray[4]);
 						}
 						else
 						{
-							this.Parse_135(array[3]);
-							this.Parse_246(array[4]);
+							this.Parse_135(contentsArray[3]);
+							this.Parse_246(contentsArray[4]);
 						}
 					}
 				}
 				return;
 			}
 			// The "S" group reads fields 1, 2 and 5, so it needs at least six fields.
-			this.Parse_136(array[1]);
-			this.Parse_172(array[2]);
-			this.Parse_144(array[5]);
+			this.Parse_136(contentsArray[1]);
+			this.Parse_172(contentsArray[2]);
+			this.Parse_144(contentsArray[5]);
 		}
 
 		/// <summary>
@@ -834,52 +834,52 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_WGD(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			string a = array[0];
-			if (a == "F" || a == "M")
+			string tag = contentsArray[0];
+			if (tag == "F" || tag == "M")
 			{
 				return;
 			}
-			if (a == "O")
+			if (tag == "O")
 			{
-				this.m_prop_Optics_OHUV.Update(ParseTime(array[1]));
-				this.m_prop_Optics_OHVIS.Update(ParseTime(array[2]));
+				this.m_prop_Optics_OHUV.Update(ParseTime(contentsArray[1]));
+				this.m_prop_Optics_OHVIS.Update(ParseTime(contentsArray[2]));
 				return;
 			}
-			if (a == "U")
+			if (tag == "U")
 			{
-				this.Parse_115(array[1]);
-				this.Parse_116(array[2]);
-				this.Parse_117(array[3]);
-				int? num7 = ParseInt32(array[4]);
-				int? num8 = ParseInt32(array[7]);
-				double? num9 = ((num8 != null) ? new double?(num8.GetValueOrDefault() / 10.0) : null);
-				int? num10 = ParseInt32(array[8]);
-				double? num11 = ((num10 != null) ? new double?(num10.GetValueOrDefault() / 10.0) : null);
-				int? num12 = ParseInt32(array[9]);
-				this.m_prop_UV_Operation.Update(num7);
-				this.m_prop_UV_MaxTemp.Update(num9);
-				this.m_prop_UV_Temperature.Update(num11);
-				this.m_prop_UV_TotalError.Update(num12);
+				this.Parse_115(contentsArray[1]);
+				this.Parse_116(contentsArray[2]);
+				this.Parse_117(contentsArray[3]);
+				int? operation = ParseInt32(contentsArray[4]);
+				int? maxTempTenths = ParseInt32(contentsArray[7]);
+				double? maxTemp = ((maxTempTenths != null) ? new double?(maxTempTenths.GetValueOrDefault() / 10.0) : null);
+				int? temperatureTenths = ParseInt32(contentsArray[8]);
+				double? temperature = ((temperatureTenths != null) ? new double?(temperatureTenths.GetValueOrDefault() / 10.0) : null);
+				int? totalError = ParseInt32(contentsArray[9]);
+				this.m_prop_UV_Operation.Update(operation);
+				this.m_prop_UV_MaxTemp.Update(maxTemp);
+				this.m_prop_UV_Temperature.Update(temperature);
+				this.m_prop_UV_TotalError.Update(totalError);
 				return;
 			}
-			if (a == "V")
+			if (tag == "V")
 			{
-				this.Parse_118(array[1]);
-				this.Parse_119(array[2]);
-				int? num = ParseInt32(array[4]);
-				int? num2 = ParseInt32(array[7]);
-				double? num3 = ((num2 != null) ? new double?(num2.GetValueOrDefault() / 10.0) : null);
-				int? num4 = ParseInt32(array[8]);
-				double? num5 = ((num4 != null) ? new double?(num4.GetValueOrDefault() / 10.0) : null);
-				int? num6 = ParseInt32(array[9]);
-				this.m_prop_VIS_Operation.Update(num);
-				this.m_prop_VIS_MaxTemp.Update(num3);
-				this.m_prop_VIS_Temperature.Update(num5);
-				this.m_prop_VIS_TotalError.Update(num6);
+				this.Parse_118(contentsArray[1]);
+				this.Parse_119(contentsArray[2]);
+				int? operation = ParseInt32(contentsArray[4]);
+				int? maxTempTenths = ParseInt32(contentsArray[7]);
+				double? maxTemp = ((maxTempTenths != null) ? new double?(maxTempTenths.GetValueOrDefault() / 10.0) : null);
+				int? temperatureTenths = ParseInt32(contentsArray[8]);
+				double? temperature = ((temperatureTenths != null) ? new double?(temperatureTenths.GetValueOrDefault() / 10.0) : null);
+				int? totalError = ParseInt32(contentsArray[9]);
+				this.m_prop_VIS_Operation.Update(operation);
+				this.m_prop_VIS_MaxTemp.Update(maxTemp);
+				this.m_prop_VIS_Temperature.Update(temperature);
+				this.m_prop_VIS_TotalError.Update(totalError);
 				return;
 			}
 			throw new FormatException();
@@ -891,57 +891,57 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_WID(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			switch (array[0])
+			switch (contentsArray[0])
 			{
 			case "f":
-				this.m_propFlowCellUv.Update(ParseInt32(array[4]));
-				this.m_propFlowCellVis.Update(ParseInt32(array[5]));
+				this.m_propFlowCellUv.Update(ParseInt32(contentsArray[4]));
+				this.m_propFlowCellVis.Update(ParseInt32(contentsArray[5]));
 				return;
 			case "F":
 				// An "F" reply with only the tag leaves the properties unchanged.
-				if (array.GetLength(0) > 1)
+				if (contentsArray.GetLength(0) > 1)
 				{
-					this.m_prop_7F.Update(array[1]);
-					this.m_prop_7PN.Update(array[2]);
-					this.m_prop_7FT.Update(array[3]);
-					this.m_prop_7WM.Update(array[4]);
+					this.m_prop_7F.Update(contentsArray[1]);
+					this.m_prop_7PN.Update(contentsArray[2]);
+					this.m_prop_7FT.Update(contentsArray[3]);
+					this.m_prop_7WM.Update(contentsArray[4]);
 				}
 				return;
 			case "M":
-				this.m_prop_7M.Update(array[1]);
+				this.m_prop_7M.Update(contentsArray[1]);
 				return;
 			case "O":
-				this.m_prop_Optics_SN.Update(array[1]);
+				this.m_prop_Optics_SN.Update(contentsArray[1]);
 				// An empty hour field leaves the previous value instead of overwriting it with a
 				// failed parse.
-				if (array[2].Length > 0)
+				if (contentsArray[2].Length > 0)
 				{
-					this.m_prop_Optics_HR.Update(ParseInt32(array[2]));
+					this.m_prop_Optics_HR.Update(ParseInt32(contentsArray[2]));
 				}
-				this.Parse_155(array[4]);
-				this.Parse_158(array[5]);
+				this.Parse_155(contentsArray[4]);
+				this.Parse_158(contentsArray[5]);
 				return;
 			case "U":
-				this.m_prop_UV_SN.Update(array[1]);
-				this.m_prop_UV_PN.Update(array[2]);
-				this.m_prop_UV_Manufacturer.Update(array[3]);
-				this.m_prop_UV_PrepTime.Update(ParseTimeT(array[4]));
-				this.Parse_154(array[5]);
-				this.m_prop_LastUVLampChangeDate.Update(ParseTimeT(array[6]));
-				this.m_prop_PreviousUVLampOperationTime.Update(ParseTimeRoundDown(array[7]));
+				this.m_prop_UV_SN.Update(contentsArray[1]);
+				this.m_prop_UV_PN.Update(contentsArray[2]);
+				this.m_prop_UV_Manufacturer.Update(contentsArray[3]);
+				this.m_prop_UV_PrepTime.Update(ParseTimeT(contentsArray[4]));
+				this.Parse_154(contentsArray[5]);
+				this.m_prop_LastUVLampChangeDate.Update(ParseTimeT(contentsArray[6]));
+				this.m_prop_PreviousUVLampOperationTime.Update(ParseTimeRoundDown(contentsArray[7]));
 				return;
 			case "V":
-				this.m_prop_VIS_SN.Update(array[1]);
-				this.m_prop_VIS_PN.Update(array[2]);
-				this.m_prop_VIS_Manufacturer.Update(array[3]);
-				this.m_prop_VIS_PrepTime.Update(ParseTimeT(array[4]));
-				this.Parse_157(array[5]);
-				this.m_prop_LastVISLampChangeDate.Update(ParseTimeT(array[6]));
-				this.m_prop_PreviousVISLampOperationTime.Update(ParseTimeRoundDown(array[7]));
+				this.m_prop_VIS_SN.Update(contentsArray[1]);
+				this.m_prop_VIS_PN.Update(contentsArray[2]);
+				this.m_prop_VIS_Manufacturer.Update(contentsArray[3]);
+				this.m_prop_VIS_PrepTime.Update(ParseTimeT(contentsArray[4]));
+				this.Parse_157(contentsArray[5]);
+				this.m_prop_LastVISLampChangeDate.Update(ParseTimeT(contentsArray[6]));
+				this.m_prop_PreviousVISLampOperationTime.Update(ParseTimeRoundDown(contentsArray[7]));
 				return;
 			case "p":
 			case "C":
@@ -955,12 +955,12 @@ namespace Mivotor.VWD3000
 
 		internal void Parse_WMS(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.Parse_150(array[0]);
-			this.Parse_151(array[1]);
+			this.Parse_150(contentsArray[0]);
+			this.Parse_151(contentsArray[1]);
 		}
 
 		/// <summary>
@@ -969,15 +969,15 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_WQual(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.m_prop_QualificationGracePeriod.Update(ParseInt32(array[0]));
-			this.m_prop_QualificationWarningPeriod.Update(ParseInt32(array[1]));
-			this.m_prop_QualificationInterval.Update(ParseInt32(array[2]));
-			this.m_prop_LastQualificationDate.Update(ParseDate(array[3]));
-			string @operator = array[4].Trim(new char[]
+			this.m_prop_QualificationGracePeriod.Update(ParseInt32(contentsArray[0]));
+			this.m_prop_QualificationWarningPeriod.Update(ParseInt32(contentsArray[1]));
+			this.m_prop_QualificationInterval.Update(ParseInt32(contentsArray[2]));
+			this.m_prop_LastQualificationDate.Update(ParseDate(contentsArray[3]));
+			string @operator = contentsArray[4].Trim(new char[]
 			{
 				'"'
 			});
@@ -1007,18 +1007,18 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal void Parse_WSPT(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
 			string extracted_blockInt = string.Empty;
-			if (array.GetLength(0) == 1)
+			if (contentsArray.GetLength(0) == 1)
 			{
-				extracted_blockInt = array[0];
+				extracted_blockInt = contentsArray[0];
 			}
-			if (array.GetLength(0) == 2)
+			if (contentsArray.GetLength(0) == 2)
 			{
-				extracted_blockInt = array[1];
+				extracted_blockInt = contentsArray[1];
 			}
 			if (extracted_blockInt == ".")
 			{
@@ -1037,13 +1037,13 @@ namespace Mivotor.VWD3000
 
 		internal void Parse_WSvc(string response)
 		{
-			string[] array = response.Split(new char[]
+			string[] contentsArray = response.Split(new char[]
 			{
 				','
 			});
-			this.m_prop_ServiceWarningPeriod.Update(ParseInt32(array[0]));
-			this.m_prop_ServiceInterval.Update(ParseInt32(array[1]));
-			this.m_prop_LastServiceDate.Update(ParseDate(array[2]));
+			this.m_prop_ServiceWarningPeriod.Update(ParseInt32(contentsArray[0]));
+			this.m_prop_ServiceInterval.Update(ParseInt32(contentsArray[1]));
+			this.m_prop_LastServiceDate.Update(ParseDate(contentsArray[2]));
 		}
 
 		internal void Parse_WUP(string response)
@@ -1072,33 +1072,33 @@ namespace Mivotor.VWD3000
 		/// </summary>
 		internal static int VersionStrToInt(string value)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int groupValue = 0;
+			int packed = 0;
+			int groupIndex = 0;
 			while (!string.IsNullOrEmpty(value))
 			{
 				char c = value[0];
 				if (char.IsDigit(c))
 				{
-					num = num * 10 + (c - '0');
+					groupValue = groupValue * 10 + (c - '0');
 				}
 				else if (c == '.')
 				{
-					num2 = num2 * 100 + num;
-					num = 0;
-					num3++;
+					packed = packed * 100 + groupValue;
+					groupValue = 0;
+					groupIndex++;
 				}
 				value = value.Remove(0, 1);
 			}
 			// Folds in the last group, which has no '.' after it to trigger the fold above.
-			num2 = num2 * 100 + num;
+			packed = packed * 100 + groupValue;
 			// Scales up by 100 for each missing group, so four groups always fill the same eight
 			// digits.
-			while (++num3 < 4)
+			while (++groupIndex < 4)
 			{
-				num2 *= 100;
+				packed *= 100;
 			}
-			return num2;
+			return packed;
 		}
 
 		/// <summary>
@@ -1110,20 +1110,20 @@ namespace Mivotor.VWD3000
 			string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			string[] files = Directory.GetFiles(directoryName, "*.hex");
 			string pluginVersion = "0.00";
-			int num = 0;
+			int packedPluginVersion = 0;
 			string[] array = files;
 			// Only the highest version found among the .hex files is kept. With no files, or when
-			// Comm is null, num stays 0 and the "older than bundled" warning can never fire.
+			// Comm is null, packedPluginVersion stays 0 and the "older than bundled" warning can never fire.
 			foreach (string fileName in array)
 			{
 				if (this.Driver.Comm != null)
 				{
-					string text = this.Driver.Comm.FirmwareVersionHexFile(fileName);
-					int num2 = VWD3000_Main.VersionStrToInt(text);
-					if (num2 > num)
+					string fileVersion = this.Driver.Comm.FirmwareVersionHexFile(fileName);
+					int packedFileVersion = VWD3000_Main.VersionStrToInt(fileVersion);
+					if (packedFileVersion > packedPluginVersion)
 					{
-						pluginVersion = text;
-						num = num2;
+						pluginVersion = fileVersion;
+						packedPluginVersion = packedFileVersion;
 					}
 				}
 			}
@@ -1145,7 +1145,7 @@ namespace Mivotor.VWD3000
 			{
 				pluginVersion = pluginVersion.Remove(pluginVersion.Length - 3, 3);
 			}
-			string text2;
+			string warningMessage;
 			// Version checks are skipped when running against the emulator.
 			if (!this.Driver.Cfg.NeedsEmulator)
 			{
@@ -1153,21 +1153,21 @@ namespace Mivotor.VWD3000
 				// Below it the audit aborts instead of warning.
 				if (VWD3000_Main.VersionStrToInt(newValue) < 3000000)
 				{
-					string text4 = string.Format(CultureInfo.CurrentCulture, Resources.must_update_firmware, new object[]
+					string abortMessage = string.Format(CultureInfo.CurrentCulture, Resources.must_update_firmware, new object[]
 					{
 						newValue,
 						"3.00"
 					});
-					this.Device.AuditMessage(AuditLevel.Abort, text4);
+					this.Device.AuditMessage(AuditLevel.Abort, abortMessage);
 				}
-				else if (VWD3000_Main.VersionStrToInt(newValue) < num)
+				else if (VWD3000_Main.VersionStrToInt(newValue) < packedPluginVersion)
 				{
-					text2 = string.Format(CultureInfo.CurrentCulture, Resources.should_update_firmware, new object[]
+					warningMessage = string.Format(CultureInfo.CurrentCulture, Resources.should_update_firmware, new object[]
 					{
 						newValue,
 						pluginVersion
 					});
-					this.Device.AuditMessage(AuditLevel.Warning, text2);
+					this.Device.AuditMessage(AuditLevel.Warning, warningMessage);
 				}
 			}
 			// The property is updated even after an abort or warning message.

@@ -62,9 +62,9 @@ namespace Mivotor.Chromeleon.Data.Common
 				KeyedObjectCache<K, V>.CacheValue cacheValue;
 				if (this.Cache.TryGetValue(key, out cacheValue))
 				{
-					long num = KeyedObjectCache<K, V>.NextNumber;
-					KeyedObjectCache<K, V>.NextNumber = num + 1L;
-					cacheValue.Number = num;
+					long usageNumber = KeyedObjectCache<K, V>.NextNumber;
+					KeyedObjectCache<K, V>.NextNumber = usageNumber + 1L;
+					cacheValue.Number = usageNumber;
 					return cacheValue.Value;
 				}
 				value = default(V);
@@ -89,9 +89,9 @@ namespace Mivotor.Chromeleon.Data.Common
 					Dictionary<K, KeyedObjectCache<K, V>.CacheValue> cache = this.Cache;
 					K key = keyFromValue;
 					V value2 = value;
-					long num = KeyedObjectCache<K, V>.NextNumber;
-					KeyedObjectCache<K, V>.NextNumber = num + 1L;
-					cache.Add(key, new KeyedObjectCache<K, V>.CacheValue(value2, num));
+					long usageNumber = KeyedObjectCache<K, V>.NextNumber;
+					KeyedObjectCache<K, V>.NextNumber = usageNumber + 1L;
+					cache.Add(key, new KeyedObjectCache<K, V>.CacheValue(value2, usageNumber));
 					KeyedObjectCache<K, V>.Count++;
 				}
 			}
@@ -132,43 +132,43 @@ namespace Mivotor.Chromeleon.Data.Common
 		{
 			if (KeyedObjectCache<K, V>.Count >= KeyedObjectCache<K, V>.MaxCount)
 			{
-				List<long> list = new List<long>();
+				List<long> usageNumbers = new List<long>();
 				foreach (Dictionary<K, KeyedObjectCache<K, V>.CacheValue> dictionary in KeyedObjectCache<K, V>.MasterCache.Values)
 				{
 					foreach (KeyedObjectCache<K, V>.CacheValue cacheValue in dictionary.Values)
 					{
-						list.Add(cacheValue.Number);
+						usageNumbers.Add(cacheValue.Number);
 					}
 				}
-				list.Sort();
+				usageNumbers.Sort();
 				// The cutoff index is half this instance's dictionary size, not of all entries, so
 				// how much is evicted depends on which instance triggers it. Example: 200 entries
 				// all in this dictionary gives index 100, dropping the 100 oldest.
-				long num = list[this.Cache.Count / 2];
-				int num2 = 0;
+				long cutoff = usageNumbers[this.Cache.Count / 2];
+				int remainingCount = 0;
 				foreach (Dictionary<K, KeyedObjectCache<K, V>.CacheValue> dictionary2 in KeyedObjectCache<K, V>.MasterCache.Values)
 				{
-					List<V> list2 = new List<V>();
+					List<V> evictedValues = new List<V>();
 					foreach (KeyedObjectCache<K, V>.CacheValue cacheValue2 in dictionary2.Values)
 					{
-						if (cacheValue2.Number < num)
+						if (cacheValue2.Number < cutoff)
 						{
-							list2.Add(cacheValue2.Value);
+							evictedValues.Add(cacheValue2.Value);
 						}
 					}
 					// Removal is collected first because a dictionary cannot be changed while it
 					// is enumerated.
-					foreach (V value in list2)
+					foreach (V value in evictedValues)
 					{
 						// Entries are removed by the key derived from the value, so
 						// GetKeyFromValue must return the key the value was added under.
 						K keyFromValue = this.GetKeyFromValue(value);
 						dictionary2.Remove(keyFromValue);
 					}
-					num2 += dictionary2.Count;
+					remainingCount += dictionary2.Count;
 				}
 				// Count is recomputed from what remains rather than decremented.
-				KeyedObjectCache<K, V>.Count = num2;
+				KeyedObjectCache<K, V>.Count = remainingCount;
 			}
 		}
 

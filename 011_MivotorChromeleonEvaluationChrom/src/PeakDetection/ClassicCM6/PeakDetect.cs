@@ -332,12 +332,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         time = m_SignalTimeAxisMin;
       }
-      int num = m_Signal.IndexAtOrBefore(time + TIME_EPSILON());
-      double y = m_Signal[num].X;
-      double num2 = m_Signal[num].Y;
-      pd_parP.blLockStart = y;
+      int sampleIndex = m_Signal.IndexAtOrBefore(time + TIME_EPSILON());
+      double sampleTime = m_Signal[sampleIndex].X;
+      double sampleValue = m_Signal[sampleIndex].Y;
+      pd_parP.blLockStart = sampleTime;
       pd_parP.blLockEnd = m_SignalTimeAxisMax;
-      pd_parP.blLockLevel = (pd_parP.blLockAct = num2);
+      pd_parP.blLockLevel = (pd_parP.blLockAct = sampleValue);
       pd_parP.blLockFirst = true;
       // Scans only settings after the current one and before the end of the time axis; the first
       // Start or AreaToInfinity lock ends the window.
@@ -359,12 +359,12 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       // baseline never lies above the signal from here to the end.
       if (lockCode == LockBaseline.AtGlobalMinimum)
       {
-        for (num++; num < m_SignalCount; num++)
+        for (sampleIndex++; sampleIndex < m_SignalCount; sampleIndex++)
         {
-          num2 = m_Signal[num].Y;
-          if (num2 < pd_parP.blLockLevel)
+          sampleValue = m_Signal[sampleIndex].Y;
+          if (sampleValue < pd_parP.blLockLevel)
           {
-            pd_parP.blLockLevel = num2;
+            pd_parP.blLockLevel = sampleValue;
           }
         }
       }
@@ -511,8 +511,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
         double? retentionTime = detectionSetting.RetentionTime.Value;
-        double num = retentionTime.Value;
-        if (!(num > time))
+        double settingTime = retentionTime.Value;
+        if (!(settingTime > time))
         {
           DetectionParameterName parameterName = detectionSetting.ParameterName;
           DetectionParameterName detectionParameterName = parameterName;
@@ -546,8 +546,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
         double? retentionTime = detectionSetting.RetentionTime.Value;
-        double num = retentionTime.Value;
-        if (!(num > time))
+        double settingTime = retentionTime.Value;
+        if (!(settingTime > time))
         {
           DetectionParameterName parameterName = detectionSetting.ParameterName;
           DetectionParameterName detectionParameterName = parameterName;
@@ -572,35 +572,35 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     /// </summary>
     private double GetInhibitOnTime(double firsttime, double time)
     {
-      bool flag = false;
-      double num = firsttime;
+      bool inhibitOn = false;
+      double inhibitOnTime = firsttime;
       int i = 0;
       while (i < pd_parP.parList.Count)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
         double? retentionTime = detectionSetting.RetentionTime.Value;
-        double num2 = retentionTime.Value;
-        if (!(num2 > time))
+        double settingTime = retentionTime.Value;
+        if (!(settingTime > time))
         {
           if (detectionSetting.ParameterName == DetectionParameterName.IntegrationOff)
           {
             retentionTime = detectionSetting.RetentionTime.Value;
-            num = retentionTime.Value;
+            inhibitOnTime = retentionTime.Value;
           }
           else if (detectionSetting.ParameterName == DetectionParameterName.InhibitIntegration)
           {
             double? parameterValue = detectionSetting.ParameterValue.Value;
             if ((int)parameterValue.Value == 1)
             {
-              flag = true;
+              inhibitOn = true;
             }
             else
             {
-              if (flag)
+              if (inhibitOn)
               {
-                num = detectionSetting.RetentionTime.Value.Value;
+                inhibitOnTime = detectionSetting.RetentionTime.Value.Value;
               }
-              flag = false;
+              inhibitOn = false;
             }
           }
           i++;
@@ -608,13 +608,13 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
         }
         break;
       }
-      if (num < firsttime)
+      if (inhibitOnTime < firsttime)
       {
-        num = firsttime;
+        inhibitOnTime = firsttime;
       }
-      if (!flag)
+      if (!inhibitOn)
       {
-        return num;
+        return inhibitOnTime;
       }
       return time;
     }
@@ -626,20 +626,20 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     /// </summary>
     private double GetInhibitOffTime(double lasttime, double time)
     {
-      bool flag = false;
-      double num = lasttime;
+      bool inhibitOn = false;
+      double inhibitOffTime = lasttime;
       int i = 0;
       while (i < pd_parP.parList.Count)
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
         double? retentionTime = detectionSetting.RetentionTime.Value;
-        double num2 = retentionTime.Value;
-        if (!(num2 > time))
+        double settingTime = retentionTime.Value;
+        if (!(settingTime > time))
         {
           if (detectionSetting.ParameterName == DetectionParameterName.InhibitIntegration)
           {
             double? parameterValue = detectionSetting.ParameterValue.Value;
-            flag = ((int)parameterValue.Value == 1);
+            inhibitOn = ((int)parameterValue.Value == 1);
           }
           i++;
           continue;
@@ -652,15 +652,15 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         IDetectionSetting detectionSetting2 = pd_parP.parList[i];
         double? retentionTime = detectionSetting2.RetentionTime.Value;
-        double num3 = retentionTime.Value;
-        if (num3 > lasttime)
+        double settingTime = retentionTime.Value;
+        if (settingTime > lasttime)
         {
           break;
         }
         if (detectionSetting2.ParameterName == DetectionParameterName.IntegrationOff)
         {
           retentionTime = detectionSetting2.RetentionTime.Value;
-          num = retentionTime.Value;
+          inhibitOffTime = retentionTime.Value;
           break;
         }
         if (detectionSetting2.ParameterName == DetectionParameterName.InhibitIntegration)
@@ -668,14 +668,14 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
           double? parameterValue = detectionSetting2.ParameterValue.Value;
           if ((int)parameterValue.Value == 1)
           {
-            num = detectionSetting2.RetentionTime.Value.Value;
+            inhibitOffTime = detectionSetting2.RetentionTime.Value.Value;
             break;
           }
         }
       }
-      if (!flag)
+      if (!inhibitOn)
       {
-        return num;
+        return inhibitOffTime;
       }
       return time;
     }
@@ -692,8 +692,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         IDetectionSetting detectionSetting = pd_parP.parList[i];
         double? retentionTime = detectionSetting.RetentionTime.Value;
-        double num = retentionTime.Value;
-        if (!(num > leftTime))
+        double settingTime = retentionTime.Value;
+        if (!(settingTime > leftTime))
         {
           if (detectionSetting.ParameterName == DetectionParameterName.InhibitIntegration)
           {
@@ -709,8 +709,8 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       {
         IDetectionSetting detectionSetting2 = pd_parP.parList[i];
         double? retentionTime = detectionSetting2.RetentionTime.Value;
-        double num2 = retentionTime.Value;
-        if (num2 > rightTime)
+        double settingTime = retentionTime.Value;
+        if (settingTime > rightTime)
         {
           break;
         }
@@ -770,39 +770,39 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     private void SetInhibitRange(double start, double end)
     {
       int i = 0;
-      bool flag = false;
-      bool flag2 = false;
-      bool flag3 = false;
+      bool inhibitOn = false;
+      bool addOnAtStart = false;
+      bool addOffAtEnd = false;
       for (i = 0; i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= start; i++)
       {
         if (pd_parP.parList[i].ParameterName == DetectionParameterName.InhibitIntegration)
         {
           double? parameterValue = pd_parP.parList[i].ParameterValue.Value;
-          flag = ((int)parameterValue.Value == 1);
+          inhibitOn = ((int)parameterValue.Value == 1);
         }
       }
-      if (!flag)
+      if (!inhibitOn)
       {
-        flag2 = true;
+        addOnAtStart = true;
       }
       for (; i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= end; i++)
       {
         if (pd_parP.parList[i].ParameterName == DetectionParameterName.InhibitIntegration)
         {
           double? parameterValue = pd_parP.parList[i].ParameterValue.Value;
-          flag = ((int)parameterValue.Value == 1);
+          inhibitOn = ((int)parameterValue.Value == 1);
         }
       }
-      if (!flag)
+      if (!inhibitOn)
       {
-        flag3 = true;
+        addOffAtEnd = true;
       }
-      bool flag4;
+      bool matchFound;
       // Removes one matching entry per pass and rescans, because removing while indexing would
       // skip the next entry.
       do
       {
-        flag4 = false;
+        matchFound = false;
         int j;
         for (j = 0; j < pd_parP.parList.Count; j++)
         {
@@ -812,22 +812,22 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
             double? retentionTime = detectionSetting.RetentionTime.Value;
             if (retentionTime.Value > start && pd_parP.parList[j].RetentionTime.Value.Value <= end)
             {
-              flag4 = true;
+              matchFound = true;
               break;
             }
           }
         }
-        if (flag4)
+        if (matchFound)
         {
           pd_parP.parList.Remove(pd_parP.parList[j]);
         }
       }
-      while (flag4);
-      if (flag2)
+      while (matchFound);
+      if (addOnAtStart)
       {
         InsertInhibitOnTime(start);
       }
-      if (flag3)
+      if (addOffAtEnd)
       {
         InsertInhibitOffTime(end);
       }
@@ -839,16 +839,16 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     private LockBaseline BlLockStatus(double time)
     {
       LockBaseline result = LockBaseline.Off;
-      int num = 0;
-      while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
+      int i = 0;
+      while (i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= time)
       {
-        IDetectionSetting detectionSetting = pd_parP.parList[num];
+        IDetectionSetting detectionSetting = pd_parP.parList[i];
         if (detectionSetting.ParameterName == DetectionParameterName.LockBaseline)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           result = (LockBaseline)(int)parameterValue.Value;
         }
-        num++;
+        i++;
       }
       return result;
     }
@@ -859,16 +859,16 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     private RiderSkimming RiderSkimMode(double time)
     {
       RiderSkimming result = RiderSkimming.TangentialAtLowerPeakEnd;
-      int num = 0;
-      while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
+      int i = 0;
+      while (i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= time)
       {
-        IDetectionSetting detectionSetting = pd_parP.parList[num];
+        IDetectionSetting detectionSetting = pd_parP.parList[i];
         if (detectionSetting.ParameterName == DetectionParameterName.RiderSkimming)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           result = (RiderSkimming)(int)parameterValue.Value;
         }
-        num++;
+        i++;
       }
       return result;
     }
@@ -880,16 +880,16 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     private bool AreRiderUpsAllowed(double time)
     {
       bool result = true;
-      int num = 0;
-      while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
+      int i = 0;
+      while (i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= time)
       {
-        IDetectionSetting detectionSetting = pd_parP.parList[num];
+        IDetectionSetting detectionSetting = pd_parP.parList[i];
         if (detectionSetting.ParameterName == DetectionParameterName.FrontRidersToMainPeak)
         {
           double? parameterValue = detectionSetting.ParameterValue.Value;
           result = ((int)parameterValue.Value == 0);
         }
-        num++;
+        i++;
       }
       return result;
     }
@@ -902,10 +902,10 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
     {
       areaReject = 0.0;
       heightReject = 0.0;
-      int num = 0;
-      while (num < pd_parP.parList.Count && pd_parP.parList[num].RetentionTime.Value.Value <= time)
+      int i = 0;
+      while (i < pd_parP.parList.Count && pd_parP.parList[i].RetentionTime.Value.Value <= time)
       {
-        IDetectionSetting detectionSetting = pd_parP.parList[num];
+        IDetectionSetting detectionSetting = pd_parP.parList[i];
         if (detectionSetting.ParameterName == DetectionParameterName.MaximumAreaReject)
         {
           areaReject = detectionSetting.ParameterValue.Value.Value;
@@ -914,7 +914,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
         {
           heightReject = detectionSetting.ParameterValue.Value.Value;
         }
-        num++;
+        i++;
       }
       return areaReject != 0.0 || heightReject != 0.0;
     }

@@ -252,7 +252,7 @@ namespace Brimerel.TriPlusII.Utilities
         /// <returns></returns>
         public static T Load<T>(IntPtr handle) where T : class, new()
         {
-            T obj2 = new T();
+            T data = new T();
             FileStream fileStream = null;
             try
             {
@@ -263,10 +263,10 @@ namespace Brimerel.TriPlusII.Utilities
                 int expectedSize = Deserialize<int>(dataBuffer);
                 byte[] inDataBuffer = new byte[expectedSize];
                 fileStream.Read(inDataBuffer, 0, inDataBuffer.Length);
-                obj2 = Deserialize<T>(inDataBuffer);
-                if (obj2 == null)
+                data = Deserialize<T>(inDataBuffer);
+                if (data == null)
                 {
-                    obj2 = new T();
+                    data = new T();
                 }
             }
             catch (Exception ex)
@@ -278,7 +278,7 @@ namespace Brimerel.TriPlusII.Utilities
                 if (fileStream != null)
                     fileStream.SafeFileHandle.SetHandleAsInvalid();
             }
-            return obj2;
+            return data;
         }
 
         public static int GetNumberOfBytesInStream<T>(object data)

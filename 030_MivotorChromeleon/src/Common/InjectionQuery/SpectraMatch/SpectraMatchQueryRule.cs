@@ -299,7 +299,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       }
       else
       {
-        bool flag = false;
+        bool isDiscrete = false;
         INumericValue numericValue = value.NumericValue;
         if (numericValue != null)
         {
@@ -309,8 +309,8 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           formatInfo.CultureInvariant = cultureInvariant;
           ITypeNumeric chromeleonType = numericValue.ChromeleonType as ITypeNumeric;
           if (chromeleonType != null && numericValue.Value.HasValue && chromeleonType.DiscreteValues.Find(numericValue.Value.Value) != null)
-            flag = true;
-          if (flag)
+            isDiscrete = true;
+          if (isDiscrete)
             return StringHelper.Quote(numericValue.ToString(formatInfo));
           else
             return numericValue.ToString(formatInfo);
@@ -341,20 +341,20 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
     private string GetFormattedRule(bool cultureInvariant, IReportObject context)
     {
       CultureInfo cultureInfo = cultureInvariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture;
-      int num = 1;
+      int valuePosition = 1;
       StringBuilder stringBuilder = new StringBuilder();
       switch (this.Comparison)
       {
         case ComparisonOperator.Any:
-          num = 1;
+          valuePosition = 1;
           // Any joins one equality per value with " | ", e.g. values A and B give (v = "A" | v =
           // "B"); with no values the result is "()".
           foreach (QueryValue queryValue in (IEnumerable<QueryValue>) this.Values)
           {
             stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} = {1}", (object) this.GetFormattedVariable(context), (object) SpectraMatchQueryRule.GetFormattedValue(queryValue, cultureInvariant, context));
-            if (num < Enumerable.Count<QueryValue>(this.Values))
+            if (valuePosition < Enumerable.Count<QueryValue>(this.Values))
               stringBuilder.Append(" | ");
-            ++num;
+            ++valuePosition;
           }
           break;
         case ComparisonOperator.Between:
@@ -405,35 +405,35 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
           stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} <> {1}", (object) this.GetFormattedVariable(context), (object) SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context));
           break;
         case ComparisonOperator.NotAny:
-          num = 1;
+          valuePosition = 1;
           // NotAny joins one inequality per value with " & ", so a match must differ from every
           // value.
           foreach (QueryValue queryValue in (IEnumerable<QueryValue>) this.Values)
           {
             stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} <> {1}", (object) this.GetFormattedVariable(context), (object) SpectraMatchQueryRule.GetFormattedValue(queryValue, cultureInvariant, context));
-            if (num < Enumerable.Count<QueryValue>(this.Values))
+            if (valuePosition < Enumerable.Count<QueryValue>(this.Values))
               stringBuilder.Append(" & ");
-            ++num;
+            ++valuePosition;
           }
           break;
         case ComparisonOperator.NotEmpty:
           stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} <> \"\"", (object) this.GetFormattedVariable(context));
           break;
         case ComparisonOperator.EndsWith:
-          string text1 = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
-          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} ends with {1}", (object) this.GetFormattedVariable(context), (object) text1);
+          string endsWithValue = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
+          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} ends with {1}", (object) this.GetFormattedVariable(context), (object) endsWithValue);
           break;
         case ComparisonOperator.NotEndWith:
-          string text2 = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
-          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} does not end with {1}", (object) this.GetFormattedVariable(context), (object) text2);
+          string notEndWithValue = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
+          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} does not end with {1}", (object) this.GetFormattedVariable(context), (object) notEndWithValue);
           break;
         case ComparisonOperator.StartsWith:
-          string text3 = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
-          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} starts with {1}", (object) this.GetFormattedVariable(context), (object) text3);
+          string startsWithValue = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
+          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} starts with {1}", (object) this.GetFormattedVariable(context), (object) startsWithValue);
           break;
         case ComparisonOperator.NotStartWith:
-          string text4 = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
-          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} does not start with {1}", (object) this.GetFormattedVariable(context), (object) text4);
+          string notStartWithValue = SpectraMatchQueryRule.GetFormattedValue(this.Values[0], cultureInvariant, context);
+          stringBuilder.AppendFormat((IFormatProvider) cultureInfo, "{0} does not start with {1}", (object) this.GetFormattedVariable(context), (object) notStartWithValue);
           break;
       }
       // Comparisons not handled above, such as None, produce "()".
