@@ -61,7 +61,7 @@ namespace Mivotor.Chromeleon.Data
   /// </summary>
   public object Clone()
   {
-   var field = (ICustomField)(m_CustomField).Clone();
+   var field = (ICustomField)m_CustomField.Clone();
    var cloneable = m_Value as ICloneable;
    return new CustomFieldValue(field, cloneable != null ? (IValue)cloneable.Clone() : m_Value);
   }

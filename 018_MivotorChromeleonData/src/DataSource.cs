@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.Data
                 m_Type = DataSourceType.Chromeleon7DataVault;
             }
 
-            Data.Settings = (DataVaultSettings)(settings).Clone();
+            Data.Settings = (DataVaultSettings)settings.Clone();
 
             // Move the node to the user supplied parent.
             MoveToInternal(-1, parent, ParentChildRelationType.DefaultXmlChild);

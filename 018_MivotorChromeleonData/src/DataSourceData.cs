@@ -23,7 +23,7 @@ namespace Mivotor.Chromeleon.Data
             : base(data, item)
         {
             // Deep copies, so edits on either data vault do not leak into the other.
-            m_GlobalCustomFields = (ICustomFieldCollection)(data.m_GlobalCustomFields).Clone();
+            m_GlobalCustomFields = (ICustomFieldCollection)data.m_GlobalCustomFields.Clone();
             Settings = data.Settings == null ? null : (DataVaultSettings)data.Settings.Clone();
             DatabaseProductName = data.DatabaseProductName;
             DatabaseProductVersion = data.DatabaseProductVersion;

@@ -249,7 +249,7 @@ namespace Mivotor.Chromeleon.Data
             // Each loaded item gets its own clone of the cached settings, so changes made to one
             // item's settings do not reach the mapper's cache or other items. They are there
             // before the item's row is read: the row's columns are bound to settings properties.
-            data.Settings = (DataVaultSettings)(Settings).Clone();
+            data.Settings = (DataVaultSettings)Settings.Clone();
 
             base.LoadData(item);
 

@@ -163,8 +163,8 @@ namespace Mivotor.Chromeleon.Data
                             deletedFiles += sequence.Injections.Count * injection.SpectralFields.Count;
                             deletedItems += sequence.Injections.Count * injection.MSRawItems.Count;
                             deletedFiles += sequence.Injections.Count * injection.MSRawItems.Count;
-                            deletedItems += sequence.Injections.Count * ((injection)).Children.CustomRawItems.Count;
-                            deletedFiles += sequence.Injections.Count * ((injection)).Children.CustomRawItems.Count;
+                            deletedItems += sequence.Injections.Count * injection.Children.CustomRawItems.Count;
+                            deletedFiles += sequence.Injections.Count * injection.Children.CustomRawItems.Count;
                         }
                         else
                         {

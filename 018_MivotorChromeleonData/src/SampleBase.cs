@@ -1412,7 +1412,7 @@ namespace Mivotor.Chromeleon.Data
 					for (var i = 0; i < customFieldValues.Count; i++)
 					{
 						var oldCustomFieldValue = customFieldValues[i];
-						var newCustomFieldValue = (CustomFieldValue)(oldCustomFieldValue).Clone();
+						var newCustomFieldValue = (CustomFieldValue)oldCustomFieldValue.Clone();
 						customFieldValues[i] = newCustomFieldValue;
 					}
 				}

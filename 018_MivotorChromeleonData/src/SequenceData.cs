@@ -130,8 +130,8 @@ namespace Mivotor.Chromeleon.Data
       ExtensibleSequenceData.OriginalItemId = System.Guid.Empty;
 
       // Deep copies of the collections, so edits on either item do not leak into the other.
-      m_InjectionFields = (IFieldCollection)(data.m_InjectionFields).Clone();
-      m_InjectionCustomFields = (ICustomFieldCollection)(data.m_InjectionCustomFields).Clone();
+      m_InjectionFields = (IFieldCollection)data.m_InjectionFields.Clone();
+      m_InjectionCustomFields = (ICustomFieldCollection)data.m_InjectionCustomFields.Clone();
 
       // clone sequence fields and field values
       m_SequenceCustomFields = new CustomFieldCollection();

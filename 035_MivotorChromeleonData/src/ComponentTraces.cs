@@ -319,7 +319,7 @@ namespace Mivotor.Chromeleon.Data
                 {
                     // The percent is taken of the chosen centre, which may be the extraction time
                     // rather than the retention time.
-                    halfW = (((rt) ?? 0) * width) / 100;
+                    halfW = ((rt ?? 0) * width) / 100;
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace Mivotor.Chromeleon.Data
             }
             else // Explicit extraction window of this component mass trace
             {
-                width = (window.ExtractionWindow.Value) ?? 0;
+                width = window.ExtractionWindow.Value ?? 0;
 
                 if (window.ExtractionWindowInterpretation == WindowInterpretation.RetentionTimeUnits)
                 {
@@ -336,7 +336,7 @@ namespace Mivotor.Chromeleon.Data
                 }
                 else if (window.ExtractionWindowInterpretation == WindowInterpretation.Percent)
                 {
-                    halfW = (((rt) ?? 0) * width) / 100;
+                    halfW = ((rt ?? 0) * width) / 100;
                 }
                 else
                 {

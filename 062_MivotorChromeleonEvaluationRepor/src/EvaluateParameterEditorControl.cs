@@ -139,7 +139,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories
             // button updates the model.
             if (rb.Checked)
             {
-                m_Model.SelectCategoryAndDefaultVariable((EvaluateParameterEditorViewModel.Category)(rb).Tag);
+                m_Model.SelectCategoryAndDefaultVariable((EvaluateParameterEditorViewModel.Category)rb.Tag);
                 OnParameterChanged();
             }
         }

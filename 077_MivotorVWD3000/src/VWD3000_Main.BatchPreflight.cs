@@ -118,7 +118,7 @@ namespace Mivotor.VWD3000
       bool[] wavelChanging = new bool[4]; 
       // Steps are processed in program order, so each check sees the lamp and wavelength state as
       // of that step.
-      var rc = ((args.SamplePreflight)).RunContext;
+      var rc = args.SamplePreflight.RunContext;
 
       foreach (IProgramStep step in rc.ProgramSteps)
       {

@@ -1151,7 +1151,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // toolStripButtonRefresh
             // 
             this.toolStripButtonRefresh.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButtonRefresh.Image = ((Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Update_16x16));
+            this.toolStripButtonRefresh.Image = Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Update_16x16;
             resources.ApplyResources(this.toolStripButtonRefresh, "toolStripButtonRefresh");
             this.toolStripButtonRefresh.Name = "toolStripButtonRefresh";
             this.toolStripButtonRefresh.Click += new System.EventHandler(this.toolStripButtonRefresh_Click);
@@ -1163,7 +1163,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // 
             // toolStripButtonReport
             // 
-            this.toolStripButtonReport.Image = ((Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.VersionComparisonReport_16x16));
+            this.toolStripButtonReport.Image = Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.VersionComparisonReport_16x16;
             resources.ApplyResources(this.toolStripButtonReport, "toolStripButtonReport");
             this.toolStripButtonReport.Name = "toolStripButtonReport";
             this.toolStripButtonReport.Click += new System.EventHandler(this.toolStripButtonReport_Click);
@@ -1220,7 +1220,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // toolStripButtonFiltering
             // 
             this.toolStripButtonFiltering.CheckOnClick = true;
-            this.toolStripButtonFiltering.Image = ((Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Filter_16x16));
+            this.toolStripButtonFiltering.Image = Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Filter_16x16;
             resources.ApplyResources(this.toolStripButtonFiltering, "toolStripButtonFiltering");
             this.toolStripButtonFiltering.Name = "toolStripButtonFiltering";
             this.toolStripButtonFiltering.Click += new System.EventHandler(this.toolStripButtonFiltering_Click);
@@ -1228,7 +1228,7 @@ namespace Mivotor.Chromeleon.UserManager.UserInterface.AdminAuditTrailView
             // toolStripButtonGrouping
             // 
             this.toolStripButtonGrouping.CheckOnClick = true;
-            this.toolStripButtonGrouping.Image = ((Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Group_16x16));
+            this.toolStripButtonGrouping.Image = Mivotor.Chromeleon.UserManager.UserInterface.Properties.Resources.Group_16x16;
             resources.ApplyResources(this.toolStripButtonGrouping, "toolStripButtonGrouping");
             this.toolStripButtonGrouping.Name = "toolStripButtonGrouping";
             this.toolStripButtonGrouping.Click += new System.EventHandler(this.toolStripButtonGrouping_Click);

@@ -245,7 +245,7 @@ namespace GC7890Driver
         public static InletDevice CreateDevice(IDDK ddk, InletConfig InletCfg, DeviceManager DeviceMgr)
         {
             // check if the inlet is installed
-            if (!((InletCfg.ExtendedConfiguration)).Installed)
+            if (!InletCfg.ExtendedConfiguration.Installed)
             {
                 // An inlet that is configured but not installed gets no device, so callers must
                 // handle a null result.
@@ -324,9 +324,9 @@ namespace GC7890Driver
             {
                 // create the inlet device (use itotal name for TopDevice because the name "Inlet" is already used for this virtual device to identify it in the hardware services!
                 m_DdkDevicePointer = base.CreateDevice(
-                    ((this.Config.ExtendedConfiguration)).DeviceName,
+                    this.Config.ExtendedConfiguration.DeviceName,
                     InletResources.HID_INLET_DEVICE,
-                    ((this.Config.ExtendedConfiguration)).InstalledOnInstrument
+                    this.Config.ExtendedConfiguration.InstalledOnInstrument
                     );
                 // The position strings are set after the device is created and before any symbol,
                 // because every symbol path below embeds m_StrPos.
@@ -528,7 +528,7 @@ namespace GC7890Driver
                     return (Config.ExtendedConfiguration.Location == config.ExtendedConfiguration.Location);
                 });
             // A missing or uninstalled inlet at this location makes the device incompatible.
-            if (inletConfig != null && ((inletConfig.ExtendedConfiguration)).Installed)
+            if (inletConfig != null && inletConfig.ExtendedConfiguration.Installed)
             {
                 // inlet is installed, compare parameters
                 compatible &= GC7890Helper.ConfigCompareHelper.CheckModelName(
@@ -587,7 +587,7 @@ namespace GC7890Driver
                 SymbolUnitTemperature,
                 null,
                 null,
-                m_DeviceManager.GetInstrumentMap(((this.Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             // The "Inlet[n]" paths use m_StrPos, which comes from the configured location.
             this.m_TempVal.CustomizeSymbol("GC_Status.Inlet[" + m_StrPos + "].Thermal.Actual");
@@ -605,7 +605,7 @@ namespace GC7890Driver
                 SymbolUnitTemperature,
                 null,
                 null,
-                m_DeviceManager.GetInstrumentMap(((Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             this.m_TempNom.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.Temperature.InitialValue",
@@ -669,7 +669,7 @@ namespace GC7890Driver
                 SymbolUnitPressure,
                 null,
                 null,
-                m_DeviceManager.GetInstrumentMap(((this.Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             this.m_PressVal.CustomizeSymbol("GC_Status.Inlet[" + m_StrPos + "].EPC.PressureActual");
 
@@ -685,7 +685,7 @@ namespace GC7890Driver
                 4,
                 SymbolUnitPressure,
                 null,null,
-                m_DeviceManager.GetInstrumentMap(((Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             this.m_PressNom.CustomizeSymbol(
                 String.Format("GC_Method.GC.Inlet[{0}].Setpoints.Pressure.InitialValue", m_StrPos),     
@@ -761,7 +761,7 @@ namespace GC7890Driver
                 SymbolUnitFlow,
                 null,
                 null,
-                m_DeviceManager.GetInstrumentMap(((this.Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(this.Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
 
             ///////
@@ -776,7 +776,7 @@ namespace GC7890Driver
                 3,
                 SymbolUnitFlow,
                 null, null,
-                m_DeviceManager.GetInstrumentMap(((Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             // The flow nominal and value get their instrument paths later in RefreshFlowProperty,
             // because those paths depend on the connected column index.
@@ -845,7 +845,7 @@ namespace GC7890Driver
                 SymbolUnitFlow,
                 null,
                 null,
-                m_DeviceManager.GetInstrumentMap(((Config.ExtendedConfiguration)).InstalledOnInstrument)
+                m_DeviceManager.GetInstrumentMap(Config.ExtendedConfiguration.InstalledOnInstrument)
                 );
             m_SeptumPurgeFlow.CustomizeSymbol(
                 "GC_Method.GC.Inlet[" + m_StrPos + "].Setpoints.SeptumPurgeFlow",

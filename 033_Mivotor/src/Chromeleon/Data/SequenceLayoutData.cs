@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Data
         {
             // The sample fields start as a copy of the layout's defaults, so editing them leaves
             // the defaults unchanged.
-            m_Fields = (IFieldCollection)(SequenceLayout.OriginalDefaultFieldCollection).Clone();
+            m_Fields = (IFieldCollection)SequenceLayout.OriginalDefaultFieldCollection.Clone();
             m_CustomFields = new CustomFieldCollection();
         }
 
@@ -55,8 +55,8 @@ namespace Mivotor.Chromeleon.Data
             m_MaxSamplesPerBracket = other.m_MaxSamplesPerBracket;
             m_MaxBrackets = other.m_MaxBrackets;
             m_NumberOfAlternatingBrackets = other.m_NumberOfAlternatingBrackets;
-            m_Fields = (IFieldCollection)(other.m_Fields).Clone();
-            m_CustomFields = (ICustomFieldCollection)(other.m_CustomFields).Clone();
+            m_Fields = (IFieldCollection)other.m_Fields.Clone();
+            m_CustomFields = (ICustomFieldCollection)other.m_CustomFields.Clone();
         }
 
         internal string TableLayout

@@ -177,8 +177,8 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 			// m_BackgroundPanel
 			// 
 			((Syncfusion.Windows.Forms.Tools.GradientPanel)(this.m_BackgroundPanel)).BackgroundColor = new Syncfusion.Drawing.BrushInfo(Syncfusion.Drawing.GradientStyle.ForwardDiagonal, System.Drawing.Color.WhiteSmoke, System.Drawing.Color.FromArgb(((int)(((byte)(231)))), ((int)(((byte)(243)))), ((int)(((byte)(255))))));
-			((this.m_BackgroundPanel)).Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
-			((this.m_BackgroundPanel)).BorderColor = System.Drawing.Color.Black;
+			this.m_BackgroundPanel.Border3DStyle = System.Windows.Forms.Border3DStyle.Etched;
+			this.m_BackgroundPanel.BorderColor = System.Drawing.Color.Black;
 			this.m_BackgroundPanel.Controls.Add(this.m_DiscoveryConnectionControl);
 			resources.ApplyResources(this.m_BackgroundPanel, "m_BackgroundPanel");
 			this.m_BackgroundPanel.Name = "m_BackgroundPanel";
