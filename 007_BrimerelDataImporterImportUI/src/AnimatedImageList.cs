@@ -69,7 +69,7 @@ namespace Brimerel.DataImporter.ImportUI
                 return;
             try
             {
-                treeView.BeginInvoke((() =>
+                treeView.BeginInvoke((Action)(() =>
                 {
                     if (!m_Updating || treeView.IsDisposed)
                         return;

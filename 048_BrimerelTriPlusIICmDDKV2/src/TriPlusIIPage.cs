@@ -66,8 +66,8 @@ namespace Brimerel.TriPlusII.CmDDKV2
                 // again.
                 IBlobDataId id = m_EditMethod.MethodData.CreateBlobDataId("Brimerel.TriPlus100LS.MethodData");
                 byte[] dataBytes = m_EditMethod.MethodData.GetBlobData(id);
-                // With no stored blob, or one that does not deserialize, the current m_MethodData
-                // is kept, which is empty for a new method.
+                // With no stored blob, the current m_MethodData is kept, which is empty for a new
+                // method.
                 if (dataBytes != null)
                 {
                     m_MethodData = MethodUtility.Deserialize<TriPlusIIMethodData>(dataBytes) ?? m_MethodData;

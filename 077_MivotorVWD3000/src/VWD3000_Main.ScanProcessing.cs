@@ -268,7 +268,7 @@ namespace Mivotor.VWD3000
                         m_scanCur.Add(Spec.WavelengthMaximum, 1, 0, 0, 1);
                     }
 
-                    // sometimes, crosscal delets first point of the scan
+                    // sometimes, crosscal deletes the first point of the scan
                     if (m_scanCur.Count != m_scanBL.Count)
                         throw new Exception(Resources.ScanSize_differs);
 

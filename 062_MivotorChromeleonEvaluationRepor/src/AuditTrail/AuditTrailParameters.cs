@@ -39,7 +39,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.AuditTrail
                 double time;
 
                 // search based on time
-                if(double.TryParse(arguments[0], NumberStyles.Float | NumberStyles.AllowThousands, localization.NumberFormat, out time))
+                if(double.TryParse(arguments[0], NumberStyles.Float | NumberStyles.AllowThousands,
+                                   localization.NumberFormat, out time))
                 {
                     Time = time;
 

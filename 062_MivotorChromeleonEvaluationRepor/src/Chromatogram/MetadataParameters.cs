@@ -26,7 +26,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                     IMetadataItem metadataItem = metadataItems.FirstOrDefault(i => string.Equals(i.ShortName, Name,
                                                                                                  StringComparison.OrdinalIgnoreCase));
                     if (metadataItem != null)
+                    {
                         return metadataItem.Unit.Quote();
+                    }
                 }
             }
             return base.GetUnitFormula(call);

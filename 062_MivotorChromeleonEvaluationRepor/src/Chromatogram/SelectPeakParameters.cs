@@ -144,7 +144,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
                 {
                     double val = 0;
                     // Uses localization.NumberFormat, matching ToArgumentStrings.
-                    if (double.TryParse(argument[index], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, localization.NumberFormat, out val))
+                    if (double.TryParse(argument[index], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                                        localization.NumberFormat, out val))
                     {
                         return val;
                     }

@@ -71,7 +71,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             {
                 double retentionTime = 0;
 
-                if (double.TryParse(arguments[0], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, localization.NumberFormat, out retentionTime))
+                if (double.TryParse(arguments[0], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                                    localization.NumberFormat, out retentionTime))
                 {
                     expectedParameters = 1;
 

@@ -57,8 +57,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
         {
             if (m_Parameters != null)
             {
-                // The designer range allows only whole numbers from 1 but goes beyond the int range,
-                // so the value is capped before the cast.
+                // The designer range allows only whole numbers from 1 but goes beyond the int
+                // range, so the value is capped before the cast.
                 m_Parameters.TraceNumber = (int)Math.Min(m_TraceNoNumericUpDown.Value, int.MaxValue);
             }
         }

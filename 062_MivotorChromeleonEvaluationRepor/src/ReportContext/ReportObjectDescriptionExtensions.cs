@@ -280,7 +280,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
       IEnumerable<IReportVariableDescription> variableDescriptions = ImportedPeakReportCategory.CreateGroupedVariableDescriptions("peak_imported", injection);
       // Groups whose descriptions contain no variables are dropped, so empty imported groups are
       // not offered.
-      target.AddVariableDescriptions(variableDescriptions.Where<IReportVariableDescription>((d => d.ReturnObjectDescription.Variables.Any<IReportVariableDescription>())));
+      target.AddVariableDescriptions(variableDescriptions.Where<IReportVariableDescription>(d => d.ReturnObjectDescription.Variables.Any<IReportVariableDescription>()));
     }
 
     public static void AddImportedChromatogramCategory(this ReportObjectDescription target, IChromatogram chromatogram)

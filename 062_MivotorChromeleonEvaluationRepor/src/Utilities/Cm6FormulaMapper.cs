@@ -39,9 +39,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
                         ReplaceIdentifiers(node.LeftNode);
                         ReplaceIdentifiers(node.RightNode);
                     }
-                    // Parameters are visited for every node, so identifiers inside function
-                    // arguments are converted too; a bare identifier has its parameters visited
-                    // when it is replaced.
+                    // Parameters of every node but a bare identifier are visited here, so
+                    // identifiers inside function arguments are converted too;
+                    // ReplaceCurrentIdentifier visits those of a bare identifier, so each argument is
+                    // converted once.
                     if (node.Type != FormulaNodeType.Identifier)
                     {
                         ReplaceIdentifiersInParameters(node);

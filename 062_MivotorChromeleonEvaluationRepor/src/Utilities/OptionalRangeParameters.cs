@@ -49,8 +49,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
 
             if (argc >= 2)
             {
-                // HasRange stays false from SetToDefault unless both values parse; otherwise Start and
-                // End stay 0 and no range is written back.
+                // HasRange stays false from SetToDefault unless both values parse; otherwise Start
+                // and End stay 0 and no range is written back.
                 double val1, val2;
                 if (double.TryParse(arguments[start], NumberStyles.Float, localization.NumberFormat, out val1)
                     && double.TryParse(arguments[start + 1], NumberStyles.Float, localization.NumberFormat, out val2))

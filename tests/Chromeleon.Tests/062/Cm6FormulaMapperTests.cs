@@ -6,8 +6,8 @@ namespace Chromeleon.Tests.ReportCategories
     public class Cm6FormulaMapperTests
     {
         /// <summary>
-        /// The arguments of a function are converted once: a second pass found "smp" already
-        /// replaced and wrote at position -1.
+        /// The arguments of a function are converted once, so smp.sample_weight inside abs() becomes
+        /// injection.weight.
         /// </summary>
         [Fact]
         public void AVersion6NameInAFunctionArgument_IsConvertedOnce()

@@ -241,8 +241,8 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
             // A null result, or one with no recognised type and no error, is logged and
             // reported as an unknown error.
-            s_Log.ErrorFormat("Cleanup of XVault sequence '{0}' failed. Error :unknown", xVaultSequenceUri);
             error = string.Format("Cleanup of XVault sequence '{0}' failed. Error :unknown", xVaultSequenceUri);
+            s_Log.Error(error);
         }
 
         /// <summary>

@@ -29,6 +29,10 @@ namespace Brimerel.TriPlusII.Utilities
         /// when the call fails.
         /// </summary>
         private ServiceProxyUtility ServiceProxyUtility = new ServiceProxyUtility();
+        /// <summary>
+        /// What the validation calls return when the service cannot be reached or the call fails.
+        /// </summary>
+        private const string ValidationNotCompleted = "Method validation could not be completed.";
 
         #endregion
 
@@ -234,7 +238,7 @@ namespace Brimerel.TriPlusII.Utilities
                 return retValue;
             }
 
-            retValue = "Method validation could not be completed.";
+            retValue = ValidationNotCompleted;
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,
@@ -835,7 +839,7 @@ namespace Brimerel.TriPlusII.Utilities
                 return retValue;
             }
 
-            retValue = "Method validation could not be completed.";
+            retValue = ValidationNotCompleted;
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,
@@ -860,7 +864,7 @@ namespace Brimerel.TriPlusII.Utilities
                 return retValue;
             }
 
-            retValue = "Method validation could not be completed.";
+            retValue = ValidationNotCompleted;
             this.ServiceProxyUtility.UseChannelFactory(
                 channelFactory,
                 this.m_TimeOut,

@@ -138,13 +138,13 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
             // Unknown variables fall back to String, so they get string comparisons without Like
             // and NotLike.
             default:
-              comparisonOperators = QueryRuleBase.StringComparisons.Where<ComparisonOperator>((item =>
+              comparisonOperators = QueryRuleBase.StringComparisons.Where<ComparisonOperator>(item =>
               {
                 if (item != ComparisonOperator.Like)
                   return item != ComparisonOperator.NotLike;
                 else
                   return false;
-              }));
+              });
               break;
           }
         }

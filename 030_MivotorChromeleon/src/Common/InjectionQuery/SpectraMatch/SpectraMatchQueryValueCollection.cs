@@ -173,7 +173,7 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.SpectraMatch
       else
       {
         this.m_DeserializedValues.Clear();
-        foreach (ICmSerializationSource serializationSource in Enumerable.Where<ICmSerializationSource>(source.SubSources, (item => item.Name == "ValueItem")))
+        foreach (ICmSerializationSource serializationSource in Enumerable.Where<ICmSerializationSource>(source.SubSources, item => item.Name == "ValueItem"))
         {
           string serializedData;
           if (serializationSource.ReadString(string.Empty, out serializedData, false))
