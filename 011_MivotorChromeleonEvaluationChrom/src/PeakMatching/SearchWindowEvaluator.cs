@@ -218,7 +218,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching
 
                         // Return already calculated chromatogram from other injections if available.
                         // Standard injections are only relevant if we intentionally use only such
-                        if (mode != PreviousRetentionMode.StandardsOnly && !previousInjection.Is(SampleType.Standard))
+                        if (mode == PreviousRetentionMode.StandardsOnly && !previousInjection.Is(SampleType.Standard))
                         {
                             continue;
                         }

@@ -69,8 +69,8 @@ namespace Mivotor.Chromeleon.Common.Scheduler
                 var settingsTime = activeTrigger.StartBoundry.TimeOfDay;
                 var weeklyTrigger = activeTrigger as Weekly;
                 var weeklySchedule = weeklyTrigger.ScheduleType as ScheduleByWeek;
-                // The invariant culture fixes the week rule and the first day of the week, so week
-                // numbers do not depend on the server locale.
+                // The invariant culture fixes the first day of the week, so week numbers do not
+                // depend on the server locale.
                 var currentCulture = System.Globalization.CultureInfo.InvariantCulture;
                 var curWeekOfTheYear = GetWeekNumber(currentDateTime, currentCulture);
                 var nextday = (currentDateTime.TimeOfDay > settingsTime) ? 1 : 0;//like if current=09-10,saved=09-09,then initialize nextday=1 otherwise 0
@@ -169,9 +169,14 @@ namespace Mivotor.Chromeleon.Common.Scheduler
             return true;
         }
 
+        /// <summary>
+        /// Weeks are counted from DateTime.MinValue, not from New Year, so the difference of two week
+        /// numbers stays right across the end of a year.
+        /// </summary>
         private static int GetWeekNumber(DateTime currentDateTime, System.Globalization.CultureInfo currentCulture)
         {
-            return currentCulture.Calendar.GetWeekOfYear(currentDateTime, currentCulture.DateTimeFormat.CalendarWeekRule, currentCulture.DateTimeFormat.FirstDayOfWeek);
+            var daysIntoWeek = ((int)currentDateTime.DayOfWeek - (int)currentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
+            return (int)((currentDateTime.Ticks / TimeSpan.TicksPerDay - daysIntoWeek + 7) / 7);
         }
 
         /// <summary>

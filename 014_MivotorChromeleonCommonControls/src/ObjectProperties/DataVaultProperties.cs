@@ -192,7 +192,7 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
             // Check for disabled references
             if (m_Locked.Enabled && ConsoleProxy != null)
             {
-                // The Unlock check runs only while the vault is not locked; a failure disables the
+                // The Lock check runs only while the vault is not locked; a failure disables the
                 // box and keeps the reason as a tooltip, which OnMouseMove shows because a
                 // disabled control raises no hover events of its own.
                 var unlockResult = !DataVault.Locked ? ConsoleProxy.CanPerform(DataVault, DataItemAction.Lock) : null;

@@ -271,12 +271,12 @@ namespace Mivotor.Chromeleon.CommonControls.ObjectProperties
                     if (sequence.InstrumentUri != null)
                     {
                         IInstrument instrument = m_InstrumentAccess.GetInstrument(sequence.InstrumentUri);
-                        m_TextBoxInstrument.Text = instrument.UniqueName;
+                        m_TextBoxInstrument.Text = instrument != null ? instrument.UniqueName : null;
                         IRedirectInfo redirectInfo;
                         // An automatic connection is started only for a disconnected instrument on
                         // a sequence with a redirect URL. Only then is m_Instrument set, so
                         // FormDisposing unsubscribes and disconnects just that instrument.
-                        if (instrument.Connection == Progress.None
+                        if (instrument != null && instrument.Connection == Progress.None
                             && sequence.TryGetRedirectInfo(out redirectInfo)
                             && redirectInfo.RedirectUrl != null)
                         {

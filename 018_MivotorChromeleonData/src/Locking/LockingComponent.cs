@@ -278,6 +278,12 @@ namespace Mivotor.Chromeleon.Data.Locking
             {
                 return;
             }
+
+            foreach (IDataItem item in items)
+            {
+                AccessCheck.CheckPrivilege(item, "RevokeLock");
+            }
+
             ExceptionHandlerSynchronizer sync = new ExceptionHandlerSynchronizer();
             // No plain ids are passed; only the items themselves are revoked recursively.
             RevokeAction action = new RevokeAction(Enumerable.Empty<IDataItem>(), items, LockingIdentity, null, sync.OnError);

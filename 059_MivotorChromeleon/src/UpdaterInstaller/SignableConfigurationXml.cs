@@ -60,9 +60,9 @@ namespace Mivotor.Chromeleon.UpdaterInstaller
 				throw new ArgumentException("Configuration file signature is not valid");
 			}
 
-			// The file is read a second time for deserialization, so it is checked and then parsed
-			// in two separate reads.
-			return CreateFromXmlFile(fileName);
+			// The document whose signature was checked is the one deserialized; the file is not
+			// read a second time.
+			return CreateFromXmlString(xmlDocument.OuterXml);
 		}
 
 		/// <summary>Writes the XmlSerialized data to the specified file.</summary>

@@ -195,6 +195,23 @@ namespace Talrelor.Acquity.Driver.Tests
             }
         }
 
+        /// <summary>The pump and sampler have no channels; asking every module for channel data during a run must not fail the worker.</summary>
+        [Fact]
+        public void DemoRunAsksModulesWithoutChannelsForDataWithoutAnError()
+        {
+            InstrumentHost host = Start(512);
+            try
+            {
+                WaitFor(host, "Acquity.SystemState", "Ready");
+                host.RunProgram(AcquisitionProgram.Split('\n'));
+                Assert.DoesNotContain(host.AuditTrail, line => line.Contains("Exception in worker thread"));
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
         /// <summary>A system of the simulated network's fluorescence detector, whose spectra a spectrum writer takes.</summary>
         private const string LanConfiguration =
             "<Configuration><Driver ConfigVersion=\"3.3\" OperationMode=\"OperateOnRealSystem\" SystemPressureUnit=\"bar\">" +

@@ -5,6 +5,7 @@ using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.Implementation;
 using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection;
+using Mivotor.Chromeleon.Evaluation.Chromatogram.PeakMatching;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.UserInterface.CommonControls.ProcessingMethodControls.ProcessingMethodCreationWizard;
 using Xunit;
@@ -94,6 +95,48 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         }
 
         /// <summary>
+        /// With negative peaks detected and no baseline lock set, classic detection locks the baseline
+        /// on every sample, so the end of a peak in a valley below the baseline's start (on a falling
+        /// baseline) is no baseline point and the pair of peaks keeps one baseline (the lock used to
+        /// be dropped on every other sample, so the first peak ended on the baseline or not by the
+        /// sample it ended on).
+        /// </summary>
+        [Fact]
+        public void ClassicDetectionOfNegativePeaksKeepsTheBaselineLocked()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = m_Cache = new ItemCache();
+            var sequence = new Sequence("Run");
+            var injection = new Injection("Sample 1");
+            sequence.Injections.Add(injection);
+            injection.Status.Value = (double)InjectionStatus.Finished;
+            var method = new ProcessingMethod("Method", sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Classic };
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.RetentionTimeDetermination = RetentionTimeDetermination.Absolute;
+            var setting = method.DetectionSettings.CreateNew();
+            method.DetectionSettings.Add(setting);
+            setting.ParameterName = DetectionParameterName.DetectNegativePeaks;
+            setting.RetentionTime.Value = 0;
+            setting.ParameterValue.Value = (double)DetectNegativePeaks.On;
+            injection.ProcessingMethod = method;
+            var points = new DataPointList();
+            for (int i = 0; i <= 500; i++)
+            {
+                double time = i * 0.01, value = 15 - 2 * time + 0.02 * Math.Sin(i * 1.7);
+                foreach (double apex in new[] { 2.0, 2.4 })
+                    value += 100 * Math.Exp(-Math.Pow((time - apex) / 0.05, 2) / 2);
+                points.Add(new DataPoint(time, value));
+            }
+
+            IChromatogram chromatogram = new Signal(new NativeSignalReader(points, Metadata("UV_VIS_1")), injection).Chromatogram;
+
+            IPeak first = chromatogram.Peaks.Cast<IPeak>().First();
+            Assert.Equal(2.0, first.ApexPoint.X, 2);
+            IBaseline baseline = Assert.Single(chromatogram.Baselines);
+            Assert.DoesNotContain(Enumerable.Range(0, baseline.Count), k => baseline[k].X == first.EndPoint.X);
+        }
+
+        /// <summary>
         /// A processing method made as the processing method wizard (038) makes it and left at its
         /// defaults (detection, retention time determination, blank run subtraction, a new component's
         /// type) finds the peak and identifies it.
@@ -148,6 +191,40 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
         }
 
         /// <summary>
+        /// Smart detection with the void peak considered and a dead time of 2 min searches the void
+        /// volume from 1 to 3 min only (centred on the dead time), so a peak at 3.5 min on a falling
+        /// baseline is still integrated (the search used to run to 4 min, and the peak's integration
+        /// was inhibited).
+        /// </summary>
+        [Fact]
+        public void SmartDetectionSearchesTheVoidVolumeAroundTheDeadTime()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = m_Cache = new ItemCache();
+            var sequence = new Sequence("Run");
+            var injection = new Injection("Sample 1");
+            sequence.Injections.Add(injection);
+            injection.Status.Value = (double)InjectionStatus.Finished;
+            var method = new ProcessingMethod("Method", sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Smart };
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.RetentionTimeDetermination = RetentionTimeDetermination.Absolute;
+            method.SmartDetection.SmartDetectionSettings.First(setting => setting.ParameterName == SmartDetectionParameterName.ConsiderVoidPeak).ParameterValue.Value = 1;
+            method.DelayTimeSettings.DeadTime.Value = 2.0;
+            injection.ProcessingMethod = method;
+            var points = new DataPointList();
+            for (int i = 0; i <= 1000; i++)
+            {
+                double time = i * 0.01;
+                points.Add(new DataPoint(time, 10 - 0.5 * time + 0.02 * Math.Sin(i * 1.7) + 100 * Math.Exp(-Math.Pow((time - 3.5) / 0.05, 2) / 2)));
+            }
+
+            IChromatogram chromatogram = new Signal(new NativeSignalReader(points, Metadata("UV_VIS_1")), injection).Chromatogram;
+
+            IPeak peak = Assert.Single(chromatogram.Peaks);
+            Assert.InRange(peak.ApexPoint.X, 3.48, 3.52);
+        }
+
+        /// <summary>
         /// A new processing method takes the latest algorithm versions; its Smart (curvature-based)
         /// detection runs as of the method's Smart version, with that version's fixes.
         /// </summary>
@@ -187,6 +264,43 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.Tests
 
             Assert.Throws<InvalidOperationException>(() => batch.Dispose());
             Assert.False(DelayedChromatogramEvents.IsDelaying);
+        }
+
+        /// <summary>
+        /// A component that takes its expected retention time from the last previous run, with the
+        /// default mode (all injections), takes it from the nearest earlier run whatever its type: the
+        /// sample just before, not the standard before that.
+        /// </summary>
+        [Fact]
+        public void PreviousRetentionOfAllInjectionsTakesTheNearestSample()
+        {
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            ItemCache.Current = m_Cache = new ItemCache();
+            var sequence = new Sequence("Run");
+            var method = new ProcessingMethod("Method", sequence) { DetectionAlgorithm = DetectionAlgorithmMode.Classic };
+            method.BlankRunSubtraction.SubtractionMode = BlankRunSubtractionMode.NoBlankRunSubtraction;
+            method.RetentionTimeDetermination = RetentionTimeDetermination.Absolute;
+            IComponent component = method.Components.CreateComponent("Caffeine");
+            component.Retention.Time.Value = PeakTime;
+            component.Window.Width.Value = 0.3;
+            component.PreviousRetention.Enabled = true;
+            component.PreviousRetention.Option = PreviousRetentionOption.LastValue;
+            IChromatogram current = null;
+            foreach (var run in new[] { Tuple.Create(SampleType.Standard, 2.0), Tuple.Create(SampleType.Unknown, 2.1), Tuple.Create(SampleType.Unknown, 2.1) })
+            {
+                var injection = new Injection("Run " + sequence.Injections.Count);
+                sequence.Injections.Add(injection);
+                injection.Type.Value = (int)run.Item1;
+                injection.Status.Value = (double)InjectionStatus.Finished;
+                injection.InjectTime.Value = new DateTimeOffset(2024, 5, 6, 8, 0, 0, TimeSpan.Zero).AddMinutes(10 * sequence.Injections.Count);
+                injection.ProcessingMethod = method;
+                var points = new DataPointList();
+                for (int i = 0; i <= 500; i++)
+                    points.Add(new DataPoint(i * 0.01, 5 + 0.02 * Math.Sin(i * 1.7) + 100 * Math.Exp(-Math.Pow((i * 0.01 - run.Item2) / 0.05, 2) / 2)));
+                current = new Signal(new NativeSignalReader(points, Metadata("UV_VIS_1")), injection).Chromatogram;
+            }
+
+            Assert.Equal(2.1, new SearchWindowEvaluator.Context(current).GetExpectedRetentionTime(component).Value, 2);
         }
 
         private class ThrowingPublisher : IChromatogramEventsPublisher

@@ -13,6 +13,8 @@ using Mivotor.Chromeleon.Common.Scheduler.Exceptions;
 using Mivotor.Chromeleon.Common.UserManagement.AccessControl;
 using Mivotor.Chromeleon.Common.UserManagement.Core;
 using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Common.Serialization;
 using ProtoBuf;
 using Xunit;
 
@@ -41,6 +43,27 @@ namespace Mivotor.Chromeleon.Common.Tests
             Assert.Equal(LicenseError.Expired, expired.LicenseError);
             Assert.Equal(LicenseError.None, running.LicenseError);
             Assert.Equal(1, running.GrantedLicense[LicenseFeatures.SdkRuntime]);
+        }
+    }
+
+    public class SignatureUserTokenTests
+    {
+        [Fact]
+        public void LockedSignaturePasswordIsNotReportedAsRetired()
+        {
+            var user = new UserData { Name = "anna" };
+            user.SetSignaturePassword("Secret123!");
+            user.SignaturePassword.IsLocked = true;
+            LogonData.SetUnitTestUserMode(true, new UserDatabasePolicies());
+            try
+            {
+                var refusal = Assert.Throws<UserManagementException>(() => new SignatureUserToken(user, "Secret123!"));
+                Assert.Equal(UserManagementStatus.UserManagementException, refusal.ErrorCode);
+            }
+            finally
+            {
+                LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            }
         }
     }
 
@@ -226,6 +249,29 @@ namespace Mivotor.Chromeleon.Common.Tests
 
             Assert.True(search.Join(TimeSpan.FromSeconds(10)));
             Assert.False(moved);
+        }
+
+        [Fact]
+        public void BiweeklyTriggerMovesTwoWeeksOverTheYearEnd()
+        {
+            var trigger = new Weekly { StartBoundry = new DateTime(2025, 12, 24, 10, 0, 0), Enabled = true };
+            var schedule = (ScheduleByWeek)trigger.ScheduleType;
+            schedule.DaysOfWeek.None();
+            schedule.DaysOfWeek.Select(DayOfWeek.Wednesday);
+            schedule.WeeksInterval = 2;
+
+            Assert.True(StartBoundryUpdater.UpdateCyclicTrigger(trigger, new DateTime(2025, 12, 24, 10, 0, 5)));
+            Assert.Equal(new DateTime(2026, 1, 7, 10, 0, 0), trigger.StartBoundry);
+        }
+
+        [Fact]
+        public void ObjectHandleStatusSurvivesSerialization()
+        {
+            var handle = new TaskInstanceObjectHandle { ObjectHandleStatus = ObjectHandleStatus.Done };
+
+            var read = CmDataReader.DeserializeObjectFromCompressedData<TaskInstanceObjectHandle>(CmDataWriter.SerializeObjectToCompressedData(handle));
+
+            Assert.Equal(ObjectHandleStatus.Done, read.ObjectHandleStatus);
         }
 
         [Fact]

@@ -118,6 +118,30 @@ namespace Chromeleon.Tests.CommonControls
             Assert.Equal("first", ReadComment(sequenceUrl));
         }
 
+        [Fact]
+        public void TheStoredInstrumentOfASequenceIsShownWhenNoInstrumentServerReachesIt()
+        {
+            Uri sequenceUrl = CreateSequence();
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = ItemCache.GetItem<Sequence>(sequenceUrl);
+                sequence.Server = "pc1";
+                sequence.Instrument = "HPLC 1";
+                scope.Complete();
+            }
+
+            string shown = null;
+            DialogResult result = ShowProperties(sequenceUrl, dialog =>
+            {
+                shown = Find<TextBox>(dialog, "m_TextBoxInstrument").Text;
+                Find<Button>(dialog, "m_ButtonCancel").PerformClick();
+            });
+
+            Assert.Equal(DialogResult.Cancel, result);
+            Assert.Equal("HPLC 1", shown);
+        }
+
         /// <summary>The console's answers for the pages: every action may be done, no sequence is read-only.</summary>
         internal class Console : IConsoleProxy
         {

@@ -1,8 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Transactions;
 using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.UserManagement.Commands;
+using Mivotor.Chromeleon.Common.UserManagement.Core;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
+using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Data.Common.Replication.Contracts.Data;
 using Mivotor.Chromeleon.Data.Common.Replication.DataAccess;
 using Mivotor.Chromeleon.Data.DataTransfer;
@@ -173,6 +179,35 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                     ItemCache.Current = other;
                     LockingComponent.RequestLocks(new IDataItem[] { seen }, null);
                     Assert.Equal(LockableItemStates.Locked, seen.LockStatus.CurrentState);
+                }
+            }
+        }
+
+        [Fact]
+        public void ARecursiveRevoke_IsRefusedToAUserWithoutTheRevokeLockPrivilege()
+        {
+            Uri sequenceUrl = CreateSequence();
+            // A role with every privilege but that of revoking locks, and a user holding it.
+            var users = (ICmUserModule)typeof(DataVault).GetField("m_Users", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Vault);
+            var role = new Role("No revoking", Privileges.AllPrivileges.Where(privilege => privilege != Privileges.RevokeLock));
+            users.ManageRoles(new ManageRolesCommand { Create = new[] { role } });
+            var user = new UserData { Name = "anna", FullName = "Anna Lab" };
+            user.SetLogonPassword("Secret123!");
+            users.CreateUser(new CreateUserCommand { UserData = new FullUserData(user, null, new[] { role.Id }) });
+
+            using (m_Vault.OpenCache())
+            {
+                var sequence = ItemCache.GetItem<ISequence>(sequenceUrl);
+                LockingComponent.RequestLocks(new IDataItem[] { sequence }, null);
+                LogonData.DoLogoff();
+                LogonData.DoLogon("anna", "Secret123!", null, false);
+
+                using (m_Vault.OpenCache())
+                {
+                    var seen = ItemCache.GetItem<ISequence>(sequenceUrl);
+                    Assert.Throws<MissingPrivilegeException>(() => LockingComponent.RevokeLocksRecursive(new IDataItem[] { seen }));
+                    LockingComponent.RequestLocks(new IDataItem[] { seen }, null);
+                    Assert.Equal(LockableItemStates.LockedByOtherInstance, seen.LockStatus.CurrentState);
                 }
             }
         }

@@ -484,7 +484,7 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.ClassicCM6
       // Re-derived after every batch of settings: with negative-peak detection on and no lock
       // chosen, the lock is forced to Interval; otherwise the last explicitly set lock code is
       // restored, so a forced Interval never sticks once negative detection is off.
-      pd_parP.item.blockBlFL = (pd_parP.item.negDetFL && pd_parP.item.blockBlFL == LockBaseline.Off) ? LockBaseline.On : saveLockBlCode;
+      pd_parP.item.blockBlFL = (pd_parP.item.negDetFL && saveLockBlCode == LockBaseline.Off) ? LockBaseline.On : saveLockBlCode;
     }
 
     /// <summary>

@@ -71,9 +71,9 @@ namespace Mivotor.Chromeleon.Evaluation.Chromatogram.PeakDetection.CurvatureBase
 					// The range is centred on the dead time with half its width either side; with
 					// the run starting at 0 and a dead time of 2.0 it spans 1.0 to 3.0.
 					start = Math.Max(start + deadTime - (deadTime / 2.0), start);
-					// This uses the already shifted start, so the range is start plus one dead
-					// time, clipped to the end of the signal.
-					end = Math.Min(start + deadTime + (deadTime / 2.0), end);
+					// The end is taken from the signal start, not the shifted start, and clipped
+					// to the end of the signal.
+					end = Math.Min(signal[0].X + deadTime + (deadTime / 2.0), end);
 				}
 				else
 				{

@@ -206,12 +206,12 @@ public class SignatureUserToken : UserToken
                 UserManagementStatus.UserIsRetired);
         }
         // A locked signature password is reported with the user's combined string in the message,
-        // under the UserIsRetired status.
+        // under the general UserManagementException status, as no status names a lock.
         if (user.SignaturePassword.IsLocked)
         {
             throw new UserManagementException(
                 string.Format(CultureInfo.CurrentCulture, UserManagementResources.ERR_SIGNATURE_PASSWORD_IS_LOCKED, user.ToCombinedString()),
-                UserManagementStatus.UserIsRetired);
+                UserManagementStatus.UserManagementException);
         }
 
         // Only a fully successful check reaches this point and reports the correct password to

@@ -199,6 +199,11 @@ namespace Mivotor.Chromeleon.AdminServices.UserManagement.XmlModule.ExecCommands
 
             if (this.Command.SendMailToUser)
                 this.SendNotificationMail(originalUser, newLogonPassword, newSignaturePassword);
+            else if (this.Command.AutogeneratePassword)
+            {
+                this.m_Result.NewLogonPassword = newLogonPassword;
+                this.m_Result.NewSignaturePassword = newSignaturePassword;
+            }
         }
         //-----------------------------------------------------------------------------------------
         private void SendNotificationMail(FullUserData user, string newLogonPassword, string newSignaturePassword)

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.Common.Scheduler.Contracts.Data.SerializationAdapte
     /// Adapter that stores the handle status by its enum name.
     /// </summary>
     [CmDataContract(ContractName = "InstanceObjectHandleStatus")]
-    public class InstanceObjectHandleStatus
+    public class InstanceObjectHandleStatus : ICmSerializable
     {
         public InstanceObjectHandleStatus()
         {
