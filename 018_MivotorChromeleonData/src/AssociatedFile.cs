@@ -187,14 +187,14 @@ namespace Mivotor.Chromeleon.Data
         {
             base.WriteTo(target);
 
-            // Shortcuts serialize no content and no comment; on reading, a shortcut only points
-            // FileInfo at its path.
+            // Shortcuts serialize no content; on reading, a shortcut only points FileInfo at its
+            // path. The comment is written for both kinds.
             if (!Shortcut)
             {
                 byte[] data = GetData();
                 target.WriteString("FileData", Convert.ToBase64String(data));
-                target.WriteString(PropertyComment, Comment);
             }
+            target.WriteString(PropertyComment, Comment);
         }
 
         public string ShortcutPath

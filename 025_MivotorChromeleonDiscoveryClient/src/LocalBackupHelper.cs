@@ -49,8 +49,12 @@ namespace Mivotor.Chromeleon.Discovery.Client
         private static readonly string m_ReadFailed = "Failed to retrieve data from local cache file.";
         private static readonly string m_WriteFailed = "Failed to update local cache file.";
 
-        // Pseudo-random encryption key
-        private static DESCryptoServiceProvider m_DES = new DESCryptoServiceProvider();
+        // Fixed encryption key and vector, so every process and every run reads the file the others wrote
+        private static DESCryptoServiceProvider m_DES = new DESCryptoServiceProvider
+        {
+            Key = new byte[] { 0x3A, 0x91, 0x5C, 0xE7, 0x26, 0xB4, 0x0D, 0x78 },
+            IV = new byte[] { 0xC5, 0x1F, 0x83, 0x6A, 0xD2, 0x49, 0xBE, 0x17 }
+        };
 
         private static bool m_CacheInitialized = false;
 

@@ -65,9 +65,9 @@ namespace Mivotor.Common.Utilities
         ///<filterpriority>2</filterpriority>
         ~SingleProcessInstance()
         {
-            // Runs only if Dispose was not called; releases ownership so the mutex is not left
-            // abandoned.
-            Release();
+            // Runs only if Dispose was not called. The finalizer thread does not own the mutex and
+            // cannot release it, so only the handle is closed; the mutex ends with its last handle.
+            m_ProcessSync?.Close();
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Mivotor.Common.Utilities
         /// </summary>
         public void Dispose()
         {
-            // Release is idempotent, so Dispose and the finalizer cannot release twice.
+            // Release is idempotent, so a second Dispose does not release twice.
             Release();
             GC.SuppressFinalize(this);
         }

@@ -399,9 +399,9 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
          this.InstrumentAccess.InitializationComplete -= new EventHandler(this.OnInstrumentAccessInitializationComplete);
          this.InstrumentAccess.Instruments.ListChanged += new ListChangedEventHandler(this.OnInstrumentsListChanged);
 
-         // Initialized subscribers run while IsInitialized is still false.
-         this.m_InitializedManager.RaiseEvent(this);
+         // Initialized subscribers run once IsInitialized is true.
          this.IsInitialized = true;
+         this.m_InitializedManager.RaiseEvent(this);
       }
 
       /// <summary>

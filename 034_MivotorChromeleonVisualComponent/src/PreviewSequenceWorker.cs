@@ -80,12 +80,12 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_SerializedLayout = null;
             m_SerializationId = null;
             m_ProcedureUrl = procedureUrl;
-
-            // The event is set before the rack positions and start position are stored, so the
-            // worker may read their earlier values.
-            m_PreviewEvent.Set();
             m_RackPositions = rackPositions;
             m_StartPosition = startPosition;
+
+            // The event is set after every value of the request is stored, so the worker reads
+            // this request's values.
+            m_PreviewEvent.Set();
         }
 
         /// <summary>
@@ -100,10 +100,10 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             m_ProcedureUrl = null;
             m_SerializationId = id;
             m_SerializedLayout = serializedLayout;
-
-            m_PreviewEvent.Set();
             m_RackPositions = rackPositions;
             m_StartPosition = startPosition;
+
+            m_PreviewEvent.Set();
         }
     }
 }

@@ -1890,6 +1890,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             foreach (IProcedureSample procedureSample in samplesInCategory)
             {
                 string predefinedPosition = GetPredefinedPosition(procedureSample);
+                int firstInjectionOfSample = addedInjections.Count;
                 // NumberOfInjections is a double? added unchanged. The loop below runs while the
                 // injection number is at most that value.
                 context.RepeatedPositions.Add(procedureSample.NumberOfInjections.Value);
@@ -1910,7 +1911,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                 // are added to it.
                 AdjustInjectionCustomFields(addedInjections, context.Sequence);
 
-                foreach (var newInjection in addedInjections)
+                foreach (var newInjection in addedInjections.Skip(firstInjectionOfSample))
                 {
                     context.Sequence.Injections.Add(newInjection);
                 }
@@ -1933,6 +1934,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
             foreach (IProcedureSample procedureSample in alternatingBrackets)
             {
                 string predefinedPosition = GetPredefinedPosition(procedureSample);
+                int firstInjectionOfSample = addedInjections.Count;
                 context.RepeatedPositions.Add(procedureSample.NumberOfInjections.Value);
 
                 for (int injectionNumber = 1;
@@ -1946,7 +1948,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures
                     addedInjections.Add(injection);
                 }
                 AdjustInjectionCustomFields(addedInjections, context.Sequence);
-                foreach (var newInjection in addedInjections)
+                foreach (var newInjection in addedInjections.Skip(firstInjectionOfSample))
                 {
                     context.Sequence.Injections.Add(newInjection);
                 }

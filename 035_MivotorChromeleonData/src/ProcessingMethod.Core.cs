@@ -96,9 +96,9 @@ namespace Mivotor.Chromeleon.Data
             // fromPM is dereferenced without a null check, so the source must be a
             // ProcessingMethod and not only an IProcessingMethod.
             var fromPM = processingMethod as ProcessingMethod;
+            (processingMethod as DataItem).AssureAllDataLoaded();
             var baseData = ((DataItem) processingMethod).BaseData;
 
-            (processingMethod as DataItem).AssureAllDataLoaded();
             Data = (ProcessingMethodData) baseData.Copy(this);
             Data.InitializePass1(this, fromPM.Data);
             MoveToInternal(-1, parent, ParentChildRelationType.Completion);

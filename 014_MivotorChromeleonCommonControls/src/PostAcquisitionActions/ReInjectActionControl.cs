@@ -96,9 +96,12 @@ namespace Mivotor.Chromeleon.CommonControls.PostAcquisitionActions
 
         private void m_cbaPrevious_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // This also runs when the index is set in SetUpControl, which can write the block or
-            // injection type even while another radio button is selected.
-            Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.RepeatFromMostRecentBlock : IRCReinjectionType.RepeatFromMostRecentInjection;
+            // This also runs when the index is set in SetUpControl, so the block or injection type
+            // is written only while the previous radio button is selected.
+            if (m_rbaFirstPrev.Checked)
+            {
+                Action.ReinjectionType = m_cbaPrevious.SelectedIndex == 0 ? IRCReinjectionType.RepeatFromMostRecentBlock : IRCReinjectionType.RepeatFromMostRecentInjection;
+            }
         }
 
         private void m_cbaInjectionType_SelectedIndexChanged(object sender, EventArgs e)

@@ -18,25 +18,23 @@ namespace Mivotor.Chromeleon.Data.Replication
             }
 
             m_OrderedAdapters = new List<CacheItemMapper>();
-            // Only the keys are needed for the fallback loop; the folder cases return first.
+            // Only the keys are needed for the loop that adds the remaining mappers.
             var itemAdapters = dbItemAdapters.Keys;
             
-            // When a Folder mapper exists it is the only mapper used, and all others are ignored.
+            // A Folder mapper comes first.
             if ( dbItemAdapters.ContainsKey(ItemTypeId.Folder))
             {
                 m_OrderedAdapters.Add( dbItemAdapters[ ItemTypeId.Folder ] );                
-                return;
             }
 
-            // Without Folder, a PvmFolder mapper likewise becomes the sole entry.
+            // A PvmFolder mapper comes next.
             if ( dbItemAdapters.ContainsKey( ItemTypeId.PvmFolder ) )
             {
                 m_OrderedAdapters.Add( dbItemAdapters[ ItemTypeId.PvmFolder] );
-                return;
             }
 
-            // Reached only when neither folder type is present, so those cases never actually
-            // match; order follows the dictionary enumeration, which is not guaranteed.
+            // All other mappers follow the folders; their order follows the dictionary
+            // enumeration, which is not guaranteed.
             foreach ( var itemAdapter in itemAdapters )
             {
                 switch ( itemAdapter )

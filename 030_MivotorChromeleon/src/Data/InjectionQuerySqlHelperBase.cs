@@ -237,13 +237,13 @@ namespace Mivotor.Chromeleon.Data
                 case ComparisonOperator.Greater:
                     m_SqlComparsion = ">";
 
-                    // Truncating to millisecond 0 for Greater and GreaterEqual sets the bound at
-                    // the start of that second.
+                    // Greater sets the bound at millisecond 999 of the given second, past every
+                    // time that Equal finds; GreaterEqual sets it at the start of that second.
                     if (m_QueryRule.Values[0].RealValue is DateTime)
                     {
                         var valu = (DateTime)m_QueryRule.Values[0].RealValue;
                         //the time in chromeleon is not correct, so we need recreate the datetime
-                        m_Values.Add(new DateTime(valu.Year, valu.Month, valu.Day, valu.Hour, valu.Minute, valu.Second, 0));
+                        m_Values.Add(new DateTime(valu.Year, valu.Month, valu.Day, valu.Hour, valu.Minute, valu.Second, 999));
                     }
                     else
                     {
@@ -269,13 +269,14 @@ namespace Mivotor.Chromeleon.Data
                 case ComparisonOperator.Less:
                     m_SqlComparsion = "<";
 
-                    // Less and LessEqual set the bound at millisecond 999 of the given second, so
-                    // 10:15:30.200 becomes 10:15:30.999.
+                    // Less sets the bound at millisecond 0 of the given second, before every time
+                    // that Equal finds; LessEqual sets it at millisecond 999, so 10:15:30.200
+                    // becomes 10:15:30.999.
                     if (m_QueryRule.Values[0].RealValue is DateTime)
                     {
                         var valu = (DateTime)m_QueryRule.Values[0].RealValue;
                         //the time in chromeleon is not correct, so we need recreate the datetime
-                        m_Values.Add(new DateTime(valu.Year, valu.Month, valu.Day, valu.Hour, valu.Minute, valu.Second, 999));
+                        m_Values.Add(new DateTime(valu.Year, valu.Month, valu.Day, valu.Hour, valu.Minute, valu.Second, 0));
                     }
                     else
                     {

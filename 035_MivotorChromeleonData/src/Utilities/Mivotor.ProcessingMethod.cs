@@ -505,10 +505,9 @@ namespace Mivotor.Chromeleon.Data.Utilities
             s_FileHeaderInfoMap.Add(
                     ((IRawDataItem)msRawItem).FileId,
                     GetFileHeaderInfoCore(msRawItem));
+          // The read stays under the lock, as another thread may be adding an entry meanwhile.
+          return s_FileHeaderInfoMap[((IRawDataItem)msRawItem).FileId].DefaultFilter;
         }
-        // The read happens after the lock is released; the entry is never removed in the shown
-        // code, so the key added above is still present.
-        return s_FileHeaderInfoMap[((IRawDataItem)msRawItem).FileId].DefaultFilter;
       }
       return GetFileHeaderInfoCore(msRawItem).DefaultFilter;
     }

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.CommonControls.PostAcquisitionActions;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Mivotor.Chromeleon.Common.UserManagement.Logon;
 using Xunit;
 
 namespace Chromeleon.Tests.CommonControls
@@ -20,6 +22,16 @@ namespace Chromeleon.Tests.CommonControls
             var stored = new ExtractFrom3DAction(new StringValue(), new StringValue(), 254, 1000, false);
             using (var control = new ExtractFrom3DControl(stored))
                 Assert.Equal(1000, ((ExtractFrom3DAction)control.BaseAction).Bandwidth);
+        }
+
+        [Fact]
+        public void AStoredSingleInjectionOrEntireSequenceReInjectionOpensAndStays()
+        {
+            // The sample types' list names ask the user database's policies.
+            LogonData.SetUnitTestUserMode(false, new UserDatabasePolicies());
+            foreach (var type in new[] { IRCReinjectionType.RepeatCurrentInjection, IRCReinjectionType.RepeatCompletedInjections })
+                using (var control = new ReInjectActionControl(new ReInjectAction(type, SampleType.Unknown, 1)))
+                    Assert.Equal(type, ((ReInjectAction)control.BaseAction).ReinjectionType);
         }
 
         [Fact]

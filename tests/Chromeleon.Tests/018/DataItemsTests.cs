@@ -17,6 +17,7 @@ using Mivotor.Chromeleon.Data.Server;
 using Mivotor.Chromeleon.Data.Server.Replication;
 using Mivotor.Chromeleon.RawData;
 using Mivotor.Chromeleon.Common.TxpCreation.Data;
+using Mivotor.Common.Serialization;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -113,6 +114,29 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
                 var read = new MemoryStream();
                 item.WriteBinaryDataTo(new BinaryWriter(read));
                 Assert.Equal(bytes, read.ToArray());
+            }
+        }
+
+        [Fact]
+        public void AShortcutAssociatedFileWithAComment_KeepsTheCommentWhenWrittenAndReadBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "018-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(path, "log");
+            try
+            {
+                using (m_Vault.OpenCache())
+                {
+                    var writer = new CmDataWriter();
+                    writer.Target.WriteObject("File", new AssociatedFile(path, true, "balance log"));
+
+                    var read = new CmDataReader(writer.XmlDocument, new[] { typeof(AssociatedFile) }).Source.ReadKnownObject<AssociatedFile>("File");
+                    Assert.Equal(path, read.ShortcutPath);
+                    Assert.Equal("balance log", read.Comment);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
 

@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 using Mivotor.Chromeleon.Common.DataTypes;
+using Mivotor.Chromeleon.Data.Common;
+using Mivotor.Chromeleon.Data.Replication;
 using Xunit;
 
 namespace Mivotor.Chromeleon.Data.DataItems.Tests
@@ -29,6 +33,16 @@ namespace Mivotor.Chromeleon.Data.DataItems.Tests
 
             Assert.True(Field.CompareField(field, new Field("Lot", "Lot", "Lot number", new TypeString(32))));
             Assert.False(Field.CompareField(field, new Field("Lot", "Lot", "Lot number", new TypeString(8))));
+        }
+
+        [Fact]
+        public void CacheItemAdaptersInPreferredOrder_PutTheFolderFirstAndKeepTheOthers()
+        {
+            var folder = (CacheItemMapper)FormatterServices.GetUninitializedObject(typeof(FolderMapper));
+            var sequence = (CacheItemMapper)FormatterServices.GetUninitializedObject(typeof(SequenceMapper));
+            var adapters = new Dictionary<ItemTypeId, CacheItemMapper> { { ItemTypeId.Sequence, sequence }, { ItemTypeId.Folder, folder } };
+
+            Assert.Equal(new[] { folder, sequence }, new PreferredOrderedCacheItemAdapters(adapters));
         }
     }
 }

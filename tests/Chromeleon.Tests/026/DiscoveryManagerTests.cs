@@ -154,6 +154,32 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls.Tests
             }
         }
 
+        [Fact]
+        public void RetryWhoseConnectionFailsAtOnceKeepsTheFailedLayout()
+        {
+            using (var form = new Form())
+            {
+                var control = new DiscoveryConnectionControl();
+                form.Controls.Add(control);
+                // The host's connection fails while the retry is being raised.
+                control.RetryRequested += (sender, e) => control.Fail("Connection refused");
+                var retry = Field<Button>(control, "m_ButtonRetry");
+                string message = null;
+                bool retryShown = false;
+                ShowUntil(form, () =>
+                {
+                    control.Fail("Timed out");
+                    retry.PerformClick();
+                    message = Field<Label>(control, "m_LabelWaiting").Text;
+                    retryShown = retry.Visible;
+                    return true;
+                });
+
+                Assert.Equal("Connection refused", message);
+                Assert.True(retryShown);
+            }
+        }
+
         /// <summary>
         /// Removing an instrument controller takes its instruments (and only its) out of the grids; rolling back brings them
         /// back; applying the removal unpublishes them from the discovery location.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -381,6 +382,31 @@ namespace Mivotor.Common.Utilities.Tests
             events.RaiseMostRecentEventForNewSubscribers = true;
             events.AddWithoutContext((sender, e) => seen.Add(sender));
             Assert.Equal(new object[] { "last" }, seen);
+        }
+    }
+
+    public class SingleProcessInstanceTests
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void StartWithoutDispose()
+        {
+            try
+            {
+                new SingleProcessInstance(Guid.NewGuid().ToString("N"), "WakeUp");
+            }
+            catch (EntryPointNotFoundException)
+            {
+                // Without user32 (as under mono) the constructor fails after it took the mutex.
+            }
+        }
+
+        [Fact]
+        public void InstanceNeverDisposedIsFinalizedWithoutEndingTheProcess()
+        {
+            StartWithoutDispose();
+
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
     }
 }

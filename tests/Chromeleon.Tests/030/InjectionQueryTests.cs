@@ -56,6 +56,23 @@ namespace Mivotor.Chromeleon.Common.InjectionQuery.Tests
             Assert.Equal(new[] { "Blank", "Standard 2" }, names);
         }
 
+        [Theory]
+        [InlineData(ComparisonOperator.Greater)]
+        [InlineData(ComparisonOperator.Less)]
+        public void AStrictRuleOnATime_LeavesOutTheTimesThatEqualFindsInThatSecond(ComparisonOperator comparison)
+        {
+            string created;
+            using (m_Vault.OpenCache())
+            {
+                created = ItemCache.GetItem<IDataSource>(m_Vault.Url).Folders["Samples"].Sequences["Run 2"].CreationLogEntry.StartTime.DateTime.ToString();
+            }
+
+            Assert.Contains("Unknown", Run(LogicalOperator.And, Rule(RuleType.Sequence, "seqcreatedate", ComparisonOperator.Equal, created)));
+            Assert.Empty(Run(LogicalOperator.And,
+                Rule(RuleType.Sequence, "seqcreatedate", ComparisonOperator.Equal, created),
+                Rule(RuleType.Sequence, "seqcreatedate", comparison, created)));
+        }
+
         /// <summary>
         /// The scheduler (020) finds the injection query by the file name of its assembly and runs a
         /// query item as stored in the vault.

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Transactions;
@@ -90,6 +92,30 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
             using (m_Vault.OpenCache())
             {
                 Assert.False(ItemCache.Exists(new Uri(m_VaultUrl + "/Runs")));
+            }
+        }
+
+        [Fact]
+        public void CreateInjectionListAddsEachInjectionOfAHeaderOfTwoSamplesToTheSequenceOnce()
+        {
+            Uri procedureUrl = SaveEWorkflow(definition =>
+            {
+                var standard = new ProcedureSample("Standard", definition.Layout);
+                standard.Category.Value = SampleCategory.SequenceHeader.ToString();
+                standard.NumberOfInjections.Value = 1;
+            });
+
+            using (m_Vault.OpenCache())
+            {
+                var procedure = ItemCache.GetItem<IProcedure>(procedureUrl);
+                var sequence = new Sequence();
+                var changes = new List<ListChangedType>();
+                sequence.Injections.ListChanged += (sender, e) => changes.Add(e.ListChangedType);
+                procedure.CreateInjectionList(sequence, 1, ProcedureExtensions.GetSamplerPositions(null), "1");
+                string[] names = sequence.Injections.Cast<IInjection>().Select(injection => injection.Name).ToArray();
+                Assert.Equal(new[] { "Blank", "Standard", "Unknown", "Unknown" }, names);
+                // An injection added again is moved to the end of the list.
+                Assert.DoesNotContain(ListChangedType.ItemMoved, changes);
             }
         }
 

@@ -6,6 +6,9 @@ using Mivotor.Chromeleon.Common.AdminConsole;
 using Mivotor.Chromeleon.Common.UserManagement.Service;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.Discovery.Client;
+using Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Controls;
+using Mivotor.Common.Controls;
 using Xunit;
 
 namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
@@ -47,6 +50,31 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.Tests
                 {
                     AdminConsoleServices.ShutDown();
                 }
+            }
+        }
+
+        [Fact]
+        public void SelectProcedureBeforeTheListIsFilledSelectsNothing()
+        {
+            using (var listBox = new ProcedureRichListBox())
+            {
+                listBox.SelectProcedure(new Uri("chrom://localhost/Vault/Assay"), null);
+                Assert.Null(listBox.SelectedProcedureItem);
+            }
+        }
+
+        [Fact]
+        public void RemoveSelectedItemOfTheOnlyEWorkflowLeavesAnEmptyListWithNoSelection()
+        {
+            using (var listBox = new ProcedureRichListBox())
+            {
+                var item = new ProcedureRichListBoxItem(new DiscoveryProcedureInfo { ProcedureUri = new Uri("chrom://localhost/Vault/Assay"), State = "", Type = "" },
+                    FilterBarViewOption.All, ProcedureListControl.EWorkflowGroupingOption.ByDataVault, true, null);
+                listBox.Items.Add(item);
+                listBox.SelectedItem = item;
+                listBox.RemoveSelectedItem();
+                Assert.Empty(listBox.Items);
+                Assert.Null(listBox.SelectedProcedureItem);
             }
         }
 

@@ -471,7 +471,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       if (procedureUri != null)
       {
-        if (m_InitialSelectionTimer.Enabled)
+        if (InitialSelectionTimer.Enabled)
         {
           // Save the selection for later.
           InitialProcedureUri = procedureUri;
@@ -580,7 +580,8 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
       if (SelectedProcedureItem != null)
       {
-        // Selects the row above the removed one, or index 0 at the top.
+        // Selects the row above the removed one, or index 0 at the top, or none when the list
+        // is left empty.
         var selection = Items.IndexOf(SelectedProcedureItem) - 1;
         if (selection < 0)
         {
@@ -589,7 +590,7 @@ namespace Mivotor.Chromeleon.VisualComponents.Procedures.ProcedureConsole.Contro
 
         Items.Remove(SelectedProcedureItem);
 
-        this.SelectedIndex = selection;
+        this.SelectedIndex = Math.Min(selection, Items.Count - 1);
       }
     }
 

@@ -83,16 +83,16 @@ namespace Mivotor.Chromeleon.UserInterface.DiscoveryControls
 
 		private void OnRetry(object sender, EventArgs e)
 		{
-			// Handlers run before the layout returns to waiting. Any label or button change they
-			// make synchronously is overwritten by the lines below.
-			m_RetryManager.RaiseEvent(EventArgs.Empty, this);
-
+			// The layout returns to waiting before the handlers run, so a failure they report
+			// synchronously through Fail stays shown.
 			m_ButtonCancel.Visible = true;
 			m_ButtonWorkOffline.Visible = false;
 			m_ButtonRetry.Visible = false;
 			m_GroupBox.Visible = false;
 			m_LabelWaiting.Text = Resources.WaitingForConnect;
 			m_PictureBox.Image = Properties.Resources.Connecting;
+
+			m_RetryManager.RaiseEvent(EventArgs.Empty, this);
 		}
 
 		private void OnWorkOffline(object sender, EventArgs e)

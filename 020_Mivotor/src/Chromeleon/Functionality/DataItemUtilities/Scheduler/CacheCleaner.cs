@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler
             string statistic = String.Format("{0} - {1}", String.Empty, DateTime.Now.ToUniversalTime().ToString("u"));
             TaskInterpreterLogHelper.LogInfo(statistic);
             // All deletions run in their own transaction, so they commit together or not at all;
-            // the timeout is unbounded because large caches can take long.
+            // TimeSpan.MaxValue asks for the longest timeout, which is the machine-wide maximum.
             using (var scope = new TransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue))
             {
                 if (ItemCacheAdapter.TryExists(CacheUri))

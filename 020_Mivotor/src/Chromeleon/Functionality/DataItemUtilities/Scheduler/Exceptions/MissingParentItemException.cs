@@ -15,7 +15,7 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Exception
         {
             m_ErrorCode = new ErrorCode
                           {
-                              Value = TaskInstanceErrorCode.OnlyAllowedMovingSequenceFromLocalToRemoteException,
+                              Value = TaskInstanceErrorCode.CreationFailed,
                               Message = message
                           };
         }

@@ -70,7 +70,8 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                 return;
 
             IDataPresentationEnvironment env = ChangeCommandTarget.QueryStatus(LinkSourceCommands.QueryId_Environment) as IDataPresentationEnvironment;
-            if (env == null)
+            ILinkSource linkSource = ChangeCommandTarget.QueryStatus(LinkSourceCommands.QueryId_CurrentLinkSource) as ILinkSource;
+            if (env == null || linkSource == null)
                 return;
 
             // All unlinks from one action run in a single undo scope, so one undo restores every
@@ -83,10 +84,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
                     if (linkTarget == null)
                         continue;
 
-                    // Every settings entry of the target is cleared, not only the one for the
-                    // current source type.
+                    // Only the target's settings entries linked to the current source are
+                    // cleared; links to other sources stay.
                     foreach (ILinkSettings linkSettings in linkTarget.LinkSettingsCollection)
                     {
+                        if (linkSettings.LinkedSourceId != linkSource.Id)
+                            continue;
                         // An empty id makes IsLinkingActivated false. Commands the target refuses
                         // are skipped without notice.
                         IChangeCommand command = LinkSettingsCommands.CreateChangeLinkSourceCommand(linkSettings.LinkSourceType, linkSettings.LinkedSourceId, string.Empty);

@@ -345,9 +345,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
         }
 
         /// <summary>
-        /// Permanent entries are skipped and never copied into the result, so this overload drops
-        /// every pinned overlay. Temporary entries without a channel, such as the current trace and
-        /// fixed-injection overlays, are dropped as well.
+        /// Only temporary entries on the channel are toggled. Permanent entries, and temporary
+        /// entries without a channel, such as the current trace and fixed-injection overlays, are
+        /// copied unchanged.
         /// </summary>
         public ChromatogramOverlayData ToggleChannel(string channelName, IInjection currentInjection)
         {
@@ -355,8 +355,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fra
             bool containsChannel = false;
             foreach (OverlayHint<ChromatogramOverlayItem> overlayItem in Items)
             {
-                if (overlayItem.IsPermanent)
+                if (overlayItem.IsPermanent || overlayItem.OverlayItem.Channel == null)
                 {
+                    res.Add(overlayItem);
                     continue;
                 }
                 if (overlayItem.OverlayItem.Channel != null)
