@@ -282,7 +282,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     CryptoStream cryptoStream = null;
                     try
                     {
-                        XDocument doc = m_EmptyDoc;
+                        XDocument doc = new XDocument(m_EmptyDoc);
                         var lastWriteTime = File.GetLastWriteTimeUtc(m_FileName);
                         // open the file with exclusive read access.
                         using (var localFile = GetFileStream(FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
@@ -309,7 +309,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                             catch
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = m_EmptyDoc;
+                                doc = new XDocument(m_EmptyDoc);
                             }
                         }
                         timeToRead = watch.ElapsedMilliseconds;
@@ -447,7 +447,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     CryptoStream cryptoStream = null;
                     try
                     {
-                        XDocument doc = m_EmptyDoc;
+                        XDocument doc = new XDocument(m_EmptyDoc);
 
                         var lastWriteTime = File.GetLastWriteTimeUtc(m_FileName);
                         // open the file with exclusive read access.
@@ -475,17 +475,17 @@ namespace Mivotor.Chromeleon.Discovery.Client
                             catch (FileNotFoundException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = m_EmptyDoc;
+                                doc = new XDocument(m_EmptyDoc);
                             }
                             catch (XmlException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = m_EmptyDoc;
+                                doc = new XDocument(m_EmptyDoc);
                             }
                             catch (CryptographicException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = m_EmptyDoc;
+                                doc = new XDocument(m_EmptyDoc);
                             }
                         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -82,6 +83,8 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
         [Fact]
         public void LocalChangesAreReadByTheNextProgramStart()
         {
+            // The cache folder the installation makes.
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Mivotor", "Chromeleon", "Cache"));
             var service = new ServiceInfo("Vault5", "net.tcp://" + Dns.GetHostName() + ":8010/DataVault/Vault5", new XElement("Vault", new XAttribute("Id", "Vault5")));
             BlockingPublisher.UpdateLocalRecentChanges(new ServiceConnectionInfo(ServiceType.DataVault, new[] { service }));
 
