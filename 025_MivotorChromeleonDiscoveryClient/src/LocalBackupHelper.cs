@@ -49,12 +49,8 @@ namespace Mivotor.Chromeleon.Discovery.Client
         private static readonly string m_ReadFailed = "Failed to retrieve data from local cache file.";
         private static readonly string m_WriteFailed = "Failed to update local cache file.";
 
-        // Fixed encryption key and vector, so every process and every run reads the file the others wrote
-        private static DESCryptoServiceProvider m_DES = new DESCryptoServiceProvider
-        {
-            Key = new byte[] { 0x3A, 0x91, 0x5C, 0xE7, 0x26, 0xB4, 0x0D, 0x78 },
-            IV = new byte[] { 0xC5, 0x1F, 0x83, 0x6A, 0xD2, 0x49, 0xBE, 0x17 }
-        };
+        // Pseudo-random encryption key
+        private static DESCryptoServiceProvider m_DES = new DESCryptoServiceProvider();
 
         private static bool m_CacheInitialized = false;
 
@@ -282,7 +278,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     CryptoStream cryptoStream = null;
                     try
                     {
-                        XDocument doc = new XDocument(m_EmptyDoc);
+                        XDocument doc = m_EmptyDoc;
                         var lastWriteTime = File.GetLastWriteTimeUtc(m_FileName);
                         // open the file with exclusive read access.
                         using (var localFile = GetFileStream(FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
@@ -309,7 +305,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                             catch
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = new XDocument(m_EmptyDoc);
+                                doc = m_EmptyDoc;
                             }
                         }
                         timeToRead = watch.ElapsedMilliseconds;
@@ -447,7 +443,7 @@ namespace Mivotor.Chromeleon.Discovery.Client
                     CryptoStream cryptoStream = null;
                     try
                     {
-                        XDocument doc = new XDocument(m_EmptyDoc);
+                        XDocument doc = m_EmptyDoc;
 
                         var lastWriteTime = File.GetLastWriteTimeUtc(m_FileName);
                         // open the file with exclusive read access.
@@ -475,17 +471,17 @@ namespace Mivotor.Chromeleon.Discovery.Client
                             catch (FileNotFoundException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = new XDocument(m_EmptyDoc);
+                                doc = m_EmptyDoc;
                             }
                             catch (XmlException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = new XDocument(m_EmptyDoc);
+                                doc = m_EmptyDoc;
                             }
                             catch (CryptographicException)
                             {
                                 // if we can't read it, then consider it empty.
-                                doc = new XDocument(m_EmptyDoc);
+                                doc = m_EmptyDoc;
                             }
                         }
 

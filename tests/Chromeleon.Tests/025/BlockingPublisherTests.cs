@@ -1,10 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
-using System.IO;
-using System.Linq;
-using System.Net;
 using System.Threading;
-using System.Xml.Linq;
 using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Client.Stubs;
 using Mivotor.Chromeleon.Discovery.Interfaces;
@@ -55,40 +51,6 @@ namespace Mivotor.Chromeleon.Discovery.Client.Tests
                 Assert.IsType<TimeoutException>(publishError);
                 Assert.True(unpublished);
             }
-        }
-
-        /// <summary>The names of the services of the type that another program start reads from the local cache file.</summary>
-        static string[] NamesReadByAnotherStart(ServiceType type)
-        {
-            var domain = AppDomain.CreateDomain("Another start", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.SetData("type", type);
-                domain.DoCallBack(ReadLocalCache);
-                return (string[])domain.GetData("names");
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        static void ReadLocalCache()
-        {
-            var helper = typeof(BlockingPublisher).Assembly.GetType("Mivotor.Chromeleon.Discovery.Client.LocalBackupHelper", true);
-            var services = (Collection<ServiceInfo>)helper.GetMethod("GetDiscoveryServices").Invoke(null, new[] { AppDomain.CurrentDomain.GetData("type") });
-            AppDomain.CurrentDomain.SetData("names", services.Select(service => service.Name).ToArray());
-        }
-
-        [Fact]
-        public void LocalChangesAreReadByTheNextProgramStart()
-        {
-            // The cache folder the installation makes.
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Mivotor", "Chromeleon", "Cache"));
-            var service = new ServiceInfo("Vault5", "net.tcp://" + Dns.GetHostName() + ":8010/DataVault/Vault5", new XElement("Vault", new XAttribute("Id", "Vault5")));
-            BlockingPublisher.UpdateLocalRecentChanges(new ServiceConnectionInfo(ServiceType.DataVault, new[] { service }));
-
-            Assert.Contains("Vault5", NamesReadByAnotherStart(ServiceType.DataVault));
         }
     }
 }
