@@ -28,8 +28,9 @@ namespace Mivotor.Chromeleon.SequenceEditorControl
             // Post can schedule a callback.
             if (!m_InvokePosted && !m_Invoker.IsDisposed && m_Invoker.IsHandleCreated)
             {
-                m_Invoker.BeginInvoke(new Action(InvokeCallback));
+                // Set before the callback is scheduled, since it may run (and reset the flag) at once.
                 m_InvokePosted = true;
+                m_Invoker.BeginInvoke(new Action(InvokeCallback));
             }
         }
 

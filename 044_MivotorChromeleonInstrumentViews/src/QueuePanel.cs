@@ -1452,9 +1452,9 @@ namespace Mivotor.Chromeleon.InstrumentViews
         private void OnResume(object sender, EventArgs e)
         {
             // The current row decides the resume type. A paused item resumes the paused queue; any
-            // other item restarts at the first runnable sequence.
+            // other item, or no item (a header row), restarts at the first runnable sequence.
             var sequence = GetQueueItem(m_QueueGrid.CurrentCell.RowIndex);
-            if (sequence.RunState == SequenceQueueItemState.Paused)
+            if (sequence != null && sequence.RunState == SequenceQueueItemState.Paused)
             {
                 ResumePausedQueue();
             }

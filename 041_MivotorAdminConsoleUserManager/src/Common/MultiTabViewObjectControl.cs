@@ -288,6 +288,10 @@ namespace Mivotor.AdminConsole.UserManager.Common
                     return AskUserResult.Canceled;
 
                 DoSaveChanges(null);
+                // A save that returned early (invalid input, refused authorization) leaves the
+                // changes, and the user stays with them.
+                if (HasSomethingChanged())
+                    return AskUserResult.Canceled;
                 return AskUserResult.ChangesSaved;
             }
             else

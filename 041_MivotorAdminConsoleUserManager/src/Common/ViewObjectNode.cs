@@ -356,10 +356,10 @@ namespace Mivotor.AdminConsole.UserManager.Common
             if( !Modified )
                 return SaveModificationsResult.NothingToSave;
 
-            // Results are reported as stored without checking the outcome, although the control
-            // may return early on invalid input or refused authorization.
+            // The control returns early on invalid input or refused authorization and then still
+            // holds its changes.
             View.DoSaveChanges( null );
-            return SaveModificationsResult.Saved;
+            return View.HasSomethingChanged() ? SaveModificationsResult.Aborted : SaveModificationsResult.Saved;
         }
         #endregion
     }

@@ -113,9 +113,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
             // The formula context and sources must be set up before the box can resolve the
             // formula it displays.
             sortFormulaTextBox.Model.Context = autoRepeatAreaDescription.SheetDescription.Parent.CurrentReportContext;
-            sortFormulaTextBox.Model.CultureInvariantText = autoRepeatAreaDescription.AutoRepeatGroupSettings.SortFormula;
             sortFormulaTextBox.CustomFormulaSource = GetCustomFormulaSource();
             sortFormulaTextBox.CustomFormulaSourceManager = dataPresentationContextHelper.CurrentCustomFormulaSourceManager;
+            sortFormulaTextBox.Model.CultureInvariantText = autoRepeatAreaDescription.AutoRepeatGroupSettings.SortFormula;
             checkBoxAdvInsertPageBreak.Checked = autoRepeatAreaDescription.InsertPageBreak;
             checkBoxAdvAvoidSplitTables.Checked = autoRepeatAreaDescription.AvoidSplitTables;
             // A count of zero or less means no blank lines. The spinner then keeps its own value,

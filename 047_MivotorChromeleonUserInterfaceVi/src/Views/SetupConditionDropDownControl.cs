@@ -345,21 +345,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views
         {
             if (InjectionList != null)
             {
+                // No condition set yet is taken as one with no conditions.
+                SetupCondition condition = Value ?? new SetupCondition(false, InjectionTypes.None, ExtendedCondition.None);
                 // The existing query is pointed at the current injections before the dialog edits
                 // it.
-                if (Value.InjectionQueryCondition.InjectionQuery != null)
+                if (condition.InjectionQueryCondition.InjectionQuery != null)
                 {
-                    ((IQueryDataModel)Value.InjectionQueryCondition.InjectionQuery).QueryDataSource = new Data.InjectionReportingList(InjectionList);
+                    ((IQueryDataModel)condition.InjectionQueryCondition.InjectionQuery).QueryDataSource = new Data.InjectionReportingList(InjectionList);
                 }
 
-                using (var filterForm = new MoreInjectionConditionForm(Value.InjectionQueryCondition.InjectionQuery, RuleType.Injection, m_InjectionList))
+                using (var filterForm = new MoreInjectionConditionForm(condition.InjectionQueryCondition.InjectionQuery, RuleType.Injection, m_InjectionList))
                 {
                     if (filterForm.ShowDialog(this) == DialogResult.OK)
                     {
                         // The sample type and position flags are kept as they are here, and query
                         // conditions are switched on. The setter then checks the More conditions
                         // node without running AfterCheck.
-                        Value = new SetupCondition(Value.EachInjection, Value.InjectionTypeCondition.InjectionTypes, Value.ExtendedInjectionTypeCondition.ExtendedCondition, true, filterForm.InjectionQuery);
+                        Value = new SetupCondition(condition.EachInjection, condition.InjectionTypeCondition.InjectionTypes, condition.ExtendedInjectionTypeCondition.ExtendedCondition, true, filterForm.InjectionQuery);
 
                         // raise value changed event
                         if (ValueChanged != null)

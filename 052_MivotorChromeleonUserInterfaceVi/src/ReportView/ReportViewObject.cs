@@ -606,18 +606,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
       var result = new List<IFormulaInfo>();
       // This collects formulas from every table, not just the current one.
       foreach (IReportTable table in this.ReportView.ReportTables.Tables) {
-        var tableBase = table as ReportTableBase;
-
         // Each table's Environment is cleared while its formulas are collected and then set back.
         // This keeps formula lookups for the formula manager from linking back to the current
         // sheet.
-        IDataPresentationEnvironment environment = tableBase.Environment;
+        IDataPresentationEnvironment environment = table.Environment;
         // No need to link formulas to the current sheet within the context of the formula manager...
-        tableBase.Environment = null;
+        table.Environment = null;
 
+        // Tables that do not support formulas add none.
         var formulaSupport = table as IFormulaSupportObject;
-        result.AddRange(formulaSupport.GetFormulas());
-        tableBase.Environment = environment;
+        if (formulaSupport != null) {
+          result.AddRange(formulaSupport.GetFormulas());
+        }
+        table.Environment = environment;
       }
 
       return result;

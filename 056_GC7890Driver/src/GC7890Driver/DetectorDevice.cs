@@ -1170,6 +1170,10 @@ namespace GC7890Driver
             else
             {
                 m_isManualAcq = true;
+                // A manual acquisition has no known length and no timed autozeros; the values of
+                // a previous automated run must not be sent with it.
+                m_acqDurationThisRun = null;
+                m_zeroInfoThisRun = null;
             }
         }
 
@@ -1250,9 +1254,9 @@ namespace GC7890Driver
 
                     // Transmitting data parameters
                     ConnectRequest.StartTime = startTime;
-                    // A total time of 0 is sent explicitly; TotalTimeSpecified must be true for
-                    // the value to be serialized.
-                    ConnectRequest.TotalTime = 0;
+                    // The acquisition length (0 when it is not known); TotalTimeSpecified must be
+                    // true for the value to be serialized.
+                    ConnectRequest.TotalTime = duration;
                     ConnectRequest.TotalTimeSpecified = true;
                     ConnectRequest.Tag1 = "";
                     m_idxOfThisAcquisition++;

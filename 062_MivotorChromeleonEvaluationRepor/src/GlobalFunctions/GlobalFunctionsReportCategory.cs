@@ -36,7 +36,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.GlobalFunctions {
             AddStringVariableDescription(MidId, GlobalFunctionsResources.MID, GlobalFunctionsResources.MID_HEADER, CreateAutoParameterDescription(3, 3, typeof(MidParameters)), HelpTopicId.RepVar_GlobalFunctions_mid);
             AddStringVariableDescription(LeftId, GlobalFunctionsResources.LEFT, GlobalFunctionsResources.LEFT_HEADER, CreateAutoParameterDescription(3, 3, typeof(LeftParameters)), HelpTopicId.RepVar_GlobalFunctions_left);
             AddStringVariableDescription(RightId, GlobalFunctionsResources.RIGHT, GlobalFunctionsResources.RIGHT_HEADER, CreateAutoParameterDescription(3, 3, typeof(RightParameters)), HelpTopicId.RepVar_GlobalFunctions_right);
-            AddStringVariableDescription(FindId, GlobalFunctionsResources.FIND, GlobalFunctionsResources.FIND_HEADER, CreateAutoParameterDescription(3, 3, typeof(FindParameters)), HelpTopicId.RepVar_GlobalFunctions_find);
+            AddVariableDescription(FindId, GlobalFunctionsResources.FIND, GlobalFunctionsResources.FIND_HEADER, ReportValue.ValueType.Double, "\"\"", Constants.GeneralFormat, CreateAutoParameterDescription(3, 3, typeof(FindParameters)), HelpTopicId.RepVar_GlobalFunctions_find);
 
             // time takes six or seven arguments and is edited through its own control rather than
             // the automatically built parameter editor.

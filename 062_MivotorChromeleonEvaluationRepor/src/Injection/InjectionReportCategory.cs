@@ -388,7 +388,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             {
             // add variable that holds the corresponding lock status in the report, e.g. normal, partial, locked, outdated, modified 
             AddVariableDescription(LockStatusId, InjectionVariableResources.LOCK_STATUS,
-                                   InjectionVariableResources.LOCK_STATUS_HEADER, ReportValue.ValueType.Boolean, "\"\"", Constants.GeneralFormat,
+                                   InjectionVariableResources.LOCK_STATUS_HEADER, ReportValue.ValueType.String, "\"\"", Constants.GeneralFormat,
                                    noParams, HelpTopicId.RepVar_Injection_lockStatus);
 			}
 

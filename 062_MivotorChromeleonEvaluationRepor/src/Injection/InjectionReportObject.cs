@@ -60,8 +60,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             }
 
             // Identifiers are matched ignoring case, but the caller's spelling is still passed on
-            // for numeric values.
-            string id = ((InjectionReportCategory)InjectionReportCategory.NeutralInstance).GetIdCaseInsensitively(identifier);
+            // for numeric values; names the category only knows (spectrum, url) and custom fields
+            // are taken as written.
+            string id = ((InjectionReportCategory)InjectionReportCategory.NeutralInstance).TryGetIdCaseInsensitively(identifier) ?? identifier;
 
             switch (id)
             {
@@ -538,6 +539,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Injection
             // spectral field is ever read here: the absorbance spectra taken from the older
             // system's spectra library.
             ISpectralField spectralField = this.Injection.TryGetSpectralField(RawDataInterfaces.DetectorType.Absorbance);
+            if (spectralField == null)
+            {
+                return ReportUtilities.Error(SpectrumVariableResources.ERR_NO_SPECTRUM);
+            }
             ISpectrumEvaluator evaluator = SpectrumEvaluator.GetSpectrumEvaluator(spectralField, null);
 
             double time = timeArg.NumericValue;

@@ -60,8 +60,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.IntactDeconvolution
 
                     // If a component index was provided, then get it, otherwise get the first index (default behavior).
                     var componentIndex = 0;
-                    // Without a numeric argument the first component is returned, even for an
-                    // empty table, which ElementAt would then reject.
+                    // Without a numeric argument the first component is returned; an empty table
+                    // has none, which ElementAt would reject.
                     if (arguments.Count > 0 && arguments[0].IsNumeric)
                     {
                         // The index argument is 1-based; values of 1 or less, including 0 and
@@ -74,6 +74,10 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.IntactDeconvolution
                         {
                             return ReportUtilities.Error(IntactDeconvolutionResources.ErrorComponentIndexOutOfBound);
                         }
+                    }
+                    else if (!compTable.Any())
+                    {
+                        return ReportUtilities.Error(IntactDeconvolutionResources.ErrorNoIntactDeconvolutionComponents);
                     }
 
                     return new ReportValue(new IntactDeconvolutionComponentReportObject(compTable.ElementAt(componentIndex)));

@@ -283,6 +283,39 @@ namespace Mivotor.Chromeleon.SequenceEditorControl.Tests
             }
         }
 
+        /// <summary>
+        /// Refreshes posted one after another from a worker (as the sequence's change notifications post them) each run on
+        /// the editor's thread, however soon that thread takes the first one.
+        /// </summary>
+        [Fact]
+        public void RefreshesPostedFromAWorker_EachRunOnTheEditorsThread()
+        {
+            using (var control = new Control())
+            {
+                control.CreateControl();
+                Type type = typeof(SequenceEditorViewControl).Assembly.GetType("Mivotor.Chromeleon.SequenceEditorControl.AsyncInvoker");
+                object invoker = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { control }, null);
+                MethodInfo post = type.GetMethod("Post");
+                object refreshView = Enum.ToObject(type.GetNestedType("ActionId"), 0);
+                const int posts = 2000;
+                int ran = 0, waited = 0;
+                var worker = new System.Threading.Thread(() =>
+                {
+                    for (int i = 1; i <= posts; i++)
+                    {
+                        post.Invoke(invoker, new[] { refreshView, (Action)(() => ran++) });
+                        if (!System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref ran) == i, 5000))
+                            break;
+                        waited = i;
+                    }
+                });
+                worker.Start();
+                while (worker.IsAlive)
+                    Application.DoEvents();
+                Assert.Equal(posts, waited);
+            }
+        }
+
         [Fact]
         public void UndoRestoresAFilledColumn()
         {

@@ -225,6 +225,38 @@ namespace Chromeleon.Tests.AdminConsoleUserManager
             }
         }
 
+        /// <summary>
+        /// The console saves an org unit's node whose name was cleared: the unit cannot be saved (OK to the message
+        /// saying so), and the node reports its changes not saved.
+        /// </summary>
+        [Fact]
+        public void AnOrgUnitNodeThatCannotBeSaved_DoesNotReportItsChangesSaved()
+        {
+            using (var console = new UserModuleConsole())
+            {
+                console.EnableUserMode();
+                UserManagerLayouts.SwitchOrgUnitsOn(console);
+                TreeNode orgUnits = console.Console.PluginTree.Nodes.Cast<TreeNode>().Single();
+                console.Console.PluginTree.SelectedNode = orgUnits;
+                Application.DoEvents();
+                Control orgUnitsEditor = console.Console.EditorPanel.Controls[0];
+                console.Drive<NewOrgUnitDialog>(() => Click(orgUnitsEditor, "toolStripButtonCreateOrgUnit"), dialog =>
+                {
+                    Field<TextBox>(dialog, "textBoxOrgUnitName").Text = "Laboratory B";
+                    Click(dialog, "buttonOK");
+                });
+                var unit = Assert.IsType<SubOrgUnitControl>(console.Select(orgUnits.Text, "Laboratory B"));
+                var node = Assert.IsAssignableFrom<ViewObjectNode>(console.Node(orgUnits.Text, "Laboratory B").Tag);
+                Field<TextBox>(unit, "textBoxOrgUnitName").Text = string.Empty;
+                node.Modified = true;
+
+                var result = Mivotor.Chromeleon.Common.AdminConsole.SaveModificationsResult.Saved;
+                console.Drive<Form>(() => result = node.SaveModifications(), form => Buttons(form).First(button => button.Text.Replace("&", "") == "OK").PerformClick());
+                Assert.NotEqual(Mivotor.Chromeleon.Common.AdminConsole.SaveModificationsResult.Saved, result);
+                Assert.Equal("Laboratory B", console.Access.AllOrgUnits.Single(o => !o.IsCommonOrgUnit).Name);
+            }
+        }
+
         private static IEnumerable<Button> Buttons(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(child => (child is Button ? new[] { (Button)child } : new Button[0]).Concat(Buttons(child)));

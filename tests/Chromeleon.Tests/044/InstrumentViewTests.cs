@@ -24,24 +24,7 @@ namespace Mivotor.Chromeleon.InstrumentViews.Tests
         {
             using (var vault = new DataVault())   // the administrator logged on, discovery in memory
             {
-                var instrumentService = new ServiceInfo("LC1", "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/LC1", null);
-                Exception error = null;
-                using (var done = new ManualResetEvent(false))
-                {
-                    DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, new[] { instrumentService }), result =>
-                    {
-                        result.CheckAsyncResult(() => { }, e => error = e);
-                        done.Set();
-                    });
-                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "publishing never completed");
-                }
-                Assert.Null(error);
-                IInstrument instrument;
-                Assert.True(new InstrumentAccess(DiscoveryAccess.Instance).TryFindInstrument(
-                    InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), "LC1"), out instrument));
-                var symbols = new XmlDocument();
-                symbols.LoadXml("<Symbols><Device Name=\"Pump\"><Property Name=\"Flow\" Value=\"1.5\"/></Device></Symbols>");
-                ((InstrumentStandIn)instrument).SymbolTable = XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
+                IInstrument instrument = PublishInstrument("LC1");
                 Uri first, second;
                 using (vault.OpenCache())
                 using (var scope = new CacheTransactionScope())
@@ -73,6 +56,73 @@ namespace Mivotor.Chromeleon.InstrumentViews.Tests
                     Assert.InRange(grid.Model.ColWidths[2], TextRenderer.MeasureText(first.LocalPath, grid.Font).Width, grid.Width);
                 }
             }
+        }
+
+        /// <summary>
+        /// A queue whose sequence ended with an error, the view just bound to it (no sequence row current): the start
+        /// button offers Resume, and choosing it starts the queue again (the instrument's ready check answers).
+        /// </summary>
+        [Fact]
+        public void ResumeOfAnErroredQueue_WithNoSequenceRowCurrent_StartsTheQueue()
+        {
+            using (var vault = new DataVault())
+            {
+                Uri first;
+                using (vault.OpenCache())
+                using (var scope = new CacheTransactionScope())
+                {
+                    first = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(vault.Url)).Url;
+                    scope.Complete();
+                }
+                IInstrument instrument = PublishInstrument("LC2");
+                instrument.AddQueueItem(first);
+                object item = instrument.QueueItems[0];
+                item.GetType().GetMethod("UpdateRunState").Invoke(item, new object[] { Mivotor.InstrumentServerInterfaces.SequenceQueueItemState.Failed });
+
+                using (var form = new InstrumentViewForm { Instrument = instrument })
+                {
+                    form.Show();
+                    GridDataBoundGrid grid = QueueGrid(form);
+                    object view = Field(form, "m_InstrumentView");
+                    ((TabControl)Field(view, "m_TabInstrumentView")).SelectedTab = (TabPage)Field(view, "m_TabPageQueueView");
+                    for (DateTime end = DateTime.Now.AddSeconds(20); grid.Model.RowCount < 1 && DateTime.Now < end; Thread.Sleep(50))
+                        Application.DoEvents();
+                    Assert.Equal(1, grid.Model.RowCount);
+                    Assert.True(grid.CurrentCell.RowIndex < 1);
+                    object panel = Field(Field(Field(view, "m_QueueView"), "m_QueueView"), "m_QueuePanel");
+                    var resume = (ToolStripItem)Field(panel, "m_MenuItemResume");
+                    Assert.Same(resume, ((ContextMenuStrip)Field(panel, "m_ContextMenuStart")).Items[0]);
+                    Assert.True(((Button)Field(panel, "m_SplitButtonStart")).Enabled);
+
+                    resume.PerformClick();
+                    Application.DoEvents();
+                    Assert.NotNull(instrument.QueueControl.ReadyCheckResults);
+                }
+            }
+        }
+
+        /// <summary>The instrument of that name published in discovery, as the console finds it, with a pump's symbols.</summary>
+        private static IInstrument PublishInstrument(string name)
+        {
+            var instrumentService = new ServiceInfo(name, "net.tcp://" + System.Net.Dns.GetHostName() + ":1325/" + name, null);
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                DiscoveryAccess.Instance.PublishAsync(new ServiceConnectionInfo(ServiceType.Instrument, new[] { instrumentService }), result =>
+                {
+                    result.CheckAsyncResult(() => { }, e => error = e);
+                    done.Set();
+                });
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)), "publishing never completed");
+            }
+            Assert.Null(error);
+            IInstrument instrument;
+            Assert.True(new InstrumentAccess(DiscoveryAccess.Instance).TryFindInstrument(
+                InstrumentUri.ApplicationUriFromNames(System.Net.Dns.GetHostName(), name), out instrument));
+            var symbols = new XmlDocument();
+            symbols.LoadXml("<Symbols><Device Name=\"Pump\"><Property Name=\"Flow\" Value=\"1.5\"/></Device></Symbols>");
+            ((InstrumentStandIn)instrument).SymbolTable = XmlSymbolTable.GetSymbolTable(symbols).RootSymbol;
+            return instrument;
         }
 
         private static GridDataBoundGrid QueueGrid(InstrumentViewForm form)

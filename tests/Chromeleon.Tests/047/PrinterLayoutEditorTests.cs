@@ -118,6 +118,36 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Tests
             m_Answers.Add(idle);
         }
 
+        /// <summary>
+        /// A sheet's condition drop-down given the injections but no condition yet: selecting More conditions opens the
+        /// conditions dialog, and its OK makes the condition one of query conditions.
+        /// </summary>
+        [Fact]
+        public void MoreConditionsWithNoConditionYet_OpensTheDialogAndTakesItsQuery()
+        {
+            Type type = typeof(PrinterLayoutEditor).Assembly.GetType("Mivotor.Chromeleon.UserInterface.VisualComponents.PrinterLayout.Views.SetupConditionDropDownControl");
+            using (var form = new Form())
+            {
+                var control = (Control)Activator.CreateInstance(type, true);
+                form.Controls.Add(control);
+                form.Show();
+                type.GetProperty("InjectionList").SetValue(control, new System.Collections.Generic.List<IInjection>(), null);
+                var tree = (Syncfusion.Windows.Forms.Tools.TreeViewAdv)type.GetField("treeViewAdv1", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+                var more = tree.Nodes.Cast<Syncfusion.Windows.Forms.Tools.TreeNodeAdv>().Single(node => (node.Tag as string) == "MORE_CONDITIONS");
+                bool shown = false;
+                WhenShown(dialog => dialog.GetType().Name == "MoreInjectionConditionForm", dialog =>
+                {
+                    shown = true;
+                    dialog.DialogResult = DialogResult.OK;
+                });
+
+                tree.SelectedNode = more;
+                Assert.True(shown);
+                var condition = (Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings.SetupCondition)type.GetProperty("Value").GetValue(control, null);
+                Assert.True(condition.InjectionQueryCondition.Enabled);
+            }
+        }
+
         [Fact]
         public void TheEditorOpensAReportTemplateOfTheVaultAndSavesACellFormula()
         {

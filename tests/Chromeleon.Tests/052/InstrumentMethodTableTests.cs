@@ -52,6 +52,28 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             }
         }
 
+        /// <summary>
+        /// The sequence "Run" whose injection "New" uses the method "Gradient" of the script and "Old" the method
+        /// "Legacy" of the older data system (no server) with its program text.
+        /// </summary>
+        private Uri CreateSequenceOfANewAndAnOldMethod(string script, string legacyScript)
+        {
+            using (m_Vault.OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = new Sequence("Run", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                sequence.InstrumentMethods.Add(new Mivotor.Chromeleon.Data.InstrumentMethod("Gradient", "Gradient run", "LC1", "Server1",
+                    new Method { Type = MethodType.UserTask, Script = script }));
+                var legacy = new Method { Type = MethodType.UserTask };
+                new LegacyMethodScriptData(legacyScript).WriteTo(legacy);
+                sequence.InstrumentMethods.Add(new Mivotor.Chromeleon.Data.InstrumentMethod("Legacy", "Old run", "LC1", "", legacy));
+                new Injection("New", sequence).InstrumentMethodName.Value = "Gradient";
+                new Injection("Old", sequence).InstrumentMethodName.Value = "Legacy";
+                scope.Complete();
+                return sequence.Url;
+            }
+        }
+
         private IReportTable OpenTable(Uri sequenceUrl, string id)
         {
             m_Cache = m_Vault.OpenCache();
@@ -94,6 +116,34 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
                     "||Pump.Flow|1.25|",
                     "End||||",
                 }, rows);
+            }
+        }
+
+        [Fact]
+        public void AnOldMethodShowsOneColumnAndTheNextNewMethodFiveWithoutStrayColumns()
+        {
+            Uri sequenceUrl = CreateSequenceOfANewAndAnOldMethod("1.5 Pump.Flow = 1.25\n", "0.000\tInject\n");
+            IReportTable table = OpenTable(sequenceUrl, "instrument_method");
+            var context = new DataPresentationContextHelper(table.Environment.Context);
+            using (var spreadsheet = new FormulaOneSpreadsheet())
+            {
+                ICellRenderer cells = spreadsheet.Workbook.Sheets.First().CellRenderer;
+                table.Renderer = cells;
+                table.Visible = true;
+                Func<string, string> render = name =>
+                {
+                    context.CurrentSample = context.CurrentSampleList.Single(injection => injection.Name == name);
+                    table.Render();
+                    return string.Join("|", Enumerable.Range(0, 9).Select(c => cells.GetText(0, c)));
+                };
+
+                string newHeader = render("New");
+                Assert.Equal(5, table.NumberOfColumns);
+                // the old method's header stands alone, without the new method's column titles beside it
+                Assert.EndsWith("||||||||", render("Old"));
+                Assert.Equal(1, table.NumberOfColumns);
+                Assert.Equal(newHeader, render("New"));
+                Assert.Equal(5, table.NumberOfColumns);
             }
         }
     }

@@ -69,6 +69,41 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             Assert.Equal(expected, new ReportValueComparer().Compare(new ReportValue(x), new ReportValue(y)));
         }
 
+        /// <summary>An injection that answers every call with its default; the summary table's rows only hold one.</summary>
+        private class InjectionStandIn : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public InjectionStandIn() : base(typeof(IInjection))
+            {
+            }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ASummaryRowWithAnInjectionSortsBeforeOneWithoutAtTheSameSortValue()
+        {
+            // the summary table's rows and their comparer are internal to the part
+            Func<string, Type> type = name => typeof(IReportTable).Assembly.GetType(typeof(IReportTable).Namespace + ".Tables.Summary." + name, true);
+            Func<IInjection, object> row = injection =>
+            {
+                object created = Activator.CreateInstance(type("SummaryReportTableRow"), true);
+                created.GetType().GetProperty("Injection").SetValue(created, injection);
+                created.GetType().GetProperty("IsMemberOfMainList").SetValue(created, true);
+                return created;
+            };
+            object comparer = Activator.CreateInstance(type("SummaryReportTableRowComparer"), Activator.CreateInstance(type("SummaryReportTableProperties")));
+            Func<object, object, int> compare = (x, y) => (int)comparer.GetType().GetMethod("Compare").Invoke(comparer, new[] { x, y });
+            object withInjection = row((IInjection)new InjectionStandIn().GetTransparentProxy());
+            object withoutInjection = row(null);
+
+            Assert.True(compare(withInjection, withoutInjection) < 0);
+            Assert.True(compare(withoutInjection, withInjection) > 0);
+        }
+
         [Fact]
         public void AnEmptyHeaderFormulaReadsBackEmptyAndItsCopyGetsNoFormula()
         {

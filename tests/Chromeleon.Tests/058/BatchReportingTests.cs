@@ -2,11 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
 using Mivotor.Chromeleon.Common.DataTypes;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Functionality.DataItemUtilities;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.PrintService.Server;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ReportDefinition;
@@ -160,6 +163,34 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Tests
                     .SelectMany(line => Regex.Matches(line, @"\(([^)]*)\)").Cast<Match>().Select(match => match.Groups[1].Value)))).ToArray();
                 Assert.Contains("Standard", texts[0]);
                 Assert.Contains("Sample", texts[1]);
+            }
+        }
+
+        /// <summary>The print service (one instance taking calls at the same time) keeps every alias of calls made at once.</summary>
+        [Fact]
+        public void PrinterAliasesAddedAtTheSameTimeAreAllKept()
+        {
+            using (m_Vault.OpenCache())
+            {
+                var server = new PrintServiceServer(DiscoveryAccess.Instance);
+                string[] aliases = Enumerable.Range(0, 40).Select(i => "058 printer " + i).ToArray();
+                try
+                {
+                    var added = new bool[aliases.Length];
+                    Thread[] calls = aliases.Select((alias, i) => new Thread(() => added[i] = server.AddEditPrinterAlias(alias, Printer))).ToArray();
+                    foreach (Thread call in calls)
+                        call.Start();
+                    foreach (Thread call in calls)
+                        call.Join();
+                    Assert.All(added, Assert.True);
+                    Assert.All(aliases, alias => Assert.Contains(alias, server.GetSharedPrinters().Keys));
+                }
+                finally
+                {
+                    foreach (string alias in aliases)
+                        server.RemovePrinterAlias(alias);
+                    server.Dispose();
+                }
             }
         }
     }

@@ -82,6 +82,17 @@ namespace Mivotor.Chromeleon.Data.Common.Tests
         }
 
         [Fact]
+        public void StatisticOfFilesWithoutErrorSumsTheirSizes()
+        {
+            var files = new[] { 10L, 20L }.Select(size => new RawFileService.RawFileInformation(null) { Size = size, ErrorCode = RawFileStatisticErrorCode.None });
+
+            var statistic = RawFileService.GetStatisticResult.Create(files);
+
+            Assert.Equal(30L, statistic.TotalBytes);
+            Assert.Equal(-1, statistic.ErrorCount);
+        }
+
+        [Fact]
         public void MergedDeferredRawFileSaveKeepsTheHigherImmediateTransactionNumber()
         {
             Guid signalId = Guid.NewGuid();

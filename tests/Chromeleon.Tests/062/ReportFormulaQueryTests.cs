@@ -55,7 +55,17 @@ namespace Chromeleon.Tests.ReportCategories
             Assert.Equal(new[] { "B", "D" }, Run(ComparisonOperator.Equal, "20"));
         }
 
-        private string[] Run(ComparisonOperator comparison, string value)
+        /// <summary>
+        /// The lock status is a text (empty for an injection that is not locked), so a rule compares
+        /// it as one (in parentheses, the formula is not taken for a custom variable of the vault).
+        /// </summary>
+        [Fact]
+        public void ARuleOnTheLockStatus_ComparesItsText()
+        {
+            Assert.Equal(new[] { "A", "B", "C", "D" }, Run(ComparisonOperator.Equal, string.Empty, "(injection.lockStatus)"));
+        }
+
+        private string[] Run(ComparisonOperator comparison, string value, string variable = "injection.inject_volume * injection.dilution_factor")
         {
             using (m_Vault.OpenCache())
             {
@@ -63,7 +73,7 @@ namespace Chromeleon.Tests.ReportCategories
                 var quickSearch = new InjectionQueryDataModel(LogicalOperator.And) { QueryDataSource = (ISupportDataBaseQuery)vault };
                 quickSearch.QueryRules.Add(Rule(RuleType.Sequence, "seqname", ComparisonOperator.Equal, "Run 1"));
                 var computed = new InjectionQueryDataModel(LogicalOperator.And) { QueryDataSource = (ISupportDataBaseQuery)vault };
-                computed.QueryRules.Add(Rule(RuleType.Result, "injection.inject_volume * injection.dilution_factor", comparison, value));
+                computed.QueryRules.Add(Rule(RuleType.Result, variable, comparison, value));
 
                 var query = new InjectionQueryDataItem("query", InjectionQueryDataModel.SaveInjectionQueryToXml(quickSearch, computed));
                 return new InjectionQuery().Execute(query, vault).Select(injection => injection.Name).OrderBy(name => name).ToArray();

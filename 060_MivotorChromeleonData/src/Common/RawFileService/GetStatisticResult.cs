@@ -63,9 +63,9 @@ namespace Mivotor.Chromeleon.Data.Common.RawFileService
                 result.FileInfoList.Add(statusInfo);
                 switch (statusInfo.ErrorCode)
                 {
-                    case RawFileStatisticErrorCode.None:
-                        break;
                     case RawFileStatisticErrorCode.PermissionError:
+                        break;
+                    case RawFileStatisticErrorCode.None:
                     {
                         if (result.TotalBytes == -1L)
                         {

@@ -72,7 +72,11 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
         {
             var result = new TxpExecutionResult();
 
-            Download download = m_ListOfDownloads[taskId];
+            Download download;
+            lock (s_Lock)
+            {
+                download = m_ListOfDownloads[taskId];
+            }
             if (download != null && download.ControllerUrl != null)
             {
                 try
@@ -222,12 +226,13 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
                 try
                 {
                     retry = false;
+                    // The client is kept on the download so the catch block can blacklist the
+                    // server this attempt used. The remote call is made outside s_Lock, so status
+                    // polls and other requests are not held up while it runs.
+                    download.WcfClient = Mivotor.Chromeleon.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
+                    result = download.WcfClient.RequestTxp(download.RemoteUrl, download.ControllerUrl);
                     lock (s_Lock)
                     {
-                        // The client is kept on the download so the catch block can blacklist the
-                        // server this attempt used.
-                        download.WcfClient = Mivotor.Chromeleon.Data.Common.TxpCreation.Client.TxpCreationServiceClient.Create(dataVaultLoadBalancer);
-                        result = download.WcfClient.RequestTxp(download.RemoteUrl, download.ControllerUrl);
                         // Starts the timeout clock that GetOperationStatus checks.
                         download.TimeRequestTxpSubmitted = DateTime.Now;
                     }
@@ -367,7 +372,11 @@ namespace Mivotor.Chromeleon.Data.Server.Replication
 
             // The package's SequenceUri is matched against each download's RemoteUrl. A package
             // with no matching download returns an empty result.
-            var dl = m_ListOfDownloads[txp.SequenceUri];
+            Download dl;
+            lock (s_Lock)
+            {
+                dl = m_ListOfDownloads[txp.SequenceUri];
+            }
             if (dl != null)
             {
                 dl.Txp = txp;

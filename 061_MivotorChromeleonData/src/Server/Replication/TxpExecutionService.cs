@@ -16,10 +16,10 @@ using log4net;
 namespace Mivotor.Chromeleon.Data.Server.Replication
 {
   /// <summary>
-  /// PerSession keeps the header and chunk list across calls of one client session, while Multiple
-  /// concurrency lets those calls run at once against the same unsynchronized fields.
+  /// PerSession keeps the header and chunk list across calls of one client session, and Single
+  /// concurrency runs those calls one at a time, since the fields are not synchronized.
   /// </summary>
-  [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false, IncludeExceptionDetailInFaults = true, AddressFilterMode = AddressFilterMode.Any, InstanceContextMode = InstanceContextMode.PerSession)]
+  [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Single, UseSynchronizationContext = false, IncludeExceptionDetailInFaults = true, AddressFilterMode = AddressFilterMode.Any, InstanceContextMode = InstanceContextMode.PerSession)]
   public class TxpExecutionService : ITxpExecutionService
   {
     private CommandHeaderBase m_CurrentCommandHeader;

@@ -101,8 +101,7 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
         }
 
         private void RenderCm6InstrumentMethod( IInstrumentMethod instrumentMethod) {
-            // Only the field is set here, so the renderer's column range is not resized.
-            m_NumberOfColumns = 1;
+            ChangeNumberOfColumns( 1);
             var method = instrumentMethod.Method.LegacyMethod;
             SetHeaderCellValue( 0, 0, string.Format( Resources.CM6_INSTRUMENT_METHOD_HEADER_ROW_1,  instrumentMethod.Name));
             SetHeaderCellValue( 1, 0, string.Format( Resources.CM6_INSTRUMENT_METHOD_HEADER_ROW_2,  instrumentMethod.Title));

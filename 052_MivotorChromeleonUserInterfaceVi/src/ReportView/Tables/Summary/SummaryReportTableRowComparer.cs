@@ -52,12 +52,12 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Rep
             {
                 if (x.Injection == null)
                     return 0;
-                return 1;
+                return -1;
             }
             else
             {
                 if (x.Injection == null)
-                    return -1;
+                    return 1;
                 return Math.Sign(x.Index - y.Index);
             }
         }

@@ -20,8 +20,8 @@ using log4net;
 namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.PrintService.Server
 {
     /// <summary>
-    /// A single instance with concurrent calls shares m_Printers across all WCF requests, and the
-    /// methods here take no lock around it.
+    /// A single instance with concurrent calls shares m_Printers across all WCF requests and the
+    /// publish timer, so it is only used under a lock on it.
     /// </summary>
     [ServiceBehavior(IncludeExceptionDetailInFaults = true, UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple, InstanceContextMode = InstanceContextMode.Single)]
     public class PrintServiceServer : IPrintServiceServer
@@ -134,8 +134,11 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
         [SuppressMessage("Microsoft.Design", "CA1024")]
         public Dictionary<string, PrinterInfo> GetSharedPrinters()
         {
-            // Returns the live dictionary, not a copy.
-            return m_Printers;
+            // A copy, as the caller reads it after the lock is released.
+            lock (m_Printers)
+            {
+                return new Dictionary<string, PrinterInfo>(m_Printers);
+            }
         }
 
         /// <summary>
@@ -148,23 +151,26 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
         {
             try
             {
-                // An existing alias keeps its Status and PrintServer; only the physical printer
-                // name changes.
-                if (m_Printers.ContainsKey(alias))
+                lock (m_Printers)
                 {
-                    m_Printers[alias].Name = name;
-                }
-                else
-                {
-                    m_Printers.Add(alias, new PrinterInfo { Alias = alias, Name = name, Status = string.Empty, PrintServer = Dns.GetHostName() });
-                }
+                    // An existing alias keeps its Status and PrintServer; only the physical printer
+                    // name changes.
+                    if (m_Printers.ContainsKey(alias))
+                    {
+                        m_Printers[alias].Name = name;
+                    }
+                    else
+                    {
+                        m_Printers.Add(alias, new PrinterInfo { Alias = alias, Name = name, Status = string.Empty, PrintServer = Dns.GetHostName() });
+                    }
 
-                // Write to XML
-                WritePrintersToFile();
-                // The file is written before publishing. A write failure skips the publish and
-                // returns false, but the change stays in memory.
-                PublishToDiscovery(true);
-                return true;
+                    // Write to XML
+                    WritePrintersToFile();
+                    // The file is written before publishing. A write failure skips the publish and
+                    // returns false, but the change stays in memory.
+                    PublishToDiscovery(true);
+                    return true;
+                }
             }
             catch (Exception)
             {
@@ -181,16 +187,19 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
         {
             try
             {
-                if (m_Printers.ContainsKey(alias))
+                lock (m_Printers)
                 {
-                    m_Printers.Remove(alias);
-                    WritePrintersToFile();
+                    if (m_Printers.ContainsKey(alias))
+                    {
+                        m_Printers.Remove(alias);
+                        WritePrintersToFile();
+                        PublishToDiscovery(true);
+                        return true;
+                    }
+                    // An unknown alias still triggers a publish, and the method returns false.
                     PublishToDiscovery(true);
-                    return true;
+                    return false;
                 }
-                // An unknown alias still triggers a publish, and the method returns false.
-                PublishToDiscovery(true);
-                return false;
             }
             catch (Exception)
             {
@@ -269,20 +278,23 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Print
             {
                 // One discovery entry per alias, each addressed by its key; a failure partway
                 // through stops the remaining aliases but is only logged.
-                foreach (var printerInfo in m_Printers)
+                lock (m_Printers)
                 {
-                    var dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, null, m_DiscoveryAccess.Source.DefaultOrgUnit, false);
-
-                    dataNode.Add(PrinterInfo.ToXml(printerInfo));
-
-                    var serverInfo = new ServiceInfo(printerInfo.Value.Alias, PrintServiceHelper.CreateAddress(null, printerInfo.Key).ToString(), dataNode)
+                    foreach (var printerInfo in m_Printers)
                     {
-                        CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.V2,
-                    };
+                        var dataNode = ServiceInfo.CreateServiceDataNode(registered, string.Empty, null, m_DiscoveryAccess.Source.DefaultOrgUnit, false);
 
-                    var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.Printer, new[] { serverInfo });
+                        dataNode.Add(PrinterInfo.ToXml(printerInfo));
 
-                    m_DiscoveryAccess.PublishAsync(connection, null);
+                        var serverInfo = new ServiceInfo(printerInfo.Value.Alias, PrintServiceHelper.CreateAddress(null, printerInfo.Key).ToString(), dataNode)
+                        {
+                            CertificateVersions = Discovery.Interfaces.Addressing.CertificateVersions.V2,
+                        };
+
+                        var connection = new ServiceConnectionInfo(Discovery.Interfaces.ServiceType.Printer, new[] { serverInfo });
+
+                        m_DiscoveryAccess.PublishAsync(connection, null);
+                    }
                 }
             }
             catch (Exception ex)
