@@ -279,7 +279,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
 		private void InitializeHomeContainer()
 		{
 			m_TableLayoutHomeTop.SuspendLayout();
-			foreach ( Control c in m_TableLayoutHomeTop.Controls )
+			foreach ( Control c in m_TableLayoutHomeTop.Controls.Cast<Control>().ToList() )
 			{
 				c.Dispose();
 			}

@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.Help;
 namespace Mivotor.Chromeleon.InstrumentViews
@@ -226,7 +227,7 @@ namespace Mivotor.Chromeleon.InstrumentViews
       // ControlPanel children are skipped here because they are not disposed by this view, while
       // labels and other helper controls placed on the home tab are disposed. Controls.Clear alone
       // would leave those helpers undisposed.
-      foreach (Control control in m_TableLayoutHomeTop.Controls)
+      foreach (Control control in m_TableLayoutHomeTop.Controls.Cast<Control>().ToList())
       {
        if (!(control is ControlPanel))
        {

@@ -66,9 +66,9 @@ namespace Brimerel.Chromeleon.ReportManager
         private static BatchReportInjectionCollection GetInjectionCollection(IInjection injection, ISequence targetSequence)
         {
             // An instrument that enforces a reporting option overrides the sequence's own option.
-            // Any option other than the default limits the collection to the given injection; the
-            // default covers the whole sequence.
-            if ((s_Instrument.EnforceReportingOption ? s_Instrument.EnforcedReportingOption : targetSequence.ReportingOption) != default(ReportingOption))
+            // The default (after each injection) limits the collection to the given injection; any
+            // other option covers the whole sequence.
+            if ((s_Instrument.EnforceReportingOption ? s_Instrument.EnforcedReportingOption : targetSequence.ReportingOption) == default(ReportingOption))
             {
                 return new BatchReportInjectionCollection(targetSequence, new List<IInjection> { injection });
             }
@@ -246,21 +246,27 @@ namespace Brimerel.Chromeleon.ReportManager
         private void DoPrint(ISequence targetSequence, IReportDefinition reportDescription, BatchReportInjectionCollection injectionCollection, string channel, IPrintSettings printSettings, BatchPrintEngine.PrintOutType type)
         {
             var txContext = DataTransactionContext.CreateTxContext(targetSequence, this);
-            var engine = new BatchPrintEngine();
-            // PrintType is static on BatchPrintEngine, so it is set before each Print call and
-            // affects any other engine in the process.
-            BatchPrintEngine.PrintType = type;
-            s_Log.DebugFormat("DoPrint(ISequence): using printer {0}", reportDescription.Renderer.PrintEngine.PrinterName);
-            var electronicReport = engine.Print(reportDescription, injectionCollection, channel, printSettings, BatchMode.BatchProcessingNoInteraction);
-            // The result is saved only when an electronic report was requested and actually
-            // produced. In every other case the transaction context is left unclosed.
-            if (targetSequence != null && electronicReport != null && txContext != null && (type & BatchPrintEngine.PrintOutType.CreateElectronicReport) == BatchPrintEngine.PrintOutType.CreateElectronicReport)
+            try
             {
-                // The report is attached to the sequence before saving, and both items are saved
-                // in the same call.
-                electronicReport.Parent = targetSequence;
-                string message = string.Format(Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Properties.Resources.ElectronicReportGenerated, electronicReport.Name);
-                txContext.SaveItems(new List<IDataItem> { targetSequence, electronicReport }, message, false, null);
+                var engine = new BatchPrintEngine();
+                // PrintType is static on BatchPrintEngine, so it is set before each Print call and
+                // affects any other engine in the process.
+                BatchPrintEngine.PrintType = type;
+                s_Log.DebugFormat("DoPrint(ISequence): using printer {0}", reportDescription.Renderer.PrintEngine.PrinterName);
+                var electronicReport = engine.Print(reportDescription, injectionCollection, channel, printSettings, BatchMode.BatchProcessingNoInteraction);
+                // The result is saved only when an electronic report was requested and actually
+                // produced. In every case the transaction context is closed afterwards.
+                if (targetSequence != null && electronicReport != null && txContext != null && (type & BatchPrintEngine.PrintOutType.CreateElectronicReport) == BatchPrintEngine.PrintOutType.CreateElectronicReport)
+                {
+                    // The report is attached to the sequence before saving, and both items are saved
+                    // in the same call.
+                    electronicReport.Parent = targetSequence;
+                    string message = string.Format(Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting.Properties.Resources.ElectronicReportGenerated, electronicReport.Name);
+                    txContext.SaveItems(new List<IDataItem> { targetSequence, electronicReport }, message, false, null);
+                }
+            }
+            finally
+            {
                 DataTransactionContext.CloseContext(txContext, this);
             }
         }

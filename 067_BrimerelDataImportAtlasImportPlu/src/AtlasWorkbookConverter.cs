@@ -259,6 +259,18 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                     m_IntegrationMethodNames.Add(injection, integrationMethodName);
 
                     m_InjectionDataItems.Add(injection, injectionData);
+
+                    // Components and detection events are created before the channels, so the
+                    // signal name of each channel number is recorded here. The first name seen for
+                    // a channel number is kept for the whole conversion.
+                    foreach (ChannelData channelData in injectionData.ChannelDataEntries)
+                    {
+                        cfs_channel_data channelEntry = channelData.ChannelEntries;
+                        if (!m_ChannelNumberNames.ContainsKey(channelEntry.channel_no))
+                        {
+                            m_ChannelNumberNames.Add(channelEntry.channel_no, DataItemArgumentTester.SanitiseItemName(channelEntry.channel_name ?? "Signal", ItemTypeId.Signal, Properties.Resources.AtlasImportPlugin_NameSeparator));
+                        }
+                    }
                 }
             }
         }

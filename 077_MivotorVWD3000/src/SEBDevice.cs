@@ -195,7 +195,7 @@ namespace Mivotor.VWD3000 {
 			if (m_driver.Cfg.IsDeviceEnabled("Cond")) {
 				m_condChannel = new SEBConductivityChannel(m_driver);
 				m_driver.Cfg.SignalUnit("Cond",
-						uc.PhysUnitName(UnitConversion.PhysUnitEnum.PH));
+						uc.PhysUnitName(UnitConversion.PhysUnitEnum.UP_SIEMPERC));
 				m_condChannel.Create(ddk, this,
 						m_driver.Cfg.DeviceName("Cond"),
 						Resources.hidCondSensor);

@@ -38,13 +38,17 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram
             Mode = SignalStatisticMode.Min;
             SetToDefault();
             SignalStatisticMode mode;
-            // With no arguments or an unknown mode the defaults are kept and the result reports no
-            // error.
+            // With no arguments the defaults are kept and the result reports no error; an unknown
+            // mode is an error.
             if (arguments.Length > 0
                 && ChoiceHelper.TryParse(StringHelper.Unquote(arguments[0]), out mode))
             {
                 Mode = mode;
                 Parse(result, arguments, 1, localization);
+            }
+            else if (arguments.Length > 0)
+            {
+                result.Error = "invalid value " + arguments[0];
             }
             return result;
         }

@@ -96,8 +96,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
                 MSSearchHitResources.ReverseMatch_ShortName, ReportValue.ValueType.Number, "\"\"",
                 "0", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_reverseMatch);
 
-            // Probability is shown with two decimals and a percent sign; the report object divides
-            // the stored value by 100 to match.
+            // Probability is shown with two decimals and a percent sign; the report object gives
+            // the stored value, which is a percentage.
             AddVariableDescription(ProbabilityId, MSSearchHitResources.Probability_DisplayName,
                 MSSearchHitResources.Probability_ShortName, ReportValue.ValueType.Number, "\"%\"",
                 "0.00", NoParameters, HelpTopicId.RepVar_HitMassSpectrum_probability);

@@ -64,9 +64,9 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.MSSearchHit
                     return new ReportValue(m_SearchHit.ReverseSimilarityNumber);
 
                 case MSSearchHitReportCategory.ProbabilityId:
-                    // Dividing by 100 turns a stored percentage into a fraction, for example 85
-                    // becomes 0.85, for the percent format declared in the category.
-                    return new ReportValue(m_SearchHit.HitProbability / 100.0);
+                    // The stored percentage is reported as it is, for example 85 as 85 %, for the
+                    // percent unit declared in the category.
+                    return new ReportValue(m_SearchHit.HitProbability);
 
                 case MSSearchHitReportCategory.LibNameId:
                     return new ReportValue(m_SearchHit.LibraryName);

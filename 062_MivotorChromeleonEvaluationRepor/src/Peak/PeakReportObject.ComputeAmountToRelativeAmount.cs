@@ -23,13 +23,13 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
             if (Component == null)
                 return ReportUtilities.Error(PeakVariableResources.ERR_PEAK_IS_NOT_IDENTIFIED);
 
-            // Read before the imported-data branch although only the computed path uses it.
+            // Read before the imported-data branch, because both paths use it.
             var type = ReportUtilities.GetStringEnumArgument(arguments, 0, "abs");
             if (IsImportedData)
             {
-                // Imported values are stored under the identifier followed by "_type"; the literal
-                // text "_type" is used, not the chosen "abs" or "rel".
-                var variableName = string.Format("{0}_type", identifier);
+                // Imported values are stored under the identifier with the chosen "abs" or "rel"
+                // as its argument.
+                var variableName = BaseImportSupport.BuildName(identifier, type);
                 return CheckForAdditionalValue(variableName);
             }
 

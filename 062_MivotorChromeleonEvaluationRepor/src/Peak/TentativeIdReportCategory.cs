@@ -85,8 +85,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 NoParameters,
                 HelpTopicId.RepVar_TentativePeak_reverseMatch);
 
-            // The unit is a percent sign, but TentativePeakInfo divides the hit probability by
-            // 100, so a hit probability of 85 is stored as 0.85.
+            // The unit is a percent sign; TentativePeakInfo keeps the hit probability as the
+            // percentage it is, so a hit probability of 85 is shown as 85.
             AddVariableDescription(
                 "probability",
                 MSSearchHitResources.Probability_DisplayName,

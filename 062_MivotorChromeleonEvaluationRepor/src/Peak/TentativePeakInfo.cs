@@ -18,8 +18,8 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Peak
                 this.Library = hit.LibraryName;
                 this.SearchIndex = hit.SimilarityNumber;
                 this.ReverseSearchIndex = hit.ReverseSimilarityNumber;
-                // Scales the hit probability by 1/100, e.g. 72 becomes 0.72.
-                this.Probability = hit.HitProbability / 100.0;
+                // Keeps the hit probability in percent, e.g. 72 stays 72.
+                this.Probability = hit.HitProbability;
             }
             else
             {

@@ -69,6 +69,7 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
             m_Description.AddGlobalFunctionsCategory();
             m_Description.AddPreconditionCategory(Chromatogram);
             m_Description.AddAuditTrailCategory(Chromatogram);
+            m_Description.AddCustomFormulasCategory(Injection?.Sequence, Query, null, CustomFormulaSource);
         }
 
         public override ReportValue GetValue(string identifier, IReportVariableArguments arguments)

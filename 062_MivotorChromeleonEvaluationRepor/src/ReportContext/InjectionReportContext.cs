@@ -77,12 +77,14 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.ReportContext
         {
             var description = new ReportObjectDescription();
             description.AddGeneralCategory();
+            description.AddSequenceCategory(Injection);
             description.AddInjectionCategory(Injection);
             description.AddProcessingMethodCategory(ProcessingMethod);
             description.AddInstrumentMethodCategory();
             description.AddGlobalFunctionsCategory();
             description.AddPreconditionCategory(Injection);
             description.AddAuditTrailCategory(Injection);
+            description.AddCustomFormulasCategory(Injection == null ? null : Injection.Sequence, m_Query, null, m_CustomFormulaSource);
             return description;
         }
 

@@ -309,10 +309,11 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence
 					return SignatureStates.None;
 				case SignatureStatus.Submitted:
 					return SignatureStates.Submitted;
-				// Reviewed and Approved both report as Approved, so a report cannot tell these two
-				// states apart through signStatus.
 				case SignatureStatus.Reviewed:
+					return SignatureStates.Reviewed;
+				// An approval with or without a review step reports as Approved.
 				case SignatureStatus.Approved:
+				case SignatureStatus.SubmittedApproved:
 					return SignatureStates.Approved;
 				// Any status not listed here reports as Unknown instead of failing.
 				default:

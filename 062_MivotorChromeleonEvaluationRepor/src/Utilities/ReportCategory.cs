@@ -23,16 +23,16 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
   {
     /// <summary>
     /// Both caches are static, so they are shared by every category and never cleared; the first
-    /// name resolved for a help topic is kept for the life of the process.
+    /// name resolved for a help topic and property is kept for the life of the process.
     /// </summary>
-    private static Dictionary<HelpTopicId, string> s_HelpTopicToDisplayName = 
-      new Dictionary<HelpTopicId, string>();
+    private static Dictionary<(HelpTopicId, string), string> s_HelpTopicToDisplayName = 
+      new Dictionary<(HelpTopicId, string), string>();
     /// <summary>
-    /// There are two caches because one help topic maps to both a short name and a display name,
-    /// and one dictionary could hold only one of them.
+    /// There are two caches because one help topic and property map to both a short name and a
+    /// display name, and one dictionary could hold only one of them.
     /// </summary>
-    private static Dictionary<HelpTopicId, string> s_HelpTopicToShortName = 
-      new Dictionary<HelpTopicId, string>();
+    private static Dictionary<(HelpTopicId, string), string> s_HelpTopicToShortName = 
+      new Dictionary<(HelpTopicId, string), string>();
 
     /// <summary>
     /// Creates a report category.
@@ -192,19 +192,19 @@ namespace Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities
     /// <param name="propertyName">Property name</param>
     /// <param name="type">Globalized property attribute type</param>
     /// <returns>Globalized name</returns>
-    private static string GetGlobalizedName(Dictionary<HelpTopicId, string> cache,
+    private static string GetGlobalizedName(Dictionary<(HelpTopicId, string), string> cache,
       HelpTopicId helpTopic, GlobalizedPropertyAttributeInfo ai, string propertyName,
           GlobalizedPropertyAttributeType type)
     {
       string result;
-      // The key is only the help topic, not the property name or attribute info. Two properties
-      // that share a topic get the name resolved first, whichever property it came from.
-      if (!cache.TryGetValue(helpTopic, out result))
+      // The key is the help topic and the property name, so two properties that share a topic
+      // each get their own name.
+      if (!cache.TryGetValue((helpTopic, propertyName), out result))
       {
         result = ai.GetPropertyAttributeValue(propertyName, type);
         // A null result from the attribute lookup is cached too, and is returned later without
         // another lookup.
-        cache[helpTopic] = result;
+        cache[(helpTopic, propertyName)] = result;
       }
       return result;
     }

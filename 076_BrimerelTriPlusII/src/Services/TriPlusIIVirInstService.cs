@@ -658,9 +658,10 @@ namespace Brimerel.TriPlusII.Services
                 }
 
                 // A -1 row or an empty raw file name means nothing is downloaded and the status is
-                // left unchanged. m_sampleRow keeps its previous value.
+                // left unchanged. m_sampleRow becomes -1, so StartRun and Inject start nothing.
                 if ((sampleRow == -1) || String.IsNullOrEmpty(rawFileName))
                 {
+                    m_sampleRow = -1;
                     return true;
                 }
 

@@ -150,6 +150,43 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Tests
             }
         }
 
+        [Fact]
+        public void SmartXSyncReportsTheTargetFailureNotAMissingBaseMethod()
+        {
+            Uri vault = CreateVault(false);
+            Uri method;
+            using (OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var sequence = new Sequence("Methods", ItemCache.GetItem<IDataSource>(vault));
+                var instrumentMethod = new Mivotor.Chromeleon.Data.InstrumentMethod("Startup", "Startup", "LC1", "Server1",
+                    new Mivotor.Chromeleon.InstrumentMethod.Implementation.Method { Type = Mivotor.Chromeleon.InstrumentMethod.Interfaces.MethodType.UserTask });
+                sequence.InstrumentMethods.Add(instrumentMethod);
+                scope.Complete();
+                method = instrumentMethod.Url;
+            }
+            Uri procedure;
+            using (OpenCache())
+            using (var scope = new CacheTransactionScope())
+            {
+                var item = new Procedure("Startup", ItemCache.GetItem<IDataSource>(vault));
+                item.SequenceDefinition.AssociatedInstrumentMethods.Add(new AssociatedMethod<IInstrumentMethod>(method, true));
+                new ProcedureSample("Blank", item.SequenceDefinition.Layout).InstrumentMethodName.Value = "Startup";
+                scope.Complete();
+                procedure = item.Url;
+            }
+
+            // The target's data vault does not exist, so the step after the base method fails.
+            CustomizedSyncParameters parameters = CustomizedSyncParameters.GetCustomizedSynParametersForSmartX();
+            parameters.SourceUrl = procedure;
+            parameters.ItemTypeIdOfSource = ItemTypeId.Procedure.ToString();
+            parameters.TargetUrl = new Uri("chrom://localhost/unittestmissing/Target");
+            TaskInstanceInfo info = Run(InstrumentsTaskFactory.CreateCustomizedSynchronizationTask(parameters));
+
+            Assert.Equal(TaskInstanceErrorCode.Unexpected, info.FirstErrorCode.Value);
+            Assert.Contains("cannot be resolved", info.FirstErrorCode.Message);
+        }
+
         /// <summary>Runs the task to its end as the scheduler does, with the interpreter its factory makes.</summary>
         private static TaskInstanceInfo Run(Task task, List<string> messages = null)
         {

@@ -62,6 +62,30 @@ namespace Brimerel.TriPlusII.Controls.Tests
             Assert.Equal(60, target.AgitatorStandbyTemp);
         }
 
+        [Theory]
+        [InlineData(typeof(CoolTrayCtrl), eWorkingMode.GC_Liquids, "comboBoxPrimaryRunTemperature", "comboBoxSecondaryRunTemperature")]
+        [InlineData(typeof(EnrichmentCtrl), eWorkingMode.GC_Liquids, "comboBoxEnrichmentInjectionRepetitions", "comboBoxTimeBetweenEnrichInj")]
+        [InlineData(typeof(HSMethodGeneralCtrl), eWorkingMode.GC_HeadSpace, "cboAnalysisTime", "comboBoxTimeBetweenInjections")]
+        [InlineData(typeof(HSSyringeCtrl), eWorkingMode.GC_HeadSpace, "cboSyringeTemperature", "cboHSPostInjectionDelay")]
+        [InlineData(typeof(HSWashesCtrl), eWorkingMode.GC_HeadSpace, "comboBoxPostInjectionCycles", "cboDryTime")]
+        [InlineData(typeof(SPMEArrowMethodGeneralCtrl), eWorkingMode.SPMEArrow, "comboBoxNeedleSpeedInVial", "comboBoxSPMEDesorbTime")]
+        [InlineData(typeof(SPMEMethodGeneralCtrl), eWorkingMode.SPME, "comboBoxNeedleSpeedInVial", "comboBoxSPMEDesorbTime")]
+        public void APanelWithTextThatIsNoNumberWritesNoneOfItsValues(System.Type panelType, eWorkingMode mode, string edited, string box)
+        {
+            var method = new TriPlusIIMethodData { WorkingMode = mode };
+            method.MethodObjects.PrimaryCooledTray_Module.ID = method.MethodObjects.SecondaryCooledTray_Module.ID = "Tray1";
+            var panel = (MethodBaseCtrl)System.Activator.CreateInstance(panelType);
+            panel.SetData(method);
+            Box(panel, edited).Text = "12";
+            Box(panel, box).Text = "x";
+            var target = (TriPlusIIMethodData)method.Clone();
+            panel.GetData(ref target);
+
+            var unchanged = (MethodBaseCtrl)System.Activator.CreateInstance(panelType);
+            unchanged.SetData(method);
+            Assert.False(unchanged.IsModified(target));
+        }
+
         [Fact]
         public void AnAddressFieldWithALeadingZeroIsReadAsADecimalNumber()
         {

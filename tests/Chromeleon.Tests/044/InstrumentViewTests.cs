@@ -10,6 +10,7 @@ using Mivotor.Chromeleon.Discovery.Client;
 using Mivotor.Chromeleon.Discovery.Interfaces;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.PanelManagement;
 using Mivotor.Common.Utilities;
 using Syncfusion.Windows.Forms.Grid;
 using Xunit;
@@ -98,6 +99,36 @@ namespace Mivotor.Chromeleon.InstrumentViews.Tests
                     Application.DoEvents();
                     Assert.NotNull(instrument.QueueControl.ReadyCheckResults);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The Home tab of an installation that ships a general panel, filled again: every control of the previous fill
+        /// (the general panel and the device panels' block) is disposed.
+        /// </summary>
+        [Fact]
+        public void RefillingTheHomeTab_DisposesEveryControlOfThePreviousFill()
+        {
+            PanelStorageManager.Default.SaveObject("HomeGeneral", PanelItem.CreateDocument("HomeGeneral", null, new string[0]));
+            try
+            {
+                using (new DataVault())
+                using (var form = new InstrumentViewForm { Instrument = PublishInstrument("LC3") })
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    object view = Field(form, "m_InstrumentView");
+                    Control[] previous = ((TableLayoutPanel)Field(view, "m_TableLayoutHomeTop")).Controls.Cast<Control>().ToArray();
+                    Assert.Equal(2, previous.Length);
+
+                    view.GetType().GetMethod("FillHomeTab", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, null);
+
+                    Assert.All(previous, control => Assert.True(control.IsDisposed, control.GetType().Name));
+                }
+            }
+            finally
+            {
+                PanelStorageManager.Default.DeleteObject("HomeGeneral");
             }
         }
 

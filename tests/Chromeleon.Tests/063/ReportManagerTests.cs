@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using Brimerel.Chromeleon.ReportManager;
 using log4net;
 using log4net.Appender;
@@ -8,6 +9,9 @@ using log4net.Core;
 using log4net.Repository.Hierarchy;
 using Mivotor.Chromeleon.Data;
 using Mivotor.Chromeleon.Data.DataItems.Tests;
+using Mivotor.Chromeleon.Instruments.Client;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.BatchReporting;
+using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Transactions;
 using Xunit;
 
 namespace Brimerel.Chromeleon.ReportManager.Tests
@@ -73,6 +77,53 @@ namespace Brimerel.Chromeleon.ReportManager.Tests
                 var lockFile = (string)typeof(SequenceMonitor).Assembly.GetType("Brimerel.Chromeleon.ReportManager.Program+MonitorLock")
                     .GetMethod("MonitoringCheckFileName", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { url });
                 Assert.False(System.IO.File.Exists(lockFile));
+            }
+        }
+
+        /// <summary>A paper-only print after an injection (no electronic report): the sequence's transaction context the print opened is closed.</summary>
+        [Fact]
+        public void APaperOnlyPrintLeavesNoTransactionContextOpenOnTheSequence()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence;
+                IInjection injection;
+                using (var scope = new CacheTransactionScope())
+                {
+                    sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                    injection = new Injection("Sample", sequence);
+                    new ReportDefinition("Report", new XmlDocument(), sequence);
+                    sequence.PreferredReportDefinitionName = "Report";
+                    scope.Complete();
+                }
+
+                new BatchReporter(new InstrumentStandIn("host", "LC1")).Print(injection, sequence, false, BatchPrintEngine.PrintOutType.CreatePrintout);
+
+                Assert.Null(sequence.GetTxContext());
+            }
+        }
+
+        /// <summary>A sequence reported after each injection (its default): what is reported when one injection ends is that injection alone.</summary>
+        [Fact]
+        public void AReportAfterEachInjectionCoversTheInjectionThatEnded()
+        {
+            using (m_Vault.OpenCache())
+            {
+                ISequence sequence;
+                IInjection injection;
+                using (var scope = new CacheTransactionScope())
+                {
+                    sequence = new Sequence("Run 1", ItemCache.GetItem<IDataSource>(m_Vault.Url));
+                    new Injection("Standard", sequence);
+                    injection = new Injection("Sample", sequence);
+                    scope.Complete();
+                }
+
+                new BatchReporter(new InstrumentStandIn("host", "LC1"));
+                using (var injections = (BatchReportInjectionCollection)typeof(BatchReporter).GetMethod("GetInjectionCollection", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { injection, sequence }))
+                {
+                    Assert.Equal(new[] { injection }, injections);
+                }
             }
         }
 

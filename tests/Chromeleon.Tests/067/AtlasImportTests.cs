@@ -135,6 +135,26 @@ namespace Chromeleon.Tests.AtlasImport
         }
 
         /// <summary>
+        /// A method's integration settings name their channel by number; the detection setting they make gets
+        /// the name of that channel's signal.
+        /// </summary>
+        [Fact]
+        public void DetectionSettingGetsTheChannelNameOfItsIntegrationRow()
+        {
+            string file = WriteWorkbook("potsRawDataProviderAtlasInjMemory");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<cals ", "<vtic channel_no='1' negative='true'/>\n    <cals "));
+            using (var vault = new ImportVault())
+            {
+                ImportTask task = Assert.Single(ImporterTests.ImportTasks(vault.FolderUrl, file));
+                Assert.Single(task.Run());
+                IInjection standard = vault.ImportedSequence().Injections.Cast<IInjection>().First();
+                var setting = Assert.Single(standard.ProcessingMethod.SmartDetection.SmartDetectionSettings.Cast<ISmartDetectionSetting>(),
+                    s => s.ParameterName == SmartDetectionParameterName.DetectNegativePeaks);
+                Assert.Equal("UV", setting.Channel.Value);
+            }
+        }
+
+        /// <summary>
         /// Raw data recorded as written by the RIO reader but kept in the Atlas reader's format are read by
         /// the Atlas reader, with a warning that names both formats.
         /// </summary>

@@ -42,14 +42,15 @@ namespace Brimerel.TriPlusII.Controls
         {
             try
             {
-                // The primary tray is written before the secondary. If the primary temperature
-                // fails to parse, the error is logged and the whole secondary tray is left
-                // unwritten.
+                // Both temperatures are parsed before any field is written, so text that fails to
+                // parse is logged and leaves both trays at their previous values.
+                double primaryTemperature = Double.Parse(comboBoxPrimaryRunTemperature.Text);
+                double secondaryTemperature = Double.Parse(comboBoxSecondaryRunTemperature.Text);
                 dataInfo.PrimaryCooledTray.WaitForReadiness = this.checkBoxWaitForReadiness.Checked;
-                dataInfo.PrimaryCooledTray.Temperature = Double.Parse(comboBoxPrimaryRunTemperature.Text);
+                dataInfo.PrimaryCooledTray.Temperature = primaryTemperature;
 
                 dataInfo.SecondaryCooledTray.WaitForReadiness = this.checkBoxSecondaryWaitForReadiness.Checked;
-                dataInfo.SecondaryCooledTray.Temperature = Double.Parse(comboBoxSecondaryRunTemperature.Text);
+                dataInfo.SecondaryCooledTray.Temperature = secondaryTemperature;
             }
             catch (Exception ex)
             {

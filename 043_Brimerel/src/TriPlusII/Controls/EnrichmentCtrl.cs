@@ -41,11 +41,13 @@ namespace Brimerel.TriPlusII.Controls
         {
             try
             {
-                // Empty or non-numeric text throws, and the exception is only logged. If only the
-                // second parse fails, the repetitions value is already written, so the two fields
-                // can end up updated separately. Both parses read the text in the current culture.
-                dataInfo.EnrichmentInjectionRepetitions = int.Parse(comboBoxEnrichmentInjectionRepetitions.Text);
-                dataInfo.TimeBetweenEnrichInj = double.Parse(comboBoxTimeBetweenEnrichInj.Text);
+                // Empty or non-numeric text throws, and the exception is only logged. Both values
+                // are parsed before either field is written, so a failure leaves both at their
+                // previous values. Both parses read the text in the current culture.
+                int enrichmentInjectionRepetitions = int.Parse(comboBoxEnrichmentInjectionRepetitions.Text);
+                double timeBetweenEnrichInj = double.Parse(comboBoxTimeBetweenEnrichInj.Text);
+                dataInfo.EnrichmentInjectionRepetitions = enrichmentInjectionRepetitions;
+                dataInfo.TimeBetweenEnrichInj = timeBetweenEnrichInj;
             }
             catch (Exception ex)
             {

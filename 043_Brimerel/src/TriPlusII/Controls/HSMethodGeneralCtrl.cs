@@ -36,38 +36,54 @@ namespace Brimerel.TriPlusII.Controls
 
         public override void GetData(ref TriPlusIIMethodData dataInfo)
         {
-            // If a parse fails, for example on empty text, the exception is logged and every field
-            // after the failing one keeps its earlier value.
+            // If a parse fails, for example on empty text, the exception is logged. All values are
+            // parsed before any field is written, so every field keeps its earlier value.
             try
             {
+                double analysisTime = double.Parse(cboAnalysisTime.Text);
+                int enrichmentCounts = int.Parse(cboEnrichmentCounts.Text);
+                double enrichmentDelay = double.Parse(cboEnrichmentDelay.Text);
+                double agitatorTemperature = double.Parse(cboAgitatorTemperature.Text);
+                double incubationTime = double.Parse(cboIncubationTime.Text);
+                double progressiveIncubationTime = double.Parse(cboProgressiveIncubationTime.Text);
+                double mheVentingTime = double.Parse(cboMHEVentingTime.Text);
+                double agitatorOn = double.Parse(cboAgitatorOn.Text);
+                double agitatorOff = double.Parse(cboAgitatorOff.Text);
+                double syringeVolume = double.Parse(comboBoxSyringeVolume.Text);
+                int syringeNeedleLength = int.Parse(comboBoxSyringeNeedleLength.Text);
+                double sampleVolume = double.Parse(comboBoxSampleVolume.Text);
+                int samplingDepth = int.Parse(cboSamplingDepth.Text);
+                int sampleDelta = int.Parse(comboBoxSampleDelta.Text);
+                int timeBetweenInjections = int.Parse(comboBoxTimeBetweenInjections.Text);
+
                 // Casting SelectedIndex to the enum only works while the item order in Init and
                 // SetupUI matches the enum order, such as Standard, Progressive, MHE, Double.
                 dataInfo.IncubationMode = (eIncubationMode)cboIncubationMode.SelectedIndex;
-                dataInfo.AnalysisTime = double.Parse(cboAnalysisTime.Text);
-                dataInfo.EnrichmentCounts = int.Parse(cboEnrichmentCounts.Text);
-                dataInfo.EnrichmentDelay = double.Parse(cboEnrichmentDelay.Text);
+                dataInfo.AnalysisTime = analysisTime;
+                dataInfo.EnrichmentCounts = enrichmentCounts;
+                dataInfo.EnrichmentDelay = enrichmentDelay;
 
-                dataInfo.AgitatorTemperature = double.Parse(cboAgitatorTemperature.Text);
+                dataInfo.AgitatorTemperature = agitatorTemperature;
                 dataInfo.HeatAgitatorFlag = chkHeatAgitatorFlag.Checked;
 
-                dataInfo.IncubationTime = double.Parse(cboIncubationTime.Text);
-                dataInfo.ProgressiveIncubationTime = double.Parse(cboProgressiveIncubationTime.Text);
-                dataInfo.MHEVentingTime = double.Parse(cboMHEVentingTime.Text);
-                dataInfo.AgitatorOn = double.Parse(cboAgitatorOn.Text);
-                dataInfo.AgitatorOff = double.Parse(cboAgitatorOff.Text);
+                dataInfo.IncubationTime = incubationTime;
+                dataInfo.ProgressiveIncubationTime = progressiveIncubationTime;
+                dataInfo.MHEVentingTime = mheVentingTime;
+                dataInfo.AgitatorOn = agitatorOn;
+                dataInfo.AgitatorOff = agitatorOff;
 
                 TriPlusIIGenericData firstInjectorData = dataInfo.FirstInjectorData;
                 firstInjectorData.InjectorPort = (eInjectionPort)comboBoxInjectionPort.SelectedIndex;
-                firstInjectorData.HSSyringeVolume = double.Parse(comboBoxSyringeVolume.Text);
-                firstInjectorData.HSSyringeNeedleLength = int.Parse(comboBoxSyringeNeedleLength.Text);
-                firstInjectorData.HSSampleVolume = double.Parse(comboBoxSampleVolume.Text);
+                firstInjectorData.HSSyringeVolume = syringeVolume;
+                firstInjectorData.HSSyringeNeedleLength = syringeNeedleLength;
+                firstInjectorData.HSSampleVolume = sampleVolume;
                 firstInjectorData.HSSamplingDepthMode = (eSamplingDepthModeHS)cboSamplingDepthMode.SelectedIndex;
-                firstInjectorData.HSSamplingDepth = int.Parse(cboSamplingDepth.Text);
+                firstInjectorData.HSSamplingDepth = samplingDepth;
 
                 TriPlusIIGenericData secondInjectorData = dataInfo.SecondInjectorData;
                 secondInjectorData.InjectorPort = (eInjectionPort)comboBoxInjectionPort2.SelectedIndex;
-                dataInfo.SampleDelta = int.Parse(comboBoxSampleDelta.Text);
-                dataInfo.TimeBetweenInjections = int.Parse(comboBoxTimeBetweenInjections.Text);
+                dataInfo.SampleDelta = sampleDelta;
+                dataInfo.TimeBetweenInjections = timeBetweenInjections;
             }
             catch (System.Exception exp)
             {

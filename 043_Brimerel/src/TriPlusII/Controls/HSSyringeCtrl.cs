@@ -65,8 +65,8 @@ namespace Brimerel.TriPlusII.Controls
 
 
 		/// <summary>
-		/// Fields are written in order and the first unparsable box stops the rest, so earlier
-		/// fields keep new values and later ones keep old values. Parsing uses the current culture.
+		/// All boxes are parsed before any field is written, so an unparsable box is logged and
+		/// leaves every field with its old value. Parsing uses the current culture.
 		/// </summary>
 		public override void GetData(ref TriPlusIIMethodData dataInfo)
 		{
@@ -74,21 +74,33 @@ namespace Brimerel.TriPlusII.Controls
 			{
 				TriPlusIIGenericData firstInjectorData = dataInfo.FirstInjectorData;
 
-				firstInjectorData.HSSyringeTemperatureON = this.chkSyringeTemperatureON.Checked;
-				firstInjectorData.HSSyringeTemperature = Double.Parse(this.cboSyringeTemperature.Text);
-				firstInjectorData.HSEnablePreFilling = this.chkEnablePreFilling.Checked;
-				firstInjectorData.HSFillingVolume = Double.Parse(this.cboFillingVolume.Text);
-				firstInjectorData.HSFillingCounts = Int32.Parse(this.cboFillingCounts.Text);
-				firstInjectorData.HSFillingDelay = Double.Parse((this.cboHSFillingDelay.Text));
-				firstInjectorData.HSPreInjectionSyringeFlush = this.chkPreInjectionSyringeFlush.Checked;
-				firstInjectorData.HSPostInjectionSyringeFlush = Double.Parse(this.cboPostInjectionSyringeFlush.Text);
+				double syringeTemperature = Double.Parse(this.cboSyringeTemperature.Text);
+				double fillingVolume = Double.Parse(this.cboFillingVolume.Text);
+				int fillingCounts = Int32.Parse(this.cboFillingCounts.Text);
+				double fillingDelay = Double.Parse((this.cboHSFillingDelay.Text));
+				double postInjectionSyringeFlush = Double.Parse(this.cboPostInjectionSyringeFlush.Text);
+				double fillingSpeed = Double.Parse(this.cboHSFillingSpeed.Text);
+				double injectionSpeed = Double.Parse(this.cboHSInjectionSpeed.Text);
+				double injectionDepth = Double.Parse(this.cboHSInjectionDepth.Text);
+				double injectorSpeed = Double.Parse((this.cboHSInjectorSpeed.Text));
+				double preInjectionDelay = Double.Parse(this.cboHSPreInjectionDelay.Text);
+				double postInjectionDelay = Double.Parse(this.cboHSPostInjectionDelay.Text);
 
-				firstInjectorData.HSFillingSpeed = Double.Parse(this.cboHSFillingSpeed.Text);
-				firstInjectorData.HSInjectionSpeed = Double.Parse(this.cboHSInjectionSpeed.Text);
-				firstInjectorData.HSInjectionDepth = Double.Parse(this.cboHSInjectionDepth.Text);
-				firstInjectorData.HSInjectorSpeed = Double.Parse((this.cboHSInjectorSpeed.Text));
-				firstInjectorData.HSPreInjectionDelay = Double.Parse(this.cboHSPreInjectionDelay.Text);
-				firstInjectorData.HSPostInjectionDelay = Double.Parse(this.cboHSPostInjectionDelay.Text);
+				firstInjectorData.HSSyringeTemperatureON = this.chkSyringeTemperatureON.Checked;
+				firstInjectorData.HSSyringeTemperature = syringeTemperature;
+				firstInjectorData.HSEnablePreFilling = this.chkEnablePreFilling.Checked;
+				firstInjectorData.HSFillingVolume = fillingVolume;
+				firstInjectorData.HSFillingCounts = fillingCounts;
+				firstInjectorData.HSFillingDelay = fillingDelay;
+				firstInjectorData.HSPreInjectionSyringeFlush = this.chkPreInjectionSyringeFlush.Checked;
+				firstInjectorData.HSPostInjectionSyringeFlush = postInjectionSyringeFlush;
+
+				firstInjectorData.HSFillingSpeed = fillingSpeed;
+				firstInjectorData.HSInjectionSpeed = injectionSpeed;
+				firstInjectorData.HSInjectionDepth = injectionDepth;
+				firstInjectorData.HSInjectorSpeed = injectorSpeed;
+				firstInjectorData.HSPreInjectionDelay = preInjectionDelay;
+				firstInjectorData.HSPostInjectionDelay = postInjectionDelay;
 
 
 			}

@@ -44,23 +44,26 @@ namespace Brimerel.TriPlusII.Controls
 
 		#region Public Methods
 		/// <summary>
-		/// Fields are written in order. If a parse throws, the fields already written keep their
-		/// new values and the rest keep their old ones.
+		/// Fields are written in order. The numbers are parsed first, so if a parse throws, every
+		/// field keeps its old value.
 		/// </summary>
 		public override void GetData(ref TriPlusIIMethodData dataInfo)
 		{
 			try
 			{
+				// Typed text must parse as an integer, or nothing is written.
+				int numberOfCycles = Int32.Parse(this.comboBoxPostInjectionCycles.Text);
+				double solventsWashVolume = Double.Parse(this.comboBoxHSPostInjectionSolventVolume.Text);
+				double dryTime = Double.Parse(this.cboDryTime.Text);
 				dataInfo.NumberOfSolvents = (eSolventNumber)this.comboBoxNumberOfSolvents.SelectedIndex;
 				dataInfo.PostWashData.WashStation = (eWashStationType)this.comboBoxPostWashStation.SelectedIndex;
-				// Typed text must parse as an integer, or the write stops here.
-				dataInfo.PostWashData.NumberOfCycles = Int32.Parse(this.comboBoxPostInjectionCycles.Text);
+				dataInfo.PostWashData.NumberOfCycles = numberOfCycles;
 				dataInfo.PostWashData.InjectionSolventA = (eSolventSeqNumber)this.comboBoxPostInjectionSolventA.SelectedIndex;
 				dataInfo.PostWashData.InjectionSolventB = (eSolventSeqNumber)this.comboBoxPostInjectionSolventB.SelectedIndex;
 				dataInfo.PostWashData.InjectionSolventC = (eSolventSeqNumber)this.comboBoxPostInjectionSolventC.SelectedIndex;
 				dataInfo.PostWashData.InjectionSolventD = (eSolventSeqNumber)this.comboBoxPostInjectionSolventD.SelectedIndex;
-				dataInfo.PostWashData.HSSolventsWashVolume = Double.Parse(this.comboBoxHSPostInjectionSolventVolume.Text);
-				dataInfo.PostWashData.HSDryTime = Double.Parse(this.cboDryTime.Text);
+				dataInfo.PostWashData.HSSolventsWashVolume = solventsWashVolume;
+				dataInfo.PostWashData.HSDryTime = dryTime;
 				dataInfo.PostWashData.HSWashFrequency = (eWashFrequency)this.cboWashFrequency.SelectedIndex;
 			}
 			catch (Exception e)

@@ -101,32 +101,44 @@ namespace Brimerel.TriPlusII.Controls
         /// <param name="dataInfo">方法数据类</param>
         public override void GetData(ref TriPlusIIMethodData dataInfo)
         {
-            // A parse failure stops here and is only logged, so the fields written before the bad
-            // one keep their new values and the rest keep their old ones.
+            // A parse failure stops here and is only logged. All values are parsed before any
+            // field is written, so every field keeps its old value.
             try
             {
+                double needleSpeedInVial = double.Parse(comboBoxNeedleSpeedInVial.Text);
+                double spmeExtractTime = double.Parse(comboBoxSPMEExtractTime.Text);
+                double analysisTime = double.Parse(this.cboAnalysisTime.Text);
+                double extractionTemperature = double.Parse(this.cboExtractionTemperature.Text);
+                double agitatorSpeed = double.Parse(this.cboAgitatorSpeed.Text);
+                double stirrerSpeed = double.Parse(this.cboStirrerSpeed.Text);
+                double incubationTime = double.Parse(this.cboIncubationTime.Text);
+                double progressiveIncubationTime = double.Parse(this.cboProgressiveIncubationTime.Text);
+                double spmeSamplingDepth = double.Parse(this.cboSamplingDepth.Text);
+                double spmeInjectorDepth = double.Parse(comboBoxSPMEInjectorDepth.Text);
+                double spmeInjectorSpeed = double.Parse(comboBoxSPMEInjectorSpeed.Text);
+                double spmeDesorbTime = double.Parse(comboBoxSPMEDesorbTime.Text);
                 // The enum casts assume each list keeps its Init order, so the item index equals
                 // the enum value. No selection gives -1, which is cast unchecked.
                 dataInfo.SPMEIncubationMode = (eSPMEIncubationMode)this.cboIncubationMode.SelectedIndex;
-                dataInfo.NeedleSpeedInVial = double.Parse(comboBoxNeedleSpeedInVial.Text);
-                dataInfo.SPMEExtractTime = double.Parse(comboBoxSPMEExtractTime.Text);
-                dataInfo.AnalysisTime = double.Parse(this.cboAnalysisTime.Text);
-                dataInfo.ExtractionTemperature = double.Parse(this.cboExtractionTemperature.Text);
+                dataInfo.NeedleSpeedInVial = needleSpeedInVial;
+                dataInfo.SPMEExtractTime = spmeExtractTime;
+                dataInfo.AnalysisTime = analysisTime;
+                dataInfo.ExtractionTemperature = extractionTemperature;
                 dataInfo.HeatAgitatorFlag = this.chkHeatAgitatorFlag.Checked;
-                dataInfo.AgitatorSpeed = double.Parse(this.cboAgitatorSpeed.Text);
-                dataInfo.StirrerSpeed = double.Parse(this.cboStirrerSpeed.Text);
-                dataInfo.IncubationTime = double.Parse(this.cboIncubationTime.Text);
-                dataInfo.ProgressiveIncubationTime = double.Parse(this.cboProgressiveIncubationTime.Text);
+                dataInfo.AgitatorSpeed = agitatorSpeed;
+                dataInfo.StirrerSpeed = stirrerSpeed;
+                dataInfo.IncubationTime = incubationTime;
+                dataInfo.ProgressiveIncubationTime = progressiveIncubationTime;
                 // The sync-mode index follows Init's order: WhenNeedleEnterInj then Delayed.
                 dataInfo.SPMESynchroMode = (eSPMEGCSyncMode)this.comboBoxSPMESynchroMode.SelectedIndex;
                 TriPlusIIGenericData injectorData = dataInfo.FirstInjectorData;
                 // The port settings go to the first injector's data only.
                 injectorData.InjectorPort = (eInjectionPort)this.comboBoxInjectionPort.SelectedIndex;
                 injectorData.SPMESamplingDepthMode = (eSamplingDepthModeHS)this.cboSamplingDepthMode.SelectedIndex;
-                injectorData.SPMESamplingDepth = double.Parse(this.cboSamplingDepth.Text);
-                injectorData.SPMEInjectorDepth = double.Parse(comboBoxSPMEInjectorDepth.Text);
-                injectorData.SPMEInjectorSpeed = double.Parse(comboBoxSPMEInjectorSpeed.Text);
-                injectorData.SPMEDesorbTime = double.Parse(comboBoxSPMEDesorbTime.Text);
+                injectorData.SPMESamplingDepth = spmeSamplingDepth;
+                injectorData.SPMEInjectorDepth = spmeInjectorDepth;
+                injectorData.SPMEInjectorSpeed = spmeInjectorSpeed;
+                injectorData.SPMEDesorbTime = spmeDesorbTime;
             }
             catch (Exception ex)
             {

@@ -104,40 +104,54 @@ namespace Brimerel.TriPlusII.Controls
 
         /// <summary>
         /// Copies the controls into dataInfo in a fixed order. Double.Parse uses the current
-        /// culture, and a failed parse is only logged, leaving every field from that point on with
-        /// its old value.
+        /// culture. Every box is parsed before any field is written, so a failed parse is only
+        /// logged and leaves every field with its old value.
         /// </summary>
         public override void GetData(ref DataObjects.TriPlusIIMethodData dataInfo)
         {
             try
             {
+                double needleSpeedInVial = Double.Parse(this.comboBoxNeedleSpeedInVial.Text);
+                double spmeExtractTime = Double.Parse(this.comboBoxSPMEExtractTime.Text);
+                double analysisTime = Double.Parse(this.cboAnalysisTime.Text);
+                double agitatorTemperature = Double.Parse(this.cboAgitatorTemperature.Text);
+                double agitatorStandbyTemp = Double.Parse(this.cboAgitatorStandbyTemp.Text);
+                double incubationTime = Double.Parse(this.cboIncubationTime.Text);
+                double progressiveIncubationTime = Double.Parse(this.cboProgressiveIncubationTime.Text);
+                double agitatorOn = Double.Parse(this.cboAgitatorOn.Text);
+                double agitatorOff = Double.Parse(this.cboAgitatorOff.Text);
+                double spmeSamplingDepth = Double.Parse(this.cboSamplingDepth.Text);
+                double spmeInjectorDepth = Double.Parse(this.comboBoxSPMEInjectorDepth.Text);
+                double spmeInjectorSpeed = Double.Parse(this.comboBoxSPMEInjectorSpeed.Text);
+                double spmeDesorbTime = Double.Parse(this.comboBoxSPMEDesorbTime.Text);
+
                 dataInfo.SPMEIncubationMode = (eSPMEIncubationMode)this.cboIncubationMode.SelectedIndex;
 
-                dataInfo.NeedleSpeedInVial = Double.Parse(this.comboBoxNeedleSpeedInVial.Text);
-                dataInfo.SPMEExtractTime = Double.Parse(this.comboBoxSPMEExtractTime.Text);
-                dataInfo.AnalysisTime = Double.Parse(this.cboAnalysisTime.Text);
-                dataInfo.AgitatorTemperature = Double.Parse(this.cboAgitatorTemperature.Text);
+                dataInfo.NeedleSpeedInVial = needleSpeedInVial;
+                dataInfo.SPMEExtractTime = spmeExtractTime;
+                dataInfo.AnalysisTime = analysisTime;
+                dataInfo.AgitatorTemperature = agitatorTemperature;
 
                 dataInfo.AgitatorWaitForReadinessFlag = this.chkAgitatorWaitForReadinessFlag.Checked;
                 dataInfo.HeatAgitatorFlag = this.chkHeatAgitatorFlag.Checked;
 
-                dataInfo.AgitatorStandbyTemp = Double.Parse(this.cboAgitatorStandbyTemp.Text);
+                dataInfo.AgitatorStandbyTemp = agitatorStandbyTemp;
                 dataInfo.AgitatorStandbyTempFlag = this.chkAgitatorStandbyTempFlag.Checked;
 
-                dataInfo.IncubationTime = Double.Parse(this.cboIncubationTime.Text);
-                dataInfo.ProgressiveIncubationTime = Double.Parse(this.cboProgressiveIncubationTime.Text);
-                dataInfo.AgitatorOn = Double.Parse(this.cboAgitatorOn.Text);
-                dataInfo.AgitatorOff = Double.Parse(this.cboAgitatorOff.Text);
+                dataInfo.IncubationTime = incubationTime;
+                dataInfo.ProgressiveIncubationTime = progressiveIncubationTime;
+                dataInfo.AgitatorOn = agitatorOn;
+                dataInfo.AgitatorOff = agitatorOff;
                 dataInfo.SPMESynchroMode = (eSPMEGCSyncMode)this.comboBoxSPMESynchroMode.SelectedIndex;
                 // The port, sampling and injector values belong to the first injector's data, not
                 // to the method itself.
                 TriPlusIIGenericData firstData = dataInfo.FirstInjectorData;
                 firstData.InjectorPort = (eInjectionPort)this.comboBoxInjectionPort.SelectedIndex;
                 firstData.SPMESamplingDepthMode = (eSamplingDepthModeHS)this.cboSamplingDepthMode.SelectedIndex;
-                firstData.SPMESamplingDepth = Double.Parse(this.cboSamplingDepth.Text);
-                firstData.SPMEInjectorDepth = Double.Parse(this.comboBoxSPMEInjectorDepth.Text);
-                firstData.SPMEInjectorSpeed = Double.Parse(this.comboBoxSPMEInjectorSpeed.Text);
-                firstData.SPMEDesorbTime = Double.Parse(this.comboBoxSPMEDesorbTime.Text);
+                firstData.SPMESamplingDepth = spmeSamplingDepth;
+                firstData.SPMEInjectorDepth = spmeInjectorDepth;
+                firstData.SPMEInjectorSpeed = spmeInjectorSpeed;
+                firstData.SPMEDesorbTime = spmeDesorbTime;
             }
             catch (Exception ex)
             {

@@ -24,16 +24,13 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Customize
         
         public void Transform()
         {
-            // The try also wraps Workflow.Transform, so an exception from any later step is
-            // rethrown as NoSmartXStartupBaseMethodFoundException and its original type and stack
-            // are lost.
+            // Only the lookup and load are wrapped; an exception from a later step, reached
+            // through Workflow.Transform, passes through unchanged.
             try
             {
                 var smartStartupBaseMethodUri = GetSmartStartupBaseMethodUri();
                 var loadedSmartXBaseMethod = Machine.ItemCacheAdapter.GetItem(smartStartupBaseMethodUri);
                 Machine.SmartXStartupBaseMethod = loadedSmartXBaseMethod;
-
-                Workflow.Transform(this);
             }
             catch (Exception)
             {
@@ -41,6 +38,8 @@ namespace Mivotor.Chromeleon.Functionality.DataItemUtilities.Scheduler.Customize
                                                                                 Resources.ErrorNoSmartXBaseMethodFound,
                                                                                 Machine.SourceItem));
             }
+
+            Workflow.Transform(this);
         }
 
         private Uri GetSmartStartupBaseMethodUri()
